@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using ABGeneral;
+using Integration.VentusProductServices;
+using Integration.ControllerEDI947;
+
+namespace ABServer
+{
+	internal static partial class FABImportService
+	{
+		#region Members
+		#region SupportData
+		/// <summary>
+		/// Outer key selects a cached set of reference tables; the inner key picks the table for
+		/// one master list type.
+		/// </summary>
+		private static Dictionary<String, Dictionary<AbMasterListType, DataTable>> dicSupportData;
+		/// <summary>
+		/// Per outer key, holds the default master entry string for each menu master.
+		/// </summary>
+		private static Dictionary<String, Dictionary<AbMenuMaster, String>> dicDefaultMaster;
+		#endregion
+		#endregion
+    }
+}

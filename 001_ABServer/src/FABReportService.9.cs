@@ -1,0 +1,429 @@
+#pragma warning disable CS1591
+using ABGeneral;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.ServiceModel;
+using System.Web;
+
+namespace ABServer
+{
+	internal static partial class FABReportService
+	{
+		internal static ABServiceRetObject GetVATReturn_MiddleEastJson(AbIReportFilter filter_data)
+		{
+			ABServiceRetObject result = new ABServiceRetObject(APIReturnCode.ERROR, "Error");
+			string empty = string.Empty;
+			DataTable dataTable = null;
+			APIExtendedData extendedData = APIExtendedData.GetExtendedData(result, check_login: false, "");
+			if (extendedData == null)
+			{
+				return result;
+			}
+			AbICompanyBasicInformation companyBasicSetup = ServerStatic.GetCompanyBasicSetup(extendedData);
+			AbICompanyGeneralSetup companyGeneralSetup = ServerStatic.GetCompanyGeneralSetup(extendedData);
+			string text = string.Empty;
+			text = text + "<formData>" + Environment.NewLine;
+			text = text + "     <VATRETURN>" + Environment.NewLine;
+			text = text + "     <bo>CM-VATRETURN</bo>" + Environment.NewLine;
+			text = text + "     <receiveDate>" + DateTime.Now.ToString("yyyy-MM-dd") + "</receiveDate>" + Environment.NewLine;
+			text = text + "     <formType>C1OR</formType>" + Environment.NewLine;
+			text = text + "     <taxablePersonDetails>" + Environment.NewLine;
+			text = text + "         <trn>" + companyBasicSetup.vat_gst_no + "</trn>" + Environment.NewLine;
+			text = text + "         <tan>" + companyBasicSetup.tan + "</tan>" + Environment.NewLine;
+			text = text + "         <taan>" + companyBasicSetup.pf_no + "</taan>" + Environment.NewLine;
+			text = text + "         </taxablePersonDetails>" + Environment.NewLine;
+			text = text + "     <vatReturnPeriod>" + Environment.NewLine;
+			object obj = text;
+			text = string.Concat(obj, "         <vatReturnPeriod>", ABConvert.ToDateTimeFromString(filter_data.period_from.value, "").ToString("MMM yyyy"), "</vatReturnPeriod>", Environment.NewLine);
+			obj = text;
+			text = string.Concat(obj, "         <year>", ABConvert.ToDateTimeFromString(companyGeneralSetup.financial_period.from_date, "").ToString("yyyy"), "</year>", Environment.NewLine);
+			text = text + "     </vatReturnPeriod>" + Environment.NewLine;
+			AbMenuMaster mENU_VATRETURN = AbMenuMaster.MENU_VATRETURN;
+			result = GetReportData(extendedData, mENU_VATRETURN.GetHashCode(), filter_data);
+			dataTable = (offlineparameters.offlinemode ? result.objDataTable : ABConvert.JsonToDataTable(result));
+			DataRow[] array = null;
+			text += "     <outputSales>" + Environment.NewLine;
+			array = dataTable.Select("row_index = 1");
+			if (array != null && array.Length != 0)
+			{
+				DataRow[] array2 = array;
+				foreach (DataRow row in array2)
+				{
+					text += GetVatReturnNode("         ", ABConvert.ToString(row["state_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row);
+				}
+			}
+			array = dataTable.Select("row_index = 2");
+			if (array != null && array.Length != 0)
+			{
+				text += GetVatReturnNode("         ", "supRev", "Amount", "VATA", "Adjust", array[0]);
+			}
+			array = dataTable.Select("row_index = 3");
+			if (array != null && array.Length != 0)
+			{
+				text += GetVatReturnNode("         ", "zeroSupplies", "Amount", "VATA", "Adjust", array[0]);
+			}
+			array = dataTable.Select("row_index = 4");
+			if (array != null && array.Length != 0)
+			{
+				text += GetVatReturnNode("         ", "zeroRateGCC", "Amount", "VATA", "Adjust", array[0]);
+			}
+			array = dataTable.Select("row_index = 5");
+			if (array != null && array.Length != 0)
+			{
+				text += GetVatReturnNode("         ", "exemptGoods", "Amount", "VATA", "Adjust", array[0]);
+			}
+			array = dataTable.Select("row_index = 7");
+			if (array != null && array.Length != 0)
+			{
+				text += GetVatReturnNode("         ", "amend", "Amount", "VATA", "Adjust", array[0]);
+			}
+			text = text + "     </outputSales>" + Environment.NewLine;
+			text = text + "     <inputPurchases>" + Environment.NewLine;
+			array = dataTable.Select("row_index = 9");
+			if (array != null && array.Length != 0)
+			{
+				text += GetVatReturnNode("         ", "standardRate", "ReceiveAmount", "RecoverableVAT", "Adjustments", array[0]);
+			}
+			array = dataTable.Select("row_index = 10");
+			if (array != null && array.Length != 0)
+			{
+				text += GetVatReturnNode("         ", "supplies", "SubjectReverseAmount", "ReverseRecoverable", "ReverseAdjust", array[0]);
+			}
+			array = dataTable.Select("row_index = 11");
+			if (array != null && array.Length != 0)
+			{
+				text += GetVatReturnNode("         ", "amend", "Amount", "RecoverVATA", "Adjust", array[0]);
+			}
+			text = text + "     </inputPurchases>" + Environment.NewLine;
+			text = text + "     <netVATDue>" + Environment.NewLine;
+			text = text + "         <vatRefundCheck>Y</vatRefundCheck>" + Environment.NewLine;
+			text = text + "     </netVATDue>" + Environment.NewLine;
+			text = text + "     <profitMarginScheme>" + Environment.NewLine;
+			text = text + "         <profitMarginFlag>Y</profitMarginFlag>" + Environment.NewLine;
+			text = text + "     </profitMarginScheme>" + Environment.NewLine;
+			text = text + "     <goodsTransferedGCC>" + Environment.NewLine;
+			array = dataTable.Select("row_index = 16");
+			if (array != null && array.Length != 0)
+			{
+				DataRow[] array3 = array;
+				foreach (DataRow row2 in array3)
+				{
+					text += GetVatReturnNode("         ", ABConvert.ToString(row2["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row2);
+				}
+			}
+			text = text + "     </goodsTransferedGCC>" + Environment.NewLine;
+			text = text + "     <vataPaidViaAgent>" + Environment.NewLine;
+			array = dataTable.Select("row_index = 17");
+			if (array != null && array.Length != 0)
+			{
+				text = text + "         <agentPaidOnBehalf>Y</agentPaidOnBehalf>" + Environment.NewLine;
+				DataRow[] array4 = array;
+				foreach (DataRow row3 in array4)
+				{
+					text += GetVatReturnNode("         ", ABConvert.ToString(row3["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row3);
+				}
+			}
+			text = text + "     </vataPaidViaAgent>" + Environment.NewLine;
+			text = text + "     <transportOwnGoodsGCC>" + Environment.NewLine;
+			array = dataTable.Select("row_index = 18");
+			if (array != null && array.Length != 0)
+			{
+				DataRow[] array5 = array;
+				foreach (DataRow row4 in array5)
+				{
+					text += GetVatReturnNode("         ", ABConvert.ToString(row4["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row4);
+				}
+			}
+			text = text + "     </transportOwnGoodsGCC>" + Environment.NewLine;
+			text = text + "     <recoverableVATPaidGCC>" + Environment.NewLine;
+			array = dataTable.Select("row_index = 19");
+			if (array != null && array.Length != 0)
+			{
+				DataRow[] array6 = array;
+				foreach (DataRow row5 in array6)
+				{
+					text += GetVatReturnNode("         ", ABConvert.ToString(row5["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row5);
+				}
+			}
+			text = text + "     </recoverableVATPaidGCC>" + Environment.NewLine;
+			text = text + "     <relevantDocuments>" + Environment.NewLine;
+			text = text + "         <relevantDocumentGroup>" + Environment.NewLine;
+			text = text + "             <relevantDocumentGroupList>" + Environment.NewLine;
+			text = text + "                 <description></description>" + Environment.NewLine;
+			text = text + "                 <documentUpload></documentUpload>" + Environment.NewLine;
+			text = text + "             </relevantDocumentGroupList>" + Environment.NewLine;
+			text = text + "         </relevantDocumentGroup>" + Environment.NewLine;
+			text = text + "     </relevantDocuments>" + Environment.NewLine;
+			text = text + "     <touristRefund>" + Environment.NewLine;
+			array = dataTable.Select("row_index = 20");
+			if (array != null && array.Length != 0)
+			{
+				DataRow[] array7 = array;
+				foreach (DataRow row6 in array7)
+				{
+					text += GetVatReturnNode("         ", ABConvert.ToString(row6["state_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row6);
+				}
+			}
+			text = text + "     </touristRefund>" + Environment.NewLine;
+			text = text + "     <declaration>" + Environment.NewLine;
+			text = text + "         <confirmDeclaration>Y</confirmDeclaration>" + Environment.NewLine;
+			text = text + "     </declaration>" + Environment.NewLine;
+			text = text + "     <signatory>" + Environment.NewLine;
+			text = text + "         <onlineUserDeclaration>Y</onlineUserDeclaration>" + Environment.NewLine;
+			text = text + "         <nameEnglish>" + companyBasicSetup.company_name + "</nameEnglish>" + Environment.NewLine;
+			text = text + "         <nameArabic>" + companyBasicSetup.print_name + "</nameArabic>" + Environment.NewLine;
+			text = text + "         <emiratesIdNumber></emiratesIdNumber>" + Environment.NewLine;
+			text = text + "         <passportNumber></passportNumber>" + Environment.NewLine;
+			text = text + "         <mobileCountry></mobileCountry>" + Environment.NewLine;
+			text = text + "         <mobileNumber>" + companyBasicSetup.address.phone + "</mobileNumber>" + Environment.NewLine;
+			text = text + "         <emailAddress>" + companyBasicSetup.address.email + "</emailAddress>" + Environment.NewLine;
+			text = text + "         <date>" + DateTime.Now.ToString("yyyy-MM-dd") + "</date>" + Environment.NewLine;
+			text = text + "     </signatory>" + Environment.NewLine;
+			text = text + "     <maintenance>" + Environment.NewLine;
+			text = text + "         <onlineUserId>Y</onlineUserId>" + Environment.NewLine;
+			text = text + "     </maintenance>" + Environment.NewLine;
+			text = text + "     </VATRETURN>" + Environment.NewLine;
+			text = text + "</formData>" + Environment.NewLine;
+			result.Message = empty;
+			string text2 = string.Empty;
+			DateTime dateTime = ABConvert.ToDateTimeFromString(filter_data.period_from.value, "");
+			text2 = text2 + dateTime.Year + dateTime.Month.ToString("D2") + dateTime.Day.ToString("D2") + "_";
+			dateTime = ABConvert.ToDateTimeFromString(filter_data.period_to.value, "");
+			text2 = text2 + dateTime.Year + dateTime.Month.ToString("D2") + dateTime.Day.ToString("D2") + "_";
+			text2 += "VATReturn_.xml";
+			result.IDValue = text2;
+			result.JsonDataTable = text;
+			return AbGeneralFunction.ReturnOK(result);
+		}
+
+		internal static ABServiceRetObject GetFavouriteReportMenu(APIExtendedData apiData)
+		{
+			ABServiceRetObject aBServiceRetObject = new ABServiceRetObject(APIReturnCode.ERROR, "Error");
+			try
+			{
+				string errorMsg = string.Empty;
+				DataSet dataSet = DataAccess.GetData(apiData, DatabaseType.noconnection, DataAccess.GetQuerySubType.GetFavouriteReportMenu, out errorMsg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, apiData.user_id));
+				if (!string.IsNullOrWhiteSpace(errorMsg))
+				{
+					return new ABServiceRetObject(APIReturnCode.ERROR, errorMsg);
+				}
+				if (ABConvert.IsEmptyDataSet(dataSet))
+				{
+					return new ABServiceRetObject(APIReturnCode.NORMAL, "FavouriteReportMenuNotExist");
+				}
+				aBServiceRetObject.JsonDataTable = ABConvert.DataTableToJSon(dataSet.Tables[0]);
+				return AbGeneralFunction.ReturnOK(aBServiceRetObject);
+			}
+			catch (Exception ex)
+			{
+				ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+				return new ABServiceRetObject(APIReturnCode.ERROR, "API: GetFavouriteReportMenu" + Environment.NewLine + ex.Message.ToString());
+			}
+		}
+
+		internal static string ModifyCustomQuery(APIExtendedData apiData, string query, AbIReportFilter filter_data)
+		{
+			if (string.IsNullOrWhiteSpace(query))
+			{
+				return string.Empty;
+			}
+			string[] array = query.Split(new char[1] { '{' });
+			Array values = Enum.GetValues(typeof(AbReportControlType));
+			for (int i = 1; i < array.Length; i++)
+			{
+				string text = array[i].Split(new char[1] { '}' })[0];
+				if (filter_data == null)
+				{
+					query = query.Replace("{" + text + "}", "");
+					continue;
+				}
+				if (!text.Contains("@"))
+				{
+					continue;
+				}
+				foreach (AbReportControlType item in values)
+				{
+					if (!text.Contains("@" + item))
+					{
+						continue;
+					}
+					if (item == AbReportControlType.PeriodFrom || item == AbReportControlType.PeriodFromTo || item == AbReportControlType.PeriodTo)
+					{
+						string text2 = ((filter_data != null) ? filter_data.GetFilterItem(item).value : "null");
+						if (offlineparameters.isMDBDataModeforService())
+						{
+							if (text2 == "null")
+							{
+								DateTime dateTime = DateTime.Now;
+								text2 = dateTime.ToString("MM/dd/yyyy");
+							}
+							object obj = text.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(text2, "").ToString("MM/dd/yyyy") + "#");
+							query = query.Replace("{" + text + "}", (string)obj);
+						}
+						else
+						{
+							if (text2 == "null")
+							{
+								DateTime dateTime = DateTime.Now;
+								text2 = dateTime.ToString("yyyy-MM-dd");
+							}
+							object obj = text.Replace("@" + item, "'" + ABConvert.ToDateTimeFromString(text2, "").ToString("yyyy-MM-dd") + "'");
+							query = query.Replace("{" + text + "}", (string)obj);
+						}
+					}
+					else
+					{
+						string text3 = text.Replace("@" + item, "{0}");
+						text3 = AddFilter(apiData, AbMenuMaster.MENU_UNDEFINED, filter_data.GetFilterItem(item), text3);
+						query = query.Replace("{" + text + "}", text3);
+					}
+				}
+			}
+			if (query.Contains("@"))
+			{
+				foreach (AbReportControlType value in values)
+				{
+					if (!query.Contains("@" + value))
+					{
+						continue;
+					}
+					string text4 = ((filter_data != null) ? filter_data.GetFilterItem(value).value : "null");
+					if (value == AbReportControlType.PeriodFrom || value == AbReportControlType.PeriodFromTo || value == AbReportControlType.PeriodTo)
+					{
+						if (offlineparameters.isMDBDataModeforService())
+						{
+							if (text4 == "null")
+							{
+								DateTime dateTime = DateTime.Now;
+								text4 = dateTime.ToString("MM/dd/yyyy");
+							}
+							query = query.Replace("@" + value, "#" + ABConvert.ToDateTimeFromString(text4, "").ToString("MM/dd/yyyy") + "#");
+							continue;
+						}
+						if (text4 == "null")
+						{
+							DateTime dateTime = DateTime.Now;
+							text4 = dateTime.ToString("yyyy-MM-dd");
+						}
+						query = query.Replace("@" + value, "'" + ABConvert.ToDateTimeFromString(text4, "").ToString("yyyy-MM-dd") + "'");
+					}
+					else
+					{
+						query = query.Replace("@" + value, text4);
+					}
+				}
+			}
+			query = query.Replace("@enterprise_id", "'" + apiData.enterprise_id + "'");
+			query = query.Replace("@company_id", "'" + apiData.company_id + "'");
+			query = query.Replace("@user_id", "'" + apiData.user_id + "'");
+			return query;
+		}
+
+		internal static List<ABCustomReportInfo> DisplayCustomReport(APIExtendedData apiData, int report_type)
+		{
+			List<ABCustomReportInfo> list = new List<ABCustomReportInfo>();
+			string text = "";
+			string text2 = "";
+			if (report_type != 0)
+			{
+				text2 = text2 + " and report_type = " + report_type;
+			}
+			DataSet misc = FABDataService.GetMisc(apiData, "select *  from con_custom_report   where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + text2, DatabaseType.noconnection, out text);
+			if (AbValidateData.IsNotValidDataSet(misc))
+			{
+				return list;
+			}
+			foreach (DataRow row in misc.Tables[0].Rows)
+			{
+				ABCustomReportInfo aBCustomReportInfo = new ABCustomReportInfo();
+				aBCustomReportInfo.module = (AbModules)ABConvert.ToInt32(row["report_module"]);
+				aBCustomReportInfo.view_type = (ReportViewType)ABConvert.ToInt32(row["view_type"]);
+				aBCustomReportInfo.report_type = (AbMenuMaster)ABConvert.ToInt32(row["report_type"]);
+				aBCustomReportInfo.name = ABConvert.ToString(row["report_name"]);
+				aBCustomReportInfo.select_clause = ABConvert.ToString(row["report_query"]);
+				aBCustomReportInfo.where_clause = ABConvert.ToString(row["where_clause"]);
+				aBCustomReportInfo.group_by_clause = ABConvert.ToString(row["group_by_clause"]);
+				aBCustomReportInfo.having_clause = ABConvert.ToString(row["having_clause"]);
+				aBCustomReportInfo.order_by_clause = ABConvert.ToString(row["order_by_clause"]);
+				aBCustomReportInfo.primary_table_alias = ABConvert.ToString(row["primary_table_alias"]);
+				if (report_type != 0)
+				{
+					aBCustomReportInfo.filter_list = new List<AbIReportFilterItem>();
+					DataSet data = DataAccess.GetData(apiData, DatabaseType.noconnection, DataAccess.GetQuerySubType.GetReportFilter, out text, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, aBCustomReportInfo.report_type.GetHashCode()));
+					if (!AbValidateData.IsNotValidDataSet(data))
+					{
+						foreach (DataRow row2 in data.Tables[0].Rows)
+						{
+							aBCustomReportInfo.filter_list.Add(new AbIReportFilterItem
+							{
+								applicable = true,
+								name = ABConvert.ToString(row2["name"]),
+								caption = ABConvert.ToString(row2["caption"]),
+								multi_select = (ABConvert.ToInt32(row2["multi_select"]) == 1),
+								sequence = ABConvert.ToInt32(row2["sequence"]),
+								master_list_type = (AbMasterListType)ABConvert.ToInt32(row2["master_list_type"])
+							});
+						}
+					}
+					string query = aBCustomReportInfo.select_clause + " where 1=2 " + aBCustomReportInfo.where_clause + " " + aBCustomReportInfo.group_by_clause + " " + aBCustomReportInfo.having_clause;
+					ABServiceRetObject filterForQuery = FABUtilityService.GetFilterForQuery(apiData, query, aBCustomReportInfo.filter_list);
+					if (filterForQuery != null && filterForQuery.ReturnCode == APIReturnCode.NORMAL)
+					{
+						aBCustomReportInfo.filter_list = (ABConvert.JsonToClass(typeof(List<AbIReportFilterItem>), filterForQuery.JsonDataTable) as List<AbIReportFilterItem>);
+					}
+				}
+				if (report_type != 0)
+				{
+					DataSet misc2 = FABDataService.GetMisc(apiData, "select v.name as header_view_name, v.title as view_title, v.print_company_name, v.print_date_time, v.print_user_name, v.print_page_no,  c.*  from con_report_view v  left outer join con_report_view_column c on c.view_id = v.id  where v.enterprise_id = '" + apiData.enterprise_id + "' and v.report_type = " + report_type.GetHashCode() + " order by c.view_id, c.sequence ", DatabaseType.noconnection, out text);
+					if (!AbValidateData.IsNotValidDataSet(misc2))
+					{
+						List<string> list2 = new List<string>();
+						foreach (DataRow row3 in misc2.Tables[0].Rows)
+						{
+							string text3 = ABConvert.ToString(row3["view_id"]);
+							if (string.IsNullOrWhiteSpace(text3) || list2.Contains(text3))
+							{
+								continue;
+							}
+							list2.Add(text3);
+							aBCustomReportInfo.view = new AbIReportView((AbMenuMaster)report_type, text3, ABConvert.ToString(row3["header_view_name"]), ABConvert.ToString(row3["view_title"]), ABConvert.ToInt32(row3["print_company_name"]) == 1, ABConvert.ToInt32(row3["print_date_time"]) == 1, ABConvert.ToInt32(row3["print_user_name"]) == 1, ABConvert.ToInt32(row3["print_page_no"]) == 1);
+							foreach (DataRow item in misc2.Tables[0].Select("view_id = '" + text3 + "'", "sequence"))
+							{
+								ABPivotColumnPosition position = ABPivotColumnPosition.Unknown;
+								if (aBCustomReportInfo.view_type == ReportViewType.reportpivot)
+								{
+									position = (ABPivotColumnPosition)ABConvert.ToInt32(item["visible"]);
+								}
+								aBCustomReportInfo.view.AddColumn(ABConvert.ToString(item["name"]), ABConvert.ToString(item["band_caption"]), ABConvert.ToString(item["caption"]), (ABReportGridColumnType)ABConvert.ToInt32(item["column_type"]), ABConvert.ToInt32(item["width"]), (AbReportSpecificColumn)ABConvert.ToInt32(item["specific_column"]), ABConvert.ToInt32(item["decimal_digit"]), ABConvert.ToInt32(item["total_type"]) == 1, ABConvert.ToInt32(item["group_index"]), ABConvert.ToInt32(item["sort_index"]), ABConvert.ToString(item["merge_on"]), ABConvert.ToInt32(item["wrap"]) == 1, position);
+							}
+						}
+					}
+					string query2 = aBCustomReportInfo.select_clause + " where 1=2 " + aBCustomReportInfo.where_clause + " " + aBCustomReportInfo.group_by_clause + " " + aBCustomReportInfo.having_clause;
+					ABServiceRetObject dataForQuery = FABUtilityService.GetDataForQuery(apiData, query2, aBCustomReportInfo.view.column_detail);
+					if (dataForQuery != null && dataForQuery.ReturnCode == APIReturnCode.NORMAL)
+					{
+						aBCustomReportInfo.view.column_detail = (ABConvert.JsonToClass(typeof(List<AbIReportColumn>), dataForQuery.JsonDataTable) as List<AbIReportColumn>);
+					}
+				}
+				list.Add(aBCustomReportInfo);
+			}
+			return list;
+		}
+
+		private class AdditionalData
+		{
+			internal DataAccess.GetQuerySubType query;
+
+			internal string TableName;
+
+			internal AdditionalData(DataAccess.GetQuerySubType _query, string _TableName)
+			{
+				query = _query;
+				TableName = _TableName;
+			}
+		}
+	}
+}

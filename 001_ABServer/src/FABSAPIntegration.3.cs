@@ -1,0 +1,149 @@
+using ABGeneral;
+using MySql.Data.MySqlClient;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+
+
+namespace ABServer
+{
+	internal static partial class FABSAPIntegration
+	{
+        private static ABServiceRetObject ImportFromSAP_SalesOrder(APIExtendedData apiData, dynamic obj)
+        {
+            ABServiceRetObject abServiceRetObject = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                List<AbIOrderImport> list = new List<AbIOrderImport>();
+                if (obj.Customers == null)
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, "obj.Customers is null");
+                }
+                string empty = string.Empty;
+                // The company id is escaped because it is concatenated straight into both SQL
+                // queries below.
+                string companyId = MySqlHelper.EscapeString(ABConvert.ToString(apiData.company_id));
+                DataSet misc = FABDataService.GetMisc(apiData, "select id, other_license_2 from mst_location where company_id = '" + companyId + "'", DatabaseType.MySql, out empty, true);
+                Dictionary<string, string> dictionary = new Dictionary<string, string>();
+                if (!ABConvert.IsEmptyDataSet(misc))
+                {
+                    foreach (DataRow row in misc.Tables[0].Rows)
+                    {
+                        string str = ABConvert.ToString(row["other_license_2"]);
+                        // Locations are keyed by other_license_2, which is matched against
+                        // WarehouseCode. If a code repeats, the first row returned wins.
+                        if (!dictionary.ContainsKey(str))
+                        {
+                            dictionary.Add(str, ABConvert.ToString(row["id"]));
+                        }
+                    }
+                }
+                // For each item, the subquery picks the GST entry with the latest effective_from
+                // for its classification. The outer joins keep items that have no tax, leaving
+                // tax_name and tax_rate empty.
+                misc = FABDataService.GetMisc(apiData, "select i.id, i.barcode, mst_tax_code.name as tax_name, mst_tax_code.rate as tax_rate  from mst_item i  LEFT OUTER JOIN mst_gst_tax gst_tax on gst_tax.id = (select id from mst_gst_tax where master_id = i.gst_classification_id order by effective_from desc limit 1)  LEFT OUTER JOIN mst_tax_code ON mst_tax_code.ID = gst_tax.tax_id  where i.company_id = '" + companyId + "'", DatabaseType.MySql, out empty, true);
+                Dictionary<string, FABSAPIntegration.item_info> dictionary2 = new Dictionary<string, FABSAPIntegration.item_info>();
+                if (!ABConvert.IsEmptyDataSet(misc))
+                {
+                    foreach (DataRow row in misc.Tables[0].Rows)
+                    {
+                        string str = ABConvert.ToString(row["barcode"]);
+                        // Items are keyed by barcode, which is what the incoming ItemCode is
+                        // matched against. If a barcode repeats, the first row returned wins.
+                        if (!dictionary2.ContainsKey(str))
+                        {
+                            FABSAPIntegration.item_info item_info = new FABSAPIntegration.item_info();
+                            item_info.item_id = ABConvert.ToString(row["id"]);
+                            item_info.tax_name = ABConvert.ToString(row["tax_name"]);
+                            item_info.tax_rate = ABConvert.ToDouble(row["tax_rate"]);
+                            dictionary2.Add(str, item_info);
+                        }
+                    }
+                }
+                int num = 1;
+                foreach (var item in obj.Customers)
+                {
+                    double num2 = 0.0;
+                    foreach (var item2 in item.Line)
+                    {
+                        // The order total is summed over all lines first because every imported
+                        // line carries the same whole-order bill_value and bill_amount. Line
+                        // discounts are not subtracted here.
+                        num2 += ((double)ABConvert.ToDouble(item2.Quantity) * ABConvert.ToDouble(item2.UnitPrice));
+                    }
+                    foreach (var current3 in item.Line)
+                    {
+                        AbIOrderImport abIOrderImport = new AbIOrderImport();
+                        // An unmatched warehouse code leaves branch unset, and the line is still
+                        // imported.
+                        if (dictionary.ContainsKey(ABConvert.ToString(current3.WarehouseCode)))
+                        {
+                            abIOrderImport.branch = dictionary[ABConvert.ToString(current3.WarehouseCode)];
+                        }
+                        // All lines of one order share a vno, which groups them into a single
+                        // voucher. The counter starts at 1 on every call and advances once per
+                        // entry in Customers.
+                        abIOrderImport.vno = num.ToString();
+                        abIOrderImport.party = ABConvert.ToString(item.CardCode);
+                        abIOrderImport.party_contact_person = ABConvert.ToString(item.ContactPerson);
+                        abIOrderImport.place_of_supply = ABConvert.ToString(item.PlaceofSupply);
+                        abIOrderImport.ref_no = ABConvert.ToString(item.Documentnumber);
+                        abIOrderImport.vdate = ABConvert.ToString(item.Documentdate);
+                        abIOrderImport.narration = ABConvert.ToString(item.Remarks);
+                        abIOrderImport.misc2_value = ABConvert.ToString(item.DocumentDiscount);
+                        abIOrderImport.currency_code = "INR";
+                        abIOrderImport.conv_rate = "1";
+                        abIOrderImport.bill_value = num2.ToString();
+                        // Net bill is the line total minus the document discount. For example,
+                        // lines of 2 × 50 and 1 × 100 give bill_value 200, and a DocumentDiscount
+                        // of 20 gives a bill_amount of 180.
+                        abIOrderImport.bill_amount = ABConvert.ToString(num2 - (double)ABConvert.ToDouble(item.DocumentDiscount));
+                        if (dictionary2.ContainsKey(ABConvert.ToString(current3.ItemCode)))
+                        {
+                            FABSAPIntegration.item_info item_info2 = dictionary2[ABConvert.ToString(current3.ItemCode)];
+                            abIOrderImport.detail_item = item_info2.item_id;
+                            abIOrderImport.detail_tax = item_info2.tax_name;
+                            abIOrderImport.detail_tax_rate = ABConvert.ToString(item_info2.tax_rate);
+                        }
+                        abIOrderImport.detail_qty = ABConvert.ToString(current3.Quantity);
+                        abIOrderImport.detail_rate = ABConvert.ToString(current3.UnitPrice);
+                        // The line amount is quantity times unit price, recomputed from the string
+                        // values. The line Discount is stored separately and is not deducted.
+                        abIOrderImport.detail_amount = ABConvert.ToString((double)ABConvert.ToDouble(abIOrderImport.detail_qty) * ABConvert.ToDouble(abIOrderImport.detail_rate));
+                        abIOrderImport.detail_misc1_value = ABConvert.ToString(current3.Discount);
+                        abIOrderImport.detail_sequence = ABConvert.ToString(current3.LineNum);
+                        // The taxable value equals the gross line amount, so neither discount
+                        // reduces the tax base.
+                        abIOrderImport.detail_taxable = abIOrderImport.detail_amount;
+                        // Line tax is the taxable amount times the percentage rate. For example,
+                        // 200 at 18 gives 36. If the item code had no match, detail_tax_rate is
+                        // never set on this line.
+                        abIOrderImport.detail_tax_amount = ABConvert.ToString((double)ABConvert.ToDouble(abIOrderImport.detail_taxable) * ABConvert.ToDouble(abIOrderImport.detail_tax_rate) / 100.0);
+                        list.Add(abIOrderImport);
+                    }
+                    num++;
+                }
+                string text2 = ABConvert.ClassToJson(list);
+                abServiceRetObject = FABImportService.Import_MasterTransaction(apiData, AbMenuMaster.SalesOrder, "", text2, "", "", CustomerSpecific.None);
+                ServerStatic.is_import = false;
+            }
+            catch (WebException ex)
+            {
+                // Redirect or protocol failures report only the WebException status instead of the
+                // message.
+                if (ex.Message.Contains("302") || ex.Message.Contains("Protocol"))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, "Error: " + ex.Status);
+                }
+                return new ABServiceRetObject(APIReturnCode.Error, ex.Message);
+            }
+            return abServiceRetObject;
+        }
+    }
+}

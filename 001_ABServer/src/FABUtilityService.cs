@@ -1,0 +1,63 @@
+using System.Data;
+using System.Collections.Generic;
+using ABGeneral;
+
+namespace ABServer
+{
+    internal static class FABUtilityService
+    {
+        internal static void SetThreadCulture()
+        {
+            System.Globalization.CultureInfo tmpCultureInfo;
+            System.Globalization.DateTimeFormatInfo tmpCultureInfoDate;
+            tmpCultureInfo = new System.Globalization.CultureInfo("en-US");
+            tmpCultureInfoDate = new System.Globalization.DateTimeFormatInfo();
+            tmpCultureInfoDate.DateSeparator = "/";
+            tmpCultureInfoDate.ShortDatePattern = "MM/dd/yyyy";
+            tmpCultureInfoDate.ShortTimePattern = "hh:mm";
+            tmpCultureInfoDate.LongTimePattern = "HH:mm:ss";
+            tmpCultureInfoDate.FullDateTimePattern = "MM/dd/yyyy HH:mm:ss";
+            // Replacing the whole format object drops the other en-US date settings, leaving the
+            // invariant defaults for those.
+            tmpCultureInfo.DateTimeFormat = tmpCultureInfoDate;
+            System.Threading.Thread.CurrentThread.CurrentCulture = tmpCultureInfo;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = tmpCultureInfo;
+        }
+
+        internal static void OptimizeMySQLDatabase(APIExtendedData apiData)
+        {
+            List<QueryParamML> queryParams = null;
+            string errorMessage = "";
+            ABServiceRetObject result = new ABServiceRetObject(APIReturnCode.Success, "");
+
+            // Backslashes and single quotes are escaped because the name is spliced into a quoted
+            // string literal; a null name becomes empty and matches no schema.
+            string dbName = (apiData.db_name ?? "").Replace("\\", "\\\\").Replace("'", "''");
+            DataSet tableNames = FABDataService.GetMisc(apiData, "select Table_Name from information_schema.tables where table_schema = '" + dbName + "' and table_type = 'Base Table' ", DatabaseType.MySql, out errorMessage,true);
+            // Each table only goes on to OPTIMIZE and CHECK when the preceding step succeeded; a
+            // failure skips to the next table.
+            foreach (DataRow tbl in tableNames.Tables[0].Rows)
+            {
+                // Backticks are doubled so a table name holding a backtick stays one quoted
+                // identifier.
+                string tblName = "`" + System.Convert.ToString(tbl["Table_Name"]).Replace("`", "``") + "`";
+                result = FABDataService.ExecuteMisc(apiData, "ANALYZE TABLE " + tblName, DatabaseType.MySql, queryParams);
+                if (result.ReturnCode == APIReturnCode.Success)
+                {
+                    // Clears full-text-only mode so the following OPTIMIZE TABLE rebuilds the
+                    // whole table, not just its full-text index; the setting is global and affects
+                    // every connection.
+                    result = FABDataService.ExecuteMisc(apiData, "SET GLOBAL innodb_optimize_fulltext_only=0, innodb_ft_num_word_optimize=2000;", DatabaseType.MySql, queryParams);
+                    result = FABDataService.ExecuteMisc(apiData, "OPTIMIZE TABLE " + tblName, DatabaseType.MySql, queryParams);
+                    if (result.ReturnCode == APIReturnCode.Success)
+                    {
+                        // This turns the server-wide setting back to full-text-only optimization
+                        // before CHECK TABLE, so other sessions see it changed after each table.
+                        result = FABDataService.ExecuteMisc(apiData, "SET GLOBAL innodb_optimize_fulltext_only=True;", DatabaseType.MySql, queryParams);
+                        result = FABDataService.ExecuteMisc(apiData, "CHECK TABLE " + tblName, DatabaseType.MySql, queryParams);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using SendGrid;
+using SendGrid.Helpers.Mail;
+using RestSharp;
+using Newtonsoft.Json;
+using FenviBex;
+
+namespace VeldeZa
+{
+    public enum LANRERIASubErrorCode
+    {
+        Nothing
+    }
+
+    public enum LANRERIAServiceError : int
+    {
+        Error = 0,
+        Success = 8000,
+    }
+}

@@ -1,0 +1,124 @@
+using System.Runtime.Serialization;
+using SmartAssembly.Attributes.Integration;
+
+namespace Integration
+{
+    public enum ProjectMode
+    {
+        LANRERIA,
+        Calveria
+    }
+    [DoNotObfuscate]
+    [DoNotObfuscateType]
+    public enum AbPaymentMode
+    {
+        /// <summary>
+        /// The values are set explicitly, so they stay fixed even if members are reordered.
+        /// </summary>
+        RTGS = 0,
+        NEFT = 1,
+        IMPS = 2,
+        A2A = 3
+    }
+    [DoNotObfuscate]
+    [DoNotObfuscateType]
+    public enum AbFirmType
+    {
+        /// <summary>
+        /// None is 0, the default for an unset field.
+        /// </summary>
+        None,
+        Individual,
+        Proprietor,
+        Partner,
+        LLP,
+        Company,
+        Overseas,
+        CooperativeSociety,
+    }
+    [DoNotObfuscate]
+    [DoNotObfuscateType]
+    public enum ABConstitution
+    {
+        Individual,
+        Partnership,
+        PrivateLtd,
+        PublicLtd,
+        Proprietorship
+    }
+    [DoNotObfuscate]
+    [DoNotObfuscateType]
+    public enum AbIntegrationType
+    {
+        /// <summary>
+        /// NotRequired is 0, the default. Each kind has a fixed explicit number; a new one takes
+        /// the next number, 28.
+        /// </summary>
+        NotRequired = 0,
+        ICICI_Payment = 1,
+        ICICI_EasyPay = 2,
+        RazorPay = 3,
+        PayTM = 4,
+        Amazon = 5,
+        Shopify = 6,
+        ExpressTDS = 7,
+        CashFree = 8,
+        Indiamart = 9,
+        PineLab = 10,
+        OneAssist = 11,
+        ExpressGST = 12,
+        HDFC_Payment = 13,
+        Nepal_CBMS = 14,
+        BajajFinance = 15,
+        Mobikwik = 16,
+        HDBFinance = 17,
+        Shopse = 18,
+        WooCommerce = 19,
+        HSBC_Payment = 20,
+        IDFC_Finance = 21,
+        Vinculum = 22,
+        DMIFinance = 23,
+        Axis_Payment = 24,
+        TradeIndia = 25,
+        PhonePe = 26,
+        Flipkart=27,
+    }
+    internal enum AbFilePath
+    {
+        Application,
+        Reports,
+        Resource,
+        Configuration,
+        Users,
+        Temp,
+        Synchronization,
+        Backup,
+        Help,
+        XMLSchema,
+        ImportLog,
+        ImportExcelFormat,
+        WindowsTemp,
+        MDBData,
+        UpdateStructure,
+        GridConfig,
+        ServiceLog,
+        HtmlMails,
+        docLink,
+        docBlankFormat,
+        GSTRFiling,
+        Whatsapp,
+        AmazonReport,
+        DocumentAttachment,
+    }
+    /// <summary>
+    /// Serialized under the contract name APIReturnCode. Ok is 0, so an unset code reads as Ok.
+    /// </summary>
+    [DataContract(Name = "APIReturnCode")]
+    public enum IntegrationReturnCode
+    {
+        [EnumMember]
+        Ok,
+        [EnumMember]
+        Error
+    }
+}
