@@ -1,0 +1,37 @@
+#!/usr/bin/env bash
+# Starts MariaDB (127.0.0.1:3306) and Redis (127.0.0.1:6379) for the server and loads the schema files beside this
+# script: enterprise.sql, support.sql, absupport.sql into their databases, company.sql into `company_template`
+# (a new company's database is made from it). Idempotent: a server already answering is left as it is.
+set -euo pipefail
+here=$(cd "$(dirname "$0")" && pwd)
+data=${AB_DB_DIR:-/tmp/abserver-db}
+mkdir -p "$data"
+if ! redis-cli -h 127.0.0.1 -p 6379 ping >/dev/null 2>&1; then
+  redis-server --bind 127.0.0.1 --port 6379 --daemonize yes --save '' --appendonly no --dir "$data" >/dev/null
+fi
+if ! mariadb-admin --protocol=tcp -h 127.0.0.1 -P 3306 -uroot status >/dev/null 2>&1; then
+  if [ ! -d "$data/mysql/mysql" ]; then
+    mariadb-install-db --user="$(id -un)" --datadir="$data/mysql" --auth-root-authentication-method=normal >/dev/null
+  fi
+  (mariadbd --user="$(id -un)" --datadir="$data/mysql" --bind-address=127.0.0.1 --port=3306 \
+     --socket="$data/mysqld.sock" --pid-file="$data/mysqld.pid" --skip-name-resolve \
+     --lower-case-table-names=1 --sql-mode=NO_ENGINE_SUBSTITUTION --max-allowed-packet=256M \
+     --log-error="$data/mysqld.err" >/dev/null 2>&1 &)
+  for _ in $(seq 60); do
+    mariadb-admin --protocol=tcp -h 127.0.0.1 -P 3306 -uroot status >/dev/null 2>&1 && break; sleep 1
+  done
+fi
+sql() { mariadb --protocol=tcp -h 127.0.0.1 -P 3306 -uroot "$@"; }
+sql -e "CREATE USER IF NOT EXISTS 'abserver'@'127.0.0.1' IDENTIFIED BY 'abserver';
+        CREATE USER IF NOT EXISTS 'abserver'@'localhost' IDENTIFIED BY 'abserver';
+        GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'127.0.0.1' WITH GRANT OPTION;
+        GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'localhost' WITH GRANT OPTION;
+        SET GLOBAL log_bin_trust_function_creators = 1;"
+for db in enterprise support absupport company; do
+  name=$db; [ "$db" = company ] && name=company_template
+  if [ -f "$here/$db.sql" ]; then
+    sql -e "DROP DATABASE IF EXISTS \`$name\`; CREATE DATABASE \`$name\` CHARACTER SET utf8mb4;"
+    sql "$name" < "$here/$db.sql"
+  fi
+done
+echo "MariaDB on 127.0.0.1:3306, Redis on 127.0.0.1:6379"
