@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 
-namespace VeldeZa
+namespace ABServer
 {
     public partial class ABDataService : IABDataService
     {

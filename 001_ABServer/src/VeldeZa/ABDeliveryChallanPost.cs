@@ -1,6 +1,6 @@
-using FenviBex;
+using ABGeneral;
 
-namespace VeldeZa
+namespace ABServer
 {
     [SmartAssembly.Attributes.DoNotObfuscate]
     [SmartAssembly.Attributes.DoNotObfuscateType]

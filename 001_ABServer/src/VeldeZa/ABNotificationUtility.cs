@@ -12,7 +12,7 @@ using System.Web;
 using System.Configuration;
 using System.Xml;
 using ABGeneral;
-using VeldeZa;
+using ABServer;
 using System.Data.SqlClient;
 using System.Drawing.Printing;
 using System.Xml.Serialization;
@@ -23,7 +23,7 @@ using System.Net.NetworkInformation;
 using System.Collections.Concurrent;
 using I = Integration;
 
-namespace VeldeZa
+namespace ABServer
 {
     public static class ABNotificationUtility
     {

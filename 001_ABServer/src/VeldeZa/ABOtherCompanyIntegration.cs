@@ -4,7 +4,7 @@ using System.Net.Http;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 
-namespace VeldeZa
+namespace ABServer
 {
 		internal static partial class ABOtherCompanyInteration
 	{

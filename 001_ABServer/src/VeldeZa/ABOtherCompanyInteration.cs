@@ -6,11 +6,11 @@ using System.IO;
 using System.Reflection;
 using Newtonsoft.Json;
 using MySql.Data.MySqlClient;
-using FenviBex;
+using ABGeneral;
 
-namespace VeldeZa
+namespace ABServer
 {
-	internal static class ABOtherCompanyInteration
+	internal static partial class ABOtherCompanyInteration
 	{
 		private enum requestType
 		{
@@ -82,8 +82,8 @@ namespace VeldeZa
 					try
 					{
 						dynamic d = JsonConvert.DeserializeObject(new StreamReader(ex.Response.GetResponseStream()).ReadToEnd());
-						result = FenviBex.ABConvert.ToString(d.error.message);
-						ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, FenviBex.ABConvert.ToString(d.error.message));
+						result = ABGeneral.ABConvert.ToString(d.error.message);
+						ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ABGeneral.ABConvert.ToString(d.error.message));
 					}
 					catch (Exception ee)
 					{
@@ -120,16 +120,16 @@ namespace VeldeZa
 				{
 					return new ABServiceRetObject(APIReturnCode.Fail, error);
 				}
-				if (FenviBex.ABConvert.IsEmptyDataSet(data))
+				if (ABGeneral.ABConvert.IsEmptyDataSet(data))
 				{
 					return new ABServiceRetObject(APIReturnCode.NoRecordFound, "No Record Found");
 				}
 				dynamic d = new Newtonsoft.Json.Linq.JObject();
-				d.dt_json = FenviBex.ABConvert.DataTableToJSon(data.Tables[0]);
+				d.dt_json = ABGeneral.ABConvert.DataTableToJSon(data.Tables[0]);
 				string data2 = d.ToString(Newtonsoft.Json.Formatting.None);
 			
 				string json = postData(url, data2, ABOtherCompanyInteration.requestType.Post);
-				return FenviBex.ABConvert.JsonToClass(typeof(ABServiceRetObject), json) as ABServiceRetObject;
+				return ABGeneral.ABConvert.JsonToClass(typeof(ABServiceRetObject), json) as ABServiceRetObject;
 			}
 		}
 	}

@@ -6,7 +6,7 @@ using System.Reflection;
 using ABGeneral;
 
 
-namespace VeldeZa
+namespace ABServer
 {
     public class ABReportService : IABReportService
     {

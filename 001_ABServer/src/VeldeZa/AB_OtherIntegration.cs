@@ -2,9 +2,9 @@ using SendGrid;
 using SendGrid.Helpers.Mail;
 using RestSharp;
 using Newtonsoft.Json;
-using FenviBex;
+using ABGeneral;
 
-namespace VeldeZa
+namespace ABServer
 {
     public enum LANRERIASubErrorCode
     {

@@ -23,7 +23,7 @@ using System.IO.Compression;
 using System.Web;
 using SendGrid.Helpers.Mail;
 
-namespace VeldeZa
+namespace ABServer
 {
     /// <summary>
     /// Routes outgoing mail either straight to the SendGrid API or, for every other sender, to a

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ABGeneral;
 using StackExchange.Redis;
 
-namespace VeldeZa
+namespace ABServer
 {
     /// <summary>
     /// Key-value store that uses the local Redis server, or a per-instance in-memory dictionary in

@@ -6,7 +6,7 @@ using DevExpress.Data.Filtering;
 using DevExpress.XtraPivotGrid;
 using System.Data;
 
-namespace VeldeZa
+namespace ABServer
 {
     /// <summary>
     /// Static entry point that registers every custom report function with the criteria engine, so

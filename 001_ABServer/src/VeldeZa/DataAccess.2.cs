@@ -2,7 +2,7 @@ using SmartAssembly.Attributes;
 using System.Data.Common;
 using System.Web;
 
-namespace VeldeZa
+namespace ABServer
 {
   internal partial class DataAccess
   {

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using DevExpress.Data;
-using FenviBex;
+using ABGeneral;
 using MySql.Data.MySqlClient;
 using System.Data.OleDb;
 using System.Windows.Forms;
 using System.Data.SqlTypes;
 using System.Diagnostics;
 
-namespace VeldeZa
+namespace ABServer
 {
     partial class DataAccess
     {
@@ -137,7 +137,7 @@ namespace VeldeZa
 
             // The Access data has no license columns, so empty strings keep the column names and
             // positions identical in both modes.
-            if (FenviBex.offlineparameters.isMDBDataModeforService())
+            if (ABGeneral.offlineparameters.isMDBDataModeforService())
             {
                 str = str + " '' as " + prefix + "other_license_1, ";
                 str = str + " '' as " + prefix + "other_license_2, ";
@@ -278,7 +278,7 @@ namespace VeldeZa
 
             // Access lacks LIMIT; TOP 1 with id as a tie-breaker is used, since TOP returns every
             // row tied on effective_from.
-            if (FenviBex.offlineparameters.isMDBDataModeforService())
+            if (ABGeneral.offlineparameters.isMDBDataModeforService())
             {
                 column_listing = column_listing + " (select top 1 mst_gst_tax.cess_calculation from mst_gst_tax left outer join mst_gst_classification on mst_gst_classification.id = mst_gst_tax.master_id where mst_gst_classification.id = " + ItemTableAlias + ".gst_classification_id order by mst_gst_tax.effective_from desc, mst_gst_tax.id) as cess_calculation, ";
                 column_listing = column_listing + " (select top 1 mst_gst_tax.state_cess_calculation from mst_gst_tax left outer join mst_gst_classification on mst_gst_classification.id = mst_gst_tax.master_id where mst_gst_classification.id = " + ItemTableAlias + ".gst_classification_id order by mst_gst_tax.effective_from desc, mst_gst_tax.id) as state_cess_calculation, ";

@@ -6,7 +6,7 @@ using ABGeneral;
 using Integration;
 using DataAccess;
 
-namespace VeldeZa
+namespace ABServer
 {
     internal static partial class FABConfigurationService
     {

@@ -4,7 +4,7 @@ using System.IO;
 using ABGeneral;
 using System.ServiceModel;
 
-namespace VeldeZa
+namespace ABServer
 {
     internal static partial class FABDataService
     {        

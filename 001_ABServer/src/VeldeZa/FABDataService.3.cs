@@ -7,7 +7,7 @@ using ABIntegration;
 using ABGeneral;
 using MySql.Data.MySqlClient;
 
-namespace VeldeZa
+namespace ABServer
 {
     internal static partial class FABDataService
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 
-namespace VeldeZa
+namespace ABServer
 {
     internal static partial class FABDataService
     {

@@ -12,10 +12,10 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using ABGeneral;
 using static ABGeneral.ABEnum;
-using static VeldeZa.DataAccess;
+using static ABServer.DataAccess;
 using static System.Collections.Specialized.BitVector32;
 
-namespace VeldeZa
+namespace ABServer
 {
     /// \class FABInternalCRMService
     /// \brief Internal service class for CRM module.

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 
-namespace VeldeZa
+namespace ABServer
 {
     internal static partial class FABReportModifyDataset
     {

@@ -1,4 +1,4 @@
-namespace VeldeZa
+namespace ABServer
 {
     using System.Data;
     using System.IO;

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using ABGeneral;
-using VeldeZa.Model_Class;
 using MySql.Data.MySqlClient;
-using VeldeZaInputlayer;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace VeldeZa
+namespace ABServer
 {
     public class MailDetail
     {

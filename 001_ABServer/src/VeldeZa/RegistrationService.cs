@@ -6,10 +6,8 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Reflection;
 using ABGeneral;
-using VeldeZa.Registration;
-using VeldeZa.Reports;
 
-namespace VeldeZa
+namespace ABServer
 {
     public class RegistrationService :IRegistrationService
     {

@@ -1,10 +1,9 @@
-using VeldeZa.Model_Class;
 using ABGeneral;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace VeldeZa
+namespace ABServer
 {
     public class Sender_Smtp_Detail
     {

@@ -12,7 +12,7 @@ using RestSharp;
 using Newtonsoft.Json;
 using Integration;
 
-namespace VeldeZa
+namespace ABServer
 {
     internal static partial class ABShopifyIntegration
     {
