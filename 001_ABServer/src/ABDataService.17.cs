@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 
 namespace ABServer
 {
-    public class ABDataService : IABDataService
+    public partial class ABDataService : IABDataService
     {
         #region Other
         /// <summary>

@@ -25,7 +25,7 @@ using static ABGeneral.ABSMSUtilityMisc;
 
 namespace ABServer
 {
-    public class ABDataService : IABDataService
+    public partial class ABDataService : IABDataService
     {
         #region Company To Pull 
 

@@ -267,20 +267,6 @@ namespace ABServer
             #endregion Query
         }
 
-        /// <summary>
-        /// Returns null for null, an empty string for anything that is not a GUID, and otherwise
-        /// the GUID in lowercase hyphenated form. For example, " {AB...} " is trimmed, parsed and
-        /// re-emitted without braces. Only this normalized text is ever concatenated into SQL.
-        /// </summary>
-        private static string EscapeSqlValue(string value)
-        {
-            if (value == null)
-                return null;
-            Guid id;
-            if (!Guid.TryParse(value.Trim(), out id))
-                return string.Empty;
-            return id.ToString();
-        }
         #endregion Pull Document
 
         #region Pull Header Info

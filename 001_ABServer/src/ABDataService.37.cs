@@ -8,7 +8,7 @@ using ABGeneral;
 
 namespace ABServer
 {
-    public class ABDataService : IABDataService
+    public partial class ABDataService : IABDataService
     {
         #region Master Methods
 

@@ -9,29 +9,14 @@ using System.Web;
 
 namespace ABServer
 {
-    internal static class ABGSPIntegrationService
+    internal static partial class ABGSPIntegrationService
     {
-        internal class TaxPro
+        internal partial class TaxPro
         {
             #region EInvoice
 
-            [System.Runtime.Serialization.DataContract()]
-            internal class EInvoice
+            internal partial class EInvoice
             {
-                private static bool IsSafeIdList(string ids)
-                {
-                    if (string.IsNullOrEmpty(ids)) return true;
-                    if (ids.Contains("--")) return false;
-                    foreach (char ch in ids)
-                    {
-                        if (!Uri.IsHexDigit(ch) && ch != '-' && ch != ',' && ch != '\'' && !char.IsWhiteSpace(ch))
-                        {
-                            return false;
-                        }
-                    }
-                    return true;
-                }
-
                 internal static List<Integration.GSPIntegrationService.TaxPro.EInvoice.UploadMain> GetEInvoice(
                     APIExtendedData apiData, string voucher_ids, DataTable dtResult, out string error_message, out string user_gstin, out AbMenuMaster vtype)
                 {

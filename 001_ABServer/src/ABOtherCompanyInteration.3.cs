@@ -7,7 +7,7 @@ using System.Net.Http;
 
 namespace ABServer
 {
-	internal static class ABOtherCompanyInteration
+	internal static partial class ABOtherCompanyInteration
 	{
 		internal partial class Zoho
 		{

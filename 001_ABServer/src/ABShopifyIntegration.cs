@@ -8,7 +8,7 @@ using static Integration.ShopifyIntegration;
 
 namespace ABServer
 {
-    internal static class ABShopifyIntegration
+    internal static partial class ABShopifyIntegration
     {
         #region Integration
         internal static ABGeneral.ABServiceRetObject FentemexIntergrationCallback(string code, string hmac, string shop, string state, string timestamp)

@@ -709,15 +709,5 @@ namespace ABServer
 
             return DataAccess.SetData(ext_data, lstSet);
         }
-
-        private static string EscapeSqlValue(string value)
-        {
-            if (value == null)
-            {
-                return value;
-            }
-
-            return value.Replace("\\", "\\\\").Replace("'", "''");
-        }
     }
 }

@@ -508,10 +508,5 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.Error, "API: UpdateSyncStateToServer" + Environment.NewLine + ex.Message.ToString());
             }
         }
-
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? "" : MySqlHelper.EscapeString(value);
-        }
     }
 }

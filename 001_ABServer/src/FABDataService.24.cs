@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Data;
 namespace ABServer
 {
-    internal static class FABDataService
+    internal static partial class FABDataService
     {
         /// <summary>
         /// Queues opposite entries for every posting of one voucher, in this order: ledger lines,

@@ -9,7 +9,7 @@ using System.ServiceModel;
 
 namespace ABServer
 {
-    internal static class FABHRPayroll
+    internal static partial class FABHRPayroll
     {
         /// <summary>
         /// Validates the header, numbers the voucher, and sets the approval status through

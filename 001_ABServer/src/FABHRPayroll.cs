@@ -8,7 +8,7 @@ using System.Data;
 
 namespace ABServer
 {
-    static class FABHRPayroll
+    static partial class FABHRPayroll
     {
         internal static ABServiceRetObject Display_EmployeeMaster(APIExtendedData apiData, string id)
         {

@@ -16,10 +16,6 @@ namespace ABServer
 		/// one master list type.
 		/// </summary>
 		private static Dictionary<String, Dictionary<AbMasterListType, DataTable>> dicSupportData;
-		/// <summary>
-		/// Per outer key, holds the default master entry string for each menu master.
-		/// </summary>
-		private static Dictionary<String, Dictionary<AbMenuMaster, String>> dicDefaultMaster;
 		#endregion
 		#endregion
     }

@@ -10,7 +10,7 @@ using System.Dynamic;
 
 namespace ABServer
 {
-    internal static class FABInternalCRMService
+    internal static partial class FABInternalCRMService
     {
         /// <summary>
         /// Saves one support ticket. Status changes other than New also store an action row and

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace ABServer
 {
-    static class FABReportModifyDataset
+    static partial class FABReportModifyDataset
     {
         private static void ModifyDatasetVATReturn_MiddleEast(APIExtendedData apiData, DataSet ds, DateTime from_date)
         {

@@ -7,7 +7,7 @@ using ABGeneral;
 
 namespace ABServer
 {
-    internal static class FABReportModifyDataset
+    internal static partial class FABReportModifyDataset
     {
         /// <summary>
         /// Fills ds.Tables[0] with the composition-return summary for the company and period in

@@ -16,14 +16,8 @@ using ABGeneral.Components.ABxml;
 
 namespace ABServer
 {
-	internal static class FABReportService
+	internal static partial class FABReportService
 	{
-		internal static GridControl gvDetail;
-		internal static BandedGridView bandedGridView;
-		internal static PivotGridControl pvDetail;
-		internal static Form form;
-		private static ABReportHeader ReportHeader;
-
 		private static void PrintCompanyNameAndAddress( ABReportHeader ReportHeader, CreateAreaEventArgs e, float top )
 		{
 			Font font = new Font( "Tahoma", 10, FontStyle.Bold );

@@ -6,7 +6,7 @@ using System.Net;
 
 namespace ABServer
 {
-    internal static class FABSAPIntegration
+    internal static partial class FABSAPIntegration
     {
         #region Import
         private static ABServiceRetObject ImportFromSAP_Party(APIExtendedData apiData, dynamic obj)

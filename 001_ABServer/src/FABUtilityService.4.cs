@@ -19,7 +19,7 @@ namespace ABServer
     /// Shared server helpers for local folders and files, log records, financial periods, the
     /// caller's address and FTP attachments.
     /// </summary>
-    static class FABUtilityService
+    static partial class FABUtilityService
     {
         internal static bool checkAndCreatePath(string path)
         {

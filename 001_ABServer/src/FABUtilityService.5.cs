@@ -7,7 +7,7 @@ using Newtonsoft.Json;
 
 namespace ABServer
 {
-    internal static class FABUtilityService
+    internal static partial class FABUtilityService
     {
         internal static ABServiceRetObject TextToSpeach(string voicetext)
         {

@@ -6,7 +6,7 @@ using System.ServiceModel.Web;
 
 namespace ABServer
 {
-    internal static class FABUtilityService
+    internal static partial class FABUtilityService
     {
         #region Download Certificate
         #region Global_UseData_Services

@@ -4,7 +4,7 @@ using ABGeneral;
 
 namespace ABServer
 {
-    internal static class FABUtilityService
+    internal static partial class FABUtilityService
     {
         internal static void SetThreadCulture()
         {
