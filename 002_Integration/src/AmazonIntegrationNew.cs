@@ -3,8 +3,6 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using System.Web;
 using System.Reflection;
-using MarketplaceWebService;
-using MarketplaceWebService.Model;
 using System.Xml;
 using System.Threading;
 

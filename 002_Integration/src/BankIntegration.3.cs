@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PaytmChecksum;
 using RestSharp;
 using System;
 using System.Collections.Generic;

@@ -62,7 +62,7 @@ namespace Integration
 
                         // Only a TYPE of exactly "CR" counts as credit; any other value, including
                         // an empty one, is stored as false.
-                        model.debit_credit = IntegrationConvert.ToString(record.TYPE) == "CR" ? true : false;
+                        model.debit_credit = IntegrationConvert.ToString(record.TYPE) == "CR" ? 1 : 0;
                         model.remark = IntegrationConvert.ToString(record.REMARKS);
                         // The id is a fresh GUID per call, so the same transaction gets a
                         // different id on every fetch; trans_id carries the bank's own identifier.
@@ -82,7 +82,7 @@ namespace Integration
 
                             model.amount = IntegrationConvert.ToDouble(dr.AMOUNT);
                             model.cheque_no = IntegrationConvert.ToString(dr.CHEQUENO);
-                            model.debit_credit = IntegrationConvert.ToString(dr.TYPE) == "CR" ? true : false;
+                            model.debit_credit = IntegrationConvert.ToString(dr.TYPE) == "CR" ? 1 : 0;
                             model.remark = IntegrationConvert.ToString(dr.REMARKS);
                             model.id = Guid.NewGuid().ToString();
                             model.trans_id = IntegrationConvert.ToString(dr.TRANSACTIONID);

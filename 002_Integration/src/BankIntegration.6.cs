@@ -12,7 +12,6 @@ namespace Integration
 {
     public static partial class BankIntegration
     {
-        [DataContract]
         public static partial class ICICI
         {
             #region INSTA OD APIs

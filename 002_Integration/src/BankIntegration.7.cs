@@ -1,8 +1,5 @@
 namespace Integration
 {
-    using Common;
-    using Elronia;
-    using models;
     using Newtonsoft.Json;
     using System.Runtime.Serialization;
     using System.Web;

@@ -1,13 +1,10 @@
 using System;
 using System.Linq;
 using System.Text;
-using static ERP.Models.SiteMaster;
-using ERP.Models;
 using System.IO;
 using System.Data.SqlClient;
 using System.Data;
 using Microsoft.SqlServer.Server;
-using ERP.Models.Common;
 using System.Security.Cryptography;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Security;

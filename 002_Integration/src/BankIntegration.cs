@@ -14,7 +14,6 @@ namespace Integration
     public static partial class BankIntegration
     {
 
-        [DataContract]
         public static partial class ICICI
         {
             public static IntegrationRetObject RegistrationRequest(PaymentRegistrationRequest info)

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Reflection;
-using ABLogger;
 using Integration;
 
 namespace Integration
@@ -37,13 +36,13 @@ namespace Integration
                 dynamic R = IntegrationConvert.JsonToDynamicObject(resp);
                 if (R == null)
                 {
-                    ABLogger.ABLogger.LogException(System.Reflection.MethodBase.GetCurrentMethod(), null, "Express GST Captcha Failure : " + resp, "ExpressGST");
+                    ABLogger.LogException(System.Reflection.MethodBase.GetCurrentMethod(), null, "Express GST Captcha Failure : " + resp, "ExpressGST");
                     return new IntegrationRetObject(IntegrationReturnCode.Error, "unable to cast in response, Response is " + resp);
                 }
                 else if (R.status != 1)
                 {
                     // Any status other than 1 counts as failure; the full reply is logged.
-                    ABLogger.ABLogger.LogException(System.Reflection.MethodBase.GetCurrentMethod(), null, "Express GST Captcha Failure : " + resp, "ExpressGST");
+                    ABLogger.LogException(System.Reflection.MethodBase.GetCurrentMethod(), null, "Express GST Captcha Failure : " + resp, "ExpressGST");
                     return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: "+R.errors);
                 }
                 else

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Net.Http;
 using Newtonsoft.Json;
 using System.Linq;
-using ecommerce.Utilities;
 using System.Runtime.Serialization;
 
 namespace Integration

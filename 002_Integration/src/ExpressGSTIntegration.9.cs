@@ -1,6 +1,3 @@
-using ABFrameWork.Default;
-using ABDalEngine.Classes;
-using ABDalEngine.Default;
 using Newtonsoft.Json;
 using RestSharp;
 using System;

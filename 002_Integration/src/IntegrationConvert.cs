@@ -1,7 +1,3 @@
-using AbBusinessRules;
-using AbBusinessRules.AbReports;
-using AbBusinessRules.AbReports.CustomReports;
-using BounceyCastleRSA;
 using Microsoft.CSharp;
 using Newtonsoft.Json;
 using System;
@@ -571,7 +567,7 @@ namespace Integration
 		{
 			return (JsonConvert.SerializeObject(dataTable));
 		}
-		public static object JsonToDynamicObject(string strJson)
+		public static dynamic JsonToDynamicObject(string strJson)
 		{
 			if (string.IsNullOrWhiteSpace(strJson))
 			{

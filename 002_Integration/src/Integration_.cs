@@ -119,6 +119,12 @@ namespace Integration
         [EnumMember]
         Ok,
         [EnumMember]
-        Error
+        Error,
+        /// <summary>Not finished yet (a report still being processed): neither Ok nor Error.</summary>
+        [EnumMember]
+        Pending,
+        // Other names of the same codes, as the files spell them.
+        OK = Ok, Success = Ok, SUCCESS = Ok, Sucesss = Ok, Pass = Ok, NoError = Ok, Done = Ok,
+        APIError = Error, KO = Error
     }
 }

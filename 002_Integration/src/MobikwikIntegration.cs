@@ -12,7 +12,7 @@ using System.Text;
 
 namespace Integration
 {
-    public static class MobikwikIntegration
+    public static partial class MobikwikIntegration
     {
         [DataContract]
         public class IntegrationSetup 
@@ -49,7 +49,7 @@ namespace Integration
             [DataMember] public string image;
         }
 
-        public static class EncryptDecrypt256
+        public static partial class EncryptDecrypt256
         {
             public static string RandomString(int length)
             {

@@ -5,7 +5,6 @@ using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Runtime.Serialization;
-using Paytm;
 using Newtonsoft.Json;
 using System.IO;
 using Newtonsoft.Json.Linq;

@@ -95,13 +95,13 @@ namespace Integration
                 using ( var sr = new StreamReader ( request.GetResponse ().GetResponseStream () ) )
                 {
                     result = sr.ReadToEnd ();
-                    NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Requested Json= " + data + ", Response Json=: " + result, "PayTMEDC_" );
+                    ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Requested Json= " + data + ", Response Json=: " + result, "PayTMEDC_" );
                 }
                 return result;
             }
             catch ( WebException e )
             {
-                NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Requested Json= " + data + ", Exception=: " + e.Message, "PayTMEDC_" );
+                ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Requested Json= " + data + ", Exception=: " + e.Message, "PayTMEDC_" );
                 return "";
             }
         }
@@ -142,13 +142,13 @@ namespace Integration
                 using ( var sr = new StreamReader ( request.GetResponse ().GetResponseStream () ) )
                 {
                     result = sr.ReadToEnd ();
-                    NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Requested Json= " + data + ", Response Json=: " + result, "PayTMEDC_" );
+                    ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Requested Json= " + data + ", Response Json=: " + result, "PayTMEDC_" );
                 }
                 return result;
             }
             catch ( WebException e )
             {
-                NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Requested Json= " + data + ", Exception=: " + e.Message, "PayTMEDC_" );
+                ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Requested Json= " + data + ", Exception=: " + e.Message, "PayTMEDC_" );
                 return "";
             }
         }
@@ -161,7 +161,7 @@ namespace Integration
         {
             if ( info == null )
             {
-                NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Invalid input: info", "PayTMEDC_" );
+                ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Invalid input: info", "PayTMEDC_" );
                 return new IntegrationRetObject ( IntegrationReturnCode.Error, "Invalid input: info" );
             }
             // Amount is sent in the smallest currency unit: "12.50" becomes 1250. This mutates the
@@ -169,9 +169,9 @@ namespace Integration
             // amount again (125000).
             info.transactionAmount = IntegrationConvert.ToString ( IntegrationConvert.ToDouble ( info.transactionAmount ) * 100 );
             string ss = IntegrationConvert.ClassToJson ( info );
-            NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "info " + ss, "PayTMEDC_" );
+            ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "info " + ss, "PayTMEDC_" );
             string res = postDataForRequest ( info, setup );
-            NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "response " + res, "PayTMEDC_" );
+            ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "response " + res, "PayTMEDC_" );
             if ( string.IsNullOrWhiteSpace ( res ) )
             {
                 return new IntegrationRetObject ( IntegrationReturnCode.Error, "Blank Response from PayTM-EDC" );
@@ -182,19 +182,19 @@ namespace Integration
             SalesResponseInfo result = IntegrationConvert.JsonToClass ( typeof ( SalesResponseInfo ), IntegrationConvert.ToString ( jsonObj.body ) ) as SalesResponseInfo;
             if ( result == null )
             {
-                NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Unable to cast response " + res, "PayTMEDC_" );
+                ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Unable to cast response " + res, "PayTMEDC_" );
                 return new IntegrationRetObject ( IntegrationReturnCode.Error, "Unable to cast response " + res );
             }
             if ( result.resultInfo == null )
             {
-                NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "result.resultInfo is null", "PayTMEDC_" );
+                ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "result.resultInfo is null", "PayTMEDC_" );
                 return new IntegrationRetObject ( IntegrationReturnCode.Error, "result.resultInfo is null" );
             }
             // "S" and "A" are both treated as success, and any other code is an error. An accepted
             // request here does not mean the payment finished; GetStatus reports the outcome.
             if ( result.resultInfo.resultCode != "S" && result.resultInfo.resultCode != "A" )
             {
-                NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Error " + result.resultInfo.resultMsg, "PayTMEDC_" );
+                ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Error " + result.resultInfo.resultMsg, "PayTMEDC_" );
                 return new IntegrationRetObject ( IntegrationReturnCode.Error, "Error " + result.resultInfo.resultMsg );
             }
             IntegrationRetObject ret = new IntegrationRetObject ( IntegrationReturnCode.Ok, "" );
@@ -211,7 +211,7 @@ namespace Integration
             {
                 if ( info == null )
                 {
-                    NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Invalid input: info", "PayTMEDC_" );
+                    ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Invalid input: info", "PayTMEDC_" );
                     return new IntegrationRetObject ( IntegrationReturnCode.Error, "Invalid input: info" );
                 }
                 // Overwrites the caller's values with setup, so the returned info matches what was
@@ -219,7 +219,7 @@ namespace Integration
                 info.paytmMid = setup.merchant_id;
                 info.paytmTid = setup.terminal_id;
                 string res = postDataForStatus ( info, setup );
-                NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "response " + res, "PayTMEDC_" );
+                ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "response " + res, "PayTMEDC_" );
                 if ( string.IsNullOrWhiteSpace ( res ) )
                 {
                     return new IntegrationRetObject ( IntegrationReturnCode.Error, "Blank Response from PayTM-EDC" );
@@ -229,17 +229,17 @@ namespace Integration
                 // specific message instead of throwing.
                 if ( jsonObj == null )
                 {
-                    NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Unable to cast response " + res, "PayTMEDC_" );
+                    ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Unable to cast response " + res, "PayTMEDC_" );
                     return new IntegrationRetObject ( IntegrationReturnCode.Error, "Unable to cast response " + res );
                 }
                 if ( jsonObj.body == null )
                 {
-                    NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Unable to cast response.body " + res, "PayTMEDC_" );
+                    ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Unable to cast response.body " + res, "PayTMEDC_" );
                     return new IntegrationRetObject ( IntegrationReturnCode.Error, "Unable to cast response.body " + res );
                 }
                 if ( jsonObj.body.resultInfo == null )
                 {
-                    NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Unable to cast response.body.resultInfo " + res, "PayTMEDC_" );
+                    ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Unable to cast response.body.resultInfo " + res, "PayTMEDC_" );
                     return new IntegrationRetObject ( IntegrationReturnCode.Error, "Unable to cast response.body.resultInfo " + res );
                 }
                 dynamic resultCode = jsonObj.body.resultInfo.resultCode;
@@ -247,7 +247,7 @@ namespace Integration
                 // non-string value makes the check fail and the call returns Error.
                 if ( resultCode != "S" && resultCode != ( "A" ) )
                 {
-                    NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Error " + jsonObj.body.resultInfo.resultMsg, "PayTMEDC_" );
+                    ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Error " + jsonObj.body.resultInfo.resultMsg, "PayTMEDC_" );
                     return new IntegrationRetObject ( IntegrationReturnCode.Error, "Error " + jsonObj.body.resultInfo.resultMsg );
                 }
                 IntegrationRetObject ret = new IntegrationRetObject ( IntegrationReturnCode.Ok, "" );
@@ -258,7 +258,7 @@ namespace Integration
             }
             catch ( Exception e )
             {
-                NorneZa.LogInfo ( MethodBase.GetCurrentMethod (), "Exception " + e.Message, "PayTMEDC_" );
+                ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Exception " + e.Message, "PayTMEDC_" );
                 return new IntegrationRetObject ( IntegrationReturnCode.Error, "Exception " + e.Message );
             }
         }

@@ -11,14 +11,13 @@ using System.Runtime.Serialization;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using jose;
 
 
 namespace Integration
 {
     public static partial class RazorPayIntegration
     {
-        public static readonly string m_RazorPayGateway = "https://api.razorpay.com/v1";
+        public static string m_RazorPayGateway = "https://api.razorpay.com/v1";
         /// <summary>
         /// Each API key goes with the secret on the line below it. A test key sent with a live
         /// secret fails authentication.

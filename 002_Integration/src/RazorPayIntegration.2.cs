@@ -8,6 +8,7 @@ using System.Security.Cryptography;
 using System.Web;
 using Newtonsoft.Json;
 using RestSharp;
+using RestSharp.Authenticators;
 using System.Data;
 using System.Dynamic;
 using Newtonsoft.Json.Linq;

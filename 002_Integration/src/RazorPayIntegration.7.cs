@@ -20,7 +20,7 @@ namespace Integration
 			string json = res_object.ToString(Formatting.None);
 			// Any type other than account goes to the stakeholder route; both ids are passed
 			// either way.
-			string res = postData(info.document_type == upload_document_type.account ? url_type.accounts_documents : url_type.stakeholders_documents, json, account_id, stakeholder_id);
+			string res = postData(info.document_type == DocumentType.Account ? url_type.UploadDocumentAccount : url_type.UploadDocumentStakeholder, json, account_id, stakeholder_id);
 			if (string.IsNullOrWhiteSpace(res))
 				return new IntegrationRetObject(IntegrationReturnCode.Error, "Blank Response from Razorpay Upload Document");
 			dynamic dostmn_res_data = IntegrationConvert.JsonToDynamicObject(res);

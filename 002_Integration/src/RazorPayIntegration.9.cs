@@ -1,12 +1,10 @@
 using System;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using static Integration.IntegrationDAL;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using static iTextSharp.text.pdf.AcroFields;
 
 namespace Integration
 {
@@ -23,7 +21,7 @@ namespace Integration
 
             // Only ATC_BANK builds a bank_account body; every other account type is sent as a
             // card.
-            if (info.account_type == bank_type.ATC_BANK)
+            if (info.account_type == FundAccountType.bank_account)
             {
                 jsonobj.account_type = "bank_account";
                 jsonobj.bank_account = new JObject();

@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using PayTMIntegration;
+using static Integration.PayTMIntegration;
 using RestSharp;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

@@ -8,6 +8,7 @@ using System.IO.Compression;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
 using RestSharp;
+using RestSharp.Authenticators;
 
 namespace Integration
 {

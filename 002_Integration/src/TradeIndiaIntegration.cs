@@ -1,4 +1,3 @@
-using DynamicClass;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

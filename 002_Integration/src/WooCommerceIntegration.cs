@@ -5,6 +5,7 @@ using System.Net;
 using System.IO;
 using System.Runtime.Serialization;
 using RestSharp;
+using RestSharp.Authenticators;
 
 using SmartAssembly.Attributes.Integration;
 
