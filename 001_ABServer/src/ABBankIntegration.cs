@@ -1,5 +1,4 @@
 using ABGeneral;
-using DevExpress.XtraEditors;
 using Integration;
 using static Integration.BankIntegration.ICICI;
 using static Integration.BankIntegration.ICICI.InstaOD;

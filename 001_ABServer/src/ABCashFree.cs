@@ -1,4 +1,3 @@
-using ABDatabaseCore;
 using ABGeneral;
 
 namespace ABServer

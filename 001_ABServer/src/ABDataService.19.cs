@@ -1,8 +1,4 @@
 using ABGeneral;
-using ABServer.Model;
-using ABServer.PrintPDF;
-using DevExpress.Data;
-using DevExpress.XtraPivotGrid;
 using Integration;
 using MySql.Data.MySqlClient;
 using System;

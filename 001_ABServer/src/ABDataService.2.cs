@@ -1,5 +1,4 @@
 using ABGeneral;
-using Autodocs.ServiceModel.Web;
 using Newtonsoft.Json;
 using StackExchange.Redis;
 using System;

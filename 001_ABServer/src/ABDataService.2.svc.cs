@@ -4,8 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using ABGeneral;
-using ABIntegration;
-using Autodocs.ServiceModel.Web;
+using ABServer;
 using System.Net;
 
 namespace ABServer

@@ -9,7 +9,6 @@ using System.ServiceModel;
 using System.ServiceModel.Web;
 using ABGeneral;
 using StackExchange.Redis;
-using ABGeneral.BaseDataControls;
 using System.Dynamic;
 using Microsoft.Win32;
 

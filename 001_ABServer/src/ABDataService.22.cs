@@ -8,7 +8,6 @@ using System.Linq;
 
 using System.Data;
 using StackExchange.Redis;
-using ABServer.Models;
 using Newtonsoft.Json;
 
 namespace ABServer

@@ -8,7 +8,6 @@ using Integration;
 using StackExchange.Redis;
 using System.Windows.Forms;
 using System.Drawing.Printing;
-using MCPG.CCA.Util;
 using RestSharp;
 using ABGeneral;
 using System.Reflection;

@@ -1,9 +1,5 @@
 using ABGeneral;
-using Autodocs.ServiceModel.Web;
-using DevExpress.XtraGrid;
-using DevExpress.XtraPrinting;
 using Integration;
-using MCPG.CCA.Util;
 using Microsoft.Win32.SafeHandles;
 using MySql.Data.MySqlClient;
 using System;

@@ -12,24 +12,11 @@ using System.Web;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using ABGeneral;
-using ABGeneral.Deserialization;
-using ABShared;
-using ABShared.WebRequest;
-using Autodocs.ServiceModel.Web;
-using DevExpress.Utils;
-using DevExpress.XtraEditors;
-using DevExpress.XtraPivotGrid;
-using DevExpress.XtraPivotGrid.Data;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraReports.UI;
-using DevExpress.XtraPrinting.BarCode;
 using RestSharp;
 using StackExchange.Redis;
 using SendGrid;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using MCPG.CCA.Util;
-using ABSettings;
 
 
 

@@ -6,21 +6,12 @@ using System.Linq;
 using System.Reflection;
 using System.Web;
 using ABGeneral;
-using ABApplicationController;
-using ABDatabaseController;
-using ABLicenseController;
-using ABDataEncDecController;
 using MySql.Data;
 using MySql.Data.MySqlClient;
-using ABDataParserController;
-using ERP = ABERPCloud.ERP;
 using ABServer;
 using Newtonsoft.Json;
-using ABFrameworkDataService;
 using RestSharp;
 using System.Net.Http;
-using MCPG.Util;
-using static ABGeneral.ABSMSUtilityMisc;
 
 
 namespace ABServer

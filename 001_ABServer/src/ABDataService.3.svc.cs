@@ -13,8 +13,6 @@ using System.Net.Http.Headers;
 using RestSharp;
 using SendGrid;
 using SendGrid.Helpers.Mail;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraReports.UI;
 
 namespace ABServer
 {

@@ -9,20 +9,11 @@ using System.Linq;
 using System.Windows.Forms;
 
 using ABGeneral;
-using EnterpriseApplicationGateway;
-using EnterpriseApplicationGateway.Framer;
-using EnterpriseApplicationGateway.Message;
 
-using MCPG.CCA.Util;
 using RestSharp;
 using RestSharp.Authenticators;
 using RestSharp.Serializers;
 using StackExchange.Redis;
-using DevExpress.Data.Linq;
-using DevExpress.XtraPrinting;
-using Autodocs.ServiceModel.Web;
-using DevExpress.XtraReports.UI;
-using DevExpress.XtraRichEdit.Fields;
 
 namespace ABServer {
     public partial class ABDataService : IABDataService {

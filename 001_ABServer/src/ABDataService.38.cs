@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 
 using ABGeneral;
-using Autodocs.ServiceModel.Web;
 using System.Web;
 using SendGrid.Helpers.Mail;
 using SendGrid;
@@ -17,8 +16,6 @@ using Newtonsoft.Json;
 
 using System.IO;
 using Integration;
-using DevExpress.XtraReports.UI;
-using DevExpress.XtraPivotGrid;
 
 namespace ABServer
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel.Web;
 using ABGeneral;
-using MCPG.CCA.Util;
 using Newtonsoft.Json.Linq;
 using System.Data;
 using SendGrid;

@@ -1,6 +1,6 @@
 using ABGeneral;
 using Integration;
-using Integration.GSPIntegrationService;
+using static Integration.GSPIntegrationService;
 using System;
 using System.Collections.Generic;
 using System.Data;

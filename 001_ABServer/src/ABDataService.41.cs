@@ -12,7 +12,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 
 using ABGeneral;
-using Autodocs.ServiceModel.WebService;
 using Integration;
 
 

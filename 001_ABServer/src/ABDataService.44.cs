@@ -1,6 +1,5 @@
 using ABGeneral;
-using ABGeneral.Generic;
-using DataAccess;
+using static ABServer.DataAccess;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,3 @@
-using AbMessaging;
 using ABGeneral;
 using MySql.Data.MySqlClient;
 using System;
@@ -12,8 +11,6 @@ using System.IO.Compression;
 using Integration;
 using Newtonsoft.Json;
 using System.ServiceModel.Web;
-using DevExpress.XtraReports.UI;
-using MCPG.CCA.Util.Helper;
 using RestSharp;
 
 namespace ABServer

@@ -1,6 +1,5 @@
 using ABGeneral;
-using DataAccess;
-using MCPG.CCA.Util;
+using static ABServer.DataAccess;
 using System;
 using System.Collections.Generic;
 using System.Data;

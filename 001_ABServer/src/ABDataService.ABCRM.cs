@@ -4,11 +4,9 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading.Tasks;
 using ABGeneral;
-using ABServer.Models;
 using System.Data.SqlTypes;
 using System.Security.Cryptography;
 using System.Net.Mail;
-using ABGeneral.Models;
 
 namespace ABServer
 {

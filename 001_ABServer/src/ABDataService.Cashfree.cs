@@ -3,9 +3,7 @@ using System;
 using System.Reflection;
 
 using ABGeneral;
-using ABGeneral.DataStructure;
-using ABGeneral.Wrapper;
-using Integration.CashFree;
+using static Integration.CashFree;
 
 namespace ABServer
 {

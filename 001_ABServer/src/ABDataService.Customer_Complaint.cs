@@ -7,7 +7,6 @@ namespace ABServer
     using System.Reflection;
     using System.ServiceModel.Web;
     using System.Text.RegularExpressions;
-    using static ABGeneral.AbCRMPipelineKanbanViewInfo;
 
     /// <summary>
     /// Customer Complaint

@@ -5,11 +5,9 @@ using System.Linq;
 using System.Reflection;
 
 using ABGeneral;
-using ABGeneral.DataStructure;
-using ABGeneral.Wrapper;
 
 using Integration;
-using Integration.GSPIntegrationService.TaxPro.GSTR1;
+using static Integration.GSPIntegrationService.TaxPro.GSTR1;
 
 namespace ABServer
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 
 
 using ABGeneral;
-using ABGeneral.DataStructure;
-using ABGeneral.Wrapper;
 
 using Integration;
 

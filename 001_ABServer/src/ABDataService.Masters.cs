@@ -9,9 +9,6 @@ using System.Reflection;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using ABGeneral;
-using ABTable;
-using ABJob;
-using ABRule;
 using SendGrid;
 using SendGrid.Helpers.Mail;
 namespace ABServer

@@ -4,25 +4,10 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using System.ServiceModel.Web;
-using ABCommonFunctionForService;
 using ABGeneral;
-using ACCESSBusinessManager_BL;
-using ACCESSBusinessManager_Model;
 using Integration;
-using Integration.GSPIntegrationService.TaxPro;
-using Integration.UAE.FTA;
-using ReportCommunicator.SendGridMail;
-using ReportProcessor;
-using ReportProcessor.ReportHandlers.FastReport;
 using RestSharp.Extensions;
-using ReportProcessor.ReportHandlers.SSRS;
-using ReportProcessor.ReportHandlers;
-using ACCESSBuilder_BL;
-using ACCESSBuilder_Model;
-using ReportProcessor.ReportHandlers.CrystalReport;
-using ReportProcessor.ReportHandlers.DevExpressReport;
 
-using ABMobileServer;
 using System.ServiceModel;
 using System.Net.Http;
 

@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using SendGrid;
 using Integration;
 using System.Windows.Forms;
-using MCPG.CCA.Util;
 using System.Reflection;
 
 namespace ABServer

@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel.Channels;
 using System.ServiceModel;
-using Autodocs.ServiceModel.Web;
 using System.ServiceModel.Web;
 using System.Data;
 using ABGeneral;
@@ -13,7 +12,6 @@ using MySql.Data.MySqlClient;
 using System.Reflection;
 using RestSharp;
 using System.Security.Cryptography;
-using DevExpress.XtraReports.UI;
 using System.Windows.Forms;
 using System.Data.SqlClient;
 using System.Net.Http;

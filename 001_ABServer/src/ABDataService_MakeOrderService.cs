@@ -11,8 +11,6 @@ namespace ABServer
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
 
-    using DevExpress.XtraReports;
-    using DevExpress.XtraReports.UI;
 
     public partial class ABDataService : IABDataService
     {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections.Generic;
 using System.Linq;
 
-using ABDatabaseCore;
 using ABGeneral;
 using DatabaseType = ABGeneral.DatabaseType;
 using System.Reflection;

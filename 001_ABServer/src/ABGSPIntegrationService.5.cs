@@ -1,5 +1,4 @@
 using ABGeneral;
-using Autodocs.ServiceModel.Web;
 using System;
 using System.Collections.Generic;
 using System.Data;

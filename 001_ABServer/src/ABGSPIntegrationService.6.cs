@@ -6,11 +6,8 @@ using System.Reflection;
 using System.Web;
 using System.Web.Script.Serialization;
 using System.ServiceModel.Activation;
-using Integration.GSPIntegrationService.TaxPro;
 using ABGeneral;
-using Weighbridge;
 using System.Net.Mail;
-using Integration.GSPIntegrationService;
 using static ABGeneral.AbValidateData;
 using System.Runtime.Serialization;
 

@@ -9,8 +9,6 @@ using System.Data;
 using System.Linq;
 using System.IO;
 using System.Reflection;
-using DevExpress.Data.Filtering;
-using MCPG.CCA.Util;
 using RestSharp;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
@@ -18,7 +16,6 @@ using System.Security.Authentication;
 using Integration.GSPIntegrationService;
 using Integration;
 using Integration.GSPIntegrationService.TaxPro.GSTR2B;
-using static ABGeneral.ConstantsMenuMisc;
 
 namespace ABServer
 {

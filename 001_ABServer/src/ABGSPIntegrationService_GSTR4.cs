@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
-using DevExpress.XtraPivotGrid;
 using static Integration.GSPIntegrationService;
 using static Integration.GSPIntegrationService.TaxPro.GSTR4.GSTR4Json;
 using GSTR4Json = Integration.GSPIntegrationService.TaxPro.GSTR4.GSTR4Json;

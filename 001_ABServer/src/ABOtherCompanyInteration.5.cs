@@ -1,7 +1,6 @@
 using System;
 using ABGeneral;
 using System.Data;
-using ABGeneral.ABHTTP;
 using Newtonsoft.Json;
 
 namespace ABServer

@@ -1,6 +1,4 @@
 using ABGeneral;
-using DevExpress.Utils;
-using DevExpress.XtraEditors;
 using Integration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,4 @@
 using ABGeneral;
-using ABGeneral.DataProviders;
-using DevExpress.XtraPrinting.Export.Xls;
 using MySql.Data.MySqlClient;
 using MySqlX.XDevAPI.Relational;
 using System;

@@ -1,9 +1,7 @@
-using Obretra.ExceptionLog;
 using Integration;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using static ABGeneral.General;
 using static Integration.ShopifyIntegration;
 
 namespace ABServer

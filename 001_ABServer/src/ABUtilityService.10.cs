@@ -2,9 +2,8 @@ using ABGeneral;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using DataAccess = Integration.AbDataAccess;
+using DataAccess = ABServer.DataAccess;
 using System.IO;
-using MCPG.CCA.Util;
 using System.Reflection;
 using Integration;
 

@@ -1,7 +1,4 @@
 using ABGeneral;
-using ABUtility.Report;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraReports.UI;
 using Integration;
 using Newtonsoft.Json;
 using SendGrid.Helpers.Mail;
@@ -13,7 +10,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Web;
-using static ABGeneral.ABConstant;
 
 namespace ABServer
 {

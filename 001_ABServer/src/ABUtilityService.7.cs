@@ -15,11 +15,7 @@ using SendGrid.Helpers.Mail;
 using System.Net.Mail;
 using ABGeneral;
 using static ABGeneral.ABConvert;
-using static FABUtilities.CommonUtilitiesFunction;
-using static FABUtilities.ApiUtilityFunction;
-using static ABGeneral.ABMessageConvert;
 using static ABGeneral.AbGeneralFunction;
-using static ABGeneral.ProcedureProcess;
 
 namespace ABServer
 {

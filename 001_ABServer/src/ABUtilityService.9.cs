@@ -1,5 +1,4 @@
 using ABGeneral;
-using ABServer.JioFinance;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,6 +1,4 @@
 using ABGeneral;
-using ABServer.BusinessRules;
-using ABTransactionServer.BusinessRules;
 using Integration;
 using System;
 using System.Net.Mail;
@@ -11,7 +9,6 @@ using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.ServiceModel.Activation;
-using ABReporting.BusinessRules;
 using MySql.Data.MySqlClient;
 
 namespace ABServer

@@ -7,8 +7,6 @@ using System.Data;
 using System.Linq;
 using ABGeneral;
 
-using ABServer.MySQLRepository;
-using Autodocs.ServiceModel.Web;
 
 namespace ABServer
 {

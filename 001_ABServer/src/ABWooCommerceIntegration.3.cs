@@ -1,10 +1,6 @@
 using ABGeneral;
-using ABServer.DBHelepers;
-using ABServer.DBHelepers.MySQLHelpers;
-using ABServerGlobalResources.Global;
 using Integration;
-using Integration.Coupling;
-using Integration.WooCommerceIntegration;
+using static Integration.WooCommerceIntegration;
 using System.Web;
 
 namespace ABServer

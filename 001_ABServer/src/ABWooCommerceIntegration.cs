@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ABGeneral;
 using System.Reflection;
-using Integration.WooCommerceIntegration;
+using static Integration.WooCommerceIntegration;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json;

@@ -1,13 +1,7 @@
 using System.Runtime.Serialization;
 using ABGeneral;
-using DevExpress.XtraGrid;
-using DevExpress.XtraPivotGrid;
-using DevExpress.XtraGrid.Views.Grid;
-using DevExpress.XtraGrid.Columns;
-using DevExpress.XtraPrinting;
 using System.Windows.Forms;
 using MySql.Data.MySqlClient;
-using DevExpress.XtraReports.UI;
 using StackExchange.Redis;
 
 namespace ABServer

@@ -1,7 +1,4 @@
 using ABGeneral;
-using ABServer.Data.API.AccessCode;
-using Autodocs.Common;
-using Autodocs.ServiceModel;
 using MySql.Data.MySqlClient;
 using MySql.Data.Types;
 using Newtonsoft.Json;

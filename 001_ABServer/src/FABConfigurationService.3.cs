@@ -13,7 +13,6 @@ using System.Security.Cryptography;
 using System.ServiceModel;
 using System.Xml.Serialization;
 
-using CCA = MCPG.CCA.Util;
 using System.Reflection;
 
 namespace ABServer

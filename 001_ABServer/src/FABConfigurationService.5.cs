@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DataAccess;
+using static ABServer.DataAccess;
 using ABGeneral;
 using Integration;
 

@@ -7,8 +7,6 @@ using Newtonsoft.Json;
 
 using ABGeneral;
 using System.Dynamic;
-using MCPG.CCA.Util;
-using ABGeneral.AbApplication_RestAPI;
 using System.ServiceModel.Web;
 using System.Web;
 

@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using MCPG.CCA.Util;
 using System.Data.OleDb;
 using MySql.Data.MySqlClient;
 using ABGeneral;
 using Newtonsoft.Json;
-using DevExpress.XtraEditors.Filtering.Templates;
 
 namespace ABServer
 {

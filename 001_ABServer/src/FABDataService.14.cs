@@ -5,10 +5,7 @@ using System.Data.SqlClient;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using ABGeneral;
-using Integration.BankIntegration.ICICI;
-using Integration.BankIntegration.Razorpay;
-using Integration.BankIntegration;
-using Integration.BankIntegration.PineLabs;
+using static Integration.BankIntegration.ICICI;
 using Integration;
 
 namespace ABServer

@@ -2,14 +2,9 @@
 using System;
 using System.Collections.Generic;
 using ABGeneral;
-using DataAccess;
+using static ABServer.DataAccess;
 using MySql.Data.MySqlClient;
 using System.Transactions;
-using ABGeneralReport;
-using DevExpress.XtraEditors;
-using ABGeneralLayout;
-using DevExpress.XtraGrid;
-using DevExpress.XtraGrid.Columns;
 using System.Net.Http.Headers;
 using System.Net.Http;
 using System.Runtime.CompilerServices;

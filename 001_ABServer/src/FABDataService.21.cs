@@ -7,7 +7,6 @@ using System.Web.Configuration;
 using System.ServiceModel.Web;
 using System.ServiceModel;
 using ABGeneral;
-using ABIntegrationLinkage;
 
 namespace ABServer
 {

@@ -1,5 +1,4 @@
 using ABGeneral;
-using ABServer.Service;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;
@@ -13,8 +12,6 @@ using MySql.Data.MySqlClient;
 using System.Reflection;
 using RestSharp;
 using RestSharp.Authenticators;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraPivotGrid;
 using System.Web.Configuration;
 
 namespace ABServer

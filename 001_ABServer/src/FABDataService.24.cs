@@ -1,5 +1,4 @@
 using ABGeneral;
-using ABGeneral.Data;
 using System;
 using System.Collections.Generic;
 using System.Data;

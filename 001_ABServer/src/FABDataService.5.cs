@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Reflection;
 using System.Text.RegularExpressions;
 
-using ABUtility;
 using ABGeneral;
 
 namespace ABServer

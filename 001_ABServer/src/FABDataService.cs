@@ -1,7 +1,5 @@
 using System;
 using ABGeneral;
-using ABMobileModel;
-using Autodocs.ServiceModel.Web;
 using System.ServiceModel;
 using System.Data;
 using System.Web;

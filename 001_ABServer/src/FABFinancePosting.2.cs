@@ -7,8 +7,6 @@ using System.Reflection;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using static ABGeneral.AbValidateData;
-using DevExpress.XtraPivotGrid;
-using DevExpress.XtraPrinting;
 using System.Linq;
 
 namespace ABServer

@@ -4,7 +4,6 @@ using System.Linq;
 using ABGeneral;
 using System.Data;
 using System.Net.Mail;
-using MCPG.CCA.Util;
 using System.Reflection;
 using System.Linq.Expressions;
 using System.Security.Cryptography;

@@ -1,7 +1,5 @@
 using ABGeneral;
-using Autodocs.ServiceModel.Web;
 using Integration;
-using MCPG.CCA.Util;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using RestSharp;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Data;
 using System.Net.Http;
 using Newtonsoft.Json;
-using Autodocs.ServiceModel.Web;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Net.Mail;
@@ -12,8 +11,6 @@ using SendGrid.Helpers.Mail;
 using SendGrid;
 
 using ABGeneral;
-using Integration.ToClient;
-using Integration.ToServer;
 
 namespace ABServer
 {

@@ -1,5 +1,4 @@
 using ABGeneral;
-using MCPG.CCA.Util;
 using Newtonsoft.Json;
 using SendGrid;
 using SendGrid.Helpers.Mail;
@@ -10,7 +9,6 @@ using System.Data;
 using System.Reflection;
 using System.ServiceModel.Web;
 using static ABGeneral.ABConvert;
-using static ABServer.ABServiceAPI;
 
 namespace ABServer
 {

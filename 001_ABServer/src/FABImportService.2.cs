@@ -1,7 +1,4 @@
 using ABGeneral;
-using ABHRM;
-using ABOmniServices;
-using ABToDoService;
 using Integration;
 using Microsoft.CSharp;
 using Newtonsoft.Json;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Data.Odbc;
 using System.IO;
 using System.Web;
-using MCPG.CCA.Util;
 
 namespace ABServer
 {

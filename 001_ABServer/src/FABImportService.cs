@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using ABGeneral;
-using Integration.VentusProductServices;
-using Integration.ControllerEDI947;
 
 namespace ABServer
 {

@@ -2,7 +2,6 @@ using ABGeneral;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using DevExpress.Utils;
 
 namespace ABServer
 {

@@ -4,11 +4,9 @@ using System.Data;
 using System.Linq;
 using ABGeneral;
 using System.ServiceModel.Web;
-using ABIntegration;
-using DevExpress.XtraReports.UI;
+using ABServer;
 using System.Web;
 using RestSharp;
-using MCPG.CCA.Util;
 
 namespace ABServer
 {

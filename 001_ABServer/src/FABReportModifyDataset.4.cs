@@ -1,7 +1,5 @@
 #region Imports
-using ABCommon;
 using ABGeneral;
-using DevExpress.Utils.Menu;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json;
 using SendGrid;

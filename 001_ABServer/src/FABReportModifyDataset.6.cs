@@ -1,5 +1,5 @@
 using ABGeneral;
-using ABIntegration;
+using ABServer;
 using System;
 using System.Data;
 using System.Linq;

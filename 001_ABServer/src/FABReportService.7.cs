@@ -1,9 +1,7 @@
 using ABGeneral;
-using DevExpress.Utils;
 using DevExpress.Utils.Drawing;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.BandedGrid;
-using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
 using DevExpress.XtraGrid.Views.Printing;

@@ -10,9 +10,7 @@ using DevExpress.XtraGrid.Views.BandedGrid;
 using System.Windows.Forms;
 using DevExpress.XtraPivotGrid;
 using DevExpress.XtraPrinting;
-using DevExpress.XtraReports.UI;
 using System.ServiceModel;
-using ABGeneral.Components.ABxml;
 
 namespace ABServer
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Net;
 
-using ABCommon;
 using ABGeneral;
 using System.Data.SqlClient;
 using Newtonsoft.Json;

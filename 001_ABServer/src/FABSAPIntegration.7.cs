@@ -9,7 +9,7 @@ using System.Net.Security;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Collections.Generic;
-using DataAccess;
+using static ABServer.DataAccess;
 
 namespace ABServer
 {

@@ -6,7 +6,6 @@ using System.Runtime.Serialization.Json;
 using ABGeneral;
 using StackExchange.Redis;
 using System.Collections.Concurrent;
-using MCPG.CCA.Util;
 using System.Security.Cryptography;
 using System.Net.Http;
 

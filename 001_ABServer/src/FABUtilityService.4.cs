@@ -5,12 +5,9 @@ using System.ServiceModel.Channels;
 using System.Net;
 using System.IO;
 using ABGeneral;
-using ABAuthDS = ABAuthFramework.FrameworkDS;
-using ABAuthDSTableAdapters = ABAuthFramework.FrameworkDSTableAdapters;
-using ABAuthDataAccessLayer = ABAuthFramework.FrameworkDAL;
 using System.Threading.Tasks;
 using System.Reflection;
-using DataAccess;
+using static ABServer.DataAccess;
 using StackExchange.Redis;
 
 namespace ABServer

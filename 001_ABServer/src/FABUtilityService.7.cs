@@ -10,7 +10,6 @@ using System.IO;
 using System.Data.SqlClient;
 using ABGeneral;
 using DevExpress.XtraReports.UI;
-using DevExpress.XtraReports;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Xml.Serialization;

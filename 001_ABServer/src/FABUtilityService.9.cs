@@ -13,8 +13,6 @@ using System.Xml.Linq;
 using DevExpress.XtraReports.UI;
 using DevExpress.XtraPrinting;
 using StackExchange.Redis;
-using MCPG.CCA.Util;
-using MCPG.CCA.Signature;
 using ABGeneral;
 using SendGrid;
 using SendGrid.Helpers.Mail;

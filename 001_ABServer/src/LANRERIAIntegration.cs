@@ -1,7 +1,5 @@
 using ABGeneral;
-using ABServer.LANRERIA_DataService;
-using ABServiceStock;
-using Integration.BankIntegration.ICICI;
+using static Integration.BankIntegration.ICICI;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Configuration;
@@ -10,7 +8,6 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Windows.Forms;
-using static ABServiceStock.ABServiceController;
 
 namespace ABServer
 {

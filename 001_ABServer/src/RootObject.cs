@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ABGeneral;
 using System.Windows.Forms;
 
-using ABDatabaseCore;
 using DatabaseType = ABGeneral.DatabaseType;
 
 namespace ABServer

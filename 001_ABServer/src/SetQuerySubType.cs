@@ -1,4 +1,5 @@
 using System;
+using ABGeneral;
 
 
 namespace ABServer

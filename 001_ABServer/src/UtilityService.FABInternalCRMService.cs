@@ -2,20 +2,10 @@ using System;
 using System.ServiceModel;
 using System.ServiceModel.Web;
 using System.Web;
-using ABCommon;
-using ABCommon.Web;
 using ABGeneral;
-using ABGeneral.IntegrationService;
-using ABGeneral.IntegrationService.FABURASUIntegration;
 using Newtonsoft.Json.Linq;
-using Integration.URASU.Models.REGISTRATION;
-using MCPG.CCA.Util;
-using WordsMatching;
 using RestSharp;
 using Newtonsoft.Json;
-using Integration.URASU.IntegrationServiceServerEntities;
-using Integration.URASU;
-using Integration.URASU.IntegrationEntities;
 using System.Drawing.Imaging;
 
 namespace ABServer

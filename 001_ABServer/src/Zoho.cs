@@ -1,7 +1,6 @@
 using System;
 using MySql.Data;
 using MySql.Data.MySqlClient;
-using ABSecurity;
 using ABGeneral;
 using System.ServiceModel;
 using System.Web.Configuration;

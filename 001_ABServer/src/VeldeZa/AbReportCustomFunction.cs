@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using ABGeneral;
 using DevExpress.Data.Filtering;
-using DevExpress.XtraPivotGrid;
 using System.Data;
 
 namespace ABServer

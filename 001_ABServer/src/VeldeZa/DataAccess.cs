@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DevExpress.Data;
 using ABGeneral;
 using MySql.Data.MySqlClient;
 using System.Data.OleDb;

@@ -4,7 +4,7 @@ using System.Web.UI;
 using System.Web;
 using ABGeneral;
 using Integration;
-using DataAccess;
+using static ABServer.DataAccess;
 
 namespace ABServer
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Reflection;
-using ABIntegration;
+using ABServer;
 using ABGeneral;
 using MySql.Data.MySqlClient;
 

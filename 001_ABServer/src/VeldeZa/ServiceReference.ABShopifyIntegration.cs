@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using System.Xml.XPath;
 using System.Data;
 using ABGeneral;
-using MCPG.CCA.Util;
 using RestSharp;
 using Newtonsoft.Json;
 using Integration;
