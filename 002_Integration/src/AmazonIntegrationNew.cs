@@ -20,13 +20,13 @@ namespace Integration
             switch (urltype)
             {
                 case url_type.GetRefreshToken:
-                    return "https://api.amazon.com/auth/o2/token";
+                    return IntegrationBaseURL.AmazonAuth + "/auth/o2/token";
                 case url_type.MakeReportRequest:
-                    return "https://sellingpartnerapi-na.amazon.com/reports/2021-06-30/reports";
+                    return IntegrationBaseURL.AmazonSellingPartner + "/reports/2021-06-30/reports";
                 case url_type.GetReportRequestStatus:
-                    return "https://sellingpartnerapi-na.amazon.com/reports/2021-06-30/reports/{reportId}";
+                    return IntegrationBaseURL.AmazonSellingPartner + "/reports/2021-06-30/reports/{reportId}";
                 case url_type.GetReport:
-                    return "https://sellingpartnerapi-na.amazon.com/reports/2021-06-30/documents/DOC-{documentId}";
+                    return IntegrationBaseURL.AmazonSellingPartner + "/reports/2021-06-30/documents/DOC-{documentId}";
                 default:
                     return "";
             }

@@ -84,7 +84,7 @@ namespace Integration
         {
             // is_production selects between the production host and the UAT host; all three
             // endpoints share the same path under each.
-            string AxisBaseURL = is_production ? "https://saksham.axisbank.co.in" : "https://sakshamuat.axisbank.co.in";
+            string AxisBaseURL = is_production ? IntegrationBaseURL.AxisProduction : IntegrationBaseURL.AxisUAT;
             switch (urltype)
             {
                 case url_type.Transaction: return AxisBaseURL + "/gateway/api/txb/v1/payments/transfer-payment";

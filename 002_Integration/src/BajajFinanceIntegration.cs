@@ -318,26 +318,26 @@ namespace Integration
             switch (urltype)
             {
                 case url_type.GetAuthToken:
-                    Url = "https://login.microsoftonline.com/bajajfinance.in/oauth2/token";
+                    Url = IntegrationBaseURL.BajajAuth + "/bajajfinance.in/oauth2/token";
                     break;
                 case url_type.DORequest:
                     if (IsProduction)
                     {
-                        Url = "https://prodapitm.bajajfinserv.in/POSReinventDOVSWS/DODetails?dealId=" + dealID + "&partner=" + partner;
+                        Url = IntegrationBaseURL.BajajProduction + "/POSReinventDOVSWS/DODetails?dealId=" + dealID + "&partner=" + partner;
                     }
                     else
                     {
-                        Url = "https://bfl-api-dev.azure-api.net/POSReinventDOWS/DODetails?dealId=" + dealID + "&partner=" + partner;
+                        Url = IntegrationBaseURL.BajajUAT + "/POSReinventDOWS/DODetails?dealId=" + dealID + "&partner=" + partner;
                     }
                     break;
                 case url_type.UploadInvoice:
                     if (IsProduction)
                     {
-                        Url = "https://prodapitm.bajajfinserv.in/POSISDDocsUploadWS/SubmitDocument";
+                        Url = IntegrationBaseURL.BajajProduction + "/POSISDDocsUploadWS/SubmitDocument";
                     }
                     else
                     {
-                        Url = "https://bfl-api-dev.azure-api.net/POSISDDocsUploadWS/SubmitDocument";
+                        Url = IntegrationBaseURL.BajajUAT + "/POSISDDocsUploadWS/SubmitDocument";
                     }
                     break;
                 default:

@@ -40,7 +40,7 @@ namespace Integration
         /// </summary>
         private static string GetURL(url_type urltype, bool production)
         {
-            string baseurl = production ? "https://payout-api.cashfree.com" : "https://payout-gamma.cashfree.com";
+            string baseurl = production ? IntegrationBaseURL.CashfreeProduction : IntegrationBaseURL.CashfreeTest;
 
             switch (urltype)
             {

@@ -50,11 +50,11 @@ namespace Integration
                 case url_type.FetchDO:
                     if (!production)
                     {
-                        return "https://apim.quickwork.co/test2/Hotspot/0/fetchDO";
+                        return IntegrationBaseURL.DMIFinanceTest + "/test2/Hotspot/0/fetchDO";
                     }
                     else
                     {
-                        return "https://services.dmifinance.in/prod/fetchDO";
+                        return IntegrationBaseURL.DMIFinanceProduction + "/prod/fetchDO";
                     }
                 default: 
                     // No enum value reaches this branch. An empty URL would make WebRequest.Create

@@ -53,7 +53,7 @@ namespace Integration
 
         static string postData(string from_cur_code, string to_cur_code)
         {
-            string ExpressGSTService_url = "https://free.currconv.com/api/v7/convert?q=" + from_cur_code + "_" + to_cur_code + "&compact=ultra&apiKey=YOUR_API_KEY";
+            string ExpressGSTService_url = IntegrationBaseURL.CurrencyConverter + "/api/v7/convert?q=" + from_cur_code + "_" + to_cur_code + "&compact=ultra&apiKey=YOUR_API_KEY";
             string returnValue = string.Empty;
             System.IO.Stream s = null;
             System.Net.WebResponse GSTResponse = null;

@@ -15,7 +15,7 @@ namespace Integration
     {
         static string GetURL(url_type urltype)
         {
-            string strURL = "https://ab-app.expressgst.com/api/v1";
+            string strURL = IntegrationBaseURL.ExpressGST + "/api/v1";
 
             switch (urltype)
             {

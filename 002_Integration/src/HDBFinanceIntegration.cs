@@ -33,24 +33,24 @@ namespace Integration
             {
                 case url_type.GetAuthToken:
                     if (IsProduction == false)
-                        return "https://ssguat.serviceurl.in/uam-api/authenticate-client";
+                        return IntegrationBaseURL.HDBFinanceUAT + "/uam-api/authenticate-client";
                     else
-                        return"https://1196089api.serviceurl.in/uam-hdb/authenticate-client";
+                        return IntegrationBaseURL.HDBFinanceProduction + "/uam-hdb/authenticate-client";
                 case url_type.DORequest:
                     if (IsProduction == false)
-                        return "https://ssguat.serviceurl.in/gonogo-api/do-validation/pos/get-do-info";
+                        return IntegrationBaseURL.HDBFinanceUAT + "/gonogo-api/do-validation/pos/get-do-info";
                     else
-                        return "https://1196089api.serviceurl.in/gonogo/do-validation/pos/get-do-info";
+                        return IntegrationBaseURL.HDBFinanceProduction + "/gonogo/do-validation/pos/get-do-info";
                 case url_type.UploadInvoiceImage:
                     if (IsProduction == false)
-                        return "https://ssguat.serviceurl.in/smart-interface/100/file-service";
+                        return IntegrationBaseURL.HDBFinanceUAT + "/smart-interface/100/file-service";
                     else
-                        return "https://1196089api.serviceurl.in/smart-interface/image-service/file-service";
+                        return IntegrationBaseURL.HDBFinanceProduction + "/smart-interface/image-service/file-service";
                 case url_type.UploadInvoicePush:
                     if (IsProduction == false)
-                        return "https://ssguat.serviceurl.in/hubx/invoice-push";
+                        return IntegrationBaseURL.HDBFinanceUAT + "/hubx/invoice-push";
                     else
-                        return "https://1196089api.serviceurl.in/hubx/invoice-push";
+                        return IntegrationBaseURL.HDBFinanceProduction + "/hubx/invoice-push";
                 default:
                     return "";
             }

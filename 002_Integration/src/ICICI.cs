@@ -88,7 +88,7 @@ namespace Integration
                 // This call goes to a fixed full URL. Every other name is appended to BaseURL.
                 if (ApiName == "tokentransaction")
                 {
-                    apiURL = "https://apibankingone.icicibank.com/api/v1/CIB/tokentransaction";
+                    apiURL = IntegrationBaseURL.ICICI + "/api/v1/CIB/tokentransaction";
                 }
                 else
                 {

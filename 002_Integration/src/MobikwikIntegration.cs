@@ -196,9 +196,9 @@ namespace Integration
             switch (urltype)
             {
                 case url_type.GenerateQRCode:
-                    return production ? "https://walletapi.mobikwik.com/walletapis/merchant/dqr/generate" : "https://beta2.mobikwik.com/walletapis/merchant/testdqr/generate";
+                    return production ? IntegrationBaseURL.MobikwikProduction + "/walletapis/merchant/dqr/generate" : IntegrationBaseURL.MobikwikTest + "/walletapis/merchant/testdqr/generate";
                 case url_type.VerifyQRCode:
-                    return production ? "https://walletapi.mobikwik.com/walletapis/merchant/dqr/txnstatus" : "https://beta2.mobikwik.com/walletapis/merchant/dqr/txnstatus";
+                    return production ? IntegrationBaseURL.MobikwikProduction + "/walletapis/merchant/dqr/txnstatus" : IntegrationBaseURL.MobikwikTest + "/walletapis/merchant/dqr/txnstatus";
             }
             return "";
         }

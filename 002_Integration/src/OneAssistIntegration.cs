@@ -247,10 +247,10 @@ namespace Integration
                 case OneAssistIntegration.url_type.UploadRequest:
                     if (!production)
                     {
-                        return "https://uat1.1atesting.in/apigateway/OASYS/webservice/rest/customer/onboardCustomer";
+                        return IntegrationBaseURL.OneAssistUAT + "/apigateway/OASYS/webservice/rest/customer/onboardCustomer";
                     }
 
-                    return "https://api.oneassist.in/apigateway/OASYS/webservice/rest/customer/onboardCustomer";
+                    return IntegrationBaseURL.OneAssistProduction + "/apigateway/OASYS/webservice/rest/customer/onboardCustomer";
                 default:
                     return string.Empty;
             }

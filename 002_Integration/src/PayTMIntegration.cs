@@ -445,17 +445,17 @@ namespace Integration
             switch (urltype)
             {
                 case url_type.GenerateLink:
-                    if (!production) { return "https://securegw-stage.paytm.in/link/create"; }
-                    else { return "https://securegw.paytm.in/link/create"; }
+                    if (!production) { return IntegrationBaseURL.PayTMStaging + "/link/create"; }
+                    else { return IntegrationBaseURL.PayTMProduction + "/link/create"; }
                 case url_type.GenerateQRCode:
-                    if (!production) { return "https://securegw-stage.paytm.in/paymentservices/qr/create"; }
-                    else { return "https://securegw.paytm.in/paymentservices/qr/create"; }
+                    if (!production) { return IntegrationBaseURL.PayTMStaging + "/paymentservices/qr/create"; }
+                    else { return IntegrationBaseURL.PayTMProduction + "/paymentservices/qr/create"; }
                 case url_type.GetPaymentStatusQRCode:
-                    if (!production) { return "https://securegw-stage.paytm.in/v3/order/status"; }
-                    else { return "https://securegw.paytm.in/v3/order/status"; }
+                    if (!production) { return IntegrationBaseURL.PayTMStaging + "/v3/order/status"; }
+                    else { return IntegrationBaseURL.PayTMProduction + "/v3/order/status"; }
                 case url_type.GetPaymentStatusLink:
-                    if (!production) { return "https://securegw-stage.paytm.in/link/fetchTransaction"; }
-                    else { return "https://securegw.paytm.in/v3/link/fetchTransaction"; }
+                    if (!production) { return IntegrationBaseURL.PayTMStaging + "/link/fetchTransaction"; }
+                    else { return IntegrationBaseURL.PayTMProduction + "/v3/link/fetchTransaction"; }
                 default:
                     return "";
             }

@@ -21,20 +21,20 @@ namespace Integration
                 case url_type.SalesRequest:
                     if ( !production )
                     {
-                        return "https://securegw-stage.paytm.in/ecr/payment/request";
+                        return IntegrationBaseURL.PayTMStaging + "/ecr/payment/request";
                     }
                     else
                     {
-                        return "https://securegw-edc.paytm.in/ecr/payment/request";
+                        return IntegrationBaseURL.PayTMEDCProduction + "/ecr/payment/request";
                     }
                 case url_type.Status:
                     if ( !production )
                     {
-                        return "https://securegw-stage.paytm.in/ecr/V2/payment/status";
+                        return IntegrationBaseURL.PayTMStaging + "/ecr/V2/payment/status";
                     }
                     else
                     {
-                        return "https://securegw-edc.paytm.in/ecr/V2/payment/status";
+                        return IntegrationBaseURL.PayTMEDCProduction + "/ecr/V2/payment/status";
                     }
                 // Only reachable for a url_type value outside the enum. WebRequest.Create would
                 // then fail on the empty string.

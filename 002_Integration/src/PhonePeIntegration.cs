@@ -263,7 +263,7 @@ namespace Integration
         /// </summary>
         private static string GetURL(url_type urltype)
         {
-            return "https://mercury-uat.phonepe.com/enterprise-sandbox";
+            return IntegrationBaseURL.PhonePe + "/enterprise-sandbox";
         }
 
         //---------------------------------------- DATA CONTRACTS ---------------------------------------//

@@ -28,7 +28,7 @@ namespace Integration
         static string GetURL(url_type urltype, bool production)
         {
             // The same path is used on both hosts; only the host name depends on production.
-            string baseURL = (production) ? "https://www.plutuscloudservice.in:8201/API/CloudBasedIntegration/V1" : "https://www.plutuscloudserviceuat.in:8201/API/CloudBasedIntegration/V1";
+            string baseURL = (production) ? IntegrationBaseURL.PineLabProduction + "/API/CloudBasedIntegration/V1" : IntegrationBaseURL.PineLabUAT + "/API/CloudBasedIntegration/V1";
             switch (urltype)
             {
                 case url_type.UploadBilledTransaction:

@@ -368,7 +368,7 @@ namespace Integration
             {
                 getClientID(shop_name);
 
-                string url = "https://" + shop_name +
+                string url = IntegrationBaseURL.ShopifyScheme + shop_name +
                     ".myshopify.com/admin/oauth/authorize?client_id=" +
                     m_client_id_apikey +
                     "&scope=write_products,read_products,read_customers" +
@@ -396,7 +396,7 @@ namespace Integration
                 getClientID(shop_name);
 
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                var client = new RestClient(string.Format("https://{0}", shop_name));
+                var client = new RestClient(IntegrationBaseURL.ShopifyScheme + shop_name);
                 var request = new RestRequest("/admin/oauth/access_token/" + "?client_id=" + m_client_id_apikey + "&client_secret=" + m_client_id_apiSecrete + "&code=" + code, Method.POST);
                 var response = client.Execute(request);
                 if (response.StatusCode == HttpStatusCode.OK)
@@ -446,7 +446,7 @@ namespace Integration
                 getClientID(shop_name);
                 
                 System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                var client = new RestClient(string.Format("https://{0}", shop_name));
+                var client = new RestClient(IntegrationBaseURL.ShopifyScheme + shop_name);
                 client.Authenticator = new HttpBasicAuthenticator(m_client_id_apikey, auth_token);
                 var resource = "/admin/api/2023-01/orders.json?created_at_min=" + created_at_min + "&created_at_max=" + created_at_max + "&limit=250";
 

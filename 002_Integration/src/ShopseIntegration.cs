@@ -53,11 +53,11 @@ namespace Integration
             string baseUrl = "";
             if (production == true)
             {
-                baseUrl = "https://mapi.getshopse.com";
+                baseUrl = IntegrationBaseURL.ShopseProduction;
             }
             else
             {
-                baseUrl = "https://staging.getshopse.com";
+                baseUrl = IntegrationBaseURL.ShopseStaging;
             }
             if (urltype == url_type.Enquiry)
             {

@@ -56,7 +56,7 @@ namespace Integration
             switch (urltype)
             {
                 case url_type.GetLead:
-                    return "https://www.tradeindia.com/utils/my_inquiry.html?userid=" + setup.user_id + "&profile_id=" + setup.profile_id + "&key=" + setup.key + "&from_date=" + from_date + "&to_date=" + to_date;
+                    return IntegrationBaseURL.TradeIndia + "/utils/my_inquiry.html?userid=" + setup.user_id + "&profile_id=" + setup.profile_id + "&key=" + setup.key + "&from_date=" + from_date + "&to_date=" + to_date;
             }
             return "";
         }
