@@ -3284,7 +3284,7 @@ namespace ABServer
         // src/ABDataService.Cashfree.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "CashFree_AddBeneficiery", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        ABServiceRetObject CashFree_AddBeneficiery(AddBeneficieryInfo info);
+        ABServiceRetObject CashFree_AddBeneficiery(Integration.CashFree.AddBeneficieryInfo info);
 
         // src/ABDataService.Cashfree.cs
         [OperationContract]
@@ -3294,7 +3294,7 @@ namespace ABServer
         // src/ABDataService.Cashfree.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "CashFree_Transfer", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        ABServiceRetObject CashFree_Transfer(TransferInfo info);
+        ABServiceRetObject CashFree_Transfer(Integration.CashFree.TransferInfo info);
 
         // src/ABDataService.Customer_Complaint.cs
         [OperationContract]

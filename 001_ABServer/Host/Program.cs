@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using System.ServiceModel.Web;
+using System.Threading;
+
+namespace ABServer.Host
+{
+    /// <summary>
+    /// The start of the server: opens a WebServiceHost for each of the seven services at
+    /// http://host_address:port/Service.svc/ (port from the command line, else host_port of App.config),
+    /// writes where each one listens, and runs until Ctrl+C or SIGTERM.
+    /// </summary>
+    internal static class Program
+    {
+        private static readonly Type[][] Services =
+        {
+            new[] { typeof(ABDataService), typeof(IABDataService) },
+            new[] { typeof(ABUtilityService), typeof(IABUtilityService) },
+            new[] { typeof(ABConfigurationService), typeof(IABConfigurationService) },
+            new[] { typeof(ABReportService), typeof(IABReportService) },
+            new[] { typeof(GenericService), typeof(IGenericService) },
+            new[] { typeof(RegistrationService), typeof(IRegistrationService) },
+            new[] { typeof(ABImportService), typeof(IABImportService) },
+        };
+
+        private static int Main(string[] args)
+        {
+            string address = ConfigurationManager.AppSettings["host_address"];
+            string port = args.Length > 0 ? args[0] : ConfigurationManager.AppSettings["host_port"];
+            if (string.IsNullOrEmpty(address) || !int.TryParse(port, out int port_no))
+            {
+                Console.Error.WriteLine("host_address and host_port must be set in ABServer.Host.exe.config (or the port given as the first argument)");
+                return 2;
+            }
+
+            var hosts = new List<WebServiceHost>();
+            try
+            {
+                foreach (Type[] service in Services)
+                {
+                    var url = new Uri("http://" + address + ":" + port_no + "/" + service[0].Name + ".svc/");
+                    var host = new WebServiceHost(service[0], url);
+                    ServiceEndpoint endpoint = host.AddServiceEndpoint(service[1], CreateBinding(), "");
+                    endpoint.Behaviors.Add(new JsonQueryStringBehavior
+                    {
+                        DefaultOutgoingResponseFormat = WebMessageFormat.Json,
+                        DefaultOutgoingRequestFormat = WebMessageFormat.Json,
+                    });
+                    host.Open();
+                    hosts.Add(host);
+                    Console.WriteLine(service[0].Name + " listening at " + url);
+                }
+            }
+            catch (Exception exp)
+            {
+                Console.Error.WriteLine("could not open the services: " + exp);
+                CloseAll(hosts);
+                return 1;
+            }
+            Console.WriteLine("ABServer.Host started: " + hosts.Count + " services. Ctrl+C or SIGTERM stops it.");
+
+            var stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                stop.Set();
+            };
+            WatchSigterm(stop);
+            stop.WaitOne();
+
+            Console.WriteLine("ABServer.Host stopping");
+            CloseAll(hosts);
+            return 0;
+        }
+
+        private static WebHttpBinding CreateBinding()
+        {
+            var binding = new WebHttpBinding
+            {
+                MaxReceivedMessageSize = int.MaxValue,
+                MaxBufferSize = int.MaxValue,
+                MaxBufferPoolSize = int.MaxValue,
+                TransferMode = TransferMode.Buffered,
+                OpenTimeout = TimeSpan.FromMinutes(1),
+                CloseTimeout = TimeSpan.FromMinutes(1),
+                SendTimeout = TimeSpan.FromMinutes(20),
+                ReceiveTimeout = TimeSpan.FromMinutes(20),
+            };
+            binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+            binding.ReaderQuotas.MaxDepth = 256;
+            binding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
+            return binding;
+        }
+
+        /// <summary>
+        /// On Mono, SIGTERM is caught through Mono.Posix's UnixSignal (loaded by name, so the build needs no
+        /// Mono assembly); elsewhere the process just ends on it.
+        /// </summary>
+        private static void WatchSigterm(ManualResetEvent stop)
+        {
+            const string posix = ", Mono.Posix, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756";
+            Type signal_type = Type.GetType("Mono.Unix.UnixSignal" + posix, false);
+            Type signum_type = Type.GetType("Mono.Unix.Native.Signum" + posix, false);
+            if (signal_type == null || signum_type == null)
+            {
+                return;
+            }
+            object signal = Activator.CreateInstance(signal_type, Enum.Parse(signum_type, "SIGTERM"));
+            var wait = signal_type.GetMethod("WaitOne", Type.EmptyTypes);
+            new Thread(() =>
+            {
+                wait.Invoke(signal, null);
+                stop.Set();
+            }) { IsBackground = true, Name = "sigterm" }.Start();
+        }
+
+        private static void CloseAll(List<WebServiceHost> hosts)
+        {
+            foreach (WebServiceHost host in hosts)
+            {
+                try
+                {
+                    host.Close(TimeSpan.FromSeconds(5));
+                }
+                catch (Exception)
+                {
+                    host.Abort();
+                }
+            }
+        }
+    }
+}
