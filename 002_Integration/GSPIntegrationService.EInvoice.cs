@@ -594,7 +594,7 @@ namespace Integration
                     if (lstInfo == null || lstInfo.Count == 0)
                         return new IntegrationRetObject(IntegrationReturnCode.Error, "No e-invoice to generate");
 
-                    double rate = IntegrationSettings.GetDouble("gsp_einvoice_rate");
+                    double rate = IntegrationConvert.ToDouble(IntegrationBaseURL.Setting("gsp_einvoice_rate", "0"));
                     List<EWayResponse> responses = new List<EWayResponse>();
                     List<string> errors = new List<string>();
                     foreach (UploadMain inv in lstInfo)

@@ -416,7 +416,7 @@ namespace Integration
 
                     List<EWayResponse> responses = new List<EWayResponse>();
                     List<byte[]> pdfs = new List<byte[]>();
-                    double rate = IntegrationSettings.GetDouble("gsp_eway_rate");
+                    double rate = IntegrationConvert.ToDouble(IntegrationBaseURL.Setting("gsp_eway_rate", "0"));
                     List<string> errors = new List<string>();
                     foreach (Bill b in info.billLists)
                     {

@@ -11,7 +11,7 @@ namespace Integration
     /// <summary>
     /// Client of the GST Suvidha Provider (TaxPro) through which the returns (GSTR1, 2A, 2B, 3B,
     /// 4), e-invoices and e-way bills reach the government portals. The provider's address is the
-    /// setting "gsp_url"; the ASP account it knows this product by is "gsp_asp_id" and
+    /// setting "gsp_url" (BaseUrl); the ASP account it knows this product by is "gsp_asp_id" and
     /// "gsp_asp_password". Every call goes out with them as query values, and the portal user's
     /// session token, when one is needed, as a header.
     /// </summary>
@@ -150,10 +150,10 @@ namespace Integration
 
         #region Provider calls
 
-        internal static string BaseUrl
-        {
-            get { return IntegrationSettings.Url("gsp_url", "http://127.0.0.1:8091"); }
-        }
+        /// <summary>
+        /// The provider's address (setting "gsp_url"); a test can point it at a local stand-in.
+        /// </summary>
+        public static string BaseUrl = IntegrationBaseURL.Setting("gsp_url", "http://127.0.0.1:8091").TrimEnd('/');
 
         /// <summary>
         /// One call to the provider. Returns the reply text, or null with the reason in error when
@@ -167,8 +167,8 @@ namespace Integration
                 RestClient client = new RestClient(BaseUrl);
                 RestRequest request = new RestRequest(path, method);
                 request.Timeout = 120000;
-                request.AddQueryParameter("aspid", IntegrationSettings.Get("gsp_asp_id"));
-                request.AddQueryParameter("password", IntegrationSettings.Get("gsp_asp_password"));
+                request.AddQueryParameter("aspid", IntegrationBaseURL.Setting("gsp_asp_id", ""));
+                request.AddQueryParameter("password", IntegrationBaseURL.Setting("gsp_asp_password", ""));
                 if (query != null)
                 {
                     foreach (KeyValuePair<string, string> q in query)
