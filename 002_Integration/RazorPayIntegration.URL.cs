@@ -5,12 +5,12 @@ namespace Integration
         /// <summary>
         /// Base of the account (Route/KYB) APIs, which live under v2 beside the v1 gateway.
         /// </summary>
-        public static string m_RazorPayGatewayV2 = "https://api.razorpay.com/v2";
+        public static string m_RazorPayGatewayV2 = IntegrationBaseURL.Setting("razorpay_v2_url", "https://api.razorpay.com/v2");
 
         /// <summary>
         /// Base of the branch lookup service; the IFSC code is the last part of the path.
         /// </summary>
-        public static string m_RazorPayIFSC = "https://ifsc.razorpay.com";
+        public static string m_RazorPayIFSC = IntegrationBaseURL.Setting("razorpay_ifsc_url", "https://ifsc.razorpay.com");
 
         /// <summary>
         /// The address each request of postData goes to. For the branch lookup dataString is the

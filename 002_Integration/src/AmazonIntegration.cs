@@ -13,7 +13,7 @@ namespace Integration
 {
     public static class AmazonIntegration
     {
-        public static string m_ServiceURL = "https://mws.amazonservices.in";
+        public static string m_ServiceURL = IntegrationBaseURL.Setting("amazon_mws_url", "https://mws.amazonservices.in");
         public static string m_MarketPlaceID = "A21TJRUUN4KGV";
         public static string m_DeveleoperAccessKey = "YOUR_ACCESS_KEY";
         public static string m_DeveleoperSecretKey = "YOUR_SECRET_KEY";

@@ -79,7 +79,7 @@ namespace Integration
                 json.dataStartTime = dataStartTime;
             if (!string.IsNullOrWhiteSpace(dataEndTime))
                 json.dataEndTime = dataEndTime;
-            json.marketplaceIds = ("[" + AmazonIntegration.m_MarketPlaceID + "]");
+            json.marketplaceIds = new JArray(AmazonIntegration.m_MarketPlaceID);
 
             string dataString = json.ToString(Newtonsoft.Json.Formatting.None);
 

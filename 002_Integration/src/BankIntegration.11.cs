@@ -12,7 +12,7 @@ namespace Integration
         public static partial class SBI
         {
             public enum urltype { Payment, OTP }
-            public static string BaseURL = "https://apihub.yonobussiness.sbi/apisandbox/apis/";
+            public static string BaseURL = IntegrationBaseURL.Setting("sbi_url", "https://apihub.yonobussiness.sbi/apisandbox/apis/");
             /// <summary>
             /// Posts the JSON body to the address for ApiName. Success returns Ok with the access
             /// token in JsonDataTable. Otherwise it returns Error with a message. Exceptions raised

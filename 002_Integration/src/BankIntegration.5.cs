@@ -25,7 +25,7 @@ namespace Integration
     {
         public static partial class ICICI
         {
-            public static string BaseURL = "https://apibankingone.icicibank.com/api/Corporate/CIB/v1/";
+            public static string BaseURL = IntegrationBaseURL.Setting("icici_cib_url", "https://apibankingone.icicibank.com/api/Corporate/CIB/v1/");
             static string AggrID = "YOUR_AGGREGATOR_ID";
             static string AggrName = "FENTEMEX";
             static string XForwardedFor = "203.0.113.10";

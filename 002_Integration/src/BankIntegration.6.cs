@@ -17,7 +17,7 @@ namespace Integration
             #region INSTA OD APIs
             public static partial class InstaOD
             {
-                public static string BaseURL = "https://apigwuat.icicibank.com:8443/api/v1/";
+                public static string BaseURL = IntegrationBaseURL.Setting("icici_instaod_url", "https://apigwuat.icicibank.com:8443/api/v1/");
                 /// <summary>
                 /// The file names start with a backslash because they are appended directly to the
                 /// configuration directory path.

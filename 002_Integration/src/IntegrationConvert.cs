@@ -573,7 +573,14 @@ namespace Integration
 			{
 				return null;
 			}
-			return JsonConvert.DeserializeObject(strJson);
+			try
+			{
+				return JsonConvert.DeserializeObject(strJson);
+			}
+			catch (JsonException)
+			{
+				return null;
+			}
 		}
 		public static DataTable JsonToDataTable(string strJson)
 		{

@@ -17,7 +17,7 @@ namespace Integration
 {
     public static partial class RazorPayIntegration
     {
-        public static string m_RazorPayGateway = "https://api.razorpay.com/v1";
+        public static string m_RazorPayGateway = IntegrationBaseURL.Setting("razorpay_url", "https://api.razorpay.com/v1");
         /// <summary>
         /// Each API key goes with the secret on the line below it. A test key sent with a live
         /// secret fails authentication.

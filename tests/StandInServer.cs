@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace Tests
+{
+    /// <summary>A request as the stand-in server received it.</summary>
+    public sealed class Received
+    {
+        public string Method, Path, Query, Body;
+        public NameValueCollection Headers;
+    }
+
+    /// <summary>What the stand-in server answers.</summary>
+    public sealed class Reply
+    {
+        public int Status = 200;
+        public string ContentType = "application/json";
+        public string Body = "";
+    }
+
+    /// <summary>
+    /// A small HTTP server on 127.0.0.1 (a free port) standing in for an outside service: each
+    /// request is recorded and answered by the handler, which computes the reply from it.
+    /// </summary>
+    public sealed class StandInServer : IDisposable
+    {
+        readonly HttpListener listener = new HttpListener();
+        readonly Func<Received, Reply> handler;
+        readonly Thread thread;
+        public readonly string BaseUrl;
+        public readonly List<Received> Requests = new List<Received>();
+
+        public StandInServer(Func<Received, Reply> handler)
+        {
+            this.handler = handler;
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            BaseUrl = "http://127.0.0.1:" + port;
+            listener.Prefixes.Add(BaseUrl + "/");
+            listener.Start();
+            thread = new Thread(Serve) { IsBackground = true };
+            thread.Start();
+        }
+
+        void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = listener.GetContext(); }
+                catch (Exception) { return; }
+                Received r = new Received
+                {
+                    Method = ctx.Request.HttpMethod,
+                    Path = ctx.Request.Url.AbsolutePath,
+                    Query = ctx.Request.Url.Query,
+                    Headers = ctx.Request.Headers,
+                };
+                using (StreamReader sr = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
+                    r.Body = sr.ReadToEnd();
+                lock (Requests) Requests.Add(r);
+                Reply reply;
+                try { reply = handler(r); }
+                catch (Exception ex) { reply = new Reply { Status = 500, ContentType = "text/plain", Body = ex.Message }; }
+                byte[] bytes = Encoding.UTF8.GetBytes(reply.Body ?? "");
+                ctx.Response.StatusCode = reply.Status;
+                ctx.Response.ContentType = reply.ContentType;
+                ctx.Response.ContentLength64 = bytes.Length;
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.OutputStream.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            listener.Close();
+        }
+    }
+}
