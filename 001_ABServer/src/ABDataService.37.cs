@@ -307,7 +307,7 @@ namespace ABServer
 
             DataAccess.SetData(null, lstInfo);
 
-            return ABIntegration.ABAmazonIntegration.AmazonScheduleReportRequest();
+            return ABServer.ABAmazonIntegration.AmazonScheduleReportRequest();
         }
 
         public ABServiceRetObject UpdateSampleCompanyDate()

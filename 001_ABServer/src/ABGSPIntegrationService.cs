@@ -13,9 +13,8 @@ using RestSharp;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using System.Security.Authentication;
-using Integration.GSPIntegrationService;
+using static Integration.GSPIntegrationService;
 using Integration;
-using Integration.GSPIntegrationService.TaxPro.GSTR2B;
 
 namespace ABServer
 {
