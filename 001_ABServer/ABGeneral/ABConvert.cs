@@ -456,6 +456,7 @@ namespace ABGeneral
                 MissingMemberHandling = MissingMemberHandling.Ignore,
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
                 ObjectCreationHandling = ObjectCreationHandling.Replace,
+                ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
                 Error = (sender, args) => { args.ErrorContext.Handled = args.CurrentObject != null && args.ErrorContext.Member != null; },
             };
         }

@@ -48,6 +48,12 @@ namespace ABGeneral
         [IgnoreDataMember]
         public DataTable objDataTable2;
 
+        // For JSON readers (ABConvert.JsonToClass) of an answer.
+        private ABServiceRetObject()
+        {
+            InitLists();
+        }
+
         public ABServiceRetObject(APIReturnCode returnCode)
             : this(returnCode, string.Empty)
         {

@@ -17,6 +17,9 @@ namespace ABGeneral
         /// <summary>Folder of the Access files of offline mode, set by the desktop program.</summary>
         public static string MDBPath = string.Empty;
 
+        /// <summary>The password of the Access files, set by the desktop program.</summary>
+        public static string mdb_password = string.Empty;
+
         /// <summary>The headers of the signed-in desktop user, used for every call in offline mode.</summary>
         public static headerInfo headerInfo = new headerInfo();
 
