@@ -6,7 +6,9 @@ namespace Integration
     public enum ProjectMode
     {
         LANRERIA,
-        Calveria
+        Calveria,
+        // This server's own calls, as the ABServer files name them.
+        Cloud = Calveria, Prod = Calveria
     }
     [DoNotObfuscate]
     [DoNotObfuscateType]
@@ -35,6 +37,7 @@ namespace Integration
         Company,
         Overseas,
         CooperativeSociety,
+        INDIVIDUAL = Individual,
     }
     [DoNotObfuscate]
     [DoNotObfuscateType]
@@ -82,6 +85,21 @@ namespace Integration
         TradeIndia = 25,
         PhonePe = 26,
         Flipkart=27,
+        ICICI_BLACKBOX = 28,
+        AXIS_BLACKBOX = 29,
+        ICICI_InstaOD = 30,
+        Tally = 31,
+        Encryption = 32,
+        AttendanceDevice = 33,
+        BankPayout = 34,
+        PaymentGateway = 35,
+        GeminiAgent = 36,
+        IVR = 37,
+        EasyEcom = 38,
+        // Other names of the same kinds, as the ABServer files spell them.
+        None = NotRequired, ICICI = ICICI_Payment, HDFC = HDFC_Payment, HDFC_Payout = HDFC_Payment, AXIS = Axis_Payment,
+        NepalCBMS = Nepal_CBMS, Integration_Vinculum = Vinculum, PayTMPaymentLink = PayTM, SHOPIFY = Shopify,
+        RazorPayIntegration = RazorPay, express_gst = ExpressGST,
     }
     internal enum AbFilePath
     {

@@ -16,5 +16,6 @@ namespace Integration
         Q3 = 3,
         [EnumMember]
         Q4 = 4,
+        Quarter_1 = Q1, Quarter_2 = Q2, Quarter_3 = Q3, Quarter_4 = Q4,
     }
 }
