@@ -96,7 +96,7 @@ namespace ABServer
             strWooCommerceID = strWooCommerceID.Remove(strWooCommerceID.Length - 1);
             string sqlErr = "";
 
-            Integration.WooCommerceIntegration objSetup = GetSetup(apiData, shop_name, out sqlErr);
+            Integration.WooCommerceIntegration.IntegrationSetup objSetup = GetSetup(apiData, shop_name, out sqlErr);
             // The shop setup decides the document type, so the save_for argument passed in is
             // always overwritten here and only the setup's posting option matters.
             if (objSetup.posting_option == Integration.WooCommerceIntegration.PostingOption.Invoice)

@@ -502,7 +502,7 @@ namespace ABServer
                 
                 // Signature placement is loaded only when digital signatures are required;
                 // otherwise digi_sign_mapping is left as constructed.
-                ABGeneral.AbICompanyGeneralSetup General_setup = Integration.ServerStatic.GetCompanyGeneralSetup(apiData);
+                ABGeneral.AbICompanyGeneralSetup General_setup = ServerStatic.GetCompanyGeneralSetup(apiData);
 
                 if(General_setup.digital_signature_required != ABDigitalSignature.None)
                 {
