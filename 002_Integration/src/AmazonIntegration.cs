@@ -11,7 +11,7 @@ using System.Globalization;
 
 namespace Integration
 {
-    public static class AmazonIntegration
+    public static partial class AmazonIntegration
     {
         public static string m_ServiceURL = IntegrationBaseURL.Setting("amazon_mws_url", "https://mws.amazonservices.in");
         public static string m_MarketPlaceID = "A21TJRUUN4KGV";
@@ -70,6 +70,10 @@ namespace Integration
             B2B_SalesReport = 0,
             B2C_SalesReport = 1,
             Payment_SettlementReport = 2,
+            OrderReport = 3,
+            FeeReport = 4,
+            // Other names of the same modes, as the ABServer files spell them.
+            B2B = B2B_SalesReport, B2C = B2C_SalesReport, Settlement = Payment_SettlementReport,
         }
 
         public enum RequestStatus
@@ -79,6 +83,9 @@ namespace Integration
             Report_Generated = 2,
             Report_Fetched = 3,
             Report_Cancelled = 4,
+            // The states of a stored report request, as ABServer names them: requested,
+            // processed by Amazon (report id known), report saved, cancelled.
+            Pending = Request_Generated, Processing = Request_Done, Done = Report_Fetched, Cancel = Report_Cancelled,
         }
 
         [DataContract]

@@ -355,6 +355,7 @@ namespace Integration
         {
             POSOrder = 0,
             POSInvoice = 1,
+            Invoice = POSInvoice,
         }
 
         #endregion 

@@ -135,7 +135,8 @@ namespace Integration
         public enum PostingOption
         {
             POSOrder,
-            POSInvoice
+            POSInvoice,
+            Invoice = POSInvoice
         }
         #endregion
     }
