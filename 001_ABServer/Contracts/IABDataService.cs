@@ -17,7 +17,6 @@
 //   HSBC_TransactionStatus (body: info; JSON in the query: setup)
 //   HSBC_GetStatement (body: info; JSON in the query: setup)
 //   Merge_Batch (body: from_batch; JSON in the query: to_batch)
-//   GetPOSInvPendingForDispatch (body: pending_option; JSON in the query: search_option)
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -603,7 +602,7 @@ namespace ABServer
 
         // src/ABDataService.2.cs
         [OperationContract]
-        [WebInvoke(Method = "POST", UriTemplate = "GetPowerBIReportData?comapny_code={comapny_code}&max_rec={max_rec}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebGet(UriTemplate = "GetPowerBIReportData?comapny_code={comapny_code}&report_type={report_type}&max_rec={max_rec}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject GetPowerBIReportData(string comapny_code, PowerBIReportType report_type, int max_rec);
 
         // src/ABDataService.2.cs
@@ -1748,7 +1747,7 @@ namespace ABServer
 
         // src/ABDataService.32.cs
         [OperationContract]
-        [WebInvoke(Method = "POST", UriTemplate = "GetPendingAuditRemark?user_id={user_id}&pending_only={pending_only}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebGet(UriTemplate = "GetPendingAuditRemark?user_id={user_id}&type={type}&pending_only={pending_only}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetPendingAuditRemark(string user_id, ABAuditRemarkType type, bool pending_only);
 
         // src/ABDataService.32.cs
@@ -2223,12 +2222,12 @@ namespace ABServer
 
         // src/ABDataService.39.cs
         [OperationContract]
-        [WebInvoke(Method = "POST", UriTemplate = "GetGSTInterationSaleInvoiceList?from_date={from_date}&to_date={to_date}&gst_no={gst_no}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebGet(UriTemplate = "GetGSTInterationSaleInvoiceList?invoice_type={invoice_type}&from_date={from_date}&to_date={to_date}&gst_no={gst_no}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetGSTInterationSaleInvoiceList(GSPGSTR1InvoiceType invoice_type, string from_date, string to_date, string gst_no);
 
         // src/ABDataService.39.cs
         [OperationContract]
-        [WebInvoke(Method = "POST", UriTemplate = "GetGSTInterationPurchaseInvoiceList?from_date={from_date}&to_date={to_date}&gst_no={gst_no}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebGet(UriTemplate = "GetGSTInterationPurchaseInvoiceList?invoice_type={invoice_type}&from_date={from_date}&to_date={to_date}&gst_no={gst_no}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetGSTInterationPurchaseInvoiceList(GSPGSTR2InvoiceType invoice_type, string from_date, string to_date, string gst_no);
 
         // src/ABDataService.39.cs
@@ -2324,7 +2323,7 @@ namespace ABServer
         // src/ABDataService.40.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveGSTRReturnFileFigure", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        ABServiceRetObject SaveGSTRReturnFileFigure(Integration.GSPIntegrationService.GSTRReturnFileFigure info);
+        ABServiceRetObject SaveGSTRReturnFileFigure(GSTRReturnFileFigure info);
 
         // src/ABDataService.40.cs
         [OperationContract]
@@ -2753,7 +2752,7 @@ namespace ABServer
 
         // src/ABDataService.43.cs
         [OperationContract]
-        [WebInvoke(Method = "POST", UriTemplate = "GSPIntegration?invoice_type={invoice_type}&json={json}&otp={otp}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebGet(UriTemplate = "GSPIntegration?action={action}&invoice_type={invoice_type}&json={json}&otp={otp}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GSPIntegration(GSPAction action, int invoice_type, string json, string otp);
 
         // src/ABDataService.43.cs
@@ -3918,7 +3917,7 @@ namespace ABServer
 
         // src/ABDataService_MakeOrderService.cs
         [OperationContract]
-        [WebInvoke(Method = "POST", UriTemplate = "GetPOSInvPendingForDispatch?fromDate={fromDate}&toDate={toDate}&counter_id={counter_id}&is_summary={is_summary}&search_option={search_option}&search_value={search_value}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebGet(UriTemplate = "GetPOSInvPendingForDispatch?fromDate={fromDate}&toDate={toDate}&counter_id={counter_id}&is_summary={is_summary}&pending_option={pending_option}&search_option={search_option}&search_value={search_value}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetPOSInvPendingForDispatch(string fromDate, string toDate, string counter_id, bool is_summary, AbPOSInvPendingOption pending_option, AbPOSInvSearchOption search_option, string search_value);
 
         // src/ABDataService_MakeOrderService.cs
