@@ -4,13 +4,13 @@ using System;
 
 namespace ABGeneral
 {
-    /// Menu / document type. Its number is stored (vtype, menu_id, master_type columns), sent by
-    /// clients in the master_type header and cast to and from ABPrintMenuMaster and FAB.
-    /// Ranges: 0 none; 1..1999 documents and transactions (default SMS templates are looked up for
-    /// 1..1000, FABDataService.8.cs); 2000..2999 masters; 3000 and up reports and other menus.
-    /// Fixed numbers from the code: Estimate 1, CRM lead 150, City 2031, complaint category 2073,
-    /// complaint master 2074, lead stage 2088, customer party 2101, vendor party 2102
-    /// (ABDataService_CRM.cs, Zoho.2.cs). Spellings of one menu are aliases of one member.
+    // Menu / document type. Its number is stored (vtype, menu_id, master_type columns), sent by
+    // clients in the master_type header and cast to and from ABPrintMenuMaster and FAB.
+    // Ranges: 0 none; 1..1999 documents and transactions (default SMS templates are looked up for
+    // 1..1000, FABDataService.8.cs); 2000..2999 masters; 3000 and up reports and other menus.
+    // Fixed numbers from the code: Estimate 1, CRM lead 150, City 2031, complaint category 2073,
+    // complaint master 2074, lead stage 2088, customer party 2101, vendor party 2102
+    // (ABDataService_CRM.cs, Zoho.2.cs). Spellings of one menu are aliases of one member.
     public enum AbMenuMaster
     {
         None = 0,

@@ -4,11 +4,11 @@ using System;
 
 namespace ABGeneral
 {
-    /// Which database a query runs on; DataAccess.GetConnection knows the first four.
-    /// Static = the enterprise database (tenants, companies, users, subscriptions), Online = the
-    /// company's own database (apiData.db_name), Support = "support", AbSupport = "absupport".
-    /// Every other name is another file's name for one of these four, chosen from the tables its
-    /// calls touch. A client sends the number (ABMySQLBackupScriptInfo.db_type): 0 enterprise, 1 company.
+    // Which database a query runs on; DataAccess.GetConnection knows the first four.
+    // Static = the enterprise database (tenants, companies, users, subscriptions), Online = the
+    // company's own database (apiData.db_name), Support = "support", AbSupport = "absupport".
+    // Every other name is another file's name for one of these four, chosen from the tables its
+    // calls touch. A client sends the number (ABMySQLBackupScriptInfo.db_type): 0 enterprise, 1 company.
     public enum DatabaseType
     {
         Static = 0,
@@ -86,7 +86,7 @@ namespace ABGeneral
         SupportDB = Support,
         receipts = Online,
         ABCloudMaster = Static,
-        AndroidLogDb = Support,
+        AndroidLogDb = Static,
         COMPANY = Online,
         ENTERPRISE = Online,
         IssueCloud = Support,
@@ -94,14 +94,14 @@ namespace ABGeneral
         PanelERP = Static,
         ReportDB = Online,
         APMasterData = Online,
-        Log = Static,
+        Log = Online,
         MySQLCompany = Online,
         New = Online,
         Operation = Online,
         ABInternal = Support,
         BUSINESS_ENTERPRISE = Online,
         Business = Online,
-        CentralDB_New = Static,
+        CentralDB_New = Online,
         Licence = Static,
         MariaDB = Online,
         Misc = Online,

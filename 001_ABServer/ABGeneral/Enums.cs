@@ -681,7 +681,7 @@ namespace ABGeneral
         Owner = 2,
     }
 
-    /// Contact type of a CRM contact, stored as a number; 5 is other (_5_Other in ABDataService_CRM.cs).
+    // Contact type of a CRM contact, stored as a number; 5 is other (_5_Other in ABDataService_CRM.cs).
     public enum ABCRM_ContactType
     {
         Customer = 0,
@@ -1463,8 +1463,8 @@ namespace ABGeneral
         v_date = 30,
     }
 
-    /// Printable documents. A stored vtype (an AbMenuMaster number) is cast to this enum and back,
-    /// so a print menu has the number of its AbMenuMaster menu where one exists.
+    // Printable documents. A stored vtype (an AbMenuMaster number) is cast to this enum and back,
+    // so a print menu has the number of its AbMenuMaster menu where one exists.
     public enum ABPrintMenuMaster
     {
         SUBSCRIPTION_LICENSE = 100000,
@@ -1956,7 +1956,7 @@ namespace ABGeneral
         YES = 6,
     }
 
-    /// Tax style of a document, stored as a number: 0 none, 1 intra/inter state (ABDataService_CRM.cs names them _0None and _1_IntraInter).
+    // Tax style of a document, stored as a number: 0 none, 1 intra/inter state (ABDataService_CRM.cs names them _0None and _1_IntraInter).
     public enum ABTaxStyle
     {
         _0None = 0,
@@ -3037,7 +3037,7 @@ namespace ABGeneral
         International = 0,
     }
 
-    /// GST category of a party, stored as a number; 1 is registered (_1_Registered, B2B_1).
+    // GST category of a party, stored as a number; 1 is registered (_1_Registered, B2B_1).
     public enum AbPartyGSTCategory
     {
         Normal = 0,
@@ -3865,7 +3865,7 @@ namespace ABGeneral
         Easyecom = 0,
     }
 
-    /// Master menus of item masters; cast to AbMenuMaster, so each is the number of that menu.
+    // Master menus of item masters; cast to AbMenuMaster, so each is the number of that menu.
     public enum FAB
     {
         ItemCategory = (int)AbMenuMaster.ITEM_CATEGORY,
@@ -3876,7 +3876,7 @@ namespace ABGeneral
         Transporter = (int)AbMenuMaster.FormTransporter,
     }
 
-    /// Cast to AbMenuMaster: the document a journal is made for.
+    // Cast to AbMenuMaster: the document a journal is made for.
     public enum FABJVDocCase
     {
         OpeningStockFromLANRERIA = (int)AbMenuMaster.OpeningStock,
@@ -3896,7 +3896,18 @@ namespace ABGeneral
         SGST_UGST = 3,
     }
 
+    public enum GSTR3BInterSupplyMadeTo
+    {
+        CT = 0,
+        UIN = 1,
+        URP = 2,
+    }
 
+    public enum GSTRFilingType
+    {
+        GSTR3B = 0,
+        GSTR4 = 1,
+    }
 
     public enum ImageExportMode
     {
@@ -3981,7 +3992,7 @@ namespace ABGeneral
         reportpivot = 2,
     }
 
-    /// Posting results, cast to APIReturnCode by FABFinancePosting.3.cs.
+    // Posting results, cast to APIReturnCode by FABFinancePosting.3.cs.
     public enum RetCode
     {
         LEDGER_NOT_SETUP = (int)APIReturnCode.POSTING_LEDGER_MISSING,
