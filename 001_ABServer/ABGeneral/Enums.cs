@@ -3896,18 +3896,7 @@ namespace ABGeneral
         SGST_UGST = 3,
     }
 
-    public enum GSTR3BInterSupplyMadeTo
-    {
-        CT = 0,
-        UIN = 1,
-        URP = 2,
-    }
 
-    public enum GSTRFilingType
-    {
-        GSTR3B = 0,
-        GSTR4 = 1,
-    }
 
     public enum ImageExportMode
     {
