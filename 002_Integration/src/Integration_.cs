@@ -37,6 +37,8 @@ namespace Integration
         Company,
         Overseas,
         CooperativeSociety,
+        Others,
+        Small_Business,
         INDIVIDUAL = Individual,
     }
     [DoNotObfuscate]
