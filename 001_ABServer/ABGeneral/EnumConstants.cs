@@ -1,4 +1,7 @@
-// Constant holders of ABGeneral (classes with constant fields, not enums).
+// Constant holders of ABGeneral (classes with constant fields, not enums), and enum names that
+// VeldeZa/DataAccess.cs writes for enums declared under another name.
+global using ABNatureType = ABGeneral.AbLedgerNature;
+global using ABCashBankType = ABGeneral.AbCashBankType;
 namespace ABGeneral
 {
     public static class Constants

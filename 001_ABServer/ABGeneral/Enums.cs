@@ -2784,35 +2784,40 @@ namespace ABGeneral
         ShortLeave = 9,
     }
 
+    // Nature of a ledger group (mst_ledger_group.nature_type holds the number). ABNatureType is this enum under another name:
+    // its Asset is the customer (debtor) nature and Liability the supplier (creditor) nature (COAView gives them customer
+    // and supplier opening balances; ABUtilityService.6.cs selects nature_type = Customer / Supplier).
     public enum AbLedgerNature
     {
-        Creditors = 0,
-        Debtors = 1,
-        Expense = 2,
-        DirectExpenses = 3,
-        IndirectExpenses = 4,
-        CASH = 5,
-        CashOrBank = 6,
-        Customer = 7,
+        Customer = 1,
+        Supplier = 2,
+        Expense = 3,
+        DirectExpenses = 4,
+        IndirectExpenses = 5,
+        CASH = 6,
+        CashOrBank = 7,
         BANK_ASSET = 8,
-        CURRENT_LIABILITY = 9,
-        DEBTOR = 10,
-        Duties = 11,
-        INVESTMENT = 12,
-        NORMAL_EXPENSES = 13,
-        NORMAL_INCOME = 14,
-        Stock = 15,
-        SundryCreditors = 16,
-        SundryDebtors = 17,
-        CREDITOR = 18,
-        CurrentAsset = 19,
-        DIRECT_INCOME = 20,
-        FIXED_ASSET = 21,
-        LONGTERM_LIABILITY = 22,
-        Supplier = 23,
+        Duties = 9,
+        INVESTMENT = 10,
+        NORMAL_EXPENSES = 11,
+        NORMAL_INCOME = 12,
+        Stock = 13,
+        CurrentAsset = 14,
+        CurrentLiability = 15,
+        DIRECT_INCOME = 16,
+        FIXED_ASSET = 17,
+        LONGTERM_LIABILITY = 18,
+        Creditors = Supplier,
+        Debtors = Customer,
         INDIRECT_EXPENSES = IndirectExpenses,
+        CURRENT_LIABILITY = CurrentLiability,
+        DEBTOR = Customer,
         DIRECT_EXPENSES = DirectExpenses,
-        CurrentLiability = CURRENT_LIABILITY,
+        SundryCreditors = Supplier,
+        SundryDebtors = Customer,
+        CREDITOR = Supplier,
+        Asset = Customer,
+        Liability = Supplier,
     }
 
     public enum AbLengthMaster
@@ -3896,7 +3901,18 @@ namespace ABGeneral
         SGST_UGST = 3,
     }
 
+    public enum GSTR3BInterSupplyMadeTo
+    {
+        CT = 0,
+        UIN = 1,
+        URP = 2,
+    }
 
+    public enum GSTRFilingType
+    {
+        GSTR3B = 0,
+        GSTR4 = 1,
+    }
 
     public enum ImageExportMode
     {
@@ -4080,6 +4096,16 @@ namespace ABGeneral
         Delete = 1,
         Post = 2,
         Put = 3,
+    }
+
+    // Kind of an opening balance row in the opening views of VeldeZa/DataAccess.cs (COAView), written into SQL as a number.
+    public enum ABTransactionType
+    {
+        CustomerOpeningBalance = 1,
+        SupplierOpeningBalance = 2,
+        CashBankOpeningBalance = 3,
+        MjvOpeningBalance = 4,
+        SjvOpeningBalance = 5,
     }
 
 }
