@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace ABGeneral
@@ -109,7 +110,7 @@ namespace ABGeneral
     public partial class ABChartOfAccount
     {
         [DataMember]
-        public int cash_bank_type;
+        public AbCashBankType cash_bank_type;
         [DataMember]
         public string code;
         [DataMember]
@@ -123,7 +124,7 @@ namespace ABGeneral
         [DataMember]
         public string name;
         [DataMember]
-        public int nature_type;
+        public AbLedgerNature nature_type;
         [DataMember]
         public string parent_code;
         [DataMember]
@@ -152,12 +153,14 @@ namespace ABGeneral
         [DataMember]
         public string vid;
         [DataMember]
-        public int vtype;
+        public AbMenuMaster vtype;
     }
 
     [DataContract]
     public partial class AbEstimate
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public AbIIDValue agent = new AbIIDValue();
         [DataMember]
@@ -165,7 +168,7 @@ namespace ABGeneral
         [DataMember]
         public string billing_address;
         [DataMember]
-        public ABDocumentCategory category = new ABDocumentCategory();
+        public string category;
         [DataMember]
         public AbIReportFilter common_property;
         [DataMember]
@@ -189,7 +192,7 @@ namespace ABGeneral
         [DataMember]
         public string logistic;
         [DataMember]
-        public ABDocumentCategory party = new ABDocumentCategory();
+        public string party;
         [DataMember]
         public string party_contact_person;
         [DataMember]
@@ -203,7 +206,7 @@ namespace ABGeneral
         [DataMember]
         public AbPaymentLink payment_link;
         [DataMember]
-        public ABDocumentCategory payment_term = new ABDocumentCategory();
+        public string payment_term;
         [DataMember]
         public string project;
         [DataMember]
@@ -439,7 +442,7 @@ namespace ABGeneral
     public partial class AbIDefaultLedger
     {
         [DataMember]
-        public ABDocumentCategory gl = new ABDocumentCategory();
+        public AbIIDValue gl = new AbIIDValue();
         [DataMember]
         public ABDefaultLedger type;
     }
@@ -447,6 +450,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIDelivery
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public AbIIDValue agent = new AbIIDValue();
         [DataMember]
@@ -510,7 +515,7 @@ namespace ABGeneral
         [DataMember]
         public AbIVoucherNumbering voucher_number;
         [DataMember]
-        public ABDocumentCategory warehouse = new ABDocumentCategory();
+        public AbIIDValue warehouse = new AbIIDValue();
     }
 
     [DataContract]
@@ -522,12 +527,14 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIExpenseJournalVoucher
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public double bill_amount_fc;
         [DataMember]
         public double bill_amount_lc;
         [DataMember]
-        public ABDocumentCategory category = new ABDocumentCategory();
+        public AbIIDValue category = new AbIIDValue();
         [DataMember]
         public double cgst_amount;
         [DataMember]
@@ -541,13 +548,13 @@ namespace ABGeneral
         [DataMember]
         public double igst_amount;
         [DataMember]
-        public ABDocumentCategory item = new ABDocumentCategory();
+        public AbIIDValue item = new AbIIDValue();
         [DataMember]
         public List<AbItemDetail> item_detail = new List<AbItemDetail>();
         [DataMember]
         public List<AbLedgerDetail> ledger_detail = new List<AbLedgerDetail>();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public string narration;
         [DataMember]
@@ -555,7 +562,7 @@ namespace ABGeneral
         [DataMember]
         public double net_amount_lc;
         [DataMember]
-        public ABDocumentCategory party = new ABDocumentCategory();
+        public AbIIDValue party = new AbIIDValue();
         [DataMember]
         public string ref_date;
         [DataMember]
@@ -571,7 +578,7 @@ namespace ABGeneral
         [DataMember]
         public double tax_amount_lc;
         [DataMember]
-        public ABDocumentCategory tax_code = new ABDocumentCategory();
+        public AbIIDValue tax_code = new AbIIDValue();
         [DataMember]
         public double taxable_fc;
         [DataMember]
@@ -629,6 +636,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIGSTAdjustmentVoucher
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public double available_central_tax;
         [DataMember]
@@ -650,7 +659,7 @@ namespace ABGeneral
         [DataMember]
         public AbIGSTAdjustmentDetail integrated_tax = new AbIGSTAdjustmentDetail();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public int month;
         [DataMember]
@@ -704,7 +713,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue tax_code = new AbIIDValue();
         [DataMember]
-        public AbIPeriod tax_code_below_threshold;
+        public AbIIDValue tax_code_below_threshold = new AbIIDValue();
         [DataMember]
         public AbIIDValue tax_code_purchase = new AbIIDValue();
         [DataMember]
@@ -714,10 +723,12 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIGSTITCReverseVoucher
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public AbIReportFilter common_property;
         [DataMember]
-        public ABDocumentCategory debit_ledger = new ABDocumentCategory();
+        public AbIIDValue debit_ledger = new AbIIDValue();
         [DataMember]
         public double input_cess;
         [DataMember]
@@ -729,17 +740,17 @@ namespace ABGeneral
         [DataMember]
         public double int_expense_debit_amount;
         [DataMember]
-        public ABDocumentCategory int_expense_debit_gl = new ABDocumentCategory();
+        public AbIIDValue int_expense_debit_gl = new AbIIDValue();
         [DataMember]
         public double int_payable_credit_amount;
         [DataMember]
-        public ABDocumentCategory int_payable_credit_gl = new ABDocumentCategory();
+        public AbIIDValue int_payable_credit_gl = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public string Remarks;
         [DataMember]
-        public int reversal_reason;
+        public ABGSTITCReversalReason reversal_reason;
         [DataMember]
         public string vdate;
         [DataMember]
@@ -749,6 +760,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIInterBranch
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
@@ -760,13 +773,13 @@ namespace ABGeneral
         [DataMember]
         public List<AbItemDetail> item_detail = new List<AbItemDetail>();
         [DataMember]
-        public List<string> ledger_attribute_list = new List<string>();
+        public List<AbIIDValue> ledger_attribute_list = new List<AbIIDValue>();
         [DataMember]
         public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public AbILogistic logistic = new AbILogistic();
         [DataMember]
-        public ABDocumentCategory party = new ABDocumentCategory();
+        public string party;
         [DataMember]
         public string party_email;
         [DataMember]
@@ -815,6 +828,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIInvoice
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public string ag_bill_date;
         [DataMember]
@@ -826,11 +841,11 @@ namespace ABGeneral
         [DataMember]
         public string billing_address;
         [DataMember]
-        public ABDocumentCategory cash_bank_gl = new ABDocumentCategory();
+        public AbIIDValue cash_bank_gl = new AbIIDValue();
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public string common_property;
+        public AbITransactionCommonPorperies common_property;
         [DataMember]
         public double conversion_rate;
         [DataMember]
@@ -854,7 +869,7 @@ namespace ABGeneral
         [DataMember]
         public List<AbItemDetail> item_detail = new List<AbItemDetail>();
         [DataMember]
-        public ABDocumentCategory jobcard = new ABDocumentCategory();
+        public AbIIDValue jobcard = new AbIIDValue();
         [DataMember]
         public List<AbIIDValue> ledger_attribute_list = new List<AbIIDValue>();
         [DataMember]
@@ -884,7 +899,7 @@ namespace ABGeneral
         [DataMember]
         public string pick_pack_id;
         [DataMember]
-        public ABDocumentCategory process = new ABDocumentCategory();
+        public AbIIDValue process = new AbIIDValue();
         [DataMember]
         public bool rcm_applicable;
         [DataMember]
@@ -902,7 +917,7 @@ namespace ABGeneral
         [DataMember]
         public string shipping_address;
         [DataMember]
-        public AbIPeriod shipping_address_master;
+        public string shipping_address_master;
         [DataMember]
         public string tally_id;
         [DataMember]
@@ -918,18 +933,18 @@ namespace ABGeneral
         [DataMember]
         public AbIVoucherNumbering voucher_number;
         [DataMember]
-        public ABDocumentCategory warehouse = new ABDocumentCategory();
+        public AbIIDValue warehouse = new AbIIDValue();
     }
 
     [DataContract]
     public partial class AbIJobcardBillingInfo
     {
         [DataMember]
-        public AbIPeriod customer;
+        public AbIIDValue customer = new AbIIDValue();
         [DataMember]
         public List<AbItemDetail> detail = new List<AbItemDetail>();
         [DataMember]
-        public AbIPeriod salesman;
+        public AbIIDValue salesman = new AbIIDValue();
         [DataMember]
         public List<string> udf_list = new List<string>();
     }
@@ -937,18 +952,20 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIJournalVoucher
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public string attachments;
         [DataMember]
-        public ABDocumentCategory category = new ABDocumentCategory();
+        public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public string common_property;
+        public AbITransactionCommonPorperies common_property;
         [DataMember]
         public string id;
         [DataMember]
         public List<AbLedgerDetail> ledger_detail = new List<AbLedgerDetail>();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public string narration;
         [DataMember]
@@ -1025,6 +1042,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbILedgerInformation
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public string acc_dep_gl_id;
         [DataMember]
@@ -1052,7 +1071,7 @@ namespace ABGeneral
         [DataMember]
         public string lanreria_mdb_id;
         [DataMember]
-        public string loan_info;
+        public LoanInfo loan_info;
         [DataMember]
         public string name;
         [DataMember]
@@ -1079,7 +1098,7 @@ namespace ABGeneral
         [DataMember]
         public double Charges;
         [DataMember]
-        public ABDocumentCategory item = new ABDocumentCategory();
+        public AbIIDValue item = new AbIIDValue();
         [DataMember]
         public double qty;
         [DataMember]
@@ -1100,7 +1119,7 @@ namespace ABGeneral
         [DataMember]
         public double custom_duty;
         [DataMember]
-        public string custom_expense;
+        public double custom_expense;
         [DataMember]
         public string destination;
         [DataMember]
@@ -1132,15 +1151,15 @@ namespace ABGeneral
         [DataMember]
         public double insurance;
         [DataMember]
-        public string loading;
+        public double loading;
         [DataMember]
         public int no_of_packet;
         [DataMember]
         public double other_expense;
         [DataMember]
-        public ABDocumentCategory place_of_supply = new ABDocumentCategory();
+        public AbIIDValue place_of_supply = new AbIIDValue();
         [DataMember]
-        public ABGeneral.AbIIDValue port;
+        public AbIIDValue port = new AbIIDValue();
         [DataMember]
         public string port_address;
         [DataMember]
@@ -1148,17 +1167,17 @@ namespace ABGeneral
         [DataMember]
         public string port_of_landing;
         [DataMember]
-        public string pur_bank_charges;
+        public double pur_bank_charges;
         [DataMember]
-        public string pur_documentation;
+        public double pur_documentation;
         [DataMember]
-        public string pur_handling;
+        public double pur_handling;
         [DataMember]
         public int shipping_charge_type;
         [DataMember]
         public double shipping_charges;
         [DataMember]
-        public ABDocumentCategory shipping_company = new ABDocumentCategory();
+        public AbIIDValue shipping_company = new AbIIDValue();
         [DataMember]
         public string shipping_company_address;
         [DataMember]
@@ -1199,10 +1218,12 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIMarketPlacePayment
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public double amount;
         [DataMember]
-        public ABDocumentCategory cash_bank_gl = new ABDocumentCategory();
+        public AbIIDValue cash_bank_gl = new AbIIDValue();
         [DataMember]
         public AbIReportFilter common_property;
         [DataMember]
@@ -1210,9 +1231,9 @@ namespace ABGeneral
         [DataMember]
         public List<AbIMarketPlacePaymentDetail> item_detail = new List<AbIMarketPlacePaymentDetail>();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory party = new ABDocumentCategory();
+        public AbIIDValue party = new AbIIDValue();
         [DataMember]
         public string ref_date;
         [DataMember]
@@ -1228,6 +1249,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIMarketPlacePaymentDetail
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public double bill_amount;
         [DataMember]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace ABGeneral
@@ -46,7 +47,7 @@ namespace ABGeneral
         [DataMember]
         public string closure_date;
         [DataMember]
-        public int closure_reason;
+        public ABAccountsClosureReason closure_reason;
         [DataMember]
         public string closure_remark;
         [DataMember]
@@ -136,13 +137,13 @@ namespace ABGeneral
     public partial class AbCRM_Communication
     {
         [DataMember]
-        public ABGeneral.AbIIDValue closure_reason;
+        public AbIIDValue closure_reason = new AbIIDValue();
         [DataMember]
         public string contact_lead_id;
         [DataMember]
         public string id;
         [DataMember]
-        public int mode;
+        public ABCommunicationMode mode;
         [DataMember]
         public int not_connected_raeson;
         [DataMember]
@@ -150,9 +151,9 @@ namespace ABGeneral
         [DataMember]
         public string remark;
         [DataMember]
-        public int source_type;
+        public ABCRMCommunicationSourceType source_type;
         [DataMember]
-        public ABGeneral.AbIIDValue stage;
+        public AbIIDValue stage = new AbIIDValue();
         [DataMember]
         public ABCRMCommunicationStatus status;
     }
@@ -210,7 +211,7 @@ namespace ABGeneral
         [DataMember]
         public string remark;
         [DataMember]
-        public ABGeneral.AbIIDValue status;
+        public AbIIDValue status = new AbIIDValue();
         [DataMember]
         public string ticket_id;
     }
@@ -229,7 +230,7 @@ namespace ABGeneral
         [DataMember]
         public string bank_rtgs_no;
         [DataMember]
-        public ABGeneral.AbIIDValue category_master;
+        public AbIIDValue category_master = new AbIIDValue();
         [DataMember]
         public string cin;
         [DataMember]
@@ -270,15 +271,15 @@ namespace ABGeneral
     public partial class AbCRM_TaskAction
     {
         [DataMember]
-        public ABGeneral.AbIIDValue closure_reason;
+        public AbIIDValue closure_reason = new AbIIDValue();
         [DataMember]
         public string id;
         [DataMember]
         public string remark;
         [DataMember]
-        public int source_type;
+        public ABCRMCommunicationSourceType source_type;
         [DataMember]
-        public ABGeneral.AbIIDValue stage;
+        public AbIIDValue stage = new AbIIDValue();
         [DataMember]
         public ABTaskStatus status;
         [DataMember]
@@ -293,7 +294,7 @@ namespace ABGeneral
         [DataMember]
         public string id;
         [DataMember]
-        public int type;
+        public ABCRM_Collaborator type;
     }
 
     [DataContract]
@@ -432,10 +433,12 @@ namespace ABGeneral
     [DataContract]
     public partial class ABCRMLeadDetail
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public double amount;
         [DataMember]
-        public string attribute;
+        public AttributeInfo attribute;
         [DataMember]
         public string id;
         [DataMember]
@@ -575,7 +578,7 @@ namespace ABGeneral
         [DataMember]
         public int vtype;
         [DataMember]
-        public ABGeneral.AbIIDValue waba_campaign;
+        public AbIIDValue waba_campaign = new AbIIDValue();
         [DataMember]
         public string whatsapp_message;
         [DataMember]
@@ -727,7 +730,7 @@ namespace ABGeneral
         [DataMember]
         public string email;
         [DataMember]
-        public object[] name;
+        public string name;
         [DataMember]
         public int no_of_employee;
         [DataMember]

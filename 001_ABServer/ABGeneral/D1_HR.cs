@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace ABGeneral
@@ -88,18 +89,20 @@ namespace ABGeneral
     [DataContract]
     public partial class AbEmployeeRemark
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public AbITransactionCommonPorperies common_property;
         [DataMember]
         public string Desription;
         [DataMember]
-        public ABDocumentCategory employee = new ABDocumentCategory();
+        public AbIIDValue employee = new AbIIDValue();
         [DataMember]
         public string id;
         [DataMember]
-        public string Positive_Negative;
+        public int Positive_Negative;
         [DataMember]
-        public string Seriousness;
+        public int Seriousness;
         [DataMember]
         public string vdate;
         [DataMember]
@@ -112,7 +115,7 @@ namespace ABGeneral
         [DataMember]
         public AbITransactionCommonPorperies common_property;
         [DataMember]
-        public ABGeneral.AbIIDValue employee;
+        public AbIIDValue employee = new AbIIDValue();
         [DataMember]
         public string id;
         [DataMember]
@@ -380,6 +383,20 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIEmployeeExperience
     {
+        /// <summary>Column names of the rows this class is read from.</summary>
+        public static class Column
+        {
+            public const string company_name = "company_name";
+            public const string designation = "designation";
+            public const string from_date = "from_date";
+            public const string id = "id";
+            public const string period_month = "period_month";
+            public const string period_year = "period_year";
+            public const string place = "place";
+            public const string reason_of_leaving = "reason_of_leaving";
+            public const string to_date = "to_date";
+        }
+
         [DataMember]
         public string company_name;
         [DataMember]
@@ -440,6 +457,14 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIEmployeeLeave
     {
+        /// <summary>Column names of the rows this class is read from.</summary>
+        public static class Column
+        {
+            public const string applicable = "applicable";
+            public const string id = "id";
+            public const string leave_id = "leave_id";
+        }
+
         [DataMember]
         public bool applicable;
         [DataMember]
@@ -451,6 +476,92 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIEmployeeMaster
     {
+        /// <summary>Column names of the rows this class is read from.</summary>
+        public static class Column
+        {
+            public const string aadhar_card_no = "aadhar_card_no";
+            public const string ac_holder_name = "ac_holder_name";
+            public const string allow_mobile_access = "allow_mobile_access";
+            public const string anniversary = "anniversary";
+            public const string bank_ac_no = "bank_ac_no";
+            public const string bank_banrch = "bank_banrch";
+            public const string bank_id = "bank_id";
+            public const string bank_name = "bank_name";
+            public const string billing_item_id = "billing_item_id";
+            public const string billing_item_name = "billing_item_name";
+            public const string blood_group = "blood_group";
+            public const string card_no = "card_no";
+            public const string cell_no = "cell_no";
+            public const string city_type = "city_type";
+            public const string civil_id_no = "civil_id_no";
+            public const string confirmation_date = "confirmation_date";
+            public const string current_address = "current_address";
+            public const string current_city_id = "current_city_id";
+            public const string current_country = "current_country";
+            public const string current_email = "current_email";
+            public const string current_latitude = "current_latitude";
+            public const string current_longitude = "current_longitude";
+            public const string current_phone = "current_phone";
+            public const string current_pin = "current_pin";
+            public const string current_state_id = "current_state_id";
+            public const string dl_no = "dl_no";
+            public const string dl_valid_upto = "dl_valid_upto";
+            public const string dob = "dob";
+            public const string emailid = "emailid";
+            public const string emergency_contact_name = "emergency_contact_name";
+            public const string esi_applicable = "esi_applicable";
+            public const string esi_no = "esi_no";
+            public const string esi_start_date = "esi_start_date";
+            public const string father_name = "father_name";
+            public const string id = "id";
+            public const string image = "image";
+            public const string joining_date = "joining_date";
+            public const string left_date = "left_date";
+            public const string lwf_applicable = "lwf_applicable";
+            public const string marital_status = "marital_status";
+            public const string mobile_access_password = "mobile_access_password";
+            public const string mother_name = "mother_name";
+            public const string name = "name";
+            public const string nationality = "nationality";
+            public const string notice_days = "notice_days";
+            public const string overtime_applicable = "overtime_applicable";
+            public const string pan_no = "pan_no";
+            public const string passport_no = "passport_no";
+            public const string passport_valid_upto = "passport_valid_upto";
+            public const string permanent_address = "permanent_address";
+            public const string permanent_city_id = "permanent_city_id";
+            public const string permanent_country = "permanent_country";
+            public const string permanent_email = "permanent_email";
+            public const string permanent_latitude = "permanent_latitude";
+            public const string permanent_longitude = "permanent_longitude";
+            public const string permanent_phone = "permanent_phone";
+            public const string permanent_pin = "permanent_pin";
+            public const string permanent_state_id = "permanent_state_id";
+            public const string pf_applicable = "pf_applicable";
+            public const string pf_no = "pf_no";
+            public const string pf_start_date = "pf_start_date";
+            public const string phone_no = "phone_no";
+            public const string probation_months = "probation_months";
+            public const string prof_tax_applicable = "prof_tax_applicable";
+            public const string relation = "relation";
+            public const string religion = "religion";
+            public const string salary_wages = "salary_wages";
+            public const string sex = "sex";
+            public const string skill_set_id = "skill_set_id";
+            public const string skill_set_name = "skill_set_name";
+            public const string sourcing = "sourcing";
+            public const string spouse_name = "spouse_name";
+            public const string swift_code = "swift_code";
+            public const string uan_no = "uan_no";
+            public const string udf1 = "udf1";
+            public const string udf2 = "udf2";
+            public const string udf3 = "udf3";
+            public const string udf4 = "udf4";
+            public const string udf5 = "udf5";
+            public const string visa_valid_upto = "visa_valid_upto";
+            public const string voter_card_no = "voter_card_no";
+        }
+
         [DataMember]
         public string aadhar_card_no;
         [DataMember]
@@ -540,7 +651,7 @@ namespace ABGeneral
         [DataMember]
         public string passport_valid_upto;
         [DataMember]
-        public string permanent_address;
+        public ABAddressInfo permanent_address = new ABAddressInfo();
         [DataMember]
         public bool pf_applicable;
         [DataMember]
@@ -576,7 +687,7 @@ namespace ABGeneral
         [DataMember]
         public string swift_code;
         [DataMember]
-        public string temp_address;
+        public ABAddressInfo temp_address = new ABAddressInfo();
         [DataMember]
         public string uan_no;
         [DataMember]
@@ -590,6 +701,28 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIEmployeePosting
     {
+        /// <summary>Column names of the rows this class is read from.</summary>
+        public static class Column
+        {
+            public const string branch_id = "branch_id";
+            public const string branch_name = "branch_name";
+            public const string category_id = "category_id";
+            public const string category_name = "category_name";
+            public const string department_id = "department_id";
+            public const string department_name = "department_name";
+            public const string designation_id = "designation_id";
+            public const string designation_name = "designation_name";
+            public const string early_out_rule_id = "early_out_rule_id";
+            public const string early_out_rule_name = "early_out_rule_name";
+            public const string effective_from = "effective_from";
+            public const string late_in_rule_id = "late_in_rule_id";
+            public const string late_in_rule_name = "late_in_rule_name";
+            public const string reporting_to_id = "reporting_to_id";
+            public const string reporting_to_name = "reporting_to_name";
+            public const string shift_id = "shift_id";
+            public const string shift_name = "shift_name";
+        }
+
         [DataMember]
         public AbIIDValue branch = new AbIIDValue();
         [DataMember]
@@ -613,6 +746,16 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIEmployeeQualification
     {
+        /// <summary>Column names of the rows this class is read from.</summary>
+        public static class Column
+        {
+            public const string degree = "degree";
+            public const string id = "id";
+            public const string institute = "institute";
+            public const string passing_year = "passing_year";
+            public const string score = "score";
+        }
+
         [DataMember]
         public string degree;
         [DataMember]
@@ -628,6 +771,32 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIEmployeeSalary
     {
+        /// <summary>Column names of the rows this class is read from.</summary>
+        public static class Column
+        {
+            public const string ctc = "ctc";
+            public const string effective_from = "effective_from";
+            public const string esi_employee = "esi_employee";
+            public const string esi_employer = "esi_employer";
+            public const string in_hand = "in_hand";
+            public const string lwf_employee = "lwf_employee";
+            public const string lwf_employer = "lwf_employer";
+            public const string misc1 = "misc1";
+            public const string misc10 = "misc10";
+            public const string misc2 = "misc2";
+            public const string misc3 = "misc3";
+            public const string misc4 = "misc4";
+            public const string misc5 = "misc5";
+            public const string misc6 = "misc6";
+            public const string misc7 = "misc7";
+            public const string misc8 = "misc8";
+            public const string misc9 = "misc9";
+            public const string pf_employee = "pf_employee";
+            public const string pf_employer = "pf_employer";
+            public const string professional_tax = "professional_tax";
+            public const string tds = "tds";
+        }
+
         [DataMember]
         public double ctc;
         [DataMember]
@@ -738,18 +907,20 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIExpenseClaim
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public List<AbAttachment> attachments = new List<AbAttachment>();
         [DataMember]
-        public AbIPeriod attribute1;
+        public AbIIDValue attribute1 = new AbIIDValue();
         [DataMember]
-        public AbIPeriod attribute2;
+        public AbIIDValue attribute2 = new AbIIDValue();
         [DataMember]
-        public AbIPeriod attribute3;
+        public AbIIDValue attribute3 = new AbIIDValue();
         [DataMember]
-        public AbIPeriod attribute4;
+        public AbIIDValue attribute4 = new AbIIDValue();
         [DataMember]
-        public AbIPeriod attribute5;
+        public AbIIDValue attribute5 = new AbIIDValue();
         [DataMember]
         public AbIIDValue cash_bank_gl = new AbIIDValue();
         [DataMember]
@@ -777,6 +948,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIExpenseClaimDetail
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public double amount;
         [DataMember]
@@ -809,15 +982,15 @@ namespace ABGeneral
     public partial class AbIExpenseClaimProcess
     {
         [DataMember]
-        public ABGeneral.AbIIDValue cash_bank_gl;
+        public AbIIDValue cash_bank_gl = new AbIIDValue();
         [DataMember]
         public string cheque_no;
         [DataMember]
-        public ABGeneral.AbIIDValue claim_no;
+        public AbIIDValue claim_no = new AbIIDValue();
         [DataMember]
         public List<AbIExpenseClaimProcessDetail> detail = new List<AbIExpenseClaimProcessDetail>();
         [DataMember]
-        public List<string> ledger_attribute_list = new List<string>();
+        public List<AbIIDValue> ledger_attribute_list = new List<AbIIDValue>();
         [DataMember]
         public DateTime vdate;
     }
@@ -837,7 +1010,7 @@ namespace ABGeneral
     public partial class AbIFLName
     {
         [DataMember]
-        public string language;
+        public AbLanguage language;
         [DataMember]
         public string name;
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace ABGeneral
@@ -35,6 +36,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbBatchInfo
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public string barcode;
         [DataMember]
@@ -82,9 +85,9 @@ namespace ABGeneral
     public partial class AbBOMInfo
     {
         [DataMember]
-        public ABDocumentCategory byproduct_item = new ABDocumentCategory();
+        public AbIIDValue byproduct_item = new AbIIDValue();
         [DataMember]
-        public ABGeneral.AbIIDValue finish_item;
+        public AbIIDValue finish_item = new AbIIDValue();
         [DataMember]
         public double finish_qty;
         [DataMember]
@@ -147,48 +150,50 @@ namespace ABGeneral
     public partial class AbIAssetInfo
     {
         [DataMember]
-        public AbIPeriod attribute1;
+        public AbIIDValue attribute1 = new AbIIDValue();
         [DataMember]
-        public AbIPeriod attribute2;
+        public AbIIDValue attribute2 = new AbIIDValue();
         [DataMember]
-        public AbIPeriod attribute3;
+        public AbIIDValue attribute3 = new AbIIDValue();
         [DataMember]
-        public AbIPeriod attribute4;
+        public AbIIDValue attribute4 = new AbIIDValue();
         [DataMember]
-        public AbIPeriod attribute5;
+        public AbIIDValue attribute5 = new AbIIDValue();
     }
 
     [DataContract]
     public partial class AbIAssetToInventory
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
-        public ABDocumentCategory asset_item = new ABDocumentCategory();
+        public AbIIDValue asset_item = new AbIIDValue();
         [DataMember]
         public string asset_no;
         [DataMember]
         public AbITransactionCommonPorperies common_property;
         [DataMember]
-        public ABDocumentCategory from_attribute1 = new ABDocumentCategory();
+        public AbIIDValue from_attribute1 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory from_attribute2 = new ABDocumentCategory();
+        public AbIIDValue from_attribute2 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory from_attribute3 = new ABDocumentCategory();
+        public AbIIDValue from_attribute3 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory from_attribute4 = new ABDocumentCategory();
+        public AbIIDValue from_attribute4 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory from_attribute5 = new ABDocumentCategory();
+        public AbIIDValue from_attribute5 = new AbIIDValue();
         [DataMember]
         public string id;
         [DataMember]
-        public ABDocumentCategory inventory_item = new ABDocumentCategory();
+        public AbIIDValue inventory_item = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public string vdate;
         [DataMember]
         public AbIVoucherNumbering voucher_number;
         [DataMember]
-        public ABDocumentCategory warehouse = new ABDocumentCategory();
+        public AbIIDValue warehouse = new AbIIDValue();
     }
 
     [DataContract]
@@ -200,6 +205,8 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIBarcode
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public AbIIDValue attrib1 = new AbIIDValue();
         [DataMember]
@@ -305,30 +312,32 @@ namespace ABGeneral
     [DataContract]
     public partial class ABIBomProduction
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
-        public ABDocumentCategory bom = new ABDocumentCategory();
+        public AbIIDValue bom = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory byproduct_item = new ABDocumentCategory();
+        public AbIIDValue byproduct_item = new AbIIDValue();
         [DataMember]
         public double byproduct_pack_qty;
         [DataMember]
         public double byproduct_qty;
         [DataMember]
-        public ABDocumentCategory byproduct_sub_item = new ABDocumentCategory();
+        public AbIIDValue byproduct_sub_item = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory category = new ABDocumentCategory();
+        public AbIIDValue category = new AbIIDValue();
         [DataMember]
         public AbIReportFilter common_property;
         [DataMember]
-        public ABDocumentCategory finish_attribute_1 = new ABDocumentCategory();
+        public AbIIDValue finish_attribute_1 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory finish_attribute_2 = new ABDocumentCategory();
+        public AbIIDValue finish_attribute_2 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory finish_attribute_3 = new ABDocumentCategory();
+        public AbIIDValue finish_attribute_3 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory finish_attribute_4 = new ABDocumentCategory();
+        public AbIIDValue finish_attribute_4 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory finish_attribute_5 = new ABDocumentCategory();
+        public AbIIDValue finish_attribute_5 = new AbIIDValue();
         [DataMember]
         public string finish_barcode;
         [DataMember]
@@ -338,7 +347,7 @@ namespace ABGeneral
         [DataMember]
         public double finish_cost;
         [DataMember]
-        public ABDocumentCategory finish_item = new ABDocumentCategory();
+        public AbIIDValue finish_item = new AbIIDValue();
         [DataMember]
         public List<AbIMultiDetailRow> finish_multi_details = new List<AbIMultiDetailRow>();
         [DataMember]
@@ -348,25 +357,25 @@ namespace ABGeneral
         [DataMember]
         public double finish_qty;
         [DataMember]
-        public ABDocumentCategory finish_warehouse = new ABDocumentCategory();
+        public AbIIDValue finish_warehouse = new AbIIDValue();
         [DataMember]
         public string id;
         [DataMember]
         public List<AbItemDetail> item_detail = new List<AbItemDetail>();
         [DataMember]
-        public List<string> ledger_attribute_list = new List<string>();
+        public List<AbIIDValue> ledger_attribute_list = new List<AbIIDValue>();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public double overhead_amount;
         [DataMember]
-        public ABDocumentCategory overhead_gl = new ABDocumentCategory();
+        public AbIIDValue overhead_gl = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory production_floor = new ABDocumentCategory();
+        public AbIIDValue production_floor = new AbIIDValue();
         [DataMember]
         public string remark;
         [DataMember]
-        public ABDocumentCategory rm_warehouse = new ABDocumentCategory();
+        public AbIIDValue rm_warehouse = new AbIIDValue();
         [DataMember]
         public double total_rm_amount;
         [DataMember]
@@ -745,8 +754,10 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIInventoryToAsset
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
-        public ABDocumentCategory asset_item = new ABDocumentCategory();
+        public AbIIDValue asset_item = new AbIIDValue();
         [DataMember]
         public AbITransactionCommonPorperies common_property;
         [DataMember]
@@ -758,9 +769,9 @@ namespace ABGeneral
         [DataMember]
         public string id;
         [DataMember]
-        public ABDocumentCategory inventory_item = new ABDocumentCategory();
+        public AbIIDValue inventory_item = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public double opening_depreciation;
         [DataMember]
@@ -772,24 +783,26 @@ namespace ABGeneral
         [DataMember]
         public AbIVoucherNumbering voucher_number;
         [DataMember]
-        public ABDocumentCategory warehouse = new ABDocumentCategory();
+        public AbIIDValue warehouse = new AbIIDValue();
     }
 
     [DataContract]
     public partial class AbIInventoryToAssetDetail
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public AbIVoucherNumbering asset_no;
         [DataMember]
-        public ABDocumentCategory attribute1 = new ABDocumentCategory();
+        public AbIIDValue attribute1 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory attribute2 = new ABDocumentCategory();
+        public AbIIDValue attribute2 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory attribute3 = new ABDocumentCategory();
+        public AbIIDValue attribute3 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory attribute4 = new ABDocumentCategory();
+        public AbIIDValue attribute4 = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory attribute5 = new ABDocumentCategory();
+        public AbIIDValue attribute5 = new AbIIDValue();
         [DataMember]
         public string bill_date;
         [DataMember]
@@ -801,20 +814,22 @@ namespace ABGeneral
         [DataMember]
         public string remark;
         [DataMember]
-        public ABDocumentCategory vendor = new ABDocumentCategory();
+        public AbIIDValue vendor = new AbIIDValue();
     }
 
     [DataContract]
     public partial class AbIIssueReceiptAgainstJobcard
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public AbIReportFilter common_property;
         [DataMember]
         public List<AbItemDetail> item_detail = new List<AbItemDetail>();
         [DataMember]
-        public ABDocumentCategory jobcard = new ABDocumentCategory();
+        public AbIIDValue jobcard = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public string ref_date;
         [DataMember]
@@ -828,14 +843,14 @@ namespace ABGeneral
         [DataMember]
         public AbLinkageRow voucher_number;
         [DataMember]
-        public ABDocumentCategory warehouse = new ABDocumentCategory();
+        public AbIIDValue warehouse = new AbIIDValue();
     }
 
     [DataContract]
     public partial class AbIItemInfo
     {
         [DataMember]
-        public string cess_calculation;
+        public AbCessCalculation cess_calculation;
         [DataMember]
         public double cess_rate;
         [DataMember]
@@ -863,9 +878,9 @@ namespace ABGeneral
         [DataMember]
         public string salesman_id;
         [DataMember]
-        public string state_cess_calculation;
+        public AbCessCalculation state_cess_calculation;
         [DataMember]
-        public string state_cess_on;
+        public AbStateCessOn state_cess_on;
         [DataMember]
         public double state_cess_rate;
         [DataMember]
@@ -875,7 +890,7 @@ namespace ABGeneral
         [DataMember]
         public string tax_code_id;
         [DataMember]
-        public double tax_code_name;
+        public string tax_code_name;
         [DataMember]
         public double tax_rate;
         [DataMember]
@@ -885,12 +900,59 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIItemInfoInDisplay
     {
-
+        [DataMember]
+        public bool ask_udf_in_document;
+        [DataMember]
+        public bool batch_wise_inventory;
+        [DataMember]
+        public bool batch_wise_rate;
+        [DataMember]
+        public string brand;
+        [DataMember]
+        public AbCessCalculation cess_calculation;
+        [DataMember]
+        public ABBusinessItemType garment_item_type;
+        [DataMember]
+        public bool input_dimension;
+        [DataMember]
+        public string item_barcode;
+        [DataMember]
+        public string item_code;
+        [DataMember]
+        public AbIIDValue item_group = new AbIIDValue();
+        [DataMember]
+        public string item_name;
+        [DataMember]
+        public string master_taxcode_id;
+        [DataMember]
+        public double minLevel;
+        [DataMember]
+        public double pack_vs_gpack;
+        [DataMember]
+        public double rate_per;
+        [DataMember]
+        public int serial_tracking;
+        [DataMember]
+        public bool skip_multi_mrp;
+        [DataMember]
+        public AbCessCalculation state_cess_calculation;
+        [DataMember]
+        public AbStateCessOn state_cess_on;
+        [DataMember]
+        public double state_cess_rate;
+        [DataMember]
+        public double stock_vs_pack;
+        [DataMember]
+        public bool sub_item_applicable;
+        [DataMember]
+        public ABUnitOption unit_option;
     }
 
     [DataContract]
     public partial class AbIItemMaster
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public bool ask_udf_in_document;
         [DataMember]
@@ -1124,14 +1186,16 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIJobberConsumptionDetailRow
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public double amount;
         [DataMember]
-        public List<string> attribute_list = new List<string>();
+        public List<AbIIDValue> attribute_list = new List<AbIIDValue>();
         [DataMember]
         public double gpack_qty;
         [DataMember]
-        public ABDocumentCategory item = new ABDocumentCategory();
+        public AbIIDValue item = new AbIIDValue();
         [DataMember]
         public string item_master_udf1;
         [DataMember]
@@ -1149,26 +1213,28 @@ namespace ABGeneral
         [DataMember]
         public double rate;
         [DataMember]
-        public ABDocumentCategory sub_item = new ABDocumentCategory();
+        public AbIIDValue sub_item = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory unit = new ABDocumentCategory();
+        public AbIIDValue unit = new AbIIDValue();
     }
 
     [DataContract]
     public partial class AbIJobcard
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public string accessories_received;
         [DataMember]
-        public ABDocumentCategory account_manager = new ABDocumentCategory();
+        public AbIIDValue account_manager = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory category = new ABDocumentCategory();
+        public AbIIDValue category = new AbIIDValue();
         [DataMember]
         public bool closed;
         [DataMember]
         public AbIReportFilter common_property;
         [DataMember]
-        public ABDocumentCategory customer = new ABDocumentCategory();
+        public AbIIDValue customer = new AbIIDValue();
         [DataMember]
         public string description_of_item;
         [DataMember]
@@ -1182,7 +1248,7 @@ namespace ABGeneral
         [DataMember]
         public List<AbItemDetail> item_detail = new List<AbItemDetail>();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public string ref_date;
         [DataMember]
@@ -1192,9 +1258,9 @@ namespace ABGeneral
         [DataMember]
         public string remark_on_item_condition;
         [DataMember]
-        public ABDocumentCategory salesman = new ABDocumentCategory();
+        public AbIIDValue salesman = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory service_item = new ABDocumentCategory();
+        public AbIIDValue service_item = new AbIIDValue();
         [DataMember]
         public List<string> udf_list = new List<string>();
         [DataMember]
@@ -1207,9 +1273,9 @@ namespace ABGeneral
     public partial class AbIJobcardInfo
     {
         [DataMember]
-        public AbIPeriod account_manager;
+        public AbIIDValue account_manager = new AbIIDValue();
         [DataMember]
-        public AbIPeriod customer;
+        public AbIIDValue customer = new AbIIDValue();
         [DataMember]
         public string description_of_item;
         [DataMember]
@@ -1217,7 +1283,7 @@ namespace ABGeneral
         [DataMember]
         public string issue_reported;
         [DataMember]
-        public AbIPeriod salesman;
+        public AbIIDValue salesman = new AbIIDValue();
         [DataMember]
         public string service_item;
     }
@@ -1248,30 +1314,32 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIJobwork
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public string billing_address;
         [DataMember]
-        public ABDocumentCategory category = new ABDocumentCategory();
+        public AbIIDValue category = new AbIIDValue();
         [DataMember]
         public AbIReportFilter common_property;
         [DataMember]
         public string id;
         [DataMember]
-        public ABDocumentCategory issue_no = new ABDocumentCategory();
+        public AbIIDValue issue_no = new AbIIDValue();
         [DataMember]
         public List<AbItemDetail> item_detail = new List<AbItemDetail>();
         [DataMember]
-        public int jobwork_type;
+        public AbJobWorkType jobwork_type;
         [DataMember]
-        public List<string> ledger_attribute_list = new List<string>();
+        public List<AbIIDValue> ledger_attribute_list = new List<AbIIDValue>();
         [DataMember]
-        public ABDocumentCategory location = new ABDocumentCategory();
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
         public AbILogistic logistic = new AbILogistic();
         [DataMember]
-        public ABDocumentCategory party = new ABDocumentCategory();
+        public AbIIDValue party = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory process = new ABDocumentCategory();
+        public AbIIDValue process = new AbIIDValue();
         [DataMember]
         public double process_rate;
         [DataMember]
@@ -1287,7 +1355,7 @@ namespace ABGeneral
         [DataMember]
         public AbLinkageRow voucher_number;
         [DataMember]
-        public ABDocumentCategory warehouse = new ABDocumentCategory();
+        public AbIIDValue warehouse = new AbIIDValue();
     }
 
     [DataContract]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace ABGeneral
@@ -11,7 +12,7 @@ namespace ABGeneral
         [DataMember]
         public AbApprovalType approval_type;
         [DataMember]
-        public ABGeneral.AbIIDValue default_approver;
+        public AbIIDValue default_approver = new AbIIDValue();
         [DataMember]
         public int level;
         [DataMember]
@@ -26,7 +27,7 @@ namespace ABGeneral
         [DataMember]
         public string location_id;
         [DataMember]
-        public ABDocumentCategory user = new ABDocumentCategory();
+        public AbIIDValue user = new AbIIDValue();
     }
 
     [DataContract]
@@ -221,7 +222,7 @@ namespace ABGeneral
         [DataMember]
         public List<AbIPeriod> accounting_period = new List<AbIPeriod>();
         [DataMember]
-        public AbIPeriod book_period;
+        public AbIIDValue book_period = new AbIIDValue();
     }
 
     [DataContract]
@@ -229,12 +230,6 @@ namespace ABGeneral
     {
         [DataMember]
         public string company_name;
-    }
-
-    [DataContract]
-    public partial class AbCompanyGeneralSetup
-    {
-
     }
 
     [DataContract]
@@ -386,11 +381,11 @@ namespace ABGeneral
     public partial class AbDashboardItem
     {
         [DataMember]
-        public string AbPallette;
+        public ABChartPallet AbPallette;
         [DataMember]
         public string Data;
         [DataMember]
-        public string DataType;
+        public AbDashboardWidgetDataType DataType;
     }
 
     [DataContract]
@@ -498,7 +493,7 @@ namespace ABGeneral
         [DataMember]
         public double bill_amount;
         [DataMember]
-        public string logistic;
+        public AbILogistic logistic = new AbILogistic();
         [DataMember]
         public double misc1_rate;
         [DataMember]
@@ -615,11 +610,11 @@ namespace ABGeneral
         [DataMember]
         public string remark;
         [DataMember]
-        public int status;
+        public ABAccountsTaskStatus status;
         [DataMember]
         public string subject;
         [DataMember]
-        public int type;
+        public ABAuditRemarkType type;
         [DataMember]
         public string user_id;
     }
@@ -636,13 +631,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbICompanyBasicInfo
-    {
-
-    }
-
-    [DataContract]
-    public partial class AbICompanyBasicInformation
+    public partial class AbICompanyBasicInformation : ABCompanyBasicSetup
     {
         [DataMember]
         public ABAddressInfo address = new ABAddressInfo();
@@ -658,8 +647,6 @@ namespace ABGeneral
         public List<AbIFLName> company_fl_names = new List<AbIFLName>();
         [DataMember]
         public byte[] company_logo;
-        [DataMember]
-        public string company_name;
         [DataMember]
         public string custom_license_no;
         [DataMember]
@@ -733,12 +720,6 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbICompanyBasicSetup
-    {
-
-    }
-
-    [DataContract]
     public partial class AbICompanyGeneralSetup
     {
         [DataMember]
@@ -760,7 +741,7 @@ namespace ABGeneral
         [DataMember]
         public bool coa_from_parent_company;
         [DataMember]
-        public string coa_type;
+        public AbCOATemplate coa_type;
         [DataMember]
         public string company_default_location_id;
         [DataMember]
@@ -778,7 +759,7 @@ namespace ABGeneral
         [DataMember]
         public ABDigitalSignature digital_signature_required;
         [DataMember]
-        public string email_config;
+        public EmailConfig email_config;
         [DataMember]
         public bool excel_import_stop_at_error;
         [DataMember]
@@ -822,9 +803,9 @@ namespace ABGeneral
         [DataMember]
         public List<int> vendor_ageing = new List<int>();
         [DataMember]
-        public ABGeneral.AbIIDValue vendor_for_parent_company;
+        public AbIIDValue vendor_for_parent_company = new AbIIDValue();
         [DataMember]
-        public string waba_info;
+        public WabaInfo waba_info;
         [DataMember]
         public string whatsapp_active_Upto;
         [DataMember]
@@ -837,18 +818,6 @@ namespace ABGeneral
         public string whatsapp_url;
         [DataMember]
         public string whatsapp_user_name;
-    }
-
-    [DataContract]
-    public partial class AbICompanyInventorySetup
-    {
-
-    }
-
-    [DataContract]
-    public partial class AbICompanySalesSetup
-    {
-
     }
 
     [DataContract]
@@ -931,7 +900,7 @@ namespace ABGeneral
         [DataMember]
         public string state;
         [DataMember]
-        public string subscription_product_type;
+        public ABSubscriptionProductType subscription_product_type;
         [DataMember]
         public string title;
         [DataMember]
@@ -968,11 +937,11 @@ namespace ABGeneral
     public partial class ABIDashboardConfigWidgetDetail
     {
         [DataMember]
-        public int color_pallet;
+        public ABChartPallet color_pallet;
         [DataMember]
         public int seq;
         [DataMember]
-        public int view_type;
+        public AbDashboardWidgetDataType view_type;
         [DataMember]
         public AbDashboardWidgetType widget_type;
     }
@@ -1184,24 +1153,24 @@ namespace ABGeneral
     public partial class AbIGeneralChildCompany
     {
         [DataMember]
-        public ABDocumentCategory child_company = new ABDocumentCategory();
+        public AbIIDValue child_company = new AbIIDValue();
         [DataMember]
-        public ABDocumentCategory customer = new ABDocumentCategory();
+        public AbIIDValue customer = new AbIIDValue();
     }
 
     [DataContract]
     public partial class AbIGenerateBulkVoucher_PullFromOtherCompany
     {
         [DataMember]
-        public ABGeneral.AbIIDValue category;
+        public AbIIDValue category = new AbIIDValue();
         [DataMember]
         public bool date_from_parent_document;
         [DataMember]
         public string from_company_id;
         [DataMember]
-        public ABGeneral.AbIIDValue location;
+        public AbIIDValue location = new AbIIDValue();
         [DataMember]
-        public ABGeneral.AbIIDValue party;
+        public AbIIDValue party = new AbIIDValue();
         [DataMember]
         public AbMenuMaster pull_type;
         [DataMember]
@@ -1209,7 +1178,7 @@ namespace ABGeneral
         [DataMember]
         public List<string> voucher_ids = new List<string>();
         [DataMember]
-        public ABGeneral.AbIIDValue warehouse;
+        public AbIIDValue warehouse = new AbIIDValue();
     }
 
     [DataContract]
@@ -1234,11 +1203,11 @@ namespace ABGeneral
     public partial class AbIIntegrationWithOtherCompany
     {
         [DataMember]
-        public ABDocumentCategory customer = new ABDocumentCategory();
+        public AbIIDValue customer = new AbIIDValue();
         [DataMember]
         public string other_company_code;
         [DataMember]
-        public ABDocumentCategory vendor = new ABDocumentCategory();
+        public AbIIDValue vendor = new AbIIDValue();
     }
 
     [DataContract]
@@ -1387,7 +1356,7 @@ namespace ABGeneral
         [DataMember]
         public bool use_line_level_barcode;
         [DataMember]
-        public string weigh_scale;
+        public WeighScale weigh_scale;
     }
 
     [DataContract]
