@@ -3901,24 +3901,6 @@ namespace ABGeneral
         SGST_UGST = 3,
     }
 
-    public enum GSTR3BInterSupplyMadeTo
-    {
-        CT = 0,
-        UIN = 1,
-        URP = 2,
-    }
-
-    public enum GSTRFilingType
-    {
-        GSTR3B = 0,
-        GSTR4 = 1,
-    }
-
-    public enum ImageExportMode
-    {
-        SingleFile = 0,
-    }
-
     public enum LeaveIn
     {
         FullDay = 0,
@@ -4054,11 +4036,6 @@ namespace ABGeneral
         Transaction = 9,
     }
 
-    public enum XlsxExportMode
-    {
-        SingleFilePageByPage = 0,
-    }
-
     public enum mailtypes
     {
         INTERNAL_NEW_PARTNER_JOIN_REQUEST = 0,
@@ -4088,14 +4065,6 @@ namespace ABGeneral
         _OrderSuccess = 24,
         communication = 25,
         _Voucher = Voucher,
-    }
-
-    public enum requestType
-    {
-        Get = 0,
-        Delete = 1,
-        Post = 2,
-        Put = 3,
     }
 
     // Kind of an opening balance row in the opening views of VeldeZa/DataAccess.cs (COAView), written into SQL as a number.
