@@ -415,7 +415,7 @@ namespace ABServer
             if (apiData == null)
                 return ret;
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, "select created_at, amount, payment_received_id from log_payment_link where enterprise_id = '" + Id(apiData.enterprise_id)
+            DataSet ds = FABDataService.GetMisc(apiData, "select updated_at, amount, payment_received_id from log_payment_link where enterprise_id = '" + Id(apiData.enterprise_id)
                 + "' and company_id = '" + Id(apiData.company_id) + "' and payment_link_type = " + AbPaymentLink.RazorPay.GetHashCode(), DatabaseType.Main, out error, true);
             if (!string.IsNullOrWhiteSpace(error))
                 return new ABServiceRetObject(APIReturnCode.Error, error);
@@ -428,7 +428,7 @@ namespace ABServer
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     double amount = ABConvert.ToDouble(dr["amount"]);
-                    DateTime at = ABConvert.ToDateTime(dr["created_at"]);
+                    DateTime at = ABConvert.ToDateTime(dr["updated_at"]);
                     bool paid = !string.IsNullOrWhiteSpace(ABConvert.ToString(dr["payment_received_id"]));
                     info.LinkGenerated_Count++; info.LinkGenerated_Amount += amount;
                     if (at >= month) { info.LinkGenerated_Count_MTD++; info.LinkGenerated_Amount_MTD += amount; }
