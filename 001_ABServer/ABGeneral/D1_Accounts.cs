@@ -178,7 +178,7 @@ namespace ABGeneral
         [DataMember]
         public AbIDocumentBillingCharges document_billing_charges = new AbIDocumentBillingCharges();
         [DataMember]
-        public string document_extin;
+        public AbIDocumentExtin document_extin = new AbIDocumentExtin();
         [DataMember]
         public int gst_type;
         [DataMember]
@@ -190,7 +190,7 @@ namespace ABGeneral
         [DataMember]
         public string location_state_id;
         [DataMember]
-        public string logistic;
+        public AbILogistic logistic = new AbILogistic();
         [DataMember]
         public string party;
         [DataMember]
@@ -200,7 +200,7 @@ namespace ABGeneral
         [DataMember]
         public string party_gst_no;
         [DataMember]
-        public double party_rate_info;
+        public AbIPartyRateInfo party_rate_info;
         [DataMember]
         public string party_state_id;
         [DataMember]
@@ -793,7 +793,7 @@ namespace ABGeneral
         [DataMember]
         public string remark;
         [DataMember]
-        public double tax_style;
+        public int tax_style;
         [DataMember]
         public AbIIDValue to_location = new AbIIDValue();
         [DataMember]
@@ -837,7 +837,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue agent = new AbIIDValue();
         [DataMember]
-        public List<string> attachments = new List<string>();
+        public List<AbAttachment> attachments = new List<AbAttachment>();
         [DataMember]
         public string billing_address;
         [DataMember]
@@ -955,7 +955,7 @@ namespace ABGeneral
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
         [DataMember]
-        public string attachments;
+        public List<AbAttachment> attachments = new List<AbAttachment>();
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
@@ -982,7 +982,7 @@ namespace ABGeneral
         [DataMember]
         public ABMasterCodeConfig code_config;
         [DataMember]
-        public string fl_names;
+        public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
         public string id;
         [DataMember]
@@ -1059,7 +1059,7 @@ namespace ABGeneral
         [DataMember]
         public ABMasterCodeConfig code_config;
         [DataMember]
-        public string common_property;
+        public AbITransactionCommonPorperies common_property;
         [DataMember]
         public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]

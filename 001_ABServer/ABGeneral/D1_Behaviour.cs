@@ -397,19 +397,26 @@ namespace ABGeneral
             return budget_exceed_control != ABBudgetExceedControl.DontCheckForBudget;
         }
 
+        // The level outstanding bills are kept at. ABManageOutstandingAt names only Voucher so far;
+        // the levels are compared by name so that Party, SubParty and Branch apply once declared.
         public bool IsOutStanding_PartyLevel()
         {
-            return manage_outstanding_at == ABManageOutstandingAt.Party;
+            return OutstandingAt("Party");
         }
 
         public bool IsOutStanding_SubPartyLevel()
         {
-            return manage_outstanding_at == ABManageOutstandingAt.SubParty;
+            return OutstandingAt("SubParty");
         }
 
         public bool IsOutStanding_BranchLevel()
         {
-            return manage_outstanding_at == ABManageOutstandingAt.Branch;
+            return OutstandingAt("Branch");
+        }
+
+        private bool OutstandingAt(string level)
+        {
+            return string.Equals(manage_outstanding_at.ToString(), level, StringComparison.OrdinalIgnoreCase);
         }
 
         public string CompareWith(AbIFinanceSetup previous) { return AbDataClassHelper.CompareWith(this, previous); }

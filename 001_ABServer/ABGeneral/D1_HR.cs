@@ -332,7 +332,7 @@ namespace ABGeneral
         [DataMember]
         public double tds;
         [DataMember]
-        public string vpf;
+        public double vpf;
     }
 
     [DataContract]
@@ -571,7 +571,7 @@ namespace ABGeneral
         [DataMember]
         public string anniversary;
         [DataMember]
-        public string attachments;
+        public List<AbAttachment> attachments = new List<AbAttachment>();
         [DataMember]
         public AbIIDValue bank = new AbIIDValue();
         [DataMember]
@@ -615,11 +615,11 @@ namespace ABGeneral
         [DataMember]
         public string father_name;
         [DataMember]
-        public string fl_names;
+        public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
         public string id;
         [DataMember]
-        public string image;
+        public byte[] image;
         [DataMember]
         public string image_url;
         [DataMember]

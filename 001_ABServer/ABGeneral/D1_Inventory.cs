@@ -98,11 +98,11 @@ namespace ABGeneral
     public partial class ABBrand
     {
         [DataMember]
-        public string brand_image;
+        public byte[] brand_image;
         [DataMember]
         public ABMasterCodeConfig code_config;
         [DataMember]
-        public string fl_names;
+        public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
         public string id;
         [DataMember]
@@ -1002,7 +1002,7 @@ namespace ABGeneral
         [DataMember]
         public string item_group_id;
         [DataMember]
-        public string item_image;
+        public byte[] item_image;
         [DataMember]
         public int item_mode;
         [DataMember]
@@ -1402,7 +1402,7 @@ namespace ABGeneral
         [DataMember]
         public string eway_user_name;
         [DataMember]
-        public string fl_names;
+        public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
         public string gst_no;
         [DataMember]
@@ -1416,7 +1416,7 @@ namespace ABGeneral
         [DataMember]
         public bool inactive;
         [DataMember]
-        public string location_image;
+        public byte[] location_image;
         [DataMember]
         public string name;
         [DataMember]
