@@ -61,7 +61,7 @@ namespace ABServer
                     ABLogger.LogInfo(null, MethodInfo.GetCurrentMethod(), "info is null", "");
                     return Deposite_ReturnDuplicate();
                 }
-                string sKey = Integration.BankIntegration.ICICI.DecryptUsingCertificate(info.encryptedKey, EncryptionMode.ECB);
+                string sKey = Integration.BankIntegration.ICICI.DecryptUsingCertificate(info.encryptedKey, Integration.BankIntegration.ICICI.EncryptionMode.ECB);
                 string infoJsonDT = AESDecrypt(info.encryptedData, sKey, info.iv).JsonDataTable;
                 ABLogger.LogInfo(null, MethodInfo.GetCurrentMethod(), "info after decrypt: " + ABConvert.ToString(infoJsonDT), "ICICI_");
                 Deposite_Callback_input infoDataObj = null;
@@ -210,7 +210,7 @@ namespace ABServer
                     ABLogger.LogInfo(null, MethodInfo.GetCurrentMethod(), "info is null", "");
                     return Deposite_ReturnDuplicate();
                 }
-                string sKey = Integration.BankIntegration.ICICI.DecryptUsingCertificate(info.encryptedKey, EncryptionMode.ECB);
+                string sKey = Integration.BankIntegration.ICICI.DecryptUsingCertificate(info.encryptedKey, Integration.BankIntegration.ICICI.EncryptionMode.ECB);
                 string infoJsonDT = AESDecrypt(info.encryptedData, sKey, info.iv).JsonDataTable;
                 ABLogger.LogInfo(null, MethodInfo.GetCurrentMethod(), "info after decrypt: " + ABConvert.ToString(infoJsonDT), "ICICI_");
                 Deposite_Callback_input infoDataObj = ABConvert.JsonToClass(typeof(Deposite_Callback_input), infoJsonDT) as Deposite_Callback_input;

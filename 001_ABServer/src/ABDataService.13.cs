@@ -1,5 +1,6 @@
 using MySql.Data.MySqlClient;
 using System;
+using ABGeneral;
 using System.Data;
 using System.ServiceModel.Activation;
 using System.Collections.Generic;

@@ -1,4 +1,5 @@
 using System;
+using ABGeneral;
 using System.Collections.Generic;
 using System.Data;
 

@@ -1,5 +1,6 @@
 using Integration;
 using System;
+using ABGeneral;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using static Integration.ShopifyIntegration;

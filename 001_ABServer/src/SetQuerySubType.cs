@@ -10,7 +10,7 @@ namespace ABServer
         internal DataAccess.SetQuerySubType setQuerySubType;
         internal QueryParamML[] objParameters;
         internal string db_name = "";
-        public SetDataInfo(ABGeneral.DatabaseType db_type, DataAccess.SetQuerySubType set_query_subType, QueryParamML[] obj_Parameters)
+        public SetDataInfo(ABGeneral.DatabaseType db_type, DataAccess.SetQuerySubType set_query_subType, params QueryParamML[] obj_Parameters)
         {
             dbType = db_type;
             setQuerySubType = set_query_subType;
@@ -24,7 +24,7 @@ namespace ABServer
     /// A typed query parameter. Text values are cleaned and optionally truncated, and numeric
     /// values are converted once here, so m_ParamValue already holds the final value.
     /// </summary>
-    internal class QueryParamML
+    internal partial class QueryParamML
     {
         internal string m_ParamName = string.Empty;
         internal ParamTypeML m_ParamType;
