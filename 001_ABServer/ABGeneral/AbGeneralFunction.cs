@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Xml.Serialization;
 
@@ -49,6 +51,75 @@ namespace ABGeneral
         public static void IncreaseOfflineProgress()
         {
             Interlocked.Increment(ref OfflineProgressValue);
+        }
+
+        /// <summary>
+        /// The stock direction of a document: the purchase side receives (its returns and debit
+        /// notes issue), the sales side issues (its returns and credit notes receive); other
+        /// documents by their words (issue, consumption, out; or receipt, receive, in, opening, production).
+        /// </summary>
+        public static AbReceiptIssue GetReceiptIssueMode(AbMenuMaster vtype)
+        {
+            HashSet<string> w = ABConvertBusiness.WordsOf(vtype);
+            bool reverse = w.Contains("return") || w.Contains("returns");
+            switch (ABConvertBusiness.GetSalesOrPurchase(vtype))
+            {
+                case AbSalesPurchase.Purchase:
+                    return reverse || w.Contains("debit") ? AbReceiptIssue.Issue : AbReceiptIssue.Receipt;
+                case AbSalesPurchase.Sales:
+                    return reverse || w.Contains("credit") ? AbReceiptIssue.Receipt : AbReceiptIssue.Issue;
+            }
+            foreach (string issue in new[] { "issue", "issues", "consumption", "out", "outward", "wastage", "scrap" })
+            {
+                if (w.Contains(issue)) return AbReceiptIssue.Issue;
+            }
+            foreach (string receipt in new[] { "receipt", "receipts", "receive", "received", "in", "inward", "opening", "production", "addition", "arrival", "stock" })
+            {
+                if (w.Contains(receipt)) return reverse ? AbReceiptIssue.Issue : AbReceiptIssue.Receipt;
+            }
+            return reverse ? AbReceiptIssue.Receipt : AbReceiptIssue.Issue;
+        }
+
+        /// <summary>
+        /// Goods coming back from a jobber record what the jobber consumed, unless material issued
+        /// to the production floor counts as consumed when it is issued.
+        /// </summary>
+        public static bool IsJobberConsumptionPanelRequired(AbMenuMaster vtype, ABIssueToProdFloorTreatAs issue_to_floor_treat_as)
+        {
+            if (issue_to_floor_treat_as == ABIssueToProdFloorTreatAs.IssueOfMaterials) return false;
+            HashSet<string> w = ABConvertBusiness.WordsOf(vtype);
+            bool jobwork = w.Contains("job") || w.Contains("jobwork") || w.Contains("jobber");
+            return jobwork && GetReceiptIssueMode(vtype) == AbReceiptIssue.Receipt;
+        }
+
+        /// <summary>
+        /// The tables of the company database that hold rows of each company (those with a
+        /// company_id column), read from the schema of the reference database "demo" (as
+        /// GetTableNameForSync reads its table list); ent_company itself is left out.
+        /// </summary>
+        public static List<string> GetTableListWithCompanyID()
+        {
+            return TablesWithColumn("company_id").Where(t => t != "ent_company").ToList();
+        }
+
+        /// <summary>The tables of the company database whose rows are dated (those with a vdate column).</summary>
+        public static List<string> GetTableListWithVDate()
+        {
+            return TablesWithColumn("vdate");
+        }
+
+        private static List<string> TablesWithColumn(string column)
+        {
+            ABServer.APIExtendedData ext_data = new ABServer.APIExtendedData();
+            ext_data.db_name = "demo";
+            string error;
+            DataSet ds = ABServer.FABDataService.GetMisc(ext_data, "select distinct lower(c.table_name) as table_name from information_schema.columns c " +
+                " join information_schema.tables t on t.table_schema = c.table_schema and t.table_name = c.table_name and t.table_type = 'BASE TABLE' " +
+                " where c.table_schema = database() and lower(c.column_name) = '" + column.ToLowerInvariant() + "' order by 1", DatabaseType.MySql, out error, true);
+            List<string> tables = new List<string>();
+            if (ABConvert.IsEmptyDataSet(ds)) return tables;
+            foreach (DataRow dr in ds.Tables[0].Rows) tables.Add(ABConvert.ToString(dr["table_name"]));
+            return tables;
         }
 
         /// <summary>The object of an XML file written by XmlSerializer; null when it cannot be read.</summary>

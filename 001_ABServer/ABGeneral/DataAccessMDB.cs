@@ -53,7 +53,7 @@ namespace ABGeneral
             }
         }
 
-        internal static DataSet GetDataMDB(APIExtendedData apiData, DatabaseType dbType, string db_name, DataAccess.GetQuerySubType getQuerySubType, string query, bool emptyDataSetWhenError, out string error, params QueryParamML[] objParameters)
+        internal static DataSet GetDataMDB(APIExtendedData apiData, DatabaseType dbType, string db_name, DataAccess.GetQuerySubType getQuerySubType, string query, bool emptyDataSetWhenError, out string error, params ABServer.QueryParamML[] objParameters)
         {
             error = string.Empty;
             if (!offlineparameters.isMDBDataModeforService())
@@ -100,7 +100,7 @@ namespace ABGeneral
             }
             // Queries are grouped by file, in the order given; each file runs in one transaction.
             List<string> files = new List<string>();
-            Dictionary<string, List<KeyValuePair<string, QueryParamML[]>>> byFile = new Dictionary<string, List<KeyValuePair<string, QueryParamML[]>>>();
+            Dictionary<string, List<KeyValuePair<string, ABServer.QueryParamML[]>>> byFile = new Dictionary<string, List<KeyValuePair<string, ABServer.QueryParamML[]>>>();
             foreach (SetDataInfo info in lstSetDataInfo)
             {
                 string error;
@@ -117,8 +117,8 @@ namespace ABGeneral
                     return new ABServiceRetObject(APIReturnCode.HandledException, "Problem with input parameters. Seq " + seq + " Value: " + ABConvert.ToString(info.objParameters[seq - 1].m_ParamValue));
                 }
                 string key = name.ToLowerInvariant();
-                if (!byFile.ContainsKey(key)) { byFile[key] = new List<KeyValuePair<string, QueryParamML[]>>(); files.Add(name); }
-                byFile[key].Add(new KeyValuePair<string, QueryParamML[]>(PrepareQuery(apiData, query.MDBQuery, info.objParameters), info.objParameters));
+                if (!byFile.ContainsKey(key)) { byFile[key] = new List<KeyValuePair<string, ABServer.QueryParamML[]>>(); files.Add(name); }
+                byFile[key].Add(new KeyValuePair<string, ABServer.QueryParamML[]>(PrepareQuery(apiData, query.MDBQuery, info.objParameters), info.objParameters));
             }
             try
             {
@@ -155,7 +155,7 @@ namespace ABGeneral
         }
 
         // ReplaceInQuery values are pasted in and @company_ids becomes the company's id, as DataAccess does.
-        private static string PrepareQuery(APIExtendedData apiData, string query, QueryParamML[] objParameters)
+        private static string PrepareQuery(APIExtendedData apiData, string query, ABServer.QueryParamML[] objParameters)
         {
             string sql = query ?? string.Empty;
             if (objParameters != null)
@@ -177,14 +177,14 @@ namespace ABGeneral
 
         // Access parameters are positional: each @n becomes ?, and the values follow in the order the
         // markers stand in the text. An empty Guid or no date is NULL, as in DataAccess.SetData.
-        private static List<object> PositionalValues(ref string sql, QueryParamML[] objParameters)
+        private static List<object> PositionalValues(ref string sql, ABServer.QueryParamML[] objParameters)
         {
             List<object> values = new List<object>();
             sql = Regex.Replace(sql, @"@(\d+)(?!\d)", m =>
             {
                 int i = int.Parse(m.Groups[1].Value);
                 if (objParameters == null || i >= objParameters.Length) return m.Value;
-                QueryParamML p = objParameters[i];
+                ABServer.QueryParamML p = objParameters[i];
                 object v = p.m_ParamValue;
                 if ((p.m_ParamType == ParamTypeML.Guid && ABConvert.ToGuid(v) == Guid.Empty) ||
                     ((p.m_ParamType == ParamTypeML.Date || p.m_ParamType == ParamTypeML.DateTime) && (ABConvert.ToString(v) == "0000-00-00 00:00:00" || ABConvert.ToDateTime(v) == ABConvert.DBMinimumDate)))
@@ -197,7 +197,7 @@ namespace ABGeneral
             return values;
         }
 
-        private static DataSet FillOleDb(string connection_string, string sql, QueryParamML[] objParameters)
+        private static DataSet FillOleDb(string connection_string, string sql, ABServer.QueryParamML[] objParameters)
         {
             List<object> values = PositionalValues(ref sql, objParameters);
             using (OleDbConnection con = new OleDbConnection(connection_string))
@@ -215,7 +215,7 @@ namespace ABGeneral
             }
         }
 
-        private static int ExecuteOleDb(List<string> files, Dictionary<string, List<KeyValuePair<string, QueryParamML[]>>> byFile)
+        private static int ExecuteOleDb(List<string> files, Dictionary<string, List<KeyValuePair<string, ABServer.QueryParamML[]>>> byFile)
         {
             List<OleDbConnection> connections = new List<OleDbConnection>();
             List<OleDbTransaction> transactions = new List<OleDbTransaction>();
@@ -229,7 +229,7 @@ namespace ABGeneral
                     con.Open();
                     OleDbTransaction trans = con.BeginTransaction();
                     transactions.Add(trans);
-                    foreach (KeyValuePair<string, QueryParamML[]> q in byFile[file.ToLowerInvariant()])
+                    foreach (KeyValuePair<string, ABServer.QueryParamML[]> q in byFile[file.ToLowerInvariant()])
                     {
                         string sql = q.Key;
                         if (sql.TrimStart().StartsWith("if not exists", StringComparison.OrdinalIgnoreCase))
@@ -262,7 +262,7 @@ namespace ABGeneral
         }
 
         // "if not exists (check) then insert else update": the check is run and one of the two kept.
-        private static string InsertOrUpdateOleDb(OleDbConnection con, OleDbTransaction trans, string sql, QueryParamML[] objParameters)
+        private static string InsertOrUpdateOleDb(OleDbConnection con, OleDbTransaction trans, string sql, ABServer.QueryParamML[] objParameters)
         {
             string main = Regex.Replace(sql, "if not exists", "", RegexOptions.IgnoreCase);
             int then = main.IndexOf(" then ", StringComparison.OrdinalIgnoreCase);
