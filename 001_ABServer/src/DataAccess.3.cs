@@ -959,6 +959,50 @@ namespace ABServer
                 /// text changes.
                 /// </summary>
                 SaveUpdate_ChequeReturn,                                                //Save_ChequeReturn              
+                // Named by the given files but missing from this list: new ones first (numbered after the
+                // last member above), then other names of members above.
+                DeleteCommon,
+                DeleteStockItems,
+                InsertInto,
+                MakeGSTNActiveInActive,
+                PlainQuery,
+                SaveAccountCostCenter,
+                SaveBranch,
+                SaveCity,
+                SaveConCompanyBillingChargesSetup,
+                SaveConCompanySetupBillingSetup,
+                SaveCurrency,
+                SaveDepartment,
+                SaveParty,
+                SaveProject,
+                SaveReceiptType,
+                SaveStageMaster,
+                SaveStockItem,
+                SaveUpdateConIntegrationBankAccount,
+                UPDATE,
+                UpdateAttendenceInTimeAdmin,
+                UpdateAttendenceOutTimeAdmin,
+                UpdateWhatsAppRegisterInfo,
+                DeleteAllBillingSetup = DeleteBillingSetup,
+                SaveAccount = SaveAB_Accounts,
+                SaveAccountWithEmail = SaveAB_AccountsUniqueEmail,
+                SaveBarcode = SaveEtBarcode,
+                SaveBatch = SaveEtBatch,
+                SaveBillOutstanding = SaveEtBillOutstanding,
+                SaveBrand = SaveUpdate_Brand,
+                SaveCustomer = SavePOSCustomer,
+                SaveDesignation = SaveEmployeeDesignation,
+                SaveEtBillOfstg = SaveEtBillOutstanding,
+                SaveEtTransLinkage = SaveEtLinkage,
+                SaveLeaveType = SaveLeaveMaster,
+                SaveMappingCode = SaveMappingCodeMaster,
+                SaveState = SaveStateMaster,
+                SaveStock = SaveEtStock,
+                SaveStockMultiDetail = SaveEtStockMultiDetail,
+                SaveTax = SaveTaxCode,
+                SaveUnitType = SaveItemUnit,
+                SaveUpdateConIntegrationGeneralConfig = SaveUpdate_Integration_Config,
+                UpdateLogBackupRequestStatus = UpdateLogBackupRequest
             }
 
         #endregion

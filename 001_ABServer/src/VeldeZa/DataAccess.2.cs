@@ -1620,7 +1620,29 @@ namespace ABServer
       Rpt_ABCRM_CommunicationDetail,
       Rpt_ABCRM_CustomerCareTicketRegister,
       Rpt_ABCRM_LeadRegister,
-      Rpt_ABCRM_TaskRegister
+      Rpt_ABCRM_TaskRegister,
+      // Named by the given files but missing from this list: new ones first (numbered after the
+      // last member above), then other names of members above.
+      GetPartyDeliveryChallanTurnOver,
+      GetPartyInvoiceTurnOver,
+      GetSchemaCompanyExport,
+      GetSchemaEnterpriseExport,
+      Get_Voucher_Email_SMS,
+      PaymentDunes,
+      PrintDocument_MultiDetailDataRawMaterial,
+      Rpt_OutStandings,
+      Rpt_OutStandingsDueBased,
+      Rpt_OutStandingsDueBasedWithoutPartyWiseBreakUp,
+      Rpt_OutStandingsWithoutPartyWiseBreakUp,
+      Rpt_Party_Account_Confirmation,
+      fltCustomerVendorWithAddress,
+      fltCustomerVendorWithBalance,
+      fltPartyWithAddress,
+      fltSellingPriceChartWithBalance,
+      GetPendingJobworkReceivedVNo = GetPendingJobworkRecVNo,
+      HRPayrollDisplay = PayrollDisplay,
+      HRPayrollProcess = PayrollProcess,
+      Rpt_PartyLedgerOpeningClosingBalance = Rpt_PartyLedgerOpeningClosing
     }
   }
 }
