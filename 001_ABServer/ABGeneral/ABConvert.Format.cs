@@ -145,6 +145,25 @@ namespace ABGeneral
             return string.Empty;
         }
 
+        private static readonly string[] NepaliMonths = { "Baisakh", "Jestha", "Asar", "Shrawan", "Bhadra", "Asoj", "Kartik", "Mangsir", "Poush", "Magh", "Falgun", "Chaitra" };
+
+        /// <summary>
+        /// A date in the Nepali (Bikram Sambat) calendar, written yyyy.MM.dd as Nepal's billing
+        /// system (CBMS) takes it. The month is NepaliDate's (the sun's sign); the day counts from
+        /// the month's first day; the year is the AD year plus 57 from Baisakh, plus 56 before it.
+        /// </summary>
+        public static string EnglishToNepaliDateString(DateTime date)
+        {
+            if (date <= DBMinimumDate) return string.Empty;
+            DateTime day = date.Date;
+            string month = new NepaliDate(day).GetMonthName();
+            int day_of_month = 1;
+            while (day_of_month < 33 && new NepaliDate(day.AddDays(-day_of_month)).GetMonthName() == month) day_of_month++;
+            int month_index = Array.IndexOf(NepaliMonths, month);
+            int year = day.Year + (day.Month <= 4 && month_index >= 8 ? 56 : 57);
+            return year.ToString("0000") + "." + (month_index + 1).ToString("00") + "." + day_of_month.ToString("00");
+        }
+
         private static string Normalize(string s)
         {
             return new string(s.ToLowerInvariant().Replace("&", "and").Where(char.IsLetter).ToArray());
