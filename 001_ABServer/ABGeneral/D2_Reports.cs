@@ -648,9 +648,37 @@ namespace ABGeneral
         public string table_name = "";
     }
 
-    [DataContract]
     public class NepaliDate
     {
+
+        // Bikram Sambat months are solar: each starts on the day the sun enters the next sidereal sign
+        // (Sankranti), Baisakh with Mesha; the day on which the sun enters the sign is the first of the
+        // month. So the month of a day is the sign the sun stands in at the midnight that ends the day
+        // in Nepal (UTC+5:45), its sidereal longitude taken from the low-precision solar formula
+        // (about 0.01 degree) less the Lahiri ayanamsa. No table of the official calendar is at hand,
+        // so a day on which the sun changes sign may fall in a month the published calendar puts a day
+        // apart.
+        private static readonly string[] MonthNames = { "Baisakh", "Jestha", "Asar", "Shrawan", "Bhadra", "Asoj", "Kartik", "Mangsir", "Poush", "Magh", "Falgun", "Chaitra" };
+
+        private readonly int month_index;
+
+        public NepaliDate(DateTime date)
+        {
+            DateTime day_end_utc = date.Date.AddDays(1).AddMinutes(-345);
+            double n = (day_end_utc - new DateTime(2000, 1, 1, 12, 0, 0)).TotalDays;
+            double mean_longitude = 280.460 + 0.9856474 * n;
+            double mean_anomaly = (357.528 + 0.9856003 * n) * Math.PI / 180;
+            double longitude = mean_longitude + 1.915 * Math.Sin(mean_anomaly) + 0.020 * Math.Sin(2 * mean_anomaly);
+            double ayanamsa = 23.853 + 0.0139689 * (n / 365.25);
+            double sidereal = ((longitude - ayanamsa) % 360 + 360) % 360;
+            month_index = (int)(sidereal / 30) % 12;
+        }
+
+        /// <summary>Name of the Nepali (Bikram Sambat) month of the date.</summary>
+        public string GetMonthName()
+        {
+            return MonthNames[month_index];
+        }
     }
 
     [DataContract]

@@ -225,10 +225,11 @@ namespace ABGeneral
         [DataMember]
         public AbMenuMaster vtype;
 
-        public ABServiceRetObject IsValid(bool is_new_mode)
+        /// <summary>A schedule names its voucher type and, to be saved, a start date, an end not before it and days and months in range.</summary>
+        public ABServiceRetObject IsValid(bool for_save)
         {
             if (vtype == AbMenuMaster.None) return AbDataClassHelper.Invalid("vtype");
-            if (!is_new_mode && !AbValidateData.IsValidGUID(vid)) return AbDataClassHelper.Invalid("vid");
+            if (!for_save) return AbValidateData.IsValidGUID(vid) ? AbDataClassHelper.Valid() : AbDataClassHelper.Invalid("vid");
             if (!AbDataClassHelper.IsDate(start_date)) return AbDataClassHelper.Invalid("start_date");
             if (!string.IsNullOrWhiteSpace(end_date))
             {
@@ -314,7 +315,6 @@ namespace ABGeneral
             if (!string.IsNullOrWhiteSpace(email) && !AbICreateEnterprise.IsEmail(email)) return AbDataClassHelper.Invalid("email");
             if (!string.IsNullOrWhiteSpace(mobile_number) && !System.Text.RegularExpressions.Regex.IsMatch(mobile_number.Trim(), @"^\+?[0-9]{7,15}$")) return AbDataClassHelper.Invalid("mobile_number");
             if (otp_based_login && string.IsNullOrWhiteSpace(mobile_number) && string.IsNullOrWhiteSpace(email)) return AbDataClassHelper.Invalid("mobile_number or email for OTP login");
-            if (!AbValidateData.IsValidGUID(id) && string.IsNullOrEmpty(password) && !otp_based_login) return AbDataClassHelper.Invalid("password");
             if (!string.IsNullOrEmpty(password) && password.Length < 6) return AbDataClassHelper.Invalid("password (at least 6 characters)");
             if (default_company_id != "" && company_id_list != null && company_id_list.Count > 0 && !company_id_list.Contains(default_company_id))
                 return AbDataClassHelper.Invalid("default_company_id not among company_id_list");
