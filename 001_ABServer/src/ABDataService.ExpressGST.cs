@@ -164,7 +164,7 @@ namespace ABServer
             }
 
             IntegrationRetObject integrationRetObject = new Integration.IntegrationRetObject(Integration.IntegrationReturnCode.Error, "Error");
-            if (FABDataService.IsFentemexsHostedMode())
+            if (FABDataService.IsCalveriaHostedMode())
             {
                 integrationRetObject = Integration.ExpressGSTIntegration.Login(setup.mobile_no, setup.password);
             }

@@ -120,7 +120,7 @@ namespace ABServer
 
         public ABServiceRetObject BackupRequestForFentemexHosted()
         {
-            if (!FABDataService.IsFentemexsHostedMode())
+            if (!FABDataService.IsCalveriaHostedMode())
                 return new ABServiceRetObject(APIReturnCode.DbBusinessException, "Request can raise only for Fentemexs Hosted Mode");
 
             ABServiceRetObject retObj = new ABServiceRetObject(APIReturnCode.DbBusinessException, "Error");
@@ -149,7 +149,7 @@ namespace ABServer
 
         public ABServiceRetObject ProcessBackupRequest()
         {
-            if (!FABDataService.IsFentemexsHostedMode())
+            if (!FABDataService.IsCalveriaHostedMode())
                 return new ABServiceRetObject(APIReturnCode.DbBusinessException, "Request can raise only for Fentemexs Hosted Mode");
 
             ABServiceRetObject retObj = new ABServiceRetObject(APIReturnCode.DbBusinessException, "Error");
@@ -187,7 +187,7 @@ namespace ABServer
 
         public ABServiceRetObject BackupRequestForClientHosted()
         {
-            if (FABDataService.IsFentemexsHostedMode())
+            if (FABDataService.IsCalveriaHostedMode())
                 return new ABServiceRetObject(APIReturnCode.DbBusinessException, "Request can raise only for Client Hosted Mode");
 
             ABServiceRetObject retObj = new ABServiceRetObject(APIReturnCode.DbBusinessException, "Error");

@@ -1375,7 +1375,7 @@ namespace ABServer
                 if (AbValidateData.IsNotValidDataSet(ds) == false)
                 { return new ABServiceRetObject(APIReturnCode.Error, "Login Name already exist"); }
 
-                bool OnlineMode = !offlineparameters.offlinemode && FABDataService.IsFentemexsHostedMode() == false;
+                bool OnlineMode = !offlineparameters.offlinemode && FABDataService.IsCalveriaHostedMode() == false;
                 lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveUserInEnterprise
                     , new QueryParamML(ParamTypeML.Guid, user_info.id, 0)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)

@@ -42,7 +42,7 @@ namespace ABServer {
         /// public fields of its import class. Adding a public field to an import class adds a
         /// column for every menu type mapped to it. Renaming a field renames the column.
         /// </summary>
-        internal static List<ABGeneral.ABExcelColumnMapping> GetAlignBooksColumn(ABGeneral.AbMenuMaster vtype) {
+        internal static List<ABGeneral.ABExcelColumnMapping> GetCalveRiaColumn(ABGeneral.AbMenuMaster vtype) {
             FieldInfo[] fields = null;
             switch (vtype) {
                 //ITEMS & SUB ITEMS
