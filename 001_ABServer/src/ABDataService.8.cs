@@ -167,7 +167,7 @@ namespace ABServer
                         // One query serves both party menus. The numeric value of master_type is
                         // written into the filter, so p.master_type must store the same numbers as
                         // the AbMenuMaster enum.
-                        dsData = FABDataService.GetMisc(extData, new Query(" SELECT p.*, " + DataAccess.GetEnumCaseQuery(typeof(AbFirmType), "IFNULL(p.firm_type, 0)") + " as firm_type_name, " +
+                        dsData = FABDataService.GetMisc(extData, new Query(" SELECT p.*, " + DataAccess.GetEnumCaseQuery(typeof(Integration.AbFirmType), "IFNULL(p.firm_type, 0)") + " as firm_type_name, " +
                                                                                             DataAccess.GetEnumCaseQuery(typeof(AbPartyGSTCategory), "IFNULL(p.gst_category, 0)") + " as gst_category_name, " +
                                                                                             DataAccess.GetEnumCaseQuery(typeof(ABTaxStyle), "IFNULL(p.tax_style, 0)") + " as tax_style_name, " +
                                                                                             " under_party.name as under_party_name, mst_territory.name as territory_name, billing_state.name as billing_state_name, billing_city.name as billing_city_name, shipping_state.name as shipping_state_name, shipping_city.name as shipping_city_name, mst_payment_terms.name as payment_term_name, mst_price_category.name as price_category_name, " +
@@ -191,7 +191,7 @@ namespace ABServer
                                                                                             " and p.company_id = '" + extData.company_id + "' " +
                                                                                             " and p.master_type = " + ((int)master_type) + query_add_on,
 
-                                                                                            " SELECT p.*, " + DataAccess.GetEnumCaseQueryMDB(typeof(AbFirmType), "p.firm_type") + " as firm_type_name, " +
+                                                                                            " SELECT p.*, " + DataAccess.GetEnumCaseQueryMDB(typeof(Integration.AbFirmType), "p.firm_type") + " as firm_type_name, " +
                                                                                             DataAccess.GetEnumCaseQueryMDB(typeof(AbPartyGSTCategory), "p.gst_category") + " as gst_category_name, " +
                                                                                             DataAccess.GetEnumCaseQueryMDB(typeof(ABTaxStyle), "p.tax_style") + " as tax_style_name, " +
                                                                                             " under_party.name as under_party_name, mst_territory.name as territory_name, billing_state.name as billing_state_name, billing_city.name as billing_city_name, shipping_state.name as shipping_state_name, shipping_city.name as shipping_city_name, mst_payment_terms.name as payment_term_name, mst_price_category.name as price_category_name, " +

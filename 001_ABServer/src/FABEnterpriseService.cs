@@ -608,7 +608,7 @@ namespace ABServer
                 p.is_common = false;
                 p.inactive = false;
                 p.under_party_id = "";
-                p.firm_type = (int)AbFirmType.Small_Business;
+                p.firm_type = (int)Integration.AbFirmType.Small_Business;
                 p.territory_id = "";
                 p.fl_names = new List<AbIFLName>();
                 p.fl_names.Add(new AbIFLName(AbLanguage.Original, p.name));

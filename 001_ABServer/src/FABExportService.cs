@@ -737,7 +737,7 @@ namespace ABServer
 					// key and the column are both named firm_type. The stored number is written as
 					// its enum member name.
 					if (key == "firm_type")
-						row[key] = (AbFirmType)ABConvert.ToInt32(r[key]);
+						row[key] = (Integration.AbFirmType)ABConvert.ToInt32(r[key]);
 					else if (!string.IsNullOrWhiteSpace(dataColumns[key]))
 						row[key] = r[dataColumns[key]];
 				}

@@ -173,7 +173,7 @@ namespace ABServer
                 oParty.code_config.code_no = 0;
                 oParty.inactive = false;
 
-                oParty.firm_type = AbFirmType.Others.GetHashCode();
+                oParty.firm_type = Integration.AbFirmType.Others.GetHashCode();
                 
                 oParty.territory_id = "";
                 oParty.contact_person = "";
@@ -262,7 +262,7 @@ namespace ABServer
                 oParty.code_config.code_no = 0;
                 oParty.inactive = false;
 
-                oParty.firm_type = AbFirmType.Others.GetHashCode();
+                oParty.firm_type = Integration.AbFirmType.Others.GetHashCode();
 
                 oParty.territory_id = "";
                 oParty.contact_person = "";

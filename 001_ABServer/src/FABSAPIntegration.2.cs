@@ -100,7 +100,7 @@ namespace ABServer
                     party.gst = ABConvert.ToString(item.GSTIN);
                     party.credit_limit = ABConvert.ToString(item.CreditLimit);
                     party.price_category = ABConvert.ToString(item.PriceList);
-                    party.firm_type = AbFirmType.Company.ToString();
+                    party.firm_type = Integration.AbFirmType.Company.ToString();
                     if (ABConvert.ToString(item.BPType) == "C")
                     {
                         party.under_ledger = debitorsLedgerID;
