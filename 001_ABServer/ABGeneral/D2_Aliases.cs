@@ -6,3 +6,6 @@ global using CompanyGeneralSetup = ABGeneral.AbICompanyGeneralSetup;
 global using CompanyGeneralInfo = ABGeneral.AbICompanyGeneralSetup;
 global using CompanyInventoryInfo = ABGeneral.AbIInventorySetup;
 global using ABLedger = ABGeneral.AbIIDValue;
+// The GST return figures are the GSP client's class; files that import it by "using static" and
+// the service contract, which does not, name the same class.
+global using GSTRReturnFileFigure = Integration.GSPIntegrationService.GSTRReturnFileFigure;
