@@ -60,7 +60,7 @@ namespace ABGeneral
             return Convert.ToString(value);
         }
 
-        public static string LeftString(string value, int length)
+        public static string LeftString(this string value, int length)
         {
             if (string.IsNullOrEmpty(value) || length <= 0) return string.Empty;
             return value.Length <= length ? value : value.Substring(0, length);
@@ -483,7 +483,7 @@ namespace ABGeneral
         }
 
         /// <summary>A JSON text as dynamic objects (JObject / JArray); null when it is not JSON.</summary>
-        public static dynamic JsonToDynamicObject(string json)
+        public static dynamic JsonToDynamicObject(this string json)
         {
             if (string.IsNullOrWhiteSpace(json)) return null;
             try

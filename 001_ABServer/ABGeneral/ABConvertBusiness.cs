@@ -111,7 +111,7 @@ namespace ABGeneral
         /// The kind of a menu by its number: documents are transactions, masters are masters, and
         /// of the rest, dashboards and widgets are widgets, pages are pages, the others reports.
         /// </summary>
-        public static AbMenuWorkFlowType ToWorkFlowType(int menu_id)
+        public static AbMenuWorkFlowType ToWorkFlowType(this int menu_id)
         {
             AbMenuMaster menu = (AbMenuMaster)menu_id;
             if (menu_id > 0 && menu_id < 2000) return AbMenuWorkFlowType.Transaction;
@@ -151,7 +151,7 @@ namespace ABGeneral
         }
 
         /// <summary>Whether a document is of the sales (customer) or the purchase (vendor) side.</summary>
-        public static AbSalesPurchase GetSalesOrPurchase(AbMenuMaster vtype)
+        public static AbSalesPurchase GetSalesOrPurchase(this AbMenuMaster vtype)
         {
             HashSet<string> w = WordsOf(vtype);
             if (Has(w, "purchase", "pur", "vendor", "supplier", "grn", "goods", "creditors", "payable", "procurement")) return AbSalesPurchase.Purchase;
@@ -166,7 +166,7 @@ namespace ABGeneral
             return GetSalesOrPurchase(vtype) == AbSalesPurchase.Purchase;
         }
 
-        public static bool IsCustomerCase(AbMenuMaster vtype)
+        public static bool IsCustomerCase(this AbMenuMaster vtype)
         {
             return GetSalesOrPurchase(vtype) == AbSalesPurchase.Sales;
         }
@@ -278,6 +278,13 @@ namespace ABGeneral
             string name = PrimaryName(master_type);
             string f = Regex.Replace(format ?? string.Empty, @"[^A-Za-z0-9_\-]", "");
             return name + (f.Length > 0 ? "_" + f : "") + ".xlsx";
+        }
+
+        /// <summary>The file name of the Excel export format of a kind of voucher ("Invoice_Export.xlsx").</summary>
+        public static string GetExcelFileName(AbExportVoucherType vtype, string format)
+        {
+            string f = Regex.Replace(format ?? string.Empty, @"[^A-Za-z0-9_\-]", "");
+            return PrimaryName(vtype) + "_Export" + (f.Length > 0 ? "_" + f : "") + ".xlsx";
         }
 
         /// <summary>The display name of a menu, made from its name: "SalesInvoice" gives "Sales Invoice".</summary>

@@ -25,7 +25,7 @@ namespace ABGeneral
         /// Adds a row to the table of failed rows of an import or a batch (its columns row_no, key
         /// and message are made on first use); the table goes back to the client as JSON.
         /// </summary>
-        public static void AddInFail(DataTable dtFailed, int row_no, string key, string message)
+        public static void AddInFail(this DataTable dtFailed, int row_no, string key, string message)
         {
             if (dtFailed == null) return;
             if (!dtFailed.Columns.Contains("row_no")) dtFailed.Columns.Add("row_no", typeof(int));
