@@ -57,6 +57,11 @@ namespace ABGeneral
             if (value is string) return (string)value;
             if (value is Guid) return ((Guid)value).ToString("D");
             if (value is byte[]) return Encoding.UTF8.GetString((byte[])value);
+            // Dates and numbers are written the same way whatever the thread's culture, in forms
+            // SQL text and ToDateTime/ToDouble read back.
+            if (value is DateTime) return ((DateTime)value).ToString(DateTimeFormat, CultureInfo.InvariantCulture);
+            if (value is DateTimeOffset) return ((DateTimeOffset)value).DateTime.ToString(DateTimeFormat, CultureInfo.InvariantCulture);
+            if (value is double || value is float || value is decimal) return Convert.ToString(value, CultureInfo.InvariantCulture);
             return Convert.ToString(value);
         }
 

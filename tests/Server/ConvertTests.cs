@@ -86,6 +86,8 @@ namespace Tests.Server
             Assert.Equal(new DateTime(2024, 2, 29), ABConvert.ToMonthEndDate(2024, 2));
             Assert.Equal(new DateTime(2025, 3, 31), ABConvert.ToMonthEndDate(2024, 15));
             Assert.Equal("01-04-2024", ABConvert.ToDateTimeStringGSTN(now));
+            Assert.Equal("2024-04-01 10:30:15", ABConvert.ToString(now));
+            Assert.Equal(now, ABConvert.ToDateTime(ABConvert.ToString(now)));
         }
 
         private static DataTable SampleTable()
