@@ -32,7 +32,7 @@ namespace ABServer
             {
                 // A null context means retObj already carries the failure, so it is returned as
                 // is.
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -130,7 +130,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -251,7 +251,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -343,7 +343,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -380,7 +380,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -409,7 +409,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -465,7 +465,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -496,7 +496,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -523,7 +523,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -556,7 +556,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -584,7 +584,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -612,7 +612,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -654,7 +654,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {
@@ -689,7 +689,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj, is_backup_mode: false);
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(retObj);
 
                 if (extended_data == null)
                 {

@@ -24,7 +24,7 @@ namespace ABServer
             ABServiceRetObject ret_obj = new ABServiceRetObject(APIReturnCode.Failure, "Error");
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_obj, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_obj);
                 if (ext_data == null) { return ret_obj; }
 
                 return FABDataService.SaveUpdate_POSAlterationDelivery(ext_data,
@@ -46,7 +46,7 @@ namespace ABServer
             ABServiceRetObject ret_obj = new ABServiceRetObject(APIReturnCode.Failure, "Error");
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_obj, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_obj);
                 if (ext_data == null) { return ret_obj; }
 
                 return FABDataService.POSCheckDayStartCloseStatus(ext_data, counter_id, FABDataService.DayStartCloseStatusCheckMode.DayStartCloseUI);
@@ -73,7 +73,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 string err_msg = "";
@@ -122,7 +122,7 @@ namespace ABServer
 
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 string err_msg = "";
@@ -152,7 +152,7 @@ namespace ABServer
             ABServiceRetObject ret_data = new ABServiceRetObject(APIReturnCode.Failure, "Error");
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 if (FABDataService.IsSubscriptionExpired(ext_data)) { return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired"); }
@@ -226,7 +226,7 @@ namespace ABServer
             string err_msg = "";
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 if (FABDataService.IsSubscriptionExpired(ext_data)) { return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired"); }
@@ -400,7 +400,7 @@ namespace ABServer
             string err_msg = "";
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 if (FABDataService.IsSubscriptionExpired(ext_data)) { return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired"); }
@@ -433,7 +433,7 @@ namespace ABServer
             ABServiceRetObject ret_data = new ABServiceRetObject(APIReturnCode.Failure, "Error");
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 if (FABDataService.IsSubscriptionExpired(ext_data)) { return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired"); }
@@ -484,7 +484,7 @@ namespace ABServer
             ABServiceRetObject ret_data = new ABServiceRetObject(APIReturnCode.Failure, "Error");
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 string err_msg = string.Empty;
@@ -516,7 +516,7 @@ namespace ABServer
             ABServiceRetObject ret_data = new ABServiceRetObject(APIReturnCode.Failure, "Error");
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 string err = "";
@@ -547,7 +547,7 @@ namespace ABServer
             ABServiceRetObject ret_data = new ABServiceRetObject(APIReturnCode.Failure, "Error");
             try
             {
-                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
                 if (ext_data == null) { return ret_data; }
 
                 string err = "";
@@ -577,7 +577,7 @@ namespace ABServer
         {
             ABServiceRetObject ret_data = new ABServiceRetObject(APIReturnCode.Failure, "Error");
 
-            APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+            APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
             if (ext_data == null) { return ret_data; }
 
             if (FABDataService.IsSubscriptionExpired(ext_data)) { return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired"); }
@@ -588,7 +588,7 @@ namespace ABServer
         {
             ABServiceRetObject ret_data = new ABServiceRetObject(APIReturnCode.Failure, "Error");
 
-            APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data, check_version: false, device_type: "");
+            APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_data);
             if (ext_data == null) { return ret_data; }
 
             if (FABDataService.IsSubscriptionExpired(ext_data)) { return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired"); }

@@ -38,9 +38,9 @@ namespace ABServer
             LogMessage(apiData, MessageType.Info, methodBase, message, null, file_prefix);
         }
 
-        internal static void LogException(APIExtendedData apiData, MethodBase methodBase, Exception ex, String message = "", String file_prefix = "")
+        internal static void LogException(APIExtendedData extended_data, MethodBase methodbase, Exception exception, String custom_message = "", String file_prefix = "")
         {
-            LogMessage(apiData, MessageType.Exception, methodBase, message, ex, file_prefix);
+            LogMessage(extended_data, MessageType.Exception, methodbase, custom_message, exception, file_prefix);
         }
 
         private static void LogMessage(APIExtendedData apiData, MessageType messageType, MethodBase methodBase, String message, Exception ex, String file_prefix = "")

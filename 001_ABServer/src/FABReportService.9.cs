@@ -17,7 +17,7 @@ namespace ABServer
 			ABServiceRetObject result = new ABServiceRetObject(APIReturnCode.ERROR, "Error");
 			string empty = string.Empty;
 			DataTable dataTable = null;
-			APIExtendedData extendedData = APIExtendedData.GetExtendedData(result, check_login: false, "");
+			APIExtendedData extendedData = APIExtendedData.GetExtendedData(result, false, "");
 			if (extendedData == null)
 			{
 				return result;

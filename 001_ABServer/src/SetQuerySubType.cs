@@ -10,11 +10,11 @@ namespace ABServer
         internal DataAccess.SetQuerySubType setQuerySubType;
         internal QueryParamML[] objParameters;
         internal string db_name = "";
-        public SetDataInfo(ABGeneral.DatabaseType db_type, DataAccess.SetQuerySubType set_query_subType, params QueryParamML[] obj_Parameters)
+        public SetDataInfo(ABGeneral.DatabaseType dbType, DataAccess.SetQuerySubType querySubType, params QueryParamML[] fieldList)
         {
-            dbType = db_type;
-            setQuerySubType = set_query_subType;
-            objParameters = obj_Parameters;
+            this.dbType = dbType;
+            setQuerySubType = querySubType;
+            objParameters = fieldList;
         }
 
 
