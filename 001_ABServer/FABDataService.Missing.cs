@@ -339,7 +339,7 @@ namespace ABServer
 
                 // A "new" master whose id is already saved is an edit; the rights and the log follow
                 // what really happens.
-                string tableName = FABUtilityService.GetTableName(master_type, true);
+                string tableName = FABUtilityService.GetTableName(master_type);
                 string strErr;
                 if (is_new_mode && !string.IsNullOrWhiteSpace(tableName))
                 {
