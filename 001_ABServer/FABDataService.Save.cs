@@ -1,0 +1,473 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using ABGeneral;
+
+namespace ABServer
+{
+    /// <summary>
+    /// Saves of the single-line and small masters (ledger groups, attributes, categories, units,
+    /// territories, states, transporters, sales executives, ports, warehouses). Each runs the common
+    /// master checks (DataValidationMaster), queues its row on the SetQuerySubType of its master and
+    /// commits, as the given SaveUpdate_City / SaveUpdate_WorkSite do. Every statement takes the
+    /// values in the order listed in its summary (@0..@n) and inserts the row or updates it when the
+    /// id exists.
+    /// </summary>
+    internal static partial class FABDataService
+    {
+        #region Common
+
+        /// <summary>
+        /// The head of a master row: id, updated_at, enterprise_id, company_id, name, master_type,
+        /// code, code_no, inactive; the master's own columns follow.
+        /// </summary>
+        private static List<QueryParamML> MasterHeadParams(APIExtendedData apiData, string id, string name, AbMenuMaster master_type, ABMasterCodeConfig code_config, bool inactive, int name_length = 50)
+        {
+            if (code_config == null) code_config = new ABMasterCodeConfig();
+            return new List<QueryParamML> {
+                new QueryParamML(ParamTypeML.Guid, id),
+                new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
+                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                new QueryParamML(ParamTypeML.String, name, name_length),
+                new QueryParamML(ParamTypeML.Int, master_type.GetHashCode()),
+                new QueryParamML(ParamTypeML.String, code_config.code, 20),
+                new QueryParamML(ParamTypeML.Int, code_config.code_no != 0 ? code_config.code_no : ABConvert.ToInt32(code_config.code)),
+                new QueryParamML(ParamTypeML.Bool, inactive) };
+        }
+
+        /// <summary>
+        /// Checks, names and queues one single-line master: the common checks, a name unique among
+        /// the masters of its kind (and attribute slot), then the row (head columns and extra) on
+        /// query. With no list given the row is committed at once; with a list the caller commits.
+        /// </summary>
+        private static ABServiceRetObject SaveSingleLineMaster(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, AbISingleLineMaster master,
+            DataAccess.SetQuerySubType query, List<SetDataInfo> lstSetData, params QueryParamML[] extra)
+        {
+            if (master == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : master");
+            }
+            if (master.code_config == null) master.code_config = new ABMasterCodeConfig();
+            bool commit = lstSetData == null;
+            List<SetDataInfo> lst = lstSetData ?? new List<SetDataInfo>();
+            AbApprovalStatus approval_status = AbApprovalStatus.Approved;
+            ABServiceRetObject ret = DataValidationMaster(apiData, master_type, is_new_mode, master, ref master.code_config, ref approval_status, master.id, master.name, null, lst);
+            if (ret.ReturnCode != APIReturnCode.Success)
+            {
+                return ret;
+            }
+            ret = FABGenericService.IsDuplicateMasterName(apiData, master_type, master.id, master.name, master.sequence, master.parent);
+            if (ret.ReturnCode != APIReturnCode.Success)
+            {
+                return ret;
+            }
+            List<QueryParamML> values = MasterHeadParams(apiData, master.id, master.name, master_type, master.code_config, master.inactive);
+            values.AddRange(extra);
+            lst.Add(new SetDataInfo(DatabaseType.Online, query, values.ToArray()));
+            if (!commit)
+            {
+                return new ABServiceRetObject(APIReturnCode.Success, "");
+            }
+            ret = DataAccess.SetData(apiData, lst);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = master.id;
+            return ret;
+        }
+
+        /// <summary>
+        /// An image kept in the table's image_data column when attachments are kept in the database;
+        /// otherwise the column stays empty and the file is written beside the others.
+        /// </summary>
+        private static QueryParamML ImageParam(byte[] image)
+        {
+            return new QueryParamML(ParamTypeML.Binary, IsAttachmentSaveInDatabase() && image != null && image.Length > 0 ? image : null);
+        }
+
+        #endregion
+
+        #region Ledger group and ledger attribute
+
+        /// <summary>
+        /// A ledger group (mst_ledger_group) under a parent group of the company's chart. A group
+        /// takes its parent's nature unless it names one, and its parent's main group code; a group
+        /// cannot sit under itself or under one of its own sub groups, and a predefined group keeps
+        /// its place in the chart. SaveMstLedgerGroup: id, updated_at, enterprise_id, company_id,
+        /// name, code, code_prefix, code_no, parent_id, nature_type, predefined, inactive,
+        /// master_type, main_parent_code, remark (the order the chart of accounts is written in).
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_LedgerGroup(APIExtendedData apiData, bool is_new_mode, AbILedgerGroup ledger_group)
+        {
+            if (ledger_group == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : ledger_group");
+            }
+            if (ledger_group.code_config == null) ledger_group.code_config = new ABMasterCodeConfig();
+
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            AbApprovalStatus approval_status = AbApprovalStatus.Approved;
+            ABServiceRetObject ret = DataValidationMaster(apiData, AbMenuMaster.LedgerGroup, is_new_mode, ledger_group, ref ledger_group.code_config, ref approval_status, ledger_group.id, ledger_group.name, null, lstSetData);
+            if (ret.ReturnCode != APIReturnCode.Success)
+            {
+                return ret;
+            }
+
+            string companies = GetRecursiveParentCompany(apiData, ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id);
+            string error;
+            DataSet dsGroups = GetMisc(apiData, "select id, parent_id, nature_type, main_parent_code, predefined from mst_ledger_group where company_id in (" + companies + ")", DatabaseType.Online, out error);
+            if (!string.IsNullOrWhiteSpace(error))
+            {
+                return new ABServiceRetObject(APIReturnCode.Error, error);
+            }
+            Dictionary<string, DataRow> groups = new Dictionary<string, DataRow>(StringComparer.OrdinalIgnoreCase);
+            if (!ABConvert.IsEmptyDataSet(dsGroups))
+            {
+                foreach (DataRow dr in dsGroups.Tables[0].Rows) groups[ABConvert.ToGuid(dr["id"]).ToString()] = dr;
+            }
+            string id = ABConvert.ToGuid(ledger_group.id).ToString();
+            string parent_id = ABConvert.ToGuid(ledger_group.parent_id).ToString();
+            DataRow parent;
+            if (!groups.TryGetValue(parent_id, out parent))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Parent group cannot be left blank");
+            }
+            // Walk up from the parent: meeting the group itself means a loop.
+            string walk = parent_id;
+            for (int level = 0; AbValidateData.IsValidGUID(walk) && level < 50; level++)
+            {
+                if (walk == id)
+                {
+                    return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "A group cannot be placed under itself or its own sub group");
+                }
+                DataRow up;
+                walk = groups.TryGetValue(walk, out up) ? ABConvert.ToGuid(up["parent_id"]).ToString() : "";
+            }
+            DataRow existing;
+            bool predefined = groups.TryGetValue(id, out existing) && ABConvert.ToBoolean(existing["predefined"]);
+            if (predefined && ABConvert.ToGuid(existing["parent_id"]).ToString() != parent_id)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "The parent of a predefined group cannot be changed");
+            }
+
+            int nature_type = ledger_group.nature_type != 0 ? ledger_group.nature_type : ABConvert.ToInt32(parent["nature_type"]);
+            if (predefined) nature_type = ABConvert.ToInt32(existing["nature_type"]);
+            string main_parent_code = ABConvert.ToString(parent["main_parent_code"]);
+
+            ret = FABGenericService.IsDuplicateMasterName(apiData, AbMenuMaster.LedgerGroup, ledger_group.id, ledger_group.name, 0, parent_id);
+            if (ret.ReturnCode != APIReturnCode.Success)
+            {
+                return ret;
+            }
+
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMstLedgerGroup,
+                new QueryParamML(ParamTypeML.Guid, ledger_group.id),
+                new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
+                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                new QueryParamML(ParamTypeML.String, ledger_group.name, 50),
+                new QueryParamML(ParamTypeML.String, ledger_group.code_config.code, 20),
+                new QueryParamML(ParamTypeML.String, ledger_group.code_config.code_prefix, 10),
+                new QueryParamML(ParamTypeML.Int, ledger_group.code_config.code_no),
+                new QueryParamML(ParamTypeML.Guid, parent_id),
+                new QueryParamML(ParamTypeML.Int, nature_type),
+                new QueryParamML(ParamTypeML.Int, predefined ? 1 : 0),
+                new QueryParamML(ParamTypeML.Int, ledger_group.inactive ? 1 : 0),
+                new QueryParamML(ParamTypeML.Int, AbMenuMaster.LedgerGroupParameters.GetHashCode()),
+                new QueryParamML(ParamTypeML.String, main_parent_code, 20),
+                new QueryParamML(ParamTypeML.String, "")));
+            SaveFLNames(ledger_group.fl_names, apiData.enterprise_id, apiData.company_id, ledger_group.id, AbMenuMaster.LedgerGroup, lstSetData);
+
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = ledger_group.id;
+            return ret;
+        }
+
+        /// <summary>
+        /// A value of one of the five ledger attributes (sequence 1..5). SaveLedgerAttribute: the
+        /// master head, then sequence.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_LedgerAttribute(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
+        {
+            if (master != null && (master.sequence < 1 || master.sequence > 5))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Attribute number must be 1 to 5");
+            }
+            return SaveSingleLineMaster(apiData, AbMenuMaster.LedgerAttribute, is_new_mode, master, DataAccess.SetQuerySubType.SaveLedgerAttribute, null,
+                new QueryParamML(ParamTypeML.Int, master == null ? 0 : master.sequence));
+        }
+
+        #endregion
+
+        #region Item attributes, category, unit
+
+        /// <summary>
+        /// A value of an item attribute (sequence is the attribute's number); parent is the item it
+        /// belongs to, if any. SaveItemAttribute: head, sequence, item_id.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_ItemAttribute(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master, List<SetDataInfo> lstSetData)
+        {
+            return SaveSingleLineMaster(apiData, AbMenuMaster.ItemAttribute, is_new_mode, master, DataAccess.SetQuerySubType.SaveItemAttribute, lstSetData,
+                new QueryParamML(ParamTypeML.Int, master == null ? 0 : master.sequence),
+                new QueryParamML(ParamTypeML.Guid, master == null ? "" : master.parent));
+        }
+
+        /// <summary>SaveFixedAssetAttribute: head, sequence.</summary>
+        internal static ABServiceRetObject SaveUpdate_FixedAssetAttribute(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
+        {
+            return SaveSingleLineMaster(apiData, AbMenuMaster.FixedAssetAttribute, is_new_mode, master, DataAccess.SetQuerySubType.SaveFixedAssetAttribute, null,
+                new QueryParamML(ParamTypeML.Int, master == null ? 0 : master.sequence));
+        }
+
+        /// <summary>SaveItemMasterAttribute: head, sequence.</summary>
+        internal static ABServiceRetObject SaveUpdate_ItemMasterAttribute(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master, List<SetDataInfo> lstSetData)
+        {
+            return SaveSingleLineMaster(apiData, AbMenuMaster.ItemMasterAttribute, is_new_mode, master, DataAccess.SetQuerySubType.SaveItemMasterAttribute, lstSetData,
+                new QueryParamML(ParamTypeML.Int, master == null ? 0 : master.sequence));
+        }
+
+        /// <summary>SaveSubItemMasterAttribute: head, sequence.</summary>
+        internal static ABServiceRetObject SaveUpdate_SubItemMasterAttribute(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master, List<SetDataInfo> lstSetData)
+        {
+            return SaveSingleLineMaster(apiData, AbMenuMaster.SubItemMasterAttribute, is_new_mode, master, DataAccess.SetQuerySubType.SaveSubItemMasterAttribute, lstSetData,
+                new QueryParamML(ParamTypeML.Int, master == null ? 0 : master.sequence));
+        }
+
+        /// <summary>
+        /// An item category with its picture. SaveItemCategory: head, image_data.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_ItemCategory(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
+        {
+            ABServiceRetObject ret = SaveSingleLineMaster(apiData, (AbMenuMaster)FAB.ItemCategory, is_new_mode, master, DataAccess.SetQuerySubType.SaveItemCategory, null,
+                ImageParam(master == null ? null : master.image_data));
+            if (ret.ReturnCode == APIReturnCode.Success)
+            {
+                SaveBinaryToPath(apiData, (AbMenuMaster)FAB.ItemCategory, master.id, master.image_data, master.image_url, true, is_new_mode);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// A unit: name is the short name, description the full name, misc1 the GST unit code
+        /// (UQC) and sequence the number of decimals quantities take. SaveItemUnit: head,
+        /// full_name, uqc, decimal_digit.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_ItemUnit(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
+        {
+            if (master != null && (master.sequence < 0 || master.sequence > 6))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Decimal digits must be 0 to 6");
+            }
+            return SaveSingleLineMaster(apiData, (AbMenuMaster)FAB.ItemUnit, is_new_mode, master, DataAccess.SetQuerySubType.SaveItemUnit, null,
+                new QueryParamML(ParamTypeML.String, master == null ? "" : master.description, 100),
+                new QueryParamML(ParamTypeML.String, master == null ? "" : master.misc1, 10),
+                new QueryParamML(ParamTypeML.Int, master == null ? 0 : master.sequence));
+        }
+
+        #endregion
+
+        #region Territory, state, common, floors, categories
+
+        /// <summary>SaveTerritory: head.</summary>
+        internal static ABServiceRetObject SaveUpdate_Territory(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
+        {
+            return SaveSingleLineMaster(apiData, AbMenuMaster.MstTerritory, is_new_mode, master, DataAccess.SetQuerySubType.SaveTerritory, null);
+        }
+
+        /// <summary>
+        /// A state of a country (parent is the country code). SaveStateMaster: head, country_code.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_State(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
+        {
+            if (master != null && string.IsNullOrWhiteSpace(master.parent))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Country cannot be left blank");
+            }
+            return SaveSingleLineMaster(apiData, AbMenuMaster.MstState, is_new_mode, master, DataAccess.SetQuerySubType.SaveStateMaster, null,
+                new QueryParamML(ParamTypeML.String, master == null ? "" : master.parent, 10));
+        }
+
+        /// <summary>
+        /// A value of one of the common masters (product hierarchy, categories, ...): the kind is
+        /// master.master_type. SaveCommonMaster: head (master_type is the kind).
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_CommonMaster(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
+        {
+            if (master == null || master.master_type == AbMenuMaster.None)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : master_type");
+            }
+            return SaveSingleLineMaster(apiData, master.master_type, is_new_mode, master, DataAccess.SetQuerySubType.SaveCommonMaster, null);
+        }
+
+        /// <summary>SaveProductionFloor: head.</summary>
+        internal static ABServiceRetObject SaveUpdate_ProductionFloor(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
+        {
+            return SaveSingleLineMaster(apiData, AbMenuMaster.ProductionFloor, is_new_mode, master, DataAccess.SetQuerySubType.SaveProductionFloor, null);
+        }
+
+        /// <summary>
+        /// A party category (customer or supplier kind by master_type). SavePartyCategory: head.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_PartyCategory(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, AbISingleLineMaster info)
+        {
+            return SaveSingleLineMaster(apiData, master_type, is_new_mode, info, DataAccess.SetQuerySubType.SavePartyCategory, null);
+        }
+
+        /// <summary>
+        /// A price category (sales or purchase by master_type). SavePriceCategory: head.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_PriceCategory(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, AbISingleLineMaster info)
+        {
+            return SaveSingleLineMaster(apiData, master_type, is_new_mode, info, DataAccess.SetQuerySubType.SavePriceCategory, null);
+        }
+
+        #endregion
+
+        #region Transporter, sales executive, port, warehouse
+
+        /// <summary>
+        /// A transporter; a GST number, when given, must be a valid one. SaveTransporter: head,
+        /// gst_no, website_url, predefined.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_Transporter(APIExtendedData apiData, bool is_new_mode, AbITransporter transporter)
+        {
+            if (transporter == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : transporter");
+            }
+            if (transporter.code_config == null) transporter.code_config = new ABMasterCodeConfig();
+            AbMenuMaster master_type = (AbMenuMaster)FAB.Transporter;
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            AbApprovalStatus approval_status = AbApprovalStatus.Approved;
+            ABServiceRetObject ret = DataValidationMaster(apiData, master_type, is_new_mode, transporter, ref transporter.code_config, ref approval_status, transporter.id, transporter.name, null, lstSetData);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            transporter.gst_no = (transporter.gst_no ?? "").Trim().ToUpper();
+            if (transporter.gst_no.Length > 0 && transporter.gst_no.Length != 15)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Invalid GST No. " + transporter.gst_no);
+            }
+            List<QueryParamML> values = MasterHeadParams(apiData, transporter.id, transporter.name, master_type, transporter.code_config, transporter.inactive, 100);
+            values.Add(new QueryParamML(ParamTypeML.String, transporter.gst_no, 15));
+            values.Add(new QueryParamML(ParamTypeML.String, transporter.website_url, 200));
+            values.Add(new QueryParamML(ParamTypeML.Bool, transporter.predefined));
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTransporter, values.ToArray()));
+            SaveFLNames(transporter.fl_names, apiData.enterprise_id, apiData.company_id, transporter.id, master_type, lstSetData);
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = transporter.id;
+            return ret;
+        }
+
+        /// <summary>
+        /// A sales executive with the one it reports to and its commission. SaveSalesExecutive:
+        /// head, phone, email, reporting_to_id, commission_rate, rate_on, amount_type.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_SalesExecutive(APIExtendedData apiData, bool is_new_mode, AbISalesExecutive executive)
+        {
+            if (executive == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : executive");
+            }
+            if (executive.code_config == null) executive.code_config = new ABMasterCodeConfig();
+            if (executive.reporting_to == null) executive.reporting_to = new AbIIDValue();
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            AbApprovalStatus approval_status = AbApprovalStatus.Approved;
+            ABServiceRetObject ret = DataValidationMaster(apiData, AbMenuMaster.SalesExecutiveMaster, is_new_mode, executive, ref executive.code_config, ref approval_status, executive.id, executive.name, null, lstSetData);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            if (ABConvert.ToGuid(executive.reporting_to.id) == ABConvert.ToGuid(executive.id))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "A sales executive cannot report to itself");
+            }
+            if (executive.commission_rate < 0)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Commission rate cannot be negative");
+            }
+            List<QueryParamML> values = MasterHeadParams(apiData, executive.id, executive.name, AbMenuMaster.SalesExecutiveMaster, executive.code_config, executive.inactive, 100);
+            values.Add(new QueryParamML(ParamTypeML.String, executive.phone, 20));
+            values.Add(new QueryParamML(ParamTypeML.String, executive.email, 100));
+            values.Add(new QueryParamML(ParamTypeML.Guid, executive.reporting_to.id));
+            values.Add(new QueryParamML(ParamTypeML.Decimal, executive.commission_rate));
+            values.Add(new QueryParamML(ParamTypeML.Int, executive.rate_on.GetHashCode()));
+            values.Add(new QueryParamML(ParamTypeML.Int, executive.amount_type.GetHashCode()));
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveSalesExecutive, values.ToArray()));
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = executive.id;
+            return ret;
+        }
+
+        private static void AddAddressParams(List<QueryParamML> values, ABAddressInfo address)
+        {
+            if (address == null) address = new ABAddressInfo();
+            values.Add(new QueryParamML(ParamTypeML.String, address.address, 500));
+            values.Add(new QueryParamML(ParamTypeML.String, address.country, 10));
+            values.Add(new QueryParamML(ParamTypeML.Guid, address.state));
+            values.Add(new QueryParamML(ParamTypeML.Guid, address.city));
+            values.Add(new QueryParamML(ParamTypeML.String, address.pin, 20));
+            values.Add(new QueryParamML(ParamTypeML.String, address.phone, 50));
+            values.Add(new QueryParamML(ParamTypeML.String, address.email, 100));
+            values.Add(new QueryParamML(ParamTypeML.String, address.longitude, 30));
+            values.Add(new QueryParamML(ParamTypeML.String, address.latitude, 30));
+        }
+
+        /// <summary>
+        /// A port (of loading or discharge, on export documents). SavePort: head, address, country,
+        /// state_id, city_id, pin, phone, email, longitude, latitude.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_Port(APIExtendedData apiData, bool is_new_mode, AbPort info)
+        {
+            if (info == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : info");
+            }
+            if (info.code_config == null) info.code_config = new ABMasterCodeConfig();
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            AbApprovalStatus approval_status = AbApprovalStatus.Approved;
+            ABServiceRetObject ret = DataValidationMaster(apiData, AbMenuMaster.Port, is_new_mode, info, ref info.code_config, ref approval_status, info.id, info.name, null, lstSetData);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            List<QueryParamML> values = MasterHeadParams(apiData, info.id, info.name, AbMenuMaster.Port, info.code_config, info.inactive, 100);
+            AddAddressParams(values, info.address);
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePort, values.ToArray()));
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = info.id;
+            return ret;
+        }
+
+        /// <summary>
+        /// A warehouse (godown) with its address; a job worker's or party's warehouse (type other
+        /// than own) names its party. SaveWarehouse: head, address, country, state_id, city_id,
+        /// pin, phone, email, longitude, latitude, type, party_id, predefined.
+        /// </summary>
+        internal static ABServiceRetObject SaveUpdate_Warehouse(APIExtendedData apiData, bool is_new_mode, AbIWarehouseInformation warehouse_information)
+        {
+            if (warehouse_information == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : warehouse_information");
+            }
+            AbIWarehouseInformation w = warehouse_information;
+            if (w.code_config == null) w.code_config = new ABMasterCodeConfig();
+            if (w.party == null) w.party = new AbIIDValue();
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            AbApprovalStatus approval_status = AbApprovalStatus.Approved;
+            ABServiceRetObject ret = DataValidationMaster(apiData, AbMenuMaster.Warehouse, is_new_mode, w, ref w.code_config, ref approval_status, w.id, w.name, null, lstSetData);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            if (w.type != 0 && !AbValidateData.IsValidGUID(w.party.id))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Party cannot be left blank for this warehouse type");
+            }
+            ret = FABGenericService.IsDuplicateMasterName(apiData, AbMenuMaster.Warehouse, w.id, w.name);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            List<QueryParamML> values = MasterHeadParams(apiData, w.id, w.name, AbMenuMaster.Warehouse, w.code_config, false, 100);
+            AddAddressParams(values, w.address);
+            values.Add(new QueryParamML(ParamTypeML.Int, w.type));
+            values.Add(new QueryParamML(ParamTypeML.Guid, w.type == 0 ? "" : w.party.id));
+            values.Add(new QueryParamML(ParamTypeML.Bool, w.predefined));
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveWarehouse, values.ToArray()));
+            SaveFLNames(w.fl_names, apiData.enterprise_id, apiData.company_id, w.id, AbMenuMaster.Warehouse, lstSetData);
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = w.id;
+            return ret;
+        }
+
+        #endregion
+    }
+}
