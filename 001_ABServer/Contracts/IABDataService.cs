@@ -2323,7 +2323,7 @@ namespace ABServer
         // src/ABDataService.40.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveGSTRReturnFileFigure", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
-        ABServiceRetObject SaveGSTRReturnFileFigure(GSTRReturnFileFigure info);
+        ABServiceRetObject SaveGSTRReturnFileFigure(Integration.GSPIntegrationService.GSTRReturnFileFigure info);
 
         // src/ABDataService.40.cs
         [OperationContract]
