@@ -321,6 +321,343 @@ namespace ABServer
         }
 
         #endregion
+
+        #region Table copy of the sync operations
+
+        /// <summary>
+        /// The columns of a table and their MySQL data types, from information_schema: the
+        /// enterprise database for the enterprise tables, else any company database (all company
+        /// databases share one layout).
+        /// </summary>
+        internal static Dictionary<string, string> GetSchema(DatabaseType dbType, string table_name)
+        {
+            Dictionary<string, string> schema = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            string table = ABConvert.ToString(table_name);
+            if (table.Contains(".")) table = table.Substring(table.LastIndexOf('.') + 1);
+            string error;
+            DataSet ds = FABDataService.GetMiscParam(null,
+                "select column_name, max(data_type) as data_type from information_schema.columns where table_name = @1" +
+                (dbType == DatabaseType.Static ? " and table_schema = database()" : "") + " group by column_name",
+                DatabaseType.Static, out error, new QueryParamML(ParamTypeML.String, table));
+            if (!ABConvert.IsEmptyDataSet(ds))
+            {
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                {
+                    schema[ABConvert.ToString(dr["column_name"])] = ABConvert.ToString(dr["data_type"]).ToLowerInvariant();
+                }
+            }
+            return schema;
+        }
+
+        private static QueryParamML SchemaParam(string data_type, object value)
+        {
+            if (value == null || value == DBNull.Value) return new QueryParamML(ParamTypeML.Any, DBNull.Value);
+            switch (data_type)
+            {
+                case "int": case "tinyint": case "smallint": case "mediumint": case "bigint": case "bit":
+                    return new QueryParamML(ParamTypeML.Any, value is bool ? ((bool)value ? 1 : 0) : (object)ABConvert.ToInt64(value));
+                case "decimal": case "double": case "float":
+                    return new QueryParamML(ParamTypeML.Any, (decimal)ABConvert.ToDouble(value));
+                case "date": case "datetime": case "timestamp":
+                    return new QueryParamML(ParamTypeML.DateTime, ABConvert.ToDateTime(value));
+                case "blob": case "longblob": case "mediumblob": case "tinyblob": case "binary": case "varbinary":
+                    return new QueryParamML(ParamTypeML.Binary, value as byte[] ?? ABConvert.Base64StringToByteArray(ABConvert.ToString(value)));
+                default:
+                    return new QueryParamML(ParamTypeML.Any, value is DateTime ? ABConvert.ToDateTimeString(value) : ABConvert.ToString(value));
+            }
+        }
+
+        private static List<DataColumn> SchemaColumns(DataColumnCollection columns, Dictionary<string, string> schemaInfo)
+        {
+            return columns.Cast<DataColumn>().Where(c => schemaInfo == null || schemaInfo.Count == 0 || schemaInfo.ContainsKey(c.ColumnName)).ToList();
+        }
+
+        private static string SchemaType(Dictionary<string, string> schemaInfo, string column)
+        {
+            string t;
+            return schemaInfo != null && schemaInfo.TryGetValue(column, out t) ? t : "";
+        }
+
+        /// <summary>
+        /// An insert of the row into the table with its values as parameters (@0..@n), only the
+        /// columns the table has, each value typed as its column.
+        /// </summary>
+        internal static DynamicQuery InsertCommand(string table_name, DataColumnCollection columns, DataRow dr, Dictionary<string, string> schemaInfo)
+        {
+            List<DataColumn> cols = SchemaColumns(columns, schemaInfo);
+            List<QueryParamML> values = new List<QueryParamML>();
+            foreach (DataColumn dc in cols) values.Add(SchemaParam(SchemaType(schemaInfo, dc.ColumnName), dr[dc]));
+            string query = "insert into " + table_name + " (" + string.Join(", ", cols.Select(c => "`" + c.ColumnName + "`")) + ") values (" +
+                string.Join(", ", Enumerable.Range(0, cols.Count).Select(i => "@" + i)) + ")";
+            return new DynamicQuery(query, values);
+        }
+
+        /// <summary>
+        /// An update of the row (found by its id) with its values as parameters.
+        /// </summary>
+        internal static DynamicQuery UpdateCommand(string table_name, DataColumnCollection columns, DataRow dr, Dictionary<string, string> schemaInfo)
+        {
+            List<DataColumn> cols = SchemaColumns(columns, schemaInfo).Where(c => !string.Equals(c.ColumnName, "id", StringComparison.OrdinalIgnoreCase)).ToList();
+            List<QueryParamML> values = new List<QueryParamML>();
+            foreach (DataColumn dc in cols) values.Add(SchemaParam(SchemaType(schemaInfo, dc.ColumnName), dr[dc]));
+            values.Add(new QueryParamML(ParamTypeML.Any, ABConvert.ToString(dr["id"])));
+            string query = "update " + table_name + " set " + string.Join(", ", cols.Select((c, i) => "`" + c.ColumnName + "` = @" + i)) + " where id = @" + cols.Count;
+            return new DynamicQuery(query, values);
+        }
+
+        /// <summary>
+        /// A column's value of a row as SQL text: quoted text, dates as yyyy-MM-dd HH:mm:ss,
+        /// numbers in the invariant form, null as null.
+        /// </summary>
+        internal static string GetStringValue(DataColumn dc, DataRow dr)
+        {
+            object value = dr[dc];
+            if (value == null || value == DBNull.Value) return "null";
+            if (dc.DataType == typeof(DateTime)) return "'" + ABConvert.ToDateTimeString(value) + "'";
+            if (dc.DataType == typeof(bool)) return (bool)value ? "1" : "0";
+            if (dc.DataType == typeof(string) || dc.DataType == typeof(Guid)) return "'" + MySqlHelper.EscapeString(ABConvert.ToString(value)) + "'";
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Runs the queued inserts in one transaction; on success every id of the batch is listed in
+        /// dtOut. The queues are emptied for the next batch.
+        /// </summary>
+        internal static void ExecuteBulkCommand(APIExtendedData apiData, List<DynamicQuery> lstCommands, List<string> lstId, DataTable dtOut, string schemaName, string tableName)
+        {
+            ABServiceRetObject response = DataAccess.ExecuteCommands(apiData, lstCommands);
+            if (response.ReturnCode == APIReturnCode.OK)
+            {
+                foreach (string id in lstId)
+                {
+                    DataRow nr = dtOut.NewRow();
+                    nr["table_schema"] = schemaName;
+                    nr["table_name"] = tableName;
+                    nr["id_value"] = id;
+                    dtOut.Rows.Add(nr);
+                }
+            }
+            else
+            {
+                ABLogger.LogError(apiData, MethodBase.GetCurrentMethod(), tableName + ": " + response.Message);
+            }
+            lstCommands.Clear();
+            lstId.Clear();
+        }
+
+        /// <summary>
+        /// All rows of one table (name checked), as JSON.
+        /// </summary>
+        internal static ABServiceRetObject GetAllRecordsForTable(string table_name, DatabaseType db_type)
+        {
+            if (string.IsNullOrWhiteSpace(table_name) || !System.Text.RegularExpressions.Regex.IsMatch(table_name, @"^[A-Za-z0-9_]+$"))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : table_name");
+            }
+            string error;
+            DataSet ds = FABDataService.GetMisc(null, "select * from " + table_name, db_type, out error);
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
+            ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
+            return ret;
+        }
+
+        /// <summary>
+        /// A script that replays the given documents (vtype, vid rows) on another database: for
+        /// every table of db_name with a vid column, the document's rows are deleted and inserted
+        /// again. JsonDataTable holds the script.
+        /// </summary>
+        internal static ABServiceRetObject GenerateScriptForDatabseMySQL(string db_name, SyncFor sync_for, string enterprise_id, string company_id, DataTable dtDocuments, bool for_mysql)
+        {
+            List<string> vids = dtDocuments.Rows.Cast<DataRow>().Select(r => ABConvert.ToString(r["vid"])).Where(v => AbValidateData.IsValidGUID(v)).Distinct().ToList();
+            if (vids.Count == 0) return new ABServiceRetObject(APIReturnCode.OK, "");
+            APIExtendedData apiData = new APIExtendedData();
+            apiData.db_name = db_name;
+            apiData.enterprise_id = enterprise_id;
+            apiData.company_id = company_id;
+            string error;
+            DataSet dsTables = FABDataService.GetMiscParam(apiData, "select distinct table_name from information_schema.columns where table_schema = database() and column_name = 'vid' " +
+                " and table_name in (select table_name from information_schema.tables where table_schema = database() and table_type = 'BASE TABLE') order by table_name", DatabaseType.Online, out error);
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            string vid_list = string.Join(",", vids.Select(v => "'" + v + "'"));
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine("SET FOREIGN_KEY_CHECKS = 0;");
+            foreach (DataRow drTable in dsTables.Tables[0].Rows)
+            {
+                string table = ABConvert.ToString(drTable[0]);
+                DataSet ds = FABDataService.GetMisc(apiData, "select * from " + table + " where vid in (" + vid_list + ")", DatabaseType.Online, out error);
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                sb.AppendLine("delete from " + table + " where vid in (" + vid_list + ");");
+                if (ABConvert.IsEmptyDataSet(ds)) continue;
+                string columns = string.Join(", ", ds.Tables[0].Columns.Cast<DataColumn>().Select(c => "`" + c.ColumnName + "`"));
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                {
+                    sb.AppendLine("insert into " + table + " (" + columns + ") values (" +
+                        string.Join(", ", ds.Tables[0].Columns.Cast<DataColumn>().Select(c => c.DataType == typeof(byte[]) && dr[c] != DBNull.Value ? "0x" + BitConverter.ToString((byte[])dr[c]).Replace("-", "") : GetStringValue(c, dr))) + ");");
+                }
+            }
+            sb.AppendLine("SET FOREIGN_KEY_CHECKS = 1;");
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
+            ret.JsonDataTable = sb.ToString();
+            return ret;
+        }
+
+        /// <summary>
+        /// The tables in the order a replay needs: a table after the tables its foreign keys name.
+        /// </summary>
+        internal static List<string> GetExportOrder(MySqlConnection conn, List<string> tableNameList)
+        {
+            Dictionary<string, HashSet<string>> parents = tableNameList.ToDictionary(t => t, t => new HashSet<string>(), StringComparer.OrdinalIgnoreCase);
+            using (MySqlCommand cmd = conn.CreateCommand())
+            {
+                cmd.CommandText = "select table_name, referenced_table_name from information_schema.key_column_usage where table_schema = database() and referenced_table_name is not null";
+                using (MySqlDataReader reader = cmd.ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        string child = reader.GetString(0), parent = reader.GetString(1);
+                        if (parents.ContainsKey(child) && parents.ContainsKey(parent) && !string.Equals(child, parent, StringComparison.OrdinalIgnoreCase)) parents[child].Add(parent);
+                    }
+                }
+            }
+            List<string> order = new List<string>();
+            HashSet<string> done = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            HashSet<string> visiting = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            Action<string> visit = null;
+            visit = t =>
+            {
+                if (done.Contains(t) || !visiting.Add(t)) return;
+                foreach (string p in parents[t]) visit(p);
+                visiting.Remove(t);
+                done.Add(t);
+                order.Add(t);
+            };
+            foreach (string t in tableNameList) visit(t);
+            return order;
+        }
+
+        #endregion
+
+        #region Small helpers
+
+        /// <summary>A six-digit one-time password from a cryptographic random source.</summary>
+        internal static string GenerateOTP()
+        {
+            byte[] b = new byte[4];
+            using (var rng = System.Security.Cryptography.RandomNumberGenerator.Create()) rng.GetBytes(b);
+            return (BitConverter.ToUInt32(b, 0) % 900000 + 100000).ToString(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The distance in kilometres between two points (haversine, earth radius 6371 km).</summary>
+        internal static double GetDistanceBetweenPoints(double lat1, double lon1, double lat2, double lon2)
+        {
+            double dLat = (lat2 - lat1) * Math.PI / 180, dLon = (lon2 - lon1) * Math.PI / 180;
+            double a = Math.Sin(dLat / 2) * Math.Sin(dLat / 2) + Math.Cos(lat1 * Math.PI / 180) * Math.Cos(lat2 * Math.PI / 180) * Math.Sin(dLon / 2) * Math.Sin(dLon / 2);
+            return 6371 * 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
+        }
+
+        /// <summary>
+        /// A contact template with its placeholders (&lt;column&gt;, as the templates write them)
+        /// replaced by the contact row's values.
+        /// </summary>
+        internal static string ParseMessageContactManagement(string message, DataRow dr)
+        {
+            string text = ABConvert.ToString(message);
+            foreach (DataColumn dc in dr.Table.Columns)
+            {
+                text = System.Text.RegularExpressions.Regex.Replace(text, "<" + System.Text.RegularExpressions.Regex.Escape(dc.ColumnName) + ">", ABConvert.ToString(dr[dc]).Replace("$", "$$"), System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// Drops what is cached for an enterprise and its companies (here and in Redis).
+        /// </summary>
+        internal static ABServiceRetObject ResetEnterpriseStatic(string enterprise_id)
+        {
+            if (!AbValidateData.IsValidGUID(enterprise_id))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : enterprise_id");
+            }
+            string error;
+            DataSet ds = FABDataService.GetMiscParam(null, "select id from ent_company where enterprise_id = @1", DatabaseType.Static, out error,
+                new QueryParamML(ParamTypeML.Guid, enterprise_id));
+            if (!ABConvert.IsEmptyDataSet(ds))
+            {
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                {
+                    string company_id = ABConvert.ToString(dr["id"]);
+                    ServerLocalStaticData.DeleteAllKeysStartWith(company_id);
+                    ServerStatic.ResetKeyContains(company_id);
+                }
+            }
+            ServerLocalStaticData.ResetCompanyOfEnterprise(enterprise_id);
+            ServerLocalStaticData.DeleteAllKeysStartWith(enterprise_id);
+            ServerStatic.ResetKeyContains(enterprise_id);
+            return new ABServiceRetObject(APIReturnCode.OK, "");
+        }
+
+        private static ABServiceRetObject ClearCompanyTables(APIExtendedData apiData, string company_id, string table_condition)
+        {
+            if (!AbValidateData.IsValidGUID(company_id) || apiData == null || ABConvert.ToGuid(apiData.company_id) != ABConvert.ToGuid(company_id))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : company_id");
+            }
+            string error;
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select c.table_name, max(case when p.column_name is null then 0 else 1 end) as has_predefined " +
+                " from information_schema.columns c " +
+                " left outer join information_schema.columns p on p.table_schema = c.table_schema and p.table_name = c.table_name and p.column_name = 'predefined' " +
+                " where c.table_schema = database() and c.column_name = 'company_id' and (" + table_condition + ") " +
+                " and c.table_name in (select table_name from information_schema.tables where table_schema = database() and table_type = 'BASE TABLE') group by c.table_name", DatabaseType.Online, out error);
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.OtherError, error);
+            List<SetDataInfo> lst = new List<SetDataInfo>();
+            lst.Add(FABDataService.MiscSet(DatabaseType.Online, "SET foreign_key_checks = 0"));
+            if (!ABConvert.IsEmptyDataSet(ds))
+            {
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                {
+                    lst.Add(FABDataService.MiscSet(DatabaseType.Online, "delete from " + ABConvert.ToString(dr["table_name"]) + " where company_id = @1" +
+                        (ABConvert.ToInt32(dr["has_predefined"]) == 1 ? " and ifnull(predefined, 0) = 0" : ""), new QueryParamML(ParamTypeML.Guid, company_id)));
+                }
+            }
+            lst.Add(FABDataService.MiscSet(DatabaseType.Online, "SET foreign_key_checks = 1"));
+            ABServiceRetObject ret = DataAccess.SetData(apiData, lst);
+            ServerLocalStaticData.DeleteAllKeysStartWith(company_id);
+            ServerStatic.ResetKeyContains(company_id);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.ReturnCode = APIReturnCode.OK;
+            return ret;
+        }
+
+        /// <summary>
+        /// Deletes every document of the logged-in company: the rows of the transaction tables
+        /// (tr_, et_, log_transaction and the posting logs) that carry its company_id.
+        /// </summary>
+        internal static ABServiceRetObject ClearCompanyTransaction(APIExtendedData apiData, string company_id)
+        {
+            return ClearCompanyTables(apiData, company_id, "c.table_name like 'tr\\_%' or c.table_name like 'et\\_%' or c.table_name in ('log_transaction', 'log_edit')");
+        }
+
+        /// <summary>
+        /// Deletes the masters of the logged-in company that the user made (predefined rows stay).
+        /// </summary>
+        internal static ABServiceRetObject ClearCompanyMaster(APIExtendedData apiData, string company_id)
+        {
+            return ClearCompanyTables(apiData, company_id, "c.table_name like 'mst\\_%'");
+        }
+
+        /// <summary>
+        /// Where a tag image of a jewellery document is kept: the attachment folder of the company
+        /// and document type, under the tag's name.
+        /// </summary>
+        internal static string GetJwelleryTagPath(APIExtendedData apiData, AbMenuMaster VType, string name)
+        {
+            if (apiData == null || string.IsNullOrWhiteSpace(name)) return string.Empty;
+            string folder = System.IO.Path.Combine(GetServiceSubDirectoryPath(AbFilePath.DocumentAttachement), ServerStatic.GetCompanyBasicSetup(apiData).code, VType.GetHashCode().ToString());
+            System.IO.Directory.CreateDirectory(folder);
+            return System.IO.Path.Combine(folder, System.IO.Path.GetFileName(name) + ".jpg");
+        }
+
+        #endregion
     }
 }
 
