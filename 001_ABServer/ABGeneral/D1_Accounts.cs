@@ -168,9 +168,9 @@ namespace ABGeneral
         [DataMember]
         public string billing_address;
         [DataMember]
-        public string category;
+        public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public double conversion_rate;
         [DataMember]
@@ -192,7 +192,7 @@ namespace ABGeneral
         [DataMember]
         public AbILogistic logistic = new AbILogistic();
         [DataMember]
-        public string party;
+        public AbIIDValue party = new AbIIDValue();
         [DataMember]
         public string party_contact_person;
         [DataMember]
@@ -206,9 +206,9 @@ namespace ABGeneral
         [DataMember]
         public AbPaymentLink payment_link;
         [DataMember]
-        public string payment_term;
+        public AbIIDValue payment_term = new AbIIDValue();
         [DataMember]
-        public string project;
+        public AbIIDValue project = new AbIIDValue();
         [DataMember]
         public string ref_date;
         [DataMember]
@@ -220,7 +220,7 @@ namespace ABGeneral
         [DataMember]
         public string shipping_address;
         [DataMember]
-        public string shipping_address_master;
+        public AbIIDValue shipping_address_master = new AbIIDValue();
         [DataMember]
         public int tax_style;
         [DataMember]
@@ -228,7 +228,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -461,7 +461,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public double conversion_rate;
         [DataMember]
@@ -538,7 +538,7 @@ namespace ABGeneral
         [DataMember]
         public double cgst_amount;
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public double conversion_rate;
         [DataMember]
@@ -651,7 +651,7 @@ namespace ABGeneral
         [DataMember]
         public AbIGSTAdjustmentDetail cess = new AbIGSTAdjustmentDetail();
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string gstn_no;
         [DataMember]
@@ -726,7 +726,7 @@ namespace ABGeneral
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public AbIIDValue debit_ledger = new AbIIDValue();
         [DataMember]
@@ -765,7 +765,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string due_date;
         [DataMember]
@@ -845,7 +845,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public double conversion_rate;
         [DataMember]
@@ -917,7 +917,7 @@ namespace ABGeneral
         [DataMember]
         public string shipping_address;
         [DataMember]
-        public string shipping_address_master;
+        public AbIIDValue shipping_address_master = new AbIIDValue();
         [DataMember]
         public string tally_id;
         [DataMember]
@@ -959,7 +959,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string id;
         [DataMember]
@@ -1059,7 +1059,7 @@ namespace ABGeneral
         [DataMember]
         public ABMasterCodeConfig code_config;
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
@@ -1225,7 +1225,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue cash_bank_gl = new AbIIDValue();
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string id;
         [DataMember]

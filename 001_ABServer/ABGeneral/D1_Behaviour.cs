@@ -157,10 +157,10 @@ namespace ABGeneral
             this.name = ABConvert.ToString(name);
         }
 
-        /// <summary>Takes only the id; the name of the previous id no longer applies.</summary>
-        public void SetValue(string id)
+        /// <summary>Takes only the id (a string, or a row's value: DBNull gives ""); the name of the previous id no longer applies.</summary>
+        public void SetValue(object id)
         {
-            this.id = id ?? "";
+            this.id = ABConvert.ToString(id);
             this.name = "";
         }
 

@@ -307,7 +307,7 @@ namespace ABGeneral
         [DataMember]
         public string collaborators;
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public AbIIDValue customer = new AbIIDValue();
         [DataMember]
@@ -385,7 +385,7 @@ namespace ABGeneral
         [DataMember]
         public string collaborators;
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string description;
         [DataMember]
@@ -474,7 +474,7 @@ namespace ABGeneral
         [DataMember]
         public string collaborators;
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string description;
         [DataMember]

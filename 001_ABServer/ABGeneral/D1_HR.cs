@@ -92,7 +92,7 @@ namespace ABGeneral
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string Desription;
         [DataMember]
@@ -113,7 +113,7 @@ namespace ABGeneral
     public partial class AbEndOfService
     {
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public AbIIDValue employee = new AbIIDValue();
         [DataMember]
@@ -872,7 +872,7 @@ namespace ABGeneral
         [DataMember]
         public List<AbAttachment> attachments = new List<AbAttachment>();
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public List<AbIEmployeeTourDetail> detail = new List<AbIEmployeeTourDetail>();
         [DataMember]
@@ -926,7 +926,7 @@ namespace ABGeneral
         [DataMember]
         public string cheque_no;
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public List<AbIExpenseClaimDetail> detail = new List<AbIExpenseClaimDetail>();
         [DataMember]

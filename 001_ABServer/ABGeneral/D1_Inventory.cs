@@ -171,7 +171,7 @@ namespace ABGeneral
         [DataMember]
         public string asset_no;
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public AbIIDValue from_attribute1 = new AbIIDValue();
         [DataMember]
@@ -327,7 +327,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public AbIIDValue finish_attribute_1 = new AbIIDValue();
         [DataMember]
@@ -392,7 +392,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue boiler = new AbIIDValue();
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string id;
         [DataMember]
@@ -423,7 +423,7 @@ namespace ABGeneral
         [DataMember]
         public int boys;
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string id;
         [DataMember]
@@ -478,7 +478,7 @@ namespace ABGeneral
     public partial class ABICashewProductionHumidityBorma
     {
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string id;
         [DataMember]
@@ -564,7 +564,7 @@ namespace ABGeneral
         [DataMember]
         public double chura_qty;
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public double husk_per;
         [DataMember]
@@ -599,7 +599,7 @@ namespace ABGeneral
     public partial class ABICashewProductionPeeling
     {
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string id;
         [DataMember]
@@ -652,7 +652,7 @@ namespace ABGeneral
     public partial class ABICashewProductionPlanning
     {
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public int cutting_section_pcs;
         [DataMember]
@@ -759,7 +759,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue asset_item = new AbIIDValue();
         [DataMember]
-        public AbITransactionCommonPorperies common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public double cost;
         [DataMember]
@@ -823,7 +823,7 @@ namespace ABGeneral
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public List<AbItemDetail> item_detail = new List<AbItemDetail>();
         [DataMember]
@@ -1232,7 +1232,7 @@ namespace ABGeneral
         [DataMember]
         public bool closed;
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public AbIIDValue customer = new AbIIDValue();
         [DataMember]
@@ -1321,7 +1321,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
         [DataMember]
-        public AbIReportFilter common_property;
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
         public string id;
         [DataMember]

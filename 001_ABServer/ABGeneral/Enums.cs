@@ -1330,13 +1330,6 @@ namespace ABGeneral
         One = 0,
     }
 
-    public enum ABNotificationMode
-    {
-        WhatsApp = 0,
-        Email = 1,
-        SMS = 2,
-    }
-
     public enum ABNotificationSendTo
     {
         assigned_authorized_approver = 0,
@@ -1776,6 +1769,7 @@ namespace ABGeneral
     {
         None = 0,
         no = 1,
+        NONE = None,
     }
 
     public enum ABSalesReturnStockPostingOn
@@ -2895,11 +2889,6 @@ namespace ABGeneral
         InclusiveOfTax = 0,
     }
 
-    public enum AbManageWarehouse
-    {
-        NONE = 0,
-    }
-
     public enum AbMenuGroup
     {
         Order = 0,
@@ -3518,11 +3507,6 @@ namespace ABGeneral
         Voucher = 0,
     }
 
-    public enum AbSalesExecutiveOption
-    {
-        NONE = 0,
-    }
-
     public enum AbSalesGSTType
     {
         NONE = 0,
@@ -3608,11 +3592,6 @@ namespace ABGeneral
         ITEM_BASED = 3,
     }
 
-    public enum AbSubItemNo
-    {
-        NONE = 0,
-    }
-
     public enum AbSubItemSetup
     {
         None = 0,
@@ -3684,16 +3663,6 @@ namespace ABGeneral
         label_Annually = 5,
         label_Monthly = 6,
         label_Quarterly = 7,
-    }
-
-    public enum AbTaxApplicableInSalesPurchase
-    {
-        NONE = 0,
-    }
-
-    public enum AbTemplateMode
-    {
-        SMS = 0,
     }
 
     public enum AbTourExpenseCategory

@@ -202,7 +202,7 @@ namespace ABServer
                             if (is_financial_year_last_month && ABConvert.ToInt32(leave["transferable"]) == 0)
                             {
                                 string leave_date = ABConvert.ToDateTimeString(ABConvert.ToMonthEndDate(attendence.year, attendence.month));
-                                double leave_balance = FABHRPayroll.GetLeaveBalance(AB_UserSchema, attendence.employee_id, ABConvert.ToString(leave["leave_id"]), leave_date);
+                                double leave_balance = FABHRPayroll.GetLeaveBalance(AB_UserSchema, attendence.employee_id, ABConvert.ToString(leave["leave_id"]), leave_date, "");
 
                                 if (leave_balance != 0)
                                 {

@@ -533,7 +533,7 @@ namespace ABServer
             ABServiceRetObject retObj = FABDataService.GetShortList(null,
                                                         AbMasterListType.Asset_Number,
                                                         new_id: new_id,
-                                                        ref_id: asset_item_id);
+                                                        parent_id: asset_item_id);
             return retObj;
         }
 

@@ -498,7 +498,7 @@ namespace ABServer
 
                 foreach (AbOrderStatus info in status_list)
                 {
-                    FABDataService.UpdatePOSOrderStatus(info.order_id, (POSOrderStatus)info.status, "Update Order From LANRERIA");
+                    FABDataService.UpdatePOSOrderStatus(info.order_id, (POSOrderStatus)info.status, "Update Order From LANRERIA", "", "", "", null);
                 }
 
                 return new ABServiceRetObject(APIReturnCode.OK);

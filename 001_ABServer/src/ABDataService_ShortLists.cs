@@ -19,7 +19,7 @@ namespace ABServer
         // 121 GSTN
         public ABGeneral.ABServiceRetObject ShortList_GSTIN()
         {
-            return FABDataService.GetShortList(null, AbMasterListType.GSTIN);
+            return FABDataService.GetShortList(null, AbMasterListType.GSTIN, "");
         }
 
         // 43 User under User

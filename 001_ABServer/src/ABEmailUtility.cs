@@ -1652,7 +1652,7 @@ namespace ABServer
                     (send_sms && sms_message.Contains("<ABDocLink>"))
                     )
                 {
-                    ret_obj_pdf_print = FABUtilityService.GetDocumentPrint(apiData, vid, "", VType, 1, AbFileTypes.Pdf, false, email_sms_config.send_digitally_signed_document);
+                    ret_obj_pdf_print = FABUtilityService.GetDocumentPrint(apiData, vid, "", (ABPrintMenuMaster)VType, 1, AbFileTypes.Pdf, false, email_sms_config.send_digitally_signed_document);
 
                     if (ret_obj_pdf_print != null)
                     {

@@ -2795,7 +2795,7 @@ namespace ABServer
 
         public ABServiceRetObject CopyCompanyData(ABCopyCompanyInfo info)
         {
-            return FABCopyCompany.CopyCompanyData(info);
+            return FABCopyCompany.CopyCompanyData(info, null);
         }
         #endregion
 

@@ -168,7 +168,7 @@ namespace ABServer
                 ABLicenseMode license_mode = offlineparameters.GetLicenseMode();
                 Dictionary<AbMenuMaster, string> schedule_date_fields = new Dictionary<AbMenuMaster, string>();
                 List<AbMenuMaster> obj_list = ABConvertBusiness.GetObjectList(apiData.product_type, general_setup, inventory_setup, finance_setup, hr_payroll_others, 
-                    isMiddleEastCase, isNepalCase, isGhanaCase, isNigeriaCase, license_mode, userPermission, AbUserDataRightBasedOn.All, FABReportService.DisplayCustomReport(apiData), schedule_date_fields,
+                    isMiddleEastCase, isNepalCase, isGhanaCase, isNigeriaCase, license_mode, userPermission, AbUserDataRightBasedOn.All, FABReportService.DisplayCustomReport(apiData, 0), schedule_date_fields,
                     apiData.enterprise_id, basicSetup.address.country, apiData.is_super_admin);
                 List<ABGeneral.ABObjectRightInfo> mnu_rights = new List<ABObjectRightInfo>();
                 // Every right type is tested against every menu, giving one entry per menu and

@@ -228,7 +228,7 @@ namespace ABServer
         }
 
         internal static ABServiceRetObject CheckForTransactionRights(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, DateTime voucher_date,
-            string voucher_id, double voucher_amount, string location_id)
+            string voucher_id, double net_invoice_value, string location_id)
         {
             ABServiceRetObject retObject = new ABServiceRetObject(APIReturnCode.Error, "Error");
 
@@ -285,7 +285,7 @@ namespace ABServer
                 }
             }
 
-            retObject = FABDataService.ApprovalReadOnlyReason(apiData, VType, voucher_amount, is_new_mode, voucher_id, location_id);
+            retObject = FABDataService.ApprovalReadOnlyReason(apiData, VType, net_invoice_value, is_new_mode, voucher_id, location_id);
             if (retObject.ReturnCode != APIReturnCode.Success)
             {
                 return retObject;

@@ -206,7 +206,7 @@ namespace ABServer
             DateTime dtDate = filter_data.period_to.value.ToDateTimeFromString();
             int intMonth = dtDate.Month;
             int intYear = dtDate.Year;
-            ABServiceRetObject objAPIRetObj = ABExpressGSTIntegration.GenerateGSTR2ExcelFile(GSTN, intMonth, intYear, objData);
+            ABServiceRetObject objAPIRetObj = ABExpressGSTIntegration.GenerateGSTR2ExcelFile(GSTN, intMonth, intYear, objData, false);
             return objAPIRetObj;
         }
 

@@ -296,7 +296,7 @@ namespace ABServer
                     databaseName = (offlineparameters.offlinemode) ? apiData.offline_db_name : apiData.db_name;
                 }
 
-                using (MySqlConnection conn = new MySqlConnection(DataAccess.GetConnectionString(input.db_type, databaseName)))
+                using (MySqlConnection conn = new MySqlConnection(DataAccess.GetConnectionString(input.db_type, databaseName, ReadWriteMode.ReadOnly)))
                 {
                     conn.Open();
 

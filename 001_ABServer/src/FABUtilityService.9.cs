@@ -292,7 +292,7 @@ namespace ABServer
                 api_data.user_id = ABConvert.ToString(rowPrintLog["user_id"]);
                 string vid = ABConvert.ToString(rowPrintLog["vid"]);
 
-                var getResponse = GetDocumentPrintData(api_data, vtype, vid, print_type.GetHashCode(), true);
+                var getResponse = GetDocumentPrintData(api_data, (ABPrintMenuMaster)vtype, vid, print_type.GetHashCode(), true);
                 if (getResponse.ReturnCode != APIReturnCode.Success)
                 {
                     continue;
@@ -342,7 +342,7 @@ namespace ABServer
                     AbGetBarcodePrintDataInput request = new AbGetBarcodePrintDataInput();
                     request.barcode_for = AbBarcodeMultiplier.Multiple;
                     request.barcode_type = barcode_type;
-                    request.voucher_type = AbBarcodeVoucherType.ET_BARCODE;
+                    request.voucher_type = AbMenuMaster.Et_Barcode;
                     request.format_id = format_id;
 
                     DataSet dsId = null;
@@ -494,7 +494,7 @@ namespace ABServer
                     {
                         api_data.user_id = ABConvert.ToString(rowVoucherLog["user_id"]);
 
-                        var getResponse = GetDocumentPrintData(api_data, vtype, ABConvert.ToString(rowVoucherLog["vid"]), print_type.GetHashCode(), true);
+                        var getResponse = GetDocumentPrintData(api_data, (ABPrintMenuMaster)vtype, ABConvert.ToString(rowVoucherLog["vid"]), print_type.GetHashCode(), true);
                         if (getResponse.ReturnCode != APIReturnCode.Success)
                         {
                             continue;

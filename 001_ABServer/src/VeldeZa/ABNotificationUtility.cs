@@ -317,7 +317,7 @@ namespace ABServer
             string folder_path = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Templates);
             if ((mail_detail.mailtype == mailtypes._CustomerVerification) || (mail_detail.mailtype == mailtypes._PartnerVerification) || (mail_detail.mailtype == mailtypes._PartnerCustomerPortal))
             {
-                if (mail_detail.partnerType != MailPartnerType._None)
+                if (mail_detail.partnerType != (int)MailPartnerType._None)
                 {
                     htmlpath = folder_path + "\\mail_subscribe_Partner.html";
                 }
@@ -331,7 +331,7 @@ namespace ABServer
             // Success of account Verification
             else if (mail_detail.mailtype == mailtypes._OrderSuccess)
             {
-                if (mail_detail.partnerType != MailPartnerType._None)
+                if (mail_detail.partnerType != (int)MailPartnerType._None)
                 {
                     htmlpath = folder_path + "\\mail_success_Partner.html";
                 }
@@ -1354,7 +1354,7 @@ and T.id = '" + vid + @"'");
 
             #region Get  Attachement Url
 
-            ABServiceRetObject ret = FABUtilityService.GetDocumentPrint(apiData, vid, print_format_id, VType, (int)SendFor.web, AbFileTypes.PDF, false, send_digitally_signed_document);
+            ABServiceRetObject ret = FABUtilityService.GetDocumentPrint(apiData, vid, print_format_id, (ABPrintMenuMaster)VType, (int)SendFor.web, AbFileTypes.PDF, false, send_digitally_signed_document);
             if (ret.ReturnCode != APIReturnCode.OK)
             {
                 return response;
@@ -1397,7 +1397,7 @@ and T.id = '" + vid + @"'");
             error = "";
 
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
-            ret = FABConfigurationService.Display_EmailSMSSetup(apiData, VType.GetHashCode());
+            ret = FABConfigurationService.Display_EmailSMSSetup(apiData, VType.GetHashCode(), null);
             if (ret == null || ret.ReturnCode != APIReturnCode.OK)
             {
                 error = ret.Message;
