@@ -13,9 +13,9 @@ namespace ABGeneral
     /// Business facts of menus and documents (AbMenuMaster): their kind, module, side (sales or
     /// purchase), stock direction, group, report kind, and the menus a company gets.
     ///
-    /// The kind follows the numbering of AbMenuMaster (see the enum): 1..1999 documents and
-    /// transactions, 2000..2999 masters, 3000 and up reports and other menus (widgets and
-    /// dashboards among them, known by their names), the 20 custom report slots from CustomReport.
+    /// The kind follows the numbering of AbMenuMaster (see the enum and ToWorkFlowType): 1..1000
+    /// documents and transactions, 2001..3000 masters, 3001..4000 reports with the 20 custom
+    /// report slots from CustomReport, 4001..5300 dashboards, widgets and pages.
     /// Finer facts come from the words of a menu's names (all its aliases): "PurchaseOrder" and
     /// "PURCHASE_ORDER" both read as the words purchase, order.
     /// </summary>
@@ -108,19 +108,24 @@ namespace ABGeneral
         }
 
         /// <summary>
-        /// The kind of a menu by its number: documents are transactions, masters are masters, and
-        /// of the rest, dashboards and widgets are widgets, pages are pages, the others reports.
+        /// The kind of a menu by its number, in AbMenuMaster's ranges (the ranges of the menu rights
+        /// in ABServiceConfiguration.ICExtension.cs): 1..1000 and 5401..5410 documents
+        /// (transactions), 1001..2000 processes, 2001..3000 masters, 3001..4000 reports (the custom
+        /// report slots among them), 4001..4600 dashboards and widgets, 4601..5300 pages. A number
+        /// outside them (a print-only menu of ABPrintMenuMaster) is known by its names.
         /// </summary>
         public static AbMenuWorkFlowType ToWorkFlowType(this int menu_id)
         {
-            AbMenuMaster menu = (AbMenuMaster)menu_id;
-            if (menu_id > 0 && menu_id < 2000) return AbMenuWorkFlowType.Transaction;
-            if (menu_id >= 2000 && menu_id < 3000) return AbMenuWorkFlowType.Master;
-            if (IsCustomReport(menu)) return AbMenuWorkFlowType.Report;
-            HashSet<string> w = WordsOf(menu);
-            if (Has(w, "dashboard", "widget", "dash", "zz")) return AbMenuWorkFlowType.Widget;
-            if (Has(w, "page")) return AbMenuWorkFlowType.Page;
-            return AbMenuWorkFlowType.Report;
+            if ((menu_id >= 1 && menu_id <= 1000) || (menu_id >= 5401 && menu_id <= 5410)) return AbMenuWorkFlowType.Transaction;
+            if (menu_id >= 1001 && menu_id <= 2000) return AbMenuWorkFlowType.Prosess;
+            if (menu_id >= 2001 && menu_id <= 3000) return AbMenuWorkFlowType.Master;
+            if (menu_id >= 3001 && menu_id <= 4000) return AbMenuWorkFlowType.Report;
+            if (menu_id >= 4001 && menu_id <= 4600) return AbMenuWorkFlowType.Widget;
+            if (menu_id >= 4601 && menu_id <= 5300) return AbMenuWorkFlowType.Page;
+            HashSet<string> w = WordsOf((ABPrintMenuMaster)menu_id);
+            if (Has(w, "master")) return AbMenuWorkFlowType.Master;
+            if (Has(w, "report", "register", "statement", "list", "analysis")) return AbMenuWorkFlowType.Report;
+            return menu_id > 0 ? AbMenuWorkFlowType.Transaction : AbMenuWorkFlowType.Report;
         }
 
         /// <summary>The module a menu belongs to (its group in menus and rights).</summary>
@@ -262,7 +267,7 @@ namespace ABGeneral
         public static bool IsGSTTDSVoucher(AbMenuMaster master_type)
         {
             HashSet<string> w = WordsOf(master_type);
-            return Has(w, "tds", "tcs") && ((int)master_type < 2000 || Has(w, "gst"));
+            return Has(w, "tds", "tcs") && (ToWorkFlowType((int)master_type) == AbMenuWorkFlowType.Transaction || Has(w, "gst"));
         }
 
         /// <summary>Masters whose approval status is kept on the master's own row (not a document's).</summary>

@@ -2899,23 +2899,28 @@ namespace ABGeneral
         Produce = 5,
     }
 
+    // Kind of a menu (ABConvertBusiness.ToWorkFlowType, by AbMenuMaster's ranges); a client sends
+    // the number back as the saving mode of menu rights. Files name one kind differently: a
+    // document is a transaction or voucher; the menus rights call "Registration" (2001..3000) and
+    // the masters that get default rows at company creation ("AddEditDelete") are the masters;
+    // the mobile report types ("ReportsOtherOptions") are reports.
     public enum AbMenuWorkFlowType
     {
         Master = 0,
         Transaction = 1,
         Report = 2,
-        Document = 3,
         Prosess = 4,
-        Registration = 5,
         Widget = 6,
-        AddEditDelete = 7,
         FileConverter = 8,
         Page = 9,
-        ReportsOtherOptions = 10,
         TRANSACTION = Transaction,
-        Masters = Master,
         TRANSACTION_VOUCHER = Transaction,
         Voucher = Transaction,
+        Document = Transaction,
+        Masters = Master,
+        Registration = Master,
+        AddEditDelete = Master,
+        ReportsOtherOptions = Report,
     }
 
     public enum AbMiscFailLogType
