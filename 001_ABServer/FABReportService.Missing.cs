@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using ABGeneral;
+
+namespace ABServer
+{
+    /// <summary>
+    /// The report entry the given files call (FABReportService.GetReportData): the report's query,
+    /// run for the company and period, narrowed by the filters, then worked over by
+    /// FABReportModifyDataset.
+    /// </summary>
+    internal static partial class FABReportService
+    {
+        private static Dictionary<string, DataAccess.GetQuerySubType> dicReportQuery;
+
+        private static string ReportKey(string name)
+        {
+            string n = ABConvert.ToString(name).ToLowerInvariant().Replace("_", "");
+            foreach (string p in new[] { "rpt", "report" })
+            {
+                if (n.StartsWith(p)) { n = n.Substring(p.Length); break; }
+            }
+            return n;
+        }
+
+        /// <summary>
+        /// The query of a report: the Rpt_ query named as the menu entry is (RPT_DAY_BOOK is
+        /// Rpt_DayBook; spelling and underscores aside).
+        /// </summary>
+        internal static bool GetReportQuery(AbMenuMaster report_type, out DataAccess.GetQuerySubType query_type)
+        {
+            if (dicReportQuery == null)
+            {
+                Dictionary<string, DataAccess.GetQuerySubType> dic = new Dictionary<string, DataAccess.GetQuerySubType>();
+                foreach (DataAccess.GetQuerySubType q in Enum.GetValues(typeof(DataAccess.GetQuerySubType)))
+                {
+                    string name = q.ToString();
+                    if (!name.StartsWith("Rpt_", StringComparison.OrdinalIgnoreCase)) continue;
+                    string key = ReportKey(name);
+                    if (!dic.ContainsKey(key)) dic.Add(key, q);
+                }
+                dicReportQuery = dic;
+            }
+            foreach (string name in Enum.GetNames(typeof(AbMenuMaster)).Where(n => (AbMenuMaster)Enum.Parse(typeof(AbMenuMaster), n) == report_type))
+            {
+                if (dicReportQuery.TryGetValue(ReportKey(name), out query_type)) return true;
+            }
+            query_type = DataAccess.GetQuerySubType.GetMisc;
+            return false;
+        }
+
+        // The column a filter narrows, in the order tried on the report's rows.
+        private static readonly Dictionary<string, string[]> ReportFilterColumns = new Dictionary<string, string[]>
+        {
+            { "location", new[] { "branch_id", "location_id" } },
+            { "party", new[] { "party_id", "customer_id", "vendor_id" } },
+            { "ledger", new[] { "ledger_id", "gl_id" } },
+            { "item", new[] { "item_id" } },
+            { "item_group", new[] { "item_group_id", "group_id" } },
+            { "item_category", new[] { "item_category_id" } },
+            { "stock_location", new[] { "warehouse_id", "stock_location_id" } },
+            { "salesman", new[] { "sales_executive_id", "salesman_id" } },
+            { "employee", new[] { "employee_id" } },
+            { "project", new[] { "project_id" } },
+            { "counter", new[] { "counter_id", "pos_counter_id" } },
+            { "department", new[] { "department_id" } },
+            { "designation", new[] { "designation_id" } },
+            { "agent", new[] { "agent_id" } },
+            { "currency", new[] { "currency_id", "currency_code" } },
+            { "document_categories", new[] { "category_id", "document_category_id" } },
+            { "sub_item", new[] { "sub_item_id" } },
+            { "territory", new[] { "territory_id" } },
+        };
+
+        /// <summary>
+        /// Data of a report: the report's query runs with the enterprise, company, period and the
+        /// location rights of the user; the filter items with a value keep the rows whose column
+        /// holds one of the values; FABReportModifyDataset shapes the result (totals, running
+        /// balances, menu names). JsonDataTable holds the rows, JsonDataTableExtn what the shaping
+        /// adds.
+        /// </summary>
+        internal static ABServiceRetObject GetReportData(APIExtendedData apiData, int report_type, AbIReportFilter filter_data, bool ForDashBoard = false)
+        {
+            if (apiData == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : apiData");
+            }
+            if (filter_data == null) filter_data = new AbIReportFilter();
+            AbMenuMaster menu = (AbMenuMaster)report_type;
+            DataAccess.GetQuerySubType query_type;
+            if (!GetReportQuery(menu, out query_type))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Report not available: " + menu);
+            }
+            try
+            {
+                DateTime from = ABConvert.ToDateTime(filter_data.period_from == null ? "" : filter_data.period_from.value);
+                DateTime to = ABConvert.ToDateTime(filter_data.period_to == null ? "" : filter_data.period_to.value);
+                if (to == ABConvert.DBMinimumDate || to == DateTime.MinValue) to = DateTime.Today;
+                // The filters are applied to the rows below, so the statement's own condition slot
+                // stays empty whatever aliases the report's statement uses.
+                string condition = "";
+                List<QueryParamML> parameters = new List<QueryParamML>
+                {
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    new QueryParamML(ParamTypeML.Date, from),
+                    new QueryParamML(ParamTypeML.Date, to),
+                    new QueryParamML(ParamTypeML.ReplaceInQuery, condition)
+                };
+                string error;
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, query_type, out error, parameters.ToArray());
+                if (!string.IsNullOrWhiteSpace(error))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, error);
+                }
+                if (ds == null || ds.Tables.Count == 0)
+                {
+                    return new ABServiceRetObject(APIReturnCode.NoDataFound, "Data Not Exist");
+                }
+
+                DataTable dt = ds.Tables[0];
+                string location_column = new[] { "branch_id", "location_id" }.FirstOrDefault(c => dt.Columns.Contains(c));
+                if (location_column != null && ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location)
+                {
+                    // Locations the user has no right to are left out.
+                    DataSet dsSkip = FABDataService.GetMiscParam(apiData, "select master_id from con_user_permission_data_skip where company_id = @1 and type = @2 and user_id = @3",
+                        DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                        new QueryParamML(ParamTypeML.Int, (int)AbDataAccessRight.Branch), new QueryParamML(ParamTypeML.Guid, apiData.user_id));
+                    if (!ABConvert.IsEmptyDataSet(dsSkip))
+                    {
+                        HashSet<string> skip = new HashSet<string>(dsSkip.Tables[0].Rows.Cast<DataRow>().Select(r => ABConvert.ToString(r[0]).ToLowerInvariant()));
+                        foreach (DataRow dr in dt.Rows.Cast<DataRow>().ToList())
+                        {
+                            if (skip.Contains(ABConvert.ToString(dr[location_column]).ToLowerInvariant())) dt.Rows.Remove(dr);
+                        }
+                    }
+                }
+                foreach (KeyValuePair<string, string[]> f in ReportFilterColumns)
+                {
+                    FieldInfo fi = typeof(AbIReportFilter).GetField(f.Key);
+                    AbIReportFilterItem item = fi == null ? null : fi.GetValue(filter_data) as AbIReportFilterItem;
+                    if (item == null || string.IsNullOrWhiteSpace(item.value)) continue;
+                    string column = f.Value.FirstOrDefault(c => dt.Columns.Contains(c));
+                    if (column == null) continue;
+                    HashSet<string> values = new HashSet<string>(item.value.Split(',').Select(v => v.Trim().Trim('\'').ToLowerInvariant()).Where(v => v != ""));
+                    foreach (DataRow dr in dt.Rows.Cast<DataRow>().ToList())
+                    {
+                        if (!values.Contains(ABConvert.ToString(dr[column]).ToLowerInvariant())) dt.Rows.Remove(dr);
+                    }
+                }
+
+                ABServiceRetObject modified = FABReportModifyDataset.ModifyDataset(apiData, menu, filter_data, query_type, ds, parameters);
+                if (modified.ReturnCode != APIReturnCode.Success)
+                {
+                    return modified;
+                }
+                if (dt.Columns.Contains("voucher_name") && dt.Columns.Contains("ZoomType"))
+                {
+                    FABUtilityService.UpdateMenuString(apiData, dt, "voucher_name", "ZoomType");
+                }
+
+                ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
+                ret.objDataTable = dt;
+                ret.JsonDataTable = ABConvert.DataTableToJSon(dt);
+                ret.JsonDataTableExtn = modified.JsonDataTableExtn;
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(apiData, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetReportData " + menu + Environment.NewLine + ex.Message);
+            }
+        }
+    }
+}
