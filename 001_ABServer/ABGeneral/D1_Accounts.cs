@@ -513,7 +513,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
     }
@@ -588,7 +588,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbLinkageRow voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -669,7 +669,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public int year;
     }
@@ -754,7 +754,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbLinkageRow voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -779,7 +779,7 @@ namespace ABGeneral
         [DataMember]
         public AbILogistic logistic = new AbILogistic();
         [DataMember]
-        public string party;
+        public AbIIDValue party = new AbIIDValue();
         [DataMember]
         public string party_email;
         [DataMember]
@@ -805,7 +805,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbLinkageRow voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
     }
@@ -931,7 +931,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
     }
@@ -973,7 +973,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -1243,7 +1243,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]

@@ -335,7 +335,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue work_order = new AbIIDValue();
     }
@@ -427,7 +427,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -514,7 +514,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]

@@ -106,7 +106,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -127,7 +127,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -884,7 +884,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -942,7 +942,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]

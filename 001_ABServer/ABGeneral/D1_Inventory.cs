@@ -191,7 +191,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
     }
@@ -383,7 +383,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbLinkageRow voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -412,7 +412,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -469,7 +469,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public double whole;
     }
@@ -502,7 +502,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public double whole;
         [DataMember]
@@ -590,7 +590,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public double whole_input;
     }
@@ -627,7 +627,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public double whole_chura;
         [DataMember]
@@ -680,7 +680,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public double whites_percentage;
     }
@@ -781,7 +781,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbIVoucherNumbering voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
     }
@@ -841,7 +841,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbLinkageRow voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
     }
@@ -1266,7 +1266,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbLinkageRow voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -1353,7 +1353,7 @@ namespace ABGeneral
         [DataMember]
         public string vdate;
         [DataMember]
-        public AbLinkageRow voucher_number;
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
     }

@@ -6,6 +6,20 @@ using System.Runtime.Serialization;
 
 namespace ABGeneral
 {
+    /// <summary>The ledger groups a project's costs are summed under (finance setup): material, service, manpower, other.</summary>
+    [DataContract]
+    public partial class AbIProjectExpenseGroup
+    {
+        [DataMember]
+        public AbIIDValue cost_of_manpower = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue cost_of_material = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue cost_of_service = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue other_cost = new AbIIDValue();
+    }
+
     [DataContract]
     public partial class ABApprovalAdvancement
     {
@@ -1117,7 +1131,7 @@ namespace ABGeneral
         [DataMember]
         public List<AbIDefaultLedger> default_ledger = new List<AbIDefaultLedger>();
         [DataMember]
-        public AbIProjectInformation default_project_expense_group;
+        public AbIProjectExpenseGroup default_project_expense_group = new AbIProjectExpenseGroup();
         [DataMember]
         public List<AbIFinanceSetup_DepericiationDetail> depericiation_detail = new List<AbIFinanceSetup_DepericiationDetail>();
         [DataMember]

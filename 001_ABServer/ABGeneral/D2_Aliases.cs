@@ -9,3 +9,9 @@ global using ABLedger = ABGeneral.AbIIDValue;
 // The GST return figures are the GSP client's class; files that import it by "using static" and
 // the service contract, which does not, name the same class.
 global using GSTRReturnFileFigure = Integration.GSPIntegrationService.GSTRReturnFileFigure;
+// A company's image path is named by its code: the basic information GetCompanyBasicSetup returns.
+global using ABIPathInfo = ABGeneral.AbICompanyBasicInformation;
+// The financial periods of a book (FABUtilityService.GetFinancialPeriodList).
+global using ABPeriodList = System.Collections.Generic.List<ABGeneral.ABPeriod>;
+// The financial periods of a company: FABUtilityService.GetFinancialPeriodList gives them as a list of ABPeriod.
+global using ABPeriodList = System.Collections.Generic.List<ABGeneral.ABPeriod>;

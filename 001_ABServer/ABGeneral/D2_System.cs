@@ -769,11 +769,6 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class ABPeriodList
-    {
-    }
-
-    [DataContract]
     public class ABSalesPartnerLoginedInfo
     {
         [DataMember]

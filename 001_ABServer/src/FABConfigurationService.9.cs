@@ -448,9 +448,9 @@ namespace ABServer
                 // The country flags are derived from the basic setup address, so that address must
                 // not be null.
                 bool isMiddleEast = _compBasic.address.country.IsMiddleEastCase();
-                bool isNepal = _compBasic.address.country.IsNepalCase();
-                bool isGhana = _compBasic.address.country.IsGhanaCase();
-                bool isNigeria = _compBasic.address.country.IsNigeriaCase();
+                bool isNepal = FABDataService.IsNepalCase(_compBasic.address.country);
+                bool isGhana = FABDataService.IsGhanaCase(_compBasic.address.country);
+                bool isNigeria = FABDataService.IsNigeriaCase(_compBasic.address.country);
 
                 ABLicenseMode licenseMode = offlineparameters.GetLicenseMode();
 

@@ -20,7 +20,7 @@ namespace ABServer
             ABServiceRetObject retObject = new ABServiceRetObject(APIReturnCode.error, "Error");
 
             ABPeriod period = FABUtilityService.GetFinancialPeriodForDate(apiData, DateTime.Now);
-            string ReceiptInvoiceInDN = ServerStatic.GetCompanyGeneralSetup(apiData).coa_type;
+            string ReceiptInvoiceInDN = ServerStatic.GetCompanyGeneralSetup(apiData).coa_type.ToString();
 
             try
             {
@@ -1219,7 +1219,7 @@ namespace ABServer
             }
             catch (Exception ex)
             {
-                ABLogger.LogException((string)null, MethodBase.GetCurrentMethod(), ex, "keyfigure_type: " + keyfigure_type.ToString() + ex.Message, "");
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, "keyfigure_type: " + keyfigure_type.ToString() + ex.Message, "");
                 error = "API: GetDashboardKeyFiguresData keyfigure_type " + keyfigure_type.ToString() + Environment.NewLine + ex.Message.ToString();
                 return null;
             }

@@ -416,8 +416,8 @@ namespace ABServer
         /// </summary>
         internal static double GetTurnover(APIExtendedData apiData, string party_id, string vdate, bool sales_case)
         {
-            Guid company_id = apiData.company_id;
-            Guid enterprise_id = apiData.enterprise_id;
+            Guid company_id = ABConvert.ToGuid(apiData.company_id);
+            Guid enterprise_id = ABConvert.ToGuid(apiData.enterprise_id);
 
             DateTime dt_from = ABConvert.DBMinimumDate;
             DateTime dt_to = ABConvert.DBMinimumDate;
