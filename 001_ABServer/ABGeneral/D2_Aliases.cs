@@ -13,5 +13,3 @@ global using GSTRReturnFileFigure = Integration.GSPIntegrationService.GSTRReturn
 global using ABIPathInfo = ABGeneral.AbICompanyBasicInformation;
 // The financial periods of a book (FABUtilityService.GetFinancialPeriodList).
 global using ABPeriodList = System.Collections.Generic.List<ABGeneral.ABPeriod>;
-// The financial periods of a company: FABUtilityService.GetFinancialPeriodList gives them as a list of ABPeriod.
-global using ABPeriodList = System.Collections.Generic.List<ABGeneral.ABPeriod>;

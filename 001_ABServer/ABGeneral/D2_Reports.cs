@@ -564,6 +564,12 @@ namespace ABGeneral
         public bool print_location_name;
         [DataMember]
         public AbIReportView view = new AbIReportView();
+        [DataMember]
+        public string DateTimeAtClient = "";
+        [DataMember]
+        public string user_name = "";
+        [DataMember]
+        public string sub_title = "";
     }
 
     [DataContract]

@@ -48,13 +48,6 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class ABIPathInfo
-    {
-        [DataMember]
-        public string code = "";
-    }
-
-    [DataContract]
     public class AbIPeriod
     {
         [DataMember]
@@ -1122,7 +1115,8 @@ namespace ABGeneral
 
         [DataMember]
         public Coords coords = new Coords();
+        /// <summary>When the position was taken, as ISO text (yyyy-MM-ddTHH:mm:ss...).</summary>
         [DataMember]
-        public double timestamp;
+        public string timestamp = "";
     }
 }
