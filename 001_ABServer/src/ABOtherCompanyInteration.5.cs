@@ -14,7 +14,7 @@ namespace ABServer
             /// none exists and with_create is true; returns an empty string when no link exists and
             /// none is created.
             /// </summary>
-            private string GetID(APIExtendedData apiData, ABGeneral.AbMenuMaster vtype, string zoho_id, string zoho_name, bool with_create,string Ltype="")
+            private string GetID(APIExtendedData apiData, ABGeneral.AbMenuMaster vtype, string zoho_id, string zoho_name = "", bool with_create = false,string Ltype="")
             {
                 string querytype = string.Empty;
                 DataSet _Dataset = DataAccess.GetData(apiData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetFentemexIDForZohoID, out querytype, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id,0)
