@@ -1,0 +1,313 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using ABGeneral;
+
+namespace ABServer
+{
+    /// <summary>
+    /// The ledger posting of a document (FABFinancePosting.SaveFinancialPosting): the lines of the
+    /// document become postings (an invoice: its items on their sales or purchase ledgers, its
+    /// taxes, the party for the balance; a voucher with ledger lines: one posting a line), the
+    /// additional postings of the document type are added, same ledgers are clubbed, a difference
+    /// under one is rounded off, the ledgers' attributes, budgets and cash are checked, and the
+    /// postings replace the document's rows of et_transaction_master.
+    /// </summary>
+    internal static partial class FABFinancePosting
+    {
+        private static bool IsDebit(AbDebitCredit dc)
+        {
+            return dc == AbDebitCredit.Debit || dc == AbDebitCredit.D || dc == AbDebitCredit.Dr;
+        }
+
+        private static object FieldOf(object data, string name)
+        {
+            if (data == null) return null;
+            FieldInfo fi = data.GetType().GetField(name, BindingFlags.Public | BindingFlags.Instance);
+            if (fi != null) return fi.GetValue(data);
+            PropertyInfo pi = data.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            return pi == null ? null : pi.GetValue(data, null);
+        }
+
+        private static string IdOf(object data, string name)
+        {
+            object v = FieldOf(data, name);
+            AbIIDValue idv = v as AbIIDValue;
+            return idv != null ? ABConvert.ToString(idv.id) : ABConvert.ToString(v);
+        }
+
+        private static void FillHeaderInfo(object data, FinancialPostingHeaderInfo header_info)
+        {
+            header_info.location_id = IdOf(data, "location");
+            if (string.IsNullOrWhiteSpace(header_info.location_id)) header_info.location_id = IdOf(data, "location_id");
+            header_info.salesman_id = IdOf(data, "salesman");
+            header_info.agent_id = IdOf(data, "agent");
+            object vdate = FieldOf(data, "vdate");
+            header_info.vdate = vdate is DateTime ? ABConvert.ToDateTimeString(vdate) : ABConvert.ToString(vdate);
+            AbIVoucherNumbering vno = FieldOf(data, "voucher_number") as AbIVoucherNumbering;
+            header_info.voucher_number = vno == null ? "" : vno.vno;
+            header_info.ledger_attribute_list = FieldOf(data, "ledger_attribute_list") as List<AbIIDValue> ?? new List<AbIIDValue>();
+        }
+
+        /// <summary>
+        /// The side of the party in a document: customers are debited on sales, vendors credited on
+        /// purchases; returns and notes turn it over.
+        /// </summary>
+        private static AbDebitCredit PartySide(AbMenuMaster VType)
+        {
+            string name = VType.ToString().ToLowerInvariant();
+            bool reverse = name.Contains("return") || VType == AbMenuMaster.CreditNote || VType == AbMenuMaster.DebitNote || VType == AbMenuMaster.CreditVoucher || VType == AbMenuMaster.DebitVoucher;
+            bool supplier = ABConvertBusiness.IsSupplierCase(VType);
+            AbDebitCredit side = supplier ? AbDebitCredit.Credit : AbDebitCredit.Debit;
+            return reverse ? ABConvertBusiness.ReverseDebitCredit(side) : side;
+        }
+
+        private static AbIIDValue GetPartyGL(APIExtendedData apiData, string party_id)
+        {
+            AbIIDValue gl = new AbIIDValue();
+            if (!AbValidateData.IsValidGUID(party_id)) return gl;
+            string error;
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select p.under_ledger_id, l.name from mst_party p left outer join mst_ledger l on l.id = p.under_ledger_id where p.id = @1",
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, party_id));
+            if (!ABConvert.IsEmptyDataSet(ds)) gl.SetValue(ABConvert.ToString(ds.Tables[0].Rows[0]["under_ledger_id"]), ABConvert.ToString(ds.Tables[0].Rows[0]["name"]));
+            return gl;
+        }
+
+        private static ABServiceRetObject InvoicePosting(APIExtendedData apiData, AbMenuMaster VType, AbIInvoice invoice, AbDebitCredit party_side, AbIIDValue party_gl, List<AbIFinancialPosting> lstPosting)
+        {
+            AbDebitCredit item_side = ABConvertBusiness.ReverseDebitCredit(party_side);
+            foreach (AbItemDetail item in invoice.item_detail ?? new List<AbItemDetail>())
+            {
+                double amount = GetSalesPurchaseAmount(VType, invoice, item, null, null);
+                if (amount == 0) continue;
+                LedgerParty lp = GetSalesPurchaseGL(apiData, VType, invoice, item);
+                if (ABConvert.ToGuid(lp.ledger.id) == Guid.Empty)
+                {
+                    return new ABServiceRetObject(APIReturnCode.POSTING_LEDGER_MISSING, "Posting ledger Missing for item " + item.item.name);
+                }
+                AbIFinancialPosting posting = new AbIFinancialPosting();
+                posting.SetAmount(amount, invoice.conversion_rate, item_side, invoice.currency_code);
+                posting.gl.SetValue(lp.ledger);
+                posting.party_id = lp.party.id;
+                posting.detail_id = item.id;
+                posting.contra_glid = party_gl.id;
+                posting.contra_party_id = invoice.party.id;
+                posting.ref_doc_no = invoice.ref_no;
+                posting.ref_doc_date = invoice.ref_date;
+                posting.remark = invoice.remark;
+                posting.SetProjectAttribute(item);
+                lstPosting.Add(posting);
+            }
+            return SaveTaxFinancialPosting(apiData, new ABServiceRetObject(APIReturnCode.Success, ""), VType, invoice.ref_no, invoice.ref_date, invoice.currency_code,
+                item_side, party_gl.id, invoice.party.id, invoice.location.id, invoice.gst_type, invoice.item_detail ?? new List<AbItemDetail>(), invoice.remark, lstPosting);
+        }
+
+        private static ABServiceRetObject LedgerLinePosting(IEnumerable lines, List<AbIFinancialPosting> lstPosting)
+        {
+            foreach (AbLedgerDetail line in lines.OfType<AbLedgerDetail>())
+            {
+                if (line.amount_lc == 0 && line.amount_fc == 0) continue;
+                if (ABConvert.ToGuid(line.ledger.id) == Guid.Empty)
+                {
+                    return new ABServiceRetObject(APIReturnCode.POSTING_LEDGER_MISSING, "Ledger missing in a line of the voucher");
+                }
+                AbIFinancialPosting posting = new AbIFinancialPosting();
+                bool foreign = line.amount_fc != 0 && line.conversion_rate != 0;
+                posting.SetAmount(foreign ? line.amount_fc : line.amount_lc, foreign ? line.conversion_rate : 1, line.debit_credit, line.currency_code);
+                posting.gl.SetValue(line.ledger);
+                posting.party_id = line.party.id;
+                posting.detail_id = line.id;
+                posting.remark = line.remark;
+                posting.cheque_no = line.bank_ref == null ? "" : line.bank_ref.name;
+                posting.bank_ref = line.bank_ref == null ? "" : line.bank_ref.id;
+                posting.clearing_date = line.bank_date;
+                posting.beneficiary = line.benificiery;
+                posting.location_id = line.on_behalf_of_branch == null ? "" : line.on_behalf_of_branch.id;
+                for (int i = 0; i < 5 && line.attribute_list != null && i < line.attribute_list.Count; i++) posting.attributes[i].SetValue(line.attribute_list[i]);
+                posting.SetProjectAttribute(line);
+                lstPosting.Add(posting);
+            }
+            return new ABServiceRetObject(APIReturnCode.Success, "");
+        }
+
+        /// <summary>
+        /// Posts a document. data is the document as saved (an invoice, delivery, payment or journal
+        /// voucher, ...). With show_only nothing is queued and JsonDataTable holds the postings;
+        /// otherwise the postings go into lstSetData in place of the document's earlier ones.
+        /// </summary>
+        internal static ABServiceRetObject SaveFinancialPosting(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, string vid, object data, AbApprovalStatus approval_status,
+            List<SetDataInfo> lstSetData, bool show_only = false, bool as_reference_adjust_separately = true)
+        {
+            if (apiData == null || data == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : data");
+            }
+            if (!AbValidateData.IsValidGUID(vid))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : vid");
+            }
+            try
+            {
+                AbICompanyGeneralSetup generalSetup = ServerStatic.GetCompanyGeneralSetup(apiData);
+                FinancialPostingHeaderInfo header_info = new FinancialPostingHeaderInfo();
+                FillHeaderInfo(data, header_info);
+                List<AbIFinancialPosting> lstPosting = new List<AbIFinancialPosting>();
+                AbDebitCredit party_side = PartySide(VType);
+                string party_id = IdOf(data, "party");
+                AbIIDValue party_gl = GetPartyGL(apiData, party_id);
+                ABServiceRetObject ret;
+
+                AbIInvoice invoice = data as AbIInvoice;
+                if (invoice != null)
+                {
+                    if (ABConvert.ToGuid(party_gl.id) == Guid.Empty && AbValidateData.IsValidGUID(party_id))
+                    {
+                        return new ABServiceRetObject(APIReturnCode.POSTING_LEDGER_MISSING, "Ledger of the party is not set: " + invoice.party.name);
+                    }
+                    ret = InvoicePosting(apiData, VType, invoice, party_side, party_gl, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
+                else
+                {
+                    IEnumerable lines = FieldOf(data, "ledger_detail") as IEnumerable;
+                    if (lines == null && data is IEnumerable) lines = (IEnumerable)data;
+                    if (lines != null)
+                    {
+                        ret = LedgerLinePosting(lines, lstPosting);
+                        if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                    }
+                }
+
+                ret = SaveAdditionalFinancialPosting(apiData, VType, data, header_info, lstPosting, show_only, party_side, party_gl);
+                if (ret.ReturnCode != APIReturnCode.Success) return ret;
+
+                foreach (AbIFinancialPosting p in lstPosting)
+                {
+                    p.debit_credit = IsDebit(p.debit_credit) ? AbDebitCredit.Debit : AbDebitCredit.Credit;
+                }
+
+                if (invoice != null)
+                {
+                    // The party takes the balance of the other lines: items, taxes, deductions.
+                    double balance = lstPosting.Sum(p => p.debit_credit == AbDebitCredit.Debit ? p.amount : -p.amount);
+                    if (Math.Round(balance, 3) != 0)
+                    {
+                        AbIFinancialPosting partyPosting = new AbIFinancialPosting();
+                        double rate = invoice.conversion_rate == 0 ? 1 : invoice.conversion_rate;
+                        partyPosting.SetAmount(-balance / rate, rate, AbDebitCredit.Debit, invoice.currency_code);
+                        partyPosting.gl.SetValue(party_gl);
+                        partyPosting.party_id = invoice.party.id;
+                        partyPosting.ref_doc_no = invoice.ref_no;
+                        partyPosting.ref_doc_date = invoice.ref_date;
+                        partyPosting.remark = invoice.remark;
+                        partyPosting.always_seperate_row = as_reference_adjust_separately;
+                        lstPosting.Insert(0, partyPosting);
+                    }
+                }
+
+                UpdateContraLedger(lstPosting);
+                lstPosting = ClubSameLedger(lstPosting) ?? lstPosting;
+                ret = AddRoundOff(apiData, VType, lstPosting);
+                if (ret.ReturnCode != APIReturnCode.OK) return ret;
+
+                foreach (AbIFinancialPosting p in lstPosting)
+                {
+                    if (string.IsNullOrWhiteSpace(p.location_id)) p.location_id = header_info.location_id;
+                    if (string.IsNullOrWhiteSpace(p.vdate)) p.vdate = header_info.vdate;
+                }
+
+                string error;
+                DataSet dsLedger = FABDataService.GetMiscParam(apiData, "select * from mst_ledger where company_id = @1", DatabaseType.Online, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id));
+                string message = "";
+                if (!ABConvert.IsEmptyDataSet(dsLedger))
+                {
+                    bool all_known = lstPosting.All(p => dsLedger.Tables[0].Select("id = '" + ABConvert.ToGuid(p.gl.id) + "'").Length > 0);
+                    if (all_known)
+                    {
+                        ret = CheckAttributeLedger(apiData, lstPosting, header_info.ledger_attribute_list, dsLedger, invoice == null ? null : invoice.item_detail);
+                        if (ret.ReturnCode != APIReturnCode.OK) return ret;
+                    }
+                    ret = CheckBudget(apiData, lstPosting, dsLedger, header_info.location_id, header_info.vdate, vid);
+                    if (ret.ReturnCode != APIReturnCode.OK) return ret;
+                    message = ret.Message;
+                }
+
+                if (show_only)
+                {
+                    ABServiceRetObject show = new ABServiceRetObject(APIReturnCode.OK, message);
+                    show.JsonDataTable = ABConvert.ClassToJson(lstPosting);
+                    return show;
+                }
+
+                lstSetData.Add(FABDataService.MiscSet(DatabaseType.Online, "delete from et_transaction_master where company_id = @1 and vid = @2",
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid)));
+                double cons_rate = GetConsolidateConversionRate(apiData, generalSetup.base_currency_code, header_info.vdate);
+                foreach (AbIFinancialPosting p in lstPosting)
+                {
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTransactionMaster,
+                        new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
+                        new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
+                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                        new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                        new QueryParamML(ParamTypeML.Guid, p.location_id),
+                        new QueryParamML(ParamTypeML.Int, VType.GetHashCode()),
+                        new QueryParamML(ParamTypeML.Guid, vid),
+                        new QueryParamML(ParamTypeML.Guid, p.detail_id),
+                        new QueryParamML(ParamTypeML.String, header_info.voucher_number),
+                        new QueryParamML(ParamTypeML.Date, p.vdate),
+                        new QueryParamML(ParamTypeML.Guid, p.gl.id),
+                        new QueryParamML(ParamTypeML.Guid, null),
+                        new QueryParamML(ParamTypeML.Guid, p.party_id),
+                        new QueryParamML(ParamTypeML.Guid, null),
+                        new QueryParamML(ParamTypeML.String, string.IsNullOrWhiteSpace(p.currency_code) ? generalSetup.base_currency_code : p.currency_code),
+                        new QueryParamML(ParamTypeML.Decimal, Math.Round(p.amount, 3)),
+                        new QueryParamML(ParamTypeML.Int, p.debit_credit.GetHashCode()),
+                        new QueryParamML(ParamTypeML.String, ABConvert.LeftString(ABConvert.ToString(p.remark), 250)),
+                        new QueryParamML(ParamTypeML.Guid, p.attributes[0].id),
+                        new QueryParamML(ParamTypeML.Guid, p.attributes[1].id),
+                        new QueryParamML(ParamTypeML.Guid, p.attributes[2].id),
+                        new QueryParamML(ParamTypeML.Guid, p.attributes[3].id),
+                        new QueryParamML(ParamTypeML.Guid, p.attributes[4].id),
+                        new QueryParamML(ParamTypeML.String, p.cheque_no, 20),
+                        new QueryParamML(ParamTypeML.Date, p.clearing_date),
+                        new QueryParamML(ParamTypeML.String, p.bank_ref, 45),
+                        new QueryParamML(ParamTypeML.String, p.beneficiary, 45),
+                        new QueryParamML(ParamTypeML.Decimal, p.conv_rate == 0 ? 1 : p.conv_rate),
+                        new QueryParamML(ParamTypeML.Decimal, Math.Round(p.cur_amount, 3)),
+                        new QueryParamML(ParamTypeML.Guid, p.contra_glid),
+                        new QueryParamML(ParamTypeML.Guid, null),
+                        new QueryParamML(ParamTypeML.Guid, p.contra_party_id),
+                        new QueryParamML(ParamTypeML.Guid, null),
+                        new QueryParamML(ParamTypeML.String, p.ref_doc_no),
+                        new QueryParamML(ParamTypeML.Date, p.ref_doc_date),
+                        new QueryParamML(ParamTypeML.Int, approval_status.GetHashCode()),
+                        new QueryParamML(ParamTypeML.Guid, p.pos_party_id),
+                        new QueryParamML(ParamTypeML.Int, 0),
+                        new QueryParamML(ParamTypeML.Int, 0),
+                        new QueryParamML(ParamTypeML.Guid, p.bank_statement_id),
+                        new QueryParamML(ParamTypeML.Guid, header_info.salesman_id),
+                        new QueryParamML(ParamTypeML.Guid, header_info.agent_id),
+                        new QueryParamML(ParamTypeML.Guid, p.project_id),
+                        new QueryParamML(ParamTypeML.Guid, p.work_order_id),
+                        new QueryParamML(ParamTypeML.Guid, p.site_id),
+                        new QueryParamML(ParamTypeML.Guid, p.project_activity_id),
+                        new QueryParamML(ParamTypeML.Decimal, cons_rate)));
+                }
+                if (!ABConvert.IsEmptyDataSet(dsLedger))
+                {
+                    SaveExtraCost(apiData, VType, vid, header_info.vdate, lstPosting, dsLedger, lstSetData);
+                }
+                return new ABServiceRetObject(APIReturnCode.Success, message);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(apiData, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: SaveFinancialPosting " + VType + Environment.NewLine + ex.Message);
+            }
+        }
+    }
+}
