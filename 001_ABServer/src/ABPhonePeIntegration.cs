@@ -231,7 +231,7 @@ namespace ABServer
             setInfoList.Add(
                   new SetDataInfo(
                      ABGeneral.DatabaseType.Master,
-                     DataAccess.SetQuerySubType.ExecuteMisc,
+                     DataAccess.SetQuerySubType.SaveLogPaymentLink,
                      new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
