@@ -1,0 +1,104 @@
+-- The support database: the account (lead) of every enterprise, partners, landing-page visits,
+-- feedback and surveys. Queries reach these tables as support.<table>.
+
+-- code numbers the accounts; enterprise_id links an account to the enterprise registered from it.
+CREATE TABLE ab_accounts (
+  code int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  updated_at datetime NULL,
+  dated datetime NULL,
+  company_name varchar(100) NULL,
+  title varchar(45) NULL,
+  first_name varchar(45) NULL,
+  last_name varchar(45) NULL,
+  phone_no varchar(100) NULL,
+  email_id varchar(100) NULL,
+  address varchar(200) NULL,
+  city varchar(45) NULL,
+  state varchar(45) NULL,
+  country varchar(45) NULL,
+  enterprise_id char(36) NULL,
+  business_type int NOT NULL DEFAULT 0,
+  industry int NOT NULL DEFAULT 0,
+  industry_name varchar(100) NULL,
+  current_solution int NOT NULL DEFAULT 0,
+  current_solution_name varchar(100) NULL,
+  source int NOT NULL DEFAULT 0,
+  source_name varchar(45) NULL,
+  source_emp_id char(36) NULL,
+  partner_id char(36) NULL,
+  partner_code varchar(45) NULL,
+  status int NOT NULL DEFAULT 0,
+  status_name varchar(45) NULL,
+  closure_remark varchar(200) NULL,
+  closure_reason int NOT NULL DEFAULT 0,
+  accounts_manager_id char(36) NULL,
+  utm_source varchar(50) NULL,
+  utm_medium varchar(50) NULL,
+  utm_campaign varchar(50) NULL,
+  utm_creative varchar(50) NULL,
+  visit_id char(36) NULL,
+  is_partner_pool int NOT NULL DEFAULT 0,
+  demo_done int NOT NULL DEFAULT 0,
+  dsk_log_count int NOT NULL DEFAULT 0,
+  mob_log_count int NOT NULL DEFAULT 0,
+  KEY ix_ab_accounts_email (email_id),
+  KEY ix_ab_accounts_enterprise (enterprise_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE ab_accounts_remark (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  accounts_code int NOT NULL,
+  user_id char(36) NULL,
+  remark varchar(200) NULL,
+  dated datetime NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE ab_lending_page_visit (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  ip_address varchar(50) NULL,
+  utm_source varchar(50) NULL,
+  utm_medium varchar(50) NULL,
+  utm_campaign varchar(50) NULL,
+  utm_creative varchar(50) NULL,
+  KEY ix_ab_lending_page_visit_ip (ip_address)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE partner_onboarding (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  partner_code varchar(10) NULL,
+  manager_id char(36) NULL,
+  rate_type int NOT NULL DEFAULT 0,
+  company_name varchar(100) NULL,
+  city varchar(50) NULL,
+  office_address varchar(500) NULL,
+  support_email varchar(100) NULL,
+  support_contact_person varchar(100) NULL,
+  last_name varchar(50) NULL,
+  support_phone_no varchar(50) NULL,
+  KEY ix_partner_onboarding_code (partner_code)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE feedback (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  name varchar(100) NULL,
+  email varchar(100) NULL,
+  phone varchar(50) NULL,
+  rating int NOT NULL DEFAULT 0,
+  rating_web int NOT NULL DEFAULT 0,
+  rating_mobile int NOT NULL DEFAULT 0,
+  remark varchar(1000) NULL,
+  KEY ix_feedback_enterprise (enterprise_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE ab_survey_24_nov (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  user_id char(36) NULL,
+  survey_index int NOT NULL DEFAULT 0,
+  KEY ix_ab_survey_user (user_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
