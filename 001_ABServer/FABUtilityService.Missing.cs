@@ -658,6 +658,288 @@ namespace ABServer
         }
 
         #endregion
+
+        #region Print formats and print data
+
+        private static APIExtendedData RequestAPIData()
+        {
+            if (System.ServiceModel.Web.WebOperationContext.Current == null) return null;
+            return APIExtendedData.GetExtendedData(new ABServiceRetObject(APIReturnCode.Error, "Error"), false);
+        }
+
+        /// <summary>
+        /// A print format's row: the shared (predefined) formats of the enterprise database first,
+        /// else the enterprise's own formats in the company database of the request.
+        /// </summary>
+        private static DataRow GetPrintFormatRow(APIExtendedData apiData, int vtype, string format_id)
+        {
+            string error;
+            DataSet ds;
+            if (AbValidateData.IsValidGUID(format_id))
+            {
+                ds = FABDataService.GetMiscParam(null, "select * from ab_print_format where id = @1", DatabaseType.Static, out error, new QueryParamML(ParamTypeML.Guid, format_id));
+                if (ABConvert.IsEmptyDataSet(ds) && apiData != null)
+                {
+                    ds = FABDataService.GetMiscParam(apiData, "select * from ab_print_format where id = @1 and enterprise_id = @2", DatabaseType.Online, out error,
+                        new QueryParamML(ParamTypeML.Guid, format_id), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id));
+                }
+                return ABConvert.IsEmptyDataSet(ds) ? null : ds.Tables[0].Rows[0];
+            }
+            // No format given: the company's default for the menu, else the first shared one.
+            if (apiData != null)
+            {
+                ds = FABDataService.GetMiscParam(apiData, "select default_format_id from con_print_configuration where company_id = @1 and object_id = @2", DatabaseType.Online, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, vtype));
+                if (!ABConvert.IsEmptyDataSet(ds) && AbValidateData.IsValidGUID(ABConvert.ToString(ds.Tables[0].Rows[0][0])))
+                {
+                    DataRow dr = GetPrintFormatRow(apiData, vtype, ABConvert.ToString(ds.Tables[0].Rows[0][0]));
+                    if (dr != null) return dr;
+                }
+            }
+            ds = FABDataService.GetMiscParam(null, "select * from ab_print_format where vtype = @1 and ifnull(inactive, 0) = 0 and enterprise_id is null order by name limit 1", DatabaseType.Static, out error,
+                new QueryParamML(ParamTypeML.Int, vtype));
+            return ABConvert.IsEmptyDataSet(ds) ? null : ds.Tables[0].Rows[0];
+        }
+
+        /// <summary>
+        /// Makes a print format ready to lay out a document: the format (the given one, else the
+        /// default of the menu) is written to the template folder. Message is the format's id,
+        /// JsonDataTable its print type, IDValue the PDF to write, JsonDataTableExtn the template
+        /// file and JsonDataTableExtn2 the next format of the chain.
+        /// </summary>
+        internal static ABServiceRetObject GetPrintFormatDetailNew(int vtype, string vid, string format_id, bool category_default = false)
+        {
+            APIExtendedData apiData = RequestAPIData();
+            DataRow dr = GetPrintFormatRow(apiData, vtype, format_id);
+            if (dr == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.DataNotFound, "Print format not found");
+            }
+            byte[] data = dr["format_data"] as byte[];
+            if (data == null || data.Length == 0)
+            {
+                return new ABServiceRetObject(APIReturnCode.DataNotFound, "Print format is empty");
+            }
+            string id = ABConvert.ToString(dr["id"]);
+            string template = System.IO.Path.Combine(GetServiceSubDirectoryPath(AbFilePath.ABReportTemplatePath), id + ".repx");
+            SaveFile(template, data);
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, id);
+            ret.JsonDataTable = ABConvert.ToInt32(dr["print_type"]).ToString();
+            ret.IDValue = System.IO.Path.Combine(GetServiceSubDirectoryPath(AbFilePath.ABTempPDFPath), (AbValidateData.IsValidGUID(vid) ? vid : Guid.NewGuid().ToString()) + ".pdf");
+            ret.JsonDataTableExtn = template;
+            ret.JsonDataTableExtn2 = AbValidateData.IsValidGUID(ABConvert.ToString(dr["next_format_id"])) ? ABConvert.ToString(dr["next_format_id"]) : "";
+            return ret;
+        }
+
+        /// <summary>
+        /// A print format as the format designer reads it: its row, with the layout as base64.
+        /// </summary>
+        internal static ABServiceRetObject GetPrintFormatDetail(int vtype, string vid, string format_id)
+        {
+            DataRow dr = GetPrintFormatRow(RequestAPIData(), vtype, format_id);
+            if (dr == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.DataNotFound, "Print format not found");
+            }
+            AbPrintFormat info = new AbPrintFormat();
+            info.id = ABConvert.ToString(dr["id"]);
+            info.name = ABConvert.ToString(dr["name"]);
+            info.vtype = ABConvert.ToInt32(dr["vtype"]);
+            info.print_type = ABConvert.ToInt32(dr["print_type"]);
+            info.next_format_id = ABConvert.ToString(dr["next_format_id"]);
+            info.predefined = dr.Table.Columns.Contains("enterprise_id") && ABConvert.ToGuid(dr["enterprise_id"]) == Guid.Empty;
+            byte[] data = dr["format_data"] as byte[];
+            info.format_data = data == null ? "" : Convert.ToBase64String(data);
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
+            ret.JsonDataTable = ABConvert.ClassToJson(info);
+            return ret;
+        }
+
+        /// <summary>
+        /// A preview of a print format: a real document when a voucher is named, else the format laid
+        /// out on sample data.
+        /// </summary>
+        internal static ABServiceRetObject GetSampleDocumentPreview(string format_id, string voucher_id, ABPrintMenuMaster vtype)
+        {
+            APIExtendedData apiData = RequestAPIData();
+            if (apiData != null && AbValidateData.IsValidGUID(voucher_id))
+            {
+                return GetDocumentPrint(apiData, voucher_id, format_id, vtype, 1, AbFileTypes.PDF, false, false);
+            }
+            return GetSampleDocumentPrint(format_id, GetServiceSubDirectoryPath(AbFilePath.sample_rdlc) + System.IO.Path.DirectorySeparatorChar);
+        }
+
+        /// <summary>
+        /// The company block of a printed document: the company's profile (enterprise database) with
+        /// its state code and country name, and its print settings for the menu (remarks, terms,
+        /// bank details, whether attachments print).
+        /// </summary>
+        internal static DataTable GetCompanyPrintData(APIExtendedData apiData, AbMenuMaster vtype, string voucher_id, out string error)
+        {
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select c.id as company_id, c.company_name, c.print_name as company_print_name, c.short_name as company_short_name, " +
+                " ifnull(c.address, '') as address, c.print_address as company_print_address, c.phone as CompanyPhone, c.email as CompanyEmail, c.website, c.pan, c.tan, c.cin, " +
+                " c.vat_gst_no as gst_no, c.state as state_name, c.country as country_name, c.company_logo, c.drug_license_no, c.establishment_code, c.custom_license_no, " +
+                " c.other_license_caption1, c.other_license_caption2, c.other_license_value1, c.other_license_value2 " +
+                " from ent_company c where c.id = @1", DatabaseType.Static, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id));
+            if (!string.IsNullOrWhiteSpace(error) || ds == null) return null;
+            DataTable dt = ds.Tables[0];
+            dt.TableName = "CompanyData";
+            string err2;
+            DataSet dsConfig = FABDataService.GetMiscParam(apiData, "select * from con_print_configuration where company_id = @1 order by case when object_id = @2 then 0 else 1 end",
+                DatabaseType.Online, out err2, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()));
+            DataSet dsState = FABDataService.GetMiscParam(apiData, "select code from mst_state where name = @1", DatabaseType.Online, out err2,
+                new QueryParamML(ParamTypeML.String, dt.Rows.Count > 0 ? ABConvert.ToString(dt.Rows[0]["state_name"]) : ""));
+            dt.Columns.Add("state_code");
+            if (!ABConvert.IsEmptyDataSet(dsConfig))
+            {
+                foreach (DataColumn dc in dsConfig.Tables[0].Columns)
+                {
+                    if (!dt.Columns.Contains(dc.ColumnName)) dt.Columns.Add(dc.ColumnName, dc.DataType);
+                }
+            }
+            if (!dt.Columns.Contains("print_document_attachment")) dt.Columns.Add("print_document_attachment", typeof(int));
+            foreach (DataRow dr in dt.Rows)
+            {
+                dr["country_name"] = GetCountryInfo(ABConvert.ToString(dr["country_name"])).name;
+                if (!ABConvert.IsEmptyDataSet(dsState)) dr["state_code"] = dsState.Tables[0].Rows[0][0];
+                if (!ABConvert.IsEmptyDataSet(dsConfig))
+                {
+                    foreach (DataColumn dc in dsConfig.Tables[0].Columns)
+                    {
+                        if (dc.ColumnName != "company_id" && dc.ColumnName != "id") dr[dc.ColumnName] = dsConfig.Tables[0].Rows[0][dc];
+                    }
+                }
+                if (dr["print_document_attachment"] == DBNull.Value) dr["print_document_attachment"] = 0;
+            }
+            return dt;
+        }
+
+        /// <summary>
+        /// The attachments of the printed documents (the quoted id list the print query takes).
+        /// </summary>
+        internal static DataTable GetPrintDocumentAttachment(APIExtendedData apiData, string voucher_id, out string error)
+        {
+            List<string> ids = ABConvert.ToString(voucher_id).Split(',').Select(v => v.Trim().Trim('\'')).Where(v => AbValidateData.IsValidGUID(v)).ToList();
+            error = "";
+            if (ids.Count == 0) return new DataTable("DocumentAttachment");
+            DataSet ds = FABDataService.GetMisc(apiData, "select vid, file_name, description, attachment from et_document_attachment where company_id = '" + ABConvert.ToGuid(apiData.company_id) +
+                "' and vid in (" + string.Join(",", ids.Select(v => "'" + ABConvert.ToGuid(v) + "'")) + ")", DatabaseType.Online, out error);
+            return ds == null ? null : ds.Tables[0];
+        }
+
+        /// <summary>Barcode lines go with the print of an item master.</summary>
+        internal static bool isBarcodePrintDetailApplicable(APIExtendedData apiData, ABPrintMenuMaster vtype)
+        {
+            return vtype == ABPrintMenuMaster.ITEM_MASTER;
+        }
+
+        /// <summary>
+        /// Rows of a label print get the address of their item's image.
+        /// </summary>
+        internal static void ModifyDataset_PrintDocument_UpdateURL(APIExtendedData apiData, DataSet ds)
+        {
+            if (ABConvert.IsEmptyDataSet(ds)) return;
+            DataTable dt = ds.Tables[0];
+            if (!dt.Columns.Contains("image_url") || !dt.Columns.Contains("item_id")) return;
+            dt.Columns["image_url"].ReadOnly = false;
+            dt.Columns["image_url"].MaxLength = -1;
+            foreach (DataRow dr in dt.Rows)
+            {
+                string item_id = ABConvert.ToString(dr["item_id"]);
+                if (AbValidateData.IsValidGUID(item_id) && ABConvert.ToString(dr["image_url"]) == "")
+                {
+                    dr["image_url"] = FABDataService.GetAttachmentURL(apiData, AbMenuMaster.Item, item_id, FABDataService.URLType.MasterImageCase);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The print data as a layout reads it: a line number within each document, the menu name of
+        /// the document, image addresses of the items.
+        /// </summary>
+        internal static void ModifyDataset_PrintDocument(APIExtendedData apiData, DataSet ds, ABPrintMenuMaster vtype, ABPrintType print_type, DataAccess.GetQuerySubType iQuery, string voucher_id)
+        {
+            if (ds == null || ds.Tables.Count == 0) return;
+            DataTable dt = ds.Tables[0];
+            if (!dt.Columns.Contains("sr_no")) dt.Columns.Add("sr_no", typeof(int));
+            string key = dt.Columns.Contains("vid") ? "vid" : (dt.Columns.Contains("id") ? "id" : null);
+            Dictionary<string, int> counter = new Dictionary<string, int>();
+            foreach (DataRow dr in dt.Rows)
+            {
+                string k = key == null ? "" : ABConvert.ToString(dr[key]);
+                int n;
+                counter.TryGetValue(k, out n);
+                counter[k] = ++n;
+                dr["sr_no"] = n;
+            }
+            if (dt.Columns.Contains("voucher_type_name") && dt.Columns.Contains("vtype"))
+            {
+                UpdateMenuString(apiData, dt, "voucher_type_name", "vtype");
+            }
+            ModifyDataset_PrintDocument_UpdateURL(apiData, ds);
+        }
+
+        #endregion
+
+        #region Reports sent by mail, SMS and WhatsApp
+
+        /// <summary>
+        /// Sends a report: laid out as PDF for the view and filter, then mailed (subject and text of
+        /// the template, the PDF attached) or sent by SMS or WhatsApp to the given addresses and
+        /// numbers, and to the user when the template says so.
+        /// </summary>
+        internal static ABServiceRetObject SendReport(APIExtendedData apiData, AbMenuMaster report_type, string view_id, AbIReportFilter filter_data,
+            ABNotificationSendTo report_send_to, AbIEmailSMSTemplate template, string fix_email_phone)
+        {
+            List<string> recipients = ABConvert.ToString(fix_email_phone).Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(r => r.Trim()).Where(r => r != "").ToList();
+            if (report_send_to == ABNotificationSendTo.updated_user)
+            {
+                string err;
+                DataSet dsUser = FABDataService.GetMiscParam(null, "select email_id, phone_no from ent_user where id = @1", DatabaseType.Static, out err, new QueryParamML(ParamTypeML.Guid, apiData.user_id));
+                if (!ABConvert.IsEmptyDataSet(dsUser))
+                {
+                    recipients.Add(ABConvert.ToString(dsUser.Tables[0].Rows[0][template.mode == ABNotificationMode.Email ? "email_id" : "phone_no"]));
+                }
+            }
+            recipients = recipients.Where(r => r != "").Distinct().ToList();
+            if (recipients.Count == 0)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidData, "No recipient to send the report to");
+            }
+            ABServiceRetObject pdf = new ABReportService().GetReportPrintPDF(report_type, filter_data, view_id);
+            if (pdf.ReturnCode != APIReturnCode.OK)
+            {
+                return pdf;
+            }
+            string pdf_path = pdf.JsonDataTableExtn;
+            string message = ABConvert.ToString(template.message);
+            foreach (string to in recipients)
+            {
+                if (template.mode == ABNotificationMode.Email)
+                {
+                    MailDetail md = new MailDetail();
+                    md.mailtype = mailtypes.Generic;
+                    md.emailAddressTo = to;
+                    md.cc = template.cc;
+                    md.bcc = template.bcc;
+                    md.strSubject = string.IsNullOrWhiteSpace(template.subject) ? ABConvertBusiness.ToMenuString(report_type).full_name : template.subject;
+                    md.strMessage = message;
+                    if (System.IO.File.Exists(pdf_path)) md.lstAttachmentPaths.Add(pdf_path);
+                    ABEmailUtility.SendEmail(apiData, md, apiData.user_id);
+                }
+                else if (template.mode == ABNotificationMode.SMS)
+                {
+                    ABEmailUtility.SendGenericSMS(apiData, to, message, ABMessageType.None, template.dlt_approval_id, false);
+                }
+                else
+                {
+                    ABEmailUtility.SendWhatsAppMessage(apiData, to, message, ABMessageType.None, System.IO.File.Exists(pdf_path) ? new List<string> { pdf_path } : null);
+                }
+            }
+            return new ABServiceRetObject(APIReturnCode.OK, "");
+        }
+
+        #endregion
     }
 }
 
