@@ -444,15 +444,8 @@ namespace ABGeneral
 
         public static AbDebitCredit ReverseDebitCredit(AbDebitCredit debit_credit)
         {
-            switch (debit_credit)
-            {
-                case AbDebitCredit.Credit: return AbDebitCredit.Debit;
-                case AbDebitCredit.C: return AbDebitCredit.D;
-                case AbDebitCredit.Cr: return AbDebitCredit.Dr;
-                case AbDebitCredit.D: return AbDebitCredit.C;
-                case AbDebitCredit.Dr: return AbDebitCredit.Cr;
-                default: return AbDebitCredit.Credit;
-            }
+            // C/Cr and D/Dr are other names of Credit and Debit.
+            return debit_credit == AbDebitCredit.Credit ? AbDebitCredit.Debit : AbDebitCredit.Credit;
         }
 
         public static AbReceiptIssue ReverseReceiptIssue(AbReceiptIssue ri_tag)

@@ -41,7 +41,7 @@ namespace ABGeneral
         MainDB = Online,
         SQLServer = Online,
         Website = Support,
-        MCPGDb = Static,
+        MCPGDb = Online,
         Other = Online,
         Primary = Online,
         MySqlSoltaNixDB = Online,

@@ -8,14 +8,3 @@ global using AbSubItemNo = ABGeneral.AbSubItemSetup;
 global using AbManageWarehouse = ABGeneral.ABWarehouseOption;
 global using AbSalesExecutiveOption = ABGeneral.ABSalesExecutiveOption;
 global using AbTaxApplicableInSalesPurchase = ABGeneral.ABTaxInSalesPurchase;
-
-namespace ABGeneral
-{
-    /// <summary>
-    /// A document's status as printed in report text: DataAccess.GetEnumCaseQuery prints its zero
-    /// as blank. No file names a member of it.
-    /// </summary>
-    public enum AbDocumentStatusPrint
-    {
-    }
-}

@@ -203,7 +203,7 @@ namespace ABServer
             {
                 List<SetDataInfo> listSDI = new List<SetDataInfo>();
 
-                listSDI.Add(new SetDataInfo(DatabaseType.Master, DataAccess.SetQuerySubType.CreateOfflineLoginLog, new QueryParamML[] { 
+                listSDI.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.CreateOfflineLoginLog, new QueryParamML[] { 
                                                                                                                 new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
                                                                                                                 new QueryParamML(ParamTypeML.String, company_name, 100),
                                                                                                                 new QueryParamML(ParamTypeML.String, email, 100),
@@ -230,7 +230,7 @@ namespace ABServer
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
 
             string error_message = string.Empty;
-            DataSet ds = DataAccess.GetData(null, DatabaseType.Master, DataAccess.GetQuerySubType.GetVersionInDB,
+            DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetVersionInDB,
                                                             out error_message, new QueryParamML[] { new QueryParamML(ParamTypeML.Int, (int)client_type) });
 
             if (!string.IsNullOrWhiteSpace(error_message))

@@ -46,7 +46,7 @@ namespace ABServer
                                                                         " and s.company_id = '" + oAPIExtendedData.company_id + "' " +
                                                                         " and s.phone = '" + oAPIExtendedData.user_phone_no + "'" +
                                                                         " and p.root_map_id is not null " +
-                                                                        " order by mst_root_map.name", DatabaseType.EnterpriseDb, out sError);
+                                                                        " order by mst_root_map.name", DatabaseType.Online, out sError);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -100,7 +100,7 @@ namespace ABServer
 
 
                 String sError = "";
-                DataSet ds = FABDataService.GetMisc(oAPIExtendedData, sqlCommand, DatabaseType.EnterpriseDb, out sError);
+                DataSet ds = FABDataService.GetMisc(oAPIExtendedData, sqlCommand, DatabaseType.Online, out sError);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -175,7 +175,7 @@ namespace ABServer
                                 " order by vdate, vno ";
                 #endregion Get Pending Order Qty
 
-                DataSet ds = FABDataService.GetMisc(oAPIExtendedData, sCommand, DatabaseType.EnterpriseDb, out sError);
+                DataSet ds = FABDataService.GetMisc(oAPIExtendedData, sCommand, DatabaseType.Online, out sError);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.OK, "No Data Found");
@@ -219,7 +219,7 @@ namespace ABServer
 
             try
             {
-                DataSet dsData = DataAccess.GetData(oAPIExtendedData, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.EditList_Item_Normal, out sErrorStr
+                DataSet dsData = DataAccess.GetData(oAPIExtendedData, DatabaseType.Online, DataAccess.GetQuerySubType.EditList_Item_Normal, out sErrorStr
                                                     , new QueryParamML(ParamTypeML.Guid, oAPIExtendedData.enterprise_id)
                                                     , new QueryParamML(ParamTypeML.Guid, oAPIExtendedData.company_id)
                                                     , new QueryParamML(ParamTypeML.String, master_id));
@@ -365,7 +365,7 @@ namespace ABServer
                     return info;//<===
 
                 string sErrorStr = string.Empty;
-                DataSet ds = DataAccess.GetData(oAPIExtendedData, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.List_Attachment, out sErrorStr
+                DataSet ds = DataAccess.GetData(oAPIExtendedData, DatabaseType.Online, DataAccess.GetQuerySubType.List_Attachment, out sErrorStr
                                  , new QueryParamML(ParamTypeML.Guid, oAPIExtendedData.enterprise_id)
                                  , new QueryParamML(ParamTypeML.Guid, oAPIExtendedData.company_id)
                                  , new QueryParamML(ParamTypeML.Int, vtype));
@@ -412,7 +412,7 @@ namespace ABServer
 
 
                 string sErrorStr = string.Empty;
-                DataSet dsAttach = DataAccess.GetData(oAPIExtendedData, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.Display_Attachment, out sErrorStr
+                DataSet dsAttach = DataAccess.GetData(oAPIExtendedData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Attachment, out sErrorStr
                                                          , new QueryParamML(ParamTypeML.Guid, oAPIExtendedData.enterprise_id)
                                                          , new QueryParamML(ParamTypeML.Guid, oAPIExtendedData.company_id)
                                                          , new QueryParamML(ParamTypeML.Guid, id)
@@ -460,7 +460,7 @@ namespace ABServer
                 if (oAPIExtendedData == null)
                     return info;//<===
 
-                oSetDataInfo.Add(new SetDataInfo(DatabaseType.EnterpriseDb, DataAccess.SetQuerySubType.Delete_AttachmentMobile
+                oSetDataInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_AttachmentMobile
                                         , new QueryParamML(ParamTypeML.Guid, vid)));
 
 
@@ -492,7 +492,7 @@ namespace ABServer
                     string sErrorMsg = "";
                     DataSet ds = FABDataService.GetMisc(oAPIData, "select enterprise_id, id, company_logo " +
                                                               " from ent_company " +
-                                                              " where company_logo is not null ", DatabaseType.EnterpriseDb, out sErrorMsg);
+                                                              " where company_logo is not null ", DatabaseType.Online, out sErrorMsg);
                     if (AbValidateData.IsNotValidDataSet(ds))
                         continue;
 

@@ -43,7 +43,7 @@ namespace ABServer
                 // The table name is substituted into the query text, not bound as a value. Only
                 // the four names checked above can reach this point. The parameter order must
                 // match the placeholders of the GetShippingAddressList query.
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetShippingAddressList, out err_msg
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetShippingAddressList, out err_msg
                     , new QueryParamML(ParamTypeML.ReplaceInQuery, table_name)
                     , new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, extendedData.company_id)
@@ -90,7 +90,7 @@ namespace ABServer
                 DataSet ds = FABDataService.GetMisc(extendedData, @"select i.id, i.code, i.group_id, i.Separate_pack_unit as unit_option, i.stock_unit_id, i.stock_vs_pack, 
  i.sub_item_applicable, i.pack_vs_gpack, i.serial_tracking
  from mst_item i 
-where i.enterprise_id = '" + ABConvert.ToGuid(extendedData.enterprise_id) + @"' and i.company_id = '" + ABConvert.ToGuid(extendedData.company_id) + @"' ", DatabaseType.MasterDB, out err_msg, true);
+where i.enterprise_id = '" + ABConvert.ToGuid(extendedData.enterprise_id) + @"' and i.company_id = '" + ABConvert.ToGuid(extendedData.company_id) + @"' ", DatabaseType.Online, out err_msg, true);
 
                 // Both an invalid and an empty data set give DataNotFound with an empty message.
                 if (AbValidateData.IsNotValidDataSet(ds))
@@ -126,7 +126,7 @@ where i.enterprise_id = '" + ABConvert.ToGuid(extendedData.enterprise_id) + @"' 
                 // Every occurrence of the empty-Guid text is removed from vid before it is bound.
                 // A vid holding only that text therefore reaches the query as an empty string. The
                 // parameter order must match the GetPendingJobworkIssueVNo query.
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetPendingJobworkIssueVNo, out err_msg
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingJobworkIssueVNo, out err_msg
                             , new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, extendedData.company_id)
                             , new QueryParamML(ParamTypeML.Guid, party_id)
@@ -173,7 +173,7 @@ where i.enterprise_id = '" + ABConvert.ToGuid(extendedData.enterprise_id) + @"' 
 
                 // vid is cleaned of the empty-Guid text exactly as in the issue lookup, so both
                 // queries see the same form.
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetPendingJobworkReceivedVNo, out err_msg
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingJobworkReceivedVNo, out err_msg
                             , new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, extendedData.company_id)
                             , new QueryParamML(ParamTypeML.Guid, party_id)
@@ -225,7 +225,7 @@ where i.enterprise_id = '" + ABConvert.ToGuid(extendedData.enterprise_id) + @"' 
                 // matching the MergeMaster_Batch statement. Keep both blocks in step if a field is
                 // added. Dates and amounts other than batch_no are passed as given, including
                 // null.
-                set_info.Add(new SetDataInfo(DatabaseType.MasterDB, DataAccess.SetQuerySubType.MergeMaster_Batch
+                set_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.MergeMaster_Batch
                 , new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id)
                 , new QueryParamML(ParamTypeML.Guid, extendedData.company_id)
                 , new QueryParamML(ParamTypeML.Guid, item_id)

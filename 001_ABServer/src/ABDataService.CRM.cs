@@ -50,7 +50,7 @@ namespace ABServer
                 DataSet __supplier_customer_returned_data = FABDataService.GetMisc(__extended_data
                                 , "select *  from mst_party " +
                                     " where enterprise_id = '" + __extended_data.enterprise_id + "' and company_id = '" + __extended_data.company_id + "'"
-                                , DatabaseType.MasterDB, out __msg, true);
+                                , DatabaseType.Online, out __msg, true);
                 if (!AbValidateData.IsNotValidDataSet(__supplier_customer_returned_data))
                 {
                     foreach (DataRow __dr in __supplier_customer_returned_data.Tables[0].Rows)
@@ -91,7 +91,7 @@ namespace ABServer
                 DataSet __employees_returned_data = FABDataService.GetMisc(__extended_data
                                 , "select *  from mst_employee " +
                                     " where enterprise_id = '" + __extended_data.enterprise_id + "' and company_id = '" + __extended_data.company_id + "'"
-                                , DatabaseType.MasterDB, out __msg, true);
+                                , DatabaseType.Online, out __msg, true);
                 if (!AbValidateData.IsNotValidDataSet(__employees_returned_data))
                 {
                     foreach (DataRow __dr in __employees_returned_data.Tables[0].Rows)
@@ -130,7 +130,7 @@ namespace ABServer
                 DataSet __prospects_returned_data = FABDataService.GetMisc(__extended_data
                                 , "select *  from abcrm_mst_prospect " +
                                     " where enterprise_id = '" + __extended_data.enterprise_id + "' and company_id = '" + __extended_data.company_id + "'"
-                                , DatabaseType.MasterDB, out __msg, true);
+                                , DatabaseType.Online, out __msg, true);
                 if (!AbValidateData.IsNotValidDataSet(__prospects_returned_data))
                 {
                     foreach (DataRow __dr in __prospects_returned_data.Tables[0].Rows)
@@ -167,7 +167,7 @@ namespace ABServer
                 DataSet __sales_executives_returned_data = FABDataService.GetMisc(__extended_data
                                 , "select *  from mst_sales_executive " +
                                     " where enterprise_id = '" + __extended_data.enterprise_id + "' and company_id = '" + __extended_data.company_id + "'"
-                                , DatabaseType.MasterDB, out __msg, true);
+                                , DatabaseType.Online, out __msg, true);
                 if (!AbValidateData.IsNotValidDataSet(__sales_executives_returned_data))
                 {
                     foreach (DataRow __dr in __sales_executives_returned_data.Tables[0].Rows)
@@ -206,7 +206,7 @@ namespace ABServer
                 DataSet __users_returned_data = FABDataService.GetMisc(__extended_data
                                 , "select *  from ent_user " +
                                     " where enterprise_id = '" + __extended_data.enterprise_id + "' and company_id = '" + __extended_data.company_id + "'"
-                                , DatabaseType.MasterDB, out __msg, true);
+                                , DatabaseType.Online, out __msg, true);
                 if (!AbValidateData.IsNotValidDataSet(__users_returned_data))
                 {
                     foreach (DataRow __dr in __users_returned_data.Tables[0].Rows)
@@ -246,7 +246,7 @@ namespace ABServer
                 DataSet __pos_customer_returned_data = FABDataService.GetMisc(__extended_data
                                 , "select *  from mst_pos_customer " +
                                     " where enterprise_id = '" + __extended_data.enterprise_id + "' and company_id = '" + __extended_data.company_id + "'"
-                                , DatabaseType.MasterDB, out __msg, true);
+                                , DatabaseType.Online, out __msg, true);
                 if (!AbValidateData.IsNotValidDataSet(__pos_customer_returned_data))
                 {
                     foreach (DataRow __dr in __pos_customer_returned_data.Tables[0].Rows)
@@ -352,7 +352,7 @@ namespace ABServer
                 // The territory criteria goes into the query text through ReplaceInQuery and is
                 // not bound as a parameter.
                 DataSet __returned_data = DataAccess.GetData(__extended_data
-                    , DatabaseType.MasterDB, DataAccess.GetQuerySubType.ABCRM_ManageContact, out __msg
+                    , DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_ManageContact, out __msg
                     , new QueryParamML(ParamTypeML.Guid, __extended_data.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, __extended_data.company_id)
                     , new QueryParamML(ParamTypeML.ReplaceInQuery, criteria)

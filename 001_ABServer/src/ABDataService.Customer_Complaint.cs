@@ -35,7 +35,7 @@ namespace ABServer
                 string __msg;
 
                 DataSet __returned_data = DataAccess.GetData(__extended_data
-                    , DatabaseType.MasterDB, DataAccess.GetQuerySubType.DisplayCustomerComplaint, out __msg
+                    , DatabaseType.Online, DataAccess.GetQuerySubType.DisplayCustomerComplaint, out __msg
                     , new QueryParamML(ParamTypeML.Guid, __extended_data.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, __extended_data.company_id)
                     , new QueryParamML(ParamTypeML.Guid, id)
@@ -86,7 +86,7 @@ namespace ABServer
                 string __msg;
 
                 DataSet __returned_data = DataAccess.GetData(__extended_data
-                    , DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetCustomerComplaintNumber, out __msg
+                    , DatabaseType.Online, DataAccess.GetQuerySubType.GetCustomerComplaintNumber, out __msg
                     , new QueryParamML(ParamTypeML.Guid, __extended_data.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, __extended_data.company_id)
                     );
@@ -159,7 +159,7 @@ namespace ABServer
                 if (!string.IsNullOrWhiteSpace(category_id)) { criteria += " and c.category_id in (" + category_id + ") "; }
 
                 DataSet __returned_data = DataAccess.GetData(__extended_data
-                    , DatabaseType.MasterDB, DataAccess.GetQuerySubType.CustomerComplaint_Register, out __msg
+                    , DatabaseType.Online, DataAccess.GetQuerySubType.CustomerComplaint_Register, out __msg
                     , new QueryParamML(ParamTypeML.Guid, __extended_data.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, __extended_data.company_id)
                     , new QueryParamML(ParamTypeML.Date, from_date)

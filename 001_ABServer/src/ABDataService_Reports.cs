@@ -27,7 +27,7 @@ namespace ABServer
                 QueryParamML[] paramList = new QueryParamML[] { qspUserName, qspPassword, qspEncryptedPassword };
 
                 string sqlErr = "";
-                DataSet ds = DataAccess.GetData(null, DatabaseType.MySql, DataAccess.GetQuerySubType.LoginUserCompanyID, out sqlErr, paramList);
+                DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.LoginUserCompanyID, out sqlErr, paramList);
                 if (!string.IsNullOrWhiteSpace(sqlErr))
                 {
                     return new ABServiceRetObject(APIReturnCode.CatchException, sqlErr);
@@ -44,7 +44,7 @@ namespace ABServer
                 ds = FABDataService.GetMisc(null, "select c.id as company_id, c.enterprise_id, e.db_name "
                     + " from ent_company c "
                     + " left outer join ent_enterprise e on e.id = c.enterprise_id "
-                    + " where c.code = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(info.company_code ?? "") + "'", DatabaseType.MySql, out sqlErr, true);
+                    + " where c.code = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(info.company_code ?? "") + "'", DatabaseType.Static, out sqlErr, true);
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
                     return new ABServiceRetObject(APIReturnCode.CatchException, "invalid company_code " + info.company_code);

@@ -548,7 +548,7 @@ namespace ABServer
             {
                 if (mail_detail.mailtype == mailtypes.INTERNAL_POST_REGISTRATION_SUBSCRIBE_NOW || mail_detail.mailtype == mailtypes.INTERNAL_TRIAL_REQUEST || mail_detail.mailtype == mailtypes.INTERNAL_NEW_PARTNER_JOIN_REQUEST)
                 {
-                    lst.Add(new SetDataInfo(DatabaseType.MASTER, DataAccess.SetQuerySubType.SaveCommunicationLog,
+                    lst.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveCommunicationLog,
                                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -1235,7 +1235,7 @@ namespace ABServer
                 
                 url = "https://solution.vendor.example/#/RegistrationConfirmation?id=" + id + and + "Status=1";
 
-                lst.Add(new SetDataInfo(DatabaseType.MASTER, DataAccess.SetQuerySubType.log_url,
+                lst.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.log_url,
                                         new QueryParamML(ParamTypeML.Guid, id),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -1250,7 +1250,7 @@ namespace ABServer
                 string link = "https://solution.vendor.example/#/view_document?ID=" + token;
                 url = Environment.NewLine + "Click here to view document " + Environment.NewLine + string.Format(" <a href =\"{0}\">" + misc_info[0] + "</a>", link);
 
-                lst.Add(new SetDataInfo(DatabaseType.MASTER, DataAccess.SetQuerySubType.log_url_transaction,
+                lst.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.log_url_transaction,
                                         new QueryParamML(ParamTypeML.Guid, id),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),

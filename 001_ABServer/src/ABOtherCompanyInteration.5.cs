@@ -17,7 +17,7 @@ namespace ABServer
             private string GetID(APIExtendedData apiData, ABGeneral.AbMenuMaster vtype, string zoho_id, string zoho_name = "", bool with_create = false,string Ltype="")
             {
                 string querytype = string.Empty;
-                DataSet _Dataset = DataAccess.GetData(apiData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetFentemexIDForZohoID, out querytype, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id,0)
+                DataSet _Dataset = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetFentemexIDForZohoID, out querytype, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id,0)
                     ,new QueryParamML(ParamTypeML.Guid,apiData.company_id,0)
                     ,new QueryParamML(ParamTypeML.Int,vtype.GetHashCode(),0)
                     ,new QueryParamML(ParamTypeML.String,zoho_id,0)});

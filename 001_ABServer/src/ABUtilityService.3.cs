@@ -79,7 +79,7 @@ namespace ABServer
                 else
                 {
                     data_access_is_sql = true;
-                    enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Transaction, "enterprise", ReadWriteMode.ReadOnly);
+                    enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Static, "enterprise", ReadWriteMode.ReadOnly);
                     company_connectstring = DataAccess.GetConnectionString(DatabaseType.Master, ext_data.db_name, ReadWriteMode.ReadOnly);
                 }
 
@@ -117,7 +117,7 @@ namespace ABServer
                 else
                 {
                     data_access_is_sql = true;
-                    enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Transaction, "enterprise", ReadWriteMode.ReadOnly);
+                    enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Static, "enterprise", ReadWriteMode.ReadOnly);
                     company_connectstring = DataAccess.GetConnectionString(DatabaseType.Master, ext_data.db_name, ReadWriteMode.ReadOnly);
                 }
 
@@ -155,7 +155,7 @@ namespace ABServer
                 else
                 {
                     data_access_is_sql = true;
-                    enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Transaction, "enterprise", ReadWriteMode.ReadOnly);
+                    enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Static, "enterprise", ReadWriteMode.ReadOnly);
                     company_connectstring = DataAccess.GetConnectionString(DatabaseType.Master, ext_data.db_name, ReadWriteMode.ReadOnly);
                 }
 
@@ -175,7 +175,7 @@ namespace ABServer
             {
                 // Start of GetData
                 string query_return_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(null, DatabaseType.Transaction, DataAccess.GetQuerySubType.VerifyLoginUser, out query_return_msg,
+                DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.VerifyLoginUser, out query_return_msg,
                     new QueryParamML(ParamTypeML.String, login_id)
                     );
                 if (!string.IsNullOrWhiteSpace(query_return_msg))
@@ -272,7 +272,7 @@ namespace ABServer
             try
             {
                 #region Change Password
-                lstQuery.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveUserPassword
+                lstQuery.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveUserPassword
                     , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString())
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                     , new QueryParamML(ParamTypeML.Guid, enterprise_id)

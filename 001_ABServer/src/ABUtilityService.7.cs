@@ -83,7 +83,7 @@ namespace ABServer
                 }
                 FABDataService.ExecuteMisc(data, list_query, DatabaseType.MCPGDb);
 
-                FABDataService.ExecuteMisc(data, "Update ent_company set offline_db_name = '" + MySqlHelper.EscapeString(key) + "' where id in (" + company_ids + ") ", DatabaseType.EnterpriseDb);
+                FABDataService.ExecuteMisc(data, "Update ent_company set offline_db_name = '" + MySqlHelper.EscapeString(key) + "' where id in (" + company_ids + ") ", DatabaseType.Static);
             }
             new_dbs = new Dictionary<string, string>();
             foreach (DataRow dr in dt.Rows)
@@ -347,7 +347,7 @@ namespace ABServer
                 DataSet ds1 = new DataSet();
                 foreach (string key in all_tables.Keys)
                 {
-                    ds = FABDataService.GetMisc(data, all_tables[key], key.StartsWith("enterprise.") ? DatabaseType.EnterpriseDb : DatabaseType.MCPGDb, out result, true);
+                    ds = FABDataService.GetMisc(data, all_tables[key], key.StartsWith("enterprise.") ? DatabaseType.Static : DatabaseType.MCPGDb, out result, true);
                     if (!string.IsNullOrWhiteSpace(result))
                     {
                         return new ABServiceRetObject(APIReturnCode.AccessDenied, result);
@@ -414,7 +414,7 @@ namespace ABServer
                     id_exist = "'" + MySqlHelper.EscapeString(id_exist).Replace(",", "','") + "'";
                     cond = cond + " And id not in (" + id_exist + ") ";
                 }
-                DataSet ds = FABDataService.GetMisc(null, "Select * from ab_print_format where 1=1 " + cond + " limit 10 ", ABGeneral.DatabaseType.EnterpriseDb, out result, true);
+                DataSet ds = FABDataService.GetMisc(null, "Select * from ab_print_format where 1=1 " + cond + " limit 10 ", ABGeneral.DatabaseType.Static, out result, true);
                 if (ABConvert.IsEmptyDataSet(ds))
                 {
                     return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -438,14 +438,14 @@ namespace ABServer
                 string db_name = "enterprise";
                 if (for_enterprise_db == false)
                 {
-                    DataSet ds1 = FABDataService.GetMisc(null, "select db_name from ent_enterprise where id = '" + MySqlHelper.EscapeString(enterprise_id ?? "") + "'", DatabaseType.EnterpriseDb, out result, true);
+                    DataSet ds1 = FABDataService.GetMisc(null, "select db_name from ent_enterprise where id = '" + MySqlHelper.EscapeString(enterprise_id ?? "") + "'", DatabaseType.Static, out result, true);
                     if (AbValidateData.IsNotValidDataSet(ds1))
                     {
                         return new ABServiceRetObject(APIReturnCode.AccessDenied, "Invalid Data: enterprise_id");
                     }
                     db_name = ABConvert.ToString(ds1.Tables[0].Rows[0]["db_name"]);
                 }
-                DatabaseType dbtype = for_enterprise_db == true ? DatabaseType.EnterpriseDb : DatabaseType.MCPGDb;
+                DatabaseType dbtype = for_enterprise_db == true ? DatabaseType.Static : DatabaseType.MCPGDb;
                 APIExtendedData data = new APIExtendedData();
                 data.db_name = db_name;
                 data.enterprise_id = enterprise_id;

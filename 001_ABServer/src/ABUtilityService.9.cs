@@ -48,7 +48,7 @@ namespace ABServer
                     DatabaseType database_type = DatabaseType.Local;
                     if (table_schema.ToUpper() == "enterprise".ToUpper())
                     {
-                        database_type = DatabaseType.Master;
+                        database_type = DatabaseType.Static;
                         table_full_name = table_schema + "." + table_name;
                     }
                     else
@@ -232,7 +232,7 @@ namespace ABServer
                     table_name = ABConvert.ToString(dr["table_name"]);
                     if (ABConvert.ToString(dr["table_schema"]).ToUpper() == "enterprise".ToUpper())
                     {
-                        database_type = DatabaseType.Master;
+                        database_type = DatabaseType.Static;
                     }
                     else
                     {
@@ -701,7 +701,7 @@ namespace ABServer
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
             string err_msg = "";
             DataSet ds_ext = FABDataService.GetMisc(null, "Select vtype, id, name, print_type, inactive, description, new_name " +
-                " from ab_print_format ", DatabaseType.Master, out err_msg);
+                " from ab_print_format ", DatabaseType.Static, out err_msg);
 
             ret.JsonDataTable = ABConvert.DataTableToJSon(ds_ext.Tables[0]);
             return ret;
@@ -712,7 +712,7 @@ namespace ABServer
             FABDataService.ExecuteMisc(null, "update ab_print_format"
                 + " set  description = '" + EscapeSqlValue(description) + "', "
                 + " inactive = " + (is_format_good ? "0" : "1") + ", "
-                + " new_name = '" + EscapeSqlValue(new_name) + "' where id = '" + EscapeSqlValue(id) + "'", DatabaseType.Master);
+                + " new_name = '" + EscapeSqlValue(new_name) + "' where id = '" + EscapeSqlValue(id) + "'", DatabaseType.Static);
             return new ABServiceRetObject(APIReturnCode.OK, "");
         }
         #endregion

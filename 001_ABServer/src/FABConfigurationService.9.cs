@@ -382,7 +382,7 @@ namespace ABServer
                 // before being placed in the master-database query. If this lookup returns
                 // nothing, online_db_name stays unset and the call still succeeds.
                 dsTemp = FABDataService.GetMisc(null, "select db_name  from ent_enterprise  " +
-                    "where id = '" + MySqlHelper.EscapeString(ABConvert.ToString(dr["enterprise_id"])) + "'", DatabaseType.MASTER, out strErr, true);
+                    "where id = '" + MySqlHelper.EscapeString(ABConvert.ToString(dr["enterprise_id"])) + "'", DatabaseType.Static, out strErr, true);
                 if (AbValidateData.IsNotValidDataSet(dsTemp) == false)
                 {
                     // dr is reassigned here, so every company column must be read before this

@@ -25,7 +25,7 @@ namespace ABServer
             
             //Check for Email already exist
             string strError = string.Empty;
-            DataSet ds = DataAccess.GetData(null, DatabaseType.Main, DataAccess.GetQuerySubType.IsEmailExist, out strError, new QueryParamML(ParamTypeML.String, enterprise.email_user_id, 0));
+            DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.IsEmailExist, out strError, new QueryParamML(ParamTypeML.String, enterprise.email_user_id, 0));
             if (!string.IsNullOrWhiteSpace(strError))
             { return new ABServiceRetObject(APIReturnCode.Error, strError); }
             if (!ABConvert.IsEmptyDataSet(ds)) { return new ABServiceRetObject(APIReturnCode.Error, "Email already exist"); }
@@ -213,7 +213,7 @@ namespace ABServer
                     }
                 }
                 #endregion
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ent_enterprise, new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
+                lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.ent_enterprise, new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
                         , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                         , new QueryParamML(ParamTypeML.String, enterprise.enterprise_name, 100)
                         , new QueryParamML(ParamTypeML.Int, enterprise.enterprise_creation_mode, 0)
@@ -516,13 +516,13 @@ namespace ABServer
                 " from lic_order O " +
                 " left outer join lic_order_detail OD on OD.order_id = O.id " +
                 " left outer join ent_company on ent_company.id = OD.company_id " +
-                " where O.id = '" + EscapeSql(order_id) + "'", DatabaseType.Main, out strError);
+                " where O.id = '" + EscapeSql(order_id) + "'", DatabaseType.Static, out strError);
             DataRow dr = dsOrder.Tables[0].Rows[0];
             DataSet dsUpgradeList = FABDataService.GetMisc(null, "Select u.upgrade_type, u.amount" +
                 ", ent_company.code as company_code, ent_company.company_name" +
                 " from lic_order_upgrade_detail u " +
                 " left outer join ent_company on ent_company.id = u.company_id " +
-                " Where u.order_id = '" + EscapeSql(order_id) + "'", DatabaseType.Main, out strError);
+                " Where u.order_id = '" + EscapeSql(order_id) + "'", DatabaseType.Static, out strError);
             #endregion
 
             ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "Stage 1 - Order DS Fired", "ABAutoBill");
@@ -1107,7 +1107,7 @@ namespace ABServer
         {
             if (string.IsNullOrWhiteSpace(partner_code)) { return string.Empty; }
             string strError = string.Empty;
-            DataSet ds = DataAccess.GetData(null, DatabaseType.Main, DataAccess.GetQuerySubType.GetPartnerIDFromCode, out strError, new QueryParamML(ParamTypeML.String, partner_code, 0));
+            DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetPartnerIDFromCode, out strError, new QueryParamML(ParamTypeML.String, partner_code, 0));
             if (ABConvert.IsEmptyDataSet(ds)) { return ""; }
             return ABConvert.ToString(ds.Tables[0].Rows[0]["id"]);
         }
@@ -1118,7 +1118,7 @@ namespace ABServer
             {
                 APIExtendedData apiData = APIExtendedData.GetExtendedData(ret, false);
                 string strError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.GetURLInfo, out strError, new QueryParamML(ParamTypeML.Guid, url_id, 0));
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.GetURLInfo, out strError, new QueryParamML(ParamTypeML.Guid, url_id, 0));
                 if (!string.IsNullOrWhiteSpace(strError)) { return new ABServiceRetObject(APIReturnCode.Error, strError); }
                 if (ABConvert.IsEmptyDataSet(ds)) { return new ABServiceRetObject(APIReturnCode.Error, "Invalid URL"); }
                 DataRow dr = ds.Tables[0].Rows[0];
@@ -1160,7 +1160,7 @@ namespace ABServer
                 ABSubscriptionAllowed sa = new ABSubscriptionAllowed(SubscriptionInformation.product_type);
 
                 string strError = "";
-                DataSet ds = FABDataService.GetMisc(null, "select country from ent_enterprise where id = '" + enterprise_id + "'", DatabaseType.Main, out strError);
+                DataSet ds = FABDataService.GetMisc(null, "select country from ent_enterprise where id = '" + enterprise_id + "'", DatabaseType.Static, out strError);
                 bool isInternational = false;
                 if (AbValidateData.IsNotValidDataSet(ds) == false)
                 {
@@ -1189,7 +1189,7 @@ namespace ABServer
                     }
                 }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveSubscription
+                lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveSubscription
                     , new QueryParamML(ParamTypeML.Guid, strSubscriptionGuidID, 0)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                     , new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
@@ -1218,7 +1218,7 @@ namespace ABServer
         internal static string GetMappedCompanies(string user_id, string enterprise_id)
         {
             string strError = string.Empty;
-            DataSet ds = DataAccess.GetData(null, DatabaseType.Main, DataAccess.GetQuerySubType.GetUserMappingCompany, out strError,
+            DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetUserMappingCompany, out strError,
                 new QueryParamML(ParamTypeML.Guid, user_id, 0),
                 new QueryParamML(ParamTypeML.Guid, enterprise_id, 0));
             if (!string.IsNullOrWhiteSpace(strError)) { return string.Empty; }
@@ -1325,21 +1325,21 @@ namespace ABServer
                 if (is_guest)
                 {
                     string strError = string.Empty;
-                    DataSet ds = DataAccess.GetData(null, DatabaseType.Main, DataAccess.GetQuerySubType.GetEmailVerificationForGuestUser, out strError,
+                    DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetEmailVerificationForGuestUser, out strError,
                         new QueryParamML(ParamTypeML.Guid, user_id, 0));
                     if (!ABConvert.IsEmptyDataSet(ds))
                     { verified = true; }
                 }
                 if (!From_Company_Create)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.Delete_map_user_company
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.Delete_map_user_company
                         , new QueryParamML(ParamTypeML.Guid, user_id, 0)
                         , new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)));
                 }
 
                 foreach (string strCompanyID in company_id_list)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.MstAddNewSubscribingUser_map_user_company
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.MstAddNewSubscribingUser_map_user_company
                     , new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid(), 0)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                     , new QueryParamML(ParamTypeML.Guid, user_id, 0)
@@ -1353,7 +1353,7 @@ namespace ABServer
                 }
                 if (ABConvert.ToGuid(default_company_id) != Guid.Empty)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.UpdateDefaultCompany
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.UpdateDefaultCompany
                         , new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
                         , new QueryParamML(ParamTypeML.Guid, user_id, 0)
                         , new QueryParamML(ParamTypeML.Guid, default_company_id, 0)));
@@ -1371,12 +1371,12 @@ namespace ABServer
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
             try
             {
-                DataSet ds = FABDataService.GetMisc(apiData, "select id from ent_user where login_name = '" + EscapeSql(user_info.user_name) + "'", DatabaseType.Main, out strError);
+                DataSet ds = FABDataService.GetMisc(apiData, "select id from ent_user where login_name = '" + EscapeSql(user_info.user_name) + "'", DatabaseType.Static, out strError);
                 if (AbValidateData.IsNotValidDataSet(ds) == false)
                 { return new ABServiceRetObject(APIReturnCode.Error, "Login Name already exist"); }
 
                 bool OnlineMode = !offlineparameters.offlinemode && FABDataService.IsCalveriaHostedMode() == false;
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveUserInEnterprise
+                lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveUserInEnterprise
                     , new QueryParamML(ParamTypeML.Guid, user_info.id, 0)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                     , new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
@@ -1393,7 +1393,7 @@ namespace ABServer
                 ret = FABDataService.SaveUpdate_User(apiData, enterprise_id, company_id, true, user_info, lstSetData);
                 if (ret.ReturnCode != APIReturnCode.Success) { return ret; }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveUserPassword
+                lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveUserPassword
                     , new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid(), 0)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                     , new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
@@ -1474,7 +1474,7 @@ namespace ABServer
 
                 #region Calc Code
                 CompanyBasicInfo.code = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.GetCompanyCode, out strError, new QueryParamML(ParamTypeML.Guid, company_id, 0));
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.GetCompanyCode, out strError, new QueryParamML(ParamTypeML.Guid, company_id, 0));
                 if (!ABConvert.IsEmptyDataSet(ds))
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
@@ -1493,7 +1493,7 @@ namespace ABServer
 
                 if (string.IsNullOrWhiteSpace(CompanyBasicInfo.offline_db_name)) { CompanyBasicInfo.offline_db_name = "maindb001"; }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveEntCompanyInEnterpriseDB
+                lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveEntCompanyInEnterpriseDB
                     , new QueryParamML(ParamTypeML.Guid, company_id, 0)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                     , new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)

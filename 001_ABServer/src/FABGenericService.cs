@@ -24,7 +24,7 @@ namespace ABServer
             // The company id is escaped before being placed in the SQL text; a company with no
             // subscription row reads as a balance of 0.
             DataSet ds = FABDataService.GetMisc( null, "select sms_balance_count  from ent_subscription  where company_id = '" + EscapeSql( company_id ) + "'", 
-                DatabaseType.MySql, out sSubError );
+                DatabaseType.Static, out sSubError );
             // Only the first row is read if several match.
             if ( !AbValidateData.IsNotValidDataSet( ds ) )
                 iSmsBalanceCount = ABConvert.ToInt32( ds.Tables[0].Rows[0]["sms_balance_count"] );
@@ -35,7 +35,7 @@ namespace ABServer
         internal static ABServiceRetObject UpdataSMSBalance( string company_id, int message_count )
         {
             List<SetDataInfo> al = new List<SetDataInfo>();
-            al.Add( new SetDataInfo( DatabaseType.MySql, DataAccess.SetQuerySubType.UpdateSMSCount, new QueryParamML[] {
+            al.Add( new SetDataInfo( DatabaseType.Static, DataAccess.SetQuerySubType.UpdateSMSCount, new QueryParamML[] {
                             new QueryParamML( ParamTypeML.Guid, company_id ),
                             new QueryParamML( ParamTypeML.Int, message_count )
                 } ) );
@@ -60,7 +60,7 @@ namespace ABServer
                 string sResult = "";
                 DataSet ds = FABDataService.GetMisc( null, "select c.code as company_code, c.id as company_id, c.enterprise_id, e.db_name  from ent_company c " +
                                         " left outer join ent_enterprise e on e.id = c.enterprise_id " +
-                                        " where c.id = '" + EscapeSql( company_id ) + "'", DatabaseType.MySql, out sResult );
+                                        " where c.id = '" + EscapeSql( company_id ) + "'", DatabaseType.Static, out sResult );
 
                 // An unknown company stops the purchase before the integration is called, so
                 // nothing is bought and nothing is logged.
@@ -90,7 +90,7 @@ namespace ABServer
                 // The log stores 0 for a successful purchase and 1 for any other integration
                 // result, the reverse of a usual true/false flag.
                 int iSuccess = iResult.ReturnCode == Integration.IntegrationReturnCode.Sucesss ? 0 : 1;
-                al.Add( new SetDataInfo( DatabaseType.MySql, DataAccess.SetQuerySubType.LogWhatsAppPurchase, new QueryParamML[] {
+                al.Add( new SetDataInfo( DatabaseType.Static, DataAccess.SetQuerySubType.LogWhatsAppPurchase, new QueryParamML[] {
                     new QueryParamML( ParamTypeML.Guid, Guid.NewGuid() ),
                     new QueryParamML( ParamTypeML.DateTime, System.DateTime.Now ),
                     new QueryParamML( ParamTypeML.Guid, extData.enterprise_id ),

@@ -42,7 +42,7 @@ namespace ABServer
                 string display_err_msg = String.Empty;
                 // The query returns the header columns repeated on every row, joined to the detail
                 // columns. The header is read from the first row and the details from all rows.
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Enterprise, DataAccess.GetQuerySubType.Display_EmployeeTour, out display_err_msg,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_EmployeeTour, out display_err_msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -126,7 +126,7 @@ namespace ABServer
                 if (ret_data.ReturnCode != APIReturnCode.ABOK) return ret_data;
 
                 string display_err_msg = String.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Enterprise, DataAccess.GetQuerySubType.Display_Timesheet, out display_err_msg,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Timesheet, out display_err_msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -214,7 +214,7 @@ namespace ABServer
                 if (ret_data.ReturnCode != APIReturnCode.ABOK) return ret_data;
 
                 string display_err_msg = String.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Enterprise, DataAccess.GetQuerySubType.Display_ExpenseClaim, out display_err_msg,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_ExpenseClaim, out display_err_msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -312,7 +312,7 @@ namespace ABServer
                 if (ret_data.ReturnCode != APIReturnCode.ABOK) return ret_data;
 
                 string display_err_msg = String.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Enterprise, DataAccess.GetQuerySubType.Display_EmployeeLateEarlyRule, out display_err_msg,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_EmployeeLateEarlyRule, out display_err_msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -373,7 +373,7 @@ namespace ABServer
 
             // The delete for the whole year is queued first. The list sent in therefore becomes
             // the complete holiday set for that year, and an empty list clears the year.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.DeleteHolidaysForYear,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteHolidaysForYear,
                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                new QueryParamML(ParamTypeML.Int, for_year)
@@ -395,7 +395,7 @@ namespace ABServer
                 // detail rows below refer to this id.
                 Guid holiday_id = Guid.NewGuid();
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveHolidays,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveHolidays,
                     new QueryParamML(ParamTypeML.Guid, holiday_id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -410,7 +410,7 @@ namespace ABServer
                 // the 1st to the 3rd gives three rows: the 1st, 2nd and 3rd.
                 for (DateTime dt = ABConvert.ToDateTime(holiday.from_date); dt <= ABConvert.ToDateTime(holiday.to_date); dt = dt.AddDays(1))
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveHolidays_detail,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveHolidays_detail,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -437,7 +437,7 @@ namespace ABServer
 
             // Existing rows for this year, month and weekday are deleted first. An employee sent
             // with a null or empty date_list therefore ends with no roster holidays for that slot.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.DeleteRosterHolidaysForMonthWeekday,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteRosterHolidaysForMonthWeekday,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Int, for_year),
@@ -453,7 +453,7 @@ namespace ABServer
                     {
                         // Each date becomes its own row tagged with the weekday passed in. A date
                         // listed twice for the same employee is queued twice.
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveRosterHolidays,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveRosterHolidays,
                            new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                            new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -504,7 +504,7 @@ namespace ABServer
             if (ABConvert.ToDateTimeFromString(shift_info.in_time, "") == ABConvert.DBMinimumDate) { return new ABServiceRetObject(APIReturnCode.UNABLE_TO_PROCESS_REQUEST, "Invalid Data: in_time"); }
             if (ABConvert.ToDateTimeFromString(shift_info.out_time, "") == ABConvert.DBMinimumDate) { return new ABServiceRetObject(APIReturnCode.UNABLE_TO_PROCESS_REQUEST, "Invalid Data: out_time"); }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveUpdate_EmployeeShift,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_EmployeeShift,
              new QueryParamML(ParamTypeML.Guid, shift_info.id),
              new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
              new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -555,7 +555,7 @@ namespace ABServer
 
             if (ret_data.ReturnCode != APIReturnCode.ABOK) return ret_data;
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveUpdate_EmployeeLateEarlyRule,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_EmployeeLateEarlyRule,
              new QueryParamML(ParamTypeML.Guid, rule.id),
              new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
              new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

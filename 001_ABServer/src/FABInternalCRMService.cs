@@ -127,7 +127,7 @@ select partner_onboarding.company_name as manager_name, acc.accounts_manager_id,
  group by " + strOrderBy;
 
 			// Runs on the Main database. Any error text goes to errorInfo and is not returned.
-			return FABDataService.GetMisc(null, sql, DatabaseType.Main, out errorInfo, true);
+			return FABDataService.GetMisc(null, sql, DatabaseType.Support, out errorInfo, true);
 		}
 
 		private static DataSet GetCRMRpt_LeadAnalysisDatasetOld(ABGeneral.ABCRMFilter filter, out string Columns)
@@ -184,7 +184,7 @@ select partner_onboarding.company_name as manager_name, acc.accounts_manager_id,
  where l.dated >= '" + ABConvert.ToDateTimeString(startDate) + @"' and l.dated <= '" + toDate + @"' 
  group by (case when l.dated < '" + fromDate + @"' then date_add('" + fromDate + @"', interval - 1 day) else Date(l.dated) end), 
  (case when l.dated < '" + fromDate + @"' then '' else (case when ifnull(l.utm_source, '') <> '' or ifnull(l.utm_medium, '') <> '' then concat(ifnull(l.utm_source, ''), '-', ifnull(l.utm_medium, '')) else concat(ifnull(v.utm_source, ''), '-', ifnull(v.utm_medium, '')) end) end) 
- ) as A ", DatabaseType.Main, out errorInfo, true);
+ ) as A ", DatabaseType.Support, out errorInfo, true);
 
 			if (!AbValidateData.IsNotValidDataSet(lead))
 			{

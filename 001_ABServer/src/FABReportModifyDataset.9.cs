@@ -43,7 +43,7 @@ namespace ABServer
             sql_filter += FABReportService.AddFilter(apiData, ReportType, filter_data.location, " And inv.branch_id IN ({0}) ");
             sql_filter += FABReportService.AddFilter(apiData, ReportType, filter_data.party, " And P.id IN ({0}) ");
 
-            DataSet ds_att_inv_details = DataAccess.GetData(apiData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.Rpt_PartyLedgerWithItemDetail, out message,
+            DataSet ds_att_inv_details = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_PartyLedgerWithItemDetail, out message,
                 new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -172,7 +172,7 @@ namespace ABServer
             sql_filter += FABReportService.AddFilter(apiData, ReportType, filter_data.location, " And inv.branch_id IN ({0}) ");
             sql_filter += FABReportService.AddFilter(apiData, ReportType, filter_data.party, " And P.id IN ({0}) ");
 
-            DataSet ds_att_inv_details = DataAccess.GetData(apiData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.Rpt_PartyLedgerWithItemDetail, out message,
+            DataSet ds_att_inv_details = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_PartyLedgerWithItemDetail, out message,
                 new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

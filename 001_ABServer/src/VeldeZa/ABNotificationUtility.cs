@@ -482,7 +482,7 @@ namespace ABServer
             {
                 if (mail_detail.mailtype == mailtypes._CustomerVerification || mail_detail.mailtype == mailtypes._PartnerVerification || mail_detail.mailtype == mailtypes._PartnerCustomerPortal)
                 {
-                    set_data_list.Add(new SetDataInfo(DatabaseType.Master, DataAccess.SetQuerySubType.SaveCommunicationLog,
+                    set_data_list.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveCommunicationLog,
                                    new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                    new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -1602,7 +1602,7 @@ and T.id = '" + vid + @"'");
 				var home_page_url = ServerStatic.GetCompanyBasicSetup(apiData).market_place_url;
 
                 linkstring = "https://Solution.CalveRia.com/#/RegistrationConfirmation?id=" + guid + literal + "Status=1";
-                set_data_list.Add(new SetDataInfo(DatabaseType.Master, DataAccess.SetQuerySubType.log_url,
+                set_data_list.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.log_url,
                                 new QueryParamML(ParamTypeML.Guid, guid),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -1618,7 +1618,7 @@ and T.id = '" + vid + @"'");
                     
                     linkstring = Environment.NewLine + @"Click here to view document " + Environment.NewLine + string.Format(@" <a href =""{0}"">" + misc_info[0] + "</a>", strCompanyURL);
 
-                    set_data_list.Add(new SetDataInfo(DatabaseType.Master, DataAccess.SetQuerySubType.log_url_transaction,
+                    set_data_list.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.log_url_transaction,
                                 new QueryParamML(ParamTypeML.Guid, guid),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, enterprise_id),

@@ -119,13 +119,13 @@ namespace ABServer
 
                 List<SetDataInfo> lstSetData = new List<SetDataInfo>();
                 //delete 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.DeleteCustomReports,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteCustomReports,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                         new QueryParamML(ParamTypeML.Int, info.report_type.GetHashCode())
                         ));
                 //save
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveCustomReports,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveCustomReports,
                                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                 //system fields
                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -157,7 +157,7 @@ namespace ABServer
                         Dictionary<string, AbIReportView> all_views = FABReportViews.GetViewList(extended_data, info.report_type);
                         if (all_views.ContainsKey(info.view.id) && all_views[info.view.id].is_alignbook_view == false)
                         {
-                            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.DeleteUserReportView,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserReportView,
                                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                                     new QueryParamML(ParamTypeML.Int, info.report_type.GetHashCode()),
                                     new QueryParamML(ParamTypeML.Guid, info.view.id)
@@ -168,7 +168,7 @@ namespace ABServer
                     {
                         info.view.id = Guid.NewGuid().ToString();
                     }
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveUserReportView,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportView,
                             new QueryParamML(ParamTypeML.Guid, info.view.id),
                             //system fields
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -194,7 +194,7 @@ namespace ABServer
                             continue;
                         }
 
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveUserReportColumn,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportColumn,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 //system fields
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -799,7 +799,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
                 }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveReportInFavourite,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveReportInFavourite,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
 
@@ -842,7 +842,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
                 }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.DeleteReportFromFavourite,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteReportFromFavourite,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                         new QueryParamML(ParamTypeML.Guid, extended_data.user_id),
@@ -894,7 +894,7 @@ namespace ABServer
 
                 DataSet ds = FABDataService.GetMisc(extended_data, "select view_id  From con_report_view_default " +
                          " Where enterprise_id = '" + extended_data.enterprise_id + "' and report_type = " + report_type.GetHashCode() + ""
-                        , DatabaseType.Enterprise, out SQL_COMMAND, true);
+                        , DatabaseType.Online, out SQL_COMMAND, true);
 
                 string default_id = "";
                 if (!ABConvert.IsEmptyDataSet(ds))
@@ -974,7 +974,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
                 }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.DeleteUserReportCalculativeColumns,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserReportCalculativeColumns,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                         new QueryParamML(ParamTypeML.Int, report_type)
                         ));
@@ -986,7 +986,7 @@ namespace ABServer
                         continue;
                     }
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveUserReportCalculativeColumns,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportCalculativeColumns,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -1042,7 +1042,7 @@ namespace ABServer
                         {
                             return new ABServiceRetObject(APIReturnCode.InvalidInputData, "Align book views cannot be edit");
                         }
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.DeleteUserReportView,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserReportView,
                             new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                             new QueryParamML(ParamTypeML.Int, report_type),
                             new QueryParamML(ParamTypeML.Guid, view.id)
@@ -1053,7 +1053,7 @@ namespace ABServer
                 {
                     view.id = Guid.NewGuid().ToString();
                 }
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveUserReportView,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportView,
                         new QueryParamML(ParamTypeML.Guid, view.id),
                         //system fields
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -1079,7 +1079,7 @@ namespace ABServer
                         continue;
                     }
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SaveUserReportColumn,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportColumn,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                             //system fields
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -1144,7 +1144,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
                 }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SetAsDefaultView,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SetAsDefaultView,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                         new QueryParamML(ParamTypeML.Int, report_type),
@@ -1197,7 +1197,7 @@ namespace ABServer
                 }
 
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.DeleteUserReportView,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserReportView,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                         new QueryParamML(ParamTypeML.Int, report_type),
                         new QueryParamML(ParamTypeML.Guid, view_id)
@@ -1226,7 +1226,7 @@ namespace ABServer
                 DataSet ds = FABDataService.GetMisc(extended_data, "select id, name, col_expression as expression, seq, col_type " +
                             " from con_report_calculative_column " +
                             " where enterprise_id = '" + extended_data.enterprise_id + "'" +
-                            " and report_type = " + report_type.GetHashCode() + " order by seq ", DatabaseType.Enterprise, out SQL_COMMAND, true);
+                            " and report_type = " + report_type.GetHashCode() + " order by seq ", DatabaseType.Online, out SQL_COMMAND, true);
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
                     return new ABServiceRetObject(APIReturnCode.Success, "");
@@ -1808,7 +1808,7 @@ namespace ABServer
                     filCondition = filCondition + " And TM.approval_status = " + ((int)AbApprovalStatus.Approved).GetHashCode();
 
                     ds = DataAccess.GetData(extended_data,
-                                                    DatabaseType.Enterprise,
+                                                    DatabaseType.Online,
                                                     DataAccess.GetQuerySubType.Rpt_PartyLedger,
                                                     out sqlErrorMDB,
                                                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -1822,7 +1822,7 @@ namespace ABServer
                     FABUtilityService.UpdateMenuString(extended_data, ds.Tables[0], "voucher_name", "ZoomType");
 
                     DataSet ds2 = DataAccess.GetData(extended_data,
-                                                                   DatabaseType.Enterprise,
+                                                                   DatabaseType.Online,
                                                                    DataAccess.GetQuerySubType.Rpt_PartyLedgerOpeningClosingBalance,
                                                                    out sqlErrorMDB,
                                                                    new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -1876,7 +1876,7 @@ namespace ABServer
                 else
                 {
                     ds = DataAccess.GetData(extended_data,
-                                                DatabaseType.Enterprise,
+                                                DatabaseType.Online,
                                                 DataAccess.GetQuerySubType.Rpt_Party_Account_Confirmation,
                                                 out sqlErrorMDB,
                                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -1898,7 +1898,7 @@ namespace ABServer
                 }
 
                 DataSet val_company = DataAccess.GetData(extended_data,
-                                                           DatabaseType.Enterprise,
+                                                           DatabaseType.Online,
                                                            DataAccess.GetQuerySubType.Rpt_CompanyInfo,
                                                            out sqlErrorMDB,
                                                             new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
@@ -2087,7 +2087,7 @@ namespace ABServer
                 if (print_type == 1)
                 {
                     ds = DataAccess.GetData(extended_data,
-                                                    DatabaseType.Enterprise,
+                                                    DatabaseType.Online,
                                                     DataAccess.GetQuerySubType.Rpt_LoanAccountsConfirmation,
                                                     out sqlErrorMDB,
                                                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -2100,7 +2100,7 @@ namespace ABServer
                 else
                 {
                     ds = DataAccess.GetData(extended_data,
-                                                                                       DatabaseType.Enterprise,
+                                                                                       DatabaseType.Online,
                                                                                        DataAccess.GetQuerySubType.Rpt_LoanAccountsConfirmationSummary,
                                                                                        out sqlErrorMDB,
                                                                                        new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -2120,7 +2120,7 @@ namespace ABServer
                     retObject.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
                 }
                 DataSet val_company = DataAccess.GetData(extended_data,
-                                                           DatabaseType.Enterprise,
+                                                           DatabaseType.Online,
                                                            DataAccess.GetQuerySubType.Rpt_CompanyInfo,
                                                            out sqlErrorMDB,
                                                             new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
@@ -2296,7 +2296,7 @@ namespace ABServer
                     filCondition += FABDataService.GetSalesmanFilter(extended_data, "mst_party.sales_executive_id");
 
                     ds = DataAccess.GetData(extended_data,
-                                                                DatabaseType.Enterprise,
+                                                                DatabaseType.Online,
                                                                 finance_setup.IsOutStanding_SubPartyLevel() ? DataAccess.GetQuerySubType.Rpt_OutStandings : DataAccess.GetQuerySubType.Rpt_OutStandingsWithoutPartyWiseBreakUp,
                                                                 out val,
                                                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -2341,7 +2341,7 @@ namespace ABServer
                     filCondition = filCondition + " And TM.approval_status = " + ((int)AbApprovalStatus.Approved).GetHashCode();
 
                     ds = DataAccess.GetData(extended_data,
-                                                    DatabaseType.Enterprise,
+                                                    DatabaseType.Online,
                                                     DataAccess.GetQuerySubType.Rpt_PartyLedger,
                                                     out val,
                                                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -2356,7 +2356,7 @@ namespace ABServer
                     fieldname = "PartyID";
 
                     DataSet ds2 = DataAccess.GetData(extended_data,
-                                                                  DatabaseType.Enterprise,
+                                                                  DatabaseType.Online,
                                                                   DataAccess.GetQuerySubType.Rpt_PartyLedgerOpeningClosingBalance,
                                                                   out val,
                                                                   new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -2435,7 +2435,7 @@ namespace ABServer
                     }
 
                     ds = DataAccess.GetData(extended_data,
-                                                    DatabaseType.Enterprise,
+                                                    DatabaseType.Online,
                                                     DataAccess.GetQuerySubType.Rpt_Party_Account_Confirmation,
                                                     out val,
                                                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -2452,7 +2452,7 @@ namespace ABServer
                         ds.Tables[0].Columns.Add("outstanding_due_based", typeof(decimal));
                         //outstanding due based
                         ds3 = DataAccess.GetData(extended_data,
-                                                DatabaseType.Enterprise,
+                                                DatabaseType.Online,
                                                 finance_setup.IsOutStanding_SubPartyLevel() ? DataAccess.GetQuerySubType.Rpt_OutStandingsDueBased : DataAccess.GetQuerySubType.Rpt_OutStandingsDueBasedWithoutPartyWiseBreakUp,
                                                 out val,
                                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
@@ -2496,7 +2496,7 @@ namespace ABServer
                 }
 
                 DataSet val_company = DataAccess.GetData(extended_data,
-                                                           DatabaseType.Enterprise,
+                                                           DatabaseType.Online,
                                                            DataAccess.GetQuerySubType.Rpt_CompanyInfo,
                                                            out val,
                                                             new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
@@ -2630,7 +2630,7 @@ namespace ABServer
                             body = body.Replace("<\br>", Environment.NewLine).Replace("<\b>", "").Replace("<b>", "");
                             ABEmailUtility.SendWhatsAppMessage(extended_data, dialingCode, body, ABMessageType.SMS, new List<string>() { pdf_file2 });
                         }
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.ExecuteMisc,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                             new QueryParamML(ParamTypeML.ReplaceInQuery, "update mst_party set last_email_date = now() where id = '" + partyID + "' ")
                             ));
                     }
@@ -2687,7 +2687,7 @@ namespace ABServer
                                                             company_template_id,
                                                             true);
 
-                            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.ExecuteMisc,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                       new QueryParamML(ParamTypeML.ReplaceInQuery, "update mst_party set last_sms_date = now() where id = '" + ABConvert.ToString(dr[fieldname]) + "' ")
                       ));
                         }
