@@ -531,7 +531,7 @@ namespace ABServer
 
         /// <summary>
         /// One row of the edit log (log_edit) per add, change, delete or remark of a document or
-        /// master: who, when, what, and the document as the user saw it.
+        /// master: who, when, what; the document as the user saw it in log_edit_detail.
         /// </summary>
         internal static void SaveEditLog(APIExtendedData apiData, AbMenuMaster VType, string vid, string vno, ABTransactionActionType action_type, string remark, string json_data, List<SetDataInfo> lstSetData)
         {
@@ -540,11 +540,20 @@ namespace ABServer
 
         internal static void SaveEditLog(APIExtendedData apiData, int vtype, string vid, string vno, int action_type, string remark, string json_data, List<SetDataInfo> lstSetData)
         {
-            lstSetData.Add(MiscSet(DatabaseType.Online, "insert into log_edit (id, updated_at, enterprise_id, company_id, vtype, vid, vno, action_type, action_date, action_remark, user_id, json_data, sync_state) values (@1, @2, @3, @4, @5, @6, @7, @8, @9, @10, @11, @12, 0)",
-                new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+            // The document as saved goes to log_edit_detail under the id of its log_edit row, where
+            // the comparison of two versions reads it (display_data).
+            Guid log_id = Guid.NewGuid();
+            lstSetData.Add(MiscSet(DatabaseType.Online, "insert into log_edit (id, updated_at, enterprise_id, company_id, vtype, vid, vno, action_type, action_date, action_remark, user_id, sync_state) values (@1, @2, @3, @4, @5, @6, @7, @8, @9, @10, @11, 0)",
+                new QueryParamML(ParamTypeML.Guid, log_id), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, vtype), new QueryParamML(ParamTypeML.Guid, vid),
                 new QueryParamML(ParamTypeML.String, vno, 100), new QueryParamML(ParamTypeML.Int, action_type), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
-                new QueryParamML(ParamTypeML.String, remark, 500), new QueryParamML(ParamTypeML.Guid, apiData.user_id), new QueryParamML(ParamTypeML.String, json_data ?? "")));
+                new QueryParamML(ParamTypeML.String, remark, 500), new QueryParamML(ParamTypeML.Guid, apiData.user_id)));
+            if (!string.IsNullOrWhiteSpace(json_data))
+            {
+                lstSetData.Add(MiscSet(DatabaseType.Online, "insert into log_edit_detail (id, updated_at, enterprise_id, company_id, display_data) values (@1, @2, @3, @4, @5)",
+                    new QueryParamML(ParamTypeML.Guid, log_id), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Text, json_data)));
+            }
         }
 
         #endregion
