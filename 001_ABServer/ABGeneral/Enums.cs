@@ -1242,14 +1242,18 @@ namespace ABGeneral
         LeaveMonth = 3,
     }
 
+    // Licence mode of an offline installation (ent licence register_for). 0 is no licence mode:
+    // APIExtendedData's switch names every mode and keeps its "default(ABLicenseMode)" branch for
+    // the unset one, so an unset or absent mode is none of the granted modes.
     public enum ABLicenseMode
     {
-        Boss = 0,
-        CVSS = 1,
-        CVSSPOS = 2,
-        Executive = 3,
-        Offline = 4,
-        POS = 5,
+        None = 0,
+        Boss = 1,
+        CVSS = 2,
+        CVSSPOS = 3,
+        Executive = 4,
+        Offline = 5,
+        POS = 6,
     }
 
     public enum ABLinkType
@@ -1270,9 +1274,14 @@ namespace ABGeneral
         Documents_Schedule = 8,
     }
 
+    // The level outstanding bills are kept at (finance setup manage_outstanding_at); a new
+    // company keeps them per voucher.
     public enum ABManageOutstandingAt
     {
         Voucher = 0,
+        Party = 1,
+        SubParty = 2,
+        Branch = 3,
     }
 
     public enum ABMappingType
@@ -2432,14 +2441,16 @@ namespace ABGeneral
         UpdateStockBalance = 1,
     }
 
+    // Side of a posting (debit_credit columns): the given SQL counts debit_credit = 0 as
+    // receivable (debit) and 1 as payable (credit). C/Cr and D/Dr are the short names.
     public enum AbDebitCredit
     {
         Debit = 0,
         Credit = 1,
-        C = 2,
-        D = 3,
-        Cr = 4,
-        Dr = 5,
+        C = Credit,
+        D = Debit,
+        Cr = Credit,
+        Dr = Debit,
         DEBIT = Debit,
         CREDIT = Credit,
     }
@@ -2498,20 +2509,30 @@ namespace ABGeneral
         none = None,
     }
 
+    // Status of a document (document_status columns). The given SQL reads a NULL status as 0 and
+    // leaves out cancelled and draft documents with "ifnull(document_status, 0) not in (...)",
+    // so 0 is a saved, active document; an open, saved or restored document is active again.
+    // NoChange (also "unknown") asks the lists for documents of any status.
     public enum AbDocumentStatus
     {
-        Cancelled = 0,
-        unknown = 1,
-        Complete = 2,
-        ACTIVE = 3,
-        Close = 4,
-        Draft = 5,
-        HOLD = 6,
-        Hold = 7,
-        NoChange = 8,
-        Open = 9,
-        Restored = 10,
-        Save = 11,
+        NoChange = -1,
+        ACTIVE = 0,
+        Cancelled = 1,
+        HOLD = 2,
+        Draft = 3,
+        Complete = 4,
+        Close = 5,
+        unknown = NoChange,
+        Hold = HOLD,
+        Open = ACTIVE,
+        Save = ACTIVE,
+        Restored = ACTIVE,
+    }
+
+    // The document status as a print shows it: VeldeZa/DataAccess.cs prints its 0 as blank.
+    public enum AbDocumentStatusPrint
+    {
+        None = 0,
     }
 
     public enum AbECommerceVendorType
@@ -3887,9 +3908,36 @@ namespace ABGeneral
         Full = 0,
     }
 
+    // A pair of documents whose pending quantities can be force-closed (GetDocumentPendingForClose,
+    // UpdateForceCloseQty): named "<parent>_<current>" after the AbMenuMaster names of the two
+    // (ABConvertBusiness.GetParentDocumentForLinkage / GetCurrentDocumentForLinkage read the
+    // name). One pair for each parent document the lookup of ABDataService.7.cs knows; the client
+    // sends the number.
     public enum LinkageOption
     {
         None = 0,
+        AbEstimate_AbOrder = 1,
+        AbRequisition_PurchaseOrder = 2,
+        AbOrder_AbDispatch = 3,
+        AbDO_AbInvoice = 4,
+        AbPurchaseReceipt_PurchaseInvoice = 5,
+        AbDispatch_AbInvoice = 6,
+        AbPOS_AbPOSInvoice = 7,
+        AbFuel_AbFuelIssue = 8,
+        AbInvoice_SalesReturn = 9,
+        AbMGRequisition_AbMGDispatch = 10,
+        AbMGDispatch_AbInvoice = 11,
+        AbFuelIssue_AbInvoice = 12,
+        AbBranchIssue_InterBranchReceipt = 13,
+        AbRetailBranchIssue_InterBranchReceipt = 14,
+        AbPOSOrder_AbPOSInvoice = 15,
+        AbProductionOrderMaterial_ProductionFloorIssue = 16,
+        AbProductionFloorMaterial_ProductionFloorReceipt = 17,
+        AbPurchaseOrderMaterial_MaterialReceipt = 18,
+        AbJobWorkIssue_AbJobWorkReceive = 19,
+        AbJobWorkReceive_JobWorkInwardInvoice = 20,
+        AbGatePass_In_JobWorkInwardInvoice = 21,
+        AbGatePass_Out_JobWorkOutwardInvoice = 22,
     }
 
     public enum MailPartnerType
