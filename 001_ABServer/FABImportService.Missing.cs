@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
+using System.Linq;
+using ABGeneral;
+
+namespace ABServer
+{
+    /// <summary>
+    /// The import entry the given files call (Import_MasterTransaction): rows given as JSON go to
+    /// the import of their kind.
+    /// </summary>
+    internal static partial class FABImportService
+    {
+        private static DateTime ImportDate(string value, DateTime fallback)
+        {
+            DateTime dt = ABConvert.ToDateTime(value);
+            return string.IsNullOrWhiteSpace(value) || dt == ABConvert.DBMinimumDate || dt == DateTime.MinValue ? fallback : dt;
+        }
+
+        private static ABAddressInfo ImportAddress(string address, string country, string state, string city, string pin, string phone, string email)
+        {
+            ABAddressInfo a = new ABAddressInfo();
+            a.address = address;
+            a.country = country;
+            a.state_name = state;
+            a.city_name = city;
+            a.pin = pin;
+            a.phone = phone;
+            a.email = email;
+            return a;
+        }
+
+        /// <summary>
+        /// Parties from import rows: each row is saved as a customer or vendor master (a party of the
+        /// same name is updated).
+        /// </summary>
+        private static void Import_PartyMaster(APIExtendedData apiData, AbMenuMaster master_type, string json_data, DataTable dtFailed, ref int success_count)
+        {
+            List<AbIPartyMasterImport> rows = ABConvert.JsonToClass(typeof(List<AbIPartyMasterImport>), json_data) as List<AbIPartyMasterImport>;
+            if (rows == null)
+            {
+                AbGeneralFunction.AddInFail(dtFailed, 0, "", "Invalid excel format");
+                return;
+            }
+            AbMasterListType list = ABConvertBusiness.IsSupplierCase(master_type) ? AbMasterListType.Vendor : AbMasterListType.SalesParty;
+            for (int i = 0; i < rows.Count; i++)
+            {
+                AbIPartyMasterImport row = rows[i];
+                if (string.IsNullOrWhiteSpace(row.name))
+                {
+                    AbGeneralFunction.AddInFail(dtFailed, i + 1, "", "Name cannot be left blank");
+                    continue;
+                }
+                string existing = GetID(apiData, list, row.name, "", false, "", null, master_type, ABConvert.ToString(row.code));
+                AbIPartyMaster party = new AbIPartyMaster();
+                party.id = AbValidateData.IsValidGUID(existing) ? existing : Guid.NewGuid().ToString();
+                party.master_type = master_type;
+                party.name = row.name;
+                party.print_name = string.IsNullOrWhiteSpace(row.print_name) ? row.name : row.print_name;
+                party.code_config = new ABMasterCodeConfig();
+                party.code_config.code = ABConvert.ToString(row.code);
+                party.contact_person = row.contact_person;
+                party.id_name = row.id_name;
+                party.dl_no = row.dl_no;
+                party.gst = row.gst;
+                party.gst_effective_from = row.GSTEffectiveFrom;
+                party.cin = row.cin;
+                party.pan = row.pan;
+                party.under_ledger_id = row.under_ledger;
+                party.billing_address = ImportAddress(row.billing_address, row.billing_country, row.billing_state, row.billing_city, row.billing_pin, row.billing_phone, row.billing_email);
+                party.shipping_address_same = ABConvert.ToBoolean(row.shipping_address_same) || string.IsNullOrWhiteSpace(row.shipping_address);
+                party.shipping_address = party.shipping_address_same ? party.billing_address
+                    : ImportAddress(row.shipping_address, row.shipping_country, row.shipping_state, row.shipping_city, row.shipping_pin, row.shipping_phone, row.shipping_email);
+                party.is_import_mode = true;
+                ABServiceRetObject ret = FABDataService.SaveUpdate_Party(apiData, master_type, !AbValidateData.IsValidGUID(existing), party);
+                if (ret.ReturnCode == APIReturnCode.Success) success_count++;
+                else AbGeneralFunction.AddInFail(dtFailed, i + 1, row.name, ret.Message);
+            }
+        }
+
+        /// <summary>
+        /// Imports masters or documents given as JSON rows for a master or voucher type: parties,
+        /// item mapping codes and bundles, POS invoices and other documents (rows sharing a voucher
+        /// number make one document, dated inside from_date..to_date when given). The result's
+        /// message counts what was saved and what failed; JsonDataTable lists the failed rows.
+        /// </summary>
+        internal static ABServiceRetObject Import_MasterTransaction(APIExtendedData apiData, AbMenuMaster master_type, string format, string json_data, string from_date = "", string to_date = "",
+            CustomerSpecific customer_specific = CustomerSpecific.None)
+        {
+            if (apiData == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : apiData");
+            }
+            if (string.IsNullOrWhiteSpace(json_data))
+            {
+                return new ABServiceRetObject(APIReturnCode.InValidJsonFormat, "No row to import");
+            }
+            if (FABDataService.IsSubscriptionExpired(apiData))
+            {
+                return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
+            }
+            ServerStatic.is_import = true;
+            dicDefaultMaster = null;
+            DataTable dtFailed = new DataTable();
+            int success_count = 0;
+            DateTime dtFrom = ImportDate(from_date, DateTime.MinValue);
+            DateTime dtTo = ImportDate(to_date, DateTime.MaxValue);
+            string date_format = string.IsNullOrWhiteSpace(format) || !format.ToLower().Contains("y") ? "dd/MM/yyyy" : format;
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
+            try
+            {
+                string name = master_type.ToString().ToLowerInvariant();
+                if (master_type == AbMenuMaster.Customer || master_type == AbMenuMaster.Vendor)
+                {
+                    Import_PartyMaster(apiData, master_type, json_data, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.Mapping_Code || name.Contains("mapping"))
+                {
+                    ret = Import_ItemMappingCode(apiData, json_data, dtFailed, ref success_count);
+                }
+                else if (name.Contains("bundle"))
+                {
+                    ret = Import_BundleItem(apiData, json_data, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.InvoicePOS || master_type == AbMenuMaster.POSInvoice)
+                {
+                    ret = Import_POSInvoice(apiData, json_data, dtFailed, dtFrom, dtTo, ref success_count, date_format, customer_specific);
+                }
+                else if (string.Equals(format, "Branelin", StringComparison.OrdinalIgnoreCase))
+                {
+                    ret = Import_Invoice_Branelin(apiData, master_type, format, json_data, dtFrom, dtTo, dtFailed, ref success_count, date_format);
+                }
+                else
+                {
+                    ret = Import_Invoice(apiData, master_type, format, json_data, dtFrom, dtTo, dtFailed, ref success_count, date_format);
+                }
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(apiData, System.Reflection.MethodBase.GetCurrentMethod(), ex, ex.Message);
+                ret = new ABServiceRetObject(APIReturnCode.Error, "API: Import_MasterTransaction" + Environment.NewLine + ex.Message);
+            }
+            finally
+            {
+                ServerStatic.is_import = false;
+            }
+            if (ret.ReturnCode != APIReturnCode.Success)
+            {
+                if (dtFailed.Rows.Count > 0) ret.JsonDataTable = ABConvert.DataTableToJSon(dtFailed);
+                return ret;
+            }
+            string res = master_type + " Import Result: ";
+            if (success_count > 0) res += "Success " + success_count;
+            if (dtFailed.Rows.Count > 0) res += " Failed " + dtFailed.Rows.Count;
+            ABServiceRetObject result = new ABServiceRetObject(APIReturnCode.Success, res);
+            result.JsonDataTable = ABConvert.DataTableToJSon(dtFailed);
+            result.IDValue = success_count.ToString(CultureInfo.InvariantCulture);
+            return result;
+        }
+    }
+}
