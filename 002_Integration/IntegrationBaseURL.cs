@@ -34,6 +34,7 @@ namespace Integration
         public static string BajajUAT = Setting("bajaj_uat_url", "https://bfl-api-dev.azure-api.net");
         public static string CashfreeProduction = Setting("cashfree_production_url", "https://payout-api.cashfree.com");
         public static string CashfreeTest = Setting("cashfree_test_url", "https://payout-gamma.cashfree.com");
+        public static string CCAvenue = Setting("ccavenue_url", "https://login.ccavenue.com");
         public static string CurrencyConverter = Setting("currency_converter_url", "https://free.currconv.com");
         public static string DMIFinanceTest = Setting("dmifinance_test_url", "https://apim.quickwork.co");
         public static string DMIFinanceProduction = Setting("dmifinance_production_url", "https://services.dmifinance.in");

@@ -199,7 +199,7 @@ namespace ABServer
             System.Collections.Specialized.NameValueCollection Params = new System.Collections.Specialized.NameValueCollection();
             string strResponse = "";
 
-            string uri = "https://login.ccavenue.com/apis/servlet/DoWebTrans";
+            string uri = Integration.IntegrationBaseURL.CCAvenue + "/apis/servlet/DoWebTrans";
 
             CCA.Util.CCACrypto ccaCrypto = new CCA.Util.CCACrypto();
 

@@ -68,7 +68,7 @@ namespace ABServer
                     }
                 }
                 int loc_level = 4;
-                ds = DataAccess.DataAccess.GetData(ext_data, DatabaseType.ABSaas, qt, out str_error, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
+                ds = DataAccess.GetData(ext_data, DatabaseType.ABSaas, qt, out str_error, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
                    new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                    new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
                    new QueryParamML(ParamTypeML.Int, parent.GetHashCode()),
@@ -130,7 +130,7 @@ namespace ABServer
                         , new QueryParamML(ParamTypeML.String, item.vno, 45)
                         , new QueryParamML(ParamTypeML.Date, item.vdate)));
                 }
-                return DataAccess.DataAccess.SetData(ext_data, lstSetData);
+                return DataAccess.SetData(ext_data, lstSetData);
             }
             catch (Exception ex)
             {

@@ -87,7 +87,8 @@ namespace Integration
                 /// </summary>
                 Other,
 
-                Deposite
+                Deposite,
+                ECB = Deposite // the deposit callbacks' key, as ABBankIntegration names it
             }
         }
     }
