@@ -534,10 +534,11 @@ namespace ABServer
         /// The bills a document leaves open or settles (et_bill_outstanding, in the order the
         /// adhoc adjustment writes it). An invoice opens one bill of its party for its amount,
         /// due on its due date (an invoice paid in cash at once, through its cash/bank ledger,
-        /// opens none). A payment or receipt voucher settles, for each party line, the bills the
-        /// line names against it, and what is left over stays open on the voucher itself (an
-        /// advance); with as_reference_adjust_separately the unsettled part is not kept. An edit
-        /// replaces what the document wrote before.
+        /// opens none). A party payment or receipt settles each bill it names (an "against" entry
+        /// of the bill) and leaves its amount on account open on itself. The party lines of a
+        /// voucher (payment, receipt, journal) stay open on the voucher until settled. With
+        /// as_reference_adjust_separately the open part is not kept. An edit replaces what the
+        /// document wrote before.
         /// </summary>
         internal static ABServiceRetObject SaveBillOutstanding(APIExtendedData apiData, AbMenuMaster VType, string vid, bool is_new_mode, object data, AbApprovalStatus approval_status,
             List<SetDataInfo> lstSetData, bool as_reference_adjust_separately)
@@ -547,7 +548,8 @@ namespace ABServer
             string currency_code = "";
 
             AbIInvoice invoice = data as AbIInvoice;
-            AbIPaymentVoucher voucher = data as AbIPaymentVoucher;
+            AbIPartyPayment party_payment = data as AbIPartyPayment;
+            List<AbLedgerDetail> ledger_detail = DocumentField(data, "ledger_detail") as List<AbLedgerDetail>;
             if (invoice != null)
             {
                 if (invoice.cash_bank_gl != null && AbValidateData.IsValidGUID(invoice.cash_bank_gl.id)) return new ABServiceRetObject(APIReturnCode.Success, "");
@@ -571,22 +573,61 @@ namespace ABServer
                 bills.Add(bill);
                 currency_code = invoice.currency_code;
             }
-            else if (voucher != null)
+            else if (party_payment != null)
             {
-                currency_code = voucher.currency_code;
-                foreach (AbLedgerDetail ld in voucher.ledger_detail ?? new List<AbLedgerDetail>())
+                // Each bill named is settled against the payment; the rest stays open on the
+                // payment itself (on account).
+                currency_code = party_payment.currency_code;
+                double conv = party_payment.conversion_rate == 0 ? 1 : party_payment.conversion_rate;
+                AbDebitCredit side = GetPartyPaymentSide(apiData, party_payment);
+                AbIPartyPaymentDetail pay = new AbIPartyPaymentDetail();
+                pay.bill_id = party_payment.id;
+                pay.bill_no = party_payment.voucher_number.vno;
+                pay.bill_date = party_payment.vdate;
+                pay.debit_credit = (int)side;
+                foreach (AbIPartyPaymentDetail d in party_payment.payment_detail ?? new List<AbIPartyPaymentDetail>())
+                {
+                    if (d == null || d.adjust_now == 0 || !AbValidateData.IsValidGUID(d.bill_id)) continue;
+                    AbIBillOutstanding against = GetBillVsPaymentPosting(d, pay, Math.Abs(d.adjust_now), d.conv_rate == 0 ? conv : d.conv_rate, party_payment.party.id, d.sub_party_id);
+                    against.location_id = AbValidateData.IsValidGUID(d.bill_location_id) ? d.bill_location_id : party_payment.location.id;
+                    against.cash_discount = d.cash_discount;
+                    bills.Add(against);
+                }
+                if (party_payment.on_account_fc != 0 && !as_reference_adjust_separately)
+                {
+                    AbIBillOutstanding open = new AbIBillOutstanding();
+                    open.vid = open.bill_id = party_payment.id;
+                    open.vno = open.bill_no = party_payment.voucher_number.vno;
+                    open.vdate = open.bill_date = open.due_date = party_payment.vdate;
+                    open.detail_id = Guid.Empty.ToString();
+                    open.location_id = party_payment.location.id;
+                    open.party_id = party_payment.party.id;
+                    open.sub_party_id = "";
+                    open.salesman_id = party_payment.salesman == null ? "" : party_payment.salesman.id;
+                    open.outstanding_type = AbBillOutstandingType.BillOutstanding;
+                    open.remark = "On Account";
+                    open.SetAmount(party_payment.on_account_fc, conv, side);
+                    bills.Add(open);
+                }
+            }
+            else if (ledger_detail != null)
+            {
+                // A voucher's party lines stay open on the voucher (an advance or an adjustment)
+                // until a payment or bill settles them.
+                currency_code = DocumentText(data, "currency_code");
+                double header_conv = ABConvert.ToDouble(DocumentField(data, "conversion_rate"));
+                foreach (AbLedgerDetail ld in ledger_detail)
                 {
                     if (ld == null || ld.party == null || !AbValidateData.IsValidGUID(ld.party.id) || ld.amount_fc == 0) continue;
-                    double conv = ld.conversion_rate == 0 ? (voucher.conversion_rate == 0 ? 1 : voucher.conversion_rate) : ld.conversion_rate;
+                    double conv = ld.conversion_rate != 0 ? ld.conversion_rate : (header_conv == 0 ? 1 : header_conv);
                     AbIBillOutstanding open = new AbIBillOutstanding();
-                    open.vid = open.bill_id = voucher.id;
-                    open.vno = open.bill_no = voucher.voucher_number.vno;
-                    open.vdate = open.bill_date = voucher.vdate;
+                    open.vid = open.bill_id = vid;
+                    open.vno = open.bill_no = DocumentText(data, "voucher_number");
+                    open.vdate = open.bill_date = open.due_date = DocumentText(data, "vdate");
                     open.detail_id = ld.id;
-                    open.location_id = voucher.location.id;
+                    open.location_id = DocumentText(data, "location");
                     open.party_id = ld.party.id;
                     open.sub_party_id = "";
-                    open.due_date = voucher.vdate;
                     open.outstanding_type = AbBillOutstandingType.BillOutstanding;
                     open.remark = ld.remark;
                     open.SetAmount(ld.amount_fc - (ld.tds_info == null ? 0 : ld.tds_info.tds_amount), conv, ld.debit_credit);
@@ -613,19 +654,28 @@ namespace ABServer
             List<Tuple<string, string, AbITDSInfo>> rows = new List<Tuple<string, string, AbITDSInfo>>();
             string vno = "", vdate = "", location_id = "";
             AbIInvoice invoice = data as AbIInvoice;
-            AbIPaymentVoucher voucher = data as AbIPaymentVoucher;
+            AbIPartyPayment party_payment = data as AbIPartyPayment;
+            List<AbLedgerDetail> ledger_detail = DocumentField(data, "ledger_detail") as List<AbLedgerDetail>;
+            vno = DocumentText(data, "voucher_number"); vdate = DocumentText(data, "vdate"); location_id = DocumentText(data, "location");
             if (invoice != null)
             {
-                vno = invoice.voucher_number.vno; vdate = invoice.vdate; location_id = invoice.location.id;
                 rows.Add(Tuple.Create(Guid.Empty.ToString(), invoice.party.id, invoice.tds_info));
             }
-            else if (voucher != null)
+            else if (party_payment != null)
             {
-                vno = voucher.voucher_number.vno; vdate = voucher.vdate; location_id = voucher.location.id;
-                foreach (AbLedgerDetail ld in voucher.ledger_detail ?? new List<AbLedgerDetail>())
+                rows.Add(Tuple.Create(Guid.Empty.ToString(), party_payment.party.id, party_payment.tds_info));
+            }
+            else if (ledger_detail != null)
+            {
+                foreach (AbLedgerDetail ld in ledger_detail)
                 {
                     if (ld != null) rows.Add(Tuple.Create(ld.id, ld.party == null ? "" : ld.party.id, ld.tds_info));
                 }
+            }
+            else
+            {
+                AbITDSInfo tds = DocumentField(data, "tds_info") as AbITDSInfo;
+                if (tds != null) rows.Add(Tuple.Create(Guid.Empty.ToString(), DocumentText(data, "party"), tds));
             }
             foreach (var r in rows)
             {
