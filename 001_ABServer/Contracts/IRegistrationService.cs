@@ -5,7 +5,7 @@
 // body of two or more parameters. Where an operation has two or more complex parameters, the bulkiest one (DataTable
 // or byte[], then a list of objects, then an object, then a list of simple values) is the body, and each other one
 // goes in the query string as JSON text, read by JsonQueryStringConverter, which the host adds to every endpoint
-// through JsonQueryStringBehavior (JsonQueryStringBehavior.cs). A query variable left out arrives as its type's
+// through JsonWebHttpBehavior (JsonWebHttpBehavior.cs). A query variable left out arrives as its type's
 // default (null, 0, false, the enum's 0), not as the C# default value. An out parameter makes the response wrapped
 // ({"<Op>Result": ...}); Mono's WebServiceHost leaves the out value itself out of the reply.
 using System;

@@ -1,16 +1,30 @@
-// Lets an operation with two or more complex parameters take the ones besides its body in the query string as JSON
-// text (see the head of each contract). The host adds JsonQueryStringBehavior to every endpoint.
+// The web behaviour the host adds to every endpoint (see the head of each contract):
+// - an operation with two or more complex parameters takes the ones besides its body in the query string as JSON
+//   text (JsonQueryStringConverter);
+// - a POST operation whose query variable the request leaves out gets that parameter's default, as a GET
+//   operation does (QueryCompletingFormatter): Mono 6.8 otherwise reads the parameter from the body a second time;
+// - an exception that leaves an operation is answered with HTTP 500 and its message as a JSON string
+//   (JsonErrorHandler): Mono 6.8's WebServiceHost otherwise writes a SOAP fault, fails on it and ends the process.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
 using System.Runtime.Serialization.Json;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
+using System.ServiceModel.Web;
 using System.Text;
 
 namespace ABServer
 {
     public class JsonQueryStringConverter : QueryStringConverter
     {
+        /// <summary>Value QueryCompletingFormatter puts in for a query variable the request left out.</summary>
+        internal const string Missing = "\u0000";
+
         public override bool CanConvert(Type type)
         {
             return true;
@@ -18,6 +32,10 @@ namespace ABServer
 
         public override object ConvertStringToValue(string parameter, Type parameterType)
         {
+            if (parameter == Missing)
+            {
+                return parameterType.IsValueType ? Activator.CreateInstance(parameterType) : null;
+            }
             if (base.CanConvert(parameterType))
             {
                 return base.ConvertStringToValue(parameter, parameterType);
@@ -52,11 +70,98 @@ namespace ABServer
         }
     }
 
-    public class JsonQueryStringBehavior : WebHttpBehavior
+    public class QueryCompletingFormatter : IDispatchMessageFormatter
     {
+        private readonly IDispatchMessageFormatter inner;
+        private readonly UriTemplate template;
+        private readonly Uri base_address;
+        // the query variables as the template writes them (Mono's UriTemplate gives their names in upper case,
+        // and matches a query key only in the template's case)
+        private readonly string[] query_names;
+
+        public QueryCompletingFormatter(IDispatchMessageFormatter inner, string template, Uri base_address)
+        {
+            this.inner = inner;
+            this.template = new UriTemplate(template);
+            this.base_address = base_address;
+            int start = template.IndexOf('?');
+            query_names = start < 0 ? new string[0] : template.Substring(start + 1).Split('&')
+                .Where(pair => pair.Contains("={")).Select(pair => pair.Substring(0, pair.IndexOf('='))).ToArray();
+        }
+
+        public void DeserializeRequest(Message message, object[] parameters)
+        {
+            Uri to = message.Headers.To;
+            UriTemplateMatch match = to == null ? null : template.Match(base_address, to);
+            if (match != null)
+            {
+                List<string> missing = query_names.Where(name => match.BoundVariables[name] == null).ToList();
+                if (missing.Count > 0)
+                {
+                    var uri = new UriBuilder(to);
+                    string query = uri.Query.TrimStart('?');
+                    string added = string.Join("&", missing.Select(name => name + "=" + Uri.EscapeDataString(JsonQueryStringConverter.Missing)));
+                    uri.Query = query.Length == 0 ? added : query + "&" + added;
+                    message.Headers.To = uri.Uri;
+                }
+            }
+            inner.DeserializeRequest(message, parameters);
+        }
+
+        public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result)
+        {
+            return inner.SerializeReply(messageVersion, parameters, result);
+        }
+    }
+
+    public class JsonErrorHandler : IErrorHandler
+    {
+        public bool HandleError(Exception error)
+        {
+            Exception inner = error is TargetInvocationException && error.InnerException != null ? error.InnerException : error;
+            Console.Error.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + " operation failed: " + inner);
+            return true;
+        }
+
+        public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
+        {
+            Exception inner = error is TargetInvocationException && error.InnerException != null ? error.InnerException : error;
+            fault = Message.CreateMessage(version, null, inner.Message, new DataContractJsonSerializer(typeof(string)));
+            fault.Properties.Add(WebBodyFormatMessageProperty.Name, new WebBodyFormatMessageProperty(WebContentFormat.Json));
+            var response = new HttpResponseMessageProperty { StatusCode = HttpStatusCode.InternalServerError };
+            response.Headers[HttpResponseHeader.ContentType] = "application/json; charset=utf-8";
+            fault.Properties.Add(HttpResponseMessageProperty.Name, response);
+        }
+    }
+
+    public class JsonWebHttpBehavior : WebHttpBehavior
+    {
+        public JsonWebHttpBehavior()
+        {
+            DefaultOutgoingResponseFormat = WebMessageFormat.Json;
+            DefaultOutgoingRequestFormat = WebMessageFormat.Json;
+        }
+
         protected override QueryStringConverter GetQueryStringConverter(OperationDescription operationDescription)
         {
             return new JsonQueryStringConverter();
+        }
+
+        protected override IDispatchMessageFormatter GetRequestDispatchFormatter(OperationDescription operationDescription, ServiceEndpoint endpoint)
+        {
+            IDispatchMessageFormatter formatter = base.GetRequestDispatchFormatter(operationDescription, endpoint);
+            WebInvokeAttribute invoke = operationDescription.Behaviors.Find<WebInvokeAttribute>();
+            if (invoke == null || invoke.UriTemplate == null)
+            {
+                return formatter;
+            }
+            return new QueryCompletingFormatter(formatter, invoke.UriTemplate, endpoint.Address.Uri);
+        }
+
+        protected override void AddServerErrorHandlers(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            endpointDispatcher.ChannelDispatcher.ErrorHandlers.Clear();
+            endpointDispatcher.ChannelDispatcher.ErrorHandlers.Add(new JsonErrorHandler());
         }
     }
 }

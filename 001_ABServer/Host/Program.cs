@@ -44,11 +44,7 @@ namespace ABServer.Host
                     var url = new Uri("http://" + address + ":" + port_no + "/" + service[0].Name + ".svc/");
                     var host = new WebServiceHost(service[0], url);
                     ServiceEndpoint endpoint = host.AddServiceEndpoint(service[1], CreateBinding(), "");
-                    endpoint.Behaviors.Add(new JsonQueryStringBehavior
-                    {
-                        DefaultOutgoingResponseFormat = WebMessageFormat.Json,
-                        DefaultOutgoingRequestFormat = WebMessageFormat.Json,
-                    });
+                    endpoint.Behaviors.Add(new JsonWebHttpBehavior());
                     host.Open();
                     hosts.Add(host);
                     Console.WriteLine(service[0].Name + " listening at " + url);
