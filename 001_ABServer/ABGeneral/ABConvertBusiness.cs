@@ -340,6 +340,20 @@ namespace ABGeneral
             if (Named(w, "purchaseorderinvoice")) return AbMenuMaster.PurchaseInvoice;
             if (Named(w, "purchaseorderreturn")) return AbMenuMaster.PurchaseReturn;
             if (Named(w, "salesdispatch")) return AbMenuMaster.DISPATCH;
+            // Lists whose rows are saved under a menu of another name: prospects move through the
+            // lead stages (one stage list, FABDataService.22.cs); target templates are saved under
+            // the sales target and scheme template menus (ABDataService.2.2.cs); the dispatch-from
+            // addresses under the menu GetTableName gives mst_dispatch_from; import lookups name
+            // the sales person, storage location, tax code and either party.
+            if (Named(w, "prospectstage")) return AbMenuMaster.LEAD_STAGE;
+            if (Named(w, "targettemplatesales")) return AbMenuMaster.USalesTargetTemplateEntry;
+            if (Named(w, "targettemplatepurchase")) return AbMenuMaster.USchemeTemplateEntry;
+            if (Named(w, "dispatchrunas", "dispatchrunasparty", "dispatchrunasoijobcard")) return AbMenuMaster.mst_license_master;
+            if (Named(w, "inventorycategory")) return AbMenuMaster.ITEM_CATEGORY;
+            if (Named(w, "mstsalesperson")) return AbMenuMaster.SALESMAN;
+            if (Named(w, "mststoragelocation")) return AbMenuMaster.WAREHOUSE;
+            if (Named(w, "gsttaxcode")) return AbMenuMaster.mst_tax_code;
+            if (Named(w, "vendorcustomer")) return AbMenuMaster.Customer;
 
             // A menu with one of the list's names, as it is or without a leading "mst".
             Index(typeof(AbMenuMaster));
@@ -347,6 +361,7 @@ namespace ABGeneral
             foreach (string n in listNames.ToList())
             {
                 if (n.StartsWith("mst")) listNames.Add(n.Substring(3));
+                if (n.StartsWith("inventory")) listNames.Add(n.Substring(9));
             }
             foreach (KeyValuePair<long, HashSet<string>> kv in wordCache[typeof(AbMenuMaster)])
             {
