@@ -287,7 +287,7 @@ namespace ABServer
                 if (vtype == ABPrintMenuMaster.SUBSCRIPTION_LICENSE)
                 {
                     //directly fetch from master database. (no company connection will help.)
-                    dsMain = DataAccess.GetData(null, DatabaseType.Master, iQuery,
+                    dsMain = DataAccess.GetData(null, DatabaseType.Static, iQuery,
                                                 out sErrorMsg,
                                                  new QueryParamML(ParamTypeML.ReplaceInQuery, voucher_id)
                                                 );
