@@ -39,6 +39,8 @@ namespace Integration
         public static string DMIFinanceTest = Setting("dmifinance_test_url", "https://apim.quickwork.co");
         public static string DMIFinanceProduction = Setting("dmifinance_production_url", "https://services.dmifinance.in");
         public static string ExpressGST = Setting("expressgst_url", "https://ab-app.expressgst.com");
+        /// <summary>The receipts service HSBC payment advices of two customers are passed on to.</summary>
+        public static string HSBCReceipts = Setting("hsbc_receipts_url", "http://receipts.example:9703");
         public static string HDBFinanceUAT = Setting("hdbfinance_uat_url", "https://ssguat.serviceurl.in");
         public static string HDBFinanceProduction = Setting("hdbfinance_production_url", "https://1196089api.serviceurl.in");
         public static string ICICI = Setting("icici_url", "https://apibankingone.icicibank.com");

@@ -86,7 +86,7 @@ namespace ABServer
 
                 if (custRelId == "PC000024527" || custRelId == "PC000043951")
                 {
-                    lanreria_service_url = "http://receipts.example:9703/FWDataService.svc/SaveBankReceiptFromHSBC";
+                    lanreria_service_url = Integration.IntegrationBaseURL.HSBCReceipts + "/FWDataService.svc/SaveBankReceiptFromHSBC";
                 }
 
                 if (!string.IsNullOrWhiteSpace(lanreria_service_url))
