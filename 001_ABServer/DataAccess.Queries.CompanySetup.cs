@@ -78,13 +78,13 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyInfo, new Query("select c.* from ent_company c where c.id = @0"));
 
             // The setup row with the currency symbol, the number of child companies and the name
-            // of the capital group (the first group under the liabilities root of the chart).
+            // of the company's capital ledger.
             m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyGeneralSetup, new Query(
-                "select s.*, s.whatsapp_active_upto as whatsapp_active_Upto, " +
+                "select s.*, " +
                 " (select cur.currency_symbol from mst_currency cur where cur.company_id = s.company_id and cur.code = s.base_currency_code limit 1) as base_currency_symbol, " +
                 " (select count(*) from con_setup_general ch where ch.parent_company_id = s.company_id) as child_company_count, " +
-                " (select g.name from mst_ledger_group g inner join mst_ledger_group r on r.id = g.parent_id " +
-                "   where g.company_id = s.company_id and r.parent_id is null and r.nature_type = " + (int)ABNatureType.Liability + " order by g.code limit 1) as capital_name " +
+                " (select l.name from con_setup_def_ledger d inner join mst_ledger l on l.id = d.gl_id " +
+                "   where d.company_id = s.company_id and d.type = " + (int)ABDefaultLedger.Capital + " limit 1) as capital_name " +
                 " from con_setup_general s where s.company_id = @0"));
 
             m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyGeneralSetup_ItemUnitInfo, new Query(
@@ -239,6 +239,11 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteUserAction, new Query(
                 "delete from con_user_permission_action where enterprise_id = @0 and user_id = @1 and company_id not in (@2)"));
             #endregion
+
+            // A user is kept as a contact of the company's CRM as well.
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveABCRM_Contact, new Query(UpsertText("abcrm_mst_contact", "id = @0",
+                "id, updated_at, enterprise_id, company_id, title, name, code, code_no, contact_type, res_address, res_phone, res_email, off_address, off_phone, " +
+                "off_email, mailing_address_preference, dob, anniversary, whatsapp_no, spouse_name, spouse_dob, image_link, master_type, inactive", "enterprise_id")));
 
             #region Names in other languages
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteFLNames, new Query(

@@ -110,7 +110,7 @@ namespace ABServer
                 "delete from mst_ledger_attributes where enterprise_id = @0 and company_id = @1 and id = @2 and master_type = @3"));
             // The record's row in the Tally import log (@3: its menu).
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteLogTallyImport, new Query(
-                "delete from log_tally_import where enterprise_id = @0 and company_id = @1 and ab_id = @2 and master_type = @3"));
+                "delete from log_tally_import where enterprise_id = @0 and company_id = @1 and vid = @2 and vtype = @3"));
             #endregion
         }
     }

@@ -1605,9 +1605,9 @@ CREATE TABLE log_tally_import (
   updated_at datetime NULL,
   enterprise_id char(36) NULL,
   company_id char(36) NULL,
-  master_type int NOT NULL DEFAULT 0,
-  ab_id char(36) NULL,
-  tally_name varchar(200) NULL,
+  vid char(36) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  tally_id varchar(200) NULL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_log_tally_import_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1689,4 +1689,34 @@ CREATE TABLE mst_sales_executive (
   inactive int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_sales_executive_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Contacts of the company's CRM (its users among them).
+CREATE TABLE abcrm_mst_contact (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  title varchar(10) NULL,
+  name varchar(100) NULL,
+  code varchar(10) NULL,
+  code_no int NOT NULL DEFAULT 0,
+  contact_type int NOT NULL DEFAULT 0,
+  res_address varchar(250) NULL,
+  res_phone varchar(20) NULL,
+  res_email varchar(100) NULL,
+  off_address varchar(250) NULL,
+  off_phone varchar(20) NULL,
+  off_email varchar(100) NULL,
+  mailing_address_preference int NOT NULL DEFAULT 0,
+  dob datetime NULL,
+  anniversary datetime NULL,
+  whatsapp_no varchar(15) NULL,
+  spouse_name varchar(100) NULL,
+  spouse_dob datetime NULL,
+  image_link varchar(200) NULL,
+  master_type int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_abcrm_mst_contact_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
