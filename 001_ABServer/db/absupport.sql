@@ -1,0 +1,2 @@
+-- The absupport database (DatabaseType.AbSupport). The registration, login and ledger jobs use
+-- none of its tables; start.sh still makes the database, so a connection to it opens.
