@@ -4046,18 +4046,20 @@ namespace ABGeneral
         JwelleryTagCase = 1,
     }
 
+    // The saves (FABConfigurationService.4) file rights under one name of each pair and the display
+    // (FABConfigurationService.3) reads them under the other: one value each, in the order the saves list them.
     public enum UserActionType
     {
-        DashboardList = 0,
-        ReportRightBasedAction = 1,
-        ReportRights = 2,
+        TransactionRights = 0,
+        Transaction = TransactionRights,
+        ReportRights = 1,
+        Report = ReportRights,
+        DashboardList = 2,
+        Dashboard = DashboardList,
         DocumentRightBasedAction = 3,
-        TransactionRights = 4,
-        Dashboard = 5,
-        DocumentAction = 6,
-        Report = 7,
-        ReportAction = 8,
-        Transaction = 9,
+        DocumentAction = DocumentRightBasedAction,
+        ReportRightBasedAction = 4,
+        ReportAction = ReportRightBasedAction,
     }
 
     public enum mailtypes
