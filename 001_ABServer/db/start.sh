@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts MariaDB (127.0.0.1:3306) and Redis (127.0.0.1:6379) for the server and loads the schema files beside this
-# script: enterprise.sql, support.sql, absupport.sql into their databases, company.sql into `company_template`
-# (a new company's database is made from it). Idempotent: a server already answering is left as it is.
+# script: enterprise.sql, support.sql, absupport.sql into their databases, company.sql into the company databases
+# that company creation names (ab038; ab_partner for partners), which every company shares by its ids.
+# Idempotent: a server already answering is left as it is; the databases are loaded afresh.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 data=${AB_DB_DIR:-/tmp/abserver-db}
@@ -27,11 +28,11 @@ sql -e "CREATE USER IF NOT EXISTS 'abserver'@'127.0.0.1' IDENTIFIED BY 'abserver
         GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'127.0.0.1' WITH GRANT OPTION;
         GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'localhost' WITH GRANT OPTION;
         SET GLOBAL log_bin_trust_function_creators = 1;"
-for db in enterprise support absupport company; do
-  name=$db; [ "$db" = company ] && name=company_template
-  if [ -f "$here/$db.sql" ]; then
+for name in enterprise support absupport ab038 ab_partner; do
+  file=$name; case $name in ab038|ab_partner) file=company;; esac
+  if [ -f "$here/$file.sql" ]; then
     sql -e "DROP DATABASE IF EXISTS \`$name\`; CREATE DATABASE \`$name\` CHARACTER SET utf8mb4;"
-    sql "$name" < "$here/$db.sql"
+    sql "$name" < "$here/$file.sql"
   fi
 done
 echo "MariaDB on 127.0.0.1:3306, Redis on 127.0.0.1:6379"

@@ -40,7 +40,7 @@ namespace ABServer
 
                 // A pending subscription for the same e-mail already blocks a new sign-up, before
                 // the registered-user check.
-                DataSet ds = DataAccess.GetData(xData, DatabaseType.CentralReadDB, DataAccess.GetQuerySubType.MstSelectSubscribingUserForUserName, out message, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, subscribing_user.email_user_id) });
+                DataSet ds = DataAccess.GetData(xData, DatabaseType.CentralReadDB, DataAccess.GetQuerySubType.MstSelectSubscribingUserForUserName, out message, new QueryParamML[] { new QueryParamML(ParamTypeML.String, subscribing_user.email_user_id) });
                 if (!string.IsNullOrWhiteSpace(message))
                     return new ABGeneral.ABServiceRetObject(APIReturnCode.OperationalError, message);
                 if (!ABConvert.IsEmptyDataSet(ds))
@@ -52,7 +52,7 @@ namespace ABServer
                     return ret;
                 }
                 // An address that has already completed registration is rejected as well.
-                ds = DataAccess.GetData(xData, DatabaseType.CentralReadDB, DataAccess.GetQuerySubType.MstSelectRegisteredUserForUserName, out message, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, subscribing_user.email_user_id) });
+                ds = DataAccess.GetData(xData, DatabaseType.CentralReadDB, DataAccess.GetQuerySubType.MstSelectRegisteredUserForUserName, out message, new QueryParamML[] { new QueryParamML(ParamTypeML.String, subscribing_user.email_user_id) });
                 if (!string.IsNullOrWhiteSpace(message))
                     return new ABGeneral.ABServiceRetObject(APIReturnCode.OperationalError, message);
                 if (!ABConvert.IsEmptyDataSet(ds))
@@ -64,6 +64,9 @@ namespace ABServer
                 // persists them, and its result is what the caller gets.
                 List<SetDataInfo> setList = new List<SetDataInfo>();
                 FABCustomService.SendSubscriptionEmailForVerification(xData, string.Empty, subscribing_user.email_user_id, setList);
+                // No verification mail is queued: the enterprise, company, user and trial subscription are made now.
+                if (setList.Count == 0)
+                    return FABEnterpriseService.CreateFentemexEnterprise(subscribing_user);
                 return DataAccess.SetData(xData, setList);
             }
             catch (Exception ex)
