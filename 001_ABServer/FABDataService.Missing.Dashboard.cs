@@ -84,7 +84,7 @@ namespace ABServer
                 case AbDashboardWidgetType.UpDownBar:
                     int[] types = widget_type == AbDashboardWidgetType.Purchases ? PurchaseVTypes : (widget_type == AbDashboardWidgetType.Sales_Return_Invoice ? SalesReturnVTypes : SalesVTypes);
                     item.DataType = AbDashboardWidgetDataType.Last12Month;
-                    sql = "select date_format(i.vdate, '%Y-%m') as month, count(*) as bills, sum(i.net_amount) as amount from tr_invoice i where " + invoice_where + " and i.vtype in (" + InList(types)
+                    sql = "select date_format(i.vdate, '%Y-%m') as month, count(*) as bills, sum(i.bill_amount) as amount from tr_invoice i where " + invoice_where + " and i.vtype in (" + InList(types)
                         + ") group by date_format(i.vdate, '%Y-%m') order by month";
                     break;
                 case AbDashboardWidgetType.Top6ItemSold:
@@ -95,22 +95,22 @@ namespace ABServer
                 case AbDashboardWidgetType.TopSellingRecovering:
                 case AbDashboardWidgetType.CVSS_RetailerPerforming:
                     item.DataType = AbDashboardWidgetDataType.Grid;
-                    sql = "select p.name, count(*) as bills, sum(i.net_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id where " + invoice_where + " and i.vtype in ("
+                    sql = "select p.name, count(*) as bills, sum(i.bill_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id where " + invoice_where + " and i.vtype in ("
                         + InList(SalesVTypes) + ") group by p.name order by amount desc limit 10";
                     break;
                 case AbDashboardWidgetType.Top5TerritorySellers:
                     item.DataType = AbDashboardWidgetDataType.Graph;
-                    sql = "select t.name, sum(i.net_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id left outer join mst_territory t on t.id = p.territory_id where "
+                    sql = "select t.name, sum(i.bill_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id left outer join mst_territory t on t.id = p.territory_id where "
                         + invoice_where + " and i.vtype in (" + InList(SalesVTypes) + ") group by t.name order by amount desc limit 5";
                     break;
                 case AbDashboardWidgetType.CVSS_ExecutiveProductivity:
                     item.DataType = AbDashboardWidgetDataType.Grid;
-                    sql = "select s.name, count(*) as bills, sum(i.net_amount) as amount from tr_invoice i left outer join mst_sales_executive s on s.id = i.salesman_id where " + invoice_where
+                    sql = "select s.name, count(*) as bills, sum(i.bill_amount) as amount from tr_invoice i left outer join mst_sales_executive s on s.id = i.salesman_id where " + invoice_where
                         + " and i.vtype in (" + InList(SalesVTypes) + ") group by s.name order by amount desc";
                     break;
                 case AbDashboardWidgetType.InteractiveMap:
                     item.DataType = AbDashboardWidgetDataType.Grid;
-                    sql = "select st.name as state, sum(i.net_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id left outer join mst_state st on st.id = p.billing_state_id where "
+                    sql = "select st.name as state, sum(i.bill_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id left outer join mst_state st on st.id = p.billing_state_id where "
                         + invoice_where + " and i.vtype in (" + InList(SalesVTypes) + ") group by st.name order by amount desc";
                     break;
                 case AbDashboardWidgetType.Debtors:

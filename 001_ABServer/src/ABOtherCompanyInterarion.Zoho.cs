@@ -180,7 +180,7 @@ namespace ABServer
             {
                 // The bracketed tokens such as [invoice_id] and [date_start] are placeholders left
                 // in the string for the caller to replace before sending.
-                string uri = "https://books.zoho.com/api/v3/";               
+                string uri = ServiceBaseURL.ZohoBooks + "/api/v3/";               
 
                 switch (urltype)
                 {

@@ -50,7 +50,7 @@ namespace ABServer
                 if (!string.IsNullOrWhiteSpace(value))
                 {
                     WebClient web = new WebClient();
-                    result = web.DownloadString("http://ipinfo.io/" + value);
+                    result = web.DownloadString(ServiceBaseURL.IPInfo + "/" + value);
                     if (!string.IsNullOrWhiteSpace(result))
                     {
                         dynamic objIPDetails = ABConvert.JsonToDynamicObject(result);

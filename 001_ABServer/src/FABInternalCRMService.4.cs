@@ -62,9 +62,9 @@ namespace ABServer
         {
             string url = string.Empty;
             if (urltype == 1)
-                url = "https://crm-account.example/api/3/contacts";
+                url = ServiceBaseURL.ActiveCampaign + "/api/3/contacts";
             else
-                url = "https://crm-account.example/api/3/contactLists";
+                url = ServiceBaseURL.ActiveCampaign + "/api/3/contactLists";
 
             string responseString = string.Empty;
             WebResponse response = null;

@@ -24,7 +24,7 @@ namespace ABServer
             if (string.IsNullOrWhiteSpace(utm_source)) {
                 return;
             }
-            string _url = "https://leads.crm-service.example/api/lead/create/outside";
+            string _url = ServiceBaseURL.LeadService + "/api/lead/create/outside";
             HttpWebResponse response = null;
             Stream postStream = null;
             try {

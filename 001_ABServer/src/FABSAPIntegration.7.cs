@@ -217,7 +217,7 @@ namespace ABServer
         /// </summary>
         static private string GetDataSAP(AbMenuMaster master_type)
         {
-            string baseURL = "https://203.0.113.10:180/api/";
+            string baseURL = ServiceBaseURL.SAP + "/api/";
             if (master_type == AbMenuMaster.ItemMaster)
             {
                 // Item master data comes from this endpoint.
@@ -321,7 +321,7 @@ namespace ABServer
 
             // A type with no mapping leaves the endpoint name empty, so the post goes to the bare
             // API base.
-            string baseURL = "https://203.0.113.10:180/api/" + endPointName;
+            string baseURL = ServiceBaseURL.SAP + "/api/" + endPointName;
             string resStr = string.Empty;
 
             try

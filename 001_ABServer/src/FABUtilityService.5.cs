@@ -12,7 +12,7 @@ namespace ABServer
         internal static ABServiceRetObject TextToSpeach(string voicetext)
         {
             var  apikey = "YOUR_GOOGLE_API_KEY" ;
-            var url = "https://texttospeech.googleapis.com/v1/text:synthesize";
+            var url = ServiceBaseURL.GoogleTextToSpeech + "/v1/text:synthesize";
             
             dynamic json = new Newtonsoft.Json.Linq.JObject();
             // Child objects must exist before their properties are assigned through dynamic.

@@ -71,7 +71,7 @@ namespace ABServer
             string remote_value = string.Empty;
             try
             {
-                remote_value = new WebClient().DownloadString("http://ipinfo.io/" + ip_address);
+                remote_value = new WebClient().DownloadString(ServiceBaseURL.IPInfo + "/" + ip_address);
             }
             catch (Exception Ex)
             {
@@ -710,7 +710,7 @@ namespace ABServer
                 ret_query_list.Add(new SetDataInfo(DatabaseType.CommonDocuments, DataAccess.SetQuerySubType.UpdateWhatsAppRegisterInfo, new[]{
                     new QueryParamML(ParamTypeML.ReplaceInQuery, "update con_setup_general set " 
                         + " whatsapp_id = '" + EscapeSqlValue(ABConvert.ToString(obj.id)) +"'," 
-                        + " whatsapp_url = '" + "https://app.messageautosender.com/message/new',"
+                        + " whatsapp_url = '" + ServiceBaseURL.MessageAutoSender + "/message/new',"
                         + " whatsapp_user_name = '" + EscapeSqlValue(ABConvert.ToString(obj.username)) + "',"
                         + " whatsapp_password = '" + EscapeSqlValue(info.password) + "'," 
                         + " whatsapp_active_Upto = '" + EscapeSqlValue(ABConvert.ToString(obj.roles[0].activeUpto)) +"'," 

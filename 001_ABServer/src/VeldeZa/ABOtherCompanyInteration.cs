@@ -107,7 +107,7 @@ namespace ABServer
 
 			internal ABServiceRetObject SavePOSOrder(APIExtendedData apiData, string order_id)
 			{
-				string url = "http://service.fcaintegral.example/FWDataService/SaveUpdate_POSOrder_FromCalveria";
+				string url = ServiceBaseURL.FCAIntegral + "/FWDataService/SaveUpdate_POSOrder_FromCalveria";
 				string error = string.Empty;
 				DataSet data = DataAccess.GetData(apiData, DatabaseType.Company, DataAccess.GetQuerySubType.Display_Order, out error, new QueryParamML[]
 				{
