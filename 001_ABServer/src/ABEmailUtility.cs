@@ -18,8 +18,8 @@ namespace ABServer
         {
             Sender_Smtp_Detail objSenderSmtpDetail = new Sender_Smtp_Detail();
 
-            objSenderSmtpDetail.smtpHost = "mail.vendor.example";
-            objSenderSmtpDetail.smtpPort = 25;
+            objSenderSmtpDetail.smtpHost = ServiceBaseURL.SMTPHost;
+            objSenderSmtpDetail.smtpPort = ServiceBaseURL.SMTPPort;
             objSenderSmtpDetail.emailfrom = "donotreply@vendor.example";
             objSenderSmtpDetail.emailPassword = "YOUR_SMTP_PASSWORD";
             objSenderSmtpDetail.displayname = "CalveRia";
@@ -216,7 +216,7 @@ namespace ABServer
         {
             sms_message = sms_message.Replace("@ABImage", "");
 
-            string ALIGK_NONTN_URL = "https://app.messageautosender.com/message/new";
+            string ALIGK_NONTN_URL = ServiceBaseURL.MessageAutoSender + "/message/new";
 
             string url = ALIGK_NONTN_URL;
             string user_name = "CalveRia";
@@ -260,7 +260,7 @@ namespace ABServer
                 sms_message = sms_message + " **CalveRia - Accounting for Smart Business, Call 1800-000-00-00 for free trial** ";
             }
 
-            if (url.Contains("app.messageautosender.com"))
+            if (url.Contains("app.messageautosender.com") || url.StartsWith(ServiceBaseURL.MessageAutoSender))
             {
                 Integration.WhatsAppIntegration.RequestInfo req = new Integration.WhatsAppIntegration.RequestInfo();
                 
@@ -795,7 +795,7 @@ namespace ABServer
 
             if (string.IsNullOrWhiteSpace(sms_url))
             {
-                sms_url = "https://messaging.charteredinfo.com/smsaspx?ID=support@vendor.example&Pwd=YOUR_SMS_PASSWORD&PhNo=<AB_NUMBER>&Text=<AB_MESSAGE>&TemplateID=<AB_TemplateID>";
+                sms_url = ServiceBaseURL.SMSGateway + "/smsaspx?ID=support@vendor.example&Pwd=YOUR_SMS_PASSWORD&PhNo=<AB_NUMBER>&Text=<AB_MESSAGE>&TemplateID=<AB_TemplateID>";
             }
 
             return sms_url;

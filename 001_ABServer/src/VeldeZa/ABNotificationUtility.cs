@@ -1651,7 +1651,7 @@ and T.id = '" + vid + @"'");
 
             if (string.IsNullOrWhiteSpace(sms_url))
             {
-                sms_url = @"https://messaging.charteredinfo.com/smsaspx?ID=support@sms-sender.example&Pwd=YOUR_SMS_PASSWORD&PhNo=<AB_NUMBER>&Text=<AB_MESSAGE>&TemplateID=<AB_TemplateID>";
+                sms_url = ServiceBaseURL.SMSGateway + @"/smsaspx?ID=support@sms-sender.example&Pwd=YOUR_SMS_PASSWORD&PhNo=<AB_NUMBER>&Text=<AB_MESSAGE>&TemplateID=<AB_TemplateID>";
             }
 
             return sms_url;
@@ -1839,7 +1839,7 @@ and T.id = '" + vid + @"'");
         {
             sms_message = sms_message.Replace("@ABImage", "");
 
-            string default_url = "https://app.messageautosender.com/message/new";
+            string default_url = ServiceBaseURL.MessageAutoSender + "/message/new";
 
             string url = default_url;
             string user_name = "CalveRia";
@@ -1879,7 +1879,7 @@ and T.id = '" + vid + @"'");
 
             }
 
-            if (url.Contains("app.messageautosender.com"))
+            if (url.Contains("app.messageautosender.com") || url.StartsWith(ServiceBaseURL.MessageAutoSender))
             {
                 I.IntegrationRetObject ret = I.WhatsAppIntegration.SendWhatsAppMessage(new I.WhatsAppIntegration.RequestInfo() { url = url, user_name = user_name, password = password, phone_no = cell_no, message = sms_message, attachment_paths = attachment_paths });
                 if (ret.ReturnCode != I.IntegrationReturnCode.OK)

@@ -185,7 +185,7 @@ namespace ABServer
             // is used. Both use port 9702.
             if (offlineparameters.offlinemode == true)
             {
-                df1 = postData("http://asyncservice.fentemexs.com:9702/", "SendEmail", s);
+                df1 = postData(ServiceBaseURL.AsyncService + "/", "SendEmail", s);
             }
             else
             {
@@ -334,7 +334,7 @@ namespace ABServer
                 return;
 
             System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
-            var request = (HttpWebRequest)WebRequest.Create(new Uri("https://api.zeptomail.com/v1.1/email"));
+            var request = (HttpWebRequest)WebRequest.Create(new Uri(ServiceBaseURL.ZeptoMail + "/v1.1/email"));
             request.Accept = "application/json";
             request.ContentType = "application/json";
             request.Method = "POST";
