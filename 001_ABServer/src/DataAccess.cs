@@ -317,14 +317,14 @@ namespace ABServer
                 case "bdump007":
                 case "bdump008":
                 case "bdump020":
-                    dbInfo.server_name = "100.64.144.41";
+                    dbInfo.server_name = ServiceBaseURL.HostedDBServer1;
                     break;
                 case "t001":
                     dbInfo.server_name = "localhost";
                     dbInfo.password = "<LOCAL_DB_PASSWORD>";
                     break;
                 default:
-                    dbInfo.server_name = "100.64.117.201";
+                    dbInfo.server_name = ServiceBaseURL.HostedDBServer2;
                     break;
             }
             return dbInfo;

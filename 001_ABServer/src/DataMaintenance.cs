@@ -646,7 +646,7 @@ namespace ABServer
         {
             DataUtility data_util = new DataUtility();
 
-            string DBServerForSqlConnection = "203.0.113.10";
+            string DBServerForSqlConnection = ServiceBaseURL.MaintenanceDBServer;
             string DBServerPortForSqlConnection = "3306";
             string sql_userid = "<db_user>";
             string sql_pwd = "<db_password>";

@@ -275,11 +275,11 @@ namespace ABServer
                     return;
                 if (pathType == AbFilePath.DocumentAttachement)
                 {
-                    await Task.Run(() => DeleteFileOnFTP("ftp://ftpsite.example//DocumentAttachment//" + path + "//" + fileName, "ftpsite.example|anonymous", "<ftp-password>"));
+                    await Task.Run(() => DeleteFileOnFTP("ftp://" + ServiceBaseURL.FTPHost + "//DocumentAttachment//" + path + "//" + fileName, "ftpsite.example|anonymous", "<ftp-password>"));
                 }
                 else if (pathType == AbFilePath.DocLink)
                 {
-                    await Task.Run(() => DeleteFileOnFTP("ftp://ftpsite.example//ABDocLink//" + fileName, "ftpsite.example|anonymous", "<ftp-password>"));
+                    await Task.Run(() => DeleteFileOnFTP("ftp://" + ServiceBaseURL.FTPHost + "//ABDocLink//" + fileName, "ftpsite.example|anonymous", "<ftp-password>"));
                 }
             }
             catch (Exception ex)
@@ -299,7 +299,7 @@ namespace ABServer
             {
                 string ftp_user_name = "ftpsite.example|anonymous";
                 string ftp_password = "<ftp-password>";
-                string base_path = "ftp://ftpsite.example//";
+                string base_path = "ftp://" + ServiceBaseURL.FTPHost + "//";
 
                 if (HasParentSegment(path) || HasParentSegment(fileName))
                     return;
@@ -309,7 +309,7 @@ namespace ABServer
                     // folder exists.
                     await Task.Run(() =>
                     {
-                        MakeFTPDir("ftpsite.example", path, ftp_user_name, ftp_password);
+                        MakeFTPDir(ServiceBaseURL.FTPHost, path, ftp_user_name, ftp_password);
                     });
                     await Task.Run(() => UploadFileOnFTP(base_path + "DocumentAttachment//" + path + "//" + fileName, data, ftp_user_name, ftp_password));
                 }
@@ -334,11 +334,11 @@ namespace ABServer
                 // Attachments need both folder and name; DocLink files need only a name.
                 if (string.IsNullOrWhiteSpace(fileName) || string.IsNullOrWhiteSpace(path))
                     return null;
-                return DownloadFileFromFTP("ftp://ftpsite.example//DocumentAttachment//" + path + "//" + fileName, "ftpsite.example|anonymous", "<ftp-password>", save_on_path);
+                return DownloadFileFromFTP("ftp://" + ServiceBaseURL.FTPHost + "//DocumentAttachment//" + path + "//" + fileName, "ftpsite.example|anonymous", "<ftp-password>", save_on_path);
             }
             else if(pathType == AbFilePath.DocLink)
             {
-                return DownloadFileFromFTP("ftp://ftpsite.example//ABDocLink//" + fileName, "ftpsite.example|anonymous", "<ftp-password>", save_on_path);
+                return DownloadFileFromFTP("ftp://" + ServiceBaseURL.FTPHost + "//ABDocLink//" + fileName, "ftpsite.example|anonymous", "<ftp-password>", save_on_path);
             }
             return null;
         }
