@@ -40,6 +40,7 @@ namespace ABServer
         internal static string MaintenanceDBServer = Setting("maintenance_db_server", "203.0.113.10");
         /// <summary>The WhatsApp gateway; a URL starting with it takes the gateway's own protocol.</summary>
         internal static string MessageAutoSender = Setting("messageautosender_url", "https://app.messageautosender.com");
+        internal static string SendGrid = Setting("sendgrid_url", "https://api.sendgrid.com");
         internal static string SAP = Setting("sap_url", "https://203.0.113.10:180");
         internal static string SMSGateway = Setting("sms_gateway_url", "https://messaging.charteredinfo.com");
         internal static string SMTPHost = Setting("smtp_host", "mail.vendor.example");

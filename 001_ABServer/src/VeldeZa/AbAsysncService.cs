@@ -305,7 +305,7 @@ namespace ABServer
                 var options = new SendGrid.SendGridClientOptions
                 {
                     ApiKey = apiKey,
-                    
+                    Host = ServiceBaseURL.SendGrid,
                     HttpErrorAsException = true
                 };
 
