@@ -95,7 +95,8 @@ namespace ABServer
         /// cannot sit under itself or under one of its own sub groups, and a predefined group keeps
         /// its place in the chart. SaveMstLedgerGroup: id, updated_at, enterprise_id, company_id,
         /// name, code, code_prefix, code_no, parent_id, nature_type, predefined, inactive,
-        /// master_type, main_parent_code, remark (the order the chart of accounts is written in).
+        /// master_type, main_parent_code, lanreria_mdb_id (the order the chart of accounts is written
+        /// in).
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_LedgerGroup(APIExtendedData apiData, bool is_new_mode, AbILedgerGroup ledger_group)
         {
@@ -160,6 +161,12 @@ namespace ABServer
                 return ret;
             }
 
+            // The chart's statement only inserts: an edited group's row is written again.
+            if (existing != null)
+            {
+                lstSetData.Add(MiscSet(DatabaseType.Online, "delete from mst_ledger_group where company_id = @1 and id = @2",
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, ledger_group.id)));
+            }
             lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMstLedgerGroup,
                 new QueryParamML(ParamTypeML.Guid, ledger_group.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
