@@ -43,7 +43,7 @@ namespace ABServer.Host
                 {
                     var url = new Uri("http://" + address + ":" + port_no + "/" + service[0].Name + ".svc/");
                     var host = new WebServiceHost(service[0], url);
-                    ServiceEndpoint endpoint = host.AddServiceEndpoint(service[1], CreateBinding(), "");
+                    ServiceEndpoint endpoint = host.AddServiceEndpoint(service[1], JsonWebHttpBinding.Create(), "");
                     endpoint.Behaviors.Add(new JsonWebHttpBehavior());
                     host.Open();
                     hosts.Add(host);
@@ -70,27 +70,6 @@ namespace ABServer.Host
             Console.WriteLine("ABServer.Host stopping");
             CloseAll(hosts);
             return 0;
-        }
-
-        private static WebHttpBinding CreateBinding()
-        {
-            var binding = new WebHttpBinding
-            {
-                MaxReceivedMessageSize = int.MaxValue,
-                MaxBufferSize = int.MaxValue,
-                MaxBufferPoolSize = int.MaxValue,
-                TransferMode = TransferMode.Buffered,
-                OpenTimeout = TimeSpan.FromMinutes(1),
-                CloseTimeout = TimeSpan.FromMinutes(1),
-                SendTimeout = TimeSpan.FromMinutes(20),
-                ReceiveTimeout = TimeSpan.FromMinutes(20),
-            };
-            binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
-            binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
-            binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
-            binding.ReaderQuotas.MaxDepth = 256;
-            binding.ReaderQuotas.MaxNameTableCharCount = int.MaxValue;
-            return binding;
         }
 
         /// <summary>
