@@ -28,11 +28,12 @@ sql -e "CREATE USER IF NOT EXISTS 'abserver'@'127.0.0.1' IDENTIFIED BY 'abserver
         GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'127.0.0.1' WITH GRANT OPTION;
         GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'localhost' WITH GRANT OPTION;
         SET GLOBAL log_bin_trust_function_creators = 1;"
+# A database's schema is <file>.sql followed by <file>.<area>.sql, in name order.
 for name in enterprise support absupport ab038 ab_partner; do
   file=$name; case $name in ab038|ab_partner) file=company;; esac
   if [ -f "$here/$file.sql" ]; then
     sql -e "DROP DATABASE IF EXISTS \`$name\`; CREATE DATABASE \`$name\` CHARACTER SET utf8mb4;"
-    sql "$name" < "$here/$file.sql"
+    cat "$here/$file.sql" $(ls "$here/$file".*.sql 2>/dev/null | sort) | sql "$name"
   fi
 done
 echo "MariaDB on 127.0.0.1:3306, Redis on 127.0.0.1:6379"
