@@ -548,7 +548,8 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, vtype), new QueryParamML(ParamTypeML.Guid, vid),
                 new QueryParamML(ParamTypeML.String, vno, 100), new QueryParamML(ParamTypeML.Int, action_type), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.String, remark, 500), new QueryParamML(ParamTypeML.Guid, apiData.user_id)));
-            if (!string.IsNullOrWhiteSpace(json_data))
+            // Kept when the database has the detail table (the comparison of versions reads it).
+            if (!string.IsNullOrWhiteSpace(json_data) && HasColumn(apiData, "log_edit_detail", "display_data"))
             {
                 lstSetData.Add(MiscSet(DatabaseType.Online, "insert into log_edit_detail (id, updated_at, enterprise_id, company_id, display_data) values (@1, @2, @3, @4, @5)",
                     new QueryParamML(ParamTypeML.Guid, log_id), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
