@@ -922,7 +922,7 @@ namespace ABGeneral
         ItemWithImage = 2224,
         Item_OPENING = 2225,
         LEDGER_MASTER = 2226,
-        LedgerGroupParameters = 2227,
+        LedgerGroupParameters = AbMasterLedgerGroup, // the chart of accounts stores its groups under this name; the group master reads them
         Location = 2228,
         LoyaltyCard = 2229,
         MASTER_FINANCE_PARTY = 2230,
@@ -1038,7 +1038,7 @@ namespace ABGeneral
         LeadSource = 2340,
         LedgerGroup_New = 2341,
         LedgerOpening = 2342,
-        LedgerParameters = 2343,
+        LedgerParameters = AbLedger, // the chart of accounts stores its ledgers under this name; the ledger master reads them
         Ledger_New = 2344,
         ListOtherMaster = 2345,
         LocationAttribute = 2346,

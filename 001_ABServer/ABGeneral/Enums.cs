@@ -1010,7 +1010,7 @@ namespace ABGeneral
         SGST_PURCHASE = 101,
         SGST_SALES = 102,
         Salary = 103,
-        SalaryAccount = 104,
+        SalaryAccount = 200, // 200 and up only set the salary or wages posting ledger (CreateCOA)
         Salary_Leave = 105,
         SalesAccount = 106,
         SalesAccounts = 107,
@@ -1029,7 +1029,7 @@ namespace ABGeneral
         TaxLedger = 120,
         VPF_EMPLOYEE = 121,
         Wages = 122,
-        WagesAccount = 123,
+        WagesAccount = 201,
         _2_SundryDebtors = 2,
         mst_gl_payroll_liability = 124,
     }
