@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using ABGeneral;
+
+namespace ABServer
+{
+    /// <summary>
+    /// Item lookups of the document screens (a scanned or typed value to an item, one kind of
+    /// value at a time), the latest rates and charges, an item's information for a line, bills
+    /// of material, bill outstanding, barcodes made for a line, and the POS, GST and bill
+    /// calculations the services hand over to FABDataService.
+    /// </summary>
+    internal static partial class FABDataService
+    {
+        #region Lookup of a scanned or typed value
+
+        /// <summary>
+        /// One step of GetLookupInfo: runs the lookup query of its kind and gives OK with the rows
+        /// found (JsonDataTable), OK without JsonDataTable when nothing matched (the service then
+        /// tries the next kind) or the query's error. Each query takes @0 enterprise_id, @1 the
+        /// companies whose masters the company uses (ReplaceInQuery, a quoted list: the company and
+        /// its parent companies) and @2 the looked-up value, then the parameters of its kind; it
+        /// gives a row per match with at least item_id (and sub_item_id, batch_id, ... where the
+        /// kind has them). The rows carry lookup_on, the kind that found them.
+        /// </summary>
+        private static ABServiceRetObject LookupStep(APIExtendedData apiData, DataAccess.GetQuerySubType query, string lookup_value, Action<DataTable> complete, params QueryParamML[] extra)
+        {
+            string companies = GetRecursiveParentCompany(apiData, ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id);
+            List<QueryParamML> values = new List<QueryParamML>
+            {
+                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                new QueryParamML(ParamTypeML.ReplaceInQuery, companies),
+                new QueryParamML(ParamTypeML.String, (lookup_value ?? "").Trim())
+            };
+            if (extra != null) values.AddRange(extra);
+            string error;
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, query, out error, values.ToArray());
+            if (!string.IsNullOrWhiteSpace(error))
+            {
+                return new ABServiceRetObject(APIReturnCode.Error, error);
+            }
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
+            if (ABConvert.IsEmptyDataSet(ds))
+            {
+                return ret;
+            }
+            DataTable dt = ds.Tables[0];
+            string kind = query.ToString().Replace("GetItemIDFromLookup_", "");
+            if (!dt.Columns.Contains("lookup_on")) dt.Columns.Add("lookup_on", typeof(string));
+            dt.Columns["lookup_on"].ReadOnly = false;
+            dt.Columns["lookup_on"].MaxLength = -1;
+            foreach (DataRow dr in dt.Rows) dr["lookup_on"] = kind;
+            if (complete != null) complete(dt);
+            ret.JsonDataTable = ABConvert.DataTableToJSon(dt);
+            return AbGeneralFunction.ReturnOK(ret);
+        }
+
+        private static void SetLookupColumn(DataTable dt, string column, Type type, Func<DataRow, object> value)
+        {
+            if (!dt.Columns.Contains(column)) dt.Columns.Add(column, type);
+            dt.Columns[column].ReadOnly = false;
+            foreach (DataRow dr in dt.Rows) dr[column] = value(dr) ?? DBNull.Value;
+        }
+
+        /// <summary>
+        /// The barcode of a sub item (mst_sub_item.barcode): the sub item and its item.
+        /// </summary>
+        internal static ABServiceRetObject GetLookupInfo_SubItemCode(APIExtendedData apiData, string lookup_value)
+        {
+            return LookupStep(apiData, DataAccess.GetQuerySubType.GetItemIDFromLookup_SubItemBarcode, lookup_value, null);
+        }
+
+        /// <summary>
+        /// The code of an item (mst_item.code; @3 is the column list the service orders by the
+        /// company's lookup order, " mst_item.code, mst_item.barcode " or the other way round,
+        /// @4 vtype, @5 location).
+        /// A weigh-scale label was already turned into the item's code by the service: the
+        /// weight read from the label is the line's qty. Looked up against a parent document (an
+        /// order the document is made from), each row tells the parent line of the item and what
+        /// of it is still pending for this kind of document and payment stage.
+        /// </summary>
+        internal static ABServiceRetObject GetLookupInfo_ItemCode(APIExtendedData apiData, string lookup_value, bool ws_format_done, double ws_term_qty, AbMenuMaster vtype, string location_id,
+            string return_heads, string parent_document_id, ABPaymentStageOption payment_stage)
+        {
+            string error = "";
+            Action<DataTable> complete = dt =>
+            {
+                if (ws_format_done)
+                {
+                    SetLookupColumn(dt, "qty", typeof(double), dr => ws_term_qty);
+                }
+                if (AbValidateData.IsValidGUID(parent_document_id) && dt.Columns.Contains("item_id"))
+                {
+                    error = AddParentPending(apiData, dt, vtype, parent_document_id, payment_stage);
+                }
+            };
+            ABServiceRetObject ret = LookupStep(apiData, DataAccess.GetQuerySubType.GetItemIDFromLookup_ItemCode, lookup_value, complete,
+                new QueryParamML(ParamTypeML.ReplaceInQuery, string.IsNullOrWhiteSpace(return_heads) ? " mst_item.code, mst_item.barcode " : return_heads),
+                new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
+                new QueryParamML(ParamTypeML.Guid, location_id));
+            if (!string.IsNullOrWhiteSpace(error))
+            {
+                return new ABServiceRetObject(APIReturnCode.Error, error);
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// The lines of the parent document with the found items: parent_detail_id, parent_vtype
+        /// and parent_pending_qty (the line's qty less what documents of this type have taken from
+        /// it, tr_linkage). A found item the parent document does not hold keeps them empty.
+        /// </summary>
+        private static string AddParentPending(APIExtendedData apiData, DataTable dt, AbMenuMaster vtype, string parent_document_id, ABPaymentStageOption payment_stage)
+        {
+            string error;
+            DataSet dsParent = GetMiscParam(apiData, "select vtype from log_transaction where vid = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, parent_document_id));
+            if (!string.IsNullOrWhiteSpace(error)) return error;
+            if (ABConvert.IsEmptyDataSet(dsParent)) return "";
+            AbMenuMaster parent_vtype = (AbMenuMaster)ABConvert.ToInt32(dsParent.Tables[0].Rows[0]["vtype"]);
+            string parent_table = FABUtilityService.GetTableName(parent_vtype, true);
+            if (string.IsNullOrWhiteSpace(parent_table) || !HasColumn(apiData, parent_table, "item_id") || !HasColumn(apiData, parent_table, "qty")) return "";
+            string order = HasColumn(apiData, parent_table, "sr_no") ? " order by p.sr_no" : "";
+            DataSet dsLines = GetMiscParam(apiData, "select p.id, p.item_id, abs(p.qty) - (select ifnull(sum(abs(l.qty)), 0) from tr_linkage l where l.company_id = @1 and l.parent_detail_id = p.id and l.vtype = @3 "
+                + "and ifnull(l.cancel_flag, 0) = 0 and ifnull(l.payment_stage, 0) = @4) as pending_qty from " + parent_table + " p where p.company_id = @1 and p.vid = @2" + order,
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, parent_document_id),
+                new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()), new QueryParamML(ParamTypeML.Int, payment_stage.GetHashCode()));
+            if (!string.IsNullOrWhiteSpace(error)) return error;
+            List<DataRow> lines = ABConvert.IsEmptyDataSet(dsLines) ? new List<DataRow>() : dsLines.Tables[0].Rows.Cast<DataRow>().ToList();
+            Func<DataRow, DataRow> line = dr => lines.Where(l => ABConvert.ToGuid(l["item_id"]) == ABConvert.ToGuid(dr["item_id"])).OrderByDescending(l => ABConvert.ToDouble(l["pending_qty"]) > 0).FirstOrDefault();
+            SetLookupColumn(dt, "parent_detail_id", typeof(string), dr => line(dr) == null ? "" : ABConvert.ToString(line(dr)["id"]));
+            SetLookupColumn(dt, "parent_vtype", typeof(int), dr => parent_vtype.GetHashCode());
+            SetLookupColumn(dt, "parent_pending_qty", typeof(double), dr => line(dr) == null ? 0 : ABConvert.ToDouble(line(dr)["pending_qty"]));
+            return "";
+        }
+
+        /// <summary>
+        /// A mapping code of an item (the codes other parties or marketplaces give the item,
+        /// mst_item_mapping_code).
+        /// </summary>
+        internal static ABServiceRetObject GetLookupInfo_ItemMappingCode(APIExtendedData apiData, string lookup_value)
+        {
+            return LookupStep(apiData, DataAccess.GetQuerySubType.GetItemIDFromLookup_ItemMappingCode, lookup_value, null);
+        }
+
+        /// <summary>
+        /// An item's own barcode or pack barcode, or a barcode printed for received goods
+        /// (et_barcode, with the attributes and rates it was printed with). @3 party, @4 location,
+        /// @5 warehouse, @6 vtype, @7 the document being entered (its own barcodes are left out of
+        /// the balance).
+        /// </summary>
+        internal static ABServiceRetObject GetLookupInfo_Barcode(APIExtendedData apiData, string lookup_value, AbMenuMaster vtype, string vid, string party_id, string location_id, string warehouse_id)
+        {
+            return LookupStep(apiData, DataAccess.GetQuerySubType.GetItemIDFromLookup_Barcode, lookup_value, null,
+                new QueryParamML(ParamTypeML.Guid, party_id),
+                new QueryParamML(ParamTypeML.Guid, location_id),
+                new QueryParamML(ParamTypeML.Guid, warehouse_id),
+                new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
+                new QueryParamML(ParamTypeML.Guid, vid));
+        }
+
+        /// <summary>
+        /// A batch number (et_batch): the batch with its item, expiry and rates and its balance at
+        /// the location and warehouse on the document date (@3 location, @4 warehouse, @5 date,
+        /// @6 vtype). Batches whose balance is gone come last, so the first row is the one to
+        /// take.
+        /// </summary>
+        internal static ABServiceRetObject GetLookupInfo_Batch(APIExtendedData apiData, AbMenuMaster vtype, string lookup_value, string location_id, string warehouse_id, DateTime vdate)
+        {
+            Action<DataTable> complete = dt =>
+            {
+                if (!dt.Columns.Contains("balance") || dt.Rows.Count < 2) return;
+                DataTable sorted = dt.Clone();
+                foreach (DataRow r in dt.Rows.Cast<DataRow>().OrderByDescending(r => ABConvert.ToDouble(r["balance"]) > 0)) sorted.ImportRow(r);
+                dt.Rows.Clear();
+                foreach (DataRow r in sorted.Rows) dt.ImportRow(r);
+            };
+            return LookupStep(apiData, DataAccess.GetQuerySubType.GetItemIDFromLookup_Batch, lookup_value, complete,
+                new QueryParamML(ParamTypeML.Guid, location_id),
+                new QueryParamML(ParamTypeML.Guid, warehouse_id),
+                new QueryParamML(ParamTypeML.Date, vdate == DateTime.MinValue ? DateTime.Today : vdate),
+                new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()));
+        }
+
+        /// <summary>
+        /// A jewellery tag: the tagged piece (its item, weights and rates) not yet sold by another
+        /// document (@3 date, @4 the document being entered).
+        /// </summary>
+        internal static ABServiceRetObject GetLookupInfo_JwelleryTag(APIExtendedData apiData, string lookup_value, string vdate, string vid)
+        {
+            return LookupStep(apiData, DataAccess.GetQuerySubType.GetItemIDFromLookup_JwelleryTag, lookup_value, null,
+                new QueryParamML(ParamTypeML.Date, string.IsNullOrWhiteSpace(vdate) ? ABConvert.ToDateTimeString(DateTime.Today) : vdate),
+                new QueryParamML(ParamTypeML.Guid, vid));
+        }
+
+        /// <summary>
+        /// A barcode made for one received line (et_stock.line_level_barcode): the item, its
+        /// attributes and rates as received, and its balance (@3 party).
+        /// </summary>
+        internal static ABServiceRetObject GetLookupInfo_LineLevelBarcode(APIExtendedData apiData, string lookup_value, string party_id)
+        {
+            return LookupStep(apiData, DataAccess.GetQuerySubType.GetItemIDFromLookup_LineLevelBarcode, lookup_value, null,
+                new QueryParamML(ParamTypeML.Guid, party_id));
+        }
+
+        /// <summary>
+        /// A serial (IMEI) of a multi-detail line (tr_multi_detail): the item and the serial, in
+        /// stock at the location and warehouse for a sale, or sold for a return (@3 vtype,
+        /// @4 location, @5 warehouse, @6 date, @7 the document being entered, @8 is_return).
+        /// </summary>
+        internal static ABServiceRetObject GetLookupInfo_MultiDetail(APIExtendedData apiData, AbMenuMaster vtype, string lookup_value, string location_id, string warehouse_id, string vdate, string vid, bool is_return)
+        {
+            return LookupStep(apiData, DataAccess.GetQuerySubType.GetItemIDFromLookup_MultiDetail, lookup_value, null,
+                new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
+                new QueryParamML(ParamTypeML.Guid, location_id),
+                new QueryParamML(ParamTypeML.Guid, warehouse_id),
+                new QueryParamML(ParamTypeML.Date, string.IsNullOrWhiteSpace(vdate) ? ABConvert.ToDateTimeString(DateTime.Today) : vdate),
+                new QueryParamML(ParamTypeML.Guid, vid),
+                new QueryParamML(ParamTypeML.Int, is_return ? 1 : 0));
+        }
+
+        #endregion
+    }
+}
