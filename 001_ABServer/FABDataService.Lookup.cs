@@ -222,5 +222,104 @@ namespace ABServer
         }
 
         #endregion
+
+        #region Latest rates and charges
+
+        /// <summary>
+        /// The rates in force on a date for a price category, brand and location (rate lists of
+        /// this master type whose effective_from is on or before the date, the latest per item and
+        /// sub item), as a rate list to start a new one from. GetLatestRateItemList and
+        /// GetLatestRateSubItemList take @0 enterprise_id, @1 company_id, @2 master_type, @3 date,
+        /// @4 price_category_id, @5 brand_id, @6 location_id and give item_id (and subitem_id)
+        /// with the Save_Rate_Master columns (rate, mrp, misc1..3, min_rate, wholesale_rate,
+        /// dealer_rate).
+        /// </summary>
+        internal static ABServiceRetObject GetLatestRate(string effective_from, string price_category_id, string brand_id, string location_id, AbMenuMaster master_type)
+        {
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret);
+                if (apiData == null) return ret;
+                ret = FABConfigurationService.CheckForUserPermission(apiData, master_type, AbDocumentRightBasedAction.View);
+                if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                if (string.IsNullOrWhiteSpace(effective_from)) effective_from = ABConvert.ToDateTimeString(DateTime.Today);
+
+                AbRateMaster rate_master = new AbRateMaster();
+                rate_master.effective_from = effective_from;
+                rate_master.price_category_id = price_category_id ?? "";
+                rate_master.brand_id = brand_id ?? "";
+                rate_master.location_id = location_id ?? "";
+                foreach (DataAccess.GetQuerySubType query in new[] { DataAccess.GetQuerySubType.GetLatestRateItemList, DataAccess.GetQuerySubType.GetLatestRateSubItemList })
+                {
+                    string error;
+                    DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, query, out error,
+                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                        new QueryParamML(ParamTypeML.Int, master_type.GetHashCode()), new QueryParamML(ParamTypeML.Date, effective_from),
+                        new QueryParamML(ParamTypeML.Guid, price_category_id), new QueryParamML(ParamTypeML.Guid, brand_id), new QueryParamML(ParamTypeML.Guid, location_id));
+                    if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                    if (ABConvert.IsEmptyDataSet(ds)) continue;
+                    foreach (DataRow dr in ds.Tables[0].Rows)
+                    {
+                        AbRateMasterDetail d = new AbRateMasterDetail();
+                        d.item_id = ABConvert.ToString(dr["item_id"]);
+                        d.subitem_id = ABConvert.ToString(ColumnValue(dr, "subitem_id"));
+                        d.rate = ABConvert.ToDouble(ColumnValue(dr, "rate"));
+                        d.mrp = ABConvert.ToDouble(ColumnValue(dr, "mrp"));
+                        d.misc1 = ABConvert.ToDouble(ColumnValue(dr, "misc1"));
+                        d.misc2 = ABConvert.ToDouble(ColumnValue(dr, "misc2"));
+                        d.misc3 = ABConvert.ToDouble(ColumnValue(dr, "misc3"));
+                        d.min_rate = ABConvert.ToDouble(ColumnValue(dr, "min_rate"));
+                        d.wholesale_rate = ABConvert.ToDouble(ColumnValue(dr, "wholesale_rate"));
+                        d.dealer_rate = ABConvert.ToDouble(ColumnValue(dr, "dealer_rate"));
+                        rate_master.rate_detail.Add(d);
+                    }
+                }
+                if (rate_master.rate_detail.Count == 0) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
+                ret.JsonDataTable = ABConvert.ClassToJson(rate_master);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetLatestRate" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The charges in force on a date of a party-, brand- or party-and-brand-wise charges
+        /// master type (Save_PartywiseCharges rows of this master type whose effective_from is on
+        /// or before the date, the latest per party or brand), as the lines of a new charges list.
+        /// GetLatestPartywiseCharges takes @0 enterprise_id, @1 company_id, @2 master_type,
+        /// @3 date and gives party_id (or brand_id) with misc1_item..misc3_item and
+        /// misc1_doc..misc3_doc.
+        /// </summary>
+        internal static ABServiceRetObject GetLatestPartywiseCharges(string effective_from, AbMenuMaster master_type)
+        {
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret);
+                if (apiData == null) return ret;
+                ret = FABConfigurationService.CheckForUserPermission(apiData, master_type, AbDocumentRightBasedAction.View);
+                if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                if (string.IsNullOrWhiteSpace(effective_from)) effective_from = ABConvert.ToDateTimeString(DateTime.Today);
+                string error;
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetLatestPartywiseCharges, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    new QueryParamML(ParamTypeML.Int, master_type.GetHashCode()), new QueryParamML(ParamTypeML.Date, effective_from));
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
+                ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetLatestCharges" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        #endregion
     }
 }
