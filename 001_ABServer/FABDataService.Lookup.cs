@@ -321,5 +321,172 @@ namespace ABServer
         }
 
         #endregion
+
+        #region Item information, bills of material and outstanding bills
+
+        /// <summary>
+        /// What a line of a sub item takes (the AbIItemInfo an item line gets, with the sub item's
+        /// own rates): GetSubItemInfo takes @0 enterprise_id, @1 company_id, @2 item_id,
+        /// @3 sub item id, @4 party, @5 date, @6 vtype, @7 POS customer, @8 rate category
+        /// (price category), @9 gst_type, @10 is_return, and gives one row whose columns carry
+        /// the AbIItemInfo field names (rate, mrp, misc1..3, wholesale_rate, dealer_rate,
+        /// rate_per, stock_unit_id, stock_vs_pack, tax_code_id, tax_rate, posting_gl_id, ...).
+        /// The rate is the sales rate for a sales document and the purchase rate for a purchase
+        /// one when the query gives both (sales_rate, purchase_rate) and no rate of a list.
+        /// </summary>
+        internal static ABServiceRetObject GetSubItemInfo(APIExtendedData apiData, string item_id, string subitem_id, int gst_type, string party_id, string voucher_id, string voucher_date,
+            AbMenuMaster vtype, string pos_party_id, int is_return, string rate_category_id)
+        {
+            if (!AbValidateData.IsValidGUID(item_id)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : item_id");
+            if (!AbValidateData.IsValidGUID(subitem_id)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : subitem_id");
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                string error;
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetSubItemInfo, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    new QueryParamML(ParamTypeML.Guid, item_id), new QueryParamML(ParamTypeML.Guid, subitem_id), new QueryParamML(ParamTypeML.Guid, party_id),
+                    new QueryParamML(ParamTypeML.Date, string.IsNullOrWhiteSpace(voucher_date) ? ABConvert.ToDateTimeString(DateTime.Today) : voucher_date),
+                    new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()), new QueryParamML(ParamTypeML.Guid, pos_party_id), new QueryParamML(ParamTypeML.Guid, rate_category_id),
+                    new QueryParamML(ParamTypeML.Int, gst_type), new QueryParamML(ParamTypeML.Int, is_return));
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.NoRecordFound, "Sub item not found");
+                DataRow dr = ds.Tables[0].Rows[0];
+                AbIItemInfo info = new AbIItemInfo();
+                ColumnsToRecord(dr, "", info);
+                if (info.rate == 0)
+                {
+                    string side = vtype.GetSalesOrPurchase() == AbSalesPurchase.Purchase ? "purchase_rate" : "sales_rate";
+                    info.rate = ABConvert.ToDouble(ColumnValue(dr, side));
+                }
+                if (info.rate_per == 0) info.rate_per = 1;
+                if (info.stock_vs_pack == 0) info.stock_vs_pack = 1;
+                ret.JsonDataTable = ABConvert.ClassToJson(info);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetSubItemInfo" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// An item on a job work document: its stock at the location and warehouse and what of
+        /// it the job worker (the party) holds, on the document date, leaving out the document
+        /// itself. GetItemInfoJobber takes @0 enterprise_id, @1 company_id, @2 item_id,
+        /// @3 location, @4 party, @5 warehouse, @6 vid, @7 date, @8 vtype; its rows go to the
+        /// caller as they are.
+        /// </summary>
+        internal static ABServiceRetObject GetItemInfoJobber(string item_id, string location_id, string party_id, string warehouse_id, string voucher_id, string voucher_date, AbMenuMaster vtype)
+        {
+            if (!AbValidateData.IsValidGUID(item_id)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : item_id");
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret, false, "");
+                if (apiData == null) return ret;
+                if (!ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location) location_id = "";
+                string error;
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemInfoJobber, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    new QueryParamML(ParamTypeML.Guid, item_id), new QueryParamML(ParamTypeML.Guid, location_id), new QueryParamML(ParamTypeML.Guid, party_id),
+                    new QueryParamML(ParamTypeML.Guid, warehouse_id), new QueryParamML(ParamTypeML.Guid, voucher_id),
+                    new QueryParamML(ParamTypeML.Date, string.IsNullOrWhiteSpace(voucher_date) ? ABConvert.ToDateTimeString(DateTime.Today) : voucher_date),
+                    new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()));
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
+                ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetItemInfoJobber" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The materials of a bill of materials (tr_bom rows of the master: finish_item_id,
+        /// finish_qty, rm_item_id, rm_sub_item_id, rm_qty) for a quantity of the finished item:
+        /// req_qty is rm_qty in the proportion of the quantity asked to the bill's finish_qty.
+        /// Get_BillOfMaterial takes @0 enterprise_id, @1 company_id, @2 master_id, @3 location,
+        /// @4 warehouse, @5 date, @6 the document being entered, @7 party (the job worker whose
+        /// stock counts on job work documents), @8 vtype, and gives the rows with bal_qty, the
+        /// material's balance there.
+        /// </summary>
+        internal static ABServiceRetObject Get_BillOfMaterial(string master_id, double finish_qty, string location_id, string warehouse_id, string vid, string as_on, string party_id, AbMenuMaster vtype)
+        {
+            if (!AbValidateData.IsValidGUID(master_id)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : master_id");
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret, false, "");
+                if (apiData == null) return ret;
+                if (!ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location) location_id = "";
+                string error;
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Get_BillOfMaterial, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    new QueryParamML(ParamTypeML.Guid, master_id), new QueryParamML(ParamTypeML.Guid, location_id), new QueryParamML(ParamTypeML.Guid, warehouse_id),
+                    new QueryParamML(ParamTypeML.Date, string.IsNullOrWhiteSpace(as_on) ? ABConvert.ToDateTimeString(DateTime.Today) : as_on),
+                    new QueryParamML(ParamTypeML.Guid, vid), new QueryParamML(ParamTypeML.Guid, party_id), new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()));
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.NoRecordFound, "No Record Found");
+                DataTable dt = ds.Tables[0];
+                if (!dt.Columns.Contains("req_qty")) dt.Columns.Add("req_qty", typeof(double));
+                dt.Columns["req_qty"].ReadOnly = false;
+                foreach (DataRow dr in dt.Rows)
+                {
+                    double bom_qty = ABConvert.ToDouble(ColumnValue(dr, "finish_qty"));
+                    double rm_qty = ABConvert.ToDouble(ColumnValue(dr, "rm_qty"));
+                    dr["req_qty"] = Math.Round(bom_qty == 0 ? rm_qty * finish_qty : rm_qty * finish_qty / bom_qty, 6);
+                }
+                ret.JsonDataTable = ABConvert.DataTableToJSon(dt);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: Get_BillOfMaterial" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The bills of a party still open on a date, for settling them in a receipt or payment:
+        /// each bill with what is left of it, leaving out what the voucher being entered settles
+        /// (so an edited voucher shows its bills again). A company of one location sees the bills
+        /// of all. GetBillOutstanding takes @0 enterprise_id, @1 company_id, @2 party_id,
+        /// @3 currency code, @4 date, @5 vid, @6 location; its rows go to the caller as they are.
+        /// </summary>
+        internal static ABServiceRetObject GetBillOutstanding(string party_id, string cur_code, string vdate, string vid, string location_id)
+        {
+            if (!AbValidateData.IsValidGUID(party_id)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : party_id");
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret, false, "");
+                if (apiData == null) return ret;
+                AbICompanyGeneralSetup general = ServerStatic.GetCompanyGeneralSetup(apiData);
+                if (!general.is_multi_location) location_id = "";
+                if (string.IsNullOrWhiteSpace(cur_code)) cur_code = general.base_currency_code;
+                string error;
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetBillOutstanding, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    new QueryParamML(ParamTypeML.Guid, party_id), new QueryParamML(ParamTypeML.String, cur_code ?? ""),
+                    new QueryParamML(ParamTypeML.Date, string.IsNullOrWhiteSpace(vdate) ? ABConvert.ToDateTimeString(DateTime.Today) : vdate),
+                    new QueryParamML(ParamTypeML.Guid, vid), new QueryParamML(ParamTypeML.Guid, location_id));
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
+                ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetBillOutstanding" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        #endregion
     }
 }
