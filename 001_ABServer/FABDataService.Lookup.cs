@@ -488,5 +488,108 @@ namespace ABServer
         }
 
         #endregion
+
+        #region Barcodes made for a line, a batch or a weigh scale
+
+        /// <summary>
+        /// The next number after the prefix among the values given: the highest number that
+        /// follows the prefix in a value made of the prefix and digits, plus one (1 when none).
+        /// </summary>
+        private static long NextNumberAfterPrefix(DataSet ds, string column, string prefix)
+        {
+            long max = 0;
+            if (!ABConvert.IsEmptyDataSet(ds))
+            {
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                {
+                    string value = ABConvert.ToString(dr[column]);
+                    if (value.Length <= prefix.Length || !value.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) continue;
+                    string digits = value.Substring(prefix.Length);
+                    long n;
+                    if (digits.All(char.IsDigit) && long.TryParse(digits, out n) && n > max) max = n;
+                }
+            }
+            return max + 1;
+        }
+
+        /// <summary>
+        /// A new code for one piece of an item: the item's barcode prefix (its barcode, then its
+        /// code, when it has none) and the next number after it among the values of the column
+        /// of the table (for this company), with at least as many digits as the inventory setup's
+        /// serial digits. JsonDataTable carries the code itself.
+        /// </summary>
+        private static ABServiceRetObject NextItemPieceCode(APIExtendedData apiData, string item_id, string table, string column)
+        {
+            if (!AbValidateData.IsValidGUID(item_id)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : item_id");
+            string error;
+            DataSet dsItem = GetMiscParam(apiData, "select code, barcode, barcode_prefix from mst_item where enterprise_id = @1 and id = @2", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, item_id));
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            if (ABConvert.IsEmptyDataSet(dsItem)) return new ABServiceRetObject(APIReturnCode.NoRecordFound, "Item not found");
+            DataRow item = dsItem.Tables[0].Rows[0];
+            string prefix = ABConvert.ToString(item["barcode_prefix"]).Trim();
+            if (prefix.Length == 0) prefix = ABConvert.ToString(item["barcode"]).Trim();
+            if (prefix.Length == 0) prefix = ABConvert.ToString(item["code"]).Trim();
+            DataSet dsUsed = GetMiscParam(apiData, "select " + column + " from " + table + " where company_id = @1 and " + column + " like @2", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.String, prefix.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%"));
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            int digits = Math.Max(1, ServerStatic.GetCompanyInventorySetup(apiData).serial_generation_digit);
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
+            ret.JsonDataTable = prefix + NextNumberAfterPrefix(dsUsed, column, prefix).ToString("D" + digits);
+            return AbGeneralFunction.ReturnOK(ret);
+        }
+
+        /// <summary>
+        /// A barcode for one line of received goods (the document line's line_level_barcode, kept
+        /// in et_stock): the next one after the item's barcode prefix.
+        /// </summary>
+        internal static ABServiceRetObject GetLineLevelBarcode(APIExtendedData apiData, string item_id)
+        {
+            return NextItemPieceCode(apiData, item_id, "et_stock", "line_level_barcode");
+        }
+
+        /// <summary>
+        /// A batch number for a new batch of the item (et_batch.batch_no): the next one after the
+        /// item's barcode prefix.
+        /// </summary>
+        internal static ABServiceRetObject GetBatchBarcode(APIExtendedData apiData, string item_id)
+        {
+            return NextItemPieceCode(apiData, item_id, "et_batch", "batch_no");
+        }
+
+        /// <summary>
+        /// The code a weigh-scale label carries for the item (mst_item.weigh_scale_barcode, the
+        /// code part of the label, code_start_length characters long in the inventory setup): the
+        /// item's own one, or else the next free number of that length after the highest numeric
+        /// code the company's items have. JsonDataTable carries the code.
+        /// </summary>
+        internal static ABServiceRetObject GetItemWeighmentCode(APIExtendedData apiData, string item_id)
+        {
+            if (!AbValidateData.IsValidGUID(item_id)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : item_id");
+            AbIInventorySetup inventory = ServerStatic.GetCompanyInventorySetup(apiData);
+            int length = inventory.weigh_scale == null ? 0 : inventory.weigh_scale.code_start_length;
+            if (length <= 0) return new ABServiceRetObject(APIReturnCode.ValidationFailed, "Weigh scale barcode format is not set in the inventory setup");
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select id, weigh_scale_barcode from mst_item where enterprise_id = @1 and company_id = @2 and ifnull(weigh_scale_barcode, '') <> ''", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id));
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
+            if (!ABConvert.IsEmptyDataSet(ds))
+            {
+                DataRow own = ds.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => ABConvert.ToGuid(r["id"]) == ABConvert.ToGuid(item_id));
+                if (own != null)
+                {
+                    ret.JsonDataTable = ABConvert.ToString(own["weigh_scale_barcode"]);
+                    return AbGeneralFunction.ReturnOK(ret);
+                }
+            }
+            long next = NextNumberAfterPrefix(ds, "weigh_scale_barcode", "");
+            string code = next.ToString("D" + length);
+            if (code.Length > length) return new ABServiceRetObject(APIReturnCode.ValidationFailed, "No free weigh scale code of " + length + " digits is left");
+            ret.JsonDataTable = code;
+            return AbGeneralFunction.ReturnOK(ret);
+        }
+
+        #endregion
     }
 }
