@@ -58,15 +58,15 @@ namespace ABServer
                 "user_1_id_2, user_2_id_2, work_flow_id", "enterprise_id", "company_id", "vtype")));
 
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePrintConfiguration, new Query(
-                "delete from con_print_configuration where enterprise_id = @0 and company_id = @1 and vtype = @2; " +
-                "delete from con_print_configuration_digital_sign where enterprise_id = @0 and company_id = @1 and vtype = @2"));
+                "delete from con_print_configuration where enterprise_id = @0 and company_id = @1 and object_id = @2; " +
+                "delete from con_print_configuration_digi_sign where enterprise_id = @0 and company_id = @1 and object_id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SavePrintConfiguration, new Query(InsertText("con_print_configuration",
-                "id, updated_at, enterprise_id, company_id, vtype, header_remark1, header_remark2, header_remark3, footer_remark1, footer_remark2, footer_remark3, " +
+                "id, updated_at, enterprise_id, company_id, object_id, header_remark1, header_remark2, header_remark3, footer_remark1, footer_remark2, footer_remark3, " +
                 "default_format_id, default_no_of_copies, print_branch_address, print_on_letter_head, term_condition1, term_condition2, term_condition3, " +
                 "term_condition4, term_condition5, term_condition6, bank_detail1, bank_detail2, bank_detail3, bank_detail4, bank_detail5, payment_link1, " +
                 "payment_link2, skip_signature_section, skip_format_selection, print_document_attachment, print_branch_name, print_branch_logo")));
-            m_ListSetSubQuery.Add(SetQuerySubType.SavePrintConfiguration_DigitalSignMapping, new Query(InsertText("con_print_configuration_digital_sign",
-                "id, updated_at, enterprise_id, company_id, vtype, format_id, xlocation, ylocation, height, width")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SavePrintConfiguration_DigitalSignMapping, new Query(InsertText("con_print_configuration_digi_sign",
+                "id, updated_at, enterprise_id, company_id, object_id, format_id, xlocation, ylocation, d_height, d_width")));
 
             m_ListSetSubQuery.Add(SetQuerySubType.SaveReportInFavourite, new Query(InsertText("con_favourite_report",
                 "id, updated_at, enterprise_id, company_id, user_id, report_type, caption")));

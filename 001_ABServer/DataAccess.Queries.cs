@@ -21,6 +21,8 @@ namespace ABServer
             PopulateGetDocumentSetup();
             PopulateGetLedger();
             PopulateGetCommunication();
+            PopulateGetSetup();
+            PopulateGetReports();
         }
 
         static void PopulateAllSetSubQueries()
@@ -33,6 +35,8 @@ namespace ABServer
             PopulateSetDefaultMasters();
             PopulateSetLedger();
             PopulateSetCommunication();
+            PopulateSetSetup();
+            PopulateSetReports();
         }
     }
 }

@@ -662,7 +662,7 @@ CREATE TABLE con_uisetup_email_sms (
   vtype int NOT NULL DEFAULT 0,
   email_send_on int NOT NULL DEFAULT 0,
   email_subject varchar(200) NULL,
-  email_message varchar(200) NULL,
+  email_message text NULL,
   email_cc varchar(200) NULL,
   email_bcc varchar(200) NULL,
   email_attachment_option int NOT NULL DEFAULT 0,
@@ -671,7 +671,7 @@ CREATE TABLE con_uisetup_email_sms (
   sms_fix_number varchar(200) NULL,
   whatsapp_send_on int NOT NULL DEFAULT 0,
   email_send_voucher_attachment int NOT NULL DEFAULT 0,
-  whatsapp_message varchar(200) NULL,
+  whatsapp_message text NULL,
   whatsapp_send_print_doc_attachment int NOT NULL DEFAULT 0,
   send_digitally_signed_document int NOT NULL DEFAULT 0,
   whatsapp_send_type int NOT NULL DEFAULT 0,
@@ -707,7 +707,7 @@ CREATE TABLE con_print_configuration (
   updated_at datetime NULL,
   enterprise_id char(36) NULL,
   company_id char(36) NULL,
-  vtype int NOT NULL DEFAULT 0,
+  object_id int NOT NULL DEFAULT 0,
   header_remark1 varchar(200) NULL,
   header_remark2 varchar(200) NULL,
   header_remark3 varchar(200) NULL,
@@ -740,19 +740,19 @@ CREATE TABLE con_print_configuration (
   KEY ix_con_print_configuration_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE con_print_configuration_digital_sign (
+CREATE TABLE con_print_configuration_digi_sign (
   id char(36) NOT NULL PRIMARY KEY,
   updated_at datetime NULL,
   enterprise_id char(36) NULL,
   company_id char(36) NULL,
-  vtype int NOT NULL DEFAULT 0,
+  object_id int NOT NULL DEFAULT 0,
   format_id char(36) NULL,
   xlocation int NOT NULL DEFAULT 0,
   ylocation int NOT NULL DEFAULT 0,
-  height int NOT NULL DEFAULT 0,
-  width int NOT NULL DEFAULT 0,
+  d_height int NOT NULL DEFAULT 0,
+  d_width int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
-  KEY ix_con_print_configuration_digital_sign_company (company_id)
+  KEY ix_con_print_configuration_digi_sign_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE con_favourite_report (

@@ -1,0 +1,178 @@
+namespace ABServer
+{
+    /// <summary>
+    /// What a session reads right after login and the setups around it: the companies and users
+    /// of an enterprise, accounting periods, menu rights, favourite menus and shortcut keys, the
+    /// stored setup of each document type (numbering, general, approval, mail/SMS, print,
+    /// miscellaneous), print formats and grid layouts, and the HR setups.
+    /// </summary>
+    partial class DataAccess
+    {
+        // A company's row as the company lists show it.
+        const string CompanyListColumns = "c.id as company_id, c.company_name, c.code as company_code, c.enterprise_id, c.business_type, c.partner_type, c.inactive";
+
+        static void PopulateGetSetup()
+        {
+            #region Companies, users and periods
+            // The companies the user may open (@1), his default first.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetCompanySelectionList, new Query(
+                "select " + CompanyListColumns + ", m.is_default from enterprise.ent_company c " +
+                " inner join enterprise.ent_user_company_mapping m on m.company_id = c.id and m.user_id = @1 and m.is_active = 1 " +
+                " where c.enterprise_id = @0 and c.inactive = 0 order by m.is_default desc, c.company_name"));
+
+            // The sample company of a business type, shaped as a row of the selection list.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetSampleCompany, new Query(
+                "select " + CompanyListColumns + ", 0 as is_default from enterprise.ent_company c where c.enterprise_id = @0 and c.id = @1"));
+
+            // Every company of the enterprise, with whether the user (@1) is mapped to it.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetCompaniesListofEnterprise, new Query(
+                "select " + CompanyListColumns + ", " +
+                " (select count(*) from enterprise.ent_user_company_mapping m where m.company_id = c.id and m.user_id = @1 and m.is_active = 1) as is_mapped " +
+                " from enterprise.ent_company c where c.enterprise_id = @0 order by c.company_name"));
+
+            // Every user of the enterprise, with whether he is mapped to the company (@1).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetUserListofEnterprise, new Query(
+                "select u.id, u.id as user_id, u.login_name, concat_ws(' ', u.first_name, u.last_name) as name, u.first_name, u.last_name, u.email, u.phone_no, " +
+                " u.user_type, u.inactive, " +
+                " (select count(*) from enterprise.ent_user_company_mapping m where m.user_id = u.id and m.company_id = @1 and m.is_active = 1) as is_mapped " +
+                " from enterprise.ent_user u where u.enterprise_id = @0 order by u.login_name"));
+
+            // The books run from the book start date; each financial period is a year from there,
+            // up to the one holding today (or the first, when the books start later).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyAccountingPeriod, new Query(
+                "with recursive p (period_from) as (" +
+                "  select s.book_start_date from con_setup_general s where s.company_id = @0 and s.book_start_date is not null " +
+                "  union all select date_add(p.period_from, interval 1 year) from p where date_add(p.period_from, interval 1 year) <= now()) " +
+                " select (select min(x.period_from) from p x) as book_from, " +
+                "  (select date_sub(date_add(max(x.period_from), interval 1 year), interval 1 day) from p x) as book_to, " +
+                "  p.period_from, date_sub(date_add(p.period_from, interval 1 year), interval 1 day) as period_to " +
+                " from p order by p.period_from"));
+            #endregion
+
+            #region Menu rights, favourite menus and shortcut keys
+            // The rights of a user or a role: @2 names which (user_id or user_role_id).
+            m_ListGetSubQuery.Add(GetQuerySubType.DisplayUserMenuRights, new Query(
+                "select r.menu_id, r.right_type, r.allowed, r.user_id, r.user_role_id from con_user_permission_object r " +
+                " where r.enterprise_id = @0 and r.company_id = @1 @2"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.GetFavouriteMenuObject, new Query(
+                "select f.object_id as ID, '' as Name from con_favourite_menu f where f.user_id = @0 and f.enterprise_id = @1 order by f.updated_at"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.GetShortcutKeys, new Query(
+                "select k.object_id, k.modifier, k.`keys` from con_shortcut_keys k where k.enterprise_id = @0"));
+            #endregion
+
+            #region Setup of each document type
+            m_ListGetSubQuery.Add(GetQuerySubType.GetVoucherNumberConfiguration, new Query(
+                "select n.* from con_uisetup_numbering n where n.enterprise_id = @0 and n.company_id = @1 and n.vtype = @2"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetVoucherNumberConfigurationPrefixMapping, new Query(
+                "select p.master_id, p.prefix from con_uisetup_numbering_prefix p where p.enterprise_id = @0 and p.company_id = @1 and p.vtype = @2"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.GetDocumentGeneralConfiguration, new Query(
+                "select g.* from con_uisetup_general g where g.enterprise_id = @0 and g.company_id = @1 and g.vtype = @2"));
+
+            // user_1/user_2 are the approvers of levels 1 and 2, the _2 columns their alternates.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetDocumentApprovalConfiguration, new Query(
+                "select a.vtype, a.approval_required_at as approval_level, a.auto_approval_amount_limit as auto_approve_amount_limit, " +
+                " a.user_1_id as user_id_level_1, a.user_1_id_2 as alternate_user_id_level_1, a.user_2_id as user_id_level_2, a.user_2_id_2 as alternate_user_id_level_2, " +
+                " a.skip_vouchers, a.work_flow_id " +
+                " from con_uisetup_approval a where a.enterprise_id = @0 and a.company_id = @1 and a.vtype = @2"));
+
+            // Mail, SMS and WhatsApp setup under the names the display reads; @2 may narrow it
+            // to one document type.
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_EmailSMSSetup, new Query(
+                "select * from (select e.vtype, e.email_send_on as send_email_on, e.email_subject as subject, e.email_message as message, " +
+                " e.email_cc as cc, e.email_bcc as bcc, e.email_attachment_option as attachment_required, e.email_send_voucher_attachment as send_voucher_attachment, " +
+                " e.email_send_to, e.sms_send_on as send_sms_on, e.sms_template_id, e.sms_fix_number as fix_number, e.sms_send_to, " +
+                " e.whatsapp_send_on as send_on_whatsapp, e.whatsapp_send_type, e.whatsapp_message, e.waba_campaign_id, e.whatsapp_send_to, " +
+                " e.whatsapp_send_print_doc_attachment as send_print_document_as_attachment, e.send_digitally_signed_document, e.notification_system " +
+                " from con_uisetup_email_sms e where e.enterprise_id = @0 and e.company_id = @1) x where 1 = 1 @2"));
+
+            // @2: a condition on object_id (the document type), or nothing for all of them.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPrintConfiguration, new Query(
+                "select p.* from con_print_configuration p where p.enterprise_id = @0 and p.company_id = @1 @2"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.GetDocumentMiscConfiguration, new Query(
+                "select m.config_value from con_uisetup_misc m where m.enterprise_id = @0 and m.vtype = @1"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_GridConfig, new Query(
+                "select g.config_value from con_grid g where g.enterprise_id = @0 and g.vtype = @1 and g.web_desktop = @2"));
+            #endregion
+
+            #region Company image and HR setups
+            m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyImage, new Query("select c.company_logo from ent_company c where c.id = @0"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.GetHRPayrollStatutory, new Query("select s.* from con_setup_hr_statutory s where s.company_id = @0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetHRPayrollOvertime, new Query("select s.* from con_setup_hr_overtime s where s.company_id = @0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetHRPayrollSalary, new Query(
+                "select s.*, sl.name as salary_posting_gl_name, wl.name as wages_posting_gl_name from con_setup_hr_salary s " +
+                " left outer join mst_ledger sl on sl.id = s.salary_posting_gl_id " +
+                " left outer join mst_ledger wl on wl.id = s.wages_posting_gl_id " +
+                " where s.company_id = @0 order by s.sequence"));
+            #endregion
+        }
+
+        static void PopulateSetSetup()
+        {
+            #region Menu rights, favourite menus and shortcut keys
+            // Only granted rights are kept; the user or the role column is empty for the other.
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveUserMenuRights, new Query(InsertText("con_user_permission_object",
+                "id, updated_at, enterprise_id, company_id, user_id, menu_id, right_type, allowed, user_role_id")));
+            // @2: the user or role and the menu range being saved.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteUserMenuRights, new Query(
+                "delete from con_user_permission_object where enterprise_id = @0 and company_id = @1 @2"));
+
+            // A menu is a favourite of a user once.
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveFavouriteMenu, new Query(
+                "if not exists (select count(*) from con_favourite_menu where company_id = @3 and object_id = @4 and user_id = @5) then " +
+                InsertText("con_favourite_menu", "id, updated_at, enterprise_id, company_id, object_id, user_id") +
+                " else update con_favourite_menu set updated_at = @1 where company_id = @3 and object_id = @4 and user_id = @5"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteFavouriteMenu, new Query(
+                "delete from con_favourite_menu where enterprise_id = @0 and company_id = @1 and object_id = @2 and user_id = @3"));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteShortcutKeys, new Query("delete from con_shortcut_keys where enterprise_id = @0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveShortcutKeys, new Query(
+                "insert into con_shortcut_keys (id, updated_at, enterprise_id, object_id, modifier, `keys`, sync_state) values (@0, @1, @2, @3, @4, @5, @6)"));
+            #endregion
+
+            #region Setups
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateCompanyGeneralSetupLockUpto, new Query(
+                "update con_setup_general set data_lock_upto = @2 where enterprise_id = @0 and company_id = @1"));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveDocumentMiscConfiguration, new Query(UpsertText("con_uisetup_misc", "enterprise_id = @2 and vtype = @3",
+                "id, updated_at, enterprise_id, vtype, config_value", "enterprise_id", "vtype")));
+
+            // One approver (and alternate) of a master type.
+            m_ListSetSubQuery.Add(SetQuerySubType.Save_MasterApprovalConfiguration, new Query(UpsertText("con_master_approval", "company_id = @3 and master_type = @4",
+                "id, updated_at, enterprise_id, company_id, master_type, user_id, alternate_user_id", "enterprise_id", "company_id", "master_type")));
+
+            // The company's signing certificate replaces the one kept.
+            m_ListSetSubQuery.Add(SetQuerySubType.Save_DigitalSignatureSetup, new Query(UpsertText("con_setup_digi_sign", "company_id = @3",
+                "id, updated_at, enterprise_id, company_id, file_data, file_path, file_pass", "enterprise_id", "company_id")));
+            #endregion
+
+            #region Print formats and grid layouts
+            m_ListSetSubQuery.Add(SetQuerySubType.SavePrintFormat, new Query(UpsertText("ab_print_format", "id = @0",
+                "id, updated_at, enterprise_id, name, vtype, format_data, predefined, print_type, next_format_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SavePrintFormatInEnterprise, new Query(UpsertText("enterprise.ab_print_format", "id = @0",
+                "id, updated_at, name, vtype, format_data, print_type, next_format_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeletePrintFormat, new Query(
+                "delete from ab_print_format where enterprise_id = @0 and vtype = @1 and id = @2"));
+
+            // The format a document type prints with unless another is chosen.
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateDefaultPrintFormat, new Query(
+                "if not exists (select count(*) from con_print_configuration where company_id = @2 and object_id = @3) then " +
+                "insert into con_print_configuration (id, updated_at, enterprise_id, company_id, object_id, default_format_id, default_no_of_copies) values (@0, now(), @1, @2, @3, @4, 1)" +
+                " else update con_print_configuration set default_format_id = @4, updated_at = now() where company_id = @2 and object_id = @3"));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.LogPrint, new Query(InsertText("log_print",
+                "id, updated_at, enterprise_id, company_id, user_id, vid, format_id, vtype")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_GridConfig, new Query(
+                "delete from con_grid where enterprise_id = @0 and vtype = @1 and web_desktop = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.Save_GridConfig, new Query(InsertText("con_grid",
+                "id, updated_at, enterprise_id, vtype, config_value, web_desktop")));
+            #endregion
+        }
+    }
+}

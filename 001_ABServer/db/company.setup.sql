@@ -1,0 +1,198 @@
+-- The company database, setup area: menus a user keeps at hand, shortcut keys, print formats and
+-- their log, grid layouts, report views, filters, calculated columns and custom reports, the
+-- per-document miscellaneous setup, digital signature, schedules, integrations and approvals.
+-- Written from DataAccess.Queries.Setup.cs / .Reports.cs and the given files' inline SQL.
+
+CREATE TABLE con_favourite_menu (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  object_id int NOT NULL DEFAULT 0,
+  user_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_favourite_menu_user (user_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- One key combination per menu entry of the enterprise (modifier and keys: the client's key codes).
+CREATE TABLE con_shortcut_keys (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  object_id int NOT NULL DEFAULT 0,
+  modifier int NOT NULL DEFAULT 0,
+  `keys` int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_shortcut_keys_enterprise (enterprise_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The miscellaneous setup of a document type, kept as the JSON of the setup class.
+CREATE TABLE con_uisetup_misc (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  config_value longtext NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_uisetup_misc_enterprise (enterprise_id, vtype)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Print formats the enterprise designed (the predefined ones live in enterprise.ab_print_format).
+CREATE TABLE ab_print_format (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  name varchar(100) NULL,
+  new_name varchar(100) NULL,
+  description varchar(200) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  format_data longblob NULL,
+  predefined int NOT NULL DEFAULT 0,
+  print_type int NOT NULL DEFAULT 0,
+  next_format_id char(36) NULL,
+  inactive int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_ab_print_format_enterprise (enterprise_id, vtype)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE log_print (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  user_id char(36) NULL,
+  vid char(36) NULL,
+  format_id char(36) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  KEY ix_log_print_vid (vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Grid layouts of a document type, one for the desktop/web (web_desktop 0) and one for mobile (1).
+CREATE TABLE con_grid (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  config_value longtext NULL,
+  web_desktop int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_grid_enterprise (enterprise_id, vtype)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Views of a report (enterprise_id null: the system's own) and their columns.
+CREATE TABLE con_report_view (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  name varchar(50) NULL,
+  title varchar(100) NULL,
+  print_company_name int NOT NULL DEFAULT 0,
+  print_date_time int NOT NULL DEFAULT 0,
+  print_user_name int NOT NULL DEFAULT 0,
+  print_page_no int NOT NULL DEFAULT 0,
+  report_type int NOT NULL DEFAULT 0,
+  is_default int NOT NULL DEFAULT 0,
+  type int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_report_view_report (report_type, enterprise_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE con_report_view_column (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  report_type int NOT NULL DEFAULT 0,
+  view_name varchar(50) NULL,
+  name varchar(100) NULL,
+  band_caption varchar(100) NULL,
+  caption varchar(100) NULL,
+  sequence int NOT NULL DEFAULT 0,
+  width int NOT NULL DEFAULT 0,
+  total_type int NOT NULL DEFAULT 0,
+  group_index int NOT NULL DEFAULT 0,
+  wrap int NOT NULL DEFAULT 0,
+  sort_index int NOT NULL DEFAULT 0,
+  view_id char(36) NULL,
+  type int NOT NULL DEFAULT 0,
+  visible int NOT NULL DEFAULT 0,
+  decimal_digit int NOT NULL DEFAULT 0,
+  column_type int NOT NULL DEFAULT 0,
+  `merge` int NOT NULL DEFAULT 0,
+  merge_on varchar(100) NULL,
+  specific_column int NOT NULL DEFAULT 0,
+  sort_descending int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_report_view_column_view (view_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE con_report_view_default (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  report_type int NOT NULL DEFAULT 0,
+  view_id varchar(36) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_report_view_default_report (enterprise_id, report_type)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Columns a user computes from a report's own columns (col_type: the column's data type).
+CREATE TABLE con_report_calculative_column (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  report_type int NOT NULL DEFAULT 0,
+  name varchar(100) NULL,
+  col_expression text NULL,
+  seq int NOT NULL DEFAULT 0,
+  col_type int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_report_calculative_column_report (enterprise_id, report_type)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Reports the company writes itself: the statement in parts.
+CREATE TABLE con_custom_report (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  report_type int NOT NULL DEFAULT 0,
+  report_name varchar(100) NULL,
+  report_module int NOT NULL DEFAULT 0,
+  report_query longtext NULL,
+  where_clause longtext NULL,
+  group_by_clause text NULL,
+  having_clause text NULL,
+  order_by_clause text NULL,
+  primary_table_alias varchar(50) NULL,
+  view_type int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_custom_report_company (company_id, report_type)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The filters a report offers (master_list_type: the list a filter picks from).
+CREATE TABLE ab_report_filter (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  report_type int NOT NULL DEFAULT 0,
+  name varchar(50) NULL,
+  caption varchar(50) NULL,
+  multi_select int NOT NULL DEFAULT 0,
+  sequence int NOT NULL DEFAULT 0,
+  master_list_type int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_ab_report_filter_report (enterprise_id, report_type)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The company's signing certificate (file_data: base64 of the .pfx, file_pass encrypted).
+CREATE TABLE con_setup_digi_sign (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  file_data longtext NULL,
+  file_path varchar(200) NULL,
+  file_pass varchar(200) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_setup_digi_sign_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
