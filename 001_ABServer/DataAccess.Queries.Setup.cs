@@ -110,10 +110,74 @@ namespace ABServer
                 " left outer join mst_ledger wl on wl.id = s.wages_posting_gl_id " +
                 " where s.company_id = @0 order by s.sequence"));
             #endregion
+
+            #region Users and roles
+            // The user as the company keeps him, with the name of whom he reports to.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetUserInformation, new Query(
+                "select u.*, '' as pin, r.name as reporting_to_name from ent_user u left outer join ent_user r on r.id = u.reporting_to_id where u.id = @0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetUserInformationFromEnterpriseDB, new Query(
+                "select u.id, u.default_company_id, u.login_name," + CurrentPassword("u") + "as user_password from enterprise.ent_user u where u.id = @0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetUserMappingCompany, new Query(
+                "select m.company_id, m.is_default, m.is_guest from enterprise.ent_user_company_mapping m where m.user_id = @0 and m.enterprise_id = @1 and m.is_active = 1"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetUserImage, new Query("select u.image, u.user_signature from ent_user u where u.id = @0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetUserSignature, new Query("select u.user_signature from ent_user u where u.id = @0"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.GetAllUserForEnterprise, new Query(
+                "select u.id, u.login_name, concat_ws(' ', u.first_name, u.last_name) as name, u.email, u.phone_no, u.user_type, u.inactive " +
+                " from enterprise.ent_user u where u.enterprise_id = @0 order by u.login_name"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyForEnterprise, new Query(
+                "select " + CompanyListColumns + " from enterprise.ent_company c where c.enterprise_id = @0 order by c.company_name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyListForEnterprise, new Query(
+                "select " + CompanyListColumns + " from enterprise.ent_company c where c.enterprise_id = @0 and c.inactive = 0 order by c.company_name"));
+
+            // One row per user and company he is mapped to (user|company is the row's key; @1
+            // narrows it to one). The second part lists the guests of other enterprises mapped to
+            // the enterprise's companies; @3 may leave it out. access and is_super_admin are
+            // filled by the caller.
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_UserListofEnterprise, new Query(
+                "select concat(U.id, '|', ifnull(map.company_id, '')) as id, U.id as user_id, map.company_id, c.company_name, U.login_name, U.name, U.email, U.phone_no, " +
+                " U.inactive, (case when U.user_type = 0 then 'User' else 'Guest' end) as user_type, cast('' as char(20)) as access, cast('' as char(5)) as is_super_admin " +
+                " from ent_user U " +
+                " left outer join enterprise.ent_user_company_mapping map on map.user_id = U.id and map.enterprise_id = U.enterprise_id " +
+                " left outer join enterprise.ent_company c on c.id = map.company_id " +
+                " where U.enterprise_id = @0 @1 " +
+                " union all " +
+                "select concat(U.id, '|', map.company_id) as id, U.id as user_id, map.company_id, c.company_name, U.login_name, concat_ws(' ', U.first_name, U.last_name), U.email, U.phone_no, " +
+                " U.inactive, 'Guest', '', '' " +
+                " from enterprise.ent_user_company_mapping map " +
+                " inner join enterprise.ent_user U on U.id = map.user_id " +
+                " inner join enterprise.ent_company c on c.id = map.company_id " +
+                " where map.enterprise_id = @0 and U.enterprise_id <> @0 and map.user_id <> @2 @3 " +
+                " order by login_name, company_name"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.DisplayUserRole, new Query("select r.* from mst_user_role r where r.enterprise_id = @0 and r.id = @1"));
+
+            // Lists to pick from: users of the company (@2: the caller's conditions on U), roles,
+            // users of the enterprise, companies and child companies.
+            m_ListGetSubQuery.Add(GetQuerySubType.fltUser, new Query(
+                "select U.id, U.name, U.login_name as code from ent_user U where U.enterprise_id = @0 @2 order by U.name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltUserRole, new Query(
+                "select mst_user_role.id, mst_user_role.name, mst_user_role.code from mst_user_role where mst_user_role.enterprise_id = @0 @1 @2 order by mst_user_role.name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltUserEnterpriseLevel, new Query(
+                "select U.id, concat_ws(' ', U.first_name, U.last_name) as name, U.login_name as code from enterprise.ent_user U where U.enterprise_id = @0 @2 @3 order by U.login_name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltCompany, new Query(
+                "select c.id, c.company_name as name, c.code from enterprise.ent_company c where c.enterprise_id = @0 and c.inactive = 0 order by c.company_name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltChildCompany, new Query(
+                "select c.id, c.company_name as name, c.code from con_setup_general ch inner join enterprise.ent_company c on c.id = ch.company_id " +
+                " where ch.parent_company_id = @1 order by c.company_name"));
+            #endregion
         }
 
         static void PopulateSetSetup()
         {
+            #region Users and roles
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteMstUserRole, new Query("delete from mst_user_role where enterprise_id = @0 and id = @2"));
+            // A user deleted from a company loses his access to it.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteUserFromEnterprise, new Query(
+                "delete from enterprise.ent_user_company_mapping where enterprise_id = @0 and company_id = @1 and user_id = @2"));
+            #endregion
+
             #region Menu rights, favourite menus and shortcut keys
             // Only granted rights are kept; the user or the role column is empty for the other.
             m_ListSetSubQuery.Add(SetQuerySubType.SaveUserMenuRights, new Query(InsertText("con_user_permission_object",
