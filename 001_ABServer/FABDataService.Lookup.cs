@@ -591,5 +591,205 @@ namespace ABServer
         }
 
         #endregion
+
+        #region Bill amount and bill-wise charges
+
+        /// <summary>
+        /// A document charge signed as its setup says: added as it is, or deducted (a return,
+        /// whose bill value is negative, turns both forced signs round), as the bill calculation
+        /// of the screens does.
+        /// </summary>
+        private static double SignedBillCharge(ABBillingSetup setup, double amount, double bill_value)
+        {
+            if (setup == null) return amount;
+            double sign = bill_value < 0 ? -1 : 1;
+            if (setup.add_deduct == ABBillSetupAddDeduct.Add) return amount;
+            if (setup.add_deduct == ABBillSetupAddDeduct.Deduct) return -1 * Math.Abs(amount) * sign;
+            return Math.Abs(amount) * sign;
+        }
+
+        /// <summary>
+        /// The amount of a bill: the value of its lines with the item-level charges, the document
+        /// charges signed by their setup, and the taxes (in the document's currency) unless the
+        /// bill is tax exempt or made to an SEZ unit. It is rounded as the sales or purchase setup
+        /// of the document says (round_off: 0 keeps paise, 1 rounds to the whole unit, a larger
+        /// number to the nearest multiple of it); round_off gives back what the rounding added.
+        /// </summary>
+        internal static double CalculateBillAmount(APIExtendedData apiData, AbMenuMaster voucher_type, List<ABBillingSetup> document_wise_Charge, double bill_value,
+            double item_misc1_total, double item_misc2_total, double item_misc3_total, double misc1_value, double misc2_value, double misc3_value,
+            ABTaxStyle tax_style, int gst_type, double tax_amount_total, double cess_amount_total, double state_cess_amount_total, double other_cess_amount_total,
+            double conversion_rate, out double round_off)
+        {
+            List<ABBillingSetup> setup = document_wise_Charge ?? new List<ABBillingSetup>();
+            Func<int, ABBillingSetup> charge = i => setup.Count > i ? setup[i] : null;
+
+            double bill_amount = bill_value + item_misc1_total + item_misc2_total + item_misc3_total;
+            bill_amount += SignedBillCharge(charge(0), misc1_value, bill_value);
+            bill_amount += SignedBillCharge(charge(1), misc2_value, bill_value);
+            bill_amount += SignedBillCharge(charge(2), misc3_value, bill_value);
+            if (tax_style != ABTaxStyle.Exempted && gst_type != AbSalesGSTType.SEZ_UNIT.GetHashCode())
+            {
+                bill_amount += ABConvert.ToDocumentCurrency(tax_amount_total, conversion_rate);
+                bill_amount += ABConvert.ToDocumentCurrency(cess_amount_total, conversion_rate);
+                bill_amount += ABConvert.ToDocumentCurrency(state_cess_amount_total, conversion_rate);
+                bill_amount += ABConvert.ToDocumentCurrency(other_cess_amount_total, conversion_rate);
+            }
+            bill_amount = Math.Round(bill_amount, 2, MidpointRounding.AwayFromZero);
+
+            int rounding = 0;
+            if (apiData != null)
+            {
+                rounding = voucher_type.ToModuleType() == AbModules.Sales ? ServerStatic.GetCompanySalesSetup(apiData).round_off : ServerStatic.GetCompanyPurchaseSetup(apiData).round_off;
+            }
+            double rounded = bill_amount;
+            if (rounding > 0)
+            {
+                rounded = Math.Round(bill_amount / rounding, 0, MidpointRounding.AwayFromZero) * rounding;
+            }
+            round_off = Math.Round(rounded - bill_amount, 2);
+            return Math.Round(rounded, 2);
+        }
+
+        /// <summary>
+        /// The three document charges of a bill spread over its lines (document_misc1_value ..
+        /// document_misc3_value, which the effective rate of a line and its stock value take in):
+        /// each line's share is in proportion to its taxable value (its amount when it has none),
+        /// rounded to paise, the last line taking what rounding leaves. Lines of a bundle's items
+        /// (bundle_parent_id set) carry no value of their own and take no share. The logistic
+        /// overhead of a purchase is posted to its own ledgers by the finance posting; the lines
+        /// have no field for a share of it.
+        /// </summary>
+        internal static void DistributeBillWiseCharges(APIExtendedData apiData, AbMenuMaster VType, double misc1_value, double misc2_value, double misc3_value, double overhead, List<AbItemDetail> item_detail)
+        {
+            if (item_detail == null || item_detail.Count == 0) return;
+            List<AbItemDetail> lines = item_detail.Where(d => d != null && string.IsNullOrWhiteSpace(d.bundle_parent_id)).ToList();
+            foreach (AbItemDetail d in item_detail.Where(d => d != null))
+            {
+                d.document_misc1_value = 0;
+                d.document_misc2_value = 0;
+                d.document_misc3_value = 0;
+            }
+            if (lines.Count == 0) return;
+            Func<AbItemDetail, double> basis = d => Math.Abs(d.taxable != 0 ? d.taxable : d.amount);
+            double total = lines.Sum(basis);
+            double[] charges = { misc1_value, misc2_value, misc3_value };
+            for (int c = 0; c < charges.Length; c++)
+            {
+                double left = charges[c];
+                for (int i = 0; i < lines.Count; i++)
+                {
+                    double share;
+                    if (i == lines.Count - 1) share = Math.Round(left, 2);
+                    else if (total == 0) share = Math.Round(charges[c] / lines.Count, 2, MidpointRounding.AwayFromZero);
+                    else share = Math.Round(charges[c] * basis(lines[i]) / total, 2, MidpointRounding.AwayFromZero);
+                    left -= share;
+                    if (c == 0) lines[i].document_misc1_value = share;
+                    else if (c == 1) lines[i].document_misc2_value = share;
+                    else lines[i].document_misc3_value = share;
+                }
+            }
+        }
+
+        #endregion
+
+        #region POS orders
+
+        /// <summary>
+        /// A POS invoice made from a POS order: the order's customer, counter, location,
+        /// salesman, currency, addresses, charges and lines (each line taken from its order line,
+        /// the order as its parent), dated today with a new number; the order's number is the
+        /// invoice's reference. An advance paid on the order is the invoice's first tender
+        /// (against the order). The warehouse is the counter's; a customer with a GST number
+        /// makes it a B2B sale.
+        /// </summary>
+        internal static AbIPOSInvoice GetPOSInvoiceFromOrder(APIExtendedData apiData, AbIPOSOrder order)
+        {
+            AbIPOSInvoice invoice = new AbIPOSInvoice();
+            if (order == null) return invoice;
+            invoice.id = "";
+            invoice.vdate = ABConvert.ToDateTimeString(DateTime.Today);
+            invoice.voucher_number = new AbIVoucherNumbering();
+            invoice.category = order.category ?? new AbIIDValue();
+            invoice.counter = order.counter ?? new AbIIDValue();
+            invoice.location = order.location ?? new AbIIDValue();
+            invoice.party = order.party ?? new AbIIDValue();
+            invoice.pos_party = order.pos_party ?? new AbIIDValue();
+            invoice.salesman = order.salesman ?? new AbIIDValue();
+            invoice.currency_code = order.currency_code;
+            invoice.conversion_rate = order.conversion_rate == 0 ? 1 : order.conversion_rate;
+            invoice.billing_address = order.billing_address;
+            invoice.shipping_address = order.shipping_address;
+            invoice.coupon = order.coupon;
+            invoice.remark = order.remark;
+            invoice.tax_style = order.tax_style;
+            invoice.udf_list = order.udf_list ?? new List<string>();
+            invoice.document_billing_charges = order.document_billing_charges ?? new AbIDocumentBillingCharges();
+            invoice.logistic = order.logistic ?? new AbILogistic();
+            invoice.ref_no = order.voucher_number == null ? order.ref_no : order.voucher_number.vno;
+            invoice.ref_date = order.vdate;
+            invoice.delivery_type = AbPOSDeliveryType.DIRECT;
+
+            string order_vno = order.voucher_number == null ? "" : order.voucher_number.vno;
+            invoice.item_detail = new List<AbItemDetail>();
+            foreach (AbItemDetail line in order.item_detail ?? new List<AbItemDetail>())
+            {
+                if (line == null) continue;
+                AbItemDetail d = ABConvert.JsonToClass(typeof(AbItemDetail), ABConvert.ClassToJson(line)) as AbItemDetail ?? line;
+                d.parent = new AbLinkageRow { vid = order.id, detail_id = line.id, vno = order_vno, date = order.vdate, ref_no = order.ref_no, ref_date = order.ref_date, vtype = AbMenuMaster.POSOrderEntry.GetHashCode() };
+                d.id = "";
+                invoice.item_detail.Add(d);
+            }
+
+            invoice.tender_detail = new List<AbITenderDetail>();
+            if (order.advance != 0)
+            {
+                AbITenderDetail t = new AbITenderDetail();
+                t.advance_order = new AbIIDValue(order.id, order_vno);
+                t.tender = order.advance_tender ?? new AbIIDValue();
+                t.amount = order.advance;
+                t.tender_date = order.vdate;
+                invoice.tender_detail.Add(t);
+            }
+
+            string error;
+            if (AbValidateData.IsValidGUID(invoice.counter.id))
+            {
+                DataSet ds = GetMiscParam(apiData, "select warehouse_id from mst_pos_counter where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, invoice.counter.id));
+                if (!ABConvert.IsEmptyDataSet(ds)) invoice.warehouse = new AbIIDValue(ABConvert.ToString(ds.Tables[0].Rows[0]["warehouse_id"]), "");
+            }
+            if (AbValidateData.IsValidGUID(invoice.pos_party.id))
+            {
+                DataSet ds = GetMiscParam(apiData, "select gst_no from mst_pos_customer where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, invoice.pos_party.id));
+                if (!ABConvert.IsEmptyDataSet(ds)) invoice.pos_party_gst_no = ABConvert.ToString(ds.Tables[0].Rows[0]["gst_no"]);
+            }
+            invoice.gst_type = string.IsNullOrWhiteSpace(invoice.pos_party_gst_no) ? AbSalesGSTType.B2C : AbSalesGSTType.B2B;
+            return invoice;
+        }
+
+        /// <summary>
+        /// The POS invoices of a period still to be dispatched, one row per invoice with its
+        /// totals (GetPOSInvPendingForDispatchSummary: @0 enterprise_id, @1 company_id, @2 from,
+        /// @3 to, @4 the counter condition, @5 the pending option, @6 the search option, @7 the
+        /// value searched for).
+        /// </summary>
+        internal static ABServiceRetObject GetPOSInvPendingForDispatchSummary(APIExtendedData apiData, string fromDate, string toDate, string counter_id, AbPOSInvPendingOption pending_option,
+            AbPOSInvSearchOption search_option, string search_value)
+        {
+            string fil = "";
+            if (ABConvert.ToGuid(counter_id) != Guid.Empty) fil = " and inv.pos_counter_id = '" + ABConvert.ToGuid(counter_id) + "' ";
+            string error;
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPOSInvPendingForDispatchSummary, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                new QueryParamML(ParamTypeML.Date, fromDate), new QueryParamML(ParamTypeML.Date, toDate), new QueryParamML(ParamTypeML.ReplaceInQuery, fil),
+                new QueryParamML(ParamTypeML.Int, pending_option.GetHashCode()), new QueryParamML(ParamTypeML.Int, search_option.GetHashCode()),
+                new QueryParamML(ParamTypeML.String, (search_value ?? "").Trim()));
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
+            if (ABConvert.IsEmptyDataSet(ds)) return ret;
+            ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
+            return AbGeneralFunction.ReturnOK(ret);
+        }
+
+        #endregion
     }
 }
