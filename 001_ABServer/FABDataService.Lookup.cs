@@ -791,5 +791,97 @@ namespace ABServer
         }
 
         #endregion
+
+        #region GST
+
+        /// <summary>
+        /// The sales or purchase invoices of a period of one GSTIN (the GST number of the
+        /// company's location) of one kind of the GST portal's return (b2b, b2cl, credit notes,
+        /// exports, ... : the GSPGSTR1InvoiceType or GSPGSTR2InvoiceType number), for sending them
+        /// to the portal. GetGSTInterationInvoiceList takes @0 enterprise_id, @1 company_id,
+        /// @2 vtype, @3 the kind, @4 from, @5 to, @6 GSTIN; its rows go to the caller as they are.
+        /// </summary>
+        internal static ABServiceRetObject GetGSTInterationInvoiceList(AbMenuMaster vtype, int invoice_type, string from_date, string to_date, string gst_no)
+        {
+            if (string.IsNullOrWhiteSpace(from_date)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : from_date");
+            if (string.IsNullOrWhiteSpace(to_date)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : to_date");
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret, false);
+                if (apiData == null) return ret;
+                if (IsSubscriptionExpired(apiData)) return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
+                string error;
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetGSTInterationInvoiceList, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()), new QueryParamML(ParamTypeML.Int, invoice_type),
+                    new QueryParamML(ParamTypeML.Date, from_date), new QueryParamML(ParamTypeML.Date, to_date),
+                    new QueryParamML(ParamTypeML.String, (gst_no ?? "").Trim().ToUpperInvariant()));
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
+                ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetGSTInterationInvoiceList" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The GST returns of a GSTIN over a financial year (fy is the year it starts in, April to
+        /// March): one row per month, or per quarter for a quarterly filer, with the day each
+        /// return (GSTR-1, GSTR-3B, GSTR-4) was filed from here (gstr_filing, kept by the filings)
+        /// and whether it is filed, pending (its period is over) or not yet due.
+        /// </summary>
+        internal static DataTable GetGSTRDashboard(APIExtendedData apiData, string gstin, int fy, int return_type)
+        {
+            DataTable dt = new DataTable("GSTRDashboard");
+            dt.Columns.Add("period", typeof(string));
+            dt.Columns.Add("from_date", typeof(DateTime));
+            dt.Columns.Add("to_date", typeof(DateTime));
+            Dictionary<string, int> returns = new Dictionary<string, int>
+            {
+                { "gstr1", Integration.GSPIntegrationService.GSTRFilingType.GSTR1.GetHashCode() },
+                { "gstr3b", Integration.GSPIntegrationService.GSTRFilingType.GSTR3B.GetHashCode() },
+                { "gstr4", Integration.GSPIntegrationService.GSTRFilingType.GSTR4.GetHashCode() }
+            };
+            foreach (string r in returns.Keys)
+            {
+                dt.Columns.Add(r + "_filed_on", typeof(string));
+                dt.Columns.Add(r + "_status", typeof(string));
+            }
+            if (fy < 100) fy += 2000;
+            if (fy < 2017 || fy > 9000) return dt;
+
+            DateTime fy_start = new DateTime(fy, 4, 1);
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select filing_type, from_date, to_date, updated_at from gstr_filing where enterprise_id = @1 and company_id = @2 and gstn = @3 and from_date >= @4 and from_date < @5",
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                new QueryParamML(ParamTypeML.String, (gstin ?? "").Trim().ToUpperInvariant()), new QueryParamML(ParamTypeML.Date, fy_start), new QueryParamML(ParamTypeML.Date, fy_start.AddYears(1)));
+            List<DataRow> filings = ABConvert.IsEmptyDataSet(ds) ? new List<DataRow>() : ds.Tables[0].Rows.Cast<DataRow>().ToList();
+
+            int months = return_type == AbCourierGSTRType.Quarterly.GetHashCode() ? 3 : 1;
+            for (DateTime from = fy_start; from < fy_start.AddYears(1); from = from.AddMonths(months))
+            {
+                DateTime to = from.AddMonths(months).AddDays(-1);
+                DataRow dr = dt.NewRow();
+                dr["period"] = months == 1 ? from.ToString("MMM-yyyy") : "Q" + ((from.Month - 4 + 12) % 12 / 3 + 1) + " (" + from.ToString("MMM") + "-" + to.ToString("MMM yyyy") + ")";
+                dr["from_date"] = from;
+                dr["to_date"] = to;
+                foreach (KeyValuePair<string, int> r in returns)
+                {
+                    DataRow filed = filings.Where(f => ABConvert.ToInt32(f["filing_type"]) == r.Value && ABConvert.ToDateTime(f["from_date"]).Date >= from && ABConvert.ToDateTime(f["to_date"]).Date <= to)
+                        .OrderByDescending(f => ABConvert.ToDateTime(f["updated_at"])).FirstOrDefault();
+                    dr[r.Key + "_filed_on"] = filed == null ? "" : ABConvert.ToDateTimeString(filed["updated_at"]);
+                    dr[r.Key + "_status"] = filed != null ? "Filed" : (to < DateTime.Today ? "Pending" : "Not Due");
+                }
+                dt.Rows.Add(dr);
+            }
+            return dt;
+        }
+
+        #endregion
     }
 }
