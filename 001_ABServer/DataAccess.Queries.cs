@@ -23,6 +23,7 @@ namespace ABServer
             PopulateGetCommunication();
             PopulateGetSetup();
             PopulateGetReports();
+            PopulateGetDocuments();
         }
 
         static void PopulateAllSetSubQueries()
@@ -37,6 +38,7 @@ namespace ABServer
             PopulateSetCommunication();
             PopulateSetSetup();
             PopulateSetReports();
+            PopulateSetDocuments();
         }
     }
 }

@@ -1579,6 +1579,7 @@ CREATE TABLE et_transaction_master (
   site_id char(36) NULL,
   project_activity_id char(36) NULL,
   mode int NOT NULL DEFAULT 0,
+  cons_conv_rate decimal(20,6) NOT NULL DEFAULT 1,
   KEY ix_et_transaction_master_company (company_id, vdate),
   KEY ix_et_transaction_master_vid (vid),
   KEY ix_et_transaction_master_gl (gl_id)

@@ -1,0 +1,318 @@
+using System.Linq;
+using ABGeneral;
+
+namespace ABServer
+{
+    /// <summary>
+    /// Documents: the saves of invoices, deliveries, vouchers and the other transactions (header
+    /// rows upserted by id, lines inserted after the old lines of an edited document are deleted),
+    /// their line details (links to parent lines, batches, serials, barcodes, dimensions, extended
+    /// data), the stock, bill, TDS, tender and ledger postings, the deletes of documents, and the
+    /// displays, lists and checks that read them. Column lists follow the order of the callers'
+    /// QueryParamML lists.
+    /// </summary>
+    partial class DataAccess
+    {
+        const string DeliveryHeadColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vtype, category_id, party_id, party_email, salesman_id, prefix, " +
+            "num, suffix, vno, vdate, ref_no, ref_date, agent_id, billing_address, party_gst_no, party_contact_person, shipping_address, remark, " +
+            "destination, shipping_mode, shipping_company_id, shipping_tracking_no, shipping_date, shipping_charges, vehicle_no, " +
+            "shipping_charge_type, document_through, port_of_landing, port_of_discharge, no_of_packet, weight, udf1, udf2, udf3, udf4, udf5, " +
+            "approval_status, custom_duty, cha, freight, other_expense, place_of_supply_id, gst_type, tax_style, currency_code, conv_rate, " +
+            "bill_value, item_misc1_total, item_misc2_total, item_misc3_total, taxable_total, tax_amount_total, misc1_rate, misc1_value, " +
+            "misc2_rate, misc2_value, misc3_rate, misc3_value, round_off, bill_amount, cur_bill_amount, cess_amount_total, distance, " +
+            "eway_bill_no, eway_bill_date, eway_valid_upto, state_cess_amount_total, port_address, port_id, shipping_address_id, " +
+            "eway_cancel_date, ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, ledger_attribute5_id";
+        const string DeliveryLineColumns = "id, updated_at, enterprise_id, company_id, vid, branch_id, vtype, sr_no, item_id, sub_item_id, print_description, unit_id, qty, " +
+            "pack_unit_id, pack_qty, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, service_date, service_location, " +
+            "remark, gross, tare, item_master_udf1, item_master_udf2, item_master_udf3, item_master_udf4, item_master_udf5, rate, amount, " +
+            "tax_id, taxable, tax_amount, tax_rate, misc1_rate, misc1_value, misc2_rate, misc2_value, misc3_rate, misc3_value, effective_rate, " +
+            "doc_misc1_value, doc_misc2_value, doc_misc3_value, cgst_tax_rate, cgst_tax_amount, sgst_tax_rate, sgst_tax_amount, igst_tax_rate, " +
+            "igst_tax_amount, cess_rate, cess_amount, free_qty, state_cess_rate, state_cess_amount, barcode, sales_rate, mrp, wholesale_rate, " +
+            "gpack_unit_id, gpack_qty, einvoice_description, warehouse_id, dealer_rate, mark_up, bundle_parent_id";
+        const string LinkageColumns = "id, updated_at, enterprise_id, company_id, vid, vno, vdate, vtype, detail_id, qty, parent_vid, parent_vno, parent_vdate, " +
+            "parent_vtype, parent_detail_id, parent_refno, parent_refdate, cancel_flag, parent_bom_detail_id, payment_stage";
+        const string StockColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vtype, party_id, vid, vno, vdate, item_id, unit_id, " +
+            "attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, qty, pack_qty, doc_rate, effective_rate, cost_price, " +
+            "ri_tag, remark, approval_status, sub_item_id, amount, detail_id, with_jobber, cancel_flag, line_level_barcode, sales_rate, " +
+            "wholesale_rate, gpack_qty, mrp, ref_no, ref_date, dealer_rate, project_id, work_order_id, site_id, project_activity_id";
+        const string StockMdColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, sub_item_id, value_1, value_2, value_3, ri_tag, qty, " +
+            "pack_qty, stock_id, cancel_flag, grand_pack_qty, mrp, sales_price";
+        const string StockRangeColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, from_range, to_range, qty, ri_tag, vdate, branch_id, " +
+            "warehouse_id";
+        const string StockBalColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, item_id, qty";
+        const string BatchColumns = "id, updated_at, enterprise_id, company_id, vid, branch_id, warehouse_id, vtype, vno, vdate, item_id, sub_item_id, batch_no, " +
+            "manufacturing_date, expiry_date, mrp, sales_rate, detail_id, ri_tag, qty, pack_qty, barcode, manufacturer_name, retailer_markup, " +
+            "wholesale_markup, wholesale_rate, dealer_markup, dealer_rate, remark, scheme_on, free_qty, cost_price, approval_status, pur_price, " +
+            "cancel_flag, free_pack_qty, gpack_qty, free_gpack_qty, scheme_free_qty";
+        const string TrBatchColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, vdate, item_id, sub_item_id, batch_no, manufacturer_name, " +
+            "manufacturing_date, expiry_date, qty, pack_qty, sales_rate, barcode, mrp";
+        const string BarcodeColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vid, detail_id, vtype, barcode, item_id, attrib_id_1, " +
+            "attrib_id_2, attrib_id_3, attrib_id_4, attrib_id_5, qty, pack_qty, gpack_qty, ri_tag, vdate, sales_rate, wholesale_rate, " +
+            "dealer_rate, mrp, pur_rate, markup_per, wholesales_markup_per, dealer_markup_per, payment_stage";
+        const string MultiColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, sub_item_id, value_1, value_2, value_3, qty, pack_qty, " +
+            "grand_pack_qty, mrp, sales_price, prefix, num";
+        const string DimensionColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, description, length, breadth, height, nos, qty, " +
+            "sequence";
+        const string MainItemColumns = "id, updated_at, enterprise_id, company_id, vid, vtype, item_id, qty, rate, amount, unit_id, sequence";
+        const string ExtinColumns = "id, updated_at, enterprise_id, company_id, vtype, vno, vdate, shipping_company_address, bill_of_entry_no, bill_of_entry_date, " +
+            "buyer_gst_in, insurance, loading, custom_expense, pur_handling, pur_documentation, pur_bank_charges, other_cess_amount_total, " +
+            "less_adv_claimed_amt, less_ret1_claimed_amt, less_ret2_claimed_amt, less_ret3_claimed_amt, promo_discount_total";
+        const string ExtinDetColumns = "id, updated_at, enterprise_id, company_id, vid, vtype, vno, vdate, project_id, work_order_id, site_id, project_activity_id, " +
+            "salesman_id";
+        const string BillColumns = "id, updated_at, enterprise_id, company_id, vid, detail_id, vno, vdate, vtype, location_id, party_id, sub_party_id, bill_id, " +
+            "bill_no, bill_date, debit_credit, amount, cur_code, conv_rate, cur_amount, cash_discount, type, fluctuation, remark, " +
+            "approval_status, cancel_flag, salesman_id, due_date";
+        const string TdsColumns = "id, updated_at, enterprise_id, company_id, vid, detail_id, vtype, vno, vdate, branch_id, deductee_party_id, tds_gl_id, section_id, " +
+            "rate, gross_amount, tds_amount, approval_status";
+        const string VoucherHeadColumns = "id, updated_at, enterprise_id, company_id, branch_id, category_id, vtype, prefix, num, suffix, vno, vdate, narration, " +
+            "approval_status";
+        const string LedgerLineColumns = "id, updated_at, enterprise_id, company_id, vid, branch_id, vtype, sr_no, gl_id, party_id, amount_fc, amount_lc, remark, tender_no, " +
+            "bank_ref_id, bank_date, beneficiary, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, debit_credit, " +
+            "pdc_detail_id, payment_status, tds_section_id, tds_gl_id, tds_gross_amount, tds_rate, tds_amount, on_behalf_of_branch_id, " +
+            "project_id, work_order_id, site_id, project_activity_id, currency_code, conv_rate";
+        const string CashBankColumns = "id, updated_at, enterprise_id, company_id, branch_id, category_id, vtype, tender_posting_type, tender_id, prefix, num, suffix, vno, " +
+            "vdate, currency_code, conv_rate, narration, approval_status, payment_voucher_type, ref_no";
+        const string TenderColumns = "id, updated_at, enterprise_id, company_id, vid, vtype, tender_id, given, amount, bank_id, tender_date, card_type, credit_note_id, " +
+            "tender_no, name_on_card, approval_code, loyalty_point, loyalty_rate, advance_order_id, pos_party_id, sdc";
+        const string MaterialHeadColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vtype, category_id, prefix, num, suffix, vno, vdate, remark, " +
+            "udf1, udf2, udf3, udf4, udf5, approval_status, ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, " +
+            "ledger_attribute4_id, ledger_attribute5_id, tally_id";
+        const string MaterialLineColumns = "id, updated_at, enterprise_id, company_id, vid, branch_id, vtype, sr_no, item_id, sub_item_id, print_description, unit_id, qty, " +
+            "pack_unit_id, pack_qty, rate, mrp, amount, effective_rate, attribute1_id, attribute2_id, attribute3_id, attribute4_id, " +
+            "attribute5_id, posting_gl_id, remark, ri_tag, item_master_udf1, item_master_udf2, item_master_udf3, item_master_udf4, " +
+            "item_master_udf5, barcode, line_level_barcode, sales_rate, wholesale_rate, gpack_unit_id, gpack_qty, dealer_rate, mark_up, " +
+            "bundle_parent_id";
+        const string PdcColumns = "id, updated_at, enterprise_id, company_id, branch_id, vtype, prefix, num, suffix, vno, vdate, remark, approval_status";
+        const string PdcLineColumns = "id, updated_at, enterprise_id, company_id, vid, branch_id, vtype, sr_no, party_id, bank_id, cheque_no, dated, amount, remark";
+        const string GstAdjColumns = "id, updated_at, enterprise_id, company_id, vtype, branch_id, month, year, prefix, num, suffix, vno, vdate, " +
+            "available_integrated_tax, available_central_tax, available_state_tax, available_cess, narration, approval_status, gstn_no";
+        const string GstAdjLineColumns = "id, updated_at, enterprise_id, company_id, vid, row_type, tax_payable, interest, late_fee, total_tax_payable, itc_integrated_tax, " +
+            "itc_central_tax, itc_state_tax, itc_cess, tax_paid, paid_in_cash, total_adjusted, reverse_charge_payable, " +
+            "reverse_charge_paid_in_cash";
+        const string InvToAssetColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vtype, inventory_item_id, asset_item_id, prefix, num, suffix, " +
+            "vno, vdate, cost, opening_depreciation, depreciation_month, quantity, remark, approval_status";
+        const string InvToAssetLineColumns = "id, updated_at, enterprise_id, company_id, vid, asset_item_id, asset_prefix, asset_num, asset_no, attribute1_id, attribute2_id, " +
+            "attribute3_id, attribute4_id, attribute5_id, bill_no, bill_date, vendor_id, branch_id, cost, opening_depreciation, " +
+            "depreciation_month, vtype, vdate, product_description, remark";
+        const string AssetToInvColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vdate, prefix, num, suffix, vno, vtype, asset_item_id, " +
+            "asset_no, inventory_item_id, from_attribute1_id, from_attribute2_id, from_attribute3_id, from_attribute4_id, from_attribute5_id, " +
+            "approval_status";
+        const string AdvanceColumns = "id, updated_at, enterprise_id, company_id, vid, detail_id, vtype, party_id, item_id, amount, igst, cgst, sgst, cess, taxable, " +
+            "advance_type, branch_id, vdate, state_cess";
+        const string InvestmentColumns = "id, updated_at, enterprise_id, company_id, vid, vtype, branch_id, vdate, detail_id, gl_id, item_id, amount, qty, rate, " +
+            "debit_credit, charges";
+        const string OpticalColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, left_ucva, left_sph, left_cyl, left_axis, left_prism, " +
+            "left_add, left_cva, right_ucva, right_sph, right_cyl, right_axis, right_prism, right_add, right_cva";
+        const string CashewColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, nut_count, rcn_moisture, rbs_out_turn, " +
+            "projected_out_turn";
+        const string JwelleryColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, tag_no, tag_no_val, tag_function, gross_weight, rate, " +
+            "making_charges, other_charges, cost, mrp, diamond_total_nos, diamond_total_carat, diamond_total_weight, " +
+            "diamond_total_purchase_amount, diamond_total_sales_amount, other_weight, metal_weight, vdate, vno, image1_url, image2_url, " +
+            "image3_url, hallmark";
+        const string DiamondColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, jwellery_detail_id, item_id, description, nos, carat, weight, " +
+            "purchase_rate, purchase_amount, sales_rate, sales_amount, size, color, cut, clarity, certificate_no";
+        const string JobberColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, sub_item_id, unit_id, qty, rate, amount, attribute1_id, " +
+            "attribute2_id, attribute3_id, attribute4_id, attribute5_id, item_master_udf1, item_master_udf2, item_master_udf3, item_master_udf4, " +
+            "item_master_udf5, gpack_qty, pack_qty";
+        const string LogTransactionColumns = "id, updated_at, enterprise_id, company_id, vid, prefix, num, suffix, vno, vtype, mode, vdate, branch_id, user_id, amount, remark, " +
+            "party_id, gl_id, pos_party_id, document_status, salesman_id, employee_id, platform, category_id";
+        const string ItcColumns = "id, updated_at, enterprise_id, company_id, branch_id, vtype, prefix, num, suffix, vno, vdate, reversal_reason, input_igst, " +
+            "input_cgst, input_sgst, input_cess, debit_ledger_id, int_expense_debit_gl_id, int_expense_debit_amount, int_payable_credit_gl_id, " +
+            "int_payable_credit_amount, remarks, approval_status";
+        const string InvoiceHeadColumns = DeliveryHeadColumns + ", " + "due_date, payment_term_id, cash_bank_gl_id, jobcard_id, process_id, type, payment_stage, rcm_applicable, reason_for_issue_note, " +
+            "ref_vno, ag_bill_no, ag_bill_date, pick_pack_id, tds_gl_id, tds_section_id, tds_rate, tds_gross_amount, tds_amount, " +
+            "gst_tds_taxable, gst_tds_tax_rate, gst_tds_tax_amount, tally_id";
+        const string InvoiceLineColumns = DeliveryLineColumns + ", " + "posting_gl_id, salesman_id, promo_discount_qty, promo_discount_value, advance, other_cess_rate, other_cess_amount, " +
+            "line_level_barcode, sales_return";
+        const string JournalColumns = VoucherHeadColumns + ", " + "sub_type, amount";
+        const string TransferColumns = VoucherHeadColumns + ", " + "from_tender_id, to_tender_id, amount, tender_no, bank_ref_id, dated";
+        const string ExpenseColumns = VoucherHeadColumns + ", " + "party_id, ref_no, ref_date, currency_code, conv_rate, taxable_fc, taxable_lc, tax_code_id, tax_amount_fc, tax_amount_lc, " +
+            "igst_amount, cgst_amount, sgst_amount, round_off_fc, round_off_lc, bill_amount_fc, bill_amount_lc, net_amount_fc, net_amount_lc, " +
+            "item_id, tds_gl_id, tds_section_id, tds_rate, tds_amount";
+        const string PartyPaymentColumns = "id, updated_at, enterprise_id, company_id, branch_id, category_id, vtype, prefix, num, suffix, vno, vdate, remark, approval_status, " +
+            "party_id, cash_bank_id, currency_code, conv_rate, total_fc, total_lc, cash_discount_fc, cash_discount_lc, bank_charges_fc, " +
+            "bank_charges_lc, delay_interest_fc, delay_interest_lc, tds_fc, tds_lc, on_account_fc, on_account_lc, net_receipt_fc, " +
+            "net_receipt_lc, net_bank_receipt_fc, net_bank_receipt_lc, total_receipt_fc, total_receipt_lc, fluctuation, cheque_no, bank_ref_id, " +
+            "bank_ref_date, salesman_id, agent_id, party_email, payment_status, tds_section_id, tds_gl_id, tds_rate, debit_credit, " +
+            "ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, ledger_attribute5_id";
+        // et_transaction_master in the order of the cancellation's copy (47 columns).
+        const string TransactionMasterColumns = "id, updated_at, enterprise_id, company_id, branch_id, vtype, vid, detail_id, vno, vdate, gl_id, sl_id, party_id, sub_party_id, " +
+            "currency_code, amount, debit_credit, remark, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, cheque_no, clearing_date, bank_ref, " +
+            "beneficiary, conv_rate, cur_amount, contra_glid, contra_sl_id, contra_party_id, contra_sub_party_id, ref_doc_no, ref_doc_date, approval_status, pos_party_id, " +
+            "sub_type, cancel_flag, bank_statement_id, salesman_id, agent_id, project_id, work_order_id, site_id, project_activity_id, cons_conv_rate";
+
+        const string MaterialAdjustmentColumns = MaterialHeadColumns + ", party_id";
+        const string MaterialSiteColumns = MaterialHeadColumns + ", project_id, work_order_id, site_id, to_project_id, to_work_order_id, to_site_id, project_activity_id, " +
+            "to_project_activity_id";
+        // The barcode rows of an opening (SaveBarcode, SaveStockItem), in their own order.
+        const string OpeningBarcodeColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vid, detail_id, vtype, barcode, item_id, attrib_id_1, " +
+            "attrib_id_2, attrib_id_3, attrib_id_4, attrib_id_5, qty, garment_item_type, sales_rate, wholesale_rate, mrp, vdate, markup_per, ri_tag, pack_qty, gpack_qty, " +
+            "dealer_rate, pur_rate, wholesales_markup_per, dealer_markup_per";
+
+        /// <summary>
+        /// The document tables: header (by id) and lines (by vid).
+        /// </summary>
+        static readonly string[][] DocumentTables = {
+            new[] { "tr_invoice", "tr_invoice_detail" }, new[] { "tr_delivery", "tr_delivery_detail" }, new[] { "tr_order", "tr_order_detail" },
+            new[] { "tr_estimate", "tr_estimate_detail" }, new[] { "tr_requisition", "tr_requisition_detail" }, new[] { "tr_jobwork", "tr_jobwork_detail" },
+            new[] { "tr_interbranch", "tr_interbranch_detail" }, new[] { "tr_production_floor_material", "tr_production_floor_material_detail" },
+            new[] { "tr_bom_production", "tr_bom_production_detail" }, new[] { "tr_journal", "tr_journal_detail" }, new[] { "tr_cash_bank", "tr_cash_bank_detail" },
+            new[] { "tr_payment", null }, new[] { "tr_transfer_journal", null }, new[] { "tr_expense_journal", "tr_expense_journal_detail" },
+            new[] { "tr_gst_itc_reverse", null }, new[] { "tr_material_adjustment", "tr_material_adjustment_detail" }, new[] { "tr_material_site", "tr_material_site_detail" },
+            new[] { "tr_pdc", "tr_pdc_detail" }, new[] { "tr_gst_adjustment", "tr_gst_adjustment_detail" }, new[] { "tr_inventory_to_asset", "tr_inventory_to_asset_detail" },
+            new[] { "tr_asset_to_inventory", null }, new[] { "tr_pos_alteration_order", null }, new[] { "tr_pos_alteration_delivery", null }, new[] { "tr_pos_payment", null },
+            new[] { "tr_market_place_payment", "tr_market_place_payment_detail" }, new[] { "tr_cheque_return", null }, new[] { "tr_interbranch_fund_transfer", null },
+            new[] { "tr_sp_journal", "tr_sp_journal_detail" }, new[] { "tr_mym_adjustment", "tr_mym_adjustment_detail" },
+            new[] { "tr_tender_settlement", "tr_tender_settlement_detail" }, new[] { "tr_asset_transfer", null }, new[] { "tr_project_boq", "tr_project_boq_detail" } };
+
+        /// <summary>
+        /// What a document leaves beside its own rows, by vid: postings of stock, ledgers, bills,
+        /// TDS and tenders, and the details of its lines.
+        /// </summary>
+        static readonly string[] DocumentPostingTables = { "et_transaction_master", "et_stock_multi_detail", "et_stock", "et_batch", "et_barcode", "et_bill_outstanding",
+            "et_tds", "et_tender", "et_advance_payment", "et_investment", "tr_linkage", "tr_multi_detail", "tr_multi_detail_range", "tr_batch", "tr_dimension_detail",
+            "tr_document_extin_detail", "tr_invoice_main_item", "tr_optical_detail", "tr_cashew_detail", "tr_jwellery_diamond_detail", "tr_jwellery_detail",
+            "tr_jobber_consumption_detail" };
+
+        /// <summary>
+        /// delete from table where enterprise_id = @0 and company_id = @1 and column = @2 (the
+        /// detail deletes of an edited document: enterprise, company, vid).
+        /// </summary>
+        static string DeleteByText(string table, string column = "vid", string extra = "")
+        {
+            return "delete from " + table + " where enterprise_id = @0 and company_id = @1 and " + column + " = @2" + extra;
+        }
+
+        /// <summary>
+        /// An empty id as the check of an upsert sees it (the statement itself gets NULL).
+        /// </summary>
+        const string NoId = "00000000-0000-0000-0000-000000000000";
+
+        static void PopulateGetDocuments()
+        {
+        }
+
+        static void PopulateSetDocuments()
+        {
+            #region Headers of documents (upserted by id) and their lines
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInvoice, new Query(UpsertText("tr_invoice", "id = @0", InvoiceHeadColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInvoiceDetail, new Query(InsertText("tr_invoice_detail", InvoiceLineColumns)));
+            // The lines of an edited document go with the links they made to parent lines (the
+            // save makes them again); reversals of a cancellation stay.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtInvoiceDetail, new Query(DeleteByText("tr_invoice_detail") + "; " + DeleteByText("tr_linkage", "vid", " and cancel_flag = 0")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtDelivery, new Query(UpsertText("tr_delivery", "id = @0", DeliveryHeadColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtDeliveryDetail, new Query(InsertText("tr_delivery_detail", DeliveryLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtDeliveryDetail, new Query(DeleteByText("tr_delivery_detail") + "; " + DeleteByText("tr_linkage", "vid", " and cancel_flag = 0")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInvoiceMainItem, new Query(InsertText("tr_invoice_main_item", MainItemColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtInvoiceMainItem, new Query(DeleteByText("tr_invoice_main_item")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialAdjustment, new Query(UpsertText("tr_material_adjustment", "id = @0", MaterialAdjustmentColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialAdjustmentDetail, new Query(InsertText("tr_material_adjustment_detail", MaterialLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtMaterialAdjustmentDetail, new Query(DeleteByText("tr_material_adjustment_detail") + "; " + DeleteByText("tr_linkage", "vid", " and cancel_flag = 0")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialSite, new Query(UpsertText("tr_material_site", "id = @0", MaterialSiteColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialSiteDetail, new Query(InsertText("tr_material_site_detail", MaterialLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtMaterialSiteDetail, new Query(DeleteByText("tr_material_site_detail") + "; " + DeleteByText("tr_linkage", "vid", " and cancel_flag = 0")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInventoryToAsset, new Query(UpsertText("tr_inventory_to_asset", "id = @0", InvToAssetColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInventoryToAssetDetail, new Query(InsertText("tr_inventory_to_asset_detail", InvToAssetLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAssetToInventory, new Query(UpsertText("tr_asset_to_inventory", "id = @0", AssetToInvColumns, "enterprise_id", "company_id")));
+            #endregion
+
+            #region Vouchers
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtJournalVoucher, new Query(UpsertText("tr_journal", "id = @0", JournalColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtJournalVoucherDetail, new Query(InsertText("tr_journal_detail", LedgerLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtJournalVoucherDetail, new Query(DeleteByText("tr_journal_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtPaymentVoucher, new Query(UpsertText("tr_cash_bank", "id = @0", CashBankColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtPaymentVoucherDetail, new Query(InsertText("tr_cash_bank_detail", LedgerLineColumns)));
+            // A receipt or payment voucher's lines with their advances and investments.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtPaymentVoucherDetail, new Query(DeleteByText("tr_cash_bank_detail") + "; " + DeleteByText("et_advance_payment") + "; " +
+                DeleteByText("et_investment")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAdvancePaymentDetail, new Query(InsertText("et_advance_payment", AdvanceColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInvestmentDetail, new Query(InsertText("et_investment", InvestmentColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtPartyPayment, new Query(UpsertText("tr_payment", "id = @0", PartyPaymentColumns, "enterprise_id", "company_id")));
+            // The bills a party payment or receipt settled or left on account.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyPaymentReceiptBillOS, new Query(DeleteByText("et_bill_outstanding", "vid", " and cancel_flag = 0")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtTransferJournalVoucher, new Query(UpsertText("tr_transfer_journal", "id = @0", TransferColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtExpenseJournalVoucher, new Query(UpsertText("tr_expense_journal", "id = @0", ExpenseColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtExpenseJournalVoucherDetail, new Query(InsertText("tr_expense_journal_detail", LedgerLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtExpenseJournalVoucherDetail, new Query(DeleteByText("tr_expense_journal_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtGSTITCReversalVoucher, new Query(UpsertText("tr_gst_itc_reverse", "id = @0", ItcColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtPDC, new Query(UpsertText("tr_pdc", "id = @0", PdcColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtPDCDetail, new Query(InsertText("tr_pdc_detail", PdcLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtPDCDetail, new Query(DeleteByText("tr_pdc_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtGSTAdjustment, new Query(UpsertText("tr_gst_adjustment", "id = @0", GstAdjColumns, "enterprise_id", "company_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtGSTAdjustmentDetail, new Query(InsertText("tr_gst_adjustment_detail", GstAdjLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtGSTAdjustmentDetail, new Query(DeleteByText("tr_gst_adjustment_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveTenderDetail, new Query(InsertText("et_tender", TenderColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteTenderDetail, new Query(DeleteByText("et_tender")));
+            #endregion
+
+            #region Line details
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtLinkage, new Query(InsertText("tr_linkage", LinkageColumns)));
+            // The reversal of a link, written when its document is cancelled.
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtTransLinkage, new Query(InsertText("tr_linkage", LinkageColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveTrBatch, new Query(InsertText("tr_batch", TrBatchColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteTrBatchDetail, new Query(DeleteByText("tr_batch")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtBarcode, new Query(InsertText("et_barcode", BarcodeColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtBarcode, new Query(DeleteByText("et_barcode")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMultiDetail, new Query(InsertText("tr_multi_detail", MultiColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtMultiDetail, new Query(DeleteByText("tr_multi_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMultiDetailRange, new Query(InsertText("tr_multi_detail_range", StockRangeColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtMultiDetailRange, new Query(DeleteByText("tr_multi_detail_range")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtDimensionDetail, new Query(InsertText("tr_dimension_detail", DimensionColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtDimensionDetail, new Query(DeleteByText("tr_dimension_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtDocumentExtin, new Query(InsertText("tr_document_extin", ExtinColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_DocumentExtin, new Query(DeleteByText("tr_document_extin", "id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtDocumentExtinDetail, new Query(InsertText("tr_document_extin_detail", ExtinDetColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtDocumentExtinDetail, new Query(DeleteByText("tr_document_extin_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtOpticalDetail, new Query(InsertText("tr_optical_detail", OpticalColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtOpticalDetail, new Query(DeleteByText("tr_optical_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtCashewDetail, new Query(InsertText("tr_cashew_detail", CashewColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtCashewDetail, new Query(DeleteByText("tr_cashew_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtJwelleryDetail, new Query(InsertText("tr_jwellery_detail", JwelleryColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtJwelleryDiamondDetail, new Query(InsertText("tr_jwellery_diamond_detail", DiamondColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtJwelleryDetail, new Query(DeleteByText("tr_jwellery_detail") + "; " + DeleteByText("tr_jwellery_diamond_detail")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtJobberConsumptionDetail, new Query(InsertText("tr_jobber_consumption_detail", JobberColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtJobberConsumptionDetail, new Query(DeleteByText("tr_jobber_consumption_detail")));
+            #endregion
+
+            #region Postings
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtStock, new Query(InsertText("et_stock", StockColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveStock, new Query(InsertText("et_stock", StockColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtStock, new Query(DeleteByText("et_stock")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtStockMultiDetail, new Query(InsertText("et_stock_multi_detail", StockMdColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveStockMultiDetail, new Query(InsertText("et_stock_multi_detail", StockMdColumns)));
+            // The balance of a branch, warehouse and item moves by the quantity given (@7,
+            // negative for an issue).
+            const string BalanceKey = "company_id = @3 and ifnull(branch_id, '" + NoId + "') = ifnull(@4, '" + NoId + "') and ifnull(warehouse_id, '" + NoId + "') = ifnull(@5, '" + NoId + "') and item_id = @6";
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtStockBalance, new Query("if not exists (select count(*) from et_stock_balance where " + BalanceKey + ") then " +
+                InsertText("et_stock_balance", StockBalColumns) + " else update et_stock_balance set qty = qty + @7, updated_at = @1 where " + BalanceKey));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtStockBalanceForCompany, new Query("delete from et_stock_balance where company_id = @0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtBatch, new Query(InsertText("et_batch", BatchColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveBatch, new Query(InsertText("et_batch", BatchColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveBarcode, new Query(InsertText("et_barcode", OpeningBarcodeColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveStockItem, new Query(InsertText("et_barcode", OpeningBarcodeColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtBillOutstanding, new Query(InsertText("et_bill_outstanding", BillColumns)));
+            // The reversal of a bill, written when its document is cancelled.
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtBillOfstg, new Query(InsertText("et_bill_outstanding", BillColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveBillOutstanding, new Query(InsertText("et_bill_outstanding", BillColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtBillOutstanding, new Query(DeleteByText("et_bill_outstanding", "vid", " and cancel_flag = 0")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtTDSPosting, new Query(InsertText("et_tds", TdsColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtTDSPosting, new Query(DeleteByText("et_tds", "vid", " and cancel_flag = 0")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveTransactionMaster, new Query(InsertText("et_transaction_master", TransactionMasterColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveLogTransaction, new Query(InsertText("log_transaction", LogTransactionColumns)));
+            #endregion
+
+            #region Deletes of documents
+            // Everything a document posted and every row of it: its header by id, its lines and
+            // postings by vid, in whichever document table it is kept.
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_TransactionTable, new Query(string.Join("; ",
+                DocumentPostingTables.Select(t => DeleteByText(t))
+                .Concat(DocumentTables.Where(t => t[1] != null).Select(t => DeleteByText(t[1])))
+                .Concat(DocumentTables.Select(t => DeleteByText(t[0], "id"))))));
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_Order, new Query(DeleteByText("tr_order_detail") + "; " + DeleteByText("tr_order", "id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_Delivery, new Query(DeleteByText("tr_delivery_detail") + "; " + DeleteByText("tr_delivery", "id")));
+            #endregion
+        }
+    }
+}

@@ -1,0 +1,1122 @@
+-- Documents: invoices, deliveries, orders and the other transactions, their lines and line details, the
+-- stock, bill, TDS and tender postings. Loaded after company.sql (et_transaction_master is there).
+
+-- Invoices of every kind (SaveEtInvoice; a POS sale keeps its record fields here too: the counter and POS customer are read as pos_counter_id and pos_customer_id).
+CREATE TABLE tr_invoice (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  vtype int DEFAULT 0, category_id char(36), party_id char(36), party_email varchar(100), salesman_id char(36), prefix varchar(100), num int DEFAULT 0,
+  suffix varchar(100), vno varchar(100), vdate datetime, ref_no varchar(100), ref_date datetime, agent_id char(36), billing_address varchar(250),
+  party_gst_no varchar(100), party_contact_person varchar(100), shipping_address varchar(250), remark varchar(250), destination varchar(100),
+  shipping_mode int DEFAULT 0, shipping_company_id char(36), shipping_tracking_no varchar(100), shipping_date datetime,
+  shipping_charges decimal(20,6) DEFAULT 0, vehicle_no varchar(100), shipping_charge_type int DEFAULT 0, document_through varchar(100),
+  port_of_landing varchar(100), port_of_discharge varchar(100), no_of_packet int DEFAULT 0, weight decimal(20,6) DEFAULT 0, udf1 varchar(100),
+  udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), approval_status int DEFAULT 0, custom_duty decimal(20,6) DEFAULT 0,
+  cha decimal(20,6) DEFAULT 0, freight decimal(20,6) DEFAULT 0, other_expense decimal(20,6) DEFAULT 0, place_of_supply_id char(36),
+  gst_type int DEFAULT 0, tax_style int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, bill_value decimal(20,6) DEFAULT 0,
+  item_misc1_total decimal(20,6) DEFAULT 0, item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0,
+  taxable_total decimal(20,6) DEFAULT 0, tax_amount_total decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0,
+  misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0,
+  misc3_value decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0, bill_amount decimal(20,6) DEFAULT 0, cur_bill_amount decimal(20,6) DEFAULT 0,
+  cess_amount_total decimal(20,6) DEFAULT 0, distance decimal(20,6) DEFAULT 0, eway_bill_no varchar(100), eway_bill_date datetime,
+  eway_valid_upto datetime, state_cess_amount_total decimal(20,6) DEFAULT 0, port_address varchar(250), port_id char(36), shipping_address_id char(36),
+  eway_cancel_date datetime, ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
+  ledger_attribute5_id char(36), due_date datetime, payment_term_id char(36), cash_bank_gl_id char(36), jobcard_id char(36), process_id char(36),
+  type int DEFAULT 0, payment_stage int DEFAULT 0, rcm_applicable tinyint(1) DEFAULT 0, reason_for_issue_note int DEFAULT 0, ref_vno varchar(100),
+  ag_bill_no varchar(100), ag_bill_date datetime, pick_pack_id char(36), tds_gl_id char(36), tds_section_id char(36), tds_rate decimal(20,6) DEFAULT 0,
+  tds_gross_amount decimal(20,6) DEFAULT 0, tds_amount decimal(20,6) DEFAULT 0, gst_tds_taxable decimal(20,6) DEFAULT 0,
+  gst_tds_tax_rate decimal(20,6) DEFAULT 0, gst_tds_tax_amount decimal(20,6) DEFAULT 0, tally_id varchar(50),
+  item_PromoDiscount_total decimal(20,6) DEFAULT 0, less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret2_claimed_amt decimal(20,6) DEFAULT 0, less_ret3_claimed_amt decimal(20,6) DEFAULT 0, other_cess_amount_total decimal(20,6) DEFAULT 0,
+  bill_of_entry_date datetime, bill_of_entry_no varchar(100), buyer_gst_in varchar(100), custom_expense decimal(20,6) DEFAULT 0, einv_ack_date datetime,
+  einv_ack_no varchar(100), einv_cancel_date datetime, einv_cancel_reason varchar(250), einv_irn varchar(100), einv_qrcode text,
+  insurance decimal(20,6) DEFAULT 0, loading decimal(20,6) DEFAULT 0, pur_bank_charges decimal(20,6) DEFAULT 0,
+  pur_documentation decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0, shipping_company_address varchar(250), document_status int DEFAULT 0,
+  counter_id char(36), coupon varchar(100), delivery_type int DEFAULT 0, pos_party_id char(36), pos_party_gst_no varchar(100),
+  amount decimal(20,6) DEFAULT 0, user_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, invoice_number varchar(50),
+  cbms_flag int DEFAULT 0, to_location_id char(36), to_party_id char(36), to_warehouse_id char(36), bill_id char(36),
+  `pos_counter_id` char(36) AS (counter_id) VIRTUAL, `pos_customer_id` char(36) AS (pos_party_id) VIRTUAL, KEY ix_tr_invoice_0 (company_id, vdate),
+  KEY ix_tr_invoice_1 (party_id), KEY ix_tr_invoice_2 (vno)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of an invoice (SaveEtInvoiceDetail; the line number is read as sequence).
+CREATE TABLE tr_invoice_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  vtype int DEFAULT 0, sr_no int DEFAULT 0, item_id char(36), sub_item_id char(36), print_description varchar(600), unit_id char(36),
+  qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), pack_qty decimal(20,6) DEFAULT 0, attribute1_id char(36), attribute2_id char(36),
+  attribute3_id char(36), attribute4_id char(36), attribute5_id char(36), service_date datetime, service_location varchar(100), remark varchar(250),
+  gross decimal(20,6) DEFAULT 0, tare decimal(20,6) DEFAULT 0, item_master_udf1 varchar(100), item_master_udf2 varchar(100),
+  item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100), rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, tax_id char(36), taxable decimal(20,6) DEFAULT 0, tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, effective_rate decimal(20,6) DEFAULT 0,
+  doc_misc1_value decimal(20,6) DEFAULT 0, doc_misc2_value decimal(20,6) DEFAULT 0, doc_misc3_value decimal(20,6) DEFAULT 0,
+  cgst_tax_rate decimal(20,6) DEFAULT 0, cgst_tax_amount decimal(20,6) DEFAULT 0, sgst_tax_rate decimal(20,6) DEFAULT 0,
+  sgst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, igst_tax_amount decimal(20,6) DEFAULT 0,
+  cess_rate decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, free_qty decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  state_cess_amount decimal(20,6) DEFAULT 0, barcode varchar(100), sales_rate decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, einvoice_description varchar(250),
+  warehouse_id char(36), dealer_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, bundle_parent_id char(36), posting_gl_id char(36),
+  salesman_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0, promo_discount_value decimal(20,6) DEFAULT 0, advance decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), sales_return int DEFAULT 0,
+  bundle_qty decimal(20,6) DEFAULT 0, cgst_ledger_id char(36), dealer_markup_per decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, project_id char(36), project_activity_id char(36), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sgst_ledger_id char(36), site_id char(36),
+  wholesale_markup_per decimal(20,6) DEFAULT 0, work_order_id char(36), promo_discount_rate decimal(20,6) DEFAULT 0, warranty_month varchar(100),
+  sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_invoice_detail_0 (company_id, vid), KEY ix_tr_invoice_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Delivery challans (SaveEtDelivery).
+CREATE TABLE tr_delivery (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  vtype int DEFAULT 0, category_id char(36), party_id char(36), party_email varchar(100), salesman_id char(36), prefix varchar(100), num int DEFAULT 0,
+  suffix varchar(100), vno varchar(100), vdate datetime, ref_no varchar(100), ref_date datetime, agent_id char(36), billing_address varchar(250),
+  party_gst_no varchar(100), party_contact_person varchar(100), shipping_address varchar(250), remark varchar(250), destination varchar(100),
+  shipping_mode int DEFAULT 0, shipping_company_id char(36), shipping_tracking_no varchar(100), shipping_date datetime,
+  shipping_charges decimal(20,6) DEFAULT 0, vehicle_no varchar(100), shipping_charge_type int DEFAULT 0, document_through varchar(100),
+  port_of_landing varchar(100), port_of_discharge varchar(100), no_of_packet int DEFAULT 0, weight decimal(20,6) DEFAULT 0, udf1 varchar(100),
+  udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), approval_status int DEFAULT 0, custom_duty decimal(20,6) DEFAULT 0,
+  cha decimal(20,6) DEFAULT 0, freight decimal(20,6) DEFAULT 0, other_expense decimal(20,6) DEFAULT 0, place_of_supply_id char(36),
+  gst_type int DEFAULT 0, tax_style int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, bill_value decimal(20,6) DEFAULT 0,
+  item_misc1_total decimal(20,6) DEFAULT 0, item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0,
+  taxable_total decimal(20,6) DEFAULT 0, tax_amount_total decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0,
+  misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0,
+  misc3_value decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0, bill_amount decimal(20,6) DEFAULT 0, cur_bill_amount decimal(20,6) DEFAULT 0,
+  cess_amount_total decimal(20,6) DEFAULT 0, distance decimal(20,6) DEFAULT 0, eway_bill_no varchar(100), eway_bill_date datetime,
+  eway_valid_upto datetime, state_cess_amount_total decimal(20,6) DEFAULT 0, port_address varchar(250), port_id char(36), shipping_address_id char(36),
+  eway_cancel_date datetime, ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
+  ledger_attribute5_id char(36), tally_id varchar(50), document_status int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_delivery_0 (company_id, vdate), KEY ix_tr_delivery_1 (party_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of a delivery challan (SaveEtDeliveryDetail).
+CREATE TABLE tr_delivery_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  vtype int DEFAULT 0, sr_no int DEFAULT 0, item_id char(36), sub_item_id char(36), print_description varchar(600), unit_id char(36),
+  qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), pack_qty decimal(20,6) DEFAULT 0, attribute1_id char(36), attribute2_id char(36),
+  attribute3_id char(36), attribute4_id char(36), attribute5_id char(36), service_date datetime, service_location varchar(100), remark varchar(250),
+  gross decimal(20,6) DEFAULT 0, tare decimal(20,6) DEFAULT 0, item_master_udf1 varchar(100), item_master_udf2 varchar(100),
+  item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100), rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, tax_id char(36), taxable decimal(20,6) DEFAULT 0, tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, effective_rate decimal(20,6) DEFAULT 0,
+  doc_misc1_value decimal(20,6) DEFAULT 0, doc_misc2_value decimal(20,6) DEFAULT 0, doc_misc3_value decimal(20,6) DEFAULT 0,
+  cgst_tax_rate decimal(20,6) DEFAULT 0, cgst_tax_amount decimal(20,6) DEFAULT 0, sgst_tax_rate decimal(20,6) DEFAULT 0,
+  sgst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, igst_tax_amount decimal(20,6) DEFAULT 0,
+  cess_rate decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, free_qty decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  state_cess_amount decimal(20,6) DEFAULT 0, barcode varchar(100), sales_rate decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, einvoice_description varchar(250),
+  warehouse_id char(36), dealer_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, bundle_parent_id char(36), sync_state int DEFAULT 0,
+  line_level_barcode varchar(100), `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_delivery_detail_0 (company_id, vid),
+  KEY ix_tr_delivery_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Sales and purchase orders, POS orders (kept field by field).
+CREATE TABLE tr_order (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, bill_amount decimal(20,6) DEFAULT 0,
+  bill_value decimal(20,6) DEFAULT 0, cess_amount_total decimal(20,6) DEFAULT 0, item_misc1_total decimal(20,6) DEFAULT 0,
+  item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0, item_PromoDiscount_total decimal(20,6) DEFAULT 0,
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0, less_ret2_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0,
+  misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0,
+  other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0, state_cess_amount_total decimal(20,6) DEFAULT 0,
+  tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0, bill_of_entry_date datetime, bill_of_entry_no varchar(100),
+  buyer_gst_in varchar(100), cha decimal(20,6) DEFAULT 0, custom_duty decimal(20,6) DEFAULT 0, custom_expense decimal(20,6) DEFAULT 0,
+  destination varchar(100), distance decimal(20,6) DEFAULT 0, document_through varchar(100), einv_ack_date datetime, einv_ack_no varchar(100),
+  einv_cancel_date datetime, einv_cancel_reason varchar(250), einv_irn varchar(100), einv_qrcode text, eway_bill_date datetime,
+  eway_bill_no varchar(100), eway_cancel_date datetime, eway_valid_upto datetime, freight decimal(20,6) DEFAULT 0, insurance decimal(20,6) DEFAULT 0,
+  loading decimal(20,6) DEFAULT 0, no_of_packet int DEFAULT 0, other_expense decimal(20,6) DEFAULT 0, place_of_supply_id char(36), port_id char(36),
+  port_address varchar(250), port_of_discharge varchar(100), port_of_landing varchar(100), pur_bank_charges decimal(20,6) DEFAULT 0,
+  pur_documentation decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0, shipping_charge_type int DEFAULT 0,
+  shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36), shipping_company_address varchar(250), shipping_date datetime,
+  shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100), weight decimal(20,6) DEFAULT 0,
+  advance_amount decimal(20,6) DEFAULT 0, advance_gl_id char(36), agent_id char(36), billing_address varchar(250), category_id char(36),
+  delivery_date datetime, gst_type int DEFAULT 0, location_state_id char(36), party_id char(36), party_contact_person varchar(100),
+  party_email varchar(100), party_gst_no varchar(100), party_state_id char(36), payment_stage_id char(36), payment_term_id char(36),
+  progress_milestone_id char(36), project_id char(36), ref_date datetime, ref_no varchar(100), salesman_id char(36), shipping_address varchar(250),
+  shipping_address_master_id char(36), tax_style int DEFAULT 0, advance decimal(20,6) DEFAULT 0, advance_tender_id char(36), cash_bank_id char(36),
+  cheque_no varchar(100), counter_id char(36), coupon varchar(100), delivery_option int DEFAULT 0, latitude varchar(50), longitude varchar(50),
+  misc_info_balance decimal(20,6) DEFAULT 0, misc_info_bill_qty decimal(20,6) DEFAULT 0, misc_info_pos_party_city varchar(200),
+  misc_info_pos_party_phone varchar(200), misc_info_pos_party_state varchar(200), payment_mode int DEFAULT 0, pos_party_id char(36),
+  warehouse_id char(36), cash_bank_gl_id char(36), order_id char(36), KEY ix_tr_order_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_order.
+CREATE TABLE tr_order_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(100),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(250), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, delivery_date datetime, detail_id char(36),
+  doc_rate decimal(20,6) DEFAULT 0, party_id char(36), vdate datetime, vno varchar(100), `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_order_detail_0 (company_id, vid), KEY ix_tr_order_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Estimates and quotations.
+CREATE TABLE tr_estimate (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, bill_amount decimal(20,6) DEFAULT 0,
+  bill_value decimal(20,6) DEFAULT 0, cess_amount_total decimal(20,6) DEFAULT 0, item_misc1_total decimal(20,6) DEFAULT 0,
+  item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0, item_PromoDiscount_total decimal(20,6) DEFAULT 0,
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0, less_ret2_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0,
+  misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0,
+  other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0, state_cess_amount_total decimal(20,6) DEFAULT 0,
+  tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0, bill_of_entry_date datetime, bill_of_entry_no varchar(100),
+  buyer_gst_in varchar(100), cha decimal(20,6) DEFAULT 0, custom_duty decimal(20,6) DEFAULT 0, custom_expense decimal(20,6) DEFAULT 0,
+  destination varchar(100), distance decimal(20,6) DEFAULT 0, document_through varchar(100), einv_ack_date datetime, einv_ack_no varchar(100),
+  einv_cancel_date datetime, einv_cancel_reason varchar(250), einv_irn varchar(100), einv_qrcode text, eway_bill_date datetime,
+  eway_bill_no varchar(100), eway_cancel_date datetime, eway_valid_upto datetime, freight decimal(20,6) DEFAULT 0, insurance decimal(20,6) DEFAULT 0,
+  loading decimal(20,6) DEFAULT 0, no_of_packet int DEFAULT 0, other_expense decimal(20,6) DEFAULT 0, place_of_supply_id char(36), port_id char(36),
+  port_address varchar(250), port_of_discharge varchar(100), port_of_landing varchar(100), pur_bank_charges decimal(20,6) DEFAULT 0,
+  pur_documentation decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0, shipping_charge_type int DEFAULT 0,
+  shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36), shipping_company_address varchar(250), shipping_date datetime,
+  shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100), weight decimal(20,6) DEFAULT 0, agent_id char(36),
+  billing_address varchar(250), category_id char(36), gst_type int DEFAULT 0, location_state_id char(36), party_id char(36),
+  party_contact_person varchar(100), party_email varchar(100), party_gst_no varchar(100), party_state_id char(36), payment_link int DEFAULT 0,
+  payment_term_id char(36), project_id char(36), ref_date datetime, ref_no varchar(100), salesman_id char(36), shipping_address varchar(250),
+  shipping_address_master_id char(36), tax_style int DEFAULT 0, warehouse_id char(36), KEY ix_tr_estimate_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_estimate.
+CREATE TABLE tr_estimate_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(100),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(250), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_estimate_detail_0 (company_id, vid), KEY ix_tr_estimate_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Purchase requisitions.
+CREATE TABLE tr_requisition (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, category_id char(36),
+  requester_id char(36), bill_amount decimal(20,6) DEFAULT 0, bill_value decimal(20,6) DEFAULT 0, cess_amount_total decimal(20,6) DEFAULT 0,
+  item_misc1_total decimal(20,6) DEFAULT 0, item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0,
+  item_PromoDiscount_total decimal(20,6) DEFAULT 0, less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret2_claimed_amt decimal(20,6) DEFAULT 0, less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0,
+  misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0,
+  misc3_value decimal(20,6) DEFAULT 0, other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0,
+  state_cess_amount_total decimal(20,6) DEFAULT 0, tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0,
+  bill_of_entry_date datetime, bill_of_entry_no varchar(100), buyer_gst_in varchar(100), cha decimal(20,6) DEFAULT 0,
+  custom_duty decimal(20,6) DEFAULT 0, custom_expense decimal(20,6) DEFAULT 0, destination varchar(100), distance decimal(20,6) DEFAULT 0,
+  document_through varchar(100), einv_ack_date datetime, einv_ack_no varchar(100), einv_cancel_date datetime, einv_cancel_reason varchar(250),
+  einv_irn varchar(100), einv_qrcode text, eway_bill_date datetime, eway_bill_no varchar(100), eway_cancel_date datetime, eway_valid_upto datetime,
+  freight decimal(20,6) DEFAULT 0, insurance decimal(20,6) DEFAULT 0, loading decimal(20,6) DEFAULT 0, no_of_packet int DEFAULT 0,
+  other_expense decimal(20,6) DEFAULT 0, place_of_supply_id char(36), port_id char(36), port_address varchar(250), port_of_discharge varchar(100),
+  port_of_landing varchar(100), pur_bank_charges decimal(20,6) DEFAULT 0, pur_documentation decimal(20,6) DEFAULT 0,
+  pur_handling decimal(20,6) DEFAULT 0, shipping_charge_type int DEFAULT 0, shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36),
+  shipping_company_address varchar(250), shipping_date datetime, shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100),
+  weight decimal(20,6) DEFAULT 0, party_id char(36), warehouse_id char(36), KEY ix_tr_requisition_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_requisition.
+CREATE TABLE tr_requisition_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(100),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(250), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_requisition_detail_0 (company_id, vid), KEY ix_tr_requisition_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Job work issues and receipts.
+CREATE TABLE tr_jobwork (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, bill_of_entry_date datetime,
+  bill_of_entry_no varchar(100), buyer_gst_in varchar(100), cha decimal(20,6) DEFAULT 0, custom_duty decimal(20,6) DEFAULT 0,
+  custom_expense decimal(20,6) DEFAULT 0, destination varchar(100), distance decimal(20,6) DEFAULT 0, document_through varchar(100),
+  einv_ack_date datetime, einv_ack_no varchar(100), einv_cancel_date datetime, einv_cancel_reason varchar(250), einv_irn varchar(100), einv_qrcode text,
+  eway_bill_date datetime, eway_bill_no varchar(100), eway_cancel_date datetime, eway_valid_upto datetime, freight decimal(20,6) DEFAULT 0,
+  insurance decimal(20,6) DEFAULT 0, loading decimal(20,6) DEFAULT 0, no_of_packet int DEFAULT 0, other_expense decimal(20,6) DEFAULT 0,
+  place_of_supply_id char(36), port_id char(36), port_address varchar(250), port_of_discharge varchar(100), port_of_landing varchar(100),
+  pur_bank_charges decimal(20,6) DEFAULT 0, pur_documentation decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0,
+  shipping_charge_type int DEFAULT 0, shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36), shipping_company_address varchar(250),
+  shipping_date datetime, shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100), weight decimal(20,6) DEFAULT 0,
+  billing_address varchar(250), category_id char(36), issue_no_id char(36), jobwork_type int DEFAULT 0, party_id char(36), process_id char(36),
+  process_rate decimal(20,6) DEFAULT 0, ref_date datetime, ref_no varchar(100), warehouse_id char(36), bill_amount decimal(20,6) DEFAULT 0,
+  bill_value decimal(20,6) DEFAULT 0, cess_amount_total decimal(20,6) DEFAULT 0, item_misc1_total decimal(20,6) DEFAULT 0,
+  item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0, item_PromoDiscount_total decimal(20,6) DEFAULT 0,
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0, less_ret2_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0,
+  misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0,
+  other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0, state_cess_amount_total decimal(20,6) DEFAULT 0,
+  tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0, KEY ix_tr_jobwork_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_jobwork.
+CREATE TABLE tr_jobwork_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(100),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(250), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_jobwork_detail_0 (company_id, vid), KEY ix_tr_jobwork_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Goods sent from one branch to another.
+CREATE TABLE tr_interbranch (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, bill_of_entry_date datetime,
+  bill_of_entry_no varchar(100), buyer_gst_in varchar(100), cha decimal(20,6) DEFAULT 0, custom_duty decimal(20,6) DEFAULT 0,
+  custom_expense decimal(20,6) DEFAULT 0, destination varchar(100), distance decimal(20,6) DEFAULT 0, document_through varchar(100),
+  einv_ack_date datetime, einv_ack_no varchar(100), einv_cancel_date datetime, einv_cancel_reason varchar(250), einv_irn varchar(100), einv_qrcode text,
+  eway_bill_date datetime, eway_bill_no varchar(100), eway_cancel_date datetime, eway_valid_upto datetime, freight decimal(20,6) DEFAULT 0,
+  insurance decimal(20,6) DEFAULT 0, loading decimal(20,6) DEFAULT 0, no_of_packet int DEFAULT 0, other_expense decimal(20,6) DEFAULT 0,
+  place_of_supply_id char(36), port_id char(36), port_address varchar(250), port_of_discharge varchar(100), port_of_landing varchar(100),
+  pur_bank_charges decimal(20,6) DEFAULT 0, pur_documentation decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0,
+  shipping_charge_type int DEFAULT 0, shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36), shipping_company_address varchar(250),
+  shipping_date datetime, shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100), weight decimal(20,6) DEFAULT 0,
+  category_id char(36), due_date datetime, party_id char(36), party_email varchar(100), party_state_id char(36), payment_term_id char(36),
+  ref_date datetime, ref_no varchar(100), tax_style int DEFAULT 0, to_location_id char(36), to_party_id char(36), to_warehouse_id char(36),
+  warehouse_id char(36), bill_amount decimal(20,6) DEFAULT 0, bill_value decimal(20,6) DEFAULT 0, cess_amount_total decimal(20,6) DEFAULT 0,
+  item_misc1_total decimal(20,6) DEFAULT 0, item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0,
+  item_PromoDiscount_total decimal(20,6) DEFAULT 0, less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret2_claimed_amt decimal(20,6) DEFAULT 0, less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0,
+  misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0,
+  misc3_value decimal(20,6) DEFAULT 0, other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0,
+  state_cess_amount_total decimal(20,6) DEFAULT 0, tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0,
+  KEY ix_tr_interbranch_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_interbranch.
+CREATE TABLE tr_interbranch_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(100),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(250), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_interbranch_detail_0 (company_id, vid), KEY ix_tr_interbranch_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Material issued to, returned from or consumed on a production floor.
+CREATE TABLE tr_production_floor_material (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, bom_id char(36),
+  category_id char(36), finish_item_id char(36), finish_qty decimal(20,6) DEFAULT 0, is_closed tinyint(1) DEFAULT 0, issue_no_id char(36),
+  production_floor_id char(36), ref_date datetime, ref_no varchar(100), warehouse_id char(36), bill_amount decimal(20,6) DEFAULT 0,
+  bill_value decimal(20,6) DEFAULT 0, cess_amount_total decimal(20,6) DEFAULT 0, item_misc1_total decimal(20,6) DEFAULT 0,
+  item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0, item_PromoDiscount_total decimal(20,6) DEFAULT 0,
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0, less_ret2_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0,
+  misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0,
+  other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0, state_cess_amount_total decimal(20,6) DEFAULT 0,
+  tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0, bill_of_entry_date datetime, bill_of_entry_no varchar(100),
+  buyer_gst_in varchar(100), cha decimal(20,6) DEFAULT 0, custom_duty decimal(20,6) DEFAULT 0, custom_expense decimal(20,6) DEFAULT 0,
+  destination varchar(100), distance decimal(20,6) DEFAULT 0, document_through varchar(100), einv_ack_date datetime, einv_ack_no varchar(100),
+  einv_cancel_date datetime, einv_cancel_reason varchar(250), einv_irn varchar(100), einv_qrcode text, eway_bill_date datetime,
+  eway_bill_no varchar(100), eway_cancel_date datetime, eway_valid_upto datetime, freight decimal(20,6) DEFAULT 0, insurance decimal(20,6) DEFAULT 0,
+  loading decimal(20,6) DEFAULT 0, no_of_packet int DEFAULT 0, other_expense decimal(20,6) DEFAULT 0, place_of_supply_id char(36), port_id char(36),
+  port_address varchar(250), port_of_discharge varchar(100), port_of_landing varchar(100), pur_bank_charges decimal(20,6) DEFAULT 0,
+  pur_documentation decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0, shipping_charge_type int DEFAULT 0,
+  shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36), shipping_company_address varchar(250), shipping_date datetime,
+  shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100), weight decimal(20,6) DEFAULT 0, party_id char(36),
+  wip_warehouse_id char(36), KEY ix_tr_production_floor_material_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_production_floor_material.
+CREATE TABLE tr_production_floor_material_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(100),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(250), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_production_floor_material_detail_0 (company_id, vid), KEY ix_tr_production_floor_material_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Production by bill of materials.
+CREATE TABLE tr_bom_production (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, bom_id char(36),
+  byproduct_item_id char(36), byproduct_pack_qty decimal(20,6) DEFAULT 0, byproduct_qty decimal(20,6) DEFAULT 0, byproduct_sub_item_id char(36),
+  category_id char(36), finish_attribute_1_id char(36), finish_attribute_2_id char(36), finish_attribute_3_id char(36), finish_attribute_4_id char(36),
+  finish_attribute_5_id char(36), finish_barcode varchar(50), finish_batch_detail_barcode varchar(100),
+  finish_batch_detail_batch_gpack_qty decimal(20,6) DEFAULT 0, finish_batch_detail_batch_no varchar(100),
+  finish_batch_detail_batch_pack_qty decimal(20,6) DEFAULT 0, finish_batch_detail_batch_qty decimal(20,6) DEFAULT 0,
+  finish_batch_detail_expiry_date datetime, finish_batch_detail_free_qty decimal(20,6) DEFAULT 0, finish_batch_detail_item_id char(36),
+  finish_batch_detail_manufacturer_name varchar(100), finish_batch_detail_manufacturing_date datetime, finish_batch_detail_mrp decimal(20,6) DEFAULT 0,
+  finish_batch_detail_sale_rate decimal(20,6) DEFAULT 0, finish_batch_detail_sub_item_id char(36), finish_batch_detail_warehouse_id char(36),
+  finish_cost decimal(20,6) DEFAULT 0, finish_item_id char(36), finish_produced_pack_qty decimal(20,6) DEFAULT 0,
+  finish_produced_qty decimal(20,6) DEFAULT 0, finish_qty decimal(20,6) DEFAULT 0, finish_warehouse_id char(36), overhead_amount decimal(20,6) DEFAULT 0,
+  overhead_gl_id char(36), production_floor_id char(36), rm_warehouse_id char(36), total_rm_amount decimal(20,6) DEFAULT 0,
+  bill_amount decimal(20,6) DEFAULT 0, bill_value decimal(20,6) DEFAULT 0, cess_amount_total decimal(20,6) DEFAULT 0,
+  item_misc1_total decimal(20,6) DEFAULT 0, item_misc2_total decimal(20,6) DEFAULT 0, item_misc3_total decimal(20,6) DEFAULT 0,
+  item_PromoDiscount_total decimal(20,6) DEFAULT 0, less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret2_claimed_amt decimal(20,6) DEFAULT 0, less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0,
+  misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0,
+  misc3_value decimal(20,6) DEFAULT 0, other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0,
+  state_cess_amount_total decimal(20,6) DEFAULT 0, tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0,
+  bill_of_entry_date datetime, bill_of_entry_no varchar(100), buyer_gst_in varchar(100), cha decimal(20,6) DEFAULT 0,
+  custom_duty decimal(20,6) DEFAULT 0, custom_expense decimal(20,6) DEFAULT 0, destination varchar(100), distance decimal(20,6) DEFAULT 0,
+  document_through varchar(100), einv_ack_date datetime, einv_ack_no varchar(100), einv_cancel_date datetime, einv_cancel_reason varchar(250),
+  einv_irn varchar(100), einv_qrcode text, eway_bill_date datetime, eway_bill_no varchar(100), eway_cancel_date datetime, eway_valid_upto datetime,
+  freight decimal(20,6) DEFAULT 0, insurance decimal(20,6) DEFAULT 0, loading decimal(20,6) DEFAULT 0, no_of_packet int DEFAULT 0,
+  other_expense decimal(20,6) DEFAULT 0, place_of_supply_id char(36), port_id char(36), port_address varchar(250), port_of_discharge varchar(100),
+  port_of_landing varchar(100), pur_bank_charges decimal(20,6) DEFAULT 0, pur_documentation decimal(20,6) DEFAULT 0,
+  pur_handling decimal(20,6) DEFAULT 0, shipping_charge_type int DEFAULT 0, shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36),
+  shipping_company_address varchar(250), shipping_date datetime, shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100),
+  weight decimal(20,6) DEFAULT 0, party_id char(36), warehouse_id char(36), mrp decimal(20,6) DEFAULT 0, KEY ix_tr_bom_production_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_bom_production.
+CREATE TABLE tr_bom_production_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(100),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(250), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_bom_production_detail_0 (company_id, vid), KEY ix_tr_bom_production_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- What links a line to the line of the document it came from (SaveEtLinkage; a cancellation adds the reversal with cancel_flag 1).
+CREATE TABLE tr_linkage (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vno varchar(100), vdate datetime,
+  vtype int DEFAULT 0, detail_id char(36), qty decimal(20,6) DEFAULT 0, parent_vid char(36), parent_vno varchar(100), parent_vdate datetime,
+  parent_vtype int DEFAULT 0, parent_detail_id char(36), parent_refno varchar(100), parent_refdate datetime, cancel_flag int DEFAULT 0,
+  parent_bom_detail_id char(32), payment_stage int DEFAULT 0, KEY ix_tr_linkage_0 (company_id, vid), KEY ix_tr_linkage_1 (parent_vid),
+  KEY ix_tr_linkage_2 (parent_detail_id), KEY ix_tr_linkage_3 (detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Stock movements (SaveEtStock): received (ri_tag 0) or issued (1) by document line.
+CREATE TABLE et_stock (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  vtype int DEFAULT 0, party_id char(36), vid char(36), vno varchar(100), vdate datetime, item_id char(36), unit_id char(36), attribute1_id char(36),
+  attribute2_id char(36), attribute3_id char(36), attribute4_id char(36), attribute5_id char(36), qty decimal(20,6) DEFAULT 0,
+  pack_qty decimal(20,6) DEFAULT 0, doc_rate decimal(20,6) DEFAULT 0, effective_rate decimal(20,6) DEFAULT 0, cost_price decimal(20,6) DEFAULT 0,
+  ri_tag int DEFAULT 0, remark varchar(250), approval_status int DEFAULT 0, sub_item_id char(36), amount decimal(20,6) DEFAULT 0, detail_id char(36),
+  with_jobber int DEFAULT 0, cancel_flag int DEFAULT 0, line_level_barcode varchar(100), sales_rate decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, gpack_qty decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, ref_no varchar(100), ref_date datetime,
+  dealer_rate decimal(20,6) DEFAULT 0, project_id char(36), work_order_id char(36), site_id char(36), project_activity_id char(36),
+  age decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_stock_0 (company_id, vid), KEY ix_et_stock_1 (item_id, branch_id, warehouse_id),
+  KEY ix_et_stock_2 (detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Serials of stock movements (SaveEtStockMultiDetail).
+CREATE TABLE et_stock_multi_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), sub_item_id char(36), value_1 varchar(180), value_2 varchar(45), value_3 varchar(45), ri_tag int DEFAULT 0,
+  qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, stock_id char(36), cancel_flag int DEFAULT 0, grand_pack_qty decimal(20,6) DEFAULT 0,
+  mrp decimal(20,6) DEFAULT 0, sales_price decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_stock_multi_detail_0 (company_id, vid),
+  KEY ix_et_stock_multi_detail_1 (item_id, value_1), KEY ix_et_stock_multi_detail_2 (stock_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Stock on hand by branch, warehouse and item, kept in step with et_stock (SaveEtStockBalance).
+CREATE TABLE et_stock_balance (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  item_id char(36), qty decimal(20,6) DEFAULT 0, KEY ix_et_stock_balance_0 (company_id), KEY ix_et_stock_balance_1 (item_id, branch_id, warehouse_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Serials kept as runs of numbers (SaveEtMultiDetailRange): the code reads from_range/to_range and `from`/`to`.
+CREATE TABLE tr_multi_detail_range (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), from_range varchar(30), to_range varchar(30), qty decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, vdate datetime,
+  branch_id char(36), warehouse_id char(36), sync_state int DEFAULT 0, `from` varchar(30) AS (from_range) VIRTUAL,
+  `to` varchar(30) AS (to_range) VIRTUAL, KEY ix_tr_multi_detail_range_0 (company_id, vid), KEY ix_tr_multi_detail_range_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Batch movements (SaveEtBatch).
+CREATE TABLE et_batch (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  warehouse_id char(36), vtype int DEFAULT 0, vno varchar(100), vdate datetime, item_id char(36), sub_item_id char(36), batch_no varchar(100),
+  manufacturing_date datetime, expiry_date datetime, mrp decimal(20,6) DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, detail_id char(36),
+  ri_tag int DEFAULT 0, qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, barcode varchar(100), manufacturer_name varchar(100),
+  retailer_markup decimal(20,6) DEFAULT 0, wholesale_markup decimal(20,6) DEFAULT 0, wholesale_rate decimal(20,6) DEFAULT 0,
+  dealer_markup decimal(20,6) DEFAULT 0, dealer_rate decimal(20,6) DEFAULT 0, remark varchar(250), scheme_on decimal(20,6) DEFAULT 0,
+  free_qty decimal(20,6) DEFAULT 0, cost_price decimal(20,6) DEFAULT 0, approval_status int DEFAULT 0, pur_price decimal(20,6) DEFAULT 0,
+  cancel_flag int DEFAULT 0, free_pack_qty decimal(20,6) DEFAULT 0, gpack_qty decimal(20,6) DEFAULT 0, free_gpack_qty decimal(20,6) DEFAULT 0,
+  scheme_free_qty decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_batch_0 (company_id, vid), KEY ix_et_batch_1 (item_id, batch_no),
+  KEY ix_et_batch_2 (detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Batch detail of document lines as shown (SaveTrBatch; id is the line).
+CREATE TABLE tr_batch (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36), vdate datetime,
+  item_id char(36), sub_item_id char(36), batch_no varchar(100), manufacturer_name varchar(100), manufacturing_date datetime, expiry_date datetime,
+  qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, barcode varchar(100), mrp decimal(20,6) DEFAULT 0,
+  detail_id char(36), KEY ix_tr_batch_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Barcodes moved by document lines (SaveEtBarcode).
+CREATE TABLE et_barcode (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  vid char(36), detail_id char(36), vtype int DEFAULT 0, barcode varchar(100), item_id char(36), attrib_id_1 decimal(20,6) DEFAULT 0,
+  attrib_id_2 decimal(20,6) DEFAULT 0, attrib_id_3 decimal(20,6) DEFAULT 0, attrib_id_4 decimal(20,6) DEFAULT 0, attrib_id_5 decimal(20,6) DEFAULT 0,
+  qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, gpack_qty decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, vdate datetime,
+  sales_rate decimal(20,6) DEFAULT 0, wholesale_rate decimal(20,6) DEFAULT 0, dealer_rate decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0,
+  pur_rate decimal(20,6) DEFAULT 0, markup_per decimal(20,6) DEFAULT 0, wholesales_markup_per decimal(20,6) DEFAULT 0,
+  dealer_markup_per decimal(20,6) DEFAULT 0, payment_stage int DEFAULT 0, user_barcode varchar(50), garment_item_type int DEFAULT 0,
+  sync_state int DEFAULT 0, KEY ix_et_barcode_0 (company_id, vid), KEY ix_et_barcode_1 (barcode), KEY ix_et_barcode_2 (detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Serial numbers of document lines (SaveEtMultiDetail).
+CREATE TABLE tr_multi_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), sub_item_id char(36), value_1 varchar(180), value_2 varchar(45), value_3 varchar(45),
+  qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, grand_pack_qty decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0,
+  sales_price decimal(20,6) DEFAULT 0, prefix varchar(100), num int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_tr_multi_detail_0 (company_id, vid),
+  KEY ix_tr_multi_detail_1 (value_1), KEY ix_tr_multi_detail_2 (detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Measured pieces of document lines (SaveEtDimensionDetail).
+CREATE TABLE tr_dimension_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), description varchar(250), length decimal(20,6) DEFAULT 0, breadth decimal(20,6) DEFAULT 0,
+  height decimal(20,6) DEFAULT 0, nos decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, `sequence` int DEFAULT 0,
+  KEY ix_tr_dimension_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Bundle items as sold, before their items replace them in the document (SaveEtInvoiceMainItem).
+CREATE TABLE tr_invoice_main_item (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, unit_id char(36),
+  `sequence` int DEFAULT 0, KEY ix_tr_invoice_main_item_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- What a document keeps beyond its header table (SaveEtDocumentExtin; id is the document).
+CREATE TABLE tr_document_extin (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vno varchar(100),
+  vdate datetime, shipping_company_address varchar(250), bill_of_entry_no varchar(100), bill_of_entry_date datetime, buyer_gst_in varchar(100),
+  insurance decimal(20,6) DEFAULT 0, loading decimal(20,6) DEFAULT 0, custom_expense decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0,
+  pur_documentation decimal(20,6) DEFAULT 0, pur_bank_charges decimal(20,6) DEFAULT 0, other_cess_amount_total decimal(20,6) DEFAULT 0,
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, less_ret1_claimed_amt decimal(20,6) DEFAULT 0, less_ret2_claimed_amt decimal(20,6) DEFAULT 0,
+  less_ret3_claimed_amt decimal(20,6) DEFAULT 0, promo_discount_total decimal(20,6) DEFAULT 0, KEY ix_tr_document_extin_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Project, work order, site and activity of document lines (SaveEtDocumentExtinDetail; id is the line).
+CREATE TABLE tr_document_extin_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  vno varchar(100), vdate datetime, project_id char(36), work_order_id char(36), site_id char(36), project_activity_id char(36), salesman_id char(36),
+  KEY ix_tr_document_extin_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Bills left open or settled (SaveEtBillOutstanding): amount in base currency, cur_amount in the bill currency.
+CREATE TABLE et_bill_outstanding (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), detail_id char(36), vno varchar(100),
+  vdate datetime, vtype int DEFAULT 0, location_id char(36), party_id char(36), sub_party_id char(36), bill_id char(36), bill_no varchar(100),
+  bill_date datetime, debit_credit int DEFAULT 0, amount decimal(20,6) DEFAULT 0, cur_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  cur_amount decimal(20,6) DEFAULT 0, cash_discount decimal(20,6) DEFAULT 0, type int DEFAULT 0, fluctuation decimal(20,6) DEFAULT 0,
+  remark varchar(250), approval_status int DEFAULT 0, cancel_flag int DEFAULT 0, salesman_id char(36), due_date datetime, sync_state int DEFAULT 0,
+  KEY ix_et_bill_outstanding_0 (company_id, vid), KEY ix_et_bill_outstanding_1 (party_id, bill_id), KEY ix_et_bill_outstanding_2 (bill_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Tax deducted at source on documents (SaveEtTDSPosting).
+CREATE TABLE et_tds (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), detail_id char(36),
+  vtype int DEFAULT 0, vno varchar(100), vdate datetime, branch_id char(36), deductee_party_id char(36), tds_gl_id char(36), section_id char(36),
+  rate decimal(20,6) DEFAULT 0, gross_amount decimal(20,6) DEFAULT 0, tds_amount decimal(20,6) DEFAULT 0, approval_status int DEFAULT 0,
+  posted int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_tds_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Journal vouchers (SaveEtJournalVoucher).
+CREATE TABLE tr_journal (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), category_id char(36),
+  vtype int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, narration varchar(500),
+  approval_status int DEFAULT 0, sub_type int DEFAULT 0, amount decimal(20,6) DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10),
+  conv_rate decimal(20,6) DEFAULT 0, user_id char(36), remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100),
+  udf5 varchar(100), ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
+  ledger_attribute5_id char(36), cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_journal_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ledger lines of journal vouchers (SaveEtJournalVoucherDetail).
+CREATE TABLE tr_journal_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  vtype int DEFAULT 0, sr_no int DEFAULT 0, gl_id char(36), party_id char(36), amount_fc decimal(20,6) DEFAULT 0, amount_lc decimal(20,6) DEFAULT 0,
+  remark varchar(250), tender_no varchar(100), bank_ref_id char(36), bank_date datetime, beneficiary varchar(100), attribute1_id char(36),
+  attribute2_id char(36), attribute3_id char(36), attribute4_id char(36), attribute5_id char(36), debit_credit int DEFAULT 0, pdc_detail_id char(36),
+  payment_status int DEFAULT 0, tds_section_id char(36), tds_gl_id char(36), tds_gross_amount decimal(20,6) DEFAULT 0, tds_rate decimal(20,6) DEFAULT 0,
+  tds_amount decimal(20,6) DEFAULT 0, on_behalf_of_branch_id char(36), project_id char(36), work_order_id char(36), site_id char(36),
+  project_activity_id char(36), currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_journal_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Party payments and receipts (SaveEtPartyPayment).
+CREATE TABLE tr_payment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), category_id char(36),
+  vtype int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, remark varchar(250),
+  approval_status int DEFAULT 0, party_id char(36), cash_bank_id char(36), currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  total_fc decimal(20,6) DEFAULT 0, total_lc decimal(20,6) DEFAULT 0, cash_discount_fc decimal(20,6) DEFAULT 0, cash_discount_lc decimal(20,6) DEFAULT 0,
+  bank_charges_fc decimal(20,6) DEFAULT 0, bank_charges_lc decimal(20,6) DEFAULT 0, delay_interest_fc decimal(20,6) DEFAULT 0,
+  delay_interest_lc decimal(20,6) DEFAULT 0, tds_fc decimal(20,6) DEFAULT 0, tds_lc decimal(20,6) DEFAULT 0, on_account_fc decimal(20,6) DEFAULT 0,
+  on_account_lc decimal(20,6) DEFAULT 0, net_receipt_fc decimal(20,6) DEFAULT 0, net_receipt_lc decimal(20,6) DEFAULT 0,
+  net_bank_receipt_fc decimal(20,6) DEFAULT 0, net_bank_receipt_lc decimal(20,6) DEFAULT 0, total_receipt_fc decimal(20,6) DEFAULT 0,
+  total_receipt_lc decimal(20,6) DEFAULT 0, fluctuation decimal(20,6) DEFAULT 0, cheque_no varchar(100), bank_ref_id char(36), bank_ref_date datetime,
+  salesman_id char(36), agent_id char(36), party_email varchar(100), payment_status int DEFAULT 0, tds_section_id char(36), tds_gl_id char(36),
+  tds_rate decimal(20,6) DEFAULT 0, debit_credit int DEFAULT 0, ledger_attribute1_id char(36), ledger_attribute2_id char(36),
+  ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_payment_0 (company_id, vdate), KEY ix_tr_payment_1 (party_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Receipt and payment vouchers (SaveEtPaymentVoucher).
+CREATE TABLE tr_cash_bank (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), category_id char(36),
+  vtype int DEFAULT 0, tender_posting_type int DEFAULT 0, tender_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100),
+  vno varchar(100), vdate datetime, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, narration varchar(500), approval_status int DEFAULT 0,
+  payment_voucher_type int DEFAULT 0, ref_no varchar(100), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_cash_bank_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ledger lines of receipt and payment vouchers (SaveEtPaymentVoucherDetail).
+CREATE TABLE tr_cash_bank_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  vtype int DEFAULT 0, sr_no int DEFAULT 0, gl_id char(36), party_id char(36), amount_fc decimal(20,6) DEFAULT 0, amount_lc decimal(20,6) DEFAULT 0,
+  remark varchar(250), tender_no varchar(100), bank_ref_id char(36), bank_date datetime, beneficiary varchar(100), attribute1_id char(36),
+  attribute2_id char(36), attribute3_id char(36), attribute4_id char(36), attribute5_id char(36), debit_credit int DEFAULT 0, pdc_detail_id char(36),
+  payment_status int DEFAULT 0, tds_section_id char(36), tds_gl_id char(36), tds_gross_amount decimal(20,6) DEFAULT 0, tds_rate decimal(20,6) DEFAULT 0,
+  tds_amount decimal(20,6) DEFAULT 0, on_behalf_of_branch_id char(36), project_id char(36), work_order_id char(36), site_id char(36),
+  project_activity_id char(36), currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_cash_bank_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Contra: money moved between cash and bank ledgers (SaveEtTransferJournalVoucher).
+CREATE TABLE tr_transfer_journal (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), category_id char(36),
+  vtype int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, narration varchar(500),
+  approval_status int DEFAULT 0, from_tender_id char(36), to_tender_id char(36), amount decimal(20,6) DEFAULT 0, tender_no varchar(100),
+  bank_ref_id char(36), dated datetime, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_tr_transfer_journal_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Expense journals (SaveEtExpenseJournalVoucher).
+CREATE TABLE tr_expense_journal (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), category_id char(36),
+  vtype int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, narration varchar(500),
+  approval_status int DEFAULT 0, party_id char(36), ref_no varchar(100), ref_date datetime, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  taxable_fc decimal(20,6) DEFAULT 0, taxable_lc decimal(20,6) DEFAULT 0, tax_code_id char(36), tax_amount_fc decimal(20,6) DEFAULT 0,
+  tax_amount_lc decimal(20,6) DEFAULT 0, igst_amount decimal(20,6) DEFAULT 0, cgst_amount decimal(20,6) DEFAULT 0, sgst_amount decimal(20,6) DEFAULT 0,
+  round_off_fc decimal(20,6) DEFAULT 0, round_off_lc decimal(20,6) DEFAULT 0, bill_amount_fc decimal(20,6) DEFAULT 0,
+  bill_amount_lc decimal(20,6) DEFAULT 0, net_amount_fc decimal(20,6) DEFAULT 0, net_amount_lc decimal(20,6) DEFAULT 0, item_id char(36),
+  tds_gl_id char(36), tds_section_id char(36), tds_rate decimal(20,6) DEFAULT 0, tds_amount decimal(20,6) DEFAULT 0, cancel_flag int DEFAULT 0,
+  sync_state int DEFAULT 0, KEY ix_tr_expense_journal_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ledger lines of expense journals (SaveEtExpenseJournalVoucherDetail).
+CREATE TABLE tr_expense_journal_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  vtype int DEFAULT 0, sr_no int DEFAULT 0, gl_id char(36), party_id char(36), amount_fc decimal(20,6) DEFAULT 0, amount_lc decimal(20,6) DEFAULT 0,
+  remark varchar(250), tender_no varchar(100), bank_ref_id char(36), bank_date datetime, beneficiary varchar(100), attribute1_id char(36),
+  attribute2_id char(36), attribute3_id char(36), attribute4_id char(36), attribute5_id char(36), debit_credit int DEFAULT 0, pdc_detail_id char(36),
+  payment_status int DEFAULT 0, tds_section_id char(36), tds_gl_id char(36), tds_gross_amount decimal(20,6) DEFAULT 0, tds_rate decimal(20,6) DEFAULT 0,
+  tds_amount decimal(20,6) DEFAULT 0, on_behalf_of_branch_id char(36), project_id char(36), work_order_id char(36), site_id char(36),
+  project_activity_id char(36), currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_expense_journal_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- GST input credit reversals (SaveEtGSTITCReversalVoucher).
+CREATE TABLE tr_gst_itc_reverse (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
+  prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, reversal_reason int DEFAULT 0,
+  input_igst decimal(20,6) DEFAULT 0, input_cgst decimal(20,6) DEFAULT 0, input_sgst decimal(20,6) DEFAULT 0, input_cess decimal(20,6) DEFAULT 0,
+  debit_ledger_id char(36), int_expense_debit_gl_id char(36), int_expense_debit_amount decimal(20,6) DEFAULT 0, int_payable_credit_gl_id char(36),
+  int_payable_credit_amount decimal(20,6) DEFAULT 0, remarks varchar(250), approval_status int DEFAULT 0, cancel_flag int DEFAULT 0,
+  sync_state int DEFAULT 0, KEY ix_tr_gst_itc_reverse_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Tenders a POS document was paid by (SaveTenderDetail).
+CREATE TABLE et_tender (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  tender_id char(36), given decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, bank_id char(36), tender_date datetime, card_type int DEFAULT 0,
+  credit_note_id char(36), tender_no varchar(100), name_on_card varchar(100), approval_code varchar(50), loyalty_point decimal(20,6) DEFAULT 0,
+  loyalty_rate decimal(20,6) DEFAULT 0, advance_order_id char(36), pos_party_id char(36), sdc int DEFAULT 0, KEY ix_et_tender_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Material adjustments (SaveEtMaterialAdjustment).
+CREATE TABLE tr_material_adjustment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  vtype int DEFAULT 0, category_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), approval_status int DEFAULT 0,
+  ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
+  ledger_attribute5_id char(36), tally_id varchar(50), party_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_material_adjustment_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of material adjustments (SaveEtMaterialAdjustmentDetail).
+CREATE TABLE tr_material_adjustment_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  vtype int DEFAULT 0, sr_no int DEFAULT 0, item_id char(36), sub_item_id char(36), print_description varchar(600), unit_id char(36),
+  qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), pack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, effective_rate decimal(20,6) DEFAULT 0, attribute1_id char(36), attribute2_id char(36), attribute3_id char(36),
+  attribute4_id char(36), attribute5_id char(36), posting_gl_id char(36), remark varchar(250), ri_tag int DEFAULT 0, item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100), barcode varchar(100),
+  line_level_barcode varchar(100), sales_rate decimal(20,6) DEFAULT 0, wholesale_rate decimal(20,6) DEFAULT 0, gpack_unit_id char(36),
+  gpack_qty decimal(20,6) DEFAULT 0, dealer_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, bundle_parent_id char(36),
+  sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_material_adjustment_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Material moved to, between or from project sites (SaveEtMaterialSite).
+CREATE TABLE tr_material_site (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  vtype int DEFAULT 0, category_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), approval_status int DEFAULT 0,
+  ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
+  ledger_attribute5_id char(36), tally_id varchar(50), project_id char(36), work_order_id char(36), site_id char(36), to_project_id char(36),
+  to_work_order_id char(36), to_site_id char(36), project_activity_id char(36), to_project_activity_id char(36), cancel_flag int DEFAULT 0,
+  sync_state int DEFAULT 0, KEY ix_tr_material_site_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of material site documents (SaveEtMaterialSiteDetail).
+CREATE TABLE tr_material_site_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  vtype int DEFAULT 0, sr_no int DEFAULT 0, item_id char(36), sub_item_id char(36), print_description varchar(600), unit_id char(36),
+  qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), pack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, effective_rate decimal(20,6) DEFAULT 0, attribute1_id char(36), attribute2_id char(36), attribute3_id char(36),
+  attribute4_id char(36), attribute5_id char(36), posting_gl_id char(36), remark varchar(250), ri_tag int DEFAULT 0, item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100), barcode varchar(100),
+  line_level_barcode varchar(100), sales_rate decimal(20,6) DEFAULT 0, wholesale_rate decimal(20,6) DEFAULT 0, gpack_unit_id char(36),
+  gpack_qty decimal(20,6) DEFAULT 0, dealer_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, bundle_parent_id char(36),
+  sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_material_site_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Post-dated cheques (SaveEtPDC).
+CREATE TABLE tr_pdc (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
+  prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, remark varchar(250), approval_status int DEFAULT 0,
+  cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_tr_pdc_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Cheques of a PDC entry (SaveEtPDCDetail).
+CREATE TABLE tr_pdc_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), branch_id char(36),
+  vtype int DEFAULT 0, sr_no int DEFAULT 0, party_id char(36), bank_id char(36), cheque_no varchar(100), dated datetime, amount decimal(20,6) DEFAULT 0,
+  remark varchar(250), sync_state int DEFAULT 0, KEY ix_tr_pdc_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- GST set-off vouchers (SaveEtGSTAdjustment).
+CREATE TABLE tr_gst_adjustment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  month int DEFAULT 0, year int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  available_integrated_tax decimal(20,6) DEFAULT 0, available_central_tax decimal(20,6) DEFAULT 0, available_state_tax decimal(20,6) DEFAULT 0,
+  available_cess decimal(20,6) DEFAULT 0, narration varchar(500), approval_status int DEFAULT 0, gstn_no varchar(20), cancel_flag int DEFAULT 0,
+  sync_state int DEFAULT 0, KEY ix_tr_gst_adjustment_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Rows of GST set-off vouchers (SaveEtGSTAdjustmentDetail).
+CREATE TABLE tr_gst_adjustment_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), row_type int DEFAULT 0,
+  tax_payable decimal(20,6) DEFAULT 0, interest decimal(20,6) DEFAULT 0, late_fee decimal(20,6) DEFAULT 0, total_tax_payable decimal(20,6) DEFAULT 0,
+  itc_integrated_tax decimal(20,6) DEFAULT 0, itc_central_tax decimal(20,6) DEFAULT 0, itc_state_tax decimal(20,6) DEFAULT 0,
+  itc_cess decimal(20,6) DEFAULT 0, tax_paid decimal(20,6) DEFAULT 0, paid_in_cash decimal(20,6) DEFAULT 0, total_adjusted decimal(20,6) DEFAULT 0,
+  reverse_charge_payable decimal(20,6) DEFAULT 0, reverse_charge_paid_in_cash decimal(20,6) DEFAULT 0,
+  KEY ix_tr_gst_adjustment_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Items taken into fixed assets (SaveEtInventoryToAsset).
+CREATE TABLE tr_inventory_to_asset (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  vtype int DEFAULT 0, inventory_item_id char(36), asset_item_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100),
+  vdate datetime, cost decimal(20,6) DEFAULT 0, opening_depreciation decimal(20,6) DEFAULT 0, depreciation_month int DEFAULT 0,
+  quantity decimal(20,6) DEFAULT 0, remark varchar(250), approval_status int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_inventory_to_asset_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Assets made by inventory-to-asset documents (SaveEtInventoryToAssetDetail).
+CREATE TABLE tr_inventory_to_asset_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), asset_item_id char(36),
+  asset_prefix varchar(20), asset_num int DEFAULT 0, asset_no varchar(50), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36),
+  attribute4_id char(36), attribute5_id char(36), bill_no varchar(100), bill_date datetime, vendor_id char(36), branch_id char(36),
+  cost decimal(20,6) DEFAULT 0, opening_depreciation decimal(20,6) DEFAULT 0, depreciation_month int DEFAULT 0, vtype int DEFAULT 0, vdate datetime,
+  product_description varchar(250), remark varchar(250), sync_state int DEFAULT 0, party_id char(36),
+  KEY ix_tr_inventory_to_asset_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Fixed assets taken back into inventory (SaveEtAssetToInventory).
+CREATE TABLE tr_asset_to_inventory (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  vdate datetime, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vtype int DEFAULT 0, asset_item_id char(36),
+  asset_no varchar(50), inventory_item_id char(36), from_attribute1_id char(36), from_attribute2_id char(36), from_attribute3_id char(36),
+  from_attribute4_id char(36), from_attribute5_id char(36), approval_status int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_asset_to_inventory_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Advance receipts and payments with their tax (SaveEtAdvancePaymentDetail).
+CREATE TABLE et_advance_payment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), detail_id char(36),
+  vtype int DEFAULT 0, party_id char(36), item_id char(36), amount decimal(20,6) DEFAULT 0, igst decimal(20,6) DEFAULT 0, cgst decimal(20,6) DEFAULT 0,
+  sgst decimal(20,6) DEFAULT 0, cess decimal(20,6) DEFAULT 0, taxable decimal(20,6) DEFAULT 0, advance_type int DEFAULT 0, branch_id char(36),
+  vdate datetime, state_cess decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_advance_payment_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Investments bought or sold through vouchers (SaveEtInvestmentDetail).
+CREATE TABLE et_investment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  branch_id char(36), vdate datetime, detail_id char(36), gl_id char(36), item_id char(36), amount decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0,
+  rate decimal(20,6) DEFAULT 0, debit_credit int DEFAULT 0, charges decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_et_investment_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Eye test figures of optical document lines (SaveEtOpticalDetail).
+CREATE TABLE tr_optical_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), left_ucva varchar(20), left_sph varchar(20), left_cyl varchar(20), left_axis varchar(20), left_prism varchar(20),
+  left_add varchar(20), left_cva varchar(20), right_ucva varchar(20), right_sph varchar(20), right_cyl varchar(20), right_axis varchar(20),
+  right_prism varchar(20), right_add varchar(20), right_cva varchar(20), KEY ix_tr_optical_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Cashew production figures of document lines (SaveEtCashewDetail).
+CREATE TABLE tr_cashew_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), nut_count int DEFAULT 0, rcn_moisture decimal(20,6) DEFAULT 0, rbs_out_turn decimal(20,6) DEFAULT 0,
+  projected_out_turn decimal(20,6) DEFAULT 0, KEY ix_tr_cashew_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Jewellery tags of document lines (SaveEtJwelleryDetail).
+CREATE TABLE tr_jwellery_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), tag_no varchar(50), tag_no_val int DEFAULT 0, tag_function int DEFAULT 0, gross_weight decimal(20,6) DEFAULT 0,
+  rate decimal(20,6) DEFAULT 0, making_charges decimal(20,6) DEFAULT 0, other_charges decimal(20,6) DEFAULT 0, cost decimal(20,6) DEFAULT 0,
+  mrp decimal(20,6) DEFAULT 0, diamond_total_nos decimal(20,6) DEFAULT 0, diamond_total_carat decimal(20,6) DEFAULT 0,
+  diamond_total_weight decimal(20,6) DEFAULT 0, diamond_total_purchase_amount decimal(20,6) DEFAULT 0,
+  diamond_total_sales_amount decimal(20,6) DEFAULT 0, other_weight decimal(20,6) DEFAULT 0, metal_weight decimal(20,6) DEFAULT 0, vdate datetime,
+  vno varchar(100), image1_url varchar(250), image2_url varchar(250), image3_url varchar(250), hallmark varchar(50), weight decimal(20,6) DEFAULT 0,
+  KEY ix_tr_jwellery_detail_0 (company_id, vid), KEY ix_tr_jwellery_detail_1 (tag_no)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Stones of jewellery tags (SaveEtJwelleryDiamondDetail).
+CREATE TABLE tr_jwellery_diamond_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), jwellery_detail_id char(36), item_id char(36), description varchar(250), nos decimal(20,6) DEFAULT 0,
+  carat decimal(20,6) DEFAULT 0, weight decimal(20,6) DEFAULT 0, purchase_rate decimal(20,6) DEFAULT 0, purchase_amount decimal(20,6) DEFAULT 0,
+  sales_rate decimal(20,6) DEFAULT 0, sales_amount decimal(20,6) DEFAULT 0, size varchar(50), color varchar(50), cut varchar(50), clarity varchar(50),
+  certificate_no varchar(50), KEY ix_tr_jwellery_diamond_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Material a job worker consumed for a line (SaveEtJobberConsumptionDetail).
+CREATE TABLE tr_jobber_consumption_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), sub_item_id char(36), unit_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36), attribute5_id char(36),
+  item_master_udf1 varchar(100), item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100),
+  item_master_udf5 varchar(100), gpack_qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0,
+  KEY ix_tr_jobber_consumption_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Who saved which document when (SaveLogTransaction; mode 0 new, 1 edit).
+CREATE TABLE log_transaction (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), prefix varchar(100),
+  num int DEFAULT 0, suffix varchar(100), vno varchar(100), vtype int DEFAULT 0, mode int DEFAULT 0, vdate datetime, branch_id char(36),
+  user_id char(36), amount decimal(20,6) DEFAULT 0, remark varchar(250), party_id char(36), gl_id char(36), pos_party_id char(36),
+  document_status int DEFAULT 0, salesman_id char(36), employee_id char(36), platform varchar(50), category_id char(36), sync_state int DEFAULT 0,
+  KEY ix_log_transaction_0 (company_id, vid), KEY ix_log_transaction_1 (vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Alterations taken in at the POS counter.
+CREATE TABLE tr_pos_alteration_order (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, charges decimal(20,6) DEFAULT 0,
+  counter_id char(36), item_description varchar(250), pos_party_id char(36), qty decimal(20,6) DEFAULT 0, trial_date datetime, party_id char(36),
+  warehouse_id char(36), KEY ix_tr_pos_alteration_order_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Altered pieces handed back.
+CREATE TABLE tr_pos_alteration_delivery (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, alteration_description varchar(250),
+  charges decimal(20,6) DEFAULT 0, counter_id char(36), item_description varchar(250), pos_party_id char(36), party_id char(36), warehouse_id char(36),
+  KEY ix_tr_pos_alteration_delivery_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Money received from or paid to POS customers.
+CREATE TABLE tr_pos_payment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, bank_id char(36),
+  cheque_no varchar(100), contra_gl_id char(36), party_id char(36), pos_party_id char(36), rec_pay int DEFAULT 0, warehouse_id char(36),
+  KEY ix_tr_pos_payment_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Marketplace settlements.
+CREATE TABLE tr_market_place_payment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, cash_bank_gl_id char(36),
+  party_id char(36), ref_date datetime, ref_no varchar(100), warehouse_id char(36), KEY ix_tr_market_place_payment_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_market_place_payment.
+CREATE TABLE tr_market_place_payment_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
+  sync_state int DEFAULT 0, settlement_amount decimal(20,6) DEFAULT 0, tcs decimal(20,6) DEFAULT 0, total_charges decimal(20,6) DEFAULT 0,
+  KEY ix_tr_market_place_payment_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Cheques returned.
+CREATE TABLE tr_cheque_return (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
+  warehouse_id char(36), KEY ix_tr_cheque_return_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Funds sent from one branch to another.
+CREATE TABLE tr_interbranch_fund_transfer (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
+  warehouse_id char(36), KEY ix_tr_interbranch_fund_transfer_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Sales and purchase journals.
+CREATE TABLE tr_sp_journal (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
+  warehouse_id char(36), KEY ix_tr_sp_journal_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_sp_journal.
+CREATE TABLE tr_sp_journal_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
+  sync_state int DEFAULT 0, KEY ix_tr_sp_journal_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Adjustment entries.
+CREATE TABLE tr_mym_adjustment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
+  warehouse_id char(36), KEY ix_tr_mym_adjustment_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_mym_adjustment.
+CREATE TABLE tr_mym_adjustment_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
+  sync_state int DEFAULT 0, KEY ix_tr_mym_adjustment_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- POS tender settlements.
+CREATE TABLE tr_tender_settlement (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
+  warehouse_id char(36), KEY ix_tr_tender_settlement_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_tender_settlement.
+CREATE TABLE tr_tender_settlement_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
+  sync_state int DEFAULT 0, KEY ix_tr_tender_settlement_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Fixed assets moved between branches or hands.
+CREATE TABLE tr_asset_transfer (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
+  warehouse_id char(36), asset_item_id char(36), KEY ix_tr_asset_transfer_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Material bills of quantities of projects.
+CREATE TABLE tr_project_boq (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
+  warehouse_id char(36), project_id char(36), KEY ix_tr_project_boq_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_project_boq.
+CREATE TABLE tr_project_boq_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
+  sync_state int DEFAULT 0, KEY ix_tr_project_boq_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
