@@ -1,3 +1,5 @@
+using ABGeneral;
+
 namespace ABServer
 {
     /// <summary>
@@ -167,6 +169,39 @@ namespace ABServer
                 "select c.id, c.company_name as name, c.code from con_setup_general ch inner join enterprise.ent_company c on c.id = ch.company_id " +
                 " where ch.parent_company_id = @1 order by c.company_name"));
             #endregion
+
+            #region Approvals, schedules, integrations and other configuration
+            // The advancement of a document type's approval at a level: one row per location.
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_ApprovalAdvancement, new Query(
+                "select a.approval_type, a.default_approver_id, a.location_id, a.location_user_id, u.name as location_user_name " +
+                " from con_uisetup_approval_adv a left outer join ent_user u on u.id = a.location_user_id " +
+                " where a.enterprise_id = @0 and a.company_id = @1 and a.vtype = @2 and a.`level` = @3"));
+
+            // The schedule of a document (its first row holds the schedule's setup).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetScheduleConfiguration, new Query(
+                "select s.description, s.schedule_interval, s.start_date, s.end_date, s.day_of_week, s.day_of_month, s.month, s.schedule_on, s.status " +
+                " from con_schedule_document s where s.enterprise_id = @0 and s.company_id = @1 and s.vtype = @2 and s.vid = @3 order by s.schedule_on"));
+            // The party and the amount of a document (@1) from its postings (@0, its table, is not
+            // needed: every document posts to et_transaction_master).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetMiscInfoForScheduler, new Query(
+                "select max(t.party_id) as party_id, sum(abs(t.amount)) / 2 as amount from et_transaction_master t where t.vid = @1 and @0 = @0"));
+
+            // @2: the bank and user conditions of the caller.
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_Integration_Config, new Query(
+                "select i.config_value, i.status, i.bank_id, i.user_id, i.source from con_setup_integration i where i.company_id = @0 and i.int_type = @1 @2 order by i.updated_at desc"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_AttendanceIntegrationConnection, new Query(
+                "select a.db_type, a.server_name, a.user_name, a.db_password, a.db_name, a.port_no, a.file_path, a.query " +
+                " from con_setup_hr_att_int a where a.enterprise_id = @0 and a.company_id = @1"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.GetSalaryComponentsPercentage, new Query(
+                "select s.* from con_salary_component s where s.enterprise_id = @0 and s.company_id = @1"));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_GhanaTaxcodeMapping, new Query(
+                "select m.mapping_type, m.id1 as tax_code_id, t.name as tax_code_name from map_common m left outer join mst_tax_code t on t.id = m.id1 " +
+                " where m.company_id = @0 and m.mapping_type in (" + (int)ABMappingType.Ghana_Input_Taxcode + ", " + (int)ABMappingType.Ghana_Output_Taxcode + ", " +
+                (int)ABMappingType.Ghana_Suspension + ")"));
+            #endregion
         }
 
         static void PopulateSetSetup()
@@ -236,6 +271,59 @@ namespace ABServer
                 "delete from con_grid where enterprise_id = @0 and vtype = @1 and web_desktop = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.Save_GridConfig, new Query(InsertText("con_grid",
                 "id, updated_at, enterprise_id, vtype, config_value, web_desktop")));
+            #endregion
+
+            #region Approvals, schedules, integrations and other configuration
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_ApprovalAdvancement, new Query(
+                "delete from con_uisetup_approval_adv where enterprise_id = @0 and company_id = @1 and vtype = @2 and `level` = @3"));
+            m_ListSetSubQuery.Add(SetQuerySubType.Save_ApprovalAdvancement, new Query(
+                "insert into con_uisetup_approval_adv (id, updated_at, enterprise_id, company_id, vtype, `level`, approval_type, default_approver_id, location_id, location_user_id) " +
+                " values (@0, @1, @2, @3, @4, @5, @6, @7, @8, @9)"));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteScheduleConfiguration, new Query(
+                "delete from con_schedule_document where enterprise_id = @0 and company_id = @1 and vid = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveScheduleConfiguration, new Query(InsertText("con_schedule_document",
+                "id, updated_at, enterprise_id, company_id, vtype, vid, party_id, amount, description, schedule_interval, start_date, end_date, day_of_week, " +
+                "day_of_month, month, schedule_on")));
+            // What was done with a scheduled document on its date.
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateScheduleDocumentStatus, new Query(
+                "update con_schedule_document set status = @5, updated_at = now(), sync_state = 0 where enterprise_id = @0 and company_id = @1 and vtype = @2 and vid = @3 " +
+                " and date(schedule_on) = date(@4)"));
+
+            // One row per service and user (and bank account); a save replaces its setup and
+            // waits for the service's answer again.
+            const string IntegrationColumns = "id, updated_at, enterprise_id, company_id, bank_id, user_id, int_type, config_value, source";
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveUpdateConIntegrationGeneralConfig, new Query(UpsertText("con_setup_integration",
+                "company_id = @3 and int_type = @6 and ifnull(user_id, '') = ifnull(@5, '')", IntegrationColumns, "enterprise_id", "company_id", "int_type", "user_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveUpdateConIntegrationBankAccount, new Query(UpsertText("con_setup_integration",
+                "company_id = @3 and int_type = @6 and bank_id = @4 and ifnull(user_id, '') = ifnull(@5, '')", IntegrationColumns, "enterprise_id", "company_id", "int_type", "bank_id", "user_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveUpdate_Integration_Config_Without_bank, new Query(UpsertText("con_setup_integration",
+                "company_id = @3 and int_type = @6 and ifnull(user_id, '') = ifnull(@5, '')", IntegrationColumns, "enterprise_id", "company_id", "int_type", "user_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.Update_Integration_ConfigStatus, new Query(
+                "update con_setup_integration set status = @5, updated_at = now() where enterprise_id = @0 and company_id = @1 and int_type = @4 " +
+                " and ifnull(bank_id, '') = ifnull(@2, '') and ifnull(user_id, '') = ifnull(@3, '')"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveUpdate_Integration_Razropay, new Query(UpsertText("con_setup_razorpay", "id = @0",
+                "id, updated_at, enterprise_id, company_id, account_id, stakeholder_id, product_id, tnc_accepted", "enterprise_id", "company_id")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveUpdate_AttendanceIntegrationConnection, new Query(UpsertText("con_setup_hr_att_int", "company_id = @3",
+                "id, updated_at, enterprise_id, company_id, db_type, server_name, user_name, db_password, db_name, port_no, file_path, query", "enterprise_id", "company_id")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveSalaryComponentsPercentage, new Query(UpsertText("con_salary_component", "company_id = @3",
+                "id, updated_at, enterprise_id, company_id, misc1_per, misc2_per, misc3_per, misc4_per, misc5_per, misc6_per, misc7_per, misc8_per, misc9_per, misc10_per",
+                "enterprise_id", "company_id")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteAuthoriseCompanyToPullData, new Query(
+                "delete from con_auth_company_to_pull where enterprise_id = @0 and company_id = @1"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveAuthoriseCompanyToPullData, new Query(InsertText("con_auth_company_to_pull",
+                "id, updated_at, enterprise_id, company_id, other_company_id, other_company_code, customer_id, vendor_id")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteChildCompanyVsCustomerMapping, new Query(
+                "delete from map_common where enterprise_id = @0 and company_id = @1 and mapping_type = @2"));
+
+            // An item of the other company is mapped once; a new mapping replaces the old one.
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveUnmappedItemAccrossCompany, new Query(UpsertText("map_item_across_company",
+                "company_id = @3 and from_company_id = @4 and from_item_id = @5",
+                "id, updated_at, enterprise_id, company_id, from_company_id, from_item_id, item_id", "enterprise_id", "company_id", "from_company_id", "from_item_id")));
             #endregion
         }
     }

@@ -196,3 +196,140 @@ CREATE TABLE con_setup_digi_sign (
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_con_setup_digi_sign_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Who approves a document type at a level beyond the setup's own approvers: by default one
+-- approver, or one per location.
+CREATE TABLE con_uisetup_approval_adv (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  `level` int NOT NULL DEFAULT 0,
+  approval_type int NOT NULL DEFAULT 0,
+  default_approver_id char(36) NULL,
+  location_id char(36) NULL,
+  location_user_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_uisetup_approval_adv_vtype (company_id, vtype)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Recurring documents: one row per date a document (vid) is to be made again; status is the
+-- post action taken on that date.
+CREATE TABLE con_schedule_document (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  vid char(36) NULL,
+  party_id char(36) NULL,
+  amount decimal(20,6) NOT NULL DEFAULT 0,
+  description varchar(50) NULL,
+  schedule_interval int NOT NULL DEFAULT 0,
+  start_date datetime NULL,
+  end_date datetime NULL,
+  day_of_week int NOT NULL DEFAULT 0,
+  day_of_month int NOT NULL DEFAULT 0,
+  month int NOT NULL DEFAULT 0,
+  schedule_on datetime NULL,
+  status int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_schedule_document_vid (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Outside services a company is connected to (int_type: AbIntegrationType), one row per bank
+-- account or user of the service; config_value is the service's own setup as JSON.
+CREATE TABLE con_setup_integration (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  bank_id char(36) NULL,
+  user_id varchar(250) NULL,
+  int_type int NOT NULL DEFAULT 0,
+  config_value longtext NULL,
+  source varchar(50) NULL,
+  status varchar(50) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_setup_integration_type (company_id, int_type)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE con_setup_razorpay (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  account_id varchar(50) NULL,
+  stakeholder_id varchar(250) NULL,
+  product_id varchar(250) NULL,
+  tnc_accepted int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_setup_razorpay_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The attendance machine's database the payroll reads punches from.
+CREATE TABLE con_setup_hr_att_int (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  db_type int NOT NULL DEFAULT 0,
+  server_name varchar(50) NULL,
+  user_name varchar(50) NULL,
+  db_password varchar(50) NULL,
+  db_name varchar(50) NULL,
+  port_no varchar(50) NULL,
+  file_path varchar(200) NULL,
+  query varchar(1000) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_setup_hr_att_int_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Percentages of the ten miscellaneous salary components.
+CREATE TABLE con_salary_component (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  misc1_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc2_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc3_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc4_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc5_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc6_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc7_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc8_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc9_per decimal(20,6) NOT NULL DEFAULT 0,
+  misc10_per decimal(20,6) NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_salary_component_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Other companies this company lets pull its documents, and who each is here (customer, vendor).
+CREATE TABLE con_auth_company_to_pull (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  other_company_id char(36) NULL,
+  other_company_code varchar(10) NULL,
+  customer_id char(36) NULL,
+  vendor_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_auth_company_to_pull_company (company_id),
+  KEY ix_con_auth_company_to_pull_other (other_company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Items of another company (from_item_id) and this company's item standing for each.
+CREATE TABLE map_item_across_company (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  from_company_id char(36) NULL,
+  from_item_id varchar(36) NULL,
+  item_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_map_item_across_company_from (from_company_id, from_item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
