@@ -883,5 +883,123 @@ namespace ABServer
         }
 
         #endregion
+
+        #region EasyEcom
+
+        /// <summary>
+        /// The product master of the company's EasyEcom account as a table: sku, name, mrp, cost,
+        /// barcode and HSN of each product, with item_id, the company's item whose code or
+        /// barcode is the product's sku (empty when none), so the products can be matched or
+        /// made into items.
+        /// </summary>
+        internal static ABServiceRetObject GetItemFromEasyCom()
+        {
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret, false);
+                if (apiData == null) return ret;
+                string error;
+                Integration.EasyEcomIntegration.Setup setup = ABGSPIntegrationService.EasyEcom.GetSetup(apiData, out error);
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                Integration.IntegrationRetObject products = Integration.EasyEcomIntegration.GetProducts(setup);
+                if (products.ReturnCode != Integration.IntegrationReturnCode.Success) return new ABServiceRetObject(APIReturnCode.Error, products.Message);
+                List<string> pages = ABConvert.JsonToClass(typeof(List<string>), products.JsonDataTable) as List<string> ?? new List<string>();
+
+                DataTable dt = new DataTable("EasyEcomProducts");
+                foreach (string c in new[] { "sku", "name", "mrp", "cost", "barcode", "hsn", "item_id" }) dt.Columns.Add(c, c == "mrp" || c == "cost" ? typeof(double) : typeof(string));
+                foreach (string page in pages)
+                {
+                    Newtonsoft.Json.Linq.JObject o = Newtonsoft.Json.Linq.JObject.Parse(page);
+                    Newtonsoft.Json.Linq.JToken data = o["data"];
+                    if (data == null || data.Type != Newtonsoft.Json.Linq.JTokenType.Array) continue;
+                    foreach (Newtonsoft.Json.Linq.JToken p in data)
+                    {
+                        DataRow dr = dt.NewRow();
+                        dr["sku"] = ABConvert.ToString((string)p["sku"]);
+                        dr["name"] = ABConvert.ToString((string)(p["product_name"] ?? p["name"]));
+                        dr["mrp"] = ABConvert.ToDouble((string)p["mrp"]);
+                        dr["cost"] = ABConvert.ToDouble((string)p["cost"]);
+                        dr["barcode"] = ABConvert.ToString((string)(p["ean"] ?? p["barcode"]));
+                        dr["hsn"] = ABConvert.ToString((string)(p["hsn_code"] ?? p["hsn"]));
+                        dr["item_id"] = "";
+                        dt.Rows.Add(dr);
+                    }
+                }
+                if (dt.Rows.Count == 0) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
+
+                DataSet dsItems = GetMiscParam(apiData, "select id, code, barcode from mst_item where enterprise_id = @1 and company_id = @2", DatabaseType.Online, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id));
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                if (!ABConvert.IsEmptyDataSet(dsItems))
+                {
+                    Dictionary<string, string> by_code = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                    foreach (DataRow it in dsItems.Tables[0].Rows)
+                    {
+                        foreach (string key in new[] { ABConvert.ToString(it["code"]).Trim(), ABConvert.ToString(it["barcode"]).Trim() })
+                        {
+                            if (key.Length > 0 && !by_code.ContainsKey(key)) by_code[key] = ABConvert.ToString(it["id"]);
+                        }
+                    }
+                    foreach (DataRow dr in dt.Rows)
+                    {
+                        string id;
+                        if (by_code.TryGetValue(ABConvert.ToString(dr["sku"]).Trim(), out id)) dr["item_id"] = id;
+                    }
+                }
+                ret.JsonDataTable = ABConvert.DataTableToJSon(dt);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetItemFromEasyCom" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        /// <summary>
+        /// The orders of the company's EasyEcom account created in the period of the upload
+        /// (from_date .. to_date): those kept before for the period are replaced by the ones read
+        /// now, kept as shop orders of the shop "EasyEcom" (the rows the order and invoice making
+        /// of shop orders reads), in one transaction.
+        /// </summary>
+        internal static ABServiceRetObject GetOrderFromEasyCom(ABUploadAmazonExcelInfo info)
+        {
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret, false);
+                if (apiData == null) return ret;
+                if (IsSubscriptionExpired(apiData)) return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
+                DateTime from = ABConvert.ToDateTimeFromString(info.from_date).Date;
+                DateTime to = ABConvert.ToDateTimeFromString(info.to_date).Date;
+                if (from == DateTime.MinValue || to == DateTime.MinValue || to < from) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : from_date / to_date");
+                string error;
+                Integration.EasyEcomIntegration.Setup setup = ABGSPIntegrationService.EasyEcom.GetSetup(apiData, out error);
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                Integration.IntegrationRetObject orders = Integration.EasyEcomIntegration.GetOrder(setup, from.ToString("yyyy-MM-dd 00:00:00"), to.ToString("yyyy-MM-dd 23:59:59"), false);
+                if (orders.ReturnCode != Integration.IntegrationReturnCode.Success) return new ABServiceRetObject(APIReturnCode.Error, orders.Message);
+                List<string> pages = ABConvert.JsonToClass(typeof(List<string>), orders.JsonDataTable) as List<string> ?? new List<string>();
+
+                List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteShopifyOrder,
+                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    new QueryParamML(ParamTypeML.String, "EasyEcom"), new QueryParamML(ParamTypeML.Date, from), new QueryParamML(ParamTypeML.Date, to)));
+                foreach (string page in pages)
+                {
+                    dynamic resp = Integration.IntegrationConvert.JsonToDynamicObject(page);
+                    if (resp == null || resp.data == null || resp.data.orders == null) continue;
+                    SaveShopifyOrder(apiData, resp.data.orders, lstSetData);
+                }
+                return DataAccess.SetData(apiData, lstSetData);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetOrderFromEasyCom" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        #endregion
     }
 }

@@ -96,5 +96,48 @@ namespace Integration
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "EasyEcom: " + ex.Message);
             }
         }
+
+        /// <summary>
+        /// The product master of the account (sku, name, prices, barcode, HSN): JsonDataTable
+        /// carries the answers as a JSON list of their texts, one per page, each with data as the
+        /// list of products.
+        /// </summary>
+        public static IntegrationRetObject GetProducts(Setup setup)
+        {
+            if (setup == null)
+                return new IntegrationRetObject(IntegrationReturnCode.Error, "Invalid Input: setup");
+            try
+            {
+                RestClient client = new RestClient(BaseURL);
+                string message;
+                RestRequest login = new RestRequest("/access/token", Method.POST);
+                login.AddHeader("x-api-key", setup.api_key ?? "");
+                login.AddParameter("application/json", new JObject { { "email", setup.email }, { "password", setup.password }, { "location_key", setup.location_key } }.ToString(Formatting.None), ParameterType.RequestBody);
+                JObject token = Execute(client, login, "Login", out message);
+                string jwt = token == null ? "" : IntegrationConvert.ToString(token.SelectToken("data.token.jwt_token"));
+                if (string.IsNullOrWhiteSpace(jwt))
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, string.IsNullOrWhiteSpace(message) ? "EasyEcom Login: no token" : message);
+
+                List<string> pages = new List<string>();
+                string next = "/Products/GetProductMaster";
+                while (!string.IsNullOrWhiteSpace(next) && pages.Count < 1000)
+                {
+                    RestRequest request = new RestRequest(next, Method.GET);
+                    request.AddHeader("x-api-key", setup.api_key ?? "");
+                    request.AddHeader("Authorization", "Bearer " + jwt);
+                    JObject page = Execute(client, request, "Products", out message);
+                    if (page == null)
+                        return new IntegrationRetObject(IntegrationReturnCode.Error, message);
+                    pages.Add(page.ToString(Formatting.None));
+                    next = IntegrationConvert.ToString(page.SelectToken("nextUrl"));
+                }
+                return new IntegrationRetObject(IntegrationReturnCode.Ok, "") { JsonDataTable = JsonConvert.SerializeObject(pages) };
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(MethodBase.GetCurrentMethod(), ex, ex.Message, "EasyEcom_");
+                return new IntegrationRetObject(IntegrationReturnCode.Error, "EasyEcom: " + ex.Message);
+            }
+        }
     }
 }
