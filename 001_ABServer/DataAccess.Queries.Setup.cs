@@ -202,6 +202,50 @@ namespace ABServer
                 " where m.company_id = @0 and m.mapping_type in (" + (int)ABMappingType.Ghana_Input_Taxcode + ", " + (int)ABMappingType.Ghana_Output_Taxcode + ", " +
                 (int)ABMappingType.Ghana_Suspension + ")"));
             #endregion
+
+            #region Notifications, attachments, templates and logs
+            // Notices meant for the user's enterprise, its type, product and trial state, that
+            // are in force and that the user (@0) has not read yet.
+            const string PendingNotification = " from ntr_notification n where n.inactive = 0 " +
+                " and (n.enterprise_id is null or n.enterprise_id = @1) and (n.enterprise_type = 0 or n.enterprise_type = @2) " +
+                " and (n.product_type = 0 or n.product_type = @3) and (n.is_trial = -1 or n.is_trial = @4) " +
+                " and (n.valid_from is null or n.valid_from <= now()) and (n.valid_upto is null or n.valid_upto >= now()) " +
+                " and not exists (select 1 from ntr_notification_read r where r.notification_id = n.id and r.user_id = @0)";
+            m_ListGetSubQuery.Add(GetQuerySubType.Get_PendingNotification, new Query(
+                "select n.id, n.title, n.message, n.link, n.updated_at, n.valid_from, n.valid_upto" + PendingNotification + " order by n.updated_at desc"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Get_PendingNotificationCount, new Query("select count(*) as notification_count" + PendingNotification));
+
+            // The attachments of a document type; url is filled by the caller.
+            m_ListGetSubQuery.Add(GetQuerySubType.List_Attachment, new Query(
+                "select a.id, a.vid, a.vtype, a.vno, a.category, a.vdate, a.description, a.file_name, a.attachment, cast('' as char(1000)) as url " +
+                " from et_document_attachment a where a.enterprise_id = @0 and a.company_id = @1 and a.vtype = @2 order by a.vdate desc"));
+            // An attachment by its own id or by the document it belongs to.
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_Attachment, new Query(
+                "select a.id, a.vid, a.vtype, a.vno, a.category, a.vdate, a.description, a.file_name, a.attachment " +
+                " from et_document_attachment a where a.enterprise_id = @0 and a.company_id = @1 and (a.id = @2 or a.vid = @2) order by (a.id = @2) desc limit 1"));
+
+            const string TemplateColumns = "t.id, t.name, t.subject, t.message, t.vtype, t.mode, t.dlt_approval_id, t.send_on, t.cc, t.bcc, t.attachment_required, " +
+                "t.sms_template_id, t.send_voucher_attachment, t.waba_campaign_id, t.whatsapp_send_type, t.send_digitally_signed_document, t.send_to, t.print_format_id, t.is_default";
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_EmailSMSTemplate, new Query("select " + TemplateColumns + " from con_setup_email_sms_template t where t.id = @0"));
+            // @0: the caller's conditions (company, mode, document type).
+            m_ListGetSubQuery.Add(GetQuerySubType.fltEmailSMSTemplate, new Query(
+                "select t.id, t.name, t.mode, t.vtype, t.subject from con_setup_email_sms_template t where 1 = 1 @0 order by t.name"));
+
+            // The user's points of a period (@4: the users asked for).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetUserTracking, new Query(
+                "select t.user_id, u.name as user_name, t.updated_at, t.longitude, t.latitude, t.location, t.distance, t.party_id " +
+                " from log_user_tracking t left outer join ent_user u on u.id = t.user_id " +
+                " where t.enterprise_id = @0 and t.company_id = @1 and t.updated_at between @2 and @3 @4 order by t.user_id, t.updated_at"));
+
+            // The mails of a kind sent to a user, newest first (to send one again).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetCommunicationLog, new Query(
+                "select l.enterprise_id, l.company_id, l.subject, l.message, l.email_to as message_to, l.email_from_name as message_from, l.link_path as linkpath, " +
+                " l.cc, l.bcc, l.name, t.vid, t.vno, t.vtype " +
+                " from enterprise.log_communication l " +
+                " left outer join enterprise.log_url_transaction t on t.id = (select x.id from enterprise.log_url_transaction x where x.company_id = l.company_id " +
+                "   and x.mail_type = l.mail_type and x.updated_at <= l.updated_at order by x.updated_at desc limit 1) " +
+                " where l.enterprise_id = @0 and l.company_id = @1 and l.user_id = @2 and l.mail_type = @3 order by l.updated_at desc"));
+            #endregion
         }
 
         static void PopulateSetSetup()
@@ -324,6 +368,24 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.SaveUnmappedItemAccrossCompany, new Query(UpsertText("map_item_across_company",
                 "company_id = @3 and from_company_id = @4 and from_item_id = @5",
                 "id, updated_at, enterprise_id, company_id, from_company_id, from_item_id, item_id", "enterprise_id", "company_id", "from_company_id", "from_item_id")));
+            #endregion
+
+            #region Notifications, attachments, templates and logs
+            m_ListSetSubQuery.Add(SetQuerySubType.MarkRead_Notification, new Query(
+                "if not exists (select count(*) from ntr_notification_read where notification_id = @4 and user_id = @5) then " +
+                InsertText("ntr_notification_read", "id, updated_at, enterprise_id, company_id, notification_id, user_id") +
+                " else update ntr_notification_read set updated_at = @1 where notification_id = @4 and user_id = @5"));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_AttachmentMobile, new Query("delete from et_document_attachment where vid = @0"));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.Save_EmailSMSTemplate, new Query(UpsertText("con_setup_email_sms_template", "id = @0",
+                "id, updated_at, enterprise_id, company_id, name, subject, message, vtype, mode, dlt_approval_id, send_on, cc, bcc, attachment_required, " +
+                "sms_template_id, send_voucher_attachment, waba_campaign_id, whatsapp_send_type, send_digitally_signed_document, send_to, print_format_id",
+                "enterprise_id", "company_id")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.LogMisc, new Query(InsertText("log_misc", "id, updated_at, enterprise_id, company_id, user_id, log_type, description")));
+            m_ListSetSubQuery.Add(SetQuerySubType.Save_UserTracking, new Query(InsertText("log_user_tracking",
+                "id, updated_at, enterprise_id, company_id, user_id, longitude, latitude, distance, location, party_id")));
             #endregion
         }
     }

@@ -333,3 +333,87 @@ CREATE TABLE map_item_across_company (
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_map_item_across_company_from (from_company_id, from_item_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Notices published to the users of enterprises (enterprise_id null: to every enterprise; 0 in
+-- enterprise_type/product_type and -1 in is_trial: to all of them), and who has read each.
+CREATE TABLE ntr_notification (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  title varchar(200) NULL,
+  message text NULL,
+  link varchar(500) NULL,
+  enterprise_type int NOT NULL DEFAULT 0,
+  product_type int NOT NULL DEFAULT 0,
+  is_trial int NOT NULL DEFAULT -1,
+  valid_from datetime NULL,
+  valid_upto datetime NULL,
+  inactive int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE ntr_notification_read (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  notification_id char(36) NULL,
+  user_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_ntr_notification_read_user (user_id, notification_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Mail, SMS and WhatsApp templates of a document type (mode: ABCommunicationMode).
+CREATE TABLE con_setup_email_sms_template (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  name varchar(75) NULL,
+  subject varchar(200) NULL,
+  message text NULL,
+  vtype int NOT NULL DEFAULT 0,
+  mode int NOT NULL DEFAULT 0,
+  dlt_approval_id varchar(50) NULL,
+  send_on int NOT NULL DEFAULT 0,
+  cc varchar(200) NULL,
+  bcc varchar(200) NULL,
+  attachment_required int NOT NULL DEFAULT 0,
+  sms_template_id char(36) NULL,
+  send_voucher_attachment int NOT NULL DEFAULT 0,
+  waba_campaign_id char(36) NULL,
+  whatsapp_send_type int NOT NULL DEFAULT 0,
+  send_digitally_signed_document int NOT NULL DEFAULT 0,
+  send_to varchar(50) NULL,
+  print_format_id char(36) NULL,
+  is_default int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_setup_email_sms_template_vtype (company_id, vtype)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Miscellaneous events the server notes (log_type: what happened).
+CREATE TABLE log_misc (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  user_id char(36) NULL,
+  log_type int NOT NULL DEFAULT 0,
+  description text NULL,
+  KEY ix_log_misc_company (company_id, updated_at)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Where the mobile users were (distance: from their previous point).
+CREATE TABLE log_user_tracking (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  user_id char(36) NULL,
+  longitude varchar(20) NULL,
+  latitude varchar(20) NULL,
+  distance decimal(20,6) NOT NULL DEFAULT 0,
+  location varchar(200) NULL,
+  party_id char(36) NULL,
+  KEY ix_log_user_tracking_user (company_id, user_id, updated_at)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
