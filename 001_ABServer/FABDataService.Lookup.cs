@@ -1001,5 +1001,71 @@ namespace ABServer
         }
 
         #endregion
+
+        #region Power BI
+
+        /// <summary>
+        /// The data of a Power BI report of the caller's company (its code must be the one asked
+        /// for), the latest max_rec rows (at most 60000): the sales or purchase invoices (number,
+        /// date, kind, party, location, taxable, tax and bill amount), the stock balance of each
+        /// item at each location, or the ledger postings (date, voucher, ledger, party, debit,
+        /// credit). The subscription must be in force.
+        /// </summary>
+        internal static ABServiceRetObject GetPowerBIReportData(string comapny_code, PowerBIReportType report_type, int max_rec)
+        {
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData apiData = APIExtendedData.GetExtendedData(ret, false);
+                if (apiData == null) return ret;
+                if (IsSubscriptionExpired(apiData)) return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
+                string own_code = ServerStatic.GetCompanyBasicSetup(apiData).code;
+                if (string.IsNullOrWhiteSpace(comapny_code) || !string.Equals(comapny_code.Trim(), (own_code ?? "").Trim(), StringComparison.OrdinalIgnoreCase))
+                {
+                    return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : comapny_code");
+                }
+                int limit = max_rec <= 0 || max_rec > 60000 ? 60000 : max_rec;
+                string query;
+                switch (report_type)
+                {
+                    case PowerBIReportType.SalesRegister:
+                    case PowerBIReportType.PurchaseRegister:
+                        AbModules module = report_type == PowerBIReportType.SalesRegister ? AbModules.Sales : AbModules.PURCHASE;
+                        List<int> vtypes = Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Distinct()
+                            .Where(v => FABUtilityService.GetTableName(v) == "tr_invoice" && v.ToModuleType() == module).Select(v => v.GetHashCode()).Distinct().ToList();
+                        if (vtypes.Count == 0) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
+                        query = "select i.vno, i.vdate, i.vtype, p.name as party_name, l.name as location_name, i.currency_code, i.taxable_total, i.tax_amount_total, i.bill_amount "
+                            + "from tr_invoice i left outer join mst_party p on p.id = i.party_id left outer join mst_location l on l.id = i.branch_id "
+                            + "where i.company_id = @1 and i.vtype in (" + string.Join(", ", vtypes) + ") and ifnull(i.cancel_flag, 0) = 0 order by i.vdate desc, i.vno desc limit @2";
+                        break;
+                    case PowerBIReportType.StockBalance:
+                        query = "select it.code as item_code, it.name as item_name, l.name as location_name, sum(case when st.ri_tag = " + AbReceiptIssue.Receipt.GetHashCode() + " then st.qty else -st.qty end) as balance "
+                            + "from et_stock st inner join mst_item it on it.id = st.item_id left outer join mst_location l on l.id = st.branch_id "
+                            + "where st.company_id = @1 and ifnull(st.cancel_flag, 0) = 0 group by it.code, it.name, l.name order by it.name, l.name limit @2";
+                        break;
+                    case PowerBIReportType.LedgerTransactions:
+                        query = "select t.vdate, t.vno, t.vtype, g.name as ledger_name, p.name as party_name, "
+                            + "case when t.debit_credit = " + AbDebitCredit.Debit.GetHashCode() + " then t.amount else 0 end as debit, case when t.debit_credit = " + AbDebitCredit.Debit.GetHashCode() + " then 0 else t.amount end as credit, t.remark "
+                            + "from et_transaction_master t left outer join mst_ledger g on g.id = t.gl_id left outer join mst_party p on p.id = t.party_id "
+                            + "where t.company_id = @1 and ifnull(t.cancel_flag, 0) = 0 order by t.vdate desc limit @2";
+                        break;
+                    default:
+                        return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : report_type");
+                }
+                string error;
+                DataSet ds = GetMiscParam(apiData, query, DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, limit));
+                if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+                if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
+                ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
+                return AbGeneralFunction.ReturnOK(ret);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: GetPowerBIReportData" + Environment.NewLine + ex.Message);
+            }
+        }
+
+        #endregion
     }
 }

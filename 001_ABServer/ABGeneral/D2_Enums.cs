@@ -43,5 +43,9 @@ namespace ABGeneral
 
     public enum PowerBIReportType
     {
+        SalesRegister = 0,
+        PurchaseRegister = 1,
+        StockBalance = 2,
+        LedgerTransactions = 3,
     }
 }
