@@ -854,7 +854,11 @@ namespace ABGeneral
         [DataMember]
         public double cess_rate;
         [DataMember]
+        public double cgst_tax_rate;
+        [DataMember]
         public double dealer_rate;
+        [DataMember]
+        public double igst_tax_rate;
         [DataMember]
         public double misc1;
         [DataMember]
@@ -877,6 +881,8 @@ namespace ABGeneral
         public double rate_per;
         [DataMember]
         public string salesman_id;
+        [DataMember]
+        public double sgst_tax_rate;
         [DataMember]
         public AbCessCalculation state_cess_calculation;
         [DataMember]

@@ -455,6 +455,22 @@ namespace ABGeneral
     [DataContract]
     public class AbIPartyRateInfo
     {
+        [DataMember]
+        public string charges_master_id = "";
+        [DataMember]
+        public double misc1_doc;
+        [DataMember]
+        public double misc1_item;
+        [DataMember]
+        public double misc2_doc;
+        [DataMember]
+        public double misc2_item;
+        [DataMember]
+        public double misc3_doc;
+        [DataMember]
+        public double misc3_item;
+        [DataMember]
+        public AbIIDValue price_category = new AbIIDValue();
     }
 
     [DataContract]
