@@ -388,5 +388,58 @@ namespace ABServer
                 "id, updated_at, enterprise_id, company_id, user_id, longitude, latitude, distance, location, party_id")));
             #endregion
         }
+
+        /// <summary>
+        /// The website's side (support database): blog, enquiries, webinars, training requests and
+        /// the WhatsApp plans a company buys.
+        /// </summary>
+        static void PopulateGetWebsite()
+        {
+            // Approved posts of a blog, newest first; the top N by reads, the latest N by date.
+            const string BlogColumns = "b.id, b.updated_at, b.title, b.description, b.image, b.partner_code, b.submitted_by, b.post_date, b.approval_status, b.type, b.read_count";
+            m_ListGetSubQuery.Add(GetQuerySubType.GetBlogList, new Query(
+                "select " + BlogColumns + " from support.ab_blog b where b.type = @0 order by b.post_date desc"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetTopNBlogs, new Query(
+                "select " + BlogColumns + " from support.ab_blog b where b.type = @0 and b.approval_status = 1 order by b.read_count desc, b.post_date desc limit @1"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetLatestBlogs, new Query(
+                "select " + BlogColumns + " from support.ab_blog b where b.type = @0 and b.approval_status = 1 order by b.post_date desc limit @1"));
+
+            // @0: the caller's condition on the account's e-mail and phone.
+            m_ListGetSubQuery.Add(GetQuerySubType.IsEmailorPhoneExistsInABAccounts, new Query("select a.* from support.ab_accounts a @0 order by a.code desc limit 1"));
+
+            // Registrations for the webinars from a date on.
+            const string RegistrationColumns = "r.id, r.schedule_id, r.name, r.business_name, r.email, r.phone, s.title, s.schedule_date";
+            m_ListGetSubQuery.Add(GetQuerySubType.GetWebnairsSchedule, new Query(
+                "select " + RegistrationColumns + " from support.ab_webinar_registration r inner join support.ab_webinar_schedule s on s.id = r.schedule_id " +
+                " where s.schedule_date >= date(@0) order by s.schedule_date, r.name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_WebnairsRegistration, new Query(
+                "select " + RegistrationColumns + " from support.ab_webinar_registration r left outer join support.ab_webinar_schedule s on s.id = r.schedule_id where r.id = @0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetList_WebnairsRegistration, new Query(
+                "select " + RegistrationColumns + " from support.ab_webinar_registration r left outer join support.ab_webinar_schedule s on s.id = r.schedule_id " +
+                " where 1 = 1 @0 order by s.schedule_date desc, r.name"));
+        }
+
+        static void PopulateSetWebsite()
+        {
+            m_ListSetSubQuery.Add(SetQuerySubType.SavePostBlog, new Query(InsertText("support.ab_blog",
+                "id, updated_at, title, description, image, partner_code, submitted_by, post_date, approval_status, type, read_count")));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateBlogReadCounter, new Query("update support.ab_blog set read_count = read_count + 1 where id = @0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateBlogApprovalStatus, new Query("update support.ab_blog set approval_status = @1, updated_at = now() where id = @0"));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEnquiry, new Query(InsertText("support.ab_enquiry",
+                "id, updated_at, email, phone_no, name, description, required_news_letter, company, no_of_employee, turnover")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_WebnairsRegistration, new Query("delete from support.ab_webinar_registration where id = @0"));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveTrainingRegistration, new Query(InsertText("support.ab_training_registration",
+                "id, updated_at, topic, requested_date, requested_time_slot, requester_name, business_name, email, phone")));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateTrainingConfirmation, new Query(
+                "update support.ab_training_registration set is_confirmed = 1, confirmed_on = now() where id = @0"));
+
+            // The caller's whole statement (the company's WhatsApp login).
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateWhatsAppRegisterInfo, new Query("@0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.LogWhatsAppPurchase, new Query(InsertText("enterprise.log_whatsapp_purchase",
+                "id, updated_at, enterprise_id, company_id, plan_id, status")));
+        }
     }
 }

@@ -20,9 +20,11 @@ namespace ABServer
             PopulateGetCompanySetup();
             PopulateGetDocumentSetup();
             PopulateGetLedger();
+            PopulateGetMasters();
             PopulateGetCommunication();
             PopulateGetSetup();
             PopulateGetReports();
+            PopulateGetWebsite();
             PopulateGetDocuments();
         }
 
@@ -35,9 +37,11 @@ namespace ABServer
             PopulateSetDocumentSetup();
             PopulateSetDefaultMasters();
             PopulateSetLedger();
+            PopulateSetMasters();
             PopulateSetCommunication();
             PopulateSetSetup();
             PopulateSetReports();
+            PopulateSetWebsite();
             PopulateSetDocuments();
         }
     }

@@ -17,3 +17,13 @@ CREATE TABLE ab_print_format (
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_ab_print_format_vtype (vtype)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- WhatsApp plans bought by a company (status: 1 when the payment went through).
+CREATE TABLE log_whatsapp_purchase (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  plan_id varchar(100) NULL,
+  status int NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
