@@ -995,6 +995,17 @@ CREATE TABLE mst_party (
   alias varchar(200) NULL,
   tds_section_type int NOT NULL DEFAULT 0,
   approval_status int NOT NULL DEFAULT 0,
+  interest_rate decimal(20,6) NOT NULL DEFAULT 0,
+  distance decimal(20,6) NOT NULL DEFAULT 0,
+  facebook varchar(200) NULL,
+  twitter varchar(200) NULL,
+  skype varchar(200) NULL,
+  linkedin varchar(200) NULL,
+  gst_effective_from datetime NULL,
+  customer_on_watch int NOT NULL DEFAULT 0,
+  tds_section_id char(36) NULL,
+  id_name varchar(100) NULL,
+  gst varchar(200) AS (party_gst_no) VIRTUAL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_party_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1013,6 +1024,7 @@ CREATE TABLE mst_item_unit (
   decimal_digit varchar(200) NULL,
   uqc_description varchar(200) NULL,
   uqc varchar(200) NULL,
+  inactive int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_item_unit_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1093,6 +1105,24 @@ CREATE TABLE mst_location (
   party_id char(36) NULL,
   type int NOT NULL DEFAULT 0,
   other_license_1 varchar(200) NULL,
+  other_license_2 varchar(200) NULL,
+  code_prefix varchar(10) NULL,
+  longitude varchar(30) NULL,
+  latitude varchar(30) NULL,
+  state char(36) NULL,
+  city char(36) NULL,
+  eway_user_name varchar(100) NULL,
+  eway_password varchar(100) NULL,
+  gstn_user_name varchar(100) NULL,
+  gstn_password varchar(100) NULL,
+  bank_name varchar(100) NULL,
+  bank_branch varchar(100) NULL,
+  bank_account_no varchar(50) NULL,
+  bank_rtgs_no varchar(50) NULL,
+  bank_benificiery varchar(100) NULL,
+  predefined int NOT NULL DEFAULT 0,
+  location_image longblob NULL,
+  approval_status int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_location_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1131,6 +1161,10 @@ CREATE TABLE mst_warehouse (
   udf4 varchar(200) NULL,
   udf5 varchar(200) NULL,
   image longblob NULL,
+  type int NOT NULL DEFAULT 0,
+  party_id char(36) NULL,
+  inactive int NOT NULL DEFAULT 0,
+  predefined int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_warehouse_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1211,6 +1245,10 @@ CREATE TABLE mst_brand (
   inactive int NOT NULL DEFAULT 0,
   master_type int NOT NULL DEFAULT 0,
   image longblob NULL,
+  salesman_id char(36) NULL,
+  code_prefix varchar(10) NULL,
+  brand_image longblob NULL,
+  approval_status int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_brand_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1271,6 +1309,10 @@ CREATE TABLE mst_item_group (
   input_dimension int NOT NULL DEFAULT 0,
   markup_per int NOT NULL DEFAULT 0,
   markup_dealer_per int NOT NULL DEFAULT 0,
+  code_prefix varchar(10) NULL,
+  unit_option int NOT NULL DEFAULT 0,
+  grand_pack_unit_id char(36) NULL,
+  approval_status int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_item_group_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1596,6 +1638,7 @@ CREATE TABLE mst_ledger_attributes (
   code varchar(50) NULL,
   code_no int NOT NULL DEFAULT 0,
   inactive int NOT NULL DEFAULT 0,
+  sequence int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_ledger_attributes_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1688,6 +1731,11 @@ CREATE TABLE mst_sales_executive (
   phone varchar(50) NULL,
   email varchar(100) NULL,
   inactive int NOT NULL DEFAULT 0,
+  master_type int NOT NULL DEFAULT 0,
+  reporting_to_id char(36) NULL,
+  commission_rate decimal(20,6) NOT NULL DEFAULT 0,
+  rate_on int NOT NULL DEFAULT 0,
+  amount_type int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_sales_executive_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -1,0 +1,210 @@
+-- Masters of a company (items and their groups' children, sub items, attributes, territories,
+-- transporters, ports, production floors, banks, GST classifications, party contacts, rate
+-- lists and charges, employees) and the views the print and report queries read masters
+-- through. Loaded after company.sql, whose tables (mst_party, mst_item_group, mst_location,
+-- mst_warehouse, ...) these refer to. Column names are those the server reads and writes.
+
+-- ---------------------------------------------------------------- items
+-- The item master (SaveMstItem writes the columns up to approval_status in its order).
+CREATE TABLE mst_item (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(200) NULL, code varchar(50) NULL, code_prefix varchar(10) NULL, code_no int NOT NULL DEFAULT 0,
+  master_type int NOT NULL DEFAULT 0, group_id char(36) NULL, type int NOT NULL DEFAULT 0, item_mode int NOT NULL DEFAULT 0,
+  stock_unit_id char(36) NULL, pack_unit_id char(36) NULL, stock_vs_pack decimal(20,6) NOT NULL DEFAULT 1,
+  gpack_unit_id char(36) NULL, pack_vs_gpack decimal(20,6) NOT NULL DEFAULT 1, unit_option int NOT NULL DEFAULT 0,
+  gst_classification_id char(36) NULL, vat_tax_id char(36) NULL, sales_gl_id char(36) NULL, purchase_gl_id char(36) NULL,
+  inventory_gl_id char(36) NULL, depreciation_gl_id char(36) NULL,
+  sales_rate decimal(20,6) NOT NULL DEFAULT 0, purchase_rate decimal(20,6) NOT NULL DEFAULT 0, mrp decimal(20,6) NOT NULL DEFAULT 0,
+  min_rate decimal(20,6) NOT NULL DEFAULT 0, markup_percentage decimal(20,6) NOT NULL DEFAULT 0, rate_per decimal(20,6) NOT NULL DEFAULT 1,
+  minimum_level decimal(20,6) NOT NULL DEFAULT 0, maximum_level int NOT NULL DEFAULT 0,
+  barcode varchar(50) NULL, packet_barcode varchar(50) NULL, brand_id char(36) NULL, item_category_id char(36) NULL, salesman_id char(36) NULL,
+  sales_description varchar(500) NULL, purchase_description varchar(500) NULL, einvoice_description varchar(100) NULL,
+  rack_box varchar(50) NULL, salt varchar(200) NULL,
+  serial_tracking int NOT NULL DEFAULT 0, batch_wise_inventory int NOT NULL DEFAULT 0, batch_wise_rate int NOT NULL DEFAULT 0,
+  sub_item_applicable int NOT NULL DEFAULT 0, input_dimension int NOT NULL DEFAULT 0, ask_udf_in_document int NOT NULL DEFAULT 0,
+  skip_multi_mrp int NOT NULL DEFAULT 0, print_barcode int NOT NULL DEFAULT 0, gst_input_not_applicable int NOT NULL DEFAULT 0,
+  exclude_in_cvss int NOT NULL DEFAULT 0, garment_item_type int NOT NULL DEFAULT 0, procurement int NOT NULL DEFAULT 0,
+  rm_item_id char(36) NULL, metal_purity decimal(20,6) NOT NULL DEFAULT 0,
+  free_template_id char(36) NULL, suggested_template_id char(36) NULL, specification_template_id char(36) NULL,
+  sales_misc_1 decimal(20,6) NOT NULL DEFAULT 0, sales_misc_2 decimal(20,6) NOT NULL DEFAULT 0, sales_misc_3 decimal(20,6) NOT NULL DEFAULT 0,
+  purchase_misc_1 decimal(20,6) NOT NULL DEFAULT 0, purchase_misc_2 decimal(20,6) NOT NULL DEFAULT 0, purchase_misc_3 decimal(20,6) NOT NULL DEFAULT 0,
+  udf1 varchar(50) NULL, udf2 varchar(50) NULL, udf3 varchar(50) NULL, udf4 varchar(50) NULL, udf5 varchar(50) NULL,
+  item_image longblob NULL, inactive int NOT NULL DEFAULT 0, predefined int NOT NULL DEFAULT 0, approval_status int NOT NULL DEFAULT 0,
+  -- Read by the print, rate and asset queries.
+  print_name varchar(200) NULL, rate_per_purchase decimal(20,6) NOT NULL DEFAULT 1, Separate_pack_unit int NOT NULL DEFAULT 0,
+  attribute1_id char(36) NULL, attribute2_id char(36) NULL, attribute3_id char(36) NULL, attribute4_id char(36) NULL, attribute5_id char(36) NULL,
+  wholesale_rate decimal(20,6) NOT NULL DEFAULT 0, dealer_rate decimal(20,6) NOT NULL DEFAULT 0, barcode_prefix varchar(20) NULL,
+  project_revenue_category_id char(36) NULL, installation_required int NOT NULL DEFAULT 0, weight decimal(20,6) NOT NULL DEFAULT 0,
+  id_name varchar(100) NULL, lanreria_mdb_id varchar(50) NULL, sync_state int NOT NULL DEFAULT 0,
+  -- The units under the names the delete check of a unit reads.
+  stock_unit char(36) AS (stock_unit_id) VIRTUAL, pack_unit char(36) AS (pack_unit_id) VIRTUAL,
+  KEY ix_mst_item_company (company_id), KEY ix_mst_item_code (company_id, code), KEY ix_mst_item_barcode (company_id, barcode), KEY ix_mst_item_group (group_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The items of a bundle item (master_item_id) with their share of its cost.
+CREATE TABLE mst_item_bundle (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_item_id char(36) NULL, item_id char(36) NULL, qty decimal(20,6) NOT NULL DEFAULT 0, cost_percentage decimal(20,6) NOT NULL DEFAULT 0,
+  sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_item_bundle_master (master_item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The codes other parties or marketplaces (mst_mapping_code_master) give an item.
+CREATE TABLE mst_item_mapping_code (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  item_id char(36) NULL, map_master_id char(36) NULL, mapping_code varchar(100) NULL, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_item_mapping_code_item (item_id), KEY ix_mst_item_mapping_code_code (company_id, mapping_code)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Sub items (sizes, shades, ... of an item), with their own barcode, rates and attributes.
+CREATE TABLE mst_sub_item (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(200) NULL, code varchar(50) NULL, code_no int NOT NULL DEFAULT 0, code_prefix varchar(10) NULL, master_type int NOT NULL DEFAULT 0,
+  approval_status int NOT NULL DEFAULT 0, item_id char(36) NULL, barcode varchar(50) NULL, sales_rate decimal(20,6) NOT NULL DEFAULT 0, purchase_rate decimal(20,6) NOT NULL DEFAULT 0,
+  mrp decimal(20,6) NOT NULL DEFAULT 0, attribute1_id char(36) NULL, attribute2_id char(36) NULL, attribute3_id char(36) NULL,
+  attribute4_id char(36) NULL, attribute5_id char(36) NULL, inactive int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_sub_item_item (item_id), KEY ix_mst_sub_item_barcode (company_id, barcode)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The values of the attributes: of stock lines (item attributes 1..5, item_id when the value
+-- belongs to one item), of the item master, of the sub item master, of fixed assets and of
+-- timesheet lines. sequence is the attribute's number.
+CREATE TABLE mst_item_attributes (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0, item_id char(36) NULL, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_item_attributes_company (company_id, sequence)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_item_master_attributes (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_item_master_attributes_company (company_id, sequence)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_sub_item_master_attributes (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_sub_item_master_attributes_company (company_id, sequence)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_fixed_asset_attributes (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_fixed_asset_attributes_company (company_id, sequence)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- ---------------------------------------------------------------- small masters
+-- The master head (id, updated_at, enterprise_id, company_id, name, master_type, code,
+-- code_no, inactive) and the master's own columns.
+CREATE TABLE mst_territory (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_territory_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_transporter (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, gst_no varchar(15) NULL, website_url varchar(200) NULL, predefined int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_transporter_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_production_floor (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_production_floor_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Ports of loading and discharge (export documents).
+CREATE TABLE mst_port (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, address varchar(500) NULL, country varchar(10) NULL, state_id char(36) NULL, city_id char(36) NULL,
+  pin varchar(20) NULL, phone varchar(50) NULL, email varchar(100) NULL, longitude varchar(30) NULL, latitude varchar(30) NULL,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_port_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Banks named on cheques and bank references.
+CREATE TABLE mst_bank (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, predefined int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_bank_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The contact persons of a party.
+CREATE TABLE mst_party_contact_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  party_id char(36) NULL, name varchar(100) NULL, phone varchar(50) NULL, email varchar(100) NULL, designation varchar(100) NULL,
+  sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_party_contact_detail_party (party_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- ---------------------------------------------------------------- GST classification (HSN/SAC)
+CREATE TABLE mst_gst_classification (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(50) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, code_prefix varchar(10) NULL,
+  id_name varchar(500) NULL, type int NOT NULL DEFAULT 0, inactive int NOT NULL DEFAULT 0, approval_status int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_gst_classification_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The taxes of a classification from a date on (master_id: the classification); the tax codes
+-- are kept under the names the save writes and read under the names the queries read.
+CREATE TABLE mst_gst_tax (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, effective_from datetime NULL, tax_code_id char(36) NULL, tax_code_purchase_id char(36) NULL,
+  threshold_price decimal(20,6) NOT NULL DEFAULT 0, tax_code_below_threshold_id char(36) NULL,
+  cess_rate decimal(20,6) NOT NULL DEFAULT 0, cess_calculation int NOT NULL DEFAULT 0, state_cess_rate decimal(20,6) NOT NULL DEFAULT 0,
+  state_cess_calculation int NOT NULL DEFAULT 0, state_cess_on int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  tax_id char(36) AS (tax_code_id) VIRTUAL, purchase_tax_id char(36) AS (tax_code_purchase_id) VIRTUAL,
+  tax_code_id_below_threshold char(36) AS (tax_code_below_threshold_id) VIRTUAL,
+  KEY ix_mst_gst_tax_master (master_id, effective_from)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- ---------------------------------------------------------------- one value under two names
+-- A branch's state and city are state_id/city_id to the company setup and state/city to the
+-- record save; an item group's grand pack unit is gpack_unit_id and grand_pack_unit_id. Each
+-- write keeps both names equal.
+CREATE TRIGGER mst_location_bi BEFORE INSERT ON mst_location FOR EACH ROW
+  SET NEW.state_id = ifnull(NEW.state_id, NEW.state), NEW.state = ifnull(NEW.state, NEW.state_id),
+      NEW.city_id = ifnull(NEW.city_id, NEW.city), NEW.city = ifnull(NEW.city, NEW.city_id);
+CREATE TRIGGER mst_location_bu BEFORE UPDATE ON mst_location FOR EACH ROW
+  SET NEW.state_id = IF(NEW.state <=> OLD.state, NEW.state_id, NEW.state), NEW.state = IF(NEW.state_id <=> OLD.state_id, NEW.state, NEW.state_id),
+      NEW.city_id = IF(NEW.city <=> OLD.city, NEW.city_id, NEW.city), NEW.city = IF(NEW.city_id <=> OLD.city_id, NEW.city, NEW.city_id);
+CREATE TRIGGER mst_item_group_bi BEFORE INSERT ON mst_item_group FOR EACH ROW
+  SET NEW.gpack_unit_id = ifnull(NEW.gpack_unit_id, NEW.grand_pack_unit_id), NEW.grand_pack_unit_id = ifnull(NEW.grand_pack_unit_id, NEW.gpack_unit_id);
+CREATE TRIGGER mst_item_group_bu BEFORE UPDATE ON mst_item_group FOR EACH ROW
+  SET NEW.gpack_unit_id = IF(NEW.grand_pack_unit_id <=> OLD.grand_pack_unit_id, NEW.gpack_unit_id, NEW.grand_pack_unit_id),
+      NEW.grand_pack_unit_id = IF(NEW.gpack_unit_id <=> OLD.gpack_unit_id, NEW.grand_pack_unit_id, NEW.gpack_unit_id);
+
+-- ---------------------------------------------------------------- views
+-- An item with its group, category, brand and units by name.
+CREATE VIEW mst_item_view AS
+  SELECT i.*, g.name AS group_name, c.name AS category_name, b.name AS brand_name, su.name AS stock_unit_name,
+         pu.name AS pack_unit_name, h.name AS hsn_code
+  FROM mst_item i
+  LEFT JOIN mst_item_group g ON g.id = i.group_id
+  LEFT JOIN mst_item_category c ON c.id = i.item_category_id
+  LEFT JOIN mst_brand b ON b.id = i.brand_id
+  LEFT JOIN mst_item_unit su ON su.id = i.stock_unit_id
+  LEFT JOIN mst_item_unit pu ON pu.id = i.pack_unit_id
+  LEFT JOIN mst_gst_classification h ON h.id = i.gst_classification_id;
+
+-- A branch with its state, city and party by name (the country is kept by its code).
+CREATE VIEW mst_location_view AS
+  SELECT l.*, l.country AS country_name, s.name AS state_name, s.code AS state_code, s.code_no AS state_code_no,
+         c.name AS city_name, p.name AS party_name
+  FROM mst_location l
+  LEFT JOIN mst_state s ON s.id = l.state_id
+  LEFT JOIN mst_city c ON c.id = l.city_id
+  LEFT JOIN mst_party p ON p.id = l.party_id;
+
+-- A warehouse with its state, city and branch by name.
+CREATE VIEW mst_warehouse_view AS
+  SELECT w.*, w.country AS country_name, s.name AS state_name, s.code AS state_code, c.name AS city_name,
+         l.name AS branch_name, CAST(NULL AS char(200)) AS party_name
+  FROM mst_warehouse w
+  LEFT JOIN mst_state s ON s.id = w.state_id
+  LEFT JOIN mst_city c ON c.id = w.city_id
+  LEFT JOIN mst_location l ON l.id = w.branch_id;
