@@ -17,6 +17,22 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetFavouriteReportMenu, new Query(
                 "select f.report_type, f.caption from con_favourite_report f where f.enterprise_id = @0 and f.company_id = @1 and f.user_id = @2 order by f.caption"));
             #endregion
+
+            #region Log reports (@0 enterprise, @1 company, @2 from, @3 to, @4 condition)
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_LogMisc, new Query(
+                "select l.id, l.updated_at, l.log_type, l.description, l.user_id, u.name as user_name from log_misc l left outer join ent_user u on u.id = l.user_id " +
+                " where l.enterprise_id = @0 and l.company_id = @1 and l.updated_at >= @2 and l.updated_at < date_add(@3, interval 1 day) @4 order by l.updated_at"));
+
+            // Messages sent are taken off the balance (Debit), in the order they went out.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_SMSLog, new Query(
+                "select s.id, s.updated_at, s.vtype, s.to_number, s.message, s.message_count, s.status, 'Debit' as debit_credit from log_sms s " +
+                " where s.enterprise_id = @0 and s.company_id = @1 and s.updated_at >= @2 and s.updated_at < date_add(@3, interval 1 day) @4 order by s.updated_at"));
+
+            // Attachments of the period's documents; attachment_url is added by the report.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_AttachmentLog, new Query(
+                "select a.id, a.vid, a.vtype, a.vno, a.vdate, a.category, a.description, a.file_name, a.updated_at from et_document_attachment a " +
+                " where a.enterprise_id = @0 and a.company_id = @1 and a.vdate >= @2 and a.vdate < date_add(@3, interval 1 day) @4 order by a.vdate, a.vno"));
+            #endregion
         }
 
         static void PopulateSetReports()
