@@ -1067,5 +1067,141 @@ namespace ABServer
         }
 
         #endregion
+
+        #region Promotions
+
+        /// <summary>
+        /// Applies one promotion to the lines of a POS bill, in place: each line it gives a
+        /// discount gets promo_discount_value (and promo_discount_qty, the units it gives free),
+        /// promotion_id and promotion_name. A line an earlier promotion of the bill already
+        /// discounted is left as it is. The rows are those of the promotion (GetPromotionFullDetail:
+        /// the SavePromotionMaster columns repeated on each row, with item_id and item_role (0 an
+        /// X item or group, 1 a Y one) of its item list, and map_x_item_id, map_x_qty,
+        /// map_y_item_id, map_y_qty of its free item mapping). By its type:
+        /// Discount: discount_rate percent of the lines of its X items (all items with all_item);
+        /// BuyXGetY: for every x_qty units of X items bought, y_qty units of Y items free, the
+        /// cheapest first; BillValueSlab: the rate of the first slab (upto1..upto4, 0 for no upper
+        /// limit) the value of the X lines falls in (discount1..discount4 percent) on each of
+        /// them; FreeItemMapping: for every XQty of an X item, YQty of its Y item free. The
+        /// percentage is taken on the line's value or on its taxable (discount_on). X and Y lists
+        /// name items, item groups, categories or brands (x_item_level, y_item_level). Amounts are
+        /// rounded to the decimals of the base currency.
+        /// </summary>
+        internal static void ApplyPromotion(APIExtendedData apiData, ABPromotionInput input, DataRow[] rows, string base_currency_code)
+        {
+            if (input == null || input.detail == null || rows == null || rows.Length == 0) return;
+            DataRow p = rows[0];
+            Func<DataRow, string, object> col = (dr, c) => dr.Table.Columns.Contains(c) ? dr[c] : null;
+            AbPromotionType type = (AbPromotionType)ABConvert.ToInt32(col(p, "promo_type"));
+            AbPromotionDiscountOn discount_on = (AbPromotionDiscountOn)ABConvert.ToInt32(col(p, "discount_on"));
+            bool all_item = ABConvert.ToBool(col(p, "all_item"));
+            string promotion_id = ABConvert.ToString(col(p, "id"));
+            string promotion_name = ABConvert.ToString(col(p, "name"));
+            int decimals = ABConvert.GetCurrencyInfo(base_currency_code).CurrencyFormatInfo.CurrencyDecimalDigits;
+
+            List<ABPromotionInputDetail> open = input.detail.Where(d => d != null && d.qty > 0 && d.promo_discount_value == 0 && AbValidateData.IsValidGUID(d.item_id)).ToList();
+            if (open.Count == 0) return;
+
+            // The group, category and brand of each item of the bill, for lists at those levels.
+            Dictionary<Guid, DataRow> items = new Dictionary<Guid, DataRow>();
+            string ids = string.Join(", ", open.Select(d => "'" + ABConvert.ToGuid(d.item_id) + "'").Distinct());
+            string error;
+            DataSet dsItems = GetMiscParam(apiData, "select id, group_id, item_category_id, brand_id from mst_item where id in (" + ids + ")", DatabaseType.Online, out error);
+            if (!ABConvert.IsEmptyDataSet(dsItems))
+            {
+                foreach (DataRow dr in dsItems.Tables[0].Rows) items[ABConvert.ToGuid(dr["id"])] = dr;
+            }
+            Func<ABPromotionInputDetail, AbPromotionItemLevel, Guid> key = (d, level) =>
+            {
+                DataRow it;
+                if (level == AbPromotionItemLevel.Item || !items.TryGetValue(ABConvert.ToGuid(d.item_id), out it)) return ABConvert.ToGuid(d.item_id);
+                string c = level == AbPromotionItemLevel.ItemGroup ? "group_id" : level == AbPromotionItemLevel.ItemCategory ? "item_category_id" : "brand_id";
+                return ABConvert.ToGuid(it[c]);
+            };
+            Func<int, HashSet<Guid>> list = role => new HashSet<Guid>(rows.Where(r => AbValidateData.IsValidGUID(ABConvert.ToString(col(r, "item_id"))) && ABConvert.ToInt32(col(r, "item_role")) == role)
+                .Select(r => ABConvert.ToGuid(r["item_id"])));
+            AbPromotionItemLevel x_level = (AbPromotionItemLevel)ABConvert.ToInt32(col(p, "x_item_level"));
+            AbPromotionItemLevel y_level = (AbPromotionItemLevel)ABConvert.ToInt32(col(p, "y_item_level"));
+            HashSet<Guid> x_list = list(0);
+            HashSet<Guid> y_list = list(1);
+            List<ABPromotionInputDetail> x_lines = open.Where(d => all_item || x_list.Contains(key(d, x_level))).ToList();
+            List<ABPromotionInputDetail> y_lines = open.Where(d => (y_list.Count == 0 && all_item) || y_list.Contains(key(d, y_level))).ToList();
+
+            Dictionary<ABPromotionInputDetail, double> discount = new Dictionary<ABPromotionInputDetail, double>();
+            Dictionary<ABPromotionInputDetail, double> free_qty = new Dictionary<ABPromotionInputDetail, double>();
+            Func<ABPromotionInputDetail, double> basis = d => discount_on == AbPromotionDiscountOn.Taxable ? d.taxable : d.item_value;
+            Action<ABPromotionInputDetail, double, double> give = (d, value, units) =>
+            {
+                discount[d] = (discount.ContainsKey(d) ? discount[d] : 0) + value;
+                free_qty[d] = (free_qty.ContainsKey(d) ? free_qty[d] : 0) + units;
+            };
+            // Free units go to the cheapest lines first, as many as each line has.
+            Action<List<ABPromotionInputDetail>, double> give_free = (lines, units) =>
+            {
+                foreach (ABPromotionInputDetail d in lines.OrderBy(l => l.item_value / l.qty))
+                {
+                    if (units <= 0) break;
+                    double taken = Math.Min(units, d.qty - (free_qty.ContainsKey(d) ? free_qty[d] : 0));
+                    if (taken <= 0) continue;
+                    give(d, basis(d) / d.qty * taken, taken);
+                    units -= taken;
+                }
+            };
+
+            switch (type)
+            {
+                case AbPromotionType.Discount:
+                    double rate = ABConvert.ToDouble(col(p, "discount_rate"));
+                    foreach (ABPromotionInputDetail d in x_lines) give(d, basis(d) * rate / 100, 0);
+                    break;
+                case AbPromotionType.BillValueSlab:
+                    double value = x_lines.Sum(basis);
+                    double slab_rate = 0;
+                    for (int i = 1; i <= 4; i++)
+                    {
+                        double upto = ABConvert.ToDouble(col(p, "upto" + i));
+                        double rate_i = ABConvert.ToDouble(col(p, "discount" + i));
+                        if (rate_i == 0 && upto == 0) continue;
+                        slab_rate = rate_i;
+                        if (upto == 0 || value <= upto) break;
+                    }
+                    foreach (ABPromotionInputDetail d in x_lines) give(d, basis(d) * slab_rate / 100, 0);
+                    break;
+                case AbPromotionType.BuyXGetY:
+                    double x_qty = ABConvert.ToDouble(col(p, "x_qty"));
+                    double y_qty = ABConvert.ToDouble(col(p, "y_qty"));
+                    if (x_qty <= 0 || y_qty <= 0) break;
+                    // With one list for both, the free units are part of what is bought: buy 2
+                    // get 1 on 3 units gives 1 free.
+                    bool same = y_lines.Count == 0 || y_lines.All(x_lines.Contains) && x_lines.All(y_lines.Contains);
+                    double bought = x_lines.Sum(d => d.qty);
+                    double sets = Math.Floor(same ? bought / (x_qty + y_qty) : bought / x_qty);
+                    give_free(same ? x_lines : y_lines, sets * y_qty);
+                    break;
+                case AbPromotionType.FreeItemMapping:
+                    var mappings = rows.Where(r => AbValidateData.IsValidGUID(ABConvert.ToString(col(r, "map_x_item_id"))))
+                        .Select(r => new { x = ABConvert.ToGuid(r["map_x_item_id"]), xq = ABConvert.ToDouble(col(r, "map_x_qty")), y = ABConvert.ToGuid(col(r, "map_y_item_id")), yq = ABConvert.ToDouble(col(r, "map_y_qty")) })
+                        .Distinct().ToList();
+                    foreach (var m in mappings)
+                    {
+                        if (m.xq <= 0 || m.yq <= 0) continue;
+                        double x_bought = open.Where(d => ABConvert.ToGuid(d.item_id) == m.x).Sum(d => d.qty);
+                        give_free(open.Where(d => ABConvert.ToGuid(d.item_id) == m.y).ToList(), Math.Floor(x_bought / m.xq) * m.yq);
+                    }
+                    break;
+            }
+
+            foreach (KeyValuePair<ABPromotionInputDetail, double> kv in discount)
+            {
+                double amount = Math.Round(Math.Min(kv.Value, Math.Abs(basis(kv.Key))), decimals, MidpointRounding.AwayFromZero);
+                if (amount <= 0) continue;
+                kv.Key.promo_discount_value = amount;
+                kv.Key.promo_discount_qty = free_qty.ContainsKey(kv.Key) ? free_qty[kv.Key] : 0;
+                kv.Key.promotion_id = promotion_id;
+                kv.Key.promotion_name = promotion_name;
+            }
+        }
+
+        #endregion
     }
 }

@@ -2363,7 +2363,17 @@ namespace ABGeneral
     public class ABPromotionInputDetail
     {
         [DataMember]
+        public string item_id = "";
+        [DataMember]
         public double item_value;
+        [DataMember]
+        public double promo_discount_qty;
+        [DataMember]
+        public double promo_discount_value;
+        [DataMember]
+        public string promotion_id = "";
+        [DataMember]
+        public string promotion_name = "";
         [DataMember]
         public double qty;
         [DataMember]

@@ -3167,14 +3167,24 @@ namespace ABGeneral
 
     public enum AbPromotionDiscountOn
     {
+        ItemValue = 0,
+        Taxable = 1,
     }
 
     public enum AbPromotionItemLevel
     {
+        Item = 0,
+        ItemGroup = 1,
+        ItemCategory = 2,
+        Brand = 3,
     }
 
     public enum AbPromotionType
     {
+        Discount = 0,
+        BuyXGetY = 1,
+        BillValueSlab = 2,
+        FreeItemMapping = 3,
     }
 
     public enum AbPullDocumentOption
