@@ -46,9 +46,6 @@ namespace ABServer
             "cancel_flag, free_pack_qty, gpack_qty, free_gpack_qty, scheme_free_qty";
         const string TrBatchColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, vdate, item_id, sub_item_id, batch_no, manufacturer_name, " +
             "manufacturing_date, expiry_date, qty, pack_qty, sales_rate, barcode, mrp";
-        const string BarcodeColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vid, detail_id, vtype, barcode, item_id, attrib_id_1, " +
-            "attrib_id_2, attrib_id_3, attrib_id_4, attrib_id_5, qty, pack_qty, gpack_qty, ri_tag, vdate, sales_rate, wholesale_rate, " +
-            "dealer_rate, mrp, pur_rate, markup_per, wholesales_markup_per, dealer_markup_per, payment_stage";
         const string MultiColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, sub_item_id, value_1, value_2, value_3, qty, pack_qty, " +
             "grand_pack_qty, mrp, sales_price, prefix, num";
         const string DimensionColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, description, length, breadth, height, nos, qty, " +
@@ -144,8 +141,8 @@ namespace ABServer
         const string MaterialAdjustmentColumns = MaterialHeadColumns + ", party_id";
         const string MaterialSiteColumns = MaterialHeadColumns + ", project_id, work_order_id, site_id, to_project_id, to_work_order_id, to_site_id, project_activity_id, " +
             "to_project_activity_id";
-        // The barcode rows of an opening (SaveBarcode, SaveStockItem), in their own order.
-        const string OpeningBarcodeColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vid, detail_id, vtype, barcode, item_id, attrib_id_1, " +
+        // The barcode rows (SaveEtBarcode = SaveBarcode, SaveStockItem), in the order the given callers pass.
+        const string BarcodeColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vid, detail_id, vtype, barcode, item_id, attrib_id_1, " +
             "attrib_id_2, attrib_id_3, attrib_id_4, attrib_id_5, qty, garment_item_type, sales_rate, wholesale_rate, mrp, vdate, markup_per, ri_tag, pack_qty, gpack_qty, " +
             "dealer_rate, pur_rate, wholesales_markup_per, dealer_markup_per";
 
@@ -188,8 +185,190 @@ namespace ABServer
         /// </summary>
         const string NoId = "00000000-0000-0000-0000-000000000000";
 
+        // The columns every line table of a document kept field by field has (an item line).
+        const string RecordLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, branch_id, attribute1_id, attribute2_id, attribute3_id, " +
+            "attribute4_id, attribute5_id, gpack_unit_id, gpack_qty, rate, amount, effective_rate, mark_up, advance_amount, barcode, " +
+            "bundle_parent_id, bundle_qty, cess_amount, cess_rate, cgst_ledger_id, cgst_tax_amount, cgst_tax_rate, dealer_markup_per, " +
+            "dealer_rate, document_misc1_value, document_misc2_value, document_misc3_value, einvoice_description, free_qty, grand_pack_qty, " +
+            "grand_pack_unit_id, gross, igst_ledger_id, igst_tax_amount, igst_tax_rate, item_id, item_master_udf1, item_master_udf2, " +
+            "item_master_udf3, item_master_udf4, item_master_udf5, less_adv_claimed_amt, line_level_barcode, markup_percentage, misc1_rate, " +
+            "misc1_value, misc2_rate, misc2_value, misc3_rate, misc3_value, mrp, other_cess_amount, other_cess_rate, pack_qty, pack_unit_id, " +
+            "posting_gl_id, print_description, project_id, project_activity_id, promo_discount_qty, promo_discount_value, qty, remark, " +
+            "rev_cgst_ledger_id, rev_cgst_tax_amount, rev_igst_ledger_id, rev_igst_tax_amount, rev_sgst_ledger_id, rev_sgst_tax_amount, ri_tag, " +
+            "sales_rate, sales_return, salesman_id, service_date, service_location, sgst_ledger_id, sgst_tax_amount, sgst_tax_rate, site_id, " +
+            "state_cess_amount, state_cess_rate, sub_item_id, tare, tax_id, tax_amount, tax_rate, taxable, unit_id, warehouse_id, " +
+            "wholesale_markup_per, wholesale_rate, work_order_id, sync_state";
+        // The header columns of all document tables together: a line column of one of these names
+        // is shown as det_ in the displays.
+        const string HeadColumns = "id, updated_at, enterprise_id, company_id, branch_id, warehouse_id, vtype, category_id, party_id, party_email, salesman_id, prefix, " +
+            "num, suffix, vno, vdate, ref_no, ref_date, agent_id, billing_address, party_gst_no, party_contact_person, shipping_address, remark, " +
+            "destination, shipping_mode, shipping_company_id, shipping_tracking_no, shipping_date, shipping_charges, vehicle_no, " +
+            "shipping_charge_type, document_through, port_of_landing, port_of_discharge, no_of_packet, weight, udf1, udf2, udf3, udf4, udf5, " +
+            "approval_status, custom_duty, cha, freight, other_expense, place_of_supply_id, gst_type, tax_style, currency_code, conv_rate, " +
+            "bill_value, item_misc1_total, item_misc2_total, item_misc3_total, taxable_total, tax_amount_total, misc1_rate, misc1_value, " +
+            "misc2_rate, misc2_value, misc3_rate, misc3_value, round_off, bill_amount, cur_bill_amount, cess_amount_total, distance, " +
+            "eway_bill_no, eway_bill_date, eway_valid_upto, state_cess_amount_total, port_address, port_id, shipping_address_id, " +
+            "eway_cancel_date, ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, ledger_attribute5_id, " +
+            "due_date, payment_term_id, cash_bank_gl_id, jobcard_id, process_id, type, payment_stage, rcm_applicable, reason_for_issue_note, " +
+            "ref_vno, ag_bill_no, ag_bill_date, pick_pack_id, tds_gl_id, tds_section_id, tds_rate, tds_gross_amount, tds_amount, " +
+            "gst_tds_taxable, gst_tds_tax_rate, gst_tds_tax_amount, tally_id, item_PromoDiscount_total, less_adv_claimed_amt, " +
+            "less_ret1_claimed_amt, less_ret2_claimed_amt, less_ret3_claimed_amt, other_cess_amount_total, bill_of_entry_date, bill_of_entry_no, " +
+            "buyer_gst_in, custom_expense, einv_ack_date, einv_ack_no, einv_cancel_date, einv_cancel_reason, einv_irn, einv_qrcode, insurance, " +
+            "loading, pur_bank_charges, pur_documentation, pur_handling, shipping_company_address, document_status, counter_id, coupon, " +
+            "delivery_type, pos_party_id, pos_party_gst_no, amount, user_id, cancel_flag, sync_state, invoice_number, cbms_flag, to_location_id, " +
+            "to_party_id, to_warehouse_id, bill_id, cess_amount, e_comm_party_gst, gsp_id, item_description, item_promo_total, port_state_id, " +
+            "state_cess_amount, pos_counter_id, pos_customer_id, advance_amount, advance_gl_id, delivery_date, location_state_id, " +
+            "party_state_id, payment_stage_id, progress_milestone_id, project_id, shipping_address_master_id, advance, advance_tender_id, " +
+            "cash_bank_id, cheque_no, delivery_option, latitude, longitude, misc_info_balance, misc_info_bill_qty, misc_info_pos_party_city, " +
+            "misc_info_pos_party_phone, misc_info_pos_party_state, payment_mode, order_id, payment_link, requester_id, issue_no_id, " +
+            "jobwork_type, process_rate, bom_id, finish_item_id, finish_qty, is_closed, production_floor_id, wip_warehouse_id, " +
+            "byproduct_item_id, byproduct_pack_qty, byproduct_qty, byproduct_sub_item_id, finish_attribute_1_id, finish_attribute_2_id, " +
+            "finish_attribute_3_id, finish_attribute_4_id, finish_attribute_5_id, finish_barcode, finish_batch_detail_barcode, " +
+            "finish_batch_detail_batch_gpack_qty, finish_batch_detail_batch_no, finish_batch_detail_batch_pack_qty, " +
+            "finish_batch_detail_batch_qty, finish_batch_detail_expiry_date, finish_batch_detail_free_qty, finish_batch_detail_item_id, " +
+            "finish_batch_detail_manufacturer_name, finish_batch_detail_manufacturing_date, finish_batch_detail_mrp, " +
+            "finish_batch_detail_sale_rate, finish_batch_detail_sub_item_id, finish_batch_detail_warehouse_id, finish_cost, " +
+            "finish_produced_pack_qty, finish_produced_qty, finish_warehouse_id, overhead_amount, overhead_gl_id, rm_warehouse_id, " +
+            "total_rm_amount, mrp, narration, sub_type, total_fc, total_lc, cash_discount_fc, cash_discount_lc, bank_charges_fc, " +
+            "bank_charges_lc, delay_interest_fc, delay_interest_lc, tds_fc, tds_lc, on_account_fc, on_account_lc, net_receipt_fc, " +
+            "net_receipt_lc, net_bank_receipt_fc, net_bank_receipt_lc, total_receipt_fc, total_receipt_lc, fluctuation, bank_ref_id, " +
+            "bank_ref_date, payment_status, debit_credit, tender_posting_type, tender_id, payment_voucher_type, from_tender_id, to_tender_id, " +
+            "tender_no, dated, taxable_fc, taxable_lc, tax_code_id, tax_amount_fc, tax_amount_lc, igst_amount, cgst_amount, sgst_amount, " +
+            "round_off_fc, round_off_lc, bill_amount_fc, bill_amount_lc, net_amount_fc, net_amount_lc, item_id, reversal_reason, input_igst, " +
+            "input_cgst, input_sgst, input_cess, debit_ledger_id, int_expense_debit_gl_id, int_expense_debit_amount, int_payable_credit_gl_id, " +
+            "int_payable_credit_amount, remarks, work_order_id, site_id, to_project_id, to_work_order_id, to_site_id, project_activity_id, " +
+            "to_project_activity_id, month, year, available_integrated_tax, available_central_tax, available_state_tax, available_cess, gstn_no, " +
+            "inventory_item_id, asset_item_id, cost, opening_depreciation, depreciation_month, quantity, asset_no, from_attribute1_id, " +
+            "from_attribute2_id, from_attribute3_id, from_attribute4_id, from_attribute5_id, charges, qty, trial_date, alteration_description, " +
+            "bank_id, contra_gl_id, rec_pay";
+
+        /// <summary>
+        /// The master an id column names, and the column that names it there.
+        /// </summary>
+        static readonly string[][] NameLookups = {
+            new[] { "mst_location", "name", "branch_id", "to_location_id", "on_behalf_of_branch_id" },
+            new[] { "mst_party", "name", "party_id", "to_party_id", "vendor_id", "requester_id" },
+            new[] { "mst_document_category", "name", "category_id" },
+            new[] { "mst_sales_executive", "name", "salesman_id" },
+            new[] { "mst_agent_broker", "name", "agent_id" },
+            new[] { "mst_warehouse", "name", "warehouse_id", "to_warehouse_id", "finish_warehouse_id", "rm_warehouse_id" },
+            new[] { "mst_transporter", "name", "shipping_company_id" },
+            new[] { "mst_state", "name", "place_of_supply_id" },
+            new[] { "mst_port", "name", "port_id" },
+            new[] { "mst_payment_terms", "name", "payment_term_id" },
+            new[] { "mst_ledger", "name", "cash_bank_gl_id", "tds_gl_id", "gl_id", "posting_gl_id", "cash_bank_id", "debit_ledger_id", "advance_gl_id",
+                "overhead_gl_id", "contra_gl_id", "int_expense_debit_gl_id", "int_payable_credit_gl_id" },
+            new[] { "mst_ledger_attributes", "name", "ledger_attribute1_id", "ledger_attribute2_id", "ledger_attribute3_id", "ledger_attribute4_id", "ledger_attribute5_id" },
+            new[] { "mst_item_attributes", "name", "attribute1_id", "attribute2_id", "attribute3_id", "attribute4_id", "attribute5_id" },
+            new[] { "mst_item", "name", "item_id", "finish_item_id", "asset_item_id", "inventory_item_id", "byproduct_item_id" },
+            new[] { "mst_sub_item", "name", "sub_item_id", "byproduct_sub_item_id" },
+            new[] { "mst_item_unit", "name", "unit_id", "pack_unit_id", "gpack_unit_id" },
+            new[] { "mst_tax_code", "name", "tax_id", "tax_code_id" },
+            new[] { "mst_pos_counter", "counter_no", "counter_id" },
+            new[] { "mst_pos_customer", "name", "pos_party_id" },
+            new[] { "mst_tender_type", "name", "tender_id", "from_tender_id", "to_tender_id", "advance_tender_id" },
+            new[] { "mst_work_project", "name", "project_id" },
+            new[] { "mst_production_floor", "name", "production_floor_id" },
+            new[] { "mst_bank", "name", "bank_id" } };
+
+        /// <summary>
+        /// Ids and figures the line readers take under their own names only (never det_).
+        /// </summary>
+        static readonly string[] LineOwnColumns = { "item_id", "sub_item_id", "unit_id", "pack_unit_id", "gpack_unit_id", "tax_id", "posting_gl_id", "gl_id", "gpack_qty",
+            "advance", "mark_up", "attribute1_id", "attribute2_id", "attribute3_id", "attribute4_id", "attribute5_id" };
+
+        static string[] ColumnList(string columns)
+        {
+            return columns.Split(',').Select(c => c.Trim()).Where(c => c.Length > 0).ToArray();
+        }
+
+        /// <summary>
+        /// The names of the masters the id columns of a row point at: ", (select x.name from
+        /// master x where x.id = alias.party_id) as party_name", under prefix+the id's name less
+        /// _id.
+        /// </summary>
+        static string Names(string alias, string columns, string prefix = "", string clash = null)
+        {
+            string text = "";
+            string[] others = clash == null ? new string[0] : ColumnList(clash);
+            foreach (string c in ColumnList(columns))
+            {
+                string[] lookup = NameLookups.FirstOrDefault(l => l.Skip(2).Contains(c));
+                if (lookup == null) continue;
+                string name = (others.Contains(c) && !LineOwnColumns.Contains(c) ? "det_" : prefix) + c.Substring(0, c.Length - 3) + "_name";
+                text += ", (select x." + lookup[1] + " from " + lookup[0] + " x where x.id = " + alias + "." + c + ") as " + name;
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// The line columns of a display: under their own names, or det_ before the name when the
+        /// header has a column of that name (and for the line's id). The stored names the line
+        /// classes read under others (doc_misc1_value as document_misc1_value, tds_amount as
+        /// tds_tds_amount) are given both.
+        /// </summary>
+        static string LineSelect(string alias, string line_columns, string header_columns)
+        {
+            string[] header = ColumnList(header_columns).Except(LineOwnColumns).ToArray();
+            string[] skip = { "enterprise_id", "company_id", "updated_at", "vid", "sync_state" };
+            string text = "";
+            foreach (string c in ColumnList(line_columns).Where(c => !skip.Contains(c)))
+            {
+                text += ", " + alias + "." + c + (c == "id" || header.Contains(c) ? " as det_" + c : "");
+                if (c.StartsWith("doc_misc")) text += ", " + alias + "." + c + " as document_" + c.Substring(4);
+                if (c == "tds_amount") text += ", " + alias + "." + c + " as tds_tds_amount";
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// A document as its display reads it: the header's columns and the names of what they
+        /// point at, joined with its lines (one row per line, in order) with the names of what
+        /// they point at; item lines also bring their batch (tr_batch) and the parent line they
+        /// came from (tr_linkage). (enterprise_id, company_id, id)
+        /// </summary>
+        static string DisplayText(string header, string header_columns, string line = null, string line_columns = null, bool item_lines = false, string extra = "")
+        {
+            string clash_columns = HeadColumns;
+            string text = "select h.*" + Names("h", header_columns) + extra;
+            string from = " from " + header + " h";
+            if (line != null)
+            {
+                text += LineSelect("det", line_columns, clash_columns) + Names("det", line_columns, "", clash_columns);
+                from += " left outer join " + line + " det on det.company_id = h.company_id and det.vid = h.id";
+                if (item_lines)
+                {
+                    text += ", " + GetBatchColumns("b") + ", lk.parent_vid, lk.parent_vno, lk.parent_vdate, lk.parent_vtype, lk.parent_detail_id, lk.parent_refno, lk.parent_refdate";
+                    from += " left outer join tr_batch b on b.id = det.id " +
+                        " left outer join tr_linkage lk on lk.id = (select l2.id from tr_linkage l2 where l2.detail_id = det.id and l2.cancel_flag = 0 limit 1)";
+                }
+            }
+            return text + from + " where h.enterprise_id = @0 and h.company_id = @1 and h.id = @2" + (line != null ? " order by det.sr_no" : "");
+        }
+
         static void PopulateGetDocuments()
         {
+            #region Displays of documents
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_Invoice, new Query(DisplayText("tr_invoice", InvoiceHeadColumns + ", counter_id, pos_party_id", "tr_invoice_detail", InvoiceLineColumns, true,
+                ", h.tds_amount as tds_tds_amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_POSInvoice, new Query(DisplayText("tr_invoice", InvoiceHeadColumns + ", counter_id, pos_party_id", "tr_invoice_detail", InvoiceLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_Delivery, new Query(DisplayText("tr_delivery", DeliveryHeadColumns, "tr_delivery_detail", DeliveryLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_MaterialAdjustment, new Query(DisplayText("tr_material_adjustment", MaterialAdjustmentColumns, "tr_material_adjustment_detail", MaterialLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_MaterialSite, new Query(DisplayText("tr_material_site", MaterialSiteColumns, "tr_material_site_detail", MaterialLineColumns, true)));
+            // Documents kept field by field: their header ids, and the item lines of their line table.
+            const string RecordIds = "branch_id, party_id, category_id, salesman_id, agent_id, warehouse_id, shipping_company_id, place_of_supply_id, port_id, payment_term_id, tds_gl_id, " +
+                "ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, ledger_attribute5_id";
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_Order, new Query(DisplayText("tr_order", RecordIds + ", counter_id, pos_party_id, project_id", "tr_order_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_POSOrder, new Query(DisplayText("tr_order", RecordIds + ", counter_id, pos_party_id, cash_bank_id, advance_tender_id", "tr_order_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_Estimate, new Query(DisplayText("tr_estimate", RecordIds + ", project_id", "tr_estimate_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_Requisition, new Query(DisplayText("tr_requisition", RecordIds + ", requester_id", "tr_requisition_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_Jobwork, new Query(DisplayText("tr_jobwork", RecordIds, "tr_jobwork_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranch, new Query(DisplayText("tr_interbranch", RecordIds + ", to_location_id, to_party_id, to_warehouse_id", "tr_interbranch_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_ProductionFloorMaterial, new Query(DisplayText("tr_production_floor_material", RecordIds + ", finish_item_id, production_floor_id",
+                "tr_production_floor_material_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_BOMBasedProduction, new Query(DisplayText("tr_bom_production", RecordIds + ", finish_item_id, finish_warehouse_id, rm_warehouse_id, " +
+                "overhead_gl_id, production_floor_id, byproduct_item_id, byproduct_sub_item_id", "tr_bom_production_detail", RecordLineColumns, true)));
+            #endregion
         }
 
         static void PopulateSetDocuments()
@@ -249,10 +428,10 @@ namespace ABServer
 
             #region Line details
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtLinkage, new Query(InsertText("tr_linkage", LinkageColumns)));
-            // The reversal of a link, written when its document is cancelled.
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtTransLinkage, new Query(InsertText("tr_linkage", LinkageColumns)));
+
             m_ListSetSubQuery.Add(SetQuerySubType.SaveTrBatch, new Query(InsertText("tr_batch", TrBatchColumns)));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteTrBatchDetail, new Query(DeleteByText("tr_batch")));
+            // One statement with SaveBarcode (an alias): the order the company copy and the barcode opening pass.
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtBarcode, new Query(InsertText("et_barcode", BarcodeColumns)));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtBarcode, new Query(DeleteByText("et_barcode")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMultiDetail, new Query(InsertText("tr_multi_detail", MultiColumns)));
@@ -278,10 +457,8 @@ namespace ABServer
 
             #region Postings
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtStock, new Query(InsertText("et_stock", StockColumns)));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveStock, new Query(InsertText("et_stock", StockColumns)));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtStock, new Query(DeleteByText("et_stock")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtStockMultiDetail, new Query(InsertText("et_stock_multi_detail", StockMdColumns)));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveStockMultiDetail, new Query(InsertText("et_stock_multi_detail", StockMdColumns)));
             // The balance of a branch, warehouse and item moves by the quantity given (@7,
             // negative for an issue).
             const string BalanceKey = "company_id = @3 and ifnull(branch_id, '" + NoId + "') = ifnull(@4, '" + NoId + "') and ifnull(warehouse_id, '" + NoId + "') = ifnull(@5, '" + NoId + "') and item_id = @6";
@@ -289,13 +466,9 @@ namespace ABServer
                 InsertText("et_stock_balance", StockBalColumns) + " else update et_stock_balance set qty = qty + @7, updated_at = @1 where " + BalanceKey));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtStockBalanceForCompany, new Query("delete from et_stock_balance where company_id = @0"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtBatch, new Query(InsertText("et_batch", BatchColumns)));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveBatch, new Query(InsertText("et_batch", BatchColumns)));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveBarcode, new Query(InsertText("et_barcode", OpeningBarcodeColumns)));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveStockItem, new Query(InsertText("et_barcode", OpeningBarcodeColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveStockItem, new Query(InsertText("et_barcode", BarcodeColumns)));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtBillOutstanding, new Query(InsertText("et_bill_outstanding", BillColumns)));
-            // The reversal of a bill, written when its document is cancelled.
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtBillOfstg, new Query(InsertText("et_bill_outstanding", BillColumns)));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveBillOutstanding, new Query(InsertText("et_bill_outstanding", BillColumns)));
+
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtBillOutstanding, new Query(DeleteByText("et_bill_outstanding", "vid", " and cancel_flag = 0")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtTDSPosting, new Query(InsertText("et_tds", TdsColumns)));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtTDSPosting, new Query(DeleteByText("et_tds", "vid", " and cancel_flag = 0")));

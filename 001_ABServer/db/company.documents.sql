@@ -34,6 +34,8 @@ CREATE TABLE tr_invoice (
   counter_id char(36), coupon varchar(100), delivery_type int DEFAULT 0, pos_party_id char(36), pos_party_gst_no varchar(100),
   amount decimal(20,6) DEFAULT 0, user_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, invoice_number varchar(50),
   cbms_flag int DEFAULT 0, to_location_id char(36), to_party_id char(36), to_warehouse_id char(36), bill_id char(36),
+  cess_amount decimal(20,6) DEFAULT 0, e_comm_party_gst decimal(20,6) DEFAULT 0, gsp_id char(36), item_description varchar(250),
+  item_promo_total decimal(20,6) DEFAULT 0, port_state_id char(36), state_cess_amount decimal(20,6) DEFAULT 0,
   `pos_counter_id` char(36) AS (counter_id) VIRTUAL, `pos_customer_id` char(36) AS (pos_party_id) VIRTUAL, KEY ix_tr_invoice_0 (company_id, vdate),
   KEY ix_tr_invoice_1 (party_id), KEY ix_tr_invoice_2 (vno)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -143,7 +145,8 @@ CREATE TABLE tr_order (
   cheque_no varchar(100), counter_id char(36), coupon varchar(100), delivery_option int DEFAULT 0, latitude varchar(50), longitude varchar(50),
   misc_info_balance decimal(20,6) DEFAULT 0, misc_info_bill_qty decimal(20,6) DEFAULT 0, misc_info_pos_party_city varchar(200),
   misc_info_pos_party_phone varchar(200), misc_info_pos_party_state varchar(200), payment_mode int DEFAULT 0, pos_party_id char(36),
-  warehouse_id char(36), cash_bank_gl_id char(36), order_id char(36), KEY ix_tr_order_0 (company_id, vdate)
+  warehouse_id char(36), tds_section_id char(36), cash_bank_gl_id char(36), order_id char(36), shipping_address_id char(36),
+  KEY ix_tr_order_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_order.
@@ -203,7 +206,8 @@ CREATE TABLE tr_estimate (
   billing_address varchar(250), category_id char(36), gst_type int DEFAULT 0, location_state_id char(36), party_id char(36),
   party_contact_person varchar(100), party_email varchar(100), party_gst_no varchar(100), party_state_id char(36), payment_link int DEFAULT 0,
   payment_term_id char(36), project_id char(36), ref_date datetime, ref_no varchar(100), salesman_id char(36), shipping_address varchar(250),
-  shipping_address_master_id char(36), tax_style int DEFAULT 0, warehouse_id char(36), KEY ix_tr_estimate_0 (company_id, vdate)
+  shipping_address_master_id char(36), tax_style int DEFAULT 0, warehouse_id char(36), tds_section_id char(36), shipping_address_id char(36),
+  KEY ix_tr_estimate_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_estimate.
@@ -259,7 +263,8 @@ CREATE TABLE tr_requisition (
   port_of_landing varchar(100), pur_bank_charges decimal(20,6) DEFAULT 0, pur_documentation decimal(20,6) DEFAULT 0,
   pur_handling decimal(20,6) DEFAULT 0, shipping_charge_type int DEFAULT 0, shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36),
   shipping_company_address varchar(250), shipping_date datetime, shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100),
-  weight decimal(20,6) DEFAULT 0, party_id char(36), warehouse_id char(36), KEY ix_tr_requisition_0 (company_id, vdate)
+  weight decimal(20,6) DEFAULT 0, party_id char(36), warehouse_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36),
+  tds_section_id char(36), KEY ix_tr_requisition_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_requisition.
@@ -316,7 +321,8 @@ CREATE TABLE tr_jobwork (
   less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0,
   misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0,
   other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0, state_cess_amount_total decimal(20,6) DEFAULT 0,
-  tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0, KEY ix_tr_jobwork_0 (company_id, vdate)
+  tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0, salesman_id char(36), agent_id char(36), payment_term_id char(36),
+  tds_section_id char(36), shipping_address varchar(250), shipping_address_id char(36), KEY ix_tr_jobwork_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_jobwork.
@@ -373,8 +379,8 @@ CREATE TABLE tr_interbranch (
   less_ret2_claimed_amt decimal(20,6) DEFAULT 0, less_ret3_claimed_amt decimal(20,6) DEFAULT 0, misc1_rate decimal(20,6) DEFAULT 0,
   misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0, misc3_rate decimal(20,6) DEFAULT 0,
   misc3_value decimal(20,6) DEFAULT 0, other_cess_amount_total decimal(20,6) DEFAULT 0, round_off decimal(20,6) DEFAULT 0,
-  state_cess_amount_total decimal(20,6) DEFAULT 0, tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0,
-  KEY ix_tr_interbranch_0 (company_id, vdate)
+  state_cess_amount_total decimal(20,6) DEFAULT 0, tax_amount_total decimal(20,6) DEFAULT 0, taxable_total decimal(20,6) DEFAULT 0, salesman_id char(36),
+  agent_id char(36), tds_section_id char(36), KEY ix_tr_interbranch_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_interbranch.
@@ -432,7 +438,8 @@ CREATE TABLE tr_production_floor_material (
   pur_documentation decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0, shipping_charge_type int DEFAULT 0,
   shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36), shipping_company_address varchar(250), shipping_date datetime,
   shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100), weight decimal(20,6) DEFAULT 0, party_id char(36),
-  wip_warehouse_id char(36), KEY ix_tr_production_floor_material_0 (company_id, vdate)
+  salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36), wip_warehouse_id char(36),
+  KEY ix_tr_production_floor_material_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_production_floor_material.
@@ -499,7 +506,8 @@ CREATE TABLE tr_bom_production (
   port_of_landing varchar(100), pur_bank_charges decimal(20,6) DEFAULT 0, pur_documentation decimal(20,6) DEFAULT 0,
   pur_handling decimal(20,6) DEFAULT 0, shipping_charge_type int DEFAULT 0, shipping_charges decimal(20,6) DEFAULT 0, shipping_company_id char(36),
   shipping_company_address varchar(250), shipping_date datetime, shipping_mode int DEFAULT 0, shipping_tracking_no varchar(100), vehicle_no varchar(100),
-  weight decimal(20,6) DEFAULT 0, party_id char(36), warehouse_id char(36), mrp decimal(20,6) DEFAULT 0, KEY ix_tr_bom_production_0 (company_id, vdate)
+  weight decimal(20,6) DEFAULT 0, party_id char(36), warehouse_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36),
+  tds_section_id char(36), mrp decimal(20,6) DEFAULT 0, KEY ix_tr_bom_production_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_bom_production.
@@ -1120,3 +1128,106 @@ CREATE TABLE tr_project_boq_detail (
   vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
   sync_state int DEFAULT 0, KEY ix_tr_project_boq_detail_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Extra cost of purchase lines booked to a purchase order (SaveExtraCost).
+CREATE TABLE et_extra_cost (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36), vdate datetime,
+  detail_id char(36), item_id char(36), gl_id char(36), po_detail_id char(36), amount decimal(20,6) DEFAULT 0, debit_credit int DEFAULT 0,
+  KEY ix_et_extra_cost_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Functions the inline SQL calls.
+DELIMITER $$
+
+-- Quantity of an item in stock on a date (receipts less issues; a cancelled document's reversal
+-- nets out), at a branch and warehouse when given (''/empty id: all), without the document being
+-- edited (p_vid) and without stock lying with job workers.
+CREATE FUNCTION GetItemBalance(p_enterprise_id varchar(36), p_company_id varchar(36), p_item_id varchar(36), p_branch_id varchar(36),
+  p_warehouse_id varchar(36), p_vid varchar(36), p_vdate datetime) RETURNS decimal(20,6) READS SQL DATA
+BEGIN
+  RETURN (SELECT ifnull(sum(case when s.ri_tag = 0 then s.qty else -s.qty end), 0) FROM et_stock s
+    WHERE s.company_id = p_company_id AND s.item_id = p_item_id AND s.vdate <= p_vdate AND ifnull(s.with_jobber, 0) = 0
+      AND (ifnull(p_branch_id, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.branch_id = p_branch_id)
+      AND (ifnull(p_warehouse_id, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.warehouse_id = p_warehouse_id)
+      AND (ifnull(p_vid, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.vid <> p_vid));
+END$$
+
+-- Rate of a quantity of an item in stock on a date by the company's valuation method (0 FIFO: the
+-- latest receipts make up the stock; 1 LIFO: the earliest; 4 moving average: average carried
+-- through receipts and issues in date order; others: weighted average of receipts). Receipts are
+-- valued at their effective rate (cost price for transfers), plus the extra cost booked on them
+-- when p_with_extra_cost is 1. p_qty 0 values the whole balance. Job worker stock is valued when
+-- p_with_jobber is 1 (of p_party_id when given).
+CREATE FUNCTION GetStockValuationFinal(p_enterprise_id varchar(36), p_company_id varchar(36), p_item_id varchar(36), p_sub_item_id varchar(36),
+  p_branch_id varchar(36), p_warehouse_id varchar(36), p_party_id varchar(36), p_with_jobber int, p_vid varchar(36), p_to_date datetime,
+  p_method int, p_with_extra_cost int, p_qty decimal(20,6)) RETURNS decimal(20,6) READS SQL DATA
+BEGIN
+  DECLARE v_done int DEFAULT 0;
+  DECLARE v_ri int; DECLARE v_qty decimal(20,6); DECLARE v_rate decimal(20,6);
+  DECLARE v_need decimal(20,6); DECLARE v_take decimal(20,6);
+  DECLARE v_total_qty decimal(20,6) DEFAULT 0; DECLARE v_total_value decimal(20,6) DEFAULT 0;
+  DECLARE cur_new CURSOR FOR SELECT qty, rate FROM tmp_valuation WHERE ri_tag = 0 ORDER BY vdate DESC, seq DESC;
+  DECLARE cur_old CURSOR FOR SELECT qty, rate FROM tmp_valuation WHERE ri_tag = 0 ORDER BY vdate, seq;
+  DECLARE cur_all CURSOR FOR SELECT ri_tag, qty, rate FROM tmp_valuation ORDER BY vdate, ri_tag, seq;
+  DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_done = 1;
+
+  CREATE TEMPORARY TABLE IF NOT EXISTS tmp_valuation (seq int, vdate datetime, ri_tag int, qty decimal(20,6), rate decimal(20,6));
+  DELETE FROM tmp_valuation;
+  INSERT INTO tmp_valuation (seq, vdate, ri_tag, qty, rate)
+  SELECT 0, s.vdate, s.ri_tag, s.qty,
+    (case when s.effective_rate <> 0 then s.effective_rate when s.cost_price <> 0 then s.cost_price when s.qty <> 0 then s.amount / s.qty else 0 end)
+    + (case when p_with_extra_cost = 1 and s.ri_tag = 0 and s.qty <> 0 then ifnull((select sum(case when x.debit_credit = 0 then x.amount else -x.amount end)
+        from et_extra_cost x where x.company_id = s.company_id and x.po_detail_id = s.detail_id), 0) / s.qty else 0 end)
+  FROM et_stock s
+  WHERE s.company_id = p_company_id AND s.item_id = p_item_id AND s.vdate <= p_to_date AND ifnull(s.cancel_flag, 0) = 0
+    AND NOT EXISTS (SELECT 1 FROM et_stock c WHERE c.company_id = s.company_id AND c.vid = s.vid AND c.cancel_flag = 1)
+    AND (ifnull(p_sub_item_id, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.sub_item_id = p_sub_item_id)
+    AND (ifnull(p_branch_id, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.branch_id = p_branch_id)
+    AND (ifnull(p_warehouse_id, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.warehouse_id = p_warehouse_id)
+    AND (ifnull(p_party_id, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.party_id = p_party_id)
+    AND ifnull(s.with_jobber, 0) = ifnull(p_with_jobber, 0)
+    AND (ifnull(p_vid, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.vid <> p_vid);
+  SET @valuation_seq = 0;
+  UPDATE tmp_valuation SET seq = (@valuation_seq := @valuation_seq + 1) ORDER BY vdate, ri_tag;
+
+  SET v_need = ifnull(p_qty, 0);
+  IF v_need <= 0 THEN
+    SET v_need = (SELECT ifnull(sum(case when ri_tag = 0 then qty else -qty end), 0) FROM tmp_valuation);
+  END IF;
+
+  IF p_method = 4 THEN
+    OPEN cur_all;
+    moving: LOOP
+      FETCH cur_all INTO v_ri, v_qty, v_rate;
+      IF v_done = 1 THEN LEAVE moving; END IF;
+      IF v_ri = 0 THEN
+        SET v_total_value = v_total_value + v_qty * v_rate, v_total_qty = v_total_qty + v_qty;
+      ELSEIF v_total_qty > 0 THEN
+        SET v_total_value = v_total_value - v_qty * (v_total_value / v_total_qty), v_total_qty = v_total_qty - v_qty;
+      END IF;
+    END LOOP;
+    CLOSE cur_all;
+  ELSEIF p_method = 0 OR p_method = 1 THEN
+    IF p_method = 0 THEN OPEN cur_new; ELSE OPEN cur_old; END IF;
+    layers: LOOP
+      IF v_need <= 0 THEN LEAVE layers; END IF;
+      IF p_method = 0 THEN FETCH cur_new INTO v_qty, v_rate; ELSE FETCH cur_old INTO v_qty, v_rate; END IF;
+      IF v_done = 1 THEN LEAVE layers; END IF;
+      SET v_take = least(v_qty, v_need);
+      SET v_total_value = v_total_value + v_take * v_rate, v_total_qty = v_total_qty + v_take, v_need = v_need - v_take;
+    END LOOP;
+    IF p_method = 0 THEN CLOSE cur_new; ELSE CLOSE cur_old; END IF;
+  ELSE
+    SELECT ifnull(sum(qty * rate), 0), ifnull(sum(qty), 0) INTO v_total_value, v_total_qty FROM tmp_valuation WHERE ri_tag = 0;
+  END IF;
+  DELETE FROM tmp_valuation;
+  RETURN case when v_total_qty > 0 then round(v_total_value / v_total_qty, 6) else 0 end;
+END$$
+
+-- Month of a date as the monthly reports head their columns (Apr-24).
+CREATE FUNCTION GetMonth(p_date datetime) RETURNS varchar(10) DETERMINISTIC
+BEGIN
+  RETURN date_format(p_date, '%b-%y');
+END$$
+
+DELIMITER ;
