@@ -275,7 +275,8 @@ namespace ABServer
         /// Ids and figures the line readers take under their own names only (never det_).
         /// </summary>
         static readonly string[] LineOwnColumns = { "item_id", "sub_item_id", "unit_id", "pack_unit_id", "gpack_unit_id", "tax_id", "posting_gl_id", "gl_id", "gpack_qty",
-            "advance", "mark_up", "attribute1_id", "attribute2_id", "attribute3_id", "attribute4_id", "attribute5_id" };
+            "advance", "mark_up", "attribute1_id", "attribute2_id", "attribute3_id", "attribute4_id", "attribute5_id", "tds_gl_id", "tds_section_id", "tds_rate",
+            "tds_gross_amount", "tds_amount", "beneficiary" };
 
         static string[] ColumnList(string columns)
         {
@@ -287,15 +288,15 @@ namespace ABServer
         /// master x where x.id = alias.party_id) as party_name", under prefix+the id's name less
         /// _id.
         /// </summary>
-        static string Names(string alias, string columns, string prefix = "", string clash = null)
+        static string Names(string alias, string columns, string prefix = "", string clash = null, string own_clash = "")
         {
             string text = "";
-            string[] others = clash == null ? new string[0] : ColumnList(clash);
+            string[] others = clash == null ? new string[0] : ColumnList(clash).Except(LineOwnColumns).Concat(ColumnList(own_clash)).ToArray();
             foreach (string c in ColumnList(columns))
             {
                 string[] lookup = NameLookups.FirstOrDefault(l => l.Skip(2).Contains(c));
                 if (lookup == null) continue;
-                string name = (others.Contains(c) && !LineOwnColumns.Contains(c) ? "det_" : prefix) + c.Substring(0, c.Length - 3) + "_name";
+                string name = (others.Contains(c) ? "det_" : prefix) + c.Substring(0, c.Length - 3) + "_name";
                 text += ", (select x." + lookup[1] + " from " + lookup[0] + " x where x.id = " + alias + "." + c + ") as " + name;
             }
             return text;
@@ -307,16 +308,18 @@ namespace ABServer
         /// classes read under others (doc_misc1_value as document_misc1_value, tds_amount as
         /// tds_tds_amount) are given both.
         /// </summary>
-        static string LineSelect(string alias, string line_columns, string header_columns)
+        static string LineSelect(string alias, string line_columns, string header_columns, string own_clash = "")
         {
-            string[] header = ColumnList(header_columns).Except(LineOwnColumns).ToArray();
+            string[] header = ColumnList(header_columns).Except(LineOwnColumns).Concat(ColumnList(own_clash)).ToArray();
             string[] skip = { "enterprise_id", "company_id", "updated_at", "vid", "sync_state" };
             string text = "";
             foreach (string c in ColumnList(line_columns).Where(c => !skip.Contains(c)))
             {
-                text += ", " + alias + "." + c + (c == "id" || header.Contains(c) ? " as det_" + c : "");
-                if (c.StartsWith("doc_misc")) text += ", " + alias + "." + c + " as document_" + c.Substring(4);
-                if (c == "tds_amount") text += ", " + alias + "." + c + " as tds_tds_amount";
+                string prefix = c == "id" || header.Contains(c) ? "det_" : "";
+                text += ", " + alias + "." + c + (prefix.Length > 0 ? " as " + prefix + c : "");
+                if (c.StartsWith("doc_misc")) text += ", " + alias + "." + c + " as " + prefix + "document_" + c.Substring(4);
+                if (c == "tds_amount") text += ", " + alias + "." + c + " as " + prefix + "tds_tds_amount";
+                if (c == "conv_rate") text += ", " + alias + "." + c + " as det_conversion_rate";
             }
             return text;
         }
@@ -327,14 +330,15 @@ namespace ABServer
         /// they point at; item lines also bring their batch (tr_batch) and the parent line they
         /// came from (tr_linkage). (enterprise_id, company_id, id)
         /// </summary>
-        static string DisplayText(string header, string header_columns, string line = null, string line_columns = null, bool item_lines = false, string extra = "")
+        static string DisplayText(string header, string header_columns, string line = null, string line_columns = null, bool item_lines = false, string extra = "",
+            string own_clash = "")
         {
             string clash_columns = HeadColumns;
             string text = "select h.*" + Names("h", header_columns) + extra;
             string from = " from " + header + " h";
             if (line != null)
             {
-                text += LineSelect("det", line_columns, clash_columns) + Names("det", line_columns, "", clash_columns);
+                text += LineSelect("det", line_columns, clash_columns, own_clash) + Names("det", line_columns, "", clash_columns, own_clash);
                 from += " left outer join " + line + " det on det.company_id = h.company_id and det.vid = h.id";
                 if (item_lines)
                 {
@@ -343,7 +347,37 @@ namespace ABServer
                         " left outer join tr_linkage lk on lk.id = (select l2.id from tr_linkage l2 where l2.detail_id = det.id and l2.cancel_flag = 0 limit 1)";
                 }
             }
-            return text + from + " where h.enterprise_id = @0 and h.company_id = @1 and h.id = @2" + (line != null ? " order by det.sr_no" : "");
+            return text + from + " where h.enterprise_id = @0 and h.company_id = @1 and h.id = @2" + (line != null && ColumnList(line_columns).Contains("sr_no") ? " order by det.sr_no" : "");
+        }
+
+
+        /// <summary>
+        /// The edit list of a document type: its documents of a period (enterprise_id, company_id,
+        /// vtype, @3 the branch condition on alias, from, to, @6 the caller's conditions), newest
+        /// first. With branch_as_text the branch is @3 itself ('' for all).
+        /// </summary>
+        static string EditListText(string table, string alias, string amount, bool party = true, string extra = "", bool branch_as_text = false)
+        {
+            return "select " + alias + ".id, " + alias + ".vtype, " + alias + ".vno, " + alias + ".prefix, " + alias + ".num, " + alias + ".vdate, " + alias + ".branch_id, " +
+                " (select x.name from mst_location x where x.id = " + alias + ".branch_id) as branch_name, " +
+                (party ? alias + ".party_id, mst_party.name as party_name, " : "") + amount + " as amount, " + alias + ".approval_status, " + alias + ".document_status, " +
+                alias + ".remark, " + alias + ".updated_at" + extra +
+                " from " + table + " " + alias + (party ? " left outer join mst_party on mst_party.id = " + alias + ".party_id" : "") +
+                " where " + alias + ".enterprise_id = @0 and " + alias + ".company_id = @1 and " + alias + ".vtype = @2 " +
+                (branch_as_text ? " and (ifnull(@3, '') = '' or " + alias + ".branch_id = @3)" : " @3 ") +
+                " and " + alias + ".vdate between @4 and @5 @6 order by " + alias + ".vdate desc, " + alias + ".num desc";
+        }
+
+        /// <summary>
+        /// A short list of documents (ID, name = the number) of a type: enterprise_id, company_id, @2
+        /// the caller's conditions, @3 the type.
+        /// </summary>
+        static string ShortListText(string table, string alias, string vtype = "@3", string extra = "")
+        {
+            return "select " + alias + ".id as ID, " + alias + ".vno as name, " + alias + ".vdate, " + alias + ".party_id, (select x.name from mst_party x where x.id = " + alias +
+                ".party_id) as party_name, " + alias + ".branch_id from " + table + " " + alias + " where " + alias + ".enterprise_id = @0 and " + alias + ".company_id = @1 " +
+                (vtype == null ? "" : " and " + alias + ".vtype = " + vtype) + " and ifnull(" + alias + ".document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @2 " + extra +
+                " order by " + alias + ".vdate desc, " + alias + ".num desc limit " + max_records;
         }
 
         static void PopulateGetDocuments()
@@ -368,6 +402,117 @@ namespace ABServer
                 "tr_production_floor_material_detail", RecordLineColumns, true)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_BOMBasedProduction, new Query(DisplayText("tr_bom_production", RecordIds + ", finish_item_id, finish_warehouse_id, rm_warehouse_id, " +
                 "overhead_gl_id, production_floor_id, byproduct_item_id, byproduct_sub_item_id", "tr_bom_production_detail", RecordLineColumns, true)));
+
+            // Vouchers of ledger lines.
+            const string VoucherIds = "branch_id, category_id, party_id, salesman_id, agent_id, tds_gl_id, cash_bank_id, tender_id, from_tender_id, to_tender_id, tax_code_id, " +
+                "item_id, debit_ledger_id, int_expense_debit_gl_id, int_payable_credit_gl_id, ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, " +
+                "ledger_attribute5_id";
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_JournalVoucher, new Query(DisplayText("tr_journal", "branch_id, category_id", "tr_journal_detail", LedgerLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_PaymentVoucher, new Query(DisplayText("tr_cash_bank", "branch_id, category_id, tender_id", "tr_cash_bank_detail", LedgerLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_ExpenseJournalVoucher, new Query(DisplayText("tr_expense_journal", "branch_id, category_id, party_id, tax_code_id, item_id, tds_gl_id",
+                "tr_expense_journal_detail", LedgerLineColumns, false, ", h.tds_amount as tds_tds_amount", "tds_gl_id, tds_section_id, tds_rate, tds_amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_TransferJournalVoucher, new Query(DisplayText("tr_transfer_journal", "branch_id, category_id, from_tender_id, to_tender_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_GSTITCReverse, new Query(DisplayText("tr_gst_itc_reverse", "branch_id, debit_ledger_id, int_expense_debit_gl_id, int_payable_credit_gl_id")));
+            // A party payment with the bills it settled as its lines (the amount settled as
+            // adjust_now, the bill's own amount beside it).
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_PartyPayment, new Query(DisplayText("tr_payment", "branch_id, category_id, party_id, cash_bank_id, salesman_id, agent_id, tds_gl_id, " +
+                "ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, ledger_attribute5_id",
+                extra: ", det.id as det_id, det.bill_id, det.bill_no, det.bill_date, det.cur_amount as adjust_now, det.cash_discount, det.conv_rate as det_conv_rate, " +
+                "det.debit_credit as det_debit_credit, det.location_id as bill_location_id, det.party_id as det_party_id, det.sub_party_id, det.salesman_id as det_salesman_id, det.due_date, 1 as is_bill, " +
+                "bill.cur_amount as bill_amount_fc, bill.amount as bill_amount_lc, bill.remark as ref_no, (select x.name from mst_location x where x.id = det.location_id) as location_name")
+                .Replace(" where h.enterprise_id", " left outer join et_bill_outstanding det on det.company_id = h.company_id and det.vid = h.id and det.bill_id <> h.id and det.cancel_flag = 0 " +
+                " left outer join et_bill_outstanding bill on bill.id = (select b2.id from et_bill_outstanding b2 where b2.company_id = det.company_id and b2.vid = det.bill_id " +
+                " and b2.bill_id = det.bill_id and b2.cancel_flag = 0 limit 1) where h.enterprise_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_PDC, new Query(DisplayText("tr_pdc", "branch_id", "tr_pdc_detail", PdcLineColumns)));
+            // The set-off of each tax (rows by GSTAdjustmentRowType) under its own prefix.
+            string gst_rows = "";
+            string gst_joins = "";
+            string[][] gst_heads = { new[] { "cess", "0" }, new[] { "central_tax", "1" }, new[] { "integrated_tax", "2" }, new[] { "state_tax", "3" } };
+            foreach (string[] g in gst_heads)
+            {
+                gst_rows += string.Concat(ColumnList(GstAdjLineColumns).Skip(6).Select(c => ", " + g[0] + "." + c + " as " + g[0] + "_" + c));
+                gst_joins += " left outer join tr_gst_adjustment_detail " + g[0] + " on " + g[0] + ".vid = h.id and " + g[0] + ".row_type = " + g[1];
+            }
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_GSTAdjustmentVoucher, new Query(DisplayText("tr_gst_adjustment", "branch_id", extra: gst_rows)
+                .Replace(" where h.enterprise_id", gst_joins + " where h.enterprise_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_InvnetoryToAsset, new Query(DisplayText("tr_inventory_to_asset", "branch_id, warehouse_id, inventory_item_id, asset_item_id",
+                "tr_inventory_to_asset_detail", InvToAssetLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetToInventory, new Query(DisplayText("tr_asset_to_inventory", "branch_id, warehouse_id, asset_item_id, inventory_item_id")));
+            // The others kept field by field.
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationOrder, new Query(DisplayText("tr_pos_alteration_order", "branch_id, counter_id, pos_party_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationDelivery, new Query(DisplayText("tr_pos_alteration_delivery", "branch_id, counter_id, pos_party_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_POSPaymentReceipt, new Query(DisplayText("tr_pos_payment", "branch_id, party_id, pos_party_id, bank_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranchFundTransfer, new Query(DisplayText("tr_interbranch_fund_transfer", "branch_id, party_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.DisplayChequeReturn, new Query(DisplayText("tr_cheque_return", "branch_id, party_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id")));
+            const string SimpleLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, item_id, qty, rate, amount, remark";
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_MarketPlacePayment, new Query(DisplayText("tr_market_place_payment", "branch_id, party_id, cash_bank_gl_id",
+                "tr_market_place_payment_detail", SimpleLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_SPJournal, new Query(DisplayText("tr_sp_journal", "branch_id, party_id", "tr_sp_journal_detail", SimpleLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_MYMAdjustmentEntry, new Query(DisplayText("tr_mym_adjustment", "branch_id, party_id", "tr_mym_adjustment_detail", SimpleLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_TenderSettlement, new Query(DisplayText("tr_tender_settlement", "branch_id", "tr_tender_settlement_detail", SimpleLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_ProjectMaterialBOQ, new Query(DisplayText("tr_project_boq", "branch_id, party_id", "tr_project_boq_detail", SimpleLineColumns)));
+            #endregion
+
+            #region Edit lists and short lists of documents
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Invoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true, ", i.ref_no, i.ref_date, i.currency_code, i.cur_bill_amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSInvoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true,
+                ", i.counter_id, (select x.counter_no from mst_pos_counter x where x.id = i.counter_id) as counter_name, i.pos_party_id, " +
+                " (select x.name from mst_pos_customer x where x.id = i.pos_party_id) as pos_party_name", true).Replace(" order by", " and (@7 = " + (int)AbDocumentStatus.unknown +
+                " or ifnull(i.document_status, 0) = @7) order by")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Delivery, new Query(EditListText("tr_delivery", "d", "d.bill_amount", true, ", d.ref_no, d.ref_date")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Order, new Query(EditListText("tr_order", "o", "o.amount", true, ", o.ref_no, o.ref_date, o.delivery_date")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSOrder, new Query(EditListText("tr_order", "o", "o.amount", true, ", o.counter_id, o.pos_party_id, " +
+                " (select x.name from mst_pos_customer x where x.id = o.pos_party_id) as pos_party_name, o.advance, o.delivery_date", true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Estimate, new Query(EditListText("tr_estimate", "e", "e.amount", true, ", e.ref_no, e.ref_date")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Requisition, new Query(EditListText("tr_requisition", "r", "r.amount", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Jobwork, new Query(EditListText("tr_jobwork", "m", "m.amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_InterBranch, new Query(EditListText("tr_interbranch", "i", "i.amount", true, ", i.to_location_id, " +
+                " (select x.name from mst_location x where x.id = i.to_location_id) as to_location_name")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_ProductionFloorMaterial, new Query(EditListText("tr_production_floor_material", "m", "m.amount", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_BOMBasedProduction, new Query(EditListText("tr_bom_production", "p", "p.finish_cost", false, ", p.finish_item_id, " +
+                " (select x.name from mst_item x where x.id = p.finish_item_id) as finish_item_name, p.finish_produced_qty")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_MaterialAdjustment, new Query(EditListText("tr_material_adjustment", "m",
+                "(select sum(x.amount) from tr_material_adjustment_detail x where x.vid = m.id)")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_MaterialSite, new Query(EditListText("tr_material_site", "m", "(select sum(x.amount) from tr_material_site_detail x where x.vid = m.id)", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_MaterialSiteTransfer, new Query(EditListText("tr_material_site", "m", "(select sum(x.amount) from tr_material_site_detail x where x.vid = m.id)", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_ProjectMaterialBOQ, new Query(EditListText("tr_project_boq", "m", "m.amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_InventoryToAsset, new Query(EditListText("tr_inventory_to_asset", "m", "m.cost", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_AssetToInventory, new Query(EditListText("tr_asset_to_inventory", "m", "0", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_AssetTransfer, new Query(EditListText("tr_asset_transfer", "m", "m.amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_ChequeReturn, new Query(EditListText("tr_cheque_return", "c", "c.amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_MarketPlacePayment, new Query(EditListText("tr_market_place_payment", "i", "i.amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Payment, new Query(EditListText("tr_payment", "p", "p.total_lc", true, ", p.cash_bank_id, " +
+                " (select x.name from mst_ledger x where x.id = p.cash_bank_id) as cash_bank_name, p.cheque_no")));
+            string CashBankAmount = "(select sum(x.amount_lc) from tr_cash_bank_detail x where x.vid = p.id and x.debit_credit = " + (int)AbDebitCredit.Debit + ")";
+            const string CashBankExtra = ", p.tender_id, (select x.name from mst_tender_type x where x.id = p.tender_id) as tender_name, p.narration, p.ref_no";
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_PaymentVoucher, new Query(EditListText("tr_cash_bank", "p", CashBankAmount, false, CashBankExtra)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_ReceiptPaymentVoucher, new Query(EditListText("tr_cash_bank", "p", CashBankAmount, false, CashBankExtra)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_JournalVoucher, new Query(EditListText("tr_journal", "j", "j.amount", false, ", j.narration, j.sub_type")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_ExpenseJournalVoucher, new Query(EditListText("tr_expense_journal", "j", "j.bill_amount_lc", true, ", j.ref_no, j.ref_date, j.narration")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_TransferJournalVoucher, new Query(EditListText("tr_transfer_journal", "j", "j.amount", false, ", j.narration, " +
+                " (select x.name from mst_tender_type x where x.id = j.from_tender_id) as from_tender_name, (select x.name from mst_tender_type x where x.id = j.to_tender_id) as to_tender_name")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_InterBranchFundTransfer, new Query(EditListText("tr_interbranch_fund_transfer", "j", "j.amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_GSTITCReverse, new Query(EditListText("tr_gst_itc_reverse", "j", "j.input_igst + j.input_cgst + j.input_sgst + j.input_cess", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_GSTAdjustmentVoucher, new Query(EditListText("tr_gst_adjustment", "E", "0", false, ", E.month, E.year, E.gstn_no, E.narration")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_PDC, new Query(EditListText("tr_pdc", "pdc", "(select sum(x.amount) from tr_pdc_detail x where x.vid = pdc.id)", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_MYMAdjustmentEntry, new Query(EditListText("tr_mym_adjustment", "a", "a.amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSTenderSettlement, new Query(EditListText("tr_tender_settlement", "t", "t.amount", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSPaymentReceipt, new Query(EditListText("tr_pos_payment", "p", "p.amount", true, ", p.pos_party_id, " +
+                " (select x.name from mst_pos_customer x where x.id = p.pos_party_id) as pos_party_name, p.rec_pay", true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSAlterationOrder, new Query(EditListText("tr_pos_alteration_order", "o", "o.charges", false, ", o.pos_party_id, " +
+                " (select x.name from mst_pos_customer x where x.id = o.pos_party_id) as pos_party_name, o.item_description, o.qty, o.trial_date", true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSAlterationDelivery, new Query(EditListText("tr_pos_alteration_delivery", "d", "d.charges", false, ", d.pos_party_id, " +
+                " (select x.name from mst_pos_customer x where x.id = d.pos_party_id) as pos_party_name, d.item_description", true)));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.fltInvoice, new Query(ShortListText("tr_invoice", "i")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltDelivery, new Query(ShortListText("tr_delivery", "d")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltOrder, new Query(ShortListText("tr_order", "o")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltEstimate, new Query(ShortListText("tr_estimate", "e", null)));
+            // POS documents of a POS customer (@3; '' for all).
+            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSOrder, new Query(ShortListText("tr_order", "o", null, " and (ifnull(@3, '') = '' or o.pos_party_id = @3) and o.counter_id is not null")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSAlterationOrder, new Query(ShortListText("tr_pos_alteration_order", "o", null, " and (ifnull(@3, '') = '' or o.pos_party_id = @3)")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSAlterationDelivery, new Query(ShortListText("tr_pos_alteration_delivery", "d", null, " and (ifnull(@3, '') = '' or d.pos_party_id = @3)")));
             #endregion
         }
 

@@ -685,7 +685,7 @@ CREATE TABLE tr_journal (
   approval_status int DEFAULT 0, sub_type int DEFAULT 0, amount decimal(20,6) DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10),
   conv_rate decimal(20,6) DEFAULT 0, user_id char(36), remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100),
   udf5 varchar(100), ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
-  ledger_attribute5_id char(36), cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  ledger_attribute5_id char(36), cur_bill_amount decimal(20,6) DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
   KEY ix_tr_journal_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -715,7 +715,7 @@ CREATE TABLE tr_payment (
   salesman_id char(36), agent_id char(36), party_email varchar(100), payment_status int DEFAULT 0, tds_section_id char(36), tds_gl_id char(36),
   tds_rate decimal(20,6) DEFAULT 0, debit_credit int DEFAULT 0, ledger_attribute1_id char(36), ledger_attribute2_id char(36),
   ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
-  KEY ix_tr_payment_0 (company_id, vdate), KEY ix_tr_payment_1 (party_id)
+  document_status int DEFAULT 0, KEY ix_tr_payment_0 (company_id, vdate), KEY ix_tr_payment_1 (party_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Receipt and payment vouchers (SaveEtPaymentVoucher).
@@ -723,8 +723,8 @@ CREATE TABLE tr_cash_bank (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), category_id char(36),
   vtype int DEFAULT 0, tender_posting_type int DEFAULT 0, tender_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100),
   vno varchar(100), vdate datetime, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, narration varchar(500), approval_status int DEFAULT 0,
-  payment_voucher_type int DEFAULT 0, ref_no varchar(100), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
-  KEY ix_tr_cash_bank_0 (company_id, vdate)
+  payment_voucher_type int DEFAULT 0, ref_no varchar(100), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, remark varchar(250),
+  document_status int DEFAULT 0, KEY ix_tr_cash_bank_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Ledger lines of receipt and payment vouchers (SaveEtPaymentVoucherDetail).
@@ -744,7 +744,8 @@ CREATE TABLE tr_transfer_journal (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), category_id char(36),
   vtype int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, narration varchar(500),
   approval_status int DEFAULT 0, from_tender_id char(36), to_tender_id char(36), amount decimal(20,6) DEFAULT 0, tender_no varchar(100),
-  bank_ref_id char(36), dated datetime, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_tr_transfer_journal_0 (company_id, vdate)
+  bank_ref_id char(36), dated datetime, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, remark varchar(250), document_status int DEFAULT 0,
+  KEY ix_tr_transfer_journal_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Expense journals (SaveEtExpenseJournalVoucher).
@@ -757,7 +758,7 @@ CREATE TABLE tr_expense_journal (
   round_off_fc decimal(20,6) DEFAULT 0, round_off_lc decimal(20,6) DEFAULT 0, bill_amount_fc decimal(20,6) DEFAULT 0,
   bill_amount_lc decimal(20,6) DEFAULT 0, net_amount_fc decimal(20,6) DEFAULT 0, net_amount_lc decimal(20,6) DEFAULT 0, item_id char(36),
   tds_gl_id char(36), tds_section_id char(36), tds_rate decimal(20,6) DEFAULT 0, tds_amount decimal(20,6) DEFAULT 0, cancel_flag int DEFAULT 0,
-  sync_state int DEFAULT 0, KEY ix_tr_expense_journal_0 (company_id, vdate)
+  sync_state int DEFAULT 0, remark varchar(250), document_status int DEFAULT 0, KEY ix_tr_expense_journal_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Ledger lines of expense journals (SaveEtExpenseJournalVoucherDetail).
@@ -779,7 +780,7 @@ CREATE TABLE tr_gst_itc_reverse (
   input_igst decimal(20,6) DEFAULT 0, input_cgst decimal(20,6) DEFAULT 0, input_sgst decimal(20,6) DEFAULT 0, input_cess decimal(20,6) DEFAULT 0,
   debit_ledger_id char(36), int_expense_debit_gl_id char(36), int_expense_debit_amount decimal(20,6) DEFAULT 0, int_payable_credit_gl_id char(36),
   int_payable_credit_amount decimal(20,6) DEFAULT 0, remarks varchar(250), approval_status int DEFAULT 0, cancel_flag int DEFAULT 0,
-  sync_state int DEFAULT 0, KEY ix_tr_gst_itc_reverse_0 (company_id, vdate)
+  sync_state int DEFAULT 0, remark varchar(250), document_status int DEFAULT 0, KEY ix_tr_gst_itc_reverse_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Tenders a POS document was paid by (SaveTenderDetail).
@@ -797,7 +798,7 @@ CREATE TABLE tr_material_adjustment (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), approval_status int DEFAULT 0,
   ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
   ledger_attribute5_id char(36), tally_id varchar(50), party_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
-  KEY ix_tr_material_adjustment_0 (company_id, vdate)
+  document_status int DEFAULT 0, KEY ix_tr_material_adjustment_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of material adjustments (SaveEtMaterialAdjustmentDetail).
@@ -821,7 +822,7 @@ CREATE TABLE tr_material_site (
   ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
   ledger_attribute5_id char(36), tally_id varchar(50), project_id char(36), work_order_id char(36), site_id char(36), to_project_id char(36),
   to_work_order_id char(36), to_site_id char(36), project_activity_id char(36), to_project_activity_id char(36), cancel_flag int DEFAULT 0,
-  sync_state int DEFAULT 0, KEY ix_tr_material_site_0 (company_id, vdate)
+  sync_state int DEFAULT 0, document_status int DEFAULT 0, KEY ix_tr_material_site_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of material site documents (SaveEtMaterialSiteDetail).
@@ -841,7 +842,7 @@ CREATE TABLE tr_material_site_detail (
 CREATE TABLE tr_pdc (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
   prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, remark varchar(250), approval_status int DEFAULT 0,
-  cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_tr_pdc_0 (company_id, vdate)
+  cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, document_status int DEFAULT 0, KEY ix_tr_pdc_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Cheques of a PDC entry (SaveEtPDCDetail).
@@ -857,7 +858,7 @@ CREATE TABLE tr_gst_adjustment (
   month int DEFAULT 0, year int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
   available_integrated_tax decimal(20,6) DEFAULT 0, available_central_tax decimal(20,6) DEFAULT 0, available_state_tax decimal(20,6) DEFAULT 0,
   available_cess decimal(20,6) DEFAULT 0, narration varchar(500), approval_status int DEFAULT 0, gstn_no varchar(20), cancel_flag int DEFAULT 0,
-  sync_state int DEFAULT 0, KEY ix_tr_gst_adjustment_0 (company_id, vdate)
+  sync_state int DEFAULT 0, remark varchar(250), document_status int DEFAULT 0, KEY ix_tr_gst_adjustment_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Rows of GST set-off vouchers (SaveEtGSTAdjustmentDetail).
@@ -876,7 +877,7 @@ CREATE TABLE tr_inventory_to_asset (
   vtype int DEFAULT 0, inventory_item_id char(36), asset_item_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100),
   vdate datetime, cost decimal(20,6) DEFAULT 0, opening_depreciation decimal(20,6) DEFAULT 0, depreciation_month int DEFAULT 0,
   quantity decimal(20,6) DEFAULT 0, remark varchar(250), approval_status int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
-  KEY ix_tr_inventory_to_asset_0 (company_id, vdate)
+  document_status int DEFAULT 0, KEY ix_tr_inventory_to_asset_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Assets made by inventory-to-asset documents (SaveEtInventoryToAssetDetail).
@@ -895,7 +896,7 @@ CREATE TABLE tr_asset_to_inventory (
   vdate datetime, prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vtype int DEFAULT 0, asset_item_id char(36),
   asset_no varchar(50), inventory_item_id char(36), from_attribute1_id char(36), from_attribute2_id char(36), from_attribute3_id char(36),
   from_attribute4_id char(36), from_attribute5_id char(36), approval_status int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
-  KEY ix_tr_asset_to_inventory_0 (company_id, vdate)
+  remark varchar(250), document_status int DEFAULT 0, KEY ix_tr_asset_to_inventory_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Advance receipts and payments with their tax (SaveEtAdvancePaymentDetail).
@@ -978,7 +979,8 @@ CREATE TABLE tr_pos_alteration_order (
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, charges decimal(20,6) DEFAULT 0,
   counter_id char(36), item_description varchar(250), pos_party_id char(36), qty decimal(20,6) DEFAULT 0, trial_date datetime, party_id char(36),
-  warehouse_id char(36), KEY ix_tr_pos_alteration_order_0 (company_id, vdate)
+  warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  KEY ix_tr_pos_alteration_order_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Altered pieces handed back.
@@ -990,6 +992,7 @@ CREATE TABLE tr_pos_alteration_delivery (
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, alteration_description varchar(250),
   charges decimal(20,6) DEFAULT 0, counter_id char(36), item_description varchar(250), pos_party_id char(36), party_id char(36), warehouse_id char(36),
+  category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
   KEY ix_tr_pos_alteration_delivery_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -1002,6 +1005,7 @@ CREATE TABLE tr_pos_payment (
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, bank_id char(36),
   cheque_no varchar(100), contra_gl_id char(36), party_id char(36), pos_party_id char(36), rec_pay int DEFAULT 0, warehouse_id char(36),
+  category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
   KEY ix_tr_pos_payment_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -1013,7 +1017,8 @@ CREATE TABLE tr_market_place_payment (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, cash_bank_gl_id char(36),
-  party_id char(36), ref_date datetime, ref_no varchar(100), warehouse_id char(36), KEY ix_tr_market_place_payment_0 (company_id, vdate)
+  party_id char(36), ref_date datetime, ref_no varchar(100), warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36),
+  payment_term_id char(36), tds_section_id char(36), KEY ix_tr_market_place_payment_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_market_place_payment.
@@ -1032,7 +1037,8 @@ CREATE TABLE tr_cheque_return (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
-  warehouse_id char(36), KEY ix_tr_cheque_return_0 (company_id, vdate)
+  warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  KEY ix_tr_cheque_return_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Funds sent from one branch to another.
@@ -1043,7 +1049,8 @@ CREATE TABLE tr_interbranch_fund_transfer (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
-  warehouse_id char(36), KEY ix_tr_interbranch_fund_transfer_0 (company_id, vdate)
+  warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  KEY ix_tr_interbranch_fund_transfer_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Sales and purchase journals.
@@ -1054,7 +1061,8 @@ CREATE TABLE tr_sp_journal (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
-  warehouse_id char(36), KEY ix_tr_sp_journal_0 (company_id, vdate)
+  warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  KEY ix_tr_sp_journal_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_sp_journal.
@@ -1072,7 +1080,8 @@ CREATE TABLE tr_mym_adjustment (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
-  warehouse_id char(36), KEY ix_tr_mym_adjustment_0 (company_id, vdate)
+  warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  KEY ix_tr_mym_adjustment_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_mym_adjustment.
@@ -1090,7 +1099,8 @@ CREATE TABLE tr_tender_settlement (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
-  warehouse_id char(36), KEY ix_tr_tender_settlement_0 (company_id, vdate)
+  warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  KEY ix_tr_tender_settlement_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_tender_settlement.
@@ -1108,7 +1118,8 @@ CREATE TABLE tr_asset_transfer (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
-  warehouse_id char(36), asset_item_id char(36), KEY ix_tr_asset_transfer_0 (company_id, vdate)
+  warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  asset_item_id char(36), KEY ix_tr_asset_transfer_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Material bills of quantities of projects.
@@ -1119,7 +1130,8 @@ CREATE TABLE tr_project_boq (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
-  warehouse_id char(36), project_id char(36), KEY ix_tr_project_boq_0 (company_id, vdate)
+  warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  project_id char(36), KEY ix_tr_project_boq_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of tr_project_boq.
