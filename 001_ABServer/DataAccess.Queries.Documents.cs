@@ -169,7 +169,7 @@ namespace ABServer
         static readonly string[] DocumentPostingTables = { "et_transaction_master", "et_stock_multi_detail", "et_stock", "et_batch", "et_barcode", "et_bill_outstanding",
             "et_tds", "et_tender", "et_advance_payment", "et_investment", "tr_linkage", "tr_multi_detail", "tr_multi_detail_range", "tr_batch", "tr_dimension_detail",
             "tr_document_extin_detail", "tr_invoice_main_item", "tr_optical_detail", "tr_cashew_detail", "tr_jwellery_diamond_detail", "tr_jwellery_detail",
-            "tr_jobber_consumption_detail" };
+            "tr_jobber_consumption_detail", "log_transaction" };
 
         /// <summary>
         /// delete from table where enterprise_id = @0 and company_id = @1 and column = @2 (the
@@ -380,6 +380,30 @@ namespace ABServer
                 " order by " + alias + ".vdate desc, " + alias + ".num desc limit " + max_records;
         }
 
+
+        /// <summary>
+        /// The lines of parent documents (header as parent, lines as det) with what later
+        /// documents took of each: linked_qty (of the documents of type child_vtype, or of all),
+        /// balance_qty what is left. Header columns under their names, line ones as the pulls
+        /// read them (detail_id the line, det_ before a name the header has).
+        /// </summary>
+        static string PendingLinesText(string header, string detail, string child_vtype, string where)
+        {
+            string linked = "ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id" +
+                (child_vtype == null ? "" : " and l.vtype = " + child_vtype) + "), 0)";
+            return "select parent.*, (select x.name from mst_party x where x.id = parent.party_id) as party_name, " +
+                " (select x.name from mst_location x where x.id = parent.branch_id) as branch_name, det.id as detail_id, det.sr_no, det.item_id, " +
+                " (select x.name from mst_item x where x.id = det.item_id) as item_name, det.sub_item_id, (select x.name from mst_sub_item x where x.id = det.sub_item_id) as sub_item_name, " +
+                " det.unit_id, det.pack_unit_id, det.gpack_unit_id, det.qty as det_qty, det.pack_qty as det_pack_qty, det.rate, det.mrp, det.barcode, det.print_description, " +
+                " det.attribute1_id, det.attribute2_id, det.attribute3_id, det.attribute4_id, det.attribute5_id, det.item_master_udf1, det.item_master_udf2, det.item_master_udf3, " +
+                " det.item_master_udf4, det.item_master_udf5, det.misc1_rate as det_misc1_rate, det.misc2_rate as det_misc2_rate, det.misc3_rate as det_misc3_rate, " +
+                " det.salesman_id as det_salesman_id, det.warehouse_id as det_warehouse_id, det.tax_id, det.remark as det_remark, " +
+                linked + " as linked_qty, det.qty - " + linked + " as qty, det.qty - " + linked + " as balance_qty " +
+                " from " + header + " parent inner join " + detail + " det on det.company_id = parent.company_id and det.vid = parent.id " +
+                " where parent.enterprise_id = @0 and parent.company_id = @1 and ifnull(parent.document_status, 0) not in (" +
+                (int)AbDocumentStatus.Cancelled + ", " + (int)AbDocumentStatus.Close + ") " + where + " order by parent.vdate, parent.vno, det.sr_no";
+        }
+
         static void PopulateGetDocuments()
         {
             #region Displays of documents
@@ -452,6 +476,139 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MYMAdjustmentEntry, new Query(DisplayText("tr_mym_adjustment", "branch_id, party_id", "tr_mym_adjustment_detail", SimpleLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_TenderSettlement, new Query(DisplayText("tr_tender_settlement", "branch_id", "tr_tender_settlement_detail", SimpleLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_ProjectMaterialBOQ, new Query(DisplayText("tr_project_boq", "branch_id, party_id", "tr_project_boq_detail", SimpleLineColumns)));
+            #endregion
+
+
+            #region Postings a cancellation turns round, and what keeps a document from changing
+            // The document's own postings (not its earlier reversals).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetReverseTransactionMaster, new Query(
+                "select t.* from et_transaction_master t where t.enterprise_id = @0 and t.company_id = @1 and t.vid = @2 and t.cancel_flag = 0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetReverseStockTransaction, new Query(
+                "select s.* from et_stock s where s.enterprise_id = @0 and s.company_id = @1 and s.vid = @2 and s.cancel_flag = 0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetReverseStockTransactionMultiDetail, new Query(
+                "select m.* from et_stock_multi_detail m where m.enterprise_id = @0 and m.company_id = @1 and m.vid = @2 and m.cancel_flag = 0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetReverseBillOutstanding, new Query(
+                "select b.* from et_bill_outstanding b where b.enterprise_id = @0 and b.company_id = @1 and b.vid = @2 and b.cancel_flag = 0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetReverseBatch, new Query(
+                "select b.* from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.vid = @2 and b.cancel_flag = 0"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetReverseLinkage, new Query(
+                "select l.* from tr_linkage l where l.enterprise_id = @0 and l.company_id = @1 and l.vid = @2 and l.cancel_flag = 0"));
+
+            // A later document made from this one (its links not turned round by a cancellation).
+            m_ListGetSubQuery.Add(GetQuerySubType.IsVoucherExistInLinkage, new Query(
+                "select l.vid, l.vtype, l.vno, l.vdate from tr_linkage l where l.enterprise_id = @0 and l.company_id = @1 and l.parent_vid = @2 and l.vid <> @2 " +
+                " group by l.vid, l.vtype, l.vno, l.vdate having sum(l.qty) <> 0 or count(*) = sum(case when l.qty = 0 then 1 else 0 end) limit 1"));
+            // Lines dropped from an edited document (@3: the ids of the lines it keeps) that later
+            // documents were made from.
+            m_ListGetSubQuery.Add(GetQuerySubType.IsDetailWithLinkage_Deleted, new Query(
+                "select l.vid, l.vtype, l.vno from tr_linkage l where l.enterprise_id = @0 and l.company_id = @1 and l.parent_vid = @2 and l.vid <> @2 " +
+                " and l.parent_detail_id not in (@3) group by l.vid, l.vtype, l.vno having sum(l.qty) <> 0"));
+            // Bills of this document settled by other documents that stand (not cancelled).
+            m_ListGetSubQuery.Add(GetQuerySubType.IsBillExistInOutstanding, new Query(
+                "select count(distinct b.vid) as os_count from et_bill_outstanding b where b.enterprise_id = @0 and b.company_id = @1 and b.bill_id = @2 and b.vid <> @2 " +
+                " and b.cancel_flag = 0 and not exists (select 1 from et_bill_outstanding c where c.company_id = b.company_id and c.vid = b.vid and c.cancel_flag = 1)"));
+            #endregion
+
+            #region Voucher numbers (every save of a document is logged in log_transaction)
+            m_ListGetSubQuery.Add(GetQuerySubType.GetVNoForID, new Query(
+                "select t.vno, t.vtype, t.vdate from log_transaction t where t.enterprise_id = @0 and t.company_id = @1 and t.vid = @2 order by t.updated_at desc limit 1"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetVoucherNumberFromIDs, new Query(
+                "select t.vid, max(t.vno) as vno from log_transaction t where t.enterprise_id = @0 and t.company_id = @1 and t.vtype = @2 and t.vid in (@3) group by t.vid"));
+            // The highest number used in a series (type, prefix, suffix), the document itself
+            // (@5) left out.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetVoucherNumber, new Query(
+                "select ifnull(max(t.num), 0) as max_num from log_transaction t where t.enterprise_id = @0 and t.company_id = @1 and t.vtype = @2 " +
+                " and ifnull(t.prefix, '') = ifnull(@3, '') and ifnull(t.suffix, '') = ifnull(@4, '') and (@5 is null or t.vid <> @5)"));
+            m_ListGetSubQuery.Add(GetQuerySubType.IsVoucherNumberDuplicate, new Query(
+                "select count(distinct t.vid) as DuplicateCount from log_transaction t where t.enterprise_id = @0 and t.company_id = @1 and t.vtype = @2 " +
+                " and (@3 is null or t.vid <> @3) and ifnull(t.prefix, '') = ifnull(@4, '') and ifnull(t.suffix, '') = ifnull(@5, '') and t.num = @6"));
+            // The latest document of a type, for a print preview.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetTopOneVIDForPrintPreview, new Query(
+                "select t.vid from log_transaction t where t.enterprise_id = @0 and t.company_id = @1 and t.vtype = @2 order by t.vdate desc, t.updated_at desc limit 1"));
+            #endregion
+
+            #region Stock, rates and items of a document save
+            // Balance by item, sub item and warehouse on a date without the document itself (@4);
+            // @5: the caller's conditions on the stock rows (branch, job worker, party).
+            const string BalanceSelect = "select st.item_id, st.sub_item_id, st.warehouse_id, (select x.name from mst_item x where x.id = st.item_id) as item_name, " +
+                " (select x.name from mst_sub_item x where x.id = st.sub_item_id) as sub_item_name, sum(case when st.ri_tag = 0 then st.qty else -st.qty end) as balance " +
+                " from et_stock st where st.enterprise_id = @0 and st.company_id = @1 ";
+            const string BalanceGroup = " group by st.item_id, st.sub_item_id, st.warehouse_id";
+            m_ListGetSubQuery.Add(GetQuerySubType.GetItemBalanceNew, new Query(BalanceSelect + " and st.item_id in (@2) and st.vdate <= @3 and (@4 is null or st.vid <> @4) @5" + BalanceGroup));
+            // The same at a branch (@3), @4 the caller's conditions, without @5 on @6.
+            const string SubItemBalance = BalanceSelect + " and st.item_id in (@2) and (@3 is null or st.branch_id = @3) @4 and (@5 is null or st.vid <> @5) and st.vdate <= @6";
+            m_ListGetSubQuery.Add(GetQuerySubType.GetSubItemBalance, new Query(SubItemBalance + " and ifnull(st.with_jobber, 0) = 0" + BalanceGroup));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetSubItemBalance_WithJoober, new Query(SubItemBalance + " and st.with_jobber = 1" + BalanceGroup));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetSubItemBalanceWithWarehouse, new Query(SubItemBalance + BalanceGroup));
+            // The effective rate of the latest purchase of an item before a date (@4: the sub
+            // item condition on det).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetLastPurchaseRate, new Query(
+                "select det.effective_rate, h.vno, h.vdate from tr_invoice_detail det inner join tr_invoice h on h.id = det.vid " +
+                " where det.enterprise_id = @0 and det.company_id = @1 and det.item_id = @2 and h.vdate < @3 and ifnull(h.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " and h.vtype in (" + string.Join(", ", new[] { AbMenuMaster.PurchaseInvoice, AbMenuMaster.Purchase, AbMenuMaster.Cash_Purchase_Invoice, AbMenuMaster.FormInvoicePurchase,
+                    AbMenuMaster.FormInvoiceImport, AbMenuMaster.FormInvoiceArrival }.Select(v => (int)v)) + ") @4 order by h.vdate desc, h.num desc limit 1"));
+            // Items of a document (@3) in the companies whose items this one uses (@2), a bundle
+            // item once per item it is made of.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetItemProperty, new Query(
+                "select i.*, b.item_id as child_item_id, b.qty as child_qty, c.stock_unit_id as child_unit_id, b.cost_percentage as child_cost_percentage, " +
+                " c.stock_vs_pack as child_item_stock_vs_pack from mst_item i left outer join mst_item_bundle b on b.master_item_id = i.id left outer join mst_item c on c.id = b.item_id " +
+                " where i.company_id in (@2) and i.id in (@3) order by i.id, b.sequence"));
+            // The ledger a party's bills go to.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetFinPostingSupportingData_Invoice, new Query(
+                "select p.under_ledger_id, l.name as under_ledger_name from mst_party p left outer join mst_ledger l on l.id = p.under_ledger_id " +
+                " where p.enterprise_id = @0 and p.company_id in (@company_ids) and p.id = @2"));
+            #endregion
+
+
+            #region Documents pending for a later document (pulls, bulk generation, force close)
+            // The lines of the parent type (@2) the caller's conditions (@3 on parent) leave.
+            string[][] pulls = {
+                new[] { "GetLinkageOrder_FullDocument", "tr_order", "tr_order_detail" }, new[] { "GetLinkagePOSOrder_FullDocument", "tr_order", "tr_order_detail" },
+                new[] { "GetLinkageEstimate_FullDocument", "tr_estimate", "tr_estimate_detail" }, new[] { "GetLinkageRequisition_FullDocument", "tr_requisition", "tr_requisition_detail" },
+                new[] { "GetLinkageDispatch_FullDocument", "tr_delivery", "tr_delivery_detail" }, new[] { "GetLinkageInvoice_FullDocument", "tr_invoice", "tr_invoice_detail" },
+                new[] { "GetLinkageInterbranch_FullDocument", "tr_interbranch", "tr_interbranch_detail" }, new[] { "GetLinkageJobwork_FullDocument", "tr_jobwork", "tr_jobwork_detail" },
+                new[] { "GetLinkageProductionFloorMaterial_FullDocument", "tr_production_floor_material", "tr_production_floor_material_detail" },
+                new[] { "GetLinkageMaterial_FullDocument", "tr_material_site", "tr_material_site_detail" } };
+            foreach (string[] pull in pulls)
+            {
+                m_ListGetSubQuery.Add((GetQuerySubType)System.Enum.Parse(typeof(GetQuerySubType), pull[0]), new Query(PendingLinesText(pull[1], pull[2], null,
+                    " and parent.vtype = @2 @3 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id), 0) > 0")));
+            }
+            // Lines of the parent type (@3) a document of type @2 has not taken, of a period (@4,
+            // @5), @6 the caller's conditions on parent: the force close offers them.
+            string[][] closes = {
+                new[] { "GetLinkageOrderForceClose", "tr_order", "tr_order_detail" }, new[] { "GetLinkagePOSOrderForceClose", "tr_order", "tr_order_detail" },
+                new[] { "GetLinkageEstimateForceClose", "tr_estimate", "tr_estimate_detail" }, new[] { "GetLinkageRequisitionForceClose", "tr_requisition", "tr_requisition_detail" },
+                new[] { "GetLinkageDispatchForceClose", "tr_delivery", "tr_delivery_detail" }, new[] { "GetLinkageInvoiceForceClose", "tr_invoice", "tr_invoice_detail" },
+                new[] { "GetLinkageInterBranchIssueForceClose", "tr_interbranch", "tr_interbranch_detail" }, new[] { "GetLinkageJobworkForceClose", "tr_jobwork", "tr_jobwork_detail" },
+                new[] { "GetLinkageJobwork_In_InvoiceForceClose", "tr_jobwork", "tr_jobwork_detail" },
+                new[] { "GetLinkageProductionFloorMaterialForceClose", "tr_production_floor_material", "tr_production_floor_material_detail" },
+                new[] { "GetLinkageMaterialForceClose", "tr_material_site", "tr_material_site_detail" } };
+            foreach (string[] close in closes)
+            {
+                m_ListGetSubQuery.Add((GetQuerySubType)System.Enum.Parse(typeof(GetQuerySubType), close[0]), new Query(PendingLinesText(close[1], close[2], "@2",
+                    " and parent.vtype = @3 and parent.vdate between @4 and @5 @6 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id " +
+                    " and l.parent_detail_id = det.id and l.vtype = @2), 0) > 0")));
+            }
+            // The lines of the chosen parents (@4 on parent: their ids) of type @3 left for type @2,
+            // to make documents of them.
+            m_ListGetSubQuery.Add(GetQuerySubType.GenerateBulkVoucherFromPendingOrderDetail, new Query(PendingLinesText("tr_order", "tr_order_detail", "@2",
+                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and l.vtype = @2), 0) > 0")));
+            m_ListGetSubQuery.Add(GetQuerySubType.GenerateBulkVoucherFromPendingDispatchDetail, new Query(PendingLinesText("tr_delivery", "tr_delivery_detail", "@2",
+                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and l.vtype = @2), 0) > 0")));
+            // Parents of type @3 of a period (@4, @5; @6 the caller's conditions) with lines a
+            // document of type @2 has not taken: one row each, with what is left.
+            foreach (string[] bulk in new[] { new[] { "GenerateBulkVoucherFromPendingOrder", "tr_order", "tr_order_detail", "parent.amount" },
+                new[] { "GenerateBulkVoucherFromPendingDispatch", "tr_delivery", "tr_delivery_detail", "parent.bill_amount" } })
+            {
+                m_ListGetSubQuery.Add((GetQuerySubType)System.Enum.Parse(typeof(GetQuerySubType), bulk[0]), new Query(
+                    "select parent.id, parent.vtype, parent.vno, parent.vdate, parent.ref_no, parent.ref_date, parent.branch_id, (select x.name from mst_location x where x.id = parent.branch_id) as branch_name, " +
+                    " parent.party_id, (select x.name from mst_party x where x.id = parent.party_id) as party_name, " + bulk[3] + " as amount, sum(p.qty) as qty, sum(p.balance_qty) as balance_qty " +
+                    " from " + bulk[1] + " parent inner join (select det.vid, det.qty, det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id " +
+                    " and l.parent_detail_id = det.id and l.vtype = @2), 0) as balance_qty from " + bulk[2] + " det where det.company_id = @1) p on p.vid = parent.id " +
+                    " where parent.enterprise_id = @0 and parent.company_id = @1 and parent.vtype = @3 and parent.vdate between @4 and @5 and ifnull(parent.document_status, 0) not in (" +
+                    (int)AbDocumentStatus.Cancelled + ", " + (int)AbDocumentStatus.Close + ") @6 group by parent.id having sum(p.balance_qty) > 0 order by parent.vdate, parent.vno"));
+            }
             #endregion
 
             #region Edit lists and short lists of documents
@@ -619,6 +776,26 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtTDSPosting, new Query(DeleteByText("et_tds", "vid", " and cancel_flag = 0")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveTransactionMaster, new Query(InsertText("et_transaction_master", TransactionMasterColumns)));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveLogTransaction, new Query(InsertText("log_transaction", LogTransactionColumns)));
+            #endregion
+
+
+            #region Status of documents
+            // The document's table (@0): its status (@1), remark (@2, kept when empty).
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateDocumentStatus, new Query(
+                "update @0 set document_status = @1, remark = case when ifnull(@2, '') = '' then remark else @2 end, updated_at = @3 where company_id = @4 and id = @5"));
+            // A parent line closed without a document made from it: a link of the parent to
+            // itself takes the quantity left (enterprise, company, parent line, current type, qty,
+            // id, now, parent type, parent vid, vno, vdate).
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateForceCloseQty, new Query(
+                "insert into tr_linkage (id, updated_at, enterprise_id, company_id, vid, vno, vdate, vtype, detail_id, qty, parent_vid, parent_vno, parent_vdate, " +
+                " parent_vtype, parent_detail_id, cancel_flag) values (@5, @6, @0, @1, @8, @9, @10, @3, @2, @4, @8, @11, @12, @7, @2, 0)"));
+            // The approval of a document in its table (@5) and in what it posted.
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateApprovalStatusInMainTable, new Query(
+                "update @5 set approval_status = @4 where enterprise_id = @0 and company_id = @1 and id = @3; " +
+                string.Join("; ", new[] { "et_transaction_master", "et_stock", "et_bill_outstanding", "et_batch", "et_tds" }.Select(t =>
+                    "update " + t + " set approval_status = @4 where enterprise_id = @0 and company_id = @1 and vid = @3"))));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateApprovalStatusInInvoice, new Query(
+                "update tr_invoice set approval_status = @4 where enterprise_id = @0 and company_id = @1 and id = @3"));
             #endregion
 
             #region Deletes of documents

@@ -108,8 +108,8 @@ CREATE TABLE tr_delivery_detail (
   cess_rate decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, free_qty decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
   state_cess_amount decimal(20,6) DEFAULT 0, barcode varchar(100), sales_rate decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0,
   wholesale_rate decimal(20,6) DEFAULT 0, gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, einvoice_description varchar(250),
-  warehouse_id char(36), dealer_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, bundle_parent_id char(36), sync_state int DEFAULT 0,
-  line_level_barcode varchar(100), `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_delivery_detail_0 (company_id, vid),
+  warehouse_id char(36), dealer_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, bundle_parent_id char(36), salesman_id char(36),
+  sync_state int DEFAULT 0, line_level_barcode varchar(100), `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_delivery_detail_0 (company_id, vid),
   KEY ix_tr_delivery_detail_1 (item_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -811,7 +811,9 @@ CREATE TABLE tr_material_adjustment_detail (
   item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100), barcode varchar(100),
   line_level_barcode varchar(100), sales_rate decimal(20,6) DEFAULT 0, wholesale_rate decimal(20,6) DEFAULT 0, gpack_unit_id char(36),
   gpack_qty decimal(20,6) DEFAULT 0, dealer_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, bundle_parent_id char(36),
-  sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_material_adjustment_detail_0 (company_id, vid)
+  salesman_id char(36), warehouse_id char(36), tax_id char(36), misc1_rate decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_material_adjustment_detail_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Material moved to, between or from project sites (SaveEtMaterialSite).
@@ -821,8 +823,8 @@ CREATE TABLE tr_material_site (
   remark varchar(250), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), approval_status int DEFAULT 0,
   ledger_attribute1_id char(36), ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36),
   ledger_attribute5_id char(36), tally_id varchar(50), project_id char(36), work_order_id char(36), site_id char(36), to_project_id char(36),
-  to_work_order_id char(36), to_site_id char(36), project_activity_id char(36), to_project_activity_id char(36), cancel_flag int DEFAULT 0,
-  sync_state int DEFAULT 0, document_status int DEFAULT 0, KEY ix_tr_material_site_0 (company_id, vdate)
+  to_work_order_id char(36), to_site_id char(36), project_activity_id char(36), to_project_activity_id char(36), party_id char(36),
+  cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, document_status int DEFAULT 0, KEY ix_tr_material_site_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Lines of material site documents (SaveEtMaterialSiteDetail).
@@ -835,7 +837,8 @@ CREATE TABLE tr_material_site_detail (
   item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100), barcode varchar(100),
   line_level_barcode varchar(100), sales_rate decimal(20,6) DEFAULT 0, wholesale_rate decimal(20,6) DEFAULT 0, gpack_unit_id char(36),
   gpack_qty decimal(20,6) DEFAULT 0, dealer_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, bundle_parent_id char(36),
-  sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_material_site_detail_0 (company_id, vid)
+  salesman_id char(36), warehouse_id char(36), tax_id char(36), misc1_rate decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL, KEY ix_tr_material_site_detail_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Post-dated cheques (SaveEtPDC).
