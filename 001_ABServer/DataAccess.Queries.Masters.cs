@@ -55,6 +55,8 @@ namespace ABServer
 
         static void PopulateGetMasters()
         {
+            PopulateGetMasters2();
+
             #region Party
             // The party as its form shows it: the row under the names the form reads.
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayParty, new Query(
@@ -124,10 +126,12 @@ namespace ABServer
                 " from mst_party SP left outer join mst_price_category PC on PC.id = SP.price_category_id " +
                 " where SP.enterprise_id = @0 and SP.company_id in (@company_ids) @2 and (SP.master_type = @3 or ifnull(SP.is_common, 0) = 1) @4 order by SP.name"));
 
-            // The shipping addresses kept for the parties (@0: the table, mst_dispatch_from or
-            // mst_shipping_address) of a kind of document (@3).
+            // The shipping addresses documents of a kind (@3) in their table (@0: tr_invoice,
+            // tr_order, tr_delivery or tr_jobwork) were sent to, each party's latest first.
             m_ListGetSubQuery.Add(GetQuerySubType.GetShippingAddressList, new Query(
-                "select * from @0 where enterprise_id = @1 and company_id = @2 and ifnull(inactive, 0) = 0 order by name"));
+                "select d.party_id, (select p.name from mst_party p where p.id = d.party_id) as party_name, d.shipping_address, max(d.vdate) as last_used " +
+                " from @0 d where d.enterprise_id = @1 and d.company_id = @2 and d.vtype = @3 and ifnull(d.shipping_address, '') <> '' " +
+                " group by d.party_id, d.shipping_address order by party_name, last_used desc"));
 
             // Delete and merge checks.
             m_ListGetSubQuery.Add(GetQuerySubType.IsParentParty, new Query(
@@ -334,6 +338,8 @@ namespace ABServer
 
         static void PopulateSetMasters()
         {
+            PopulateSetMasters2();
+
             #region Party
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyContactPerson, new Query(
                 "delete from mst_party_contact_detail where enterprise_id = @0 and company_id = @1 and party_id = @2"));

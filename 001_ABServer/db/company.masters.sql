@@ -35,7 +35,7 @@ CREATE TABLE mst_item (
   attribute1_id char(36) NULL, attribute2_id char(36) NULL, attribute3_id char(36) NULL, attribute4_id char(36) NULL, attribute5_id char(36) NULL,
   wholesale_rate decimal(20,6) NOT NULL DEFAULT 0, dealer_rate decimal(20,6) NOT NULL DEFAULT 0, barcode_prefix varchar(20) NULL,
   project_revenue_category_id char(36) NULL, installation_required int NOT NULL DEFAULT 0, weight decimal(20,6) NOT NULL DEFAULT 0,
-  id_name varchar(100) NULL, lanreria_mdb_id varchar(50) NULL, sync_state int NOT NULL DEFAULT 0,
+  id_name varchar(100) NULL, lanreria_mdb_id varchar(50) NULL, out_of_stock int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
   -- The units under the names the delete check of a unit reads.
   stock_unit char(36) AS (stock_unit_id) VIRTUAL, pack_unit char(36) AS (pack_unit_id) VIRTUAL,
   KEY ix_mst_item_company (company_id), KEY ix_mst_item_code (company_id, code), KEY ix_mst_item_barcode (company_id, barcode), KEY ix_mst_item_group (group_id)
@@ -127,11 +127,45 @@ CREATE TABLE mst_port (
   sync_state int NOT NULL DEFAULT 0, KEY ix_mst_port_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Categories of employees (their postings name one).
+CREATE TABLE mst_employee_category (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_employee_category_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Banks named on cheques and bank references.
 CREATE TABLE mst_bank (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
   name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
   inactive int NOT NULL DEFAULT 0, predefined int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_bank_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The addresses goods are dispatched from or shipped to, of the company or of a party
+-- (under_party_id).
+CREATE TABLE mst_dispatch_from (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, code_prefix varchar(10) NULL,
+  inactive int NOT NULL DEFAULT 0, under_party_id char(36) NULL, contact_person varchar(100) NULL, address varchar(500) NULL, country varchar(10) NULL,
+  state char(36) NULL, city char(36) NULL, pin varchar(20) NULL, phone varchar(50) NULL, email varchar(100) NULL, longitude varchar(30) NULL,
+  latitude varchar(30) NULL, gst_no varchar(20) NULL, approval_status int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_dispatch_from_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Loyalty card kinds of POS customers: points earned per amount and their redemption.
+CREATE TABLE mst_loyalty_card (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(50) NULL, per_amount decimal(20,6) NOT NULL DEFAULT 0, no_of_point decimal(20,6) NOT NULL DEFAULT 0,
+  redeem_amount_per_point decimal(20,6) NOT NULL DEFAULT 0, minimum_redeem_points decimal(20,6) NOT NULL DEFAULT 0,
+  birthday_discount decimal(20,6) NOT NULL DEFAULT 0, anniversary_discount decimal(20,6) NOT NULL DEFAULT 0, calculate_on int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_loyalty_card_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Each merge of one master into another (the ids and their numbers).
+CREATE TABLE log_merge_master (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_type int NOT NULL DEFAULT 0, user_id char(36) NULL, from_master_id char(36) NULL, from_master_no varchar(100) NULL,
+  to_master_id char(36) NULL, to_master_no varchar(100) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_log_merge_master_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- The contact persons of a party.

@@ -1249,6 +1249,7 @@ CREATE TABLE mst_brand (
   code_prefix varchar(10) NULL,
   brand_image longblob NULL,
   approval_status int NOT NULL DEFAULT 0,
+  out_of_stock int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_brand_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1313,6 +1314,7 @@ CREATE TABLE mst_item_group (
   unit_option int NOT NULL DEFAULT 0,
   grand_pack_unit_id char(36) NULL,
   approval_status int NOT NULL DEFAULT 0,
+  out_of_stock int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_item_group_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1376,6 +1378,7 @@ CREATE TABLE mst_document_category (
   default_print_format_id char(36) NULL,
   default_location_id char(36) NULL,
   default_warehouse_id char(36) NULL,
+  specific_to_document int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_document_category_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
