@@ -32,7 +32,7 @@ namespace Tests.Server
 
         private static string DatabaseOf(DatabaseType db)
         {
-            using (MySqlConnection con = Connect(db, "company_template"))
+            using (MySqlConnection con = Connect(db, "ab038"))
             using (var cmd = new MySqlCommand("select database()", con))
             {
                 return (string)cmd.ExecuteScalar();
@@ -44,7 +44,7 @@ namespace Tests.Server
         {
             // Menu rights are saved under ABMaster (ABServiceConfiguration.ICExtension.cs) and read
             // under ENTERPRISE (FABConfigurationService.9.cs): both the company's database.
-            Assert.Equal("company_template", DatabaseOf(DatabaseType.ABMaster));
+            Assert.Equal("ab038", DatabaseOf(DatabaseType.ABMaster));
             Assert.Equal(DatabaseOf(DatabaseType.ABMaster), DatabaseOf(DatabaseType.ENTERPRISE));
             // Subscriptions are read under MasterDB and the enterprise rows under Enterprise.
             Assert.Equal("enterprise", DatabaseOf(DatabaseType.MasterDB));
@@ -72,7 +72,7 @@ namespace Tests.Server
         public void StoredVtypeReadsBackUnderTheOtherName()
         {
             // Zoho.2.cs stores a customer party as Party__2101; the other files read it as Customer.
-            using (MySqlConnection con = Connect(DatabaseType.Transaction, "company_template"))
+            using (MySqlConnection con = Connect(DatabaseType.Transaction, "ab038"))
             {
                 new MySqlCommand("create temporary table t_vtype (vtype int)", con).ExecuteNonQuery();
                 var insert = new MySqlCommand("insert into t_vtype values (@v)", con);
