@@ -132,6 +132,8 @@ namespace ABServer
             "net_receipt_lc, net_bank_receipt_fc, net_bank_receipt_lc, total_receipt_fc, total_receipt_lc, fluctuation, cheque_no, bank_ref_id, " +
             "bank_ref_date, salesman_id, agent_id, party_email, payment_status, tds_section_id, tds_gl_id, tds_rate, debit_credit, " +
             "ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, ledger_attribute5_id";
+        const string OpeningBillsColumns = "id, updated_at, enterprise_id, company_id, master_id, vtype, location_id, party_id, bill_id, bill_no, bill_date, due_date, " +
+            "currency_code, conv_rate, debit_credit, outstanding_fc, outstanding_lc, salesman_id, agent_id, vdate";
         // et_transaction_master in the order of the cancellation's copy (47 columns).
         const string TransactionMasterColumns = "id, updated_at, enterprise_id, company_id, branch_id, vtype, vid, detail_id, vno, vdate, gl_id, sl_id, party_id, sub_party_id, " +
             "currency_code, amount, debit_credit, remark, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, cheque_no, clearing_date, bank_ref, " +
@@ -611,6 +613,89 @@ namespace ABServer
             }
             #endregion
 
+
+            #region Balances of batches, serials and barcodes
+            // What is left of each batch and MRP of an item (@3: the document being edited, left
+            // out; @4: the caller's conditions on b).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetBatchDetailBalance, new Query(
+                "select b.item_id, b.sub_item_id, b.batch_no, b.mrp, sum(case when b.ri_tag = 0 then b.qty else -b.qty end) as balance, " +
+                " sum(case when b.ri_tag = 0 then b.pack_qty else -b.pack_qty end) as pack_balance, sum(case when b.ri_tag = 0 then b.gpack_qty else -b.gpack_qty end) as gpack_balance " +
+                " from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 and b.vid <> ifnull(@3, '') @4 " +
+                " group by b.item_id, b.sub_item_id, b.batch_no, b.mrp having sum(case when b.ri_tag = 0 then b.qty else -b.qty end) > 0 order by b.batch_no"));
+            // The properties of the batches of an item as received (@5 = 0; 1: as moved anywhere).
+            const string BatchProperties = "select b.batch_no, b.mrp, b.manufacturing_date, b.expiry_date, b.sales_rate, b.barcode, b.manufacturer_name, b.retailer_markup, " +
+                " b.wholesale_markup, b.wholesale_rate, b.dealer_markup, b.dealer_rate, b.remark, b.scheme_on, b.scheme_free_qty, b.free_qty, b.cost_price, b.pur_price " +
+                " from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 and b.vid <> ifnull(@3, '') and b.cancel_flag = 0 @4 ";
+            m_ListGetSubQuery.Add(GetQuerySubType.GetBatchDetailBalanceAdditional, new Query(BatchProperties + " and (b.ri_tag = 0 or @5 = 1) order by b.vdate desc"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetBatchDetailBalanceAdditional2, new Query(BatchProperties + " order by b.vdate desc limit 1"));
+            // Serials of an item in stock (@5: the caller's conditions on st and the serial rows).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetMultiDetailBalance, new Query(
+                "select stmd.item_id, stmd.sub_item_id, stmd.value_1, stmd.value_2, stmd.value_3, max(stmd.mrp) as mrp, max(stmd.sales_price) as sales_price, " +
+                " sum(case when stmd.ri_tag = 0 then stmd.qty else -stmd.qty end) as balance, sum(case when stmd.ri_tag = 0 then stmd.pack_qty else -stmd.pack_qty end) as pack_balance " +
+                " from et_stock_multi_detail stmd inner join et_stock st on st.id = stmd.stock_id where stmd.enterprise_id = @0 and stmd.company_id = @1 and stmd.item_id = @2 " +
+                " and (ifnull(@3, '') = '' or stmd.sub_item_id = @3) and stmd.vid <> ifnull(@4, '') @5 group by stmd.item_id, stmd.sub_item_id, stmd.value_1, stmd.value_2, stmd.value_3 " +
+                " having sum(case when stmd.ri_tag = 0 then stmd.qty else -stmd.qty end) > 0 order by stmd.value_1"));
+            // One serial of an item (@4: its value in any of the three places) on a date, the
+            // document @6 left out; @3 the caller's conditions, @7 its having clause.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetMultiDetailInfo, new Query(
+                "select stmd.item_id, stmd.value_1, stmd.value_2, stmd.value_3, max(stmd.qty) as qty, max(stmd.pack_qty) as pack_qty, max(stmd.mrp) as mrp, " +
+                " max(stmd.sales_price) as sales_price from et_stock_multi_detail stmd inner join et_stock st on st.id = stmd.stock_id " +
+                " where stmd.enterprise_id = @0 and stmd.company_id = @1 and stmd.item_id = @2 @3 and (stmd.value_1 = @4 or stmd.value_2 = @4 or stmd.value_3 = @4) " +
+                " and st.vdate <= @5 and stmd.vid <> ifnull(@6, '') group by stmd.item_id, stmd.value_1, stmd.value_2, stmd.value_3 @7"));
+            // Barcodes in stock (@2: the caller's conditions on b).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetBarcodeBalance, new Query(
+                "select b.barcode, b.item_id, (select x.name from mst_item x where x.id = b.item_id) as item_name, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5, " +
+                " max(b.sales_rate) as sales_rate, max(b.wholesale_rate) as wholesale_rate, max(b.dealer_rate) as dealer_rate, max(b.mrp) as mrp, max(b.pur_rate) as pur_rate, " +
+                " sum(case when b.ri_tag = 0 then b.qty else -b.qty end) as balance, sum(case when b.ri_tag = 0 then b.pack_qty else -b.pack_qty end) as pack_balance, " +
+                " sum(case when b.ri_tag = 0 then b.gpack_qty else -b.gpack_qty end) as gpack_balance from et_barcode b where b.enterprise_id = @0 and b.company_id = @1 @2 " +
+                " group by b.barcode, b.item_id, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5 having sum(case when b.ri_tag = 0 then b.qty else -b.qty end) > 0"));
+            // The rates of each barcode as last received (@2: the caller's conditions on b).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetBarcodeRate, new Query(
+                "select b.barcode, b.item_id, b.sales_rate, b.wholesale_rate, b.dealer_rate, b.mrp, b.pur_rate, b.markup_per, b.wholesales_markup_per, b.dealer_markup_per " +
+                " from et_barcode b where b.enterprise_id = @0 and b.company_id = @1 and b.ri_tag = 0 @2 and b.id = (select b2.id from et_barcode b2 where b2.company_id = b.company_id " +
+                " and b2.barcode = b.barcode and b2.ri_tag = 0 order by b2.vdate desc, b2.updated_at desc limit 1) order by b.barcode"));
+            // Barcodes entered as opening stock since the books began (@2), @3 the caller's
+            // conditions on them (st: their branch and warehouse, b: the rows).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetBarcodeOpeningStock, new Query(
+                "select b.id, b.barcode, b.item_id, (select x.name from mst_item x where x.id = b.item_id) as item_name, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, " +
+                " b.attrib_id_5, b.qty, b.pack_qty, b.gpack_qty, b.sales_rate, b.wholesale_rate, b.dealer_rate, b.mrp, b.pur_rate, b.markup_per, b.wholesales_markup_per, " +
+                " b.dealer_markup_per, b.garment_item_type, b.vdate, b.branch_id, b.warehouse_id from et_barcode b inner join (select id, branch_id, warehouse_id from et_barcode) st on st.id = b.id " +
+                " where b.enterprise_id = @0 and b.company_id = @1 and b.vdate >= @2 @3 order by b.barcode"));
+            // Items with stock moved in a period: what came in, went out and is left.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetMovedOnlyStock, new Query(
+                "select st.item_id, i.name as item_name, i.code as item_code, sum(case when st.ri_tag = 0 then st.qty else 0 end) as receipt_qty, " +
+                " sum(case when st.ri_tag = 1 then st.qty else 0 end) as issue_qty, (select ifnull(sum(case when b.ri_tag = 0 then b.qty else -b.qty end), 0) from et_stock b " +
+                " where b.company_id = st.company_id and b.item_id = st.item_id and b.vdate <= @3) as balance from et_stock st left outer join mst_item i on i.id = st.item_id " +
+                " where st.enterprise_id = @0 and st.company_id = @1 and st.vdate between @2 and @3 group by st.item_id, i.name, i.code order by i.name"));
+            // Stock on hand of the items (@2: the caller's conditions on et_stock_balance).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetItemBalanceForList, new Query(
+                "select et_stock_balance.item_id, sum(et_stock_balance.qty) as balance from et_stock_balance where et_stock_balance.enterprise_id = @0 " +
+                " and et_stock_balance.company_id = @1 @2 group by et_stock_balance.item_id"));
+            #endregion
+
+
+            #region Opening bills and the bills of a party
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_OpeningBillsOutstanding, new Query(
+                "select os.*, (select x.name from mst_party x where x.id = os.party_id) as party_name, (select x.name from mst_location x where x.id = os.location_id) as location_name, " +
+                " (select x.name from mst_sales_executive x where x.id = os.salesman_id) as salesman_name, (select x.name from mst_agent_broker x where x.id = os.agent_id) as agent_name " +
+                " from tr_opening_bills_outstanding os where os.enterprise_id = @0 and os.company_id = @1 and os.master_id = @2 order by os.bill_date, os.bill_no"));
+            // The opening entries (@2: the caller's conditions on os), one row each.
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_OpeningOutstandingBills, new Query(
+                "select os.master_id as id, os.vtype, max(os.vdate) as vdate, count(*) as bills, sum(case when os.debit_credit = " + (int)AbDebitCredit.Debit +
+                " then os.outstanding_lc else -os.outstanding_lc end) as amount, max(os.updated_at) as updated_at, min(os.party_id) as party_id, " +
+                " (select x.name from mst_party x where x.id = min(os.party_id)) as party_name, count(distinct os.party_id) as parties " +
+                " from tr_opening_bills_outstanding os where os.enterprise_id = @0 and os.company_id = @1 @2 group by os.master_id, os.vtype order by max(os.updated_at) desc"));
+            // The party and location of an opening entry (or of one of its bills).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetOpeningBillOutstandingInfo, new Query(
+                "select os.party_id, os.location_id, os.master_id from tr_opening_bills_outstanding os where os.enterprise_id = @0 and os.company_id = @1 and (os.master_id = @2 or os.id = @2) limit 1"));
+            // Documents of a party whose bills were settled (@3: vid, vno, vdate of the payment or
+            // of the bill; @4 the type column of the list).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetListForUnadjust, new Query(
+                "select distinct @3, @4 as vtype from et_bill_outstanding os left outer join tr_invoice on tr_invoice.id = os.bill_id " +
+                " where os.enterprise_id = @0 and os.company_id = @1 and os.party_id = @2 and os.vid <> os.bill_id and os.cancel_flag = 0 " +
+                " and not exists (select 1 from et_bill_outstanding c where c.company_id = os.company_id and c.vid = os.vid and c.cancel_flag = 1) order by 3"));
+            #endregion
+
             #region Edit lists and short lists of documents
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_Invoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true, ", i.ref_no, i.ref_date, i.currency_code, i.cur_bill_amount")));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSInvoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true,
@@ -796,6 +881,58 @@ namespace ABServer
                     "update " + t + " set approval_status = @4 where enterprise_id = @0 and company_id = @1 and vid = @3"))));
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateApprovalStatusInInvoice, new Query(
                 "update tr_invoice set approval_status = @4 where enterprise_id = @0 and company_id = @1 and id = @3"));
+            #endregion
+
+
+            #region Opening bills and stock, bills of a party undone
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtOpeningBillsOutstanding, new Query(InsertText("tr_opening_bills_outstanding", OpeningBillsColumns)));
+            // The opening bills of a party at a location (@3, '' for all) and their open rows.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtOpeningBillsOutstanding, new Query(
+                "delete from et_bill_outstanding where enterprise_id = @0 and company_id = @1 and party_id = @2 and (ifnull(@3, '') = '' or location_id = @3) " +
+                " and vid in (select os.master_id from tr_opening_bills_outstanding os where os.company_id = @1 and os.party_id = @2) " +
+                " and bill_id in (select os.bill_id from tr_opening_bills_outstanding os where os.company_id = @1 and os.party_id = @2); " +
+                "delete from tr_opening_bills_outstanding where enterprise_id = @0 and company_id = @1 and party_id = @2 and (ifnull(@3, '') = '' or location_id = @3)"));
+            // A party's bills as its documents posted them, each open for its whole amount: the rows
+            // of documents posted to the party go (from a date: @3), then each document posted to
+            // the party opens one bill of its own for what it posted.
+            const string PartyDocuments = " and exists (select 1 from et_transaction_master t where t.company_id = et_bill_outstanding.company_id " +
+                " and t.vid = et_bill_outstanding.vid and t.party_id = @2)";
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteAllOutstanding, new Query(
+                "delete from et_bill_outstanding where enterprise_id = @0 and company_id = @1 and party_id = @2" + PartyDocuments));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteAllOutstandingAfterPeriod, new Query(
+                "delete from et_bill_outstanding where enterprise_id = @0 and company_id = @1 and party_id = @2 and vdate >= @3" + PartyDocuments));
+            const string OpenFromPostings = "insert into et_bill_outstanding (" + BillColumns + ") select uuid(), now(), t.enterprise_id, t.company_id, t.vid, null, max(t.vno), max(t.vdate), " +
+                " max(t.vtype), max(t.branch_id), t.party_id, max(t.sub_party_id), t.vid, max(t.vno), max(t.vdate), " +
+                " case when sum(case when t.debit_credit = 0 then t.amount else -t.amount end) >= 0 then 0 else 1 end, " +
+                " abs(sum(case when t.debit_credit = 0 then t.amount else -t.amount end)), max(t.currency_code), max(t.conv_rate), " +
+                " abs(sum(case when t.debit_credit = 0 then t.cur_amount else -t.cur_amount end)), 0, 0, 0, 'Unadjusted', max(t.approval_status), 0, max(t.salesman_id), max(t.vdate) " +
+                " from et_transaction_master t where t.enterprise_id = @0 and t.company_id = @1 and t.party_id = @2 ";
+            m_ListSetSubQuery.Add(SetQuerySubType.TransferTransactionInOutstanding, new Query(OpenFromPostings +
+                " group by t.enterprise_id, t.company_id, t.vid, t.party_id having sum(case when t.debit_credit = 0 then t.amount else -t.amount end) <> 0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.TransferTransactionInOutstandingForPeriod, new Query(OpenFromPostings + " and t.vdate >= @3 " +
+                " group by t.enterprise_id, t.company_id, t.vid, t.party_id having sum(case when t.debit_credit = 0 then t.amount else -t.amount end) <> 0"));
+            // The settlements of the bills or payments chosen (@3: vid or bill_id) become open
+            // amounts of the documents that made them.
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveAdhocAdjustmentSelectedBill, new Query(
+                "update et_bill_outstanding set bill_id = vid, bill_no = vno, bill_date = vdate, type = " + (int)AbBillOutstandingType.BillOutstanding + ", remark = 'Unadjusted' " +
+                " where enterprise_id = @0 and company_id = @1 and party_id = @2 and vid <> bill_id and cancel_flag = 0 @3"));
+            // The adhoc adjustments of a party (@3: of a day).
+            m_ListSetSubQuery.Add(SetQuerySubType.UndoAdhoc, new Query(
+                "delete from et_bill_outstanding where enterprise_id = @0 and company_id = @1 and party_id = @2 and vtype = " + (int)AbMenuMaster.AdhocAdjustment + " @3"));
+            // Opening stock (@2: the caller's conditions on the rows) and its ledger entries.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtOpeningStock, new Query(
+                "delete from et_stock_multi_detail where stock_id in (select id from et_stock where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.OpeningStock + " @2); " +
+                "delete from et_batch where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.OpeningStock + " @2; " +
+                "delete from et_stock where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.OpeningStock + " @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteFinancialOfOpeningStock, new Query(
+                "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.OpeningStock + " @2"));
+            // Opening ledger balances (@2: of a branch).
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtOpeningFinancial, new Query(
+                "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.TransactionMasterOpening + " @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtOpeningFinancial_OnDeleteAPI, new Query(
+                "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.TransactionMasterOpening + " @2"));
+            // Barcodes of an opening (@2: its type, @3 the caller's conditions).
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteStockItems, new Query("delete from et_barcode where enterprise_id = @0 and company_id = @1 and vtype = @2 @3"));
             #endregion
 
             #region Deletes of documents

@@ -1144,6 +1144,15 @@ CREATE TABLE tr_project_boq_detail (
   sync_state int DEFAULT 0, KEY ix_tr_project_boq_detail_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Bills open when the books start (SaveEtOpeningBillsOutstanding), under the opening entry (master_id).
+CREATE TABLE tr_opening_bills_outstanding (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), master_id char(36), vtype int DEFAULT 0,
+  location_id char(36), party_id char(36), bill_id char(36), bill_no varchar(100), bill_date datetime, due_date datetime, currency_code varchar(10),
+  conv_rate decimal(20,6) DEFAULT 0, debit_credit int DEFAULT 0, outstanding_fc decimal(20,6) DEFAULT 0, outstanding_lc decimal(20,6) DEFAULT 0,
+  salesman_id char(36), agent_id char(36), vdate datetime, sync_state int DEFAULT 0, KEY ix_tr_opening_bills_outstanding_0 (company_id, vdate),
+  KEY ix_tr_opening_bills_outstanding_1 (party_id), KEY ix_tr_opening_bills_outstanding_2 (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Extra cost of purchase lines booked to a purchase order (SaveExtraCost).
 CREATE TABLE et_extra_cost (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36), vdate datetime,
