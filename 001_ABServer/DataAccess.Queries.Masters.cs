@@ -56,6 +56,7 @@ namespace ABServer
         static void PopulateGetMasters()
         {
             PopulateGetMasters2();
+            PopulateGetMasters3();
 
             #region Party
             // The party as its form shows it: the row under the names the form reads.
@@ -339,6 +340,7 @@ namespace ABServer
         static void PopulateSetMasters()
         {
             PopulateSetMasters2();
+            PopulateSetMasters3();
 
             #region Party
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyContactPerson, new Query(

@@ -175,6 +175,82 @@ CREATE TABLE mst_party_contact_detail (
   sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_party_contact_detail_party (party_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- ---------------------------------------------------------------- employees
+CREATE TABLE mst_employee (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, code varchar(50) NULL, code_prefix varchar(10) NULL, code_no int NOT NULL DEFAULT 0,
+  father_name text NULL, mother_name text NULL, marital_status int NOT NULL DEFAULT 0, dob datetime NULL, spouse_name text NULL,
+  sex int NOT NULL DEFAULT 0, anniversary datetime NULL, blood_group int NOT NULL DEFAULT 0, religion text NULL, nationality text NULL,
+  current_address text NULL, current_country varchar(10) NULL, current_state_id char(36) NULL, current_city_id char(36) NULL,
+  current_pin text NULL, current_phone varchar(50) NULL, current_email varchar(100) NULL, current_longitude text NULL, current_latitude text NULL,
+  permanent_address text NULL, permanent_country varchar(10) NULL, permanent_state_id char(36) NULL, permanent_city_id char(36) NULL,
+  permanent_pin text NULL, permanent_phone text NULL, permanent_email text NULL, permanent_longitude text NULL,
+  permanent_latitude text NULL, emergency_contact_name text NULL, relation text NULL, cell_no text NULL, phone_no text NULL,
+  emailid varchar(50) NULL, city_type int NOT NULL DEFAULT 0, joining_date datetime NULL, confirmation_date datetime NULL, probation_months int NOT NULL DEFAULT 0,
+  notice_days int NOT NULL DEFAULT 0, salary_wages int NOT NULL DEFAULT 0, sourcing text NULL, skill_set_id char(36) NULL,
+  pan_no text NULL, uan_no text NULL, voter_card_no text NULL, civil_id_no text NULL, aadhar_card_no text NULL,
+  passport_no text NULL, dl_no text NULL, visa_valid_upto datetime NULL, passport_valid_upto datetime NULL, dl_valid_upto datetime NULL,
+  esi_applicable int NOT NULL DEFAULT 0, esi_no text NULL, esi_start_date datetime NULL, pf_applicable int NOT NULL DEFAULT 0, pf_no text NULL,
+  pf_start_date datetime NULL, bank_id char(36) NULL, bank_banrch text NULL, bank_ac_no text NULL, swift_code text NULL,
+  ac_holder_name text NULL, image longblob NULL, master_type int NOT NULL DEFAULT 0, allow_mobile_access int NOT NULL DEFAULT 0,
+  mobile_access_password text NULL, prof_tax_applicable int NOT NULL DEFAULT 0, lwf_applicable int NOT NULL DEFAULT 0,
+  udf1 text NULL, udf2 text NULL, udf3 text NULL, udf4 text NULL, udf5 text NULL, card_no varchar(50) NULL,
+  billing_item_id char(36) NULL, overtime_applicable int NOT NULL DEFAULT 0, left_date datetime NULL, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_employee_company (company_id), KEY ix_mst_employee_phone (company_id, current_phone)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_employee_experience (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, emp_id char(36) NULL,
+  company_name varchar(100) NULL, designation varchar(100) NULL, place varchar(100) NULL, reason_of_leaving varchar(100) NULL,
+  period_year int NOT NULL DEFAULT 0, period_month int NOT NULL DEFAULT 0, from_date datetime NULL, to_date datetime NULL,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_employee_experience_emp (emp_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_employee_qualification (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, emp_id char(36) NULL,
+  degree varchar(100) NULL, passing_year int NOT NULL DEFAULT 0, institute varchar(100) NULL, score decimal(20,6) NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_employee_qualification_emp (emp_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The leaves (mst_employee_leave) that apply to an employee.
+CREATE TABLE mst_employee_leave_applicable (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, emp_id char(36) NULL,
+  leave_id char(36) NULL, applicable int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_employee_leave_applicable_emp (emp_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Where an employee works from a date on: branch, department, designation, category, shift,
+-- late/early rules and the one reported to.
+CREATE TABLE mst_employee_posting (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, emp_id char(36) NULL,
+  branch_id char(36) NULL, department_id char(36) NULL, designation_id char(36) NULL, category_id char(36) NULL, effective_from datetime NULL,
+  shift_id char(36) NULL, late_in_rule_id char(36) NULL, early_out_rule_id char(36) NULL, reporting_to_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_employee_posting_emp (emp_id, effective_from), KEY ix_mst_employee_posting_reporting (reporting_to_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- An employee's salary structure from a date on (misc1..10 the salary heads of the setup).
+CREATE TABLE mst_employee_salary (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, emp_id char(36) NULL,
+  effective_from datetime NULL, misc1 decimal(20,6) NOT NULL DEFAULT 0, misc2 decimal(20,6) NOT NULL DEFAULT 0, misc3 decimal(20,6) NOT NULL DEFAULT 0,
+  misc4 decimal(20,6) NOT NULL DEFAULT 0, misc5 decimal(20,6) NOT NULL DEFAULT 0, misc6 decimal(20,6) NOT NULL DEFAULT 0, misc7 decimal(20,6) NOT NULL DEFAULT 0,
+  misc8 decimal(20,6) NOT NULL DEFAULT 0, misc9 decimal(20,6) NOT NULL DEFAULT 0, misc10 decimal(20,6) NOT NULL DEFAULT 0,
+  esi_employee decimal(20,6) NOT NULL DEFAULT 0, esi_employer decimal(20,6) NOT NULL DEFAULT 0, pf_employee decimal(20,6) NOT NULL DEFAULT 0,
+  pf_employer decimal(20,6) NOT NULL DEFAULT 0, lwf_employee decimal(20,6) NOT NULL DEFAULT 0, lwf_employer decimal(20,6) NOT NULL DEFAULT 0,
+  professional_tax decimal(20,6) NOT NULL DEFAULT 0, tds decimal(20,6) NOT NULL DEFAULT 0, ctc decimal(20,6) NOT NULL DEFAULT 0,
+  in_hand decimal(20,6) NOT NULL DEFAULT 0, vpf_amount decimal(20,6) NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_employee_salary_emp (emp_id, effective_from)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Late-in and early-out rules (master_type tells which): points per late or early mark by
+-- minutes (upto_n: the minutes, points_n: the points) and the points a day's pay stands for.
+CREATE TABLE mst_employee_late_early_rule (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(50) NULL, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, master_type int NOT NULL DEFAULT 0, inactive int NOT NULL DEFAULT 0,
+  predefined int NOT NULL DEFAULT 0, monthly_allowed_points int NOT NULL DEFAULT 0, points_for_one_day_deduction int NOT NULL DEFAULT 0,
+  upto_1 int NOT NULL DEFAULT 0, points_1 int NOT NULL DEFAULT 0, upto_2 int NOT NULL DEFAULT 0, points_2 int NOT NULL DEFAULT 0,
+  upto_3 int NOT NULL DEFAULT 0, points_3 int NOT NULL DEFAULT 0, upto_4 int NOT NULL DEFAULT 0, points_4 int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_employee_late_early_rule_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- ---------------------------------------------------------------- GST classification (HSN/SAC)
 CREATE TABLE mst_gst_classification (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
