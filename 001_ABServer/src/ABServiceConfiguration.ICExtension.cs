@@ -485,8 +485,8 @@ namespace ABServer
 
             // These menu_id ranges must agree with ABConvertBusiness.ToWorkFlowType below. If a
             // range here is narrower than that mapping, old rows for some menus survive and are
-            // inserted again as duplicates. Example: Master covers 1..1000 and 5401..5410, and
-            // Transaction covers 4001..5300.
+            // inserted again as duplicates. Example: Registration (the masters) covers 2001..3000,
+            // and Transaction (the documents) covers 1..1000 and 5401..5410.
             if (saving_mode == AbMenuWorkFlowType.Prosess)
             {
                 appendQuery += " and menu_id >= 1001 && menu_id <= 2000 ";
@@ -495,7 +495,7 @@ namespace ABServer
             {
                 appendQuery += " and menu_id >= 2001 && menu_id <= 3000 ";
             }
-            else if (saving_mode == AbMenuWorkFlowType.Master)
+            else if (saving_mode == AbMenuWorkFlowType.Transaction)
             {
                 appendQuery += " and ((menu_id >= 1 && menu_id <= 1000) OR (menu_id >= 5401 && menu_id <= 5410)) ";
             }
