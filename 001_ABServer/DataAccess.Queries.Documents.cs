@@ -406,6 +406,33 @@ namespace ABServer
                 (int)AbDocumentStatus.Cancelled + ", " + (int)AbDocumentStatus.Close + ") " + where + " order by parent.vdate, parent.vno, det.sr_no";
         }
 
+
+        /// <summary>
+        /// Documents as their prints read them (enterprise_id, company_id, @2 the quoted ids, @3
+        /// for an invoice the caller's extra columns): the display's rows with the party's
+        /// details, the item's code and HSN, the line's id as detail_id, the document type's name
+        /// (filled by the caller) and the parent line as tr_linkage.
+        /// </summary>
+        static string PrintText(string header, string header_columns, string line = null, string line_columns = null, bool item_lines = false, string extra = "", bool party = true,
+            string own_clash = "")
+        {
+            // The party's name comes with its details.
+            if (party) header_columns = string.Join(", ", ColumnList(header_columns).Where(c => c != "party_id"));
+            string text = DisplayText(header, header_columns, line, line_columns, item_lines, extra + ", '' as voucher_type_name" +
+                (party ? ", " + GetPartyFields("mst_party", "party_").Replace("mst_party.contact_person as party_contact_person, ", "") + ", mst_party.billing_country as billing_country_name, mst_party.shipping_country as shipping_country_name" : "") +
+                (item_lines ? ", det.id as detail_id, (select x.code from mst_item x where x.id = det.item_id) as item_code, " +
+                    " (select g.name from mst_item x inner join mst_gst_classification g on g.id = x.gst_classification_id where x.id = det.item_id) as hsn_code" : ""), own_clash)
+                .Replace("lk.", "tr_linkage.").Replace(" lk on ", " tr_linkage on ")
+                .Replace(" where h.enterprise_id = @0 and h.company_id = @1 and h.id = @2", " where h.enterprise_id = @0 and h.company_id = @1 and h.id in (@2)");
+            if (party)
+            {
+                text = text.Replace(" from " + header + " h", " from " + header + " h left outer join mst_party on mst_party.id = h.party_id " +
+                    " left outer join mst_state mst_billing_state on mst_billing_state.id = mst_party.billing_state_id " +
+                    " left outer join mst_state mst_shipping_state on mst_shipping_state.id = mst_party.shipping_state_id");
+            }
+            return text.Contains(" order by ") ? text.Replace(" order by ", " order by h.vdate, h.vno, ") : text + " order by h.vdate, h.vno";
+        }
+
         static void PopulateGetDocuments()
         {
             #region Displays of documents
@@ -694,6 +721,86 @@ namespace ABServer
                 "select distinct @3, @4 as vtype from et_bill_outstanding os left outer join tr_invoice on tr_invoice.id = os.bill_id " +
                 " where os.enterprise_id = @0 and os.company_id = @1 and os.party_id = @2 and os.vid <> os.bill_id and os.cancel_flag = 0 " +
                 " and not exists (select 1 from et_bill_outstanding c where c.company_id = os.company_id and c.vid = os.vid and c.cancel_flag = 1) order by 3"));
+            #endregion
+
+
+            #region Prints of documents
+            const string InvoiceIds = InvoiceHeadColumns + ", counter_id, pos_party_id";
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Invoice, new Query(PrintText("tr_invoice", InvoiceIds, "tr_invoice_detail", InvoiceLineColumns, true,
+                ", h.tds_amount as tds_tds_amount @3")));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_POSInvoice, new Query(PrintText("tr_invoice", InvoiceIds, "tr_invoice_detail", InvoiceLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_POSInvoice_WithDispatchDetail, new Query(PrintText("tr_invoice", InvoiceIds, "tr_invoice_detail", InvoiceLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Dispatch, new Query(PrintText("tr_delivery", DeliveryHeadColumns, "tr_delivery_detail", DeliveryLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_MaterialAdjustment, new Query(PrintText("tr_material_adjustment", MaterialAdjustmentColumns, "tr_material_adjustment_detail",
+                MaterialLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_ProjectMaterial, new Query(PrintText("tr_material_site", MaterialSiteColumns, "tr_material_site_detail", MaterialLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Order, new Query(PrintText("tr_order", RecordIds + ", project_id", "tr_order_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_POSOrder, new Query(PrintText("tr_order", RecordIds + ", counter_id, pos_party_id", "tr_order_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Estimate, new Query(PrintText("tr_estimate", RecordIds + ", project_id", "tr_estimate_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_PurchaseRequisition, new Query(PrintText("tr_requisition", RecordIds + ", requester_id", "tr_requisition_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_InterBranch, new Query(PrintText("tr_interbranch", RecordIds + ", to_location_id, to_party_id, to_warehouse_id", "tr_interbranch_detail",
+                RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Jobwork_RecIss, new Query(PrintText("tr_jobwork", RecordIds, "tr_jobwork_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_ProductionFloorMaterial, new Query(PrintText("tr_production_floor_material", RecordIds + ", finish_item_id, production_floor_id",
+                "tr_production_floor_material_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_BOMProduction, new Query(PrintText("tr_bom_production", RecordIds + ", finish_item_id, finish_warehouse_id, rm_warehouse_id, overhead_gl_id",
+                "tr_bom_production_detail", RecordLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Journal, new Query(PrintText("tr_journal", "branch_id, category_id", "tr_journal_detail", LedgerLineColumns, false, "", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_CashBank, new Query(PrintText("tr_cash_bank", "branch_id, category_id, tender_id", "tr_cash_bank_detail", LedgerLineColumns, false, "", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_CashBank_Cheque, new Query(PrintText("tr_cash_bank", "branch_id, category_id, tender_id", "tr_cash_bank_detail", LedgerLineColumns, false, "", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_ExpenseJournal, new Query(PrintText("tr_expense_journal", "branch_id, category_id, party_id, tax_code_id, item_id, tds_gl_id",
+                "tr_expense_journal_detail", LedgerLineColumns, false, ", h.tds_amount as tds_tds_amount", true, "tds_gl_id, tds_section_id, tds_rate, tds_amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_PaymentReceipt, new Query(PrintText("tr_payment", "branch_id, category_id, party_id, cash_bank_id, salesman_id, agent_id, tds_gl_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Payment_Cheque, new Query(PrintText("tr_payment", "branch_id, category_id, party_id, cash_bank_id, salesman_id, agent_id, tds_gl_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_TransferJournal, new Query(PrintText("tr_transfer_journal", "branch_id, category_id, from_tender_id, to_tender_id", party: false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_GSTITCReversal, new Query(PrintText("tr_gst_itc_reverse", "branch_id, debit_ledger_id, int_expense_debit_gl_id, int_payable_credit_gl_id",
+                party: false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_GSTAdjustmentVoucher, new Query(PrintText("tr_gst_adjustment", "branch_id", "tr_gst_adjustment_detail", GstAdjLineColumns, false, "", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_PDC, new Query(PrintText("tr_pdc", "branch_id", "tr_pdc_detail", PdcLineColumns, false, "", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_POSAlterationOrder, new Query(PrintText("tr_pos_alteration_order", "branch_id, counter_id, pos_party_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_POSAlterationDelivery, new Query(PrintText("tr_pos_alteration_delivery", "branch_id, counter_id, pos_party_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_POSPaymentReceipt, new Query(PrintText("tr_pos_payment", "branch_id, pos_party_id, bank_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_MarketPlace, new Query(PrintText("tr_market_place_payment", "branch_id, party_id, cash_bank_gl_id", "tr_market_place_payment_detail",
+                SimpleLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_InventoryToAsset, new Query(PrintText("tr_inventory_to_asset", "branch_id, warehouse_id, inventory_item_id, asset_item_id",
+                "tr_inventory_to_asset_detail", InvToAssetLineColumns, false, "", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_AssetToInventory, new Query(PrintText("tr_asset_to_inventory", "branch_id, warehouse_id, asset_item_id, inventory_item_id", party: false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_AssetTransfer, new Query(PrintText("tr_asset_transfer", "branch_id, party_id")));
+
+            // What the prints show beside the documents' rows (@2: the quoted ids).
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_DimensionDetailData, new Query(
+                "select d.* from tr_dimension_detail d where d.enterprise_id = @0 and d.company_id = @1 and d.vid in (@2) order by d.vid, d.detail_id, d.sequence"));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_MultiDetailData, new Query(
+                "select m.*, (select x.name from mst_item x where x.id = m.item_id) as item_name from tr_multi_detail m where m.enterprise_id = @0 and m.company_id = @1 " +
+                " and m.vid in (@2) order by m.vid, m.detail_id, m.value_1"));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_MultiDetailDataRawMaterial, new Query(
+                "select m.*, (select x.name from mst_item x where x.id = m.item_id) as item_name from et_stock_multi_detail m where m.enterprise_id = @0 and m.company_id = @1 " +
+                " and m.vid in (@2) and m.ri_tag = " + (int)AbReceiptIssue.Issue + " and m.cancel_flag = 0 order by m.vid, m.detail_id, m.value_1"));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_BarcodeDetailData, new Query(
+                "select b.*, (select x.name from mst_item x where x.id = b.item_id) as item_name, (select x.code from mst_item x where x.id = b.item_id) as item_code " +
+                " from et_barcode b where b.enterprise_id = @0 and b.company_id = @1 and b.vid in (@2) order by b.vid, b.barcode"));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_OpticalData, new Query(
+                "select o.* from tr_optical_detail o where o.enterprise_id = @0 and o.company_id = @1 and o.vid in (@2)"));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Jwellery, new Query(
+                "select j.*, (select x.name from mst_item x where x.id = j.item_id) as item_name from tr_jwellery_detail j where j.enterprise_id = @0 and j.company_id = @1 and j.vid in (@2)"));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_JobworkConsuption, new Query(
+                "select c.*, (select x.name from mst_item x where x.id = c.item_id) as item_name, (select x.name from mst_item_unit x where x.id = c.unit_id) as unit_name " +
+                " from tr_jobber_consumption_detail c where c.enterprise_id = @0 and c.company_id = @1 and c.vid in (@2)"));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_TenderData, new Query(
+                "select t.*, (select x.name from mst_tender_type x where x.id = t.tender_id) as tender_name from et_tender t where t.enterprise_id = @0 and t.company_id = @1 and t.vid in (@2)"));
+            // Bundle items as sold, with the items they were made of (ItemBased: one row per item).
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_BundleDetailData, new Query(
+                "select m.*, (select x.name from mst_item x where x.id = m.item_id) as item_name from tr_invoice_main_item m where m.enterprise_id = @0 and m.company_id = @1 " +
+                " and m.vid in (@2) order by m.vid, m.sequence"));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_BundleDetailDataItemBased, new Query(
+                "select m.id as main_id, m.vid, m.item_id as bundle_item_id, (select x.name from mst_item x where x.id = m.item_id) as bundle_item_name, m.qty as bundle_qty, " +
+                " d.item_id, (select x.name from mst_item x where x.id = d.item_id) as item_name, d.qty, d.rate, d.amount from tr_invoice_main_item m " +
+                " inner join tr_invoice_detail d on d.bundle_parent_id = m.id where m.enterprise_id = @0 and m.company_id = @1 and m.vid in (@2) order by m.vid, m.sequence, d.sr_no"));
+            // The ledger entries of the documents.
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_FinacialPosting, new Query(
+                "select t.vid, t.vno, t.vdate, t.gl_id, (select x.name from mst_ledger x where x.id = t.gl_id) as gl_name, t.party_id, (select x.name from mst_party x where x.id = t.party_id) as party_name, " +
+                " t.debit_credit, case when t.debit_credit = 0 then t.amount else 0 end as debit, case when t.debit_credit = 1 then t.amount else 0 end as credit, t.amount, t.remark " +
+                " from et_transaction_master t where t.enterprise_id = @0 and t.company_id = @1 and t.vid in (@2) and t.cancel_flag = 0 order by t.vid, t.debit_credit, t.amount desc"));
             #endregion
 
             #region Edit lists and short lists of documents
