@@ -57,6 +57,7 @@ namespace ABServer
         {
             PopulateGetMasters2();
             PopulateGetMasters3();
+            PopulateGetMasters4();
 
             #region Party
             // The party as its form shows it: the row under the names the form reads.
@@ -341,6 +342,7 @@ namespace ABServer
         {
             PopulateSetMasters2();
             PopulateSetMasters3();
+            PopulateSetMasters4();
 
             #region Party
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyContactPerson, new Query(

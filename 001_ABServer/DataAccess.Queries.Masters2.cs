@@ -420,7 +420,10 @@ namespace ABServer
                 single += "delete from " + table + " where enterprise_id = @0 and company_id = @1 and id = @2; ";
             }
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteSingleLineMaster, new Query(
-                single + "delete from mst_gst_tax where company_id = @1 and master_id = @2; delete from mst_language_description where company_id = @1 and master_id = @2"));
+                single + "delete from mst_gst_tax where company_id = @1 and master_id = @2; delete from mst_language_description where company_id = @1 and master_id = @2; " +
+                // Rate and charges lists go by their list id.
+                "delete from mst_rate where company_id = @1 and master_id = @2; delete from mst_rate_slab where company_id = @1 and master_id = @2; " +
+                "delete from mst_rate_option where company_id = @1 and master_id = @2; delete from mst_partywise_charges where company_id = @1 and master_id = @2"));
             #endregion
 
             #region Merges (@2 merged into @3)

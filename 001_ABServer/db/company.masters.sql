@@ -288,6 +288,44 @@ CREATE TRIGGER mst_item_group_bu BEFORE UPDATE ON mst_item_group FOR EACH ROW
   SET NEW.gpack_unit_id = IF(NEW.grand_pack_unit_id <=> OLD.grand_pack_unit_id, NEW.gpack_unit_id, NEW.grand_pack_unit_id),
       NEW.grand_pack_unit_id = IF(NEW.gpack_unit_id <=> OLD.gpack_unit_id, NEW.grand_pack_unit_id, NEW.gpack_unit_id);
 
+-- ---------------------------------------------------------------- price lists and charges
+-- A rate list (master_id) is its rows: an item's (or sub item's) rates from a date on, for a
+-- price category, brand and branch.
+CREATE TABLE mst_rate (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, description varchar(50) NULL, price_category_id char(36) NULL, master_type int NOT NULL DEFAULT 0, effective_from datetime NULL,
+  item_id char(36) NULL, rate decimal(20,6) NOT NULL DEFAULT 0, mrp decimal(20,6) NOT NULL DEFAULT 0, misc1 decimal(20,6) NOT NULL DEFAULT 0,
+  misc2 decimal(20,6) NOT NULL DEFAULT 0, misc3 decimal(20,6) NOT NULL DEFAULT 0, min_rate decimal(20,6) NOT NULL DEFAULT 0, brand_id char(36) NULL,
+  subitem_id char(36) NULL, wholesale_rate decimal(20,6) NOT NULL DEFAULT 0, dealer_rate decimal(20,6) NOT NULL DEFAULT 0, location_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_rate_master (master_id), KEY ix_mst_rate_item (company_id, item_id, effective_from)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Quantity slabs (upto: the quantity, value: the rate) and rate options of a list's items.
+CREATE TABLE mst_rate_slab (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, master_type int NOT NULL DEFAULT 0, item_id char(36) NULL, upto decimal(20,6) NOT NULL DEFAULT 0,
+  value decimal(20,6) NOT NULL DEFAULT 0, misc decimal(20,6) NOT NULL DEFAULT 0, subitem_id char(36) NULL, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_rate_slab_master (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_rate_option (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, master_type int NOT NULL DEFAULT 0, item_id char(36) NULL, value decimal(20,6) NOT NULL DEFAULT 0,
+  misc decimal(20,6) NOT NULL DEFAULT 0, subitem_id char(36) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_rate_option_master (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Charges lists (master_id) by party, by brand or by party and brand, from a date on: the
+-- item-level and document-level misc charges (retail, wholesale and dealer).
+CREATE TABLE mst_partywise_charges (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, description varchar(50) NULL, master_type int NOT NULL DEFAULT 0, effective_from datetime NULL,
+  party_id char(36) NULL, brand_id char(36) NULL, misc1_item decimal(20,6) NOT NULL DEFAULT 0, misc2_item decimal(20,6) NOT NULL DEFAULT 0,
+  misc3_item decimal(20,6) NOT NULL DEFAULT 0, misc1_doc decimal(20,6) NOT NULL DEFAULT 0, misc2_doc decimal(20,6) NOT NULL DEFAULT 0,
+  misc3_doc decimal(20,6) NOT NULL DEFAULT 0, misc1_item_wholesales decimal(20,6) NOT NULL DEFAULT 0, misc2_item_wholesales decimal(20,6) NOT NULL DEFAULT 0,
+  misc3_item_wholesales decimal(20,6) NOT NULL DEFAULT 0, misc1_item_dealer decimal(20,6) NOT NULL DEFAULT 0, misc2_item_dealer decimal(20,6) NOT NULL DEFAULT 0,
+  misc3_item_dealer decimal(20,6) NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_partywise_charges_master (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- ---------------------------------------------------------------- views
 -- An item with its group, category, brand and units by name.
 CREATE VIEW mst_item_view AS
