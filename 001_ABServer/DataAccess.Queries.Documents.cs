@@ -803,6 +803,44 @@ namespace ABServer
                 " from et_transaction_master t where t.enterprise_id = @0 and t.company_id = @1 and t.vid in (@2) and t.cancel_flag = 0 order by t.vid, t.debit_credit, t.amount desc"));
             #endregion
 
+
+            #region E-invoices and e-way bills
+            // The documents (@2: quoted ids) as the e-invoice and e-way bill JSON takes them: one
+            // row per line with the seller's location, the buyer, places of supply and dispatch,
+            // the port, the transporter and the portal's answer (@3: the company's service/goods
+            // kind for lines whose HSN has none).
+            const string GSTDocument = "select i.id, i.vtype, i.vno, i.vdate, i.ref_vno, i.currency_code, i.tax_style, i.gst_type, i.rcm_applicable, i.approval_status, i.round_off, " +
+                " i.bill_amount, i.cur_bill_amount, i.distance, i.shipping_date, i.shipping_mode, i.shipping_tracking_no, i.vehicle_no, i.port_of_discharge, i.party_gst_no, " +
+                " i.e_comm_party_gst, i.eway_bill_no, i.eway_bill_date, i.eway_valid_upto, i.eway_cancel_date, " +
+                " loc.address as location_address, loc.email as location_email, loc.gst_no as location_gst_no, loc.phone as location_phone, loc.pin as location_pin, " +
+                " ls.code_no as location_state_code, ls.name as location_state_name, ls.code_no as company_state_code, loc.name as dispfrom_name, loc.address as dispfrom_address, " +
+                " loc.city as dispfrom_city_name, loc.gst_no as dispfrom_gst_no, loc.pin as dispfrom_pin, ls.code_no as dispfrom_state_code, ls.name as dispfrom_state_name, " +
+                " p.name as party_name, p.billing_address as party_billing_address, p.billing_email as party_billing_email, p.billing_phone as party_billing_phone, " +
+                " p.billing_pin as party_billing_pin, pbs.code_no as party_billing_state_code, pbs.name as party_billing_state_name, p.billing_country as party_country, " +
+                " p.gst_category, 0 as tax_from_party, pos.code_no as place_of_supply_state_code, " +
+                " i.shipping_address as voucher_shipping_address, p.print_name as voucher_shipping_legal_name, i.party_gst_no as voucher_shipping_gstn, p.shipping_pin as voucher_shipping_pin, " +
+                " pss.code_no as voucher_shipping_state_code, pss.name as voucher_shipping_state_name, p.shipping_city_id as voucher_shipping_city_name, " +
+                " port.pin as port_pin, prs.code_no as port_state_code, prs.name as port_state_name, t.gst_no as transporter_id, t.name as transporter_name, " +
+                " det.id as detail_id, det.qty, det.free_qty, det.mrp, det.barcode, det.amount, det.taxable, det.tax_amount, det.tax_rate, det.print_description as item_description, " +
+                " it.code as item_code, it.type as item_type, it.item_mode, g.name as hsn_code, ifnull(g.type, @3) as hsn_type, ifnull(u.uqc, u.name) as unit_name, gsp.Irn, gsp.cancel_dt " +
+                " from tr_invoice i left outer join tr_invoice_detail det on det.vid = i.id left outer join mst_location loc on loc.id = i.branch_id " +
+                " left outer join mst_state ls on ls.id = loc.state_id left outer join mst_party p on p.id = i.party_id left outer join mst_state pbs on pbs.id = p.billing_state_id " +
+                " left outer join mst_state pss on pss.id = p.shipping_state_id left outer join mst_state pos on pos.id = i.place_of_supply_id left outer join mst_port port on port.id = i.port_id " +
+                " left outer join mst_state prs on prs.id = port.state_id left outer join mst_transporter t on t.id = i.shipping_company_id left outer join mst_item it on it.id = det.item_id " +
+                " left outer join mst_gst_classification g on g.id = it.gst_classification_id left outer join mst_item_unit u on u.id = det.unit_id " +
+                " left outer join tr_invoice_gsp_response gsp on gsp.id = (select r.id from tr_invoice_gsp_response r where r.bill_id = i.id order by r.updated_at desc limit 1) " +
+                " where i.enterprise_id = @0 and i.company_id = @1 and i.id in (@2) order by i.vdate, i.vno, det.sr_no";
+            m_ListGetSubQuery.Add(GetQuerySubType.DownloadEInvoiceJson, new Query(GSTDocument));
+            m_ListGetSubQuery.Add(GetQuerySubType.DownloadEWayBillJson, new Query(GSTDocument.Replace("@3", "0")));
+            // The documents to ask the portal about or to cancel there (@2: quoted ids).
+            const string GSTBills = "select i.id, i.id as bill_id, i.vtype, i.vno, i.vdate, loc.gst_no as location_gst_no, i.eway_bill_no, i.eway_cancel_date, " +
+                " (select r.Irn from tr_invoice_gsp_response r where r.bill_id = i.id order by r.updated_at desc limit 1) as irn from tr_invoice i " +
+                " left outer join mst_location loc on loc.id = i.branch_id where i.enterprise_id = @0 and i.company_id = @1 and i.id in (@2) order by i.vdate, i.vno";
+            m_ListGetSubQuery.Add(GetQuerySubType.UpdateEInvoiceInfo, new Query(GSTBills));
+            m_ListGetSubQuery.Add(GetQuerySubType.CancelEInvoice, new Query(GSTBills));
+            m_ListGetSubQuery.Add(GetQuerySubType.CancelEWayBill, new Query(GSTBills));
+            #endregion
+
             #region Edit lists and short lists of documents
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_Invoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true, ", i.ref_no, i.ref_date, i.currency_code, i.cur_bill_amount")));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSInvoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true,
@@ -1040,6 +1078,23 @@ namespace ABServer
                 "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.TransactionMasterOpening + " @2"));
             // Barcodes of an opening (@2: its type, @3 the caller's conditions).
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteStockItems, new Query("delete from et_barcode where enterprise_id = @0 and company_id = @1 and vtype = @2 @3"));
+            #endregion
+
+
+            #region E-invoices and e-way bills
+            // The portal's answer for a document (its latest answer kept), on the document too.
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateEInvoiceInfo, new Query(
+                "delete from tr_invoice_gsp_response where company_id = @3 and bill_id = @4; " +
+                InsertText("tr_invoice_gsp_response", "id, updated_at, enterprise_id, company_id, bill_id, AckNo, AckDt, Irn, SignedInvoice, SignedQRCode, cancel_rsn, cancel_dt") + "; " +
+                "update tr_invoice set einv_ack_no = @5, einv_ack_date = @6, einv_irn = @7, einv_qrcode = @9 where company_id = @3 and id = @4"));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateEInvoiceCancelBillInfo, new Query(
+                "update tr_invoice_gsp_response set cancel_rsn = @1, cancel_dt = @2 where bill_id = @0; " +
+                "update tr_invoice set einv_cancel_reason = @1, einv_cancel_date = @2 where id = @0"));
+            // An e-way bill of an invoice or a delivery.
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateEWayBillInfo, new Query(string.Join("; ", new[] { "tr_invoice", "tr_delivery" }.Select(t =>
+                "update " + t + " set eway_bill_no = @3, eway_bill_date = @4, eway_valid_upto = @5 where enterprise_id = @0 and company_id = @1 and id = @2"))));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateEWayCancelBillInfo, new Query(string.Join("; ", new[] { "tr_invoice", "tr_delivery" }.Select(t =>
+                "update " + t + " set eway_cancel_date = @3 where enterprise_id = @0 and company_id = @1 and id = @2"))));
             #endregion
 
             #region Deletes of documents

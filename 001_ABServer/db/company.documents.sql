@@ -34,7 +34,7 @@ CREATE TABLE tr_invoice (
   counter_id char(36), coupon varchar(100), delivery_type int DEFAULT 0, pos_party_id char(36), pos_party_gst_no varchar(100),
   amount decimal(20,6) DEFAULT 0, user_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, invoice_number varchar(50),
   cbms_flag int DEFAULT 0, to_location_id char(36), to_party_id char(36), to_warehouse_id char(36), bill_id char(36),
-  cess_amount decimal(20,6) DEFAULT 0, e_comm_party_gst decimal(20,6) DEFAULT 0, gsp_id char(36), item_description varchar(250),
+  cess_amount decimal(20,6) DEFAULT 0, e_comm_party_gst varchar(20), gsp_id char(36), item_description varchar(250),
   item_promo_total decimal(20,6) DEFAULT 0, port_state_id char(36), state_cess_amount decimal(20,6) DEFAULT 0,
   `pos_counter_id` char(36) AS (counter_id) VIRTUAL, `pos_customer_id` char(36) AS (pos_party_id) VIRTUAL, KEY ix_tr_invoice_0 (company_id, vdate),
   KEY ix_tr_invoice_1 (party_id), KEY ix_tr_invoice_2 (vno)
@@ -1151,6 +1151,13 @@ CREATE TABLE tr_opening_bills_outstanding (
   conv_rate decimal(20,6) DEFAULT 0, debit_credit int DEFAULT 0, outstanding_fc decimal(20,6) DEFAULT 0, outstanding_lc decimal(20,6) DEFAULT 0,
   salesman_id char(36), agent_id char(36), vdate datetime, sync_state int DEFAULT 0, KEY ix_tr_opening_bills_outstanding_0 (company_id, vdate),
   KEY ix_tr_opening_bills_outstanding_1 (party_id), KEY ix_tr_opening_bills_outstanding_2 (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- What the GST portal answered for an e-invoice (IRN, acknowledgement, signed invoice and QR code, cancellation).
+CREATE TABLE tr_invoice_gsp_response (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), bill_id char(36), AckNo varchar(50),
+  AckDt datetime, Irn varchar(100), SignedInvoice text, SignedQRCode text, cancel_rsn varchar(250), cancel_dt datetime,
+  KEY ix_tr_invoice_gsp_response_0 (company_id), KEY ix_tr_invoice_gsp_response_1 (bill_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Extra cost of purchase lines booked to a purchase order (SaveExtraCost).
