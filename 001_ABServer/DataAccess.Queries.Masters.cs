@@ -58,6 +58,7 @@ namespace ABServer
             PopulateGetMasters2();
             PopulateGetMasters3();
             PopulateGetMasters4();
+            PopulateGetMasters5();
 
             #region Party
             // The party as its form shows it: the row under the names the form reads.
@@ -343,6 +344,7 @@ namespace ABServer
             PopulateSetMasters2();
             PopulateSetMasters3();
             PopulateSetMasters4();
+            PopulateSetMasters5();
 
             #region Party
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyContactPerson, new Query(

@@ -326,6 +326,66 @@ CREATE TABLE mst_partywise_charges (
   misc3_item_dealer decimal(20,6) NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_partywise_charges_master (master_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- ---------------------------------------------------------------- item specifications and templates
+CREATE TABLE mst_item_specification_group (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_item_specification_group_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A specification (a property items have) under its group (parent_id), typed or chosen from
+-- its values.
+CREATE TABLE mst_item_specification_type (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, parent_id char(36) NULL, input_type int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_item_specification_type_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_item_specification_value (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, specification_id char(36) NULL, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_item_specification_value_spec (specification_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The specifications of an item: the value chosen (value_id) or typed (value).
+CREATE TABLE mst_item_specification_mapping (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_type int NOT NULL DEFAULT 0, item_id char(36) NULL, specification_id char(36) NULL, value_id char(36) NULL, value varchar(500) NULL,
+  sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_item_specification_mapping_item (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Templates are a row per line (master_id: the template): the specifications of a template,
+-- and the items of a free item, suggested item, similar item or item set template.
+CREATE TABLE mst_item_specification_template (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0,
+  specification_id char(36) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_item_specification_template_master (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_free_item_template (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0,
+  item_id char(36) NULL, qty decimal(20,6) NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_free_item_template_master (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_suggested_item_template (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0,
+  item_id char(36) NULL, qty decimal(20,6) NOT NULL DEFAULT 0, rate decimal(20,6) NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_suggested_item_template_master (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_similar_item_template (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0,
+  item_id char(36) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_similar_item_template_master (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_itemset_template (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0,
+  item_id char(36) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_itemset_template_master (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- ---------------------------------------------------------------- views
 -- An item with its group, category, brand and units by name.
 CREATE VIEW mst_item_view AS
