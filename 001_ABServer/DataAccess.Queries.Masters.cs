@@ -59,6 +59,7 @@ namespace ABServer
             PopulateGetMasters3();
             PopulateGetMasters4();
             PopulateGetMasters5();
+            PopulateGetMasters6();
 
             #region Party
             // The party as its form shows it: the row under the names the form reads.
@@ -345,6 +346,7 @@ namespace ABServer
             PopulateSetMasters3();
             PopulateSetMasters4();
             PopulateSetMasters5();
+            PopulateSetMasters6();
 
             #region Party
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyContactPerson, new Query(

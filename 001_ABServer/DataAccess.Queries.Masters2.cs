@@ -416,7 +416,8 @@ namespace ABServer
                 "mst_sub_item_master_attributes", "mst_fixed_asset_attributes", "mst_ledger_attributes", "mst_employee_category", "mst_skill_set",
                 "mst_employee_shift", "mst_employee_leave", "mst_gst_classification", "mst_mapping_code_master", "mst_currency", "mst_location",
                 "mst_warehouse", "mst_dispatch_from", "mst_loyalty_card", "mst_sub_item", "mst_item_group", "mst_agent_broker", "mst_work_project",
-                "mst_item_specification_group", "mst_item_specification_type", "mst_item_specification_value" })
+                "mst_item_specification_group", "mst_item_specification_type", "mst_item_specification_value", "mst_work_project_stage", "mst_work_activity",
+                "mst_work_site", "mst_project_revenue_category", "mst_metal_rate" })
             {
                 single += "delete from " + table + " where enterprise_id = @0 and company_id = @1 and id = @2; ";
             }
@@ -427,7 +428,7 @@ namespace ABServer
                 "delete from mst_rate_option where company_id = @1 and master_id = @2; delete from mst_partywise_charges where company_id = @1 and master_id = @2; " +
                 "delete from mst_item_specification_template where company_id = @1 and master_id = @2; delete from mst_free_item_template where company_id = @1 and master_id = @2; " +
                 "delete from mst_suggested_item_template where company_id = @1 and master_id = @2; delete from mst_similar_item_template where company_id = @1 and master_id = @2; " +
-                "delete from mst_itemset_template where company_id = @1 and master_id = @2"));
+                "delete from mst_itemset_template where company_id = @1 and master_id = @2; delete from mst_currency_conv_rate where company_id = @1 and master_id = @2"));
             #endregion
 
             #region Merges (@2 merged into @3)

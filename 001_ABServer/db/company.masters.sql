@@ -386,6 +386,49 @@ CREATE TABLE mst_itemset_template (
   item_id char(36) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_itemset_template_master (master_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- ---------------------------------------------------------------- rates and projects
+-- Currency conversion rate lists (master_id): a currency's rate from a date on.
+CREATE TABLE mst_currency_conv_rate (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  master_id char(36) NULL, description varchar(50) NULL, effective_from datetime NULL, currency_code varchar(10) NULL,
+  rate decimal(20,6) NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_currency_conv_rate_code (company_id, currency_code, effective_from)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Gold and silver rates from a date on.
+CREATE TABLE mst_metal_rate (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  effective_from datetime NULL, gold_rate decimal(20,6) NOT NULL DEFAULT 0, silver_rate decimal(20,6) NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_metal_rate_company (company_id, effective_from)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The stages of a project (category_id: a common master), its activities (the item billed),
+-- its sites (parent_id: the project) and the revenue categories with their ledgers.
+CREATE TABLE mst_work_project_stage (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(50) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, inactive int NOT NULL DEFAULT 0,
+  project_id char(36) NULL, category_id char(36) NULL, sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_work_project_stage_project (project_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_work_activity (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(50) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, inactive int NOT NULL DEFAULT 0,
+  item_id char(36) NULL, project_id char(36) NULL, stage_id char(36) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_work_activity_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_work_site (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(50) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, inactive int NOT NULL DEFAULT 0,
+  parent_id char(36) NULL, misc1 varchar(100) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_work_site_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE mst_project_revenue_category (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(50) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, inactive int NOT NULL DEFAULT 0,
+  sales_gl_id char(36) NULL, unbilled_sales_gl_id char(36) NULL, sales_return_gl_id char(36) NULL, sales_inter_company_gl_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_project_revenue_category_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- ---------------------------------------------------------------- views
 -- An item with its group, category, brand and units by name.
 CREATE VIEW mst_item_view AS

@@ -1419,6 +1419,9 @@ CREATE TABLE mst_work_project (
   contract_value decimal(20,6) NOT NULL DEFAULT 0,
   stage int NOT NULL DEFAULT 0,
   approval_status int NOT NULL DEFAULT 0,
+  start_date datetime NULL,
+  end_date datetime NULL,
+  project_manager_id char(36) NULL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_work_project_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
