@@ -841,6 +841,120 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.CancelEWayBill, new Query(GSTBills));
             #endregion
 
+
+            #region Other lists of documents
+            // The lines of documents (@3: quoted ids) for their barcodes: orders' lines as ordered,
+            // other documents' stock received (@2: the caller's kind of list).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetVoucherDetailList_Order, new Query(
+                "select @2 as voucher_type, o.id as vid, o.vno, o.vdate, det.id as detail_id, det.item_id, i.name as item_name, i.code as item_code, i.barcode as item_barcode, " +
+                " det.sub_item_id, (select x.name from mst_sub_item x where x.id = det.sub_item_id) as sub_item_name, det.attribute1_id, det.attribute2_id, det.attribute3_id, " +
+                " det.attribute4_id, det.attribute5_id, det.qty, det.pack_qty, det.rate, det.mrp, det.sales_rate, det.wholesale_rate, det.dealer_rate, det.line_level_barcode " +
+                " from tr_order o inner join tr_order_detail det on det.vid = o.id left outer join mst_item i on i.id = det.item_id " +
+                " where o.enterprise_id = @0 and o.company_id = @1 and o.id in (@3) order by o.vdate, o.vno, det.sr_no"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetVoucherDetailList_Stock, new Query(
+                "select @2 as voucher_type, st.vid, st.vno, st.vdate, st.detail_id, st.item_id, i.name as item_name, i.code as item_code, i.barcode as item_barcode, " +
+                " st.sub_item_id, (select x.name from mst_sub_item x where x.id = st.sub_item_id) as sub_item_name, st.attribute1_id, st.attribute2_id, st.attribute3_id, " +
+                " st.attribute4_id, st.attribute5_id, st.qty, st.pack_qty, st.effective_rate as rate, st.mrp, st.sales_rate, st.wholesale_rate, st.dealer_rate, st.line_level_barcode " +
+                " from et_stock st left outer join mst_item i on i.id = st.item_id where st.enterprise_id = @0 and st.company_id = @1 and st.vid in (@3) " +
+                " and st.ri_tag = " + (int)AbReceiptIssue.Receipt + " and st.cancel_flag = 0 order by st.vdate, st.vno"));
+            // The party's latest bill of a type before a date, with its lines.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetLastBillInfo, new Query(
+                "select h.id, h.vno, h.vdate, h.bill_amount, h.cur_bill_amount, h.currency_code, det.item_id, (select x.name from mst_item x where x.id = det.item_id) as item_name, " +
+                " det.qty, det.rate, det.amount, det.tax_id from tr_invoice h left outer join tr_invoice_detail det on det.vid = h.id " +
+                " where h.id = (select l.id from tr_invoice l where l.enterprise_id = @0 and l.company_id = @1 and l.party_id = @2 and l.vtype = @4 and l.vdate <= @3 " +
+                " and ifnull(l.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " order by l.vdate desc, l.num desc limit 1) order by det.sr_no"));
+            // What a party was billed (or sent by challan) in a period.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPartyInvoiceTurnOver, new Query(
+                "select ifnull(sum(h.bill_amount), 0) as turnover from tr_invoice h where h.enterprise_id = @0 and h.company_id = @1 and h.party_id = @2 " +
+                " and h.vdate between @3 and @4 and ifnull(h.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPartyDeliveryChallanTurnOver, new Query(
+                "select ifnull(sum(h.bill_amount), 0) as turnover from tr_delivery h where h.enterprise_id = @0 and h.company_id = @1 and h.party_id = @2 " +
+                " and h.vdate between @3 and @4 and ifnull(h.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled));
+            // Post-dated cheques not yet taken into a receipt or payment (the voucher @3 left
+            // out) and due by @4, with the party's ledger; @2 the caller's conditions on rec_det.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPendingPDC, new Query(
+                "select rec_det.id, rec_det.vid, rec_det.vtype, rec_det.amount, rec_det.dated, rec_det.cheque_no, rec_det.remark, rec_det.party_id, p.name as party_name, " +
+                " rec_det.bank_id, (select x.name from mst_bank x where x.id = rec_det.bank_id) as bank_name, l.id as gl_id, l.name as gl_name, l.code as gl_code, g.nature_type, " +
+                " l.cash_bank_type, l.attribute1_applicable, l.attribute2_applicable, l.attribute3_applicable, l.attribute4_applicable, l.attribute5_applicable " +
+                " from tr_pdc_detail rec_det inner join tr_pdc pdc on pdc.id = rec_det.vid left outer join mst_party p on p.id = rec_det.party_id " +
+                " left outer join mst_ledger l on l.id = p.under_ledger_id left outer join mst_ledger_group g on g.id = l.under_ledger_group_id " +
+                " where rec_det.enterprise_id = @0 and rec_det.company_id = @1 @2 and ifnull(pdc.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " and rec_det.dated <= @4 " +
+                " and not exists (select 1 from tr_cash_bank_detail cb where cb.company_id = rec_det.company_id and cb.pdc_detail_id = rec_det.id and (@3 is null or cb.vid <> @3)) " +
+                " order by rec_det.dated"));
+            #endregion
+
+
+            #region POS orders and sales
+            // A POS order line's quantity not yet taken by a sale.
+            const string POSOrderLeft = "det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id), 0)";
+            // The POS orders of a counter (@4) of a period (@2, @3; @5: the order's date or the
+            // line's delivery date) with lines left to sell, one row per line.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPOSOrderPendingForInvoice, new Query(
+                "select tr_order.id, tr_order.counter_id, (select x.counter_no from mst_pos_counter x where x.id = tr_order.counter_id) as counter_no, tr_order.vdate, tr_order.vno, " +
+                " tr_order.num, tr_order.prefix, tr_order.suffix, tr_order.pos_party_id, pc.name as pos_party_name, pc.phone as pos_party_phone, pc.city_name as pos_party_city, " +
+                " (select x.name from mst_state x where x.id = pc.state_id) as pos_party_state, tr_order.advance, tr_order.ref_no, tr_order.currency_code, tr_order.ref_date, tr_order.delivery_date, tr_order.cash_bank_id as cash_bank_gl_id, " +
+                " (select x.name from mst_ledger x where x.id = tr_order.cash_bank_id) as cash_bank_gl_name, tr_order.advance_tender_id, " +
+                " (select x.name from mst_tender_type x where x.id = tr_order.advance_tender_id) as advance_tender_name, tr_order.salesman_id, " +
+                " (select x.name from mst_sales_executive x where x.id = tr_order.salesman_id) as salesman_name, tr_order.cheque_no, tr_order.billing_address, tr_order.shipping_address, " +
+                " tr_order.payment_mode, tr_order.delivery_option, tr_order.tax_style, tr_order.remark, tr_order.longitude, tr_order.latitude, tr_order.udf1, tr_order.udf2, tr_order.udf3, " +
+                " tr_order.udf4, tr_order.udf5, tr_order.bill_amount, tr_order.bill_value, tr_order.cess_amount_total, tr_order.state_cess_amount_total, tr_order.other_cess_amount_total, " +
+                " tr_order.item_misc1_total, tr_order.item_misc2_total, tr_order.item_misc3_total, tr_order.misc1_rate, tr_order.misc1_value, tr_order.misc2_rate, tr_order.misc2_value, " +
+                " tr_order.misc3_rate, tr_order.misc3_value, tr_order.round_off, tr_order.tax_amount_total, tr_order.taxable_total, tr_order.conv_rate, tr_order.cur_bill_amount, " +
+                " det.id as det_id, det.item_id, i.name as item_name, det.sub_item_id, (select x.name from mst_sub_item x where x.id = det.sub_item_id) as sub_item_name, det.print_description, " +
+                " det.unit_id, (select x.name from mst_item_unit x where x.id = det.unit_id) as unit_name, " + POSOrderLeft + " as qty, det.pack_unit_id, " +
+                " (select x.name from mst_item_unit x where x.id = det.pack_unit_id) as pack_unit_name, det.pack_qty, det.gpack_unit_id, " +
+                " (select x.name from mst_item_unit x where x.id = det.gpack_unit_id) as gpack_unit_name, det.gpack_qty, det.rate, det.mrp, det.amount, det.tax_id, " +
+                " (select x.name from mst_tax_code x where x.id = det.tax_id) as tax_name, det.taxable, det.tax_amount, det.tax_rate, det.igst_tax_rate, det.igst_tax_amount, det.cgst_tax_rate, " +
+                " det.cgst_tax_amount, det.sgst_tax_rate, det.sgst_tax_amount, det.cess_rate, det.cess_amount as det_cess_amount, det.misc1_rate as det_misc1_rate, " +
+                " det.misc1_value as det_misc1_value, det.misc2_rate as det_misc2_rate, det.misc2_value as det_misc2_value, det.misc3_rate as det_misc3_rate, det.misc3_value as det_misc3_value, " +
+                " det.other_cess_rate, det.other_cess_amount as det_other_cess_amount, det.remark as det_remark, det.state_cess_rate, det.state_cess_amount as det_state_cess_amount, " +
+                " det.effective_rate, det.item_master_udf1, det.item_master_udf2, det.item_master_udf3, det.item_master_udf4, det.item_master_udf5, det.posting_gl_id, " +
+                " (select x.name from mst_ledger x where x.id = det.posting_gl_id) as posting_gl_name, det.service_date, det.service_location" + Names("det", "attribute1_id, attribute2_id, " +
+                "attribute3_id, attribute4_id, attribute5_id") + ", det.attribute1_id, det.attribute2_id, det.attribute3_id, det.attribute4_id, det.attribute5_id, " +
+                " lk.parent_vid, lk.parent_vno, lk.parent_vdate, lk.parent_vtype, lk.parent_detail_id, lk.parent_refno, lk.parent_refdate " +
+                " from tr_order inner join tr_order_detail det on det.vid = tr_order.id left outer join mst_item i on i.id = det.item_id " +
+                " left outer join mst_pos_customer pc on pc.id = tr_order.pos_party_id " +
+                " left outer join tr_linkage lk on lk.id = (select l2.id from tr_linkage l2 where l2.detail_id = det.id and l2.cancel_flag = 0 limit 1) " +
+                " where tr_order.enterprise_id = @0 and tr_order.company_id = @1 and tr_order.counter_id = @4 and @5 between @2 and @3 " +
+                " and ifnull(tr_order.document_status, 0) not in (" + (int)AbDocumentStatus.Cancelled + ", " + (int)AbDocumentStatus.Close + ") and " + POSOrderLeft + " > 0 " +
+                " order by tr_order.vdate, tr_order.vno, det.sr_no"));
+            // Advances a POS customer (@2) paid on orders by a tender (@3) by a date (@5), less what
+            // sales other than @4 took of them.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPOSOrderAdvance, new Query(
+                "select o.id, o.vno, o.vdate, o.advance, ifnull((select sum(t.amount) from et_tender t where t.company_id = o.company_id and t.advance_order_id = o.id and t.vid not in (@4)), 0) as used, " +
+                " o.advance - ifnull((select sum(t.amount) from et_tender t where t.company_id = o.company_id and t.advance_order_id = o.id and t.vid not in (@4)), 0) as balance " +
+                " from tr_order o where o.enterprise_id = @0 and o.company_id = @1 and o.pos_party_id = @2 and (@3 is null or o.advance_tender_id = @3) and o.vdate <= @5 and o.advance > 0 " +
+                " and ifnull(o.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " having balance > 0 order by o.vdate"));
+            // Goods a POS customer (@2) returned (the sales' return lines) by a date (@5), less
+            // what sales other than @4 took of them as a tender (@3).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPOSCreditNote, new Query(
+                "select i.id, i.vno, i.vdate, sum(d.amount) as amount, ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id and t.credit_note_id = i.id " +
+                " and t.vid not in (@4) and (@3 is null or t.tender_id = @3)), 0) as used, sum(d.amount) - ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id " +
+                " and t.credit_note_id = i.id and t.vid not in (@4) and (@3 is null or t.tender_id = @3)), 0) as balance from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id " +
+                " and d.sales_return = " + (int)ABPOSSalesReturn.Return + " where i.enterprise_id = @0 and i.company_id = @1 and i.pos_party_id = @2 and i.vdate <= @5 " +
+                " and ifnull(i.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " group by i.id, i.vno, i.vdate having balance > 0 order by i.vdate"));
+            // What was paid on a POS order (its advance).
+            m_ListGetSubQuery.Add(GetQuerySubType.GetOrderPaymentDetail, new Query(
+                "select o.id, o.vno, o.advance, o.advance_tender_id, o.cash_bank_id from tr_order o where o.enterprise_id = @0 and o.company_id = @1 and o.id = @2 and o.advance <> 0"));
+            // POS sales of a period (@2, @3; @4 the caller's conditions on inv) with lines not
+            // packed in full.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPOSInvPendingForDispatch, new Query(
+                "select inv.id as vid, inv.vno, inv.vdate, inv.pos_party_id, pc.name as pos_party_name, pc.phone as pos_party_phone, inv.shipping_address, det.id as detail_id, det.item_id, " +
+                " i.name as item_name, det.qty, ifnull((select sum(x.qty) from tr_invoice_dispatch x where x.company_id = det.company_id and x.detail_id = det.id), 0) as dispatched_qty, " +
+                " det.qty - ifnull((select sum(x.qty) from tr_invoice_dispatch x where x.company_id = det.company_id and x.detail_id = det.id), 0) as pending_qty " +
+                " from tr_invoice inv inner join tr_invoice_detail det on det.vid = inv.id left outer join mst_item i on i.id = det.item_id left outer join mst_pos_customer pc on pc.id = inv.pos_party_id " +
+                " where inv.enterprise_id = @0 and inv.company_id = @1 and inv.vdate between @2 and @3 @4 and ifnull(inv.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " and det.qty - ifnull((select sum(x.qty) from tr_invoice_dispatch x where x.company_id = det.company_id and x.detail_id = det.id), 0) > 0 order by inv.vdate, inv.vno, det.sr_no"));
+            // Packed batches not yet handed to the courier.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPOSInvPendingForCourier, new Query(
+                "select d.batch_no, d.vid, inv.vno, inv.vdate, d.transporter_id, (select x.name from mst_transporter x where x.id = d.transporter_id) as transporter_name, d.lr_no, " +
+                " max(d.shipping_name) as shipping_name, max(d.shipping_phone) as shipping_phone, max(d.shipping_city) as shipping_city, max(d.shipping_state) as shipping_state, " +
+                " max(d.shipping_address) as shipping_address, sum(d.qty) as qty from tr_invoice_dispatch d left outer join tr_invoice inv on inv.id = d.vid " +
+                " where d.enterprise_id = @0 and d.company_id = @1 and ifnull(d.batch_no, '') <> '' and ifnull(d.is_dispatch, 0) = 0 " +
+                " group by d.batch_no, d.vid, inv.vno, inv.vdate, d.transporter_id, d.lr_no order by d.batch_no"));
+            #endregion
+
             #region Edit lists and short lists of documents
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_Invoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true, ", i.ref_no, i.ref_date, i.currency_code, i.cur_bill_amount")));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSInvoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true,
@@ -1095,6 +1209,30 @@ namespace ABServer
                 "update " + t + " set eway_bill_no = @3, eway_bill_date = @4, eway_valid_upto = @5 where enterprise_id = @0 and company_id = @1 and id = @2"))));
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateEWayCancelBillInfo, new Query(string.Join("; ", new[] { "tr_invoice", "tr_delivery" }.Select(t =>
                 "update " + t + " set eway_cancel_date = @3 where enterprise_id = @0 and company_id = @1 and id = @2"))));
+            #endregion
+
+
+            #region POS orders and sales
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdatePOSOrderStatus, new Query("update tr_order set order_status = @1, status_remark = @2 where id = @0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.ManagePOSOrderStatus, new Query(
+                "update tr_order set order_status = @1, delivery_team_id = @2, courier_company_id = @3, docket_no = @4 where id = @0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SavePOSOrderStatus, new Query(InsertText("log_pos_order_status", "id, updated_at, enterprise_id, company_id, order_id, status, remark")));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateOrderReceivingDetail, new Query(
+                "delete from tr_order_receiving where company_id = @3 and vid = @5; " + InsertText("tr_order_receiving",
+                "id, updated_at, enterprise_id, company_id, vtype, vid, received_by, receiver_mobile, receiver_id, receiver_signature")));
+            // The order's advance settled, and its pieces picked back, when it is delivered.
+            m_ListSetSubQuery.Add(SetQuerySubType.SavePOSOrderCancellationPayment, new Query(
+                "insert into et_order_cancellation_payment (id, updated_at, enterprise_id, company_id, order_id, remark, amount) " +
+                " select @0, @1, @2, @3, @4, @5, o.advance from tr_order o where o.id = @4"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SavePOSOrderCancellationPickBack, new Query(InsertText("et_order_cancellation_pickback", "id, updated_at, enterprise_id, company_id, order_id, remark")));
+            // A line packed (and its batch for the courier), once per line and batch.
+            const string DispatchColumns = "id, updated_at, enterprise_id, company_id, detail_id, vtype, vid, item_id, qty, dispatch_status, lr_no, transporter_id, batch_prefix, batch_num, " +
+                "batch_no, is_dispatch, shipping_name, shipping_phone, shipping_city, shipping_state, shipping_address, dispatch_date, remark, user_name";
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdatePOSDispatch, new Query(UpsertText("tr_invoice_dispatch", "company_id = @3 and detail_id = @4 and ifnull(batch_no, '') = ifnull(@14, '')",
+                DispatchColumns, "enterprise_id", "company_id", "detail_id", "batch_no")));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeletePOSDispatch, new Query(DeleteByText("tr_invoice_dispatch")));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdatePOSCourierDispatchStatus, new Query(
+                "update tr_invoice_dispatch set is_dispatch = 1, dispatch_date = @3 where enterprise_id = @0 and company_id = @1 and batch_no = @2"));
             #endregion
 
             #region Deletes of documents

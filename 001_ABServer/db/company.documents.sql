@@ -145,7 +145,8 @@ CREATE TABLE tr_order (
   cheque_no varchar(100), counter_id char(36), coupon varchar(100), delivery_option int DEFAULT 0, latitude varchar(50), longitude varchar(50),
   misc_info_balance decimal(20,6) DEFAULT 0, misc_info_bill_qty decimal(20,6) DEFAULT 0, misc_info_pos_party_city varchar(200),
   misc_info_pos_party_phone varchar(200), misc_info_pos_party_state varchar(200), payment_mode int DEFAULT 0, pos_party_id char(36),
-  warehouse_id char(36), tds_section_id char(36), cash_bank_gl_id char(36), order_id char(36), shipping_address_id char(36),
+  warehouse_id char(36), tds_section_id char(36), order_status int DEFAULT 0, status_remark varchar(250), delivery_team_id char(36),
+  courier_company_id char(36), docket_no decimal(20,6) DEFAULT 0, cash_bank_gl_id char(36), order_id char(36), shipping_address_id char(36),
   KEY ix_tr_order_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -1158,6 +1159,41 @@ CREATE TABLE tr_invoice_gsp_response (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), bill_id char(36), AckNo varchar(50),
   AckDt datetime, Irn varchar(100), SignedInvoice text, SignedQRCode text, cancel_rsn varchar(250), cancel_dt datetime,
   KEY ix_tr_invoice_gsp_response_0 (company_id), KEY ix_tr_invoice_gsp_response_1 (bill_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The status a POS order went through (SavePOSOrderStatus).
+CREATE TABLE log_pos_order_status (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), order_id char(36), status decimal(20,6) DEFAULT 0,
+  remark varchar(250), KEY ix_log_pos_order_status_0 (company_id), KEY ix_log_pos_order_status_1 (order_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Who received a delivered document (UpdateOrderReceivingDetail).
+CREATE TABLE tr_order_receiving (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  received_by decimal(20,6) DEFAULT 0, receiver_mobile decimal(20,6) DEFAULT 0, receiver_id varchar(50), receiver_signature longblob,
+  KEY ix_tr_order_receiving_0 (company_id, vid), KEY ix_tr_order_receiving_1 (vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Payments of POS orders settled on delivery (SavePOSOrderCancellationPayment).
+CREATE TABLE et_order_cancellation_payment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), order_id char(36), remark varchar(250),
+  amount decimal(20,6) DEFAULT 0, KEY ix_et_order_cancellation_payment_0 (company_id), KEY ix_et_order_cancellation_payment_1 (order_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Pieces of POS orders picked back on delivery (SavePOSOrderCancellationPickBack).
+CREATE TABLE et_order_cancellation_pickback (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), order_id char(36), remark varchar(250),
+  KEY ix_et_order_cancellation_pickback_0 (company_id), KEY ix_et_order_cancellation_pickback_1 (order_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Packing and dispatch of POS sales by line (UpdatePOSDispatch): the batch a courier takes, its receiver and the LR.
+CREATE TABLE tr_invoice_dispatch (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), detail_id char(36), vtype int DEFAULT 0,
+  vid char(36), item_id char(36), qty decimal(20,6) DEFAULT 0, dispatch_status int DEFAULT 0, lr_no varchar(50), transporter_id char(36),
+  batch_prefix varchar(20), batch_num int DEFAULT 0, batch_no varchar(50), is_dispatch tinyint(1) DEFAULT 0, shipping_name varchar(100),
+  shipping_phone varchar(50), shipping_city varchar(100), shipping_state varchar(100), shipping_address varchar(250), dispatch_date datetime,
+  remark varchar(250), user_name varchar(50), KEY ix_tr_invoice_dispatch_0 (company_id, vid), KEY ix_tr_invoice_dispatch_1 (vid),
+  KEY ix_tr_invoice_dispatch_2 (batch_no)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Extra cost of purchase lines booked to a purchase order (SaveExtraCost).
