@@ -60,6 +60,7 @@ namespace ABServer
             PopulateGetMasters4();
             PopulateGetMasters5();
             PopulateGetMasters6();
+            PopulateGetMasters7();
 
             #region Party
             // The party as its form shows it: the row under the names the form reads.
@@ -347,6 +348,7 @@ namespace ABServer
             PopulateSetMasters4();
             PopulateSetMasters5();
             PopulateSetMasters6();
+            PopulateSetMasters7();
 
             #region Party
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyContactPerson, new Query(

@@ -429,6 +429,29 @@ CREATE TABLE mst_project_revenue_category (
   sync_state int NOT NULL DEFAULT 0, KEY ix_mst_project_revenue_category_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- ---------------------------------------------------------------- masters of single modules
+-- Service items of job cards (a customer's machine or product, described in five lines).
+CREATE TABLE mst_jobcard_service_item (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, master_type int NOT NULL DEFAULT 0, customer_id char(36) NULL,
+  description1 varchar(200) NULL, description2 varchar(200) NULL, description3 varchar(200) NULL, description4 varchar(200) NULL,
+  description5 varchar(200) NULL, inactive int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_jobcard_service_item_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The values of the timesheet attributes (sequence: the attribute's number).
+CREATE TABLE mst_timesheet_attributes (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0, sequence int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_timesheet_attributes_company (company_id, sequence)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Investments (shares, funds, ...) by type.
+CREATE TABLE mst_investment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(50) NULL, type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, inactive int NOT NULL DEFAULT 0,
+  master_type int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_investment_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- ---------------------------------------------------------------- views
 -- An item with its group, category, brand and units by name.
 CREATE VIEW mst_item_view AS
