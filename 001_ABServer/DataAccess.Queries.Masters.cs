@@ -181,14 +181,15 @@ namespace ABServer
                 "select m.id, m.map_master_id, MM.name as map_master_name, m.mapping_code from mst_item_mapping_code m " +
                 " left outer join mst_mapping_code_master MM on MM.id = m.map_master_id where m.enterprise_id = @0 and m.company_id in (@company_ids) and m.item_id = @2"));
 
-            // Edit lists of items (@3: the menu: items, service items, assets), @4 the user whose
-            // data rights apply.
+            // Edit list of items (@3: the menu; fixed assets have their own), @4 the user whose data
+            // rights apply.
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_Item, new Query(
                 "select i.id, i.code, i.name, i.barcode, G.name as group_name, C.name as category_name, B.name as brand_name, U.name as unit_name, H.name as hsn_code, " +
                 " i.type, i.item_mode, i.sales_rate, i.purchase_rate, i.mrp, i.inactive, i.approval_status, i.updated_at " +
                 " from mst_item i " + ItemListJoins + " left outer join mst_item_category C on C.id = i.item_category_id left outer join mst_brand B on B.id = i.brand_id " +
                 " left outer join mst_gst_classification H on H.id = i.gst_classification_id " +
-                " where i.enterprise_id = @0 and i.company_id in (@company_ids) and (i.master_type = @3 or @3 = " + (int)AbMenuMaster.Item + ") @2 " + ItemRights("@4") + " order by i.name"));
+                " where i.enterprise_id = @0 and i.company_id in (@company_ids) and (i.master_type = @3 or (i.type <> " + (int)AbItemType.Asset + " and i.master_type not in (" +
+                (int)AbMenuMaster.FixedAsset + ", " + (int)AbMenuMaster.Fixed_Asset_Item + "))) @2 " + ItemRights("@4") + " order by i.name"));
             // An item's short row by id (@2, a text: an id or nothing for all).
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_Item_Normal, new Query(
                 "select i.id, i.code, i.name, i.barcode, i.group_id, G.name as group_name, i.stock_unit_id, U.name as unit_name, i.sales_rate, i.purchase_rate, i.mrp, i.inactive " +
