@@ -43,13 +43,15 @@ namespace ABServer
 
             // Short lists: @1 is the caller's condition on L (the ledger), G (its group) and ext
             // (its loan details).
-            m_ListGetSubQuery.Add(GetQuerySubType.fltLedgerWithoutSubLedger, new Query(
-                "select L.id as ID, L.name, L.code, L.under_ledger_group_id, G.name as group_name, G.nature_type, L.cash_bank_type, L.inactive " +
+            string ledger_short_list = "select L.id as ID, L.name, L.code, L.under_ledger_group_id, G.name as group_name, G.nature_type, L.cash_bank_type, L.inactive " +
                 " from mst_ledger L " +
                 " left outer join mst_ledger_group G on G.id = L.under_ledger_group_id " +
                 " left outer join mst_ledger ext on ext.id = L.id " +
-                " where L.enterprise_id = @0 and ifnull(L.is_subledger, 0) = 0 @1 " +
-                " order by L.name"));
+                " where L.enterprise_id = @0 {0} @1 " +
+                " order by L.name";
+            m_ListGetSubQuery.Add(GetQuerySubType.fltLedgerWithoutSubLedger, new Query(string.Format(ledger_short_list, "and ifnull(L.is_subledger, 0) = 0")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltLedger, new Query(string.Format(ledger_short_list, "")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltLedgerBankOnlinePayment, new Query(string.Format(ledger_short_list, "")));
             m_ListGetSubQuery.Add(GetQuerySubType.fltSubLedger, new Query(
                 "select SL.id as ID, SL.name, SL.code, SL.under_ledger_id, P.name as under_ledger_name, SL.inactive " +
                 " from mst_ledger SL left outer join mst_ledger P on P.id = SL.under_ledger_id " +

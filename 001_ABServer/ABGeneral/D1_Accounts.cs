@@ -383,7 +383,7 @@ namespace ABGeneral
         [DataMember]
         public ABSalesmanCommissionAmountType amount_type;
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public double commission_rate;
         [DataMember]
@@ -584,7 +584,7 @@ namespace ABGeneral
         [DataMember]
         public double taxable_lc;
         [DataMember]
-        public AbITDSInfo tds_info;
+        public AbITDSInfo tds_info = new AbITDSInfo();
         [DataMember]
         public string vdate;
         [DataMember]
@@ -678,7 +678,7 @@ namespace ABGeneral
     public partial class AbIGSTClassification
     {
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
@@ -814,7 +814,7 @@ namespace ABGeneral
     public partial class AbIInvestmentMaster
     {
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public string id;
         [DataMember]
@@ -923,7 +923,7 @@ namespace ABGeneral
         [DataMember]
         public int tax_style;
         [DataMember]
-        public AbITDSInfo tds_info;
+        public AbITDSInfo tds_info = new AbITDSInfo();
         [DataMember]
         public AbInvoiceType type;
         [DataMember]
@@ -980,7 +980,7 @@ namespace ABGeneral
     public partial class AbILedgerGroup
     {
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
@@ -1003,7 +1003,7 @@ namespace ABGeneral
         [DataMember]
         public List<AbIIDValue> applicable_nature_type = new List<AbIIDValue>();
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public AbLedgerNature nature;
     }
@@ -1057,7 +1057,7 @@ namespace ABGeneral
         [DataMember]
         public string classification;
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
         [DataMember]
@@ -1071,7 +1071,7 @@ namespace ABGeneral
         [DataMember]
         public string lanreria_mdb_id;
         [DataMember]
-        public LoanInfo loan_info;
+        public LoanInfo loan_info = new LoanInfo();
         [DataMember]
         public string name;
         [DataMember]

@@ -164,7 +164,7 @@ namespace ABGeneral
         [DataMember]
         public string anniversary;
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public ABCRM_ContactType contact_type;
         [DataMember]
@@ -234,7 +234,7 @@ namespace ABGeneral
         [DataMember]
         public string cin;
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public string contact_person;
         [DataMember]
@@ -438,7 +438,7 @@ namespace ABGeneral
         [DataMember]
         public double amount;
         [DataMember]
-        public AttributeInfo attribute;
+        public AttributeInfo attribute = new AttributeInfo();
         [DataMember]
         public string id;
         [DataMember]

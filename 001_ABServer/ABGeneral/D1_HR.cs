@@ -421,7 +421,7 @@ namespace ABGeneral
     public partial class AbIEmployeeLateEarlyRule
     {
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
@@ -591,7 +591,7 @@ namespace ABGeneral
         [DataMember]
         public string civil_id_no;
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public string confirmation_date;
         [DataMember]
@@ -849,7 +849,7 @@ namespace ABGeneral
     public partial class AbIEmployeeShift
     {
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]

@@ -100,7 +100,7 @@ namespace ABGeneral
         [DataMember]
         public byte[] brand_image;
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public List<AbIFLName> fl_names = new List<AbIFLName>();
         [DataMember]
@@ -792,7 +792,7 @@ namespace ABGeneral
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
         [DataMember]
-        public AbIVoucherNumbering asset_no;
+        public AbIVoucherNumbering asset_no = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue attribute1 = new AbIIDValue();
         [DataMember]
@@ -972,7 +972,7 @@ namespace ABGeneral
         [DataMember]
         public List<ABBundle> bundles = new List<ABBundle>();
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public string depreciation_gl_id;
         [DataMember]
@@ -1298,7 +1298,7 @@ namespace ABGeneral
     public partial class AbIJobcardServiceItem
     {
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public AbIIDValue customer = new AbIIDValue();
         [DataMember]
@@ -1402,7 +1402,7 @@ namespace ABGeneral
         [DataMember]
         public string bank_rtgs_no;
         [DataMember]
-        public ABMasterCodeConfig code_config;
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
         [DataMember]
         public string eway_password;
         [DataMember]

@@ -373,7 +373,7 @@ namespace ABGeneral
         [DataMember]
         public string select_clause;
         [DataMember]
-        public AbIReportView view;
+        public AbIReportView view = new AbIReportView();
         [DataMember]
         public ReportViewType view_type;
         [DataMember]
@@ -773,7 +773,7 @@ namespace ABGeneral
         [DataMember]
         public ABDigitalSignature digital_signature_required;
         [DataMember]
-        public EmailConfig email_config;
+        public EmailConfig email_config = new EmailConfig();
         [DataMember]
         public bool excel_import_stop_at_error;
         [DataMember]
@@ -819,7 +819,7 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue vendor_for_parent_company = new AbIIDValue();
         [DataMember]
-        public WabaInfo waba_info;
+        public WabaInfo waba_info = new WabaInfo();
         [DataMember]
         public string whatsapp_active_Upto;
         [DataMember]
@@ -1370,7 +1370,7 @@ namespace ABGeneral
         [DataMember]
         public bool use_line_level_barcode;
         [DataMember]
-        public WeighScale weigh_scale;
+        public WeighScale weigh_scale = new WeighScale();
     }
 
     [DataContract]

@@ -468,7 +468,7 @@ namespace ABGeneral
     public class AbIUserTrackingMobile
     {
         [DataMember]
-        public AbIMobileLocation location;
+        public AbIMobileLocation location = new AbIMobileLocation();
         [DataMember]
         public string party_id = "";
         [DataMember]
@@ -999,7 +999,7 @@ namespace ABGeneral
     public class ABUserValidationInfo
     {
         [DataMember]
-        public ABKYCDetail KYCDetail;
+        public ABKYCDetail KYCDetail = new ABKYCDetail();
         [DataMember]
         public bool KYCPending;
         [DataMember]

@@ -873,7 +873,7 @@ namespace ABGeneral
         [DataMember]
         public string longitude = "";
         [DataMember]
-        public AbIPOSOrderMiscInfo misc_info;
+        public AbIPOSOrderMiscInfo misc_info = new AbIPOSOrderMiscInfo();
         [DataMember]
         public AbIIDValue party = new AbIIDValue();
         [DataMember]
