@@ -46,20 +46,9 @@ namespace ABServer
         private static ABServiceRetObject SaveSingleLineMaster(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, AbISingleLineMaster master,
             DataAccess.SetQuerySubType query, List<SetDataInfo> lstSetData, params QueryParamML[] extra)
         {
-            if (master == null)
-            {
-                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : master");
-            }
-            if (master.code_config == null) master.code_config = new ABMasterCodeConfig();
             bool commit = lstSetData == null;
             List<SetDataInfo> lst = lstSetData ?? new List<SetDataInfo>();
-            AbApprovalStatus approval_status = AbApprovalStatus.Approved;
-            ABServiceRetObject ret = DataValidationMaster(apiData, master_type, is_new_mode, master, ref master.code_config, ref approval_status, master.id, master.name, null, lst);
-            if (ret.ReturnCode != APIReturnCode.Success)
-            {
-                return ret;
-            }
-            ret = FABGenericService.IsDuplicateMasterName(apiData, master_type, master.id, master.name, master.sequence, master.parent);
+            ABServiceRetObject ret = CheckSingleLineMaster(apiData, master_type, is_new_mode, master, lst);
             if (ret.ReturnCode != APIReturnCode.Success)
             {
                 return ret;
@@ -74,6 +63,37 @@ namespace ABServer
             ret = DataAccess.SetData(apiData, lst);
             if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = master.id;
             return ret;
+        }
+
+        /// <summary>
+        /// The checks of a single-line master before its row is queued: the common master checks,
+        /// then a name unique among the masters of its kind (and attribute slot).
+        /// </summary>
+        private static ABServiceRetObject CheckSingleLineMaster(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, AbISingleLineMaster master, List<SetDataInfo> lst)
+        {
+            if (master == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : master");
+            }
+            if (master.code_config == null) master.code_config = new ABMasterCodeConfig();
+            AbApprovalStatus approval_status = AbApprovalStatus.Approved;
+            ABServiceRetObject ret = DataValidationMaster(apiData, master_type, is_new_mode, master, ref master.code_config, ref approval_status, master.id, master.name, null, lst);
+            if (ret.ReturnCode != APIReturnCode.Success)
+            {
+                return ret;
+            }
+            return FABGenericService.IsDuplicateMasterName(apiData, master_type, master.id, master.name, master.sequence, master.parent);
+        }
+
+        /// <summary>
+        /// The stored row of an edited master (null for a new one), so that the columns of the
+        /// shared statement that the saved object does not carry keep their values.
+        /// </summary>
+        private static DataRow StoredMasterRow(APIExtendedData apiData, string table, string columns, string id, out string error)
+        {
+            DataSet ds = GetMiscParam(apiData, "select " + columns + " from " + table + " where company_id = @1 and id = @2", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
+            return ABConvert.IsEmptyDataSet(ds) ? null : ds.Tables[0].Rows[0];
         }
 
         /// <summary>
@@ -241,11 +261,13 @@ namespace ABServer
         }
 
         /// <summary>
-        /// An item category with its picture. SaveItemCategory: head, image_data.
+        /// An item category with its picture. SaveItemCategory (the company creation's layout):
+        /// head, description, image.
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_ItemCategory(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
         {
             ABServiceRetObject ret = SaveSingleLineMaster(apiData, (AbMenuMaster)FAB.ItemCategory, is_new_mode, master, DataAccess.SetQuerySubType.SaveItemCategory, null,
+                new QueryParamML(ParamTypeML.String, master == null ? "" : master.description),
                 ImageParam(master == null ? null : master.image_data));
             if (ret.ReturnCode == APIReturnCode.Success)
             {
@@ -256,8 +278,11 @@ namespace ABServer
 
         /// <summary>
         /// A unit: name is the short name, description the full name, misc1 the GST unit code
-        /// (UQC) and sequence the number of decimals quantities take. SaveItemUnit: head,
-        /// full_name, uqc, decimal_digit.
+        /// (UQC) and sequence the number of decimals quantities take. SaveItemUnit (= SaveUnitType,
+        /// the company creation's layout): id, updated_at, enterprise_id, company_id, name,
+        /// master_type, code, code_no, is_default, print_name (the full name), decimal_digit,
+        /// uqc_description, uqc. is_default stays as stored (a new unit is not the default one);
+        /// inactive, not in that statement, is written after it.
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_ItemUnit(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
         {
@@ -265,10 +290,28 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Decimal digits must be 0 to 6");
             }
-            return SaveSingleLineMaster(apiData, (AbMenuMaster)FAB.ItemUnit, is_new_mode, master, DataAccess.SetQuerySubType.SaveItemUnit, null,
-                new QueryParamML(ParamTypeML.String, master == null ? "" : master.description, 100),
-                new QueryParamML(ParamTypeML.String, master == null ? "" : master.misc1, 10),
-                new QueryParamML(ParamTypeML.Int, master == null ? 0 : master.sequence));
+            AbMenuMaster master_type = (AbMenuMaster)FAB.ItemUnit;
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            ABServiceRetObject ret = CheckSingleLineMaster(apiData, master_type, is_new_mode, master, lstSetData);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            string error;
+            DataRow stored = StoredMasterRow(apiData, "mst_item_unit", "is_default", master.id, out error);
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            string uqc = (master.misc1 ?? "").Trim();
+            string uqc_description;
+            Integration.GSPIntegrationService.GetDefaultItemUnits(true).TryGetValue(uqc, out uqc_description);
+            List<QueryParamML> values = MasterHeadParams(apiData, master.id, master.name, master_type, master.code_config, master.inactive);
+            values[8] = new QueryParamML(ParamTypeML.Bool, stored != null && ABConvert.ToBoolean(stored["is_default"]));
+            values.Add(new QueryParamML(ParamTypeML.String, master.description));
+            values.Add(new QueryParamML(ParamTypeML.Int, master.sequence));
+            values.Add(new QueryParamML(ParamTypeML.String, uqc_description ?? "", 30));
+            values.Add(new QueryParamML(ParamTypeML.String, uqc, 5));
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveItemUnit, values.ToArray()));
+            lstSetData.Add(MiscSet(DatabaseType.Online, "update mst_item_unit set inactive = @1 where company_id = @2 and id = @3",
+                new QueryParamML(ParamTypeML.Int, master.inactive ? 1 : 0), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, master.id)));
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = master.id;
+            return ret;
         }
 
         #endregion
@@ -282,7 +325,9 @@ namespace ABServer
         }
 
         /// <summary>
-        /// A state of a country (parent is the country code). SaveStateMaster: head, country_code.
+        /// A state of a country (parent is the country code). SaveStateMaster (= SaveState, the
+        /// company creation's layout): id, updated_at, name, country_code, enterprise_id,
+        /// company_id, master_type, code, code_no, inactive.
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_State(APIExtendedData apiData, bool is_new_mode, AbISingleLineMaster master)
         {
@@ -290,8 +335,15 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Country cannot be left blank");
             }
-            return SaveSingleLineMaster(apiData, AbMenuMaster.MstState, is_new_mode, master, DataAccess.SetQuerySubType.SaveStateMaster, null,
-                new QueryParamML(ParamTypeML.String, master == null ? "" : master.parent, 10));
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            ABServiceRetObject ret = CheckSingleLineMaster(apiData, AbMenuMaster.MstState, is_new_mode, master, lstSetData);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            List<QueryParamML> head = MasterHeadParams(apiData, master.id, master.name, AbMenuMaster.MstState, master.code_config, master.inactive);
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveStateMaster,
+                head[0], head[1], head[4], new QueryParamML(ParamTypeML.String, master.parent, 10), head[2], head[3], head[5], head[6], head[7], head[8]));
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = master.id;
+            return ret;
         }
 
         /// <summary>
@@ -441,8 +493,14 @@ namespace ABServer
 
         /// <summary>
         /// A warehouse (godown) with its address; a job worker's or party's warehouse (type other
-        /// than own) names its party. SaveWarehouse: head, address, country, state_id, city_id,
-        /// pin, phone, email, longitude, latitude, type, party_id, predefined.
+        /// than own) names its party. SaveWarehouse (the company creation's layout): id,
+        /// updated_at, enterprise_id, company_id, name, code, code_no, print_name, country, state_id,
+        /// city_id, address, pin, phone, email, gst_no, contact_person, is_default,
+        /// allow_negative_stock, master_type, branch_id, other_license_1, other_license_2,
+        /// longitude, latitude, fssai_no, drug_license_no, udf1..udf5, image. The columns the
+        /// object does not carry keep their stored values (a new warehouse takes its name as print
+        /// name, is not the default one and allows negative stock, as the company's first does);
+        /// type, party_id and predefined, not in that statement, are written after it.
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_Warehouse(APIExtendedData apiData, bool is_new_mode, AbIWarehouseInformation warehouse_information)
         {
@@ -463,12 +521,41 @@ namespace ABServer
             }
             ret = FABGenericService.IsDuplicateMasterName(apiData, AbMenuMaster.Warehouse, w.id, w.name);
             if (ret.ReturnCode != APIReturnCode.Success) return ret;
-            List<QueryParamML> values = MasterHeadParams(apiData, w.id, w.name, AbMenuMaster.Warehouse, w.code_config, false, 100);
-            AddAddressParams(values, w.address);
-            values.Add(new QueryParamML(ParamTypeML.Int, w.type));
-            values.Add(new QueryParamML(ParamTypeML.Guid, w.type == 0 ? "" : w.party.id));
-            values.Add(new QueryParamML(ParamTypeML.Bool, w.predefined));
+            string error;
+            DataRow stored = StoredMasterRow(apiData, "mst_warehouse", "print_name, gst_no, contact_person, is_default, allow_negative_stock, branch_id, other_license_1, " +
+                "other_license_2, fssai_no, drug_license_no, udf1, udf2, udf3, udf4, udf5, image", w.id, out error);
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            Func<string, ParamTypeML, object, QueryParamML> kept = (column, type, new_value) => new QueryParamML(type, stored == null ? new_value : stored[column]);
+            ABAddressInfo address = w.address ?? new ABAddressInfo();
+            List<QueryParamML> head = MasterHeadParams(apiData, w.id, w.name, AbMenuMaster.Warehouse, w.code_config, false, 100);
+            List<QueryParamML> values = new List<QueryParamML> { head[0], head[1], head[2], head[3], head[4], head[6], head[7],
+                kept("print_name", ParamTypeML.String, w.name),
+                new QueryParamML(ParamTypeML.String, address.country, 10),
+                new QueryParamML(ParamTypeML.Guid, address.state),
+                new QueryParamML(ParamTypeML.Guid, address.city),
+                new QueryParamML(ParamTypeML.String, address.address, 500),
+                new QueryParamML(ParamTypeML.String, address.pin, 20),
+                new QueryParamML(ParamTypeML.String, address.phone, 50),
+                new QueryParamML(ParamTypeML.String, address.email, 100),
+                kept("gst_no", ParamTypeML.String, ""),
+                kept("contact_person", ParamTypeML.String, ""),
+                kept("is_default", ParamTypeML.Bool, false),
+                kept("allow_negative_stock", ParamTypeML.Bool, true),
+                head[5],
+                kept("branch_id", ParamTypeML.Guid, Guid.Empty),
+                kept("other_license_1", ParamTypeML.String, ""),
+                kept("other_license_2", ParamTypeML.String, ""),
+                new QueryParamML(ParamTypeML.String, address.longitude, 30),
+                new QueryParamML(ParamTypeML.String, address.latitude, 30) };
+            foreach (string column in new[] { "fssai_no", "drug_license_no", "udf1", "udf2", "udf3", "udf4", "udf5" })
+            {
+                values.Add(kept(column, ParamTypeML.String, ""));
+            }
+            values.Add(kept("image", ParamTypeML.Binary, null));
             lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveWarehouse, values.ToArray()));
+            lstSetData.Add(MiscSet(DatabaseType.Online, "update mst_warehouse set type = @1, party_id = @2, predefined = @3 where company_id = @4 and id = @5",
+                new QueryParamML(ParamTypeML.Int, w.type), new QueryParamML(ParamTypeML.Guid, w.type == 0 ? "" : w.party.id),
+                new QueryParamML(ParamTypeML.Bool, w.predefined), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, w.id)));
             SaveFLNames(w.fl_names, apiData.enterprise_id, apiData.company_id, w.id, AbMenuMaster.Warehouse, lstSetData);
             ret = DataAccess.SetData(apiData, lstSetData);
             if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = w.id;
