@@ -934,7 +934,7 @@ CREATE TABLE tr_cashew_detail (
   projected_out_turn decimal(20,6) DEFAULT 0, KEY ix_tr_cashew_detail_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Jewellery tags of document lines (SaveEtJwelleryDetail).
+-- Jewellery tags of document lines (SaveEtJwelleryDetail); image1..3 hold a tag picture where files are not kept apart (UpdateJwelleryTagImage).
 CREATE TABLE tr_jwellery_detail (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
   detail_id char(36), item_id char(36), tag_no varchar(50), tag_no_val int DEFAULT 0, tag_function int DEFAULT 0, gross_weight decimal(20,6) DEFAULT 0,
@@ -942,8 +942,8 @@ CREATE TABLE tr_jwellery_detail (
   mrp decimal(20,6) DEFAULT 0, diamond_total_nos decimal(20,6) DEFAULT 0, diamond_total_carat decimal(20,6) DEFAULT 0,
   diamond_total_weight decimal(20,6) DEFAULT 0, diamond_total_purchase_amount decimal(20,6) DEFAULT 0,
   diamond_total_sales_amount decimal(20,6) DEFAULT 0, other_weight decimal(20,6) DEFAULT 0, metal_weight decimal(20,6) DEFAULT 0, vdate datetime,
-  vno varchar(100), image1_url varchar(250), image2_url varchar(250), image3_url varchar(250), hallmark varchar(50), weight decimal(20,6) DEFAULT 0,
-  KEY ix_tr_jwellery_detail_0 (company_id, vid), KEY ix_tr_jwellery_detail_1 (tag_no)
+  vno varchar(100), image1_url varchar(250), image2_url varchar(250), image3_url varchar(250), hallmark varchar(50), image1 longblob, image2 longblob,
+  image3 longblob, weight decimal(20,6) DEFAULT 0, KEY ix_tr_jwellery_detail_0 (company_id, vid), KEY ix_tr_jwellery_detail_1 (tag_no)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Stones of jewellery tags (SaveEtJwelleryDiamondDetail).
@@ -1107,11 +1107,11 @@ CREATE TABLE tr_tender_settlement (
   KEY ix_tr_tender_settlement_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Lines of tr_tender_settlement.
+-- Lines of tr_tender_settlement. tender_detail_id is the et_tender row a line settles.
 CREATE TABLE tr_tender_settlement_detail (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
   vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
-  sync_state int DEFAULT 0, KEY ix_tr_tender_settlement_detail_0 (company_id, vid)
+  tender_detail_id char(36), sync_state int DEFAULT 0, KEY ix_tr_tender_settlement_detail_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Fixed assets moved between branches or hands.
@@ -1201,6 +1201,151 @@ CREATE TABLE et_extra_cost (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36), vdate datetime,
   detail_id char(36), item_id char(36), gl_id char(36), po_detail_id char(36), amount decimal(20,6) DEFAULT 0, debit_credit int DEFAULT 0,
   KEY ix_et_extra_cost_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Physical stock counted (Save_PhysicalStockTaking): one row per item counted under the count (master_id) of a location and warehouse on a date.
+CREATE TABLE tr_physical_stock (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), master_id char(36), description varchar(100),
+  location_id char(36), warehouse_id char(36), master_type int DEFAULT 0, as_on datetime, item_id char(36), sub_item_id char(36), serial_no varchar(50),
+  qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, gpack_qty decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_physical_stock_0 (company_id), KEY ix_tr_physical_stock_1 (master_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Fixed assets by number (SaveEtAssetDetail): the document that made them (inventory to asset, opening), cost, depreciation to start from and months left.
+CREATE TABLE et_asset_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  vno varchar(100), vdate datetime, asset_no varchar(50), asset_prefix varchar(20), asset_num int DEFAULT 0, asset_item_id char(36),
+  cost decimal(20,6) DEFAULT 0, opening_depreciation decimal(20,6) DEFAULT 0, depreciation_month int DEFAULT 0, branch_id char(36), bill_no varchar(50),
+  bill_date datetime, vendor_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_asset_detail_0 (company_id, vid),
+  KEY ix_et_asset_detail_1 (asset_no), KEY ix_et_asset_detail_2 (asset_item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Who or where holds an asset (SaveEtAssetHandPosition): its attributes (mst_fixed_asset_attributes) from a date on.
+CREATE TABLE et_asset_hand_position (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  vno varchar(100), vdate datetime, asset_no varchar(50), asset_item_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36),
+  attribute4_id char(36), attribute5_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_asset_hand_position_0 (company_id, vid),
+  KEY ix_et_asset_hand_position_1 (asset_no)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The monthly depreciation of an asset, one row per month end (SaveEtAssetDepreciation).
+CREATE TABLE et_asset_depreciation (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  asset_no varchar(50), asset_item_id char(36), amount decimal(20,6) DEFAULT 0, vdate datetime, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_et_asset_depreciation_0 (company_id, vid), KEY ix_et_asset_depreciation_1 (asset_no)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Bills of material: the raw materials (rm_*) a quantity of a finished item (finish_*) is made of, one row per material under the bill (master_id).
+CREATE TABLE tr_bom (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), master_id char(36), vtype int DEFAULT 0,
+  branch_id char(36), name varchar(200), finish_item_id char(36), finish_sub_item_id char(36), finish_unit_id char(36),
+  finish_qty decimal(20,6) DEFAULT 0, rm_item_id char(36), rm_sub_item_id char(36), rm_unit_id char(36), rm_qty decimal(20,6) DEFAULT 0,
+  `sequence` int DEFAULT 0, remark varchar(250), approval_status int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100),
+  vno varchar(100), vdate datetime, amount decimal(20,6) DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, user_id char(36),
+  document_status int DEFAULT 0, cancel_flag int DEFAULT 0, inactive int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_tr_bom_0 (company_id, vdate),
+  KEY ix_tr_bom_1 (master_id), KEY ix_tr_bom_2 (finish_item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- TDS return ids the Express TDS service gave per deductor, year, quarter and form (SaveTDSReturnID).
+CREATE TABLE log_tds_return (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), deductor_id varchar(40), return_year int DEFAULT 0,
+  quarter int DEFAULT 0, form_type varchar(10), return_id varchar(40), KEY ix_log_tds_return_0 (company_id), KEY ix_log_tds_return_1 (deductor_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Sales rates of barcodes changed by hand (LogBarcodeRate): old and new rate, who changed them.
+CREATE TABLE log_barcode_rate (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), user_id char(36), barcode varchar(45),
+  item_id char(36), attrib_id_1 char(36), attrib_id_2 char(36), attrib_id_3 char(36), attrib_id_4 char(36), attrib_id_5 char(36),
+  old_sales_rate decimal(20,6) DEFAULT 0, new_sales_rate decimal(20,6) DEFAULT 0, KEY ix_log_barcode_rate_0 (company_id),
+  KEY ix_log_barcode_rate_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Certificates of tax a customer withheld from its payments (UpdateWithholdTaxCertificate): receipt, bill, certificate number, date and amount.
+CREATE TABLE tr_withhold_tax_certificate (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), party_id char(36), receipt_id char(36),
+  receipt_date datetime, bill_id char(36), certificate_no varchar(100), certificate_date datetime, certificate_amount decimal(20,6) DEFAULT 0,
+  sync_state int DEFAULT 0, KEY ix_tr_withhold_tax_certificate_0 (company_id), KEY ix_tr_withhold_tax_certificate_1 (party_id, receipt_date)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Orders taken as text (a message with the customer, address and items) shown beside POS orders (GetTextOrder).
+CREATE TABLE tr_text_order (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vdate datetime, party varchar(200),
+  phone varchar(50), pin varchar(20), address varchar(500), item_name varchar(500), qty decimal(20,6) DEFAULT 0, order_status int DEFAULT 0,
+  longitude varchar(50), latitude varchar(50), sync_state int DEFAULT 0, KEY ix_tr_text_order_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Cashew production plans of raw nut received (SaveEtCashewProductionPlanning; parent_detail_id the received stock line).
+CREATE TABLE pbp_rcn_tr_prod_plan (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
+  prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, parent_detail_id char(36),
+  planned_qty decimal(20,6) DEFAULT 0, project_out_turn_cutting decimal(20,6) DEFAULT 0, cutting_section_pcs int DEFAULT 0,
+  peeling_section_pcs int DEFAULT 0, husk_percentage decimal(20,6) DEFAULT 0, shortage decimal(20,6) DEFAULT 0,
+  whites_percentage decimal(20,6) DEFAULT 0, project_out_turn_final decimal(20,6) DEFAULT 0, approval_status int DEFAULT 0, remark varchar(250),
+  item_id char(36), document_status int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_pbp_rcn_tr_prod_plan_0 (company_id, vdate), KEY ix_pbp_rcn_tr_prod_plan_1 (parent_detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Boiling of raw nut lots (SaveEtCashewProductionBoiling; parent_detail_id the received stock line, the lot is this row).
+CREATE TABLE pbp_rcn_tr_prod_boil (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
+  prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, parent_detail_id char(36),
+  lot_qty decimal(20,6) DEFAULT 0, output_qty decimal(20,6) DEFAULT 0, open_rcn_per int DEFAULT 0, approval_status int DEFAULT 0, remark varchar(250),
+  item_id char(36), boiler_id char(36), document_status int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_pbp_rcn_tr_prod_boil_0 (company_id, vdate), KEY ix_pbp_rcn_tr_prod_boil_1 (parent_detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Cutting of boiled lots (SaveEtCashewProductionCutting; parent_detail_id the boiling row, grn_detail_id the received line).
+CREATE TABLE pbp_rcn_tr_prod_cutting (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
+  prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, parent_detail_id char(36),
+  issue_qty decimal(20,6) DEFAULT 0, opening_uncut decimal(20,6) DEFAULT 0, opening_unscoop decimal(20,6) DEFAULT 0, whole_qty decimal(20,6) DEFAULT 0,
+  split_qty decimal(20,6) DEFAULT 0, uncut_qty decimal(20,6) DEFAULT 0, unscoop_qty decimal(20,6) DEFAULT 0, rejection_qty decimal(20,6) DEFAULT 0,
+  total_kernal_output decimal(20,6) DEFAULT 0, shell_qty decimal(20,6) DEFAULT 0, net_lot_qty decimal(20,6) DEFAULT 0,
+  kernel_per decimal(20,6) DEFAULT 0, lbs decimal(20,6) DEFAULT 0, boys int DEFAULT 0, ladies int DEFAULT 0, approval_status int DEFAULT 0,
+  remark varchar(250), item_id char(36), grn_detail_id char(36), ladies2 int DEFAULT 0, boiler_id char(36), document_status int DEFAULT 0,
+  cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_pbp_rcn_tr_prod_cutting_0 (company_id, vdate),
+  KEY ix_pbp_rcn_tr_prod_cutting_1 (parent_detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Drying (borma) of cut kernels (SaveEtCashewProductionHumidityBorma; parent_detail_id the cutting row, lot_id the boiling row).
+CREATE TABLE pbp_rcn_tr_prod_humidity (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
+  prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, parent_detail_id char(36), item_id char(36),
+  grn_detail_id char(36), whole_qty decimal(20,6) DEFAULT 0, split_qty decimal(20,6) DEFAULT 0, whole_input decimal(20,6) DEFAULT 0,
+  whole_output decimal(20,6) DEFAULT 0, whole_shortage decimal(20,6) DEFAULT 0, whole_shortage_per decimal(20,6) DEFAULT 0,
+  split_input decimal(20,6) DEFAULT 0, split_output decimal(20,6) DEFAULT 0, split_shortage decimal(20,6) DEFAULT 0,
+  split_shortage_per decimal(20,6) DEFAULT 0, approval_status int DEFAULT 0, remark varchar(250), lot_id char(36), document_status int DEFAULT 0,
+  cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_pbp_rcn_tr_prod_humidity_0 (company_id, vdate),
+  KEY ix_pbp_rcn_tr_prod_humidity_1 (parent_detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Peeling of dried kernels (SaveEtCashewProductionPeeling; parent_detail_id the humidity row).
+CREATE TABLE pbp_rcn_tr_prod_peeling (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
+  prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, parent_detail_id char(36), item_id char(36),
+  grn_detail_id char(36), lot_id char(36), whole_input decimal(20,6) DEFAULT 0, whole_whole decimal(20,6) DEFAULT 0,
+  whole_whole_per decimal(20,6) DEFAULT 0, whole_split decimal(20,6) DEFAULT 0, whole_split_per decimal(20,6) DEFAULT 0,
+  whole_chura decimal(20,6) DEFAULT 0, whole_chura_per decimal(20,6) DEFAULT 0, whole_husk decimal(20,6) DEFAULT 0,
+  whole_husk_per decimal(20,6) DEFAULT 0, split_input decimal(20,6) DEFAULT 0, split_split decimal(20,6) DEFAULT 0,
+  split_split_per decimal(20,6) DEFAULT 0, split_chura decimal(20,6) DEFAULT 0, split_chura_per decimal(20,6) DEFAULT 0,
+  split_husk decimal(20,6) DEFAULT 0, split_husk_per decimal(20,6) DEFAULT 0, approval_status int DEFAULT 0, remark varchar(250),
+  document_status int DEFAULT 0, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_pbp_rcn_tr_prod_peeling_0 (company_id, vdate),
+  KEY ix_pbp_rcn_tr_prod_peeling_1 (parent_detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Grading of peeled kernels into bins (SaveEtCashewProductionNanoGrading; parent_detail_id the peeling row).
+CREATE TABLE pbp_rcn_tr_prod_grading (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), vtype int DEFAULT 0,
+  prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime, parent_detail_id char(36), item_id char(36),
+  grn_detail_id char(36), lot_id char(36), whole_input decimal(20,6) DEFAULT 0, bin1_qty decimal(20,6) DEFAULT 0, bin1_per decimal(20,6) DEFAULT 0,
+  bin2_qty decimal(20,6) DEFAULT 0, bin2_per decimal(20,6) DEFAULT 0, bin3_qty decimal(20,6) DEFAULT 0, bin3_per decimal(20,6) DEFAULT 0,
+  bin4_qty decimal(20,6) DEFAULT 0, bin4_per decimal(20,6) DEFAULT 0, bin5_qty decimal(20,6) DEFAULT 0, bin5_per decimal(20,6) DEFAULT 0,
+  bin6_qty decimal(20,6) DEFAULT 0, bin6_per decimal(20,6) DEFAULT 0, bin7_qty decimal(20,6) DEFAULT 0, bin7_per decimal(20,6) DEFAULT 0,
+  bin8_qty decimal(20,6) DEFAULT 0, bin8_per decimal(20,6) DEFAULT 0, split_qty decimal(20,6) DEFAULT 0, split_per decimal(20,6) DEFAULT 0,
+  chura_qty decimal(20,6) DEFAULT 0, chura_per decimal(20,6) DEFAULT 0, husk_qty decimal(20,6) DEFAULT 0, husk_per decimal(20,6) DEFAULT 0,
+  loss_qty decimal(20,6) DEFAULT 0, loss_per decimal(20,6) DEFAULT 0, approval_status int DEFAULT 0, remark varchar(250), document_status int DEFAULT 0,
+  cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_pbp_rcn_tr_prod_grading_0 (company_id, vdate),
+  KEY ix_pbp_rcn_tr_prod_grading_1 (parent_detail_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Functions the inline SQL calls.
