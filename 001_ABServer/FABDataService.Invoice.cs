@@ -246,7 +246,7 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Decimal, c.state_cess_amount_total),
                 new QueryParamML(ParamTypeML.String, l.port_address, 150),
                 new QueryParamML(ParamTypeML.Guid, l.port == null ? "" : l.port.id),
-                new QueryParamML(ParamTypeML.Guid, invoice.shipping_address_master),
+                new QueryParamML(ParamTypeML.Guid, invoice.shipping_address_master == null ? "" : invoice.shipping_address_master.id),
                 new QueryParamML(ParamTypeML.Date, l.eway_cancel_date),
                 new QueryParamML(ParamTypeML.Guid, invoice.ledger_attribute_list[0].id),
                 new QueryParamML(ParamTypeML.Guid, invoice.ledger_attribute_list[1].id),
