@@ -24,8 +24,11 @@ namespace ABServer
             PopulateGetCommunication();
             PopulateGetSetup();
             PopulateGetReports();
+            PopulateGetReports2();
             PopulateGetWebsite();
             PopulateGetDocuments();
+            PopulateGetHR();
+            PopulateGetApproval();
         }
 
         static void PopulateAllSetSubQueries()
@@ -43,6 +46,8 @@ namespace ABServer
             PopulateSetReports();
             PopulateSetWebsite();
             PopulateSetDocuments();
+            PopulateSetHR();
+            PopulateSetApproval();
         }
     }
 }
