@@ -24,10 +24,8 @@ namespace ABServer
             PopulateGetCommunication();
             PopulateGetSetup();
             PopulateGetReports();
-            PopulateGetReports2();
             PopulateGetWebsite();
             PopulateGetDocuments();
-            PopulateGetHR();
             PopulateGetApproval();
         }
 
@@ -46,7 +44,6 @@ namespace ABServer
             PopulateSetReports();
             PopulateSetWebsite();
             PopulateSetDocuments();
-            PopulateSetHR();
             PopulateSetApproval();
         }
     }
