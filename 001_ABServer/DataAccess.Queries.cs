@@ -27,6 +27,7 @@ namespace ABServer
             PopulateGetWebsite();
             PopulateGetDocuments();
             PopulateGetApproval();
+            PopulateGetSync();
         }
 
         static void PopulateAllSetSubQueries()
@@ -45,6 +46,7 @@ namespace ABServer
             PopulateSetWebsite();
             PopulateSetDocuments();
             PopulateSetApproval();
+            PopulateSetSync();
         }
     }
 }

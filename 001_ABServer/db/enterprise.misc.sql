@@ -1,0 +1,39 @@
+-- The enterprise database, miscellaneous area: client versions, offline logins, backup requests,
+-- the licence manager. Written from DataAccess.Queries.Sync.cs / .Misc.cs.
+
+-- A version of a client program published for download (client_type: ABClientType).
+CREATE TABLE ab_version (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  client_type int NOT NULL DEFAULT 0,
+  app_id varchar(100) NULL,
+  file_name varchar(200) NULL,
+  version_no varchar(20) NULL,
+  release_note text NULL,
+  KEY ix_ab_version_client (client_type, updated_at)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A login of an offline installation and how much it holds.
+CREATE TABLE log_offline (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_name varchar(100) NULL,
+  email varchar(100) NULL,
+  phone varchar(45) NULL,
+  version varchar(20) NULL,
+  inv_count int NOT NULL DEFAULT 0,
+  tra_count int NOT NULL DEFAULT 0,
+  KEY ix_log_offline_enterprise (enterprise_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A backup of a company's data asked for (status: ABBackupRequestStatus).
+CREATE TABLE log_backup_request (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  user_id char(36) NULL,
+  status int NOT NULL DEFAULT 0,
+  KEY ix_log_backup_request_status (status, updated_at)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
