@@ -28,6 +28,9 @@ namespace ABServer
             PopulateGetDocuments();
             PopulateGetApproval();
             PopulateGetSync();
+            PopulateGetMisc();
+            PopulateGetLicence();
+            PopulateGetIntegration();
         }
 
         static void PopulateAllSetSubQueries()
@@ -47,6 +50,9 @@ namespace ABServer
             PopulateSetDocuments();
             PopulateSetApproval();
             PopulateSetSync();
+            PopulateSetMisc();
+            PopulateSetLicence();
+            PopulateSetIntegration();
         }
     }
 }

@@ -37,3 +37,25 @@ CREATE TABLE log_backup_request (
   status int NOT NULL DEFAULT 0,
   KEY ix_log_backup_request_status (status, updated_at)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A crash of a desktop screen as the client reported it.
+CREATE TABLE log_ui_crash (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  model varchar(50) NULL,
+  exception varchar(500) NULL,
+  ui_name varchar(50) NULL,
+  function_name varchar(50) NULL,
+  crash_date_time datetime NULL,
+  value_on_watch text NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The licence last given to an offline installation of an enterprise (encrypted: its
+-- subscriptions, licence mode and machine), kept so a later request is checked against it.
+CREATE TABLE lic_license_manager (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NOT NULL,
+  info blob NULL,
+  UNIQUE KEY ux_lic_license_manager_enterprise (enterprise_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -28,6 +28,7 @@ CREATE TABLE ent_enterprise (
   referred_by varchar(10) NULL,
   referred_by_id char(36) NULL,
   sales_partner_id char(36) NULL,
+  amc_upto datetime NULL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_ent_enterprise_email (email_user_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -210,5 +211,7 @@ CREATE TABLE log_url_transaction (
   voucher_token varchar(100) NULL,
   vid char(36) NULL,
   vtype int NOT NULL DEFAULT 0,
-  vno varchar(100) NULL
+  vno varchar(100) NULL,
+  -- the printed file the link shows (its name is what voucher_token holds)
+  file_name varchar(100) AS (voucher_token) VIRTUAL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
