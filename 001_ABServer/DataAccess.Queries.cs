@@ -26,6 +26,8 @@ namespace ABServer
             PopulateGetReports();
             PopulateGetWebsite();
             PopulateGetDocuments();
+            PopulateGetHR();
+            PopulateGetCRM();
             PopulateGetApproval();
             PopulateGetSync();
             PopulateGetMisc();
@@ -48,6 +50,8 @@ namespace ABServer
             PopulateSetReports();
             PopulateSetWebsite();
             PopulateSetDocuments();
+            PopulateSetHR();
+            PopulateSetCRM();
             PopulateSetApproval();
             PopulateSetSync();
             PopulateSetMisc();

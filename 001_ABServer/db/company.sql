@@ -816,6 +816,9 @@ CREATE TABLE mst_employee_leave (
   encashable varchar(200) NULL,
   inactive varchar(200) NULL,
   master_type varchar(200) NULL,
+  applicable int NOT NULL DEFAULT 0,
+  no_of_leave decimal(20,6) NOT NULL DEFAULT 0,
+  transferable int AS (ifnull(carry_forward, 0)) VIRTUAL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_employee_leave_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
