@@ -33,6 +33,7 @@ namespace ABServer
             PopulateGetMisc();
             PopulateGetLicence();
             PopulateGetIntegration();
+            PopulateGetImport();
         }
 
         static void PopulateAllSetSubQueries()
@@ -57,6 +58,7 @@ namespace ABServer
             PopulateSetMisc();
             PopulateSetLicence();
             PopulateSetIntegration();
+            PopulateSetImport();
         }
     }
 }

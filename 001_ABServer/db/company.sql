@@ -1010,6 +1010,7 @@ CREATE TABLE mst_party (
   tds_section_id char(36) NULL,
   id_name varchar(100) NULL,
   gst varchar(200) AS (party_gst_no) VIRTUAL,
+  lanreria_mdb_id varchar(200) NULL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_party_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
