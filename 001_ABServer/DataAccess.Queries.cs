@@ -24,6 +24,7 @@ namespace ABServer
             PopulateGetCommunication();
             PopulateGetSetup();
             PopulateGetReports();
+            PopulateGetReports2();
             PopulateGetWebsite();
             PopulateGetDocuments();
             PopulateGetHR();

@@ -322,23 +322,43 @@ namespace ABServer
         }
 
         /// <summary>
-        /// The balance sheet gets the year's profit or loss as a row of its own: the difference the
-        /// balance sheet ledgers leave (they balance only with it).
+        /// The year's profit or loss as a row of its own, so both sides agree: on a balance sheet
+        /// (Closing of each ledger on its own side) the assets less the liabilities, under the
+        /// liabilities; on a profit and loss statement the income less the expenses, as net profit
+        /// under the expenses or net loss under the income.
         /// </summary>
         private static void ModifyDatasetBalanceSheetForProfit(APIExtendedData apiData, AbMenuMaster ReportType, DataSet ds, AbIReportFilter filter_data)
         {
-            if (AbValidateData.IsNotValidDataSet(ds) || !Has(ds.Tables[0], "Closing", "master_type")) return;
+            if (AbValidateData.IsNotValidDataSet(ds) || !Has(ds.Tables[0], "Closing", "master_type", "main_parent_code", "parent_id", "voucher_id")) return;
             DataTable dt = ds.Tables[0];
-            double residual = dt.Rows.Cast<DataRow>()
-                .Where(r => ABConvert.ToInt32(r["master_type"]) == AbMenuMaster.CHART_OF_ACCOUNT_LEDGER.GetHashCode())
-                .Sum(r => dt.Columns.Contains("debit_credit") && ABConvert.ToInt32(r["debit_credit"]) == AbDebitCredit.Credit.GetHashCode() ? -D(r, "Closing") : D(r, "Closing"));
-            if (Math.Round(residual, 2) == 0) return;
+            List<DataRow> ledgers = dt.Rows.Cast<DataRow>().Where(r => ABConvert.ToInt32(r["master_type"]) == AbMenuMaster.CHART_OF_ACCOUNT_LEDGER.GetHashCode()).ToList();
+            Func<string, double> head = code => ledgers.Where(r => ABConvert.ToString(r["main_parent_code"]) == code).Sum(r => D(r, "Closing"));
+            Func<string, DataRow> root = code => dt.Rows.Cast<DataRow>().FirstOrDefault(r => ABConvert.ToString(r["main_parent_code"]) == code && !AbValidateData.IsValidString(r["parent_id"]));
+            double amount;
+            string under;
+            string name;
+            if (root("10000000") != null || root("20000000") != null)
+            {
+                amount = head("10000000") - head("20000000");
+                under = "20000000";
+                name = amount >= 0 ? "Profit & Loss A/c (Profit)" : "Profit & Loss A/c (Loss)";
+            }
+            else
+            {
+                double net = head("40000000") - head("30000000");
+                amount = Math.Abs(net);
+                under = net >= 0 ? "30000000" : "40000000";
+                name = net >= 0 ? "Net Profit" : "Net Loss";
+            }
+            DataRow parent = root(under);
+            if (Math.Round(amount, 2) == 0 || parent == null) return;
             DataRow dr = dt.NewRow();
-            if (dt.Columns.Contains("Name")) dr["Name"] = residual > 0 ? "Profit & Loss A/c (Profit)" : "Profit & Loss A/c (Loss)";
-            dr["Closing"] = Math.Round(-residual, 2);
+            if (dt.Columns.Contains("Name")) dr["Name"] = name;
+            dr["Closing"] = Math.Round(amount, 2);
             dr["master_type"] = AbMenuMaster.CHART_OF_ACCOUNT_LEDGER.GetHashCode();
-            if (dt.Columns.Contains("parent_id")) dr["parent_id"] = DBNull.Value;
-            if (dt.Columns.Contains("voucher_id")) dr["voucher_id"] = Guid.Empty.ToString();
+            dr["main_parent_code"] = under;
+            dr["parent_id"] = parent["voucher_id"];
+            dr["voucher_id"] = Guid.Empty;
             dt.Rows.Add(dr);
         }
 

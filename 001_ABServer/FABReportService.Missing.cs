@@ -32,6 +32,7 @@ namespace ABServer
         /// </summary>
         internal static bool GetReportQuery(AbMenuMaster report_type, out DataAccess.GetQuerySubType query_type)
         {
+            if (GetMenuReportQuery(report_type, out query_type)) return true;
             if (dicReportQuery == null)
             {
                 Dictionary<string, DataAccess.GetQuerySubType> dic = new Dictionary<string, DataAccess.GetQuerySubType>();
@@ -111,6 +112,7 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Date, to),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, condition)
                 };
+                parameters = GetReportParameters(apiData, menu, query_type, parameters, filter_data);
                 string error;
                 DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, query_type, out error, parameters.ToArray());
                 if (!string.IsNullOrWhiteSpace(error))
@@ -120,6 +122,11 @@ namespace ABServer
                 if (ds == null || ds.Tables.Count == 0)
                 {
                     return new ABServiceRetObject(APIReturnCode.NoDataFound, "Data Not Exist");
+                }
+                error = AddReportTables(apiData, query_type, ds, parameters);
+                if (!string.IsNullOrWhiteSpace(error))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, error);
                 }
 
                 DataTable dt = ds.Tables[0];

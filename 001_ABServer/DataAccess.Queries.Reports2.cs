@@ -1,0 +1,563 @@
+using System;
+using System.Linq;
+using ABGeneral;
+
+namespace ABServer
+{
+    /// <summary>
+    /// The business reports (Rpt_*): ledgers and statements of parties, the trial balance and the
+    /// balance sheet, outstanding bills, registers of documents, stock and GST. As
+    /// FABReportService.GetReportData runs them: @0 enterprise, @1 company, @2 from date, @3 to
+    /// date, @4 a condition pasted in (the menu's own, on the aliases each statement names);
+    /// statements that ABReportService runs with other parameters say so where they stand.
+    /// Postings (et_transaction_master) are summed whole: a cancellation leaves the original and
+    /// adds the opposite rows, so a cancelled voucher nets to nothing. Debit is 0, credit 1.
+    /// </summary>
+    partial class DataAccess
+    {
+        #region Fragments
+
+        /// <summary>Debits less credits of the postings of alias t (amount, or cur_amount).</summary>
+        static string Signed(string t, string column = "amount")
+        {
+            return " (case when " + t + ".debit_credit = " + (int)AbDebitCredit.Debit + " then " + t + "." + column + " else -" + t + "." + column + " end) ";
+        }
+
+        static string DebitOf(string t, string column = "amount")
+        {
+            return " (case when " + t + ".debit_credit = " + (int)AbDebitCredit.Debit + " then " + t + "." + column + " else 0 end) ";
+        }
+
+        static string CreditOf(string t, string column = "amount")
+        {
+            return " (case when " + t + ".debit_credit = " + (int)AbDebitCredit.Credit + " then " + t + "." + column + " else 0 end) ";
+        }
+
+        /// <summary>The rows of alias t from the from date (@2) to the end of the to date (@3).</summary>
+        static string InPeriod(string t)
+        {
+            return " " + t + ".vdate >= @2 and " + t + ".vdate < date_add(@3, interval 1 day) ";
+        }
+
+        /// <summary>
+        /// A party (P) as the statements show it: name, codes, phone and mail, the billing address
+        /// with its city and state (PS, PC).
+        /// </summary>
+        const string ReportPartyColumns = " P.id as PartyID, P.id as party_id, P.name as Party, P.print_name as party_print_name, P.code as PartyCode, " +
+            " P.billing_phone as CellNo, P.billing_email as Email, P.billing_address as address, P.billing_country as country_name, PS.name as state_name, " +
+            " PC.name as city_name, P.billing_pin as pin, concat_ws(', ', nullif(P.billing_address, ''), PC.name, PS.name, nullif(P.billing_pin, '')) as full_address, " +
+            " P.contact_person, P.pan, P.udf1 as party_udf1, P.udf2 as party_udf2, P.udf3 as party_udf3, P.udf4 as party_udf4, P.udf5 as party_udf5, " +
+            " P.party_gst_no as gst, P.sales_executive_id as salesman_id, P.territory_id ";
+
+        const string ReportPartyJoins = " left outer join mst_state PS on PS.id = P.billing_state_id left outer join mst_city PC on PC.id = P.billing_city_id ";
+
+        /// <summary>
+        /// The ledger a posting (TM) goes against: its contra ledger, else the largest posting of
+        /// the other side of the same voucher.
+        /// </summary>
+        const string ContraLedgerName = " ifnull(CL.name, (select L2.name from et_transaction_master T2 inner join mst_ledger L2 on L2.id = T2.gl_id " +
+            " where T2.company_id = TM.company_id and T2.vid = TM.vid and T2.debit_credit <> TM.debit_credit order by T2.amount desc limit 1)) ";
+
+        /// <summary>Every sales-side (or purchase-side) document kind, for an IN list.</summary>
+        static string SideVtypes(AbSalesPurchase side, params string[] without)
+        {
+            return string.Join(", ", Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>()
+                .Where(v => (int)v > 0 && (int)v <= 1000 && ABConvertBusiness.GetSalesOrPurchase(v) == side
+                    && !without.Any(w => v.ToString().IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0))
+                .Select(v => (int)v).Distinct().OrderBy(v => v));
+        }
+
+        #endregion
+
+        static void PopulateGetReports2()
+        {
+            PopulateGetReportsLedger();
+            PopulateGetReportsAccounts();
+            PopulateGetReportsOutstanding();
+            PopulateGetReportsRegisters();
+            PopulateGetReportsStock();
+        }
+
+        #region Ledgers and statements
+
+        static void PopulateGetReportsLedger()
+        {
+            // The company as a statement heads it (ABReportService: @0 company, @1 from, @2 to, @3 the user).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CompanyInfo, new Query(
+                "select EC.id as company_id, ifnull(C.company_name, EC.company_name) as company_name, EC.code as company_code, C.print_name as company_print_name, " +
+                " C.short_name, ifnull(C.print_address, C.address) as address, ifnull(C.city_name, EC.city) as city_name, ifnull(C.state_name, EC.state) as state_name, " +
+                " ifnull(C.country, EC.country) as country, ifnull(C.pin, EC.pin) as pin, C.phone, C.email, C.website, C.vat_gst_no as gst_no, C.pan, C.tan, C.cin, " +
+                " C.company_logo, @1 as period_from, @2 as period_to, trim(concat(ifnull(U.first_name, ''), ' ', ifnull(U.last_name, ''))) as user_name " +
+                " from enterprise.ent_company EC left outer join ent_company C on C.id = EC.id left outer join enterprise.ent_user U on U.id = @3 " +
+                " where EC.id = @0"));
+
+            // The postings of parties in the period, one row each (@4: the party kind, 0 for all;
+            // @5: the caller's condition on P, TM). FABReportService puts the opening rows
+            // (Rpt_PartyLedgerOpeningClosing) before each party's rows.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyLedger, new Query(
+                "select " + ReportPartyColumns + ", TM.vid as voucher_id, TM.detail_id, TM.vtype as ZoomType, '' as voucher_name, TM.vdate as VDate, " +
+                " TM.vno as VNo, TM.vno as Voucher_no, TM.remark as Remark, '' as item_description, TM.ref_doc_no, TM.currency_code, TM.branch_id, LOC.name as location_name, " +
+                " TM.gl_id, GL.name as ledger_name, TM.sub_party_id, " + ContraLedgerName + " as ContraLedger, " + ContraLedgerName + " as ContraLedgerWithoutNarration, " +
+                " CP.name as ContraParty, A1.name as attribute1_name, A2.name as attribute2_name, A3.name as attribute3_name, A4.name as attribute4_name, A5.name as attribute5_name, " +
+                DebitOf("TM") + " as Debit, " + CreditOf("TM") + " as Credit, TM.debit_credit as Debit_Credit, " + Signed("TM") + " as Net, cast(0 as decimal(20,6)) as Balance, " +
+                DebitOf("TM", "cur_amount") + " as CurDebit, " + CreditOf("TM", "cur_amount") + " as CurCredit, " + Signed("TM", "cur_amount") + " as CurNet, " +
+                " cast(0 as decimal(20,6)) as CurBalance " +
+                " from et_transaction_master TM inner join mst_party P on P.id = TM.party_id " + ReportPartyJoins +
+                " left outer join mst_ledger GL on GL.id = TM.gl_id left outer join mst_ledger CL on CL.id = TM.contra_glid left outer join mst_party CP on CP.id = TM.contra_party_id " +
+                " left outer join mst_location LOC on LOC.id = TM.branch_id " +
+                " left outer join mst_ledger_attributes A1 on A1.id = TM.attribute1_id left outer join mst_ledger_attributes A2 on A2.id = TM.attribute2_id " +
+                " left outer join mst_ledger_attributes A3 on A3.id = TM.attribute3_id left outer join mst_ledger_attributes A4 on A4.id = TM.attribute4_id " +
+                " left outer join mst_ledger_attributes A5 on A5.id = TM.attribute5_id " +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + " and (@4 = 0 or P.master_type = @4 or ifnull(P.is_common, 0) = 1) @5 " +
+                " order by P.name, P.id, TM.vdate, TM.debit_credit desc, TM.vno"));
+
+            // Each party's opening (before @2), the period's debits and credits and its closing,
+            // with the same parameters; a party without postings has zeros.
+            string partyBalances = "select " + ReportPartyColumns + ", " +
+                " ifnull(sum(case when TM.vdate < @2 then " + Signed("TM") + " else 0 end), 0) as OpeningNet, " +
+                " ifnull(sum(case when TM.vdate < @2 then " + Signed("TM", "cur_amount") + " else 0 end), 0) as OpeningCurNet, " +
+                " ifnull(sum(case when TM.vdate >= @2 then " + DebitOf("TM") + " else 0 end), 0) as Debit, " +
+                " ifnull(sum(case when TM.vdate >= @2 then " + CreditOf("TM") + " else 0 end), 0) as Credit, " +
+                " ifnull(sum(" + Signed("TM") + "), 0) as ClosingNet, ifnull(sum(" + Signed("TM", "cur_amount") + "), 0) as ClosingCurNet " +
+                " from mst_party P " + ReportPartyJoins +
+                " left outer join et_transaction_master TM on TM.party_id = P.id and TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " +
+                " where P.enterprise_id = @0 and P.company_id in (@company_ids) and (@4 = 0 or P.master_type = @4 or ifnull(P.is_common, 0) = 1) @5 " +
+                " group by P.id order by P.name, P.id";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyLedgerOpeningClosing, new Query(partyBalances));
+
+            // The statement a party confirms: opening, the period and closing, shown as debit or
+            // credit (@6: the company's currency, for parties without postings in another).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_Party_Account_Confirmation, new Query(
+                "select B.*, abs(B.OpeningNet) as Opening, case when B.OpeningNet >= 0 then 'Dr' else 'Cr' end as OpeningDrCr, " +
+                " abs(B.ClosingNet) as Closing, case when B.ClosingNet >= 0 then 'Dr' else 'Cr' end as ClosingDrCr, " +
+                " ifnull((select max(T3.currency_code) from et_transaction_master T3 where T3.company_id = @1 and T3.party_id = B.PartyID and ifnull(T3.currency_code, '') <> ''), @6) as currency_code " +
+                " from (" + partyBalances + ") B"));
+
+            // Loan ledgers (@4: the caller's condition on tm): the opening of each, then its
+            // postings in the period.
+            const string LoanLedgerColumns = " L.id as ledger_id, L.name as ledger_name, L.code as ledger_code, L.loan_address, L.loan_pan, L.loan_roi, ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_LoanAccountsConfirmation, new Query(
+                "select * from (" +
+                " select " + LoanLedgerColumns + " null as voucher_id, 0 as ZoomType, cast(@2 as datetime) as vdate, ' Opening' as vno, 'Opening' as remark, '' as ContraLedger, " +
+                " greatest(sum(" + Signed("tm") + "), 0) as debit, greatest(-sum(" + Signed("tm") + "), 0) as credit, sum(" + Signed("tm") + ") as net " +
+                " from et_transaction_master tm inner join mst_ledger L on L.id = tm.gl_id " +
+                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate < @2 and L.is_loan_account = 1 @4 group by L.id " +
+                " union all " +
+                " select " + LoanLedgerColumns + " tm.vid, tm.vtype, tm.vdate, tm.vno, tm.remark, " + ContraLedgerName.Replace("TM.", "tm.") + ", " +
+                DebitOf("tm") + ", " + CreditOf("tm") + ", " + Signed("tm") +
+                " from et_transaction_master tm inner join mst_ledger L on L.id = tm.gl_id left outer join mst_ledger CL on CL.id = tm.contra_glid " +
+                " where tm.enterprise_id = @0 and tm.company_id = @1 and " + InPeriod("tm") + " and L.is_loan_account = 1 @4 " +
+                ") R order by ledger_name, ledger_id, vdate, vno"));
+            // One row a loan ledger: opening, the period and closing (@5: the company's currency).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_LoanAccountsConfirmationSummary, new Query(
+                "select " + LoanLedgerColumns + " @5 as currency_code, " +
+                " sum(case when tm.vdate < @2 then " + Signed("tm") + " else 0 end) as opening, " +
+                " sum(case when tm.vdate >= @2 then " + DebitOf("tm") + " else 0 end) as debit, sum(case when tm.vdate >= @2 then " + CreditOf("tm") + " else 0 end) as credit, " +
+                " sum(" + Signed("tm") + ") as closing " +
+                " from et_transaction_master tm inner join mst_ledger L on L.id = tm.gl_id " +
+                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate < date_add(@3, interval 1 day) and L.is_loan_account = 1 @4 " +
+                " group by L.id order by L.name"));
+        }
+
+        #endregion
+
+        #region Outstanding bills
+
+        /// <summary>
+        /// Open bills (et_bill_outstanding OS) of parties (mst_party) whose ledger's group is of
+        /// the nature asked: what each bill still holds on the date given. The amounts are shown
+        /// on the party's side (vendors' bills positive too).
+        /// </summary>
+        static string OutstandingText(string as_on, string nature, string group_by, string condition, string having, bool due_only)
+        {
+            string sign = " (case when OG.nature_type = " + (int)AbLedgerNature.Supplier + " then -1 else 1 end) ";
+            bool bill = group_by.Contains("OS.bill_id");
+            return "select OS.party_id, OS.party_id as PartyID, OS.sub_party_id, mst_party.name as Party, mst_party.code as PartyCode, mst_party.print_name as party_print_name, " +
+                " SP.name as sub_party_name, mst_party.billing_phone as CellNo, mst_party.billing_email as Email, mst_party.billing_address as address, mst_party.sales_executive_id as salesman_id, " +
+                " mst_party.territory_id, OG.nature_type, " +
+                (bill ? " OS.bill_id, OS.bill_id as voucher_id, max(OS.bill_no) as bill_no, max(OS.bill_date) as bill_date, min(OS.vdate) as vdate, " +
+                    " max(case when OS.vid = OS.bill_id then OS.vtype else 0 end) as ZoomType, max(OS.due_date) as due_date, max(OS.location_id) as branch_id, " +
+                    " max(OS.cur_code) as currency_code, " +
+                    " datediff(" + as_on + ", ifnull(max(OS.due_date), max(OS.bill_date))) as overdue_days, datediff(" + as_on + ", max(OS.bill_date)) as bill_days, " +
+                    " " + sign + " * sum(case when OS.vid = OS.bill_id or OS.bill_id = OS.id then " + Signed("OS") + " else 0 end) as bill_amount, "
+                    : " null as bill_id, null as voucher_id, 0 as ZoomType, count(distinct OS.bill_id) as bills, ") +
+                " " + sign + " * sum(" + Signed("OS") + ") as outstanding_lc, " + sign + " * sum(" + Signed("OS", "cur_amount") + ") as outstanding_fc " +
+                " from et_bill_outstanding OS inner join mst_party on mst_party.id = OS.party_id left outer join mst_party SP on SP.id = OS.sub_party_id " +
+                " left outer join mst_ledger OL on OL.id = mst_party.under_ledger_id left outer join mst_ledger_group OG on OG.id = OL.under_ledger_group_id " +
+                " where OS.enterprise_id = @0 and OS.company_id = @1 and OS.vdate < date_add(" + as_on + ", interval 1 day) " + nature +
+                (due_only ? " and ifnull((select min(ifnull(B1.due_date, B1.bill_date)) from et_bill_outstanding B1 where B1.company_id = OS.company_id and B1.bill_id = OS.bill_id), OS.bill_date) " +
+                    " < date_add(" + as_on + ", interval 1 day) " : "") + condition +
+                " group by " + group_by + " " + having + " order by mst_party.name, OS.party_id" + (bill ? ", bill_date, bill_no" : "");
+        }
+
+        static void PopulateGetReportsOutstanding()
+        {
+            // As ABReportService runs them: @2 the date, @3 the nature (customers, vendors), @4 the
+            // caller's condition (OS, mst_party), @5 its having clause.
+            const string ByBill = "OS.party_id, OS.sub_party_id, OS.bill_id", ByPartyBill = "OS.party_id, OS.bill_id";
+            const string ByParty = "OS.party_id, OS.sub_party_id", ByPartyOnly = "OS.party_id";
+            const string Nature = " and OG.nature_type = @3 ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandings, new Query(OutstandingText("@2", Nature, ByBill, " @4", "@5", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandingsWithoutPartyWiseBreakUp, new Query(OutstandingText("@2", Nature, ByPartyBill, " @4", "@5", false)));
+            // What is due by the date, one row a party.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandingsDueBased, new Query(OutstandingText("@2", Nature, ByParty, " @4", "@5", true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandingsDueBasedWithoutPartyWiseBreakUp, new Query(OutstandingText("@2", Nature, ByPartyOnly, " @4", "@5", true)));
+
+            // The reports (@3 the date, @4 the menu's condition): the open bills, settled ones left out.
+            string open = " having abs(sum(" + Signed("OS") + ")) > 0.001 ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingSubPartyLevel, new Query(OutstandingText("@3", "", ByBill, " @4", open, false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, new Query(OutstandingText("@3", "", ByPartyBill, " @4", open, false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GroupCustomerVendorBillwiseOutstandingSubPartyLevel, new Query(OutstandingText("@3", "", ByBill, " @4", open, false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GroupCustomerVendorBillwiseOutstandingPartyLevel, new Query(OutstandingText("@3", "", ByPartyBill, " @4", open, false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorBillwiseOutstanding_DueBased_SubPartyLevel, new Query(OutstandingText("@3", "", ByBill, " @4", open, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorBillwiseOutstanding_DueBased_PartyLevel, new Query(OutstandingText("@3", "", ByPartyBill, " @4", open, true)));
+        }
+
+        #endregion
+
+        #region Registers of documents
+
+        /// <summary>
+        /// A document register, one row a line (H the header, D its line): the document with its
+        /// party, place, people and totals, the line with its item and taxes. Cancelled documents
+        /// are left out; @4 narrows the rows.
+        /// </summary>
+        static string RegisterText(string header, string detail, bool has_ref = true, string extra = "")
+        {
+            return "select H.id as voucher_id, H.vtype as ZoomType, H.vtype, '' as voucher_name, H.vno, H.vdate, H.prefix, H.num, " +
+                (has_ref ? " H.ref_no, H.ref_date, H.party_gst_no, " : " '' as ref_no, null as ref_date, '' as party_gst_no, ") +
+                " H.branch_id, LOC.name as location_name, ifnull(D.warehouse_id, H.warehouse_id) as warehouse_id, WH.name as warehouse_name, H.category_id, DC.name as category_name, " +
+                " H.party_id, P.name as party_name, P.code as party_code, P.master_type as party_type, POS.name as place_of_supply, H.salesman_id, SE.name as salesman_name, " +
+                " H.agent_id, AG.name as agent_name, H.currency_code, H.conv_rate, H.bill_value, H.item_misc1_total, H.item_misc2_total, H.item_misc3_total, H.taxable_total, " +
+                " H.tax_amount_total, H.cess_amount_total, H.misc1_value as voucher_misc1_value, H.misc2_value as voucher_misc2_value, H.misc3_value as voucher_misc3_value, " +
+                " H.round_off, H.bill_amount, H.cur_bill_amount, H.shipping_charges, H.no_of_packet, H.weight, H.remark, H.document_status, H.approval_status, " +
+                " D.id as detail_id, D.sr_no, D.item_id, I.name as item_name, I.code as item_code, I.group_id as item_group_id, IG.name as group_name, " +
+                " I.item_category_id, IC.name as item_category_name, I.brand_id, GC.code as hsn_code, D.sub_item_id, SI.name as sub_item_name, D.unit_id, U.name as unit_name, " +
+                " D.qty, D.pack_qty, D.gpack_qty, D.free_qty, D.rate, D.mrp, D.amount, D.taxable, D.tax_id, TX.name as tax_name, D.tax_rate, D.tax_amount, " +
+                " D.igst_tax_rate, D.igst_tax_amount, D.cgst_tax_rate, D.cgst_tax_amount, D.sgst_tax_rate, D.sgst_tax_amount, D.cess_amount, " +
+                " D.misc1_value, D.misc2_value, D.misc3_value, D.effective_rate, D.bundle_parent_id, D.remark as detail_remark" + extra +
+                " from " + header + " H inner join " + detail + " D on D.vid = H.id " +
+                " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id " +
+                " left outer join mst_warehouse WH on WH.id = ifnull(D.warehouse_id, H.warehouse_id) left outer join mst_document_category DC on DC.id = H.category_id " +
+                " left outer join mst_state POS on POS.id = H.place_of_supply_id left outer join mst_sales_executive SE on SE.id = H.salesman_id " +
+                " left outer join mst_agent_broker AG on AG.id = H.agent_id left outer join mst_item I on I.id = D.item_id " +
+                " left outer join mst_item_group IG on IG.id = I.group_id left outer join mst_item_category IC on IC.id = I.item_category_id " +
+                " left outer join mst_gst_classification GC on GC.id = I.gst_classification_id left outer join mst_sub_item SI on SI.id = D.sub_item_id " +
+                " left outer join mst_item_unit U on U.id = D.unit_id left outer join mst_tax_code TX on TX.id = D.tax_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4 " +
+                " order by H.vdate, H.vno, H.id, D.sr_no";
+        }
+
+        static void PopulateGetReportsRegisters()
+        {
+            string invoices = RegisterText("tr_invoice", "tr_invoice_detail", true, ", H.eway_bill_no, H.einv_irn, H.due_date, H.tds_amount");
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_InvoiceRegister, new Query(invoices));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PurchaseRegisterCustom, new Query(invoices));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OrderRegister, new Query(RegisterText("tr_order", "tr_order_detail", true, ", H.delivery_date, D.delivery_date as detail_delivery_date")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_DispatchRegister, new Query(RegisterText("tr_delivery", "tr_delivery_detail", true, ", H.eway_bill_no, H.vehicle_no")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_EstimateRegister, new Query(RegisterText("tr_estimate", "tr_estimate_detail")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_RequisitionRegister, new Query(RegisterText("tr_requisition", "tr_requisition_detail", false)));
+
+            // One row a document: its totals, the taxes and quantity of its lines.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_InvoiceBillSummary, new Query(
+                "select R.voucher_id, R.ZoomType, R.vtype, R.voucher_name, R.vno, R.vdate, R.ref_no, R.ref_date, R.party_gst_no, R.branch_id, R.location_name, R.party_id, R.party_name, " +
+                " R.party_code, R.place_of_supply, R.salesman_id, R.salesman_name, R.agent_name, R.currency_code, R.conv_rate, R.bill_value, R.item_misc1_total, R.item_misc2_total, " +
+                " R.item_misc3_total, R.taxable_total, R.tax_amount_total, R.voucher_misc1_value, R.voucher_misc2_value, R.voucher_misc3_value, R.round_off, R.bill_amount, " +
+                " R.cur_bill_amount, R.shipping_charges, R.no_of_packet, R.weight, R.remark, R.document_status, " +
+                " sum(R.qty) as total_qty, sum(R.igst_tax_amount) as igst_tax_amount, sum(R.cgst_tax_amount) as cgst_tax_amount, sum(R.sgst_tax_amount) as sgst_tax_amount, " +
+                " sum(R.cess_amount) as cess_amount from (" + invoices + ") R group by R.voucher_id order by R.vdate, R.vno"));
+
+            // Order lines not yet fully taken by later documents (@3: the date), with what is left.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PendingOrder, new Query(
+                "select R.*, R.qty - R.taken_qty as pending_qty, cast(0 as decimal(20,6)) as pending_value from (" +
+                RegisterText("tr_order", "tr_order_detail", true, ", H.delivery_date, ifnull((select sum(lk.qty) from tr_linkage lk where lk.company_id = D.company_id " +
+                    " and lk.parent_detail_id = D.id and ifnull(lk.cancel_flag, 0) = 0 and lk.vdate < date_add(@3, interval 1 day)), 0) as taken_qty")
+                    .Replace(InPeriod("H"), " H.vdate < date_add(@3, interval 1 day) ")
+                    .Replace(" @4 ", " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Close + " @4 ") +
+                ") R where R.qty - R.taken_qty > 0"));
+        }
+
+        #endregion
+
+        #region Stock
+
+        /// <summary>Receipts add, issues take away (alias s).</summary>
+        static string StockSigned(string s, string column = "qty")
+        {
+            return " (case when " + s + ".ri_tag = 0 then " + s + "." + column + " else -" + s + "." + column + " end) ";
+        }
+
+        /// <summary>The value of a stock row at its cost (the effective rate of receipts).</summary>
+        static string StockValue(string s)
+        {
+            return " (" + s + ".qty * (case when " + s + ".ri_tag = 0 then ifnull(nullif(" + s + ".effective_rate, 0), " + s + ".cost_price) " +
+                " else ifnull(nullif(" + s + ".cost_price, 0), " + s + ".effective_rate) end)) ";
+        }
+
+        const string StockItemColumns = " ST.item_id, I.name as item_name, I.code as item_code, I.group_id as item_group_id, IG.name as group_name, I.item_category_id, " +
+            " IC.name as category_name, I.stock_unit_id as unit_id, U.name as unit_name, I.rate_per, I.gst_classification_id ";
+        const string StockItemJoins = " inner join mst_item I on I.id = ST.item_id left outer join mst_item_group IG on IG.id = I.group_id " +
+            " left outer join mst_item_category IC on IC.id = I.item_category_id left outer join mst_item_unit U on U.id = I.stock_unit_id ";
+        /// <summary>Stock rows of the company (not with job workers) up to the end of @3; @4 narrows them (ST).</summary>
+        const string StockRowsTo = " where ST.enterprise_id = @0 and ST.company_id = @1 and ST.vdate < date_add(@3, interval 1 day) and ifnull(ST.with_jobber, 0) = 0 @4 ";
+
+        static void PopulateGetReportsStock()
+        {
+            // Each item's opening (before @2) and then its movements of the period, quantities
+            // and value signed (the report runs the balances).
+            string ledger = "select * from (" +
+                " select " + StockItemColumns + ", null as sub_item_id, null as voucher_id, 0 as ZoomType, '' as voucher_name, cast(@2 as datetime) as vdate, 'Opening' as vno, " +
+                " '' as party_name, null as branch_id, '' as location_name, null as warehouse_id, '' as warehouse_name, 0 as ri_tag, " +
+                " greatest(sum(" + StockSigned("ST") + "), 0) as in_qty, greatest(-sum(" + StockSigned("ST") + "), 0) as out_qty, sum(" + StockSigned("ST") + ") as qty, " +
+                " sum(" + StockSigned("ST", "pack_qty") + ") as pack_qty, sum(" + StockSigned("ST", "gpack_qty") + ") as gpack_qty, cast(0 as decimal(20,6)) as rate, " +
+                " sum(case when ST.ri_tag = 0 then 1 else -1 end * " + StockValue("ST") + ") as amount " +
+                " from et_stock ST " + StockItemJoins + StockRowsTo.Replace("date_add(@3, interval 1 day)", "@2") + " group by ST.item_id " +
+                " union all " +
+                " select " + StockItemColumns + ", ST.sub_item_id, ST.vid, ST.vtype, '', ST.vdate, ST.vno, P.name, ST.branch_id, LOC.name, ST.warehouse_id, WH.name, ST.ri_tag, " +
+                " case when ST.ri_tag = 0 then ST.qty else 0 end, case when ST.ri_tag = 0 then 0 else ST.qty end, " + StockSigned("ST") + ", " +
+                StockSigned("ST", "pack_qty") + ", " + StockSigned("ST", "gpack_qty") + ", case when ST.qty <> 0 then " + StockValue("ST") + " / ST.qty else 0 end, " +
+                " case when ST.ri_tag = 0 then 1 else -1 end * " + StockValue("ST") +
+                " from et_stock ST " + StockItemJoins + " left outer join mst_party P on P.id = ST.party_id left outer join mst_location LOC on LOC.id = ST.branch_id " +
+                " left outer join mst_warehouse WH on WH.id = ST.warehouse_id " + StockRowsTo.Replace(" ST.vdate <", " ST.vdate >= @2 and ST.vdate <") +
+                ") R order by item_name, item_id, case when vno = 'Opening' and voucher_id is null then 0 else 1 end, vdate, ri_tag, vno";
+            ledger = ledger.Replace(" from et_stock ST ", " , cast(0 as decimal(20,6)) as Balance_Qty, cast(0 as decimal(20,6)) as Balance_PackQty, " +
+                " cast(0 as decimal(20,6)) as Balance_gPackQty, cast(0 as decimal(20,6)) as Balance_Amount from et_stock ST ");
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockLedger, new Query(ledger));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockLedgerSubItemWise, new Query(ledger));
+
+            // Each item's opening, receipts, issues and closing (quantity and value at cost).
+            string trial = "select " + StockItemColumns + ", " +
+                " sum(case when ST.vdate < @2 then " + StockSigned("ST") + " else 0 end) as opening, " +
+                " sum(case when ST.vdate >= @2 and ST.ri_tag = 0 then ST.qty else 0 end) as received, " +
+                " sum(case when ST.vdate >= @2 and ST.ri_tag <> 0 then ST.qty else 0 end) as issued, sum(" + StockSigned("ST") + ") as closing, " +
+                " sum(case when ST.vdate < @2 then case when ST.ri_tag = 0 then 1 else -1 end * " + StockValue("ST") + " else 0 end) as opening_value, " +
+                " sum(case when ST.vdate >= @2 and ST.ri_tag = 0 then " + StockValue("ST") + " else 0 end) as received_value, " +
+                " sum(case when ST.vdate >= @2 and ST.ri_tag <> 0 then " + StockValue("ST") + " else 0 end) as issued_value, " +
+                " sum(case when ST.vdate >= @2 and ST.ri_tag = 0 then ST.amount else 0 end) as avg_purchase_rate, " +
+                " sum(case when ST.vdate >= @2 and ST.ri_tag <> 0 then ST.amount else 0 end) as avg_sales_rate, " +
+                " sum(case when ST.vdate >= @2 and ST.ri_tag = 0 then ST.qty else 0 end) as during_received, " +
+                " sum(case when ST.vdate >= @2 and ST.ri_tag <> 0 then ST.qty else 0 end) as during_issue, '' as tax_code_name " +
+                " from et_stock ST " + StockItemJoins + StockRowsTo + " group by ST.item_id order by I.name";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockTrial, new Query(trial));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockSummary, new Query(trial));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_ItemMovementAnalysis, new Query(trial));
+            // The same by location and warehouse.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockTrial_LocationWarehouseWise, new Query(trial
+                .Replace(" from et_stock ST ", ", ST.branch_id, LOC.name as location_name, ST.warehouse_id, WH.name as warehouse_name from et_stock ST " +
+                    " left outer join mst_location LOC on LOC.id = ST.branch_id left outer join mst_warehouse WH on WH.id = ST.warehouse_id ")
+                .Replace(" group by ST.item_id order by I.name", " group by ST.item_id, ST.branch_id, ST.warehouse_id order by I.name, LOC.name, WH.name")));
+
+            // The tax code in force on @2 for the items of the stock summary (@3: the item condition on mst_item).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockSummary_TaxInfo, new Query(
+                "select mst_item.id as item_id, TX.name as tax_code_name, TX.rate as tax_rate from mst_item " +
+                " inner join mst_gst_tax G on G.id = (select G2.id from mst_gst_tax G2 where G2.company_id = mst_item.company_id and G2.master_id = mst_item.gst_classification_id " +
+                " and (G2.effective_from is null or G2.effective_from <= @2) order by G2.effective_from desc limit 1) " +
+                " left outer join mst_tax_code TX on TX.id = ifnull(G.tax_id, G.tax_code_id) " +
+                " where mst_item.enterprise_id = @0 and mst_item.company_id in (@company_ids) @3"));
+
+            // The closing stock of each item at each location and warehouse, valued by the
+            // company's method on @3.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockValuation, new Query(
+                "select R.*, round(R.closing_qty * R.rate_valuation, 2) as amount, R.rate_valuation * ifnull(nullif(R.rate_per, 0), 1) as rate from (" +
+                " select " + StockItemColumns + ", ST.branch_id, LOC.name as location_name, ST.warehouse_id, WH.name as warehouse_name, I.mrp, " +
+                " sum(" + StockSigned("ST") + ") as closing_qty, sum(" + StockSigned("ST", "pack_qty") + ") as closing_pack_qty, " +
+                " GetStockValuationFinal(@0, @1, ST.item_id, '', ST.branch_id, ST.warehouse_id, '', 0, '', date_add(@3, interval 1 day) - interval 1 second, " +
+                " ifnull((select V.stock_valuation_method from con_setup_inventory V where V.company_id = @1 limit 1), 0), 0, 0) as rate_valuation " +
+                " from et_stock ST " + StockItemJoins + " left outer join mst_location LOC on LOC.id = ST.branch_id left outer join mst_warehouse WH on WH.id = ST.warehouse_id " +
+                StockRowsTo + " group by ST.item_id, ST.branch_id, ST.warehouse_id having sum(" + StockSigned("ST") + ") <> 0) R order by R.item_name, R.location_name, R.warehouse_name"));
+            // At the MRP of each item.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockValuationBasedOnMRP, new Query(
+                m_ListGetSubQuery[GetQuerySubType.Rpt_StockValuation].MYSqlQuery.Replace(" GetStockValuationFinal(", " I.mrp + 0 * GetStockValuationFinal(")));
+
+            // The closing quantity of each item (and sub item) on @3; FABReportService adds its
+            // receipts (Rpt_StockAgeing_Receiving) to place the stock in age buckets.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockAgeing, new Query(
+                "select " + StockItemColumns + ", ST.sub_item_id, SI.name as sub_item_name, sum(" + StockSigned("ST") + ") as closing, 0 as AgeingDays, " +
+                " cast(0 as decimal(20,6)) as not_due, cast(0 as decimal(20,6)) as Ageing1, cast(0 as decimal(20,6)) as Ageing2, cast(0 as decimal(20,6)) as Ageing3, " +
+                " cast(0 as decimal(20,6)) as Ageing4, cast(0 as decimal(20,6)) as Ageing5, cast(0 as decimal(20,6)) as Ageing6, cast(0 as decimal(20,6)) as Ageing7 " +
+                " from et_stock ST " + StockItemJoins + " left outer join mst_sub_item SI on SI.id = ST.sub_item_id " + StockRowsTo +
+                " group by ST.item_id, ST.sub_item_id having sum(" + StockSigned("ST") + ") > 0 order by I.name"));
+            // Receipts up to @3, the latest first.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockAgeing_Receiving, new Query(
+                "select ST.item_id, ST.sub_item_id, ST.vdate, ST.qty from et_stock ST " + StockRowsTo + " and ST.ri_tag = 0 order by ST.vdate desc, ST.vno desc"));
+        }
+
+        #endregion
+
+        #region Trial balance, balance sheet, ledgers and books
+
+        /// <summary>
+        /// The chart of accounts as rows X: groups (COA) and ledgers (CHART_OF_ACCOUNT_LEDGER,
+        /// sub-ledgers left out) with the group above (parent_id), the head (main_parent_code)
+        /// and the name indented by depth.
+        /// </summary>
+        static readonly string CoaRows = " (select g.id, g.parent_id, concat(repeat('    ', " + Depth("g.code_prefix") + "), g.name) as name, g.code, " +
+            " ifnull(nullif(g.main_parent_code, ''), concat(left(g.code, 1), '0000000')) as main_parent_code, " + (int)AbMenuMaster.COA + " as master_type, 0 as ZoomType, 1 as is_group " +
+            " from mst_ledger_group g where g.enterprise_id = @0 and g.company_id in (@company_ids) " +
+            " union all " +
+            " select l.id, l.under_ledger_group_id, concat(repeat('    ', " + Depth("lg.code_prefix") + " + 1), l.name), l.code, " +
+            " ifnull(nullif(l.main_parent_code, ''), lg.main_parent_code), " + (int)AbMenuMaster.CHART_OF_ACCOUNT_LEDGER + ", " + (int)AbMenuMaster.LEDGER + ", 0 " +
+            " from mst_ledger l left outer join mst_ledger_group lg on lg.id = l.under_ledger_group_id " +
+            " where l.enterprise_id = @0 and l.company_id in (@company_ids) and ifnull(l.is_subledger, 0) = 0) X ";
+
+        /// <summary>The depth of a group by its code prefix: 1, 13, 1301, 130101 are 0, 1, 2, 3.</summary>
+        static string Depth(string prefix)
+        {
+            return "(case when length(ifnull(" + prefix + ", '')) <= 2 then greatest(length(ifnull(" + prefix + ", '')) - 1, 0) else floor(length(" + prefix + ") / 2) end)";
+        }
+
+        /// <summary>The head of the ledger of a posting (GL, with its group GG).</summary>
+        const string PostingHead = " ifnull(nullif(GL.main_parent_code, ''), GG.main_parent_code) ";
+
+        /// <summary>
+        /// Opening (before @2), the period's debits and credits and the closing of each ledger (B),
+        /// from postings up to @3 narrowed by the text given (on TM).
+        /// </summary>
+        static string LedgerBalances(string condition)
+        {
+            return " (select TM.gl_id, sum(case when TM.vdate < @2 then " + Signed("TM") + " else 0 end) as opening, " +
+                " sum(case when TM.vdate >= @2 then " + DebitOf("TM") + " else 0 end) as dr, sum(case when TM.vdate >= @2 then " + CreditOf("TM") + " else 0 end) as cr, " +
+                " sum(" + Signed("TM") + ") as closing, " +
+                // Income and expense count from the from date; the balance sheet heads from the start.
+                " sum(case when " + PostingHead + " in ('30000000', '40000000') and TM.vdate < @2 then 0 else " + Signed("TM") + " end) as net " +
+                " from et_transaction_master TM left outer join mst_ledger GL on GL.id = TM.gl_id left outer join mst_ledger_group GG on GG.id = GL.under_ledger_group_id " +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " + condition + " group by TM.gl_id) B ";
+        }
+
+        /// <summary>
+        /// A ledger-like statement: for each key (the ledger, party, ...) its opening row (VNo
+        /// Opening, dated @2) and then its postings of the period, with debit, credit and net in
+        /// the company's and the voucher's currency. key_columns name the key and its labels from
+        /// the joins given; the text condition narrows the postings (TM).
+        /// </summary>
+        static string LedgerStatement(string key_columns, string key, string joins, string condition, string order, string debit = "Debit", string credit = "Credit",
+            string net = "Net", string balance = "Balance", string cur_debit = "CurDebit", string cur_credit = "CurCredit", string cur_net = "CurNet", string cur_balance = "CurBalance")
+        {
+            string amounts = " as " + net + ", cast(0 as decimal(20,6)) as " + balance + ", ";
+            return "select * from (" +
+                " select " + key_columns + ", null as voucher_id, null as detail_id, 0 as ZoomType, '' as voucher_name, cast(@2 as datetime) as VDate, 'Opening' as VNo, " +
+                " 'Opening' as Voucher_no, '' as Remark, '' as ContraLedger, '' as ContraParty, null as branch_id, '' as location_name, '' as currency_code, 0 as Debit_Credit, " +
+                " greatest(sum(" + Signed("TM") + "), 0) as " + debit + ", greatest(-sum(" + Signed("TM") + "), 0) as " + credit + ", sum(" + Signed("TM") + ")" + amounts +
+                " greatest(sum(" + Signed("TM", "cur_amount") + "), 0) as " + cur_debit + ", greatest(-sum(" + Signed("TM", "cur_amount") + "), 0) as " + cur_credit + ", " +
+                " sum(" + Signed("TM", "cur_amount") + ") as " + cur_net + ", cast(0 as decimal(20,6)) as " + cur_balance +
+                " from et_transaction_master TM " + joins +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < @2 " + condition + " group by " + key +
+                " union all " +
+                " select " + key_columns + ", TM.vid, TM.detail_id, TM.vtype, '', TM.vdate, TM.vno, TM.vno, TM.remark, " + ContraLedgerName + ", CP.name, TM.branch_id, LOC.name, TM.currency_code, TM.debit_credit, " +
+                DebitOf("TM") + ", " + CreditOf("TM") + ", " + Signed("TM") + ", 0, " + DebitOf("TM", "cur_amount") + ", " + CreditOf("TM", "cur_amount") + ", " + Signed("TM", "cur_amount") + ", 0 " +
+                " from et_transaction_master TM " + joins +
+                " left outer join mst_ledger CL on CL.id = TM.contra_glid left outer join mst_party CP on CP.id = TM.contra_party_id left outer join mst_location LOC on LOC.id = TM.branch_id " +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + condition +
+                ") R order by " + order + ", case when VNo = 'Opening' and voucher_id is null then 0 else 1 end, VDate, Debit_Credit, VNo";
+        }
+
+        /// <summary>As LedgerStatement, one row a month (month_name) after the opening row.</summary>
+        static string MonthStatement(string key_columns, string key, string joins, string condition, string order)
+        {
+            return "select * from (" +
+                " select " + key_columns + ", 'Opening' as month_name, '000000' as month_key, null as voucher_id, 0 as ZoomType, " +
+                " greatest(sum(" + Signed("TM") + "), 0) as Debit, greatest(-sum(" + Signed("TM") + "), 0) as Credit, " +
+                " greatest(sum(" + Signed("TM", "cur_amount") + "), 0) as Debit1, greatest(-sum(" + Signed("TM", "cur_amount") + "), 0) as Credit1, " +
+                " sum(" + Signed("TM") + ") as Net, cast(0 as decimal(20,6)) as Balance " +
+                " from et_transaction_master TM " + joins + " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < @2 " + condition + " group by " + key +
+                " union all " +
+                " select " + key_columns + ", date_format(TM.vdate, '%b-%Y'), date_format(TM.vdate, '%Y%m'), null, 0, " +
+                " sum(" + DebitOf("TM") + "), sum(" + CreditOf("TM") + "), sum(" + DebitOf("TM", "cur_amount") + "), sum(" + CreditOf("TM", "cur_amount") + "), sum(" + Signed("TM") + "), 0 " +
+                " from et_transaction_master TM " + joins + " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + condition +
+                " group by " + key + ", date_format(TM.vdate, '%Y%m')" +
+                ") R order by " + order + ", month_key";
+        }
+
+        static void PopulateGetReportsAccounts()
+        {
+            // Groups and the ledgers with postings: opening, the period and closing, each as a
+            // debit or a credit (groups are totalled by the report).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_TrialBalance, new Query(
+                "select X.id as voucher_id, X.id as ledger_id, X.parent_id, X.name, X.code, X.main_parent_code, X.master_type, X.ZoomType, 0 as has_child, " +
+                " greatest(ifnull(B.opening, 0), 0) as OpeningDebit, greatest(-ifnull(B.opening, 0), 0) as OpeningCredit, ifnull(B.dr, 0) as DuringDebit, ifnull(B.cr, 0) as DuringCredit, " +
+                " greatest(ifnull(B.closing, 0), 0) as ClosingDebit, greatest(-ifnull(B.closing, 0), 0) as ClosingCredit " +
+                " from " + CoaRows + " left outer join " + LedgerBalances("@4") + " on B.gl_id = X.id " +
+                " where X.is_group = 1 or B.gl_id is not null order by X.code"));
+
+            // The ledgers never posted to (@0, @1), for a trial balance that lists every ledger.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_TrialBalanceLedgerWithoutTransaction, new Query(
+                "select l.id, l.id as voucher_id, l.name, l.code, " + (int)AbMenuMaster.CHART_OF_ACCOUNT_LEDGER + " as master_type, l.under_ledger_group_id as parent_id, " +
+                (int)AbMenuMaster.LEDGER + " as ZoomType, R.name as main_parent_name, R.id as main_parent_id, 0 as has_child " +
+                " from mst_ledger l left outer join mst_ledger_group lg on lg.id = l.under_ledger_group_id " +
+                " left outer join mst_ledger_group R on R.company_id = l.company_id and R.code = ifnull(nullif(l.main_parent_code, ''), lg.main_parent_code) " +
+                " where l.enterprise_id = @0 and l.company_id in (@company_ids) and ifnull(l.is_subledger, 0) = 0 " +
+                " and not exists (select 1 from et_transaction_master t where t.company_id = @1 and t.gl_id = l.id) order by l.code"));
+
+            // The sub-ledgers and parties under each ledger (@2 from, @3 to, @4 the caller's
+            // condition on tm).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_TrialBalanceSubLedgerLevel, new Query(
+                "select tm.gl_id, tm.sl_id, SL.name as sub_ledger_name, SL.code as sub_ledger_code, tm.party_id, P.name as party_name, P.code as party_code, P.master_type, " +
+                " greatest(sum(case when tm.vdate < @2 then " + Signed("tm") + " else 0 end), 0) as OpeningDebit, " +
+                " greatest(-sum(case when tm.vdate < @2 then " + Signed("tm") + " else 0 end), 0) as OpeningCredit, " +
+                " sum(case when tm.vdate >= @2 then " + DebitOf("tm") + " else 0 end) as DuringDebit, sum(case when tm.vdate >= @2 then " + CreditOf("tm") + " else 0 end) as DuringCredit, " +
+                " greatest(sum(" + Signed("tm") + "), 0) as ClosingDebit, greatest(-sum(" + Signed("tm") + "), 0) as ClosingCredit " +
+                " from et_transaction_master tm left outer join mst_ledger SL on SL.id = tm.sl_id left outer join mst_party P on P.id = tm.party_id " +
+                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate <= @3 @4 " +
+                " group by tm.gl_id, tm.sl_id, tm.party_id order by SL.name, P.name"));
+
+            // The chart with each ledger's closing on its own side: assets and expenses as debit
+            // less credit, liabilities and income as credit less debit; income and expense for the
+            // period only. @4 narrows the rows (on X: the heads of the report).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_BalanceSheet, new Query(
+                "select X.id as voucher_id, X.parent_id, X.name as Name, X.code as Code, X.main_parent_code, X.master_type, X.ZoomType, '' as type, " +
+                " (case when X.main_parent_code in ('20000000', '40000000') then -1 else 1 end) * ifnull(B.net, 0) as Closing " +
+                " from " + CoaRows + " left outer join " + LedgerBalances("") + " on B.gl_id = X.id " +
+                " where (X.is_group = 1 or B.gl_id is not null) @4 order by X.code"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GroupBalanceSheet, new Query(m_ListGetSubQuery[GetQuerySubType.Rpt_BalanceSheet].MYSqlQuery));
+
+            // The balances the books open with (before @2): each ledger's amount with its side.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OpeningBalanceSheet, new Query(
+                "select X.id as voucher_id, X.parent_id, X.name, X.code, X.main_parent_code, X.master_type, X.ZoomType, " +
+                " abs(ifnull(B.opening, 0)) as amount, case when ifnull(B.opening, 0) < 0 then " + (int)AbDebitCredit.Credit + " else " + (int)AbDebitCredit.Debit + " end as debit_credit " +
+                " from " + CoaRows + " left outer join " + LedgerBalances("") + " on B.gl_id = X.id " +
+                " where (X.is_group = 1 or ifnull(B.opening, 0) <> 0) @4 order by X.code"));
+
+            const string LedgerJoins = " inner join mst_ledger L on L.id = TM.gl_id ";
+            const string LedgerKey = " L.id as LedgerID, L.id as ledger_id, L.name as Ledger, L.code as ledger_code ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GeneralLedger, new Query(
+                LedgerStatement(LedgerKey, "L.id", LedgerJoins, " @4", "Ledger, LedgerID", cur_net: "cur_Net", cur_balance: "cur_Balance")));
+            // Cash and bank ledgers only.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CashBankBook, new Query(
+                LedgerStatement(LedgerKey + ", L.cash_bank_type", "L.id", LedgerJoins, " and L.cash_bank_type <> " + (int)ABCashBankType.None + " @4", "Ledger, LedgerID",
+                    cur_debit: "DebitCur", cur_credit: "CreditCur", cur_net: "NetCur", cur_balance: "BalanceCur")));
+            // The sub-ledgers (SL) under their ledgers.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_SubLedger, new Query(
+                LedgerStatement(" SL.id as SubLedgerID, SL.name as SubLedger, L.id as LedgerID, L.id as ledger_id, L.name as Ledger", "SL.id, L.id",
+                    LedgerJoins + " inner join mst_ledger SL on SL.id = TM.sl_id ", " @4", "Ledger, LedgerID, SubLedger, SubLedgerID")));
+
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_MonthWiseLedger, new Query(
+                MonthStatement(" L.id as ID, L.id as ledger_id, L.name as Name, L.code ", "L.id", LedgerJoins, " @4", "Name, ID")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_MonthWisePartyLedger, new Query(
+                MonthStatement(" P.id as ID, P.id as party_id, P.name as Party, P.code ", "P.id", " inner join mst_party P on P.id = TM.party_id ", " @4", "Party, ID")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_MonthWiseSubLedger, new Query(
+                MonthStatement(" SL.id as SubLedgerID, SL.name as SubLedger, L.id as ledger_id, L.name as Ledger ", "SL.id, L.id",
+                    LedgerJoins + " inner join mst_ledger SL on SL.id = TM.sl_id ", " @4", "Ledger, SubLedger, SubLedgerID")));
+
+            // Every posting of the period in date and voucher order.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_DayBook, new Query(
+                "select TM.vdate, TM.vno, TM.vtype as ZoomType, '' as voucher_name, TM.vid as voucher_id, TM.gl_id, L.name as ledger_name, L.code as ledger_code, " +
+                " TM.party_id, P.name as party_name, TM.remark, TM.branch_id, LOC.name as location_name, TM.currency_code, " +
+                DebitOf("TM") + " as debit, " + CreditOf("TM") + " as credit, " + DebitOf("TM", "cur_amount") + " as cur_debit, " + CreditOf("TM", "cur_amount") + " as cur_credit " +
+                " from et_transaction_master TM inner join mst_ledger L on L.id = TM.gl_id left outer join mst_party P on P.id = TM.party_id " +
+                " left outer join mst_location LOC on LOC.id = TM.branch_id " +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + " @4 order by TM.vdate, TM.vno, TM.vid, TM.debit_credit, L.name"));
+
+            // Each party's opening, the period and closing (the party trial balance).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyTrial, new Query(
+                "select P.id as party_id, P.id as voucher_id, P.name as party_name, P.code as party_code, P.master_type, L.name as ledger_name, " + (int)AbMenuMaster.MASTER_PARTY + " as ZoomType, " +
+                " greatest(sum(case when TM.vdate < @2 then " + Signed("TM") + " else 0 end), 0) as OpeningDebit, " +
+                " greatest(-sum(case when TM.vdate < @2 then " + Signed("TM") + " else 0 end), 0) as OpeningCredit, " +
+                " sum(case when TM.vdate >= @2 then " + DebitOf("TM") + " else 0 end) as DuringDebit, sum(case when TM.vdate >= @2 then " + CreditOf("TM") + " else 0 end) as DuringCredit, " +
+                " greatest(sum(" + Signed("TM") + "), 0) as ClosingDebit, greatest(-sum(" + Signed("TM") + "), 0) as ClosingCredit " +
+                " from et_transaction_master TM inner join mst_party P on P.id = TM.party_id left outer join mst_ledger L on L.id = P.under_ledger_id " +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) @4 group by P.id order by P.name"));
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using ABGeneral;
+
+namespace ABServer
+{
+    /// <summary>
+    /// The report menus whose statement is not named as the menu is (RPT_SALES_REGISTER is the
+    /// invoice register of sales documents, RPT_CASH_BOOK the cash ledgers' book, ...): the
+    /// statement, the condition the menu puts on it (in the statement's own aliases) and the
+    /// column the location filter narrows. GetReportData asks here first. Reports whose shaping
+    /// reads a second table (the party ledger's opening rows, the stock ageing's receipts) get it
+    /// here too.
+    /// </summary>
+    internal static partial class FABReportService
+    {
+        private class MenuReport
+        {
+            internal DataAccess.GetQuerySubType query;
+            internal string condition;
+            internal string location_column;
+        }
+
+        private static Dictionary<AbMenuMaster, MenuReport> dicMenuReport;
+
+        /// <summary>Document kinds of the purchase side, and the returns and notes of either side.</summary>
+        private static string Vtypes(Func<AbMenuMaster, bool> pick)
+        {
+            List<int> list = Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Where(v => (int)v > 0 && (int)v <= 1000 && pick(v)).Select(v => (int)v).Distinct().OrderBy(v => v).ToList();
+            return list.Count == 0 ? "0" : string.Join(", ", list);
+        }
+
+        private static bool IsReturnOrNote(AbMenuMaster v)
+        {
+            return Enum.GetNames(typeof(AbMenuMaster)).Where(n => (AbMenuMaster)Enum.Parse(typeof(AbMenuMaster), n) == v)
+                .Any(n => n.IndexOf("return", StringComparison.OrdinalIgnoreCase) >= 0 || n.IndexOf("credit", StringComparison.OrdinalIgnoreCase) >= 0 || n.IndexOf("debit", StringComparison.OrdinalIgnoreCase) >= 0);
+        }
+
+        private static Dictionary<AbMenuMaster, MenuReport> MenuReports()
+        {
+            if (dicMenuReport != null) return dicMenuReport;
+            Dictionary<AbMenuMaster, MenuReport> dic = new Dictionary<AbMenuMaster, MenuReport>();
+            Action<DataAccess.GetQuerySubType, string, string, AbMenuMaster[]> add = (query, condition, location, menus) =>
+            {
+                foreach (AbMenuMaster m in menus) dic[m] = new MenuReport { query = query, condition = condition, location_column = location };
+            };
+            HashSet<int> purchase = new HashSet<int>(Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Where(v => ABConvertBusiness.GetSalesOrPurchase(v) == AbSalesPurchase.Purchase).Select(v => (int)v));
+            foreach (AbMenuMaster v in new[] { AbMenuMaster.FormInvoiceImport, AbMenuMaster.FormInvoiceArrival, AbMenuMaster.PurchaseOrder, AbMenuMaster.PurchaseInvoice }) purchase.Add((int)v);
+            string purchases = Vtypes(v => purchase.Contains((int)v) && !IsReturnOrNote(v));
+            string purchase_side = Vtypes(v => purchase.Contains((int)v));
+            string returns = Vtypes(IsReturnOrNote);
+            string sales = " and H.vtype not in (" + purchase_side + ") and H.vtype not in (" + returns + ") ";
+            string sales_returns = " and H.vtype not in (" + purchase_side + ") and H.vtype in (" + returns + ") ";
+            string purchase_docs = " and H.vtype in (" + purchases + ") ";
+
+            add(DataAccess.GetQuerySubType.Rpt_PartyLedger, "", "TM.branch_id", new[] { AbMenuMaster.RPT_PARTY_LEDGER, AbMenuMaster.RPT_PARTY_LEDGER_DETAIL, AbMenuMaster.RPT_CUSTOMER_STATEMENT, AbMenuMaster.RPT_VENDOR_STATEMENT });
+            add(DataAccess.GetQuerySubType.Rpt_GeneralLedger, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER, AbMenuMaster.RPT_ITEMLEDGER });
+            add(DataAccess.GetQuerySubType.Rpt_TrialBalance, "", "TM.branch_id", new[] { AbMenuMaster.RPT_LEDGER_BALANCE, AbMenuMaster.RPT_TRIAL_BALANCE, AbMenuMaster.TRIAL_BALANCE,
+                AbMenuMaster.TRIAL_BALANCE_PRIMARY, AbMenuMaster.Rpt_GroupTrialBalance });
+            add(DataAccess.GetQuerySubType.Rpt_BalanceSheet, " and X.main_parent_code in ('10000000', '20000000') ", null, new[] { AbMenuMaster.RPT_BALANCE_SHEET, AbMenuMaster.BALANCE_SHEET,
+                AbMenuMaster.BALANCE_SHEET_GROUP, AbMenuMaster.BALANCE_SHEET_HORIZONTAL, AbMenuMaster.BALANCE_SHEET_PRIMARY, AbMenuMaster.BalanceSheetStatement, AbMenuMaster.BalanceSheetStatementV,
+                AbMenuMaster.Rpt_GroupBalanceSheet, AbMenuMaster.Rpt_GroupBalanceSheet_Vertical, AbMenuMaster.Rpt_GroupBalanceSheet_VerticalHorizontal });
+            add(DataAccess.GetQuerySubType.Rpt_BalanceSheet, " and X.main_parent_code in ('30000000', '40000000') ", null, new[] { AbMenuMaster.RPT_PROFIT_AND_LOSS, AbMenuMaster.PROFIT_LOSS,
+                AbMenuMaster.PROFIT_LOSS_GROUP, AbMenuMaster.ProfitLossA, AbMenuMaster.ProfitLossFullStatement, AbMenuMaster.ProfitLossStatement, AbMenuMaster.ProfitLossStatementV,
+                AbMenuMaster.ProfitLossStatement_Account });
+            add(DataAccess.GetQuerySubType.Rpt_DayBook, "", "TM.branch_id", new[] { AbMenuMaster.RPT_DAY_BOOK, AbMenuMaster.DAY_BOOK });
+            add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Cash + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_BOOK });
+            add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Bank + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_BANK_BOOK, AbMenuMaster.BANK_BOOK });
+            add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "OS.location_id",
+                new[] { AbMenuMaster.RPT_RECEIVABLES, AbMenuMaster.RECEIVABLE_OUTSTANDING, AbMenuMaster.RPT_INVOICE_AGEING, AbMenuMaster.AGEING_ANALYSIS_RECEIVABLE });
+            add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
+                new[] { AbMenuMaster.RPT_PAYABLES, AbMenuMaster.PAYABLE_OUTSTANDING, AbMenuMaster.RPT_BILL_AGEING, AbMenuMaster.AGEING_ANALYSIS_PAYABLE });
+            add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, "", "OS.location_id", new[] { AbMenuMaster.RPT_OUTSTANDING, AbMenuMaster.BILL_WISE_OUTSTANDING,
+                AbMenuMaster.BILL_WISE_OUTSTANDING_PRIMARY, AbMenuMaster.PARTY_OUTSTANDING, AbMenuMaster.BILL_OUTSTANDING_REPORT });
+            add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_REGISTER, AbMenuMaster.RPT_SALES_BY_ITEM, AbMenuMaster.RPT_SALES_BY_PARTY,
+                AbMenuMaster.RPT_ITEM_INVOICE_DETAIL_BY_PARTY, AbMenuMaster.Sales_Item });
+            add(DataAccess.GetQuerySubType.Rpt_InvoiceBillSummary, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_SUMMARY, AbMenuMaster.RPT_ITEM_INVOICE_SUMMARY_BY_PARTY });
+            add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, sales_returns, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_RETURN_REGISTER });
+            add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_REGISTER, AbMenuMaster.RPT_PURCHASE_BY_ITEM,
+                AbMenuMaster.RPT_PURCHASE_BY_PARTY, AbMenuMaster.Purchase_Item });
+            add(DataAccess.GetQuerySubType.Rpt_InvoiceBillSummary, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_SUMMARY });
+            add(DataAccess.GetQuerySubType.Rpt_OrderRegister, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_ORDER_REGISTER, AbMenuMaster.RPT_SALES_ORDER_SUMMARY, AbMenuMaster.RPT_ITEM_ORDER_DETAIL });
+            add(DataAccess.GetQuerySubType.Rpt_OrderRegister, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_ORDER_REGISTER, AbMenuMaster.RPT_PURCHASE_ORDER_SUMMARY,
+                AbMenuMaster.RPT_ITEM_PO_DETAIL_BY_PARTY, AbMenuMaster.RPT_ITEM_PO_SUMMARY_BY_PARTY });
+            add(DataAccess.GetQuerySubType.Rpt_PendingOrder, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_ORDER_PENDING_LIST, AbMenuMaster.RPT_SALES_ORDER_PENDING_SUMMARY,
+                AbMenuMaster.SalesOrderPending, AbMenuMaster.rSOPendingDetails });
+            add(DataAccess.GetQuerySubType.Rpt_PendingOrder, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_ORDER_PENDING_LIST, AbMenuMaster.RPT_PURCHASE_ORDER_PENDING_SUMMARY,
+                AbMenuMaster.PurchasePendingOrder });
+            add(DataAccess.GetQuerySubType.Rpt_StockLedger, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_REGISTER });
+            add(DataAccess.GetQuerySubType.Rpt_StockTrial, "", "ST.branch_id", new[] { AbMenuMaster.STOCK_DETAILS, AbMenuMaster.InvReport_StockBalanceReport });
+            add(DataAccess.GetQuerySubType.Rpt_StockSummary, "", "ST.branch_id", new[] { AbMenuMaster.RPT_Stock_Summary_AE });
+            add(DataAccess.GetQuerySubType.Rpt_StockTrial_LocationWarehouseWise, "", "ST.branch_id", new[] { AbMenuMaster.Stock_Summary_LocationWise });
+            add(DataAccess.GetQuerySubType.Rpt_StockValuation, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_VALUATION, AbMenuMaster.Stock_Inventory_Valuation });
+            add(DataAccess.GetQuerySubType.Rpt_StockAgeing, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_AGEING });
+            add(DataAccess.GetQuerySubType.Rpt_ItemMovementAnalysis, "", "ST.branch_id", new[] { AbMenuMaster.RPT_ITEM_MOVEMENT });
+            dicMenuReport = dic;
+            return dic;
+        }
+
+        /// <summary>The statement of a menu listed here.</summary>
+        internal static bool GetMenuReportQuery(AbMenuMaster report_type, out DataAccess.GetQuerySubType query_type)
+        {
+            MenuReport r;
+            query_type = DataAccess.GetQuerySubType.GetMisc;
+            if (!MenuReports().TryGetValue(report_type, out r)) return false;
+            query_type = r.query;
+            return true;
+        }
+
+        /// <summary>
+        /// The parameters of a report's statement: the menu's condition with the location chosen
+        /// pasted into the condition slot, and for the party ledger its own order (@4 the kind of
+        /// party the menu shows, @5 the condition with the parties chosen).
+        /// </summary>
+        internal static List<QueryParamML> GetReportParameters(APIExtendedData apiData, AbMenuMaster menu, DataAccess.GetQuerySubType query_type, List<QueryParamML> parameters, AbIReportFilter filter_data)
+        {
+            MenuReport r;
+            if (!MenuReports().TryGetValue(menu, out r)) return parameters;
+            string condition = r.condition;
+            if (r.location_column != null) condition += AddFilter(apiData, menu, filter_data.location, " and " + r.location_column + " in ({0}) ");
+            List<QueryParamML> list = parameters.Take(4).ToList();
+            if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger)
+            {
+                AbMenuMaster kind = menu == AbMenuMaster.RPT_CUSTOMER_STATEMENT ? AbMenuMaster.Master_Customer : (menu == AbMenuMaster.RPT_VENDOR_STATEMENT ? AbMenuMaster.Master_Vendor : 0);
+                condition += AddFilter(apiData, menu, filter_data.party, " and P.id in ({0}) ");
+                list.Add(new QueryParamML(ParamTypeML.Int, (int)kind));
+            }
+            list.Add(new QueryParamML(ParamTypeML.ReplaceInQuery, condition));
+            return list;
+        }
+
+        /// <summary>
+        /// The second table a report's shaping reads, run with the report's parameters: the
+        /// party ledger's opening and closing of each party (OpeningClosing), the receipts the
+        /// stock ageing places the stock by (Receiving). Every column takes empty values, as the
+        /// rows the shaping adds leave some out. Returns the error, if any.
+        /// </summary>
+        internal static string AddReportTables(APIExtendedData apiData, DataAccess.GetQuerySubType query_type, DataSet ds, List<QueryParamML> parameters)
+        {
+            // The shaping adds opening, total and difference rows that fill only some columns.
+            foreach (DataTable table in ds.Tables)
+            {
+                foreach (DataColumn dc in table.Columns)
+                {
+                    dc.AllowDBNull = true;
+                    dc.ReadOnly = false;
+                }
+            }
+            DataAccess.GetQuerySubType second;
+            string name;
+            if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger)
+            {
+                second = DataAccess.GetQuerySubType.Rpt_PartyLedgerOpeningClosing;
+                name = "OpeningClosing";
+            }
+            else if (query_type == DataAccess.GetQuerySubType.Rpt_StockAgeing)
+            {
+                second = DataAccess.GetQuerySubType.Rpt_StockAgeing_Receiving;
+                name = "Receiving";
+            }
+            else
+            {
+                return "";
+            }
+            if (ds.Tables.Contains(name)) return "";
+            string error;
+            DataSet ds2 = DataAccess.GetData(apiData, DatabaseType.Online, second, out error, parameters.Select(p => new QueryParamML(p.m_ParamType, p.m_ParamValue)).ToArray());
+            if (!string.IsNullOrWhiteSpace(error)) return error;
+            if (ds2 == null || ds2.Tables.Count == 0) return second + ": no data";
+            DataTable dt = ds2.Tables[0].Copy();
+            dt.TableName = name;
+            foreach (DataColumn dc in dt.Columns) dc.AllowDBNull = true;
+            ds.Tables.Add(dt);
+            return "";
+        }
+    }
+}
