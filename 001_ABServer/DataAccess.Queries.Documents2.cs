@@ -78,6 +78,7 @@ namespace ABServer
 
         static void PopulateGetDocuments2()
         {
+            PopulateGetDocuments3();
             #region Physical stock taking
             // A count as its display reads it (@2 the count, master_id): the header fields with the
             // names of location and warehouse, one row per item counted (det_id the row).
@@ -429,6 +430,7 @@ namespace ABServer
 
         static void PopulateSetDocuments2()
         {
+            PopulateSetDocuments3();
             #region Physical stock taking
             m_ListSetSubQuery.Add(SetQuerySubType.Save_PhysicalStockTaking, new Query(InsertText("tr_physical_stock", PhysicalStockColumns)));
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePhysicalStockTaking, new Query(

@@ -605,7 +605,7 @@ CREATE TABLE tr_batch (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36), vdate datetime,
   item_id char(36), sub_item_id char(36), batch_no varchar(100), manufacturer_name varchar(100), manufacturing_date datetime, expiry_date datetime,
   qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, barcode varchar(100), mrp decimal(20,6) DEFAULT 0,
-  detail_id char(36), KEY ix_tr_batch_0 (company_id, vid)
+  sync_state int DEFAULT 0, detail_id char(36), KEY ix_tr_batch_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Barcodes moved by document lines (SaveEtBarcode).
@@ -1346,6 +1346,41 @@ CREATE TABLE pbp_rcn_tr_prod_grading (
   loss_qty decimal(20,6) DEFAULT 0, loss_per decimal(20,6) DEFAULT 0, approval_status int DEFAULT 0, remark varchar(250), document_status int DEFAULT 0,
   cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_pbp_rcn_tr_prod_grading_0 (company_id, vdate),
   KEY ix_pbp_rcn_tr_prod_grading_1 (parent_detail_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of bank statements taken for reconciliation (SaveBankStatement; bank_id the bank ledger, trans_id the bank reference).
+CREATE TABLE log_bank_statement (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), bank_id char(36), txn_date datetime,
+  debit_credit int DEFAULT 0, amount decimal(20,6) DEFAULT 0, cheque_no varchar(50), value_date datetime, remark varchar(500), trans_id varchar(100),
+  type varchar(50), branch_id char(36), sync_state int DEFAULT 0, KEY ix_log_bank_statement_0 (company_id),
+  KEY ix_log_bank_statement_1 (bank_id, txn_date)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Loyalty points earned and redeemed by POS customers (SaveEtLoyaltyPoints; earn_redeem 0 earned, 1 redeemed; vid the invoice or, for the opening points, the customer).
+CREATE TABLE et_loyalty_point (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  vno varchar(100), counter_id char(36), party_id char(36), card_type_id char(36), earn_redeem int DEFAULT 0, vdate datetime,
+  points decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_loyalty_point_0 (company_id, vid), KEY ix_et_loyalty_point_1 (party_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Items customers asked for that were not in stock (SaveWanting), until processed (ProcessWanting).
+CREATE TABLE log_wanting (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), item_id char(36), item_name varchar(200),
+  processed int DEFAULT 0, processed_at datetime, sync_state int DEFAULT 0, KEY ix_log_wanting_0 (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Requests to issue material to production for a day and category (SaveProcessIssueRequest): the item, the quantity asked and the quantity produced now.
+CREATE TABLE tr_process_issue_request (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), for_date datetime, category_id char(36),
+  item_id char(36), qty decimal(20,6) DEFAULT 0, produced_now decimal(20,6) DEFAULT 0, sync_state int DEFAULT 0,
+  KEY ix_tr_process_issue_request_0 (company_id), KEY ix_tr_process_issue_request_1 (for_date)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Opening balances of POS customers by counter (SavePOSCustomerOpening).
+CREATE TABLE et_pos_customer_opening (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), counter_id char(36), pos_party_id char(36),
+  vdate datetime, amount decimal(20,6) DEFAULT 0, debit_credit int DEFAULT 0, remark varchar(500), sync_state int DEFAULT 0,
+  KEY ix_et_pos_customer_opening_0 (company_id, vdate), KEY ix_et_pos_customer_opening_1 (counter_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Functions the inline SQL calls.
