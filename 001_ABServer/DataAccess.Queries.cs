@@ -35,6 +35,7 @@ namespace ABServer
             PopulateGetLicence();
             PopulateGetIntegration();
             PopulateGetImport();
+            PopulateGetGST();
         }
 
         static void PopulateAllSetSubQueries()
@@ -60,6 +61,7 @@ namespace ABServer
             PopulateSetLicence();
             PopulateSetIntegration();
             PopulateSetImport();
+            PopulateSetGST();
         }
     }
 }
