@@ -36,6 +36,7 @@ namespace ABServer
             PopulateGetIntegration();
             PopulateGetImport();
             PopulateGetGST();
+            PopulateGetPOS();
         }
 
         static void PopulateAllSetSubQueries()
@@ -62,6 +63,7 @@ namespace ABServer
             PopulateSetIntegration();
             PopulateSetImport();
             PopulateSetGST();
+            PopulateSetPOS();
         }
     }
 }
