@@ -29,6 +29,7 @@ namespace ABServer
             PopulateGetDocuments();
             PopulateGetHR();
             PopulateGetCRM();
+            PopulateGetCRMSupport();
             PopulateGetApproval();
             PopulateGetSync();
             PopulateGetMisc();
@@ -56,6 +57,7 @@ namespace ABServer
             PopulateSetDocuments();
             PopulateSetHR();
             PopulateSetCRM();
+            PopulateSetCRMSupport();
             PopulateSetApproval();
             PopulateSetSync();
             PopulateSetMisc();

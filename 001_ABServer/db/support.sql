@@ -41,6 +41,7 @@ CREATE TABLE ab_accounts (
   demo_done int NOT NULL DEFAULT 0,
   dsk_log_count int NOT NULL DEFAULT 0,
   mob_log_count int NOT NULL DEFAULT 0,
+  target_product int NOT NULL DEFAULT 0,
   KEY ix_ab_accounts_email (email_id),
   KEY ix_ab_accounts_enterprise (enterprise_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -77,6 +78,14 @@ CREATE TABLE partner_onboarding (
   support_contact_person varchar(100) NULL,
   last_name varchar(50) NULL,
   support_phone_no varchar(50) NULL,
+  first_name varchar(50) NULL, email varchar(100) NULL, phone_no varchar(50) NULL, under_partner_code varchar(10) NULL,
+  category int NOT NULL DEFAULT 0, state varchar(45) NULL, country varchar(45) NULL, pincode varchar(10) NULL, website varchar(100) NULL,
+  web_address varchar(200) NULL, gst_no varchar(20) NULL, longitude varchar(30) NULL, latitude varchar(30) NULL, type_of_industry varchar(100) NULL,
+  commission_rate decimal(20,6) NOT NULL DEFAULT 0, field_manager_id char(36) NULL, support_manager_id char(36) NULL, about_practice text NULL,
+  about_clients text NULL, accounting_service text NULL, product_service text NULL, head_approved int NOT NULL DEFAULT 0, head_approver_id char(36) NULL,
+  head_approval_remark varchar(200) NULL, finance_approved int NOT NULL DEFAULT 0, finance_approver_id char(36) NULL,
+  finance_approval_remark varchar(200) NULL, facilitator_approved int NOT NULL DEFAULT 0, facilitator_approver_id char(36) NULL,
+  facilitator_approval_remark varchar(200) NULL, inactive int NOT NULL DEFAULT 0,
   KEY ix_partner_onboarding_code (partner_code)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
