@@ -1785,7 +1785,7 @@ namespace Integration
 			 
 			 if(!offlinemode)
 			 {
-				if (HostingEnvironment.ApplicationPhysicalPath != null)
+				if (AppDomain.CurrentDomain.GetData(".appPath") != null) // hosted by ASP.NET; touching HostingEnvironment otherwise empties appSettings on Mono
 				 {
 					 serviceRootExePath = HostingEnvironment.ApplicationPhysicalPath + "\\bin";
 				 }
@@ -1797,7 +1797,7 @@ namespace Integration
 
 			 else
 			 {
-                if (HostingEnvironment.ApplicationPhysicalPath != null)
+                if (AppDomain.CurrentDomain.GetData(".appPath") != null)
 				{
 					 serviceRootExePath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
 				} 
