@@ -249,9 +249,10 @@ namespace ABServer
         /// </summary>
         static readonly string[][] NameLookups = {
             new[] { "mst_location", "name", "branch_id", "to_location_id", "on_behalf_of_branch_id" },
-            new[] { "mst_party", "name", "party_id", "to_party_id", "vendor_id", "requester_id" },
+            new[] { "mst_party", "name", "party_id", "to_party_id", "vendor_id", "requester_id", "customer_id" },
             new[] { "mst_document_category", "name", "category_id" },
-            new[] { "mst_sales_executive", "name", "salesman_id" },
+            new[] { "mst_sales_executive", "name", "salesman_id", "account_manager_id" },
+            new[] { "mst_jobcard_service_item", "name", "service_item_id" },
             new[] { "mst_agent_broker", "name", "agent_id" },
             new[] { "mst_warehouse", "name", "warehouse_id", "to_warehouse_id", "finish_warehouse_id", "rm_warehouse_id" },
             new[] { "mst_transporter", "name", "shipping_company_id" },
@@ -832,7 +833,6 @@ namespace ABServer
                 " left outer join tr_invoice_gsp_response gsp on gsp.id = (select r.id from tr_invoice_gsp_response r where r.bill_id = i.id order by r.updated_at desc limit 1) " +
                 " where i.enterprise_id = @0 and i.company_id = @1 and i.id in (@2) order by i.vdate, i.vno, det.sr_no";
             m_ListGetSubQuery.Add(GetQuerySubType.DownloadEInvoiceJson, new Query(GSTDocument));
-            m_ListGetSubQuery.Add(GetQuerySubType.DownloadEWayBillJson, new Query(GSTDocument.Replace("@3", "0")));
             // The documents to ask the portal about or to cancel there (@2: quoted ids).
             const string GSTBills = "select i.id, i.id as bill_id, i.vtype, i.vno, i.vdate, loc.gst_no as location_gst_no, i.eway_bill_no, i.eway_cancel_date, " +
                 " (select r.Irn from tr_invoice_gsp_response r where r.bill_id = i.id order by r.updated_at desc limit 1) as irn from tr_invoice i " +

@@ -96,6 +96,64 @@ namespace ABServer
                 " and ifnull(m.cancel_flag, 0) = 0 @4 group by m.value_1, m.value_2, m.value_3 having sum(case when m.ri_tag = 0 then m.qty else -m.qty end) > 0 order by m.value_1"));
             #endregion
 
+            #region Jobcards
+            const string jobcard_head = "j.id, j.vtype, j.vno, j.vdate, j.branch_id, j.customer_id, (select x.name from mst_party x where x.id = j.customer_id) as customer_name, " +
+                " j.service_item_id, (select x.name from mst_jobcard_service_item x where x.id = j.service_item_id) as service_item_name, j.description_of_item, j.issue_reported, " +
+                " j.expected_delivery_datetime, j.estimation_given, j.closed ";
+            // Jobcards open for a document of a type (@2 the caller's conditions on j: branch, not
+            // yet billed, closed for a job invoice).
+            m_ListGetSubQuery.Add(GetQuerySubType.FillPendingJobcard, new Query(
+                "select " + jobcard_head + " from tr_jobcard j where j.enterprise_id = @0 and j.company_id = @1 and ifnull(j.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " @2 order by j.vdate desc, j.num desc"));
+            // Jobcards of a period (@2..@3; @4 the branches on j) not yet closed.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPendingJobcardForClosed, new Query(
+                "select " + jobcard_head + ", j.remark from tr_jobcard j where j.enterprise_id = @0 and j.company_id = @1 and date(j.vdate) between date(@2) and date(@3) " +
+                " and ifnull(j.closed, 0) = 0 and ifnull(j.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4 order by j.vdate, j.num"));
+            // A jobcard (@2) with its lines, as a document made from it reads it.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetJobCardInfo, new Query(
+                "select j.id, j.customer_id, (select x.name from mst_party x where x.id = j.customer_id) as customer_name, j.account_manager_id, " +
+                " (select x.name from mst_sales_executive x where x.id = j.account_manager_id) as account_manager_name, j.salesman_id, " +
+                " (select x.name from mst_sales_executive x where x.id = j.salesman_id) as salesman_name, j.description_of_item, " +
+                " (select x.name from mst_jobcard_service_item x where x.id = j.service_item_id) as service_item_name, j.issue_reported, d.id as detail_id, d.item_id, " +
+                " (select x.name from mst_item x where x.id = d.item_id) as item_name, d.sub_item_id, (select x.name from mst_sub_item x where x.id = d.sub_item_id) as sub_item_name, " +
+                " d.attribute1_id, d.attribute2_id, d.attribute3_id, d.attribute4_id, d.attribute5_id, d.item_master_udf1, d.item_master_udf2, d.item_master_udf3, d.item_master_udf4, " +
+                " d.item_master_udf5, d.unit_id, (select x.name from mst_item_unit x where x.id = d.unit_id) as unit_name, d.qty, d.rate, d.amount from tr_jobcard j " +
+                " left outer join tr_jobcard_detail d on d.vid = j.id where j.enterprise_id = @0 and j.company_id = @1 and j.id = @2 order by d.sr_no"));
+            // A jobcard (@2) to bill: its services and parts and the material issued against it
+            // (less what came back), each with the GST of its item today.
+            string item_tax = " left outer join mst_item it on it.id = x.item_id left outer join mst_gst_tax gt on gt.id = (select g.id from mst_gst_tax g " +
+                " where g.master_id = it.gst_classification_id and date(g.effective_from) <= curdate() order by g.effective_from desc limit 1) " +
+                " left outer join mst_tax_code tc on tc.id = gt.tax_code_id";
+            m_ListGetSubQuery.Add(GetQuerySubType.GetJobCardBillingInfo, new Query(
+                "select j.id, j.customer_id, (select p.name from mst_party p where p.id = j.customer_id) as customer_name, j.salesman_id, " +
+                " (select s.name from mst_sales_executive s where s.id = j.salesman_id) as salesman_name, j.udf1, j.udf2, j.udf3, j.udf4, j.udf5, x.item_id, it.name as item_name, " +
+                " x.sub_item_id, (select s.name from mst_sub_item s where s.id = x.sub_item_id) as sub_item_name, gt.tax_code_id as tax_id, ifnull(tc.rate, 0) as tax_rate, " +
+                " ifnull(gt.cess_rate, 0) as cess_rate, ifnull(gt.cess_calculation, 0) as cess_calculation, ifnull(gt.state_cess_rate, 0) as state_cess_rate, " +
+                " ifnull(gt.state_cess_calculation, 0) as state_cess_calculation, ifnull(gt.state_cess_on, 0) as state_cess_on, ifnull(x.unit_id, it.stock_unit_id) as unit_id, " +
+                " (select u.name from mst_item_unit u where u.id = ifnull(x.unit_id, it.stock_unit_id)) as unit_name, x.qty, x.amount from tr_jobcard j inner join (" +
+                "  select d.vid as jobcard_id, d.item_id, d.sub_item_id, d.unit_id, d.qty, d.amount, d.sr_no from tr_jobcard_detail d where d.company_id = @1 and d.vid = @2 " +
+                "  union all select m.jobcard_id, d.item_id, d.sub_item_id, d.unit_id, (case when ifnull(d.ri_tag, 1) = 1 then d.qty else -d.qty end), " +
+                "  (case when ifnull(d.ri_tag, 1) = 1 then d.amount else -d.amount end), 1000 + d.sr_no from tr_jobcard_material m inner join tr_jobcard_material_detail d on d.vid = m.id " +
+                "  where m.company_id = @1 and m.jobcard_id = @2 and ifnull(m.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + ") x on x.jobcard_id = j.id " + item_tax +
+                " where j.enterprise_id = @0 and j.company_id = @1 and j.id = @2 order by x.sr_no"));
+            const string jobcard_extra = ", m.customer_id, (select x.name from mst_party x where x.id = m.customer_id) as customer_name, m.service_item_id, " +
+                " (select x.name from mst_jobcard_service_item x where x.id = m.service_item_id) as service_item_name, m.closed";
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Jobcard, new Query(EditListText("tr_jobcard", "m", "m.amount", false, jobcard_extra)));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Jobcard_Material, new Query(EditListText("tr_jobcard_material", "m", "m.amount", true,
+                ", m.jobcard_id, (select x.vno from tr_jobcard x where x.id = m.jobcard_id) as jobcard_no")));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_Jobcard, new Query(PrintText("tr_jobcard",
+                "branch_id, customer_id, salesman_id, account_manager_id, service_item_id, category_id, warehouse_id", "tr_jobcard_detail", RecordLineColumns, true, "", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_JobcardMaterial, new Query(PrintText("tr_jobcard_material",
+                "branch_id, party_id, salesman_id, category_id, warehouse_id", "tr_jobcard_material_detail", RecordLineColumns, true,
+                ", (select x.vno from tr_jobcard x where x.id = h.jobcard_id) as jobcard_no")));
+            #endregion
+
+            // Serials written off as wastage (@2 the caller's conditions), keyed as the serial range
+            // stock balance reads them.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetWastageSerialNoRangeBased, new Query(
+                "select w.branch_id as location_id, w.warehouse_id, w.item_id, w.serial_no, w.vid, w.vtype, w.vdate from tr_multi_detail_wastage w " +
+                " where w.enterprise_id = @0 and w.company_id = @1 @2 order by w.item_id, w.serial_no"));
+
             #region Documents pulled from another company
             // Run in the other company's database: its sales invoices to the customer that stands
             // for this company (@0 its company, @1 the customer, @2..@3 the period), by line.

@@ -1383,6 +1383,97 @@ CREATE TABLE et_pos_customer_opening (
   KEY ix_et_pos_customer_opening_0 (company_id, vdate), KEY ix_et_pos_customer_opening_1 (counter_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Jobcards: an item brought in for service (service_item_id, what is wrong, what came with it), the services and parts on it (tr_jobcard_detail), closed when done.
+CREATE TABLE tr_jobcard (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(500), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, accessories_received varchar(250),
+  account_manager_id char(36), category_id char(36), closed int DEFAULT 0, customer_id char(36), description_of_item varchar(250),
+  estimation_given decimal(20,6) DEFAULT 0, estimation_labour decimal(20,6) DEFAULT 0, expected_delivery_datetime datetime, issue_reported varchar(500),
+  ref_date datetime, ref_no varchar(100), remark_on_item_condition varchar(250), salesman_id char(36), service_item_id char(36), warehouse_id char(36),
+  closed_date datetime, KEY ix_tr_jobcard_0 (company_id, vdate)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Services and parts of jobcards.
+CREATE TABLE tr_jobcard_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(45),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(500), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_jobcard_detail_0 (company_id, vid), KEY ix_tr_jobcard_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Material issued to or taken back from jobcards (jobcard_id), and dismantled.
+CREATE TABLE tr_jobcard_material (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, branch_id char(36),
+  approval_status int DEFAULT 0, document_status int DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0,
+  amount decimal(20,6) DEFAULT 0, user_id char(36), prefix varchar(100), num int DEFAULT 0, suffix varchar(100), vno varchar(100), vdate datetime,
+  remark varchar(500), udf1 varchar(100), udf2 varchar(100), udf3 varchar(100), udf4 varchar(100), udf5 varchar(100), ledger_attribute1_id char(36),
+  ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
+  cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, jobcard_id char(36),
+  party_id char(36), warehouse_id char(36), category_id char(36), salesman_id char(36), KEY ix_tr_jobcard_material_0 (company_id, vdate),
+  KEY ix_tr_jobcard_material_1 (jobcard_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Lines of tr_jobcard_material.
+CREATE TABLE tr_jobcard_material_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, branch_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36),
+  attribute5_id char(36), gpack_unit_id char(36), gpack_qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0,
+  effective_rate decimal(20,6) DEFAULT 0, mark_up decimal(20,6) DEFAULT 0, advance_amount decimal(20,6) DEFAULT 0, barcode varchar(45),
+  bundle_parent_id char(36), bundle_qty decimal(20,6) DEFAULT 0, cess_amount decimal(20,6) DEFAULT 0, cess_rate decimal(20,6) DEFAULT 0,
+  cgst_ledger_id char(36), cgst_tax_amount decimal(20,6) DEFAULT 0, cgst_tax_rate decimal(20,6) DEFAULT 0, dealer_markup_per decimal(20,6) DEFAULT 0,
+  dealer_rate decimal(20,6) DEFAULT 0, document_misc1_value decimal(20,6) DEFAULT 0, document_misc2_value decimal(20,6) DEFAULT 0,
+  document_misc3_value decimal(20,6) DEFAULT 0, einvoice_description varchar(250), free_qty decimal(20,6) DEFAULT 0,
+  grand_pack_qty decimal(20,6) DEFAULT 0, grand_pack_unit_id char(36), gross decimal(20,6) DEFAULT 0, igst_ledger_id char(36),
+  igst_tax_amount decimal(20,6) DEFAULT 0, igst_tax_rate decimal(20,6) DEFAULT 0, item_id char(36), item_master_udf1 varchar(100),
+  item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100), item_master_udf5 varchar(100),
+  less_adv_claimed_amt decimal(20,6) DEFAULT 0, line_level_barcode varchar(100), markup_percentage decimal(20,6) DEFAULT 0,
+  misc1_rate decimal(20,6) DEFAULT 0, misc1_value decimal(20,6) DEFAULT 0, misc2_rate decimal(20,6) DEFAULT 0, misc2_value decimal(20,6) DEFAULT 0,
+  misc3_rate decimal(20,6) DEFAULT 0, misc3_value decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0, other_cess_amount decimal(20,6) DEFAULT 0,
+  other_cess_rate decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, pack_unit_id char(36), posting_gl_id char(36),
+  print_description varchar(600), project_id char(36), project_activity_id char(36), promo_discount_qty decimal(20,6) DEFAULT 0,
+  promo_discount_value decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, remark varchar(500), rev_cgst_ledger_id char(36),
+  rev_cgst_tax_amount decimal(20,6) DEFAULT 0, rev_igst_ledger_id char(36), rev_igst_tax_amount decimal(20,6) DEFAULT 0, rev_sgst_ledger_id char(36),
+  rev_sgst_tax_amount decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, sales_rate decimal(20,6) DEFAULT 0, sales_return int DEFAULT 0,
+  salesman_id char(36), service_date datetime, service_location varchar(100), sgst_ledger_id char(36), sgst_tax_amount decimal(20,6) DEFAULT 0,
+  sgst_tax_rate decimal(20,6) DEFAULT 0, site_id char(36), state_cess_amount decimal(20,6) DEFAULT 0, state_cess_rate decimal(20,6) DEFAULT 0,
+  sub_item_id char(36), tare decimal(20,6) DEFAULT 0, tax_id char(36), tax_amount decimal(20,6) DEFAULT 0, tax_rate decimal(20,6) DEFAULT 0,
+  taxable decimal(20,6) DEFAULT 0, unit_id char(36), warehouse_id char(36), wholesale_markup_per decimal(20,6) DEFAULT 0,
+  wholesale_rate decimal(20,6) DEFAULT 0, work_order_id char(36), sync_state int DEFAULT 0, `sequence` int AS (sr_no) VIRTUAL,
+  KEY ix_tr_jobcard_material_detail_0 (company_id, vid), KEY ix_tr_jobcard_material_detail_1 (item_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Serial numbers of serial-range items written off as wastage (serial_no a number of the range).
+CREATE TABLE tr_multi_detail_wastage (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  detail_id char(36), item_id char(36), serial_no bigint, branch_id char(36), warehouse_id char(36), vdate datetime, sync_state int DEFAULT 0,
+  KEY ix_tr_multi_detail_wastage_0 (company_id, vid), KEY ix_tr_multi_detail_wastage_1 (item_id, serial_no)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Functions the inline SQL calls.
 DELIMITER $$
 
