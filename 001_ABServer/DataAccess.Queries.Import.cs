@@ -24,6 +24,14 @@ namespace ABServer
                 " union all select i.id, i.lanreria_mdb_id, " + (int)ABGeneral.AbMenuMaster.ITEM_MASTER_IMPORT_LANRERIA + " from mst_item i " +
                 " where i.enterprise_id = @0 and i.company_id = @1 and ifnull(i.lanreria_mdb_id, '') <> ''"));
 
+            // The items as the earlier desktop program's item save reads them back.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetItemInfoFromLANRERIA, new Query(
+                "select i.id, i.group_id, i.item_category_id, i.stock_unit_id, i.pack_unit_id, i.gpack_unit_id, i.gst_classification_id, i.vat_tax_id, " +
+                " i.stock_vs_pack, i.pack_vs_gpack from mst_item i where i.id = @0"));
+            // The stock unit of every item of the enterprise, for its opening stock.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetItemInfoAtOpeningFromLANRERIA, new Query(
+                "select i.id as item_id, i.stock_unit_id as unit_id from mst_item i where i.enterprise_id = @0"));
+
             // Documents brought from Tally (@2: their vtypes) with the Tally ids they had.
             m_ListGetSubQuery.Add(GetQuerySubType.GetTallyImportLog, new Query(
                 "select g.id, g.vid, g.vtype, g.tally_id, g.updated_at, " +

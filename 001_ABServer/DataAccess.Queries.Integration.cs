@@ -16,6 +16,33 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.fltWooCommerceShopName, new Query(
                 "select distinct i.user_id as ID, i.user_id as name from con_setup_integration i where i.enterprise_id = @0 and i.company_id = @1 " +
                 " and i.int_type = " + (int)Integration.AbIntegrationType.WooCommerce + " and ifnull(i.user_id, '') <> '' order by i.user_id"));
+
+            // The local record a Zoho record (@3, of the kind @2) is linked to.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetFentemexIDForZohoID, new Query(
+                "select m.ab_id from con_zoho_mapping m where m.enterprise_id = @0 and m.company_id = @1 and m.vtype = @2 and m.zoho_id = @3 order by m.updated_at desc"));
+
+            // The customers (retailers) of every company of the enterprise, changed since the
+            // date (@1: the caller's condition on it, @2).
+            m_ListGetSubQuery.Add(GetQuerySubType.PullRetailerFromFentemex, new Query(
+                "select p.id, p.company_id, p.name, p.code, p.print_name, p.party_gst_no as gst_no, p.pan, p.billing_address, p.billing_country, " +
+                " (select s.name from mst_state s where s.id = p.billing_state_id) as billing_state, (select c.name from mst_city c where c.id = p.billing_city_id) as billing_city, " +
+                " p.billing_pin, p.billing_phone, p.billing_email, p.inactive, p.updated_at from mst_party p " +
+                " where p.enterprise_id = @0 and p.master_type = " + (int)ABGeneral.AbMenuMaster.Customer + " @1 order by p.updated_at"));
+
+            // The sales invoices of a period (@2..@3) made by the companies whose parent is @1,
+            // one row a line.
+            m_ListGetSubQuery.Add(GetQuerySubType.PullSalesFromFentemex, new Query(
+                "select i.id, i.company_id, i.vtype, i.vno, i.vdate, i.party_id, p.name as party_name, p.party_gst_no as party_gst_no, i.bill_amount, " +
+                " d.id as detail_id, d.sr_no, d.item_id, it.name as item_name, it.code as item_code, d.qty, d.rate, d.amount, d.taxable, d.tax_amount, d.tax_rate " +
+                " from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id left outer join mst_party p on p.id = i.party_id left outer join mst_item it on it.id = d.item_id " +
+                " where i.enterprise_id = @0 and i.company_id in (select g.company_id from con_setup_general g where g.parent_company_id = @1) " +
+                " and i.vtype = " + (int)ABGeneral.AbMenuMaster.Invoice + " and ifnull(i.cancel_flag, 0) = 0 and date(i.vdate) between date(@2) and date(@3) " +
+                " order by i.vdate, i.vno, d.sr_no"));
+
+            // The items offered on the marketplace today, in their order.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetMPOfferForTheDay, new Query(
+                "select o.item_id, i.name as item_name, i.code as item_code, i.sales_rate, i.mrp, o.sorting from mst_mp_offer o left outer join mst_item i on i.id = o.item_id " +
+                " where o.enterprise_id = @0 and o.company_id = @1 order by o.sorting"));
         }
 
         static void PopulateSetIntegration()
@@ -65,6 +92,20 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.SaveAmazonReportSettlement, new Query(InsertText("amazon_report_settlement",
                 "id, updated_at, enterprise_id, company_id, settlement_id, start_date, end_date, deposite_date, total_amount, order_id, amount, tcs, charges, promo, " +
                 "net_pay, narration, vendor_type")));
+            #endregion
+
+            #region Logs of documents passed on and the day's offers
+            // A document posted to SAP, logged like a Tally import (tally_id 'SAP POST') so later
+            // runs leave it out.
+            const string PostLog = "id, updated_at, enterprise_id, company_id, vid, vtype, tally_id";
+            m_ListSetSubQuery.Add(SetQuerySubType.InsertInto, new Query(InsertText("log_tally_import", PostLog)));
+            m_ListSetSubQuery.Add(SetQuerySubType.UPDATE, new Query(InsertText("log_tally_import", PostLog)));
+            m_ListSetSubQuery.Add(SetQuerySubType.PlainQuery, new Query(InsertText("log_tally_import", PostLog)));
+
+            // The marketplace's offer of the day: the list replaced in its order.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteMPOfferForTheDay, new Query("delete from mst_mp_offer where enterprise_id = @0 and company_id = @1"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveMPOfferForTheDay, new Query(InsertText("mst_mp_offer",
+                "id, updated_at, enterprise_id, company_id, item_id, master_type, sorting")));
             #endregion
         }
     }

@@ -419,3 +419,29 @@ CREATE TABLE amazon_report_settlement (
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_amazon_report_settlement_company (company_id, settlement_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A local record linked to its Zoho record (vtype: the kind of record).
+CREATE TABLE con_zoho_mapping (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  ab_id char(36) NULL,
+  zoho_id varchar(100) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_con_zoho_mapping_zoho (company_id, vtype, zoho_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The items the marketplace offers today, in their order (master_type: mp_offer).
+CREATE TABLE mst_mp_offer (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  item_id char(36) NULL,
+  master_type int NOT NULL DEFAULT 0,
+  sorting int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_mst_mp_offer_company (company_id, sorting)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
