@@ -25,6 +25,7 @@ namespace ABServer
             PopulateGetSetup();
             PopulateGetReports();
             PopulateGetReports2();
+            PopulateGetPrint();
             PopulateGetWebsite();
             PopulateGetDocuments();
             PopulateGetHR();

@@ -1128,6 +1128,7 @@ CREATE TABLE mst_location (
   predefined int NOT NULL DEFAULT 0,
   location_image longblob NULL,
   approval_status int NOT NULL DEFAULT 0,
+  express_gst_company varchar(50) NULL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_location_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

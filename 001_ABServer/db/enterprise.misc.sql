@@ -59,3 +59,11 @@ CREATE TABLE lic_license_manager (
   info blob NULL,
   UNIQUE KEY ux_lic_license_manager_enterprise (enterprise_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Postal codes with their city and state (the GST portal's addresses are completed from it).
+CREATE TABLE ab_pincode (
+  pincode varchar(10) NOT NULL,
+  city varchar(100) NULL,
+  state varchar(100) NULL,
+  KEY ix_ab_pincode (pincode)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
