@@ -14,8 +14,8 @@ namespace ABServer
     /// terms, KYC documents) kept in con_setup_razorpay, payouts from its RazorpayX account to
     /// vendors, cards and links, the paid callbacks of its payment links and invoices, which post
     /// the receipt against the bill, and the counts of its links. Reads are keyed by ids checked
-    /// as GUIDs; writes go through the parameterized queries SaveUpdate_Integration_Razropay,
-    /// SaveRazorpayContact and UpdatePaymentLinkStatus.
+    /// as GUIDs and passed as parameters; writes go through the parameterized queries
+    /// SaveUpdate_Integration_Razropay, SaveRazorpayContact and UpdatePaymentLinkStatus.
     /// </summary>
     internal static class ABRazorPayIntegration
     {
@@ -41,7 +41,8 @@ namespace ABServer
         static DataRow GetAccount(APIExtendedData apiData)
         {
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, "select * from con_setup_razorpay where enterprise_id = '" + Id(apiData.enterprise_id) + "' and company_id = '" + Id(apiData.company_id) + "'", DatabaseType.Main, out error, true);
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select * from con_setup_razorpay where enterprise_id = @1 and company_id = @2", DatabaseType.Main, out error,
+                new QueryParamML(ParamTypeML.Guid, Id(apiData.enterprise_id)), new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)));
             return AbValidateData.IsNotValidDataSet(ds) ? null : ds.Tables[0].Rows[0];
         }
 
@@ -258,7 +259,8 @@ namespace ABServer
             if (!AbValidateData.IsValidGUID(vendor_id))
                 return new ABServiceRetObject(APIReturnCode.Error, "Invalid Input: vendor_id");
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, "select name, billing_email, billing_phone, bank_account_no, bank_rtgs_no from mst_party where company_id = '" + Id(apiData.company_id) + "' and id = '" + Id(vendor_id) + "'", DatabaseType.Main, out error, true);
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select name, billing_email, billing_phone, bank_account_no, bank_rtgs_no from mst_party where company_id = @1 and id = @2", DatabaseType.Main, out error,
+                new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(vendor_id)));
             if (AbValidateData.IsNotValidDataSet(ds))
                 return new ABServiceRetObject(APIReturnCode.Error, "Vendor not found");
             DataRow v = ds.Tables[0].Rows[0];
@@ -322,7 +324,8 @@ namespace ABServer
             if (!AbValidateData.IsValidGUID(ledger_id))
                 return null;
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, "select name, bank_acct_no, ifsc from mst_ledger where company_id = '" + Id(apiData.company_id) + "' and id = '" + Id(ledger_id) + "'", DatabaseType.Main, out error, true);
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select name, bank_acct_no, rtgs_no as ifsc from mst_ledger where company_id = @1 and id = @2", DatabaseType.Main, out error,
+                new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(ledger_id)));
             return AbValidateData.IsNotValidDataSet(ds) ? null : ds.Tables[0].Rows[0];
         }
 
@@ -394,8 +397,8 @@ namespace ABServer
             if (!AbValidateData.IsValidGUID(bill_id))
                 return new ABServiceRetObject(APIReturnCode.Error, "Invalid bill_id");
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, "select amount, payment_received_id from log_payment_link where company_id = '" + Id(apiData.company_id) + "' and vid = '" + Id(bill_id)
-                + "' and payment_link_type = " + AbPaymentLink.RazorPay.GetHashCode(), DatabaseType.Main, out error, true);
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select amount, payment_received_id from log_payment_link where company_id = @1 and vid = @2 and payment_link_type = @3",
+                DatabaseType.Main, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(bill_id)), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
             if (AbValidateData.IsNotValidDataSet(ds))
                 return new ABServiceRetObject(APIReturnCode.Error, "No Razorpay link for this bill");
             DataRow dr = ds.Tables[0].Rows[0];
@@ -415,8 +418,8 @@ namespace ABServer
             if (apiData == null)
                 return ret;
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, "select updated_at, amount, payment_received_id from log_payment_link where enterprise_id = '" + Id(apiData.enterprise_id)
-                + "' and company_id = '" + Id(apiData.company_id) + "' and payment_link_type = " + AbPaymentLink.RazorPay.GetHashCode(), DatabaseType.Main, out error, true);
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select updated_at, amount, payment_received_id from log_payment_link where enterprise_id = @1 and company_id = @2 and payment_link_type = @3",
+                DatabaseType.Main, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.enterprise_id)), new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
             if (!string.IsNullOrWhiteSpace(error))
                 return new ABServiceRetObject(APIReturnCode.Error, error);
             RazorPayIntegration.StatsticsInfo info = new RazorPayIntegration.StatsticsInfo();
@@ -482,8 +485,8 @@ namespace ABServer
                 ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "Signature mismatch for invoice " + razorpay_invoice_id, "RazorPay_");
                 return "Invalid signature";
             }
-            DataSet ds = FABDataService.GetMisc(apiData, "select vid from log_payment_link where company_id = '" + Id(apiData.company_id) + "' and resp_ref_no = '" + razorpay_invoice_id
-                + "' and payment_link_type = " + AbPaymentLink.RazorPay.GetHashCode(), DatabaseType.Main, out error, true);
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select vid from log_payment_link where company_id = @1 and resp_ref_no = @2 and payment_link_type = @3",
+                DatabaseType.Main, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.String, razorpay_invoice_id), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
             if (AbValidateData.IsNotValidDataSet(ds))
                 return "Invoice not found";
             return PaymentReceived(apiData, ABConvert.ToString(ds.Tables[0].Rows[0]["vid"]), razorpay_payment_id, razorpay_invoice_status);
@@ -498,10 +501,10 @@ namespace ABServer
             if (!string.Equals(status, "paid", StringComparison.OrdinalIgnoreCase))
                 return "Success";
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, "select i.id, i.vno, i.vtype, i.vdate, i.enterprise_id, i.branch_id, i.party_id, mst_party.billing_email, l.amount "
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select i.id, i.vno, i.vtype, i.vdate, i.enterprise_id, i.branch_id, i.party_id, mst_party.billing_email, l.amount "
                 + " from tr_invoice i left outer join mst_party on mst_party.id = i.party_id "
-                + " inner join log_payment_link l on l.vid = i.id and l.payment_link_type = " + AbPaymentLink.RazorPay.GetHashCode()
-                + " where i.company_id = '" + Id(apiData.company_id) + "' and i.id = '" + Id(bill_id) + "'", DatabaseType.Main, out error, true);
+                + " inner join log_payment_link l on l.vid = i.id and l.payment_link_type = @3 where i.company_id = @1 and i.id = @2", DatabaseType.Main, out error,
+                new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(bill_id)), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
             if (AbValidateData.IsNotValidDataSet(ds))
                 return "Bill not found";
             DataRow dr = ds.Tables[0].Rows[0];
