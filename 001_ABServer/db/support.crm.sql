@@ -131,3 +131,38 @@ CREATE TABLE chatbot_info (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, business_type varchar(100) NULL, other_interests varchar(500) NULL,
   email varchar(100) NULL, name varchar(100) NULL, mobile varchar(20) NULL, software_needs varchar(500) NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Figures of each company's use of the product, gathered for the customer analyses.
+CREATE TABLE enterprise_stats (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+   account_manager varchar(100) NULL, amc_upto datetime NULL, aquired_in varchar(100) NULL, asset_count int NOT NULL DEFAULT 0,
+   attendance_count int NOT NULL DEFAULT 0, attribute_option int NOT NULL DEFAULT 0, b2b_inv_count int NOT NULL DEFAULT 0,
+   b2b_inv_count_yearly varchar(100) NULL, b2c_inv_count int NOT NULL DEFAULT 0, b2c_inv_count_yearly varchar(100) NULL,
+   business_vertical varchar(100) NULL, city varchar(100) NULL, company_mobile varchar(100) NULL, constitution int NOT NULL DEFAULT 0,
+   customer_count int NOT NULL DEFAULT 0, dbname varchar(100) NULL, dsk_log_count int NOT NULL DEFAULT 0, einv_count int NOT NULL DEFAULT 0,
+   emp_count int NOT NULL DEFAULT 0, eway_count int NOT NULL DEFAULT 0, eway_count_nos int NOT NULL DEFAULT 0,
+   feedback_count int NOT NULL DEFAULT 0, gst_count int NOT NULL DEFAULT 0, gst_no varchar(100) NULL, int_amazon int NOT NULL DEFAULT 0,
+   int_calveria int NOT NULL DEFAULT 0, int_gstexpress int NOT NULL DEFAULT 0, int_icici int NOT NULL DEFAULT 0,
+   int_indiamart int NOT NULL DEFAULT 0, int_paytm int NOT NULL DEFAULT 0, int_razorpay int NOT NULL DEFAULT 0,
+   int_shopify int NOT NULL DEFAULT 0, inv_transaction_count int NOT NULL DEFAULT 0, invoice_count int NOT NULL DEFAULT 0,
+   is_child_company int NOT NULL DEFAULT 0, is_discontinued int NOT NULL DEFAULT 0, is_eway_used int NOT NULL DEFAULT 0,
+   is_gst_registered int NOT NULL DEFAULT 0, is_gst_used int NOT NULL DEFAULT 0, item_count int NOT NULL DEFAULT 0,
+   last_auto_feedback_on datetime NULL, last_auto_feedback_rating int NOT NULL DEFAULT 0, last_auto_feedback_rem varchar(100) NULL,
+   last_feedback_date datetime NULL, last_feedback_rem varchar(100) NULL, last_invoice_date datetime NULL, last_login_date datetime NULL,
+   last_support_date datetime NULL, last_transaction_date datetime NULL, location int NOT NULL DEFAULT 0, login_count int NOT NULL DEFAULT 0,
+   mob_log_count int NOT NULL DEFAULT 0, own_sms int NOT NULL DEFAULT 0, own_whatsapp int NOT NULL DEFAULT 0,
+   payroll_count int NOT NULL DEFAULT 0, pos_customer_count int NOT NULL DEFAULT 0, product_type int NOT NULL DEFAULT 0,
+   registration_days int NOT NULL DEFAULT 0, sales_partner_code varchar(100) NULL, state varchar(100) NULL, subscription_year datetime NULL,
+   subscription_year_end datetime NULL, support_count int NOT NULL DEFAULT 0, tds_count int NOT NULL DEFAULT 0,
+   team_size int NOT NULL DEFAULT 0, train_duration int NOT NULL DEFAULT 0, train_level int NOT NULL DEFAULT 0,
+   train_status int NOT NULL DEFAULT 0, transaction_count int NOT NULL DEFAULT 0, turnover decimal(20,6) NOT NULL DEFAULT 0,
+   usage_period int NOT NULL DEFAULT 0, use_batch int NOT NULL DEFAULT 0, use_branch int NOT NULL DEFAULT 0,
+   use_garment int NOT NULL DEFAULT 0, use_markup int NOT NULL DEFAULT 0, use_multi_currency int NOT NULL DEFAULT 0,
+   use_multi_unit int NOT NULL DEFAULT 0, use_serial int NOT NULL DEFAULT 0, use_warehouse int NOT NULL DEFAULT 0,
+   user_mobile varchar(100) NULL, users int NOT NULL DEFAULT 0, vendor_count int NOT NULL DEFAULT 0, KEY ix_enterprise_stats_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE enterprise_stats_voucherwise_count (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, voucher_name varchar(100) NULL,
+  trans_count int NOT NULL DEFAULT 0, KEY ix_enterprise_stats_voucherwise_count_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
