@@ -90,14 +90,22 @@ namespace Tests.Server
                 {
                     return;
                 }
-                email = "first.jobs." + Guid.NewGuid().ToString("N").Substring(0, 12) + "@example.com";
-                registered = JObject.Parse(Ok(Send("RegistrationService", "RegisterUser", new JObject
+                JObject answer = null;
+                // A company's code is the next free one when registration starts and is written when
+                // it ends: another registration on the same database in between (another run of the
+                // suite) takes it first, and this one is refused; it is then sent again.
+                for (int attempt = 0; attempt < 3 && (answer == null || ((string)answer["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
                 {
-                    ["email_user_id"] = email, ["password"] = Password, ["title"] = "Ms", ["first_name"] = "Asha", ["last_name"] = "Rao",
-                    ["enterprise_name"] = "Asha Traders", ["business_name"] = "Asha Traders", ["business_type"] = 1, ["contact_number"] = "9876543210",
-                    ["city"] = "Pune", ["state"] = "Maharashtra", ["country"] = "IN", ["pincode"] = "411001",
-                    ["enterprise_creation_mode"] = (int)ABEnterpriseCreationMode.NORMAL,
-                }, null)));
+                    email = "first.jobs." + Guid.NewGuid().ToString("N").Substring(0, 12) + "@example.com";
+                    answer = Send("RegistrationService", "RegisterUser", new JObject
+                    {
+                        ["email_user_id"] = email, ["password"] = Password, ["title"] = "Ms", ["first_name"] = "Asha", ["last_name"] = "Rao",
+                        ["enterprise_name"] = "Asha Traders", ["business_name"] = "Asha Traders", ["business_type"] = 1, ["contact_number"] = "9876543210",
+                        ["city"] = "Pune", ["state"] = "Maharashtra", ["country"] = "IN", ["pincode"] = "411001",
+                        ["enterprise_creation_mode"] = (int)ABEnterpriseCreationMode.NORMAL,
+                    }, null);
+                }
+                registered = JObject.Parse(Ok(answer));
                 string user_info = Ok(Send("ABDataService", "LoginUser?login_id=" + Uri.EscapeDataString(email) + "&password=" + Uri.EscapeDataString(Password), null,
                     new JObject { ["apikey"] = ApiKey, ["username"] = email, ["password"] = ABConvert.EncryptPassword(Password) }));
                 logged_in = JObject.Parse(ABConvert.DecryptWebRequest(user_info));
