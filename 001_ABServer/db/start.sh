@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts MariaDB (127.0.0.1:3306) and Redis (127.0.0.1:6379) for the server and loads the schema files beside this
 # script: enterprise.sql, support.sql, absupport.sql into their databases, company.sql into the company databases
-# that company creation names (ab038; ab_partner for partners), which every company shares by its ids.
+# that company creation names (ab038; ab_partner for partners), which every company shares by its ids, and
+# demo, the company database the sync and table-list operations name.
 # Idempotent: a server already answering is left as it is; the databases are loaded afresh.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
@@ -29,8 +30,8 @@ sql -e "CREATE USER IF NOT EXISTS 'abserver'@'127.0.0.1' IDENTIFIED BY 'abserver
         GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'localhost' WITH GRANT OPTION;
         SET GLOBAL log_bin_trust_function_creators = 1;"
 # A database's schema is <file>.sql followed by <file>.<area>.sql, in name order.
-for name in enterprise support absupport ab038 ab_partner; do
-  file=$name; case $name in ab038|ab_partner) file=company;; esac
+for name in enterprise support absupport ab038 ab_partner demo; do
+  file=$name; case $name in ab038|ab_partner|demo) file=company;; esac
   if [ -f "$here/$file.sql" ]; then
     sql -e "DROP DATABASE IF EXISTS \`$name\`; CREATE DATABASE \`$name\` CHARACTER SET utf8mb4;"
     cat "$here/$file.sql" $(ls "$here/$file".*.sql 2>/dev/null | sort) | sql "$name"
