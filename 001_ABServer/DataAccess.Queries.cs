@@ -39,6 +39,7 @@ namespace ABServer
             PopulateGetImport();
             PopulateGetGST();
             PopulateGetPOS();
+            PopulateGetGSTJob();
         }
 
         static void PopulateAllSetSubQueries()
@@ -67,6 +68,7 @@ namespace ABServer
             PopulateSetImport();
             PopulateSetGST();
             PopulateSetPOS();
+            PopulateSetGSTJob();
         }
     }
 }

@@ -36,14 +36,15 @@ namespace Tests
         public readonly string BaseUrl;
         public readonly List<Received> Requests = new List<Received>();
 
-        public StandInServer(Func<Received, Reply> handler)
+        /// <summary>On a free port, or at baseUrl where the server under test is set to find it.</summary>
+        public StandInServer(Func<Received, Reply> handler, string baseUrl = null)
         {
             this.handler = handler;
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            BaseUrl = "http://127.0.0.1:" + port;
+            BaseUrl = baseUrl == null ? "http://127.0.0.1:" + port : baseUrl.TrimEnd('/');
             listener.Prefixes.Add(BaseUrl + "/");
             listener.Start();
             thread = new Thread(Serve) { IsBackground = true };

@@ -212,7 +212,7 @@ namespace ABGeneral
         WorkOrder = 188,
         accounts_creditnote = 189,
         accounts_material_ind = 190,
-        accounts_sales_bill = 191,
+        accounts_sales_bill = SalesInvoice,
         materials_issues = 192,
         materials_receipts_order = 193,
         rMaterialRequisition = 194,

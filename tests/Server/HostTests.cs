@@ -25,12 +25,15 @@ namespace Tests.Server
 
         public string BaseUrl { get; }
 
+        /// <summary>The host's exe: its config names the addresses of the outside services.</summary>
+        public string Exe { get; }
+
         /// <summary>The ABServer.dll beside the host exe: the test reads the code's own enum values from it.</summary>
         public Assembly Server { get; }
 
         public HostFixture()
         {
-            string exe = FindHostExe();
+            string exe = Exe = FindHostExe();
             int port = FreePort();
             bool mono = Type.GetType("Mono.Runtime") != null;
             var info = new ProcessStartInfo
