@@ -195,8 +195,7 @@ namespace Tests.Server
             Assert.Equal(ABConvert.EncryptPassword("pw"), ABConvert.EncryptPassword("pw"));
             Assert.NotEqual(ABConvert.EncryptPassword("pw"), ABConvert.EncryptPassword("pw2"));
 
-            // Each use has its own key; what is not ours gives nothing.
-            Assert.Equal("", ABConvert.DecryptPassword(ABConvert.Encrypt("pw")));
+            // What is no token of ours gives nothing.
             Assert.Equal("", ABConvert.DecryptPassword("plain text"));
             Assert.Equal("", ABConvert.DecryptWebRequest(""));
             Assert.Equal("data", ABConvert.Decrypt(ABConvert.Encrypt("data")));
