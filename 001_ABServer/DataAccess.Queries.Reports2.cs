@@ -58,13 +58,39 @@ namespace ABServer
         const string ContraLedgerName = " ifnull(CL.name, (select L2.name from et_transaction_master T2 inner join mst_ledger L2 on L2.id = T2.gl_id " +
             " where T2.company_id = TM.company_id and T2.vid = TM.vid and T2.debit_credit <> TM.debit_credit order by T2.amount desc limit 1)) ";
 
-        /// <summary>Every sales-side (or purchase-side) document kind, for an IN list.</summary>
-        static string SideVtypes(AbSalesPurchase side, params string[] without)
+        /// <summary>
+        /// Document kinds for IN lists (each at least one number): PurchaseSide every kind of the
+        /// purchase side, Purchases those without the returns and notes, ReturnsAndNotes the
+        /// returns, credit and debit notes of either side, DebitNotes the debit notes.
+        /// </summary>
+        internal static string PurchaseSide { get { return purchase_side ?? (purchase_side = Vtypes(v => IsPurchaseSide(v))); } }
+        internal static string Purchases { get { return purchases ?? (purchases = Vtypes(v => IsPurchaseSide(v) && !NameHas(v, "return", "credit", "debit"))); } }
+        internal static string ReturnsAndNotes { get { return returns_and_notes ?? (returns_and_notes = Vtypes(v => NameHas(v, "return", "credit", "debit"))); } }
+        internal static string DebitNotes { get { return debit_notes ?? (debit_notes = Vtypes(v => NameHas(v, "debit"))); } }
+        static string purchase_side, purchases, returns_and_notes, debit_notes;
+        static ILookup<int, string> menu_names;
+
+        static bool IsPurchaseSide(AbMenuMaster v)
         {
-            return string.Join(", ", Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>()
-                .Where(v => (int)v > 0 && (int)v <= 1000 && ABConvertBusiness.GetSalesOrPurchase(v) == side
-                    && !without.Any(w => v.ToString().IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0))
-                .Select(v => (int)v).Distinct().OrderBy(v => v));
+            return ABConvertBusiness.GetSalesOrPurchase(v) == AbSalesPurchase.Purchase || v == AbMenuMaster.FormInvoiceImport || v == AbMenuMaster.FormInvoiceArrival;
+        }
+
+        /// <summary>Whether one of the names of a menu number holds one of the words.</summary>
+        static bool NameHas(AbMenuMaster v, params string[] words)
+        {
+            if (menu_names == null)
+            {
+                string[] names = Enum.GetNames(typeof(AbMenuMaster));
+                menu_names = names.ToLookup(n => (int)Enum.Parse(typeof(AbMenuMaster), n));
+            }
+            return menu_names[(int)v].Any(n => words.Any(w => n.IndexOf(w, StringComparison.OrdinalIgnoreCase) >= 0));
+        }
+
+        static string Vtypes(Func<AbMenuMaster, bool> pick)
+        {
+            var list = Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Select(v => (int)v).Where(v => v > 0 && v <= 1000).Distinct()
+                .Where(v => pick((AbMenuMaster)v)).OrderBy(v => v).ToList();
+            return list.Count == 0 ? "0" : string.Join(", ", list);
         }
 
         #endregion
@@ -76,6 +102,7 @@ namespace ABServer
             PopulateGetReportsOutstanding();
             PopulateGetReportsRegisters();
             PopulateGetReportsStock();
+            PopulateGetReportsGST();
         }
 
         #region Ledgers and statements
@@ -380,6 +407,111 @@ namespace ABServer
             // Receipts up to @3, the latest first.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockAgeing_Receiving, new Query(
                 "select ST.item_id, ST.sub_item_id, ST.vdate, ST.qty from et_stock ST " + StockRowsTo + " and ST.ri_tag = 0 order by ST.vdate desc, ST.vno desc"));
+        }
+
+        #endregion
+
+        #region GST returns
+
+        /// <summary>
+        /// Outward supplies for GSTR-1 (G): each sales invoice or note (H) by tax rate, with the
+        /// buyer's GSTIN (the document's, else the party's), its state and the supplying
+        /// location's, and the taxes summed; @4 narrows the documents (H, LOC).
+        /// </summary>
+        static string GstSupplies(bool notes)
+        {
+            return " (select H.id as voucher_id, H.vtype, H.vno as InvNo, H.vdate as InvDate, H.vno, H.vdate, H.bill_amount as invoice_value, H.taxable_total, H.bill_amount, " +
+                " H.gst_type, ifnull(H.rcm_applicable, 0) as rcm, ifnull(H.e_comm_party_gst, '') as e_commerce_gstin, H.reason_for_issue_note as reason, H.shipping_tracking_no, " +
+                " H.shipping_date, PORT.code as port_code, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, ifnull(P.gst_category, 0) as gst_category, " +
+                " ifnull(P.inactive_gstn, 0) as inactive_gstn, P.gst_effective_from, H.party_id, P.name as party_name, concat(ifnull(POS.code, ''), '-', ifnull(POS.name, '')) as place_of_supply, " +
+                " POS.code as party_state_code, POS.name as party_state, LS.code as location_state_code, LS.name as location_state, LOC.gst_no as location_gstin, H.branch_id, " +
+                " case when ifnull(POS.id, LOC.state_id) = LOC.state_id then 'INTRA' else 'INTER' end as supply_type, " +
+                " case when H.vdate >= '2024-08-01' then 100000 else 250000 end as b2c_large_limit, " +
+                " case when H.vtype in (" + DebitNotes + ") then 'D' else 'C' end as document_type, " +
+                " ifnull((select lk.parent_vno from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_vno) as AgainstInvNo, " +
+                " ifnull((select lk.parent_vdate from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_date) as AgainstInvDate, " +
+                " D.tax_rate, sum(D.taxable) as taxable, sum(D.amount) as amount, sum(D.tax_amount) as tax_amount, sum(D.igst_tax_amount) as igst_tax_amount, " +
+                " sum(D.cgst_tax_amount) as cgst_tax_amount, sum(D.sgst_tax_amount) as sgst_tax_amount, sum(D.cess_amount) as cess, " +
+                " sum(case when ifnull(TX.gst_applicable, 1) = 0 then D.taxable else 0 end) as exempted " +
+                " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
+                " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_state LS on LS.id = LOC.state_id " +
+                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) left outer join mst_port PORT on PORT.id = H.port_id " +
+                " left outer join mst_tax_code TX on TX.id = D.tax_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " and H.vtype not in (" + PurchaseSide + ") and H.vtype " + (notes ? "" : "not ") + "in (" + ReturnsAndNotes + ") @4 " +
+                " group by H.id, D.tax_rate) G ";
+        }
+
+        static void PopulateGetReportsGST()
+        {
+            string exports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
+                AbSalesGSTType.ExportWithTax }.Select(v => (int)v));
+            string invoice_type = " case when G.gst_type in (" + (int)AbSalesGSTType.GST_SEZ_WithIGST + ", " + (int)AbSalesGSTType.SEZ + ", " + (int)AbSalesGSTType.SEZUnit + ") " +
+                " then case when G.igst_tax_amount > 0 then 'SEWP' else 'SEWOP' end when G.gst_type = " + (int)AbSalesGSTType.DeemedExport + " then 'DE' else 'R' end as invoice_type, " +
+                " case when G.rcm = 1 then 'Y' else 'N' end as reverse_charge ";
+            string order = " order by G.InvDate, G.InvNo, G.tax_rate";
+
+            // Invoices to registered buyers (SEZ and deemed exports among them).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_B2BInvoiceDetail, new Query(
+                "select G.*, G.gst as gst_no, " + invoice_type + " from " + GstSupplies(false) + " where G.gst <> '' and G.gst_type not in (" + exports + ")" + order));
+            // Inter-state invoices above the limit to unregistered buyers.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_B2CLarge, new Query(
+                "select G.* from " + GstSupplies(false) + " where G.gst = '' and G.gst_type not in (" + exports + ") and G.supply_type = 'INTER' " +
+                " and G.invoice_value > G.b2c_large_limit and G.tax_rate <> 0" + order));
+            // The other taxed supplies to unregistered buyers (E: through an e-commerce operator).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_B2CSmall, new Query(
+                "select G.*, case when G.e_commerce_gstin <> '' then 'E' else 'OE' end as type from " + GstSupplies(false) +
+                " where G.gst = '' and G.gst_type not in (" + exports + ") and not (G.supply_type = 'INTER' and G.invoice_value > G.b2c_large_limit) and G.tax_rate <> 0" + order));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_ExportsSummary, new Query(
+                "select G.*, case when G.igst_tax_amount > 0 then 'WPAY' else 'WOPAY' end as export_type, G.taxable as TotalTaxableValue, G.cess as cess_amount from " +
+                GstSupplies(false) + " where G.gst_type in (" + exports + ")" + order));
+            // Credit and debit notes (and returns) of registered buyers, and of the others that
+            // are exports or large inter-state ones.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_CreditDebitNote, new Query(
+                "select G.*, G.gst as gst_no, G.invoice_value as note_voucher_value, 'N' as pre_gst, " + invoice_type + " from " + GstSupplies(true) + " where G.gst <> ''" + order));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_CreditDebitNote_NonReg, new Query(
+                "select G.*, G.invoice_value as note_voucher_value, 'N' as pre_gst, " + invoice_type + ", " +
+                " case when G.gst_type in (" + exports + ") then case when G.igst_tax_amount > 0 then 'EXPWP' else 'EXPWOP' end else 'B2CL' end as ur_type from " + GstSupplies(true) +
+                " where G.gst = '' and (G.gst_type in (" + exports + ") or (G.supply_type = 'INTER' and G.invoice_value > G.b2c_large_limit))" + order));
+            // Supplies without tax: the four rows of the return (1 inter-state and 2 intra-state
+            // to registered buyers, 3 and 4 to unregistered ones).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_NilRatesSupplies, new Query(
+                "select case when G.gst <> '' then 0 else 2 end + case when G.supply_type = 'INTER' then 1 else 2 end as Seq, " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.exempted end) as ExemptedAmount, " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then G.taxable else 0 end) as NonGSTSuppliesAmount, " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.taxable - G.exempted end) as NillRatedAmount " +
+                " from " + GstSupplies(false) + " where G.tax_rate = 0 and G.gst_type not in (" + exports + ") group by 1 order by 1"));
+
+            // By HSN/SAC, unit and rate: quantities and values of invoices less those of notes.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies, new Query(
+                "select GC.code as HSNCode, GC.code as hsn_code, GC.name as HSNDescription, ifnull(GC.type, 0) as HSNType, ifnull(U.uqc, U.name) as Unit, ifnull(U.uqc, U.name) as uqc, " +
+                " D.tax_rate as Tax_Rate, D.tax_rate, sum(S.sign * D.qty) as Qty, sum(S.sign * D.taxable) as TaxableValue, sum(S.sign * D.igst_tax_amount) as TotalIGST, " +
+                " sum(S.sign * D.cgst_tax_amount) as TotalCGST, sum(S.sign * D.sgst_tax_amount) as TotalSGST, sum(S.sign * D.cess_amount) as cess, " +
+                " sum(S.sign * (D.taxable + D.tax_amount + D.cess_amount)) as TotalValue " +
+                " from tr_invoice H inner join (select 1 as sign union all select -1) S on S.sign = case when H.vtype in (" + ReturnsAndNotes + ") and H.vtype not in (" + DebitNotes + ") then -1 else 1 end " +
+                " inner join tr_invoice_detail D on D.vid = H.id left outer join mst_item I on I.id = D.item_id left outer join mst_gst_classification GC on GC.id = I.gst_classification_id " +
+                " left outer join mst_item_unit U on U.id = D.unit_id left outer join mst_location LOC on LOC.id = H.branch_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " and H.vtype not in (" + PurchaseSide + ") @4 group by GC.code, GC.name, GC.type, ifnull(U.uqc, U.name), D.tax_rate order by GC.code, D.tax_rate"));
+
+            // The documents issued in the period: each series' first and last number, how many
+            // and how many cancelled.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_DocumentSummary, new Query(
+                "select case when H.vtype in (" + DebitNotes + ") then 'Debit Note' when H.vtype in (" + ReturnsAndNotes + ") then 'Credit Note' " +
+                " else 'Invoices for outward supply' end as type, H.vtype, H.vtype as ZoomType, ifnull(H.prefix, '') as prefix, " +
+                " (select x.vno from tr_invoice x where x.company_id = H.company_id and x.vtype = H.vtype and ifnull(x.prefix, '') = ifnull(H.prefix, '') and " + InPeriod("x") +
+                " order by x.num, x.vno limit 1) as min_num, " +
+                " (select x.vno from tr_invoice x where x.company_id = H.company_id and x.vtype = H.vtype and ifnull(x.prefix, '') = ifnull(H.prefix, '') and " + InPeriod("x") +
+                " order by x.num desc, x.vno desc limit 1) as max_num, count(*) as total, " +
+                " sum(case when ifnull(H.document_status, 0) = " + (int)AbDocumentStatus.Cancelled + " then 1 else 0 end) as cancelled " +
+                " from tr_invoice H left outer join mst_location LOC on LOC.id = H.branch_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and H.vtype not in (" + PurchaseSide + ") @4 " +
+                " group by H.vtype, ifnull(H.prefix, '') order by 1, H.vtype"));
+
+            // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(
+                "select G.*, G.gst as party_gst, G.gst as gst_no, " + (int)AbMenuMaster.Report_GST_R1_Summary_Supplies + " as ZoomType, '' as Type from (" +
+                "select * from " + GstSupplies(false) + " union all select * from " + GstSupplies(true) + ") G order by G.InvDate, G.InvNo"));
         }
 
         #endregion

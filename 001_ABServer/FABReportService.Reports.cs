@@ -21,22 +21,10 @@ namespace ABServer
             internal DataAccess.GetQuerySubType query;
             internal string condition;
             internal string location_column;
+            internal bool gstin;
         }
 
         private static Dictionary<AbMenuMaster, MenuReport> dicMenuReport;
-
-        /// <summary>Document kinds of the purchase side, and the returns and notes of either side.</summary>
-        private static string Vtypes(Func<AbMenuMaster, bool> pick)
-        {
-            List<int> list = Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Where(v => (int)v > 0 && (int)v <= 1000 && pick(v)).Select(v => (int)v).Distinct().OrderBy(v => v).ToList();
-            return list.Count == 0 ? "0" : string.Join(", ", list);
-        }
-
-        private static bool IsReturnOrNote(AbMenuMaster v)
-        {
-            return Enum.GetNames(typeof(AbMenuMaster)).Where(n => (AbMenuMaster)Enum.Parse(typeof(AbMenuMaster), n) == v)
-                .Any(n => n.IndexOf("return", StringComparison.OrdinalIgnoreCase) >= 0 || n.IndexOf("credit", StringComparison.OrdinalIgnoreCase) >= 0 || n.IndexOf("debit", StringComparison.OrdinalIgnoreCase) >= 0);
-        }
 
         private static Dictionary<AbMenuMaster, MenuReport> MenuReports()
         {
@@ -46,11 +34,24 @@ namespace ABServer
             {
                 foreach (AbMenuMaster m in menus) dic[m] = new MenuReport { query = query, condition = condition, location_column = location };
             };
-            HashSet<int> purchase = new HashSet<int>(Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Where(v => ABConvertBusiness.GetSalesOrPurchase(v) == AbSalesPurchase.Purchase).Select(v => (int)v));
-            foreach (AbMenuMaster v in new[] { AbMenuMaster.FormInvoiceImport, AbMenuMaster.FormInvoiceArrival, AbMenuMaster.PurchaseOrder, AbMenuMaster.PurchaseInvoice }) purchase.Add((int)v);
-            string purchases = Vtypes(v => purchase.Contains((int)v) && !IsReturnOrNote(v));
-            string purchase_side = Vtypes(v => purchase.Contains((int)v));
-            string returns = Vtypes(IsReturnOrNote);
+            // GSTR-1 sections, for the location chosen or the locations of the GSTIN filed.
+            Action<DataAccess.GetQuerySubType, AbMenuMaster[]> gst = (query, menus) =>
+            {
+                foreach (AbMenuMaster m in menus) dic[m] = new MenuReport { query = query, condition = "", location_column = "H.branch_id", gstin = true };
+            };
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_B2BInvoiceDetail, new[] { AbMenuMaster.ABGST_GSTR1_B2B, AbMenuMaster.RPT_GSTR1_B2B, AbMenuMaster.Report_GST_R1_Summary_B2B, AbMenuMaster.TAXPRO_B2B });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_B2CLarge, new[] { AbMenuMaster.ABGST_GSTR1_B2CLarge, AbMenuMaster.RPT_GSTR1_B2Large, AbMenuMaster.Report_GST_R1_Summary_B2CL });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_B2CSmall, new[] { AbMenuMaster.ABGST_GSTR1_B2CSmall, AbMenuMaster.RPT_GSTR1_B2Small, AbMenuMaster.Report_GST_R1_Summary_B2CS });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_ExportsSummary, new[] { AbMenuMaster.ABGST_GSTR1_Export, AbMenuMaster.RPT_GSTR1_EXPORT, AbMenuMaster.Report_GST_R1_Summary_Export });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_CreditDebitNote, new[] { AbMenuMaster.ABGST_GSTR1_CreditDebitNoteRegistered, AbMenuMaster.RPT_GSTR1_CDNR,
+                AbMenuMaster.Report_GST_R1_Summary_CrDrR, AbMenuMaster.TAXPRO_CDNR });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_CreditDebitNote_NonReg, new[] { AbMenuMaster.ABGST_GSTR1_CreditDebitNoteUnRegistered, AbMenuMaster.RPT_GSTR1_CDNUR,
+                AbMenuMaster.Report_GST_R1_Summary_CrDrUnR, AbMenuMaster.TAXPRO_CDNUR });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_NilRatesSupplies, new[] { AbMenuMaster.ABGST_GSTR1_Nil_Rated_Table, AbMenuMaster.RPT_GSTR1_Exemp, AbMenuMaster.Report_GST_R1_Summary_NillRated });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies, new[] { AbMenuMaster.ABGST_GSTR1_HSN, AbMenuMaster.RPT_GSTR1_HSN, AbMenuMaster.Report_GST_R1_HSN_Summery });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_DocumentSummary, new[] { AbMenuMaster.ABGST_GSTR1_Document, AbMenuMaster.RPT_GSTR1_Docs });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1, new[] { AbMenuMaster.RPT_GSTR1_Dashboard, AbMenuMaster.IndiaGSTOutSummary, AbMenuMaster.Report_GST_R1_Summary_Summary });
+            string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide, returns = DataAccess.ReturnsAndNotes;
             string sales = " and H.vtype not in (" + purchase_side + ") and H.vtype not in (" + returns + ") ";
             string sales_returns = " and H.vtype not in (" + purchase_side + ") and H.vtype in (" + returns + ") ";
             string purchase_docs = " and H.vtype in (" + purchases + ") ";
@@ -120,6 +121,7 @@ namespace ABServer
             if (!MenuReports().TryGetValue(menu, out r)) return parameters;
             string condition = r.condition;
             if (r.location_column != null) condition += AddFilter(apiData, menu, filter_data.location, " and " + r.location_column + " in ({0}) ");
+            if (r.gstin) condition += AddFilter(apiData, menu, filter_data.gstin, " and LOC.gst_no in ({0}) ");
             List<QueryParamML> list = parameters.Take(4).ToList();
             if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger)
             {
