@@ -240,7 +240,7 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : bank_id");
             }
             string error;
-            DataSet dsOld = GetMiscParam(apiData, "select trans_id from tr_bank_statement where company_id = @1 and bank_id = @2 and ifnull(trans_id, '') <> ''", DatabaseType.Online, out error,
+            DataSet dsOld = GetMiscParam(apiData, "select trans_id from log_bank_statement where company_id = @1 and bank_id = @2 and ifnull(trans_id, '') <> ''", DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, bank_id));
             HashSet<string> taken = new HashSet<string>(ABConvert.IsEmptyDataSet(dsOld) ? Enumerable.Empty<string>() : dsOld.Tables[0].Rows.Cast<DataRow>().Select(r => ABConvert.ToString(r["trans_id"])), StringComparer.OrdinalIgnoreCase);
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
