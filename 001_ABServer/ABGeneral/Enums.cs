@@ -644,8 +644,11 @@ namespace ABGeneral
         Partner_only = 3,
     }
 
+    // What a CRM task or appointment is about (related_to_id): a contact or a lead, as the CRM screens join it.
     public enum ABCRMRelatedToType
     {
+        Contact = 0,
+        Lead = 1,
     }
 
     public enum ABCRMUserType
