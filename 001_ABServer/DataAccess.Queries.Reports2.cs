@@ -138,6 +138,38 @@ namespace ABServer
                 " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + " and (@4 = 0 or P.master_type = @4 or ifnull(P.is_common, 0) = 1) @5 " +
                 " order by P.name, P.id, TM.vdate, TM.debit_credit desc, TM.vno"));
 
+            // The item lines of a party ledger's documents (invoices and challans: inv, P): @4 the
+            // document kinds, @5 the caller's condition; one row a line, its attributes by number
+            // and its quantities as the barcode columns read them.
+            string itemLines = "select inv.id as vid, det.id as detail_id, inv.vtype, inv.vno, inv.vdate, P.id as party_id, det.item_id, I.name as item_name, I.code as item_code, " +
+                " det.qty, det.rate, det.amount, A1.name as attrib_name_1, A2.name as attrib_name_2, A3.name as attrib_name_3, A4.name as attrib_name_4, A5.name as attrib_name_5, " +
+                " det.qty as barcode_qty, det.pack_qty as barcode_pack_qty, det.gpack_qty as barcode_gpack_qty, det.sales_rate, det.effective_rate as pur_rate " +
+                " from {0} inv inner join {1} det on det.vid = inv.id inner join mst_party P on P.id = inv.party_id left outer join mst_item I on I.id = det.item_id " +
+                " left outer join mst_item_attributes A1 on A1.id = det.attribute1_id left outer join mst_item_attributes A2 on A2.id = det.attribute2_id " +
+                " left outer join mst_item_attributes A3 on A3.id = det.attribute3_id left outer join mst_item_attributes A4 on A4.id = det.attribute4_id " +
+                " left outer join mst_item_attributes A5 on A5.id = det.attribute5_id " +
+                " where inv.enterprise_id = @0 and inv.company_id = @1 and " + InPeriod("inv") + " and inv.vtype in (@4) " +
+                " and ifnull(inv.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @5 ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyLedgerWithItemDetail, new Query(
+                string.Format(itemLines, "tr_invoice", "tr_invoice_detail") + " union all " + string.Format(itemLines, "tr_delivery", "tr_delivery_detail") +
+                " order by vid, detail_id"));
+
+            // Documents found by number, remark, kind, date or amount (@2: the caller's condition
+            // on T), as their latest save logged them.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_VoucherLog, new Query(
+                "select T.vid, T.vid as voucher_id, T.vtype, '' as vtype_name, T.vno, T.vdate, T.amount, T.remark, T.party_id, P.name as party_name, T.branch_id, " +
+                " L.name as location_name, T.document_status, T.mode, T.user_id, T.platform, T.updated_at " +
+                " from log_transaction T left outer join mst_party P on P.id = T.party_id left outer join mst_location L on L.id = T.branch_id " +
+                " where T.enterprise_id = @0 and T.company_id = @1 and T.id = (select x.id from log_transaction x where x.company_id = T.company_id and x.vid = T.vid " +
+                " order by x.updated_at desc limit 1) @2 order by T.vdate desc, T.vno desc limit " + max_records));
+
+            // The invoices of a period for a pick list (@2 from, @3 to, @4 the caller's
+            // condition on i and mst_party).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_InvoiceSummary_VoucherNoList, new Query(
+                "select i.id, i.id as voucher_id, i.vtype, i.vno, i.vdate, i.ref_no, i.party_id, mst_party.name as party_name, i.branch_id, i.bill_amount " +
+                " from tr_invoice i left outer join mst_party on mst_party.id = i.party_id " +
+                " where i.enterprise_id = @0 and i.company_id = @1 and i.vdate >= @2 and i.vdate <= @3 @4 order by i.vdate, i.vno"));
+
             // Each party's opening (before @2), the period's debits and credits and its closing,
             // with the same parameters; a party without postings has zeros.
             string partyBalances = "select " + ReportPartyColumns + ", " +

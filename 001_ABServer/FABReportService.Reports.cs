@@ -56,7 +56,8 @@ namespace ABServer
             string sales_returns = " and H.vtype not in (" + purchase_side + ") and H.vtype in (" + returns + ") ";
             string purchase_docs = " and H.vtype in (" + purchases + ") ";
 
-            add(DataAccess.GetQuerySubType.Rpt_PartyLedger, "", "TM.branch_id", new[] { AbMenuMaster.RPT_PARTY_LEDGER, AbMenuMaster.RPT_PARTY_LEDGER_DETAIL, AbMenuMaster.RPT_CUSTOMER_STATEMENT, AbMenuMaster.RPT_VENDOR_STATEMENT });
+            add(DataAccess.GetQuerySubType.Rpt_PartyLedger, "", "TM.branch_id", new[] { AbMenuMaster.RPT_PARTY_LEDGER, AbMenuMaster.RPT_PARTY_LEDGER_DETAIL, AbMenuMaster.RPT_CUSTOMER_STATEMENT, AbMenuMaster.RPT_VENDOR_STATEMENT,
+                AbMenuMaster.Rpt_PartyLedgerWithItemDetail, AbMenuMaster.Rpt_PartyLedgerItemwise, AbMenuMaster.ReportPartyLedgerWithItemDetail_Sales });
             add(DataAccess.GetQuerySubType.Rpt_GeneralLedger, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER, AbMenuMaster.RPT_ITEMLEDGER });
             add(DataAccess.GetQuerySubType.Rpt_TrialBalance, "", "TM.branch_id", new[] { AbMenuMaster.RPT_LEDGER_BALANCE, AbMenuMaster.RPT_TRIAL_BALANCE, AbMenuMaster.TRIAL_BALANCE,
                 AbMenuMaster.TRIAL_BALANCE_PRIMARY, AbMenuMaster.Rpt_GroupTrialBalance });
