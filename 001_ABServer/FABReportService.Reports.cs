@@ -96,6 +96,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_StockTrial_LocationWarehouseWise, "", "ST.branch_id", new[] { AbMenuMaster.Stock_Summary_LocationWise });
             add(DataAccess.GetQuerySubType.Rpt_StockValuation, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_VALUATION, AbMenuMaster.Stock_Inventory_Valuation });
             add(DataAccess.GetQuerySubType.Rpt_StockAgeing, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_AGEING });
+            add(DataAccess.GetQuerySubType.Rpt_StockValuationDetail_Balance, "", "ST.branch_id", new[] { AbMenuMaster.STOCK_VALUATION_DETAIL });
             add(DataAccess.GetQuerySubType.Rpt_ItemMovementAnalysis, "", "ST.branch_id", new[] { AbMenuMaster.RPT_ITEM_MOVEMENT });
             dicMenuReport = dic;
             return dic;
