@@ -103,6 +103,30 @@ namespace ABServer
             PopulateGetReportsRegisters();
             PopulateGetReportsStock();
             PopulateGetReportsGST();
+            PopulateGetReportsMasters();
+        }
+
+        /// <summary>The party and item masters as lists (@4: the menu's condition on P or I).</summary>
+        static void PopulateGetReportsMasters()
+        {
+            // Each party with its addresses, people, ledger, balance on @3 and its last bill (days since, filled by the report).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyMaster, new Query(
+                "select P.id as voucher_id, P.master_type as ZoomType, " + ReportPartyColumns + ", P.master_type, P.shipping_address, P.shipping_pin, P.tan, P.cin, P.msme_no, " +
+                " P.credit_limit, P.max_credit_days, P.inactive, L.name as ledger_name, PCG.name as party_category_name, SE.name as salesman_name, T.name as territory_name, " +
+                " ifnull((select sum(" + Signed("tm") + ") from et_transaction_master tm where tm.company_id = @1 and tm.party_id = P.id and tm.vdate < date_add(@3, interval 1 day)), 0) as balance, " +
+                " (select max(i.vdate) from tr_invoice i where i.company_id = @1 and i.party_id = P.id and ifnull(i.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + ") as last_bill_date, " +
+                " 0 as days " +
+                " from mst_party P " + ReportPartyJoins + " left outer join mst_ledger L on L.id = P.under_ledger_id left outer join mst_party_category PCG on PCG.id = P.party_category_id " +
+                " left outer join mst_sales_executive SE on SE.id = P.sales_executive_id left outer join mst_territory T on T.id = P.territory_id " +
+                " where P.enterprise_id = @0 and P.company_id in (@company_ids) @4 order by P.name"));
+            // Each item with its group, category, brand, units, HSN, rates and stock on @3.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_ItemMaster, new Query(
+                "select I.id as voucher_id, I.id as item_id, " + (int)AbMenuMaster.Item + " as ZoomType, I.name as item_name, I.code as item_code, I.print_name, I.group_id as item_group_id, " +
+                " I.group_name, I.item_category_id, I.category_name, I.brand_id, I.brand_name, I.stock_unit_name, I.pack_unit_name, I.hsn_code, I.barcode, I.sales_rate, " +
+                " I.purchase_rate, I.mrp, I.wholesale_rate, I.dealer_rate, I.minimum_level, I.maximum_level, I.udf1, I.udf2, I.udf3, I.udf4, I.udf5, I.inactive, '' as mapping_code, " +
+                " ifnull((select sum(" + StockSigned("s") + ") from et_stock s where s.company_id = @1 and s.item_id = I.id and ifnull(s.with_jobber, 0) = 0 " +
+                " and s.vdate < date_add(@3, interval 1 day)), 0) as balance " +
+                " from mst_item_view I where I.enterprise_id = @0 and I.company_id in (@company_ids) @4 order by I.name"));
         }
 
         #region Ledgers and statements

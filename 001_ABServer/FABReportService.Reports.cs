@@ -57,7 +57,13 @@ namespace ABServer
             string purchase_docs = " and H.vtype in (" + purchases + ") ";
 
             add(DataAccess.GetQuerySubType.Rpt_PartyLedger, "", "TM.branch_id", new[] { AbMenuMaster.RPT_PARTY_LEDGER, AbMenuMaster.RPT_PARTY_LEDGER_DETAIL, AbMenuMaster.RPT_CUSTOMER_STATEMENT, AbMenuMaster.RPT_VENDOR_STATEMENT,
-                AbMenuMaster.Rpt_PartyLedgerWithItemDetail, AbMenuMaster.Rpt_PartyLedgerItemwise, AbMenuMaster.ReportPartyLedgerWithItemDetail_Sales });
+                AbMenuMaster.Rpt_PartyLedgerWithItemDetail, AbMenuMaster.Rpt_PartyLedgerItemwise, AbMenuMaster.ReportPartyLedgerWithItemDetail_Sales,
+                AbMenuMaster.MASTER_PARTY, AbMenuMaster.MASTER_FINANCE_PARTY });
+            // A ledger opened from the trial balance (its zoom) as the ledger family shows it.
+            add(DataAccess.GetQuerySubType.Rpt_SubLedger, "", "TM.branch_id", new[] { AbMenuMaster.MASTER_SUB_LEDGER });
+            add(DataAccess.GetQuerySubType.Rpt_CashBankBook, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER_BANK });
+            add(DataAccess.GetQuerySubType.Rpt_GeneralLedger, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER_COST_CENTER, AbMenuMaster.LEDGER_LOT, AbMenuMaster.LEDGER_TAX,
+                AbMenuMaster.LEDGER_TAX_LOCATION_WISE, AbMenuMaster.LEDGER_TAX_AGAINST_BILL });
             add(DataAccess.GetQuerySubType.Rpt_GeneralLedger, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER, AbMenuMaster.RPT_ITEMLEDGER });
             add(DataAccess.GetQuerySubType.Rpt_TrialBalance, "", "TM.branch_id", new[] { AbMenuMaster.RPT_LEDGER_BALANCE, AbMenuMaster.RPT_TRIAL_BALANCE, AbMenuMaster.TRIAL_BALANCE,
                 AbMenuMaster.TRIAL_BALANCE_PRIMARY, AbMenuMaster.Rpt_GroupTrialBalance });
