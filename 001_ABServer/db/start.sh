@@ -12,6 +12,8 @@ if ! redis-cli -h 127.0.0.1 -p 6379 ping >/dev/null 2>&1; then
   redis-server --bind 127.0.0.1 --port 6379 --daemonize yes --save '' --appendonly no --dir "$data" >/dev/null
 fi
 if ! mariadb-admin --protocol=tcp -h 127.0.0.1 -P 3306 -uroot status >/dev/null 2>&1; then
+  # A server the package may have started (its root logs in by socket only) gives way to this one.
+  timeout 30 mariadb-admin -uroot shutdown >/dev/null 2>&1 || timeout 30 service mariadb stop >/dev/null 2>&1 || true
   if [ ! -d "$data/mysql/mysql" ]; then
     mariadb-install-db --user="$(id -un)" --datadir="$data/mysql" --auth-root-authentication-method=normal >/dev/null
   fi
