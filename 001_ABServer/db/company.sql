@@ -1,6 +1,6 @@
 -- The company database: one database holds many companies (rows are keyed by enterprise_id and
 -- company_id; ent_enterprise.db_name names the database of an enterprise). start.sh loads this
--- file into company_template; every database named in ent_enterprise.db_name is made from it.
+-- file, then company.<area>.sql, into the company databases the code names (ab038, ab_partner, demo).
 -- Column names and types are those the server's queries read and write.
 
 -- ---------------------------------------------------------------- company, users, permissions
