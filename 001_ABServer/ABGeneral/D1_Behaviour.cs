@@ -756,7 +756,7 @@ namespace ABGeneral
         public void ReplaceCaption(List<ABCustomReportInfo> custom_reports)
         {
             if (custom_reports == null || lstMenuObjectInfo == null) return;
-            List<AbMenuMaster> order = Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().ToList();
+            List<AbMenuMaster> order = Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Distinct().ToList();
             foreach (ABCustomReportInfo report in custom_reports)
             {
                 if (report == null || string.IsNullOrWhiteSpace(report.name)) continue;

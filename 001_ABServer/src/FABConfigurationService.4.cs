@@ -106,7 +106,7 @@ namespace ABServer
                 // administrator values.
                 user_permission.SetAsAdministrator();
 
-                foreach (AbModules enu in Enum.GetValues(typeof(AbModules)).AsQueryable())
+                foreach (AbModules enu in Enum.GetValues(typeof(AbModules)).Cast<AbModules>().Distinct())
                 {
                     // For an int-based enum, GetHashCode returns the underlying numeric value,
                     // which is what gets stored.
@@ -114,12 +114,12 @@ namespace ABServer
 
                 }
 
-                foreach (AbDocumentRightBasedAction enu in Enum.GetValues(typeof(AbDocumentRightBasedAction)).AsQueryable())
+                foreach (AbDocumentRightBasedAction enu in Enum.GetValues(typeof(AbDocumentRightBasedAction)).Cast<AbDocumentRightBasedAction>().Distinct())
                 {
                     dict_action[UserActionType.DocumentRightBasedAction].Add(enu.GetHashCode());
                 }
 
-                foreach (AbModules enu in Enum.GetValues(typeof(AbModules)).AsQueryable())
+                foreach (AbModules enu in Enum.GetValues(typeof(AbModules)).Cast<AbModules>().Distinct())
                 {
                     dict_action[UserActionType.ReportRights].Add(enu.GetHashCode());
                 }
@@ -158,7 +158,7 @@ namespace ABServer
                 dict_action[UserActionType.DashboardList].Add(AbMenuMaster.DashAccounting.GetHashCode());
                 dict_action[UserActionType.DashboardList].Add(AbMenuMaster.DashReport.GetHashCode());
                 dict_action[UserActionType.DashboardList].Add(AbMenuMaster.DashTextbook.GetHashCode());
-                foreach (AbModules enu in Enum.GetValues(typeof(AbModules)).AsQueryable())
+                foreach (AbModules enu in Enum.GetValues(typeof(AbModules)).Cast<AbModules>().Distinct())
                 {
                     dict_action[UserActionType.ReportRights].Add(enu.GetHashCode());
                 }

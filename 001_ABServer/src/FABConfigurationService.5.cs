@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using static ABServer.DataAccess;
 using ABGeneral;
 using Integration;
@@ -13,7 +14,7 @@ namespace ABServer
             // Enum.GetValues returns the members sorted by their numeric value, not in declaration
             // order. The switch below therefore visits the menus in that sorted order, and the
             // cross-menu dependency noted at spDefault_State relies on it.
-            Array values = Enum.GetValues(typeof(ABGeneral.AbMenuMaster));
+            Array values = Enum.GetValues(typeof(ABGeneral.AbMenuMaster)).Cast<ABGeneral.AbMenuMaster>().Distinct().ToArray();
 
             // These ids are fixed before any row is built so rows can point at each other
             // whichever menu is visited first. The POS counter references the warehouse, cash

@@ -206,12 +206,12 @@ namespace ABServer
             }
             else { message += oRec.Message; }
 
-            // Every value in Enum.GetValues of AbMenuMaster is added, so the menu list covers the
+            // Each value of AbMenuMaster is added once, so the menu list covers the
             // whole enum, not just the user's rights.
             oData.last_used_time = DateTime.Now;
             oData.lstMenuObjectInfo = new List<ABMenuOjectInfo>();
 
-            foreach (AbMenuMaster item in Enum.GetValues(typeof(AbMenuMaster)))
+            foreach (AbMenuMaster item in Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Distinct())
             {
                 oData.lstMenuObjectInfo.Add(item.ToMenuString());
             }

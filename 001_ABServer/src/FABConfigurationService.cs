@@ -173,7 +173,7 @@ namespace ABServer
                 List<ABGeneral.ABObjectRightInfo> mnu_rights = new List<ABObjectRightInfo>();
                 // Every right type is tested against every menu, giving one entry per menu and
                 // applicable right.
-                Array rightTypeMasters = Enum.GetValues(typeof(ABRightTypeMaster));
+                Array rightTypeMasters = Enum.GetValues(typeof(ABRightTypeMaster)).Cast<ABRightTypeMaster>().Distinct().ToArray();
                 bool checkUserRights = false;
                 DataSet objectRightsDs=null;
                 string error=string.Empty;

@@ -2,6 +2,7 @@ using ABGeneral;
 using MySql.Data.MySqlClient;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using System.Reflection;
 
@@ -348,7 +349,7 @@ namespace ABServer
                 error = "";
                 //check if the default smstemplate is passed then return the replace response of that 
 
-                Array enumList = Enum.GetValues(typeof(AbMenuMaster));
+                Array enumList = Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Distinct().ToArray();
                 // The id is replaced only after the attachment list has been loaded, so
                 // attachments always belong to the id the caller passed, even when the lookup
                 // below continues with the replaced id.

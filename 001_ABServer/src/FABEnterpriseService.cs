@@ -1824,7 +1824,7 @@ namespace ABServer
                 }
             }
 
-            foreach (int intDocID in Enum.GetValues(typeof(AbMenuMaster)))
+            foreach (int intDocID in Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Distinct())
             {
                 if (ABConvertBusiness.ToWorkFlowType(intDocID) == AbMenuWorkFlowType.Transaction)
                 {

@@ -12,7 +12,7 @@ namespace ABServer
         #region Support Methods
         private static string GetAllValuesString(Type EnumType)
         {
-            Array arr = Enum.GetValues(EnumType);
+            Array arr = Enum.GetValues(EnumType).Cast<object>().Distinct().ToArray();
             string str = "";
             foreach (int value in arr)
                 str += value + ",";

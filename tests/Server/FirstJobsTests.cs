@@ -60,6 +60,16 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Registration_seeds_each_default_master_once()
+        {
+            // AbMenuMaster has several names for one menu; each menu's default rows are made once.
+            Assert.Equal("1", company.Scalar("select count(*) from mst_state where company_id = @c and name = 'Maharashtra'"));
+            Assert.Equal(company.Scalar("select count(distinct name) from mst_state where company_id = @c"), company.Scalar("select count(*) from mst_state where company_id = @c"));
+            Assert.Equal("1", company.Scalar("select count(*) from mst_location where company_id = @c and is_default = 1"));
+            Assert.Equal("1", company.Scalar("select count(*) from mst_pos_counter where company_id = @c"));
+        }
+
+        [Fact]
         public void A_ledger_without_a_name_is_refused_and_not_saved()
         {
             string id = Guid.NewGuid().ToString();
