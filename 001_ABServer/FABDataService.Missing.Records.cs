@@ -52,6 +52,8 @@ namespace ABServer
                     DateTime d;
                     if (IsDateColumn(name) && s.Length > 0 && DateTime.TryParse(s, CultureInfo.InvariantCulture, DateTimeStyles.None, out d))
                         columns[name] = new QueryParamML(ParamTypeML.Date, d);
+                    else if (string.IsNullOrWhiteSpace(s) && (name == "id" || name.EndsWith("_id") || name.EndsWith("vid")))
+                        columns[name] = new QueryParamML(ParamTypeML.Guid, null);
                     else
                         columns[name] = new QueryParamML(ParamTypeML.Text, s);
                 }
@@ -63,7 +65,7 @@ namespace ABServer
                 else if (t == typeof(AbIIDValue))
                 {
                     string id = value == null ? "" : ((AbIIDValue)value).id;
-                    columns[name + "_id"] = AbValidateData.IsValidGUID(id) ? new QueryParamML(ParamTypeML.Guid, id) : new QueryParamML(ParamTypeML.String, id ?? "");
+                    columns[name + "_id"] = AbValidateData.IsValidGUID(id) || string.IsNullOrWhiteSpace(id) ? new QueryParamML(ParamTypeML.Guid, id) : new QueryParamML(ParamTypeML.String, id);
                 }
                 else if (t == typeof(ABMasterCodeConfig))
                 {
