@@ -49,7 +49,7 @@ namespace ABServer
 
             #region Projects
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayWorkProject, new Query(
-                "select p.*, p.customer_id as party_id, (select x.name from mst_party x where x.id = p.customer_id) as party_name, " +
+                "select p.*, (select x.name from mst_party x where x.id = p.customer_id) as party_name, " +
                 " (select e.name from mst_employee e where e.id = p.project_manager_id) as project_manager_name from mst_work_project p " +
                 " where p.enterprise_id = @0 and p.company_id = @1 and p.id = @2"));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_WorkProject, new Query(
@@ -57,7 +57,7 @@ namespace ABServer
                 " p.stage, p.approval_status, p.inactive, p.updated_at from mst_work_project p where p.enterprise_id = @0 and p.company_id = @1 @2 order by p.name"));
             // @2 the caller's condition (p.party_id: the customer), @3 the inactive one.
             m_ListGetSubQuery.Add(GetQuerySubType.fltWorkProject, new Query(
-                "select p.id as ID, p.name, p.code, p.customer_id as party_id, p.stage, p.inactive from (select w.*, w.customer_id as party_id from mst_work_project w " +
+                "select p.id as ID, p.name, p.code, p.party_id, p.stage, p.inactive from (select w.* from mst_work_project w " +
                 " where w.enterprise_id = @0 and w.company_id = @1) p where 1 = 1 @2 @3 order by p.name"));
 
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayWorkProjectStage, new Query(

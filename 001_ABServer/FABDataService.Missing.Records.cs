@@ -415,7 +415,7 @@ namespace ABServer
             { "salesman", "mst_sales_executive" }, { "sales_executive", "mst_sales_executive" }, { "agent", "mst_agent_broker" }, { "employee", "mst_employee" },
             { "category", "mst_document_category" }, { "tax_code", "mst_tax_code" }, { "gst_classification", "mst_gst_classification" }, { "payment_terms", "mst_payment_terms" },
             { "price_category", "mst_price_category" }, { "party_category", "mst_party_category" }, { "project", "mst_work_project" }, { "counter", "mst_pos_counter" },
-            { "production_floor", "mst_production_floor" }, { "port", "mst_port" }, { "currency", "mst_currency" }
+            { "production_floor", "mst_production_floor" }, { "port", "mst_port" }, { "currency", "mst_currency" }, { "pos_party", "mst_pos_customer" }, { "tender", "mst_tender_type" }
         };
 
         /// <summary>

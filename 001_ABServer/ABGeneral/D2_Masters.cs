@@ -762,7 +762,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbProject
+    public class AbProject : IABAPIClasses
     {
         [DataMember]
         public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
@@ -790,6 +790,11 @@ namespace ABGeneral
         public string start_date = "";
         [DataMember]
         public string tender_no = "";
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

@@ -629,7 +629,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbIPOSCounterMaster
+    public class AbIPOSCounterMaster : IABAPIClasses
     {
         [DataMember]
         public bool HideAttrPanel;
@@ -665,6 +665,11 @@ namespace ABGeneral
         public AbIIDValue tender = new AbIIDValue();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -709,7 +714,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbIPOSCustomerMaster
+    public class AbIPOSCustomerMaster : IABAPIClasses
     {
         [DataMember]
         public string account_no = "";
@@ -757,6 +762,11 @@ namespace ABGeneral
         public string territory_id = "";
         [DataMember]
         public List<string> udf_list = new List<string>();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -2218,7 +2228,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbPhysicalStockTaking
+    public class AbPhysicalStockTaking : IABAPIClasses
     {
         [DataMember]
         public string as_on = "";
@@ -2232,6 +2242,11 @@ namespace ABGeneral
         public string master_id = "";
         [DataMember]
         public string warehouse_id = "";
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

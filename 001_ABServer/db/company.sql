@@ -1429,6 +1429,7 @@ CREATE TABLE mst_work_project (
   end_date datetime NULL,
   project_manager_id char(36) NULL,
   sync_state int NOT NULL DEFAULT 0,
+  party_id char(36) AS (customer_id) VIRTUAL,
   KEY ix_mst_work_project_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -381,7 +381,7 @@ namespace ABServer
                 // log below. Attachments, attribute and approval are still queued.
                 if (VType == AbMenuMaster.PosOrder)
                 {
-                    if ((data as AbIPOSInvoice).common_property.document_status == AbDocumentStatus.Complete)
+                    if ((data as AbIPOSOrder).common_property.document_status == AbDocumentStatus.Complete)
                     {
                         isWithoutTran = true;
                     }
