@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using Integration;
 using Newtonsoft.Json.Linq;
+using StandIns;
 using Xunit;
 using GSTR1 = Integration.GSPIntegrationService.TaxPro.GSTR1;
 using EWay = Integration.GSPIntegrationService.TaxPro.EWay;

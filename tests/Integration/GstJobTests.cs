@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using ABGeneral;
 using MySql.Data.MySqlClient;
 using Newtonsoft.Json.Linq;
+using StandIns;
 using Tests.Server;
 using Xunit;
 

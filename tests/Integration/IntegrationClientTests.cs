@@ -6,6 +6,7 @@ using System.Text;
 using Integration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using StandIns;
 using Xunit;
 
 namespace Tests.Integration

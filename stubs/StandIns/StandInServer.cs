@@ -1,3 +1,5 @@
+// The HTTP server the stand-ins of outside services run in (no outside product: a small HttpListener
+// on 127.0.0.1 that records each request and answers what the stand-in's handler computes from it).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -7,7 +9,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 
-namespace Tests
+namespace StandIns
 {
     /// <summary>A request as the stand-in server received it.</summary>
     public sealed class Received

@@ -10,7 +10,7 @@ using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace Tests.Integration
+namespace StandIns
 {
     public sealed class GspStandIn
     {
@@ -20,6 +20,10 @@ namespace Tests.Integration
         public readonly Dictionary<string, string> Otps = new Dictionary<string, string>();
         /// <summary>E-way bill logins: GSTIN to user|password.</summary>
         public readonly Dictionary<string, string> EWayUsers = new Dictionary<string, string>();
+        /// <summary>A GSTIN's first e-way login enrols its user and password (as registering on the portal would).</summary>
+        public bool EnrolOnFirstLogin;
+        /// <summary>Told what the taxpayer would read on the phone (the OTP sent).</summary>
+        public Action<string> Notify;
         readonly Dictionary<string, string> sessions = new Dictionary<string, string>();
         readonly Dictionary<string, JObject> saves = new Dictionary<string, JObject>();
         readonly Dictionary<string, JArray> reports = new Dictionary<string, JArray>();
@@ -109,6 +113,8 @@ namespace Tests.Integration
             if (r.Path == "/ewaybillapi/v1.03/authenticate")
             {
                 string login;
+                if (EnrolOnFirstLogin && ValidGstin(gstin) && !EWayUsers.ContainsKey(gstin))
+                    EWayUsers[gstin] = Get(q, "username") + "|" + Get(q, "ewbpwd");
                 if (!EWayUsers.TryGetValue(gstin ?? "", out login) || login != Get(q, "username") + "|" + Get(q, "ewbpwd"))
                     return Json(new { status = "0", error = new { errorCodes = "108", message = "Invalid login credentials" } });
                 string token = Guid.NewGuid().ToString("N");
@@ -134,6 +140,7 @@ namespace Tests.Integration
             if (action == "OTPREQUEST")
             {
                 Otps[key] = random.Next(100000, 999999).ToString();
+                Notify?.Invoke("OTP for GSTIN " + gstin + ", user " + user + ": " + Otps[key]);
                 return Json(new { status_cd = "1" });
             }
             string sent;

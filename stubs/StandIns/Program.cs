@@ -1,0 +1,43 @@
+// The start of the stand-ins of the outside services (GST provider and portals, and the others added
+// beside it): one process listening at every address the host's App.config names for an outside
+// service (the *_url keys on 127.0.0.1 other than the server's own), each request sent to the
+// stand-in of its path. Runs until Ctrl+C or stdin closes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace StandIns
+{
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            string config = args.Length > 0 ? args[0] : Path.Combine("001_ABServer", "Host", "App.config");
+            if (!File.Exists(config))
+            {
+                Console.Error.WriteLine("usage: StandIns.exe <the host's App.config> (not found: " + config + ")");
+                return 2;
+            }
+            Dictionary<string, string> settings = XDocument.Load(config).Descendants("appSettings").Elements("add")
+                .GroupBy(a => (string)a.Attribute("key")).ToDictionary(g => g.Key, g => (string)g.Last().Attribute("value"));
+            StandInRouter router = new StandInRouter(Console.Out);
+            List<StandInServer> servers = new List<StandInServer>();
+            foreach (string url in settings.Where(s => s.Key.EndsWith("_url") && s.Key != "service_url" && s.Key != "lanreria_service_url")
+                .Select(s => s.Value.TrimEnd('/')).Where(v => v.StartsWith("http://127.0.0.1:")).Distinct())
+            {
+                servers.Add(new StandInServer(router.Handle, url));
+                Console.WriteLine("stand-ins listening at " + url + "/");
+            }
+            Console.WriteLine("stand-ins started. Ctrl+C stops them.");
+            ManualResetEvent stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
+            stop.WaitOne();
+            foreach (StandInServer server in servers)
+                server.Dispose();
+            return 0;
+        }
+    }
+}

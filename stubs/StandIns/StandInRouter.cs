@@ -1,0 +1,47 @@
+// Hands each request the stand-ins' process receives to the stand-in of the outside service its path
+// belongs to (all outside services share the addresses of the host's App.config), and writes a line
+// for each request and for what a person would be told (an OTP sent to the taxpayer's phone).
+using System;
+using System.IO;
+
+namespace StandIns
+{
+    public sealed class StandInRouter
+    {
+        public readonly GspStandIn Gsp = new GspStandIn { EnrolOnFirstLogin = true };
+        private readonly TextWriter log;
+
+        public StandInRouter(TextWriter log)
+        {
+            this.log = log;
+            Gsp.Notify = text => Write(text);
+        }
+
+        private void Write(string text)
+        {
+            lock (log)
+            {
+                log.WriteLine(DateTime.Now.ToString("HH:mm:ss") + " " + text);
+                log.Flush();
+            }
+        }
+
+        public Reply Handle(Received r)
+        {
+            Reply reply;
+            lock (this)
+            {
+                reply = Route(r);
+            }
+            Write(r.Method + " " + r.Path + r.Query + " -> " + reply.Status);
+            return reply;
+        }
+
+        private Reply Route(Received r)
+        {
+            if (r.Path.StartsWith("/taxpayerapi/") || r.Path.StartsWith("/ewaybillapi/"))
+                return Gsp.Handle(r);
+            return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };
+        }
+    }
+}
