@@ -8,6 +8,9 @@
 // through JsonWebHttpBehavior (JsonWebHttpBehavior.cs). A query variable left out arrives as its type's
 // default (null, 0, false, the enum's 0), not as the C# default value. An out parameter makes the response wrapped
 // ({"<Op>Result": ...}); Mono's WebServiceHost leaves the out value itself out of the reply.
+// A string parameter that carries data of any length (json_data, jsondata, JSONData, json, input_json, result_json,
+// json_table, dt_json, input, query, text, file_data, description) is the body, as a JSON string ("..."), before
+// any complex parameter: Mono drops a request line over about 16 KB.
 // Operations with two or more complex parameters:
 //   SaveUpdate_UserPermission (body: user_permission; JSON in the query: company_id_list)
 using System;
@@ -185,12 +188,12 @@ namespace ABServer
 
         // src/AbConfigurationService.cs
         [OperationContract]
-        [WebGet(UriTemplate = "SaveUpdate_AmazonSPAPI_Integration_Config?IntType={IntType}&JSONData={JSONData}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_AmazonSPAPI_Integration_Config?IntType={IntType}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject SaveUpdate_AmazonSPAPI_Integration_Config(AbIntegrationType IntType, string JSONData);
 
         // src/AbConfigurationService.cs
         [OperationContract]
-        [WebGet(UriTemplate = "SaveUpdate_Integration_Config?bank_id={bank_id}&user_id={user_id}&IntType={IntType}&JSONData={JSONData}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_Integration_Config?bank_id={bank_id}&user_id={user_id}&IntType={IntType}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject SaveUpdate_Integration_Config(string bank_id, string user_id, AbIntegrationType IntType, string JSONData);
 
         // src/AbConfigurationService.cs

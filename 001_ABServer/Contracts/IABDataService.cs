@@ -8,6 +8,9 @@
 // through JsonWebHttpBehavior (JsonWebHttpBehavior.cs). A query variable left out arrives as its type's
 // default (null, 0, false, the enum's 0), not as the C# default value. An out parameter makes the response wrapped
 // ({"<Op>Result": ...}); Mono's WebServiceHost leaves the out value itself out of the reply.
+// A string parameter that carries data of any length (json_data, jsondata, JSONData, json, input_json, result_json,
+// json_table, dt_json, input, query, text, file_data, description) is the body, as a JSON string ("..."), before
+// any complex parameter: Mono drops a request line over about 16 KB.
 // Operations with two or more complex parameters:
 //   SaveTimesheetBasedBilling (body: lstDetail; JSON in the query: ledger_attribute_list)
 //   GetDashboardWidgetDataList (body: filter; JSON in the query: widget_type_list)
@@ -1457,7 +1460,7 @@ namespace ABServer
 
         // src/ABDataService.29.cs
         [OperationContract]
-        [WebGet(UriTemplate = "GetMiscData?db_type={db_type}&query={query}", BodyStyle = WebMessageBodyStyle.WrappedResponse, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "GetMiscData?db_type={db_type}", BodyStyle = WebMessageBodyStyle.WrappedResponse, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         DataSet GetMiscData(DatabaseType db_type, string query, out string error);
 
         // src/ABDataService.29.cs
@@ -1982,7 +1985,7 @@ namespace ABServer
 
         // src/ABDataService.37.cs
         [OperationContract]
-        [WebGet(UriTemplate = "GetDataForDocumentPrintInDesktopOnline?company_id={company_id}&query={query}&dbType={dbType}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "GetDataForDocumentPrintInDesktopOnline?company_id={company_id}&dbType={dbType}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetDataForDocumentPrintInDesktopOnline(string company_id, string query, DatabaseType dbType);
 
         // src/ABDataService.37.cs
@@ -2132,7 +2135,7 @@ namespace ABServer
 
         // src/ABDataService.39.cs
         [OperationContract]
-        [WebGet(UriTemplate = "GetHDFCPaymentGatewayEncryption?input={input}&key={key}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "GetHDFCPaymentGatewayEncryption?key={key}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetHDFCPaymentGatewayEncryption(string input, string key);
 
         // src/ABDataService.39.cs
@@ -2347,7 +2350,7 @@ namespace ABServer
 
         // src/ABDataService.40.cs
         [OperationContract]
-        [WebGet(UriTemplate = "GSPGenerateEInvoiceForLANRERIA?user_gstin={user_gstin}&company_name={company_name}&json={json}&mail_to={mail_to}&lanreria_einv_user_name={lanreria_einv_user_name}&lanreria_einv_password={lanreria_einv_password}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "GSPGenerateEInvoiceForLANRERIA?user_gstin={user_gstin}&company_name={company_name}&mail_to={mail_to}&lanreria_einv_user_name={lanreria_einv_user_name}&lanreria_einv_password={lanreria_einv_password}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GSPGenerateEInvoiceForLANRERIA(string user_gstin, string company_name, string json, string mail_to, string lanreria_einv_user_name, string lanreria_einv_password);
 
         // src/ABDataService.40.cs
@@ -2412,27 +2415,27 @@ namespace ABServer
 
         // src/ABDataService.41.cs
         [OperationContract]
-        [WebGet(UriTemplate = "RazorPayoutRejectedCallBack?input={input}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "RazorPayoutRejectedCallBack", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         string RazorPayoutRejectedCallBack(string input);
 
         // src/ABDataService.41.cs
         [OperationContract]
-        [WebGet(UriTemplate = "RazorPayoutProcessedCallBack?input={input}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "RazorPayoutProcessedCallBack", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         string RazorPayoutProcessedCallBack(string input);
 
         // src/ABDataService.41.cs
         [OperationContract]
-        [WebGet(UriTemplate = "RazorPayProductPayLinkRejectedCallBack?input={input}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "RazorPayProductPayLinkRejectedCallBack", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         string RazorPayProductPayLinkRejectedCallBack(string input);
 
         // src/ABDataService.41.cs
         [OperationContract]
-        [WebGet(UriTemplate = "RazorPayProductPayLinkActivatedCallBack?input={input}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "RazorPayProductPayLinkActivatedCallBack", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         string RazorPayProductPayLinkActivatedCallBack(string input);
 
         // src/ABDataService.41.cs
         [OperationContract]
-        [WebGet(UriTemplate = "RazorPayProductPayLinkNeedClarificationCallBack?input={input}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "RazorPayProductPayLinkNeedClarificationCallBack", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         string RazorPayProductPayLinkNeedClarificationCallBack(string input);
 
         // src/ABDataService.41.cs
@@ -2572,7 +2575,7 @@ namespace ABServer
 
         // src/ABDataService.42.cs
         [OperationContract]
-        [WebGet(UriTemplate = "ABWooComNewOrderWebhook?input={input}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "ABWooComNewOrderWebhook", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         string ABWooComNewOrderWebhook(string input);
 
         // src/ABDataService.42.cs
@@ -2752,7 +2755,7 @@ namespace ABServer
 
         // src/ABDataService.43.cs
         [OperationContract]
-        [WebGet(UriTemplate = "GSPIntegration?action={action}&invoice_type={invoice_type}&json={json}&otp={otp}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "GSPIntegration?action={action}&invoice_type={invoice_type}&otp={otp}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GSPIntegration(GSPAction action, int invoice_type, string json, string otp);
 
         // src/ABDataService.43.cs
@@ -2767,7 +2770,7 @@ namespace ABServer
 
         // src/ABDataService.43.cs
         [OperationContract]
-        [WebGet(UriTemplate = "SaveTallyVoucherType?jsondata={jsondata}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveTallyVoucherType", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject SaveTallyVoucherType(string jsondata);
 
         // src/ABDataService.43.cs
@@ -3452,7 +3455,7 @@ namespace ABServer
 
         // src/ABDataService.Masters.cs
         [OperationContract]
-        [WebGet(UriTemplate = "UpdateStockBalanceFromLANRERIA?dt_json={dt_json}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "UpdateStockBalanceFromLANRERIA", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject UpdateStockBalanceFromLANRERIA(string dt_json);
 
         // src/ABDataService.Masters.cs
@@ -3587,7 +3590,7 @@ namespace ABServer
 
         // src/ABDataService.svc.cs
         [OperationContract]
-        [WebGet(UriTemplate = "ShowFinancialPosting?VType={VType}&jsondata={jsondata}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "ShowFinancialPosting?VType={VType}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject ShowFinancialPosting(AbMenuMaster VType, string jsondata);
 
         // src/ABDataService.svc.cs

@@ -8,6 +8,9 @@
 // through JsonWebHttpBehavior (JsonWebHttpBehavior.cs). A query variable left out arrives as its type's
 // default (null, 0, false, the enum's 0), not as the C# default value. An out parameter makes the response wrapped
 // ({"<Op>Result": ...}); Mono's WebServiceHost leaves the out value itself out of the reply.
+// A string parameter that carries data of any length (json_data, jsondata, JSONData, json, input_json, result_json,
+// json_table, dt_json, input, query, text, file_data, description) is the body, as a JSON string ("..."), before
+// any complex parameter: Mono drops a request line over about 16 KB.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -23,7 +26,7 @@ namespace ABServer
     {
         // src/ABImportService.cs
         [OperationContract]
-        [WebGet(UriTemplate = "Import_Master?master_type={master_type}&format={format}&json_data={json_data}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "Import_Master?master_type={master_type}&format={format}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject Import_Master(AbMenuMaster master_type, string format, string json_data);
 
         // src/ABImportService.cs
@@ -33,12 +36,12 @@ namespace ABServer
 
         // src/ABImportService.cs
         [OperationContract]
-        [WebGet(UriTemplate = "Import_Transaction?vtype={vtype}&format={format}&json_data={json_data}&from_date={from_date}&to_date={to_date}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "Import_Transaction?vtype={vtype}&format={format}&from_date={from_date}&to_date={to_date}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject Import_Transaction(AbMenuMaster vtype, string format, string json_data, string from_date, string to_date);
 
         // src/ABImportService.cs
         [OperationContract]
-        [WebGet(UriTemplate = "ImportFromLANRERIA?master_type={master_type}&import_type={import_type}&json_data={json_data}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "ImportFromLANRERIA?master_type={master_type}&import_type={import_type}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject ImportFromLANRERIA(AbMenuMaster master_type, AbMenuMaster import_type, string json_data);
 
         // src/ABImportService.cs

@@ -8,7 +8,12 @@
 // through JsonWebHttpBehavior (JsonWebHttpBehavior.cs). A query variable left out arrives as its type's
 // default (null, 0, false, the enum's 0), not as the C# default value. An out parameter makes the response wrapped
 // ({"<Op>Result": ...}); Mono's WebServiceHost leaves the out value itself out of the reply.
+// A string parameter that carries data of any length (json_data, jsondata, JSONData, json, input_json, result_json,
+// json_table, dt_json, input, query, text, file_data, description) is the body, as a JSON string ("..."), before
+// any complex parameter: Mono drops a request line over about 16 KB.
 // Operations with two or more complex parameters:
+//   GetDataForQuery (body: query; JSON in the query: column_detail)
+//   GetFilterForQuery (body: query; JSON in the query: filter_detail)
 //   SendReport (body: filter_data; JSON in the query: template)
 //   ContactManagementSendEmailSMS (body: template; JSON in the query: lstContacts)
 //   PickPackSendEmailSMS (body: template; JSON in the query: lstIDs)
@@ -47,7 +52,7 @@ namespace ABServer
 
         // src/ABUtilityService.2.cs
         [OperationContract]
-        [WebGet(UriTemplate = "RunScriptOnServer?file_data={file_data}&for_enterprise={for_enterprise}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "RunScriptOnServer?for_enterprise={for_enterprise}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject RunScriptOnServer(string file_data, bool for_enterprise);
 
         // src/ABUtilityService.2.cs
@@ -77,17 +82,17 @@ namespace ABServer
 
         // src/ABUtilityService.2.cs
         [OperationContract]
-        [WebGet(UriTemplate = "TextToSpeech?text={text}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "TextToSpeech", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject TextToSpeech(string text);
 
         // src/ABUtilityService.2.cs
         [OperationContract]
-        [WebInvoke(Method = "POST", UriTemplate = "GetDataForQuery?query={query}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "GetDataForQuery?column_detail={column_detail}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetDataForQuery(string query, List<AbIReportColumn> column_detail);
 
         // src/ABUtilityService.2.cs
         [OperationContract]
-        [WebInvoke(Method = "POST", UriTemplate = "GetFilterForQuery?query={query}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "GetFilterForQuery?filter_detail={filter_detail}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetFilterForQuery(string query, List<AbIReportFilterItem> filter_detail);
 
         // src/ABUtilityService.2.cs
@@ -202,7 +207,7 @@ namespace ABServer
 
         // src/ABUtilityService.4.cs
         [OperationContract]
-        [WebGet(UriTemplate = "QueryExecute?query={query}&EnterpriseDB={EnterpriseDB}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "QueryExecute?EnterpriseDB={EnterpriseDB}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject QueryExecute(string query, bool EnterpriseDB);
 
         // src/ABUtilityService.4.cs
@@ -382,12 +387,12 @@ namespace ABServer
 
         // src/ABUtilityService.8.cs
         [OperationContract]
-        [WebGet(UriTemplate = "UpdateServerFromClient?enterprise_id={enterprise_id}&company_id={company_id}&input_json={input_json}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "UpdateServerFromClient?enterprise_id={enterprise_id}&company_id={company_id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject UpdateServerFromClient(string enterprise_id, string company_id, string input_json);
 
         // src/ABUtilityService.8.cs
         [OperationContract]
-        [WebGet(UriTemplate = "UpdateOpeningDataToServer?company_id={company_id}&json_data={json_data}&table_name={table_name}&opening_type={opening_type}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "UpdateOpeningDataToServer?company_id={company_id}&table_name={table_name}&opening_type={opening_type}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject UpdateOpeningDataToServer(string company_id, string json_data, string table_name, int opening_type);
 
         // src/ABUtilityService.8.cs
@@ -407,7 +412,7 @@ namespace ABServer
 
         // src/ABUtilityService.9.cs
         [OperationContract]
-        [WebGet(UriTemplate = "UpdateUnSyncIDToServer?result_json={result_json}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "UpdateUnSyncIDToServer", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject UpdateUnSyncIDToServer(string result_json);
 
         // src/ABUtilityService.9.cs
@@ -477,7 +482,7 @@ namespace ABServer
 
         // src/ABUtilityService.9.cs
         [OperationContract]
-        [WebGet(UriTemplate = "SavePrintFormatFromOfflineUtility?id={id}&description={description}&is_format_good={is_format_good}&new_name={new_name}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "SavePrintFormatFromOfflineUtility?id={id}&is_format_good={is_format_good}&new_name={new_name}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject SavePrintFormatFromOfflineUtility(string id, string description, bool is_format_good, string new_name);
 
         // src/ABUtilityService.cs
@@ -512,7 +517,7 @@ namespace ABServer
 
         // src/ABUtilityService.cs
         [OperationContract]
-        [WebGet(UriTemplate = "DeleteVoucherOnServer?enterprise_id={enterprise_id}&json_table={json_table}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        [WebInvoke(Method = "POST", UriTemplate = "DeleteVoucherOnServer?enterprise_id={enterprise_id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject DeleteVoucherOnServer(string enterprise_id, string json_table);
 
         // src/ABUtilityService.cs

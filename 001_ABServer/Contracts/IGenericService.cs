@@ -8,6 +8,9 @@
 // through JsonWebHttpBehavior (JsonWebHttpBehavior.cs). A query variable left out arrives as its type's
 // default (null, 0, false, the enum's 0), not as the C# default value. An out parameter makes the response wrapped
 // ({"<Op>Result": ...}); Mono's WebServiceHost leaves the out value itself out of the reply.
+// A string parameter that carries data of any length (json_data, jsondata, JSONData, json, input_json, result_json,
+// json_table, dt_json, input, query, text, file_data, description) is the body, as a JSON string ("..."), before
+// any complex parameter: Mono drops a request line over about 16 KB.
 using System;
 using System.Collections.Generic;
 using System.Data;

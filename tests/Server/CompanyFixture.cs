@@ -82,7 +82,7 @@ namespace Tests.Server
             }
             if (body != null)
             {
-                request.Content = new StringContent(body.ToString(), Encoding.UTF8, "application/json");
+                request.Content = new StringContent(body.ToString(Formatting.None), Encoding.UTF8, "application/json");
             }
             HttpResponseMessage response = Client.SendAsync(request).GetAwaiter().GetResult();
             string text = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();

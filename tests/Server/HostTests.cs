@@ -176,7 +176,7 @@ namespace Tests.Server
             new object[] { "ABReportService", "DisplayCustomReport?report_type=1", null },
             new object[] { "GenericService", "WhatsAppWeb_MobileLinkage", null },
             new object[] { "RegistrationService", "GetCashewProductionInfo?vtype=1&location_id=&vid=&boiler_id=&vdate=2024-04-01&id=", null },
-            new object[] { "ABImportService", "Import_Master?master_type=1&format=&json_data=" + Uri.EscapeDataString("[]"), null },
+            new object[] { "ABImportService", "Import_Master?master_type=1&format=", "\"[]\"" },
         };
 
         [Theory]

@@ -75,6 +75,11 @@ bool IsSimple(TypeSyntax t)
     if (last.Contains('<') || last.Contains('[')) return false;
     return simpleNames.Contains(last) || enums.Contains(last);
 }
+// string parameters that carry data of any length (JSON, SQL, scripts, file text, a webhook's payload): Mono drops a
+// request line over about 16 KB, so they go in the body like a complex parameter, before any other
+var dataNames = new HashSet<string> { "json_data", "jsondata", "JSONData", "json", "input_json", "result_json", "json_table", "dt_json", "input",
+    "query", "for_sql", "for_mysql", "text", "file_data", "binary_data", "description" };
+bool IsData(ParameterSyntax p) => p.Type.ToString() is "string" or "String" && dataNames.Contains(p.Identifier.Text.TrimStart('@'));
 // rank for choosing which complex parameter goes in the body: the bulkiest kind
 int BodyRank(TypeSyntax t)
 {
@@ -143,9 +148,9 @@ foreach (var (cls, iface) in services)
         var ps = m.ParameterList.Parameters;
         bool IsOut(ParameterSyntax p) => p.Modifiers.Any(SyntaxKind.OutKeyword);
         var inParams = ps.Where(p => !IsOut(p)).ToList();
-        var complex = inParams.Where(p => !IsSimple(p.Type)).ToList();
+        var complex = inParams.Where(p => !IsSimple(p.Type) || IsData(p)).ToList();
         ParameterSyntax bodyParam = null;
-        if (complex.Count > 0) bodyParam = complex.OrderByDescending(p => BodyRank(p.Type)).First(); // stable: first of the bulkiest kind
+        if (complex.Count > 0) bodyParam = complex.OrderByDescending(p => IsData(p) ? 5 : BodyRank(p.Type)).First(); // stable: first of the bulkiest kind
         var query = inParams.Where(p => p != bodyParam).Select(p => p.Identifier.Text.TrimStart('@')).ToList();
         var uri = m.Identifier.Text + (query.Count > 0 ? "?" + string.Join("&", query.Select(q => q + "={" + q + "}")) : "");
         if (complex.Count > 1) multi.Add($"{m.Identifier.Text} (body: {bodyParam.Identifier.Text}; JSON in the query: {string.Join(", ", complex.Where(c => c != bodyParam).Select(c => c.Identifier.Text))})");
@@ -173,6 +178,9 @@ foreach (var (cls, iface) in services)
     sb.AppendLine("// through JsonWebHttpBehavior (JsonWebHttpBehavior.cs). A query variable left out arrives as its type's");
     sb.AppendLine("// default (null, 0, false, the enum's 0), not as the C# default value. An out parameter makes the response wrapped");
     sb.AppendLine("// ({\"<Op>Result\": ...}); Mono's WebServiceHost leaves the out value itself out of the reply.");
+    sb.AppendLine("// A string parameter that carries data of any length (json_data, jsondata, JSONData, json, input_json, result_json,");
+    sb.AppendLine("// json_table, dt_json, input, query, text, file_data, description) is the body, as a JSON string (\"...\"), before");
+    sb.AppendLine("// any complex parameter: Mono drops a request line over about 16 KB.");
     if (multi.Count > 0)
     {
         sb.AppendLine("// Operations with two or more complex parameters:");
