@@ -2189,9 +2189,9 @@ namespace ABGeneral
 
     public enum AbCOATemplate
     {
-        CarnivalMiddleEast = 0,
+        PROPRIETARY = 0,
         PARTNERSHIP = 1,
-        PROPRIETARY = 2,
+        CarnivalMiddleEast = 2,
     }
 
     public enum AbCVSS_ReportType
