@@ -257,6 +257,8 @@ namespace ABServer
                 "start_datetime, due_datetime, priority, owner_id, related_to_id, related_to_type, approval_status, status";
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtABCRMTask, new Query(UpsertText("abcrm_tr_task", "id = @0",
                 TaskColumns + ", project_id, site_id, stage_id, activity_id", "enterprise_id", "company_id")));
+            // The installation tasks a sales document made (related_to_id: the document), replaced when it is edited.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteTaskFromInstallation, new Query("delete from abcrm_tr_task where enterprise_id = @0 and company_id = @1 and related_to_id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtABCRMAppointment, new Query(UpsertText("abcrm_tr_appointment", "id = @0", TaskColumns, "enterprise_id", "company_id")));
             // The contacts on a document (@2) are written again on each save.
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteCollaborators, new Query("delete from abcrm_collaborators where company_id = @1 and vid = @2"));

@@ -89,7 +89,8 @@ namespace ABServer
         /// The entries of a bank ledger for reconciliation: reconciled ones (a clearing date),
         /// pending ones, or both (pending_type 0, 1, 2), by voucher date or clearing date
         /// (date_filter_on 0, 1), optionally of one location; SNO numbers them for matching with the
-        /// statement lines.
+        /// statement lines. Entries waiting for approval or rejected are left out (vouchers are
+        /// posted as not applicable, invoices as open).
         /// </summary>
         internal static DataTable GetBankReconciliation(APIExtendedData apiData, string bank_gl_id, string from_date, string to_date, int pending_type, int date_filter_on, string branch_id)
         {
@@ -99,7 +100,7 @@ namespace ABServer
             DataSet ds = GetMiscParam(apiData, "select 0 as SNO, tm.id, tm.vtype, tm.vid, tm.vno, tm.vdate, p.name as party_name, l.name as contra_name, tm.cheque_no, tm.bank_ref, tm.beneficiary, tm.remark, "
                 + "(case when tm.debit_credit = " + AbDebitCredit.Debit.GetHashCode() + " then tm.amount else 0 end) as debit, (case when tm.debit_credit = " + AbDebitCredit.Credit.GetHashCode() + " then tm.amount else 0 end) as credit, "
                 + "tm.clearing_date, tm.bank_statement_id from et_transaction_master tm left outer join mst_party p on p.id = tm.party_id left outer join mst_ledger l on l.id = tm.contra_glid "
-                + "where tm.company_id = @1 and tm.gl_id = @2 and tm.approval_status = " + AbApprovalStatus.Approved.GetHashCode() + " and (" + date_column + " is null or (" + date_column + " >= @3 and " + date_column + " <= @4))"
+                + "where tm.company_id = @1 and tm.gl_id = @2 and ifnull(tm.approval_status, 0) not in (" + AbApprovalStatus.Pending.GetHashCode() + ", " + AbApprovalStatus.REJECTED.GetHashCode() + ") and (" + date_column + " is null or (" + date_column + " >= @3 and " + date_column + " <= @4))"
                 + pending + (AbValidateData.IsValidGUID(branch_id) ? " and tm.branch_id = @5" : "") + " order by tm.vdate, tm.vno",
                 DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, bank_gl_id),
                 new QueryParamML(ParamTypeML.Date, from_date), new QueryParamML(ParamTypeML.Date, to_date), new QueryParamML(ParamTypeML.Guid, branch_id));

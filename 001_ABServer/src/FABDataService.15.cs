@@ -488,6 +488,7 @@ namespace ABServer
             }
             catch (Exception ex)
             {
+                ABLogger.LogException(apiData, System.Reflection.MethodInfo.GetCurrentMethod(), ex);
                 return (new ABServiceRetObject(APIReturnCode.APIServiceError, ex.Message));
             }
         }
