@@ -157,6 +157,15 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetNameForID_MstBOM, new Query(
                 "select ifnull(nullif(max(b.name), ''), (select x.name from mst_item x where x.id = max(b.finish_item_id))) as name from tr_bom b " +
                 " where b.enterprise_id = @0 and b.company_id = @1 and b.master_id = @2"));
+            // A bill (@2) for its form: the bill's id as id, each material row as a line (det_id).
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_BillOfMaterial, new Query(
+                "select b.master_id as id, b.id as det_id, b.name, b.branch_id, (select x.name from mst_location x where x.id = b.branch_id) as branch_name, b.vdate, " +
+                " b.finish_item_id, fi.name as finish_item_name, b.finish_sub_item_id, (select x.name from mst_sub_item x where x.id = b.finish_sub_item_id) as finish_sub_item_name, " +
+                " b.finish_unit_id, (select x.name from mst_item_unit x where x.id = b.finish_unit_id) as finish_unit_name, b.finish_qty, b.inactive, b.rm_item_id, " +
+                " ri.name as rm_item_name, b.rm_sub_item_id, (select x.name from mst_sub_item x where x.id = b.rm_sub_item_id) as rm_sub_item_name, b.rm_unit_id, " +
+                " (select x.name from mst_item_unit x where x.id = b.rm_unit_id) as rm_unit_name, b.rm_qty, b.sequence, b.remark, b.updated_at from tr_bom b " +
+                " left outer join mst_item fi on fi.id = b.finish_item_id left outer join mst_item ri on ri.id = b.rm_item_id " +
+                " where b.enterprise_id = @0 and b.company_id = @1 and b.master_id = @2 order by b.sequence"));
             m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_BillOfMaterial, new Query(
                 "select tr_bom.*, tr_bom.master_id as vid, fi.name as finish_item_name, fi.code as finish_item_code, ri.name as rm_item_name, ri.code as rm_item_code, " +
                 " (select x.name from mst_sub_item x where x.id = tr_bom.rm_sub_item_id) as rm_sub_item_name, " +

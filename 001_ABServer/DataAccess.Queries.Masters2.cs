@@ -148,6 +148,18 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.fltPaymentTerms, new Query(
                 "select id as ID, name, code, credit_days, advance_required, advance_per, is_default, inactive from mst_payment_terms " +
                 " where enterprise_id = @0 and company_id in (@company_ids) @2 @3 order by credit_days, name"));
+            // Payment stages and progress milestone plans (@2 the id asked for, @3 inactive ones
+            // left out); the edit lists take @2 alone.
+            m_ListGetSubQuery.Add(GetQuerySubType.fltPaymentStage, new Query(
+                "select id as ID, name, code, description, sequence, inactive from mst_payment_stage where enterprise_id = @0 and company_id in (@company_ids) @2 @3 order by sequence, name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_PaymentStage, new Query(
+                "select id, code, name, description, sequence, inactive, updated_at from mst_payment_stage where enterprise_id = @0 and company_id in (@company_ids) @2 order by sequence, name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltProgressMilestonePayment, new Query(
+                "select id as ID, name, code, inactive from mst_progress_milestone where enterprise_id = @0 and company_id in (@company_ids) @2 @3 order by name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_ProgressMilestonePayment, new Query(
+                "select m.id, m.code, m.name, (select count(*) from mst_progress_milestone_detail d where d.vid = m.id) as stage_count, " +
+                " (select sum(d.percentage) from mst_progress_milestone_detail d where d.vid = m.id) as percentage, m.inactive, m.updated_at " +
+                " from mst_progress_milestone m where m.enterprise_id = @0 and m.company_id in (@company_ids) @2 order by m.name"));
             #endregion
 
             #region Sales executives, transporters, ports, production floors
@@ -402,6 +414,12 @@ namespace ABServer
                 "delete from mst_pos_counter where enterprise_id = @0 and company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePaymentTerms, new Query(
                 "delete from mst_payment_terms where enterprise_id = @0 and company_id = @1 and id = @2 and ifnull(predefined, 0) = 0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteProgressMilestonePayment, new Query(
+                "delete from mst_progress_milestone_detail where enterprise_id = @0 and company_id = @1 and vid = @2; " +
+                "delete from mst_progress_milestone where enterprise_id = @0 and company_id = @1 and id = @2"));
+            // The budgets of a year and location, or of a project and site (@2 the caller's condition).
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteBudgetAllocation, new Query(
+                "delete from con_budget_allocation where enterprise_id = @0 and company_id = @1 @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteExpenseHeadMaster, new Query(
                 "delete from mst_expense_head where enterprise_id = @0 and company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.Delete_EmployeeDepartment, new Query(

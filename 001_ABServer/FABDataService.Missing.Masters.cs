@@ -128,14 +128,47 @@ namespace ABServer
             return DisplayMasterRecord<AbIPaymentTerms>(AbMenuMaster.PaymentTerm, id, "mst_payment_terms");
         }
 
+        /// <summary>
+        /// A progress milestone payment plan and its stages (mst_progress_milestone_detail).
+        /// </summary>
         internal static ABServiceRetObject SaveUpdate_ProgressMilestonePayment(APIExtendedData apiData, bool is_new_mode, AbIProgressMilestonePayment master)
         {
-            return SaveMasterRecord(apiData, AbMenuMaster.ProgressiveMileStone, is_new_mode, master, "mst_progress_milestone");
+            if (master == null) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : progress_milestone");
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            ABServiceRetObject ret = SaveMasterRecord(apiData, AbMenuMaster.ProgressiveMileStone, is_new_mode, master, "mst_progress_milestone", null, lstSetData, false);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            QueueDetailRows(apiData, "mst_progress_milestone_detail", master.id, master.detail, null, lstSetData);
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = master.id;
+            return ret;
         }
 
         internal static ABServiceRetObject Display_ProgressMilestonePayment(string id)
         {
-            return DisplayMasterRecord<AbIProgressMilestonePayment>(AbMenuMaster.ProgressiveMileStone, id, "mst_progress_milestone");
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            APIExtendedData apiData = APIExtendedData.GetExtendedData(ret);
+            if (apiData == null) return ret;
+            ret = FABConfigurationService.CheckForUserPermission(apiData, AbMenuMaster.ProgressiveMileStone, AbDocumentRightBasedAction.View);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            AbIProgressMilestonePayment master;
+            ret = LoadMasterRecord(apiData, AbMenuMaster.ProgressiveMileStone, id, "mst_progress_milestone", out master);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select d.*, s.name as payment_stage_name from mst_progress_milestone_detail d left outer join mst_payment_stage s on s.id = d.payment_stage_id " +
+                " where d.company_id = @1 and d.vid = @2 order by d.sr_no", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
+            master.detail = new List<AbIProgressMilestonePaymentDetail>();
+            if (!ABConvert.IsEmptyDataSet(ds))
+            {
+                foreach (DataRow dr in ds.Tables[0].Rows)
+                {
+                    AbIProgressMilestonePaymentDetail line = new AbIProgressMilestonePaymentDetail();
+                    ColumnsToRecord(dr, "", line);
+                    master.detail.Add(line);
+                }
+            }
+            ret.JsonDataTable = ABConvert.ClassToJson(master);
+            return AbGeneralFunction.ReturnOK(ret);
         }
 
         internal static ABServiceRetObject SaveUpdate_PickPack(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, ABPickPack master)

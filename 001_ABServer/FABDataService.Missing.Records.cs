@@ -193,6 +193,31 @@ namespace ABServer
             return v == null ? "" : ABConvert.ToString(v);
         }
 
+        /// <summary>
+        /// An empty text bound for an id column of the table (char(36), such as state or city of an
+        /// address) goes in as NULL, as RecordToColumns does for the columns named as ids.
+        /// </summary>
+        private static void EmptyIdsAsNull(APIExtendedData apiData, string table, Dictionary<string, QueryParamML> columns)
+        {
+            string key = "IdColumns|" + (apiData == null ? "" : apiData.db_name) + "|" + table;
+            if (!ServerStatic.dicData.TryGetValue(key, out string id_columns))
+            {
+                string error;
+                DataSet ds = GetMiscParam(apiData, "select column_name from information_schema.columns where table_schema = database() and table_name = @1 and column_type = 'char(36)'",
+                    DatabaseType.Online, out error, new QueryParamML(ParamTypeML.String, table));
+                if (!string.IsNullOrWhiteSpace(error)) return;
+                id_columns = "|" + (ABConvert.IsEmptyDataSet(ds) ? "" : string.Join("|", ds.Tables[0].Rows.Cast<DataRow>().Select(r => ABConvert.ToString(r[0]).ToLower()))) + "|";
+                ServerStatic.dicData.TryAdd(key, id_columns);
+            }
+            foreach (string c in columns.Keys.ToList())
+            {
+                QueryParamML p = columns[c];
+                if ((p.m_ParamType == ParamTypeML.Text || p.m_ParamType == ParamTypeML.String) && string.IsNullOrWhiteSpace(ABConvert.ToString(p.m_ParamValue))
+                    && id_columns.Contains("|" + c.ToLower() + "|"))
+                    columns[c] = new QueryParamML(ParamTypeML.Guid, null);
+            }
+        }
+
         #endregion
 
         #region Writing a row
@@ -212,6 +237,7 @@ namespace ABServer
             columns["company_id"] = new QueryParamML(ParamTypeML.Guid, apiData.company_id);
 
             List<string> names = columns.Keys.Where(c => HasColumn(apiData, table, c)).ToList();
+            EmptyIdsAsNull(apiData, table, columns);
             List<QueryParamML> values = names.Select(c => columns[c]).ToList();
             string error;
             DataSet dsExist = GetMiscParam(apiData, "select id from " + table + " where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, id));
@@ -259,6 +285,7 @@ namespace ABServer
                 columns["enterprise_id"] = new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id);
                 columns["company_id"] = new QueryParamML(ParamTypeML.Guid, apiData.company_id);
                 List<string> names = columns.Keys.Where(c => HasColumn(apiData, detail_table, c)).ToList();
+                EmptyIdsAsNull(apiData, detail_table, columns);
                 lstSetData.Add(MiscSet(DatabaseType.Online, "insert into " + detail_table + " (" + string.Join(", ", names) + ") values (" + string.Join(", ", names.Select((c, i) => "@" + (i + 1))) + ")",
                     names.Select(c => columns[c]).ToArray()));
             }

@@ -387,10 +387,48 @@ namespace ABServer
             return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_project_boq", "tr_project_boq_detail", DocumentPostings.None);
         }
 
-        /// <summary>A bill of materials: the materials one finished item is made of (tr_bom).</summary>
+        /// <summary>
+        /// A bill of materials: the materials one finished item is made of, one tr_bom row per
+        /// material (master_id the bill, the finished item and quantity on each row, sequence the
+        /// material's place), as Get_BillOfMaterial and production read them; an edit replaces them.
+        /// </summary>
         internal static ABServiceRetObject SaveUpdate_BillOfMaterial(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, AbIBillOfMaterial bill_of_material)
         {
-            return SaveRecordDocument(apiData, VType, is_new_mode, bill_of_material, "tr_bom", null, DocumentPostings.None);
+            if (bill_of_material == null) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : " + VType);
+            if (IsSubscriptionExpired(apiData)) return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "Subscription Expired");
+            ABServiceRetObject ret = FABConfigurationService.CheckForUserPermission(apiData, VType, AbDocumentRightBasedAction.Save);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            if (!AbValidateData.IsValidGUID(bill_of_material.id)) bill_of_material.id = Guid.NewGuid().ToString();
+            List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            lstSetData.Add(MiscSet(DatabaseType.Online, "delete from tr_bom where company_id = @1 and master_id = @2",
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, bill_of_material.id)));
+            Dictionary<string, QueryParamML> head = new Dictionary<string, QueryParamML>();
+            RecordToColumns(bill_of_material, "", head);
+            head["branch_id"] = new QueryParamML(ParamTypeML.Guid, bill_of_material.location == null ? "" : bill_of_material.location.id);
+            head["master_id"] = new QueryParamML(ParamTypeML.Guid, bill_of_material.id);
+            head["vtype"] = new QueryParamML(ParamTypeML.Int, VType.GetHashCode());
+            head["user_id"] = new QueryParamML(ParamTypeML.Guid, apiData.user_id);
+            int sequence = 0;
+            foreach (AbIBillOfMaterialDetail line in bill_of_material.rm_detail ?? new List<AbIBillOfMaterialDetail>())
+            {
+                if (line == null) continue;
+                sequence++;
+                if (line.sequence == 0) line.sequence = sequence;
+                if (!AbValidateData.IsValidGUID(line.id)) line.id = Guid.NewGuid().ToString();
+                Dictionary<string, QueryParamML> columns = new Dictionary<string, QueryParamML>(head);
+                RecordToColumns(line, "", columns);
+                columns["id"] = new QueryParamML(ParamTypeML.Guid, line.id);
+                columns["updated_at"] = new QueryParamML(ParamTypeML.DateTime, DateTime.Now);
+                columns["enterprise_id"] = new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id);
+                columns["company_id"] = new QueryParamML(ParamTypeML.Guid, apiData.company_id);
+                List<string> names = columns.Keys.Where(c => HasColumn(apiData, "tr_bom", c)).ToList();
+                EmptyIdsAsNull(apiData, "tr_bom", columns);
+                lstSetData.Add(MiscSet(DatabaseType.Online, "insert into tr_bom (" + string.Join(", ", names) + ") values (" + string.Join(", ", names.Select((c, i) => "@" + (i + 1))) + ")",
+                    names.Select(c => columns[c]).ToArray()));
+            }
+            ret = DataAccess.SetData(apiData, lstSetData);
+            if (ret.ReturnCode == APIReturnCode.Success) ret.IDValue = bill_of_material.id;
+            return ret;
         }
 
         /// <summary>

@@ -403,7 +403,24 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIBudgetAllocation
     {
-
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public AbIIDValue branch = new AbIIDValue();
+        [DataMember]
+        public int for_year;
+        [DataMember]
+        public string from_date = "";
+        [DataMember]
+        public AbIIDValue gl = new AbIIDValue();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public AbIIDValue project = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue site = new AbIIDValue();
+        [DataMember]
+        public string to_date = "";
     }
 
     [DataContract]
@@ -521,7 +538,38 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIDispatchFromInformation
     {
-
+        [DataMember]
+        public string address = "";
+        [DataMember]
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
+        [DataMember]
+        public string city = "";
+        [DataMember]
+        public string contact_person = "";
+        [DataMember]
+        public string country = "";
+        [DataMember]
+        public string email = "";
+        [DataMember]
+        public string gst_no = "";
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public bool inactive;
+        [DataMember]
+        public string latitude = "";
+        [DataMember]
+        public string longitude = "";
+        [DataMember]
+        public string name = "";
+        [DataMember]
+        public string phone = "";
+        [DataMember]
+        public string pin = "";
+        [DataMember]
+        public string state = "";
+        [DataMember]
+        public AbIIDValue under_party = new AbIIDValue();
     }
 
     [DataContract]

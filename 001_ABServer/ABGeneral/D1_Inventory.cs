@@ -199,7 +199,32 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIAssetTransfer
     {
-
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public AbIIDValue asset_item = new AbIIDValue();
+        [DataMember]
+        public List<AbAttachment> attachments = new List<AbAttachment>();
+        [DataMember]
+        public AbIIDValue category = new AbIIDValue();
+        [DataMember]
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public AbIIDValue location = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue party = new AbIIDValue();
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public List<string> udf_list = new List<string>();
+        [DataMember]
+        public string vdate = "";
+        [DataMember]
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
+        [DataMember]
+        public AbIIDValue warehouse = new AbIIDValue();
     }
 
     [DataContract]
@@ -306,7 +331,45 @@ namespace ABGeneral
     [DataContract]
     public partial class AbIBillOfMaterial
     {
+        [DataMember]
+        public List<AbIBillOfMaterialDetail> rm_detail = new List<AbIBillOfMaterialDetail>();
+        [DataMember]
+        public AbIIDValue finish_item = new AbIIDValue();
+        [DataMember]
+        public double finish_qty;
+        [DataMember]
+        public AbIIDValue finish_sub_item = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue finish_unit = new AbIIDValue();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public bool inactive;
+        [DataMember]
+        public AbIIDValue location = new AbIIDValue();
+        [DataMember]
+        public string name = "";
+        [DataMember]
+        public string vdate = "";
+    }
 
+    [DataContract]
+    public partial class AbIBillOfMaterialDetail
+    {
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public AbIIDValue rm_item = new AbIIDValue();
+        [DataMember]
+        public double rm_qty;
+        [DataMember]
+        public AbIIDValue rm_sub_item = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue rm_unit = new AbIIDValue();
+        [DataMember]
+        public int sequence;
     }
 
     [DataContract]
@@ -1131,7 +1194,18 @@ namespace ABGeneral
     [DataContract]
     public partial class ABIItemSpecification
     {
-
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public string item_id = "";
+        [DataMember]
+        public int sequence;
+        [DataMember]
+        public string specification_id = "";
+        [DataMember]
+        public string value = "";
+        [DataMember]
+        public string value_id = "";
     }
 
     [DataContract]

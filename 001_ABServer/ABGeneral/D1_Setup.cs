@@ -436,7 +436,22 @@ namespace ABGeneral
     [DataContract]
     public partial class AbDayStartCloseInfo
     {
-
+        [DataMember]
+        public double cash_expense;
+        [DataMember]
+        public double closing_cash;
+        [DataMember]
+        public AbIIDValue counter = new AbIIDValue();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public bool is_close;
+        [DataMember]
+        public double opening_cash;
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public string vdate = "";
     }
 
     [DataContract]
@@ -556,7 +571,14 @@ namespace ABGeneral
     [DataContract]
     public partial class AbDocumentTemplate
     {
-
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public string name = "";
+        [DataMember]
+        public string template_data = "";
+        [DataMember]
+        public AbMenuMaster vtype;
     }
 
     [DataContract]

@@ -461,6 +461,56 @@ namespace ABGeneral
     [DataContract]
     public class AbITaxCode
     {
+        [DataMember]
+        public double central_gst_rate;
+        [DataMember]
+        public double cess_rate;
+        [DataMember]
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
+        [DataMember]
+        public List<AbIFLName> fl_names = new List<AbIFLName>();
+        [DataMember]
+        public double gh_covid_rate;
+        [DataMember]
+        public double gh_get_fund_rate;
+        [DataMember]
+        public double gh_nhil_rate;
+        [DataMember]
+        public bool gst_applicable;
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public bool inactive;
+        [DataMember]
+        public AbIIDValue input_central_gst_ledger = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue input_cess_ledger = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue input_igst_ledger = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue input_state_gst_ledger = new AbIIDValue();
+        [DataMember]
+        public string name = "";
+        [DataMember]
+        public AbIIDValue output_central_gst_ledger = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue output_cess_ledger = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue output_igst_ledger = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue output_state_gst_ledger = new AbIIDValue();
+        [DataMember]
+        public double rate;
+        [DataMember]
+        public AbIIDValue rev_charge_central_gst_ledger = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue rev_charge_igst_ledger = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue rev_charge_state_gst_ledger = new AbIIDValue();
+        [DataMember]
+        public double state_gst_rate;
+        [DataMember]
+        public int tax_type;
     }
 
     [DataContract]

@@ -288,6 +288,20 @@ namespace ABGeneral
     [DataContract]
     public class AbIOpeningPOSCustomer
     {
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public AbIIDValue counter = new AbIIDValue();
+        [DataMember]
+        public AbDebitCredit debit_credit;
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public AbIIDValue pos_party = new AbIIDValue();
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public string vdate = "";
     }
 
     [DataContract]
@@ -476,11 +490,43 @@ namespace ABGeneral
     [DataContract]
     public class AbIPaymentStage
     {
+        [DataMember]
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
+        [DataMember]
+        public string description = "";
+        [DataMember]
+        public List<AbIFLName> fl_names = new List<AbIFLName>();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public bool inactive;
+        [DataMember]
+        public string name = "";
+        [DataMember]
+        public int sequence;
     }
 
     [DataContract]
     public class AbIPaymentTerms
     {
+        [DataMember]
+        public bool advance_required;
+        [DataMember]
+        public int advance_per;
+        [DataMember]
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
+        [DataMember]
+        public int credit_days;
+        [DataMember]
+        public List<AbIFLName> fl_names = new List<AbIFLName>();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public bool inactive;
+        [DataMember]
+        public bool is_default;
+        [DataMember]
+        public string name = "";
     }
 
     [DataContract]
@@ -952,6 +998,39 @@ namespace ABGeneral
     [DataContract]
     public class AbIPOSTenderSettlement
     {
+        [DataMember]
+        public List<AbIPOSTenderSettlementDetail> tender_detail = new List<AbIPOSTenderSettlementDetail>();
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public List<AbAttachment> attachments = new List<AbAttachment>();
+        [DataMember]
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public AbIIDValue location = new AbIIDValue();
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public List<string> udf_list = new List<string>();
+        [DataMember]
+        public string vdate = "";
+        [DataMember]
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
+    }
+
+    [DataContract]
+    public class AbIPOSTenderSettlementDetail
+    {
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public string tender_detail_id = "";
     }
 
     [DataContract]
@@ -1005,6 +1084,31 @@ namespace ABGeneral
     [DataContract]
     public class AbIProgressMilestonePayment
     {
+        [DataMember]
+        public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
+        [DataMember]
+        public List<AbIProgressMilestonePaymentDetail> detail = new List<AbIProgressMilestonePaymentDetail>();
+        [DataMember]
+        public List<AbIFLName> fl_names = new List<AbIFLName>();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public bool inactive;
+        [DataMember]
+        public string name = "";
+    }
+
+    [DataContract]
+    public class AbIProgressMilestonePaymentDetail
+    {
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public AbIIDValue payment_stage = new AbIIDValue();
+        [DataMember]
+        public double percentage;
+        [DataMember]
+        public string remark = "";
     }
 
     [DataContract]
