@@ -356,6 +356,17 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : master_type");
             }
+            // The HR masters among them have their own tables, which the employee's posting reads.
+            switch (master.master_type)
+            {
+                case AbMenuMaster.DEPARTMENT:
+                case AbMenuMaster.EMPLOYEE_DEPARTMENT_MASTER:
+                    return FABHRPayroll.SaveUpdate_EmployeeDepartment(apiData, is_new_mode, master);
+                case AbMenuMaster.DESIGNATION:
+                    return FABHRPayroll.SaveUpdate_EmployeeDesignation(apiData, is_new_mode, master);
+                case AbMenuMaster.EMPLOYEE_CATEGORY_MASTER:
+                    return FABHRPayroll.SaveUpdate_EmployeeCategory(apiData, is_new_mode, master);
+            }
             return SaveSingleLineMaster(apiData, master.master_type, is_new_mode, master, DataAccess.SetQuerySubType.SaveCommonMaster, null);
         }
 

@@ -116,6 +116,10 @@ namespace ABServer
                 {
                     Import_PartyMaster(apiData, master_type, json_data, dtFailed, ref success_count);
                 }
+                else if (master_type == AbMenuMaster.EmployeeMaster)
+                {
+                    Import_EmployeeMaster(apiData, json_data, date_format, dtFailed, ref success_count);
+                }
                 else if (master_type == AbMenuMaster.Mapping_Code || name.Contains("mapping"))
                 {
                     ret = Import_ItemMappingCode(apiData, json_data, dtFailed, ref success_count);
