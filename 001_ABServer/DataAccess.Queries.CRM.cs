@@ -38,6 +38,15 @@ namespace ABServer
 
         static void PopulateGetCRM()
         {
+            #region Targets
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_TargetTemplate, new Query(
+                "select * from mst_target_template where enterprise_id = @0 and company_id = @1 and id = @2"));
+            // The templates of a menu (@2), @3 the one asked for; the short list builds each name from the settings.
+            m_ListGetSubQuery.Add(GetQuerySubType.fltTargetTemplate, new Query(
+                "select t.id as ID, t.name, t.code, t.master_type, t.target_for, t.common_target_for_all, t.target_on, t.target_of, t.periodicity, t.fix_slab, " +
+                " t.incentive_calculation, t.inactive from mst_target_template t where t.enterprise_id = @0 and t.company_id = @1 and t.master_type = @2 @3 order by t.name"));
+            #endregion
+
             #region Contacts and prospects
             m_ListGetSubQuery.Add(GetQuerySubType.ABCRM_Display_Contact, new Query(
                 "select c.* from abcrm_mst_contact c where c.enterprise_id = @0 and c.id = @2 and (c.company_id = @1 or c.master_type = " + (int)AbMenuMaster.OutsideParty + ")"));
@@ -228,6 +237,17 @@ namespace ABServer
 
         static void PopulateSetCRM()
         {
+            #region Targets: templates (master_type the sales target or scheme menu) and the targets allocated under them
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveUpdate_TargetTemplate, new Query(UpsertText("mst_target_template", "id = @0",
+                "id, updated_at, enterprise_id, company_id, name, code, code_no, master_type, inactive, target_for, common_target_for_all, target_on, target_of, " +
+                "periodicity, fix_slab, incentive_calculation, is_branch_specific, branch_id", "enterprise_id", "company_id")));
+            // Allocations of a template (@2 the menu, @3 the template, @4 the caller's filter) go before they are written again.
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteTargetAllocation, new Query(
+                "delete from tr_target_allocation where enterprise_id = @0 and company_id = @1 and vtype = @2 and template_id = @3 @4"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveTargetAllocation, new Query(InsertText("tr_target_allocation",
+                "id, updated_at, enterprise_id, company_id, vtype, template_id, target_for_id, target_on_id, for_year, period_index, from_date, to_date, target, incentive, slab_index")));
+            #endregion
+
             #region Prospects, communications and actions
             m_ListSetSubQuery.Add(SetQuerySubType.SaveABCRM_ProspectCustomer, new Query(UpsertText("abcrm_mst_prospect", "id = @0",
                 "id, updated_at, enterprise_id, company_id, name, code, code_prefix, code_no, contact_person, address, country, state_id, city_id, pin, phone, email, " +
@@ -264,6 +284,19 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteCollaborators, new Query("delete from abcrm_collaborators where company_id = @1 and vid = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveCollaborators, new Query(InsertText("abcrm_collaborators",
                 "id, updated_at, enterprise_id, company_id, vtype, vid, contact_id, type")));
+            #endregion
+
+            #region Deletes (@2 the id): a document with its lines, actions and collaborators
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_ABCRM_Task, new Query("delete from abcrm_tr_action where company_id = @1 and task_appointment_id = @2; " +
+                "delete from abcrm_collaborators where company_id = @1 and vid = @2; delete from abcrm_tr_task where enterprise_id = @0 and company_id = @1 and id = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_ABCRM_Appointment, new Query("delete from abcrm_tr_action where company_id = @1 and task_appointment_id = @2; " +
+                "delete from abcrm_collaborators where company_id = @1 and vid = @2; delete from abcrm_tr_appointment where enterprise_id = @0 and company_id = @1 and id = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_ABCRM_Lead, new Query("delete from abcrm_tr_lead_detail where company_id = @1 and vid = @2; " +
+                "delete from abcrm_collaborators where company_id = @1 and vid = @2; delete from abcrm_tr_lead where enterprise_id = @0 and company_id = @1 and id = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_ABCRM_CustomerCareTicket, new Query("delete from abcrm_tr_customer_care_ticket_action where company_id = @1 and ticket_id = @2; " +
+                "delete from abcrm_tr_customer_care_ticket where enterprise_id = @0 and company_id = @1 and id = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteABCRM_Contact, new Query("delete from abcrm_mst_contact where enterprise_id = @0 and company_id = @1 and id = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteABCRM_ProspectCustomer, new Query("delete from abcrm_mst_prospect where enterprise_id = @0 and company_id = @1 and id = @2"));
             #endregion
 
             #region Customer complaints

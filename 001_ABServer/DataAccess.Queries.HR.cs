@@ -470,6 +470,9 @@ namespace ABServer
                 "id, updated_at, enterprise_id, company_id, emp_id, for_date, weekday")));
             #endregion
 
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteEmployeeLateEarlyRule, new Query(
+                "delete from mst_employee_late_early_rule where enterprise_id = @0 and company_id = @1 and id = @2"));
+
             #region Salary review and payroll
             // The salary structures of a date (@2) of the employees of @3.
             m_ListSetSubQuery.Add(SetQuerySubType.Delete_SalaryReview, new Query(

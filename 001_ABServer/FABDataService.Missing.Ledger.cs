@@ -435,6 +435,21 @@ namespace ABServer
                     return DataAccess.SetQuerySubType.Delete_Delivery;
                 case AbMenuMaster.Currency:
                     return DataAccess.SetQuerySubType.DeleteCommon;
+                case AbMenuMaster.ABCRM_TR_Task:
+                    return DataAccess.SetQuerySubType.Delete_ABCRM_Task;
+                case AbMenuMaster.ABCRM_TR_Appointment:
+                    return DataAccess.SetQuerySubType.Delete_ABCRM_Appointment;
+                case AbMenuMaster.m_abcrm_lead:
+                    return DataAccess.SetQuerySubType.Delete_ABCRM_Lead;
+                case AbMenuMaster.ABCRM_ABCRM_TR_CustomerCareTicket:
+                    return DataAccess.SetQuerySubType.Delete_ABCRM_CustomerCareTicket;
+                case AbMenuMaster.m_abcrm_contact:
+                    return DataAccess.SetQuerySubType.DeleteABCRM_Contact;
+                case AbMenuMaster.m_abcrm_prospect:
+                    return DataAccess.SetQuerySubType.DeleteABCRM_ProspectCustomer;
+                case AbMenuMaster.LateInRule:
+                case AbMenuMaster.EarlyOutRule:
+                    return DataAccess.SetQuerySubType.DeleteEmployeeLateEarlyRule;
             }
             // Every name the type goes by, as the enum spells them.
             foreach (string name in Enum.GetNames(typeof(AbMenuMaster)).Where(n => (AbMenuMaster)Enum.Parse(typeof(AbMenuMaster), n) == master_type))

@@ -380,7 +380,7 @@ namespace ABGeneral
         TIMESHEET_ATTRIBUTE_5 = 372,
         TargetTemplatePurchase = 373,
         TargetTemplateSales = 374,
-        TargetTemplateShortlist = 375,
+        TargetTemplateShortlist = TargetTemplateSales,
         TaxMaster = 376,
         Tds = 377,
         TenderCreditType = 378,

@@ -9,6 +9,10 @@ namespace ABGeneral
 {
     public enum ABMaritalStatus
     {
+        Single = 0,
+        Married = 1,
+        Divorced = 2,
+        Widowed = 3,
     }
 
     public enum AbMiscLogType_Support

@@ -885,10 +885,18 @@ namespace ABGeneral
 
     public enum ABCustomerCareUrgency
     {
+        Low = 0,
+        Medium = 1,
+        High = 2,
+        Critical = 3,
     }
 
     public enum ABCustomerComplaintStatus
     {
+        Open = 0,
+        InProgress = 1,
+        Resolved = 2,
+        Closed = 3,
     }
 
     public enum ABDBMode
@@ -1633,6 +1641,12 @@ namespace ABGeneral
 
     public enum ABRating
     {
+        None = 0,
+        Poor = 1,
+        Average = 2,
+        Good = 3,
+        VeryGood = 4,
+        Excellent = 5,
     }
 
     public enum ABReasonForIssueNote
@@ -1927,6 +1941,9 @@ namespace ABGeneral
 
     public enum ABTaskPriority
     {
+        Low = 0,
+        Normal = 1,
+        High = 2,
     }
 
     public enum ABTaskStatus
@@ -2015,6 +2032,9 @@ namespace ABGeneral
 
     public enum ABTrainingLevelStatus
     {
+        Pending = 0,
+        InProgress = 1,
+        Completed = 2,
     }
 
     public enum ABTransactionActionType
@@ -3701,9 +3721,9 @@ namespace ABGeneral
         DoNotPrepareInAdvance = 2,
         Quaterly = 3,
         Yearly = 4,
-        label_Annually = 5,
-        label_Monthly = 6,
-        label_Quarterly = 7,
+        label_Annually = Yearly,
+        label_Monthly = Monthly,
+        label_Quarterly = Quaterly,
     }
 
     public enum AbTourExpenseCategory

@@ -114,3 +114,46 @@ CREATE TABLE tr_customer_complaint (
   order_no varchar(20) NULL, category_id char(36) NULL, sub_category_id char(36) NULL, remark varchar(200) NULL, status int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0, KEY ix_tr_customer_complaint_0 (company_id, vdate), KEY ix_tr_customer_complaint_customer (customer_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Sales/purchase target templates (SaveUpdate_TargetTemplate) and the targets allocated under them by
+-- period, target-for, target-on and slab (SaveTargetAllocation; read by DisplayTargetAllocation/Evaluation).
+CREATE TABLE IF NOT EXISTS mst_target_template (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  name varchar(200) NULL,
+  code varchar(200) NULL,
+  code_no int NOT NULL DEFAULT 0,
+  master_type int NOT NULL DEFAULT 0,
+  inactive int NOT NULL DEFAULT 0,
+  target_for int NOT NULL DEFAULT 0,
+  common_target_for_all int NOT NULL DEFAULT 0,
+  target_on int NOT NULL DEFAULT 0,
+  target_of int NOT NULL DEFAULT 0,
+  periodicity int NOT NULL DEFAULT 0,
+  fix_slab int NOT NULL DEFAULT 0,
+  incentive_calculation int NOT NULL DEFAULT 0,
+  is_branch_specific int NOT NULL DEFAULT 0,
+  branch_id char(36) NULL,
+  KEY ix_mst_target_template_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tr_target_allocation (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  vtype int NOT NULL DEFAULT 0,
+  template_id char(36) NULL,
+  target_for_id char(36) NULL,
+  target_on_id char(36) NULL,
+  for_year int NOT NULL DEFAULT 0,
+  period_index int NOT NULL DEFAULT 0,
+  from_date datetime NULL,
+  to_date datetime NULL,
+  target decimal(20,6) NOT NULL DEFAULT 0,
+  incentive decimal(20,6) NOT NULL DEFAULT 0,
+  slab_index int NOT NULL DEFAULT 0,
+  KEY ix_tr_target_allocation_template (company_id, template_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
