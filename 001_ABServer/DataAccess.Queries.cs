@@ -40,6 +40,7 @@ namespace ABServer
             PopulateGetGST();
             PopulateGetPOS();
             PopulateGetGSTJob();
+            PopulateGetInventory();
         }
 
         static void PopulateAllSetSubQueries()
@@ -69,6 +70,7 @@ namespace ABServer
             PopulateSetGST();
             PopulateSetPOS();
             PopulateSetGSTJob();
+            PopulateSetInventory();
         }
     }
 }

@@ -433,7 +433,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbICouponMaster
+    public partial class AbICouponMaster : IABAPIClasses
     {
         [DataMember]
         public ABCouponCalculateOn calculate_on;
@@ -453,6 +453,11 @@ namespace ABGeneral
         public string valid_upto;
         [DataMember]
         public double value;
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

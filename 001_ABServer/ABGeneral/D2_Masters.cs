@@ -718,7 +718,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbIWorkActivityMaster
+    public class AbIWorkActivityMaster : IABAPIClasses
     {
         [DataMember]
         public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
@@ -734,6 +734,11 @@ namespace ABGeneral
         public AbIIDValue project = new AbIIDValue();
         [DataMember]
         public AbIIDValue stage = new AbIIDValue();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -848,7 +853,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbProjectStage
+    public class AbProjectStage : IABAPIClasses
     {
         [DataMember]
         public AbIIDValue category = new AbIIDValue();
@@ -864,6 +869,11 @@ namespace ABGeneral
         public AbIIDValue project = new AbIIDValue();
         [DataMember]
         public int sequence;
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
