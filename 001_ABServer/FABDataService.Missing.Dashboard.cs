@@ -13,7 +13,7 @@ namespace ABServer
     /// </summary>
     internal static partial class FABDataService
     {
-        private static readonly int[] SalesVTypes = { AbMenuMaster.Invoice.GetHashCode(), AbMenuMaster.Sales.GetHashCode() };
+        private static readonly int[] SalesVTypes = { AbMenuMaster.Invoice.GetHashCode(), AbMenuMaster.Sales.GetHashCode(), AbMenuMaster.SalesInvoice.GetHashCode() };
         private static readonly int[] SalesReturnVTypes = { AbMenuMaster.SalesReturn.GetHashCode(), AbMenuMaster.CreditNote.GetHashCode() };
         private static readonly int[] PurchaseVTypes = { AbMenuMaster.PurchaseInvoice.GetHashCode(), AbMenuMaster.Purchase.GetHashCode() };
 
@@ -70,10 +70,17 @@ namespace ABServer
                         + sign + ") <> 0 order by amount desc limit 15";
                     break;
                 case AbDashboardWidgetType.FinancialYearAnalysis:
-                    item.DataType = AbDashboardWidgetDataType.Last12Month;
-                    sql = "select " + month + " as month, sum(case when g.main_parent_code = '40000000' then -" + sign + " else 0 end) as income, sum(case when g.main_parent_code = '30000000' then "
-                        + sign + " else 0 end) as expense" + ledger_join + " where " + posted + " and tm.vdate >= @2 and tm.vdate <= @3 group by " + month + " order by month";
-                    break;
+                    // The year's analysis is a whole dashboard output (GetDashboardDataNew reads it so): its cash flow, expenses and top items.
+                    AbIDashboardOutput output = new AbIDashboardOutput
+                    {
+                        cash_inflow_outflow_last_6_month = GetDashboardWidgetDataNew(apiData, AbDashboardWidgetType.CashInflowOutflowLast6Month, filter, skip_branch_ids, out error),
+                        last_6_month_direct_expense = GetDashboardWidgetDataNew(apiData, AbDashboardWidgetType.LastMonthAnalysisDirectExpense, filter, skip_branch_ids, out error),
+                        last_6_month_operational_expense = GetDashboardWidgetDataNew(apiData, AbDashboardWidgetType.LastMonthAnalysisOperatingExpenses, filter, skip_branch_ids, out error),
+                        top_6_item_sold = GetDashboardWidgetDataNew(apiData, AbDashboardWidgetType.Top6ItemSold, filter, skip_branch_ids, out error),
+                    };
+                    item.DataType = AbDashboardWidgetDataType.Graph;
+                    item.Data = ABConvert.ClassToJson(output);
+                    return item;
                 case AbDashboardWidgetType.Invoice_Sales:
                 case AbDashboardWidgetType.Purchases:
                 case AbDashboardWidgetType.Sales_Return_Invoice:

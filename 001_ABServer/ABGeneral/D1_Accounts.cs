@@ -879,9 +879,13 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIInvoice
+    public partial class AbIInvoice : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
 
         [DataMember]
         public string ag_bill_date;

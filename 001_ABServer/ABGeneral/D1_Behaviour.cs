@@ -313,10 +313,10 @@ namespace ABGeneral
 
     public partial class ABDocumentApprovalConfiguration
     {
-        /// <summary>A voucher up to the auto approval limit needs no approver (no limit: every voucher does).</summary>
+        /// <summary>A voucher needs no approver where no approval is set up, or up to the auto approval limit (no limit: every voucher does).</summary>
         public bool IsAutoApproved(double amount)
         {
-            return auto_approval_amount_limit > 0 && amount <= auto_approval_amount_limit;
+            return approval_required_at == ABApprovalRequiredAt.NONE || approval_required_at == ABApprovalRequiredAt.NoApproval || (auto_approval_amount_limit > 0 && amount <= auto_approval_amount_limit);
         }
     }
 
