@@ -315,7 +315,7 @@ namespace ABServer
                 " H.tax_amount_total, H.cess_amount_total, H.misc1_value as voucher_misc1_value, H.misc2_value as voucher_misc2_value, H.misc3_value as voucher_misc3_value, " +
                 " H.round_off, H.bill_amount, H.cur_bill_amount, H.shipping_charges, H.no_of_packet, H.weight, H.remark, H.document_status, H.approval_status, " +
                 " D.id as detail_id, D.sr_no, D.item_id, I.name as item_name, I.code as item_code, I.group_id as item_group_id, IG.name as group_name, " +
-                " I.item_category_id, IC.name as item_category_name, I.brand_id, GC.code as hsn_code, D.sub_item_id, SI.name as sub_item_name, D.unit_id, U.name as unit_name, " +
+                " I.item_category_id, IC.name as item_category_name, I.brand_id, GC.name as hsn_code, D.sub_item_id, SI.name as sub_item_name, D.unit_id, U.name as unit_name, " +
                 " D.qty, D.pack_qty, D.gpack_qty, D.free_qty, D.rate, D.mrp, D.amount, D.taxable, D.tax_id, TX.name as tax_name, D.tax_rate, D.tax_amount, " +
                 " D.igst_tax_rate, D.igst_tax_amount, D.cgst_tax_rate, D.cgst_tax_amount, D.sgst_tax_rate, D.sgst_tax_amount, D.cess_amount, " +
                 " D.misc1_value, D.misc2_value, D.misc3_value, D.effective_rate, D.bundle_parent_id, D.remark as detail_remark" + extra +
@@ -495,8 +495,8 @@ namespace ABServer
             return " (select H.id as voucher_id, H.vtype, H.vno as InvNo, H.vdate as InvDate, H.vno, H.vdate, H.bill_amount as invoice_value, H.taxable_total, H.bill_amount, " +
                 " H.gst_type, ifnull(H.rcm_applicable, 0) as rcm, ifnull(H.e_comm_party_gst, '') as e_commerce_gstin, H.reason_for_issue_note as reason, H.shipping_tracking_no, " +
                 " H.shipping_date, PORT.code as port_code, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, ifnull(P.gst_category, 0) as gst_category, " +
-                " ifnull(P.inactive_gstn, 0) as inactive_gstn, P.gst_effective_from, H.party_id, P.name as party_name, concat(ifnull(POS.code, ''), '-', ifnull(POS.name, '')) as place_of_supply, " +
-                " POS.code as party_state_code, POS.name as party_state, LS.code as location_state_code, LS.name as location_state, LOC.gst_no as location_gstin, H.branch_id, " +
+                " ifnull(P.inactive_gstn, 0) as inactive_gstn, P.gst_effective_from, H.party_id, P.name as party_name, concat(lpad(ifnull(POS.code_no, ''), 2, '0'), '-', ifnull(POS.name, '')) as place_of_supply, " +
+                " lpad(POS.code_no, 2, '0') as party_state_code, POS.name as party_state, lpad(LS.code_no, 2, '0') as location_state_code, LS.name as location_state, LOC.gst_no as location_gstin, H.branch_id, " +
                 " case when ifnull(POS.id, LOC.state_id) = LOC.state_id then 'INTRA' else 'INTER' end as supply_type, " +
                 " case when H.vdate >= '2024-08-01' then 100000 else 250000 end as b2c_large_limit, " +
                 " case when H.vtype in (" + DebitNotes + ") then 'D' else 'C' end as document_type, " +
@@ -556,7 +556,7 @@ namespace ABServer
 
             // By HSN/SAC, unit and rate: quantities and values of invoices less those of notes.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies, new Query(
-                "select GC.code as HSNCode, GC.code as hsn_code, GC.name as HSNDescription, ifnull(GC.type, 0) as HSNType, ifnull(U.uqc, U.name) as Unit, ifnull(U.uqc, U.name) as uqc, " +
+                "select GC.name as HSNCode, GC.name as hsn_code, ifnull(nullif(GC.id_name, ''), GC.name) as HSNDescription, ifnull(GC.type, 0) as HSNType, ifnull(U.uqc, U.name) as Unit, ifnull(U.uqc, U.name) as uqc, " +
                 " D.tax_rate as Tax_Rate, D.tax_rate, sum(S.sign * D.qty) as Qty, sum(S.sign * D.taxable) as TaxableValue, sum(S.sign * D.igst_tax_amount) as TotalIGST, " +
                 " sum(S.sign * D.cgst_tax_amount) as TotalCGST, sum(S.sign * D.sgst_tax_amount) as TotalSGST, sum(S.sign * D.cess_amount) as cess, " +
                 " sum(S.sign * (D.taxable + D.tax_amount + D.cess_amount)) as TotalValue " +
@@ -564,7 +564,7 @@ namespace ABServer
                 " inner join tr_invoice_detail D on D.vid = H.id left outer join mst_item I on I.id = D.item_id left outer join mst_gst_classification GC on GC.id = I.gst_classification_id " +
                 " left outer join mst_item_unit U on U.id = D.unit_id left outer join mst_location LOC on LOC.id = H.branch_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
-                " and H.vtype not in (" + PurchaseSide + ") @4 group by GC.code, GC.name, GC.type, ifnull(U.uqc, U.name), D.tax_rate order by GC.code, D.tax_rate"));
+                " and H.vtype not in (" + PurchaseSide + ") @4 group by GC.name, GC.id_name, GC.type, ifnull(U.uqc, U.name), D.tax_rate order by GC.name, D.tax_rate"));
 
             // The documents issued in the period: each series' first and last number, how many
             // and how many cancelled.

@@ -26,6 +26,9 @@ namespace ABServer
 
         private static Dictionary<AbMenuMaster, MenuReport> dicMenuReport;
 
+        /// <summary>The GSTIN a document (H) of a location (LOC) is filed under: the location's own, else the company's.</summary>
+        internal const string LocationGstin = " ifnull(nullif(LOC.gst_no, ''), (select c.vat_gst_no from ent_company c where c.id = H.company_id)) ";
+
         private static Dictionary<AbMenuMaster, MenuReport> MenuReports()
         {
             if (dicMenuReport != null) return dicMenuReport;
@@ -129,7 +132,7 @@ namespace ABServer
             if (!MenuReports().TryGetValue(menu, out r)) return parameters;
             string condition = r.condition;
             if (r.location_column != null) condition += AddFilter(apiData, menu, filter_data.location, " and " + r.location_column + " in ({0}) ");
-            if (r.gstin) condition += AddFilter(apiData, menu, filter_data.gstin, " and LOC.gst_no in ({0}) ");
+            if (r.gstin) condition += AddFilter(apiData, menu, filter_data.gstin, " and " + LocationGstin + " in ({0}) ");
             List<QueryParamML> list = parameters.Take(4).ToList();
             if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger)
             {
