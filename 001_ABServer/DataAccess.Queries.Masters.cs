@@ -61,6 +61,7 @@ namespace ABServer
             PopulateGetMasters5();
             PopulateGetMasters6();
             PopulateGetMasters7();
+            PopulateGetMasters8();
 
             #region Party
             // The party as its form shows it: the row under the names the form reads.
@@ -350,6 +351,7 @@ namespace ABServer
             PopulateSetMasters5();
             PopulateSetMasters6();
             PopulateSetMasters7();
+            PopulateSetMasters8();
 
             #region Party
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyContactPerson, new Query(

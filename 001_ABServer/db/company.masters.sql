@@ -452,6 +452,15 @@ CREATE TABLE mst_investment (
   master_type int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_investment_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- WhatsApp campaigns: the provider's campaign id and the parameters it takes (their numbers,
+-- comma separated, as Display_WabaCampaign reads them).
+CREATE TABLE mst_waba_campaign (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  name varchar(100) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_prefix varchar(20) NULL, code_no int NOT NULL DEFAULT 0,
+  approval_status int NOT NULL DEFAULT 0, campaign_id varchar(100) NULL, paramaters varchar(500) NULL, inactive int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0, KEY ix_mst_waba_campaign_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- ---------------------------------------------------------------- views
 -- An item with its group, category, brand and units by name.
 CREATE VIEW mst_item_view AS
