@@ -72,7 +72,7 @@ namespace ABServer
                 "select i.*, (select x.name from mst_item_unit x where x.id = i.stock_unit_id) as stock_unit_name, " +
                 " (select x.name from mst_item_unit x where x.id = i.pack_unit_id) as pack_unit_name, (select x.name from mst_item_unit x where x.id = i.gpack_unit_id) as gpack_unit_name, " +
                 " ifnull(" + last_rate((int)AbMenuMaster.SalesInvoice + ", " + (int)AbMenuMaster.POSInvoice) + ", 0) as last_sales_rate, " +
-                " ifnull(" + last_rate(((int)AbMenuMaster.Purchase).ToString()) + ", 0) as last_purchase_rate, " +
+                " ifnull(" + last_rate((int)AbMenuMaster.Purchase + ", " + (int)AbMenuMaster.PurchaseInvoice) + ", 0) as last_purchase_rate, " +
                 " ifnull((select sum(case when st.ri_tag = 0 then st.qty else 0 end)" + stock_rows + "), 0) as total_in, " +
                 " ifnull((select sum(case when st.ri_tag = 0 then 0 else st.qty end)" + stock_rows + "), 0) as total_out, " +
                 " ifnull((select sum" + StSignedQty + stock_rows + "), 0) as item_balance from mst_item i where i.company_id in (@3) and i.id = @2"));

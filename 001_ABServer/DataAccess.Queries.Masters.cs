@@ -214,12 +214,12 @@ namespace ABServer
                 "select " + ItemListColumns + ", S.id as sub_item_id, S.name as sub_item_name, S.barcode as sub_item_barcode " +
                 " from mst_item i " + ItemListJoins + " left outer join mst_sub_item S on S.item_id = i.id and ifnull(S.inactive, 0) = 0 " +
                 " where i.enterprise_id = @0 and i.company_id in (@3) @2 @4 " + ItemRights("@5") + " order by i.name, S.name"));
-            // Items with their stock on a date (@2), @3 the companies, @4 and @5 the caller's
-            // conditions, @6 the user.
+            // Items with their stock on a date (@2), @3 the companies, @4 the inactive condition,
+            // @5 the caller's conditions on the stock rows st (location, warehouse, item), @6 the user.
             m_ListGetSubQuery.Add(GetQuerySubType.fltItemWithBalance, new Query(
-                "select " + ItemListColumns + ", ifnull((select sum(s.qty) from et_stock s where s.company_id = @1 and s.item_id = i.id and s.vdate <= @2 " +
-                " and ifnull(s.cancel_flag, 0) = 0), 0) as balance " +
-                " from mst_item i " + ItemListJoins + " where i.enterprise_id = @0 and i.company_id in (@3) @4 @5 " + ItemRights("@6") + " order by i.name"));
+                "select " + ItemListColumns + ", ifnull((select sum(case when st.ri_tag = 0 then st.qty else -st.qty end) from et_stock st where st.company_id = @1 " +
+                " and st.item_id = i.id and st.vdate <= @2 and ifnull(st.cancel_flag, 0) = 0 @5), 0) as balance " +
+                " from mst_item i " + ItemListJoins + " where i.enterprise_id = @0 and i.company_id in (@3) @4 " + ItemRights("@6") + " order by i.name"));
 
             m_ListGetSubQuery.Add(GetQuerySubType.fltSubItem, new Query(
                 "select mst_sub_item.id as ID, mst_sub_item.name, mst_sub_item.code, mst_sub_item.barcode, mst_sub_item.item_id, i.name as item_name, mst_sub_item.inactive " +

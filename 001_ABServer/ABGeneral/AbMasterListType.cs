@@ -240,7 +240,7 @@ namespace ABGeneral
         ItemSubItemMaster = 232,
         ItemUnit_GSP = 233,
         ItemWithBalance = 234,
-        ItemWithBalance_Today = 235,
+        ItemWithBalance_Today = ItemWithBalance,
         ItemWithSubItem = 236,
         Itemlabel = 237,
         JOURNAL_JOURNAL = 238,

@@ -470,9 +470,11 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIDelivery
+    public partial class AbIDelivery : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
 
         [DataMember]
         public AbIIDValue agent = new AbIIDValue();

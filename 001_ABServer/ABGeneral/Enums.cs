@@ -115,7 +115,7 @@ namespace ABGeneral
     {
         NONE = 0,
         AMOUNT = 1,
-        NoApproval = 2,
+        NoApproval = NONE,
         As_Per_Workflow = 3,
         DoubleLevel = 4,
         LEVEL_1 = 5,
@@ -2104,8 +2104,8 @@ namespace ABGeneral
     public enum AbApprovalStatus
     {
         NotApplicable = 0,
-        Pending = 1,
-        Approved = 2,
+        Approved = 1,
+        Pending = 2,
         REJECTED = 3,
         New = 4,
         Open = 5,
@@ -2744,10 +2744,10 @@ namespace ABGeneral
 
     public enum AbItemMode
     {
-        CompositionBasedItem = 0,
+        Goods = 0,
         RawMaterialBasedItem = 1,
         Serviceable = 2,
-        Goods = 3,
+        CompositionBasedItem = 3,
         Bundle = 4,
         BundleItem = 5,
         JobWork = 6,
