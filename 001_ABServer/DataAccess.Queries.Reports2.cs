@@ -514,6 +514,40 @@ namespace ABServer
                 " group by H.id, D.tax_rate) G ";
         }
 
+        /// <summary>
+        /// The lines of the documents of GSTR-3B (X): side O outward (sales, their returns and
+        /// notes less), I inward (purchases, their returns and notes less); kind A taxed, B zero
+        /// rated, C nil rated or exempt, E non-GST (outward), IMPG imports, RCM reverse charge,
+        /// NIL nil rated or exempt, NG non-GST, OTH the other credit (inward); inter- or
+        /// intra-state by the place of supply (the document's, else the party's) against the
+        /// state of the GSTIN filed (the location's, else the company's); @4 narrows H and LOC.
+        /// </summary>
+        static string Gstr3BLines()
+        {
+            string exports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
+                AbSalesGSTType.ExportWithTax, AbSalesGSTType.GST_SEZ_WithIGST, AbSalesGSTType.SEZ, AbSalesGSTType.SEZUnit }.Select(v => (int)v));
+            string inward = " H.vtype in (" + PurchaseSide + ") ";
+            string nil = " (D.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ";
+            return " (select case when " + inward + " then 'I' else 'O' end as side, " +
+                " case when " + inward + " then case when H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 'NG' when ifnull(H.rcm_applicable, 0) = 1 then 'RCM' " +
+                "   when H.gst_type in (" + exports + ") then 'IMPG' when " + nil + " then 'NIL' else 'OTH' end " +
+                " else case when H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 'E' when H.gst_type in (" + exports + ") then 'B' when " + nil + " then 'C' else 'A' end end as kind, " +
+                " case when lpad(ifnull(POS.code_no, left(" + FABReportService.LocationGstin + ", 2)), 2, '0') = left(" + FABReportService.LocationGstin + ", 2) then 'INTRA' else 'INTER' end as supply_type, " +
+                " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, POS.name as state_name, " + FABReportService.LocationGstin + " as gstin, " +
+                " S.sign * D.taxable as taxable, S.sign * D.igst_tax_amount as igst, S.sign * D.cgst_tax_amount as cgst, S.sign * D.sgst_tax_amount as sgst, S.sign * D.cess_amount as cess " +
+                " from tr_invoice H inner join (select 1 as sign union all select -1) S on S.sign = case when H.vtype in (" + ReturnsAndNotes + ") and (H.vtype in (" + PurchaseSide + ") or H.vtype not in (" + DebitNotes + ")) then -1 else 1 end " +
+                " inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id " +
+                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) left outer join mst_tax_code TX on TX.id = D.tax_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4) X ";
+        }
+
+        /// <summary>The sum of a figure (taxable, igst, ...) of the lines of a side and kinds, as the column named.</summary>
+        static string Gstr3BSum(string figure, string side, string kinds, string name, string supply_type = null)
+        {
+            return " round(sum(case when X.side = '" + side + "' and X.kind in (" + kinds + ")" + (supply_type == null ? "" : " and X.supply_type = '" + supply_type + "'") +
+                " then X." + figure + " else 0 end), 2) as " + name;
+        }
+
         static void PopulateGetReportsGST()
         {
             string exports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
@@ -579,6 +613,47 @@ namespace ABServer
                 " from tr_invoice H left outer join mst_location LOC on LOC.id = H.branch_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and H.vtype not in (" + PurchaseSide + ") @4 " +
                 " group by H.vtype, ifnull(H.prefix, '') order by 1, H.vtype"));
+
+            // GSTR-3B: one row of the return's figures (3.1 outward and reverse charge, 4 credit,
+            // 5 inward exempt and non-GST) of the GSTIN filed; 4 (B) and 4 (D) reversals and
+            // ineligible credit are not kept in documents.
+            System.Collections.Generic.List<string> figures = new System.Collections.Generic.List<string>();
+            Action<string, string, string> section = (name, side, kinds) =>
+            {
+                foreach (string f in new[] { "taxable|Taxable", "igst|IGST", "cgst|CGST", "sgst|SGST", "cess|Cess" })
+                    figures.Add(Gstr3BSum(f.Split('|')[0], side, kinds, name + "_" + f.Split('|')[1]));
+            };
+            section("_31A", "O", "'A'"); section("_31B", "O", "'B'"); section("_31C", "O", "'C'"); section("_31D", "I", "'RCM'"); section("_31E", "O", "'E'");
+            section("_4A1", "I", "'IMPG'"); section("_4A2", "I", "''"); section("_4A3", "I", "'RCM'"); section("_4A4", "I", "''"); section("_4A5", "I", "'OTH'");
+            section("_4B1", "I", "''"); section("_4B2", "I", "''"); section("_4C", "I", "'IMPG', 'RCM', 'OTH'"); section("_4D1", "I", "''"); section("_4D2", "I", "''");
+            figures.Add(Gstr3BSum("taxable", "I", "'NIL'", "_5A_InterState", "INTER")); figures.Add(Gstr3BSum("taxable", "I", "'NIL'", "_5A_IntraState", "INTRA"));
+            figures.Add(Gstr3BSum("taxable", "I", "'NG'", "_5B_InterState", "INTER")); figures.Add(Gstr3BSum("taxable", "I", "'NG'", "_5B_IntraState", "INTRA"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR3B, new Query(
+                "select ifnull(max(X.gstin), (select c.vat_gst_no from ent_company c where c.id = @1)) as gst_no, (select c.code from ent_company c where c.id = @1) as company_code, " +
+                string.Join(", ", figures) + " from " + Gstr3BLines()));
+            // 3.2: inter-state taxed supplies to unregistered persons by place of supply.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR3B_2, new Query(
+                "select X.state_name, 'Supplies made to Unregistered Person' as nature, round(sum(X.taxable), 2) as taxable, round(sum(X.igst), 2) as tax_amount from " + Gstr3BLines() +
+                " where X.side = 'O' and X.kind = 'A' and X.gst = '' and X.supply_type = 'INTER' group by X.state_name order by X.state_name"));
+            // 6.1: the tax of each head (outward less nothing paid yet) set off by the credit of
+            // 4 (C): integrated credit first on integrated tax, then on central and state tax;
+            // central and state credit on their own head, then on integrated tax; the rest in cash.
+            string t = "(select " + Gstr3BSum("igst", "O", "'A', 'B'", "Li") + ", " + Gstr3BSum("cgst", "O", "'A', 'B'", "Lc") + ", " + Gstr3BSum("sgst", "O", "'A', 'B'", "Ls") + ", " +
+                Gstr3BSum("cess", "O", "'A', 'B'", "Lcs") + ", " + Gstr3BSum("igst", "I", "'IMPG', 'RCM', 'OTH'", "Ci") + ", " + Gstr3BSum("cgst", "I", "'IMPG', 'RCM', 'OTH'", "Cc") + ", " +
+                Gstr3BSum("sgst", "I", "'IMPG', 'RCM', 'OTH'", "Cs") + ", " + Gstr3BSum("cess", "I", "'IMPG', 'RCM', 'OTH'", "Ccs") + " from " + Gstr3BLines() + ") T";
+            string u1 = "(select T.*, greatest(least(T.Li, T.Ci), 0) as u_ii from " + t + ") U1";
+            string u2 = "(select U1.*, greatest(least(U1.Lc, U1.Ci - U1.u_ii), 0) as u_ic from " + u1 + ") U2";
+            string u3 = "(select U2.*, greatest(least(U2.Ls, U2.Ci - U2.u_ii - U2.u_ic), 0) as u_is, greatest(least(U2.Lc - U2.u_ic, U2.Cc), 0) as u_cc from " + u2 + ") U3";
+            string u4 = "(select U3.*, greatest(least(U3.Ls - U3.u_is, U3.Cs), 0) as u_ss, greatest(least(U3.Li - U3.u_ii, U3.Cc - U3.u_cc), 0) as u_ci, greatest(least(U3.Lcs, U3.Ccs), 0) as u_cscs from " + u3 + ") U4";
+            string u = "(select U4.*, greatest(least(U4.Li - U4.u_ii - U4.u_ci, U4.Cs - U4.u_ss), 0) as u_si from " + u4 + ") U";
+            Func<string, string, string, string, string, string, string> head = (description, cash, i, c, st, cs) =>
+                "select '" + description + "' as Description, greatest(" + cash + ", 0) as paid_in_cash, 0 as interest, " + i + " as itc_integrated_tax, " + c + " as itc_central_tax, " +
+                st + " as itc_state_tax, 0 as late_fee, " + cs + " as itc_cess from " + u;
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR3B_3, new Query(
+                head("Integrated Tax", "U.Li - U.u_ii - U.u_ci - U.u_si", "U.u_ii", "U.u_ci", "U.u_si", "0") + " union all " +
+                head("Central Tax", "U.Lc - U.u_ic - U.u_cc", "U.u_ic", "U.u_cc", "0", "0") + " union all " +
+                head("State/UT Tax", "U.Ls - U.u_is - U.u_ss", "U.u_is", "0", "U.u_ss", "0") + " union all " +
+                head("Cess", "U.Lcs - U.u_cscs", "0", "0", "0", "U.u_cscs")));
 
             // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(

@@ -170,10 +170,18 @@ namespace ABServer
                     FABUtilityService.UpdateMenuString(apiData, dt, "voucher_name", "ZoomType");
                 }
 
+                // A shaping that rebuilds the report leaves its own table first; tables the report
+                // keeps beside its rows (GSTR-3B's 3.2 and 6.1) go in the extensions.
+                if (ds.Tables.Count > 0) dt = ds.Tables[0];
                 ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
                 ret.objDataTable = dt;
                 ret.JsonDataTable = ABConvert.DataTableToJSon(dt);
                 ret.JsonDataTableExtn = modified.JsonDataTableExtn;
+                if (string.IsNullOrEmpty(ret.JsonDataTableExtn) && query_type == DataAccess.GetQuerySubType.Rpt_GSTR3B && ds.Tables.Count > 2)
+                {
+                    ret.JsonDataTableExtn = ABConvert.DataTableToJSon(ds.Tables[1]);
+                    ret.JsonDataTableExtn2 = ABConvert.DataTableToJSon(ds.Tables[2]);
+                }
                 return AbGeneralFunction.ReturnOK(ret);
             }
             catch (Exception ex)

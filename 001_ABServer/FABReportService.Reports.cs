@@ -53,6 +53,7 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_NilRatesSupplies, new[] { AbMenuMaster.ABGST_GSTR1_Nil_Rated_Table, AbMenuMaster.RPT_GSTR1_Exemp, AbMenuMaster.Report_GST_R1_Summary_NillRated });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies, new[] { AbMenuMaster.ABGST_GSTR1_HSN, AbMenuMaster.RPT_GSTR1_HSN, AbMenuMaster.Report_GST_R1_HSN_Summery });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_DocumentSummary, new[] { AbMenuMaster.ABGST_GSTR1_Document, AbMenuMaster.RPT_GSTR1_Docs });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR3B, new[] { AbMenuMaster.TaxProGSTR3B, AbMenuMaster.RPT_GSTR3B_Dashboard, AbMenuMaster.Rpt_GSTR3B_Grid });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1, new[] { AbMenuMaster.RPT_GSTR1_Dashboard, AbMenuMaster.IndiaGSTOutSummary, AbMenuMaster.Report_GST_R1_Summary_Summary });
             string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide, returns = DataAccess.ReturnsAndNotes;
             string sales = " and H.vtype not in (" + purchase_side + ") and H.vtype not in (" + returns + ") ";
@@ -161,31 +162,34 @@ namespace ABServer
                     dc.ReadOnly = false;
                 }
             }
-            DataAccess.GetQuerySubType second;
-            string name;
+            // The report's other tables, in order: GSTR-3B's inter-state supplies (3.2) and set-off (6.1).
+            var seconds = new List<KeyValuePair<DataAccess.GetQuerySubType, string>>();
             if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger)
             {
-                second = DataAccess.GetQuerySubType.Rpt_PartyLedgerOpeningClosing;
-                name = "OpeningClosing";
+                seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_PartyLedgerOpeningClosing, "OpeningClosing"));
             }
             else if (query_type == DataAccess.GetQuerySubType.Rpt_StockAgeing)
             {
-                second = DataAccess.GetQuerySubType.Rpt_StockAgeing_Receiving;
-                name = "Receiving";
+                seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_StockAgeing_Receiving, "Receiving"));
             }
-            else
+            else if (query_type == DataAccess.GetQuerySubType.Rpt_GSTR3B)
             {
-                return "";
+                seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GSTR3B_2, "InterStateSupplies"));
+                seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GSTR3B_3, "SetOff"));
             }
-            if (ds.Tables.Contains(name)) return "";
-            string error;
-            DataSet ds2 = DataAccess.GetData(apiData, DatabaseType.Online, second, out error, parameters.Select(p => new QueryParamML(p.m_ParamType, p.m_ParamValue)).ToArray());
-            if (!string.IsNullOrWhiteSpace(error)) return error;
-            if (ds2 == null || ds2.Tables.Count == 0) return second + ": no data";
-            DataTable dt = ds2.Tables[0].Copy();
-            dt.TableName = name;
-            foreach (DataColumn dc in dt.Columns) dc.AllowDBNull = true;
-            ds.Tables.Add(dt);
+            foreach (KeyValuePair<DataAccess.GetQuerySubType, string> second in seconds)
+            {
+                string name = second.Value;
+                if (ds.Tables.Contains(name)) continue;
+                string error;
+                DataSet ds2 = DataAccess.GetData(apiData, DatabaseType.Online, second.Key, out error, parameters.Select(p => new QueryParamML(p.m_ParamType, p.m_ParamValue)).ToArray());
+                if (!string.IsNullOrWhiteSpace(error)) return error;
+                if (ds2 == null || ds2.Tables.Count == 0) return second.Key + ": no data";
+                DataTable dt = ds2.Tables[0].Copy();
+                dt.TableName = name;
+                foreach (DataColumn dc in dt.Columns) dc.AllowDBNull = true;
+                ds.Tables.Add(dt);
+            }
             return "";
         }
     }
