@@ -41,6 +41,7 @@ namespace ABServer
             PopulateGetPOS();
             PopulateGetGSTJob();
             PopulateGetInventory();
+            PopulateGetLinkage();
         }
 
         static void PopulateAllSetSubQueries()

@@ -601,7 +601,32 @@ namespace ABServer
                 case AbMenuMaster.LooseSheet:
                     return ABConvertBusiness.GetMenuGroup(current) == AbMenuGroup.Invoice ? GetQuerySubType.GetLinkageJobwork_In_Invoice : GetQuerySubType.GetLinkageJobwork;
             }
+            // A parent named by the type it is saved under (SalesOrder, DeliveryChallan, ...) reads the lines of its kind.
+            switch (ABConvertBusiness.GetMenuGroup(parent))
+            {
+                case AbMenuGroup.Estimate: return GetQuerySubType.GetLinkageEstimate;
+                case AbMenuGroup.Order: return LinkageQuery(AbMenuMaster.Order, current);
+                case AbMenuGroup.Delivery: return GetQuerySubType.GetLinkageDispatch;
+                case AbMenuGroup.Invoice: return GetQuerySubType.GetLinkageInvoice;
+            }
             return GetQuerySubType.None;
+        }
+
+        /// <summary>
+        /// The type the parents are saved under: a kind of document (Order, Challan) stands for the
+        /// one of the current document's side (sales or purchase order, delivery or purchase challan).
+        /// </summary>
+        private static AbMenuMaster LinkageParentVType(AbMenuMaster parent, AbMenuMaster current)
+        {
+            bool purchase = current.GetSalesOrPurchase() == AbSalesPurchase.Purchase;
+            switch (parent)
+            {
+                case AbMenuMaster.Order: return purchase ? AbMenuMaster.PurchaseOrder : AbMenuMaster.SalesOrder;
+                case AbMenuMaster.Challan:
+                case AbMenuMaster.Dispatch: return purchase ? AbMenuMaster.PurchaseChallan : AbMenuMaster.DeliveryChallan;
+                case AbMenuMaster.Invoice: return purchase ? AbMenuMaster.Purchase : AbMenuMaster.Sales;
+            }
+            return parent;
         }
 
         /// <summary>
@@ -671,14 +696,14 @@ namespace ABServer
                 }
                 else if (parent != AbMenuMaster.Lead)
                 {
-                    filter += " and abs(parent_detail.qty) - ifnull((select sum(abs(l.qty)) from tr_linkage l where l.company_id = " + company + " and l.vtype = " + current.GetHashCode()
-                        + " and l.parent_detail_id = parent_detail.id and l.vid <> '" + vid + "' and ifnull(l.cancel_flag, 0) = 0), 0) > 0";
+                    filter += " and parent_detail.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = " + company + " and l.vtype = " + current.GetHashCode()
+                        + " and l.parent_detail_id = parent_detail.id and l.vid <> '" + vid + "'), 0) > 0";
                 }
 
                 string error;
                 DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, query, out error,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
-                    new QueryParamML(ParamTypeML.Int, parent.GetHashCode()), new QueryParamML(ParamTypeML.ReplaceInQuery, filter),
+                    new QueryParamML(ParamTypeML.Int, LinkageParentVType(parent, current).GetHashCode()), new QueryParamML(ParamTypeML.ReplaceInQuery, filter),
                     new QueryParamML(ParamTypeML.Int, current.GetHashCode()), new QueryParamML(ParamTypeML.Guid, vid));
                 if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.GenericError, error);
                 if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.OK, "LinkageDataNotExist");
