@@ -505,7 +505,7 @@ namespace ABServer
                 "tr_market_place_payment_detail", SimpleLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_SPJournal, new Query(DisplayText("tr_sp_journal", "branch_id, party_id", "tr_sp_journal_detail", SimpleLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MYMAdjustmentEntry, new Query(DisplayText("tr_mym_adjustment", "branch_id, party_id", "tr_mym_adjustment_detail", SimpleLineColumns)));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_TenderSettlement, new Query(DisplayText("tr_tender_settlement", "branch_id", "tr_tender_settlement_detail", SimpleLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_TenderSettlement, new Query(DisplayText("tr_tender_settlement", "branch_id", "tr_tender_settlement_detail", SimpleLineColumns + ", tender_detail_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_ProjectMaterialBOQ, new Query(DisplayText("tr_project_boq", "branch_id, party_id", "tr_project_boq_detail", SimpleLineColumns)));
             #endregion
 

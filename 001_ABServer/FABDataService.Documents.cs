@@ -174,7 +174,7 @@ namespace ABServer
                 : DocumentField(doc, "amount") is double ? (double)DocumentField(doc, "amount") : (lines == null ? 0 : lines.Sum(l => l.amount));
 
             AbApprovalStatus approval_status = AbApprovalStatus.NONE;
-            AbITransactionCommonPorperies common = DocumentField(doc, "common_property") as AbITransactionCommonPorperies;
+            AbITransactionCommonPorperies common = DocumentField(doc, "common_property") as AbITransactionCommonPorperies ?? new AbITransactionCommonPorperies();
             ret = DataValidationTransaction(apiData, VType, ref is_new_mode, doc, vdate, id, amount, ref location_id, DocumentText(doc, "counter"), DocumentText(doc, "category"), party_id,
                 DocumentText(doc, "pos_party"), DocumentText(doc, "cash_bank"), ref currency_code, DocumentText(doc, "remark"), common, ref approval_status, ref number,
                 DocumentField(doc, "attachments") as List<AbAttachment>, lstSetData, false, DocumentText(doc, "salesman"), "");

@@ -118,7 +118,7 @@ namespace ABServer
             if (info == null) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : info");
             List<SetDataInfo> lst = new List<SetDataInfo>();
             string id = FieldText(info, "id");
-            AbMenuMaster vtype = (AbMenuMaster)ABConvert.ToInt32(FieldText(info, "vtype"));
+            AbMenuMaster vtype = info.vtype;
             if (is_draft)
             {
                 // One draft per user and document type: the new one replaces the old.
