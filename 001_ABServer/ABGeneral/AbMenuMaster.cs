@@ -1007,7 +1007,7 @@ namespace ABGeneral
         FormPortMaster = 2309,
         FormTaxCode = 2310,
         FormTransporter = 2311,
-        FormUsers = 2312,
+        FormUsers = User,
         GROUP_COMPLETE_LIST = 2313,
         GROUP_MASTER = 2314,
         HsnPrefix = 2315,

@@ -67,3 +67,21 @@ CREATE TABLE ab_pincode (
   state varchar(100) NULL,
   KEY ix_ab_pincode (pincode)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The contact and address of a partner enterprise (chartered accountant or partner registration), one row
+-- an enterprise, replaced on save.
+CREATE TABLE ent_partner_extension (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  first_name varchar(100) NULL,
+  last_name varchar(100) NULL,
+  email varchar(100) NULL,
+  primary_phone varchar(50) NULL,
+  company_name varchar(200) NULL,
+  city varchar(100) NULL,
+  state varchar(100) NULL,
+  country varchar(100) NULL,
+  pincode varchar(20) NULL,
+  longitude varchar(50) NULL,
+  latitude varchar(50) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -236,7 +236,7 @@ namespace ABServer
                 {
                     return retobj;
                 }
-                if (enterprise.company_id != company_id)
+                if (company_id != "" && enterprise.company_id != company_id)
                 {
                     enterprise.company_id = company_id;
                     enterprise.offline_db_name = FABDataService.GetOfflineDBName(company_id);
