@@ -489,6 +489,7 @@ namespace ABServer
                 foreach (var row in lstDetail)
                 {
                     AbItemDetail itemdetail = new AbItemDetail();
+                    itemdetail.SetDefaultValuesAndCleanData();
                     itemdetail.item.id = row.Item.id;
                     itemdetail.attribute_list[0].id = row.Employee.id;
                     itemdetail.attribute_list[1].id = row.Activity.id;

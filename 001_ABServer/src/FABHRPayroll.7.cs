@@ -22,6 +22,7 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameters, "Invalid Input : timesheet");
             }
+            timesheet.SetDefaultValuesAndCleanData();
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             AbApprovalStatus ApprovalStatus = AbApprovalStatus.Pending_Approval;
             string LastFinYearFlag = "NotApplicable";
@@ -184,6 +185,7 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameters, "Invalid Input : expense_claim");
             }
+            expense_claim.SetDefaultValuesAndCleanData();
             // The detail list is checked here because it is summed before validation. The
             // timesheet and tour paths do not check their detail lists this way.
             if (expense_claim.detail == null)
