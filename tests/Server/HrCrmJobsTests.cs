@@ -1,0 +1,144 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// HR payroll and CRM jobs through the running host, on the company of the "Company" collection:
+    /// an employee made by the employee master import, a month's attendance feeding the payroll, an
+    /// expense claim listed, a sales target allocated by month, a CRM task saved, shown and deleted.
+    /// </summary>
+    [Collection("Company")]
+    public class HrCrmJobsTests
+    {
+        private readonly CompanyFixture company;
+
+        public HrCrmJobsTests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        /// <summary>An employee imported with a salary structure from 1 Nov 2026; its id from the employee short list.</summary>
+        private string ImportEmployee(string code)
+        {
+            string rows = new JArray(new JObject
+            {
+                ["name"] = "Employee " + code, ["code"] = code, ["joining_date"] = "01/11/2026", ["current_phone"] = "98" + code.PadLeft(8, '0'),
+                ["sal_ctc"] = "30000", ["sal_in_hand"] = "27000", ["sal_misc1"] = "20000", ["sal_misc2"] = "10000",
+            }).ToString(Newtonsoft.Json.Formatting.None);
+            JObject answer = company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(rows));
+            Assert.True((int)answer["ReturnCode"] == (int)APIReturnCode.Success && (string)answer["IDValue"] == "1", answer.ToString());
+            JArray employees = JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=Employee&new_id=&master_type=Employee"));
+            return (string)employees.Single(e => (string)e["code"] == code)["ID"];
+        }
+
+        [Fact]
+        public void Imported_employee_month_attendance_feeds_the_payroll_whose_figures_come_back()
+        {
+            string emp = ImportEmployee("H" + DateTime.Now.ToString("HHmmss"));
+
+            company.CallOk("ABDataService", "SaveUpdate_MonthlyAttendence?is_new_mode=true", new JArray(new JObject
+            {
+                ["employee_id"] = emp, ["month"] = 11, ["year"] = 2026, ["holidays"] = 4, ["leave_with_pay"] = 1, ["leave_without_pay"] = 2, ["ot_hours"] = 3,
+            }));
+            var filter = new JObject { ["month"] = 11, ["year"] = 2026, ["employees_ids"] = emp };
+            JToken attendance = JArray.Parse(company.CallOk("ABDataService", "Display_MonthlyAttendanceProcess", filter)).Single();
+            Assert.Equal(2.0, (double)attendance["leave_without_pay"]);
+            Assert.Equal("Attendance Processed", (string)attendance["status"]);
+            double paid_days = (double)attendance["paid_days"];
+            Assert.True(paid_days > 0 && paid_days < 30);
+
+            company.CallOk("ABDataService", "SaveUpdate_PayrollProcess?for_month=11&for_year=2026", new JArray(new JObject
+            {
+                ["emp_id"] = emp, ["paid_days"] = paid_days, ["ctc"] = 30000, ["in_hand"] = 27000, ["misc1"] = 18000, ["misc2"] = 9000, ["tds"] = 500, ["net_payable"] = 26500,
+            }));
+            attendance = JArray.Parse(company.CallOk("ABDataService", "Display_MonthlyAttendanceProcess", filter)).Single();
+            Assert.Equal("Salary Processed", (string)attendance["status"]);
+            JToken tds = JArray.Parse(company.CallOk("ABDataService", "Display_TDSProcess", new JObject { ["for_date"] = "2026-11-30", ["employees_ids"] = emp })).Single();
+            Assert.Equal(27000.0, (double)tds["salary_paid"]);
+            Assert.Equal(500.0, (double)tds["tds_deducted"]);
+            Assert.Equal(30000.0, (double)tds["ctc"]);
+        }
+
+        [Fact]
+        public void Expense_claim_of_an_employee_is_saved_and_listed()
+        {
+            string emp = ImportEmployee("X" + DateTime.Now.ToString("HHmmss"));
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_ExpenseClaim?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = "2026-11-20", ["employee"] = new JObject { ["id"] = emp }, ["remark"] = "Client visit",
+                ["detail"] = new JArray(new JObject { ["amount"] = 750, ["remark"] = "Taxi" }),
+            });
+            JArray list = JArray.Parse(company.CallOk("ABDataService", "List_ExpenseClaim?branch_id=&from_date=2026-11-01&to_date=2026-11-30&master_id="));
+            JToken claim = list.Single(c => (string)c["id"] == id);
+            Assert.Equal(emp, (string)claim["emp_id"]);
+            Assert.Equal(750.0, (double)claim["amount"]);
+        }
+
+        [Fact]
+        public void Sales_target_template_is_allocated_by_month_and_shown()
+        {
+            string template = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_TargetTemplate?is_new_mode=true", new JObject
+            {
+                ["id"] = template, ["name"] = "Agents monthly", ["code_config"] = new JObject { ["code"] = "TG" + DateTime.Now.ToString("HHmmss") },
+                ["target_for"] = (int)AbTargetForSales.Agent, ["common_target_for_all"] = true, ["target_on"] = (int)AbTargetOn.Overall,
+                ["periodicity"] = (int)AbTargetPeriodicity.Monthly, ["no_of_slab"] = 1,
+            });
+            JArray templates = JArray.Parse(company.CallOk("ABDataService", "ShortList_TargetTemplate?new_id=" + template));
+            Assert.StartsWith("Agents monthly - Common for All Agent | Overall", (string)templates.Single()["name"]);
+
+            company.CallOk("ABDataService", "SaveTargetAllocation", new JObject
+            {
+                ["filter"] = new JObject { ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Sales, ["for_year"] = 2026 },
+                ["detail"] = new JArray(new JObject { ["period_index"] = 1, ["slab_index"] = 1, ["target"] = 1000, ["incentive"] = 2 },
+                                        new JObject { ["period_index"] = 2, ["slab_index"] = 1, ["target"] = 1500, ["incentive"] = 2 }),
+            });
+            JArray periods = JArray.Parse(company.CallOk("ABDataService", "GetTargetAllocationFixPeriod?target_template_id=" + template));
+            Assert.Equal(new[] { "01/04/2026 - 30/04/2026", "01/05/2026 - 31/05/2026" }, periods.Select(p => (string)p["id"]));
+            JToken april = JArray.Parse(company.CallOk("ABDataService", "DisplayTargetAllocation", new JObject
+            {
+                ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Sales, ["for_year"] = 2026, ["from_date"] = "2026-04-01", ["to_date"] = "2026-04-30",
+            })).Single();
+            Assert.Equal(1000.0, (double)april["target_1"]);
+        }
+
+        [Fact]
+        public void Crm_task_is_saved_shown_and_deleted()
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_Task?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = "2026-11-20", ["title"] = "Call back the buyer", ["start_datetime"] = "2026-11-21 10:00:00",
+                ["due_datetime"] = "2026-11-21 11:30:00", ["priority"] = (int)ABTaskPriority.High, ["status"] = (int)ABTaskStatus.Saved,
+                ["location"] = new JObject(), ["owner"] = new JObject(), ["task_type"] = new JObject(), ["project"] = new JObject(), ["site"] = new JObject(),
+                ["stage"] = new JObject(), ["activity"] = new JObject(), ["voucher_number"] = new JObject(), ["common_property"] = new JObject(),
+            });
+            JObject task = JObject.Parse(company.CallOk("ABDataService", "ABCRM_Display_Task?id=" + id));
+            Assert.Equal("Call back the buyer", (string)task["title"]);
+            Assert.Equal((int)ABTaskPriority.High, (int)task["priority"]);
+
+            company.CallOk("ABDataService", "ABCRM_Delete_Task?id=" + id + "&remark=done");
+            Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "ABCRM_Display_Task?id=" + id)["ReturnCode"]);
+        }
+
+        [Fact]
+        public void Employee_import_row_without_a_name_is_refused()
+        {
+            string rows = new JArray(new JObject { ["name"] = " ", ["code"] = "NONAME" }).ToString(Newtonsoft.Json.Formatting.None);
+            JObject answer = company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(rows));
+            Assert.Contains("Failed 1", (string)answer["Message"]);
+            Assert.Contains("Name cannot be left blank", (string)answer["JsonDataTable"]);
+            Assert.Equal("0", company.Scalar("select count(*) from mst_employee where company_id = @c and code = 'NONAME'"));
+        }
+    }
+}
