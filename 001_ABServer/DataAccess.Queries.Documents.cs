@@ -808,7 +808,9 @@ namespace ABServer
 
             #region E-invoices and e-way bills
             // The documents (@2: quoted ids) as the e-invoice and e-way bill JSON takes them: one
-            // row per line with the seller's location, the buyer, places of supply and dispatch,
+            // row per line (its tax split, and the charges of the billing setup item-wise as
+            // det_miscN_value, document-wise as doc_miscN_value_in_detail) with the seller's
+            // location, the buyer, places of supply and dispatch,
             // the port, the transporter and the portal's answer (@3: the company's service/goods
             // kind for lines whose HSN has none).
             const string GSTDocument = "select i.id, i.vtype, i.vno, i.vdate, i.ref_vno, i.currency_code, i.tax_style, i.gst_type, i.rcm_applicable, i.approval_status, i.round_off, " +
@@ -824,6 +826,9 @@ namespace ABServer
                 " pss.code_no as voucher_shipping_state_code, pss.name as voucher_shipping_state_name, p.shipping_city_id as voucher_shipping_city_name, " +
                 " port.pin as port_pin, prs.code_no as port_state_code, prs.name as port_state_name, t.gst_no as transporter_id, t.name as transporter_name, " +
                 " det.id as detail_id, det.qty, det.free_qty, det.mrp, det.barcode, det.amount, det.taxable, det.tax_amount, det.tax_rate, det.print_description as item_description, " +
+                " det.cgst_tax_amount, det.sgst_tax_amount, det.igst_tax_amount, det.cess_rate, det.cess_amount, '' as parent_vno, '' as batch_no, null as batch_expiry_date, " +
+                " det.misc1_value as det_misc1_value, det.misc2_value as det_misc2_value, det.misc3_value as det_misc3_value, " +
+                " det.doc_misc1_value as doc_misc1_value_in_detail, det.doc_misc2_value as doc_misc2_value_in_detail, det.doc_misc3_value as doc_misc3_value_in_detail, " +
                 " it.code as item_code, it.type as item_type, it.item_mode, g.name as hsn_code, ifnull(g.type, @3) as hsn_type, ifnull(u.uqc, u.name) as unit_name, gsp.Irn, gsp.cancel_dt " +
                 " from tr_invoice i left outer join tr_invoice_detail det on det.vid = i.id left outer join mst_location loc on loc.id = i.branch_id " +
                 " left outer join mst_state ls on ls.id = loc.state_id left outer join mst_party p on p.id = i.party_id left outer join mst_state pbs on pbs.id = p.billing_state_id " +

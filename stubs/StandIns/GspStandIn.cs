@@ -2,11 +2,15 @@
 // client GSPIntegrationService calls them: return sessions (OTP, token), saving a return and the
 // portal's processing of it, the summary and filing, and e-way bills. Every answer is worked out
 // from the request: GSTINs are checked by their check digit, each item's tax against its rate,
-// e-way bill validity from the distance (a day per 200 km begun).
+// e-way bill validity from the distance (a day per 200 km begun). Also the e-invoice registration
+// portal (IRP): sessions, IRNs (the SHA-256 of seller GSTIN, financial year, document type and
+// number), signed invoice and QR code, an e-way bill made with the IRN, lookup and cancelling.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -29,6 +33,12 @@ namespace StandIns
         readonly Dictionary<string, JArray> reports = new Dictionary<string, JArray>();
         readonly Dictionary<string, string> latest = new Dictionary<string, string>();
         readonly Dictionary<string, DateTime> ewayBills = new Dictionary<string, DateTime>();
+        /// <summary>E-invoice logins: GSTIN to user|password.</summary>
+        public readonly Dictionary<string, string> EInvoiceUsers = new Dictionary<string, string>();
+        /// <summary>IRNs registered: IRN to the answer given (and the document it was made for).</summary>
+        public readonly Dictionary<string, JObject> Irns = new Dictionary<string, JObject>();
+        readonly byte[] signingKey = Guid.NewGuid().ToByteArray();
+        long nextAck = 112010000000001;
         readonly Random random = new Random();
         long nextEwb = 331000000001;
         int nextRef;
@@ -129,7 +139,145 @@ namespace StandIns
                 JObject bill = JObject.Parse(r.Body);
                 return action == "GENEWAYBILL" ? GenerateEWayBill(gstin, bill) : CancelEWayBill(bill);
             }
+            if (r.Path.StartsWith("/eivital/") || r.Path.StartsWith("/eicore/"))
+                return EInvoice(r, q);
             return Json(new { status_cd = "0", error = new { message = "No such API " + r.Path } }, 404);
+        }
+
+        static Reply EInvoiceError(string code, string message)
+        {
+            return Json(new { Status = "0", ErrorDetails = new[] { new { ErrorCode = code, ErrorMessage = message } } });
+        }
+
+        Reply EInvoice(Received r, Dictionary<string, string> q)
+        {
+            string gstin = Get(q, "Gstin");
+            if (r.Path == "/eivital/v1.04/gstin/allowed")
+                return Json(new { Status = "1", Data = new { Allowed = ValidGstin(gstin) } });
+            if (r.Path == "/eivital/v1.04/auth")
+            {
+                string user = Get(q, "user_name") + "|" + Get(q, "eInvPwd"), known;
+                if (!ValidGstin(gstin))
+                    return EInvoiceError("3028", "GSTIN is invalid");
+                if (EnrolOnFirstLogin && !EInvoiceUsers.ContainsKey(gstin))
+                    EInvoiceUsers[gstin] = user;
+                if (!EInvoiceUsers.TryGetValue(gstin, out known) || known != user)
+                    return EInvoiceError("3002", "Invalid login credentials");
+                string token = Guid.NewGuid().ToString("N");
+                sessions[token] = "EINV|" + gstin;
+                return Json(new { Status = "1", Data = new { AuthToken = token, TokenExpiry = DateTime.Now.AddHours(6).ToString("yyyy-MM-dd HH:mm:ss") } });
+            }
+            string who;
+            if (!sessions.TryGetValue(Get(q, "AuthToken") ?? "", out who) || who != "EINV|" + gstin)
+                return EInvoiceError("1005", "Invalid Token");
+            if (r.Path == "/eicore/v1.03/Invoice")
+                return RegisterInvoice(gstin, JObject.Parse(r.Body));
+            if (r.Path == "/eicore/v1.03/Invoice/irnbydocdetails")
+            {
+                JObject found = Irns.Values.FirstOrDefault(i => (string)i["SellerGstin"] == gstin && (string)i["DocTyp"] == Get(q, "doctype") && (string)i["DocNo"] == Get(q, "docnum") && (string)i["DocDt"] == Get(q, "docdate"));
+                return found == null ? EInvoiceError("2283", "IRN details cannot be provided as it is generated more than 3 days prior") : Json(new { Status = "1", Data = found });
+            }
+            if (r.Path == "/eicore/v1.03/Invoice/Cancel")
+            {
+                JObject body = JObject.Parse(r.Body);
+                JObject made;
+                if (!Irns.TryGetValue((string)body["Irn"] ?? "", out made) || (string)made["SellerGstin"] != gstin)
+                    return EInvoiceError("2140", "The IRN does not exist");
+                if ((string)made["Status"] == "CNL")
+                    return EInvoiceError("9999", "Invoice is cancelled already");
+                if (DateTime.Now - DateTime.ParseExact((string)made["AckDt"], "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) > TimeSpan.FromHours(24))
+                    return EInvoiceError("2270", "The allowed cancellation time limit is crossed");
+                if (made["EwbNo"] != null && made["EwbNo"].Type != JTokenType.Null && ewayBills.ContainsKey((string)made["EwbNo"]))
+                    return EInvoiceError("2271", "E-way bill is generated for this IRN, cancel it first");
+                made["Status"] = "CNL";
+                return Json(new { Status = "1", Data = new { Irn = body["Irn"], CancelDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") } });
+            }
+            return EInvoiceError("404", "No such API " + r.Path);
+        }
+
+        /// <summary>
+        /// Registers an invoice as the IRP does: the seller is the logged in GSTIN, the buyer's GSTIN
+        /// passes its check digit, the items' assessable values add up to the total, each item's tax
+        /// follows its rate (integrated when the place of supply is another state), and a document
+        /// is registered once.
+        /// </summary>
+        Reply RegisterInvoice(string gstin, JObject inv)
+        {
+            List<string> errors = new List<string>();
+            string seller = (string)inv.SelectToken("SellerDtls.Gstin"), buyer = (string)inv.SelectToken("BuyerDtls.Gstin");
+            string typ = (string)inv.SelectToken("DocDtls.Typ"), no = (string)inv.SelectToken("DocDtls.No"), dt = (string)inv.SelectToken("DocDtls.Dt");
+            if (seller != gstin)
+                errors.Add("2258: Supplier GSTIN is not the logged in GSTIN");
+            if (buyer != "URP" && (!ValidGstin(buyer) || buyer == seller))
+                errors.Add("3028: Buyer GSTIN is invalid");
+            DateTime date;
+            if (string.IsNullOrEmpty(no) || !DateTime.TryParseExact(dt ?? "", "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                errors.Add("2174: Document number or date (dd/mm/yyyy) is missing");
+            else if (date > DateTime.Today)
+                errors.Add("2163: The document date should not be a future date");
+            JArray items = inv["ItemList"] as JArray;
+            bool inter = (string)inv.SelectToken("BuyerDtls.Pos") != (seller ?? "").Substring(0, Math.Min(2, (seller ?? "").Length));
+            if (items == null || items.Count == 0)
+                errors.Add("2194: No item");
+            else
+            {
+                foreach (JToken i in items)
+                {
+                    double ass = (double?)i["AssAmt"] ?? 0, rt = (double?)i["GstRt"] ?? 0;
+                    double booked = inter ? (double?)i["IgstAmt"] ?? 0 : ((double?)i["CgstAmt"] ?? 0) + ((double?)i["SgstAmt"] ?? 0);
+                    if (Math.Abs(ass * rt / 100 - booked) > 1)
+                        errors.Add("2189: Item " + i["SlNo"] + ": tax " + booked + " is not " + rt + "% of " + ass);
+                }
+                if (Math.Abs(items.Sum(i => (double?)i["AssAmt"] ?? 0) - ((double?)inv.SelectToken("ValDtls.AssVal") ?? 0)) > 1)
+                    errors.Add("2182: Total assessable value is not the sum of the items'");
+            }
+            if (errors.Count > 0)
+                return Json(new { Status = "0", ErrorDetails = errors.Select(e => new { ErrorCode = e.Substring(0, e.IndexOf(':')), ErrorMessage = e.Substring(e.IndexOf(':') + 2) }) });
+
+            DateTime d = DateTime.ParseExact(dt, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+            string fy = d.Month >= 4 ? d.Year + "-" + (d.Year + 1) % 100 : (d.Year - 1) + "-" + d.Year % 100;
+            string irn;
+            using (SHA256 sha = SHA256.Create())
+                irn = string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(seller + fy + typ + no.ToUpperInvariant())).Select(b => b.ToString("x2")));
+            JObject existing;
+            if (Irns.TryGetValue(irn, out existing) && (string)existing["Status"] != "CNL")
+                return Json(new { Status = "0", ErrorDetails = new[] { new { ErrorCode = "2150", ErrorMessage = "Duplicate IRN" } },
+                    InfoDtls = new[] { new { InfCd = "DUPIRN", Desc = new { AckNo = existing["AckNo"], AckDt = existing["AckDt"], Irn = irn } } } });
+
+            DateTime now = DateTime.Now;
+            JObject answer = new JObject
+            {
+                { "AckNo", nextAck++ }, { "AckDt", now.ToString("yyyy-MM-dd HH:mm:ss") }, { "Irn", irn }, { "Status", "ACT" },
+                { "SellerGstin", seller }, { "DocTyp", typ }, { "DocNo", no }, { "DocDt", dt }
+            };
+            answer["SignedInvoice"] = Sign(new JObject { { "data", inv.ToString(Formatting.None) }, { "iss", "NIC" } });
+            answer["SignedQRCode"] = Sign(new JObject
+            {
+                { "data", new JObject { { "SellerGstin", seller }, { "BuyerGstin", buyer }, { "DocNo", no }, { "DocTyp", typ }, { "DocDt", dt },
+                    { "TotInvVal", inv.SelectToken("ValDtls.TotInvVal") }, { "ItemCnt", items.Count }, { "MainHsnCode", items[0]["HsnCd"] }, { "Irn", irn }, { "IrnDt", answer["AckDt"] } }.ToString(Formatting.None) },
+                { "iss", "NIC" }
+            });
+            JToken ewb = inv["EwbDtls"];
+            if (ewb != null && ewb.Type == JTokenType.Object && ((int?)ewb["Distance"] ?? 0) > 0)
+            {
+                int distance = (int)ewb["Distance"];
+                string number = (nextEwb++).ToString();
+                ewayBills[number] = now;
+                answer["EwbNo"] = long.Parse(number);
+                answer["EwbDt"] = now.ToString("yyyy-MM-dd HH:mm:ss");
+                answer["EwbValidTill"] = now.Date.AddDays((distance + 199) / 200).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
+            }
+            Irns[irn] = answer;
+            return Json(new { Status = "1", Data = answer.ToString(Formatting.None) });
+        }
+
+        /// <summary>A signed token of the payload (header.payload.signature, HMAC-SHA256 with the stand-in's own key).</summary>
+        string Sign(JObject payload)
+        {
+            Func<byte[], string> b64 = b => Convert.ToBase64String(b).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+            string head = b64(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}")) + "." + b64(Encoding.UTF8.GetBytes(payload.ToString(Formatting.None)));
+            using (HMACSHA256 h = new HMACSHA256(signingKey))
+                return head + "." + b64(h.ComputeHash(Encoding.UTF8.GetBytes(head)));
         }
 
         Reply Authenticate(string action, string gstin, string user, string otp)

@@ -33,13 +33,19 @@ namespace StandIns
             {
                 reply = Route(r);
             }
-            Write(r.Method + " " + r.Path + r.Query + " -> " + reply.Status);
+            Write(r.Method + " " + r.Path + r.Query + " -> " + reply.Status
+                + (string.IsNullOrEmpty(r.Body) ? "" : "\n  sent: " + Cut(r.Body)) + (reply.Status == 200 ? "" : "\n  answered: " + Cut(reply.Body)));
             return reply;
+        }
+
+        private static string Cut(string text)
+        {
+            return text == null || text.Length <= 2000 ? text : text.Substring(0, 2000) + "...";
         }
 
         private Reply Route(Received r)
         {
-            if (r.Path.StartsWith("/taxpayerapi/") || r.Path.StartsWith("/ewaybillapi/"))
+            if (r.Path.StartsWith("/taxpayerapi/") || r.Path.StartsWith("/ewaybillapi/") || r.Path.StartsWith("/eivital/") || r.Path.StartsWith("/eicore/"))
                 return Gsp.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };
         }
