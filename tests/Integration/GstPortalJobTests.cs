@@ -1,0 +1,129 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// The GST portal jobs through the running host against the GST provider stand-in: a month's GSTR-1 saved,
+    /// its OTP given and filed; a sales invoice's IRN taken from the e-invoice portal. The company's GSTIN and
+    /// portal user are saved through the server's own setup operations.
+    /// </summary>
+    [Collection("Company")]
+    public class GstPortalJobTests
+    {
+        private readonly CompanyFixture company;
+
+        public GstPortalJobTests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        /// <summary>The company's GSTIN (a new one), GST portal user and e-invoice login in its basic setup.</summary>
+        private string SetGstin()
+        {
+            string gstin = OutsideServices.NewGstin("27");
+            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
+            basic["vat_gst_no"] = gstin; basic["gstn_user_name"] = "gstuser"; basic["eway_user_name"] = "ewbuser"; basic["eway_password"] = "secret";
+            basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
+            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
+            return gstin;
+        }
+
+        /// <summary>A sales invoice of two laptops (HSN 847130, 12%) to a buyer in Karnataka; its id and number.</summary>
+        private string[] SalesInvoice(string buyer)
+        {
+            string hsn = Guid.NewGuid().ToString(), item = Guid.NewGuid().ToString(), party = Guid.NewGuid().ToString(), invoice = Guid.NewGuid().ToString();
+            string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            string existing = company.Scalar("select id from mst_gst_classification where company_id = @c and name = '847130'");
+            if (string.IsNullOrEmpty(existing))
+            {
+                var classification = new AbIGSTClassification { id = hsn, name = "847130" };
+                classification.tax_detail.Add(new AbIGSTClassificationDetail { effective_from = "2024-04-01", tax_code = new AbIIDValue { id = tax } });
+                company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", classification);
+                existing = hsn;
+            }
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Laptop " + item.Substring(0, 6), stock_unit_id = unit,
+                gst_classification_id = existing, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = party, name = "Buyer " + party.Substring(0, 6), gst = buyer,
+                shipping_address_same = true, billing_address = new ABAddressInfo { address = "2 Lake Road", pin = "560001", country = "IN",
+                state = company.Scalar("select id from mst_state where company_id = @c and code_no = '29'") } });
+            var sale = new AbIInvoice { id = invoice, vdate = DateTime.Today.ToString("yyyy-MM-dd"), party_gst_no = buyer, gst_type = (int)AbSalesGSTType.B2B };
+            sale.party.id = party;
+            sale.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            sale.document_billing_charges.taxable_total = 10000; sale.document_billing_charges.tax_amount_total = 1200;
+            sale.document_billing_charges.bill_value = sale.document_billing_charges.bill_amount = 11200;
+            var detail = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = 2, rate = 5000, amount = 10000, taxable = 10000 };
+            detail.item.id = item; detail.unit.id = unit; detail.tax.id = tax;
+            detail.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'");
+            sale.item_detail.Add(detail);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", JObject.FromObject(sale,
+                new Newtonsoft.Json.JsonSerializer { DateFormatHandling = Newtonsoft.Json.DateFormatHandling.MicrosoftDateFormat }));
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=SalesInvoice&id=" + invoice));
+            return new[] { invoice, (string)shown["voucher_number"]["vno"] };
+        }
+
+        [Fact]
+        public void GSTR1_of_the_month_is_saved_at_the_portal_and_filed_with_the_OTP_sent()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = SetGstin(), buyer = OutsideServices.NewGstin("29");
+            string vno = SalesInvoice(buyer)[1];
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABReportService", "GenerateOTPGSTR1?gstin=" + gstin);
+                string otp = router.Gsp.Otps[gstin + "|gstuser"];
+                DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+                string period = "gstin=" + gstin + "&from_date=" + first.ToString("yyyy-MM-dd") + "&to_date=" + first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000";
+
+                Assert.Equal("REF", company.CallOk("ABReportService", "UploadGSTR1?" + period + "&otp=" + otp + "&use_iff=false").Substring(0, 3));
+                JObject saved = JObject.Parse(portal.Requests.Single(r => r.Query.Contains("action=RETSAVE")).Body);
+                JToken sale = saved["b2b"].Single(p => (string)p["ctin"] == buyer)["inv"].Single();
+                Assert.Equal(new object[] { first.ToString("MMyyyy"), vno, "29", 10000.0, 1200.0 },
+                    new object[] { (string)saved["fp"], (string)sale["inum"], (string)sale["pos"], (double)sale["itms"][0]["itm_det"]["txval"], (double)sale["itms"][0]["itm_det"]["iamt"] });
+
+                // Filing with an OTP the portal did not send is refused; with the one sent it is filed.
+                JObject refused = company.Call("ABDataService", "SubmitAndFileGSTR1?" + period + "&otp=" + (otp == "111111" ? "222222" : "111111"));
+                Assert.NotEqual((int)APIReturnCode.Success, (int)refused["ReturnCode"]);
+                Assert.Contains("OTP", (string)refused["Message"]);
+                JObject filed = company.Call("ABDataService", "SubmitAndFileGSTR1?" + period + "&otp=" + otp);
+                Assert.StartsWith("GSTR1 filed for " + first.ToString("MMyyyy") + ", ARN AA27" + first.ToString("MMyyyy"), (string)filed["Message"]);
+            }
+        }
+
+        [Fact]
+        public void EInvoice_IRN_of_a_sales_invoice_is_taken_from_the_portal_once()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = SetGstin(), buyer = OutsideServices.NewGstin("29");
+            string[] invoice = SalesInvoice(buyer);
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                JToken answer = JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice[0] + "'"))).Single();
+                JObject sent = JObject.Parse(portal.Requests.Single(r => r.Path == "/eicore/v1.03/Invoice").Body);
+                Assert.Equal(new object[] { gstin, buyer, invoice[1], "29", 10000.0, 1200.0, 11200.0 },
+                    new object[] { (string)sent["SellerDtls"]["Gstin"], (string)sent["BuyerDtls"]["Gstin"], (string)sent["DocDtls"]["No"], (string)sent["BuyerDtls"]["Pos"],
+                        (double)sent["ValDtls"]["AssVal"], (double)sent["ValDtls"]["IgstVal"], (double)sent["ValDtls"]["TotInvVal"] });
+                DateTime today = DateTime.Today;
+                string fy = today.Month >= 4 ? today.Year + "-" + (today.Year + 1) % 100 : (today.Year - 1) + "-" + today.Year % 100;
+                string irn;
+                using (SHA256 sha = SHA256.Create())
+                    irn = string.Concat(sha.ComputeHash(Encoding.UTF8.GetBytes(gstin + fy + "INV" + invoice[1])).Select(b => b.ToString("x2")));
+                Assert.Equal(irn, (string)answer["Irn"]);
+
+                // The IRN is kept with the invoice: asking again is refused without asking the portal.
+                JObject again = company.Call("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice[0] + "'"));
+                Assert.Equal((int)APIReturnCode.Error, (int)again["ReturnCode"]);
+                Assert.Contains("IRN already generated: " + irn, (string)again["Message"]);
+                Assert.Single(portal.Requests.Where(r => r.Path == "/eicore/v1.03/Invoice"));
+            }
+        }
+    }
+}
