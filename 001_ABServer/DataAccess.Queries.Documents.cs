@@ -168,6 +168,8 @@ namespace ABServer
         /// What a document leaves beside its own rows, by vid: postings of stock, ledgers, bills,
         /// TDS and tenders, and the details of its lines.
         /// </summary>
+        internal static System.Collections.Generic.IEnumerable<string> DocumentHeaderTables { get { return DocumentTables.Select(t => t[0]); } }
+
         static readonly string[] DocumentPostingTables = { "et_transaction_master", "et_stock_multi_detail", "et_stock", "et_batch", "et_barcode", "et_bill_outstanding",
             "et_tds", "et_tender", "et_advance_payment", "et_investment", "tr_linkage", "tr_multi_detail", "tr_multi_detail_range", "tr_batch", "tr_dimension_detail",
             "tr_document_extin_detail", "tr_invoice_main_item", "tr_optical_detail", "tr_cashew_detail", "tr_jwellery_diamond_detail", "tr_jwellery_detail",

@@ -181,7 +181,7 @@ namespace ABServer
                 " (select x.name from mst_item_unit x where x.id = ifnull(b.rm_unit_id, ri.stock_unit_id)) as rm_unit_name, b.rm_qty, 0.0 as req_qty, " +
                 " ifnull((select sum" + SignedQty + " from et_stock s where s.company_id = @1 and s.item_id = b.rm_item_id " +
                 "  and (" + NoGuid("b.rm_sub_item_id") + " or s.sub_item_id = b.rm_sub_item_id) and (" + NoGuid("@3") + " or s.branch_id = @3) " +
-                "  and (" + NoGuid("@4") + " or s.warehouse_id = @4) and date(s.vdate) <= date(@5) and ifnull(s.vid, '') <> ifnull(@6, '') and ifnull(s.cancel_flag, 0) = 0 " +
+                "  and (" + NoGuid("@4") + " or s.warehouse_id = @4) and date(s.vdate) <= date(@5) and ifnull(s.vid, '') <> ifnull(@6, '') " +
                 "  and ((" + NoGuid("@7") + " and ifnull(s.with_jobber, 0) = 0) or (not " + NoGuid("@7") + " and s.with_jobber = 1 and s.party_id = @7))), 0) as bal_qty " +
                 " from tr_bom b left outer join mst_item ri on ri.id = b.rm_item_id where b.enterprise_id = @0 and b.company_id = @1 and b.master_id = @2 order by b.sequence"));
             #endregion
@@ -327,8 +327,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemIDFromLookup_LineLevelBarcode, new Query(
                 "select r.item_id, i.name as item_name, i.code as item_code, r.unit_id, r.sub_item_id, r.line_level_barcode, r.attribute1_id, r.attribute2_id, r.attribute3_id, " +
                 " r.attribute4_id, r.attribute5_id, r.sales_rate, r.wholesale_rate, r.dealer_rate, r.mrp, r.doc_rate as purchase_rate, r.party_id, r.branch_id, r.warehouse_id, " +
-                " ifnull((select sum" + SignedQty + " from et_stock s where s.company_id = r.company_id and s.line_level_barcode = r.line_level_barcode " +
-                " and ifnull(s.cancel_flag, 0) = 0), 0) as balance from et_stock r left outer join mst_item i on i.id = r.item_id " +
+                " ifnull((select sum" + SignedQty + " from et_stock s where s.company_id = r.company_id and s.line_level_barcode = r.line_level_barcode), 0) as balance from et_stock r left outer join mst_item i on i.id = r.item_id " +
                 " where r.enterprise_id = @0 and r.company_id in (@1) and r.line_level_barcode = @2 and r.ri_tag = 0 and ifnull(r.cancel_flag, 0) = 0 " +
                 " order by (case when r.party_id = @3 then 0 else 1 end), r.vdate desc limit 1"));
             // A serial (value_1) of multi-detail stock: the item with it in stock at @4 location,

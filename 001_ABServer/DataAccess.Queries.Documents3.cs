@@ -65,7 +65,7 @@ namespace ABServer
             // The item (@2, of @3 the companies whose items the company uses) with its units, last
             // sale and purchase rates and what came in and went out up to @4 (@5 the caller's
             // conditions on the stock rows st).
-            string stock_rows = " from et_stock st where st.company_id = @1 and st.item_id = i.id and date(st.vdate) <= date(@4) and ifnull(st.cancel_flag, 0) = 0 @5";
+            string stock_rows = " from et_stock st where st.company_id = @1 and st.item_id = i.id and date(st.vdate) <= date(@4) @5";
             System.Func<string, string> last_rate = vtypes => "(select st.doc_rate from et_stock st where st.company_id = @1 and st.item_id = i.id and st.vtype in (" + vtypes +
                 ") and date(st.vdate) <= date(@4) and ifnull(st.cancel_flag, 0) = 0 @5 order by st.vdate desc, st.updated_at desc limit 1)";
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis, new Query(
@@ -78,7 +78,7 @@ namespace ABServer
                 " ifnull((select sum" + StSignedQty + stock_rows + "), 0) as item_balance from mst_item i where i.company_id in (@3) and i.id = @2"));
             // Balances of the item (@2) up to @3 by location, warehouse, batch (@4 on b) and serial
             // (@4 on st).
-            string item_stock = " from et_stock st where st.enterprise_id = @0 and st.company_id = @1 and st.item_id = @2 and date(st.vdate) <= date(@3) and ifnull(st.cancel_flag, 0) = 0 @4 ";
+            string item_stock = " from et_stock st where st.enterprise_id = @0 and st.company_id = @1 and st.item_id = @2 and date(st.vdate) <= date(@3) @4 ";
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis_LocationWiseBalance, new Query(
                 "select st.branch_id, (select x.name from mst_location x where x.id = st.branch_id) as location_name, sum" + StSignedQty + " as balance" + item_stock +
                 " group by st.branch_id having round(sum" + StSignedQty + ", 6) <> 0 order by location_name"));

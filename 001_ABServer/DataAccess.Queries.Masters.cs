@@ -218,7 +218,7 @@ namespace ABServer
             // @5 the caller's conditions on the stock rows st (location, warehouse, item), @6 the user.
             m_ListGetSubQuery.Add(GetQuerySubType.fltItemWithBalance, new Query(
                 "select " + ItemListColumns + ", ifnull((select sum(case when st.ri_tag = 0 then st.qty else -st.qty end) from et_stock st where st.company_id = @1 " +
-                " and st.item_id = i.id and st.vdate <= @2 and ifnull(st.cancel_flag, 0) = 0 @5), 0) as balance " +
+                " and st.item_id = i.id and st.vdate <= @2 @5), 0) as balance " +
                 " from mst_item i " + ItemListJoins + " where i.enterprise_id = @0 and i.company_id in (@3) @4 " + ItemRights("@6") + " order by i.name"));
 
             m_ListGetSubQuery.Add(GetQuerySubType.fltSubItem, new Query(

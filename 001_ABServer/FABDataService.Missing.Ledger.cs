@@ -466,7 +466,8 @@ namespace ABServer
             {
                 return table.StartsWith("tr_") ? DataAccess.SetQuerySubType.Delete_TransactionTable : DataAccess.SetQuerySubType.DeleteSingleLineMaster;
             }
-            return DataAccess.SetQuerySubType.None;
+            // Any other document (a sales invoice saved as SalesInvoice, ...) goes with the delete of every document table by its id.
+            return ABConvertBusiness.ToWorkFlowType((int)master_type) == AbMenuWorkFlowType.Transaction ? DataAccess.SetQuerySubType.Delete_TransactionTable : DataAccess.SetQuerySubType.None;
         }
 
         #endregion

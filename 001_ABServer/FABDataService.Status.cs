@@ -33,6 +33,14 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : voucher_id");
             }
             string table = FABUtilityService.GetTableName(vtype);
+            string error;
+            // A document saved under a menu GetTableName does not name (a sales invoice saved as
+            // SalesInvoice) is found by its id in the document tables.
+            if (string.IsNullOrWhiteSpace(table))
+            {
+                table = DataAccess.DocumentHeaderTables.FirstOrDefault(t => !ABConvert.IsEmptyDataSet(GetMiscParam(apiData, "select id from " + t + " where company_id = @1 and id = @2",
+                    DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid))));
+            }
             if (string.IsNullOrWhiteSpace(table))
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidVType, "Invalid vtype : " + vtype.GetHashCode());
@@ -41,7 +49,6 @@ namespace ABServer
                 status == AbDocumentStatus.Cancelled ? AbDocumentRightBasedAction.Cancel : AbDocumentRightBasedAction.Edit);
             if (ret.ReturnCode != APIReturnCode.Success) return ret;
 
-            string error;
             DataSet ds = GetMiscParam(apiData, "select document_status from " + table + " where company_id = @1 and id = @2", DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid));
             if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
