@@ -37,3 +37,30 @@ CREATE TABLE con_document_template (
   user_id char(36) NULL, vtype int NOT NULL DEFAULT 0, name varchar(200) NULL, is_draft int NOT NULL DEFAULT 0, template_data longtext NULL,
   sync_state int NOT NULL DEFAULT 0, KEY ix_con_document_template_0 (company_id, vtype, user_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- One row per call of an import API (LogAPI): the document and the outcome.
+CREATE TABLE log_api (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, user_id char(36) NULL,
+  api_name varchar(100) NULL, vtype int NOT NULL DEFAULT 0, document_no varchar(100) NULL, vdate datetime NULL, return_code int NOT NULL DEFAULT 0,
+  message text NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_log_api_0 (company_id, updated_at)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The document as saved, under the id of its log_edit row (SaveEditLog), for comparing two versions.
+CREATE TABLE log_edit_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
+  display_data longtext NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_log_edit_detail_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Constant tables the clients take from demo (GetConstantDataFromServer): the months, and the
+-- tables a client keeps in step (GetTableNameForSync: those not of type SYS or LIC, by seq).
+CREATE TABLE ab_months (
+  id int NOT NULL PRIMARY KEY, name varchar(20) NULL, short_name varchar(5) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT INTO ab_months (id, name, short_name) VALUES (1, 'January', 'Jan'), (2, 'February', 'Feb'), (3, 'March', 'Mar'), (4, 'April', 'Apr'),
+  (5, 'May', 'May'), (6, 'June', 'Jun'), (7, 'July', 'Jul'), (8, 'August', 'Aug'), (9, 'September', 'Sep'), (10, 'October', 'Oct'),
+  (11, 'November', 'Nov'), (12, 'December', 'Dec');
+
+CREATE TABLE ab_tables (
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY, table_name varchar(100) NULL, table_type varchar(10) NULL, seq int NOT NULL DEFAULT 0,
+  KEY ix_ab_tables_seq (seq)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
