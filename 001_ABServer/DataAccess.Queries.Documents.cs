@@ -493,7 +493,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_GSTAdjustmentVoucher, new Query(DisplayText("tr_gst_adjustment", "branch_id", extra: gst_rows)
                 .Replace(" where h.enterprise_id", gst_joins + " where h.enterprise_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_InvnetoryToAsset, new Query(DisplayText("tr_inventory_to_asset", "branch_id, warehouse_id, inventory_item_id, asset_item_id",
-                "tr_inventory_to_asset_detail", InvToAssetLineColumns)));
+                "tr_inventory_to_asset_detail", InvToAssetLineColumns, extra: ", det.asset_no as det_vno, det.asset_num as det_num, det.asset_prefix as det_prefix")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetToInventory, new Query(DisplayText("tr_asset_to_inventory", "branch_id, warehouse_id, asset_item_id, inventory_item_id")));
             // The others kept field by field.
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationOrder, new Query(DisplayText("tr_pos_alteration_order", "branch_id, counter_id, pos_party_id")));
@@ -1234,10 +1234,11 @@ namespace ABServer
                 "insert into et_order_cancellation_payment (id, updated_at, enterprise_id, company_id, order_id, remark, amount) " +
                 " select @0, @1, @2, @3, @4, @5, o.advance from tr_order o where o.id = @4"));
             m_ListSetSubQuery.Add(SetQuerySubType.SavePOSOrderCancellationPickBack, new Query(InsertText("et_order_cancellation_pickback", "id, updated_at, enterprise_id, company_id, order_id, remark")));
-            // A line packed (and its batch for the courier), once per line and batch.
+            // A line packed (and its batch for the courier), once per line and batch; a dispatch
+            // without a batch adds a row to the line's dispatched quantity.
             const string DispatchColumns = "id, updated_at, enterprise_id, company_id, detail_id, vtype, vid, item_id, qty, dispatch_status, lr_no, transporter_id, batch_prefix, batch_num, " +
                 "batch_no, is_dispatch, shipping_name, shipping_phone, shipping_city, shipping_state, shipping_address, dispatch_date, remark, user_name";
-            m_ListSetSubQuery.Add(SetQuerySubType.UpdatePOSDispatch, new Query(UpsertText("tr_invoice_dispatch", "company_id = @3 and detail_id = @4 and ifnull(batch_no, '') = ifnull(@14, '')",
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdatePOSDispatch, new Query(UpsertText("tr_invoice_dispatch", "company_id = @3 and detail_id = @4 and ifnull(@14, '') <> '' and batch_no = @14",
                 DispatchColumns, "enterprise_id", "company_id", "detail_id", "batch_no")));
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePOSDispatch, new Query(DeleteByText("tr_invoice_dispatch")));
             m_ListSetSubQuery.Add(SetQuerySubType.UpdatePOSCourierDispatchStatus, new Query(

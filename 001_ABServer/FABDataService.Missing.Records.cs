@@ -138,7 +138,10 @@ namespace ABServer
                 {
                     if (!cols.Contains(prefix + "vno")) continue;
                     AbIVoucherNumbering v = new AbIVoucherNumbering();
-                    DisplayVoucherNumber(v, row);
+                    v.vno = ABConvert.ToString(row[prefix + "vno"]);
+                    if (cols.Contains(prefix + "num")) v.num = ABConvert.ToInt32(row[prefix + "num"]);
+                    if (cols.Contains(prefix + "prefix")) v.prefix = ABConvert.ToString(row[prefix + "prefix"]);
+                    if (cols.Contains(prefix + "suffix")) v.suffix = ABConvert.ToString(row[prefix + "suffix"]);
                     f.SetValue(obj, v);
                 }
                 else if (t == typeof(AbITransactionCommonPorperies)) continue;

@@ -110,7 +110,7 @@ namespace ABGeneral
         ApplicableCurrency = 102,
         AssetItem = 103,
         AssetNo = 104,
-        Asset_Number = 105,
+        Asset_Number = AssetNo,
         AuthorizationCriteria = 106,
         AuthorizationLimits = 107,
         AuthorizationUser = 108,

@@ -162,7 +162,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIAssetToInventory
+    public partial class AbIAssetToInventory : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
@@ -194,6 +194,10 @@ namespace ABGeneral
         public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
+
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -373,7 +377,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class ABIBomProduction
+    public partial class ABIBomProduction : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
@@ -447,6 +451,10 @@ namespace ABGeneral
         public string vdate;
         [DataMember]
         public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
+
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -815,7 +823,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIInventoryToAsset
+    public partial class AbIInventoryToAsset : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
@@ -847,6 +855,10 @@ namespace ABGeneral
         public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
+
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -881,7 +893,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIIssueReceiptAgainstJobcard
+    public partial class AbIIssueReceiptAgainstJobcard : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
@@ -907,6 +919,10 @@ namespace ABGeneral
         public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
+
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -1299,7 +1315,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIJobcard
+    public partial class AbIJobcard : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
@@ -1347,6 +1363,10 @@ namespace ABGeneral
         public string vdate;
         [DataMember]
         public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
+
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -1392,7 +1412,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIJobwork
+    public partial class AbIJobwork : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
 
@@ -1436,6 +1456,10 @@ namespace ABGeneral
         public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
+
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

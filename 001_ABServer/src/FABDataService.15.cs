@@ -205,6 +205,9 @@ namespace ABServer
             string employee_id = "")
         {
             string strErr = "";
+            // A document sent without its common properties is saved with the defaults the data
+            // class's cleaning gives it.
+            if (common_property == null) common_property = new AbITransactionCommonPorperies();
             try
             {
                 if (IsSubscriptionExpired(apiData))
