@@ -67,8 +67,8 @@ namespace ABServer
             // The party as its form shows it: the row under the names the form reads.
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayParty, new Query(
                 "select P.*, P.drug_license_no as dl_no, P.billing_type as goods_service, P.rate_type as barcode_rate, P.shipping_same_as_billing as shipping_address_same, " +
-                " P.mobile_password as mobile_access_password " +
-                " from mst_party P where P.enterprise_id = @0 and P.company_id in (@company_ids) and P.id = @2"));
+                " P.mobile_password as mobile_access_password, BS.name as billing_state_name, BC.name as billing_city_name, SS.name as shipping_state_name, SC.name as shipping_city_name " +
+                " from mst_party P " + PartyAddressJoins + " where P.enterprise_id = @0 and P.company_id in (@company_ids) and P.id = @2"));
 
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayPartyContactDetail, new Query(
                 "select id, name, phone, email, designation from mst_party_contact_detail where enterprise_id = @0 and company_id in (@company_ids) and party_id = @2 order by sequence"));

@@ -370,6 +370,17 @@ namespace ABServer
                 }
 
                 if (code_config == null) code_config = new ABMasterCodeConfig();
+                // An edit that does not send the code again keeps the code the master has.
+                if (string.IsNullOrWhiteSpace(code_config.code) && !is_new_mode && !string.IsNullOrWhiteSpace(tableName) && HasColumn(apiData, tableName, "code"))
+                {
+                    DataRow stored = FirstRow(GetMiscParam(apiData, "select * from " + tableName + " where id = @1", DatabaseType.Online, out strErr, new QueryParamML(ParamTypeML.Guid, id)));
+                    if (stored != null)
+                    {
+                        code_config.code = ABConvert.ToString(stored["code"]);
+                        if (stored.Table.Columns.Contains("code_no")) code_config.code_no = ABConvert.ToInt32(stored["code_no"]);
+                        if (stored.Table.Columns.Contains("code_prefix")) code_config.code_prefix = ABConvert.ToString(stored["code_prefix"]);
+                    }
+                }
                 if (string.IsNullOrWhiteSpace(code_config.code) && !string.IsNullOrWhiteSpace(tableName))
                 {
                     ABMasterCodeConfig next = GetNextMasterCode(apiData, tableName, master_type);

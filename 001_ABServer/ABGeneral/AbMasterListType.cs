@@ -41,7 +41,7 @@ namespace ABGeneral
         FieldManager = 33,
         GSTClassification = 34,
         GSTIN = 35,
-        Group = 36,
+        Group = mst_item_group,
         Inventory_ItemMaster = 37,
         Investment = 38,
         ItemCategory = 39,

@@ -327,6 +327,8 @@ namespace ABServer
                 info.billing_address.country = ABGeneral.ABConvert.ToString(dr["billing_country"]);
                 info.billing_address.state = ABGeneral.ABConvert.ToGuid(dr["billing_state_id"]).ToString();
                 info.billing_address.city = ABGeneral.ABConvert.ToGuid(dr["billing_city_id"]).ToString();
+                info.billing_address.state_name = ABGeneral.ABConvert.ToString(dr["billing_state_name"]);
+                info.billing_address.city_name = ABGeneral.ABConvert.ToString(dr["billing_city_name"]);
                 info.billing_address.pin = ABGeneral.ABConvert.ToString(dr["billing_pin"]);
                 info.billing_address.phone = ABGeneral.ABConvert.ToString(dr["billing_phone"]);
                 info.billing_address.email = ABGeneral.ABConvert.ToString(dr["billing_email"]);
@@ -339,6 +341,8 @@ namespace ABServer
                 info.shipping_address.country = ABGeneral.ABConvert.ToString(dr["shipping_country"]);
                 info.shipping_address.state = ABGeneral.ABConvert.ToGuid(dr["shipping_state_id"]).ToString();
                 info.shipping_address.city = ABGeneral.ABConvert.ToGuid(dr["shipping_city_id"]).ToString();
+                info.shipping_address.state_name = ABGeneral.ABConvert.ToString(dr["shipping_state_name"]);
+                info.shipping_address.city_name = ABGeneral.ABConvert.ToString(dr["shipping_city_name"]);
                 info.shipping_address.pin = ABGeneral.ABConvert.ToString(dr["shipping_pin"]);
                 info.shipping_address.phone = ABGeneral.ABConvert.ToString(dr["shipping_phone"]);
                 info.shipping_address.email = ABGeneral.ABConvert.ToString(dr["shipping_email"]);
