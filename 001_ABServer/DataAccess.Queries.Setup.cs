@@ -204,11 +204,11 @@ namespace ABServer
             #endregion
 
             #region Notifications, attachments, templates and logs
-            // Notices meant for the user's enterprise, its type, product and trial state, that
-            // are in force and that the user (@0) has not read yet.
-            const string PendingNotification = " from ntr_notification n where n.inactive = 0 " +
+            // Notices meant for the user (@0) or no one user, the user's enterprise, its type, product
+            // and trial state, that are in force and that the user has not read yet.
+            const string PendingNotification = " from ntr_notification n where n.inactive = 0 and (n.to_user_id = @0 or (n.to_user_id is null " +
                 " and (n.enterprise_id is null or n.enterprise_id = @1) and (n.enterprise_type = 0 or n.enterprise_type = @2) " +
-                " and (n.product_type = 0 or n.product_type = @3) and (n.is_trial = -1 or n.is_trial = @4) " +
+                " and (n.product_type = 0 or n.product_type = @3) and (n.is_trial = -1 or n.is_trial = @4))) " +
                 " and (n.valid_from is null or n.valid_from <= now()) and (n.valid_upto is null or n.valid_upto >= now()) " +
                 " and not exists (select 1 from ntr_notification_read r where r.notification_id = n.id and r.user_id = @0)";
             m_ListGetSubQuery.Add(GetQuerySubType.Get_PendingNotification, new Query(

@@ -271,10 +271,10 @@ namespace ABServer
         internal static ABServiceRetObject Save_Notification(APIExtendedData apiData, int enterprise_type, int product_type, int is_trial, AbINotification info, string to_user_id, List<SetDataInfo> lstSetData)
         {
             if (info == null || string.IsNullOrWhiteSpace(info.message)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : message");
-            lstSetData.Add(MiscSet(DatabaseType.Static,
-                "insert into ent_notification (id, updated_at, enterprise_id, from_user_id, to_user_id, message, enterprise_type, product_type, is_trial, is_read) values (@1, @2, @3, @4, @5, @6, @7, @8, @9, 0)",
+            lstSetData.Add(MiscSet(DatabaseType.Online,
+                "insert into ntr_notification (id, updated_at, enterprise_id, from_user_id, to_user_id, message, enterprise_type, product_type, is_trial) values (@1, @2, @3, @4, @5, @6, @7, @8, @9)",
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
-                new QueryParamML(ParamTypeML.Guid, info.from_user_id), new QueryParamML(ParamTypeML.Guid, to_user_id), new QueryParamML(ParamTypeML.Text, info.message),
+                new QueryParamML(ParamTypeML.Guid, info.from_user_id), new QueryParamML(ParamTypeML.Guid, to_user_id), new QueryParamML(ParamTypeML.String, info.message),
                 new QueryParamML(ParamTypeML.Int, enterprise_type), new QueryParamML(ParamTypeML.Int, product_type), new QueryParamML(ParamTypeML.Int, is_trial)));
             return new ABServiceRetObject(APIReturnCode.Success, "");
         }

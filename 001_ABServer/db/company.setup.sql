@@ -417,3 +417,6 @@ CREATE TABLE log_user_tracking (
   party_id char(36) NULL,
   KEY ix_log_user_tracking_user (company_id, user_id, updated_at)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A notification one user sends another (Save_NotificationUserToUser): sender and addressee.
+ALTER TABLE ntr_notification ADD COLUMN IF NOT EXISTS from_user_id char(36) NULL, ADD COLUMN IF NOT EXISTS to_user_id char(36) NULL;

@@ -132,6 +132,18 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Notification_sent_to_a_user_is_pending_for_that_user_until_read()
+        {
+            string user = (string)company.LoggedIn["user_id"];
+            string message = "Payroll of Nov ready " + NewId();
+            company.CallOk("ABDataService", "Save_NotificationUserToUser", new JObject { ["from_user_id"] = user, ["to_user_id"] = user, ["message"] = message });
+            string pending = "Get_PendingNotification?user_id=" + user + "&enterprise_type=0&product_type=0&is_trial=1";
+            JToken notice = JArray.Parse(company.CallOk("ABDataService", pending)).Single(n => (string)n["message"] == message);
+            company.CallOk("ABDataService", "MarkRead_Notification?notification_id=" + (string)notice["id"] + "&user_id=" + user);
+            Assert.DoesNotContain(message, (string)company.Call("ABDataService", pending)["JsonDataTable"] ?? "");
+        }
+
+        [Fact]
         public void Employee_import_row_without_a_name_is_refused()
         {
             string rows = new JArray(new JObject { ["name"] = " ", ["code"] = "NONAME" }).ToString(Newtonsoft.Json.Formatting.None);
