@@ -65,10 +65,7 @@ namespace ABServer
 
                 APIExtendedData apiExtData = APIExtendedData.GetExtendedData(abRet);
                 if (apiExtData == null) { return abRet; }
-                // The GSTR2A result is discarded. The call returns OK with an empty message
-                // whenever UpdateGSTR2A does not throw.
-                ABGSPIntegrationService.TaxPro.GSTR2A.UpdateGSTR2A(apiExtData, gst_no, month, year, otp);
-                return new ABServiceRetObject(APIReturnCode.OK, "");
+                return ABGSPIntegrationService.TaxPro.GSTR2A.UpdateGSTR2A(apiExtData, gst_no, month, year, otp);
             }
             catch (Exception ex)
             {

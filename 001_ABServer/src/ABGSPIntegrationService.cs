@@ -325,12 +325,12 @@ namespace ABServer
                 /// queued first, and the inserts run in the same SetData batch after it, so a
                 /// re-run never duplicates lines. If the fetch fails, nothing is deleted.
                 /// </summary>
-                internal static void UpdateGSTR2A(APIExtendedData apiData, string gstin, int month, int year, string otp)
+                internal static ABServiceRetObject UpdateGSTR2A(APIExtendedData apiData, string gstin, int month, int year, string otp)
                 {
                     var ABRetObj = GetGstr2A(apiData, gstin, month, year, otp);
 
                     if (ABRetObj == null || ABRetObj.ReturnCode != APIReturnCode.Success)
-                        return;
+                        return ABRetObj ?? new ABServiceRetObject(APIReturnCode.Error, "GSTR2A not received");
 
                     List<SetDataInfo> setData = new List<SetDataInfo>();
 
@@ -427,7 +427,7 @@ namespace ABServer
 
                     // If both parts are empty, the batch holds only the delete, so the month's
                     // stored lines are cleared.
-                    DataAccess.SetData(apiData, setData);
+                    return DataAccess.SetData(apiData, setData);
                 }
             }
 
