@@ -1,0 +1,172 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Reports, dashboards, prints and GST returns of the registered company, from documents saved
+    /// through the host: a sales invoice to a registered buyer in Karnataka and one to an
+    /// unregistered buyer in Tamil Nadu, of an HSN of their own.
+    /// </summary>
+    [Collection("Company")]
+    public class ReportJobsTests
+    {
+        private readonly CompanyFixture company;
+
+        public ReportJobsTests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        /// <summary>The day the documents are dated: the first of last month (a month other tests leave alone), today in April (a new year).</summary>
+        private static readonly DateTime Day = DateTime.Today.Month == 4 ? DateTime.Today : new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
+
+        private class Sales
+        {
+            public string Gstin, Buyer, Hsn, Item, Party, B2B, B2C;
+        }
+
+        /// <summary>
+        /// The company's GSTIN (set in its basic setup when it has none), an HSN, item and its
+        /// purchase, the buyers and the invoices (the one to Tamil Nadu where asked: the only one
+        /// of the month that way).
+        /// </summary>
+        private Sales SaveSales(bool b2c = false)
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
+            string digits = string.Concat(tag.Select(c => (char)('0' + c % 10)));
+            Sales s = new Sales { Hsn = "8471" + digits.Substring(0, 4), Buyer = Gstin("29", "AAAC" + (char)('A' + tag[0] % 26) + digits.Substring(4, 4) + "C") };
+            s.Gstin = company.Scalar("select vat_gst_no from ent_company where id = @c");
+            if (s.Gstin.Length != 15)
+            {
+                s.Gstin = Gstin("27", "AAPFU" + digits.Substring(0, 4) + "F");
+                JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
+                basic["vat_gst_no"] = s.Gstin; basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
+                company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
+            }
+            string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            string hsn = Guid.NewGuid().ToString(), local = Guid.NewGuid().ToString();
+            s.Item = "Laptop " + tag; s.Party = "Buyer " + tag;
+            var classification = new AbIGSTClassification { id = hsn, name = s.Hsn };
+            classification.tax_detail.Add(new AbIGSTClassificationDetail { effective_from = "2024-04-01", tax_code = new AbIIDValue { id = tax } });
+            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", Body(classification));
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", Body(new AbIItemMaster { id = item, name = s.Item, stock_unit_id = unit, gst_classification_id = hsn,
+                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") }));
+            string supplier = Gstin("27", "AAAS" + (char)('A' + tag[1] % 26) + digits.Substring(4, 4) + "S");
+            Invoice("PurchaseInvoice", Party("Vendor", "Supplier " + tag, supplier, "27", "411001"), supplier, AbSalesGSTType.B2B, item, unit, tax, 10, 2000, "Purchase");
+            string buyer = Party("Customer", s.Party, s.Buyer, "29", "560001"), walk_in = Party("Customer", "Walk-in " + tag, "", "33", "600001");
+            s.B2B = Invoice("SalesInvoice", buyer, s.Buyer, AbSalesGSTType.B2B, item, unit, tax, 2, 5000, "Sales");
+            if (b2c) s.B2C = Invoice("SalesInvoice", walk_in, "", AbSalesGSTType.B2C, item, unit, tax, 1, 3000, "Sales");
+            return s;
+        }
+
+        private string Party(string master_type, string name, string gstin, string state, string pin)
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + master_type + "&is_new_mode=true", Body(new AbIPartyMaster { id = id, name = name, gst = gstin, shipping_address_same = true,
+                billing_address = new ABAddressInfo { address = "2 Lake Road", pin = pin, country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '" + state + "' limit 1") } }));
+            return id;
+        }
+
+        private string Invoice(string vtype, string party, string gstin, AbSalesGSTType gst_type, string item, string unit, string tax, double qty, double rate, string ledger)
+        {
+            double taxable = qty * rate;
+            var sale = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = Day.ToString("yyyy-MM-dd"), party_gst_no = gstin, gst_type = (int)gst_type };
+            sale.party.id = party;
+            sale.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            sale.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            sale.document_billing_charges.taxable_total = taxable; sale.document_billing_charges.tax_amount_total = taxable * 0.12;
+            sale.document_billing_charges.bill_value = sale.document_billing_charges.bill_amount = taxable * 1.12;
+            var detail = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = rate, amount = taxable, taxable = taxable };
+            detail.item.id = item; detail.unit.id = unit; detail.tax.id = tax; detail.warehouse.id = sale.warehouse.id;
+            detail.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "' limit 1");
+            sale.item_detail.Add(detail);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", Body(sale));
+            return sale.id;
+        }
+
+        private static JObject Body(object data)
+        {
+            return JObject.FromObject(data, new JsonSerializer { DateFormatHandling = DateFormatHandling.MicrosoftDateFormat });
+        }
+
+        private static string Gstin(string state, string pan)
+        {
+            return state + pan + "1Z" + GspStandIn.CheckChar(state + pan + "1Z");
+        }
+
+        private static double Tax(JToken amounts)
+        {
+            return Math.Round((double)amounts["iamt"] + (double)(amounts["camt"] ?? 0) + (double)(amounts["samt"] ?? 0), 2);
+        }
+
+        [Fact]
+        public void GSTR1_and_GSTR3B_json_of_the_month_carry_place_of_supply_hsn_and_totals()
+        {
+            Sales s = SaveSales(true);
+            string period = "gstin=" + s.Gstin + "&from_date=" + Day.ToString("yyyy-MM-01") + "&to_date=" + new DateTime(Day.Year, Day.Month, 1).AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
+
+            JObject r1 = JObject.Parse(company.CallOk("ABReportService", "GetGSTR1Json?" + period + "&gt=0&cur_gt=0&use_iff=false"));
+            Assert.Equal(s.Gstin, (string)r1["gstin"]);
+            JToken b2b = r1["b2b"].Single(x => (string)x["ctin"] == s.Buyer)["inv"].Single();
+            Assert.Equal(new object[] { "29", 11200.0, 10000.0, 1200.0 }, new object[] { (string)b2b["pos"], (double)b2b["val"], (double)b2b["itms"][0]["itm_det"]["txval"], Tax(b2b["itms"][0]["itm_det"]) });
+            JToken b2cs = r1["b2cs"].Single(x => (string)x["pos"] == "33");
+            Assert.Equal(new object[] { "INTER", 12.0, 3000.0, 360.0 }, new object[] { (string)b2cs["sply_ty"], (double)b2cs["rt"], (double)b2cs["txval"], Tax(b2cs) });
+            JToken hsn = r1["hsn"]["data"].Single(x => (string)x["hsn_sc"] == s.Hsn);
+            Assert.Equal(new object[] { "NOS", 3.0, 13000.0, 1560.0, 14560.0 }, new object[] { (string)hsn["uqc"], (double)hsn["qty"], (double)hsn["txval"], Tax(hsn), (double)hsn["val"] });
+
+            // GSTR-3B of the same month: its outward supplies are those of GSTR-1, the supply to
+            // Tamil Nadu stands in 3.2, and the tax is set off by the purchase's credit and in cash.
+            JObject answer = company.Call("ABReportService", "GetGSTR3BJson?" + period);
+            JObject r3 = JObject.Parse(CompanyFixture.Ok(answer)), offset = JObject.Parse((string)answer["JsonDataTableExtn"]);
+            var outward = r1["b2b"].SelectMany(x => x["inv"]).SelectMany(x => x["itms"]).Select(x => x["itm_det"]).Concat(r1["b2cs"] ?? new JArray()).Concat((r1["b2cl"] ?? new JArray()).SelectMany(x => x["inv"]).SelectMany(x => x["itms"]).Select(x => x["itm_det"])).ToList();
+            JToken osup = r3["sup_details"]["osup_det"];
+            Assert.Equal(Math.Round(outward.Sum(x => (double)x["txval"]), 2), (double)osup["txval"]);
+            Assert.Equal(Math.Round(outward.Sum(Tax), 2), Tax(osup));
+            JToken tn = r3["inter_sup"]["unreg_details"].Single(x => (string)x["pos"] == "33");
+            Assert.Equal(new[] { 3000.0, 360.0 }, new[] { (double)tn["txval"], (double)tn["iamt"] });
+            Assert.Equal(Tax(osup), Math.Round(offset["pdcash"].Sum(x => (double)x["cash"] + (double)x["i_pdi"] + (double)x["c_pdc"] + (double)x["s_pds"]), 2));
+        }
+
+        [Fact]
+        public void Dashboard_shows_what_customers_owe_and_the_whole_output()
+        {
+            Sales s = SaveSales();
+            JObject filter = new JObject { ["Refresh"] = true };
+            JArray widgets = JArray.Parse(company.CallOk("ABDataService", "GetDashboardWidgetDataList?widget_type_list=" + Uri.EscapeDataString("[" + (int)AbDashboardWidgetType.Debtors + "]"), filter));
+            JArray owed = JArray.Parse((string)widgets.Single()["Data"]);
+            Assert.Equal(11200.0, (double)owed.Single(x => (string)x["name"] == s.Party)["balance"]);
+
+            JObject output = JObject.Parse(company.CallOk("ABDataService", "GetDashboardDataNew", filter));
+            Assert.All(new[] { "cash_inflow_outflow_last_6_month", "last_6_month_direct_expense", "last_6_month_operational_expense", "top_6_item_sold" },
+                part => Assert.Equal(JTokenType.Array, JToken.Parse((string)output[part]["Data"]).Type));
+            JArray figures = JArray.Parse(company.CallOk("ABDataService", "GetDashboardKeyFiguresDataList?type_list=" + Uri.EscapeDataString("[" + (int)AbDashboardKeyFigures.YTDSales + "," + (int)AbDashboardKeyFigures.Receivables + "]"), filter));
+            Assert.Equal(new[] { "Sales YTD", "Receivables" }, figures.Select(x => (string)x["Caption"]));
+        }
+
+        [Fact]
+        public void Print_data_of_a_sales_invoice_holds_its_party_lines_and_totals()
+        {
+            Sales s = SaveSales();
+            JObject row = (JObject)JArray.Parse(company.CallOk("ABUtilityService", "GetDocumentPrintData?vtype=SALES_INVOICE&voucher_id=" + s.B2B + "&print_type=0&with_schema=false")).Single();
+            Assert.Equal(new object[] { s.Party, s.Buyer, s.Item, s.Hsn, 2.0, 10000.0, 1200.0, 11200.0 }, new object[] { (string)row["party_name"], (string)row["party_gst"], (string)row["item_name"],
+                (string)row["hsn_code"], (double)row["det_qty"], (double)row["det_amount"], (double)row["tax_amount"], (double)row["bill_amount"] });
+        }
+
+        [Fact]
+        public void A_mistyped_GSTIN_or_an_unknown_report_is_refused()
+        {
+            JObject answer = company.Call("ABReportService", "GetGSTR3BJson?gstin=27AAPFU&from_date=2024-04-01&to_date=2024-04-30");
+            Assert.NotEqual((int)APIReturnCode.Success, (int)answer["ReturnCode"]);
+            Assert.Contains("Invalid GSTIN", (string)answer["Message"]);
+            answer = company.Call("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Customer, new AbIReportFilter());
+            Assert.Contains("Report not available", (string)answer["Message"]);
+        }
+    }
+}
