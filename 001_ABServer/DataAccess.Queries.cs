@@ -17,6 +17,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetMisc, new Query("@0"));
 
             PopulateGetEnterprise();
+            PopulateGetCVSS();
             PopulateGetCompanySetup();
             PopulateGetDocumentSetup();
             PopulateGetLedger();
@@ -49,6 +50,7 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.ExecuteMisc, new Query("@0"));
 
             PopulateSetEnterprise();
+            PopulateSetCVSS();
             PopulateSetCompanySetup();
             PopulateSetDocumentSetup();
             PopulateSetDefaultMasters();
