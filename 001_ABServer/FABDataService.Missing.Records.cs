@@ -105,6 +105,7 @@ namespace ABServer
             if (t == typeof(float)) return (float)ABConvert.ToDouble(raw);
             if (t == typeof(decimal)) return (decimal)ABConvert.ToDouble(raw);
             if (t == typeof(byte[])) return raw as byte[];
+            if (t == typeof(DateTime)) return raw == null || raw == DBNull.Value ? DateTime.MinValue : ABConvert.ToDateTime(raw);
             return null;
         }
 

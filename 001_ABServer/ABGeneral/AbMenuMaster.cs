@@ -940,7 +940,7 @@ namespace ABGeneral
         PrinterGroups = 2242,
         ProjectRevenueCategory = 2243,
         Projects = 2244,
-        RateListSalesPrice = 2245,
+        RateListSalesPrice = ITEM_PRICE_SALES,
         UNIT_TYPE = 2246,
         WorkActivity = 2247,
         null_tender_type_master = 2248,

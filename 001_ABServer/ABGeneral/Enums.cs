@@ -803,7 +803,7 @@ namespace ABGeneral
 
     public enum ABConversion
     {
-        True = 0,
+        True = 1,
     }
 
     public enum ABCouponCalculateOn
