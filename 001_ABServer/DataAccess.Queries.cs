@@ -43,6 +43,7 @@ namespace ABServer
             PopulateGetGSTJob();
             PopulateGetInventory();
             PopulateGetLinkage();
+            PopulateGetOutstanding();
         }
 
         static void PopulateAllSetSubQueries()

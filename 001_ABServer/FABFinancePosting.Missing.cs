@@ -134,6 +134,48 @@ namespace ABServer
         }
 
         /// <summary>
+        /// A receipt from or payment to a party: the party for the total (on the side the payment
+        /// takes, GetPartyPaymentSide), the cash/bank ledger for what reached it, and on the cash/bank
+        /// side the discount (the setup's scheme ledger of the side), the TDS (its ledger) and the
+        /// bank charges; interest charged goes to the party's side.
+        /// </summary>
+        private static ABServiceRetObject PartyPaymentPosting(APIExtendedData apiData, AbIPartyPayment info, AbIIDValue party_gl, List<AbIFinancialPosting> lstPosting)
+        {
+            if (ABConvert.ToGuid(party_gl.id) == Guid.Empty)
+            {
+                return new ABServiceRetObject(APIReturnCode.POSTING_LEDGER_MISSING, "Ledger of the party is not set: " + info.party.name);
+            }
+            AbDebitCredit side = FABDataService.GetPartyPaymentSide(apiData, info);
+            AbDebitCredit other = ABConvertBusiness.ReverseDebitCredit(side);
+            double rate = info.conversion_rate == 0 ? 1 : info.conversion_rate;
+            AbIFinanceSetup finance = ServerStatic.GetCompanyFinanceSetup(apiData);
+            AbIIDValue discount_gl = finance == null ? new AbIIDValue() : finance.GetDefaultLedger(side == AbDebitCredit.Credit ? ABDefaultLedger.SaleScheme : ABDefaultLedger.PurchaseScheme);
+            var lines = new[] {
+                Tuple.Create(party_gl, info.total_fc, side, info.party.id, "party"),
+                Tuple.Create(info.cash_bank, info.net_bank_receipt_fc, other, "", "cash/bank"),
+                Tuple.Create(discount_gl, info.cash_discount_fc, other, "", "cash discount"),
+                Tuple.Create(info.tds_info.ledger ?? new AbIIDValue(), info.tds_fc, other, "", "TDS"),
+                Tuple.Create(new AbIIDValue(), info.bank_charges_fc, other, "", "bank charges"),
+                Tuple.Create(new AbIIDValue(), info.delay_interest_fc, side, "", "interest") };
+            foreach (var line in lines.Where(l => Math.Round(l.Item2, 2) != 0))
+            {
+                if (ABConvert.ToGuid(line.Item1.id) == Guid.Empty)
+                {
+                    return new ABServiceRetObject(APIReturnCode.POSTING_LEDGER_MISSING, "Ledger missing for " + line.Item5);
+                }
+                AbIFinancialPosting posting = new AbIFinancialPosting();
+                posting.SetAmount(line.Item2, rate, line.Item3, info.currency_code);
+                posting.gl.SetValue(line.Item1);
+                posting.party_id = line.Item4;
+                posting.remark = info.remark;
+                posting.cheque_no = info.cheque_no;
+                posting.bank_ref = info.bank_ref == null ? "" : info.bank_ref.id;
+                lstPosting.Add(posting);
+            }
+            return new ABServiceRetObject(APIReturnCode.Success, "");
+        }
+
+        /// <summary>
         /// Posts a document. data is the document as saved (an invoice, delivery, payment or journal
         /// voucher, ...). With show_only nothing is queued and JsonDataTable holds the postings;
         /// otherwise the postings go into lstSetData in place of the document's earlier ones.
@@ -168,6 +210,11 @@ namespace ABServer
                         return new ABServiceRetObject(APIReturnCode.POSTING_LEDGER_MISSING, "Ledger of the party is not set: " + invoice.party.name);
                     }
                     ret = InvoicePosting(apiData, VType, invoice, party_side, party_gl, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
+                else if (data is AbIPartyPayment)
+                {
+                    ret = PartyPaymentPosting(apiData, (AbIPartyPayment)data, party_gl, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
                 else
