@@ -57,9 +57,12 @@ namespace ABGeneral
         /// The stock direction of a document: the purchase side receives (its returns and debit
         /// notes issue), the sales side issues (its returns and credit notes receive); other
         /// documents by their words (issue, consumption, out; or receipt, receive, in, opening, production).
+        /// The lines of a production by bill of materials are its materials, issued (the finished
+        /// item is received beside them).
         /// </summary>
         public static AbReceiptIssue GetReceiptIssueMode(AbMenuMaster vtype)
         {
+            if (vtype == AbMenuMaster.BomProduction) return AbReceiptIssue.Issue;
             HashSet<string> w = ABConvertBusiness.WordsOf(vtype);
             bool reverse = w.Contains("return") || w.Contains("returns");
             switch (ABConvertBusiness.GetSalesOrPurchase(vtype))

@@ -1,0 +1,146 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Documents that move stock, through the running host (issue 18): their stock rows, the
+    /// balance table beside them, and the balance operations and stock summary that read them;
+    /// stock taken back when a document is cancelled, edited or deleted; a POS sale and a
+    /// production by bill of materials.
+    /// </summary>
+    [Collection("Company")]
+    public class StockJobsTests
+    {
+        private readonly CompanyFixture company;
+        private readonly string location, warehouse, unit, today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public StockJobsTests(CompanyFixture company)
+        {
+            this.company = company;
+            location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+        }
+
+        [Fact]
+        public void Purchase_of_ten_and_sale_of_three_leave_seven_in_the_balances_and_the_stock_summary()
+        {
+            string item = Item("Bolt"), ledger = Ledger("Sales");
+            Invoice("PurchaseInvoice", Party("Supplier"), item, 10, Ledger("Purchase"));
+            Invoice("SalesInvoice", Party("Customer"), item, 3, ledger);
+
+            Assert.Equal(7, Balance(item));
+            JArray short_list = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + location + "&warehouse_id=" + warehouse));
+            Assert.Equal(7, (double)short_list.Single(i => (string)i["ID"] == item)["balance"]);
+            JArray analysis = JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + item + "&vdate=" + today));
+            Assert.Equal(new[] { 10.0, 3, 7 }, new[] { "Total In", "Total Out", "Item Balance" }.Select(d => (double)analysis.Single(r => (string)r["description"] == d)["value"]));
+
+            var filter = new AbIReportFilter();
+            filter.period_from.applicable = filter.period_to.applicable = true;
+            filter.period_from.value = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+            filter.period_to.value = today;
+            JToken summary = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_Stock_Summary_AE, filter)).Single(r => (string)r["item_id"] == item);
+            Assert.Equal(new[] { 10.0, 3, 7 }, new[] { (double)summary["received"], (double)summary["issued"], (double)summary["closing"] });
+        }
+
+        [Fact]
+        public void A_cancelled_edited_or_deleted_sale_gives_its_stock_back()
+        {
+            string item = Item("Nut"), customer = Party("Customer"), ledger = Ledger("Sales");
+            Invoice("PurchaseInvoice", Party("Supplier"), item, 10, Ledger("Purchase"));
+            AbIInvoice sale = Invoice("SalesInvoice", customer, item, 3, ledger);
+
+            string cancel = "CancelDocument?voucher_type=SalesInvoice&voucher_id=" + sale.id + "&voucher_no=&remark=wrong";
+            company.CallOk("ABDataService", cancel);
+            Assert.Equal(10, Balance(item));
+            JArray analysis = JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + item + "&vdate=" + today));
+            Assert.Equal(10, (double)analysis.Single(r => (string)r["description"] == "Item Balance")["value"]);
+            // Cancelled once only.
+            Assert.Equal((int)APIReturnCode.InvalidInputParameter, (int)company.Call("ABDataService", cancel)["ReturnCode"]);
+
+            sale = Invoice("SalesInvoice", customer, item, 3, ledger);
+            Assert.Equal(7, Balance(item));
+            sale.item_detail[0].qty = 4;
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=false", sale);
+            Assert.Equal(6, Balance(item));
+            company.CallOk("ABDataService", "Delete_Document?master_type=SalesInvoice&id=" + sale.id + "&remark=x");
+            Assert.Equal(10, Balance(item));
+        }
+
+        [Fact]
+        public void A_POS_sale_and_a_production_by_bill_of_materials_move_stock()
+        {
+            string item = Item("Sheet"), finished = Item("Box");
+            Invoice("PurchaseInvoice", Party("Supplier"), item, 10, Ledger("Purchase"));
+
+            var pos = new AbIPOSInvoice { id = Guid.NewGuid().ToString(), vdate = today };
+            pos.location.id = location; pos.warehouse.id = warehouse;
+            pos.counter.id = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
+            pos.document_billing_charges.taxable_total = pos.document_billing_charges.bill_value = pos.document_billing_charges.bill_amount = 200;
+            pos.item_detail.Add(Line(item, 2, null));
+            var tender = new AbITenderDetail { amount = 200 };
+            tender.tender.id = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'");
+            pos.tender_detail.Add(tender);
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", pos);
+            Assert.Equal(8, Balance(item));
+
+            var production = new ABIBomProduction { id = Guid.NewGuid().ToString(), vdate = today, finish_produced_qty = 1 };
+            production.location.id = location; production.rm_warehouse.id = warehouse;
+            production.finish_item.id = finished; production.finish_warehouse.id = warehouse;
+            production.item_detail.Add(Line(item, 2, null));
+            company.CallOk("ABDataService", "SaveUpdate_BOMBasedProduction?vtype=BomProduction&is_new_mode=true", production);
+            Assert.Equal(6, Balance(item));
+            Assert.Equal(1, Balance(finished));
+        }
+
+        /// <summary>The item's stock in the location and warehouse (GetItemBalanceForList).</summary>
+        private double Balance(string item)
+        {
+            JArray rows = JArray.Parse(company.CallOk("ABDataService", "GetItemBalanceForList?branch_id=" + location + "&warehouse_id=" + warehouse));
+            return (double)rows.Single(r => (string)r["item_id"] == item)["balance"];
+        }
+
+        private AbIInvoice Invoice(string vtype, string party, string item, double qty, string ledger)
+        {
+            var invoice = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = today };
+            invoice.party.id = party; invoice.location.id = location; invoice.warehouse.id = warehouse;
+            invoice.document_billing_charges.taxable_total = invoice.document_billing_charges.bill_value = invoice.document_billing_charges.bill_amount = qty * 100;
+            invoice.item_detail.Add(Line(item, qty, ledger));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", invoice);
+            return invoice;
+        }
+
+        private AbItemDetail Line(string item, double qty, string ledger)
+        {
+            var line = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = 100, amount = qty * 100, taxable = qty * 100 };
+            line.item.id = item; line.unit.id = unit; line.warehouse.id = warehouse;
+            if (ledger != null) line.posting_gl.id = ledger;
+            return line;
+        }
+
+        private string Item(string name)
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = id, name = name + " " + id.Substring(0, 6), stock_unit_id = unit,
+                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            return id;
+        }
+
+        private string Party(string kind)
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + kind + "&is_new_mode=true", new AbIPartyMaster { id = id, name = kind + " " + id.Substring(0, 6),
+                shipping_address_same = true, billing_address = new ABAddressInfo { address = "1 Mill Road", country = "IN" } });
+            return id;
+        }
+
+        private string Ledger(string name)
+        {
+            return company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "'");
+        }
+    }
+}
