@@ -214,6 +214,17 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Get_PendingNotification, new Query(
                 "select n.id, n.title, n.message, n.link, n.updated_at, n.valid_from, n.valid_upto" + PendingNotification + " order by n.updated_at desc"));
             m_ListGetSubQuery.Add(GetQuerySubType.Get_PendingNotificationCount, new Query("select count(*) as notification_count" + PendingNotification));
+            // The users (not guests) of the companies a guest user (@0) is mapped to, whom the guest's notices reach.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetUserListForGuestUserForNotification, new Query(
+                "select distinct o.user_id, o.enterprise_id from enterprise.ent_user_company_mapping g inner join enterprise.ent_user_company_mapping o " +
+                " on o.company_id = g.company_id and o.is_guest = 0 and o.is_active = 1 where g.user_id = @0 and g.is_guest = 1"));
+            // Audit remarks and queries raised to a user (@2 the caller's filter on type, user and status), with their last action.
+            const string AuditRemark = "select r.id, r.updated_at, r.user_id, concat(ifnull(u.first_name, ''), ' ', ifnull(u.last_name, '')) as user_name, r.subject, r.remark, " +
+                " r.status, r.type, (select count(*) from audit_remark_action a where a.audit_id = r.id) as action_count, " +
+                " (select a.remark from audit_remark_action a where a.audit_id = r.id order by a.updated_at desc limit 1) as last_action " +
+                " from audit_remark r left outer join ent_user u on u.id = r.user_id where r.enterprise_id = @0 and r.company_id = @1 @2 ";
+            m_ListGetSubQuery.Add(GetQuerySubType.GetPendingAuditRemark, new Query(AuditRemark + " order by r.updated_at desc"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetAuditRemarkReport, new Query(AuditRemark + " order by r.status desc, user_name, r.updated_at"));
 
             // The attachments of a document type; url is filled by the caller.
             m_ListGetSubQuery.Add(GetQuerySubType.List_Attachment, new Query(
@@ -371,6 +382,11 @@ namespace ABServer
             #endregion
 
             #region Notifications, attachments, templates and logs
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveAuditRemark, new Query(InsertText("audit_remark",
+                "id, updated_at, enterprise_id, company_id, user_id, subject, remark, status, type")));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveAuditRemarkAction, new Query(InsertText("audit_remark_action",
+                "id, updated_at, enterprise_id, company_id, audit_id, remark, status, user_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateAuditRemarkStatus, new Query("update audit_remark set status = @1 where id = @0"));
             m_ListSetSubQuery.Add(SetQuerySubType.MarkRead_Notification, new Query(
                 "if not exists (select count(*) from ntr_notification_read where notification_id = @4 and user_id = @5) then " +
                 InsertText("ntr_notification_read", "id, updated_at, enterprise_id, company_id, notification_id, user_id") +

@@ -420,3 +420,29 @@ CREATE TABLE log_user_tracking (
 
 -- A notification one user sends another (Save_NotificationUserToUser): sender and addressee.
 ALTER TABLE ntr_notification ADD COLUMN IF NOT EXISTS from_user_id char(36) NULL, ADD COLUMN IF NOT EXISTS to_user_id char(36) NULL;
+
+-- Audit remarks and queries raised to a user (Save_AuditRemark) and the actions taken on them (Save_AuditRemarkAction).
+CREATE TABLE IF NOT EXISTS audit_remark (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  user_id char(36) NULL,
+  subject varchar(50) NULL,
+  remark varchar(300) NULL,
+  status int NOT NULL DEFAULT 0,
+  type int NOT NULL DEFAULT 0,
+  KEY ix_audit_remark_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS audit_remark_action (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  audit_id char(36) NULL,
+  remark varchar(300) NULL,
+  status int NOT NULL DEFAULT 0,
+  user_id char(36) NULL,
+  KEY ix_audit_remark_action_audit (audit_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

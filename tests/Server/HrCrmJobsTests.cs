@@ -144,6 +144,24 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Audit_query_raised_to_a_user_is_pending_until_an_action_closes_it()
+        {
+            string user = (string)company.LoggedIn["user_id"];
+            string subject = "Q" + DateTime.Now.ToString("HHmmssfff");
+            company.CallOk("ABDataService", "Save_AuditRemark", new JObject
+            {
+                ["user_id"] = user, ["subject"] = subject, ["remark"] = "Petty cash of 12 Nov", ["status"] = (int)ABAccountsTaskStatus.Pending, ["type"] = (int)ABAuditRemarkType.Query,
+            });
+            string pending = "GetPendingAuditRemark?user_id=" + user + "&type=Query&pending_only=true";
+            string id = (string)JArray.Parse(company.CallOk("ABDataService", pending)).Single(r => (string)r["subject"] == subject)["id"];
+
+            company.CallOk("ABDataService", "Save_AuditRemarkAction", new JObject { ["audit_id"] = id, ["remark"] = "Counted, matches", ["status"] = (int)ABAccountsTaskStatus.Closed });
+            Assert.DoesNotContain(subject, (string)company.Call("ABDataService", pending)["JsonDataTable"] ?? "");
+            JToken closed = JArray.Parse(company.CallOk("ABDataService", "GetAuditRemarkReport")).Single(r => (string)r["id"] == id);
+            Assert.Equal("Counted, matches", (string)closed["last_action"]);
+        }
+
+        [Fact]
         public void Employee_import_row_without_a_name_is_refused()
         {
             string rows = new JArray(new JObject { ["name"] = " ", ["code"] = "NONAME" }).ToString(Newtonsoft.Json.Formatting.None);
