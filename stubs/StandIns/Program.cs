@@ -1,7 +1,8 @@
 // The start of the stand-ins of the outside services (GST provider and portals, and the others added
 // beside it): one process listening at every address the host's App.config names for an outside
 // service (the *_url keys on 127.0.0.1 other than the server's own), each request sent to the
-// stand-in of its path. Runs until Ctrl+C or stdin closes.
+// stand-in of its path; also the background mail service at the address the code names for it
+// (localhost:9702) and the SMTP server at smtp_host:smtp_port. Runs until stopped.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,12 +32,19 @@ namespace StandIns
                 servers.Add(new StandInServer(router.Handle, url));
                 Console.WriteLine("stand-ins listening at " + url + "/");
             }
+            // The background mail service the server hands its mails to is on this machine, at the address the code names for it.
+            servers.Add(new StandInServer(router.Handle, "http://localhost:9702"));
+            Console.WriteLine("stand-ins listening at http://localhost:9702/ (the background mail service)");
+            SmtpStandIn smtp = new SmtpStandIn(settings["smtp_host"], int.Parse(settings["smtp_port"]));
+            smtp.Received = m => router.Write("mail from " + m.From + " to " + string.Join(", ", m.To) + ": " + m.Header("Subject") + "\n  " + m.Body.Replace("\n", "\n  "));
+            Console.WriteLine("SMTP stand-in listening at " + settings["smtp_host"] + ":" + settings["smtp_port"]);
             Console.WriteLine("stand-ins started. Ctrl+C stops them.");
             ManualResetEvent stop = new ManualResetEvent(false);
             Console.CancelKeyPress += (sender, e) => { e.Cancel = true; stop.Set(); };
             stop.WaitOne();
             foreach (StandInServer server in servers)
                 server.Dispose();
+            smtp.Dispose();
             return 0;
         }
     }

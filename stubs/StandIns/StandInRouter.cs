@@ -9,6 +9,7 @@ namespace StandIns
     public sealed class StandInRouter
     {
         public readonly GspStandIn Gsp = new GspStandIn { EnrolOnFirstLogin = true };
+        public readonly MailServiceStandIn MailService = new MailServiceStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -17,7 +18,7 @@ namespace StandIns
             Gsp.Notify = text => Write(text);
         }
 
-        private void Write(string text)
+        public void Write(string text)
         {
             lock (log)
             {
@@ -45,8 +46,12 @@ namespace StandIns
 
         private Reply Route(Received r)
         {
+            // Clients that join a base address ending in '/' to a path starting with one send "//".
+            r.Path = "/" + r.Path.TrimStart('/');
             if (r.Path.StartsWith("/taxpayerapi/") || r.Path.StartsWith("/ewaybillapi/") || r.Path.StartsWith("/eivital/") || r.Path.StartsWith("/eicore/"))
                 return Gsp.Handle(r);
+            if (r.Path.StartsWith("/ABasyncService/"))
+                return MailService.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };
         }
     }

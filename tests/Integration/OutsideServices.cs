@@ -30,6 +30,22 @@ namespace Tests.Integration
             }
         }
 
+        /// <summary>The background mail service where the server hands its mails (localhost:9702) and the SMTP server at smtp_host:smtp_port.</summary>
+        public static SmtpStandIn StartMail(CompanyFixture company, StandInRouter router, out StandInServer mail_service)
+        {
+            for (int tries = 0; ; tries++)
+            {
+                try
+                {
+                    SmtpStandIn smtp = new SmtpStandIn(Setting(company, "smtp_host"), int.Parse(Setting(company, "smtp_port")));
+                    try { mail_service = new StandInServer(router.Handle, "http://localhost:9702"); }
+                    catch (Exception) { smtp.Dispose(); throw; }
+                    return smtp;
+                }
+                catch (Exception) when (tries < 60) { Thread.Sleep(5000); }
+            }
+        }
+
         /// <summary>A GSTIN of its own for each run (the server keeps portal sessions by GSTIN in Redis).</summary>
         public static string NewGstin(string state)
         {
