@@ -50,12 +50,12 @@ namespace ABServer
                 e.religion = row.religion;
                 e.nationality = row.nationality;
                 string cur_state = id(AbMasterListType.State, row.current_state), per_state = id(AbMasterListType.State, row.permanent_state);
-                e.temp_address = ImportAddress(row.current_address, row.current_country, "", "", row.current_pin, row.current_phone, row.current_email);
+                e.temp_address = ImportAddress(apiData, row.current_address, row.current_country, "", "", row.current_pin, row.current_phone, row.current_email);
                 e.temp_address.state = cur_state;
                 e.temp_address.city = string.IsNullOrWhiteSpace(row.current_city) ? "" : GetID(apiData, AbMasterListType.City, row.current_city, cur_state);
                 e.temp_address.latitude = row.current_latitude;
                 e.temp_address.longitude = row.current_longitude;
-                e.permanent_address = ImportAddress(row.permanent_address, row.permanent_country, "", "", row.permanent_pin, row.permanent_phone, row.permanent_email);
+                e.permanent_address = ImportAddress(apiData, row.permanent_address, row.permanent_country, "", "", row.permanent_pin, row.permanent_phone, row.permanent_email);
                 e.permanent_address.state = per_state;
                 e.permanent_address.city = string.IsNullOrWhiteSpace(row.permanent_city) ? "" : GetID(apiData, AbMasterListType.City, row.permanent_city, per_state);
                 e.permanent_address.latitude = row.permanent_latitude;

@@ -19,13 +19,16 @@ namespace ABServer
             return string.IsNullOrWhiteSpace(value) || dt == ABConvert.DBMinimumDate || dt == DateTime.MinValue ? fallback : dt;
         }
 
-        private static ABAddressInfo ImportAddress(string address, string country, string state, string city, string pin, string phone, string email)
+        /// <summary>An address of import rows: its state and city named are found among the masters, as the shop imports find them.</summary>
+        private static ABAddressInfo ImportAddress(APIExtendedData apiData, string address, string country, string state, string city, string pin, string phone, string email)
         {
             ABAddressInfo a = new ABAddressInfo();
             a.address = address;
             a.country = country;
             a.state_name = state;
             a.city_name = city;
+            a.state = string.IsNullOrWhiteSpace(state) ? "" : GetID(apiData, AbMasterListType.STATE, state, country);
+            a.city = string.IsNullOrWhiteSpace(city) ? "" : GetID(apiData, AbMasterListType.CITY, city, a.state);
             a.pin = pin;
             a.phone = phone;
             a.email = email;
@@ -69,10 +72,10 @@ namespace ABServer
                 party.cin = row.cin;
                 party.pan = row.pan;
                 party.under_ledger_id = row.under_ledger;
-                party.billing_address = ImportAddress(row.billing_address, row.billing_country, row.billing_state, row.billing_city, row.billing_pin, row.billing_phone, row.billing_email);
+                party.billing_address = ImportAddress(apiData, row.billing_address, row.billing_country, row.billing_state, row.billing_city, row.billing_pin, row.billing_phone, row.billing_email);
                 party.shipping_address_same = ABConvert.ToBoolean(row.shipping_address_same) || string.IsNullOrWhiteSpace(row.shipping_address);
                 party.shipping_address = party.shipping_address_same ? party.billing_address
-                    : ImportAddress(row.shipping_address, row.shipping_country, row.shipping_state, row.shipping_city, row.shipping_pin, row.shipping_phone, row.shipping_email);
+                    : ImportAddress(apiData, row.shipping_address, row.shipping_country, row.shipping_state, row.shipping_city, row.shipping_pin, row.shipping_phone, row.shipping_email);
                 party.is_import_mode = true;
                 ABServiceRetObject ret = FABDataService.SaveUpdate_Party(apiData, master_type, !AbValidateData.IsValidGUID(existing), party);
                 if (ret.ReturnCode == APIReturnCode.Success) success_count++;

@@ -60,7 +60,15 @@ INSERT INTO ab_months (id, name, short_name) VALUES (1, 'January', 'Jan'), (2, '
   (5, 'May', 'May'), (6, 'June', 'Jun'), (7, 'July', 'Jul'), (8, 'August', 'Aug'), (9, 'September', 'Sep'), (10, 'October', 'Oct'),
   (11, 'November', 'Nov'), (12, 'December', 'Dec');
 
-CREATE TABLE ab_tables (
-  id int NOT NULL AUTO_INCREMENT PRIMARY KEY, table_name varchar(100) NULL, table_type varchar(10) NULL, seq int NOT NULL DEFAULT 0,
-  KEY ix_ab_tables_seq (seq)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+CREATE VIEW ab_tables AS
+  SELECT s.table_name, s.table_schema,
+    CASE WHEN s.table_schema = 'enterprise' THEN 'ENT' WHEN s.table_name LIKE 'lic\_%' OR s.table_name LIKE 'ent\_subscription%' THEN 'LIC'
+      WHEN s.table_name LIKE 'log\_%' OR s.table_name LIKE 'api\_%' THEN 'SYS'
+      WHEN s.table_name LIKE 'mst\_%' OR s.table_name LIKE 'con\_%' OR s.table_name LIKE 'ent\_%' OR s.table_name LIKE 'map\_%' THEN 'MST' ELSE 'TRN' END AS table_type,
+    row_number() OVER (ORDER BY CASE WHEN s.table_schema = 'enterprise' THEN 0 ELSE 1 END, s.table_name) AS seq
+  FROM information_schema.tables s
+  WHERE s.table_type = 'BASE TABLE' AND (s.table_schema = database() OR (s.table_schema = 'enterprise'
+      AND s.table_name IN ('ent_enterprise', 'ent_company', 'ent_user', 'ent_user_password', 'ab_print_format')))
+    AND EXISTS (SELECT 1 FROM information_schema.columns c WHERE c.table_schema = s.table_schema AND c.table_name = s.table_name AND c.column_name = 'sync_state')
+    AND (s.table_schema = 'enterprise' OR EXISTS (SELECT 1 FROM information_schema.columns c WHERE c.table_schema = s.table_schema
+      AND c.table_name = s.table_name AND c.column_name IN ('company_id', 'enterprise_id')));

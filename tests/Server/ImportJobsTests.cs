@@ -27,6 +27,7 @@ namespace Tests.Server
             {
                 ["name"] = "Import " + tag + " customer " + i, ["billing_address"] = i + " Market Road, Nashik", ["billing_pin"] = "422001",
                 ["billing_phone"] = "98220" + (10000 + i), ["billing_email"] = "customer" + i + "@example.com",
+                ["billing_country"] = "IN", ["billing_state"] = "Karnataka",
             });
             string json_data = new JArray(rows).ToString(Formatting.None);
             Assert.True(json_data.Length > 20000);
@@ -37,6 +38,10 @@ namespace Tests.Server
 
             JArray customers = JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=SalesParty&new_id=&master_type=Customer"));
             Assert.Equal(300, customers.Count(c => ((string)c["name"] ?? "").StartsWith("Import " + tag + " ")));
+            // The state named in the row is the company's state master of that name.
+            string id = (string)customers.First(c => (string)c["name"] == "Import " + tag + " customer 7")["ID"];
+            JObject party = JObject.Parse(company.CallOk("ABDataService", "Display_Party?master_type=Customer&id=" + id));
+            Assert.Equal(company.Scalar("select id from mst_state where company_id = @c and name = 'Karnataka'"), (string)party["billing_address"]["state"]);
         }
     }
 }
