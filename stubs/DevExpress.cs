@@ -176,10 +176,13 @@ namespace DevExpress.XtraGrid.Views.Base
 {
     using DevExpress.XtraGrid.Columns;
 
-    public class BaseView : Component
+    public class BaseView : Component, ISupportInitialize
     {
         public GridControl GridControl { get; set; }
         public string Name { get; set; }
+
+        public void BeginInit() { }
+        public void EndInit() { }
     }
 
     public class CustomColumnDisplayTextEventArgs : EventArgs
