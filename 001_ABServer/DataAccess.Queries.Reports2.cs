@@ -655,6 +655,14 @@ namespace ABServer
                 head("State/UT Tax", "U.Ls - U.u_is - U.u_ss", "U.u_is", "0", "U.u_ss", "0") + " union all " +
                 head("Cess", "U.Lcs - U.u_cscs", "0", "0", "0", "U.u_cscs")));
 
+            // Tax deducted at source in the period: each deduction with its voucher, deductee,
+            // section and rate, what it was deducted on and how much (@4 narrows T).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_TDSRegister, new Query(
+                "select T.id as detail_id, T.vid as voucher_id, T.vtype, T.vtype as ZoomType, T.vno, T.vdate, T.branch_id, LOC.name as location_name, T.deductee_party_id as party_id, " +
+                " P.name as party_name, P.code as party_code, P.pan, T.section_id as tds_section_id, T.rate as tds_rate, T.gross_amount, T.tds_amount, T.tds_gl_id, GL.name as tds_ledger_name " +
+                " from et_tds T left outer join mst_party P on P.id = T.deductee_party_id left outer join mst_location LOC on LOC.id = T.branch_id left outer join mst_ledger GL on GL.id = T.tds_gl_id " +
+                " where T.enterprise_id = @0 and T.company_id = @1 and " + InPeriod("T") + " and ifnull(T.cancel_flag, 0) = 0 @4 order by T.vdate, T.vno"));
+
             // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(
                 "select G.*, G.gst as party_gst, G.gst as gst_no, " + (int)AbMenuMaster.Report_GST_R1_Summary_Supplies + " as ZoomType, '' as Type from (" +

@@ -100,6 +100,7 @@ namespace ABServer
                 AbMenuMaster.SalesOrderPending, AbMenuMaster.rSOPendingDetails });
             add(DataAccess.GetQuerySubType.Rpt_PendingOrder, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_ORDER_PENDING_LIST, AbMenuMaster.RPT_PURCHASE_ORDER_PENDING_SUMMARY,
                 AbMenuMaster.PurchasePendingOrder });
+            add(DataAccess.GetQuerySubType.Rpt_TDSRegister, "", "T.branch_id", new[] { AbMenuMaster.TDSReportVendor });
             add(DataAccess.GetQuerySubType.Rpt_StockLedger, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_REGISTER });
             add(DataAccess.GetQuerySubType.Rpt_StockTrial, "", "ST.branch_id", new[] { AbMenuMaster.STOCK_DETAILS, AbMenuMaster.InvReport_StockBalanceReport });
             add(DataAccess.GetQuerySubType.Rpt_StockSummary, "", "ST.branch_id", new[] { AbMenuMaster.RPT_Stock_Summary_AE });
