@@ -261,7 +261,7 @@ namespace ABServer
             new[] { "mst_state", "name", "place_of_supply_id" },
             new[] { "mst_port", "name", "port_id" },
             new[] { "mst_payment_terms", "name", "payment_term_id" },
-            new[] { "mst_ledger", "name", "cash_bank_gl_id", "tds_gl_id", "gl_id", "posting_gl_id", "cash_bank_id", "debit_ledger_id", "advance_gl_id",
+            new[] { "mst_ledger", "name", "cash_bank_gl_id", "tds_gl_id", "gl_id", "ledger_id", "posting_gl_id", "cash_bank_id", "debit_ledger_id", "advance_gl_id",
                 "overhead_gl_id", "contra_gl_id", "int_expense_debit_gl_id", "int_payable_credit_gl_id" },
             new[] { "mst_ledger_attributes", "name", "ledger_attribute1_id", "ledger_attribute2_id", "ledger_attribute3_id", "ledger_attribute4_id", "ledger_attribute5_id" },
             new[] { "mst_item_attributes", "name", "attribute1_id", "attribute2_id", "attribute3_id", "attribute4_id", "attribute5_id" },
@@ -505,8 +505,9 @@ namespace ABServer
             const string SimpleLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, item_id, qty, rate, amount, remark";
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MarketPlacePayment, new Query(DisplayText("tr_market_place_payment", "branch_id, party_id, cash_bank_gl_id",
                 "tr_market_place_payment_detail", SimpleLineColumns)));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_SPJournal, new Query(DisplayText("tr_sp_journal", "branch_id, party_id", "tr_sp_journal_detail", SimpleLineColumns)));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_MYMAdjustmentEntry, new Query(DisplayText("tr_mym_adjustment", "branch_id, party_id", "tr_mym_adjustment_detail", SimpleLineColumns)));
+            const string JournalLineColumns = SimpleLineColumns + ", ledger_id, party_id, debit_credit, amount_lc, amount_fc, conversion_rate, currency_code";
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_SPJournal, new Query(DisplayText("tr_sp_journal", "branch_id, party_id", "tr_sp_journal_detail", JournalLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_MYMAdjustmentEntry, new Query(DisplayText("tr_mym_adjustment", "branch_id, party_id", "tr_mym_adjustment_detail", JournalLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_TenderSettlement, new Query(DisplayText("tr_tender_settlement", "branch_id", "tr_tender_settlement_detail", SimpleLineColumns + ", tender_detail_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_ProjectMaterialBOQ, new Query(DisplayText("tr_project_boq", "branch_id, party_id", "tr_project_boq_detail", SimpleLineColumns)));
             #endregion

@@ -433,11 +433,17 @@ namespace ABServer
 
         /// <summary>
         /// A voucher made while reconciling a bank statement for a line the books lack (bank
-        /// charges, interest), posted to the ledgers.
+        /// charges, interest): a journal voucher of the bank and the other ledger, saved and posted
+        /// as journal vouchers are.
         /// </summary>
         internal static ABServiceRetObject SaveRecoAdditionalVoucher(APIExtendedData apiData, ABBankStatementVoucherInfo info)
         {
-            return SaveRecordDocument(apiData, AbMenuMaster.JournalVoucher, true, info, "tr_journal", null, DocumentPostings.Finance);
+            if (info == null) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : info");
+            AbIJournalVoucher journal = ABConvert.JsonToClass(typeof(AbIJournalVoucher), ABConvert.ClassToJson(info)) as AbIJournalVoucher;
+            journal.SetDefaultValuesAndCleanData();
+            if (!AbValidateData.IsValidGUID(journal.id)) journal.id = Guid.NewGuid().ToString();
+            foreach (AbLedgerDetail line in journal.ledger_detail.Where(l => l != null && !AbValidateData.IsValidGUID(l.id))) line.id = Guid.NewGuid().ToString();
+            return SaveUpdate_JournalVoucher(apiData, AbMenuMaster.JournalVoucher, true, journal);
         }
 
         /// <summary>

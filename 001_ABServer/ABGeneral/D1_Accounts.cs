@@ -65,7 +65,26 @@ namespace ABGeneral
     [DataContract]
     public partial class ABBankStatementVoucherInfo
     {
-
+        [DataMember]
+        public List<AbAttachment> attachments = new List<AbAttachment>();
+        [DataMember]
+        public AbIIDValue category = new AbIIDValue();
+        [DataMember]
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public List<AbLedgerDetail> ledger_detail = new List<AbLedgerDetail>();
+        [DataMember]
+        public AbIIDValue location = new AbIIDValue();
+        [DataMember]
+        public string narration = "";
+        [DataMember]
+        public TransactionSubType sub_type;
+        [DataMember]
+        public string vdate = "";
+        [DataMember]
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
     }
 
     [DataContract]
@@ -132,9 +151,36 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbChequeReturnInfo
+    public partial class AbChequeReturnInfo : IABAPIClasses
     {
+        [DataMember]
+        public List<AbLedgerDetail> ledger_detail = new List<AbLedgerDetail>();
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public List<AbAttachment> attachments = new List<AbAttachment>();
+        [DataMember]
+        public AbIIDValue category = new AbIIDValue();
+        [DataMember]
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public AbIIDValue location = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue party = new AbIIDValue();
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public List<string> udf_list = new List<string>();
+        [DataMember]
+        public string vdate = "";
+        [DataMember]
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
 
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

@@ -201,7 +201,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIAssetTransfer
+    public partial class AbIAssetTransfer : IABAPIClasses
     {
         [DataMember]
         public double amount;
@@ -229,6 +229,10 @@ namespace ABGeneral
         public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
         [DataMember]
         public AbIIDValue warehouse = new AbIIDValue();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

@@ -164,8 +164,36 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbIMYMAdjustmentEntry
+    public class AbIMYMAdjustmentEntry : IABAPIClasses
     {
+        [DataMember]
+        public List<AbLedgerDetail> ledger_detail = new List<AbLedgerDetail>();
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public List<AbAttachment> attachments = new List<AbAttachment>();
+        [DataMember]
+        public AbIIDValue category = new AbIIDValue();
+        [DataMember]
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public AbIIDValue location = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue party = new AbIIDValue();
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public List<string> udf_list = new List<string>();
+        [DataMember]
+        public string vdate = "";
+        [DataMember]
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -996,7 +1024,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbIPOSTenderSettlement
+    public class AbIPOSTenderSettlement : IABAPIClasses
     {
         [DataMember]
         public List<AbIPOSTenderSettlementDetail> tender_detail = new List<AbIPOSTenderSettlementDetail>();
@@ -1018,6 +1046,10 @@ namespace ABGeneral
         public string vdate = "";
         [DataMember]
         public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]
@@ -1251,8 +1283,36 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbISalesPurchaseJournal
+    public class AbISalesPurchaseJournal : IABAPIClasses
     {
+        [DataMember]
+        public List<AbLedgerDetail> ledger_detail = new List<AbLedgerDetail>();
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public List<AbAttachment> attachments = new List<AbAttachment>();
+        [DataMember]
+        public AbIIDValue category = new AbIIDValue();
+        [DataMember]
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
+        [DataMember]
+        public string id = "";
+        [DataMember]
+        public AbIIDValue location = new AbIIDValue();
+        [DataMember]
+        public AbIIDValue party = new AbIIDValue();
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public List<string> udf_list = new List<string>();
+        [DataMember]
+        public string vdate = "";
+        [DataMember]
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

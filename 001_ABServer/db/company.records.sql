@@ -72,3 +72,12 @@ CREATE VIEW ab_tables AS
     AND EXISTS (SELECT 1 FROM information_schema.columns c WHERE c.table_schema = s.table_schema AND c.table_name = s.table_name AND c.column_name = 'sync_state')
     AND (s.table_schema = 'enterprise' OR EXISTS (SELECT 1 FROM information_schema.columns c WHERE c.table_schema = s.table_schema
       AND c.table_name = s.table_name AND c.column_name IN ('company_id', 'enterprise_id')));
+
+-- The ledger lines of sales/purchase journals and adjustment entries (AbLedgerDetail): the
+-- ledger, party and side of each line and its amount in local and document currency.
+ALTER TABLE tr_sp_journal_detail ADD COLUMN ledger_id char(36) NULL, ADD COLUMN party_id char(36) NULL, ADD COLUMN debit_credit int DEFAULT 0,
+  ADD COLUMN amount_lc decimal(20,6) DEFAULT 0, ADD COLUMN amount_fc decimal(20,6) DEFAULT 0, ADD COLUMN conversion_rate decimal(20,6) DEFAULT 0,
+  ADD COLUMN currency_code varchar(10) NULL;
+ALTER TABLE tr_mym_adjustment_detail ADD COLUMN ledger_id char(36) NULL, ADD COLUMN party_id char(36) NULL, ADD COLUMN debit_credit int DEFAULT 0,
+  ADD COLUMN amount_lc decimal(20,6) DEFAULT 0, ADD COLUMN amount_fc decimal(20,6) DEFAULT 0, ADD COLUMN conversion_rate decimal(20,6) DEFAULT 0,
+  ADD COLUMN currency_code varchar(10) NULL;

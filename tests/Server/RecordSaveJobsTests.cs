@@ -173,6 +173,44 @@ namespace Tests.Server
             Assert.Equal(0, (int)status["is_close"]);
         }
 
+        private AbLedgerDetail Line(string ledger, AbDebitCredit side, double amount)
+        {
+            var line = new AbLedgerDetail { debit_credit = side, amount_lc = amount };
+            line.ledger.id = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "'");
+            return line;
+        }
+
+        [Fact]
+        public void An_adjustment_entry_keeps_and_posts_its_ledger_lines()
+        {
+            var entry = new AbIMYMAdjustmentEntry { vdate = DateTime.Today.ToString("yyyy-MM-dd"), remark = "month end", amount = 700 };
+            entry.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1");
+            entry.ledger_detail.Add(Line("Rent", AbDebitCredit.Debit, 700));
+            entry.ledger_detail.Add(Line("Cash", AbDebitCredit.Credit, 700));
+            string id = (string)company.Call("ABDataService", "SaveUpdate_MYMAdjustmentEntry?is_new_mode=true", entry)["IDValue"];
+
+            AbIMYMAdjustmentEntry shown = JObject.Parse(company.CallOk("ABDataService", "Display_MYMAdjustmentEntry?id=" + id)).ToObject<AbIMYMAdjustmentEntry>();
+            Assert.Equal("month end", shown.remark);
+            Assert.Equal(new[] { "Rent", "Cash" }, shown.ledger_detail.Select(l => l.ledger.name));
+            Assert.Equal(new[] { (int)AbDebitCredit.Debit, (int)AbDebitCredit.Credit }, shown.ledger_detail.Select(l => (int)l.debit_credit));
+            Assert.Equal("2", company.Scalar("select count(*) from et_transaction_master where vid = '" + id + "' and amount = 700"));
+        }
+
+        [Fact]
+        public void A_reconciliation_voucher_is_saved_as_a_journal_voucher()
+        {
+            var voucher = new ABBankStatementVoucherInfo { vdate = DateTime.Today.ToString("yyyy-MM-dd"), narration = "bank charges " + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            voucher.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1");
+            voucher.ledger_detail.Add(Line("Rent", AbDebitCredit.Debit, 50));
+            voucher.ledger_detail.Add(Line("Cash", AbDebitCredit.Credit, 50));
+            company.CallOk("ABDataService", "SaveRecoAdditionalVoucher", voucher);
+
+            string id = company.Scalar("select id from tr_journal where company_id = @c and narration = '" + voucher.narration + "'");
+            JObject journal = JObject.Parse(company.CallOk("ABDataService", "Display_JournalVoucher?id=" + id));
+            Assert.Equal(2, ((JArray)journal["ledger_detail"]).Count);
+            Assert.Equal("2", company.Scalar("select count(*) from et_transaction_master where vid = '" + id + "' and amount = 50"));
+        }
+
         [Fact]
         public void A_new_draft_of_a_document_type_replaces_the_last_one()
         {
