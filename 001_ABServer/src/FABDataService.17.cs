@@ -54,6 +54,9 @@ namespace ABServer
             // misc values are read from it below without null checks.
             if (dispatch.document_billing_charges == null)
                 dispatch.document_billing_charges = new AbIDocumentBillingCharges();
+            // So is a missing logistic object (its shipping company, place of supply and port are read below).
+            if (dispatch.logistic == null)
+                dispatch.logistic = new AbILogistic();
 
             // Several arguments are passed by ref (is_new_mode, location id, currency code,
             // approval status, voucher number). The values stored in the header and lines below
