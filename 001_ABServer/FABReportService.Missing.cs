@@ -90,6 +90,8 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : apiData");
             }
             if (filter_data == null) filter_data = new AbIReportFilter();
+            // A client sends only the filter items the report uses; the others are read empty (as the voucher list of a report does).
+            filter_data.SetDefaultAndCleanData();
             AbMenuMaster menu = (AbMenuMaster)report_type;
             DataAccess.GetQuerySubType query_type;
             if (!GetReportQuery(menu, out query_type))
