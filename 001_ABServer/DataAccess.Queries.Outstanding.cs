@@ -2,7 +2,8 @@ namespace ABServer
 {
     /// <summary>
     /// Bills outstanding: what is left of each bill of a party (et_bill_outstanding: the bill's
-    /// own entry, the entries settling it, and a cancellation's turned-round entries, debit 0).
+    /// own entry, the entries settling it, and a cancellation's turned-round entries, debit 0);
+    /// the budget a posting is held to.
     /// </summary>
     partial class DataAccess
     {
@@ -26,6 +27,12 @@ namespace ABServer
                 " and date(b.vdate) <= date(@4) and (@5 is null or b.vid <> @5) and (@6 is null or b.location_id = @6) " +
                 " group by b.bill_id, b.location_id, b.party_id, b.sub_party_id having round(sum(" + string.Format(Signed, "b.amount") + "), 2) <> 0) x " +
                 " order by x.bill_date, x.bill_no"));
+
+            // The budget of a ledger (@0, or of its group) for the period holding a date (@1), @2 the
+            // caller's conditions (the location): what a document posting to it is held to.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetBudgetAtDisplay, new Query(
+                "select ifnull(sum(amount), 0) as budget from con_budget_allocation where gl_id in (@0, (select l.under_ledger_group_id from mst_ledger l where l.id = @0)) " +
+                " and date(@1) between date(from_date) and date(to_date) @2"));
         }
     }
 }
