@@ -137,5 +137,52 @@ namespace ABServer
                 else AbGeneralFunction.AddInFail(dtFailed, i + 1, row.name, ret.Message);
             }
         }
+
+        /// <summary>
+        /// Leave applications from import rows (AbILeaveApplicationImport, one leave code and period a
+        /// row): the employee and the leave by name or code; the days are the period's, halved for a
+        /// half day (leave_in: FullDay, FirstHalf, SecondHalf or their numbers). Each row is saved by
+        /// FABHRPayroll.SaveUpdate_LeaveApplication, which checks the balance and overlapping leave.
+        /// </summary>
+        private static void Import_LeaveApplication(APIExtendedData apiData, AbMenuMaster vtype, string json_data, string date_format, System.Data.DataTable dtFailed, ref int success_count)
+        {
+            List<AbILeaveApplicationImport> rows = ABConvert.JsonToClass(typeof(List<AbILeaveApplicationImport>), json_data) as List<AbILeaveApplicationImport>;
+            if (rows == null)
+            {
+                AbGeneralFunction.AddInFail(dtFailed, 0, "", "Invalid excel format");
+                return;
+            }
+            Func<string, string> date = v => string.IsNullOrWhiteSpace(v) ? "" : ABConvert.ToDateTimeString(ABConvert.ToDateTimeFromString(v, date_format));
+            for (int i = 0; i < rows.Count; i++)
+            {
+                AbILeaveApplicationImport row = rows[i];
+                AbLeaveApplication a = new AbLeaveApplication();
+                a.id = Guid.NewGuid().ToString();
+                a.vdate = date(row.vdate);
+                a.resume_date = date(row.resume_date);
+                a.narration = ABConvert.ToString(row.narration);
+                a.remark_to_finance = ABConvert.ToString(row.remark_to_finance);
+                a.voucher_number.prefix = ABConvert.ToString(row.prefix);
+                a.voucher_number.num = ABConvert.ToInt32(row.num);
+                a.voucher_number.suffix = ABConvert.ToString(row.suffix);
+                a.voucher_number.vno = ABConvert.ToString(row.vno);
+                a.employee.id = GetID(apiData, AbMasterListType.Employee, row.employee, "", false, "", null, AbMenuMaster.EmployeeMaster, row.employee);
+                a.detail = new AbLeaveApplicationDetail();
+                a.detail.id = Guid.NewGuid().ToString();
+                a.detail.leave_code.id = GetID(apiData, AbMasterListType.LeaveMaster, row.leave_code, "", false, "", null, AbMenuMaster.None, row.leave_code);
+                LeaveIn leave_in;
+                a.detail.leave_in = Enum.TryParse(ABConvert.ToString(row.leave_in).Replace(" ", ""), true, out leave_in) ? (int)leave_in : 0;
+                a.detail.from_date = date(row.from_date);
+                a.detail.to_date = date(string.IsNullOrWhiteSpace(row.to_date) ? row.from_date : row.to_date);
+                double days = (ABConvert.ToDateTimeFromString(a.detail.to_date) - ABConvert.ToDateTimeFromString(a.detail.from_date)).TotalDays + 1;
+                a.detail.days = a.detail.leave_in == (int)LeaveIn.FullDay ? days : days / 2;
+                a.detail.rate = ABConvert.ToDouble(row.rate);
+                a.detail.amount = ABConvert.ToDouble(row.amount);
+                a.detail.reason = ABConvert.ToString(row.reason);
+                ABServiceRetObject ret = FABHRPayroll.SaveUpdate_LeaveApplication(apiData, vtype, true, a);
+                if (ret.ReturnCode == APIReturnCode.Success) success_count++;
+                else AbGeneralFunction.AddInFail(dtFailed, i + 1, row.employee, ret.Message);
+            }
+        }
     }
 }

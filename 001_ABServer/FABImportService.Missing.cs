@@ -123,6 +123,10 @@ namespace ABServer
                 {
                     Import_EmployeeMaster(apiData, json_data, date_format, dtFailed, ref success_count);
                 }
+                else if (master_type == AbMenuMaster.LeaveApplication)
+                {
+                    Import_LeaveApplication(apiData, master_type, json_data, date_format, dtFailed, ref success_count);
+                }
                 else if (master_type == AbMenuMaster.Mapping_Code || name.Contains("mapping"))
                 {
                     ret = Import_ItemMappingCode(apiData, json_data, dtFailed, ref success_count);

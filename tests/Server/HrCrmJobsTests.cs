@@ -69,6 +69,30 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Leave_application_imported_within_the_opening_balance_is_listed_and_one_beyond_it_refused()
+        {
+            string code = "L" + DateTime.Now.ToString("HHmmss");
+            string emp = ImportEmployee(code);
+            string casual = company.Scalar("select id from mst_employee_leave where company_id = @c and name = 'Casual Leave'");
+            company.CallOk("ABDataService", "SaveUpdate_OpeningLeave", new JArray(new JObject { ["emp_id"] = emp, ["leave_code_id"] = casual, ["nos"] = 3 }));
+
+            Func<string, string, JObject> apply = (from, to) => company.Call("ABImportService", "Import_Master?master_type=LeaveApplication&format=", new JValue(new JArray(new JObject
+            {
+                ["vdate"] = "24/11/2026", ["employee"] = code, ["leave_code"] = "Casual Leave", ["leave_in"] = "FullDay", ["from_date"] = from, ["to_date"] = to, ["reason"] = "Family function",
+            }).ToString(Newtonsoft.Json.Formatting.None)));
+            Assert.Equal("1", (string)apply("25/11/2026", "26/11/2026")["IDValue"]);
+            JToken leave = JArray.Parse(company.CallOk("ABDataService", "List_LeaveApplication?branch_id=&from_date=2026-11-01&to_date=2026-11-30&master_id="))
+                .Single(l => (string)l["employee_id"] == emp);
+            Assert.Equal(2.0, (double)leave["days"]);
+            Assert.Equal("Casual Leave", (string)leave["leave_name"]);
+
+            // One day is left: two more days are refused.
+            JObject refused = apply("27/11/2026", "28/11/2026");
+            Assert.Contains("Failed 1", (string)refused["Message"]);
+            Assert.Contains("Balance for leave type is 1 only", (string)refused["JsonDataTable"]);
+        }
+
+        [Fact]
         public void Expense_claim_of_an_employee_is_saved_and_listed()
         {
             string emp = ImportEmployee("X" + DateTime.Now.ToString("HHmmss"));
@@ -129,6 +153,26 @@ namespace Tests.Server
 
             company.CallOk("ABDataService", "ABCRM_Delete_Task?id=" + id + "&remark=done");
             Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "ABCRM_Display_Task?id=" + id)["ReturnCode"]);
+        }
+
+        [Fact]
+        public void Customer_care_ticket_is_listed_for_its_customer_with_its_urgency_and_deleted()
+        {
+            string customer = ImportEmployee("C" + DateTime.Now.ToString("HHmmss"));   // an employee is a CRM contact too
+            string id = NewId();
+            var none = new JObject();
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_CustomerCareTicket?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = "2026-11-20", ["customer"] = new JObject { ["id"] = customer }, ["subject"] = "Printer jams", ["urgency"] = (int)ABCustomerCareUrgency.High,
+                ["category"] = none, ["sub_category"] = none, ["location"] = none, ["owner"] = none, ["product_group"] = none, ["project"] = none, ["site"] = none,
+                ["status"] = none, ["work_order"] = none, ["voucher_number"] = none, ["common_property"] = none,
+            });
+            JToken ticket = JArray.Parse(company.CallOk("ABDataService", "ABCRM_GetCustomerCareTicketForCustomer?customer_id=" + customer)).Single();
+            Assert.Equal("Printer jams", (string)ticket["subject"]);
+            Assert.Equal("High", (string)ticket["urgency"]);
+
+            company.CallOk("ABDataService", "ABCRM_Delete_CustomerCareTicket?id=" + id + "&remark=solved");
+            Assert.Equal("0", company.Scalar("select count(*) from abcrm_tr_customer_care_ticket where id = '" + id + "'"));
         }
 
         [Fact]
