@@ -309,7 +309,9 @@ namespace ABGeneral
         public string code;
         [DataMember]
         public AbCurrencyStyle currency_style;
-        [DataMember]
+        // Written by the setup display and read back from the cache only: the service reader cannot build a NumberFormatInfo
+        // from the JSON a client sends back, so it is left out of the contract.
+        [Newtonsoft.Json.JsonProperty]
         public NumberFormatInfo CurrencyFormatInfo;
         [DataMember]
         public string HundredSymbol;

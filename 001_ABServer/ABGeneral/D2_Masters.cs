@@ -637,7 +637,9 @@ namespace ABGeneral
     {
         [DataMember]
         public string id = "";
-        [DataMember]
+        // Written by the setup display and read back from the cache only: the service reader cannot build a NumberFormatInfo
+        // from the JSON a client sends back, so it is left out of the contract.
+        [Newtonsoft.Json.JsonProperty]
         public NumberFormatInfo unitNumberInfo;
     }
 

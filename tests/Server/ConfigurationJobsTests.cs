@@ -59,6 +59,17 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_general_setup_as_displayed_is_saved_back_with_a_change()
+        {
+            string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject setup = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query));
+            Assert.NotNull(setup["currency_format_info_list"].First()["CurrencyFormatInfo"]);
+            setup["location_label"] = "Outlet";
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", setup);
+            Assert.Equal("Outlet", (string)JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query))["location_label"]);
+        }
+
+        [Fact]
         public void A_short_list_asked_without_its_id_is_refused()
         {
             JObject answer = company.Call("ABDataService", "ShortList_User");
