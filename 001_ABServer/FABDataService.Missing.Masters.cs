@@ -212,7 +212,10 @@ namespace ABServer
 
         internal static ABServiceRetObject SaveUpdate_WabaCampaign(APIExtendedData apiData, bool is_new_mode, AbIWABA_CampaignInfo master)
         {
-            return SaveMasterRecord(apiData, AbMenuMaster.waba_campaign_master, is_new_mode, master, "mst_waba_campaign");
+            // The parameters are kept as their numbers, comma separated, as Display_WabaCampaign reads them.
+            Dictionary<string, QueryParamML> extra = new Dictionary<string, QueryParamML>();
+            if (master != null) extra["paramaters"] = new QueryParamML(ParamTypeML.String, string.Join(",", (master.parameters ?? new List<AbWABA_Campaign_Param>()).Select(p => ((int)p).ToString())));
+            return SaveMasterRecord(apiData, AbMenuMaster.waba_campaign_master, is_new_mode, master, "mst_waba_campaign", extra);
         }
 
 
