@@ -1226,10 +1226,13 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.UpdatePOSOrderStatus, new Query("update tr_order set order_status = @1, status_remark = @2 where id = @0"));
             m_ListSetSubQuery.Add(SetQuerySubType.ManagePOSOrderStatus, new Query(
                 "update tr_order set order_status = @1, delivery_team_id = @2, courier_company_id = @3, docket_no = @4 where id = @0"));
-            m_ListSetSubQuery.Add(SetQuerySubType.SavePOSOrderStatus, new Query(InsertText("log_pos_order_status", "id, updated_at, enterprise_id, company_id, order_id, status, remark")));
+            // The status history and the receiver are kept for an order only (@4, @5 the order).
+            m_ListSetSubQuery.Add(SetQuerySubType.SavePOSOrderStatus, new Query(InsertText("log_pos_order_status", "id, updated_at, enterprise_id, company_id, order_id, status, remark")
+                .Replace(") values (", ") select ").TrimEnd(')') + " from tr_order where id = @4"));
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateOrderReceivingDetail, new Query(
                 "delete from tr_order_receiving where company_id = @3 and vid = @5; " + InsertText("tr_order_receiving",
-                "id, updated_at, enterprise_id, company_id, vtype, vid, received_by, receiver_mobile, receiver_id, receiver_signature")));
+                "id, updated_at, enterprise_id, company_id, vtype, vid, received_by, receiver_mobile, receiver_id, receiver_signature")
+                .Replace(") values (", ") select ").TrimEnd(')') + " from tr_order where id = @5"));
             // The order's advance settled, and its pieces picked back, when it is delivered.
             m_ListSetSubQuery.Add(SetQuerySubType.SavePOSOrderCancellationPayment, new Query(
                 "insert into et_order_cancellation_payment (id, updated_at, enterprise_id, company_id, order_id, remark, amount) " +

@@ -4,7 +4,7 @@ namespace ABServer
 {
     /// <summary>
     /// Inventory, production, projects and POS: coupons (the master, its use at billing), job-work
-    /// rates, the completion of project activities, the POS customer lookup at the counter, the
+    /// rates and job card service items, the completion of project activities, the POS customer lookup at the counter, the
     /// POS invoices still to be dispatched (one row per invoice) and pick/pack lists.
     /// </summary>
     partial class DataAccess
@@ -88,6 +88,9 @@ namespace ABServer
                 "delete from mst_jobwork_rate where enterprise_id = @0 and company_id = @1 and vtype = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveJobworkRateDetail, new Query(InsertText("mst_jobwork_rate",
                 "id, updated_at, enterprise_id, company_id, process_id, finish_item_id, rate, vtype")));
+
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteJobcardServiceItem, new Query(
+                "delete from mst_jobcard_service_item where enterprise_id = @0 and company_id = @1 and id = @2"));
 
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateProjectActivityCompletion, new Query(InsertText("tr_project_activity_complete",
                 "id, updated_at, enterprise_id, company_id, project_id, site_id, stage_id, activity_id, vdate, qty, remark")));

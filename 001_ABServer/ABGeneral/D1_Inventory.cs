@@ -1393,7 +1393,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIJobcardServiceItem
+    public partial class AbIJobcardServiceItem : IABAPIClasses
     {
         [DataMember]
         public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
@@ -1413,6 +1413,11 @@ namespace ABGeneral
         public string id;
         [DataMember]
         public string name;
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

@@ -86,6 +86,14 @@ namespace Tests.Server
             string invoice = company.Scalar("select i.id from tr_invoice i inner join tr_linkage l on l.vid = i.id where l.parent_vid = '" + order + "' limit 1");
             Assert.Equal((int)AbMenuMaster.POSSalesEntry + "|250.000000", company.Scalar("select concat(vtype, '|', bill_amount) from tr_invoice where id = '" + invoice + "'"));
 
+            // The order's status is kept for the order; the invoice's id is no order.
+            foreach (string id in new[] { order, invoice })
+            {
+                company.CallOk("ABDataService", "UpdatePOSOrderStatus?order_id=" + id + "&status=1&remark=packed&received_by=Asha&receiver_mobile=98&receiver_id=7", new JArray());
+            }
+            Assert.Equal("1|1", company.Scalar("select concat(o.order_status, '|', (select count(*) from log_pos_order_status l where l.order_id = o.id)) from tr_order o where o.id = '" + order + "'"));
+            Assert.Equal("0", company.Scalar("select count(*) from log_pos_order_status where order_id = '" + invoice + "'"));
+
             // Each dispatch adds to what the line has dispatched.
             string line = company.Scalar("select id from tr_invoice_detail where vid = '" + invoice + "'");
             for (int i = 0; i < 2; i++)
@@ -237,6 +245,7 @@ namespace Tests.Server
         public void A_BOM_production_receives_the_finished_item_at_material_cost_plus_overhead()
         {
             string material = Item("Cloth"), finished = Item("Bag"), production = NewId();
+            Stock(material, 4);
             company.CallOk("ABDataService", "SaveUpdate_BOMBasedProduction?vtype=BomProduction&is_new_mode=true", new JObject
             {
                 ["id"] = production, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = Location },
