@@ -139,6 +139,7 @@ namespace ABServer
                 case AbMenuMaster.tr_sales_quotation:
                 case AbMenuMaster.tr_purchase_quotation:
                 case AbMenuMaster.SalesInvoice:
+                case AbMenuMaster.PurchaseInvoice:
                 case AbMenuMaster.tr_sales_invoice:
                 case AbMenuMaster.tr_purchase_invoice:
                 case AbMenuMaster.tr_expenses_invoice:
