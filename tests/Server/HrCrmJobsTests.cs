@@ -156,6 +156,31 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Crm_lead_with_a_new_prospect_is_saved_shown_and_deleted()
+        {
+            string id = NewId(), phone = "91" + DateTime.Now.ToString("HHmmssff");
+            var none = new JObject();
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_Lead?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = "2026-11-20", ["description"] = "Wants 10 printers", ["expected_deal_value"] = 50000, ["expected_closure_date"] = "2026-12-15",
+                ["prospect"] = new JObject
+                {
+                    ["name"] = "Sunrise Traders " + phone, ["contact_person"] = "Mr Shah", ["address"] = new JObject { ["phone"] = phone, ["country"] = "IN" },
+                    ["code_config"] = new JObject { ["code"] = "", ["code_prefix"] = "" }, ["category_master"] = none, ["udf_list"] = new JArray("", "", "", "", ""),
+                },
+                ["prospectID"] = none, ["closure_reason"] = none, ["lead_stage"] = none, ["location"] = none, ["owner"] = none, ["partner"] = none, ["source"] = none,
+                ["voucher_number"] = none, ["common_property"] = none, ["item_detail"] = new JArray(),
+            });
+            JObject lead = JObject.Parse(company.CallOk("ABDataService", "ABCRM_Display_Lead?id=" + id));
+            Assert.Equal("Wants 10 printers", (string)lead["description"]);
+            Assert.Equal(50000.0, (double)lead["expected_deal_value"]);
+            Assert.Equal("Sunrise Traders " + phone, company.Scalar("select name from abcrm_mst_prospect where id = '" + (string)lead["prospectID"]["id"] + "'"));
+
+            company.CallOk("ABDataService", "ABCRM_Delete_Lead?id=" + id + "&remark=lost");
+            Assert.Equal((int)APIReturnCode.NoDataFound, (int)company.Call("ABDataService", "ABCRM_Display_Lead?id=" + id)["ReturnCode"]);
+        }
+
+        [Fact]
         public void Customer_care_ticket_is_listed_for_its_customer_with_its_urgency_and_deleted()
         {
             string customer = ImportEmployee("C" + DateTime.Now.ToString("HHmmss"));   // an employee is a CRM contact too
