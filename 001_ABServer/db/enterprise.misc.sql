@@ -85,3 +85,16 @@ CREATE TABLE ent_partner_extension (
   longitude varchar(50) NULL,
   latitude varchar(50) NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The shared item catalogue GetItemForSalt searches without a company (by name, by salt, or the
+-- items of the salt of items of a name): items with their group, category, salt and MRP.
+CREATE TABLE mst_item (
+  id char(36) NOT NULL PRIMARY KEY,
+  name varchar(200) NULL,
+  group_name varchar(200) NULL,
+  category varchar(200) NULL,
+  salt varchar(500) NULL,
+  mrp decimal(20,6) NOT NULL DEFAULT 0,
+  KEY ix_mst_item_name (name),
+  KEY ix_mst_item_salt (salt)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -91,6 +91,9 @@ namespace Tests.Server
             company.CallOk("ABDataService", "UpdateItemGroupStatus", new JArray { new JObject { ["id"] = group, ["status"] = 1 } });
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetItemGroupStatus?status=1")), g => (string)g["id"] == group);
             Assert.Equal("1", company.Scalar("select out_of_stock from mst_item where id = '" + item + "'"));
+
+            // The shared catalogue searched by salt answers (empty here).
+            company.CallOk("ABDataService", "GetItemForSalt?search_value=para&search_option=Salt");
         }
 
         [Fact]
