@@ -11,7 +11,8 @@ namespace Tests.Server
     /// collection (registered without a chart template: the Indian chart with GST ledgers): a sales
     /// order pulled into an invoice, cancelled and restored; a receipt against a bill and the
     /// bills left outstanding; a receipt voucher on the bank and its reconciliation; the edit list
-    /// and delete of an invoice by the type it is saved under.
+    /// and delete of an invoice by the type it is saved under; the trial balance from a filter with
+    /// only its items; a delivery challan without logistic refused for want of stock.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobsTests
@@ -127,6 +128,39 @@ namespace Tests.Server
             company.CallOk("ABDataService", "Delete_Document?master_type=Sales&id=" + invoice["id"] + "&remark=duplicate");
             Assert.Equal("0", company.Scalar("select count(*) from tr_invoice where id = '" + invoice["id"] + "'"));
             Assert.Equal("0", company.Scalar("select count(*) from et_bill_outstanding where vid = '" + invoice["id"] + "'"));
+        }
+
+        [Fact]
+        public void Trial_balance_runs_with_only_the_filter_items_it_uses()
+        {
+            Masters m = MakeMasters();
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", Document(m, Line(m, 2, 50)));
+
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_TRIAL_BALANCE, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = DateTime.Today.AddDays(-30).ToString("yyyy-MM-dd") }, ["period_to"] = new JObject { ["value"] = today },
+            }));
+            JToken assets = rows.Single(r => (string)r["name"] == "Assets");
+            Assert.True((double)assets["DuringDebit"] >= 112.0);
+            Assert.Equal((double)rows.Where(r => (int)r["Level"] == 0).Sum(r => (double)r["ClosingDebit"]), (double)rows.Where(r => (int)r["Level"] == 0).Sum(r => (double)r["ClosingCredit"]), 2);
+        }
+
+        [Fact]
+        public void Delivery_challan_without_logistic_is_taken_under_its_vtype_and_refused_for_want_of_stock()
+        {
+            Masters m = MakeMasters();
+            var challan = new AbIDelivery { id = Guid.NewGuid().ToString(), vdate = today };
+            challan.party.id = m.Party;
+            challan.location.id = m.Location;
+            var line = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = 3, rate = 100, amount = 300, taxable = 300 };
+            line.item.id = m.Item; line.unit.id = m.Unit; line.tax.id = m.Tax;
+            challan.item_detail.Add(line);
+            JObject body = JObject.FromObject(challan);
+            body.Remove("logistic");
+
+            JObject refused = company.Call("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", body);
+            Assert.Contains("Insufficient Item Balance", (string)refused["Message"]);
+            Assert.Equal("0", company.Scalar("select count(*) from tr_delivery where id = '" + challan.id + "'"));
         }
 
         private sealed class Masters
