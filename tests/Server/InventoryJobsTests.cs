@@ -242,17 +242,27 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_BOM_production_receives_the_finished_item_at_material_cost_plus_overhead()
+        public void A_bill_of_materials_drives_a_BOM_production_at_material_cost_plus_overhead()
         {
-            string material = Item("Cloth"), finished = Item("Bag"), production = NewId();
+            string material = Item("Cloth"), finished = Item("Bag"), bom = NewId(), production = NewId();
             Stock(material, 4);
+            company.CallOk("ABDataService", "SaveUpdate_BillOfMaterial?is_new_mode=true", new JObject
+            {
+                ["id"] = bom, ["name"] = "Bag " + bom.Substring(0, 6), ["finish_item"] = new JObject { ["id"] = finished }, ["finish_qty"] = 1,
+                ["rm_detail"] = new JArray(new JObject { ["rm_item"] = new JObject { ["id"] = material }, ["rm_qty"] = 2 }),
+            });
+            // Two bags need what the bill names for one, twice.
+            JToken need = JArray.Parse(company.CallOk("ABDataService", "Get_BillOfMaterial?master_id=" + bom + "&finish_qty=2&location_id=" + Location + "&warehouse_id=" + Warehouse +
+                "&vid=&as_on=" + DateTime.Today.ToString("yyyy-MM-dd") + "&party_id=&vtype=BomProduction")).Single();
+            Assert.Equal(material + "|4", (string)need["rm_item_id"] + "|" + (double)need["req_qty"]);
+
             company.CallOk("ABDataService", "SaveUpdate_BOMBasedProduction?vtype=BomProduction&is_new_mode=true", new JObject
             {
-                ["id"] = production, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = Location },
+                ["id"] = production, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = Location }, ["bom"] = new JObject { ["id"] = bom },
                 ["finish_item"] = new JObject { ["id"] = finished }, ["finish_produced_qty"] = 2, ["finish_warehouse"] = new JObject { ["id"] = Warehouse }, ["overhead_amount"] = 10,
                 ["item_detail"] = new JArray(new JObject
                 {
-                    ["id"] = NewId(), ["item"] = new JObject { ["id"] = material }, ["qty"] = 4, ["rate"] = 25, ["amount"] = 100, ["warehouse"] = new JObject { ["id"] = Warehouse },
+                    ["id"] = NewId(), ["item"] = new JObject { ["id"] = material }, ["qty"] = (double)need["req_qty"], ["rate"] = 25, ["amount"] = 100, ["warehouse"] = new JObject { ["id"] = Warehouse },
                 }),
             });
             JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_BOMBasedProduction?vtype=BomProduction&id=" + production));
