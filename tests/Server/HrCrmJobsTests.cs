@@ -93,6 +93,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Late_in_rule_is_deleted_from_its_table()
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_EmployeeLateInRule?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = "Late rule " + id.Substring(0, 8), ["code_config"] = new JObject { ["code"] = "" }, ["monthly_allowed_points"] = 3, ["points_1"] = 1,
+            });
+            Assert.Equal("1", company.Scalar("select count(*) from mst_employee_late_early_rule where id = '" + id + "'"));
+            company.CallOk("ABDataService", "Delete_EmployeeLateInRule?id=" + id + "&remark=unused");
+            Assert.Equal("0", company.Scalar("select count(*) from mst_employee_late_early_rule where id = '" + id + "'"));
+        }
+
+        [Fact]
         public void Expense_claim_of_an_employee_is_saved_and_listed()
         {
             string emp = ImportEmployee("X" + DateTime.Now.ToString("HHmmss"));
