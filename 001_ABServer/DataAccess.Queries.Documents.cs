@@ -501,7 +501,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSPaymentReceipt, new Query(DisplayText("tr_pos_payment", "branch_id, party_id, pos_party_id, bank_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranchFundTransfer, new Query(DisplayText("tr_interbranch_fund_transfer", "branch_id, party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayChequeReturn, new Query(DisplayText("tr_cheque_return", "branch_id, party_id")));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id, asset_item_id")));
             const string SimpleLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, item_id, qty, rate, amount, remark";
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MarketPlacePayment, new Query(DisplayText("tr_market_place_payment", "branch_id, party_id, cash_bank_gl_id",
                 "tr_market_place_payment_detail", SimpleLineColumns)));

@@ -456,7 +456,8 @@ namespace ABServer
         internal static string GetNameOfID(APIExtendedData apiData, string field_name, string id)
         {
             string table;
-            if (!NameTables.TryGetValue(field_name, out table) || !HasColumn(apiData, table, "name")) return string.Empty;
+            if (!NameTables.TryGetValue(field_name, out table) && field_name.EndsWith("_ledger")) table = "mst_ledger";
+            if (table == null || !HasColumn(apiData, table, "name")) return string.Empty;
             string error;
             DataSet ds = GetMiscParam(apiData, "select name from " + table + " where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, id));
             return ABConvert.IsEmptyDataSet(ds) ? string.Empty : ABConvert.ToString(ds.Tables[0].Rows[0]["name"]);

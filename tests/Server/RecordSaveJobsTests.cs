@@ -108,6 +108,7 @@ namespace Tests.Server
             Assert.Equal(new[] { 18.0, 9, 9 }, new[] { shown.rate, shown.central_gst_rate, shown.state_gst_rate });
             Assert.True(shown.gst_applicable);
             Assert.Equal(ledger, shown.output_igst_ledger.id);
+            Assert.Equal("Sales", shown.output_igst_ledger.name);
             Assert.Equal("", shown.input_igst_ledger.id);
         }
 
