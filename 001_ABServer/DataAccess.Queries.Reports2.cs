@@ -548,6 +548,31 @@ namespace ABServer
                 " then X." + figure + " else 0 end), 2) as " + name;
         }
 
+        /// <summary>
+        /// Inward supplies for GSTR-2 (G): each purchase invoice or note (H) by tax rate, with the
+        /// supplier's GSTIN (the document's, else the party's), its bill number and date, the
+        /// place of supply (the document's, else the receiving location's state) and the taxes
+        /// summed; @4 narrows the documents (H, LOC).
+        /// </summary>
+        static string GstPurchases(bool notes)
+        {
+            return " (select H.id as voucher_id, H.vtype, ifnull(nullif(H.ref_no, ''), H.vno) as InvNo, ifnull(H.ref_date, H.vdate) as InvDate, H.vno, H.vdate, H.bill_amount as TotalInvoiceValue, " +
+                " H.gst_type, ifnull(H.rcm_applicable, 0) as rcm_applicable, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, H.party_id, P.name as PartyName, " +
+                " lpad(POS.code_no, 2, '0') as PlaceOfSupplyCode, POS.name as PlaceOfSupply, concat(lpad(ifnull(POS.code_no, ''), 2, '0'), '-', ifnull(POS.name, '')) as place_of_supply, H.branch_id, " +
+                " case when H.vtype in (" + DebitNotes + ") then 'D' else 'C' end as NoteType, " +
+                " ifnull((select lk.parent_vno from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_vno) as AgainstInvNo, " +
+                " ifnull((select lk.parent_vdate from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_date) as AgainstInvDate, " +
+                " D.tax_rate, sum(D.taxable) as TotalTaxableValue, sum(D.amount) as amount, sum(D.tax_amount) as tax_amount, sum(D.igst_tax_amount) as TotalIGST, " +
+                " sum(D.cgst_tax_amount) as TotalCGST, sum(D.sgst_tax_amount) as TotalSGST, sum(D.cess_amount) as TotalCess, " +
+                " sum(case when ifnull(TX.gst_applicable, 1) = 0 then D.taxable else 0 end) as exempted " +
+                " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
+                " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, LOC.state_id) " +
+                " left outer join mst_tax_code TX on TX.id = D.tax_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " and H.vtype in (" + PurchaseSide + ") and H.vtype " + (notes ? "" : "not ") + "in (" + ReturnsAndNotes + ") @4 " +
+                " group by H.id, D.tax_rate) G ";
+        }
+
         static void PopulateGetReportsGST()
         {
             string exports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
@@ -662,6 +687,38 @@ namespace ABServer
                 " P.name as party_name, P.code as party_code, P.pan, T.section_id as tds_section_id, T.rate as tds_rate, T.gross_amount, T.tds_amount, T.tds_gl_id, GL.name as tds_ledger_name " +
                 " from et_tds T left outer join mst_party P on P.id = T.deductee_party_id left outer join mst_location LOC on LOC.id = T.branch_id left outer join mst_ledger GL on GL.id = T.tds_gl_id " +
                 " where T.enterprise_id = @0 and T.company_id = @1 and " + InPeriod("T") + " and ifnull(T.cancel_flag, 0) = 0 @4 order by T.vdate, T.vno"));
+
+            // GSTR-2 sections: taxed purchases from registered (gst set) and other suppliers,
+            // imports, their notes, nil rated/exempt/non-GST by inter/intra-state, reverse charge,
+            // HSN summary (notes less); Rpt_GSTR2 all of them by supplier for the return's screen.
+            string imports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
+                AbSalesGSTType.ExportWithTax }.Select(v => (int)v));
+            string taxed = " G.tax_rate <> 0 and G.gst_type <> " + (int)AbSalesGSTType.GST_Exclude + " ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_B2BInvoice, new Query(
+                "select G.* from " + GstPurchases(false) + " where " + taxed + " and G.gst_type not in (" + imports + ") order by G.gst, G.InvDate, G.InvNo, G.tax_rate"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_Import, new Query(
+                "select G.* from " + GstPurchases(false) + " where G.gst_type in (" + imports + ") order by G.InvDate, G.InvNo, G.tax_rate"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_CreditDebitNotes, new Query(
+                "select G.*, G.TotalTaxableValue as Taxable, G.TotalIGST as IGSTAmount, G.TotalCGST as CGSTAmount, G.TotalSGST as SGSTAmount, G.TotalCess as CessAmount from " +
+                GstPurchases(true) + " order by G.gst, G.InvDate, G.InvNo, G.tax_rate"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_ReverseChargeInput, new Query(
+                "select G.*, G.TotalTaxableValue as Taxable, G.TotalCess as CessAmount from " + GstPurchases(false) + " where G.rcm_applicable = 1 order by G.InvDate, G.InvNo, G.tax_rate"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_NilRated, new Query(
+                "select case when G.PlaceOfSupplyCode = left(G.gst, 2) or G.gst = '' then 'Intra-State supplies' else 'Inter-State supplies' end as Description, 0 as CoumpoundingDealer, " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.TotalTaxableValue - G.exempted end) as NillRatedSupply, " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.exempted end) as ExemptedSupply, " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then G.TotalTaxableValue else 0 end) as NonGSTSupply " +
+                " from " + GstPurchases(false) + " where G.tax_rate = 0 or G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " group by 1 order by 1"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_HSN_SACSummaryInwardSupplies, new Query(
+                m_ListGetSubQuery[GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies].MYSqlQuery.Replace(" and H.vtype not in (" + PurchaseSide + ") @4", " and H.vtype in (" + PurchaseSide + ") @4")
+                .Replace(" when H.vtype in (" + ReturnsAndNotes + ") and H.vtype not in (" + DebitNotes + ") then -1", " when H.vtype in (" + ReturnsAndNotes + ") then -1")
+                .Replace(" sum(S.sign * D.cess_amount) as cess, ", " sum(S.sign * D.cess_amount) as cess, sum(S.sign * D.cess_amount) as CessAmount, ")));
+            string row = " G.gst as gst_no, G.PartyName as party_name, G.voucher_id, G.vtype, G.InvNo, G.InvDate, G.tax_rate, G.TotalTaxableValue as taxable, G.TotalTaxableValue + G.tax_amount as amount, " +
+                " G.tax_amount, G.TotalIGST as igst_tax_amount, G.TotalCGST as cgst_tax_amount, G.TotalSGST as sgst_tax_amount ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2, new Query(
+                "select * from (select 'B2B Invoice' as type, " + (int)AbMenuMaster.B2B + " as ZoomType, " + row + " from " + GstPurchases(false) + " where " + taxed + " and G.gst <> '' and G.rcm_applicable = 0 " +
+                " union all select 'Credit/Debit Note', 0, " + row + " from " + GstPurchases(true) +
+                " union all select 'Reverse Charge Liability', 0, " + row + " from " + GstPurchases(false) + " where G.rcm_applicable = 1) R order by R.gst_no, R.type desc, R.InvDate"));
 
             // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(

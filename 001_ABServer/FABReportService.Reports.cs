@@ -53,6 +53,13 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_NilRatesSupplies, new[] { AbMenuMaster.ABGST_GSTR1_Nil_Rated_Table, AbMenuMaster.RPT_GSTR1_Exemp, AbMenuMaster.Report_GST_R1_Summary_NillRated });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies, new[] { AbMenuMaster.ABGST_GSTR1_HSN, AbMenuMaster.RPT_GSTR1_HSN, AbMenuMaster.Report_GST_R1_HSN_Summery });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_DocumentSummary, new[] { AbMenuMaster.ABGST_GSTR1_Document, AbMenuMaster.RPT_GSTR1_Docs });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2, new[] { AbMenuMaster.GSTR2, AbMenuMaster.GSTR2_ExcelDownload_TaxRegister });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2_B2BInvoice, new[] { AbMenuMaster.GSTR2_ExcelDownload_B2BInvoice });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2_CreditDebitNotes, new[] { AbMenuMaster.GSTR2_ExcelDownload_CreditDebitNotes });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2_HSN_SACSummaryInwardSupplies, new[] { AbMenuMaster.GSTR2_ExcelDownload_HSN });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2_Import, new[] { AbMenuMaster.GSTR2_ExcelDownload_ImportInvoice });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2_NilRated, new[] { AbMenuMaster.GSTR2_ExcelDownload_NilRated });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2_ReverseChargeInput, new[] { AbMenuMaster.GSTR2_ExcelDownload_ReverseChargeInput });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR3B, new[] { AbMenuMaster.TaxProGSTR3B, AbMenuMaster.RPT_GSTR3B_Dashboard, AbMenuMaster.Rpt_GSTR3B_Grid });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1, new[] { AbMenuMaster.RPT_GSTR1_Dashboard, AbMenuMaster.IndiaGSTOutSummary, AbMenuMaster.Report_GST_R1_Summary_Summary });
             string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide, returns = DataAccess.ReturnsAndNotes;

@@ -28,7 +28,7 @@ namespace Tests.Server
 
         private class Sales
         {
-            public string Gstin, Buyer, Hsn, Item, Party, B2B, B2C;
+            public string Gstin, Buyer, Supplier, Hsn, Item, Party, B2B, B2C;
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Tests.Server
             string item = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", Body(new AbIItemMaster { id = item, name = s.Item, stock_unit_id = unit, gst_classification_id = hsn,
                 item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") }));
-            string supplier = Gstin("27", "AAAS" + (char)('A' + tag[1] % 26) + digits.Substring(4, 4) + "S");
+            string supplier = s.Supplier = Gstin("27", "AAAS" + (char)('A' + tag[1] % 26) + digits.Substring(4, 4) + "S");
             Invoice("PurchaseInvoice", Party("Vendor", "Supplier " + tag, supplier, "27", "411001"), supplier, AbSalesGSTType.B2B, item, unit, tax, 10, 2000, "Purchase");
             string buyer = Party("Customer", s.Party, s.Buyer, "29", "560001"), walk_in = Party("Customer", "Walk-in " + tag, "", "33", "600001");
             s.B2B = Invoice("SalesInvoice", buyer, s.Buyer, AbSalesGSTType.B2B, item, unit, tax, 2, 5000, "Sales");
@@ -132,6 +132,15 @@ namespace Tests.Server
             JToken tn = r3["inter_sup"]["unreg_details"].Single(x => (string)x["pos"] == "33");
             Assert.Equal(new[] { 3000.0, 360.0 }, new[] { (double)tn["txval"], (double)tn["iamt"] });
             Assert.Equal(Tax(osup), Math.Round(offset["pdcash"].Sum(x => (double)x["cash"] + (double)x["i_pdi"] + (double)x["c_pdc"] + (double)x["s_pds"]), 2));
+
+            // GSTR-2: the purchase stands among the invoices of registered suppliers.
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            foreach (var f in new[] { "period_from|" + Day.ToString("yyyy-MM-01"), "period_to|" + Day.ToString("yyyy-MM-dd"), "gstin|" + s.Gstin })
+            {
+                filter[f.Split('|')[0]]["applicable"] = true; filter[f.Split('|')[0]]["value"] = f.Split('|')[1];
+            }
+            JToken bought = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.GSTR2_ExcelDownload_B2BInvoice, filter)).Single(x => (string)x["gst"] == s.Supplier);
+            Assert.Equal(new[] { 20000.0, 2400.0 }, new[] { (double)bought["TotalTaxableValue"], (double)bought["tax_amount"] });
         }
 
         [Fact]
