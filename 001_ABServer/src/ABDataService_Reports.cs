@@ -304,7 +304,7 @@ namespace ABServer
                         break;
                 }
 
-                ds = FABDataService.GetMisc(apiEData, sql, DatabaseType.MsSql, out sqlErr, true);
+                ds = FABDataService.GetMisc(apiEData, sql, DatabaseType.Online, out sqlErr, true);
                 if (!string.IsNullOrWhiteSpace(sqlErr))
                 {
                     return new ABServiceRetObject(APIReturnCode.CatchException, sqlErr);
