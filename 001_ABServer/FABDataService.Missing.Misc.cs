@@ -481,7 +481,7 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, info.vtype), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()),
                 new QueryParamML(ParamTypeML.Guid, bill_id), new QueryParamML(ParamTypeML.String, vno), new QueryParamML(ParamTypeML.Decimal, amount), new QueryParamML(ParamTypeML.Guid, customer_id),
-                new QueryParamML(ParamTypeML.String, link.Message), new QueryParamML(ParamTypeML.String, bill_id), new QueryParamML(ParamTypeML.String, link.JsonDataTableExtn, 250)) });
+                new QueryParamML(ParamTypeML.String, link.JsonDataTable), new QueryParamML(ParamTypeML.String, bill_id), new QueryParamML(ParamTypeML.String, link.Message, 250)) });
             return new ABServiceRetObject(APIReturnCode.OK, "") { JsonDataTable = link.JsonDataTable };
         }
 

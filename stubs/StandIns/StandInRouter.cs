@@ -10,6 +10,7 @@ namespace StandIns
     {
         public readonly GspStandIn Gsp = new GspStandIn { EnrolOnFirstLogin = true };
         public readonly MailServiceStandIn MailService = new MailServiceStandIn();
+        public readonly RazorpayStandIn Razorpay = new RazorpayStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -50,6 +51,8 @@ namespace StandIns
             r.Path = "/" + r.Path.TrimStart('/');
             if (r.Path.StartsWith("/taxpayerapi/") || r.Path.StartsWith("/ewaybillapi/") || r.Path.StartsWith("/eivital/") || r.Path.StartsWith("/eicore/"))
                 return Gsp.Handle(r);
+            if (r.Path.EndsWith("/payment_links") || r.Path.StartsWith("/i/"))
+                return Razorpay.Handle(r);
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };

@@ -24,6 +24,8 @@ namespace StandIns
         public int Status = 200;
         public string ContentType = "application/json";
         public string Body = "";
+        /// <summary>Where a redirect (3xx) sends the client.</summary>
+        public string Location;
     }
 
     /// <summary>
@@ -76,6 +78,8 @@ namespace StandIns
                 byte[] bytes = Encoding.UTF8.GetBytes(reply.Body ?? "");
                 ctx.Response.StatusCode = reply.Status;
                 ctx.Response.ContentType = reply.ContentType;
+                if (reply.Location != null)
+                    ctx.Response.RedirectLocation = reply.Location;
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.OutputStream.Close();
