@@ -86,6 +86,8 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.SaveApplicableCurrencies, new Query(InsertText("mst_currency",
                 "id, updated_at, enterprise_id, company_id, code, currency_symbol, name, decimal_digit")));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteApplicableCountry, new Query("delete from mst_applicable_country where company_id = @1 and country_code = @2"));
+            // Countries are referred to by their code, so a merge only drops the merged one.
+            m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_Country, new Query(MergeText("mst_applicable_country")));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteMapCommon, new Query("delete from map_common where company_id = @1 and mapping_type = @2 and id1 = @3"));
             // A prefix (@3) of a document type (@2).
             m_ListSetSubQuery.Add(SetQuerySubType.Delete_Prefix, new Query(
