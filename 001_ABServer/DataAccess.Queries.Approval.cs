@@ -41,7 +41,7 @@ namespace ABServer
 
             // The users of a user group; id is the group's (the rows of a group share it).
             m_ListGetSubQuery.Add(GetQuerySubType.Display_AuthUserScopeMatrix, new Query(
-                "select g.master_id as id, g.name, g.user_id, " + UserName("u") + " as user_name, g.alternate_user_id, " + UserName("au") + " as alternate_user_name, " +
+                "select g.master_id as id, g.id as detail_id, g.name, g.user_id, " + UserName("u") + " as user_name, g.alternate_user_id, " + UserName("au") + " as alternate_user_name, " +
                 " g.criteria_id, c.name as criteria_name, g.send_email, g.send_sms, g.send_whatsapp " +
                 " from auth_mst_user_group_detail g left outer join ent_user u on u.id = g.user_id left outer join ent_user au on au.id = g.alternate_user_id " +
                 " left outer join auth_mst_criteria c on c.id = g.criteria_id " +

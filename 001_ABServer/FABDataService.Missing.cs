@@ -433,6 +433,7 @@ namespace ABServer
         /// The next code of a master type: the highest code number of the type in the company plus
         /// one, with the prefix the last code used.
         /// </summary>
+        // Masters of the enterprise (user roles) are kept without a company: their codes run through the enterprise.
         internal static ABMasterCodeConfig GetNextMasterCode(APIExtendedData apiData, string tableName, AbMenuMaster master_type)
         {
             ABMasterCodeConfig next = new ABMasterCodeConfig();
@@ -440,8 +441,9 @@ namespace ABServer
             string error;
             bool typed = HasColumn(apiData, tableName, "master_type");
             DataSet ds = GetMiscParam(apiData, "select code_no, " + (HasColumn(apiData, tableName, "code_prefix") ? "code_prefix" : "'' as code_prefix") + " from " + tableName
-                + " where company_id = @1" + (typed ? " and master_type = @2" : "") + " order by code_no desc limit 1",
-                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, master_type.GetHashCode()));
+                + " where (company_id = @1 or (company_id is null and enterprise_id = @3))" + (typed ? " and master_type = @2" : "") + " order by code_no desc limit 1",
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, master_type.GetHashCode()),
+                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id));
             if (!ABConvert.IsEmptyDataSet(ds))
             {
                 next.code_no = ABConvert.ToInt32(ds.Tables[0].Rows[0]["code_no"]);

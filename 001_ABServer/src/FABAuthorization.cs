@@ -264,7 +264,7 @@ namespace ABServer
                 foreach (DataRow detRow in ds.Tables[0].Rows)
                 {
                     AbAuthUserScopeMatrixInfoDetail det = new AbAuthUserScopeMatrixInfoDetail();
-                    det.id = ABConvert.ToString(detRow["id"]);
+                    det.id = ABConvert.ToString(detRow["detail_id"]);
                     det.user.SetValue(ABConvert.ToString(detRow["user_id"]), ABConvert.ToString(detRow["user_name"]));
                     det.alternate_user.SetValue(ABConvert.ToString(detRow["alternate_user_id"]), ABConvert.ToString(detRow["alternate_user_name"]));
                     det.criteria.SetValue(ABConvert.ToString(detRow["criteria_id"]), ABConvert.ToString(detRow["criteria_name"]));
@@ -492,8 +492,7 @@ namespace ABServer
                 info.from_date = ABConvert.ToDateTimeString(row["from_date"]);
                 info.to_date = ABConvert.ToDateTimeString(row["to_date"]);
                 info.approver.SetValue(ABConvert.ToString(row["approver_id"]), ABConvert.ToString(row["approver_name"]));
-                // The assigned user's name is filled with the same column as the id.
-                info.assigned_to.SetValue(ABConvert.ToString(row["assigned_to_id"]), ABConvert.ToString(row["assigned_to_id"]));
+                info.assigned_to.SetValue(ABConvert.ToString(row["assigned_to_id"]), ABConvert.ToString(row["assigned_to_name"]));
                 retObject.JsonDataTable = ABConvert.ClassToJson(info);
                 return AbGeneralFunction.ReturnOK(retObject);
             }

@@ -59,6 +59,17 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void New_roles_of_the_enterprise_take_the_next_codes_and_display_their_names()
+        {
+            string first = Guid.NewGuid().ToString(), second = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_UserRole?is_new_mode=true", new JObject { ["id"] = first, ["name"] = "Cashier " + first.Substring(0, 4) });
+            company.CallOk("ABDataService", "SaveUpdate_UserRole?is_new_mode=true", new JObject { ["id"] = second, ["name"] = "Packer " + second.Substring(0, 4) });
+            JObject one = JObject.Parse(company.CallOk("ABDataService", "Display_UserRole?id=" + first)), two = JObject.Parse(company.CallOk("ABDataService", "Display_UserRole?id=" + second));
+            Assert.Equal("Packer " + second.Substring(0, 4), (string)two["name"]);
+            Assert.Equal((int)one["code_config"]["code_no"] + 1, (int)two["code_config"]["code_no"]);
+        }
+
+        [Fact]
         public void The_general_setup_as_displayed_is_saved_back_with_a_change()
         {
             string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
