@@ -259,7 +259,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbIProjectRevenueCategoryMaster
+    public class AbIProjectRevenueCategoryMaster : IABAPIClasses
     {
         [DataMember]
         public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
@@ -277,6 +277,11 @@ namespace ABGeneral
         public AbIIDValue sales_return_gl = new AbIIDValue();
         [DataMember]
         public AbIIDValue unbilled_sales_gl = new AbIIDValue();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

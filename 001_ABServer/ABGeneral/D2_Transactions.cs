@@ -1683,7 +1683,7 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public class AbITenderTypeMaster
+    public class AbITenderTypeMaster : IABAPIClasses
     {
         [DataMember]
         public ABMasterCodeConfig code_config = new ABMasterCodeConfig();
@@ -1699,6 +1699,11 @@ namespace ABGeneral
         public AbIIDValue posting_gl = new AbIIDValue();
         [DataMember]
         public ABTenderType type;
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

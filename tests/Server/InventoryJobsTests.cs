@@ -118,6 +118,7 @@ namespace Tests.Server
             {
                 ["id"] = project, ["name"] = "Bridge " + project.Substring(0, 6), ["contract_value"] = 5000, ["start_date"] = "2026-04-01", ["end_date"] = "2026-12-31",
             });
+            company.CallOk("ABDataService", "SaveUpdate_ProjectRevenueCategory?is_new_mode=true", new JObject { ["id"] = NewId(), ["name"] = "Civil " + stage.Substring(0, 6) });
             company.CallOk("ABDataService", "SaveUpdate_WorkProjectStage?is_new_mode=true", new JObject { ["id"] = stage, ["name"] = "Piling", ["project"] = new JObject { ["id"] = project }, ["sequence"] = 1 });
             company.CallOk("ABDataService", "SaveUpdate_WorkActivity?is_new_mode=true", new JObject
             {
@@ -230,6 +231,11 @@ namespace Tests.Server
             JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_POS_Counter?id=" + counter));
             Assert.Equal("Asha Rao", (string)shown["pos_party"]["name"]);
             Assert.Equal(Warehouse, company.Scalar("select warehouse_id from mst_pos_counter where company_id = @c and counter_no = 'Default'"));
+
+            // A tender type without its posting ledger.
+            string tender = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_TenderType?is_new_mode=true", new JObject { ["id"] = tender, ["name"] = "Voucher " + tender.Substring(0, 6) });
+            Assert.StartsWith("Voucher ", (string)JObject.Parse(company.CallOk("ABDataService", "Display_TenderType?id=" + tender))["name"]);
 
             // A stock-taking line without a sub-item.
             string count = NewId(), item = Item("Socks");
