@@ -94,6 +94,3 @@ CREATE TABLE mst_pick_pack_detail (
   KEY ix_mst_pick_pack_detail (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- The item catalogue GetDownloadItemList offers (ABDataService.16.cs): the items of a line of
--- business, by category (the brand asked for) and group.
-ALTER TABLE mst_item ADD business varchar(100) NULL, ADD category varchar(100) NULL, ADD group_name varchar(100) NULL;

@@ -491,3 +491,7 @@ CREATE VIEW mst_warehouse_view AS
   LEFT JOIN mst_state s ON s.id = w.state_id
   LEFT JOIN mst_city c ON c.id = w.city_id
   LEFT JOIN mst_location l ON l.id = w.branch_id;
+
+-- The item catalogue GetDownloadItemList offers (ABDataService.16.cs): the items of a line of
+-- business, by category (the brand asked for) and group.
+ALTER TABLE mst_item ADD business varchar(100) NULL, ADD category varchar(100) NULL, ADD group_name varchar(100) NULL;
