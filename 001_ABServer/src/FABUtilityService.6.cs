@@ -174,6 +174,7 @@ namespace ABServer
                 case AbMenuMaster.tr_marketplace_payment_settlement:
                     schemaName = detail ? "tr_market_place_payment_detail" : "tr_market_place_payment";
                     break;
+                case AbMenuMaster.DISPATCH:
                 case AbMenuMaster.tr_sales_dn:
                 case AbMenuMaster.tr_sales_return_dn:
                 case AbMenuMaster.tr_purchase_dn:

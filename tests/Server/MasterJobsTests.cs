@@ -77,6 +77,11 @@ namespace Tests.Server
             shown = JObject.Parse(company.CallOk("ABDataService", "Display_Party?master_type=Customer&id=" + party));
             Assert.Equal("411045", (string)shown["billing_address"]["pin"]);
             Assert.Equal((int)AbMenuMaster.Customer, (int)shown["master_type"]);
+
+            foreach (string vtype in new[] { "SalesInvoice", "SalesOrder", "DISPATCH" })
+            {
+                Assert.NotEqual("Invalid Voucher Type", (string)company.Call("ABDataService", "GetShippingAddressList?voucher_type=" + vtype)["Message"]);
+            }
         }
 
         [Fact]
