@@ -219,6 +219,8 @@ namespace ABGeneral
     [DataContract]
     public partial class ABCRM_ProspectCustomer
     {
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+
         [DataMember]
         public ABAddressInfo address = new ABAddressInfo();
         [DataMember]

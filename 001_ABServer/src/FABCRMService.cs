@@ -315,6 +315,7 @@ namespace ABServer
 
         internal static ABGeneral.ABServiceRetObject ABCRM_SaveUpdate_ProspectCustomer(APIExtendedData apiData, ABGeneral.AbMenuMaster master_type, bool is_new_mode, ABGeneral.ABCRM_ProspectCustomer info)
         {
+            info.SetDefaultValuesAndCleanData();
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             AbApprovalStatus approval_status = AbApprovalStatus.NotApplicable;
             ABGeneral.ABServiceRetObject serviceRet = FABDataService.DataValidationMaster(apiData, master_type, is_new_mode, info, ref info.code_config, ref approval_status, info.id, info.name, null, lstSetData);

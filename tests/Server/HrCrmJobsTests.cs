@@ -194,6 +194,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Prospect_sent_with_only_its_name_is_listed_and_deleted()
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_ProspectCustomer?is_new_mode=true", new JObject { ["id"] = id, ["name"] = "Moonlight Stores", ["contact_person"] = "Ms Iyer" });
+            JToken listed = JArray.Parse(company.CallOk("ABDataService", "ABCRM_List_ProspectCustomer?master_id=" + id)).Single();
+            Assert.Equal("Moonlight Stores", (string)listed["name"]);
+            Assert.Equal("Ms Iyer", (string)listed["contact_person"]);
+
+            company.CallOk("ABDataService", "ABCRM_Delete_ProspectCustomer?id=" + id + "&remark=duplicate");
+            Assert.Equal("0", company.Scalar("select count(*) from abcrm_mst_prospect where id = '" + id + "'"));
+        }
+
+        [Fact]
         public void Customer_care_ticket_is_listed_for_its_customer_with_its_urgency_and_deleted()
         {
             string customer = ImportEmployee("C" + DateTime.Now.ToString("HHmmss"));   // an employee is a CRM contact too
