@@ -3,6 +3,7 @@
 // for each request and for what a person would be told (an OTP sent to the taxpayer's phone).
 using System;
 using System.IO;
+using System.Linq;
 
 namespace StandIns
 {
@@ -11,6 +12,7 @@ namespace StandIns
         public readonly GspStandIn Gsp = new GspStandIn { EnrolOnFirstLogin = true };
         public readonly MailServiceStandIn MailService = new MailServiceStandIn();
         public readonly RazorpayStandIn Razorpay = new RazorpayStandIn();
+        public readonly SmsGatewayStandIn Sms = new SmsGatewayStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -53,6 +55,13 @@ namespace StandIns
                 return Gsp.Handle(r);
             if (r.Path.EndsWith("/payment_links") || r.Path.StartsWith("/i/"))
                 return Razorpay.Handle(r);
+            if (r.Path == "/smsaspx" || r.Path == "/sms")
+            {
+                Reply sent = Sms.Handle(r);
+                if (sent.Status == 200)
+                    Write("SMS to " + Sms.Messages.Last().Number + ": " + Sms.Messages.Last().Text);
+                return sent;
+            }
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };

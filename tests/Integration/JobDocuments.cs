@@ -10,9 +10,9 @@ namespace Tests.Integration
     {
         /// <summary>
         /// A sales invoice of two laptop services (HSN 847130, 12%; a service item, so that no stock is needed) to a buyer
-        /// in Karnataka with the e-mail given (kept on the invoice as the client does); its id and number.
+        /// in Karnataka with the e-mail and phone given (kept on the invoice as the client does); its id and number.
         /// </summary>
-        public static string[] SalesInvoice(CompanyFixture company, string buyer, string email = "")
+        public static string[] SalesInvoice(CompanyFixture company, string buyer, string email = "", string phone = "")
         {
             string hsn = Guid.NewGuid().ToString(), item = Guid.NewGuid().ToString(), party = Guid.NewGuid().ToString(), invoice = Guid.NewGuid().ToString();
             string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
@@ -27,7 +27,7 @@ namespace Tests.Integration
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, type = (int)AbItemType.Service, name = "Laptop " + item.Substring(0, 6), stock_unit_id = unit,
                 gst_classification_id = existing, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = party, name = "Buyer " + party.Substring(0, 6), gst = buyer,
-                shipping_address_same = true, billing_address = new ABAddressInfo { email = email, address = "2 Lake Road", pin = "560001", country = "IN",
+                shipping_address_same = true, billing_address = new ABAddressInfo { email = email, phone = phone, address = "2 Lake Road", pin = "560001", country = "IN",
                 state = company.Scalar("select id from mst_state where company_id = @c and code_no = '29'") } });
             var sale = new AbIInvoice { id = invoice, vdate = DateTime.Today.ToString("yyyy-MM-dd"), party_gst_no = buyer, party_email = email, gst_type = (int)AbSalesGSTType.B2B };
             sale.party.id = party;

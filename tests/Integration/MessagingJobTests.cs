@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using ABGeneral;
+using Newtonsoft.Json.Linq;
 using StandIns;
 using Tests.Server;
 using Xunit;
@@ -10,7 +11,8 @@ namespace Tests.Integration
     /// <summary>
     /// Mail of a document through the running host: the company's mail setup for sales invoices saved through the
     /// server, then the invoice's mail sent; the server hands it to the background mail service stand-in, which
-    /// sends it over SMTP to the SMTP stand-in, with the document's fields filled into the subject and text.
+    /// sends it over SMTP to the SMTP stand-in, with the document's fields filled into the subject and text; and its SMS
+    /// through the company's own SMS gateway (general setup) with the saved template filled in.
     /// </summary>
     [Collection("Company")]
     public class MessagingJobTests
@@ -46,6 +48,33 @@ namespace Tests.Integration
                 Assert.Equal("Invoice " + mailed[1] + " from Asha Traders", mail.Header("Subject"));
                 Assert.StartsWith("Dear Buyer ", mail.Body);
                 Assert.Contains("our invoice " + mailed[1] + " of " + System.DateTime.Today.ToString("dd/MM/yyyy") + " is attached.", mail.Body);
+            }
+        }
+
+        [Fact]
+        public void Invoice_SMS_goes_through_the_companys_gateway_with_its_template_filled_in()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"];
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?enterprise_id=" + enterprise + "&company_id=" + company.CompanyId));
+            general["sms_url"] = OutsideServices.Setting(company, "sms_gateway_url") + "/sms?to=<AB_NUMBER>&text=<AB_MESSAGE>&template=<AB_TemplateID>";
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?enterprise_id=" + enterprise + "&company_id=" + company.CompanyId + "&country=IN", general);
+            string template = System.Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "Save_EmailSMSTemplate", new AbIEmailSMSTemplate { id = template, name = "Invoice SMS", vtype = AbMenuMaster.SalesInvoice,
+                message = "Dear <Party_Name>, invoice <Document_No> of <Document_Date> is due.", dlt_approval_id = "1007000000000000001" });
+            company.CallOk("ABConfigurationService", "SaveEmail_SMSConfiguration", new AbEmail_SMSConfiguration { vtype = (int)AbMenuMaster.SalesInvoice, sms_template_id = template });
+            string[] texted = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "", "9812345678");
+            string[] short_number = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "", "981234567");
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            using (StandInServer gateway = OutsideServices.Start(company, router, "sms_gateway_url"))
+            {
+                company.CallOk("ABUtilityService", "SendVoucherSMS?vtype=SalesInvoice&vid=" + texted[0]);
+                // A mobile number under ten digits is not sent to.
+                company.CallOk("ABUtilityService", "SendVoucherSMS?vtype=SalesInvoice&vid=" + short_number[0]);
+
+                SmsMessage sms = router.Sms.Messages.Single();
+                Assert.Equal(new[] { "9812345678", "1007000000000000001" }, new[] { sms.Number, sms.TemplateId });
+                Assert.StartsWith("Dear Buyer ", sms.Text);
+                Assert.EndsWith(", invoice " + texted[1] + " of " + System.DateTime.Today.ToString("dd/MM/yyyy") + " is due.", sms.Text);
             }
         }
     }
