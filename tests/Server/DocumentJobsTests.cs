@@ -26,7 +26,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Sales_order_pulled_into_an_invoice_leaves_its_pending_quantity_reduced_until_the_invoice_is_cancelled()
+        public void Sales_order_pulled_into_an_invoice_leaves_its_pending_quantity_reduced_as_edited_until_the_invoice_is_cancelled()
         {
             Masters m = MakeMasters();
             JObject order = Document(m, Line(m, 10, 100));
@@ -42,8 +42,14 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
             Assert.Equal(6.0, (double)Pending(m).Single()["balance_qty"]);
 
+            // Edited to 5, the invoice takes 5 of the order's 10.
+            invoice["item_detail"][0]["qty"] = 5.0; invoice["item_detail"][0]["amount"] = invoice["item_detail"][0]["taxable"] = 500.0;
+            invoice["document_billing_charges"] = new JObject { ["taxable_total"] = 500.0, ["tax_amount_total"] = 60.0, ["bill_value"] = 560.0, ["bill_amount"] = 560.0 };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=false", invoice);
+            Assert.Equal(5.0, (double)Pending(m).Single()["balance_qty"]);
+
             // The tax of the line went to a GST ledger of the chart registration made.
-            Assert.Equal("48.000000", company.Scalar("select sum(t.amount) from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + invoice["id"]
+            Assert.Equal("60.000000", company.Scalar("select sum(t.amount) from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + invoice["id"]
                 + "' and l.name like '%GST Output'"));
 
             // An order an invoice was made from is not cancelled; the invoice is, by the type it is saved under, and gives the quantity back.
@@ -53,7 +59,7 @@ namespace Tests.Server
             company.CallOk("ABDataService", "CancelDocument?voucher_type=Sales&voucher_id=" + invoice["id"] + "&voucher_no=x&remark=wrong");
             Assert.Equal(10.0, (double)Pending(m).Single()["balance_qty"]);
             company.CallOk("ABDataService", "RestoreDocument?voucher_type=Sales&voucher_id=" + invoice["id"] + "&voucher_no=x&remark=right");
-            Assert.Equal(6.0, (double)Pending(m).Single()["balance_qty"]);
+            Assert.Equal(5.0, (double)Pending(m).Single()["balance_qty"]);
         }
 
         [Fact]
