@@ -611,8 +611,8 @@ CREATE TABLE tr_batch (
 -- Barcodes moved by document lines (SaveEtBarcode).
 CREATE TABLE et_barcode (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
-  vid char(36), detail_id char(36), vtype int DEFAULT 0, barcode varchar(100), item_id char(36), attrib_id_1 decimal(20,6) DEFAULT 0,
-  attrib_id_2 decimal(20,6) DEFAULT 0, attrib_id_3 decimal(20,6) DEFAULT 0, attrib_id_4 decimal(20,6) DEFAULT 0, attrib_id_5 decimal(20,6) DEFAULT 0,
+  vid char(36), detail_id char(36), vtype int DEFAULT 0, barcode varchar(100), item_id char(36), attrib_id_1 char(36),
+  attrib_id_2 char(36), attrib_id_3 char(36), attrib_id_4 char(36), attrib_id_5 char(36),
   qty decimal(20,6) DEFAULT 0, pack_qty decimal(20,6) DEFAULT 0, gpack_qty decimal(20,6) DEFAULT 0, ri_tag int DEFAULT 0, vdate datetime,
   sales_rate decimal(20,6) DEFAULT 0, wholesale_rate decimal(20,6) DEFAULT 0, dealer_rate decimal(20,6) DEFAULT 0, mrp decimal(20,6) DEFAULT 0,
   pur_rate decimal(20,6) DEFAULT 0, markup_per decimal(20,6) DEFAULT 0, wholesales_markup_per decimal(20,6) DEFAULT 0,

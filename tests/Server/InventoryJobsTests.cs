@@ -38,8 +38,8 @@ namespace Tests.Server
             return id;
         }
 
-        /// <summary>Stock of an item: a purchase of qty at 50 from a new supplier.</summary>
-        private void Stock(string item, double qty)
+        /// <summary>Stock of an item: a purchase of qty at 50 from a new supplier (with its barcode and first attribute, if given).</summary>
+        private void Stock(string item, double qty, string barcode = "", string attribute = "")
         {
             string vendor = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", Body(new AbIPartyMaster { id = vendor, name = "Supplier " + vendor.Substring(0, 6),
@@ -51,7 +51,8 @@ namespace Tests.Server
             purchase.warehouse.id = Warehouse;
             purchase.document_billing_charges.taxable_total = purchase.document_billing_charges.bill_value = purchase.document_billing_charges.bill_amount = qty * 50;
             var line = new AbItemDetail { id = NewId(), qty = qty, rate = 50, amount = qty * 50, taxable = qty * 50 };
-            line.item.id = item; line.warehouse.id = Warehouse;
+            line.item.id = item; line.warehouse.id = Warehouse; line.line_level_barcode = barcode; line.sales_rate = 99;
+            if (attribute != "") line.attribute_list.Add(new AbIIDValue { id = attribute });
             line.unit.id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
             line.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1");
             purchase.item_detail.Add(line);
@@ -107,6 +108,20 @@ namespace Tests.Server
             JToken row = JArray.Parse(company.CallOk("ABDataService", "GetPOSInvPendingForDispatch?fromDate=" + day + "&toDate=" + day + "&counter_id=&is_summary=true" +
                 "&pending_option=1&search_option=0&search_value=")).Single(r => (string)r["vid"] == invoice);
             Assert.Equal(new[] { 2.0, 2.0, 0.0 }, new[] { (double)row["qty"], (double)row["dispatched_qty"], (double)row["pending_qty"] });
+        }
+
+        [Fact]
+        public void A_barcode_bought_with_an_attribute_gets_its_new_sales_rate()
+        {
+            string item = Item("Kurta"), attribute = NewId(), barcode = "L" + attribute.Substring(0, 8);
+            Stock(item, 3, barcode, attribute);
+            company.CallOk("ABDataService", "UpdateBarcodeRate", new JArray(new JObject
+            {
+                ["item_id"] = item, ["barcode"] = barcode, ["sales_rate"] = 99, ["new_sales_rate"] = 120,
+                ["attrib_id_1"] = attribute, ["attrib_id_2"] = "", ["attrib_id_3"] = "", ["attrib_id_4"] = "", ["attrib_id_5"] = "",
+            }));
+            JToken rate = JArray.Parse(company.CallOk("ABDataService", "GetBarcodeRate?item_ids=" + item)).Single();
+            Assert.Equal(barcode + "|120", (string)rate["barcode"] + "|" + (double)rate["sales_rate"]);
         }
 
         [Fact]
