@@ -77,6 +77,46 @@ namespace ABServer
         };
 
         /// <summary>
+        /// Data of a custom report (con_custom_report, as SaveCustomReport keeps it): its select,
+        /// where, group by, having and order by clauses run on the company's database, each
+        /// filter it names (@name, the report's filter list) taking the value chosen in the filter
+        /// of that name (quoted, a list for several), @enterprise_id and @company_id the caller's.
+        /// </summary>
+        private static ABServiceRetObject GetCustomReportData(APIExtendedData apiData, AbMenuMaster menu, AbIReportFilter filter_data)
+        {
+            ABCustomReportInfo info = DisplayCustomReport(apiData, (int)menu).FirstOrDefault();
+            if (info == null || string.IsNullOrWhiteSpace(info.select_clause))
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidInput, "Report not available: " + menu);
+            }
+            Func<string, string> quoted = v => string.Join(", ", ABConvert.ToString(v).Split(',').Select(x => x.Trim().Trim('\'')).Where(x => x != "")
+                .Select(x => "'" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(x) + "'").DefaultIfEmpty("''"));
+            string sql = info.select_clause + " where 1=1 " + info.where_clause + " " + info.group_by_clause + " " + info.having_clause + " " + info.order_by_clause;
+            foreach (AbIReportFilterItem f in (info.filter_list ?? new List<AbIReportFilterItem>()).Where(f => f != null && !string.IsNullOrWhiteSpace(f.name)).OrderByDescending(f => f.name.Length))
+            {
+                FieldInfo fi = typeof(AbIReportFilter).GetField(f.name);
+                AbIReportFilterItem chosen = fi == null ? null : fi.GetValue(filter_data) as AbIReportFilterItem;
+                sql = System.Text.RegularExpressions.Regex.Replace(sql, "@" + System.Text.RegularExpressions.Regex.Escape(f.name) + @"(?![A-Za-z0-9_])",
+                    quoted(chosen != null && !string.IsNullOrWhiteSpace(chosen.value) ? chosen.value : f.value));
+            }
+            sql = sql.Replace("@enterprise_id", quoted(apiData.enterprise_id)).Replace("@company_id", quoted(apiData.company_id));
+            string error;
+            DataSet ds = FABDataService.GetMisc(apiData, sql, DatabaseType.Online, out error);
+            if (!string.IsNullOrWhiteSpace(error))
+            {
+                return new ABServiceRetObject(APIReturnCode.Error, error);
+            }
+            if (ds == null || ds.Tables.Count == 0)
+            {
+                return new ABServiceRetObject(APIReturnCode.NoDataFound, "Data Not Exist");
+            }
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
+            ret.objDataTable = ds.Tables[0];
+            ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
+            return AbGeneralFunction.ReturnOK(ret);
+        }
+
+        /// <summary>
         /// Data of a report: the report's query runs with the enterprise, company, period and the
         /// location rights of the user; the filter items with a value keep the rows whose column
         /// holds one of the values; FABReportModifyDataset shapes the result (totals, running
@@ -94,6 +134,10 @@ namespace ABServer
             filter_data.SetDefaultAndCleanData();
             AbMenuMaster menu = (AbMenuMaster)report_type;
             DataAccess.GetQuerySubType query_type;
+            if (ABConvertBusiness.IsCustomReport(menu))
+            {
+                return GetCustomReportData(apiData, menu, filter_data);
+            }
             if (!GetReportQuery(menu, out query_type))
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Report not available: " + menu);

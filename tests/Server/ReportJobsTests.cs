@@ -169,6 +169,24 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_saved_custom_report_runs_on_the_documents_of_the_period()
+        {
+            Sales s = SaveSales();
+            company.CallOk("ABReportService", "SaveCustomReport", new JObject
+            {
+                ["report_type"] = (int)AbMenuMaster.CustomReport, ["name"] = "Sales by party",
+                ["select_clause"] = "select p.name as party_name, sum(i.bill_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id",
+                ["where_clause"] = " and i.company_id = @company_id and i.vtype = " + (int)AbMenuMaster.SalesInvoice + " and i.vdate >= @period_from and i.vdate <= @period_to",
+                ["group_by_clause"] = "group by p.name", ["having_clause"] = "", ["order_by_clause"] = "order by p.name", ["primary_table_alias"] = "i",
+                ["filter_list"] = new JArray(new JObject { ["name"] = "period_from", ["value"] = "" }, new JObject { ["name"] = "period_to", ["value"] = "" }),
+            });
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = Day.ToString("yyyy-MM-dd"); filter["period_to"]["value"] = Day.ToString("yyyy-MM-dd");
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.CustomReport, filter));
+            Assert.Equal(11200.0, (double)rows.Single(x => (string)x["party_name"] == s.Party)["amount"]);
+        }
+
+        [Fact]
         public void A_mistyped_GSTIN_or_an_unknown_report_is_refused()
         {
             JObject answer = company.Call("ABReportService", "GetGSTR3BJson?gstin=27AAPFU&from_date=2024-04-01&to_date=2024-04-30");
