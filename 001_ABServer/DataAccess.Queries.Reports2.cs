@@ -720,6 +720,21 @@ namespace ABServer
                 " union all select 'Credit/Debit Note', 0, " + row + " from " + GstPurchases(true) +
                 " union all select 'Reverse Charge Liability', 0, " + row + " from " + GstPurchases(false) + " where G.rcm_applicable = 1) R order by R.gst_no, R.type desc, R.InvDate"));
 
+            // GSTR-2A against the books, by supplier and month: the tax of the purchases of each
+            // supplier's GSTIN (books) and of the invoices the portal gave for the GSTIN filed
+            // (taxpro_gstr2a, by the month downloaded); @4 narrows both (H, LOC).
+            string own = FABReportService.LocationGstin;
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2AReconciliationPartyMonthSummary, new Query(
+                "select (select p.id from mst_party p where p.company_id = @1 and p.party_gst_no = X.ctin order by p.name limit 1) as party_id, " +
+                " ifnull((select p.name from mst_party p where p.company_id = @1 and p.party_gst_no = X.ctin order by p.name limit 1), X.ctin) as party_name, X.ctin, X.ctin as gst_no, X.for_month, " +
+                " round(sum(X.books), 2) as tax_amount, round(sum(X.gstn), 2) as gstn_tax_amount, round(sum(X.books) - sum(X.gstn), 2) as diff_tax_amount from (" +
+                " select G.gst as ctin, month(G.vdate) as for_month, G.tax_amount * case when G.vtype in (" + ReturnsAndNotes + ") then -1 else 1 end as books, 0 as gstn " +
+                " from (select * from " + GstPurchases(false) + " union all select * from " + GstPurchases(true) + ") G where G.gst <> '' " +
+                " union all select A.ctin, A.upload_month, 0, ifnull(A.iamt, 0) + ifnull(A.camt, 0) + ifnull(A.samt, 0) + ifnull(A.csamt, 0) " +
+                " from taxpro_gstr2a A inner join (select cast(null as char(50)) as gst_no) LOC inner join (select cast(@1 as char(36)) as company_id, cast(null as char(36)) as branch_id) H " +
+                " where A.company_id = @1 and A.gstin = " + own + " and A.upload_year * 100 + A.upload_month between year(@2) * 100 + month(@2) and year(@3) * 100 + month(@3) @4) X " +
+                " group by X.ctin, X.for_month order by party_name, X.ctin, X.for_month"));
+
             // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(
                 "select G.*, G.gst as party_gst, G.gst as gst_no, " + (int)AbMenuMaster.Report_GST_R1_Summary_Supplies + " as ZoomType, '' as Type from (" +

@@ -60,6 +60,7 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_Import, new[] { AbMenuMaster.GSTR2_ExcelDownload_ImportInvoice });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_NilRated, new[] { AbMenuMaster.GSTR2_ExcelDownload_NilRated });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_ReverseChargeInput, new[] { AbMenuMaster.GSTR2_ExcelDownload_ReverseChargeInput });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2AReconciliationPartyMonthSummary, new[] { AbMenuMaster.Rpt_GSTR2AReconciliationPartyMonthSummary });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR3B, new[] { AbMenuMaster.TaxProGSTR3B, AbMenuMaster.RPT_GSTR3B_Dashboard, AbMenuMaster.Rpt_GSTR3B_Grid });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1, new[] { AbMenuMaster.RPT_GSTR1_Dashboard, AbMenuMaster.IndiaGSTOutSummary, AbMenuMaster.Report_GST_R1_Summary_Summary });
             string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide, returns = DataAccess.ReturnsAndNotes;
