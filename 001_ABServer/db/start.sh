@@ -2,7 +2,8 @@
 # Starts MariaDB (127.0.0.1:3306) and Redis (127.0.0.1:6379) for the server and loads the schema files beside this
 # script: enterprise.sql, support.sql, absupport.sql into their databases, company.sql into the company databases
 # that company creation names (ab038; ab_partner for partners), which every company shares by its ids, and
-# demo, the company database the sync and table-list operations name.
+# demo, the company database the sync and table-list operations name, and bdump006, the sample grocery store that
+# CreateGroceryStore copies (the company schema with bdump006.sample.sql).
 # Idempotent: a server already answering is left as it is; the databases are loaded afresh.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
@@ -32,11 +33,11 @@ sql -e "CREATE USER IF NOT EXISTS 'abserver'@'127.0.0.1' IDENTIFIED BY 'abserver
         GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'localhost' WITH GRANT OPTION;
         SET GLOBAL log_bin_trust_function_creators = 1;"
 # A database's schema is <file>.sql followed by <file>.<area>.sql, in name order.
-for name in enterprise support absupport ab038 ab_partner demo; do
-  file=$name; case $name in ab038|ab_partner|demo) file=company;; esac
+for name in enterprise support absupport ab038 ab_partner demo bdump006; do
+  file=$name; case $name in ab038|ab_partner|demo|bdump006) file=company;; esac
   if [ -f "$here/$file.sql" ]; then
     sql -e "DROP DATABASE IF EXISTS \`$name\`; CREATE DATABASE \`$name\` CHARACTER SET utf8mb4;"
-    cat "$here/$file.sql" $(ls "$here/$file".*.sql 2>/dev/null | sort) | sql "$name"
+    cat "$here/$file.sql" $(ls "$here/$file".*.sql 2>/dev/null | sort) $(ls "$here/$name".sample.sql 2>/dev/null) | sql "$name"
   fi
 done
 echo "MariaDB on 127.0.0.1:3306, Redis on 127.0.0.1:6379"

@@ -39,7 +39,7 @@ namespace Tests.Server
             JObject answer = null;
             // A company's code is the next free one when registration starts and is written when it ends: another
             // registration on the same database in between takes it first, and this one is refused; it is sent again.
-            for (int attempt = 0; attempt < 3 && (answer == null || ((string)answer["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
+            for (int attempt = 0; attempt < 6 && (answer == null || ((string)answer["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
             {
                 Email = "jobs." + Guid.NewGuid().ToString("N").Substring(0, 12) + "@example.com";
                 answer = Send("RegistrationService", "RegisterUser", new JObject
