@@ -169,10 +169,15 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Crm_lead_with_a_new_prospect_is_saved_shown_and_deleted()
+        public void Crm_lead_with_a_new_prospect_is_saved_shown_turned_into_an_estimate_and_deleted()
         {
-            string id = NewId(), phone = "91" + DateTime.Now.ToString("HHmmssff");
+            string id = NewId(), phone = "91" + DateTime.Now.ToString("HHmmssff"), group = NewId(), item = NewId();
             var none = new JObject();
+            company.CallOk("ABDataService", "SaveUpdate_ItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = "Printers " + phone });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Laser printer " + phone, ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c limit 1"), ["item_group_id"] = group,
+            });
             company.CallOk("ABDataService", "ABCRM_SaveUpdate_Lead?is_new_mode=true", new JObject
             {
                 ["id"] = id, ["vdate"] = "2026-11-20", ["description"] = "Wants 10 printers", ["expected_deal_value"] = 50000, ["expected_closure_date"] = "2026-12-15",
@@ -182,12 +187,18 @@ namespace Tests.Server
                     ["code_config"] = new JObject { ["code"] = "", ["code_prefix"] = "" }, ["category_master"] = none, ["udf_list"] = new JArray("", "", "", "", ""),
                 },
                 ["prospectID"] = none, ["closure_reason"] = none, ["lead_stage"] = none, ["location"] = none, ["owner"] = none, ["partner"] = none, ["source"] = none,
-                ["voucher_number"] = none, ["common_property"] = none, ["item_detail"] = new JArray(),
+                ["voucher_number"] = none, ["common_property"] = none,
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = item }, ["qty"] = 2, ["rate"] = 15000, ["amount"] = 30000 }),
             });
             JObject lead = JObject.Parse(company.CallOk("ABDataService", "ABCRM_Display_Lead?id=" + id));
             Assert.Equal("Wants 10 printers", (string)lead["description"]);
             Assert.Equal(50000.0, (double)lead["expected_deal_value"]);
             Assert.Equal("Sunrise Traders " + phone, company.Scalar("select name from abcrm_mst_prospect where id = '" + (string)lead["prospectID"]["id"] + "'"));
+
+            // The lead becomes an estimate for the prospect, with the lead's item line.
+            JObject estimate = JObject.Parse(company.CallOk("ABDataService", "LeadToEstimate?lead_id=" + id));
+            Assert.Equal(30000.0, (double)estimate["document_billing_charges"]["bill_amount"]);
+            Assert.Equal(item, (string)estimate["item_detail"].Single()["item"]["id"]);
 
             company.CallOk("ABDataService", "ABCRM_Delete_Lead?id=" + id + "&remark=lost");
             Assert.Equal((int)APIReturnCode.NoDataFound, (int)company.Call("ABDataService", "ABCRM_Display_Lead?id=" + id)["ReturnCode"]);
