@@ -13,6 +13,7 @@ namespace StandIns
         public readonly MailServiceStandIn MailService = new MailServiceStandIn();
         public readonly RazorpayStandIn Razorpay = new RazorpayStandIn();
         public readonly SmsGatewayStandIn Sms = new SmsGatewayStandIn();
+        public readonly WhatsAppStandIn WhatsApp = new WhatsAppStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -60,6 +61,13 @@ namespace StandIns
                 Reply sent = Sms.Handle(r);
                 if (sent.Status == 200)
                     Write("SMS to " + Sms.Messages.Last().Number + ": " + Sms.Messages.Last().Text);
+                return sent;
+            }
+            if (r.Path == "/message/new")
+            {
+                Reply sent = WhatsApp.Handle(r);
+                if (sent.Status == 200 && sent.Body.Contains("\"success\":true"))
+                    Write("WhatsApp to " + WhatsApp.Messages.Last().Number + ": " + WhatsApp.Messages.Last().Text);
                 return sent;
             }
             if (r.Path.StartsWith("/ABasyncService/"))
