@@ -614,7 +614,8 @@ namespace ABServer
 
         /// <summary>
         /// The type the parents are saved under: a kind of document (Order, Challan) stands for the
-        /// one of the current document's side (sales or purchase order, delivery or purchase challan).
+        /// one of the current document's side (sales or purchase order, delivery or purchase challan);
+        /// a requisition is the purchase requisition SaveUpdate_PurchaseRequisition saves.
         /// </summary>
         private static AbMenuMaster LinkageParentVType(AbMenuMaster parent, AbMenuMaster current)
         {
@@ -625,6 +626,7 @@ namespace ABServer
                 case AbMenuMaster.Challan:
                 case AbMenuMaster.Dispatch: return purchase ? AbMenuMaster.PurchaseChallan : AbMenuMaster.DeliveryChallan;
                 case AbMenuMaster.Invoice: return purchase ? AbMenuMaster.Purchase : AbMenuMaster.Sales;
+                case AbMenuMaster.Requisition: return AbMenuMaster.PurchaseRequisition;
             }
             return parent;
         }
