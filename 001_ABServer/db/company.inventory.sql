@@ -94,3 +94,9 @@ CREATE TABLE mst_pick_pack_detail (
   KEY ix_mst_pick_pack_detail (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+
+-- The batch figures the barcode labels print from a document line's batch (GetBarcodePrintData
+-- reads them from tr_batch under the same names as from et_batch).
+ALTER TABLE tr_batch ADD retailer_markup decimal(20,6) DEFAULT 0, ADD wholesale_markup decimal(20,6) DEFAULT 0, ADD wholesale_rate decimal(20,6) DEFAULT 0,
+  ADD dealer_markup decimal(20,6) DEFAULT 0, ADD dealer_rate decimal(20,6) DEFAULT 0, ADD remark varchar(250) NULL, ADD scheme_on decimal(20,6) DEFAULT 0,
+  ADD free_qty decimal(20,6) DEFAULT 0;

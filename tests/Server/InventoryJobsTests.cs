@@ -122,6 +122,14 @@ namespace Tests.Server
             }));
             JToken rate = JArray.Parse(company.CallOk("ABDataService", "GetBarcodeRate?item_ids=" + item)).Single();
             Assert.Equal(barcode + "|120", (string)rate["barcode"] + "|" + (double)rate["sales_rate"]);
+
+            // The purchase line's label data (its batch figures read from tr_batch).
+            JObject labels = JObject.Parse(company.CallOk("ABDataService", "GetBarcodePrintData", new JObject
+            {
+                ["voucher_type"] = (int)AbMenuMaster.PurchaseInvoice, ["barcode_type"] = (int)AbBarcodeTypeNew.DEFAULT, ["format_id"] = "",
+                ["detail"] = new JArray(new JObject { ["id"] = company.Scalar("select detail_id from et_barcode where barcode = '" + barcode + "'"), ["nos"] = 1 }),
+            }));
+            Assert.Equal(item, (string)labels["MainData"].First["item_id"]);
         }
 
         [Fact]
