@@ -115,11 +115,17 @@ namespace Tests.Server
 
             string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
             string karnataka = company.Scalar("select id from mst_state where company_id = @c and name = 'Karnataka' limit 1");
+            // A branch in another state, made from the default one (which the other classes use as it is).
             JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + location));
+            string branch = NewId();
+            shown["id"] = branch;
+            shown["name"] = "Bengaluru";
+            shown["code_config"] = new JObject { ["code"] = "" };
+            shown["predefined"] = false;
             shown["address"]["state"] = karnataka;
             shown["gst_no"] = "29AAACR5055K1Z5";
-            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=false", shown);
-            shown = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + location));
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", shown);
+            shown = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + branch));
             Assert.Equal(karnataka, (string)shown["address"]["state"]);
             Assert.Equal("29AAACR5055K1Z5", (string)shown["gst_no"]);
 
