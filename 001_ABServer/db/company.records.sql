@@ -81,3 +81,7 @@ ALTER TABLE tr_sp_journal_detail ADD COLUMN ledger_id char(36) NULL, ADD COLUMN 
 ALTER TABLE tr_mym_adjustment_detail ADD COLUMN ledger_id char(36) NULL, ADD COLUMN party_id char(36) NULL, ADD COLUMN debit_credit int DEFAULT 0,
   ADD COLUMN amount_lc decimal(20,6) DEFAULT 0, ADD COLUMN amount_fc decimal(20,6) DEFAULT 0, ADD COLUMN conversion_rate decimal(20,6) DEFAULT 0,
   ADD COLUMN currency_code varchar(10) NULL;
+
+-- The deletion of a progress milestone plan looks for orders naming it as progress_mile_stone_id;
+-- the order keeps it in progress_milestone_id (its progress_milestone).
+ALTER TABLE tr_order ADD COLUMN progress_mile_stone_id char(36) AS (progress_milestone_id) VIRTUAL;

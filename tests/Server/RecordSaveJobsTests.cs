@@ -128,6 +128,11 @@ namespace Tests.Server
             Assert.Equal(stage, line.payment_stage.id);
             Assert.Equal("On delivery " + stage.Substring(0, 6), line.payment_stage.name);
             Assert.Equal(40, line.percentage);
+
+            // No order names the plan: it is deleted with its stages.
+            company.CallOk("ABDataService", "Delete_Document?master_type=ProgressiveMileStone&id=" + plan + "&remark=unused");
+            Assert.Equal((int)APIReturnCode.NoRecordFound, (int)company.Call("ABDataService", "Display_ProgressMilestonePayment?id=" + plan)["ReturnCode"]);
+            Assert.Equal("0", company.Scalar("select count(*) from mst_progress_milestone_detail where vid = '" + plan + "'"));
         }
 
         [Fact]
