@@ -77,6 +77,17 @@ namespace Tests.Integration
             detail.item.id = item; detail.unit.id = unit; detail.tax.id = tax;
             detail.posting_gl.id = Id(company, "select id from mst_ledger where company_id = @c and name = 'Sales'");
             sale.item_detail.Add(detail);
+            // The laptops are bought first: a sale takes stock, and the company allows no negative stock.
+            string vendor = Guid.NewGuid().ToString();
+            Ok(Send("ABDataService", "SaveUpdate_Party?master_type=Supplier&is_new_mode=true", Body(new AbIPartyMaster { id = vendor, name = "Vendor Ltd", shipping_address_same = true,
+                billing_address = new ABAddressInfo { address = "1 Mill Road", country = "IN" } })));
+            var purchase = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = sale.vdate };
+            purchase.party.id = vendor; purchase.location.id = sale.location.id;
+            var bought = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = 2, rate = 4000, amount = 8000, taxable = 8000 };
+            bought.item.id = item; bought.unit.id = unit; bought.warehouse.id = Id(company, "select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
+            bought.posting_gl.id = Id(company, "select id from mst_ledger where company_id = @c and name = 'Purchase'");
+            purchase.item_detail.Add(bought);
+            Ok(Send("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", Body(purchase)));
             Ok(Send("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Body(sale)));
 
             GspStandIn portal = new GspStandIn();
