@@ -147,6 +147,15 @@ namespace Tests.Server
                 ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Sales, ["for_year"] = 2026, ["from_date"] = "2026-04-01", ["to_date"] = "2026-04-30",
             })).Single();
             Assert.Equal(1000.0, (double)april["target_1"]);
+
+            // Evaluated for each agent (the agent master saved as the evaluation reads it): April's target, nothing sold.
+            string agent = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Agent?is_new_mode=true", new JObject { ["id"] = agent, ["name"] = "Agent Kamal", ["code_config"] = new JObject { ["code"] = "" } });
+            JToken evaluated = JArray.Parse(company.CallOk("ABDataService", "DisplayTargetEvaluation", new JObject
+            {
+                ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Evaluation_Sales, ["from_date"] = "2026-04-01", ["to_date"] = "2026-04-30",
+            })).Single(e => (string)e["target_for_id"] == agent);
+            Assert.Equal(1000.0, (double)evaluated["target"]);
         }
 
         [Fact]
