@@ -82,7 +82,8 @@ CREATE TABLE crmtrn_training_topic (
 CREATE TABLE crmtrn_training_detail (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, level int NOT NULL DEFAULT 0, topic_id char(36) NULL,
   manager_id char(36) NULL, duration_in_minute int NOT NULL DEFAULT 0, level_status int NOT NULL DEFAULT 0, satisfaction_level int NOT NULL DEFAULT 0,
-  internal_remark varchar(500) NULL, training_finished int NOT NULL DEFAULT 0, KEY ix_crmtrn_training_detail_enterprise (enterprise_id, level)
+  internal_remark varchar(500) NULL, training_finished int NOT NULL DEFAULT 0, remark varchar(500) NULL, training_url varchar(500) NULL,
+  dated datetime NULL, KEY ix_crmtrn_training_detail_enterprise (enterprise_id, level)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE crmtrn_feedback (
