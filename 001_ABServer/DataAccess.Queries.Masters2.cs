@@ -414,6 +414,10 @@ namespace ABServer
                 "delete from mst_pos_counter where enterprise_id = @0 and company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePaymentTerms, new Query(
                 "delete from mst_payment_terms where enterprise_id = @0 and company_id = @1 and id = @2 and ifnull(predefined, 0) = 0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeletePaymentStage, new Query(
+                "delete from mst_payment_stage where enterprise_id = @0 and company_id = @1 and id = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteTaxCode, new Query(
+                "delete from mst_tax_code where enterprise_id = @0 and company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteProgressMilestonePayment, new Query(
                 "delete from mst_progress_milestone_detail where enterprise_id = @0 and company_id = @1 and vid = @2; " +
                 "delete from mst_progress_milestone where enterprise_id = @0 and company_id = @1 and id = @2"));
