@@ -69,6 +69,13 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_menu_is_named_and_its_import_file_found_by_its_own_name_not_a_name_joined_to_it()
+        {
+            Assert.Equal("Customer.xlsx", ABConvertBusiness.GetExcelFileName(AbMenuMaster.SundryDebtorsSundryCreditor, ""));
+            Assert.Equal("Item", AbMenuMaster.ListInventory.ToMenuString().full_name);
+        }
+
+        [Fact]
         public void StoredVtypeReadsBackUnderTheOtherName()
         {
             // Zoho.2.cs stores a customer party as Party__2101; the other files read it as Customer.
