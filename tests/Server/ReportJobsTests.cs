@@ -178,7 +178,8 @@ namespace Tests.Server
                 ["select_clause"] = "select p.name as party_name, sum(i.bill_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id",
                 ["where_clause"] = " and i.company_id = @company_id and i.vtype = " + (int)AbMenuMaster.SalesInvoice + " and i.vdate >= @period_from and i.vdate <= @period_to",
                 ["group_by_clause"] = "group by p.name", ["having_clause"] = "", ["order_by_clause"] = "order by p.name", ["primary_table_alias"] = "i",
-                ["filter_list"] = new JArray(new JObject { ["name"] = "period_from", ["value"] = "" }, new JObject { ["name"] = "period_to", ["value"] = "" }),
+                ["filter_list"] = new JArray(new JObject { ["name"] = "period_from", ["caption"] = "From", ["applicable"] = true, ["sequence"] = 1 },
+                    new JObject { ["name"] = "period_to", ["caption"] = "To", ["applicable"] = true, ["sequence"] = 2 }),
             });
             JObject filter = JObject.FromObject(new AbIReportFilter());
             filter["period_from"]["value"] = Day.ToString("yyyy-MM-dd"); filter["period_to"]["value"] = Day.ToString("yyyy-MM-dd");
