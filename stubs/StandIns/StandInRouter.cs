@@ -14,6 +14,7 @@ namespace StandIns
         public readonly RazorpayStandIn Razorpay = new RazorpayStandIn();
         public readonly SmsGatewayStandIn Sms = new SmsGatewayStandIn();
         public readonly WhatsAppStandIn WhatsApp = new WhatsAppStandIn();
+        public readonly IndiamartStandIn Indiamart = new IndiamartStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -63,6 +64,8 @@ namespace StandIns
                     Write("SMS to " + Sms.Messages.Last().Number + ": " + Sms.Messages.Last().Text);
                 return sent;
             }
+            if (r.Path.StartsWith("/wservce/crm/crmListing/"))
+                return Indiamart.Handle(r);
             if (r.Path == "/message/new")
             {
                 Reply sent = WhatsApp.Handle(r);
