@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// More documents jobs through the running host, on the company of the "Company" collection:
+    /// a sales order's open quantity force-closed for delivery challans.
+    /// </summary>
+    [Collection("Company")]
+    public class DocumentJobs2Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public DocumentJobs2Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        [Fact]
+        public void Sales_order_force_closed_for_challans_no_longer_offers_its_quantity()
+        {
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            JObject order = Order(location, 8);
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            string range = "&from_date=" + today + "&to_date=" + today + "&location_ids=";
+
+            JObject open = JArray.Parse(company.CallOk("ABDataService", "GetDocumentPendingForClose?linkage_option=AbOrder_AbDispatch" + range))
+                .Cast<JObject>().Single(r => (string)r["id"] == (string)order["id"]);
+            Assert.Equal(8.0, (double)open["balance_qty"]);
+            Assert.Single(ChallanPending(location, (string)order["party"]["id"]));
+
+            company.CallOk("ABDataService", "UpdateForceCloseQty?linkage_option=AbOrder_AbDispatch", new JArray(new JObject
+            {
+                ["detail_id"] = open["detail_id"], ["qty"] = 8.0, ["vid"] = order["id"], ["vno"] = open["vno"], ["vdate"] = today,
+            }));
+            string left = company.CallOk("ABDataService", "GetDocumentPendingForClose?linkage_option=AbOrder_AbDispatch" + range);
+            Assert.True(left == null || JArray.Parse(left).All(r => (string)r["id"] != (string)order["id"]));
+            Assert.Empty(ChallanPending(location, (string)order["party"]["id"]));
+        }
+
+        /// <summary>A sales order of one line of a new service item to a new customer.</summary>
+        private JObject Order(string location, double qty)
+        {
+            string item = Guid.NewGuid().ToString(), party = Guid.NewGuid().ToString();
+            string unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Service " + item.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+            {
+                ["id"] = party, ["name"] = "Buyer " + party.Substring(0, 6), ["shipping_address_same"] = true,
+                ["billing_address"] = new JObject { ["address"] = "2 Lake Road", ["pin"] = "411002", ["country"] = "IN", ["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '27'") },
+            });
+            return new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["qty"] = qty, ["rate"] = 10.0, ["amount"] = qty * 10, ["taxable"] = qty * 10,
+                    ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
+                }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = qty * 10, ["bill_value"] = qty * 10, ["bill_amount"] = qty * 10 },
+            };
+        }
+
+        /// <summary>The party's sales order lines still open for a delivery challan.</summary>
+        private JObject[] ChallanPending(string location, string party)
+        {
+            string rows = company.CallOk("ABDataService", "GetLinkage?current_vtype=DeliveryChallan&parent_document=SalesOrder&location_id=" + location + "&party_id=" + party
+                + "&voucher_date=" + today + "&voucher_id=&warehouse_id=&to_location_id=&to_warehouse_id=&process_id=");
+            return rows == null ? new JObject[0] : JArray.Parse(rows).Cast<JObject>().Where(r => (double)r["balance_qty"] > 0).ToArray();
+        }
+    }
+}
