@@ -225,8 +225,8 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InputValidationError, "Invalid Input : payment_voucher");
             }
-            // The local-currency total of the lines is passed to transaction validation. A null
-            // ledger_detail throws here before any check has run.
+            payment_voucher.SetDefaultValuesAndCleanData();
+            // The local-currency total of the lines is passed to transaction validation.
             double totalLC = 0;
             foreach (AbLedgerDetail ld in payment_voucher.ledger_detail)
             {

@@ -8,7 +8,8 @@ namespace Tests.Server
 {
     /// <summary>
     /// More documents jobs through the running host, on the company of the "Company" collection:
-    /// a sales order's open quantity force-closed for delivery challans.
+    /// a sales order's open quantity force-closed for delivery challans; a payment voucher sent
+    /// without its optional parts.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs2Tests
@@ -41,6 +42,22 @@ namespace Tests.Server
             string left = company.CallOk("ABDataService", "GetDocumentPendingForClose?linkage_option=AbOrder_AbDispatch" + range);
             Assert.True(left == null || JArray.Parse(left).All(r => (string)r["id"] != (string)order["id"]));
             Assert.Empty(ChallanPending(location, (string)order["party"]["id"]));
+        }
+
+        [Fact]
+        public void Payment_voucher_sent_without_category_or_tender_is_saved_and_posted()
+        {
+            string id = Guid.NewGuid().ToString();
+            string cash = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), rent = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Rent'");
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["narration"] = "rent", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = rent }, ["debit_credit"] = 0, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = cash }, ["debit_credit"] = 1, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 }),
+            });
+            Assert.Equal("75.000000", company.Scalar("select sum(amount) from et_transaction_master where vid = '" + id + "' and gl_id = '" + rent + "' and debit_credit = 0"));
         }
 
         /// <summary>A sales order of one line of a new service item to a new customer.</summary>
