@@ -196,13 +196,50 @@ namespace ABGeneral
         public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
+    // Money sent from a tender of one location to another (tr_interbranch_fund_transfer): the
+    // members of the import shape (AbInterBranchFundTransferImport), the parts the voucher save
+    // checks (category, common properties, attachments) and the ledger lines it posts.
     [DataContract]
-    public class AbInterBranchFundTransfer
+    public class AbInterBranchFundTransfer : IABAPIClasses
     {
+        [DataMember]
+        public double amount;
+        [DataMember]
+        public List<AbAttachment> attachments = new List<AbAttachment>();
+        [DataMember]
+        public string bank_ref = "";
+        [DataMember]
+        public AbIIDValue category = new AbIIDValue();
+        [DataMember]
+        public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
+        [DataMember]
+        public double conversion_rate;
+        [DataMember]
+        public string currency_code = "";
+        [DataMember]
+        public string dated = "";
         [DataMember]
         public string id = "";
         [DataMember]
+        public List<AbLedgerDetail> ledger_detail = new List<AbLedgerDetail>();
+        [DataMember]
+        public AbIIDValue location = new AbIIDValue();
+        [DataMember]
+        public string remark = "";
+        [DataMember]
+        public AbIIDValue tender = new AbIIDValue();
+        [DataMember]
+        public string tender_no = "";
+        [DataMember]
+        public AbIIDValue to_location = new AbIIDValue();
+        [DataMember]
         public string vdate = "";
+        [DataMember]
+        public AbIVoucherNumbering voucher_number = new AbIVoucherNumbering();
+
+        public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
     }
 
     [DataContract]

@@ -1054,6 +1054,7 @@ CREATE TABLE tr_interbranch_fund_transfer (
   ledger_attribute2_id char(36), ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36),
   cur_bill_amount decimal(20,6) DEFAULT 0, tds_gl_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, party_id char(36),
   warehouse_id char(36), category_id char(36), salesman_id char(36), agent_id char(36), payment_term_id char(36), tds_section_id char(36),
+  tender_id char(36), to_location_id char(36), tender_no varchar(50), dated varchar(20), bank_ref varchar(100),
   KEY ix_tr_interbranch_fund_transfer_0 (company_id, vdate)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -9,7 +9,7 @@ namespace Tests.Server
     /// <summary>
     /// More documents jobs through the running host, on the company of the "Company" collection:
     /// a sales order's open quantity force-closed for delivery challans; a payment voucher sent
-    /// without its optional parts.
+    /// without its optional parts; an inter-branch fund transfer saved and shown back.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs2Tests
@@ -58,6 +58,21 @@ namespace Tests.Server
                     new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = cash }, ["debit_credit"] = 1, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 }),
             });
             Assert.Equal("75.000000", company.Scalar("select sum(amount) from et_transaction_master where vid = '" + id + "' and gl_id = '" + rent + "' and debit_credit = 0"));
+        }
+
+        [Fact]
+        public void Inter_branch_fund_transfer_keeps_what_was_sent_and_shows_it_back()
+        {
+            string id = Guid.NewGuid().ToString(), location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            company.CallOk("ABDataService", "SaveUpdate_InterBranchFundTransfer?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = location }, ["to_location"] = new JObject { ["id"] = location },
+                ["amount"] = 1500.0, ["tender_no"] = "CHQ-77", ["dated"] = today, ["bank_ref"] = "UTR9", ["remark"] = "float", ["voucher_number"] = new JObject(),
+            });
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_InterBranchFundTransfer?id=" + id));
+            Assert.Equal(new object[] { 1500.0, "CHQ-77", "UTR9", "float", location }, new object[] { (double)shown["amount"], (string)shown["tender_no"], (string)shown["bank_ref"],
+                (string)shown["remark"], (string)shown["to_location"]["id"] });
+            Assert.False(string.IsNullOrEmpty((string)shown["voucher_number"]["vno"]));
         }
 
         /// <summary>A sales order of one line of a new service item to a new customer.</summary>
