@@ -15,12 +15,14 @@ namespace StandIns
         public readonly SmsGatewayStandIn Sms = new SmsGatewayStandIn();
         public readonly WhatsAppStandIn WhatsApp = new WhatsAppStandIn();
         public readonly IndiamartStandIn Indiamart = new IndiamartStandIn();
+        public readonly ExpressTdsStandIn ExpressTds = new ExpressTdsStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
         {
             this.log = log;
             Gsp.Notify = text => Write(text);
+            ExpressTds.Notify = text => Write(text);
         }
 
         public void Write(string text)
@@ -73,6 +75,8 @@ namespace StandIns
                     Write("WhatsApp to " + WhatsApp.Messages.Last().Number + ": " + WhatsApp.Messages.Last().Text);
                 return sent;
             }
+            if (r.Path.StartsWith("/api/v1/auth/") || r.Path.StartsWith("/api/v1/deductors"))
+                return ExpressTds.Handle(r);
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };
