@@ -12,7 +12,7 @@ namespace Tests.Integration
         /// A sales invoice of two laptop services (HSN 847130, 12%; a service item, so that no stock is needed) to a buyer
         /// in Karnataka with the e-mail and phone given (kept on the invoice as the client does); its id and number.
         /// </summary>
-        public static string[] SalesInvoice(CompanyFixture company, string buyer, string email = "", string phone = "")
+        public static string[] SalesInvoice(CompanyFixture company, string buyer, string email = "", string phone = "", Action<AbIInvoice> edit = null)
         {
             string hsn = Guid.NewGuid().ToString(), item = Guid.NewGuid().ToString(), party = Guid.NewGuid().ToString(), invoice = Guid.NewGuid().ToString();
             string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
@@ -38,6 +38,7 @@ namespace Tests.Integration
             detail.item.id = item; detail.unit.id = unit; detail.tax.id = tax;
             detail.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'");
             sale.item_detail.Add(detail);
+            if (edit != null) edit(sale);
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", JObject.FromObject(sale,
                 new Newtonsoft.Json.JsonSerializer { DateFormatHandling = Newtonsoft.Json.DateFormatHandling.MicrosoftDateFormat }));
             JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=SalesInvoice&id=" + invoice));
