@@ -78,9 +78,12 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyInfo, new Query("select c.* from ent_company c where c.id = @0"));
 
             // The setup row with the currency symbol, the number of child companies and the name
-            // of the company's capital ledger.
+            // of the company's capital ledger; the company's default location and warehouse are its
+            // default masters where the row names none (they come first: the row's own columns of
+            // the same name are read as default_location_id1, default_warehouse_id1).
             m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyGeneralSetup, new Query(
-                "select s.*, " +
+                "select ifnull(s.default_location_id, (select x.id from mst_location x where x.company_id = s.company_id and x.is_default = 1 order by x.code limit 1)) as default_location_id, " +
+                " ifnull(s.default_warehouse_id, (select x.id from mst_warehouse x where x.company_id = s.company_id and x.is_default = 1 order by x.code limit 1)) as default_warehouse_id, s.*, " +
                 " (select cur.currency_symbol from mst_currency cur where cur.company_id = s.company_id and cur.code = s.base_currency_code limit 1) as base_currency_symbol, " +
                 " (select count(*) from con_setup_general ch where ch.parent_company_id = s.company_id) as child_company_count, " +
                 " (select l.name from con_setup_def_ledger d inner join mst_ledger l on l.id = d.gl_id " +
