@@ -66,6 +66,8 @@ namespace StandIns
                     Write("SMS to " + Sms.Messages.Last().Number + ": " + Sms.Messages.Last().Text);
                 return sent;
             }
+            if (IpInfoStandIn.Asks(r.Path))
+                return IpInfoStandIn.Handle(r);
             if (r.Path.StartsWith("/wservce/crm/crmListing/"))
                 return Indiamart.Handle(r);
             if (r.Path == "/message/new")
