@@ -3221,22 +3221,26 @@ namespace ABGeneral
     {
         None = 0,
         IMPORT = 1,
-        Import_Goods = 2,
+        Tax_Purchase = 2,
         Import_Service = 3,
         RCMEXPENSES = 4,
-        Tax_Purchase = 5,
         GST_Include = 6,
         IMPORTEXPENSES = 7,
         IMPORTOWNGOODS = 8,
         Import_SEZ = 9,
-        InterStatePurchase = 10,
-        IntraStatePurchase = 11,
         REVERSE_CHARGE_VIA_ISD = 12,
         Reverse_charge_URD = 13,
         Reverse_charge_registered = 14,
-        STANDARD = 15,
         Scheme = 16,
+        // One value under the names of its files: a purchase of goods from abroad (posted as an
+        // import, its credit in GSTR-3B's import of goods), and a taxed purchase within the country
+        // (GSTR-3B's invoice credit, the Gulf return's standard rated expenses, the purchase a
+        // sales order's intra/inter-state sale becomes), the value of a plain sale's B2B.
         Import = IMPORT,
+        Import_Goods = IMPORT,
+        STANDARD = Tax_Purchase,
+        InterStatePurchase = Tax_Purchase,
+        IntraStatePurchase = Tax_Purchase,
     }
 
     public enum AbRatePreference
@@ -3571,38 +3575,48 @@ namespace ABGeneral
     public enum AbSalesGSTType
     {
         NONE = 0,
-        Undefined = 1,
-        B2B = 2,
-        B2C = 3,
+        Local = 2,
         Export = 4,
         GST_EXPORT_WithIGST = 5,
         GST_SEZ_WithIGST = 6,
-        OtherTerritoryB2C_WithIGST = 7,
         GST_Exclude = 8,
         GST_Include = 9,
         B2C_S = 10,
-        CGST = 11,
         DeemedExport = 12,
-        EXPORT_BONDED = 13,
         ExportWithOutPayment = 14,
-        ExportWithTax = 15,
         InterState = 16,
         InterState_NonReg = 17,
         InterState_Reg = 18,
         IntraState = 19,
         IntraState_Agri = 20,
-        Local = 21,
         NilRated = 22,
         RCMSALES = 23,
         Reverse_charge_registered = 24,
         Reverse_charge_unregistered = 25,
-        SEZ = 26,
         SEZUnit = 27,
-        STANDARD = 28,
         Scheme = 29,
-        Unregistered = 30,
         Url = 31,
+        // One value under the names of its files. Nothing set: the GSTR-1 dashboard's undefined,
+        // a local sale by the buyer's registration and states.
+        Undefined = NONE,
+        // A sale within the country, to a registered buyer or not: the dashboard's local sale
+        // (B2B or B2C by the buyer's GSTIN), the e-invoice's regular supply, the Gulf return's
+        // standard rated supply; what the invoice imports (B2B, B2C), the marketplace orders
+        // (Unregistered, OtherTerritoryB2C_WithIGST) and the service note (CGST) save.
+        B2B = Local,
+        B2C = Local,
+        STANDARD = Local,
+        Unregistered = Local,
+        OtherTerritoryB2C_WithIGST = Local,
+        CGST = Local,
         EXPORT = Export,
+        // Export on payment of IGST: forced inter-state, the export line of the tax summary.
+        ExportWithTax = GST_EXPORT_WithIGST,
+        // Export under bond without tax: the e-way bill's export, the bonded export's posting.
+        EXPORT_BONDED = ExportWithOutPayment,
+        // Supply to a SEZ with IGST (forced inter-state; the e-invoice's SEZWP), and without it
+        // (its tax left out of the bill; the e-way bill's export).
+        SEZ = GST_SEZ_WithIGST,
         SEZ_UNIT = SEZUnit,
     }
 

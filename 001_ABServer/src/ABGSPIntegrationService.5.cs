@@ -113,11 +113,11 @@ namespace ABServer
 
                             #region Supply Type
 
-                            if (gst_type == AbSalesGSTType.B2B || gst_type == AbSalesGSTType.B2C)
+                            if (gst_type == AbSalesGSTType.SEZ || gst_type == AbSalesGSTType.DeemedExport)
                             {
                                 if (party_gst_category == AbPartyGSTCategory.Export)
                                 {
-                                    if (gst_type == AbSalesGSTType.B2B)
+                                    if (gst_type == AbSalesGSTType.SEZ)
                                     {
                                         dataProviderRecord.supply_type = Integration.GSPIntegrationService.TaxPro.EInvoice.SupplyType.Export;
                                     }
@@ -128,7 +128,7 @@ namespace ABServer
                                 }
                                 else
                                 {
-                                    if (gst_type == AbSalesGSTType.B2B)
+                                    if (gst_type == AbSalesGSTType.SEZ)
                                     {
                                         dataProviderRecord.supply_type = Integration.GSPIntegrationService.TaxPro.EInvoice.SupplyType.SEZWPAY;
                                     }
@@ -223,7 +223,7 @@ namespace ABServer
 
                             dataProviderRecord.party_country = ABConvert.ToString(drJson["party_country"]);
 
-                            dataProviderRecord.export_case = (gst_type == AbSalesGSTType.B2B || gst_type == AbSalesGSTType.B2C) && party_gst_category != AbPartyGSTCategory.Export;
+                            dataProviderRecord.export_case = (gst_type == AbSalesGSTType.SEZ || gst_type == AbSalesGSTType.DeemedExport) && party_gst_category != AbPartyGSTCategory.Export;
                             dataProviderRecord.inclusive_case = ABConvert.ToInt32(drJson["tax_style"]) == ABTaxStyle.Inclusive.GetHashCode();
                             if (dataProviderRecord.export_case)
                             {
