@@ -258,7 +258,7 @@ CREATE TABLE con_setup_general (
   whatsapp_id varchar(50) NULL,
   whatsapp_active_upto datetime NULL,
   whatsapp_channel_id varchar(50) NULL,
-  deductor_id char(36) NULL,
+  deductor_id varchar(40) NULL,
   sync_state int NOT NULL DEFAULT 0,
   UNIQUE KEY ux_con_setup_general_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -27,3 +27,23 @@ CREATE TABLE log_whatsapp_purchase (
   plan_id varchar(100) NULL,
   status int NOT NULL DEFAULT 0
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The TDS sections of the Income Tax Act (shared by every company): the rate a deduction takes, the return form
+-- it is filed in (24Q salary, 26Q other payments) and the nature of payment the TDS return service files it under.
+CREATE TABLE mst_tds_section (
+  id char(36) NOT NULL PRIMARY KEY,
+  name varchar(50) NULL,
+  description varchar(200) NULL,
+  rate decimal(20,6) NULL DEFAULT 0,
+  form_type varchar(10) NULL,
+  nature_of_payment varchar(20) NULL,
+  effective_from date NULL,
+  inactive int NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT INTO mst_tds_section (id, name, description, rate, form_type, nature_of_payment) VALUES
+  ('7d1f0192-0000-4000-8000-000000000192', '192', 'Salary', 0, '24Q', '192'),
+  ('7d1f194a-0000-4000-8000-00000000194a', '194A', 'Interest other than on securities', 10, '26Q', '194A'),
+  ('7d1f194c-0000-4000-8000-00000000194c', '194C', 'Payment to contractors', 2, '26Q', '194C'),
+  ('7d1f194d-0000-4000-8000-00000000194d', '194H', 'Commission or brokerage', 2, '26Q', '194H'),
+  ('7d1f194e-0000-4000-8000-00000000194e', '194I', 'Rent of land, building or furniture', 10, '26Q', '194I(b)'),
+  ('7d1f194f-0000-4000-8000-00000000194f', '194J', 'Fees for professional services', 10, '26Q', '194J(b)');

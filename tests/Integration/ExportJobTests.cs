@@ -19,8 +19,41 @@ namespace Tests.Integration
             this.company = company;
         }
 
+        private string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        private string Landlord(string name, string pan)
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Supplier&is_new_mode=true", new AbIPartyMaster { id = id, name = name + " " + id.Substring(0, 6), pan = pan,
+                shipping_address_same = true, billing_address = new ABAddressInfo { address = "9 Fort Road", country = "IN" } });
+            return id;
+        }
+
+        /// <summary>A payment of the month's rent of 10000 to a landlord, 1000 of it deducted as TDS under 194I; the voucher's id.</summary>
+        private string RentWithTds(string landlord)
+        {
+            string id = Guid.NewGuid().ToString();
+            Func<string, string> ledger = name => company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "'");
+            Func<string, int, double, JObject> line = (name, dc, amount) => new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = ledger(name) }, ["debit_credit"] = dc, ["amount_fc"] = amount, ["amount_lc"] = amount,
+            };
+            JObject rent = line("Rent", 0, 10000);
+            rent["ledger"]["id"] = company.Scalar("select under_ledger_id from mst_party where id = '" + landlord + "'");
+            rent["party"] = new JObject { ["id"] = landlord };
+            rent["tds_info"] = new JObject { ["section"] = new JObject { ["id"] = "7d1f194e-0000-4000-8000-00000000194e" }, ["ledger"] = new JObject { ["id"] = ledger("TDS Payable") },
+                ["rate"] = 10.0, ["gross_amount"] = 10000.0, ["tds_amount"] = 1000.0 };
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["narration"] = "rent", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(rent, line("Cash", 1, 9000), line("TDS Payable", 1, 1000)),
+            });
+            return id;
+        }
+
         [Fact]
-        public void ExpressTDS_account_signed_up_with_its_OTP_opens_the_returns_of_the_companys_TAN()
+        public void ExpressTDS_account_signed_up_with_its_OTP_opens_the_returns_of_the_companys_TAN_and_takes_the_days_deductions()
         {
             string tag = Guid.NewGuid().ToString("N");
             string mobile = "9" + (Math.Abs(tag.GetHashCode()) % 1000000000).ToString("D9");
@@ -50,6 +83,25 @@ namespace Tests.Integration
                 string page = company.CallOk("ABDataService", "ExpressTDS_GetTDSReturnDetail");
                 Assert.EndsWith("/app/deductors/ded" + tag.Substring(0, 6) + "/returns", page);
                 Assert.Equal("ded" + tag.Substring(0, 6), company.Scalar("select deductor_id from con_setup_general where company_id = @c"));
+
+                // The day's deductions go into the 26Q return of their quarter: the rent paid to a landlord with a PAN is
+                // posted, the one paid to a landlord without a PAN is refused and stays pending.
+                string pan = "AAAPL" + (Math.Abs(tag.GetHashCode()) % 9000 + 1000) + "K";
+                string posted = RentWithTds(Landlord("Lata Menon", pan)), pending = RentWithTds(Landlord("No Pan Estates", ""));
+                JObject sent = company.Call("ABDataService", "ExpressTDS_AddTransaction?from_date=" + today + "&to_date=" + today);
+                Assert.Equal("1 Records Failed", (string)sent["Message"]);
+                Assert.Contains("PAN Number Blank", (string)sent["JsonDataTable"]);
+                ExpressTdsStandIn.Account account = router.ExpressTds.Accounts[mobile];
+                JObject deduction = Assert.Single(account.Transactions);
+                Assert.Equal(new object[] { 1000000L, 100000L, 1000L, "194I(b)", today }, new object[] { (long)deduction["paid_amtp"], (long)deduction["tds_amtp"],
+                    (long)deduction["tds_rate_b100"], (string)deduction["nature_of_payment_id"], (string)deduction["payment_date"] });
+                Assert.Equal(pan, (string)Assert.Single(account.Deductees, d => (string)d["id"] == (string)deduction["deductee_id"])["pan"]);
+                JObject filed = Assert.Single(account.Returns);
+                int fy = DateTime.Today.Month >= 4 ? DateTime.Today.Year : DateTime.Today.Year - 1;
+                Assert.Equal(new[] { fy + "-" + ((fy + 1) % 100).ToString("D2"), "Q" + ((DateTime.Today.Month + 8) % 12 / 3 + 1), "26Q" },
+                    new[] { (string)filed["financial_year"], (string)filed["quarter"], (string)filed["form_type"] });
+                Assert.Equal("1", company.Scalar("select posted from et_tds where vid = '" + posted + "'"));
+                Assert.Equal("0", company.Scalar("select posted from et_tds where vid = '" + pending + "'"));
             }
         }
     }
