@@ -334,6 +334,12 @@ namespace ABServer
                 "select " + EmpColumns + ", emp.esi_start_date, emp.pf_start_date, p.*, 1 as is_processed, " + posted +
                 " from tr_pay_process p inner join mst_employee emp on emp.id = p.emp_id " + EmpJoining +
                 " where p.enterprise_id = @0 and p.company_id = @1 and p.tr_month = @2 and p.tr_year = @3 @6 order by emp.name"));
+            // Pay slips (RPT_PAY_SLIP_EMPLOYEE): the payroll kept for the month @5 of year @6 (the
+            // year 1000 GeneratePaySlip sends without mail: every month kept), with the employee's
+            // name, mail and posting the report's filters narrow.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GeneratePaySlip, new Query(
+                "select " + EmpColumns + ", emp.name, emp.current_email, emp.pan_no, emp.uan_no, p.* from tr_pay_process p inner join mst_employee emp on emp.id = p.emp_id " + EmpJoining +
+                " where p.enterprise_id = @0 and p.company_id = @1 and (@6 = 1000 or (p.tr_month = @5 and p.tr_year = @6)) @4 order by emp.name, p.tr_year, p.tr_month"));
             #endregion
         }
 

@@ -117,6 +117,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_StockAgeing, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_AGEING });
             add(DataAccess.GetQuerySubType.Rpt_StockValuationDetail_Balance, "", "ST.branch_id", new[] { AbMenuMaster.STOCK_VALUATION_DETAIL });
             add(DataAccess.GetQuerySubType.Rpt_ItemMovementAnalysis, "", "ST.branch_id", new[] { AbMenuMaster.RPT_ITEM_MOVEMENT });
+            add(DataAccess.GetQuerySubType.Rpt_GeneratePaySlip, "", null, new[] { AbMenuMaster.RPT_PAY_SLIP_EMPLOYEE });
             dicMenuReport = dic;
             return dic;
         }
@@ -151,6 +152,12 @@ namespace ABServer
                 list.Add(new QueryParamML(ParamTypeML.Int, (int)kind));
             }
             list.Add(new QueryParamML(ParamTypeML.ReplaceInQuery, condition));
+            if (query_type == DataAccess.GetQuerySubType.Rpt_GeneratePaySlip)
+            {
+                // The pay slip's month and year.
+                list.Add(new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(filter_data.month.value)));
+                list.Add(new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(filter_data.year.value)));
+            }
             return list;
         }
 

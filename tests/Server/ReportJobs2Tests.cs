@@ -111,5 +111,30 @@ namespace Tests.Server
             JToken einvoice = JArray.Parse(company.CallOk("ABReportService", "DownloadEInvoiceJson?voucher_ids=" + Uri.EscapeDataString("'" + sale + "'"))).Single();
             Assert.Equal(new[] { "B2B", buyer, "INV" }, new[] { (string)einvoice["TranDtls"]["SupTyp"], (string)einvoice["BuyerDtls"]["Gstin"], (string)einvoice["DocDtls"]["Typ"] });
         }
+
+        [Fact]
+        public void Pay_slip_of_a_processed_month_holds_the_employee_and_the_payroll()
+        {
+            string code = "P" + DateTime.Now.ToString("HHmmssff");
+            string rows = new JArray(new JObject
+            {
+                ["name"] = "Employee " + code, ["code"] = code, ["joining_date"] = "01/11/2026", ["current_phone"] = "97" + code.Substring(1).PadLeft(8, '0'),
+                ["sal_ctc"] = "30000", ["sal_in_hand"] = "27000", ["sal_misc1"] = "20000", ["sal_misc2"] = "10000",
+            }).ToString(Formatting.None);
+            Assert.Equal("1", (string)company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(rows))["IDValue"]);
+            string emp = (string)JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=Employee&new_id=&master_type=Employee")).Single(e => (string)e["code"] == code)["ID"];
+            company.CallOk("ABDataService", "SaveUpdate_PayrollProcess?for_month=12&for_year=2026", new JArray(new JObject
+            {
+                ["emp_id"] = emp, ["paid_days"] = 30, ["ctc"] = 30000, ["in_hand"] = 27000, ["misc1"] = 18000, ["misc2"] = 9000, ["tds"] = 500, ["net_payable"] = 26500,
+            }));
+
+            JToken slip = JArray.Parse(company.CallOk("ABReportService", "GeneratePaySlip?view_id=&action=" + PrintOption.NoEmail,
+                new JObject { ["month"] = 12, ["year"] = 2026, ["employees_ids"] = emp })).Single();
+            Assert.Equal(new object[] { "Employee " + code, code, 12, 2026, 30000.0, 500.0, 26500.0 }, new object[] { (string)slip["name"], (string)slip["employee_code"],
+                (int)slip["tr_month"], (int)slip["tr_year"], (double)slip["ctc"], (double)slip["tds_deduction"], (double)slip["net_payable"] });
+
+            // Without the filter the slip is refused.
+            Assert.Equal((int)APIReturnCode.InvalidInputData, (int)company.Call("ABReportService", "GeneratePaySlip?view_id=&action=" + PrintOption.NoEmail)["ReturnCode"]);
+        }
     }
 }
