@@ -445,3 +445,14 @@ CREATE TABLE mst_mp_offer (
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_mp_offer_company (company_id, sorting)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Tally's voucher types of a company (name and the Tally type it is made from), as SaveTallyVoucherType keeps them.
+CREATE TABLE map_tally_vouchertype (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  tally_vtype_name varchar(200) NULL,
+  tally_parent_name varchar(200) NULL,
+  KEY ix_map_tally_vouchertype_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

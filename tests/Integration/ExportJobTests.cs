@@ -19,6 +19,23 @@ namespace Tests.Integration
             this.company = company;
         }
 
+        [Fact]
+        public void Tally_voucher_types_are_kept_with_a_document_category_each()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            JArray types = new JArray(new JObject { ["NAME"] = "GST Sales " + tag, ["PARENT"] = "Sales" }, new JObject { ["NAME"] = "Bank Payment " + tag, ["PARENT"] = "Payment" });
+            company.CallOk("ABDataService", "SaveTallyVoucherType", new JValue(types.ToString(Newtonsoft.Json.Formatting.None)));
+
+            JArray sales = JArray.Parse(company.CallOk("ABDataService", "GetTallyVoucherType?tally_default_vtype=Sales"));
+            Assert.Equal("GST Sales " + tag, (string)Assert.Single(sales)["tally_vtype_name"]);
+            Assert.Equal(((int)AbMenuMaster.Sales_Invoice).ToString(), company.Scalar("select master_type from mst_document_category where company_id = @c and name = 'GST Sales " + tag + "'"));
+
+            // A list without voucher types changes nothing.
+            JObject refused = company.Call("ABDataService", "SaveTallyVoucherType", new JValue("[]"));
+            Assert.Equal((int)APIReturnCode.InvalidData, (int)refused["ReturnCode"]);
+            Assert.Equal(2, JArray.Parse(company.CallOk("ABDataService", "GetTallyVoucherType?tally_default_vtype=")).Count);
+        }
+
         private string today = DateTime.Today.ToString("yyyy-MM-dd");
 
         private string Landlord(string name, string pan)
