@@ -116,7 +116,7 @@ namespace ABServer
             #region Users and roles
             // The user as the company keeps him, with the name of whom he reports to.
             m_ListGetSubQuery.Add(GetQuerySubType.GetUserInformation, new Query(
-                "select u.*, '' as pin, r.name as reporting_to_name from ent_user u left outer join ent_user r on r.id = u.reporting_to_id where u.id = @0"));
+                "select u.*, r.name as reporting_to_name from ent_user u left outer join ent_user r on r.id = u.reporting_to_id where u.id = @0"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetUserInformationFromEnterpriseDB, new Query(
                 "select u.id, u.default_company_id, u.login_name," + CurrentPassword("u") + "as user_password from enterprise.ent_user u where u.id = @0"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetUserMappingCompany, new Query(

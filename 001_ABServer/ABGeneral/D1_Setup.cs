@@ -118,6 +118,15 @@ namespace ABGeneral
         public AbAuthRuleMappingItemDetail salesman = new AbAuthRuleMappingItemDetail();
         [DataMember]
         public AbAuthRuleMappingItemDetail warehouse = new AbAuthRuleMappingItemDetail();
+
+        // A dimension the client leaves out has no mappings and not "all", as the initialisers make it.
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            branch = new AbAuthRuleMappingItemDetail(); brand = new AbAuthRuleMappingItemDetail(); document_category = new AbAuthRuleMappingItemDetail();
+            item_category = new AbAuthRuleMappingItemDetail(); item_group = new AbAuthRuleMappingItemDetail(); party_category = new AbAuthRuleMappingItemDetail();
+            project = new AbAuthRuleMappingItemDetail(); salesman = new AbAuthRuleMappingItemDetail(); warehouse = new AbAuthRuleMappingItemDetail();
+        }
     }
 
     [DataContract]
@@ -151,6 +160,9 @@ namespace ABGeneral
         public bool all;
         [DataMember]
         public List<string> ids = new List<string>();
+
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context) { ids = new List<string>(); }
     }
 
     [DataContract]

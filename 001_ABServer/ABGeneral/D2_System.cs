@@ -300,6 +300,14 @@ namespace ABGeneral
         [DataMember]
         public AbUserType user_type;
 
+        // A client leaves out the company list and reporting_to of a user who has none: they stay empty, as the initialisers make them.
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context)
+        {
+            company_id_list = new List<string>();
+            reporting_to = new AbIIDValue();
+        }
+
         public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete)
         {
             if (is_delete) return AbValidateData.IsValidGUID(id) ? AbDataClassHelper.Valid() : AbDataClassHelper.Invalid("id");

@@ -80,6 +80,7 @@ CREATE TABLE ent_user (
   state_name varchar(50) NULL,
   country varchar(50) NULL,
   address varchar(100) NULL,
+  pin varchar(10) NULL,
   image longblob NULL,
   email varchar(100) NULL,
   user_type int NOT NULL DEFAULT 0,

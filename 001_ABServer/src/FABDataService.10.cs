@@ -133,7 +133,8 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Int, user_info.inactive ? 1 : 0),
                     new QueryParamML(ParamTypeML.Int, user_info.otp_based_login ? 1 : 0),
                     new QueryParamML(ParamTypeML.Binary, user_info.user_signature),
-                    new QueryParamML(ParamTypeML.Guid, user_info.reporting_to.id)));
+                    new QueryParamML(ParamTypeML.Guid, user_info.reporting_to.id),
+                    new QueryParamML(ParamTypeML.String, user_info.pin, 10)));
 
                     SaveBinaryToPath(apiData, AbMenuMaster.User, user_info.id, user_info.image, "", false, is_new_mode, "");
                 }
@@ -153,7 +154,8 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.String, user_name),
                     new QueryParamML(ParamTypeML.Int, user_info.inactive ? 1 : 0),
                     new QueryParamML(ParamTypeML.Int, user_info.otp_based_login ? 1 : 0),
-                    new QueryParamML(ParamTypeML.Guid, user_info.reporting_to.id)));
+                    new QueryParamML(ParamTypeML.Guid, user_info.reporting_to.id),
+                    new QueryParamML(ParamTypeML.String, user_info.pin, 10)));
 
                     lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.UpdateUserInEnterpriseDB,
                     new QueryParamML(ParamTypeML.Guid, user_info.id),
