@@ -133,7 +133,7 @@ namespace ABGeneral
         ApplicationDb = Online,
         CentralReadDB = Static,
         CompanyMaster = Support,
-        CompanyOLAP = Online,
+        CompanyOLAP = Static,
         EnterpriseSchema = Online,
         GENERAL = Static,
         General = Static,

@@ -87,9 +87,11 @@ CREATE TABLE ent_partner_extension (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- The shared item catalogue GetItemForSalt searches without a company (by name, by salt, or the
--- items of the salt of items of a name): items with their group, category, salt and MRP.
+-- items of the salt of items of a name): items with their group, category, salt and MRP; a new
+-- company downloads items of its business from it (GetDownloadItemList, GetDownloadItemForSelectedIDs by numeric id).
 CREATE TABLE mst_item (
-  id char(36) NOT NULL PRIMARY KEY,
+  id int NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  business varchar(100) NULL,
   name varchar(200) NULL,
   group_name varchar(200) NULL,
   category varchar(200) NULL,
