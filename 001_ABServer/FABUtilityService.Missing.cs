@@ -446,7 +446,8 @@ namespace ABServer
         }
 
         /// <summary>
-        /// All rows of one table (name checked), as JSON.
+        /// All rows of one table (name checked) of the caller's database of db_type, as JSON: of a table
+        /// that keeps a company's (or an enterprise's) rows, those of the caller's company (enterprise).
         /// </summary>
         internal static ABServiceRetObject GetAllRecordsForTable(string table_name, DatabaseType db_type)
         {
@@ -454,8 +455,20 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : table_name");
             }
+            ABServiceRetObject ret_ext = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            APIExtendedData apiData = APIExtendedData.GetExtendedData(ret_ext, false);
+            if (apiData == null) return ret_ext;
             string error;
-            DataSet ds = FABDataService.GetMisc(null, "select * from " + table_name, db_type, out error);
+            DataSet dsColumns = FABDataService.GetMisc(apiData, "select column_name from information_schema.columns where table_schema = database() and table_name = '" + table_name + "'", db_type, out error);
+            if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
+            List<string> columns = ABConvert.IsEmptyDataSet(dsColumns) ? new List<string>() : dsColumns.Tables[0].Rows.Cast<DataRow>().Select(r => ABConvert.ToString(r[0]).ToLowerInvariant()).ToList();
+            string condition = "";
+            if (table_name == "ent_company") condition = " and id = '" + apiData.company_id + "'";
+            else if (columns.Contains("company_id")) condition = " and company_id = '" + apiData.company_id + "'";
+            else if (columns.Contains("enterprise_id")) condition = " and enterprise_id = '" + apiData.enterprise_id + "'";
+            DataSet ds = DataAccess.GetData(apiData, db_type, DataAccess.GetQuerySubType.GetAllRecordsForTable, out error,
+                new QueryParamML(ParamTypeML.ReplaceInQuery, table_name),
+                new QueryParamML(ParamTypeML.ReplaceInQuery, condition));
             if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
             ret.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);

@@ -43,5 +43,38 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_AuthScope?is_new_mode=true", new JObject { ["id"] = id, ["name"] = "North " + id.Substring(0, 4), ["module"] = 1 });
             Assert.Equal("North " + id.Substring(0, 4), company.Scalar("select name from auth_mst_criteria where id = '" + id + "'"));
         }
+
+        [Fact]
+        public void The_import_formats_are_handed_out_with_the_columns_the_import_reads()
+        {
+            byte[] customer = JToken.Parse(company.CallOk("ABImportService", "DownloadExcelImportFormat?master_type=Customer&format=")).ToObject<byte[]>();
+            using (var zip = new System.IO.Compression.ZipArchive(new System.IO.MemoryStream(customer)))
+            using (var sheet = new System.IO.StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()))
+                Assert.Contains("<t>billing_state</t>", sheet.ReadToEnd());
+            JArray formats = JArray.Parse(company.CallOk("ABUtilityService", "GetImportExcelFormats"));
+            Assert.Contains(formats, f => (string)f["file_name"] == "EmployeeMaster.xlsx");
+            Assert.Contains("No import format available", (string)company.Call("ABImportService", "DownloadExcelImportFormat?master_type=None&format=")["Message"]);
+        }
+
+        [Fact]
+        public void Items_downloaded_from_the_catalogue_are_those_of_the_ids_chosen()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            string id = company.Scalar("insert into enterprise.mst_item (business, name, group_name, category) values ('Grocery', 'Rice " + tag + "', 'Grains', 'Staples'); select last_insert_id()");
+            company.Scalar("insert into enterprise.mst_item (business, name, group_name, category) values ('Grocery', 'Wheat " + tag + "', 'Grains', 'Staples'); select 1");
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "GetDownloadItemList?business=Grocery&brand=Staples"));
+            Assert.Contains(listed, i => (string)i["name"] == "Wheat " + tag);
+            JArray chosen = JArray.Parse(company.CallOk("ABDataService", "GetDownloadItemForSelectedIDs", new JArray(int.Parse(id))));
+            Assert.Equal("Rice " + tag, (string)chosen.Single()["name"]);
+        }
+
+        [Fact]
+        public void All_records_of_a_company_table_are_those_of_the_company()
+        {
+            JArray rows = JArray.Parse(company.CallOk("ABDataService", "GetAllRecordsForTable?table_name=mst_ledger&db_type=Online"));
+            Assert.NotEmpty(rows);
+            Assert.All(rows, r => Assert.Equal(company.CompanyId, (string)r["company_id"]));
+            Assert.Contains("table_name", (string)company.Call("ABDataService", "GetAllRecordsForTable?table_name=mst_ledger;drop&db_type=Online")["Message"]);
+        }
     }
 }
