@@ -73,6 +73,8 @@ CREATE TABLE ent_user (
   default_company_id char(36) NULL,
   user_type int NOT NULL DEFAULT 0,
   sync_state int NOT NULL DEFAULT 0,
+  -- the user's e-mail as the backup reads it
+  email_id varchar(50) AS (email) VIRTUAL,
   UNIQUE KEY ux_ent_user_login (login_name),
   KEY ix_ent_user_enterprise (enterprise_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
