@@ -76,5 +76,80 @@ namespace Tests.Server
             Assert.All(rows, r => Assert.Equal(company.CompanyId, (string)r["company_id"]));
             Assert.Contains("table_name", (string)company.Call("ABDataService", "GetAllRecordsForTable?table_name=mst_ledger;drop&db_type=Online")["Message"]);
         }
+
+        [Fact]
+        public void A_backup_of_the_company_is_handed_back_and_a_hosted_backup_request_is_refused_here()
+        {
+            JObject backup = company.Call("ABUtilityService", "BackupRequestForClientHosted");
+            string zip_text = CompanyFixture.Ok(backup);
+            Assert.EndsWith(".zip", (string)backup["JsonDataTableExtn"]);
+            Assert.Contains("mst_ledger.csv", zip_text);
+            Assert.Contains("Hosted Mode", (string)company.Call("ABUtilityService", "BackupRequestForFentemexHosted")["Message"]);
+            JArray files = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanyBackupScript?company_id=" + company.CompanyId + "&for_sql=true&key="));
+            Assert.Contains(files, f => ((string)f).EndsWith("Enterprise_Data.txt"));
+        }
+
+        [Fact]
+        public void The_sample_company_keeps_its_data_and_its_dates_are_brought_forward()
+        {
+            Assert.Contains("Sample Company - Can not modify data", (string)company.Call("ABUtilityService", "SampleCompanySaveData")["Message"]);
+            Assert.Equal(0, (int)company.Call("ABDataService", "UpdateSampleCompanyDate")["ReturnCode"]);
+        }
+
+        [Fact]
+        public void A_sales_invoice_of_a_company_that_authorises_the_caller_is_pulled_once_its_item_is_mapped()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), item = Guid.NewGuid().ToString(), party = Guid.NewGuid().ToString(), hsn = Guid.NewGuid().ToString();
+            string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", new JObject
+            {
+                ["id"] = hsn, ["name"] = "847130", ["tax_detail"] = new JArray(new JObject { ["effective_from"] = "2024-04-01", ["tax_code"] = new JObject { ["id"] = tax } }),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Scanner " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["gst_classification_id"] = hsn,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+            {
+                ["id"] = party, ["name"] = "Branch " + party.Substring(0, 6), ["shipping_address_same"] = true,
+                ["billing_address"] = new JObject { ["address"] = "2 Lake Road", ["pin"] = "411002", ["country"] = "IN", ["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '27'") },
+            });
+            // Bought first (the company allows no negative stock), then sold to the customer.
+            string vendor = Guid.NewGuid().ToString(), location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Supplier&is_new_mode=true", new JObject
+            {
+                ["id"] = vendor, ["name"] = "Maker " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "1 Mill Road", ["country"] = "IN" },
+            });
+            Func<string, string, JObject> invoice = (to, gl) => new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = to }, ["location"] = new JObject { ["id"] = location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["qty"] = 1.0, ["rate"] = 300.0, ["amount"] = 300.0, ["taxable"] = 300.0, ["item"] = new JObject { ["id"] = item },
+                    ["unit"] = new JObject { ["id"] = unit }, ["tax"] = new JObject { ["id"] = tax },
+                    ["warehouse"] = new JObject { ["id"] = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1") },
+                    ["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + gl + "'") },
+                }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 300.0, ["tax_amount_total"] = 36.0, ["bill_value"] = 336.0, ["bill_amount"] = 336.0 },
+            };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", invoice(vendor, "Purchase"));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", invoice(party, "Sales"));
+
+            // The company authorises itself, with the customer its sales to it are made to.
+            string code = company.Scalar("select code from enterprise.ent_company where id = @c");
+            company.CallOk("ABConfigurationService", "SaveAuthoriseCompanyToPullData", new JArray(new JObject { ["other_company_code"] = code, ["customer"] = new JObject { ["id"] = party }, ["vendor"] = new JObject() }));
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetCompaniesWhoAuthorizeMeToPullData")), c => (string)c["id"] == company.CompanyId);
+
+            string pull = "PullDataFromOtherCompany?pull_type=Invoice&from_company_id=" + company.CompanyId + "&from_date=" + today + "&to_date=" + today;
+            JObject unmapped = company.Call("ABDataService", pull);
+            Assert.Equal("Unmapped Item Found", (string)unmapped["Message"]);
+            Assert.Equal(item, (string)JArray.Parse((string)unmapped["JsonDataTable"]).Single()["from_item_id"]);
+            company.CallOk("ABConfigurationService", "SaveUnmappedItemAccrossCompany?from_company_id=" + company.CompanyId,
+                new JArray(new JObject { ["from_item_id"] = item, ["mapped_item_id"] = item }));
+            JObject line = (JObject)JArray.Parse(company.CallOk("ABDataService", pull)).Single();
+            Assert.Equal(new[] { item, item }, new[] { (string)line["item_id"], (string)line["cur_item_id"] });
+        }
     }
 }
