@@ -150,7 +150,7 @@ namespace Integration
                     webRequest.Method = "POST";
                     webRequest.Headers.Add("X-Cf-Signature", "");
                     webRequest.Headers.Add("X-Client-Secret", setup.client_secret);
-                    webRequest.Headers.Add("X-Client-Id ", setup.client_id);
+                    webRequest.Headers.Add("X-Client-Id", setup.client_id);
                 }
                 else if (urltype == url_type.GetBalance || urltype == url_type.GetBeneficieryID)
                 {
@@ -196,8 +196,8 @@ namespace Integration
         #endregion
         #region INTG
         /// <summary>
-        /// Calls the authorize endpoint with an empty JSON body. It returns Ok with an empty data
-        /// string when status is SUCCESS.
+        /// Calls the authorize endpoint with an empty JSON body. It returns Ok with the bearer token
+        /// (the Authorization header of the calls after it) as its data when status is SUCCESS.
         /// </summary>
         static IntegrationRetObject GetToken(IntegrationSetup setup)
         {
@@ -220,7 +220,9 @@ namespace Integration
                 ABLogger.LogException(MethodBase.GetCurrentMethod(), null, "Cash Free Get Token Failure : " + result, "");
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + jsonResult.message);
             }
-            return new IntegrationRetObject(IntegrationReturnCode.Ok, "");
+            IntegrationRetObject token = new IntegrationRetObject(IntegrationReturnCode.Ok, "");
+            token.JsonDataTable = "Bearer " + (string)jsonResult.data.token;
+            return token;
         }
         /// <summary>
         /// Puts data.balance from the response into JsonDataTable when the call succeeds.
@@ -396,9 +398,10 @@ namespace Integration
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + jsonResult.message);
             }
             getTokenResult = new IntegrationRetObject(IntegrationReturnCode.Ok, "");
-            // ClassToJson turns data back into a JSON string, so callers can read any field the
+            // data is turned back into a JSON string (it is a parsed JSON object, which the data
+            // contract serializer of ClassToJson does not write), so callers can read any field the
             // service returns without new code here.
-            getTokenResult.JsonDataTable = IntegrationConvert.ClassToJson(jsonResult.data);
+            getTokenResult.JsonDataTable = JsonConvert.SerializeObject(jsonResult.data);
             return getTokenResult;
         }
         #endregion

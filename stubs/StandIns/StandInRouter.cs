@@ -16,6 +16,8 @@ namespace StandIns
         public readonly WhatsAppStandIn WhatsApp = new WhatsAppStandIn();
         public readonly IndiamartStandIn Indiamart = new IndiamartStandIn();
         public readonly ExpressTdsStandIn ExpressTds = new ExpressTdsStandIn();
+        public readonly IciciStandIn Icici = new IciciStandIn();
+        public readonly CashfreeStandIn Cashfree = new CashfreeStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -79,6 +81,10 @@ namespace StandIns
             }
             if (r.Path.StartsWith("/api/v1/auth/") || r.Path.StartsWith("/api/v1/deductors"))
                 return ExpressTds.Handle(r);
+            if (r.Path.StartsWith("/api/Corporate/CIB/v1/"))
+                return Icici.Handle(r);
+            if (r.Path.StartsWith("/payout/v1/"))
+                return Cashfree.Handle(r);
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };

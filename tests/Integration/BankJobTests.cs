@@ -1,0 +1,170 @@
+using System;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// Bank jobs through the running host against the bank's stand-in: the company's ICICI corporate banking set up
+    /// (the bank's certificate and the corporate's key where the server reads them, the corporate id and URN saved as
+    /// the bank ledger's integration setup), a vendor payment sent to the bank, its status and UTR read back into the
+    /// payment, and the bank account's statement fetched with the payment among its lines; a vendor paid out through
+    /// Cashfree Payouts with the company's saved client id and secret.
+    /// </summary>
+    [Collection("Company")]
+    public class BankJobTests
+    {
+        private readonly CompanyFixture company;
+        private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public BankJobTests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private static AsymmetricCipherKeyPair KeyPair()
+        {
+            var generator = new RsaKeyPairGenerator();
+            generator.Init(new KeyGenerationParameters(new SecureRandom(), 4096));
+            return generator.GenerateKeyPair();
+        }
+
+        private static Org.BouncyCastle.X509.X509Certificate Certificate(AsymmetricCipherKeyPair keys, string name)
+        {
+            var generator = new X509V3CertificateGenerator();
+            generator.SetSerialNumber(BigInteger.ValueOf(DateTime.Now.Ticks));
+            generator.SetIssuerDN(new X509Name("CN=" + name));
+            generator.SetSubjectDN(new X509Name("CN=" + name));
+            generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            generator.SetNotAfter(DateTime.UtcNow.AddYears(1));
+            generator.SetPublicKey(keys.Public);
+            return generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
+        }
+
+        /// <summary>The bank's certificate and the corporate's key file where the host reads them (ServiceSupport\Configuration beside its folder), the keys given to the stand-in.</summary>
+        private void IciciKeys(StandInRouter router)
+        {
+            AsymmetricCipherKeyPair bank = KeyPair(), corporate = KeyPair();
+            string folder = Directory.GetParent(Path.GetDirectoryName(company.Host.Exe)).FullName + "\\ServiceSupport\\Configuration";
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(folder + "\\ICICIEncryptProd.txt", Certificate(bank, "ICICI Bank").GetEncoded());
+            Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+            store.SetKeyEntry("corporate", new AsymmetricKeyEntry(corporate.Private), new[] { new X509CertificateEntry(Certificate(corporate, "Corporate")) });
+            using (FileStream file = File.Create(folder + "\\ICICIDeCrypt.pfx"))
+                store.Save(file, "<CERTIFICATE_PASSWORD_2>".ToCharArray(), new SecureRandom());
+            router.Icici.BankKey = DotNetUtilities.ToRSA((RsaPrivateCrtKeyParameters)bank.Private);
+            router.Icici.CorporateKey = DotNetUtilities.ToRSA((RsaKeyParameters)corporate.Public);
+        }
+
+        [Fact]
+        public void Vendor_payment_goes_to_ICICI_and_its_UTR_and_statement_come_back()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), account = "0001" + DateTime.Now.Ticks % 100000000;
+            string bank = Guid.NewGuid().ToString(), vendor = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = "ICICI Current " + tag, ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "IC" + tag }, ["bank_acct_no"] = account,
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=" + bank + "&user_id=&IntType=ICICI_Payment",
+                JToken.FromObject(JsonConvert.SerializeObject(new { corp_id = "CORP" + tag, urn = "URN" + tag })));
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", JObject.FromObject(new AbIPartyMaster
+            {
+                id = vendor, name = "Vendor " + tag, shipping_address_same = true, bank_account_no = "50100" + tag.Substring(0, 6).GetHashCode().ToString("D10").Replace("-", "9"), bank_rtgs_no = "HDFC0000123",
+                billing_address = new ABAddressInfo { address = "1 Mill Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") },
+            }));
+            string payment = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = payment, ["vdate"] = today, ["party"] = new JObject { ["id"] = vendor }, ["cash_bank"] = new JObject { ["id"] = bank },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = 1500.0, ["payment_detail"] = new JArray(),
+            });
+
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            IciciKeys(router);
+            using (StandInServer icici = OutsideServices.Start(company, router, "icici_cib_url"))
+            {
+                // The client sends the payments waiting for the bank with the bank ledger's corporate id and URN.
+                JObject setup = JObject.Parse((string)JObject.Parse(company.CallOk("ABConfigurationService", "Display_Integration_Config?bank_id=" + bank + "&user_id=&IntType=ICICI_Payment"))["config_value"]);
+                JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetPaymentsPendingForInitiation?bank_id=" + bank + "&payment_status=NONE"));
+                JObject sent = (JObject)pending.Single(p => (string)p["transaction_id"] == payment);
+                Assert.Equal(new object[] { account, 1500.0, "HDFC0000123" }, new object[] { (string)sent["debit_account"], (double)sent["amount"], (string)sent["ifsc_code"] });
+                sent["corp_id"] = setup["corp_id"];
+                sent["urn"] = setup["urn"];
+                sent["user_id"] = "USER1";
+                sent["bank_otp"] = "";
+
+                // Without the beneficiary's account the bank takes nothing.
+                JObject blank = (JObject)sent.DeepClone();
+                blank["credit_account"] = "";
+                blank["transaction_id"] = Guid.NewGuid().ToString();
+                JObject refused = JArray.Parse(company.CallOk("ABDataService", "ICICI_Payment_TransactionRequest", new JArray(blank))).Cast<JObject>().Single();
+                Assert.NotEqual((int)APIReturnCode.Success, (int)refused["ReturnCode"]);
+                Assert.Contains("Beneficiary account", (string)refused["error_message"]);
+
+                JObject done = JArray.Parse(company.CallOk("ABDataService", "ICICI_Payment_TransactionRequest", new JArray(sent))).Cast<JObject>().Single();
+                Assert.True((int)done["ReturnCode"] == (int)APIReturnCode.Success, done.ToString());
+                string utr = router.Icici.Entries.Single().Utr;
+                Assert.Equal(utr, (string)done["utr_no"]);
+
+                JObject status = JArray.Parse(company.CallOk("ABDataService", "ICICI_Payment_TransactionStatus", new JArray(sent))).Cast<JObject>().Single();
+                Assert.Equal(utr, (string)status["utr_no"]);
+                company.CallOk("ABDataService", "Update_PaymentStatus", new JArray(new JObject { ["transaction_id"] = payment, ["payment_status"] = (int)AbPaymentStatus.PAYMENT_DISBURSE, ["ChequeNo"] = (string)status["utr_no"] }));
+                Assert.Equal(utr, company.Scalar("select cheque_no from tr_payment where id = '" + payment + "'"));
+                Assert.Null(company.CallOk("ABDataService", "GetPaymentsPendingForInitiation?bank_id=" + bank + "&payment_status=NONE"));
+
+                // The account's statement holds the transfer, a debit with its UTR, to be reconciled.
+                JArray lines = JArray.Parse(company.CallOk("ABDataService", "ICICI_Payment_GetStatement", new JObject
+                {
+                    ["corp_id"] = setup["corp_id"], ["urn"] = setup["urn"], ["user_id"] = "USER1", ["bank_acct_no"] = account, ["from_date"] = today, ["to_date"] = today,
+                }));
+                JObject line = (JObject)lines.Single();
+                Assert.Equal(new object[] { 0, 1500.0 }, new object[] { (int)line["debit_credit"], (double)line["amount"] });
+                Assert.Contains(utr, (string)line["remark"]);
+            }
+        }
+
+        [Fact]
+        public void Vendor_is_paid_out_through_Cashfree_from_the_payout_balance()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), client = "CF" + tag;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=CashFree",
+                JToken.FromObject(JsonConvert.SerializeObject(new { client_id = client, client_secret = "secret" + tag })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Cashfree.Accounts[client] = new CashfreeStandIn.Account { Secret = "secret" + tag, Balance = 10000 };
+            using (StandInServer cashfree = OutsideServices.Start(company, router, "cashfree_production_url"))
+            {
+                Assert.Equal("10000.00", company.CallOk("ABDataService", "CashFree_GetBalance"));
+
+                // A payee without a bank account (or VPA) is not registered.
+                JObject refused = company.Call("ABDataService", "CashFree_AddBeneficiery", new JObject { ["beneId"] = "V" + tag, ["name"] = "Vendor " + tag, ["bankAccount"] = "", ["ifsc"] = "HDFC0000123" });
+                Assert.NotEqual((int)APIReturnCode.Success, (int)refused["ReturnCode"]);
+                Assert.Contains("valid Bank Account", (string)refused["Message"]);
+
+                company.CallOk("ABDataService", "CashFree_AddBeneficiery", new JObject { ["beneId"] = "V" + tag, ["name"] = "Vendor " + tag, ["email"] = "v@example.com", ["phone"] = "9812345678", ["bankAccount"] = "50100123456", ["ifsc"] = "HDFC0000123", ["address1"] = "1 Mill Road" });
+                JObject paid = JObject.Parse(company.CallOk("ABDataService", "CashFree_Transfer", new JObject
+                {
+                    ["beneId"] = "V" + tag, ["amount"] = 2500.0, ["transferId"] = "T" + tag, ["transferMode"] = 0, ["remarks"] = "Bill 17", ["bankAccount"] = "50100123456", ["ifsc"] = "HDFC0000123",
+                }));
+                Assert.Equal((string)router.Cashfree.Accounts[client].Transfers.Single()["utr"], (string)paid["utr"]);
+                Assert.Equal("7500.00", company.CallOk("ABDataService", "CashFree_GetBalance"));
+            }
+        }
+    }
+}
