@@ -393,6 +393,7 @@ namespace ABServer
                 " else update ntr_notification_read set updated_at = @1 where notification_id = @4 and user_id = @5"));
 
             m_ListSetSubQuery.Add(SetQuerySubType.Delete_AttachmentMobile, new Query("delete from et_document_attachment where vid = @0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteGeneralAttachment, new Query("delete from et_document_attachment where enterprise_id = @0 and company_id = @1 and id = @2"));
 
             m_ListSetSubQuery.Add(SetQuerySubType.Save_EmailSMSTemplate, new Query(UpsertText("con_setup_email_sms_template", "id = @0",
                 "id, updated_at, enterprise_id, company_id, name, subject, message, vtype, mode, dlt_approval_id, send_on, cc, bcc, attachment_required, " +

@@ -450,6 +450,8 @@ namespace ABServer
                 case AbMenuMaster.LateInRule:
                 case AbMenuMaster.EarlyOutRule:
                     return DataAccess.SetQuerySubType.DeleteEmployeeLateEarlyRule;
+                case AbMenuMaster.Attachment:
+                    return DataAccess.SetQuerySubType.DeleteGeneralAttachment;
             }
             // Every name the type goes by, as the enum spells them.
             foreach (string name in Enum.GetNames(typeof(AbMenuMaster)).Where(n => (AbMenuMaster)Enum.Parse(typeof(AbMenuMaster), n) == master_type))

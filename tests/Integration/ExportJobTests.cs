@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
 using StandIns;
@@ -34,6 +35,23 @@ namespace Tests.Integration
             JObject refused = company.Call("ABDataService", "SaveTallyVoucherType", new JValue("[]"));
             Assert.Equal((int)APIReturnCode.InvalidData, (int)refused["ReturnCode"]);
             Assert.Equal(2, JArray.Parse(company.CallOk("ABDataService", "GetTallyVoucherType?tally_default_vtype=")).Count);
+        }
+
+        [Fact]
+        public void Attachment_of_an_invoice_is_listed_and_deleted()
+        {
+            string[] invoice = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            company.CallOk("ABDataService", "Save_Attachment?vid=" + invoice[0] + "&vtype=" + (int)AbMenuMaster.SalesInvoice + "&vno=" + invoice[1], new JObject
+            {
+                ["file_name"] = "po.txt", ["description"] = "Buyer's order", ["base64string_attachment"] = "data:text/plain;base64," + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("PO 4471")),
+            });
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "List_Attachment?vtype=" + (int)AbMenuMaster.SalesInvoice));
+            JToken mine = Assert.Single(listed, a => (string)a["vid"] == invoice[0]);
+            Assert.Equal("po.txt", (string)mine["file_name"]);
+
+            company.CallOk("ABDataService", "Delete_Attachment?id=" + mine["id"] + "&remark=wrong file");
+            string left = company.CallOk("ABDataService", "List_Attachment?vtype=" + (int)AbMenuMaster.SalesInvoice);
+            Assert.True(left == null || JArray.Parse(left).All(a => (string)a["vid"] != invoice[0]), left);
         }
 
         private string today = DateTime.Today.ToString("yyyy-MM-dd");
