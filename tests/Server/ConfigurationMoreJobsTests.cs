@@ -86,7 +86,14 @@ namespace Tests.Server
             Assert.Contains("mst_ledger.csv", zip_text);
             Assert.Contains("Hosted Mode", (string)company.Call("ABUtilityService", "BackupRequestForFentemexHosted")["Message"]);
             JArray files = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanyBackupScript?company_id=" + company.CompanyId + "&for_sql=true&key="));
-            Assert.Contains(files, f => ((string)f).EndsWith("Enterprise_Data.txt"));
+            string script = files.Select(f => ((string)f).Replace('\\', '/')).Single(f => f.EndsWith("Enterprise_Data.txt"));
+
+            // The item groups of the script, restored on the company after one was renamed, are back as they were.
+            string[] lines = System.IO.File.ReadAllLines(script).SkipWhile(l => !l.StartsWith("Delete From mst_item_group ")).TakeWhile((l, i) => i == 0 || !l.StartsWith("Delete From ")).ToArray();
+            string group = company.Scalar("select id from mst_item_group where company_id = @c order by name limit 1"), name = company.Scalar("select name from mst_item_group where id = '" + group + "'");
+            company.Scalar("update mst_item_group set name = 'Renamed' where id = '" + group + "'; select 1");
+            Assert.Equal("[]", company.CallOk("ABUtilityService", "RestoreCompanyScript?company_id=" + company.CompanyId + "&db_type=Online&binary_data=false", new JArray(lines)));
+            Assert.Equal(name, company.Scalar("select name from mst_item_group where id = '" + group + "'"));
         }
 
         [Fact]
