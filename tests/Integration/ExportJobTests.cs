@@ -112,11 +112,17 @@ namespace Tests.Integration
                 company.CallOk("ABDataService", "ExpressTDS_Signup?otp=" + otp + "&otp_verification_id=" + verification, setup);
                 Assert.Equal((string)basic["company_name"], router.ExpressTds.Accounts[mobile].Organization);
                 Assert.False(string.IsNullOrEmpty(company.CallOk("ABDataService", "ExpressTDS_Login")));
+                // An account saved with a mistyped password does not log in; saved again as it is, it does.
+                JObject kept = JObject.Parse((string)JObject.Parse(company.CallOk("ABConfigurationService", "Display_Integration_Config?bank_id=&user_id=&IntType=ExpressTDS"))["config_value"]);
+                company.CallOk("ABDataService", "SaveExpressTDSConfig", new JObject(kept) { ["password"] = "wrong" });
+                Assert.Contains("Invalid login credential", (string)company.Call("ABDataService", "ExpressTDS_Login")["Message"]);
+                company.CallOk("ABDataService", "SaveExpressTDSConfig", kept);
 
                 // The account's deductor of the company's TAN gives the page of its returns, and is kept for the next calls.
                 router.ExpressTds.Accounts[mobile].Deductors.Add(new JObject { ["id"] = "ded" + tag.Substring(0, 6), ["tan"] = tan, ["name"] = "Asha Rao" });
                 string page = company.CallOk("ABDataService", "ExpressTDS_GetTDSReturnDetail");
                 Assert.EndsWith("/app/deductors/ded" + tag.Substring(0, 6) + "/returns", page);
+                Assert.EndsWith("/app/deductors/ded" + tag.Substring(0, 6) + "/challans", company.CallOk("ABDataService", "ExpressTDS_GetTDSPaymentDetail"));
                 Assert.Equal("ded" + tag.Substring(0, 6), company.Scalar("select deductor_id from con_setup_general where company_id = @c"));
 
                 // The day's deductions go into the 26Q return of their quarter: the rent paid to a landlord with a PAN is
