@@ -52,6 +52,16 @@ namespace Tests.Integration
             company.CallOk("ABDataService", "Delete_Attachment?id=" + mine["id"] + "&remark=wrong file");
             string left = company.CallOk("ABDataService", "List_Attachment?vtype=" + (int)AbMenuMaster.SalesInvoice);
             Assert.True(left == null || JArray.Parse(left).All(a => (string)a["vid"] != invoice[0]), left);
+
+
+            // The mobile app's photo of the same invoice, saved and removed by the invoice's id.
+            string photo = Convert.ToBase64String(System.Text.Encoding.ASCII.GetBytes("Signed photo"));
+            company.CallOk("ABDataService", "Save_AttachmentMobile?vid=" + invoice[0] + "&vtype=" + (int)AbMenuMaster.SalesInvoice + "&vno=" + invoice[1]
+                + "&file_name=signed.jpg&attachment=" + Uri.EscapeDataString(photo));
+            JObject shown = company.Call("ABDataService", "Display_Attachment?id=" + invoice[0]);
+            Assert.Equal("signed.jpg", (string)JObject.Parse(CompanyFixture.Ok(shown))["file_name"]);
+            company.CallOk("ABDataService", "Delete_AttachmentMobile?vid=" + invoice[0]);
+            Assert.Equal("0", company.Scalar("select count(*) from et_document_attachment where vid = '" + invoice[0] + "'"));
         }
 
         private string today = DateTime.Today.ToString("yyyy-MM-dd");
