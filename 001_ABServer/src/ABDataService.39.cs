@@ -120,8 +120,6 @@ namespace ABServer
         #region HDFC
         public ABServiceRetObject HDFC_Payment_TransactionRequest(List<Integration.HDFC.PaymentTransactionRequest> lstInfo)
         {
-            lstInfo = new List<Integration.HDFC.PaymentTransactionRequest>();
-            lstInfo.Add(new Integration.HDFC.PaymentTransactionRequest());
             if (lstInfo == null || lstInfo.Count <= 0)
             {
                 return new ABServiceRetObject(APIReturnCode.Error, "Invalid Input: lstInfo");
@@ -138,12 +136,7 @@ namespace ABServer
 
                 List<Integration.HDFC.PaymentTransactionRequestResponse> lstResp = new List<Integration.HDFC.PaymentTransactionRequestResponse>();
                 Integration.HDFC.Setup setup = ABBankIntegration.HDFC.GetSetup(extn, out bank_id);
-                setup = new Integration.HDFC.Setup();
-                setup.cust_id = "";
-                setup.is_production = false;
-                setup.password = "HDFC_PASSWORD_PLACEHOLDER";
-                setup.scope = "OJAS";
-                setup.user_name = "HDFC_USER_NAME_PLACEHOLDER";
+                if (setup == null) { return new ABServiceRetObject(APIReturnCode.Error, bank_id); }
 
                 ABServiceRetObject rett = FABDataService.ReturnFromIntegration
                         (Integration.HDFC.Transaction(lstInfo, setup));

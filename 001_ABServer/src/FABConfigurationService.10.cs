@@ -262,8 +262,10 @@ namespace ABServer
                 {
                     // Bank integrations always filter by both bank and user. A null user_id
                     // becomes an empty string, so the filter matches rows stored with an empty
-                    // user rather than dropping the user condition.
-                    querySubType += " and bank_id = '" + ABConvert.ToGuid(bank_id) + "' and user_id = '" + MySqlHelper.EscapeString(user_id ?? "") + "' ";
+                    // user rather than dropping the user condition. A setup saved without a bank
+                    // (a company-wide payout account) is kept with no bank id.
+                    querySubType += (string.IsNullOrWhiteSpace(bank_id) ? " and bank_id is null" : " and bank_id = '" + ABConvert.ToGuid(bank_id) + "'")
+                        + " and user_id = '" + MySqlHelper.EscapeString(user_id ?? "") + "' ";
                 }
                 else if (IntType == AbIntegrationType.Tally || IntType == AbIntegrationType.Encryption)
                 {

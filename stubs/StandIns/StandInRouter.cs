@@ -18,6 +18,8 @@ namespace StandIns
         public readonly ExpressTdsStandIn ExpressTds = new ExpressTdsStandIn();
         public readonly IciciStandIn Icici = new IciciStandIn();
         public readonly CashfreeStandIn Cashfree = new CashfreeStandIn();
+        public readonly WooCommerceStandIn WooCommerce = new WooCommerceStandIn();
+        public readonly HdfcStandIn Hdfc = new HdfcStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -85,6 +87,10 @@ namespace StandIns
                 return Icici.Handle(r);
             if (r.Path.StartsWith("/payout/v1/"))
                 return Cashfree.Handle(r);
+            if (r.Path == "/wp-json/wc/v3/orders")
+                return WooCommerce.Handle(r);
+            if (r.Path == "/oauth/token" || r.Path == "/api/payments/v1/transfer")
+                return Hdfc.Handle(r);
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };

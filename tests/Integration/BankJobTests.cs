@@ -24,7 +24,9 @@ namespace Tests.Integration
     /// (the bank's certificate and the corporate's key where the server reads them, the corporate id and URN saved as
     /// the bank ledger's integration setup), a vendor payment sent to the bank, its status and UTR read back into the
     /// payment, and the bank account's statement fetched with the payment among its lines; a vendor paid out through
-    /// Cashfree Payouts with the company's saved client id and secret.
+    /// Cashfree Payouts with the company's saved client id and secret; payments through HDFC's payout API with the saved
+    /// corporate user; a WooCommerce shop's orders of a day pulled with
+    /// its saved consumer key and secret and offered for making into orders.
     /// </summary>
     [Collection("Company")]
     public class BankJobTests
@@ -164,6 +166,64 @@ namespace Tests.Integration
                 }));
                 Assert.Equal((string)router.Cashfree.Accounts[client].Transfers.Single()["utr"], (string)paid["utr"]);
                 Assert.Equal("7500.00", company.CallOk("ABDataService", "CashFree_GetBalance"));
+            }
+        }
+
+        private static JObject WooOrder(int id, DateTime at, string sku, double qty, double price)
+        {
+            return new JObject
+            {
+                ["id"] = id, ["number"] = id.ToString(), ["status"] = "processing", ["currency"] = "INR", ["date_created"] = at.ToString("yyyy-MM-ddTHH:mm:ss"), ["discount_total"] = "0.00",
+                ["shipping_total"] = "40.00", ["prices_include_tax"] = true, ["customer_id"] = 17, ["payment_method_title"] = "Cash on delivery",
+                ["billing"] = new JObject { ["first_name"] = "Ravi", ["last_name"] = "Kumar", ["city"] = "Pune", ["state"] = "MH", ["postcode"] = "411001", ["country"] = "IN", ["email"] = "ravi@example.com", ["phone"] = "9812345678" },
+                ["shipping"] = new JObject { ["city"] = "Pune", ["state"] = "MH", ["postcode"] = "411001" },
+                ["line_items"] = new JArray(new JObject { ["product_id"] = 93, ["variation_id"] = 0, ["sku"] = sku, ["price"] = price, ["quantity"] = qty, ["subtotal"] = (qty * price).ToString("0.00"), ["total"] = (qty * price - 10).ToString("0.00") }),
+            };
+        }
+
+        [Fact]
+        public void Shop_orders_of_the_day_are_pulled_from_WooCommerce()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "shop-" + tag, key = "ck_" + tag;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = key, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 0 })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WooCommerce.Shops[key] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            int first = Math.Abs(tag.GetHashCode()) % 100000000;
+            router.WooCommerce.Shops[key].Orders.Add(WooOrder(first, DateTime.Today.AddHours(11), "SKU-" + tag, 3, 250));
+            router.WooCommerce.Shops[key].Orders.Add(WooOrder(first + 1, DateTime.Today.AddDays(-9), "SKU-OLD", 1, 99));
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
+                JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetWooCommercePendingOrderForProcess?pending_for=eMenu_MOB_Order"));
+                JObject line = (JObject)pending.Single(o => (string)o["shop_name"] == shop);
+                Assert.Equal(new object[] { first.ToString(), "SKU-" + tag, 3.0, 250.0, 10.0, "Ravi" },
+                    new object[] { (string)line["WooCommerce_id"], (string)line["det_sku"], (double)line["det_fulfillable_quantity"], (double)line["det_price"], (double)line["det_total_discount"], (string)line["customer_first_name"] });
+
+                // A shop whose secret is not the shop's gets nothing.
+                router.WooCommerce.Shops[key].Secret = "changed";
+                Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today)["ReturnCode"]);
+            }
+        }
+
+        [Fact]
+        public void Payments_go_to_HDFC_with_the_saved_corporate_user_and_come_back_with_their_UTR()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=HDFC_Payout",
+                JToken.FromObject(JsonConvert.SerializeObject(new { cust_id = "C" + tag, user_name = "U" + tag, password = "P" + tag, scope = "PAYOUT", is_production = false })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Hdfc.Users["U" + tag] = "P" + tag;
+            using (StandInServer hdfc = OutsideServices.Start(company, router, "hdfc_uat_url"))
+            {
+                // Of two payments, the one without the beneficiary's account is refused and the other made.
+                JObject answer = JArray.Parse(company.CallOk("ABDataService", "HDFC_Payment_TransactionRequest", new JArray(
+                    new JObject { ["transaction_id"] = "A" + tag, ["debit_account"] = "50200011112222", ["credit_account"] = "", ["payee_name"] = "Vendor A", ["ifsc_code"] = "SBIN0001234", ["amount"] = 900.0 },
+                    new JObject { ["transaction_id"] = "B" + tag, ["debit_account"] = "50200011112222", ["credit_account"] = "3100044455", ["payee_name"] = "Vendor B", ["ifsc_code"] = "SBIN0001234", ["amount"] = 1200.0 }))).Cast<JObject>().Single();
+                JObject made = router.Hdfc.Payments.Single();
+                Assert.Equal(new object[] { "B" + tag, 1200.0 }, new object[] { (string)made["transaction_id"], (double)made["line"]["amount"] });
+                Assert.Equal((string)made["utr_no"], (string)answer["utr_no"]);
+                Assert.Contains("A" + tag + ": Beneficiary account number and IFSC are required", (string)answer["error_message"]);
             }
         }
     }
