@@ -735,6 +735,18 @@ namespace ABServer
                 " where A.company_id = @1 and A.gstin = " + own + " and A.upload_year * 100 + A.upload_month between year(@2) * 100 + month(@2) and year(@3) * 100 + month(@3) @4) X " +
                 " group by X.ctin, X.for_month order by party_name, X.ctin, X.for_month"));
 
+            // The Gulf VAT return (MENU_VATRETURN): each document of the period with its VAT type, the
+            // emirate (state) of supply, the party's country, taxable, tax and amount; its shaping
+            // builds the return's rows (heading1, heading2, row_index) from them.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_VATReturn_MiddleEast, new Query(
+                "select cast('' as char(200)) as heading1, cast('' as char(200)) as heading2, 0 as row_index, H.vtype, H.gst_type, H.ref_date, " +
+                " cast(ifnull(POS.name, '') as char(100)) as state_name, cast(ifnull(P.billing_country, '') as char(100)) as country_name, " +
+                " sum(D.taxable) as taxable, sum(D.tax_amount) as tax_amount, sum(D.amount) as amount, cast(0 as decimal(18, 2)) as adjustment " +
+                " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
+                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " @4 group by H.id"));
+
             // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(
                 "select G.*, G.gst as party_gst, G.gst as gst_no, " + (int)AbMenuMaster.Report_GST_R1_Summary_Supplies + " as ZoomType, '' as Type from (" +

@@ -121,7 +121,7 @@ namespace ABGeneral
         CITY = 114,
         CONTRA_LEDGER = 115,
         COUNTER = 116,
-        COUNTRIES = 117,
+        COUNTRIES = Country,
         CRMUsers = 118,
         CRM_BUSINESS_CONTACTS = 119,
         CRM_CONTACTS = 120,

@@ -136,5 +136,24 @@ namespace Tests.Server
             // Without the filter the slip is refused.
             Assert.Equal((int)APIReturnCode.InvalidInputData, (int)company.Call("ABReportService", "GeneratePaySlip?view_id=&action=" + PrintOption.NoEmail)["ReturnCode"]);
         }
+
+        [Fact]
+        public void Gulf_VAT_return_counts_a_standard_rated_sale_under_its_state_of_supply()
+        {
+            string gstin, buyer;
+            Func<string, double> standard = node =>
+            {
+                JObject filter = JObject.FromObject(new AbIReportFilter());
+                filter["period_from"]["value"] = Today; filter["period_to"]["value"] = Today;
+                string xml = company.CallOk("ABReportService", "GetVATReturn_MiddleEastJson", filter);
+                var found = System.Text.RegularExpressions.Regex.Match(xml, "<" + node + ">([^<]*)</" + node + ">");
+                return found.Success ? double.Parse(found.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 0;
+            };
+            string state = company.Scalar("select replace(name, ' ', '') from mst_state where company_id = @c and code_no = '" + CompanyGstin("1234").Substring(0, 2) + "' limit 1");
+            SaveB2BSale(out gstin, out buyer);
+            double amount = standard(state + "Amount"), vat = standard(state + "VATA");
+            SaveB2BSale(out gstin, out buyer);
+            Assert.Equal(new[] { amount + 10000, vat + 1200 }, new[] { standard(state + "Amount"), standard(state + "VATA") });
+        }
     }
 }
