@@ -35,6 +35,10 @@ namespace Tests.Integration
             JObject refused = company.Call("ABDataService", "SaveTallyVoucherType", new JValue("[]"));
             Assert.Equal((int)APIReturnCode.InvalidData, (int)refused["ReturnCode"]);
             Assert.Equal(2, JArray.Parse(company.CallOk("ABDataService", "GetTallyVoucherType?tally_default_vtype=")).Count);
+
+            // Nothing was imported from Tally yet: the import log of sales invoices is empty; a log asked for no voucher type is refused.
+            Assert.Equal((int)APIReturnCode.OK, (int)company.Call("ABDataService", "GetTallyImportLog?vtypes=" + (int)AbMenuMaster.SalesInvoice)["ReturnCode"]);
+            Assert.Equal((int)APIReturnCode.InvalidData, (int)company.Call("ABDataService", "GetTallyImportLog?vtypes=")["ReturnCode"]);
         }
 
         [Fact]
