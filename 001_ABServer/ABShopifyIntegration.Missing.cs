@@ -50,7 +50,7 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.String, shop_name),
                 new QueryParamML(ParamTypeML.Date, created_at_min),
                 new QueryParamML(ParamTypeML.Date, created_at_max)));
-            FABDataService.SaveShopifyOrder(apiData, resp.orders, lstQuery);
+            FABDataService.SaveShopifyOrder(apiData, resp.orders, lstQuery, shop_name);
             return DataAccess.SetData(apiData, lstQuery);
         }
     }

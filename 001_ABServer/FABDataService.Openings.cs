@@ -290,7 +290,7 @@ namespace ABServer
         /// invoices: the order's number and date, the customer and addresses, and each item's SKU,
         /// name, quantity, price and discount.
         /// </summary>
-        internal static void SaveShopifyOrder(APIExtendedData apiData, dynamic orders, List<SetDataInfo> lstSetData)
+        internal static void SaveShopifyOrder(APIExtendedData apiData, dynamic orders, List<SetDataInfo> lstSetData, string shop_name = "EasyEcom")
         {
             if (orders == null) return;
             foreach (dynamic order in orders)
@@ -298,7 +298,7 @@ namespace ABServer
                 string order_id = DynamicText(order, "order_id", "invoice_id", "id");
                 if (string.IsNullOrWhiteSpace(order_id)) continue;
                 dynamic items = null;
-                try { items = order["suborders"] ?? order["order_items"] ?? order["items"]; } catch (Exception) { }
+                try { items = order["suborders"] ?? order["order_items"] ?? order["items"] ?? order["line_items"]; } catch (Exception) { }
                 if (items == null) continue;
                 foreach (dynamic item in items)
                 {
@@ -307,7 +307,7 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
-                        new QueryParamML(ParamTypeML.String, "EasyEcom"),
+                        new QueryParamML(ParamTypeML.String, shop_name),
                         new QueryParamML(ParamTypeML.String, order_id, 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "reference_code", "order_number", "order_id"), 100),
                         new QueryParamML(ParamTypeML.DateTime, ABConvert.ToDateTime(DynamicText(order, "order_date", "created_at"))),

@@ -20,6 +20,7 @@ namespace StandIns
         public readonly CashfreeStandIn Cashfree = new CashfreeStandIn();
         public readonly WooCommerceStandIn WooCommerce = new WooCommerceStandIn();
         public readonly HdfcStandIn Hdfc = new HdfcStandIn();
+        public readonly ShopifyStandIn Shopify = new ShopifyStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -91,6 +92,8 @@ namespace StandIns
                 return WooCommerce.Handle(r);
             if (r.Path == "/oauth/token" || r.Path == "/api/payments/v1/transfer")
                 return Hdfc.Handle(r);
+            if (r.Path.StartsWith("/admin/api/") && r.Path.EndsWith("/orders.json"))
+                return Shopify.Handle(r);
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };

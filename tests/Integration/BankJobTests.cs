@@ -25,8 +25,8 @@ namespace Tests.Integration
     /// the bank ledger's integration setup), a vendor payment sent to the bank, its status and UTR read back into the
     /// payment, and the bank account's statement fetched with the payment among its lines; a vendor paid out through
     /// Cashfree Payouts with the company's saved client id and secret; payments through HDFC's payout API with the saved
-    /// corporate user; a WooCommerce shop's orders of a day pulled with
-    /// its saved consumer key and secret and offered for making into orders.
+    /// corporate user; a WooCommerce shop's and a Shopify store's orders of a
+    /// day pulled with their saved keys and offered for making into orders.
     /// </summary>
     [Collection("Company")]
     public class BankJobTests
@@ -224,6 +224,38 @@ namespace Tests.Integration
                 Assert.Equal(new object[] { "B" + tag, 1200.0 }, new object[] { (string)made["transaction_id"], (double)made["line"]["amount"] });
                 Assert.Equal((string)made["utr_no"], (string)answer["utr_no"]);
                 Assert.Contains("A" + tag + ": Beneficiary account number and IFSC are required", (string)answer["error_message"]);
+            }
+        }
+
+        [Fact]
+        public void Shop_orders_of_the_day_are_pulled_from_Shopify()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = shop, auth_token = "shpat_" + tag, posting_option = 0 })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            ShopifyStandIn.Store store = router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            long first = 5000000000 + Math.Abs(tag.GetHashCode()) % 100000000;
+            Func<long, DateTime, string, JObject> order = (id, at, sku) => new JObject
+            {
+                ["id"] = id, ["order_number"] = id % 10000, ["created_at"] = at.ToString("yyyy-MM-ddTHH:mm:ss"), ["email"] = "asha@example.com", ["phone"] = "9812345678", ["gateway"] = "manual",
+                ["line_items"] = new JArray(new JObject { ["sku"] = sku, ["name"] = "Tea 500 g", ["quantity"] = 2, ["price"] = "180.00", ["total_discount"] = "15.00" }),
+            };
+            store.Orders.Add(order(first, DateTime.Today.AddHours(9), "SKU-" + tag));
+            store.Orders.Add(order(first + 1, DateTime.Today.AddDays(-4), "SKU-OLD"));
+            using (StandInServer shopify = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
+                JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetShopifyPendingOrderForProcess?pending_for=Order&hosting_type=1"));
+                JObject line = (JObject)pending.Single(o => (string)o["shopify_id"] == first.ToString());
+                Assert.Equal(new object[] { shop, "SKU-" + tag, 2.0, 180.0, 15.0 },
+                    new object[] { (string)line["shop_name"], (string)line["det_sku"], (double)line["det_fulfillable_quantity"], (double)line["det_price"], (double)line["det_total_discount"] });
+                Assert.DoesNotContain(pending, o => (string)o["shopify_id"] == (first + 1).ToString());
+
+                // A store whose access token was withdrawn gives nothing.
+                store.AccessToken = "withdrawn";
+                JObject refused = company.Call("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
+                Assert.Contains("Invalid API key or access token", (string)refused["Message"]);
             }
         }
     }

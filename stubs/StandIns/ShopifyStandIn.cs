@@ -1,0 +1,58 @@
+// Stand-in for a Shopify store's Admin API (GET http://<shop>/admin/api/2023-01/orders.json?created_at_min=..&
+// created_at_max=..&limit=.., Basic auth with the app's API key and the shop's access token): the store's orders
+// created within the period, as Shopify lists them ({"orders": [...]} with id, order_number, created_at, email,
+// gateway, line_items with sku, name, quantity, price, total_discount); a wrong token is refused.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace StandIns
+{
+    public sealed class ShopifyStandIn
+    {
+        public sealed class Store
+        {
+            public string AccessToken;
+            public readonly List<JObject> Orders = new List<JObject>();
+        }
+
+        /// <summary>Stores by the host name a request is sent to (the shop's name).</summary>
+        public readonly Dictionary<string, Store> Stores = new Dictionary<string, Store>();
+
+        public Reply Handle(Received r)
+        {
+            Store store;
+            string auth = r.Headers["Authorization"] ?? "";
+            string[] pair = auth.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6))).Split(new[] { ':' }, 2) : new string[0];
+            if (!Stores.TryGetValue(r.Headers["Host"] ?? "", out store) || pair.Length != 2 || pair[1] != store.AccessToken)
+                return new Reply { Status = 401, Body = JsonConvert.SerializeObject(new { errors = "[API] Invalid API key or access token (unrecognized login or wrong password)" }) };
+            Dictionary<string, string> q = new Dictionary<string, string>();
+            foreach (string p in (r.Query ?? "").TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = p.IndexOf('=');
+                q[Uri.UnescapeDataString(eq < 0 ? p : p.Substring(0, eq))] = eq < 0 ? "" : Uri.UnescapeDataString(p.Substring(eq + 1).Replace('+', ' '));
+            }
+            DateTime min = DateTime.MinValue, max = DateTime.MaxValue;
+            if ((q.ContainsKey("created_at_min") && !DateTime.TryParse(q["created_at_min"], CultureInfo.InvariantCulture, DateTimeStyles.None, out min))
+                || (q.ContainsKey("created_at_max") && !DateTime.TryParse(q["created_at_max"], CultureInfo.InvariantCulture, DateTimeStyles.None, out max)))
+                return new Reply { Status = 400, Body = JsonConvert.SerializeObject(new { errors = new { created_at_min = "must be a date" } }) };
+            int limit;
+            if (!q.ContainsKey("limit") || !int.TryParse(q["limit"], out limit)) limit = 50;
+            return new Reply
+            {
+                Body = new JObject
+                {
+                    ["orders"] = new JArray(store.Orders.Where(o =>
+                    {
+                        DateTime at = DateTime.Parse((string)o["created_at"], CultureInfo.InvariantCulture);
+                        return at >= min && at <= max;
+                    }).Take(Math.Min(limit, 250)))
+                }.ToString(Formatting.None)
+            };
+        }
+    }
+}
