@@ -747,6 +747,30 @@ namespace ABServer
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
                 " @4 group by H.id"));
 
+            // The FTA audit file (DownloadFTAVATAuditFile) of the period: the lines of purchases and
+            // of supplies with the party's name and TRN, value and VAT in the company's currency and
+            // the document's, and the postings of the general ledger with the document each came from.
+            string audit_lines = " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
+                " left outer join mst_item I on I.id = D.item_id left outer join mst_tax_code TX on TX.id = D.tax_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled;
+            string audit_columns = " H.vdate as InvoiceDate, H.vno as InvoiceNo, ifnull(H.ref_no, '') as PermitNo, H.id as TransactionID, D.sequence as LineNo, " +
+                " ifnull(I.name, '') as ProductDescription, ";
+            m_ListGetSubQuery.Add(GetQuerySubType.GetFTAAudit_Purchase, new Query(
+                "select P.name as SupplierName, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as SupplierTRN, " + audit_columns +
+                " D.taxable as PurchaseValueAED, D.tax_amount as VATValueAED, ifnull(TX.name, '') as TaxCode, H.currency_code as FCYCode, " +
+                " D.taxable / ifnull(nullif(H.conv_rate, 0), 1) as PurchaseFCY, D.tax_amount / ifnull(nullif(H.conv_rate, 0), 1) as VATFCY " +
+                audit_lines + " and H.vtype in (" + Purchases + ") order by H.vdate, H.vno, D.sequence"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetFTAAudit_Supply, new Query(
+                "select P.name as CustomerName, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as CustomerTRN, " + audit_columns +
+                " D.taxable as SupplyValueAED, D.tax_amount as VATValueAED, ifnull(TX.name, '') as TaxCode, cast(ifnull(P.billing_country, '') as char(100)) as Country, " +
+                " H.currency_code as FCYCode, D.taxable / ifnull(nullif(H.conv_rate, 0), 1) as SupplyFCY, D.tax_amount / ifnull(nullif(H.conv_rate, 0), 1) as VATFCY " +
+                audit_lines + " and H.vtype not in (" + PurchaseSide + ") and H.vtype not in (" + ReturnsAndNotes + ") order by H.vdate, H.vno, D.sequence"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetFTAAudit_GL, new Query(
+                "select TM.vdate as TransactionDate, GL.code as AccountID, GL.name as AccountName, ifnull(TM.remark, '') as TransactionDescription, ifnull(P.name, '') as Name, " +
+                " TM.id as TransactionID, TM.vno as SourceDocumentID, cast('' as char(100)) as SourceType, TM.vtype, " + DebitOf("TM") + " as Debit, " + CreditOf("TM") + " as Credit " +
+                " from et_transaction_master TM left outer join mst_ledger GL on GL.id = TM.gl_id left outer join mst_party P on P.id = TM.party_id " +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + " and ifnull(TM.cancel_flag, 0) = 0 order by TM.vdate, TM.vno"));
+
             // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(
                 "select G.*, G.gst as party_gst, G.gst as gst_no, " + (int)AbMenuMaster.Report_GST_R1_Summary_Supplies + " as ZoomType, '' as Type from (" +

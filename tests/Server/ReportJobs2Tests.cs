@@ -155,5 +155,16 @@ namespace Tests.Server
             SaveB2BSale(out gstin, out buyer);
             Assert.Equal(new[] { amount + 10000, vat + 1200 }, new[] { standard(state + "Amount"), standard(state + "VATA") });
         }
+
+        [Fact]
+        public void FTA_audit_file_lists_the_supply_and_purchase_lines_and_balanced_postings()
+        {
+            string gstin, buyer, sale = SaveB2BSale(out gstin, out buyer);
+            var xml = System.Xml.Linq.XDocument.Parse(company.CallOk("ABReportService", "DownloadFTAVATAuditFile?from_date=" + Today + "&to_date=" + Today));
+            var supply = xml.Root.Element("SuppData").Elements("Detail").Single(x => (string)x.Element("TransactionID") == sale);
+            Assert.Equal(new object[] { buyer, 10000.0, 1200.0 }, new object[] { (string)supply.Element("CustomerTRN"), (double)supply.Element("SupplyValueAED"), (double)supply.Element("VATValueAED") });
+            Assert.Contains(xml.Root.Element("PurcData").Elements("Detail"), x => (double)x.Element("PurchaseValueAED") == 15000 && (double)x.Element("VATValueAED") == 1800);
+            Assert.Equal((double)xml.Root.Element("TotalDebit"), (double)xml.Root.Element("TotalCredit"), 2);
+        }
     }
 }
