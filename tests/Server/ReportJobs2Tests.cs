@@ -37,7 +37,7 @@ namespace Tests.Server
         }
 
         /// <summary>
-        /// A taxed item bought and sold today to a registered buyer of the company's own state,
+        /// A taxed item bought and sold today to a registered buyer in Karnataka,
         /// the sale saved as the client saves a sale within the country (B2B); its id.
         /// </summary>
         private string SaveB2BSale(out string gstin, out string buyer)
@@ -46,7 +46,7 @@ namespace Tests.Server
             string digits = string.Concat(tag.Select(c => (char)('0' + c % 10)));
             gstin = CompanyGstin(digits);
             string state = gstin.Substring(0, 2);
-            buyer = Gstin(state, "AAAC" + (char)('A' + tag[0] % 26) + digits.Substring(4, 4) + "C");
+            buyer = Gstin("29", "AAAC" + (char)('A' + tag[0] % 26) + digits.Substring(4, 4) + "C");
             string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
             string hsn = Guid.NewGuid().ToString(), item = Guid.NewGuid().ToString();
             var classification = new AbIGSTClassification { id = hsn, name = "8471" + digits.Substring(0, 4) };
@@ -56,7 +56,7 @@ namespace Tests.Server
                 item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") }));
             string supplier = Gstin(state, "AAAS" + (char)('A' + tag[1] % 26) + digits.Substring(4, 4) + "S");
             Invoice("PurchaseInvoice", Party("Vendor", "Supplier " + tag, supplier, state), supplier, item, unit, tax, 5, 3000, "Purchase");
-            return Invoice("SalesInvoice", Party("Customer", "Buyer " + tag, buyer, state), buyer, item, unit, tax, 2, 5000, "Sales");
+            return Invoice("SalesInvoice", Party("Customer", "Buyer " + tag, buyer, "29"), buyer, item, unit, tax, 2, 5000, "Sales");
         }
 
         private string Party(string master_type, string name, string gstin, string state)
@@ -95,7 +95,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_B2B_sale_within_the_state_is_a_local_B2B_invoice_on_the_GSTR1_dashboard_and_a_B2B_e_invoice()
+        public void A_B2B_sale_is_a_local_B2B_invoice_on_the_GSTR1_dashboard_and_a_B2B_e_invoice()
         {
             string gstin, buyer, sale = SaveB2BSale(out gstin, out buyer);
 
@@ -149,7 +149,7 @@ namespace Tests.Server
                 var found = System.Text.RegularExpressions.Regex.Match(xml, "<" + node + ">([^<]*)</" + node + ">");
                 return found.Success ? double.Parse(found.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture) : 0;
             };
-            string state = company.Scalar("select replace(name, ' ', '') from mst_state where company_id = @c and code_no = '" + CompanyGstin("1234").Substring(0, 2) + "' limit 1");
+            string state = company.Scalar("select replace(name, ' ', '') from mst_state where company_id = @c and code_no = '29' limit 1");
             SaveB2BSale(out gstin, out buyer);
             double amount = standard(state + "Amount"), vat = standard(state + "VATA");
             SaveB2BSale(out gstin, out buyer);
