@@ -138,6 +138,7 @@ namespace ABServer
                 case AbMenuMaster.mst_roster_holidays: schemaName = "mst_roster_holidays"; break;
                 case AbMenuMaster.tr_sales_quotation:
                 case AbMenuMaster.tr_purchase_quotation:
+                case AbMenuMaster.SalesInvoice:
                 case AbMenuMaster.PurchaseInvoice:
                 case AbMenuMaster.tr_sales_invoice:
                 case AbMenuMaster.tr_purchase_invoice:

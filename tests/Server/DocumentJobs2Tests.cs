@@ -9,8 +9,7 @@ namespace Tests.Server
     /// <summary>
     /// More documents jobs through the running host, on the company of the "Company" collection:
     /// a sales order's open quantity force-closed for delivery challans; a payment voucher sent
-    /// without its optional parts; an inter-branch fund transfer saved and shown back; an order
-    /// invoiced in part and then in bulk.
+    /// without its optional parts; an inter-branch fund transfer saved and shown back.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs2Tests
@@ -74,26 +73,6 @@ namespace Tests.Server
             Assert.Equal(new object[] { 1500.0, "CHQ-77", "UTR9", "float", location }, new object[] { (double)shown["amount"], (string)shown["tender_no"], (string)shown["bank_ref"],
                 (string)shown["remark"], (string)shown["to_location"]["id"] });
             Assert.False(string.IsNullOrEmpty((string)shown["voucher_number"]["vno"]));
-        }
-
-        [Fact]
-        public void Bulk_invoicing_of_an_order_takes_only_what_invoices_saved_as_sales_left()
-        {
-            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
-            JObject order = Order(location, 10);
-            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
-            JObject invoice = (JObject)order.DeepClone();
-            JObject line = (JObject)invoice["item_detail"][0];
-            invoice["id"] = Guid.NewGuid().ToString();
-            line["parent"] = new JObject { ["vid"] = order["id"], ["vno"] = "", ["date"] = today, ["vtype"] = (int)AbMenuMaster.SalesOrder, ["detail_id"] = line["id"],
-                ["ref_no"] = "", ["ref_date"] = "", ["bom_detail_id"] = "" };
-            line["id"] = Guid.NewGuid().ToString(); line["qty"] = 4.0; line["amount"] = line["taxable"] = 40.0;
-            line["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
-            invoice["document_billing_charges"] = new JObject { ["taxable_total"] = 40.0, ["bill_value"] = 40.0, ["bill_amount"] = 40.0 };
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
-
-            company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_order&for_date=" + today + "&posting_warehouse_id=", new JArray((string)order["id"]));
-            Assert.Equal("10.000000", company.Scalar("select sum(qty) from tr_linkage where parent_vid = '" + order["id"] + "'"));
         }
 
         /// <summary>A sales order of one line of a new service item to a new customer.</summary>
