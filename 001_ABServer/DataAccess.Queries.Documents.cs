@@ -392,10 +392,20 @@ namespace ABServer
         /// balance_qty what is left. Header columns under their names, line ones as the pulls
         /// read them (detail_id the line, det_ before a name the header has).
         /// </summary>
+        /// <summary>
+        /// Links of documents of the type p: a sales invoice is saved as Sales or SalesInvoice,
+        /// and what either took of a parent counts for both.
+        /// </summary>
+        static string LinkVtype(string p)
+        {
+            return "l.vtype in (" + p + ", case " + p + " when " + (int)AbMenuMaster.Sales + " then " + (int)AbMenuMaster.SalesInvoice + " when " + (int)AbMenuMaster.SalesInvoice +
+                " then " + (int)AbMenuMaster.Sales + " else " + p + " end)";
+        }
+
         static string PendingLinesText(string header, string detail, string child_vtype, string where)
         {
             string linked = "ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id" +
-                (child_vtype == null ? "" : " and l.vtype = " + child_vtype) + "), 0)";
+                (child_vtype == null ? "" : " and " + LinkVtype(child_vtype)) + "), 0)";
             return "select parent.*, (select x.name from mst_party x where x.id = parent.party_id) as party_name, " +
                 " (select x.name from mst_location x where x.id = parent.branch_id) as branch_name, det.id as detail_id, det.sr_no, det.item_id, " +
                 " (select x.name from mst_item x where x.id = det.item_id) as item_name, det.sub_item_id, (select x.name from mst_sub_item x where x.id = det.sub_item_id) as sub_item_name, " +
@@ -622,14 +632,14 @@ namespace ABServer
             {
                 m_ListGetSubQuery.Add((GetQuerySubType)System.Enum.Parse(typeof(GetQuerySubType), close[0]), new Query(PendingLinesText(close[1], close[2], "@2",
                     " and parent.vtype = @3 and parent.vdate between @4 and @5 @6 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id " +
-                    " and l.parent_detail_id = det.id and l.vtype = @2), 0) > 0")));
+                    " and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0")));
             }
             // The lines of the chosen parents (@4 on parent: their ids) of type @3 left for type @2,
             // to make documents of them.
             m_ListGetSubQuery.Add(GetQuerySubType.GenerateBulkVoucherFromPendingOrderDetail, new Query(PendingLinesText("tr_order", "tr_order_detail", "@2",
-                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and l.vtype = @2), 0) > 0")));
+                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0")));
             m_ListGetSubQuery.Add(GetQuerySubType.GenerateBulkVoucherFromPendingDispatchDetail, new Query(PendingLinesText("tr_delivery", "tr_delivery_detail", "@2",
-                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and l.vtype = @2), 0) > 0")));
+                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0")));
             // Parents of type @3 of a period (@4, @5; @6 the caller's conditions) with lines a
             // document of type @2 has not taken: one row each, with what is left.
             foreach (string[] bulk in new[] { new[] { "GenerateBulkVoucherFromPendingOrder", "tr_order", "tr_order_detail", "parent.amount" },
@@ -639,7 +649,7 @@ namespace ABServer
                     "select parent.id, parent.vtype, parent.vno, parent.vdate, parent.ref_no, parent.ref_date, parent.branch_id, (select x.name from mst_location x where x.id = parent.branch_id) as branch_name, " +
                     " parent.party_id, (select x.name from mst_party x where x.id = parent.party_id) as party_name, " + bulk[3] + " as amount, sum(p.qty) as qty, sum(p.balance_qty) as balance_qty " +
                     " from " + bulk[1] + " parent inner join (select det.vid, det.qty, det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id " +
-                    " and l.parent_detail_id = det.id and l.vtype = @2), 0) as balance_qty from " + bulk[2] + " det where det.company_id = @1) p on p.vid = parent.id " +
+                    " and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) as balance_qty from " + bulk[2] + " det where det.company_id = @1) p on p.vid = parent.id " +
                     " where parent.enterprise_id = @0 and parent.company_id = @1 and parent.vtype = @3 and parent.vdate between @4 and @5 and ifnull(parent.document_status, 0) not in (" +
                     (int)AbDocumentStatus.Cancelled + ", " + (int)AbDocumentStatus.Close + ") @6 group by parent.id having sum(p.balance_qty) > 0 order by parent.vdate, parent.vno"));
             }

@@ -22,7 +22,7 @@ namespace ABServer
                 " parent_detail.id as parent_detail_id, parent_detail.id as detail_id, parent_detail.sr_no, parent_detail.item_id, mst_item.name as item_name, mst_item.code as item_code, " +
                 " parent_detail.sub_item_id, parent_detail.unit_id, (select u.name from mst_item_unit u where u.id = parent_detail.unit_id) as unit_name, " +
                 " parent_detail.qty, parent_detail.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = parent_detail.company_id " +
-                " and l.vtype = @4 and l.parent_detail_id = parent_detail.id and l.vid <> @5), 0) as balance_qty, " +
+                " and " + LinkVtype("@4") + " and l.parent_detail_id = parent_detail.id and l.vid <> @5), 0) as balance_qty, " +
                 " parent_detail.rate, parent_detail.amount, parent_detail.tax_id, parent_detail.tax_rate, parent_detail.taxable, parent_detail.remark " +
                 " from " + header + " parent inner join " + detail + " parent_detail on parent_detail.vid = parent.id " +
                 " left outer join mst_item on mst_item.id = parent_detail.item_id " +

@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Documents and finance jobs through the running host, on the company of the "Company"
+    /// collection: an order invoiced in part and then in bulk.
+    /// </summary>
+    [Collection("Company")]
+    public class DocumentJobs3Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public DocumentJobs3Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private string Location => company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+
+        [Fact]
+        public void Bulk_invoicing_of_an_order_takes_only_what_invoices_saved_as_sales_left()
+        {
+            string warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            JObject order = Order(Location, 10);
+            JObject purchase = (JObject)order.DeepClone();
+            purchase["id"] = Guid.NewGuid().ToString(); purchase["item_detail"][0]["id"] = Guid.NewGuid().ToString();
+            purchase["party"]["id"] = Party("Vendor"); purchase["warehouse"] = purchase["item_detail"][0]["warehouse"] = new JObject { ["id"] = warehouse };
+            purchase["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase'") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", purchase);
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            JObject invoice = (JObject)order.DeepClone();
+            JObject line = (JObject)invoice["item_detail"][0];
+            invoice["id"] = Guid.NewGuid().ToString();
+            line["parent"] = new JObject { ["vid"] = order["id"], ["vno"] = "", ["date"] = today, ["vtype"] = (int)AbMenuMaster.SalesOrder, ["detail_id"] = line["id"],
+                ["ref_no"] = "", ["ref_date"] = "", ["bom_detail_id"] = "" };
+            line["id"] = Guid.NewGuid().ToString(); line["qty"] = 4.0; line["amount"] = line["taxable"] = 40.0;
+            line["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
+            invoice["document_billing_charges"] = new JObject { ["taxable_total"] = 40.0, ["bill_value"] = 40.0, ["bill_amount"] = 40.0 };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+
+            string range = "from_date=" + today + "&to_date=" + today + "&location_ids=&party_ids=" + order["party"]["id"];
+            JObject pending = JArray.Parse(company.CallOk("ABDataService", "GetDocumentPending?PendingType=SalesOrderPending&" + range)).Cast<JObject>().Single();
+            Assert.Equal(6.0, (double)pending["balance_qty"]);
+
+            company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_order&for_date=" + today + "&posting_warehouse_id=" + warehouse, new JArray((string)order["id"]));
+            Assert.Equal("10.000000", company.Scalar("select sum(qty) from tr_linkage where parent_vid = '" + order["id"] + "'"));
+            Assert.True(string.IsNullOrEmpty(company.CallOk("ABDataService", "GetDocumentPending?PendingType=SalesOrderPending&" + range)));
+        }
+
+        private string Party(string kind)
+        {
+            string party = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + kind + "&is_new_mode=true", new JObject
+            {
+                ["id"] = party, ["name"] = kind + " " + party.Substring(0, 6), ["shipping_address_same"] = true,
+                ["billing_address"] = new JObject { ["address"] = "2 Lake Road", ["pin"] = "411002", ["country"] = "IN", ["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '27'") },
+            });
+            return party;
+        }
+
+        /// <summary>A sales order of one line of a new item to a new customer.</summary>
+        private JObject Order(string location, double qty)
+        {
+            string item = Guid.NewGuid().ToString(), party = Party("Customer");
+            string unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Item " + item.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            return new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["qty"] = qty, ["rate"] = 10.0, ["amount"] = qty * 10, ["taxable"] = qty * 10,
+                    ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
+                }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = qty * 10, ["bill_value"] = qty * 10, ["bill_amount"] = qty * 10 },
+            };
+        }
+    }
+}
