@@ -57,7 +57,8 @@ namespace ABServer
 
     /// <summary>
     /// WooCommerce: the pull of the shop's orders of a period into WooCommerce_order, one row a
-    /// line, under the column names the order and invoice making reads.
+    /// line, under the column names the order and invoice making reads (a line's variation as its
+    /// sub item; WooCommerce's variation 0 is a product without variations).
     /// </summary>
     internal partial class ABWooCommerceIntegration
     {
@@ -118,7 +119,7 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.String, Text(order, "billing.country")), new QueryParamML(ParamTypeML.String, Text(order, "shipping.city")),
                         new QueryParamML(ParamTypeML.String, Text(order, "shipping.state")), new QueryParamML(ParamTypeML.String, Text(order, "shipping.postcode")),
                         new QueryParamML(ParamTypeML.String, ""), new QueryParamML(ParamTypeML.String, ""),
-                        new QueryParamML(ParamTypeML.String, Text(line, "product_id")), new QueryParamML(ParamTypeML.String, Text(line, "variation_id")),
+                        new QueryParamML(ParamTypeML.String, Text(line, "product_id")), new QueryParamML(ParamTypeML.String, Text(line, "variation_id") == "0" ? "" : Text(line, "variation_id")),
                         new QueryParamML(ParamTypeML.String, Text(line, "sku")), new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(Text(line, "price"))),
                         new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(Text(line, "quantity"))), new QueryParamML(ParamTypeML.Decimal, Math.Max(0, subtotal - total))));
                 }

@@ -276,7 +276,7 @@ namespace ABServer
             {
                 try
                 {
-                    object value = obj[name];
+                    object value = obj is Newtonsoft.Json.Linq.JToken ? ((Newtonsoft.Json.Linq.JToken)obj).SelectToken(name) : obj[name];
                     if (value != null && !string.IsNullOrWhiteSpace(value.ToString())) return value.ToString();
                 }
                 catch (Exception) { }
@@ -285,9 +285,10 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Orders pulled from an order management service, kept (shopify_order, one row per
-        /// ordered item, under the shop name EasyEcom) until they are made into orders or
-        /// invoices: the order's number and date, the customer and addresses, and each item's SKU,
+        /// Orders pulled from an order management service or a Shopify store, kept (shopify_order,
+        /// one row per ordered item, under the shop name: EasyEcom or the store's) until they are
+        /// made into orders or invoices: the order's number and date, the customer and addresses
+        /// (a Shopify order's customer, billing_address and shipping_address), and each item's SKU,
         /// name, quantity, price and discount.
         /// </summary>
         internal static void SaveShopifyOrder(APIExtendedData apiData, dynamic orders, List<SetDataInfo> lstSetData, string shop_name = "EasyEcom")
@@ -311,27 +312,27 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.String, order_id, 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "reference_code", "order_number", "order_id"), 100),
                         new QueryParamML(ParamTypeML.DateTime, ABConvert.ToDateTime(DynamicText(order, "order_date", "created_at"))),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "customer_id", "customer_code"), 100),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "customer_name", "billing_name"), 100),
-                        new QueryParamML(ParamTypeML.String, "", 100),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "customer_id", "customer_code", "customer.id"), 100),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "customer_name", "billing_name", "customer.first_name", "billing_address.first_name"), 100),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "customer.last_name", "billing_address.last_name"), 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "email"), 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "contact_num", "phone"), 50),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "address_line_1", "billing_address_1"), 200),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "address_line_2", "billing_address_2"), 200),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "city"), 100),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "state"), 100),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "pin_code", "zip"), 20),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "country"), 50),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_address_1", "address_line_1"), 200),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_address_2", "address_line_2"), 200),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_city", "city"), 100),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_state", "state"), 100),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_pincode", "pin_code"), 20),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "address_line_1", "billing_address_1", "billing_address.address1"), 200),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "address_line_2", "billing_address_2", "billing_address.address2"), 200),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "city", "billing_address.city"), 100),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "state", "billing_address.province"), 100),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "pin_code", "zip", "billing_address.zip"), 20),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "country", "billing_address.country_code"), 50),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_address_1", "address_line_1", "shipping_address.address1"), 200),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_address_2", "address_line_2", "shipping_address.address2"), 200),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_city", "city", "shipping_address.city"), 100),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_state", "state", "shipping_address.province"), 100),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "shipping_pincode", "pin_code", "shipping_address.zip"), 20),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "latitude"), 30),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "longitude"), 30),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "cancel_reason"), 200),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "payment_mode", "gateway"), 50),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "order_note", "notes"), 500),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "order_note", "notes", "note"), 500),
                         new QueryParamML(ParamTypeML.String, DynamicText(item, "sku", "marketplace_sku"), 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(item, "productName", "product_name", "name"), 200),
                         new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(DynamicText(item, "item_quantity", "quantity"))),

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// Shop and marketplace jobs through the running host against their stand-ins: a WooCommerce shop's and a Shopify
+    /// store's pulled orders made into POS orders at a counter, with their items found by the SKU kept as the item's
+    /// mapping code.
+    /// </summary>
+    [Collection("Company")]
+    public class ShopJobTests
+    {
+        private readonly CompanyFixture company;
+        private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public ShopJobTests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        /// <summary>An item sold at the MRP given, with the shop's SKU as its mapping code.</summary>
+        private string Item(string sku, double mrp)
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = "Tea " + sku, ["mrp"] = mrp, ["sales_rate"] = mrp,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = sku }),
+            });
+            return id;
+        }
+
+        private string Counter => company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'");
+
+        [Fact]
+        public void WooCommerce_orders_become_POS_orders_with_their_items_by_SKU()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "shop-" + tag, key = "ck_" + tag;
+            string item = Item("W-" + tag, 300);
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = key, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 0 })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            WooCommerceStandIn.Shop store = router.WooCommerce.Shops[key] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            int first = Math.Abs(tag.GetHashCode()) % 100000000;
+            Func<int, string, JObject> order = (id, sku) => new JObject
+            {
+                ["id"] = id, ["number"] = "W" + id, ["status"] = "processing", ["currency"] = "INR", ["date_created"] = DateTime.Today.AddHours(10).ToString("yyyy-MM-ddTHH:mm:ss"),
+                ["discount_total"] = "0.00", ["shipping_total"] = "40.00", ["prices_include_tax"] = true, ["customer_id"] = first, ["payment_method_title"] = "Cash on delivery",
+                ["billing"] = new JObject { ["first_name"] = "Ravi", ["last_name"] = "Kumar", ["city"] = "Pune", ["state"] = "MH", ["postcode"] = "411001", ["country"] = "IN", ["email"] = "ravi@example.com", ["phone"] = "9812345678" },
+                ["shipping"] = new JObject { ["city"] = "Pune", ["state"] = "MH", ["postcode"] = "411001" },
+                ["line_items"] = new JArray(new JObject { ["product_id"] = 93, ["variation_id"] = 0, ["sku"] = sku, ["price"] = 250, ["quantity"] = 3, ["subtotal"] = "750.00", ["total"] = "750.00" }),
+            };
+            store.Orders.Add(order(first, "W-" + tag));
+            store.Orders.Add(order(first + 1, "W-UNKNOWN"));
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
+                JObject saved = company.Call("ABDataService", "SaveWooCommerceOrder?counter_id=" + Counter + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order",
+                    new JArray(first.ToString(), (first + 1).ToString()));
+                Assert.True((int)saved["ReturnCode"] == (int)APIReturnCode.Success, saved.ToString());
+
+                // The order is made at the counter, its line at the item's MRP with the shop's lower price as its discount.
+                string made = company.Scalar("select id from tr_order where company_id = @c and udf1 = '" + first + "'");
+                Assert.Equal("W" + first + "|Ravi Kumar", company.Scalar("select concat(o.ref_no, '|', c.name) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id where o.id = '" + made + "'"));
+                Assert.Equal(item + "|3.000000|300.000000|-50.000000", company.Scalar("select concat(item_id, '|', qty, '|', rate, '|', misc1_value) from tr_order_detail where vid = '" + made + "'"));
+
+                // The order with an SKU the company has no item for is not made, and says why; a made order is no longer pending.
+                Assert.Contains("Invalid SKU W-UNKNOWN", (string)saved["JsonDataTable"]);
+                JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetWooCommercePendingOrderForProcess?pending_for=eMenu_MOB_Order"));
+                Assert.DoesNotContain(pending, o => (string)o["WooCommerce_id"] == first.ToString());
+                Assert.Contains(pending, o => (string)o["WooCommerce_id"] == (first + 1).ToString());
+            }
+        }
+
+        [Fact]
+        public void Shopify_orders_become_POS_orders_once_and_only_once()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
+            string item = Item("S-" + tag, 200);
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = shop, auth_token = "shpat_" + tag, posting_option = 0 })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            ShopifyStandIn.Store store = router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            long id = 6000000000 + Math.Abs(tag.GetHashCode()) % 100000000;
+            store.Orders.Add(new JObject
+            {
+                ["id"] = id, ["order_number"] = id % 10000, ["created_at"] = DateTime.Today.AddHours(9).ToString("yyyy-MM-ddTHH:mm:ss"), ["email"] = "asha@example.com", ["phone"] = "9812345678", ["gateway"] = "manual",
+                ["customer"] = new JObject { ["id"] = id + 7, ["first_name"] = "Asha", ["last_name"] = "Rao" },
+                ["billing_address"] = new JObject { ["address1"] = "4 Hill Road", ["city"] = "Pune", ["province"] = "Maharashtra", ["zip"] = "411001", ["country_code"] = "IN" },
+                ["line_items"] = new JArray(new JObject { ["sku"] = "S-" + tag, ["name"] = "Tea 500 g", ["quantity"] = 2, ["price"] = "180.00", ["total_discount"] = "0.00" }),
+            });
+            using (StandInServer shopify = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
+                string operation = "SaveShopifyOrder?counter_id=" + Counter + "&shop_name=" + shop + "&save_for=Order";
+                JObject saved = company.Call("ABDataService", operation, new JArray(id.ToString()));
+                Assert.True((int)saved["ReturnCode"] == (int)APIReturnCode.Success && saved["JsonDataTable"].Type == JTokenType.Null, saved.ToString());
+
+                string made = company.Scalar("select id from tr_order where company_id = @c and udf1 = '" + id + "'");
+                Assert.Equal("Asha Rao|4 Hill Road  Pune Maharashtra 411001", company.Scalar("select concat(c.name, '|', o.billing_address) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id where o.id = '" + made + "'"));
+                Assert.Equal(item + "|2.000000|200.000000|-20.000000", company.Scalar("select concat(item_id, '|', qty, '|', rate, '|', misc1_value) from tr_order_detail where vid = '" + made + "'"));
+                Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetShopifyPendingOrderForProcess?pending_for=Order&hosting_type=1") ?? "[]"), o => (string)o["shopify_id"] == id.ToString());
+
+                // Sent again, the order is not made twice.
+                Assert.Contains("No order is pending", (string)company.Call("ABDataService", operation, new JArray(id.ToString()))["Message"]);
+                Assert.Equal("1", company.Scalar("select count(*) from tr_order where company_id = @c and udf1 = '" + id + "'"));
+            }
+        }
+    }
+}
