@@ -14,12 +14,14 @@ namespace ABServer
         {
             // One row whatever is found: the company's, the branch's (@2) and the party's (@3, a
             // ledger party or a POS customer) country and state. A POS customer with no address
-            // is taken to be at the branch.
+            // is taken to be at the branch. A company registered with a state name only is in
+            // the state of that name.
             m_ListGetSubQuery.Add(GetQuerySubType.GetGSTMode, new Query(
-                "select c.country as company_country, c.state as company_state, l.country as location_country, coalesce(l.state_id, l.state) as location_state, " +
+                "select c.country as company_country, coalesce(nullif(c.state, ''), cs.id) as company_state, l.country as location_country, coalesce(l.state_id, l.state) as location_state, " +
                 " p.billing_country as party_country, p.billing_state_id as party_state, " +
-                " coalesce(nullif(pc.country, ''), l.country, c.country) as pos_party_country, coalesce(pc.state_id, l.state_id, l.state, c.state) as pos_party_state " +
+                " coalesce(nullif(pc.country, ''), l.country, c.country) as pos_party_country, coalesce(pc.state_id, l.state_id, l.state, nullif(c.state, ''), cs.id) as pos_party_state " +
                 " from (select @0 as enterprise_id, @1 as company_id) x left outer join ent_company c on c.id = x.company_id " +
+                " left outer join mst_state cs on cs.id = (select s.id from mst_state s where s.company_id = c.id and s.name = c.state_name limit 1) " +
                 " left outer join mst_location l on l.id = @2 left outer join mst_party p on p.id = @3 left outer join mst_pos_customer pc on pc.id = @3"));
 
             #region TDS dashboards

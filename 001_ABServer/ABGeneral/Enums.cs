@@ -1976,7 +1976,8 @@ namespace ABGeneral
         GST = 1,
         Automatic = 2,
         Allow = 3,
-        Manual = 4,
+        // Set for an Indian company at registration: it is under GST.
+        Manual = GST,
         NotApplicable = 5,
         YES = 6,
     }
