@@ -18,6 +18,66 @@ CREATE TABLE ab_print_format (
   KEY ix_ab_print_format_vtype (vtype)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- The predefined format of each document the print data is made for (vtype: its menu number), laid out
+-- plainly: every table of the document's print data under the format's name (print type 2, built in).
+INSERT INTO ab_print_format (id, name, vtype) VALUES
+('00000000-0000-4000-8000-000000000001', 'Sales Estimate', 1),
+('00000000-0000-4000-8000-000000000003', 'POS Sales Invoice', 3),
+('00000000-0000-4000-8000-000000000004', 'Purchase Order', 4),
+('00000000-0000-4000-8000-000000000006', 'Sales Invoice', 6),
+('00000000-0000-4000-8000-000000000007', 'Sales Order', 7),
+('00000000-0000-4000-8000-000000000013', 'POS Order', 13),
+('00000000-0000-4000-8000-000000000031', 'Purchase Requisition', 31),
+('00000000-0000-4000-8000-000000000036', 'Export Invoice', 36),
+('00000000-0000-4000-8000-000000000037', 'Expense Journal', 37),
+('00000000-0000-4000-8000-000000000046', 'Sales Credit Note', 46),
+('00000000-0000-4000-8000-000000000058', 'Jobcard', 58),
+('00000000-0000-4000-8000-000000000064', 'POS Alteration Delivery', 64),
+('00000000-0000-4000-8000-000000000065', 'POS Alteration Order', 65),
+('00000000-0000-4000-8000-000000000069', 'Receipt Voucher', 69),
+('00000000-0000-4000-8000-000000000070', 'Sales Debit Note', 70),
+('00000000-0000-4000-8000-000000000097', 'Material Issue Challan', 97),
+('00000000-0000-4000-8000-000000000112', 'Transfer Journal', 112),
+('00000000-0000-4000-8000-000000000125', 'Cash Payment', 125),
+('00000000-0000-4000-8000-000000000126', 'Cash Receipt', 126),
+('00000000-0000-4000-8000-000000000130', 'Expense Claim', 130),
+('00000000-0000-4000-8000-000000000143', 'Inter Branch Dispatch Challan', 143),
+('00000000-0000-4000-8000-000000000145', 'Inventory To Asset', 145),
+('00000000-0000-4000-8000-000000000150', 'CRM Lead', 150),
+('00000000-0000-4000-8000-000000000162', 'POS Receipt Voucher', 162),
+('00000000-0000-4000-8000-000000000170', 'Restaurant KOT', 170),
+('00000000-0000-4000-8000-000000000185', 'Employee Timesheet', 185),
+('00000000-0000-4000-8000-000000000187', 'GST ITC Reversal', 187),
+('00000000-0000-4000-8000-000000000209', 'Jobwork Issue', 209),
+('00000000-0000-4000-8000-000000000304', 'Jobcard Material', 304),
+('00000000-0000-4000-8000-000000000321', 'Payment Voucher', 321),
+('00000000-0000-4000-8000-000000000328', 'GST Adjustment Voucher', 328),
+('00000000-0000-4000-8000-000000000333', 'Inter Branch Stock Transfer', 333),
+('00000000-0000-4000-8000-000000000375', 'Job Invoice', 375),
+('00000000-0000-4000-8000-000000000380', 'Jobwork Receipt', 380),
+('00000000-0000-4000-8000-000000000420', 'Production Issue', 420),
+('00000000-0000-4000-8000-000000000437', 'Floor Stock Transfer', 437),
+('00000000-0000-4000-8000-000000000465', 'Service Invoice', 465),
+('00000000-0000-4000-8000-000000000630', 'Asset To Item Transfer', 630),
+('00000000-0000-4000-8000-000000000639', 'Bill Of Material', 639),
+('00000000-0000-4000-8000-000000000644', 'Bank Payment', 644),
+('00000000-0000-4000-8000-000000000645', 'Bank Receipt', 645),
+('00000000-0000-4000-8000-000000000650', 'Contract Emp Remark', 650),
+('00000000-0000-4000-8000-000000000653', 'Leave Encash Leave', 653),
+('00000000-0000-4000-8000-000000000655', 'Gross Project BOQ', 655),
+('00000000-0000-4000-8000-000000000658', 'Leave Application', 658),
+('00000000-0000-4000-8000-000000000662', 'Gross Project Request', 662),
+('00000000-0000-4000-8000-000000002101', 'Customer Master', 2101),
+('00000000-0000-4000-8000-000000002102', 'Supplier Master', 2102),
+('00000000-0000-4000-8000-000000002167', 'Employee Master', 2167),
+('00000000-0000-4000-8000-000000002178', 'Item Master', 2178),
+('00000000-0000-4000-8000-000000002317', 'Purchase Pricelist', 2317),
+('00000000-0000-4000-8000-000000002318', 'Sales Pricelist', 2318),
+('00000000-0000-4000-8000-000000002399', 'Item Weighment', 2399);
+UPDATE ab_print_format SET description = concat(name, ' (default)'), predefined = 1, print_type = 2,
+  format_data = concat('<?xml version="1.0" encoding="utf-8"?>\n<XtraReportsLayoutSerializer Ref="1" ControlType="DevExpress.XtraReports.UI.XtraReport" Name="', replace(name, ' ', ''), '" PaperKind="A4" />')
+WHERE enterprise_id IS NULL AND format_data IS NULL;
+
 -- WhatsApp plans bought by a company (status: 1 when the payment went through).
 CREATE TABLE log_whatsapp_purchase (
   id char(36) NOT NULL PRIMARY KEY,
