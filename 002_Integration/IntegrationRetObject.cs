@@ -33,13 +33,22 @@ namespace Integration
         public List<byte[]> ListDocumentFile;
 
         /// <summary>
-        /// The one constructor; its parameter names match the members, so a JSON reply of this
-        /// class reads back through it.
+        /// Its parameter names match the members, so a JSON reply of this class reads back
+        /// through it.
         /// </summary>
+        [Newtonsoft.Json.JsonConstructor]
         public IntegrationRetObject(IntegrationReturnCode returnCode, string message = "")
         {
             ReturnCode = returnCode;
             Message = message;
+        }
+
+        /// <summary>
+        /// A message read from a provider's JSON reply as a dynamic value (e.g. obj.message).
+        /// </summary>
+        public IntegrationRetObject(IntegrationReturnCode returnCode, Newtonsoft.Json.Linq.JToken message)
+            : this(returnCode, message == null ? "" : message.ToString())
+        {
         }
     }
 }

@@ -709,7 +709,7 @@ namespace ABGeneral
         CashOrBank = 2014,
         GL_Ledger = 2015,
         GSTState = 2016,
-        INT_PARTY = 2017,
+        INT_PARTY = Vendor,
         JobcardServiceItem = 2018,
         TimesheetAttribute = 2020,
         WorkStage = 2021,

@@ -214,7 +214,8 @@ namespace ABServer
                             info_detail.bill_amount_fc = paymentDunes.settle_now;
                             info_detail.bill_amount_lc = paymentDunes.settle_now;
                             info_detail.conv_rate = 1;
-                            info_detail.debit_credit = 0;
+                            // The side of the bill settled: the dues are vendors' bills, credits.
+                            info_detail.debit_credit = AbDebitCredit.Credit.GetHashCode();
                             info_detail.id = Guid.NewGuid().ToString();
                             info_detail.ref_no = paymentDunes.ref_no;
                             info_detail.ref_date = paymentDunes.ref_date;

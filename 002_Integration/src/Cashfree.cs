@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net;
@@ -131,6 +132,9 @@ namespace Integration
             // Every request goes to the production host, since GetURL is called here with
             // production fixed to true.
             string uri = GetURL(urltype, true);
+            // The payee lookup is a GET: its bank account and IFSC go in the query.
+            if (urltype == url_type.GetBeneficieryID)
+                uri += "?" + string.Join("&", JObject.Parse(dataString).Properties().Select(p => p.Name + "=" + Uri.EscapeDataString((string)p.Value ?? "")));
             String results = string.Empty;
             WebResponse myWebResponse = null;
             Stream dataStream = null;
@@ -162,8 +166,7 @@ namespace Integration
                     webRequest.Method = "POST";
                     webRequest.Headers.Add("Authorization", token);
                 }
-                // GET calls write no body, so dataString is not sent for GetBalance or
-                // GetBeneficieryID.
+                // GET calls write no body (the payee lookup's data went in the query above).
                 if (webRequest.Method != "GET")
                 {
                     webRequest.ContentLength = dataString.Length;

@@ -842,6 +842,10 @@ namespace Integration
 				return string.Empty;
 			}
 			byte[] bytes = obj as byte[];
+			if (bytes == null && obj is string)
+			{
+				bytes = System.Text.Encoding.UTF8.GetBytes((string)obj);
+			}
 			if (bytes == null)
 			{
 				return string.Empty;
@@ -1549,6 +1553,11 @@ namespace Integration
 			if (inputObject == null)
 			{
 				return string.Empty;
+			}
+			// A part of a provider's reply read as a dynamic JSON object is written back as it stands.
+			if (inputObject is Newtonsoft.Json.Linq.JToken)
+			{
+				return ((Newtonsoft.Json.Linq.JToken)inputObject).ToString(Newtonsoft.Json.Formatting.None);
 			}
 			string strValue = string.Empty;
 			try

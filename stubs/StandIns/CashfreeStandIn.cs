@@ -1,6 +1,6 @@
 // Stand-in for Cashfree Payouts (v1, at cashfree_production_url): /payout/v1/authorize gives a bearer token for a
 // client id and secret (X-Client-Id, X-Client-Secret); with it, /getBalance gives the account's balance,
-// /addBeneficiary registers a payee (a bank account and IFSC, or a VPA), /requestTransfer pays a registered payee
+// /addBeneficiary registers a payee (a bank account and IFSC, or a VPA), /getBeneId finds a payee by account and IFSC, /requestTransfer pays a registered payee
 // from the balance with a reference id and UTR, /selfWithdrawal takes money back to the account's own bank.
 // Answers as Cashfree's: status SUCCESS or ERROR, subCode, message, data.
 using System;
@@ -69,6 +69,18 @@ namespace StandIns
                             return Error("409", "Beneficiary Id already exists");
                         account.Beneficiaries[bene] = q;
                         return Answer("SUCCESS", "200", "Beneficiary added successfully");
+                    }
+                case "getBeneId":
+                    {
+                        // GET with the bank account and IFSC in the query.
+                        string[] pairs = (r.Query ?? "").TrimStart('?').Split('&');
+                        Func<string, string> arg = n => pairs.Where(p => p.StartsWith(n + "=")).Select(p => Uri.UnescapeDataString(p.Substring(n.Length + 1))).FirstOrDefault();
+                        JObject found = account.Beneficiaries.Values.FirstOrDefault(b => (string)b["bankAccount"] == arg("bankAccount") && (string)b["ifsc"] == arg("ifsc"));
+                        if (string.IsNullOrWhiteSpace(arg("bankAccount")) || string.IsNullOrWhiteSpace(arg("ifsc")))
+                            return Error("422", "Please provide a valid bankAccount and ifsc");
+                        if (found == null)
+                            return Error("404", "Beneficiary does not exist");
+                        return Answer("SUCCESS", "200", "Beneficiary Id retrieved", new { beneId = (string)found["beneId"] });
                     }
                 case "requestTransfer":
                 case "selfWithdrawal":

@@ -21,6 +21,11 @@ namespace StandIns
         public readonly WooCommerceStandIn WooCommerce = new WooCommerceStandIn();
         public readonly HdfcStandIn Hdfc = new HdfcStandIn();
         public readonly ShopifyStandIn Shopify = new ShopifyStandIn();
+        public readonly HsbcStandIn Hsbc = new HsbcStandIn();
+        public readonly PaytmStandIn Paytm = new PaytmStandIn();
+        public readonly PhonePeStandIn PhonePe = new PhonePeStandIn();
+        public readonly ConsumerFinanceStandIn ConsumerFinance = new ConsumerFinanceStandIn();
+        public readonly IfscStandIn Ifsc = new IfscStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -94,6 +99,16 @@ namespace StandIns
                 return Hdfc.Handle(r);
             if (r.Path.StartsWith("/admin/api/") && r.Path.EndsWith("/orders.json"))
                 return Shopify.Handle(r);
+            if (r.Path.StartsWith("/payments/v1/") || r.Path == "/accounts/v1/statement")
+                return Hsbc.Handle(r);
+            if (r.Path == "/link/create" || r.Path.EndsWith("/link/fetchTransaction") || r.Path == "/paymentservices/qr/create" || r.Path == "/v3/order/status")
+                return Paytm.Handle(r);
+            if (r.Path.StartsWith("/enterprise-sandbox/"))
+                return PhonePe.Handle(r);
+            if (IfscStandIn.Asks(r.Path))
+                return Ifsc.Handle(r);
+            if (ConsumerFinanceStandIn.Asks(r.Path))
+                return ConsumerFinance.Handle(r);
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };
