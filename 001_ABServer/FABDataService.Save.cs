@@ -69,7 +69,7 @@ namespace ABServer
         /// The checks of a single-line master before its row is queued: the common master checks,
         /// then a name unique among the masters of its kind (and attribute slot).
         /// </summary>
-        private static ABServiceRetObject CheckSingleLineMaster(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, AbISingleLineMaster master, List<SetDataInfo> lst)
+        private static ABServiceRetObject CheckSingleLineMaster(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, AbISingleLineMaster master, List<SetDataInfo> lst, int? attribute_index = null)
         {
             if (master == null)
             {
@@ -82,7 +82,7 @@ namespace ABServer
             {
                 return ret;
             }
-            return FABGenericService.IsDuplicateMasterName(apiData, master_type, master.id, master.name, master.sequence, master.parent);
+            return FABGenericService.IsDuplicateMasterName(apiData, master_type, master.id, master.name, attribute_index ?? master.sequence, master.parent);
         }
 
         /// <summary>
@@ -292,7 +292,7 @@ namespace ABServer
             }
             AbMenuMaster master_type = (AbMenuMaster)FAB.ItemUnit;
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
-            ABServiceRetObject ret = CheckSingleLineMaster(apiData, master_type, is_new_mode, master, lstSetData);
+            ABServiceRetObject ret = CheckSingleLineMaster(apiData, master_type, is_new_mode, master, lstSetData, 0);
             if (ret.ReturnCode != APIReturnCode.Success) return ret;
             string error;
             DataRow stored = StoredMasterRow(apiData, "mst_item_unit", "is_default", master.id, out error);

@@ -495,3 +495,9 @@ CREATE VIEW mst_warehouse_view AS
 -- The item catalogue GetDownloadItemList offers (ABDataService.16.cs): the items of a line of
 -- business, by category (the brand asked for) and group.
 ALTER TABLE mst_item ADD business varchar(100) NULL, ADD category varchar(100) NULL, ADD group_name varchar(100) NULL;
+
+-- A tax code's number (SaveUpdate_TaxCode sets code and code_no as every master does).
+ALTER TABLE mst_tax_code ADD COLUMN IF NOT EXISTS code_no int NOT NULL DEFAULT 0;
+-- IsDuplicateMasterName (FABGenericService.cs) checks locations and units by name within a sequence.
+ALTER TABLE mst_location ADD COLUMN IF NOT EXISTS sequence int NOT NULL DEFAULT 0;
+ALTER TABLE mst_item_unit ADD COLUMN IF NOT EXISTS sequence int NOT NULL DEFAULT 0;

@@ -175,7 +175,6 @@ namespace ABServer
                     schemaName = detail ? "tr_market_place_payment_detail" : "tr_market_place_payment";
                     break;
                 case AbMenuMaster.DISPATCH:
-                case AbMenuMaster.tr_sales_dn:
                 case AbMenuMaster.tr_sales_return_dn:
                 case AbMenuMaster.tr_purchase_dn:
                 case AbMenuMaster.tr_purchase_return_dn:
