@@ -439,7 +439,7 @@ namespace ABServer
                 "mst_employee_shift", "mst_employee_leave", "mst_gst_classification", "mst_mapping_code_master", "mst_currency", "mst_location",
                 "mst_warehouse", "mst_dispatch_from", "mst_loyalty_card", "mst_sub_item", "mst_item_group", "mst_agent_broker", "mst_work_project",
                 "mst_item_specification_group", "mst_item_specification_type", "mst_item_specification_value", "mst_work_project_stage", "mst_work_activity",
-                "mst_work_site", "mst_project_revenue_category", "mst_metal_rate", "mst_jobcard_service_item", "mst_timesheet_attributes", "mst_investment" })
+                "mst_work_site", "mst_project_revenue_category", "mst_metal_rate", "mst_jobcard_service_item", "mst_timesheet_attributes", "mst_investment", "mst_pick_pack" })
             {
                 single += "delete from " + table + " where enterprise_id = @0 and company_id = @1 and id = @2; ";
             }
@@ -450,7 +450,7 @@ namespace ABServer
                 "delete from mst_rate_option where company_id = @1 and master_id = @2; delete from mst_partywise_charges where company_id = @1 and master_id = @2; " +
                 "delete from mst_item_specification_template where company_id = @1 and master_id = @2; delete from mst_free_item_template where company_id = @1 and master_id = @2; " +
                 "delete from mst_suggested_item_template where company_id = @1 and master_id = @2; delete from mst_similar_item_template where company_id = @1 and master_id = @2; " +
-                "delete from mst_itemset_template where company_id = @1 and master_id = @2; delete from mst_currency_conv_rate where company_id = @1 and master_id = @2"));
+                "delete from mst_itemset_template where company_id = @1 and master_id = @2; delete from mst_currency_conv_rate where company_id = @1 and master_id = @2; delete from mst_pick_pack_detail where company_id = @1 and vid = @2"));
             #endregion
 
             #region Merges (@2 merged into @3)

@@ -501,3 +501,10 @@ ALTER TABLE mst_tax_code ADD COLUMN IF NOT EXISTS code_no int NOT NULL DEFAULT 0
 -- IsDuplicateMasterName (FABGenericService.cs) checks locations and units by name within a sequence.
 ALTER TABLE mst_location ADD COLUMN IF NOT EXISTS sequence int NOT NULL DEFAULT 0;
 ALTER TABLE mst_item_unit ADD COLUMN IF NOT EXISTS sequence int NOT NULL DEFAULT 0;
+
+-- The payments of an order (lines of their order: order_id); a party merge (Merge_Master) moves them to the party kept.
+CREATE TABLE IF NOT EXISTS tr_order_payment (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), order_id char(36), party_id char(36),
+  sync_state int DEFAULT 0,
+  KEY ix_tr_order_payment_order (order_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
