@@ -2822,7 +2822,11 @@ namespace ABGeneral
                 System.Collections.IEnumerable rows = Field(data, name) as System.Collections.IEnumerable;
                 if (rows == null) continue;
                 foreach (object row in rows)
+                {
                     if (row != null && Field(row, "amount") is double) total += (double)Field(row, "amount");
+                    // A ledger line: the voucher's amount is what its debit lines take.
+                    else if (row is AbLedgerDetail && ((AbLedgerDetail)row).debit_credit == AbDebitCredit.Debit) total += ((AbLedgerDetail)row).amount_lc;
+                }
             }
             return total;
         }

@@ -114,13 +114,15 @@ namespace ABGeneral
     public enum ABApprovalRequiredAt
     {
         NONE = 0,
-        AMOUNT = 1,
         NoApproval = NONE,
-        As_Per_Workflow = 3,
-        DoubleLevel = 4,
-        LEVEL_1 = 5,
-        LEVEL_2 = 6,
-        SingleLevel = 7,
+        // The level's number: a voucher is finally approved once its level reaches it.
+        LEVEL_1 = 1,
+        SingleLevel = LEVEL_1,
+        LEVEL_2 = 2,
+        DoubleLevel = LEVEL_2,
+        // Levels by the workflow's amount ranges.
+        AMOUNT = 3,
+        As_Per_Workflow = AMOUNT,
     }
 
     public enum ABAttachmentCategory
@@ -2124,12 +2126,15 @@ namespace ABGeneral
 
     public enum AbApprovalType
     {
-        AllUsers = 0,
+        // No advancement: what a level with no advancement rows reads.
+        None = 0,
         EMPLOYEEWISE = 1,
         LOCATIONWISE = 2,
-        LocationWiseUsers = 3,
+        // The approvers of the document's location (the rows Save_ApprovalAdvancement keeps).
+        LocationWiseUsers = LOCATIONWISE,
         SALES_EXECUTIVEWISE = 4,
         SelectedUsers = 5,
+        AllUsers = 6,
         LocationWise = LOCATIONWISE,
         Locationwise = LOCATIONWISE,
     }

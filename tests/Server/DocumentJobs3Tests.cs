@@ -8,7 +8,8 @@ namespace Tests.Server
 {
     /// <summary>
     /// Documents and finance jobs through the running host, on the company of the "Company"
-    /// collection: an order invoiced in part and then in bulk.
+    /// collection: an order invoiced in part and then in bulk; a payment voucher over the auto
+    /// approval limit of a single level approval setup approved.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -51,6 +52,59 @@ namespace Tests.Server
             company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_order&for_date=" + today + "&posting_warehouse_id=" + warehouse, new JArray((string)order["id"]));
             Assert.Equal("10.000000", company.Scalar("select sum(qty) from tr_linkage where parent_vid = '" + order["id"] + "'"));
             Assert.True(string.IsNullOrEmpty(company.CallOk("ABDataService", "GetDocumentPending?PendingType=SalesOrderPending&" + range)));
+        }
+
+        [Fact]
+        public void Payment_voucher_over_the_auto_approval_limit_waits_for_its_approver_and_is_approved()
+        {
+            string approver = Guid.NewGuid().ToString();
+            JObject refused = company.Call("ABConfigurationService", "SaveDocumentApprovalConfiguration", Approval(ABApprovalRequiredAt.SingleLevel, ""));
+            Assert.Equal("User 1 cannot be left blank", (string)refused["Message"]);
+            company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", Approval(ABApprovalRequiredAt.SingleLevel, approver));
+            try
+            {
+                string small = Payment(40), id = Payment(90);
+                JObject[] pending = JArray.Parse(company.CallOk("ABDataService", "GetPendingVoucherForApproval?user_id=" + approver + "&pending_type=1")).Cast<JObject>().ToArray();
+                Assert.DoesNotContain(pending, r => (string)r["vid"] == small);
+                JObject waiting = pending.Single(r => (string)r["vid"] == id);
+                Assert.Equal(90.0, (double)waiting["amount"]);
+
+                company.CallOk("ABDataService", "SaveVoucherApproval", new JArray(new JObject
+                {
+                    ["vtype"] = (int)AbMenuMaster.Payment, ["vid"] = id, ["auth_id"] = waiting["auth_id"], ["current_level"] = 1, ["status"] = (int)AbApprovalStatus.Approved,
+                    ["approver_remark"] = "checked", ["vdate"] = today,
+                }));
+                Assert.Equal((int)AbApprovalStatus.Approved + " checked", company.Scalar("select concat(status, ' ', approver_remark) from con_approval where vid = '" + id + "'"));
+                Assert.Equal(((int)AbApprovalStatus.Approved).ToString(), company.Scalar("select approval_status from tr_cash_bank where id = '" + id + "'"));
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", Approval(ABApprovalRequiredAt.NoApproval, ""));
+            }
+        }
+
+        /// <summary>A cash payment of rent.</summary>
+        private string Payment(double amount)
+        {
+            string id = Guid.NewGuid().ToString();
+            string cash = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), rent = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Rent'");
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "rent", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = rent }, ["debit_credit"] = 0, ["amount_fc"] = amount, ["amount_lc"] = amount },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = cash }, ["debit_credit"] = 1, ["amount_fc"] = amount, ["amount_lc"] = amount }),
+            });
+            return id;
+        }
+
+        private static JObject Approval(ABApprovalRequiredAt at, string approver)
+        {
+            return new JObject
+            {
+                ["vtype"] = (int)AbMenuMaster.Payment, ["approval_required_at"] = (int)at, ["auto_approval_amount_limit"] = 50, ["users_at_level_1"] = new JArray(approver),
+                ["users_at_level_2"] = new JArray(""), ["skip_vouchers"] = "", ["work_flow_id"] = "",
+            };
         }
 
         private string Party(string kind)
