@@ -517,7 +517,8 @@ namespace ABServer
         /// Serials numbered in runs (a prefix and consecutive numbers) are also kept as ranges
         /// (tr_multi_detail_range, the columns of the stock range rows: id, updated_at,
         /// enterprise_id, company_id, vtype, vid, detail_id, item_id, from, to, qty, ri_tag, vdate,
-        /// branch_id, warehouse_id): consecutive numbers of one prefix on a line make one range.
+        /// branch_id, warehouse_id): consecutive numbers of one prefix on a line make one range,
+        /// kept by its first and last number (IsSerialRangeValid reads them as numbers).
         /// A range received twice, or issued while not in stock, refuses the save.
         /// </summary>
         internal static ABServiceRetObject SaveDocumentMultiDetailRange(APIExtendedData apiData, AbMenuMaster VType, string vid, string vdate, string location_id, string warehouse_id,
@@ -537,21 +538,21 @@ namespace ABServer
                     for (int i = 1; i <= numbers.Count; i++)
                     {
                         if (i < numbers.Count && numbers[i] == numbers[i - 1] + 1) continue;
-                        string from = group.Key + numbers[start];
-                        string to = group.Key + numbers[i - 1];
+                        string from = numbers[start].ToString();
+                        string to = numbers[i - 1].ToString();
                         int count = numbers[i - 1] - numbers[start] + 1;
                         // Units of the range already in stock (received less issued) elsewhere.
-                        DataSet ds = GetMiscParam(apiData, "select ifnull(sum(case when ri_tag = 0 then qty else -qty end), 0) as balance from tr_multi_detail_range where company_id = @1 and item_id = @2 and vid <> @3 and `from` <= @5 and `to` >= @4",
+                        DataSet ds = GetMiscParam(apiData, "select ifnull(sum(case when ri_tag = 0 then qty else -qty end), 0) as balance from tr_multi_detail_range where company_id = @1 and item_id = @2 and vid <> @3 and cast(`from` as signed) <= @5 and cast(`to` as signed) >= @4",
                             DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, row.item.id), new QueryParamML(ParamTypeML.Guid, vid),
-                            new QueryParamML(ParamTypeML.String, from), new QueryParamML(ParamTypeML.String, to));
+                            new QueryParamML(ParamTypeML.Int, numbers[start]), new QueryParamML(ParamTypeML.Int, numbers[i - 1]));
                         double balance = ABConvert.IsEmptyDataSet(ds) ? 0 : ABConvert.ToDouble(ds.Tables[0].Rows[0]["balance"]);
                         if (ri_tag == AbReceiptIssue.Receipt && balance > 0 && ServerStatic.GetCompanyInventorySetup(apiData).check_duplicate_serial_inward)
                         {
-                            return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Serial range " + from + " - " + to + " of " + row.item.name + " is already in stock");
+                            return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Serial range " + group.Key + from + " - " + group.Key + to + " of " + row.item.name + " is already in stock");
                         }
                         if (ri_tag == AbReceiptIssue.Issue && balance < count && !ServerStatic.GetCompanyInventorySetup(apiData).allow_negative_stock)
                         {
-                            return new ABServiceRetObject(APIReturnCode.InsufficientItemBalance, "Serial range " + from + " - " + to + " of " + row.item.name + " is not in stock");
+                            return new ABServiceRetObject(APIReturnCode.InsufficientItemBalance, "Serial range " + group.Key + from + " - " + group.Key + to + " of " + row.item.name + " is not in stock");
                         }
                         lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveEtMultiDetailRange,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),

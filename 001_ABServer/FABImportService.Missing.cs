@@ -84,6 +84,42 @@ namespace ABServer
         }
 
         /// <summary>
+        /// Job-work rates from import rows (Process, FinishItem, Rate; the layout the service
+        /// job-work receipts import with): the process and the finished item are found among the
+        /// items by name or code and the rates of the voucher type are replaced by the rows
+        /// (SaveJobworkRate). A row whose items are not found is reported and left out.
+        /// </summary>
+        private static ABServiceRetObject Import_JobworkRate(APIExtendedData apiData, AbMenuMaster master_type, string json_data, DataTable dtFailed, ref int success_count)
+        {
+            List<AbIJobworkRateImport> rows = ABConvert.JsonToClass(typeof(List<AbIJobworkRateImport>), json_data) as List<AbIJobworkRateImport>;
+            if (rows == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InValidJsonFormat, "Invalid excel format");
+            }
+            AbIJobworkRateInfo info = new AbIJobworkRateInfo();
+            info.vtype = master_type.GetHashCode();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                AbIJobworkRateDetail d = new AbIJobworkRateDetail();
+                d.process_id = GetID(apiData, AbMasterListType.Item, rows[i].Process, code: rows[i].Process);
+                d.finish_item_id = GetID(apiData, AbMasterListType.Item, rows[i].FinishItem, code: rows[i].FinishItem);
+                d.rate = ABConvert.ToDouble(rows[i].Rate);
+                if (!AbValidateData.IsValidGUID(d.process_id) || !AbValidateData.IsValidGUID(d.finish_item_id))
+                {
+                    AbGeneralFunction.AddInFail(dtFailed, i + 1, rows[i].Process + " / " + rows[i].FinishItem, "Process or Finish Item not found");
+                    continue;
+                }
+                info.rate_detail.Add(d);
+            }
+            ABServiceRetObject ret = FABDataService.SaveJobworkRate(info);
+            if (ret.ReturnCode == APIReturnCode.Success)
+            {
+                success_count = info.rate_detail.Count;
+            }
+            return ret;
+        }
+
+        /// <summary>
         /// Imports masters or documents given as JSON rows for a master or voucher type: parties,
         /// item mapping codes and bundles, POS invoices and other documents (rows sharing a voucher
         /// number make one document, dated inside from_date..to_date when given). The result's
@@ -134,6 +170,10 @@ namespace ABServer
                 else if (name.Contains("bundle"))
                 {
                     ret = Import_BundleItem(apiData, json_data, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.SERVICE_JOBWORK_RECEIPT_SERVICE || master_type == AbMenuMaster.SERVICE_JOBWORK_RECEIPT_INVOICING)
+                {
+                    ret = Import_JobworkRate(apiData, master_type, json_data, dtFailed, ref success_count);
                 }
                 else if (master_type == AbMenuMaster.InvoicePOS || master_type == AbMenuMaster.POSInvoice)
                 {

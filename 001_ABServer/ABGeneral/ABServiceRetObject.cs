@@ -98,11 +98,12 @@ namespace ABGeneral
 
         /// <summary>
         /// Marks the object as succeeded and returns it. A message left from the failed state the
-        /// object started in ("Error", ...) no longer holds, so it is cleared.
+        /// object started in ("Error", ...) no longer holds, so it is cleared, also where the
+        /// caller set the code to OK just before; a message set on an OK answer is kept.
         /// </summary>
         public ABServiceRetObject ReturnOK()
         {
-            if (this.ReturnCode != APIReturnCode.OK)
+            if (this.ReturnCode != APIReturnCode.OK || this.Message == "Error")
             {
                 this.Message = string.Empty;
             }

@@ -1041,7 +1041,7 @@ namespace ABGeneral
         PartyBalance = 2358,
         PartyGroup = 2359,
         PartyRateList = 2360,
-        ProjectBuilder = 2361,
+        ProjectBuilder = null_work_site_master, // the sites of projects (mst_work_site.master_type)
         ProjectCreation = 2362,
         Project_Material_Site = 2363,
         SUPPLIER_CATEGORY = 2364,

@@ -2008,11 +2008,12 @@ namespace ABGeneral
 
     public enum ABTenderType
     {
-        Cash = 0,
-        All = 1,
-        CASH = 2,
-        EMPLOYEE = 3,
+        // The cash tender: made as ALL with a new company, found as Cash, CASH and All.
         ALL = 4,
+        Cash = ALL,
+        All = ALL,
+        CASH = ALL,
+        EMPLOYEE = 3,
         CREDIT_CARD = 5,
         ChequeOnPayment = 6,
         Credit = 7,
@@ -2160,19 +2161,22 @@ namespace ABGeneral
         BARCODE_FROM_ITEM_LEDGER_TAGNO = 2,
         BARCODE_FROM_ITEM_MASTER_ITEM = 3,
         BARCODE_FROM_ITEM_MASTER_SUB_ITEM = 4,
-        Barcode = 5,
         DEFAULT = 6,
-        Item = 7,
-        Mrp = 8,
-        SubItem = 9,
-        Et_BarCode = 10,
-        Et_JewelleryProcessDetail = 11,
-        Et_StockDetail = 12,
-        Jewellery = 13,
-        MST_Item = 14,
-        MST_SubItem = 15,
-        Stock = 16,
-        Voucher = 17,
+        // One kind of label under the names of its three steps: the lines listed to choose from
+        // (GetVoucherDetailListNew), a format's sample (by the table its ids come from) and the
+        // label data printed for those ids (GetBarcodePrintData).
+        Barcode = BARCODE_FROM_ET_BARCODE,
+        Et_BarCode = BARCODE_FROM_ET_BARCODE,
+        Mrp = BARCODE_FROM_ITEM_LEDGER_SERIALNO,
+        Et_StockDetail = BARCODE_FROM_ITEM_LEDGER_SERIALNO,
+        Jewellery = BARCODE_FROM_ITEM_LEDGER_TAGNO,
+        Et_JewelleryProcessDetail = BARCODE_FROM_ITEM_LEDGER_TAGNO,
+        Item = BARCODE_FROM_ITEM_MASTER_ITEM,
+        MST_Item = BARCODE_FROM_ITEM_MASTER_ITEM,
+        SubItem = BARCODE_FROM_ITEM_MASTER_SUB_ITEM,
+        MST_SubItem = BARCODE_FROM_ITEM_MASTER_SUB_ITEM,
+        Voucher = DEFAULT,
+        Stock = DEFAULT,
     }
 
     public enum AbBarcodeVoucherType

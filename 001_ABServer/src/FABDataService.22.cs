@@ -978,6 +978,7 @@ namespace ABServer
                     case AbMasterListType.LedgerExcludingStockDuties:
                     case AbMasterListType.LedgerCash:
                     case AbMasterListType.LedgerExpense:
+                    case AbMasterListType.LedgerFixAsset:
                         str_condition = "";
                         // When the chart of accounts comes from the parent company and a parent
                         // exists, the parent's ledgers are listed alongside this company's.
@@ -1008,6 +1009,10 @@ namespace ABServer
                         else if (master_list_type == AbMasterListType.LedgerExpense)
                         {
                             str_condition = str_condition + " and G.nature_type IN (" + AbLedgerNature.Expense.GetHashCode() + ") ";
+                        }
+                        else if (master_list_type == AbMasterListType.LedgerFixAsset)
+                        {
+                            str_condition = str_condition + " and G.nature_type IN (" + AbLedgerNature.FIXED_ASSET.GetHashCode() + ") ";
                         }
                         else if (master_list_type == AbMasterListType.LedgerExcludingStockDuties)
                         {

@@ -1,0 +1,395 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// The jobs of the inventory, production, asset, job card, project and POS groups through the
+    /// running host (issue 21), one test per job on the company of the "Company" collection; what
+    /// InventoryJobsTests covers is not repeated.
+    /// </summary>
+    [Collection("Company")]
+    public class InventoryJobs2Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string location, warehouse, unit, counter, today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public InventoryJobs2Tests(CompanyFixture company)
+        {
+            this.company = company;
+            location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            counter = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
+        }
+
+        [Fact]
+        public void A_bill_of_materials_drives_a_production_that_issues_its_materials_and_receives_the_product()
+        {
+            string material = Item("Board"), product = Item("Shelf"), bom = NewId();
+            Purchase(material, 10);
+            company.CallOk("ABDataService", "SaveUpdate_BillOfMaterial?is_new_mode=true", new JObject
+            {
+                ["id"] = bom, ["name"] = "Shelf " + bom.Substring(0, 6), ["finish_item"] = Id(product), ["finish_qty"] = 1,
+                ["rm_detail"] = new JArray(new JObject { ["rm_item"] = Id(material), ["rm_qty"] = 2 }),
+            });
+            Assert.Equal(2.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_BillOfMaterial?id=" + bom))["rm_detail"].Single()["rm_qty"]);
+            Assert.Equal(bom, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_BillOfMaterial?finish_item_id=" + product + "&new_id=")).Single()["ID"]);
+
+            JToken need = JArray.Parse(company.CallOk("ABDataService", "Get_BillOfMaterial?master_id=" + bom + "&finish_qty=3&location_id=" + location + "&warehouse_id=" + warehouse +
+                "&vid=&as_on=" + today + "&party_id=&vtype=BomProduction")).Single();
+            company.CallOk("ABDataService", "SaveUpdate_BOMBasedProduction?vtype=BomProduction&is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["bom"] = Id(bom), ["finish_item"] = Id(product), ["finish_produced_qty"] = 3,
+                ["finish_warehouse"] = Id(warehouse), ["rm_warehouse"] = Id(warehouse),
+                ["item_detail"] = new JArray(Line(material, (double)need["req_qty"], 50)),
+            });
+            Assert.Equal(new[] { 4.0, 3.0 }, new[] { Balance(material), Balance(product) });
+        }
+
+        [Fact]
+        public void The_production_floor_gets_its_material_and_wanted_items_and_orders_wait_for_production()
+        {
+            string material = Item("Yarn"), floor = NewId(), issue = NewId();
+            Purchase(material, 10);
+            company.CallOk("ABDataService", "SaveUpdate_ProductionFloor?is_new_mode=true", new JObject { ["id"] = floor, ["name"] = "Floor " + floor.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_ProductionFloorMaterial?vtype=ProductionFloorIssue&is_new_mode=true", new JObject
+            {
+                ["id"] = issue, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["production_floor"] = Id(floor),
+                ["item_detail"] = new JArray(Line(material, 4, 50)),
+            });
+            Assert.Equal(6, Balance(material));
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetPendingIssueToProdFloorVoucher?Branch_id=" + location + "&VDate=" + today + "&vid=")),
+                r => (string)r["id"] == issue);
+
+            // An item asked for is pending until it is processed.
+            company.CallOk("ABDataService", "SaveWanting", new JArray(new JObject { ["id"] = material, ["name"] = "5 more" }));
+            string wanted = (string)JArray.Parse(company.CallOk("ABDataService", "GetWantingPendingForProcess")).Single(r => (string)r["item_id"] == material)["id"];
+            company.CallOk("ABDataService", "ProcessWanting", new JArray(wanted));
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetWantingPendingForProcess") ?? "[]"), r => (string)r["item_id"] == material);
+
+            // An order's line waits for its production.
+            string product = Item("Rug"), order = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=Order&is_new_mode=true", Document(order, Party("Customer"), Line(product, 7, 100)));
+            JToken pending = JArray.Parse(company.CallOk("ABDataService", "GetPendingOrderForProduction?branch_id=" + location + "&from_date=" + today + "&voucher_id="))
+                .Single(r => (string)r["item_id"] == product);
+            Assert.Equal(7.0, (double)pending["pending_qty"]);
+        }
+
+        [Fact]
+        public void A_POS_order_is_invoiced_packed_and_handed_to_the_courier()
+        {
+            string item = Item("Saree"), order = NewId();
+            Purchase(item, 5);
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", new JObject
+            {
+                ["id"] = order, ["vdate"] = today, ["location"] = Id(location), ["counter"] = Id(counter),
+                ["pos_party"] = Id(company.Scalar("select pos_party_id from mst_pos_counter where id = '" + counter + "'")),
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = Id(item), ["qty"] = 2, ["rate"] = 125, ["amount"] = 250, ["taxable"] = 250 }),
+                ["document_billing_charges"] = new JObject { ["bill_amount"] = 250, ["bill_value"] = 250, ["taxable_total"] = 250 },
+            });
+            string pending = "GetPOSOrderPendingForInvoice?fromDate=" + today + "&toDate=" + today + "&counter_id=" + counter + "&filter_delivery=false";
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", pending)), o => (string)o["id"] == order);
+            company.CallOk("ABDataService", "ManagePOSOrderStatus", new JArray(new JObject { ["id"] = order, ["status"] = 2, ["remark"] = "confirmed", ["docket_no"] = "D1" }));
+            Assert.Equal("2", company.Scalar("select order_status from tr_order where id = '" + order + "'"));
+
+            Assert.Null(company.CallOk("ABDataService", "ConvertBulkPOSOrderToInvoice", new JArray(order)));
+            Assert.Equal(3, Balance(item));
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", pending) ?? "[]"), o => (string)o["id"] == order);
+
+            string invoice = company.Scalar("select i.id from tr_invoice i inner join tr_linkage l on l.vid = i.id where l.parent_vid = '" + order + "' limit 1");
+            company.CallOk("ABDataService", "UpdatePOSInvoicePackingDetail", new JArray(new JObject
+            {
+                ["detail_id"] = company.Scalar("select id from tr_invoice_detail where vid = '" + invoice + "'"), ["vid"] = invoice, ["item"] = Id(item), ["qty"] = 2,
+                ["lr_no"] = "LR-" + order.Substring(0, 6), ["transporter"] = Id(NewId()), ["batch_prefix"] = "P", ["dispatch_date"] = today, ["shipping_name"] = "Asha",
+            }));
+            JToken batch = JArray.Parse(company.CallOk("ABDataService", "GetPOSInvPendingForCourier")).Single(b => (string)b["vid"] == invoice);
+            Assert.Equal(2.0, (double)batch["qty"]);
+            company.CallOk("ABDataService", "UpdatePOSCourierDispatchStatus?batch_no=" + batch["batch_no"]);
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetPOSInvPendingForCourier") ?? "[]"), b => (string)b["vid"] == invoice);
+        }
+
+        [Fact]
+        public void POS_masters_loyalty_card_promotion_and_a_customer_whose_phone_is_in_use()
+        {
+            string card = NewId(), customer = NewId(), promotion = NewId(), phone = "97" + new Random().Next(10000000, 99999999);
+            company.CallOk("ABDataService", "SaveUpdate_LoyaltyCard?is_new_mode=true", new JObject
+            {
+                ["id"] = card, ["name"] = "Gold " + card.Substring(0, 6), ["no_of_point"] = 1, ["per_amount"] = 100, ["redeem_amount_per_point"] = 0.5, ["minimum_redeem_points"] = 10,
+            });
+            Assert.Equal(0.5, (double)JObject.Parse(company.CallOk("ABDataService", "Display_LoyaltyCard?id=" + card))["redeem_amount_per_point"]);
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject { ["id"] = customer, ["name"] = "Meera", ["address"] = new JObject { ["phone"] = phone } });
+            Assert.Equal("Meera", (string)JObject.Parse(company.CallOk("ABDataService", "Display_POS_Customer?id=" + customer))["name"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_POS_Customer?new_id=")), c => (string)c["ID"] == customer);
+            JObject taken = company.Call("ABDataService", "IsPOSCustomerExist?mobile_no=" + phone);
+            Assert.Equal("Mobile No. already exist|99", (string)taken["Message"] + "|" + (int)taken["ReturnCode"]);
+
+            company.CallOk("ABDataService", "SaveUpdate_Promotion?is_new_mode=true", new JObject
+            {
+                ["id"] = promotion, ["name"] = "Festive " + promotion.Substring(0, 6), ["promo_type"] = (int)AbPromotionType.Discount, ["all_item"] = true, ["discount_rate"] = 5,
+                ["from_date"] = "2026-01-01", ["to_date"] = DateTime.Today.AddYears(1).ToString("yyyy-MM-dd"), ["from_time"] = "00:00", ["to_time"] = "23:59",
+            });
+            Assert.Equal(5.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_Promotion?id=" + promotion))["discount_rate"]);
+            Assert.Contains("Festive " + promotion.Substring(0, 6), company.CallOk("ABDataService", "GetPromotionDetail?counter_id=" + counter));
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_TenderType?new_id=")), t => (string)t["name"] == "Cash");
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_POS_Counter?new_id=")), c => (string)c["ID"] == counter);
+        }
+
+        [Fact]
+        public void A_card_paid_POS_sale_waits_for_its_settlement_and_the_offer_of_the_day_is_kept()
+        {
+            string item = Item("Cap"), card = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Credit Card'");
+            Purchase(item, 5);
+            JObject sale = Document(NewId(), null, Line(item, 2, 100));
+            sale["counter"] = Id(counter);
+            sale["tender_detail"] = new JArray(new JObject { ["tender"] = Id(card), ["amount"] = 150 },
+                new JObject { ["tender"] = Id(company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'")), ["amount"] = 50 });
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", sale);
+            Assert.Equal(3, Balance(item));
+
+            string pending = "GetPendingTenderSettlement?tender_id=" + card + "&vdate=" + today;
+            JToken paid = JArray.Parse(company.CallOk("ABDataService", pending)).Single(t => (string)t["vid"] == (string)sale["id"]);
+            Assert.Equal(150.0, (double)paid["amount"]);
+            string settlement = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_POSTenderSettlement?is_new_mode=true", new JObject
+            {
+                ["id"] = settlement, ["vdate"] = today, ["location"] = Id(location), ["amount"] = 150,
+                ["tender_detail"] = new JArray(new JObject { ["id"] = NewId(), ["tender_detail_id"] = paid["tender_detail_id"], ["amount"] = 150 }),
+            });
+            Assert.Equal(150.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_POSTenderSettlement?id=" + settlement))["amount"]);
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", pending) ?? "[]"), t => (string)t["vid"] == (string)sale["id"]);
+
+            company.CallOk("ABDataService", "SaveMPOfferForTheDay", new JArray(item));
+            Assert.Equal(item, (string)JArray.Parse(company.CallOk("ABDataService", "GetMPOfferForTheDay")).Single()["item_id"]);
+        }
+
+        [Fact]
+        public void Counter_documents_alteration_payment_day_start_and_customer_opening()
+        {
+            string customer = company.Scalar("select pos_party_id from mst_pos_counter where id = '" + counter + "'");
+            string order = (string)company.Call("ABDataService", "SaveUpdate_POSAlterationOrder?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["counter"] = Id(counter), ["pos_party"] = Id(customer), ["item_description"] = "Hem", ["qty"] = 1, ["charges"] = 50, ["trial_date"] = today,
+            })["IDValue"];
+            Assert.Equal("Hem", (string)JObject.Parse(company.CallOk("ABDataService", "Display_POSAlterationOrder?id=" + order))["item_description"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_POSAlterationOrder?new_id=&party_id=" + customer)), o => (string)o["ID"] == order);
+            string delivery = (string)company.Call("ABDataService", "SaveUpdate_POSAlterationDelivery?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["counter"] = Id(counter), ["pos_party"] = Id(customer), ["item_description"] = "Hem", ["alteration_description"] = "done", ["charges"] = 50,
+            })["IDValue"];
+            Assert.Equal("done", (string)JObject.Parse(company.CallOk("ABDataService", "Display_POSAlterationDelivery?id=" + delivery))["alteration_description"]);
+
+            string receipt = (string)company.Call("ABDataService", "SaveUpdate_POSPaymentReceipt?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["location"] = Id(location), ["pos_party"] = Id(customer), ["amount"] = 100,
+                ["contra_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash' limit 1")),
+            })["IDValue"];
+            Assert.Equal(100.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_POSPaymentReceipt?id=" + receipt))["amount"]);
+
+            string day = NewId();
+            company.CallOk("ABDataService", "SavePOSDayStartClose", new JObject { ["id"] = day, ["counter"] = Id(counter), ["vdate"] = today, ["opening_cash"] = 500 });
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "POSCheckDayStartCloseStatus?counter_id=" + counter)), d => (string)d["id"] == day);
+
+            company.CallOk("ABDataService", "SavePOSCustomerOpening", new JObject { ["id"] = NewId(), ["counter"] = Id(counter), ["pos_party"] = Id(customer), ["amount"] = 70, ["vdate"] = today });
+            Assert.Equal(70.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetPOSCustomerOpening?counter_id=" + counter)).Single()["amount"]);
+            company.CallOk("ABDataService", "DeletePOSCustomerOpening?counter_id=" + counter);
+            Assert.Null(company.CallOk("ABDataService", "GetPOSCustomerOpening?counter_id=" + counter));
+        }
+
+        [Fact]
+        public void A_project_site_and_work_order_are_listed_for_the_project_and_a_site_needs_its_project()
+        {
+            string project = NewId(), site = NewId(), service = Item("Excavation", 1), order = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_WorkProject?is_new_mode=true", new JObject { ["id"] = project, ["name"] = "Dam " + project.Substring(0, 6), ["contract_value"] = 9000 });
+            Assert.Equal(9000.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_WorkProject?id=" + project))["contract_value"]);
+            company.CallOk("ABDataService", "SaveUpdate_WorkSite?is_new_mode=true", new JObject { ["id"] = site, ["name"] = "North " + site.Substring(0, 6), ["parent"] = project });
+            Assert.Equal(site, (string)JArray.Parse(company.CallOk("ABDataService", "GetWorkSiteList?project_id=" + project + "&work_order_id=")).Single()["id"]);
+            JObject refused = company.Call("ABDataService", "SaveUpdate_WorkSite?is_new_mode=true", new JObject { ["id"] = NewId(), ["name"] = "Nowhere" });
+            Assert.Equal("Project is compulsory", (string)refused["Message"]);
+
+            JObject line = Line(service, 10, 100);
+            line["project"] = Id(project);
+            line["site"] = Id(site);
+            JObject work = Document(order, Party("Customer"), line);
+            work["project"] = Id(project);
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=WorkOrder&is_new_mode=true", work);
+            Assert.Equal(order, (string)JArray.Parse(company.CallOk("ABDataService", "GetWorkOrderList?project_id=" + project)).Single()["id"]);
+            JToken detail = JArray.Parse(company.CallOk("ABDataService", "GetWorkOrderDetail?work_order_id=" + order + "&vid=")).Single();
+            Assert.Equal(site + "|10", (string)detail["site_id"] + "|" + (double)detail["qty"]);
+            Assert.Equal(site, (string)JArray.Parse(company.CallOk("ABDataService", "GetWorkSiteList?project_id=&work_order_id=" + order)).Single()["id"]);
+        }
+
+        [Fact]
+        public void Job_work_rates_are_imported_and_a_service_item_of_a_job_card_is_kept()
+        {
+            string process = Item("Stitching", 1), finished = Item("Blouse");
+            JObject imported = company.Call("ABImportService", "Import_Transaction?vtype=SERVICE_JOBWORK_RECEIPT_SERVICE&format=&from_date=&to_date=", new JValue(new JArray(
+                new JObject { ["Process"] = Name(process), ["FinishItem"] = Name(finished), ["Rate"] = "12.5" },
+                new JObject { ["Process"] = "No such process", ["FinishItem"] = Name(finished), ["Rate"] = "1" }).ToString()));
+            Assert.Equal("1", (string)imported["IDValue"]);
+            Assert.Equal(2, (int)JArray.Parse((string)imported["JsonDataTable"]).Single()["row_no"]);
+            JToken rate = JArray.Parse(company.CallOk("ABDataService", "GetJobworkRate?vtype=SERVICE_JOBWORK_RECEIPT_SERVICE")).Single();
+            Assert.Equal(process + "|" + finished + "|12.5", (string)rate["process_id"] + "|" + rate["finish_item_id"] + "|" + (double)rate["rate"]);
+
+            string machine = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_JobcardServiceItem?is_new_mode=true", new JObject
+            {
+                ["id"] = machine, ["name"] = "Pump " + machine.Substring(0, 6), ["customer"] = Id(Party("Customer")), ["description1"] = "5 HP",
+            });
+            Assert.Equal("5 HP", (string)JObject.Parse(company.CallOk("ABDataService", "Display_JobcardServiceItem?id=" + machine))["description1"]);
+            company.CallOk("ABDataService", "Delete_JobcardServiceItem?id=" + machine + "&remark=sold");
+            Assert.Equal("No Record Found", (string)company.Call("ABDataService", "Display_JobcardServiceItem?id=" + machine)["Message"]);
+        }
+
+        [Fact]
+        public void Fixed_asset_openings_give_asset_numbers_that_are_transferred_and_taken_into_stock()
+        {
+            string group = NewId(), asset_item = NewId(), item = Item("Printer");
+            company.CallOk("ABDataService", "SaveUpdate_AssetItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = "Office " + group.Substring(0, 6) });
+            Assert.StartsWith("Office ", (string)JObject.Parse(company.CallOk("ABDataService", "Display_AssetItemGroup?id=" + group))["name"]);
+            company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject
+            {
+                ["id"] = asset_item, ["name"] = "Printer asset " + asset_item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = group,
+            });
+            company.CallOk("ABDataService", "SaveFixedAssetOpeningStock", new JObject
+            {
+                ["location_id"] = location,
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["asset_item_id"] = asset_item, ["asset_code"] = "0001", ["asset_num"] = 1, ["cost"] = 1200, ["opening_dep"] = 200, ["bal_dep_month"] = 20,
+                    ["purchase_date"] = "/Date(1767225600000)/", ["purchase_no"] = "P1",
+                }),
+            });
+            Assert.Equal(1200.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetFixedAssetOpeningStock?location_id=" + location)).Single(a => (string)a["asset_item_id"] == asset_item)["cost"]);
+            Assert.Equal("0001", (string)JArray.Parse(company.CallOk("ABDataService", "GetPendingAssetNo?asset_item_id=" + asset_item + "&vid=")).Single()["asset_no"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_LedgerFixAsset?new_id=")), l => (string)l["group_name"] == "Fixed Assets");
+
+            string transfer = NewId(), to_stock = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_AssetTransfer?is_new_mode=true", new JObject
+            {
+                ["id"] = transfer, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["asset_item"] = Id(asset_item), ["party"] = Id(Party("Vendor")), ["amount"] = 900,
+            });
+            Assert.Equal(900.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_AssetTransfer?id=" + transfer))["amount"]);
+            company.CallOk("ABDataService", "SaveUpdate_AssetToInventory?is_new_mode=true", new JObject
+            {
+                ["id"] = to_stock, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["asset_item"] = Id(asset_item), ["asset_no"] = "0001", ["inventory_item"] = Id(item),
+            });
+            Assert.Equal("0001", (string)JObject.Parse(company.CallOk("ABDataService", "Display_AssetToInventory?id=" + to_stock))["asset_no"]);
+            Assert.Equal(1, Balance(item));
+
+            company.CallOk("ABDataService", "DeleteOpeningStockFixedAsset?location_id=" + location);
+            Assert.Equal("Data Not Exist", (string)company.Call("ABDataService", "GetFixedAssetOpeningStock?location_id=" + location)["Message"]);
+        }
+
+        [Fact]
+        public void Batches_are_merged_serial_ranges_checked_and_labels_listed_and_printed_by_one_kind()
+        {
+            string syrup = Item("Syrup");
+            Purchase(syrup, 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "B1", ["batch_qty"] = 10, ["mrp"] = 80, ["item_id"] = syrup } });
+            Purchase(syrup, 5, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "B2", ["batch_qty"] = 5, ["mrp"] = 80, ["item_id"] = syrup } });
+            company.CallOk("ABDataService", "Merge_Batch?item_id=" + syrup + "&to_batch=" + Uri.EscapeDataString(new JObject { ["batch_no"] = "B1", ["mrp"] = 80, ["item_id"] = syrup }.ToString()),
+                new JObject { ["batch_no"] = "B2", ["mrp"] = 80, ["item_id"] = syrup });
+            JToken batch = JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + syrup + "&sub_item_id=&vid=&location_id=" + location + "&warehouse_id=" + warehouse)).Single();
+            Assert.Equal("B1|15", (string)batch["batch_no"] + "|" + (double)batch["balance"]);
+
+            // Serials SN100 and SN101 bought: both can be sold, SN102 is not in stock nor can SN101 be bought again.
+            string phone = Item("Phone");
+            Purchase(phone, 2, new JObject { ["multi_details"] = new JArray(new JObject { ["imei1"] = "SN100", ["qty"] = 1, ["num"] = 100, ["prefix"] = "SN" },
+                new JObject { ["imei1"] = "SN101", ["qty"] = 1, ["num"] = 101, ["prefix"] = "SN" }) });
+            string range = "IsSerialRangeValid?vid=&item_id=" + phone + "&location_id=" + location + "&warehouse_id=" + warehouse;
+            company.CallOk("ABDataService", range + "&vtype=SalesInvoice&receipt_issue=Issue&from_range=100&to_range=101");
+            Assert.Equal("Serial No. 102 has no balance", (string)company.Call("ABDataService", range + "&vtype=SalesInvoice&receipt_issue=Issue&from_range=100&to_range=102")["Message"]);
+            Assert.Equal("Serial No. 101 already received", (string)company.Call("ABDataService", range + "&vtype=PurchaseInvoice&receipt_issue=Receipt&from_range=101&to_range=103")["Message"]);
+
+            // Lines listed for labels of the voucher kind are printed with that kind.
+            string label = Item("Label", 0, true);
+            string purchase = Purchase(label, 2);
+            JToken listed = JArray.Parse(company.CallOk("ABDataService", "GetVoucherDetailListNew?barcode_type=Voucher&voucher_type=InvoiceSupplier&voucher_ids=" + purchase +
+                "&location_id=" + location + "&warehouse_id=" + warehouse)).Single();
+            JObject printed = company.Call("ABDataService", "GetBarcodePrintData", new JObject
+            {
+                ["voucher_type"] = (int)AbMenuMaster.PurchaseInvoice, ["barcode_type"] = (int)AbBarcodeTypeNew.Voucher, ["format_id"] = "",
+                ["detail"] = new JArray(new JObject { ["id"] = listed["id"], ["nos"] = 1 }),
+            });
+            Assert.Equal("", (string)printed["Message"]);
+            Assert.Equal(label, (string)JObject.Parse(CompanyFixture.Ok(printed))["MainData"].Single()["item_id"]);
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        private static JObject Id(string id)
+        {
+            return new JObject { ["id"] = id };
+        }
+
+        private string Name(string item)
+        {
+            return company.Scalar("select name from mst_item where id = '" + item + "'");
+        }
+
+        private string Item(string name, int type = 0, bool print_barcode = false)
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["stock_unit_id"] = unit, ["type"] = type, ["print_barcode"] = print_barcode,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            return id;
+        }
+
+        private string Party(string kind)
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + kind + "&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = kind + " " + id.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "1 Mill Road", ["country"] = "IN" },
+            });
+            return id;
+        }
+
+        private JObject Line(string item, double qty, double rate)
+        {
+            return new JObject
+            {
+                ["id"] = NewId(), ["item"] = Id(item), ["qty"] = qty, ["rate"] = rate, ["amount"] = qty * rate, ["taxable"] = qty * rate, ["unit"] = Id(unit), ["warehouse"] = Id(warehouse),
+            };
+        }
+
+        private JObject Document(string id, string party, JObject line)
+        {
+            double amount = (double)line["amount"];
+            var document = new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["item_detail"] = new JArray(line),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = amount, ["bill_value"] = amount, ["bill_amount"] = amount },
+            };
+            if (party != null) document["party"] = Id(party);
+            return document;
+        }
+
+        /// <summary>A purchase invoice of qty at 50 from a new supplier, the line taking the given parts; its id.</summary>
+        private string Purchase(string item, double qty, JObject parts = null)
+        {
+            JObject line = Line(item, qty, 50);
+            line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"));
+            if (parts != null) line.Merge(parts);
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", Document(id, Party("Vendor"), line));
+            return id;
+        }
+
+        /// <summary>The item's stock in the location and warehouse (GetItemBalanceForList); 0 where it has none.</summary>
+        private double Balance(string item)
+        {
+            JArray rows = JArray.Parse(company.CallOk("ABDataService", "GetItemBalanceForList?branch_id=" + location + "&warehouse_id=" + warehouse));
+            return rows.Where(r => (string)r["item_id"] == item).Select(r => (double)r["balance"]).SingleOrDefault();
+        }
+    }
+}
