@@ -127,13 +127,18 @@ namespace Tests.Server
             JObject taken = company.Call("ABDataService", "IsPOSCustomerExist?mobile_no=" + phone);
             Assert.Equal("Mobile No. already exist|99", (string)taken["Message"] + "|" + (int)taken["ReturnCode"]);
 
-            company.CallOk("ABDataService", "SaveUpdate_Promotion?is_new_mode=true", new JObject
+            var festive = new JObject
             {
                 ["id"] = promotion, ["name"] = "Festive " + promotion.Substring(0, 6), ["promo_type"] = (int)AbPromotionType.Discount, ["all_item"] = true, ["discount_rate"] = 5,
                 ["from_date"] = "2026-01-01", ["to_date"] = DateTime.Today.AddYears(1).ToString("yyyy-MM-dd"), ["from_time"] = "00:00", ["to_time"] = "23:59",
-            });
+            };
+            company.CallOk("ABDataService", "SaveUpdate_Promotion?is_new_mode=true", festive);
             Assert.Equal(5.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_Promotion?id=" + promotion))["discount_rate"]);
             Assert.Contains("Festive " + promotion.Substring(0, 6), company.CallOk("ABDataService", "GetPromotionDetail?counter_id=" + counter));
+            // Withdrawn again: the company's other bills take no part of it.
+            festive["inactive"] = true;
+            company.CallOk("ABDataService", "SaveUpdate_Promotion?is_new_mode=false", festive);
+            Assert.DoesNotContain("Festive " + promotion.Substring(0, 6), company.CallOk("ABDataService", "GetPromotionDetail?counter_id=" + counter) ?? "");
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_TenderType?new_id=")), t => (string)t["name"] == "Cash");
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_POS_Counter?new_id=")), c => (string)c["ID"] == counter);
         }
