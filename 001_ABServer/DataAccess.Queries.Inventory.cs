@@ -22,6 +22,11 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetCouponInfo, new Query(
                 "select c.*, (select count(*) from tr_invoice i where i.company_id = c.company_id and i.coupon = c.code and (@3 is null or i.id <> @3)) as coupon_used_count " +
                 " from mst_coupon c where c.enterprise_id = @0 and c.company_id = @1 and c.code = @2 and ifnull(c.inactive, 0) = 0"));
+            // The coupons of the company (@2: one coupon's id, or nothing) for the edit list.
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Coupon, new Query(
+                "select c.id, c.code, c.valid_upto, c.cusage, c.calculate_on, c.cvalue, c.max_amount, c.item_set_template_id, " +
+                " (select t.name from mst_itemset_template t where t.id = c.item_set_template_id) as item_set_template_name, c.inactive, c.updated_at " +
+                " from mst_coupon c where c.enterprise_id = @0 and c.company_id = @1 @2 order by c.code"));
             #endregion
 
             // The job-work rates of a job-work document type (@2), with the process's and the

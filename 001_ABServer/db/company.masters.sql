@@ -508,3 +508,5 @@ CREATE TABLE IF NOT EXISTS tr_order_payment (
   sync_state int DEFAULT 0,
   KEY ix_tr_order_payment_order (order_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- A country the company deals in shows its code (AbICountry.code) from country_code.
+ALTER TABLE mst_applicable_country ADD COLUMN IF NOT EXISTS code varchar(10) AS (country_code) VIRTUAL;

@@ -196,12 +196,20 @@ namespace Tests.Server
             Assert.Equal("Contracts", (string)JObject.Parse(company.CallOk("ABDataService", "Display_DocumentCategory?master_type=doc_category_master&id=" + category))["name"]);
             company.CallOk("ABDataService", "SaveUpdate_CommonMaster?is_new_mode=true", new JObject { ["id"] = common, ["name"] = "On hold", ["master_type"] = (int)AbMenuMaster.TICKET_STATUS });
             Assert.Equal("On hold", (string)JObject.Parse(company.CallOk("ABDataService", "Display_CommonMaster?master_type=TICKET_STATUS&id=" + common))["name"]);
+
+            string coupon = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Coupon?is_new_mode=true", new JObject { ["id"] = coupon, ["code"] = "FEST" + coupon.Substring(0, 4), ["value"] = 10, ["valid_upto"] = December });
+            JArray coupons = JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject { ["master_type"] = (int)AbMenuMaster.FormCoupon, ["master_id"] = "" }));
+            Assert.Equal(10.0, (double)coupons.Single(c => (string)c["id"] == coupon)["cvalue"]);
         }
 
         [Fact]
         public void Places_are_saved_shown_and_a_port_deleted()
         {
             string state = NewId(), city = NewId(), port = NewId(), warehouse = NewId();
+            string country = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Country?is_new_mode=true", new JObject { ["id"] = country, ["code"] = "JP" });
+            Assert.Equal("JP", (string)JObject.Parse(company.CallOk("ABDataService", "Display_Country?id=" + country))["code"]);
             company.CallOk("ABDataService", "SaveUpdate_State?is_new_mode=true", new JObject { ["id"] = state, ["name"] = "Lakeland", ["misc1"] = "IN", ["parent"] = "IN" });
             Assert.Equal("Lakeland", (string)JObject.Parse(company.CallOk("ABDataService", "Display_State?id=" + state))["name"]);
             company.CallOk("ABDataService", "SaveUpdate_City?is_new_mode=true", new JObject { ["id"] = city, ["name"] = "Lake City", ["parent"] = state });
