@@ -392,9 +392,10 @@ namespace ABGeneral
                 && string.Equals(ledger_id.Trim(), id.Trim(), StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>Budgets are checked at any control level but none (DontCheckForBudget is the site level: the budget display filters by site under it).</summary>
         public bool IsBudgetRequired()
         {
-            return budget_exceed_control != ABBudgetExceedControl.DontCheckForBudget;
+            return budget_exceed_control != ABBudgetExceedControl.No_Control;
         }
 
         // The level outstanding bills are kept at. ABManageOutstandingAt names only Voucher so far;

@@ -241,23 +241,26 @@ namespace ABGeneral
 
     public enum ABBudgetExceedControl
     {
-        ControlProjectSitewise = 0,
-        DontCheckForBudget = 1,
-        Project_Site = 2,
+        No_Control = 0,
+        // Budgets of ledgers (the ledger's check_budget), per branch where multi-location.
+        GLLevel = 1,
+        AsPerGLSetting = GLLevel,
+        Company = GLLevel,
+        ControlAccountwise = GLLevel,
+        StrictAndDontAllowRececiptsExceedingBudget = GLLevel,
+        // Budgets of ledger groups per project.
+        ProjectLevel = 2,
+        Group = ProjectLevel,
+        ControlProjectwise = ProjectLevel,
+        RelaxedAndAllowReceiptExceedingBudget = ProjectLevel,
+        WithProject = ProjectLevel,
+        // Budgets of ledger groups per project and site.
         SiteLevel = 3,
-        AsPerGLSetting = 4,
-        Company = 5,
-        ControlAccountwise = 6,
-        ControlProjectwise = 7,
-        Display_on_Alert = 8,
-        GLLevel = 9,
-        Group = 10,
-        No_Control = 11,
-        ProjectLevel = 12,
-        RelaxedAndAllowReceiptExceedingBudget = 13,
-        StrictAndDontAllowRececiptsExceedingBudget = 14,
-        WithProject = 15,
-        WithSite = 16,
+        Project_Site = SiteLevel,
+        ControlProjectSitewise = SiteLevel,
+        DontCheckForBudget = SiteLevel,
+        WithSite = SiteLevel,
+        Display_on_Alert = 4,
     }
 
     public enum ABBulkUpdateCVMaster
@@ -2504,7 +2507,8 @@ namespace ABGeneral
 
     public enum AbDocumentPostAction
     {
-        IsPost = 0,
+        // The status a schedule row takes once posted (0, the table's default, is not done yet).
+        IsPost = 1,
     }
 
     public enum AbDocumentRightBasedAction

@@ -73,6 +73,7 @@ namespace ABServer
                         {
                             case AbMenuMaster.Quotation:
                             case AbMenuMaster.Invoice:
+                            case AbMenuMaster.Sales:
                             case AbMenuMaster.Invoice_Nontax:
                             case AbMenuMaster.Invoice_Universal:
                             case AbMenuMaster.CreditNote:

@@ -9,7 +9,8 @@ namespace Tests.Server
     /// <summary>
     /// Documents and finance jobs through the running host, on the company of the "Company"
     /// collection: an order invoiced in part and then in bulk; a payment voucher over the auto
-    /// approval limit of a single level approval setup approved.
+    /// approval limit of a single level approval setup approved; a sales invoice posted again
+    /// on its recurring date; a ledger's budget allocated, shown and deleted.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -81,6 +82,59 @@ namespace Tests.Server
             {
                 company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", Approval(ABApprovalRequiredAt.NoApproval, ""));
             }
+        }
+
+        [Fact]
+        public void Sales_invoice_scheduled_daily_is_posted_again_on_its_next_date()
+        {
+            JObject invoice = Order(Location, 2);
+            invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            string next = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+            company.CallOk("ABConfigurationService", "SaveUpdate_ScheduleConfiguration", new JObject
+            {
+                ["vtype"] = (int)AbMenuMaster.Sales, ["vid"] = invoice["id"], ["interval"] = (int)AbScheduleInterval.Daily, ["start_date"] = today, ["end_date"] = next, ["description"] = "daily",
+            });
+
+            company.CallOk("ABDataService", "SaveVoucherPostRecurring", new JArray(new JObject
+            {
+                ["vtype"] = (int)AbMenuMaster.Sales, ["vid"] = invoice["id"], ["schedule_on"] = next, ["post_action"] = (int)AbDocumentPostAction.IsPost,
+            }));
+            Assert.Equal(next + " 20.000000", company.Scalar("select concat(date(vdate), ' ', bill_amount) from tr_invoice where party_id = '" + invoice["party"]["id"] + "' and id <> '" + invoice["id"] + "'"));
+            Assert.Equal("0 1", company.Scalar("select group_concat(status order by schedule_on separator ' ') from con_schedule_document where vid = '" + invoice["id"] + "'"));
+
+            // A schedule of a document that is not there posts nothing.
+            JObject missing = company.Call("ABDataService", "SaveVoucherPostRecurring", new JArray(new JObject
+            {
+                ["vtype"] = (int)AbMenuMaster.Sales, ["vid"] = Guid.NewGuid().ToString(), ["schedule_on"] = next, ["post_action"] = (int)AbDocumentPostAction.IsPost,
+            }));
+            Assert.Equal("Posted 0 out of 1", (string)missing["Message"]);
+        }
+
+        [Fact]
+        public void Budget_of_a_ledger_is_allocated_shown_by_month_and_on_the_ledger_and_deleted()
+        {
+            string ledger = Guid.NewGuid().ToString(), month = today.Substring(0, 7);
+            int year = DateTime.Today.Year;
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = ledger, ["name"] = "Rent received " + ledger.Substring(0, 6), ["check_budget"] = true, ["code_config"] = new JObject { ["code"] = "RR" + ledger.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Income'"),
+            });
+            company.CallOk("ABDataService", "SaveBudgetAllocation", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["gl"] = new JObject { ["id"] = ledger }, ["branch"] = new JObject { ["id"] = Location }, ["for_year"] = year,
+                ["from_date"] = month + "-01", ["to_date"] = DateTime.Today.ToString("yyyy-MM-") + DateTime.DaysInMonth(year, DateTime.Today.Month), ["amount"] = 5000.0,
+            });
+
+            string range = "location_id=" + Location + "&for_year=" + year + "&project_id=&site_id=";
+            JObject row = JArray.Parse(company.CallOk("ABDataService", "GetBudgetAllocation?" + range)).Cast<JObject>().Single(r => (string)r["id"] == ledger);
+            Assert.Equal(new[] { 5000.0, 5000.0 }, new[] { (double)row["month" + DateTime.Today.Month.ToString("D2")], (double)row["total"] });
+            JObject info = JObject.Parse(company.CallOk("ABDataService", "GetLedgerInfo?ledger_id=" + ledger + "&location_id=" + Location + "&voucher_id=&voucher_date=" + today));
+            Assert.Equal(5000.0, (double)info["budget"]);
+
+            company.CallOk("ABDataService", "DeleteBudgetAllocation?" + range);
+            Assert.Equal("0", company.Scalar("select count(*) from con_budget_allocation where gl_id = '" + ledger + "'"));
         }
 
         /// <summary>A cash payment of rent.</summary>
