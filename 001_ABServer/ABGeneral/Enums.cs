@@ -2722,10 +2722,11 @@ namespace ABGeneral
 
     public enum AbIntegrationConfigStatus
     {
-        Enabled = 0,
         Fail = 1,
         NotExist = 2,
         Success = 3,
+        // A setup is enabled once the bank confirmed it (its stored status Success).
+        Enabled = Success,
     }
 
     public enum AbInvestmentType

@@ -3,7 +3,8 @@
 // with the bank's public key (RSA, PKCS#1 v1.5, base64); the bank answers encrypted with the corporate's public
 // key, and gives a statement as an AES session (encryptedKey, iv, encryptedData), as ICICI does. A transfer to
 // a beneficiary account and IFSC is booked on the debit account with a UTR of its own; the enquiry gives its
-// status and UTR, the statement the account's entries of the period. The keys are handed to it (BankKey with
+// status and UTR, the statement the account's entries of the period; a corporate user is registered, its status read and
+// deregistered; an OTP is sent for a payment (Create) and a payment with an OTP (TransactionOTP) needs that OTP. The keys are handed to it (BankKey with
 // its private part, CorporateKey the corporate's public key) by whoever also gives the corporate its certificates.
 using System;
 using System.Collections.Generic;
@@ -29,6 +30,14 @@ namespace StandIns
 
         /// <summary>The entries of each account (debits booked by transfers; credits a test puts in).</summary>
         public readonly List<Entry> Entries = new List<Entry>();
+        /// <summary>Corporate users registered for API banking ("CORPID|USERID": URN).</summary>
+        public readonly Dictionary<string, string> Registrations = new Dictionary<string, string>();
+        /// <summary>The OTP sent for each payment (UNIQUEID) to the corporate user's phone.</summary>
+        public readonly Dictionary<string, string> Otps = new Dictionary<string, string>();
+        /// <summary>InstaOD: the overdraft the bank offers to each mobile number (its limit).</summary>
+        public readonly Dictionary<string, double> Offers = new Dictionary<string, double>();
+        /// <summary>Told what a person would be told (the OTP sent to the user's phone).</summary>
+        public Action<string> Notify = text => { };
 
         private Reply Encrypted(object answer)
         {
@@ -51,12 +60,36 @@ namespace StandIns
             if (string.IsNullOrEmpty((string)q["CORPID"]) || string.IsNullOrEmpty((string)q["URN"]))
                 return Encrypted(new { RESPONSE = "FAILURE", MESSAGE = "Corporate not registered", STATUS = "FAILURE" });
             string api = r.Path.Substring(r.Path.LastIndexOf('/') + 1);
+            string user = (string)q["CORPID"] + "|" + (string)q["USERID"], urn;
             switch (api)
             {
+                case "Registration":
+                    if (Registrations.ContainsKey(user))
+                        return Encrypted(new { Response = "FAILURE", Message = "CORPORATE USER ALREADY REGISTERED" });
+                    Registrations[user] = (string)q["URN"];
+                    return Encrypted(new { Response = "SUCCESS", Message = "Registration of " + (string)q["USERID"] + " accepted" });
+                case "RegistrationStatus":
+                    return Encrypted(new { RESPONSE = "SUCCESS", Status = Registrations.TryGetValue(user, out urn) && urn == (string)q["URN"] ? "Registered" : "Not Registered" });
+                case "Deregistration":
+                    if (!Registrations.Remove(user))
+                        return Encrypted(new { Response = "FAILURE", Message = "CORPORATE USER NOT REGISTERED" });
+                    return Encrypted(new { Response = "SUCCESS", Message = "Deregistered" });
+                case "Create":
+                    {
+                        if (string.IsNullOrWhiteSpace((string)q["UNIQUEID"]))
+                            return Encrypted(new { RESPONSE = "FAILURE", MESSAGE = "UNIQUEID is required" });
+                        string otp = (100000 + Math.Abs(((string)q["UNIQUEID"] + DateTime.Now.Ticks).GetHashCode()) % 900000).ToString();
+                        Otps[(string)q["UNIQUEID"]] = otp;
+                        Notify("ICICI OTP for payment " + (string)q["UNIQUEID"] + " to user " + (string)q["USERID"] + ": " + otp);
+                        return Encrypted(new { RESPONSE = "SUCCESS", MESSAGE = "OTP sent to the registered mobile number" });
+                    }
                 case "Transaction":
                 case "TransactionOTP":
                     {
                         double amount;
+                        string sent_otp;
+                        if (api == "TransactionOTP" && (!Otps.TryGetValue((string)q["UNIQUEID"] ?? "", out sent_otp) || sent_otp != (string)q["OTP"]))
+                            return Encrypted(new { RESPONSE = "FAILURE", MESSAGE = "Invalid OTP" });
                         if (string.IsNullOrWhiteSpace((string)q["CREDITACC"]) || string.IsNullOrWhiteSpace((string)q["IFSC"]))
                             return Encrypted(new { RESPONSE = "FAILURE", MESSAGE = "Beneficiary account number and IFSC are required" });
                         if (!double.TryParse((string)q["AMOUNT"], NumberStyles.Float, CultureInfo.InvariantCulture, out amount) || amount <= 0)
@@ -96,6 +129,41 @@ namespace StandIns
                     }
             }
             return Failure("No ICICI API " + api);
+        }
+
+        /// <summary>
+        /// InstaOD (at icici_instaod_url: AcctDiscover/OfferFetch, IMSL, InstaOD/SES): requests encrypted with the bank's
+        /// key as above, answers in plain JSON: the overdraft offered to a mobile number, the link to take up an account's
+        /// offer, and the address where a business applies.
+        /// </summary>
+        public Reply HandleInstaOD(Received r)
+        {
+            if (BankKey == null)
+                return Failure("No keys given to the ICICI stand-in");
+            JObject q;
+            try { q = JObject.Parse(Encoding.UTF8.GetString(BankKey.Decrypt(Convert.FromBase64String(r.Body), RSAEncryptionPadding.Pkcs1))); }
+            catch (Exception e) { return Failure("Request not encrypted with the bank's key: " + e.Message); }
+            string reference = Math.Abs(q.ToString(Formatting.None).GetHashCode()).ToString("D10");
+            if (r.Path.EndsWith("/AcctDiscover/OfferFetch"))
+            {
+                double limit;
+                if (string.IsNullOrWhiteSpace((string)q["URN"]) || !Offers.TryGetValue((string)q["mobileNo"] ?? "", out limit))
+                    return new Reply { Body = JsonConvert.SerializeObject(new { success = false, errorCode = "OD404", errorMessage = "No offer for this customer" }) };
+                return new Reply { Body = JsonConvert.SerializeObject(new { success = true, URN = q["URN"], mobileNo = q["mobileNo"], productCD = q["productCD"], offerId = "OD" + reference, sanctionLimit = limit, tenureMonths = 12 }) };
+            }
+            if (r.Path.EndsWith("/IMSL"))
+            {
+                if (string.IsNullOrEmpty(r.Headers["APIKEY"]) || string.IsNullOrWhiteSpace((string)q["account"]))
+                    return new Reply { Body = JsonConvert.SerializeObject(new { success = false, errorMessage = "API key and account are required" }) };
+                return new Reply { Body = JsonConvert.SerializeObject(new { success = true, account = q["account"], link = "http://127.0.0.1/instaod/offer/" + reference }) };
+            }
+            if (r.Path.EndsWith("/InstaOD/SES"))
+            {
+                if (string.IsNullOrWhiteSpace((string)q["mobile"]) || q["constitution"] == null)
+                    return new Reply { Body = JsonConvert.SerializeObject(new { status = "FAILURE", message = "Mobile number and constitution are required" }) };
+                return new Reply { Body = JsonConvert.SerializeObject(new { status = "SUCCESS", redirectURL = "http://127.0.0.1/instaod/apply?ref=" + reference + "&c=" + q["constitution"] }) };
+            }
+            return Failure("No InstaOD API " + r.Path);
         }
 
         /// <summary>A larger answer: a session key (16 characters, under the corporate's key) and an IV open AES-128-CBC data whose first block is random.</summary>

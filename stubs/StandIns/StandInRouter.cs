@@ -33,6 +33,7 @@ namespace StandIns
             this.log = log;
             Gsp.Notify = text => Write(text);
             ExpressTds.Notify = text => Write(text);
+            Icici.Notify = text => Write(text);
         }
 
         public void Write(string text)
@@ -91,6 +92,8 @@ namespace StandIns
                 return ExpressTds.Handle(r);
             if (r.Path.StartsWith("/api/Corporate/CIB/v1/"))
                 return Icici.Handle(r);
+            if (r.Path.StartsWith("/api/v1/AcctDiscover/") || r.Path == "/api/v1/IMSL" || r.Path.StartsWith("/api/v1/InstaOD/"))
+                return Icici.HandleInstaOD(r);
             if (r.Path.StartsWith("/payout/v1/"))
                 return Cashfree.Handle(r);
             if (r.Path == "/wp-json/wc/v3/orders")

@@ -128,6 +128,112 @@ namespace Tests.Integration
             Assert.Equal(new object[] { "HSBCN" + tag, 4800.5, "Asha Stores" }, new object[] { (string)receipt["utr_no"], (double)receipt["amount"], (string)receipt["remitter_name"] });
         }
 
+        /// <summary>The bank's certificate and the corporate's key file where the host reads them, the keys given to the stand-in.</summary>
+        private void IciciKeys(StandInRouter router)
+        {
+            var generator = new RsaKeyPairGenerator();
+            // The bank's key takes a payment's whole request (4096 bits); the corporate's the bank's short answers.
+            generator.Init(new KeyGenerationParameters(new SecureRandom(), 4096));
+            AsymmetricCipherKeyPair bank = generator.GenerateKeyPair();
+            generator.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
+            AsymmetricCipherKeyPair corporate = generator.GenerateKeyPair();
+            Func<AsymmetricCipherKeyPair, string, Org.BouncyCastle.X509.X509Certificate> certificate = (keys, name) =>
+            {
+                var made = new X509V3CertificateGenerator();
+                made.SetSerialNumber(BigInteger.ValueOf(DateTime.Now.Ticks));
+                made.SetIssuerDN(new X509Name("CN=" + name));
+                made.SetSubjectDN(new X509Name("CN=" + name));
+                made.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+                made.SetNotAfter(DateTime.UtcNow.AddYears(1));
+                made.SetPublicKey(keys.Public);
+                return made.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
+            };
+            string folder = Directory.GetParent(Path.GetDirectoryName(company.Host.Exe)).FullName + "\\ServiceSupport\\Configuration";
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(folder + "\\ICICIEncryptProd.txt", certificate(bank, "ICICI Bank").GetEncoded());
+            Pkcs12Store store = new Pkcs12StoreBuilder().Build();
+            store.SetKeyEntry("corporate", new AsymmetricKeyEntry(corporate.Private), new[] { new X509CertificateEntry(certificate(corporate, "Corporate")) });
+            using (FileStream file = File.Create(folder + "\\ICICIDeCrypt.pfx"))
+                store.Save(file, "<CERTIFICATE_PASSWORD_2>".ToCharArray(), new SecureRandom());
+            router.Icici.BankKey = DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)bank.Private);
+            router.Icici.CorporateKey = DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)corporate.Public);
+        }
+
+        [Fact]
+        public void ICICI_user_is_registered_pays_with_an_OTP_reads_the_balance_and_is_deregistered()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), account = "0009" + DateTime.Now.Ticks % 100000000, bank = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = "ICICI OD " + tag, ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "IO" + tag }, ["bank_acct_no"] = account,
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            IciciKeys(router);
+            string otp = null;
+            router.Icici.Notify = text => otp = text.Substring(text.LastIndexOf(' ') + 1);
+            router.Icici.Entries.Add(new IciciStandIn.Entry { Account = account, Date = DateTime.Today, Amount = 100000, Type = "CR", TransactionId = "S0", Remarks = "Opening" });
+            JObject user = new JObject { ["corp_id"] = "CORP" + tag, ["user_id"] = "USER1", ["urn"] = "URN" + tag };
+            using (StandInServer icici = OutsideServices.Start(company, router, "icici_cib_url"))
+            {
+                company.CallOk("ABDataService", "ICICI_Payment_RegistrationRequest", user);
+                Assert.Equal("URN" + tag, router.Icici.Registrations["CORP" + tag + "|USER1"]);
+                Assert.Contains("Account Registered", (string)company.Call("ABDataService", "ICICI_Payment_RegistrationStatus", user)["Message"]);
+
+                // A payment with the OTP the bank sent to the user's phone; a wrong OTP is refused.
+                JObject payment = new JObject
+                {
+                    ["corp_id"] = "CORP" + tag, ["user_id"] = "USER1", ["urn"] = "URN" + tag, ["transaction_id"] = Guid.NewGuid().ToString(), ["debit_account"] = account,
+                    ["credit_account"] = "50100222333", ["ifsc_code"] = "HDFC0000123", ["payee_name"] = "Steel Traders", ["amount"] = 1500.0, ["txn_type"] = "RTG",
+                };
+                company.CallOk("ABDataService", "ICICI_Payment_CreateOTPTransactionRequest", payment);
+                Assert.Equal(6, otp.Length);
+                payment["bank_otp"] = otp == "111111" ? "222222" : "111111";
+                JObject refused = JArray.Parse(company.CallOk("ABDataService", "ICICI_Payment_TransactionRequest", new JArray(payment))).Cast<JObject>().Single();
+                Assert.Contains("Invalid OTP", (string)refused["error_message"]);
+                payment["bank_otp"] = otp;
+                JObject paid = JArray.Parse(company.CallOk("ABDataService", "ICICI_Payment_TransactionRequest", new JArray(payment))).Cast<JObject>().Single();
+                Assert.Equal(router.Icici.Entries.Last().Utr, (string)paid["utr_no"]);
+
+                // The balance of the bank ledger's account, the payment taken off.
+                Assert.Equal("Effective Balance :98500", company.Call("ABDataService", "ICICI_GetAccountBalance", new JObject { ["corp_id"] = "CORP" + tag, ["user_id"] = "USER1", ["urn"] = "URN" + tag, ["bank_acct_no"] = bank })["Message"].ToString());
+
+                company.CallOk("ABDataService", "ICICI_Payment_DeRegistration", user);
+                Assert.Contains("not registered", (string)company.Call("ABDataService", "ICICI_Payment_RegistrationStatus", user)["Message"]);
+            }
+
+            // The bank's calls that are only noted, and a new account request without a phone number refused.
+            Assert.Equal((int)APIReturnCode.Success, (int)company.Call("ABUtilityService", "ICICICallback?info=" + Uri.EscapeDataString("{\"status\":\"ok\"}"))["ReturnCode"]);
+            Assert.Equal((int)APIReturnCode.Success, (int)company.Call("ABUtilityService", "ICICINewAccountRequest?cellNo=9812345678&zipcode=411001")["ReturnCode"]);
+            Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABUtilityService", "ICICINewAccountRequest?cellNo=&zipcode=411001")["ReturnCode"]);
+        }
+
+        [Fact]
+        public void ICICI_InstaOD_offer_its_link_and_the_application_address()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), bank = Guid.NewGuid().ToString();
+            SaveConfig("ICICI_InstaOD", new { corp_id = "CORP" + tag, urn = "URN" + tag }, bank);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            IciciKeys(router);
+            router.Icici.Offers["9800012345"] = 500000;
+            using (StandInServer icici = OutsideServices.Start(company, router, "icici_instaod_url"))
+            {
+                // Not until the bank has confirmed the setup.
+                Assert.Equal("Bank not Register for Auto Payment", (string)company.Call("ABDataService", "ICICI_InstaOD_FetchOffer", new JObject { ["bank_id"] = "", ["user_id"] = "", ["mobile_no"] = "9800012345" })["Message"]);
+                company.CallOk("ABConfigurationService", "Update_Integration_ConfigStatus?bank_id=" + bank + "&user_id=&IntType=ICICI_InstaOD&status=Success");
+                JObject offer = JObject.Parse(company.CallOk("ABDataService", "ICICI_InstaOD_FetchOffer", new JObject { ["bank_id"] = "", ["user_id"] = "", ["mobile_no"] = "9800012345" }));
+                Assert.Equal(new object[] { true, "URN" + tag, 500000.0 }, new object[] { (bool)offer["success"], (string)offer["URN"], (double)offer["sanctionLimit"] });
+                Assert.Equal("No offer for this customer", (string)JObject.Parse(company.CallOk("ABDataService", "ICICI_InstaOD_FetchOffer", new JObject { ["bank_id"] = "", ["user_id"] = "", ["mobile_no"] = "9800099999" }))["errorMessage"]);
+
+                Assert.StartsWith("http://127.0.0.1/instaod/offer/", (string)JObject.Parse(company.CallOk("ABDataService", "ICICI_InstaOD_FetchOfferLink?account_no=000905551234"))["link"]);
+                JObject apply = JObject.Parse(company.CallOk("ABDataService", "ICICI_InstaOD_RedirectToPlatform", new JObject
+                {
+                    ["name"] = "Asha Stores", ["email"] = "asha@example.com", ["mobile_no"] = "9800012345", ["source_flag"] = "Y", ["constitution"] = (int)global::Integration.ABConstitution.Partnership,
+                }));
+                Assert.EndsWith("&c=E2", (string)apply["redirectURL"]);
+            }
+        }
+
         [Fact]
         public void Cashfree_payee_is_found_by_account_and_money_withdrawn_to_the_own_bank()
         {
