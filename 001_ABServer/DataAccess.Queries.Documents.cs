@@ -696,13 +696,14 @@ namespace ABServer
                 "select b.barcode, b.item_id, b.sales_rate, b.wholesale_rate, b.dealer_rate, b.mrp, b.pur_rate, b.markup_per, b.wholesales_markup_per, b.dealer_markup_per " +
                 " from et_barcode b where b.enterprise_id = @0 and b.company_id = @1 and b.ri_tag = 0 @2 and b.id = (select b2.id from et_barcode b2 where b2.company_id = b.company_id " +
                 " and b2.barcode = b.barcode and b2.ri_tag = 0 order by b2.vdate desc, b2.updated_at desc limit 1) order by b.barcode"));
-            // Barcodes entered as opening stock since the books began (@2), @3 the caller's
-            // conditions on them (st: their branch and warehouse, b: the rows).
+            // Barcodes entered as opening stock, dated before the books begin (@2: the opening is
+            // kept the day before), @3 the caller's conditions on them (st: their branch and
+            // warehouse, b: the rows).
             m_ListGetSubQuery.Add(GetQuerySubType.GetBarcodeOpeningStock, new Query(
                 "select b.id, b.barcode, b.item_id, (select x.name from mst_item x where x.id = b.item_id) as item_name, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, " +
                 " b.attrib_id_5, b.qty, b.pack_qty, b.gpack_qty, b.sales_rate, b.wholesale_rate, b.dealer_rate, b.mrp, b.pur_rate, b.markup_per, b.wholesales_markup_per, " +
                 " b.dealer_markup_per, b.garment_item_type, b.vdate, b.branch_id, b.warehouse_id from et_barcode b inner join (select id, branch_id, warehouse_id from et_barcode) st on st.id = b.id " +
-                " where b.enterprise_id = @0 and b.company_id = @1 and b.vdate >= @2 @3 order by b.barcode"));
+                " where b.enterprise_id = @0 and b.company_id = @1 and b.vdate < @2 @3 order by b.barcode"));
             // Items with stock moved in a period: what came in, went out and is left.
             m_ListGetSubQuery.Add(GetQuerySubType.GetMovedOnlyStock, new Query(
                 "select st.item_id, i.name as item_name, i.code as item_code, sum(case when st.ri_tag = 0 then st.qty else 0 end) as receipt_qty, " +

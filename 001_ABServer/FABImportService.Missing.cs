@@ -120,6 +120,80 @@ namespace ABServer
         }
 
         /// <summary>
+        /// Barcode opening stock from import rows (the OPENING_STOCK_BARCODE layout): each row's
+        /// item (by name or code), sub item, unit and attributes are found among the masters, its
+        /// branch and warehouse (the company's default where none is named) group the rows, and
+        /// the opening of each branch and warehouse is replaced by its rows (SaveBarcodeOpeningStock).
+        /// A row whose item is not found is reported and left out.
+        /// </summary>
+        private static ABServiceRetObject Import_BarcodeOpeningStock(APIExtendedData apiData, string json_data, DataTable dtFailed, ref int success_count)
+        {
+            List<AbIOpeningStockBarcodeImport> rows = ABConvert.JsonToClass(typeof(List<AbIOpeningStockBarcodeImport>), json_data) as List<AbIOpeningStockBarcodeImport>;
+            if (rows == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InValidJsonFormat, "Invalid excel format");
+            }
+            AbMasterListType[] attributes = { AbMasterListType.ItemAttribute1MasterMaster, AbMasterListType.ItemAttribute2MasterMaster, AbMasterListType.ItemAttribute3MasterMaster,
+                AbMasterListType.ItemAttribute4MasterMaster, AbMasterListType.ItemAttribute5MasterMaster };
+            Dictionary<string, AbIBarcodeOpeningStock> openings = new Dictionary<string, AbIBarcodeOpeningStock>();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                AbIOpeningStockBarcodeImport row = rows[i];
+                string error;
+                string item_id = GetID(apiData, AbMasterListType.Item, row.Item, code: row.Code);
+                DataSet dsItem = AbValidateData.IsValidGUID(item_id) ? FABDataService.GetMiscParam(apiData, "select code, stock_unit_id, garment_item_type from mst_item where id = @1",
+                    DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, item_id)) : null;
+                if (ABConvert.IsEmptyDataSet(dsItem))
+                {
+                    AbGeneralFunction.AddInFail(dtFailed, i + 1, row.Item, "Item not found");
+                    continue;
+                }
+                DataRow item = dsItem.Tables[0].Rows[0];
+                string location_id = GetID(apiData, AbMasterListType.Location, row.Branch);
+                string warehouse_id = GetID(apiData, AbMasterListType.Warehouse, row.Warehouse);
+                string key = location_id + "|" + warehouse_id;
+                if (!openings.ContainsKey(key))
+                {
+                    AbIBarcodeOpeningStock opening = new AbIBarcodeOpeningStock();
+                    opening.location_id = location_id;
+                    opening.warehouse_id = warehouse_id;
+                    openings.Add(key, opening);
+                }
+                AbIBarcodeOpeningItemDetail d = new AbIBarcodeOpeningItemDetail();
+                d.item_id = item_id;
+                d.item_code = ABConvert.ToString(item["code"]);
+                d.garment_item_type = (ABBusinessItemType)ABConvert.ToInt32(item["garment_item_type"]);
+                d.sub_item_id = string.IsNullOrWhiteSpace(row.SubItem) ? "" : GetID(apiData, AbMasterListType.ItemSubItemMaster, row.SubItem, item_id);
+                d.unit_id = string.IsNullOrWhiteSpace(row.Unit) ? ABConvert.ToString(item["stock_unit_id"]) : GetID(apiData, AbMasterListType.ItemUnit, row.Unit);
+                string[] names = { row.Attribute1, row.Attribute2, row.Attribute3, row.Attribute4, row.Attribute5 };
+                string[] ids = names.Select((n, a) => string.IsNullOrWhiteSpace(n) ? "" : GetID(apiData, attributes[a], n, "", true)).ToArray();
+                d.attrib_id_1 = ids[0];
+                d.attrib_id_2 = ids[1];
+                d.attrib_id_3 = ids[2];
+                d.attrib_id_4 = ids[3];
+                d.attrib_id_5 = ids[4];
+                d.barcode = ABConvert.ToString(row.Barcode).Trim();
+                d.pack_qty = ABConvert.ToDouble(row.Pack);
+                d.gpack_qty = ABConvert.ToDouble(row.GPack);
+                d.qty = ABConvert.ToDouble(row.Qty);
+                d.rate = ABConvert.ToDouble(row.Rate);
+                d.mrp = ABConvert.ToDouble(row.MRP);
+                d.wholesale_rate = ABConvert.ToDouble(row.WholesaleRate);
+                d.sales_rate = ABConvert.ToDouble(row.SalesRate);
+                d.amount = string.IsNullOrWhiteSpace(row.Amount) ? d.qty * d.rate : ABConvert.ToDouble(row.Amount);
+                openings[key].item_detail.Add(d);
+            }
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
+            foreach (AbIBarcodeOpeningStock opening in openings.Values)
+            {
+                ret = FABDataService.SaveBarcodeOpeningStock(opening, apiData);
+                if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                success_count += opening.item_detail.Count;
+            }
+            return ret;
+        }
+
+        /// <summary>
         /// Imports masters or documents given as JSON rows for a master or voucher type: parties,
         /// item mapping codes and bundles, POS invoices and other documents (rows sharing a voucher
         /// number make one document, dated inside from_date..to_date when given). The result's
@@ -174,6 +248,10 @@ namespace ABServer
                 else if (master_type == AbMenuMaster.SERVICE_JOBWORK_RECEIPT_SERVICE || master_type == AbMenuMaster.SERVICE_JOBWORK_RECEIPT_INVOICING)
                 {
                     ret = Import_JobworkRate(apiData, master_type, json_data, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.OPENING_STOCK_BARCODE)
+                {
+                    ret = Import_BarcodeOpeningStock(apiData, json_data, dtFailed, ref success_count);
                 }
                 else if (master_type == AbMenuMaster.InvoicePOS || master_type == AbMenuMaster.POSInvoice)
                 {

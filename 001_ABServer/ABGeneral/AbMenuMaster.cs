@@ -249,7 +249,7 @@ namespace ABGeneral
         Approve_Sales_Order_Amendment = 225,
         AssemblyNote = 226,
         AssemblySheet = 227,
-        BarcodeOpeningStock = 228,
+        BarcodeOpeningStock = EntryBarcodeOpeningStock, // the rows SaveBarcodeOpeningStock writes, GetBarcodeOpeningStock reads
         Bill = 229,
         BillAdjustmentNew = 230,
         BillAdjustmentOpeningNew = 231,

@@ -323,6 +323,31 @@ namespace Tests.Server
             Assert.Equal(label, (string)JObject.Parse(CompanyFixture.Ok(printed))["MainData"].Single()["item_id"]);
         }
 
+        [Fact]
+        public void Barcode_opening_stock_is_imported_and_a_barcode_sold_is_found_for_its_return_by_its_buyer_only()
+        {
+            string jeans = Item("Jeans"), barcode = "JB" + jeans.Substring(0, 8);
+            JObject imported = company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK_BARCODE&format=&from_date=&to_date=", new JValue(new JArray(
+                new JObject { ["Item"] = Name(jeans), ["Qty"] = "4", ["Rate"] = "300", ["MRP"] = "999", ["SalesRate"] = "799", ["Barcode"] = barcode },
+                new JObject { ["Item"] = "No such item", ["Qty"] = "1" }).ToString()));
+            Assert.Equal("1", (string)imported["IDValue"]);
+            JToken opening = JArray.Parse(company.CallOk("ABDataService", "GetBarcodeOpeningStock?location_id=" + location + "&warehouse_id=" + warehouse))
+                .Single(b => (string)b["item_id"] == jeans);
+            Assert.Equal(barcode + "|4", (string)opening["barcode"] + "|" + (double)opening["qty"]);
+            Assert.Equal(4, Balance(jeans));
+
+            string buyer = Party("Customer");
+            JObject line = Line(jeans, 1, 999);
+            line["line_level_barcode"] = line["barcode"] = barcode;
+            line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Invoice&is_new_mode=true", Document(NewId(), buyer, line));
+            Assert.Equal(3, Balance(jeans));
+            var returned = new JObject { ["barcode"] = barcode, ["item_id"] = jeans, ["party_id"] = buyer, ["vtype"] = (int)AbMenuMaster.SalesReturn };
+            Assert.Equal(1.0, (double)JObject.Parse(company.CallOk("ABDataService", "GetReturnBarcodeInfo", returned))["qty"]);
+            returned["party_id"] = Party("Customer");
+            Assert.Equal("This barcode not sold to This Party", (string)company.Call("ABDataService", "GetReturnBarcodeInfo", returned)["Message"]);
+        }
+
         private static string NewId()
         {
             return Guid.NewGuid().ToString();
