@@ -353,7 +353,6 @@ namespace ABGeneral
         ServiceItemWithStock = 348,
         Shipper = 349,
         ShippingAddressPOS = 350,
-        ShippingAddressSales = 351,
         ShopifyShopName = 352,
         SimilarItemTemplate = 353,
         SiteMaster = 354,
@@ -380,6 +379,7 @@ namespace ABGeneral
         TargetTemplateShortlist = TargetTemplateSales,
         TaxMaster = 376,
         Tds = TDSSection,
+        ShippingAddressSales = DispatchRunAs_Party, // ShortList_ShippingAddress: the dispatch addresses of a party (parent_id) for a document type
         TenderCreditType = 378,
         TimesheetAttribute2_MasterItem = 379,
         TimesheetAttribute3_MasterItem = 380,

@@ -236,6 +236,9 @@ namespace Tests.Server
             Assert.Equal("Retail", (string)JObject.Parse(company.CallOk("ABDataService", "Display_PartyCategory?master_type=CustomerCategory&id=" + category))["name"]);
             company.CallOk("ABDataService", "SaveUpdate_DispatchShippingAddress?is_new_mode=true", new JObject { ["id"] = dock, ["name"] = "Dock 4", ["address"] = "Dock 4, JNPT" });
             Assert.Equal("Dock 4, JNPT", (string)JObject.Parse(company.CallOk("ABDataService", "Display_DispatchShippingAddress?vtype=SalesInvoice&id=" + dock))["address"]);
+            // A purchase may be shipped to the company's dispatch addresses.
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_ShippingAddress?new_id=&under_party_id=" + Party("Vendor", "Dock Supplier") + "&vtype=PurchaseOrder")),
+                a => (string)a["ID"] == dock);
         }
 
         [Fact]
@@ -283,6 +286,41 @@ namespace Tests.Server
             company.CallOk("ABDataService", "Delete_PickPack?id=" + pack + "&remark=done");
             Assert.Equal("0", company.Scalar("select count(*) from mst_pick_pack where id = '" + pack + "'"));
             Assert.Equal("0", company.Scalar("select count(*) from mst_pick_pack_detail where vid = '" + pack + "'"));
+        }
+
+        [Fact]
+        public void Item_attributes_categories_sub_items_and_statuses_are_kept()
+        {
+            foreach (string kind in new[] { "ItemAttribute", "ItemMasterAttribute", "SubItemMasterAttribute", "ItemCategory", "LedgerAttribute" })
+            {
+                string id = NewId();
+                company.CallOk("ABDataService", "SaveUpdate_" + kind + "?is_new_mode=true", new JObject { ["id"] = id, ["name"] = kind + " " + id.Substring(0, 4), ["sequence"] = 1 });
+                Assert.Equal(kind + " " + id.Substring(0, 4), (string)JObject.Parse(company.CallOk("ABDataService", "Display_" + kind + "?id=" + id))["name"]);
+            }
+            string item = Item("Tea"), sub = NewId(), brand = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = sub, ["name"] = "Tea 250 g", ["item_id"] = item });
+            Assert.Equal(item, (string)JObject.Parse(company.CallOk("ABDataService", "Display_SubItem?id=" + sub))["item_id"]);
+            Assert.Equal("Item cannot be left blank", (string)Refused("SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = NewId(), ["name"] = "Loose" })["Message"]);
+
+            company.CallOk("ABDataService", "UpdateItemStatus", new JArray { new JObject { ["id"] = item, ["status"] = 1, ["rate"] = 40, ["mrp"] = 45 } });
+            JToken status = JArray.Parse(company.CallOk("ABDataService", "GetItemStatus?group_ids=&brand_ids=&status=1")).Single(i => (string)i["id"] == item);
+            Assert.Equal(45.0, (double)status["mrp"]);
+
+            company.CallOk("ABDataService", "SaveUpdate_Brand?is_new_mode=true", new JObject { ["id"] = brand, ["name"] = "Hill Estate" });
+            company.CallOk("ABDataService", "UpdateItemBrandStatus", new JArray { new JObject { ["id"] = brand, ["status"] = 1 } });
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetItemBrandStatus?status=1")), b => (string)b["id"] == brand);
+        }
+
+        [Fact]
+        public void A_withholding_tax_certificate_is_kept_for_its_receipt()
+        {
+            string party = Party("Customer", "Deductor"), receipt = NewId();
+            company.CallOk("ABDataService", "UpdateWithholdTaxCertificate?party_id=" + party + "&from_date=2026-04-01&to_date=2027-03-31", new JArray { new JObject
+            {
+                ["receipt_id"] = receipt, ["receipt_date"] = "2026-12-10", ["certificate_no"] = "TDS-7", ["certificate_date"] = "2026-12-11", ["certificate_amount"] = 150,
+            } });
+            Assert.Equal("TDS-7", company.Scalar("select certificate_no from tr_withhold_tax_certificate where receipt_id = '" + receipt + "'"));
+            Assert.Equal("Invalid Input: lstDetail", (string)company.Call("ABDataService", "UpdateWithholdTaxCertificate?party_id=" + party + "&from_date=2026-04-01&to_date=2027-03-31", new JArray())["Message"]);
         }
 
         [Fact]
