@@ -16,6 +16,11 @@ namespace ABServer
                 " and exists (select 1 from information_schema.columns c where c.table_schema = t.table_schema and c.table_name = t.table_name and c.column_name = 'sync_state')";
         }
 
+        static string HasColumn(string column)
+        {
+            return " and exists (select 1 from information_schema.columns k where k.table_schema = t.table_schema and k.table_name = t.table_name and k.column_name = '" + column + "')";
+        }
+
         static void PopulateGetSync()
         {
             #region Tables kept in step and their rows
@@ -45,9 +50,12 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetOpeningUnSynDataForCompanyFromTable, new Query(
                 "select * from @0 where company_id = @1 and ifnull(sync_state, 0) = 0 @2"));
 
-            // The company tables with a sync_state column of the database named (@0), to mark
-            // every row for taking again.
-            m_ListGetSubQuery.Add(GetQuerySubType.GetSchemaCompanyExport, new Query(SyncTablesOf("@0") + " order by t.table_name"));
+            // The tables with a sync_state column of the database named (@0) that keep a company's
+            // rows (company_id), or an enterprise's (enterprise_id, of it and of the enterprise
+            // database), to mark every row of the company (enterprise) for taking again.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetSchemaCompanyExport, new Query(SyncTablesOf("@0") + HasColumn("company_id") + " order by t.table_name"));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetSchemaEnterpriseExport, new Query(SyncTablesOf("@0") + HasColumn("enterprise_id") + " union " +
+                SyncTablesOf("'enterprise'") + HasColumn("enterprise_id")));
             #endregion
 
             #region Backups

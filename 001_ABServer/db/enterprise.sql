@@ -87,6 +87,7 @@ CREATE TABLE ent_user_password (
   user_id char(36) NOT NULL,
   password_date datetime NULL,
   password varchar(50) NULL,
+  sync_state int NOT NULL DEFAULT 0,
   KEY ix_ent_user_password_user (user_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -100,6 +101,7 @@ CREATE TABLE ent_user_company_mapping (
   is_default int NOT NULL DEFAULT 0,
   is_guest int NOT NULL DEFAULT 0,
   guest_email_verified int NOT NULL DEFAULT 0,
+  sync_state int NOT NULL DEFAULT 0,
   KEY ix_ent_ucm_user (user_id),
   KEY ix_ent_ucm_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

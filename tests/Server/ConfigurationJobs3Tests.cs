@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>Backup restored onto another company, documents pending for a pull by the document setup, the offline copy's sync, through the running host.</summary>
+    [Collection("Company")]
+    public class ConfigurationJobs3Tests
+    {
+        private readonly CompanyFixture company;
+
+        public ConfigurationJobs3Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        [Fact]
+        public void The_company_script_restored_onto_a_company_split_off_from_it_brings_its_masters_under_new_ids_and_no_subscription()
+        {
+            string group = NewId(), name = "Backup " + group.Substring(0, 8);
+            company.CallOk("ABDataService", "SaveUpdate_ItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = name });
+
+            // A split at a date no document reaches makes an empty company of the enterprise.
+            string before = company.Scalar("select group_concat(id) from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c)");
+            Assert.Equal(0, (int)company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=2099-01-01")["ReturnCode"]);
+            string other = company.Scalar("select id from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c) and find_in_set(id, '" + before + "') = 0");
+            Assert.Equal("0", company.Scalar("select count(*) from mst_item_group where company_id = '" + other + "' and name = '" + name + "'"));
+
+            JArray files = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanyBackupScript?company_id=" + company.CompanyId + "&for_sql=true&key=" + group.Substring(0, 8)));
+            Func<string, JArray> lines = file => new JArray(System.IO.File.ReadAllLines(files.Select(f => ((string)f).Replace('\\', '/')).Single(f => f.EndsWith(file))));
+            company.CallOk("ABUtilityService", "RestoreCompanyScript?company_id=" + other + "&db_type=Online&binary_data=false", lines("Enterprise_Data.txt"));
+            Assert.NotEqual(group, company.Scalar("select id from mst_item_group where company_id = '" + other + "' and name = '" + name + "'"));
+            Assert.Equal(company.Scalar("select count(*) from mst_ledger where company_id = @c"), company.Scalar("select count(*) from mst_ledger where company_id = '" + other + "'"));
+
+            // The enterprise part (the company row, its subscription) is not restored onto another company.
+            company.CallOk("ABUtilityService", "RestoreCompanyScript?company_id=" + other + "&db_type=Enterprise&binary_data=false", lines("Enterprise_Enterprise.txt"));
+            Assert.Equal("0", company.Scalar("select count(*) from enterprise.ent_subscription where company_id = '" + other + "'"));
+        }
+
+        [Fact]
+        public void An_order_is_pending_for_an_invoice_once_the_invoice_setup_names_it_its_parent_and_its_header_is_pulled()
+        {
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            string pending = "GetPendingListForPullData?current_vtype=Invoice&location_id=" + location + "&voucher_id=&warehouse_id=&payment_stage=None";
+            company.CallOk("ABConfigurationService", "SaveUpdate_DocumentGeneralSetup?voucher_type=" + (int)AbMenuMaster.Invoice, new JObject { ["parent_document"] = 0 });
+            Assert.Equal("Invalid Input : parent_document", (string)company.Call("ABDataService", pending)["Message"]);
+            company.CallOk("ABConfigurationService", "SaveUpdate_DocumentGeneralSetup?voucher_type=" + (int)AbMenuMaster.Invoice,
+                new JObject { ["parent_document"] = (int)AbMenuMaster.Order, ["pull_document_option"] = (int)AbPullDocumentOption.HEADER_WITH_REFERENCE });
+
+            string party, order = Order(location, out party);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", pending)), o => (string)o["id"] == order);
+
+            JObject invoice = JObject.Parse(company.CallOk("ABDataService", "GetPullDocumentData?current_vtype=Invoice&parent_id=" + order + "&payment_stage=None"));
+            Assert.Equal(party, (string)invoice["party"]["id"]);
+            Assert.Equal(500.0, (double)JObject.Parse(company.CallOk("ABDataService", "GetHeaderInfo?top1_parent_id=" + order + "&parent_vtype=Order"))["bill_amount"]);
+        }
+
+        [Fact]
+        public void The_offline_copy_takes_the_rows_not_yet_taken_marks_them_taken_and_sends_its_own_rows_back()
+        {
+            string group = NewId(), name = "Synced " + group.Substring(0, 8);
+            company.CallOk("ABDataService", "SaveUpdate_ItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = name });
+            int seq = (int)JArray.Parse(company.CallOk("ABUtilityService", "GetTableNameForSync")).Single(t => (string)t["table_name"] == "mst_item_group")["seq"];
+            string query = "GetUnSyncDataFromServer?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId + "&from_index=" + seq + "&to_index=" + (seq + 1);
+            Func<JArray> rows = () => (JArray)JObject.Parse(ABConvert.GZipDecompress(company.CallOk("ABUtilityService", query)))["demo.mst_item_group.MST."];
+
+            JObject row = (JObject)rows().Single(r => (string)r["id"] == group);
+            Assert.Equal(name, (string)row["name"]);
+            company.CallOk("ABUtilityService", "UpdateUnSyncIDToServer", new JValue(new JArray(new JObject { ["table_schema"] = "demo", ["table_name"] = "mst_item_group", ["id_value"] = group }).ToString()));
+            Assert.DoesNotContain(rows() ?? new JArray(), r => (string)r["id"] == group);
+            // Refreshed for the company, every row of it is to be taken again.
+            company.CallOk("ABUtilityService", "RefreshSyncStateToServer?option=CompanySync&enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId);
+            Assert.Contains(rows(), r => (string)r["id"] == group);
+            JObject enterprise = JObject.Parse(company.CallOk("ABUtilityService", "GetUnSyncDataFromServerForSQLClient?enterprise_id=" + company.LoggedIn["enterprise_id"]));
+            Assert.Contains(enterprise["enterprise.ent_user_password"], r => (string)r["user_id"] == (string)company.LoggedIn["user_id"]);
+            Assert.Contains("ent_user_password ADD COLUMN IF NOT EXISTS sync_state", company.CallOk("ABUtilityService", "GetUpdateStructureFromServer?db_mode=MySQL"));
+
+            // A group made in the offline copy is written on the server.
+            row["id"] = NewId(); row["name"] = "Offline " + group.Substring(0, 8);
+            string sent = new JObject { ["demo.mst_item_group.MST."] = new JArray(row) }.ToString();
+            JArray written = JArray.Parse(company.CallOk("ABUtilityService", "UpdateServerFromClient?enterprise_id=&company_id=", new JValue(ABConvert.Encrypt(sent))));
+            Assert.Equal((string)row["id"], (string)written.Single()["id_value"]);
+            Assert.Equal("Offline " + group.Substring(0, 8), company.Scalar("select name from mst_item_group where id = '" + row["id"] + "'"));
+            Assert.Equal(APIReturnCode.InputDecodingError, (APIReturnCode)(int)company.Call("ABUtilityService", "UpdateServerFromClient?enterprise_id=&company_id=", new JValue("not encrypted"))["ReturnCode"]);
+        }
+
+        [Fact]
+        public void A_branch_takes_the_documents_saved_on_the_server_marks_them_taken_and_deletes_one_it_deleted()
+        {
+            string party, order = Order(company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), out party);
+            string query = "GetCreateOrEditVoucherFromServer?sync_for=Company&enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId
+                + "&branch_id=&for_mysql=true&for_transaction_only=true";
+            JObject edits = company.Call("ABUtilityService", query);
+            Assert.Contains(JArray.Parse(CompanyFixture.Ok(edits)), v => (string)v["vid"] == order);
+            company.CallOk("ABUtilityService", "UpdateSyncStateToServer", new JArray((string)edits["JsonDataTableExtn"]));
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABUtilityService", query) ?? "[]"), v => (string)v["vid"] == order);
+
+            company.CallOk("ABUtilityService", "DeleteVoucherOnServer?enterprise_id=" + company.LoggedIn["enterprise_id"],
+                new JValue(new JArray(new JObject { ["vid"] = order, ["vtype"] = (int)AbMenuMaster.Order }).ToString()));
+            Assert.Equal("0", company.Scalar("select count(*) from tr_order where id = '" + order + "'"));
+            Assert.Equal("0", company.Scalar("select count(*) from tr_order_detail where vid = '" + order + "'"));
+            Assert.Contains("enterprise_id", (string)company.Call("ABUtilityService", "DeleteVoucherOnServer?enterprise_id=", new JValue("[]"))["Message"]);
+        }
+
+        /// <summary>An order (saved as Order) of 5 pens at 100 to a new customer, at the location.</summary>
+        private string Order(string location, out string party)
+        {
+            string order = NewId(), item = NewId(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Pen " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            party = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+            {
+                ["id"] = party, ["name"] = "Orderer " + party.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "3 Hill Road", ["country"] = "IN" },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=Order&is_new_mode=true", new JObject
+            {
+                ["id"] = order, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 5.0, ["rate"] = 100.0, ["amount"] = 500.0, ["taxable"] = 500.0, ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit } }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 500.0, ["bill_value"] = 500.0, ["bill_amount"] = 500.0 },
+            });
+            return order;
+        }
+    }
+}
