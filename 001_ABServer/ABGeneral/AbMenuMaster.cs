@@ -1775,7 +1775,7 @@ namespace ABGeneral
         kItemMenuTypeConstant = Item,
         kLocationMenuTypeConstant = Location,
         mst_agent_broker = AGENT_BROKER,
-        mst_bank = BankMaster,
+        mst_bank = BankRefMaster, // the bank references SaveUpdate_BankRef keeps in mst_bank
         mst_brand = BRAND,
         mst_category = ITEM_CATEGORY,
         mst_city = City,

@@ -174,12 +174,16 @@ namespace Tests.Server
             JToken charge = JArray.Parse(company.CallOk("ABDataService", "GetLatestCharges?master_type=FormPartywiseChargesFlat&effective_from=2026-12-31")).Single(c => (string)c["party_id"] == party);
             Assert.Equal(3.0, (double)charge["misc1_item"]);
 
+            string rates = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Currency?is_new_mode=true&code=EUR&decimal_digit=2");
             company.CallOk("ABDataService", "SaveUpdate_CurrencyConversionRate?is_new_mode=true", new JObject
             {
-                ["master_id"] = NewId(), ["description"] = "December", ["effective_from"] = December,
+                ["master_id"] = rates, ["description"] = "December", ["effective_from"] = December,
                 ["rate_detail"] = new JArray { new JObject { ["currency_code"] = "EUR", ["rate"] = 90.5 } },
             });
             Assert.Equal(90.5, (double)JArray.Parse(company.CallOk("ABDataService", "GetCurrencyConversionRate?currency_code=EUR&effective_from=2026-12-31")).Single()["rate"]);
+            JArray listed = JArray.Parse((string)JObject.Parse(company.CallOk("ABDataService", "DisplayCurrencyConversionRate?master_id=" + rates))["rate_detail_json"]);
+            Assert.Equal(90.5, (double)listed.Single(r => (string)r["currency_code"] == "EUR")["rate"]);
         }
 
         [Fact]
@@ -189,7 +193,9 @@ namespace Tests.Server
             {
                 string id = NewId();
                 company.CallOk("ABDataService", "SaveUpdate_" + kind + "?is_new_mode=true", new JObject { ["id"] = id, ["name"] = kind + " " + id.Substring(0, 4) });
-                Assert.Equal(kind + " " + id.Substring(0, 4), (string)JObject.Parse(company.CallOk("ABDataService", "Display_" + kind + "?id=" + id))["name"]);
+                JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_" + kind + "?id=" + id));
+                Assert.Equal(kind + " " + id.Substring(0, 4), (string)shown["name"]);
+                if (kind == "BankRef") Assert.NotEqual(0, (int)shown["code_config"]["code_no"]);
             }
             string category = NewId(), common = NewId();
             company.CallOk("ABDataService", "SaveUpdate_DocumentCategory?master_type=doc_category_master&is_new_mode=true", new JObject { ["id"] = category, ["name"] = "Contracts" });
