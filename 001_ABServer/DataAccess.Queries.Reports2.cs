@@ -448,6 +448,12 @@ namespace ABServer
                 " ifnull((select V.stock_valuation_method from con_setup_inventory V where V.company_id = @1 limit 1), 0), 0, 0) as rate_valuation " +
                 " from et_stock ST " + StockItemJoins + " left outer join mst_location LOC on LOC.id = ST.branch_id left outer join mst_warehouse WH on WH.id = ST.warehouse_id " +
                 StockRowsTo + " group by ST.item_id, ST.branch_id, ST.warehouse_id having sum(" + StockSigned("ST") + ") <> 0) R order by R.item_name, R.location_name, R.warehouse_name"));
+            // The stock statement for the bank (RPT_Stock_Statement_Bank): the valued stock on @3
+            // with the company's code, and beside it what each party owes or is owed on @3.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockStatementForBank, new Query(
+                "select (select c.code from ent_company c where c.id = @1) as company_code, SV.* from (" + m_ListGetSubQuery[GetQuerySubType.Rpt_StockValuation].MYSqlQuery + ") SV"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockStatementForBank_PartyBalance, new Query(
+                OutstandingText("@3", "", "OS.party_id", "", " having abs(sum(" + Signed("OS") + ")) > 0.001 ", false)));
             // At the MRP of each item.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockValuationBasedOnMRP, new Query(
                 m_ListGetSubQuery[GetQuerySubType.Rpt_StockValuation].MYSqlQuery.Replace(" GetStockValuationFinal(", " I.mrp + 0 * GetStockValuationFinal(")));
@@ -737,15 +743,19 @@ namespace ABServer
 
             // The Gulf VAT return (MENU_VATRETURN): each document of the period with its VAT type, the
             // emirate (state) of supply, the party's country, taxable, tax and amount; its shaping
-            // builds the return's rows (heading1, heading2, row_index) from them.
+            // builds the return's rows (heading1, heading2, row_index) from them. A period without
+            // documents gives one empty row of the Default state (which the shaping leaves out), so
+            // its return is built with nothing in it.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_VATReturn_MiddleEast, new Query(
-                "select cast('' as char(200)) as heading1, cast('' as char(200)) as heading2, 0 as row_index, H.vtype, H.gst_type, H.ref_date, " +
-                " cast(ifnull(POS.name, '') as char(100)) as state_name, cast(ifnull(P.billing_country, '') as char(100)) as country_name, " +
-                " sum(D.taxable) as taxable, sum(D.tax_amount) as tax_amount, sum(D.amount) as amount, cast(0 as decimal(18, 2)) as adjustment " +
+                "select cast('' as char(200)) as heading1, cast('' as char(200)) as heading2, 0 as row_index, X.vtype, X.gst_type, X.ref_date, " +
+                " cast(coalesce(X.state_name, 'Default') as char(100)) as state_name, cast(ifnull(X.country_name, '') as char(100)) as country_name, " +
+                " ifnull(X.taxable, 0) as taxable, ifnull(X.tax_amount, 0) as tax_amount, ifnull(X.amount, 0) as amount, cast(0 as decimal(18, 2)) as adjustment " +
+                " from (select 1 as one) O left outer join (select H.vtype, H.gst_type, H.ref_date, ifnull(POS.name, '') as state_name, ifnull(P.billing_country, '') as country_name, " +
+                " sum(D.taxable) as taxable, sum(D.tax_amount) as tax_amount, sum(D.amount) as amount " +
                 " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
                 " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
-                " @4 group by H.id"));
+                " @4 group by H.id) X on 1 = 1"));
 
             // The FTA audit file (DownloadFTAVATAuditFile) of the period: the lines of purchases and
             // of supplies with the party's name and TRN, value and VAT in the company's currency and

@@ -228,6 +228,15 @@ namespace ABServer
                     ret.JsonDataTableExtn = ABConvert.DataTableToJSon(ds.Tables[1]);
                     ret.JsonDataTableExtn2 = ABConvert.DataTableToJSon(ds.Tables[2]);
                 }
+                // The bank's stock statement: what customers owe, then what is owed to vendors.
+                if (query_type == DataAccess.GetQuerySubType.Rpt_StockStatementForBank && ds.Tables.Contains("PartyBalance"))
+                {
+                    DataTable parties = ds.Tables["PartyBalance"];
+                    Func<AbLedgerNature, string> of = n => ABConvert.DataTableToJSon(parties.Rows.Cast<DataRow>().Where(r => ABConvert.ToInt32(r["nature_type"]) == (int)n)
+                        .Aggregate(parties.Clone(), (t, r) => { t.ImportRow(r); return t; }));
+                    ret.JsonDataTableExtn = of(AbLedgerNature.Customer);
+                    ret.JsonDataTableExtn2 = of(AbLedgerNature.Supplier);
+                }
                 return AbGeneralFunction.ReturnOK(ret);
             }
             catch (Exception ex)

@@ -62,6 +62,8 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_ReverseChargeInput, new[] { AbMenuMaster.GSTR2_ExcelDownload_ReverseChargeInput });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2AReconciliationPartyMonthSummary, new[] { AbMenuMaster.Rpt_GSTR2AReconciliationPartyMonthSummary });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR3B, new[] { AbMenuMaster.TaxProGSTR3B, AbMenuMaster.RPT_GSTR3B_Dashboard, AbMenuMaster.Rpt_GSTR3B_Grid });
+            // GSTR-9: its shaping narrows its own statements to the GSTIN's locations.
+            add(DataAccess.GetQuerySubType.Rpt_GSTR9, "", null, new[] { AbMenuMaster.gstr9_report });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1, new[] { AbMenuMaster.RPT_GSTR1_Dashboard, AbMenuMaster.IndiaGSTOutSummary, AbMenuMaster.Report_GST_R1_Summary_Summary });
             string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide, returns = DataAccess.ReturnsAndNotes;
             string sales = " and H.vtype not in (" + purchase_side + ") and H.vtype not in (" + returns + ") ";
@@ -114,6 +116,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_StockSummary, "", "ST.branch_id", new[] { AbMenuMaster.RPT_Stock_Summary_AE });
             add(DataAccess.GetQuerySubType.Rpt_StockTrial_LocationWarehouseWise, "", "ST.branch_id", new[] { AbMenuMaster.Stock_Summary_LocationWise });
             add(DataAccess.GetQuerySubType.Rpt_StockValuation, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_VALUATION, AbMenuMaster.Stock_Inventory_Valuation });
+            add(DataAccess.GetQuerySubType.Rpt_StockStatementForBank, "", "ST.branch_id", new[] { AbMenuMaster.RPT_Stock_Statement_Bank });
             add(DataAccess.GetQuerySubType.Rpt_StockAgeing, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_AGEING });
             add(DataAccess.GetQuerySubType.Rpt_StockValuationDetail_Balance, "", "ST.branch_id", new[] { AbMenuMaster.STOCK_VALUATION_DETAIL });
             add(DataAccess.GetQuerySubType.Rpt_ItemMovementAnalysis, "", "ST.branch_id", new[] { AbMenuMaster.RPT_ITEM_MOVEMENT });
@@ -179,7 +182,8 @@ namespace ABServer
                     dc.ReadOnly = false;
                 }
             }
-            // The report's other tables, in order: GSTR-3B's inter-state supplies (3.2) and set-off (6.1).
+            // The report's other tables, in order: GSTR-3B's inter-state supplies (3.2) and set-off (6.1);
+            // the parties' balances beside the bank's stock statement.
             var seconds = new List<KeyValuePair<DataAccess.GetQuerySubType, string>>();
             if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger)
             {
@@ -188,6 +192,10 @@ namespace ABServer
             else if (query_type == DataAccess.GetQuerySubType.Rpt_StockAgeing)
             {
                 seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_StockAgeing_Receiving, "Receiving"));
+            }
+            else if (query_type == DataAccess.GetQuerySubType.Rpt_StockStatementForBank)
+            {
+                seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_StockStatementForBank_PartyBalance, "PartyBalance"));
             }
             else if (query_type == DataAccess.GetQuerySubType.Rpt_GSTR3B)
             {

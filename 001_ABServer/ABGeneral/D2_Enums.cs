@@ -37,12 +37,26 @@ namespace ABGeneral
     {
     }
 
+    // The sections of the GST portal's returns whose invoices GetGSTInteration*InvoiceList lists
+    // (GSTR-1: the sections the GSTR-1 JSON carries; GSTR-2: the inward ones).
     public enum GSPGSTR1InvoiceType
     {
+        B2B = 0,
+        B2CL = 1,
+        B2CS = 2,
+        CDNR = 3,
+        CDNUR = 4,
+        EXP = 5,
     }
 
     public enum GSPGSTR2InvoiceType
     {
+        B2B = 0,
+        B2BUR = 1,
+        CDNR = 2,
+        CDNUR = 3,
+        IMPG = 4,
+        IMPS = 5,
     }
 
     public enum PowerBIReportType

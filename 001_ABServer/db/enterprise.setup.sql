@@ -18,8 +18,8 @@ CREATE TABLE ab_print_format (
   KEY ix_ab_print_format_vtype (vtype)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- The predefined format of each document the print data is made for (vtype: its menu number), laid out
--- plainly: every table of the document's print data under the format's name (print type 2, built in).
+-- The predefined format of each document the print data is made for and of each report printed from its menu
+-- (vtype: the menu's number), laid out plainly: every table of the data under the format's name (print type 2, built in).
 INSERT INTO ab_print_format (id, name, vtype) VALUES
 ('00000000-0000-4000-8000-000000000001', 'Sales Estimate', 1),
 ('00000000-0000-4000-8000-000000000003', 'POS Sales Invoice', 3),
@@ -73,7 +73,12 @@ INSERT INTO ab_print_format (id, name, vtype) VALUES
 ('00000000-0000-4000-8000-000000002178', 'Item Master', 2178),
 ('00000000-0000-4000-8000-000000002317', 'Purchase Pricelist', 2317),
 ('00000000-0000-4000-8000-000000002318', 'Sales Pricelist', 2318),
-('00000000-0000-4000-8000-000000002399', 'Item Weighment', 2399);
+('00000000-0000-4000-8000-000000002399', 'Item Weighment', 2399),
+('00000000-0000-4000-8000-000000003041', 'Pay Slip', 3041),
+('00000000-0000-4000-8000-000000003046', 'Stock Statement For Bank', 3046),
+('00000000-0000-4000-8000-000000003210', 'Loan Account Confirmation', 3210),
+('00000000-0000-4000-8000-000000003220', 'Party Account Confirmation', 3220),
+('00000000-0000-4000-8000-000000004004', 'GSTR-3B', 4004);
 UPDATE ab_print_format SET description = concat(name, ' (default)'), predefined = 1, print_type = 2,
   format_data = concat('<?xml version="1.0" encoding="utf-8"?>\n<XtraReportsLayoutSerializer Ref="1" ControlType="DevExpress.XtraReports.UI.XtraReport" Name="', replace(name, ' ', ''), '" PaperKind="A4" />')
 WHERE enterprise_id IS NULL AND format_data IS NULL;

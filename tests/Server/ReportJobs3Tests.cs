@@ -120,6 +120,63 @@ namespace Tests.Server
             Assert.Equal(DataNotFound, (int)company.Call("ABUtilityService", "GetDocumentPrint?voucher_id=" + sale + "&format_id=" + Guid.NewGuid() + "&vtype=SALES_INVOICE&copies=1&fileType=PDF&digital_signature_selected=false")["ReturnCode"]);
         }
 
+        [Fact]
+        public void Gulf_VAT_return_of_a_period_without_documents_is_a_return_of_zeros()
+        {
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = "2019-01-01"; filter["period_to"]["value"] = "2019-01-31";
+            string xml = company.CallOk("ABReportService", "GetVATReturn_MiddleEastJson", filter);
+            Assert.Contains("<vatReturnPeriod>Jan 2019</vatReturnPeriod>", xml);
+            Assert.Contains("<standardRateRecoverableVAT>0</standardRateRecoverableVAT>", xml);
+            Assert.DoesNotMatch("Amount>-?[1-9]", xml);
+        }
+
+        [Fact]
+        public void Bank_stock_statement_values_the_stock_and_lists_what_customers_and_vendors_are_owed()
+        {
+            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C"), item = Item(tag);
+            Invoice("SalesInvoice", Party("Customer", "Bank buyer " + tag, buyer, "27"), buyer, item, 4, 1000, "Sales");
+            JObject answer = company.Call("ABReportService", "GetStockStatementForBank?from_date=" + Today + "&to_date=" + Today + "&view_id=&action=SendEmail");
+            CompanyFixture.Ok(answer);
+            JToken stock = JArray.Parse((string)answer["JsonDataTable"]).Single(r => (string)r["item_name"] == "Scanner " + tag);
+            Assert.Equal(6, (double)stock["closing_qty"]);
+            Assert.Equal(4480, (double)JArray.Parse((string)answer["JsonDataTableExtn"]).Single(r => (string)r["Party"] == "Bank buyer " + tag)["outstanding_lc"]);
+            Assert.Equal(6720, (double)JArray.Parse((string)answer["JsonDataTableExtn2"]).Single(r => (string)r["Party"] == "Supplier " + tag)["outstanding_lc"]);
+            string pdf = new string(answer["DocumentFile"].Select(b => (char)(int)b).ToArray());
+            Assert.Contains("Bank buyer " + tag, pdf);
+        }
+
+        [Fact]
+        public void GSTR9_of_the_year_counts_a_sale_within_the_state_under_4B_and_its_purchase_credit_under_6B()
+        {
+            int fy = DateTime.Today.Month >= 4 ? DateTime.Today.Year : DateTime.Today.Year - 1;
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = fy + "-04-01"; filter["period_to"]["value"] = (fy + 1) + "-03-31";
+            Func<double[]> figures = () =>
+            {
+                JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.gstr9_report, filter));
+                JToken b2b = rows.Single(r => (string)r["seq"] == "4B"), inputs = rows.Single(r => (string)r["seq"] == "6B" && (string)r["data2"] == "Inputs");
+                return new[] { (double)b2b["data2"], (double)b2b["data3"], (double)b2b["data4"], (double)inputs["data3"], (double)inputs["data4"] };
+            };
+            double[] before = figures();
+            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C");
+            Invoice("SalesInvoice", Party("Customer", "Annual buyer " + tag, buyer, "27"), buyer, Item(tag), 2, 1500, "Sales");
+            double[] after = figures();
+            Assert.Equal(new[] { 3000, 180, 180, 360, 360.0 }, after.Zip(before, (a, b) => Math.Round(a - b, 2)).ToArray());
+        }
+
+        [Fact]
+        public void GST_portal_invoice_lists_give_a_registered_sale_and_its_purchase_under_B2B_only()
+        {
+            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C");
+            string sale = Invoice("SalesInvoice", Party("Customer", "Portal buyer " + tag, buyer, "27"), buyer, Item(tag), 1, 2000, "Sales");
+            Func<string, string, JArray> list = (op, section) => JArray.Parse(company.CallOk("ABDataService", op + "?invoice_type=" + section + "&from_date=" + Today + "&to_date=" + Today + "&gst_no=") ?? "[]");
+            JToken row = list("GetGSTInterationSaleInvoiceList", "B2B").Single(r => (string)r["voucher_id"] == sale);
+            Assert.Equal(new object[] { buyer, 2000.0, 240.0 }, new object[] { (string)row["gst_no"], (double)row["taxable"], (double)row["cgst"] + (double)row["sgst"] });
+            Assert.DoesNotContain(list("GetGSTInterationSaleInvoiceList", "B2CS"), r => (string)r["voucher_id"] == sale);
+            Assert.Contains(list("GetGSTInterationPurchaseInvoiceList", "B2B"), r => (string)r["party_name"] == "Supplier " + tag && (double)r["taxable"] == 6000);
+        }
+
         private static readonly int DataNotFound = (int)APIReturnCode.DataNotFound;
     }
 }
