@@ -1032,7 +1032,6 @@ namespace ABGeneral
         MasterMenu = 2349,
         MasterType_Item = Item,
         MstTerritory = 2351,
-        PAYMENT_TERM_MASTER = 2352,
         POSCUSTOMER_CATEGORY_MASTER = 2353,
         POS_PARTY_MASTER = 2354,
         PRICE_LEVEL_MASTER = 2355,
@@ -1718,6 +1717,7 @@ namespace ABGeneral
         Party_Master = PARTY_MASTER,
         Party__2102 = Vendor,
         PaymentStage = FormPaymentStage,
+        PAYMENT_TERM_MASTER = PAYMENT_TERMS, // the company creation stores its payment terms under PAYMENT_TERMS
         PaymentTerm = PAYMENT_TERM_MASTER,
         PaymentVoucher = FormPaymentVoucher,
         Port = FormPortMaster,

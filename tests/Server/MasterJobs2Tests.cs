@@ -195,7 +195,7 @@ namespace Tests.Server
                 company.CallOk("ABDataService", "SaveUpdate_" + kind + "?is_new_mode=true", new JObject { ["id"] = id, ["name"] = kind + " " + id.Substring(0, 4) });
                 JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_" + kind + "?id=" + id));
                 Assert.Equal(kind + " " + id.Substring(0, 4), (string)shown["name"]);
-                if (kind == "BankRef") Assert.NotEqual(0, (int)shown["code_config"]["code_no"]);
+                if (kind == "BankRef" || kind == "PaymentTerms") Assert.NotEqual(0, (int)shown["code_config"]["code_no"]);
             }
             string category = NewId(), common = NewId();
             company.CallOk("ABDataService", "SaveUpdate_DocumentCategory?master_type=doc_category_master&is_new_mode=true", new JObject { ["id"] = category, ["name"] = "Contracts" });
