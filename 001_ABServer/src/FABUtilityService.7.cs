@@ -863,7 +863,7 @@ namespace ABServer
                     ret.WriteDatasetSchema(ds);
                     ret.JsonDataTable = ABConvert.ClassToJson(ds);
                     ret.ReturnCode = APIReturnCode.OK;
-                    return ret;
+                    return AbGeneralFunction.ReturnOK(ret);
                 }
 
                 // URLs are updated before the rows are copied out, so every repeated label carries

@@ -321,6 +321,14 @@ namespace Tests.Server
             });
             Assert.Equal("", (string)printed["Message"]);
             Assert.Equal(label, (string)JObject.Parse(CompanyFixture.Ok(printed))["MainData"].Single()["item_id"]);
+            // A line that is none: no labels, and no error either.
+            printed = company.Call("ABDataService", "GetBarcodePrintData", new JObject
+            {
+                ["voucher_type"] = (int)AbMenuMaster.PurchaseInvoice, ["barcode_type"] = (int)AbBarcodeTypeNew.Voucher, ["format_id"] = "",
+                ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["nos"] = 1 }),
+            });
+            Assert.Equal("", (string)printed["Message"]);
+            Assert.Empty(JObject.Parse(CompanyFixture.Ok(printed))["MainData"]);
         }
 
         [Fact]
