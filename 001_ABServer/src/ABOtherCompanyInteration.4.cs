@@ -113,7 +113,7 @@ namespace ABServer
                         detail.id = System.Guid.NewGuid().ToString();
 
                         detail.bill_no = ABConvert.ToString(part.invoice_number);
-                        detail.bill_id = this.GetID(apiData, AbMenuMaster.Sales_Invoice, ABConvert.ToString(part.invoice_id), "", false);
+                        detail.bill_id = this.GetID(apiData, AbMenuMaster.Invoice, ABConvert.ToString(part.invoice_id), "", false);
                         if (AbValidateData.IsValidGUID(detail.bill_id))
                         {
                             detail.bill_date = ToDate(part.date);

@@ -26,6 +26,7 @@ namespace StandIns
         public readonly PhonePeStandIn PhonePe = new PhonePeStandIn();
         public readonly ConsumerFinanceStandIn ConsumerFinance = new ConsumerFinanceStandIn();
         public readonly IfscStandIn Ifsc = new IfscStandIn();
+        public readonly ZohoBooksStandIn ZohoBooks = new ZohoBooksStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -102,6 +103,8 @@ namespace StandIns
                 return Hdfc.Handle(r);
             if (r.Path.StartsWith("/admin/api/") && r.Path.EndsWith("/orders.json"))
                 return Shopify.Handle(r);
+            if (r.Path.StartsWith("/api/v3/"))
+                return ZohoBooks.Handle(r);
             if (r.Path.StartsWith("/payments/v1/") || r.Path == "/accounts/v1/statement")
                 return Hsbc.Handle(r);
             if (r.Path == "/link/create" || r.Path.EndsWith("/link/fetchTransaction") || r.Path == "/paymentservices/qr/create" || r.Path == "/v3/order/status")

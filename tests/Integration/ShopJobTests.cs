@@ -40,6 +40,27 @@ namespace Tests.Integration
             return id;
         }
 
+        /// <summary>Stock of an item: a purchase of qty at 50 from a new supplier.</summary>
+        private void Stock(string item, double qty)
+        {
+            string vendor = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new AbIPartyMaster { id = vendor, name = "Supplier " + vendor.Substring(0, 6),
+                shipping_address_same = true, billing_address = new ABAddressInfo { address = "1 Mill Road", pin = "411001", country = "IN",
+                    state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });
+            var purchase = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), gst_type = (int)AbSalesGSTType.B2B };
+            purchase.party.id = vendor;
+            purchase.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            purchase.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            purchase.document_billing_charges.taxable_total = purchase.document_billing_charges.bill_value = purchase.document_billing_charges.bill_amount = qty * 50;
+            var line = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = 50, amount = qty * 50, taxable = qty * 50 };
+            line.item.id = item; line.warehouse.id = purchase.warehouse.id;
+            line.unit.id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            line.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1");
+            purchase.item_detail.Add(line);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", JObject.FromObject(purchase,
+                new JsonSerializer { DateFormatHandling = DateFormatHandling.MicrosoftDateFormat }));
+        }
+
         private string Counter => company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'");
 
         [Fact]
@@ -114,6 +135,65 @@ namespace Tests.Integration
                 // Sent again, the order is not made twice.
                 Assert.Contains("No order is pending", (string)company.Call("ABDataService", operation, new JArray(id.ToString()))["Message"]);
                 Assert.Equal("1", company.Scalar("select count(*) from tr_order where company_id = @c and udf1 = '" + id + "'"));
+            }
+        }
+
+        [Fact]
+        public void Zoho_invoices_and_payments_of_a_day_are_posted_with_their_customers_items_and_ledgers()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), org = "6" + Math.Abs(tag.GetHashCode()) % 100000000, token = "1000." + tag;
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            ZohoBooksStandIn.Organization books = router.ZohoBooks.Organizations[org] = new ZohoBooksStandIn.Organization { Token = token };
+            books.Contacts.Add(new JObject
+            {
+                ["contact_id"] = "C" + tag, ["contact_name"] = "Zoho Buyer " + tag, ["company_name"] = "Zoho Buyer " + tag, ["contact_type_formatted"] = "Customer", ["status"] = "active", ["email"] = "buyer@example.com",
+                ["billing_address"] = new JObject { ["address"] = "9 Park Street", ["city"] = "Pune", ["state"] = "Maharashtra", ["zip"] = "411001", ["country"] = "India" },
+                ["shipping_address"] = new JObject { ["address"] = "9 Park Street", ["city"] = "Pune", ["state"] = "Maharashtra", ["zip"] = "411001", ["country"] = "India" },
+            });
+            books.Items.Add(new JObject { ["item_id"] = "I" + tag, ["name"] = "Zoho Tea " + tag, ["status"] = "active", ["rate"] = 500, ["unit"] = "NOS", ["tax_percentage"] = 0, ["account_id"] = "A1" + tag, ["account_name"] = "Sales",
+                ["item_tax_preferences"] = new JArray(new JObject { ["tax_specification"] = "intra", ["tax_percentage"] = 0 }) });
+            books.Invoices.Add(new JObject
+            {
+                ["invoice_id"] = "V" + tag, ["type"] = "invoice", ["invoice_number"] = "INV-" + tag, ["date"] = today, ["due_date"] = today, ["customer_id"] = "C" + tag, ["customer_name"] = "Zoho Buyer " + tag,
+                ["currency_code"] = "INR", ["exchange_rate"] = 1, ["is_inclusive_tax"] = false, ["sub_total"] = 1000, ["tax_total"] = 0, ["total"] = 1000,
+                ["billing_address"] = new JObject { ["address"] = "9 Park Street" }, ["shipping_address"] = new JObject { ["address"] = "9 Park Street" },
+                ["line_items"] = new JArray(new JObject { ["item_id"] = "I" + tag, ["name"] = "Zoho Tea " + tag, ["rate"] = 500, ["quantity"] = 2, ["unit"] = "NOS", ["tax_percentage"] = 0, ["item_total"] = 1000, ["account_id"] = "A1" + tag, ["account_name"] = "Sales" }),
+            });
+            books.Payments.Add(new JObject
+            {
+                ["payment_id"] = "P" + tag, ["payment_number"] = "PAY-" + tag, ["date"] = today, ["customer_id"] = "C" + tag, ["customer_name"] = "Zoho Buyer " + tag, ["amount"] = 1000, ["currency_code"] = "INR", ["exchange_rate"] = 1,
+                ["account_id"] = "B" + tag, ["account_name"] = "Zoho Bank " + tag, ["unused_amount"] = 0, ["bank_charges"] = 0,
+                ["invoices"] = new JArray(new JObject { ["invoice_id"] = "V" + tag, ["invoice_number"] = "INV-" + tag, ["date"] = today, ["due_date"] = today, ["amount_applied"] = 1000 }),
+            });
+            using (StandInServer zoho = OutsideServices.Start(company, router, "zoho_books_url"))
+            {
+                string query = "?from_date=" + today + "&to_date=" + today + "&organization_id=" + org + "&auth_token=" + Uri.EscapeDataString("Zoho-oauthtoken " + token);
+                Assert.Contains("Organization ID can not be blank", (string)company.Call("ABDataService", "PostZohoBills?from_date=" + today + "&to_date=" + today + "&organization_id=&auth_token=" + token)["Message"]);
+
+                // The customer and the item are made and linked; the invoice of goods not in stock is not posted, and says why.
+                JObject bills = company.Call("ABDataService", "PostZohoBills" + query);
+                Assert.Contains("Insufficient Item Balance", (string)bills["JsonDataTable"]);
+                string item = company.Scalar("select id from mst_item where company_id = @c and name = 'Zoho Tea " + tag + "'");
+                Stock(item, 5);
+
+                bills = company.Call("ABDataService", "PostZohoBills" + query);
+                string party = company.Scalar("select id from mst_party where company_id = @c and name = 'Zoho Buyer " + tag + "'");
+                string invoice = company.Scalar("select ab_id from con_zoho_mapping where company_id = @c and zoho_id = 'V" + tag + "'");
+                Assert.Equal(party + "|1000.000000|" + item, company.Scalar("select concat(i.party_id, '|', i.bill_amount, '|', d.item_id) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.id = '" + invoice + "'"));
+
+                // The bank account the payments go to is the company's bank ledger of the same name.
+                string bank = Guid.NewGuid().ToString();
+                company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+                {
+                    ["id"] = bank, ["name"] = "Zoho Bank " + tag, ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "ZB" + tag },
+                    ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+                });
+                JObject receipts = company.Call("ABDataService", "PostZohoReceipt" + query);
+                Assert.True((int)receipts["ReturnCode"] == (int)APIReturnCode.Success && !((string)receipts["JsonDataTable"]).Contains("\"Payment\""), receipts.ToString());
+                // The payment is received from the customer into that bank, against the invoice.
+                string payment = company.Scalar("select ab_id from con_zoho_mapping where company_id = @c and zoho_id = 'P" + tag + "'");
+                Assert.Equal(party + "|1000.000000|0.000000|" + bank, company.Scalar("select concat(party_id, '|', total_fc, '|', on_account_fc, '|', cash_bank_id) from tr_payment where id = '" + payment + "'"));
+                Assert.Equal("1000.000000", company.Scalar("select sum(amount) from et_bill_outstanding where vid = '" + payment + "' and bill_id = '" + invoice + "'"));
             }
         }
     }
