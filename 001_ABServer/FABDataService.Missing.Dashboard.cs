@@ -122,13 +122,18 @@ namespace ABServer
                     break;
                 case AbDashboardWidgetType.Debtors:
                 case AbDashboardWidgetType.Payables:
-                case AbDashboardWidgetType.CVSS_PendingPayment:
                 case AbDashboardWidgetType.CustomsOnWatch:
                     bool payable = widget_type == AbDashboardWidgetType.Payables;
                     item.DataType = AbDashboardWidgetDataType.Grid;
                     sql = "select p.name, " + (payable ? "-" : "") + "sum(" + sign + ") as balance from et_transaction_master tm inner join mst_party p on p.id = tm.party_id where " + posted
                         + " and tm.vdate <= @3 and p.master_type = " + (payable ? AbMenuMaster.Vendor : AbMenuMaster.Customer).GetHashCode() + string.Format(parties, "tm") + " group by p.name having "
                         + (payable ? "-" : "") + "sum(" + sign + ") > 0 order by balance desc" + (widget_type == AbDashboardWidgetType.CustomsOnWatch ? " limit 10" : "");
+                    break;
+                case AbDashboardWidgetType.CVSS_PendingPayment:
+                    // The customers' balance in one figure (CVSS_Dashboard reads the first row's outstanding).
+                    item.DataType = AbDashboardWidgetDataType.Grid;
+                    sql = "select ifnull(sum(" + sign + "), 0) as outstanding from et_transaction_master tm inner join mst_party p on p.id = tm.party_id where " + posted
+                        + " and tm.vdate <= @3 and p.master_type = " + AbMenuMaster.Customer.GetHashCode() + string.Format(parties, "tm");
                     break;
                 case AbDashboardWidgetType.CashBankLedger:
                     item.DataType = AbDashboardWidgetDataType.Grid;

@@ -33,6 +33,7 @@ namespace Tests.Server
             Assert.Equal(0, (int)company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=2099-01-01")["ReturnCode"]);
             string other = company.Scalar("select id from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c) and find_in_set(id, '" + before + "') = 0");
             Assert.Equal("0", company.Scalar("select count(*) from mst_item_group where company_id = '" + other + "' and name = '" + name + "'"));
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetCompanyListForEnterprise?enterprise_id=" + company.LoggedIn["enterprise_id"])), c => (string)c["company_id"] == other);
 
             JArray files = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanyBackupScript?company_id=" + company.CompanyId + "&for_sql=true&key=" + group.Substring(0, 8)));
             Func<string, JArray> lines = file => new JArray(System.IO.File.ReadAllLines(files.Select(f => ((string)f).Replace('\\', '/')).Single(f => f.EndsWith(file))));
@@ -108,6 +109,37 @@ namespace Tests.Server
             Assert.Equal("0", company.Scalar("select count(*) from tr_order where id = '" + order + "'"));
             Assert.Equal("0", company.Scalar("select count(*) from tr_order_detail where vid = '" + order + "'"));
             Assert.Contains("enterprise_id", (string)company.Call("ABUtilityService", "DeleteVoucherOnServer?enterprise_id=", new JValue("[]"))["Message"]);
+        }
+
+        [Fact]
+        public void The_distributor_dashboard_gives_the_retailers_sales_and_their_outstanding_and_the_retailers_are_pulled()
+        {
+            string party = NewId(), item = NewId(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+            {
+                ["id"] = party, ["name"] = "Retailer " + party.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "4 Fort Road", ["country"] = "IN" },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Crate " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["party"] = new JObject { ["id"] = party },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = NewId(), ["qty"] = 1.0, ["rate"] = 9000000.0, ["amount"] = 9000000.0, ["taxable"] = 9000000.0, ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
+                    ["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") },
+                }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 9000000.0, ["bill_value"] = 9000000.0, ["bill_amount"] = 9000000.0 },
+            });
+
+            JObject dashboard = company.Call("ABDataService", "CVSS_Dashboard");
+            Assert.Contains(JArray.Parse(CompanyFixture.Ok(dashboard)), r => (string)r["name"] == "Retailer " + party.Substring(0, 6) && (double)r["amount"] == 9000000.0);
+            Assert.True(double.Parse((string)dashboard["IDValue"]) >= 9000000.0);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "PullRetailerFromFentemex?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&from_date=")), r => (string)r["id"] == party);
         }
 
         /// <summary>An order (saved as Order) of 5 pens at 100 to a new customer, at the location.</summary>
