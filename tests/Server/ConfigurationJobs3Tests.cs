@@ -142,6 +142,74 @@ namespace Tests.Server
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "PullRetailerFromFentemex?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&from_date=")), r => (string)r["id"] == party);
         }
 
+        [Fact]
+        public void A_users_new_password_that_meets_the_policy_replaces_the_old_one_at_login()
+        {
+            string id = NewId(), login = "cashier." + id.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["user_name"] = login, ["email"] = login, ["first_name"] = "Asha", ["last_name"] = "Rao", ["password"] = "secret123",
+                ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId,
+            });
+            System.Threading.Thread.Sleep(1100);   // the password in force is the one of the latest time
+            string change = "ChangePassword?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&user_id=" + id + "&new_password=";
+            Assert.Equal("Password lenght is not correct", (string)company.Call("ABUtilityService", change + "short")["Message"]);
+            company.CallOk("ABUtilityService", change + Uri.EscapeDataString("Newpass@1"));
+            Func<string, JObject> log_in = password => company.Send("ABDataService", "LoginUser?login_id=" + Uri.EscapeDataString(login) + "&password=" + Uri.EscapeDataString(password), null,
+                new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword(password) });
+            Assert.Equal(id, (string)JObject.Parse(ABConvert.DecryptWebRequest(CompanyFixture.Ok(log_in("Newpass@1"))))["user_id"]);
+            Assert.Equal("Invalid User Name Or Password", (string)log_in("secret123")["Message"]);
+        }
+
+        [Fact]
+        public void A_users_favourite_menu_shortcut_key_and_grid_layout_are_kept_and_removed()
+        {
+            string user = (string)company.LoggedIn["user_id"];
+            company.CallOk("ABUtilityService", "SaveFavouriteMenu?user_id=" + user + "&object_id=" + (int)AbMenuMaster.Sales);
+            Assert.Contains(JArray.Parse(company.CallOk("ABUtilityService", "GetFavouriteMenu?user_id=" + user)), m => (int)m["ID"] == (int)AbMenuMaster.Sales);
+            company.CallOk("ABUtilityService", "DeleteFavouriteMenu?user_id=" + user + "&object_id=" + (int)AbMenuMaster.Sales);
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABUtilityService", "GetFavouriteMenu?user_id=" + user) ?? "[]"), m => (int)m["ID"] == (int)AbMenuMaster.Sales);
+
+            company.CallOk("ABUtilityService", "SaveShortcutKeys", new JArray(new JObject { ["keys"] = 112, ["modifier"] = 131072, ["object_id"] = (int)AbMenuMaster.Sales }));
+            Assert.Contains(JArray.Parse(company.CallOk("ABUtilityService", "GetShortcutKeys")), k => (int)k["object_id"] == (int)AbMenuMaster.Sales && (int)k["keys"] == 112);
+
+            company.CallOk("ABDataService", "Save_GridConfig?vtype=Sales&config_value=" + Uri.EscapeDataString("{\"columns\":3}"));
+            Assert.Equal(3, (int)JObject.Parse(company.CallOk("ABDataService", "Display_GridConfig?vtype=Sales"))["columns"]);
+            company.CallOk("ABDataService", "Delete_GridConfig?vtype=Sales");
+            Assert.Null(company.CallOk("ABDataService", "Display_GridConfig?vtype=Sales"));
+        }
+
+        [Fact]
+        public void An_approval_range_names_its_level_the_level_its_user_group_and_the_group_its_users_and_scope()
+        {
+            string user = (string)company.LoggedIn["user_id"], scope = NewId(), group = NewId(), level = NewId(), range = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_AuthScope?is_new_mode=true", new JObject { ["id"] = scope, ["name"] = "Scope " + scope.Substring(0, 4), ["module"] = 1 });
+            company.CallOk("ABDataService", "SaveUpdate_AuthUserScopeMatrix?is_new_mode=true", new JObject
+            {
+                ["id"] = group, ["name"] = "Group " + group.Substring(0, 4),
+                ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["criteria"] = new JObject { ["id"] = scope }, ["user"] = new JObject { ["id"] = user }, ["alternate_user"] = new JObject() }),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_AuthLevelUserGroupMatrix?is_new_mode=true", new JObject
+            {
+                ["id"] = level, ["name"] = "Level " + level.Substring(0, 4), ["user_group_list"] = new JArray(new JObject { ["id"] = group }),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_RangeLevelMatrix?is_new_mode=true", new JObject
+            {
+                ["id"] = range, ["name"] = "Range " + range.Substring(0, 4), ["module"] = 1,
+                ["detail"] = new JArray(new JObject { ["from_value"] = 0, ["to_value"] = 50000, ["level_matrix"] = new JObject { ["id"] = level } }),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_AuthOverride?is_new_mode=true", new JObject
+            {
+                ["id"] = range, ["approver"] = new JObject { ["id"] = user }, ["assigned_to"] = new JObject { ["id"] = user }, ["from_date"] = "2026-01-01", ["to_date"] = "2026-01-31",
+            });
+
+            Assert.Equal("Level " + level.Substring(0, 4), (string)JObject.Parse(company.CallOk("ABDataService", "Display_RangeLevelMatrix?id=" + range))["detail"].Single()["level_matrix"]["name"]);
+            Assert.Equal("Group " + group.Substring(0, 4), (string)JObject.Parse(company.CallOk("ABDataService", "Display_AuthLevelUserGroupMatrix?id=" + level))["user_group_list"].Single()["name"]);
+            JToken member = JObject.Parse(company.CallOk("ABDataService", "Display_AuthUserScopeMatrix?id=" + group))["detail"].Single();
+            Assert.Equal(new[] { user, "Scope " + scope.Substring(0, 4) }, new[] { (string)member["user"]["id"], (string)member["criteria"]["name"] });
+            Assert.EndsWith("Asha Rao", (string)JObject.Parse(company.CallOk("ABDataService", "Display_AuthOverride?id=" + range))["assigned_to"]["name"]);
+        }
+
         /// <summary>An order (saved as Order) of 5 pens at 100 to a new customer, at the location.</summary>
         private string Order(string location, out string party)
         {
