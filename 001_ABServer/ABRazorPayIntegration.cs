@@ -456,7 +456,21 @@ namespace ABServer
             string[] parts = (abid ?? "").Split('|');
             if (parts.Length < 3 || !AbValidateData.IsValidGUID(parts[0]) || !Regex.IsMatch(parts[2], "^[A-Za-z0-9_]+$"))
                 return null;
-            return new APIExtendedData { company_id = parts[0], user_id = parts.Length > 1 ? parts[1] : "", db_name = parts[2] };
+            APIExtendedData apiData = new APIExtendedData { company_id = parts[0], user_id = parts.Length > 1 ? parts[1] : "", db_name = parts[2] };
+            // The receipt is posted as the user who made the link, with the role that user has in
+            // the company (as a login takes it: CheckUserInDataDB and the role's super admin flag).
+            string error;
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.DataDB, DataAccess.GetQuerySubType.CheckUserInDataDB, out error,
+                new QueryParamML(ParamTypeML.String, apiData.company_id), new QueryParamML(ParamTypeML.String, apiData.user_id));
+            if (!ABConvert.IsEmptyDataSet(ds))
+            {
+                apiData.user_role_id = ABConvert.ToString(ds.Tables[0].Rows[0]["user_role_id"]);
+                apiData.default_location_id = ABConvert.ToString(ds.Tables[0].Rows[0]["default_location_id"]);
+                DataSet role = FABDataService.GetMiscParam(apiData, "select is_super_admin from mst_user_role where id = @1", DatabaseType.DataDB, out error,
+                    new QueryParamML(ParamTypeML.Guid, Id(apiData.user_role_id)));
+                apiData.is_super_admin = !ABConvert.IsEmptyDataSet(role) && ABConvert.ToInt32(role.Tables[0].Rows[0]["is_super_admin"]) == 1;
+            }
+            return apiData;
         }
 
         internal static string RazorPayPaymentLinkPaidCallBack(string razorpay_payment_id, string razorpay_payment_link_id, string razorpay_payment_link_reference_id, string razorpay_payment_link_status, string abid)

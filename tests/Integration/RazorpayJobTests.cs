@@ -14,7 +14,8 @@ namespace Tests.Integration
     /// <summary>
     /// A Razorpay payment link of a sales invoice through the running host: the company's Razorpay setup (keys and
     /// the bank its receipts go to) saved through the server, the link made at the Razorpay stand-in, paid there,
-    /// and Razorpay's callback (where the paid link sends the customer) marking the bill's link paid with the payment's id.
+    /// and Razorpay's callback (where the paid link sends the customer) marking the bill's link paid with the payment's id
+    /// and posting the receipt, as the user who made the link, from the buyer into that bank.
     /// </summary>
     [Collection("Company")]
     public class RazorpayJobTests
@@ -62,6 +63,8 @@ namespace Tests.Integration
                     Assert.True(browser.GetAsync(company.Host.BaseUrl + "ABDataService.svc/" + query.Replace("|", "%7C")).GetAwaiter().GetResult().IsSuccessStatusCode);
                 }
                 Assert.Equal((string)made["payment_id"], company.Scalar("select payment_received_id from log_payment_link where company_id = @c and vid = '" + invoice[0] + "' and payment_received = 1"));
+                // The payment is received from the buyer into the Razorpay setup's bank, against the invoice.
+                Assert.Equal(party + "|" + bank + "|11200.000000", company.Scalar("select concat(party_id, '|', cash_bank_id, '|', total_fc) from tr_payment where company_id = @c and cheque_no = '" + (string)made["payment_id"] + "'"));
             }
         }
     }
