@@ -383,7 +383,7 @@ namespace ABServer
                 }
                 if (string.IsNullOrWhiteSpace(code_config.code) && !string.IsNullOrWhiteSpace(tableName))
                 {
-                    ABMasterCodeConfig next = GetNextMasterCode(apiData, tableName, master_type);
+                    ABMasterCodeConfig next = GetNextMasterCode(apiData, tableName, master_type, FieldText(data, tableName == "mst_ledger" ? "under_ledger_group_id" : "parent_id"));
                     code_config.code_prefix = next.code_prefix;
                     code_config.code_no = next.code_no;
                     code_config.code = next.code;
@@ -434,11 +434,47 @@ namespace ABServer
         /// one, with the prefix the last code used.
         /// </summary>
         // Masters of the enterprise (user roles) are kept without a company: their codes run through the enterprise.
-        internal static ABMasterCodeConfig GetNextMasterCode(APIExtendedData apiData, string tableName, AbMenuMaster master_type)
+        internal static ABMasterCodeConfig GetNextMasterCode(APIExtendedData apiData, string tableName, AbMenuMaster master_type, string parent_id = "")
         {
             ABMasterCodeConfig next = new ABMasterCodeConfig();
             if (!HasColumn(apiData, tableName, "code_no")) return next;
             string error;
+            // The chart of accounts is numbered within its groups, as the company creation lays it
+            // out (8 digits): a ledger takes its group's prefix and the next number in the group
+            // (13010001), a group its parent's prefix and the next two digits under it (13010000).
+            DataRow parent = (tableName == "mst_ledger" || tableName == "mst_ledger_group") && AbValidateData.IsValidGUID(parent_id)
+                ? FirstRow(GetMiscParam(apiData, "select code_prefix from mst_ledger_group where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, parent_id)))
+                : null;
+            if (parent != null)
+            {
+                string prefix = ABConvert.ToString(parent["code_prefix"]);
+                if (tableName == "mst_ledger")
+                {
+                    DataRow last = FirstRow(GetMiscParam(apiData, "select max(code_no) as n from mst_ledger where company_id = @1 and under_ledger_group_id = @2", DatabaseType.Online, out error,
+                        new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, parent_id)));
+                    next.code_no = (last == null ? 0 : ABConvert.ToInt32(last["n"])) + 1;
+                    next.code_prefix = prefix;
+                    next.code = prefix + next.code_no.ToString().PadLeft(Math.Max(8 - prefix.Length, 1), '0');
+                }
+                else
+                {
+                    DataSet dsChildren = GetMiscParam(apiData, "select code_prefix from mst_ledger_group where company_id = @1 and parent_id = @2", DatabaseType.Online, out error,
+                        new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, parent_id));
+                    int last = 0;
+                    if (!ABConvert.IsEmptyDataSet(dsChildren))
+                    {
+                        foreach (DataRow dr in dsChildren.Tables[0].Rows)
+                        {
+                            string own = ABConvert.ToString(dr["code_prefix"]);
+                            if (own.StartsWith(prefix) && own.Length > prefix.Length) last = Math.Max(last, ABConvert.ToInt32(own.Substring(prefix.Length)));
+                        }
+                    }
+                    next.code_no = last + 1;
+                    next.code_prefix = prefix + next.code_no.ToString("D2");
+                    next.code = next.code_prefix.PadRight(8, '0');
+                }
+                return next;
+            }
             bool typed = HasColumn(apiData, tableName, "master_type");
             DataSet ds = GetMiscParam(apiData, "select code_no, " + (HasColumn(apiData, tableName, "code_prefix") ? "code_prefix" : "'' as code_prefix") + " from " + tableName
                 + " where (company_id = @1 or (company_id is null and enterprise_id = @3))" + (typed ? " and master_type = @2" : "") + " order by code_no desc limit 1",

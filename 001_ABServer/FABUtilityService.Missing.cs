@@ -313,7 +313,7 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : master_type");
             }
-            ABMasterCodeConfig next = FABDataService.GetNextMasterCode(apiData, table, (AbMenuMaster)master_type);
+            ABMasterCodeConfig next = FABDataService.GetNextMasterCode(apiData, table, (AbMenuMaster)master_type, parent_id);
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
             ret.JsonDataTable = ABConvert.ClassToJson(next);
             ret.IDValue = next.code;

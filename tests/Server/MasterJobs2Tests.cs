@@ -330,6 +330,25 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_group_and_its_ledgers_are_numbered_within_the_chart()
+        {
+            string indirect = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'");
+            string prefix = company.Scalar("select code_prefix from mst_ledger_group where id = '" + indirect + "'");
+            string group = NewId(), ledger = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_LedgerGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = "Travel", ["parent_id"] = indirect });
+            JObject code = (JObject)JObject.Parse(company.CallOk("ABDataService", "Display_LedgerGroup?id=" + group))["code_config"];
+            string own = (string)code["code_prefix"];
+            Assert.Equal(prefix.Length + 2, own.Length);
+            Assert.StartsWith(prefix, own);
+            Assert.Equal(own.PadRight(8, '0'), (string)code["code"]);
+
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = ledger, ["name"] = "Taxi", ["under_ledger_group_id"] = group });
+            Assert.Equal(own + "0001", (string)JObject.Parse(company.CallOk("ABDataService", "Display_Ledger?id=" + ledger))["code_config"]["code"]);
+            Assert.Equal(own + "0002", (string)JObject.Parse(company.CallOk("ABUtilityService", "GetMasterCode?master_type=" + (int)AbMenuMaster.Ledger + "&parent_id=" + group + "&is_subledger=false"))["code"]);
+            Assert.Equal("Parent group cannot be left blank", (string)Refused("SaveUpdate_LedgerGroup?is_new_mode=true", new JObject { ["id"] = NewId(), ["name"] = "Loose" })["Message"]);
+        }
+
+        [Fact]
         public void A_master_code_and_name_are_looked_up()
         {
             string item = Item("Salt");
