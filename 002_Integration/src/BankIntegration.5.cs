@@ -34,7 +34,8 @@ namespace Integration
             static string EncryptionFileForDeposite = @"\ICICIEncryptDeposite.txt";
             static string DecryptionFile = @"\ICICIDeCrypt.pfx";
             static string DecryptionFileForDeposite = @"\ICICIDeCryptDeposite.pfx";
-            static string CertificatePassword = "YOUR_CERTIFICATE_PASSWORD";
+            // The default aggregator's (setAggregator's), so a deposit notice decrypts before any other call chose one.
+            static string CertificatePassword = "<CERTIFICATE_PASSWORD_2>";
             [DataContract]
             public class PaymentSetup
             {

@@ -166,6 +166,34 @@ namespace StandIns
             return Failure("No InstaOD API " + r.Path);
         }
 
+        /// <summary>
+        /// A credit to the corporate's (virtual) account, booked among the entries, and the notice the bank posts to the
+        /// corporate's deposit callback for it: the deposit's fields (version 1, or version 2's names) as an AES session
+        /// under the corporate's key, as the statement is.
+        /// </summary>
+        public JObject Deposit(Entry credit, string payer, string payer_account, string payer_ifsc, int version = 1)
+        {
+            credit.Type = "CR";
+            Entries.Add(credit);
+            string date = credit.Date.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture), amount = credit.Amount.ToString("0.00", CultureInfo.InvariantCulture);
+            object notice = version == 1
+                ? (object)new
+                {
+                    ClientCode = "CALV", VirtualAccountNumber = credit.Account, Mode = "NEFT", UTR = credit.Utr, Amount = amount, PayerName = payer, PayerAccNumber = payer_account,
+                    PayerPaymentDate = date, SenderRemark = credit.Remarks, ClientAccountNo = credit.Account, PayerBankIFSC = payer_ifsc, BankInternalTransactionNumber = credit.TransactionId,
+                }
+                : new
+                {
+                    client_code = "CALV", virtual_account_number = credit.Account, payment_mode = "NEFT", unique_reference_number = credit.Utr, transaction_amount = amount, sender_name = payer,
+                    sender_account_number = payer_account, transaction_datetime = date, informational_message = credit.Remarks, client_account_number = credit.Account, sender_ifsc_code = payer_ifsc,
+                };
+            JObject body = JObject.Parse(Session(notice).Body);
+            body["requestId"] = credit.TransactionId;
+            body["service"] = "CMS";
+            body["oaepHashingAlgorithm"] = "NONE";
+            return body;
+        }
+
         /// <summary>A larger answer: a session key (16 characters, under the corporate's key) and an IV open AES-128-CBC data whose first block is random.</summary>
         private Reply Session(object answer)
         {

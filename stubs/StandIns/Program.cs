@@ -25,8 +25,10 @@ namespace StandIns
             Dictionary<string, string> settings = XDocument.Load(config).Descendants("appSettings").Elements("add")
                 .GroupBy(a => (string)a.Attribute("key")).ToDictionary(g => g.Key, g => (string)g.Last().Attribute("value"));
             StandInRouter router = new StandInRouter(Console.Out);
+            // The LANRERIA user the server signs in as, as its settings name it.
+            router.Lanreria.Users[settings["lanreria_user_name"]] = settings["lanreria_password"];
             List<StandInServer> servers = new List<StandInServer>();
-            foreach (string url in settings.Where(s => s.Key.EndsWith("_url") && s.Key != "service_url" && s.Key != "lanreria_service_url")
+            foreach (string url in settings.Where(s => s.Key.EndsWith("_url") && s.Key != "service_url")
                 .Select(s => s.Value.TrimEnd('/')).Where(v => v.StartsWith("http://127.0.0.1:")).Distinct())
             {
                 servers.Add(new StandInServer(router.Handle, url));

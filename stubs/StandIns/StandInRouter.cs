@@ -27,6 +27,7 @@ namespace StandIns
         public readonly ConsumerFinanceStandIn ConsumerFinance = new ConsumerFinanceStandIn();
         public readonly IfscStandIn Ifsc = new IfscStandIn();
         public readonly ZohoBooksStandIn ZohoBooks = new ZohoBooksStandIn();
+        public readonly LanreriaStandIn Lanreria = new LanreriaStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -111,6 +112,8 @@ namespace StandIns
                 return Paytm.Handle(r);
             if (r.Path.StartsWith("/enterprise-sandbox/"))
                 return PhonePe.Handle(r);
+            if (LanreriaStandIn.Asks(r.Path))
+                return Lanreria.Handle(r);
             if (IfscStandIn.Asks(r.Path))
                 return Ifsc.Handle(r);
             if (ConsumerFinanceStandIn.Asks(r.Path))

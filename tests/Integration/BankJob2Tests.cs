@@ -153,8 +153,10 @@ namespace Tests.Integration
             File.WriteAllBytes(folder + "\\ICICIEncryptProd.txt", certificate(bank, "ICICI Bank").GetEncoded());
             Pkcs12Store store = new Pkcs12StoreBuilder().Build();
             store.SetKeyEntry("corporate", new AsymmetricKeyEntry(corporate.Private), new[] { new X509CertificateEntry(certificate(corporate, "Corporate")) });
-            using (FileStream file = File.Create(folder + "\\ICICIDeCrypt.pfx"))
-                store.Save(file, "<CERTIFICATE_PASSWORD_2>".ToCharArray(), new SecureRandom());
+            // The same corporate key opens the payments' answers and the deposit notices.
+            foreach (string name in new[] { "\\ICICIDeCrypt.pfx", "\\ICICIDeCryptDeposite.pfx" })
+                using (FileStream file = File.Create(folder + name))
+                    store.Save(file, "<CERTIFICATE_PASSWORD_2>".ToCharArray(), new SecureRandom());
             router.Icici.BankKey = DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)bank.Private);
             router.Icici.CorporateKey = DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)corporate.Public);
         }
@@ -206,6 +208,37 @@ namespace Tests.Integration
             Assert.Equal((int)APIReturnCode.Success, (int)company.Call("ABUtilityService", "ICICICallback?info=" + Uri.EscapeDataString("{\"status\":\"ok\"}"))["ReturnCode"]);
             Assert.Equal((int)APIReturnCode.Success, (int)company.Call("ABUtilityService", "ICICINewAccountRequest?cellNo=9812345678&zipcode=411001")["ReturnCode"]);
             Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABUtilityService", "ICICINewAccountRequest?cellNo=&zipcode=411001")["ReturnCode"]);
+        }
+
+        [Fact]
+        public void Deposits_ICICI_and_Axis_notify_are_booked_once_in_the_LANRERIA_books()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            IciciKeys(router);
+            router.Lanreria.Users[OutsideServices.Setting(company, "lanreria_user_name")] = OutsideServices.Setting(company, "lanreria_password");
+            Func<int, IciciStandIn.Entry> credit = n => new IciciStandIn.Entry
+            {
+                Account = "CALV" + tag, Date = DateTime.Today, Amount = 1000 * n + 0.5, Utr = "N" + tag + n, TransactionId = "T" + tag + n, Remarks = "Bill " + n,
+            };
+            string ok = global::Integration.BankIntegration.ICICI.Deposite_ReturnOK().encryptedData, duplicate = global::Integration.BankIntegration.ICICI.Deposite_ReturnDuplicate().encryptedData;
+            using (StandInServer lanreria = OutsideServices.Start(company, router, "lanreria_service_url"))
+            {
+                JObject first = router.Icici.Deposit(credit(1), "Asha Stores", "50100999", "HDFC0000123");
+                Assert.Equal(ok, (string)company.Send("ABDataService", "ICICI_Deposite_Callback", first, null)["encryptedData"]);
+                JObject booked = router.Lanreria.Receipts.Single();
+                Assert.Equal(new[] { "N" + tag + "1", "1000.50", "Asha Stores", DateTime.Today.ToString("dd-MM-yyyy") },
+                    new[] { (string)booked["UTR"], (string)booked["Amount"], (string)booked["PayerName"], (string)booked["PayerPaymentDate"] });
+
+                // The same notice again is a duplicate UTR, booked once.
+                Assert.Equal(duplicate, (string)company.Send("ABDataService", "ICICI_Deposite_Callback", first, null)["encryptedData"]);
+                Assert.Single(router.Lanreria.Receipts);
+
+                Assert.Equal(ok, (string)company.Send("ABDataService", "ICICI_Deposite_Callback2", router.Icici.Deposit(credit(2), "Ravi K", "3100055", "SBIN0001234", 2), null)["encryptedData"]);
+                Assert.Equal(ok, (string)company.Send("ABDataService", "Axis_Deposite_Callback", router.Icici.Deposit(credit(3), "Meena Rao", "9100077", "UTIB0000456"), null)["encryptedData"]);
+                Assert.Equal(new[] { "N" + tag + "2", "Ravi K", "N" + tag + "3", "9100077" },
+                    new[] { (string)router.Lanreria.Receipts[1]["UTR"], (string)router.Lanreria.Receipts[1]["PayerName"], (string)router.Lanreria.Receipts[2]["UTR"], (string)router.Lanreria.Receipts[2]["PayerAccNumber"] });
+            }
         }
 
         [Fact]

@@ -47,6 +47,8 @@ namespace ABServer
             this.JsonDataTableSchema = schemaWriter.ToString();
         }
 
+        // The JSON reader builds a reply through this one (it has no parameterless constructor) and then sets the other members.
+        [Newtonsoft.Json.JsonConstructor]
         public LANRERIAServiceRetObject(LANRERIAServiceError returnCode, string strMessage)
         {
             this.ReturnCode = returnCode;
