@@ -121,6 +121,8 @@ namespace ABServer
             ledger("32", "Discount Allowed", AbCashBankType.None, new[] { ABDefaultLedger.SaleScheme });
             ledger("32", "Round Off", AbCashBankType.None, new[] { ABDefaultLedger.RoundOff });
             ledger("32", "Exchange Difference", AbCashBankType.None, new[] { ABDefaultLedger.EXCHANGE_DIFFERENCE });
+            // Closing a period moves the period's result here (summary) and the income and expense ledgers out against it (detail).
+            ledger("32", "Closing Summary", AbCashBankType.None, new[] { ABDefaultLedger.Ledger_Closing_Summary });
             ledger("41", "Sales", AbCashBankType.None, new[] { ABDefaultLedger.SalesAccount, ABDefaultLedger.SalesOrRevenue, ABDefaultLedger.DEFAULT_SALES_DEFAULT });
             ledger("42", "Discount Received", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseScheme });
             ledger("42", "Interest Received", AbCashBankType.None, none);

@@ -128,7 +128,8 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, location_id),
-                new QueryParamML(ParamTypeML.Guid, category_id),
+                // "NotApplicable" (a voucher made by the server, such as a closing entry) has no category.
+                new QueryParamML(ParamTypeML.Guid, category_id == "NotApplicable" ? "" : category_id),
                 new QueryParamML(ParamTypeML.Int, (int)VType),
                 new QueryParamML(ParamTypeML.String, number.prefix, 20),
                 new QueryParamML(ParamTypeML.Int, number.num),

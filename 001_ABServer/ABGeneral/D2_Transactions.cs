@@ -2050,7 +2050,8 @@ namespace ABGeneral
         [DataMember]
         public double amount_lc;
         [DataMember]
-        public List<AbIIDValue> attribute_list = new List<AbIIDValue>();
+        // One entry per ledger attribute (1..5): a line made in code sets them by index.
+        public List<AbIIDValue> attribute_list = new List<AbIIDValue> { new AbIIDValue(), new AbIIDValue(), new AbIIDValue(), new AbIIDValue(), new AbIIDValue() };
         [DataMember]
         public string bank_date = "";
         [DataMember]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
@@ -10,7 +11,9 @@ namespace Tests.Server
     /// Documents and finance jobs through the running host, on the company of the "Company"
     /// collection: an order invoiced in part and then in bulk; a payment voucher over the auto
     /// approval limit of a single level approval setup approved; a sales invoice posted again
-    /// on its recurring date; a ledger's budget allocated, shown and deleted.
+    /// on its recurring date; a ledger's budget allocated, shown and deleted; a post-dated cheque
+    /// taken by a receipt and returned; an ad-hoc adjustment undone; bank statement lines deleted;
+    /// investments, prefixes and templates; a period closed.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -135,6 +138,140 @@ namespace Tests.Server
 
             company.CallOk("ABDataService", "DeleteBudgetAllocation?" + range);
             Assert.Equal("0", company.Scalar("select count(*) from con_budget_allocation where gl_id = '" + ledger + "'"));
+        }
+
+        [Fact]
+        public void Post_dated_cheque_is_pending_until_a_receipt_takes_it_and_a_returned_cheque_is_posted_back()
+        {
+            string party = Party("Customer"), bank = company.Scalar("select id from mst_ledger where company_id = @c and cash_bank_type = 1 limit 1");
+            string detail = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_PDC?is_new_mode=true&vtype=PDC", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(), ["common_property"] = new JObject(),
+                ["detail"] = new JArray(new JObject
+                {
+                    ["id"] = detail, ["amount"] = 700.0, ["bank"] = new JObject { ["id"] = bank }, ["cheque_no"] = "123456", ["dated"] = today, ["party"] = new JObject { ["id"] = party },
+                }),
+            });
+            string pending = "GetPendingPDC?location_id=" + Location + "&vid=&vdate=" + today + "&payment_type=PDC";
+            JObject cheque = JArray.Parse(company.CallOk("ABDataService", pending)).Cast<JObject>().Single(r => (string)r["pdc_detail"]["id"] == detail);
+            Assert.Equal(new object[] { 700.0, "123456", (int)AbDebitCredit.Credit }, new object[] { (double)cheque["amount_lc"], (string)cheque["tender_no"], (int)cheque["debit_credit"] });
+
+            cheque["id"] = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "cheque", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = bank }, ["debit_credit"] = 0, ["amount_fc"] = 700.0, ["amount_lc"] = 700.0,
+                }, cheque),
+            });
+            string left = company.CallOk("ABDataService", pending);
+            Assert.True(left == null || JArray.Parse(left).All(r => (string)r["pdc_detail"]["id"] != detail));
+
+            // The cheque comes back unpaid: the party owes it again and the bank gives it back.
+            string returned = Guid.NewGuid().ToString(), party_gl = (string)cheque["ledger"]["id"];
+            company.CallOk("ABDataService", "SaveUpdate_ChequeReturn?is_new_mode=true", new JObject
+            {
+                ["id"] = returned, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["party"] = new JObject { ["id"] = party }, ["amount"] = 700.0, ["remark"] = "bounced",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(),
+                ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = party_gl }, ["party"] = new JObject { ["id"] = party }, ["debit_credit"] = 0, ["amount_fc"] = 700.0, ["amount_lc"] = 700.0 },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = bank }, ["debit_credit"] = 1, ["amount_fc"] = 700.0, ["amount_lc"] = 700.0 }),
+            });
+            Assert.Equal("0 700.000000|1 700.000000", company.Scalar("select group_concat(concat(debit_credit, ' ', amount) order by debit_credit separator '|') from et_transaction_master where vid = '"
+                + returned + "' and gl_id in ('" + party_gl + "', '" + bank + "')"));
+        }
+
+        [Fact]
+        public void Ad_hoc_adjustment_of_a_receipt_against_a_bill_is_undone()
+        {
+            string party = Party("Customer"), bank = company.Scalar("select id from mst_ledger where company_id = @c and cash_bank_type = 1 limit 1");
+            JObject invoice = Order(Location, 10);
+            invoice["party"]["id"] = party;
+            invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "advance", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = bank }, ["debit_credit"] = 0, ["amount_fc"] = 60.0, ["amount_lc"] = 60.0 },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = company.Scalar("select under_ledger_id from mst_party where id = '" + party + "'") },
+                        ["party"] = new JObject { ["id"] = party }, ["debit_credit"] = 1, ["amount_fc"] = 60.0, ["amount_lc"] = 60.0 }),
+            });
+            Func<string> bills = () => string.Join(" ", JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?voucher_type=Receipt&party_id=" + party + "&cur_code=&vdate=" + today + "&vid=&location_id="))
+                .OrderBy(b => (int)b["debit_credit"]).Select(b => (int)b["debit_credit"] + ":" + (double)b["outstanding_amount_lc"]));
+            Assert.Equal("0:100 1:60", bills());
+
+            JArray open = JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?voucher_type=Receipt&party_id=" + party + "&cur_code=&vdate=" + today + "&vid=&location_id="));
+            foreach (JToken b in open) b["adjust_now"] = 60.0;
+            company.CallOk("ABDataService", "SaveAdhocAdjustment", new JObject
+            {
+                ["party_id"] = party, ["currency_code"] = "", ["debit_bills"] = new JArray(open.Where(b => (int)b["debit_credit"] == 0)), ["credit_bills"] = new JArray(open.Where(b => (int)b["debit_credit"] == 1)),
+            });
+            Assert.Equal("0:40", bills());
+            company.CallOk("ABDataService", "UndoAdhoc?party_id=" + party + "&for_date=" + today);
+            Assert.Equal("0:100 1:60", bills());
+        }
+
+        [Fact]
+        public void Bank_statement_lines_are_taken_listed_for_reconciliation_and_deleted()
+        {
+            string bank = company.Scalar("select id from mst_ledger where company_id = @c and cash_bank_type = 1 limit 1");
+            company.CallOk("ABDataService", "SaveBankStatement?bank_id=" + bank + "&branch_id=" + Location, new JArray(new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["txn_date"] = today, ["value_date"] = today, ["debit_credit"] = 0, ["amount"] = 450.0, ["cheque_no"] = "998877", ["remark"] = "neft",
+                ["trans_id"] = "T" + Guid.NewGuid().ToString("N").Substring(0, 8), ["type"] = "NEFT", ["branch_id"] = Location,
+            }));
+            string range = "&branch_id=" + Location + "&from_date=" + today + "&to_date=" + today;
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetPendingBankStatement?bank_gl_id=" + bank + range)), r => (string)r["cheque_no"] == "998877" && (double)r["amount"] == 450.0);
+            company.CallOk("ABDataService", "DeleteBankStatement?bank_id=" + bank + range);
+            Assert.True(string.IsNullOrEmpty(company.CallOk("ABDataService", "GetPendingBankStatement?bank_gl_id=" + bank + range)));
+        }
+
+        [Fact]
+        public void Investment_prefix_and_document_template_are_kept_and_shown_back()
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Investment?is_new_mode=true", new JObject { ["id"] = id, ["name"] = "Bonds " + id.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "BD" + id.Substring(0, 6) } });
+            Assert.Equal("Bonds " + id.Substring(0, 6), (string)JObject.Parse(company.CallOk("ABDataService", "Display_Investment?id=" + id))["name"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_Investment?new_id=")), r => (string)r["ID"] == id);
+
+            string prefix = "P" + id.Substring(0, 4) + "/";
+            company.CallOk("ABDataService", "SaveUpdate_Prefix?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = prefix, ["master_type"] = (int)AbMenuMaster.Sales });
+            Assert.Equal("Name cannot be left blank", (string)company.Call("ABDataService", "SaveUpdate_Prefix?is_new_mode=true",
+                new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "", ["master_type"] = (int)AbMenuMaster.Sales })["Message"]);
+            company.CallOk("ABDataService", "Delete_Prefix?vtype=Sales&prefix=" + Uri.EscapeDataString(prefix));
+            Assert.Equal("0", company.Scalar("select count(*) from mst_prefix where company_id = @c and name = '" + prefix + "'"));
+
+            string template = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveDocumentTemplate", new JObject { ["id"] = template, ["name"] = "monthly", ["vtype"] = (int)AbMenuMaster.Sales, ["template_data"] = "{\"remark\":\"rent\"}" });
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetDocumentTemplateList?vtype=Sales")), r => (string)r["id"] == template);
+            Assert.Equal("{\"remark\":\"rent\"}", (string)JObject.Parse(company.CallOk("ABDataService", "DisplayDocumentTemplate?id=" + template))["template_data"]);
+            company.CallOk("ABDataService", "DeleteDocumentTemplate?id=" + template);
+            Assert.Equal("0", company.Scalar("select count(*) from con_document_template where id = '" + template + "'"));
+        }
+
+        [Fact]
+        public void Closing_a_period_moves_its_income_and_expenses_to_capital()
+        {
+            const string closed = "2001-03-31";
+            string rent = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Rent'"), cash = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'");
+            var journal = new AbIJournalVoucher { id = Guid.NewGuid().ToString(), vdate = closed, narration = "rent" };
+            journal.location.id = Location;
+            foreach (var side in new[] { Tuple.Create(rent, AbDebitCredit.Debit), Tuple.Create(cash, AbDebitCredit.Credit) })
+            {
+                var line = new AbLedgerDetail { id = Guid.NewGuid().ToString(), debit_credit = side.Item2, amount_fc = 300, amount_lc = 300 };
+                line.ledger.id = side.Item1;
+                journal.ledger_detail.Add(line);
+            }
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", journal);
+            company.CallOk("ABDataService", "CloseAccountingPeriod?to_date=" + closed);
+            company.CallOk("ABDataService", "CloseAccountingPeriod?to_date=" + closed);
+            Func<string, string> balance = gl => company.Scalar("select round(sum(case when debit_credit = 0 then amount else -amount end), 2) from et_transaction_master where company_id = @c and gl_id = '"
+                + gl + "' and date(vdate) <= '" + closed + "'");
+            Assert.Equal("0.00", balance(rent));
+            Assert.Equal("300.00", balance(company.Scalar("select gl_id from con_setup_def_ledger where company_id = @c and type = " + (int)ABDefaultLedger.Capital)));
         }
 
         /// <summary>A cash payment of rent.</summary>
