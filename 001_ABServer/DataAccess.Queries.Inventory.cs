@@ -35,6 +35,11 @@ namespace ABServer
                 "select r.id, r.process_id, (select i.name from mst_item i where i.id = r.process_id) as process_name, r.finish_item_id, " +
                 " (select i.name from mst_item i where i.id = r.finish_item_id) as finish_item_name, r.rate, r.vtype " +
                 " from mst_jobwork_rate r where r.enterprise_id = @0 and r.company_id = @1 and r.vtype = @2 order by process_name, finish_item_name"));
+            // Item weighments (@2: their ids, quoted), as the desktop's weighments are synced up
+            // (UpdateServerFromClient), with their item's name and code.
+            m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_ItemWeighment, new Query(
+                "select w.*, i.name as item_name, i.code as item_code from tr_item_weighment w left outer join mst_item i on i.id = w.item_id " +
+                " where w.enterprise_id = @0 and w.company_id = @1 and w.id in (@2)"));
             m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_JobworkRate, new Query(
                 "select r.id, r.process_id, (select i.name from mst_item i where i.id = r.process_id) as process_name, r.finish_item_id, " +
                 " (select i.name from mst_item i where i.id = r.finish_item_id) as finish_item_name, r.rate, r.vtype " +

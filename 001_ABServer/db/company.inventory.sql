@@ -112,3 +112,15 @@ ALTER TABLE tr_project_boq ADD work_order_detail_id char(36) NULL;
 -- The order line a production is made for (GetPendingOrderForProduction leaves what was
 -- produced for a line out of its pending quantity).
 ALTER TABLE tr_bom_production ADD order_detail_id char(36) NULL;
+
+-- Item weighments: made in the desktop and synced up (UpdateServerFromClient writes the columns
+-- the server has), printed by GetDocumentPrintData ITEM_WEIGHMENT; an item merge moves them.
+CREATE TABLE tr_item_weighment (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  item_id char(36) NULL,
+  sync_state int NOT NULL DEFAULT 0,
+  KEY ix_tr_item_weighment_company (company_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -356,6 +356,22 @@ namespace Tests.Server
             Assert.Equal("This barcode not sold to This Party", (string)company.Call("ABDataService", "GetReturnBarcodeInfo", returned)["Message"]);
         }
 
+        [Fact]
+        public void An_item_weighment_synced_up_from_the_desktop_is_printed_with_its_item()
+        {
+            string item = Item("Cashew"), weighment = NewId();
+            string sent = new JObject
+            {
+                ["demo.tr_item_weighment.PRI."] = new JArray(new JObject
+                {
+                    ["id"] = weighment, ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["item_id"] = item, ["net_weight"] = 12.5,
+                }),
+            }.ToString();
+            company.CallOk("ABUtilityService", "UpdateServerFromClient?enterprise_id=&company_id=", new JValue(ABConvert.Encrypt(sent)));
+            JToken printed = JArray.Parse(company.CallOk("ABUtilityService", "GetDocumentPrintData?vtype=ITEM_WEIGHMENT&voucher_id=" + weighment + "&print_type=0&with_schema=false")).Single();
+            Assert.Equal(weighment + "|" + Name(item), (string)printed["id"] + "|" + printed["item_name"]);
+        }
+
         private static string NewId()
         {
             return Guid.NewGuid().ToString();
