@@ -451,7 +451,7 @@ namespace ABServer
         /// The company of a callback: abid is "company_id|user_id|db_name|vtype", as the link
         /// was made with.
         /// </summary>
-        static APIExtendedData CallbackContext(string abid)
+        internal static APIExtendedData CallbackContext(string abid)
         {
             string[] parts = (abid ?? "").Split('|');
             if (parts.Length < 3 || !AbValidateData.IsValidGUID(parts[0]) || !Regex.IsMatch(parts[2], "^[A-Za-z0-9_]+$"))

@@ -242,6 +242,14 @@ namespace ABServer
                 apiData.db_name = companyinfo[2];
                 apiData.api_key = "00000000-0000-0000-0000-000000000000";
                 apiData.master_type = AbMenuMaster.VW_PAYTM_REQUEST;
+                // The payment is posted as the user who made the link, with that user's role (as a Razorpay link's callback).
+                APIExtendedData maker = ABRazorPayIntegration.CallbackContext(response.LINKNOTES);
+                if (maker != null)
+                {
+                    apiData.user_role_id = maker.user_role_id;
+                    apiData.default_location_id = maker.default_location_id;
+                    apiData.is_super_admin = maker.is_super_admin;
+                }
                 return ABPayTMIntegration.PayTMLinkGenerationCallback(apiData, response);
             }
             catch (Exception ex)

@@ -289,8 +289,13 @@ namespace Tests.Integration
         [Fact]
         public void PayTM_link_and_QR_code_of_an_invoice_are_paid_and_verified()
         {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), mid = "MID" + tag;
-            SaveConfig("PayTM", new { merchant_id = mid, merchant_key = "mkey" + tag, bank_id = "" });
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), mid = "MID" + tag, bank = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = "PayTM Wallet " + tag, ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "PT" + tag },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            SaveConfig("PayTM", new { merchant_id = mid, merchant_key = "mkey" + tag, bank_id = bank });
             string[] invoice = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "buyer@example.com", "9812345678");
             StandInRouter router = new StandInRouter(TextWriter.Null);
             router.Paytm.Merchants[mid] = new PaytmStandIn.Merchant { Key = "mkey" + tag };
@@ -308,6 +313,16 @@ namespace Tests.Integration
                 string txn = router.Paytm.Pay((string)link["linkId"]);
                 JObject paid = JObject.Parse(company.CallOk("ABDataService", verify));
                 Assert.Equal(new object[] { txn, 11200.0 }, new object[] { (string)paid["auth_code"], (double)paid["amount"] });
+
+                // PayTM calls back with the payment: the invoice is settled by a receipt into the wallet's bank ledger.
+                JObject settled = company.Send("ABDataService", "PayTMLinkGenerationCallback", new JObject
+                {
+                    ["ORDERID"] = invoice[0], ["MID"] = mid, ["TXNID"] = txn, ["TXNAMOUNT"] = "11200.00", ["STATUS"] = "TXN_SUCCESS",
+                    ["LINKNOTES"] = (string)router.Paytm.Merchants[mid].Payables[(string)link["linkId"]]["notes"],
+                }, null);
+                Assert.True((int)settled["ReturnCode"] == (int)APIReturnCode.Success, settled.ToString());
+                Assert.Equal("0.000000", company.Scalar("select sum(case when debit_credit = 0 then amount else -amount end) from et_bill_outstanding where bill_id = '" + invoice[0] + "'"));
+                Assert.Equal("11200.000000", company.Scalar("select sum(amount) from et_transaction_master where gl_id = '" + bank + "' and debit_credit = 0"));
 
                 // A QR code for a counter sale, paid by UPI.
                 string order = Guid.NewGuid().ToString();
