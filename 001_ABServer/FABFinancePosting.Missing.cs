@@ -176,6 +176,60 @@ namespace ABServer
         }
 
         /// <summary>
+        /// A GST set-off (GST adjustment voucher): each tax's liability paid with input credit,
+        /// the tax's output ledger debited and the input ledger of the credit used credited. An
+        /// input credit reversal: the debit ledger takes the reversed credit off the input
+        /// ledgers, and the interest on it goes from the expense ledger to the payable one. The
+        /// GST ledgers are those of the company's tax codes.
+        /// </summary>
+        private static ABServiceRetObject GSTPosting(APIExtendedData apiData, object data, List<AbIFinancialPosting> lstPosting)
+        {
+            string error;
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select max(input_igst_ledger_id) as input_igst, max(input_central_gst_ledger_id) as input_cgst, " +
+                " max(input_state_gst_ledger_id) as input_sgst, max(input_cess_ledger_id) as input_cess, max(output_igst_ledger_id) as output_igst, " +
+                " max(output_central_gst_ledger_id) as output_cgst, max(output_state_gst_ledger_id) as output_sgst, max(output_cess_ledger_id) as output_cess " +
+                " from mst_tax_code where company_id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id));
+            DataRow gst = ABConvert.IsEmptyDataSet(ds) ? null : ds.Tables[0].Rows[0];
+            var lines = new List<Tuple<string, double, AbDebitCredit, string>>();
+            AbIGSTAdjustmentVoucher adjustment = data as AbIGSTAdjustmentVoucher;
+            if (adjustment != null)
+            {
+                var heads = new[] { Tuple.Create("igst", adjustment.integrated_tax), Tuple.Create("cgst", adjustment.central_tax), Tuple.Create("sgst", adjustment.state_tax), Tuple.Create("cess", adjustment.cess) };
+                foreach (var head in heads.Where(h => h.Item2 != null))
+                {
+                    var credits = new[] { Tuple.Create("igst", head.Item2.itc_integrated_tax), Tuple.Create("cgst", head.Item2.itc_central_tax), Tuple.Create("sgst", head.Item2.itc_state_tax),
+                        Tuple.Create("cess", head.Item2.itc_cess) };
+                    foreach (var credit in credits)
+                    {
+                        lines.Add(Tuple.Create(gst == null ? "" : ABConvert.ToString(gst["output_" + head.Item1]), credit.Item2, AbDebitCredit.Debit, head.Item1 + " output"));
+                        lines.Add(Tuple.Create(gst == null ? "" : ABConvert.ToString(gst["input_" + credit.Item1]), credit.Item2, AbDebitCredit.Credit, credit.Item1 + " input"));
+                    }
+                }
+            }
+            else
+            {
+                AbIGSTITCReverseVoucher reversal = (AbIGSTITCReverseVoucher)data;
+                var inputs = new[] { Tuple.Create("igst", reversal.input_igst), Tuple.Create("cgst", reversal.input_cgst), Tuple.Create("sgst", reversal.input_sgst), Tuple.Create("cess", reversal.input_cess) };
+                lines.Add(Tuple.Create(reversal.debit_ledger.id, inputs.Sum(i => i.Item2), AbDebitCredit.Debit, "the debit"));
+                lines.AddRange(inputs.Select(i => Tuple.Create(gst == null ? "" : ABConvert.ToString(gst["input_" + i.Item1]), i.Item2, AbDebitCredit.Credit, i.Item1 + " input")));
+                lines.Add(Tuple.Create(reversal.int_expense_debit_gl == null ? "" : reversal.int_expense_debit_gl.id, reversal.int_expense_debit_amount, AbDebitCredit.Debit, "interest expense"));
+                lines.Add(Tuple.Create(reversal.int_payable_credit_gl == null ? "" : reversal.int_payable_credit_gl.id, reversal.int_payable_credit_amount, AbDebitCredit.Credit, "interest payable"));
+            }
+            foreach (var line in lines.Where(l => Math.Round(l.Item2, 2) != 0))
+            {
+                if (ABConvert.ToGuid(line.Item1) == Guid.Empty)
+                {
+                    return new ABServiceRetObject(APIReturnCode.POSTING_LEDGER_MISSING, "Ledger missing for " + line.Item4);
+                }
+                AbIFinancialPosting posting = new AbIFinancialPosting();
+                posting.SetAmount(line.Item2, 1, line.Item3, "");
+                posting.gl.SetValue(line.Item1, "");
+                lstPosting.Add(posting);
+            }
+            return new ABServiceRetObject(APIReturnCode.Success, "");
+        }
+
+        /// <summary>
         /// Posts a document. data is the document as saved (an invoice, delivery, payment or journal
         /// voucher, ...). With show_only nothing is queued and JsonDataTable holds the postings;
         /// otherwise the postings go into lstSetData in place of the document's earlier ones.
@@ -215,6 +269,11 @@ namespace ABServer
                 else if (data is AbIPartyPayment)
                 {
                     ret = PartyPaymentPosting(apiData, (AbIPartyPayment)data, party_gl, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
+                else if (data is AbIGSTAdjustmentVoucher || data is AbIGSTITCReverseVoucher)
+                {
+                    ret = GSTPosting(apiData, data, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
                 else

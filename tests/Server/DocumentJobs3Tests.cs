@@ -13,7 +13,7 @@ namespace Tests.Server
     /// approval limit of a single level approval setup approved; a sales invoice posted again
     /// on its recurring date; a ledger's budget allocated, shown and deleted; a post-dated cheque
     /// taken by a receipt and returned; an ad-hoc adjustment undone; bank statement lines deleted;
-    /// investments, prefixes and templates; a period closed.
+    /// investments, prefixes and templates; a period closed; GST set off and input credit reversed.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -272,6 +272,41 @@ namespace Tests.Server
                 + gl + "' and date(vdate) <= '" + closed + "'");
             Assert.Equal("0.00", balance(rent));
             Assert.Equal("300.00", balance(company.Scalar("select gl_id from con_setup_def_ledger where company_id = @c and type = " + (int)ABDefaultLedger.Capital)));
+        }
+
+        [Fact]
+        public void GST_set_off_and_input_credit_reversal_are_posted_to_the_GST_ledgers()
+        {
+            int month = DateTime.Today.Month, year = DateTime.Today.Year;
+            Func<double[]> balance = () =>
+            {
+                JObject b = (JObject)JArray.Parse(company.CallOk("ABDataService", "GetGSTAdjustmentBalance?month=" + month + "&year=" + year + "&vid=&vdate=" + today + "&gstn_no="))[0];
+                return new[] { (double)b["available_central_tax"], (double)b["payable_central_tax"] };
+            };
+            double[] before = balance();
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_GSTAdjustmentVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["month"] = month, ["year"] = year, ["gstn_no"] = "", ["narration"] = "set off",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["central_tax"] = new JObject { ["itc_central_tax"] = 30.0 },
+                ["state_tax"] = new JObject { ["itc_state_tax"] = 30.0 }, ["integrated_tax"] = new JObject(), ["cess"] = new JObject(),
+            });
+            Func<string, string> postings = vid => company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) order by l.name separator '|') from et_transaction_master t "
+                + " inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + vid + "'");
+            Assert.Equal("CGST Input 1 30|CGST Output 0 30|SGST Input 1 30|SGST Output 0 30", postings(id));
+            double[] after = balance();
+            Assert.Equal(before[0] - 30, after[0], 2);
+            Assert.Equal(before[1] - 30, after[1], 2);
+
+            JObject reversal = new JObject
+            {
+                ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["input_cgst"] = 10.0, ["input_sgst"] = 10.0,
+                ["debit_ledger"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Rent'") },
+            };
+            company.CallOk("ABDataService", "SaveUpdate_GSTITCReverse?is_new_mode=true", reversal);
+            Assert.Equal("CGST Input 1 10|Rent 0 20|SGST Input 1 10", postings(company.Scalar("select id from tr_gst_itc_reverse where company_id = @c order by updated_at desc limit 1")));
+            reversal["input_cgst"] = reversal["input_sgst"] = 0.0;
+            Assert.Equal("Tax to reverse must be more than zero", (string)company.Call("ABDataService", "SaveUpdate_GSTITCReverse?is_new_mode=true", reversal)["Message"]);
         }
 
         /// <summary>A cash payment of rent.</summary>
