@@ -704,6 +704,23 @@ namespace ABServer
                 "select G.* from " + GstPurchases(false) + " where " + taxed + " and G.gst_type not in (" + imports + ") order by G.gst, G.InvDate, G.InvNo, G.tax_rate"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_Import, new Query(
                 "select G.* from " + GstPurchases(false) + " where G.gst_type in (" + imports + ") order by G.InvDate, G.InvNo, G.tax_rate"));
+            // GSTR-4 (a composition dealer's return, TAXPRO_* sections): purchases from registered
+            // and unregistered suppliers, imports of services, their notes, as the GSTR-4 JSON reads
+            // them; and the turnover taxed at the company's composition rate.
+            string gstr4 = "select G.gst, G.InvNo as ref_no, G.InvDate as VDate, G.vno, G.TotalInvoiceValue as bill_value, G.place_of_supply, " +
+                " case when G.rcm_applicable = 1 then 'Y' else 'N' end as reverse_charge, 'R' as invoice_type, case when G.TotalIGST <> 0 then 'INTER' else 'INTRA' end as supply_type, " +
+                " 'OTH' as inward_supply_type, G.NoteType as document_type, G.AgainstInvNo, G.AgainstInvDate, G.tax_rate, G.TotalTaxableValue as taxable, G.TotalIGST as igst, " +
+                " G.TotalCGST as cgst, G.TotalSGST as sgst, G.TotalCess as cess from ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4A_B2B, new Query(gstr4 + GstPurchases(false) + " where G.gst <> '' and G.gst_type not in (" + imports + ") order by G.gst, G.InvDate, G.InvNo"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4C_B2BUR, new Query(gstr4 + GstPurchases(false) + " where G.gst = '' and G.gst_type not in (" + imports + ") order by G.InvDate, G.InvNo"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4D_Imps, new Query(gstr4 + GstPurchases(false) + " where G.gst_type in (" + imports + ") order by G.InvDate, G.InvNo"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_5B_CDNR, new Query(gstr4 + GstPurchases(true) + " where G.gst <> '' order by G.gst, G.vdate, G.vno"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_5B_CDNUR, new Query(gstr4 + GstPurchases(true) + " where G.gst = '' order by G.vdate, G.vno"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_6_TXOSA, new Query(
+                "select R.rate_of_tax, R.taxable, round(R.taxable * R.rate_of_tax / 200, 2) as cgst, round(R.taxable * R.rate_of_tax / 200, 2) as sgst, " +
+                " 'Turnover' as Description, '' as Reason from (select ifnull((select c.rate_of_tax from ent_company c where c.id = @1), 0) as rate_of_tax, " +
+                " ifnull(sum(case when G.document_type = 'C' and G.vtype in (" + ReturnsAndNotes + ") then -G.taxable else G.taxable end), 0) as taxable " +
+                " from (select G.* from " + GstSupplies(false) + " union all select Y.* from " + GstSupplies(true).Replace(") G ", ") Y ") + ") G) R where R.taxable <> 0"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_CreditDebitNotes, new Query(
                 "select G.*, G.TotalTaxableValue as Taxable, G.TotalIGST as IGSTAmount, G.TotalCGST as CGSTAmount, G.TotalSGST as SGSTAmount, G.TotalCess as CessAmount from " +
                 GstPurchases(true) + " order by G.gst, G.InvDate, G.InvNo, G.tax_rate"));

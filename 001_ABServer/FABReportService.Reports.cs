@@ -42,14 +42,14 @@ namespace ABServer
             {
                 foreach (AbMenuMaster m in menus) dic[m] = new MenuReport { query = query, condition = "", location_column = "H.branch_id", gstin = true };
             };
-            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_B2BInvoiceDetail, new[] { AbMenuMaster.ABGST_GSTR1_B2B, AbMenuMaster.RPT_GSTR1_B2B, AbMenuMaster.Report_GST_R1_Summary_B2B, AbMenuMaster.TAXPRO_B2B });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_B2BInvoiceDetail, new[] { AbMenuMaster.ABGST_GSTR1_B2B, AbMenuMaster.RPT_GSTR1_B2B, AbMenuMaster.Report_GST_R1_Summary_B2B });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_B2CLarge, new[] { AbMenuMaster.ABGST_GSTR1_B2CLarge, AbMenuMaster.RPT_GSTR1_B2Large, AbMenuMaster.Report_GST_R1_Summary_B2CL });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_B2CSmall, new[] { AbMenuMaster.ABGST_GSTR1_B2CSmall, AbMenuMaster.RPT_GSTR1_B2Small, AbMenuMaster.Report_GST_R1_Summary_B2CS });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_ExportsSummary, new[] { AbMenuMaster.ABGST_GSTR1_Export, AbMenuMaster.RPT_GSTR1_EXPORT, AbMenuMaster.Report_GST_R1_Summary_Export });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_CreditDebitNote, new[] { AbMenuMaster.ABGST_GSTR1_CreditDebitNoteRegistered, AbMenuMaster.RPT_GSTR1_CDNR,
-                AbMenuMaster.Report_GST_R1_Summary_CrDrR, AbMenuMaster.TAXPRO_CDNR });
+                AbMenuMaster.Report_GST_R1_Summary_CrDrR });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_CreditDebitNote_NonReg, new[] { AbMenuMaster.ABGST_GSTR1_CreditDebitNoteUnRegistered, AbMenuMaster.RPT_GSTR1_CDNUR,
-                AbMenuMaster.Report_GST_R1_Summary_CrDrUnR, AbMenuMaster.TAXPRO_CDNUR });
+                AbMenuMaster.Report_GST_R1_Summary_CrDrUnR });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_NilRatesSupplies, new[] { AbMenuMaster.ABGST_GSTR1_Nil_Rated_Table, AbMenuMaster.RPT_GSTR1_Exemp, AbMenuMaster.Report_GST_R1_Summary_NillRated });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies, new[] { AbMenuMaster.ABGST_GSTR1_HSN, AbMenuMaster.RPT_GSTR1_HSN, AbMenuMaster.Report_GST_R1_HSN_Summery });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_DocumentSummary, new[] { AbMenuMaster.ABGST_GSTR1_Document, AbMenuMaster.RPT_GSTR1_Docs });
@@ -62,6 +62,13 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_ReverseChargeInput, new[] { AbMenuMaster.GSTR2_ExcelDownload_ReverseChargeInput });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2AReconciliationPartyMonthSummary, new[] { AbMenuMaster.Rpt_GSTR2AReconciliationPartyMonthSummary });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR3B, new[] { AbMenuMaster.TaxProGSTR3B, AbMenuMaster.RPT_GSTR3B_Dashboard, AbMenuMaster.Rpt_GSTR3B_Grid });
+            // GSTR-4's sections (the TaxPro return of a composition dealer).
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4A_B2B, new[] { AbMenuMaster.TAXPRO_B2B });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4C_B2BUR, new[] { AbMenuMaster.TAXPRO_B2BUR });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4D_Imps, new[] { AbMenuMaster.TAXPRO_B2B_IMPORTS });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNR, new[] { AbMenuMaster.TAXPRO_CDNR });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNUR, new[] { AbMenuMaster.TAXPRO_CDNUR });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_6_TXOSA, new[] { AbMenuMaster.TAXPRO_TAX_RATES_QUALIFYING_FOR_OUTWRD });
             // GSTR-9: its shaping narrows its own statements to the GSTIN's locations.
             add(DataAccess.GetQuerySubType.Rpt_GSTR9, "", null, new[] { AbMenuMaster.gstr9_report });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1, new[] { AbMenuMaster.RPT_GSTR1_Dashboard, AbMenuMaster.IndiaGSTOutSummary, AbMenuMaster.Report_GST_R1_Summary_Summary });

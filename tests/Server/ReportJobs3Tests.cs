@@ -177,6 +177,26 @@ namespace Tests.Server
             Assert.Contains(list("GetGSTInterationPurchaseInvoiceList", "B2B"), r => (string)r["party_name"] == "Supplier " + tag && (double)r["taxable"] == 6000);
         }
 
+        [Fact]
+        public void GSTR4_json_carries_a_purchase_from_a_registered_supplier_under_b2b()
+        {
+            string gstin = company.Scalar("select vat_gst_no from ent_company where id = @c"), tag = Tag();
+            if (gstin.Length != 15)
+            {
+                gstin = Gstin("27", "AAPFU" + Digits(tag).Substring(0, 4) + "F");
+                JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
+                basic["vat_gst_no"] = gstin; basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
+                company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
+            }
+            Item(tag);
+            string supplier = Gstin("27", "AAAS" + (char)('A' + tag[1] % 26) + Digits(tag).Substring(4, 4) + "S");
+            JObject json = JObject.Parse(company.CallOk("ABReportService", "GetGSTR4Json?gstin=" + gstin + "&from_date=" + Today + "&to_date=" + Today));
+            JToken inv = json["b2b"].Single(b => (string)b["ctin"] == supplier)["inv"].Single();
+            JToken item = inv["itms"].Single()["itm_det"];
+            Assert.Equal(new object[] { 6720.0, "N", 6000.0, 360.0, 360.0, 0.0 },
+                new object[] { (double)inv["val"], (string)inv["rchrg"], (double)item["txval"], (double)item["camt"], (double)item["samt"], (double)item["iamt"] });
+        }
+
         private static readonly int DataNotFound = (int)APIReturnCode.DataNotFound;
     }
 }
