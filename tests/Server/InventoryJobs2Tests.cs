@@ -194,6 +194,19 @@ namespace Tests.Server
             })["IDValue"];
             Assert.Equal(100.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_POSPaymentReceipt?id=" + receipt))["amount"]);
 
+            // An advance paid on an order waits to be taken by the customer's bill.
+            string cash = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'"), advanced = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", new JObject
+            {
+                ["id"] = advanced, ["vdate"] = today, ["location"] = Id(location), ["counter"] = Id(counter), ["pos_party"] = Id(customer), ["advance"] = 100, ["advance_tender"] = Id(cash),
+                ["cash_bank"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash' limit 1")),
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = Id(Item("Lehenga")), ["qty"] = 1, ["rate"] = 900, ["amount"] = 900, ["taxable"] = 900 }),
+                ["document_billing_charges"] = new JObject { ["bill_amount"] = 900, ["bill_value"] = 900, ["taxable_total"] = 900 },
+            });
+            JToken advance = JArray.Parse(company.CallOk("ABDataService", "GetPOSOrderAdvance?pos_party_id=" + customer + "&tender_id=" + cash + "&as_on=" + today + "&vid="))
+                .Single(o => (string)o["id"] == advanced);
+            Assert.Equal(100.0, (double)advance["balance"]);
+
             string day = NewId();
             company.CallOk("ABDataService", "SavePOSDayStartClose", new JObject { ["id"] = day, ["counter"] = Id(counter), ["vdate"] = today, ["opening_cash"] = 500 });
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "POSCheckDayStartCloseStatus?counter_id=" + counter)), d => (string)d["id"] == day);
