@@ -13,7 +13,8 @@ namespace Tests.Server
     /// approval limit of a single level approval setup approved; a sales invoice posted again
     /// on its recurring date; a ledger's budget allocated, shown and deleted; a post-dated cheque
     /// taken by a receipt and returned; an ad-hoc adjustment undone; bank statement lines deleted;
-    /// investments, prefixes and templates; a period closed; GST set off and input credit reversed.
+    /// investments, prefixes and templates; a period closed; GST set off and input credit reversed;
+    /// an invoice searched by number and deleted in bulk.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -80,6 +81,16 @@ namespace Tests.Server
                 }));
                 Assert.Equal((int)AbApprovalStatus.Approved + " checked", company.Scalar("select concat(status, ' ', approver_remark) from con_approval where vid = '" + id + "'"));
                 Assert.Equal(((int)AbApprovalStatus.Approved).ToString(), company.Scalar("select approval_status from tr_cash_bank where id = '" + id + "'"));
+
+                // Another is rejected: the one who entered it finds it among the rejected.
+                string rejected = Payment(120);
+                JObject other = JArray.Parse(company.CallOk("ABDataService", "GetPendingVoucherForApproval?user_id=" + approver + "&pending_type=1")).Cast<JObject>().Single(r => (string)r["vid"] == rejected);
+                company.CallOk("ABDataService", "SaveVoucherApproval", new JArray(new JObject
+                {
+                    ["vtype"] = (int)AbMenuMaster.Payment, ["vid"] = rejected, ["auth_id"] = other["auth_id"], ["current_level"] = 1, ["status"] = (int)AbApprovalStatus.REJECTED,
+                    ["approver_remark"] = "no bill", ["vdate"] = today,
+                }));
+                Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetRejectedVoucher?user_id=" + company.LoggedIn["user_id"])), r => (string)r["vid"] == rejected);
             }
             finally
             {
@@ -307,6 +318,25 @@ namespace Tests.Server
             Assert.Equal("CGST Input 1 10|Rent 0 20|SGST Input 1 10", postings(company.Scalar("select id from tr_gst_itc_reverse where company_id = @c order by updated_at desc limit 1")));
             reversal["input_cgst"] = reversal["input_sgst"] = 0.0;
             Assert.Equal("Tax to reverse must be more than zero", (string)company.Call("ABDataService", "SaveUpdate_GSTITCReverse?is_new_mode=true", reversal)["Message"]);
+        }
+
+        [Fact]
+        public void Invoice_is_found_by_its_number_shows_its_history_and_is_deleted_in_bulk()
+        {
+            JObject invoice = Order(Location, 3);
+            invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            string id = (string)invoice["id"], vno = company.Scalar("select vno from tr_invoice where id = '" + id + "'");
+
+            JArray found = JArray.Parse(company.CallOk("ABDataService", "SearchVoucher", new JObject
+            {
+                ["search_value"] = vno, ["voucher_type"] = (int)AbMenuMaster.Sales, ["date_from"] = today, ["date_to"] = today,
+            }));
+            Assert.Contains(found, r => (string)r["vid"] == id && (double)r["amount"] == 30.0);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetDocumentHistory?voucher_id=" + id)), r => (string)r["VNo"] == vno);
+
+            company.CallOk("ABDataService", "TransactionBulkDelete?vtype=Sales&voucher_ids=" + id + "&remark=duplicate");
+            Assert.Equal("0 0", company.Scalar("select concat((select count(*) from tr_invoice where id = '" + id + "'), ' ', (select count(*) from et_transaction_master where vid = '" + id + "'))"));
         }
 
         /// <summary>A cash payment of rent.</summary>
