@@ -43,7 +43,7 @@ namespace ABServer
             "opening_depreciation, depreciation_month, branch_id, bill_no, bill_date, vendor_id";
         const string AssetHandColumns = "id, updated_at, enterprise_id, company_id, vid, vtype, vno, vdate, asset_no, asset_item_id, attribute1_id, attribute2_id, " +
             "attribute3_id, attribute4_id, attribute5_id";
-        const string AssetDepreciationColumns = "id, updated_at, enterprise_id, company_id, vid, vtype, asset_no, asset_item_id, amount, vdate";
+        const string AssetDepreciationColumns = "id, updated_at, enterprise_id, company_id, vid, vtype, asset_no, asset_item_id, amount, dated";
         const string ExtraCostColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, vdate, detail_id, item_id, gl_id, po_detail_id, amount, debit_credit";
         const string WithholdCertificateColumns = "id, updated_at, enterprise_id, company_id, party_id, receipt_id, receipt_date, bill_id, certificate_no, certificate_date, " +
             "certificate_amount";

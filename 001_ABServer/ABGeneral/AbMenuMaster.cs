@@ -707,7 +707,7 @@ namespace ABGeneral
         m_abcrm_contact = 2011,
         svLocation = 2012,
         CashOrBank = 2014,
-        GL_Ledger = 2015,
+        GL_Ledger = AbLedger,
         GSTState = 2016,
         INT_PARTY = Vendor,
         JobcardServiceItem = 2018,

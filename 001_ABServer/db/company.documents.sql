@@ -1232,7 +1232,7 @@ CREATE TABLE et_asset_hand_position (
 -- The monthly depreciation of an asset, one row per month end (SaveEtAssetDepreciation).
 CREATE TABLE et_asset_depreciation (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
-  asset_no varchar(50), asset_item_id char(36), amount decimal(20,6) DEFAULT 0, vdate datetime, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
+  asset_no varchar(50), asset_item_id char(36), amount decimal(20,6) DEFAULT 0, vdate datetime, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, dated datetime,
   KEY ix_et_asset_depreciation_0 (company_id, vid), KEY ix_et_asset_depreciation_1 (asset_no)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

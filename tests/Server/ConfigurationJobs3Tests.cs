@@ -30,7 +30,7 @@ namespace Tests.Server
 
             // A split at a date no document reaches makes an empty company of the enterprise.
             string before = company.Scalar("select group_concat(id) from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c)");
-            Assert.Equal(0, (int)company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=2099-01-01")["ReturnCode"]);
+            Split("2099-01-01");
             string other = company.Scalar("select id from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c) and find_in_set(id, '" + before + "') = 0");
             Assert.Equal("0", company.Scalar("select count(*) from mst_item_group where company_id = '" + other + "' and name = '" + name + "'"));
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetCompanyListForEnterprise?enterprise_id=" + company.LoggedIn["enterprise_id"])), c => (string)c["company_id"] == other);
@@ -208,6 +208,45 @@ namespace Tests.Server
             JToken member = JObject.Parse(company.CallOk("ABDataService", "Display_AuthUserScopeMatrix?id=" + group))["detail"].Single();
             Assert.Equal(new[] { user, "Scope " + scope.Substring(0, 4) }, new[] { (string)member["user"]["id"], (string)member["criteria"]["name"] });
             Assert.EndsWith("Asha Rao", (string)JObject.Parse(company.CallOk("ABDataService", "Display_AuthOverride?id=" + range))["assigned_to"]["name"]);
+        }
+
+        [Fact]
+        public void A_sales_invoice_of_another_company_of_the_enterprise_is_copied_once_posted_to_the_ledger_of_the_same_name()
+        {
+            string party, sale = NewId(), sales = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            Order(company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), out party);
+            string item = company.Scalar("select item_id from tr_order_detail where vid = (select id from tr_order where party_id = '" + party + "')");
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", new JObject
+            {
+                ["id"] = sale, ["vdate"] = "2098-06-01", ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = NewId(), ["qty"] = 2.0, ["rate"] = 150.0, ["amount"] = 300.0, ["taxable"] = 300.0, ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
+                    ["posting_gl"] = new JObject { ["id"] = sales },
+                }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 300.0, ["bill_value"] = 300.0, ["bill_amount"] = 300.0 },
+            });
+            // Split at the year of the invoice, the invoice is the new company's.
+            Split("2098-01-01");
+            string other = company.Scalar("select company_id from tr_invoice where id = '" + sale + "'");
+            Assert.NotEqual(company.CompanyId, other);
+
+            JObject transfer = new JObject { ["from_company"] = new JObject { ["id"] = other }, ["from_period"] = "2098-06-01", ["to_period"] = "2098-06-01", ["from_vtype"] = (int)AbMenuMaster.Sales, ["to_vtype"] = (int)AbMenuMaster.Sales };
+            Assert.Equal("Success: 1, Failed: 0", (string)company.Call("ABDataService", "InterCompanyDocumentTransfer", transfer)["Message"]);
+            Assert.Equal(sales + " 300.000000", company.Scalar("select concat(d.posting_gl_id, ' ', i.bill_amount) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.company_id = @c and i.vdate = '2098-06-01'"));
+            Assert.Equal("No pending invoce to transfer", (string)company.Call("ABDataService", "InterCompanyDocumentTransfer", transfer)["Message"]);
+        }
+
+        /// <summary>The company split at a date: a new company of the enterprise takes the documents from that date (tried again when a registration elsewhere took its code).</summary>
+        private void Split(string date)
+        {
+            JObject answer = null;
+            for (int attempt = 0; attempt < 3 && (answer == null || ((string)answer["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
+            {
+                answer = company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=" + date);
+            }
+            Assert.Equal(0, (int)answer["ReturnCode"]);
         }
 
         /// <summary>An order (saved as Order) of 5 pens at 100 to a new customer, at the location.</summary>
