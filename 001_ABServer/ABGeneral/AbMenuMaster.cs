@@ -50,7 +50,8 @@ namespace ABGeneral
         Purchase_Cash = 26,
         Purchase_Cheque = 27,
         Purchase_Retainer = 28,
-        Purchase_Tax = 29,
+        // The tax invoice of purchases and of sales (the voucher lists of the item-wise registers).
+        Purchase_Tax = PurchaseInvoice,
         InterBranchReceipt = 30,
         PurchaseRequisition = 31,
         Purchase_Payment = 32,
@@ -114,7 +115,7 @@ namespace ABGeneral
         InterBranchIssueRequest = 91,
         InventoryDelivery = 92,
         Invoice_Cheque = 93,
-        Invoice_Tax = 94,
+        Invoice_Tax = SalesInvoice,
         JobWorkInwardInvoice = 95,
         JobWorkOutwardInvoice = 96,
         MaterialIssue = 97,

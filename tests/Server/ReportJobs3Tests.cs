@@ -197,6 +197,17 @@ namespace Tests.Server
                 new object[] { (double)inv["val"], (string)inv["rchrg"], (double)item["txval"], (double)item["camt"], (double)item["samt"], (double)item["iamt"] });
         }
 
+        [Fact]
+        public void Voucher_lists_of_the_item_wise_registers_offer_the_sales_and_purchase_invoices()
+        {
+            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C");
+            string sale = Invoice("SalesInvoice", Party("Customer", "Register buyer " + tag, buyer, "27"), buyer, Item(tag), 1, 1000, "Sales");
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = Today; filter["period_to"]["value"] = Today;
+            Assert.Contains(JArray.Parse(company.CallOk("ABReportService", "GetVoucerListForFilter?report_type=Sales_Item", filter)), r => (string)r["voucher_id"] == sale);
+            Assert.Contains(JArray.Parse(company.CallOk("ABReportService", "GetVoucerListForFilter?report_type=Purchase_Item", filter)), r => (string)r["party_name"] == "Supplier " + tag);
+        }
+
         private static readonly int DataNotFound = (int)APIReturnCode.DataNotFound;
     }
 }
