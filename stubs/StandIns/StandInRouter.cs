@@ -28,6 +28,7 @@ namespace StandIns
         public readonly IfscStandIn Ifsc = new IfscStandIn();
         public readonly ZohoBooksStandIn ZohoBooks = new ZohoBooksStandIn();
         public readonly LanreriaStandIn Lanreria = new LanreriaStandIn();
+        public readonly CcavenueStandIn Ccavenue = new CcavenueStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -112,6 +113,8 @@ namespace StandIns
                 return Paytm.Handle(r);
             if (r.Path.StartsWith("/enterprise-sandbox/"))
                 return PhonePe.Handle(r);
+            if (r.Path == "/apis/servlet/DoWebTrans")
+                return Ccavenue.Handle(r);
             if (LanreriaStandIn.Asks(r.Path))
                 return Lanreria.Handle(r);
             if (IfscStandIn.Asks(r.Path))

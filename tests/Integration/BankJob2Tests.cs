@@ -268,6 +268,29 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void HDFC_gateway_request_is_encrypted_and_an_order_status_read_back()
+        {
+            // A working key whose encrypted form keeps in the query as it is (Mono's query reading drops a value's '=' and
+            // takes '+' as a space).
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 20);
+            while (ABConvert.EncryptWebRequest("WK" + tag).IndexOfAny(new[] { '+', '=' }) >= 0)
+                tag = Guid.NewGuid().ToString("N").Substring(0, 20);
+            string data = "merchant_id=7" + tag.Substring(0, 4) + "&order_id=O" + tag + "&amount=499.00&currency=INR";
+            JObject encrypted = company.Call("ABDataService", "GetHDFCPaymentGatewayEncryption?key=" + Uri.EscapeDataString(ABConvert.EncryptWebRequest("WK" + tag)), JToken.FromObject(ABConvert.EncryptWebRequest(data)));
+            Assert.Equal(data, new CCA.Util.CCACrypto().Decrypt((string)encrypted["IDValue"], "WK" + tag));
+
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Ccavenue.WorkingKeys["ACCESS_CODE_PLACEHOLDER"] = "WORKING_KEY_PLACEHOLDER";
+            router.Ccavenue.Orders["O" + tag] = new JObject { ["reference_no"] = "1100" + tag, ["amount"] = 499.0, ["status"] = "Successful" };
+            using (StandInServer ccavenue = OutsideServices.Start(company, router, "ccavenue_url"))
+            {
+                JObject status = JObject.Parse(company.CallOk("ABDataService", "HDFCPaymentResponse?orderID=O" + tag + "&refno="));
+                Assert.Equal(new object[] { "Successful", 499.0, "1100" + tag }, new object[] { (string)status["order_status"], (double)status["order_amt"], (string)status["reference_no"] });
+                Assert.Equal("Error", company.CallOk("ABDataService", "HDFCPaymentResponse?orderID=X" + tag + "&refno="));
+            }
+        }
+
+        [Fact]
         public void Cashfree_payee_is_found_by_account_and_money_withdrawn_to_the_own_bank()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), client = "CF" + tag;
