@@ -238,6 +238,49 @@ namespace Tests.Server
             Assert.Equal("No pending invoce to transfer", (string)company.Call("ABDataService", "InterCompanyDocumentTransfer", transfer)["Message"]);
         }
 
+        [Fact]
+        public void A_sales_invoice_of_another_company_becomes_a_purchase_bill_of_the_caller_with_its_mapped_item()
+        {
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            string warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1"), item = NewId(), customer = NewId(), vendor = NewId(), sale = NewId();
+            Func<string, string> ledger = name => company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "'");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Bulk " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["purchase_gl_id"] = ledger("Purchase"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            foreach (var party in new[] { new[] { customer, "Customer" }, new[] { vendor, "Supplier" } })
+            {
+                company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + party[1] + "&is_new_mode=true", new JObject
+                {
+                    ["id"] = party[0], ["name"] = party[1] + " " + party[0].Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "5 Dock Road", ["country"] = "IN" },
+                });
+            }
+            Func<string, string, string, JObject> invoice = (id, party, gl) => new JObject
+            {
+                ["id"] = id, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = NewId(), ["qty"] = 3.0, ["rate"] = 100.0, ["amount"] = 300.0, ["taxable"] = 300.0, ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
+                    ["warehouse"] = new JObject { ["id"] = warehouse }, ["posting_gl"] = new JObject { ["id"] = ledger(gl) },
+                }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 300.0, ["bill_value"] = 300.0, ["bill_amount"] = 300.0 },
+            };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", invoice(NewId(), vendor, "Purchase"));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", invoice(sale, customer, "Sales"));
+            company.CallOk("ABConfigurationService", "SaveUnmappedItemAccrossCompany?from_company_id=" + company.CompanyId, new JArray(new JObject { ["from_item_id"] = item, ["mapped_item_id"] = item }));
+
+            JObject pull = new JObject
+            {
+                ["from_company_id"] = company.CompanyId, ["pull_type"] = (int)AbMenuMaster.BulkPurchaseBill, ["voucher_ids"] = new JArray(), ["party"] = new JObject { ["id"] = vendor },
+                ["location"] = new JObject { ["id"] = location }, ["category"] = new JObject(), ["warehouse"] = new JObject { ["id"] = warehouse }, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+            };
+            Assert.Equal("No voucher is selected", (string)company.Call("ABDataService", "GenerateBulkVoucher_PullFromOtherCompany", pull)["Message"]);
+            pull["voucher_ids"] = new JArray(sale);
+            string bill = (string)company.Call("ABDataService", "GenerateBulkVoucher_PullFromOtherCompany", pull)["IDValue"];
+            Assert.Equal(vendor + " " + item + " 300.000000", company.Scalar("select concat(i.party_id, ' ', d.item_id, ' ', i.bill_amount) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.id = '" + bill + "'"));
+        }
+
         /// <summary>The company split at a date: a new company of the enterprise takes the documents from that date (tried again when a registration elsewhere took its code).</summary>
         private void Split(string date)
         {
