@@ -375,7 +375,7 @@ namespace ABServer
             string table = FABUtilityService.GetTableName(VType);
             if (string.IsNullOrWhiteSpace(table) || !HasColumn(apiData, table, "ref_no")) return new ABServiceRetObject(APIReturnCode.Success, "");
             string error;
-            DataSet ds = GetMiscParam(apiData, "select vno from " + table + " where company_id = @1 and vtype = @2 and ref_no = @3 and id <> @4" + (AbValidateData.IsValidGUID(party_id) ? " and party_id = @5" : ""),
+            DataSet ds = GetMiscParam(apiData, "select vno from " + table + " where company_id = @1 and vtype = @2 and ref_no = @3 and id <> ifnull(@4, '')" + (AbValidateData.IsValidGUID(party_id) ? " and party_id = @5" : ""),
                 DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, VType.GetHashCode()),
                 new QueryParamML(ParamTypeML.String, ref_no), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Guid, party_id));
             if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);

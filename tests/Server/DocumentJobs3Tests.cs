@@ -14,7 +14,8 @@ namespace Tests.Server
     /// on its recurring date; a ledger's budget allocated, shown and deleted; a post-dated cheque
     /// taken by a receipt and returned; an ad-hoc adjustment undone; bank statement lines deleted;
     /// investments, prefixes and templates; a period closed; GST set off and input credit reversed;
-    /// an invoice searched by number and deleted in bulk.
+    /// an invoice searched by number and deleted in bulk; a reference number used twice; estimates
+    /// and requisitions; a bank entry cleared.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -337,6 +338,46 @@ namespace Tests.Server
 
             company.CallOk("ABDataService", "TransactionBulkDelete?vtype=Sales&voucher_ids=" + id + "&remark=duplicate");
             Assert.Equal("0 0", company.Scalar("select concat((select count(*) from tr_invoice where id = '" + id + "'), ' ', (select count(*) from et_transaction_master where vid = '" + id + "'))"));
+        }
+
+        [Fact]
+        public void Reference_number_of_another_invoice_of_the_party_is_reported_and_estimates_and_requisitions_are_shown_back()
+        {
+            JObject invoice = Order(Location, 2);
+            string reference = "R-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            invoice["ref_no"] = reference;
+            invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            string check = "IsReferenceNoDuplicate?VType=Sales&ref_no=" + reference + "&vdate=" + today + "&branch_id=" + Location + "&party_id=" + invoice["party"]["id"] + "&vid=";
+            Assert.StartsWith("Reference No " + reference + " already used in", (string)company.Call("ABDataService", check)["Message"]);
+            company.CallOk("ABDataService", check + invoice["id"]);
+
+            JObject estimate = Order(Location, 4);
+            company.CallOk("ABDataService", "SaveUpdate_Estimate?is_new_mode=true", estimate);
+            Assert.Equal(4.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_Estimate?id=" + estimate["id"]))["item_detail"][0]["qty"]);
+            JObject requisition = new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["remark"] = "for site",
+                ["item_detail"] = new JArray(new JObject { ["id"] = Guid.NewGuid().ToString(), ["qty"] = 5.0, ["item"] = estimate["item_detail"][0]["item"], ["unit"] = estimate["item_detail"][0]["unit"] }),
+            };
+            company.CallOk("ABDataService", "SaveUpdate_PurchaseRequisition?is_new_mode=true", requisition);
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_PurchaseRequisition?id=" + requisition["id"]));
+            Assert.Equal(new object[] { "for site", 5.0 }, new object[] { (string)shown["remark"], (double)shown["item_detail"][0]["qty"] });
+        }
+
+        [Fact]
+        public void Bank_entry_cleared_on_reconciliation_counts_in_the_cleared_balance()
+        {
+            string bank = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), id = Payment(210);
+            Func<double> cleared = () => double.Parse((string)company.Call("ABDataService", "GetBankClearedBalance?bank_gl_id=" + bank + "&to_date=" + today + "&vid=")["IDValue"],
+                System.Globalization.CultureInfo.InvariantCulture);
+            double before = cleared();
+            company.CallOk("ABDataService", "SaveBankReconciliation", new JArray(new JObject
+            {
+                ["vid"] = id, ["gl_id"] = bank, ["amount"] = 210.0, ["debit_credit"] = (int)AbDebitCredit.Credit, ["clearing_date"] = "/Date(" + (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds + ")/",
+                ["cheque_no"] = "", ["contra_glid"] = "", ["contra_party_id"] = "",
+            }));
+            Assert.Equal(before - 210, cleared(), 2);
         }
 
         /// <summary>A cash payment of rent.</summary>
