@@ -1016,7 +1016,7 @@ namespace ABGeneral
         Purchase = PurchaseAccount,
         PurchaseAccount = 92,
         PurchaseAccounts = PurchaseAccount,
-        PurchaseCode = 94,
+        PurchaseCode = PurchaseAccount, // the purchase ledger a LANRERIA bill's lines post to
         PurchaseLedger = PurchaseAccount,
         Purchase_Account = PurchaseAccount,
         RoundOff = 97,

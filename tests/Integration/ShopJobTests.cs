@@ -196,5 +196,53 @@ namespace Tests.Integration
                 Assert.Equal("1000.000000", company.Scalar("select sum(amount) from et_bill_outstanding where vid = '" + payment + "' and bill_id = '" + invoice + "'"));
             }
         }
+
+        [Fact]
+        public void LANRERIA_sends_an_item_its_sub_item_a_purchase_bill_and_an_order_status()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), item = Guid.NewGuid().ToString(), sub = Guid.NewGuid().ToString(), bill = Guid.NewGuid().ToString();
+            JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            // The item comes with its group, unit and HSN by name; it is kept with the company's sales ledger.
+            company.CallOk("ABDataService", "SaveUpdate_ItemFromLANRERIA?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Lan Shirt " + tag, ["item_group_id"] = "Default", ["stock_unit_id"] = "NOS", ["gst_classification_id"] = "847130", ["code_config"] = new JObject { ["code"] = "L" + tag },
+            });
+            Assert.Equal("Default|NOS|Sales", company.Scalar("select concat(g.name, '|', u.name, '|', l.name) from mst_item i inner join mst_item_group g on g.id = i.group_id inner join mst_item_unit u on u.id = i.stock_unit_id inner join mst_ledger l on l.id = i.sales_gl_id where i.id = '" + item + "'"));
+
+            Assert.Contains("Invalid Input: sub_item_list", (string)company.Call("ABDataService", "SaveUpdate_SubItemFromLANRERIA", new JArray())["Message"]);
+            company.CallOk("ABDataService", "SaveUpdate_SubItemFromLANRERIA", new JArray(item + "|" + sub + "|Size M"));
+            Assert.Equal(item + "|Size M", company.Scalar("select concat(item_id, '|', name) from mst_sub_item where id = '" + sub + "'"));
+
+            // The purchase bill's line takes the item's unit and tax and the company's purchase ledger.
+            string vendor = Guid.NewGuid().ToString(), warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new AbIPartyMaster { id = vendor, name = "Lan Vendor " + tag, shipping_address_same = true,
+                billing_address = new ABAddressInfo { address = "1 Mill Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });
+            company.CallOk("ABDataService", "SaveUpdate_PurchaseBillFromLANRERIA?is_new_mode=true", new JObject
+            {
+                ["id"] = bill, ["type"] = (int)AbMenuMaster.PurchaseBill, ["vdate"] = today, ["party"] = new JObject { ["id"] = vendor },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") }, ["warehouse"] = new JObject { ["id"] = warehouse },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["document_billing_charges"] = new JObject { ["bill_amount"] = 672, ["bill_value"] = 600, ["taxable_total"] = 600, ["tax_amount_total"] = 72 },
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject(), ["pack_unit"] = new JObject(), ["grand_pack_unit"] = new JObject(), ["posting_gl"] = new JObject(),
+                    ["tax"] = new JObject(), ["warehouse"] = new JObject { ["id"] = warehouse }, ["qty"] = 4, ["rate"] = 150, ["amount"] = 600, ["taxable"] = 600, ["tax_rate"] = 12, ["tax_amount"] = 72,
+                }),
+            });
+            Assert.Equal((int)AbMenuMaster.PurchaseBill + "|672.000000|TAX@12%|Purchase", company.Scalar("select concat(i.vtype, '|', i.bill_amount, '|', t.name, '|', l.name) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id "
+                + "inner join mst_tax_code t on t.id = d.tax_id inner join mst_ledger l on l.id = d.posting_gl_id where i.id = '" + bill + "'"));
+
+            // An order's status sent by LANRERIA is kept on the order, with its log.
+            string order = Guid.NewGuid().ToString(), counter = Counter;
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", new JObject
+            {
+                ["id"] = order, ["vdate"] = today, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["counter"] = new JObject { ["id"] = counter }, ["party"] = new JObject { ["id"] = company.Scalar("select party_id from mst_pos_counter where id = '" + counter + "'") },
+                ["pos_party"] = new JObject { ["id"] = company.Scalar("select pos_party_id from mst_pos_counter where id = '" + counter + "'") },
+                ["item_detail"] = new JArray(new JObject { ["id"] = Guid.NewGuid().ToString(), ["item"] = new JObject { ["id"] = item }, ["qty"] = 1, ["rate"] = 300, ["amount"] = 300, ["taxable"] = 300 }),
+                ["document_billing_charges"] = new JObject { ["bill_amount"] = 300, ["bill_value"] = 300, ["taxable_total"] = 300 },
+            });
+            company.CallOk("ABDataService", "UpdateOrderStatusFromLANRERIA", new JArray(new JObject { ["order_id"] = order, ["status"] = 1 }));
+            Assert.Equal("1|Update Order From LANRERIA", company.Scalar("select concat(o.order_status, '|', l.remark) from tr_order o inner join log_pos_order_status l on l.order_id = o.id where o.id = '" + order + "'"));
+        }
     }
 }
