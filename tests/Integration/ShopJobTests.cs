@@ -244,5 +244,36 @@ namespace Tests.Integration
             company.CallOk("ABDataService", "UpdateOrderStatusFromLANRERIA", new JArray(new JObject { ["order_id"] = order, ["status"] = 1 }));
             Assert.Equal("1|Update Order From LANRERIA", company.Scalar("select concat(o.order_status, '|', l.remark) from tr_order o inner join log_pos_order_status l on l.order_id = o.id where o.id = '" + order + "'"));
         }
+
+        [Fact]
+        public void Vinculum_invoices_shipped_in_the_period_are_pulled_and_offered_for_invoicing()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), owner = "owner" + tag;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Vinculum",
+                JToken.FromObject(JsonConvert.SerializeObject(new { api_url = OutsideServices.Setting(company, "gsp_url"), api_owner = owner, api_key = "key" + tag })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            VinculumStandIn.Account account = router.Vinculum.Accounts[owner] = new VinculumStandIn.Account { Key = "key" + tag };
+            Func<string, DateTime, string, JObject> invoice = (id, at, status) => new JObject
+            {
+                ["orderId"] = id, ["orderNo"] = "SO-" + id, ["orderLocation"] = "WH1", ["orderLocationName"] = "Pune DC", ["channelName"] = "Web", ["paymentMethod"] = "Prepaid", ["status"] = status,
+                ["orderDate"] = at.ToString("yyyy-MM-dd HH:mm:ss"), ["orderAmount"] = 590, ["orderCurrency"] = "INR", ["conversionRate"] = 1, ["customerName"] = "Meera Iyer", ["billName"] = "Meera Iyer",
+                ["billCity"] = "Pune", ["billState"] = "Maharashtra", ["billPincode"] = "411001", ["invoice_no"] = "VIN-" + id,
+                ["items"] = new JArray(new JObject { ["lineno"] = "1", ["sku"] = "V-" + tag, ["status"] = status, ["orderQty"] = 2, ["shippedQty"] = 2, ["unitPrice"] = 250, ["taxAmount"] = 90, ["gstRt"] = 18, ["igstAmt"] = 90, ["igstRt"] = 18 }),
+            };
+            account.Invoices.Add(invoice("A" + tag, DateTime.Today.AddHours(12), "Shipped complete"));
+            account.Invoices.Add(invoice("B" + tag, DateTime.Today.AddHours(13), "Pending"));
+            account.Invoices.Add(invoice("C" + tag, DateTime.Today.AddDays(-6), "Shipped complete"));
+            using (StandInServer vinculum = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullFromVinculum?vtype=Invoice&from_date=" + today + "&to_date=" + today);
+                JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetVinculumPendingInvoiceForProcess"));
+                JObject pulled = (JObject)pending.Single(h => ((string)h["order_id"]).EndsWith(tag));
+                Assert.Equal(new object[] { "A" + tag, "SO-A" + tag, 590.0, 2.0 }, new object[] { (string)pulled["order_id"], (string)pulled["order_no"], (double)pulled["order_amount"], (double)pulled["order_qty"] });
+
+                // With a key that is not the account's, nothing is pulled.
+                account.Key = "changed";
+                Assert.Contains("Invalid ApiOwner or ApiKey", (string)company.Call("ABDataService", "PullFromVinculum?vtype=Invoice&from_date=" + today + "&to_date=" + today)["Message"]);
+            }
+        }
     }
 }
