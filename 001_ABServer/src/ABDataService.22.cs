@@ -41,7 +41,7 @@ namespace ABServer
                                                " left outer join tr_invoice_detail det on det.vid = p.id " +
                                                " left outer join et_batch on et_batch.detail_id = det.id " +
                                                " where p.enterprise_id = '" + apiEData.enterprise_id + "' and p.company_id = '" + apiEData.company_id + "' " +
-                                               " and p.vtype = " + ((int)AbMenuMaster.Purchase) + " and p.party_id = '" + MySqlHelper.EscapeString(party_id) + "' " +
+                                               " and p.vtype in (" + ((int)AbMenuMaster.Purchase) + ", " + ((int)AbMenuMaster.PurchaseInvoice) + ") and p.party_id = '" + MySqlHelper.EscapeString(party_id) + "' " +
                                                " and et_batch.item_id = '" + MySqlHelper.EscapeString(item_id ?? "") + "' and et_batch.batch_no = '" + MySqlHelper.EscapeString(batch_no) + "' " +
                                                " order by p.updated_at desc " +
                                                " limit 1 ", DatabaseType.mysql, out errmsg);
@@ -54,7 +54,7 @@ namespace ABServer
                                                " left outer join tr_invoice_detail det on det.vid = p.id) " +
                                                " left outer join et_batch on et_batch.detail_id = det.id) " +
                                                " where p.enterprise_id = '" + apiEData.enterprise_id + "' and p.company_id = '" + apiEData.company_id + "' " +
-                                               " and p.vtype = " + ((int)AbMenuMaster.Purchase) + " and p.party_id = '" + party_id.Replace("'", "''") + "' " +
+                                               " and p.vtype in (" + ((int)AbMenuMaster.Purchase) + ", " + ((int)AbMenuMaster.PurchaseInvoice) + ") and p.party_id = '" + party_id.Replace("'", "''") + "' " +
                                                " and et_batch.item_id = '" + (item_id ?? "").Replace("'", "''") + "' and et_batch.batch_no = '" + batch_no.Replace("'", "''") + "' " +
                                                " order by p.updated_at desc ", DatabaseType.mysql, out errmsg);
 

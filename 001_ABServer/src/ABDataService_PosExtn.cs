@@ -628,8 +628,8 @@ namespace ABServer
                 string sql_cond = "";
 
                 // The voucher type sets which rows count. A POS return looks only at service
-                // delivery invoices and POS returns, and a sales return looks only at invoices and
-                // sales returns. For any other vtype no filter is added, so every voucher type for
+                // delivery invoices and POS returns, and a sales return looks only at invoices (saved
+                // as Invoice, Sales or SalesInvoice) and sales returns. For any other vtype no filter is added, so every voucher type for
                 // this barcode and party is read.
                 if(info.vtype == AbMenuMaster.POSSalesReturn)
                 {
@@ -637,7 +637,7 @@ namespace ABServer
                 }
                 else if (info.vtype == AbMenuMaster.SalesReturn)
                 {
-                    sql_cond += " and b.vtype in (" + AbMenuMaster.Invoice.GetHashCode() + ", " + AbMenuMaster.SalesReturn.GetHashCode() + ") ";
+                    sql_cond += " and b.vtype in (" + AbMenuMaster.Invoice.GetHashCode() + ", " + AbMenuMaster.Sales.GetHashCode() + ", " + AbMenuMaster.SalesInvoice.GetHashCode() + ", " + AbMenuMaster.SalesReturn.GetHashCode() + ") ";
                 }
 
 
@@ -669,7 +669,8 @@ namespace ABServer
                 // 0, which is reported as already returned.
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
-                    if (ABConvert.ToInt32(dr["vtype"]) == (int)AbMenuMaster.ServiceDeliveryInvoice || ABConvert.ToInt32(dr["vtype"]) == (int)AbMenuMaster.Invoice)
+                    if (ABConvert.ToInt32(dr["vtype"]) == (int)AbMenuMaster.ServiceDeliveryInvoice || ABConvert.ToInt32(dr["vtype"]) == (int)AbMenuMaster.Invoice
+                        || ABConvert.ToInt32(dr["vtype"]) == (int)AbMenuMaster.Sales || ABConvert.ToInt32(dr["vtype"]) == (int)AbMenuMaster.SalesInvoice)
                     {
                         return_qty = return_qty + Math.Abs(ABConvert.ToDouble(dr["qty"]));
                     }

@@ -303,10 +303,13 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Batches_are_merged_serial_ranges_checked_and_labels_listed_and_printed_by_one_kind()
+        public void Batches_give_their_purchase_rate_are_merged_serial_ranges_checked_and_labels_listed_and_printed_by_one_kind()
         {
             string syrup = Item("Syrup");
-            Purchase(syrup, 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "B1", ["batch_qty"] = 10, ["mrp"] = 80, ["item_id"] = syrup } });
+            string bought = Purchase(syrup, 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "B1", ["batch_qty"] = 10, ["mrp"] = 80, ["item_id"] = syrup } });
+            string rate = "GetBatchPurchaseRate?batch_no=B1&item_id=" + syrup + "&party_id=";
+            Assert.Equal(50.0, (double)JObject.Parse(company.CallOk("ABDataService", rate + company.Scalar("select party_id from tr_invoice where id = '" + bought + "'")))["rate"]);
+            Assert.True(string.IsNullOrEmpty(company.CallOk("ABDataService", rate + Party("Vendor"))));
             Purchase(syrup, 5, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "B2", ["batch_qty"] = 5, ["mrp"] = 80, ["item_id"] = syrup } });
             company.CallOk("ABDataService", "Merge_Batch?item_id=" + syrup + "&to_batch=" + Uri.EscapeDataString(new JObject { ["batch_no"] = "B1", ["mrp"] = 80, ["item_id"] = syrup }.ToString()),
                 new JObject { ["batch_no"] = "B2", ["mrp"] = 80, ["item_id"] = syrup });
@@ -361,7 +364,7 @@ namespace Tests.Server
             JObject line = Line(jeans, 1, 999);
             line["line_level_barcode"] = line["barcode"] = barcode;
             line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Invoice&is_new_mode=true", Document(NewId(), buyer, line));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(NewId(), buyer, line));
             Assert.Equal(3, Balance(jeans));
             var returned = new JObject { ["barcode"] = barcode, ["item_id"] = jeans, ["party_id"] = buyer, ["vtype"] = (int)AbMenuMaster.SalesReturn };
             Assert.Equal(1.0, (double)JObject.Parse(company.CallOk("ABDataService", "GetReturnBarcodeInfo", returned))["qty"]);
