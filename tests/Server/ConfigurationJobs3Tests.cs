@@ -281,6 +281,19 @@ namespace Tests.Server
             Assert.Equal(vendor + " " + item + " 300.000000", company.Scalar("select concat(i.party_id, ' ', d.item_id, ' ', i.bill_amount) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.id = '" + bill + "'"));
         }
 
+        [Fact]
+        public void The_users_default_company_is_offered_first_with_its_financial_periods()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"], user = (string)company.LoggedIn["user_id"];
+            company.CallOk("ABUtilityService", "UpdateDefaultCompany?enterprise_id=" + enterprise + "&user_id=" + user + "&company_id=" + company.CompanyId);
+            JToken mine = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanySelectionList?enterprise_id=" + enterprise + "&user_id=" + user)).Single(c => (string)c["company_id"] == company.CompanyId);
+            Assert.Equal(1, (int)mine["is_default"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_Company?new_id=")), c => (string)c["id"] == company.CompanyId);
+            // Without a company the periods are the caller's company's.
+            JArray periods = JArray.Parse(company.CallOk("ABUtilityService", "GetFinancialPeriodList?enterprise_id=" + enterprise + "&company_id="));
+            Assert.Contains(periods, p => DateTime.Parse((string)p["FromDate"]) <= DateTime.Today && DateTime.Today <= DateTime.Parse((string)p["ToDate"]));
+        }
+
         /// <summary>The company split at a date: a new company of the enterprise takes the documents from that date (tried again when a registration elsewhere took its code).</summary>
         private void Split(string date)
         {
