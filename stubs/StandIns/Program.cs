@@ -19,12 +19,16 @@ namespace StandIns
             string config = args.Length > 0 ? args[0] : Path.Combine("001_ABServer", "Host", "App.config");
             if (!File.Exists(config))
             {
-                Console.Error.WriteLine("usage: StandIns.exe <the host's App.config> (not found: " + config + ")");
+                Console.Error.WriteLine("usage: StandIns.exe <the host's App.config> [<the host's ServiceSupport/Configuration folder>] (not found: " + config + ")");
                 return 2;
             }
             Dictionary<string, string> settings = XDocument.Load(config).Descendants("appSettings").Elements("add")
                 .GroupBy(a => (string)a.Attribute("key")).ToDictionary(g => g.Key, g => (string)g.Last().Attribute("value"));
             StandInRouter router = new StandInRouter(Console.Out);
+            // ICICI's keys, written where the host started beside this App.config (bin/Debug/net48) reads them.
+            string keys = args.Length > 1 ? args[1] : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(config)), "bin", "Debug", "ServiceSupport", "Configuration");
+            IciciKeys.Give(router.Icici, keys);
+            Console.WriteLine("ICICI's keys written to " + keys);
             // The LANRERIA user the server signs in as, as its settings name it.
             router.Lanreria.Users[settings["lanreria_user_name"]] = settings["lanreria_password"];
             List<StandInServer> servers = new List<StandInServer>();

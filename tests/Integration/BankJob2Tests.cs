@@ -128,37 +128,10 @@ namespace Tests.Integration
             Assert.Equal(new object[] { "HSBCN" + tag, 4800.5, "Asha Stores" }, new object[] { (string)receipt["utr_no"], (double)receipt["amount"], (string)receipt["remitter_name"] });
         }
 
-        /// <summary>The bank's certificate and the corporate's key file where the host reads them, the keys given to the stand-in.</summary>
+        /// <summary>The bank's certificate and the corporate's key files where the host reads them, the keys given to the stand-in.</summary>
         private void IciciKeys(StandInRouter router)
         {
-            var generator = new RsaKeyPairGenerator();
-            // The bank's key takes a payment's whole request (4096 bits); the corporate's the bank's short answers.
-            generator.Init(new KeyGenerationParameters(new SecureRandom(), 4096));
-            AsymmetricCipherKeyPair bank = generator.GenerateKeyPair();
-            generator.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
-            AsymmetricCipherKeyPair corporate = generator.GenerateKeyPair();
-            Func<AsymmetricCipherKeyPair, string, Org.BouncyCastle.X509.X509Certificate> certificate = (keys, name) =>
-            {
-                var made = new X509V3CertificateGenerator();
-                made.SetSerialNumber(BigInteger.ValueOf(DateTime.Now.Ticks));
-                made.SetIssuerDN(new X509Name("CN=" + name));
-                made.SetSubjectDN(new X509Name("CN=" + name));
-                made.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-                made.SetNotAfter(DateTime.UtcNow.AddYears(1));
-                made.SetPublicKey(keys.Public);
-                return made.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
-            };
-            string folder = Directory.GetParent(Path.GetDirectoryName(company.Host.Exe)).FullName + "\\ServiceSupport\\Configuration";
-            Directory.CreateDirectory(folder);
-            File.WriteAllBytes(folder + "\\ICICIEncryptProd.txt", certificate(bank, "ICICI Bank").GetEncoded());
-            Pkcs12Store store = new Pkcs12StoreBuilder().Build();
-            store.SetKeyEntry("corporate", new AsymmetricKeyEntry(corporate.Private), new[] { new X509CertificateEntry(certificate(corporate, "Corporate")) });
-            // The same corporate key opens the payments' answers and the deposit notices.
-            foreach (string name in new[] { "\\ICICIDeCrypt.pfx", "\\ICICIDeCryptDeposite.pfx" })
-                using (FileStream file = File.Create(folder + name))
-                    store.Save(file, "<CERTIFICATE_PASSWORD_2>".ToCharArray(), new SecureRandom());
-            router.Icici.BankKey = DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaPrivateCrtKeyParameters)bank.Private);
-            router.Icici.CorporateKey = DotNetUtilities.ToRSA((Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters)corporate.Public);
+            StandIns.IciciKeys.Give(router.Icici, Path.Combine(Directory.GetParent(Path.GetDirectoryName(company.Host.Exe)).FullName, "ServiceSupport", "Configuration"));
         }
 
         [Fact]
