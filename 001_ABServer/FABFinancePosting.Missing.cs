@@ -184,12 +184,7 @@ namespace ABServer
         /// </summary>
         private static ABServiceRetObject GSTPosting(APIExtendedData apiData, object data, List<AbIFinancialPosting> lstPosting)
         {
-            string error;
-            DataSet ds = FABDataService.GetMiscParam(apiData, "select max(input_igst_ledger_id) as input_igst, max(input_central_gst_ledger_id) as input_cgst, " +
-                " max(input_state_gst_ledger_id) as input_sgst, max(input_cess_ledger_id) as input_cess, max(output_igst_ledger_id) as output_igst, " +
-                " max(output_central_gst_ledger_id) as output_cgst, max(output_state_gst_ledger_id) as output_sgst, max(output_cess_ledger_id) as output_cess " +
-                " from mst_tax_code where company_id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id));
-            DataRow gst = ABConvert.IsEmptyDataSet(ds) ? null : ds.Tables[0].Rows[0];
+            DataRow gst = GstLedgers(apiData, "");
             var lines = new List<Tuple<string, double, AbDebitCredit, string>>();
             AbIGSTAdjustmentVoucher adjustment = data as AbIGSTAdjustmentVoucher;
             if (adjustment != null)
@@ -215,6 +210,24 @@ namespace ABServer
                 lines.Add(Tuple.Create(reversal.int_expense_debit_gl == null ? "" : reversal.int_expense_debit_gl.id, reversal.int_expense_debit_amount, AbDebitCredit.Debit, "interest expense"));
                 lines.Add(Tuple.Create(reversal.int_payable_credit_gl == null ? "" : reversal.int_payable_credit_gl.id, reversal.int_payable_credit_amount, AbDebitCredit.Credit, "interest payable"));
             }
+            return AddPostings(lines, "", lstPosting);
+        }
+
+        /// <summary>The GST ledgers of a tax code (none named: of the company's tax codes).</summary>
+        private static DataRow GstLedgers(APIExtendedData apiData, string tax_code_id)
+        {
+            string error;
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select max(input_igst_ledger_id) as input_igst, max(input_central_gst_ledger_id) as input_cgst, " +
+                " max(input_state_gst_ledger_id) as input_sgst, max(input_cess_ledger_id) as input_cess, max(output_igst_ledger_id) as output_igst, " +
+                " max(output_central_gst_ledger_id) as output_cgst, max(output_state_gst_ledger_id) as output_sgst, max(output_cess_ledger_id) as output_cess " +
+                " from mst_tax_code where company_id = @1 and (@2 is null or id = @2)", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                new QueryParamML(ParamTypeML.Guid, tax_code_id));
+            return ABConvert.IsEmptyDataSet(ds) ? null : ds.Tables[0].Rows[0];
+        }
+
+        /// <summary>Postings of ledger, amount (in the company's currency), side and what it is for; a line of nil amount is left out.</summary>
+        private static ABServiceRetObject AddPostings(IEnumerable<Tuple<string, double, AbDebitCredit, string>> lines, string party_id, List<AbIFinancialPosting> lstPosting)
+        {
             foreach (var line in lines.Where(l => Math.Round(l.Item2, 2) != 0))
             {
                 if (ABConvert.ToGuid(line.Item1) == Guid.Empty)
@@ -224,9 +237,31 @@ namespace ABServer
                 AbIFinancialPosting posting = new AbIFinancialPosting();
                 posting.SetAmount(line.Item2, 1, line.Item3, "");
                 posting.gl.SetValue(line.Item1, "");
+                if (line.Item4 == "the party") posting.party_id = party_id;
                 lstPosting.Add(posting);
             }
             return new ABServiceRetObject(APIReturnCode.Success, "");
+        }
+
+        /// <summary>
+        /// An expense journal: its expense lines, the GST input of its tax code, the round off,
+        /// the TDS deducted, and the party credited with the net amount.
+        /// </summary>
+        private static ABServiceRetObject ExpensePosting(APIExtendedData apiData, AbIExpenseJournalVoucher e, AbIIDValue party_gl, List<AbIFinancialPosting> lstPosting)
+        {
+            ABServiceRetObject ret = LedgerLinePosting(e.ledger_detail ?? new List<AbLedgerDetail>(), lstPosting);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
+            double conv = e.conversion_rate == 0 ? 1 : e.conversion_rate;
+            DataRow gst = GstLedgers(apiData, e.tax_code == null ? "" : e.tax_code.id);
+            AbIFinanceSetup finance = ServerStatic.GetCompanyFinanceSetup(apiData);
+            Func<string, string> input = tax => gst == null ? "" : ABConvert.ToString(gst["input_" + tax]);
+            return AddPostings(new[] {
+                Tuple.Create(input("igst"), e.igst_amount * conv, AbDebitCredit.Debit, "igst input"),
+                Tuple.Create(input("cgst"), e.cgst_amount * conv, AbDebitCredit.Debit, "cgst input"),
+                Tuple.Create(input("sgst"), e.sgst_amount * conv, AbDebitCredit.Debit, "sgst input"),
+                Tuple.Create(finance == null ? "" : finance.GetDefaultLedger(ABDefaultLedger.RoundOff).id, e.round_off_lc, AbDebitCredit.Debit, "round off"),
+                Tuple.Create(e.tds_info == null || e.tds_info.ledger == null ? "" : e.tds_info.ledger.id, e.tds_info == null ? 0 : e.tds_info.tds_amount, AbDebitCredit.Credit, "TDS"),
+                Tuple.Create(party_gl == null ? "" : party_gl.id, e.net_amount_lc, AbDebitCredit.Credit, "the party") }, e.party == null ? "" : e.party.id, lstPosting);
         }
 
         /// <summary>
@@ -269,6 +304,11 @@ namespace ABServer
                 else if (data is AbIPartyPayment)
                 {
                     ret = PartyPaymentPosting(apiData, (AbIPartyPayment)data, party_gl, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
+                else if (data is AbIExpenseJournalVoucher)
+                {
+                    ret = ExpensePosting(apiData, (AbIExpenseJournalVoucher)data, party_gl, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
                 else if (data is AbIGSTAdjustmentVoucher || data is AbIGSTITCReverseVoucher)

@@ -15,7 +15,7 @@ namespace Tests.Server
     /// taken by a receipt and returned; an ad-hoc adjustment undone; bank statement lines deleted;
     /// investments, prefixes and templates; a period closed; GST set off and input credit reversed;
     /// an invoice searched by number and deleted in bulk; a reference number used twice; estimates
-    /// and requisitions; a bank entry cleared.
+    /// and requisitions; a bank entry cleared; an expense journal posted against its vendor.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -378,6 +378,31 @@ namespace Tests.Server
                 ["cheque_no"] = "", ["contra_glid"] = "", ["contra_party_id"] = "",
             }));
             Assert.Equal(before - 210, cleared(), 2);
+        }
+
+        [Fact]
+        public void Expense_journal_posts_its_expense_and_GST_input_against_the_vendor_whose_bill_it_leaves()
+        {
+            string vendor = Party("Vendor"), id = Guid.NewGuid().ToString();
+            JObject expense = new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["party"] = new JObject { ["id"] = vendor }, ["narration"] = "office rent", ["ref_no"] = "EXP-" + id.Substring(0, 6),
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(), ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["tds_info"] = new JObject { ["ledger"] = new JObject(), ["section"] = new JObject() }, ["tax_code"] = new JObject(), ["item"] = new JObject(), ["cgst_amount"] = 90.0, ["sgst_amount"] = 90.0,
+                ["ledger_detail"] = new JArray(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Rent'") },
+                    ["debit_credit"] = 0, ["amount_fc"] = 1000.0, ["amount_lc"] = 1000.0,
+                }),
+            };
+            company.CallOk("ABDataService", "SaveUpdate_ExpenseJournalVoucher?is_new_mode=true", expense);
+            Assert.Equal("CGST Input 0 90|Rent 0 1000|SGST Input 0 90|Sundry Creditors 1 1180", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) "
+                + " order by l.name separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + id + "'"));
+            JObject bill = JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?voucher_type=Payment&party_id=" + vendor + "&cur_code=&vdate=" + today + "&vid=&location_id=")).Cast<JObject>().Single();
+            Assert.Equal(1180.0, (double)bill["outstanding_amount_lc"]);
+
+            expense["id"] = Guid.NewGuid().ToString(); expense["ledger_detail"] = new JArray();
+            Assert.Equal("Expense ledger cannot be left blank", (string)company.Call("ABDataService", "SaveUpdate_ExpenseJournalVoucher?is_new_mode=true", expense)["Message"]);
         }
 
         /// <summary>A cash payment of rent.</summary>
