@@ -1060,7 +1060,7 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtMaterialSiteDetail, new Query(DeleteByText("tr_material_site_detail") + "; " + DeleteByText("tr_linkage", "vid", " and cancel_flag = 0")));
 
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInventoryToAsset, new Query(UpsertText("tr_inventory_to_asset", "id = @0", InvToAssetColumns, "enterprise_id", "company_id")));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInventoryToAssetDetail, new Query(InsertText("tr_inventory_to_asset_detail", InvToAssetLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInventoryToAssetDetail, new Query(InsertText("tr_inventory_to_asset_detail", InvToAssetLineColumns) + "; update tr_inventory_to_asset_detail set item_id = asset_item_id where id = @0"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAssetToInventory, new Query(UpsertText("tr_asset_to_inventory", "id = @0", AssetToInvColumns, "enterprise_id", "company_id")));
             #endregion
 

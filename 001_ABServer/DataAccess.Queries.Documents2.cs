@@ -107,10 +107,10 @@ namespace ABServer
             // The opening assets (@2 the branch on det): number, item, cost, depreciation to start
             // from and months left, purchase, vendor and the holder's attributes.
             m_ListGetSubQuery.Add(GetQuerySubType.GetFixedAssetOpeningStock, new Query(
-                "select det.id, det.vid, det.branch_id, det.asset_no as asset_code, det.asset_prefix, det.asset_num, det.asset_item_id, i.name as asset_item_name, " +
+                "select det.id, det.vid, det.branch_id, det.asset_no as asset_code, det.asset_prefix, det.asset_num, det.item_id as asset_item_id, i.name as asset_item_name, " +
                 " i.code as asset_item_code, det.cost, det.opening_depreciation as opening_dep, det.depreciation_month as bal_dep_month, det.bill_no as purchase_no, " +
                 " det.bill_date as purchase_date, det.vendor_id, (select x.name from mst_party x where x.id = det.vendor_id) as vendor_name, " + AssetAttributeNames("h") +
-                " from et_asset_detail det left outer join mst_item i on i.id = det.asset_item_id left outer join et_asset_hand_position h on h.id = det.id " +
+                " from et_asset_detail det left outer join mst_item i on i.id = det.item_id left outer join et_asset_hand_position h on h.id = det.id " +
                 " where det.enterprise_id = @0 and det.company_id = @1 and det.vtype = " + (int)AbMenuMaster.EntryFixedAssetOpeningStock + " @2 order by det.asset_no"));
             // The prefix of new asset numbers of an asset item (@2: its own barcode prefix, else its
             // code) and the last number given under it.
@@ -119,27 +119,27 @@ namespace ABServer
                 " from (select ifnull(nullif(i.barcode_prefix, ''), ifnull(i.code, '')) as prefix from mst_item i where i.id = @2) x"));
             // Who or where holds an asset now (@2 the asset number): its latest holder row.
             m_ListGetSubQuery.Add(GetQuerySubType.GetAssetInfo, new Query(
-                "select h.asset_no, h.asset_item_id, h.vdate, " + AssetAttributeNames("h") + " from et_asset_hand_position h " +
+                "select h.asset_no, h.item_id as asset_item_id, h.vdate, " + AssetAttributeNames("h") + " from et_asset_hand_position h " +
                 " where h.enterprise_id = @0 and h.company_id = @1 and h.asset_no = @2 and ifnull(h.cancel_flag, 0) = 0 order by h.vdate desc, h.updated_at desc limit 1"));
             // The assets not yet taken back into inventory (@2 the caller's condition on item_id,
             // @3 on the id of the asset-to-inventory documents: the one being edited is left out).
             m_ListGetSubQuery.Add(GetQuerySubType.GetPendingAssetNo, new Query(
-                "select x.* from (select a.id as asset_id, a.asset_no, a.asset_no as name, a.asset_item_id as item_id, i.name as item_name, i.code as item_code, a.cost, " +
+                "select x.* from (select a.id as asset_id, a.asset_no, a.asset_no as name, a.item_id, i.name as item_name, i.code as item_code, a.cost, " +
                 " a.opening_depreciation, a.depreciation_month, a.branch_id, a.vdate, " + AssetAttributeNames("h") + " from et_asset_detail a " +
-                " left outer join mst_item i on i.id = a.asset_item_id left outer join et_asset_hand_position h on h.id = " + LatestHandPosition("a") +
+                " left outer join mst_item i on i.id = a.item_id left outer join et_asset_hand_position h on h.id = " + LatestHandPosition("a") +
                 " where a.enterprise_id = @0 and a.company_id = @1 and ifnull(a.cancel_flag, 0) = 0) x where 1 = 1 @2 " +
                 " and x.asset_no not in (select t.asset_no from tr_asset_to_inventory t where t.company_id = @1 and t.asset_no is not null " +
                 " and ifnull(t.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @3) order by x.asset_no"));
             m_ListGetSubQuery.Add(GetQuerySubType.fltAssetNo, new Query(
-                "select x.* from (select a.id as ID, a.asset_no as name, a.asset_no, a.asset_item_id as item_id, i.name as item_name from et_asset_detail a " +
-                " left outer join mst_item i on i.id = a.asset_item_id where a.enterprise_id = @0 and a.company_id = @1 and ifnull(a.cancel_flag, 0) = 0) x where 1 = 1 @2 order by x.name"));
+                "select x.* from (select a.id as ID, a.asset_no as name, a.asset_no, a.item_id, i.name as item_name from et_asset_detail a " +
+                " left outer join mst_item i on i.id = a.item_id where a.enterprise_id = @0 and a.company_id = @1 and ifnull(a.cancel_flag, 0) = 0) x where 1 = 1 @2 order by x.name"));
             // Asset labels (@2 quoted ids of assets, of the documents that made them or of asset
             // items).
             m_ListGetSubQuery.Add(GetQuerySubType.PrintDocument_AssetItem, new Query(
                 "select a.*, i.name as asset_item_name, i.code as asset_item_code, (select x.name from mst_location x where x.id = a.branch_id) as branch_name, " +
                 " (select x.name from mst_party x where x.id = a.vendor_id) as vendor_name, " + AssetAttributeNames("h") + " from et_asset_detail a " +
-                " left outer join mst_item i on i.id = a.asset_item_id left outer join et_asset_hand_position h on h.id = " + LatestHandPosition("a") +
-                " where a.enterprise_id = @0 and a.company_id = @1 and (a.id in (@2) or a.vid in (@2) or a.asset_item_id in (@2)) order by a.asset_no"));
+                " left outer join mst_item i on i.id = a.item_id left outer join et_asset_hand_position h on h.id = " + LatestHandPosition("a") +
+                " where a.enterprise_id = @0 and a.company_id = @1 and (a.id in (@2) or a.vid in (@2) or a.item_id in (@2)) order by a.asset_no"));
             #endregion
 
             #region Bills of material
@@ -446,9 +446,9 @@ namespace ABServer
             #endregion
 
             #region Fixed assets
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAssetDetail, new Query(InsertText("et_asset_detail", AssetDetailColumns)));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAssetHandPosition, new Query(InsertText("et_asset_hand_position", AssetHandColumns)));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAssetDepreciation, new Query(InsertText("et_asset_depreciation", AssetDepreciationColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAssetDetail, new Query(InsertText("et_asset_detail", AssetDetailColumns) + "; update et_asset_detail set item_id = asset_item_id where id = @0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAssetHandPosition, new Query(InsertText("et_asset_hand_position", AssetHandColumns) + "; update et_asset_hand_position set item_id = asset_item_id where id = @0"));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtAssetDepreciation, new Query(InsertText("et_asset_depreciation", AssetDepreciationColumns) + "; update et_asset_depreciation set item_id = asset_item_id where id = @0"));
             // The opening assets of a branch (@2 the caller's condition on branch_ID) with their
             // holders and depreciation.
             string opening_assets = "(select d.vid from et_asset_detail d where d.company_id = @1 and d.vtype = " + (int)AbMenuMaster.EntryFixedAssetOpeningStock + " @2)";

@@ -574,7 +574,7 @@ CREATE TABLE et_stock_multi_detail (
 
 -- Stock on hand by branch, warehouse and item, kept in step with et_stock (SaveEtStockBalance).
 CREATE TABLE et_stock_balance (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, branch_id char(36), warehouse_id char(36),
   item_id char(36), qty decimal(20,6) DEFAULT 0, KEY ix_et_stock_balance_0 (company_id), KEY ix_et_stock_balance_1 (item_id, branch_id, warehouse_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -631,7 +631,7 @@ CREATE TABLE tr_multi_detail (
 
 -- Measured pieces of document lines (SaveEtDimensionDetail).
 CREATE TABLE tr_dimension_detail (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, vtype int DEFAULT 0, vid char(36),
   detail_id char(36), item_id char(36), description varchar(250), length decimal(20,6) DEFAULT 0, breadth decimal(20,6) DEFAULT 0,
   height decimal(20,6) DEFAULT 0, nos decimal(20,6) DEFAULT 0, qty decimal(20,6) DEFAULT 0, `sequence` int DEFAULT 0,
   KEY ix_tr_dimension_detail_0 (company_id, vid)
@@ -639,7 +639,7 @@ CREATE TABLE tr_dimension_detail (
 
 -- Bundle items as sold, before their items replace them in the document (SaveEtInvoiceMainItem).
 CREATE TABLE tr_invoice_main_item (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, vid char(36), vtype int DEFAULT 0,
   item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, unit_id char(36),
   `sequence` int DEFAULT 0, KEY ix_tr_invoice_main_item_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -886,7 +886,7 @@ CREATE TABLE tr_inventory_to_asset (
 
 -- Assets made by inventory-to-asset documents (SaveEtInventoryToAssetDetail).
 CREATE TABLE tr_inventory_to_asset_detail (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), asset_item_id char(36),
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), item_id char(36), vid char(36), asset_item_id char(36),
   asset_prefix varchar(20), asset_num int DEFAULT 0, asset_no varchar(50), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36),
   attribute4_id char(36), attribute5_id char(36), bill_no varchar(100), bill_date datetime, vendor_id char(36), branch_id char(36),
   cost decimal(20,6) DEFAULT 0, opening_depreciation decimal(20,6) DEFAULT 0, depreciation_month int DEFAULT 0, vtype int DEFAULT 0, vdate datetime,
@@ -921,7 +921,7 @@ CREATE TABLE et_investment (
 
 -- Eye test figures of optical document lines (SaveEtOpticalDetail).
 CREATE TABLE tr_optical_detail (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, vtype int DEFAULT 0, vid char(36),
   detail_id char(36), item_id char(36), left_ucva varchar(20), left_sph varchar(20), left_cyl varchar(20), left_axis varchar(20), left_prism varchar(20),
   left_add varchar(20), left_cva varchar(20), right_ucva varchar(20), right_sph varchar(20), right_cyl varchar(20), right_axis varchar(20),
   right_prism varchar(20), right_add varchar(20), right_cva varchar(20), KEY ix_tr_optical_detail_0 (company_id, vid)
@@ -936,7 +936,7 @@ CREATE TABLE tr_cashew_detail (
 
 -- Jewellery tags of document lines (SaveEtJwelleryDetail); image1..3 hold a tag picture where files are not kept apart (UpdateJwelleryTagImage).
 CREATE TABLE tr_jwellery_detail (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, vtype int DEFAULT 0, vid char(36),
   detail_id char(36), item_id char(36), tag_no varchar(50), tag_no_val int DEFAULT 0, tag_function int DEFAULT 0, gross_weight decimal(20,6) DEFAULT 0,
   rate decimal(20,6) DEFAULT 0, making_charges decimal(20,6) DEFAULT 0, other_charges decimal(20,6) DEFAULT 0, cost decimal(20,6) DEFAULT 0,
   mrp decimal(20,6) DEFAULT 0, diamond_total_nos decimal(20,6) DEFAULT 0, diamond_total_carat decimal(20,6) DEFAULT 0,
@@ -948,7 +948,7 @@ CREATE TABLE tr_jwellery_detail (
 
 -- Stones of jewellery tags (SaveEtJwelleryDiamondDetail).
 CREATE TABLE tr_jwellery_diamond_detail (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, vtype int DEFAULT 0, vid char(36),
   detail_id char(36), jwellery_detail_id char(36), item_id char(36), description varchar(250), nos decimal(20,6) DEFAULT 0,
   carat decimal(20,6) DEFAULT 0, weight decimal(20,6) DEFAULT 0, purchase_rate decimal(20,6) DEFAULT 0, purchase_amount decimal(20,6) DEFAULT 0,
   sales_rate decimal(20,6) DEFAULT 0, sales_amount decimal(20,6) DEFAULT 0, size varchar(50), color varchar(50), cut varchar(50), clarity varchar(50),
@@ -957,7 +957,7 @@ CREATE TABLE tr_jwellery_diamond_detail (
 
 -- Material a job worker consumed for a line (SaveEtJobberConsumptionDetail).
 CREATE TABLE tr_jobber_consumption_detail (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vtype int DEFAULT 0, vid char(36),
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, vtype int DEFAULT 0, vid char(36),
   detail_id char(36), item_id char(36), sub_item_id char(36), unit_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0,
   amount decimal(20,6) DEFAULT 0, attribute1_id char(36), attribute2_id char(36), attribute3_id char(36), attribute4_id char(36), attribute5_id char(36),
   item_master_udf1 varchar(100), item_master_udf2 varchar(100), item_master_udf3 varchar(100), item_master_udf4 varchar(100),
@@ -1189,7 +1189,7 @@ CREATE TABLE et_order_cancellation_pickback (
 
 -- Packing and dispatch of POS sales by line (UpdatePOSDispatch): the batch a courier takes, its receiver and the LR.
 CREATE TABLE tr_invoice_dispatch (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), detail_id char(36), vtype int DEFAULT 0,
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, detail_id char(36), vtype int DEFAULT 0,
   vid char(36), item_id char(36), qty decimal(20,6) DEFAULT 0, dispatch_status int DEFAULT 0, lr_no varchar(50), transporter_id char(36),
   batch_prefix varchar(20), batch_num int DEFAULT 0, batch_no varchar(50), is_dispatch tinyint(1) DEFAULT 0, shipping_name varchar(100),
   shipping_phone varchar(50), shipping_city varchar(100), shipping_state varchar(100), shipping_address varchar(250), dispatch_date datetime,
@@ -1214,7 +1214,7 @@ CREATE TABLE tr_physical_stock (
 
 -- Fixed assets by number (SaveEtAssetDetail): the document that made them (inventory to asset, opening), cost, depreciation to start from and months left.
 CREATE TABLE et_asset_detail (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), item_id char(36), vid char(36), vtype int DEFAULT 0,
   vno varchar(100), vdate datetime, asset_no varchar(50), asset_prefix varchar(20), asset_num int DEFAULT 0, asset_item_id char(36),
   cost decimal(20,6) DEFAULT 0, opening_depreciation decimal(20,6) DEFAULT 0, depreciation_month int DEFAULT 0, branch_id char(36), bill_no varchar(50),
   bill_date datetime, vendor_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_asset_detail_0 (company_id, vid),
@@ -1223,7 +1223,7 @@ CREATE TABLE et_asset_detail (
 
 -- Who or where holds an asset (SaveEtAssetHandPosition): its attributes (mst_fixed_asset_attributes) from a date on.
 CREATE TABLE et_asset_hand_position (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), item_id char(36), vid char(36), vtype int DEFAULT 0,
   vno varchar(100), vdate datetime, asset_no varchar(50), asset_item_id char(36), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36),
   attribute4_id char(36), attribute5_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_et_asset_hand_position_0 (company_id, vid),
   KEY ix_et_asset_hand_position_1 (asset_no)
@@ -1231,7 +1231,7 @@ CREATE TABLE et_asset_hand_position (
 
 -- The monthly depreciation of an asset, one row per month end (SaveEtAssetDepreciation).
 CREATE TABLE et_asset_depreciation (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), vtype int DEFAULT 0,
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), item_id char(36), vid char(36), vtype int DEFAULT 0,
   asset_no varchar(50), asset_item_id char(36), amount decimal(20,6) DEFAULT 0, vdate datetime, cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, dated datetime,
   KEY ix_et_asset_depreciation_0 (company_id, vid), KEY ix_et_asset_depreciation_1 (asset_no)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -1255,7 +1255,7 @@ CREATE TABLE log_tds_return (
 
 -- Sales rates of barcodes changed by hand (LogBarcodeRate): old and new rate, who changed them.
 CREATE TABLE log_barcode_rate (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), user_id char(36), barcode varchar(45),
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, user_id char(36), barcode varchar(45),
   item_id char(36), attrib_id_1 char(36), attrib_id_2 char(36), attrib_id_3 char(36), attrib_id_4 char(36), attrib_id_5 char(36),
   old_sales_rate decimal(20,6) DEFAULT 0, new_sales_rate decimal(20,6) DEFAULT 0, KEY ix_log_barcode_rate_0 (company_id),
   KEY ix_log_barcode_rate_1 (item_id)

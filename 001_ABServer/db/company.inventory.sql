@@ -62,7 +62,7 @@ CREATE TABLE mst_pick_pack (
   id char(36) NOT NULL PRIMARY KEY,
   updated_at datetime NULL,
   enterprise_id char(36) NULL,
-  company_id char(36) NULL,
+  company_id char(36) NULL, item_id char(36),
   name varchar(150) NULL,
   phone_no varchar(50) NULL,
   email varchar(100) NULL,

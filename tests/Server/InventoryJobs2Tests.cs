@@ -373,6 +373,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Two_items_merged_leave_the_documents_and_stock_of_the_one_under_the_other()
+        {
+            string from = Item("Sugar"), to = Item("Sugar"), bought = Purchase(from, 4);
+            Purchase(to, 6);
+            company.CallOk("ABDataService", "Merge_Master?master_type=ITEM&from_master_id=" + from + "&to_master_id=" + to);
+            Assert.Equal(to, company.Scalar("select item_id from tr_invoice_detail where vid = '" + bought + "'"));
+            Assert.Equal("0", company.Scalar("select count(*) from mst_item where id = '" + from + "'"));
+            Assert.Equal(10, Balance(to));
+            Assert.Equal("Invalid Input : From Master and To Master cannot be same",
+                (string)company.Call("ABDataService", "Merge_Master?master_type=ITEM&from_master_id=" + to + "&to_master_id=" + to)["Message"]);
+        }
+
+        [Fact]
         public void An_item_weighment_synced_up_from_the_desktop_is_printed_with_its_item()
         {
             string item = Item("Cashew"), weighment = NewId();
