@@ -739,7 +739,6 @@ namespace ABGeneral
         CRM_CUSTOM_TEMPLATES = 2045,
         CRM_DEADLINE = 2046,
         ChequeIssuedCategory = 2047,
-        Client = 2048,
         CommunicationCloseReason = 2049,
         ConfigCodes = 2050,
         CostCenterDefinition = 2051,
@@ -1565,6 +1564,7 @@ namespace ABGeneral
         // and asks them (and keeps their links) as Customer, Party_Master and Account.
         AbMasterCashbank = Customer,
         Account = AbLedger,
+        Client = Customer, // the Vinculum invoice finds its customer under it
         AbOrder = SalesOrder,
         AbPOSInvoice = POSInvoice,
         AbPOSOrder = POSOrder,

@@ -1312,11 +1312,11 @@ namespace ABGeneral
         Ghana_Input_Taxcode = 7,
         Ghana_Output_Taxcode = 8,
         Ghana_Suspension = 9,
-        LocationNGoddown = 10,
+        LocationNGoddown = Vinculum_Warehouse, // the Vinculum invoice finds its warehouse under it
         Location_Warehouse = 11,
         NonGSTInput = 12,
         SuggestedItem = 13,
-        Warehouse_Vinculum = 14,
+        Warehouse_Vinculum = Vinculum_Warehouse, // the mapping's display reads it under this name
     }
 
     public enum ABMessageType

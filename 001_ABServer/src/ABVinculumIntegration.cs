@@ -528,6 +528,7 @@ namespace ABServer
 
                 //tax_code_id
                 obj_item_detail.tax.id = objItemInfo.tax_code_id;
+                obj_item_detail.posting_gl.id = objItemInfo.posting_gl_id;
                 obj_item_detail.tax_rate = ABConvert.ToDouble(invdetail_dr["gst_rt"]);
 
                 if (obj_item_detail.tax_rate != 0)

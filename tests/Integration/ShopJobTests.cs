@@ -27,12 +27,12 @@ namespace Tests.Integration
         }
 
         /// <summary>An item sold at the MRP given, with the shop's SKU as its mapping code.</summary>
-        private string Item(string sku, double mrp)
+        private string Item(string sku, double mrp, AbItemType type = AbItemType.None)
         {
             string id = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
             {
-                ["id"] = id, ["name"] = "Tea " + sku, ["mrp"] = mrp, ["sales_rate"] = mrp,
+                ["id"] = id, ["name"] = "Tea " + sku, ["mrp"] = mrp, ["sales_rate"] = mrp, ["type"] = (int)type,
                 ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
                 ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
                 ["mapping_codes"] = new JArray(new JObject { ["code"] = sku }),
@@ -246,7 +246,7 @@ namespace Tests.Integration
         }
 
         [Fact]
-        public void Vinculum_invoices_shipped_in_the_period_are_pulled_and_offered_for_invoicing()
+        public void Vinculum_invoices_shipped_in_the_period_are_pulled_and_made_into_invoices()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), owner = "owner" + tag;
             company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Vinculum",
@@ -269,6 +269,20 @@ namespace Tests.Integration
                 JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetVinculumPendingInvoiceForProcess"));
                 JObject pulled = (JObject)pending.Single(h => ((string)h["order_id"]).EndsWith(tag));
                 Assert.Equal(new object[] { "A" + tag, "SO-A" + tag, 590.0, 2.0 }, new object[] { (string)pulled["order_id"], (string)pulled["order_no"], (double)pulled["order_amount"], (double)pulled["order_qty"] });
+
+                // Invoiced at a branch: the warehouse mapped to Vinculum's location, the customer by name, the item by SKU.
+                string warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1"), customer = Guid.NewGuid().ToString();
+                company.CallOk("ABDataService", "SaveVinculumWarehouseMapping", new JArray(new JObject { ["ab_warehouse"] = new JObject { ["id"] = warehouse }, ["vinculum_warehouse"] = "Pune DC" }));
+                company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = customer, name = "Meera Iyer " + tag, id_name = "Meera Iyer " + tag, shipping_address_same = true,
+                    billing_address = new ABAddressInfo { address = "5 Hill Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });
+                string item = Item("V-" + tag, 300, AbItemType.Service);
+                account.Invoices[0]["customerName"] = "Meera Iyer " + tag;
+                company.CallOk("ABDataService", "PullFromVinculum?vtype=Invoice&from_date=" + today + "&to_date=" + today);
+                string header = company.Scalar("select id from vinculum_header where company_id = @c and order_id = 'A" + tag + "'");
+                JObject saved = company.Call("ABDataService", "SaveVinculumInvoice?branch_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), new JArray(header));
+                Assert.True((int)saved["ReturnCode"] == (int)APIReturnCode.Success && saved["JsonDataTable"].Type == JTokenType.Null, saved.ToString());
+                Assert.Equal(customer + "|" + warehouse + "|" + item + "|2.000000", company.Scalar("select concat(i.party_id, '|', i.warehouse_id, '|', d.item_id, '|', d.qty) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.company_id = @c and i.udf1 = 'A" + tag + "'"));
+                Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetVinculumPendingInvoiceForProcess") ?? "[]"), h => (string)h["order_id"] == "A" + tag);
 
                 // With a key that is not the account's, nothing is pulled.
                 account.Key = "changed";
