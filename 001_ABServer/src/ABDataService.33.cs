@@ -173,6 +173,8 @@ namespace ABServer
                         break;
                     case AbMenuMaster.InternalRequisition:
                     case AbMenuMaster.Order:
+                    case AbMenuMaster.SalesOrder:
+                    case AbMenuMaster.PurchaseOrder:
                         ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageOrder_FullDocument, out error
                             , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, ext.company_id)

@@ -294,6 +294,27 @@ namespace Tests.Server
             Assert.Contains(periods, p => DateTime.Parse((string)p["FromDate"]) <= DateTime.Today && DateTime.Today <= DateTime.Parse((string)p["ToDate"]));
         }
 
+        [Fact]
+        public void A_purchase_order_is_pending_for_a_goods_receipt_by_the_setup_registration_made()
+        {
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            Assert.Equal((int)AbMenuMaster.PurchaseOrder, (int)JObject.Parse(company.CallOk("ABConfigurationService", "Display_DocumentGeneralSetup?voucher_type=" + (int)AbMenuMaster.GRN))["parent_document"]);
+            string party, item = company.Scalar("select item_id from tr_order_detail where vid = '" + Order(location, out party) + "'"), vendor = NewId(), order = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Supplier&is_new_mode=true", new JObject
+            {
+                ["id"] = vendor, ["name"] = "Supplier " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "6 Mill Road", ["country"] = "IN" },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=PurchaseOrder&is_new_mode=true", new JObject
+            {
+                ["id"] = order, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["party"] = new JObject { ["id"] = vendor }, ["location"] = new JObject { ["id"] = location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 4.0, ["rate"] = 50.0, ["amount"] = 200.0, ["taxable"] = 200.0, ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit } }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 200.0, ["bill_value"] = 200.0, ["bill_amount"] = 200.0 },
+            });
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetPendingListForPullData?current_vtype=GRN&location_id=" + location + "&voucher_id=&warehouse_id=&payment_stage=None")),
+                o => (string)o["id"] == order);
+        }
+
         /// <summary>The company split at a date: a new company of the enterprise takes the documents from that date (tried again when a registration elsewhere took its code).</summary>
         private void Split(string date)
         {
