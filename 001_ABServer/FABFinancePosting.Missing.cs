@@ -244,6 +244,24 @@ namespace ABServer
         }
 
         /// <summary>
+        /// A transfer between tenders: the amount leaves the from tender's ledger and reaches the
+        /// to tender's (a tender type posts to its posting ledger; an id of no tender type is the
+        /// ledger itself).
+        /// </summary>
+        private static ABServiceRetObject TransferPosting(APIExtendedData apiData, AbITransferJournalVoucher t, List<AbIFinancialPosting> lstPosting)
+        {
+            Func<AbIIDValue, string> ledger = tender =>
+            {
+                string error, id = tender == null ? "" : tender.id;
+                DataSet ds = FABDataService.GetMiscParam(apiData, "select posting_gl_id from mst_tender_type where company_id = @1 and id = @2", DatabaseType.Online, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
+                return ABConvert.IsEmptyDataSet(ds) ? id : ABConvert.ToString(ds.Tables[0].Rows[0]["posting_gl_id"]);
+            };
+            return AddPostings(new[] { Tuple.Create(ledger(t.to_tender), t.amount, AbDebitCredit.Debit, "the to tender"),
+                Tuple.Create(ledger(t.from_tender), t.amount, AbDebitCredit.Credit, "the from tender") }, "", lstPosting);
+        }
+
+        /// <summary>
         /// An expense journal: its expense lines, the GST input of its tax code, the round off,
         /// the TDS deducted, and the party credited with the net amount.
         /// </summary>
@@ -304,6 +322,11 @@ namespace ABServer
                 else if (data is AbIPartyPayment)
                 {
                     ret = PartyPaymentPosting(apiData, (AbIPartyPayment)data, party_gl, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
+                else if (data is AbITransferJournalVoucher)
+                {
+                    ret = TransferPosting(apiData, (AbITransferJournalVoucher)data, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
                 else if (data is AbIExpenseJournalVoucher)

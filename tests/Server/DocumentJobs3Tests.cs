@@ -15,7 +15,8 @@ namespace Tests.Server
     /// taken by a receipt and returned; an ad-hoc adjustment undone; bank statement lines deleted;
     /// investments, prefixes and templates; a period closed; GST set off and input credit reversed;
     /// an invoice searched by number and deleted in bulk; a reference number used twice; estimates
-    /// and requisitions; a bank entry cleared; an expense journal posted against its vendor.
+    /// and requisitions; a bank entry cleared; an expense journal posted against its vendor;
+    /// cash deposited into a bank.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -403,6 +404,26 @@ namespace Tests.Server
 
             expense["id"] = Guid.NewGuid().ToString(); expense["ledger_detail"] = new JArray();
             Assert.Equal("Expense ledger cannot be left blank", (string)company.Call("ABDataService", "SaveUpdate_ExpenseJournalVoucher?is_new_mode=true", expense)["Message"]);
+        }
+
+        [Fact]
+        public void Cash_deposited_into_the_bank_by_a_transfer_voucher_moves_between_their_ledgers()
+        {
+            string bank = Guid.NewGuid().ToString(), id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = "Deposit Bank " + bank.Substring(0, 6), ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "DB" + bank.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            // The cash tender posts to the Cash ledger; the bank is named by its ledger.
+            company.CallOk("ABDataService", "SaveUpdate_TransferJournalVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["amount"] = 250.0, ["narration"] = "deposit", ["dated"] = today,
+                ["from_tender"] = new JObject { ["id"] = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'") }, ["to_tender"] = new JObject { ["id"] = bank },
+                ["bank_ref"] = new JObject(), ["category"] = new JObject(), ["voucher_number"] = new JObject(), ["common_property"] = new JObject(),
+            });
+            Assert.Equal("Cash 1 250|Deposit Bank " + bank.Substring(0, 6) + " 0 250", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) "
+                + " order by l.name separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + id + "'"));
         }
 
         /// <summary>A cash payment of rent.</summary>
