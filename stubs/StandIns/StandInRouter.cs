@@ -28,6 +28,7 @@ namespace StandIns
         public readonly IfscStandIn Ifsc = new IfscStandIn();
         public readonly ZohoBooksStandIn ZohoBooks = new ZohoBooksStandIn();
         public readonly VinculumStandIn Vinculum = new VinculumStandIn();
+        public readonly AmazonReportsStandIn AmazonReports = new AmazonReportsStandIn();
         public readonly LanreriaStandIn Lanreria = new LanreriaStandIn();
         public readonly CcavenueStandIn Ccavenue = new CcavenueStandIn();
         private readonly TextWriter log;
@@ -110,6 +111,8 @@ namespace StandIns
                 return ZohoBooks.Handle(r);
             if (r.Path == "/RestWS/api/eretail/v3/order/orderInvoice")
                 return Vinculum.Handle(r);
+            if (r.Path.StartsWith("/reports/2021-06-30/reports"))
+                return AmazonReports.Handle(r);
             if (r.Path.StartsWith("/payments/v1/") || r.Path == "/accounts/v1/statement")
                 return Hsbc.Handle(r);
             if (r.Path == "/link/create" || r.Path.EndsWith("/link/fetchTransaction") || r.Path == "/paymentservices/qr/create" || r.Path == "/v3/order/status")

@@ -289,5 +289,21 @@ namespace Tests.Integration
                 Assert.Contains("Invalid ApiOwner or ApiKey", (string)company.Call("ABDataService", "PullFromVinculum?vtype=Invoice&from_date=" + today + "&to_date=" + today)["Message"]);
             }
         }
+
+        [Fact]
+        public void Amazon_settlement_report_is_requested_for_the_period_and_kept_pending()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            using (StandInServer amazon = OutsideServices.Start(company, router, "amazon_selling_partner_url"))
+            {
+                company.CallOk("ABDataService", "AmazonReportRequestManual?report_type=Settlement&from_date=" + today + "&to_date=" + today);
+                JObject made = router.AmazonReports.Reports.Values.Single();
+                Assert.Equal(new object[] { "GET_V2_SETTLEMENT_REPORT_DATA_FLAT_FILE_V2", today }, new object[] { (string)made["reportType"], (string)made["dataStartTime"] });
+                Assert.Equal("GET_V2_SETTLEMENT_REPORT_DATA_FLAT_FILE_V2|Pending", company.Scalar("select concat(report_type, '|', status) from amazon_report_request where company_id = @c and request_id = '" + (string)made["reportId"] + "'"));
+
+                // A report the company never asked for is not fetched.
+                Assert.Contains("not available", (string)company.Call("ABDataService", "AmazonGetReportManual?request_id=999")["Message"]);
+            }
+        }
     }
 }
