@@ -34,6 +34,36 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void GST_return_data_of_the_month_dashboards_and_return_figures()
+        {
+            string gstin = SetGstin(), buyer = OutsideServices.NewGstin("29");
+            JobDocuments.SalesInvoice(company, buyer);
+            DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            int fy = first.Month >= 4 ? first.Year : first.Year - 1;
+            string period = "gstin=" + gstin + "&from_date=" + first.ToString("yyyy-MM-dd") + "&to_date=" + first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
+            company.CallOk("ABDataService", "GSPRegistration");
+
+            // The GSTR-1 and GSTR-4 data checked before upload: the sale to the buyer, the month's turnover.
+            JObject gstr1 = JObject.Parse(company.CallOk("ABDataService", "ValidateGSTR1Data?" + period + "&gt=1000000&cur_gt=250000&use_iff=false"));
+            JToken sale = gstr1["b2b"].Single(p => (string)p["ctin"] == buyer)["inv"].Single();
+            Assert.Equal(new object[] { first.ToString("MMyyyy"), 11200.0, 10000.0 }, new object[] { (string)gstr1["fp"], (double)sale["val"], (double)sale["itms"][0]["itm_det"]["txval"] });
+            JObject gstr4 = JObject.Parse(company.CallOk("ABDataService", "ValidateGSTR4Data?" + period));
+            Assert.Equal(first.ToString("MMyyyy"), (string)gstr4["fp"]);
+            Assert.True((double)gstr4["txos"]["itms"][0]["trnovr"] >= 10000);
+
+            // The year's returns by month and by quarter, none filed yet.
+            JArray months = JArray.Parse(company.CallOk("ABDataService", "GetGSTRDashboardMonthly?gstin=" + gstin + "&fy=" + fy));
+            Assert.Equal(new object[] { 12, "Apr-" + fy, "Pending" }, new object[] { months.Count, (string)months[0]["period"], (string)months[0]["gstr1_status"] });
+            Assert.Equal(4, JArray.Parse(company.CallOk("ABDataService", "GetGSTRDashboardQuaterly?gstin=" + gstin + "&fy=" + fy)).Count);
+
+            // The month's figures for the return, and the figures as filed kept.
+            JObject figure = JObject.Parse(company.CallOk("ABDataService", "GetGSTRReturnFileFigure?gstn=" + gstin + "&year=" + first.Year + "&month=" + first.Month));
+            Assert.True((double)figure["output_taxable_register"] >= 10000 && (double)figure["output_igst"] >= 1200, figure.ToString());
+            figure["gstn"] = gstin;
+            company.CallOk("ABDataService", "SaveGSTRReturnFileFigure", figure);
+        }
+
+        [Fact]
         public void EInvoice_IRN_and_EWay_bill_are_cancelled_at_the_portal()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
