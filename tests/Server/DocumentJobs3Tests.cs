@@ -16,7 +16,7 @@ namespace Tests.Server
     /// investments, prefixes and templates; a period closed; GST set off and input credit reversed;
     /// an invoice searched by number and deleted in bulk; a reference number used twice; estimates
     /// and requisitions; a bank entry cleared; an expense journal posted against its vendor;
-    /// cash deposited into a bank.
+    /// cash deposited into a bank; a customer's opening bill.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs3Tests
@@ -424,6 +424,20 @@ namespace Tests.Server
             });
             Assert.Equal("Cash 1 250|Deposit Bank " + bank.Substring(0, 6) + " 0 250", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) "
                 + " order by l.name separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + id + "'"));
+        }
+
+        [Fact]
+        public void Opening_bill_of_a_customer_is_open_as_a_bill_of_its_amount_and_due_date()
+        {
+            string party = Party("Customer"), bill = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + party + "&voucher_type=Customer", new JArray(new JObject
+            {
+                ["bill_id"] = bill, ["bill_no"] = "OB-1", ["bill_date"] = "2026-03-31", ["due_date"] = "2026-04-30", ["debit_credit"] = 0, ["outstanding_fc"] = 500.0, ["outstanding_lc"] = 500.0,
+                ["conversion_rate"] = 1, ["currency"] = "INR", ["location"] = new JObject { ["id"] = Location }, ["party"] = new JObject { ["id"] = party },
+            }));
+            JObject open = JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?voucher_type=Receipt&party_id=" + party + "&cur_code=&vdate=" + today + "&vid=&location_id=")).Cast<JObject>().Single();
+            Assert.Equal(new object[] { bill, "OB-1", 1, 500.0, 500.0, "2026-04-30" }, new object[] { (string)open["bill_id"], (string)open["bill_no"], (int)open["is_bill"],
+                (double)open["bill_amount_lc"], (double)open["outstanding_amount_lc"], ((DateTime)open["due_date"]).ToString("yyyy-MM-dd") });
         }
 
         /// <summary>A cash payment of rent.</summary>
