@@ -100,6 +100,10 @@ namespace Tests.Integration
                 JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetWooCommercePendingOrderForProcess?pending_for=eMenu_MOB_Order"));
                 Assert.DoesNotContain(pending, o => (string)o["WooCommerce_id"] == first.ToString());
                 Assert.Contains(pending, o => (string)o["WooCommerce_id"] == (first + 1).ToString());
+
+                // Cleared, it is pending no more.
+                company.CallOk("ABDataService", "ClearWooCommerceOrder", new JArray((first + 1).ToString()));
+                Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetWooCommercePendingOrderForProcess?pending_for=eMenu_MOB_Order") ?? "[]"), o => (string)o["WooCommerce_id"] == (first + 1).ToString());
             }
         }
 
