@@ -373,6 +373,22 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_job_card_synced_up_from_the_desktop_is_pending_and_read_with_its_lines()
+        {
+            string item = Item("Screen"), card = NewId(), customer = Party("Customer");
+            JObject Row(JObject parts) { parts["enterprise_id"] = company.LoggedIn["enterprise_id"]; parts["company_id"] = company.CompanyId; return parts; }
+            // One table a call, the card and then its line.
+            foreach (var table in new[] {
+                new JObject { ["demo.tr_jobcard.PRI."] = new JArray(Row(new JObject { ["id"] = card, ["vtype"] = (int)AbMenuMaster.JobCard, ["vno"] = "JC1", ["vdate"] = today,
+                    ["branch_id"] = location, ["customer_id"] = customer, ["issue_reported"] = "No display" })) },
+                new JObject { ["demo.tr_jobcard_detail.PRI."] = new JArray(Row(new JObject { ["id"] = NewId(), ["vid"] = card, ["sr_no"] = 1, ["item_id"] = item, ["qty"] = 1, ["rate"] = 900, ["amount"] = 900 })) } })
+                company.CallOk("ABUtilityService", "UpdateServerFromClient?enterprise_id=&company_id=", new JValue(ABConvert.Encrypt(table.ToString())));
+            JObject info = JObject.Parse(company.CallOk("ABDataService", "GetJobCardInfo?id=" + card));
+            Assert.Equal("No display|" + item, (string)info["issue_reported"] + "|" + (string)info["detail"].Single()["item"]["id"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "FillPendingJobcard?vtype=IssueAgainstJobcard&location_id=" + location + "&voucher_id=")), r => (string)r["id"] == card);
+        }
+
+        [Fact]
         public void Two_items_merged_leave_the_documents_and_stock_of_the_one_under_the_other()
         {
             string from = Item("Sugar"), to = Item("Sugar"), bought = Purchase(from, 4);
