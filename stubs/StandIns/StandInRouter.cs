@@ -31,6 +31,7 @@ namespace StandIns
         public readonly AmazonReportsStandIn AmazonReports = new AmazonReportsStandIn();
         public readonly LanreriaStandIn Lanreria = new LanreriaStandIn();
         public readonly CcavenueStandIn Ccavenue = new CcavenueStandIn();
+        public readonly TaxpayerSearchStandIn TaxpayerSearch = new TaxpayerSearchStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -119,6 +120,8 @@ namespace StandIns
                 return Paytm.Handle(r);
             if (r.Path.StartsWith("/enterprise-sandbox/"))
                 return PhonePe.Handle(r);
+            if (r.Path == "/commonapi/v1.1/search")
+                return TaxpayerSearch.Handle(r);
             if (r.Path == "/apis/servlet/DoWebTrans")
                 return Ccavenue.Handle(r);
             if (LanreriaStandIn.Asks(r.Path))

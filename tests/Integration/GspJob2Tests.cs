@@ -78,6 +78,15 @@ namespace Tests.Integration
             {
                 Assert.Equal((int)APIReturnCode.Success, (int)company.Call("ABDataService", "GSTNAllowedForEInvoice?user_gstin=" + gstin)["ReturnCode"]);
 
+                // The buyer's registration as the portal has it; a GSTIN not registered is not found.
+                router.TaxpayerSearch.Taxpayers[buyer] = JObject.Parse("{'lgnm':'Ravi Kumar','tradeNam':'Kumar Electricals','sts':'Active','rgdt':'01/07/2017','pradr':{'addr':{'bno':'12','st':'MG Road','loc':'Shivajinagar','city':'Bengaluru','pncd':'560001'}}}");
+                JObject answer = company.Call("ABDataService", "SearchTaxPayer?gst_no=" + buyer);
+                CompanyFixture.Ok(answer);
+                JObject found = JObject.Parse((string)answer["JsonDataTableExtn"]);
+                Assert.Equal(new[] { "Kumar Electricals", "Ravi Kumar", "29", "12, MG Road, Shivajinagar", "560001", "Active" },
+                    new[] { (string)found["company_name"], (string)found["contact_person"], (string)found["state_code"], (string)found["address"], (string)found["pincode"], (string)found["status"] });
+                Assert.Contains("No records found", (string)company.Call("ABDataService", "SearchTaxPayer?gst_no=" + OutsideServices.NewGstin("29"))["Message"]);
+
                 string irn = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice[0] + "'"))).Single()["Irn"];
                 string cancel = "GSPCancelEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice[0] + "'") + "&CancelReason=" + Uri.EscapeDataString("Wrong entry");
                 company.CallOk("ABDataService", cancel);
