@@ -510,7 +510,6 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationDelivery, new Query(DisplayText("tr_pos_alteration_delivery", "branch_id, counter_id, pos_party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSPaymentReceipt, new Query(DisplayText("tr_pos_payment", "branch_id, party_id, pos_party_id, bank_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranchFundTransfer, new Query(DisplayText("tr_interbranch_fund_transfer", "branch_id, party_id")));
-            m_ListGetSubQuery.Add(GetQuerySubType.DisplayChequeReturn, new Query(DisplayText("tr_cheque_return", "branch_id, party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id, asset_item_id")));
             const string SimpleLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, item_id, qty, rate, amount, remark";
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MarketPlacePayment, new Query(DisplayText("tr_market_place_payment", "branch_id, party_id, cash_bank_gl_id",
@@ -518,6 +517,7 @@ namespace ABServer
             const string JournalLineColumns = SimpleLineColumns + ", ledger_id, party_id, debit_credit, amount_lc, amount_fc, conversion_rate, currency_code";
             m_ListGetSubQuery.Add(GetQuerySubType.Display_SPJournal, new Query(DisplayText("tr_sp_journal", "branch_id, party_id", "tr_sp_journal_detail", JournalLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MYMAdjustmentEntry, new Query(DisplayText("tr_mym_adjustment", "branch_id, party_id", "tr_mym_adjustment_detail", JournalLineColumns)));
+            m_ListGetSubQuery.Add(GetQuerySubType.DisplayChequeReturn, new Query(DisplayText("tr_cheque_return", "branch_id, party_id", "tr_cheque_return_detail", JournalLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_TenderSettlement, new Query(DisplayText("tr_tender_settlement", "branch_id", "tr_tender_settlement_detail", SimpleLineColumns + ", tender_detail_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_ProjectMaterialBOQ, new Query(DisplayText("tr_project_boq", "branch_id, party_id", "tr_project_boq_detail", SimpleLineColumns)));
             #endregion

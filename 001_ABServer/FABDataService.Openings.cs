@@ -346,10 +346,10 @@ namespace ABServer
 
         #region Vouchers and masters kept field by field
 
-        /// <summary>A cheque that came back unpaid: its entries turned round (tr_cheque_return).</summary>
+        /// <summary>A cheque that came back unpaid: its entries turned round (tr_cheque_return and its ledger lines).</summary>
         internal static ABServiceRetObject SaveUpdate_ChequeReturn(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, AbChequeReturnInfo info)
         {
-            return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_cheque_return", null, DocumentPostings.Finance);
+            return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_cheque_return", "tr_cheque_return_detail", DocumentPostings.Finance);
         }
 
         /// <summary>Money sent from one branch to another (tr_interbranch_fund_transfer).</summary>

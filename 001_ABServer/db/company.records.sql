@@ -81,6 +81,13 @@ ALTER TABLE tr_sp_journal_detail ADD COLUMN ledger_id char(36) NULL, ADD COLUMN 
 ALTER TABLE tr_mym_adjustment_detail ADD COLUMN ledger_id char(36) NULL, ADD COLUMN party_id char(36) NULL, ADD COLUMN debit_credit int DEFAULT 0,
   ADD COLUMN amount_lc decimal(20,6) DEFAULT 0, ADD COLUMN amount_fc decimal(20,6) DEFAULT 0, ADD COLUMN conversion_rate decimal(20,6) DEFAULT 0,
   ADD COLUMN currency_code varchar(10) NULL;
+-- The ledger lines of cheque returns (AbChequeReturnInfo.ledger_detail), as those of adjustment entries.
+CREATE TABLE tr_cheque_return_detail (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
+  vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
+  sync_state int DEFAULT 0, ledger_id char(36) NULL, party_id char(36) NULL, debit_credit int DEFAULT 0, amount_lc decimal(20,6) DEFAULT 0,
+  amount_fc decimal(20,6) DEFAULT 0, conversion_rate decimal(20,6) DEFAULT 0, currency_code varchar(10) NULL, KEY ix_tr_cheque_return_detail_0 (company_id, vid)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- The deletion of a progress milestone plan looks for orders naming it as progress_mile_stone_id;
 -- the order keeps it in progress_milestone_id (its progress_milestone).

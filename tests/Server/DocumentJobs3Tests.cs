@@ -194,6 +194,8 @@ namespace Tests.Server
             });
             Assert.Equal("0 700.000000|1 700.000000", company.Scalar("select group_concat(concat(debit_credit, ' ', amount) order by debit_credit separator '|') from et_transaction_master where vid = '"
                 + returned + "' and gl_id in ('" + party_gl + "', '" + bank + "')"));
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_ChequeReturn?id=" + returned));
+            Assert.Equal(new[] { party_gl, bank }, ((JArray)shown["ledger_detail"]).Select(l => (string)l["ledger"]["id"]));
         }
 
         [Fact]
