@@ -311,7 +311,8 @@ namespace StandIns
             catch (JsonException) { return Refuse("RET191100", "Invalid JSON"); }
             string id = "REF" + (++nextRef).ToString("D8");
             JArray report = new JArray();
-            if ((string)ret["gstin"] != gstin || (string)ret["fp"] != period)
+            // GSTR-3B names its period ret_period, the other returns fp.
+            if ((string)ret["gstin"] != gstin || (string)(ret["fp"] ?? ret["ret_period"]) != period)
                 report.Add(new JObject { { "section", "header" }, { "error_msg", "gstin or fp does not match the request" } });
             foreach (string section in new[] { "b2b", "cdnr" })
             {
@@ -365,6 +366,12 @@ namespace StandIns
                     { "txval", Math.Round(dets.Sum(t => (double?)t["txval"] ?? 0), 2) },
                     { "tax", Math.Round(dets.Sum(t => ((double?)t["iamt"] ?? 0) + ((double?)t["camt"] ?? 0) + ((double?)t["samt"] ?? 0)), 2) }
                 };
+            }
+            // GSTR-3B's sections are tables (objects) of figures: their values and taxes added up.
+            foreach (JProperty section in saves[id].Properties().Where(p => p.Value.Type == JTokenType.Object))
+            {
+                Func<string, double> total = name => Math.Round(section.Value.SelectTokens("$.." + name).Where(t => t.Type == JTokenType.Float || t.Type == JTokenType.Integer).Sum(t => (double)t), 2);
+                sum[section.Name] = new JObject { { "txval", total("txval") }, { "tax", total("iamt") + total("camt") + total("samt") } };
             }
             return Json(new { status_cd = "1", data = sum });
         }

@@ -64,6 +64,28 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void GSTR3B_of_the_month_is_uploaded_and_filed_with_the_OTP_sent()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = SetGstin();
+            JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            string period = "gst_no=" + gstin + "&from_date=" + first.ToString("yyyy-MM-dd") + "&to_date=" + first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABReportService", "GenerateOTPGSTR1?gstin=" + gstin);
+                string otp = router.Gsp.Otps[gstin + "|gstuser"];
+                JObject uploaded = company.Call("ABDataService", "UploadGSTR3B?" + period + "&otp=" + otp);
+                CompanyFixture.Ok(uploaded);
+                JObject saved = JObject.Parse(portal.Requests.Last(r => r.Query.Contains("action=RETSAVE")).Body);
+                Assert.Equal(first.ToString("MMyyyy"), (string)saved["ret_period"]);
+                Assert.True((double)saved["sup_details"]["osup_det"]["txval"] >= 10000, saved.ToString());
+                JObject filed = company.Call("ABDataService", "FileGSTR3B?" + period + "&otp=" + otp);
+                Assert.Contains("ARN", (string)filed["Message"]);
+            }
+        }
+
+        [Fact]
         public void EInvoice_IRN_and_EWay_bill_are_cancelled_at_the_portal()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
