@@ -193,7 +193,7 @@ namespace Tests.Server
             JObject answer = company.Call("ABReportService", "GetGSTR3BJson?gstin=27AAPFU&from_date=2024-04-01&to_date=2024-04-30");
             Assert.NotEqual((int)APIReturnCode.Success, (int)answer["ReturnCode"]);
             Assert.Contains("Invalid GSTIN", (string)answer["Message"]);
-            answer = company.Call("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Customer, new AbIReportFilter());
+            answer = company.Call("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.TICKET_STATUS, new AbIReportFilter());
             Assert.Contains("Report not available", (string)answer["Message"]);
         }
     }
