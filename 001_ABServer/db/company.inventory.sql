@@ -101,10 +101,6 @@ ALTER TABLE tr_batch ADD retailer_markup decimal(20,6) DEFAULT 0, ADD wholesale_
   ADD dealer_markup decimal(20,6) DEFAULT 0, ADD dealer_rate decimal(20,6) DEFAULT 0, ADD remark varchar(250) NULL, ADD scheme_on decimal(20,6) DEFAULT 0,
   ADD free_qty decimal(20,6) DEFAULT 0;
 
--- A work site's project (SaveUpdate_WorkSite keeps it as the master's parent; GetWorkSiteList
--- lists the sites of a project by project_id).
-ALTER TABLE mst_work_site ADD project_id char(36) AS (parent_id) VIRTUAL;
-
 -- The work order line a project's bill of quantities is for (GetWorkOrderDetail leaves out the
 -- lines other bills of quantities took).
 ALTER TABLE tr_project_boq ADD work_order_detail_id char(36) NULL;

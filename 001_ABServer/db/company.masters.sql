@@ -422,6 +422,10 @@ CREATE TABLE mst_work_site (
   parent_id char(36) NULL, misc1 varchar(100) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_mst_work_site_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- A work site's project (SaveUpdate_WorkSite keeps it as the master's parent; GetWorkSiteList
+-- lists the sites of a project by project_id).
+ALTER TABLE mst_work_site ADD project_id char(36) AS (parent_id) VIRTUAL;
+
 CREATE TABLE mst_project_revenue_category (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
   name varchar(50) NULL, master_type int NOT NULL DEFAULT 0, code varchar(20) NULL, code_no int NOT NULL DEFAULT 0, inactive int NOT NULL DEFAULT 0,
