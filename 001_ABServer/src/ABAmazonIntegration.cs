@@ -932,6 +932,16 @@ namespace ABServer
             
             if (vendor_type == AbECommerceVendorType.Amazon)
             {
+                // A report downloaded from Amazon comes as its zip: the table is its CSV.
+                if (dtExcel == null)
+                {
+                    string strZipError;
+                    dtExcel = AmazonIntegration.GetExcelData(ReportZipFilePath, mode, SellerID, FromDate, ToDate, out strZipError);
+                    if (dtExcel == null)
+                    {
+                        return new ABServiceRetObject(APIReturnCode.ServerError, strZipError);
+                    }
+                }
                 foreach(DataColumn col in dtExcel.Columns)
                 {
                     col.ColumnName = col.ColumnName.Replace("\"", "");

@@ -1,7 +1,9 @@
 // Stand-in for a Shopify store's Admin API (GET http://<shop>/admin/api/2023-01/orders.json?created_at_min=..&
 // created_at_max=..&limit=.., Basic auth with the app's API key and the shop's access token): the store's orders
 // created within the period, as Shopify lists them ({"orders": [...]} with id, order_number, created_at, email,
-// gateway, line_items with sku, name, quantity, price, total_discount); a wrong token is refused.
+// gateway, line_items with sku, name, quantity, price, total_discount); a wrong token is refused. The app's install:
+// POST http://<shop>/admin/oauth/access_token?client_id=..&client_secret=..&code=.. exchanges the code the store gave
+// the app (once, with the app's key and secret) for the store's access token ({"access_token", "scope"}).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,11 +19,37 @@ namespace StandIns
         public sealed class Store
         {
             public string AccessToken;
+            /// <summary>The code the store handed the app at install, until it is exchanged.</summary>
+            public string InstallCode;
             public readonly List<JObject> Orders = new List<JObject>();
         }
 
         /// <summary>Stores by the host name a request is sent to (the shop's name).</summary>
         public readonly Dictionary<string, Store> Stores = new Dictionary<string, Store>();
+
+        private static Dictionary<string, string> Query(Received r)
+        {
+            Dictionary<string, string> q = new Dictionary<string, string>();
+            foreach (string p in (r.Query ?? "").TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int eq = p.IndexOf('=');
+                q[Uri.UnescapeDataString(eq < 0 ? p : p.Substring(0, eq))] = eq < 0 ? "" : Uri.UnescapeDataString(p.Substring(eq + 1).Replace('+', ' '));
+            }
+            return q;
+        }
+
+        /// <summary>The install's code exchanged for the store's token: the code once, with the app's key and secret.</summary>
+        public Reply AccessToken(Received r)
+        {
+            Store store;
+            Dictionary<string, string> q = Query(r);
+            string code, id, secret;
+            if (!Stores.TryGetValue(r.Headers["Host"] ?? "", out store) || !q.TryGetValue("code", out code) || code != store.InstallCode || store.InstallCode == null
+                || !q.TryGetValue("client_id", out id) || !q.TryGetValue("client_secret", out secret) || id == "" || secret == "")
+                return new Reply { Status = 400, Body = JsonConvert.SerializeObject(new { error = "invalid_request", error_description = "The authorization code was not found or was already used" }) };
+            store.InstallCode = null;
+            return new Reply { Body = JsonConvert.SerializeObject(new { access_token = store.AccessToken, scope = "write_products,read_products,read_customers" }) };
+        }
 
         public Reply Handle(Received r)
         {
@@ -30,12 +58,7 @@ namespace StandIns
             string[] pair = auth.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6))).Split(new[] { ':' }, 2) : new string[0];
             if (!Stores.TryGetValue(r.Headers["Host"] ?? "", out store) || pair.Length != 2 || pair[1] != store.AccessToken)
                 return new Reply { Status = 401, Body = JsonConvert.SerializeObject(new { errors = "[API] Invalid API key or access token (unrecognized login or wrong password)" }) };
-            Dictionary<string, string> q = new Dictionary<string, string>();
-            foreach (string p in (r.Query ?? "").TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                int eq = p.IndexOf('=');
-                q[Uri.UnescapeDataString(eq < 0 ? p : p.Substring(0, eq))] = eq < 0 ? "" : Uri.UnescapeDataString(p.Substring(eq + 1).Replace('+', ' '));
-            }
+            Dictionary<string, string> q = Query(r);
             DateTime min = DateTime.MinValue, max = DateTime.MaxValue;
             if ((q.ContainsKey("created_at_min") && !DateTime.TryParse(q["created_at_min"], CultureInfo.InvariantCulture, DateTimeStyles.None, out min))
                 || (q.ContainsKey("created_at_max") && !DateTime.TryParse(q["created_at_max"], CultureInfo.InvariantCulture, DateTimeStyles.None, out max)))

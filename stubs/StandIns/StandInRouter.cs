@@ -108,11 +108,13 @@ namespace StandIns
                 return Hdfc.Handle(r);
             if (r.Path.StartsWith("/admin/api/") && r.Path.EndsWith("/orders.json"))
                 return Shopify.Handle(r);
+            if (r.Path.TrimEnd('/') == "/admin/oauth/access_token")
+                return Shopify.AccessToken(r);
             if (r.Path.StartsWith("/api/v3/"))
                 return ZohoBooks.Handle(r);
             if (r.Path == "/RestWS/api/eretail/v3/order/orderInvoice")
                 return Vinculum.Handle(r);
-            if (r.Path.StartsWith("/reports/2021-06-30/reports"))
+            if (r.Path.StartsWith("/reports/2021-06-30/reports") || r.Path.StartsWith("/reports/2021-06-30/documents/"))
                 return AmazonReports.Handle(r);
             if (r.Path.StartsWith("/payments/v1/") || r.Path == "/accounts/v1/statement")
                 return Hsbc.Handle(r);

@@ -24,6 +24,8 @@ namespace StandIns
         public int Status = 200;
         public string ContentType = "application/json";
         public string Body = "";
+        /// <summary>A body that is not text (a file), sent in place of Body.</summary>
+        public byte[] Bytes;
         /// <summary>Where a redirect (3xx) sends the client.</summary>
         public string Location;
     }
@@ -75,7 +77,7 @@ namespace StandIns
                 Reply reply;
                 try { reply = handler(r); }
                 catch (Exception ex) { reply = new Reply { Status = 500, ContentType = "text/plain", Body = ex.Message }; }
-                byte[] bytes = Encoding.UTF8.GetBytes(reply.Body ?? "");
+                byte[] bytes = reply.Bytes ?? Encoding.UTF8.GetBytes(reply.Body ?? "");
                 ctx.Response.StatusCode = reply.Status;
                 ctx.Response.ContentType = reply.ContentType;
                 if (reply.Location != null)
