@@ -1,6 +1,6 @@
 // Stand-in for the GST Suvidha Provider (TaxPro) and the portals behind it, as the Integration
 // client GSPIntegrationService calls them: return sessions (OTP, token), saving a return and the
-// portal's processing of it, the summary and filing, and e-way bills. Every answer is worked out
+// portal's processing of it, the summary and filing, GSTR-2A/2B (from the suppliers' GSTR-1s kept), and e-way bills. Every answer is worked out
 // from the request: GSTINs are checked by their check digit, each item's tax against its rate,
 // e-way bill validity from the distance (a day per 200 km begun). Also the e-invoice registration
 // portal (IRP): sessions, IRNs (the SHA-256 of seller GSTIN, financial year, document type and
@@ -110,6 +110,7 @@ namespace StandIns
                         string status = report.Count == 0 ? "P" : (saves.ContainsKey(Get(q, "ref_id")) ? "PE" : "ER");
                         return Json(new { status_cd = "1", data = new { status_cd = status, error_report = report.Count == 0 ? null : report } });
                     case "RETSUM": return Summary(key);
+                    case "B2B": case "CDN": case "GET2B": return Inward(rtn, action, gstin, Get(q, "ret_period"));
                     case "RETSUBMIT": return latest.ContainsKey(key) ? Json(new { status_cd = "1", data = new { reference_id = "SUB" + (++nextRef) } }) : Refuse("RET191106", "Nothing saved");
                     case "RETFILE":
                         if (!latest.ContainsKey(key))
@@ -344,6 +345,42 @@ namespace StandIns
                 latest[key] = id;
             }
             return Json(new { status_cd = "1", data = new { reference_id = id } });
+        }
+
+        /// <summary>
+        /// GSTR-2A (B2B or CDN part) and GSTR-2B of a GSTIN: the invoices and notes its suppliers'
+        /// GSTR-1s of the period (as kept) name it as recipient of.
+        /// </summary>
+        Reply Inward(string rtn, string action, string gstin, string period)
+        {
+            JArray b2b = new JArray(), cdn = new JArray();
+            foreach (var kept in latest.Where(k => k.Key.EndsWith("|gstr1|" + period) && !k.Key.StartsWith(gstin + "|")))
+            {
+                JObject ret = saves[kept.Value];
+                foreach (string section in new[] { "b2b", "cdnr" })
+                    foreach (JToken party in ((JArray)ret[section] ?? new JArray()).Where(p => (string)p["ctin"] == gstin))
+                    {
+                        string docs = section == "b2b" ? "inv" : "nt";
+                        JArray list = new JArray(party[docs].Select(d => rtn == "gstr2b" ? (JToken)Statement(d, section) : d));
+                        (section == "b2b" ? b2b : cdn).Add(new JObject { { "ctin", ret["gstin"] }, { docs, list } });
+                    }
+            }
+            if (rtn == "gstr2b")
+                return Json(new { status_cd = "1", data = new { gstin, rtnprd = period, docdata = new { b2b, cdnr = cdn } } });
+            return Json(new { status_cd = "1", data = action == "B2B" ? new JObject { { "b2b", b2b } } : new JObject { { "cdn", cdn } } });
+        }
+
+        /// <summary>A document as GSTR-2B shows it: its figures summed by rate, credit available.</summary>
+        static JObject Statement(JToken d, string section)
+        {
+            JObject doc = new JObject { { "dt", d["idt"] ?? d["nt_dt"] }, { "val", d["val"] }, { "pos", d["pos"] }, { "rev", d["rchrg"] }, { "typ", d["inv_typ"] ?? d["ntty"] }, { "itcavl", "Y" } };
+            doc[section == "b2b" ? "inum" : "ntnum"] = d["inum"] ?? d["nt_num"];
+            doc["items"] = new JArray(d["itms"].Select(i => i["itm_det"]).GroupBy(t => (double)t["rt"]).Select(g => new JObject
+            {
+                { "rt", g.Key }, { "txval", g.Sum(t => (double?)t["txval"] ?? 0) }, { "igst", g.Sum(t => (double?)t["iamt"] ?? 0) },
+                { "cgst", g.Sum(t => (double?)t["camt"] ?? 0) }, { "sgst", g.Sum(t => (double?)t["samt"] ?? 0) }, { "cess", g.Sum(t => (double?)t["csamt"] ?? 0) }
+            }));
+            return doc;
         }
 
         static int CountDocuments(JObject ret)

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// GST return jobs through the running host against the GST stand-in: GSTR-4 uploaded and filed, and a
+    /// buyer's GSTR-2A and GSTR-2B (what its supplier's GSTR-1 names it in) taken into the company's books.
+    /// </summary>
+    [Collection("Company")]
+    public class GstJob3Tests
+    {
+        private readonly CompanyFixture company;
+
+        public GstJob3Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private string SetGstin(string gstin)
+        {
+            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
+            basic["vat_gst_no"] = gstin; basic["gstn_user_name"] = "gstuser";
+            basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
+            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
+            return gstin;
+        }
+
+        private static string Month(DateTime first)
+        {
+            return "&from_date=" + first.ToString("yyyy-MM-dd") + "&to_date=" + first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
+        }
+
+        [Fact]
+        public void GSTR4_is_uploaded_and_filed_with_the_OTP_sent()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = SetGstin(OutsideServices.NewGstin("27"));
+            JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            string period = "gstin=" + gstin + Month(first);
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABReportService", "GenerateOTPGSTR1?gstin=" + gstin);
+                string otp = router.Gsp.Otps[gstin + "|gstuser"];
+                company.CallOk("ABReportService", "UploadGSTR4?" + period + "&otp=" + otp);
+                JObject saved = JObject.Parse(portal.Requests.Last(r => r.Query.Contains("action=RETSAVE")).Body);
+                Assert.True((double)saved["txos"]["itms"][0]["trnovr"] >= 10000, saved.ToString());
+                JObject filed = company.Call("ABDataService", "SubmitAndFileGSTR4?" + period + "&otp=" + otp);
+                Assert.Contains("ARN", (string)filed["Message"]);
+            }
+        }
+
+        [Fact]
+        public void GSTR2A_and_GSTR2B_of_the_buyer_are_taken_from_the_suppliers_GSTR1()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string seller = SetGstin(OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
+            string vno = JobDocuments.SalesInvoice(company, buyer)[1];
+            DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            string month = "&month=" + first.Month + "&year=" + first.Year;
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABReportService", "GenerateOTPGSTR1?gstin=" + seller);
+                company.CallOk("ABReportService", "UploadGSTR1?gstin=" + seller + Month(first) + "&gt=1000000&cur_gt=250000&otp=" + router.Gsp.Otps[seller + "|gstuser"] + "&use_iff=false");
+
+                // The company now books as the buyer: the sale comes back as its inward supply.
+                SetGstin(buyer);
+                company.CallOk("ABReportService", "GenerateOTPGSTR1?gstin=" + buyer);
+                company.CallOk("ABDataService", "GetGSTR2A?gst_no=" + buyer + month + "&otp=" + router.Gsp.Otps[buyer + "|gstuser"]);
+                string where = " where company_id = @c and gstin = '" + buyer + "' and ctin = '" + seller + "' and inum = '" + vno + "'";
+                Assert.Equal("10000|1200", company.Scalar("select concat(round(sum(txval)), '|', round(sum(iamt))) from taxpro_gstr2a" + where));
+
+                company.CallOk("ABReportService", "GenerateOTPGSTR2B?gstin=" + buyer);
+                company.CallOk("ABDataService", "GetGSTR2B?gst_no=" + buyer + month + "&otp=" + router.Gsp.Otps[buyer + "|gstuser"]);
+                Assert.Equal("10000|1200|Y", company.Scalar("select concat(round(sum(txval)), '|', round(sum(iamt)), '|', max(itcavl)) from taxpro_gstr2b" + where));
+
+                // A wrong OTP gets no statement.
+                JObject refused = company.Call("ABDataService", "GetGSTR2A?gst_no=" + OutsideServices.NewGstin("29") + month + "&otp=000000");
+                Assert.NotEqual((int)APIReturnCode.Success, (int)refused["ReturnCode"]);
+            }
+        }
+    }
+}
