@@ -317,7 +317,7 @@ namespace StandIns
                 report.Add(new JObject { { "section", "header" }, { "error_msg", "gstin or fp does not match the request" } });
             foreach (string section in new[] { "b2b", "cdnr" })
             {
-                foreach (JToken party in (JArray)ret[section] ?? new JArray())
+                foreach (JToken party in ret[section] as JArray ?? new JArray())
                 {
                     string ctin = (string)party["ctin"];
                     foreach (JToken doc in (JArray)(party["inv"] ?? party["nt"]))
@@ -358,7 +358,7 @@ namespace StandIns
             {
                 JObject ret = saves[kept.Value];
                 foreach (string section in new[] { "b2b", "cdnr" })
-                    foreach (JToken party in ((JArray)ret[section] ?? new JArray()).Where(p => (string)p["ctin"] == gstin))
+                    foreach (JToken party in (ret[section] as JArray ?? new JArray()).Where(p => (string)p["ctin"] == gstin))
                     {
                         string docs = section == "b2b" ? "inv" : "nt";
                         JArray list = new JArray(party[docs].Select(d => rtn == "gstr2b" ? (JToken)Statement(d, section) : d));
@@ -385,7 +385,7 @@ namespace StandIns
 
         static int CountDocuments(JObject ret)
         {
-            return new[] { "b2b", "cdnr" }.Sum(s => ((JArray)ret[s] ?? new JArray()).Sum(p => ((JArray)(p["inv"] ?? p["nt"])).Count)) + 1;
+            return new[] { "b2b", "cdnr" }.Sum(s => (ret[s] as JArray ?? new JArray()).Sum(p => ((JArray)(p["inv"] ?? p["nt"])).Count)) + 1;
         }
 
         Reply Summary(string key)

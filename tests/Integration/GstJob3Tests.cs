@@ -26,7 +26,7 @@ namespace Tests.Integration
         private string SetGstin(string gstin)
         {
             JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
-            basic["vat_gst_no"] = gstin; basic["gstn_user_name"] = "gstuser";
+            basic["vat_gst_no"] = gstin; basic["gstn_user_name"] = "gstuser"; basic["eway_user_name"] = "ewbuser"; basic["eway_password"] = "secret";
             basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
             company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
             return gstin;
@@ -84,6 +84,24 @@ namespace Tests.Integration
                 // A wrong OTP gets no statement.
                 JObject refused = company.Call("ABDataService", "GetGSTR2A?gst_no=" + OutsideServices.NewGstin("29") + month + "&otp=000000");
                 Assert.NotEqual((int)APIReturnCode.Success, (int)refused["ReturnCode"]);
+            }
+        }
+
+        [Fact]
+        public void EInvoice_info_of_an_invoice_is_fetched_back_from_the_portal()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = SetGstin(OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
+            string[] invoice = JobDocuments.SalesInvoice(company, buyer), other = JobDocuments.SalesInvoice(company, buyer);
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                string irn = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice[0] + "'"))).Single()["Irn"];
+                string info = company.CallOk("ABDataService", "GSPUpdateEInvoiceInfo?bill_ids=" + Uri.EscapeDataString("'" + invoice[0] + "'"));
+                Assert.Contains(irn, info);
+                Assert.Contains(portal.Requests, r => r.Path == "/eicore/v1.03/Invoice/irnbydocdetails" && r.Query.Contains(invoice[1]));
+                // An invoice the portal has no IRN for gets none.
+                JObject none = company.Call("ABDataService", "GSPUpdateEInvoiceInfo?bill_ids=" + Uri.EscapeDataString("'" + other[0] + "'"));
+                Assert.Contains("2283", none.ToString());
             }
         }
     }
