@@ -513,7 +513,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id, asset_item_id")));
             const string SimpleLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, item_id, qty, rate, amount, remark";
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MarketPlacePayment, new Query(DisplayText("tr_market_place_payment", "branch_id, party_id, cash_bank_gl_id",
-                "tr_market_place_payment_detail", SimpleLineColumns)));
+                "tr_market_place_payment_detail", SimpleLineColumns + ", order_id, settlement_amount, total_charges, tcs")));
             const string JournalLineColumns = SimpleLineColumns + ", ledger_id, party_id, debit_credit, amount_lc, amount_fc, conversion_rate, currency_code";
             m_ListGetSubQuery.Add(GetQuerySubType.Display_SPJournal, new Query(DisplayText("tr_sp_journal", "branch_id, party_id", "tr_sp_journal_detail", JournalLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MYMAdjustmentEntry, new Query(DisplayText("tr_mym_adjustment", "branch_id, party_id", "tr_mym_adjustment_detail", JournalLineColumns)));

@@ -1030,7 +1030,7 @@ CREATE TABLE tr_market_place_payment_detail (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), vid char(36), sr_no int DEFAULT 0,
   vtype int DEFAULT 0, item_id char(36), qty decimal(20,6) DEFAULT 0, rate decimal(20,6) DEFAULT 0, amount decimal(20,6) DEFAULT 0, remark varchar(250),
   sync_state int DEFAULT 0, settlement_amount decimal(20,6) DEFAULT 0, tcs decimal(20,6) DEFAULT 0, total_charges decimal(20,6) DEFAULT 0,
-  KEY ix_tr_market_place_payment_detail_0 (company_id, vid)
+  order_id varchar(100), KEY ix_tr_market_place_payment_detail_0 (company_id, vid)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Cheques returned.

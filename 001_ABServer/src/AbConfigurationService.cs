@@ -346,6 +346,8 @@ namespace ABServer
                 AbIScheduleConfiguration config = new AbIScheduleConfiguration();
 
                 DataRow dr = ds.Tables[0].Rows[0];
+                config.vid = vid;
+                config.vtype = voucher_type;
                 config.description = ABConvert.ToString(dr["description"]);
                 config.interval = (AbScheduleInterval)ABConvert.ToInt32(dr["schedule_interval"]);
                 config.start_date = ABConvert.ToDateTimeString(dr["start_date"]);
