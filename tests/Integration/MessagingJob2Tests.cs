@@ -1,0 +1,76 @@
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// More messaging jobs through the running host: the company's templates listed and shown, a WABA campaign saved and
+    /// shown, a WhatsApp message and a plain mail sent from the server (against the WhatsApp, mail service and SMTP stand-ins).
+    /// </summary>
+    [Collection("Company")]
+    public class MessagingJob2Tests
+    {
+        private readonly CompanyFixture company;
+
+        public MessagingJob2Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        [Fact]
+        public void Saved_templates_are_listed_by_kind_and_shown()
+        {
+            string mail = System.Guid.NewGuid().ToString(), sms = System.Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "Save_EmailSMSTemplate", new AbIEmailSMSTemplate { id = mail, name = "Reminder mail", vtype = AbMenuMaster.SalesInvoice,
+                mode = ABCommunicationMode.Email, subject = "Invoice <Document_No>", message = "Dear <Party_Name>, please pay." });
+            company.CallOk("ABDataService", "Save_EmailSMSTemplate", new AbIEmailSMSTemplate { id = sms, name = "Reminder WhatsApp", vtype = AbMenuMaster.SalesInvoice,
+                mode = ABCommunicationMode.WhatsApp, message = "Please pay <Document_No>." });
+
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_EmailSMSTemplate?id=" + mail));
+            Assert.Equal(new[] { "Reminder mail", "Invoice <Document_No>" }, new[] { (string)shown["name"], (string)shown["subject"] });
+            string mails = company.CallOk("ABDataService", "ShortList_EmailTemplate?new_id=");
+            Assert.Contains(mail, mails);
+            Assert.DoesNotContain(sms, mails);
+        }
+
+        [Fact]
+        public void Waba_campaign_is_saved_and_shown_with_its_parameters()
+        {
+            string id = System.Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_WabaCampaign?is_new_mode=true", new JObject { ["id"] = id, ["name"] = "Festive offer", ["campaign_id"] = "cmp-42",
+                ["parameters"] = new JArray(1, 2) });
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_WabaCampaign?id=" + id));
+            Assert.Equal(new[] { "Festive offer", "cmp-42" }, new[] { (string)shown["name"], (string)shown["campaign_id"] });
+            Assert.Equal(new[] { 1, 2 }, shown["parameters"].Select(p => (int)p).ToArray());
+            Assert.Equal("No Record Found", (string)company.Call("ABDataService", "Display_WabaCampaign?id=" + System.Guid.NewGuid())["Message"]);
+        }
+
+        [Fact]
+        public void WhatsApp_message_and_plain_mail_are_sent_from_the_server()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            StandInServer mail_service;
+            using (StandInServer gateway = OutsideServices.Start(company, router, "messageautosender_url"))
+            using (SmtpStandIn smtp = OutsideServices.StartMail(company, router, out mail_service))
+            using (mail_service)
+            {
+                company.CallOk("ABUtilityService", "SendWhatsAppMessage?phone_nos=9812345678,9812345679&message=Stock arrived", new JArray());
+                Assert.Equal(new[] { "9812345678", "9812345679" }, router.WhatsApp.Messages.Select(m => m.Number.Substring(m.Number.Length - 10)).ToArray());
+                Assert.All(router.WhatsApp.Messages, m => Assert.StartsWith("Stock arrived", m.Text));
+
+                Assert.Equal(0, (int)company.Call("ABUtilityService", "SendGenericEmail", new JArray(new JObject { ["email_address_to"] = "buyer@example.com",
+                    ["subject"] = "Price list", ["message"] = "Our new price list." }))["ReturnCode"]);
+                SmtpMessage mail = smtp.Messages.Single();
+                Assert.Equal(new[] { "buyer@example.com", "Price list" }, new[] { mail.To.Single(), mail.Header("Subject") });
+                Assert.Contains("Our new price list.", mail.Body);
+                // An empty list is refused.
+                Assert.NotEqual(0, (int)company.Call("ABUtilityService", "SendGenericEmail", new JArray())["ReturnCode"]);
+            }
+        }
+    }
+}
