@@ -104,5 +104,17 @@ namespace Tests.Integration
                 Assert.Contains("2283", none.ToString());
             }
         }
+
+        [Fact]
+        public void Logistic_details_of_invoices_are_updated_in_bulk_and_listed()
+        {
+            string[] invoice = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            string day = "&from_date=" + DateTime.Today.ToString("yyyy-MM-dd") + "&to_date=" + DateTime.Today.ToString("yyyy-MM-dd") + "&location_id=";
+            company.CallOk("ABDataService", "UpdateLogistic?VType=SalesInvoice", new JArray(new JObject { { "id", invoice[0] }, { "vehicle_no", "KA01XY9876" }, { "document_through", "Road" } }));
+            JToken listed = JArray.Parse(company.CallOk("ABDataService", "GetLogisticBulkUpdateData?VType=SalesInvoice" + day)).Single(r => (string)r["id"] == invoice[0]);
+            Assert.Equal(new[] { invoice[1], "KA01XY9876", "Road" }, new[] { (string)listed["vno"], (string)listed["vehicle_no"], (string)listed["document_through"] });
+            // No voucher type: refused.
+            Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "GetLogisticBulkUpdateData?VType=FormName_Default" + day)["ReturnCode"]);
+        }
     }
 }
