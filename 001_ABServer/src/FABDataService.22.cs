@@ -275,7 +275,7 @@ namespace ABServer
                             }
                             else
                             { str_condition = str_condition + " and enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "; }
-                            str_condition = str_condition + " and mode = " + AbMenuMaster.SMSTemplate.GetHashCode();
+                            str_condition = str_condition + " and mode = " + ABCommunicationMode.SMS.GetHashCode();
                         }
                         else if (master_list_type == AbMasterListType.EmailTemplate)
                         {

@@ -39,6 +39,20 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void Saved_SMS_templates_are_short_listed_for_their_document_type()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"];
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?enterprise_id=" + enterprise + "&company_id=" + company.CompanyId));
+            general["sms_url"] = OutsideServices.Setting(company, "sms_gateway_url") + "/sms?to=<AB_NUMBER>&text=<AB_MESSAGE>&template=<AB_TemplateID>";
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?enterprise_id=" + enterprise + "&company_id=" + company.CompanyId + "&country=IN", general);
+            string sms = System.Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "Save_EmailSMSTemplate", new AbIEmailSMSTemplate { id = sms, name = "Receipt SMS", vtype = AbMenuMaster.SalesInvoice,
+                mode = ABCommunicationMode.SMS, message = "Please pay <Document_No>.", dlt_approval_id = "1007000000000000002" });
+            Assert.Contains(sms, company.CallOk("ABDataService", "ShortList_SMSTemplate?new_id=&vtype=SalesInvoice"));
+            Assert.Equal("Data Not Exist", (string)company.Call("ABDataService", "ShortList_SMSTemplate?new_id=&vtype=PurchaseInvoice")["Message"]);
+        }
+
+        [Fact]
         public void Waba_campaign_is_saved_and_shown_with_its_parameters()
         {
             string id = System.Guid.NewGuid().ToString();
