@@ -10,7 +10,8 @@ namespace Tests.Integration
 {
     /// <summary>
     /// More messaging jobs through the running host: the company's templates listed and shown, a WABA campaign saved and
-    /// shown, a WhatsApp message and a plain mail sent from the server (against the WhatsApp, mail service and SMTP stand-ins).
+    /// shown, a WhatsApp message and a plain mail sent from the server (against the WhatsApp, mail service and SMTP stand-ins),
+    /// mobile app banners and a document's file at its mailed link saved.
     /// </summary>
     [Collection("Company")]
     public class MessagingJob2Tests
@@ -85,6 +86,22 @@ namespace Tests.Integration
                 // An empty list is refused.
                 Assert.NotEqual(0, (int)company.Call("ABUtilityService", "SendGenericEmail", new JArray())["ReturnCode"]);
             }
+        }
+
+        [Fact]
+        public void Mobile_app_banners_and_a_documents_file_at_its_link_are_saved()
+        {
+            string name = "banner-" + System.Guid.NewGuid().ToString("N").Substring(0, 8) + ".png";
+            company.CallOk("ABDataService", "Save_MobileAppBanner", new JArray(new JObject { ["file_name"] = name, ["vdate"] = "",
+                ["base64string_attachment"] = "data:image/png;base64," + System.Convert.ToBase64String(new byte[] { 137, 80, 78, 71 }) }));
+            JToken banner = JArray.Parse(company.CallOk("ABDataService", "List_Attachment?vtype=" + (int)AbMenuMaster.kMobileAppBannerMenuTypeConstant)).Single(a => (string)a["file_name"] == name);
+            Assert.Equal("Banner", (string)banner["vno"]);
+
+            string link = "/" + company.CompanyId + "/" + name;
+            company.CallOk("ABDataService", "SaveVoucherAttachmentToURL?DocumentURL=https://solution.example/ABDocLink" + link, new JArray(104, 105));
+            Assert.Equal("hi", File.ReadAllText(Path.Combine(Path.GetDirectoryName(company.Host.Exe), "Attachment" + link)));
+            // A link that leads out of the attachment folder is refused.
+            Assert.Equal("Invalid Input : DocumentURL", (string)company.Call("ABDataService", "SaveVoucherAttachmentToURL?DocumentURL=/x/../../" + name, new JArray(104, 105))["Message"]);
         }
     }
 }
