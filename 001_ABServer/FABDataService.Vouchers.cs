@@ -195,7 +195,7 @@ namespace ABServer
             {
                 lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveEtJournalVoucherDetail, LedgerDetailParams(apiData, VType, jv.id, jv.location.id, sr_no++, ld)));
             }
-            ret = SaveBillOutstanding(apiData, VType, jv.id, is_new_mode, jv, approval_status, lstSetData, false);
+            ret = SaveBillOutstanding(apiData, VType, jv.id, is_new_mode, jv, approval_status, lstSetData, jv.sub_type == TransactionSubType.Short_Excess);
             if (ret.ReturnCode != APIReturnCode.Success) return ret;
             ret = SaveTDSPosting(apiData, VType, jv.id, is_new_mode, jv, approval_status, lstSetData);
             if (ret.ReturnCode != APIReturnCode.Success) return ret;

@@ -8,7 +8,8 @@ namespace Tests.Server
 {
     /// <summary>
     /// Outstanding and settlement jobs through the running host, on the company of the "Company"
-    /// collection: a party's adjustments undone all at once; a marketplace settlement kept with its
+    /// collection: a party's adjustments undone all at once; bills settled short by a journal to the
+    /// short/excess ledger; a marketplace settlement kept with its
     /// orders and shown back; a document's schedule shown back.
     /// </summary>
     [Collection("Company")]
@@ -78,11 +79,31 @@ namespace Tests.Server
             Assert.Equal("Cash/Bank ledger cannot be left blank", (string)company.Call("ABDataService", "SaveUpdate_MarketPlacePayment?is_new_mode=true", settlement)["Message"]);
         }
 
+        [Fact]
+        public void Bill_settled_short_is_closed_by_a_journal_to_the_short_excess_ledger()
+        {
+            string party = InvoiceAndReceipt(100, 97);
+            JArray open = Bills(party);
+            foreach (JToken b in open) b["adjust_now"] = b["outstanding_amount_lc"];
+            Assert.Equal("Default Discount GL is not Set", (string)company.Call("ABDataService", "AdhocConvertToShortExcess", Adjustment(party, open))["Message"]);
+            company.CallOk("ABConfigurationService", "Update_DefaultGL", new JArray(new JObject
+            {
+                ["type"] = (int)ABDefaultLedger.ShortExcess, ["gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Discount Allowed'") },
+            }));
+            company.CallOk("ABDataService", "AdhocConvertToShortExcess", Adjustment(party, open));
+            Assert.Equal("", Open(party));
+            Assert.Equal("0.00", company.Scalar("select round(sum(case when debit_credit = 0 then amount else -amount end), 2) from et_transaction_master where party_id = '" + party + "'"));
+            Assert.Equal("0 3", company.Scalar("select concat(t.debit_credit, ' ', round(t.amount)) from et_transaction_master t inner join con_setup_def_ledger d on d.gl_id = t.gl_id "
+                + " and d.company_id = t.company_id and d.type = " + (int)ABDefaultLedger.ShortExcess + " where t.company_id = @c and t.vid = (select vid from et_transaction_master where party_id = '"
+                + party + "' and vtype = " + (int)AbMenuMaster.JournalVoucher + " limit 1)"));
+        }
+
+        /// <summary>The bills to knock off: debit_bills are debited by the adjustment (the party's payments), credit_bills credited (its bills).</summary>
         private JObject Adjustment(string party, JArray open)
         {
             return new JObject
             {
-                ["party_id"] = party, ["currency_code"] = "", ["debit_bills"] = new JArray(open.Where(b => (int)b["debit_credit"] == 0)), ["credit_bills"] = new JArray(open.Where(b => (int)b["debit_credit"] == 1)),
+                ["party_id"] = party, ["currency_code"] = "", ["debit_bills"] = new JArray(open.Where(b => (int)b["debit_credit"] == 1)), ["credit_bills"] = new JArray(open.Where(b => (int)b["debit_credit"] == 0)),
             };
         }
 
