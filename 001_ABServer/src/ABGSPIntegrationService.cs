@@ -173,7 +173,7 @@ namespace ABServer
                 Integration.GSPIntegrationService.SearchTaxPayerResponse tempObj = ABConvert.JsonToClass(typeof(Integration.GSPIntegrationService.SearchTaxPayerResponse),
                                                                                                         integrationRetObject.JsonDataTableExtn) as Integration.GSPIntegrationService.SearchTaxPayerResponse;
 
-                tempObj.state_id =  FABImportService.GetID(apiData, AbMenuMaster.StateMaster, tempObj.state_code);
+                tempObj.state_id =  FABImportService.GetID(apiData, AbMenuMaster.StateMaster, string.Format("{0:D4}", ABConvert.ToInt32(tempObj.state_code)));
 
                 string errorString = "";
 

@@ -107,6 +107,7 @@ namespace Tests.Integration
                 JObject found = JObject.Parse((string)answer["JsonDataTableExtn"]);
                 Assert.Equal(new[] { "Kumar Electricals", "Ravi Kumar", "29", "12, MG Road, Shivajinagar", "560001", "Active" },
                     new[] { (string)found["company_name"], (string)found["contact_person"], (string)found["state_code"], (string)found["address"], (string)found["pincode"], (string)found["status"] });
+                Assert.Equal("Karnataka", company.Scalar("select name from mst_state where company_id = @c and id = '" + (string)found["state_id"] + "'"));
                 Assert.Contains("No records found", (string)company.Call("ABDataService", "SearchTaxPayer?gst_no=" + OutsideServices.NewGstin("29"))["Message"]);
 
                 string irn = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice[0] + "'"))).Single()["Irn"];
