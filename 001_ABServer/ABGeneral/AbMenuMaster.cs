@@ -1561,7 +1561,7 @@ namespace ABGeneral
         AbMasterItem = Item,
         AbMasterLedger = AbLedger,
         // The Zoho import makes a missing customer under AbMasterCashbank and a missing ledger under AbMasterLedger,
-        // and asks them (and keeps their links) as Customer, Party_Master and Account.
+        // and asks them (and keeps their links) as Customer and Account.
         AbMasterCashbank = Customer,
         Account = AbLedger,
         Client = Customer, // the Vinculum invoice finds its customer under it
@@ -1717,7 +1717,7 @@ namespace ABGeneral
         PURCHASE_BILL = PurchaseBill,
         PartyMaster = PARTY_MASTER,
         PartyPayment = Party_Payment,
-        Party_Master = Customer,
+        Party_Master = PARTY_MASTER,
         Party__2102 = Vendor,
         PaymentStage = FormPaymentStage,
         PAYMENT_TERM_MASTER = PAYMENT_TERMS, // the company creation stores its payment terms under PAYMENT_TERMS

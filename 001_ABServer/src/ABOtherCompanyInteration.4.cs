@@ -49,7 +49,7 @@ namespace ABServer
                 l_myRef.voucher_number.vno = ABConvert.ToString(l_ref.payment_number);
                 l_myRef.vdate = this.ToDate(l_ref.date);
 
-                l_myRef.party.id = this.GetID(apiData, AbMenuMaster.Party_Master, ABConvert.ToString(l_ref.customer_id), ABConvert.ToString(l_ref.customer_name), false);
+                l_myRef.party.id = this.GetID(apiData, AbMenuMaster.Customer, ABConvert.ToString(l_ref.customer_id), ABConvert.ToString(l_ref.customer_name), false);
 
                 // A receipt cannot be saved without a mapped customer, so processing stops before
                 // any amounts are built.

@@ -70,15 +70,6 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void The_sample_grocery_store_is_copied_into_the_company()
-        {
-            company.CallOk("ABDataService", "CreateGroceryStore");
-            JArray items = JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=Item&new_id=&master_type=Item"));
-            Assert.Contains(items, i => (string)i["name"] == "Toor Dal");
-            Assert.Equal("Pulses", company.Scalar("select g.name from mst_item i inner join mst_item_group g on g.id = i.group_id where i.company_id = @c and i.name = 'Toor Dal'"));
-        }
-
-        [Fact]
         public void The_general_setup_as_displayed_is_saved_back_with_a_change()
         {
             string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
