@@ -103,5 +103,38 @@ namespace Tests.Integration
             // A link that leads out of the attachment folder is refused.
             Assert.Equal("Invalid Input : DocumentURL", (string)company.Call("ABDataService", "SaveVoucherAttachmentToURL?DocumentURL=/x/../../" + name, new JArray(104, 105))["Message"]);
         }
+
+        [Fact]
+        public void Contacts_and_a_batch_of_invoices_are_mailed()
+        {
+            string contact = System.Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_Contact?is_new_mode=true", new JObject { ["id"] = contact, ["title"] = "Ms", ["name"] = "Meera Shah",
+                ["off_email"] = "meera@example.com", ["off_phone"] = "98123" + new System.Random().Next(10000, 99999), ["mailing_address_preference"] = 0,
+                ["code_config"] = new JObject { ["code"] = "" } });
+            company.CallOk("ABConfigurationService", "SaveEmail_SMSConfiguration", new AbEmail_SMSConfiguration
+            {
+                vtype = (int)AbMenuMaster.SalesInvoice, email_attachment_option = AbEmail_AttachmentOption.NONE,
+                email_subject = "Invoice <Document_No>", email_message = "Dear <Party_Name>, our invoice <Document_No> is attached.",
+            });
+            string[] first = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "first@example.com");
+            string[] second = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "second@example.com");
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            StandInServer mail_service;
+            using (SmtpStandIn smtp = OutsideServices.StartMail(company, router, out mail_service))
+            using (mail_service)
+            {
+                company.CallOk("ABUtilityService", "ContactManagementSendEmailSMS?lstContacts=[\"" + contact + "\"]", new JObject { ["mode"] = (int)ABCommunicationMode.Email,
+                    ["subject"] = "Hello <title> <name>", ["message"] = "Our new catalogue for <name>." });
+                SmtpMessage mail = smtp.Messages.Single();
+                Assert.Equal(new[] { "meera@example.com", "Hello Ms Meera Shah" }, new[] { mail.To.Single(), mail.Header("Subject") });
+                Assert.Contains("Our new catalogue for Meera Shah.", mail.Body);
+
+                company.CallOk("ABDataService", "TransactionBulkEmail?vtype=SalesInvoice&voucher_ids=" + first[0] + "," + second[0] + "&called_from=SendEmail");
+                Assert.Equal(new[] { "first@example.com|Invoice " + first[1], "second@example.com|Invoice " + second[1] },
+                    smtp.Messages.Skip(1).Select(m => m.To.Single() + "|" + m.Header("Subject")).OrderBy(t => t).ToArray());
+                // No voucher ids: refused.
+                Assert.Equal("Invalid Input : voucher_ids", (string)company.Call("ABDataService", "TransactionBulkEmail?vtype=SalesInvoice&voucher_ids=&called_from=SendEmail")["Message"]);
+            }
+        }
     }
 }
