@@ -105,7 +105,7 @@ namespace Tests.Integration
         }
 
         [Fact]
-        public void Contacts_and_a_batch_of_invoices_are_mailed()
+        public void Contacts_a_batch_of_invoices_and_a_packed_lot_are_mailed()
         {
             string contact = System.Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "ABCRM_SaveUpdate_Contact?is_new_mode=true", new JObject { ["id"] = contact, ["title"] = "Ms", ["name"] = "Meera Shah",
@@ -132,6 +132,12 @@ namespace Tests.Integration
                 company.CallOk("ABDataService", "TransactionBulkEmail?vtype=SalesInvoice&voucher_ids=" + first[0] + "," + second[0] + "&called_from=SendEmail");
                 Assert.Equal(new[] { "first@example.com|Invoice " + first[1], "second@example.com|Invoice " + second[1] },
                     smtp.Messages.Skip(1).Select(m => m.To.Single() + "|" + m.Header("Subject")).OrderBy(t => t).ToArray());
+                string pick = System.Guid.NewGuid().ToString();
+                company.CallOk("ABDataService", "SaveUpdate_PickPack?is_new_mode=true", new JObject { ["id"] = pick, ["name"] = "Lot " + pick.Substring(0, 6),
+                    ["email"] = "packer@example.com", ["lst_detail"] = new JArray() });
+                company.CallOk("ABUtilityService", "PickPackSendEmailSMS?lstIDs=[\"" + pick + "\"]", new JObject { ["mode"] = (int)ABCommunicationMode.Email,
+                    ["subject"] = "Your lot is packed", ["message"] = "Ready for dispatch." });
+                Assert.Equal("packer@example.com|Your lot is packed", smtp.Messages.Skip(3).Select(m => m.To.Single() + "|" + m.Header("Subject")).Single());
                 // No voucher ids: refused.
                 Assert.Equal("Invalid Input : voucher_ids", (string)company.Call("ABDataService", "TransactionBulkEmail?vtype=SalesInvoice&voucher_ids=&called_from=SendEmail")["Message"]);
             }
