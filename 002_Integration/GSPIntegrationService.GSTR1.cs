@@ -269,8 +269,7 @@ namespace Integration
                             string pos = StateCode(first.place_of_supply);
                             if (!CheckInvoice(tblMsg, "B2B Invoice", first.InvNo, pos))
                                 continue;
-                            string supplier_state = string.IsNullOrWhiteSpace(first.location_state) ? own_state : Left2(first.location_state);
-                            bool inter = pos != supplier_state;
+                            bool inter = pos != own_state;
                             JArray itms = new JArray();
                             foreach (var r in byInv)
                                 itms.Add(Item(itms.Count + 1, r.tax_rate, r.taxable, inter, r.cgst_tax_amount, r.sgst_tax_amount, r.cess));

@@ -108,7 +108,7 @@ namespace ABGeneral
             try
             {
                 // A token that went through URL decoding has its '+' turned into spaces.
-                byte[] all = Convert.FromBase64String(text.Trim().Replace(' ', '+'));
+                byte[] all = Convert.FromBase64String(text.Replace(' ', '+').Trim());
                 if (all.Length < 32 || all.Length % 16 != 0) return string.Empty;
                 byte[] iv = all.Take(16).ToArray();
                 using (Aes aes = Aes.Create())

@@ -12,9 +12,10 @@ namespace Tests.Integration
     /// <summary>
     /// GST return jobs through the running host against the GST stand-in: GSTR-4 uploaded and filed, and a
     /// buyer's GSTR-2A and GSTR-2B (what its supplier's GSTR-1 names it in) taken into the company's books.
+    /// A company of its own: its returns carry only its own documents (an intra-state purchase of another class
+    /// would enter GSTR-4 with the place of supply of the branch's Default state, which the portal refuses).
     /// </summary>
-    [Collection("Company")]
-    public class GstJob3Tests
+    public class GstJob3Tests : IClassFixture<CompanyFixture>
     {
         private readonly CompanyFixture company;
 
