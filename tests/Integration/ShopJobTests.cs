@@ -14,9 +14,10 @@ namespace Tests.Integration
     /// Shop and marketplace jobs through the running host against their stand-ins: a WooCommerce shop's and a Shopify
     /// store's pulled orders made into POS orders at a counter, with their items found by the SKU kept as the item's
     /// mapping code.
+    /// A company of its own: in the shared one, another class's settings stopped the Zoho invoice from being posted
+    /// (not yet traced).
     /// </summary>
-    [Collection("Company")]
-    public class ShopJobTests
+    public class ShopJobTests : IClassFixture<CompanyFixture>
     {
         private readonly CompanyFixture company;
         private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
