@@ -23,20 +23,10 @@ namespace Tests.Integration
             this.company = company;
         }
 
-        private string SetGstin()
-        {
-            string gstin = OutsideServices.NewGstin("27");
-            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
-            basic["vat_gst_no"] = gstin; basic["gstn_user_name"] = "gstuser"; basic["eway_user_name"] = "ewbuser"; basic["eway_password"] = "secret";
-            basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
-            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
-            return gstin;
-        }
-
         [Fact]
         public void GST_return_data_of_the_month_dashboards_and_return_figures()
         {
-            string gstin = SetGstin(), buyer = OutsideServices.NewGstin("29");
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
             JobDocuments.SalesInvoice(company, buyer);
             DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             int fy = first.Month >= 4 ? first.Year : first.Year - 1;
@@ -67,7 +57,7 @@ namespace Tests.Integration
         public void GSTR3B_of_the_month_is_uploaded_and_filed_with_the_OTP_sent()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string gstin = SetGstin();
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
             JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
             DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             string period = "gst_no=" + gstin + "&from_date=" + first.ToString("yyyy-MM-dd") + "&to_date=" + first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
@@ -89,7 +79,7 @@ namespace Tests.Integration
         public void EInvoice_IRN_and_EWay_bill_are_cancelled_at_the_portal()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string gstin = SetGstin(), buyer = OutsideServices.NewGstin("29");
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
             router.Gsp.EWayUsers[gstin] = "ewbuser|secret";
             string[] invoice = JobDocuments.SalesInvoice(company, buyer);
             string[] shipped = JobDocuments.SalesInvoice(company, buyer, "", "", sale =>

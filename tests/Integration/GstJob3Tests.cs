@@ -24,15 +24,6 @@ namespace Tests.Integration
             this.company = company;
         }
 
-        private string SetGstin(string gstin)
-        {
-            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
-            basic["vat_gst_no"] = gstin; basic["gstn_user_name"] = "gstuser"; basic["eway_user_name"] = "ewbuser"; basic["eway_password"] = "secret";
-            basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
-            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
-            return gstin;
-        }
-
         private static string Month(DateTime first)
         {
             return "&from_date=" + first.ToString("yyyy-MM-dd") + "&to_date=" + first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
@@ -42,7 +33,7 @@ namespace Tests.Integration
         public void GSTR4_is_uploaded_and_filed_with_the_OTP_sent()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string gstin = SetGstin(OutsideServices.NewGstin("27"));
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
             JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
             DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             string period = "gstin=" + gstin + Month(first);
@@ -62,7 +53,7 @@ namespace Tests.Integration
         public void GSTR2A_and_GSTR2B_of_the_buyer_are_taken_from_the_suppliers_GSTR1()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string seller = SetGstin(OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
+            string seller = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
             string vno = JobDocuments.SalesInvoice(company, buyer)[1];
             DateTime first = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             string month = "&month=" + first.Month + "&year=" + first.Year;
@@ -72,7 +63,7 @@ namespace Tests.Integration
                 company.CallOk("ABReportService", "UploadGSTR1?gstin=" + seller + Month(first) + "&gt=1000000&cur_gt=250000&otp=" + router.Gsp.Otps[seller + "|gstuser"] + "&use_iff=false");
 
                 // The company now books as the buyer: the sale comes back as its inward supply.
-                SetGstin(buyer);
+                JobDocuments.CompanyGstin(company, buyer);
                 company.CallOk("ABReportService", "GenerateOTPGSTR1?gstin=" + buyer);
                 company.CallOk("ABDataService", "GetGSTR2A?gst_no=" + buyer + month + "&otp=" + router.Gsp.Otps[buyer + "|gstuser"]);
                 string where = " where company_id = @c and gstin = '" + buyer + "' and ctin = '" + seller + "' and inum = '" + vno + "'";
@@ -92,7 +83,7 @@ namespace Tests.Integration
         public void EInvoice_info_of_an_invoice_is_fetched_back_from_the_portal()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string gstin = SetGstin(OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
             string[] invoice = JobDocuments.SalesInvoice(company, buyer), other = JobDocuments.SalesInvoice(company, buyer);
             using (StandInServer portal = OutsideServices.Start(company, router))
             {

@@ -30,12 +30,8 @@ namespace Tests.Integration
         public void EWay_bill_of_a_sales_invoice_is_made_at_the_portal_and_kept_on_the_invoice()
         {
             // A GSTIN of its own each run: the server keeps portal sessions by GSTIN in Redis.
-            string own = OutsideServices.NewGstin("27"), buyer = OutsideServices.NewGstin("29");
-
             // The company's GSTIN and e-way login in its basic setup (no e-mail: no mail is sent).
-            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
-            basic["vat_gst_no"] = own; basic["eway_user_name"] = "ewbuser"; basic["eway_password"] = "secret"; basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
-            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
+            string own = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
             string invoice = JobDocuments.SalesInvoice(company, buyer, "", "", sale =>
             {
                 sale.logistic.distance = 840; sale.logistic.vehicle_no = "MH12AB1234"; sale.logistic.shipping_mode = (int)AbShippingMode.ByRoad; sale.logistic.destination = "Bengaluru";

@@ -26,22 +26,11 @@ namespace Tests.Integration
             this.company = company;
         }
 
-        /// <summary>The company's GSTIN (a new one), GST portal user and e-invoice login in its basic setup.</summary>
-        private string SetGstin()
-        {
-            string gstin = OutsideServices.NewGstin("27");
-            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
-            basic["vat_gst_no"] = gstin; basic["gstn_user_name"] = "gstuser"; basic["eway_user_name"] = "ewbuser"; basic["eway_password"] = "secret";
-            basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
-            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
-            return gstin;
-        }
-
         [Fact]
         public void GSTR1_of_the_month_is_saved_at_the_portal_and_filed_with_the_OTP_sent()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string gstin = SetGstin(), buyer = OutsideServices.NewGstin("29");
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
             string vno = JobDocuments.SalesInvoice(company, buyer)[1];
             using (StandInServer portal = OutsideServices.Start(company, router))
             {
@@ -69,7 +58,7 @@ namespace Tests.Integration
         public void EInvoice_IRN_of_a_sales_invoice_is_taken_from_the_portal_once()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string gstin = SetGstin(), buyer = OutsideServices.NewGstin("29");
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("29");
             string[] invoice = JobDocuments.SalesInvoice(company, buyer);
             using (StandInServer portal = OutsideServices.Start(company, router))
             {

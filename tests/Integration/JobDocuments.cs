@@ -44,5 +44,91 @@ namespace Tests.Integration
             JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=SalesInvoice&id=" + invoice));
             return new[] { invoice, (string)shown["voucher_number"]["vno"] };
         }
+
+        /// <summary>The company's GSTIN (the one given, else its own or a new one in Maharashtra), portal user and e-way bill login, saved in its basic setup.</summary>
+        public static string CompanyGstin(CompanyFixture company, string gstin = null)
+        {
+            if (gstin == null)
+            {
+                gstin = company.Scalar("select vat_gst_no from ent_company where id = @c");
+                if (gstin.Length == 15) return gstin;
+                gstin = OutsideServices.NewGstin("27");
+            }
+            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
+            basic["vat_gst_no"] = gstin; basic["gstn_user_name"] = "gstuser"; basic["eway_user_name"] = "ewbuser"; basic["eway_password"] = "secret";
+            basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
+            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
+            return gstin;
+        }
+
+        /// <summary>A data class as the client sends it (dates in the service's own form).</summary>
+        public static JObject Body(object data)
+        {
+            return JObject.FromObject(data, new Newtonsoft.Json.JsonSerializer { DateFormatHandling = Newtonsoft.Json.DateFormatHandling.MicrosoftDateFormat });
+        }
+
+        /// <summary>A customer or vendor with the GSTIN given, billed in the state of that code; its id.</summary>
+        public static string Party(CompanyFixture company, string master_type, string name, string gstin, string state, string pin = "411001")
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + master_type + "&is_new_mode=true", Body(new AbIPartyMaster { id = id, name = name, gst = gstin, shipping_address_same = true,
+                billing_address = new ABAddressInfo { address = "2 Lake Road", pin = pin, country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '" + state + "' limit 1") } }));
+            return id;
+        }
+
+        /// <summary>An invoice of one line taxed at 12 % from the default location and warehouse, booked to the ledger named; its id.</summary>
+        public static string Invoice(CompanyFixture company, string vtype, string vdate, string party, string gstin, AbSalesGSTType gst_type, string item, double qty, double rate, string ledger)
+        {
+            double taxable = qty * rate;
+            var doc = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = vdate, party_gst_no = gstin, gst_type = (int)gst_type };
+            doc.party.id = party;
+            doc.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            doc.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            doc.document_billing_charges.taxable_total = taxable; doc.document_billing_charges.tax_amount_total = taxable * 0.12;
+            doc.document_billing_charges.bill_value = doc.document_billing_charges.bill_amount = taxable * 1.12;
+            var detail = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = rate, amount = taxable, taxable = taxable };
+            detail.item.id = item; detail.warehouse.id = doc.warehouse.id;
+            detail.unit.id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            detail.tax.id = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1");
+            detail.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "' limit 1");
+            doc.item_detail.Add(detail);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", Body(doc));
+            return doc.id;
+        }
+
+        /// <summary>A goods item taxed at 12 % under the HSN given, qty of it bought from the supplier of that GSTIN; its id.</summary>
+        public static string TaxedItem(CompanyFixture company, string hsn_code, string name, string vdate, string supplier, double qty, double rate)
+        {
+            string hsn = Guid.NewGuid().ToString(), item = Guid.NewGuid().ToString();
+            var classification = new AbIGSTClassification { id = hsn, name = hsn_code };
+            classification.tax_detail.Add(new AbIGSTClassificationDetail { effective_from = "2024-04-01", tax_code = new AbIIDValue { id = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1") } });
+            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", Body(classification));
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", Body(new AbIItemMaster { id = item, name = name, gst_classification_id = hsn,
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") }));
+            Invoice(company, "PurchaseInvoice", vdate, Party(company, "Vendor", "Supplier " + name, supplier, supplier.Substring(0, 2)), supplier, AbSalesGSTType.B2B, item, qty, rate, "Purchase");
+            return item;
+        }
+
+        /// <summary>A document of one line of a new untaxed item (qty at the rate given) to the party, from the location, as the client sends it.</summary>
+        public static JObject Document(CompanyFixture company, string party, string location, double qty, double rate, string vdate)
+        {
+            string item = Guid.NewGuid().ToString(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Item " + item.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            return new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = vdate, ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["qty"] = qty, ["rate"] = rate, ["amount"] = qty * rate, ["taxable"] = qty * rate,
+                    ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
+                }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = qty * rate, ["bill_value"] = qty * rate, ["bill_amount"] = qty * rate },
+            };
+        }
     }
 }

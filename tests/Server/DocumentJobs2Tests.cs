@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -75,32 +76,10 @@ namespace Tests.Server
             Assert.False(string.IsNullOrEmpty((string)shown["voucher_number"]["vno"]));
         }
 
-        /// <summary>A sales order of one line of a new service item to a new customer.</summary>
+        /// <summary>A sales order of one line of a new item to a new customer.</summary>
         private JObject Order(string location, double qty)
         {
-            string item = Guid.NewGuid().ToString(), party = Guid.NewGuid().ToString();
-            string unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
-            {
-                ["id"] = item, ["name"] = "Service " + item.Substring(0, 6), ["stock_unit_id"] = unit,
-                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
-            });
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
-            {
-                ["id"] = party, ["name"] = "Buyer " + party.Substring(0, 6), ["shipping_address_same"] = true,
-                ["billing_address"] = new JObject { ["address"] = "2 Lake Road", ["pin"] = "411002", ["country"] = "IN", ["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '27'") },
-            });
-            return new JObject
-            {
-                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = location },
-                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
-                ["item_detail"] = new JArray(new JObject
-                {
-                    ["id"] = Guid.NewGuid().ToString(), ["qty"] = qty, ["rate"] = 10.0, ["amount"] = qty * 10, ["taxable"] = qty * 10,
-                    ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
-                }),
-                ["document_billing_charges"] = new JObject { ["taxable_total"] = qty * 10, ["bill_value"] = qty * 10, ["bill_amount"] = qty * 10 },
-            };
+            return JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27", "411002"), location, qty, 10, today);
         }
 
         /// <summary>The party's sales order lines still open for a delivery challan.</summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -468,36 +469,13 @@ namespace Tests.Server
 
         private string Party(string kind)
         {
-            string party = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + kind + "&is_new_mode=true", new JObject
-            {
-                ["id"] = party, ["name"] = kind + " " + party.Substring(0, 6), ["shipping_address_same"] = true,
-                ["billing_address"] = new JObject { ["address"] = "2 Lake Road", ["pin"] = "411002", ["country"] = "IN", ["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '27'") },
-            });
-            return party;
+            return JobDocuments.Party(company, kind, kind + " " + Guid.NewGuid().ToString().Substring(0, 6), "", "27", "411002");
         }
 
         /// <summary>A sales order of one line of a new item to a new customer.</summary>
         private JObject Order(string location, double qty)
         {
-            string item = Guid.NewGuid().ToString(), party = Party("Customer");
-            string unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
-            {
-                ["id"] = item, ["name"] = "Item " + item.Substring(0, 6), ["stock_unit_id"] = unit,
-                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
-            });
-            return new JObject
-            {
-                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = location },
-                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
-                ["item_detail"] = new JArray(new JObject
-                {
-                    ["id"] = Guid.NewGuid().ToString(), ["qty"] = qty, ["rate"] = 10.0, ["amount"] = qty * 10, ["taxable"] = qty * 10,
-                    ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
-                }),
-                ["document_billing_charges"] = new JObject { ["taxable_total"] = qty * 10, ["bill_value"] = qty * 10, ["bill_amount"] = qty * 10 },
-            };
+            return JobDocuments.Document(company, Party("Customer"), location, qty, 10, today);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -136,36 +137,15 @@ namespace Tests.Server
 
         private string Party(string kind)
         {
-            string party = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + kind + "&is_new_mode=true", new JObject
-            {
-                ["id"] = party, ["name"] = kind + " " + party.Substring(0, 6), ["shipping_address_same"] = true,
-                ["billing_address"] = new JObject { ["address"] = "2 Lake Road", ["pin"] = "411002", ["country"] = "IN", ["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '27'") },
-            });
-            return party;
+            return JobDocuments.Party(company, kind, kind + " " + Guid.NewGuid().ToString().Substring(0, 6), "", "27", "411002");
         }
 
         /// <summary>A sales invoice of one line of a new item (untaxed) to a party.</summary>
         private JObject Invoice(string party, double amount)
         {
-            string item = Guid.NewGuid().ToString(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
-            {
-                ["id"] = item, ["name"] = "Item " + item.Substring(0, 6), ["stock_unit_id"] = unit,
-                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
-            });
-            return new JObject
-            {
-                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = Location },
-                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
-                ["item_detail"] = new JArray(new JObject
-                {
-                    ["id"] = Guid.NewGuid().ToString(), ["qty"] = 1.0, ["rate"] = amount, ["amount"] = amount, ["taxable"] = amount,
-                    ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
-                    ["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") },
-                }),
-                ["document_billing_charges"] = new JObject { ["taxable_total"] = amount, ["bill_value"] = amount, ["bill_amount"] = amount },
-            };
+            JObject invoice = JobDocuments.Document(company, party, Location, 1, amount, today);
+            invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
+            return invoice;
         }
     }
 }

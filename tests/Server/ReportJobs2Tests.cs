@@ -4,6 +4,7 @@ using ABGeneral;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StandIns;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -24,18 +25,6 @@ namespace Tests.Server
 
         private static readonly string Today = DateTime.Today.ToString("yyyy-MM-dd");
 
-        /// <summary>The company's GSTIN (set in its basic setup when it has none).</summary>
-        private string CompanyGstin(string digits)
-        {
-            string gstin = company.Scalar("select vat_gst_no from ent_company where id = @c");
-            if (gstin.Length == 15) return gstin;
-            gstin = Gstin("27", "AAPFU" + digits.Substring(0, 4) + "F");
-            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
-            basic["vat_gst_no"] = gstin; basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
-            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
-            return gstin;
-        }
-
         /// <summary>
         /// A taxed item bought and sold today to a registered buyer in Karnataka,
         /// the sale saved as the client saves a sale within the country (B2B); its id.
@@ -43,55 +32,10 @@ namespace Tests.Server
         private string SaveB2BSale(out string gstin, out string buyer)
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
-            string digits = string.Concat(tag.Select(c => (char)('0' + c % 10)));
-            gstin = CompanyGstin(digits);
-            string state = gstin.Substring(0, 2);
-            buyer = Gstin("29", "AAAC" + (char)('A' + tag[0] % 26) + digits.Substring(4, 4) + "C");
-            string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
-            string hsn = Guid.NewGuid().ToString(), item = Guid.NewGuid().ToString();
-            var classification = new AbIGSTClassification { id = hsn, name = "8471" + digits.Substring(0, 4) };
-            classification.tax_detail.Add(new AbIGSTClassificationDetail { effective_from = "2024-04-01", tax_code = new AbIIDValue { id = tax } });
-            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", Body(classification));
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", Body(new AbIItemMaster { id = item, name = "Printer " + tag, stock_unit_id = unit, gst_classification_id = hsn,
-                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") }));
-            string supplier = Gstin(state, "AAAS" + (char)('A' + tag[1] % 26) + digits.Substring(4, 4) + "S");
-            Invoice("PurchaseInvoice", Party("Vendor", "Supplier " + tag, supplier, state), supplier, item, unit, tax, 5, 3000, "Purchase");
-            return Invoice("SalesInvoice", Party("Customer", "Buyer " + tag, buyer, "29"), buyer, item, unit, tax, 2, 5000, "Sales");
-        }
-
-        private string Party(string master_type, string name, string gstin, string state)
-        {
-            string id = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + master_type + "&is_new_mode=true", Body(new AbIPartyMaster { id = id, name = name, gst = gstin, shipping_address_same = true,
-                billing_address = new ABAddressInfo { address = "2 Lake Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '" + state + "' limit 1") } }));
-            return id;
-        }
-
-        private string Invoice(string vtype, string party, string gstin, string item, string unit, string tax, double qty, double rate, string ledger)
-        {
-            double taxable = qty * rate;
-            var doc = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = Today, party_gst_no = gstin, gst_type = (int)AbSalesGSTType.B2B };
-            doc.party.id = party;
-            doc.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
-            doc.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
-            doc.document_billing_charges.taxable_total = taxable; doc.document_billing_charges.tax_amount_total = taxable * 0.12;
-            doc.document_billing_charges.bill_value = doc.document_billing_charges.bill_amount = taxable * 1.12;
-            var detail = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = rate, amount = taxable, taxable = taxable };
-            detail.item.id = item; detail.unit.id = unit; detail.tax.id = tax; detail.warehouse.id = doc.warehouse.id;
-            detail.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "' limit 1");
-            doc.item_detail.Add(detail);
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", Body(doc));
-            return doc.id;
-        }
-
-        private static JObject Body(object data)
-        {
-            return JObject.FromObject(data, new JsonSerializer { DateFormatHandling = DateFormatHandling.MicrosoftDateFormat });
-        }
-
-        private static string Gstin(string state, string pan)
-        {
-            return state + pan + "1Z" + GspStandIn.CheckChar(state + pan + "1Z");
+            gstin = JobDocuments.CompanyGstin(company);
+            buyer = OutsideServices.NewGstin("29");
+            string item = JobDocuments.TaxedItem(company, "8471" + string.Concat(tag.Take(4).Select(c => (char)('0' + c % 10))), "Printer " + tag, Today, OutsideServices.NewGstin(gstin.Substring(0, 2)), 5, 3000);
+            return JobDocuments.Invoice(company, "SalesInvoice", Today, JobDocuments.Party(company, "Customer", "Buyer " + tag, buyer, "29"), buyer, AbSalesGSTType.B2B, item, 2, 5000, "Sales");
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using ABGeneral;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StandIns;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -30,62 +31,21 @@ namespace Tests.Server
             return Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
         }
 
-        private static string Digits(string tag)
+        /// <summary>A taxed (12 %) item of an HSN of its own, ten of them bought from a supplier of the state ("Supplier Scanner " + tag); its id.</summary>
+        private string Item(string tag, string supplier = null)
         {
-            return string.Concat(tag.Select(c => (char)('0' + c % 10)));
+            string hsn = "8471" + string.Concat(tag.Take(4).Select(c => (char)('0' + c % 10)));
+            return JobDocuments.TaxedItem(company, hsn, "Scanner " + tag, Today, supplier ?? OutsideServices.NewGstin("27"), 10, 600);
         }
-
-        /// <summary>A taxed (12 %) item of an HSN of its own, ten of them bought from a supplier of the state; its id.</summary>
-        private string Item(string tag)
-        {
-            string hsn = Guid.NewGuid().ToString(), item = Guid.NewGuid().ToString();
-            var classification = new AbIGSTClassification { id = hsn, name = "8471" + Digits(tag).Substring(0, 4) };
-            classification.tax_detail.Add(new AbIGSTClassificationDetail { effective_from = "2024-04-01", tax_code = new AbIIDValue { id = Tax } });
-            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", Body(classification));
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", Body(new AbIItemMaster { id = item, name = "Scanner " + tag, stock_unit_id = Unit, gst_classification_id = hsn,
-                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") }));
-            string supplier = Gstin("27", "AAAS" + (char)('A' + tag[1] % 26) + Digits(tag).Substring(4, 4) + "S");
-            Invoice("PurchaseInvoice", Party("Vendor", "Supplier " + tag, supplier, "27"), supplier, item, 10, 600, "Purchase");
-            return item;
-        }
-
-        private string Tax { get { return company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1"); } }
-
-        private string Unit { get { return company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"); } }
 
         private string Party(string master_type, string name, string gstin, string state)
         {
-            string id = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + master_type + "&is_new_mode=true", Body(new AbIPartyMaster { id = id, name = name, gst = gstin, shipping_address_same = true,
-                billing_address = new ABAddressInfo { address = "2 Lake Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '" + state + "' limit 1") } }));
-            return id;
+            return JobDocuments.Party(company, master_type, name, gstin, state);
         }
 
         private string Invoice(string vtype, string party, string gstin, string item, double qty, double rate, string ledger)
         {
-            double taxable = qty * rate;
-            var doc = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = Today, party_gst_no = gstin, gst_type = (int)(gstin == "" ? AbSalesGSTType.B2C : AbSalesGSTType.B2B) };
-            doc.party.id = party;
-            doc.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
-            doc.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
-            doc.document_billing_charges.taxable_total = taxable; doc.document_billing_charges.tax_amount_total = taxable * 0.12;
-            doc.document_billing_charges.bill_value = doc.document_billing_charges.bill_amount = taxable * 1.12;
-            var detail = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = rate, amount = taxable, taxable = taxable };
-            detail.item.id = item; detail.unit.id = Unit; detail.tax.id = Tax; detail.warehouse.id = doc.warehouse.id;
-            detail.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "' limit 1");
-            doc.item_detail.Add(detail);
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", Body(doc));
-            return doc.id;
-        }
-
-        private static JObject Body(object data)
-        {
-            return JObject.FromObject(data, new JsonSerializer { DateFormatHandling = DateFormatHandling.MicrosoftDateFormat });
-        }
-
-        private static string Gstin(string state, string pan)
-        {
-            return state + pan + "1Z" + GspStandIn.CheckChar(state + pan + "1Z");
+            return JobDocuments.Invoice(company, vtype, Today, party, gstin, gstin == "" ? AbSalesGSTType.B2C : AbSalesGSTType.B2B, item, qty, rate, ledger);
         }
 
         /// <summary>The central, state and integrated tax of a saved invoice's line, as Display_Invoice gives it.</summary>
@@ -99,8 +59,8 @@ namespace Tests.Server
         [Fact]
         public void A_sale_within_the_company_state_takes_central_and_state_tax_and_one_to_another_state_integrated_tax()
         {
-            string tag = Tag(), digits = Digits(tag), item = Item(tag);
-            string local = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + digits.Substring(4, 4) + "C"), away = Gstin("29", "AAAC" + (char)('A' + tag[1] % 26) + digits.Substring(4, 4) + "C");
+            string tag = Tag(), item = Item(tag);
+            string local = OutsideServices.NewGstin("27"), away = OutsideServices.NewGstin("29");
             string within = Invoice("SalesInvoice", Party("Customer", "Pune buyer " + tag, local, "27"), local, item, 1, 1000, "Sales");
             string across = Invoice("SalesInvoice", Party("Customer", "Bengaluru buyer " + tag, away, "29"), away, item, 1, 1000, "Sales");
             Assert.Equal(new[] { 60.0, 60.0, 0 }, LineTaxes("SalesInvoice", within));
@@ -110,7 +70,7 @@ namespace Tests.Server
         [Fact]
         public void A_new_company_prints_a_sales_invoice_in_the_default_format_of_its_document_type()
         {
-            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C");
+            string tag = Tag(), buyer = OutsideServices.NewGstin("27");
             string sale = Invoice("SalesInvoice", Party("Customer", "Nashik buyer " + tag, buyer, "27"), buyer, Item(tag), 2, 1500, "Sales");
             JObject answer = company.Call("ABUtilityService", "GetDocumentPrint?voucher_id=" + sale + "&format_id=&vtype=SALES_INVOICE&copies=1&fileType=PDF&digital_signature_selected=false");
             CompanyFixture.Ok(answer);
@@ -134,14 +94,14 @@ namespace Tests.Server
         [Fact]
         public void Bank_stock_statement_values_the_stock_and_lists_what_customers_and_vendors_are_owed()
         {
-            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C"), item = Item(tag);
+            string tag = Tag(), buyer = OutsideServices.NewGstin("27"), item = Item(tag);
             Invoice("SalesInvoice", Party("Customer", "Bank buyer " + tag, buyer, "27"), buyer, item, 4, 1000, "Sales");
             JObject answer = company.Call("ABReportService", "GetStockStatementForBank?from_date=" + Today + "&to_date=" + Today + "&view_id=&action=SendEmail");
             CompanyFixture.Ok(answer);
             JToken stock = JArray.Parse((string)answer["JsonDataTable"]).Single(r => (string)r["item_name"] == "Scanner " + tag);
             Assert.Equal(6, (double)stock["closing_qty"]);
             Assert.Equal(4480, (double)JArray.Parse((string)answer["JsonDataTableExtn"]).Single(r => (string)r["Party"] == "Bank buyer " + tag)["outstanding_lc"]);
-            Assert.Equal(6720, (double)JArray.Parse((string)answer["JsonDataTableExtn2"]).Single(r => (string)r["Party"] == "Supplier " + tag)["outstanding_lc"]);
+            Assert.Equal(6720, (double)JArray.Parse((string)answer["JsonDataTableExtn2"]).Single(r => (string)r["Party"] == "Supplier Scanner " + tag)["outstanding_lc"]);
             string pdf = new string(answer["DocumentFile"].Select(b => (char)(int)b).ToArray());
             Assert.Contains("Bank buyer " + tag, pdf);
         }
@@ -159,7 +119,7 @@ namespace Tests.Server
                 return new[] { (double)b2b["data2"], (double)b2b["data3"], (double)b2b["data4"], (double)inputs["data3"], (double)inputs["data4"] };
             };
             double[] before = figures();
-            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C");
+            string tag = Tag(), buyer = OutsideServices.NewGstin("27");
             Invoice("SalesInvoice", Party("Customer", "Annual buyer " + tag, buyer, "27"), buyer, Item(tag), 2, 1500, "Sales");
             double[] after = figures();
             Assert.Equal(new[] { 3000, 180, 180, 360, 360.0 }, after.Zip(before, (a, b) => Math.Round(a - b, 2)).ToArray());
@@ -168,28 +128,20 @@ namespace Tests.Server
         [Fact]
         public void GST_portal_invoice_lists_give_a_registered_sale_and_its_purchase_under_B2B_only()
         {
-            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C");
+            string tag = Tag(), buyer = OutsideServices.NewGstin("27");
             string sale = Invoice("SalesInvoice", Party("Customer", "Portal buyer " + tag, buyer, "27"), buyer, Item(tag), 1, 2000, "Sales");
             Func<string, string, JArray> list = (op, section) => JArray.Parse(company.CallOk("ABDataService", op + "?invoice_type=" + section + "&from_date=" + Today + "&to_date=" + Today + "&gst_no=") ?? "[]");
             JToken row = list("GetGSTInterationSaleInvoiceList", "B2B").Single(r => (string)r["voucher_id"] == sale);
             Assert.Equal(new object[] { buyer, 2000.0, 240.0 }, new object[] { (string)row["gst_no"], (double)row["taxable"], (double)row["cgst"] + (double)row["sgst"] });
             Assert.DoesNotContain(list("GetGSTInterationSaleInvoiceList", "B2CS"), r => (string)r["voucher_id"] == sale);
-            Assert.Contains(list("GetGSTInterationPurchaseInvoiceList", "B2B"), r => (string)r["party_name"] == "Supplier " + tag && (double)r["taxable"] == 6000);
+            Assert.Contains(list("GetGSTInterationPurchaseInvoiceList", "B2B"), r => (string)r["party_name"] == "Supplier Scanner " + tag && (double)r["taxable"] == 6000);
         }
 
         [Fact]
         public void GSTR4_json_carries_a_purchase_from_a_registered_supplier_under_b2b()
         {
-            string gstin = company.Scalar("select vat_gst_no from ent_company where id = @c"), tag = Tag();
-            if (gstin.Length != 15)
-            {
-                gstin = Gstin("27", "AAPFU" + Digits(tag).Substring(0, 4) + "F");
-                JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
-                basic["vat_gst_no"] = gstin; basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
-                company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
-            }
-            Item(tag);
-            string supplier = Gstin("27", "AAAS" + (char)('A' + tag[1] % 26) + Digits(tag).Substring(4, 4) + "S");
+            string gstin = JobDocuments.CompanyGstin(company), tag = Tag(), supplier = OutsideServices.NewGstin("27");
+            Item(tag, supplier);
             JObject json = JObject.Parse(company.CallOk("ABReportService", "GetGSTR4Json?gstin=" + gstin + "&from_date=" + Today + "&to_date=" + Today));
             JToken inv = json["b2b"].Single(b => (string)b["ctin"] == supplier)["inv"].Single();
             JToken item = inv["itms"].Single()["itm_det"];
@@ -200,12 +152,12 @@ namespace Tests.Server
         [Fact]
         public void Voucher_lists_of_the_item_wise_registers_offer_the_sales_and_purchase_invoices()
         {
-            string tag = Tag(), buyer = Gstin("27", "AAAC" + (char)('A' + tag[0] % 26) + Digits(tag).Substring(4, 4) + "C");
+            string tag = Tag(), buyer = OutsideServices.NewGstin("27");
             string sale = Invoice("SalesInvoice", Party("Customer", "Register buyer " + tag, buyer, "27"), buyer, Item(tag), 1, 1000, "Sales");
             JObject filter = JObject.FromObject(new AbIReportFilter());
             filter["period_from"]["value"] = Today; filter["period_to"]["value"] = Today;
             Assert.Contains(JArray.Parse(company.CallOk("ABReportService", "GetVoucerListForFilter?report_type=Sales_Item", filter)), r => (string)r["voucher_id"] == sale);
-            Assert.Contains(JArray.Parse(company.CallOk("ABReportService", "GetVoucerListForFilter?report_type=Purchase_Item", filter)), r => (string)r["party_name"] == "Supplier " + tag);
+            Assert.Contains(JArray.Parse(company.CallOk("ABReportService", "GetVoucerListForFilter?report_type=Purchase_Item", filter)), r => (string)r["party_name"] == "Supplier Scanner " + tag);
         }
 
         private static readonly int DataNotFound = (int)APIReturnCode.DataNotFound;

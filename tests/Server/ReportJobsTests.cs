@@ -4,6 +4,7 @@ using ABGeneral;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StandIns;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -38,67 +39,14 @@ namespace Tests.Server
         /// </summary>
         private Sales SaveSales(bool b2c = false)
         {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant();
-            string digits = string.Concat(tag.Select(c => (char)('0' + c % 10)));
-            Sales s = new Sales { Hsn = "8471" + digits.Substring(0, 4), Buyer = Gstin("29", "AAAC" + (char)('A' + tag[0] % 26) + digits.Substring(4, 4) + "C") };
-            s.Gstin = company.Scalar("select vat_gst_no from ent_company where id = @c");
-            if (s.Gstin.Length != 15)
-            {
-                s.Gstin = Gstin("27", "AAPFU" + digits.Substring(0, 4) + "F");
-                JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
-                basic["vat_gst_no"] = s.Gstin; basic["address"]["address"] = "1 Mill Road"; basic["address"]["email"] = "";
-                company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
-            }
-            string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1"), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
-            string hsn = Guid.NewGuid().ToString(), local = Guid.NewGuid().ToString();
-            s.Item = "Laptop " + tag; s.Party = "Buyer " + tag;
-            var classification = new AbIGSTClassification { id = hsn, name = s.Hsn };
-            classification.tax_detail.Add(new AbIGSTClassificationDetail { effective_from = "2024-04-01", tax_code = new AbIIDValue { id = tax } });
-            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", Body(classification));
-            string item = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", Body(new AbIItemMaster { id = item, name = s.Item, stock_unit_id = unit, gst_classification_id = hsn,
-                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") }));
-            string supplier = s.Supplier = Gstin("27", "AAAS" + (char)('A' + tag[1] % 26) + digits.Substring(4, 4) + "S");
-            Invoice("PurchaseInvoice", Party("Vendor", "Supplier " + tag, supplier, "27", "411001"), supplier, AbSalesGSTType.B2B, item, unit, tax, 10, 2000, "Purchase");
-            string buyer = Party("Customer", s.Party, s.Buyer, "29", "560001"), walk_in = Party("Customer", "Walk-in " + tag, "", "33", "600001");
-            s.B2B = Invoice("SalesInvoice", buyer, s.Buyer, AbSalesGSTType.B2B, item, unit, tax, 2, 5000, "Sales");
-            if (b2c) s.B2C = Invoice("SalesInvoice", walk_in, "", AbSalesGSTType.B2C, item, unit, tax, 1, 3000, "Sales");
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpperInvariant(), vdate = Day.ToString("yyyy-MM-dd");
+            Sales s = new Sales { Hsn = "8471" + string.Concat(tag.Take(4).Select(c => (char)('0' + c % 10))), Buyer = OutsideServices.NewGstin("29"), Supplier = OutsideServices.NewGstin("27"),
+                Gstin = JobDocuments.CompanyGstin(company), Item = "Laptop " + tag, Party = "Buyer " + tag };
+            string item = JobDocuments.TaxedItem(company, s.Hsn, s.Item, vdate, s.Supplier, 10, 2000);
+            string buyer = JobDocuments.Party(company, "Customer", s.Party, s.Buyer, "29", "560001"), walk_in = JobDocuments.Party(company, "Customer", "Walk-in " + tag, "", "33", "600001");
+            s.B2B = JobDocuments.Invoice(company, "SalesInvoice", vdate, buyer, s.Buyer, AbSalesGSTType.B2B, item, 2, 5000, "Sales");
+            if (b2c) s.B2C = JobDocuments.Invoice(company, "SalesInvoice", vdate, walk_in, "", AbSalesGSTType.B2C, item, 1, 3000, "Sales");
             return s;
-        }
-
-        private string Party(string master_type, string name, string gstin, string state, string pin)
-        {
-            string id = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + master_type + "&is_new_mode=true", Body(new AbIPartyMaster { id = id, name = name, gst = gstin, shipping_address_same = true,
-                billing_address = new ABAddressInfo { address = "2 Lake Road", pin = pin, country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '" + state + "' limit 1") } }));
-            return id;
-        }
-
-        private string Invoice(string vtype, string party, string gstin, AbSalesGSTType gst_type, string item, string unit, string tax, double qty, double rate, string ledger)
-        {
-            double taxable = qty * rate;
-            var sale = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = Day.ToString("yyyy-MM-dd"), party_gst_no = gstin, gst_type = (int)gst_type };
-            sale.party.id = party;
-            sale.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
-            sale.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
-            sale.document_billing_charges.taxable_total = taxable; sale.document_billing_charges.tax_amount_total = taxable * 0.12;
-            sale.document_billing_charges.bill_value = sale.document_billing_charges.bill_amount = taxable * 1.12;
-            var detail = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = rate, amount = taxable, taxable = taxable };
-            detail.item.id = item; detail.unit.id = unit; detail.tax.id = tax; detail.warehouse.id = sale.warehouse.id;
-            detail.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "' limit 1");
-            sale.item_detail.Add(detail);
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", Body(sale));
-            return sale.id;
-        }
-
-        private static JObject Body(object data)
-        {
-            return JObject.FromObject(data, new JsonSerializer { DateFormatHandling = DateFormatHandling.MicrosoftDateFormat });
-        }
-
-        private static string Gstin(string state, string pan)
-        {
-            return state + pan + "1Z" + GspStandIn.CheckChar(state + pan + "1Z");
         }
 
         private static double Tax(JToken amounts)
