@@ -68,6 +68,9 @@ namespace Integration
             }
             #endregion
 
+            // A refusal comes back as Razorpay's error (code, description) with no id, as for a stakeholder.
+            if (apiStripeResponseObj.id == null)
+                return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + IntegrationConvert.ToString(apiStripeResponseObj.description));
             // The failure reason is checked before the status, so any reply carrying one fails
             // whatever its status.
             if (string.IsNullOrWhiteSpace(IntegrationConvert.ToString(apiStripeResponseObj.failure_reason)) == false)//  It has failed

@@ -65,6 +65,9 @@ public static IntegrationRetObject PayoutLink(PayoutLinkDetail info)
 				return new IntegrationRetObject(IntegrationReturnCode.Error, "unable to cast in response, Response is " + response);
 			}
 
+			// A refusal comes back as Razorpay's error (code, description) with no id, as for a stakeholder.
+			if (responseObj.id == null)
+				return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + IntegrationConvert.ToString(responseObj.description));
 			// A failure reason counts as an error whatever the status says.
 			if (!string.IsNullOrWhiteSpace(IntegrationConvert.ToString(responseObj.failure_reason)))
 			{

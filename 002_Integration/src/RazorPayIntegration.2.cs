@@ -197,7 +197,8 @@ using Newtonsoft.Json.Linq;
                     // by default. The declared length must equal the bytes actually written.
                     objReq.ContentLength = new UTF8Encoding(false).GetByteCount(dataString);
                 }
-                if (urltype != url_type.GetIFSCDetail)
+                // Only a POST carries a body (a GET with one is refused before it is sent).
+                if (objReq.Method == "POST")
                 {
                     using (var streamWriter = new StreamWriter(objReq.GetRequestStream()))
                     {

@@ -76,8 +76,8 @@ namespace Integration
         public static IntegrationRetObject RazorpayTermConditionAction(string account_id, bool accepted)
         {
             var obj = new Newtonsoft.Json.Linq.JObject();
-            
-            var response1 = postData(url_type.AcceptTermCondition, "", account_id);
+            obj["accepted"] = accepted;
+            var response1 = postData(url_type.AcceptTermCondition, obj.ToString(Newtonsoft.Json.Formatting.None), account_id);
 
 
             if (string.IsNullOrWhiteSpace(response1))

@@ -74,7 +74,7 @@ namespace StandIns
             r.Path = "/" + r.Path.TrimStart('/');
             if (r.Path.StartsWith("/taxpayerapi/") || r.Path.StartsWith("/ewaybillapi/") || r.Path.StartsWith("/eivital/") || r.Path.StartsWith("/eicore/"))
                 return Gsp.Handle(r);
-            if (r.Path.EndsWith("/payment_links") || r.Path.StartsWith("/i/"))
+            if (RazorpayStandIn.Asks(r.Path))
                 return Razorpay.Handle(r);
             if (r.Path == "/smsaspx" || r.Path == "/sms")
             {
