@@ -19,7 +19,7 @@ namespace ABServer
             // These ids are fixed before any row is built so rows can point at each other
             // whichever menu is visited first. The POS counter references the warehouse, cash
             // party and cash customer. The city references the state, and the branch and warehouse
-            // reference the state and city.
+            // reference the city and the company's state (the default state when none matched).
             var mstDefault_State = Guid.NewGuid().ToString();
             var mstDefault_City = Guid.NewGuid().ToString();
             var mstDefault_Warehouse = Guid.NewGuid().ToString();
@@ -28,8 +28,8 @@ namespace ABServer
 
             // This is filled only inside the STATE case, by matching address.state_name.
             // CUSTOMER_MASTER and PARTY_MASTER fall back to it when address.state is not a valid
-            // GUID. If either of those menus is visited before STATE, or no listed state name
-            // matches, the fallback is the empty string.
+            // GUID; BRANCH and WAREHOUSE take it as their state. If any of those menus is visited
+            // before STATE, or no listed state name matches, the fallback is the empty string.
             var spDefault_State = "";
             var sr_no = 1;
 
@@ -955,7 +955,7 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.Int,1),
                                         new QueryParamML(ParamTypeML.String,"Default"),
                                         new QueryParamML(ParamTypeML.String,CompanyBasicInfo.address.country),
-                                        new QueryParamML(ParamTypeML.Guid,mstDefault_State),
+                                        new QueryParamML(ParamTypeML.Guid,AbValidateData.IsValidGUID(spDefault_State) ? spDefault_State : mstDefault_State),
                                         new QueryParamML(ParamTypeML.Guid,mstDefault_City),
                                         new QueryParamML(ParamTypeML.String,""),
                                         new QueryParamML(ParamTypeML.String,""),
@@ -983,7 +983,7 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.Int,1),
                                         new QueryParamML(ParamTypeML.String,"Default"),
                                         new QueryParamML(ParamTypeML.String,CompanyBasicInfo.address.country),
-                                        new QueryParamML(ParamTypeML.Guid,mstDefault_State),
+                                        new QueryParamML(ParamTypeML.Guid,AbValidateData.IsValidGUID(spDefault_State) ? spDefault_State : mstDefault_State),
                                         new QueryParamML(ParamTypeML.Guid,mstDefault_City),
                                         new QueryParamML(ParamTypeML.String,""),
                                         new QueryParamML(ParamTypeML.String,""),

@@ -145,8 +145,8 @@ namespace Tests.Server
             JObject json = JObject.Parse(company.CallOk("ABReportService", "GetGSTR4Json?gstin=" + gstin + "&from_date=" + Today + "&to_date=" + Today));
             JToken inv = json["b2b"].Single(b => (string)b["ctin"] == supplier)["inv"].Single();
             JToken item = inv["itms"].Single()["itm_det"];
-            Assert.Equal(new object[] { 6720.0, "N", 6000.0, 360.0, 360.0, 0.0 },
-                new object[] { (double)inv["val"], (string)inv["rchrg"], (double)item["txval"], (double)item["camt"], (double)item["samt"], (double)item["iamt"] });
+            Assert.Equal(new object[] { 6720.0, "N", "27", 6000.0, 360.0, 360.0, 0.0 },
+                new object[] { (double)inv["val"], (string)inv["rchrg"], (string)inv["pos"], (double)item["txval"], (double)item["camt"], (double)item["samt"], (double)item["iamt"] });
         }
 
         [Fact]
