@@ -209,10 +209,10 @@ namespace ABServer
         }
 
         /// <summary>
-        /// The RazorpayX account payouts are made from: the account number of the company's
-        /// Razorpay setup.
+        /// The company's Razorpay setup payouts are made with: its keys, and the RazorpayX account
+        /// (merchant_id) they are made from.
         /// </summary>
-        static string PayoutAccount(APIExtendedData apiData, out string error)
+        static RazorPayIntegration.IntegrationSetup PayoutSetup(APIExtendedData apiData, out string error)
         {
             RazorPayIntegration.IntegrationSetup setup = GetSetup(apiData, out error);
             if (setup == null)
@@ -222,7 +222,19 @@ namespace ABServer
                 error = "RazorpayX account number (merchant_id) not set";
                 return null;
             }
-            return setup.merchant_id;
+            return setup;
+        }
+
+        /// <summary>
+        /// The statement of a RazorpayX account, read with the keys of the company's setup.
+        /// </summary>
+        internal static ABServiceRetObject GetAccountStatement(APIExtendedData apiData, string account_no)
+        {
+            string error;
+            RazorPayIntegration.IntegrationSetup setup = GetSetup(apiData, out error);
+            if (setup == null)
+                return new ABServiceRetObject(APIReturnCode.Error, error);
+            return FABDataService.ReturnFromIntegration(RazorPayIntegration.GetAccountStatement(account_no, setup.api_key, setup.secret_api_key));
         }
 
         static ABServiceRetObject Payout(APIExtendedData apiData, RazorPayIntegration.ContactDetail contact, RazorPayIntegration.FundAccountDetail fund, double amount, RazorPayIntegration.PayoutMode mode, RazorPayIntegration.PayoutPurpose purpose, string reference_id, string narration)
@@ -230,12 +242,12 @@ namespace ABServer
             if (amount <= 0)
                 return new ABServiceRetObject(APIReturnCode.Error, "Invalid Input: amount");
             string error;
-            string account_number = PayoutAccount(apiData, out error);
-            if (account_number == null)
+            RazorPayIntegration.IntegrationSetup setup = PayoutSetup(apiData, out error);
+            if (setup == null)
                 return new ABServiceRetObject(APIReturnCode.Error, error);
             RazorPayIntegration.PayoutDetail pay = new RazorPayIntegration.PayoutDetail
             {
-                account_number = account_number,
+                account_number = setup.merchant_id,
                 amount_in_paisa = Paisa(amount),
                 currency = "INR",
                 mode = mode,
@@ -243,7 +255,7 @@ namespace ABServer
                 reference_id = reference_id,
                 narration = Regex.Replace(narration ?? "", "[^A-Za-z0-9 ]", " ").Trim()
             };
-            IntegrationRetObject ret = RazorPayIntegration.PayoutComposite(contact, fund, pay);
+            IntegrationRetObject ret = RazorPayIntegration.PayoutComposite(contact, fund, pay, setup.api_key, setup.secret_api_key);
             ABLogger.LogInfo(apiData, MethodBase.GetCurrentMethod(), "Payout " + reference_id + " " + amount + ": " + ret.ReturnCode + " " + ret.Message, "RazorPay_");
             if (ret.ReturnCode != IntegrationReturnCode.Success)
                 return FABDataService.ReturnFromIntegration(ret);
@@ -346,18 +358,18 @@ namespace ABServer
         internal static ABServiceRetObject RazorpayPaymentLink(APIExtendedData apiData, string debit_gl_id, List<RazorPayIntegration.PayoutLinkDetail> details)
         {
             string error;
-            string account_number = PayoutAccount(apiData, out error);
-            if (account_number == null)
+            RazorPayIntegration.IntegrationSetup setup = PayoutSetup(apiData, out error);
+            if (setup == null)
                 return new ABServiceRetObject(APIReturnCode.Error, error);
             List<string> ids = new List<string>();
             foreach (RazorPayIntegration.PayoutLinkDetail d in details)
             {
-                d.account_number = account_number;
+                d.account_number = setup.merchant_id;
                 if (string.IsNullOrWhiteSpace(d.currency))
                     d.currency = "INR";
                 if (string.IsNullOrWhiteSpace(d.receipt_no))
                     d.receipt_no = debit_gl_id;
-                IntegrationRetObject ret = RazorPayIntegration.PayoutLink(d);
+                IntegrationRetObject ret = RazorPayIntegration.PayoutLink(d, setup.api_key, setup.secret_api_key);
                 if (ret.ReturnCode != IntegrationReturnCode.Success)
                     return FABDataService.ReturnFromIntegration(ret);
                 ids.Add(ret.Message);

@@ -587,9 +587,8 @@ namespace ABServer
             {
                 APIExtendedData apiExtData = APIExtendedData.GetExtendedData(abRet);
                 if (apiExtData == null) { return abRet; }
-                // The statement is fetched by account_no alone. apiExtData is used only to confirm
-                // a session exists and is not passed on.
-                return FABDataService.ReturnFromIntegration(RazorPayIntegration.GetAccountStatement(account_no));
+                // The statement is fetched with the keys of the company's Razorpay setup.
+                return ABRazorPayIntegration.GetAccountStatement(apiExtData, account_no);
             }
             catch (Exception ex)
             {

@@ -10,7 +10,7 @@ namespace Integration
     public static partial class RazorPayIntegration
     {
         #region --Payout
-        public static IntegrationRetObject PayoutComposite(RazorPayIntegration.ContactDetail contact_info, RazorPayIntegration.FundAccountDetail fund_info, RazorPayIntegration.PayoutDetail pay_info)
+        public static IntegrationRetObject PayoutComposite(RazorPayIntegration.ContactDetail contact_info, RazorPayIntegration.FundAccountDetail fund_info, RazorPayIntegration.PayoutDetail pay_info, string apiKey = "", string secretKey = "")
         {
             dynamic tReq = new JObject();
             tReq.account_number = pay_info.account_number;
@@ -53,7 +53,7 @@ namespace Integration
             }
 
             string req = tReq.ToString(Formatting.None);
-            string payout_response_str = RazorPayIntegration.postData(url_type.PayoutCompositeAPI, req, "", "", "", "");
+            string payout_response_str = RazorPayIntegration.postData(url_type.PayoutCompositeAPI, req, "", "", apiKey, secretKey);
 
             if (string.IsNullOrWhiteSpace(payout_response_str))
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Blank Response from Razorpay Payout");

@@ -9,7 +9,7 @@ namespace Integration
 {
 	public static partial class RazorPayIntegration
 	{
-public static IntegrationRetObject PayoutLink(PayoutLinkDetail info)
+public static IntegrationRetObject PayoutLink(PayoutLinkDetail info, string apiKey = "", string secretKey = "")
 		{
 			
 			dynamic request = new JObject();
@@ -52,7 +52,7 @@ public static IntegrationRetObject PayoutLink(PayoutLinkDetail info)
 
 			string strParam = request.ToString(Formatting.None);
 
-			var response = postData(url_type.PayoutLink, strParam);
+			var response = postData(url_type.PayoutLink, strParam, "", "", apiKey, secretKey);
 
 			if (string.IsNullOrWhiteSpace(response))
 				return new IntegrationRetObject(IntegrationReturnCode.Error, "Blank Response from Razorpay Payout");

@@ -15,12 +15,12 @@ namespace Integration
         /// Builds one table row per item in the statement reply and returns it as JSON; any failure
         /// before the loop returns an Error result with no table.
         /// </summary>
-        public static IntegrationRetObject GetAccountStatement(string account_no)
+        public static IntegrationRetObject GetAccountStatement(string account_no, string apiKey = "", string secretKey = "")
         {
             JObject joutput = new JObject();
 
-            // The unused arguments are passed as empty strings; only the account number varies.
-            string lsret = postData(url_type.GetAccountStatement, "", account_no, "", "", "");
+            // The account's keys go with the account number.
+            string lsret = postData(url_type.GetAccountStatement, "", account_no, "", apiKey, secretKey);
             if (string.IsNullOrWhiteSpace(lsret))
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Blank Response from Razorpay Get Account Statement");
 

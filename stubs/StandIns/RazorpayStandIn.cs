@@ -7,7 +7,7 @@
 // KYC documents (the file named in the request must exist) and terms (/accounts/<id>/tnc; the account is active once
 // it has a stakeholder and a product), and RazorpayX under razorpay_url: composite payouts (/payouts: contact and
 // fund account in the request), payout links (/payout-links) and the account statement (/transactions?account_number=),
-// which lists the payouts made from that account as debits. These take any Basic credentials.
+// which lists the payouts made from that account as debits. All take a key and secret (Basic auth).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,8 +73,10 @@ namespace StandIns
             }
             if (!r.Path.EndsWith("/payment_links") && !r.Path.StartsWith("/i/"))
             {
-                if (!(r.Headers["Authorization"] ?? "").StartsWith("Basic "))
-                    return Error(401, "Authentication failed");
+                string auth = r.Headers["Authorization"] ?? "";
+                string[] pair = auth.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6))).Split(new[] { ':' }, 2) : new string[0];
+                if (pair.Length != 2 || pair[0] == "" || pair[1] == "")
+                    return Error(401, "The api key provided is invalid");
                 JObject body = string.IsNullOrWhiteSpace(r.Body) ? new JObject() : JObject.Parse(r.Body);
                 return r.Path.StartsWith("/accounts") ? Account(r, body) : Payout(r, body);
             }
