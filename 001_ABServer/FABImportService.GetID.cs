@@ -12,7 +12,7 @@ namespace ABServer
         /// The id of the master of a list (the list a user picks it from) whose name or code is
         /// name (or code), under parent_id where the list has a parent (a sub item under its
         /// item, a state under its country). No name and no code: the company's default master
-        /// of that kind. Not found and with_create: a single-line master (attribute, category,
+        /// of that kind (a list of vendors and customers together has none). Not found and with_create: a single-line master (attribute, category,
         /// unit, territory, common master) is made with that name, description and misc1 and its
         /// id returned. A party or an item (dataRow: the import row, masterParty: the document it
         /// is for) needs the whole master the row carries and is not made here: the caller gets
@@ -27,7 +27,7 @@ namespace ABServer
             AbMenuMaster master_type = ABConvertBusiness.ToMenuMaster(master_list_type);
             if (name.Length == 0 && code.Length == 0)
             {
-                return master_type == AbMenuMaster.None ? string.Empty : GetDefaultMaster(apiData, null, master_type);
+                return master_type == AbMenuMaster.None || master_list_type == AbMasterListType.Vendor_Customer ? string.Empty : GetDefaultMaster(apiData, null, master_type);
             }
 
             DataTable dt;

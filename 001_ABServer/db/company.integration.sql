@@ -390,7 +390,7 @@ CREATE TABLE amazon_report_data (
   Transaction_Type varchar(250) NULL,
   Utgst_Rate decimal(20,6) NULL,
   Utgst_Tax decimal(20,6) NULL,
-  Warehouse_Id char(36) NULL,
+  Warehouse_Id varchar(250) NULL,
   hsn varchar(250) NULL,
   sku varchar(250) NULL,
   sync_state int NOT NULL DEFAULT 0,

@@ -357,6 +357,7 @@ namespace ABServer
                             string strSKU = ABConvert.ToString(drTmp["id"]);
 
                             AbIItemInfo iinfoItem = ABConvert.JsonToClass(typeof(AbIItemInfo), iinfores.JsonDataTable) as AbIItemInfo;
+                            row.posting_gl.id = iinfoItem.posting_gl_id;
 
                             row.qty = ABConvert.ToDouble(drTmp["Quantity"]) ;
                             if (ABConvert.ToDouble(drTmp["Quantity"]) != 0)
@@ -597,6 +598,7 @@ namespace ABServer
 
                             ABServiceRetObject iinfores = FABDataService.GetItemInfo(apiData, row.item.id, 0, location_id, customer_id, warehouse_id, bill.id, bill.vdate, vtype, "", "", 0, "", "", AbGetItemInfoCallingFrom.GenerateInvoice);
                             AbIItemInfo iinfoItem = ABConvert.JsonToClass(typeof(AbIItemInfo), iinfores.JsonDataTable) as AbIItemInfo;
+                            row.posting_gl.id = iinfoItem.posting_gl_id;
 
                             row.qty = detail.QuantityShipped;
                             row.rate = detail.ItemPrice;
@@ -681,6 +683,7 @@ namespace ABServer
 
                             ABServiceRetObject iinfores = FABDataService.GetItemInfo(apiData, row.item.id, 0, location_id, customer_id, warehouse_id, bill.id, bill.vdate, vtype, "", "", 0, "", "", AbGetItemInfoCallingFrom.GenerateInvoice);
                             AbIItemInfo iinfoItem = ABConvert.JsonToClass(typeof(AbIItemInfo), iinfores.JsonDataTable) as AbIItemInfo;
+                            row.posting_gl.id = iinfoItem.posting_gl_id;
 
                             row.qty = detail.QuantityShipped;
                             row.rate = detail.ItemPrice;

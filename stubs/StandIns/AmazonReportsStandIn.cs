@@ -42,6 +42,9 @@ namespace StandIns
                 return at >= from && at <= to && (type == "GET_GST_MTR_B2B_CUSTOM") == !string.IsNullOrEmpty((string)l["Buyer Name"]);
             }).ToList();
             List<string> columns = lines.SelectMany(l => l.Properties().Select(p => p.Name)).Distinct().ToList();
+            // A business report names its buyers' column even when it holds no sale.
+            if (type == "GET_GST_MTR_B2B_CUSTOM" && !columns.Contains("Buyer Name"))
+                columns.Add("Buyer Name");
             StringBuilder csv = new StringBuilder(string.Join(",", columns.Select(c => "\"" + c + "\"")) + "\n");
             foreach (JObject l in lines)
                 csv.Append(string.Join(",", columns.Select(c => "\"" + (string)l[c] + "\"")) + "\n");

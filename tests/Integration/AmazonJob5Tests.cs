@@ -1,0 +1,152 @@
+using System;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// Amazon seller jobs through the running host: the sales report uploaded from its sheet made into sales invoices
+    /// of the marketplace's party; the settlement uploaded and made into a marketplace payment voucher; the daily
+    /// reports asked for and fetched by the scheduled jobs (against the Selling Partner reports stand-in).
+    /// </summary>
+    [Collection("Company")]
+    public class AmazonJob5Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly DateTime today = DateTime.Today;
+
+        public AmazonJob5Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        /// <summary>The seller's Amazon setup, whose party takes the sales no buyer is named for.</summary>
+        private string Setup(string tag)
+        {
+            string party = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = party, name = "Amazon " + tag,
+                shipping_address_same = true, billing_address = new ABAddressInfo { address = "1 Mill Road", pin = "411001", country = "IN",
+                    state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Amazon",
+                JToken.FromObject(JsonConvert.SerializeObject(new { seller_id = "A" + tag.ToUpperInvariant(), auth_token = "amzn." + tag, party_id = party })));
+            return party;
+        }
+
+        private JObject Upload(AbUploadAmazonExcelType type, JArray rows)
+        {
+            return company.Call("ABDataService", "UploadAmazonExcel", new JObject { ["date_format"] = "dd-MM-yyyy", ["from_date"] = today.ToString("yyyy-MM-dd"),
+                ["to_date"] = today.ToString("yyyy-MM-dd"), ["json_data"] = rows.ToString(Formatting.None), ["upload_type"] = (int)type, ["vendor_type"] = (int)AbECommerceVendorType.Amazon });
+        }
+
+        private JArray Lines(string operation)
+        {
+            return JArray.Parse(company.CallOk("ABDataService", operation) ?? "[]");
+        }
+
+        [Fact]
+        public void Uploaded_sales_become_invoices_of_the_marketplace_party_and_go_again_when_deleted()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), party = Setup(tag), item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Kettle " + tag, ["mrp"] = 1180, ["sales_rate"] = 1180, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"), ["mapping_codes"] = new JArray(new JObject { ["code"] = "B0" + tag }),
+            });
+            Assert.Contains("json_data", (string)Upload(AbUploadAmazonExcelType.OrderReport, new JArray())["Message"]);
+            string day = today.ToString("dd-MM-yyyy");
+            Assert.Equal("Success", (string)Upload(AbUploadAmazonExcelType.OrderReport, new JArray(new JObject
+            {
+                ["Invoice Number"] = "IN-" + tag, ["Invoice Date"] = day, ["Transaction Type"] = "Shipment", ["Order Id"] = "405-" + tag, ["Order Date"] = day, ["Quantity"] = "2",
+                ["Asin"] = "B0" + tag, ["Ship To City"] = "Pune", ["Ship To State"] = "MAHARASHTRA", ["Ship To Postal Code"] = "411001", ["Invoice Amount"] = "2360",
+                ["Cgst Rate"] = "0.09", ["Sgst Rate"] = "0.09", ["Igst Rate"] = "0", ["Warehouse Id"] = "BOM7",
+            }))["Message"]);
+            string period = "from_date=" + today.ToString("yyyy-MM-dd") + "&to_date=" + today.ToString("yyyy-MM-dd") + "&Transaction_Type=Sales_Invoice&vendor_type=Amazon&pending_clear=";
+            JObject pending = (JObject)Lines("AmazonProcessInvoiceData?" + period + "Pending").Single(l => (string)l["Invoice_Number"] == "IN-" + tag);
+            Assert.Equal("BOM7", (string)pending["Warehouse_Id"]);
+
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            JObject made = company.Call("ABDataService", "AmazonGenerateInvoice?location_id=" + location + "&warehouse_id=&category_id=&party_id=", new JArray(new JObject { ["id"] = pending["id"] }));
+            Assert.True((int)made["ReturnCode"] == (int)APIReturnCode.Success && made["JsonDataTable"].Type == JTokenType.Null, made.ToString());
+            // The sale is invoiced to the setup's party at the amount Amazon billed, its line posted to the item's sales ledger.
+            string bill = company.Scalar("select id from tr_invoice where company_id = @c and ref_vno = 'IN-" + tag + "'");
+            Assert.Equal(party + "|405-" + tag + "|2360.000000|" + item, company.Scalar("select concat(i.party_id, '|', i.ref_no, '|', i.bill_amount, '|', d.item_id) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.id = '" + bill + "'"));
+            Assert.DoesNotContain(Lines("AmazonProcessInvoiceData?" + period + "Pending"), l => (string)l["Invoice_Number"] == "IN-" + tag);
+            Assert.Contains(Lines("AmazonProcessInvoiceData?" + period + "Clear"), l => (string)l["Invoice_Number"] == "IN-" + tag);
+            Assert.Contains(Lines("AmazonInvoiceDetail?VType=Sales_Invoice&vendor_type=Amazon"), l => (string)l["Invoice_Number"] == "IN-" + tag);
+            JObject figures = JObject.Parse(company.CallOk("ABDataService", "AmazonGetStastics?vendor_type=Amazon"));
+            Assert.True((double)figures["BookedInvMTD_Amount"] >= 2360 && (double)figures["TotalInvMTD_Amount"] >= 2360, figures.ToString());
+
+            // A second run does not invoice it twice; deleted, the sale is pending again.
+            company.CallOk("ABDataService", "AmazonGenerateInvoice?location_id=" + location + "&warehouse_id=&category_id=&party_id=", new JArray(new JObject { ["id"] = pending["id"] }));
+            Assert.Equal("1", company.Scalar("select count(*) from tr_invoice where company_id = @c and ref_vno = 'IN-" + tag + "'"));
+            company.CallOk("ABDataService", "AmazonDeleteInvoice", new JArray(bill));
+            Assert.Equal("0", company.Scalar("select count(*) from tr_invoice where id = '" + bill + "'"));
+            Assert.Contains(Lines("AmazonProcessInvoiceData?" + period + "Pending"), l => (string)l["Invoice_Number"] == "IN-" + tag);
+        }
+
+        [Fact]
+        public void Uploaded_settlement_becomes_a_marketplace_payment_voucher_until_deleted()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), party = Setup(tag), settlement = "S" + tag, day = today.ToString("dd-MM-yyyy");
+            Func<string, string, string, JObject> line = (type, order, amount) => new JObject
+            {
+                ["settlement-id"] = settlement, ["settlement-start-date"] = "", ["settlement-end-date"] = "", ["deposit-date"] = "", ["total-amount"] = "",
+                ["order-id"] = order, ["amount-type"] = type, ["amount-description"] = type, ["amount"] = amount,
+            };
+            JObject head = line("", "", "");
+            head["settlement-start-date"] = head["settlement-end-date"] = head["deposit-date"] = day;
+            head["total-amount"] = "2100";
+            // A sheet without its settlement's head line is refused.
+            Assert.Equal("GetSettlementInfo is null", (string)Upload(AbUploadAmazonExcelType.SettlementReport, new JArray(line("ItemPrice", "405-" + tag, "2360")))["Message"]);
+            JObject uploaded = Upload(AbUploadAmazonExcelType.SettlementReport, new JArray(head, line("ItemPrice", "405-" + tag, "2360"), line("ItemFees", "405-" + tag, "-236"), line("ItemTCS", "405-" + tag, "-24")));
+            Assert.True((int)uploaded["ReturnCode"] == (int)APIReturnCode.Success, uploaded.ToString());
+            Assert.Contains(Lines("AmazonGetPendingSettlement?vendor_type=Amazon"), s => (string)s["settlement_id"] == settlement && (double)s["total_amount"] == 2100);
+
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            string bank = company.Scalar("select id from mst_ledger where company_id = @c and cash_bank_type = " + (int)AbCashBankType.Cash + " limit 1");
+            company.CallOk("ABDataService", "AmazonGenerateMarketPlacePaymentVoucher?location_id=" + location + "&cash_bank_gl_id=" + bank, new JArray(settlement));
+            // The deposit is received from the marketplace's party into the cash ledger, the order's collection net of its fees and TCS.
+            string voucher = company.Scalar("select id from tr_market_place_payment where company_id = @c and ref_no = '" + settlement + "'");
+            Assert.Equal(party + "|2100.000000|" + bank, company.Scalar("select concat(party_id, '|', amount, '|', cash_bank_gl_id) from tr_market_place_payment where id = '" + voucher + "'"));
+            Assert.Equal("405-" + tag + "|2100.000000|-236.000000|-24.000000", company.Scalar("select concat(order_id, '|', settlement_amount, '|', total_charges, '|', tcs) from tr_market_place_payment_detail where vid = '" + voucher + "'"));
+            Assert.DoesNotContain(Lines("AmazonGetPendingSettlement?vendor_type=Amazon"), s => (string)s["settlement_id"] == settlement);
+
+            company.CallOk("ABDataService", "AmazonDeleteMarketPlacePaymentVoucher", new JArray(voucher));
+            Assert.Equal("0", company.Scalar("select count(*) from tr_market_place_payment where id = '" + voucher + "'"));
+            Assert.Contains(Lines("AmazonGetPendingSettlement?vendor_type=Amazon"), s => (string)s["settlement_id"] == settlement);
+        }
+
+        [Fact]
+        public void Scheduled_jobs_ask_for_yesterdays_reports_and_keep_their_sales()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            Setup(tag);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.AmazonReports.SellerId = "A" + tag.ToUpperInvariant();
+            router.AmazonReports.SalesLines.Add(new JObject
+            {
+                ["Seller Gstin"] = "27AAAAA0000A1Z5", ["Invoice Number"] = "Y" + tag, ["Invoice Date"] = today.AddDays(-1).ToString("dd-MM-yyyy"), ["Transaction Type"] = "Shipment",
+                ["Order Id"] = "O-Y" + tag, ["Quantity"] = "1", ["Sku"] = "SKU-" + tag, ["Invoice Amount"] = "118.00",
+            });
+            using (StandInServer amazon = OutsideServices.Start(company, router, "amazon_selling_partner_url"))
+            {
+                company.CallOk("ABDataService", "AmazonScheduleReportRequest");
+                JArray asked = Lines("AmazonGetPendingReportRequest");
+                string[] mine = router.AmazonReports.Reports.Values.Where(r => asked.Any(a => (string)a["request_id"] == (string)r["reportId"])).Select(r => (string)r["reportType"]).OrderBy(t => t).ToArray();
+                Assert.Equal(new[] { "GET_GST_MTR_B2B_CUSTOM", "GET_GST_MTR_B2C_CUSTOM" }, mine);
+
+                company.CallOk("ABDataService", "AmazonScheduleGetReport");
+                // Both are fetched (the business report has no sale); the consumer sale is kept.
+                Assert.DoesNotContain(Lines("AmazonGetPendingReportRequest"), a => router.AmazonReports.Reports.ContainsKey((string)a["request_id"]));
+                Assert.Equal("O-Y" + tag + "|118.000000", company.Scalar("select concat(Order_Id, '|', Invoice_Amount) from amazon_report_data where company_id = @c and Invoice_Number = 'Y" + tag + "'"));
+            }
+        }
+    }
+}
