@@ -1,0 +1,106 @@
+using System;
+using System.Linq;
+using System.Text;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Tests.Integration;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Print formats, the user's dashboard and custom report queries of the registered company, through the host.
+    /// </summary>
+    [Collection("Company")]
+    public class ReportJobs5Tests
+    {
+        private readonly CompanyFixture company;
+
+        public ReportJobs5Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private static string Query(object value)
+        {
+            return Uri.EscapeDataString(JToken.FromObject(value).ToString(Newtonsoft.Json.Formatting.None));
+        }
+
+        [Fact]
+        public void A_custom_print_format_is_saved_made_the_default_previewed_on_an_invoice_and_deleted()
+        {
+            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            string id = Guid.NewGuid().ToString(), buyer = company.Scalar("select p.name from tr_invoice i join mst_party p on p.id = i.party_id where i.id = '" + sale[0] + "'");
+            string layout = "<XtraReportsLayoutSerializer ControlType=\"DevExpress.XtraReports.UI.XtraReport\" Name=\"Counter copy\" />";
+            var format = new JObject { ["id"] = id, ["name"] = "Counter copy", ["vtype"] = 6, ["print_type"] = 2, ["predefined"] = false, ["next_format_id"] = "",
+                ["format_data"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(layout)) };
+            company.CallOk("ABUtilityService", "SavePrintFormat", format);
+            company.CallOk("ABUtilityService", "UpdateDefaultPrintFormat?entry_type=SalesInvoice&format_id=" + id);
+            JToken listed = JArray.Parse(company.CallOk("ABDataService", "GetPrintFormatList?vtype=6&sub_type=0")).Single(f => (string)f["id"] == id);
+            Assert.Equal(new object[] { "Counter copy", 1 }, new object[] { (string)listed["name"], (int)listed["is_default"] });
+            JObject detail = JObject.Parse(company.CallOk("ABUtilityService", "GetPrintFormatDetail?vtype=6&vid=&format_id=" + id));
+            Assert.Equal(layout, Encoding.UTF8.GetString(Convert.FromBase64String((string)detail["format_data"])));
+
+            JObject preview = company.Call("ABUtilityService", "GetSampleDocumentPreview?format_id=" + id + "&voucher_id=" + sale[0] + "&vtype=6");
+            string pdf = Encoding.GetEncoding("ISO-8859-1").GetString(preview["DocumentFile"].Select(b => (byte)b).ToArray());
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains(buyer, pdf);
+
+            company.CallOk("ABUtilityService", "DeleteDocumentPrintFormat?vtype=6&format_id=" + id);
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetPrintFormatList?vtype=6&sub_type=0")), f => (string)f["id"] == id);
+            format["next_format_id"] = id;
+            Assert.Contains("cannot be same", (string)company.Call("ABUtilityService", "SavePrintFormat", format)["Message"]);
+        }
+
+        [Fact]
+        public void A_user_dashboard_is_configured_shown_with_its_figures_and_widgets_and_reset()
+        {
+            string user = (string)company.LoggedIn["user_id"];
+            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            string buyer = company.Scalar("select p.name from tr_invoice i join mst_party p on p.id = i.party_id where i.id = '" + sale[0] + "'");
+            var config = new ABIDashboardConfig();
+            config.key_figure_groups.Add(new ABIDashboardConfigKeyFigureGroupDetail(1, AbDashboardKeyFigureGroup.Sales, null));
+            config.key_figure_groups.Add(new ABIDashboardConfigKeyFigureGroupDetail(2, AbDashboardKeyFigureGroup.Purchase, null));
+            config.widgets.Add(new ABIDashboardConfigWidgetDetail(1, AbDashboardWidgetType.Debtors, AbDashboardWidgetDataType.Grid, ABChartPallet.ColDodgerBlue));
+            company.CallOk("ABDataService", "SaveDashboardConfiguration?user_id=" + user + "&replicate_for_users=" + Query(new string[0]), config);
+
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "DisplayDashboardConfiguration?user_id=" + user));
+            Assert.Equal(new[] { (int)AbDashboardKeyFigureGroup.Sales, (int)AbDashboardKeyFigureGroup.Purchase, 0, 0, 0 }, shown["key_figure_groups"].Select(g => (int)g["group_type"]));
+            var filter = new JObject { ["Refresh"] = true };
+            JArray groups = JArray.Parse(company.CallOk("ABDataService", "GetDynamicDashboardKeyFigures", filter));
+            Assert.Equal(new[] { "Sales", "Purchase" }, groups.Take(2).Select(g => (string)g["Title"]));
+            Assert.All(groups[0]["KeyFigures"], f => Assert.Matches("^[1-9]", (string)f["Value"]));
+            JArray widgets = JArray.Parse(company.CallOk("ABDataService", "GetDynamicDashboardWidgets", filter));
+            Assert.Equal(11200.0, (double)JArray.Parse((string)widgets[0]["Data"]).Single(r => (string)r["name"] == buyer)["balance"]);
+
+            company.CallOk("ABDataService", "DeleteDashboardConfiguration", new JArray(user));
+            shown = JObject.Parse(company.CallOk("ABDataService", "DisplayDashboardConfiguration?user_id=" + user));
+            Assert.DoesNotContain(shown["key_figure_groups"], g => (int)g["group_type"] == (int)AbDashboardKeyFigureGroup.Sales);
+        }
+
+        [Fact]
+        public void A_custom_report_query_gives_its_columns_keeping_their_layout_and_the_filters_it_names()
+        {
+            var kept = new AbIReportColumn { name = "name", caption = "Ledger", width = 240, visible = 1 };
+            string query = "\"select name, code from mst_ledger where company_id = '" + company.CompanyId + "' and name = @ledger limit 0\"";
+            JArray columns = JArray.Parse(company.CallOk("ABUtilityService", "GetDataForQuery?column_detail=" + Query(new[] { kept }), JToken.Parse(query.Replace("@ledger", "''"))));
+            Assert.Equal(new object[] { "name", "Ledger", 240, "code", "code" },
+                new object[] { (string)columns[0]["name"], (string)columns[0]["caption"], (int)columns[0]["width"], (string)columns[1]["name"], (string)columns[1]["caption"] });
+
+            var filters = new[] { new AbIReportFilterItem { name = "ledger", sequence = 1 }, new AbIReportFilterItem { name = "branch", sequence = 2 } };
+            JArray applicable = JArray.Parse(company.CallOk("ABUtilityService", "GetFilterForQuery?filter_detail=" + Query(filters), JToken.Parse(query.Replace("@ledger", "'' or 1 = @ledger"))));
+            Assert.Equal(new[] { true, false }, applicable.Select(f => (bool)f["applicable"]));
+            Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABUtilityService", "GetDataForQuery?column_detail=" + Query(new string[0]), JToken.Parse("\"select nothing from no_table\""))["ReturnCode"]);
+        }
+
+        [Fact]
+        public void Transaction_stats_count_a_new_item_against_the_subscription()
+        {
+            Func<int> items = () => int.Parse(company.CallOk("ABDataService", "GetTransactionStats").Split('\n').Single(l => l.StartsWith("Item:")).Substring(5).Split('/')[0].Trim());
+            int before = items();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = Guid.NewGuid().ToString(), name = "Stat item " + Guid.NewGuid().ToString("N").Substring(0, 6),
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            Assert.Equal(before + 1, items());
+        }
+    }
+}
