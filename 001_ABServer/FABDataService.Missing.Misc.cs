@@ -61,10 +61,11 @@ namespace ABServer
 
         /// <summary>
         /// Calls an operation of the online service (setting service_url) with a JSON body, as the
-        /// offline program does for what only the online side keeps (SMS balances); gives the reply
-        /// text, empty when the call fails.
+        /// offline program does for what only the online side keeps (SMS balances, the Express GST
+        /// relay); gives the reply text, empty when the call fails. The body goes as it is: the
+        /// operations called read it unencrypted (the Express GST callers pass true, the others false).
         /// </summary>
-        internal static string postData(string method, string data, string service, bool encrypt)
+        internal static string postData(string method, string data, string service, bool json)
         {
             string url = ABConvert.ToString(ConfigurationManager.AppSettings["service_url"]).TrimEnd('/') + "/" + service + ".svc/" + method;
             try
@@ -73,7 +74,7 @@ namespace ABServer
                 {
                     client.Headers[HttpRequestHeader.ContentType] = "application/json";
                     client.Encoding = Encoding.UTF8;
-                    return client.UploadString(url, "POST", encrypt ? ABConvert.EncryptWebRequest(data) : data);
+                    return client.UploadString(url, "POST", data);
                 }
             }
             catch (Exception ex)

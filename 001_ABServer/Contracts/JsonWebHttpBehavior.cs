@@ -3,6 +3,8 @@
 //   text (JsonQueryStringConverter);
 // - a POST operation whose query variable the request leaves out gets that parameter's default, as a GET
 //   operation does (QueryCompletingFormatter): Mono 6.8 otherwise reads the parameter from the body a second time;
+//   where the request names none of them in its query and its body is one JSON object holding every parameter by
+//   name (the wrapped form the server's own relay posts, e.g. ExpressGST_FromFentemexServer), each is taken from it;
 // - an exception that leaves an operation is answered with HTTP 500 and its message as a JSON string
 //   (JsonErrorHandler): Mono 6.8's WebServiceHost otherwise writes a SOAP fault, fails on it and ends the process.
 using System;
@@ -17,6 +19,8 @@ using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Web;
 using System.Text;
+using System.Xml;
+using System.Xml.Linq;
 
 namespace ABServer
 {
@@ -78,10 +82,12 @@ namespace ABServer
         // the query variables as the template writes them (Mono's UriTemplate gives their names in upper case,
         // and matches a query key only in the template's case)
         private readonly string[] query_names;
+        private readonly ParameterInfo[] method_parameters;
 
-        public QueryCompletingFormatter(IDispatchMessageFormatter inner, string template, Uri base_address)
+        public QueryCompletingFormatter(IDispatchMessageFormatter inner, string template, Uri base_address, MethodInfo method = null)
         {
             this.inner = inner;
+            method_parameters = method == null ? new ParameterInfo[0] : method.GetParameters();
             this.template = new UriTemplate(template);
             this.base_address = base_address;
             int start = template.IndexOf('?');
@@ -93,9 +99,32 @@ namespace ABServer
         {
             Uri to = message.Headers.To;
             UriTemplateMatch match = to == null ? null : template.Match(base_address, to);
+            XElement wrapped = null;
             if (match != null)
             {
                 List<string> missing = query_names.Where(name => match.BoundVariables[name] == null).ToList();
+                ParameterInfo body = method_parameters.FirstOrDefault(p => !query_names.Contains(p.Name, StringComparer.OrdinalIgnoreCase));
+                if (missing.Count > 0 && missing.Count == query_names.Length && body != null && !message.IsEmpty)
+                {
+                    MessageBuffer buffer = message.CreateBufferedCopy(int.MaxValue);
+                    using (XmlDictionaryReader reader = buffer.CreateMessage().GetReaderAtBodyContents())
+                    {
+                        wrapped = XElement.Load(reader);
+                    }
+                    message = buffer.CreateMessage();
+                    if (wrapped.Element(body.Name) != null && missing.All(name => wrapped.Element(name) != null))
+                    {
+                        XElement part = new XElement(wrapped.Element(body.Name)) { Name = "root" };
+                        Message unwrapped = Message.CreateMessage(message.Version, message.Headers.Action, part.CreateReader());
+                        unwrapped.Headers.CopyHeadersFrom(message);
+                        unwrapped.Properties.CopyProperties(message.Properties);
+                        message = unwrapped;
+                    }
+                    else
+                    {
+                        wrapped = null;
+                    }
+                }
                 if (missing.Count > 0)
                 {
                     var uri = new UriBuilder(to);
@@ -106,6 +135,13 @@ namespace ABServer
                 }
             }
             inner.DeserializeRequest(message, parameters);
+            for (int i = 0; wrapped != null && i < method_parameters.Length; i++)
+            {
+                if (query_names.Contains(method_parameters[i].Name))
+                {
+                    parameters[i] = new JsonQueryStringConverter().ConvertStringToValue(wrapped.Element(method_parameters[i].Name).Value, method_parameters[i].ParameterType);
+                }
+            }
         }
 
         public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result)
@@ -155,7 +191,7 @@ namespace ABServer
             {
                 return formatter;
             }
-            return new QueryCompletingFormatter(formatter, invoke.UriTemplate, endpoint.Address.Uri);
+            return new QueryCompletingFormatter(formatter, invoke.UriTemplate, endpoint.Address.Uri, operationDescription.SyncMethod);
         }
 
         protected override void AddServerErrorHandlers(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)

@@ -88,11 +88,11 @@ namespace ABServer
 				jsonData = jsonData.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
 				// An empty or whitespace reply is reported as its own error before any attempt to
 				// parse it.
-				string jsonReturn = FABDataService.postData("ExpressGST_FromCalveRiaerver", jsonData, "ABDataService", true);
+				string jsonReturn = FABDataService.postData("ExpressGST_FromFentemexServer", jsonData, "ABDataService", true);
 
 				if (string.IsNullOrWhiteSpace(jsonReturn) == true)
 				{
-					return new ABServiceRetObject(APIReturnCode.APIError, "Blank response from ExpressGST_FromCalveRiaerver");
+					return new ABServiceRetObject(APIReturnCode.APIError, "Blank response from ExpressGST_FromFentemexServer");
 				}
 
 				retObj = ABConvert.JsonToClass(typeof(IntegrationRetObject), jsonReturn) as IntegrationRetObject;
@@ -185,11 +185,11 @@ namespace ABServer
 
 				string jsonData = ((string)request.ToString(Newtonsoft.Json.Formatting.None));
 				jsonData = jsonData.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
-				string jsonReturn = FABDataService.postData("ExpressGST_FromCalveRiaerver", jsonData, "ABDataService", true);
+				string jsonReturn = FABDataService.postData("ExpressGST_FromFentemexServer", jsonData, "ABDataService", true);
 
 				if (string.IsNullOrWhiteSpace(jsonReturn) == true)
 				{
-					return new ABServiceRetObject(APIReturnCode.APIError, "Blank response from ExpressGST_FromCalveRiaerver");
+					return new ABServiceRetObject(APIReturnCode.APIError, "Blank response from ExpressGST_FromFentemexServer");
 				}
 
 				retObjResponse = ABConvert.JsonToClass(typeof(IntegrationRetObject), jsonReturn) as IntegrationRetObject;
@@ -351,11 +351,11 @@ namespace ABServer
 
                 string jsonData = ((string)request.ToString(Newtonsoft.Json.Formatting.None));
 				jsonData = jsonData.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
-				string jsonReturn = FABDataService.postData("ExpressGST_FromCalveRiaerver", jsonData, "ABDataService", true);
+				string jsonReturn = FABDataService.postData("ExpressGST_FromFentemexServer", jsonData, "ABDataService", true);
 
 				if (string.IsNullOrWhiteSpace(jsonReturn) == true)
 				{
-					return new ABServiceRetObject(APIReturnCode.APIError, "Blank response from ExpressGST_FromCalveRiaerver");
+					return new ABServiceRetObject(APIReturnCode.APIError, "Blank response from ExpressGST_FromFentemexServer");
 				}
 
 				retObjResponse = ABConvert.JsonToClass(typeof(IntegrationRetObject), jsonReturn) as IntegrationRetObject;
@@ -485,11 +485,11 @@ namespace ABServer
 
 				string jsonData = ((string)request.ToString(Newtonsoft.Json.Formatting.None));
 				jsonData = jsonData.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
-				string jsonReturn = FABDataService.postData("ExpressGST_FromCalveRiaerver", jsonData, "ABDataService", true);
+				string jsonReturn = FABDataService.postData("ExpressGST_FromFentemexServer", jsonData, "ABDataService", true);
 
 				if (string.IsNullOrWhiteSpace(jsonReturn) == true)
 				{
-					return new ABServiceRetObject(APIReturnCode.APIError, "Blank response from ExpressGST_FromCalveRiaerver");
+					return new ABServiceRetObject(APIReturnCode.APIError, "Blank response from ExpressGST_FromFentemexServer");
 				}
 
 				retObjResponse = ABConvert.JsonToClass(typeof(IntegrationRetObject), jsonReturn) as IntegrationRetObject;

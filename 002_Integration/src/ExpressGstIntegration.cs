@@ -20,7 +20,7 @@ namespace Integration
             switch (urltype)
             {
                 case url_type.GetGSTInfo:
-                    return strURL + "/api/v1/gstportal/search/pan";
+                    return strURL + "/gstportal/search/pan";
                 case url_type.Login:
                     return strURL + "/auth/login";
                 case url_type.SignupOTP:

@@ -16,6 +16,7 @@ namespace StandIns
         public readonly WhatsAppStandIn WhatsApp = new WhatsAppStandIn();
         public readonly IndiamartStandIn Indiamart = new IndiamartStandIn();
         public readonly ExpressTdsStandIn ExpressTds = new ExpressTdsStandIn();
+        public readonly ExpressGstStandIn ExpressGst = new ExpressGstStandIn();
         public readonly IciciStandIn Icici = new IciciStandIn();
         public readonly CashfreeStandIn Cashfree = new CashfreeStandIn();
         public readonly WooCommerceStandIn WooCommerce = new WooCommerceStandIn();
@@ -39,6 +40,9 @@ namespace StandIns
             this.log = log;
             Gsp.Notify = text => Write(text);
             ExpressTds.Notify = text => Write(text);
+            ExpressGst.Notify = text => Write(text);
+            // The service's own account the server signs in with to search a PAN's registrations (ExpressGSTIntegration.GetGSTInfo).
+            ExpressGst.AddAccount("YOUR_LOGIN_ID", "YOUR_LOGIN_PASSWORD");
             Icici.Notify = text => Write(text);
         }
 
@@ -94,6 +98,8 @@ namespace StandIns
                     Write("WhatsApp to " + WhatsApp.Messages.Last().Number + ": " + WhatsApp.Messages.Last().Text);
                 return sent;
             }
+            if (r.Path.StartsWith("/expressgst/api/v1/"))
+                return ExpressGst.Handle(r);
             if (r.Path.StartsWith("/api/v1/auth/") || r.Path.StartsWith("/api/v1/deductors"))
                 return ExpressTds.Handle(r);
             if (r.Path.StartsWith("/api/Corporate/CIB/v1/"))

@@ -16,6 +16,8 @@ namespace StandIns
     {
         public string Method, Path, Query, Body;
         public NameValueCollection Headers;
+        /// <summary>The body as sent (a file in a multipart form is not text).</summary>
+        public byte[] Bytes;
     }
 
     /// <summary>What the stand-in server answers.</summary>
@@ -71,8 +73,12 @@ namespace StandIns
                     Query = ctx.Request.Url.Query,
                     Headers = ctx.Request.Headers,
                 };
-                using (StreamReader sr = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
-                    r.Body = sr.ReadToEnd();
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    ctx.Request.InputStream.CopyTo(ms);
+                    r.Bytes = ms.ToArray();
+                    r.Body = Encoding.UTF8.GetString(r.Bytes);
+                }
                 lock (Requests) Requests.Add(r);
                 Reply reply;
                 try { reply = handler(r); }
