@@ -740,10 +740,10 @@ namespace ABServer
         internal static AmazonIntegration.AmazonOrderResp  GetOrderList(APIExtendedData apiData, DateTime CreatedAfter, DateTime CreatedBefore)
         {
             string strException = "";
-            GetSetup(apiData, out strException);
+            AmazonIntegration.IntegrationSetup setup = GetSetup(apiData, out strException);
 
 
-            AmazonIntegration.AmazonOrderResp resp = new AmazonIntegration.AmazonOrderResp();
+            AmazonIntegration.AmazonOrderResp resp = AmazonIntegration.GetOrderList(setup, CreatedAfter, CreatedBefore);
 
             return resp;
         }

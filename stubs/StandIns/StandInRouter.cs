@@ -30,6 +30,7 @@ namespace StandIns
         public readonly ZohoBooksStandIn ZohoBooks = new ZohoBooksStandIn();
         public readonly VinculumStandIn Vinculum = new VinculumStandIn();
         public readonly AmazonReportsStandIn AmazonReports = new AmazonReportsStandIn();
+        public readonly AmazonOrdersStandIn AmazonOrders = new AmazonOrdersStandIn();
         public readonly LanreriaStandIn Lanreria = new LanreriaStandIn();
         public readonly CcavenueStandIn Ccavenue = new CcavenueStandIn();
         public readonly TaxpayerSearchStandIn TaxpayerSearch = new TaxpayerSearchStandIn();
@@ -122,6 +123,8 @@ namespace StandIns
                 return Vinculum.Handle(r);
             if (r.Path.StartsWith("/reports/2021-06-30/reports") || r.Path.StartsWith("/reports/2021-06-30/documents/"))
                 return AmazonReports.Handle(r);
+            if (r.Path == "/Orders/2013-09-01")
+                return AmazonOrders.Handle(r);
             if (r.Path.StartsWith("/payments/v1/") || r.Path == "/accounts/v1/statement")
                 return Hsbc.Handle(r);
             if (r.Path == "/link/create" || r.Path.EndsWith("/link/fetchTransaction") || r.Path == "/paymentservices/qr/create" || r.Path == "/v3/order/status")

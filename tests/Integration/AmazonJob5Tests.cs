@@ -38,6 +38,19 @@ namespace Tests.Integration
             return party;
         }
 
+        /// <summary>An item sold on Amazon, its ASIN (B0 and the tag) kept as its mapping code.</summary>
+        private string Item(string tag)
+        {
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Kettle " + tag, ["mrp"] = 1180, ["sales_rate"] = 1180, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"), ["mapping_codes"] = new JArray(new JObject { ["code"] = "B0" + tag }),
+            });
+            return item;
+        }
+
         private JObject Upload(AbUploadAmazonExcelType type, JArray rows)
         {
             return company.Call("ABDataService", "UploadAmazonExcel", new JObject { ["date_format"] = "dd-MM-yyyy", ["from_date"] = today.ToString("yyyy-MM-dd"),
@@ -52,13 +65,7 @@ namespace Tests.Integration
         [Fact]
         public void Uploaded_sales_become_invoices_of_the_marketplace_party_and_go_again_when_deleted()
         {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), party = Setup(tag), item = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
-            {
-                ["id"] = item, ["name"] = "Kettle " + tag, ["mrp"] = 1180, ["sales_rate"] = 1180, ["type"] = (int)AbItemType.Service,
-                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
-                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"), ["mapping_codes"] = new JArray(new JObject { ["code"] = "B0" + tag }),
-            });
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), party = Setup(tag), item = Item(tag);
             Assert.Contains("json_data", (string)Upload(AbUploadAmazonExcelType.OrderReport, new JArray())["Message"]);
             string day = today.ToString("dd-MM-yyyy");
             Assert.Equal("Success", (string)Upload(AbUploadAmazonExcelType.OrderReport, new JArray(new JObject
@@ -146,6 +153,38 @@ namespace Tests.Integration
                 // Both are fetched (the business report has no sale); the consumer sale is kept.
                 Assert.DoesNotContain(Lines("AmazonGetPendingReportRequest"), a => router.AmazonReports.Reports.ContainsKey((string)a["request_id"]));
                 Assert.Equal("O-Y" + tag + "|118.000000", company.Scalar("select concat(Order_Id, '|', Invoice_Amount) from amazon_report_data where company_id = @c and Invoice_Number = 'Y" + tag + "'"));
+            }
+        }
+
+        [Fact]
+        public void Pulled_orders_are_saved_as_sales_orders_and_invoices_of_the_customer_chosen()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), party = Setup(tag), item = Item(tag);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            AmazonOrdersStandIn.Seller seller = router.AmazonOrders.Sellers["A" + tag.ToUpperInvariant()] = new AmazonOrdersStandIn.Seller { AuthToken = "amzn.x" };
+            seller.Orders.Add(new JObject
+            {
+                ["AmazonOrderId"] = "402-" + tag, ["PurchaseDate"] = today.AddHours(9).ToString("yyyy-MM-ddTHH:mm:ss"), ["OrderStatus"] = "Shipped", ["OrderTotal"] = new JObject { ["Amount"] = "1180.00" },
+                ["ShippingAddress"] = new JObject { ["AddressLine1"] = "4 Hill Road", ["City"] = "Pune", ["PostalCode"] = "411001" },
+                ["Items"] = new JArray(new JObject { ["ASIN"] = "B0" + tag, ["Title"] = "Kettle", ["QuantityOrdered"] = "2", ["QuantityShipped"] = "2", ["ItemPrice"] = new JObject { ["Amount"] = "590.00" } }),
+            });
+            string pull = "PullOrderFromAmazon?CreatedAfter=" + today.ToString("yyyy-MM-dd") + "&CreatedBefore=" + Uri.EscapeDataString(today.ToString("yyyy-MM-dd") + " 23:59:59");
+            using (StandInServer amazon = OutsideServices.Start(company, router, "amazon_mws_url"))
+            {
+                // A token the seller did not give is refused by Amazon.
+                Assert.Contains("AccessDenied", (string)JObject.Parse(company.CallOk("ABDataService", pull))["Message"]);
+                seller.AuthToken = "amzn." + tag;
+                JObject pulled = JObject.Parse(company.CallOk("ABDataService", pull));
+                JArray orders = (JArray)pulled["lstOrders"];
+                Assert.Equal("402-" + tag + "|1180", (string)orders.Single()["ord"]["PurchaseOrderNumber"] + "|" + (double)orders.Single()["ord"]["OrderTotal"]);
+
+                string where = "location_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") + "&warehouse_id=" +
+                    company.Scalar("select id from mst_warehouse where company_id = @c limit 1") + "&customer_id=" + party;
+                Assert.Contains("vtype", (string)company.Call("ABDataService", "SaveAmazonOrder?vtype=PurchaseInvoice&" + where, orders)["Message"]);
+                company.CallOk("ABDataService", "SaveAmazonOrder?vtype=Sales_Order&" + where, orders);
+                company.CallOk("ABDataService", "SaveAmazonOrder?vtype=Sales_Invoice&" + where, orders);
+                Assert.Equal(party + "|1180.000000|" + item + "|2.000000", company.Scalar("select concat(o.party_id, '|', o.bill_amount, '|', d.item_id, '|', d.qty) from tr_order o inner join tr_order_detail d on d.vid = o.id where o.company_id = @c and o.ref_no = '402-" + tag + "'"));
+                Assert.Equal(party + "|1180.000000|402-" + tag, company.Scalar("select concat(party_id, '|', bill_amount, '|', ref_vno) from tr_invoice where company_id = @c and ref_no = '402-" + tag + "'"));
             }
         }
     }
