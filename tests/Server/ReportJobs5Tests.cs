@@ -79,6 +79,38 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Dashboard_details_give_a_customer_owing_after_a_cash_receipt_the_cash_balance_and_a_vendor_credited_for_TDS()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            string party = company.Scalar("select party_id from tr_invoice where id = '" + sale[0] + "'"), buyer = company.Scalar("select name from mst_party where id = '" + party + "'");
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1") },
+                ["narration"] = "part", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and cash_bank_type = 1 limit 1") },
+                        ["debit_credit"] = 0, ["amount_fc"] = 700.0, ["amount_lc"] = 700.0 },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = company.Scalar("select under_ledger_id from mst_party where id = '" + party + "'") },
+                        ["party"] = new JObject { ["id"] = party }, ["debit_credit"] = 1, ["amount_fc"] = 700.0, ["amount_lc"] = 700.0 }),
+            });
+            JObject debtors = JObject.Parse(company.CallOk("ABDataService", "GetDashboardWidgetDataNew?widget_type=" + AbDashboardWidgetType.Debtors, new JObject { ["Refresh"] = true }));
+            JArray owing = JArray.Parse((string)debtors["Data"]);
+            Assert.Equal(10500.0, (double)owing.Single(r => (string)r["name"] == buyer)["balance"]);
+            JArray watch = JArray.Parse(company.CallOk("ABDataService", "GetDataCustomerOnWatch"));
+            Assert.Equal(owing.Take(10).Select(r => (string)r["name"] + (double)r["balance"]), watch.Select(r => (string)r["name"] + (double)r["balance"]));
+
+            JObject cash = company.Call("ABDataService", "GetDashboardDataCashBankDetail");
+            double ledgers = JArray.Parse(CompanyFixture.Ok(cash)).Where(r => (string)r["type"] == "Cash").Sum(r => (double)r["amount"]);
+            double total = (double)JArray.Parse((string)cash["JsonDataTableExtn"]).Single(r => (string)r["type"] == "Cash")["amount"];
+            Assert.True(total >= 700 && total == ledgers, cash.ToString());
+
+            JobDocuments.TaxedItem(company, "8471" + (1000 + tag[0] % 9000), "Tds " + tag, today, OutsideServices.NewGstin("27"), 10, 600);
+            JArray vendors = JArray.Parse(company.CallOk("ABDataService", "GetTDSDashboard?type=ByVendors&fin_year=2000&from_date=" + today + "&to_date=" + today));
+            Assert.Equal(6720.0, (double)vendors.Single(r => (string)r["party_name"] == "Supplier Tds " + tag)["credit_amount"]);
+        }
+
+        [Fact]
         public void A_custom_report_query_gives_its_columns_keeping_their_layout_and_the_filters_it_names()
         {
             var kept = new AbIReportColumn { name = "name", caption = "Ledger", width = 240, visible = 1 };
