@@ -17,6 +17,7 @@ namespace StandIns
         public readonly IndiamartStandIn Indiamart = new IndiamartStandIn();
         public readonly ExpressTdsStandIn ExpressTds = new ExpressTdsStandIn();
         public readonly ExpressGstStandIn ExpressGst = new ExpressGstStandIn();
+        public readonly NepalCbmsStandIn NepalCbms = new NepalCbmsStandIn();
         public readonly IciciStandIn Icici = new IciciStandIn();
         public readonly CashfreeStandIn Cashfree = new CashfreeStandIn();
         public readonly WooCommerceStandIn WooCommerce = new WooCommerceStandIn();
@@ -135,6 +136,8 @@ namespace StandIns
                 return TaxpayerSearch.Handle(r);
             if (r.Path == "/apis/servlet/DoWebTrans")
                 return Ccavenue.Handle(r);
+            if (NepalCbmsStandIn.Asks(r.Path))
+                return NepalCbms.Handle(r);
             if (LanreriaStandIn.Asks(r.Path))
                 return Lanreria.Handle(r);
             if (IfscStandIn.Asks(r.Path))
