@@ -423,7 +423,7 @@ namespace ABServer
                 "select i.id, i.vtype, i.vno, i.vdate, i.branch_id, i.party_id, (select x.name from mst_party x where x.id = i.party_id) as party_name, i.bill_value, " +
                 " i.item_misc1_total, i.item_misc2_total, i.item_misc3_total, i.misc1_rate, i.misc1_value, i.misc2_rate, i.misc2_value, i.misc3_rate, i.misc3_value, " +
                 " i.taxable_total, i.tax_amount_total, i.round_off, i.bill_amount from tr_invoice i where i.enterprise_id = @0 and i.company_id = @1 " +
-                " and i.vtype in (" + (int)AbMenuMaster.SalesInvoice + ", " + (int)AbMenuMaster.POSInvoice + ") and date(i.vdate) between date(@2) and date(@3) " +
+                " and i.vtype in (" + (int)AbMenuMaster.Sales + ", " + (int)AbMenuMaster.SalesInvoice + ", " + (int)AbMenuMaster.POSInvoice + ") and date(i.vdate) between date(@2) and date(@3) " +
                 " and ifnull(i.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4 order by i.vdate, i.num"));
             // The materials a job worker consumed for issued material (@2 quoted documents), as
             // extra lines of their e-way bills.

@@ -79,9 +79,35 @@ namespace ABServer
         private static ABServiceRetObject InvoicePosting(APIExtendedData apiData, AbMenuMaster VType, AbIInvoice invoice, AbDebitCredit party_side, AbIIDValue party_gl, List<AbIFinancialPosting> lstPosting)
         {
             AbDebitCredit item_side = ABConvertBusiness.ReverseDebitCredit(party_side);
+            bool supplier = ABConvertBusiness.IsSupplierCase(VType);
+            List<ABBillingSetup> item_wise = supplier ? ServerStatic.GetCompanyPurchaseSetup(apiData).billing_setup_item_wise : ServerStatic.GetCompanySalesSetup(apiData).billing_setup_item_wise;
+            List<ABBillingSetup> document_wise = supplier ? ServerStatic.GetCompanyPurchaseSetup(apiData).billing_setup_document_wise : ServerStatic.GetCompanySalesSetup(apiData).billing_setup_document_wise;
+            // A charge with a posting ledger of its own goes to that ledger (GetSalesPurchaseAmount leaves
+            // it out of the line): item-wise ones by line, document-wise ones for the document's total.
+            var charges = new List<Tuple<ABBillingSetup, double, string>>();
             foreach (AbItemDetail item in invoice.item_detail ?? new List<AbItemDetail>())
             {
-                double amount = GetSalesPurchaseAmount(VType, invoice, item, null, null);
+                double[] values = { item.misc1_value, item.misc2_value, item.misc3_value };
+                for (int i = 0; i < 3; i++) charges.Add(Tuple.Create(GetBillingSetup(item_wise, document_wise, i), values[i], item.id));
+            }
+            AbIDocumentBillingCharges bc = invoice.document_billing_charges;
+            double[] totals = bc == null ? new double[3] : new[] { bc.misc1_value, bc.misc2_value, bc.misc3_value };
+            for (int i = 0; i < 3; i++) charges.Add(Tuple.Create(GetBillingSetup(item_wise, document_wise, i + 3), totals[i], ""));
+            foreach (var charge in charges.Where(c => c.Item1 != null && c.Item2 != 0 && ABConvert.ToGuid(c.Item1.posting_gl) != Guid.Empty))
+            {
+                AbIFinancialPosting posting = new AbIFinancialPosting();
+                double value = charge.Item1.add_deduct == ABBillSetupAddDeduct.Deduct ? -Math.Abs(charge.Item2) : charge.Item2;
+                posting.SetAmount(value, invoice.conversion_rate, item_side, invoice.currency_code);
+                posting.gl.SetValue(charge.Item1.posting_gl, charge.Item1.caption);
+                posting.detail_id = charge.Item3;
+                posting.contra_glid = party_gl.id;
+                posting.contra_party_id = invoice.party.id;
+                posting.remark = invoice.remark;
+                lstPosting.Add(posting);
+            }
+            foreach (AbItemDetail item in invoice.item_detail ?? new List<AbItemDetail>())
+            {
+                double amount = GetSalesPurchaseAmount(VType, invoice, item, item_wise, document_wise);
                 if (amount == 0) continue;
                 LedgerParty lp = GetSalesPurchaseGL(apiData, VType, invoice, item);
                 if (ABConvert.ToGuid(lp.ledger.id) == Guid.Empty)

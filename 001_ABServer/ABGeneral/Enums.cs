@@ -206,12 +206,12 @@ namespace ABGeneral
         Quantity = 4,
         Taxable = 5,
         under_advalaorum = 6,
-        bill = 7,
-        grand_pack_qty = 8,
-        item_wise_amount = 9,
-        pack_qty = 10,
-        qty = 11,
-        taxable_total = 12,
+        bill = Amount,
+        grand_pack_qty = GPack_Quantity,
+        item_wise_amount = AccumulatedAmount,
+        pack_qty = Pack_Quantity,
+        qty = Quantity,
+        taxable_total = Taxable,
     }
 
     public enum ABBillingSetupCalculationType
@@ -227,10 +227,10 @@ namespace ABGeneral
     public enum ABBillingSetupType
     {
         ItemWise = 0,
-        PurchaseVoucher = 1,
-        SalesVoucher = 2,
         PurchaseDocument = 3,
+        PurchaseVoucher = PurchaseDocument,
         SalesDocument = 4,
+        SalesVoucher = SalesDocument,
     }
 
     public enum ABBudgetActionType

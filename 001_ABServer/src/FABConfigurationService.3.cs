@@ -292,6 +292,7 @@ namespace ABServer
                         objBillSetup.slab_based_on = (ABItemMiscSlabBasedOn)ABConvert.ToInt32(dr["slab_based_on"]);
                         objBillSetup.rate_based_on = (ABBillingSetupRateBasedOn)ABConvert.ToInt32(dr["rate_based_on"]);
                         objBillSetup.rate = ABConvert.ToDouble(dr["rate"]);
+                        objBillSetup.is_applicable = true;
                         billing_setup_document_wise.Add(objBillSetup);
                     }
                 }
@@ -313,6 +314,7 @@ namespace ABServer
                         objBillSetup.slab_based_on = (ABItemMiscSlabBasedOn)ABConvert.ToInt32(dr["slab_based_on"]);
                         objBillSetup.rate_based_on = (ABBillingSetupRateBasedOn)ABConvert.ToInt32(dr["rate_based_on"]);
                         objBillSetup.rate = ABConvert.ToDouble(dr["rate"]);
+                        objBillSetup.is_applicable = true;
                         billing_setup_item_wise.Add(objBillSetup);
                     }
                 }

@@ -310,13 +310,13 @@ namespace ABServer
 
             int line = 0;
 
-            // Stored billing rows of the ItemWise setup type are cleared before the lists are
+            // Stored billing rows of the purchase document setup type are cleared before the lists are
             // written again.
             lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.DeleteAllBillingSetup,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, company_id),
-                    new QueryParamML(ParamTypeML.Int, ABBillingSetupType.ItemWise.GetHashCode())
+                    new QueryParamML(ParamTypeML.Int, ABBillingSetupType.PurchaseDocument.GetHashCode())
                 }));
 
             // Line numbers count every entry, including ones with blank captions, so a blank
@@ -334,7 +334,7 @@ namespace ABServer
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, company_id),
-                            new QueryParamML(ParamTypeML.Int, ABBillingSetupType.ItemWise.GetHashCode()),
+                            new QueryParamML(ParamTypeML.Int, ABBillingSetupType.PurchaseDocument.GetHashCode()),
                             new QueryParamML(ParamTypeML.Int, line),
                             new QueryParamML(ParamTypeML.String, b.caption, 45),
                             new QueryParamML(ParamTypeML.Int, 1),
@@ -364,7 +364,7 @@ namespace ABServer
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, company_id),
-                            new QueryParamML(ParamTypeML.Int, ABBillingSetupType.ItemWise.GetHashCode()),
+                            new QueryParamML(ParamTypeML.Int, ABBillingSetupType.PurchaseDocument.GetHashCode()),
                             new QueryParamML(ParamTypeML.Int, line),
                             new QueryParamML(ParamTypeML.String, b.caption, 45),
                             new QueryParamML(ParamTypeML.Int, 0),

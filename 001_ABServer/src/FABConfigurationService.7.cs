@@ -208,7 +208,7 @@ namespace ABServer
             lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteCommon,
               new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
               new QueryParamML(ParamTypeML.Guid, company_id, 0),
-              new QueryParamML(ParamTypeML.Int, (int)ABBillingSetupType.ItemWise, 0)
+              new QueryParamML(ParamTypeML.Int, (int)ABBillingSetupType.SalesDocument, 0)
               ));
             // The sequence is 1-based and counts within each charge list on its own.
             int seq = 0;
@@ -223,7 +223,7 @@ namespace ABServer
                                      new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                                      new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
                                      new QueryParamML(ParamTypeML.Guid, company_id, 0),
-                                     new QueryParamML(ParamTypeML.Int, (int)ABBillingSetupType.ItemWise, 0),
+                                     new QueryParamML(ParamTypeML.Int, (int)ABBillingSetupType.SalesDocument, 0),
                                      new QueryParamML(ParamTypeML.Int, seq, 0),
                                      new QueryParamML(ParamTypeML.String, af.caption, 45),
                                      new QueryParamML(ParamTypeML.Int, 1, 0),
@@ -249,7 +249,7 @@ namespace ABServer
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                                     new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
                                     new QueryParamML(ParamTypeML.Guid, company_id, 0),
-                                    new QueryParamML(ParamTypeML.Int, (int)ABBillingSetupType.ItemWise, 0),
+                                    new QueryParamML(ParamTypeML.Int, (int)ABBillingSetupType.SalesDocument, 0),
                                     new QueryParamML(ParamTypeML.Int, seq, 0),
                                     new QueryParamML(ParamTypeML.String, af.caption, 45),
                                     new QueryParamML(ParamTypeML.Int, 0, 0),
