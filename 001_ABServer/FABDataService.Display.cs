@@ -230,6 +230,8 @@ namespace ABServer
             List<DataRow> line_rows = ds.Tables.Cast<DataTable>().SelectMany(t => t.Rows.Cast<DataRow>())
                 .Where(r => r.Table.Columns.Contains("det_id") && AbValidateData.IsValidGUID(ABConvert.ToString(r["det_id"]))).ToList();
             FieldInfo fLines = DocumentLineField(typeof(T));
+            // Lines on ledgers (gl_id) are the ledger lines of a document that has item lines beside them (an expense journal).
+            if (line_rows.Count > 0 && line_rows[0].Table.Columns.Contains("gl_id") && typeof(T).GetField("ledger_detail") != null) fLines = typeof(T).GetField("ledger_detail");
             if (fLines != null)
             {
                 Type line_type = fLines.FieldType.GetGenericArguments()[0];

@@ -452,6 +452,9 @@ namespace ABServer
                     return DataAccess.SetQuerySubType.DeleteEmployeeLateEarlyRule;
                 case AbMenuMaster.Attachment:
                     return DataAccess.SetQuerySubType.DeleteGeneralAttachment;
+                case AbMenuMaster.MenuOpeningBillsOutstandingCustomer:
+                case AbMenuMaster.MenuOpeningBillsOutstandingSupplier:
+                    return DataAccess.SetQuerySubType.DeleteEtOpeningBillsOutstanding;
             }
             // Every name the type goes by, as the enum spells them.
             foreach (string name in Enum.GetNames(typeof(AbMenuMaster)).Where(n => (AbMenuMaster)Enum.Parse(typeof(AbMenuMaster), n) == master_type))

@@ -1035,7 +1035,7 @@ namespace ABGeneral
         PRICE_LEVEL_MASTER = 2355,
         PROMOTION_MASTER = 2356,
         PROSPECT_MASTER = 2357,
-        PartyBalance = 2358,
+        PartyBalance = AdhocAdjustment,
         PartyGroup = 2359,
         PartyRateList = 2360,
         ProjectBuilder = null_work_site_master, // the sites of projects (mst_work_site.master_type)

@@ -3774,8 +3774,8 @@ namespace ABGeneral
 
     public enum AbUnadjustBillPayment
     {
-        Payment = 0,
         UNADJUST_PAYMENT = 1,
+        Payment = UNADJUST_PAYMENT,
     }
 
     public enum AbUpdateAttendanceType
