@@ -1030,9 +1030,9 @@ namespace ABServer
                 {
                     case PowerBIReportType.SalesRegister:
                     case PowerBIReportType.PurchaseRegister:
-                        AbModules module = report_type == PowerBIReportType.SalesRegister ? AbModules.Sales : AbModules.PURCHASE;
+                        AbSalesPurchase side = report_type == PowerBIReportType.SalesRegister ? AbSalesPurchase.Sales : AbSalesPurchase.Purchase;
                         List<int> vtypes = Enum.GetValues(typeof(AbMenuMaster)).Cast<AbMenuMaster>().Distinct()
-                            .Where(v => FABUtilityService.GetTableName(v) == "tr_invoice" && v.ToModuleType() == module).Select(v => v.GetHashCode()).Distinct().ToList();
+                            .Where(v => FABUtilityService.GetTableName(v) == "tr_invoice" && v.GetSalesOrPurchase() == side).Select(v => v.GetHashCode()).Distinct().ToList();
                         if (vtypes.Count == 0) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
                         query = "select i.vno, i.vdate, i.vtype, p.name as party_name, l.name as location_name, i.currency_code, i.taxable_total, i.tax_amount_total, i.bill_amount "
                             + "from tr_invoice i left outer join mst_party p on p.id = i.party_id left outer join mst_location l on l.id = i.branch_id "

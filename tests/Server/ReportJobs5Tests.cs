@@ -126,6 +126,24 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Reporting_feeds_give_a_new_sale_by_company_code_in_the_sales_register_and_to_a_signed_in_outside_tool()
+        {
+            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            string code = company.Scalar("select code from enterprise.ent_company where id = @c");
+            JArray register = JArray.Parse(company.CallOk("ABDataService", "GetPowerBIReportData?comapny_code=" + code + "&report_type=SalesRegister&max_rec=60000"));
+            JToken row = register.Single(r => (string)r["vno"] == sale[1] && (int)r["vtype"] == (int)AbMenuMaster.SalesInvoice);
+            Assert.Equal(new[] { 10000.0, 11200.0 }, new[] { (double)row["taxable_total"], (double)row["bill_amount"] });
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetPowerBIReportData?comapny_code=" + code + "&report_type=PurchaseRegister&max_rec=60000") ?? "[]"), r => (string)r["vno"] == sale[1] && (int)r["vtype"] == (int)AbMenuMaster.SalesInvoice);
+            Assert.Contains("comapny_code", (string)company.Call("ABDataService", "GetPowerBIReportData?comapny_code=X" + code + "&report_type=SalesRegister&max_rec=1")["Message"]);
+
+            var request = new JObject { ["user_name"] = company.Email, ["password"] = CompanyFixture.Password, ["company_code"] = code, ["master_type"] = (int)AbMenuMaster.SalesInvoice };
+            JArray lines = JArray.Parse(company.CallOk("ABDataService", "GetDataForMagenta", request));
+            Assert.Contains(lines, r => (string)r["master_id"] == sale[0] && (string)r["billno"] == sale[1]);
+            request["password"] = "wrong";
+            Assert.Contains("Password", (string)company.Call("ABDataService", "GetDataForMagenta", request)["Message"]);
+        }
+
+        [Fact]
         public void Transaction_stats_count_a_new_item_against_the_subscription()
         {
             Func<int> items = () => int.Parse(company.CallOk("ABDataService", "GetTransactionStats").Split('\n').Single(l => l.StartsWith("Item:")).Substring(5).Split('/')[0].Trim());
