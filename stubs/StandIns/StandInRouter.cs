@@ -32,6 +32,7 @@ namespace StandIns
         public readonly VinculumStandIn Vinculum = new VinculumStandIn();
         public readonly AmazonReportsStandIn AmazonReports = new AmazonReportsStandIn();
         public readonly AmazonOrdersStandIn AmazonOrders = new AmazonOrdersStandIn();
+        public readonly GeminiStandIn Gemini = new GeminiStandIn();
         public readonly LanreriaStandIn Lanreria = new LanreriaStandIn();
         public readonly CcavenueStandIn Ccavenue = new CcavenueStandIn();
         public readonly TaxpayerSearchStandIn TaxpayerSearch = new TaxpayerSearchStandIn();
@@ -140,6 +141,8 @@ namespace StandIns
                 return NepalCbms.Handle(r);
             if (LanreriaStandIn.Asks(r.Path))
                 return Lanreria.Handle(r);
+            if (GeminiStandIn.Asks(r.Path))
+                return Gemini.Handle(r);
             if (IfscStandIn.Asks(r.Path))
                 return Ifsc.Handle(r);
             if (ConsumerFinanceStandIn.Asks(r.Path))

@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// A bank statement file read into statement lines through the company's Gemini setup (against the Gemini stand-in).
+    /// </summary>
+    [Collection("Company")]
+    public class BankStatementJob5Tests
+    {
+        private readonly CompanyFixture company;
+
+        public BankStatementJob5Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        [Fact]
+        public void Bank_statement_file_is_read_into_its_lines_with_the_company_key()
+        {
+            var router = new StandInRouter(Console.Out);
+            router.Gemini.Keys.Add("gm-key-5");
+            JObject file = new JObject
+            {
+                ["file_name"] = "statement.txt",
+                ["base64string_attachment"] = Convert.ToBase64String(Encoding.UTF8.GetBytes("Date,Type,Amount,Cheque,Narration,Ref\n02/12/2026,CR,4500.00,,NEFT ASHA TRADERS,N1234\n03/12/2026,DR,25,,CHARGES,C77\n")),
+            };
+            using (StandInServer gemini = OutsideServices.Start(company, router, "gemini_url"))
+            {
+                Func<string, JObject> read = key =>
+                {
+                    company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=GeminiAgent", JToken.FromObject(JsonConvert.SerializeObject(new { api_key = key })));
+                    return company.Call("ABDataService", "GetBankStatementThroughGemini", file);
+                };
+                JArray lines = JArray.Parse(CompanyFixture.Ok(read("gm-key-5")));
+                Assert.Equal("02/12/2026 1 4500 N1234|03/12/2026 0 25 C77", string.Join("|", lines.Select(l => (string)l["txn_date"] + " " + (int)l["debit_credit"] + " " + (double)l["amount"] + " " + (string)l["trans_id"])));
+                Assert.Contains("API key not valid", (string)read("gm-other")["Message"]);
+            }
+        }
+    }
+}
