@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.ServiceModel.Web;
 using System.Threading;
 
@@ -45,6 +48,7 @@ namespace ABServer.Host
                     var host = new WebServiceHost(service[0], url);
                     ServiceEndpoint endpoint = host.AddServiceEndpoint(service[1], JsonWebHttpBinding.Create(), "");
                     endpoint.Behaviors.Add(new JsonWebHttpBehavior());
+                    endpoint.Behaviors.Add(new QueryValueBehavior());
                     host.Open();
                     hosts.Add(host);
                     Console.WriteLine(service[0].Name + " listening at " + url);
@@ -107,6 +111,72 @@ namespace ABServer.Host
                     host.Abort();
                 }
             }
+        }
+    }
+
+    /// <summary>
+    /// Mono 6.8's UriTemplate unescapes the whole query before it splits it at '&' and '=', so a value holding an
+    /// escaped '=' or '&' (a base64 text, an encrypted key) reached the operation cut short. This reads each query
+    /// value of the request again, split first and unescaped after, and hands it on as the parameter.
+    /// </summary>
+    internal class QueryValueBehavior : IEndpointBehavior
+    {
+        public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+        {
+            foreach (DispatchOperation operation in endpointDispatcher.DispatchRuntime.Operations)
+            {
+                OperationDescription description = endpoint.Contract.Operations.Find(operation.Name);
+                string template = description?.Behaviors.Find<WebGetAttribute>()?.UriTemplate ?? description?.Behaviors.Find<WebInvokeAttribute>()?.UriTemplate;
+                if (template != null && template.Contains("?") && operation.Formatter != null)
+                {
+                    operation.Formatter = new QueryValueFormatter(operation.Formatter, template, description.Messages[0].Body.Parts.ToList());
+                }
+            }
+        }
+
+        public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters) { }
+        public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime) { }
+        public void Validate(ServiceEndpoint endpoint) { }
+    }
+
+    internal class QueryValueFormatter : IDispatchMessageFormatter
+    {
+        private readonly IDispatchMessageFormatter inner;
+        private readonly Dictionary<string, int> index = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<MessagePartDescription> parts;
+        private readonly QueryStringConverter converter = new JsonQueryStringConverter();
+
+        public QueryValueFormatter(IDispatchMessageFormatter inner, string template, List<MessagePartDescription> parts)
+        {
+            this.inner = inner;
+            this.parts = parts;
+            foreach (string pair in template.Substring(template.IndexOf('?') + 1).Split('&').Where(pair => pair.Contains("={")))
+            {
+                string variable = pair.Substring(pair.IndexOf('=') + 2).TrimEnd('}');
+                int at = parts.FindIndex(part => string.Equals(part.Name, variable, StringComparison.OrdinalIgnoreCase));
+                if (at >= 0)
+                {
+                    index[pair.Substring(0, pair.IndexOf('='))] = at;
+                }
+            }
+        }
+
+        public void DeserializeRequest(Message message, object[] parameters)
+        {
+            inner.DeserializeRequest(message, parameters);
+            foreach (string pair in (message.Headers.To?.Query ?? "").TrimStart('?').Split('&'))
+            {
+                int eq = pair.IndexOf('=');
+                if (eq > 0 && index.TryGetValue(Uri.UnescapeDataString(pair.Substring(0, eq)), out int at))
+                {
+                    parameters[at] = converter.ConvertStringToValue(Uri.UnescapeDataString(pair.Substring(eq + 1)), parts[at].Type);
+                }
+            }
+        }
+
+        public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result)
+        {
+            return inner.SerializeReply(messageVersion, parameters, result);
         }
     }
 }
