@@ -406,7 +406,7 @@ namespace ABServer
 			}
 			else
 			{
-				return FABDataService.GetShortList(null, AbMasterListType.WhatsAppTemplate, new_id);
+				return FABDataService.GetShortList(null, AbMasterListType.MessageTemplate, new_id);
 			}
 		}
 

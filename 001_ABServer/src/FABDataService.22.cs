@@ -239,7 +239,7 @@ namespace ABServer
                             // The template query gets no enterprise or company parameters, so this
                             // scoping must live in the condition text.
                             str_condition = str_condition + " and enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' ";
-                            str_condition = str_condition + " and mode = " + ABCommunicationMode.All.GetHashCode();
+                            str_condition = str_condition + " and mode = " + ABCommunicationMode.WhatsApp.GetHashCode();
                         }
                         else if (master_list_type == AbMasterListType.SMSTemplate)
                         {
