@@ -36,6 +36,7 @@ namespace StandIns
         public readonly LanreriaStandIn Lanreria = new LanreriaStandIn();
         public readonly CcavenueStandIn Ccavenue = new CcavenueStandIn();
         public readonly TaxpayerSearchStandIn TaxpayerSearch = new TaxpayerSearchStandIn();
+        public readonly TextToSpeechStandIn TextToSpeech = new TextToSpeechStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -149,6 +150,8 @@ namespace StandIns
                 return ConsumerFinance.Handle(r);
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
+            if (r.Path == "/v1/text:synthesize")
+                return TextToSpeech.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };
         }
     }
