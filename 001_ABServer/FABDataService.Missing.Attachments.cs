@@ -219,10 +219,12 @@ namespace ABServer
 
         /// <summary>
         /// The service's own folder for a kind of file (temporary files, print formats, exports,
-        /// ...): a folder of that name beside the program, made when missing.
+        /// ...): a folder of that name beside the program, made when missing. A mailed document link
+        /// (temp_url_access_file) shows the PDF its print left in the temporary PDF folder.
         /// </summary>
         internal static string GetServiceSubDirectoryPath(AbFilePath path_type)
         {
+            if (path_type == AbFilePath.temp_url_access_file) path_type = AbFilePath.ABTempPDFPath;
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, path_type.ToString());
             if (!Directory.Exists(path)) Directory.CreateDirectory(path);
             return path;
