@@ -31,6 +31,7 @@ CREATE TABLE ab_accounts (
   status_name varchar(45) NULL,
   closure_remark varchar(200) NULL,
   closure_reason int NOT NULL DEFAULT 0,
+  closure_date datetime NULL,
   accounts_manager_id char(36) NULL,
   utm_source varchar(50) NULL,
   utm_medium varchar(50) NULL,
