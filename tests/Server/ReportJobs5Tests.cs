@@ -111,6 +111,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Dashboard_counts_an_item_below_its_minimum_level_until_it_is_bought()
+        {
+            Func<int> below = () => (int)JObject.Parse(company.CallOk("ABDataService", "GetDashboardDataAdditional", new JObject { ["Refresh"] = true }))["item_with_min_level_count"];
+            int before = below();
+            string item = Guid.NewGuid().ToString(), tag = item.Substring(0, 6), gstin = OutsideServices.NewGstin("27");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Low stock " + tag, minimum_level = 5,
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            Assert.Equal(before + 1, below());
+            JobDocuments.Invoice(company, "PurchaseInvoice", DateTime.Today.ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Stockist " + tag, gstin, "27"), gstin, AbSalesGSTType.B2B, item, 10, 100, "Purchase");
+            Assert.Equal(before, below());
+        }
+
+        [Fact]
         public void A_custom_report_query_gives_its_columns_keeping_their_layout_and_the_filters_it_names()
         {
             var kept = new AbIReportColumn { name = "name", caption = "Ledger", width = 240, visible = 1 };
