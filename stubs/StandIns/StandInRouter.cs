@@ -37,6 +37,7 @@ namespace StandIns
         public readonly CcavenueStandIn Ccavenue = new CcavenueStandIn();
         public readonly TaxpayerSearchStandIn TaxpayerSearch = new TaxpayerSearchStandIn();
         public readonly TextToSpeechStandIn TextToSpeech = new TextToSpeechStandIn();
+        public readonly EasyEcomStandIn EasyEcom = new EasyEcomStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -122,6 +123,8 @@ namespace StandIns
                 return Shopify.AccessToken(r);
             if (r.Path.StartsWith("/api/v3/"))
                 return ZohoBooks.Handle(r);
+            if (EasyEcomStandIn.Asks(r.Path))
+                return EasyEcom.Handle(r);
             if (r.Path == "/RestWS/api/eretail/v3/order/orderInvoice")
                 return Vinculum.Handle(r);
             if (r.Path.StartsWith("/reports/2021-06-30/reports") || r.Path.StartsWith("/reports/2021-06-30/documents/"))
