@@ -132,26 +132,18 @@ namespace ABGeneral
             }
         }
 
-        /// <summary>The tables of the company's file (MySql) or of the enterprise file (other kinds), one row each in column table_name.</summary>
+        /// <summary>The tables of the company's file (MySql) or of the enterprise file (other kinds), one row each in column table_name.
+        /// Like the OLE DB schema read it stands for, it gives a DataSet or throws (its caller reads the table at once).</summary>
         internal static DataSet GetSchema(APIExtendedData ext_data, DatabaseType dbType, out string error)
         {
             error = string.Empty;
             if (!offlineparameters.isMDBDataModeforService())
             {
-                error = ModeOff;
-                return null;
+                throw new InvalidOperationException(ModeOff);
             }
             string name = dbType == DatabaseType.MySql ? DatabaseName(ext_data, DatabaseType.Online, "", out error) : "enterprise";
-            if (!string.IsNullOrWhiteSpace(error)) return null;
-            try
-            {
-                return TablesOleDb(GetConnectionString(name));
-            }
-            catch (Exception ex)
-            {
-                error = ex.Message;
-                return null;
-            }
+            if (!string.IsNullOrWhiteSpace(error)) throw new InvalidOperationException(error);
+            return TablesOleDb(GetConnectionString(name));
         }
 
         // ReplaceInQuery values are pasted in and @company_ids becomes the company's id, as DataAccess does.

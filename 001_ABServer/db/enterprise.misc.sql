@@ -38,6 +38,17 @@ CREATE TABLE log_backup_request (
   KEY ix_log_backup_request_status (status, updated_at)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- A company deleted (DataMaintenance.DeleteCompany): which, of which enterprise, and by whom.
+CREATE TABLE log_delete_company (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  delete_enterprise_id char(36) NULL,
+  delete_company_id char(36) NULL,
+  delete_company_code varchar(10) NULL,
+  delete_company_name varchar(100) NULL,
+  user_id char(36) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- A crash of a desktop screen as the client reported it.
 CREATE TABLE log_ui_crash (
   id char(36) NOT NULL PRIMARY KEY,

@@ -38,6 +38,7 @@ namespace StandIns
         public readonly TaxpayerSearchStandIn TaxpayerSearch = new TaxpayerSearchStandIn();
         public readonly TextToSpeechStandIn TextToSpeech = new TextToSpeechStandIn();
         public readonly EasyEcomStandIn EasyEcom = new EasyEcomStandIn();
+        public readonly GeocodeStandIn Geocode = new GeocodeStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -151,6 +152,8 @@ namespace StandIns
                 return Ifsc.Handle(r);
             if (ConsumerFinanceStandIn.Asks(r.Path))
                 return ConsumerFinance.Handle(r);
+            if (r.Path == "/maps/api/geocode/json")
+                return Geocode.Handle(r);
             if (r.Path.StartsWith("/ABasyncService/"))
                 return MailService.Handle(r);
             if (r.Path == "/v1/text:synthesize")

@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using System.Text;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Integration;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Sign-in, the portal by phone, the licence of an offline installation, the maps lookup and the
+    /// administrator's database jobs (scripts, queries, the schema export, deleting a company split off),
+    /// through the running host on the company of the fixture.
+    /// </summary>
+    [Collection("Company")]
+    public class ConfigurationJobs5Tests
+    {
+        private readonly CompanyFixture company;
+
+        public ConfigurationJobs5Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private JObject Anonymous(string service, string operation)
+        {
+            return company.Send(service, operation, null, new JObject { ["apikey"] = CompanyFixture.ApiKey });
+        }
+
+        [Fact]
+        public void A_user_signs_in_with_the_encrypted_form_and_a_forgotten_password_gives_an_otp_for_that_user()
+        {
+            JObject weak = company.Call("ABUtilityService", "ValidatePasswordPolicy?password=abc");
+            Assert.Equal("Password lenght is not correct", (string)weak["Message"]);
+            company.CallOk("ABUtilityService", "ValidatePasswordPolicy?password=Secret%401234");
+
+            string form = ABConvert.EncryptWebRequest(new JObject { ["login_id"] = company.Email, ["password"] = CompanyFixture.Password }.ToString());
+            JObject user = JObject.Parse(ABConvert.DecryptWebRequest(CompanyFixture.Ok(company.Send("ABDataService", "LoginUserNew?info=" + Uri.EscapeDataString(form), null,
+                new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = company.Email, ["password"] = ABConvert.EncryptPassword(CompanyFixture.Password) }))));
+            Assert.Equal((string)company.LoggedIn["user_id"], (string)user["user_id"]);
+
+            JObject forgot = JObject.Parse(ABConvert.DecryptWebRequest(CompanyFixture.Ok(Anonymous("ABUtilityService", "SendForgotPasswordOTP?login_id=" + Uri.EscapeDataString(company.Email)))));
+            Assert.Equal((string)company.LoggedIn["user_id"], (string)forgot["user_id"]);
+            Assert.Matches("^[0-9]{6}$", (string)forgot["otp"]);
+            Assert.Equal("Invalid Login ID", (string)Anonymous("ABUtilityService", "SendForgotPasswordOTP?login_id=nobody.here%40example.com")["Message"]);
+
+            Assert.Matches("^[0-9]{6}$", ABConvert.DecryptWebRequest((string)company.Call("ABDataService", "GenerateOTPForMobile?mobile_no=9822012345&otp_for=0&message=&website=")["IDValue"]));
+        }
+
+        [Fact]
+        public void A_customer_with_portal_access_is_known_by_phone_and_signs_in_to_the_portal_with_it()
+        {
+            string party = Guid.NewGuid().ToString(), phone = "98" + (Math.Abs(party.GetHashCode()) % 100000000).ToString("D8");
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster
+            {
+                id = party, name = "Phone Buyer " + party.Substring(0, 4), shipping_address_same = true, allow_mobile_access = true,
+                billing_address = new ABAddressInfo { address = "2 Mill Road", phone = phone, country = "IN" },
+            });
+            string code = company.Scalar("select code from enterprise.ent_company where id = @c");
+
+            Assert.Equal("B2B", (string)Anonymous("ABDataService", "CheckCVSSMobile?mobile_no=" + phone + "&company_code=" + code)["Message"]);
+            JObject login = JObject.Parse(CompanyFixture.Ok(Anonymous("ABDataService", "LoginCVSS_B2C?mobile_no=" + phone + "&company_code=" + code)));
+            Assert.Equal(new[] { party, company.CompanyId }, new[] { (string)login["user_id"], (string)login["company_id"] });
+            Assert.Equal(AbMenuMaster.CVSS_Retailer, login["master_type"].ToObject<AbMenuMaster>());
+            Assert.Equal("Invalid Credential", (string)Anonymous("ABDataService", "CheckCVSSMobile?mobile_no=9000000001&company_code=" + code)["Message"]);
+        }
+
+        [Fact]
+        public void An_offline_installation_gets_the_licence_of_its_subscription_and_another_machine_is_refused_it()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"];
+            string machine = "box-" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            JObject licence = JObject.Parse(ABConvert.Decrypt(company.CallOk("ABUtilityService", "GenerateLicense?enterprise_id=" + enterprise + "&machine_info=" + machine)));
+            JToken line = licence["company_detail"].Single();
+            Assert.Equal(new[] { enterprise, machine, company.CompanyId }, new[] { (string)licence["enterprise_id"], (string)licence["machine_info"], (string)line["company_id"] });
+            Assert.Equal(DateTime.Parse(company.Scalar("select date_format(to_period, '%Y-%m-%d') from enterprise.ent_subscription where company_id = @c")), DateTime.Parse((string)line["to_period"]).Date);
+
+            Assert.Equal("Invalid Input : Machine info changed..", (string)company.Call("ABUtilityService", "GenerateLicense?enterprise_id=" + enterprise + "&machine_info=other-" + machine)["Message"]);
+            company.CallOk("ABUtilityService", "GenerateLicense?enterprise_id=" + enterprise + "&machine_info=" + machine);
+        }
+
+        [Fact]
+        public void The_coordinates_of_a_pin_code_come_from_the_maps_service()
+        {
+            StandInRouter router = new StandInRouter(Console.Out);
+            router.Geocode.Places["422001"] = (19.9975, 73.7898, "Nashik, Maharashtra");
+            using (OutsideServices.Start(company, router, "google_maps_url"))
+            {
+                JObject found = company.Call("ABDataService", "GetCoodinates?pin_code=422001");
+                Assert.Equal(new[] { "19.9975", "73.7898" }, new[] { (string)found["JsonDataTable"], (string)found["JsonDataTableExtn"] });
+                Assert.Equal("Google geocode: ZERO_RESULTS ", (string)company.Call("ABDataService", "GetCoodinates?pin_code=999999")["Message"]);
+            }
+        }
+
+        [Fact]
+        public void The_administrator_runs_a_script_and_queries_on_the_company_database_and_exports_its_schema()
+        {
+            string party = Guid.NewGuid().ToString(), name = "Script Buyer " + party.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster
+            {
+                id = party, name = name, shipping_address_same = true, billing_address = new ABAddressInfo { address = "3 Mill Road", country = "IN" },
+            });
+            string script = "update mst_party set id_name = 'ID-" + party.Substring(0, 6) + "' where id = '" + party + "';\nupdate mst_party set contact_person = 'Meera' where id = '" + party + "';\n";
+            company.CallOk("ABUtilityService", "RunScriptOnServer?for_enterprise=false", new JValue(Convert.ToBase64String(Encoding.UTF8.GetBytes(script))));
+            JObject row = (JObject)JArray.Parse(company.CallOk("ABUtilityService", "QueryExecute?EnterpriseDB=false", new JValue("select id_name, contact_person from mst_party where id = ''" + party + "''"))).Single();
+            Assert.Equal(new[] { "ID-" + party.Substring(0, 6), "Meera" }, new[] { (string)row["id_name"], (string)row["contact_person"] });
+            Assert.StartsWith("Error in Query", (string)company.Call("ABUtilityService", "QueryExecute?EnterpriseDB=false", new JValue("select nothing_here from mst_party"))["Message"]);
+
+            JObject export = company.Call("ABUtilityService", "GetScriptForInitializeDB", new JObject { ["db_type"] = (int)DatabaseType.Online, ["for_mysql"] = true });
+            Assert.Contains(JObject.Parse(CompanyFixture.Ok(export))["schema"], t => (string)t["table_name"] == "mst_party" && t["columns"].Any(c => (string)c["name"] == "id_name"));
+            Assert.Equal("PK", Encoding.ASCII.GetString(export["DocumentFile"].Take(2).Select(b => (byte)b).ToArray()));
+        }
+
+        [Fact]
+        public void A_company_split_off_is_deleted_with_its_data_and_the_deletion_is_logged()
+        {
+            JObject split = null;
+            for (int attempt = 0; attempt < 4 && (split == null || ((string)split["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
+            {
+                split = company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=2097-01-01");
+            }
+            CompanyFixture.Ok(split);
+            string other = company.Scalar("select id from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c) and id <> @c order by code desc limit 1");
+            Assert.NotEqual("0", company.Scalar("select count(*) from mst_ledger where company_id = '" + other + "'"));
+            Assert.Equal("Invalid Input : company_id", (string)company.Call("ABUtilityService", "ClearCompanyTransactionOnly?company_id=" + other)["Message"]);
+
+            company.CallOk("ABUtilityService", "DeleteCompany?company_id=" + other + "&user_id=" + company.LoggedIn["user_id"]);
+            Assert.Equal("0 0", company.Scalar("select concat((select count(*) from enterprise.ent_company where id = '" + other + "'), ' ', (select count(*) from mst_ledger where company_id = '" + other + "'))"));
+            Assert.Equal(company.LoggedIn["user_id"] + "", company.Scalar("select user_id from enterprise.log_delete_company where delete_company_id = '" + other + "'"));
+        }
+
+        [Fact]
+        public void Refreshing_the_offline_copy_state_is_refused_while_the_offline_mode_is_off()
+        {
+            JObject answer = company.Call("ABUtilityService", "RefreshSyncStateToOffline?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId);
+            Assert.Equal("API: RefreshSyncStateToOffline" + Environment.NewLine + "Offline (Access) data mode is off", (string)answer["Message"]);
+        }
+    }
+}
