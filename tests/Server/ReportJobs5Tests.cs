@@ -41,6 +41,8 @@ namespace Tests.Server
             JObject detail = JObject.Parse(company.CallOk("ABUtilityService", "GetPrintFormatDetail?vtype=6&vid=&format_id=" + id));
             Assert.Equal(layout, Encoding.UTF8.GetString(Convert.FromBase64String((string)detail["format_data"])));
 
+            Assert.Equal(sale[0], (string)company.Call("ABDataService", "GetTopOneVIDForPrintPreview?vtype=SalesInvoice")["IDValue"]);
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetDefaultPrintFormatList?vtype=6&sub_type=0")), f => (string)f["id"] == id || !(bool)f["predefined"]);
             JObject preview = company.Call("ABUtilityService", "GetSampleDocumentPreview?format_id=" + id + "&voucher_id=" + sale[0] + "&vtype=6");
             string pdf = Encoding.GetEncoding("ISO-8859-1").GetString(preview["DocumentFile"].Select(b => (byte)b).ToArray());
             Assert.StartsWith("%PDF", pdf);
