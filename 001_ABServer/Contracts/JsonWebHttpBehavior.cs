@@ -5,6 +5,9 @@
 //   operation does (QueryCompletingFormatter): Mono 6.8 otherwise reads the parameter from the body a second time;
 //   where the request names none of them in its query and its body is one JSON object holding every parameter by
 //   name (the wrapped form the server's own relay posts, e.g. ExpressGST_FromFentemexServer), each is taken from it;
+// - an operation whose one body parameter is a string takes a JSON object or array posted to it as its text
+//   (TextBodyFormatter): a webhook (a payment's, a shop's order) posts its event as an object, which the JSON
+//   formatter otherwise refuses before the operation runs;
 // - an exception that leaves an operation is answered with HTTP 500 and its message as a JSON string
 //   (JsonErrorHandler): Mono 6.8's WebServiceHost otherwise writes a SOAP fault, fails on it and ends the process.
 using System;
@@ -150,6 +153,50 @@ namespace ABServer
         }
     }
 
+    public class TextBodyFormatter : IDispatchMessageFormatter
+    {
+        private readonly IDispatchMessageFormatter inner;
+
+        public TextBodyFormatter(IDispatchMessageFormatter inner)
+        {
+            this.inner = inner;
+        }
+
+        public void DeserializeRequest(Message message, object[] parameters)
+        {
+            if (!message.IsEmpty)
+            {
+                MessageBuffer buffer = message.CreateBufferedCopy(int.MaxValue);
+                XElement body;
+                using (XmlDictionaryReader reader = buffer.CreateMessage().GetReaderAtBodyContents())
+                {
+                    body = XElement.Load(reader);
+                }
+                message = buffer.CreateMessage();
+                string type = (string)body.Attribute("type");
+                if (type == "object" || type == "array")
+                {
+                    var stream = new MemoryStream();
+                    using (XmlDictionaryWriter writer = JsonReaderWriterFactory.CreateJsonWriter(stream, Encoding.UTF8, false))
+                    {
+                        body.WriteTo(writer);
+                    }
+                    var text = new XElement("root", new XAttribute("type", "string"), Encoding.UTF8.GetString(stream.ToArray()));
+                    Message replaced = Message.CreateMessage(message.Version, message.Headers.Action, text.CreateReader());
+                    replaced.Headers.CopyHeadersFrom(message);
+                    replaced.Properties.CopyProperties(message.Properties);
+                    message = replaced;
+                }
+            }
+            inner.DeserializeRequest(message, parameters);
+        }
+
+        public Message SerializeReply(MessageVersion messageVersion, object[] parameters, object result)
+        {
+            return inner.SerializeReply(messageVersion, parameters, result);
+        }
+    }
+
     public class JsonErrorHandler : IErrorHandler
     {
         public bool HandleError(Exception error)
@@ -190,6 +237,12 @@ namespace ABServer
             if (invoke == null || invoke.UriTemplate == null)
             {
                 return formatter;
+            }
+            string template = invoke.UriTemplate.ToLowerInvariant();
+            ParameterInfo[] body = operationDescription.SyncMethod.GetParameters().Where(p => !template.Contains("{" + p.Name.ToLowerInvariant() + "}")).ToArray();
+            if (body.Length == 1 && body[0].ParameterType == typeof(string))
+            {
+                formatter = new TextBodyFormatter(formatter);
             }
             return new QueryCompletingFormatter(formatter, invoke.UriTemplate, endpoint.Address.Uri, operationDescription.SyncMethod);
         }

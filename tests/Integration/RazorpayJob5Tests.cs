@@ -172,7 +172,7 @@ namespace Tests.Integration
                 foreach (string hook in new[] { "RazorPayoutProcessedCallBack", "RazorPayoutRejectedCallBack", "RazorPayProductPayLinkActivatedCallBack", "RazorPayProductPayLinkRejectedCallBack", "RazorPayProductPayLinkNeedClarificationCallBack" })
                 {
                     string payload = new JObject { ["entity"] = "event", ["event"] = hook, ["payload"] = new JObject { ["payout"] = new JObject { ["entity"] = new JObject { ["id"] = "pout_" + hook.Length } } } }.ToString(Formatting.None);
-                    HttpResponseMessage answer = razorpay.PostAsync(company.Host.BaseUrl + "ABDataService.svc/" + hook, new StringContent(JsonConvert.SerializeObject(payload), Encoding.UTF8, "application/json")).GetAwaiter().GetResult();
+                    HttpResponseMessage answer = razorpay.PostAsync(company.Host.BaseUrl + "ABDataService.svc/" + hook, new StringContent(payload, Encoding.UTF8, "application/json")).GetAwaiter().GetResult();
                     Assert.Equal(hook + " 200 \"\"", hook + " " + (int)answer.StatusCode + " " + answer.Content.ReadAsStringAsync().GetAwaiter().GetResult());
                 }
             }
