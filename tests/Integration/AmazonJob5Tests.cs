@@ -51,10 +51,10 @@ namespace Tests.Integration
             return item;
         }
 
-        private JObject Upload(AbUploadAmazonExcelType type, JArray rows)
+        private JObject Upload(AbUploadAmazonExcelType type, JArray rows, AbECommerceVendorType vendor = AbECommerceVendorType.Amazon)
         {
             return company.Call("ABDataService", "UploadAmazonExcel", new JObject { ["date_format"] = "dd-MM-yyyy", ["from_date"] = today.ToString("yyyy-MM-dd"),
-                ["to_date"] = today.ToString("yyyy-MM-dd"), ["json_data"] = rows.ToString(Formatting.None), ["upload_type"] = (int)type, ["vendor_type"] = (int)AbECommerceVendorType.Amazon });
+                ["to_date"] = today.ToString("yyyy-MM-dd"), ["json_data"] = rows.ToString(Formatting.None), ["upload_type"] = (int)type, ["vendor_type"] = (int)vendor });
         }
 
         private JArray Lines(string operation)
@@ -186,6 +186,33 @@ namespace Tests.Integration
                 Assert.Equal(party + "|1180.000000|" + item + "|2.000000", company.Scalar("select concat(o.party_id, '|', o.bill_amount, '|', d.item_id, '|', d.qty) from tr_order o inner join tr_order_detail d on d.vid = o.id where o.company_id = @c and o.ref_no = '402-" + tag + "'"));
                 Assert.Equal(party + "|1180.000000|402-" + tag, company.Scalar("select concat(party_id, '|', bill_amount, '|', ref_vno) from tr_invoice where company_id = @c and ref_no = '402-" + tag + "'"));
             }
+        }
+
+        [Fact]
+        public void Marketplace_refunds_become_credit_notes_and_a_Flipkart_sheet_is_read_by_its_own_columns()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), party = Setup(tag), day = today.ToString("dd-MM-yyyy");
+            Item(tag);
+            Upload(AbUploadAmazonExcelType.OrderReport, new JArray(new JObject
+            {
+                ["Invoice Number"] = "RF-" + tag, ["Invoice Date"] = day, ["Transaction Type"] = "Refund", ["Order Id"] = "406-" + tag, ["Quantity"] = "1", ["Asin"] = "B0" + tag,
+                ["Invoice Amount"] = "-1180", ["Cgst Rate"] = "0.09", ["Sgst Rate"] = "0.09", ["Credit Note No"] = "CN-" + tag, ["Credit Note Date"] = day,
+            }));
+            string period = "from_date=" + today.ToString("yyyy-MM-dd") + "&to_date=" + today.ToString("yyyy-MM-dd") + "&pending_clear=Pending&Transaction_Type=";
+            JToken refund = Lines("AmazonProcessInvoiceData?" + period + "Credit_Note_Customer&vendor_type=Amazon").Single(l => (string)l["Invoice_Number"] == "RF-" + tag);
+            Assert.DoesNotContain(Lines("AmazonProcessInvoiceData?" + period + "Sales_Invoice&vendor_type=Amazon"), l => (string)l["Invoice_Number"] == "RF-" + tag);
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            company.CallOk("ABDataService", "AmazonGenerateInvoice?location_id=" + location + "&warehouse_id=&category_id=&party_id=", new JArray(new JObject { ["id"] = refund["id"] }));
+            Assert.Equal((int)AbMenuMaster.Credit_Note_Customer + "|" + party + "|1180.000000", company.Scalar("select concat(vtype, '|', party_id, '|', bill_amount) from tr_invoice where company_id = @c and ref_vno = 'RF-" + tag + "'"));
+
+            // Flipkart's sheet names its own columns and events; its sale is billed at the price before the discount, without shipping.
+            Upload(AbUploadAmazonExcelType.OrderReport, new JArray(new JObject
+            {
+                ["Buyer Invoice ID"] = "FK-" + tag, ["Buyer Invoice Date"] = day, ["Event Type"] = "Sale", ["Event Sub Type"] = "Sale", ["Order ID"] = "OD" + tag, ["FSN"] = "B0" + tag,
+                ["Item Quantity"] = "1", ["Buyer Invoice Amount "] = "", ["Final Invoice Amount (Price after discount+Shipping Charges)"] = "590", ["Shipping Charges"] = "40", ["Total Discount"] = "50",
+            }), AbECommerceVendorType.Flipkart);
+            JToken sale = Lines("AmazonProcessInvoiceData?" + period + "Sales_Invoice&vendor_type=Flipkart").Single(l => (string)l["Invoice_Number"] == "FK-" + tag);
+            Assert.Equal("Shipment|600", (string)sale["Transaction_Type"] + "|" + (double)sale["Invoice_Amount"]);
         }
     }
 }
