@@ -137,5 +137,54 @@ namespace Tests.Server
             JObject answer = company.Call("ABUtilityService", "RefreshSyncStateToOffline?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId);
             Assert.Equal("API: RefreshSyncStateToOffline" + Environment.NewLine + "Offline (Access) data mode is off", (string)answer["Message"]);
         }
+        [Fact]
+        public void A_users_positions_are_kept_with_the_address_the_maps_service_gives_and_shown_as_the_users_track()
+        {
+            string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject setup = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query));
+            setup["google_api_key"] = "company-maps-key";
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", setup);
+            string user = (string)company.LoggedIn["user_id"];
+            StandInRouter router = new StandInRouter(Console.Out);
+            router.Geocode.Places["422001"] = (19.9975, 73.7898, "Nashik, Maharashtra");
+            using (OutsideServices.Start(company, router, "google_maps_url"))
+            {
+                company.CallOk("ABDataService", "Save_UserTracking", new AbIUserTracking { user_id = user, latitude = "19.9975", longitude = "73.7898", timestamp = "2096-03-01 10:00:00" });
+                company.CallOk("ABDataService", "Save_UserTracking", new AbIUserTracking { user_id = user, latitude = "20.5", longitude = "74.1", location = "Field visit", timestamp = "2096-03-01 11:00:00" });
+            }
+            JToken track = JArray.Parse(company.CallOk("ABDataService", "GetUserTracking?user_ids=" + user + "&from_date=2096-03-01&to_date=2096-03-01")).Single();
+            Assert.Equal(new[] { "Nashik, Maharashtra 422001, India", "Field visit" }, track["location_detail"].Select(p => (string)p["location"]));
+            Assert.Equal("Invalid Input : user_ids", (string)company.Call("ABDataService", "GetUserTracking?from_date=2096-03-01&to_date=2096-03-01")["Message"]);
+        }
+
+        [Fact]
+        public void A_salesman_is_mapped_to_a_users_phone_and_the_users_default_location_is_kept()
+        {
+            string salesman = Guid.NewGuid().ToString(), user = (string)company.LoggedIn["user_id"], phone = company.Scalar("select phone_no from enterprise.ent_user where id = '" + company.LoggedIn["user_id"] + "'");
+            company.CallOk("ABDataService", "SaveUpdate_SalesExecutive?is_new_mode=true", new JObject { ["id"] = salesman, ["name"] = "Field Rep " + salesman.Substring(0, 4) });
+            company.CallOk("ABDataService", "SaveUserEmployeeSalesmanMapping", new JArray(new JObject { ["user"] = new JObject { ["id"] = user }, ["phone"] = phone, ["salesman"] = new JObject { ["id"] = salesman }, ["employee"] = new JObject { ["id"] = "" } }));
+            JToken mapping = JArray.Parse(company.CallOk("ABDataService", "GetUserEmployeeSalesmanMapping")).Single(m => (string)m["user"]["id"] == user);
+            Assert.Equal(salesman, (string)mapping["salesman"]["id"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetAllUserForEnterprise")), u => (string)u["id"] == user && (string)u["phone_no"] == phone);
+
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            company.CallOk("ABDataService", "Save_UserPermissionDataSkip", new ABUserPermissionDataSkip { user_id = user, default_location_id = location });
+            Assert.Equal(location, (string)JObject.Parse(company.CallOk("ABDataService", "Display_UserPermissionDataSkip?user_id=" + user))["default_location_id"]);
+        }
+
+        [Fact]
+        public void An_offline_installation_takes_the_blank_database_the_constants_and_the_indexes_and_logs_its_use()
+        {
+            JObject blank = JObject.Parse(company.CallOk("ABUtilityService", "GetBlankDataScript?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&for_enterprise_db=false"));
+            Assert.Contains(blank["create_tables"], t => ((string)t).Contains("`mst_party`"));
+            Assert.Contains(blank["create_functions"], f => ((string)f).Contains("GetItemBalance"));
+            Assert.Equal("January", (string)JObject.Parse(company.CallOk("ABUtilityService", "GetConstantDataFromServer"))["demo.ab_months"][0]["name"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABUtilityService", "GetIndexingFromServer")), i => (string)i["table_name"] == "tr_invoice" && (string)i["column_name"] == "company_id");
+
+            string version = "9." + Guid.NewGuid().ToString("N").Substring(0, 6);
+            company.CallOk("ABDataService", "CreateOfflineLoginLog?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_name=Asha%20Traders&version=" + version + "&inv_count=12&tra_count=40&email=" + Uri.EscapeDataString(company.Email) + "&phone=9876543210");
+            Assert.Equal("12 40", company.Scalar("select concat(inv_count, ' ', tra_count) from enterprise.log_offline where version = '" + version + "'"));
+            Assert.Equal("Request can raise only for Fentemexs Hosted Mode", (string)company.Call("ABUtilityService", "ProcessBackupRequest")["Message"]);
+        }
     }
 }
