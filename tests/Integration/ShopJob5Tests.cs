@@ -99,12 +99,12 @@ namespace Tests.Integration
             // A callback whose state names no company is refused.
             Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "WooCommerceFentemexIntergrationCallback?code=c&hmac=h&shop=ck_x" + tag + "&state=broken&timestamp=1")["ReturnCode"]);
 
-            // The shop's new order is kept in the day's WooCommerce log.
+            // The shop's new order, posted as WooCommerce posts it, is kept in the day's WooCommerce log.
             string log = Path.Combine(Path.GetDirectoryName(company.Host.Exe), "ABMainServiceErrorLogFilePath", "WooComInfoLogFilePath" + DateTime.Now.ToString("ddMMyyyy") + ".txt");
             using (HttpClient shop = new HttpClient())
             {
                 HttpResponseMessage answer = shop.PostAsync(company.Host.BaseUrl + "ABDataService.svc/ABWooComNewOrderWebhook",
-                    new StringContent(new JValue("{\"id\":" + tag.GetHashCode() + ",\"number\":\"W" + tag + "\"}").ToString(Newtonsoft.Json.Formatting.None), Encoding.UTF8, "application/json")).Result;
+                    new StringContent("{\"id\":" + tag.GetHashCode() + ",\"number\":\"W" + tag + "\"}", Encoding.UTF8, "application/json")).Result;
                 Assert.Equal("\"\"", answer.Content.ReadAsStringAsync().Result);
             }
             for (int i = 0; i < 50 && !(File.Exists(log) && File.ReadAllText(log).Contains("W" + tag)); i++) Thread.Sleep(100);
