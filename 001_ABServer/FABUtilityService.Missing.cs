@@ -783,7 +783,7 @@ namespace ABServer
         }
 
         /// <summary>
-        /// The company block of a printed document: the company's profile (enterprise database) with
+        /// The company block of a printed document: the company's profile (its own database) with
         /// its state code and country name, and its print settings for the menu (remarks, terms,
         /// bank details, whether attachments print).
         /// </summary>
@@ -791,9 +791,9 @@ namespace ABServer
         {
             DataSet ds = FABDataService.GetMiscParam(apiData, "select c.id as company_id, c.company_name, c.print_name as company_print_name, c.short_name as company_short_name, " +
                 " ifnull(c.address, '') as address, c.print_address as company_print_address, c.phone as CompanyPhone, c.email as CompanyEmail, c.website, c.pan, c.tan, c.cin, " +
-                " c.vat_gst_no as gst_no, c.state as state_name, c.country as country_name, c.company_logo, c.drug_license_no, c.establishment_code, c.custom_license_no, " +
+                " c.vat_gst_no as gst_no, c.state_name, c.country as country_name, c.company_logo, c.drug_license_no, c.establishment_code, c.custom_license_no, " +
                 " c.other_license_caption1, c.other_license_caption2, c.other_license_value1, c.other_license_value2 " +
-                " from ent_company c where c.id = @1", DatabaseType.Static, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id));
+                " from ent_company c where c.id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id));
             if (!string.IsNullOrWhiteSpace(error) || ds == null) return null;
             DataTable dt = ds.Tables[0];
             dt.TableName = "CompanyData";

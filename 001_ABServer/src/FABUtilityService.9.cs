@@ -36,9 +36,10 @@ namespace ABServer
             APIExtendedData api_data = APIExtendedData.GetExtendedData(ret, false, "");
             string err_msg = "";
 
-            // A new random GUID is passed as the company id, which gives company data for the
-            // placeholder CompanyData table and not data tied to any real company.
+            // The company block's columns without its row: a placeholder CompanyData table, not
+            // data tied to any real company (the previews are shared by every tenant).
             var dtCompany = GetCompanyPrintData(api_data, AbMenuMaster.Et_Stock, "'" + Guid.NewGuid().ToString() + "'", out err_msg);
+            if (dtCompany != null) dtCompany.Rows.Clear();
             string file_full_path = string.Empty;
 
             string format_id_cond = "";
@@ -58,7 +59,7 @@ namespace ABServer
 
             var rowPrintFormat = new List<DataRow>();
             // First pass: formats whose preview file already exists are dropped, so only missing
-            // previews are rendered. The file name is built the same way as in the render loop
+            // previews are rendered (a single request is answered with the file kept). The file name is built the same way as in the render loop
             // below, and the two must stay in step.
             foreach (DataRow rowPF in dsPrintFormat.Tables[0].Rows)
             {
@@ -83,6 +84,11 @@ namespace ABServer
                 if (!File.Exists(file_full_path))
                 {
                     rowPrintFormat.Add(rowPF);
+                }
+                else if (single_request)
+                {
+                    ret.DocumentFile = ABConvert.FileToByteArray(file_full_path);
+                    return AbGeneralFunction.ReturnOK(ret);
                 }
             }
 
