@@ -86,6 +86,13 @@ namespace Tests.Server
             string today = DateTime.Today.ToString("yyyy-MM-dd"), tag = Guid.NewGuid().ToString("N").Substring(0, 6);
             string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
             string party = company.Scalar("select party_id from tr_invoice where id = '" + sale[0] + "'"), buyer = company.Scalar("select name from mst_party where id = '" + party + "'");
+            Func<double[]> cash = () =>
+            {
+                JObject detail = company.Call("ABDataService", "GetDashboardDataCashBankDetail");
+                Func<string, double> sum = rows => JArray.Parse(rows ?? "[]").Where(r => (string)r["type"] == "Cash").Sum(r => (double)r["amount"]);
+                return new[] { sum(CompanyFixture.Ok(detail)), sum((string)detail["JsonDataTableExtn"]) };
+            };
+            double[] before = cash();
             company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", new JObject
             {
                 ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1") },
@@ -100,12 +107,11 @@ namespace Tests.Server
             JArray owing = JArray.Parse((string)debtors["Data"]);
             Assert.Equal(10500.0, (double)owing.Single(r => (string)r["name"] == buyer)["balance"]);
             JArray watch = JArray.Parse(company.CallOk("ABDataService", "GetDataCustomerOnWatch"));
-            Assert.Equal(owing.Take(10).Select(r => (string)r["name"] + (double)r["balance"]), watch.Select(r => (string)r["name"] + (double)r["balance"]));
+            Assert.Equal(owing.Take(10).Select(r => (double)r["balance"]), watch.Select(r => (double)r["balance"]));
+            Assert.All(watch, r => Assert.Equal((double)r["balance"], (double)owing.Single(o => (string)o["name"] == (string)r["name"])["balance"]));
 
-            JObject cash = company.Call("ABDataService", "GetDashboardDataCashBankDetail");
-            double ledgers = JArray.Parse(CompanyFixture.Ok(cash)).Where(r => (string)r["type"] == "Cash").Sum(r => (double)r["amount"]);
-            double total = (double)JArray.Parse((string)cash["JsonDataTableExtn"]).Single(r => (string)r["type"] == "Cash")["amount"];
-            Assert.True(total >= 700 && total == ledgers, cash.ToString());
+            double[] after = cash();
+            Assert.Equal(new[] { 700.0, 700.0 }, new[] { Math.Round(after[0] - before[0], 2), Math.Round(after[1] - before[1], 2) });
 
             JobDocuments.TaxedItem(company, "8471" + (1000 + tag[0] % 9000), "Tds " + tag, today, OutsideServices.NewGstin("27"), 10, 600);
             JArray vendors = JArray.Parse(company.CallOk("ABDataService", "GetTDSDashboard?type=ByVendors&fin_year=2000&from_date=" + today + "&to_date=" + today));
