@@ -2937,8 +2937,9 @@ namespace ABGeneral
 
     public enum AbLookupOn
     {
+        // A new company's setup names barcode-first lookup Barcode; the lookup knows it by its full order.
         Barcode = 0,
-        Barcode_Code_BatchNo_MultiDetail_JwelleryTag = 1,
+        Barcode_Code_BatchNo_MultiDetail_JwelleryTag = Barcode,
         BatchNo_Code_Barcode_MultiDetail_JwelleryTag = 2,
         Code_Barcode_BatchNo_MultiDetail_JwelleryTag = 3,
         JwelleryTag_Code_Barcode_BatchNo_MultiDetail = 4,

@@ -186,5 +186,17 @@ namespace Tests.Server
             Assert.Equal("12 40", company.Scalar("select concat(inv_count, ' ', tra_count) from enterprise.log_offline where version = '" + version + "'"));
             Assert.Equal("Request can raise only for Fentemexs Hosted Mode", (string)company.Call("ABUtilityService", "ProcessBackupRequest")["Message"]);
         }
+        [Fact]
+        public void An_item_is_found_by_its_barcode_while_a_sales_document_is_entered()
+        {
+            string item = Guid.NewGuid().ToString(), barcode = "89" + (Math.Abs(item.GetHashCode()) % 100000000).ToString("D8");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Lookup soap " + item.Substring(0, 4), barcode = barcode,
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            string lookup = "GetLookupInfo?vtype=" + (int)AbMenuMaster.Sales + "&location_id=&warehouse_id=&vdate=2026-12-13&vid=&party_id=&is_return=false&parent_document_id=&payment_stage=None&lookup_value=";
+            JToken found = JArray.Parse(company.CallOk("ABDataService", lookup + barcode)).Single();
+            Assert.Equal(new[] { item, barcode }, new[] { (string)found["item_id"], (string)found["barcode"] });
+            Assert.Equal("Item Not found", (string)company.Call("ABDataService", lookup + "0000011111")["Message"]);
+            Assert.Equal("Invalid Input : location_id", (string)company.Call("ABDataService", "GetLookupInfo?vtype=5&warehouse_id=&vdate=2026-12-13&vid=&lookup_value=" + barcode)["Message"]);
+        }
     }
 }
