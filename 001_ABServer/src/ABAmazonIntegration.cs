@@ -2394,7 +2394,7 @@ namespace ABServer
                 " from mst_item_mapping_code map" +
                 " left outer join mst_item on mst_item.id = map.item_id" +
                 " where map.enterprise_id = '" + apiData.enterprise_id + "' " +
-                " and company_id in ('" + apiData.company_id + "', '" + ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id + "')", DatabaseType.Doc, out strException);
+                " and map.company_id in ('" + apiData.company_id + "', '" + ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id + "')", DatabaseType.Doc, out strException);
 
             if (!AbValidateData.IsNotValidDataSet(dsItem))
             {

@@ -76,7 +76,7 @@ namespace Tests.Integration
             }))["Message"]);
             string period = "from_date=" + today.ToString("yyyy-MM-dd") + "&to_date=" + today.ToString("yyyy-MM-dd") + "&Transaction_Type=Sales_Invoice&vendor_type=Amazon&pending_clear=";
             JObject pending = (JObject)Lines("AmazonProcessInvoiceData?" + period + "Pending").Single(l => (string)l["Invoice_Number"] == "IN-" + tag);
-            Assert.Equal("BOM7", (string)pending["Warehouse_Id"]);
+            Assert.Equal("BOM7|" + item, (string)pending["Warehouse_Id"] + "|" + (string)pending["item_id"]);
 
             string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
             JObject made = company.Call("ABDataService", "AmazonGenerateInvoice?location_id=" + location + "&warehouse_id=&category_id=&party_id=", new JArray(new JObject { ["id"] = pending["id"] }));
