@@ -132,6 +132,28 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void With_several_locations_a_sale_from_the_default_location_to_a_party_of_its_state_takes_central_and_state_tax()
+        {
+            string setup = "Display_CompanyGeneralSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            string update = "Update_CompanyGeneralSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId + "&country=IN";
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", setup));
+            general["is_multi_location"] = true;
+            company.CallOk("ABConfigurationService", update, general);
+            try
+            {
+                string gstin = OutsideServices.NewGstin("27"), party = JobDocuments.Party(company, "Customer", "Nashik buyer " + gstin.Substring(2, 6), gstin, "27");
+                string sale = JobDocuments.SalesInvoice(company, gstin, "", "", s => { s.party.id = party; })[0];
+                JToken line = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=SalesInvoice&id=" + sale))["item_detail"][0];
+                Assert.Equal(new[] { 600.0, 600.0, 0 }, new[] { (double)line["cgst_tax_amount"], (double)line["sgst_tax_amount"], (double)line["igst_tax_amount"] });
+            }
+            finally
+            {
+                general["is_multi_location"] = false;
+                company.CallOk("ABConfigurationService", update, general);
+            }
+        }
+
+        [Fact]
         public void A_custom_report_query_gives_its_columns_keeping_their_layout_and_the_filters_it_names()
         {
             var kept = new AbIReportColumn { name = "name", caption = "Ledger", width = 240, visible = 1 };
