@@ -114,16 +114,36 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_company_split_off_is_deleted_with_its_data_and_the_deletion_is_logged()
+        public void A_sales_invoice_of_a_company_split_off_is_copied_back_to_the_party_of_the_same_id_name_and_the_company_is_then_deleted()
         {
+            // A party known to both companies by its id name, and its invoice of the year the split gives the new company.
+            string party = Guid.NewGuid().ToString(), sale = Guid.NewGuid().ToString(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster
+            {
+                id = party, name = "Group Buyer " + party.Substring(0, 4), id_name = "GB-" + party.Substring(0, 8), shipping_address_same = true, billing_address = new ABAddressInfo { address = "4 Mill Road", country = "IN" },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Group item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            var invoice = new AbIInvoice { id = sale, vdate = "2097-06-01" };
+            invoice.party.id = party;
+            invoice.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            invoice.document_billing_charges.taxable_total = invoice.document_billing_charges.bill_value = invoice.document_billing_charges.bill_amount = 300;
+            var line = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = 2, rate = 150, amount = 300, taxable = 300 };
+            line.item.id = item; line.unit.id = unit;
+            line.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'");
+            invoice.item_detail.Add(line);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+
             JObject split = null;
             for (int attempt = 0; attempt < 4 && (split == null || ((string)split["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
             {
                 split = company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=2097-01-01");
             }
             CompanyFixture.Ok(split);
-            string other = company.Scalar("select id from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c) and id <> @c order by code desc limit 1");
-            Assert.NotEqual("0", company.Scalar("select count(*) from mst_ledger where company_id = '" + other + "'"));
+            string other = company.Scalar("select company_id from tr_invoice where id = '" + sale + "'");
+            Assert.NotEqual(company.CompanyId, other);
+            JObject transfer = new JObject { ["from_company"] = new JObject { ["id"] = other }, ["from_period"] = "2097-06-01", ["to_period"] = "2097-06-01", ["from_vtype"] = (int)AbMenuMaster.Sales, ["to_vtype"] = (int)AbMenuMaster.Sales };
+            Assert.Equal("Success: 1, Failed: 0", (string)company.Call("ABDataService", "InterCompanyDocumentTransfer", transfer)["Message"]);
+            Assert.Equal(party, company.Scalar("select party_id from tr_invoice where company_id = @c and vdate = '2097-06-01'"));
             Assert.Equal("Invalid Input : company_id", (string)company.Call("ABUtilityService", "ClearCompanyTransactionOnly?company_id=" + other)["Message"]);
 
             company.CallOk("ABUtilityService", "DeleteCompany?company_id=" + other + "&user_id=" + company.LoggedIn["user_id"]);
