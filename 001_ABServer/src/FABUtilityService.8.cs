@@ -36,13 +36,14 @@ namespace ABServer
             try
             {
                 // For SUBSCRIPTION_LICENSE these default setups are kept and never read, because
-                // every later use sits inside the non-subscription block.
+                // every later use sits inside the non-subscription block. They also stand where no
+                // company is named (GetAllPrintFormat lays out every database's formats).
                 AbIInventorySetup inventory_setup = new AbIInventorySetup();
                 AbICompanyGeneralSetup general_setup = new AbICompanyGeneralSetup();
                 if (vtype != ABPrintMenuMaster.SUBSCRIPTION_LICENSE)  //no inventory for subscription
                 {
-                    inventory_setup = ServerStatic.GetCompanyInventorySetup(apiData);
-                    general_setup = ServerStatic.GetCompanyGeneralSetup(apiData);
+                    inventory_setup = ServerStatic.GetCompanyInventorySetup(apiData) ?? inventory_setup;
+                    general_setup = ServerStatic.GetCompanyGeneralSetup(apiData) ?? general_setup;
                 }
                 // None stays in place for menu types that have no case below.
                 // CRM_DOWNLOAD_PARTNER_CERTIFICATE is among them and names its own query subtype

@@ -119,6 +119,18 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Every_format_of_the_databases_is_laid_out_into_a_file_of_its_own()
+        {
+            string format = Guid.NewGuid().ToString(), name = "Extract " + format.Substring(0, 8);
+            company.CallOk("ABUtilityService", "SavePrintFormat", new AbPrintFormat { id = format, name = name, vtype = 6, print_type = 2, format_data = Layout("Extract") });
+            company.Call("ABUtilityService", "GetAllPrintFormat");
+            company.CallOk("ABUtilityService", "DeleteDocumentPrintFormat?vtype=6&format_id=" + format);
+            string file = System.IO.Directory.GetFiles(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(company.Host.Exe), "FILE_REPORT_TYPE_PRINT_FORMAT", "0006", "Custom"),
+                "*_" + company.LoggedIn["enterprise_id"] + "_" + name + ".pdf").Single();
+            Assert.StartsWith("%PDF", System.IO.File.ReadAllText(file));
+        }
+
+        [Fact]
         public void Desktop_print_query_runs_on_the_company_database()
         {
             string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
