@@ -75,6 +75,21 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_format_chained_to_a_second_prints_both_and_copies_print_again()
+        {
+            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            string first = Guid.NewGuid().ToString(), second = Guid.NewGuid().ToString();
+            company.CallOk("ABUtilityService", "SavePrintFormat", new AbPrintFormat { id = second, name = "Office copy", vtype = 6, print_type = 2, format_data = Layout("Office") });
+            company.CallOk("ABUtilityService", "SavePrintFormat", new AbPrintFormat { id = first, name = "Buyer copy", vtype = 6, print_type = 2, next_format_id = second, format_data = Layout("Buyer") });
+            string pdf = Pdf(company.Call("ABUtilityService", Print(sale[0], first)));
+            Assert.Contains(first, pdf);
+            Assert.Contains(second, pdf);
+            pdf = Pdf(company.Call("ABUtilityService", Print(sale[0], second).Replace("copies=1", "copies=3")));
+            Assert.Equal(3, pdf.Split(new[] { "/Type /Page " }, StringSplitOptions.None).Length - 1);
+            Assert.DoesNotContain(first, pdf);
+        }
+
+        [Fact]
         public void A_format_chained_to_itself_and_a_default_for_no_menu_are_refused()
         {
             string format = Guid.NewGuid().ToString();
