@@ -2046,9 +2046,10 @@ namespace ABGeneral
 
     public enum ABTransactionActionType
     {
+        // The sync and the split read 2 in log_edit as a deletion (ABUtilityService.cs, .8.cs).
         Add = 0,
-        Delete = 1,
-        Modify = 2,
+        Modify = 1,
+        Delete = 2,
         RemarkUpdation = 3,
     }
 

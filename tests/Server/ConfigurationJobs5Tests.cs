@@ -218,5 +218,26 @@ namespace Tests.Server
             Assert.Equal("Item Not found", (string)company.Call("ABDataService", lookup + "0000011111")["Message"]);
             Assert.Equal("Invalid Input : location_id", (string)company.Call("ABDataService", "GetLookupInfo?vtype=5&warehouse_id=&vdate=2026-12-13&vid=&lookup_value=" + barcode)["Message"]);
         }
+        [Fact]
+        public void A_document_deleted_on_the_server_is_offered_to_the_offline_copy_as_a_deletion()
+        {
+            string party = Guid.NewGuid().ToString(), sale = Guid.NewGuid().ToString(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = party, name = "Once Buyer " + party.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "6 Mill Road", country = "IN" } });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Once item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            var invoice = new AbIInvoice { id = sale, vdate = DateTime.Today.ToString("yyyy-MM-dd") };
+            invoice.party.id = party;
+            invoice.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            invoice.document_billing_charges.taxable_total = invoice.document_billing_charges.bill_value = invoice.document_billing_charges.bill_amount = 100;
+            var line = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = 1, rate = 100, amount = 100, taxable = 100 };
+            line.item.id = item; line.unit.id = unit;
+            line.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'");
+            invoice.item_detail.Add(line);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            company.CallOk("ABDataService", "Delete_Document?master_type=Sales&id=" + sale + "&remark=entered%20twice");
+
+            string sync = "GetDeleteVouchersFromServer?sync_for=Company&enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId + "&branch_id=";
+            JToken deleted = JArray.Parse(company.CallOk("ABUtilityService", sync)).Single(d => (string)d["vid"] == sale);
+            Assert.Equal(new[] { ((int)AbMenuMaster.Sales).ToString(), "entered twice" }, new[] { (string)deleted["vtype"], (string)deleted["action_remark"] });
+        }
     }
 }
