@@ -1219,7 +1219,7 @@ namespace DevExpress.PlainOutput
                 System.Drawing.Imaging.ImageFormat format = ext == ".jpg" || ext == ".jpeg" ? System.Drawing.Imaging.ImageFormat.Jpeg
                     : ext == ".bmp" ? System.Drawing.Imaging.ImageFormat.Bmp : ext == ".gif" ? System.Drawing.Imaging.ImageFormat.Gif
                     : System.Drawing.Imaging.ImageFormat.Png;
-                bmp.Save(path, format);
+                using (FileStream file = File.Create(path)) bmp.Save(file, format); // managed IO: the path's '\' is mapped as for every other file
             }
         }
     }

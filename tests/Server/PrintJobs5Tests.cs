@@ -30,7 +30,7 @@ namespace Tests.Server
                 "ControlType=\"DevExpress.XtraReports.UI.XtraReport\" Name=\"" + name + "\" PaperKind=\"A5\" />"));
         }
 
-        private static string Pdf(JObject answer)
+        private static string Printed(JObject answer)
         {
             CompanyFixture.Ok(answer);
             return new string(answer["DocumentFile"].Select(b => (char)(int)b).ToArray());
@@ -62,31 +62,32 @@ namespace Tests.Server
 
             string latest = (string)company.Call("ABDataService", "GetTopOneVIDForPrintPreview?vtype=SalesInvoice")["IDValue"];
             Assert.Equal(sale[0], latest);
-            string preview = Pdf(company.Call("ABUtilityService", "GetSampleDocumentPreview?format_id=" + format + "&voucher_id=" + latest + "&vtype=SALES_INVOICE"));
+            string preview = Printed(company.Call("ABUtilityService", "GetSampleDocumentPreview?format_id=" + format + "&voucher_id=" + latest + "&vtype=SALES_INVOICE"));
             Assert.Contains(format, preview);
             Assert.Contains(company.Scalar("select company_name from ent_company where id = @c"), preview);
             Assert.Contains(company.Scalar("select vat_gst_no from ent_company where id = @c"), preview);
-            Assert.Contains(format, Pdf(company.Call("ABUtilityService", Print(sale[0], ""))));
+            Assert.Contains(format, Printed(company.Call("ABUtilityService", Print(sale[0], ""))));
 
             company.CallOk("ABUtilityService", "DeleteDocumentPrintFormat?vtype=6&format_id=" + format);
             Assert.Null(Listed(format));
             Assert.Equal((int)APIReturnCode.DataNotFound, (int)company.Call("ABUtilityService", Print(sale[0], format))["ReturnCode"]);
-            Assert.DoesNotContain(format, Pdf(company.Call("ABUtilityService", Print(sale[0], ""))));
+            Assert.DoesNotContain(format, Printed(company.Call("ABUtilityService", Print(sale[0], ""))));
         }
 
         [Fact]
-        public void A_format_chained_to_a_second_prints_both_and_copies_print_again()
+        public void A_format_chained_to_a_second_prints_both_copies_print_again_and_an_image_prints()
         {
             string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
             string first = Guid.NewGuid().ToString(), second = Guid.NewGuid().ToString();
             company.CallOk("ABUtilityService", "SavePrintFormat", new AbPrintFormat { id = second, name = "Office copy", vtype = 6, print_type = 2, format_data = Layout("Office") });
             company.CallOk("ABUtilityService", "SavePrintFormat", new AbPrintFormat { id = first, name = "Buyer copy", vtype = 6, print_type = 2, next_format_id = second, format_data = Layout("Buyer") });
-            string pdf = Pdf(company.Call("ABUtilityService", Print(sale[0], first)));
+            string pdf = Printed(company.Call("ABUtilityService", Print(sale[0], first)));
             Assert.Contains(first, pdf);
             Assert.Contains(second, pdf);
-            pdf = Pdf(company.Call("ABUtilityService", Print(sale[0], second).Replace("copies=1", "copies=3")));
+            pdf = Printed(company.Call("ABUtilityService", Print(sale[0], second).Replace("copies=1", "copies=3")));
             Assert.Equal(3, pdf.Split(new[] { "/Type /Page " }, StringSplitOptions.None).Length - 1);
             Assert.DoesNotContain(first, pdf);
+            Assert.StartsWith("\xFF\xD8", Printed(company.Call("ABUtilityService", Print(sale[0], second).Replace("fileType=PDF", "fileType=Image"))));
         }
 
         [Fact]
@@ -103,11 +104,11 @@ namespace Tests.Server
         public void Sample_previews_are_built_for_the_shared_formats_and_carry_no_company_of_a_tenant()
         {
             string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
-            Pdf(company.Call("ABUtilityService", Print(sale[0], "")));
+            Printed(company.Call("ABUtilityService", Print(sale[0], "")));
             CompanyFixture.Ok(company.Call("ABUtilityService", "GetSampleDocumentPrint"));
             for (int i = 0; i < 2; i++)
             {
-                string preview = Pdf(company.Call("ABUtilityService", "GetSampleDocumentPreview?format_id=00000000-0000-4000-8000-000000000006&voucher_id=&vtype=SALES_INVOICE"));
+                string preview = Printed(company.Call("ABUtilityService", "GetSampleDocumentPreview?format_id=00000000-0000-4000-8000-000000000006&voucher_id=&vtype=SALES_INVOICE"));
                 Assert.StartsWith("%PDF", preview);
                 Assert.DoesNotContain(company.Scalar("select vat_gst_no from ent_company where id = @c"), preview);
             }
