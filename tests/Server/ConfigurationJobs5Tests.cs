@@ -114,7 +114,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_sales_invoice_of_a_company_split_off_is_copied_back_to_the_party_of_the_same_id_name_and_the_company_is_then_deleted()
+        public void A_sales_invoice_of_a_company_split_off_is_copied_back_to_the_party_of_the_same_id_name_and_the_company_is_then_cleared_and_deleted()
         {
             // A party known to both companies by its id name, and its invoice of the year the split gives the new company.
             string party = Guid.NewGuid().ToString(), sale = Guid.NewGuid().ToString(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), item = Guid.NewGuid().ToString();
@@ -145,6 +145,21 @@ namespace Tests.Server
             Assert.Equal("Success: 1, Failed: 0", (string)company.Call("ABDataService", "InterCompanyDocumentTransfer", transfer)["Message"]);
             Assert.Equal(party, company.Scalar("select party_id from tr_invoice where company_id = @c and vdate = '2097-06-01'"));
             Assert.Equal("Invalid Input : company_id", (string)company.Call("ABUtilityService", "ClearCompanyTransactionOnly?company_id=" + other)["Message"]);
+
+            // A user of the split company clears its documents, then its masters.
+            string clerk = Guid.NewGuid().ToString(), login = "clerk." + clerk.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = clerk, ["user_name"] = login, ["email"] = login, ["first_name"] = "Ravi", ["last_name"] = "Clerk", ["password"] = "secret123",
+                ["company_id_list"] = new JArray(other), ["default_company_id"] = other,
+            });
+            JObject as_clerk = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"),
+                ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = other, ["user_id"] = clerk, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+            CompanyFixture.Ok(company.Send("ABUtilityService", "ClearCompanyTransactionOnly?company_id=" + other, null, as_clerk));
+            Assert.Equal("0", company.Scalar("select count(*) from tr_invoice where company_id = '" + other + "'"));
+            Assert.NotEqual("0", company.Scalar("select count(*) from mst_item_unit where company_id = '" + other + "'"));
+            CompanyFixture.Ok(company.Send("ABUtilityService", "ClearCompanyMasterTransactionBoth?company_id=" + other, null, as_clerk));
+            Assert.Equal("0", company.Scalar("select count(*) from mst_item_unit where company_id = '" + other + "'"));
 
             company.CallOk("ABUtilityService", "DeleteCompany?company_id=" + other + "&user_id=" + company.LoggedIn["user_id"]);
             Assert.Equal("0 0", company.Scalar("select concat((select count(*) from enterprise.ent_company where id = '" + other + "'), ' ', (select count(*) from mst_ledger where company_id = '" + other + "'))"));
