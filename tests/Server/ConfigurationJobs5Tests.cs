@@ -254,5 +254,28 @@ namespace Tests.Server
             JToken deleted = JArray.Parse(company.CallOk("ABUtilityService", sync)).Single(d => (string)d["vid"] == sale);
             Assert.Equal(new[] { ((int)AbMenuMaster.Sales).ToString(), "entered twice" }, new[] { (string)deleted["vtype"], (string)deleted["action_remark"] });
         }
+        [Fact]
+        public void The_portal_lists_the_enterprises_companies_and_vendors_and_keeps_a_notice_for_its_users()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"], vendor = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Supplier&is_new_mode=true", new AbIPartyMaster
+            {
+                id = vendor, name = "Portal Mill " + vendor.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "7 Mill Road", country = "IN" },
+            });
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetVendorForEnterprise?enterprise_id=" + enterprise)), v => (string)v["id"] == vendor && (string)v["company_id"] == company.CompanyId);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetCompanyForEnterprise?enterprise_id=" + enterprise)),
+                c => (string)c["company_id"] == company.CompanyId && (string)c["company_code"] == company.Scalar("select code from enterprise.ent_company where id = @c"));
+
+            string notice = "Maintenance " + vendor.Substring(0, 8);
+            company.CallOk("ABDataService", "Save_NotificationFromFentemex?enterprise_type=0&product_type=0&is_trial=1&message=" + Uri.EscapeDataString(notice));
+            Assert.Equal("1", company.Scalar("select count(*) from demo.ntr_notification where message = '" + notice + "' and is_trial = 1"));
+        }
+        [Fact]
+        public void A_desktop_screens_crash_is_reported_and_kept()
+        {
+            string function = "Save" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            company.CallOk("ABUtilityService", "ReportUICrash", new ABUICrashInfo { model = "desktop", exception = "Object reference not set", ui_name = "frmSalesInvoice", function_name = function, date_time = "2026-12-13 10:00:00", value_on_watch = "qty=2" });
+            Assert.Equal("frmSalesInvoice Object reference not set", company.Scalar("select concat(ui_name, ' ', exception) from enterprise.log_ui_crash where function_name = '" + function + "'"));
+        }
     }
 }
