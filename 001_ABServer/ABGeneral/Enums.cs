@@ -2323,9 +2323,9 @@ namespace ABGeneral
         ReceivableMoreThan60Days = 13,
         ReceivableWithin30Days = 14,
         Receivables = 15,
-        SaleReturn = 16,
         Sales = 17,
         SalesReturn = 18,
+        SaleReturn = SalesReturn,
         TopParty = 19,
     }
 

@@ -179,7 +179,7 @@ namespace Tests.Integration
                 Assert.Equal("402-" + tag + "|1180", (string)orders.Single()["ord"]["PurchaseOrderNumber"] + "|" + (double)orders.Single()["ord"]["OrderTotal"]);
 
                 string where = "location_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") + "&warehouse_id=" +
-                    company.Scalar("select id from mst_warehouse where company_id = @c limit 1") + "&customer_id=" + party;
+                    company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1") + "&customer_id=" + party;
                 Assert.Contains("vtype", (string)company.Call("ABDataService", "SaveAmazonOrder?vtype=PurchaseInvoice&" + where, orders)["Message"]);
                 company.CallOk("ABDataService", "SaveAmazonOrder?vtype=Sales_Order&" + where, orders);
                 company.CallOk("ABDataService", "SaveAmazonOrder?vtype=Sales_Invoice&" + where, orders);

@@ -45,7 +45,7 @@ namespace Tests.Integration
                 state = company.Scalar("select id from mst_state where company_id = @c and code_no = '29'") } });
             var purchase = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = DateTime.Today.ToString("yyyy-MM-dd"), ref_no = bill, ref_date = DateTime.Today.ToString("yyyy-MM-dd"), party_gst_no = supplier, gst_type = (int)AbSalesGSTType.B2B };
             purchase.party.id = vendor;
-            purchase.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            purchase.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
             purchase.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
             purchase.document_billing_charges.taxable_total = 5000; purchase.document_billing_charges.tax_amount_total = 600;
             purchase.document_billing_charges.bill_value = purchase.document_billing_charges.bill_amount = 5600;

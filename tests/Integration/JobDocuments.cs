@@ -83,7 +83,7 @@ namespace Tests.Integration
             var doc = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = vdate, party_gst_no = gstin, gst_type = (int)gst_type };
             doc.party.id = party;
             doc.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
-            doc.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            doc.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
             doc.document_billing_charges.taxable_total = taxable; doc.document_billing_charges.tax_amount_total = taxable * 0.12;
             doc.document_billing_charges.bill_value = doc.document_billing_charges.bill_amount = taxable * 1.12;
             var detail = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = rate, amount = taxable, taxable = taxable };

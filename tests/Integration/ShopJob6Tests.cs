@@ -28,7 +28,7 @@ namespace Tests.Integration
         [Fact]
         public void Vinculum_locations_mapped_to_warehouses_are_shown()
         {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
             company.CallOk("ABDataService", "SaveVinculumWarehouseMapping", new JArray(new JObject { ["ab_warehouse"] = new JObject { ["id"] = warehouse }, ["vinculum_warehouse"] = "DC " + tag }));
             JArray shown = JArray.Parse(company.CallOk("ABDataService", "DisplayVinculumWarehouseMapping"));
             JToken mapped = shown.Single(m => (string)m["VinculumWarehouse"] == "DC " + tag);

@@ -14,10 +14,9 @@ namespace Tests.Integration
     /// Shop and marketplace jobs through the running host against their stand-ins: a WooCommerce shop's and a Shopify
     /// store's pulled orders made into POS orders at a counter, with their items found by the SKU kept as the item's
     /// mapping code.
-    /// A company of its own: in the shared one, another class's settings stopped the Zoho invoice from being posted
-    /// (not yet traced).
     /// </summary>
-    public class ShopJobTests : IClassFixture<CompanyFixture>
+    [Collection("Company")]
+    public class ShopJobTests
     {
         private readonly CompanyFixture company;
         private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
@@ -51,7 +50,7 @@ namespace Tests.Integration
             var purchase = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), gst_type = (int)AbSalesGSTType.B2B };
             purchase.party.id = vendor;
             purchase.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
-            purchase.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            purchase.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
             purchase.document_billing_charges.taxable_total = purchase.document_billing_charges.bill_value = purchase.document_billing_charges.bill_amount = qty * 50;
             var line = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = qty, rate = 50, amount = qty * 50, taxable = qty * 50 };
             line.item.id = item; line.warehouse.id = purchase.warehouse.id;
@@ -219,7 +218,7 @@ namespace Tests.Integration
             Assert.Equal(item + "|Size M", company.Scalar("select concat(item_id, '|', name) from mst_sub_item where id = '" + sub + "'"));
 
             // The purchase bill's line takes the item's unit and tax and the company's purchase ledger.
-            string vendor = Guid.NewGuid().ToString(), warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            string vendor = Guid.NewGuid().ToString(), warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new AbIPartyMaster { id = vendor, name = "Lan Vendor " + tag, shipping_address_same = true,
                 billing_address = new ABAddressInfo { address = "1 Mill Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });
             company.CallOk("ABDataService", "SaveUpdate_PurchaseBillFromLANRERIA?is_new_mode=true", new JObject
@@ -276,7 +275,7 @@ namespace Tests.Integration
                 Assert.Equal(new object[] { "A" + tag, "SO-A" + tag, 590.0, 2.0 }, new object[] { (string)pulled["order_id"], (string)pulled["order_no"], (double)pulled["order_amount"], (double)pulled["order_qty"] });
 
                 // Invoiced at a branch: the warehouse mapped to Vinculum's location, the customer by name, the item by SKU.
-                string warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1"), customer = Guid.NewGuid().ToString();
+                string warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1"), customer = Guid.NewGuid().ToString();
                 company.CallOk("ABDataService", "SaveVinculumWarehouseMapping", new JArray(new JObject { ["ab_warehouse"] = new JObject { ["id"] = warehouse }, ["vinculum_warehouse"] = "Pune DC" }));
                 company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = customer, name = "Meera Iyer " + tag, id_name = "Meera Iyer " + tag, shipping_address_same = true,
                     billing_address = new ABAddressInfo { address = "5 Hill Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });

@@ -35,7 +35,7 @@ namespace Tests.Server
         [Fact]
         public void Bulk_invoicing_of_an_order_takes_only_what_invoices_saved_as_sales_left()
         {
-            string warehouse = company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+            string warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
             JObject order = Order(Location, 10);
             JObject purchase = (JObject)order.DeepClone();
             purchase["id"] = Guid.NewGuid().ToString(); purchase["item_detail"][0]["id"] = Guid.NewGuid().ToString();

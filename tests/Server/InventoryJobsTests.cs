@@ -65,7 +65,7 @@ namespace Tests.Server
         }
 
         private string Location => company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
-        private string Warehouse => company.Scalar("select id from mst_warehouse where company_id = @c limit 1");
+        private string Warehouse => company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
 
         [Fact]
         public void A_POS_order_becomes_an_invoice_that_is_dispatched_in_two_parts()

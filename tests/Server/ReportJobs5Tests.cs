@@ -78,6 +78,7 @@ namespace Tests.Server
             company.CallOk("ABDataService", "DeleteDashboardConfiguration", new JArray(user));
             shown = JObject.Parse(company.CallOk("ABDataService", "DisplayDashboardConfiguration?user_id=" + user));
             Assert.DoesNotContain(shown["key_figure_groups"], g => (int)g["group_type"] == (int)AbDashboardKeyFigureGroup.Sales);
+            Assert.Equal("Sales Return", (string)JArray.Parse(company.CallOk("ABDataService", "GetDynamicDashboardKeyFigures", filter))[0]["Title"]);
         }
 
         [Fact]
