@@ -1070,7 +1070,7 @@ namespace ABGeneral
         None = 0,
         ABNone = 1,
         ABPFX = 2,
-        COMPANY_LEVEL = 3,
+        COMPANY_LEVEL = ABPFX, // the company's own certificate (PFX): GetDigitalSignatureInfo writes it, GetDocumentPrint signs with it
         ENTERPRISE_LEVEL = 4,
         No = 5,
         Signzy = 6,
@@ -2634,7 +2634,7 @@ namespace ABGeneral
         document_template_location = 14,
         temp_location = 15,
         ABGeminiServicePath = 16,
-        ABSecurePath = 17,
+        ABSecurePath = DIGITAL_SIGN, // where the company's certificate is written and signed with
         Attachment = 18,
         BackUpFolder = 19,
         DBBackupServer = 20,

@@ -91,6 +91,49 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Invoice_printed_with_the_company_certificate_comes_back_signed()
+        {
+            var keys = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+            keys.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 2048));
+            var pair = keys.GenerateKeyPair();
+            var certificate = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+            certificate.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(DateTime.Now.Ticks));
+            certificate.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=Asha Traders"));
+            certificate.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name("CN=Asha Traders"));
+            certificate.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            certificate.SetNotAfter(DateTime.UtcNow.AddYears(1));
+            certificate.SetPublicKey(pair.Public);
+            var store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+            store.SetKeyEntry("company", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(pair.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(
+                certificate.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", pair.Private))) });
+            var pfx = new System.IO.MemoryStream();
+            store.Save(pfx, "pfx-secret".ToCharArray(), new Org.BouncyCastle.Security.SecureRandom());
+
+            string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject setup = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query));
+            setup["digital_signature_required"] = (int)ABDigitalSignature.COMPANY_LEVEL;
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", setup);
+            company.CallOk("ABConfigurationService", "SaveUpdate_DigitalSignatureSetup", new JObject { ["password"] = "pfx-secret",
+                ["attachments"] = new JArray(new JObject { ["file_name"] = "company.pfx", ["base64string_attachment"] = Convert.ToBase64String(pfx.ToArray()) }) });
+            string user = (string)company.LoggedIn["user_id"];
+            JObject permission = JObject.Parse(company.CallOk("ABConfigurationService", "Display_UserPermission?user_id=" + user + "&company_id=" + company.CompanyId));
+            permission["allow_digital_signature"] = true;
+            company.CallOk("ABConfigurationService", "SaveUpdate_UserPermission?is_new_mode=false&user_id=" + user + "&company_id_list=" + Uri.EscapeDataString("[\"" + company.CompanyId + "\"]") + "&edit_company_id=" + company.CompanyId, permission);
+            const string shared = "00000000-0000-4000-8000-000000000006";
+            company.CallOk("ABConfigurationService", "SaveUpdate_PrintConfiguration?voucher_type=6", new JObject { ["default_format"] = new JObject { ["id"] = shared }, ["default_no_of_copies"] = 1,
+                ["digi_sign_mapping"] = new JArray(new JObject { ["format"] = new JObject { ["id"] = shared }, ["xlocation"] = 350, ["ylocation"] = 60, ["height"] = 50, ["width"] = 200 }) });
+
+            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            for (int i = 0; i < 2; i++)
+            {
+                JObject answer = company.Call("ABUtilityService", Print(sale[0], shared).Replace("digital_signature_selected=false", "digital_signature_selected=true"));
+                Assert.Contains("/ByteRange [0 ", Printed(answer));
+                Assert.Equal(sale[0] + "_sign.pdf", (string)answer["IDValue"]);
+            }
+            Assert.DoesNotContain("/ByteRange", Printed(company.Call("ABUtilityService", Print(sale[0], shared))));
+        }
+
+        [Fact]
         public void A_format_chained_to_itself_and_a_default_for_no_menu_are_refused()
         {
             string format = Guid.NewGuid().ToString();
