@@ -1021,7 +1021,7 @@ namespace ABGeneral
         LEDGER_TAX_LOCATION_WISE = 2339,
         LeadSource = 2340,
         LedgerGroup_New = 2341,
-        LedgerOpening = 2342,
+        LedgerOpening = Opening_Bills_Outstanding, // the openings the offline copy sends up (UpdateOpeningDataToServer) are those it is offered (GetUnSyncOpeningDataFromServer)
         LedgerParameters = AbLedger, // the chart of accounts stores its ledgers under this name; the ledger master reads them
         Ledger_New = 2344,
         ListOtherMaster = 2345,

@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Tests.Integration;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>The offline copy's opening data, taken from and sent to the server through the running host.</summary>
+    [Collection("Company")]
+    public class SyncJobs6Tests
+    {
+        private readonly CompanyFixture company;
+
+        public SyncJobs6Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        [Fact]
+        public void Opening_bills_saved_on_the_server_are_offered_replaced_by_the_ones_the_offline_copy_sends_and_marked_taken()
+        {
+            string party = JobDocuments.Party(company, "Customer", "Opening " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + party + "&voucher_type=LedgerOpening", new JArray(new JObject
+            {
+                ["bill_no"] = "OB-1", ["bill_date"] = "2026-03-31", ["debit_credit"] = 0, ["outstanding_lc"] = 800.0, ["currency"] = "INR", ["party"] = new JObject { ["id"] = party },
+            }));
+            string ids = "company_id=" + company.CompanyId + "&opening_type=0";
+            Func<string, JToken[]> offered = table =>
+            {
+                string data = company.CallOk("ABUtilityService", "GetUnSyncOpeningDataFromServer?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&" + ids);
+                return (string.IsNullOrEmpty(data) ? new JObject() : JObject.Parse(data))[table]?.Where(r => (string)r["party_id"] == party).ToArray() ?? new JToken[0];
+            };
+            Assert.Single(offered("et_bill_outstanding"));
+            JObject row = (JObject)offered("tr_opening_bills_outstanding").Single();
+            Assert.Equal("OB-1 800", (string)row["bill_no"] + " " + (double)row["outstanding_lc"]);
+
+            // The offline copy's openings replace the server's, and once marked are not offered again.
+            row["id"] = Guid.NewGuid().ToString(); row["bill_no"] = "OFF-1";
+            company.CallOk("ABUtilityService", "UpdateOpeningDataToServer?table_name=tr_opening_bills_outstanding&" + ids, new JValue(new JArray(row).ToString()));
+            Assert.Equal("OFF-1", company.Scalar("select group_concat(bill_no) from tr_opening_bills_outstanding where party_id = '" + party + "'"));
+            Assert.Single(offered("tr_opening_bills_outstanding"));
+            company.CallOk("ABUtilityService", "UpdateOpeningUnSyncIDToServer?" + ids);
+            Assert.Empty(offered("tr_opening_bills_outstanding").Concat(offered("et_bill_outstanding")));
+
+            Assert.Equal(APIReturnCode.Error, (APIReturnCode)(int)company.Call("ABUtilityService", "UpdateOpeningDataToServer?table_name=tr_opening_bills_outstanding;&" + ids, new JValue(new JArray(row).ToString()))["ReturnCode"]);
+        }
+    }
+}
