@@ -1208,9 +1208,9 @@ namespace ABServer
                 "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.OpeningStock + " @2"));
             // Opening ledger balances (@2: of a branch).
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtOpeningFinancial, new Query(
-                "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.TransactionMasterOpening + " @2"));
+                "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.LedgerOpening + " @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtOpeningFinancial_OnDeleteAPI, new Query(
-                "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.TransactionMasterOpening + " @2"));
+                "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.LedgerOpening + " @2"));
             // Barcodes of an opening (@2: its type, @3 the caller's conditions).
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteStockItems, new Query("delete from et_barcode where enterprise_id = @0 and company_id = @1 and vtype = @2 @3"));
             #endregion

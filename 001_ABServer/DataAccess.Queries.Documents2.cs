@@ -234,6 +234,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.IsOpeningFinancialChange, new Query(
                 "select 1 as has_change from dual where exists (select 1 from tr_opening_bills_outstanding where company_id = @1 and ifnull(sync_state, 0) = 0) " +
                 " or exists (select 1 from et_bill_outstanding where company_id = @1 and vtype in (" + opening_bills + ") and ifnull(sync_state, 0) = 0) " +
+                " or exists (select 1 from et_transaction_master where company_id = @1 and vtype in (" + opening_bills + ") and ifnull(sync_state, 0) = 0) " +
                 " or exists (select 1 from tr_invoice where company_id = @1 and vtype in (" + opening_bills + ") and ifnull(sync_state, 0) = 0)"));
             m_ListGetSubQuery.Add(GetQuerySubType.IsOpeningStockChange, new Query(
                 "select 1 as has_change from dual where exists (select 1 from et_stock where company_id = @1 and vtype = " + (int)AbMenuMaster.Stock_Opening +

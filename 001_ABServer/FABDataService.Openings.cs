@@ -175,7 +175,7 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.Guid, r.location_id),
-                        new QueryParamML(ParamTypeML.Int, AbMenuMaster.TransactionMasterOpening.GetHashCode()),
+                        new QueryParamML(ParamTypeML.Int, AbMenuMaster.LedgerOpening.GetHashCode()),
                         new QueryParamML(ParamTypeML.Guid, vid),
                         new QueryParamML(ParamTypeML.Guid, Guid.Empty),
                         new QueryParamML(ParamTypeML.String, "Opening"),

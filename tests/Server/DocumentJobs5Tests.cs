@@ -255,9 +255,9 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveOpeningFinancial", new JArray(
                 new JObject { ["ledger_id"] = Ledger("Cash"), ["location_id"] = Location, ["amount"] = 700.0, ["debit_credit"] = 0 }));
             Assert.Equal("Cash 0 700|Difference in Opening Balance 1 700", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) order by l.name separator '|') "
-                + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.company_id = @c and t.vtype = " + (int)AbMenuMaster.TransactionMasterOpening));
+                + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.company_id = @c and t.vtype = " + (int)AbMenuMaster.LedgerOpening));
             company.CallOk("ABDataService", "DeleteOpeningFinancial?location_id=" + Location);
-            Assert.Equal("0", company.Scalar("select count(*) from et_transaction_master where company_id = @c and vtype = " + (int)AbMenuMaster.TransactionMasterOpening));
+            Assert.Equal("0", company.Scalar("select count(*) from et_transaction_master where company_id = @c and vtype = " + (int)AbMenuMaster.LedgerOpening));
             Assert.Equal("Ledger cannot be left blank", (string)company.Call("ABDataService", "SaveOpeningFinancial", new JArray(new JObject { ["ledger_id"] = "", ["amount"] = 5.0 }))["Message"]);
         }
 

@@ -19,7 +19,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Opening_bills_saved_on_the_server_are_offered_replaced_by_the_ones_the_offline_copy_sends_and_marked_taken()
+        public void Opening_bills_and_balances_saved_on_the_server_are_offered_replaced_by_the_ones_the_offline_copy_sends_and_marked_taken()
         {
             string party = JobDocuments.Party(company, "Customer", "Opening " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
             company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + party + "&voucher_type=LedgerOpening", new JArray(new JObject
@@ -32,7 +32,9 @@ namespace Tests.Server
                 string data = company.CallOk("ABUtilityService", "GetUnSyncOpeningDataFromServer?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&" + ids);
                 return (string.IsNullOrEmpty(data) ? new JObject() : JObject.Parse(data))[table]?.Where(r => (string)r["party_id"] == party).ToArray() ?? new JToken[0];
             };
+            company.CallOk("ABDataService", "SaveOpeningFinancial", new JArray(new JObject { ["ledger_id"] = company.Scalar("select under_ledger_id from mst_party where id = '" + party + "'"), ["amount"] = 800.0, ["party_id"] = party }));
             Assert.Single(offered("et_bill_outstanding"));
+            Assert.Equal(800.0, (double)offered("et_transaction_master").Single()["amount"]);
             JObject row = (JObject)offered("tr_opening_bills_outstanding").Single();
             Assert.Equal("OB-1 800", (string)row["bill_no"] + " " + (double)row["outstanding_lc"]);
 
@@ -42,7 +44,7 @@ namespace Tests.Server
             Assert.Equal("OFF-1", company.Scalar("select group_concat(bill_no) from tr_opening_bills_outstanding where party_id = '" + party + "'"));
             Assert.Single(offered("tr_opening_bills_outstanding"));
             company.CallOk("ABUtilityService", "UpdateOpeningUnSyncIDToServer?" + ids);
-            Assert.Empty(offered("tr_opening_bills_outstanding").Concat(offered("et_bill_outstanding")));
+            Assert.Empty(offered("tr_opening_bills_outstanding").Concat(offered("et_bill_outstanding")).Concat(offered("et_transaction_master")));
 
             Assert.Equal(APIReturnCode.Error, (APIReturnCode)(int)company.Call("ABUtilityService", "UpdateOpeningDataToServer?table_name=tr_opening_bills_outstanding;&" + ids, new JValue(new JArray(row).ToString()))["ReturnCode"]);
         }
