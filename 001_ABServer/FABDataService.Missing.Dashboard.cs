@@ -82,6 +82,7 @@ namespace ABServer
                     item.Data = ABConvert.ClassToJson(output);
                     return item;
                 case AbDashboardWidgetType.Invoice_Sales:
+                case AbDashboardWidgetType.ReportBills:
                 case AbDashboardWidgetType.Purchases:
                 case AbDashboardWidgetType.Sales_Return_Invoice:
                 case AbDashboardWidgetType.AreaChart:
@@ -153,6 +154,19 @@ namespace ABServer
             if (!string.IsNullOrWhiteSpace(error)) return item;
             item.Data = ABConvert.IsEmptyDataSet(ds) ? "[]" : ABConvert.DataTableToJSon(ds.Tables[0]);
             return item;
+        }
+
+        /// <summary>
+        /// The HR cost key figures: the CTC of the structures in force today (the rule of
+        /// DisplayEmployeeSalary) of the employees in service, all of them, the salaried or the wage
+        /// earners (salary_wages other than Salary, as the payroll posts them to Wages).
+        /// </summary>
+        internal static DataSet GetManPowerCost(APIExtendedData apiData, AbDashboardKeyFigures figure, out string error)
+        {
+            string kind = figure == AbDashboardKeyFigures.CurrentManPowerCost ? "" : " and ifnull(e.salary_wages, 0) " + (figure == AbDashboardKeyFigures.CurrentManPowerSalary ? "=" : "<>") + " " + ABSalaryWages.Salary.GetHashCode();
+            return GetMiscParam(apiData, "select ifnull(sum(s.ctc), 0) as value from mst_employee e inner join mst_employee_salary s on s.id = (select s2.id from mst_employee_salary s2 where s2.emp_id = e.id "
+                + "order by (s2.effective_from is null or s2.effective_from <= @2) desc, s2.effective_from desc limit 1) where e.company_id = @1 and e.left_date is null" + kind,
+                DatabaseType.Primary, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Date, DateTime.Today));
         }
 
         /// <summary>

@@ -1147,6 +1147,14 @@ namespace ABServer
                         #endregion
                         break;
 
+                    case AbDashboardKeyFigures.CurrentManPowerCost:
+                    case AbDashboardKeyFigures.CurrentManPowerSalary:
+                    case AbDashboardKeyFigures.CurrentManPowerWages:
+                        ret.Caption = keyfigure_type == AbDashboardKeyFigures.CurrentManPowerCost ? "Current Manpower CTC" : (keyfigure_type == AbDashboardKeyFigures.CurrentManPowerSalary ? "Current Manpower CTC Salary" : "Current Manpower CTC Wages");
+                        ds = GetManPowerCost(apiData, keyfigure_type, out error);
+                        figuretype = FigureType.BaseCurrency;
+                        break;
+
                     case AbDashboardKeyFigures.party_balance:
                         #region // ...
                         ret.Caption = "Party Balance";
@@ -1197,7 +1205,7 @@ namespace ABServer
                         break;
                 }
 
-                ds = GetMisc(apiData, oQuery, DatabaseType.Primary, out error, true);
+                if (ds == null && string.IsNullOrEmpty(error)) ds = GetMisc(apiData, oQuery, DatabaseType.Primary, out error, true);
                 if (AbValidateData.IsNotValidDataSet(ds) == false)
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
