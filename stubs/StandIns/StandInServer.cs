@@ -88,6 +88,8 @@ namespace StandIns
                 ctx.Response.ContentType = reply.ContentType;
                 if (reply.Location != null)
                     ctx.Response.RedirectLocation = reply.Location;
+                // no keep-alive: a caller's pooled connection would outlive this server and reach a disposed one
+                ctx.Response.KeepAlive = false;
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.OutputStream.Close();
