@@ -62,6 +62,9 @@ namespace ABServer
                     case ABPrintMenuMaster.PO_INVOICE:
                     case ABPrintMenuMaster.JOB_CANCEL:
                     case ABPrintMenuMaster.JOBBER_PAYMENT:
+                    case ABPrintMenuMaster.PURCHASE_INVOICE:
+                    case ABPrintMenuMaster.PURCHASE_DEBIT_NOTE:
+                    case ABPrintMenuMaster.PURCHASE_CREDIT_NOTE:
                         iQuery = DataAccess.GetQuerySubType.PrintDocument_Invoice;
                         break;
                     case ABPrintMenuMaster.JOBCARD:
@@ -170,6 +173,7 @@ namespace ABServer
                     case ABPrintMenuMaster.STOCK_TRANSFER_CHALLAN:
                     case ABPrintMenuMaster.CONSIGNMENT_SALE_CHALLAN:
                     case ABPrintMenuMaster.INTER_BRANCH_DISPATCH_CHALLAN:
+                    case ABPrintMenuMaster.DELIVERY_CHALLAN:
                         iQuery = DataAccess.GetQuerySubType.PrintDocument_Dispatch;
                         break;
                     case ABPrintMenuMaster.CASH_PAYMENT:
@@ -179,6 +183,7 @@ namespace ABServer
                     case ABPrintMenuMaster.BANK_PAYMENT:
                     case ABPrintMenuMaster.BANK_RECEIPT:
                     case ABPrintMenuMaster.AGENT_COMMISSION_VOUCHER:
+                    case ABPrintMenuMaster.PAYMENT:
                         // Only BANK_CHEQUE switches these menu types to the cheque layout. Any
                         // other print_type uses the ordinary cash/bank query.
                         if (print_type == ABPrintType.BANK_CHEQUE.GetHashCode())
@@ -201,6 +206,7 @@ namespace ABServer
                         iQuery = DataAccess.GetQuerySubType.PrintDocument_ExpenseJournal;
                         break;
                     case ABPrintMenuMaster.JOURNAL_VOUCHER_CREDITNOTE:
+                    case ABPrintMenuMaster.JOURNAL_VOUCHER:
                         iQuery = DataAccess.GetQuerySubType.PrintDocument_Journal;
                         break;
                     case ABPrintMenuMaster.POS_DAY_START_CLOSE:

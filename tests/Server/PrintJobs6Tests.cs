@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Integration;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Prints of accounting documents in their built-in formats (a purchase invoice, a payment voucher, a journal
+    /// voucher) and a report mailed through the mail stand-ins, through the host.
+    /// </summary>
+    [Collection("Company")]
+    public class PrintJobs6Tests
+    {
+        private readonly CompanyFixture company;
+
+        public PrintJobs6Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private string Printed(string vtype, string voucher_id)
+        {
+            JObject answer = company.Call("ABUtilityService", "GetDocumentPrint?voucher_id=" + voucher_id + "&format_id=&vtype=" + vtype + "&copies=1&fileType=PDF&digital_signature_selected=false");
+            CompanyFixture.Ok(answer);
+            return new string(answer["DocumentFile"].Select(b => (char)(int)b).ToArray());
+        }
+
+        /// <summary>The document's own table in the print (up to the next table).</summary>
+        private static string MainData(string pdf)
+        {
+            int at = pdf.IndexOf("(MainData)");
+            return pdf.Substring(at, pdf.IndexOf("Data)", at + 10) - at);
+        }
+
+        [Fact]
+        public void Purchase_invoice_payment_and_journal_vouchers_print_in_their_built_in_formats()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), gstin = OutsideServices.NewGstin("29");
+            string vendor = JobDocuments.Party(company, "Vendor", "Vendor " + gstin.Substring(2, 5), gstin, "29");
+            string item = JobDocuments.TaxedItem(company, "847130", "Router " + gstin.Substring(2, 5), today, OutsideServices.NewGstin("29"), 1, 100);
+            string purchase = JobDocuments.Invoice(company, "PurchaseInvoice", today, vendor, gstin, AbSalesGSTType.B2B, item, 2, 400, "Purchase");
+            string pdf = Printed("PURCHASE_INVOICE", purchase);
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("00000000-0000-4000-8000-000000000010", pdf);
+            Assert.Contains(purchase, MainData(pdf));
+            Assert.Contains("Vendor " + gstin.Substring(2, 5), pdf);
+
+            string cash = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), rent = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Rent'");
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), payment = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = payment, ["vdate"] = today, ["location"] = new JObject { ["id"] = location }, ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = rent }, ["debit_credit"] = 0, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = cash }, ["debit_credit"] = 1, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 }),
+            });
+            Assert.Contains(payment, MainData(Printed("PAYMENT", payment)));
+
+            var journal = new AbIJournalVoucher { id = Guid.NewGuid().ToString(), vdate = today, };
+            journal.location.id = location;
+            foreach (var side in new[] { Tuple.Create(rent, AbDebitCredit.Debit), Tuple.Create(cash, AbDebitCredit.Credit) })
+            {
+                var line = new AbLedgerDetail { id = Guid.NewGuid().ToString(), debit_credit = side.Item2, amount_fc = 300, amount_lc = 300 };
+                line.ledger.id = side.Item1;
+                journal.ledger_detail.Add(line);
+            }
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", journal);
+            Assert.Contains(journal.id, MainData(Printed("JOURNAL_VOUCHER", journal.id)));
+        }
+
+        [Fact]
+        public void Trial_balance_is_mailed_as_a_PDF_through_the_mail_server()
+        {
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["applicable"] = filter["period_to"]["applicable"] = true;
+            filter["period_from"]["value"] = DateTime.Today.ToString("yyyy-MM-01"); filter["period_to"]["value"] = DateTime.Today.ToString("yyyy-MM-dd");
+            string template = Uri.EscapeDataString(new JObject { ["mode"] = (int)ABCommunicationMode.Email, ["subject"] = "Trial balance of the month", ["message"] = "Attached." }.ToString(Newtonsoft.Json.Formatting.None));
+            string send = "SendReport?report_type=" + AbMenuMaster.RPT_TRIAL_BALANCE + "&view_id=&report_send_to=" + ABNotificationSendTo.customer + "&template=" + template + "&fix_email_phone=";
+            Assert.Equal((int)APIReturnCode.InvalidData, (int)company.Call("ABUtilityService", send, filter)["ReturnCode"]);
+
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            StandInServer mail_service;
+            using (SmtpStandIn smtp = OutsideServices.StartMail(company, router, out mail_service))
+            using (mail_service)
+            {
+                company.CallOk("ABUtilityService", send + "accounts@example.com", filter);
+                SmtpMessage mail = smtp.Messages.Single();
+                Assert.Equal("accounts@example.com", mail.To.Single());
+                Assert.Equal("Trial balance of the month", mail.Header("Subject"));
+                Assert.Contains("filename=", mail.Data);
+                Assert.Contains("\r\n\r\nJVBERi0", mail.Data);
+            }
+        }
+    }
+}
