@@ -206,7 +206,7 @@ namespace ABGeneral
         SalesQuotation = 181,
         ServiceDeliveryInvoice = 182,
         Stock = 183,
-        Stock_Opening = 184,
+        Stock_Opening = OpeningStock, // the opening stock SaveOpeningStock writes is what the opening sync offers and marks
         Timesheet = 185,
         UTargetSchemeTemplateList_Sales = 186,
         VOU_ITC_REVERSAL = 187,
@@ -1051,7 +1051,7 @@ namespace ABGeneral
         TENDERMASTER = 2371,
         TagMaster = 2372,
         TaxPolicies = 2373,
-        TransactionMasterOpening = 2374,
+        TransactionMasterOpening = OpeningStock, // the opening stock the offline copy sends up (UpdateOpeningDataToServer, opening_type 1)
         UOM_MASTER = 2375,
         USER_GROUP = 2376,
         UnitGroups = 2377,

@@ -48,5 +48,27 @@ namespace Tests.Server
 
             Assert.Equal(APIReturnCode.Error, (APIReturnCode)(int)company.Call("ABUtilityService", "UpdateOpeningDataToServer?table_name=tr_opening_bills_outstanding;&" + ids, new JValue(new JArray(row).ToString()))["ReturnCode"]);
         }
+
+        [Fact]
+        public void Opening_stock_the_offline_copy_sends_replaces_the_servers_and_is_offered_until_marked_taken()
+        {
+            string item = Guid.NewGuid().ToString(), ids = "company_id=" + company.CompanyId + "&opening_type=1";
+            Func<JToken[]> offered = () =>
+            {
+                string data = company.CallOk("ABUtilityService", "GetUnSyncOpeningDataFromServer?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&" + ids);
+                return (string.IsNullOrEmpty(data) ? new JObject() : JObject.Parse(data))["et_stock"]?.Where(r => (string)r["item_id"] == item).ToArray() ?? new JToken[0];
+            };
+            foreach (double qty in new[] { 5.0, 7.0 })
+            {
+                company.CallOk("ABUtilityService", "UpdateOpeningDataToServer?table_name=et_stock&" + ids, new JValue(new JArray(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["vtype"] = (int)AbMenuMaster.OpeningStock,
+                    ["item_id"] = item, ["qty"] = qty,
+                }).ToString()));
+            }
+            Assert.Equal(7.0, (double)offered().Single()["qty"]);
+            company.CallOk("ABUtilityService", "UpdateOpeningUnSyncIDToServer?" + ids);
+            Assert.Empty(offered());
+        }
     }
 }
