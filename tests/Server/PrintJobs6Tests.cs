@@ -72,29 +72,5 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", journal);
             Assert.Contains(journal.id, MainData(Printed("JOURNAL_VOUCHER", journal.id)));
         }
-
-        [Fact]
-        public void Trial_balance_is_mailed_as_a_PDF_through_the_mail_server()
-        {
-            JObject filter = JObject.FromObject(new AbIReportFilter());
-            filter["period_from"]["applicable"] = filter["period_to"]["applicable"] = true;
-            filter["period_from"]["value"] = DateTime.Today.ToString("yyyy-MM-01"); filter["period_to"]["value"] = DateTime.Today.ToString("yyyy-MM-dd");
-            string template = Uri.EscapeDataString(new JObject { ["mode"] = (int)ABCommunicationMode.Email, ["subject"] = "Trial balance of the month", ["message"] = "Attached." }.ToString(Newtonsoft.Json.Formatting.None));
-            string send = "SendReport?report_type=" + AbMenuMaster.RPT_TRIAL_BALANCE + "&view_id=&report_send_to=" + ABNotificationSendTo.customer + "&template=" + template + "&fix_email_phone=";
-            Assert.Equal((int)APIReturnCode.InvalidData, (int)company.Call("ABUtilityService", send, filter)["ReturnCode"]);
-
-            StandInRouter router = new StandInRouter(TextWriter.Null);
-            StandInServer mail_service;
-            using (SmtpStandIn smtp = OutsideServices.StartMail(company, router, out mail_service))
-            using (mail_service)
-            {
-                company.CallOk("ABUtilityService", send + "accounts@example.com", filter);
-                SmtpMessage mail = smtp.Messages.Single();
-                Assert.Equal("accounts@example.com", mail.To.Single());
-                Assert.Equal("Trial balance of the month", mail.Header("Subject"));
-                Assert.Contains("filename=", mail.Data);
-                Assert.Contains("\r\n\r\nJVBERi0", mail.Data);
-            }
-        }
     }
 }

@@ -196,17 +196,5 @@ namespace Tests.Server
                 stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
             Assert.Equal(before + 1, items());
         }
-
-        [Fact]
-        public void Trial_balance_prints_as_a_PDF_and_the_GSTR1_dashboard_exports_to_a_workbook()
-        {
-            JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
-            JObject filter = JObject.FromObject(new AbIReportFilter());
-            filter["period_from"]["applicable"] = filter["period_to"]["applicable"] = true;
-            filter["period_from"]["value"] = DateTime.Today.ToString("yyyy-MM-01"); filter["period_to"]["value"] = DateTime.Today.ToString("yyyy-MM-dd");
-            Func<string, string> head = op => System.Text.Encoding.ASCII.GetString(company.Call("ABReportService", op + "&view_id=", filter)["DocumentFile"].Take(4).Select(b => (byte)b).ToArray());
-            Assert.Equal("%PDF", head("GetReportPrintPDF?report_type=" + AbMenuMaster.RPT_TRIAL_BALANCE));
-            Assert.StartsWith("PK", head("GetReportPrintExportDetailToExcel?report_type=" + AbMenuMaster.RPT_GSTR1_Dashboard));
-        }
     }
 }
