@@ -53,6 +53,8 @@ namespace Tests.Integration
                 ["bank_acct_no"] = "0031" + bank.Substring(0, 6).GetHashCode().ToString("X8"), ["rtgs_no"] = "UTIB0000031",
                 ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
             });
+            // The setup used is the one saved last (updated_at, to the second): another test's setup may stand in the same second.
+            System.Threading.Thread.Sleep(1100);
             company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=RazorPay",
                 JToken.FromObject(JsonConvert.SerializeObject(new { merchant_id = account, api_key = "rzp_test_key", secret_api_key = "rzp_secret", bank_id = bank })));
             return account;
