@@ -52,6 +52,7 @@ namespace ABServer
                 switch (vtype)
                 {
                     case ABPrintMenuMaster.SALES_INVOICE:
+                    case ABPrintMenuMaster.SALES:
                     case ABPrintMenuMaster.SALES_DEBIT_NOTE:
                     case ABPrintMenuMaster.SALES_CREDIT_NOTE:
                     case ABPrintMenuMaster.EXPORT_INVOICE:
@@ -207,6 +208,8 @@ namespace ABServer
                         break;
                     case ABPrintMenuMaster.JOURNAL_VOUCHER_CREDITNOTE:
                     case ABPrintMenuMaster.JOURNAL_VOUCHER:
+                    case ABPrintMenuMaster.JOURNAL:
+                    case ABPrintMenuMaster.CLOSING_VOUCHER:
                         iQuery = DataAccess.GetQuerySubType.PrintDocument_Journal;
                         break;
                     case ABPrintMenuMaster.POS_DAY_START_CLOSE:
@@ -617,6 +620,7 @@ namespace ABServer
                         if (vtype == ABPrintMenuMaster.STOCK_ADJUSTMENT_RECEIPT ||
                             vtype == ABPrintMenuMaster.POS_SALES_INVOICE ||
                             vtype == ABPrintMenuMaster.SALES_INVOICE ||
+                            vtype == ABPrintMenuMaster.SALES ||
                             vtype == ABPrintMenuMaster.EXPORT_INVOICE ||
                             vtype == ABPrintMenuMaster.JOB_INVOICE ||
                             vtype == ABPrintMenuMaster.SERVICE_INVOICE ||

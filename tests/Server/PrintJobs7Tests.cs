@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Integration;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Prints of documents kept under their own types, through the host: a sales invoice saved as Sales printed and
+    /// mailed with its PDF, a journal made while reconciling the bank (JournalVoucher) and a party's receipt against
+    /// bills (Receipt, kept in tr_payment) printed in their built-in formats.
+    /// </summary>
+    [Collection("Company")]
+    public class PrintJobs7Tests
+    {
+        private readonly CompanyFixture company;
+
+        public PrintJobs7Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private string Printed(string vtype, string voucher_id)
+        {
+            JObject answer = company.Call("ABUtilityService", "GetDocumentPrint?voucher_id=" + voucher_id + "&format_id=&vtype=" + vtype + "&copies=1&fileType=PDF&digital_signature_selected=false");
+            CompanyFixture.Ok(answer);
+            return new string(answer["DocumentFile"].Select(b => (char)(int)b).ToArray());
+        }
+
+        /// <summary>The document's own table in the print (up to the next table).</summary>
+        private static string MainData(string pdf)
+        {
+            int at = pdf.IndexOf("(MainData)");
+            return pdf.Substring(at, pdf.IndexOf("Data)", at + 10) - at);
+        }
+
+        private string Location
+        {
+            get { return company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"); }
+        }
+
+        [Fact]
+        public void A_sales_invoice_saved_as_Sales_prints_and_is_mailed_with_its_PDF()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), gstin = OutsideServices.NewGstin("29"), tag = gstin.Substring(2, 5);
+            string buyer = JobDocuments.Party(company, "Customer", "Buyer " + tag, gstin, "29");
+            string item = JobDocuments.TaxedItem(company, "847130", "Printer " + tag, today, OutsideServices.NewGstin("29"), 1, 100);
+            var sale = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = today, party_gst_no = gstin, party_email = "buyer." + tag + "@example.com", gst_type = (int)AbSalesGSTType.B2B };
+            sale.party.id = buyer;
+            sale.location.id = Location;
+            sale.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
+            sale.document_billing_charges.taxable_total = 500; sale.document_billing_charges.tax_amount_total = 60;
+            sale.document_billing_charges.bill_value = sale.document_billing_charges.bill_amount = 560;
+            var line = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = 1, rate = 500, amount = 500, taxable = 500 };
+            line.item.id = item; line.warehouse.id = sale.warehouse.id;
+            line.unit.id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            line.tax.id = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1");
+            line.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1");
+            sale.item_detail.Add(line);
+            company.CallOk("ABDataService", "SaveUpdate_SalesInvoice?is_new_mode=true", JobDocuments.Body(sale));
+            Assert.Equal(((int)AbMenuMaster.Sales).ToString(), company.Scalar("select vtype from tr_invoice where id = '" + sale.id + "'"));
+
+            string pdf = Printed("SALES", sale.id);
+            Assert.StartsWith("%PDF", pdf);
+            Assert.Contains("00000000-0000-4000-8000-000000000005", pdf);
+            Assert.Contains(sale.id, MainData(pdf));
+
+            company.CallOk("ABConfigurationService", "SaveEmail_SMSConfiguration", new AbEmail_SMSConfiguration
+            {
+                vtype = (int)AbMenuMaster.Sales, email_attachment_option = AbEmail_AttachmentOption.ATTACHMENT,
+                email_subject = "Invoice <Document_No>", email_message = "Dear <Party_Name>, our invoice is attached.",
+            });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            StandInServer mail_service;
+            using (SmtpStandIn smtp = OutsideServices.StartMail(company, router, out mail_service))
+            using (mail_service)
+            {
+                company.CallOk("ABUtilityService", "SendVoucherEmail?vtype=Sales&vid=" + sale.id);
+                SmtpMessage mail = smtp.Messages.Single();
+                Assert.Equal("buyer." + tag + "@example.com", mail.To.Single());
+                Assert.Contains("filename=", mail.Data);
+                Assert.Contains("\r\n\r\nJVBERi0", mail.Data);
+            }
+        }
+
+        [Fact]
+        public void A_reconciliation_journal_and_a_party_receipt_print_in_their_built_in_formats()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), narration = "bank charges " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            var voucher = new ABBankStatementVoucherInfo { vdate = today, narration = narration };
+            voucher.location.id = Location;
+            foreach (var side in new[] { Tuple.Create("Rent", AbDebitCredit.Debit), Tuple.Create("Cash", AbDebitCredit.Credit) })
+            {
+                var line = new AbLedgerDetail { id = Guid.NewGuid().ToString(), debit_credit = side.Item2, amount_fc = 40, amount_lc = 40 };
+                line.ledger.id = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + side.Item1 + "'");
+                voucher.ledger_detail.Add(line);
+            }
+            company.CallOk("ABDataService", "SaveRecoAdditionalVoucher", voucher);
+            string journal = company.Scalar("select id from tr_journal where company_id = @c and narration = '" + narration + "' and vtype = " + (int)AbMenuMaster.JournalVoucher);
+            string pdf = Printed("JOURNAL", journal);
+            Assert.Contains("00000000-0000-4000-8000-000000000059", pdf);
+            Assert.Contains(journal, MainData(pdf));
+
+            string gstin = OutsideServices.NewGstin("29"), receipt = Guid.NewGuid().ToString();
+            string party = JobDocuments.Party(company, "Customer", "Payer " + gstin.Substring(2, 5), gstin, "29");
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Receipt&is_new_mode=true", new JObject
+            {
+                ["id"] = receipt, ["vdate"] = today, ["party"] = new JObject { ["id"] = party },
+                ["cash_bank"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'") }, ["location"] = new JObject { ["id"] = Location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = 250.0, ["payment_detail"] = new JArray(),
+            });
+            pdf = Printed("RECEIPT_VOUCHER", receipt);
+            Assert.Contains("00000000-0000-4000-8000-000000000069", pdf);
+            Assert.Contains(receipt, MainData(pdf));
+            Assert.Contains("Payer " + gstin.Substring(2, 5), pdf);
+        }
+    }
+}
