@@ -552,7 +552,7 @@ namespace ABServer
             var targets = new[] {
                 Tuple.Create(ABCustomFieldsType.FixedAssets, AbMenuMaster.FixedAssetAttribute, "mst_fixed_asset_attributes"),
                 Tuple.Create(ABCustomFieldsType.Items, AbMenuMaster.ItemAttribute, "mst_item_attributes"),
-                Tuple.Create(ABCustomFieldsType.ItemMaster, AbMenuMaster.ItemMasterAttribute, "mst_item_master_attributes"),
+                Tuple.Create(ABCustomFieldsType.ItemMasterAttribute, AbMenuMaster.ItemMasterAttribute, "mst_item_master_attributes"),
                 Tuple.Create(ABCustomFieldsType.SubItemMaster, AbMenuMaster.SubItemMasterAttribute, "mst_sub_item_master_attributes"),
                 Tuple.Create(ABCustomFieldsType.Ledger, AbMenuMaster.LedgerAttribute, "mst_ledger_attributes"),
                 Tuple.Create(ABCustomFieldsType.TimeSheet, AbMenuMaster.TimeSheetAttribute, "mst_timesheet_attributes") };

@@ -28,8 +28,7 @@ namespace ABServer
             company_id = EscapeSqlLiteral(company_id);
             string tableName = "";
             AbMenuMaster master_type_tmp = AbMenuMaster.AttributeMaster;
-            // tableName stays empty for any other field type, which gives an insert with no table
-            // name.
+            // Any other field type has no attribute table: nothing is copied.
             switch (type)
             {
                 case ABCustomFieldsType.FixedAssets:
@@ -40,7 +39,7 @@ namespace ABServer
                     master_type_tmp = AbMenuMaster.ItemAttribute;
                     tableName = "mst_item_attributes";
                     break;
-                case ABCustomFieldsType.ItemMaster:
+                case ABCustomFieldsType.ItemMasterAttribute:
                     master_type_tmp = AbMenuMaster.ItemMasterAttribute;
                     tableName = "mst_item_master_attributes";
                     break;
@@ -56,6 +55,8 @@ namespace ABServer
                     master_type_tmp = AbMenuMaster.TimeSheetAttribute;
                     tableName = "mst_timesheet_attributes";
                     break;
+                default:
+                    return;
             }
             string query = " Insert Into " + tableName + "(id, updated_at, enterprise_id, company_id, name, master_type, code, code_no, inactive, sequence) ";
             switch (master_type)
@@ -130,10 +131,12 @@ namespace ABServer
                       " Left(vno, 20), num, 0, " + seq + "  from tr_requisition " +
                       " where vtype = " + AbMenuMaster.Requisition.GetHashCode();
                     break;
+                // A field with no source master (its own values) has nothing to copy.
+                default:
+                    return;
             }
 
-            // Every case must leave an open where clause here. A master_type with no case leaves
-            // only the insert header, and the appended "and" makes the statement invalid.
+            // Every case leaves an open where clause here.
             query += " and enterprise_id = '" + enterprise_id + "' And company_id = '" + company_id + "' ";
             // Only rows not already in the target table for this company are copied, so running
             // this again adds no duplicates. Assets are matched by asset_no against name because
