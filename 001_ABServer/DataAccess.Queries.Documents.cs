@@ -946,11 +946,11 @@ namespace ABServer
                 " from tr_order o where o.enterprise_id = @0 and o.company_id = @1 and o.pos_party_id = @2 and (@3 is null or o.advance_tender_id = @3) and o.vdate <= @5 and o.advance > 0 " +
                 " and ifnull(o.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
                 " having balance > 0 order by o.vdate"));
-            // Goods a POS customer (@2) returned (the sales' return lines) by a date (@5), less
+            // Goods a POS customer (@2) returned (the sales' return lines, entered with a negative quantity) by a date (@5), less
             // what sales other than @4 took of them as a tender (@3).
             m_ListGetSubQuery.Add(GetQuerySubType.GetPOSCreditNote, new Query(
-                "select i.id, i.vno, i.vdate, sum(d.amount) as amount, ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id and t.credit_note_id = i.id " +
-                " and t.vid not in (@4) and (@3 is null or t.tender_id = @3)), 0) as used, sum(d.amount) - ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id " +
+                "select i.id, i.vno, i.vdate, sum(abs(d.amount)) as amount, ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id and t.credit_note_id = i.id " +
+                " and t.vid not in (@4) and (@3 is null or t.tender_id = @3)), 0) as used, sum(abs(d.amount)) - ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id " +
                 " and t.credit_note_id = i.id and t.vid not in (@4) and (@3 is null or t.tender_id = @3)), 0) as balance from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id " +
                 " and d.sales_return = " + (int)ABPOSSalesReturn.Return + " where i.enterprise_id = @0 and i.company_id = @1 and i.pos_party_id = @2 and i.vdate <= @5 " +
                 " and ifnull(i.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " group by i.id, i.vno, i.vdate having balance > 0 order by i.vdate"));

@@ -1237,13 +1237,16 @@ CREATE TABLE et_asset_depreciation (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Bills of material: the raw materials (rm_*) a quantity of a finished item (finish_*) is made of, one row per material under the bill (master_id).
+-- rate, print_description and attribute1..5_id of a material are copied onto the lines of a process issue request (SaveProcessIssueRequest).
 CREATE TABLE tr_bom (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), master_id char(36), vtype int DEFAULT 0,
   branch_id char(36), name varchar(200), finish_item_id char(36), finish_sub_item_id char(36), finish_unit_id char(36),
   finish_qty decimal(20,6) DEFAULT 0, rm_item_id char(36), rm_sub_item_id char(36), rm_unit_id char(36), rm_qty decimal(20,6) DEFAULT 0,
   `sequence` int DEFAULT 0, remark varchar(250), approval_status int DEFAULT 0, prefix varchar(100), num int DEFAULT 0, suffix varchar(100),
   vno varchar(100), vdate datetime, amount decimal(20,6) DEFAULT 0, currency_code varchar(10), conv_rate decimal(20,6) DEFAULT 0, user_id char(36),
-  document_status int DEFAULT 0, cancel_flag int DEFAULT 0, inactive int DEFAULT 0, sync_state int DEFAULT 0, KEY ix_tr_bom_0 (company_id, vdate),
+  document_status int DEFAULT 0, cancel_flag int DEFAULT 0, inactive int DEFAULT 0, sync_state int DEFAULT 0,
+  rate decimal(20,6) DEFAULT 0, print_description varchar(500), attribute1_id char(36), attribute2_id char(36), attribute3_id char(36),
+  attribute4_id char(36), attribute5_id char(36), KEY ix_tr_bom_0 (company_id, vdate),
   KEY ix_tr_bom_1 (master_id), KEY ix_tr_bom_2 (finish_item_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

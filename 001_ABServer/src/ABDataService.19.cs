@@ -274,6 +274,7 @@ namespace ABServer
                                 foreach (DataRow dr in drFound)
                                 {
                                     AbItemDetail abID = new AbItemDetail();
+                                    abID.attribute_list = new List<AbIIDValue>() { new AbIIDValue(), new AbIIDValue(), new AbIIDValue(), new AbIIDValue(), new AbIIDValue() };
                                     abID.item.id = ABConvert.ToString(dr["rm_item_id"]);
                                     abID.sub_item.id = ABConvert.ToString(dr["rm_sub_item_id"]);
                                     abID.unit.id = ABConvert.ToString(dr["rm_unit_id"]);

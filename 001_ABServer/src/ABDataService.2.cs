@@ -397,7 +397,7 @@ namespace ABServer
 
                 DataSet ds = FABDataService.GetMisc(ed, "Select mst_activity.id, mst_activity.name, mst_activity.code " +
                 " from tr_document_extin_detail wo_ext_det " +
-                " left outer join mst_item mst_activity on mst_activity.id = wo_ext_det.project_activity_id " +
+                " left outer join mst_work_activity mst_activity on mst_activity.id = wo_ext_det.project_activity_id " +
                 " where wo_ext_det.enterprise_id = '" + ed.enterprise_id + "' and wo_ext_det.company_id = '" + ed.company_id + "' " +
                 " and wo_ext_det.vid = '" + ABConvert.ToGuid(work_order_id) + "'" +
                 con +

@@ -1,0 +1,292 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Inventory, production, project, asset, job card and POS jobs a new user does that the earlier
+    /// classes (InventoryJobsTests, InventoryJobs2Tests, StockJobsTests) leave out, through the running host.
+    /// </summary>
+    [Collection("Company")]
+    public class StockJobs7Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string location, warehouse, unit, counter, today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public StockJobs7Tests(CompanyFixture company)
+        {
+            this.company = company;
+            location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
+            unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            counter = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
+        }
+
+        [Fact]
+        public void A_process_issue_request_sends_the_materials_of_what_is_made_to_the_production_floor()
+        {
+            string floor = NewId(), material = Item("Plank"), product = Item("Stool");
+            company.CallOk("ABDataService", "SaveUpdate_ProductionFloor?is_new_mode=true", new JObject { ["id"] = floor, ["name"] = "Floor " + floor.Substring(0, 6) });
+            Assert.Equal("Floor " + floor.Substring(0, 6), (string)JObject.Parse(company.CallOk("ABDataService", "Display_ProductionFloor?id=" + floor))["name"]);
+            Purchase(material, 10);
+            company.CallOk("ABDataService", "SaveUpdate_BillOfMaterial?is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["name"] = "Stool " + floor.Substring(0, 6), ["finish_item"] = Id(product), ["finish_qty"] = 1,
+                ["rm_detail"] = new JArray(new JObject { ["rm_item"] = Id(material), ["rm_qty"] = 2 }),
+            });
+
+            // Two stools made now take four planks from the store to the floor.
+            company.CallOk("ABDataService", "SaveProcessIssueRequest?for_date=" + today + "&category_id=",
+                new JArray(new JObject { ["child_item"] = Id(product), ["qty"] = 3, ["produced_now"] = 2 }));
+            Assert.Equal(6, Balance(material));
+            string issue = company.Scalar("select id from tr_production_floor_material where company_id = @c and ref_no = 'AutoProcessIssueRequest' and date(vdate) = curdate()");
+            JToken line = JObject.Parse(company.CallOk("ABDataService", "Display_ProductionFloorMaterial?vtype=ProductionFloorIssue&id=" + issue))["item_detail"]
+                .Single(l => (string)l["item"]["id"] == material);
+            Assert.Equal(4.0, (double)line["qty"]);
+        }
+
+        [Fact]
+        public void Project_masters_are_displayed_and_a_work_order_lists_the_activities_of_its_site()
+        {
+            string category = NewId(), project = NewId(), stage = NewId(), activity = NewId(), site = NewId(), customer = Party("Customer"), service = Item("Piling", 1);
+            company.CallOk("ABDataService", "SaveUpdate_ProjectRevenueCategory?is_new_mode=true", new JObject
+            {
+                ["id"] = category, ["name"] = "Civil " + category.Substring(0, 6), ["sales_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1")),
+            });
+            Assert.Equal("Sales", (string)JObject.Parse(company.CallOk("ABDataService", "Display_ProjectRevenueCategory?id=" + category))["sales_gl"]["name"]);
+            company.CallOk("ABDataService", "SaveUpdate_WorkProject?is_new_mode=true", new JObject { ["id"] = project, ["name"] = "Bridge " + project.Substring(0, 6), ["customer"] = Id(customer) });
+            Assert.Equal(project, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_WorkProject?new_id=&party_id=" + customer)).Single()["ID"]);
+            company.CallOk("ABDataService", "SaveUpdate_WorkProjectStage?is_new_mode=true", new JObject { ["id"] = stage, ["name"] = "Footing", ["project"] = Id(project), ["sequence"] = 1 });
+            Assert.Equal(project, (string)JObject.Parse(company.CallOk("ABDataService", "Display_WorkProjectStage?id=" + stage))["project"]["id"]);
+            company.CallOk("ABDataService", "SaveUpdate_WorkActivity?is_new_mode=true", new JObject
+            {
+                ["id"] = activity, ["name"] = "Drive piles " + activity.Substring(0, 6), ["project"] = Id(project), ["stage"] = Id(stage), ["item"] = Id(service),
+            });
+            Assert.Equal("Footing", (string)JObject.Parse(company.CallOk("ABDataService", "Display_WorkActivity?id=" + activity))["stage"]["name"]);
+            company.CallOk("ABDataService", "SaveUpdate_WorkSite?is_new_mode=true", new JObject { ["id"] = site, ["name"] = "East " + site.Substring(0, 6), ["parent"] = project });
+            Assert.Equal(project, (string)JObject.Parse(company.CallOk("ABDataService", "Display_WorkSite?id=" + site))["parent"]);
+
+            string order = NewId();
+            JObject line = Line(service, 4, 250);
+            line["project"] = Id(project);
+            line["site"] = Id(site);
+            line["project_activity"] = Id(activity);
+            JObject work = Document(order, customer, line);
+            work["project"] = Id(project);
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=WorkOrder&is_new_mode=true", work);
+            Assert.Equal("Drive piles " + activity.Substring(0, 6),
+                (string)JArray.Parse(company.CallOk("ABDataService", "GetWorkActivityList?work_order_id=" + order + "&site_id=" + site)).Single()["name"]);
+            Assert.Null(company.CallOk("ABDataService", "GetWorkActivityList?work_order_id=" + order + "&site_id=" + NewId()));
+            Assert.Equal("No Record Found", (string)company.Call("ABDataService", "Display_WorkActivity?id=" + NewId())["Message"]);
+        }
+
+        [Fact]
+        public void Goods_returned_at_the_counter_are_a_credit_note_the_customer_spends_on_a_later_bill()
+        {
+            string item = Item("Kurti"), customer = PosCustomer();
+            Purchase(item, 5);
+            // The return is a line of negative quantity marked as a return.
+            JObject returned = Line(item, -1, 100);
+            returned["sales_return"] = (int)ABPOSSalesReturn.Return;
+            JObject slip = PosBill(customer, returned);
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", slip);
+            Assert.Equal(6, Balance(item));
+            Assert.Equal(-1.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_POSInvoice?id=" + slip["id"]))["item_detail"].Single()["qty"]);
+            string credit = "GetPOSCreditNote?pos_party_id=" + customer + "&tender_id=&as_on=" + today + "&vid=";
+            Assert.Equal(100.0, (double)JArray.Parse(company.CallOk("ABDataService", credit)).Single()["balance"]);
+
+            // A later bill takes 60 of it; the bill itself, when edited, still sees all of it.
+            JObject bill = PosBill(customer, Line(item, 1, 100));
+            bill["tender_detail"] = new JArray(
+                new JObject { ["tender"] = Id(Tender("Cash")), ["amount"] = 60, ["credit_note_id"] = slip["id"] },
+                new JObject { ["tender"] = Id(Tender("Credit Card")), ["amount"] = 40 });
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
+            Assert.Equal(40.0, (double)JArray.Parse(company.CallOk("ABDataService", credit)).Single()["balance"]);
+            Assert.Equal(100.0, (double)JArray.Parse(company.CallOk("ABDataService", credit + bill["id"])).Single()["balance"]);
+        }
+
+        [Fact]
+        public void A_POS_order_is_displayed_listed_for_its_customer_and_marked_delivered_from_the_phone()
+        {
+            string customer = PosCustomer(), order = NewId();
+            JObject booked = PosBill(customer, Line(Item("Sherwani"), 1, 900));
+            booked["id"] = order;
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", booked);
+            Assert.Equal(customer, (string)JObject.Parse(company.CallOk("ABDataService", "Display_POSOrder?id=" + order))["pos_party"]["id"]);
+            Assert.Equal(order, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSOrder?new_id=&party_id=" + customer)).Single()["ID"]);
+
+            string manage = "GetPOSManageOrder?from_date=" + today + "&to_date=" + today + "&apply_company_filter=true&status=";
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", manage + "Delivered") ?? "[]"), o => (string)o["id"] == order);
+            company.CallOk("ABDataService", "UpdatePOSOrderStatusMobile?order_id=" + order + "&status=" + (int)POSOrderStatus.Delivered +
+                "&remark=handed&received_by=Asha&receiver_mobile=9800000000&receiver_id=&receiver_signature=");
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", manage + "Delivered")), o => (string)o["id"] == order);
+
+            string delivery = (string)company.Call("ABDataService", "SaveUpdate_POSAlterationDelivery?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["counter"] = Id(counter), ["pos_party"] = Id(customer), ["item_description"] = "Sleeve", ["alteration_description"] = "shortened", ["charges"] = 80,
+            })["IDValue"];
+            Assert.Equal(delivery, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSAlterationDelivery?new_id=&party_id=" + customer + "&vid=")).Single()["ID"]);
+            Assert.Equal("Cash", (string)JArray.Parse(company.CallOk("ABDataService", "GetAllTenderInfo")).Single(t => (string)t["name"] == "Cash")["posting_gl_name"]);
+        }
+
+        [Fact]
+        public void Asset_masters_are_displayed_and_a_stock_count_is_kept_for_its_date()
+        {
+            string attribute = NewId(), group = NewId(), asset = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_FixedAssetAttribute?is_new_mode=true", new JObject { ["id"] = attribute, ["name"] = "Colour " + attribute.Substring(0, 6) });
+            Assert.Equal("Colour " + attribute.Substring(0, 6), (string)JObject.Parse(company.CallOk("ABDataService", "Display_FixedAssetAttribute?id=" + attribute))["name"]);
+            company.CallOk("ABDataService", "SaveUpdate_AssetItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = "Plant " + group.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject
+            {
+                ["id"] = asset, ["name"] = "Lathe " + asset.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = group,
+            });
+            Assert.Equal(group, (string)JObject.Parse(company.CallOk("ABDataService", "Display_AssetItem?item_id=" + asset))["item_group_id"]);
+
+            string soap = Item("Soap"), count = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_PhysicalStockTacking?is_new_mode=true", new JObject
+            {
+                ["master_id"] = count, ["as_on"] = today, ["location_id"] = location, ["warehouse_id"] = warehouse, ["description"] = "Year end",
+                ["detail"] = new JArray(new JObject { ["item"] = Id(soap), ["qty"] = 8 }),
+            });
+            JObject counted = JObject.Parse(company.CallOk("ABDataService", "Display_PhysicalStockTacking?master_id=" + count));
+            Assert.Equal("Year end|" + soap + "|8", (string)counted["description"] + "|" + counted["detail"].Single()["item"]["id"] + "|" + (double)counted["detail"].Single()["qty"]);
+        }
+
+        [Fact]
+        public void Line_barcodes_follow_the_item_prefix_and_barcodes_and_serials_give_their_balance()
+        {
+            string prefix = "T" + NewId().Substring(0, 5).ToUpper(), shirt = Item("Tee", 0, new JObject { ["barcode"] = prefix });
+            string first = company.CallOk("ABDataService", "GetLineLevelBarcode?item_id=" + shirt);
+            Assert.Equal(prefix + "1", first);
+            string bought = Purchase(shirt, 3, new JObject { ["line_level_barcode"] = first, ["barcode"] = first });
+            Assert.Equal(prefix + "2", company.CallOk("ABDataService", "GetLineLevelBarcode?item_id=" + shirt));
+            JToken balance = JArray.Parse(company.CallOk("ABDataService", "GetBarcodeBalance?item_ids=" + shirt + "&vid=&location_id=" + location + "&warehouse_id=" + warehouse)).Single();
+            Assert.Equal(first + "|3", (string)balance["barcode"] + "|" + (double)balance["balance"]);
+            Assert.Equal(first, (string)JArray.Parse(company.CallOk("ABDataService", "GetVoucherDetailList?voucher_type=InvoiceSupplier&voucher_ids=" + bought)).Single()["line_level_barcode"]);
+            Assert.Equal(3.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetMovedOnlyStock?from_date=" + today + "&to_date=" + today)).Single(r => (string)r["item_id"] == shirt)["receipt_qty"]);
+            Assert.Equal("Item not found", (string)company.Call("ABDataService", "GetLineLevelBarcode?item_id=" + NewId())["Message"]);
+
+            string phone = Item("Handset");
+            Purchase(phone, 2, new JObject { ["multi_details"] = new JArray(new JObject { ["imei1"] = "IM700", ["qty"] = 1, ["num"] = 700, ["prefix"] = "IM" },
+                new JObject { ["imei1"] = "IM701", ["qty"] = 1, ["num"] = 701, ["prefix"] = "IM" }) });
+            JArray serials = JArray.Parse(company.CallOk("ABDataService", "GetMultiDetailBalance?item_id=" + phone + "&sub_item_id=&vid=&location_id=" + location + "&warehouse_id=" + warehouse));
+            Assert.Equal(new[] { "IM700", "IM701" }, serials.Select(s => (string)s["value_1"]).OrderBy(s => s));
+            Assert.Equal(phone, (string)JObject.Parse(company.CallOk("ABDataService", "GetMultiDetailInfo?multi_detail=IM701&location_id=" + location + "&warehouse_id=" + warehouse +
+                "&item_id=" + phone + "&sub_item_id=&vdate=" + today + "&vid=&is_return=false"))["item_id"]);
+        }
+
+        [Fact]
+        public void A_job_card_synced_up_from_the_desktop_is_billed_from_its_lines_and_waits_to_be_closed()
+        {
+            string item = Item("Compressor"), card = NewId(), customer = Party("Customer");
+            JObject Row(JObject parts) { parts["enterprise_id"] = company.LoggedIn["enterprise_id"]; parts["company_id"] = company.CompanyId; return parts; }
+            foreach (var table in new[] {
+                new JObject { ["demo.tr_jobcard.PRI."] = new JArray(Row(new JObject { ["id"] = card, ["vtype"] = (int)AbMenuMaster.JobCard, ["vno"] = "JC7", ["vdate"] = today,
+                    ["branch_id"] = location, ["customer_id"] = customer, ["issue_reported"] = "Noisy" })) },
+                new JObject { ["demo.tr_jobcard_detail.PRI."] = new JArray(Row(new JObject { ["id"] = NewId(), ["vid"] = card, ["sr_no"] = 1, ["item_id"] = item, ["qty"] = 2, ["rate"] = 300, ["amount"] = 600 })) } })
+                company.CallOk("ABUtilityService", "UpdateServerFromClient?enterprise_id=&company_id=", new JValue(ABConvert.Encrypt(table.ToString())));
+            JObject billing = JObject.Parse(company.CallOk("ABDataService", "GetJobCardBillingInfo?id=" + card));
+            Assert.Equal(customer + "|" + item + "|2", (string)billing["customer"]["id"] + "|" + billing["detail"].Single()["item"]["id"] + "|" + (double)billing["detail"].Single()["qty"]);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetPendingJobcardForClosed?from_date=" + today + "&to_date=" + today + "&location_ids=" + location)),
+                j => (string)j["id"] == card);
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        private static JObject Id(string id)
+        {
+            return new JObject { ["id"] = id };
+        }
+
+        private string Tender(string name)
+        {
+            return company.Scalar("select id from mst_tender_type where company_id = @c and name = '" + name + "'");
+        }
+
+        private string Item(string name, int type = 0, JObject parts = null)
+        {
+            string id = NewId();
+            var item = new JObject
+            {
+                ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["stock_unit_id"] = unit, ["type"] = type,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            };
+            if (parts != null) item.Merge(parts);
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", item);
+            return id;
+        }
+
+        private string Party(string kind)
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=" + kind + "&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = kind + " " + id.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "1 Mill Road", ["country"] = "IN" },
+            });
+            return id;
+        }
+
+        private string PosCustomer()
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = "Nisha " + id.Substring(0, 6), ["address"] = new JObject { ["phone"] = "96" + new Random().Next(10000000, 99999999) },
+            });
+            return id;
+        }
+
+        private JObject Line(string item, double qty, double rate)
+        {
+            return new JObject
+            {
+                ["id"] = NewId(), ["item"] = Id(item), ["qty"] = qty, ["rate"] = rate, ["amount"] = qty * rate, ["taxable"] = qty * rate, ["unit"] = Id(unit), ["warehouse"] = Id(warehouse),
+            };
+        }
+
+        private JObject Document(string id, string party, JObject line)
+        {
+            double amount = (double)line["amount"];
+            var document = new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["item_detail"] = new JArray(line),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = amount, ["bill_value"] = amount, ["bill_amount"] = amount },
+            };
+            if (party != null) document["party"] = Id(party);
+            return document;
+        }
+
+        /// <summary>A counter bill (or order) of one line for a POS customer.</summary>
+        private JObject PosBill(string customer, JObject line)
+        {
+            JObject bill = Document(NewId(), null, line);
+            bill["counter"] = Id(counter);
+            bill["pos_party"] = Id(customer);
+            return bill;
+        }
+
+        /// <summary>A purchase invoice of qty at 50 from a new supplier, the line taking the given parts; its id.</summary>
+        private string Purchase(string item, double qty, JObject parts = null)
+        {
+            JObject line = Line(item, qty, 50);
+            line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"));
+            if (parts != null) line.Merge(parts);
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", Document(id, Party("Vendor"), line));
+            return id;
+        }
+
+        /// <summary>The item's stock in the location and warehouse (GetItemBalanceForList); 0 where it has none.</summary>
+        private double Balance(string item)
+        {
+            JArray rows = JArray.Parse(company.CallOk("ABDataService", "GetItemBalanceForList?branch_id=" + location + "&warehouse_id=" + warehouse));
+            return rows.Where(r => (string)r["item_id"] == item).Select(r => (double)r["balance"]).SingleOrDefault();
+        }
+    }
+}
