@@ -36,7 +36,7 @@ namespace ABServer
                 " d.id as detail_id, d.sr_no, d.item_id, it.name as item_name, it.code as item_code, d.qty, d.rate, d.amount, d.taxable, d.tax_amount, d.tax_rate " +
                 " from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id left outer join mst_party p on p.id = i.party_id left outer join mst_item it on it.id = d.item_id " +
                 " where i.enterprise_id = @0 and i.company_id in (select g.company_id from con_setup_general g where g.parent_company_id = @1) " +
-                " and i.vtype = " + (int)ABGeneral.AbMenuMaster.Invoice + " and ifnull(i.cancel_flag, 0) = 0 and date(i.vdate) between date(@2) and date(@3) " +
+                " and i.vtype in (" + (int)ABGeneral.AbMenuMaster.Sales + ", " + (int)ABGeneral.AbMenuMaster.SalesInvoice + ") and ifnull(i.cancel_flag, 0) = 0 and date(i.vdate) between date(@2) and date(@3) " +
                 " order by i.vdate, i.vno, d.sr_no"));
 
             // The items offered on the marketplace today, in their order.

@@ -121,7 +121,7 @@ namespace ABGeneral
         CRM_CONTACTS = 120,
         CashBank = 121,
         ChildCompany = 122,
-        Company_ChildCompany = 123,
+        Company_ChildCompany = ChildCompany, // ShortList_ChildCompany asks by this name, the short list answers ChildCompany
         Company_SelectionList = 124,
         ComplaintCategory = 125,
         ComplaintMaster = 126,
