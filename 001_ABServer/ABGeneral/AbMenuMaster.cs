@@ -726,8 +726,8 @@ namespace ABGeneral
         STATE = 2031,
         AbGSTClassification = 2032,
         AbTax = 2033,
-        Account_Payable = 2035,
-        Account_Receivable = 2036,
+        Account_Payable = OpeningBillsOutstandingSuppliers, // the offline copy's opening bills (OfflineMDBSplitFinancialPeriodWise saves them), replaced when it sends them up (UpdateOpeningDataToServer)
+        Account_Receivable = OpeningBillsOutstandingCustomers,
         ActiveCustomer = 2037,
         ActiveSupplier = 2038,
         AuthUserMatrix = 2039,
