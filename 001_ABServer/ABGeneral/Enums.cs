@@ -907,6 +907,7 @@ namespace ABGeneral
     public enum ABDBMode
     {
         MySQL = 0,
+        MDB = 1,
     }
 
     public enum ABDashboardFigure
