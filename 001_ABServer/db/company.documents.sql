@@ -718,6 +718,8 @@ CREATE TABLE tr_payment (
   ledger_attribute3_id char(36), ledger_attribute4_id char(36), ledger_attribute5_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0,
   document_status int DEFAULT 0, KEY ix_tr_payment_0 (company_id, vdate), KEY ix_tr_payment_1 (party_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- The amount of a collection, read by the sales app's list of customers with a route map (ShortList_CustomerWithRootMap).
+ALTER TABLE tr_payment ADD COLUMN IF NOT EXISTS amount decimal(20,6) DEFAULT 0;
 
 -- Receipt and payment vouchers (SaveEtPaymentVoucher).
 CREATE TABLE tr_cash_bank (
