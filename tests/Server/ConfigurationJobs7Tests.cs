@@ -1,0 +1,207 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Child companies and their sales, the sales app's route maps, a user's photo and signature, approval scopes,
+    /// the offline copy's structure and opening bills, backups, misc queries and report filters, through the running
+    /// host on the company of the fixture (or on a company split off from it).
+    /// </summary>
+    [Collection("Company")]
+    public class ConfigurationJobs7Tests
+    {
+        private readonly CompanyFixture company;
+
+        public ConfigurationJobs7Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        // The company split off from the fixture's with the documents dated from the day given: the one the sale of that day moved to
+        // (registrations of others may collide on its code).
+        private string SplitOff(string from_date, string sale)
+        {
+            JObject split = null;
+            for (int attempt = 0; attempt < 6 && (split == null || ((string)split["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
+            {
+                split = company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=" + from_date);
+            }
+            CompanyFixture.Ok(split);
+            string other = company.Scalar("select company_id from tr_invoice where id = '" + sale + "'");
+            Assert.NotEqual(company.CompanyId, other);
+            return other;
+        }
+
+        private string SaleOn(string vdate, string party_name)
+        {
+            string party = NewId(), item = NewId(), sale = NewId(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster
+            {
+                id = party, name = party_name, shipping_address_same = true, billing_address = new ABAddressInfo { address = "9 Canal Road", country = "IN" },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Child item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            var invoice = new AbIInvoice { id = sale, vdate = vdate };
+            invoice.party.id = party;
+            invoice.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            invoice.document_billing_charges.taxable_total = invoice.document_billing_charges.bill_value = invoice.document_billing_charges.bill_amount = 300;
+            var line = new AbItemDetail { id = NewId(), qty = 2, rate = 150, amount = 300, taxable = 300 };
+            line.item.id = item; line.unit.id = unit;
+            line.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'");
+            invoice.item_detail.Add(line);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            return sale;
+        }
+
+        [Fact]
+        public void A_company_made_a_child_of_this_one_is_listed_as_its_child_and_its_sales_are_pulled_by_the_parent()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"], sale = SaleOn("2098-06-01", "Child Buyer " + NewId().Substring(0, 4));
+            string child = SplitOff("2098-01-01", sale);
+
+            string setup = "enterprise_id=" + enterprise + "&company_id=" + child;
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + setup));
+            general["parent_company_id"] = company.CompanyId;
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + setup + "&country=IN", general);
+
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_ChildCompany?new_id=")), c => (string)c["id"] == child);
+            string pull = "PullSalesFromFentemex?enterprise_id=" + enterprise + "&parent_company_id=" + company.CompanyId;
+            JToken line = JArray.Parse(company.CallOk("ABDataService", pull + "&from_date=2098-06-01&to_date=2098-06-30")).Single(r => (string)r["id"] == sale);
+            Assert.Equal(new object[] { child, 2.0, 300.0 }, new object[] { (string)line["company_id"], (double)line["qty"], (double)line["bill_amount"] });
+            Assert.Equal("No retailer to import", (string)company.Call("ABDataService", pull + "&from_date=2098-07-01&to_date=2098-07-31")["Message"]);
+        }
+
+        [Fact]
+        public void A_company_split_off_is_backed_up_by_its_user_and_restored_from_that_backup()
+        {
+            string child = SplitOff("2099-01-01", SaleOn("2099-02-01", "Backup Buyer " + NewId().Substring(0, 4))), clerk = NewId(), login = "backup." + clerk.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = clerk, ["user_name"] = login, ["email"] = login, ["first_name"] = "Uma", ["last_name"] = "Backup", ["password"] = "secret123",
+                ["company_id_list"] = new JArray(child), ["default_company_id"] = child,
+            });
+            JObject as_clerk = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"),
+                ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = child, ["user_id"] = clerk, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+
+            JObject backup = company.Send("ABUtilityService", "FentemexDataBackup", null, as_clerk);
+            CompanyFixture.Ok(backup);
+            Assert.Contains("Delete from mst_item_unit where 1=1  And company_id = '" + child + "';", System.Text.Encoding.UTF8.GetString(backup["DocumentFile"].ToObject<byte[]>()));
+
+            string bag = "select name from mst_item_unit where company_id = '" + child + "' and uqc = 'BAG'";
+            string name = company.Scalar(bag);
+            company.Scalar("update mst_item_unit set name = 'Changed' where company_id = '" + child + "' and uqc = 'BAG'");
+            CompanyFixture.Ok(company.Send("ABUtilityService", "FentemexDataRestore", new JObject { ["DocumentFile"] = backup["DocumentFile"] }, as_clerk));
+            Assert.Equal(name, company.Scalar(bag));
+        }
+
+        [Fact]
+        public void The_sales_app_shows_the_route_maps_of_the_users_salesman_and_the_customers_on_a_route()
+        {
+            string route = NewId(), salesman = NewId(), party = NewId(), phone = company.Scalar("select phone_no from enterprise.ent_user where id = '" + company.LoggedIn["user_id"] + "'");
+            company.CallOk("ABDataService", "SaveUpdate_CommonMaster?is_new_mode=true", new JObject { ["id"] = route, ["name"] = "Route " + route.Substring(0, 4), ["master_type"] = (int)AbMenuMaster.PartyRateList });
+            company.CallOk("ABDataService", "SaveUpdate_SalesExecutive?is_new_mode=true", new JObject { ["id"] = salesman, ["name"] = "Route Rep " + salesman.Substring(0, 4), ["phone"] = phone });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+            {
+                ["id"] = party, ["name"] = "Route Buyer " + party.Substring(0, 4), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "3 Hill Road", ["country"] = "IN" },
+                ["root_map_id"] = route, ["sales_executive_id"] = salesman,
+            });
+
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_RootMapForUser")), r => (string)r["id"] == route && (string)r["name"] == "Route " + route.Substring(0, 4));
+            JToken customer = JArray.Parse(company.CallOk("ABDataService", "ShortList_CustomerWithRootMap")).Single(c => (string)c["id"] == party);
+            Assert.Equal("Route " + route.Substring(0, 4), (string)customer["root_map_name"]);
+        }
+
+        [Fact]
+        public void A_users_photo_and_signature_are_shown_as_saved_with_the_user()
+        {
+            string id = NewId(), login = "signer." + id.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["user_name"] = login, ["email"] = login, ["first_name"] = "Sita", ["last_name"] = "Sign", ["password"] = "secret123",
+                ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId,
+                ["image"] = new JArray(137, 80, 78, 71), ["user_signature"] = new JArray(7, 8, 9),
+            });
+            Assert.Equal(new byte[] { 137, 80, 78, 71 }, CheckedFile(company.Call("ABDataService", "Display_UserImage?user_id=" + id)));
+            Assert.Equal(new byte[] { 7, 8, 9 }, CheckedFile(company.Call("ABDataService", "Display_UserSignature?user_id=" + id)));
+            Assert.Equal("UserInformationNotExist", (string)company.Call("ABDataService", "Display_UserSignature?user_id=" + NewId())["Message"]);
+        }
+
+        private static byte[] CheckedFile(JObject answer)
+        {
+            CompanyFixture.Ok(answer);
+            return answer["DocumentFile"].ToObject<byte[]>();
+        }
+
+        [Fact]
+        public void An_approval_scope_is_shown_as_saved_and_an_unknown_one_is_not_found()
+        {
+            string scope = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_AuthScope?is_new_mode=true", new JObject { ["id"] = scope, ["name"] = "West " + scope.Substring(0, 4), ["module"] = 1 });
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_AuthScope?id=" + scope));
+            Assert.Equal(new object[] { "West " + scope.Substring(0, 4), 1 }, new object[] { (string)shown["name"], (int)shown["module"] });
+            Assert.Equal("No Record Found", (string)company.Call("ABDataService", "Display_AuthScope?id=" + NewId())["Message"]);
+        }
+
+        [Fact]
+        public void An_offline_copy_takes_the_structure_changes_of_a_file_in_its_access_form_and_a_missing_file_is_refused()
+        {
+            JArray mdb = JArray.Parse(company.CallOk("ABUtilityService", "GetUpdateStructureFromServerForFile?db_mode=MDB&file_name=UpdateDataStructure"));
+            Assert.Contains("ALTER TABLE ent_user_password ADD COLUMN sync_state INTEGER NOT NULL DEFAULT 0", mdb.Select(s => (string)s));
+            Assert.All(JArray.Parse(company.CallOk("ABUtilityService", "GetUpdateStructureFromServerForFile?db_mode=MySQL&file_name=UpdateDataStructure")), s => Assert.Contains("enterprise.", (string)s));
+            Assert.Equal("NoSuchChanges.XML not exist on server", (string)company.Call("ABUtilityService", "GetUpdateStructureFromServerForFile?db_mode=MDB&file_name=NoSuchChanges")["Message"]);
+
+            string[] script = JArray.Parse(company.CallOk("ABUtilityService", "GetBlankDataScriptFromServer?company_id=" + company.CompanyId)).Select(s => (string)s).ToArray();
+            string copy = company.Scalar("select offline_db_name from enterprise.ent_company where id = @c");
+            Assert.Equal(new[] { "CREATE DATABASE `enterprise` /*!40100 DEFAULT CHARACTER SET utf8 */;", "CREATE DATABASE `" + copy + "` /*!40100 DEFAULT CHARACTER SET utf8 */;" },
+                script.Where(s => s.StartsWith("CREATE DATABASE")));
+            Assert.Contains(script, s => s.StartsWith("CREATE TABLE `" + copy + "`.`mst_item` ("));
+        }
+
+        [Fact]
+        public void The_customers_and_suppliers_opening_bills_of_the_offline_copy_sent_again_replace_those_sent_before()
+        {
+            string customer = NewId(), supplier = NewId(), ids = "company_id=" + company.CompanyId + "&opening_type=0";
+            Func<string, string, int, JObject> bill = (party, no, vtype) => new JObject
+            {
+                ["id"] = NewId(), ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["master_id"] = party, ["vtype"] = vtype,
+                ["party_id"] = party, ["bill_id"] = NewId(), ["bill_no"] = no, ["bill_date"] = "2026-03-31", ["debit_credit"] = 0, ["outstanding_lc"] = 500.0, ["outstanding_fc"] = 500.0,
+            };
+            foreach (string round in new[] { "1", "2" })
+            {
+                company.CallOk("ABUtilityService", "UpdateOpeningDataToServer?table_name=tr_opening_bills_outstanding&" + ids, new JValue(new JArray(
+                    bill(customer, "C-" + round, (int)AbMenuMaster.OpeningBillsOutstandingCustomers), bill(supplier, "S-" + round, (int)AbMenuMaster.OpeningBillsOutstandingSuppliers)).ToString()));
+            }
+            Assert.Equal("C-2 S-2", company.Scalar("select group_concat(bill_no order by bill_no separator ' ') from tr_opening_bills_outstanding where party_id in ('" + customer + "', '" + supplier + "')"));
+        }
+
+        [Fact]
+        public void A_query_of_the_desktop_program_reads_the_company_database_and_a_report_filter_offers_inactive_masters_and_saved_custom_reports()
+        {
+            string group = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_ItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = "Old group " + group.Substring(0, 4), ["inactive"] = true });
+
+            JObject misc = company.Call("ABDataService", "GetMiscData?db_type=MySql", new JValue("select name from mst_item_group where id = '" + group + "'"));
+            Assert.Contains("<name>Old group " + group.Substring(0, 4) + "</name>", (string)misc["GetMiscDataResult"]);
+
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_ForReportFilter?list_type=ItemGroup")), g => (string)g["ID"] == group && (int)g["inactive"] == 1);
+
+            int slot = (int)AbMenuMaster.CustomReport + 7;
+            company.CallOk("ABReportService", "SaveCustomReport", new JObject
+            {
+                ["report_type"] = slot, ["name"] = "Groups " + group.Substring(0, 4), ["select_clause"] = "select g.name from mst_item_group g", ["where_clause"] = " and g.company_id = @company_id",
+                ["group_by_clause"] = "", ["having_clause"] = "", ["order_by_clause"] = "", ["primary_table_alias"] = "g", ["filter_list"] = new JArray(),
+            });
+            JArray reports = JArray.Parse(company.CallOk("ABDataService", "ShortList_CustomReport?new_id="));
+            Assert.Equal(20, reports.Count);
+            Assert.Equal("Groups " + group.Substring(0, 4), (string)reports.Single(r => (int)r["id"] == slot)["code"]);
+        }
+    }
+}
