@@ -310,13 +310,6 @@ namespace ABServer
                 }
                 #endregion
 
-                ret = CreateCompany(apiData, enterprise_id, company_id, user_id, cbi, lstSetData);
-                if (ret.ReturnCode != APIReturnCode.Success)
-                {
-                    ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "****Enterprise Creation Failed: Error in CreateCompany, Name: " + enterprise.enterprise_name + ", Phone: " + enterprise.contact_number + ", Email: " + enterprise.email_user_id, "");
-                    return ret;
-                }
-
                 #region Create Subscription
                 CreateSubscription(enterprise_id, company_id, false, new ABSubscriptionInformation
                 {
@@ -328,6 +321,13 @@ namespace ABServer
                     allowed_users = 5,
                 }, lstSetData);
                 #endregion
+
+                ret = CreateCompany(apiData, enterprise_id, company_id, user_id, cbi, lstSetData);
+                if (ret.ReturnCode != APIReturnCode.Success)
+                {
+                    ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "****Enterprise Creation Failed: Error in CreateCompany, Name: " + enterprise.enterprise_name + ", Phone: " + enterprise.contact_number + ", Email: " + enterprise.email_user_id, "");
+                    return ret;
+                }
 
                 #region Create Role
                 AbIUserRoleMaster role = new AbIUserRoleMaster();
