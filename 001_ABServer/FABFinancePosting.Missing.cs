@@ -360,6 +360,14 @@ namespace ABServer
                     ret = ExpensePosting(apiData, (AbIExpenseJournalVoucher)data, party_gl, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
+                else if (data is AbIMarketPlacePayment)
+                {
+                    // The deposit reaches the cash/bank ledger from the marketplace's party; its fees and TCS name no ledger and stay on the party.
+                    AbIMarketPlacePayment mp = (AbIMarketPlacePayment)data;
+                    ret = AddPostings(new[] { Tuple.Create(mp.cash_bank_gl == null ? "" : mp.cash_bank_gl.id, mp.amount, AbDebitCredit.Debit, "cash/bank"),
+                        Tuple.Create(party_gl.id, mp.amount, AbDebitCredit.Credit, "the party") }, party_id, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
                 else if (data is AbIGSTAdjustmentVoucher || data is AbIGSTITCReverseVoucher)
                 {
                     ret = GSTPosting(apiData, data, lstPosting);
