@@ -479,7 +479,7 @@ namespace ABServer
             {
                 List<string> oDbList = AbDataSetUtility.GetDataDBList();
 
-                string sPath = @"D:\ISHosting\ABDocAttachments\DocumentAttachment\CompLogo\";
+                string sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, System.Configuration.ConfigurationManager.AppSettings["company_logo_path"]);
 
                 foreach (string sDBname in oDbList)
                 {
