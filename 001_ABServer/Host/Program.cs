@@ -39,6 +39,7 @@ namespace ABServer.Host
                 return 2;
             }
 
+            KeepFormsContextOff();
             var hosts = new List<WebServiceHost>();
             try
             {
@@ -96,6 +97,25 @@ namespace ABServer.Host
                 wait.Invoke(signal, null);
                 stop.Set();
             }) { IsBackground = true, Name = "sigterm" }.Start();
+        }
+
+        /// <summary>
+        /// Report layout makes Windows Forms controls on the service's pool threads, and each first control installed
+        /// Windows Forms' synchronization context on its thread, which stays there for later calls. Mono's web requests
+        /// post their continuations to that context, where no message loop runs: an outside-service call on such a
+        /// thread left its connection taken for good, and the host stopped answering. So no control installs it. On Mono
+        /// the setting opens the X display; without one it fails as every report layout would.
+        /// </summary>
+        private static void KeepFormsContextOff()
+        {
+            try
+            {
+                System.Windows.Forms.WindowsFormsSynchronizationContext.AutoInstall = false;
+            }
+            catch (TypeInitializationException exp)
+            {
+                Console.Error.WriteLine("no X display (reports are not laid out): " + exp.GetBaseException().Message);
+            }
         }
 
         private static void CloseAll(List<WebServiceHost> hosts)
