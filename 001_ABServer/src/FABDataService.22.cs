@@ -744,6 +744,7 @@ namespace ABServer
                     case AbMasterListType.TenderType:
                     case AbMasterListType.TenderTypeDueOnVendor:
                     case AbMasterListType.TenderTypePurchaseParty:
+                    case AbMasterListType.TenderCreditType:
                         str_condition = GetInactiveString(with_inactive, "");
                         if (master_list_type == AbMasterListType.TenderTypeDueOnVendor)
                         {
@@ -753,6 +754,10 @@ namespace ABServer
                         else if (master_list_type == AbMasterListType.TenderTypePurchaseParty)
                         {
                             str_condition = str_condition + " And mst_tender_type.type in (" + ABTenderType.All.GetHashCode() + ") ";
+                        }
+                        else if (master_list_type == AbMasterListType.TenderCreditType)
+                        {
+                            str_condition = str_condition + " And mst_tender_type.type in (" + ABTenderType.Credit.GetHashCode() + ") ";
                         }
                         dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltTenderType, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)

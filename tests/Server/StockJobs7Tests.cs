@@ -130,6 +130,13 @@ namespace Tests.Server
             })["IDValue"];
             Assert.Equal(delivery, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSAlterationDelivery?new_id=&party_id=" + customer + "&vid=")).Single()["ID"]);
             Assert.Equal("Cash", (string)JArray.Parse(company.CallOk("ABDataService", "GetAllTenderInfo")).Single(t => (string)t["name"] == "Cash")["posting_gl_name"]);
+
+            // A tender of the credit kind is offered where a credit tender is chosen; cash is not.
+            string credit = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_TenderType?is_new_mode=true", new JObject { ["id"] = credit, ["name"] = "On credit " + credit.Substring(0, 6), ["type"] = (int)ABTenderType.Credit });
+            JArray offered = JArray.Parse(company.CallOk("ABDataService", "ShortList_TenderCreditType?new_id="));
+            Assert.Contains(offered, t => (string)t["ID"] == credit);
+            Assert.DoesNotContain(offered, t => (string)t["name"] == "Cash");
         }
 
         [Fact]
@@ -192,6 +199,28 @@ namespace Tests.Server
             Assert.Equal(customer + "|" + item + "|2", (string)billing["customer"]["id"] + "|" + billing["detail"].Single()["item"]["id"] + "|" + (double)billing["detail"].Single()["qty"]);
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetPendingJobcardForClosed?from_date=" + today + "&to_date=" + today + "&location_ids=" + location)),
                 j => (string)j["id"] == card);
+        }
+
+        [Fact]
+        public void Job_work_synced_up_from_the_desktop_waits_for_its_receipt_and_the_receipt_for_its_bill()
+        {
+            string worker = Party("Vendor"), process = Item("Dyeing", 1), issue = NewId(), receipt = NewId();
+            JObject Row(JObject parts) { parts["enterprise_id"] = company.LoggedIn["enterprise_id"]; parts["company_id"] = company.CompanyId; return parts; }
+            void Sync(string table, JObject row) =>
+                company.CallOk("ABUtilityService", "UpdateServerFromClient?enterprise_id=&company_id=", new JValue(ABConvert.Encrypt(new JObject { ["demo." + table + ".PRI."] = new JArray(Row(row)) }.ToString())));
+            Sync("tr_jobwork", new JObject { ["id"] = issue, ["vtype"] = (int)AbMenuMaster.AbJobWorkIssue, ["vno"] = "JW1", ["vdate"] = today, ["branch_id"] = location, ["party_id"] = worker, ["process_id"] = process });
+            Sync("tr_jobwork_detail", new JObject { ["id"] = NewId(), ["vid"] = issue, ["item_id"] = Item("Cloth"), ["qty"] = 10 });
+            string issued = "GetPendingJobworkIssueVNo?party_id=" + worker + "&process_id=" + process + "&vid=";
+            Assert.Equal(10.0, (double)JArray.Parse(company.CallOk("ABDataService", issued)).Single()["balance_qty"]);
+
+            Sync("tr_jobwork", new JObject { ["id"] = receipt, ["vtype"] = (int)AbMenuMaster.JOBWORK_RECEIVE, ["vno"] = "JR1", ["vdate"] = today, ["branch_id"] = location, ["party_id"] = worker,
+                ["process_id"] = process, ["issue_no_id"] = issue });
+            Sync("tr_jobwork_detail", new JObject { ["id"] = NewId(), ["vid"] = receipt, ["item_id"] = Item("Dyed cloth"), ["qty"] = 4 });
+            Assert.Equal(6.0, (double)JArray.Parse(company.CallOk("ABDataService", issued)).Single()["balance_qty"]);
+            Assert.Equal(receipt + "|4", string.Join("|", JArray.Parse(company.CallOk("ABDataService", "GetPendingJobworkReceivedVNo?party_id=" + worker + "&process_id=" + process + "&vid="))
+                .Select(r => (string)r["id"] + "|" + (double)r["balance_qty"])));
+            // Another worker has nothing pending.
+            Assert.Equal("GetPendingJobworkIssueVNo", (string)company.Call("ABDataService", "GetPendingJobworkIssueVNo?party_id=" + Party("Vendor") + "&process_id=&vid=")["Message"]);
         }
 
         private static string NewId()
