@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -73,6 +75,13 @@ namespace Tests.Server
             company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + setup + "&country=IN", general);
 
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_ChildCompany?new_id=")), c => (string)c["id"] == child);
+            string customer = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster
+            {
+                id = customer, name = "Child as buyer " + customer.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "9 Canal Road", country = "IN" },
+            });
+            company.CallOk("ABConfigurationService", "SaveChildCompanyVsCustomerMapping", new JArray(new JObject { ["child_company"] = new JObject { ["id"] = child }, ["customer"] = new JObject { ["id"] = customer } }));
+            Assert.Equal(customer, (string)JArray.Parse(company.CallOk("ABDataService", "GetCommonMapping?mapping_type=ChildCompanyVsCustomer&id1=" + child)).Single()["id2"]);
             string pull = "PullSalesFromFentemex?enterprise_id=" + enterprise + "&parent_company_id=" + company.CompanyId;
             JToken line = JArray.Parse(company.CallOk("ABDataService", pull + "&from_date=2098-06-01&to_date=2098-06-30")).Single(r => (string)r["id"] == sale);
             Assert.Equal(new object[] { child, 2.0, 300.0 }, new object[] { (string)line["company_id"], (double)line["qty"], (double)line["bill_amount"] });
@@ -132,6 +141,26 @@ namespace Tests.Server
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, CheckedFile(company.Call("ABDataService", "Display_UserImage?user_id=" + id)));
             Assert.Equal(new byte[] { 7, 8, 9 }, CheckedFile(company.Call("ABDataService", "Display_UserSignature?user_id=" + id)));
             Assert.Equal("UserInformationNotExist", (string)company.Call("ABDataService", "Display_UserSignature?user_id=" + NewId())["Message"]);
+        }
+
+        [Fact]
+        public void The_sales_apps_position_of_a_user_is_kept_at_the_time_it_was_taken_with_the_address_of_the_maps_service()
+        {
+            string user = (string)company.LoggedIn["user_id"], party = NewId(), query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject setup = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query));
+            setup["google_api_key"] = "company-maps-key";
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", setup);
+            StandInRouter router = new StandInRouter(Console.Out);
+            router.Geocode.Places["422003"] = (19.9912, 73.7712, "Panchavati, Nashik");
+            using (OutsideServices.Start(company, router, "google_maps_url"))
+            {
+                var position = new AbIUserTrackingMobile { user_id = user, party_id = party };
+                position.location.coords.latitude = 19.9912; position.location.coords.longitude = 73.7712; position.location.timestamp = "2095-05-01T04:30:00.000Z";
+                company.CallOk("ABDataService", "Save_UserTrackingMobile", position);
+            }
+            JToken track = JArray.Parse(company.CallOk("ABDataService", "GetUserTracking?user_ids=" + user + "&from_date=2095-05-01&to_date=2095-05-01")).Single();
+            Assert.Equal("Panchavati, Nashik 422003, India", (string)track["location_detail"].Single()["location"]);
+            Assert.Equal(party, company.Scalar("select party_id from log_user_tracking where user_id = '" + user + "' and date(updated_at) = '2095-05-01'"));
         }
 
         private static byte[] CheckedFile(JObject answer)
