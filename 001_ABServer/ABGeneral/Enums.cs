@@ -684,8 +684,8 @@ namespace ABGeneral
 
     public enum ABCRM_Collaborator
     {
-        Collaborator = 0,
-        _1_None = 1,
+        Collaborator = 1,
+        _1_None = Collaborator,
         Owner = 2,
     }
 
@@ -918,8 +918,8 @@ namespace ABGeneral
     public enum ABDayOfWeek
     {
         None = 0,
-        SELECT = 1,
-        Sunday = 2,
+        SELECT = None,
+        Sunday = 1,
     }
 
     public enum ABDefaultLedger
@@ -2824,7 +2824,7 @@ namespace ABGeneral
 
     public enum AbLeadStage
     {
-        CLOSED_LOST = 0,
+        CLOSED_LOST = 3,
         CLOSED_WIN = 2,
         OPEN = 1,
         _1_OPEN = OPEN,

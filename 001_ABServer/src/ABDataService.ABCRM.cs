@@ -590,7 +590,7 @@ namespace ABServer
                 ds = FABDataService.GetMisc(extended_data, " select c.id as voucher_id, c.updated_at, "
                + " (case when abcrm_mst_contact.id is not null then abcrm_mst_contact.name else abcrm_tr_lead.vno end) as contact_lead_name, "
                + " " + DataAccess.GetEnumCaseQuery(typeof(ABCRMCommunicationSourceType), "IFNULL(c.source_type,0)") + " as source_type, "
-               + " " + DataAccess.GetEnumCaseQuery(typeof(ABAccountsCommunicationMode), "IFNULL(c.mode,0)") + " as mode, "
+               + " " + DataAccess.GetEnumCaseQuery(typeof(ABCommunicationMode), "IFNULL(c.mode,0)") + " as mode, "
                + " " + DataAccess.GetEnumCaseQuery(typeof(ABCRMCommunicationStatus), "IFNULL(c.status,0)") + " as status, "
                + " " + DataAccess.GetEnumCaseQuery(typeof(ABAccountsCommunicationNotContactableReason), "IFNULL(c.not_connected_raeson,0)") + " as not_connected_raeson, "
                + " c.remark, mst_closure_reason.name as closure_reason_name, mst_stage.name as stage_name "

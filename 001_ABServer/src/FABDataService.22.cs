@@ -177,9 +177,14 @@ namespace ABServer
                     case AbMasterListType.ContactList:
                     case AbMasterListType.LeadList:
                     case AbMasterListType.ProspectList:
+                    case AbMasterListType.ABCRM_Contact_NotInInternalTeam:
                         // Leads are rows of the lead contact type, prospects are every other type,
-                        // and ContactList has no type filter.
-                        if (master_list_type == AbMasterListType.LeadList)
+                        // the internal team the employees' contacts, and ContactList has no type filter.
+                        if (master_list_type == AbMasterListType.ABCRM_Contact_NotInInternalTeam)
+                        {
+                            str_condition = " and contact_type <> " + ABCRM_ContactType.CRM_LEAD_CONTACT_TYPE_INTERNAL.GetHashCode();
+                        }
+                        else if (master_list_type == AbMasterListType.LeadList)
                         {
                             str_condition = " and contact_type = " + ABCRM_ContactType.Lead.GetHashCode();
                         }
