@@ -1,9 +1,9 @@
 // Stand-in for Express GST, the GST return preparation service (the host's expressgst_url, paths under
 // /expressgst/api/v1 so that they stay apart from ExpressTDS's on the same address): a sign-up OTP sent to the
-// mobile, its verification and the sign-up, a login that gives a bearer token, a GST portal captcha, the account's
-// company made from the taxpayer's portal login and the captcha read, a search of a PAN's registrations, and the
-// sales books (GSTR-1) and purchase books (GSTR-2) of a month imported from an Excel workbook (a multipart form).
-// Replies are {"status":1,"data":...} or {"status":0,"errors":[...]}, both with HTTP 200.
+// mobile, its verification and the sign-up, a login that gives a bearer token (these as ExpressTDS's: ExpressSignUp.cs),
+// a GST portal captcha, the account's company made from the taxpayer's portal login and the captcha read, a search of a
+// PAN's registrations, and the sales books (GSTR-1) and purchase books (GSTR-2) of a month imported from an Excel
+// workbook (a multipart form). Replies are {"status":1,"data":...} or {"status":0,"errors":[...]}, both with HTTP 200.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,22 +19,24 @@ namespace StandIns
 {
     public sealed class ExpressGstStandIn
     {
-        public sealed class Account
+        public sealed class Account : ExpressAccount
         {
-            public string Mobile, Password, Name, Organization;
             /// <summary>Companies made on the account: company_id -> the GST portal user name.</summary>
             public readonly Dictionary<string, string> Companies = new Dictionary<string, string>();
             /// <summary>Books imported: kind (sale or gst2a), company, year, month and each sheet's rows (header first).</summary>
             public readonly List<JObject> Imports = new List<JObject>();
         }
 
-        public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
-        /// <summary>The OTP last sent to each mobile and the text of each captcha shown (what a person would read).</summary>
-        public readonly Dictionary<string, string> SentOtp = new Dictionary<string, string>(), Captchas = new Dictionary<string, string>();
-        public Action<string> Notify = text => { };
-        private readonly Dictionary<string, string[]> otps = new Dictionary<string, string[]>();   // verification id -> mobile, otp
-        private readonly Dictionary<string, string> verified = new Dictionary<string, string>();   // verified id -> mobile
-        private readonly Dictionary<string, Account> tokens = new Dictionary<string, Account>();
+        private readonly ExpressSignUp<Account> signUp = new ExpressSignUp<Account>("Express GST", new Dictionary<string, string[]>
+        {
+            ["/auth/send-otp-signup"] = new[] { "email" }, ["/auth/signup"] = new[] { "organization_name" },
+        }, Ok, (status, error) => Error(error));
+        public Dictionary<string, Account> Accounts { get { return signUp.Accounts; } }
+        /// <summary>The OTP last sent to each mobile (what its holder would read).</summary>
+        public Dictionary<string, string> SentOtp { get { return signUp.SentOtp; } }
+        /// <summary>The text of each captcha shown (what a person would read).</summary>
+        public readonly Dictionary<string, string> Captchas = new Dictionary<string, string>();
+        public Action<string> Notify { set { signUp.Notify = value; } }
         private readonly Random random = new Random();
 
         private static Reply Ok(object data)
@@ -48,11 +50,6 @@ namespace StandIns
             return new Reply { Body = JsonConvert.SerializeObject(new { status = 0, errors = new[] { error } }) };
         }
 
-        private static string NewId()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
-
         public void AddAccount(string mobile, string password)
         {
             Accounts[mobile] = new Account { Mobile = mobile, Password = password };
@@ -64,55 +61,13 @@ namespace StandIns
             Dictionary<string, string> form = Form(r);
             JObject body = form != null || string.IsNullOrWhiteSpace(r.Body) ? new JObject() : JObject.Parse(r.Body);
             Func<string, string> s = name => form != null ? (form.ContainsKey(name) ? form[name] : "") : (string)body[name] ?? "";
-            if (path == "/auth/send-otp-signup")
-            {
-                string mobile = s("mobile_no");
-                if (mobile.Length != 10 || !mobile.All(char.IsDigit) || !s("email").Contains("@"))
-                    return Error("mobile_no (10 digits) and email are required");
-                if (Accounts.ContainsKey(mobile))
-                    return Error("mobile_no is already registered");
-                string id = NewId(), otp = random.Next(100000, 1000000).ToString();
-                otps[id] = new[] { mobile, otp };
-                SentOtp[mobile] = otp;
-                Notify("Express GST sign-up OTP to " + mobile + ": " + otp);
-                return Ok(new { otp_verification_id = id });
-            }
-            if (path == "/auth/verify-otp")
-            {
-                string[] sent;
-                if (!otps.TryGetValue(s("otp_verification_id"), out sent) || sent[0] != s("mobile_no") || sent[1] != s("otp"))
-                    return Error("Invalid OTP");
-                otps.Remove(s("otp_verification_id"));
-                string id = NewId();
-                verified[id] = sent[0];
-                return Ok(new { otp_verification_id = id });
-            }
-            if (path == "/auth/signup")
-            {
-                string mobile;
-                if (!verified.TryGetValue(s("otp_verification_id"), out mobile) || mobile != s("mobile_no"))
-                    return Error("Mobile number not verified");
-                if (s("password") == "" || s("password") != s("password_confirmation") || s("organization_name") == "")
-                    return Error("password (confirmed) and organization_name are required");
-                verified.Remove(s("otp_verification_id"));
-                Account account = new Account { Mobile = mobile, Password = s("password"), Name = s("full_name"), Organization = s("organization_name") };
-                Accounts[mobile] = account;
-                return Ok(new { token = Token(account) });
-            }
-            if (path == "/auth/login")
-            {
-                Account account;
-                if (!Accounts.TryGetValue(s("mobile_no"), out account) || account.Password != s("password"))
-                    return Error("Invalid mobile number or password");
-                return Ok(new { token = Token(account) });
-            }
-            string bearer = (r.Headers == null ? null : r.Headers["Authorization"]) ?? "";
             Account user;
-            if (!bearer.StartsWith("Bearer ") || !tokens.TryGetValue(bearer.Substring(7), out user))
-                return Error("Unauthenticated");
+            Reply auth = signUp.Handle(path, s, r, out user);
+            if (auth != null)
+                return auth;
             if (path == "/gstportal/captcha")
             {
-                string id = NewId(), text = new string(Enumerable.Range(0, 6).Select(i => "ABCDEFGHJKMNPQRSTUVWXYZ23456789"[random.Next(31)]).ToArray());
+                string id = ExpressSignUp<Account>.NewId(), text = new string(Enumerable.Range(0, 6).Select(i => "ABCDEFGHJKMNPQRSTUVWXYZ23456789"[random.Next(31)]).ToArray());
                 Captchas[id] = text;
                 string svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"120\" height=\"40\"><text x=\"10\" y=\"28\" font-size=\"22\">" + text + "</text></svg>";
                 return Ok(new { gpc_id = id, captcha_image = "data:image/svg+xml;base64," + Convert.ToBase64String(Encoding.UTF8.GetBytes(svg)) });
@@ -125,7 +80,7 @@ namespace StandIns
                 Captchas.Remove(s("gpc_id"));
                 if (s("gstportal_username") == "" || s("gstportal_password") == "")
                     return Error("gstportal_username and gstportal_password are required");
-                string company = user.Companies.FirstOrDefault(c => c.Value == s("gstportal_username")).Key ?? NewId();
+                string company = user.Companies.FirstOrDefault(c => c.Value == s("gstportal_username")).Key ?? ExpressSignUp<Account>.NewId();
                 user.Companies[company] = s("gstportal_username");
                 return Ok(new { company_id = company });
             }
@@ -152,13 +107,6 @@ namespace StandIns
                 return Ok(new { company_id = s("company_id"), year, month, rows = new JObject(sheets.Properties().Select(p => new JProperty(p.Name, ((JArray)p.Value).Count - 1))) });
             }
             return new Reply { Status = 404, Body = "No such path " + r.Path };
-        }
-
-        private string Token(Account account)
-        {
-            string token = Guid.NewGuid().ToString("N");
-            tokens[token] = account;
-            return token;
         }
 
         private readonly Dictionary<Received, byte[]> files = new Dictionary<Received, byte[]>();

@@ -1,7 +1,8 @@
 // Stand-in for ExpressTDS, the TDS return filing service (the host's express_tds_url, paths under /api/v1): a sign-up
-// OTP sent to the mobile, its verification and the sign-up of an account, a login that gives a bearer token, the
-// account's deductors by TAN, a deductor's returns (listed by year, quarter and form, or made), its deductees and the
-// deductions posted into a return. Replies are {"status":1,"data":...} or {"status":0,"errors":...}, as ExpressTDS's.
+// OTP sent to the mobile, its verification and the sign-up of an account, a login that gives a bearer token (these as
+// Express GST's: ExpressSignUp.cs), the account's deductors by TAN, a deductor's returns (listed by year, quarter and
+// form, or made), its deductees and the deductions posted into a return. Replies are {"status":1,"data":...} or
+// {"status":0,"errors":...}, as ExpressTDS's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,9 +13,8 @@ namespace StandIns
 {
     public sealed class ExpressTdsStandIn
     {
-        public sealed class Account
+        public sealed class Account : ExpressAccount
         {
-            public string Mobile, Password, Name, Organization;
             /// <summary>The deductors the account holds (id, tan, name), as the user adds them on ExpressTDS.</summary>
             public readonly List<JObject> Deductors = new List<JObject>();
             public readonly List<JObject> Returns = new List<JObject>();
@@ -22,15 +22,12 @@ namespace StandIns
             public readonly List<JObject> Transactions = new List<JObject>();
         }
 
+        private readonly ExpressSignUp<Account> signUp = new ExpressSignUp<Account>("ExpressTDS", new Dictionary<string, string[]>(), Ok, Error);
         /// <summary>Accounts by mobile number.</summary>
-        public readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
+        public Dictionary<string, Account> Accounts { get { return signUp.Accounts; } }
         /// <summary>The OTP last sent to each mobile (what its holder would read).</summary>
-        public readonly Dictionary<string, string> SentOtp = new Dictionary<string, string>();
-        public Action<string> Notify = text => { };
-        private readonly Dictionary<string, string[]> otps = new Dictionary<string, string[]>();   // verification id -> mobile, otp
-        private readonly Dictionary<string, string> verified = new Dictionary<string, string>();   // verified id -> mobile
-        private readonly Dictionary<string, Account> tokens = new Dictionary<string, Account>();
-        private readonly Random random = new Random();
+        public Dictionary<string, string> SentOtp { get { return signUp.SentOtp; } }
+        public Action<string> Notify { set { signUp.Notify = value; } }
 
         private static Reply Ok(object data)
         {
@@ -42,62 +39,15 @@ namespace StandIns
             return new Reply { Status = status, Body = JsonConvert.SerializeObject(new { status = 0, errors = new[] { error } }) };
         }
 
-        private static string NewId()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 12);
-        }
-
         public Reply Handle(Received r)
         {
             string path = r.Path.Substring("/api/v1".Length);
             JObject body = string.IsNullOrWhiteSpace(r.Body) ? new JObject() : JObject.Parse(r.Body);
             Func<string, string> s = name => (string)body[name] ?? "";
-            if (path == "/auth/send-otp-signup")
-            {
-                string mobile = s("mobile_no");
-                if (mobile.Length != 10 || !mobile.All(char.IsDigit))
-                    return Error(422, "mobile_no must be 10 digits");
-                if (Accounts.ContainsKey(mobile))
-                    return Error(422, "mobile_no is already registered");
-                string id = NewId(), otp = random.Next(100000, 1000000).ToString();
-                otps[id] = new[] { mobile, otp };
-                SentOtp[mobile] = otp;
-                Notify("ExpressTDS sign-up OTP to " + mobile + ": " + otp);
-                return Ok(new { otp_verification_id = id });
-            }
-            if (path == "/auth/verify-otp")
-            {
-                string[] sent;
-                if (!otps.TryGetValue(s("otp_verification_id"), out sent) || sent[0] != s("mobile_no") || sent[1] != s("otp"))
-                    return Error(422, "Invalid OTP");
-                otps.Remove(s("otp_verification_id"));
-                string id = NewId();
-                verified[id] = sent[0];
-                return Ok(new { otp_verification_id = id });
-            }
-            if (path == "/auth/signup")
-            {
-                string mobile;
-                if (!verified.TryGetValue(s("otp_verification_id"), out mobile) || mobile != s("mobile_no"))
-                    return Error(422, "Mobile number not verified");
-                if (s("password") == "" || s("password") != s("password_confirmation"))
-                    return Error(422, "password and password_confirmation must match");
-                verified.Remove(s("otp_verification_id"));
-                Account account = new Account { Mobile = mobile, Password = s("password"), Name = s("full_name"), Organization = s("organization_name") };
-                Accounts[mobile] = account;
-                return Ok(new { token = Token(account) });
-            }
-            if (path == "/auth/login")
-            {
-                Account account;
-                if (!Accounts.TryGetValue(s("mobile_no"), out account) || account.Password != s("password"))
-                    return Error(401, "Invalid mobile number or password");
-                return Ok(new { token = Token(account) });
-            }
-            string bearer = (r.Headers == null ? null : r.Headers["Authorization"]) ?? "";
             Account user;
-            if (!bearer.StartsWith("Bearer ") || !tokens.TryGetValue(bearer.Substring(7), out user))
-                return Error(401, "Unauthenticated");
+            Reply auth = signUp.Handle(path, s, r, out user);
+            if (auth != null)
+                return auth;
             Dictionary<string, string> q = Query(r.Query);
             string[] part = path.Trim('/').Split('/');
             if (part.Length == 1 && part[0] == "deductors")
@@ -113,7 +63,7 @@ namespace StandIns
                 if (!System.Text.RegularExpressions.Regex.IsMatch(s("financial_year"), @"^\d{4}-\d{2}$") || !new[] { "Q1", "Q2", "Q3", "Q4" }.Contains(s("quarter"))
                     || !new[] { "24Q", "26Q", "27Q", "27EQ" }.Contains(s("form_type")))
                     return Error(422, "financial_year (yyyy-yy), quarter (Q1..Q4) and form_type are required");
-                JObject made = new JObject { ["id"] = NewId(), ["deductor_id"] = deductor, ["financial_year"] = s("financial_year"), ["quarter"] = s("quarter"), ["form_type"] = s("form_type") };
+                JObject made = new JObject { ["id"] = ExpressSignUp<Account>.NewId(), ["deductor_id"] = deductor, ["financial_year"] = s("financial_year"), ["quarter"] = s("quarter"), ["form_type"] = s("form_type") };
                 user.Returns.Add(made);
                 return Ok(made);
             }
@@ -121,7 +71,7 @@ namespace StandIns
             {
                 if (!System.Text.RegularExpressions.Regex.IsMatch(s("pan"), "^[A-Z]{5}[0-9]{4}[A-Z]$"))
                     return Error(422, "Invalid PAN");
-                JObject deductee = part.Length == 4 ? user.Deductees.FirstOrDefault(d => (string)d["id"] == part[3]) : new JObject { ["id"] = NewId(), ["deductor_id"] = deductor };
+                JObject deductee = part.Length == 4 ? user.Deductees.FirstOrDefault(d => (string)d["id"] == part[3]) : new JObject { ["id"] = ExpressSignUp<Account>.NewId(), ["deductor_id"] = deductor };
                 if (deductee == null)
                     return Error(404, "No such deductee");
                 foreach (string k in new[] { "name", "pan", "reference_id", "deductee_type" })
@@ -138,18 +88,11 @@ namespace StandIns
                     return Error(422, "No such deductee");
                 if ((long?)body["paid_amtp"] <= 0 || (long?)body["tds_amtp"] < 0)
                     return Error(422, "paid_amtp must be above nothing");
-                JObject made = new JObject(body) { ["id"] = NewId(), ["return_id"] = part[3] };
+                JObject made = new JObject(body) { ["id"] = ExpressSignUp<Account>.NewId(), ["return_id"] = part[3] };
                 user.Transactions.Add(made);
                 return Ok(made);
             }
             return Error(404, "No such path " + r.Path);
-        }
-
-        private string Token(Account account)
-        {
-            string token = Guid.NewGuid().ToString("N");
-            tokens[token] = account;
-            return token;
         }
 
         private static Dictionary<string, string> Query(string query)
