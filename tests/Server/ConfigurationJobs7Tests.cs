@@ -163,6 +163,37 @@ namespace Tests.Server
             Assert.Equal(party, company.Scalar("select party_id from log_user_tracking where user_id = '" + user + "' and date(updated_at) = '2095-05-01'"));
         }
 
+        [Fact]
+        public void A_setup_changed_in_the_database_is_used_once_the_server_forgets_what_it_kept_of_the_company_or_the_enterprise()
+        {
+            string start = company.Scalar("select date_format(book_start_date, '%Y-%m-%d') from con_setup_general where company_id = @c");
+            Func<string> opening_bill_date = () =>
+            {
+                string party = JobDocuments.Party(company, "Customer", "Kept " + NewId().Substring(0, 6), "", "27");
+                company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + party + "&voucher_type=LedgerOpening", new JArray(new JObject
+                {
+                    ["bill_no"] = "K-1", ["debit_credit"] = 0, ["outstanding_lc"] = 100.0, ["currency"] = "INR", ["party"] = new JObject { ["id"] = party },
+                }));
+                return company.Scalar("select date_format(bill_date, '%Y-%m-%d') from tr_opening_bills_outstanding where party_id = '" + party + "'");
+            };
+            string before = opening_bill_date();
+            Assert.Equal(DateTime.Parse(start).AddDays(-1).ToString("yyyy-MM-dd"), before);
+            try
+            {
+                company.Scalar("update con_setup_general set book_start_date = date_add(book_start_date, interval 1 year) where company_id = @c");
+                Assert.Equal(before, opening_bill_date());
+                company.CallOk("ABUtilityService", "ResetCompanyStatic?company_id=" + company.CompanyId);
+                Assert.Equal(DateTime.Parse(start).AddYears(1).AddDays(-1).ToString("yyyy-MM-dd"), opening_bill_date());
+            }
+            finally
+            {
+                company.Scalar("update con_setup_general set book_start_date = '" + start + "' where company_id = @c");
+                company.CallOk("ABUtilityService", "ResetEnterpriseStatic?enterprise_id=" + company.LoggedIn["enterprise_id"]);
+            }
+            Assert.Equal(before, opening_bill_date());
+            Assert.Equal("Invalid Input : enterprise_id", (string)company.Call("ABUtilityService", "ResetEnterpriseStatic?enterprise_id=none")["Message"]);
+        }
+
         private static byte[] CheckedFile(JObject answer)
         {
             CompanyFixture.Ok(answer);
