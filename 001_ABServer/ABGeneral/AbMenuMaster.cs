@@ -825,7 +825,7 @@ namespace ABGeneral
         WORD_TEMPATE_SCREEN = 2139,
         WORD_TEMPLATES = 2140,
         m_abcrm_sales_executive = 2141,
-        m_customer = 2142,
+        m_customer = Customer,
         m_customer_complaint = 2143,
         m_employee = 2144,
         m_no_menu = 2145,

@@ -698,7 +698,7 @@ namespace ABGeneral
         Lead = 3,
         Prospect = 4,
         _5_Other = 5,
-        CRM_LEAD_CONTACT_TYPE_INTERNAL = 6,
+        CRM_LEAD_CONTACT_TYPE_INTERNAL = Employee,
         Company = 7,
         CrmContact = 8,
         DomesticIndividual = 9,

@@ -173,6 +173,14 @@ namespace Tests.Server
 
             company.CallOk("ABDataService", "ABCRM_Delete_Contact?id=" + contact + "&remark=duplicate");
             Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "ABCRM_Display_Contact?id=" + contact)["ReturnCode"]);
+
+            // A customer with a phone becomes a customer contact when the contacts are refreshed from the masters.
+            string buyer = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", JobDocuments.Body(new AbIPartyMaster { id = buyer, name = "Refreshed buyer " + code, shipping_address_same = true,
+                billing_address = new ABAddressInfo { address = "2 Lake Road", pin = "411001", country = "IN", phone = "93" + code.Substring(1).PadLeft(8, '0'),
+                    state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } }));
+            company.CallOk("ABDataService", "ABCRM_Refresh_Contact");
+            Assert.Equal("Customer", (string)JArray.Parse(company.CallOk("ABDataService", "ABCRM_ManageContact", December())).Single(c => (string)c["id"] == buyer)["contact_type_name"]);
         }
 
         [Fact]
