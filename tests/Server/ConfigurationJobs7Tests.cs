@@ -194,6 +194,24 @@ namespace Tests.Server
             Assert.Equal("Invalid Input : enterprise_id", (string)company.Call("ABUtilityService", "ResetEnterpriseStatic?enterprise_id=none")["Message"]);
         }
 
+        [Fact]
+        public void A_client_program_is_offered_the_latest_version_published_for_its_kind()
+        {
+            string older = NewId(), newer = NewId();
+            try
+            {
+                company.Scalar("insert into enterprise.ab_version (id, updated_at, client_type, app_id, file_name, version_no, release_note) values " +
+                    "('" + older + "', '2099-01-01', " + (int)ABClientType.Other + ", 'ab.other', 'other-1.zip', '1.0', 'First'), " +
+                    "('" + newer + "', '2099-02-01', " + (int)ABClientType.Other + ", 'ab.other', 'other-2.zip', '2.0', 'Second')");
+                JObject offered = JObject.Parse(company.CallOk("ABDataService", "GetVersionInDB?client_type=Other"));
+                Assert.Equal(new[] { "2.0", "other-2.zip", "Second" }, new[] { (string)offered["version_no"], (string)offered["file_name"], (string)offered["release_note"] });
+            }
+            finally
+            {
+                company.Scalar("delete from enterprise.ab_version where id in ('" + older + "', '" + newer + "')");
+            }
+        }
+
         private static byte[] CheckedFile(JObject answer)
         {
             CompanyFixture.Ok(answer);
