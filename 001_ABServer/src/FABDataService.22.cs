@@ -1834,7 +1834,9 @@ namespace ABServer
                     case AbMasterListType.DispatchRunAs:
                     case AbMasterListType.DispatchRunAs_OI_Jobcard:                        
                     case AbMasterListType.DispatchRunAs_Party:
-                            if (master_list_type == AbMasterListType.DispatchRunAs_OI_Jobcard || master_list_type == AbMasterListType.DispatchRunAs_Party)
+                    case AbMasterListType.ShippingAddressPOS:
+                            if (master_list_type == AbMasterListType.DispatchRunAs_OI_Jobcard || master_list_type == AbMasterListType.DispatchRunAs_Party ||
+                                master_list_type == AbMasterListType.ShippingAddressPOS)
                             {
                                 if (AbValidateData.IsValidGUID(parent_id))
                                 {

@@ -109,7 +109,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_POS_order_is_displayed_listed_for_its_customer_and_marked_delivered_from_the_phone()
+        public void A_POS_order_is_displayed_listed_for_its_customer_with_its_address_and_marked_delivered_from_the_phone()
         {
             string customer = PosCustomer(), order = NewId();
             JObject booked = PosBill(customer, Line(Item("Sherwani"), 1, 900));
@@ -117,6 +117,14 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", booked);
             Assert.Equal(customer, (string)JObject.Parse(company.CallOk("ABDataService", "Display_POSOrder?id=" + order))["pos_party"]["id"]);
             Assert.Equal(order, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSOrder?new_id=&party_id=" + customer)).Single()["ID"]);
+            // The customer's delivery address is offered for the customer only.
+            string home = NewId(), shipping = "ShortList_ShippingAddressPOS?new_id=&vtype=POSInvoice&under_party_id=";
+            company.CallOk("ABDataService", "SaveUpdate_DispatchShippingAddress?is_new_mode=true", new JObject
+            {
+                ["id"] = home, ["name"] = "Home " + home.Substring(0, 6), ["address"] = "12 Lake Road", ["pin"] = "422001", ["country"] = "IN", ["under_party"] = Id(customer),
+            });
+            Assert.Equal(home, (string)JArray.Parse(company.CallOk("ABDataService", shipping + customer)).Single()["ID"]);
+            Assert.Null(company.CallOk("ABDataService", shipping + PosCustomer()));
 
             string manage = "GetPOSManageOrder?from_date=" + today + "&to_date=" + today + "&apply_company_filter=true&status=";
             Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", manage + "Delivered") ?? "[]"), o => (string)o["id"] == order);
