@@ -665,6 +665,7 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.ItemBrand:
+                        case AbMenuMaster.Brand:
                             if (IsReferenceExist(extended_data, "mst_item", "brand_id", id))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Reference exist cannot be deleted"); }
                             break;

@@ -79,5 +79,108 @@ namespace Tests.Server
             Assert.Equal(colour, (string)Shown("Display_Invoice?vtype=PurchaseInvoice&id=" + purchase)["item_detail"][0]["attribute_list"][0]["id"]);
             Assert.Equal("Reference exist cannot be deleted", (string)company.Call("ABDataService", "Delete_Document?master_type=ItemAttribute&id=" + colour + "&remark=wrong")["Message"]);
         }
+        private string Saved(string kind, JObject body)
+        {
+            string id = NewId();
+            body["id"] = id;
+            company.CallOk("ABDataService", "SaveUpdate_" + kind + "?is_new_mode=true", body);
+            return id;
+        }
+
+        private string Refused(string master_type, string id) => (string)company.Call("ABDataService", "Delete_Document?master_type=" + master_type + "&id=" + id + "&remark=wrong")["Message"];
+
+        [Fact]
+        public void An_items_category_brand_unit_and_templates_are_saved_changed_shown_on_it_and_kept_while_it_uses_them()
+        {
+            string group = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1");
+            string nos = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), tag = NewId().Substring(0, 6);
+            string gasket = Saved("Item", new JObject { ["name"] = "Gasket " + tag, ["stock_unit_id"] = nos, ["item_group_id"] = group });
+            string category = Saved("ItemCategory", new JObject { ["name"] = "Cookware " + tag });
+            string brand = Saved("Brand", new JObject { ["name"] = "Hawkins " + tag });
+            string carton = Saved("ItemUnit", new JObject { ["name"] = "C" + tag, ["description"] = "Carton", ["misc1"] = "CTN", ["sequence"] = 2 });
+            string free = Saved("FreeItemTemplate", new JObject { ["name"] = "Free gasket " + tag, ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = gasket }, ["qty"] = 1 }) });
+            string suggested = Saved("SuggestedItemTemplate", new JObject { ["name"] = "Spares " + tag,
+                ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = gasket }, ["qty"] = 2, ["rate"] = 50 }) });
+            // A change of name is kept.
+            company.CallOk("ABDataService", "SaveUpdate_ItemCategory?is_new_mode=false", new JObject { ["id"] = category, ["name"] = "Kitchen " + tag });
+            Assert.Equal("Kitchen " + tag, (string)Shown("Display_ItemCategory?id=" + category)["name"]);
+            Assert.Equal("Hawkins " + tag, (string)Shown("Display_Brand?id=" + brand)["name"]);
+            JObject unit = Shown("Display_ItemUnit?id=" + carton);
+            Assert.Equal(new[] { "Carton", "CTN", "2" }, new[] { (string)unit["description"], (string)unit["misc1"], (string)unit["sequence"] });
+            Assert.Equal(50, (double)Shown("Display_SuggestedItemTemplate?id=" + suggested)["detail"][0]["rate"]);
+
+            string cooker = Saved("Item", new JObject { ["name"] = "Cooker " + tag, ["stock_unit_id"] = carton, ["item_group_id"] = group, ["item_category_id"] = category,
+                ["brand_id"] = brand, ["free_template_id"] = free, ["suggested_template_id"] = suggested });
+            JObject shown = Shown("Display_Item?item_id=" + cooker);
+            Assert.Equal(new[] { category, brand, carton, free, suggested },
+                new[] { (string)shown["item_category_id"], (string)shown["brand_id"], (string)shown["stock_unit_id"], (string)shown["free_template_id"], (string)shown["suggested_template_id"] });
+            foreach (var used in new[] { Tuple.Create("ItemCategory", category), Tuple.Create("Brand", brand), Tuple.Create("Item_Unit", carton),
+                Tuple.Create("FreeItemTemplate", free), Tuple.Create("SuggestedItemTemplate", suggested) })
+            {
+                Assert.Equal("Reference exist cannot be deleted", Refused(used.Item1, used.Item2));
+            }
+            // Unused, the same masters go.
+            string spare_category = Saved("ItemCategory", new JObject { ["name"] = "Spare " + tag }), spare_set = Saved("ItemSetTemplate", new JObject { ["name"] = "Set " + tag,
+                ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = gasket } }) });
+            company.CallOk("ABDataService", "Delete_Document?master_type=ItemCategory&id=" + spare_category + "&remark=spare");
+            company.CallOk("ABDataService", "Delete_Document?master_type=ItemSetTemplate&id=" + spare_set + "&remark=spare");
+            Assert.Equal((int)APIReturnCode.NoRecordFound, (int)company.Call("ABDataService", "Display_ItemCategory?id=" + spare_category)["ReturnCode"]);
+            Assert.Equal("0", company.Scalar("select count(*) from mst_itemset_template where id = '" + spare_set + "'"));
+        }
+
+        [Fact]
+        public void A_transporter_agent_sales_executive_and_payment_terms_are_saved_changed_and_kept_while_a_sales_invoice_names_them()
+        {
+            string tag = NewId().Substring(0, 6);
+            Assert.StartsWith("Invalid GST No.", (string)company.Call("ABDataService", "SaveUpdate_Transporter?is_new_mode=true", new JObject { ["id"] = NewId(), ["name"] = "Gati " + tag, ["gst_no"] = "27AAACB12" })["Message"]);
+            string transporter = Saved("Transporter", new JObject { ["name"] = "Gati " + tag, ["gst_no"] = "27aaacg1234c1z5", ["website_url"] = "https://track.example" });
+            string agent = Saved("Agent", new JObject { ["name"] = "Ramesh " + tag, ["commission_rate"] = 2.5, ["rate_on"] = 1, ["amount_type"] = 1 });
+            string executive = Saved("SalesExecutive", new JObject { ["name"] = "Sunil " + tag, ["phone"] = "9822000000", ["email"] = "sunil@example.com", ["commission_rate"] = 1.5 });
+            string terms = Saved("PaymentTerms", new JObject { ["name"] = "Net 30 " + tag, ["credit_days"] = 30, ["advance_required"] = true, ["advance_per"] = 10 });
+            company.CallOk("ABDataService", "SaveUpdate_Agent?is_new_mode=false", new JObject { ["id"] = agent, ["name"] = "Ramesh Shah " + tag, ["commission_rate"] = 3 });
+            Assert.Equal("27AAACG1234C1Z5", (string)Shown("Display_Transporter?id=" + transporter)["gst_no"]);
+            Assert.Equal(3, (double)Shown("Display_Agent?id=" + agent)["commission_rate"]);
+            Assert.Equal("sunil@example.com", (string)Shown("Display_SalesExecutive?id=" + executive)["email"]);
+            Assert.Equal(30, (int)Shown("Display_PaymentTerms?id=" + terms)["credit_days"]);
+            Assert.Contains(List("ShortList?master_list_type=Transporter&new_id=&master_type=FormTransporter"), t => (string)t["ID"] == transporter);
+
+            string unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            string service = Saved("Item", new JObject { ["name"] = "Delivery " + tag, ["type"] = (int)AbItemType.Service, ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
+            string customer = NewId(), sale = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject { ["id"] = customer, ["name"] = "Hotel " + tag });
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", new JObject
+            {
+                ["id"] = sale, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["party"] = new JObject { ["id"] = customer },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["agent"] = new JObject { ["id"] = agent }, ["salesman"] = new JObject { ["id"] = executive }, ["payment_term"] = new JObject { ["id"] = terms },
+                ["logistic"] = new JObject { ["shipping_company"] = new JObject { ["id"] = transporter }, ["vehicle_no"] = "MH15AB1234" },
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 500, ["bill_value"] = 500, ["bill_amount"] = 500 },
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 1, ["rate"] = 500, ["amount"] = 500, ["taxable"] = 500, ["item"] = new JObject { ["id"] = service },
+                    ["unit"] = new JObject { ["id"] = unit }, ["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") } }),
+            });
+            JObject invoice = Shown("Display_Invoice?vtype=SalesInvoice&id=" + sale);
+            Assert.Equal(new[] { "Ramesh Shah " + tag, "Sunil " + tag, "Net 30 " + tag, "Gati " + tag },
+                new[] { (string)invoice["agent"]["name"], (string)invoice["salesman"]["name"], (string)invoice["payment_term"]["name"], (string)invoice["logistic"]["shipping_company"]["name"] });
+            Assert.Equal("Reference exist cannot be deleted", Refused("FormTransporter", transporter));
+            Assert.Equal("Reference exist cannot be deleted", Refused("Agent", agent));
+            Assert.Equal("Salesman Exist in Invoice, cannot delete", Refused("SalesExecutiveMaster", executive));
+            Assert.Equal("Reference exist cannot be deleted", Refused("PaymentTerm", terms));
+        }
+
+        [Fact]
+        public void Bank_references_expense_heads_and_payment_stages_are_saved_changed_listed_and_deleted()
+        {
+            foreach (var kind in new[] { Tuple.Create("BankRef", "BankReference", "BankRef"), Tuple.Create("ExpenseHeadMaster", "ExpenseHead", "ExpenseHeadMaster"),
+                Tuple.Create("PaymentStage", "PaymentStage", "PaymentStage") })
+            {
+                string tag = NewId().Substring(0, 6), id = Saved(kind.Item1, new JObject { ["name"] = kind.Item1 + " " + tag, ["description"] = "first", ["sequence"] = 1 });
+                company.CallOk("ABDataService", "SaveUpdate_" + kind.Item1 + "?is_new_mode=false", new JObject { ["id"] = id, ["name"] = kind.Item1 + " 2 " + tag, ["sequence"] = 1 });
+                Assert.Equal(kind.Item1 + " 2 " + tag, (string)Shown("Display_" + kind.Item1 + "?id=" + id)["name"]);
+                Assert.Contains(List("ShortList?master_list_type=" + kind.Item2 + "&new_id=&master_type=" + kind.Item3), m => (string)m["ID"] == id);
+                company.CallOk("ABDataService", "Delete_Document?master_type=" + kind.Item3 + "&id=" + id + "&remark=closed");
+                Assert.Equal((int)APIReturnCode.NoRecordFound, (int)company.Call("ABDataService", "Display_" + kind.Item1 + "?id=" + id)["ReturnCode"]);
+            }
+        }
     }
 }
