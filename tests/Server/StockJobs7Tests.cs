@@ -184,13 +184,19 @@ namespace Tests.Server
             Assert.Equal(3.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetMovedOnlyStock?from_date=" + today + "&to_date=" + today)).Single(r => (string)r["item_id"] == shirt)["receipt_qty"]);
             Assert.Equal("Item not found", (string)company.Call("ABDataService", "GetLineLevelBarcode?item_id=" + NewId())["Message"]);
 
-            string phone = Item("Handset");
-            Purchase(phone, 2, new JObject { ["multi_details"] = new JArray(new JObject { ["imei1"] = "IM700", ["qty"] = 1, ["num"] = 700, ["prefix"] = "IM" },
-                new JObject { ["imei1"] = "IM701", ["qty"] = 1, ["num"] = 701, ["prefix"] = "IM" }) });
+            Assert.Equal(prefix + "1", company.CallOk("ABDataService", "GetBatchBarcode?item_id=" + shirt));
+
+            // Serials bought under the item's prefix: the next one to give follows the highest.
+            string serial = "S" + NewId().Substring(0, 4).ToUpper(), phone = Item("Handset", 0, new JObject { ["barcode"] = serial });
+            Purchase(phone, 2, new JObject { ["multi_details"] = new JArray(new JObject { ["imei1"] = serial + "700", ["qty"] = 1, ["num"] = 700, ["prefix"] = serial },
+                new JObject { ["imei1"] = serial + "701", ["qty"] = 1, ["num"] = 701, ["prefix"] = serial }) });
+            Assert.Equal(702, (int)JObject.Parse(company.CallOk("ABDataService", "GetSerialNoItemBased?item_id=" + phone))["start_from"]);
             JArray serials = JArray.Parse(company.CallOk("ABDataService", "GetMultiDetailBalance?item_id=" + phone + "&sub_item_id=&vid=&location_id=" + location + "&warehouse_id=" + warehouse));
-            Assert.Equal(new[] { "IM700", "IM701" }, serials.Select(s => (string)s["value_1"]).OrderBy(s => s));
-            Assert.Equal(phone, (string)JObject.Parse(company.CallOk("ABDataService", "GetMultiDetailInfo?multi_detail=IM701&location_id=" + location + "&warehouse_id=" + warehouse +
+            Assert.Equal(new[] { serial + "700", serial + "701" }, serials.Select(s => (string)s["value_1"]).OrderBy(s => s));
+            Assert.Equal(phone, (string)JObject.Parse(company.CallOk("ABDataService", "GetMultiDetailInfo?multi_detail=" + serial + "701&location_id=" + location + "&warehouse_id=" + warehouse +
                 "&item_id=" + phone + "&sub_item_id=&vdate=" + today + "&vid=&is_return=false"))["item_id"]);
+            company.CallOk("ABDataService", "IsWastageSerialNoValid?item_id=" + phone + "&serial_no=700");
+            Assert.Equal("Serial No cannot be zero", (string)company.Call("ABDataService", "IsWastageSerialNoValid?item_id=" + phone + "&serial_no=0")["Message"]);
         }
 
         [Fact]
