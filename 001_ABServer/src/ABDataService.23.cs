@@ -491,6 +491,8 @@ namespace ABServer
                     AbItemDetail itemdetail = new AbItemDetail();
                     itemdetail.SetDefaultValuesAndCleanData();
                     itemdetail.item.id = row.Item.id;
+                    AbIItemMaster itemInfo = ABConvert.JsonToClass(typeof(AbIItemMaster), FABDataService.Display_Item(exData, row.Item.id).JsonDataTable) as AbIItemMaster;
+                    if (itemInfo != null) itemdetail.posting_gl.id = itemInfo.sales_gl_id;
                     itemdetail.attribute_list[0].id = row.Employee.id;
                     itemdetail.attribute_list[1].id = row.Activity.id;
                     itemdetail.qty = row.Hours;

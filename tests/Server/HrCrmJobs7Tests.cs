@@ -342,7 +342,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Tour_and_timesheet_are_shown_and_an_expense_claim_processed_with_its_approved_amount()
+        public void Tour_and_timesheet_are_shown_the_hours_billed_and_an_expense_claim_processed_with_its_approved_amount()
         {
             string emp = Employee(Code("X")), tour = NewId(), sheet = NewId(), claim = NewId();
             company.CallOk("ABDataService", "SaveUpdate_EmployeeTour?is_new_mode=true", new JObject
@@ -360,6 +360,21 @@ namespace Tests.Server
             });
             Assert.Equal(6.5, (double)JObject.Parse(company.CallOk("ABDataService", "Display_Timesheet?id=" + sheet))["detail"].Single()["hours"]);
             Assert.Equal(6.5, (double)JArray.Parse(company.CallOk("ABDataService", "List_Timesheet?branch_id=&from_date=2027-01-01&to_date=2027-01-31&master_id=")).Single(t => (string)t["id"] == sheet)["hours"]);
+
+            // The month's hours billed to a customer at the service item's rate: an invoice on the item's sales ledger.
+            string customer = JobDocuments.Party(company, "Customer", "Timesheet client " + sheet.Substring(0, 6), "", "27"), item = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, type = (int)AbItemType.Service, name = "Consulting " + item.Substring(0, 6),
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                sales_gl_id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") });
+            company.CallOk("ABDataService", "SaveTimesheetBasedBilling?month=1&year=2027&location_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1")
+                + "&ledger_attribute_list=" + Uri.EscapeDataString("[{},{},{},{},{}]"), new JArray(new JObject
+            {
+                ["Customer"] = new JObject { ["id"] = customer }, ["Employee"] = new JObject { ["id"] = emp }, ["Activity"] = None, ["Item"] = new JObject { ["id"] = item },
+                ["Hours"] = 6.5, ["Rate"] = 1000, ["Taxcode"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18 limit 1") }, ["TaxRate"] = 18,
+            }));
+            JObject bill = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=Invoice&id=" + company.Scalar("select id from tr_invoice where company_id = @c and party_id = '" + customer + "'")));
+            Assert.Equal(7670.0, (double)bill["document_billing_charges"]["bill_amount"]);
+            Assert.Equal("Sales", (string)bill["item_detail"].Single()["posting_gl"]["name"]);
 
             company.CallOk("ABDataService", "SaveUpdate_ExpenseClaim?is_new_mode=true", new JObject
             {
