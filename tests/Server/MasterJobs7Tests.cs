@@ -182,5 +182,21 @@ namespace Tests.Server
                 Assert.Equal((int)APIReturnCode.NoRecordFound, (int)company.Call("ABDataService", "Display_" + kind.Item1 + "?id=" + id)["ReturnCode"]);
             }
         }
+        [Fact]
+        public void A_specification_and_its_value_are_kept_while_a_template_and_an_item_use_them_and_go_when_unused()
+        {
+            string tag = NewId().Substring(0, 6), group = Saved("ItemSpecificationGroup", new JObject { ["name"] = "Fit " + tag });
+            string size = Saved("ItemSpecificationType", new JObject { ["name"] = "Size " + tag, ["parent"] = new JObject { ["id"] = group } });
+            string large = Saved("ItemSpecificationValue", new JObject { ["name"] = "Large " + tag, ["specification"] = new JObject { ["id"] = size } });
+            Saved("ItemSpecificationTemplate", new JObject { ["name"] = "Shirt " + tag, ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["specification"] = new JObject { ["id"] = size } }) });
+            string shirt = Saved("Item", new JObject { ["name"] = "Shirt " + tag, ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
+            company.CallOk("ABDataService", "Save_ItemSpecification", new JObject { ["id"] = NewId(), ["item_id"] = shirt, ["specification_id"] = size, ["value_id"] = large, ["value"] = "Large", ["sequence"] = 1 });
+            Assert.Equal("Specification Tag in Template, cannot be deleted", Refused("ItemSpecificationType", size));
+            Assert.Equal("Specification Value Tag in Mapping, cannot be deleted", Refused("ItemSpecificationValue", large));
+            string medium = Saved("ItemSpecificationValue", new JObject { ["name"] = "Medium " + tag, ["specification"] = new JObject { ["id"] = size } });
+            company.CallOk("ABDataService", "Delete_Document?master_type=ItemSpecificationValue&id=" + medium + "&remark=unused");
+            Assert.Equal((int)APIReturnCode.NoRecordFound, (int)company.Call("ABDataService", "Display_ItemSpecificationValue?id=" + medium)["ReturnCode"]);
+        }
     }
 }
