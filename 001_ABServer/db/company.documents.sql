@@ -937,6 +937,7 @@ CREATE TABLE tr_cashew_detail (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Jewellery tags of document lines (SaveEtJwelleryDetail); image1..3 hold a tag picture where files are not kept apart (UpdateJwelleryTagImage).
+-- tag_val is the other name of tag_no_val (the number after the dash) that the tag numbering reads.
 CREATE TABLE tr_jwellery_detail (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), sync_state int DEFAULT 0, vtype int DEFAULT 0, vid char(36),
   detail_id char(36), item_id char(36), tag_no varchar(50), tag_no_val int DEFAULT 0, tag_function int DEFAULT 0, gross_weight decimal(20,6) DEFAULT 0,
@@ -945,7 +946,7 @@ CREATE TABLE tr_jwellery_detail (
   diamond_total_weight decimal(20,6) DEFAULT 0, diamond_total_purchase_amount decimal(20,6) DEFAULT 0,
   diamond_total_sales_amount decimal(20,6) DEFAULT 0, other_weight decimal(20,6) DEFAULT 0, metal_weight decimal(20,6) DEFAULT 0, vdate datetime,
   vno varchar(100), image1_url varchar(250), image2_url varchar(250), image3_url varchar(250), hallmark varchar(50), image1 longblob, image2 longblob,
-  image3 longblob, weight decimal(20,6) DEFAULT 0, KEY ix_tr_jwellery_detail_0 (company_id, vid), KEY ix_tr_jwellery_detail_1 (tag_no)
+  image3 longblob, weight decimal(20,6) DEFAULT 0, tag_val int AS (tag_no_val) VIRTUAL, KEY ix_tr_jwellery_detail_0 (company_id, vid), KEY ix_tr_jwellery_detail_1 (tag_no)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Stones of jewellery tags (SaveEtJwelleryDiamondDetail).

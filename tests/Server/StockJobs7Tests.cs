@@ -200,6 +200,17 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Jewellery_bought_is_tagged_from_the_item_barcode_and_a_tag_is_read_back()
+        {
+            string mark = "J" + NewId().Substring(0, 4).ToUpper(), ring = Item("Ring", 0, new JObject { ["barcode"] = mark });
+            Purchase(ring, 2, new JObject { ["jwellery_details"] = new JArray(new JObject { ["gross_weight"] = 5.5, ["rate"] = 6000, ["mrp"] = 40000 },
+                new JObject { ["gross_weight"] = 4.25, ["rate"] = 6000, ["mrp"] = 30000 }) });
+            string tag = "GetJwelleryTagInfo?item_id=" + ring + "&vdate=" + today + "&vid=&tag_no=";
+            Assert.Equal(4.25, (double)JObject.Parse(company.CallOk("ABDataService", tag + mark + "-2"))["gross_weight"]);
+            Assert.Equal("Jwellery Tag info not found", (string)company.Call("ABDataService", tag + mark + "-3")["Message"]);
+        }
+
+        [Fact]
         public void A_job_card_synced_up_from_the_desktop_is_billed_from_its_lines_and_waits_to_be_closed()
         {
             string item = Item("Compressor"), card = NewId(), customer = Party("Customer");
