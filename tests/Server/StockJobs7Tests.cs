@@ -109,6 +109,13 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_loyalty_redemption_OTP_is_sent_to_a_full_mobile_number_only()
+        {
+            Assert.Matches("^[0-9]{6}$", company.CallOk("ABDataService", "LoyalityPoints_GetOTPForReedem?mobile_no=9876543210"));
+            Assert.Equal("", company.CallOk("ABDataService", "LoyalityPoints_GetOTPForReedem?mobile_no=98765") ?? "");
+        }
+
+        [Fact]
         public void A_POS_order_is_displayed_listed_for_its_customer_with_its_address_and_marked_delivered_from_the_phone()
         {
             string customer = PosCustomer(), order = NewId();
