@@ -26,6 +26,13 @@ namespace Tests.Server
         private JArray List(string operation) => JArray.Parse(company.CallOk("ABDataService", operation) ?? "[]");
         private string Setup(string kind) => "Update_Company" + kind + "Setup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
 
+        private void SwitchOnTheFirstLedgerAttribute()
+        {
+            JObject finance = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyFinanceSetup?company_id=" + company.CompanyId));
+            finance["ledger_document_attribute"][0]["caption"] = "Zone"; finance["ledger_document_attribute"][0]["is_applicable"] = true; finance["ledger_document_attribute"][0]["allow_blank"] = true;
+            company.CallOk("ABConfigurationService", Setup("Finance"), finance);
+        }
+
         [Fact]
         public void Item_and_ledger_attributes_switched_on_in_the_setups_are_listed_and_an_attribute_used_on_a_purchase_stays()
         {
@@ -37,9 +44,7 @@ namespace Tests.Server
             }
             inventory["item_document_attribute"][1]["caption"] = "Fabric"; inventory["item_document_attribute"][1]["is_applicable"] = true; inventory["item_document_attribute"][1]["allow_blank"] = true;
             company.CallOk("ABConfigurationService", Setup("Inventory"), inventory);
-            JObject finance = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyFinanceSetup?company_id=" + company.CompanyId));
-            finance["ledger_document_attribute"][0]["caption"] = "Zone"; finance["ledger_document_attribute"][0]["is_applicable"] = true; finance["ledger_document_attribute"][0]["allow_blank"] = true;
-            company.CallOk("ABConfigurationService", Setup("Finance"), finance);
+            SwitchOnTheFirstLedgerAttribute();
             Assert.Equal("Colour", (string)JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId))["item_document_attribute"][0]["caption"]);
 
             string colour = NewId();
@@ -197,6 +202,31 @@ namespace Tests.Server
             string medium = Saved("ItemSpecificationValue", new JObject { ["name"] = "Medium " + tag, ["specification"] = new JObject { ["id"] = size } });
             company.CallOk("ABDataService", "Delete_Document?master_type=ItemSpecificationValue&id=" + medium + "&remark=unused");
             Assert.Equal((int)APIReturnCode.NoRecordFound, (int)company.Call("ABDataService", "Display_ItemSpecificationValue?id=" + medium)["ReturnCode"]);
+        }
+        [Fact]
+        public void A_zone_given_on_a_sales_invoice_stays_on_the_posting_of_a_ledger_that_takes_it_and_the_zone_is_kept()
+        {
+            SwitchOnTheFirstLedgerAttribute();
+            string tag = NewId().Substring(0, 6), zone = Saved("LedgerAttribute", new JObject { ["name"] = "West " + tag, ["sequence"] = 1 });
+            string ledger = Saved("Ledger", new JObject { ["name"] = "Hotel Sales " + tag, ["attribute_applicable"] = new JArray(true, false, false, false, false),
+                ["under_ledger_group_id"] = company.Scalar("select under_ledger_group_id from mst_ledger where company_id = @c and name = 'Sales' limit 1") });
+            Assert.True((bool)Shown("Display_Ledger?id=" + ledger)["attribute_applicable"][0]);
+            string unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), customer = NewId(), sale = NewId();
+            string service = Saved("Item", new JObject { ["name"] = "Room " + tag, ["type"] = (int)AbItemType.Service, ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject { ["id"] = customer, ["name"] = "Guest " + tag });
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", new JObject
+            {
+                ["id"] = sale, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["party"] = new JObject { ["id"] = customer },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["ledger_attribute_list"] = new JArray(new JObject { ["id"] = zone }, new JObject(), new JObject(), new JObject(), new JObject()),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 800, ["bill_value"] = 800, ["bill_amount"] = 800 },
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 1, ["rate"] = 800, ["amount"] = 800, ["taxable"] = 800, ["item"] = new JObject { ["id"] = service },
+                    ["unit"] = new JObject { ["id"] = unit }, ["posting_gl"] = new JObject { ["id"] = ledger } }),
+            });
+            Assert.Equal(zone, company.Scalar("select attribute1_id from et_transaction_master where vid = '" + sale + "' and gl_id = '" + ledger + "'"));
+            Assert.Equal("West " + tag, (string)Shown("Display_Invoice?vtype=SalesInvoice&id=" + sale)["ledger_attribute_list"][0]["name"]);
+            Assert.Equal("Reference exist cannot be deleted", Refused("LedgerAttribute", zone));
         }
     }
 }
