@@ -5,6 +5,11 @@ root=$(cd "$(dirname "$0")/.." && pwd)
 cd "$root"
 export MONO_IOMAP=all
 bash 001_ABServer/db/start.sh || exit 1
+# the hosts the tests start lay out report PDFs in a Windows Forms grid, which needs an X display (README)
+if [ -z "${DISPLAY:-}" ] && command -v Xvfb >/dev/null; then
+  Xvfb :99 -nolisten tcp >/dev/null 2>&1 &
+  export DISPLAY=:99
+fi
 dotnet build Enterprise.sln -nologo -v q 2>&1 | grep -E "error|Warn.*[1-9] Warn|Build succeeded|Time" | tail -20
 [ "${PIPESTATUS[0]}" = 0 ] || { echo "build failed"; echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
