@@ -131,6 +131,59 @@ namespace ABServer
                 item_side, party_gl.id, invoice.party.id, invoice.location.id, invoice.gst_type, invoice.item_detail ?? new List<AbItemDetail>(), invoice.remark, lstPosting);
         }
 
+        /// <summary>
+        /// A POS bill is posted as a sales invoice: its items (on their sales ledgers) and taxes,
+        /// and the party of the bill (else of its counter) for what its tenders leave (TenderPosting).
+        /// </summary>
+        private static AbIInvoice POSAsInvoice(APIExtendedData apiData, AbIPOSInvoice pos)
+        {
+            if (pos == null) return null;
+            AbIInvoice invoice = ABConvert.JsonToClass(typeof(AbIInvoice), ABConvert.ClassToJson(pos)) as AbIInvoice;
+            if (invoice == null) return null;
+            if (invoice.party == null) invoice.party = new AbIIDValue();
+            string error;
+            // A line names its sales ledger, else its item's, else the company's default sales ledger.
+            AbIFinanceSetup finance = ServerStatic.GetCompanyFinanceSetup(apiData);
+            foreach (AbItemDetail line in (invoice.item_detail ?? new List<AbItemDetail>()).Where(l => l != null && l.item != null))
+            {
+                if (line.posting_gl == null) line.posting_gl = new AbIIDValue();
+                if (AbValidateData.IsValidGUID(line.posting_gl.id)) continue;
+                DataSet dsItem = FABDataService.GetMiscParam(apiData, "select sales_gl_id from mst_item where company_id = @1 and id = @2", DatabaseType.Online, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, line.item.id));
+                string gl = ABConvert.IsEmptyDataSet(dsItem) ? "" : ABConvert.ToString(dsItem.Tables[0].Rows[0]["sales_gl_id"]);
+                line.posting_gl.SetValue(AbValidateData.IsValidGUID(gl) || finance == null ? gl : finance.GetDefaultLedger(ABDefaultLedger.SalesAccount).id, "");
+            }
+            if (!AbValidateData.IsValidGUID(invoice.party.id) && pos.counter != null)
+            {
+                DataSet ds = FABDataService.GetMiscParam(apiData, "select party_id from mst_pos_counter where company_id = @1 and id = @2", DatabaseType.Online, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, pos.counter.id));
+                if (!ABConvert.IsEmptyDataSet(ds)) invoice.party.SetValue(ABConvert.ToString(ds.Tables[0].Rows[0]["party_id"]), "");
+            }
+            return invoice;
+        }
+
+        /// <summary>
+        /// What a POS bill was paid by reaches each tender's posting ledger. A tender that names no
+        /// ledger, or spends the customer's credit note or order advance, stays on the party.
+        /// </summary>
+        private static void TenderPosting(APIExtendedData apiData, AbIPOSInvoice pos, List<AbIFinancialPosting> lstPosting)
+        {
+            foreach (AbITenderDetail t in (pos.tender_detail ?? new List<AbITenderDetail>()).Where(x => x != null && x.amount != 0 && x.tender != null))
+            {
+                if (AbValidateData.IsValidGUID(t.credit_note_id) || (t.advance_order != null && AbValidateData.IsValidGUID(t.advance_order.id))) continue;
+                string error;
+                DataSet ds = FABDataService.GetMiscParam(apiData, "select posting_gl_id from mst_tender_type where company_id = @1 and id = @2", DatabaseType.Online, out error,
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, t.tender.id));
+                string gl = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["posting_gl_id"]);
+                if (ABConvert.ToGuid(gl) == Guid.Empty) continue;
+                AbIFinancialPosting posting = new AbIFinancialPosting();
+                posting.SetAmount(t.amount, pos.conversion_rate, AbDebitCredit.Debit, pos.currency_code);
+                posting.gl.SetValue(gl, t.tender.name);
+                posting.remark = pos.remark;
+                lstPosting.Add(posting);
+            }
+        }
+
         private static ABServiceRetObject LedgerLinePosting(IEnumerable lines, List<AbIFinancialPosting> lstPosting)
         {
             foreach (AbLedgerDetail line in lines.OfType<AbLedgerDetail>())
@@ -331,11 +384,12 @@ namespace ABServer
                 FillHeaderInfo(data, header_info);
                 List<AbIFinancialPosting> lstPosting = new List<AbIFinancialPosting>();
                 AbDebitCredit party_side = PartySide(VType);
-                string party_id = IdOf(data, "party");
+                AbIPOSInvoice pos = data as AbIPOSInvoice;
+                AbIInvoice invoice = data as AbIInvoice ?? POSAsInvoice(apiData, pos);
+                string party_id = IdOf(invoice ?? data, "party");
                 AbIIDValue party_gl = GetPartyGL(apiData, party_id);
                 ABServiceRetObject ret;
 
-                AbIInvoice invoice = data as AbIInvoice;
                 if (invoice != null)
                 {
                     if (ABConvert.ToGuid(party_gl.id) == Guid.Empty && AbValidateData.IsValidGUID(party_id))
@@ -344,6 +398,7 @@ namespace ABServer
                     }
                     ret = InvoicePosting(apiData, VType, invoice, party_side, party_gl, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                    if (pos != null) TenderPosting(apiData, pos, lstPosting);
                 }
                 else if (data is AbIPartyPayment)
                 {
@@ -403,6 +458,7 @@ namespace ABServer
                         partyPosting.SetAmount(-balance / rate, rate, AbDebitCredit.Debit, invoice.currency_code);
                         partyPosting.gl.SetValue(party_gl);
                         partyPosting.party_id = invoice.party.id;
+                        if (pos != null) partyPosting.pos_party_id = pos.pos_party == null ? "" : pos.pos_party.id;
                         partyPosting.ref_doc_no = invoice.ref_no;
                         partyPosting.ref_doc_date = invoice.ref_date;
                         partyPosting.remark = invoice.remark;

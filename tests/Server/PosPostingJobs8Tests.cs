@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// What a POS sale posts to the ledgers, through the running host: the items' sales ledger, the
+    /// tenders' ledgers, and the counter's party (with the POS customer) for what the tenders leave.
+    /// </summary>
+    [Collection("Company")]
+    public class PosPostingJobs8Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string location, warehouse, unit, counter, today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public PosPostingJobs8Tests(CompanyFixture company)
+        {
+            this.company = company;
+            location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
+            unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            counter = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1");
+        }
+
+        [Fact]
+        public void A_POS_sale_paid_in_cash_reaches_the_sales_and_cash_ledgers_and_one_sold_on_credit_is_owed_by_the_customer()
+        {
+            string item = NewId(), customer = NewId(), credit = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Saree " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
+            {
+                ["id"] = customer, ["name"] = "Asha " + customer.Substring(0, 6), ["address"] = new JObject { ["phone"] = "97" + new Random().Next(10000000, 99999999) },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_TenderType?is_new_mode=true", new JObject { ["id"] = credit, ["name"] = "Tab " + credit.Substring(0, 6), ["type"] = (int)ABTenderType.Credit });
+            JObject stock = Bill(item, 5, 50, null, null);
+            string vendor = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
+            {
+                ["id"] = vendor, ["name"] = "Weaver " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "2 Loom Lane", ["country"] = "IN" },
+            });
+            stock["party"] = Id(vendor);
+            stock["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", stock);
+
+            // Paid in cash: the items' sales ledger (the company's, the item naming none) and the cash tender's ledger; the customer owes nothing.
+            JObject cash = Bill(item, 2, 150, customer, company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'"));
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", cash);
+            Assert.Equal("Cash:0:300|Sales:1:300", Postings(cash));
+            Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=") ?? "");
+
+            // On credit: the counter's party takes the bill for the customer, who then owes it (but not when that bill is the one being edited).
+            JObject tab = Bill(item, 1, 200, customer, credit);
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", tab);
+            Assert.Equal("Cash Customer:0:200|Sales:1:200", Postings(tab));
+            Assert.Equal(200.0, (double)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id="))
+                .Single(c => (string)c["ID"] == customer)["balance"]);
+            Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=" + tab["id"]) ?? "");
+        }
+
+        /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
+        private string Postings(JObject document)
+        {
+            return company.Scalar("select group_concat(concat(l.name, ':', t.debit_credit, ':', round(t.amount)) order by l.name separator '|') from et_transaction_master t " +
+                " inner join mst_ledger l on l.id = t.gl_id where t.company_id = @c and t.vid = '" + document["id"] + "'");
+        }
+
+        /// <summary>A bill of qty of the item at rate from the default counter, for the POS customer, paid in full by the tender.</summary>
+        private JObject Bill(string item, double qty, double rate, string customer, string tender)
+        {
+            double amount = qty * rate;
+            var bill = new JObject
+            {
+                ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["counter"] = Id(counter),
+                ["item_detail"] = new JArray(new JObject
+                {
+                    ["id"] = NewId(), ["item"] = Id(item), ["qty"] = qty, ["rate"] = rate, ["amount"] = amount, ["taxable"] = amount, ["unit"] = Id(unit), ["warehouse"] = Id(warehouse),
+                }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = amount, ["bill_value"] = amount, ["bill_amount"] = amount },
+            };
+            if (customer != null) bill["pos_party"] = Id(customer);
+            if (tender != null) bill["tender_detail"] = new JArray(new JObject { ["tender"] = Id(tender), ["amount"] = amount });
+            return bill;
+        }
+
+        private static JObject Id(string id)
+        {
+            return new JObject { ["id"] = id };
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString();
+        }
+    }
+}
