@@ -354,6 +354,10 @@ namespace ABGeneral
             if (Named(w, "mststoragelocation")) return AbMenuMaster.WAREHOUSE;
             if (Named(w, "gsttaxcode")) return AbMenuMaster.mst_tax_code;
             if (Named(w, "vendorcustomer")) return AbMenuMaster.Customer;
+            // Registration seeds document categories under one menu per kind (FABConfigurationService.5.cs):
+            // the sales list reads the sales kind; the list of all document categories reads every kind.
+            if (Named(w, "salescategory")) return AbMenuMaster.SaleCategory;
+            if (Named(w, "documentcategory")) return AbMenuMaster.None;
 
             // A menu with one of the list's names, as it is or without a leading "mst".
             Index(typeof(AbMenuMaster));

@@ -795,7 +795,6 @@ namespace ABGeneral
         Printers = 2111,
         ProgressPortalUser = 2112,
         ProgressiveMileStone = 2113,
-        PurchaseCategory = 2114,
         PurchaseOpeningBalance = 2115,
         PurchaseOrderOpeningBalance = 2116,
         RECEIPT_TYPE = 2117,
@@ -806,7 +805,6 @@ namespace ABGeneral
         SOURCE = 2122,
         SUNDRY_CREDITOR = 2123,
         SUP_WABA_CAMPAIGNS = 2124,
-        SaleCategory = 2125,
         SalesOpeningBalance = 2126,
         ServiceItem = 2127,
         TDSSection = 2129,
@@ -1883,6 +1881,9 @@ namespace ABGeneral
         SalesExecutiveMaster = FormSalesExecutive,
         mst_employee_designation = EMPLOYEE_DESIGNATION_MASTER,
         mst_supplier = Supplier,
+        // The sales and purchase document categories registration seeds, whose delete checks tr_invoice.category_id.
+        SaleCategory = DOCUMENT_CATEGORY_SALES,
+        PurchaseCategory = DOCUMENT_CATEGORY_PURCHASE,
     }
 
 }

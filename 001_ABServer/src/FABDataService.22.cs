@@ -1450,6 +1450,8 @@ namespace ABServer
                     case AbMasterListType.SubItemMasterDocumentCategory:                    
                     case AbMasterListType.SalesOrderCategory:
                     case AbMasterListType.DocumentCategory:
+                    case AbMasterListType.SALES_DOCUMENT_CATEGORY:
+                    case AbMasterListType.PURCHASE_DOCUMENT_CATEGORY:
                         if (AbValidateData.IsValidGUID(new_id))
                         {
                             str_condition = str_condition + " And id = '" + new_id + "'";

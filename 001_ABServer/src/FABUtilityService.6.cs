@@ -83,6 +83,10 @@ namespace ABServer
                 case AbMenuMaster.doc_employee_document_master:
                 case AbMenuMaster.trainingMaterial:
                 case AbMenuMaster.conductingEventMaster:
+                case AbMenuMaster.DOCUMENT_CATEGORY_SALES:
+                case AbMenuMaster.DOCUMENT_CATEGORY_PURCHASE:
+                case AbMenuMaster.DOCUMENT_CATEGORY_INVENTORY:
+                case AbMenuMaster.DOCUMENT_CATEGORY_POS:
                     schemaName = "mst_document_category"; break;
                 case AbMenuMaster.mst_loyalty_card: schemaName = "mst_loyalty_card"; break;
                 case AbMenuMaster.pos_counter_master: schemaName = "mst_pos_counter"; break;
