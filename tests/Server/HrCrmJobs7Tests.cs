@@ -314,7 +314,9 @@ namespace Tests.Server
             company.CallOk("ABDataService", "Delete_EmployeeEarlyOutRule?id=" + early + "&remark=unused");
             Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "Display_EmployeeEarlyOutRule?id=" + early)["ReturnCode"]);
 
-            string casual = (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id=")).Single(l => (string)l["name"] == "Casual Leave")["ID"];
+            // The list holds the leave types of every company of the enterprise (a company split off by another class has its own).
+            string casual = company.Scalar("select id from mst_employee_leave where company_id = @c and name = 'Casual Leave'");
+            Assert.Contains(casual, JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id=")).Select(l => (string)l["ID"]));
             company.CallOk("ABDataService", "SaveUpdate_OpeningLeave", new JArray(new JObject { ["emp_id"] = emp, ["leave_code_id"] = casual, ["nos"] = 4 }));
             JToken opening = JArray.Parse(company.CallOk("ABDataService", "Display_OpeningLeave", new JObject { ["employees_ids"] = emp })).Single();
             Assert.Equal(4.0, (double)opening[casual]);
