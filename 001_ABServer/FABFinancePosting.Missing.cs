@@ -415,6 +415,25 @@ namespace ABServer
                     ret = ExpensePosting(apiData, (AbIExpenseJournalVoucher)data, party_gl, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
+                else if (data is AbIPOSPayment)
+                {
+                    // Received from a POS customer into the cash/bank ledger (contra_gl) from the party's ledger (the payment's
+                    // party, else the party of a counter, of its location first, as a POS bill takes its counter's); a payment turns it over.
+                    AbIPOSPayment pp = (AbIPOSPayment)data;
+                    if (!AbValidateData.IsValidGUID(party_id))
+                    {
+                        string counter_error;
+                        DataSet ds = FABDataService.GetMiscParam(apiData, "select party_id from mst_pos_counter where company_id = @1 and party_id is not null order by location_id = @2 desc, counter_no limit 1",
+                            DatabaseType.Online, out counter_error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, header_info.location_id));
+                        party_id = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["party_id"]);
+                        party_gl = GetPartyGL(apiData, party_id);
+                    }
+                    AbDebitCredit side = pp.rec_pay == AbPOSReceiptPayment.Payment ? AbDebitCredit.Credit : AbDebitCredit.Debit;
+                    ret = AddPostings(new[] { Tuple.Create(pp.contra_gl == null ? "" : pp.contra_gl.id, pp.amount, side, "cash/bank"),
+                        Tuple.Create(party_gl.id, pp.amount, ABConvertBusiness.ReverseDebitCredit(side), "the party") }, party_id, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                    lstPosting.Last().pos_party_id = pp.pos_party == null ? "" : pp.pos_party.id;
+                }
                 else if (data is AbIMarketPlacePayment)
                 {
                     // The deposit reaches the cash/bank ledger from the marketplace's party; its fees and TCS name no ledger and stay on the party.

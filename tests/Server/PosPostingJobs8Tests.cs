@@ -26,7 +26,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_POS_sale_paid_in_cash_reaches_the_sales_and_cash_ledgers_and_one_sold_on_credit_is_owed_by_the_customer()
+        public void A_POS_sale_paid_in_cash_reaches_the_sales_and_cash_ledgers_and_one_sold_on_credit_is_owed_by_the_customer_until_received()
         {
             string item = NewId(), customer = NewId(), credit = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
@@ -61,6 +61,18 @@ namespace Tests.Server
             Assert.Equal(200.0, (double)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id="))
                 .Single(c => (string)c["ID"] == customer)["balance"]);
             Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=" + tab["id"]) ?? "");
+
+            // The customer pays it at the counter: into the cash ledger from the counter's party, and owes nothing more; a receipt into no ledger is refused.
+            var receipt = new JObject
+            {
+                ["vdate"] = today, ["location"] = Id(location), ["pos_party"] = Id(customer), ["amount"] = 200,
+                ["party"] = Id(company.Scalar("select party_id from mst_pos_counter where id = '" + counter + "'")),
+            };
+            Assert.Equal((int)APIReturnCode.POSTING_LEDGER_MISSING, (int)company.Call("ABDataService", "SaveUpdate_POSPaymentReceipt?is_new_mode=true", receipt)["ReturnCode"]);
+            receipt["contra_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash' limit 1"));
+            receipt["id"] = (string)company.Call("ABDataService", "SaveUpdate_POSPaymentReceipt?is_new_mode=true", receipt)["IDValue"];
+            Assert.Equal("Cash:0:200|Cash Customer:1:200", Postings(receipt));
+            Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=") ?? "");
         }
 
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
