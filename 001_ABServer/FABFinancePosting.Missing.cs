@@ -434,6 +434,30 @@ namespace ABServer
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                     lstPosting.Last().pos_party_id = pp.pos_party == null ? "" : pp.pos_party.id;
                 }
+                else if (data is AbIPOSOrder)
+                {
+                    // An advance paid on a POS order: into the cash/bank ledger (cash_bank, else the advance tender's) from the
+                    // party (the order's, else its counter's) for the POS customer, until a bill spends it (TenderPosting).
+                    AbIPOSOrder order = (AbIPOSOrder)data;
+                    string order_error, gl = order.cash_bank == null ? "" : order.cash_bank.id;
+                    if (!AbValidateData.IsValidGUID(gl) && order.advance_tender != null)
+                    {
+                        DataSet ds = FABDataService.GetMiscParam(apiData, "select posting_gl_id from mst_tender_type where company_id = @1 and id = @2", DatabaseType.Online, out order_error,
+                            new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order.advance_tender.id));
+                        gl = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["posting_gl_id"]);
+                    }
+                    if (!AbValidateData.IsValidGUID(party_id) && order.counter != null)
+                    {
+                        DataSet ds = FABDataService.GetMiscParam(apiData, "select party_id from mst_pos_counter where company_id = @1 and id = @2", DatabaseType.Online, out order_error,
+                            new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order.counter.id));
+                        party_id = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["party_id"]);
+                        party_gl = GetPartyGL(apiData, party_id);
+                    }
+                    ret = AddPostings(new[] { Tuple.Create(gl, order.advance, AbDebitCredit.Debit, "cash/bank"),
+                        Tuple.Create(party_gl.id, order.advance, AbDebitCredit.Credit, "the party") }, party_id, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                    if (lstPosting.Count > 0) lstPosting.Last().pos_party_id = order.pos_party == null ? "" : order.pos_party.id;
+                }
                 else if (data is AbIMarketPlacePayment)
                 {
                     // The deposit reaches the cash/bank ledger from the marketplace's party; its fees and TCS name no ledger and stay on the party.

@@ -73,6 +73,18 @@ namespace Tests.Server
             receipt["id"] = (string)company.Call("ABDataService", "SaveUpdate_POSPaymentReceipt?is_new_mode=true", receipt)["IDValue"];
             Assert.Equal("Cash:0:200|Cash Customer:1:200", Postings(receipt));
             Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=") ?? "");
+
+            // An advance paid on an order reaches the cash ledger from the counter's party; the bill that spends it takes it back from there.
+            JObject order = Bill(item, 1, 100, customer, null);
+            order["advance"] = 100;
+            order["advance_tender"] = Id(company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'"));
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", order);
+            Assert.Equal("Cash:0:100|Cash Customer:1:100", Postings(order));
+            JObject spent = Bill(item, 1, 100, customer, (string)order["advance_tender"]["id"]);
+            spent["tender_detail"][0]["advance_order"] = Id((string)order["id"]);
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", spent);
+            Assert.Equal("Cash Customer:0:100|Sales:1:100", Postings(spent));
+            Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=") ?? "");
         }
 
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
