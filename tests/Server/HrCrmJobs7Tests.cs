@@ -318,7 +318,7 @@ namespace Tests.Server
             string casual = company.Scalar("select id from mst_employee_leave where company_id = @c and name = 'Casual Leave'");
             Assert.Contains(casual, JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id=")).Select(l => (string)l["ID"]));
             company.CallOk("ABDataService", "SaveUpdate_OpeningLeave", new JArray(new JObject { ["emp_id"] = emp, ["leave_code_id"] = casual, ["nos"] = 4 }));
-            JToken opening = JArray.Parse(company.CallOk("ABDataService", "Display_OpeningLeave", new JObject { ["employees_ids"] = emp })).Single();
+            JToken opening = JArray.Parse(company.CallOk("ABDataService", "Display_OpeningLeave", new JObject { ["employees_ids"] = emp })).Single(r => (string)r["employee_id"] == emp);
             Assert.Equal(4.0, (double)opening[casual]);
         }
 
