@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
 using Tests.Server;
@@ -129,6 +130,21 @@ namespace Tests.Integration
                 }),
                 ["document_billing_charges"] = new JObject { ["taxable_total"] = qty * rate, ["bill_value"] = qty * rate, ["bill_amount"] = qty * rate },
             };
+        }
+
+        /// <summary>A document printed as a PDF in its default format through GetDocumentPrint; the PDF's text.</summary>
+        public static string Printed(CompanyFixture company, string vtype, string voucher_id)
+        {
+            JObject answer = company.Call("ABUtilityService", "GetDocumentPrint?voucher_id=" + voucher_id + "&format_id=&vtype=" + vtype + "&copies=1&fileType=PDF&digital_signature_selected=false");
+            CompanyFixture.Ok(answer);
+            return new string(answer["DocumentFile"].Select(b => (char)(int)b).ToArray());
+        }
+
+        /// <summary>The document's own table in the print (up to the next table).</summary>
+        public static string MainData(string pdf)
+        {
+            int at = pdf.IndexOf("(MainData)");
+            return pdf.Substring(at, pdf.IndexOf("Data)", at + 10) - at);
         }
     }
 }

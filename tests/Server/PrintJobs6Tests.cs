@@ -23,20 +23,6 @@ namespace Tests.Server
             this.company = company;
         }
 
-        private string Printed(string vtype, string voucher_id)
-        {
-            JObject answer = company.Call("ABUtilityService", "GetDocumentPrint?voucher_id=" + voucher_id + "&format_id=&vtype=" + vtype + "&copies=1&fileType=PDF&digital_signature_selected=false");
-            CompanyFixture.Ok(answer);
-            return new string(answer["DocumentFile"].Select(b => (char)(int)b).ToArray());
-        }
-
-        /// <summary>The document's own table in the print (up to the next table).</summary>
-        private static string MainData(string pdf)
-        {
-            int at = pdf.IndexOf("(MainData)");
-            return pdf.Substring(at, pdf.IndexOf("Data)", at + 10) - at);
-        }
-
         [Fact]
         public void Purchase_invoice_payment_and_journal_vouchers_print_in_their_built_in_formats()
         {
@@ -44,10 +30,10 @@ namespace Tests.Server
             string vendor = JobDocuments.Party(company, "Vendor", "Vendor " + gstin.Substring(2, 5), gstin, "29");
             string item = JobDocuments.TaxedItem(company, "847130", "Router " + gstin.Substring(2, 5), today, OutsideServices.NewGstin("29"), 1, 100);
             string purchase = JobDocuments.Invoice(company, "PurchaseInvoice", today, vendor, gstin, AbSalesGSTType.B2B, item, 2, 400, "Purchase");
-            string pdf = Printed("PURCHASE_INVOICE", purchase);
+            string pdf = JobDocuments.Printed(company, "PURCHASE_INVOICE", purchase);
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("00000000-0000-4000-8000-000000000010", pdf);
-            Assert.Contains(purchase, MainData(pdf));
+            Assert.Contains(purchase, JobDocuments.MainData(pdf));
             Assert.Contains("Vendor " + gstin.Substring(2, 5), pdf);
 
             string cash = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), rent = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Rent'");
@@ -59,7 +45,7 @@ namespace Tests.Server
                     new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = rent }, ["debit_credit"] = 0, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 },
                     new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = cash }, ["debit_credit"] = 1, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 }),
             });
-            Assert.Contains(payment, MainData(Printed("PAYMENT", payment)));
+            Assert.Contains(payment, JobDocuments.MainData(JobDocuments.Printed(company, "PAYMENT", payment)));
 
             var journal = new AbIJournalVoucher { id = Guid.NewGuid().ToString(), vdate = today, };
             journal.location.id = location;
@@ -70,7 +56,7 @@ namespace Tests.Server
                 journal.ledger_detail.Add(line);
             }
             company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", journal);
-            Assert.Contains(journal.id, MainData(Printed("JOURNAL_VOUCHER", journal.id)));
+            Assert.Contains(journal.id, JobDocuments.MainData(JobDocuments.Printed(company, "JOURNAL_VOUCHER", journal.id)));
         }
     }
 }

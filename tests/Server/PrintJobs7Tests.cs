@@ -24,20 +24,6 @@ namespace Tests.Server
             this.company = company;
         }
 
-        private string Printed(string vtype, string voucher_id)
-        {
-            JObject answer = company.Call("ABUtilityService", "GetDocumentPrint?voucher_id=" + voucher_id + "&format_id=&vtype=" + vtype + "&copies=1&fileType=PDF&digital_signature_selected=false");
-            CompanyFixture.Ok(answer);
-            return new string(answer["DocumentFile"].Select(b => (char)(int)b).ToArray());
-        }
-
-        /// <summary>The document's own table in the print (up to the next table).</summary>
-        private static string MainData(string pdf)
-        {
-            int at = pdf.IndexOf("(MainData)");
-            return pdf.Substring(at, pdf.IndexOf("Data)", at + 10) - at);
-        }
-
         private string Location
         {
             get { return company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"); }
@@ -64,10 +50,10 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_SalesInvoice?is_new_mode=true", JobDocuments.Body(sale));
             Assert.Equal(((int)AbMenuMaster.Sales).ToString(), company.Scalar("select vtype from tr_invoice where id = '" + sale.id + "'"));
 
-            string pdf = Printed("SALES", sale.id);
+            string pdf = JobDocuments.Printed(company, "SALES", sale.id);
             Assert.StartsWith("%PDF", pdf);
             Assert.Contains("00000000-0000-4000-8000-000000000005", pdf);
-            Assert.Contains(sale.id, MainData(pdf));
+            Assert.Contains(sale.id, JobDocuments.MainData(pdf));
 
             company.CallOk("ABConfigurationService", "SaveEmail_SMSConfiguration", new AbEmail_SMSConfiguration
             {
@@ -101,9 +87,9 @@ namespace Tests.Server
             }
             company.CallOk("ABDataService", "SaveRecoAdditionalVoucher", voucher);
             string journal = company.Scalar("select id from tr_journal where company_id = @c and narration = '" + narration + "' and vtype = " + (int)AbMenuMaster.JournalVoucher);
-            string pdf = Printed("JOURNAL", journal);
+            string pdf = JobDocuments.Printed(company, "JOURNAL", journal);
             Assert.Contains("00000000-0000-4000-8000-000000000059", pdf);
-            Assert.Contains(journal, MainData(pdf));
+            Assert.Contains(journal, JobDocuments.MainData(pdf));
 
             string gstin = OutsideServices.NewGstin("29"), receipt = Guid.NewGuid().ToString();
             string party = JobDocuments.Party(company, "Customer", "Payer " + gstin.Substring(2, 5), gstin, "29");
@@ -113,9 +99,9 @@ namespace Tests.Server
                 ["cash_bank"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'") }, ["location"] = new JObject { ["id"] = Location },
                 ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = 250.0, ["payment_detail"] = new JArray(),
             });
-            pdf = Printed("RECEIPT_VOUCHER", receipt);
+            pdf = JobDocuments.Printed(company, "RECEIPT_VOUCHER", receipt);
             Assert.Contains("00000000-0000-4000-8000-000000000069", pdf);
-            Assert.Contains(receipt, MainData(pdf));
+            Assert.Contains(receipt, JobDocuments.MainData(pdf));
             Assert.Contains("Payer " + gstin.Substring(2, 5), pdf);
         }
     }
