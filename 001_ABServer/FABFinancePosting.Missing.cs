@@ -155,9 +155,7 @@ namespace ABServer
             }
             if (!AbValidateData.IsValidGUID(invoice.party.id) && pos.counter != null)
             {
-                DataSet ds = FABDataService.GetMiscParam(apiData, "select party_id from mst_pos_counter where company_id = @1 and id = @2", DatabaseType.Online, out error,
-                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, pos.counter.id));
-                if (!ABConvert.IsEmptyDataSet(ds)) invoice.party.SetValue(ABConvert.ToString(ds.Tables[0].Rows[0]["party_id"]), "");
+                invoice.party.SetValue(CompanyRowValue(apiData, "mst_pos_counter", "party_id", pos.counter.id), "");
             }
             return invoice;
         }
@@ -171,10 +169,7 @@ namespace ABServer
             foreach (AbITenderDetail t in (pos.tender_detail ?? new List<AbITenderDetail>()).Where(x => x != null && x.amount != 0 && x.tender != null))
             {
                 if (AbValidateData.IsValidGUID(t.credit_note_id) || (t.advance_order != null && AbValidateData.IsValidGUID(t.advance_order.id))) continue;
-                string error;
-                DataSet ds = FABDataService.GetMiscParam(apiData, "select posting_gl_id from mst_tender_type where company_id = @1 and id = @2", DatabaseType.Online, out error,
-                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, t.tender.id));
-                string gl = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["posting_gl_id"]);
+                string gl = CompanyRowValue(apiData, "mst_tender_type", "posting_gl_id", t.tender.id);
                 if (ABConvert.ToGuid(gl) == Guid.Empty) continue;
                 AbIFinancialPosting posting = new AbIFinancialPosting();
                 posting.SetAmount(t.amount, pos.conversion_rate, AbDebitCredit.Debit, pos.currency_code);
@@ -182,6 +177,15 @@ namespace ABServer
                 posting.remark = pos.remark;
                 lstPosting.Add(posting);
             }
+        }
+
+        /// <summary>One column of a company's master row (a POS counter's party, a tender type's posting ledger); "" when none.</summary>
+        private static string CompanyRowValue(APIExtendedData apiData, string table, string column, string id)
+        {
+            string error;
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select " + column + " from " + table + " where company_id = @1 and id = @2", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
+            return ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0][column]);
         }
 
         private static ABServiceRetObject LedgerLinePosting(IEnumerable lines, List<AbIFinancialPosting> lstPosting)
@@ -439,18 +443,12 @@ namespace ABServer
                     // An advance paid on a POS order: into the cash/bank ledger (cash_bank, else the advance tender's) from the
                     // party (the order's, else its counter's) for the POS customer, until a bill spends it (TenderPosting).
                     AbIPOSOrder order = (AbIPOSOrder)data;
-                    string order_error, gl = order.cash_bank == null ? "" : order.cash_bank.id;
+                    string gl = order.cash_bank == null ? "" : order.cash_bank.id;
                     if (!AbValidateData.IsValidGUID(gl) && order.advance_tender != null)
-                    {
-                        DataSet ds = FABDataService.GetMiscParam(apiData, "select posting_gl_id from mst_tender_type where company_id = @1 and id = @2", DatabaseType.Online, out order_error,
-                            new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order.advance_tender.id));
-                        gl = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["posting_gl_id"]);
-                    }
+                        gl = CompanyRowValue(apiData, "mst_tender_type", "posting_gl_id", order.advance_tender.id);
                     if (!AbValidateData.IsValidGUID(party_id) && order.counter != null)
                     {
-                        DataSet ds = FABDataService.GetMiscParam(apiData, "select party_id from mst_pos_counter where company_id = @1 and id = @2", DatabaseType.Online, out order_error,
-                            new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order.counter.id));
-                        party_id = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["party_id"]);
+                        party_id = CompanyRowValue(apiData, "mst_pos_counter", "party_id", order.counter.id);
                         party_gl = GetPartyGL(apiData, party_id);
                     }
                     ret = AddPostings(new[] { Tuple.Create(gl, order.advance, AbDebitCredit.Debit, "cash/bank"),
