@@ -28,6 +28,9 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemInfoFromLANRERIA, new Query(
                 "select i.id, i.group_id, i.item_category_id, i.stock_unit_id, i.pack_unit_id, i.gpack_unit_id, i.gst_classification_id, i.vat_tax_id, " +
                 " i.stock_vs_pack, i.pack_vs_gpack from mst_item i where i.id = @0"));
+            // The partner's BranchID of each company of the enterprise (@0) is the company's own code.
+            m_ListGetSubQuery.Add(GetQuerySubType.GetCompanyIDForLANRERIABranchID, new Query(
+                "select c.id as company_id, c.code as lanreria_branch_id from ent_company c where c.enterprise_id = @0"));
             // The stock unit of every item of the enterprise, for its opening stock.
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemInfoAtOpeningFromLANRERIA, new Query(
                 "select i.id as item_id, i.stock_unit_id as unit_id from mst_item i where i.enterprise_id = @0"));

@@ -1,0 +1,64 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// The LANRERIA partner's stock balances through the running host: its BranchID is the company's own code, and the
+    /// balances it sends replace the company's opening stock.
+    /// </summary>
+    [Collection("Company")]
+    public class LanreriaJob9Tests
+    {
+        private readonly CompanyFixture company;
+
+        public LanreriaJob9Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private string Item(string name)
+        {
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_ItemFromLANRERIA?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = name, ["item_group_id"] = "Default", ["stock_unit_id"] = "NOS", ["code_config"] = new JObject { ["code"] = name.Substring(0, 2) + name.Substring(name.Length - 8) },
+            });
+            return item;
+        }
+
+        private double Balance(string item)
+        {
+            JArray items = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + DateTime.Today.ToString("yyyy-MM-dd") + "&location_id=&warehouse_id="));
+            return (double)items.Single(i => (string)i["ID"] == item)["balance"];
+        }
+
+        private void Send(params JObject[] rows)
+        {
+            company.CallOk("ABDataService", "UpdateStockBalanceFromLANRERIA", new JValue(new JArray(rows).ToString()));
+        }
+
+        [Fact]
+        public void Stock_balances_of_the_companys_branch_replace_its_opening_stock_and_an_unknown_branch_is_dropped()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), branch = company.Scalar("select code from ent_company where id = @c");
+            string kurta = Item("Kurta " + tag), saree = Item("Saree " + tag);
+            Send(new JObject { ["BranchID"] = branch, ["ABItemID"] = kurta, ["ABSubItemID"] = "", ["Balance"] = 17.5 },
+                new JObject { ["BranchID"] = branch, ["ABItemID"] = saree, ["ABSubItemID"] = "", ["Balance"] = 4 },
+                new JObject { ["BranchID"] = "X" + tag, ["ABItemID"] = saree, ["ABSubItemID"] = "", ["Balance"] = 99 });
+            Assert.Equal(17.5, Balance(kurta));
+            Assert.Equal(4.0, Balance(saree));
+
+            // The next balances replace the opening stock: the saree sent no more has none.
+            Send(new JObject { ["BranchID"] = branch, ["ABItemID"] = kurta, ["ABSubItemID"] = "", ["Balance"] = 9 });
+            Assert.Equal(9.0, Balance(kurta));
+            Assert.Equal(0.0, Balance(saree));
+            Assert.Equal("1", company.Scalar("select count(*) from et_stock where company_id = @c and item_id = '" + kurta + "'"));
+
+            Assert.Contains("Invalid Input : dt_json", (string)company.Call("ABDataService", "UpdateStockBalanceFromLANRERIA", new JValue(" "))["Message"]);
+        }
+    }
+}
