@@ -372,7 +372,7 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.SaveMstItem, new Query(UpsertText("mst_item", "id = @0",
                 "id, updated_at, enterprise_id, company_id, name, code, code_prefix, code_no, master_type, group_id, type, item_mode, stock_unit_id, pack_unit_id, " +
                 "stock_vs_pack, gpack_unit_id, pack_vs_gpack, unit_option, gst_classification_id, vat_tax_id, sales_gl_id, purchase_gl_id, inventory_gl_id, depreciation_gl_id, " +
-                "sales_rate, purchase_rate, mrp, min_rate, markup_percentage, rate_per, minimum_level, maximum_level, barcode, packet_barcode, brand_id, item_category_id, " +
+                "sales_rate, purchase_rate, mrp, min_rate, markup_percentage, rate_per, minimum_level, maximum_level, barcode, packet_barcode, weigh_scale_barcode, brand_id, item_category_id, " +
                 "salesman_id, sales_description, purchase_description, einvoice_description, rack_box, salt, serial_tracking, batch_wise_inventory, batch_wise_rate, " +
                 "sub_item_applicable, input_dimension, ask_udf_in_document, skip_multi_mrp, print_barcode, gst_input_not_applicable, exclude_in_cvss, garment_item_type, " +
                 "procurement, rm_item_id, metal_purity, free_template_id, suggested_template_id, specification_template_id, sales_misc_1, sales_misc_2, sales_misc_3, " +

@@ -1119,6 +1119,8 @@ namespace ABGeneral
         [DataMember]
         public string packet_barcode;
         [DataMember]
+        public string weigh_scale_barcode;
+        [DataMember]
         public bool predefined;
         [DataMember]
         public bool print_barcode;

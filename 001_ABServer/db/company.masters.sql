@@ -17,7 +17,7 @@ CREATE TABLE mst_item (
   sales_rate decimal(20,6) NOT NULL DEFAULT 0, purchase_rate decimal(20,6) NOT NULL DEFAULT 0, mrp decimal(20,6) NOT NULL DEFAULT 0,
   min_rate decimal(20,6) NOT NULL DEFAULT 0, markup_percentage decimal(20,6) NOT NULL DEFAULT 0, rate_per decimal(20,6) NOT NULL DEFAULT 1,
   minimum_level decimal(20,6) NOT NULL DEFAULT 0, maximum_level int NOT NULL DEFAULT 0,
-  barcode varchar(50) NULL, packet_barcode varchar(50) NULL, brand_id char(36) NULL, item_category_id char(36) NULL, salesman_id char(36) NULL,
+  barcode varchar(50) NULL, packet_barcode varchar(50) NULL, weigh_scale_barcode varchar(50) NULL, brand_id char(36) NULL, item_category_id char(36) NULL, salesman_id char(36) NULL,
   sales_description varchar(500) NULL, purchase_description varchar(500) NULL, einvoice_description varchar(100) NULL,
   rack_box varchar(50) NULL, salt varchar(200) NULL,
   serial_tracking int NOT NULL DEFAULT 0, batch_wise_inventory int NOT NULL DEFAULT 0, batch_wise_rate int NOT NULL DEFAULT 0,
