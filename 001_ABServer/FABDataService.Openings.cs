@@ -230,10 +230,10 @@ namespace ABServer
         /// <summary>
         /// Lines of a bank's statement (SaveBankStatement: id, updated_at, enterprise_id,
         /// company_id, bank_id, txn_date, debit_credit, amount, cheque_no, value_date, remark,
-        /// trans_id, type, branch_id), for reconciliation against the bank ledger. A line already
+        /// trans_id, type, branch_id: the line's, else the branch the statement is saved for), for reconciliation against the bank ledger. A line already
         /// taken (same bank and bank reference) is not taken again; the count taken is returned.
         /// </summary>
-        internal static ABServiceRetObject Save_BankStatement(APIExtendedData apiData, string bank_id, List<BankIntegration.ICICI.BankStatement> lstStatement)
+        internal static ABServiceRetObject Save_BankStatement(APIExtendedData apiData, string bank_id, List<BankIntegration.ICICI.BankStatement> lstStatement, string branch_id = null)
         {
             if (!AbValidateData.IsValidGUID(bank_id))
             {
@@ -262,7 +262,7 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.String, s.remark, 500),
                     new QueryParamML(ParamTypeML.String, s.trans_id, 100),
                     new QueryParamML(ParamTypeML.String, s.type, 50),
-                    new QueryParamML(ParamTypeML.Guid, s.branch_id)));
+                    new QueryParamML(ParamTypeML.Guid, AbValidateData.IsValidGUID(s.branch_id) ? s.branch_id : branch_id)));
             }
             if (lstSetData.Count == 0) return new ABServiceRetObject(APIReturnCode.Success, "0 lines taken");
             ABServiceRetObject ret = DataAccess.SetData(apiData, lstSetData);

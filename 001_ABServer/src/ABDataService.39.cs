@@ -475,7 +475,7 @@ namespace ABServer
                 APIExtendedData extn = APIExtendedData.GetExtendedData(ret);
                 if (extn == null) { return ret; }
 
-                ret = FABDataService.Save_BankStatement(extn, bank_id, lstStatement);
+                ret = FABDataService.Save_BankStatement(extn, bank_id, lstStatement, branch_id);
             }
             catch (Exception ee)
             {
