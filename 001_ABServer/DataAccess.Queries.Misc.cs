@@ -57,8 +57,9 @@ namespace ABServer
 
             // The fields of a document (@3: its table, as doc) its mail, SMS and WhatsApp fill
             // in: whom to send to (@4: the document's own mail first, as "when ... then ..."),
-            // the party (or POS customer), its place and balance, the branch, the amount posted,
-            // the document's Razorpay link; @5 adds the table's own fields.
+            // the party (or POS customer), its place and balance, the branch, the amount posted
+            // (for a document that posts nothing, such as an order: party and amount of its
+            // log), the document's Razorpay link; @5 adds the table's own fields.
             m_ListGetSubQuery.Add(GetQuerySubType.Get_Voucher_Email_SMS, new Query(
                 "select doc.id, doc.vno as document_no, doc.vdate as document_date, doc.remark as document_narration, " +
                 " case @4 when p.id is not null then p.billing_email when pc.id is not null then pc.email else '' end as email_send_to, " +
@@ -68,11 +69,14 @@ namespace ABServer
                 "  where t.company_id = doc.company_id and t.party_id = p.id) as party_balance, cast(0 as decimal(20,6)) as loyality_point_balance, " +
                 " (select l.name from mst_location l where l.id = doc.branch_id) as location_name, (select l.phone from mst_location l where l.id = doc.branch_id) as location_phone, " +
                 " (select c.company_name from ent_company c where c.id = @1) as company_name, (select c.phone from ent_company c where c.id = @1) as company_mobile, " +
-                " (select sum(t.amount) from et_transaction_master t where t.vid = doc.id and t.debit_credit = " + (int)ABGeneral.AbDebitCredit.Debit + ") as document_amount, " +
+                " coalesce((select sum(t.amount) from et_transaction_master t where t.vid = doc.id and t.debit_credit = " + (int)ABGeneral.AbDebitCredit.Debit + "), " +
+                "  (select l.amount from log_transaction l where l.vid = doc.id order by l.updated_at desc limit 1)) as document_amount, " +
                 " (select pl.payment_link from log_payment_link pl where pl.vid = doc.id and pl.payment_link_type = " + (int)ABGeneral.AbPaymentLink.RazorPay +
                 "  order by pl.updated_at desc limit 1) as razor_pay_link @5 " +
-                " from @3 doc left outer join mst_party p on p.id = (select t.party_id from et_transaction_master t where t.vid = doc.id and t.party_id is not null limit 1) " +
-                " left outer join mst_pos_customer pc on pc.id = (select t.pos_party_id from et_transaction_master t where t.vid = doc.id and t.pos_party_id is not null limit 1) " +
+                " from @3 doc left outer join mst_party p on p.id = coalesce((select t.party_id from et_transaction_master t where t.vid = doc.id and t.party_id is not null limit 1), " +
+                "  (select l.party_id from log_transaction l where l.vid = doc.id and l.party_id is not null order by l.updated_at desc limit 1)) " +
+                " left outer join mst_pos_customer pc on pc.id = coalesce((select t.pos_party_id from et_transaction_master t where t.vid = doc.id and t.pos_party_id is not null limit 1), " +
+                "  (select l.pos_party_id from log_transaction l where l.vid = doc.id and l.pos_party_id is not null order by l.updated_at desc limit 1)) " +
                 " where doc.enterprise_id = @0 and doc.company_id = @1 and doc.id = @2"));
         }
 

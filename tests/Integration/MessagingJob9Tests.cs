@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// Mail of a sales order (a document that posts to no ledger) through the running host to the SMTP stand-in, with
+    /// the order's fields filled in.
+    /// </summary>
+    [Collection("Company")]
+    public class MessagingJob9Tests
+    {
+        private readonly CompanyFixture company;
+
+        public MessagingJob9Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        [Fact]
+        public void Sales_order_mail_reaches_the_customer_with_the_orders_fields_filled_in()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), email = "orders." + tag + "@example.com";
+            company.CallOk("ABConfigurationService", "SaveEmail_SMSConfiguration", new AbEmail_SMSConfiguration
+            {
+                vtype = (int)AbMenuMaster.SalesOrder, email_attachment_option = AbEmail_AttachmentOption.NONE,
+                email_subject = "Order <Document_No> confirmed", email_message = "Dear <Party_Name>, we confirm your order <Document_No> of <Document_Date> for <Document_Amount>.",
+            });
+            string party = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", JobDocuments.Body(new AbIPartyMaster { id = party, name = "Kiran Textiles " + tag,
+                shipping_address_same = true, billing_address = new ABAddressInfo { email = email, address = "9 Mill Lane", pin = "411001", country = "IN",
+                state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } }));
+            JObject order = JobDocuments.Document(company, party, company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 3, 450, DateTime.Today.ToString("yyyy-MM-dd"));
+            order["party_email"] = email;
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            string vno = company.Scalar("select vno from tr_order where id = '" + order["id"] + "'");
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            StandInServer mail_service;
+            using (SmtpStandIn smtp = OutsideServices.StartMail(company, router, out mail_service))
+            using (mail_service)
+            {
+                company.CallOk("ABUtilityService", "SendVoucherEmail?vtype=SalesOrder&vid=" + order["id"]);
+                SmtpMessage mail = smtp.Messages.Single();
+                Assert.Equal(email, mail.To.Single());
+                Assert.Equal("Order " + vno + " confirmed", mail.Header("Subject"));
+                Assert.Contains("Dear Kiran Textiles " + tag + ", we confirm your order " + vno + " of " + DateTime.Today.ToString("dd/MM/yyyy") + " for 1350", mail.Body);
+            }
+        }
+    }
+}
