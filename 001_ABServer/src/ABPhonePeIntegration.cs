@@ -178,9 +178,9 @@ namespace ABServer
             // Save in database
             dynamic jobj = ABConvert.JsonToDynamicObject(integRet.Message);
 
-            // The transaction id from the gateway is escaped the same way before it goes into the
-            // update text. A missing value is stored as an empty string.
-            string txnId = MySql.Data.MySqlClient.MySqlHelper.EscapeString(ABGeneral.ABConvert.ToString((object)jobj.txn_id) ?? "");
+            // PhonePe's reference of the payment (providerReferenceId) is escaped the same way before
+            // it goes into the update text. A missing value is stored as an empty string.
+            string txnId = MySql.Data.MySqlClient.MySqlHelper.EscapeString(ABGeneral.ABConvert.ToString((object)jobj.providerReferenceId) ?? "");
             // The update matches on company, bill and PhonePe link type. It marks every matching
             // log row as paid, not just the first row that was read.
             FABDataService.ExecuteMisc(apiData,
@@ -192,7 +192,7 @@ namespace ABServer
             retObject = new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.Success, "");
 
             verificationInfo = new PayTMIntegration.PaymentVerification();
-            verificationInfo.auth_code = jobj.transactionId;
+            verificationInfo.auth_code = ABGeneral.ABConvert.ToString((object)jobj.providerReferenceId);
             verificationInfo.amount = ABConvert.ToDouble(jobj.amount);
             retObject.JsonDataTable = ABGeneral.ABConvert.ClassToJson(verificationInfo);
 

@@ -356,7 +356,7 @@ namespace Tests.Integration
                 Assert.Contains("Payment is pending", (string)company.Call("ABDataService", verify)["Message"]);
                 router.PhonePe.Pay(invoice[0]);
                 JObject paid = JObject.Parse(company.CallOk("ABDataService", verify));
-                Assert.Equal(new object[] { invoice[0], 11200.0 }, new object[] { (string)paid["auth_code"], (double)paid["amount"] });
+                Assert.Equal(new object[] { (string)router.PhonePe.Transactions[invoice[0]]["providerReferenceId"], 11200.0 }, new object[] { (string)paid["auth_code"], (double)paid["amount"] });
 
                 string order = Guid.NewGuid().ToString();
                 JObject qr = JObject.Parse(company.CallOk("ABDataService", "GeneratePhonePeQRCode?vtype=SalesInvoice&customer_id=" + customer, new JObject { ["transaction_id"] = order, ["amount"] = 350.0 }));

@@ -13,7 +13,8 @@ namespace Tests.Integration
     /// <summary>
     /// Bank jobs through the running host against the bank's stand-in, from where BankJobTests stops: the ICICI
     /// statement of the account a vendor was paid from, saved for the branch and offered for reconciliation beside
-    /// the payment's book entry, and matched to it.
+    /// the payment's book entry, and matched to it; a PhonePe payment verified with PhonePe's own reference, which the
+    /// server keeps and answers again without asking PhonePe.
     /// </summary>
     [Collection("Company")]
     public class BankJob9Tests
@@ -73,6 +74,24 @@ namespace Tests.Integration
                 company.CallOk("ABDataService", "SaveBankReconciliationByStatement", new JArray(new JObject { ["bank_statement_id"] = line["id"], ["trans_id"] = book["id"] }));
                 Assert.Equal((string)book["id"], (string)JArray.Parse((string)company.Call("ABDataService", reco + "0")["JsonDataTableExtn"]).Single()["trans_master_id"]);
             }
+        }
+
+        [Fact]
+        public void PhonePe_QR_payment_is_verified_with_PhonePes_reference_and_kept()
+        {
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=PhonePe", JToken.FromObject(JsonConvert.SerializeObject(new { store_id = "ST9", terminal_id = "T2" })));
+            string order = Guid.NewGuid().ToString(), verify = "VerifyPayTMPayment?payment_link=PhonePe&bill_id=" + order + "&verify_for_link_payment=false", reference;
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.PhonePe.Keys[global::Integration.PhonePeIntegration.m_merchantId] = global::Integration.PhonePeIntegration.m_merchantKey;
+            using (StandInServer phonepe = OutsideServices.Start(company, router, "phonepe_url"))
+            {
+                company.CallOk("ABDataService", "GeneratePhonePeQRCode?vtype=SalesInvoice&customer_id=", new JObject { ["transaction_id"] = order, ["amount"] = 1875.5 });
+                reference = router.PhonePe.Pay(order);
+                JObject paid = JObject.Parse(company.CallOk("ABDataService", verify));
+                Assert.Equal(new object[] { reference, 1875.5 }, new object[] { (string)paid["auth_code"], (double)paid["amount"] });
+            }
+            // PhonePe is not asked again: the payment's reference was kept with the QR code.
+            Assert.Equal(reference, (string)JObject.Parse(company.CallOk("ABDataService", verify))["auth_code"]);
         }
     }
 }
