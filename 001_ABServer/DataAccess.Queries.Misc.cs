@@ -65,12 +65,12 @@ namespace ABServer
                 " case @4 when p.id is not null then p.billing_email when pc.id is not null then pc.email else '' end as email_send_to, " +
                 " coalesce(nullif(p.billing_phone, ''), pc.phone, '') as sms_send_to, p.name as party_name, p.code as party_code, pc.id as pos_party_id, " +
                 " (select c.name from mst_city c where c.id = p.billing_city_id) as party_city_name, (select s.name from mst_state s where s.id = p.billing_state_id) as party_state_name, " +
-                " (select sum(case when t.debit_credit = " + (int)ABGeneral.AbDebitCredit.Debit + " then t.amount else -t.amount end) from et_transaction_master t " +
-                "  where t.company_id = doc.company_id and t.party_id = p.id) as party_balance, cast(0 as decimal(20,6)) as loyality_point_balance, " +
+                " round((select sum(case when t.debit_credit = " + (int)ABGeneral.AbDebitCredit.Debit + " then t.amount else -t.amount end) from et_transaction_master t " +
+                "  where t.company_id = doc.company_id and t.party_id = p.id), 2) as party_balance, cast(0 as decimal(20,6)) as loyality_point_balance, " +
                 " (select l.name from mst_location l where l.id = doc.branch_id) as location_name, (select l.phone from mst_location l where l.id = doc.branch_id) as location_phone, " +
                 " (select c.company_name from ent_company c where c.id = @1) as company_name, (select c.phone from ent_company c where c.id = @1) as company_mobile, " +
-                " coalesce((select sum(t.amount) from et_transaction_master t where t.vid = doc.id and t.debit_credit = " + (int)ABGeneral.AbDebitCredit.Debit + "), " +
-                "  (select l.amount from log_transaction l where l.vid = doc.id order by l.updated_at desc limit 1)) as document_amount, " +
+                " round(coalesce((select sum(t.amount) from et_transaction_master t where t.vid = doc.id and t.debit_credit = " + (int)ABGeneral.AbDebitCredit.Debit + "), " +
+                "  (select l.amount from log_transaction l where l.vid = doc.id order by l.updated_at desc limit 1)), 2) as document_amount, " +
                 " (select pl.payment_link from log_payment_link pl where pl.vid = doc.id and pl.payment_link_type = " + (int)ABGeneral.AbPaymentLink.RazorPay +
                 "  order by pl.updated_at desc limit 1) as razor_pay_link @5 " +
                 " from @3 doc left outer join mst_party p on p.id = coalesce((select t.party_id from et_transaction_master t where t.vid = doc.id and t.party_id is not null limit 1), " +

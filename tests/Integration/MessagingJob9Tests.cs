@@ -49,7 +49,7 @@ namespace Tests.Integration
                 SmtpMessage mail = smtp.Messages.Single();
                 Assert.Equal(email, mail.To.Single());
                 Assert.Equal("Order " + vno + " confirmed", mail.Header("Subject"));
-                Assert.Contains("Dear Kiran Textiles " + tag + ", we confirm your order " + vno + " of " + DateTime.Today.ToString("dd/MM/yyyy") + " for 1350", mail.Body);
+                Assert.Contains("Dear Kiran Textiles " + tag + ", we confirm your order " + vno + " of " + DateTime.Today.ToString("dd/MM/yyyy") + " for 1350.00.", mail.Body);
             }
         }
     }
