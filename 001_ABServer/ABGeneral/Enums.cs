@@ -2603,8 +2603,8 @@ namespace ABGeneral
         AsUrl = 2,
         EMAIL_LINK = 3,
         ATTACHMENT = 4,
-        False = 5,
-        PDF = 6,
+        False = NONE,
+        PDF = ATTACHMENT,
         _None = NONE,
     }
 

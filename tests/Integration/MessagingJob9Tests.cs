@@ -52,5 +52,29 @@ namespace Tests.Integration
                 Assert.Contains("Dear Kiran Textiles " + tag + ", we confirm your order " + vno + " of " + DateTime.Today.ToString("dd/MM/yyyy") + " for 1350.00.", mail.Body);
             }
         }
+
+        [Fact]
+        public void Purchase_order_mailed_with_the_new_companys_own_mail_setup_carries_its_printed_PDF()
+        {
+            // No mail setup is saved: registration made one for each document type, asking for the print as a PDF.
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), email = "po." + tag + "@example.com", vendor = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", JobDocuments.Body(new AbIPartyMaster { id = vendor, name = "Mill Supplies " + tag,
+                shipping_address_same = true, billing_address = new ABAddressInfo { email = email, address = "9 Mill Lane", pin = "411001", country = "IN",
+                state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } }));
+            JObject order = JobDocuments.Document(company, vendor, company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 4, 120, DateTime.Today.ToString("yyyy-MM-dd"));
+            order["party_email"] = email;
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=PurchaseOrder&is_new_mode=true", order);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            StandInServer mail_service;
+            using (SmtpStandIn smtp = OutsideServices.StartMail(company, router, out mail_service))
+            using (mail_service)
+            {
+                company.CallOk("ABUtilityService", "SendVoucherEmail?vtype=PurchaseOrder&vid=" + order["id"]);
+                SmtpMessage mail = smtp.Messages.Single();
+                Assert.Equal(email, mail.To.Single());
+                Assert.Contains("filename=", mail.Data);
+                Assert.Contains("\r\n\r\nJVBERi0", mail.Data);
+            }
+        }
     }
 }
