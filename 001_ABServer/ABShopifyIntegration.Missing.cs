@@ -95,8 +95,8 @@ namespace ABServer
             {
                 string order_id = Text(order, "id");
                 if (order_id == "") continue;
-                lst.Add(FABDataService.MiscSet(DatabaseType.DB_Accounting, "delete from WooCommerce_order where company_id = @1 and WooCommerce_id = @2",
-                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.String, order_id)));
+                lst.Add(FABDataService.MiscSet(DatabaseType.DB_Accounting, "delete from WooCommerce_order where company_id = @1 and WooCommerce_id = @2 and shop_name = @3",
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.String, order_id), new QueryParamML(ParamTypeML.String, shop_name)));
                 foreach (JToken line in order["line_items"] ?? new JArray())
                 {
                     double subtotal = ABConvert.ToDouble(Text(line, "subtotal")), total = ABConvert.ToDouble(Text(line, "total"));

@@ -267,10 +267,12 @@ namespace ABServer
                     querySubType += (string.IsNullOrWhiteSpace(bank_id) ? " and bank_id is null" : " and bank_id = '" + ABConvert.ToGuid(bank_id) + "'")
                         + " and user_id = '" + MySqlHelper.EscapeString(user_id ?? "") + "' ";
                 }
-                else if (IntType == AbIntegrationType.Tally || IntType == AbIntegrationType.Encryption)
+                else if (IntType == AbIntegrationType.Tally || IntType == AbIntegrationType.Encryption
+                    || IntType == AbIntegrationType.Shopify || IntType == AbIntegrationType.WooCommerce)
                 {
                     // For these types a blank user_id adds no user filter at all, so the first row
-                    // returned for the company and type is used.
+                    // returned for the company and type is used. A shop's setup is kept under the
+                    // shop's name as its user.
                     if (!String.IsNullOrWhiteSpace(user_id))
                     {
                         querySubType += " and user_id = '" + MySqlHelper.EscapeString(user_id) + "' ";
