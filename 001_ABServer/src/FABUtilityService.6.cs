@@ -37,7 +37,8 @@ namespace ABServer
                 case AbMenuMaster.pick_pack_master: schemaName = "mst_pick_pack"; break;
                 case AbMenuMaster.expense_claim_head_master: schemaName = "mst_expense_head"; break;
                 case AbMenuMaster.crm_customer_prospect: schemaName = "abcrm_mst_prospect"; break;
-                case AbMenuMaster.crm_lead_management: schemaName = "abcrm_tr_lead"; break;
+                case AbMenuMaster.crm_lead_management:
+                case AbMenuMaster.m_abcrm_lead: schemaName = "abcrm_tr_lead"; break;
                 case AbMenuMaster.crm_customer_care_ticket: schemaName = "abcrm_tr_customer_care_ticket"; break;
                 case AbMenuMaster.work_project_master: schemaName = "mst_work_project"; break;
                 case AbMenuMaster.work_project_stage_master: schemaName = "mst_work_project_stage"; break;

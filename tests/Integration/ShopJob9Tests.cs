@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// Shop, accounting and lead imports as a new user runs them through the running host against their stand-ins, on
+    /// input of their own: Zoho accounts the company has no ledger for, the same day imported twice.
+    /// </summary>
+    [Collection("Company")]
+    public class ShopJob9Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public ShopJob9Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        [Fact]
+        public void Zoho_import_of_accounts_the_company_lacks_takes_its_default_ledgers_and_refuses_a_receipt_into_an_unknown_bank()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), org = "7" + Math.Abs(tag.GetHashCode()) % 100000000, token = "1000." + tag;
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            ZohoBooksStandIn.Organization books = router.ZohoBooks.Organizations[org] = new ZohoBooksStandIn.Organization { Token = token };
+            books.Contacts.Add(new JObject
+            {
+                ["contact_id"] = "C" + tag, ["contact_name"] = "Nair Traders " + tag, ["company_name"] = "Nair Traders " + tag, ["contact_type_formatted"] = "Customer", ["status"] = "active",
+                ["billing_address"] = new JObject { ["address"] = "2 Lake Road", ["city"] = "Kochi", ["state"] = "Kerala", ["zip"] = "682001", ["country"] = "India" },
+                ["shipping_address"] = new JObject { ["address"] = "2 Lake Road", ["city"] = "Kochi", ["state"] = "Kerala", ["zip"] = "682001", ["country"] = "India" },
+            });
+            books.Items.Add(new JObject { ["item_id"] = "I" + tag, ["name"] = "Consulting hour " + tag, ["status"] = "active", ["rate"] = 1200, ["unit"] = "HRS", ["tax_percentage"] = 0,
+                ["account_id"] = "A1" + tag, ["account_name"] = "Fees " + tag, ["purchase_account_id"] = "A2" + tag, ["purchase_account_name"] = "Costs " + tag,
+                ["item_tax_preferences"] = new JArray(new JObject { ["tax_specification"] = "intra", ["tax_percentage"] = 0 }) });
+            books.Invoices.Add(new JObject
+            {
+                ["invoice_id"] = "V" + tag, ["type"] = "invoice", ["invoice_number"] = "ZB-" + tag, ["date"] = today, ["due_date"] = DateTime.Today.AddDays(15).ToString("yyyy-MM-dd"), ["customer_id"] = "C" + tag,
+                ["currency_code"] = "INR", ["exchange_rate"] = 1, ["is_inclusive_tax"] = false, ["sub_total"] = 3600, ["tax_total"] = 0, ["total"] = 3600,
+                ["billing_address"] = new JObject { ["address"] = "2 Lake Road" }, ["shipping_address"] = new JObject { ["address"] = "2 Lake Road" },
+                ["line_items"] = new JArray(new JObject { ["item_id"] = "I" + tag, ["name"] = "Consulting hour", ["rate"] = 1200, ["quantity"] = 3, ["unit"] = "HRS", ["tax_percentage"] = 0, ["item_total"] = 3600,
+                    ["account_id"] = "A1" + tag, ["account_name"] = "Fees " + tag }),
+            });
+            books.Payments.Add(new JObject
+            {
+                ["payment_id"] = "P" + tag, ["payment_number"] = "RC-" + tag, ["date"] = today, ["customer_id"] = "C" + tag, ["customer_name"] = "Nair Traders " + tag, ["amount"] = 2000, ["currency_code"] = "INR", ["exchange_rate"] = 1,
+                ["account_id"] = "B" + tag, ["account_name"] = "Federal Bank " + tag, ["unused_amount"] = 0, ["bank_charges"] = 0,
+                ["invoices"] = new JArray(new JObject { ["invoice_id"] = "V" + tag, ["invoice_number"] = "ZB-" + tag, ["date"] = today, ["due_date"] = today, ["amount_applied"] = 2000 }),
+            });
+            using (StandInServer zoho = OutsideServices.Start(company, router, "zoho_books_url"))
+            {
+                string query = "?from_date=" + today + "&to_date=" + today + "&organization_id=" + org + "&auth_token=" + Uri.EscapeDataString("Zoho-oauthtoken " + token);
+                string gstin = OutsideServices.NewGstin("27");
+                company.Call("ABDataService", "PostZohoBills" + query);
+                string item = company.Scalar("select id from mst_item where company_id = @c and name = 'Consulting hour " + tag + "'");
+                JobDocuments.Invoice(company, "PurchaseInvoice", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Supplier " + tag, gstin, "27"), gstin, AbSalesGSTType.B2B, item, 5, 800, "Purchase");
+
+                // The item's Zoho accounts have no ledger here: the item takes the company's sales and purchase ledgers, no ledger
+                // is made without a group, and the invoice line booked to such an account is refused, not posted to nothing.
+                Assert.Equal("Sales|Purchase", company.Scalar("select concat(s.name, '|', p.name) from mst_item i inner join mst_ledger s on s.id = i.sales_gl_id inner join mst_ledger p on p.id = i.purchase_gl_id where i.id = '" + item + "'"));
+                Assert.Contains("Posting ledger Missing for item Consulting hour " + tag, (string)company.Call("ABDataService", "PostZohoBills" + query)["JsonDataTable"]);
+                Assert.Equal("0", company.Scalar("select count(*) from mst_ledger where company_id = @c and name like '%" + tag + "'"));
+
+                // A payment into a bank account the company has no ledger for is refused too, and nothing is received.
+                Assert.Contains("Federal Bank " + tag, (string)company.Call("ABDataService", "PostZohoReceipt" + query)["JsonDataTable"]);
+                Assert.Equal("0|0", company.Scalar("select concat(count(*), '|', (select count(*) from mst_ledger where company_id = @c and name like '%" + tag + "')) from con_zoho_mapping where company_id = @c and zoho_id = 'P" + tag + "'"));
+
+                // With a ledger of the account's name the invoice is posted to it; the day imported again updates that invoice.
+                string fees = Guid.NewGuid().ToString();
+                company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = fees, ["name"] = "Fees " + tag, ["code_config"] = new JObject { ["code"] = "F" + tag },
+                    ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Direct Income'") });
+                for (int pull = 0; pull < 2; pull++)
+                    company.Call("ABDataService", "PostZohoBills" + query);
+                Assert.Equal("1|3600.000000|3.000000|" + fees, company.Scalar("select concat(count(distinct i.id), '|', max(i.bill_amount), '|', max(d.qty), '|', max(d.posting_gl_id)) from con_zoho_mapping m "
+                    + "inner join tr_invoice i on i.id = m.ab_id inner join tr_invoice_detail d on d.vid = i.id where m.company_id = @c and m.zoho_id = 'V" + tag + "'"));
+                Assert.Equal("3600.000000", company.Scalar("select sum(amount) from et_transaction_master where company_id = @c and gl_id = '" + fees + "'"));
+                // The day's export for Tally carries it to that ledger.
+                Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetDayBookForTally?from_date=" + today + "&to_date=" + today)), l => (string)l["ledger_name"] == "Fees " + tag && (double)l["amount"] == 3600);
+            }
+        }
+
+        [Fact]
+        public void WooCommerce_orders_of_two_shops_are_kept_apart_when_each_shop_is_pulled_again()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            int id = 100 + Math.Abs(tag.GetHashCode()) % 100000000;
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            Func<string, string[], JObject> order = (city, skus) => new JObject
+            {
+                ["id"] = id, ["number"] = id.ToString(), ["status"] = "processing", ["currency"] = "INR", ["date_created"] = DateTime.Today.AddHours(15).ToString("yyyy-MM-ddTHH:mm:ss"),
+                ["billing"] = new JObject { ["first_name"] = "Joseph", ["last_name"] = "Mathew", ["city"] = city, ["state"] = "KL", ["postcode"] = "682001", ["country"] = "IN" },
+                ["line_items"] = new JArray(skus.Select((sku, n) => new JObject { ["product_id"] = 40 + n, ["sku"] = sku, ["price"] = 90, ["quantity"] = n + 1, ["subtotal"] = "90.00", ["total"] = "90.00" })),
+            };
+            // The two shops number their orders alike: each has its own order of the same id.
+            foreach (string shop in new[] { "kochi", "thrissur" })
+            {
+                company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "-" + tag + "&IntType=WooCommerce",
+                    JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = "ck_" + shop + tag, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 0 })));
+                router.WooCommerce.Shops["ck_" + shop + tag] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            }
+            router.WooCommerce.Shops["ck_kochi" + tag].Orders.Add(order("Kochi", new[] { "K1-" + tag, "K2-" + tag }));
+            router.WooCommerce.Shops["ck_thrissur" + tag].Orders.Add(order("Thrissur", new[] { "T1-" + tag }));
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                foreach (string shop in new[] { "kochi", "thrissur", "kochi" })
+                    company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "-" + tag + "&created_at_min=" + today + "&created_at_max=" + today);
+                JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetWooCommercePendingOrderForProcess?pending_for=eMenu_MOB_Order"));
+                Assert.Equal(new[] { "kochi:K1-" + tag, "kochi:K2-" + tag, "thrissur:T1-" + tag }, pending.Where(o => (string)o["WooCommerce_id"] == id.ToString())
+                    .Select(o => ((string)o["shop_name"]).Split('-')[0] + ":" + (string)o["det_sku"]).OrderBy(x => x).ToArray());
+            }
+        }
+
+        [Fact]
+        public void IndiaMART_enquiries_pulled_again_for_an_overlapping_week_are_not_made_leads_twice()
+        {
+            string key = "kx" + Guid.NewGuid().ToString("N"), first = (3000000 + Math.Abs(key.GetHashCode()) % 1000000).ToString(), second = (4000000 + Math.Abs(key.GetHashCode()) % 1000000).ToString();
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Indiamart", JToken.FromObject(JsonConvert.SerializeObject(new { crm_key = key })));
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            Func<string, int, string, JObject> enquiry = (id, days_ago, name) => new JObject
+            {
+                ["UNIQUE_QUERY_ID"] = id, ["QUERY_TYPE"] = "B", ["QUERY_TIME"] = DateTime.Today.AddDays(-days_ago).AddHours(16).ToString("yyyy-MM-dd HH:mm:ss"), ["SENDER_NAME"] = name,
+                ["SENDER_MOBILE"] = "+91-944" + id, ["SENDER_CITY"] = "Kochi", ["SENDER_STATE"] = "Kerala", ["QUERY_PRODUCT_NAME"] = "Steel Rack", ["QUERY_MESSAGE"] = "12 racks, 5 shelves",
+            };
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Indiamart.Inbox[key] = new List<JObject> { enquiry(first, 4, "Anil Menon"), enquiry(second, 1, "Divya Pillai") };
+            string week = "Indiamart_SaveLead?location_id=" + location + "&from_date=" + DateTime.Today.AddDays(-5).ToString("yyyy-MM-dd") + "&to_date=";
+            using (StandInServer indiamart = OutsideServices.Start(company, router, "indiamart_url"))
+            {
+                Assert.Equal("1 leads saved", (string)company.Call("ABDataService", week + DateTime.Today.AddDays(-3).ToString("yyyy-MM-dd"))["Message"]);
+                Assert.Equal("1 leads saved, 1 not saved", (string)company.Call("ABDataService", week + today)["Message"]);
+                Assert.Equal("Anil Menon|Divya Pillai", company.Scalar("select group_concat(p.name order by l.from_source_id separator '|') from abcrm_tr_lead l inner join abcrm_mst_prospect p on p.id = l.contact_id "
+                    + "where l.company_id = @c and l.from_source_id in ('" + first + "', '" + second + "')"));
+            }
+        }
+    }
+}
