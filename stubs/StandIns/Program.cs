@@ -35,7 +35,8 @@ namespace StandIns
             foreach (string url in settings.Where(s => s.Key.EndsWith("_url") && s.Key != "service_url")
                 .Select(s => s.Value.TrimEnd('/')).Where(v => v.StartsWith("http://127.0.0.1:")).Distinct())
             {
-                servers.Add(new StandInServer(router.Handle, url));
+                // Bajaj's token service is called with its own name as the Host header: its address answers any host name.
+                servers.Add(new StandInServer(router.Handle, url == settings["bajaj_auth_url"].TrimEnd('/') ? "http://+:" + new Uri(url).Port : url));
                 Console.WriteLine("stand-ins listening at " + url + "/");
             }
             // The background mail service the server hands its mails to is on this machine, at the address the code names for it.
