@@ -124,7 +124,7 @@ namespace ABServer
             DataSet dsAllOrders =
                 FABDataService.GetMisc(apiData
                                         , " select *  from WooCommerce_order  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'"
-                                            + " and WooCommerce_id in (" + strWooCommerceID + ") "
+                                            + " and WooCommerce_id in (" + strWooCommerceID + ") and shop_name = '" + SqlEscape(shop_name) + "'"
                                             + pending_filter
                                             + " order by created_at, WooCommerce_id "
                                         , DatabaseType.DB_Accounting

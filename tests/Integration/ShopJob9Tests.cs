@@ -115,6 +115,16 @@ namespace Tests.Integration
                 JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetWooCommercePendingOrderForProcess?pending_for=eMenu_MOB_Order"));
                 Assert.Equal(new[] { "kochi:K1-" + tag, "kochi:K2-" + tag, "thrissur:T1-" + tag }, pending.Where(o => (string)o["WooCommerce_id"] == id.ToString())
                     .Select(o => ((string)o["shop_name"]).Split('-')[0] + ":" + (string)o["det_sku"]).OrderBy(x => x).ToArray());
+
+                // Kochi's order is made of Kochi's lines only.
+                string unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), group = company.Scalar("select id from mst_item_group where company_id = @c limit 1");
+                foreach (string sku in new[] { "K1-", "K2-", "T1-" })
+                    company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Banana chips " + sku + tag, ["mrp"] = 90, ["sales_rate"] = 90,
+                        ["type"] = (int)AbItemType.Service, ["stock_unit_id"] = unit, ["item_group_id"] = group, ["mapping_codes"] = new JArray(new JObject { ["code"] = sku + tag }) });
+                company.CallOk("ABDataService", "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=kochi-" + tag + "&save_for=eMenu_MOB_Order",
+                    new JArray(id.ToString()));
+                Assert.Equal("Banana chips K1-" + tag + ":1|Banana chips K2-" + tag + ":2", company.Scalar("select group_concat(concat(i.name, ':', round(d.qty)) order by i.name separator '|') from tr_order o "
+                    + "inner join tr_order_detail d on d.vid = o.id inner join mst_item i on i.id = d.item_id where o.company_id = @c and o.udf1 = '" + id + "'"));
             }
         }
 
