@@ -1884,8 +1884,8 @@ namespace ABServer
                         EmailSMS.vtype = intDocID;
                         EmailSMS.notification_system = ABNotificationSystem.First_System;
                         EmailSMS.email_send_on = ABDocumentEvent.None;
-                        EmailSMS.email_subject = strDocumentName + " No. <DocumentNo>";
-                        EmailSMS.email_message = "Dear <Party>" + System.Environment.NewLine + "Enclosed with kindly find " + strDocumentName + " No. <DocumentNo>" + System.Environment.NewLine + "For <CompanyName>";
+                        EmailSMS.email_subject = strDocumentName + " No. <Document_No>";
+                        EmailSMS.email_message = "Dear <Party_Name>" + System.Environment.NewLine + "Enclosed with kindly find " + strDocumentName + " No. <Document_No>" + System.Environment.NewLine + "For <Company_Name>";
                         EmailSMS.email_attachment_option = AbEmail_AttachmentOption.PDF;
                         EmailSMS.email_bcc = "";
                         EmailSMS.email_cc = "";
@@ -1897,7 +1897,7 @@ namespace ABServer
                         EmailSMS.sms_template_id = "";
                         EmailSMS.whatsapp_send_on = ABDocumentEvent.None;
                         EmailSMS.whatsapp_send_type = ABWhatsAppSendType.Normal;
-                        EmailSMS.whatsapp_message = "Dear <Party>" + System.Environment.NewLine + "Enclosed with kindly find " + strDocumentName + " No. <DocumentNo>" + System.Environment.NewLine + "For <CompanyName>";
+                        EmailSMS.whatsapp_message = "Dear <Party_Name>" + System.Environment.NewLine + "Enclosed with kindly find " + strDocumentName + " No. <Document_No>" + System.Environment.NewLine + "For <Company_Name>";
                         EmailSMS.whatsapp_send_to = "";
                     }
                     if (EmailSMS != null) { FABConfigurationService.SaveEmail_SMSConfiguration(apiData, EmailSMS, lstSetData); }

@@ -11,7 +11,8 @@ namespace Tests.Integration
 {
     /// <summary>
     /// Mail of a sales order (a document that posts to no ledger) through the running host to the SMTP stand-in, with
-    /// the order's fields filled in.
+    /// the order's fields filled in; a purchase order mailed with the mail setup registration made names its number and
+    /// vendor and carries its print as a PDF.
     /// </summary>
     [Collection("Company")]
     public class MessagingJob9Tests
@@ -72,6 +73,8 @@ namespace Tests.Integration
                 company.CallOk("ABUtilityService", "SendVoucherEmail?vtype=PurchaseOrder&vid=" + order["id"]);
                 SmtpMessage mail = smtp.Messages.Single();
                 Assert.Equal(email, mail.To.Single());
+                Assert.EndsWith(" No. " + company.Scalar("select vno from tr_order where id = '" + order["id"] + "'"), mail.Header("Subject"));
+                Assert.Contains("Dear Mill Supplies " + tag, mail.Body);
                 Assert.Contains("filename=", mail.Data);
                 Assert.Contains("\r\n\r\nJVBERi0", mail.Data);
             }
