@@ -82,6 +82,14 @@ namespace Tests.Integration
                 Assert.Equal("1|3600.000000|3.000000|" + fees, company.Scalar("select concat(count(distinct i.id), '|', max(i.bill_amount), '|', max(d.qty), '|', max(d.posting_gl_id)) from con_zoho_mapping m "
                     + "inner join tr_invoice i on i.id = m.ab_id inner join tr_invoice_detail d on d.vid = i.id where m.company_id = @c and m.zoho_id = 'V" + tag + "'"));
                 Assert.Equal("3600.000000", company.Scalar("select sum(amount) from et_transaction_master where company_id = @c and gl_id = '" + fees + "'"));
+                // With a bank ledger of the account's name the part payment is received into it against the invoice, once however often the day is imported.
+                string bank = Guid.NewGuid().ToString();
+                company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = bank, ["name"] = "Federal Bank " + tag, ["cash_bank_type"] = (int)AbCashBankType.Bank,
+                    ["code_config"] = new JObject { ["code"] = "FB" + tag }, ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'") });
+                for (int pull = 0; pull < 2; pull++)
+                    company.Call("ABDataService", "PostZohoReceipt" + query);
+                Assert.Equal("1|2000.000000|" + bank + "|2000.000000", company.Scalar("select concat(count(*), '|', max(p.total_fc), '|', max(p.cash_bank_id), '|', (select sum(amount) from et_bill_outstanding o where o.vid = max(p.id))) "
+                    + "from con_zoho_mapping m inner join tr_payment p on p.id = m.ab_id where m.company_id = @c and m.zoho_id = 'P" + tag + "'"));
                 // The day's export for Tally carries it to that ledger.
                 Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetDayBookForTally?from_date=" + today + "&to_date=" + today)), l => (string)l["ledger_name"] == "Fees " + tag && (double)l["amount"] == 3600);
             }
