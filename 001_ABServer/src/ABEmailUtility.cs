@@ -1142,6 +1142,10 @@ namespace ABServer
             matchvals.Add(ABPlaceHolder.shipping_date, "shipping_date");
             matchvals.Add(ABPlaceHolder.shipping_url, "shipping_url");
             matchvals.Add(ABPlaceHolder.shipping_company_name, "shipping_company_name");
+            // The default SMS templates (GetDefaultSMSTemplate) name the company, the document's number and amount so.
+            matchvals.Add(ABPlaceHolder.customer_name, "company_name");
+            matchvals.Add(ABPlaceHolder.ref_no, "document_no");
+            matchvals.Add(ABPlaceHolder.ref_amount, "document_amount");
 
             string exceptionMessage = "";
 

@@ -12,7 +12,7 @@ namespace Tests.Integration
     /// <summary>
     /// Mail of a sales order (a document that posts to no ledger) through the running host to the SMTP stand-in, with
     /// the order's fields filled in; a purchase order mailed with the mail setup registration made names its number and
-    /// vendor and carries its print as a PDF.
+    /// vendor and carries its print as a PDF; a sales order's SMS through the product's gateway fills in its default template.
     /// </summary>
     [Collection("Company")]
     public class MessagingJob9Tests
@@ -77,6 +77,30 @@ namespace Tests.Integration
                 Assert.Contains("Dear Mill Supplies " + tag, mail.Body);
                 Assert.Contains("filename=", mail.Data);
                 Assert.Contains("\r\n\r\nJVBERi0", mail.Data);
+            }
+        }
+
+        [Fact]
+        public void Sales_order_SMS_through_the_products_gateway_fills_in_its_default_template()
+        {
+            // Without a gateway of its own the company texts through the product's, with the DLT template of the document type.
+            string enterprise = (string)company.LoggedIn["enterprise_id"], tag = Guid.NewGuid().ToString("N").Substring(0, 6), party = Guid.NewGuid().ToString();
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?enterprise_id=" + enterprise + "&company_id=" + company.CompanyId));
+            general["sms_url"] = "";
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?enterprise_id=" + enterprise + "&company_id=" + company.CompanyId + "&country=IN", general);
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", JobDocuments.Body(new AbIPartyMaster { id = party, name = "Devi Stores " + tag,
+                shipping_address_same = true, billing_address = new ABAddressInfo { phone = "9822211144", address = "9 Mill Lane", pin = "411001", country = "IN",
+                state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } }));
+            JObject order = JobDocuments.Document(company, party, company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 2, 75, DateTime.Today.ToString("yyyy-MM-dd"));
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            using (StandInServer gateway = OutsideServices.Start(company, router, "sms_gateway_url"))
+            {
+                company.CallOk("ABUtilityService", "SendVoucherSMS?vtype=SalesOrder&vid=" + order["id"]);
+                SmsMessage sms = router.Sms.Messages.Single();
+                Assert.Equal("9822211144", sms.Number);
+                Assert.StartsWith(company.Scalar("select company_name from ent_company where id = @c") + " has confirmed Sales Order No. "
+                    + company.Scalar("select vno from tr_order where id = '" + order["id"] + "'") + " for Rs. 150.00 for you.", sms.Text);
             }
         }
     }
