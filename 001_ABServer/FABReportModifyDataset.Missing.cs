@@ -462,14 +462,13 @@ namespace ABServer
             }
         }
 
-        /// <summary>GSTR-1 HSN summary: one row per HSN/SAC, unit and rate, quantities and values summed.</summary>
+        /// <summary>GSTR-1 HSN summary: one row per HSN/SAC, unit and rate, quantities and values summed (no total row: GSTR-1's HSN table is built from these rows).</summary>
         private static void ModifyDataset_GSTR1_HSN_SAC_SummaryOutwardSupplies(DataSet ds)
         {
             if (AbValidateData.IsNotValidDataSet(ds) || !ds.Tables[0].Columns.Contains("hsn_code")) return;
             DataTable dt = ds.Tables[0];
             Func<DataRow, string, string> s = (r, c) => dt.Columns.Contains(c) ? ABConvert.ToString(r[c]).Trim().ToUpperInvariant() : "";
             CollapseRows(dt, r => s(r, "hsn_code") + "|" + s(r, "uqc") + "|" + s(r, "tax_rate"));
-            AddTotalRow(dt);
         }
 
         /// <summary>Sales VAT register: one row per Nepali month, every amount summed (as the purchase register is).</summary>

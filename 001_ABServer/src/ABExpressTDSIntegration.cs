@@ -347,6 +347,8 @@ namespace ABServer
                             continue;
                         }
                         deductee_id = retObject.JsonDataTable;
+                        // The party's later rows of this call take the deductee just made (its mapping is saved, not read again).
+                        foreach (DataRow same in ds.Tables[0].Select("deductee_id = '" + ab_deductee_id.Replace("'", "''") + "'")) same["exp_tds_deductee_id"] = deductee_id;
                     }
 
 

@@ -163,11 +163,11 @@ namespace ABServer
                                     dataProviderRecord.invoice_type = Integration.GSPIntegrationService.TaxPro.EInvoice.InvType.IMPORT;
                                 }
                             }
-                            else if (vtype == AbMenuMaster.CDN || vtype == AbMenuMaster.CDN_S || vtype == AbMenuMaster.CDN_D)
+                            else if (vtype == AbMenuMaster.CreditNote || vtype == AbMenuMaster.CDN_S || vtype == AbMenuMaster.CDN_D)
                             {
                                 dataProviderRecord.invoice_type = Integration.GSPIntegrationService.TaxPro.EInvoice.InvType.CREDIT_NOTE;
                             }
-                            else if (vtype == AbMenuMaster.DBN || vtype == AbMenuMaster.DBN_S || vtype == AbMenuMaster.DBN_D)
+                            else if (vtype == AbMenuMaster.DebitNote || vtype == AbMenuMaster.DBN_S || vtype == AbMenuMaster.DBN_D)
                             {
                                 dataProviderRecord.invoice_type = Integration.GSPIntegrationService.TaxPro.EInvoice.InvType.DEBIT_NOTE;
                             }

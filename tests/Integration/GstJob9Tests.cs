@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Server;
+using Xunit;
+
+namespace Tests.Integration
+{
+    /// <summary>
+    /// GST portal jobs on a new user's own documents, through the running host against the GST stand-in: a sale
+    /// within the state (central and state tax) and a credit note to the same buyer, in the month before this one.
+    /// </summary>
+    [Collection("Company")]
+    public class GstJob9Tests
+    {
+        private readonly CompanyFixture company;
+
+        public GstJob9Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        /// <summary>The first day of the month the documents are dated in: the one before this (this one in April, the year's first).</summary>
+        private static readonly DateTime First = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(DateTime.Today.Month == 4 ? 0 : -1);
+
+        /// <summary>Three shirts (an HSN of their own, 12 %) sold at 2500 to a buyer in Maharashtra, as the company is, and one of them credited; the ids.</summary>
+        private string[] SaleAndCreditNote(string buyer, string hsn = "620520")
+        {
+            string party = JobDocuments.Party(company, "Customer", "Meera Textiles " + buyer.Substring(2, 5), buyer, "27");
+            string item = JobDocuments.TaxedItem(company, hsn, "Shirt " + buyer.Substring(2, 5), First.ToString("yyyy-MM-dd"), OutsideServices.NewGstin("24"), 10, 1500);
+            return new[] { JobDocuments.Invoice(company, "SalesInvoice", First.AddDays(9).ToString("yyyy-MM-dd"), party, buyer, AbSalesGSTType.B2B, item, 3, 2500, "Sales"),
+                JobDocuments.Invoice(company, "CreditNote", First.AddDays(12).ToString("yyyy-MM-dd"), party, buyer, AbSalesGSTType.B2B, item, 1, 2500, "Sales") };
+        }
+
+        [Fact]
+        public void GSTR1_with_a_credit_note_of_an_earlier_month_is_checked_without_errors_saved_and_filed()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("27");
+            string hsn_code = "62" + (Math.Abs(buyer.GetHashCode()) % 10000).ToString("D4");
+            SaleAndCreditNote(buyer, hsn_code);
+            string period = "gstin=" + gstin + "&from_date=" + First.ToString("yyyy-MM-dd") + "&to_date=" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000";
+            // Checked before upload: no error rows (the HSN summary's rows are the HSN table's, with no total row among them).
+            JObject check = company.Call("ABDataService", "ValidateGSTR1Data?" + period + "&use_iff=false");
+            CompanyFixture.Ok(check);
+            Assert.True(check["JsonDataTableExtn"].Type == JTokenType.Null, (string)check["JsonDataTableExtn"]);
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABReportService", "GenerateOTPGSTR1?gstin=" + gstin);
+                string otp = router.Gsp.Otps[gstin + "|gstuser"];
+                company.CallOk("ABReportService", "UploadGSTR1?" + period + "&otp=" + otp + "&use_iff=false");
+                JObject saved = JObject.Parse(portal.Requests.Single(r => r.Query.Contains("action=RETSAVE")).Body);
+                JToken sale = saved["b2b"].Single(p => (string)p["ctin"] == buyer)["inv"].Single()["itms"].Single()["itm_det"];
+                JToken note = saved["cdnr"].Single(p => (string)p["ctin"] == buyer)["nt"].Single();
+                JToken hsn = saved["hsn"]["data"].Single(h => (string)h["hsn_sc"] == hsn_code);
+                Assert.Equal(new object[] { First.ToString("MMyyyy"), 7500.0, 450.0, 450.0, "C", 2800.0, 150.0, 2.0, 5000.0 },
+                    new object[] { (string)saved["fp"], (double)sale["txval"], (double)sale["camt"], (double)sale["samt"], (string)note["ntty"], (double)note["val"],
+                        (double)note["itms"].Single()["itm_det"]["camt"], (double)hsn["qty"], (double)hsn["txval"] });
+
+                JObject filed = company.Call("ABDataService", "SubmitAndFileGSTR1?" + period + "&otp=" + otp);
+                Assert.StartsWith("GSTR1 filed for " + First.ToString("MMyyyy") + ", ARN AA27" + First.ToString("MMyyyy"), (string)filed["Message"]);
+            }
+        }
+
+        [Fact]
+        public void EInvoice_IRN_of_a_credit_note_is_taken_as_a_credit_note_once()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("27");
+            string note = SaleAndCreditNote(buyer)[1];
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                string irn = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + note + "'"))).Single()["Irn"];
+                JObject sent = JObject.Parse(portal.Requests.Single(r => r.Path == "/eicore/v1.03/Invoice").Body);
+                Assert.Equal(new object[] { "CRN", First.AddDays(12).ToString("dd/MM/yyyy"), gstin, buyer, 2500.0, 150.0, 150.0, 2800.0 },
+                    new object[] { (string)sent["DocDtls"]["Typ"], (string)sent["DocDtls"]["Dt"], (string)sent["SellerDtls"]["Gstin"], (string)sent["BuyerDtls"]["Gstin"],
+                        (double)sent["ValDtls"]["AssVal"], (double)sent["ValDtls"]["CgstVal"], (double)sent["ValDtls"]["SgstVal"], (double)sent["ValDtls"]["TotInvVal"] });
+                Assert.Equal("ACT", (string)router.Gsp.Irns[irn]["Status"]);
+                // Kept with the note: asking again is refused without asking the portal.
+                Assert.Contains("IRN already generated: " + irn, (string)company.Call("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + note + "'"))["Message"]);
+                Assert.Single(portal.Requests.Where(r => r.Path == "/eicore/v1.03/Invoice"));
+            }
+        }
+
+        /// <summary>A payment of 10000 to the party with the TDS of the section at its rate deducted, dated as given; the voucher's id.</summary>
+        private string PaymentWithTds(string party, string vdate, string section, double rate)
+        {
+            string id = Guid.NewGuid().ToString();
+            Func<string, string, int, double, JObject> line = (ledger, of_party, dc, amount) => new JObject { ["id"] = Guid.NewGuid().ToString(), ["debit_credit"] = dc, ["amount_fc"] = amount, ["amount_lc"] = amount,
+                ["ledger"] = new JObject { ["id"] = of_party != null ? company.Scalar("select under_ledger_id from mst_party where id = '" + of_party + "'") : company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "'") } };
+            JObject paid = line(null, party, 0, 10000);
+            paid["party"] = new JObject { ["id"] = party };
+            paid["tds_info"] = new JObject { ["section"] = new JObject { ["id"] = section }, ["ledger"] = line("TDS Payable", null, 1, 0)["ledger"], ["rate"] = rate, ["gross_amount"] = 10000.0, ["tds_amount"] = 100 * rate };
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject { ["id"] = id, ["vdate"] = vdate, ["narration"] = "work done",
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") }, ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(paid, line("Cash", null, 1, 10000 - 100 * rate), line("TDS Payable", null, 1, 100 * rate)) });
+            return id;
+        }
+
+        [Fact]
+        public void ExpressTDS_deductions_of_one_party_in_two_quarters_go_to_each_quarters_return_under_one_deductee()
+        {
+            string tag = Guid.NewGuid().ToString("N"), mobile = "8" + (Math.Abs(tag.GetHashCode()) % 1000000000).ToString("D9");
+            string tan = "PNEA" + (Math.Abs(tag.GetHashCode()) % 90000 + 10000) + "F", pan = "AABFR" + (Math.Abs(tag.GetHashCode()) % 9000 + 1000) + "Q";
+            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
+            basic["tan"] = tan;
+            company.CallOk("ABConfigurationService", "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, basic);
+            string contractor = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Supplier&is_new_mode=true", new AbIPartyMaster { id = contractor, name = "Ravi Builders " + tag.Substring(0, 6), pan = pan,
+                shipping_address_same = true, billing_address = new ABAddressInfo { address = "4 Canal Road", country = "IN" } });
+            // Quarters before this one (this quarter's return may be another class's on the shared company).
+            DateTime earlier = DateTime.Today.AddMonths(-6), later = DateTime.Today.AddMonths(-3);
+            PaymentWithTds(contractor, earlier.ToString("yyyy-MM-dd"), "7d1f194c-0000-4000-8000-00000000194c", 2);
+            PaymentWithTds(contractor, later.ToString("yyyy-MM-dd"), "7d1f194f-0000-4000-8000-00000000194f", 10);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            using (StandInServer tds = OutsideServices.Start(company, router, "express_tds_url"))
+            {
+                string verification = company.CallOk("ABDataService", "ExpressTDS_GetOTPForSignup?mobile_no=" + mobile + "&email=tds." + tag + "@example.com");
+                company.CallOk("ABDataService", "ExpressTDS_Signup?otp=" + router.ExpressTds.SentOtp[mobile] + "&otp_verification_id=" + verification,
+                    new JObject { ["mobile_no"] = mobile, ["email"] = "tds." + tag + "@example.com", ["full_name"] = "Vikram Joshi", ["password"] = "Tds#" + tag.Substring(0, 8) });
+                ExpressTdsStandIn.Account account = router.ExpressTds.Accounts[mobile];
+                // The TAN's deductor at the service (the one the company keeps from an earlier sign-up, if any).
+                string kept = company.Scalar("select ifnull(deductor_id, '') from con_setup_general where company_id = @c");
+                account.Deductors.Add(new JObject { ["id"] = kept != "" ? kept : "ded" + tag.Substring(0, 6), ["tan"] = tan, ["name"] = "Vikram Joshi" });
+                try { company.Call("ABDataService", "ExpressTDS_AddTransaction?from_date=" + earlier.ToString("yyyy-MM-dd") + "&to_date=" + later.ToString("yyyy-MM-dd")); }
+                // The company keeps the deductor it found as it was for the other classes (ExportJobTests reads its own).
+                finally { company.Scalar("update con_setup_general set deductor_id = " + (kept != "" ? "'" + kept + "'" : "null") + " where company_id = @c"); }
+
+                // The contractor is one deductee; the 194C deduction and the 194J one three months later each in their quarter's 26Q return.
+                JObject deductee = account.Deductees.Single(d => (string)d["pan"] == pan);
+                Func<DateTime, string> quarter = d => "Q" + ((d.Month + 8) % 12 / 3 + 1);
+                Assert.Equal(new[] { "194C|200|" + quarter(earlier), "194J(b)|1000|" + quarter(later) },
+                    account.Transactions.Where(t => (string)t["deductee_id"] == (string)deductee["id"]).OrderBy(t => (string)t["payment_date"])
+                        .Select(t => t["nature_of_payment_id"] + "|" + t["tds_rate_b100"] + "|" + account.Returns.Single(r => (string)r["id"] == (string)t["return_id"])["quarter"]));
+            }
+        }
+    }
+}
