@@ -427,7 +427,7 @@ namespace ABServer
                                 menuMaster = AbMenuMaster.Stock_Out;
                                 break;
                             case "Purchase Order":
-                            case "Purchaset":
+                            case "Purchase":
                                 menuMaster = AbMenuMaster.Purchase;
                                 break;
                             case "Sales":

@@ -158,5 +158,15 @@ namespace Tests.Integration
                     + "where l.company_id = @c and l.from_source_id in ('" + first + "', '" + second + "')"));
             }
         }
+
+        [Fact]
+        public void Tally_purchase_voucher_types_are_kept_as_purchase_categories()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            company.CallOk("ABDataService", "SaveTallyVoucherType", new JValue(new JArray(new JObject { ["NAME"] = "Local Purchase " + tag, ["PARENT"] = "Purchase" },
+                new JObject { ["NAME"] = "Cash Receipt " + tag, ["PARENT"] = "Receipt" }).ToString(Formatting.None)));
+            Assert.Equal((int)AbMenuMaster.Sales_Order + "|" + (int)AbMenuMaster.Purchase, company.Scalar("select group_concat(master_type order by name separator '|') from mst_document_category where company_id = @c and name in ('Local Purchase " + tag + "', 'Cash Receipt " + tag + "')"));
+            Assert.Equal("Local Purchase " + tag, (string)Assert.Single(JArray.Parse(company.CallOk("ABDataService", "GetTallyVoucherType?tally_default_vtype=Purchase")))["tally_vtype_name"]);
+        }
     }
 }
