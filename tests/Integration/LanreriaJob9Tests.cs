@@ -8,10 +8,9 @@ namespace Tests.Integration
 {
     /// <summary>
     /// The LANRERIA partner's stock balances through the running host: its BranchID is the company's own code, and the
-    /// balances it sends replace the company's opening stock.
+    /// balances it sends replace the company's opening stock (all of it: so in a company of its own, not the shared one).
     /// </summary>
-    [Collection("Company")]
-    public class LanreriaJob9Tests
+    public class LanreriaJob9Tests : IClassFixture<CompanyFixture>
     {
         private readonly CompanyFixture company;
 
