@@ -168,5 +168,36 @@ namespace Tests.Integration
             Assert.Equal((int)AbMenuMaster.Sales_Order + "|" + (int)AbMenuMaster.Purchase, company.Scalar("select group_concat(master_type order by name separator '|') from mst_document_category where company_id = @c and name in ('Local Purchase " + tag + "', 'Cash Receipt " + tag + "')"));
             Assert.Equal("Local Purchase " + tag, (string)Assert.Single(JArray.Parse(company.CallOk("ABDataService", "GetTallyVoucherType?tally_default_vtype=Purchase")))["tally_vtype_name"]);
         }
+
+        [Fact]
+        public void WooCommerce_shop_set_to_post_POS_invoices_has_its_order_billed_once()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "goa-" + tag;
+            int id = 200 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = "ck_" + tag, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 1 })));
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["name"] = "Cashew pack " + tag, ["mrp"] = 450, ["sales_rate"] = 450, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = "C-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WooCommerce.Shops["ck_" + tag] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            router.WooCommerce.Shops["ck_" + tag].Orders.Add(new JObject
+            {
+                ["id"] = id, ["number"] = id.ToString(), ["status"] = "processing", ["currency"] = "INR", ["date_created"] = DateTime.Today.AddHours(11).ToString("yyyy-MM-ddTHH:mm:ss"),
+                ["billing"] = new JObject { ["first_name"] = "Maria", ["last_name"] = "Fernandes", ["city"] = "Panaji", ["state"] = "GA", ["postcode"] = "403001", ["country"] = "IN", ["phone"] = "9822012345" },
+                ["line_items"] = new JArray(new JObject { ["product_id"] = 7, ["sku"] = "C-" + tag, ["price"] = 450, ["quantity"] = 4, ["subtotal"] = "1800.00", ["total"] = "1800.00" }),
+            });
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
+                string save = "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order";
+                JObject saved = company.Call("ABDataService", save, new JArray(id.ToString()));
+                Assert.True((int)saved["ReturnCode"] == (int)APIReturnCode.Success && saved["JsonDataTable"].Type == JTokenType.Null, saved.ToString());
+                Assert.Equal((int)AbMenuMaster.eMenu_MOb_Invoice + "|" + item + "|4.000000", company.Scalar("select concat(i.vtype, '|', d.item_id, '|', d.qty) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.company_id = @c and i.udf1 = '" + id + "'"));
+                Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetWooCommercePendingOrderForProcess?pending_for=eMenu_MOb_Invoice") ?? "[]"), o => (string)o["WooCommerce_id"] == id.ToString());
+                Assert.Contains("No order is pending", (string)company.Call("ABDataService", save, new JArray(id.ToString()))["Message"]);
+            }
+        }
     }
 }
