@@ -26,13 +26,19 @@ namespace Tests.Integration
         /// <summary>The first day of the month the documents are dated in: the one before this (this one in April, the year's first).</summary>
         private static readonly DateTime First = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(DateTime.Today.Month == 4 ? 0 : -1);
 
+        /// <summary>The n-th day after First, or today if that is later than today.</summary>
+        private static DateTime Day(int n)
+        {
+            return First.AddDays(Math.Min(n, (DateTime.Today - First).Days));
+        }
+
         /// <summary>Three shirts (an HSN of their own, 12 %) sold at 2500 to a buyer in Maharashtra, as the company is, and one of them credited; the ids.</summary>
         private string[] SaleAndCreditNote(string buyer, string hsn = "620520")
         {
             string party = JobDocuments.Party(company, "Customer", "Meera Textiles " + buyer.Substring(2, 5), buyer, "27");
             string item = JobDocuments.TaxedItem(company, hsn, "Shirt " + buyer.Substring(2, 5), First.ToString("yyyy-MM-dd"), OutsideServices.NewGstin("24"), 10, 1500);
-            return new[] { JobDocuments.Invoice(company, "SalesInvoice", First.AddDays(9).ToString("yyyy-MM-dd"), party, buyer, AbSalesGSTType.B2B, item, 3, 2500, "Sales"),
-                JobDocuments.Invoice(company, "CreditNote", First.AddDays(12).ToString("yyyy-MM-dd"), party, buyer, AbSalesGSTType.B2B, item, 1, 2500, "Sales") };
+            return new[] { JobDocuments.Invoice(company, "SalesInvoice", Day(9).ToString("yyyy-MM-dd"), party, buyer, AbSalesGSTType.B2B, item, 3, 2500, "Sales"),
+                JobDocuments.Invoice(company, "CreditNote", Day(12).ToString("yyyy-MM-dd"), party, buyer, AbSalesGSTType.B2B, item, 1, 2500, "Sales") };
         }
 
         [Fact]
@@ -75,7 +81,7 @@ namespace Tests.Integration
             {
                 string irn = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + note + "'"))).Single()["Irn"];
                 JObject sent = JObject.Parse(portal.Requests.Single(r => r.Path == "/eicore/v1.03/Invoice").Body);
-                Assert.Equal(new object[] { "CRN", First.AddDays(12).ToString("dd/MM/yyyy"), gstin, buyer, 2500.0, 150.0, 150.0, 2800.0 },
+                Assert.Equal(new object[] { "CRN", Day(12).ToString("dd/MM/yyyy"), gstin, buyer, 2500.0, 150.0, 150.0, 2800.0 },
                     new object[] { (string)sent["DocDtls"]["Typ"], (string)sent["DocDtls"]["Dt"], (string)sent["SellerDtls"]["Gstin"], (string)sent["BuyerDtls"]["Gstin"],
                         (double)sent["ValDtls"]["AssVal"], (double)sent["ValDtls"]["CgstVal"], (double)sent["ValDtls"]["SgstVal"], (double)sent["ValDtls"]["TotInvVal"] });
                 Assert.Equal("ACT", (string)router.Gsp.Irns[irn]["Status"]);
