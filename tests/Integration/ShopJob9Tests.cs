@@ -199,5 +199,36 @@ namespace Tests.Integration
                 Assert.Contains("No order is pending", (string)company.Call("ABDataService", save, new JArray(id.ToString()))["Message"]);
             }
         }
+
+        [Fact]
+        public void Shopify_store_set_to_post_POS_invoices_has_its_order_billed_once()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
+            long id = 7000000000 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = shop, auth_token = "shpat_" + tag, posting_option = 1 })));
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["name"] = "Coffee beans " + tag, ["mrp"] = 640, ["sales_rate"] = 640, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = "CB-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            ShopifyStandIn.Store store = router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            store.Orders.Add(new JObject
+            {
+                ["id"] = id, ["order_number"] = id % 10000, ["created_at"] = DateTime.Today.AddHours(14).ToString("yyyy-MM-ddTHH:mm:ss"), ["phone"] = "9845012345", ["gateway"] = "manual",
+                ["customer"] = new JObject { ["id"] = id + 3, ["first_name"] = "Kiran", ["last_name"] = "Shetty" },
+                ["billing_address"] = new JObject { ["address1"] = "3 Beach Road", ["city"] = "Mangaluru", ["province"] = "Karnataka", ["zip"] = "575001", ["country_code"] = "IN" },
+                ["line_items"] = new JArray(new JObject { ["sku"] = "CB-" + tag, ["name"] = "Coffee beans", ["quantity"] = 5, ["price"] = "600.00", ["total_discount"] = "0.00" }),
+            });
+            using (StandInServer shopify = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
+                string save = "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=Order";
+                JObject saved = company.Call("ABDataService", save, new JArray(id.ToString()));
+                Assert.True((int)saved["ReturnCode"] == (int)APIReturnCode.Success && saved["JsonDataTable"].Type == JTokenType.Null, saved.ToString());
+                Assert.Equal((int)AbMenuMaster.Invoice + "|" + item + "|5.000000", company.Scalar("select concat(i.vtype, '|', d.item_id, '|', d.qty) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.company_id = @c and i.udf1 = '" + id + "'"));
+                Assert.Contains("No order is pending", (string)company.Call("ABDataService", save, new JArray(id.ToString()))["Message"]);
+            }
+        }
     }
 }
