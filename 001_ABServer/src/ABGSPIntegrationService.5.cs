@@ -266,19 +266,19 @@ namespace ABServer
                             dataProviderRecord.transporter_name = ABConvert.ToString(drJson["transporter_name"]);
 
                             AbShippingMode shipping_mode = (AbShippingMode)ABConvert.ToInt32(drJson["shipping_mode"]);
-                            if (shipping_mode == AbShippingMode.RoadTransport)
+                            if (shipping_mode == AbShippingMode.ByRoad)
                             {
                                 dataProviderRecord.trans_mode = Integration.GSPIntegrationService.TaxPro.EWay.TransMode.ROAD;
                             }
-                            else if (shipping_mode == AbShippingMode.TrainTransport)
+                            else if (shipping_mode == AbShippingMode.ByRail)
                             {
                                 dataProviderRecord.trans_mode = Integration.GSPIntegrationService.TaxPro.EWay.TransMode.RAIL;
                             }
-                            else if (shipping_mode == AbShippingMode.Air)
+                            else if (shipping_mode == AbShippingMode.ByAir)
                             {
                                 dataProviderRecord.trans_mode = Integration.GSPIntegrationService.TaxPro.EWay.TransMode.AIR;
                             }
-                            else if (shipping_mode == AbShippingMode.RoadAndTrain)
+                            else if (shipping_mode == AbShippingMode.BySea)
                             {
                                 dataProviderRecord.trans_mode = Integration.GSPIntegrationService.TaxPro.EWay.TransMode.SHIP;
                             }

@@ -91,6 +91,30 @@ namespace Tests.Integration
             }
         }
 
+        [Fact]
+        public void EInvoice_of_an_invoice_sent_by_road_takes_its_EWay_bill_with_the_IRN()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
+            router.Gsp.EWayUsers[gstin] = "ewbuser|secret";
+            string invoice = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "", "", sale =>
+            {
+                sale.logistic.distance = 390; sale.logistic.vehicle_no = "MH 14 CD 4321"; sale.logistic.shipping_mode = (int)AbShippingMode.ByRoad; sale.logistic.destination = "Belagavi";
+            })[0];
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                string ewb = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"))).Single()["eway_bill_no"];
+                JToken sent = JObject.Parse(portal.Requests.Single(r => r.Path == "/eicore/v1.03/Invoice").Body)["EwbDtls"];
+                Assert.Equal("390|1|R|MH14CD4321", sent["Distance"] + "|" + sent["TransMode"] + "|" + sent["VehType"] + "|" + sent["VehNo"]);
+                // Kept on the invoice (390 km: two days): the e-way bill is not asked for again.
+                JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=SalesInvoice&id=" + invoice));
+                Assert.Equal(new object[] { ewb, DateTime.Today.AddDays(1) }, new object[] { (string)shown["logistic"]["eway_bill_no"],
+                    DateTime.Parse((string)shown["logistic"]["eway_valid_upto"], System.Globalization.CultureInfo.InvariantCulture).Date });
+                Assert.Contains("E-Way Bill " + ewb + " already generated", (string)company.Call("ABDataService", "GSPGenerateEWayBill?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"))["Message"]);
+                Assert.DoesNotContain(portal.Requests, r => r.Query.Contains("action=GENEWAYBILL"));
+            }
+        }
+
         /// <summary>A payment of 10000 to the party with the TDS of the section at its rate deducted, dated as given; the voucher's id.</summary>
         private string PaymentWithTds(string party, string vdate, string section, double rate)
         {
