@@ -540,6 +540,10 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.Guid, l.bill_id, 0),
                                         new QueryParamML(ParamTypeML.String, CancelReason, 0),
                                         new QueryParamML(ParamTypeML.Date, cdate, 0)));
+                                    // The e-way bill cancelled before the IRN (the first bill's) is kept as cancelled on its invoice.
+                                    if (!string.IsNullOrWhiteSpace(objInput.eway_bill_no) && l.bill_id == objInput.detail[0].bill_id)
+                                        lst.Add(new SetDataInfo(DatabaseType.LocalDB, DataAccess.SetQuerySubType.UpdateEWayCancelBillInfo, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, l.bill_id), new QueryParamML(ParamTypeML.Date, cdate)));
                                 }
                             }
                             if (lst.Count > 0)

@@ -92,7 +92,7 @@ namespace Tests.Integration
         }
 
         [Fact]
-        public void EInvoice_of_an_invoice_sent_by_road_takes_its_EWay_bill_with_the_IRN()
+        public void EInvoice_of_an_invoice_sent_by_road_takes_its_EWay_bill_with_the_IRN_and_cancels_it_with_the_IRN()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
             string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
@@ -112,6 +112,10 @@ namespace Tests.Integration
                     DateTime.Parse((string)shown["logistic"]["eway_valid_upto"], System.Globalization.CultureInfo.InvariantCulture).Date });
                 Assert.Contains("E-Way Bill " + ewb + " already generated", (string)company.Call("ABDataService", "GSPGenerateEWayBill?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"))["Message"]);
                 Assert.DoesNotContain(portal.Requests, r => r.Query.Contains("action=GENEWAYBILL"));
+                // The IRN cancelled: its e-way bill is cancelled first, and the invoice shows it cancelled.
+                company.CallOk("ABDataService", "GSPCancelEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'") + "&CancelReason=" + Uri.EscapeDataString("Order cancelled"));
+                Assert.Contains(portal.Requests, r => r.Query.Contains("action=CANEWB") && r.Body.Contains(ewb));
+                Assert.Equal(DateTime.Today.ToString("yyyy-MM-dd"), company.Scalar("select date_format(eway_cancel_date, '%Y-%m-%d') from tr_invoice where id = '" + invoice + "'"));
             }
         }
 
