@@ -2,7 +2,9 @@
 // beside it): one process listening at every address the host's App.config names for an outside
 // service (the *_url keys on 127.0.0.1 other than the server's own), each request sent to the
 // stand-in of its path; also the background mail service at the address the code names for it
-// (localhost:9702) and the SMTP server at smtp_host:smtp_port. Runs until stopped.
+// (localhost:9702) and the SMTP server at smtp_host:smtp_port. The outside parties' own data (accounts with their
+// keys, orders, enquiries, ...) comes from the data file (StandIns.json beside the sources, or a .json file given on
+// the command line; see StandInData.cs). Runs until stopped.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,10 +18,13 @@ namespace StandIns
     {
         private static int Main(string[] args)
         {
+            // A .json argument is the stand-ins' data file; the others are as the usage says.
+            string data = args.FirstOrDefault(a => a.EndsWith(".json", StringComparison.OrdinalIgnoreCase)) ?? StandInData.DefaultPath();
+            args = args.Where(a => !a.EndsWith(".json", StringComparison.OrdinalIgnoreCase)).ToArray();
             string config = args.Length > 0 ? args[0] : Path.Combine("001_ABServer", "Host", "App.config");
             if (!File.Exists(config))
             {
-                Console.Error.WriteLine("usage: StandIns.exe <the host's App.config> [<the host's ServiceSupport/Configuration folder>] (not found: " + config + ")");
+                Console.Error.WriteLine("usage: StandIns.exe <the host's App.config> [<the host's ServiceSupport/Configuration folder>] [<data file>.json] (not found: " + config + ")");
                 return 2;
             }
             Dictionary<string, string> settings = XDocument.Load(config).Descendants("appSettings").Elements("add")
@@ -29,14 +34,24 @@ namespace StandIns
             string keys = args.Length > 1 ? args[1] : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(config)), "bin", "Debug", "ServiceSupport", "Configuration");
             IciciKeys.Give(router.Icici, keys);
             Console.WriteLine("ICICI's keys written to " + keys);
+            if (data == null || !File.Exists(data))
+            {
+                Console.Error.WriteLine("the stand-ins' data file is not found: " + (data ?? "StandIns.json beside StandIns.exe or in stubs/StandIns"));
+                return 2;
+            }
+            StandInData.Load(router, data);
+            Console.WriteLine("stand-ins' data read from " + data);
             // The LANRERIA user the server signs in as, as its settings name it.
             router.Lanreria.Users[settings["lanreria_user_name"]] = settings["lanreria_password"];
             List<StandInServer> servers = new List<StandInServer>();
+            int any_host = new Uri(settings["bajaj_auth_url"]).Port;
             foreach (string url in settings.Where(s => s.Key.EndsWith("_url") && s.Key != "service_url")
                 .Select(s => s.Value.TrimEnd('/')).Where(v => v.StartsWith("http://127.0.0.1:")).Distinct())
             {
-                // Bajaj's token service is called with its own name as the Host header: its address answers any host name.
-                servers.Add(new StandInServer(router.Handle, url == settings["bajaj_auth_url"].TrimEnd('/') ? "http://+:" + new Uri(url).Port : url));
+                // Bajaj's token service is called with its own name as the Host header: its port answers any host name
+                // (every address on that port alike, as one port can't also be listened to on 127.0.0.1 alone).
+                Uri at = new Uri(url);
+                servers.Add(new StandInServer(router.Handle, at.Port == any_host ? "http://+:" + at.Port + at.AbsolutePath : url));
                 Console.WriteLine("stand-ins listening at " + url + "/");
             }
             // The background mail service the server hands its mails to is on this machine, at the address the code names for it.
