@@ -266,7 +266,7 @@ namespace Integration
             var JsonObj = IntegrationConvert.JsonToDynamicObject(var_TrasactionResponse);
             // The encrypted balance field is read from the response root, not from a wrapping
             // response object as in Transaction and Status.
-            var TransactionResponseBodyEncrypted = JsonObj.GetAccountBalanceResponseBodyEncrypted;
+            String TransactionResponseBodyEncrypted = IntegrationConvert.ToString(JsonObj.GetAccountBalanceResponseBodyEncrypted);
             String TransactionResult = crypto.DecryptText(TransactionResponseBodyEncrypted, setup.EncryptionKey);
             var result = new IntegrationRetObject(IntegrationReturnCode.Ok, "");
             result.JsonDataTable = TransactionResult;

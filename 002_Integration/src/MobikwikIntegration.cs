@@ -329,6 +329,9 @@ namespace Integration
             if (responsestring == "")
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Blank Response");
 
+            if (responsestring.StartsWith("Error"))
+                return new IntegrationRetObject(IntegrationReturnCode.Error, responsestring);
+
             responsestring = EncryptDecrypt256.DecryptStringAES(responsestring, EncryptDecrypt256.mbk_private_key);
 
             if (responsestring.StartsWith("Error:"))

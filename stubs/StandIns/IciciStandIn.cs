@@ -36,6 +36,8 @@ namespace StandIns
         public readonly Dictionary<string, string> Otps = new Dictionary<string, string>();
         /// <summary>InstaOD: the overdraft the bank offers to each mobile number (its limit).</summary>
         public readonly Dictionary<string, double> Offers = new Dictionary<string, double>();
+        /// <summary>InstaOD: the guest users who may sign in (IMSL with UserId): password, customer id and customer code.</summary>
+        public readonly Dictionary<string, string[]> Guests = new Dictionary<string, string[]>();
         /// <summary>Told what a person would be told (the OTP sent to the user's phone).</summary>
         public Action<string> Notify = text => { };
 
@@ -134,7 +136,7 @@ namespace StandIns
         /// <summary>
         /// InstaOD (at icici_instaod_url: AcctDiscover/OfferFetch, IMSL, InstaOD/SES): requests encrypted with the bank's
         /// key as above, answers in plain JSON: the overdraft offered to a mobile number, the link to take up an account's
-        /// offer, and the address where a business applies.
+        /// offer (or a guest user's sign-in, IMSL with UserId), and the address where a business applies.
         /// </summary>
         public Reply HandleInstaOD(Received r)
         {
@@ -150,6 +152,16 @@ namespace StandIns
                 if (string.IsNullOrWhiteSpace((string)q["URN"]) || !Offers.TryGetValue((string)q["mobileNo"] ?? "", out limit))
                     return new Reply { Body = JsonConvert.SerializeObject(new { success = false, errorCode = "OD404", errorMessage = "No offer for this customer" }) };
                 return new Reply { Body = JsonConvert.SerializeObject(new { success = true, URN = q["URN"], mobileNo = q["mobileNo"], productCD = q["productCD"], offerId = "OD" + reference, sanctionLimit = limit, tenureMonths = 12 }) };
+            }
+            if (r.Path.EndsWith("/IMSL") && q["UserId"] != null)
+            {
+                // A guest's sign-in, at the same address, told apart by its fields.
+                string[] guest;
+                if (string.IsNullOrEmpty(r.Headers["APIKEY"]) || !Guests.TryGetValue((string)q["UserId"], out guest) || guest[0] != (string)q["Password"])
+                    return new Reply { Body = JsonConvert.SerializeObject(new { success = false, errorMessage = "Invalid user id or password" }) };
+                if (guest[1] != (string)q["CustomerId"] || guest[2] != (string)q["CustomerCode"])
+                    return new Reply { Body = JsonConvert.SerializeObject(new { success = false, errorMessage = "Customer id and code do not belong to the user" }) };
+                return new Reply { Body = JsonConvert.SerializeObject(new { success = true, UserId = q["UserId"], CustomerId = guest[1], sessionId = "GS" + reference, expiresIn = 900 }) };
             }
             if (r.Path.EndsWith("/IMSL"))
             {

@@ -39,6 +39,12 @@ namespace StandIns
         public readonly TextToSpeechStandIn TextToSpeech = new TextToSpeechStandIn();
         public readonly EasyEcomStandIn EasyEcom = new EasyEcomStandIn();
         public readonly GeocodeStandIn Geocode = new GeocodeStandIn();
+        public readonly AxisStandIn Axis = new AxisStandIn();
+        public readonly HdbFinanceStandIn HdbFinance = new HdbFinanceStandIn();
+        public readonly SbiStandIn Sbi = new SbiStandIn();
+        public readonly MobikwikStandIn Mobikwik = new MobikwikStandIn();
+        public readonly OneAssistStandIn OneAssist = new OneAssistStandIn();
+        public readonly PaytmEdcStandIn PaytmEdc = new PaytmEdcStandIn();
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
@@ -158,6 +164,18 @@ namespace StandIns
                 return MailService.Handle(r);
             if (r.Path == "/v1/text:synthesize")
                 return TextToSpeech.Handle(r);
+            if (AxisStandIn.Asks(r.Path))
+                return Axis.Handle(r);
+            if (HdbFinanceStandIn.Asks(r.Path))
+                return HdbFinance.Handle(r);
+            if (r.Path == "/makeFormPayment")
+                return Sbi.Handle(r);
+            if (MobikwikStandIn.Asks(r.Path))
+                return Mobikwik.Handle(r);
+            if (OneAssistStandIn.Asks(r.Path))
+                return OneAssist.Handle(r);
+            if (PaytmEdcStandIn.Asks(r.Path))
+                return PaytmEdc.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };
         }
     }
