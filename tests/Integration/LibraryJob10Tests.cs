@@ -23,14 +23,14 @@ namespace Tests.Integration
 
         public LibraryJob10Tests()
         {
-            // The library reads its key files under ServiceSupport/Configuration beside the folder it runs in. Bajaj's
-            // token is asked with Host: login.microsoftonline.com, which the stand-ins' address answers (as StandIns.exe's).
-            Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(LibraryJob10Tests).Assembly.Location));
+            // Bajaj's token is asked with Host: login.microsoftonline.com, which the stand-ins' address answers (as StandIns.exe's).
             for (int tries = 0; server == null; tries++)
             {
                 try { server = new StandInServer(router.Handle, "http://+:" + new Uri(ConfigurationManager.AppSettings["bajaj_auth_url"]).Port); }
                 catch (Exception) when (tries < 60) { Thread.Sleep(5000); }
             }
+            // The library reads its key files under ServiceSupport/Configuration beside the folder it runs in.
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(typeof(LibraryJob10Tests).Assembly.Location));
         }
 
         public void Dispose()
@@ -50,8 +50,8 @@ namespace Tests.Integration
             string key = string.Concat(Guid.NewGuid().ToString("N"), Guid.NewGuid().ToString("N"));
             router.Axis.Corporates["cid" + tag] = new AxisStandIn.Corporate { Secret = "sec", CorpCode = "CORP" + tag, ChannelId = "ABERP", Key = key };
             router.Axis.Corporates["cid" + tag].Accounts["9170200001"] = 50000;
-            AxisStandIn.WriteCertificate(Configuration("axis" + tag + ".p12"), "p12pass");
-            AxisPayment.Setup setup = new AxisPayment.Setup { corp_code = "CORP" + tag, client_id = "cid" + tag, client_secret = "sec", ChannelID = "ABERP", P12FilePath = "axis" + tag + ".p12", P12FilePassword = "p12pass", EncryptionKey = key };
+            AxisStandIn.WriteCertificate(Configuration("axis.p12"), "p12pass");
+            AxisPayment.Setup setup = new AxisPayment.Setup { corp_code = "CORP" + tag, client_id = "cid" + tag, client_secret = "sec", ChannelID = "ABERP", P12FilePath = "axis.p12", P12FilePassword = "p12pass", EncryptionKey = key };
             AxisPayment.PaymentTransactionRequestInput transfer = new AxisPayment.PaymentTransactionRequestInput { trans_id = "T" + tag };
             transfer.TransferPaymentRequestBody.paymentDetails.Add(new AxisPayment.PaymentTransactionRequest_BodyPayentDetail
             {
