@@ -34,7 +34,8 @@ namespace Integration
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Blank Response from Razorpay Payout");
             }
             dynamic jo = (IntegrationConvert.JsonToDynamicObject(rr));
-            if (jo == null)
+            // A refusal (postData gives the error's own text) is no payout: it has no id.
+            if (jo == null || IntegrationConvert.ToString(jo.id) == "")
             {
                 ABLogger.LogException(System.Reflection.MethodBase.GetCurrentMethod(), null, "Razorpay Payout Failure : " + rr, "");
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "unable to cast in response, Response is " + rr);

@@ -370,7 +370,7 @@ namespace Integration
                 getClientID(shop_name);
 
                 string url = IntegrationBaseURL.ShopifyScheme + shop_name +
-                    ".myshopify.com/admin/oauth/authorize?client_id=" +
+                    "/admin/oauth/authorize?client_id=" +
                     m_client_id_apikey +
                     "&scope=write_products,read_products,read_customers" +
                     "&redirect_uri=https://solution.ledgerhost.example/DataService/ShopifyIntegrationCallback" +

@@ -18,6 +18,10 @@ namespace StandIns
             public string AuthToken;
             /// <summary>Orders as MWS names their fields (AmazonOrderId, PurchaseDate, OrderStatus, OrderTotal: {Amount}, ...), each with its "Items".</summary>
             public readonly List<JObject> Orders = new List<JObject>();
+            /// <summary>For MWS Reports and FBA Inventory (AmazonMwsStandIn): the seller's GST sales lines (columns as the GST report names them),
+            /// its settlements (settlement-id, settlement-start-date, settlement-end-date, deposit-date yyyy-MM-dd, each with its "Lines":
+            /// order-id, amount-type, amount-description, amount) and its FBA stock (SellerSKU, ASIN, FNSKU, InStockSupplyQuantity, LastUpdated).</summary>
+            public readonly List<JObject> SalesLines = new List<JObject>(), Settlements = new List<JObject>(), Inventory = new List<JObject>();
         }
 
         /// <summary>Sellers by SellerId.</summary>

@@ -34,9 +34,14 @@ namespace StandIns
         /// <summary>A report's file: the zip of its CSV, named as the seller's report of the period.</summary>
         private byte[] File(JObject report)
         {
-            string type = (string)report["reportType"];
-            DateTime from = DateTime.Parse((string)report["dataStartTime"], CultureInfo.InvariantCulture).Date, to = DateTime.Parse((string)report["dataEndTime"], CultureInfo.InvariantCulture).Date;
-            List<JObject> lines = SalesLines.Where(l =>
+            return SalesReport((string)report["reportType"], SellerId, DateTime.Parse((string)report["dataStartTime"], CultureInfo.InvariantCulture).Date,
+                DateTime.Parse((string)report["dataEndTime"], CultureInfo.InvariantCulture).Date, SalesLines);
+        }
+
+        /// <summary>A seller's GST sales report (B2B or B2C) of a period, as the zip of its CSV (MWS's reports are the same files).</summary>
+        internal static byte[] SalesReport(string type, string seller, DateTime from, DateTime to, List<JObject> sales)
+        {
+            List<JObject> lines = sales.Where(l =>
             {
                 DateTime at = DateTime.ParseExact((string)l["Invoice Date"], "dd-MM-yyyy", CultureInfo.InvariantCulture);
                 return at >= from && at <= to && (type == "GET_GST_MTR_B2B_CUSTOM") == !string.IsNullOrEmpty((string)l["Buyer Name"]);
@@ -49,7 +54,7 @@ namespace StandIns
             foreach (JObject l in lines)
                 csv.Append(string.Join(",", columns.Select(c => "\"" + (string)l[c] + "\"")) + "\n");
             string name = type.Replace("GET_", "").Replace("GST_MTR_B2B_CUSTOM", "GST_MTR_B2B_CUSTOM-").Replace("GST_MTR_B2C_CUSTOM", "GST_MTR_B2C_CUSTOM-");
-            name = (name.EndsWith("-") ? name : "") + SellerId + "-" + from.ToString("yyyy_MM_dd") + "-" + to.ToString("yyyy_MM_dd") + ".csv";
+            name = (name.EndsWith("-") ? name : "") + seller + "-" + from.ToString("yyyy_MM_dd") + "-" + to.ToString("yyyy_MM_dd") + ".csv";
             return Zip(name, Encoding.UTF8.GetBytes(csv.ToString()));
         }
 

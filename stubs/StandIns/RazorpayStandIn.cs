@@ -7,7 +7,11 @@
 // KYC documents (the file named in the request must exist) and terms (/accounts/<id>/tnc; the account is active once
 // it has a stakeholder and a product), and RazorpayX under razorpay_url: composite payouts (/payouts: contact and
 // fund account in the request), payout links (/payout-links) and the account statement (/transactions?account_number=),
-// which lists the payouts made from that account as debits. All take a key and secret (Basic auth).
+// which lists the payouts made from that account as debits. RazorpayX's contacts (/contacts: a name, and a type of
+// vendor, customer, employee or self) and their fund accounts (/fund_accounts: a bank account and IFSC, or a card), to
+// which a payout is made by its fund_account_id. Invoices of type link (/invoices/, a form: amount in paise, description,
+// callback): paid on the same page as a payment link, which sends the customer back with the invoice id, receipt,
+// status, payment id and their signature. All take a key and secret (Basic auth).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,11 +33,13 @@ namespace StandIns
         public readonly Dictionary<string, JObject> Accounts = new Dictionary<string, JObject>();
         /// <summary>Payouts and payout links made, in order.</summary>
         public readonly List<JObject> Payouts = new List<JObject>(), PayoutLinks = new List<JObject>();
+        /// <summary>RazorpayX contacts and fund accounts by id; invoices made, by id.</summary>
+        public readonly Dictionary<string, JObject> Contacts = new Dictionary<string, JObject>(), FundAccounts = new Dictionary<string, JObject>(), Invoices = new Dictionary<string, JObject>();
 
         public static bool Asks(string path)
         {
             return path.EndsWith("/payment_links") || path.StartsWith("/i/") || path == "/accounts" || path.StartsWith("/accounts/acc_")
-                || path == "/payouts" || path == "/payout-links" || path == "/transactions";
+                || path == "/payouts" || path == "/payout-links" || path == "/transactions" || path == "/contacts" || path == "/fund_accounts" || path.TrimEnd('/') == "/invoices";
         }
 
         private static Reply Error(int status, string description)
@@ -77,7 +83,11 @@ namespace StandIns
                 string[] pair = auth.StartsWith("Basic ") ? Encoding.UTF8.GetString(Convert.FromBase64String(auth.Substring(6))).Split(new[] { ':' }, 2) : new string[0];
                 if (pair.Length != 2 || pair[0] == "" || pair[1] == "")
                     return Error(401, "The api key provided is invalid");
+                if (r.Path.TrimEnd('/') == "/invoices")
+                    return Invoice(r, pair[1]);
                 JObject body = string.IsNullOrWhiteSpace(r.Body) ? new JObject() : JObject.Parse(r.Body);
+                if (r.Path == "/contacts" || r.Path == "/fund_accounts")
+                    return r.Path == "/contacts" ? Contact(body) : FundAccount(body);
                 return r.Path.StartsWith("/accounts") ? Account(r, body) : Payout(r, body);
             }
             if (r.Path.StartsWith("/i/"))
@@ -90,12 +100,16 @@ namespace StandIns
                 string payment = Id("pay_");
                 link["status"] = "paid";
                 link["payment_id"] = payment;
-                string message = link["id"] + "|" + link["reference_id"] + "|paid|" + payment, signature;
+                bool invoice = (string)link["entity"] == "invoice";
+                string message = link["id"] + "|" + (invoice ? link["receipt"] : link["reference_id"]) + "|paid|" + payment, signature;
                 using (HMACSHA256 h = new HMACSHA256(Encoding.UTF8.GetBytes((string)link["secret"])))
                     signature = string.Concat(h.ComputeHash(Encoding.UTF8.GetBytes(message)).Select(b => b.ToString("x2")));
                 string callback = (string)link["callback_url"];
                 string location = callback + (callback.Contains("?") ? "&" : "?") + "razorpay_payment_id=" + payment + "&razorpay_payment_link_id=" + link["id"]
                     + "&razorpay_payment_link_reference_id=" + Uri.EscapeDataString((string)link["reference_id"] ?? "") + "&razorpay_payment_link_status=paid&razorpay_signature=" + signature;
+                if (invoice)
+                    location = callback + (callback.Contains("?") ? "&" : "?") + "razorpay_invoice_id=" + link["id"] + "&razorpay_invoice_receipt=" + Uri.EscapeDataString((string)link["receipt"] ?? "")
+                        + "&razorpay_invoice_status=paid&razorpay_payment_id=" + payment + "&razorpay_signature=" + signature;
                 return new Reply { Status = 302, ContentType = "text/plain", Body = location, Location = location };
             }
             return Error(404, "No such API " + r.Path);
@@ -188,6 +202,85 @@ namespace StandIns
             return sum % 10 == 0;
         }
 
+        private Reply Contact(JObject req)
+        {
+            if (string.IsNullOrWhiteSpace((string)req["name"]))
+                return Error(400, "The name field is required.");
+            if (!new[] { "vendor", "customer", "employee", "self" }.Contains((string)req["type"]))
+                return Error(400, "Invalid type: " + req["type"]);
+            if (!string.IsNullOrEmpty((string)req["email"]) && !Regex.IsMatch((string)req["email"], @"^[^@\s]+@[^@\s]+\.[^@\s]+$"))
+                return Error(400, "The email must be a valid email address.");
+            // The same contact made again is the one made before.
+            JObject made = Contacts.Values.FirstOrDefault(c => new[] { "name", "email", "contact", "type", "reference_id" }.All(f => (string)c[f] == (string)req[f]));
+            if (made == null)
+            {
+                made = new JObject { { "id", Id("cont_") }, { "entity", "contact" }, { "name", req["name"] }, { "contact", req["contact"] }, { "email", req["email"] }, { "type", req["type"] },
+                    { "reference_id", req["reference_id"] }, { "active", true }, { "created_at", DateTimeOffset.UtcNow.ToUnixTimeSeconds() } };
+                Contacts[(string)made["id"]] = made;
+            }
+            return Ok(made);
+        }
+
+        private Reply FundAccount(JObject req)
+        {
+            if (!Contacts.ContainsKey((string)req["contact_id"] ?? ""))
+                return Error(400, "The id provided does not exist");
+            Reply invalid = InvalidAccount(req);
+            if (invalid != null)
+                return invalid;
+            JObject made = (JObject)req.DeepClone();
+            made["id"] = Id("fa_");
+            made["entity"] = "fund_account";
+            made["active"] = true;
+            made["created_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            FundAccounts[(string)made["id"]] = made;
+            return Ok(made);
+        }
+
+        /// <summary>A fund account's bank account (IFSC, account number) or card (a number passing Luhn's check), or why not.</summary>
+        private static Reply InvalidAccount(JObject fund)
+        {
+            string kind = (string)fund["account_type"];
+            if (kind == "bank_account")
+            {
+                if (!Regex.IsMatch((string)fund.SelectToken("bank_account.ifsc") ?? "", "^[A-Z]{4}0[A-Z0-9]{6}$"))
+                    return Error(400, "The ifsc field is invalid.");
+                if (!Regex.IsMatch((string)fund.SelectToken("bank_account.account_number") ?? "", "^[A-Za-z0-9]{5,35}$"))
+                    return Error(400, "The account number field is invalid.");
+            }
+            else if (kind != "card" || !Regex.IsMatch((string)fund.SelectToken("card.number") ?? "", "^[0-9]{12,19}$") || !Luhn((string)fund.SelectToken("card.number")))
+                return Error(400, "The card number is invalid.");
+            return null;
+        }
+
+        private Reply Invoice(Received r, string secret)
+        {
+            Dictionary<string, string> form = (r.Body ?? "").Split('&').Where(p => p.Contains("="))
+                .ToDictionary(p => Uri.UnescapeDataString(p.Substring(0, p.IndexOf('=')).Replace('+', ' ')), p => Uri.UnescapeDataString(p.Substring(p.IndexOf('=') + 1).Replace('+', ' ')));
+            Func<string, string> get = name => form.ContainsKey(name) ? form[name] : null;
+            long amount;
+            if (r.Method != "POST")
+                return Error(404, "No such API " + r.Path);
+            if (!new[] { "invoice", "link" }.Contains(get("type")))
+                return Error(400, "The type field is invalid.");
+            if (!long.TryParse(get("amount"), out amount) || amount < 100)
+                return Error(400, "The amount must be atleast INR 1.00");
+            if (string.IsNullOrWhiteSpace(get("description")))
+                return Error(400, "The description field is required.");
+            string code = Id("").Substring(0, 8), id = Id("inv_");
+            JObject invoice = new JObject
+            {
+                { "id", id }, { "entity", "invoice" }, { "type", get("type") }, { "receipt", get("receipt") }, { "order_id", Id("order_") }, { "status", "issued" }, { "amount", amount },
+                { "currency", "INR" }, { "description", get("description") }, { "callback_url", get("callback_url") }, { "callback_method", get("callback_method") },
+                { "short_url", "http://" + r.Headers["Host"] + "/i/" + code }, { "created_at", DateTimeOffset.UtcNow.ToUnixTimeSeconds() }
+            };
+            Invoices[id] = invoice;
+            JObject answer = (JObject)invoice.DeepClone();
+            Links[code] = invoice;
+            invoice["secret"] = secret;
+            return Ok(answer);
+        }
+
         private Reply Payout(Received r, JObject req)
         {
             if (r.Path == "/transactions")
@@ -213,7 +306,15 @@ namespace StandIns
             long amount = (long?)req["amount"] ?? 0;
             if (amount < 100)
                 return Error(400, "Minimum transaction amount should be 100 paise");
-            JObject contact = req["contact"] as JObject;
+            JObject contact = req["contact"] as JObject, fund = req["fund_account"] as JObject ?? new JObject(), known = null;
+            // A payout to a fund account made before names it by its id.
+            if (req["fund_account_id"] != null && !FundAccounts.TryGetValue((string)req["fund_account_id"], out known))
+                return Error(400, "The id provided does not exist");
+            if (known != null)
+            {
+                fund = known;
+                contact = Contacts[(string)known["contact_id"]];
+            }
             if (contact == null || string.IsNullOrWhiteSpace((string)contact["name"]))
                 return Error(400, "The contact name field is required.");
             if (r.Path == "/payout-links")
@@ -231,21 +332,13 @@ namespace StandIns
             }
             if (!new[] { "NEFT", "RTGS", "IMPS", "UPI" }.Contains((string)req["mode"]))
                 return Error(400, "The mode field is invalid.");
-            JObject fund = req["fund_account"] as JObject ?? new JObject();
-            string kind = (string)fund["account_type"];
-            if (kind == "bank_account")
-            {
-                if (!Regex.IsMatch((string)fund.SelectToken("bank_account.ifsc") ?? "", "^[A-Z]{4}0[A-Z0-9]{6}$"))
-                    return Error(400, "The ifsc field is invalid.");
-                if (!Regex.IsMatch((string)fund.SelectToken("bank_account.account_number") ?? "", "^[A-Za-z0-9]{5,35}$"))
-                    return Error(400, "The account number field is invalid.");
-            }
-            else if (kind != "card" || !Regex.IsMatch((string)fund.SelectToken("card.number") ?? "", "^[0-9]{12,19}$") || !Luhn((string)fund.SelectToken("card.number")))
-                return Error(400, "The card number is invalid.");
+            Reply invalid = InvalidAccount(fund);
+            if (invalid != null)
+                return invalid;
             JObject payout = (JObject)req.DeepClone();
             payout["id"] = Id("pout_");
             payout["entity"] = "payout";
-            payout["fund_account_id"] = "fa_" + string.Concat(new SHA1Managed().ComputeHash(Encoding.UTF8.GetBytes(fund.ToString(Formatting.None))).Take(7).Select(b => b.ToString("x2")));
+            payout["fund_account_id"] = known != null ? (string)known["id"] : "fa_" + string.Concat(new SHA1Managed().ComputeHash(Encoding.UTF8.GetBytes(fund.ToString(Formatting.None))).Take(7).Select(b => b.ToString("x2")));
             payout["status"] = "processing";
             payout["failure_reason"] = null;
             payout["created_at"] = DateTimeOffset.UtcNow.ToUnixTimeSeconds();

@@ -3,7 +3,10 @@
 // created within the period, as Shopify lists them ({"orders": [...]} with id, order_number, created_at, email,
 // gateway, line_items with sku, name, quantity, price, total_discount); a wrong token is refused. The app's install:
 // POST http://<shop>/admin/oauth/access_token?client_id=..&client_secret=..&code=.. exchanges the code the store gave
-// the app (once, with the app's key and secret) for the store's access token ({"access_token", "scope"}).
+// the app (once, with the app's key and secret) for the store's access token ({"access_token", "scope"}). Before it,
+// GET http://<shop>/admin/oauth/authorize?client_id=..&scope=..&redirect_uri=..&state=.. shows the store's owner the
+// app (a client id Shopify knows) asking for the scopes; approving it (the page's link) sends the owner to the
+// redirect URI with a new install code, the shop, the state, a timestamp and their HMAC-SHA256 with the app's secret.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -26,6 +29,10 @@ namespace StandIns
 
         /// <summary>Stores by the host name a request is sent to (the shop's name).</summary>
         public readonly Dictionary<string, Store> Stores = new Dictionary<string, Store>();
+        /// <summary>The apps Shopify knows: API key (client id) to secret.</summary>
+        public readonly Dictionary<string, string> Apps = new Dictionary<string, string>();
+        /// <summary>The approval link of each store's latest authorize request (what its owner clicks), by shop.</summary>
+        public readonly Dictionary<string, string> Approvals = new Dictionary<string, string>();
 
         private static Dictionary<string, string> Query(Received r)
         {
@@ -49,6 +56,27 @@ namespace StandIns
                 return new Reply { Status = 400, Body = JsonConvert.SerializeObject(new { error = "invalid_request", error_description = "The authorization code was not found or was already used" }) };
             store.InstallCode = null;
             return new Reply { Body = JsonConvert.SerializeObject(new { access_token = store.AccessToken, scope = "write_products,read_products,read_customers" }) };
+        }
+
+        /// <summary>The app's install asked of a store: the page its owner approves it on (the link back to the app with the install code).</summary>
+        public Reply Authorize(Received r)
+        {
+            Store store;
+            Dictionary<string, string> q = Query(r);
+            string shop = r.Headers["Host"] ?? "", id, secret, redirect;
+            if (!Stores.TryGetValue(shop, out store))
+                return new Reply { Status = 404, ContentType = "text/plain", Body = "There is no store at " + shop };
+            if (!q.TryGetValue("client_id", out id) || !Apps.TryGetValue(id, out secret))
+                return new Reply { Status = 400, ContentType = "text/plain", Body = "Oauth error invalid_request: The client_id is invalid" };
+            if (!q.TryGetValue("redirect_uri", out redirect) || !Uri.IsWellFormedUriString(redirect, UriKind.Absolute) || !q.ContainsKey("scope"))
+                return new Reply { Status = 400, ContentType = "text/plain", Body = "Oauth error invalid_request: The redirect_uri and scope are required" };
+            store.InstallCode = Guid.NewGuid().ToString("N");
+            string back = "code=" + store.InstallCode + "&shop=" + Uri.EscapeDataString(shop) + "&state=" + Uri.EscapeDataString(q.ContainsKey("state") ? q["state"] : "")
+                + "&timestamp=" + DateTimeOffset.UtcNow.ToUnixTimeSeconds(), hmac;
+            using (System.Security.Cryptography.HMACSHA256 h = new System.Security.Cryptography.HMACSHA256(Encoding.UTF8.GetBytes(secret)))
+                hmac = string.Concat(h.ComputeHash(Encoding.UTF8.GetBytes(back)).Select(b => b.ToString("x2")));
+            Approvals[shop] = redirect + (redirect.Contains("?") ? "&" : "?") + back + "&hmac=" + hmac;
+            return new Reply { ContentType = "text/html", Body = "<html><body><p>Install app " + id + " on " + shop + "? It asks to " + q["scope"] + ".</p><a href=\"" + Approvals[shop] + "\">Install app</a></body></html>" };
         }
 
         public Reply Handle(Received r)

@@ -45,11 +45,16 @@ namespace StandIns
         public readonly MobikwikStandIn Mobikwik = new MobikwikStandIn();
         public readonly OneAssistStandIn OneAssist = new OneAssistStandIn();
         public readonly PaytmEdcStandIn PaytmEdc = new PaytmEdcStandIn();
+        public readonly PineLabStandIn PineLab = new PineLabStandIn();
+        public readonly ShopseStandIn Shopse = new ShopseStandIn();
+        public readonly TradeIndiaStandIn TradeIndia = new TradeIndiaStandIn();
+        public readonly AmazonMwsStandIn AmazonMws;
         private readonly TextWriter log;
 
         public StandInRouter(TextWriter log)
         {
             this.log = log;
+            AmazonMws = new AmazonMwsStandIn(AmazonOrders.Sellers);
             Gsp.Notify = text => Write(text);
             ExpressTds.Notify = text => Write(text);
             ExpressGst.Notify = text => Write(text);
@@ -128,6 +133,13 @@ namespace StandIns
                 return Shopify.Handle(r);
             if (r.Path.TrimEnd('/') == "/admin/oauth/access_token")
                 return Shopify.AccessToken(r);
+            if (r.Path == "/admin/oauth/authorize")
+            {
+                Reply asked = Shopify.Authorize(r);
+                if (asked.Status == 200)
+                    Write("Shopify asks the owner of " + r.Headers["Host"] + " to install the app; approving it opens " + Shopify.Approvals[r.Headers["Host"]]);
+                return asked;
+            }
             if (r.Path.StartsWith("/api/v3/"))
                 return ZohoBooks.Handle(r);
             if (EasyEcomStandIn.Asks(r.Path))
@@ -138,6 +150,14 @@ namespace StandIns
                 return AmazonReports.Handle(r);
             if (r.Path == "/Orders/2013-09-01")
                 return AmazonOrders.Handle(r);
+            if (AmazonMwsStandIn.Asks(r.Path))
+                return AmazonMws.Handle(r);
+            if (PineLabStandIn.Asks(r.Path))
+                return PineLab.Handle(r);
+            if (ShopseStandIn.Asks(r.Path))
+                return Shopse.Handle(r);
+            if (r.Path == "/utils/my_inquiry.html")
+                return TradeIndia.Handle(r);
             if (r.Path.StartsWith("/payments/v1/") || r.Path == "/accounts/v1/statement")
                 return Hsbc.Handle(r);
             if (r.Path == "/link/create" || r.Path.EndsWith("/link/fetchTransaction") || r.Path == "/paymentservices/qr/create" || r.Path == "/v3/order/status")
