@@ -259,6 +259,8 @@ namespace ABServer
                     SetItemInfoForDisplay(apiData, item_detail, null, vtype, Guid.Empty, DocumentText(doc, "vdate"), DocumentText(doc, "party"));
                 }
             }
+            FieldInfo fTenders = typeof(T).GetField("tender_detail");
+            if (fTenders != null && fTenders.FieldType == typeof(List<AbITenderDetail>)) fTenders.SetValue(doc, DisplayTenderDetail(apiData, id));
             if (typeof(T).GetField("document_extin") != null || typeof(T).GetField("logistic") != null)
             {
                 DisplayDocumentExtin(apiData, id, DocumentField(doc, "document_extin") as AbIDocumentExtin, DocumentField(doc, "logistic") as AbILogistic,
@@ -339,6 +341,26 @@ namespace ABServer
                     num = ABConvert.ToInt32(r["num"])
                 }).ToList();
             }
+        }
+
+        /// <summary>
+        /// The tenders a POS bill was paid by (et_tender, as SaveTenderDetail keeps them), with
+        /// their tender type's name and kind.
+        /// </summary>
+        private static List<AbITenderDetail> DisplayTenderDetail(APIExtendedData apiData, string vid)
+        {
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select t.*, x.name as tender_name, x.type, (select b.name from mst_bank b where b.id = t.bank_id) as bank_name, " +
+                " (select o.vno from tr_order o where o.id = t.advance_order_id) as advance_order_name from et_tender t left outer join mst_tender_type x on x.id = t.tender_id " +
+                " where t.company_id = @1 and t.vid = @2", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid));
+            List<AbITenderDetail> tenders = new List<AbITenderDetail>();
+            foreach (DataRow r in ABConvert.IsEmptyDataSet(ds) ? new DataRow[0] : ds.Tables[0].Rows.Cast<DataRow>().ToArray())
+            {
+                AbITenderDetail t = new AbITenderDetail();
+                ColumnsToRecord(r, "", t);
+                tenders.Add(t);
+            }
+            return tenders;
         }
 
         /// <summary>

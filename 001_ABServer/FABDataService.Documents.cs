@@ -390,20 +390,23 @@ namespace ABServer
         #region POS
 
         /// <summary>
-        /// A POS sale (kept with the invoices): stock issued, the bill posted, and the tenders it
-        /// was paid by (cash, card, ...) which must cover the bill.
+        /// A POS sale (kept with the invoices): stock issued, the bill posted, the tenders it was
+        /// paid by (cash, card, an order's advance, ...; what they leave is owed by the customer),
+        /// and the loyalty points the customer's card earns on it and the bill redeems.
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_POSInvoice(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, AbIPOSInvoice invoice)
         {
             if (invoice == null) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : invoice");
-            double bill = invoice.document_billing_charges == null ? 0 : invoice.document_billing_charges.bill_amount;
-            double tendered = (invoice.tender_detail ?? new List<AbITenderDetail>()).Where(x => x != null).Sum(x => x.amount);
-            if ((invoice.tender_detail ?? new List<AbITenderDetail>()).Count > 0 && Math.Round(tendered, 2) < Math.Round(bill, 2))
-            {
-                return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Tendered " + Math.Round(tendered, 2) + " does not cover the bill " + Math.Round(bill, 2));
-            }
             return SaveRecordDocument(apiData, VType, is_new_mode, invoice, "tr_invoice", "tr_invoice_detail", DocumentPostings.Stock | DocumentPostings.Finance,
-                (vid, approval_status, lst) => SaveTenderDetail(apiData, vid, invoice.pos_party == null ? "" : invoice.pos_party.id, is_new_mode, VType, invoice.tender_detail, lst));
+                (vid, approval_status, lst) =>
+                {
+                    string error;
+                    DataSet card = GetMiscParam(apiData, "select c.loyalty_card_type_id, l.per_amount, l.no_of_point, l.calculate_on, l.minimum_redeem_points from (select 1 as one) z " +
+                        " left outer join mst_pos_customer c on c.id = @1 left outer join mst_loyalty_card l on l.id = c.loyalty_card_type_id", DatabaseType.Online, out error,
+                        new QueryParamML(ParamTypeML.Guid, invoice.pos_party == null ? "" : invoice.pos_party.id));
+                    if (!ABConvert.IsEmptyDataSet(card)) for (int earn_redeem = 0; earn_redeem < 2; earn_redeem++) SaveLoyaltyPoints(apiData, VType, invoice, earn_redeem, card.Tables[0].Rows[0], lst);
+                    return SaveTenderDetail(apiData, vid, invoice.pos_party == null ? "" : invoice.pos_party.id, is_new_mode, VType, invoice.tender_detail, lst);
+                });
         }
 
         /// <summary>An alteration taken in at the counter (tr_pos_alteration_order).</summary>

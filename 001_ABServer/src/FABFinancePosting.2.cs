@@ -67,8 +67,9 @@ namespace ABServer
                     amount -= ABConvert.ToDocumentCurrency(detail.other_cess_amount, invoice.conversion_rate);
                 }
             }
-            // The promo discount value is added back to the line amount here.
-            amount += detail.promo_discount_value;
+            // The promo (or coupon) discount lowers the line, as it lowers the bill (BillCalulation):
+            // the sales ledger takes what the customer is billed.
+            amount += detail.amount > 0 ? -Math.Abs(detail.promo_discount_value) : Math.Abs(detail.promo_discount_value);
             // For these purchase-side documents, when the item has gst_input_not_applicable set,
             // the taxes are added to the line amount and so land on the sales or purchase ledger.
             // Under inclusive tax this cancels the deduction made above.
