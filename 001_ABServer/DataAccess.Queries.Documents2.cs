@@ -466,11 +466,11 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.SaveTDSReturnID, new Query(InsertText("log_tds_return",
                 "id, updated_at, enterprise_id, company_id, deductor_id, return_year, quarter, form_type, return_id")));
             // The sales rate of a barcode (@8, or all of the item with the attributes @3..@5 pasted
-            // in) set to @10.
+            // in) set to @10, and of the stock lines it came in on (their labels print it).
             string attributes = string.Join(" ", Enumerable.Range(1, 5).Select(i => " and ifnull(nullif(attrib_id_" + i + ", ''), '" + NoId + "') = '@" + (i + 2) + "'"));
-            m_ListSetSubQuery.Add(SetQuerySubType.UpdateBarcodeRate, new Query(
-                "update et_barcode set sales_rate = @10, sync_state = 0 where enterprise_id = @0 and company_id = @1 and item_id = @2 " + attributes +
-                " and (ifnull(@8, '') = '' or barcode = @8)"));
+            string barcodes = " where enterprise_id = @0 and company_id = @1 and item_id = @2 " + attributes + " and (ifnull(@8, '') = '' or barcode = @8)";
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateBarcodeRate, new Query("update et_barcode set sales_rate = @10, sync_state = 0" + barcodes +
+                "; update et_stock set sales_rate = @10, sync_state = 0 where company_id = @1 and detail_id in (select detail_id from et_barcode" + barcodes + ")"));
             m_ListSetSubQuery.Add(SetQuerySubType.LogBarcodeRate, new Query(InsertText("log_barcode_rate", BarcodeRateLogColumns)));
             // Rates of an item (@0) a sale set when rates follow the markup.
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateMarkupBasedSalesRate, new Query(

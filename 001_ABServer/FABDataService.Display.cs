@@ -26,10 +26,12 @@ namespace ABServer
         private static readonly Type[] LineSkipTypes = { typeof(AbAttachment), typeof(AbIIDValue), typeof(AbIFLName), typeof(string) };
 
         /// <summary>
-        /// The list field of a document that holds its lines.
+        /// The list field of a document that holds its lines: its item_detail where it has one (a
+        /// production lists its finished barcodes first), else its first list of a line class.
         /// </summary>
         private static FieldInfo DocumentLineField(Type t)
         {
+            if (t.GetField("item_detail") != null && t.GetField("item_detail").FieldType == typeof(List<AbItemDetail>)) return t.GetField("item_detail");
             foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (!f.FieldType.IsGenericType || f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) continue;

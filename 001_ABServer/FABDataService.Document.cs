@@ -643,6 +643,8 @@ namespace ABServer
             {
                 if (row == null || row.item == null) continue;
                 AbReceiptIssue ri_tag = IsIssue(VType, row) ? AbReceiptIssue.Issue : AbReceiptIssue.Receipt;
+                // A line of negative quantity (goods taken back on a bill) moves its barcodes the other way.
+                if (row.qty < 0) ri_tag = ABConvertBusiness.ReverseReceiptIssue(ri_tag);
                 List<AbIBarcode> barcodes = (row.barcode_details ?? new List<AbIBarcode>()).Where(b => b != null && !string.IsNullOrWhiteSpace(b.barcode)).ToList();
                 if (barcodes.Count == 0 && !string.IsNullOrWhiteSpace(row.line_level_barcode))
                 {
@@ -716,7 +718,7 @@ namespace ABServer
             Dictionary<string, double> wanted = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
             foreach (AbItemDetail row in item_detail)
             {
-                if (row == null || !IsIssue(VType, row)) continue;
+                if (row == null || !IsIssue(VType, row) || row.qty < 0) continue;
                 foreach (AbIBarcode b in (row.barcode_details ?? new List<AbIBarcode>()).Where(x => x != null && !string.IsNullOrWhiteSpace(x.barcode)))
                 {
                     wanted[b.barcode.Trim()] = (wanted.ContainsKey(b.barcode.Trim()) ? wanted[b.barcode.Trim()] : 0) + Math.Abs(b.qty);

@@ -343,6 +343,9 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Production floor cannot be left blank");
             }
+            // An empty warehouse falls back to the company default, as in material adjustment.
+            if (info != null && (info.warehouse == null || ABConvert.ToGuid(info.warehouse.id) == Guid.Empty))
+                info.warehouse = new AbIIDValue(ServerStatic.GetCompanyGeneralSetup(apiData).company_default_warehouse_id, "");
             return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_production_floor_material", "tr_production_floor_material_detail", DocumentPostings.Stock | DocumentPostings.Finance);
         }
 

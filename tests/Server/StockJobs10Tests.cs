@@ -72,6 +72,64 @@ namespace Tests.Server
             Assert.Equal(920.0, (double)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=")).Single(c => (string)c["ID"] == customer)["balance"]);
         }
 
+        [Fact]
+        public void A_production_shows_its_material_lines_and_a_process_issue_takes_them_from_the_default_warehouse()
+        {
+            string cloth = Item("Cloth"), buttons = Item("Button"), bag = Item("Bag"), production = NewId();
+            Purchase(cloth, 10);
+            Purchase(buttons, 10);
+            company.CallOk("ABDataService", "SaveUpdate_BOMBasedProduction?vtype=BomProduction&is_new_mode=true", new JObject
+            {
+                ["id"] = production, ["vdate"] = today, ["location"] = Id(location), ["finish_item"] = Id(bag), ["finish_produced_qty"] = 3,
+                ["finish_warehouse"] = Id(warehouse), ["rm_warehouse"] = Id(warehouse), ["item_detail"] = new JArray(Line(cloth, 2, 50), Line(buttons, 4, 2)),
+            });
+            JToken lines = JObject.Parse(company.CallOk("ABDataService", "Display_BOMBasedProduction?vtype=BomProduction&id=" + production))["item_detail"];
+            Assert.Equal(new[] { cloth + ":2", buttons + ":4" }.OrderBy(l => l), lines.Select(l => (string)l["item"]["id"] + ":" + (double)l["qty"]).OrderBy(l => l));
+
+            // Two bags made now take two more cloths and four buttons to the floor, from the company's default warehouse.
+            company.CallOk("ABDataService", "SaveUpdate_ProductionFloor?is_new_mode=true", new JObject { ["id"] = NewId(), ["name"] = "Floor " + production.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_BillOfMaterial?is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["name"] = "Bag " + production.Substring(0, 6), ["finish_item"] = Id(bag), ["finish_qty"] = 1,
+                ["rm_detail"] = new JArray(new JObject { ["rm_item"] = Id(cloth), ["rm_qty"] = 1 }, new JObject { ["rm_item"] = Id(buttons), ["rm_qty"] = 2 }),
+            });
+            company.CallOk("ABDataService", "SaveProcessIssueRequest?for_date=" + today + "&category_id=", new JArray(new JObject { ["child_item"] = Id(bag), ["qty"] = 2, ["produced_now"] = 2 }));
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + location + "&warehouse_id=" + warehouse));
+            Assert.Equal("6|2", (double)listed.Single(i => (string)i["ID"] == cloth)["balance"] + "|" + (double)listed.Single(i => (string)i["ID"] == buttons)["balance"]);
+            Assert.Equal("0", company.Scalar("select count(*) from et_stock_balance where item_id in ('" + cloth + "', '" + buttons + "') and warehouse_id is null"));
+        }
+
+        [Fact]
+        public void A_barcode_taken_back_at_the_counter_is_in_stock_again_and_its_label_prints_its_new_rate()
+        {
+            string kurti = Item("Kurti"), barcode = "KUR-" + NewId().Substring(0, 6), customer = PosCustomer();
+            JObject bought = Line(kurti, 4, 900);
+            bought["line_level_barcode"] = bought["barcode"] = barcode;
+            bought["sales_rate"] = 1499;
+            Purchase(kurti, 4, bought);
+            JObject sold = Line(kurti, 2, 1499);
+            sold["line_level_barcode"] = barcode;
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", PosBill(customer, sold));
+            JObject back = Line(kurti, -1, 1499);
+            back["line_level_barcode"] = barcode;
+            back["sales_return"] = (int)ABPOSSalesReturn.Return;
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", PosBill(customer, back));
+            JToken balance = JArray.Parse(company.CallOk("ABDataService", "GetBarcodeBalance?item_ids=" + kurti + "&vid=&location_id=" + location + "&warehouse_id=" + warehouse)).Single();
+            Assert.Equal(barcode + "|3", (string)balance["barcode"] + "|" + (double)balance["balance"]);
+
+            company.CallOk("ABDataService", "UpdateBarcodeRate", new JArray(new JObject
+            {
+                ["item_id"] = kurti, ["barcode"] = barcode, ["sales_rate"] = 1499, ["new_sales_rate"] = 1299,
+                ["attrib_id_1"] = "", ["attrib_id_2"] = "", ["attrib_id_3"] = "", ["attrib_id_4"] = "", ["attrib_id_5"] = "",
+            }));
+            JObject labels = JObject.Parse(company.CallOk("ABDataService", "GetBarcodePrintData", new JObject
+            {
+                ["voucher_type"] = (int)AbMenuMaster.PurchaseInvoice, ["barcode_type"] = (int)AbBarcodeTypeNew.DEFAULT, ["format_id"] = "",
+                ["detail"] = new JArray(new JObject { ["id"] = bought["id"], ["nos"] = 1 }),
+            }));
+            Assert.Equal(1299.0, (double)labels["MainData"].Single()["sales_rate"]);
+        }
+
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
         private string Postings(string vid)
         {
