@@ -503,12 +503,15 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_GSTAdjustmentVoucher, new Query(DisplayText("tr_gst_adjustment", "branch_id", extra: gst_rows)
                 .Replace(" where h.enterprise_id", gst_joins + " where h.enterprise_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_InvnetoryToAsset, new Query(DisplayText("tr_inventory_to_asset", "branch_id, warehouse_id, inventory_item_id, asset_item_id",
-                "tr_inventory_to_asset_detail", InvToAssetLineColumns, extra: ", det.asset_no as det_vno, det.asset_num as det_num, det.asset_prefix as det_prefix")));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetToInventory, new Query(DisplayText("tr_asset_to_inventory", "branch_id, warehouse_id, asset_item_id, inventory_item_id")));
+                "tr_inventory_to_asset_detail", InvToAssetLineColumns, extra: ", det.asset_no as det_vno, det.asset_num as det_num, det.asset_prefix as det_prefix")
+                .Replace("mst_item_attributes", "mst_fixed_asset_attributes")));
+            // An asset's attributes are fixed asset attributes (as its holder rows keep them).
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetToInventory, new Query(DisplayText("tr_asset_to_inventory", "branch_id, warehouse_id, asset_item_id, inventory_item_id",
+                extra: string.Concat(Enumerable.Range(1, 5).Select(i => ", (select x.name from mst_fixed_asset_attributes x where x.id = h.from_attribute" + i + "_id) as from_attribute" + i + "_name")))));
             // The others kept field by field.
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationOrder, new Query(DisplayText("tr_pos_alteration_order", "branch_id, counter_id, pos_party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationDelivery, new Query(DisplayText("tr_pos_alteration_delivery", "branch_id, counter_id, pos_party_id")));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_POSPaymentReceipt, new Query(DisplayText("tr_pos_payment", "branch_id, party_id, pos_party_id, bank_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_POSPaymentReceipt, new Query(DisplayText("tr_pos_payment", "branch_id, party_id, pos_party_id, bank_id, contra_gl_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranchFundTransfer, new Query(DisplayText("tr_interbranch_fund_transfer", "branch_id, party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id, asset_item_id")));
             const string SimpleLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, item_id, qty, rate, amount, remark";

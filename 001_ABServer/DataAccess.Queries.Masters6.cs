@@ -62,7 +62,7 @@ namespace ABServer
 
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayWorkProjectStage, new Query(
                 "select s.id, s.name, s.code, s.inactive, s.project_id, (select p.name from mst_work_project p where p.id = s.project_id) as project_name, s.category_id, " +
-                " (select c.name from mst_common c where c.id = s.category_id) as category_name, s.sequence from mst_work_project_stage s " +
+                " (select c.name from mst_work_project_stage c where c.id = s.category_id) as category_name, s.sequence from mst_work_project_stage s " +
                 " where s.enterprise_id = @0 and s.company_id = @1 and s.id = @2"));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_WorkProjectStage, new Query(
                 "select p.id, p.code, p.name, (select w.name from mst_work_project w where w.id = p.project_id) as project_name, p.sequence, p.inactive, p.updated_at " +

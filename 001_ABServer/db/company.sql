@@ -90,6 +90,7 @@ CREATE TABLE ent_user (
   otp_based_login int NOT NULL DEFAULT 0,
   user_signature longblob NULL,
   reporting_to_id char(36) NULL,
+  alias varchar(10) NULL,
   full_name varchar(101) AS (concat_ws(' ', first_name, last_name)) VIRTUAL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_ent_user_enterprise (enterprise_id)

@@ -73,6 +73,23 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_POS_bill_packed_for_dispatch_is_batched_under_the_packers_alias()
+        {
+            string shirt = Item("Shirt");
+            Purchase(shirt, 5);
+            JObject bill = PosBill(PosCustomer(), Line(shirt, 1, 300));
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
+            // No operation sets a user's alias; the packer's is written by hand.
+            company.Scalar("update ent_user set alias = 'RK' where id = '" + company.LoggedIn["user_id"] + "'");
+            company.CallOk("ABDataService", "UpdatePOSInvoicePackingDetail", new JArray(new JObject
+            {
+                ["vid"] = bill["id"], ["detail_id"] = bill["item_detail"][0]["id"], ["item"] = Id(shirt), ["qty"] = 1, ["batch_prefix"] = "PK", ["dispatch_date"] = today,
+                ["transporter"] = new JObject(),
+            }));
+            Assert.StartsWith("RKPK", company.Scalar("select batch_no from tr_invoice_dispatch where vid = '" + bill["id"] + "'"));
+        }
+
+        [Fact]
         public void A_production_shows_its_material_lines_and_a_process_issue_takes_them_from_the_default_warehouse()
         {
             string cloth = Item("Cloth"), buttons = Item("Button"), bag = Item("Bag"), production = NewId();
@@ -128,6 +145,52 @@ namespace Tests.Server
                 ["detail"] = new JArray(new JObject { ["id"] = bought["id"], ["nos"] = 1 }),
             }));
             Assert.Equal(1299.0, (double)labels["MainData"].Single()["sales_rate"]);
+        }
+
+        [Fact]
+        public void Displays_name_the_ledger_stage_and_asset_attributes_their_ids_point_at()
+        {
+            // A POS receipt's cash ledger.
+            string customer = PosCustomer();
+            string receipt = (string)company.Call("ABDataService", "SaveUpdate_POSPaymentReceipt?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["location"] = Id(location), ["pos_party"] = Id(customer), ["amount"] = 50,
+                ["contra_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash' limit 1")),
+                ["party"] = Id(company.Scalar("select party_id from mst_pos_counter where id = '" + counter + "'")),
+            })["IDValue"];
+            Assert.Equal("Cash", (string)JObject.Parse(company.CallOk("ABDataService", "Display_POSPaymentReceipt?id=" + receipt))["contra_gl"]["name"]);
+
+            // A project stage under another stage as its category.
+            string project = NewId(), civil = NewId(), footing = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_WorkProject?is_new_mode=true", new JObject { ["id"] = project, ["name"] = "Bridge " + project.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_WorkProjectStage?is_new_mode=true", new JObject { ["id"] = civil, ["name"] = "Civil", ["project"] = Id(project), ["sequence"] = 1 });
+            company.CallOk("ABDataService", "SaveUpdate_WorkProjectStage?is_new_mode=true", new JObject
+            {
+                ["id"] = footing, ["name"] = "Footing", ["project"] = Id(project), ["sequence"] = 2, ["category"] = Id(civil),
+            });
+            Assert.Equal("Civil", (string)JObject.Parse(company.CallOk("ABDataService", "Display_WorkProjectStage?id=" + footing))["category"]["name"]);
+
+            // An asset made from stock and taken back, in the attribute it was given.
+            string laptop = Item("Laptop"), asset_item = NewId(), attribute = NewId(), to_asset = NewId(), to_stock = NewId();
+            Purchase(laptop, 1);
+            company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject
+            {
+                ["id"] = asset_item, ["name"] = "Laptop asset " + asset_item.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_FixedAssetAttribute?is_new_mode=true", new JObject { ["id"] = attribute, ["name"] = "Desk " + attribute.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_InventoryToAsset?is_new_mode=true", new JObject
+            {
+                ["id"] = to_asset, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["inventory_item"] = Id(laptop), ["asset_item"] = Id(asset_item),
+                ["quantity"] = 1, ["cost"] = 500, ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["asset_no"] = new JObject { ["vno"] = "0001", ["num"] = 1 }, ["attribute1"] = Id(attribute) }),
+            });
+            Assert.Equal("Desk " + attribute.Substring(0, 6), (string)JObject.Parse(company.CallOk("ABDataService", "Display_InventoryToAsset?id=" + to_asset))["detail"].Single()["attribute1"]["name"]);
+            company.CallOk("ABDataService", "SaveUpdate_AssetToInventory?is_new_mode=true", new JObject
+            {
+                ["id"] = to_stock, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["asset_item"] = Id(asset_item), ["asset_no"] = "0001",
+                ["inventory_item"] = Id(laptop), ["from_attribute1"] = Id(attribute),
+            });
+            Assert.Equal("Desk " + attribute.Substring(0, 6), (string)JObject.Parse(company.CallOk("ABDataService", "Display_AssetToInventory?id=" + to_stock))["from_attribute1"]["name"]);
         }
 
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
