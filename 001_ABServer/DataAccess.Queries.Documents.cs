@@ -478,7 +478,10 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_PaymentVoucher, new Query(DisplayText("tr_cash_bank", "branch_id, category_id, tender_id", "tr_cash_bank_detail", LedgerLineColumns)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_ExpenseJournalVoucher, new Query(DisplayText("tr_expense_journal", "branch_id, category_id, party_id, tax_code_id, item_id, tds_gl_id",
                 "tr_expense_journal_detail", LedgerLineColumns, false, ", h.tds_amount as tds_tds_amount", "tds_gl_id, tds_section_id, tds_rate, tds_amount")));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_TransferJournalVoucher, new Query(DisplayText("tr_transfer_journal", "branch_id, category_id, from_tender_id, to_tender_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_TransferJournalVoucher, new Query(DisplayText("tr_transfer_journal", "branch_id, category_id", extra:
+                // A tender is a tender type or a cash/bank ledger itself (TransferPosting posts either).
+                string.Concat(new[] { "from", "to" }.Select(t => ", ifnull((select x.name from mst_tender_type x where x.id = h." + t + "_tender_id), " +
+                    " (select x.name from mst_ledger x where x.id = h." + t + "_tender_id)) as " + t + "_tender_name")))));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_GSTITCReverse, new Query(DisplayText("tr_gst_itc_reverse", "branch_id, debit_ledger_id, int_expense_debit_gl_id, int_payable_credit_gl_id")));
             // A party payment with the bills it settled as its lines (the amount settled as
             // adjust_now, the bill's own amount beside it).
@@ -512,7 +515,10 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationOrder, new Query(DisplayText("tr_pos_alteration_order", "branch_id, counter_id, pos_party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationDelivery, new Query(DisplayText("tr_pos_alteration_delivery", "branch_id, counter_id, pos_party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSPaymentReceipt, new Query(DisplayText("tr_pos_payment", "branch_id, party_id, pos_party_id, bank_id, contra_gl_id")));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranchFundTransfer, new Query(DisplayText("tr_interbranch_fund_transfer", "branch_id, party_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranchFundTransfer, new Query(DisplayText("tr_interbranch_fund_transfer", "branch_id, party_id",
+                // Its ledger lines are kept only as its postings (one a line, detail_id the line).
+                "(select t.detail_id as id, t.company_id, t.vid, t.gl_id, t.party_id, t.debit_credit, t.amount as amount_lc, t.cur_amount as amount_fc, t.conv_rate as conversion_rate, " +
+                " t.currency_code, t.remark from et_transaction_master t)", "id, company_id, vid, gl_id, party_id, debit_credit, amount_lc, amount_fc, conversion_rate, currency_code, remark")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id, asset_item_id")));
             const string SimpleLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, item_id, qty, rate, amount, remark";
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MarketPlacePayment, new Query(DisplayText("tr_market_place_payment", "branch_id, party_id, cash_bank_gl_id",

@@ -349,7 +349,9 @@ namespace ABServer
         /// <summary>A cheque that came back unpaid: its entries turned round (tr_cheque_return and its ledger lines).</summary>
         internal static ABServiceRetObject SaveUpdate_ChequeReturn(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, AbChequeReturnInfo info)
         {
-            return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_cheque_return", "tr_cheque_return_detail", DocumentPostings.Finance);
+            // Its party lines are left open as bills (the cheque's amount due again), as a journal voucher's are.
+            return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_cheque_return", "tr_cheque_return_detail", DocumentPostings.Finance,
+                (id, approval_status, lstSetData) => SaveBillOutstanding(apiData, VType, id, is_new_mode, info, approval_status, lstSetData, false));
         }
 
         /// <summary>Money sent from one branch to another (tr_interbranch_fund_transfer).</summary>
@@ -361,7 +363,17 @@ namespace ABServer
         /// <summary>A sales/purchase journal (tr_sp_journal) with its ledger postings.</summary>
         internal static ABServiceRetObject SaveUpdate_SPJournal(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, AbISalesPurchaseJournal info)
         {
-            return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_sp_journal", "tr_sp_journal_detail", DocumentPostings.Finance);
+            // The header's party is the party of the lines on its ledger that name none, so that they post for it and open its bill.
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select under_ledger_id from mst_party where id = @1", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, info == null || info.party == null ? "" : info.party.id));
+            string party_gl = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["under_ledger_id"]);
+            foreach (AbLedgerDetail line in (AbValidateData.IsValidGUID(party_gl) ? info.ledger_detail : null) ?? new List<AbLedgerDetail>())
+            {
+                if (line != null && line.ledger != null && ABConvert.ToGuid(line.ledger.id) == ABConvert.ToGuid(party_gl) && (line.party == null || !AbValidateData.IsValidGUID(line.party.id))) line.party = info.party;
+            }
+            return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_sp_journal", "tr_sp_journal_detail", DocumentPostings.Finance,
+                (id, approval_status, lstSetData) => SaveBillOutstanding(apiData, VType, id, is_new_mode, info, approval_status, lstSetData, false));
         }
 
         /// <summary>A month/year-end adjustment entry (tr_mym_adjustment) with its ledger postings.</summary>

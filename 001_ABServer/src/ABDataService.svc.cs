@@ -211,6 +211,7 @@ namespace ABServer
                 object obj = null;
                 switch (VType)
                 {
+                    case AbMenuMaster.Sales:
                     case AbMenuMaster.SalesInvoice:
                     case AbMenuMaster.RetailInvoice:
                     case AbMenuMaster.PurchaseBill:

@@ -1,0 +1,196 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Tests.Integration;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Documents and finance jobs through the running host, on the company of the "Company" collection (issue 33):
+    /// an order's remainder invoiced in bulk; an invoice's posting shown before it is saved; a rejected payment
+    /// and the trial balance; the party bills of a cheque return and of a sales journal; transfer and inter-branch
+    /// fund vouchers shown back.
+    /// </summary>
+    [Collection("Company")]
+    public class DocumentJobs10Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public DocumentJobs10Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private string Location => company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+
+        private string Ledger(string name) => company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "' limit 1");
+
+        [Fact]
+        public void Bulk_invoice_of_an_order_part_invoiced_takes_the_rest_at_the_items_rates_and_posts_it()
+        {
+            string party = Party("Customer"), shirt = Item("Shirt", 100), printer = Item("Printer", 5000);
+            JObject order = Document(party, Line(shirt, 6, 100), Line(printer, 1, 5000));
+            company.CallOk("ABDataService", "SaveUpdate_SalesOrder?is_new_mode=true", order);
+            JObject part = Document(party, Line(shirt, 4, 100));
+            part["item_detail"][0]["parent"] = new JObject { ["vid"] = order["id"], ["vno"] = "", ["date"] = today, ["vtype"] = (int)AbMenuMaster.SalesOrder, ["detail_id"] = order["item_detail"][0]["id"] };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", part);
+
+            company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_order&for_date=" + today + "&posting_warehouse_id=", new JArray((string)order["id"]));
+            string bulk = company.Scalar("select vid from tr_linkage where parent_vid = '" + order["id"] + "' and vid <> '" + part["id"] + "' limit 1");
+            Assert.Equal("5200.000000 2", company.Scalar("select concat(bill_amount, ' ', (select count(*) from tr_invoice_detail d where d.vid = i.id)) from tr_invoice i where id = '" + bulk + "'"));
+            Assert.Equal("5200.000000", company.Scalar("select amount from et_transaction_master where vid = '" + bulk + "' and debit_credit = 0"));
+            Assert.Equal("7.000000", company.Scalar("select sum(qty) from tr_linkage where parent_vid = '" + order["id"] + "'"));
+        }
+
+        [Fact]
+        public void Posting_of_an_invoice_shown_before_it_is_saved_is_the_one_the_save_makes()
+        {
+            string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18 limit 1");
+            JObject invoice = Document(Party("Customer"), Line(Item("Service", 0), 10, 150), Line(Item("Service", 0), 2, 500));
+            invoice["gst_type"] = (int)AbSalesGSTType.Local;
+            foreach (JToken line in invoice["item_detail"]) { line["tax"] = new JObject { ["id"] = tax }; line["tax_rate"] = 18.0; line["tax_amount"] = (double)line["amount"] * 0.18; }
+            invoice["document_billing_charges"] = new JObject { ["taxable_total"] = 2500.0, ["tax_amount_total"] = 450.0, ["bill_value"] = 2500.0, ["bill_amount"] = 2950.0 };
+
+            JArray shown = JArray.Parse(company.CallOk("ABDataService", "ShowFinancialPosting?VType=Sales", new JValue(invoice.ToString())));
+            Assert.Equal("0 2950|1 225|1 225|1 2500", string.Join("|", shown.Select(p => (int)p["debit_credit"] + " " + (double)p["amount"]).OrderBy(p => p)));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            Assert.Equal("0 2950|1 225|1 225|1 2500", company.Scalar("select group_concat(concat(debit_credit, ' ', round(amount)) order by debit_credit, amount separator '|') "
+                + " from et_transaction_master where vid = '" + invoice["id"] + "'"));
+        }
+
+        [Fact]
+        public void Payment_rejected_by_its_approver_is_left_out_of_the_trial_balance()
+        {
+            string approver = Guid.NewGuid().ToString(), repairs = Guid.NewGuid().ToString();
+            Func<ABApprovalRequiredAt, string, JObject> setup = (at, user) => new JObject
+            {
+                ["vtype"] = (int)AbMenuMaster.Payment, ["approval_required_at"] = (int)at, ["auto_approval_amount_limit"] = 5000, ["users_at_level_1"] = new JArray(user),
+                ["users_at_level_2"] = new JArray(""), ["skip_vouchers"] = "", ["work_flow_id"] = "",
+            };
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = repairs, ["name"] = "Repairs " + repairs.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "RP" + repairs.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
+            });
+            company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", setup(ABApprovalRequiredAt.SingleLevel, approver));
+            try
+            {
+                foreach (var decision in new[] { Tuple.Create(8000.0, AbApprovalStatus.Approved), Tuple.Create(9000.0, AbApprovalStatus.REJECTED) })
+                {
+                    JObject payment = Voucher(VoucherLine(repairs, 0, decision.Item1), VoucherLine(Ledger("Cash"), 1, decision.Item1));
+                    company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", payment);
+                    JToken waiting = JArray.Parse(company.CallOk("ABDataService", "GetPendingVoucherForApproval?user_id=" + approver + "&pending_type=1")).Single(r => (string)r["vid"] == (string)payment["id"]);
+                    company.CallOk("ABDataService", "SaveVoucherApproval", new JArray(new JObject
+                    {
+                        ["vtype"] = (int)AbMenuMaster.Payment, ["vid"] = payment["id"], ["auth_id"] = waiting["auth_id"], ["current_level"] = 1, ["status"] = (int)decision.Item2, ["vdate"] = today,
+                    }));
+                }
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", setup(ABApprovalRequiredAt.NoApproval, ""));
+            }
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_TRIAL_BALANCE, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today },
+            }));
+            Assert.Equal(8000.0, (double)rows.Single(r => ((string)r["name"]).Trim() == "Repairs " + repairs.Substring(0, 6))["DuringDebit"]);
+        }
+
+        [Fact]
+        public void Cheque_return_and_sales_journal_open_the_party_bill_they_post()
+        {
+            string party = Party("Customer"), party_gl = company.Scalar("select under_ledger_id from mst_party where id = '" + party + "'");
+            JObject returned = Voucher(VoucherLine(party_gl, 0, 300), VoucherLine(Ledger("Cash"), 1, 300));
+            returned["ledger_detail"][0]["party"] = returned["party"] = new JObject { ["id"] = party };
+            company.CallOk("ABDataService", "SaveUpdate_ChequeReturn?is_new_mode=true", returned);
+            JObject journal = Voucher(VoucherLine(party_gl, 0, 500), VoucherLine(Ledger("Sales"), 1, 500));
+            journal["party"] = new JObject { ["id"] = party };
+            company.CallOk("ABDataService", "SaveUpdate_SPJournal?vtype=JournalVoucher&is_new_mode=true", journal);
+
+            Assert.Equal("800.000000", company.Scalar("select sum(amount) from et_transaction_master where party_id = '" + party + "' and debit_credit = 0"));
+            Assert.Equal("300.000000 500.000000", company.Scalar("select group_concat(amount order by amount separator ' ') from et_bill_outstanding where party_id = '" + party + "' and debit_credit = 0"));
+        }
+
+        [Fact]
+        public void Transfer_and_inter_branch_fund_vouchers_are_shown_with_the_bank_and_the_lines_they_posted()
+        {
+            string bank = Guid.NewGuid().ToString(), transfer = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = "Bank " + bank.Substring(0, 6), ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "BK" + bank.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_TransferJournalVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = transfer, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["amount"] = 250.0, ["narration"] = "deposit", ["dated"] = today,
+                ["from_tender"] = new JObject { ["id"] = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'") }, ["to_tender"] = new JObject { ["id"] = bank },
+                ["bank_ref"] = new JObject(), ["category"] = new JObject(), ["voucher_number"] = new JObject(), ["common_property"] = new JObject(),
+            });
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_TransferJournalVoucher?id=" + transfer));
+            Assert.Equal("Cash Bank " + bank.Substring(0, 6), (string)shown["from_tender"]["name"] + " " + (string)shown["to_tender"]["name"]);
+
+            JObject fund = Voucher(VoucherLine(bank, 0, 700), VoucherLine(Ledger("Cash"), 1, 700));
+            fund["to_location"] = new JObject { ["id"] = Location }; fund["amount"] = 700.0;
+            company.CallOk("ABDataService", "SaveUpdate_InterBranchFundTransfer?is_new_mode=true", fund);
+            shown = JObject.Parse(company.CallOk("ABDataService", "Display_InterBranchFundTransfer?id=" + fund["id"]));
+            Assert.Equal(fund["ledger_detail"].Select(l => (string)l["id"] + " " + (string)l["ledger"]["id"] + " " + (int)l["debit_credit"] + " 700").OrderBy(l => l),
+                shown["ledger_detail"].Select(l => (string)l["id"] + " " + (string)l["ledger"]["id"] + " " + (int)l["debit_credit"] + " " + (double)l["amount_lc"]).OrderBy(l => l));
+        }
+
+        private string Party(string kind)
+        {
+            return JobDocuments.Party(company, kind, kind + " " + Guid.NewGuid().ToString().Substring(0, 6), "", "27", "411002");
+        }
+
+        /// <summary>A service item (no stock needed) with the sales rate given; its id.</summary>
+        private string Item(string name, double sales_rate)
+        {
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["type"] = (int)AbItemType.Service, ["name"] = name + " " + item.Substring(0, 6), ["sales_rate"] = sales_rate,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            return item;
+        }
+
+        private JObject Line(string item, double qty, double rate)
+        {
+            return new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["qty"] = qty, ["rate"] = rate, ["amount"] = qty * rate, ["taxable"] = qty * rate, ["item"] = new JObject { ["id"] = item },
+                ["unit"] = new JObject { ["id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'") }, ["posting_gl"] = new JObject { ["id"] = Ledger("Sales") },
+            };
+        }
+
+        /// <summary>A sales document of the lines given (untaxed) to the party, as the client sends it.</summary>
+        private JObject Document(string party, params JObject[] lines)
+        {
+            double total = lines.Sum(l => (double)l["amount"]);
+            return new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = party }, ["location"] = new JObject { ["id"] = Location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(), ["item_detail"] = new JArray(lines),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = total, ["bill_value"] = total, ["bill_amount"] = total },
+            };
+        }
+
+        private static JObject VoucherLine(string ledger, int debit_credit, double amount)
+        {
+            return new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = ledger }, ["debit_credit"] = debit_credit, ["amount_fc"] = amount, ["amount_lc"] = amount };
+        }
+
+        private JObject Voucher(params JObject[] lines)
+        {
+            return new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "entry", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(), ["ledger_detail"] = new JArray(lines),
+            };
+        }
+    }
+}
