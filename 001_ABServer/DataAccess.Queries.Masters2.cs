@@ -53,7 +53,7 @@ namespace ABServer
         {
             #region Branches (locations)
             m_ListGetSubQuery.Add(GetQuerySubType.Display_Location, new Query(
-                "select L.*, (select p.name from mst_party p where p.id = L.party_id) as party_name, L.location_image as image_data " +
+                "select L.*, (select p.name from mst_party p where p.id = L.party_id) as party_name, L.location_image as image_data, (select s.name from mst_state s where s.id = L.state_id) as state_name " +
                 " from mst_location L where L.enterprise_id = @0 and L.company_id = @1 and L.id = @2"));
             // Edit list and short list of the branches (@2 the one asked for, @3 the user kept
             // from some).
@@ -96,7 +96,7 @@ namespace ABServer
 
             #region Warehouses and dispatch-from addresses
             m_ListGetSubQuery.Add(GetQuerySubType.Display_Warehouse, new Query(
-                "select W.*, (select p.name from mst_party p where p.id = W.party_id) as party_name from mst_warehouse W where W.enterprise_id = @0 and W.company_id = @1 and W.id = @2"));
+                "select W.*, (select p.name from mst_party p where p.id = W.party_id) as party_name, (select s.name from mst_state s where s.id = W.state_id) as state_name from mst_warehouse W where W.enterprise_id = @0 and W.company_id = @1 and W.id = @2"));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_Warehouse, new Query(
                 "select id, code, name, type, (select p.name from mst_party p where p.id = mst_warehouse.party_id) as party_name, " +
                 " (select l.name from mst_location l where l.id = mst_warehouse.branch_id) as branch_name, address, phone, is_default, inactive, updated_at " +
@@ -183,7 +183,7 @@ namespace ABServer
                 "select id as ID, name, code, gst_no, inactive from mst_transporter where enterprise_id = @0 and company_id in (@company_ids) @2 @3 order by name"));
 
             m_ListGetSubQuery.Add(GetQuerySubType.Display_PortMaster, new Query(
-                "select * from mst_port where enterprise_id = @0 and company_id in (@company_ids) and id = @2"));
+                "select *, (select s.name from mst_state s where s.id = mst_port.state_id) as state_name from mst_port where enterprise_id = @0 and company_id in (@company_ids) and id = @2"));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_PortMaster, new Query(
                 "select id, code, name, address, country, (select s.name from mst_state s where s.id = mst_port.state_id) as state_name, pin, inactive, updated_at " +
                 " from mst_port where enterprise_id = @0 and company_id in (@company_ids) @2 order by name"));

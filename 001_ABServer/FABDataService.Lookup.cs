@@ -330,7 +330,8 @@ namespace ABServer
         /// @3 sub item id, @4 party, @5 date, @6 vtype, @7 POS customer, @8 rate category
         /// (price category), @9 gst_type, @10 is_return, and gives one row whose columns carry
         /// the AbIItemInfo field names (rate, mrp, misc1..3, wholesale_rate, dealer_rate,
-        /// rate_per, stock_unit_id, stock_vs_pack, tax_code_id, tax_rate, posting_gl_id, ...).
+        /// rate_per, stock_unit_id, stock_vs_pack, ...); the tax code, rate and posting ledger
+        /// are the item's.
         /// The rate is the sales rate for a sales document and the purchase rate for a purchase
         /// one when the query gives both (sales_rate, purchase_rate) and no rate of a list.
         /// </summary>
@@ -361,6 +362,13 @@ namespace ABServer
                 }
                 if (info.rate_per == 0) info.rate_per = 1;
                 if (info.stock_vs_pack == 0) info.stock_vs_pack = 1;
+                // The item's tax code in force, its split for the party, and its posting ledger, as GetItemInfo gives them.
+                DataRow item = ItemMasterRow(apiData, item_id, out error);
+                AbSalesPurchase item_side = vtype.GetSalesOrPurchase();
+                if (item != null && TaxApplicable(apiData)) SetTaxSplit(apiData, info, SetItemTax(apiData, item, voucher_date, item_side, info.rate, info), "", party_id);
+                AbIIDValue gl = ItemPostingLedger(apiData, item, item_side, DefaultSalesPurchaseLedger(apiData, item_side));
+                info.posting_gl_id = gl.id;
+                info.posting_gl_name = gl.name;
                 ret.JsonDataTable = ABConvert.ClassToJson(info);
                 return AbGeneralFunction.ReturnOK(ret);
             }

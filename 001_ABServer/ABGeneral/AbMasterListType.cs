@@ -132,7 +132,7 @@ namespace ABGeneral
         CustomerPriceChart = 131,
         CustomerVendor_Parties = 132,
         CustomerVendor_Parties_Addresses = 133,
-        CustomerWithoutSubParty = SalesParty,
+        CustomerWithoutSubParty = 134,
         DEPARTMENT = 135,
         DESIGNATION = 136,
         DOCUMENT_NO = 137,

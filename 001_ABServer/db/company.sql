@@ -1025,7 +1025,7 @@ CREATE TABLE mst_item_unit (
   name varchar(200) NULL,
   master_type varchar(200) NULL,
   code varchar(200) NULL,
-  code_no varchar(200) NULL,
+  code_no int NOT NULL DEFAULT 0,
   is_default varchar(200) NULL,
   print_name varchar(200) NULL,
   decimal_digit varchar(200) NULL,
@@ -1068,7 +1068,7 @@ CREATE TABLE mst_state (
   company_id varchar(200) NULL,
   master_type varchar(200) NULL,
   code varchar(200) NULL,
-  code_no varchar(200) NULL,
+  code_no int NOT NULL DEFAULT 0,
   inactive varchar(200) NULL,
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_mst_state_company (company_id)

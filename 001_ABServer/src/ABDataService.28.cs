@@ -663,6 +663,7 @@ namespace ABServer
                 info.address.address = ABConvert.ToString(dr["address"]);
                 info.address.country = ABConvert.ToString(dr["country"]);
                 info.address.state = ABConvert.ToGuid(dr["state_id"]).ToString();
+                info.address.state_name = ABConvert.ToString(dr["state_name"]);
                 info.address.city = ABConvert.ToGuid(dr["city_id"]).ToString();
                 info.address.pin = ABConvert.ToString(dr["pin"]);
                 info.address.phone = ABConvert.ToString(dr["phone"]);

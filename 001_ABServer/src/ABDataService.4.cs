@@ -376,7 +376,7 @@ namespace ABServer
                 PartyInfo.payment_term.SetValue(DR["payment_term_id"], DR["payment_term_name"]);
                 PartyInfo.salesman.SetValue(DR["sales_executive_id"], DR["sales_executive_name"]);
                 PartyInfo.agent.SetValue(DR["agent_id"], DR["agent_name"]);
-                PartyInfo.price_category.SetValue(DR["price_category_id"], "");
+                PartyInfo.price_category.SetValue(DR["price_category_id"], DR["price_category_name"]);
                 PartyInfo.transporter.SetValue(DR["transporter_id"], DR["transporter_name"]);
                
                 if (ServerStatic.GetCompanyInventorySetup(EXTData).pick_and_pack_option == ABPickAndPackOption.Master)

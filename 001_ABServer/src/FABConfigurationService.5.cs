@@ -201,7 +201,7 @@ namespace ABServer
                 if (ABConvertBusiness.ToWorkFlowType(oAbMenuMasterOption.GetHashCode()) == AbMenuWorkFlowType.AddEditDelete)
                 {
                     bool blCorrectutMenu = true;
-                    // By default each menu gets a fresh id. The five menus below instead reuse the
+                    // By default each menu gets a fresh id. The menus below instead reuse the
                     // ids fixed at the top, so that references made by other rows resolve.
                     string company_object_id = Guid.NewGuid().ToString();
 
@@ -226,6 +226,11 @@ namespace ABServer
                     else if (oAbMenuMasterOption == AbMenuMaster.CUSTOMER_MASTER)
                     {
                         company_object_id = mstDefault_CashCustomer;
+                    }
+                    else if (oAbMenuMasterOption == AbMenuMaster.OrganizationState)
+                    {
+                        // The company's own state (STATE, a lower value, is visited first), as the branch and warehouse take it.
+                        company_object_id = AbValidateData.IsValidGUID(spDefault_State) ? spDefault_State : mstDefault_State;
                     }
 
                     switch (oAbMenuMasterOption)

@@ -897,11 +897,13 @@ namespace ABServer
                      );                       
                         break;
                     case AbMasterListType.SalesParty:
+                    case AbMasterListType.CustomerWithoutSubParty:
                     case AbMasterListType.PurchaseParty:
-                        if (master_list_type == AbMasterListType.SalesParty)
+                        if (master_list_type != AbMasterListType.PurchaseParty)
                         {
                             str_condition += GetSalesmanFilter(apiData, "P.sales_executive_id");
                         }
+                        if (master_list_type == AbMasterListType.CustomerWithoutSubParty) str_condition += " And ifnull(P.is_subparty, 0) = 0";
                         str_condition += (AbValidateData.IsValidGUID(new_id) ? " And P.id = '" + new_id + "'" : "");
                         if (apiData.master_type == AbMenuMaster.ProgressPortal_Employee || apiData.master_type == AbMenuMaster.ProgressPortal_HR)
                         {

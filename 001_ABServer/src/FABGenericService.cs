@@ -167,6 +167,15 @@ namespace ABServer
                         " and company_id = '" + apiData.company_id + "' and master_type = " + master_type.GetHashCode() + " and parent_id = '" + sParentId +
                         "'  and name = '" + sName + "' and id <> '" + sId + "'";
                     break;
+
+                case AbMenuMaster.City:
+                    // A city clashes with another of the same name under the same state (its parent).
+                    DataSet dsCity = FABDataService.GetMiscParam( apiData, "select id from mst_city where company_id = @1 and state_id = @2 and name = @3 and id <> @4", DatabaseType.TransDB,
+                        out string cityError, new QueryParamML( ParamTypeML.Guid, apiData.company_id ), new QueryParamML( ParamTypeML.Guid, parent_id ),
+                        new QueryParamML( ParamTypeML.String, name ), new QueryParamML( ParamTypeML.String, ABConvert.ToString( id ) ) );
+                    if ( !string.IsNullOrWhiteSpace( cityError ) ) return new ABServiceRetObject( APIReturnCode.OtherServerError, cityError );
+                    if ( !AbValidateData.IsNotValidDataSet( dsCity ) ) return new ABServiceRetObject( APIReturnCode.OtherServerError, "Master with name '" + name + "' already exist" );
+                    break;
             }
 
             if ( sSql == "" )

@@ -304,6 +304,7 @@ namespace ABServer
                 returnMaster.address.address = drParent["address"].ToString();
                 returnMaster.address.country = ABGeneral.ABConvert.ToString(drParent["country"]);
                 returnMaster.address.state = drParent["state_id"].ToGuid().ToString();
+                returnMaster.address.state_name = ABConvert.ToString(drParent["state_name"]);
                 returnMaster.address.city = drParent["city_id"].ToGuid().ToString();
                 returnMaster.address.pin = drParent["pin"].ToString();
                 returnMaster.address.phone = drParent["phone"].ToString();
