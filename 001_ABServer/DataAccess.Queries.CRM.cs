@@ -183,7 +183,7 @@ namespace ABServer
             #endregion
 
             #region Customer care tickets
-            string ticket_names = ", " + ContactName("{0}.customer_id") + " as customer_name, (select k.off_phone from abcrm_mst_contact k where k.id = {0}.customer_id) as off_phone, " +
+            string ticket_names = ", " + ContactOrLead("{0}.customer_id") + " as customer_name, (select k.off_phone from abcrm_mst_contact k where k.id = {0}.customer_id) as off_phone, " +
                 " (select k.off_email from abcrm_mst_contact k where k.id = {0}.customer_id) as off_email, " + CommonName("{0}.category_id") + " as category_name, " +
                 CommonName("{0}.sub_category_id") + " as sub_category_name, (select x.name from mst_item_group x where x.id = {0}.product_group_id) as product_group_name, " +
                 ContactName("{0}.owner_id") + " as owner_name, (select m.code_no from mst_common m where m.id = {0}.status_id) as status_code, " +
@@ -194,7 +194,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.ABCRM_Display_CustomerCareTicket, new Query(
                 "select h.*" + ticket_names.Replace("{0}", "h") + ", (select x.name from mst_location x where x.id = h.branch_id) as branch_name " +
                 " from abcrm_tr_customer_care_ticket h where h.enterprise_id = @0 and h.company_id = @1 and h.id = @2"));
-            // The tickets of a period (@2..@3) of the user (@4 the user's phone): those they work
+            // The tickets of a period (@2..@3) of the user (@4 the user's phone, empty for an admin): those they work
             // on, or all when the user is no CRM contact.
             m_ListGetSubQuery.Add(GetQuerySubType.ABCRM_ManageCustomerCareTicket, new Query(
                 "select" + string.Format(CrmDocumentColumns, "t") + ticket_columns.Replace("{0}", "t") + " from abcrm_tr_customer_care_ticket t " +

@@ -336,10 +336,20 @@ namespace ABServer
                 " where p.enterprise_id = @0 and p.company_id = @1 and p.tr_month = @2 and p.tr_year = @3 @6 order by emp.name"));
             // Pay slips (RPT_PAY_SLIP_EMPLOYEE): the payroll kept for the month @5 of year @6 (the
             // year 1000 GeneratePaySlip sends without mail: every month kept), with the employee's
-            // name, mail and posting the report's filters narrow.
+            // name, mail and posting the report's filters narrow; a mailed slip names the employee (id, code) and company.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GeneratePaySlip, new Query(
-                "select " + EmpColumns + ", emp.name, emp.current_email, emp.pan_no, emp.uan_no, p.* from tr_pay_process p inner join mst_employee emp on emp.id = p.emp_id " + EmpJoining +
+                "select " + EmpColumns + ", emp.id, emp.code, emp.name, emp.current_email, emp.pan_no, emp.uan_no, (select c.company_name from ent_company c where c.id = p.company_id) as company_name, " +
+                " (select c.code from ent_company c where c.id = p.company_id) as company_code, p.* from tr_pay_process p inner join mst_employee emp on emp.id = p.emp_id " + EmpJoining +
                 " where p.enterprise_id = @0 and p.company_id = @1 and (@6 = 1000 or (p.tr_month = @5 and p.tr_year = @6)) @4 order by emp.name, p.tr_year, p.tr_month"));
+            // The company a mailed pay slip heads, and each employee's leave balances at the end of the month (@5, @6).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GeneratePaySlip_CompanyInfo, new Query(
+                "select EC.id as company_id, ifnull(C.company_name, EC.company_name) as company_name, EC.code as company_code, C.print_name as company_print_name, " +
+                " ifnull(C.print_address, C.address) as address, ifnull(C.city_name, EC.city) as city_name, ifnull(C.state_name, EC.state) as state_name, ifnull(C.pin, EC.pin) as pin, " +
+                " C.phone, C.email, C.vat_gst_no as gst_no, C.pan, C.company_logo from enterprise.ent_company EC left outer join ent_company C on C.id = EC.id where EC.id = @1"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GeneratePaySlip_LeaveBalance, new Query(
+                "select t.emp_id, t.leave_code_id as leave_id, L.name as leave_name, " + LeaveBalance + " as balance from et_leave_transaction t " +
+                " inner join mst_employee_leave L on L.id = t.leave_code_id where t.company_id = @1 and t.vdate < makedate(@6, 1) + interval @5 month " +
+                " group by t.emp_id, t.leave_code_id, L.name order by L.name"));
             #endregion
         }
 

@@ -467,6 +467,28 @@ namespace ABServer
                         Tuple.Create(party_gl.id, mp.amount, AbDebitCredit.Credit, "the party") }, party_id, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
+                else if (data is AbIExpenseClaimProcess)
+                {
+                    // A claim processed: each line's expense ledger takes what was approved of it, paid from the cash/bank ledger; under the claim's branch and number.
+                    AbIExpenseClaimProcess claim = (AbIExpenseClaimProcess)data;
+                    string claim_error;
+                    DataSet ds = FABDataService.GetMiscParam(apiData, "select d.id, d.expense_head_id, h.branch_id, h.vno from tr_expense_claim_detail d inner join tr_expense_claim h on h.id = d.vid " +
+                        " where d.company_id = @1 and d.vid = @2", DatabaseType.Online, out claim_error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid));
+                    var claim_lines = new List<Tuple<string, double, AbDebitCredit, string>>();
+                    foreach (AbIExpenseClaimProcessDetail d in claim.detail)
+                    {
+                        DataRow row = ABConvert.IsEmptyDataSet(ds) ? null : ds.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => ABConvert.ToGuid(r["id"]) == ABConvert.ToGuid(d.id));
+                        claim_lines.Add(Tuple.Create(row == null ? "" : ABConvert.ToString(row["expense_head_id"]), d.approved_amount, AbDebitCredit.Debit, "the expense head"));
+                    }
+                    claim_lines.Add(Tuple.Create(claim.cash_bank_gl.id, claim.detail.Sum(d => d.approved_amount), AbDebitCredit.Credit, "cash/bank"));
+                    if (!ABConvert.IsEmptyDataSet(ds))
+                    {
+                        header_info.location_id = ABConvert.ToString(ds.Tables[0].Rows[0]["branch_id"]);
+                        header_info.voucher_number = ABConvert.ToString(ds.Tables[0].Rows[0]["vno"]);
+                    }
+                    ret = AddPostings(claim_lines, "", lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
                 else if (data is AbIGSTAdjustmentVoucher || data is AbIGSTITCReverseVoucher)
                 {
                     ret = GSTPosting(apiData, data, lstPosting);

@@ -23,6 +23,10 @@ namespace ABServer
             }
             Func<string, string> date = v => string.IsNullOrWhiteSpace(v) ? "" : ABConvert.ToDateTimeString(ABConvert.ToDateTimeFromString(v, date_format));
             Func<AbMasterListType, string, string> id = (list, name) => string.IsNullOrWhiteSpace(name) ? "" : GetID(apiData, list, name);
+            // A row names no leaves: a new employee gets each leave of the company, as the employee master offers them.
+            string leave_error;
+            System.Data.DataSet leaves = FABDataService.GetMiscParam(apiData, "select id from mst_employee_leave where company_id = @1 and ifnull(inactive, 0) = 0", DatabaseType.Online, out leave_error,
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id));
             for (int i = 0; i < rows.Count; i++)
             {
                 AbIEmployeeMasterImport row = rows[i];
@@ -34,6 +38,10 @@ namespace ABServer
                 string existing = GetID(apiData, AbMasterListType.Employee, row.name, "", false, "", null, AbMenuMaster.EmployeeMaster, ABConvert.ToString(row.code));
                 AbIEmployeeMaster e = new AbIEmployeeMaster();
                 e.id = AbValidateData.IsValidGUID(existing) ? existing : Guid.NewGuid().ToString();
+                if (!AbValidateData.IsValidGUID(existing) && !ABConvert.IsEmptyDataSet(leaves))
+                {
+                    foreach (System.Data.DataRow leave in leaves.Tables[0].Rows) e.leaves.Add(new AbIEmployeeLeave { leave_id = ABConvert.ToString(leave["id"]), applicable = true });
+                }
                 e.name = row.name.Trim();
                 e.code_config.code = ABConvert.ToString(row.code);
                 e.card_no = row.card_no;

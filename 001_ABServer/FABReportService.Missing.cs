@@ -228,6 +228,12 @@ namespace ABServer
                     ret.JsonDataTableExtn = ABConvert.DataTableToJSon(ds.Tables[1]);
                     ret.JsonDataTableExtn2 = ABConvert.DataTableToJSon(ds.Tables[2]);
                 }
+                // A pay slip is mailed headed by the company, with the employees' leave balances.
+                if (query_type == DataAccess.GetQuerySubType.Rpt_GeneratePaySlip && ds.Tables.Contains("CompanyInfo"))
+                {
+                    ret.objDataTable2 = ds.Tables["CompanyInfo"];
+                    if (ds.Tables["LeaveBalance"].Rows.Count > 0) ret.JsonDataTableExtn2 = ABConvert.DataTableToJSon(ds.Tables["LeaveBalance"]);
+                }
                 // The bank's stock statement: what customers owe, then what is owed to vendors.
                 if (query_type == DataAccess.GetQuerySubType.Rpt_StockStatementForBank && ds.Tables.Contains("PartyBalance"))
                 {

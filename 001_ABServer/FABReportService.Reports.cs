@@ -210,6 +210,11 @@ namespace ABServer
                 seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GSTR3B_2, "InterStateSupplies"));
                 seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GSTR3B_3, "SetOff"));
             }
+            else if (query_type == DataAccess.GetQuerySubType.Rpt_GeneratePaySlip)
+            {
+                seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GeneratePaySlip_CompanyInfo, "CompanyInfo"));
+                seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GeneratePaySlip_LeaveBalance, "LeaveBalance"));
+            }
             foreach (KeyValuePair<DataAccess.GetQuerySubType, string> second in seconds)
             {
                 string name = second.Value;

@@ -324,7 +324,7 @@ namespace ABServer
                                                       " where mst_target_for.enterprise_id = '" + ext.enterprise_id + "'" +
                                                       " and mst_target_for.company_id = '" + ext.company_id + "' " +
                                                       " and mst_target_for.master_type = " + vtype.GetHashCode() + queryStr +
-                                                      " order by target_for_name, t.target_for_id ";
+                                                      " order by target_for_name, t.target_for_id, t.slab_index ";
                 }
                 
                 DataSet ds = FABDataService.GetMisc(ext, queryTarget, DatabaseType.Transaction, out queryCount, true);

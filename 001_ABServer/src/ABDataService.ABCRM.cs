@@ -391,7 +391,7 @@ namespace ABServer
                                 new QueryParamML (ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML (ParamTypeML.Date, filter.from_date, 0),
                                 new QueryParamML (ParamTypeML.Date, filter.to_date, 0),
-                                new QueryParamML (ParamTypeML.String, extended_data.user_phone_no),
+                                new QueryParamML (ParamTypeML.String, FABConfigurationService.IsAdmin(extended_data) ? "" : extended_data.user_phone_no),
                 });
                 if (!string.IsNullOrWhiteSpace(sqlCommand))
                 {

@@ -381,7 +381,7 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_ExpenseClaim?is_new_mode=true", new JObject
             {
                 ["id"] = claim, ["vdate"] = "2027-01-06", ["employee"] = new JObject { ["id"] = emp }, ["remark"] = "Client visit",
-                ["detail"] = new JArray(new JObject { ["amount"] = 750, ["remark"] = "Taxi" }),
+                ["detail"] = new JArray(new JObject { ["amount"] = 750, ["remark"] = "Taxi", ["expese_head"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Freight Inward'") } }),
             });
             JToken line = JObject.Parse(company.CallOk("ABDataService", "Display_ExpenseClaim?id=" + claim))["detail"].Single();
             Assert.Equal(750.0, (double)line["amount"]);

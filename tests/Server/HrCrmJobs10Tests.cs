@@ -1,0 +1,119 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// HR and CRM jobs of a new user through the running host, on the company of the "Company" collection: an expense
+    /// claim processed posts to the ledgers, the admin manages every ticket of the month, a common target of two slabs is
+    /// evaluated alike for each salesman, an imported employee gets the company's leaves, a ticket names its prospect.
+    /// </summary>
+    [Collection("Company")]
+    public class HrCrmJobs10Tests
+    {
+        private readonly CompanyFixture company;
+        private static readonly JObject None = new JObject();
+
+        public HrCrmJobs10Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        private string Ledger(string name)
+        {
+            return company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "'");
+        }
+
+        [Fact]
+        public void Expense_claim_processed_posts_what_was_approved_from_cash_to_its_expense_ledgers()
+        {
+            string code = "X" + DateTime.Now.ToString("HHmmssff"), claim = NewId();
+            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Claimant " + code, ["code"] = code, ["joining_date"] = "01/11/2026" })
+                .ToString(Newtonsoft.Json.Formatting.None)));
+            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            company.CallOk("ABDataService", "SaveUpdate_ExpenseClaim?is_new_mode=true", new JObject
+            {
+                ["id"] = claim, ["vdate"] = "2026-11-20", ["employee"] = new JObject { ["id"] = emp }, ["remark"] = "Site visit",
+                ["detail"] = new JArray(new JObject { ["amount"] = 1450, ["remark"] = "Hotel", ["expese_head"] = new JObject { ["id"] = Ledger("Rent") } },
+                                        new JObject { ["amount"] = 620, ["remark"] = "Taxi", ["expese_head"] = new JObject { ["id"] = Ledger("Freight Inward") } }),
+            });
+            JArray lines = (JArray)JObject.Parse(company.CallOk("ABDataService", "Display_ExpenseClaim?id=" + claim))["detail"];
+            company.CallOk("ABDataService", "UpdateExpenseClaimProcess", new JObject
+            {
+                ["claim_no"] = new JObject { ["id"] = claim }, ["cash_bank_gl"] = new JObject { ["id"] = Ledger("Cash") }, ["cheque_no"] = "", ["vdate"] = "/Date(1795651200000)/",
+                ["ledger_attribute_list"] = new JArray(None, None, None, None, None),
+                ["detail"] = new JArray(lines.Select(l => new JObject { ["id"] = l["id"], ["approved_amount"] = (double)l["amount"] == 1450 ? 1450 : 500 })),
+            });
+            Func<string, string> posted = ledger => company.Scalar("select concat(round(sum(amount), 2), ' ', min(debit_credit)) from et_transaction_master where company_id = @c and vid = '" + claim + "' and gl_id = '" + Ledger(ledger) + "'");
+            Assert.Equal(new[] { "1450.00 " + (int)AbDebitCredit.Debit, "500.00 " + (int)AbDebitCredit.Debit, "1950.00 " + (int)AbDebitCredit.Credit },
+                new[] { posted("Rent"), posted("Freight Inward"), posted("Cash") });
+        }
+
+        [Fact]
+        public void Admin_manages_the_months_tickets_of_others_and_a_ticket_names_its_prospect_customer()
+        {
+            string prospect = NewId(), ticket = NewId();
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_ProspectCustomer?is_new_mode=true", new JObject { ["id"] = prospect, ["name"] = "Dawn Stationers", ["contact_person"] = "Ms Iyer" });
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_CustomerCareTicket?is_new_mode=true", new JObject
+            {
+                ["id"] = ticket, ["vdate"] = "2026-12-13", ["customer"] = new JObject { ["id"] = prospect }, ["subject"] = "Paper feed", ["urgency"] = (int)ABCustomerCareUrgency.High,
+                ["status"] = new JObject { ["id"] = "1" }, ["collaborators"] = "", ["category"] = None, ["sub_category"] = None, ["location"] = None, ["owner"] = None,
+                ["product_group"] = None, ["project"] = None, ["site"] = None, ["work_order"] = None, ["voucher_number"] = None, ["common_property"] = None,
+            });
+            Assert.Equal("Dawn Stationers", (string)JObject.Parse(company.CallOk("ABDataService", "ABCRM_Display_CustomerCareTicket?id=" + ticket))["customer"]["name"]);
+            // The admin is a CRM contact (of the user's phone), though on no ticket of another's.
+            JToken listed = JArray.Parse(company.CallOk("ABDataService", "ABCRM_ManageCustomerCareTicket", new JObject { ["from_date"] = "/Date(1796083200000)/", ["to_date"] = "/Date(1798675200000)/" }))
+                .Single(t => (string)t["id"] == ticket);
+            Assert.Equal("Dawn Stationers", (string)listed["customer_name"]);
+        }
+
+        [Fact]
+        public void Common_quarterly_target_of_two_slabs_gives_each_salesman_without_sales_the_first_slab()
+        {
+            string template = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_TargetTemplate?is_new_mode=true", new JObject
+            {
+                ["id"] = template, ["name"] = "Salesmen quarterly", ["code_config"] = new JObject { ["code"] = "TQ" + DateTime.Now.ToString("HHmmss") },
+                ["target_for"] = (int)AbTargetForSales.Salesman, ["common_target_for_all"] = true, ["target_on"] = (int)AbTargetOn.Overall,
+                ["periodicity"] = (int)AbTargetPeriodicity.Quaterly, ["no_of_slab"] = 2,
+            });
+            company.CallOk("ABDataService", "SaveTargetAllocation", new JObject
+            {
+                ["filter"] = new JObject { ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Sales, ["for_year"] = 2026 },
+                ["detail"] = new JArray(new JObject { ["period_index"] = 1, ["slab_index"] = 2, ["target"] = 500000, ["incentive"] = 1.5 },
+                                        new JObject { ["period_index"] = 1, ["slab_index"] = 1, ["target"] = 350000, ["incentive"] = 1 }),
+            });
+            string[] salesmen = { NewId(), NewId() };
+            foreach (string s in salesmen)
+                company.CallOk("ABDataService", "SaveUpdate_SalesExecutive?is_new_mode=true", new JObject { ["id"] = s, ["name"] = "Quarter Rep " + s.Substring(0, 4) });
+            JArray evaluated = JArray.Parse(company.CallOk("ABDataService", "DisplayTargetEvaluation", new JObject
+            {
+                ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Evaluation_Sales, ["from_date"] = "2026-04-01", ["to_date"] = "2026-06-30",
+            }));
+            foreach (string s in salesmen)
+            {
+                JToken row = evaluated.Single(e => (string)e["target_for_id"] == s);
+                Assert.Equal(new[] { 350000.0, 1.0 }, new[] { (double)row["target"], (double)row["incentive_rate"] });
+            }
+        }
+
+        [Fact]
+        public void Imported_employee_may_take_each_leave_of_the_company()
+        {
+            string code = "L" + DateTime.Now.ToString("HHmmssff");
+            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Leave taker " + code, ["code"] = code, ["joining_date"] = "01/11/2026" })
+                .ToString(Newtonsoft.Json.Formatting.None)));
+            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            JArray all = JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id="));
+            Assert.Equal(all.Select(l => (string)l["ID"]), JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id=" + emp)).Select(l => (string)l["ID"]));
+        }
+    }
+}
