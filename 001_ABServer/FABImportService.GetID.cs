@@ -13,7 +13,7 @@ namespace ABServer
         /// name (or code), under parent_id where the list has a parent (a sub item under its
         /// item, a state under its country). No name and no code: the company's default master
         /// of that kind (a list of vendors and customers together has none). Not found and with_create: a single-line master (attribute, category,
-        /// unit, territory, common master) is made with that name, description and misc1 and its
+        /// unit, territory, common master, city) is made with that name, description and misc1 and its
         /// id returned. A party or an item (dataRow: the import row, masterParty: the document it
         /// is for) needs the whole master the row carries and is not made here: the caller gets
         /// "" and the document's save reports the row.
@@ -99,6 +99,7 @@ namespace ABServer
                     break;
                 case "mst_territory": ret = FABDataService.SaveUpdate_Territory(apiData, true, master); break;
                 case "mst_common": ret = FABDataService.SaveUpdate_CommonMaster(apiData, true, master); break;
+                case "mst_city": ret = FABDataService.SaveUpdate_City(apiData, true, master); break;
                 default: return string.Empty;
             }
             return ret != null && ret.ReturnCode == APIReturnCode.SUCCESS ? master.id : string.Empty;

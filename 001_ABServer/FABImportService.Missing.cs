@@ -28,7 +28,7 @@ namespace ABServer
             a.state_name = state;
             a.city_name = city;
             a.state = string.IsNullOrWhiteSpace(state) ? "" : GetID(apiData, AbMasterListType.STATE, state, country);
-            a.city = string.IsNullOrWhiteSpace(city) ? "" : GetID(apiData, AbMasterListType.CITY, city, a.state);
+            a.city = string.IsNullOrWhiteSpace(city) ? "" : GetID(apiData, AbMasterListType.CITY, city, a.state, true);
             a.pin = pin;
             a.phone = phone;
             a.email = email;
@@ -280,7 +280,7 @@ namespace ABServer
                 if (dtFailed.Rows.Count > 0) ret.JsonDataTable = ABConvert.DataTableToJSon(dtFailed);
                 return ret;
             }
-            string res = master_type + " Import Result: ";
+            string res = master_type.ToMenuString().full_name + " Import Result: ";
             if (success_count > 0) res += "Success " + success_count;
             if (dtFailed.Rows.Count > 0) res += " Failed " + dtFailed.Rows.Count;
             ABServiceRetObject result = new ABServiceRetObject(APIReturnCode.Success, res);
