@@ -33,7 +33,7 @@ namespace StandIns
             return made.Generate(new Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
         }
 
-        public static void Give(IciciStandIn icici, string folder)
+        public static void Give(IciciStandIn icici, params string[] folders)
         {
             // The bank's key takes a payment's whole request (4096 bits); the corporate's the bank's short answers.
             var generator = new RsaKeyPairGenerator();
@@ -41,13 +41,17 @@ namespace StandIns
             AsymmetricCipherKeyPair bank = generator.GenerateKeyPair();
             generator.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
             AsymmetricCipherKeyPair corporate = generator.GenerateKeyPair();
-            Directory.CreateDirectory(folder);
-            File.WriteAllBytes(Path.Combine(folder, "ICICIEncryptProd.txt"), Certificate(bank, "ICICI Bank").GetEncoded());
+            byte[] certificate = Certificate(bank, "ICICI Bank").GetEncoded();
             Pkcs12Store store = new Pkcs12StoreBuilder().Build();
             store.SetKeyEntry("corporate", new AsymmetricKeyEntry(corporate.Private), new[] { new X509CertificateEntry(Certificate(corporate, "Corporate")) });
-            foreach (string name in new[] { "ICICIDeCrypt.pfx", "ICICIDeCryptDeposite.pfx" })
-                using (FileStream file = File.Create(Path.Combine(folder, name)))
-                    store.Save(file, FilePassword.ToCharArray(), new SecureRandom());
+            foreach (string folder in folders)
+            {
+                Directory.CreateDirectory(folder);
+                File.WriteAllBytes(Path.Combine(folder, "ICICIEncryptProd.txt"), certificate);
+                foreach (string name in new[] { "ICICIDeCrypt.pfx", "ICICIDeCryptDeposite.pfx" })
+                    using (FileStream file = File.Create(Path.Combine(folder, name)))
+                        store.Save(file, FilePassword.ToCharArray(), new SecureRandom());
+            }
             icici.BankKey = DotNetUtilities.ToRSA((RsaPrivateCrtKeyParameters)bank.Private);
             icici.CorporateKey = DotNetUtilities.ToRSA((RsaKeyParameters)corporate.Public);
         }

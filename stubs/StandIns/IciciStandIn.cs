@@ -56,6 +56,8 @@ namespace StandIns
         {
             if (BankKey == null || CorporateKey == null)
                 return Failure("No keys given to the ICICI stand-in");
+            if (r.Method == "GET" && r.Path.EndsWith("/Deposit"))
+                return DepositNotice(r);
             JObject q;
             try { q = JObject.Parse(Encoding.UTF8.GetString(BankKey.Decrypt(Convert.FromBase64String(r.Body), RSAEncryptionPadding.Pkcs1))); }
             catch (Exception e) { return Failure("Request not encrypted with the bank's key: " + e.Message); }
@@ -204,6 +206,25 @@ namespace StandIns
             body["service"] = "CMS";
             body["oaepHashingAlgorithm"] = "NONE";
             return body;
+        }
+
+        /// <summary>
+        /// A payer's credit to an account, as a person makes it by hand (GET .../Deposit?account=&amount=&utr=&payer=
+        /// &payer_account=&payer_ifsc=&remarks=&version=): answers the notice the bank posts for it to the corporate's
+        /// deposit callback (ICICI_Deposite_Callback, or ICICI_Deposite_Callback2 for version 2).
+        /// </summary>
+        private Reply DepositNotice(Received r)
+        {
+            Dictionary<string, string> q = (r.Query ?? "").TrimStart('?').Split('&').Select(p => p.Split(new[] { '=' }, 2)).Where(p => p.Length == 2)
+                .ToDictionary(p => p[0], p => Uri.UnescapeDataString(p[1].Replace('+', ' ')));
+            Func<string, string> s = name => q.ContainsKey(name) ? q[name] : "";
+            double amount;
+            if (s("account") == "" || s("utr") == "" || !double.TryParse(s("amount"), NumberStyles.Float, CultureInfo.InvariantCulture, out amount) || amount <= 0)
+                return Failure("account, amount and utr are required");
+            if (Entries.Any(e => e.Utr == s("utr")))
+                return Failure("A credit with UTR " + s("utr") + " is already booked");
+            Entry credit = new Entry { Account = s("account"), Amount = amount, Utr = s("utr"), Date = DateTime.Today, Remarks = s("remarks"), TransactionId = "T" + (Entries.Count + 1).ToString("D8") };
+            return new Reply { Body = Deposit(credit, s("payer"), s("payer_account"), s("payer_ifsc"), s("version") == "2" ? 2 : 1).ToString(Formatting.None) };
         }
 
         /// <summary>A larger answer: a session key (16 characters, under the corporate's key) and an IV open AES-128-CBC data whose first block is random.</summary>

@@ -30,10 +30,15 @@ namespace StandIns
             Dictionary<string, string> settings = XDocument.Load(config).Descendants("appSettings").Elements("add")
                 .GroupBy(a => (string)a.Attribute("key")).ToDictionary(g => g.Key, g => (string)g.Last().Attribute("value"));
             StandInRouter router = new StandInRouter(Console.Out);
-            // ICICI's keys, written where the host started beside this App.config (bin/Debug/net48) reads them.
-            string keys = args.Length > 1 ? args[1] : Path.Combine(Path.GetDirectoryName(Path.GetFullPath(config)), "bin", "Debug", "ServiceSupport", "Configuration");
+            // ICICI's keys, written where the host reads them: ServiceSupport/Configuration in the parent of its working
+            // folder, whether it is started in its build folder (that of the ABServer.Host.exe.config given, or
+            // bin/Debug/net48 beside the App.config given) or in this program's own working folder (the checkout, as the
+            // README starts both).
+            string host = Path.GetDirectoryName(Path.GetFullPath(config));
+            string[] keys = args.Length > 1 ? new[] { args[1] } : new[] { config.EndsWith(".exe.config") ? host : Path.Combine(host, "bin", "Debug", "net48"), Directory.GetCurrentDirectory() }
+                .Select(d => Path.Combine(Directory.GetParent(d).FullName, "ServiceSupport", "Configuration")).Distinct().ToArray();
             IciciKeys.Give(router.Icici, keys);
-            Console.WriteLine("ICICI's keys written to " + keys);
+            Console.WriteLine("ICICI's keys written to " + string.Join(" and ", keys));
             if (data == null || !File.Exists(data))
             {
                 Console.Error.WriteLine("the stand-ins' data file is not found: " + (data ?? "StandIns.json beside StandIns.exe or in stubs/StandIns"));

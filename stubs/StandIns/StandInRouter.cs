@@ -14,6 +14,7 @@ namespace StandIns
         public readonly RazorpayStandIn Razorpay = new RazorpayStandIn();
         public readonly SmsGatewayStandIn Sms = new SmsGatewayStandIn();
         public readonly WhatsAppStandIn WhatsApp = new WhatsAppStandIn();
+        public readonly WhatsAppWebStandIn WhatsAppWeb = new WhatsAppWebStandIn();
         public readonly IndiamartStandIn Indiamart = new IndiamartStandIn();
         public readonly ExpressTdsStandIn ExpressTds = new ExpressTdsStandIn();
         public readonly ExpressGstStandIn ExpressGst = new ExpressGstStandIn();
@@ -115,6 +116,8 @@ namespace StandIns
                     Write("WhatsApp to " + WhatsApp.Messages.Last().Number + ": " + WhatsApp.Messages.Last().Text);
                 return sent;
             }
+            if (WhatsAppWebStandIn.Asks(r.Path))
+                return WhatsAppWeb.Handle(r);
             if (r.Path.StartsWith("/expressgst/api/v1/"))
                 return ExpressGst.Handle(r);
             if (r.Path.StartsWith("/api/v1/auth/") || r.Path.StartsWith("/api/v1/deductors"))
