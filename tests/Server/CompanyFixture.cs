@@ -28,13 +28,26 @@ namespace Tests.Server
         public HostFixture Host { get; } = new HostFixture();
 
         /// <summary>RegisterUser's answer (enterprise_id, company_id, user_id) and the decrypted login answer.</summary>
-        public JObject Registered { get; }
-        public JObject LoggedIn { get; }
+        public JObject Registered { get; private set; }
+        public JObject LoggedIn { get; private set; }
         public string Email { get; private set; }
 
         public string CompanyId => (string)LoggedIn["company_id"];
 
         public CompanyFixture()
+        {
+            try
+            {
+                Register();
+            }
+            catch
+            {
+                Host.Dispose(); // a host left running keeps its open transactions, and other registrations wait on them
+                throw;
+            }
+        }
+
+        private void Register()
         {
             JObject answer = null;
             // A company's code is the next free one when registration starts and is written when it ends: another
