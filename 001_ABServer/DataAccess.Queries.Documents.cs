@@ -484,14 +484,14 @@ namespace ABServer
                     " (select x.name from mst_ledger x where x.id = h." + t + "_tender_id)) as " + t + "_tender_name")))));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_GSTITCReverse, new Query(DisplayText("tr_gst_itc_reverse", "branch_id, debit_ledger_id, int_expense_debit_gl_id, int_payable_credit_gl_id")));
             // A party payment with the bills it settled as its lines (the amount settled as
-            // adjust_now, the bill's own amount beside it).
+            // adjust_now, the bill's own amount and side beside it).
             m_ListGetSubQuery.Add(GetQuerySubType.Display_PartyPayment, new Query(DisplayText("tr_payment", "branch_id, category_id, party_id, cash_bank_id, salesman_id, agent_id, tds_gl_id, " +
                 "ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, ledger_attribute5_id",
                 extra: ", det.id as det_id, det.bill_id, det.bill_no, det.bill_date, det.cur_amount as adjust_now, det.cash_discount, det.conv_rate as det_conv_rate, " +
-                "det.debit_credit as det_debit_credit, det.location_id as bill_location_id, det.party_id as det_party_id, det.sub_party_id, det.salesman_id as det_salesman_id, det.due_date, 1 as is_bill, " +
+                "1 - det.debit_credit as det_debit_credit, det.location_id as bill_location_id, det.party_id as det_party_id, det.sub_party_id, det.salesman_id as det_salesman_id, det.due_date, 1 as is_bill, " +
                 "bill.cur_amount as bill_amount_fc, bill.amount as bill_amount_lc, bill.remark as ref_no, (select x.name from mst_location x where x.id = det.location_id) as location_name")
                 .Replace(" where h.enterprise_id", " left outer join et_bill_outstanding det on det.company_id = h.company_id and det.vid = h.id and det.bill_id <> h.id and det.cancel_flag = 0 " +
-                " left outer join et_bill_outstanding bill on bill.id = (select b2.id from et_bill_outstanding b2 where b2.company_id = det.company_id and b2.vid = det.bill_id " +
+                " left outer join et_bill_outstanding bill on bill.id = (select b2.id from et_bill_outstanding b2 where b2.company_id = det.company_id and (b2.vid = det.bill_id or b2.vno = 'Opening') " +
                 " and b2.bill_id = det.bill_id and b2.cancel_flag = 0 limit 1) where h.enterprise_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_PDC, new Query(DisplayText("tr_pdc", "branch_id", "tr_pdc_detail", PdcLineColumns)));
             // The set-off of each tax (rows by GSTAdjustmentRowType) under its own prefix.

@@ -1,0 +1,58 @@
+using System;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Tests.Integration;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
+    /// a party payment shown back and saved again.
+    /// </summary>
+    [Collection("Company")]
+    public class FinanceAudit10Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public FinanceAudit10Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private string Location => company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+
+        private string Ledger(string name) => company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "' limit 1");
+
+        [Fact]
+        public void Part_payment_of_an_opening_bill_shown_and_saved_again_stays_a_payment()
+        {
+            string vendor = JobDocuments.Party(company, "Vendor", "Vendor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), payment = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + vendor + "&voucher_type=Vendor", new JArray(new JObject
+            {
+                ["bill_id"] = Guid.NewGuid().ToString(), ["bill_no"] = "OB-9", ["bill_date"] = "2026-03-20", ["debit_credit"] = 1, ["outstanding_fc"] = 2000.0, ["outstanding_lc"] = 2000.0,
+                ["conversion_rate"] = 1, ["currency"] = "INR", ["location"] = new JObject { ["id"] = Location }, ["party"] = new JObject { ["id"] = vendor },
+            }));
+            JArray bills = JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?party_id=" + vendor + "&location_id=" + Location));
+            bills[0]["adjust_now"] = 1000.0;
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = payment, ["vdate"] = today, ["party"] = new JObject { ["id"] = vendor }, ["cash_bank"] = new JObject { ["id"] = Ledger("Cash") },
+                ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = 1000.0, ["payment_detail"] = bills,
+            });
+
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_PartyBillPaymentReceipt?vtype=Payment&id=" + payment));
+            JToken line = shown["payment_detail"].Single();
+            Assert.Equal("1 2000 1000", (int)line["debit_credit"] + " " + (double)line["bill_amount_lc"] + " " + (double)line["adjust_now"]);
+            line["adjust_now"] = 1200.0;
+            shown["total_fc"] = 1200.0;
+            foreach (string figure in new[] { "total_lc", "net_receipt_fc", "net_receipt_lc", "net_bank_receipt_fc", "net_bank_receipt_lc", "total_receipt_fc", "total_receipt_lc" }) shown[figure] = 0.0;
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Payment&is_new_mode=false", shown);
+
+            Assert.Equal("Cash 1 1200|Sundry Creditors 0 1200", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) order by l.name separator '|') "
+                + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + payment + "'"));
+            Assert.Equal(800.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?party_id=" + vendor + "&location_id=" + Location)).Single()["outstanding_amount_lc"]);
+        }
+    }
+}
