@@ -421,8 +421,11 @@ namespace ABServer
                 " sum(case when ST.vdate >= @2 and ST.ri_tag = 0 then ST.qty else 0 end) as during_received, " +
                 " sum(case when ST.vdate >= @2 and ST.ri_tag <> 0 then ST.qty else 0 end) as during_issue, '' as tax_code_name " +
                 " from et_stock ST " + StockItemJoins + StockRowsTo + " group by ST.item_id order by I.name";
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockTrial, new Query(trial));
+            // The stock summary's shaping divides the averages' amounts by their quantities; the other reports take the average rates from here.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockSummary, new Query(trial));
+            foreach (string sum in new[] { "sum(case when ST.vdate >= @2 and ST.ri_tag = 0 then ST.{0} else 0 end)", "sum(case when ST.vdate >= @2 and ST.ri_tag <> 0 then ST.{0} else 0 end)" })
+                trial = trial.Replace(string.Format(sum, "amount") + " as", "ifnull(" + string.Format(sum, "amount") + " / nullif(" + string.Format(sum, "qty") + ", 0), 0) as");
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockTrial, new Query(trial));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_ItemMovementAnalysis, new Query(trial));
             // The same by location and warehouse.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockTrial_LocationWarehouseWise, new Query(trial

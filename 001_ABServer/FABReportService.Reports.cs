@@ -53,7 +53,7 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_NilRatesSupplies, new[] { AbMenuMaster.ABGST_GSTR1_Nil_Rated_Table, AbMenuMaster.RPT_GSTR1_Exemp, AbMenuMaster.Report_GST_R1_Summary_NillRated });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies, new[] { AbMenuMaster.ABGST_GSTR1_HSN, AbMenuMaster.RPT_GSTR1_HSN, AbMenuMaster.Report_GST_R1_HSN_Summery });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_DocumentSummary, new[] { AbMenuMaster.ABGST_GSTR1_Document, AbMenuMaster.RPT_GSTR1_Docs });
-            gst(DataAccess.GetQuerySubType.Rpt_GSTR2, new[] { AbMenuMaster.GSTR2, AbMenuMaster.GSTR2_ExcelDownload_TaxRegister });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR2, new[] { AbMenuMaster.GSTR2, AbMenuMaster.GSTR2_ExcelDownload_TaxRegister, AbMenuMaster.RPT_GSTR2_Dashboard });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_B2BInvoice, new[] { AbMenuMaster.GSTR2_ExcelDownload_B2BInvoice });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_CreditDebitNotes, new[] { AbMenuMaster.GSTR2_ExcelDownload_CreditDebitNotes });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_HSN_SACSummaryInwardSupplies, new[] { AbMenuMaster.GSTR2_ExcelDownload_HSN });

@@ -19,8 +19,9 @@ namespace ABServer
         {
             if (t == typeof(DateTime)) return ABReportGridColumnType.date;
             if (t == typeof(bool)) return ABReportGridColumnType.bool_status;
-            if (t == typeof(decimal) || t == typeof(double) || t == typeof(float)) return ABReportGridColumnType._currency;
-            if (t == typeof(int) || t == typeof(long) || t == typeof(short) || t == typeof(sbyte) || t == typeof(byte)) return ABReportGridColumnType.number;
+            // Amounts are numbers (captioned with the base currency's symbol); _currency columns, the foreign
+            // currency's, show only in a multi-currency company; whole numbers (types, levels, flags) are shown as they are.
+            if (t == typeof(decimal) || t == typeof(double) || t == typeof(float)) return ABReportGridColumnType.number;
             return ABReportGridColumnType.text;
         }
 
@@ -53,8 +54,8 @@ namespace ABServer
                             name = dc.ColumnName,
                             caption = System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(dc.ColumnName.Replace("_", " ")),
                             column_type = type,
-                            decimal_digit = type == ABReportGridColumnType._currency ? 2 : 0,
-                            total_type = type == ABReportGridColumnType._currency ? 1 : 0,
+                            decimal_digit = type == ABReportGridColumnType.number ? 2 : 0,
+                            total_type = type == ABReportGridColumnType.number ? 1 : 0,
                             visible = 1,
                             width = type == ABReportGridColumnType.text ? 150 : 100,
                             sequence = ++sequence,
@@ -68,7 +69,7 @@ namespace ABServer
             foreach (AbIReportColumn c in columns)
             {
                 AbIReportColumn col = new AbIReportColumn(c);
-                if (col.column_type == ABReportGridColumnType._currency && !string.IsNullOrWhiteSpace(currency_symbol)) col.caption += " (" + currency_symbol + ")";
+                if (col.column_type == ABReportGridColumnType.number && !string.IsNullOrWhiteSpace(currency_symbol)) col.caption += " (" + currency_symbol + ")";
                 view.column_detail.Add(col);
             }
             return view;

@@ -1662,7 +1662,7 @@ namespace ABGeneral
         /// <summary>
         /// The cost of one unit in base currency, as stock is valued: the taxable value of the line,
         /// the document charges put on it (added or taken off as their setup says) and, where the
-        /// tax can't be claimed back (unregistered company or item without input credit), the tax;
+        /// tax can't be claimed back (a company not registered, or under the composition scheme, or an item without input credit), the tax;
         /// over the quantity received including free quantity.
         /// </summary>
         public void SetEffectiveRate(List<ABBillingSetup> billing_setup_item_wise, List<ABBillingSetup> billing_setup_document_wise,
@@ -1678,7 +1678,7 @@ namespace ABGeneral
                 if (setup == null || !setup.is_applicable) continue;
                 value += setup.add_deduct == ABBillSetupAddDeduct.Deduct ? -Math.Abs(document_charges[i]) : Math.Abs(document_charges[i]);
             }
-            if (vat_gst_status == AbVATGSTStatus.Unregistered || gst_input_not_applicable)
+            if (vat_gst_status != AbVATGSTStatus.Registered || gst_input_not_applicable)
                 value += tax_amount + cess_amount + state_cess_amount + other_cess_amount;
             double units = Math.Abs(qty) + Math.Abs(free_qty);
             double rate_in_base = conversion_rate == 0 ? 1 : conversion_rate;

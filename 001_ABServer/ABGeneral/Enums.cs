@@ -3833,9 +3833,12 @@ namespace ABGeneral
         Private = 1,
     }
 
+    // A company's GST registration, as the company data of prints reads it (0 Register, 1 Unregister, 2 CompositeScheme).
     public enum AbVATGSTStatus
     {
-        Unregistered = 0,
+        Registered = 0,
+        Unregistered = 1,
+        CompositeScheme = 2,
     }
 
     public enum AbVoucherAutoPrefixBasedOn

@@ -43,3 +43,19 @@ CREATE TABLE con_user_dashboard_widget (
   sync_state int NOT NULL DEFAULT 0,
   KEY ix_con_user_dashboard_widget_user (enterprise_id, user_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A dashboard area's figures (area: AbDashboardWidgetArea, type: the key figure) of a company as
+-- worked out on data_date for the locations the user sees (skip_branch_ids: those left out), kept
+-- as the answer's JSON; shown again that day until a refresh.
+CREATE TABLE con_dashboard_static_data (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  area int NOT NULL DEFAULT 0,
+  type int NOT NULL DEFAULT 0,
+  skip_branch_ids text NULL,
+  data_date date NULL,
+  data longtext NULL,
+  KEY ix_con_dashboard_static_data_company (company_id, area, type)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Xml.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Tests.Integration;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Reports of the registered company through the host: exports with their amounts, the stock summary's average
+    /// rates, the dashboard's figures kept for the day, the GSTR-2 dashboard and the cost of a GST-registered company's purchase.
+    /// </summary>
+    [Collection("Company")]
+    public class ReportJobs10Tests
+    {
+        private readonly CompanyFixture company;
+
+        public ReportJobs10Tests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        private static JObject ThisMonth()
+        {
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["applicable"] = filter["period_to"]["applicable"] = true;
+            filter["period_from"]["value"] = DateTime.Today.ToString("yyyy-MM-01"); filter["period_to"]["value"] = DateTime.Today.ToString("yyyy-MM-dd");
+            return filter;
+        }
+
+        private static string Pdf(JObject answer)
+        {
+            return System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(answer["DocumentFile"].Select(b => (byte)b).ToArray());
+        }
+
+        /// <summary>The cells of the rows of a workbook's sheet (by its name), as text, each in its column.</summary>
+        private static string[][] Sheet(JObject answer, string name)
+        {
+            XNamespace x = "http://schemas.openxmlformats.org/spreadsheetml/2006/main", r = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+            using (var zip = new ZipArchive(new MemoryStream(answer["DocumentFile"].Select(b => (byte)b).ToArray())))
+            {
+                Func<string, XDocument> part = path => XDocument.Load(zip.GetEntry(path).Open());
+                string id = (string)part("xl/workbook.xml").Descendants(x + "sheet").Single(e => (string)e.Attribute("name") == name).Attribute(r + "id");
+                string target = (string)part("xl/_rels/workbook.xml.rels").Root.Elements().Single(e => (string)e.Attribute("Id") == id).Attribute("Target");
+                Func<XElement, int> column = c => ((string)c.Attribute("r")).TakeWhile(char.IsLetter).Aggregate(0, (n, l) => n * 26 + l - 'A' + 1) - 1;
+                return part("xl/" + target.TrimStart('/').Replace("xl/", "")).Descendants(x + "row")
+                    .Select(row => Enumerable.Range(0, 200).Select(i => row.Elements(x + "c").Where(c => column(c) == i).Select(c => c.Value).FirstOrDefault() ?? "").ToArray()).ToArray();
+            }
+        }
+
+        /// <summary>A fan (12 % GST) bought from a supplier in Maharashtra: 10 at 1,500; its id and the supplier's GSTIN.</summary>
+        private string[] Fans()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), supplier = OutsideServices.NewGstin("27");
+            return new[] { JobDocuments.TaxedItem(company, "8414" + (5100 + tag[0] % 90), "Fan " + tag, DateTime.Today.ToString("yyyy-MM-dd"), supplier, 10, 1500), supplier };
+        }
+
+        [Fact]
+        public void Report_PDFs_and_the_GSTR1_workbook_carry_their_amounts()
+        {
+            string buyer = OutsideServices.NewGstin("29");
+            string[] sale = JobDocuments.SalesInvoice(company, buyer);
+            JObject filter = ThisMonth();
+            string trial = Pdf(company.Call("ABReportService", "GetReportPrintPDF?report_type=" + AbMenuMaster.RPT_TRIAL_BALANCE + "&view_id=", filter));
+            Assert.Matches(@"\( +Sales +41000001 .*\d,\d{3}\.\d\d", trial);
+            Assert.DoesNotContain(@"Level\(", trial);
+            filter["party"]["value"] = company.Scalar("select party_id from tr_invoice where id = '" + sale[0] + "'");
+            Assert.Matches(@"Sales Invoice +" + sale[1] + " .*11,200\\.00", Pdf(company.Call("ABReportService", "GetReportPrintPDF?report_type=" + AbMenuMaster.RPT_SALES_REGISTER + "&view_id=", filter)));
+
+            string[][] b2b = Sheet(company.Call("ABReportService", "GetReportPrintExportDetailToExcel?report_type=" + AbMenuMaster.RPT_GSTR1_Dashboard + "&view_id=", ThisMonth()), "b2b,sez,de");
+            Func<string, string> cell = caption => b2b.Single(row => row.Contains(buyer))[Array.FindIndex(b2b[0], c => c.StartsWith(caption + "("))];
+            Assert.Equal(new[] { "10000", "1200" }, new[] { cell("Taxable"), cell("Tax Amount") });
+        }
+
+        [Fact]
+        public void Stock_summaries_give_the_average_purchase_and_sales_rate()
+        {
+            string item = Fans()[0];
+            JobDocuments.Invoice(company, "SalesInvoice", DateTime.Today.ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Customer", "Fan buyer " + item.Substring(0, 6), "", "27"), "",
+                AbSalesGSTType.B2C, item, 5, 2140, "Sales");
+            JObject filter = ThisMonth();
+            filter["item"]["value"] = item;
+            foreach (AbMenuMaster report in new[] { AbMenuMaster.STOCK_DETAILS, AbMenuMaster.RPT_Stock_Summary_AE })
+            {
+                JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter)).Single();
+                Assert.Equal(new[] { 1500.0, 2140.0 }, new[] { (double)row["avg_purchase_rate"], (double)row["avg_sales_rate"] });
+            }
+        }
+
+        [Fact]
+        public void Dashboard_key_figures_are_kept_for_the_day_and_shown_again_until_refreshed()
+        {
+            string list = "GetDashboardKeyFiguresDataList?type_list=" + Uri.EscapeDataString("[" + (int)AbDashboardKeyFigures.YTDSales + "]");
+            string worked = (string)JArray.Parse(company.CallOk("ABDataService", list, new JObject { ["Refresh"] = true })).Single()["Value"];
+            Assert.Contains("\"" + worked + "\"", company.Scalar("select data from con_dashboard_static_data where company_id = @c and type = " + (int)AbDashboardKeyFigures.YTDSales));
+            JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            Assert.Equal(worked, (string)JArray.Parse(company.CallOk("ABDataService", list, new JObject { ["Refresh"] = false })).Single()["Value"]);
+        }
+
+        [Fact]
+        public void The_GSTR2_dashboard_lists_a_purchase_from_a_registered_supplier()
+        {
+            string supplier = Fans()[1];
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_GSTR2_Dashboard, ThisMonth())).Single(r => (string)r["gst_no"] == supplier);
+            Assert.Equal(new object[] { "B2B Invoice", 15000.0, 900.0, 900.0 }, new object[] { (string)row["type"], (double)row["taxable"], (double)row["cgst_tax_amount"], (double)row["sgst_tax_amount"] });
+        }
+
+        [Fact]
+        public void A_GST_registered_company_keeps_its_purchase_cost_without_the_tax_it_claims()
+        {
+            JobDocuments.CompanyGstin(company);
+            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
+            string update = "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            int status = (int)basic["vat_gst_status"];
+            basic["vat_gst_status"] = (int)AbVATGSTStatus.Registered;
+            company.CallOk("ABConfigurationService", update, basic);
+            try
+            {
+                string item = Fans()[0];
+                Assert.Equal("1500.000000", company.Scalar("select effective_rate from tr_invoice_detail where item_id = '" + item + "'"));
+                JObject filter = ThisMonth();
+                filter["item"]["value"] = item;
+                JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_STOCK_VALUATION, filter)).Single();
+                Assert.Equal(new[] { 15000.0, 16800.0 }, new[] { (double)row["amount"], (double)row["value_with_tax"] });
+            }
+            finally
+            {
+                basic["vat_gst_status"] = status;
+                company.CallOk("ABConfigurationService", update, basic);
+            }
+        }
+    }
+}
