@@ -525,6 +525,10 @@ namespace ABServer
                         {
                             DateTime tracing_date;
                             string tracing_company_code = ServerLocalStaticData.IsQueryTracing(apiData.company_id, out tracing_date);
+                            if (!string.IsNullOrWhiteSpace(tracing_company_code))
+                            {
+                                System.IO.File.AppendAllText(FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Logs_QueryTracing) + @"\" + "Query_" + tracing_company_code, profiler_query);
+                            }
                         }
 
                         result += commDelete.ExecuteNonQuery();

@@ -26,12 +26,14 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidData, "InvalidData: company_code");
             }
 
-            if (AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(null, "select id from ent_company where code = '" + EscapeSqlValue(company_code) + "'", DatabaseType.Logistics, out err, true)))
+            DataSet dsCompany = FABDataService.GetMisc(null, "select id from ent_company where code = '" + EscapeSqlValue(company_code) + "'", DatabaseType.Logistics, out err, true);
+            if (AbValidateData.IsNotValidDataSet(dsCompany))
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidData, "company_code not in Database");
             }
 
             string filePath = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Logs_QueryTracing) + @"\" + "Query_" + company_code;
+            ServerLocalStaticData.SetQueryTracing(ABConvert.ToString(dsCompany.Tables[0].Rows[0]["id"]), company_code, true);
 
             return new ABServiceRetObject(APIReturnCode.Pass, "Query Tracing Start in file: " + filePath);
         }
@@ -44,6 +46,9 @@ namespace ABServer
             }
 
             string filePath = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Logs_QueryTracing) + @"\" +"Query_" + company_code;
+            string err = "";
+            DataSet dsCompany = FABDataService.GetMisc(null, "select id from ent_company where code = '" + EscapeSqlValue(company_code) + "'", DatabaseType.Logistics, out err, true);
+            if (!AbValidateData.IsNotValidDataSet(dsCompany)) ServerLocalStaticData.SetQueryTracing(ABConvert.ToString(dsCompany.Tables[0].Rows[0]["id"]), company_code, false);
             return new ABServiceRetObject(APIReturnCode.Pass, "Query Tracing Stop for Company: " + company_code);
         }
 

@@ -64,6 +64,18 @@ namespace ABServer
             }
         }
 
+        /// <summary>
+        /// Will start (for an hour) or stop the Query Tracing of a company, kept as IsQueryTracing reads it
+        /// </summary>
+        internal static void SetQueryTracing(string company_id, string company_code, bool start)
+        {
+            InitialiseDictionary();
+            DateTime dt = DateTime.Now.AddHours(1);
+            string strKeyName = company_id + "|" + "QueryTracing";
+            if (start) Redis.SetData(strKeyName, company_code + "|" + dt.Year + "|" + dt.Month + "|" + dt.Day + "|" + dt.Hour + "|" + dt.Minute + "|" + dt.Second);
+            else Redis.DeleteData(strKeyName);
+        }
+
         #region Application Redis Setting
 
         /// <summary>

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Server
 {
-    /// <summary>Import formats, imported parties' cities and the other import-side jobs, through the running host.</summary>
+    /// <summary>Import formats, imported parties' cities and the other import-side jobs (a company's queries traced), through the running host.</summary>
     [Collection("Company")]
     public class ImportJobs10Tests
     {
@@ -46,6 +46,24 @@ namespace Tests.Server
             foreach (int i in new[] { 0, 1, 2 })
                 Assert.Equal((string)rows[i]["billing_city"], company.Scalar("select c.name from mst_party p join mst_city c on c.id = p.billing_city_id " +
                     " join mst_state s on s.id = c.state_id and s.name = 'Maharashtra' where p.company_id = @c and p.name = 'City " + tag + " " + i + "'"));
+        }
+
+        [Fact]
+        public void Queries_of_a_traced_company_are_shown()
+        {
+            string code = company.Scalar("select code from ent_company where id = @c"), name = "Traced prospect " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Assert.Equal((int)APIReturnCode.Success, (int)company.Call("GenericService", "StartQueryTracing?company_code=" + code)["ReturnCode"]);
+            try
+            {
+                company.CallOk("ABDataService", "ABCRM_SaveUpdate_ProspectCustomer?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = name });
+                JObject shown = company.Call("GenericService", "ShowQueryTracing?company_code=" + code);
+                Assert.Equal((int)APIReturnCode.Success, (int)shown["ReturnCode"]);
+                Assert.Contains(name, (string)shown["Message"]);
+            }
+            finally
+            {
+                company.Call("GenericService", "StopQueryTracing?company_code=" + code);
+            }
         }
     }
 }
