@@ -60,7 +60,7 @@ namespace StandIns
             return gstin != null && gstin.Length == 15 && gstin.Take(14).All(c => Digits.IndexOf(c) >= 0) && CheckChar(gstin) == gstin[14];
         }
 
-        static Dictionary<string, string> Query(string query)
+        internal static Dictionary<string, string> Query(string query)
         {
             Dictionary<string, string> q = new Dictionary<string, string>();
             foreach (string pair in (query ?? "").TrimStart('?').Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))

@@ -3,7 +3,10 @@
 // merchant's key (as Paytm.Checksum in stubs). POST /link/create makes a payment link for an amount (its linkId and
 // URL), /v3/link/fetchTransaction (or /link/fetchTransaction) gives the transactions paid on a link,
 // /paymentservices/qr/create makes a UPI QR code for an order, /v3/order/status gives an order's payment. A link or
-// order is paid by Pay (the customer paying). Answers carry body.resultInfo (resultCode, resultStatus, resultMessage/resultMsg).
+// order is paid by Pay (the customer paying): on the link's page (GET /paytm/link/<linkId> or /paytm/p/<linkId>, the
+// URLs the link is made with, at the stand-in's own address) or by a UPI app paying the QR's data (GET /upi/pay?<the
+// query of qrData>: the merchant's pa, the amount am and the order tr must be those of the QR). Answers carry
+// body.resultInfo (resultCode, resultStatus, resultMessage/resultMsg).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +36,21 @@ namespace StandIns
             JObject payable = Merchants.Values.Select(m => m.Payables.ContainsKey(id) ? m.Payables[id] : null).First(p => p != null);
             payable["txnId"] = "PTM" + DateTime.Now.ToString("yyyyMMddHHmmss") + Math.Abs(id.GetHashCode() % 10000).ToString("D4");
             return (string)payable["txnId"];
+        }
+
+        /// <summary>The customer pays a link on its page, or a QR's order from a UPI app (pa, am, tr of the QR's data).</summary>
+        public Reply Page(Received r)
+        {
+            Dictionary<string, string> query = GspStandIn.Query(r.Query);
+            Func<string, string> upi = key => query.ContainsKey(key) ? query[key] : null;
+            string id = r.Path == "/upi/pay" ? upi("tr") ?? "" : r.Path.Substring(r.Path.LastIndexOf('/') + 1), mid = (upi("pa") ?? "").Replace("@paytm", "");
+            JObject payable = Merchants.Where(m => r.Path != "/upi/pay" || m.Key == mid).Select(m => m.Value.Payables.ContainsKey(id) ? m.Value.Payables[id] : null).FirstOrDefault(p => p != null);
+            double amount;
+            if (payable == null || (r.Path == "/upi/pay" && (!double.TryParse(upi("am"), NumberStyles.Float, CultureInfo.InvariantCulture, out amount) || amount != (double)payable["amount"])))
+                return new Reply { Status = 404, ContentType = "text/plain", Body = "No such payment link or QR code" };
+            if (payable["txnId"] != null)
+                return new Reply { Status = 400, ContentType = "text/plain", Body = "This is already paid" };
+            return new Reply { ContentType = "text/plain", Body = "Paid " + ((double)payable["amount"]).ToString("0.00", CultureInfo.InvariantCulture) + ": transaction " + Pay(id) };
         }
 
         private static Reply Answer(JObject body)
@@ -68,7 +86,7 @@ namespace StandIns
                         return Answer(new JObject
                         {
                             ["resultInfo"] = Result("200", "SUCCESS", "Payment link is created successfully"), ["linkId"] = id, ["merchantRequestId"] = q["merchantRequestId"],
-                            ["longUrl"] = "http://127.0.0.1/paytm/link/" + id, ["shortUrl"] = "http://127.0.0.1/p/" + id, ["linkType"] = q["linkType"], ["amount"] = amount, ["IsActive"] = true,
+                            ["longUrl"] = "http://" + r.Headers["Host"] + "/paytm/link/" + id, ["shortUrl"] = "http://" + r.Headers["Host"] + "/paytm/p/" + id, ["linkType"] = q["linkType"], ["amount"] = amount, ["IsActive"] = true,
                             ["expiryDate"] = DateTime.Today.AddDays(30).ToString("dd/MM/yyyy HH:mm:ss"), ["createdDate"] = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss"), ["status"] = "ACTIVE",
                             ["notificationDetails"] = new JArray(new JObject { ["customerName"] = q["customerContact"]?["customerName"], ["contact"] = q["customerContact"]?["customerMobile"], ["notifyStatus"] = "SENT" }),
                         });

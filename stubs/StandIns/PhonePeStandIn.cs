@@ -2,7 +2,10 @@
 // (a collect request to a customer's mobile) and /v3/qr/init (a dynamic QR code) take {"request": base64 of the
 // JSON}, checked by X-VERIFY = sha256(base64 + API path + merchant key) + "###" + key index; GET
 // /v3/transaction/{merchantId}/{transactionId}/status (X-VERIFY over the path) gives the transaction's state.
-// A transaction is paid by Pay (the customer paying). Answers: success, code, message, data.
+// A transaction is paid by Pay (the customer paying): a collect request from the customer's UPI app (GET
+// /upi/collect?mobile=<mobile> lists the requests pending to that mobile, with &tr=<transactionId> approves one), a QR
+// by a UPI app paying its data (GET /upi/pay?<the query of qrString>: pa, am and tr must be those of the QR).
+// Answers: success, code, message, data.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +28,25 @@ namespace StandIns
             JObject t = Transactions[transaction_id];
             t["providerReferenceId"] = "T" + DateTime.Now.ToString("yyMMddHHmmss") + Math.Abs(transaction_id.GetHashCode() % 100000).ToString("D5");
             return (string)t["providerReferenceId"];
+        }
+
+        /// <summary>The customer approves a collect request to their mobile, or pays a QR's data (pa, am, tr), from a UPI app.</summary>
+        public Reply Page(Received r)
+        {
+            Dictionary<string, string> query = GspStandIn.Query(r.Query);
+            Func<string, string> upi = key => query.ContainsKey(key) ? query[key] : null;
+            string id = upi("tr") ?? "";
+            if (r.Path == "/upi/collect" && upi("tr") == null)
+                return new Reply { Body = new JArray(Transactions.Where(t => (string)t.Value["mobile"] == upi("mobile") && t.Value["providerReferenceId"] == null)
+                    .Select(t => new JObject { ["transactionId"] = t.Key, ["merchantId"] = t.Value["merchantId"], ["amount"] = t.Value["amount"] })).ToString(Formatting.None) };
+            JObject t;
+            double amount;
+            if (!Transactions.TryGetValue(id, out t) || (r.Path == "/upi/collect" ? (string)t["mobile"] != upi("mobile") : (string)t["qrString"] == null || upi("pa") != t["merchantId"] + "@ybl"
+                || !double.TryParse(upi("am"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out amount) || amount != (double)t["amount"]))
+                return new Reply { Status = 404, ContentType = "text/plain", Body = "No such collect request or QR code" };
+            if (t["providerReferenceId"] != null)
+                return new Reply { Status = 400, ContentType = "text/plain", Body = "This is already paid" };
+            return new Reply { ContentType = "text/plain", Body = "Paid " + t["amount"] + ": reference " + Pay(id) };
         }
 
         private static string Sha256(string text)

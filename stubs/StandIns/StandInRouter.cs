@@ -165,6 +165,10 @@ namespace StandIns
                 return Hsbc.Handle(r);
             if (r.Path == "/link/create" || r.Path.EndsWith("/link/fetchTransaction") || r.Path == "/paymentservices/qr/create" || r.Path == "/v3/order/status")
                 return Paytm.Handle(r);
+            if (r.Path.StartsWith("/paytm/link/") || r.Path.StartsWith("/paytm/p/") || (r.Path == "/upi/pay" && Uri.UnescapeDataString(r.Query).Contains("@paytm&")))
+                return Paytm.Page(r);
+            if (r.Path == "/upi/pay" || r.Path == "/upi/collect")
+                return PhonePe.Page(r);
             if (r.Path.StartsWith("/enterprise-sandbox/"))
                 return PhonePe.Handle(r);
             if (r.Path == "/commonapi/v1.1/search")
