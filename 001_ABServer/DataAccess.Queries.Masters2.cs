@@ -460,7 +460,7 @@ namespace ABServer
                 "mst_item.gst_classification_id", "mst_item_group.gst_classification_id") + "; delete from mst_gst_tax where company_id = @1 and master_id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_ItemCategory, new Query(MergeText("mst_item_category", "mst_item.item_category_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_PartyCategory, new Query(MergeText("mst_party_category", "mst_party.party_category_id")));
-            m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_PriceCategory, new Query(MergeText("mst_price_category", "mst_party.price_category_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_PriceCategory, new Query(MergeText("mst_price_category", "mst_party.price_category_id", "mst_rate.price_category_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_PaymentTerms, new Query(MergeText("mst_payment_terms",
                 "mst_party.payment_term_id", "tr_invoice.payment_term_id", "tr_order.payment_term_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_COAGroups, new Query(MergeText("mst_ledger_group",
@@ -482,7 +482,7 @@ namespace ABServer
                 "tr_invoice.category_id", "tr_order.category_id", "tr_delivery.category_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_UnitOfMeasurement, new Query(MergeText("mst_item_unit",
                 "mst_item.stock_unit_id", "mst_item.pack_unit_id", "mst_item.gpack_unit_id", "mst_item_group.stock_unit_id", "mst_item_group.pack_unit_id", "et_stock.unit_id")));
-            m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_Brand, new Query(MergeText("mst_brand", "mst_item.brand_id", "mst_brand.parent_id")));
+            m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_Brand, new Query(MergeText("mst_brand", "mst_item.brand_id", "mst_brand.parent_id", "mst_rate.brand_id", "mst_partywise_charges.brand_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_Territory, new Query(MergeText("mst_territory", "mst_party.territory_id", "mst_pos_customer.territory_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_Transporter, new Query(MergeText("mst_transporter", "mst_party.transporter_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_SalesExecutive, new Query(MergeText("mst_sales_executive",

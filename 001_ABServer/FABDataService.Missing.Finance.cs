@@ -219,7 +219,31 @@ namespace ABServer
             return false;
         }
 
-        private static ABServiceRetObject BulkUpdate<T>(List<AbBulkUpdate> lstDetail, Func<string, ABServiceRetObject> display, Func<T, ABServiceRetObject> save) where T : class
+        /// <summary>
+        /// The fields of an item record the bulk-update fields (ABBulkUpdateItemMaster names, as
+        /// GetBulkUpdateFieldList offers them) stand for, where the names differ.
+        /// </summary>
+        private static readonly Dictionary<string, string> ItemBulkFields = new Dictionary<string, string>
+        {
+            { "group", "item_group_id" }, { "item_category", "item_category_id" }, { "stock_unit", "stock_unit_id" }, { "pack_unit", "pack_unit_id" },
+            { "gst_classification", "gst_classification_id" }, { "sales_account_name", "sales_gl_id" }, { "purchase_account_name", "purchase_gl_id" },
+            { "inventory_account_name", "inventory_gl_id" }, { "sales_misc_charges_per_unit_1", "sales_misc_1" }, { "sales_misc_charges_per_unit_2", "sales_misc_2" },
+            { "sales_misc_charges_per_unit_3", "sales_misc_3" }, { "purchase_misc_charges_per_unit_1", "purchase_misc_1" }, { "purchase_misc_charges_per_unit_2", "purchase_misc_2" },
+            { "purchase_misc_charges_per_unit_3", "purchase_misc_3" }, { "is_batchwise", "batch_wise_inventory" }, { "Skip_Multi_MRP_ConcurrentStock", "skip_multi_mrp" },
+            { "Serial_Tracking", "serial_tracking" }, { "PrintBarcode", "print_barcode" }, { "udf_1", "udf_list_1" }, { "udf_2", "udf_list_2" }, { "udf_3", "udf_list_3" },
+            { "udf_4", "udf_list_4" }, { "udf_5", "udf_list_5" }, { "stock_2_pack", "stock_vs_pack" }, { "batchwise_rate", "batch_wise_rate" },
+            { "subitem_applicable", "sub_item_applicable" }, { "ratePer", "rate_per" }, { "IGSTInputNotApplicable", "gst_input_not_applicable" },
+            { "AskUDF", "ask_udf_in_document" }, { "GarItem_Type", "garment_item_type" }, { "VAT_TaxCode", "vat_tax_id" }, { "MRP", "mrp" },
+            { "Markup_Percentage", "markup_percentage" }, { "brand", "brand_id" }, { "pack_barcode", "packet_barcode" }, { "Weigh_Scale_barcode", "weigh_scale_barcode" },
+        };
+
+        private static readonly Dictionary<string, string> SubItemBulkFields = new Dictionary<string, string>
+        {
+            { "MRP", "mrp" }, { "attribute_1", "attribute1_id" }, { "attribute_2", "attribute2_id" }, { "attribute_3", "attribute3_id" }, { "attribute_4", "attribute4_id" }, { "attribute_5", "attribute5_id" },
+        };
+
+        private static ABServiceRetObject BulkUpdate<T>(List<AbBulkUpdate> lstDetail, Func<string, ABServiceRetObject> display, Func<T, ABServiceRetObject> save,
+            Dictionary<string, string> fields = null) where T : class
         {
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
             if (lstDetail == null) return ret;
@@ -231,7 +255,8 @@ namespace ABServer
                 if (record == null) return new ABServiceRetObject(APIReturnCode.Error, "Record " + row.id + " could not be read");
                 foreach (AbIIDValue change in row.updated_values ?? new List<AbIIDValue>())
                 {
-                    if (!SetFieldByName(record, change.id, change.name)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Unknown field " + change.id);
+                    string field = fields != null && change.id != null && fields.ContainsKey(change.id) ? fields[change.id] : change.id;
+                    if (!SetFieldByName(record, field, change.name)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Unknown field " + change.id);
                 }
                 ret = save(record);
                 if (ret.ReturnCode != APIReturnCode.Success) return ret;
@@ -241,12 +266,12 @@ namespace ABServer
 
         internal static ABServiceRetObject MasterBulkUpdate_Item(APIExtendedData apiData, AbMenuMaster master_type, List<AbBulkUpdate> lstDetail)
         {
-            return BulkUpdate<AbIItemMaster>(lstDetail, id => Display_Item(apiData, id, false), r => SaveUpdate_Item(apiData, master_type, false, r));
+            return BulkUpdate<AbIItemMaster>(lstDetail, id => Display_Item(apiData, id, false), r => SaveUpdate_Item(apiData, master_type, false, r), ItemBulkFields);
         }
 
         internal static ABServiceRetObject MasterBulkUpdate_SubItem(APIExtendedData apiData, AbMenuMaster master_type, List<AbBulkUpdate> lstDetail)
         {
-            return BulkUpdate<ABSubItem>(lstDetail, id => Display_SubItem(apiData, id), r => SaveUpdate_SubItem(apiData, master_type, false, r));
+            return BulkUpdate<ABSubItem>(lstDetail, id => Display_SubItem(apiData, id), r => SaveUpdate_SubItem(apiData, master_type, false, r), SubItemBulkFields);
         }
 
         internal static ABServiceRetObject MasterBulkUpdate_POSCustomer(APIExtendedData apiData, AbMenuMaster master_type, List<AbBulkUpdate> lstDetail)

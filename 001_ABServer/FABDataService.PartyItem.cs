@@ -415,7 +415,9 @@ namespace ABServer
                 ImageParam(item.item_image),
                 new QueryParamML(ParamTypeML.Bool, item.inactive),
                 new QueryParamML(ParamTypeML.Bool, item.predefined),
-                new QueryParamML(ParamTypeML.Int, approval_status.GetHashCode()) }));
+                new QueryParamML(ParamTypeML.Int, approval_status.GetHashCode()),
+                new QueryParamML(ParamTypeML.Decimal, item.wholesale_rate),
+                new QueryParamML(ParamTypeML.Decimal, item.dealer_rate) }));
 
             QueueItemChildDelete(apiData, SetQuerySubType.DeleteMstItemBundle, item.id, lstSetData);
             int sequence = 0;

@@ -1182,6 +1182,10 @@ namespace ABGeneral
         public ABUnitOption unit_option;
         [DataMember]
         public string vat_tax_id;
+        [DataMember]
+        public double wholesale_rate;
+        [DataMember]
+        public double dealer_rate;
     }
 
     [DataContract]

@@ -907,6 +907,24 @@ namespace ABGeneral
         public string item_id = "";
         [DataMember]
         public string name = "";
+        [DataMember]
+        public string barcode = "";
+        [DataMember]
+        public double sales_rate;
+        [DataMember]
+        public double purchase_rate;
+        [DataMember]
+        public double mrp;
+        [DataMember]
+        public string attribute1_id = "";
+        [DataMember]
+        public string attribute2_id = "";
+        [DataMember]
+        public string attribute3_id = "";
+        [DataMember]
+        public string attribute4_id = "";
+        [DataMember]
+        public string attribute5_id = "";
 
         /// <summary>ABSubItem.None is read as the "no sub item" setting of the inventory setup.</summary>
         public const AbSubItemSetup None = AbSubItemSetup.None;
