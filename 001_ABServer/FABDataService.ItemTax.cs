@@ -143,7 +143,7 @@ namespace ABServer
         /// IGST; within a state it is CGST and SGST (the tax code's central and state rates, half
         /// each when the code gives none).
         /// </summary>
-        private static void SetTaxSplit(APIExtendedData apiData, AbIItemInfo info, DataRow tax, string location_id, string party_id)
+        private static void SetTaxSplit(APIExtendedData apiData, AbIItemInfo info, DataRow tax, string location_id, string party_id, bool interstate = false)
         {
             string error;
             string party_state = "";
@@ -159,7 +159,7 @@ namespace ABServer
                 if (location != null) own_state = GuidOrEmpty(location["state_id"]);
             }
             if (own_state == "") own_state = GuidOrEmpty(GetDefaultMasterID(apiData, AbMenuMaster.OrganizationState));
-            if (party_state != "" && own_state != "" && party_state != own_state)
+            if (interstate || (party_state != "" && own_state != "" && party_state != own_state))
             {
                 info.igst_tax_rate = info.tax_rate;
                 return;
@@ -175,18 +175,29 @@ namespace ABServer
             info.sgst_tax_rate = state;
         }
 
+        /// <summary>
+        /// A document's GST type that makes its supply inter-state whatever the states are, as
+        /// IsIGSTCase takes it: a sale exported with tax, to a SEZ or of the Url type, an import.
+        /// </summary>
+        private static bool InterStateGSTType(AbMenuMaster vtype, int gst_type)
+        {
+            bool sales = ABConvertBusiness.ToModuleType(vtype) == AbModules.Sales;
+            return sales ? gst_type == AbSalesGSTType.ExportWithTax.GetHashCode() || gst_type == AbSalesGSTType.Url.GetHashCode() || gst_type == AbSalesGSTType.SEZ.GetHashCode()
+                : gst_type == AbPurchaseGSTType.Import.GetHashCode();
+        }
+
         private static bool TaxApplicable(APIExtendedData apiData)
         {
             return ServerStatic.GetCompanyGeneralSetup(apiData).tax_applicable_in_sales_purchase != ABTaxInSalesPurchase.NotApplicable;
         }
 
         /// <summary>
-        /// The rate list row in force for an item on a date (mst_rate of the sales or purchase
+        /// The rate list row in force for an item (or a sub item of it) on a date (mst_rate of the sales or purchase
         /// price lists): the price category's list before the general one, the location's before
         /// the general one, the latest effective_from. With sales rates from the parent company
         /// the parent's lists are read.
         /// </summary>
-        private static DataRow ItemRateInForce(APIExtendedData apiData, string item_id, AbSalesPurchase side, string vdate, string price_category_id, string location_id)
+        private static DataRow ItemRateInForce(APIExtendedData apiData, string item_id, AbSalesPurchase side, string vdate, string price_category_id, string location_id, string subitem_id = "")
         {
             string company_id = apiData.company_id;
             string parent_company = ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id;
@@ -197,11 +208,12 @@ namespace ABServer
             AbMenuMaster list_type = side == AbSalesPurchase.Purchase ? AbMenuMaster.ITEM_PRICE_PURCHASE : AbMenuMaster.ITEM_PRICE_SALES;
             string error;
             return FirstRow(GetMiscParam(apiData, "select rate, mrp, misc1, misc2, misc3, wholesale_rate, dealer_rate from mst_rate where company_id = @1 and item_id = @2 and master_type = @3 "
-                + " and effective_from <= @4 and ifnull(subitem_id, '') = '' and (ifnull(price_category_id, '') = '' or price_category_id = @5) and (ifnull(location_id, '') = '' or location_id = @6) "
+                + " and effective_from <= @4 and ifnull(subitem_id, '') = @7 and (ifnull(price_category_id, '') = '' or price_category_id = @5) and (ifnull(location_id, '') = '' or location_id = @6) "
                 + " order by (case when price_category_id = @5 then 0 else 1 end), (case when location_id = @6 then 0 else 1 end), effective_from desc limit 1",
                 DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.Guid, item_id), new QueryParamML(ParamTypeML.Int, list_type.GetHashCode()),
-                new QueryParamML(ParamTypeML.Date, DateOrToday(vdate)), new QueryParamML(ParamTypeML.Guid, GuidOrEmpty(price_category_id)), new QueryParamML(ParamTypeML.Guid, GuidOrEmpty(location_id))));
+                new QueryParamML(ParamTypeML.Date, DateOrToday(vdate)), new QueryParamML(ParamTypeML.Guid, GuidOrEmpty(price_category_id)), new QueryParamML(ParamTypeML.Guid, GuidOrEmpty(location_id)),
+                new QueryParamML(ParamTypeML.String, GuidOrEmpty(subitem_id))));
         }
 
         #endregion
@@ -286,7 +298,7 @@ namespace ABServer
                 if (TaxApplicable(apiData))
                 {
                     DataRow tax = SetItemTax(apiData, item, voucher_date, side, info.rate, info);
-                    SetTaxSplit(apiData, info, tax, location_id, party_id);
+                    SetTaxSplit(apiData, info, tax, location_id, party_id, InterStateGSTType(vtype, gst_type));
                 }
                 AbIIDValue gl = ItemPostingLedger(apiData, item, side, DefaultSalesPurchaseLedger(apiData, side));
                 info.posting_gl_id = gl.id;
@@ -768,7 +780,8 @@ namespace ABServer
 
         /// <summary>
         /// A party's rates for a document on a date: its price category and the party-wise charges
-        /// in force (mst_partywise_charges of the side's charge lists, the latest effective_from):
+        /// in force (mst_partywise_charges of the side's charge lists, the latest effective_from;
+        /// not the party-and-brand rows, which are for the items of their brand):
         /// item-wise and document-wise charge rates.
         /// </summary>
         internal static AbIPartyRateInfo GetPartyRateInfo(APIExtendedData apiData, AbMenuMaster vtype, string voucher_date, string party_id)
@@ -783,7 +796,7 @@ namespace ABServer
                 ? new[] { AbMenuMaster.FormPartywiseChargesPurchaseFlat, AbMenuMaster.FormPartywiseChargesPurchaseForward }
                 : new[] { AbMenuMaster.FormPartywiseChargesFlat, AbMenuMaster.FormPartywiseChargesForward, AbMenuMaster.FormPartywiseChargesChargesFlat, AbMenuMaster.FormPartywiseChargesChargesForward };
             DataRow charges = FirstRow(GetMiscParam(apiData, "select master_id, misc1_item, misc2_item, misc3_item, misc1_doc, misc2_doc, misc3_doc from mst_partywise_charges "
-                + " where company_id = @1 and party_id = @2 and effective_from <= @3 and master_type in (" + string.Join(", ", lists.Select(l => l.GetHashCode())) + ") order by effective_from desc limit 1",
+                + " where company_id = @1 and party_id = @2 and ifnull(brand_id, '') = '' and effective_from <= @3 and master_type in (" + string.Join(", ", lists.Select(l => l.GetHashCode())) + ") order by effective_from desc limit 1",
                 DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, party_id), new QueryParamML(ParamTypeML.Date, DateOrToday(voucher_date))));
             if (charges != null)
             {

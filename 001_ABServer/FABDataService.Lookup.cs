@@ -355,6 +355,13 @@ namespace ABServer
                 DataRow dr = ds.Tables[0].Rows[0];
                 AbIItemInfo info = new AbIItemInfo();
                 ColumnsToRecord(dr, "", info);
+                // The sub item's row of the price list in force for the price category (the one chosen, else the party's), as GetItemInfo takes an item's.
+                string price_category_id = GuidOrEmpty(rate_category_id);
+                DataRow party = price_category_id == "" && AbValidateData.IsValidGUID(party_id) ? FirstRow(GetMiscParam(apiData, "select price_category_id from mst_party where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, party_id))) : null;
+                if (party != null) price_category_id = GuidOrEmpty(party["price_category_id"]);
+                DataRow list = ItemRateInForce(apiData, item_id, vtype.GetSalesOrPurchase(), voucher_date, price_category_id, "", subitem_id);
+                if (list != null && ABConvert.ToDouble(list["rate"]) != 0) info.rate = ABConvert.ToDouble(list["rate"]);
+                if (list != null && ABConvert.ToDouble(list["mrp"]) != 0) info.mrp = ABConvert.ToDouble(list["mrp"]);
                 if (info.rate == 0)
                 {
                     string side = vtype.GetSalesOrPurchase() == AbSalesPurchase.Purchase ? "purchase_rate" : "sales_rate";
@@ -365,7 +372,7 @@ namespace ABServer
                 // The item's tax code in force, its split for the party, and its posting ledger, as GetItemInfo gives them.
                 DataRow item = ItemMasterRow(apiData, item_id, out error);
                 AbSalesPurchase item_side = vtype.GetSalesOrPurchase();
-                if (item != null && TaxApplicable(apiData)) SetTaxSplit(apiData, info, SetItemTax(apiData, item, voucher_date, item_side, info.rate, info), "", party_id);
+                if (item != null && TaxApplicable(apiData)) SetTaxSplit(apiData, info, SetItemTax(apiData, item, voucher_date, item_side, info.rate, info), "", party_id, InterStateGSTType(vtype, gst_type));
                 AbIIDValue gl = ItemPostingLedger(apiData, item, item_side, DefaultSalesPurchaseLedger(apiData, item_side));
                 info.posting_gl_id = gl.id;
                 info.posting_gl_name = gl.name;

@@ -141,6 +141,9 @@ namespace ABGeneral
             if (Has(w, "production", "bom", "jobwork", "job", "jobcard", "jobber", "floor", "cashew", "abpop", "pop", "boiling", "peeling", "cutting",
                     "grading", "assembly", "dismantling", "conversion", "work", "workorder", "produce")) return AbModules.Production;
             if (Has(w, "pos", "tender", "counter", "kitchen", "cashier", "cvss", "retail", "emenu", "loyalty", "coupon", "promotion")) return AbModules.POS;
+            // The sales and purchase invoices are also named tax invoices (Invoice_Tax): they are of their side's module.
+            if (Named(w, "salesinvoice")) return AbModules.Sales;
+            if (Named(w, "purchaseinvoice")) return AbModules.PURCHASE;
             if (Has(w, "gst", "gstr", "gstr1", "gstr2", "gstr3b", "gstr4", "gstr9", "tds", "tcs", "vat", "tax", "hsn", "itc", "einvoice", "eway", "taxpro", "abgst", "cdn", "dbn", "b2b", "b2c")) return AbModules.Taxation;
             if (Has(w, "purchase", "pur", "vendor", "supplier", "grn", "procurement", "requisition", "creditors", "payable", "import")) return AbModules.PURCHASE;
             if (Has(w, "sales", "sale", "customer", "invoice", "estimate", "quotation", "order", "dispatch", "delivery", "challan", "proforma",

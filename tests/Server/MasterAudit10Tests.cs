@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using ABGeneral;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -8,7 +9,8 @@ namespace Tests.Server
     /// <summary>
     /// Master-data and pricing jobs as a new user runs them, through the running host on the company of the
     /// "Company" collection: an item and a sub item bulk updated through the fields the list offers, a sub item's
-    /// own rates, barcode and size, a price category merged into another keeping its price list.
+    /// own rates, barcode, size and price list, a price category merged into another keeping its price list, the split of a supply its GST type makes inter-state, a
+    /// party's own charges beside its charges for a brand.
     /// </summary>
     [Collection("Company")]
     public class MasterAudit10Tests
@@ -83,6 +85,21 @@ namespace Tests.Server
             Assert.Equal(new object[] { 275.0, 190.0, 320.0, "XL" + sub.Substring(0, 8), size },
                 new object[] { (double)shown["sales_rate"], (double)shown["purchase_rate"], (double)shown["mrp"], (string)shown["barcode"], (string)shown["attribute1_id"] });
             Assert.Equal(new[] { 275.0, 320.0 }, new[] { (double)SubItemInfo(item, sub)["rate"], (double)SubItemInfo(item, sub)["mrp"] });
+
+            // A price list of a category with a row of the sub item gives it to a party of the category.
+            string category = NewId(), party = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_PriceCategory?master_type=PRICE_CATEGORY&is_new_mode=true", new JObject { ["id"] = category, ["name"] = "Bulk " + category.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+                { ["id"] = party, ["name"] = "Bulk " + party.Substring(0, 6), ["price_category_id"] = category, ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["country"] = "IN" } });
+            company.CallOk("ABDataService", "SaveUpdate_Price?master_type=ITEM_PRICE_SALES&is_new_mode=true", new JObject
+            {
+                ["master_id"] = NewId(), ["description"] = "Bulk", ["effective_from"] = "2024-04-01", ["price_category_id"] = category,
+                ["rate_detail"] = new JArray { new JObject { ["item_id"] = item, ["subitem_id"] = sub, ["rate"] = 260 }, new JObject { ["item_id"] = item, ["rate"] = 240 } },
+            });
+            Assert.Equal(260.0, (double)Shown("GetSubItemInfo?item_id=" + item + "&subitem_id=" + sub + "&gst_type=0&party_id=" + party
+                + "&voucher_id=&voucher_date=&vtype=SalesInvoice&pos_party_id=&is_return=0&rate_category_id=")["rate"]);
+            Assert.Equal(240.0, (double)Shown("GetItemInfo?item_id=" + item + "&gst_type=0&location_id=&party_id=" + party + "&warehouse_id=&voucher_id=&voucher_date=&vtype=SalesInvoice"
+                + "&process_id=&pos_party_id=&is_return=0&to_location_id=&rate_category_id=&calling_from=0")["rate"]);
         }
 
         [Fact]
@@ -103,6 +120,60 @@ namespace Tests.Server
             Assert.Equal(170.0, (double)Shown(look_up)["rate"]);
             company.CallOk("ABDataService", "Merge_Master?master_type=PRICE_CATEGORY_MASTER&from_master_id=" + from + "&to_master_id=" + to);
             Assert.Equal(170.0, (double)Shown(look_up)["rate"]);
+        }
+
+        [Fact]
+        public void A_sale_to_a_SEZ_or_exported_with_tax_and_an_import_take_integrated_tax_from_the_look_ups_in_the_company_state()
+        {
+            string hsn = NewId(), party = NewId(), sub = NewId(), state = company.Scalar("select id from mst_state where company_id = @c and name = 'Maharashtra' limit 1");
+            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", new JObject { ["id"] = hsn, ["name"] = "3304", ["tax_detail"] = new JArray(new JObject
+                { ["effective_from"] = "2024-04-01", ["tax_code"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18 limit 1") } }) });
+            string item = Item(new JObject { ["gst_classification_id"] = hsn, ["type"] = (int)AbItemType.Service });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+                { ["id"] = party, ["name"] = "Unit " + party.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["country"] = "IN", ["state"] = state } });
+            company.CallOk("ABDataService", "SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = sub, ["name"] = "Lotion 1 l", ["item_id"] = item });
+            foreach (var kind in new[] { Tuple.Create(0, "SalesInvoice", 9.0), Tuple.Create((int)AbSalesGSTType.SEZ, "SalesInvoice", 0.0),
+                Tuple.Create((int)AbSalesGSTType.ExportWithTax, "SalesInvoice", 0.0), Tuple.Create((int)AbPurchaseGSTType.Import, "PurchaseBill", 0.0) })
+            {
+                JObject info = Shown("GetItemInfo?item_id=" + item + "&gst_type=" + kind.Item1 + "&location_id=&party_id=" + party + "&warehouse_id=&voucher_id=&voucher_date=&vtype=" + kind.Item2
+                    + "&process_id=&pos_party_id=&is_return=0&to_location_id=&rate_category_id=&calling_from=0");
+                Assert.Equal(new[] { kind.Item3, kind.Item3, 18 - 2 * kind.Item3 }, new[] { (double)info["cgst_tax_rate"], (double)info["sgst_tax_rate"], (double)info["igst_tax_rate"] });
+                info = Shown("GetSubItemInfo?item_id=" + item + "&subitem_id=" + sub + "&gst_type=" + kind.Item1 + "&party_id=" + party + "&voucher_id=&voucher_date=&vtype=" + kind.Item2
+                    + "&pos_party_id=&is_return=0&rate_category_id=");
+                Assert.Equal(18 - 2 * kind.Item3, (double)info["igst_tax_rate"]);
+            }
+
+            // A SEZ invoice to the customer is saved with integrated tax as well.
+            string sale = NewId(), ledger = (string)Shown("GetItemInfo?item_id=" + item + "&gst_type=0&location_id=&party_id=&warehouse_id=&voucher_id=&voucher_date=&vtype=SalesInvoice"
+                + "&process_id=&pos_party_id=&is_return=0&to_location_id=&rate_category_id=&calling_from=0")["posting_gl_id"];
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", new JObject
+            {
+                ["id"] = sale, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["gst_type"] = (int)AbSalesGSTType.SEZ, ["party"] = new JObject { ["id"] = party },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 500, ["tax_amount_total"] = 90, ["bill_value"] = 590, ["bill_amount"] = 590 },
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 2, ["rate"] = 250, ["amount"] = 500, ["taxable"] = 500, ["item"] = new JObject { ["id"] = item },
+                    ["posting_gl"] = new JObject { ["id"] = ledger }, ["tax"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18 limit 1") } }),
+            });
+            JToken line = Shown("Display_Invoice?vtype=SalesInvoice&id=" + sale)["item_detail"].Single();
+            Assert.Equal(new[] { 0, 0, 90.0 }, new[] { (double)line["cgst_tax_amount"], (double)line["sgst_tax_amount"], (double)line["igst_tax_amount"] });
+        }
+
+        [Fact]
+        public void A_party_keeps_its_own_charges_when_it_has_charges_for_a_brand()
+        {
+            string brand = NewId(), party = NewId(), item = Item();
+            company.CallOk("ABDataService", "SaveUpdate_Brand?is_new_mode=true", new JObject { ["id"] = brand, ["name"] = "Brand " + brand.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+                { ["id"] = party, ["name"] = "Shop " + party.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["country"] = "IN" } });
+            company.CallOk("ABDataService", "SaveUpdate_PartywiseCharges?master_type=FormPartywiseChargesFlat&is_new_mode=true", new JObject
+                { ["master_id"] = NewId(), ["description"] = "Freight", ["effective_from"] = "2024-04-01", ["detail"] = new JArray { new JObject { ["party_id"] = party, ["misc1_item"] = 3, ["misc1_doc"] = 50 } } });
+            company.CallOk("ABDataService", "SaveUpdate_PartyBrandwiseCharges?master_type=FormPartywiseChargesFlat&is_new_mode=true", new JObject
+                { ["master_id"] = NewId(), ["description"] = "Brand freight", ["effective_from"] = "2024-05-01", ["detail"] = new JArray { new JObject { ["party_id"] = party, ["brand_id"] = brand, ["misc1_item"] = 9 } } });
+            Assert.Equal(3.0, (double)Shown("GetItemInfo?item_id=" + item + "&gst_type=0&location_id=&party_id=" + party + "&warehouse_id=&voucher_id=&voucher_date=&vtype=SalesInvoice"
+                + "&process_id=&pos_party_id=&is_return=0&to_location_id=&rate_category_id=&calling_from=0")["misc1"]);
+            JToken rates = Shown("GetPartyInfo?party_id=" + party + "&location_id=&voucher_id=&voucher_date=&vtype=SalesInvoice")["rate_info"];
+            Assert.Equal(new[] { 3.0, 50.0 }, new[] { (double)rates["misc1_item"], (double)rates["misc1_doc"] });
         }
     }
 }
