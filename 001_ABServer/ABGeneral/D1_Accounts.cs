@@ -626,9 +626,12 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIExpenseJournalVoucher
+    public partial class AbIExpenseJournalVoucher : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        // An expense journal's items are optional (its lines are ledgers).
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return item_detail == null || item_detail.Count == 0 ? AbDataClassHelper.Valid() : AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
 
         [DataMember]
         public double bill_amount_fc;
@@ -735,9 +738,11 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIGSTAdjustmentVoucher
+    public partial class AbIGSTAdjustmentVoucher : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
 
         [DataMember]
         public double available_central_tax;
@@ -822,9 +827,11 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIGSTITCReverseVoucher
+    public partial class AbIGSTITCReverseVoucher : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
 
         [DataMember]
         public AbITransactionCommonPorperies common_property = new AbITransactionCommonPorperies();
@@ -1055,9 +1062,11 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIJournalVoucher
+    public partial class AbIJournalVoucher : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
 
         [DataMember]
         public List<AbAttachment> attachments = new List<AbAttachment>();
@@ -1321,9 +1330,11 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIMarketPlacePayment
+    public partial class AbIMarketPlacePayment : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
 
         [DataMember]
         public double amount;

@@ -8,7 +8,7 @@ namespace Tests.Server
 {
     /// <summary>
     /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
-    /// a party payment shown back and saved again.
+    /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -53,6 +53,44 @@ namespace Tests.Server
             Assert.Equal("Cash 1 1200|Sundry Creditors 0 1200", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) order by l.name separator '|') "
                 + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + payment + "'"));
             Assert.Equal(800.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?party_id=" + vendor + "&location_id=" + Location)).Single()["outstanding_amount_lc"]);
+        }
+
+        [Fact]
+        public void Journal_and_expense_journal_vouchers_count_in_the_trial_balance()
+        {
+            string repairs = Guid.NewGuid().ToString(), vendor = JobDocuments.Party(company, "Vendor", "Vendor " + repairs.Substring(0, 6), "", "27");
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = repairs, ["name"] = "Repairs " + repairs.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "RP" + repairs.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
+            });
+            foreach (var entry in new[] { Tuple.Create(DateTime.Today.AddDays(-1), 400.0), Tuple.Create(DateTime.Today, 150.0) })
+            {
+                company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["vdate"] = entry.Item1.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = Location }, ["narration"] = "repairs",
+                    ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                    ["ledger_detail"] = new JArray(Line(repairs, 0, entry.Item2), Line(Ledger("Cash"), 1, entry.Item2)),
+                });
+            }
+            company.CallOk("ABDataService", "SaveUpdate_ExpenseJournalVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["party"] = new JObject { ["id"] = vendor }, ["narration"] = "roof",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(), ["tds_info"] = new JObject { ["ledger"] = new JObject(), ["section"] = new JObject() },
+                ["tax_code"] = new JObject(), ["item"] = new JObject(), ["ledger_detail"] = new JArray(Line(repairs, 0, 1000)),
+            });
+
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)ABGeneral.AbMenuMaster.RPT_TRIAL_BALANCE, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today },
+            }));
+            JToken row = rows.Single(r => ((string)r["name"]).Trim() == "Repairs " + repairs.Substring(0, 6));
+            Assert.Equal("400 1150", (double)row["OpeningDebit"] + " " + (double)row["DuringDebit"]);
+        }
+
+        private static JObject Line(string ledger, int debit_credit, double amount)
+        {
+            return new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = ledger }, ["party"] = new JObject(), ["debit_credit"] = debit_credit, ["amount_fc"] = amount, ["amount_lc"] = amount };
         }
     }
 }
