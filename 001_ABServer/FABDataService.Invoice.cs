@@ -630,7 +630,7 @@ namespace ABServer
                     open.sub_party_id = "";
                     open.outstanding_type = AbBillOutstandingType.BillOutstanding;
                     open.remark = ld.remark;
-                    open.SetAmount(ld.amount_fc - (ld.tds_info == null ? 0 : ld.tds_info.tds_amount), conv, ld.debit_credit);
+                    open.SetAmount(ld.amount_fc, conv, ld.debit_credit);
                     if (!as_reference_adjust_separately) bills.Add(open);
                 }
             }

@@ -8,7 +8,8 @@ namespace Tests.Server
 {
     /// <summary>
     /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
-    /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance.
+    /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance; a payment
+    /// voucher's TDS.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -86,6 +87,24 @@ namespace Tests.Server
             }));
             JToken row = rows.Single(r => ((string)r["name"]).Trim() == "Repairs " + repairs.Substring(0, 6));
             Assert.Equal("400 1150", (double)row["OpeningDebit"] + " " + (double)row["DuringDebit"]);
+        }
+
+        [Fact]
+        public void Payment_voucher_with_TDS_leaves_the_vendor_the_bill_it_posts()
+        {
+            string vendor = JobDocuments.Party(company, "Vendor", "Vendor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), id = Guid.NewGuid().ToString();
+            JObject paid = Line(company.Scalar("select under_ledger_id from mst_party where id = '" + vendor + "'"), 0, 1000);
+            paid["party"] = new JObject { ["id"] = vendor };
+            paid["tds_info"] = new JObject { ["section"] = new JObject { ["id"] = "7d1f194a-0000-4000-8000-00000000194a" }, ["ledger"] = new JObject { ["id"] = Ledger("TDS Payable") },
+                ["rate"] = 10.0, ["gross_amount"] = 1000.0, ["tds_amount"] = 100.0 };
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "work", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                ["ledger_detail"] = new JArray(paid, Line(Ledger("Cash"), 1, 900), Line(Ledger("TDS Payable"), 1, 100)),
+            });
+            Assert.Equal("1000.000000 1000.000000", company.Scalar("select concat((select amount from et_transaction_master where vid = '" + id + "' and party_id = '" + vendor + "'), ' ', "
+                + " (select amount from et_bill_outstanding where vid = '" + id + "' and party_id = '" + vendor + "'))"));
         }
 
         private static JObject Line(string ledger, int debit_credit, double amount)
