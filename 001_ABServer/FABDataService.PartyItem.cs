@@ -417,7 +417,12 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Bool, item.predefined),
                 new QueryParamML(ParamTypeML.Int, approval_status.GetHashCode()),
                 new QueryParamML(ParamTypeML.Decimal, item.wholesale_rate),
-                new QueryParamML(ParamTypeML.Decimal, item.dealer_rate) }));
+                new QueryParamML(ParamTypeML.Decimal, item.dealer_rate),
+                new QueryParamML(ParamTypeML.Guid, item.attribute1_id),
+                new QueryParamML(ParamTypeML.Guid, item.attribute2_id),
+                new QueryParamML(ParamTypeML.Guid, item.attribute3_id),
+                new QueryParamML(ParamTypeML.Guid, item.attribute4_id),
+                new QueryParamML(ParamTypeML.Guid, item.attribute5_id) }));
 
             QueueItemChildDelete(apiData, SetQuerySubType.DeleteMstItemBundle, item.id, lstSetData);
             int sequence = 0;

@@ -1186,6 +1186,16 @@ namespace ABGeneral
         public double wholesale_rate;
         [DataMember]
         public double dealer_rate;
+        [DataMember]
+        public string attribute1_id;
+        [DataMember]
+        public string attribute2_id;
+        [DataMember]
+        public string attribute3_id;
+        [DataMember]
+        public string attribute4_id;
+        [DataMember]
+        public string attribute5_id;
     }
 
     [DataContract]

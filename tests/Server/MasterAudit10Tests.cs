@@ -52,16 +52,17 @@ namespace Tests.Server
         [Fact]
         public void An_item_and_a_sub_item_are_bulk_updated_through_the_fields_the_list_offers()
         {
-            string brand = NewId(), item = Item(), sub = NewId();
+            string brand = NewId(), item = Item(), sub = NewId(), shade = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Brand?is_new_mode=true", new JObject { ["id"] = brand, ["name"] = "Brand " + brand.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_ItemMasterAttribute?is_new_mode=true", new JObject { ["id"] = shade, ["name"] = "Ivory " + shade.Substring(0, 6) });
             JArray offered = JArray.Parse(company.CallOk("ABDataService", "GetBulkUpdateFieldList?master_type=ItemMaster"));
-            string[] fields = { "brand", brand, "sales_misc_charges_per_unit_1", "4", "udf_1", "Red", "MRP", "300", "wholesale_rate", "220", "Serial_Tracking", "true" };
+            string[] fields = { "brand", brand, "sales_misc_charges_per_unit_1", "4", "udf_1", "Red", "MRP", "300", "wholesale_rate", "220", "Serial_Tracking", "true", "attribute_1", shade };
             Assert.All(fields.Where((f, i) => i % 2 == 0), f => Assert.Contains(offered, o => (string)o["id"] == f));
             company.CallOk("ABDataService", "MasterBulkUpdate?master_type=ItemMaster", new JArray(Change(item, fields)));
 
             JObject shown = Shown("Display_Item?item_id=" + item);
-            Assert.Equal(new object[] { brand, 4.0, "Red", 300.0, 220.0, true },
-                new object[] { (string)shown["brand_id"], (double)shown["sales_misc_1"], (string)shown["udf_list"][0], (double)shown["mrp"], (double)shown["wholesale_rate"], (bool)shown["serial_tracking"] });
+            Assert.Equal(new object[] { brand, 4.0, "Red", 300.0, 220.0, true, shade },
+                new object[] { (string)shown["brand_id"], (double)shown["sales_misc_1"], (string)shown["udf_list"][0], (double)shown["mrp"], (double)shown["wholesale_rate"], (bool)shown["serial_tracking"], (string)shown["attribute1_id"] });
             JObject info = Shown("GetItemInfo?item_id=" + item + "&gst_type=0&location_id=&party_id=&warehouse_id=&voucher_id=&voucher_date=&vtype=SalesInvoice"
                 + "&process_id=&pos_party_id=&is_return=0&to_location_id=&rate_category_id=&calling_from=0");
             Assert.Equal(new[] { 250.0, 4.0, 220.0 }, new[] { (double)info["rate"], (double)info["misc1"], (double)info["wholesale_rate"] });
