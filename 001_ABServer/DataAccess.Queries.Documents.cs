@@ -173,7 +173,7 @@ namespace ABServer
         static readonly string[] DocumentPostingTables = { "et_transaction_master", "et_stock_multi_detail", "et_stock", "et_batch", "et_barcode", "et_bill_outstanding",
             "et_tds", "et_tender", "et_advance_payment", "et_investment", "tr_linkage", "tr_multi_detail", "tr_multi_detail_range", "tr_batch", "tr_dimension_detail",
             "tr_document_extin_detail", "tr_invoice_main_item", "tr_optical_detail", "tr_cashew_detail", "tr_jwellery_diamond_detail", "tr_jwellery_detail",
-            "tr_jobber_consumption_detail", "log_transaction" };
+            "tr_jobber_consumption_detail", "log_transaction", "et_asset_detail" };
 
         /// <summary>
         /// delete from table where enterprise_id = @0 and company_id = @1 and column = @2 (the
@@ -468,7 +468,8 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_ProductionFloorMaterial, new Query(DisplayText("tr_production_floor_material", RecordIds + ", finish_item_id, production_floor_id",
                 "tr_production_floor_material_detail", RecordLineColumns, true)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_BOMBasedProduction, new Query(DisplayText("tr_bom_production", RecordIds + ", finish_item_id, finish_warehouse_id, rm_warehouse_id, " +
-                "overhead_gl_id, production_floor_id, byproduct_item_id, byproduct_sub_item_id", "tr_bom_production_detail", RecordLineColumns, true)));
+                "overhead_gl_id, production_floor_id, byproduct_item_id, byproduct_sub_item_id", "tr_bom_production_detail", RecordLineColumns, true,
+                ", (select max(x.name) from tr_bom x where x.company_id = h.company_id and x.master_id = h.bom_id) as bom_name")));
 
             // Vouchers of ledger lines.
             const string VoucherIds = "branch_id, category_id, party_id, salesman_id, agent_id, tds_gl_id, cash_bank_id, tender_id, from_tender_id, to_tender_id, tax_code_id, " +

@@ -380,6 +380,9 @@ namespace ABServer
                     List<AbIStockPosting> postings = new List<AbIStockPosting> { SinglePosting(finished.id, finished.item.id, finished.warehouse.id, AbReceiptIssue.Receipt, finished.qty, finished.amount, "Production") };
                     postings[0].pack_qty = finished.pack_qty;
                     postings[0].multi_detail = finished.multi_details;
+                    // The by-product made with it is received too (at no cost: the materials' cost is the finished item's).
+                    if (info.byproduct_item != null && AbValidateData.IsValidGUID(info.byproduct_item.id) && info.byproduct_qty > 0)
+                        postings.Add(SinglePosting(Guid.NewGuid().ToString(), info.byproduct_item.id, finished.warehouse.id, AbReceiptIssue.Receipt, info.byproduct_qty, 0, "Production"));
                     string error;
                     DataSet dsItem = FABStockPosting.GetItemProperties(apiData, postings, info.vdate, out error);
                     if (dsItem == null) return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, error);

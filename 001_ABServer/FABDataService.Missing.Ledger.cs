@@ -382,8 +382,8 @@ namespace ABServer
 
         /// <summary>
         /// The delete statement of a master or document type (by enterprise, company, id and
-        /// type): the SetQuerySubType named Delete_X or DeleteX after any name of the type, or the
-        /// one shared by a family of types; None when the type cannot be deleted.
+        /// type): the SetQuerySubType named Delete_X or DeleteX after any name of the type that has
+        /// a statement, or the one shared by a family of types; None when the type cannot be deleted.
         /// </summary>
         internal static DataAccess.SetQuerySubType GetDeleteQueryType(AbMenuMaster master_type)
         {
@@ -462,7 +462,7 @@ namespace ABServer
                 foreach (string candidate in new[] { "Delete_" + name, "Delete" + name, "Delete_" + name.TrimStart('_'), "DeleteMst" + name })
                 {
                     DataAccess.SetQuerySubType found;
-                    if (Enum.TryParse(candidate, false, out found) && found != DataAccess.SetQuerySubType.None) return found;
+                    if (Enum.TryParse(candidate, false, out found) && found != DataAccess.SetQuerySubType.None && DataAccess.m_ListSetSubQuery.ContainsKey(found)) return found;
                 }
             }
             // Single-line masters (categories, stages, reasons, ...) share one table and statement.

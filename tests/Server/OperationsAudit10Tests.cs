@@ -1,0 +1,129 @@
+using System;
+using System.Linq;
+using ABGeneral;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests.Server
+{
+    /// <summary>
+    /// Operational jobs as a new user runs them (production, POS, assets, document lifecycle), through the running
+    /// host: what each leaves in stock and postings and what its displays read back.
+    /// </summary>
+    [Collection("Company")]
+    public class OperationsAudit10Tests
+    {
+        private readonly CompanyFixture company;
+        private readonly string location, warehouse, unit, today = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public OperationsAudit10Tests(CompanyFixture company)
+        {
+            this.company = company;
+            location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
+            unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+        }
+
+        [Fact]
+        public void A_production_of_part_of_its_bill_receives_its_by_product_and_shows_the_bills_name()
+        {
+            string cloth = Item("Cloth"), panel = Item("Panel"), scrap = Item("Scrap"), bom = NewId(), production = NewId();
+            Purchase(cloth, 10);
+            company.CallOk("ABDataService", "SaveUpdate_BillOfMaterial?is_new_mode=true", new JObject
+            {
+                ["id"] = bom, ["name"] = "Panel " + bom.Substring(0, 6), ["finish_item"] = Id(panel), ["finish_qty"] = 1,
+                ["rm_detail"] = new JArray(new JObject { ["rm_item"] = Id(cloth), ["rm_qty"] = 2 }),
+            });
+            // 3 of the 4 panels planned are made, with a by-product of 1 scrap.
+            company.CallOk("ABDataService", "SaveUpdate_BOMBasedProduction?vtype=BomProduction&is_new_mode=true", new JObject
+            {
+                ["id"] = production, ["vdate"] = today, ["location"] = Id(location), ["bom"] = Id(bom), ["finish_item"] = Id(panel), ["finish_qty"] = 4, ["finish_produced_qty"] = 3,
+                ["finish_warehouse"] = Id(warehouse), ["rm_warehouse"] = Id(warehouse), ["item_detail"] = new JArray(Line(cloth, 6, 50)),
+                ["byproduct_item"] = Id(scrap), ["byproduct_qty"] = 1,
+            });
+            Assert.Equal("4|3|1", Balance(cloth) + "|" + Balance(panel) + "|" + Balance(scrap));
+            Assert.Equal("Panel " + bom.Substring(0, 6), (string)JObject.Parse(company.CallOk("ABDataService", "Display_BOMBasedProduction?vtype=BomProduction&id=" + production))["bom"]["name"]);
+        }
+
+        [Fact]
+        public void Documents_of_types_without_a_delete_of_their_own_are_deleted_with_what_they_made()
+        {
+            // An asset made from a laptop in stock: deleted, the laptop is in stock again and the asset is no more.
+            string laptop = Item("Laptop"), asset_item = NewId(), to_asset = NewId();
+            Purchase(laptop, 2);
+            company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject
+            {
+                ["id"] = asset_item, ["name"] = "Laptop asset " + asset_item.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_InventoryToAsset?is_new_mode=true", new JObject
+            {
+                ["id"] = to_asset, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["inventory_item"] = Id(laptop), ["asset_item"] = Id(asset_item),
+                ["quantity"] = 1, ["cost"] = 500, ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["asset_no"] = new JObject { ["vno"] = "LT-1", ["num"] = 1 } }),
+            });
+            Assert.Equal("1", Balance(laptop));
+            company.CallOk("ABDataService", "Delete_Document?master_type=InventoryToAsset&id=" + to_asset + "&remark=wrong");
+            Assert.Equal("2", Balance(laptop));
+            Assert.Null(company.CallOk("ABDataService", "GetPendingAssetNo?asset_item_id=" + asset_item + "&vid="));
+
+            // An alteration taken in at the counter.
+            string order = (string)company.Call("ABDataService", "SaveUpdate_POSAlterationOrder?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["counter"] = Id(company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1")), ["item_description"] = "Hem", ["qty"] = 1,
+            })["IDValue"];
+            company.CallOk("ABDataService", "Delete_Document?master_type=POSAlterationOrder&id=" + order + "&remark=wrong");
+            Assert.Equal("0", company.Scalar("select count(*) from tr_pos_alteration_order where id = '" + order + "'"));
+        }
+
+        /// <summary>The item's stock in the default warehouse.</summary>
+        private string Balance(string item)
+        {
+            return company.Scalar("select trim(trailing '.' from trim(trailing '0' from ifnull(sum(qty), 0))) from et_stock_balance where item_id = '" + item + "' and warehouse_id = '" + warehouse + "'");
+        }
+
+        private static string NewId()
+        {
+            return Guid.NewGuid().ToString();
+        }
+
+        private static JObject Id(string id)
+        {
+            return new JObject { ["id"] = id };
+        }
+
+        private string Item(string name)
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            return id;
+        }
+
+        private JObject Line(string item, double qty, double rate)
+        {
+            return new JObject
+            {
+                ["id"] = NewId(), ["item"] = Id(item), ["qty"] = qty, ["rate"] = rate, ["amount"] = qty * rate, ["taxable"] = qty * rate, ["unit"] = Id(unit), ["warehouse"] = Id(warehouse),
+            };
+        }
+
+        /// <summary>qty of the item bought at 50 from a new supplier.</summary>
+        private void Purchase(string item, double qty)
+        {
+            string vendor = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
+            {
+                ["id"] = vendor, ["name"] = "Weaver " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "2 Loom Lane", ["country"] = "IN" },
+            });
+            JObject line = Line(item, qty, 50);
+            line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["party"] = Id(vendor), ["item_detail"] = new JArray(line),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = qty * 50, ["bill_value"] = qty * 50, ["bill_amount"] = qty * 50 },
+            });
+        }
+    }
+}
