@@ -949,10 +949,11 @@ namespace ABServer
                 " and ifnull(tr_order.document_status, 0) not in (" + (int)AbDocumentStatus.Cancelled + ", " + (int)AbDocumentStatus.Close + ") and " + POSOrderLeft + " > 0 " +
                 " order by tr_order.vdate, tr_order.vno, det.sr_no"));
             // Advances a POS customer (@2) paid on orders by a tender (@3) by a date (@5), less what
-            // sales other than @4 took of them.
+            // sales other than @4 (and not cancelled) took of them.
+            string live_sale = " and t.vid not in (select x.id from tr_invoice x where x.company_id = t.company_id and x.document_status = " + (int)AbDocumentStatus.Cancelled + ")";
             m_ListGetSubQuery.Add(GetQuerySubType.GetPOSOrderAdvance, new Query(
-                "select o.id, o.vno, o.vdate, o.advance, ifnull((select sum(t.amount) from et_tender t where t.company_id = o.company_id and t.advance_order_id = o.id and t.vid not in (@4)), 0) as used, " +
-                " o.advance - ifnull((select sum(t.amount) from et_tender t where t.company_id = o.company_id and t.advance_order_id = o.id and t.vid not in (@4)), 0) as balance " +
+                "select o.id, o.vno, o.vdate, o.advance, ifnull((select sum(t.amount) from et_tender t where t.company_id = o.company_id and t.advance_order_id = o.id and t.vid not in (@4)" + live_sale + "), 0) as used, " +
+                " o.advance - ifnull((select sum(t.amount) from et_tender t where t.company_id = o.company_id and t.advance_order_id = o.id and t.vid not in (@4)" + live_sale + "), 0) as balance " +
                 " from tr_order o where o.enterprise_id = @0 and o.company_id = @1 and o.pos_party_id = @2 and (@3 is null or o.advance_tender_id = @3) and o.vdate <= @5 and o.advance > 0 " +
                 " and ifnull(o.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
                 " having balance > 0 order by o.vdate"));
@@ -960,8 +961,8 @@ namespace ABServer
             // what sales other than @4 took of them as a tender (@3).
             m_ListGetSubQuery.Add(GetQuerySubType.GetPOSCreditNote, new Query(
                 "select i.id, i.vno, i.vdate, sum(abs(d.amount)) as amount, ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id and t.credit_note_id = i.id " +
-                " and t.vid not in (@4) and (@3 is null or t.tender_id = @3)), 0) as used, sum(abs(d.amount)) - ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id " +
-                " and t.credit_note_id = i.id and t.vid not in (@4) and (@3 is null or t.tender_id = @3)), 0) as balance from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id " +
+                " and t.vid not in (@4) and (@3 is null or t.tender_id = @3)" + live_sale + "), 0) as used, sum(abs(d.amount)) - ifnull((select sum(t.amount) from et_tender t where t.company_id = i.company_id " +
+                " and t.credit_note_id = i.id and t.vid not in (@4) and (@3 is null or t.tender_id = @3)" + live_sale + "), 0) as balance from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id " +
                 " and d.sales_return = " + (int)ABPOSSalesReturn.Return + " where i.enterprise_id = @0 and i.company_id = @1 and i.pos_party_id = @2 and i.vdate <= @5 " +
                 " and ifnull(i.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " group by i.id, i.vno, i.vdate having balance > 0 order by i.vdate"));
             // What was paid on a POS order (its advance).
@@ -974,7 +975,7 @@ namespace ABServer
                 " i.name as item_name, det.qty, ifnull((select sum(x.qty) from tr_invoice_dispatch x where x.company_id = det.company_id and x.detail_id = det.id), 0) as dispatched_qty, " +
                 " det.qty - ifnull((select sum(x.qty) from tr_invoice_dispatch x where x.company_id = det.company_id and x.detail_id = det.id), 0) as pending_qty " +
                 " from tr_invoice inv inner join tr_invoice_detail det on det.vid = inv.id left outer join mst_item i on i.id = det.item_id left outer join mst_pos_customer pc on pc.id = inv.pos_party_id " +
-                " where inv.enterprise_id = @0 and inv.company_id = @1 and inv.vdate between @2 and @3 @4 and ifnull(inv.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " where inv.enterprise_id = @0 and inv.company_id = @1 and inv.pos_counter_id is not null and inv.vdate between @2 and @3 @4 and ifnull(inv.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
                 " and det.qty - ifnull((select sum(x.qty) from tr_invoice_dispatch x where x.company_id = det.company_id and x.detail_id = det.id), 0) > 0 order by inv.vdate, inv.vno, det.sr_no"));
             // Packed batches not yet handed to the courier.
             m_ListGetSubQuery.Add(GetQuerySubType.GetPOSInvPendingForCourier, new Query(

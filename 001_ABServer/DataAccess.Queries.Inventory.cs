@@ -66,7 +66,7 @@ namespace ABServer
                 " pc.phone as pos_party_phone, inv.shipping_address, inv.bill_amount, sum(det.qty) as qty, " +
                 " sum(ifnull((select sum(d.qty) from tr_invoice_dispatch d where d.company_id = det.company_id and d.detail_id = det.id), 0)) as dispatched_qty " +
                 " from tr_invoice inv inner join tr_invoice_detail det on det.vid = inv.id left outer join mst_pos_customer pc on pc.id = inv.pos_party_id " +
-                " where inv.enterprise_id = @0 and inv.company_id = @1 and inv.vdate between @2 and @3 @4 and ifnull(inv.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " where inv.enterprise_id = @0 and inv.company_id = @1 and inv.pos_counter_id is not null and inv.vdate between @2 and @3 @4 and ifnull(inv.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
                 " and (ifnull(@7, '') = '' or inv.vno like concat('%', @7, '%') or pc.name like concat('%', @7, '%') or pc.phone like concat('%', @7, '%')) " +
                 " group by inv.id, inv.vno, inv.vdate, inv.counter_id, inv.pos_party_id, pc.name, pc.phone, inv.shipping_address, inv.bill_amount) x " +
                 " where (@5 <> 0 or x.qty - x.dispatched_qty > 0) order by x.vdate, x.vno"));

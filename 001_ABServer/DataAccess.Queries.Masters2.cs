@@ -439,7 +439,8 @@ namespace ABServer
                 "mst_employee_shift", "mst_employee_leave", "mst_gst_classification", "mst_mapping_code_master", "mst_currency", "mst_location",
                 "mst_warehouse", "mst_dispatch_from", "mst_loyalty_card", "mst_sub_item", "mst_item_group", "mst_agent_broker", "mst_work_project",
                 "mst_item_specification_group", "mst_item_specification_type", "mst_item_specification_value", "mst_work_project_stage", "mst_work_activity",
-                "mst_work_site", "mst_project_revenue_category", "mst_metal_rate", "mst_jobcard_service_item", "mst_timesheet_attributes", "mst_investment", "mst_pick_pack" })
+                "mst_work_site", "mst_project_revenue_category", "mst_metal_rate", "mst_jobcard_service_item", "mst_timesheet_attributes", "mst_investment", "mst_pick_pack",
+                "mst_pos_customer" })
             {
                 single += "delete from " + table + " where enterprise_id = @0 and company_id = @1 and id = @2; ";
             }

@@ -68,6 +68,9 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Document " + vno + " is used in " + ABConvert.ToString(dsUsed.Tables[0].Rows[0]["vno"]) + " and cannot be cancelled");
                 }
                 ReversePosting(apiData, vtype, vid, lstSetData);
+                // The assets the document made are cancelled with it (the asset lists leave cancelled ones out).
+                lstSetData.Add(MiscSet(DatabaseType.Online, "update et_asset_detail set cancel_flag = 1 where company_id = @1 and vid = @2",
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid)));
             }
             else if (current == AbDocumentStatus.Cancelled && status == AbDocumentStatus.Restored)
             {
@@ -81,6 +84,8 @@ namespace ABServer
                 lstSetData.Add(MiscSet(DatabaseType.Online, "delete from et_stock where company_id = @1 and vid = @2 and cancel_flag = 1",
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid)));
                 FABStockPosting.ReverseStockBalance(apiData, vid, false, lstSetData);
+                lstSetData.Add(MiscSet(DatabaseType.Online, "update et_asset_detail set cancel_flag = 0 where company_id = @1 and vid = @2",
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid)));
             }
 
             lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDocumentStatus,
@@ -93,7 +98,7 @@ namespace ABServer
             if (!skip_log)
             {
                 SaveEditLog(apiData, vtype, vid, vno, status == AbDocumentStatus.Cancelled ? ABTransactionActionType.Delete : ABTransactionActionType.Modify,
-                    (status == AbDocumentStatus.Cancelled ? "Cancelled: " : status + ": ") + remark, "", lstSetData);
+                    (status == AbDocumentStatus.Cancelled ? "Cancelled: " : current == AbDocumentStatus.Cancelled && status == AbDocumentStatus.Restored ? "Restored: " : status + ": ") + remark, "", lstSetData);
             }
             return new ABServiceRetObject(APIReturnCode.Success, "");
         }

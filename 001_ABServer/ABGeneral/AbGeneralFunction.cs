@@ -58,11 +58,13 @@ namespace ABGeneral
         /// notes issue), the sales side issues (its returns and credit notes receive); other
         /// documents by their words (issue, consumption, out; or receipt, receive, in, opening, production).
         /// The lines of a production by bill of materials are its materials, issued (the finished
-        /// item is received beside them).
+        /// item is received beside them). Material returned from the production floor comes back
+        /// into the warehouse.
         /// </summary>
         public static AbReceiptIssue GetReceiptIssueMode(AbMenuMaster vtype)
         {
             if (vtype == AbMenuMaster.BomProduction) return AbReceiptIssue.Issue;
+            if (vtype == AbMenuMaster.ProductionFloorReturn) return AbReceiptIssue.Receipt;
             HashSet<string> w = ABConvertBusiness.WordsOf(vtype);
             bool reverse = w.Contains("return") || w.Contains("returns");
             switch (ABConvertBusiness.GetSalesOrPurchase(vtype))

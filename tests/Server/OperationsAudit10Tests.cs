@@ -73,6 +73,97 @@ namespace Tests.Server
             })["IDValue"];
             company.CallOk("ABDataService", "Delete_Document?master_type=POSAlterationOrder&id=" + order + "&remark=wrong");
             Assert.Equal("0", company.Scalar("select count(*) from tr_pos_alteration_order where id = '" + order + "'"));
+
+            // A POS customer.
+            string customer = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
+            {
+                ["id"] = customer, ["name"] = "Meera " + customer.Substring(0, 6), ["address"] = new JObject { ["phone"] = "94" + new Random().Next(10000000, 99999999) },
+            });
+            company.CallOk("ABDataService", "Delete_Document?master_type=POSCustomer&id=" + customer + "&remark=wrong");
+            Assert.Equal("0", company.Scalar("select count(*) from mst_pos_customer where id = '" + customer + "'"));
+        }
+
+        [Fact]
+        public void An_asset_made_from_stock_is_unlisted_with_its_cancelled_document_and_listed_again_once_restored()
+        {
+            string laptop = Item("Laptop"), asset_item = NewId(), to_asset = NewId();
+            Purchase(laptop, 2);
+            company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject
+            {
+                ["id"] = asset_item, ["name"] = "Laptop asset " + asset_item.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_InventoryToAsset?is_new_mode=true", new JObject
+            {
+                ["id"] = to_asset, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["inventory_item"] = Id(laptop), ["asset_item"] = Id(asset_item),
+                ["quantity"] = 1, ["cost"] = 500, ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["asset_no"] = new JObject { ["vno"] = "LC-1", ["num"] = 1 } }),
+            });
+            string pending = "GetPendingAssetNo?asset_item_id=" + asset_item + "&vid=";
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=InventoryToAsset&voucher_id=" + to_asset + "&voucher_no=&remark=wrong");
+            Assert.Equal("2", Balance(laptop));
+            Assert.Null(company.CallOk("ABDataService", pending));
+            company.CallOk("ABDataService", "RestoreDocument?voucher_type=InventoryToAsset&voucher_id=" + to_asset + "&voucher_no=&remark=again");
+            Assert.Equal("1|LC-1", Balance(laptop) + "|" + (string)JArray.Parse(company.CallOk("ABDataService", pending)).Single()["asset_no"]);
+            Assert.Equal("Cancelled: wrong|Restored: again", string.Join("|", JArray.Parse(company.CallOk("ABDataService", "GetDocumentHistory?voucher_id=" + to_asset))
+                .Select(h => (string)h["action_remark"]).Where(r => r != "").OrderBy(r => r)));
+        }
+
+        [Fact]
+        public void The_advance_of_a_POS_order_whose_bill_is_cancelled_is_there_to_be_taken_again()
+        {
+            string kurta = Item("Kurta"), customer = NewId(), order = NewId(), cash = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'");
+            Purchase(kurta, 5);
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
+            {
+                ["id"] = customer, ["name"] = "Meera " + customer.Substring(0, 6), ["address"] = new JObject { ["phone"] = "93" + new Random().Next(10000000, 99999999) },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", new JObject
+            {
+                ["id"] = order, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["pos_party"] = Id(customer), ["advance"] = 500, ["advance_tender"] = Id(cash),
+                ["counter"] = Id(company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1")), ["item_detail"] = new JArray(Line(kurta, 2, 710)),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 1420, ["bill_value"] = 1420, ["bill_amount"] = 1420 },
+            });
+            Assert.Null(company.CallOk("ABDataService", "ConvertBulkPOSOrderToInvoice", new JArray(order)));
+            string advance = "GetPOSOrderAdvance?pos_party_id=" + customer + "&tender_id=" + cash + "&as_on=" + today + "&vid=";
+            Assert.Null(company.CallOk("ABDataService", advance));
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=POSInvoice&voucher_id=" + company.Scalar("select vid from et_tender where advance_order_id = '" + order + "'") + "&voucher_no=&remark=wrong");
+            Assert.Equal(500.0, (double)JArray.Parse(company.CallOk("ABDataService", advance)).Single()["balance"]);
+        }
+
+        [Fact]
+        public void Only_POS_bills_wait_for_dispatch()
+        {
+            string saree = Item("Saree"), bill = NewId();
+            string bought = Purchase(saree, 3);
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", new JObject
+            {
+                ["id"] = bill, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["item_detail"] = new JArray(Line(saree, 1, 300)),
+                ["counter"] = Id(company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1")),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 300, ["bill_value"] = 300, ["bill_amount"] = 300 },
+            });
+            foreach (string summary in new[] { "false", "true" })
+            {
+                JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetPOSInvPendingForDispatch?fromDate=" + today + "&toDate=" + today + "&counter_id=&is_summary=" + summary +
+                    "&pending_option=0&search_option=0&search_value="));
+                Assert.Equal("True|False", pending.Any(r => (string)r["vid"] == bill) + "|" + pending.Any(r => (string)r["vid"] == bought));
+            }
+        }
+
+        [Fact]
+        public void Material_returned_from_the_production_floor_is_in_the_warehouse_again()
+        {
+            string yarn = Item("Yarn"), floor = NewId();
+            Purchase(yarn, 10);
+            company.CallOk("ABDataService", "SaveUpdate_ProductionFloor?is_new_mode=true", new JObject { ["id"] = floor, ["name"] = "Floor " + floor.Substring(0, 6) });
+            foreach (var moved in new[] { Tuple.Create("ProductionFloorIssue", 5), Tuple.Create("ProductionFloorReturn", 2) })
+            {
+                company.CallOk("ABDataService", "SaveUpdate_ProductionFloorMaterial?vtype=" + moved.Item1 + "&is_new_mode=true", new JObject
+                {
+                    ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["production_floor"] = Id(floor), ["item_detail"] = new JArray(Line(yarn, moved.Item2, 50)),
+                });
+            }
+            Assert.Equal("7", Balance(yarn));
         }
 
         /// <summary>The item's stock in the default warehouse.</summary>
@@ -109,8 +200,8 @@ namespace Tests.Server
             };
         }
 
-        /// <summary>qty of the item bought at 50 from a new supplier.</summary>
-        private void Purchase(string item, double qty)
+        /// <summary>qty of the item bought at 50 from a new supplier; the purchase's id.</summary>
+        private string Purchase(string item, double qty)
         {
             string vendor = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
@@ -119,11 +210,13 @@ namespace Tests.Server
             });
             JObject line = Line(item, qty, 50);
             line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"));
+            string id = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", new JObject
             {
-                ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["party"] = Id(vendor), ["item_detail"] = new JArray(line),
+                ["id"] = id, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["party"] = Id(vendor), ["item_detail"] = new JArray(line),
                 ["document_billing_charges"] = new JObject { ["taxable_total"] = qty * 50, ["bill_value"] = qty * 50, ["bill_amount"] = qty * 50 },
             });
+            return id;
         }
     }
 }
