@@ -2614,9 +2614,10 @@ namespace ABGeneral
         ChallanPurchase = 1,
         ChallanSales = 2,
         Debit_Note = 3,
-        Invoice = 4,
+        // The export casts the kind to AbMenuMaster to filter documents by vtype: a sales invoice's number.
+        Invoice = (int)AbMenuMaster.SalesInvoice,
         Item = 5,
-        LEAD_To_CUSTOMER = 6,
+        LEAD_To_CUSTOMER = 4,
         POSEstimate = 7,
         POSInvoice = 8,
         Party = 9,
