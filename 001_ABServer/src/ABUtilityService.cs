@@ -178,7 +178,7 @@ namespace ABServer
                     string[] strr = str.Split('|');
                     string tab_name = strr[0];
                     string col_name = strr[1];
-                    lstQuery.Add("update " + tab_name + " set company_id = (select company_id from log_edit where vid = " + tab_name + "." + col_name + ") where company_id = '" + company_id + "' and " + tab_name + "." + col_name + " in (select vid from log_edit where company_id = '" + lcompanyId + "') ");
+                    lstQuery.Add("update " + tab_name + " set company_id = (select company_id from log_edit where vid = " + tab_name + "." + col_name + " order by company_id = '" + lcompanyId + "' desc limit 1) where company_id = '" + company_id + "' and " + tab_name + "." + col_name + " in (select vid from log_edit where company_id = '" + lcompanyId + "') ");
                 }
 
                 FABDataService.ExecuteMisc(data, lstQuery, DatabaseType.MySQL);

@@ -66,4 +66,31 @@ namespace Tests.Server
             }
         }
     }
+
+    /// <summary>A company split at a date, in a company of its own (the split moves the company's documents away).</summary>
+    public class ImportJobs10SplitTests : IClassFixture<CompanyFixture>
+    {
+        private readonly CompanyFixture company;
+
+        public ImportJobs10SplitTests(CompanyFixture company)
+        {
+            this.company = company;
+        }
+
+        [Fact]
+        public void A_split_moves_an_edited_invoice_of_the_period_with_its_lines()
+        {
+            string[] invoice = Tests.Integration.JobDocuments.SalesInvoice(company, "");
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=SalesInvoice&id=" + invoice[0]));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=false", shown);
+
+            JObject answer = null;
+            for (int attempt = 0; attempt < 4 && (answer == null || ((string)answer["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
+                answer = company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=" + DateTime.Today.ToString("yyyy-MM-dd"));
+            CompanyFixture.Ok(answer);
+            string split = company.Scalar("select company_id from tr_invoice where id = '" + invoice[0] + "'");
+            Assert.NotEqual(company.CompanyId, split);
+            Assert.Equal(split, company.Scalar("select group_concat(distinct company_id) from tr_invoice_detail where vid = '" + invoice[0] + "'"));
+        }
+    }
 }
