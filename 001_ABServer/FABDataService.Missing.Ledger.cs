@@ -469,7 +469,9 @@ namespace ABServer
             string table = FABUtilityService.GetTableName(master_type);
             if (!string.IsNullOrWhiteSpace(table))
             {
-                return table.StartsWith("tr_") ? DataAccess.SetQuerySubType.Delete_TransactionTable : DataAccess.SetQuerySubType.DeleteSingleLineMaster;
+                // A document table the shared delete does not cover (the HR documents) has no delete: it would answer success and delete nothing.
+                if (table.StartsWith("tr_")) return DataAccess.DocumentHeaderTables.Contains(table) ? DataAccess.SetQuerySubType.Delete_TransactionTable : DataAccess.SetQuerySubType.None;
+                return DataAccess.SetQuerySubType.DeleteSingleLineMaster;
             }
             // Any other document (a sales invoice saved as SalesInvoice, ...) goes with the delete of every document table by its id.
             return ABConvertBusiness.ToWorkFlowType((int)master_type) == AbMenuWorkFlowType.Transaction ? DataAccess.SetQuerySubType.Delete_TransactionTable : DataAccess.SetQuerySubType.None;
