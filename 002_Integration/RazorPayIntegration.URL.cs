@@ -13,6 +13,11 @@ namespace Integration
         public static string m_RazorPayIFSC = IntegrationBaseURL.Setting("razorpay_ifsc_url", "https://ifsc.razorpay.com");
 
         /// <summary>
+        /// Base of our own service that a paid link or invoice sends the payer back to.
+        /// </summary>
+        public static string m_RazorPayCallback = IntegrationBaseURL.Setting("razorpay_callback_url", "https://service.example/");
+
+        /// <summary>
         /// The address each request of postData goes to. For the branch lookup dataString is the
         /// IFSC code; for the statement account_id carries the account number.
         /// </summary>

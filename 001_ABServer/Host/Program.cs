@@ -50,6 +50,10 @@ namespace ABServer.Host
                     ServiceEndpoint endpoint = host.AddServiceEndpoint(service[1], JsonWebHttpBinding.Create(), "");
                     endpoint.Behaviors.Add(new JsonWebHttpBehavior());
                     endpoint.Behaviors.Add(new QueryValueBehavior());
+                    // Callbacks (Razorpay's) name the service as <Service>.SVC: the same contract answers there too.
+                    ServiceEndpoint upper = host.AddServiceEndpoint(service[1], JsonWebHttpBinding.Create(), new Uri(url.AbsoluteUri.Replace(".svc/", ".SVC/")));
+                    upper.Behaviors.Add(new JsonWebHttpBehavior());
+                    upper.Behaviors.Add(new QueryValueBehavior());
                     host.Open();
                     hosts.Add(host);
                     Console.WriteLine(service[0].Name + " listening at " + url);

@@ -18,7 +18,7 @@ namespace Integration
             req.description = info.linkName;
             // The abid query value travels with the GET callback, so the paid notification carries
             // it back.
-            req.callback_url = "https://service.example/ABDataService.SVC/RazorPayPaymentLinkPaidCallBack?abid=" + abid;
+            req.callback_url = m_RazorPayCallback + "ABDataService.SVC/RazorPayPaymentLinkPaidCallBack?abid=" + abid;
             req.callback_method = "get";
             req.reference_id = info.bill_id;
             req.customer = new JObject();
