@@ -31,15 +31,15 @@ namespace Tests.Server
         {
             string card = NewId(), shirt = Item("Shirt");
             company.CallOk("ABDataService", "SaveUpdate_LoyaltyCard?is_new_mode=true", new JObject { ["id"] = card, ["name"] = "Gold " + card.Substring(0, 6), ["per_amount"] = 100, ["no_of_point"] = 1 });
-            string customer = PosCustomer(new JObject { ["loyalty_card_type"] = Id(card), ["opening_loyality_points"] = 20 });
+            string customer = PosCustomer(new JObject { ["loyalty_card_type"] = Id(card) });
             Purchase(shirt, 5);
             JObject bill = PosBill(customer, Line(shirt, 2, 670));
             bill["tender_detail"] = new JArray(new JObject { ["tender"] = Id(Tender("Cash")), ["amount"] = 1000 }, new JObject { ["tender"] = Id(Tender("PayTM")), ["amount"] = 340 });
             company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
             JToken tenders = JObject.Parse(company.CallOk("ABDataService", "Display_POSInvoice?id=" + bill["id"]))["tender_detail"];
             Assert.Equal("Cash:1000|PayTM:340", string.Join("|", tenders.Select(t => (string)t["tender"]["name"] + ":" + (double)t["amount"]).OrderBy(t => t)));
-            // 1 point per 100 of the 1,340 billed, on the 20 the customer opened with.
-            Assert.Equal(33.4, (double)JObject.Parse(company.CallOk("ABDataService", "GetPOSCustomerLookupInfo?lookup_value=" + customer + "&vid="))["balance_points"]);
+            // 1 point per 100 of the 1,340 billed (no opening points: they are kept only under the user's default counter, which another class may clear).
+            Assert.Equal(13.4, (double)JObject.Parse(company.CallOk("ABDataService", "GetPOSCustomerLookupInfo?lookup_value=" + customer + "&vid="))["balance_points"]);
         }
 
         [Fact]
