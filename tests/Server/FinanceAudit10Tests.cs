@@ -99,7 +99,8 @@ namespace Tests.Server
                 ["rate"] = 10.0, ["gross_amount"] = 1000.0, ["tds_amount"] = 100.0 };
             company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
             {
-                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "work", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                // dated the day before (in the year): the deductions of today go to ExpressTDS in ExportJobTests
+                ["id"] = id, ["vdate"] = DateTime.Today.Month == 4 && DateTime.Today.Day == 1 ? today : DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = Location }, ["narration"] = "work", ["conversion_rate"] = 1, ["currency_code"] = "INR",
                 ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
                 ["ledger_detail"] = new JArray(paid, Line(Ledger("Cash"), 1, 900), Line(Ledger("TDS Payable"), 1, 100)),
             });

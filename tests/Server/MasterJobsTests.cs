@@ -56,8 +56,8 @@ namespace Tests.Server
         public void Party_shows_its_state_and_city_and_is_bulk_updated_as_a_customer()
         {
             string state = company.Scalar("select id from mst_state where company_id = @c and name = 'Maharashtra' limit 1");
-            string city = NewId();
-            company.CallOk("ABDataService", "SaveUpdate_City?is_new_mode=true", new JObject { ["id"] = city, ["name"] = "Pune", ["parent"] = state });
+            string city = NewId(), city_name = "Pune " + city.Substring(0, 4); // a city's name is refused twice under one state, and the company may have a Pune
+            company.CallOk("ABDataService", "SaveUpdate_City?is_new_mode=true", new JObject { ["id"] = city, ["name"] = city_name, ["parent"] = state });
             string party = NewId();
             var address = new JObject { ["address"] = "1 MG Road", ["state"] = state, ["city"] = city, ["country"] = "IN", ["pin"] = "411001" };
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true",
@@ -65,7 +65,7 @@ namespace Tests.Server
 
             JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Party?master_type=Customer&id=" + party));
             Assert.Equal("Maharashtra", (string)shown["billing_address"]["state_name"]);
-            Assert.Equal("Pune", (string)shown["shipping_address"]["city_name"]);
+            Assert.Equal(city_name, (string)shown["shipping_address"]["city_name"]);
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_CustomerWithoutSubParty?new_id=")), p => (string)p["ID"] == party);
 
             // The pin as the field list names it.
