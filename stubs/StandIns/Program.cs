@@ -50,8 +50,10 @@ namespace StandIns
             router.Lanreria.Users[settings["lanreria_user_name"]] = settings["lanreria_password"];
             List<StandInServer> servers = new List<StandInServer>();
             int any_host = new Uri(settings["bajaj_auth_url"]).Port;
+            // The server's own addresses (the online service, the host's port its callbacks name) are not the stand-ins'.
+            string own = "http://127.0.0.1:" + (settings.ContainsKey("host_port") ? settings["host_port"] : "8090");
             foreach (string url in settings.Where(s => s.Key.EndsWith("_url") && s.Key != "service_url")
-                .Select(s => s.Value.TrimEnd('/')).Where(v => v.StartsWith("http://127.0.0.1:")).Distinct())
+                .Select(s => s.Value.TrimEnd('/')).Where(v => v.StartsWith("http://127.0.0.1:") && v != own && !v.StartsWith(own + "/")).Distinct())
             {
                 // Bajaj's token service is called with its own name as the Host header: its port answers any host name
                 // (every address on that port alike, as one port can't also be listened to on 127.0.0.1 alone).
