@@ -43,7 +43,7 @@ using Newtonsoft.Json.Linq;
                 // even whole number.
                 request.AddParameter("amount", Math.Round (amount * 100, 0)  );
                 request.AddParameter("description", description );
-                request.AddParameter("callback_url", m_RazorPayCallback + @"DataService.SVC/RazorPayInvoicePaidCallBack?abid=" + abid );
+                request.AddParameter("callback_url", m_RazorPayCallback + @"ABDataService.SVC/RazorPayInvoicePaidCallBack?abid=" + abid );
                 request.AddParameter("callback_method", "get");
 
                 var response = client.Execute<RootObject>(request);
