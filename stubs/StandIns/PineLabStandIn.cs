@@ -1,7 +1,9 @@
 // Stand-in for Pine Labs' Plutus cloud service for card terminals (POST <pinelab_uat_url or pinelab_production_url>
 // /API/CloudBasedIntegration/V1/<op>, JSON with the merchant's MerchantID and SecurityToken in the body):
 // UploadBilledTransaction sends a bill to one of the merchant's terminals (its store POS code and IMEI) and gives
-// its PlutusTransactionReferenceID; the customer pays it on the terminal (Pay); GetCloudBasedTxnStatus answers the
+// its PlutusTransactionReferenceID; the customer pays it on the terminal (Pay: GET /pinelab/terminal?imei=<IMEI> lists
+// the bills waiting on that terminal, with &ref=<PlutusTransactionReferenceID>&mode=<payment mode, CARD if none> pays
+// one, as the customer does at the terminal); GetCloudBasedTxnStatus answers the
 // transaction's state (1001 "TXN UPLOADED" while it waits, 0 "TXN APPROVED" with the terminal's TransactionData
 // tags once paid, "TXN CANCELLED" after a cancel); CancelTransaction takes a waiting bill off the terminal (the
 // amount must be the bill's; a paid one can't be). Every answer is HTTP 200 with ResponseCode (0 is success) and
@@ -50,6 +52,27 @@ namespace StandIns
             t["ApprovalCode"] = (reference % 1000000).ToString("D6");
             t["RRN"] = DateTime.Now.ToString("yyMMdd") + (reference % 1000000).ToString("D6");
             return (string)t["ApprovalCode"];
+        }
+
+        /// <summary>The terminal (by its IMEI): the bills waiting on it, or one of them paid (ref, mode).</summary>
+        public Reply Terminal(Received r)
+        {
+            Dictionary<string, string> query = GspStandIn.Query(r.Query);
+            Func<string, string> get = key => query.ContainsKey(key) ? query[key] : null;
+            Func<JObject, bool> here = t => Merchants.ContainsKey((int)t["MerchantID"]) && Merchants[(int)t["MerchantID"]].Terminals.TryGetValue((string)t["MerchantStorePosCode"], out string imei) && imei == get("imei");
+            if (get("ref") == null)
+                return new Reply { Body = new JArray(Transactions.Where(t => here(t.Value) && (string)t.Value["Status"] == "TXN UPLOADED").Select(t => new JObject
+                {
+                    ["PlutusTransactionReferenceID"] = t.Key, ["TransactionNumber"] = t.Value["TransactionNumber"], ["Amount"] = t.Value["Amount"],
+                })).ToString(Formatting.None) };
+            int reference;
+            if (!int.TryParse(get("ref"), out reference) || !Transactions.ContainsKey(reference) || !here(Transactions[reference]))
+                return new Reply { Status = 404, ContentType = "text/plain", Body = "No such bill on this terminal" };
+            if ((string)Transactions[reference]["Status"] != "TXN UPLOADED")
+                return new Reply { Status = 400, ContentType = "text/plain", Body = "This bill is " + Transactions[reference]["Status"] };
+            string mode = string.IsNullOrEmpty(get("mode")) ? "CARD" : get("mode");
+            return new Reply { ContentType = "text/plain", Body = "Paid " + ((int)Transactions[reference]["Amount"] / 100.0).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture)
+                + " by " + mode + ": approval code " + Pay(reference, mode) };
         }
 
         public Reply Handle(Received r)

@@ -157,6 +157,8 @@ namespace StandIns
                 return AmazonMws.Handle(r);
             if (PineLabStandIn.Asks(r.Path))
                 return PineLab.Handle(r);
+            if (r.Path == "/pinelab/terminal")
+                return PineLab.Terminal(r);
             if (ShopseStandIn.Asks(r.Path))
                 return Shopse.Handle(r);
             if (r.Path == "/utils/my_inquiry.html")

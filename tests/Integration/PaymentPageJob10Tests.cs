@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using ABGeneral;
+using Integration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using StandIns;
@@ -13,7 +14,8 @@ namespace Tests.Integration
 {
     /// <summary>
     /// Paytm and PhonePe payments paid as the customer pays them, by HTTP at the stand-ins' own address (a Paytm link's
-    /// page, a UPI app paying a QR's data, approving a PhonePe collect request), then verified by the server.
+    /// page, a UPI app paying a QR's data, approving a PhonePe collect request), then verified by the server; a bill the
+    /// library uploads to a Pine Labs terminal paid at that terminal, then approved.
     /// </summary>
     [Collection("Company")]
     public class PaymentPageJob10Tests
@@ -76,6 +78,35 @@ namespace Tests.Integration
                 Get(phonepe.BaseUrl + "/upi/pay?" + qr.Substring(qr.IndexOf('?') + 1));
                 Assert.Equal((string)router.PhonePe.Transactions[order]["providerReferenceId"],
                     (string)JObject.Parse(company.CallOk("ABDataService", "VerifyPayTMPayment?payment_link=PhonePe&bill_id=" + order + "&verify_for_link_payment=false"))["auth_code"]);
+            }
+        }
+
+        [Fact]
+        public void PineLabs_bill_is_paid_at_its_terminal_and_approved()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), imei = "86" + ((uint)tag.GetHashCode()).ToString("D10");
+            int merchant = 5000 + (int)((uint)tag.GetHashCode() % 1000);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.PineLab.Merchants[merchant] = new PineLabStandIn.Merchant { SecurityToken = "tok-" + tag };
+            router.PineLab.Merchants[merchant].Terminals["POS-" + tag] = imei;
+            using (StandInServer pinelab = OutsideServices.Start(company, router, "pinelab_uat_url"))
+            {
+                IntegrationRetObject sent = PineLabIntegration.UploadBilledTransaction(PineLabIntegration.RequestMode.Normal, new PineLabIntegration.UploadBilledTransactionRequest
+                {
+                    TransactionNumber = "INV-" + tag, SequenceNumber = 1, AllowedPaymentMode = "1", MerchantStorePosCode = "POS-" + tag, Amount = 48075, UserID = "cashier",
+                    MerchantID = merchant, SecurityToken = "tok-" + tag, IMEI = imei, AutoCancelDurationInMinutes = 5,
+                }, false);
+                int id = (int)JObject.Parse(sent.JsonDataTable)["PlutusTransactionReferenceID"];
+                // The customer sees the bill waiting on the terminal and pays it there by UPI.
+                JObject waiting = (JObject)JArray.Parse(Get(pinelab.BaseUrl + "/pinelab/terminal?imei=" + imei)).Single();
+                Assert.Equal(id + "|INV-" + tag + "|48075", waiting["PlutusTransactionReferenceID"] + "|" + waiting["TransactionNumber"] + "|" + waiting["Amount"]);
+                Assert.StartsWith("Paid 480.75 by UPI", Get(pinelab.BaseUrl + "/pinelab/terminal?imei=" + imei + "&ref=" + id + "&mode=UPI"));
+                IntegrationRetObject paid = PineLabIntegration.GetStatus(new PineLabIntegration.StatusInfoRequest
+                {
+                    MerchantID = merchant, SecurityToken = "tok-" + tag, IMEI = imei, MerchantStorePosCode = "POS-" + tag, PlutusTransactionReferenceID = id,
+                }, false);
+                JObject got = JObject.Parse(paid.JsonDataTable);
+                Assert.Equal(imei.Substring(imei.Length - 8) + "|UPI|48075", got["BankTID"] + "|" + got["PaymentMode"] + "|" + (double)got["Amount"]);
             }
         }
     }
