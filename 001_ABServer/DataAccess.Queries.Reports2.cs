@@ -10,8 +10,9 @@ namespace ABServer
     /// FABReportService.GetReportData runs them: @0 enterprise, @1 company, @2 from date, @3 to
     /// date, @4 a condition pasted in (the menu's own, on the aliases each statement names);
     /// statements that ABReportService runs with other parameters say so where they stand.
-    /// Postings (et_transaction_master) are summed whole: a cancellation leaves the original and
-    /// adds the opposite rows, so a cancelled voucher nets to nothing. Debit is 0, credit 1.
+    /// Postings (et_transaction_master) of approved documents are summed whole: a cancellation
+    /// leaves the original and adds the opposite rows, so a cancelled voucher nets to nothing.
+    /// Debit is 0, credit 1.
     /// </summary>
     partial class DataAccess
     {
@@ -31,6 +32,15 @@ namespace ABServer
         static string CreditOf(string t, string column = "amount")
         {
             return " (case when " + t + ".debit_credit = " + (int)AbDebitCredit.Credit + " then " + t + "." + column + " else 0 end) ";
+        }
+
+        /// <summary>
+        /// The postings the books count, of alias t: those of approved documents (a rejected voucher
+        /// keeps its rows, marked rejected), as the trial balance and the dashboards count them.
+        /// </summary>
+        static string Approved(string t)
+        {
+            return " and " + t + ".approval_status = " + (int)AbApprovalStatus.Approved + " ";
         }
 
         /// <summary>The rows of alias t from the from date (@2) to the end of the to date (@3).</summary>
@@ -113,7 +123,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyMaster, new Query(
                 "select P.id as voucher_id, P.master_type as ZoomType, " + ReportPartyColumns + ", P.master_type, P.shipping_address, P.shipping_pin, P.tan, P.cin, P.msme_no, " +
                 " P.credit_limit, P.max_credit_days, P.inactive, L.name as ledger_name, PCG.name as party_category_name, SE.name as salesman_name, T.name as territory_name, " +
-                " ifnull((select sum(" + Signed("tm") + ") from et_transaction_master tm where tm.company_id = @1 and tm.party_id = P.id and tm.vdate < date_add(@3, interval 1 day)), 0) as balance, " +
+                " ifnull((select sum(" + Signed("tm") + ") from et_transaction_master tm where tm.company_id = @1 and tm.party_id = P.id and tm.vdate < date_add(@3, interval 1 day)" + Approved("tm") + "), 0) as balance, " +
                 " (select max(i.vdate) from tr_invoice i where i.company_id = @1 and i.party_id = P.id and ifnull(i.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + ") as last_bill_date, " +
                 " 0 as days " +
                 " from mst_party P " + ReportPartyJoins + " left outer join mst_ledger L on L.id = P.under_ledger_id left outer join mst_party_category PCG on PCG.id = P.party_category_id " +
@@ -159,7 +169,7 @@ namespace ABServer
                 " left outer join mst_ledger_attributes A1 on A1.id = TM.attribute1_id left outer join mst_ledger_attributes A2 on A2.id = TM.attribute2_id " +
                 " left outer join mst_ledger_attributes A3 on A3.id = TM.attribute3_id left outer join mst_ledger_attributes A4 on A4.id = TM.attribute4_id " +
                 " left outer join mst_ledger_attributes A5 on A5.id = TM.attribute5_id " +
-                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + " and (@4 = 0 or P.master_type = @4 or ifnull(P.is_common, 0) = 1) @5 " +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + Approved("TM") + " and (@4 = 0 or P.master_type = @4 or ifnull(P.is_common, 0) = 1) @5 " +
                 " order by P.name, P.id, TM.vdate, TM.debit_credit desc, TM.vno"));
 
             // The item lines of a party ledger's documents (invoices and challans: inv, P): @4 the
@@ -203,7 +213,7 @@ namespace ABServer
                 " ifnull(sum(case when TM.vdate >= @2 then " + CreditOf("TM") + " else 0 end), 0) as Credit, " +
                 " ifnull(sum(" + Signed("TM") + "), 0) as ClosingNet, ifnull(sum(" + Signed("TM", "cur_amount") + "), 0) as ClosingCurNet " +
                 " from mst_party P " + ReportPartyJoins +
-                " left outer join et_transaction_master TM on TM.party_id = P.id and TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " +
+                " left outer join et_transaction_master TM on TM.party_id = P.id and TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " + Approved("TM") +
                 " where P.enterprise_id = @0 and P.company_id in (@company_ids) and (@4 = 0 or P.master_type = @4 or ifnull(P.is_common, 0) = 1) @5 " +
                 " group by P.id order by P.name, P.id";
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyLedgerOpeningClosing, new Query(partyBalances));
@@ -224,12 +234,12 @@ namespace ABServer
                 " select " + LoanLedgerColumns + " null as voucher_id, 0 as ZoomType, cast(@2 as datetime) as vdate, ' Opening' as vno, 'Opening' as remark, '' as ContraLedger, " +
                 " greatest(sum(" + Signed("tm") + "), 0) as debit, greatest(-sum(" + Signed("tm") + "), 0) as credit, sum(" + Signed("tm") + ") as net " +
                 " from et_transaction_master tm inner join mst_ledger L on L.id = tm.gl_id " +
-                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate < @2 and L.is_loan_account = 1 @4 group by L.id " +
+                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate < @2 " + Approved("tm") + " and L.is_loan_account = 1 @4 group by L.id " +
                 " union all " +
                 " select " + LoanLedgerColumns + " tm.vid, tm.vtype, tm.vdate, tm.vno, tm.remark, " + ContraLedgerName.Replace("TM.", "tm.") + ", " +
                 DebitOf("tm") + ", " + CreditOf("tm") + ", " + Signed("tm") +
                 " from et_transaction_master tm inner join mst_ledger L on L.id = tm.gl_id left outer join mst_ledger CL on CL.id = tm.contra_glid " +
-                " where tm.enterprise_id = @0 and tm.company_id = @1 and " + InPeriod("tm") + " and L.is_loan_account = 1 @4 " +
+                " where tm.enterprise_id = @0 and tm.company_id = @1 and " + InPeriod("tm") + Approved("tm") + " and L.is_loan_account = 1 @4 " +
                 ") R order by ledger_name, ledger_id, vdate, vno"));
             // One row a loan ledger: opening, the period and closing (@5: the company's currency).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_LoanAccountsConfirmationSummary, new Query(
@@ -238,7 +248,7 @@ namespace ABServer
                 " sum(case when tm.vdate >= @2 then " + DebitOf("tm") + " else 0 end) as debit, sum(case when tm.vdate >= @2 then " + CreditOf("tm") + " else 0 end) as credit, " +
                 " sum(" + Signed("tm") + ") as closing " +
                 " from et_transaction_master tm inner join mst_ledger L on L.id = tm.gl_id " +
-                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate < date_add(@3, interval 1 day) and L.is_loan_account = 1 @4 " +
+                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate < date_add(@3, interval 1 day) " + Approved("tm") + " and L.is_loan_account = 1 @4 " +
                 " group by L.id order by L.name"));
         }
 
@@ -846,7 +856,7 @@ namespace ABServer
                 // Income and expense count from the from date; the balance sheet heads from the start.
                 " sum(case when " + PostingHead + " in ('30000000', '40000000') and TM.vdate < @2 then 0 else " + Signed("TM") + " end) as net " +
                 " from et_transaction_master TM left outer join mst_ledger GL on GL.id = TM.gl_id left outer join mst_ledger_group GG on GG.id = GL.under_ledger_group_id " +
-                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " + condition + " group by TM.gl_id) B ";
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " + Approved("TM") + condition + " group by TM.gl_id) B ";
         }
 
         /// <summary>
@@ -866,13 +876,13 @@ namespace ABServer
                 " greatest(sum(" + Signed("TM", "cur_amount") + "), 0) as " + cur_debit + ", greatest(-sum(" + Signed("TM", "cur_amount") + "), 0) as " + cur_credit + ", " +
                 " sum(" + Signed("TM", "cur_amount") + ") as " + cur_net + ", cast(0 as decimal(20,6)) as " + cur_balance +
                 " from et_transaction_master TM " + joins +
-                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < @2 " + condition + " group by " + key +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < @2 " + Approved("TM") + condition + " group by " + key +
                 " union all " +
                 " select " + key_columns + ", TM.vid, TM.detail_id, TM.vtype, '', TM.vdate, TM.vno, TM.vno, TM.remark, " + ContraLedgerName + ", CP.name, TM.branch_id, LOC.name, TM.currency_code, TM.debit_credit, " +
                 DebitOf("TM") + ", " + CreditOf("TM") + ", " + Signed("TM") + ", 0, " + DebitOf("TM", "cur_amount") + ", " + CreditOf("TM", "cur_amount") + ", " + Signed("TM", "cur_amount") + ", 0 " +
                 " from et_transaction_master TM " + joins +
                 " left outer join mst_ledger CL on CL.id = TM.contra_glid left outer join mst_party CP on CP.id = TM.contra_party_id left outer join mst_location LOC on LOC.id = TM.branch_id " +
-                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + condition +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + Approved("TM") + condition +
                 ") R order by " + order + ", case when VNo = 'Opening' and voucher_id is null then 0 else 1 end, VDate, Debit_Credit, VNo";
         }
 
@@ -884,11 +894,11 @@ namespace ABServer
                 " greatest(sum(" + Signed("TM") + "), 0) as Debit, greatest(-sum(" + Signed("TM") + "), 0) as Credit, " +
                 " greatest(sum(" + Signed("TM", "cur_amount") + "), 0) as Debit1, greatest(-sum(" + Signed("TM", "cur_amount") + "), 0) as Credit1, " +
                 " sum(" + Signed("TM") + ") as Net, cast(0 as decimal(20,6)) as Balance " +
-                " from et_transaction_master TM " + joins + " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < @2 " + condition + " group by " + key +
+                " from et_transaction_master TM " + joins + " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < @2 " + Approved("TM") + condition + " group by " + key +
                 " union all " +
                 " select " + key_columns + ", date_format(TM.vdate, '%b-%Y'), date_format(TM.vdate, '%Y%m'), null, 0, " +
                 " sum(" + DebitOf("TM") + "), sum(" + CreditOf("TM") + "), sum(" + DebitOf("TM", "cur_amount") + "), sum(" + CreditOf("TM", "cur_amount") + "), sum(" + Signed("TM") + "), 0 " +
-                " from et_transaction_master TM " + joins + " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + condition +
+                " from et_transaction_master TM " + joins + " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + Approved("TM") + condition +
                 " group by " + key + ", date_format(TM.vdate, '%Y%m')" +
                 ") R order by " + order + ", month_key";
         }
@@ -922,7 +932,7 @@ namespace ABServer
                 " sum(case when tm.vdate >= @2 then " + DebitOf("tm") + " else 0 end) as DuringDebit, sum(case when tm.vdate >= @2 then " + CreditOf("tm") + " else 0 end) as DuringCredit, " +
                 " greatest(sum(" + Signed("tm") + "), 0) as ClosingDebit, greatest(-sum(" + Signed("tm") + "), 0) as ClosingCredit " +
                 " from et_transaction_master tm left outer join mst_ledger SL on SL.id = tm.sl_id left outer join mst_party P on P.id = tm.party_id " +
-                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate <= @3 @4 " +
+                " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate <= @3 " + Approved("tm") + " @4 " +
                 " group by tm.gl_id, tm.sl_id, tm.party_id order by SL.name, P.name"));
 
             // The chart with each ledger's closing on its own side: assets and expenses as debit
@@ -970,7 +980,7 @@ namespace ABServer
                 DebitOf("TM") + " as debit, " + CreditOf("TM") + " as credit, " + DebitOf("TM", "cur_amount") + " as cur_debit, " + CreditOf("TM", "cur_amount") + " as cur_credit " +
                 " from et_transaction_master TM inner join mst_ledger L on L.id = TM.gl_id left outer join mst_party P on P.id = TM.party_id " +
                 " left outer join mst_location LOC on LOC.id = TM.branch_id " +
-                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + " @4 order by TM.vdate, TM.vno, TM.vid, TM.debit_credit, L.name"));
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + Approved("TM") + " @4 order by TM.vdate, TM.vno, TM.vid, TM.debit_credit, L.name"));
 
             // Each party's opening, the period and closing (the party trial balance).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyTrial, new Query(
@@ -980,7 +990,7 @@ namespace ABServer
                 " sum(case when TM.vdate >= @2 then " + DebitOf("TM") + " else 0 end) as DuringDebit, sum(case when TM.vdate >= @2 then " + CreditOf("TM") + " else 0 end) as DuringCredit, " +
                 " greatest(sum(" + Signed("TM") + "), 0) as ClosingDebit, greatest(-sum(" + Signed("TM") + "), 0) as ClosingCredit " +
                 " from et_transaction_master TM inner join mst_party P on P.id = TM.party_id left outer join mst_ledger L on L.id = P.under_ledger_id " +
-                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) @4 group by P.id order by P.name"));
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " + Approved("TM") + " @4 group by P.id order by P.name"));
         }
 
         #endregion

@@ -86,8 +86,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_GeneralLedger, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER_COST_CENTER, AbMenuMaster.LEDGER_LOT, AbMenuMaster.LEDGER_TAX,
                 AbMenuMaster.LEDGER_TAX_LOCATION_WISE, AbMenuMaster.LEDGER_TAX_AGAINST_BILL });
             add(DataAccess.GetQuerySubType.Rpt_GeneralLedger, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER, AbMenuMaster.RPT_ITEMLEDGER });
-            // Postings of approved documents only (a rejected voucher keeps its rows, marked rejected), as the dashboards count them.
-            add(DataAccess.GetQuerySubType.Rpt_TrialBalance, " and TM.approval_status = " + (int)AbApprovalStatus.Approved + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_LEDGER_BALANCE, AbMenuMaster.RPT_TRIAL_BALANCE, AbMenuMaster.TRIAL_BALANCE,
+            add(DataAccess.GetQuerySubType.Rpt_TrialBalance, "", "TM.branch_id", new[] { AbMenuMaster.RPT_LEDGER_BALANCE, AbMenuMaster.RPT_TRIAL_BALANCE, AbMenuMaster.TRIAL_BALANCE,
                 AbMenuMaster.TRIAL_BALANCE_PRIMARY, AbMenuMaster.Rpt_GroupTrialBalance });
             add(DataAccess.GetQuerySubType.Rpt_BalanceSheet, " and X.main_parent_code in ('10000000', '20000000') ", null, new[] { AbMenuMaster.RPT_BALANCE_SHEET, AbMenuMaster.BALANCE_SHEET,
                 AbMenuMaster.BALANCE_SHEET_GROUP, AbMenuMaster.BALANCE_SHEET_HORIZONTAL, AbMenuMaster.BALANCE_SHEET_PRIMARY, AbMenuMaster.BalanceSheetStatement, AbMenuMaster.BalanceSheetStatementV,

@@ -9,7 +9,7 @@ namespace Tests.Server
     /// <summary>
     /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
     /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance; a payment
-    /// voucher's TDS.
+    /// voucher's TDS; (issue 41) a rejected payment in the profit and loss.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -106,6 +106,50 @@ namespace Tests.Server
             });
             Assert.Equal("1000.000000 1000.000000", company.Scalar("select concat((select amount from et_transaction_master where vid = '" + id + "' and party_id = '" + vendor + "'), ' ', "
                 + " (select amount from et_bill_outstanding where vid = '" + id + "' and party_id = '" + vendor + "'))"));
+        }
+
+        [Fact]
+        public void Payment_rejected_by_its_approver_is_left_out_of_the_profit_and_loss()
+        {
+            string approver = Guid.NewGuid().ToString(), repairs = Guid.NewGuid().ToString();
+            Func<ABGeneral.ABApprovalRequiredAt, string, JObject> setup = (at, user) => new JObject
+            {
+                ["vtype"] = (int)ABGeneral.AbMenuMaster.Payment, ["approval_required_at"] = (int)at, ["auto_approval_amount_limit"] = 5000, ["users_at_level_1"] = new JArray(user),
+                ["users_at_level_2"] = new JArray(""), ["skip_vouchers"] = "", ["work_flow_id"] = "",
+            };
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = repairs, ["name"] = "Upkeep " + repairs.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "UK" + repairs.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
+            });
+            company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", setup(ABGeneral.ABApprovalRequiredAt.SingleLevel, approver));
+            try
+            {
+                foreach (var decision in new[] { Tuple.Create(8000.0, ABGeneral.AbApprovalStatus.Approved), Tuple.Create(9000.0, ABGeneral.AbApprovalStatus.REJECTED) })
+                {
+                    string id = Guid.NewGuid().ToString();
+                    company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+                    {
+                        ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "upkeep", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                        ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                        ["ledger_detail"] = new JArray(Line(repairs, 0, decision.Item1), Line(Ledger("Cash"), 1, decision.Item1)),
+                    });
+                    JToken waiting = JArray.Parse(company.CallOk("ABDataService", "GetPendingVoucherForApproval?user_id=" + approver + "&pending_type=1")).Single(r => (string)r["vid"] == id);
+                    company.CallOk("ABDataService", "SaveVoucherApproval", new JArray(new JObject
+                    {
+                        ["vtype"] = (int)ABGeneral.AbMenuMaster.Payment, ["vid"] = id, ["auth_id"] = waiting["auth_id"], ["current_level"] = 1, ["status"] = (int)decision.Item2, ["vdate"] = today,
+                    }));
+                }
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", setup(ABGeneral.ABApprovalRequiredAt.NoApproval, ""));
+            }
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)ABGeneral.AbMenuMaster.PROFIT_LOSS, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today },
+            }));
+            Assert.Equal(8000.0, (double)rows.Single(r => ((string)r["Name"]).Trim() == "Upkeep " + repairs.Substring(0, 6))["Closing"]);
         }
 
         private static JObject Line(string ledger, int debit_credit, double amount)
