@@ -519,6 +519,7 @@ namespace ABServer
                     double balance = lstPosting.Sum(p => p.debit_credit == AbDebitCredit.Debit ? p.amount : -p.amount);
                     if (Math.Round(balance, 3) != 0)
                     {
+                        if (ABConvert.ToGuid(party_gl.id) == Guid.Empty) return new ABServiceRetObject(APIReturnCode.POSTING_LEDGER_MISSING, "Ledger missing for the party");
                         AbIFinancialPosting partyPosting = new AbIFinancialPosting();
                         double rate = invoice.conversion_rate == 0 ? 1 : invoice.conversion_rate;
                         partyPosting.SetAmount(-balance / rate, rate, AbDebitCredit.Debit, invoice.currency_code);

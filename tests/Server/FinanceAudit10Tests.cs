@@ -9,7 +9,7 @@ namespace Tests.Server
     /// <summary>
     /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
     /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance; a payment
-    /// voucher's TDS; (issue 41) a rejected payment in the profit and loss.
+    /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -150,6 +150,33 @@ namespace Tests.Server
                 ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today },
             }));
             Assert.Equal(8000.0, (double)rows.Single(r => ((string)r["Name"]).Trim() == "Upkeep " + repairs.Substring(0, 6))["Closing"]);
+        }
+
+        [Fact]
+        public void Invoice_without_a_party_posts_no_line_without_a_ledger()
+        {
+            string id = Guid.NewGuid().ToString(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            JObject invoice = new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["party"] = new JObject(), ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(), ["common_property"] = new JObject(),
+                ["logistic"] = new JObject(), ["gst_type"] = (int)ABGeneral.AbSalesGSTType.InterState, ["item_detail"] = new JArray(),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 700.0, ["tax_amount_total"] = 126.0, ["bill_value"] = 700.0, ["bill_amount"] = 826.0 },
+            };
+            foreach (double amount in new[] { 400.0, 300.0 })
+            {
+                string item = Guid.NewGuid().ToString();
+                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["name"] = "Service " + item.Substring(0, 6), ["stock_unit_id"] = unit,
+                    ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+                ((JArray)invoice["item_detail"]).Add(new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["qty"] = 1, ["rate"] = amount, ["amount"] = amount, ["taxable"] = amount, ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
+                    ["posting_gl"] = new JObject { ["id"] = Ledger("Sales") }, ["tax"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18 limit 1") },
+                    ["tax_rate"] = 18.0, ["tax_amount"] = amount * 0.18,
+                });
+            }
+            JObject answer = company.Call("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            Assert.Equal("1015 Ledger missing for the party", (int)answer["ReturnCode"] + " " + (string)answer["Message"]);
+            Assert.Equal("0", company.Scalar("select count(*) from et_transaction_master where vid = '" + id + "'"));
         }
 
         private static JObject Line(string ledger, int debit_credit, double amount)
