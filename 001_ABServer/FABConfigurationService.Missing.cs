@@ -117,7 +117,7 @@ namespace ABServer
             ledger("31", "Wages", AbCashBankType.None, new[] { ABDefaultLedger.WagesAccount });
             ledger("32", "Salary", AbCashBankType.None, new[] { ABDefaultLedger.SalaryAccount });
             ledger("32", "Rent", AbCashBankType.None, none);
-            ledger("32", "Bank Charges", AbCashBankType.None, none);
+            ledger("32", "Bank Charges", AbCashBankType.None, new[] { ABDefaultLedger.BankCharges });
             ledger("32", "Discount Allowed", AbCashBankType.None, new[] { ABDefaultLedger.SaleScheme });
             ledger("32", "Round Off", AbCashBankType.None, new[] { ABDefaultLedger.RoundOff });
             ledger("32", "Exchange Difference", AbCashBankType.None, new[] { ABDefaultLedger.EXCHANGE_DIFFERENCE });
@@ -125,7 +125,7 @@ namespace ABServer
             ledger("32", "Closing Summary", AbCashBankType.None, new[] { ABDefaultLedger.Ledger_Closing_Summary });
             ledger("41", "Sales", AbCashBankType.None, new[] { ABDefaultLedger.SalesAccount, ABDefaultLedger.SalesOrRevenue, ABDefaultLedger.DEFAULT_SALES_DEFAULT });
             ledger("42", "Discount Received", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseScheme });
-            ledger("42", "Interest Received", AbCashBankType.None, none);
+            ledger("42", "Interest Received", AbCashBankType.None, new[] { ABDefaultLedger.Interest });
             return lst;
         }
     }

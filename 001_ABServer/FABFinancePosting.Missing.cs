@@ -220,7 +220,8 @@ namespace ABServer
         /// A receipt from or payment to a party: the party for the total (on the side the payment
         /// takes, GetPartyPaymentSide), the cash/bank ledger for what reached it, and on the cash/bank
         /// side the discount (the setup's scheme ledger of the side), the TDS (its ledger) and the
-        /// bank charges; interest charged goes to the party's side.
+        /// bank charges (the setup's bank charges ledger); interest charged (the setup's interest
+        /// ledger) goes to the party's side.
         /// </summary>
         private static ABServiceRetObject PartyPaymentPosting(APIExtendedData apiData, AbIPartyPayment info, AbIIDValue party_gl, List<AbIFinancialPosting> lstPosting)
         {
@@ -238,8 +239,8 @@ namespace ABServer
                 Tuple.Create(info.cash_bank, info.net_bank_receipt_fc, other, "", "cash/bank"),
                 Tuple.Create(discount_gl, info.cash_discount_fc, other, "", "cash discount"),
                 Tuple.Create(info.tds_info.ledger ?? new AbIIDValue(), info.tds_fc, other, "", "TDS"),
-                Tuple.Create(new AbIIDValue(), info.bank_charges_fc, other, "", "bank charges"),
-                Tuple.Create(new AbIIDValue(), info.delay_interest_fc, side, "", "interest") };
+                Tuple.Create(finance == null ? new AbIIDValue() : finance.GetDefaultLedger(ABDefaultLedger.BankCharges), info.bank_charges_fc, other, "", "bank charges"),
+                Tuple.Create(finance == null ? new AbIIDValue() : finance.GetDefaultLedger(ABDefaultLedger.Interest), info.delay_interest_fc, side, "", "interest") };
             foreach (var line in lines.Where(l => Math.Round(l.Item2, 2) != 0))
             {
                 if (ABConvert.ToGuid(line.Item1.id) == Guid.Empty)

@@ -962,6 +962,7 @@ namespace ABGeneral
         STATE_CESS_SALES = 36,
         AdvanceAmount = 37,
         Bonus = 38,
+        BankCharges = 123, // the bank charges of a party receipt or payment (the registration's Bank Charges ledger)
         CGSTOutputTaxLedger = 39,
         CGSTReverseChargeLedger = 40,
         CGST_PURCHASE = 41,
@@ -993,6 +994,7 @@ namespace ABGeneral
         IGST_SALES = 67,
         ImportPurchase = 68,
         Indemnity_Provision = 69,
+        Interest = 125, // the delay interest of a party receipt or payment (the registration's Interest Received ledger)
         Indemnity_Service = 70,
         Inventory = 71,
         InventoryAssets = 72,

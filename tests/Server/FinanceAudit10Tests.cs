@@ -9,7 +9,8 @@ namespace Tests.Server
     /// <summary>
     /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
     /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance; a payment
-    /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party.
+    /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
+    /// charges and interest.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -177,6 +178,19 @@ namespace Tests.Server
             JObject answer = company.Call("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
             Assert.Equal("1015 Ledger missing for the party", (int)answer["ReturnCode"] + " " + (string)answer["Message"]);
             Assert.Equal("0", company.Scalar("select count(*) from et_transaction_master where vid = '" + id + "'"));
+        }
+
+        [Fact]
+        public void Receipt_with_bank_charges_and_interest_posts_them_to_the_company_s_ledgers()
+        {
+            string customer = JobDocuments.Party(company, "Customer", "Customer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), receipt = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Receipt&is_new_mode=true", new JObject
+            {
+                ["id"] = receipt, ["vdate"] = today, ["party"] = new JObject { ["id"] = customer }, ["cash_bank"] = new JObject { ["id"] = Ledger("Cash") }, ["location"] = new JObject { ["id"] = Location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = 1000.0, ["bank_charges_fc"] = 15.0, ["delay_interest_fc"] = 20.0, ["payment_detail"] = new JArray(),
+            });
+            Assert.Equal("Bank Charges 0 15|Cash 0 1005|Interest Received 1 20|party 1 1000", company.Scalar("select group_concat(concat(if(t.party_id is null, l.name, 'party'), ' ', t.debit_credit, ' ', "
+                + " round(t.amount)) order by if(t.party_id is null, l.name, 'party') separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + receipt + "'"));
         }
 
         private static JObject Line(string ledger, int debit_credit, double amount)
