@@ -444,7 +444,7 @@ namespace ABServer
 
         /// <summary>
         /// A marketplace's settlement of sales (tr_market_place_payment): the amount received into
-        /// the cash or bank ledger and the lines settled.
+        /// the cash or bank ledger and the lines settled, each settling its order's bill (SaveBillOutstanding).
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_MarketPlacePayment(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, AbIMarketPlacePayment info)
         {
@@ -452,7 +452,8 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Cash/Bank ledger cannot be left blank");
             }
-            return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_market_place_payment", "tr_market_place_payment_detail", DocumentPostings.Finance);
+            return SaveRecordDocument(apiData, VType, is_new_mode, info, "tr_market_place_payment", "tr_market_place_payment_detail", DocumentPostings.Finance,
+                (id, approval_status, lstSetData) => SaveBillOutstanding(apiData, VType, id, is_new_mode, info, approval_status, lstSetData, false));
         }
 
         #endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using ABGeneral;
@@ -535,7 +536,8 @@ namespace ABServer
         /// adhoc adjustment writes it). An invoice opens one bill of its party for its amount,
         /// due on its due date (an invoice paid in cash at once, through its cash/bank ledger,
         /// opens none). A party payment or receipt settles each bill it names (an "against" entry
-        /// of the bill) and leaves its amount on account open on itself. The party lines of a
+        /// of the bill) and leaves its amount on account open on itself; a marketplace settlement
+        /// likewise settles the bills of the orders it pays. The party lines of a
         /// voucher (payment, receipt, journal) stay open on the voucher until settled. With
         /// as_reference_adjust_separately the open part is not kept. An edit replaces what the
         /// document wrote before.
@@ -607,6 +609,53 @@ namespace ABServer
                     open.outstanding_type = AbBillOutstandingType.BillOutstanding;
                     open.remark = "On Account";
                     open.SetAmount(party_payment.on_account_fc, conv, side);
+                    bills.Add(open);
+                }
+            }
+            else if (data is AbIMarketPlacePayment)
+            {
+                // A marketplace settlement settles the bill of each order it pays (the party's
+                // invoice whose ref_no is the order id, as the marketplace's invoices are saved) by
+                // what the line pays; the rest of the amount stays open on the settlement (on account).
+                AbIMarketPlacePayment mp = (AbIMarketPlacePayment)data;
+                currency_code = ServerStatic.GetCompanyGeneralSetup(apiData).base_currency_code;
+                AbIPartyPaymentDetail pay = new AbIPartyPaymentDetail();
+                pay.bill_id = mp.id;
+                pay.bill_no = mp.voucher_number.vno;
+                pay.bill_date = mp.vdate;
+                pay.debit_credit = (int)AbDebitCredit.Credit;
+                double rest = mp.amount;
+                foreach (AbIMarketPlacePaymentDetail line in (mp.item_detail ?? new List<AbIMarketPlacePaymentDetail>()).Where(l => l != null && l.fa_type == MarketPlaceFAType.AlignBooksInvoice
+                    && !string.IsNullOrWhiteSpace(l.order_id) && l.settlement_amount != 0))
+                {
+                    string error;
+                    DataSet ds = GetMiscParam(apiData, "select b.bill_id, b.bill_no, b.bill_date, b.location_id from et_bill_outstanding b inner join tr_invoice i on i.id = b.bill_id " +
+                        " where b.company_id = @1 and b.party_id = @2 and b.vid = b.bill_id and b.debit_credit = @3 and ifnull(b.cancel_flag, 0) = 0 and i.ref_no = @4 order by b.bill_date limit 1",
+                        DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, mp.party.id),
+                        new QueryParamML(ParamTypeML.Int, (int)AbDebitCredit.Debit), new QueryParamML(ParamTypeML.String, line.order_id));
+                    if (ABConvert.IsEmptyDataSet(ds)) continue;
+                    DataRow row = ds.Tables[0].Rows[0];
+                    AbIPartyPaymentDetail bill = new AbIPartyPaymentDetail();
+                    bill.bill_id = ABConvert.ToString(row["bill_id"]);
+                    bill.bill_no = ABConvert.ToString(row["bill_no"]);
+                    bill.bill_date = ABConvert.ToDateTimeString(row["bill_date"]);
+                    bill.bill_location_id = ABConvert.ToString(row["location_id"]);
+                    bills.Add(GetBillVsPaymentPosting(bill, pay, line.settlement_amount, 1, mp.party.id, ""));
+                    rest -= line.settlement_amount;
+                }
+                if (Math.Round(rest, 2) != 0)
+                {
+                    AbIBillOutstanding open = new AbIBillOutstanding();
+                    open.vid = open.bill_id = mp.id;
+                    open.vno = open.bill_no = mp.voucher_number.vno;
+                    open.vdate = open.bill_date = open.due_date = mp.vdate;
+                    open.detail_id = Guid.Empty.ToString();
+                    open.location_id = mp.location.id;
+                    open.party_id = mp.party.id;
+                    open.sub_party_id = "";
+                    open.outstanding_type = AbBillOutstandingType.BillOutstanding;
+                    open.remark = "On Account";
+                    open.SetAmount(rest, 1, AbDebitCredit.Credit);
                     bills.Add(open);
                 }
             }

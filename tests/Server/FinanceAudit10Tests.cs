@@ -10,7 +10,7 @@ namespace Tests.Server
     /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
     /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance; a payment
     /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
-    /// charges and interest.
+    /// charges and interest, a marketplace settlement settling its orders' bills.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -191,6 +191,28 @@ namespace Tests.Server
             });
             Assert.Equal("Bank Charges 0 15|Cash 0 1005|Interest Received 1 20|party 1 1000", company.Scalar("select group_concat(concat(if(t.party_id is null, l.name, 'party'), ' ', t.debit_credit, ' ', "
                 + " round(t.amount)) order by if(t.party_id is null, l.name, 'party') separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + receipt + "'"));
+        }
+
+        [Fact]
+        public void Marketplace_settlement_settles_its_orders_bills_and_keeps_the_rest_on_account()
+        {
+            string marketplace = JobDocuments.Party(company, "Customer", "Marketplace " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            JArray lines = new JArray();
+            foreach (var order in new[] { Tuple.Create(1000.0, 950.0), Tuple.Create(900.0, 820.0) })
+            {
+                JObject invoice = JobDocuments.Document(company, marketplace, Location, 1, order.Item1, today);
+                invoice["ref_no"] = "408-" + Guid.NewGuid().ToString().Substring(0, 7);
+                invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = Ledger("Sales") };
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+                lines.Add(new JObject { ["id"] = Guid.NewGuid().ToString(), ["order_id"] = invoice["ref_no"], ["fa_type"] = 0, ["settlement_amount"] = order.Item2, ["total_charges"] = order.Item2 - order.Item1 });
+            }
+            company.CallOk("ABDataService", "SaveUpdate_MarketPlacePayment?is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = marketplace }, ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(),
+                ["common_property"] = new JObject(), ["cash_bank_gl"] = new JObject { ["id"] = Ledger("Cash") }, ["amount"] = 1800.0, ["ref_no"] = "SETTLE-1", ["item_detail"] = lines,
+            });
+            JArray bills = JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?party_id=" + marketplace + "&location_id=" + Location));
+            Assert.Equal("0 50|0 80|1 30", string.Join("|", bills.Select(b => (int)b["debit_credit"] + " " + (double)b["outstanding_amount_lc"]).OrderBy(b => b)));
         }
 
         private static JObject Line(string ledger, int debit_credit, double amount)
