@@ -391,8 +391,10 @@ namespace ABServer
             " IC.name as category_name, I.stock_unit_id as unit_id, U.name as unit_name, I.rate_per, I.gst_classification_id ";
         const string StockItemJoins = " inner join mst_item I on I.id = ST.item_id left outer join mst_item_group IG on IG.id = I.group_id " +
             " left outer join mst_item_category IC on IC.id = I.item_category_id left outer join mst_item_unit U on U.id = I.stock_unit_id ";
-        /// <summary>Stock rows of the company (not with job workers) up to the end of @3; @4 narrows them (ST).</summary>
-        const string StockRowsTo = " where ST.enterprise_id = @0 and ST.company_id = @1 and ST.vdate < date_add(@3, interval 1 day) and ifnull(ST.with_jobber, 0) = 0 @4 ";
+        /// <summary>Stock rows of the company (not with job workers) up to the end of @3, less the rows of cancelled documents
+        /// and the rows turning them round (cancel_flag); @4 narrows them (ST).</summary>
+        const string StockRowsTo = " where ST.enterprise_id = @0 and ST.company_id = @1 and ST.vdate < date_add(@3, interval 1 day) and ifnull(ST.with_jobber, 0) = 0 " +
+            " and ST.vid not in (select vid from et_stock where company_id = @1 and ifnull(cancel_flag, 0) = 1) @4 ";
 
         static void PopulateGetReportsStock()
         {

@@ -12,7 +12,7 @@ namespace Tests.Server
 {
     /// <summary>
     /// Reports of the registered company through the host: exports with their amounts, the stock summary's average
-    /// rates, the dashboard's figures kept for the day, the GSTR-2 dashboard and the cost of a GST-registered company's purchase.
+    /// rates, the dashboard's figures kept for the day, a cancelled sale left out of the stock summary, the GSTR-2 dashboard and the cost of a GST-registered company's purchase.
     /// </summary>
     [Collection("Company")]
     public class ReportJobs10Tests
@@ -89,6 +89,19 @@ namespace Tests.Server
                 JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter)).Single();
                 Assert.Equal(new[] { 1500.0, 2140.0 }, new[] { (double)row["avg_purchase_rate"], (double)row["avg_sales_rate"] });
             }
+        }
+
+        [Fact]
+        public void A_cancelled_sale_is_left_out_of_the_stock_summarys_receipts_issues_and_rates()
+        {
+            string item = Fans()[0], buyer = JobDocuments.Party(company, "Customer", "Fan returner " + item.Substring(0, 6), "", "27"), today = DateTime.Today.ToString("yyyy-MM-dd");
+            string cancelled = JobDocuments.Invoice(company, "SalesInvoice", today, buyer, "", AbSalesGSTType.B2C, item, 5, 2400, "Sales");
+            JobDocuments.Invoice(company, "SalesInvoice", today, buyer, "", AbSalesGSTType.B2C, item, 2, 2200, "Sales");
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=SalesInvoice&voucher_id=" + cancelled + "&voucher_no=&remark=wrong");
+            JObject filter = ThisMonth();
+            filter["item"]["value"] = item;
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.STOCK_DETAILS, filter)).Single();
+            Assert.Equal(new[] { 10.0, 2.0, 8.0, 1500.0, 2200.0 }, new[] { (double)row["received"], (double)row["issued"], (double)row["closing"], (double)row["avg_purchase_rate"], (double)row["avg_sales_rate"] });
         }
 
         [Fact]
