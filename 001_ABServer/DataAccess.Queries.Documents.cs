@@ -867,7 +867,8 @@ namespace ABServer
                 " (select r.Irn from tr_invoice_gsp_response r where r.bill_id = i.id order by r.updated_at desc limit 1) as irn from tr_invoice i " +
                 " left outer join mst_location loc on loc.id = i.branch_id where i.enterprise_id = @0 and i.company_id = @1 and i.id in (@2) order by i.vdate, i.vno";
             m_ListGetSubQuery.Add(GetQuerySubType.UpdateEInvoiceInfo, new Query(GSTBills));
-            m_ListGetSubQuery.Add(GetQuerySubType.CancelEInvoice, new Query(GSTBills));
+            // An IRN is cancelled with its e-way bill only while that bill stands (not cancelled on its own before).
+            m_ListGetSubQuery.Add(GetQuerySubType.CancelEInvoice, new Query(GSTBills.Replace(" i.eway_bill_no,", " case when i.eway_cancel_date is null then i.eway_bill_no end as eway_bill_no,")));
             m_ListGetSubQuery.Add(GetQuerySubType.CancelEWayBill, new Query(GSTBills));
             #endregion
 

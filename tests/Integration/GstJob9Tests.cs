@@ -119,6 +119,26 @@ namespace Tests.Integration
             }
         }
 
+        [Fact]
+        public void EInvoice_whose_EWay_bill_was_cancelled_before_is_cancelled_alone()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
+            router.Gsp.EWayUsers[gstin] = "ewbuser|secret";
+            string invoice = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "", "", sale =>
+            {
+                sale.logistic.distance = 120; sale.logistic.vehicle_no = "MH 09 EF 2468"; sale.logistic.shipping_mode = (int)AbShippingMode.ByRoad; sale.logistic.destination = "Kolhapur";
+            })[0];
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                string irn = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"))).Single()["Irn"];
+                company.CallOk("ABDataService", "GSPCancelEWayBill?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"));
+                company.CallOk("ABDataService", "GSPCancelEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'") + "&CancelReason=" + Uri.EscapeDataString("Order cancelled"));
+                Assert.Equal("CNL", (string)router.Gsp.Irns[irn]["Status"]);
+                Assert.Single(portal.Requests, r => r.Query.Contains("action=CANEWB"));
+            }
+        }
+
         /// <summary>A payment of 10000 to the party with the TDS of the section at its rate deducted, dated as given; the voucher's id.</summary>
         private string PaymentWithTds(string party, string vdate, string section, double rate)
         {
