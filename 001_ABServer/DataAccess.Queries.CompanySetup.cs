@@ -220,7 +220,7 @@ namespace ABServer
             #region Users of the company and their permissions
             m_ListSetSubQuery.Add(SetQuerySubType.SaveUserInDataDB, new Query(InsertText("ent_user",
                 "id, updated_at, enterprise_id, login_name, title, first_name, last_name, phone_no, city, city_name, state, state_name, country, address, image, email, " +
-                "user_type, partner_type, name, inactive, otp_based_login, user_signature, reporting_to_id, pin")));
+                "user_type, partner_type, name, inactive, otp_based_login, user_signature, reporting_to_id, pin, company_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateUserInDataDB, new Query(
                 "update ent_user set updated_at = @1, login_name = @2, title = @3, first_name = @4, last_name = @5, phone_no = @6, email = @7, user_type = @8, " +
                 " partner_type = @9, name = @10, inactive = @11, otp_based_login = @12, reporting_to_id = @13, pin = @14, sync_state = 0 where id = @0"));

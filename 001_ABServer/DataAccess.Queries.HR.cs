@@ -412,6 +412,11 @@ namespace ABServer
                 "id, updated_at, enterprise_id, company_id, vid, timesheet_date, emp_id, customer_id, attribute1_id, attribute2_id, attribute3_id, attribute4_id, " +
                 "attribute5_id, hours, remark, project_id, work_order_id, site_id, project_activity_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtEmployeeTourDetail, new Query("delete from tr_employee_tour_detail where company_id = @1 and vid = @2"));
+            // Delete_Document of a tour or a claim (@1 company, @2 the document's id): its lines, then itself.
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_EmployeeTour, new Query("delete from tr_employee_tour_detail where company_id = @1 and vid = @2; " +
+                "delete from tr_employee_tour where company_id = @1 and id = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_ExpenseClaim, new Query("delete from tr_expense_claim_detail where company_id = @1 and vid = @2; " +
+                "delete from tr_expense_claim where company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtEmployeeTour, new Query(UpsertText("tr_employee_tour", "id = @0",
                 "id, updated_at, enterprise_id, company_id, branch_id, employee_id, prefix, num, suffix, vno, vdate, approval_status, vtype", "enterprise_id", "company_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtEmployeeTourDetail, new Query(InsertText("tr_employee_tour_detail",

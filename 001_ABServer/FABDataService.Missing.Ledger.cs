@@ -452,6 +452,8 @@ namespace ABServer
                     return DataAccess.SetQuerySubType.DeleteEmployeeLateEarlyRule;
                 case AbMenuMaster.Attachment:
                     return DataAccess.SetQuerySubType.DeleteGeneralAttachment;
+                case AbMenuMaster.Tran_Alpha_ExpenseClaim:
+                    return DataAccess.SetQuerySubType.Delete_ExpenseClaim;
                 case AbMenuMaster.MenuOpeningBillsOutstandingCustomer:
                 case AbMenuMaster.MenuOpeningBillsOutstandingSupplier:
                     return DataAccess.SetQuerySubType.DeleteEtOpeningBillsOutstanding;

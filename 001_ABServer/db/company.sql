@@ -93,6 +93,8 @@ CREATE TABLE ent_user (
   alias varchar(10) NULL,
   full_name varchar(101) AS (concat_ws(' ', first_name, last_name)) VIRTUAL,
   sync_state int NOT NULL DEFAULT 0,
+  -- the company the user was made in (the CRM's contacts rebuilt from a company's users read it)
+  company_id char(36) NULL,
   KEY ix_ent_user_enterprise (enterprise_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -134,7 +134,8 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Int, user_info.otp_based_login ? 1 : 0),
                     new QueryParamML(ParamTypeML.Binary, user_info.user_signature),
                     new QueryParamML(ParamTypeML.Guid, user_info.reporting_to.id),
-                    new QueryParamML(ParamTypeML.String, user_info.pin, 10)));
+                    new QueryParamML(ParamTypeML.String, user_info.pin, 10),
+                    new QueryParamML(ParamTypeML.Guid, company_id)));
 
                     SaveBinaryToPath(apiData, AbMenuMaster.User, user_info.id, user_info.image, "", false, is_new_mode, "");
                 }

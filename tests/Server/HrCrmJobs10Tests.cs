@@ -9,7 +9,8 @@ namespace Tests.Server
     /// <summary>
     /// HR and CRM jobs of a new user through the running host, on the company of the "Company" collection: an expense
     /// claim processed posts to the ledgers, the admin manages every ticket of the month, a common target of two slabs is
-    /// evaluated alike for each salesman, an imported employee gets the company's leaves, a ticket names its prospect.
+    /// evaluated alike for each salesman, an imported employee gets the company's leaves, a ticket names its prospect, a claim and
+    /// a tour are deleted by their types, the CRM's contacts refreshed take in the company's users.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobs10Tests
@@ -103,6 +104,41 @@ namespace Tests.Server
                 JToken row = evaluated.Single(e => (string)e["target_for_id"] == s);
                 Assert.Equal(new[] { 350000.0, 1.0 }, new[] { (double)row["target"], (double)row["incentive_rate"] });
             }
+        }
+
+        [Fact]
+        public void Expense_claim_and_tour_deleted_by_the_types_they_are_listed_under_are_gone()
+        {
+            string code = "D" + DateTime.Now.ToString("HHmmssff"), claim = NewId(), tour = NewId();
+            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Deleted " + code, ["code"] = code, ["joining_date"] = "01/11/2026" })
+                .ToString(Newtonsoft.Json.Formatting.None)));
+            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            company.CallOk("ABDataService", "SaveUpdate_ExpenseClaim?is_new_mode=true", new JObject
+            {
+                ["id"] = claim, ["vdate"] = "2026-11-21", ["employee"] = new JObject { ["id"] = emp }, ["remark"] = "Entered twice",
+                ["detail"] = new JArray(new JObject { ["amount"] = 300, ["remark"] = "Taxi", ["expese_head"] = new JObject { ["id"] = Ledger("Freight Inward") } }),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_EmployeeTour?is_new_mode=true", new JObject
+            {
+                ["id"] = tour, ["vdate"] = "2026-11-21", ["employee"] = new JObject { ["id"] = emp }, ["location"] = None, ["voucher_number"] = None, ["common_property"] = None,
+                ["detail"] = new JArray(new JObject { ["ID"] = NewId(), ["VDate"] = "2026-11-21", ["VistingPlace"] = "Satara", ["Charges"] = 800, ["remark"] = "Bus" }),
+            });
+            company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.Tran_Alpha_ExpenseClaim + "&id=" + claim + "&remark=");
+            company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.EmployeeTour + "&id=" + tour + "&remark=");
+            Assert.Equal("0 0", company.Scalar("select concat((select count(*) from tr_expense_claim where id = '" + claim + "'), ' ', (select count(*) from tr_employee_tour where id = '" + tour + "'))"));
+        }
+
+        [Fact]
+        public void CRM_contacts_refreshed_take_in_the_users_of_the_company()
+        {
+            string user = NewId(), login = "crm." + user.Substring(0, 8) + "@example.com", phone = "98" + DateTime.Now.ToString("HHmmssff");
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = user, ["user_name"] = login, ["email"] = login, ["first_name"] = "Kiran", ["last_name"] = "Contact", ["mobile_number"] = phone, ["password"] = "secret123",
+                ["inactive"] = true, ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId,
+            });
+            company.CallOk("ABDataService", "ABCRM_Refresh_Contact");
+            Assert.Equal("Kiran Contact " + phone + " " + (int)AbMenuMaster.m_user, company.Scalar("select concat(name, ' ', off_phone, ' ', master_type) from abcrm_mst_contact where id = '" + user + "'"));
         }
 
         [Fact]
