@@ -84,6 +84,104 @@ namespace ABServer
         }
 
         /// <summary>
+        /// Items from import rows (the Item format's columns, AbIItemMasterImport): each row is saved
+        /// as a new item, its group, category, brand, units, classification, ledgers and attributes
+        /// found among the masters by name or code (what a row leaves empty the item's group gives,
+        /// as SaveUpdate_Item takes it), its code kept under manual item coding as the item master
+        /// import from LANRERIA keeps one.
+        /// </summary>
+        private static void Import_ItemMaster(APIExtendedData apiData, AbMenuMaster master_type, string json_data, DataTable dtFailed, ref int success_count)
+        {
+            List<AbIItemMasterImport> rows = ABConvert.JsonToClass(typeof(List<AbIItemMasterImport>), json_data) as List<AbIItemMasterImport>;
+            if (rows == null)
+            {
+                AbGeneralFunction.AddInFail(dtFailed, 0, "", "Invalid excel format");
+                return;
+            }
+            AbIInventorySetup inv = ServerStatic.GetCompanyInventorySetup(apiData);
+            AbMasterListType[] attributes = { AbMasterListType.ItemAttribute1MasterMaster, AbMasterListType.ItemAttribute2MasterMaster, AbMasterListType.ItemAttribute3MasterMaster,
+                AbMasterListType.ItemAttribute4MasterMaster, AbMasterListType.ItemAttribute5MasterMaster };
+            for (int i = 0; i < rows.Count; i++)
+            {
+                AbIItemMasterImport row = rows[i];
+                if (string.IsNullOrWhiteSpace(row.name))
+                {
+                    AbGeneralFunction.AddInFail(dtFailed, i + 1, "", "Name cannot be left blank");
+                    continue;
+                }
+                AbIItemMaster item = new AbIItemMaster();
+                item.SetDefaultValuesAndCleanData();
+                item.id = Guid.NewGuid().ToString();
+                item.is_import_mode = true;
+                item.name = row.name.Trim();
+                CreateFLNames(item.fl_names, item.name);
+                if (inv.ItemCodingConfiguration == ABItemCodingConfiguration.MANUAL)
+                    item.code_config.code = ABConvert.ToString(row.code);
+                item.item_group_id = GetID(apiData, AbMasterListType.Inventory_ItemGroup, row.group);
+                item.item_category_id = GetID(apiData, AbMasterListType.Inventory_Category, row.item_category);
+                item.brand_id = GetID(apiData, AbMasterListType.Inventory_Brand, row.brand);
+                item.mapping_codes = GetMappingCodes(apiData, row.mapping_codes);
+                item.type = GetComboValue(row.type, typeof(AbItemType));
+                item.item_mode = GetComboValue(row.item_mode, typeof(AbItemMode));
+                item.garment_item_type = (ABBusinessItemType)GetComboValue(row.garment_item_type, typeof(ABBusinessItemType));
+                item.procurement = (ABItemProcurementType)GetComboValue(row.procurement, typeof(ABItemProcurementType));
+                item.stock_unit_id = GetID(apiData, AbMasterListType.Inventory_Unit, row.stock_unit);
+                item.pack_unit_id = string.IsNullOrWhiteSpace(row.pack_unit) ? "" : GetID(apiData, AbMasterListType.Inventory_Unit, row.pack_unit);
+                item.grand_pack_unit_id = string.IsNullOrWhiteSpace(row.gpack_unit) ? "" : GetID(apiData, AbMasterListType.Inventory_Unit, row.gpack_unit);
+                item.stock_vs_pack = ABConvert.ToDouble(row.stock_vs_pack);
+                item.pack_vs_gpack = ABConvert.ToDouble(row.pack_vs_gpack);
+                item.rate_per = ABConvert.ToDouble(row.rate_per);
+                item.gst_classification_id = string.IsNullOrWhiteSpace(row.gst_classification) ? "" : GetID(apiData, AbMasterListType.GST_Service_Classification, row.gst_classification);
+                item.vat_tax_id = string.IsNullOrWhiteSpace(row.vat_tax_id) ? "" : GetID(apiData, AbMasterListType.GST_TaxCode, row.vat_tax_id);
+                item.sales_gl_id = string.IsNullOrWhiteSpace(row.sales_gl) ? "" : GetID(apiData, AbMasterListType.Ledger, row.sales_gl);
+                item.purchase_gl_id = string.IsNullOrWhiteSpace(row.purchase_gl) ? "" : GetID(apiData, AbMasterListType.Ledger, row.purchase_gl);
+                item.inventory_gl_id = string.IsNullOrWhiteSpace(row.inventory_gl) ? "" : GetID(apiData, AbMasterListType.Ledger, row.inventory_gl);
+                item.depreciation_gl_id = string.IsNullOrWhiteSpace(row.depreciation_gl) ? "" : GetID(apiData, AbMasterListType.Ledger, row.depreciation_gl);
+                item.salesman_id = string.IsNullOrWhiteSpace(row.salesman) ? "" : GetID(apiData, AbMasterListType.Salesman, row.salesman);
+                string[] names = { row.attribute_1, row.attribute_2, row.attribute_3, row.attribute_4, row.attribute_5 };
+                string[] ids = names.Select((n, a) => string.IsNullOrWhiteSpace(n) ? "" : GetID(apiData, attributes[a], n, "", true)).ToArray();
+                item.attribute1_id = ids[0];
+                item.attribute2_id = ids[1];
+                item.attribute3_id = ids[2];
+                item.attribute4_id = ids[3];
+                item.attribute5_id = ids[4];
+                item.sales_description = row.sales_description;
+                item.purchase_description = row.purchase_description;
+                item.salt = row.salt;
+                item.rack_box = row.rack_box;
+                item.barcode = row.barcode;
+                item.packet_barcode = row.packet_barcode;
+                item.weigh_scale_barcode = row.weigh_scale_barcode;
+                item.sales_rate = ABConvert.ToDouble(row.sales_rate);
+                item.purchase_rate = ABConvert.ToDouble(row.purchase_rate);
+                item.mrp = ABConvert.ToDouble(row.mrp);
+                item.wholesale_rate = ABConvert.ToDouble(row.wholesale_rate);
+                item.dealer_rate = ABConvert.ToDouble(row.dealer_rate);
+                item.min_rate = ABConvert.ToDouble(row.min_rate);
+                item.markup_percentage = ABConvert.ToDouble(row.markup_percentage);
+                item.minimum_level = ABConvert.ToDouble(row.minimum_level);
+                item.sales_misc_1 = ABConvert.ToDouble(row.sales_misc_1);
+                item.sales_misc_2 = ABConvert.ToDouble(row.sales_misc_2);
+                item.sales_misc_3 = ABConvert.ToDouble(row.sales_misc_3);
+                item.purchase_misc_1 = ABConvert.ToDouble(row.purchase_misc_1);
+                item.purchase_misc_2 = ABConvert.ToDouble(row.purchase_misc_2);
+                item.purchase_misc_3 = ABConvert.ToDouble(row.purchase_misc_3);
+                item.ask_udf_in_document = ABConvert.ToBoolean(row.ask_udf_in_document);
+                item.sub_item_applicable = ABConvert.ToBoolean(row.SubItemApplicable);
+                item.print_barcode = ABConvert.ToBoolean(row.print_barcode);
+                item.gst_input_not_applicable = ABConvert.ToBoolean(row.gst_input_not_applicable);
+                item.batch_wise_inventory = ABConvert.ToBoolean(row.batch_wise_inventory);
+                item.batch_wise_rate = ABConvert.ToBoolean(row.batch_wise_rate);
+                item.serial_tracking = ABConvert.ToBoolean(row.serial_tracking);
+                item.input_dimension = ABConvert.ToBoolean(row.input_dimension);
+                item.udf_list = new List<string> { ABConvert.ToString(row.udf1), ABConvert.ToString(row.udf2), ABConvert.ToString(row.udf3), ABConvert.ToString(row.udf4), ABConvert.ToString(row.udf5) };
+                ABServiceRetObject ret = FABDataService.SaveUpdate_Item(apiData, master_type, true, item);
+                if (ret != null && ret.ReturnCode == APIReturnCode.Success) success_count++;
+                else AbGeneralFunction.AddInFail(dtFailed, i + 1, row.name, ret == null ? "Not able to save item" : ret.Message);
+            }
+        }
+
+        /// <summary>
         /// Job-work rates from import rows (Process, FinishItem, Rate; the layout the service
         /// job-work receipts import with): the process and the finished item are found among the
         /// items by name or code and the rates of the voucher type are replaced by the rows
@@ -228,6 +326,21 @@ namespace ABServer
                 if (master_type == AbMenuMaster.Customer || master_type == AbMenuMaster.Vendor)
                 {
                     Import_PartyMaster(apiData, master_type, json_data, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.Item)
+                {
+                    Import_ItemMaster(apiData, master_type, json_data, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.Ledger)
+                {
+                    // The Ledger format's columns are the ledger import's (LedgerID, LedgerName, AccountsType); a sheet without sub-ledgers has none to make.
+                    DataTable dtLedgers = ABConvert.JsonToDataTable(json_data);
+                    if (dtLedgers == null)
+                    {
+                        return new ABServiceRetObject(APIReturnCode.InValidJsonFormat, "Invalid excel format");
+                    }
+                    if (!dtLedgers.Columns.Contains("SubLedgerName")) dtLedgers.Columns.Add("SubLedgerName");
+                    Import_LedgerMaster_FromLANRERIA(apiData, master_type, master_type, dtLedgers, dtFailed, ref success_count);
                 }
                 else if (master_type == AbMenuMaster.EmployeeMaster)
                 {

@@ -309,7 +309,6 @@ namespace ABGeneral
         SALES_PARTY_CATEGORY = 326,
         SALES_PARTY_LEDGER = 327,
         SITE = 328,
-        STOCKITEM = 329,
         STOCKITEM_SUB = 330,
         SUB_ITEM_MASTER_ATTRIBUTE_1 = 331,
         SUB_ITEM_MASTER_ATTRIBUTE_2 = 332,
@@ -412,6 +411,8 @@ namespace ABGeneral
         // The import looks an invoice's category up under these; the report filters list them under the others.
         SalesCategory = SALES_DOCUMENT_CATEGORY,
         PurchaseCategory = PURCHASE_DOCUMENT_CATEGORY,
+        // The invoice import looks a line's item up under this name (FABImportService.5.cs).
+        STOCKITEM = Item,
         SmsTemplate = SMSTemplate,
         Suggesteditemtemplate = SuggestedItemTemplate,
         Territory = TERRITORY,

@@ -496,9 +496,11 @@ CREATE VIEW mst_warehouse_view AS
   LEFT JOIN mst_city c ON c.id = w.city_id
   LEFT JOIN mst_location l ON l.id = w.branch_id;
 
--- The item catalogue GetDownloadItemList offers (ABDataService.16.cs): the items of a line of
--- business, by category (the brand asked for) and group.
-ALTER TABLE mst_item ADD business varchar(100) NULL, ADD category varchar(100) NULL, ADD group_name varchar(100) NULL;
+-- The item catalogue's line of business and category (GetDownloadItemList, ABDataService.16.cs,
+-- reads the catalogue itself from enterprise.mst_item, CompanyOLAP). No group_name: the item
+-- export (FABExportService.GetItemData) reads the group's name as group_name after i.*, which a
+-- column of that name here would stand before.
+ALTER TABLE mst_item ADD business varchar(100) NULL, ADD category varchar(100) NULL;
 
 -- A tax code's number (SaveUpdate_TaxCode sets code and code_no as every master does).
 ALTER TABLE mst_tax_code ADD COLUMN IF NOT EXISTS code_no int NOT NULL DEFAULT 0;

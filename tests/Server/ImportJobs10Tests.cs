@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
+using System.Xml.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -46,6 +48,66 @@ namespace Tests.Server
             foreach (int i in new[] { 0, 1, 2 })
                 Assert.Equal((string)rows[i]["billing_city"], company.Scalar("select c.name from mst_party p join mst_city c on c.id = p.billing_city_id " +
                     " join mst_state s on s.id = c.state_id and s.name = 'Maharashtra' where p.company_id = @c and p.name = 'City " + tag + " " + i + "'"));
+        }
+
+        [Fact]
+        public void Items_and_ledgers_are_imported_from_their_formats()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            var items = new JArray(new JObject { ["name"] = "Rusk " + tag + " 200g", ["code"] = "R" + tag + "A", ["stock_unit"] = "NOS", ["sales_rate"] = "40" },
+                new JObject { ["name"] = "Rusk " + tag + " 300g", ["code"] = "R" + tag + "B", ["stock_unit"] = "NOS", ["sales_rate"] = "55" });
+            Assert.Equal("Item Import Result: Success 2", (string)company.Call("ABImportService", "Import_Master?master_type=Item&format=", new JValue(items.ToString()))["Message"]);
+            Assert.Equal("R" + tag + "B 55.000000 Default " + (int)AbMenuMaster.ItemGroup, company.Scalar("select concat_ws(' ', i.code, i.sales_rate, g.name, g.master_type) from mst_item i " +
+                " join mst_item_group g on g.id = i.group_id where i.company_id = @c and i.name = 'Rusk " + tag + " 300g'"));
+
+            // The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.
+            if (company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Default'") == "")
+                company.CallOk("ABDataService", "SaveUpdate_LedgerGroup?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Default",
+                    ["parent_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'") });
+            var ledgers = new JArray(new JObject { ["LedgerID"] = "1", ["LedgerName"] = "Canteen " + tag, ["AccountsType"] = "2" },
+                new JObject { ["LedgerID"] = "2", ["LedgerName"] = "Uniforms " + tag, ["AccountsType"] = "2" });
+            Assert.Equal("GL Ledger Import Result: Success 2", (string)company.Call("ABImportService", "Import_Master?master_type=Ledger&format=", new JValue(ledgers.ToString()))["Message"]);
+            Assert.Equal("Default", company.Scalar("select g.name from mst_ledger l join mst_ledger_group g on g.id = l.under_ledger_group_id where l.company_id = @c and l.name = 'Uniforms " + tag + "'"));
+        }
+
+        [Fact]
+        public void Sales_invoices_imported_find_their_items_by_name()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Rusk delivery " + tag, type = (int)AbItemType.Service,
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
+            Tests.Integration.JobDocuments.Party(company, "Customer", "Bakery " + tag, "", "27");
+            var rows = new JArray();
+            foreach (int qty in new[] { 2, 3 })
+                rows.Add(new JObject { ["vno"] = tag + qty, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Bakery " + tag, ["detail_item"] = "Rusk delivery " + tag,
+                    ["detail_qty"] = qty.ToString(), ["detail_rate"] = "40", ["detail_amount"] = (qty * 40).ToString() });
+
+            JObject answer = company.Call("ABImportService", "Import_Transaction?vtype=SalesInvoice&format=&from_date=&to_date=", new JValue(rows.ToString()));
+            Assert.Equal("Sales Invoice Import Result: Success 2", (string)answer["Message"]);
+            Assert.Equal("2.000000,3.000000", company.Scalar("select group_concat(d.qty order by d.qty) from tr_invoice_detail d join tr_invoice i on i.id = d.vid " +
+                " where d.item_id = '" + item + "' and i.vtype = " + (int)AbMenuMaster.SalesInvoice));
+        }
+
+        [Fact]
+        public void Items_of_the_default_group_are_exported_with_its_name()
+        {
+            string name = "Exported rusk " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = Guid.NewGuid().ToString(), name = name,
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " and name = 'Default'") });
+
+            JObject answer = company.Call("ABImportService", "ExportVoucherToExcel?master_type=Item&from_date=&to_date=");
+            CompanyFixture.Ok(answer);
+            XNamespace x = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+            using (var zip = new ZipArchive(new MemoryStream(answer["DocumentFile"].Select(b => (byte)b).ToArray())))
+            {
+                // A row's cells by their column letters (an empty cell is left out).
+                var rows = XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).Descendants(x + "row")
+                    .Select(r => r.Elements(x + "c").ToDictionary(c => ((string)c.Attribute("r")).TrimEnd("0123456789".ToCharArray()), c => c.Value)).ToList();
+                string group = rows[0].Single(c => c.Value == "group").Key;
+                Assert.Equal("Default", rows.Single(r => r.ContainsValue(name)).TryGetValue(group, out string value) ? value : "");
+            }
         }
 
         [Fact]
