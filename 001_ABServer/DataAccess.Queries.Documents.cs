@@ -583,12 +583,15 @@ namespace ABServer
 
             #region Stock, rates and items of a document save
             // Balance by item, sub item and warehouse on a date without the document itself (@4);
-            // @5: the caller's conditions on the stock rows (branch, job worker, party).
+            // @5: the caller's conditions on the stock rows (branch, job worker, party). Each item
+            // asked for (@2) also has a row of no balance in each warehouse of the company, so an
+            // item not in stock where it is issued is named.
             const string BalanceSelect = "select st.item_id, st.sub_item_id, st.warehouse_id, (select x.name from mst_item x where x.id = st.item_id) as item_name, " +
                 " (select x.name from mst_sub_item x where x.id = st.sub_item_id) as sub_item_name, sum(case when st.ri_tag = 0 then st.qty else -st.qty end) as balance " +
                 " from et_stock st where st.enterprise_id = @0 and st.company_id = @1 ";
             const string BalanceGroup = " group by st.item_id, st.sub_item_id, st.warehouse_id";
-            m_ListGetSubQuery.Add(GetQuerySubType.GetItemBalanceNew, new Query(BalanceSelect + " and st.item_id in (@2) and st.vdate <= @3 and (@4 is null or st.vid <> @4) @5" + BalanceGroup));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetItemBalanceNew, new Query(BalanceSelect + " and st.item_id in (@2) and st.vdate <= @3 and (@4 is null or st.vid <> @4) @5" + BalanceGroup +
+                " union all select i.id, null, w.id, i.name, null, 0 from mst_item i inner join mst_warehouse w on w.company_id = @1 where i.id in (@2)"));
             // The same at a branch (@3), @4 the caller's conditions, without @5 on @6.
             const string SubItemBalance = BalanceSelect + " and st.item_id in (@2) and (@3 is null or st.branch_id = @3) @4 and (@5 is null or st.vid <> @5) and st.vdate <= @6";
             m_ListGetSubQuery.Add(GetQuerySubType.GetSubItemBalance, new Query(SubItemBalance + " and ifnull(st.with_jobber, 0) = 0" + BalanceGroup));

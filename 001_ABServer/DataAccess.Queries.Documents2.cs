@@ -121,14 +121,15 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetAssetInfo, new Query(
                 "select h.asset_no, h.item_id as asset_item_id, h.vdate, " + AssetAttributeNames("h") + " from et_asset_hand_position h " +
                 " where h.enterprise_id = @0 and h.company_id = @1 and h.asset_no = @2 and ifnull(h.cancel_flag, 0) = 0 order by h.vdate desc, h.updated_at desc limit 1"));
-            // The assets not yet taken back into inventory (@2 the caller's condition on item_id,
-            // @3 on the id of the asset-to-inventory documents: the one being edited is left out).
+            // The assets not yet taken back into inventory, each by its item and number (@2 the
+            // caller's condition on item_id, @3 on the id of the asset-to-inventory documents: the
+            // one being edited is left out).
             m_ListGetSubQuery.Add(GetQuerySubType.GetPendingAssetNo, new Query(
                 "select x.* from (select a.id as asset_id, a.asset_no, a.asset_no as name, a.item_id, i.name as item_name, i.code as item_code, a.cost, " +
                 " a.opening_depreciation, a.depreciation_month, a.branch_id, a.vdate, " + AssetAttributeNames("h") + " from et_asset_detail a " +
                 " left outer join mst_item i on i.id = a.item_id left outer join et_asset_hand_position h on h.id = " + LatestHandPosition("a") +
                 " where a.enterprise_id = @0 and a.company_id = @1 and ifnull(a.cancel_flag, 0) = 0) x where 1 = 1 @2 " +
-                " and x.asset_no not in (select t.asset_no from tr_asset_to_inventory t where t.company_id = @1 and t.asset_no is not null " +
+                " and not exists (select 1 from tr_asset_to_inventory t where t.company_id = @1 and t.asset_no = x.asset_no and t.asset_item_id = x.item_id " +
                 " and ifnull(t.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @3) order by x.asset_no"));
             m_ListGetSubQuery.Add(GetQuerySubType.fltAssetNo, new Query(
                 "select x.* from (select a.id as ID, a.asset_no as name, a.asset_no, a.item_id, i.name as item_name from et_asset_detail a " +

@@ -56,13 +56,13 @@ namespace ABServer
             #endregion
 
             // The fields of a document (@3: its table, as doc) its mail, SMS and WhatsApp fill
-            // in: whom to send to (@4: the document's own mail first, as "when ... then ..."),
-            // the party (or POS customer), its place and balance, the branch, the amount posted
-            // (for a document that posts nothing, such as an order: party and amount of its
-            // log), the document's Razorpay link; @5 adds the table's own fields.
+            // in: whom to send to (@4: the document's own mail first, where it has one, as "when
+            // ... then ..."), the party (or POS customer), its place and balance, the branch, the
+            // amount posted (for a document that posts nothing, such as an order: party and
+            // amount of its log), the document's Razorpay link; @5 adds the table's own fields.
             m_ListGetSubQuery.Add(GetQuerySubType.Get_Voucher_Email_SMS, new Query(
                 "select doc.id, doc.vno as document_no, doc.vdate as document_date, doc.remark as document_narration, " +
-                " case @4 when p.id is not null then p.billing_email when pc.id is not null then pc.email else '' end as email_send_to, " +
+                " coalesce(nullif(case @4 when 0 = 1 then '' end, ''), case when p.id is not null then p.billing_email when pc.id is not null then pc.email else '' end) as email_send_to, " +
                 " coalesce(nullif(p.billing_phone, ''), pc.phone, '') as sms_send_to, p.name as party_name, p.code as party_code, pc.id as pos_party_id, " +
                 " (select c.name from mst_city c where c.id = p.billing_city_id) as party_city_name, (select s.name from mst_state s where s.id = p.billing_state_id) as party_state_name, " +
                 " round((select sum(case when t.debit_credit = " + (int)ABGeneral.AbDebitCredit.Debit + " then t.amount else -t.amount end) from et_transaction_master t " +

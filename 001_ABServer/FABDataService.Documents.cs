@@ -155,7 +155,8 @@ namespace ABServer
                         ABConvert.ToInt32(DocumentField(doc, "gst_type")), vdate, lines, false, DocumentText(doc, "party_gst_no"), AbPOSDeliveryType.DineIn);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
-                ret = ValidateParentAdditional(apiData, VType, id, lines, ABPaymentStageOption.NoPayment);
+                // Taken against the links of the same stage: QueueLinkage saves them with none.
+                ret = ValidateParentAdditional(apiData, VType, id, lines, ABPaymentStageOption.None);
                 if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 ret = ValidateProcessQty(apiData, VType, id, lines, is_new_mode);
                 if (ret.ReturnCode != APIReturnCode.Success) return ret;

@@ -460,6 +460,46 @@ namespace ABServer
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                     if (lstPosting.Count > 0) lstPosting.Last().pos_party_id = order.pos_party == null ? "" : order.pos_party.id;
                 }
+                else if (data is AbIPOSAlterationDelivery)
+                {
+                    // The charges of an alteration handed back are owed by the party of its counter, for the POS customer, and are sales.
+                    AbIPOSAlterationDelivery delivery = (AbIPOSAlterationDelivery)data;
+                    party_id = delivery.counter == null ? "" : CompanyRowValue(apiData, "mst_pos_counter", "party_id", delivery.counter.id);
+                    AbIFinanceSetup finance = ServerStatic.GetCompanyFinanceSetup(apiData);
+                    ret = AddPostings(new[] { Tuple.Create(GetPartyGL(apiData, party_id).id, delivery.charges, AbDebitCredit.Debit, "the party"),
+                        Tuple.Create(finance == null ? "" : finance.GetDefaultLedger(ABDefaultLedger.SalesAccount).id, delivery.charges, AbDebitCredit.Credit, "sales") }, party_id, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                    if (lstPosting.Count > 0) lstPosting.First().pos_party_id = delivery.pos_party == null ? "" : delivery.pos_party.id;
+                }
+                else if (data is AbIAssetTransfer)
+                {
+                    // An asset item handed to a party for its amount: the party owes it; the item's sales ledger (else the company's default) takes it.
+                    AbIAssetTransfer transfer = (AbIAssetTransfer)data;
+                    string gl = transfer.asset_item == null ? "" : CompanyRowValue(apiData, "mst_item", "sales_gl_id", transfer.asset_item.id);
+                    AbIFinanceSetup finance = ServerStatic.GetCompanyFinanceSetup(apiData);
+                    if (!AbValidateData.IsValidGUID(gl) && finance != null) gl = finance.GetDefaultLedger(ABDefaultLedger.SalesAccount).id;
+                    ret = AddPostings(new[] { Tuple.Create(party_gl.id, transfer.amount, AbDebitCredit.Debit, "the party"), Tuple.Create(gl, transfer.amount, AbDebitCredit.Credit, "the asset item") }, party_id, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
+                else if (data is AbIPOSTenderSettlement)
+                {
+                    // Each bill's tender settled reaches its tender type's ledger from the party its bill left it owed by (for the
+                    // bill's POS customer): a tender whose type had a ledger at the bill was posted there then, one with none has nowhere to go.
+                    foreach (AbIPOSTenderSettlementDetail line in ((AbIPOSTenderSettlement)data).tender_detail ?? new List<AbIPOSTenderSettlementDetail>())
+                    {
+                        string settle_error;
+                        DataSet ds = line == null || line.amount == 0 ? null : FABDataService.GetMiscParam(apiData, "select tt.posting_gl_id, m.gl_id, m.party_id, m.pos_party_id from et_tender t " +
+                            " inner join mst_tender_type tt on tt.id = t.tender_id inner join et_transaction_master m on m.id = (select x.id from et_transaction_master x where x.vid = t.vid and x.party_id is not null limit 1) " +
+                            " where t.company_id = @1 and t.id = @2 and tt.posting_gl_id is not null and not exists (select 1 from et_transaction_master y where y.vid = t.vid and y.gl_id = tt.posting_gl_id)",
+                            DatabaseType.Online, out settle_error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, line.tender_detail_id));
+                        if (ABConvert.IsEmptyDataSet(ds)) continue;
+                        DataRow bill = ds.Tables[0].Rows[0];
+                        ret = AddPostings(new[] { Tuple.Create(ABConvert.ToString(bill["posting_gl_id"]), line.amount, AbDebitCredit.Debit, "the tender"),
+                            Tuple.Create(ABConvert.ToString(bill["gl_id"]), line.amount, AbDebitCredit.Credit, "the party") }, ABConvert.ToString(bill["party_id"]), lstPosting);
+                        if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                        lstPosting.Last().pos_party_id = ABConvert.ToString(bill["pos_party_id"]);
+                    }
+                }
                 else if (data is AbIMarketPlacePayment)
                 {
                     // The deposit reaches the cash/bank ledger from the marketplace's party; its fees and TCS name no ledger and stay on the party.

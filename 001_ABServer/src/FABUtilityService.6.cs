@@ -235,6 +235,8 @@ namespace ABServer
                 case AbMenuMaster.tr_sales_order:
                 case AbMenuMaster.tr_purchase_order:
                 case AbMenuMaster.tr_sales_order_invoice:
+                case AbMenuMaster.POSOrderEntry:
+                case AbMenuMaster.svPOSOrder:
                     schemaName = detail ? "tr_order_detail" : "tr_order"; break;
                 case AbMenuMaster.tr_tender_settlement: schemaName = detail ? "tr_tender_settlement_detail" : "tr_tender_settlement"; break;
                 case AbMenuMaster.tr_pos_payment: schemaName = "tr_pos_payment"; break;

@@ -166,6 +166,141 @@ namespace Tests.Server
             Assert.Equal("7", Balance(yarn));
         }
 
+        [Fact]
+        public void A_POS_order_already_billed_is_not_billed_again()
+        {
+            string kurta = Item("Kurta"), order = NewId();
+            Purchase(kurta, 5);
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", new JObject
+            {
+                ["id"] = order, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["counter"] = Id(Counter()), ["item_detail"] = new JArray(Line(kurta, 2, 1070)),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 2140, ["bill_value"] = 2140, ["bill_amount"] = 2140 },
+            });
+            Assert.Null(company.CallOk("ABDataService", "ConvertBulkPOSOrderToInvoice", new JArray(order)));
+            Assert.Contains("Pending: 0", (string)JArray.Parse(company.CallOk("ABDataService", "ConvertBulkPOSOrderToInvoice", new JArray(order))).Single()["Reason"]);
+            Assert.Equal("1|3", company.Scalar("select count(distinct vid) from tr_linkage where parent_vid = '" + order + "'") + "|" + Balance(kurta));
+        }
+
+        [Fact]
+        public void A_POS_order_delivered_is_mailed_to_its_customer()
+        {
+            string customer = NewId(), order = NewId(), mail = "meera." + customer.Substring(0, 6) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
+            {
+                ["id"] = customer, ["name"] = "Meera " + customer.Substring(0, 6), ["address"] = new JObject { ["phone"] = "96" + new Random().Next(10000000, 99999999), ["email"] = mail },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", new JObject
+            {
+                ["id"] = order, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["pos_party"] = Id(customer), ["counter"] = Id(Counter()),
+                ["item_detail"] = new JArray(Line(Item("Sherwani"), 1, 900)), ["document_billing_charges"] = new JObject { ["taxable_total"] = 900, ["bill_value"] = 900, ["bill_amount"] = 900 },
+            });
+            company.CallOk("ABDataService", "UpdatePOSOrderStatus?order_id=" + order + "&status=" + (int)POSOrderStatus.Delivered + "&remark=handed&received_by=Meera&receiver_mobile=&receiver_id=",
+                JValue.CreateNull());
+            Assert.Equal("1", company.Scalar("select count(*) from enterprise.log_communication where email_to = '" + mail + "'"));
+        }
+
+        [Fact]
+        public void A_card_settlement_an_alteration_delivered_and_an_asset_handed_to_a_vendor_are_posted()
+        {
+            // A card bill left owed by the counter's party until settled into the card's bank.
+            string shirt = Item("Shirt"), card = NewId(), bank = NewId(), bill = NewId(), settlement = NewId();
+            Purchase(shirt, 2);
+            company.CallOk("ABDataService", "SaveUpdate_TenderType?is_new_mode=true", new JObject { ["id"] = card, ["name"] = "Card " + card.Substring(0, 6), ["type"] = (int)ABTenderType.CREDIT_CARD });
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", new JObject
+            {
+                ["id"] = bill, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["counter"] = Id(Counter()), ["item_detail"] = new JArray(Line(shirt, 2, 500)),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 1000, ["bill_value"] = 1000, ["bill_amount"] = 1000 },
+                ["tender_detail"] = new JArray(new JObject { ["tender"] = Id(card), ["amount"] = 1000 }),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = "Card bank " + bank.Substring(0, 6), ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "CB" + bank.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_TenderType?is_new_mode=false", new JObject { ["id"] = card, ["name"] = "Card " + card.Substring(0, 6), ["type"] = (int)ABTenderType.CREDIT_CARD, ["posting_gl"] = Id(bank) });
+            company.CallOk("ABDataService", "SaveUpdate_POSTenderSettlement?is_new_mode=true", new JObject
+            {
+                ["id"] = settlement, ["vdate"] = today, ["location"] = Id(location), ["amount"] = 1000,
+                ["tender_detail"] = new JArray(new JObject { ["id"] = NewId(), ["tender_detail_id"] = company.Scalar("select id from et_tender where vid = '" + bill + "'"), ["amount"] = 1000 }),
+            });
+            Assert.Equal("Card bank " + bank.Substring(0, 6) + ":0:1000|Cash Customer:1:1000", Postings(settlement));
+
+            // Alteration charges owed by the counter's party and sold; an asset handed to a vendor for 4,800.
+            string delivery = (string)company.Call("ABDataService", "SaveUpdate_POSAlterationDelivery?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["counter"] = Id(Counter()), ["item_description"] = "Hem", ["alteration_description"] = "done", ["charges"] = 120,
+            })["IDValue"];
+            Assert.Equal("Cash Customer:0:120|Sales:1:120", Postings(delivery));
+            string asset_item = NewId(), vendor = NewId(), transfer = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject
+            {
+                ["id"] = asset_item, ["name"] = "Printer asset " + asset_item.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
+            {
+                ["id"] = vendor, ["name"] = "Dealer " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "1 Mill Road", ["country"] = "IN" },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_AssetTransfer?is_new_mode=true", new JObject
+            {
+                ["id"] = transfer, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["asset_item"] = Id(asset_item), ["party"] = Id(vendor), ["amount"] = 4800,
+            });
+            Assert.Equal("Sales:1:4800|Sundry Creditors:0:4800", Postings(transfer));
+        }
+
+        [Fact]
+        public void An_asset_number_of_one_item_stays_pending_when_another_items_asset_of_that_number_is_taken_back_into_stock()
+        {
+            string stock = Item("Office stock"), chair = NewId(), printer = NewId();
+            Purchase(stock, 4);
+            foreach (string asset_item in new[] { chair, printer })
+            {
+                company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject
+                {
+                    ["id"] = asset_item, ["name"] = "Office asset " + asset_item.Substring(0, 6), ["stock_unit_id"] = unit,
+                    ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                });
+                company.CallOk("ABDataService", "SaveUpdate_InventoryToAsset?is_new_mode=true", new JObject
+                {
+                    ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["inventory_item"] = Id(stock), ["asset_item"] = Id(asset_item), ["quantity"] = 2, ["cost"] = 500,
+                    ["detail"] = new JArray(new[] { 1, 2 }.Select(n => new JObject { ["id"] = NewId(), ["asset_no"] = new JObject { ["vno"] = "000" + n, ["num"] = n } })),
+                });
+            }
+            company.CallOk("ABDataService", "SaveUpdate_AssetToInventory?is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["asset_item"] = Id(printer), ["asset_no"] = "0002", ["inventory_item"] = Id(stock),
+            });
+            Func<string, string> pending = asset_item => string.Join("|", JArray.Parse(company.CallOk("ABDataService", "GetPendingAssetNo?asset_item_id=" + asset_item + "&vid=")).Select(a => (string)a["asset_no"]));
+            Assert.Equal("0001|0002 0001", pending(chair) + " " + pending(printer));
+        }
+
+        [Fact]
+        public void A_POS_customers_opening_balance_is_owed()
+        {
+            string customer = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
+            {
+                ["id"] = customer, ["name"] = "Meera " + customer.Substring(0, 6), ["address"] = new JObject { ["phone"] = "97" + new Random().Next(10000000, 99999999) },
+            });
+            company.CallOk("ABDataService", "SavePOSCustomerOpening", new JObject
+            {
+                ["counter"] = Id(Counter()), ["pos_party"] = Id(customer), ["vdate"] = today, ["amount"] = 350, ["debit_credit"] = (int)AbDebitCredit.Debit,
+            });
+            Assert.Equal(350.0, (double)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=")).Single(c => (string)c["ID"] == customer)["balance"]);
+        }
+
+        private string Counter()
+        {
+            return company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1");
+        }
+
+        /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
+        private string Postings(string vid)
+        {
+            return company.Scalar("select group_concat(concat(l.name, ':', t.debit_credit, ':', trim(trailing '.' from trim(trailing '0' from t.amount))) order by l.name separator '|') " +
+                " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.company_id = @c and t.vid = '" + vid + "'");
+        }
+
         /// <summary>The item's stock in the default warehouse.</summary>
         private string Balance(string item)
         {

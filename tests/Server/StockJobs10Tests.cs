@@ -193,6 +193,14 @@ namespace Tests.Server
             Assert.Equal("Desk " + attribute.Substring(0, 6), (string)JObject.Parse(company.CallOk("ABDataService", "Display_AssetToInventory?id=" + to_stock))["from_attribute1"]["name"]);
         }
 
+        [Fact]
+        public void A_sale_refused_for_stock_names_the_item_never_bought()
+        {
+            string lamp = Item("Lamp");
+            JObject refused = company.Call("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", PosBill(null, Line(lamp, 2, 100)));
+            Assert.Contains("Item : Lamp " + lamp.Substring(0, 6) + "  Voucher Qty: 2", (string)refused["Message"]);
+        }
+
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
         private string Postings(string vid)
         {
