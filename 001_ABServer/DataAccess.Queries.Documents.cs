@@ -516,7 +516,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationOrder, new Query(DisplayText("tr_pos_alteration_order", "branch_id, counter_id, pos_party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSAlterationDelivery, new Query(DisplayText("tr_pos_alteration_delivery", "branch_id, counter_id, pos_party_id")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSPaymentReceipt, new Query(DisplayText("tr_pos_payment", "branch_id, party_id, pos_party_id, bank_id, contra_gl_id")));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranchFundTransfer, new Query(DisplayText("tr_interbranch_fund_transfer", "branch_id, party_id",
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_InterBranchFundTransfer, new Query(DisplayText("tr_interbranch_fund_transfer", "branch_id, party_id, to_location_id, tender_id",
                 // Its ledger lines are kept only as its postings (one a line, detail_id the line).
                 "(select t.detail_id as id, t.company_id, t.vid, t.gl_id, t.party_id, t.debit_credit, t.amount as amount_lc, t.cur_amount as amount_fc, t.conv_rate as conversion_rate, " +
                 " t.currency_code, t.remark from et_transaction_master t)", "id, company_id, vid, gl_id, party_id, debit_credit, amount_lc, amount_fc, conversion_rate, currency_code, remark")));

@@ -41,14 +41,15 @@ namespace ABServer
                 "select l.id as gl_id, l.name as gl_name, ifnull((select sum(case when t.debit_credit = 0 then t.amount else -t.amount end) from et_transaction_master t " +
                 " where t.company_id = @1 and t.gl_id = l.id and ifnull(t.vid, '') <> ifnull(@3, '') and ifnull(t.cancel_flag, 0) = 0), 0) as debit_balance " +
                 " from mst_ledger l where l.enterprise_id = @0 and l.company_id in (@4) and l.id in (@2)"));
-            // Party payments from a bank ledger (@2) in a payment status (@3): whom to pay, from
-            // and to which account, how much, through which bank integration.
+            // Party payments from a bank ledger (@2) in a payment status (@3), money paid out (the
+            // party debited; receipts are not sent): whom to pay, from and to which account, how
+            // much, through which bank integration.
             m_ListGetSubQuery.Add(GetQuerySubType.GetPaymentsPendingForInitiation, new Query(
                 "select p.id, p.vno, p.vdate, p.party_id, pt.name as party_name, l.bank_acct_no, pt.bank_account_no as party_acct_no, pt.bank_rtgs_no as party_ifsc_code, " +
                 " ifnull(nullif(p.net_bank_receipt_lc, 0), p.total_lc) as amount, ifnull((select ci.int_type from con_setup_integration ci where ci.company_id = p.company_id " +
                 " and ci.bank_id = p.cash_bank_id limit 1), 0) as int_type from tr_payment p left outer join mst_party pt on pt.id = p.party_id " +
                 " left outer join mst_ledger l on l.id = p.cash_bank_id where p.enterprise_id = @0 and p.company_id = @1 and p.cash_bank_id = @2 " +
-                " and ifnull(p.payment_status, 0) = @3 and ifnull(p.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " order by p.vdate, p.vno"));
+                " and ifnull(p.payment_status, 0) = @3 and p.debit_credit = " + (int)AbDebitCredit.Debit + " and ifnull(p.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " order by p.vdate, p.vno"));
             #endregion
 
             #region Items asked for, openings of POS customers

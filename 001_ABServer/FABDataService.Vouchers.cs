@@ -552,9 +552,9 @@ namespace ABServer
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             AbApprovalStatus approval_status = AbApprovalStatus.NONE;
             string currency_code = "";
-            // The form carries no id of its own: each reversal is a new voucher.
-            string vid = Guid.NewGuid().ToString();
-            is_new_mode = true;
+            // A reversal is edited by its id; a new one sent without an id is given one.
+            if (is_new_mode && !AbValidateData.IsValidGUID(voucher.id)) voucher.id = Guid.NewGuid().ToString();
+            string vid = voucher.id;
             ABServiceRetObject ret = DataValidationTransaction(apiData, VType, ref is_new_mode, voucher, voucher.vdate, vid, total, ref voucher.location.id, "", "", "", "", voucher.debit_ledger.id,
                 ref currency_code, voucher.Remarks, voucher.common_property, ref approval_status, ref voucher.voucher_number, null, lstSetData);
             if (ret.ReturnCode != APIReturnCode.Success) return ret;

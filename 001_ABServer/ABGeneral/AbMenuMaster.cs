@@ -318,7 +318,7 @@ namespace ABGeneral
         FormDismantlingJobcardMaterial = 294,
         FormEstimateSales = Estimate,
         FormGSTADJv = 296,
-        FormGSTITCReverse = 297,
+        FormGSTITCReverse = VOU_ITC_REVERSAL, // the edit list of the reversals, which are saved under VOU_ITC_REVERSAL
         FormInvoiceArrival = 298,
         FormInvoiceImport = 299,
         FormInvoicePurchase = Purchase,

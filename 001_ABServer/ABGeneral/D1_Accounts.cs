@@ -838,6 +838,8 @@ namespace ABGeneral
         [DataMember]
         public AbIIDValue debit_ledger = new AbIIDValue();
         [DataMember]
+        public string id;
+        [DataMember]
         public double input_cess;
         [DataMember]
         public double input_cgst;

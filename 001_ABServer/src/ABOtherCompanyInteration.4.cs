@@ -121,7 +121,9 @@ namespace ABServer
                             detail.ref_date = "";
                             detail.due_date = ToDate(part.due_date);
                             detail.conv_rate = 1.0;
-                            detail.debit_credit = 1;
+                            // The side of the bill settled, a sales invoice's (debit), as the
+                            // PayTM receipt gives it: the receipt credits the customer.
+                            detail.debit_credit = AbDebitCredit.Debit.GetHashCode();
 
                             detail.adjust_now = ABConvert.ToDouble(part.amount_applied);
 

@@ -14,7 +14,8 @@ namespace Tests.Integration
     /// Bank jobs through the running host against the bank's stand-in, from where BankJobTests stops: the ICICI
     /// statement of the account a vendor was paid from, saved for the branch and offered for reconciliation beside
     /// the payment's book entry, and matched to it; a PhonePe payment verified with PhonePe's own reference, which the
-    /// server keeps and answers again without asking PhonePe.
+    /// server keeps and answers again without asking PhonePe; a customer's receipt into the bank is not offered as a
+    /// payment to send.
     /// </summary>
     [Collection("Company")]
     public class BankJob9Tests
@@ -74,6 +75,27 @@ namespace Tests.Integration
                 company.CallOk("ABDataService", "SaveBankReconciliationByStatement", new JArray(new JObject { ["bank_statement_id"] = line["id"], ["trans_id"] = book["id"] }));
                 Assert.Equal((string)book["id"], (string)JArray.Parse((string)company.Call("ABDataService", reco + "0")["JsonDataTableExtn"]).Single()["trans_master_id"]);
             }
+        }
+
+        [Fact]
+        public void Payments_pending_for_the_bank_leave_out_a_customers_receipt_into_it()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), bank = Guid.NewGuid().ToString(), payment = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = "ICICI Current " + tag, ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "IC" + tag },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            Func<string, string, string, double, JObject> voucher = (id, kind, name, amount) => new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["party"] = new JObject { ["id"] = JobDocuments.Party(company, kind, name + " " + tag, "", "27") }, ["cash_bank"] = new JObject { ["id"] = bank },
+                ["location"] = new JObject(), ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = amount, ["payment_detail"] = new JArray(),
+            };
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Receipt&is_new_mode=true", voucher(Guid.NewGuid().ToString(), "Customer", "Buyer", 730));
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Payment&is_new_mode=true", voucher(payment, "Vendor", "Weaver", 1200));
+
+            JObject pending = (JObject)JArray.Parse(company.CallOk("ABDataService", "GetPaymentsPendingForInitiation?bank_id=" + bank + "&payment_status=NONE")).Single();
+            Assert.Equal(payment + " 1200", (string)pending["transaction_id"] + " " + (double)pending["amount"]);
         }
 
         [Fact]

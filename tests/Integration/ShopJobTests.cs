@@ -198,6 +198,10 @@ namespace Tests.Integration
                 string payment = company.Scalar("select ab_id from con_zoho_mapping where company_id = @c and zoho_id = 'P" + tag + "'");
                 Assert.Equal(party + "|1000.000000|0.000000|" + bank, company.Scalar("select concat(party_id, '|', total_fc, '|', on_account_fc, '|', cash_bank_id) from tr_payment where id = '" + payment + "'"));
                 Assert.Equal("1000.000000", company.Scalar("select sum(amount) from et_bill_outstanding where vid = '" + payment + "' and bill_id = '" + invoice + "'"));
+                // Received, not paid out: the bank debited, the customer credited, and the invoice's bill cleared.
+                Assert.Equal("1|" + bank + " 0 1000|" + party + " 1 1000|0", company.Scalar("select concat((select debit_credit from tr_payment where id = '" + payment + "'), '|', "
+                    + "(select group_concat(concat(ifnull(nullif(party_id, ''), gl_id), ' ', debit_credit, ' ', round(amount)) order by debit_credit separator '|') from et_transaction_master where vid = '" + payment + "'), '|', "
+                    + "(select round(sum(case when debit_credit = 0 then amount else -amount end)) from et_bill_outstanding where bill_id = '" + invoice + "'))"));
             }
         }
 

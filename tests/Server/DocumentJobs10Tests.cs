@@ -11,7 +11,7 @@ namespace Tests.Server
     /// Documents and finance jobs through the running host, on the company of the "Company" collection (issue 33):
     /// an order's remainder invoiced in bulk; an invoice's posting shown before it is saved; a rejected payment
     /// and the trial balance; the party bills of a cheque return and of a sales journal; transfer and inter-branch
-    /// fund vouchers shown back.
+    /// fund vouchers shown back; an input credit reversal shown, edited and deleted by its id.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -139,6 +139,32 @@ namespace Tests.Server
             shown = JObject.Parse(company.CallOk("ABDataService", "Display_InterBranchFundTransfer?id=" + fund["id"]));
             Assert.Equal(fund["ledger_detail"].Select(l => (string)l["id"] + " " + (string)l["ledger"]["id"] + " " + (int)l["debit_credit"] + " 700").OrderBy(l => l),
                 shown["ledger_detail"].Select(l => (string)l["id"] + " " + (string)l["ledger"]["id"] + " " + (int)l["debit_credit"] + " " + (double)l["amount_lc"]).OrderBy(l => l));
+            Assert.Equal(company.Scalar("select name from mst_location where id = '" + Location + "'"), (string)shown["to_location"]["name"]);
+        }
+
+        [Fact]
+        public void ITC_reversal_shown_is_edited_and_deleted_by_its_id()
+        {
+            string tag = "ITC " + Guid.NewGuid().ToString().Substring(0, 8);
+            company.CallOk("ABDataService", "SaveUpdate_GSTITCReverse?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["input_cgst"] = 15.0,
+                ["debit_ledger"] = new JObject { ["id"] = Ledger("Rent") }, ["Remarks"] = tag,
+            });
+            string id = company.Scalar("select id from tr_gst_itc_reverse where company_id = @c and remarks = '" + tag + "'");
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_GSTITCReverse?id=" + id));
+            shown["input_cgst"] = 20.0;
+            company.CallOk("ABDataService", "SaveUpdate_GSTITCReverse?is_new_mode=false", shown);
+            Assert.Equal("1 " + id + " CGST Input 1 20|Rent 0 20", company.Scalar("select count(*) from tr_gst_itc_reverse where company_id = @c and remarks = '" + tag + "'") + " " + (string)shown["id"] + " "
+                + company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) order by l.name separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + id + "'"));
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject
+            {
+                ["master_type"] = (int)AbMenuMaster.FormGSTITCReverse, ["branch_id"] = Location, ["from_date"] = today, ["to_date"] = today, ["master_id"] = "", ["document_status"] = 0,
+            }));
+            Assert.Equal(20.0, (double)listed.Single(r => (string)r["id"] == id)["amount"]);
+
+            company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.VOU_ITC_REVERSAL + "&id=" + id + "&remark=");
+            Assert.Equal("0", company.Scalar("select (select count(*) from tr_gst_itc_reverse where id = '" + id + "') + (select count(*) from et_transaction_master where vid = '" + id + "')"));
         }
 
         private string Party(string kind)
