@@ -273,13 +273,13 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_ItemGroup, new Query(
                 "select G.*, P.name as parent_name, (select count(*) from mst_item_group c where c.parent_id = G.id) + (select count(*) from mst_item i where i.group_id = G.id) as child_count " +
                 " from mst_item_group G left outer join mst_item_group P on P.id = G.parent_id where G.enterprise_id = @0 and G.company_id in (@3) and G.id = @2"));
-            // Short lists: @2 the group asked for, @4 the inactive condition, @5 the companies.
+            // Short lists: @2 the group asked for, @4 the inactive condition, @5 the companies (with images: @3 the menu).
             m_ListGetSubQuery.Add(GetQuerySubType.fltItemGroup, new Query(
                 "select G.id as ID, G.name, G.code, G.parent_id, P.name as parent_name, G.type, G.item_mode, G.stock_unit_id, G.gst_classification_id, G.inactive " +
                 " from mst_item_group G left outer join mst_item_group P on P.id = G.parent_id where G.enterprise_id = @0 and G.company_id in (@5) @2 @4 order by G.name"));
             m_ListGetSubQuery.Add(GetQuerySubType.fltItemGroupWithImage, new Query(
                 "select G.id as ID, G.name, G.code, G.parent_id, G.inactive, '' as url, (select c.code from enterprise.ent_company c where c.id = G.company_id) as company_code " +
-                " from mst_item_group G where G.enterprise_id = @0 and G.company_id in (@5) @2 @4 order by G.name"));
+                " from mst_item_group G where G.enterprise_id = @0 and G.company_id in (@5) and G.master_type = @3 @2 @4 order by G.name"));
             // Groups that have items (@2 the group asked for, @4 the inactive condition).
             m_ListGetSubQuery.Add(GetQuerySubType.fltItemGroupWithItem, new Query(
                 "select G.id as ID, G.name, G.code, G.parent_id, G.inactive, (select count(*) from mst_item i where i.group_id = G.id and ifnull(i.inactive, 0) = 0) as item_count " +
@@ -376,7 +376,7 @@ namespace ABServer
                 "salesman_id, sales_description, purchase_description, einvoice_description, rack_box, salt, serial_tracking, batch_wise_inventory, batch_wise_rate, " +
                 "sub_item_applicable, input_dimension, ask_udf_in_document, skip_multi_mrp, print_barcode, gst_input_not_applicable, exclude_in_cvss, garment_item_type, " +
                 "procurement, rm_item_id, metal_purity, free_template_id, suggested_template_id, specification_template_id, sales_misc_1, sales_misc_2, sales_misc_3, " +
-                "purchase_misc_1, purchase_misc_2, purchase_misc_3, udf1, udf2, udf3, udf4, udf5, item_image, inactive, predefined, approval_status, wholesale_rate, dealer_rate, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id", "enterprise_id", "company_id")));
+                "purchase_misc_1, purchase_misc_2, purchase_misc_3, udf1, udf2, udf3, udf4, udf5, item_image, inactive, predefined, approval_status, wholesale_rate, dealer_rate, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, rate_per_purchase, barcode_prefix", "enterprise_id", "company_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteMstItemBundle, new Query(
                 "delete from mst_item_bundle where enterprise_id = @0 and company_id = @1 and master_item_id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveMstItemBundle, new Query(InsertText("mst_item_bundle",

@@ -78,9 +78,10 @@ namespace ABServer
                 "delete from mst_rate where enterprise_id = @0 and company_id = @1 and master_id = @2 and master_type = @3; " +
                 "delete from mst_rate_slab where enterprise_id = @0 and company_id = @1 and master_id = @2 and master_type = @3; " +
                 "delete from mst_rate_option where enterprise_id = @0 and company_id = @1 and master_id = @2 and master_type = @3"));
+            // A list of no price category (@6 null) keeps '', which the item's price lists match it by.
             m_ListSetSubQuery.Add(SetQuerySubType.Save_Rate_Master, new Query(InsertText("mst_rate",
                 "id, updated_at, enterprise_id, company_id, master_id, description, price_category_id, master_type, effective_from, item_id, rate, mrp, misc1, misc2, misc3, " +
-                "min_rate, brand_id, subitem_id, wholesale_rate, dealer_rate, location_id")));
+                "min_rate, brand_id, subitem_id, wholesale_rate, dealer_rate, location_id").Replace("@6,", "ifnull(@6, ''),")));
             m_ListSetSubQuery.Add(SetQuerySubType.Save_RateSlab_Master, new Query(InsertText("mst_rate_slab",
                 "id, updated_at, enterprise_id, company_id, master_id, master_type, item_id, upto, value, misc, subitem_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.Save_RateOption_Master, new Query(InsertText("mst_rate_option",

@@ -112,7 +112,7 @@ namespace ABServer
             ledger("2303", "Salary Payable", AbCashBankType.None, new[] { ABDefaultLedger.mst_gl_payroll_liability });
             ledger("24", "Profit and Loss Account", AbCashBankType.None, new[] { ABDefaultLedger.NetProfitLoss });
             ledger("24", "Difference in Opening Balance", AbCashBankType.None, new[] { ABDefaultLedger.DIFFERENCE_IN_OPENING_BALANCE_ACCOUNT });
-            ledger("31", "Purchase", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseAccount, ABDefaultLedger.DEFAULT_PURCHASE_DEFAULT });
+            ledger("31", "Purchase", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseAccount, ABDefaultLedger.PurchaseExpense, ABDefaultLedger.DEFAULT_PURCHASE_DEFAULT });
             ledger("31", "Freight Inward", AbCashBankType.None, new[] { ABDefaultLedger.FREIGHT });
             ledger("31", "Wages", AbCashBankType.None, new[] { ABDefaultLedger.WagesAccount });
             ledger("32", "Salary", AbCashBankType.None, new[] { ABDefaultLedger.SalaryAccount });

@@ -236,6 +236,7 @@ namespace ABServer
             { "AskUDF", "ask_udf_in_document" }, { "GarItem_Type", "garment_item_type" }, { "VAT_TaxCode", "vat_tax_id" }, { "MRP", "mrp" },
             { "Markup_Percentage", "markup_percentage" }, { "brand", "brand_id" }, { "pack_barcode", "packet_barcode" }, { "Weigh_Scale_barcode", "weigh_scale_barcode" },
             { "attribute_1", "attribute1_id" }, { "attribute_2", "attribute2_id" }, { "attribute_3", "attribute3_id" }, { "attribute_4", "attribute4_id" }, { "attribute_5", "attribute5_id" },
+            { "ratePerPur", "rate_per_purchase" }, { "separate_pack_unit", "unit_option" }, { "is_rm_item", "rm_item_id" },
         };
 
         private static readonly Dictionary<string, string> SubItemBulkFields = new Dictionary<string, string>

@@ -422,7 +422,9 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Guid, item.attribute2_id),
                 new QueryParamML(ParamTypeML.Guid, item.attribute3_id),
                 new QueryParamML(ParamTypeML.Guid, item.attribute4_id),
-                new QueryParamML(ParamTypeML.Guid, item.attribute5_id) }));
+                new QueryParamML(ParamTypeML.Guid, item.attribute5_id),
+                new QueryParamML(ParamTypeML.Decimal, item.rate_per_purchase),
+                new QueryParamML(ParamTypeML.String, item.barcode_prefix, 20) }));
 
             QueueItemChildDelete(apiData, SetQuerySubType.DeleteMstItemBundle, item.id, lstSetData);
             int sequence = 0;

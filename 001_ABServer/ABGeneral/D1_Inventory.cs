@@ -1196,6 +1196,10 @@ namespace ABGeneral
         public string attribute4_id;
         [DataMember]
         public string attribute5_id;
+        [DataMember]
+        public double rate_per_purchase;
+        [DataMember]
+        public string barcode_prefix;
     }
 
     [DataContract]

@@ -30,8 +30,8 @@ CREATE TABLE mst_item (
   purchase_misc_1 decimal(20,6) NOT NULL DEFAULT 0, purchase_misc_2 decimal(20,6) NOT NULL DEFAULT 0, purchase_misc_3 decimal(20,6) NOT NULL DEFAULT 0,
   udf1 varchar(50) NULL, udf2 varchar(50) NULL, udf3 varchar(50) NULL, udf4 varchar(50) NULL, udf5 varchar(50) NULL,
   item_image longblob NULL, inactive int NOT NULL DEFAULT 0, predefined int NOT NULL DEFAULT 0, approval_status int NOT NULL DEFAULT 0,
-  -- Read by the print, rate and asset queries.
-  print_name varchar(200) NULL, rate_per_purchase decimal(20,6) NOT NULL DEFAULT 1, Separate_pack_unit int NOT NULL DEFAULT 0,
+  -- Read by the print, rate and asset queries; Separate_pack_unit is the given code's name of unit_option.
+  print_name varchar(200) NULL, rate_per_purchase decimal(20,6) NOT NULL DEFAULT 1, Separate_pack_unit int AS (unit_option) VIRTUAL,
   attribute1_id char(36) NULL, attribute2_id char(36) NULL, attribute3_id char(36) NULL, attribute4_id char(36) NULL, attribute5_id char(36) NULL,
   wholesale_rate decimal(20,6) NOT NULL DEFAULT 0, dealer_rate decimal(20,6) NOT NULL DEFAULT 0, barcode_prefix varchar(20) NULL,
   project_revenue_category_id char(36) NULL, installation_required int NOT NULL DEFAULT 0, weight decimal(20,6) NOT NULL DEFAULT 0,
@@ -290,10 +290,11 @@ CREATE TRIGGER mst_item_group_bu BEFORE UPDATE ON mst_item_group FOR EACH ROW
 
 -- ---------------------------------------------------------------- price lists and charges
 -- A rate list (master_id) is its rows: an item's (or sub item's) rates from a date on, for a
--- price category, brand and branch.
+-- price category, brand and branch. A list of no price category holds '' (Save_Rate_Master), which
+-- DisplayItemPrice and GetLatestPriceList match by price_category_id = (varchar: '' is no Guid to read).
 CREATE TABLE mst_rate (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL,
-  master_id char(36) NULL, description varchar(50) NULL, price_category_id char(36) NULL, master_type int NOT NULL DEFAULT 0, effective_from datetime NULL,
+  master_id char(36) NULL, description varchar(50) NULL, price_category_id varchar(36) NULL, master_type int NOT NULL DEFAULT 0, effective_from datetime NULL,
   item_id char(36) NULL, rate decimal(20,6) NOT NULL DEFAULT 0, mrp decimal(20,6) NOT NULL DEFAULT 0, misc1 decimal(20,6) NOT NULL DEFAULT 0,
   misc2 decimal(20,6) NOT NULL DEFAULT 0, misc3 decimal(20,6) NOT NULL DEFAULT 0, min_rate decimal(20,6) NOT NULL DEFAULT 0, brand_id char(36) NULL,
   subitem_id char(36) NULL, wholesale_rate decimal(20,6) NOT NULL DEFAULT 0, dealer_rate decimal(20,6) NOT NULL DEFAULT 0, location_id char(36) NULL,

@@ -10,7 +10,8 @@ namespace Tests.Server
     /// Master-data and pricing jobs as a new user runs them, through the running host on the company of the
     /// "Company" collection: an item and a sub item bulk updated through the fields the list offers, a sub item's
     /// own rates, barcode, size and price list, a price category merged into another keeping its price list, the split of a supply its GST type makes inter-state, a
-    /// party's own charges beside its charges for a brand.
+    /// party's own charges beside its charges for a brand, a purchase typed through the item look-up, a price list of no price category among an item's prices,
+    /// an item's purchase rate per, pack unit, barcode prefix and raw material bulk updated, the item groups with images.
     /// </summary>
     [Collection("Company")]
     public class MasterAudit10Tests
@@ -175,6 +176,63 @@ namespace Tests.Server
                 + "&process_id=&pos_party_id=&is_return=0&to_location_id=&rate_category_id=&calling_from=0")["misc1"]);
             JToken rates = Shown("GetPartyInfo?party_id=" + party + "&location_id=&voucher_id=&voucher_date=&vtype=SalesInvoice")["rate_info"];
             Assert.Equal(new[] { 3.0, 50.0 }, new[] { (double)rates["misc1_item"], (double)rates["misc1_doc"] });
+        }
+
+        [Fact]
+        public void A_purchase_typed_through_the_item_look_up_posts_to_the_purchase_ledger()
+        {
+            string item = Item(), vendor = NewId(), warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
+            JObject info = Shown("GetItemInfo?item_id=" + item + "&gst_type=0&location_id=&party_id=&warehouse_id=&voucher_id=&voucher_date=&vtype=PurchaseInvoice"
+                + "&process_id=&pos_party_id=&is_return=0&to_location_id=&rate_category_id=&calling_from=0");
+            Assert.Equal(new[] { company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"), "Purchase" },
+                new[] { (string)info["posting_gl_id"], (string)info["posting_gl_name"] });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
+                { ["id"] = vendor, ["name"] = "Looms " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["country"] = "IN" } });
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["party"] = new JObject { ["id"] = vendor }, ["warehouse"] = new JObject { ["id"] = warehouse },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 1200, ["bill_value"] = 1200, ["bill_amount"] = 1200 },
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 2, ["rate"] = 600, ["amount"] = 1200, ["taxable"] = 1200, ["item"] = new JObject { ["id"] = item },
+                    ["warehouse"] = new JObject { ["id"] = warehouse }, ["posting_gl"] = new JObject { ["id"] = info["posting_gl_id"] } }),
+            });
+        }
+
+        [Fact]
+        public void A_price_list_of_no_price_category_is_shown_among_an_items_prices()
+        {
+            string shirt = Item(), trouser = Item(), list = NewId(), name = "Retail " + list.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Price?master_type=ITEM_PRICE_SALES&is_new_mode=true", new JObject
+            {
+                ["master_id"] = list, ["description"] = name, ["effective_from"] = DateTime.Today.ToString("yyyy-MM-dd"),
+                ["rate_detail"] = new JArray { new JObject { ["item_id"] = shirt, ["rate"] = 820 }, new JObject { ["item_id"] = trouser, ["rate"] = 1450 } },
+            });
+            JToken shown = Shown("DisplayItemPrice?item_id=" + trouser + "&sub_item_id=")["sales_rate_list"].Single(r => (string)r["price_category_name"] == "");
+            Assert.Equal(new object[] { list, name, 1450.0 }, new object[] { (string)shown["rate_list_id"], (string)shown["rate_list_name"], (double)shown["rate"] });
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetLatestPriceList")), r => (string)r["rate_list_id"] == list && (string)r["rate_list_name"] == name);
+        }
+
+        [Fact]
+        public void An_item_is_bulk_updated_in_its_purchase_rate_per_pack_unit_barcode_prefix_and_raw_material()
+        {
+            string item = Item(), material = Item();
+            company.CallOk("ABDataService", "MasterBulkUpdate?master_type=ItemMaster", new JArray(Change(item, "ratePerPur", "12", "separate_pack_unit", ((int)ABUnitOption.Both).ToString(),
+                "barcode_prefix", "CR", "is_rm_item", material)));
+            JObject shown = Shown("Display_Item?item_id=" + item);
+            Assert.Equal(new object[] { 12.0, (int)ABUnitOption.Both, "CR", material },
+                new object[] { (double)shown["rate_per_purchase"], (int)shown["unit_option"], (string)shown["barcode_prefix"], (string)shown["rm_item_id"] });
+            Assert.Equal((int)ABUnitOption.Both, (int)JArray.Parse(company.CallOk("ABDataService", "GetItemPropertyList")).Single(r => (string)r["id"] == item)["unit_option"]);
+        }
+
+        [Fact]
+        public void The_item_groups_with_images_are_the_item_groups_only()
+        {
+            string group = NewId(), assets = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ASSET_GROUP + " limit 1");
+            company.CallOk("ABDataService", "SaveUpdate_ItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = "Shirts " + group.Substring(0, 6) });
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemGroupWithImage?new_id="));
+            Assert.Contains(listed, g => (string)g["ID"] == group);
+            Assert.DoesNotContain(listed, g => (string)g["ID"] == assets);
         }
     }
 }
