@@ -326,7 +326,7 @@ namespace Tests.Server
             Assert.Equal(0, (int)answer["ReturnCode"]);
         }
 
-        /// <summary>An order (saved as Order) of 5 pens at 100 to a new customer, at the location.</summary>
+        /// <summary>An order (saved as Order) of 5 pens at 100 to a new customer (with an id name, by which the enterprise's other companies know it), at the location.</summary>
         private string Order(string location, out string party)
         {
             string order = NewId(), item = NewId(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
@@ -337,7 +337,7 @@ namespace Tests.Server
             party = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
             {
-                ["id"] = party, ["name"] = "Orderer " + party.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "3 Hill Road", ["country"] = "IN" },
+                ["id"] = party, ["name"] = "Orderer " + party.Substring(0, 6), ["id_name"] = "Orderer " + party, ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "3 Hill Road", ["country"] = "IN" },
             });
             company.CallOk("ABDataService", "SaveUpdate_Order?vtype=Order&is_new_mode=true", new JObject
             {
