@@ -155,7 +155,7 @@ namespace ABServer
             }
             if (!AbValidateData.IsValidGUID(invoice.party.id) && pos.counter != null)
             {
-                invoice.party.SetValue(CompanyRowValue(apiData, "mst_pos_counter", "party_id", pos.counter.id), "");
+                invoice.party.SetValue(CounterParty(apiData, pos.counter.id), "");
             }
             return invoice;
         }
@@ -186,6 +186,19 @@ namespace ABServer
             DataSet ds = FABDataService.GetMiscParam(apiData, "select " + column + " from " + table + " where company_id = @1 and id = @2", DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
             return ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0][column]);
+        }
+
+        /// <summary>
+        /// The party a counter's documents post to: the counter's own, else (a counter saved with none) a counter's
+        /// of its location first, as a POS receipt takes one; "" for no counter.
+        /// </summary>
+        private static string CounterParty(APIExtendedData apiData, string counter_id)
+        {
+            string error;
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select c.party_id from mst_pos_counter t inner join mst_pos_counter c on c.company_id = t.company_id and c.party_id is not null " +
+                " where t.company_id = @1 and t.id = @2 order by c.id = t.id desc, c.location_id <=> t.location_id desc, c.counter_no limit 1", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, counter_id));
+            return ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["party_id"]);
         }
 
         private static ABServiceRetObject LedgerLinePosting(IEnumerable lines, List<AbIFinancialPosting> lstPosting)
@@ -452,7 +465,7 @@ namespace ABServer
                         gl = CompanyRowValue(apiData, "mst_tender_type", "posting_gl_id", order.advance_tender.id);
                     if (!AbValidateData.IsValidGUID(party_id) && order.counter != null)
                     {
-                        party_id = CompanyRowValue(apiData, "mst_pos_counter", "party_id", order.counter.id);
+                        party_id = CounterParty(apiData, order.counter.id);
                         party_gl = GetPartyGL(apiData, party_id);
                     }
                     ret = AddPostings(new[] { Tuple.Create(gl, order.advance, AbDebitCredit.Debit, "cash/bank"),
@@ -464,7 +477,7 @@ namespace ABServer
                 {
                     // The charges of an alteration handed back are owed by the party of its counter, for the POS customer, and are sales.
                     AbIPOSAlterationDelivery delivery = (AbIPOSAlterationDelivery)data;
-                    party_id = delivery.counter == null ? "" : CompanyRowValue(apiData, "mst_pos_counter", "party_id", delivery.counter.id);
+                    party_id = delivery.counter == null ? "" : CounterParty(apiData, delivery.counter.id);
                     AbIFinanceSetup finance = ServerStatic.GetCompanyFinanceSetup(apiData);
                     ret = AddPostings(new[] { Tuple.Create(GetPartyGL(apiData, party_id).id, delivery.charges, AbDebitCredit.Debit, "the party"),
                         Tuple.Create(finance == null ? "" : finance.GetDefaultLedger(ABDefaultLedger.SalesAccount).id, delivery.charges, AbDebitCredit.Credit, "sales") }, party_id, lstPosting);

@@ -109,6 +109,30 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_counter_saved_without_a_party_posts_its_returns_and_alteration_charges_to_the_party_of_a_counter()
+        {
+            string customer = PosCustomer(), bare = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_POS_Counter?is_new_mode=true", new JObject
+            {
+                ["id"] = bare, ["counter_no"] = "N-" + bare.Substring(0, 4), ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["pos_party"] = Id(customer),
+            });
+            JObject returned = Line(Item("Dupatta"), -1, 100);
+            returned["sales_return"] = (int)ABPOSSalesReturn.Return;
+            JObject slip = PosBill(customer, returned);
+            slip["counter"] = Id(bare);
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", slip);
+            string delivery = (string)company.Call("ABDataService", "SaveUpdate_POSAlterationDelivery?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["counter"] = Id(bare), ["pos_party"] = Id(customer), ["item_description"] = "Hem", ["alteration_description"] = "taken in", ["charges"] = 80,
+            })["IDValue"];
+            // Both on the ledger of the Default counter's party (the only counter with one), for the customer.
+            string owed = "select concat(gl_id, '|', party_id, '|', pos_party_id, '|', round(amount)) from et_transaction_master where party_id is not null and vid = '";
+            string party = company.Scalar("select party_id from mst_pos_counter where company_id = @c and counter_no = 'Default'");
+            string ledger = company.Scalar("select under_ledger_id from mst_party where id = '" + party + "'") + "|" + party + "|" + customer + "|";
+            Assert.Equal(ledger + "100|" + ledger + "80", company.Scalar(owed + slip["id"] + "'") + "|" + company.Scalar(owed + delivery + "'"));
+        }
+
+        [Fact]
         public void A_loyalty_redemption_OTP_is_sent_to_a_full_mobile_number_only()
         {
             Assert.Matches("^[0-9]{6}$", company.CallOk("ABDataService", "LoyalityPoints_GetOTPForReedem?mobile_no=9876543210"));
