@@ -531,6 +531,23 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Date, due_date) };
         }
 
+        /// <summary>What a payment (pay: its id, number and date) leaves open on itself, on account.</summary>
+        private static AbIBillOutstanding OnAccount(AbIPartyPaymentDetail pay, string location_id, string party_id, double amount_fc, double conv, AbDebitCredit side)
+        {
+            AbIBillOutstanding open = new AbIBillOutstanding();
+            open.vid = open.bill_id = pay.bill_id;
+            open.vno = open.bill_no = pay.bill_no;
+            open.vdate = open.bill_date = open.due_date = pay.bill_date;
+            open.detail_id = Guid.Empty.ToString();
+            open.location_id = location_id;
+            open.party_id = party_id;
+            open.sub_party_id = "";
+            open.outstanding_type = AbBillOutstandingType.BillOutstanding;
+            open.remark = "On Account";
+            open.SetAmount(amount_fc, conv, side);
+            return open;
+        }
+
         /// <summary>
         /// The bills a document leaves open or settles (et_bill_outstanding, in the order the
         /// adhoc adjustment writes it). An invoice opens one bill of its party for its amount,
@@ -597,18 +614,8 @@ namespace ABServer
                 }
                 if (party_payment.on_account_fc != 0 && !as_reference_adjust_separately)
                 {
-                    AbIBillOutstanding open = new AbIBillOutstanding();
-                    open.vid = open.bill_id = party_payment.id;
-                    open.vno = open.bill_no = party_payment.voucher_number.vno;
-                    open.vdate = open.bill_date = open.due_date = party_payment.vdate;
-                    open.detail_id = Guid.Empty.ToString();
-                    open.location_id = party_payment.location.id;
-                    open.party_id = party_payment.party.id;
-                    open.sub_party_id = "";
+                    AbIBillOutstanding open = OnAccount(pay, party_payment.location.id, party_payment.party.id, party_payment.on_account_fc, conv, side);
                     open.salesman_id = party_payment.salesman == null ? "" : party_payment.salesman.id;
-                    open.outstanding_type = AbBillOutstandingType.BillOutstanding;
-                    open.remark = "On Account";
-                    open.SetAmount(party_payment.on_account_fc, conv, side);
                     bills.Add(open);
                 }
             }
@@ -645,18 +652,7 @@ namespace ABServer
                 }
                 if (Math.Round(rest, 2) != 0)
                 {
-                    AbIBillOutstanding open = new AbIBillOutstanding();
-                    open.vid = open.bill_id = mp.id;
-                    open.vno = open.bill_no = mp.voucher_number.vno;
-                    open.vdate = open.bill_date = open.due_date = mp.vdate;
-                    open.detail_id = Guid.Empty.ToString();
-                    open.location_id = mp.location.id;
-                    open.party_id = mp.party.id;
-                    open.sub_party_id = "";
-                    open.outstanding_type = AbBillOutstandingType.BillOutstanding;
-                    open.remark = "On Account";
-                    open.SetAmount(rest, 1, AbDebitCredit.Credit);
-                    bills.Add(open);
+                    bills.Add(OnAccount(pay, mp.location.id, mp.party.id, rest, 1, AbDebitCredit.Credit));
                 }
             }
             else if (ledger_detail != null)

@@ -189,15 +189,15 @@ namespace ABServer
         }
 
         /// <summary>
-        /// The party a counter's documents post to: the counter's own, else (a counter saved with none) a counter's
-        /// of its location first, as a POS receipt takes one; "" for no counter.
+        /// The party a counter's documents post to: the counter's own, else (a counter saved with none, or a document of
+        /// no counter at location_id) the party of a counter of its location first, else of any counter.
         /// </summary>
-        private static string CounterParty(APIExtendedData apiData, string counter_id)
+        private static string CounterParty(APIExtendedData apiData, string counter_id, string location_id = "")
         {
             string error;
-            DataSet ds = FABDataService.GetMiscParam(apiData, "select c.party_id from mst_pos_counter t inner join mst_pos_counter c on c.company_id = t.company_id and c.party_id is not null " +
-                " where t.company_id = @1 and t.id = @2 order by c.id = t.id desc, c.location_id <=> t.location_id desc, c.counter_no limit 1", DatabaseType.Online, out error,
-                new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, counter_id));
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select c.party_id from mst_pos_counter c where c.company_id = @1 and c.party_id is not null " +
+                " order by c.id <=> @2 desc, c.location_id <=> ifnull((select t.location_id from mst_pos_counter t where t.id = @2), @3) desc, c.counter_no limit 1", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, counter_id), new QueryParamML(ParamTypeML.Guid, location_id));
             return ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["party_id"]);
         }
 
@@ -443,10 +443,7 @@ namespace ABServer
                     AbIPOSPayment pp = (AbIPOSPayment)data;
                     if (!AbValidateData.IsValidGUID(party_id))
                     {
-                        string counter_error;
-                        DataSet ds = FABDataService.GetMiscParam(apiData, "select party_id from mst_pos_counter where company_id = @1 and party_id is not null order by location_id = @2 desc, counter_no limit 1",
-                            DatabaseType.Online, out counter_error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, header_info.location_id));
-                        party_id = ABConvert.IsEmptyDataSet(ds) ? "" : ABConvert.ToString(ds.Tables[0].Rows[0]["party_id"]);
+                        party_id = CounterParty(apiData, "", header_info.location_id);
                         party_gl = GetPartyGL(apiData, party_id);
                     }
                     AbDebitCredit side = pp.rec_pay == AbPOSReceiptPayment.Payment ? AbDebitCredit.Credit : AbDebitCredit.Debit;
