@@ -375,12 +375,13 @@ namespace ABServer
 
         /// <summary>
         /// A short list of documents (ID, name = the number) of a type: enterprise_id, company_id, @2
-        /// the caller's conditions, @3 the type.
+        /// the caller's conditions, @3 the type; party_id and party_name the party (of a POS
+        /// document, its POS customer).
         /// </summary>
-        static string ShortListText(string table, string alias, string vtype = "@3", string extra = "")
+        static string ShortListText(string table, string alias, string vtype = "@3", string extra = "", string party = "party_id", string parties = "mst_party")
         {
-            return "select " + alias + ".id as ID, " + alias + ".vno as name, " + alias + ".vdate, " + alias + ".party_id, (select x.name from mst_party x where x.id = " + alias +
-                ".party_id) as party_name, " + alias + ".branch_id from " + table + " " + alias + " where " + alias + ".enterprise_id = @0 and " + alias + ".company_id = @1 " +
+            return "select " + alias + ".id as ID, " + alias + ".vno as name, " + alias + ".vdate, " + alias + "." + party + " as party_id, (select x.name from " + parties + " x where x.id = " + alias +
+                "." + party + ") as party_name, " + alias + ".branch_id from " + table + " " + alias + " where " + alias + ".enterprise_id = @0 and " + alias + ".company_id = @1 " +
                 (vtype == null ? "" : " and " + alias + ".vtype = " + vtype) + " and ifnull(" + alias + ".document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @2 " + extra +
                 " order by " + alias + ".vdate desc, " + alias + ".num desc limit " + max_records;
         }
@@ -520,7 +521,7 @@ namespace ABServer
                 // Its ledger lines are kept only as its postings (one a line, detail_id the line).
                 "(select t.detail_id as id, t.company_id, t.vid, t.gl_id, t.party_id, t.debit_credit, t.amount as amount_lc, t.cur_amount as amount_fc, t.conv_rate as conversion_rate, " +
                 " t.currency_code, t.remark from et_transaction_master t)", "id, company_id, vid, gl_id, party_id, debit_credit, amount_lc, amount_fc, conversion_rate, currency_code, remark")));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id, asset_item_id")));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_AssetTransfer, new Query(DisplayText("tr_asset_transfer", "branch_id, party_id, warehouse_id, asset_item_id")));
             const string SimpleLineColumns = "id, updated_at, enterprise_id, company_id, vid, sr_no, vtype, item_id, qty, rate, amount, remark";
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MarketPlacePayment, new Query(DisplayText("tr_market_place_payment", "branch_id, party_id, cash_bank_gl_id",
                 "tr_market_place_payment_detail", SimpleLineColumns + ", order_id, settlement_amount, total_charges, tcs")));
@@ -1046,9 +1047,9 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.fltOrder, new Query(ShortListText("tr_order", "o")));
             m_ListGetSubQuery.Add(GetQuerySubType.fltEstimate, new Query(ShortListText("tr_estimate", "e", null)));
             // POS documents of a POS customer (@3; '' for all).
-            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSOrder, new Query(ShortListText("tr_order", "o", null, " and (ifnull(@3, '') = '' or o.pos_party_id = @3) and o.counter_id is not null")));
-            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSAlterationOrder, new Query(ShortListText("tr_pos_alteration_order", "o", null, " and (ifnull(@3, '') = '' or o.pos_party_id = @3)")));
-            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSAlterationDelivery, new Query(ShortListText("tr_pos_alteration_delivery", "d", null, " and (ifnull(@3, '') = '' or d.pos_party_id = @3)")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSOrder, new Query(ShortListText("tr_order", "o", null, " and (ifnull(@3, '') = '' or o.pos_party_id = @3) and o.counter_id is not null", "pos_party_id", "mst_pos_customer")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSAlterationOrder, new Query(ShortListText("tr_pos_alteration_order", "o", null, " and (ifnull(@3, '') = '' or o.pos_party_id = @3)", "pos_party_id", "mst_pos_customer")));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltPOSAlterationDelivery, new Query(ShortListText("tr_pos_alteration_delivery", "d", null, " and (ifnull(@3, '') = '' or d.pos_party_id = @3)", "pos_party_id", "mst_pos_customer")));
             #endregion
         }
 

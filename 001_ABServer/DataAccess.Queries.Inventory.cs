@@ -18,9 +18,10 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayCoupon, new Query(
                 "select c.*, (select t.name from mst_itemset_template t where t.id = c.item_set_template_id) as item_set_template_name " +
                 " from mst_coupon c where c.enterprise_id = @0 and c.company_id = @1 and c.id = @2"));
-            // The coupon of the code @2 with the bills that used it already (other than the bill @3).
+            // The coupon of the code @2 with the bills that used it already (other than the bill @3, and not cancelled).
             m_ListGetSubQuery.Add(GetQuerySubType.GetCouponInfo, new Query(
-                "select c.*, (select count(*) from tr_invoice i where i.company_id = c.company_id and i.coupon = c.code and (@3 is null or i.id <> @3)) as coupon_used_count " +
+                "select c.*, (select count(*) from tr_invoice i where i.company_id = c.company_id and i.coupon = c.code and (@3 is null or i.id <> @3) " +
+                " and ifnull(i.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + ") as coupon_used_count " +
                 " from mst_coupon c where c.enterprise_id = @0 and c.company_id = @1 and c.code = @2 and ifnull(c.inactive, 0) = 0"));
             // The coupons of the company (@2: one coupon's id, or nothing) for the edit list.
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_Coupon, new Query(
@@ -47,14 +48,16 @@ namespace ABServer
 
             // The POS customer found by the caller's condition (@2 on party.: id, e-mail, name,
             // card or phone) among the company and its parents (@4), with its loyalty card, the
-            // points left and what it owes, leaving out the bill @3.
+            // points left and what it owes (its openings at the counters and its postings), leaving
+            // out the bill @3 and cancelled documents.
             m_ListGetSubQuery.Add(GetQuerySubType.GetPOSCustomerLookupInfo, new Query(
                 "select party.*, ifnull((select c.name from mst_city c where c.id = party.city_id), party.city_name) as city_name1, " +
                 " (select s.name from mst_state s where s.id = party.state_id) as state_name, lc.name as loyalty_card_type_name, " +
                 " ifnull(lc.redeem_amount_per_point, 0) as redeem_amount_per_point, ifnull(lc.minimum_redeem_points, 0) as minimum_redeem_points, " +
                 " ifnull((select sum(case when l.earn_redeem = 0 then l.points else -l.points end) from et_loyalty_point l where l.party_id = party.id and ifnull(l.vid, '') <> @3), 0) as balance_points, " +
                 " ifnull((select sum(case when t.debit_credit = " + (int)AbDebitCredit.Debit + " then t.amount else -t.amount end) from et_transaction_master t " +
-                "  where t.pos_party_id = party.id and ifnull(t.cancel_flag, 0) = 0 and t.vid <> @3), 0) as outstanding " +
+                "  where t.pos_party_id = party.id and t.vid <> @3 and t.vid not in (select c.vid from et_transaction_master c where c.pos_party_id = party.id and ifnull(c.cancel_flag, 0) = 1)), 0) " +
+                " + ifnull((select sum(case when o.debit_credit = " + (int)AbDebitCredit.Debit + " then o.amount else -o.amount end) from et_pos_customer_opening o where o.pos_party_id = party.id), 0) as outstanding " +
                 " from mst_pos_customer party left outer join mst_loyalty_card lc on lc.id = party.loyalty_card_type_id " +
                 " where party.enterprise_id = @0 and party.company_id in (@4) @2 order by party.name limit 1"));
 

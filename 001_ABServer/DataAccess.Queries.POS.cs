@@ -60,12 +60,13 @@ namespace ABServer
                 " from mst_tender_type where mst_tender_type.enterprise_id = @0 and mst_tender_type.company_id = @1 @2 order by mst_tender_type.name"));
 
             // POS customers who still owe (their openings at the counters and their postings,
-            // leaving out the payment being edited, @2), with what they owe.
+            // leaving out the payment being edited, @2, and cancelled documents), with what they owe.
             m_ListGetSubQuery.Add(GetQuerySubType.ShortList_POSCustomerPendingForPayment, new Query(
                 "select c.id as ID, c.name, c.code, c.phone, c.email, x.balance from (select t.pos_party_id, " +
                 " sum(case when t.debit_credit = " + (int)AbDebitCredit.Debit + " then t.amount else -t.amount end) as balance from (" +
                 " select t.pos_party_id, t.debit_credit, t.amount from et_transaction_master t " +
-                " where t.enterprise_id = @0 and t.company_id = @1 and t.pos_party_id is not null and ifnull(t.cancel_flag, 0) = 0 and (@2 is null or t.vid <> @2) " +
+                " where t.enterprise_id = @0 and t.company_id = @1 and t.pos_party_id is not null and (@2 is null or t.vid <> @2) " +
+                " and t.vid not in (select c.vid from et_transaction_master c where c.company_id = @1 and ifnull(c.cancel_flag, 0) = 1) " +
                 " union all select o.pos_party_id, o.debit_credit, o.amount from et_pos_customer_opening o where o.enterprise_id = @0 and o.company_id = @1 and o.pos_party_id is not null) t " +
                 " group by t.pos_party_id) x inner join mst_pos_customer c on c.id = x.pos_party_id where round(x.balance, 2) > 0 order by c.name"));
         }

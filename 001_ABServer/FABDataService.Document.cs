@@ -657,7 +657,8 @@ namespace ABServer
                     own.wholesale_rate = row.wholesale_rate;
                     own.dealer_rate = row.dealer_rate;
                     own.mrp = row.mrp;
-                    own.pur_rate = row.effective_rate;
+                    // The rate of a sale (or of goods taken back on it) is not what the barcode was bought at.
+                    own.pur_rate = IsIssue(VType, row) ? 0 : row.effective_rate;
                     own.markup_per = row.markup_percentage;
                     List<AbIIDValue> a = row.attribute_list ?? new List<AbIIDValue>();
                     own.attrib1 = a.Count > 0 ? a[0] : new AbIIDValue();

@@ -201,6 +201,90 @@ namespace Tests.Server
             Assert.Contains("Item : Lamp " + lamp.Substring(0, 6) + "  Voucher Qty: 2", (string)refused["Message"]);
         }
 
+        [Fact]
+        public void A_second_challan_of_a_sales_order_already_delivered_is_refused()
+        {
+            string kurta = Item("Kurta"), customer = NewId();
+            Purchase(kurta, 5);
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject { ["id"] = customer, ["name"] = "Buyer " + customer.Substring(0, 6) });
+            JObject order = PosBill(null, Line(kurta, 3, 700));
+            order["party"] = Id(customer);
+            company.CallOk("ABDataService", "SaveUpdate_SalesOrder?is_new_mode=true", order);
+            Func<JObject> challan = () =>
+            {
+                JObject line = Line(kurta, 3, 700);
+                line["parent"] = new JObject { ["vid"] = order["id"], ["vtype"] = (int)AbMenuMaster.SalesOrder, ["detail_id"] = order["item_detail"][0]["id"] };
+                JObject c = PosBill(null, line);
+                c["party"] = Id(customer);
+                c["category"] = c["salesman"] = new JObject();
+                return company.Call("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", c);
+            };
+            Assert.Equal(APIReturnCode.Success, (APIReturnCode)(int)challan()["ReturnCode"]);
+            Assert.Contains("Quantity exceeds pending quantity of parent document", (string)challan()["Message"]);
+            Assert.Equal("1", company.Scalar("select count(*) from tr_linkage where parent_vid = '" + order["id"] + "'"));
+        }
+
+        [Fact]
+        public void A_cancelled_POS_bill_is_no_longer_owed_nor_its_single_use_coupon_used_and_an_opening_is_owed()
+        {
+            string shirt = Item("Shirt"), customer = PosCustomer(), code = "S" + NewId().Substring(0, 8);
+            Purchase(shirt, 5);
+            company.CallOk("ABDataService", "SavePOSCustomerOpening", new JObject { ["id"] = NewId(), ["counter"] = Id(counter), ["pos_party"] = Id(customer), ["amount"] = 425, ["vdate"] = today });
+            company.CallOk("ABDataService", "SaveUpdate_Coupon?is_new_mode=true", new JObject { ["id"] = NewId(), ["code"] = code, ["valid_upto"] = "2030-12-31", ["usage"] = (int)ABCouponUsage.SingleUse, ["calculate_on"] = 1, ["value"] = 10, ["max_amount"] = 50 });
+            JObject bill = PosBill(customer, Line(shirt, 1, 300));
+            bill["coupon"] = code;
+            bill["tender_detail"] = new JArray(new JObject { ["tender"] = Id(Tender("Cash")), ["amount"] = 100 });
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
+            Func<string> owed = () => (double)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=")).Single(c => (string)c["ID"] == customer)["balance"]
+                + "|" + (double)JObject.Parse(company.CallOk("ABDataService", "GetPOSCustomerLookupInfo?lookup_value=" + customer + "&vid="))["outstanding"];
+            Assert.Equal("625|625", owed());
+            Assert.Equal("Coupon Code Already Used", (string)company.Call("ABDataService", "Apply_Coupon?coupon_code=" + code + "&amount=300&vid=", new JArray())["Message"]);
+
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=POSInvoice&voucher_id=" + bill["id"] + "&voucher_no=&remark=wrong");
+            Assert.Equal("425|425", owed());
+            Assert.Equal("30", (string)company.Call("ABDataService", "Apply_Coupon?coupon_code=" + code + "&amount=300&vid=", new JArray())["IDValue"]);
+        }
+
+        [Fact]
+        public void A_barcode_sold_keeps_the_purchase_rate_it_was_bought_at()
+        {
+            string kurti = Item("Kurti"), barcode = "PUR-" + NewId().Substring(0, 6);
+            JObject bought = Line(kurti, 4, 700);
+            bought["line_level_barcode"] = barcode;
+            Purchase(kurti, 4, bought);
+            JObject sold = Line(kurti, 1, 1499);
+            sold["line_level_barcode"] = barcode;
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", PosBill(PosCustomer(), sold));
+            JToken balance = JArray.Parse(company.CallOk("ABDataService", "GetBarcodeBalance?item_ids=" + kurti + "&vid=&location_id=" + location + "&warehouse_id=" + warehouse)).Single();
+            Assert.Equal("3|700", (double)balance["balance"] + "|" + (double)balance["pur_rate"]);
+        }
+
+        [Fact]
+        public void An_asset_transfer_names_its_warehouse_and_POS_order_and_alteration_lists_their_customer()
+        {
+            string asset_item = NewId(), transfer = NewId(), vendor = NewId(), shirt = Item("Shirt"), customer = PosCustomer();
+            company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject
+            {
+                ["id"] = asset_item, ["name"] = "Printer asset " + asset_item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject { ["id"] = vendor, ["name"] = "Dealer " + vendor.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_AssetTransfer?is_new_mode=true", new JObject
+            {
+                ["id"] = transfer, ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["asset_item"] = Id(asset_item), ["party"] = Id(vendor), ["amount"] = 4800,
+            });
+            Assert.Equal(company.Scalar("select name from mst_warehouse where id = '" + warehouse + "'"), (string)JObject.Parse(company.CallOk("ABDataService", "Display_AssetTransfer?id=" + transfer))["warehouse"]["name"]);
+
+            Purchase(shirt, 1);
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", PosBill(customer, Line(shirt, 1, 300)));
+            company.Call("ABDataService", "SaveUpdate_POSAlterationOrder?is_new_mode=true", new JObject
+            {
+                ["vdate"] = today, ["counter"] = Id(counter), ["pos_party"] = Id(customer), ["item_description"] = "Hem", ["qty"] = 1, ["charges"] = 50, ["trial_date"] = today,
+            });
+            string name = "Meera " + customer.Substring(0, 6);
+            Assert.Equal(name, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSOrder?new_id=&party_id=" + customer)).Single()["party_name"]);
+            Assert.Equal(name, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSAlterationOrder?new_id=&party_id=" + customer)).Single()["party_name"]);
+        }
+
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
         private string Postings(string vid)
         {
