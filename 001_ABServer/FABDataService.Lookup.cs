@@ -1024,7 +1024,7 @@ namespace ABServer
         /// for), the latest max_rec rows (at most 60000): the sales or purchase invoices (number,
         /// date, kind, party, location, taxable, tax and bill amount), the stock balance of each
         /// item at each location, or the ledger postings (date, voucher, ledger, party, debit,
-        /// credit). The subscription must be in force.
+        /// credit), cancelled documents left out. The subscription must be in force.
         /// </summary>
         internal static ABServiceRetObject GetPowerBIReportData(string comapny_code, PowerBIReportType report_type, int max_rec)
         {
@@ -1051,18 +1051,18 @@ namespace ABServer
                         if (vtypes.Count == 0) return new ABServiceRetObject(APIReturnCode.Success, "Data Not Exist");
                         query = "select i.vno, i.vdate, i.vtype, p.name as party_name, l.name as location_name, i.currency_code, i.taxable_total, i.tax_amount_total, i.bill_amount "
                             + "from tr_invoice i left outer join mst_party p on p.id = i.party_id left outer join mst_location l on l.id = i.branch_id "
-                            + "where i.company_id = @1 and i.vtype in (" + string.Join(", ", vtypes) + ") and ifnull(i.cancel_flag, 0) = 0 order by i.vdate desc, i.vno desc limit @2";
+                            + "where i.company_id = @1 and i.vtype in (" + string.Join(", ", vtypes) + ") and ifnull(i.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " order by i.vdate desc, i.vno desc limit @2";
                         break;
                     case PowerBIReportType.StockBalance:
                         query = "select it.code as item_code, it.name as item_name, l.name as location_name, sum(case when st.ri_tag = " + AbReceiptIssue.Receipt.GetHashCode() + " then st.qty else -st.qty end) as balance "
                             + "from et_stock st inner join mst_item it on it.id = st.item_id left outer join mst_location l on l.id = st.branch_id "
-                            + "where st.company_id = @1 and ifnull(st.cancel_flag, 0) = 0 group by it.code, it.name, l.name order by it.name, l.name limit @2";
+                            + "where st.company_id = @1 and st.vid not in (select vid from et_stock where company_id = @1 and ifnull(cancel_flag, 0) = 1) group by it.code, it.name, l.name order by it.name, l.name limit @2";
                         break;
                     case PowerBIReportType.LedgerTransactions:
                         query = "select t.vdate, t.vno, t.vtype, g.name as ledger_name, p.name as party_name, "
                             + "case when t.debit_credit = " + AbDebitCredit.Debit.GetHashCode() + " then t.amount else 0 end as debit, case when t.debit_credit = " + AbDebitCredit.Debit.GetHashCode() + " then 0 else t.amount end as credit, t.remark "
                             + "from et_transaction_master t left outer join mst_ledger g on g.id = t.gl_id left outer join mst_party p on p.id = t.party_id "
-                            + "where t.company_id = @1 and ifnull(t.cancel_flag, 0) = 0 order by t.vdate desc limit @2";
+                            + "where t.company_id = @1 and t.vid not in (select vid from et_transaction_master where company_id = @1 and ifnull(cancel_flag, 0) = 1) order by t.vdate desc limit @2";
                         break;
                     default:
                         return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : report_type");

@@ -25,9 +25,16 @@ namespace ABServer
             return ABReportGridColumnType.text;
         }
 
+        /// <summary>The report's columns are read afresh on the next call (a calculated column was saved).</summary>
+        internal static void ForgetColumns(APIExtendedData apiData, AbMenuMaster report_type)
+        {
+            List<AbIReportColumn> columns;
+            dicReportColumns.TryRemove((apiData == null ? "" : apiData.db_name) + "|" + report_type.GetHashCode(), out columns);
+        }
+
         /// <summary>
         /// Every column a report's data has, in the order of its query: the report runs once for
-        /// an empty period (kept per company database and report) and each column gets its data
+        /// an empty period (kept per company database and report until a calculated column of it is saved) and each column gets its data
         /// type; amounts are captioned with the currency symbol and totalled.
         /// </summary>
         internal static AbIReportView GetAllColumnsForReport(APIExtendedData apiData, AbMenuMaster report_type, string currency_symbol)

@@ -614,11 +614,13 @@ namespace ABGeneral
             return ToString(((JValue)v).Value);
         }
 
-        /// <summary>The rows as a table of their own (with the columns of their table).</summary>
+        /// <summary>The rows as a table of their own (with the columns of their table, each taking empty values: the rows a
+        /// report's shaping adds to its data set, which enforces no constraints, leave some columns out).</summary>
         public static DataTable ToDataTable(DataRow[] rows)
         {
             if (rows == null || rows.Length == 0) return new DataTable();
             DataTable dt = rows[0].Table.Clone();
+            foreach (DataColumn dc in dt.Columns) dc.AllowDBNull = true;
             foreach (DataRow dr in rows) dt.ImportRow(dr);
             return dt;
         }

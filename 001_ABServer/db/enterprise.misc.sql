@@ -71,6 +71,38 @@ CREATE TABLE lic_license_manager (
   UNIQUE KEY ux_lic_license_manager_enterprise (enterprise_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Licence orders of an enterprise (status 1 paid) and their lines: each line a product from
+-- from_date, new or a renewal (read by the CRM reports and the not-using feedback schedule).
+CREATE TABLE lic_order (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  vdate datetime NULL,
+  enterprise_id char(36) NULL,
+  status int NOT NULL DEFAULT 0,
+  total decimal(20,6) NOT NULL DEFAULT 0,
+  net_amount decimal(20,6) NOT NULL DEFAULT 0,
+  discount decimal(20,6) NOT NULL DEFAULT 0,
+  promo_discount decimal(20,6) NOT NULL DEFAULT 0,
+  revenue decimal(20,6) NOT NULL DEFAULT 0,
+  partner_code varchar(6) NULL,
+  billing_state varchar(50) NULL,
+  KEY ix_lic_order_enterprise (enterprise_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE lic_order_detail (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  order_id char(36) NULL,
+  enterprise_id char(36) NULL,
+  company_id char(36) NULL,
+  product_type int NOT NULL DEFAULT 0,
+  from_date date NULL,
+  is_renewal int NOT NULL DEFAULT 0,
+  amount decimal(20,6) NOT NULL DEFAULT 0,
+  cancelled_on datetime NULL,
+  KEY ix_lic_order_detail_order (order_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 -- Postal codes with their city and state (the GST portal's addresses are completed from it).
 CREATE TABLE ab_pincode (
   pincode varchar(10) NOT NULL,

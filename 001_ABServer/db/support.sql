@@ -104,6 +104,19 @@ CREATE TABLE feedback (
   KEY ix_feedback_enterprise (enterprise_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- Feedback calls queued for the support team (an enterprise not using the product 45 or 90
+-- days after its order, ...): auto or manual, its kind, status 0 until called.
+CREATE TABLE ab_customer_feedback_schedule (
+  id char(36) NOT NULL PRIMARY KEY,
+  updated_at datetime NULL,
+  enterprise_id char(36) NULL,
+  schedule_date date NULL,
+  auto_manual int NOT NULL DEFAULT 0,
+  feedback_type int NOT NULL DEFAULT 0,
+  status int NOT NULL DEFAULT 0,
+  KEY ix_ab_customer_feedback_schedule_enterprise (enterprise_id)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE ab_survey_24_nov (
   id char(36) NOT NULL PRIMARY KEY,
   updated_at datetime NULL,

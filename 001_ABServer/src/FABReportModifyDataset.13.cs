@@ -175,6 +175,7 @@ namespace ABServer
 
 					DataRow dataRow2 = ds.Tables[0].NewRow();
 					dataRow2["PartyID"] = dataRow["PartyID"];
+					dataRow2["party_id"] = dataRow["PartyID"];
 					dataRow2["Party"] = dataRow["Party"];
 					dataRow2["party_print_name"] = dataRow["party_print_name"];
 					dataRow2["PartyCode"] = dataRow["PartyCode"];

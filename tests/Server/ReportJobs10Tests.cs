@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using StandIns;
 using Tests.Integration;
 using Xunit;
 
@@ -12,7 +13,8 @@ namespace Tests.Server
 {
     /// <summary>
     /// Reports of the registered company through the host: exports with their amounts, the stock summary's average
-    /// rates, the dashboard's figures kept for the day, a cancelled sale left out of the stock summary, the GSTR-2 dashboard and the cost of a GST-registered company's purchase.
+    /// rates, the dashboard's figures kept for the day, a cancelled sale left out of the stock summary and the Power BI data, the GSTR-2 dashboard, the cost of a GST-registered company's purchase,
+    /// the account confirmation mailed to a customer, a calculated column in the report's view and the feedback call of an enterprise not using the product.
     /// </summary>
     [Collection("Company")]
     public class ReportJobs10Tests
@@ -145,6 +147,57 @@ namespace Tests.Server
                 basic["vat_gst_status"] = status;
                 company.CallOk("ABConfigurationService", update, basic);
             }
+        }
+
+        [Fact]
+        public void A_cancelled_sale_is_left_out_of_the_Power_BI_register_stock_and_ledger()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = Fans()[0], today = DateTime.Today.ToString("yyyy-MM-dd"), code = company.Scalar("select code from enterprise.ent_company where id = @c");
+            string buyer = JobDocuments.Party(company, "Customer", "BI buyer " + tag, "", "27"), cancelled = JobDocuments.Invoice(company, "SalesInvoice", today, buyer, "", AbSalesGSTType.B2C, item, 5, 2400, "Sales");
+            JobDocuments.Invoice(company, "SalesInvoice", today, buyer, "", AbSalesGSTType.B2C, item, 2, 2200, "Sales");
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=SalesInvoice&voucher_id=" + cancelled + "&voucher_no=&remark=wrong");
+            Func<string, JArray> data = report => JArray.Parse(company.CallOk("ABDataService", "GetPowerBIReportData?comapny_code=" + code + "&report_type=" + report + "&max_rec=60000"));
+            Assert.Equal(new[] { 4928.0 }, data("SalesRegister").Where(r => (string)r["party_name"] == "BI buyer " + tag).Select(r => (double)r["bill_amount"]));
+            Assert.Equal(8.0, (double)data("StockBalance").Single(r => (string)r["item_name"] == company.Scalar("select name from mst_item where id = '" + item + "'"))["balance"]);
+            Assert.Equal(new[] { 4928.0 }, data("LedgerTransactions").Where(r => (string)r["party_name"] == "BI buyer " + tag).Select(r => (double)r["debit"] - (double)r["credit"]));
+        }
+
+        [Fact]
+        public void A_customers_account_confirmation_is_mailed_to_the_customer()
+        {
+            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "confirm@example.com");
+            string party = company.Scalar("select party_id from tr_invoice where id = '" + sale[0] + "'"), today = DateTime.Today.ToString("yyyy-MM-dd");
+            StandInServer mail_service;
+            using (SmtpStandIn smtp = OutsideServices.StartMail(company, new StandInRouter(TextWriter.Null), out mail_service))
+            using (mail_service)
+            {
+                company.CallOk("ABReportService", "GeneratePartyAccountConfirmation?period_from=" + today + "&period_to=" + today + "&party_ids=" + party +
+                    "&customer_vendor=0&view_id=&print_type=1&action=SendEmail&branch_ids=");
+                SmtpMessage mail = smtp.Messages.Single();
+                Assert.Equal("confirm@example.com", mail.To.Single());
+                Assert.StartsWith("Party Account Confirmation", mail.Header("Subject"));
+            }
+        }
+
+        [Fact]
+        public void A_saved_calculated_column_is_listed_in_the_reports_view()
+        {
+            string view = "GetReportView?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER + "&view_id=";
+            Assert.DoesNotContain("tax_share", company.CallOk("ABReportService", view));
+            company.CallOk("ABReportService", "SaveUserReportCalculativeColumn?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER,
+                new JArray(JObject.FromObject(new AbIReportCalculativeColumn { name = "tax_share", expression = "18", seq = 1, col_type = (int)ABReportGridColumnType.number })));
+            Assert.Contains(JObject.Parse(company.CallOk("ABReportService", view))["column_detail"], c => (string)c["name"] == "tax_share");
+        }
+
+        [Fact]
+        public void An_enterprise_not_using_the_product_90_days_after_its_order_gets_a_feedback_call()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"], order = Guid.NewGuid().ToString();
+            company.Scalar("insert into enterprise.lic_order (id, vdate, enterprise_id, status) values ('" + order + "', now(), '" + enterprise + "', 1)");
+            company.Scalar("insert into enterprise.lic_order_detail (id, order_id, enterprise_id, product_type, from_date) values (uuid(), '" + order + "', '" + enterprise +
+                "', " + (int)ABSubscriptionProductType.Basic + ", date(date_add(now(), interval -90 day)))");
+            company.CallOk("ABDataService", "InsertFeedback_ForNotUsing30_90");
+            Assert.Equal(((int)AbCustomerFeedback_Type.Not_Using_After_90_Days).ToString(), company.Scalar("select feedback_type from support.ab_customer_feedback_schedule where enterprise_id = '" + enterprise + "'"));
         }
     }
 }

@@ -998,7 +998,9 @@ namespace ABServer
                                 ));
                 }
 
-                return DataAccess.SetData(extended_data, lstSetData);
+                ABServiceRetObject saved = DataAccess.SetData(extended_data, lstSetData);
+                FABReportViews.ForgetColumns(extended_data, report_type);
+                return saved;
             }
             catch (Exception ex)
             {
