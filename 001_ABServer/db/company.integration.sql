@@ -201,7 +201,7 @@ CREATE TABLE vinculum_header (
   custom_data_field4 varchar(250) NULL,
   custom_data_field5 varchar(250) NULL,
   discount_amount decimal(20,6) NOT NULL DEFAULT 0,
-  tax_amount varchar(250) NULL,
+  order_tax_amount varchar(250) NULL,
   updated_date datetime NULL,
   delivery_no varchar(250) NULL,
   invoice_no varchar(250) NULL,

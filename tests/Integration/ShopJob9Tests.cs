@@ -230,5 +230,67 @@ namespace Tests.Integration
                 Assert.Contains("No order is pending", (string)company.Call("ABDataService", save, new JArray(id.ToString()))["Message"]);
             }
         }
+
+        [Fact]
+        public void EasyEcom_order_is_saved_as_the_Shopify_setup_of_the_shop_EasyEcom_says()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), key = "ee" + tag, id = (93000000 + Math.Abs(tag.GetHashCode()) % 1000000).ToString();
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=EasyEcom",
+                JToken.FromObject(JsonConvert.SerializeObject(new { api_key = key, email = "shop@example.com", password = "pw" + tag, location_key = "ne" + tag })));
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=EasyEcom&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = "EasyEcom", auth_token = "shpat_easyecom_token" })));
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["name"] = "Soap " + tag, ["mrp"] = 55, ["sales_rate"] = 55, ["mapping_codes"] = new JArray(new JObject { ["code"] = "E-" + tag }),
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.EasyEcom.Accounts[key] = new EasyEcomStandIn.Account { Email = "shop@example.com", Password = "pw" + tag, LocationKey = "ne" + tag };
+            router.EasyEcom.Accounts[key].Orders.Add(new JObject
+            {
+                ["order_id"] = long.Parse(id), ["reference_code"] = "R-" + tag, ["order_date"] = DateTime.Today.AddHours(11).ToString("yyyy-MM-dd HH:mm:ss"), ["customer_name"] = "Kiran Shah", ["contact_num"] = "9811122233",
+                ["city"] = "Pune", ["state"] = "Maharashtra", ["pin_code"] = "411002", ["suborders"] = new JArray(new JObject { ["sku"] = "E-" + tag, ["productName"] = "Soap 75 g", ["item_quantity"] = 3, ["selling_price"] = "55.00", ["discount"] = "0" }),
+            });
+            using (StandInServer easyecom = OutsideServices.Start(company, router, "easyecom_url"))
+            {
+                company.CallOk("ABDataService", "PulleShopOrderFromEasycom?created_at_min=" + today + "%2000:00:00&created_at_max=" + today + "%2023:59:59");
+                JObject saved = company.Call("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=EasyEcom&save_for=Order", new JArray(id));
+                Assert.True((int)saved["ReturnCode"] == (int)APIReturnCode.Success && saved["JsonDataTable"].Type == JTokenType.Null, saved.ToString());
+                Assert.Equal((int)AbMenuMaster.Order + "|" + item + "|3.000000", company.Scalar("select concat(o.vtype, '|', d.item_id, '|', d.qty) from tr_order o inner join tr_order_detail d on d.vid = o.id where o.company_id = @c and o.udf1 = '" + id + "'"));
+            }
+        }
+
+        [Fact]
+        public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), owner = "owner" + tag;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Vinculum",
+                JToken.FromObject(JsonConvert.SerializeObject(new { api_url = OutsideServices.Setting(company, "gsp_url"), api_owner = owner, api_key = "key" + tag })));
+            company.CallOk("ABDataService", "SaveVinculumWarehouseMapping", new JArray(new JObject { ["ab_warehouse"] = new JObject { ["id"] = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1") }, ["vinculum_warehouse"] = "Pune DC" }));
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = Guid.NewGuid().ToString(), name = "Meera Iyer " + tag, id_name = "Meera Iyer " + tag, shipping_address_same = true,
+                billing_address = new ABAddressInfo { address = "5 Hill Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });
+            string hsn = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", new JObject { ["id"] = hsn, ["name"] = "0902" + Math.Abs(tag.GetHashCode()) % 10000,
+                ["tax_detail"] = new JArray(new JObject { ["effective_from"] = "2024-04-01", ["tax_code"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18") } }) });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Tea V-" + tag, ["mrp"] = 300, ["sales_rate"] = 300, ["type"] = (int)AbItemType.Service,
+                ["gst_classification_id"] = hsn, ["mapping_codes"] = new JArray(new JObject { ["code"] = "V-" + tag }), ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Vinculum.Accounts[owner] = new VinculumStandIn.Account { Key = "key" + tag };
+            router.Vinculum.Accounts[owner].Invoices.Add(new JObject
+            {
+                ["orderId"] = "T" + tag, ["orderNo"] = "SO-T" + tag, ["orderLocationName"] = "Pune DC", ["status"] = "Shipped complete", ["orderDate"] = DateTime.Today.AddHours(12).ToString("yyyy-MM-dd HH:mm:ss"),
+                ["orderAmount"] = 590, ["orderCurrency"] = "INR", ["conversionRate"] = 1, ["customerName"] = "Meera Iyer " + tag, ["billState"] = "Maharashtra",
+                ["items"] = new JArray(new JObject { ["lineno"] = "1", ["sku"] = "V-" + tag, ["status"] = "Shipped complete", ["orderQty"] = 2, ["shippedQty"] = 2, ["unitPrice"] = 250, ["taxAmount"] = 90, ["gstRt"] = 18, ["igstAmt"] = 90, ["igstRt"] = 18 }),
+            });
+            using (StandInServer vinculum = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullFromVinculum?vtype=Invoice&from_date=" + today + "&to_date=" + today);
+                JObject saved = company.Call("ABDataService", "SaveVinculumInvoice?branch_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"),
+                    new JArray(company.Scalar("select id from vinculum_header where company_id = @c and order_id = 'T" + tag + "'")));
+                Assert.True((int)saved["ReturnCode"] == (int)APIReturnCode.Success && saved["JsonDataTable"].Type == JTokenType.Null, saved.ToString());
+                // The line keeps Vinculum's tax of 90, and its GST is posted beside the sales of 500.
+                Assert.Equal("90.000000|500.000000|90.000000", company.Scalar("select concat(d.tax_amount, '|', sum(if(l.name = 'Sales', t.amount, 0)), '|', sum(if(l.name like '%GST%', t.amount, 0))) from tr_invoice i "
+                    + "inner join tr_invoice_detail d on d.vid = i.id inner join et_transaction_master t on t.vid = i.id inner join mst_ledger l on l.id = t.gl_id where i.company_id = @c and i.udf1 = 'T" + tag + "' group by d.id"));
+            }
+        }
     }
 }
