@@ -96,7 +96,7 @@ namespace ABServer
 
             #region Warehouses and dispatch-from addresses
             m_ListGetSubQuery.Add(GetQuerySubType.Display_Warehouse, new Query(
-                "select W.*, (select p.name from mst_party p where p.id = W.party_id) as party_name, (select s.name from mst_state s where s.id = W.state_id) as state_name from mst_warehouse W where W.enterprise_id = @0 and W.company_id = @1 and W.id = @2"));
+                "select W.*, (select p.name from mst_party p where p.id = W.party_id) as party_name, (select s.name from mst_state s where s.id = W.state_id) as state_name, (select c.name from mst_city c where c.id = W.city_id) as city_name from mst_warehouse W where W.enterprise_id = @0 and W.company_id = @1 and W.id = @2"));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_Warehouse, new Query(
                 "select id, code, name, type, (select p.name from mst_party p where p.id = mst_warehouse.party_id) as party_name, " +
                 " (select l.name from mst_location l where l.id = mst_warehouse.branch_id) as branch_name, address, phone, is_default, inactive, updated_at " +

@@ -867,7 +867,7 @@ namespace ABGeneral
         Contact = 2187,
         CustomerCareTicketStatus = TICKET_STATUS,
         FixedAssetAttribute = 2189,
-        ITEM_MASTER = 2190,
+        ITEM_MASTER = Item, // the item master by the name the import columns (GetCalveRiaColumn) and merge take
         ItemAttribute = 2191,
         ItemMasterAttribute = 2192,
         ItemSpecificationTemplate = 2193,

@@ -2,6 +2,7 @@
 -- stock, bill, TDS and tender postings. Loaded after company.sql (et_transaction_master is there).
 
 -- Invoices of every kind (SaveEtInvoice; a POS sale keeps its record fields here too: the counter and POS customer are read as pos_counter_id and pos_customer_id).
+-- No amount column: the invoice exports (FABExportService) read each line's amount after i.*, which a column of that name here would stand before.
 CREATE TABLE tr_invoice (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime, enterprise_id char(36), company_id char(36), branch_id char(36), warehouse_id char(36),
   vtype int DEFAULT 0, category_id char(36), party_id char(36), party_email varchar(100), salesman_id char(36), prefix varchar(100), num int DEFAULT 0,
@@ -32,7 +33,7 @@ CREATE TABLE tr_invoice (
   insurance decimal(20,6) DEFAULT 0, loading decimal(20,6) DEFAULT 0, pur_bank_charges decimal(20,6) DEFAULT 0,
   pur_documentation decimal(20,6) DEFAULT 0, pur_handling decimal(20,6) DEFAULT 0, shipping_company_address varchar(250), document_status int DEFAULT 0,
   counter_id char(36), coupon varchar(100), delivery_type int DEFAULT 0, pos_party_id char(36), pos_party_gst_no varchar(100),
-  amount decimal(20,6) DEFAULT 0, user_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, invoice_number varchar(50),
+  user_id char(36), cancel_flag int DEFAULT 0, sync_state int DEFAULT 0, invoice_number varchar(50),
   cbms_flag int DEFAULT 0, to_location_id char(36), to_party_id char(36), to_warehouse_id char(36), bill_id char(36),
   cess_amount decimal(20,6) DEFAULT 0, e_comm_party_gst varchar(20), gsp_id char(36), item_description varchar(250),
   item_promo_total decimal(20,6) DEFAULT 0, port_state_id char(36), state_cess_amount decimal(20,6) DEFAULT 0,

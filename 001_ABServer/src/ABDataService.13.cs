@@ -380,9 +380,6 @@ namespace ABServer
     					dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete From " + "mst_warehouse where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id = '" + from_master_id + "'; ")));
                         break;
-                    // ITEM_MASTER and ITEM share one block. Validation above, however, runs only
-                    // for ITEM.
-                    case ABGeneral.AbMenuMaster.ITEM_MASTER:
                     case ABGeneral.AbMenuMaster.ITEM:
                         {
                             // Every table in this list has a column named item_id, and all

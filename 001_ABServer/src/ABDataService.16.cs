@@ -145,10 +145,11 @@ namespace ABServer
                 warehouse_information.address = new ABAddressInfo();
                 warehouse_information.address.address = ABConvert.ToString(dr["address"]);
                 warehouse_information.address.country = ABConvert.ToString(dr["country"]);
-                // State and city are sent back as their ids (strings), the state with its name.
+                // State and city are sent back as their ids (strings), each with its name.
                 warehouse_information.address.state = ABConvert.ToGuid(dr["state_id"]).ToString();
                 warehouse_information.address.state_name = ABConvert.ToString(dr["state_name"]);
                 warehouse_information.address.city = ABConvert.ToGuid(dr["city_id"]).ToString();
+                warehouse_information.address.city_name = ABConvert.ToString(dr["city_name"]);
                 warehouse_information.address.pin = ABConvert.ToString(dr["pin"]);
                 warehouse_information.address.phone = ABConvert.ToString(dr["phone"]);
                 warehouse_information.address.email = ABConvert.ToString(dr["email"]);

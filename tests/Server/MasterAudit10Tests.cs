@@ -1,5 +1,8 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Xml.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -39,6 +42,16 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", item);
             return id;
         }
+
+        private string Customer(string name)
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject
+                { ["id"] = id, ["name"] = name, ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["country"] = "IN" } });
+            return id;
+        }
+
+        private static readonly XNamespace Sheet = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
 
         private static JObject Change(string id, params string[] fields)
         {
@@ -233,6 +246,71 @@ namespace Tests.Server
             JArray listed = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemGroupWithImage?new_id="));
             Assert.Contains(listed, g => (string)g["ID"] == group);
             Assert.DoesNotContain(listed, g => (string)g["ID"] == assets);
+        }
+
+        [Fact]
+        public void A_sales_invoice_is_exported_with_each_lines_amount()
+        {
+            string item = Item(new JObject { ["type"] = (int)AbItemType.Service }), today = DateTime.Today.ToString("yyyy-MM-dd"),
+                ledger = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1");
+            Func<int, JObject> line = amount => new JObject { ["id"] = NewId(), ["qty"] = 1, ["rate"] = amount, ["amount"] = amount, ["taxable"] = amount,
+                ["item"] = new JObject { ["id"] = item }, ["posting_gl"] = new JObject { ["id"] = ledger } };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["vdate"] = today, ["party"] = new JObject { ["id"] = Customer("Linen " + item.Substring(0, 6)) },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 1000, ["bill_value"] = 1000, ["bill_amount"] = 1000 },
+                ["item_detail"] = new JArray(line(620), line(380)),
+            });
+            JObject answer = company.Call("ABImportService", "ExportVoucherToExcel?master_type=Invoice&from_date=" + today + "&to_date=" + today);
+            CompanyFixture.Ok(answer);
+            using (var zip = new ZipArchive(new MemoryStream(answer["DocumentFile"].Select(b => (byte)b).ToArray())))
+            {
+                // A row's cells by their column letters (an empty cell is left out).
+                var rows = XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).Descendants(Sheet + "row")
+                    .Select(r => r.Elements(Sheet + "c").ToDictionary(c => ((string)c.Attribute("r")).TrimEnd("0123456789".ToCharArray()), c => c.Value)).ToList();
+                string name = rows[0].Single(c => c.Value == "detail_item").Key, amount = rows[0].Single(c => c.Value == "detail_amount").Key;
+                Assert.Equal(new[] { "380.000000", "620.000000" }, rows.Where(r => r.TryGetValue(name, out string v) && v == "Cream " + item.Substring(0, 6)).Select(r => r[amount]).OrderBy(a => a));
+            }
+        }
+
+        [Fact]
+        public void An_item_import_mapping_saved_is_shown()
+        {
+            string format = NewId();
+            company.CallOk("ABImportService", "Save_ExcelColumnMapping?vtype=Item&format_id=" + format + "&format_name=Shop&enterprise_specific=false",
+                new JArray(new JObject { ["ab_col_name"] = "name", ["excel_col_name"] = "B" }, new JObject { ["ab_col_name"] = "sales_rate", ["default_value"] = "50" }));
+            JArray shown = JArray.Parse(company.CallOk("ABImportService", "Display_ExcelColumnMapping?vtype=Item&format_id=" + format));
+            Assert.Equal(new[] { "B", "50" }, new[] { (string)shown.Single(c => (string)c["ab_col_name"] == "name")["excel_col_name"],
+                (string)shown.Single(c => (string)c["ab_col_name"] == "sales_rate")["default_value"] });
+        }
+
+        [Fact]
+        public void A_sales_invoice_filled_in_on_its_import_format_is_imported()
+        {
+            string item = Item(new JObject { ["type"] = (int)AbItemType.Service,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
+            Customer("Weaver " + item.Substring(0, 6));
+            JObject row = new JObject();
+            foreach (string document in new[] { "PurchaseInvoice", "CreditNote", "SalesInvoice" })
+                using (var zip = new ZipArchive(new MemoryStream(Convert.FromBase64String((string)JToken.Parse(company.CallOk("ABImportService", "DownloadExcelImportFormat?master_type=" + document + "&format="))))))
+                    row = new JObject(XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).Descendants(Sheet + "t").Select(t => new JProperty(t.Value, "")));
+            row.Merge(new JObject { ["vno"] = "W" + item.Substring(0, 6), ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Weaver " + item.Substring(0, 6),
+                ["detail_item"] = "Cream " + item.Substring(0, 6), ["detail_qty"] = "2", ["detail_rate"] = "310", ["detail_amount"] = "620", ["detail_posting_gl"] = "Sales" });
+            JObject answer = company.Call("ABImportService", "Import_Transaction?vtype=SalesInvoice&format=&from_date=&to_date=", new JValue(new JArray(row).ToString()));
+            Assert.Equal("Sales Invoice Import Result: Success 1", (string)answer["Message"]);
+            Assert.Equal("620.000000", company.Scalar("select amount from tr_invoice_detail where company_id = @c and item_id = '" + item + "'"));
+        }
+
+        [Fact]
+        public void A_warehouse_is_shown_with_its_city_name()
+        {
+            string state = company.Scalar("select id from mst_state where company_id = @c and name = 'Maharashtra' limit 1"), city = NewId(), warehouse = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_City?is_new_mode=true", new JObject { ["id"] = city, ["name"] = "Aurangabad " + city.Substring(0, 4), ["parent"] = state });
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject
+                { ["id"] = warehouse, ["name"] = "Waluj " + warehouse.Substring(0, 4), ["address"] = new JObject { ["country"] = "IN", ["state"] = state, ["city"] = city } });
+            Assert.Equal("Aurangabad " + city.Substring(0, 4), (string)Shown("Display_Warehouse?warehouse_id=" + warehouse)["address"]["city_name"]);
         }
     }
 }
