@@ -44,7 +44,7 @@ namespace ABServer
             string ledger_join = " from et_transaction_master tm left outer join mst_ledger l on l.id = tm.gl_id left outer join mst_ledger_group g on g.id = l.under_ledger_group_id ";
             string month = " date_format(tm.vdate, '%Y-%m') ";
             string sign = " (case when tm.debit_credit = " + AbDebitCredit.Debit.GetHashCode() + " then tm.amount else -tm.amount end) ";
-            string invoice_where = " i.company_id = @1 and i.vdate >= @2 and i.vdate <= @3 " + string.Format(branch, "i") + string.Format(parties, "i");
+            string invoice_where = " i.company_id = @1 and i.vdate >= @2 and i.vdate <= @3 and ifnull(i.document_status, 0) <> " + AbDocumentStatus.Cancelled.GetHashCode() + string.Format(branch, "i") + string.Format(parties, "i");
 
             switch (widget_type)
             {

@@ -46,7 +46,8 @@ namespace ABGeneral
         pur_expense_bill = 22,
         return_note = 23,
         MaterialReceipt = 24,
-        POS = 25,
+        // The POS bill: the SAP posting of POS bills (FABSAPIntegration.5.cs) and the dashboard's sales name it POS.
+        POS = POSInvoice,
         Purchase_Cash = 26,
         Purchase_Cheque = 27,
         Purchase_Retainer = 28,
@@ -132,7 +133,8 @@ namespace ABGeneral
         ProductionFloorIssue = 108,
         ReceivedForJobWork = 109,
         SalaryReview = 110,
-        Sales_Bill = 111,
+        // The sale saved through SaveUpdate_SalesInvoice: the dashboard's sales and the sales module's vtypes name it Sales_Bill beside SalesInvoice.
+        Sales_Bill = Sales,
         TransferJournalVoucher = 112,
         UTargetSchemeTemplateEntry_Sales = 113,
         accounts_branch_transfer = 114,
@@ -572,7 +574,8 @@ namespace ABGeneral
         rac_humidity = 548,
         rac_peeling = 549,
         rac_plan = 550,
-        sales_cash = 551,
+        // The cash sale, as the Sales_Item register names it (purchase_cash is Purchase_Cash likewise).
+        sales_cash = Invoice_Cash,
         svPOSOrder = 552,
         tr_asset_to_inventory = 553,
         tr_boq = 554,

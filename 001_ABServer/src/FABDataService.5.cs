@@ -1095,6 +1095,7 @@ namespace ABServer
                                 " ) as B "
                                 );
                         }
+                        ds = null;
                         figuretype = FigureType.BaseCurrency;
                         #endregion
                         break;

@@ -21,27 +21,31 @@ namespace Tests.Server
             this.company = company;
         }
 
+        /// <summary>This month's row of a widget of invoices (no bills when it has none).</summary>
+        private JToken Month(AbDashboardWidgetType widget) => JArray.Parse((string)JObject.Parse(company.CallOk("ABDataService", "GetDashboardWidgetDataNew?widget_type=" + widget,
+            new JObject { ["Refresh"] = true }))["Data"]).SingleOrDefault(r => (string)r["month"] == DateTime.Today.ToString("yyyy-MM")) ?? new JObject { ["bills"] = 0, ["amount"] = 0 };
+
+        /// <summary>Key figures read afresh, their values as numbers (1.7 K is 1700).</summary>
+        private double[] Figures(params AbDashboardKeyFigures[] figures) => JArray.Parse(company.CallOk("ABDataService", "GetDashboardKeyFiguresDataList?type_list="
+            + Uri.EscapeDataString("[" + string.Join(",", figures.Select(f => (int)f)) + "]"), new JObject { ["Refresh"] = true })).Select(f =>
+            {
+                Match m = Regex.Match((string)f["Value"], @"^(-?[\d.]+)\s*(K|L|Cr|M|B)?$");
+                return double.Parse(m.Groups[1].Value) * new[] { 1.0, 1e3, 1e5, 1e7, 1e6, 1e9 }[Array.IndexOf(new[] { "", "K", "L", "Cr", "M", "B" }, m.Groups[2].Value)];
+            }).ToArray();
+
         [Fact]
         public void The_bills_widget_counts_a_new_sales_invoice_in_its_month()
         {
-            Func<JToken> month = () => JArray.Parse((string)JObject.Parse(company.CallOk("ABDataService", "GetDashboardWidgetDataNew?widget_type=" + AbDashboardWidgetType.ReportBills,
-                new JObject { ["Refresh"] = true }))["Data"]).SingleOrDefault(r => (string)r["month"] == DateTime.Today.ToString("yyyy-MM")) ?? new JObject { ["bills"] = 0, ["amount"] = 0 };
-            JToken before = month();
+            JToken before = Month(AbDashboardWidgetType.ReportBills);
             JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
-            JToken after = month();
+            JToken after = Month(AbDashboardWidgetType.ReportBills);
             Assert.Equal(new[] { 1.0, 11200.0 }, new[] { (double)after["bills"] - (double)before["bills"], Math.Round((double)after["amount"] - (double)before["amount"], 2) });
         }
 
         [Fact]
         public void The_HR_cost_figures_add_an_employee_s_CTC_to_the_salaried_or_the_wage_earners()
         {
-            AbDashboardKeyFigures[] figures = { AbDashboardKeyFigures.CurrentManPowerCost, AbDashboardKeyFigures.CurrentManPowerSalary, AbDashboardKeyFigures.CurrentManPowerWages };
-            string list = Uri.EscapeDataString("[" + string.Join(",", figures.Select(f => (int)f)) + "]");
-            Func<double[]> read = () => JArray.Parse(company.CallOk("ABDataService", "GetDashboardKeyFiguresDataList?type_list=" + list, new JObject { ["Refresh"] = true })).Select(f =>
-            {
-                Match m = Regex.Match((string)f["Value"], @"^(-?[\d.]+)\s*(K|L|Cr|M|B)?$");
-                return double.Parse(m.Groups[1].Value) * new[] { 1.0, 1e3, 1e5, 1e7, 1e6, 1e9 }[Array.IndexOf(new[] { "", "K", "L", "Cr", "M", "B" }, m.Groups[2].Value)];
-            }).ToArray();
+            Func<double[]> read = () => Figures(AbDashboardKeyFigures.CurrentManPowerCost, AbDashboardKeyFigures.CurrentManPowerSalary, AbDashboardKeyFigures.CurrentManPowerWages);
             double[] before = read();
             string code = "D" + DateTime.Now.ToString("HHmmssff");
             string rows = new JArray(
@@ -51,6 +55,36 @@ namespace Tests.Server
             Assert.True((string)answer["IDValue"] == "2", answer.ToString());
             double[] after = read();
             Assert.All(new[] { 1000000.0, 700000.0, 300000.0 }.Select((d, i) => after[i] - before[i] - d), diff => Assert.InRange(diff, -1000, 1000));
+        }
+
+        [Fact]
+        public void A_cancelled_sale_leaves_the_sales_widgets()
+        {
+            JToken before = Month(AbDashboardWidgetType.Invoice_Sales);
+            string sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"))[0];
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=SalesInvoice&voucher_id=" + sale + "&voucher_no=&remark=wrong");
+            JToken after = Month(AbDashboardWidgetType.Invoice_Sales);
+            Assert.Equal(new[] { (double)before["bills"], (double)before["amount"] }, new[] { (double)after["bills"], (double)after["amount"] });
+            string item = company.Scalar("select i.name from tr_invoice_detail d inner join mst_item i on i.id = d.item_id where d.vid = '" + sale + "'");
+            Assert.DoesNotContain(item, company.CallOk("ABDataService", "GetDashboardWidgetDataNew?widget_type=" + AbDashboardWidgetType.Top6ItemSold, new JObject { ["Refresh"] = true }));
+        }
+
+        [Fact]
+        public void The_sales_count_takes_a_bill_of_the_sales_interface_and_a_POS_bill()
+        {
+            double before = Figures(AbDashboardKeyFigures.sales_cnt_ytd)[0];
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            JObject bill = JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Counted buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), location, 2, 700,
+                DateTime.Today.ToString("yyyy-MM-dd"));
+            JToken line = bill["item_detail"][0];
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = line["item"]["id"] = Guid.NewGuid().ToString(), ["type"] = (int)AbItemType.Service,
+                ["name"] = "Counted service " + DateTime.Now.Ticks, ["stock_unit_id"] = line["unit"]["id"], ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            line["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") };
+            company.CallOk("ABDataService", "SaveUpdate_SalesInvoice?is_new_mode=true", bill);
+            bill["id"] = Guid.NewGuid().ToString(); line["id"] = Guid.NewGuid().ToString();
+            bill["counter"] = new JObject { ["id"] = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1") };
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
+            Assert.Equal(before + 2, Figures(AbDashboardKeyFigures.sales_cnt_ytd)[0]);
         }
     }
 }
