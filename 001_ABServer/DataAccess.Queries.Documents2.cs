@@ -263,22 +263,22 @@ namespace ABServer
                 " where p.enterprise_id = @0 and p.company_id = @1 and p.party_id = @2 and date(p.vdate) between date(@3) and date(@4) and ifnull(p.tds_lc, 0) <> 0 " +
                 " and ifnull(p.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " order by p.vdate, p.vno, b.bill_date"));
             // The balance (debit less credit) of the profit and loss ledgers up to @2, by branch and
-            // by branch and ledger: what the closing vouchers carry to capital.
+            // by branch and ledger (approved postings, as the reports count them): what the closing vouchers carry to capital.
             string pl_postings = " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.enterprise_id = @0 and t.company_id = @1 " +
-                " and date(t.vdate) <= date(@2) and ifnull(t.cancel_flag, 0) = 0 and l.main_parent_code in ('30000000', '40000000') ";
+                " and date(t.vdate) <= date(@2) and ifnull(t.cancel_flag, 0) = 0 " + Approved("t") + " and l.main_parent_code in ('30000000', '40000000') ";
             const string balance = "sum(case when t.debit_credit = 0 then t.amount else -t.amount end)";
             m_ListGetSubQuery.Add(GetQuerySubType.GetLedgerBalanceSummary_ForClosing, new Query(
                 "select t.branch_id, " + balance + " as balance" + pl_postings + " group by t.branch_id having round(" + balance + ", 2) <> 0"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetLedgerBalanceDetail_ForClosing, new Query(
                 "select t.branch_id, t.gl_id, t.sl_id, " + balance + " as balance" + pl_postings + " group by t.branch_id, t.gl_id, t.sl_id having round(" + balance + ", 2) <> 0 " +
                 " order by t.branch_id"));
-            // GST to set off up to a month end (@2), leaving out the set-off being entered (@3) and
+            // GST to set off up to a month end (@2), of approved postings, leaving out the set-off being entered (@3) and
             // with @6 the branches of the GST number: input credit by tax (debit balances of the
             // input ledgers of the tax codes), tax payable (credit balances of the output and
             // reverse charge ledgers) and the GST balance ledger (@5) carried forward.
             System.Func<string, string> gst = ledger => "ifnull((select sum(case when debit_credit = 0 then amount else -amount end) from et_transaction_master " +
                 " where enterprise_id = @0 and company_id = @1 and date(vdate) <= date(@2) and ifnull(vid, '') <> ifnull(@3, '') and ifnull(cancel_flag, 0) = 0 " +
-                " and gl_id in (" + ledger + ") @6), 0)";
+                Approved("et_transaction_master") + " and gl_id in (" + ledger + ") @6), 0)";
             System.Func<string, string> codes = column => "select x." + column + " from mst_tax_code x where x.company_id = @1 and x." + column + " is not null";
             m_ListGetSubQuery.Add(GetQuerySubType.GetGSTAdjustmentBalance, new Query(
                 "select " + gst(codes("input_igst_ledger_id")) + " as available_integrated_tax, " + gst(codes("input_central_gst_ledger_id")) + " as available_central_tax, " +

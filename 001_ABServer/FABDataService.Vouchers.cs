@@ -207,6 +207,17 @@ namespace ABServer
         #region Party payment
 
         /// <summary>
+        /// What reaches (or leaves) the cash/bank ledger of a party payment whose party stands on side: the
+        /// total less discount and TDS plus interest, and the bank charges, the payer's cost, off a
+        /// receipt and on top of a payment.
+        /// </summary>
+        internal static double NetBankReceipt(AbIPartyPayment info, AbDebitCredit side)
+        {
+            double net = info.total_fc - info.cash_discount_fc - info.tds_fc + info.delay_interest_fc;
+            return Math.Round(side == AbDebitCredit.Debit ? net + info.bank_charges_fc : net - info.bank_charges_fc, 2);
+        }
+
+        /// <summary>
         /// Which side the party of a payment stands on: a receipt from a customer credits the
         /// party, a payment to a vendor debits it. The bills it settles tell (their opposite
         /// side); without bills the party's kind does.
@@ -225,9 +236,10 @@ namespace ABServer
         /// A receipt from or payment to a party through a cash or bank ledger, settling the
         /// party's bills it names (no more than each bill has outstanding) and leaving the rest
         /// on account. The figures must agree: the total is the bills settled plus the amount on
-        /// account, and the net received is the total less discount, TDS and bank charges plus
-        /// interest. SaveEtPartyPayment: the voucher head, party_id, cash_bank_gl_id,
-        /// currency_code, conv_rate, total_fc, total_lc, cash_discount_fc, cash_discount_lc,
+        /// account, the net received is the total less discount and TDS plus interest, and the
+        /// bank takes it less the bank charges of a receipt or plus those of a payment.
+        /// SaveEtPartyPayment: the voucher head, party_id, cash_bank_gl_id, currency_code,
+        /// conv_rate, total_fc, total_lc, cash_discount_fc, cash_discount_lc,
         /// bank_charges_fc, bank_charges_lc, delay_interest_fc, delay_interest_lc, tds_fc, tds_lc,
         /// on_account_fc, on_account_lc, net_receipt_fc, net_receipt_lc, net_bank_receipt_fc,
         /// net_bank_receipt_lc, total_receipt_fc, total_receipt_lc, fluctuation, cheque_no,
@@ -266,8 +278,9 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Bills adjusted " + Math.Round(settled, 2) + " and on account " + Math.Round(info.on_account_fc, 2) + " do not make the total " + Math.Round(info.total_fc, 2));
             }
             double net = info.total_fc - info.cash_discount_fc - info.tds_fc + info.delay_interest_fc;
+            AbDebitCredit side = GetPartyPaymentSide(apiData, info);
             if (info.net_receipt_fc == 0) info.net_receipt_fc = Math.Round(net, 2);
-            if (info.net_bank_receipt_fc == 0) info.net_bank_receipt_fc = Math.Round(net - info.bank_charges_fc, 2);
+            if (info.net_bank_receipt_fc == 0) info.net_bank_receipt_fc = NetBankReceipt(info, side);
             if (info.total_receipt_fc == 0) info.total_receipt_fc = info.net_receipt_fc;
             Func<double, double, double> lc = (fc, given) => given != 0 ? given : Math.Round(fc * conv, 2);
             info.total_lc = lc(info.total_fc, info.total_lc);
@@ -313,7 +326,6 @@ namespace ABServer
             if (ret.ReturnCode != APIReturnCode.Success) return ret;
 
             if (!is_new_mode) QueueDetailDelete(apiData, SetQuerySubType.DeletePartyPaymentReceiptBillOS, info.id, lstSetData);
-            AbDebitCredit side = GetPartyPaymentSide(apiData, info);
             Func<AbIIDValue, string> id = v => v == null ? "" : v.id;
             List<QueryParamML> head = VoucherHeadParams(apiData, VType, info.id, info.location.id, info.category.id, info.voucher_number, info.vdate, info.remark, approval_status);
             head.AddRange(new[] {

@@ -231,10 +231,11 @@ namespace ABServer
 
         /// <summary>
         /// A receipt from or payment to a party: the party for the total (on the side the payment
-        /// takes, GetPartyPaymentSide), the cash/bank ledger for what reached it, and on the cash/bank
-        /// side the discount (the setup's scheme ledger of the side), the TDS (its ledger) and the
-        /// bank charges (the setup's bank charges ledger); interest charged (the setup's interest
-        /// ledger) goes to the party's side.
+        /// takes, GetPartyPaymentSide), the cash/bank ledger for what reached it (worked out as the
+        /// save does where the form left it out), and on the cash/bank side the discount (the
+        /// setup's scheme ledger of the side) and the TDS (its ledger); the bank charges (the
+        /// setup's bank charges ledger) are a debit, the payer's cost; interest charged (the
+        /// setup's interest ledger) goes to the party's side.
         /// </summary>
         private static ABServiceRetObject PartyPaymentPosting(APIExtendedData apiData, AbIPartyPayment info, AbIIDValue party_gl, List<AbIFinancialPosting> lstPosting)
         {
@@ -249,10 +250,10 @@ namespace ABServer
             AbIIDValue discount_gl = finance == null ? new AbIIDValue() : finance.GetDefaultLedger(side == AbDebitCredit.Credit ? ABDefaultLedger.SaleScheme : ABDefaultLedger.PurchaseScheme);
             var lines = new[] {
                 Tuple.Create(party_gl, info.total_fc, side, info.party.id, "party"),
-                Tuple.Create(info.cash_bank, info.net_bank_receipt_fc, other, "", "cash/bank"),
+                Tuple.Create(info.cash_bank, info.net_bank_receipt_fc != 0 ? info.net_bank_receipt_fc : FABDataService.NetBankReceipt(info, side), other, "", "cash/bank"),
                 Tuple.Create(discount_gl, info.cash_discount_fc, other, "", "cash discount"),
                 Tuple.Create(info.tds_info.ledger ?? new AbIIDValue(), info.tds_fc, other, "", "TDS"),
-                Tuple.Create(finance == null ? new AbIIDValue() : finance.GetDefaultLedger(ABDefaultLedger.BankCharges), info.bank_charges_fc, other, "", "bank charges"),
+                Tuple.Create(finance == null ? new AbIIDValue() : finance.GetDefaultLedger(ABDefaultLedger.BankCharges), info.bank_charges_fc, AbDebitCredit.Debit, "", "bank charges"),
                 Tuple.Create(finance == null ? new AbIIDValue() : finance.GetDefaultLedger(ABDefaultLedger.Interest), info.delay_interest_fc, side, "", "interest") };
             foreach (var line in lines.Where(l => Math.Round(l.Item2, 2) != 0))
             {

@@ -319,7 +319,7 @@ namespace ABGeneral
         FormDeliverySalesReturn = 293,
         FormDismantlingJobcardMaterial = 294,
         FormEstimateSales = Estimate,
-        FormGSTADJv = 296,
+        FormGSTADJv = INT_GST_ADJUSTMENT_VOUCHER, // the edit list of the set-offs, which are saved under INT_GST_ADJUSTMENT_VOUCHER
         FormGSTITCReverse = VOU_ITC_REVERSAL, // the edit list of the reversals, which are saved under VOU_ITC_REVERSAL
         FormInvoiceArrival = 298,
         FormInvoiceImport = 299,
@@ -598,7 +598,7 @@ namespace ABGeneral
         tr_itc_adjustment = 571,
         tr_job_order_inward = 572,
         tr_job_order_outward = 573,
-        tr_journal = 574,
+        tr_journal = ACC_JOURNAL, // the table of the journals, which are saved under ACC_JOURNAL
         tr_journal_voucher = 575,
         tr_leave_adjustment = 576,
         tr_leave_application = 577,

@@ -226,11 +226,12 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InputValidationError, "Invalid Input : payment_voucher");
             }
             payment_voucher.SetDefaultValuesAndCleanData();
-            // The local-currency total of the lines is passed to transaction validation.
+            // The voucher's total, its debit lines in local currency (the credit lines balance
+            // them), is passed to transaction validation.
             double totalLC = 0;
             foreach (AbLedgerDetail ld in payment_voucher.ledger_detail)
             {
-                totalLC += ld.amount_lc;
+                if (IsDebit(ld.debit_credit)) totalLC += ld.amount_lc;
             }
             List<SetDataInfo> lst_queries = new List<SetDataInfo>();
 

@@ -215,6 +215,109 @@ namespace Tests.Server
             Assert.Equal("0 50|0 80|1 30", string.Join("|", bills.Select(b => (int)b["debit_credit"] + " " + (double)b["outstanding_amount_lc"]).OrderBy(b => b)));
         }
 
+        [Fact]
+        public void Journal_approved_or_rejected_by_its_approver_marks_its_postings()
+        {
+            string approved = DecidedJournal(Ledger("Bank Charges"), 5450, ABGeneral.AbApprovalStatus.Approved), rejected = DecidedJournal(Ledger("Bank Charges"), 5200, ABGeneral.AbApprovalStatus.REJECTED);
+            Func<string, string> status = vid => company.Scalar("select group_concat(distinct approval_status) from et_transaction_master where vid = '" + vid + "'");
+            Assert.Equal("1 3", status(approved) + " " + status(rejected));
+        }
+
+        [Fact]
+        public void Vendor_payment_pays_its_bank_charges_and_a_receipt_s_preview_nets_them_as_its_save()
+        {
+            string vendor = JobDocuments.Party(company, "Vendor", "Vendor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), payment = Guid.NewGuid().ToString();
+            Func<string, double, JObject> body = (party, total) => new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["party"] = new JObject { ["id"] = party }, ["cash_bank"] = new JObject { ["id"] = Ledger("Cash") }, ["location"] = new JObject { ["id"] = Location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = total, ["payment_detail"] = new JArray(),
+            };
+            JObject paid = body(vendor, 2500.0);
+            paid["id"] = payment; paid["bank_charges_fc"] = 25.0; paid["delay_interest_fc"] = 40.0;
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Payment&is_new_mode=true", paid);
+            Assert.Equal("Bank Charges 0 25|Cash 1 2565|Interest Received 0 40|party 0 2500", company.Scalar("select group_concat(concat(if(t.party_id is null, l.name, 'party'), ' ', t.debit_credit, ' ', "
+                + " round(t.amount)) order by if(t.party_id is null, l.name, 'party') separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + payment + "'"));
+
+            JObject received = body(JobDocuments.Party(company, "Customer", "Customer " + payment.Substring(0, 6), "", "27"), 500.0);
+            received["bank_charges_fc"] = 10.0;
+            JArray shown = JArray.Parse(company.CallOk("ABDataService", "ShowFinancialPosting?VType=Receipt", received));
+            Assert.Equal(490.0, (double)shown.Single(p => (string)p["gl"]["id"] == Ledger("Cash"))["amount"]);
+        }
+
+        [Fact]
+        public void GST_set_off_is_listed_for_editing()
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_GSTAdjustmentVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["month"] = DateTime.Today.Month, ["year"] = DateTime.Today.Year, ["gstn_no"] = "", ["narration"] = "set off",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["central_tax"] = new JObject { ["itc_central_tax"] = 5.0 }, ["state_tax"] = new JObject(),
+                ["integrated_tax"] = new JObject(), ["cess"] = new JObject(),
+            });
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject
+            {
+                ["master_type"] = (int)ABGeneral.AbMenuMaster.FormGSTADJv, ["branch_id"] = Location, ["from_date"] = today, ["to_date"] = today, ["master_id"] = "", ["document_status"] = 0,
+            }));
+            Assert.Equal((int)ABGeneral.AbMenuMaster.INT_GST_ADJUSTMENT_VOUCHER, (int)listed.Single(r => (string)r["id"] == id)["vtype"]);
+        }
+
+        [Fact]
+        public void Rejected_journal_is_left_out_of_the_input_credit_to_set_off()
+        {
+            Func<double> available = () => (double)JArray.Parse(company.CallOk("ABDataService", "GetGSTAdjustmentBalance?month=" + DateTime.Today.Month + "&year=" + DateTime.Today.Year
+                + "&vid=&vdate=" + today + "&gstn_no="))[0]["available_central_tax"];
+            double before = available();
+            DecidedJournal(Ledger("CGST Input"), 5200, ABGeneral.AbApprovalStatus.REJECTED);
+            Assert.Equal(before, available(), 2);
+        }
+
+        [Fact]
+        public void Payment_voucher_is_found_at_its_amount()
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "upkeep", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                ["ledger_detail"] = new JArray(Line(Ledger("Bank Charges"), 0, 2000), Line(Ledger("Cash"), 1, 2000)),
+            });
+            JArray found = JArray.Parse(company.CallOk("ABDataService", "SearchVoucher", new JObject
+            {
+                ["search_value"] = company.Scalar("select vno from tr_cash_bank where id = '" + id + "'"), ["voucher_type"] = (int)ABGeneral.AbMenuMaster.Payment, ["date_from"] = today, ["date_to"] = today,
+            }));
+            Assert.Equal(2000.0, (double)found.Single(r => (string)r["vid"] == id)["amount"]);
+        }
+
+        /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
+        private string DecidedJournal(string ledger, double amount, ABGeneral.AbApprovalStatus decision)
+        {
+            string approver = Guid.NewGuid().ToString(), id = Guid.NewGuid().ToString();
+            Func<ABGeneral.ABApprovalRequiredAt, string, JObject> setup = (at, user) => new JObject
+            {
+                ["vtype"] = (int)ABGeneral.AbMenuMaster.ACC_JOURNAL, ["approval_required_at"] = (int)at, ["auto_approval_amount_limit"] = 5000, ["users_at_level_1"] = new JArray(user),
+                ["users_at_level_2"] = new JArray(""), ["skip_vouchers"] = "", ["work_flow_id"] = "",
+            };
+            company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", setup(ABGeneral.ABApprovalRequiredAt.SingleLevel, approver));
+            try
+            {
+                company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", new JObject
+                {
+                    ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "upkeep", ["voucher_number"] = new JObject(), ["common_property"] = new JObject(),
+                    ["category"] = new JObject(), ["ledger_detail"] = new JArray(Line(ledger, 0, amount), Line(Ledger("Cash"), 1, amount)),
+                });
+                JToken waiting = JArray.Parse(company.CallOk("ABDataService", "GetPendingVoucherForApproval?user_id=" + approver + "&pending_type=1")).Single(r => (string)r["vid"] == id);
+                company.CallOk("ABDataService", "SaveVoucherApproval", new JArray(new JObject
+                {
+                    ["vtype"] = (int)ABGeneral.AbMenuMaster.ACC_JOURNAL, ["vid"] = id, ["auth_id"] = waiting["auth_id"], ["current_level"] = 1, ["status"] = (int)decision, ["vdate"] = today,
+                }));
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", setup(ABGeneral.ABApprovalRequiredAt.NoApproval, ""));
+            }
+            return id;
+        }
+
         private static JObject Line(string ledger, int debit_credit, double amount)
         {
             return new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = ledger }, ["party"] = new JObject(), ["debit_credit"] = debit_credit, ["amount_fc"] = amount, ["amount_lc"] = amount };
