@@ -273,10 +273,10 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_ItemGroup, new Query(
                 "select G.*, P.name as parent_name, (select count(*) from mst_item_group c where c.parent_id = G.id) + (select count(*) from mst_item i where i.group_id = G.id) as child_count " +
                 " from mst_item_group G left outer join mst_item_group P on P.id = G.parent_id where G.enterprise_id = @0 and G.company_id in (@3) and G.id = @2"));
-            // Short lists: @2 the group asked for, @4 the inactive condition, @5 the companies (with images: @3 the menu).
+            // Short lists: @2 the group asked for, @3 the menu, @4 the inactive condition, @5 the companies.
             m_ListGetSubQuery.Add(GetQuerySubType.fltItemGroup, new Query(
                 "select G.id as ID, G.name, G.code, G.parent_id, P.name as parent_name, G.type, G.item_mode, G.stock_unit_id, G.gst_classification_id, G.inactive " +
-                " from mst_item_group G left outer join mst_item_group P on P.id = G.parent_id where G.enterprise_id = @0 and G.company_id in (@5) @2 @4 order by G.name"));
+                " from mst_item_group G left outer join mst_item_group P on P.id = G.parent_id where G.enterprise_id = @0 and G.company_id in (@5) and G.master_type = @3 @2 @4 order by G.name"));
             m_ListGetSubQuery.Add(GetQuerySubType.fltItemGroupWithImage, new Query(
                 "select G.id as ID, G.name, G.code, G.parent_id, G.inactive, '' as url, (select c.code from enterprise.ent_company c where c.id = G.company_id) as company_code " +
                 " from mst_item_group G where G.enterprise_id = @0 and G.company_id in (@5) and G.master_type = @3 @2 @4 order by G.name"));

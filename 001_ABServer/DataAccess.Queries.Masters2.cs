@@ -285,13 +285,13 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemBrandStatus, new Query(
                 "select b.id, b.name, b.code, ifnull(b.out_of_stock, 0) as status from mst_brand b where b.enterprise_id = @0 and b.company_id in (@company_ids) @2 order by b.name"));
 
-            // POS: an item by its code or barcode, groups by a text in their name or code.
+            // POS: an item by its code or barcode, item groups by a text in their name or code.
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemInfoByCode, new Query(
                 "select i.id, i.name, i.code, i.barcode, i.group_id, G.name as group_name, i.stock_unit_id, U.name as unit_name, i.sales_rate, i.mrp, i.gst_classification_id " +
                 " from mst_item i left outer join mst_item_group G on G.id = i.group_id left outer join mst_item_unit U on U.id = i.stock_unit_id " +
                 " where i.enterprise_id = @0 and i.company_id in (@company_ids) and (i.code = @2 or i.barcode = @2) and ifnull(i.inactive, 0) = 0 limit 1"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemGroupInfo, new Query(
-                "select G.id, G.name, G.code, G.parent_id from mst_item_group G where G.enterprise_id = @0 and G.company_id in (@company_ids) " +
+                "select G.id, G.name, G.code, G.parent_id from mst_item_group G where G.enterprise_id = @0 and G.company_id in (@company_ids) and G.master_type = " + (int)AbMenuMaster.ItemGroup +
                 " and (G.name like '%@2%' or G.code = '@2') and ifnull(G.inactive, 0) = 0 order by G.name"));
 
             // Barcodes of opening stock: the items' own (@2: their ids) and the highest number

@@ -12,7 +12,7 @@ namespace ABServer
         /// The id of the master of a list (the list a user picks it from) whose name or code is
         /// name (or code), under parent_id where the list has a parent (a sub item under its
         /// item, a state under its country). No name and no code: the company's default master
-        /// of that kind (a list of vendors and customers together has none). Not found and with_create: a single-line master (attribute, category,
+        /// of that kind (a list of vendors and customers together, or of ledgers, has none). Not found and with_create: a single-line master (attribute, category,
         /// unit, territory, common master, city) is made with that name, description and misc1 and its
         /// id returned. A party or an item (dataRow: the import row, masterParty: the document it
         /// is for) needs the whole master the row carries and is not made here: the caller gets
@@ -27,7 +27,9 @@ namespace ABServer
             AbMenuMaster master_type = ABConvertBusiness.ToMenuMaster(master_list_type);
             if (name.Length == 0 && code.Length == 0)
             {
-                return master_type == AbMenuMaster.None || master_list_type == AbMasterListType.Vendor_Customer ? string.Empty : GetDefaultMaster(apiData, null, master_type);
+                // Registration gives the ledger menu a default entry of a fresh id, which no ledger has
+                // (FABConfigurationService.5.cs): no ledger named is none, as on a line typed without one.
+                return master_type == AbMenuMaster.None || master_type == AbMenuMaster.AbLedger || master_list_type == AbMasterListType.Vendor_Customer ? string.Empty : GetDefaultMaster(apiData, null, master_type);
             }
 
             DataTable dt;
@@ -39,6 +41,11 @@ namespace ABServer
             {
                 ABServiceRetObject list = FABDataService.GetShortList(apiData, master_list_type, "", AbMenuMaster.SLD_HOMEPAGE, parent_id);
                 dt = list.ReturnCode != APIReturnCode.SUCCESS ? null : (offlineparameters.offlinemode ? list.objDataTable : ABConvert.JsonToDataTable(list));
+                // The sub item list has every item's sub items: only those of the item asked for are its.
+                foreach (DataRow r in dt == null || master_list_type != AbMasterListType.SubItem ? new List<DataRow>() : dt.Rows.Cast<DataRow>().ToList())
+                {
+                    if (!string.Equals(ABConvert.ToString(r["item_id"]), parent_id, StringComparison.OrdinalIgnoreCase)) dt.Rows.Remove(r);
+                }
             }
             string id = FindID(dt, name, code);
             if (id.Length == 0 && dt == null && parent_id.Length == 0 && master_type != AbMenuMaster.None)

@@ -348,7 +348,7 @@ namespace ABGeneral
             // the sales target and scheme template menus (ABDataService.2.2.cs); the dispatch-from
             // addresses under the menu GetTableName gives mst_dispatch_from; import lookups name
             // the sales person, storage location, tax code and either party; the item groups with
-            // their images are the item group menu's.
+            // their images and the parent groups are the item group menu's.
             if (Named(w, "prospectstage")) return AbMenuMaster.LEAD_STAGE;
             if (Named(w, "targettemplatesales")) return AbMenuMaster.USalesTargetTemplateEntry;
             if (Named(w, "targettemplatepurchase")) return AbMenuMaster.USchemeTemplateEntry;
@@ -358,7 +358,7 @@ namespace ABGeneral
             if (Named(w, "mststoragelocation")) return AbMenuMaster.WAREHOUSE;
             if (Named(w, "gsttaxcode")) return AbMenuMaster.mst_tax_code;
             if (Named(w, "vendorcustomer")) return AbMenuMaster.Customer;
-            if (Named(w, "itemgroupwithimage")) return AbMenuMaster.ItemGroup;
+            if (Named(w, "itemgroupwithimage", "itemgroupparent")) return AbMenuMaster.ItemGroup;
             // Registration seeds document categories under one menu per kind (FABConfigurationService.5.cs):
             // the sales list reads the sales kind; the list of all document categories reads every kind.
             if (Named(w, "salescategory")) return AbMenuMaster.SaleCategory;

@@ -309,7 +309,6 @@ namespace ABGeneral
         SALES_PARTY_CATEGORY = 326,
         SALES_PARTY_LEDGER = 327,
         SITE = 328,
-        STOCKITEM_SUB = 330,
         SUB_ITEM_MASTER_ATTRIBUTE_1 = 331,
         SUB_ITEM_MASTER_ATTRIBUTE_2 = 332,
         SUB_ITEM_MASTER_ATTRIBUTE_3 = 333,
@@ -413,6 +412,8 @@ namespace ABGeneral
         PurchaseCategory = PURCHASE_DOCUMENT_CATEGORY,
         // The invoice import looks a line's item up under this name (FABImportService.5.cs).
         STOCKITEM = Item,
+        // ... and a line's sub item under this one, under the line's item.
+        STOCKITEM_SUB = SubItem,
         SmsTemplate = SMSTemplate,
         Suggesteditemtemplate = SuggestedItemTemplate,
         Territory = TERRITORY,

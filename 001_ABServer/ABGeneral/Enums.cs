@@ -2092,7 +2092,6 @@ namespace ABGeneral
         ALLOW_TO_CHANGE_WAREHOUSE__ROW_WISE = 2,
         ALL_TRANSACTION_SAME_WAREHOUSE = 3,
         DO_NOT_MANAGE_WAREHOUSE = 4,
-        Item_detail = 5,
         MultipleWarehouse = 6,
         NotApplicable = 7,
         SingleWarehouse = 8,
@@ -2100,6 +2099,8 @@ namespace ABGeneral
         no = 10,
         NONE = None,
         none = None,
+        // Registration's option (FABEnterpriseService.cs): a line's own warehouse, the header's where it has none.
+        Item_detail = ALLOW_TO_CHANGE_WAREHOUSE__ROW_WISE,
     }
 
     public enum ABWarehouseType

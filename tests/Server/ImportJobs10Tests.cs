@@ -89,6 +89,58 @@ namespace Tests.Server
                 " where d.item_id = '" + item + "' and i.vtype = " + (int)AbMenuMaster.SalesInvoice));
         }
 
+        /// <summary>A service item of the Default group and a customer, both named with the tag; the item's id.</summary>
+        private string ServiceItemAndCustomer(string tag)
+        {
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Linen " + tag, type = (int)AbItemType.Service,
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
+            Tests.Integration.JobDocuments.Party(company, "Customer", "Tailor " + tag, "", "27");
+            return item;
+        }
+
+        private JObject Line(string tag, string amount) => new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Tailor " + tag,
+            ["detail_item"] = "Linen " + tag, ["detail_qty"] = "1", ["detail_rate"] = amount, ["detail_amount"] = amount };
+
+        [Fact]
+        public void Sales_invoices_imported_find_a_line_s_sub_item_under_its_item()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag), other = ServiceItemAndCustomer(tag + "b"), sub = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "XL " + tag, ["item_id"] = other });
+            company.CallOk("ABDataService", "SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = sub, ["name"] = "XL " + tag, ["item_id"] = item });
+            JObject line = Line(tag, "620");
+            line["detail_sub_item"] = "XL " + tag;
+            Assert.Equal("Sales Invoice Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=SalesInvoice&format=&from_date=&to_date=", new JValue(new JArray(line).ToString()))["Message"]);
+            Assert.Equal(sub, company.Scalar("select sub_item_id from tr_invoice_detail where item_id = '" + item + "'"));
+        }
+
+        [Fact]
+        public void Sales_invoices_imported_without_a_ledger_post_their_lines_to_the_item_s_sales_ledger()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag);
+            Assert.Equal("Sales Invoice Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=SalesInvoice&format=&from_date=&to_date=", new JValue(new JArray(Line(tag, "570")).ToString()))["Message"]);
+            Assert.Equal("Sales 570.000000", company.Scalar("select concat_ws(' ', l.name, t.amount) from et_transaction_master t join tr_invoice_detail d on d.vid = t.vid and d.item_id = '" + item + "' " +
+                " left join mst_ledger l on l.id = t.gl_id where t.debit_credit = 1"));
+        }
+
+        [Fact]
+        public void Purchase_invoices_imported_with_a_warehouse_take_it_on_their_lines()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Linen roll " + tag,
+                stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                item_group_id = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
+            Tests.Integration.JobDocuments.Party(company, "Vendor", "Mill " + tag, "", "27");
+            var rows = new JArray();
+            foreach (int qty in new[] { 50, 30 })
+                rows.Add(new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Mill " + tag, ["warehouse"] = "Default",
+                    ["detail_item"] = "Linen roll " + tag, ["detail_qty"] = qty.ToString(), ["detail_rate"] = "50", ["detail_amount"] = (qty * 50).ToString() });
+            Assert.Equal("Purchase Invoice Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=PurchaseInvoice&format=&from_date=&to_date=", new JValue(rows.ToString()))["Message"]);
+            Assert.Equal("30.000000 Default,50.000000 Default", company.Scalar("select group_concat(concat_ws(' ', s.qty, w.name) order by s.qty) from et_stock s " +
+                " join mst_warehouse w on w.id = s.warehouse_id where s.item_id = '" + item + "'"));
+        }
+
         [Fact]
         public void Items_of_the_default_group_are_exported_with_its_name()
         {
@@ -107,6 +159,19 @@ namespace Tests.Server
                     .Select(r => r.Elements(x + "c").ToDictionary(c => ((string)c.Attribute("r")).TrimEnd("0123456789".ToCharArray()), c => c.Value)).ToList();
                 string group = rows[0].Single(c => c.Value == "group").Key;
                 Assert.Equal("Default", rows.Single(r => r.ContainsValue(name)).TryGetValue(group, out string value) ? value : "");
+            }
+        }
+
+        [Fact]
+        public void The_item_group_lists_give_the_item_groups_only()
+        {
+            string assets = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ASSET_GROUP + " limit 1"),
+                items = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " and name = 'Default'");
+            foreach (string list in new[] { "ShortList?master_list_type=ItemGroup&new_id=", "ShortList?master_list_type=ItemGroupParent&new_id=", "GetItemGroupInfo?search_value=Default" })
+            {
+                string rows = company.CallOk("ABDataService", list);
+                Assert.Contains(items, rows);
+                Assert.DoesNotContain(assets, rows);
             }
         }
 
