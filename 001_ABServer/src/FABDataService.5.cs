@@ -1083,7 +1083,7 @@ namespace ABServer
                             oQuery = new Query(
                                 " Select " +
                                 " Sum(closing_stk_qty * rate_valuation) as value " +
-                                " From (  Select  ifnull(GetStockValuationFinal('" + apiData.enterprise_id + "', '" + apiData.company_id + "', A.id, '', A.branch_id, A.warehouse_id, '', 0, '" + Guid.Empty + "', " + GetDate(filter.YTDEndDate) + ", " + ServerStatic.GetCompanyInventorySetup(apiData).stock_valuation_method.GetHashCode() + ", 0, A.closing_stk_qty),0) as rate_valuation  " +
+                                " From (  Select  A.closing_stk_qty, ifnull(GetStockValuationFinal('" + apiData.enterprise_id + "', '" + apiData.company_id + "', A.id, '', A.branch_id, A.warehouse_id, '', 0, '" + Guid.Empty + "', " + GetDate(filter.YTDEndDate) + ", " + ServerStatic.GetCompanyInventorySetup(apiData).stock_valuation_method.GetHashCode() + ", 0, A.closing_stk_qty),0) as rate_valuation  " +
                                 " from ( " +
                                     " Select mst_item.id, ST.branch_id, ST.warehouse_id, " +
                                     " sum(case when ST.ri_tag = 0  then ST.qty else -ST.qty end) as closing_stk_qty  " +

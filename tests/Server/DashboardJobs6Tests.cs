@@ -58,6 +58,16 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_stock_valuation_figure_adds_a_purchase_at_its_rate()
+        {
+            double before = Figures(AbDashboardKeyFigures.inventory_value, AbDashboardKeyFigures.sales_cnt_ytd)[0];
+            JobDocuments.TaxedItem(company, "8414", "Valued fan " + DateTime.Now.Ticks, DateTime.Today.ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 10, 1500);
+            double after = Figures(AbDashboardKeyFigures.inventory_value)[0];
+            // 10 at 1,500 and 12 % tax, which a company not registered for GST (as registered here) cannot claim back.
+            Assert.InRange(after - before, 16800 - Math.Max(1000, after / 50), 16800 + Math.Max(1000, after / 50));
+        }
+
+        [Fact]
         public void A_cancelled_sale_leaves_the_sales_widgets()
         {
             JToken before = Month(AbDashboardWidgetType.Invoice_Sales);
