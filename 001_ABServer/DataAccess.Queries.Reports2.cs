@@ -360,11 +360,11 @@ namespace ABServer
                 " sum(R.qty) as total_qty, sum(R.igst_tax_amount) as igst_tax_amount, sum(R.cgst_tax_amount) as cgst_tax_amount, sum(R.sgst_tax_amount) as sgst_tax_amount, " +
                 " sum(R.cess_amount) as cess_amount from (" + invoices + ") R group by R.voucher_id order by R.vdate, R.vno"));
 
-            // Order lines not yet fully taken by later documents (@3: the date), with what is left.
+            // Order lines not yet fully taken by later documents (@3: the date), with what is left; a cancelled one's turning-round rows give its qty back.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PendingOrder, new Query(
                 "select R.*, R.qty - R.taken_qty as pending_qty, cast(0 as decimal(20,6)) as pending_value from (" +
                 RegisterText("tr_order", "tr_order_detail", true, ", H.delivery_date, ifnull((select sum(lk.qty) from tr_linkage lk where lk.company_id = D.company_id " +
-                    " and lk.parent_detail_id = D.id and ifnull(lk.cancel_flag, 0) = 0 and lk.vdate < date_add(@3, interval 1 day)), 0) as taken_qty")
+                    " and lk.parent_detail_id = D.id and lk.vdate < date_add(@3, interval 1 day)), 0) as taken_qty")
                     .Replace(InPeriod("H"), " H.vdate < date_add(@3, interval 1 day) ")
                     .Replace(" @4 ", " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Close + " @4 ") +
                 ") R where R.qty - R.taken_qty > 0"));

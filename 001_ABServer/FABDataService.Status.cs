@@ -19,7 +19,7 @@ namespace ABServer
 
         /// <summary>
         /// Cancels or restores a document (queued; the caller commits). Cancelling needs the
-        /// cancel right and a document no later document was made from; its postings (ledgers,
+        /// cancel right and a document no later document (not itself cancelled) was made from; its postings (ledgers,
         /// stock, serials, bills, batches, links) are turned round by entries marked cancelled.
         /// Restoring takes those entries away again, so the document's own postings stand. Other
         /// statuses (hold, close, complete) only change the status. The document row gets the
@@ -61,7 +61,7 @@ namespace ABServer
                 {
                     return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Document " + vno + " is already cancelled");
                 }
-                DataSet dsUsed = GetMiscParam(apiData, "select vno from tr_linkage where company_id = @1 and parent_vid = @2 and vid <> @2 and ifnull(cancel_flag, 0) = 0 limit 1", DatabaseType.Online, out error,
+                DataSet dsUsed = GetMiscParam(apiData, "select vno from tr_linkage where company_id = @1 and parent_vid = @2 and vid <> @2 and vid not in (select c.vid from tr_linkage c where c.company_id = @1 and c.cancel_flag = 1) limit 1", DatabaseType.Online, out error,
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid));
                 if (!ABConvert.IsEmptyDataSet(dsUsed))
                 {

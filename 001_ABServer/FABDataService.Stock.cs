@@ -279,7 +279,7 @@ namespace ABServer
             if (is_new_mode) return new ABServiceRetObject(APIReturnCode.Success, "");
 
             string error;
-            DataSet ds = GetMiscParam(apiData, "select parent_detail_id, sum(qty) as used, max(vno) as vno from tr_linkage where company_id = @1 and parent_vid = @2 and vid <> @2 and ifnull(cancel_flag, 0) = 0 group by parent_detail_id",
+            DataSet ds = GetMiscParam(apiData, "select parent_detail_id, sum(qty) as used, max(vno) as vno from tr_linkage where company_id = @1 and parent_vid = @2 and vid <> @2 and vid not in (select c.vid from tr_linkage c where c.company_id = @1 and c.cancel_flag = 1) group by parent_detail_id",
                 DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid));
             if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
             if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.Success, "");

@@ -398,5 +398,51 @@ namespace Tests.Server
             // A process without lines is refused.
             Assert.Equal((int)APIReturnCode.InvalidInput, (int)company.Call("ABDataService", "UpdateExpenseClaimProcess", new JObject { ["claim_no"] = new JObject { ["id"] = claim }, ["detail"] = new JArray() })["ReturnCode"]);
         }
+
+        /// <summary>An order of 5 at 100 to a new customer, taken in full by a sale that is then cancelled; the order as sent.</summary>
+        private JObject OrderOfACancelledSale()
+        {
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            JObject order = JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Order buyer " + NewId().Substring(0, 6), "", "27"), location, 5, 100, DateTime.Today.ToString("yyyy-MM-dd"));
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            JObject sale = (JObject)order.DeepClone();
+            JObject line = (JObject)sale["item_detail"][0];
+            sale["id"] = NewId();
+            line["parent"] = new JObject { ["vid"] = order["id"], ["vtype"] = (int)AbMenuMaster.SalesOrder, ["detail_id"] = line["id"] };
+            line["id"] = NewId();
+            line["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", sale);
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=Sales&voucher_id=" + sale["id"] + "&voucher_no=&remark=wrong buyer");
+            return order;
+        }
+
+        [Fact]
+        public void Sales_order_whose_sale_is_cancelled_is_pending_again_in_the_pending_order_list()
+        {
+            JObject order = OrderOfACancelledSale();
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["applicable"] = filter["period_to"]["applicable"] = filter["party"]["applicable"] = true;
+            filter["period_from"]["value"] = DateTime.Today.ToString("yyyy-MM-01"); filter["period_to"]["value"] = DateTime.Today.ToString("yyyy-MM-dd");
+            filter["party"]["value"] = order["party"]["id"];
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_SALES_ORDER_PENDING_LIST, filter)).Single();
+            Assert.Equal(5.0, (double)row["pending_qty"]);
+        }
+
+        [Fact]
+        public void Sales_order_whose_sale_is_cancelled_can_be_cut_down()
+        {
+            JObject order = OrderOfACancelledSale();
+            order["item_detail"][0]["qty"] = 3.0;
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=false", order);
+            Assert.Equal(3.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_Order?vtype=SalesOrder&id=" + order["id"]))["item_detail"].Single()["qty"]);
+        }
+
+        [Fact]
+        public void Sales_order_whose_sale_is_cancelled_can_be_cancelled()
+        {
+            JObject order = OrderOfACancelledSale();
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=SalesOrder&voucher_id=" + order["id"] + "&voucher_no=&remark=lost");
+            Assert.Equal(((int)AbDocumentStatus.Cancelled).ToString(), company.Scalar("select document_status from tr_order where id = '" + order["id"] + "'"));
+        }
     }
 }
