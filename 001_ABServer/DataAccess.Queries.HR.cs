@@ -254,10 +254,10 @@ namespace ABServer
 
             // The month's attendance: @2..@3 the payroll period, @4 the HR filter, @5/@6 the
             // weekly offs (day of week, Sunday 1), @7 the weekly-off days of the month, @8/@9 its
-            // year and month. Holidays are the weekly offs and the holidays of the period.
+            // year and month. Holidays are the weekly offs and the holidays of the period that fall on no weekly off.
             const string Days = "with recursive days as (select cast(@2 as date) as dt union all select dt + interval 1 day from days where dt < cast(@3 as date)) ";
             string monthly_head = "select " + EmpColumns + ", " +
-                " cast(@7 + (select count(*) from mst_holidays_detail h where h.company_id = emp.company_id and h.for_date between @2 and @3) as decimal(20,6)) as holidays, " +
+                " cast(@7 + (select count(*) from mst_holidays_detail h where h.company_id = emp.company_id and h.for_date between @2 and @3 and dayofweek(h.for_date) not in (@5, @6)) as decimal(20,6)) as holidays, " +
                 " (select count(*) from mst_roster_holidays r where r.company_id = emp.company_id and r.emp_id = emp.id and r.for_date between @2 and @3) as roster_holidays, " +
                 " cast(0 as decimal(20,6)) as month_days, cast(0 as decimal(20,6)) as setup_days, cast(0 as decimal(20,6)) as working_days, " +
                 " (select count(*) from tr_pay_process p where p.company_id = emp.company_id and p.emp_id = emp.id and p.tr_month = @9 and p.tr_year = @8) as is_salary_processed, " +
@@ -417,6 +417,10 @@ namespace ABServer
                 "delete from tr_employee_tour where company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.Delete_ExpenseClaim, new Query("delete from tr_expense_claim_detail where company_id = @1 and vid = @2; " +
                 "delete from tr_expense_claim where company_id = @1 and id = @2"));
+            // Delete_Document of a leave application: the leave it took back to the balance, its days and lines, then itself.
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_LeaveApplication, new Query("delete from et_leave_transaction where company_id = @1 and vid = @2; " +
+                "delete from tr_pay_leave_application_summary where company_id = @1 and vid = @2; delete from tr_pay_leave_application_detail where company_id = @1 and vid = @2; " +
+                "delete from tr_pay_leave_application where company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtEmployeeTour, new Query(UpsertText("tr_employee_tour", "id = @0",
                 "id, updated_at, enterprise_id, company_id, branch_id, employee_id, prefix, num, suffix, vno, vdate, approval_status, vtype", "enterprise_id", "company_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtEmployeeTourDetail, new Query(InsertText("tr_employee_tour_detail",

@@ -10,7 +10,8 @@ namespace Tests.Server
     /// HR and CRM jobs of a new user through the running host, on the company of the "Company" collection: an expense
     /// claim processed posts to the ledgers, the admin manages every ticket of the month, a common target of two slabs is
     /// evaluated alike for each salesman, an imported employee gets the company's leaves, a ticket names its prospect, a claim and
-    /// a tour are deleted by their types, the CRM's contacts refreshed take in the company's users.
+    /// a tour are deleted by their types, the CRM's contacts refreshed take in the company's users, a holiday on a weekly off
+    /// counts once in the month, a deleted leave application gives its days back.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobs10Tests
@@ -150,6 +151,37 @@ namespace Tests.Server
             string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
             JArray all = JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id="));
             Assert.Equal(all.Select(l => (string)l["ID"]), JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id=" + emp)).Select(l => (string)l["ID"]));
+        }
+
+        [Fact]
+        public void Holiday_falling_on_a_weekly_off_is_not_counted_again_in_the_months_holidays()
+        {
+            string code = "W" + DateTime.Now.ToString("HHmmssff");
+            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Holiday worker " + code, ["code"] = code, ["joining_date"] = "01/01/2029" })
+                .ToString(Newtonsoft.Json.Formatting.None)));
+            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            // April 2029 has five Sundays (weekly offs); the holiday is Sunday the 8th and Monday the 9th.
+            company.CallOk("ABDataService", "SaveUpdate_Holiday?for_year=2029", new JArray(new JObject { ["description"] = "Spring break", ["from_date"] = "2029-04-08", ["to_date"] = "2029-04-09" }));
+            JToken month = JArray.Parse(company.CallOk("ABDataService", "Display_MonthlyAttendanceProcess", new JObject { ["month"] = 4, ["year"] = 2029, ["employees_ids"] = emp })).Single();
+            Assert.Equal(new[] { 6.0, 24.0 }, new[] { (double)month["holidays"], (double)month["working_days"] });
+        }
+
+        [Fact]
+        public void Leave_application_deleted_gives_its_days_back_and_frees_its_dates()
+        {
+            string code = "A" + DateTime.Now.ToString("HHmmssff");
+            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Leave changer " + code, ["code"] = code, ["joining_date"] = "01/11/2026" })
+                .ToString(Newtonsoft.Json.Formatting.None)));
+            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            string casual = company.Scalar("select id from mst_employee_leave where company_id = @c and name = 'Casual Leave'");
+            company.CallOk("ABDataService", "SaveUpdate_OpeningLeave", new JArray(new JObject { ["emp_id"] = emp, ["leave_code_id"] = casual, ["nos"] = 2 }));
+            Func<JObject> apply = () => company.Call("ABImportService", "Import_Master?master_type=LeaveApplication&format=", new JValue(new JArray(new JObject
+                { ["vdate"] = "02/12/2026", ["employee"] = code, ["leave_code"] = "Casual Leave", ["from_date"] = "03/12/2026", ["to_date"] = "04/12/2026" }).ToString(Newtonsoft.Json.Formatting.None)));
+            Assert.Equal("1", (string)apply()["IDValue"]);
+            string leave = company.Scalar("select id from tr_pay_leave_application where company_id = @c and employee_id = '" + emp + "'");
+            company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.LEAVE_APPLICATION + "&id=" + leave + "&remark=");
+            // Both days are back in the balance and the days are free: the same leave is taken again.
+            Assert.Equal("1", (string)apply()["IDValue"]);
         }
     }
 }
