@@ -394,13 +394,14 @@ namespace ABServer
         /// read them (detail_id the line, det_ before a name the header has).
         /// </summary>
         /// <summary>
-        /// Links of documents of the type p: a sales invoice is saved as Sales or SalesInvoice,
-        /// and what either took of a parent counts for both.
+        /// Links of documents of the type p: a sales invoice is saved as Sales or SalesInvoice, a
+        /// purchase invoice as Purchase or PurchaseInvoice, and what either took of a parent counts for both.
         /// </summary>
         static string LinkVtype(string p)
         {
             return "l.vtype in (" + p + ", case " + p + " when " + (int)AbMenuMaster.Sales + " then " + (int)AbMenuMaster.SalesInvoice + " when " + (int)AbMenuMaster.SalesInvoice +
-                " then " + (int)AbMenuMaster.Sales + " else " + p + " end)";
+                " then " + (int)AbMenuMaster.Sales + " when " + (int)AbMenuMaster.Purchase + " then " + (int)AbMenuMaster.PurchaseInvoice + " when " + (int)AbMenuMaster.PurchaseInvoice +
+                " then " + (int)AbMenuMaster.Purchase + " else " + p + " end)";
         }
 
         static string PendingLinesText(string header, string detail, string child_vtype, string where)

@@ -232,7 +232,7 @@ namespace ABServer
             {
                 string parent_table = FABUtilityService.GetTableName((AbMenuMaster)group.Key.vtype, true);
                 if (string.IsNullOrWhiteSpace(parent_table) || !HasColumn(apiData, parent_table, "qty")) continue;
-                DataSet ds = GetMiscParam(apiData, "select p.qty, (select ifnull(sum(l.qty), 0) from tr_linkage l where l.company_id = @1 and l.parent_detail_id = p.id and l.vtype = @3 and l.vid <> @4 and ifnull(l.cancel_flag, 0) = 0 and if(ifnull(l.payment_stage, 0) in (" + (int)ABPaymentStageOption.NoPayment + ", " + (int)ABPaymentStageOption.Pay + "), 0, ifnull(l.payment_stage, 0)) = @5) as used from "
+                DataSet ds = GetMiscParam(apiData, "select p.qty, (select ifnull(sum(l.qty), 0) from tr_linkage l where l.company_id = @1 and l.parent_detail_id = p.id and l.vtype = @3 and l.vid <> @4 and if(ifnull(l.payment_stage, 0) in (" + (int)ABPaymentStageOption.NoPayment + ", " + (int)ABPaymentStageOption.Pay + "), 0, ifnull(l.payment_stage, 0)) = @5) as used from "
                     + parent_table + " p where p.company_id = @1 and p.id = @2", DatabaseType.Online, out error,
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, group.Key.detail_id), new QueryParamML(ParamTypeML.Int, VType.GetHashCode()),
                     new QueryParamML(ParamTypeML.Guid, vid), new QueryParamML(ParamTypeML.Int, payment_stage == ABPaymentStageOption.NoPayment || payment_stage == ABPaymentStageOption.Pay ? 0 : payment_stage.GetHashCode()));

@@ -11,7 +11,8 @@ namespace Tests.Server
     /// Documents and finance jobs through the running host, on the company of the "Company" collection (issue 33):
     /// an order's remainder invoiced in bulk; an invoice's posting shown before it is saved; a rejected payment
     /// and the trial balance; the party bills of a cheque return and of a sales journal; transfer and inter-branch
-    /// fund vouchers shown back; an input credit reversal shown, edited and deleted by its id.
+    /// fund vouchers shown back; an input credit reversal shown, edited and deleted by its id. Purchases: a
+    /// purchase invoice taking part of an order; an order whose bill was cancelled billed again.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -165,6 +166,43 @@ namespace Tests.Server
 
             company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.VOU_ITC_REVERSAL + "&id=" + id + "&remark=");
             Assert.Equal("0", company.Scalar("select (select count(*) from tr_gst_itc_reverse where id = '" + id + "') + (select count(*) from et_transaction_master where vid = '" + id + "')"));
+        }
+
+        [Fact]
+        public void Purchase_invoice_against_an_order_leaves_the_rest_pending_for_a_purchase()
+        {
+            JObject order = PurchaseOrder(10);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", Bill(order, 4));
+            JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetDocumentPending?PendingType=PurchasePendingOrder&location_ids=&party_ids=" + order["party"]["id"] + "&from_date=" + today + "&to_date=" + today));
+            Assert.Equal(6.0, (double)pending.Single(r => (string)r["id"] == (string)order["id"])["balance_qty"]);
+        }
+
+        [Fact]
+        public void Order_whose_bill_was_cancelled_is_billed_again_in_full()
+        {
+            JObject order = PurchaseOrder(8), bill = Bill(order, 8);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Purchase&is_new_mode=true", bill);
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=Purchase&voucher_id=" + bill["id"] + "&voucher_no=&remark=wrong");
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Purchase&is_new_mode=true", Bill(order, 8));
+            Assert.Equal("8.000000", company.Scalar("select sum(qty) from tr_linkage where parent_vid = '" + order["id"] + "'"));
+        }
+
+        /// <summary>A purchase order of qty of a new item at 40 from a new vendor, saved.</summary>
+        private JObject PurchaseOrder(double qty)
+        {
+            JObject order = Document(Party("Vendor"), Line(Item("Bolt", 0), qty, 40));
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=PurchaseOrder&is_new_mode=true", order);
+            return order;
+        }
+
+        /// <summary>A purchase bill of qty of the order's line, taken from it (not saved).</summary>
+        private JObject Bill(JObject order, double qty)
+        {
+            JObject line = Line((string)order["item_detail"][0]["item"]["id"], qty, 40);
+            line["parent"] = new JObject { ["vid"] = order["id"], ["vno"] = "", ["date"] = today, ["vtype"] = (int)AbMenuMaster.PurchaseOrder, ["detail_id"] = order["item_detail"][0]["id"] };
+            JObject bill = Document((string)order["party"]["id"], line);
+            bill["ref_no"] = "B-" + ((string)bill["id"]).Substring(0, 8);
+            return bill;
         }
 
         private string Party(string kind)
