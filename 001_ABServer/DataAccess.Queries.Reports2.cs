@@ -361,10 +361,13 @@ namespace ABServer
                 " sum(R.cess_amount) as cess_amount from (" + invoices + ") R group by R.voucher_id order by R.vdate, R.vno"));
 
             // Order lines not yet fully taken by later documents (@3: the date), with what is left; a cancelled one's turning-round rows give its qty back.
+            // The columns the pending summary shapes by item (ModifyDataset_PendingSalesOrderSummary: voucher_id as text, the item's stock, ...) come too.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PendingOrder, new Query(
                 "select R.*, R.qty - R.taken_qty as pending_qty, cast(0 as decimal(20,6)) as pending_value from (" +
                 RegisterText("tr_order", "tr_order_detail", true, ", H.delivery_date, ifnull((select sum(lk.qty) from tr_linkage lk where lk.company_id = D.company_id " +
-                    " and lk.parent_detail_id = D.id and lk.vdate < date_add(@3, interval 1 day)), 0) as taken_qty")
+                    " and lk.parent_detail_id = D.id and lk.vdate < date_add(@3, interval 1 day)), 0) as taken_qty, H.id as order_id, LOC.name as Location, H.ref_no as Ord_Ref_no, " +
+                    " H.ref_date as Ord_Ref_Date, P.name as Party, D.sr_no as Sequence, SE.name as sales_man, GetItemBalance(H.enterprise_id, H.company_id, D.item_id, '', '', '', @3) as stock_qty")
+                    .Replace("select H.id as voucher_id,", "select concat(H.id, '') as voucher_id,")
                     .Replace(InPeriod("H"), " H.vdate < date_add(@3, interval 1 day) ")
                     .Replace(" @4 ", " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Close + " @4 ") +
                 ") R where R.qty - R.taken_qty > 0"));

@@ -420,12 +420,28 @@ namespace Tests.Server
         public void Sales_order_whose_sale_is_cancelled_is_pending_again_in_the_pending_order_list()
         {
             JObject order = OrderOfACancelledSale();
+            Assert.Equal(5.0, (double)PendingOrders(AbMenuMaster.RPT_SALES_ORDER_PENDING_LIST, order).Single()["pending_qty"]);
+        }
+
+        /// <summary>The rows of a pending order report for this month and the order's party.</summary>
+        private JArray PendingOrders(AbMenuMaster report, JObject order)
+        {
             JObject filter = JObject.FromObject(new AbIReportFilter());
             filter["period_from"]["applicable"] = filter["period_to"]["applicable"] = filter["party"]["applicable"] = true;
             filter["period_from"]["value"] = DateTime.Today.ToString("yyyy-MM-01"); filter["period_to"]["value"] = DateTime.Today.ToString("yyyy-MM-dd");
             filter["party"]["value"] = order["party"]["id"];
-            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_SALES_ORDER_PENDING_LIST, filter)).Single();
-            Assert.Equal(5.0, (double)row["pending_qty"]);
+            return JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter));
+        }
+
+        [Fact]
+        public void Sales_order_pending_summary_gives_an_item_of_two_orders_its_pending_qty()
+        {
+            JObject order = OrderOfACancelledSale(), other = (JObject)order.DeepClone();
+            other["id"] = other["item_detail"][0]["id"] = NewId();
+            other["item_detail"][0]["qty"] = 2.0;
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", other);
+            JToken row = PendingOrders(AbMenuMaster.RPT_SALES_ORDER_PENDING_SUMMARY, order).Single();
+            Assert.Equal("|" + order["item_detail"][0]["item"]["id"] + " 7", (string)row["voucher_id"] + " " + (double)row["pending_qty"]);
         }
 
         [Fact]
