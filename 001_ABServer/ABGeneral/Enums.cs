@@ -1253,12 +1253,14 @@ namespace ABGeneral
         Accrued = 0,
     }
 
+    // The days a month's leave is deducted from (HR other setup): the working days (0, unnamed), the setup's
+    // no_of_days (FixedNoOfDays, the monthly attendance's save; EmployeeSetup, its display) or the whole month.
     public enum ABLeaveDeductionBasedOn
     {
-        EmployeeSetup = 0,
-        FixedNoOfDays = 1,
+        EmployeeSetup = 1,
+        FixedNoOfDays = EmployeeSetup,
         FullMonth = 2,
-        LeaveMonth = 3,
+        LeaveMonth = FullMonth,
     }
 
     // Licence mode of an offline installation (ent licence register_for). 0 is no licence mode:

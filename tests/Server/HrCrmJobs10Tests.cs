@@ -11,7 +11,7 @@ namespace Tests.Server
     /// claim processed posts to the ledgers, the admin manages every ticket of the month, a common target of two slabs is
     /// evaluated alike for each salesman, an imported employee gets the company's leaves, a ticket names its prospect, a claim and
     /// a tour are deleted by their types, the CRM's contacts refreshed take in the company's users, a holiday on a weekly off
-    /// counts once in the month, a deleted leave application gives its days back.
+    /// counts once in the month, a deleted leave application gives its days back, leave deducted on the full month is so shown and kept.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobs10Tests
@@ -182,6 +182,31 @@ namespace Tests.Server
             company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.LEAVE_APPLICATION + "&id=" + leave + "&remark=");
             // Both days are back in the balance and the days are free: the same leave is taken again.
             Assert.Equal("1", (string)apply()["IDValue"]);
+        }
+
+        [Fact]
+        public void Leave_deducted_on_the_full_month_shows_and_pays_the_months_days()
+        {
+            string code = "M" + DateTime.Now.ToString("HHmmssff"), setup = "?enterprise_id=" + (string)company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Month worker " + code, ["code"] = code, ["joining_date"] = "01/01/2029" })
+                .ToString(Newtonsoft.Json.Formatting.None)));
+            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            JObject others = JObject.Parse(company.CallOk("ABConfigurationService", "Display_HROtherSetup?company_id=" + company.CompanyId));
+            JToken kept = others["leave_deduction_based_on"];
+            others["leave_deduction_based_on"] = (int)ABLeaveDeductionBasedOn.FullMonth;
+            company.CallOk("ABConfigurationService", "SaveUpdate_HROtherSetup" + setup, others);
+            try
+            {
+                // December 2029: 31 days, five Sundays off, three days without pay.
+                company.CallOk("ABDataService", "SaveUpdate_MonthlyAttendence?is_new_mode=true", new JArray(new JObject { ["employee_id"] = emp, ["month"] = 12, ["year"] = 2029, ["holidays"] = 5, ["leave_without_pay"] = 3 }));
+                JToken month = JArray.Parse(company.CallOk("ABDataService", "Display_MonthlyAttendanceProcess", new JObject { ["month"] = 12, ["year"] = 2029, ["employees_ids"] = emp })).Single();
+                Assert.Equal(new[] { 31.0, 28.0 }, new[] { (double)month["setup_days"], (double)month["paid_days"] });
+            }
+            finally
+            {
+                others["leave_deduction_based_on"] = kept;
+                company.CallOk("ABConfigurationService", "SaveUpdate_HROtherSetup" + setup, others);
+            }
         }
     }
 }
