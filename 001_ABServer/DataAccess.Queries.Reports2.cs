@@ -512,10 +512,11 @@ namespace ABServer
         /// <summary>
         /// Outward supplies for GSTR-1 (G): each sales invoice or note (H) by tax rate, with the
         /// buyer's GSTIN (the document's, else the party's), its state and the supplying
-        /// location's, and the taxes summed; @4 narrows the documents (H, LOC).
+        /// location's, and the taxes summed (signed: a credit note's or return's less); @4 narrows the documents (H, LOC).
         /// </summary>
-        static string GstSupplies(bool notes)
+        static string GstSupplies(bool notes, bool signed = false)
         {
+            string sg = signed ? " * case when H.vtype in (" + DebitNotes + ") then 1 else -1 end" : "";
             return " (select H.id as voucher_id, H.vtype, H.vno as InvNo, H.vdate as InvDate, H.vno, H.vdate, H.bill_amount as invoice_value, H.taxable_total, H.bill_amount, " +
                 " H.gst_type, ifnull(H.rcm_applicable, 0) as rcm, ifnull(H.e_comm_party_gst, '') as e_commerce_gstin, H.reason_for_issue_note as reason, H.shipping_tracking_no, " +
                 " H.shipping_date, PORT.code as port_code, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, ifnull(P.gst_category, 0) as gst_category, " +
@@ -526,9 +527,9 @@ namespace ABServer
                 " case when H.vtype in (" + DebitNotes + ") then 'D' else 'C' end as document_type, " +
                 " ifnull((select lk.parent_vno from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_vno) as AgainstInvNo, " +
                 " ifnull((select lk.parent_vdate from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_date) as AgainstInvDate, " +
-                " D.tax_rate, sum(D.taxable) as taxable, sum(D.amount) as amount, sum(D.tax_amount) as tax_amount, sum(D.igst_tax_amount) as igst_tax_amount, " +
-                " sum(D.cgst_tax_amount) as cgst_tax_amount, sum(D.sgst_tax_amount) as sgst_tax_amount, sum(D.cess_amount) as cess, " +
-                " sum(case when ifnull(TX.gst_applicable, 1) = 0 then D.taxable else 0 end) as exempted " +
+                " D.tax_rate, sum(D.taxable" + sg + ") as taxable, sum(D.amount" + sg + ") as amount, sum(D.tax_amount" + sg + ") as tax_amount, sum(D.igst_tax_amount" + sg + ") as igst_tax_amount, " +
+                " sum(D.cgst_tax_amount" + sg + ") as cgst_tax_amount, sum(D.sgst_tax_amount" + sg + ") as sgst_tax_amount, sum(D.cess_amount" + sg + ") as cess, " +
+                " sum(case when ifnull(TX.gst_applicable, 1) = 0 or TX.code = 'Ex' then D.taxable else 0 end" + sg + ") as exempted, sum(case when TX.code = 'NonGST' then D.taxable else 0 end" + sg + ") as nongst " +
                 " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
                 " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_state LS on LS.id = LOC.state_id " +
                 " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) left outer join mst_port PORT on PORT.id = H.port_id " +
@@ -551,11 +552,11 @@ namespace ABServer
             string exports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
                 AbSalesGSTType.ExportWithTax, AbSalesGSTType.GST_SEZ_WithIGST, AbSalesGSTType.SEZ, AbSalesGSTType.SEZUnit }.Select(v => (int)v));
             string inward = " H.vtype in (" + PurchaseSide + ") ";
-            string nil = " (D.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ";
+            string nil = " (D.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ", non_gst = " (H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " or ifnull(TX.code, '') = 'NonGST') ";
             return " (select case when " + inward + " then 'I' else 'O' end as side, " +
-                " case when " + inward + " then case when H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 'NG' when ifnull(H.rcm_applicable, 0) = 1 then 'RCM' " +
+                " case when " + inward + " then case when " + non_gst + " then 'NG' when ifnull(H.rcm_applicable, 0) = 1 then 'RCM' " +
                 "   when H.gst_type in (" + exports + ") then 'IMPG' when " + nil + " then 'NIL' else 'OTH' end " +
-                " else case when H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 'E' when H.gst_type in (" + exports + ") then 'B' when " + nil + " then 'C' else 'A' end end as kind, " +
+                " else case when " + non_gst + " then 'E' when H.gst_type in (" + exports + ") then 'B' when " + nil + " then 'C' else 'A' end end as kind, " +
                 " case when lpad(ifnull(POS.code_no, left(" + FABReportService.LocationGstin + ", 2)), 2, '0') = left(" + FABReportService.LocationGstin + ", 2) then 'INTRA' else 'INTER' end as supply_type, " +
                 " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, POS.name as state_name, " + FABReportService.LocationGstin + " as gstin, " +
                 " S.sign * D.taxable as taxable, S.sign * D.igst_tax_amount as igst, S.sign * D.cgst_tax_amount as cgst, S.sign * D.sgst_tax_amount as sgst, S.sign * D.cess_amount as cess " +
@@ -613,9 +614,9 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_B2CLarge, new Query(
                 "select G.* from " + GstSupplies(false) + " where G.gst = '' and G.gst_type not in (" + exports + ") and G.supply_type = 'INTER' " +
                 " and G.invoice_value > G.b2c_large_limit and G.tax_rate <> 0" + order));
-            // The other taxed supplies to unregistered buyers (E: through an e-commerce operator).
+            // The other taxed supplies to unregistered buyers (E: through an e-commerce operator), less their notes.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_B2CSmall, new Query(
-                "select G.*, case when G.e_commerce_gstin <> '' then 'E' else 'OE' end as type from " + GstSupplies(false) +
+                "select G.*, case when G.e_commerce_gstin <> '' then 'E' else 'OE' end as type from (select * from " + GstSupplies(false) + " union all select * from " + GstSupplies(true, true) + ") G " +
                 " where G.gst = '' and G.gst_type not in (" + exports + ") and not (G.supply_type = 'INTER' and G.invoice_value > G.b2c_large_limit) and G.tax_rate <> 0" + order));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_ExportsSummary, new Query(
                 "select G.*, case when G.igst_tax_amount > 0 then 'WPAY' else 'WOPAY' end as export_type, G.taxable as TotalTaxableValue, G.cess as cess_amount from " +
@@ -633,8 +634,8 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_NilRatesSupplies, new Query(
                 "select case when G.gst <> '' then 0 else 2 end + case when G.supply_type = 'INTER' then 1 else 2 end as Seq, " +
                 " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.exempted end) as ExemptedAmount, " +
-                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then G.taxable else 0 end) as NonGSTSuppliesAmount, " +
-                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.taxable - G.exempted end) as NillRatedAmount " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then G.taxable else G.nongst end) as NonGSTSuppliesAmount, " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.taxable - G.exempted - G.nongst end) as NillRatedAmount " +
                 " from " + GstSupplies(false) + " where G.tax_rate = 0 and G.gst_type not in (" + exports + ") group by 1 order by 1"));
 
             // By HSN/SAC, unit and rate: quantities and values of invoices less those of notes.

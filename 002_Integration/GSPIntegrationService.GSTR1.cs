@@ -203,8 +203,8 @@ namespace Integration
 
                     /// <summary>
                     /// One line of the nil rated, exempted and non-GST table; Seq 1 to 4 are
-                    /// inter-state to registered, inter-state to unregistered, intra-state to
-                    /// registered and intra-state to unregistered persons.
+                    /// inter-state to registered, intra-state to registered, inter-state to
+                    /// unregistered and intra-state to unregistered persons.
                     /// </summary>
                     public class NilRatesSupplies
                     {
@@ -223,7 +223,7 @@ namespace Integration
                     "Credit Note", "Receipt voucher", "Payment Voucher", "Refund voucher", "Delivery Challan for job work",
                     "Delivery Challan for supply on approval", "Delivery Challan in case of liquid gas", "Delivery Challan in cases other than by way of supply (excluding at S no. 9 to 11)" };
 
-                static readonly string[] NilSupplyTypes = { "INTRB2B", "INTRB2C", "INTRAB2B", "INTRAB2C" };
+                static readonly string[] NilSupplyTypes = { "INTRB2B", "INTRAB2B", "INTRB2C", "INTRAB2C" };
 
                 /// <summary>
                 /// Builds the portal's GSTR1 JSON from the report sections. Every record the

@@ -72,6 +72,79 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void GSTR1_B2CS_of_a_state_is_the_sales_to_unregistered_buyers_less_their_credit_notes()
+        {
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            // Four sweaters to a walk-in buyer in Bihar (inter-state, below the B2C large limit), one credited.
+            string party = JobDocuments.Party(company, "Customer", "Walk-in Patna " + tag, "", "10", "800001");
+            string item = JobDocuments.TaxedItem(company, "611020", "Sweater " + tag, First.ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 10, 1500);
+            JobDocuments.Invoice(company, "SalesInvoice", Day(9).ToString("yyyy-MM-dd"), party, "", AbSalesGSTType.B2C, item, 4, 2500, "Sales");
+            JobDocuments.Invoice(company, "CreditNote", Day(12).ToString("yyyy-MM-dd"), party, "", AbSalesGSTType.B2C, item, 1, 2500, "Sales");
+            JObject json = JObject.Parse(company.CallOk("ABReportService", "GetGSTR1Json?gstin=" + gstin + "&from_date=" + First.ToString("yyyy-MM-dd") +
+                "&to_date=" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000&use_iff=false"));
+            JToken bihar = json["b2cs"].Single(r => (string)r["pos"] == "10" && (double)r["rt"] == 12);
+            Assert.Equal("INTER|7500|900", bihar["sply_ty"] + "|" + bihar["txval"] + "|" + bihar["iamt"]);
+        }
+
+        /// <summary>A sale on the 10th to a new buyer of the GSTIN given in Maharashtra, a service line (its own item, SAC 999700) of each tax code and amount ("Ex|1000").</summary>
+        private void UntaxedSale(string buyer, params string[] lines)
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            JObject sale = JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Kirana " + tag, buyer, "27"),
+                company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 1, 0, Day(10).ToString("yyyy-MM-dd"));
+            sale["party_gst_no"] = buyer; sale["gst_type"] = (int)AbSalesGSTType.B2B;
+            string unit = (string)sale["item_detail"][0]["unit"]["id"];
+            sale["item_detail"] = new JArray(lines.Select(line =>
+            {
+                string code = line.Split('|')[0], item = Guid.NewGuid().ToString(), sac = Guid.NewGuid().ToString();
+                double amount = double.Parse(line.Split('|')[1]);
+                JObject tax = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and code = '" + code + "' limit 1") };
+                company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", new JObject { ["id"] = sac, ["name"] = "999700",
+                    ["tax_detail"] = new JArray(new JObject { ["effective_from"] = "2024-04-01", ["tax_code"] = tax }) });
+                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["type"] = (int)AbItemType.Service, ["name"] = code + " supply " + tag,
+                    ["stock_unit_id"] = unit, ["gst_classification_id"] = sac, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+                return new JObject { ["id"] = Guid.NewGuid().ToString(), ["qty"] = 1, ["rate"] = amount, ["amount"] = amount, ["taxable"] = amount, ["item"] = new JObject { ["id"] = item },
+                    ["unit"] = new JObject { ["id"] = unit }, ["tax"] = tax,
+                    ["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") } };
+            }));
+            double total = lines.Sum(l => double.Parse(l.Split('|')[1]));
+            sale["document_billing_charges"] = new JObject { ["taxable_total"] = total, ["bill_value"] = total, ["bill_amount"] = total };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
+        }
+
+        [Fact]
+        public void GSTR1_nil_table_gives_a_registered_buyer_in_the_state_its_exempt_nil_rated_and_non_GST_sales_by_tax_code()
+        {
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("27");
+            string period = "GetGSTR1Json?gstin=" + gstin + "&from_date=" + First.ToString("yyyy-MM-dd") + "&to_date=" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000&use_iff=false";
+            Func<double[]> intra_b2b = () =>
+            {
+                JToken row = (JObject.Parse(company.CallOk("ABReportService", period))["nil"]?["inv"] ?? new JArray()).SingleOrDefault(r => (string)r["sply_ty"] == "INTRAB2B");
+                return row == null ? new double[3] : new[] { (double)row["expt_amt"], (double)row["nil_amt"], (double)row["ngsup_amt"] };
+            };
+            double[] before = intra_b2b();
+            // Vegetables (Exempted), a non-GST supply and milk (NIL Rated), one line each, to a shop registered in Maharashtra.
+            UntaxedSale(buyer, "Ex|1000", "NonGST|2000", "NA|3000");
+            double[] after = intra_b2b();
+            Assert.Equal(new[] { 1000.0, 3000.0, 2000.0 }, after.Select((v, i) => v - before[i]));
+        }
+
+        [Fact]
+        public void GSTR3B_takes_a_sale_of_the_non_GST_tax_code_as_non_GST_not_as_nil_rated()
+        {
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
+            string period = "GetGSTR3BJson?gstin=" + gstin + "&from_date=" + First.ToString("yyyy-MM-dd") + "&to_date=" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd");
+            Func<double[]> outward = () =>
+            {
+                JToken sup = JObject.Parse(company.CallOk("ABReportService", period))["sup_details"];
+                return new[] { (double)sup["osup_nil_exmp"]["txval"], (double)sup["osup_nongst"]["txval"] };
+            };
+            double[] before = outward();
+            UntaxedSale(OutsideServices.NewGstin("27"), "NonGST|2500");
+            Assert.Equal(new[] { 0.0, 2500.0 }, outward().Select((v, i) => v - before[i]));
+        }
+
+        [Fact]
         public void EInvoice_IRN_of_a_credit_note_is_taken_as_a_credit_note_once()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
