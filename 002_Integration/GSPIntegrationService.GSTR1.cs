@@ -344,8 +344,10 @@ namespace Integration
                             var first = byInv.First();
                             if (!CheckInvoice(tblMsg, "B2C Large Invoice", first.InvNo, byPos.Key))
                                 continue;
-                            if (first.invoice_value <= 250000)
-                                tblWarns.Rows.Add("B2C Large Invoice " + first.InvNo, "Invoice value " + first.invoice_value + " is not above 2,50,000");
+                            // The limit is 1,00,000 for invoices from 1 August 2024 (FABReportService.GetB2CLarge), 2,50,000 before.
+                            bool lakh = first.InvDate >= new DateTime(2024, 8, 1);
+                            if (first.invoice_value <= (lakh ? 100000 : 250000))
+                                tblWarns.Rows.Add("B2C Large Invoice " + first.InvNo, "Invoice value " + first.invoice_value + " is not above " + (lakh ? "1,00,000" : "2,50,000"));
                             JArray itms = new JArray();
                             foreach (var r in byInv)
                                 itms.Add(Item(itms.Count + 1, r.tax_rate, r.taxable, true, 0, 0, r.cess));

@@ -86,6 +86,21 @@ namespace Tests.Integration
             Assert.Equal("INTER|7500|900", bihar["sply_ty"] + "|" + bihar["txval"] + "|" + bihar["iamt"]);
         }
 
+        [Fact]
+        public void GSTR1_B2CL_invoice_above_the_limit_of_its_date_is_taken_without_a_warning()
+        {
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            // A generator of 1,25,000 (1,40,000 with tax) to a walk-in buyer in Assam: above the 1,00,000 of invoices since August 2024.
+            string party = JobDocuments.Party(company, "Customer", "Walk-in Guwahati " + tag, "", "18", "781001");
+            string item = JobDocuments.TaxedItem(company, "850211", "Generator " + tag, First.ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 2, 90000);
+            string sale = JobDocuments.Invoice(company, "SalesInvoice", Day(9).ToString("yyyy-MM-dd"), party, "", AbSalesGSTType.B2C, item, 1, 125000, "Sales");
+            string vno = company.Scalar("select vno from tr_invoice where id = '" + sale + "'");
+            JObject answer = company.Call("ABReportService", "GetGSTR1Json?gstin=" + gstin + "&from_date=" + First.ToString("yyyy-MM-dd") +
+                "&to_date=" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000&use_iff=false");
+            Assert.Equal(140000.0, (double)JObject.Parse(CompanyFixture.Ok(answer))["b2cl"].Single(p => (string)p["pos"] == "18")["inv"].Single(i => (string)i["inum"] == vno)["val"]);
+            Assert.DoesNotContain("B2C Large Invoice " + vno + "\"", (string)answer["JsonDataTableExtn2"] ?? "");
+        }
+
         /// <summary>A sale on the 10th to a new buyer of the GSTIN given in Maharashtra, a service line (its own item, SAC 999700) of each tax code and amount ("Ex|1000").</summary>
         private void UntaxedSale(string buyer, params string[] lines)
         {
