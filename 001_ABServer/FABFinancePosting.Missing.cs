@@ -127,6 +127,10 @@ namespace ABServer
                 posting.SetProjectAttribute(item);
                 lstPosting.Add(posting);
             }
+            // The tax deducted at source from the bill goes to its ledger on the party's side; the party takes the rest, as its bill does.
+            ABServiceRetObject ret = AddPostings(new[] { Tuple.Create(invoice.tds_info == null || invoice.tds_info.ledger == null ? "" : invoice.tds_info.ledger.id,
+                invoice.tds_info == null ? 0 : invoice.tds_info.tds_amount, party_side, "TDS") }, "", lstPosting);
+            if (ret.ReturnCode != APIReturnCode.Success) return ret;
             return SaveTaxFinancialPosting(apiData, new ABServiceRetObject(APIReturnCode.Success, ""), VType, invoice.ref_no, invoice.ref_date, invoice.currency_code,
                 item_side, party_gl.id, invoice.party.id, invoice.location.id, invoice.gst_type, invoice.item_detail ?? new List<AbItemDetail>(), invoice.remark, lstPosting);
         }

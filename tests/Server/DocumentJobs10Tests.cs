@@ -12,7 +12,7 @@ namespace Tests.Server
     /// an order's remainder invoiced in bulk; an invoice's posting shown before it is saved; a rejected payment
     /// and the trial balance; the party bills of a cheque return and of a sales journal; transfer and inter-branch
     /// fund vouchers shown back; an input credit reversal shown, edited and deleted by its id. Purchases: a
-    /// purchase invoice taking part of an order; an order whose bill was cancelled billed again.
+    /// purchase invoice taking part of an order; an order whose bill was cancelled billed again; a bill's TDS posted.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -185,6 +185,17 @@ namespace Tests.Server
             company.CallOk("ABDataService", "CancelDocument?voucher_type=Purchase&voucher_id=" + bill["id"] + "&voucher_no=&remark=wrong");
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Purchase&is_new_mode=true", Bill(order, 8));
             Assert.Equal("8.000000", company.Scalar("select sum(qty) from tr_linkage where parent_vid = '" + order["id"] + "'"));
+        }
+
+        [Fact]
+        public void Purchase_bill_with_TDS_deducted_owes_the_vendor_the_rest_and_posts_the_TDS()
+        {
+            JObject bill = Document(Party("Vendor"), Line(Item("Audit", 0), 1, 1000));
+            bill["tds_info"] = new JObject { ["section"] = new JObject { ["id"] = "7d1f194a-0000-4000-8000-00000000194a" }, ["ledger"] = new JObject { ["id"] = Ledger("TDS Payable") },
+                ["rate"] = 1.0, ["gross_amount"] = 1000.0, ["tds_amount"] = 10.0 };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", bill);
+            Assert.Equal("990 10", company.Scalar("select concat(round(sum(case when t.party_id is not null then t.amount else 0 end)), ' ', round(sum(case when l.name = 'TDS Payable' then t.amount else 0 end))) "
+                + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + bill["id"] + "' and t.debit_credit = 1"));
         }
 
         /// <summary>A purchase order of qty of a new item at 40 from a new vendor, saved.</summary>
