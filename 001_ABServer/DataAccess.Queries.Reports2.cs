@@ -589,7 +589,7 @@ namespace ABServer
                 " ifnull((select lk.parent_vdate from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_date) as AgainstInvDate, " +
                 " D.tax_rate, sum(D.taxable) as TotalTaxableValue, sum(D.amount) as amount, sum(D.tax_amount) as tax_amount, sum(D.igst_tax_amount) as TotalIGST, " +
                 " sum(D.cgst_tax_amount) as TotalCGST, sum(D.sgst_tax_amount) as TotalSGST, sum(D.cess_amount) as TotalCess, " +
-                " sum(case when ifnull(TX.gst_applicable, 1) = 0 then D.taxable else 0 end) as exempted " +
+                " sum(case when ifnull(TX.gst_applicable, 1) = 0 or TX.code = 'Ex' then D.taxable else 0 end) as exempted, sum(case when TX.code = 'NonGST' then D.taxable else 0 end) as nongst " +
                 " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
                 " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, LOC.state_id) " +
                 " left outer join mst_tax_code TX on TX.id = D.tax_id " +
@@ -747,9 +747,9 @@ namespace ABServer
                 "select G.*, G.TotalTaxableValue as Taxable, G.TotalCess as CessAmount from " + GstPurchases(false) + " where G.rcm_applicable = 1 order by G.InvDate, G.InvNo, G.tax_rate"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_NilRated, new Query(
                 "select case when G.PlaceOfSupplyCode = left(G.gst, 2) or G.gst = '' then 'Intra-State supplies' else 'Inter-State supplies' end as Description, 0 as CoumpoundingDealer, " +
-                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.TotalTaxableValue - G.exempted end) as NillRatedSupply, " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.TotalTaxableValue - G.exempted - G.nongst end) as NillRatedSupply, " +
                 " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.exempted end) as ExemptedSupply, " +
-                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then G.TotalTaxableValue else 0 end) as NonGSTSupply " +
+                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then G.TotalTaxableValue else G.nongst end) as NonGSTSupply " +
                 " from " + GstPurchases(false) + " where G.tax_rate = 0 or G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " group by 1 order by 1"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_HSN_SACSummaryInwardSupplies, new Query(
                 m_ListGetSubQuery[GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies].MYSqlQuery.Replace(" and H.vtype not in (" + PurchaseSide + ") @4", " and H.vtype in (" + PurchaseSide + ") @4")

@@ -101,13 +101,13 @@ namespace Tests.Integration
             Assert.DoesNotContain("B2C Large Invoice " + vno + "\"", (string)answer["JsonDataTableExtn2"] ?? "");
         }
 
-        /// <summary>A sale on the 10th to a new buyer of the GSTIN given in Maharashtra, a service line (its own item, SAC 999700) of each tax code and amount ("Ex|1000").</summary>
-        private void UntaxedSale(string buyer, params string[] lines)
+        /// <summary>A sale (or purchase) on the 10th to (from) a new party of the GSTIN given in Maharashtra, a service line (its own item, SAC 999700) of each tax code and amount ("Ex|1000").</summary>
+        private void UntaxedDocument(string vtype, string gstin, params string[] lines)
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
-            JObject sale = JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Kirana " + tag, buyer, "27"),
+            JObject sale = JobDocuments.Document(company, JobDocuments.Party(company, vtype == "SalesInvoice" ? "Customer" : "Vendor", "Kirana " + tag, gstin, "27"),
                 company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 1, 0, Day(10).ToString("yyyy-MM-dd"));
-            sale["party_gst_no"] = buyer; sale["gst_type"] = (int)AbSalesGSTType.B2B;
+            sale["party_gst_no"] = gstin; sale["gst_type"] = (int)AbSalesGSTType.B2B;
             string unit = (string)sale["item_detail"][0]["unit"]["id"];
             sale["item_detail"] = new JArray(lines.Select(line =>
             {
@@ -120,11 +120,11 @@ namespace Tests.Integration
                     ["stock_unit_id"] = unit, ["gst_classification_id"] = sac, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
                 return new JObject { ["id"] = Guid.NewGuid().ToString(), ["qty"] = 1, ["rate"] = amount, ["amount"] = amount, ["taxable"] = amount, ["item"] = new JObject { ["id"] = item },
                     ["unit"] = new JObject { ["id"] = unit }, ["tax"] = tax,
-                    ["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") } };
+                    ["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + (vtype == "SalesInvoice" ? "Sales" : "Purchase") + "' limit 1") } };
             }));
             double total = lines.Sum(l => double.Parse(l.Split('|')[1]));
             sale["document_billing_charges"] = new JObject { ["taxable_total"] = total, ["bill_value"] = total, ["bill_amount"] = total };
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", sale);
         }
 
         [Fact]
@@ -139,7 +139,7 @@ namespace Tests.Integration
             };
             double[] before = intra_b2b();
             // Vegetables (Exempted), a non-GST supply and milk (NIL Rated), one line each, to a shop registered in Maharashtra.
-            UntaxedSale(buyer, "Ex|1000", "NonGST|2000", "NA|3000");
+            UntaxedDocument("SalesInvoice", buyer, "Ex|1000", "NonGST|2000", "NA|3000");
             double[] after = intra_b2b();
             Assert.Equal(new[] { 1000.0, 3000.0, 2000.0 }, after.Select((v, i) => v - before[i]));
         }
@@ -155,8 +155,28 @@ namespace Tests.Integration
                 return new[] { (double)sup["osup_nil_exmp"]["txval"], (double)sup["osup_nongst"]["txval"] };
             };
             double[] before = outward();
-            UntaxedSale(OutsideServices.NewGstin("27"), "NonGST|2500");
+            UntaxedDocument("SalesInvoice", OutsideServices.NewGstin("27"), "NonGST|2500");
             Assert.Equal(new[] { 0.0, 2500.0 }, outward().Select((v, i) => v - before[i]));
+        }
+
+        [Fact]
+        public void GSTR2_nil_rated_report_gives_a_local_suppliers_exempt_and_non_GST_purchases_by_tax_code()
+        {
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            foreach (var f in new[] { "period_from|" + First.ToString("yyyy-MM-dd"), "period_to|" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd"), "gstin|" + JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")) })
+            {
+                filter[f.Split('|')[0]]["applicable"] = true; filter[f.Split('|')[0]]["value"] = f.Split('|')[1];
+            }
+            Func<double[]> intra = () =>
+            {
+                JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.GSTR2_ExcelDownload_NilRated, filter))
+                    .SingleOrDefault(r => (string)r["Description"] == "Intra-State supplies");
+                return row == null ? new double[3] : new[] { (double)row["NillRatedSupply"], (double)row["ExemptedSupply"], (double)row["NonGSTSupply"] };
+            };
+            double[] before = intra();
+            // Vegetables (Exempted) and diesel (Non-GST) bought from a registered supplier in the state.
+            UntaxedDocument("PurchaseInvoice", OutsideServices.NewGstin("27"), "Ex|1000", "NonGST|2000");
+            Assert.Equal(new[] { 0.0, 1000.0, 2000.0 }, intra().Select((v, i) => v - before[i]));
         }
 
         [Fact]
