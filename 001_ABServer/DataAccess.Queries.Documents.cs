@@ -397,7 +397,7 @@ namespace ABServer
         /// Links of documents of the type p: a sales invoice is saved as Sales or SalesInvoice, a
         /// purchase invoice as Purchase or PurchaseInvoice, and what either took of a parent counts for both.
         /// </summary>
-        static string LinkVtype(string p)
+        internal static string LinkVtype(string p)
         {
             return "l.vtype in (" + p + ", case " + p + " when " + (int)AbMenuMaster.Sales + " then " + (int)AbMenuMaster.SalesInvoice + " when " + (int)AbMenuMaster.SalesInvoice +
                 " then " + (int)AbMenuMaster.Sales + " when " + (int)AbMenuMaster.Purchase + " then " + (int)AbMenuMaster.PurchaseInvoice + " when " + (int)AbMenuMaster.PurchaseInvoice +

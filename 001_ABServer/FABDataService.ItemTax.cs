@@ -648,7 +648,7 @@ namespace ABServer
         /// The GetLinkage* queries take @0 enterprise_id, @1 company_id, @2 the parent vtype,
         /// @3 the filter (on parent, the header, and parent_detail, the line), @4 the current
         /// vtype, @5 the document being entered, and give the parent's header and line columns
-        /// with the quantity still open (the line's qty less what other documents of @4 took,
+        /// with the quantity still open (the line's qty less what other documents of @4, or of its twin Sales/SalesInvoice, Purchase/PurchaseInvoice, took,
         /// tr_linkage). The filter keeps parents up to the voucher date and within the setup's
         /// expiry days, of the location (POS: the counter; inter-branch challan: the receiving
         /// location and warehouse), of the party, of the project, work order, site and activity
@@ -706,11 +706,11 @@ namespace ABServer
                 }
                 if (setup != null && setup.pull_document_option == AbPullDocumentOption.PartialSingle)
                 {
-                    filter += " and parent.id not in (select l.parent_vid from tr_linkage l where l.company_id = " + company + " and l.vtype = " + current.GetHashCode() + " and l.vid <> '" + vid + "')";
+                    filter += " and parent.id not in (select l.parent_vid from tr_linkage l where l.company_id = " + company + " and " + DataAccess.LinkVtype(current.GetHashCode().ToString()) + " and l.vid <> '" + vid + "')";
                 }
                 else if (parent != AbMenuMaster.Lead)
                 {
-                    filter += " and parent_detail.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = " + company + " and l.vtype = " + current.GetHashCode()
+                    filter += " and parent_detail.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = " + company + " and " + DataAccess.LinkVtype(current.GetHashCode().ToString())
                         + " and l.parent_detail_id = parent_detail.id and l.vid <> '" + vid + "'), 0) > 0";
                 }
 

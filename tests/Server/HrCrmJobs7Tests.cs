@@ -460,5 +460,21 @@ namespace Tests.Server
             company.CallOk("ABDataService", "CancelDocument?voucher_type=SalesOrder&voucher_id=" + order["id"] + "&voucher_no=&remark=lost");
             Assert.Equal(((int)AbDocumentStatus.Cancelled).ToString(), company.Scalar("select document_status from tr_order where id = '" + order["id"] + "'"));
         }
+
+        [Fact]
+        public void Sales_order_billed_in_full_by_a_sale_is_not_offered_to_the_sales_interface()
+        {
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            JObject order = JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Billed buyer " + NewId().Substring(0, 6), "", "27"), location, 5, 100, DateTime.Today.ToString("yyyy-MM-dd"));
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            JObject sale = (JObject)order.DeepClone();
+            sale["id"] = NewId();
+            sale["item_detail"][0]["parent"] = new JObject { ["vid"] = order["id"], ["vtype"] = (int)AbMenuMaster.SalesOrder, ["detail_id"] = order["item_detail"][0]["id"] };
+            sale["item_detail"][0]["id"] = NewId();
+            sale["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", sale);
+            JObject linkage = new JObject { ["current_vtype"] = (int)AbMenuMaster.SalesInvoice, ["parent_document"] = (int)AbMenuMaster.SalesOrder, ["location_id"] = location, ["party_id"] = order["party"]["id"], ["voucher_date"] = sale["vdate"] };
+            Assert.Equal("LinkageDataNotExist", (string)company.Call("ABDataService", "GetLinkageNew", linkage)["Message"]);
+        }
     }
 }
