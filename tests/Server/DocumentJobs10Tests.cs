@@ -193,6 +193,8 @@ namespace Tests.Server
             JObject bill = Document(Party("Vendor"), Line(Item("Audit", 0), 1, 1000));
             bill["tds_info"] = new JObject { ["section"] = new JObject { ["id"] = "7d1f194a-0000-4000-8000-00000000194a" }, ["ledger"] = new JObject { ["id"] = Ledger("TDS Payable") },
                 ["rate"] = 1.0, ["gross_amount"] = 1000.0, ["tds_amount"] = 10.0 };
+            // dated the day before (in the year): the deductions of today go to ExpressTDS in ExportJobTests
+            bill["vdate"] = DateTime.Today.Month == 4 && DateTime.Today.Day == 1 ? today : DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", bill);
             Assert.Equal("990 10", company.Scalar("select concat(round(sum(case when t.party_id is not null then t.amount else 0 end)), ' ', round(sum(case when l.name = 'TDS Payable' then t.amount else 0 end))) "
                 + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + bill["id"] + "' and t.debit_credit = 1"));
