@@ -142,13 +142,18 @@ namespace Tests.Server
             Assert.Equal("Kiran Contact " + phone + " " + (int)AbMenuMaster.m_user, company.Scalar("select concat(name, ' ', off_phone, ' ', master_type) from abcrm_mst_contact where id = '" + user + "'"));
         }
 
+        /// <summary>An employee imported with the name and code given, joining on the date (dd/MM/yyyy); its id.</summary>
+        private string ImportedEmployee(string name, string code, string joining_date)
+        {
+            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = name + code, ["code"] = code, ["joining_date"] = joining_date })
+                .ToString(Newtonsoft.Json.Formatting.None)));
+            return company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+        }
+
         [Fact]
         public void Imported_employee_may_take_each_leave_of_the_company()
         {
-            string code = "L" + DateTime.Now.ToString("HHmmssff");
-            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Leave taker " + code, ["code"] = code, ["joining_date"] = "01/11/2026" })
-                .ToString(Newtonsoft.Json.Formatting.None)));
-            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            string code = "L" + DateTime.Now.ToString("HHmmssff"), emp = ImportedEmployee("Leave taker ", code, "01/11/2026");
             JArray all = JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id="));
             Assert.Equal(all.Select(l => (string)l["ID"]), JArray.Parse(company.CallOk("ABDataService", "ShortList_LeaveMaster?new_id=&emp_id=" + emp)).Select(l => (string)l["ID"]));
         }
@@ -156,10 +161,7 @@ namespace Tests.Server
         [Fact]
         public void Holiday_falling_on_a_weekly_off_is_not_counted_again_in_the_months_holidays()
         {
-            string code = "W" + DateTime.Now.ToString("HHmmssff");
-            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Holiday worker " + code, ["code"] = code, ["joining_date"] = "01/01/2029" })
-                .ToString(Newtonsoft.Json.Formatting.None)));
-            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            string code = "W" + DateTime.Now.ToString("HHmmssff"), emp = ImportedEmployee("Holiday worker ", code, "01/01/2029");
             // April 2029 has five Sundays (weekly offs); the holiday is Sunday the 8th and Monday the 9th.
             company.CallOk("ABDataService", "SaveUpdate_Holiday?for_year=2029", new JArray(new JObject { ["description"] = "Spring break", ["from_date"] = "2029-04-08", ["to_date"] = "2029-04-09" }));
             JToken month = JArray.Parse(company.CallOk("ABDataService", "Display_MonthlyAttendanceProcess", new JObject { ["month"] = 4, ["year"] = 2029, ["employees_ids"] = emp })).Single();
@@ -169,10 +171,7 @@ namespace Tests.Server
         [Fact]
         public void Leave_application_deleted_gives_its_days_back_and_frees_its_dates()
         {
-            string code = "A" + DateTime.Now.ToString("HHmmssff");
-            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Leave changer " + code, ["code"] = code, ["joining_date"] = "01/11/2026" })
-                .ToString(Newtonsoft.Json.Formatting.None)));
-            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            string code = "A" + DateTime.Now.ToString("HHmmssff"), emp = ImportedEmployee("Leave changer ", code, "01/11/2026");
             string casual = company.Scalar("select id from mst_employee_leave where company_id = @c and name = 'Casual Leave'");
             company.CallOk("ABDataService", "SaveUpdate_OpeningLeave", new JArray(new JObject { ["emp_id"] = emp, ["leave_code_id"] = casual, ["nos"] = 2 }));
             Func<JObject> apply = () => company.Call("ABImportService", "Import_Master?master_type=LeaveApplication&format=", new JValue(new JArray(new JObject
@@ -187,10 +186,7 @@ namespace Tests.Server
         [Fact]
         public void Leave_deducted_on_the_full_month_shows_and_pays_the_months_days()
         {
-            string code = "M" + DateTime.Now.ToString("HHmmssff"), setup = "?enterprise_id=" + (string)company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
-            company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(new JArray(new JObject { ["name"] = "Month worker " + code, ["code"] = code, ["joining_date"] = "01/01/2029" })
-                .ToString(Newtonsoft.Json.Formatting.None)));
-            string emp = company.Scalar("select id from mst_employee where company_id = @c and code = '" + code + "'");
+            string code = "M" + DateTime.Now.ToString("HHmmssff"), setup = "?enterprise_id=" + (string)company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, emp = ImportedEmployee("Month worker ", code, "01/01/2029");
             JObject others = JObject.Parse(company.CallOk("ABConfigurationService", "Display_HROtherSetup?company_id=" + company.CompanyId));
             JToken kept = others["leave_deduction_based_on"];
             others["leave_deduction_based_on"] = (int)ABLeaveDeductionBasedOn.FullMonth;
