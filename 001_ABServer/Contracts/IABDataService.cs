@@ -2555,6 +2555,11 @@ namespace ABServer
 
         // src/ABDataService.42.cs
         [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "ClearVinculumInvoice", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject ClearVinculumInvoice(List<string> lstInvoice);
+
+        // src/ABDataService.42.cs
+        [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "ClearShopifyOrder", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject ClearShopifyOrder(List<string> lstOrder);
 
@@ -3197,6 +3202,11 @@ namespace ABServer
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "ABCRM_Add_Communication", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject ABCRM_Add_Communication(AbCRM_Communication info);
+
+        // src/ABDataService.ABCRM.cs
+        [OperationContract]
+        [WebGet(UriTemplate = "ABCRM_IVR_ClickToCall?from_phone_no={from_phone_no}&to_phone_no={to_phone_no}&callback_url={callback_url}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject ABCRM_IVR_ClickToCall(string from_phone_no, string to_phone_no, string callback_url);
 
         // src/ABDataService.ABCRM.cs
         [OperationContract]

@@ -163,5 +163,10 @@ namespace ABServer
         [OperationContract]
         [WebGet(UriTemplate = "UpdataSMSBalance?company_id={company_id}&message_count={message_count}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject UpdataSMSBalance(string company_id, int message_count);
+
+        // src/GenericService.cs
+        [OperationContract]
+        [WebGet(UriTemplate = "WhatsAppWeb_PurchasePlan?company_id={company_id}&plan_id={plan_id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject WhatsAppWeb_PurchasePlan(string company_id, string plan_id);
     }
 }

@@ -83,6 +83,15 @@ CREATE TABLE abcrm_tr_communication (
   KEY ix_abcrm_tr_communication_lead (contact_lead_id, updated_at)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- A CRM user's click-to-call through the IVR provider (ABCRM_IVR_ClickToCall): the call as the provider answered it.
+CREATE TABLE ivr_call_log (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, user_id char(36) NULL,
+  sid varchar(100) NULL, parent_call_sid varchar(100) NULL, date_created datetime NULL, date_updated datetime NULL, to_phone varchar(50) NULL,
+  from_phone varchar(50) NULL, phone_number_sid varchar(100) NULL, status varchar(20) NULL, start_time datetime NULL, end_time datetime NULL,
+  duration int NOT NULL DEFAULT 0, price decimal(20,6) NOT NULL DEFAULT 0, direction varchar(20) NULL, answered_by varchar(50) NULL,
+  forwarded_from varchar(50) NULL, caller_name varchar(100) NULL, uri varchar(500) NULL, recording_url varchar(500) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE abcrm_tr_action (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, enterprise_id char(36) NULL, company_id char(36) NULL, task_appointment_id char(36) NULL,
   source_type int NOT NULL DEFAULT 0, remark varchar(300) NULL, status int NOT NULL DEFAULT 0, stage_id char(36) NULL, closure_reason_id char(36) NULL,

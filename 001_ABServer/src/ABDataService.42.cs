@@ -112,6 +112,16 @@ namespace ABServer
             // Pending Vinculum invoices are read for the calling company only.
             return ABVinculumIntegration.GetPendingInvoice(ExtendedData);
         }
+
+        public ABServiceRetObject ClearVinculumInvoice(List<string> lstInvoice)
+        {
+            ABServiceRetObject retObject = new ABServiceRetObject(APIReturnCode.Failed, "Error");
+            APIExtendedData ExtendedData = APIExtendedData.GetExtendedData(retObject, false);
+            if (ExtendedData == null)
+                return retObject;
+
+            return ABVinculumIntegration.ClearVinculumInvoice(ExtendedData, lstInvoice);
+        }
       
         #endregion
 

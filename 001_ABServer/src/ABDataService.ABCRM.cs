@@ -572,6 +572,30 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InternalError, "API: ABCRM_Add_Communication" + Environment.NewLine + Ex.Message.ToString());
             }
         }
+        public ABServiceRetObject ABCRM_IVR_ClickToCall(string from_phone_no, string to_phone_no, string callback_url)
+        {
+            ABServiceRetObject OutObject = new ABServiceRetObject(APIReturnCode.InternalError, "Error");
+            try
+            {
+                // Authenticate and get context - Start
+
+                APIExtendedData extended_data = APIExtendedData.GetExtendedData(OutObject, false, "");
+                if (extended_data == null)
+                {
+                    return OutObject; // Authentication failed.
+                }
+                // Authenticate and get context - End
+
+                return FABEnterpriseService.ABCRM_IVR_ClickToCall(from_phone_no, to_phone_no, callback_url);
+
+
+            }
+            catch (Exception Ex)
+            {
+                ABLogger.LogException(null, System.Reflection.MethodBase.GetCurrentMethod(), Ex, Ex.Message, "");
+                return new ABServiceRetObject(APIReturnCode.InternalError, "API: ABCRM_IVR_ClickToCall" + Environment.NewLine + Ex.Message.ToString());
+            }
+        }
         public ABServiceRetObject ABCRM_GetCommunicationForID(string id)
         {
             ABServiceRetObject OutObject = new ABServiceRetObject(APIReturnCode.InternalError, "Error");

@@ -940,6 +940,10 @@ namespace ABServer
         {
             return FABGenericService.UpdataSMSBalance(company_id, message_count);
         }
+        public ABServiceRetObject WhatsAppWeb_PurchasePlan(string company_id, string plan_id)
+        {
+            return FABGenericService.WhatsAppWeb_PurchasePlan(company_id, plan_id);
+        }
 
 
 

@@ -49,6 +49,7 @@ namespace StandIns
         public readonly PineLabStandIn PineLab = new PineLabStandIn();
         public readonly ShopseStandIn Shopse = new ShopseStandIn();
         public readonly TradeIndiaStandIn TradeIndia = new TradeIndiaStandIn();
+        public readonly IvrStandIn Ivr = new IvrStandIn();
         public readonly AmazonMwsStandIn AmazonMws;
         private readonly TextWriter log;
 
@@ -205,6 +206,8 @@ namespace StandIns
                 return OneAssist.Handle(r);
             if (PaytmEdcStandIn.Asks(r.Path))
                 return PaytmEdc.Handle(r);
+            if (IvrStandIn.Asks(r.Path))
+                return Ivr.Handle(r);
             return new Reply { Status = 404, ContentType = "text/plain", Body = "No stand-in for " + r.Path };
         }
     }

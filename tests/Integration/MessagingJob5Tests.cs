@@ -14,7 +14,7 @@ namespace Tests.Integration
     /// <summary>
     /// Messaging jobs through the running host: a query value holding '=', '+' and '&amp;' reaches its operation whole,
     /// WhatsApp templates short listed, a text read out by the text-to-speech stand-in, an invoice's link mailed and the
-    /// document behind it read back and remarked on by the customer.
+    /// document behind it read back and remarked on by the customer, a WhatsApp sender plan bought unpaid.
     /// </summary>
     [Collection("Company")]
     public class MessagingJob5Tests
@@ -112,6 +112,25 @@ namespace Tests.Integration
             company.CallOk("ABUtilityService", "CreditSMS?company_id=" + company.CompanyId + "&count=25");
             Assert.Equal(before + 25, int.Parse(company.CallOk("GenericService", "GetSMSBalance?company_id=" + company.CompanyId)));
             Assert.Equal("Invalid Input count", (string)company.Call("ABUtilityService", "CreditSMS?company_id=" + company.CompanyId + "&count=0")["Message"]);
+        }
+
+        [Fact]
+        public void WhatsApp_plan_bought_for_the_companys_sender_account_is_refused_as_unpaid()
+        {
+            string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, tag = Guid.NewGuid().ToString("N").Substring(0, 8), user = "wa" + tag + "@example.com";
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query)), setup = (JObject)general.DeepClone();
+            setup["whatsapp_user_name"] = user;
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WhatsAppWeb.Accounts[user] = new WhatsAppWebStandIn.Account { Id = "wa1", ChannelId = "ch1", ActiveUpto = DateTime.Today.ToString("yyyy-MM-dd") };
+            company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", setup);
+            try
+            {
+                using (StandInServer gateway = OutsideServices.Start(company, router, "whatsapp_web_url"))
+                    Assert.Equal("WhatsApp Purchase Plan: Plan M" + tag + " of " + user + " is unpaid", (string)company.Call("GenericService", "WhatsAppWeb_PurchasePlan?company_id=" + company.CompanyId + "&plan_id=M" + tag)["Message"]);
+            }
+            finally { company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", general); }
+            // The refused purchase is logged with status 1 (0 is a purchase made).
+            Assert.Equal("1", company.Scalar("select status from enterprise.log_whatsapp_purchase where company_id = @c and plan_id = 'M" + tag + "'"));
         }
 
         [Fact]

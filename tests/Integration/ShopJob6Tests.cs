@@ -11,8 +11,8 @@ using Xunit;
 namespace Tests.Integration
 {
     /// <summary>
-    /// Shop jobs through the running host against their stand-ins: the Vinculum warehouse mapping shown; an EasyEcom
-    /// account's products matched to items and its orders pulled as shop orders.
+    /// Shop jobs through the running host against their stand-ins: the Vinculum warehouse mapping shown; a pulled Vinculum
+    /// invoice cleared; an EasyEcom account's products matched to items and its orders pulled as shop orders.
     /// </summary>
     [Collection("Company")]
     public class ShopJob6Tests
@@ -33,6 +33,29 @@ namespace Tests.Integration
             JArray shown = JArray.Parse(company.CallOk("ABDataService", "DisplayVinculumWarehouseMapping"));
             JToken mapped = shown.Single(m => (string)m["VinculumWarehouse"] == "DC " + tag);
             Assert.Equal(warehouse + "|" + company.Scalar("select name from mst_warehouse where id = '" + warehouse + "'"), (string)mapped["ABWarehouseID"] + "|" + (string)mapped["ABWarehouseName"]);
+        }
+
+        [Fact]
+        public void Vinculum_invoice_cleared_by_its_id_is_gone_from_the_pending_list()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), owner = "owner" + tag;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Vinculum",
+                JToken.FromObject(JsonConvert.SerializeObject(new { api_url = OutsideServices.Setting(company, "gsp_url"), api_owner = owner, api_key = "key" + tag })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Vinculum.Accounts[owner] = new VinculumStandIn.Account { Key = "key" + tag };
+            router.Vinculum.Accounts[owner].Invoices.Add(new JObject
+            {
+                ["orderId"] = "K" + tag, ["orderNo"] = "SO-K" + tag, ["status"] = "Shipped complete", ["orderDate"] = DateTime.Today.AddHours(12).ToString("yyyy-MM-dd HH:mm:ss"), ["orderAmount"] = 590,
+                ["items"] = new JArray(new JObject { ["lineno"] = "1", ["sku"] = "V-" + tag, ["status"] = "Shipped complete", ["orderQty"] = 2, ["shippedQty"] = 2, ["unitPrice"] = 295 }),
+            });
+            using (StandInServer vinculum = OutsideServices.Start(company, router))
+                company.CallOk("ABDataService", "PullFromVinculum?vtype=Invoice&from_date=" + today + "&to_date=" + today);
+            string header = company.Scalar("select id from vinculum_header where company_id = @c and order_id = 'K" + tag + "'");
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetVinculumPendingInvoiceForProcess")), h => (string)h["id"] == header);
+
+            company.CallOk("ABDataService", "ClearVinculumInvoice", new JArray(header));
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetVinculumPendingInvoiceForProcess") ?? "[]"), h => (string)h["id"] == header);
+            Assert.Equal("0", company.Scalar("select count(*) from vinculum_detail where vid = '" + header + "'"));
         }
 
         [Fact]

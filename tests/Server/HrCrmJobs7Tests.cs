@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using ABGeneral;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using StandIns;
 using Tests.Integration;
 using Xunit;
 
@@ -9,7 +12,7 @@ namespace Tests.Server
 {
     /// <summary>
     /// CRM and HR jobs a new user does through the running host, on the company of the "Company" collection:
-    /// complaints, customer care tickets, tasks, appointments, communications, contacts, leads, scheme
+    /// complaints, customer care tickets, tasks, appointments, communications, a click-to-call, contacts, leads, scheme
     /// templates; attendance, shifts, holidays, salary reviews, tours, timesheets and expense claims.
     /// </summary>
     [Collection("Company")]
@@ -151,6 +154,22 @@ namespace Tests.Server
             JToken logged = JArray.Parse(company.CallOk("ABDataService", "ABCRM_GetCommunicationForID?id=" + contact)).Single();
             Assert.Equal("Sent the price list", (string)logged["remark"]);
             Assert.Equal("WhatsApp", (string)logged["mode"]);
+        }
+
+        [Fact]
+        public void Click_to_call_rings_the_users_phone_through_the_companys_IVR_account_and_is_logged()
+        {
+            string sid = "ivr" + Guid.NewGuid().ToString("N").Substring(0, 8), to = "98" + DateTime.Now.ToString("HHmmssff");
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=IVR",
+                JToken.FromObject(JsonConvert.SerializeObject(new { sid, api_key = "key-" + sid, api_token = "token-" + sid, caller_id = "08040001111" })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Ivr.Accounts[sid] = new IvrStandIn.Account { ApiKey = "key-" + sid, ApiToken = "token-" + sid, CallerId = "08040001111" };
+            using (StandInServer ivr = OutsideServices.Start(company, router, "ivr_url"))
+                Assert.Equal("Connected", (string)company.Call("ABDataService", "ABCRM_IVR_ClickToCall?from_phone_no=&to_phone_no=" + to + "&callback_url=")["Message"]);
+
+            IvrCall call = router.Ivr.Calls.Single();
+            Assert.Equal(new[] { company.Scalar("select phone_no from ent_user where id = '" + User + "'"), to }, new[] { call.From, call.To });
+            Assert.Equal(User + "|" + to + "|in-progress", company.Scalar("select concat(user_id, '|', to_phone, '|', status) from ivr_call_log where sid = '" + call.Sid + "'"));
         }
 
         [Fact]
