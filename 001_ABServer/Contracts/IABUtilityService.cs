@@ -67,6 +67,11 @@ namespace ABServer
 
         // src/ABUtilityService.2.cs
         [OperationContract]
+        [WebGet(UriTemplate = "ValidateURL?url_id={url_id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject ValidateURL(string url_id);
+
+        // src/ABUtilityService.2.cs
+        [OperationContract]
         [WebGet(UriTemplate = "TestURL", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject TestURL();
 
@@ -144,6 +149,11 @@ namespace ABServer
         [OperationContract]
         [WebGet(UriTemplate = "GetCompanyBackupScript?company_id={company_id}&for_sql={for_sql}&key={key}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject GetCompanyBackupScript(string company_id, bool for_sql, string key);
+
+        // src/ABUtilityService.3.cs
+        [OperationContract]
+        [WebGet(UriTemplate = "GetEnterpriseBackupScript?enterprise_id={enterprise_id}&for_sql={for_sql}&key={key}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABGeneral.ABServiceRetObject GetEnterpriseBackupScript(string enterprise_id, bool for_sql, string key);
 
         // src/ABUtilityService.3.cs
         [OperationContract]
@@ -354,6 +364,11 @@ namespace ABServer
         [OperationContract]
         [WebGet(UriTemplate = "GetBlankDataScriptFromServer?company_id={company_id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject GetBlankDataScriptFromServer(string company_id);
+
+        // src/ABUtilityService.8.cs
+        [OperationContract]
+        [WebGet(UriTemplate = "CreateSQLSchemaWithConstant", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject CreateSQLSchemaWithConstant();
 
         // src/ABUtilityService.8.cs
         [OperationContract]

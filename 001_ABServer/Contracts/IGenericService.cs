@@ -168,5 +168,35 @@ namespace ABServer
         [OperationContract]
         [WebGet(UriTemplate = "WhatsAppWeb_PurchasePlan?company_id={company_id}&plan_id={plan_id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject WhatsAppWeb_PurchasePlan(string company_id, string plan_id);
+
+        // src/GenericService.cs
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "GetCRMReport", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject GetCRMReport(ABCRMFilter filter);
+
+        // src/GenericService.cs
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "CRMTrn_SaveTrainingFeedback", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject CRMTrn_SaveTrainingFeedback(CRMTrn_TrainingFeedbackInfo info);
+
+        // src/GenericService.cs
+        [OperationContract]
+        [WebGet(UriTemplate = "CRMTrn_GetTopicForTrainingFeedback?enterprise_id={enterprise_id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject CRMTrn_GetTopicForTrainingFeedback(string enterprise_id);
+
+        // src/GenericService.cs
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "ChatbotInfoUpdate", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject ChatbotInfoUpdate(ABChatbotInputNew info_new);
+
+        // src/GenericService.cs
+        [OperationContract]
+        [WebGet(UriTemplate = "IVR_ClickToCall?user_id={user_id}&from_phone_no={from_phone_no}&to_phone_no={to_phone_no}&callback_url={callback_url}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject IVR_ClickToCall(string user_id, string from_phone_no, string to_phone_no, string callback_url);
+
+        // src/GenericService.cs
+        [OperationContract]
+        [WebGet(UriTemplate = "VerifyUserAgentID?user_id={user_id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject VerifyUserAgentID(string user_id);
     }
 }

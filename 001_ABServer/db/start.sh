@@ -33,6 +33,8 @@ sql -e "CREATE USER IF NOT EXISTS 'abserver'@'127.0.0.1' IDENTIFIED BY 'abserver
         GRANT ALL PRIVILEGES ON *.* TO 'abserver'@'localhost' WITH GRANT OPTION;
         CREATE USER IF NOT EXISTS 'abuser'@'127.0.0.1' IDENTIFIED BY '<DB_PASSWORD>';
         GRANT ALL PRIVILEGES ON *.* TO 'abuser'@'127.0.0.1';
+        CREATE USER IF NOT EXISTS '<db_user>'@'127.0.0.1' IDENTIFIED BY '<db_password>';
+        GRANT ALL PRIVILEGES ON *.* TO '<db_user>'@'127.0.0.1';
         SET GLOBAL log_bin_trust_function_creators = 1;"
 # A database's schema is <file>.sql followed by <file>.<area>.sql, in name order.
 for name in enterprise support absupport ab038 ab_partner demo bdump006; do

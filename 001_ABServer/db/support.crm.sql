@@ -7,7 +7,7 @@
 CREATE TABLE crm_user (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, name varchar(100) NULL, code varchar(20) NULL, phone varchar(20) NULL,
   email varchar(100) NULL, user_type int NOT NULL DEFAULT 0, reporting_to_id char(36) NULL, reporting_state varchar(45) NULL,
-  inactive int NOT NULL DEFAULT 0, KEY ix_crm_user_phone (phone)
+  inactive int NOT NULL DEFAULT 0, ivr_agent_id varchar(50) NULL, KEY ix_crm_user_phone (phone)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE crm_cordinator_manager (

@@ -90,6 +90,12 @@ CREATE TABLE partner_onboarding (
   KEY ix_partner_onboarding_code (partner_code)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- A partner's picture for the partner directory (id: partner_onboarding.id).
+CREATE TABLE partner_onboarding_extin (
+  id char(36) NOT NULL PRIMARY KEY,
+  partner_image longblob NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE feedback (
   id char(36) NOT NULL PRIMARY KEY,
   updated_at datetime NULL,

@@ -198,6 +198,11 @@ namespace ABServer
             }
         }
 
+        public ABServiceRetObject ValidateURL(string url_id)
+        {
+            return FABEnterpriseService.ValidateURL(url_id);
+        }
+
         public ABServiceRetObject TestURL()
         {
             return new ABServiceRetObject((int)APIReturnCode.OK, "");

@@ -168,6 +168,44 @@ namespace ABServer
             }
         }
 
+        public ABGeneral.ABServiceRetObject GetEnterpriseBackupScript(string enterprise_id, bool for_sql, string key)
+        {
+            ABGeneral.ABServiceRetObject ret_val = new ABGeneral.ABServiceRetObject(APIReturnCode.GenericError, "Error");
+            try
+            {
+                // Check Extended Data
+                APIExtendedData ext_data = APIExtendedData.GetExtendedData(ret_val);
+                if (ext_data == null)
+                {
+                    return ret_val;
+                }
+
+                bool data_access_is_sql = false;
+                string enterprise_connectstring = string.Empty;
+                string company_connectstring = string.Empty;
+                if (ABGeneral.offlineparameters.isMDBDataModeforService())
+                {
+                    data_access_is_sql = false;
+
+                    enterprise_connectstring = DataAccessMDB.GetConnectionString("enterprise");
+                    company_connectstring = DataAccessMDB.GetConnectionString(ext_data.db_name);
+                }
+                else
+                {
+                    data_access_is_sql = true;
+                    enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Static, "enterprise", ReadWriteMode.ReadOnly);
+                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Master, ext_data.db_name, ReadWriteMode.ReadOnly);
+                }
+
+                return DataMaintenance.GetEnterpriseBackupScript(enterprise_id, enterprise_connectstring, company_connectstring, data_access_is_sql, for_sql, key);
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABGeneral.ABServiceRetObject(APIReturnCode.GenericError, ex.Message);
+            }
+        }
+
         public ABGeneral.ABServiceRetObject SendForgotPasswordOTP(string login_id)
         {
             ABGeneral.ABServiceRetObject ret_val = new ABGeneral.ABServiceRetObject(APIReturnCode.GenericError, "Error");

@@ -87,6 +87,11 @@ namespace ABServer
             return AbGeneralFunction.ReturnOK(ret_value);
         }
 
+        public ABServiceRetObject CreateSQLSchemaWithConstant()
+        {
+            return DataMaintenance.CreateSQLSchemaWithConstant();
+        }
+
         public ABServiceRetObject GetImportExcelFormats()
         {
             ABServiceRetObject ret_value = new ABServiceRetObject(APIReturnCode.Error, "Error");

@@ -945,6 +945,31 @@ namespace ABServer
             return FABGenericService.WhatsAppWeb_PurchasePlan(company_id, plan_id);
         }
 
+        public ABServiceRetObject GetCRMReport(ABCRMFilter filter)
+        {
+            return FABInternalCRMService.GetCRMReport(filter);
+        }
+        public ABServiceRetObject CRMTrn_SaveTrainingFeedback(CRMTrn_TrainingFeedbackInfo info)
+        {
+            return FABInternalCRMService.CRMTrn_SaveTrainingFeedback(info);
+        }
+        public ABServiceRetObject CRMTrn_GetTopicForTrainingFeedback(string enterprise_id)
+        {
+            return FABInternalCRMService.CRMTrn_GetTopicForTrainingFeedback(enterprise_id);
+        }
+        public ABServiceRetObject ChatbotInfoUpdate(ABChatbotInputNew info_new)
+        {
+            return FABInternalCRMService.ChatbotInfoUpdate(info_new);
+        }
+        public ABServiceRetObject IVR_ClickToCall(string user_id, string from_phone_no, string to_phone_no, string callback_url)
+        {
+            return FABEnterpriseService.IVR_ClickToCall(user_id, from_phone_no, to_phone_no, callback_url);
+        }
+        public ABServiceRetObject VerifyUserAgentID(string user_id)
+        {
+            return FABEnterpriseService.VerifyUserAgentID(user_id);
+        }
+
 
 
         #endregion

@@ -106,6 +106,18 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void A_mailed_verification_link_answers_the_enterprise_company_and_user_it_was_sent_for()
+        {
+            string url_id = Guid.NewGuid().ToString(), enterprise = (string)company.LoggedIn["enterprise_id"], user = (string)company.LoggedIn["user_id"];
+            // The link of a subscription verification mail, kept as the mail keeps it (no operation here sends one).
+            company.Scalar("insert into enterprise.log_url (id, updated_at, enterprise_id, company_id, mail_type, url_type, user_id) values ('" + url_id + "', now(), '"
+                + enterprise + "', @c, " + (int)mailtypes.INTERNAL_TRIAL_REQUEST + ", 0, '" + user + "')");
+            JObject link = JObject.Parse(company.CallOk("ABUtilityService", "ValidateURL?url_id=" + url_id));
+            Assert.Equal(new[] { enterprise, company.CompanyId, user }, new[] { (string)link["enterprise_id"], (string)link["company_id"], (string)link["user_id"] });
+            Assert.Equal("Invalid URL", (string)company.Call("ABUtilityService", "ValidateURL?url_id=" + Guid.NewGuid())["Message"]);
+        }
+
+        [Fact]
         public void SMS_are_credited_to_the_company_and_a_credit_of_none_is_refused()
         {
             int before = int.Parse(company.CallOk("GenericService", "GetSMSBalance?company_id=" + company.CompanyId));

@@ -244,6 +244,16 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_schema_script_of_the_maintenance_server_creates_the_tables_and_fills_the_constant_ones()
+        {
+            string[] files = JArray.Parse(company.CallOk("ABUtilityService", "CreateSQLSchemaWithConstant")).Select(f => ((string)f).Replace('\\', '/')).ToArray();
+            Assert.Contains(System.IO.File.ReadAllLines(files[0]), l => l.StartsWith("Create Table IF NOT EXISTS ent_company(`id` char(36) NOT NULL ,"));
+            string[] data = System.IO.File.ReadAllLines(files[1]);
+            Assert.Contains(data, l => l.StartsWith("Create Table IF NOT EXISTS mst_item("));
+            Assert.Contains("Insert Into ab_months(id,name,short_name) Values (1,'January','Jan');", data);
+        }
+
+        [Fact]
         public void The_customers_and_suppliers_opening_bills_of_the_offline_copy_sent_again_replace_those_sent_before()
         {
             string customer = NewId(), supplier = NewId(), ids = "company_id=" + company.CompanyId + "&opening_type=0";

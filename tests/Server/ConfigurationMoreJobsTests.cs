@@ -97,6 +97,25 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_enterprise_script_holds_its_users_and_a_report_view_the_user_saved()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"], key = Guid.NewGuid().ToString("N").Substring(0, 8), view = "Bills " + key;
+            company.CallOk("ABReportService", "SaveUserReportColumn?report_type=" + (int)ABGeneral.AbMenuMaster.CRMRpt_LeadAnalysis, new JObject
+            {
+                ["name"] = view, ["title"] = "Bills", ["column_detail"] = new JArray(new JObject { ["name"] = "vno", ["caption"] = "Bill No", ["visible"] = 1 }),
+            });
+            company.CallOk("ABUtilityService", "GetEnterpriseBackupScript?enterprise_id=" + enterprise + "&for_sql=true&key=" + key);
+
+            // Written beside the host, named after the enterprise and the key.
+            Func<string, string[]> script = part => System.IO.File.ReadAllLines(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(company.Host.Exe), "Backup", "Enterprise_" + part + "_" + enterprise + "_" + key + ".txt"));
+            string[] data = script("Data");
+            Assert.Contains("Delete From con_report_view Where enterprise_id = '" + enterprise + "';", data);
+            Assert.Contains(data, l => l.StartsWith("Insert Into con_report_view(") && l.Contains("'" + view + "'"));
+            Assert.Contains(data, l => l.StartsWith("Insert Into con_report_view_column(") && l.Contains("'" + view + "','vno',NULL,'Bill No'"));
+            Assert.Contains(script("Enterprise"), l => l.StartsWith("Insert Into ent_user(") && l.Contains("'" + company.Email + "'"));
+        }
+
+        [Fact]
         public void The_sample_company_keeps_its_data_and_its_dates_are_brought_forward()
         {
             Assert.Contains("Sample Company - Can not modify data", (string)company.Call("ABUtilityService", "SampleCompanySaveData")["Message"]);

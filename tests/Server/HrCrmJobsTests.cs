@@ -276,6 +276,55 @@ namespace Tests.Server
             Assert.Equal("Counted, matches", (string)closed["last_action"]);
         }
 
+        // The product's own support side (the support database): no operation keeps its team, partners, training topics or
+        // sessions, so a test writes them as its screens keep them.
+
+        [Fact]
+        public void Partner_directory_report_lists_a_finance_approved_partner_with_its_picture()
+        {
+            string partner = NewId(), code = "P" + DateTime.Now.ToString("HHmmssfff");
+            company.Scalar("insert into support.partner_onboarding (id, updated_at, partner_code, company_name, first_name, last_name, category, finance_approved) values ('" + partner + "', now(), '"
+                + code + "', 'Kale Accounting', 'Sunil', 'Kale', " + (int)AbPartnerCategoryMode.Alliance + ", 1); insert into support.partner_onboarding_extin (id, partner_image) values ('" + partner + "', 'PNG')");
+            JToken listed = JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_PartnerDirectoryService })).Single(p => (string)p["partner_code"] == code);
+            Assert.Equal(new[] { "Sunil Kale", "Alliance", "Yes" }, new[] { (string)listed["contact"], (string)listed["category"], (string)listed["finance_approved"] });
+            Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String((string)listed["partner_image"])));
+        }
+
+        [Fact]
+        public void Training_feedback_is_kept_with_the_topics_covered_of_the_topics_offered()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"], trainer = NewId(), topic = NewId(), phone = "97" + DateTime.Now.ToString("HHmmssff");
+            company.Scalar("insert into support.crm_user (id, updated_at, name, phone) values ('" + trainer + "', now(), 'Meena', '9700000001'); insert into support.crmtrn_training_topic (id, updated_at, name, level, sequence) values ('"
+                + topic + "', now(), 'Sales invoice', 1, 1); insert into support.crmtrn_training_detail (id, updated_at, enterprise_id, level, topic_id, manager_id, duration_in_minute) values (uuid(), now(), '"
+                + enterprise + "', 1, '" + topic + "', '" + trainer + "', 30)");
+            Assert.Equal(1, (int)JArray.Parse(company.CallOk("GenericService", "CRMTrn_GetTopicForTrainingFeedback?enterprise_id=" + enterprise)).Single(t => (string)t["id"] == topic)["trained"]);
+
+            company.CallOk("GenericService", "CRMTrn_SaveTrainingFeedback", new JObject
+            {
+                ["enterprise"] = new JObject { ["id"] = enterprise }, ["trainer"] = new JObject { ["id"] = trainer }, ["contact_person"] = "Asha Rao", ["phone_no"] = phone,
+                ["remark_suggestion"] = "Clear steps", ["overall_satisfaction_level"] = (int)ABRating.VeryGood, ["trainer_behaviour"] = (int)ABRating.Excellent, ["trainer_knowledge"] = (int)ABRating.Good,
+                ["topic_list"] = new JArray(new JObject { ["topic"] = new JObject { ["id"] = topic }, ["covered"] = 1 }),
+            });
+            Assert.Equal(trainer + " 4 5 3 1", company.Scalar("select concat_ws(' ', f.trainer_id, f.overall_satisfaction_level, f.trainer_behaviour, f.trainer_knowledge, t.covered) from support.crmtrn_feedback f"
+                + " join support.crmtrn_feedback_topic t on t.feedback_id = f.id where f.phone_no = '" + phone + "' and t.topic_id = '" + topic + "'"));
+        }
+
+        [Fact]
+        public void Chatbot_sales_chat_becomes_a_lead_and_a_support_chat_a_ticket_of_the_callers_enterprise()
+        {
+            string mobile = "96" + DateTime.Now.ToString("HHmmssff"), issue = "Invoice print blank " + mobile;
+            company.CallOk("GenericService", "ChatbotInfoUpdate", new ABChatbotInputNew
+            {
+                Business_type = "Sales", Name = "Kiran Shah", Mobile = mobile, Email = "kiran." + mobile + "@example.com", Other_interests = "GST returns", Team_Size = "5", Software_needs = "Billing",
+            });
+            Assert.Equal("Kiran Shah ChatBoat# GST returns # 5 # Billing", company.Scalar("select concat_ws(' ', a.first_name, a.utm_source, r.remark) from support.ab_accounts a"
+                + " join support.ab_accounts_remark r on r.accounts_code = a.code where a.phone_no = '" + mobile + "'"));
+
+            string phone = company.Scalar("select phone_no from enterprise.ent_user where id = '" + company.LoggedIn["user_id"] + "'");
+            company.CallOk("GenericService", "ChatbotInfoUpdate", new ABChatbotInputNew { Business_type = "Customer support", Name = "Asha", Existing_Mobile = phone, Issue_Description = issue });
+            Assert.Equal(company.LoggedIn["enterprise_id"] + " " + phone, company.Scalar("select concat_ws(' ', enterprise_id, phone_no) from support.support_ticket where description like '%" + issue + "%'"));
+        }
+
         [Fact]
         public void Employee_import_row_without_a_name_is_refused()
         {
