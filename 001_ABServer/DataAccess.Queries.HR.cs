@@ -318,10 +318,11 @@ namespace ABServer
             string posted = " (select count(*) from tr_journal j where j.company_id = emp.company_id and j.vtype = " + (int)AbMenuMaster.SalaryPost +
                 " and j.prefix = concat('AutoSalary', @3, '-', lpad(@2, 2, '0'))) as is_posted ";
             // Process: each employee in service with the structure in force at the month end and
-            // the month's attendance (paid days and their share of the month, overtime).
+            // the month's attendance (paid days and their share of the month, overtime). The
+            // process works out the employer's LWF (lwf_employer) itself.
             m_ListGetSubQuery.Add(GetQuerySubType.HRPayrollProcess, new Query(
                 "select " + EmpColumns + ", emp.esi_start_date, emp.pf_start_date, " + SalaryColumns.Replace("ifnull(sal.tds, 0) as tds", "ifnull(sal.tds, 0) as tds_deduction")
-                    .Replace("ifnull(sal.vpf_amount, 0) as vpf", "ifnull(sal.vpf_amount, 0) as vpf_amount") + ", " +
+                    .Replace("ifnull(sal.vpf_amount, 0) as vpf", "ifnull(sal.vpf_amount, 0) as vpf_amount").Replace(" ifnull(sal.lwf_employer, 0) as lwf_employer,", "") + ", " +
                 " ifnull(m.paid_days, 0) as paid_days, ifnull(m.paid_factor, 0) as paid_factor, ifnull(m.ot_hours, 0) as ot_hours_monthly, " +
                 " (select ifnull(sum(greatest(0, timestampdiff(minute, a.shift_out_time, a.out_time))), 0) / 60 from tr_pay_attendence_daily a where a.company_id = emp.company_id " +
                 " and a.emp_id = emp.id and a.for_date between @4 and @5 and a.shift_out_time is not null and a.out_time is not null) as ot_hours, " +

@@ -1000,6 +1000,11 @@ namespace ABServer
 
         // src/ABDataService.23.cs
         [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "Display_PayrollProcess", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject Display_PayrollProcess(ABHRPayFilter filter);
+
+        // src/ABDataService.23.cs
+        [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_OpeningLeave", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject SaveUpdate_OpeningLeave(List<ABOpeningLeave> lstOpeningLeave);
 

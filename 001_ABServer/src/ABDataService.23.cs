@@ -189,6 +189,10 @@ namespace ABServer
             }
         }
         
+        public ABServiceRetObject Display_PayrollProcess(ABHRPayFilter filter)
+        {
+            return FABHRPayroll.Display_PayrollProcess(filter);
+        }
         public ABServiceRetObject SaveUpdate_OpeningLeave(List<ABOpeningLeave> lstOpeningLeave)
         {
             return FABHRPayroll.SaveUpdate_OpeningLeave(lstOpeningLeave, null);

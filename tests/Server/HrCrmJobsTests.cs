@@ -69,6 +69,32 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Month_of_two_employees_is_worked_out_from_attendance_and_salary_and_kept_as_processed()
+        {
+            string stamp = DateTime.Now.ToString("HHmmss"), full = ImportEmployee("PA" + stamp), absent = ImportEmployee("PB" + stamp);
+            // January 2027: the second employee was away three days without pay.
+            company.CallOk("ABDataService", "SaveUpdate_MonthlyAttendence?is_new_mode=true", new JArray(
+                new JObject { ["employee_id"] = full, ["month"] = 1, ["year"] = 2027, ["holidays"] = 5 },
+                new JObject { ["employee_id"] = absent, ["month"] = 1, ["year"] = 2027, ["holidays"] = 5, ["leave_without_pay"] = 3 }));
+            var filter = new JObject { ["month"] = 1, ["year"] = 2027, ["is_process"] = true, ["employees_ids"] = full + "," + absent };
+            JArray worked = JArray.Parse(company.CallOk("ABDataService", "Display_PayrollProcess", filter));
+            Func<JArray, string, JToken> of = (rows, emp) => rows.Single(r => (string)r["employee_id"] == emp);
+            // The basic (20,000) is paid for the paid share of the month.
+            Assert.Equal(20000.0, (double)of(worked, full)["misc1"]);
+            Assert.True((double)of(worked, absent)["paid_factor"] < 1);
+            Assert.Equal(Math.Round(20000 * (double)of(worked, absent)["paid_factor"], 2), (double)of(worked, absent)["misc1"]);
+
+            company.CallOk("ABDataService", "SaveUpdate_PayrollProcess?for_month=1&for_year=2027", new JArray(worked.Select(r => new JObject
+            {
+                ["emp_id"] = r["employee_id"], ["paid_days"] = r["paid_days"], ["misc1"] = r["misc1"], ["net_payable"] = r["net_payable"],
+            })));
+            filter["is_process"] = false;
+            JArray kept = JArray.Parse(company.CallOk("ABDataService", "Display_PayrollProcess", filter));
+            Assert.Equal(new[] { "Processed 20000", "Processed " + (double)of(worked, absent)["misc1"] },
+                new[] { full, absent }.Select(e => (string)of(kept, e)["status"] + " " + (double)of(kept, e)["misc1"]));
+        }
+
+        [Fact]
         public void Leave_application_imported_within_the_opening_balance_is_listed_and_one_beyond_it_refused()
         {
             string code = "L" + DateTime.Now.ToString("HHmmss");
