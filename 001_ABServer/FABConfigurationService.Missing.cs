@@ -109,7 +109,8 @@ namespace ABServer
             ledger("21", coa_template == AbCOATemplate.PARTNERSHIP ? "Partners' Capital" : (coa_template == AbCOATemplate.PROPRIETARY ? "Proprietor's Capital" : "Share Capital"),
                 AbCashBankType.None, new[] { ABDefaultLedger.Capital });
             ledger("2301", "Sundry Creditors", AbCashBankType.None, new[] { ABDefaultLedger.SupplierPayableAmount, ABDefaultLedger.DEFAULT_PURCHASE_CREDITORS });
-            ledger("2303", "Salary Payable", AbCashBankType.None, new[] { ABDefaultLedger.mst_gl_payroll_liability });
+            // The employee's side of the salary posting (FABHRPayroll.SalaryPost) for salaried and wage employees.
+            ledger("2303", "Salary Payable", AbCashBankType.None, new[] { ABDefaultLedger.mst_gl_payroll_liability, ABDefaultLedger.Salary, ABDefaultLedger.Wages });
             ledger("24", "Profit and Loss Account", AbCashBankType.None, new[] { ABDefaultLedger.NetProfitLoss });
             ledger("24", "Difference in Opening Balance", AbCashBankType.None, new[] { ABDefaultLedger.DIFFERENCE_IN_OPENING_BALANCE_ACCOUNT });
             ledger("31", "Purchase", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseAccount, ABDefaultLedger.PurchaseExpense, ABDefaultLedger.DEFAULT_PURCHASE_DEFAULT });

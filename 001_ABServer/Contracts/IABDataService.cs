@@ -1015,6 +1015,11 @@ namespace ABServer
 
         // src/ABDataService.23.cs
         [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "SalaryPost", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject SalaryPost(AbISalaryPost info);
+
+        // src/ABDataService.23.cs
+        [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "Delete_PayrollProcess?for_month={for_month}&for_year={for_year}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject Delete_PayrollProcess(int for_month, int for_year, List<ABHRPayInfo> lst_salary);
 

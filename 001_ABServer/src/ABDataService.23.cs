@@ -291,6 +291,33 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.Error, "API: SaveUpdate_PayrollProcess" + Environment.NewLine + exc.Message.ToString());
             }
         }
+        public ABServiceRetObject SalaryPost(AbISalaryPost info)
+        {
+            ABServiceRetObject ret_info = new ABServiceRetObject(APIReturnCode.Error, "Error");
+
+            APIExtendedData exData = APIExtendedData.GetExtendedData(ret_info);
+            if (exData == null) { return ret_info; }
+
+            if (FABDataService.IsSubscriptionExpired(exData))
+            {
+                return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
+            }
+
+            try
+            {
+                ret_info = FABConfigurationService.CheckForUserPermission(exData, AbMenuMaster.SalaryPost, AbDocumentRightBasedAction.Save);
+                if (ret_info.ReturnCode != APIReturnCode.OK)
+                {
+                    return ret_info;
+                }
+                return FABHRPayroll.SalaryPost(exData, info);
+            }
+            catch (Exception exc)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), exc);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: SalaryPost" + Environment.NewLine + exc.Message.ToString());
+            }
+        }
         public ABServiceRetObject Delete_PayrollProcess(int for_month, int for_year, List<ABHRPayInfo> lst_salary)
         {
             ABServiceRetObject ret_info = new ABServiceRetObject(APIReturnCode.Error, "Error");

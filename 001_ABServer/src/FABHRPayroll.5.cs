@@ -384,6 +384,7 @@ namespace ABServer
             }
             DataRow drGL = drOf[0];
 
+            Detail.ledger_info.attribute_applicable = new List<bool>() { false, false, false, false, false };
             Detail.ledger_info.attribute_applicable[0] = ABConvert.ToInt32(drGL["attribute1_applicable"]) == 1;
             Detail.ledger_info.attribute_applicable[1] = ABConvert.ToInt32(drGL["attribute2_applicable"]) == 1;
             Detail.ledger_info.attribute_applicable[2] = ABConvert.ToInt32(drGL["attribute3_applicable"]) == 1;

@@ -95,6 +95,25 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Processed_month_is_posted_from_the_salary_ledger_to_salary_payable()
+        {
+            string stamp = DateTime.Now.ToString("HHmmss"), one = ImportEmployee("SA" + stamp), two = ImportEmployee("SB" + stamp);
+            company.CallOk("ABDataService", "SaveUpdate_PayrollProcess?for_month=2&for_year=2027", new JArray(
+                new JObject { ["emp_id"] = one, ["paid_days"] = 24, ["misc1"] = 20000, ["net_payable"] = 20000 },
+                new JObject { ["emp_id"] = two, ["paid_days"] = 21, ["misc1"] = 17500, ["net_payable"] = 17500 }));
+            company.CallOk("ABDataService", "SalaryPost", new JObject
+            {
+                ["month"] = 2, ["year"] = 2027, ["vdate"] = "2027-02-28", ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1") },
+            });
+            Assert.Equal("Salary 37500.00 " + (int)AbDebitCredit.Debit + ", Salary Payable 37500.00 " + (int)AbDebitCredit.Credit, company.Scalar(
+                "select group_concat(l.name, ' ', round(t.amount, 2), ' ', t.debit_credit order by l.name separator ', ') from tr_journal j " +
+                " inner join et_transaction_master t on t.vid = j.id inner join mst_ledger l on l.id = t.gl_id where j.company_id = @c and j.vtype = " + (int)AbMenuMaster.SalaryPost +
+                " and j.prefix = 'AutoSalary2027-02'"));
+            JArray shown = JArray.Parse(company.CallOk("ABDataService", "Display_PayrollProcess", new JObject { ["month"] = 2, ["year"] = 2027, ["employees_ids"] = one + "," + two }));
+            Assert.All(shown, r => Assert.Equal("Posted", (string)r["status"]));
+        }
+
+        [Fact]
         public void Leave_application_imported_within_the_opening_balance_is_listed_and_one_beyond_it_refused()
         {
             string code = "L" + DateTime.Now.ToString("HHmmss");
