@@ -123,6 +123,14 @@ CREATE TABLE crm_ivr_call_log (
   recording_url varchar(500) NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- A support agent's click-to-call on the product's own IVR account (IVR_ClickToCall): the call as the provider answered it.
+CREATE TABLE ivr_call_log (
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, sid varchar(100) NULL, parent_call_sid varchar(100) NULL, date_created datetime NULL,
+  date_updated datetime NULL, to_phone varchar(50) NULL, from_phone varchar(50) NULL, phone_number_sid varchar(100) NULL, status varchar(20) NULL,
+  start_time datetime NULL, end_time datetime NULL, duration int NOT NULL DEFAULT 0, price decimal(20,6) NOT NULL DEFAULT 0, direction varchar(20) NULL,
+  answered_by varchar(50) NULL, forwarded_from varchar(50) NULL, caller_name varchar(100) NULL, uri varchar(500) NULL, recording_url varchar(500) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE callback_request_log (
   id char(36) NOT NULL PRIMARY KEY, update_at datetime NULL, phone_no varchar(20) NULL, email varchar(100) NULL, first_name varchar(50) NULL,
   remark varchar(500) NULL, status int NOT NULL DEFAULT 0

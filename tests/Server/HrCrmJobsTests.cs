@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using StandIns;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -368,6 +371,23 @@ namespace Tests.Server
             string phone = company.Scalar("select phone_no from enterprise.ent_user where id = '" + company.LoggedIn["user_id"] + "'");
             company.CallOk("GenericService", "ChatbotInfoUpdate", new ABChatbotInputNew { Business_type = "Customer support", Name = "Asha", Existing_Mobile = phone, Issue_Description = issue });
             Assert.Equal(company.LoggedIn["enterprise_id"] + " " + phone, company.Scalar("select concat_ws(' ', enterprise_id, phone_no) from support.support_ticket where description like '%" + issue + "%'"));
+        }
+
+        [Fact]
+        public void Support_agent_with_an_IVR_agent_id_calls_from_the_agents_phone_on_the_products_account_and_the_call_is_logged()
+        {
+            string agent = NewId(), phone = "95" + DateTime.Now.ToString("HHmmssff"), to = "98" + DateTime.Now.ToString("ffHHmmss");
+            company.Scalar("insert into support.crm_user (id, updated_at, name, phone, ivr_agent_id) values ('" + agent + "', now(), 'Vikas', '" + phone + "', 'AG-501')");
+            Assert.Equal("AG-501", (string)company.Call("GenericService", "VerifyUserAgentID?user_id=" + agent)["Message"]);
+
+            Func<string, string> setting = key => OutsideServices.Setting(company, key);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Ivr.Accounts[setting("ivr_sid")] = new IvrStandIn.Account { ApiKey = setting("ivr_api_key"), ApiToken = setting("ivr_api_token"), CallerId = setting("ivr_caller_id") };
+            using (OutsideServices.Start(company, router, "ivr_url"))
+                Assert.Equal("Connected", (string)company.Call("GenericService", "IVR_ClickToCall?user_id=" + agent + "&from_phone_no=&to_phone_no=" + to + "&callback_url=")["Message"]);
+            IvrCall call = router.Ivr.Calls.Single();
+            Assert.Equal(new[] { phone, to }, new[] { call.From, call.To });
+            Assert.Equal(phone + "|" + to + "|in-progress", company.Scalar("select concat(from_phone, '|', to_phone, '|', status) from support.ivr_call_log where sid = '" + call.Sid + "'"));
         }
 
         [Fact]
