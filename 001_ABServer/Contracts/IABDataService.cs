@@ -1045,6 +1045,11 @@ namespace ABServer
 
         // src/ABDataService.23.cs
         [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_LeaveApplication?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject SaveUpdate_LeaveApplication(bool is_new_mode, AbLeaveApplication application);
+
+        // src/ABDataService.23.cs
+        [OperationContract]
         [WebGet(UriTemplate = "Display_EmployeeTour?id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject Display_EmployeeTour(string id);
 

@@ -569,6 +569,22 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.Error, "API: SaveUpdate_Timesheet" + Environment.NewLine + exc.Message.ToString());
             }
         }
+        public ABServiceRetObject SaveUpdate_LeaveApplication(bool is_new_mode, AbLeaveApplication application)
+        {
+            ABServiceRetObject ret_info = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData exData = APIExtendedData.GetExtendedData(ret_info);
+                if (exData == null) { return ret_info; }
+
+                return FABHRPayroll.SaveUpdate_LeaveApplication(exData, AbMenuMaster.FormEmployeeLeaveApplication, is_new_mode, application);
+            }
+            catch (Exception exc)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), exc);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: SaveUpdate_LeaveApplication" + Environment.NewLine + exc.Message.ToString());
+            }
+        }
         public ABServiceRetObject Display_EmployeeTour(string id)
         {
             return FABHRPayroll.Display_EmployeeTour(id, AbMenuMaster.EmployeeTour);

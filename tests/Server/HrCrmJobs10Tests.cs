@@ -184,6 +184,25 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Leave_application_saved_takes_its_days_from_the_balance_and_its_delete_gives_them_back()
+        {
+            string code = "V" + DateTime.Now.ToString("HHmmssff"), emp = ImportedEmployee("Leave applicant ", code, "01/11/2026"), leave = NewId();
+            string casual = company.Scalar("select id from mst_employee_leave where company_id = @c and name = 'Casual Leave'");
+            company.CallOk("ABDataService", "SaveUpdate_OpeningLeave", new JArray(new JObject { ["emp_id"] = emp, ["leave_code_id"] = casual, ["nos"] = 3 }));
+            Func<string, string, string, JObject> apply = (id, from, to) => company.Call("ABDataService", "SaveUpdate_LeaveApplication?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = "2026-12-07", ["employee"] = new JObject { ["id"] = emp }, ["narration"] = "Family visit",
+                ["detail"] = new JObject { ["id"] = NewId(), ["leave_code"] = new JObject { ["id"] = casual }, ["from_date"] = from, ["to_date"] = to, ["days"] = 2, ["leave_in"] = (int)LeaveIn.FullDay },
+            });
+            Assert.Equal((int)APIReturnCode.Success, (int)apply(leave, "2026-12-08", "2026-12-09")["ReturnCode"]);
+            Assert.Equal(2.0, (double)JArray.Parse(company.CallOk("ABDataService", "List_LeaveApplication?branch_id=&from_date=2026-12-01&to_date=2026-12-31&master_id=" + leave)).Single()["days"]);
+            // One day is left; deleted, the application gives its two days back.
+            Assert.Equal("Balance for leave type is 1 only", (string)apply(NewId(), "2026-12-14", "2026-12-15")["Message"]);
+            company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.LEAVE_APPLICATION + "&id=" + leave + "&remark=");
+            Assert.Equal((int)APIReturnCode.Success, (int)apply(NewId(), "2026-12-14", "2026-12-15")["ReturnCode"]);
+        }
+
+        [Fact]
         public void Leave_deducted_on_the_full_month_shows_and_pays_the_months_days()
         {
             string code = "M" + DateTime.Now.ToString("HHmmssff"), setup = "?enterprise_id=" + (string)company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, emp = ImportedEmployee("Month worker ", code, "01/01/2029");
