@@ -422,6 +422,18 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.Delete_LeaveApplication, new Query("delete from et_leave_transaction where company_id = @1 and vid = @2; " +
                 "delete from tr_pay_leave_application_summary where company_id = @1 and vid = @2; delete from tr_pay_leave_application_detail where company_id = @1 and vid = @2; " +
                 "delete from tr_pay_leave_application where company_id = @1 and id = @2"));
+            // Delete_Document of a leave encashment or adjustment (its leave posting goes with it), a
+            // remark, and an end of service (the employee's relieving date it set is cleared).
+            foreach (var document in new[] { new { Member = SetQuerySubType.Delete_LeaveEncashment, Table = "tr_pay_leave_encashment" },
+                new { Member = SetQuerySubType.Delete_LeaveAdjustment, Table = "tr_pay_leave_adjustment" } })
+            {
+                m_ListSetSubQuery.Add(document.Member, new Query("delete from et_leave_transaction where company_id = @1 and vid = @2; " +
+                    "delete from " + document.Table + " where company_id = @1 and id = @2"));
+            }
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_EmployeeRemark, new Query("delete from tr_pay_employee_remark where company_id = @1 and id = @2"));
+            m_ListSetSubQuery.Add(SetQuerySubType.Delete_EndOfService, new Query(
+                "update mst_employee set left_date = null, sync_state = 0 where company_id = @1 and id = (select s.employee_id from tr_pay_end_of_service s where s.company_id = @1 and s.id = @2); " +
+                "delete from tr_pay_end_of_service where company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtEmployeeTour, new Query(UpsertText("tr_employee_tour", "id = @0",
                 "id, updated_at, enterprise_id, company_id, branch_id, employee_id, prefix, num, suffix, vno, vdate, approval_status, vtype", "enterprise_id", "company_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtEmployeeTourDetail, new Query(InsertText("tr_employee_tour_detail",

@@ -454,6 +454,14 @@ namespace ABServer
                     return DataAccess.SetQuerySubType.DeleteGeneralAttachment;
                 case AbMenuMaster.Tran_Alpha_ExpenseClaim:
                     return DataAccess.SetQuerySubType.Delete_ExpenseClaim;
+                case AbMenuMaster.FormEmployeeLeaveEncashment:
+                    return DataAccess.SetQuerySubType.Delete_LeaveEncashment;
+                case AbMenuMaster.FormEmployeeLeaveAdjustment:
+                    return DataAccess.SetQuerySubType.Delete_LeaveAdjustment;
+                case AbMenuMaster.FormEmployeeRemark:
+                    return DataAccess.SetQuerySubType.Delete_EmployeeRemark;
+                case AbMenuMaster.FormEmployeeEndOfService:
+                    return DataAccess.SetQuerySubType.Delete_EndOfService;
                 case AbMenuMaster.MenuOpeningBillsOutstandingCustomer:
                 case AbMenuMaster.MenuOpeningBillsOutstandingSupplier:
                     return DataAccess.SetQuerySubType.DeleteEtOpeningBillsOutstanding;

@@ -583,9 +583,9 @@ namespace ABGeneral
         tr_cash_withdrawal = 556,
         tr_credit_note = CreditNote,
         tr_daily_attendance = 558,
-        tr_daily_to_monthly_leave_encashment = 559,
+        tr_daily_to_monthly_leave_encashment = FormEmployeeLeaveEncashment, // the HR documents' tables (FABUtilityService.GetTableName) by the types they are saved and listed under
         tr_debit_note = DebitNote,
-        tr_employee_remark = 561,
+        tr_employee_remark = EmployeeRemark,
         tr_employee_resignation = 562,
         tr_estimate = Estimate,
         tr_expense_claim = 564,
@@ -600,8 +600,8 @@ namespace ABGeneral
         tr_job_order_outward = 573,
         tr_journal = ACC_JOURNAL, // the table of the journals, which are saved under ACC_JOURNAL
         tr_journal_voucher = 575,
-        tr_leave_adjustment = 576,
-        tr_leave_application = 577,
+        tr_leave_adjustment = FormEmployeeLeaveAdjustment,
+        tr_leave_application = LEAVE_APPLICATION,
         tr_marketplace_payment_settlement = 578,
         tr_memo_invoice = 579,
         tr_monthly_attendance = 580,
@@ -975,7 +975,7 @@ namespace ABGeneral
         FOB_MASTER = 2295,
         FixedAssetGroup = 2296,
         FormBOM = 2297,
-        FormEmployeeEndOfService = 2298,
+        FormEmployeeEndOfService = tr_employee_resignation, // a document, saved, listed and deleted as the other HR documents are
         FormItemSpecificationValues = 2299,
         FormLeaveMaster = 2300,
         FormMiscMaster = 2301,

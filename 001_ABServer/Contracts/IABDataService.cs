@@ -1050,6 +1050,26 @@ namespace ABServer
 
         // src/ABDataService.23.cs
         [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_LeaveEncashment?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject SaveUpdate_LeaveEncashment(bool is_new_mode, AbLeaveEncashment encashment);
+
+        // src/ABDataService.23.cs
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_LeaveAdjustment?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject SaveUpdate_LeaveAdjustment(bool is_new_mode, AbLeaveAdjustment info);
+
+        // src/ABDataService.23.cs
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_EmployeeRemark?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject SaveUpdate_EmployeeRemark(bool is_new_mode, AbEmployeeRemark info);
+
+        // src/ABDataService.23.cs
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_EndOfService?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABServiceRetObject SaveUpdate_EndOfService(bool is_new_mode, AbEndOfService end_of_service);
+
+        // src/ABDataService.23.cs
+        [OperationContract]
         [WebGet(UriTemplate = "Display_EmployeeTour?id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject Display_EmployeeTour(string id);
 

@@ -585,6 +585,70 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.Error, "API: SaveUpdate_LeaveApplication" + Environment.NewLine + exc.Message.ToString());
             }
         }
+        public ABServiceRetObject SaveUpdate_LeaveEncashment(bool is_new_mode, AbLeaveEncashment encashment)
+        {
+            ABServiceRetObject ret_info = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData exData = APIExtendedData.GetExtendedData(ret_info);
+                if (exData == null) { return ret_info; }
+
+                return FABHRPayroll.SaveUpdate_LeaveEncashment(exData, AbMenuMaster.FormEmployeeLeaveEncashment, is_new_mode, encashment);
+            }
+            catch (Exception exc)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), exc);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: SaveUpdate_LeaveEncashment" + Environment.NewLine + exc.Message.ToString());
+            }
+        }
+        public ABServiceRetObject SaveUpdate_LeaveAdjustment(bool is_new_mode, AbLeaveAdjustment info)
+        {
+            ABServiceRetObject ret_info = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData exData = APIExtendedData.GetExtendedData(ret_info);
+                if (exData == null) { return ret_info; }
+
+                return FABHRPayroll.SaveUpdate_LeaveAdjustment(exData, AbMenuMaster.FormEmployeeLeaveAdjustment, is_new_mode, info);
+            }
+            catch (Exception exc)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), exc);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: SaveUpdate_LeaveAdjustment" + Environment.NewLine + exc.Message.ToString());
+            }
+        }
+        public ABServiceRetObject SaveUpdate_EmployeeRemark(bool is_new_mode, AbEmployeeRemark info)
+        {
+            ABServiceRetObject ret_info = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData exData = APIExtendedData.GetExtendedData(ret_info);
+                if (exData == null) { return ret_info; }
+
+                return FABHRPayroll.SaveUpdate_EmployeeRemark(exData, AbMenuMaster.FormEmployeeRemark, is_new_mode, info);
+            }
+            catch (Exception exc)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), exc);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: SaveUpdate_EmployeeRemark" + Environment.NewLine + exc.Message.ToString());
+            }
+        }
+        public ABServiceRetObject SaveUpdate_EndOfService(bool is_new_mode, AbEndOfService end_of_service)
+        {
+            ABServiceRetObject ret_info = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            try
+            {
+                APIExtendedData exData = APIExtendedData.GetExtendedData(ret_info);
+                if (exData == null) { return ret_info; }
+
+                return FABHRPayroll.SaveUpdate_EndOfService(exData, AbMenuMaster.FormEmployeeEndOfService, is_new_mode, end_of_service);
+            }
+            catch (Exception exc)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), exc);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: SaveUpdate_EndOfService" + Environment.NewLine + exc.Message.ToString());
+            }
+        }
         public ABServiceRetObject Display_EmployeeTour(string id)
         {
             return FABHRPayroll.Display_EmployeeTour(id, AbMenuMaster.EmployeeTour);

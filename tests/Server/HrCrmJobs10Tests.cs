@@ -11,7 +11,8 @@ namespace Tests.Server
     /// claim processed posts to the ledgers, the admin manages every ticket of the month, a common target of two slabs is
     /// evaluated alike for each salesman, an imported employee gets the company's leaves, a ticket names its prospect, a claim and
     /// a tour are deleted by their types, the CRM's contacts refreshed take in the company's users, a holiday on a weekly off
-    /// counts once in the month, a deleted leave application gives its days back, leave deducted on the full month is so shown and kept.
+    /// counts once in the month, a deleted leave application gives its days back, leave deducted on the full month is so shown and kept, a leave
+    /// application saved takes its days from the balance, a leave encashment is held to the balance, an adjustment, a remark and an end of service are listed and deleted.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobs10Tests
@@ -200,6 +201,62 @@ namespace Tests.Server
             Assert.Equal("Balance for leave type is 1 only", (string)apply(NewId(), "2026-12-14", "2026-12-15")["Message"]);
             company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.LEAVE_APPLICATION + "&id=" + leave + "&remark=");
             Assert.Equal((int)APIReturnCode.Success, (int)apply(NewId(), "2026-12-14", "2026-12-15")["ReturnCode"]);
+        }
+
+        /// <summary>The HR documents of a type dated in December 2026, as List_Document lists them.</summary>
+        private JArray Listed(AbMenuMaster type)
+        {
+            return JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject
+            {
+                ["master_type"] = (int)type, ["branch_id"] = "", ["from_date"] = "2026-12-01", ["to_date"] = "2026-12-31", ["master_id"] = "", ["document_status"] = (int)AbDocumentStatus.unknown,
+            }) ?? "[]");
+        }
+
+        [Fact]
+        public void Leave_encashment_past_the_balance_is_refused_and_within_it_is_paid_and_deleted()
+        {
+            string code = "E" + DateTime.Now.ToString("HHmmssff"), emp = ImportedEmployee("Leave cashier ", code, "01/11/2026"), cashed = NewId();
+            string casual = company.Scalar("select id from mst_employee_leave where company_id = @c and name = 'Casual Leave'");
+            company.CallOk("ABDataService", "SaveUpdate_OpeningLeave", new JArray(new JObject { ["emp_id"] = emp, ["leave_code_id"] = casual, ["nos"] = 3 }));
+            Func<string, double, JObject> encash = (id, days) => company.Call("ABDataService", "SaveUpdate_LeaveEncashment?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = "2026-12-10", ["employee"] = new JObject { ["id"] = emp }, ["leave_code"] = new JObject { ["id"] = casual }, ["days"] = days, ["rate"] = 900, ["amount"] = days * 900,
+            });
+            Assert.Equal("Days cannot be greater than balance leave 3", (string)encash(NewId(), 4)["Message"]);
+            Assert.Equal((int)APIReturnCode.Success, (int)encash(cashed, 2)["ReturnCode"]);
+            Assert.Equal(1800.0, (double)Listed(AbMenuMaster.FormEmployeeLeaveEncashment).Single(r => (string)r["id"] == cashed)["amount"]);
+            Assert.Equal("2.000000 " + (int)AbDebitCredit.Credit, company.Scalar("select concat(nos, ' ', debit_credit) from et_leave_transaction where vid = '" + cashed + "'"));
+            company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.FormEmployeeLeaveEncashment + "&id=" + cashed + "&remark=");
+            Assert.Equal("0", company.Scalar("select (select count(*) from tr_pay_leave_encashment where id = '" + cashed + "') + (select count(*) from et_leave_transaction where vid = '" + cashed + "')"));
+        }
+
+        [Fact]
+        public void Leave_adjustment_remark_and_end_of_service_are_saved_listed_and_deleted()
+        {
+            string code = "R" + DateTime.Now.ToString("HHmmssff"), emp = ImportedEmployee("Leaver ", code, "01/11/2026"), adjustment = NewId(), remark = NewId(), end = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_LeaveAdjustment?is_new_mode=true", new JObject
+            {
+                ["id"] = adjustment, ["vdate"] = "2026-12-11", ["employee"] = new JObject { ["id"] = emp }, ["days"] = 1, ["accrued_deduct"] = (int)ABLeaveAccruedDeduct.Accrued, ["remark"] = "Worked a holiday",
+                ["leave_code"] = new JObject { ["id"] = company.Scalar("select id from mst_employee_leave where company_id = @c and name = 'Casual Leave'") },
+            });
+            company.CallOk("ABDataService", "SaveUpdate_EmployeeRemark?is_new_mode=true", new JObject
+            {
+                ["id"] = remark, ["vdate"] = "2026-12-12", ["employee"] = new JObject { ["id"] = emp }, ["Positive_Negative"] = 1, ["Seriousness"] = 2, ["Desription"] = "Handed over well",
+                ["voucher_number"] = None, ["common_property"] = None,
+            });
+            company.CallOk("ABDataService", "SaveUpdate_EndOfService?is_new_mode=true", new JObject
+            {
+                ["id"] = end, ["vdate"] = "2026-12-13", ["employee"] = new JObject { ["id"] = emp }, ["resignation_date"] = "/Date(1796083200000)/", ["releaving_date"] = "/Date(1798675200000)/",
+                ["reason"] = "Moving city", ["voucher_number"] = None, ["common_property"] = None,
+            });
+            var saved = new[] { Tuple.Create(AbMenuMaster.FormEmployeeLeaveAdjustment, adjustment), Tuple.Create(AbMenuMaster.FormEmployeeRemark, remark), Tuple.Create(AbMenuMaster.FormEmployeeEndOfService, end) };
+            Assert.All(saved, d => Assert.Equal(emp, (string)Listed(d.Item1).Single(r => (string)r["id"] == d.Item2)["employee_id"]));
+            Func<string> left = () => company.Scalar("select ifnull(date_format(left_date, '%Y-%m-%d'), 'in service') from mst_employee where id = '" + emp + "'");
+            Assert.Equal("2026-12-31", left());
+
+            foreach (var d in saved) company.CallOk("ABDataService", "Delete_Document?master_type=" + d.Item1 + "&id=" + d.Item2 + "&remark=");
+            Assert.Equal("0 in service", company.Scalar("select (select count(*) from tr_pay_leave_adjustment where id = '" + adjustment + "') + (select count(*) from et_leave_transaction where vid = '" + adjustment +
+                "') + (select count(*) from tr_pay_employee_remark where id = '" + remark + "') + (select count(*) from tr_pay_end_of_service where id = '" + end + "')") + " " + left());
         }
 
         [Fact]

@@ -11,7 +11,7 @@ namespace Tests.Server
 {
     /// <summary>
     /// HR payroll and CRM jobs through the running host, on the company of the "Company" collection:
-    /// an employee made by the employee master import, a month's attendance feeding the payroll, an
+    /// an employee made by the employee master import, a month's attendance feeding the payroll, a month's payroll worked out and posted, an
     /// expense claim listed, a sales target allocated by month, a CRM task saved, shown and deleted.
     /// </summary>
     [Collection("Company")]
