@@ -12,7 +12,7 @@ namespace ABServer
         /// The id of the master of a list (the list a user picks it from) whose name or code is
         /// name (or code), under parent_id where the list has a parent (a sub item under its
         /// item, a state under its country). No name and no code: the company's default master
-        /// of that kind (a list of vendors and customers together, or of ledgers, has none). Not found and with_create: a single-line master (attribute, category,
+        /// of that kind (a list of vendors and customers together, of ledgers or of sub items, has none). Not found and with_create: a single-line master (attribute, category,
         /// unit, territory, common master, city) is made with that name, description and misc1 and its
         /// id returned. A party or an item (dataRow: the import row, masterParty: the document it
         /// is for) needs the whole master the row carries and is not made here: the caller gets
@@ -27,9 +27,9 @@ namespace ABServer
             AbMenuMaster master_type = ABConvertBusiness.ToMenuMaster(master_list_type);
             if (name.Length == 0 && code.Length == 0)
             {
-                // Registration gives the ledger menu a default entry of a fresh id, which no ledger has
-                // (FABConfigurationService.5.cs): no ledger named is none, as on a line typed without one.
-                return master_type == AbMenuMaster.None || master_type == AbMenuMaster.AbLedger || master_list_type == AbMasterListType.Vendor_Customer ? string.Empty : GetDefaultMaster(apiData, null, master_type);
+                // Registration gives the ledger and sub item menus a default entry of a fresh id, which no ledger or sub item
+                // has (FABConfigurationService.5.cs): no ledger or sub item named is none, as on a line typed without one.
+                return master_type == AbMenuMaster.None || master_type == AbMenuMaster.AbLedger || master_type == AbMenuMaster.SubItemMaster || master_list_type == AbMasterListType.Vendor_Customer ? string.Empty : GetDefaultMaster(apiData, null, master_type);
             }
 
             DataTable dt;

@@ -66,7 +66,15 @@ namespace ABServer
                         table_name == ABEnum.Table.con_report_view.ToString() ||
                         table_name == ABEnum.Table.con_report_view_column.ToString() ||
                         table_name == ABEnum.Table.con_shortcut_keys.ToString() ||
-                        table_name == ABEnum.Table.mst_user_role.ToString())
+                        table_name == ABEnum.Table.mst_user_role.ToString() ||
+                        table_name == ABEnum.Table.ab_report_filter.ToString() ||
+                        table_name == ABEnum.Table.con_grid.ToString() ||
+                        table_name == ABEnum.Table.con_report_calculative_column.ToString() ||
+                        table_name == ABEnum.Table.con_report_view_default.ToString() ||
+                        table_name == ABEnum.Table.con_uisetup_misc.ToString() ||
+                        table_name == ABEnum.Table.con_user_dashboard_keyfigure.ToString() ||
+                        table_name == ABEnum.Table.con_user_dashboard_widget.ToString() ||
+                        table_name == ABEnum.Table.mst_excel_format.ToString())
                     {
                         ds = DataAccess.GetData(ext_data, database_type,
                             DataAccess.GetQuerySubType.GetUnSynDataForEnterpriseFromTable, out err_msg,

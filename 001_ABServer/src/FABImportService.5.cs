@@ -133,10 +133,10 @@ namespace ABServer
                     inv.type = AbInvoiceType.ReturnNote;
                 }
 
-                // Sales vouchers resolve the category, party and GST type against sales masters,
+                // Sales vouchers and credit notes (a customer's) resolve the category, party and GST type against sales masters,
                 // and all other modules use purchase masters. The party lookup also receives the
                 // row and master_type.
-                if (modules == AbModules.Sales)
+                if (modules == AbModules.Sales || master_type == AbMenuMaster.CreditNote)
                 {
                     inv.category.id     = GetID(apiData, AbMasterListType.SalesCategory, voucher_item_data.category, "", true, "", null, 0, "", "");
                     inv.party.id        = GetID(apiData, AbMasterListType.SalesParty, voucher_item_data.party, "", true, "", voucher_item_data, master_type, "", "");

@@ -125,13 +125,30 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Purchase_invoices_imported_with_a_warehouse_take_it_on_their_lines()
+        public void A_customer_s_credit_note_is_imported_against_the_customer()
         {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = Guid.NewGuid().ToString();
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag);
+            // A company with suppliers: their list is searched, not every party's table (as with none).
+            Tests.Integration.JobDocuments.Party(company, "Vendor", "Mill " + tag, "", "27");
+            Assert.Equal("Credit Note Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=CreditNote&format=&from_date=&to_date=", new JValue(new JArray(Line(tag, "900")).ToString()))["Message"]);
+            Assert.Equal("Tailor " + tag, company.Scalar("select p.name from tr_invoice i join tr_invoice_detail d on d.vid = i.id join mst_party p on p.id = i.party_id where d.item_id = '" + item + "' and i.vtype = " + (int)AbMenuMaster.CreditNote));
+        }
+
+        /// <summary>A goods item of the Default group and a supplier, both named with the tag; the item's id.</summary>
+        private string GoodsItemAndVendor(string tag)
+        {
+            string item = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Linen roll " + tag,
                 stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
                 item_group_id = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
             Tests.Integration.JobDocuments.Party(company, "Vendor", "Mill " + tag, "", "27");
+            return item;
+        }
+
+        [Fact]
+        public void Purchase_invoices_imported_with_a_warehouse_take_it_on_their_lines()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag);
             var rows = new JArray();
             foreach (int qty in new[] { 50, 30 })
                 rows.Add(new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Mill " + tag, ["warehouse"] = "Default",
@@ -139,6 +156,18 @@ namespace Tests.Server
             Assert.Equal("Purchase Invoice Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=PurchaseInvoice&format=&from_date=&to_date=", new JValue(rows.ToString()))["Message"]);
             Assert.Equal("30.000000 Default,50.000000 Default", company.Scalar("select group_concat(concat_ws(' ', s.qty, w.name) order by s.qty) from et_stock s " +
                 " join mst_warehouse w on w.id = s.warehouse_id where s.item_id = '" + item + "'"));
+        }
+
+        [Fact]
+        public void A_line_imported_without_a_sub_item_has_none_on_the_line_nor_in_stock()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag);
+            var row = new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Mill " + tag, ["detail_item"] = "Linen roll " + tag,
+                ["detail_qty"] = "4", ["detail_rate"] = "50", ["detail_amount"] = "200" };
+            Assert.Equal("Purchase Invoice Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=PurchaseInvoice&format=&from_date=&to_date=", new JValue(new JArray(row).ToString()))["Message"]);
+            // One row each, with no sub item (count(sub_item_id) counts those that name one).
+            foreach (string table in new[] { "tr_invoice_detail", "et_stock" })
+                Assert.Equal(table + " 1 0", company.Scalar("select concat_ws(' ', '" + table + "', count(*), count(sub_item_id)) from " + table + " where item_id = '" + item + "'"));
         }
 
         [Fact]

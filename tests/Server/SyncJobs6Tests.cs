@@ -50,6 +50,25 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_grid_layout_of_the_enterprise_is_offered_to_the_offline_copy()
+        {
+            company.CallOk("ABDataService", "Save_GridConfig?vtype=PurchaseOrder&config_value=" + Uri.EscapeDataString("{\"columns\":4}"));
+            try
+            {
+                // The slice of the table list that holds con_grid, a table kept by enterprise (no company_id).
+                int seq = (int)JArray.Parse(company.CallOk("ABUtilityService", "GetTableNameForSync")).Single(t => (string)t["table_name"] == "con_grid")["seq"];
+                string data = company.CallOk("ABUtilityService", "GetUnSyncDataFromServer?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId
+                    + "&from_index=" + seq + "&to_index=" + (seq + 1));
+                Assert.Contains(JObject.Parse(ABConvert.GZipDecompress(data))["demo.con_grid.MST."] ?? new JArray(),
+                    r => (int)r["vtype"] == (int)AbMenuMaster.PurchaseOrder && (string)r["config_value"] == "{\"columns\":4}");
+            }
+            finally
+            {
+                company.Call("ABDataService", "Delete_GridConfig?vtype=PurchaseOrder");
+            }
+        }
+
+        [Fact]
         public void Opening_stock_the_offline_copy_sends_replaces_the_servers_and_is_offered_until_marked_taken()
         {
             string item = Guid.NewGuid().ToString(), ids = "company_id=" + company.CompanyId + "&opening_type=1";
