@@ -366,6 +366,8 @@ namespace ABServer
                     return FABHRPayroll.SaveUpdate_EmployeeDesignation(apiData, is_new_mode, master);
                 case AbMenuMaster.EMPLOYEE_CATEGORY_MASTER:
                     return FABHRPayroll.SaveUpdate_EmployeeCategory(apiData, is_new_mode, master);
+                case AbMenuMaster.SkillSet:
+                    return FABHRPayroll.SaveUpdate_SkillSet(apiData, is_new_mode, master);
             }
             return SaveSingleLineMaster(apiData, master.master_type, is_new_mode, master, DataAccess.SetQuerySubType.SaveCommonMaster, null);
         }

@@ -226,10 +226,13 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.String, master.name, 50),
 
-                    new QueryParamML(ParamTypeML.Int, (int)AbMenuMaster.MASTER_SKILLSET),
                     new QueryParamML(ParamTypeML.String, master.code_config.code, 50),
                     new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(master.code_config.code)),
-                    new QueryParamML(ParamTypeML.Bool, master.inactive)
+                    new QueryParamML(ParamTypeML.Int, (int)AbMenuMaster.MASTER_SKILLSET),
+                    new QueryParamML(ParamTypeML.Bool, master.inactive),
+                    new QueryParamML(ParamTypeML.Bool, false),
+                    new QueryParamML(ParamTypeML.String, master.description),
+                    new QueryParamML(ParamTypeML.String, "")
                     ));
             retObj = DataAccess.SetData(apiData, lstSetData);
             return retObj;

@@ -11,8 +11,8 @@ namespace Tests.Server
 {
     /// <summary>
     /// HR payroll and CRM jobs through the running host, on the company of the "Company" collection:
-    /// an employee made by the employee master import, a month's attendance feeding the payroll, a month's payroll worked out and posted, an
-    /// expense claim listed, a sales target allocated by month, a CRM task saved, shown and deleted.
+    /// an employee made by the employee master import, a month's attendance feeding the payroll, a month's payroll worked out and posted,
+    /// a skill set saved, short listed and deleted, an expense claim listed, a sales target allocated by month, a CRM task saved, shown and deleted.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobsTests
@@ -138,6 +138,20 @@ namespace Tests.Server
             JObject refused = apply("27/11/2026", "28/11/2026");
             Assert.Contains("Failed 1", (string)refused["Message"]);
             Assert.Contains("Balance for leave type is 1 only", (string)refused["JsonDataTable"]);
+        }
+
+        [Fact]
+        public void Skill_set_saved_as_a_common_master_is_offered_in_its_short_list_and_deleted()
+        {
+            string id = NewId(), name = "Welding " + id.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_CommonMaster?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = name, ["master_type"] = (int)AbMenuMaster.SkillSet, ["code_config"] = new JObject { ["code"] = "" }, ["description"] = "Arc and gas",
+            });
+            Func<JArray> offered = () => JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=SkillSet&new_id=&master_type=SkillSet"));
+            Assert.Equal(name, (string)offered().Single(s => (string)s["ID"] == id)["name"]);
+            company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.SkillSet + "&id=" + id + "&remark=");
+            Assert.DoesNotContain(offered(), s => (string)s["ID"] == id);
         }
 
         [Fact]
