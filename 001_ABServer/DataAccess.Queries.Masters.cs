@@ -93,7 +93,7 @@ namespace ABServer
             // owed.
             m_ListGetSubQuery.Add(GetQuerySubType.GetPartyBalance, new Query(
                 "select ifnull(sum(case when tm.debit_credit = " + (int)AbDebitCredit.Debit + " then tm.amount else -tm.amount end), 0) * (case when @5 = 0 then 1 else -1 end) as balance " +
-                " from et_transaction_master tm where tm.enterprise_id = @0 and tm.company_id = @1 @2 and tm.vdate <= @3 and (tm.vid is null or tm.vid <> @4) " +
+                " from et_transaction_master tm where tm.enterprise_id = @0 and tm.company_id = @1 @2 and tm.vdate <= @3 and (tm.vid is null or tm.vid <> ifnull(@4, '')) " +
                 " and ifnull(tm.cancel_flag, 0) = 0"));
 
             // Edit list of customers or vendors (@2: the menu, @3: the caller's condition on mst_party).

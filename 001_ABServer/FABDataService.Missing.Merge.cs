@@ -32,6 +32,14 @@ namespace ABServer
                 add("tr_payment", "tds_gl_id");
                 add("tr_order", "cash_bank_gl_id");
                 add("mst_project_revenue_category", "unbilled_sales_gl_id");
+                // The ledgers of document lines: an item line's posting and GST ledgers, a voucher line's ledger and TDS ledger.
+                foreach (string table in new[] { "tr_invoice_detail", "tr_order_detail", "tr_estimate_detail", "tr_requisition_detail", "tr_jobwork_detail", "tr_interbranch_detail",
+                    "tr_production_floor_material_detail", "tr_bom_production_detail", "tr_jobcard_detail", "tr_jobcard_material_detail" })
+                    foreach (string field in new[] { "posting_gl_id", "cgst_ledger_id", "sgst_ledger_id", "igst_ledger_id", "rev_cgst_ledger_id", "rev_sgst_ledger_id", "rev_igst_ledger_id" }) add(table, field);
+                add("tr_material_adjustment_detail", "posting_gl_id");
+                add("tr_material_site_detail", "posting_gl_id");
+                foreach (string table in new[] { "tr_journal_detail", "tr_cash_bank_detail", "tr_expense_journal_detail" }) { add(table, "gl_id"); add(table, "tds_gl_id"); }
+                foreach (string table in new[] { "tr_cheque_return_detail", "tr_mym_adjustment_detail", "tr_sp_journal_detail" }) add(table, "ledger_id");
             }
             return lst;
         }

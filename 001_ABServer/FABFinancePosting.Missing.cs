@@ -221,7 +221,7 @@ namespace ABServer
                 posting.party_id = line.party.id;
                 posting.detail_id = line.id;
                 posting.remark = line.remark;
-                posting.cheque_no = line.bank_ref == null ? "" : line.bank_ref.name;
+                posting.cheque_no = line.tender_no;
                 posting.bank_ref = line.bank_ref == null ? "" : line.bank_ref.id;
                 posting.clearing_date = line.bank_date;
                 posting.beneficiary = line.benificiery;

@@ -1566,7 +1566,7 @@ namespace ABGeneral
         AbPOSInvoice = POSInvoice,
         AbPOSOrder = POSOrder,
         AbPurchaseReceipt = PurchaseReceipt,
-        AbRequisition = Requisition,
+        AbRequisition = PurchaseRequisition, // the force close of a requisition against a purchase order
         AbSalesInvoice = SalesInvoice,
         Agent = Agent_Master,
         AgentMaster = Agent_Master,

@@ -10,7 +10,8 @@ namespace Tests.Server
     /// <summary>
     /// More documents jobs through the running host, on the company of the "Company" collection:
     /// a sales order's open quantity force-closed for delivery challans; a payment voucher sent
-    /// without its optional parts; an inter-branch fund transfer saved and shown back.
+    /// without its optional parts; an inter-branch fund transfer saved and shown back; a purchase
+    /// requisition's quantity left after its purchase order force-closed.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs2Tests
@@ -77,6 +78,30 @@ namespace Tests.Server
         }
 
         /// <summary>A sales order of one line of a new item to a new customer.</summary>
+        [Fact]
+        public void Purchase_requisition_part_ordered_is_force_closed_for_what_is_left()
+        {
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            JObject requisition = Order(location, 40), order = (JObject)requisition.DeepClone(), line = (JObject)order["item_detail"][0];
+            company.CallOk("ABDataService", "SaveUpdate_PurchaseRequisition?is_new_mode=true", requisition);
+            order["id"] = Guid.NewGuid().ToString();
+            order["party"] = new JObject { ["id"] = JobDocuments.Party(company, "Vendor", "Mill " + Guid.NewGuid().ToString().Substring(0, 6), "", "27") };
+            line["id"] = Guid.NewGuid().ToString();
+            line["qty"] = 30.0; line["amount"] = 300.0; line["taxable"] = 300.0;
+            line["parent"] = new JObject { ["vid"] = requisition["id"], ["vno"] = "", ["date"] = today, ["vtype"] = (int)AbMenuMaster.PurchaseRequisition, ["detail_id"] = requisition["item_detail"][0]["id"] };
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=PurchaseOrder&is_new_mode=true", order);
+            string pending = "GetDocumentPendingForClose?linkage_option=AbRequisition_PurchaseOrder&from_date=" + today + "&to_date=" + today + "&location_ids=";
+
+            JObject open = JArray.Parse(company.CallOk("ABDataService", pending)).Cast<JObject>().Single(r => (string)r["id"] == (string)requisition["id"]);
+            Assert.Equal(10.0, (double)open["balance_qty"]);
+            company.CallOk("ABDataService", "UpdateForceCloseQty?linkage_option=AbRequisition_PurchaseOrder", new JArray(new JObject
+            {
+                ["detail_id"] = open["detail_id"], ["qty"] = 10.0, ["vid"] = requisition["id"], ["vno"] = open["vno"], ["vdate"] = today,
+            }));
+            string left = company.CallOk("ABDataService", pending);
+            Assert.True(left == null || JArray.Parse(left).All(r => (string)r["id"] != (string)requisition["id"]));
+        }
+
         private JObject Order(string location, double qty)
         {
             return JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27", "411002"), location, qty, 10, today);

@@ -10,7 +10,8 @@ namespace Tests.Server
     /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
     /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance; a payment
     /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
-    /// charges and interest, a marketplace settlement settling its orders' bills.
+    /// charges and interest, a marketplace settlement settling its orders' bills; (issue 56) a cheque number on the
+    /// reconciliation's book row, a customer's balance for a new document.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -286,6 +287,42 @@ namespace Tests.Server
                 ["search_value"] = company.Scalar("select vno from tr_cash_bank where id = '" + id + "'"), ["voucher_type"] = (int)ABGeneral.AbMenuMaster.Payment, ["date_from"] = today, ["date_to"] = today,
             }));
             Assert.Equal(2000.0, (double)found.Single(r => (string)r["vid"] == id)["amount"]);
+        }
+
+        [Fact]
+        public void Cheque_number_of_a_payment_s_bank_line_is_on_its_book_row_in_the_reconciliation()
+        {
+            string bank = Guid.NewGuid().ToString(), id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = "Cheque Bank " + bank.Substring(0, 6), ["cash_bank_type"] = (int)ABGeneral.AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "CB" + bank.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            JObject cheque = Line(bank, 1, 700);
+            cheque["tender_no"] = "110022";
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "rent", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                ["ledger_detail"] = new JArray(Line(Ledger("Bank Charges"), 0, 700), cheque),
+            });
+            JToken book = JArray.Parse(company.CallOk("ABDataService", "GetBankReconciliation?bank_gl_id=" + bank + "&from_date=" + today + "&to_date=" + today + "&pending_type=1&date_filter_on=0")).Single();
+            Assert.Equal(id + " 110022", (string)book["vid"] + " " + (string)book["cheque_no"]);
+        }
+
+        [Fact]
+        public void Party_balance_of_a_new_document_is_what_the_customer_owes()
+        {
+            string customer = JobDocuments.Party(company, "Customer", "Buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            JObject owed = Line(company.Scalar("select under_ledger_id from mst_party where id = '" + customer + "'"), 0, 11350);
+            owed["party"] = new JObject { ["id"] = customer };
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "owed", ["voucher_number"] = new JObject(),
+                ["common_property"] = new JObject(), ["category"] = new JObject(), ["ledger_detail"] = new JArray(owed, Line(Ledger("Cash"), 1, 11350)),
+            });
+            JObject info = JObject.Parse(company.CallOk("ABDataService", "GetPartyInfo?party_id=" + customer + "&location_id=&voucher_id=&voucher_date=" + today + "&vtype=SalesInvoice"));
+            Assert.Equal(11350.0, (double)info["balance"]);
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>

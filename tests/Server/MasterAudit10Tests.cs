@@ -14,7 +14,8 @@ namespace Tests.Server
     /// "Company" collection: an item and a sub item bulk updated through the fields the list offers, a sub item's
     /// own rates, barcode, size and price list, a price category merged into another keeping its price list, the split of a supply its GST type makes inter-state, a
     /// party's own charges beside its charges for a brand, a purchase typed through the item look-up, a price list of no price category among an item's prices,
-    /// an item's purchase rate per, pack unit, barcode prefix and raw material bulk updated, the item groups with images.
+    /// an item's purchase rate per, pack unit, barcode prefix and raw material bulk updated, the item groups with images, a ledger merged
+    /// into another with an invoice line on it.
     /// </summary>
     [Collection("Company")]
     public class MasterAudit10Tests
@@ -135,6 +136,30 @@ namespace Tests.Server
             Assert.Equal(170.0, (double)Shown(look_up)["rate"]);
             company.CallOk("ABDataService", "Merge_Master?master_type=PRICE_CATEGORY_MASTER&from_master_id=" + from + "&to_master_id=" + to);
             Assert.Equal(170.0, (double)Shown(look_up)["rate"]);
+        }
+
+        [Fact]
+        public void A_ledger_merged_into_another_leaves_no_invoice_line_on_it()
+        {
+            string garments = NewId(), sales = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"), invoice = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = garments, ["name"] = "Garment Sales " + garments.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "GS" + garments.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select under_ledger_group_id from mst_ledger where id = '" + sales + "'"),
+            });
+            string warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", new JObject
+            {
+                ["id"] = invoice, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["party"] = new JObject { ["id"] = Customer("Kiran " + invoice.Substring(0, 6)) }, ["warehouse"] = new JObject { ["id"] = warehouse },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 1820, ["bill_value"] = 1820, ["bill_amount"] = 1820 },
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 2, ["rate"] = 910, ["amount"] = 1820, ["taxable"] = 1820, ["item"] = new JObject { ["id"] = Item() },
+                    ["warehouse"] = new JObject { ["id"] = warehouse }, ["posting_gl"] = new JObject { ["id"] = garments } }),
+            });
+            company.CallOk("ABDataService", "Merge_Master?master_type=LEDGER_MASTER&from_master_id=" + garments + "&to_master_id=" + sales);
+            JToken posting_gl = Shown("Display_Invoice?vtype=Sales&id=" + invoice)["item_detail"][0]["posting_gl"];
+            Assert.Equal(new[] { sales, "Sales" }, new[] { (string)posting_gl["id"], (string)posting_gl["name"] });
         }
 
         [Fact]
