@@ -841,9 +841,10 @@ namespace ABServer
             // det_miscN_value, document-wise as doc_miscN_value_in_detail) with the seller's
             // location, the buyer, places of supply and dispatch,
             // the port, the transporter and the portal's answer (@3: the company's service/goods
-            // kind for lines whose HSN has none).
+            // kind for lines whose HSN has none). The distance is 0 while an e-way bill of the
+            // document stands, so that the e-invoice made after it asks for no second one.
             const string GSTDocument = "select i.id, i.vtype, i.vno, i.vdate, i.ref_vno, i.currency_code, i.tax_style, i.gst_type, i.rcm_applicable, i.approval_status, i.round_off, " +
-                " i.bill_amount, i.cur_bill_amount, i.distance, i.shipping_date, i.shipping_mode, i.shipping_tracking_no, i.vehicle_no, i.port_of_discharge, i.party_gst_no, " +
+                " i.bill_amount, i.cur_bill_amount, case when ifnull(i.eway_bill_no, '') <> '' and i.eway_cancel_date is null then 0 else i.distance end as distance, i.shipping_date, i.shipping_mode, i.shipping_tracking_no, i.vehicle_no, i.port_of_discharge, i.party_gst_no, " +
                 " i.e_comm_party_gst, i.eway_bill_no, i.eway_bill_date, i.eway_valid_upto, i.eway_cancel_date, " +
                 " loc.address as location_address, loc.email as location_email, loc.gst_no as location_gst_no, loc.phone as location_phone, loc.pin as location_pin, " +
                 " ls.code_no as location_state_code, ls.name as location_state_name, ls.code_no as company_state_code, loc.name as dispfrom_name, loc.address as dispfrom_address, " +

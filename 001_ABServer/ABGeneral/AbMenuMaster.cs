@@ -133,8 +133,8 @@ namespace ABGeneral
         ProductionFloorIssue = 108,
         ReceivedForJobWork = 109,
         SalaryReview = 110,
-        // The sale saved through SaveUpdate_SalesInvoice: the dashboard's sales and the sales module's vtypes name it Sales_Bill beside SalesInvoice.
-        Sales_Bill = Sales,
+        // The GSTR-1 summary's bill that it adds and takes off as it does Sales_Debit_Note (FABReportModifyDataset.17.cs): no document is saved under it.
+        Sales_Bill = 111,
         TransferJournalVoucher = 112,
         UTargetSchemeTemplateEntry_Sales = 113,
         accounts_branch_transfer = 114,
@@ -1731,7 +1731,8 @@ namespace ABGeneral
         Rpt_SalesOrder_PendingSummary = RPT_SALES_ORDER_PENDING_SUMMARY,
         SALES = Sales,
         SALESINVOICE = SalesInvoice,
-        SALES_BILL = Sales_Bill,
+        // The sale saved through SaveUpdate_SalesInvoice: the sales module's vtypes (SALES_BILL) and the dashboard's sales (sales_bill) name it beside SalesInvoice.
+        SALES_BILL = Sales,
         SALES_QUOTATION = SalesQuotation,
         SERVICE_INVOICE = SERVICEINVOICE,
         SIMILAR_ITEM_TEMPLATE = SimilarItemTemplate,
@@ -1826,7 +1827,7 @@ namespace ABGeneral
         pos_counter_master = FormPOS_Counter,
         production_floor = ProductionFloor,
         requisition = Requisition,
-        sales_bill = Sales_Bill,
+        sales_bill = Sales,
         work_activity_master = WorkActivity,
         work_project_master = WorkProject,
         work_project_stage_master = FormWorkProjectStage,

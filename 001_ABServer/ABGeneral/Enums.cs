@@ -2844,9 +2844,11 @@ namespace ABGeneral
 
     public enum AbLeaveType
     {
-        EarnedLeave = 0,
+        // The earned leave: registration seeds "Earned Leave" as OPENING_BALANCE, a day worked on a weekly off is
+        // credited to EarnedLeave, the month's attendance accrues and lapses it as Earned.
+        EarnedLeave = OPENING_BALANCE,
         ALLOWED_DENIED_UPTO_ENTITLED_LEAVE = 1,
-        Earned = 2,
+        Earned = OPENING_BALANCE,
         Marriage = 3,
         NO_LIMIT = 4,
         OPENING_BALANCE = 5,

@@ -273,8 +273,8 @@ namespace ABServer
                                     " left outer join mst_item on mst_item.id = det.item_id " +
                                     " where inv.enterprise_id = '" + ext.enterprise_id + "' and inv.company_id = '" +
                                     ext.company_id + "' and inv.vtype in (" +
-                                    AbMenuMaster.SalesQuotation.GetHashCode() + ", " +
-                                        AbMenuMaster.PurchaseOrder.GetHashCode() + ") " +
+                                    AbMenuMaster.Sales.GetHashCode() + ", " + AbMenuMaster.SalesInvoice.GetHashCode() + ", " +
+                                        AbMenuMaster.Purchase.GetHashCode() + ", " + AbMenuMaster.PurchaseInvoice.GetHashCode() + ") " +
                                     " and inv.vdate >= '" + fromDate.ToString("yyyy-MM-dd") + "' and inv.vdate <= '" + toDate.ToString("yyyy-MM-dd") + "'" + 
                                     tableTargetActual;
 

@@ -554,7 +554,7 @@ namespace ABServer
                               new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                               new QueryParamML(ParamTypeML.String, "AttendanceAuto",45),
                               new QueryParamML(ParamTypeML.Decimal, qty),
-                              new QueryParamML(ParamTypeML.Int, AbDebitCredit.Credit.GetHashCode()),
+                              new QueryParamML(ParamTypeML.Int, AbDebitCredit.Debit.GetHashCode()),
                               new QueryParamML(ParamTypeML.Int, 0),
                               new QueryParamML(ParamTypeML.Int, AbApprovalStatus.Approved.GetHashCode())));
         }

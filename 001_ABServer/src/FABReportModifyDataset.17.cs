@@ -495,7 +495,7 @@ namespace ABServer
                 int ztype = ABConvert.ToInt32(dr["ZoomType"]);
                 AbMenuMaster vType = (AbMenuMaster)ABConvert.ToInt32(dr["VType"]);
 
-                bool sales = (vType == AbMenuMaster.Sales_Invoice || vType == AbMenuMaster.POS ||
+                bool sales = (vType == AbMenuMaster.Sales || vType == AbMenuMaster.Sales_Invoice || vType == AbMenuMaster.POS ||
                     vType == AbMenuMaster.Approve_Sales_Order || vType == AbMenuMaster.Approve_Sales_Order_Amendment);
 
                 bool creditDebitNote = (vType == AbMenuMaster.Sales_Bill || vType == AbMenuMaster.Sales_Return || vType == AbMenuMaster.Sales_Debit_Note);

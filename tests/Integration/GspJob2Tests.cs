@@ -113,5 +113,26 @@ namespace Tests.Integration
                 Assert.Contains(portal.Requests, r => r.Query.Contains("action=CANEWB") && r.Body.Contains(ewb));
             }
         }
+
+        [Fact]
+        public void EInvoice_of_an_invoice_that_has_its_EWay_bill_asks_for_no_second_one()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
+            router.Gsp.EWayUsers[gstin] = "ewbuser|secret";
+            string invoice = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "", "", sale =>
+            {
+                sale.logistic.distance = 560; sale.logistic.vehicle_no = "MH12CD5678"; sale.logistic.shipping_mode = (int)AbShippingMode.ByRoad; sale.logistic.destination = "Hubballi";
+            })[0];
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                string ids = Uri.EscapeDataString("'" + invoice + "'");
+                string ewb = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEWayBill?bill_ids=" + ids))[0]["eway_bill_no"];
+                JToken irn = JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + ids)).Single();
+                // The IRN goes without e-way details; the invoice keeps the e-way bill it had.
+                Assert.Null(JObject.Parse(portal.Requests.Single(r => r.Path == "/eicore/v1.03/Invoice").Body)["EwbDtls"]);
+                Assert.Equal(new[] { "", ewb }, new[] { (string)irn["eway_bill_no"], company.Scalar("select eway_bill_no from tr_invoice where id = '" + invoice + "'") });
+            }
+        }
     }
 }

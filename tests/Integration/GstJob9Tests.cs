@@ -101,6 +101,23 @@ namespace Tests.Integration
             Assert.DoesNotContain("B2C Large Invoice " + vno + "\"", (string)answer["JsonDataTableExtn2"] ?? "");
         }
 
+        [Fact]
+        public void GSTR1_summary_takes_a_sales_bill_as_a_sale_under_B2C_small_or_B2B_by_its_buyer()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), buyer = OutsideServices.NewGstin("29");
+            // Mixers billed through the sales interface (Sales) to a walk-in buyer in the state and to a shop registered in Karnataka.
+            string item = JobDocuments.TaxedItem(company, "850940", "Mixer " + tag, First.ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 10, 1500);
+            string walk_in = JobDocuments.Invoice(company, "Sales", Day(9).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Customer", "Walk-in Nashik " + tag, "", "27", "422001"), "",
+                AbSalesGSTType.B2C, item, 1, 3000, "Sales");
+            string registered = JobDocuments.Invoice(company, "Sales", Day(9).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Customer", "Kumar Traders " + tag, buyer, "29", "560001"), buyer,
+                AbSalesGSTType.B2B, item, 1, 2300, "Sales");
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = Day(9).ToString("yyyy-MM-dd");
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_GSTR1_Dashboard, filter));
+            Func<string, string> filed = id => string.Join(", ", rows.Where(r => (string)r["voucher_id"] == id).Select(r => r["Type"] + " " + (double)r["taxable"]));
+            Assert.Equal(new[] { "B2C Small 3000, Total 3000", "B2B Invoice 2300, Total 2300" }, new[] { filed(walk_in), filed(registered) });
+        }
+
         /// <summary>A sale (or purchase) on the 10th to (from) a new party of the GSTIN given in Maharashtra, a service line (its own item, SAC 999700) of each tax code and amount ("Ex|1000").</summary>
         private void UntaxedDocument(string vtype, string gstin, params string[] lines)
         {

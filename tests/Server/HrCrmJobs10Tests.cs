@@ -12,7 +12,8 @@ namespace Tests.Server
     /// evaluated alike for each salesman, an imported employee gets the company's leaves, a ticket names its prospect, a claim and
     /// a tour are deleted by their types, the CRM's contacts refreshed take in the company's users, a holiday on a weekly off
     /// counts once in the month, a deleted leave application gives its days back, leave deducted on the full month is so shown and kept, a leave
-    /// application saved takes its days from the balance, a leave encashment is held to the balance, an adjustment, a remark and an end of service are listed and deleted.
+    /// application saved takes its days from the balance, a leave encashment is held to the balance, an adjustment, a remark and an end of service are listed and deleted,
+    /// a day worked on a weekly off is earned leave to take, a salesman's sale counts towards his target.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobs10Tests
@@ -109,6 +110,36 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Salesmans_sale_of_the_month_is_counted_in_his_target_evaluation()
+        {
+            string template = NewId(), salesman = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_TargetTemplate?is_new_mode=true", new JObject
+            {
+                ["id"] = template, ["name"] = "Salesman monthly", ["code_config"] = new JObject { ["code"] = "TM" + DateTime.Now.ToString("HHmmss") },
+                ["target_for"] = (int)AbTargetForSales.Salesman, ["target_on"] = (int)AbTargetOn.Overall, ["target_of"] = (int)AbTargetOf.Taxable_Amount,
+                ["periodicity"] = (int)AbTargetPeriodicity.Monthly, ["no_of_slab"] = 2,
+            });
+            company.CallOk("ABDataService", "SaveUpdate_SalesExecutive?is_new_mode=true", new JObject { ["id"] = salesman, ["name"] = "Month Rep " + salesman.Substring(0, 4) });
+            // November 2026 (the year's eighth month): 10,000 at 1 %, 20,000 at 2 %.
+            company.CallOk("ABDataService", "SaveTargetAllocation", new JObject
+            {
+                ["filter"] = new JObject { ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Sales, ["for_year"] = 2026 },
+                ["detail"] = new JArray(new JObject { ["period_index"] = 8, ["slab_index"] = 1, ["target"] = 10000, ["incentive"] = 1, ["target_for_id"] = salesman },
+                                        new JObject { ["period_index"] = 8, ["slab_index"] = 2, ["target"] = 20000, ["incentive"] = 2, ["target_for_id"] = salesman }),
+            });
+            // A sales invoice of 10,000 taxable on the 16th whose line is his.
+            Tests.Integration.JobDocuments.SalesInvoice(company, Tests.Integration.OutsideServices.NewGstin("29"), "", "", sale =>
+            {
+                sale.vdate = "2026-11-16"; sale.item_detail[0].salesman.id = salesman;
+            });
+            JToken evaluated = JArray.Parse(company.CallOk("ABDataService", "DisplayTargetEvaluation", new JObject
+            {
+                ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Evaluation_Sales, ["from_date"] = "2026-11-01", ["to_date"] = "2026-11-30",
+            })).Single(e => (string)e["target_for_id"] == salesman);
+            Assert.Equal(10000.0, (double)evaluated["actual"]);
+        }
+
+        [Fact]
         public void Expense_claim_and_tour_deleted_by_the_types_they_are_listed_under_are_gone()
         {
             string code = "D" + DateTime.Now.ToString("HHmmssff"), claim = NewId(), tour = NewId();
@@ -167,6 +198,17 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_Holiday?for_year=2029", new JArray(new JObject { ["description"] = "Spring break", ["from_date"] = "2029-04-08", ["to_date"] = "2029-04-09" }));
             JToken month = JArray.Parse(company.CallOk("ABDataService", "Display_MonthlyAttendanceProcess", new JObject { ["month"] = 4, ["year"] = 2029, ["employees_ids"] = emp })).Single();
             Assert.Equal(new[] { 6.0, 24.0 }, new[] { (double)month["holidays"], (double)month["working_days"] });
+        }
+
+        [Fact]
+        public void Day_worked_on_a_weekly_off_is_earned_leave_to_take()
+        {
+            string code = "O" + DateTime.Now.ToString("HHmmssff"), emp = ImportedEmployee("Sunday worker ", code, "01/11/2026");
+            // Sunday 22 November 2026, a full day.
+            company.CallOk("ABDataService", "SaveUpdate_DailyAttendence?is_new_mode=true", new JArray(new JObject { ["employee_id"] = emp, ["for_date"] = "2026-11-22", ["in_time"] = "09:00", ["out_time"] = "17:00", ["present"] = true }));
+            JObject applied = company.Call("ABImportService", "Import_Master?master_type=LeaveApplication&format=", new JValue(new JArray(new JObject
+                { ["vdate"] = "23/11/2026", ["employee"] = code, ["leave_code"] = "Earned Leave", ["from_date"] = "24/11/2026", ["to_date"] = "24/11/2026" }).ToString(Newtonsoft.Json.Formatting.None)));
+            Assert.Equal("1", (string)applied["IDValue"]);
         }
 
         [Fact]
