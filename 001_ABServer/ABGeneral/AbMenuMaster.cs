@@ -651,7 +651,7 @@ namespace ABGeneral
         AssetTransfer = 624,
         ItemCreationStock = 625,
         WarehouseStockSIR = 626,
-        AbMenuTaxInvoicePurchase = 627,
+        AbMenuTaxInvoicePurchase = PurchaseInvoice,
         AbMenuTaxInvoiceSales = 628,
         AbPartyEntry = 629,
         Asset_To_Inventory = 630,

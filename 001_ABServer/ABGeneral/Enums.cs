@@ -1636,15 +1636,17 @@ namespace ABGeneral
         WHILE_TRANSFER = 5,
     }
 
+    // Where the purchase and sales setups post stock (stock_posting). Registration writes none, so a new company holds 0:
+    // its bills post their stock (IsStockUpdate), a bill's lines made from a GRN's not again (Both, FABStockPosting.AvoidPosting).
     public enum ABPurchaseStockPostingOn
     {
-        GRN = 0,
+        WHILE_INVOICING_AND_TRANSFER = 0,
         FIRST_DOCUMENT = 1,
         INVOICE = 2,
         ON_BILL = 3,
         ON_GRN = 4,
-        WHILE_INVOICING_AND_TRANSFER = 5,
-        Both = 6,
+        GRN = 5,
+        Both = WHILE_INVOICING_AND_TRANSFER,
         GRNOnly = 7,
         GoodReceiptNotes = 8,
         Line = 9,
@@ -1829,14 +1831,15 @@ namespace ABGeneral
         WHILE_TRANSFER = 5,
     }
 
+    // 0, a new company's, as ABPurchaseStockPostingOn's.
     public enum ABSalesStockPostingOn
     {
-        NONE = 0,
-        Both = 1,
+        WHILE_INVOICING_AND_TRANSFER = 0,
+        Both = WHILE_INVOICING_AND_TRANSFER,
         FIRST_DOCUMENT = 2,
         PACKING_LIST = 3,
         TAX_INVOICE = 4,
-        WHILE_INVOICING_AND_TRANSFER = 5,
+        NONE = 5,
         DeliveryChallan = 6,
         DeliveryNote = 7,
         ON_BILL = 8,

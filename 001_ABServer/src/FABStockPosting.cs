@@ -1541,9 +1541,17 @@ namespace ABServer
                         }
                         break;
                     }
+                case AbMenuMaster.PURCHASE:
                 case AbMenuMaster.AbMenuTaxInvoicePurchase:
                     {
                         if (PurchaseSetup.stock_posting == ABPurchaseStockPostingOn.PurchaseVoucher)
+                        {
+                            return true;
+                        }
+                        // A bill's line made from a GRN's: the GRN posted the goods.
+                        if (PurchaseSetup.stock_posting == ABPurchaseStockPostingOn.Both &&
+                            detail.parent != null && detail.parent.vtype == (int)AbMenuMaster.GRN &&
+                            AbValidateData.IsValidGUID(detail.parent.detail_id))
                         {
                             return true;
                         }

@@ -110,13 +110,13 @@ namespace Tests.Integration
             return item;
         }
 
-        /// <summary>A document of one line of a new untaxed item (qty at the rate given) to the party, from the location, as the client sends it.</summary>
+        /// <summary>A document of one line of a new untaxed service item (no stock needed; qty at the rate given) to the party, from the location, as the client sends it.</summary>
         public static JObject Document(CompanyFixture company, string party, string location, double qty, double rate, string vdate)
         {
             string item = Guid.NewGuid().ToString(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
             {
-                ["id"] = item, ["name"] = "Item " + item.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["id"] = item, ["type"] = (int)AbItemType.Service, ["name"] = "Item " + item.Substring(0, 6), ["stock_unit_id"] = unit,
                 ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
             });
             return new JObject

@@ -121,7 +121,7 @@ namespace Tests.Server
             });
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
             {
-                ["id"] = item, ["name"] = "Crate " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["id"] = item, ["type"] = (int)AbItemType.Service, ["name"] = "Crate " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
             });
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", new JObject
             {
@@ -332,7 +332,7 @@ namespace Tests.Server
             string order = NewId(), item = NewId(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
             {
-                ["id"] = item, ["name"] = "Pen " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["id"] = item, ["type"] = (int)AbItemType.Service, ["name"] = "Pen " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
             });
             party = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject

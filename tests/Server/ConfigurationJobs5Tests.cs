@@ -122,7 +122,7 @@ namespace Tests.Server
             {
                 id = party, name = "Group Buyer " + party.Substring(0, 4), id_name = "GB-" + party.Substring(0, 8), shipping_address_same = true, billing_address = new ABAddressInfo { address = "4 Mill Road", country = "IN" },
             });
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Group item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, type = (int)AbItemType.Service, name = "Group item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
             var invoice = new AbIInvoice { id = sale, vdate = "2097-06-01" };
             invoice.party.id = party;
             invoice.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
@@ -238,7 +238,7 @@ namespace Tests.Server
         {
             string party = Guid.NewGuid().ToString(), sale = Guid.NewGuid().ToString(), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), item = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = party, name = "Once Buyer " + party.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "6 Mill Road", country = "IN" } });
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Once item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, type = (int)AbItemType.Service, name = "Once item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
             var invoice = new AbIInvoice { id = sale, vdate = DateTime.Today.ToString("yyyy-MM-dd") };
             invoice.party.id = party;
             invoice.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");

@@ -50,7 +50,7 @@ namespace Tests.Server
             {
                 id = party, name = party_name, shipping_address_same = true, billing_address = new ABAddressInfo { address = "9 Canal Road", country = "IN" },
             });
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Child item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, type = (int)AbItemType.Service, name = "Child item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
             var invoice = new AbIInvoice { id = sale, vdate = vdate };
             invoice.party.id = party;
             invoice.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using Tests.Integration;
 using Xunit;
 
 namespace Tests.Server
@@ -28,7 +29,7 @@ namespace Tests.Server
         [Fact]
         public void Sales_order_pulled_into_an_invoice_leaves_its_pending_quantity_reduced_as_edited_until_the_invoice_is_cancelled()
         {
-            Masters m = MakeMasters();
+            Masters m = MakeMasters(10);
             JObject order = Document(m, Line(m, 10, 100));
             company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
 
@@ -65,7 +66,7 @@ namespace Tests.Server
         [Fact]
         public void Receipt_against_a_bill_settles_it_and_posts_to_the_bank_and_the_party()
         {
-            Masters m = MakeMasters();
+            Masters m = MakeMasters(5);
             JObject invoice = Document(m, Line(m, 5, 100));
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
 
@@ -121,7 +122,7 @@ namespace Tests.Server
         [Fact]
         public void Invoice_is_listed_and_deleted_by_the_type_it_is_saved_under()
         {
-            Masters m = MakeMasters();
+            Masters m = MakeMasters(1);
             JObject invoice = Document(m, Line(m, 1, 300));
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
 
@@ -139,7 +140,7 @@ namespace Tests.Server
         [Fact]
         public void Trial_balance_runs_with_only_the_filter_items_it_uses()
         {
-            Masters m = MakeMasters();
+            Masters m = MakeMasters(2);
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", Document(m, Line(m, 2, 50)));
 
             JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_TRIAL_BALANCE, new JObject
@@ -174,8 +175,8 @@ namespace Tests.Server
             public string Item, Party, Unit, Tax, Location, Sales;
         }
 
-        /// <summary>An item taxed at 12% and a customer in the company's state (intra-state: central and state tax).</summary>
-        private Masters MakeMasters()
+        /// <summary>An item taxed at 12% (the stock given of it bought) and a customer in the company's state (intra-state: central and state tax).</summary>
+        private Masters MakeMasters(double stock = 0)
         {
             var m = new Masters
             {
@@ -200,6 +201,7 @@ namespace Tests.Server
                 ["id"] = m.Party, ["name"] = "Buyer " + m.Party.Substring(0, 6), ["shipping_address_same"] = true,
                 ["billing_address"] = new JObject { ["address"] = "2 Lake Road", ["pin"] = "411002", ["country"] = "IN", ["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '27'") },
             });
+            if (stock > 0) JobDocuments.Invoice(company, "PurchaseInvoice", today, JobDocuments.Party(company, "Vendor", "Seller " + m.Item.Substring(0, 6), "", "27"), "", AbSalesGSTType.Local, m.Item, stock, 80, "Purchase");
             return m;
         }
 

@@ -167,7 +167,7 @@ namespace Tests.Server
             foreach (double amount in new[] { 400.0, 300.0 })
             {
                 string item = Guid.NewGuid().ToString();
-                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["name"] = "Service " + item.Substring(0, 6), ["stock_unit_id"] = unit,
+                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["type"] = (int)ABGeneral.AbItemType.Service, ["name"] = "Service " + item.Substring(0, 6), ["stock_unit_id"] = unit,
                     ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
                 ((JArray)invoice["item_detail"]).Add(new JObject
                 {

@@ -154,7 +154,7 @@ namespace Tests.Server
                 ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
                 ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
                 ["document_billing_charges"] = new JObject { ["taxable_total"] = 1820, ["bill_value"] = 1820, ["bill_amount"] = 1820 },
-                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 2, ["rate"] = 910, ["amount"] = 1820, ["taxable"] = 1820, ["item"] = new JObject { ["id"] = Item() },
+                ["item_detail"] = new JArray(new JObject { ["id"] = NewId(), ["qty"] = 2, ["rate"] = 910, ["amount"] = 1820, ["taxable"] = 1820, ["item"] = new JObject { ["id"] = Item(new JObject { ["type"] = (int)AbItemType.Service }) },
                     ["warehouse"] = new JObject { ["id"] = warehouse }, ["posting_gl"] = new JObject { ["id"] = garments } }),
             });
             company.CallOk("ABDataService", "Merge_Master?master_type=LEDGER_MASTER&from_master_id=" + garments + "&to_master_id=" + sales);

@@ -31,7 +31,7 @@ namespace Tests.Server
                 billing_address = new ABAddressInfo { address = "1 Mill Road", email = mail, country = "IN" },
             });
             string unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'");
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Portal item " + party.Substring(0, 4), stock_unit_id = unit,
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, type = (int)AbItemType.Service, name = "Portal item " + party.Substring(0, 4), stock_unit_id = unit,
                 item_group_id = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
             string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
             string today = DateTime.Today.ToString("yyyy-MM-dd");

@@ -9,7 +9,8 @@ namespace Tests.Server
     /// <summary>
     /// POS bills, production and barcodes as a new user runs them (issue 34), through the running host:
     /// what a bill shows, posts and earns, an order billed from its advance, packing, production and
-    /// process issues, barcodes taken back and repriced, and the names the displays give.
+    /// process issues, barcodes taken back and repriced, and the names the displays give; the stock of
+    /// bills and of a GRN billed, as registration leaves the stock posting (issue 57).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -285,6 +286,34 @@ namespace Tests.Server
             Assert.Equal(name, (string)JArray.Parse(company.CallOk("ABDataService", "ShortList_POSAlterationOrder?new_id=&party_id=" + customer)).Single()["party_name"]);
         }
 
+        [Fact]
+        public void A_sales_bill_and_a_purchase_bill_move_their_stock_on_a_company_as_registered()
+        {
+            // The sales and purchase setups' stock posting as registration leaves it (0).
+            string fan = Item("Fan"), customer = NewId();
+            Purchase(fan, 10, vtype: "Purchase");
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject { ["id"] = customer, ["name"] = "Buyer " + customer.Substring(0, 6) });
+            JObject sale = PosBill(null, Line(fan, 3, 900));
+            sale["party"] = Id(customer);
+            sale["item_detail"][0]["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            company.CallOk("ABDataService", "SaveUpdate_SalesInvoice?is_new_mode=true", sale);
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + location + "&warehouse_id=" + warehouse));
+            Assert.Equal(7.0, (double)listed.Single(i => (string)i["ID"] == fan)["balance"]);
+        }
+
+        [Fact]
+        public void Goods_received_by_GRN_and_billed_from_it_are_in_stock_and_owed_once()
+        {
+            string rod = Item("Rod");
+            JObject grn = Purchase(rod, 10, vtype: "GRN");
+            JObject line = Line(rod, 10, 50);
+            line["parent"] = new JObject { ["vid"] = grn["id"], ["vtype"] = (int)AbMenuMaster.GRN, ["detail_id"] = grn["item_detail"][0]["id"] };
+            string vendor = (string)grn["party"]["id"];
+            Purchase(rod, 10, line, "PurchaseInvoice", vendor);
+            Assert.Equal("10|500|500", company.Scalar("select concat(round((select sum(qty) from et_stock where item_id = '" + rod + "')), '|', "
+                + " round((select sum(amount) from et_bill_outstanding where party_id = '" + vendor + "')), '|', round((select sum(amount) from et_transaction_master where party_id = '" + vendor + "')))"));
+        }
+
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
         private string Postings(string vid)
         {
@@ -347,22 +376,27 @@ namespace Tests.Server
             return bill;
         }
 
-        /// <summary>qty of the item bought at 50 from a new supplier (or the line given).</summary>
-        private void Purchase(string item, double qty, JObject line = null)
+        /// <summary>qty of the item bought at 50 from a new supplier (or the line given, from the vendor given) by a purchase invoice (or the vtype given); the document.</summary>
+        private JObject Purchase(string item, double qty, JObject line = null, string vtype = "PurchaseInvoice", string vendor = null)
         {
-            string vendor = NewId();
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
+            if (vendor == null)
             {
-                ["id"] = vendor, ["name"] = "Weaver " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "2 Loom Lane", ["country"] = "IN" },
-            });
+                vendor = NewId();
+                company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
+                {
+                    ["id"] = vendor, ["name"] = "Weaver " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "2 Loom Lane", ["country"] = "IN" },
+                });
+            }
             line = line ?? Line(item, qty, 50);
             line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"));
             double amount = (double)line["amount"];
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", new JObject
+            var bill = new JObject
             {
                 ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["party"] = Id(vendor), ["item_detail"] = new JArray(line),
                 ["document_billing_charges"] = new JObject { ["taxable_total"] = amount, ["bill_value"] = amount, ["bill_amount"] = amount },
-            });
+            };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", bill);
+            return bill;
         }
     }
 }
