@@ -61,7 +61,9 @@ namespace Tests.Server
             Assert.Equal(format, (string)company.Call("ABUtilityService", "GetPrintFormatDetailNew?vtype=6&vid=&format_id=" + format)["Message"]);
 
             string latest = (string)company.Call("ABDataService", "GetTopOneVIDForPrintPreview?vtype=SalesInvoice")["IDValue"];
-            Assert.Equal(sale[0], latest);
+            // the latest by date and save time (another test's sale saved in the same second ties with this one)
+            Func<string, string> saved = vid => company.Scalar("select max(concat(vdate, ' ', updated_at)) from log_transaction where company_id = @c and vtype = 6" + vid);
+            Assert.Equal(saved(""), saved(" and vid = '" + latest + "'"));
             string preview = Printed(company.Call("ABUtilityService", "GetSampleDocumentPreview?format_id=" + format + "&voucher_id=" + latest + "&vtype=SALES_INVOICE"));
             Assert.Contains(format, preview);
             Assert.Contains(company.Scalar("select company_name from ent_company where id = @c"), preview);
