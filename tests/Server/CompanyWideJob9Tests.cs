@@ -8,7 +8,8 @@ namespace Tests.Server
 {
     /// <summary>Jobs that change what the whole company sees, in a company of its own: the company's own ledger groups
     /// deleted all at once (the shared company's groups belong to other classes), and a weigh-scale label format set
-    /// in the inventory setup (it changes how every scanned code is read).</summary>
+    /// in the inventory setup (it changes how every scanned code is read), and the feedback call of an enterprise not
+    /// using the product (one of 500 postings or fewer: the shared company holds more by the time a full run reaches it).</summary>
     public class CompanyWideJob9Tests : IClassFixture<CompanyFixture>
     {
         private readonly CompanyFixture company;
@@ -53,6 +54,17 @@ namespace Tests.Server
             JToken found = JArray.Parse(company.CallOk("ABDataService", lookup)).Single();
             Assert.Equal(item, (string)found["item_id"]);
             Assert.Equal(2.25, (double)found["qty"]);
+        }
+
+        [Fact]
+        public void An_enterprise_not_using_the_product_90_days_after_its_order_gets_a_feedback_call()
+        {
+            string enterprise = (string)company.LoggedIn["enterprise_id"], order = Guid.NewGuid().ToString();
+            company.Scalar("insert into enterprise.lic_order (id, vdate, enterprise_id, status) values ('" + order + "', now(), '" + enterprise + "', 1)");
+            company.Scalar("insert into enterprise.lic_order_detail (id, order_id, enterprise_id, product_type, from_date) values (uuid(), '" + order + "', '" + enterprise +
+                "', " + (int)ABSubscriptionProductType.Basic + ", date(date_add(now(), interval -90 day)))");
+            company.CallOk("ABDataService", "InsertFeedback_ForNotUsing30_90");
+            Assert.Equal(((int)AbCustomerFeedback_Type.Not_Using_After_90_Days).ToString(), company.Scalar("select feedback_type from support.ab_customer_feedback_schedule where enterprise_id = '" + enterprise + "'"));
         }
     }
 }

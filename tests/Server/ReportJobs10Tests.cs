@@ -14,7 +14,7 @@ namespace Tests.Server
     /// <summary>
     /// Reports of the registered company through the host: exports with their amounts, the stock summary's average
     /// rates, the dashboard's figures kept for the day, a cancelled sale left out of the stock summary and the Power BI data, the GSTR-2 dashboard, the cost of a GST-registered company's purchase,
-    /// the account confirmation mailed to a customer, a calculated column in the report's view and the feedback call of an enterprise not using the product.
+    /// the account confirmation mailed to a customer, and a calculated column in the report's view.
     /// </summary>
     [Collection("Company")]
     public class ReportJobs10Tests
@@ -187,17 +187,6 @@ namespace Tests.Server
             company.CallOk("ABReportService", "SaveUserReportCalculativeColumn?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER,
                 new JArray(JObject.FromObject(new AbIReportCalculativeColumn { name = "tax_share", expression = "18", seq = 1, col_type = (int)ABReportGridColumnType.number })));
             Assert.Contains(JObject.Parse(company.CallOk("ABReportService", view))["column_detail"], c => (string)c["name"] == "tax_share");
-        }
-
-        [Fact]
-        public void An_enterprise_not_using_the_product_90_days_after_its_order_gets_a_feedback_call()
-        {
-            string enterprise = (string)company.LoggedIn["enterprise_id"], order = Guid.NewGuid().ToString();
-            company.Scalar("insert into enterprise.lic_order (id, vdate, enterprise_id, status) values ('" + order + "', now(), '" + enterprise + "', 1)");
-            company.Scalar("insert into enterprise.lic_order_detail (id, order_id, enterprise_id, product_type, from_date) values (uuid(), '" + order + "', '" + enterprise +
-                "', " + (int)ABSubscriptionProductType.Basic + ", date(date_add(now(), interval -90 day)))");
-            company.CallOk("ABDataService", "InsertFeedback_ForNotUsing30_90");
-            Assert.Equal(((int)AbCustomerFeedback_Type.Not_Using_After_90_Days).ToString(), company.Scalar("select feedback_type from support.ab_customer_feedback_schedule where enterprise_id = '" + enterprise + "'"));
         }
     }
 }
