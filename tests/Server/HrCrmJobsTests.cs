@@ -382,9 +382,19 @@ namespace Tests.Server
             Assert.Equal("Kiran Shah ChatBoat# GST returns # 5 # Billing", company.Scalar("select concat_ws(' ', a.first_name, a.utm_source, r.remark) from support.ab_accounts a"
                 + " join support.ab_accounts_remark r on r.accounts_code = a.code where a.phone_no = '" + mobile + "'"));
 
-            string phone = company.Scalar("select phone_no from enterprise.ent_user where id = '" + company.LoggedIn["user_id"] + "'");
-            company.CallOk("GenericService", "ChatbotInfoUpdate", new ABChatbotInputNew { Business_type = "Customer support", Name = "Asha", Existing_Mobile = phone, Issue_Description = issue });
-            Assert.Equal(company.LoggedIn["enterprise_id"] + " " + phone, company.Scalar("select concat_ws(' ', enterprise_id, phone_no) from support.support_ticket where description like '%" + issue + "%'"));
+            // The ticket takes the enterprise of the phone's first user: each registration of a test run gives its user the
+            // same phone, so the user has a phone of its own meanwhile.
+            string user = " where id = '" + company.LoggedIn["user_id"] + "'", own = "97" + mobile.Substring(2), phone = company.Scalar("select phone_no from enterprise.ent_user" + user);
+            try
+            {
+                company.Scalar("update enterprise.ent_user set phone_no = '" + own + "'" + user);
+                company.CallOk("GenericService", "ChatbotInfoUpdate", new ABChatbotInputNew { Business_type = "Customer support", Name = "Asha", Existing_Mobile = own, Issue_Description = issue });
+            }
+            finally
+            {
+                company.Scalar("update enterprise.ent_user set phone_no = '" + phone + "'" + user);
+            }
+            Assert.Equal(company.LoggedIn["enterprise_id"] + " " + own, company.Scalar("select concat_ws(' ', enterprise_id, phone_no) from support.support_ticket where description like '%" + issue + "%'"));
         }
 
         [Fact]
