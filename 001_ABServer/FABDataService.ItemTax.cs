@@ -177,11 +177,12 @@ namespace ABServer
 
         /// <summary>
         /// A document's GST type that makes its supply inter-state whatever the states are, as
-        /// IsIGSTCase takes it: a sale exported with tax, to a SEZ or of the Url type, an import.
+        /// IsIGSTCase takes it: a sale (a customer's note among them) exported with tax, to a SEZ or of the Url type, an import.
         /// </summary>
         private static bool InterStateGSTType(AbMenuMaster vtype, int gst_type)
         {
-            bool sales = ABConvertBusiness.ToModuleType(vtype) == AbModules.Sales;
+            AbModules module_type = ABConvertBusiness.ToModuleType(vtype);
+            bool sales = module_type == AbModules.Sales || (module_type == AbModules.Finance && vtype.IsCustomerCase());
             return sales ? gst_type == AbSalesGSTType.ExportWithTax.GetHashCode() || gst_type == AbSalesGSTType.Url.GetHashCode() || gst_type == AbSalesGSTType.SEZ.GetHashCode()
                 : gst_type == AbPurchaseGSTType.Import.GetHashCode();
         }

@@ -13,6 +13,7 @@ namespace Tests.Server
     /// and the trial balance; the party bills of a cheque return and of a sales journal; transfer and inter-branch
     /// fund vouchers shown back; an input credit reversal shown, edited and deleted by its id. Purchases: a
     /// purchase invoice taking part of an order; an order whose bill was cancelled billed again; a bill's TDS posted.
+    /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -200,6 +201,22 @@ namespace Tests.Server
                 + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + bill["id"] + "' and t.debit_credit = 1"));
         }
 
+        [Fact]
+        public void Customer_s_credit_note_to_a_SEZ_in_the_state_takes_integrated_tax_as_a_sales_return_does()
+        {
+            string party = Party("Customer"), tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1"), item = Item("Stitching", 450, tax);
+            JObject info = JObject.Parse(company.CallOk("ABDataService", "GetItemInfo?item_id=" + item + "&gst_type=" + (int)AbSalesGSTType.SEZ + "&location_id=" + Location + "&party_id=" + party
+                + "&warehouse_id=&voucher_id=&voucher_date=" + today + "&vtype=CreditNote&process_id=&pos_party_id=&is_return=0&to_location_id=&rate_category_id=&calling_from=0"));
+            JObject note = Document(party, Line(item, 2, 450));
+            note["gst_type"] = (int)AbSalesGSTType.SEZ;
+            note["item_detail"][0]["tax"] = new JObject { ["id"] = tax };
+            note["item_detail"][0]["tax_amount"] = 108.0;
+            note["document_billing_charges"] = new JObject { ["taxable_total"] = 900.0, ["tax_amount_total"] = 108.0, ["bill_value"] = 900.0, ["bill_amount"] = 1008.0 };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=CreditNote&is_new_mode=true", note);
+            Assert.Equal("12 0 0|108 0 0", (double)info["igst_tax_rate"] + " " + (double)info["cgst_tax_rate"] + " " + (double)info["sgst_tax_rate"] + "|"
+                + company.Scalar("select concat(round(igst_tax_amount), ' ', round(cgst_tax_amount), ' ', round(sgst_tax_amount)) from tr_invoice_detail where vid = '" + note["id"] + "'"));
+        }
+
         /// <summary>A purchase order of qty of a new item at 40 from a new vendor, saved.</summary>
         private JObject PurchaseOrder(double qty)
         {
@@ -223,13 +240,13 @@ namespace Tests.Server
             return JobDocuments.Party(company, kind, kind + " " + Guid.NewGuid().ToString().Substring(0, 6), "", "27", "411002");
         }
 
-        /// <summary>A service item (no stock needed) with the sales rate given; its id.</summary>
-        private string Item(string name, double sales_rate)
+        /// <summary>A service item (no stock needed) with the sales rate (and tax code) given; its id.</summary>
+        private string Item(string name, double sales_rate, string tax = null)
         {
             string item = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
             {
-                ["id"] = item, ["type"] = (int)AbItemType.Service, ["name"] = name + " " + item.Substring(0, 6), ["sales_rate"] = sales_rate,
+                ["id"] = item, ["type"] = (int)AbItemType.Service, ["name"] = name + " " + item.Substring(0, 6), ["sales_rate"] = sales_rate, ["vat_tax_id"] = tax,
                 ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
             });
             return item;
