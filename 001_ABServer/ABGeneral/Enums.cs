@@ -1637,7 +1637,7 @@ namespace ABGeneral
     }
 
     // Where the purchase and sales setups post stock (stock_posting). Registration writes none, so a new company holds 0:
-    // its bills post their stock (IsStockUpdate), a bill's lines made from a GRN's not again (Both, FABStockPosting.AvoidPosting).
+    // its bills post their stock (IsStockUpdate), a bill's lines made from a goods receipt's or challan's not again (Both, FABStockPosting.AvoidPosting).
     public enum ABPurchaseStockPostingOn
     {
         WHILE_INVOICING_AND_TRANSFER = 0,

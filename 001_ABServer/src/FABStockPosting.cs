@@ -1511,15 +1511,16 @@ namespace ABServer
 
             switch (VType)
             {
+                case AbMenuMaster.SALES:
                 case AbMenuMaster.AbMenuTaxInvoiceSales:
                     {
                         if (SalesSetup.stock_posting == ABSalesStockPostingOn.SalesVoucher)
                         {
                             return true;
                         }
+                        // The line's own parent: a new company's setups name none for a bill (for a challan, Invoice).
                         if (SalesSetup.stock_posting == ABSalesStockPostingOn.Both &&
-                            parentVType == AbMenuMaster.SALES_CHALLAN &&
-                            detail.parent != null &&
+                            detail.parent != null && detail.parent.vtype == (int)AbMenuMaster.SALES_CHALLAN &&
                             AbValidateData.IsValidGUID(detail.parent.detail_id))
                         {
                             return true;
@@ -1533,8 +1534,7 @@ namespace ABServer
                             return true;
                         }
                         if (SalesSetup.stock_posting == ABSalesStockPostingOn.Both &&
-                            parentVType == AbMenuMaster.AbMenuTaxInvoiceSales &&
-                            detail.parent != null &&
+                            detail.parent != null && (detail.parent.vtype == (int)AbMenuMaster.SALES || detail.parent.vtype == (int)AbMenuMaster.AbMenuTaxInvoiceSales) &&
                             AbValidateData.IsValidGUID(detail.parent.detail_id))
                         {
                             return true;
@@ -1548,9 +1548,9 @@ namespace ABServer
                         {
                             return true;
                         }
-                        // A bill's line made from a GRN's: the GRN posted the goods.
+                        // A bill's line made from a goods receipt's (GRN, purchase challan, material or goods receipt): the receipt posted the goods.
                         if (PurchaseSetup.stock_posting == ABPurchaseStockPostingOn.Both &&
-                            detail.parent != null && detail.parent.vtype == (int)AbMenuMaster.GRN &&
+                            detail.parent != null && ABConvertBusiness.GetMenuGroup((AbMenuMaster)detail.parent.vtype) == AbMenuGroup.Delivery &&
                             AbValidateData.IsValidGUID(detail.parent.detail_id))
                         {
                             return true;

@@ -10,7 +10,8 @@ namespace Tests.Server
     /// POS bills, production and barcodes as a new user runs them (issue 34), through the running host:
     /// what a bill shows, posts and earns, an order billed from its advance, packing, production and
     /// process issues, barcodes taken back and repriced, and the names the displays give; the stock of
-    /// bills and of a GRN billed, as registration leaves the stock posting (issue 57).
+    /// bills, of goods received or sent and billed and of challans made from bills, as registration leaves
+    /// the stock posting (issue 57).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -314,6 +315,53 @@ namespace Tests.Server
                 + " round((select sum(amount) from et_bill_outstanding where party_id = '" + vendor + "')), '|', round((select sum(amount) from et_transaction_master where party_id = '" + vendor + "')))"));
         }
 
+        [Fact]
+        public void Goods_sent_by_challan_and_billed_from_it_leave_the_stock_once_and_are_owed_once()
+        {
+            string fan = Item("Fan"), customer = Customer();
+            Purchase(fan, 10);
+            JObject challan = Sale(customer, Line(fan, 4, 90));
+            company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
+            foreach (string vtype in new[] { "SalesInvoice", "Sales" })
+            {
+                JObject line = Line(fan, 2, 90);
+                line["parent"] = new JObject { ["vid"] = challan["id"], ["vtype"] = (int)AbMenuMaster.DeliveryChallan, ["detail_id"] = challan["item_detail"][0]["id"] };
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", Sale(customer, line));
+            }
+            Assert.Equal(6.0, Balance(fan));
+            Assert.Equal("360", company.Scalar("select round(sum(amount)) from et_bill_outstanding where party_id = '" + customer + "'"));
+        }
+
+        [Fact]
+        public void A_challan_made_from_sales_bills_does_not_take_their_goods_again()
+        {
+            string fan = Item("Fan"), customer = Customer();
+            Purchase(fan, 10);
+            JObject sales = Sale(customer, Line(fan, 2, 90)), invoice = Sale(customer, Line(fan, 1, 90));
+            company.CallOk("ABDataService", "SaveUpdate_SalesInvoice?is_new_mode=true", sales);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", invoice);
+            JObject challan = Sale(customer, Line(fan, 2, 90));
+            challan["item_detail"][0]["parent"] = new JObject { ["vid"] = sales["id"], ["vtype"] = (int)AbMenuMaster.Sales, ["detail_id"] = sales["item_detail"][0]["id"] };
+            JObject line = Line(fan, 1, 90);
+            line["parent"] = new JObject { ["vid"] = invoice["id"], ["vtype"] = (int)AbMenuMaster.SalesInvoice, ["detail_id"] = invoice["item_detail"][0]["id"] };
+            ((JArray)challan["item_detail"]).Add(line);
+            company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
+            Assert.Equal(7.0, Balance(fan));
+        }
+
+        [Fact]
+        public void Goods_received_by_material_receipt_and_billed_from_it_are_in_stock_and_owed_once()
+        {
+            string rod = Item("Rod");
+            JObject receipt = Purchase(rod, 10, vtype: "MaterialReceipt");
+            JObject line = Line(rod, 10, 50);
+            line["parent"] = new JObject { ["vid"] = receipt["id"], ["vtype"] = (int)AbMenuMaster.MaterialReceipt, ["detail_id"] = receipt["item_detail"][0]["id"] };
+            string vendor = (string)receipt["party"]["id"];
+            Purchase(rod, 10, line, "PurchaseInvoice", vendor);
+            Assert.Equal("10|500|500", company.Scalar("select concat(round((select sum(qty) from et_stock where item_id = '" + rod + "')), '|', "
+                + " round((select sum(amount) from et_bill_outstanding where party_id = '" + vendor + "')), '|', round((select sum(amount) from et_transaction_master where party_id = '" + vendor + "')))"));
+        }
+
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
         private string Postings(string vid)
         {
@@ -361,6 +409,30 @@ namespace Tests.Server
             {
                 ["id"] = NewId(), ["item"] = Id(item), ["qty"] = qty, ["rate"] = rate, ["amount"] = qty * rate, ["taxable"] = qty * rate, ["unit"] = Id(unit), ["warehouse"] = Id(warehouse),
             };
+        }
+
+        private string Customer()
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject { ["id"] = id, ["name"] = "Buyer " + id.Substring(0, 6) });
+            return id;
+        }
+
+        /// <summary>A sales document (bill or challan) of the line given to the customer, its lines to the Sales ledger.</summary>
+        private JObject Sale(string customer, JObject line)
+        {
+            JObject sale = PosBill(null, line);
+            sale["party"] = Id(customer);
+            sale["category"] = sale["salesman"] = new JObject();
+            line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            return sale;
+        }
+
+        /// <summary>The item's stock in the default warehouse today.</summary>
+        private double Balance(string item)
+        {
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + location + "&warehouse_id=" + warehouse));
+            return (double)listed.Single(i => (string)i["ID"] == item)["balance"];
         }
 
         /// <summary>A bill (or order) of one line from the default counter, for the POS customer given.</summary>
