@@ -118,12 +118,7 @@ namespace Tests.Integration
         public void EInvoice_of_an_invoice_that_has_its_EWay_bill_asks_for_no_second_one()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
-            router.Gsp.EWayUsers[gstin] = "ewbuser|secret";
-            string invoice = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "", "", sale =>
-            {
-                sale.logistic.distance = 560; sale.logistic.vehicle_no = "MH12CD5678"; sale.logistic.shipping_mode = (int)AbShippingMode.ByRoad; sale.logistic.destination = "Hubballi";
-            })[0];
+            string invoice = JobDocuments.RoadInvoice(company, router, 560, "MH12CD5678", "Hubballi");
             using (StandInServer portal = OutsideServices.Start(company, router))
             {
                 string ids = Uri.EscapeDataString("'" + invoice + "'");

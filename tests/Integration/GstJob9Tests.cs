@@ -220,12 +220,7 @@ namespace Tests.Integration
         public void EInvoice_of_an_invoice_sent_by_road_takes_its_EWay_bill_with_the_IRN_and_cancels_it_with_the_IRN()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
-            router.Gsp.EWayUsers[gstin] = "ewbuser|secret";
-            string invoice = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "", "", sale =>
-            {
-                sale.logistic.distance = 390; sale.logistic.vehicle_no = "MH 14 CD 4321"; sale.logistic.shipping_mode = (int)AbShippingMode.ByRoad; sale.logistic.destination = "Belagavi";
-            })[0];
+            string invoice = JobDocuments.RoadInvoice(company, router, 390, "MH 14 CD 4321", "Belagavi");
             using (StandInServer portal = OutsideServices.Start(company, router))
             {
                 string ewb = (string)JArray.Parse(company.CallOk("ABDataService", "GSPGenerateEInvoice?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"))).Single()["eway_bill_no"];

@@ -62,6 +62,16 @@ namespace Tests.Integration
             return gstin;
         }
 
+        /// <summary>A sales invoice sent by road (distance, vehicle, destination) from a company of a new GSTIN whose e-way bill login the GSP stand-in knows.</summary>
+        public static string RoadInvoice(CompanyFixture company, StandIns.StandInRouter router, int distance, string vehicle_no, string destination)
+        {
+            router.Gsp.EWayUsers[CompanyGstin(company, OutsideServices.NewGstin("27"))] = "ewbuser|secret";
+            return SalesInvoice(company, OutsideServices.NewGstin("29"), "", "", sale =>
+            {
+                sale.logistic.distance = distance; sale.logistic.vehicle_no = vehicle_no; sale.logistic.shipping_mode = (int)AbShippingMode.ByRoad; sale.logistic.destination = destination;
+            })[0];
+        }
+
         /// <summary>A data class as the client sends it (dates in the service's own form).</summary>
         public static JObject Body(object data)
         {

@@ -46,6 +46,14 @@ namespace Tests.Integration
             }
         }
 
+        /// <summary>The company's Vinculum setup (owner "owner" + tag, key "key" + tag, at the stand-ins' address) and its account at the router's stand-in.</summary>
+        public static VinculumStandIn.Account Vinculum(CompanyFixture company, StandInRouter router, string tag)
+        {
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Vinculum",
+                Newtonsoft.Json.Linq.JToken.FromObject(Newtonsoft.Json.JsonConvert.SerializeObject(new { api_url = Setting(company, "gsp_url"), api_owner = "owner" + tag, api_key = "key" + tag })));
+            return router.Vinculum.Accounts["owner" + tag] = new VinculumStandIn.Account { Key = "key" + tag };
+        }
+
         /// <summary>A GSTIN of its own for each run (the server keeps portal sessions by GSTIN in Redis).</summary>
         public static string NewGstin(string state)
         {

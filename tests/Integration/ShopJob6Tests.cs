@@ -38,12 +38,9 @@ namespace Tests.Integration
         [Fact]
         public void Vinculum_invoice_cleared_by_its_id_is_gone_from_the_pending_list()
         {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), owner = "owner" + tag;
-            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Vinculum",
-                JToken.FromObject(JsonConvert.SerializeObject(new { api_url = OutsideServices.Setting(company, "gsp_url"), api_owner = owner, api_key = "key" + tag })));
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            router.Vinculum.Accounts[owner] = new VinculumStandIn.Account { Key = "key" + tag };
-            router.Vinculum.Accounts[owner].Invoices.Add(new JObject
+            OutsideServices.Vinculum(company, router, tag).Invoices.Add(new JObject
             {
                 ["orderId"] = "K" + tag, ["orderNo"] = "SO-K" + tag, ["status"] = "Shipped complete", ["orderDate"] = DateTime.Today.AddHours(12).ToString("yyyy-MM-dd HH:mm:ss"), ["orderAmount"] = 590,
                 ["items"] = new JArray(new JObject { ["lineno"] = "1", ["sku"] = "V-" + tag, ["status"] = "Shipped complete", ["orderQty"] = 2, ["shippedQty"] = 2, ["unitPrice"] = 295 }),

@@ -261,9 +261,7 @@ namespace Tests.Integration
         [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), owner = "owner" + tag;
-            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Vinculum",
-                JToken.FromObject(JsonConvert.SerializeObject(new { api_url = OutsideServices.Setting(company, "gsp_url"), api_owner = owner, api_key = "key" + tag })));
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
             company.CallOk("ABDataService", "SaveVinculumWarehouseMapping", new JArray(new JObject { ["ab_warehouse"] = new JObject { ["id"] = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1") }, ["vinculum_warehouse"] = "Pune DC" }));
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = Guid.NewGuid().ToString(), name = "Meera Iyer " + tag, id_name = "Meera Iyer " + tag, shipping_address_same = true,
                 billing_address = new ABAddressInfo { address = "5 Hill Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });
@@ -274,8 +272,7 @@ namespace Tests.Integration
                 ["gst_classification_id"] = hsn, ["mapping_codes"] = new JArray(new JObject { ["code"] = "V-" + tag }), ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
                 ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            router.Vinculum.Accounts[owner] = new VinculumStandIn.Account { Key = "key" + tag };
-            router.Vinculum.Accounts[owner].Invoices.Add(new JObject
+            OutsideServices.Vinculum(company, router, tag).Invoices.Add(new JObject
             {
                 ["orderId"] = "T" + tag, ["orderNo"] = "SO-T" + tag, ["orderLocationName"] = "Pune DC", ["status"] = "Shipped complete", ["orderDate"] = DateTime.Today.AddHours(12).ToString("yyyy-MM-dd HH:mm:ss"),
                 ["orderAmount"] = 590, ["orderCurrency"] = "INR", ["conversionRate"] = 1, ["customerName"] = "Meera Iyer " + tag, ["billState"] = "Maharashtra",

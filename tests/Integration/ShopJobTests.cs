@@ -257,10 +257,8 @@ namespace Tests.Integration
         public void Vinculum_invoices_shipped_in_the_period_are_pulled_and_made_into_invoices()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), owner = "owner" + tag;
-            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=Vinculum",
-                JToken.FromObject(JsonConvert.SerializeObject(new { api_url = OutsideServices.Setting(company, "gsp_url"), api_owner = owner, api_key = "key" + tag })));
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            VinculumStandIn.Account account = router.Vinculum.Accounts[owner] = new VinculumStandIn.Account { Key = "key" + tag };
+            VinculumStandIn.Account account = OutsideServices.Vinculum(company, router, tag);
             Func<string, DateTime, string, JObject> invoice = (id, at, status) => new JObject
             {
                 ["orderId"] = id, ["orderNo"] = "SO-" + id, ["orderLocation"] = "WH1", ["orderLocationName"] = "Pune DC", ["channelName"] = "Web", ["paymentMethod"] = "Prepaid", ["status"] = status,
