@@ -303,16 +303,19 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Goods_received_by_GRN_and_billed_from_it_are_in_stock_and_owed_once()
+        public void Goods_received_by_GRN_or_material_receipt_and_billed_from_it_are_in_stock_and_owed_once()
         {
-            string rod = Item("Rod");
-            JObject grn = Purchase(rod, 10, vtype: "GRN");
-            JObject line = Line(rod, 10, 50);
-            line["parent"] = new JObject { ["vid"] = grn["id"], ["vtype"] = (int)AbMenuMaster.GRN, ["detail_id"] = grn["item_detail"][0]["id"] };
-            string vendor = (string)grn["party"]["id"];
-            Purchase(rod, 10, line, "PurchaseInvoice", vendor);
-            Assert.Equal("10|500|500", company.Scalar("select concat(round((select sum(qty) from et_stock where item_id = '" + rod + "')), '|', "
-                + " round((select sum(amount) from et_bill_outstanding where party_id = '" + vendor + "')), '|', round((select sum(amount) from et_transaction_master where party_id = '" + vendor + "')))"));
+            foreach (string receipt_type in new[] { "GRN", "MaterialReceipt" })
+            {
+                string rod = Item("Rod");
+                JObject receipt = Purchase(rod, 10, vtype: receipt_type);
+                JObject line = Line(rod, 10, 50);
+                line["parent"] = new JObject { ["vid"] = receipt["id"], ["vtype"] = (int)Enum.Parse(typeof(AbMenuMaster), receipt_type), ["detail_id"] = receipt["item_detail"][0]["id"] };
+                string vendor = (string)receipt["party"]["id"];
+                Purchase(rod, 10, line, "PurchaseInvoice", vendor);
+                Assert.Equal(receipt_type + " 10|500|500", receipt_type + " " + company.Scalar("select concat(round((select sum(qty) from et_stock where item_id = '" + rod + "')), '|', "
+                    + " round((select sum(amount) from et_bill_outstanding where party_id = '" + vendor + "')), '|', round((select sum(amount) from et_transaction_master where party_id = '" + vendor + "')))"));
+            }
         }
 
         [Fact]
@@ -347,19 +350,6 @@ namespace Tests.Server
             ((JArray)challan["item_detail"]).Add(line);
             company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
             Assert.Equal(7.0, Balance(fan));
-        }
-
-        [Fact]
-        public void Goods_received_by_material_receipt_and_billed_from_it_are_in_stock_and_owed_once()
-        {
-            string rod = Item("Rod");
-            JObject receipt = Purchase(rod, 10, vtype: "MaterialReceipt");
-            JObject line = Line(rod, 10, 50);
-            line["parent"] = new JObject { ["vid"] = receipt["id"], ["vtype"] = (int)AbMenuMaster.MaterialReceipt, ["detail_id"] = receipt["item_detail"][0]["id"] };
-            string vendor = (string)receipt["party"]["id"];
-            Purchase(rod, 10, line, "PurchaseInvoice", vendor);
-            Assert.Equal("10|500|500", company.Scalar("select concat(round((select sum(qty) from et_stock where item_id = '" + rod + "')), '|', "
-                + " round((select sum(amount) from et_bill_outstanding where party_id = '" + vendor + "')), '|', round((select sum(amount) from et_transaction_master where party_id = '" + vendor + "')))"));
         }
 
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
