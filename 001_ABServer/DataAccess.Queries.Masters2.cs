@@ -233,8 +233,10 @@ namespace ABServer
             #endregion
 
             #region Common and small masters
-            m_ListGetSubQuery.Add(GetQuerySubType.DisplayCommonMaster, new Query(
-                "select id, name, code, code_no, master_type, inactive from mst_common where enterprise_id = @0 and company_id in (@company_ids) and id = @2"));
+            // A common master by its id alone: the HR ones SaveUpdate_CommonMaster keeps in their own tables are read there.
+            m_ListGetSubQuery.Add(GetQuerySubType.DisplayCommonMaster, new Query(string.Join(" union all ", System.Array.ConvertAll(
+                new[] { "mst_common", "mst_skill_set", "mst_employee_department", "mst_employee_designation", "mst_employee_category" },
+                t => "select id, name, code, code_no, master_type, inactive from " + t + " where enterprise_id = @0 and company_id in (@company_ids) and id = @2"))));
             m_ListGetSubQuery.Add(GetQuerySubType.fltCommonMaster, new Query(
                 "select id as ID, name, code, inactive from mst_common where enterprise_id = @0 and company_id in (@company_ids) and master_type = @3 @2 @4 order by name"));
             // Categories of documents of a kind (@2), @3 the caller's condition, @4 the inactive one.

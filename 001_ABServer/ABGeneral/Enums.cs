@@ -153,7 +153,7 @@ namespace ABGeneral
         None = 0,
         TextBox = 1,
         AssetFromMaintenance = 2,
-        Nothing = 3,
+        Nothing = None,
         Customer = 4,
         EMPLOYEE_MASTER = 5,
         Employee = 6,
@@ -641,12 +641,13 @@ namespace ABGeneral
         Connected = 0,
     }
 
+    // A CRM filter narrowed to partners or digital users; left unset (0) it narrows nothing.
     public enum ABCRMPartnerDigital
     {
-        Digital = 0,
-        Digital_only = 1,
-        NonDigital = 2,
-        Partner_only = 3,
+        Digital = 1,
+        Digital_only = 2,
+        NonDigital = 3,
+        Partner_only = 4,
     }
 
     // What a CRM task or appointment is about (related_to_id): a contact or a lead, as the CRM screens join it.

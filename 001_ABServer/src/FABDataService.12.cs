@@ -149,7 +149,7 @@ namespace ABServer
 
             // The validator's result is passed back unchanged on failure, and nothing is queued
             // for the save.
-            retObject = DataValidationMaster(apiData, ABGeneral.AbMenuMaster.City, is_new_mode, master, ref master.code_config, ref approval_status, master.id, master.name, null, queryInfoList);
+            retObject = DataValidationMaster(apiData, ABGeneral.AbMenuMaster.ExpenseHeadMaster, is_new_mode, master, ref master.code_config, ref approval_status, master.id, master.name, null, queryInfoList);
             if (retObject.ReturnCode != ABGeneral.APIReturnCode.Success) { return retObject; }
 
             // code_config is read for the code columns below, so a null after validation ends the

@@ -185,13 +185,13 @@ namespace ABServer
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameters, "Invalid Input : expense_claim");
             }
-            expense_claim.SetDefaultValuesAndCleanData();
             // The detail list is checked here because it is summed before validation. The
             // timesheet and tour paths do not check their detail lists this way.
             if (expense_claim.detail == null)
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidInputParameters, "Invalid Input : expense_claim.detail");
             }
+            expense_claim.SetDefaultValuesAndCleanData();
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             AbApprovalStatus ApprovalStatus = AbApprovalStatus.Pending_Approval;
             string LastFinYearFlag = "NotApplicable";

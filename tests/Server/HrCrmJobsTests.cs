@@ -12,7 +12,7 @@ namespace Tests.Server
     /// <summary>
     /// HR payroll and CRM jobs through the running host, on the company of the "Company" collection:
     /// an employee made by the employee master import, a month's attendance feeding the payroll, a month's payroll worked out and posted,
-    /// a skill set saved, short listed and deleted, an expense claim listed, a sales target allocated by month, a CRM task saved, shown and deleted.
+    /// a skill set saved, short listed, shown and deleted, an expense claim listed and one without lines refused, a sales target allocated by month, a CRM task saved, shown and deleted, an account in the conversion analysis.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobsTests
@@ -141,13 +141,14 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Skill_set_saved_as_a_common_master_is_offered_in_its_short_list_and_deleted()
+        public void Skill_set_saved_as_a_common_master_is_offered_in_its_short_list_shown_and_deleted()
         {
             string id = NewId(), name = "Welding " + id.Substring(0, 6);
             company.CallOk("ABDataService", "SaveUpdate_CommonMaster?is_new_mode=true", new JObject
             {
                 ["id"] = id, ["name"] = name, ["master_type"] = (int)AbMenuMaster.SkillSet, ["code_config"] = new JObject { ["code"] = "" }, ["description"] = "Arc and gas",
             });
+            Assert.Equal(name, (string)JObject.Parse(company.CallOk("ABDataService", "Display_CommonMaster?master_type=SkillSet&id=" + id))["name"]);
             Func<JArray> offered = () => JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=SkillSet&new_id=&master_type=SkillSet"));
             Assert.Equal(name, (string)offered().Single(s => (string)s["ID"] == id)["name"]);
             company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.SkillSet + "&id=" + id + "&remark=");
@@ -168,7 +169,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Expense_claim_of_an_employee_is_saved_and_listed()
+        public void Expense_claim_of_an_employee_is_saved_and_listed_and_one_sent_without_lines_refused()
         {
             string emp = ImportEmployee("X" + DateTime.Now.ToString("HHmmss"));
             string id = NewId();
@@ -181,6 +182,8 @@ namespace Tests.Server
             JToken claim = list.Single(c => (string)c["id"] == id);
             Assert.Equal(emp, (string)claim["emp_id"]);
             Assert.Equal(750.0, (double)claim["amount"]);
+            Assert.Equal("Invalid Input : expense_claim.detail", (string)company.Call("ABDataService", "SaveUpdate_ExpenseClaim?is_new_mode=true",
+                new JObject { ["id"] = NewId(), ["vdate"] = "2026-11-21", ["employee"] = new JObject { ["id"] = emp }, ["remark"] = "No lines" })["Message"]);
         }
 
         [Fact]
@@ -350,6 +353,19 @@ namespace Tests.Server
             JToken listed = JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_PartnerDirectoryService })).Single(p => (string)p["partner_code"] == code);
             Assert.Equal(new[] { "Sunil Kale", "Alliance", "Yes" }, new[] { (string)listed["contact"], (string)listed["category"], (string)listed["finance_approved"] });
             Assert.Equal("PNG", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String((string)listed["partner_image"])));
+        }
+
+        [Fact]
+        public void Conversion_analysis_lists_an_account_of_the_period_with_its_demo_and_closure()
+        {
+            string manager = NewId(), phone = "98" + DateTime.Now.ToString("HHmmssff"), today = DateTime.Today.ToString("yyyy-MM-dd");
+            // Status 3 and closure reason 4 are what the report reads as Dead and PriceHigh.
+            company.Scalar("insert into support.crm_user (id, updated_at, name, user_type) values ('" + manager + "', now(), 'Rao', " + (int)ABCRMUserType.Sales + "); insert into support.ab_accounts "
+                + "(updated_at, first_name, last_name, phone_no, status, closure_reason, accounts_manager_id) values (now(), 'Kiran', 'Joshi', '" + phone + "', 3, 4, '" + manager + "'); insert into "
+                + "support.ab_accounts_communication (id, updated_at, accounts_id, remark, demo_done, dated) select uuid(), now(), code, 'Demo given', 1, now() from support.ab_accounts where phone_no = '" + phone + "'");
+            JToken listed = JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_ConversionAnalysis, from_date = today, to_date = today }))
+                .Single(a => (string)a["phone_no"] == phone);
+            Assert.Equal(new[] { "Kiran Joshi", "Rao", "Yes", "Dead", "PriceHigh" }, new[] { (string)listed["Enterprise"], (string)listed["manager"], (string)listed["demo_done"], (string)listed["AStaus"], (string)listed["CloseReason"] });
         }
 
         [Fact]

@@ -9,7 +9,7 @@ namespace Tests.Server
     /// <summary>
     /// Masters jobs as a new user does them, through the running host on the company of the "Company" collection:
     /// attributes switched on in the setups and used on documents, item masters used by an item, party and
-    /// other masters saved, changed, listed and deleted.
+    /// other masters saved, changed, listed and deleted, expense heads numbered, the purchase setup's text and number fields kept.
     /// </summary>
     [Collection("Company")]
     public class MasterJobs7Tests
@@ -187,6 +187,25 @@ namespace Tests.Server
                 Assert.Equal((int)APIReturnCode.NoRecordFound, (int)company.Call("ABDataService", "Display_" + kind.Item1 + "?id=" + id)["ReturnCode"]);
             }
         }
+        [Fact]
+        public void Expense_heads_saved_without_a_code_are_numbered_one_after_the_other()
+        {
+            int[] codes = new[] { "Courier", "Postage" }.Select(name => (int)Shown("Display_ExpenseHeadMaster?id=" + Saved("ExpenseHeadMaster", new JObject { ["name"] = name + " " + NewId().Substring(0, 6) }))["code_config"]["code_no"]).ToArray();
+            Assert.Equal(codes[0] + 1, codes[1]);
+        }
+
+        [Fact]
+        public void Text_and_number_fields_of_the_purchase_setup_sent_as_shown_keep_their_types()
+        {
+            // An unused slot is shown linked to no master (field_master_type None); the fields are sent so.
+            JObject purchase = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyPurchaseSetup?company_id=" + company.CompanyId));
+            purchase["purchase_document_udf"][0]["caption"] = "Vehicle no"; purchase["purchase_document_udf"][0]["field_type"] = (int)ABCustomFieldValueType.Text;
+            purchase["purchase_document_udf"][1]["caption"] = "Weight"; purchase["purchase_document_udf"][1]["field_type"] = (int)ABCustomFieldValueType.Number;
+            company.CallOk("ABConfigurationService", Setup("Purchase"), purchase);
+            JArray shown = (JArray)JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyPurchaseSetup?company_id=" + company.CompanyId))["purchase_document_udf"];
+            Assert.Equal(new[] { (int)ABCustomFieldValueType.Text, (int)ABCustomFieldValueType.Number }, new[] { "Vehicle no", "Weight" }.Select(c => (int)shown.Single(f => (string)f["caption"] == c)["field_type"]));
+        }
+
         [Fact]
         public void A_specification_and_its_value_are_kept_while_a_template_and_an_item_use_them_and_go_when_unused()
         {
