@@ -1229,8 +1229,9 @@ namespace ABServer
                 "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.LedgerOpening + " @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtOpeningFinancial_OnDeleteAPI, new Query(
                 "delete from et_transaction_master where enterprise_id = @0 and company_id = @1 and vtype = " + (int)AbMenuMaster.LedgerOpening + " @2"));
-            // Barcodes of an opening (@2: its type, @3 the caller's conditions).
-            m_ListSetSubQuery.Add(SetQuerySubType.DeleteStockItems, new Query("delete from et_barcode where enterprise_id = @0 and company_id = @1 and vtype = @2 @3"));
+            // The stock and barcodes of an opening (@2: its type, @3 the caller's conditions).
+            m_ListSetSubQuery.Add(SetQuerySubType.DeleteStockItems, new Query("delete from et_stock where enterprise_id = @0 and company_id = @1 and vtype = @2 @3; " +
+                "delete from et_barcode where enterprise_id = @0 and company_id = @1 and vtype = @2 @3"));
             #endregion
 
 

@@ -868,7 +868,7 @@ namespace ABServer
 
         /// <summary>
         /// The print data as a layout reads it: a line number within each document, the menu name of
-        /// the document, image addresses of the items.
+        /// the document, image addresses of the items; a barcode print has a row for each label.
         /// </summary>
         internal static void ModifyDataset_PrintDocument(APIExtendedData apiData, DataSet ds, ABPrintMenuMaster vtype, ABPrintType print_type, DataAccess.GetQuerySubType iQuery, string voucher_id)
         {
@@ -890,6 +890,7 @@ namespace ABServer
                 UpdateMenuString(apiData, dt, "voucher_type_name", "vtype");
             }
             ModifyDataset_PrintDocument_UpdateURL(apiData, ds);
+            if (print_type == ABPrintType.BARCODE) CustomizeDatasetForBarcode(ds, vtype, print_type);
         }
 
         #endregion

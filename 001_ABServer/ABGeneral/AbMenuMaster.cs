@@ -183,7 +183,7 @@ namespace ABGeneral
         MaterialAdjustment = 156,
         MaterialConsumption = 157,
         MaterialProcess = 158,
-        OPENING_STOCK_BARCODE = 159,
+        OPENING_STOCK_BARCODE = EntryBarcodeOpeningStock, // the barcode opening SaveBarcodeOpeningStock posts, which ReverseStockBalanceOpening takes back
         Opening_Bills_SecondCompany = 160,
         POSAdjustmentOrder = 161,
         POSPaymentReceipt = 162,

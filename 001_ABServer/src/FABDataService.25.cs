@@ -119,6 +119,7 @@ namespace ABServer
                 {
                     info.warehouse_id = com_gen_setup.company_default_warehouse_id;
                 }
+                FABStockPosting.ReverseStockBalanceOpening(apiData, AbMenuMaster.OPENING_STOCK, info, lstStock);
                 lstStock.Add(new SetDataInfo(DatabaseType.ReportDB, DataAccess.SetQuerySubType.DeleteEtOpeningStock,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),

@@ -9,7 +9,7 @@ namespace Tests.Server
     /// <summary>
     /// POS bills, production and barcodes as a new user runs them (issue 34), through the running host:
     /// what a bill shows, posts and earns, an order billed from its advance, packing, production and
-    /// process issues, barcodes taken back and repriced, and the names the displays give; the stock of
+    /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
     /// bills, of goods received or sent and billed and of challans made from bills, as registration leaves
     /// the stock posting (issue 57).
     /// </summary>
@@ -147,6 +147,17 @@ namespace Tests.Server
                 ["detail"] = new JArray(new JObject { ["id"] = bought["id"], ["nos"] = 1 }),
             }));
             Assert.Equal(1299.0, (double)labels["MainData"].Single()["sales_rate"]);
+        }
+
+        [Fact]
+        public void A_purchase_invoice_printed_as_barcodes_has_a_label_for_each_piece()
+        {
+            JObject line = Line(Item("Shirt"), 3, 50);
+            line["pack_qty"] = 3;
+            string bill = (string)Purchase(null, 3, line)["id"];
+            Func<int, int> rows = print_type => JArray.Parse(company.CallOk("ABUtilityService", "GetDocumentPrintData?vtype=PURCHASE_INVOICE&voucher_id=" + bill +
+                "&print_type=" + print_type + "&with_schema=false")).Count;
+            Assert.Equal("1|3", rows(0) + "|" + rows((int)ABPrintType.BARCODE));
         }
 
         [Fact]

@@ -10,7 +10,7 @@ namespace Tests.Server
     /// Documents that move stock, through the running host (issue 18): their stock rows, the
     /// balance table beside them, and the balance operations and stock summary that read them;
     /// stock taken back when a document is cancelled, edited or deleted; a POS sale and a
-    /// production by bill of materials.
+    /// production by bill of materials; a barcode opening entered again.
     /// </summary>
     [Collection("Company")]
     public class StockJobsTests
@@ -95,6 +95,20 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_BOMBasedProduction?vtype=BomProduction&is_new_mode=true", production);
             Assert.Equal(6, Balance(item));
             Assert.Equal(1, Balance(finished));
+        }
+
+        [Fact]
+        public void A_barcode_opening_entered_again_replaces_the_earlier_one_in_the_balances()
+        {
+            string item = Item("Shirt");
+            foreach (string qty in new[] { "4", "7" })
+            {
+                company.CallOk("ABImportService", "Import_Transaction?vtype=OPENING_STOCK_BARCODE&format=&from_date=&to_date=", new JValue(new JArray(
+                    new JObject { ["Item"] = "Shirt " + item.Substring(0, 6), ["Qty"] = qty, ["Rate"] = "300", ["Barcode"] = "SH" + item.Substring(0, 8) }).ToString()));
+            }
+            Assert.Equal(7, Balance(item));
+            JArray short_list = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + location + "&warehouse_id=" + warehouse));
+            Assert.Equal(7, (double)short_list.Single(i => (string)i["ID"] == item)["balance"]);
         }
 
         /// <summary>The item's stock in the location and warehouse (GetItemBalanceForList).</summary>

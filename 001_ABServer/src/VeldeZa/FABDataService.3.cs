@@ -429,6 +429,7 @@ namespace ABServer
                 // Earlier barcode opening stock for the same location and warehouse is deleted
                 // first. Because the delete is queued at the head of infoset, it comes before the
                 // new rows in the same batch.
+                FABStockPosting.ReverseStockBalanceOpening(apiData, AbMenuMaster.EntryBarcodeOpeningStock, info, infoset);
                 infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.DeleteStockItems,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
