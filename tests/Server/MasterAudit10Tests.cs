@@ -15,7 +15,7 @@ namespace Tests.Server
     /// own rates, barcode, size and price list, a price category merged into another keeping its price list, the split of a supply its GST type makes inter-state, a
     /// party's own charges beside its charges for a brand, a purchase typed through the item look-up, a price list of no price category among an item's prices,
     /// an item's purchase rate per, pack unit, barcode prefix and raw material bulk updated, the item groups with images, a ledger merged
-    /// into another with an invoice line on it.
+    /// into another with an invoice line on it, a new item waiting for its master approver.
     /// </summary>
     [Collection("Company")]
     public class MasterAudit10Tests
@@ -326,6 +326,27 @@ namespace Tests.Server
             JObject answer = company.Call("ABImportService", "Import_Transaction?vtype=SalesInvoice&format=&from_date=&to_date=", new JValue(new JArray(row).ToString()));
             Assert.Equal("Sales Invoice Import Result: Success 1", (string)answer["Message"]);
             Assert.Equal("620.000000", company.Scalar("select amount from tr_invoice_detail where company_id = @c and item_id = '" + item + "'"));
+        }
+
+        [Fact]
+        public void A_new_item_waits_for_its_master_approver_until_approved()
+        {
+            string approver = NewId(), item = "";
+            Func<string, JObject> setup = user => new JObject { ["master_type"] = (int)AbMenuMaster.Item, ["user"] = new JObject { ["id"] = user }, ["alternate_user"] = new JObject { ["id"] = "" } };
+            company.CallOk("ABConfigurationService", "Save_MasterApprovalConfiguration", setup(approver));
+            try
+            {
+                item = Item();
+                JToken waiting = JArray.Parse(company.CallOk("ABDataService", "GetPendingVoucherForApproval?user_id=" + approver + "&pending_type=Master")).Single(r => (string)r["vid"] == item);
+                Assert.Equal("2", company.Scalar("select approval_status from mst_item where id = '" + item + "'"));
+                company.CallOk("ABDataService", "SaveVoucherApproval", new JArray(new JObject
+                    { ["vtype"] = (int)AbMenuMaster.Item, ["vid"] = item, ["auth_id"] = waiting["auth_id"], ["status"] = (int)AbApprovalStatus.Approved }));
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "Save_MasterApprovalConfiguration", setup(""));
+            }
+            Assert.Equal("1", company.Scalar("select approval_status from mst_item where id = '" + item + "'"));
         }
 
         [Fact]
