@@ -322,6 +322,8 @@ namespace ABServer
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
             try
             {
+                // A saved column mapping (its id as the format) names the sheet's columns.
+                if (AbValidateData.IsValidGUID(format)) json_data = UpdateJsonAsPerFormat(apiData, format, json_data, master_type);
                 string name = master_type.ToString().ToLowerInvariant();
                 if (master_type == AbMenuMaster.Customer || master_type == AbMenuMaster.Vendor)
                 {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Server
 {
-    /// <summary>Import formats, imported parties' cities and the other import-side jobs (a company's queries traced), through the running host.</summary>
+    /// <summary>Import formats and saved column mappings, imported parties' cities and the other import-side jobs (a company's queries traced), through the running host.</summary>
     [Collection("Company")]
     public class ImportJobs10Tests
     {
@@ -132,6 +132,29 @@ namespace Tests.Server
             Tests.Integration.JobDocuments.Party(company, "Vendor", "Mill " + tag, "", "27");
             Assert.Equal("Credit Note Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=CreditNote&format=&from_date=&to_date=", new JValue(new JArray(Line(tag, "900")).ToString()))["Message"]);
             Assert.Equal("Tailor " + tag, company.Scalar("select p.name from tr_invoice i join tr_invoice_detail d on d.vid = i.id join mst_party p on p.id = i.party_id where d.item_id = '" + item + "' and i.vtype = " + (int)AbMenuMaster.CreditNote));
+        }
+
+        /// <summary>Saves a column mapping of a row's fields in their order (columns A, B, ...); its id, and the row as the sheet gives it, under headers of its own.</summary>
+        private string Mapping(string vtype, JObject row, out JValue sheet)
+        {
+            string format = Guid.NewGuid().ToString();
+            company.CallOk("ABImportService", "Save_ExcelColumnMapping?vtype=" + vtype + "&format_id=" + format + "&format_name=Sheet&enterprise_specific=true",
+                new JArray(row.Properties().Select((p, i) => new JObject { ["ab_col_name"] = p.Name, ["excel_col_name"] = ((char)('A' + i)).ToString() })));
+            sheet = new JValue(new JArray(new JObject(row.Properties().Select((p, i) => new JProperty("Column " + (i + 1), p.Value)))).ToString());
+            return format;
+        }
+
+        [Fact]
+        public void Customers_and_sales_invoices_are_imported_by_a_saved_column_mapping()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag);
+            JValue sheet;
+            string format = Mapping("Customer", new JObject { ["name"] = "Mapped " + tag, ["billing_city"] = "Nashik", ["billing_state"] = "Maharashtra", ["billing_country"] = "IN" }, out sheet);
+            Assert.Equal("Customer Import Result: Success 1", (string)company.Call("ABImportService", "Import_Master?master_type=Customer&format=" + format, sheet)["Message"]);
+            format = Mapping("SalesInvoice", Line(tag, "450"), out sheet);
+            Assert.Equal("Sales Invoice Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=SalesInvoice&format=" + format + "&from_date=&to_date=", sheet)["Message"]);
+            Assert.Equal("Nashik 450.000000", company.Scalar("select concat_ws(' ', (select c.name from mst_party p join mst_city c on c.id = p.billing_city_id where p.company_id = @c and p.name = 'Mapped " + tag + "'), " +
+                " (select amount from tr_invoice_detail where item_id = '" + item + "'))"));
         }
 
         /// <summary>A goods item of the Default group and a supplier, both named with the tag; the item's id.</summary>
