@@ -322,8 +322,9 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Goods sent from one branch to another (tr_interbranch): issued from this branch's
-        /// warehouse, received into the other's, and the branches' accounts posted.
+        /// Goods sent from one branch to another (tr_interbranch): an issue takes them out of this
+        /// branch's warehouse, the receipt pulled from it brings them into the other's, and each
+        /// posts the other branch's party.
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_InterBranch(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, AbIInterBranch ib)
         {

@@ -108,7 +108,8 @@ namespace ABServer
         /// and batches, as FABStockPosting.Save writes them). An edited document's earlier
         /// postings are taken back first. The document's lines become postings by
         /// FABStockPosting.AddItemDetailInPosting (two passes for the documents that move stock
-        /// between two places: jobber, site and production transfers, and warehouse transfers),
+        /// between two places: jobber, site and production transfers; goods issued to another
+        /// branch's warehouse are received there by that branch's receipt),
         /// opening stocks by its opening readers, and an asset capitalisation issues (its return
         /// receives) the inventory item. Issues must be covered by stock unless the company allows
         /// negative stock.
@@ -180,8 +181,7 @@ namespace ABServer
                 }
                 int posting_count = VType == AbMenuMaster.JOBBER_CHALLAN || VType == AbMenuMaster.JOB_ORDER_ISSUE || VType == AbMenuMaster.Site_Reconciliation
                     || VType == AbMenuMaster.Production_Without_consumption || VType == AbMenuMaster.Production_Without_consumption_Adjustment
-                    || AbGeneralFunction.IsJobberConsumptionPanelRequired(VType, inventory.issue_to_floor_treat_as)
-                    || (AbValidateData.IsValidGUID(h.to_warehouse_id) && ABConvert.ToGuid(h.to_warehouse_id) != ABConvert.ToGuid(h.warehouse_id)) ? 2 : 1;
+                    || AbGeneralFunction.IsJobberConsumptionPanelRequired(VType, inventory.issue_to_floor_treat_as) ? 2 : 1;
                 FABStockPosting.AddItemDetailInPosting(apiData, VType, h.item_detail, posting_count, h.warehouse_id, h.to_warehouse_id, h.party_id, h.narration,
                     h.to_project_id, h.to_work_order_id, h.to_site_id, h.to_project_activity_id, lstStockPosting, h.payment_stage);
             }

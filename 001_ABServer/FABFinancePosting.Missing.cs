@@ -547,6 +547,19 @@ namespace ABServer
                     ret = AddPostings(claim_lines, "", lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
+                else if (data is AbIInterBranch)
+                {
+                    // Goods issued to another branch are owed by it, goods received from one are owed to it: the lines on their
+                    // ledgers, and the other branch (the party of its location, SetBranchPartyGL) for the whole.
+                    AbIInterBranch ib = (AbIInterBranch)data;
+                    List<AbItemDetail> lines = ib.item_detail ?? new List<AbItemDetail>();
+                    AbDebitCredit item_side = AbGeneralFunction.GetReceiptIssueMode(VType) == AbReceiptIssue.Issue ? AbDebitCredit.Credit : AbDebitCredit.Debit;
+                    AbIFinancialPosting branch = new AbIFinancialPosting();
+                    SetBranchPartyGL(apiData, ib.to_location == null ? "" : ib.to_location.id, branch);
+                    ret = AddPostings(lines.Select(l => Tuple.Create(l.posting_gl == null ? "" : l.posting_gl.id, l.amount, item_side, "an item"))
+                        .Concat(new[] { Tuple.Create(branch.gl.id, lines.Sum(l => l.amount), ABConvertBusiness.ReverseDebitCredit(item_side), "the party") }), branch.party_id, lstPosting);
+                    if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                }
                 else if (data is AbIGSTAdjustmentVoucher || data is AbIGSTITCReverseVoucher)
                 {
                     ret = GSTPosting(apiData, data, lstPosting);

@@ -666,8 +666,9 @@ namespace ABGeneral
         BILL_OF_MATERIAL = 639,
         BOMBasedProductionReceipt = 640,
         BOMBasedProductionTransfer = 641,
-        BRANCH_DISPATCH = 642,
-        BRANCH_RECEIVE = 643,
+        // The inter-branch issue a receipt is pulled from and that receipt (GetPullDocumentData, ABDataService.14.cs).
+        BRANCH_DISPATCH = InterBranchIssue,
+        BRANCH_RECEIVE = InterBranchReceipt,
         BankPayment = 644,
         BankReceipt = 645,
         BomProduction = 646,

@@ -285,6 +285,16 @@ namespace ABServer
 
         // src/ABDataService.14.cs
         [OperationContract]
+        [WebGet(UriTemplate = "Display_InterBranch?vtype={vtype}&id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABGeneral.ABServiceRetObject Display_InterBranch(ABGeneral.AbMenuMaster vtype, string id);
+
+        // src/ABDataService.14.cs
+        [OperationContract]
+        [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_InterBranch?vtype={vtype}&is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
+        ABGeneral.ABServiceRetObject SaveUpdate_InterBranch(ABGeneral.AbMenuMaster vtype, bool is_new_mode, ABGeneral.AbIInterBranch info);
+
+        // src/ABDataService.14.cs
+        [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "UpdateItemPrice", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject UpdateItemPrice(ABGeneral.AbUpdateItemPrice info);
 

@@ -716,6 +716,40 @@ namespace ABServer
 
         #endregion ITEM_CHALLAN
 
+        #region INTER_BRANCH
+
+        /// <summary>
+        /// Goods issued to another branch and their receipt there share the inter-branch storage,
+        /// as challans share the delivery's: display and save go through the InterBranch methods
+        /// with the document's vtype.
+        /// </summary>
+        public ABGeneral.ABServiceRetObject Display_InterBranch(ABGeneral.AbMenuMaster vtype, string id)
+        {
+            return FABDataService.Display_InterBranch(id, vtype);
+        }
+
+        public ABGeneral.ABServiceRetObject SaveUpdate_InterBranch(ABGeneral.AbMenuMaster vtype, bool is_new_mode, ABGeneral.AbIInterBranch info)
+        {
+            ABGeneral.ABServiceRetObject oret = new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.UNKNOWN_ERROR, "Error");
+            try
+            {
+                APIExtendedData oinfo = ABServer.APIExtendedData.GetExtendedData(oret, false, "");
+                if (oinfo == null)
+                {
+                    return oret;
+                }
+
+                return FABDataService.SaveUpdate_InterBranch(oinfo, vtype, is_new_mode, info);
+            }
+            catch (Exception ee)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ee, ee.Message, "");
+                return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.UNKNOWN_ERROR, "API: SaveUpdate_InterBranch" + System.Environment.NewLine + ee.Message.ToString());
+            }
+        }
+
+        #endregion INTER_BRANCH
+
         #region ITEM_PRICE
 
         /// <summary>

@@ -279,6 +279,7 @@ namespace ABServer
                     case AbMenuMaster.Order:
                         obj = ABConvert.JsonToClass(typeof(AbOrder), jsondata) as AbOrder;
                         break;
+                    case AbMenuMaster.InterBranchIssue:
                     case AbMenuMaster.InterBranchReceipt:
                     case AbMenuMaster.InterBranchPayment:
                         obj = ABConvert.JsonToClass(typeof(AbIInterBranch), jsondata) as AbIInterBranch;

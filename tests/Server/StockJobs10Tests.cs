@@ -11,7 +11,7 @@ namespace Tests.Server
     /// what a bill shows, posts and earns, an order billed from its advance, packing, production and
     /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
     /// bills, of goods received or sent and billed and of challans made from bills, as registration leaves
-    /// the stock posting (issue 57).
+    /// the stock posting (issue 57); goods issued to another branch and received there (issue 63).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -361,6 +361,44 @@ namespace Tests.Server
             ((JArray)challan["item_detail"]).Add(line);
             company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
             Assert.Equal(7.0, Balance(fan));
+        }
+
+        [Fact]
+        public void Goods_issued_to_another_branch_are_received_there_by_the_receipt_pulled_from_the_issue_and_each_posts_the_other_branch()
+        {
+            string kettle = Item("Kettle"), toaster = Item("Toaster"), office = Customer(), depot_party = Customer(), depot = NewId(), store = NewId();
+            Purchase(kettle, 5);
+            Purchase(toaster, 3);
+            // Each branch stands in the other's books under the party of its location.
+            JObject branch = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + location));
+            branch["party"] = Id(office);
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=false", branch);
+            branch["id"] = depot; branch["name"] = "Depot " + depot.Substring(0, 6); branch["code_config"] = new JObject { ["code"] = "" }; branch["party"] = Id(depot_party);
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", branch);
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = "Store " + store.Substring(0, 6) });
+            // The receipt is made from the issue with its lines (a pull neither of the header only nor partial).
+            company.CallOk("ABConfigurationService", "SaveUpdate_DocumentGeneralSetup?voucher_type=" + (int)AbMenuMaster.InterBranchReceipt,
+                new JObject { ["parent_document"] = (int)AbMenuMaster.InterBranchIssue, ["pull_document_option"] = 3 });
+
+            JObject issue = Sale(depot_party, Line(kettle, 2, 800)), second = Line(toaster, 1, 1200);
+            second["posting_gl"] = issue["item_detail"][0]["posting_gl"];
+            ((JArray)issue["item_detail"]).Add(second);
+            foreach (JToken line in issue["item_detail"]) ((JObject)line).Remove("warehouse");
+            issue.Remove("document_billing_charges");
+            issue["to_location"] = Id(depot); issue["to_warehouse"] = Id(store);
+            company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchIssue&is_new_mode=true", issue);
+            JObject receipt = JObject.Parse(company.CallOk("ABDataService", "GetPullDocumentData?current_vtype=InterBranchReceipt&parent_id=" + issue["id"] + "&payment_stage=None"));
+            company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", receipt);
+
+            Assert.Equal("3|2", Balance(kettle) + "|" + Balance(toaster));
+            JArray at_depot = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + depot + "&warehouse_id=" + store));
+            Assert.Equal("2|1", string.Join("|", new[] { kettle, toaster }.Select(i => (double)at_depot.Single(r => (string)r["ID"] == i)["balance"])));
+            Assert.Equal("Cash Customer:0:2800|Sales:1:2800", Postings((string)issue["id"]));
+            Assert.Equal("Cash Customer:1:2800|Purchase:0:2800", Postings((string)receipt["id"]));
+            // The depot owes the issue, the office is owed the receipt.
+            Assert.Equal(office + "|" + depot_party, company.Scalar("select group_concat(party_id order by vtype separator '|') from et_transaction_master where vid in ('" + issue["id"] + "', '" + receipt["id"] + "') and party_id is not null"));
+            Assert.Equal("2|2", string.Join("|", new[] { "InterBranchIssue", "InterBranchReceipt" }.Zip(new[] { issue, receipt },
+                (vtype, doc) => JArray.Parse(company.CallOk("ABDataService", "ShowFinancialPosting?VType=" + vtype, new JValue(doc.ToString()))).Count)));
         }
 
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
