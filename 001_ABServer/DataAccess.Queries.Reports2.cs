@@ -943,12 +943,16 @@ namespace ABServer
 
             // The chart with each ledger's closing on its own side: assets and expenses as debit
             // less credit, liabilities and income as credit less debit; income and expense for the
-            // period only. @4 narrows the rows (on X: the heads of the report).
+            // period only. @4 narrows the rows (on X: the heads of the report), @5 the postings (on
+            // TM: the locations and projects chosen). Every ledger has its row (the report drops
+            // the zero ones when asked), and a closing column for each month, location or project
+            // the statements by month, location and project lay beside it.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_BalanceSheet, new Query(
                 "select X.id as voucher_id, X.parent_id, X.name as Name, X.code as Code, X.main_parent_code, X.master_type, X.ZoomType, '' as type, " +
-                " (case when X.main_parent_code in ('20000000', '40000000') then -1 else 1 end) * ifnull(B.net, 0) as Closing " +
-                " from " + CoaRows + " left outer join " + LedgerBalances("") + " on B.gl_id = X.id " +
-                " where (X.is_group = 1 or B.gl_id is not null) @4 order by X.code"));
+                " (case when X.main_parent_code in ('20000000', '40000000') then -1 else 1 end) * ifnull(B.net, 0) as Closing, " +
+                string.Join(", ", Enumerable.Range(1, 12).Select(i => "cast(0 as decimal(20,6)) as Closing_" + i)) +
+                " from " + CoaRows + " left outer join " + LedgerBalances("@5") + " on B.gl_id = X.id " +
+                " where 1 = 1 @4 order by X.code"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GroupBalanceSheet, new Query(m_ListGetSubQuery[GetQuerySubType.Rpt_BalanceSheet].MYSqlQuery));
 
             // The balances the books open with (before @2): each ledger's amount with its side.

@@ -134,6 +134,24 @@ namespace ABServer
             filter_data.SetDefaultAndCleanData();
             AbMenuMaster menu = (AbMenuMaster)report_type;
             DataAccess.GetQuerySubType query_type;
+            ABServiceRetObject locations = ValidateLocationCount(apiData, menu, filter_data.location.value);
+            if (locations.ReturnCode != APIReturnCode.OK)
+            {
+                return locations;
+            }
+            // The profit and loss by month, location or project: the account-wise statement run for each.
+            if (menu == AbMenuMaster.ProfitLossStatement_MonthWise)
+            {
+                return GetProfitLossStatementMonthWise(apiData, ABConvert.ToDateTime(filter_data.period_from.value), ABConvert.ToDateTime(filter_data.period_to.value), filter_data, ForDashBoard);
+            }
+            if (menu == AbMenuMaster.ProfitLossStatement_LocationWise)
+            {
+                return GetProfitLossStatementLocationWise(apiData, filter_data, ForDashBoard);
+            }
+            if (menu == AbMenuMaster.ProfitLossStatement_ProjectWise)
+            {
+                return GetProfitLossStatementProjectWise(apiData, filter_data, ForDashBoard);
+            }
             if (ABConvertBusiness.IsCustomReport(menu))
             {
                 return GetCustomReportData(apiData, menu, filter_data);

@@ -146,7 +146,8 @@ namespace ABServer
         /// <summary>
         /// The parameters of a report's statement: the menu's condition with the location chosen
         /// pasted into the condition slot, and for the party ledger its own order (@4 the kind of
-        /// party the menu shows, @5 the condition with the parties chosen).
+        /// party the menu shows, @5 the condition with the parties chosen); the balance sheet and
+        /// profit and loss narrow their postings (@5) to the locations and projects chosen.
         /// </summary>
         internal static List<QueryParamML> GetReportParameters(APIExtendedData apiData, AbMenuMaster menu, DataAccess.GetQuerySubType query_type, List<QueryParamML> parameters, AbIReportFilter filter_data)
         {
@@ -163,6 +164,12 @@ namespace ABServer
                 list.Add(new QueryParamML(ParamTypeML.Int, (int)kind));
             }
             list.Add(new QueryParamML(ParamTypeML.ReplaceInQuery, condition));
+            if (query_type == DataAccess.GetQuerySubType.Rpt_BalanceSheet)
+            {
+                // The postings summed: of the locations and projects chosen.
+                list.Add(new QueryParamML(ParamTypeML.ReplaceInQuery, AddFilter(apiData, menu, filter_data.location, " and TM.branch_id in ({0}) ")
+                    + AddFilter(apiData, menu, filter_data.project, " and TM.project_id in ({0}) ")));
+            }
             if (query_type == DataAccess.GetQuerySubType.Rpt_GeneratePaySlip)
             {
                 // The pay slip's month and year.

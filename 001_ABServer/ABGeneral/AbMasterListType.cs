@@ -270,7 +270,8 @@ namespace ABGeneral
         POSCounter = 286,
         POSCounterAll = 287,
         POSCustomer = 288,
-        PROJECT = 289,
+        // The project master, as the profit and loss by project and the report filter list it.
+        PROJECT = WorkProject,
         PURCHASE_DOCUMENT_CATEGORY = 290,
         PURCHASE_PARTY = 291,
         PURCHASE_PARTY_ALL = 292,

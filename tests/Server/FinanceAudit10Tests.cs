@@ -11,7 +11,8 @@ namespace Tests.Server
     /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance; a payment
     /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
     /// charges and interest, a marketplace settlement settling its orders' bills; (issue 56) a cheque number on the
-    /// reconciliation's book row, a customer's balance for a new document.
+    /// reconciliation's book row, a customer's balance for a new document; (issue 63) the profit and loss by month,
+    /// location and project.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -323,6 +324,49 @@ namespace Tests.Server
             });
             JObject info = JObject.Parse(company.CallOk("ABDataService", "GetPartyInfo?party_id=" + customer + "&location_id=&voucher_id=&voucher_date=" + today + "&vtype=SalesInvoice"));
             Assert.Equal(11350.0, (double)info["balance"]);
+        }
+
+        [Fact]
+        public void Profit_and_loss_by_month_location_and_project_gives_each_its_own_postings()
+        {
+            string upkeep = Guid.NewGuid().ToString(), depot = Guid.NewGuid().ToString(), project = Guid.NewGuid().ToString();
+            DateTime month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = upkeep, ["name"] = "Upkeep " + upkeep.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "UK" + upkeep.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
+            });
+            JObject branch = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + Location));
+            branch["id"] = depot; branch["name"] = "Depot " + depot.Substring(0, 6); branch["code_config"] = new JObject { ["code"] = "" }; branch["predefined"] = false;
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", branch);
+            company.CallOk("ABDataService", "SaveUpdate_WorkProject?is_new_mode=true", new JObject { ["id"] = project, ["name"] = "Bridge " + project.Substring(0, 6) });
+            // Nothing three months back, 1,000 at the default location two months back, 2,000 at the depot for the project last month.
+            foreach (var paid in new[] { Tuple.Create(-2, Location, 1000.0, ""), Tuple.Create(-1, depot, 2000.0, project) })
+            {
+                JObject expense = Line(upkeep, 0, paid.Item3);
+                expense["project"] = new JObject { ["id"] = paid.Item4 };
+                company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["vdate"] = month.AddMonths(paid.Item1).ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = paid.Item2 }, ["narration"] = "upkeep",
+                    ["conversion_rate"] = 1, ["currency_code"] = "INR", ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                    ["ledger_detail"] = new JArray(expense, Line(Ledger("Cash"), 1, paid.Item3)),
+                });
+            }
+            Func<ABGeneral.AbMenuMaster, string, string, JObject> report = (type, filter, value) => company.Call("ABReportService", "GetReportData?report_type=" + (int)type, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = month.AddMonths(-3).ToString("yyyy-MM-dd") }, ["period_to"] = new JObject { ["value"] = month.AddDays(-1).ToString("yyyy-MM-dd") },
+                [filter] = new JObject { ["value"] = value },
+            });
+            // The ledger's closing in the column of each month, location or project the report names.
+            Func<JObject, Func<int, string>, string> closing = (answer, column) => string.Join(" ", Enumerable.Range(1, 3).Select(i => (double)JArray.Parse(CompanyFixture.Ok(answer))
+                .Single(r => (string)r["voucher_id"] == upkeep)["Closing_" + column(i)]));
+            Assert.Equal("0 1000 2000", closing(report(ABGeneral.AbMenuMaster.ProfitLossStatement_MonthWise, "skip_zero", "0"), i => month.AddMonths(i - 4).Month.ToString()));
+            JObject locations = report(ABGeneral.AbMenuMaster.ProfitLossStatement_LocationWise, "location", Location + "," + depot);
+            Assert.Equal(company.Scalar("select name from mst_location where id = '" + Location + "'") + "|Depot " + depot.Substring(0, 6) + "|", (string)locations["JsonDataTableExtn2"]);
+            Assert.Equal("1000 2000 0", closing(locations, i => i.ToString()));
+            JObject projects = report(ABGeneral.AbMenuMaster.ProfitLossStatement_ProjectWise, "project", project);
+            Assert.Equal("Bridge " + project.Substring(0, 6) + "|", (string)projects["JsonDataTableExtn2"]);
+            Assert.Equal("2000 0 0", closing(projects, i => i.ToString()));
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
