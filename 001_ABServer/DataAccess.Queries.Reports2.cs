@@ -685,6 +685,17 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR3B_2, new Query(
                 "select X.state_name, 'Supplies made to Unregistered Person' as nature, round(sum(X.taxable), 2) as taxable, round(sum(X.igst), 2) as tax_amount from " + Gstr3BLines() +
                 " where X.side = 'O' and X.kind = 'A' and X.gst = '' and X.supply_type = 'INTER' group by X.state_name order by X.state_name"));
+            // The GSTR-3B rows' zoom: the lines of the inward documents of the period, each with its
+            // item and tax; @4 the ITC category's filter (FABReportService.GetITCFilter, on B, det
+            // and mst_item) with the GSTIN and location chosen (on H, the same document).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GstReport3BITC, new Query(
+                "select H.id as voucher_id, H.vtype as ZoomType, H.vtype, '' as voucher_name, H.vno, H.vdate, H.gst_type, H.branch_id, LOC.name as location_name, " +
+                " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as party_gst_no, P.name as party_name, mst_item.name as item_name, det.tax_rate, det.taxable, " +
+                " det.igst_tax_amount as igst, det.cgst_tax_amount as cgst, det.sgst_tax_amount as sgst, det.cess_amount as cess " +
+                " from tr_invoice H inner join tr_invoice B on B.id = H.id inner join tr_invoice_detail det on det.vid = H.id left outer join mst_item on mst_item.id = det.item_id " +
+                " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " and H.vtype in (" + PurchaseSide + ") @4 order by H.vdate, H.vno"));
             // 6.1: the tax of each head (outward less nothing paid yet) set off by the credit of
             // 4 (C): integrated credit first on integrated tax, then on central and state tax;
             // central and state credit on their own head, then on integrated tax; the rest in cash.

@@ -62,6 +62,7 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2_ReverseChargeInput, new[] { AbMenuMaster.GSTR2_ExcelDownload_ReverseChargeInput });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2AReconciliationPartyMonthSummary, new[] { AbMenuMaster.Rpt_GSTR2AReconciliationPartyMonthSummary });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR3B, new[] { AbMenuMaster.TaxProGSTR3B, AbMenuMaster.RPT_GSTR3B_Dashboard, AbMenuMaster.Rpt_GSTR3B_Grid });
+            gst(DataAccess.GetQuerySubType.Rpt_GstReport3BITC, new[] { AbMenuMaster.GstReport3BITC });
             // GSTR-4's sections (the TaxPro return of a composition dealer).
             gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4A_B2B, new[] { AbMenuMaster.TAXPRO_B2B });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4C_B2BUR, new[] { AbMenuMaster.TAXPRO_B2BUR });
@@ -154,6 +155,13 @@ namespace ABServer
             MenuReport r;
             if (!MenuReports().TryGetValue(menu, out r)) return parameters;
             string condition = r.condition;
+            if (menu == AbMenuMaster.GstReport3BITC)
+            {
+                // A GSTR-3B row zoomed: its key (voucher_id, "<GSTIN>|<ITC category>") comes as the GSTIN chosen.
+                string[] key = ABConvert.ToString(filter_data.gstin.value).Split('|');
+                filter_data.gstin.value = key[0];
+                condition += GetITCFilter((ABGstr3BITC)ABConvert.ToInt32(key.Length > 1 ? key[1] : ""));
+            }
             if (r.location_column != null) condition += AddFilter(apiData, menu, filter_data.location, " and " + r.location_column + " in ({0}) ");
             if (r.gstin) condition += AddFilter(apiData, menu, filter_data.gstin, " and " + LocationGstin + " in ({0}) ");
             List<QueryParamML> list = parameters.Take(4).ToList();

@@ -1149,7 +1149,6 @@ namespace ABGeneral
 
     public enum ABGstr3BITC
     {
-        _Ineligible = 0,
         INVOICE_ADVANCE_PAYMENT = 1,
         INVOICE_ITC_Not_applicable = 2,
         INVOICE_JOBWORK = 3,
@@ -1160,15 +1159,18 @@ namespace ABGeneral
         INVOICE_TAX_IMPORT_GOODS = 8,
         INVOICE_TAX_IMPORT_SERVICE = 9,
         INVOICE_TAX_SEZ = 10,
-        _AllOtherITC = 11,
         _AsPerRules42_43 = 12,
-        _ImportsofGoods = 13,
-        _ImportsofService = 14,
         _InwardSuppliesfromISD = 15,
         _InwardSupplyliableReverseCharge = 16,
-        _NetITCAvailable = 17,
         _Others = 18,
         _asperSection17_5 = 19,
+        // The keys of GSTR-3B's rows 4A(5), 4A(1), 4A(2), 4C and 4D (FABReportModifyDataset.12.cs),
+        // under the ITC filter's names of the same lines (FABReportService.GetITCFilter).
+        _AllOtherITC = INVOICE_TAX,
+        _ImportsofGoods = INVOICE_TAX_IMPORT_GOODS,
+        _ImportsofService = INVOICE_SERVICE,
+        _NetITCAvailable = INVOICE_TAX_AND_CHEQUE,
+        _Ineligible = INVOICE_ITC_Not_applicable,
     }
 
     public enum ABInterBranchIssueRateBasedOn

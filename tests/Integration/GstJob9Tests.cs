@@ -176,14 +176,39 @@ namespace Tests.Integration
             Assert.Equal(new[] { 0.0, 2500.0 }, outward().Select((v, i) => v - before[i]));
         }
 
-        [Fact]
-        public void GSTR2_nil_rated_report_gives_a_local_suppliers_exempt_and_non_GST_purchases_by_tax_code()
+        /// <summary>A report filter of the month the documents are dated in, for a new GSTIN of the company (in Maharashtra).</summary>
+        private JObject MonthOfNewGstin()
         {
             JObject filter = JObject.FromObject(new AbIReportFilter());
             foreach (var f in new[] { "period_from|" + First.ToString("yyyy-MM-dd"), "period_to|" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd"), "gstin|" + JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")) })
             {
                 filter[f.Split('|')[0]]["applicable"] = true; filter[f.Split('|')[0]]["value"] = f.Split('|')[1];
             }
+            return filter;
+        }
+
+        [Fact]
+        public void GSTR3B_other_credit_row_zooms_to_its_purchase_lines_without_job_work()
+        {
+            JObject filter = MonthOfNewGstin();
+            // Ten fans (goods) and the stitching of two shirts (a job-work item) bought from suppliers in the state.
+            string supplier = OutsideServices.NewGstin("27"), tag = supplier.Substring(2, 5), stitching = Guid.NewGuid().ToString();
+            string fan = JobDocuments.TaxedItem(company, "841451", "Fan " + tag, Day(3).ToString("yyyy-MM-dd"), supplier, 10, 1000);
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", JobDocuments.Body(new AbIItemMaster { id = stitching, name = "Stitching " + tag, type = (int)AbItemType.JobWork,
+                gst_classification_id = company.Scalar("select gst_classification_id from mst_item where id = '" + fan + "'"), stock_unit_id = company.Scalar("select stock_unit_id from mst_item where id = '" + fan + "'"),
+                item_group_id = company.Scalar("select group_id from mst_item where id = '" + fan + "'") }));
+            JobDocuments.Invoice(company, "PurchaseInvoice", Day(4).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Jobber " + tag, supplier, "27"), supplier, AbSalesGSTType.B2B, stitching, 2, 500, "Purchase");
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_GSTR3B_Grid, filter)).Single(r => ((string)r["Description"]).Trim() == "(5) All Other ITC");
+            Assert.Equal(AbMenuMaster.GstReport3BITC, (AbMenuMaster)(int)row["ZoomType"]);
+            filter["gstin"]["value"] = row["voucher_id"];
+            JArray lines = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)row["ZoomType"], filter));
+            Assert.Equal("Fan " + tag + " 10000", string.Join("|", lines.Where(l => ((string)l["item_name"]).EndsWith(tag)).Select(l => (string)l["item_name"] + " " + (double)l["taxable"])));
+        }
+
+        [Fact]
+        public void GSTR2_nil_rated_report_gives_a_local_suppliers_exempt_and_non_GST_purchases_by_tax_code()
+        {
+            JObject filter = MonthOfNewGstin();
             Func<double[]> intra = () =>
             {
                 JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.GSTR2_ExcelDownload_NilRated, filter))

@@ -1639,6 +1639,8 @@ namespace ABServer
       fltCustomerVendorWithBalance,
       fltPartyWithAddress,
       fltSellingPriceChartWithBalance,
+      // The statement of the GSTR-3B rows' zoom (GstReport3BITC), which the given files name as a report only.
+      Rpt_GstReport3BITC,
       GetPendingJobworkReceivedVNo = GetPendingJobworkRecVNo,
       HRPayrollDisplay = PayrollDisplay,
       HRPayrollProcess = PayrollProcess,
