@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Reflection;
 using ABGeneral;
+using Newtonsoft.Json;
 
 namespace ABServer
 {
@@ -81,6 +82,12 @@ namespace ABServer
             }
             try
             {
+                // A document kept in tr_delivery (a challan, a GRN) is saved as the delivery it is (what the body left out takes the delivery's defaults).
+                if (FABUtilityService.GetTableName(VType) == "tr_delivery")
+                {
+                    return SaveUpdate_Delivery(apiData, VType, is_new_mode, ABConvert.JsonToClass(typeof(AbIDelivery),
+                        JsonConvert.SerializeObject(invoice, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore })) as AbIDelivery);
+                }
                 return SaveInvoice(apiData, VType, is_new_mode, invoice);
             }
             catch (Exception ex)

@@ -218,7 +218,7 @@ namespace ABServer
         /// <summary>
         /// Lines made from a parent document (an order, a challan, a requisition, ...) may not take
         /// more than the parent line still has pending: its quantity less what other documents of
-        /// this type (and payment stage) have already taken from it. Dispatches, material and POS
+        /// this type or its twin (Purchase/PurchaseInvoice, Sales/SalesInvoice) and payment stage have already taken from it. Dispatches, material and POS
         /// documents save their links with no stage (0) whatever stage they check with (Pay,
         /// NoPayment, None): those three are one stage.
         /// </summary>
@@ -232,7 +232,7 @@ namespace ABServer
             {
                 string parent_table = FABUtilityService.GetTableName((AbMenuMaster)group.Key.vtype, true);
                 if (string.IsNullOrWhiteSpace(parent_table) || !HasColumn(apiData, parent_table, "qty")) continue;
-                DataSet ds = GetMiscParam(apiData, "select p.qty, (select ifnull(sum(l.qty), 0) from tr_linkage l where l.company_id = @1 and l.parent_detail_id = p.id and l.vtype = @3 and l.vid <> @4 and if(ifnull(l.payment_stage, 0) in (" + (int)ABPaymentStageOption.NoPayment + ", " + (int)ABPaymentStageOption.Pay + "), 0, ifnull(l.payment_stage, 0)) = @5) as used from "
+                DataSet ds = GetMiscParam(apiData, "select p.qty, (select ifnull(sum(l.qty), 0) from tr_linkage l where l.company_id = @1 and l.parent_detail_id = p.id and " + DataAccess.LinkVtype("@3") + " and l.vid <> @4 and if(ifnull(l.payment_stage, 0) in (" + (int)ABPaymentStageOption.NoPayment + ", " + (int)ABPaymentStageOption.Pay + "), 0, ifnull(l.payment_stage, 0)) = @5) as used from "
                     + parent_table + " p where p.company_id = @1 and p.id = @2", DatabaseType.Online, out error,
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, group.Key.detail_id), new QueryParamML(ParamTypeML.Int, VType.GetHashCode()),
                     new QueryParamML(ParamTypeML.Guid, vid), new QueryParamML(ParamTypeML.Int, payment_stage == ABPaymentStageOption.NoPayment || payment_stage == ABPaymentStageOption.Pay ? 0 : payment_stage.GetHashCode()));

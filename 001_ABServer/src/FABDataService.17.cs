@@ -25,11 +25,13 @@ namespace ABServer
             if (dispatch == null)
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : dispatch");
 
-            // Only these four voucher types are accepted. The switch further down lists the same
-            // four, so its serial checks run for every call that gets past this point.
+            // Only these voucher types are accepted: four going out, whose serial checks the switch
+            // further down runs, and the goods receipts the given code reads from tr_delivery
+            // (GetTableName, GetPendingListForPullData, the GOODS_RECEIPT_NOTE posting).
             if (VType != AbMenuMaster.SalesInvoice &&
                 VType != AbMenuMaster.InventoryDelivery &&
-                VType != AbMenuMaster.ChallanOut && VType != AbMenuMaster.InventoryDeliveryReturn)
+                VType != AbMenuMaster.ChallanOut && VType != AbMenuMaster.InventoryDeliveryReturn
+                && VType != AbMenuMaster.PurchaseChallan && VType != AbMenuMaster.GRN && VType != AbMenuMaster.GOODS_RECEIPT_NOTE)
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidVType, "Invalid vtype : " + VType.GetHashCode());
             }

@@ -183,6 +183,8 @@ namespace ABServer
                 case AbMenuMaster.tr_sales_return_dn:
                 case AbMenuMaster.tr_purchase_dn:
                 case AbMenuMaster.tr_purchase_return_dn:
+                case AbMenuMaster.GRN:
+                case AbMenuMaster.GOODS_RECEIPT_NOTE:
                     schemaName = detail ? "tr_delivery_detail" : "tr_delivery";
                     break;
                 case AbMenuMaster.tr_receipt:

@@ -10,8 +10,9 @@ namespace Tests.Server
     /// POS bills, production and barcodes as a new user runs them (issue 34), through the running host:
     /// what a bill shows, posts and earns, an order billed from its advance, packing, production and
     /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
-    /// bills, of goods received or sent and billed and of challans made from bills, as registration leaves
-    /// the stock posting (issue 57); goods issued to another branch and received there (issue 63).
+    /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
+    /// the stock posting (issues 57, 64); goods receipts offered to their bills (issue 64); goods issued to another branch
+    /// and received there (issue 63).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -314,19 +315,42 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Goods_received_by_GRN_or_material_receipt_and_billed_from_it_are_in_stock_and_owed_once()
+        public void Goods_received_by_a_goods_receipt_or_purchase_challan_and_billed_from_it_are_in_stock_and_owed_once()
         {
-            foreach (string receipt_type in new[] { "GRN", "MaterialReceipt" })
+            foreach (string receipt_type in new[] { "GRN", "MaterialReceipt", "PurchaseChallan", "GOODS_RECEIPT_NOTE" })
             {
                 string rod = Item("Rod");
                 JObject receipt = Purchase(rod, 10, vtype: receipt_type);
-                JObject line = Line(rod, 10, 50);
-                line["parent"] = new JObject { ["vid"] = receipt["id"], ["vtype"] = (int)Enum.Parse(typeof(AbMenuMaster), receipt_type), ["detail_id"] = receipt["item_detail"][0]["id"] };
                 string vendor = (string)receipt["party"]["id"];
-                Purchase(rod, 10, line, "PurchaseInvoice", vendor);
+                Purchase(rod, 10, From(receipt, receipt_type, 10), "PurchaseInvoice", vendor);
                 Assert.Equal(receipt_type + " 10|500|500", receipt_type + " " + company.Scalar("select concat(round((select sum(qty) from et_stock where item_id = '" + rod + "')), '|', "
                     + " round((select sum(amount) from et_bill_outstanding where party_id = '" + vendor + "')), '|', round((select sum(amount) from et_transaction_master where party_id = '" + vendor + "')))"));
             }
+        }
+
+        [Fact]
+        public void A_goods_receipt_is_offered_to_its_bills_for_what_they_have_not_taken()
+        {
+            foreach (string receipt_type in new[] { "GRN", "PurchaseChallan" })
+            {
+                string rod = Item("Rod");
+                JObject receipt = Purchase(rod, 10, vtype: receipt_type);
+                string vendor = (string)receipt["party"]["id"];
+                Purchase(rod, 6, From(receipt, receipt_type, 6), "PurchaseInvoice", vendor);
+                JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetLinkage?current_vtype=Purchase&parent_document=" + receipt_type + "&location_id=" + location + "&party_id=" + vendor
+                    + "&voucher_date=" + today + "&voucher_id=&warehouse_id=&to_location_id=&to_warehouse_id=&process_id="));
+                Assert.Equal(4.0, (double)pending.Single()["balance_qty"]);
+                Purchase(rod, 5, From(receipt, receipt_type, 5), "Purchase", vendor, "Pending: 4");
+            }
+        }
+
+        [Fact]
+        public void A_GRN_made_from_a_purchase_bill_does_not_take_its_goods_in_again()
+        {
+            string sink = Item("Sink");
+            JObject bill = Purchase(sink, 4);
+            Purchase(sink, 4, From(bill, "PurchaseInvoice", 4), "GRN", (string)bill["party"]["id"]);
+            Assert.Equal(4.0, Balance(sink));
         }
 
         [Fact]
@@ -487,8 +511,9 @@ namespace Tests.Server
             return bill;
         }
 
-        /// <summary>qty of the item bought at 50 from a new supplier (or the line given, from the vendor given) by a purchase invoice (or the vtype given); the document.</summary>
-        private JObject Purchase(string item, double qty, JObject line = null, string vtype = "PurchaseInvoice", string vendor = null)
+        /// <summary>qty of the item bought at 50 from a new supplier (or the line given, from the vendor given) by a purchase invoice (or the vtype given); the document
+        /// (refused with the message given, if any).</summary>
+        private JObject Purchase(string item, double qty, JObject line = null, string vtype = "PurchaseInvoice", string vendor = null, string refusal = null)
         {
             if (vendor == null)
             {
@@ -506,8 +531,17 @@ namespace Tests.Server
                 ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["party"] = Id(vendor), ["item_detail"] = new JArray(line),
                 ["document_billing_charges"] = new JObject { ["taxable_total"] = amount, ["bill_value"] = amount, ["bill_amount"] = amount },
             };
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", bill);
+            JObject answer = company.Call("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", bill);
+            Assert.True(refusal == null ? (int)answer["ReturnCode"] == 0 : ((string)answer["Message"]).Contains(refusal), answer.ToString());
             return bill;
+        }
+
+        /// <summary>A line of qty at 50 made from the first line of the document (of the type named).</summary>
+        private JObject From(JObject document, string vtype, double qty)
+        {
+            JObject line = Line((string)document["item_detail"][0]["item"]["id"], qty, 50);
+            line["parent"] = new JObject { ["vid"] = document["id"], ["vtype"] = (int)Enum.Parse(typeof(AbMenuMaster), vtype), ["detail_id"] = document["item_detail"][0]["id"] };
+            return line;
         }
     }
 }
