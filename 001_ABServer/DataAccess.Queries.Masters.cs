@@ -89,12 +89,12 @@ namespace ABServer
                 " where P.enterprise_id = @0 and P.company_id in (@company_ids) and P.id = @2"));
 
             // The balance of a party (@2: its condition on tm) up to a document's date, leaving
-            // that document (@4) out: for a customer (@5 = 0) what it owes, for a vendor what it is
-            // owed.
+            // that document (@4) and cancelled ones (their reversal at cancel_flag 1) out: for a
+            // customer (@5 = 0) what it owes, for a vendor what it is owed.
             m_ListGetSubQuery.Add(GetQuerySubType.GetPartyBalance, new Query(
                 "select ifnull(sum(case when tm.debit_credit = " + (int)AbDebitCredit.Debit + " then tm.amount else -tm.amount end), 0) * (case when @5 = 0 then 1 else -1 end) as balance " +
                 " from et_transaction_master tm where tm.enterprise_id = @0 and tm.company_id = @1 @2 and tm.vdate <= @3 and (tm.vid is null or tm.vid <> ifnull(@4, '')) " +
-                " and ifnull(tm.cancel_flag, 0) = 0"));
+                " and not exists (select 1 from et_transaction_master c where c.company_id = tm.company_id and c.vid = tm.vid and c.cancel_flag = 1)"));
 
             // Edit list of customers or vendors (@2: the menu, @3: the caller's condition on mst_party).
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_CustomerVendor, new Query(

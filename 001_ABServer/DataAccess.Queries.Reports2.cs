@@ -828,10 +828,12 @@ namespace ABServer
                 " from et_transaction_master TM left outer join mst_ledger GL on GL.id = TM.gl_id left outer join mst_party P on P.id = TM.party_id " +
                 " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + " and ifnull(TM.cancel_flag, 0) = 0 order by TM.vdate, TM.vno"));
 
-            // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate).
+            // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate), the
+            // returns' and notes' amounts negative: the sorting (UpdateGSTR1) turns each kind to
+            // its side and takes the note rows off the total.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(
                 "select G.*, G.gst as party_gst, G.gst as gst_no, " + (int)AbMenuMaster.Report_GST_R1_Summary_Supplies + " as ZoomType, '' as Type from (" +
-                "select * from " + GstSupplies(false) + " union all select * from " + GstSupplies(true) + ") G order by G.InvDate, G.InvNo"));
+                "select * from " + GstSupplies(false) + " union all select * from " + GstSupplies(true).Replace("sum(D.", "-sum(D.") + ") G order by G.InvDate, G.InvNo"));
         }
 
         #endregion

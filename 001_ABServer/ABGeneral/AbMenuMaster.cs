@@ -326,7 +326,7 @@ namespace ABGeneral
         FormInvoicePurchase = Purchase,
         FormInvoicePurchaseReturn = 301,
         FormInvoiceTransferIn = 302,
-        FormJVJournalVoucher = 303,
+        FormJVJournalVoucher = ACC_JOURNAL, // the edit list of the journals, which are saved under ACC_JOURNAL
         FormJobcardMaterial = 304,
         FormJobwork = 305,
         FormJobworkReturn = 306,
@@ -344,11 +344,11 @@ namespace ABGeneral
         FormPDCPayment = 318,
         FormPDCReceipt = 319,
         FormPONPurchaseOrder = PurchaseOrder,
-        FormPaymentVoucher = 321,
+        FormPaymentVoucher = PAYMENT, // the edit list of the payments, which are saved under PAYMENT
         FormProgressMilestonePayment = 322,
         FormQuotationPurchase = 323,
         FormQuotationSales = 324,
-        FormReceiptsVoucher = 325,
+        FormReceiptsVoucher = RECEIPT, // the edit list of the receipts, which are saved under RECEIPT
         FormStockRequisition = 326,
         GSTAdjustment = 327,
         GSTAdjustmentVoucher = 328,

@@ -1568,7 +1568,7 @@ namespace ABGeneral
         LEAVE_APPLICATION = (int)AbMenuMaster.LEAVE_APPLICATION,
         LEAVE_ENCASH_LEAVE = (int)AbMenuMaster.FormEmployeeLeaveEncashment,
         PAYMENT = (int)AbMenuMaster.Payment,
-        PAYMENT_VOUCHER = (int)AbMenuMaster.FormPaymentVoucher,
+        PAYMENT_VOUCHER = 321, // a party payment's print (tr_payment), its predefined format's number; the payment voucher menu is the stored PAYMENT
         POSInvoice = (int)AbMenuMaster.POSInvoice,
         POS_ALTERATION_DELIVERY = (int)AbMenuMaster.POSAlterationDelivery,
         POS_ALTERATION_ORDER = (int)AbMenuMaster.POSAlterationOrder,

@@ -111,11 +111,28 @@ namespace Tests.Integration
                 AbSalesGSTType.B2C, item, 1, 3000, "Sales");
             string registered = JobDocuments.Invoice(company, "Sales", Day(9).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Customer", "Kumar Traders " + tag, buyer, "29", "560001"), buyer,
                 AbSalesGSTType.B2B, item, 1, 2300, "Sales");
-            JObject filter = JObject.FromObject(new AbIReportFilter());
-            filter["period_from"]["value"] = filter["period_to"]["value"] = Day(9).ToString("yyyy-MM-dd");
-            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_GSTR1_Dashboard, filter));
-            Func<string, string> filed = id => string.Join(", ", rows.Where(r => (string)r["voucher_id"] == id).Select(r => r["Type"] + " " + (double)r["taxable"]));
+            Func<string, string> filed = Summary(Day(9));
             Assert.Equal(new[] { "B2C Small 3000, Total 3000", "B2B Invoice 2300, Total 2300" }, new[] { filed(walk_in), filed(registered) });
+        }
+
+        [Fact]
+        public void GSTR1_summary_takes_a_sales_return_off_its_total()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), buyer = OutsideServices.NewGstin("27");
+            // An oven of 7000 a shop registered in the state sent back.
+            string item = JobDocuments.TaxedItem(company, "851660", "Oven " + tag, First.ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 2, 5000);
+            string returned = JobDocuments.Invoice(company, "SalesReturn", Day(9).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Customer", "Oven Mart " + tag, buyer, "27"), buyer,
+                AbSalesGSTType.B2B, item, 1, 7000, "Sales");
+            Assert.Equal("Credit/Debit Note 7000, Total -7000", Summary(Day(9))(returned));
+        }
+
+        /// <summary>The GSTR-1 summary of a day: a document's rows in it ("Type taxable", by its id).</summary>
+        private Func<string, string> Summary(DateTime day)
+        {
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = day.ToString("yyyy-MM-dd");
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_GSTR1_Dashboard, filter));
+            return id => string.Join(", ", rows.Where(r => (string)r["voucher_id"] == id).Select(r => r["Type"] + " " + (double)r["taxable"]));
         }
 
         /// <summary>A sale (or purchase) on the 10th to (from) a new party of the GSTIN given in Maharashtra, a service line (its own item, SAC 999700) of each tax code and amount ("Ex|1000").</summary>

@@ -12,7 +12,8 @@ namespace Tests.Server
     /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
     /// charges and interest, a marketplace settlement settling its orders' bills; (issue 56) a cheque number on the
     /// reconciliation's book row, a customer's balance for a new document; (issue 63) the profit and loss by month,
-    /// location and project.
+    /// location and project; (issue 64) a cancelled invoice in the customer's balance, journal, payment and receipt
+    /// vouchers in their forms' edit lists.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -322,8 +323,50 @@ namespace Tests.Server
                 ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "owed", ["voucher_number"] = new JObject(),
                 ["common_property"] = new JObject(), ["category"] = new JObject(), ["ledger_detail"] = new JArray(owed, Line(Ledger("Cash"), 1, 11350)),
             });
-            JObject info = JObject.Parse(company.CallOk("ABDataService", "GetPartyInfo?party_id=" + customer + "&location_id=&voucher_id=&voucher_date=" + today + "&vtype=SalesInvoice"));
-            Assert.Equal(11350.0, (double)info["balance"]);
+            Assert.Equal(11350.0, Balance(customer));
+        }
+
+        [Fact]
+        public void Cancelled_invoice_is_no_longer_owed_in_the_customer_s_balance()
+        {
+            string customer = JobDocuments.Party(company, "Customer", "Buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            JObject invoice = JobDocuments.Document(company, customer, Location, 4, 800, today);
+            invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = Ledger("Sales") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            Assert.Equal(3200.0, Balance(customer));
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=Sales&voucher_id=" + invoice["id"] + "&voucher_no=&remark=wrong");
+            Assert.Equal(0.0, Balance(customer));
+        }
+
+        [Fact]
+        public void Journal_payment_and_receipt_vouchers_are_listed_by_their_forms()
+        {
+            string journal = Guid.NewGuid().ToString(), payment = Guid.NewGuid().ToString(), receipt = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", Voucher(journal, Line(Ledger("Rent"), 0, 500), Line(Ledger("Cash"), 1, 500)));
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", Voucher(payment, Line(Ledger("Rent"), 0, 300), Line(Ledger("Cash"), 1, 300)));
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", Voucher(receipt, Line(Ledger("Cash"), 0, 200), Line(Ledger("Rent"), 1, 200)));
+            Func<ABGeneral.AbMenuMaster, string, int> listed = (form, id) => (int)JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject
+            {
+                ["master_type"] = (int)form, ["branch_id"] = Location, ["from_date"] = today, ["to_date"] = today, ["master_id"] = "", ["document_status"] = 0,
+            })).Single(r => (string)r["id"] == id)["vtype"];
+            Assert.Equal(new[] { (int)ABGeneral.AbMenuMaster.ACC_JOURNAL, (int)ABGeneral.AbMenuMaster.Payment, (int)ABGeneral.AbMenuMaster.Receipt }, new[] {
+                listed(ABGeneral.AbMenuMaster.FormJVJournalVoucher, journal), listed(ABGeneral.AbMenuMaster.FormPaymentVoucher, payment), listed(ABGeneral.AbMenuMaster.FormReceiptsVoucher, receipt) });
+        }
+
+        /// <summary>What the customer owes today, as GetPartyInfo gives it for a new sales invoice.</summary>
+        private double Balance(string customer)
+        {
+            return (double)JObject.Parse(company.CallOk("ABDataService", "GetPartyInfo?party_id=" + customer + "&location_id=&voucher_id=&voucher_date=" + today + "&vtype=SalesInvoice"))["balance"];
+        }
+
+        /// <summary>A voucher of today from the default location with the ledger lines given, as the client sends it.</summary>
+        private JObject Voucher(string id, params JObject[] lines)
+        {
+            return new JObject
+            {
+                ["id"] = id, ["vdate"] = today, ["location"] = new JObject { ["id"] = Location }, ["narration"] = "listed", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(), ["ledger_detail"] = new JArray(lines),
+            };
         }
 
         [Fact]
