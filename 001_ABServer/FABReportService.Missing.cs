@@ -78,7 +78,8 @@ namespace ABServer
 
         /// <summary>
         /// Data of a custom report (con_custom_report, as SaveCustomReport keeps it): its select,
-        /// where, group by, having and order by clauses run on the company's database, each
+        /// where, group by, having and order by clauses run on the company's database, the report
+        /// controls it names (@PeriodFrom, {...} blocks) resolved by ModifyCustomQuery, each other
         /// filter it names (@name, the report's filter list) taking the value chosen in the filter
         /// of that name (quoted, a list for several), @enterprise_id and @company_id the caller's.
         /// </summary>
@@ -91,7 +92,7 @@ namespace ABServer
             }
             Func<string, string> quoted = v => string.Join(", ", ABConvert.ToString(v).Split(',').Select(x => x.Trim().Trim('\'')).Where(x => x != "")
                 .Select(x => "'" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(x) + "'").DefaultIfEmpty("''"));
-            string sql = info.select_clause + " where 1=1 " + info.where_clause + " " + info.group_by_clause + " " + info.having_clause + " " + info.order_by_clause;
+            string sql = ModifyCustomQuery(apiData, info.select_clause + " where 1=1 " + info.where_clause + " " + info.group_by_clause + " " + info.having_clause + " " + info.order_by_clause, filter_data);
             foreach (AbIReportFilterItem f in (info.filter_list ?? new List<AbIReportFilterItem>()).Where(f => f != null && !string.IsNullOrWhiteSpace(f.name)).OrderByDescending(f => f.name.Length))
             {
                 FieldInfo fi = typeof(AbIReportFilter).GetField(f.name);

@@ -129,8 +129,9 @@ namespace ABServer
 
         /// <summary>
         /// The filters every report offers: the period, and the location when the company keeps
-        /// several. The enterprise's own list for the report (con_report_filter) is read by the
-        /// caller when it has one saved; this list stands when it has none.
+        /// several; a report of items (its rows name the item) offers the item filters too. The
+        /// enterprise's own list for the report (ab_report_filter) is read by the caller when it
+        /// has one saved; this list stands when it has none.
         /// </summary>
         internal static List<AbIReportFilterItem> GetReportFilter(APIExtendedData apiData, AbMenuMaster ReportType)
         {
@@ -142,13 +143,18 @@ namespace ABServer
                 return null;
             }
             List<AbIReportFilterItem> lst = new List<AbIReportFilterItem>();
-            lst.Add(new AbIReportFilterItem(AbReportControlType.PeriodFromTo, "Period", true));
+            lst.Add(new AbIReportFilterItem(AbReportControlType.PeriodFrom, "From", true));
+            lst.Add(new AbIReportFilterItem(AbReportControlType.PeriodTo, "To", true));
             if (ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location)
             {
                 AbIReportFilterItem location = new AbIReportFilterItem(AbReportControlType.LOCATION, "Location", true);
                 location.master_list_type = AbMasterListType.mst_location;
                 location.multi_select = true;
                 lst.Add(location);
+            }
+            if (GetAllColumnsForReport(apiData, ReportType, "").column_detail.Any(c => c.name == "item_name"))
+            {
+                AddItemFilter(lst);
             }
             return lst;
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json;
@@ -133,6 +134,44 @@ namespace Tests.Server
             filter["period_from"]["value"] = Day.ToString("yyyy-MM-dd"); filter["period_to"]["value"] = Day.ToString("yyyy-MM-dd");
             JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.CustomReport, filter));
             Assert.Equal(11200.0, (double)rows.Single(x => (string)x["party_name"] == s.Party)["amount"]);
+        }
+
+        /// <summary>The filters GetReportFilter answers applicable for a report.</summary>
+        private string[] Offered(int report_type)
+        {
+            JObject offered = JObject.Parse(company.CallOk("ABReportService", "GetReportFilter?report_type=" + report_type));
+            return offered.Properties().Where(p => p.Value is JObject && (bool)p.Value["applicable"]).Select(p => p.Name).ToArray();
+        }
+
+        [Fact]
+        public void A_report_of_items_offers_the_period_and_the_item_filters()
+        {
+            Assert.Superset(new HashSet<string> { "period_from", "period_to", "item", "item_group", "item_category", "item_type" },
+                new HashSet<string>(Offered((int)AbMenuMaster.RPT_SALES_BY_ITEM)));
+            Assert.DoesNotContain("item", Offered((int)AbMenuMaster.RPT_DAY_BOOK));
+        }
+
+        [Fact]
+        public void A_custom_report_of_PeriodFrom_to_PeriodTo_runs_for_the_period_chosen_and_offers_it_as_its_filter()
+        {
+            Sales s = SaveSales();
+            string buyer = company.Scalar("select party_id from tr_invoice where id = '" + s.B2B + "'"), item = company.Scalar("select id from mst_item where company_id = @c and name = '" + s.Item + "'");
+            JobDocuments.Invoice(company, "SalesInvoice", Day.AddDays(1).ToString("yyyy-MM-dd"), buyer, s.Buyer, AbSalesGSTType.B2B, item, 1, 5000, "Sales");
+            JobDocuments.Invoice(company, "SalesInvoice", Day.AddDays(2).ToString("yyyy-MM-dd"), buyer, s.Buyer, AbSalesGSTType.B2B, item, 1, 4000, "Sales");
+            int slot = (int)AbMenuMaster.CustomReport + 2;
+            company.CallOk("ABReportService", "SaveCustomReport", new JObject
+            {
+                ["report_type"] = slot, ["name"] = "Bills of a buyer", ["select_clause"] = "select i.vdate, i.bill_amount from tr_invoice i",
+                ["where_clause"] = " and i.company_id = @company_id and i.party_id = '" + buyer + "' and i.vdate >= @PeriodFrom and i.vdate <= @PeriodTo",
+                ["group_by_clause"] = "", ["having_clause"] = "", ["order_by_clause"] = "order by i.vdate", ["primary_table_alias"] = "i",
+                ["filter_list"] = new JArray(new JObject { ["name"] = "PeriodFrom", ["caption"] = "From", ["applicable"] = true, ["sequence"] = 1 },
+                    new JObject { ["name"] = "PeriodTo", ["caption"] = "To", ["applicable"] = true, ["sequence"] = 2 }),
+            });
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = Day.ToString("yyyy-MM-dd"); filter["period_to"]["value"] = Day.AddDays(1).ToString("yyyy-MM-dd");
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + slot, filter));
+            Assert.Equal(new[] { 11200.0, 5600.0 }, rows.Select(r => (double)r["bill_amount"]));
+            Assert.Equal(new[] { "period_from", "period_to" }, Offered(slot).OrderBy(n => n));
         }
 
         [Fact]
