@@ -27,9 +27,10 @@ namespace ABServer
             AbMenuMaster master_type = ABConvertBusiness.ToMenuMaster(master_list_type);
             if (name.Length == 0 && code.Length == 0)
             {
-                // Registration gives the ledger and sub item menus a default entry of a fresh id, which no ledger or sub item
-                // has (FABConfigurationService.5.cs): no ledger or sub item named is none, as on a line typed without one.
-                return master_type == AbMenuMaster.None || master_type == AbMenuMaster.AbLedger || master_type == AbMenuMaster.SubItemMaster || master_list_type == AbMasterListType.Vendor_Customer ? string.Empty : GetDefaultMaster(apiData, null, master_type);
+                // Registration gives the ledger, sub item and tax menus a default entry of a fresh id, which no ledger, sub item or
+                // tax code has (FABConfigurationService.5.cs): none of them named is none, as on a line typed without one.
+                return master_type == AbMenuMaster.None || master_type == AbMenuMaster.AbLedger || master_type == AbMenuMaster.SubItemMaster || master_type == AbMenuMaster.TAX
+                    || master_list_type == AbMasterListType.Vendor_Customer ? string.Empty : GetDefaultMaster(apiData, null, master_type);
             }
 
             DataTable dt;

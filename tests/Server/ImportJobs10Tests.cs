@@ -157,11 +157,11 @@ namespace Tests.Server
                 " (select amount from tr_invoice_detail where item_id = '" + item + "'))"));
         }
 
-        /// <summary>A goods item of the Default group and a supplier, both named with the tag; the item's id.</summary>
-        private string GoodsItemAndVendor(string tag)
+        /// <summary>A goods item of the Default group (of an HSN classification, if one is given) and a supplier, both named with the tag; the item's id.</summary>
+        private string GoodsItemAndVendor(string tag, string hsn = "")
         {
             string item = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Linen roll " + tag,
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, name = "Linen roll " + tag, gst_classification_id = hsn,
                 stock_unit_id = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
                 item_group_id = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ItemGroup + " limit 1") });
             Tests.Integration.JobDocuments.Party(company, "Vendor", "Mill " + tag, "", "27");
@@ -191,6 +191,20 @@ namespace Tests.Server
             // One row each, with no sub item (count(sub_item_id) counts those that name one).
             foreach (string table in new[] { "tr_invoice_detail", "et_stock" })
                 Assert.Equal(table + " 1 0", company.Scalar("select concat_ws(' ', '" + table + "', count(*), count(sub_item_id)) from " + table + " where item_id = '" + item + "'"));
+        }
+
+        [Fact]
+        public void A_line_imported_without_a_tax_code_takes_its_item_s_tax()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), hsn = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", new JObject { ["id"] = hsn, ["name"] = "5309", ["tax_detail"] = new JArray(new JObject
+                { ["effective_from"] = "2024-04-01", ["tax_code"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18 limit 1") } }) });
+            string item = GoodsItemAndVendor(tag, hsn);
+            var row = new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Mill " + tag, ["detail_item"] = "Linen roll " + tag,
+                ["detail_qty"] = "40", ["detail_rate"] = "50", ["detail_amount"] = "2000" };
+            Assert.Equal("Purchase Invoice Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=PurchaseInvoice&format=&from_date=&to_date=", new JValue(new JArray(row).ToString()))["Message"]);
+            // A registered company's default tax code is an id of no tax code: a line naming none takes its item's.
+            Assert.Equal("2000.000000 18.000000 360.000000", company.Scalar("select concat_ws(' ', taxable, tax_rate, tax_amount) from tr_invoice_detail where item_id = '" + item + "'"));
         }
 
         [Fact]
