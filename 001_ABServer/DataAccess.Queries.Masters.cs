@@ -376,7 +376,7 @@ namespace ABServer
                 "salesman_id, sales_description, purchase_description, einvoice_description, rack_box, salt, serial_tracking, batch_wise_inventory, batch_wise_rate, " +
                 "sub_item_applicable, input_dimension, ask_udf_in_document, skip_multi_mrp, print_barcode, gst_input_not_applicable, exclude_in_cvss, garment_item_type, " +
                 "procurement, rm_item_id, metal_purity, free_template_id, suggested_template_id, specification_template_id, sales_misc_1, sales_misc_2, sales_misc_3, " +
-                "purchase_misc_1, purchase_misc_2, purchase_misc_3, udf1, udf2, udf3, udf4, udf5, item_image, inactive, predefined, approval_status, wholesale_rate, dealer_rate, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, rate_per_purchase, barcode_prefix", "enterprise_id", "company_id")));
+                "purchase_misc_1, purchase_misc_2, purchase_misc_3, udf1, udf2, udf3, udf4, udf5, item_image, inactive, predefined, approval_status, wholesale_rate, dealer_rate, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, rate_per_purchase, barcode_prefix, lanreria_mdb_id", "enterprise_id", "company_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteMstItemBundle, new Query(
                 "delete from mst_item_bundle where enterprise_id = @0 and company_id = @1 and master_item_id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveMstItemBundle, new Query(InsertText("mst_item_bundle",

@@ -424,7 +424,8 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Guid, item.attribute4_id),
                 new QueryParamML(ParamTypeML.Guid, item.attribute5_id),
                 new QueryParamML(ParamTypeML.Decimal, item.rate_per_purchase),
-                new QueryParamML(ParamTypeML.String, item.barcode_prefix, 20) }));
+                new QueryParamML(ParamTypeML.String, item.barcode_prefix, 20),
+                new QueryParamML(ParamTypeML.String, item.lanreria_mdb_id, 50) }));
 
             QueueItemChildDelete(apiData, SetQuerySubType.DeleteMstItemBundle, item.id, lstSetData);
             int sequence = 0;

@@ -18,7 +18,7 @@ namespace ABGeneral
         AccountManager = 9,
         Brand = 10,
         EmailTemplate = 11,
-        ITEM_UNIT_LIST = 13,
+        ITEM_UNIT_LIST = ItemUnit, // the LANRERIA item and opening imports' unit (FABImportService.3.cs)
         Location = 17,
         STATE = 18,
         SalesParty = 19,
@@ -183,9 +183,10 @@ namespace ABGeneral
         ITEM_DOCUMENT_ATTRIBUTE_4 = 186,
         ITEM_DOCUMENT_ATTRIBUTE_5 = 187,
         ITEM_GROUP_1 = 188,
-        ITEM_GST_CLASSIFICATION = 189,
-        ITEM_ITEM_CATEGORY_LIST = 190,
-        ITEM_ITEM_GROUP_LIST = 191,
+        // The LANRERIA item import's GST classification, category and group (FABImportService.3.cs).
+        ITEM_GST_CLASSIFICATION = GSTClassification,
+        ITEM_ITEM_CATEGORY_LIST = ItemCategory,
+        ITEM_ITEM_GROUP_LIST = ItemGroup,
         ITEM_MASTER_ATTRIBUTE_1 = 192,
         ITEM_MASTER_ATTRIBUTE_2 = 193,
         ITEM_MASTER_ATTRIBUTE_3 = 194,

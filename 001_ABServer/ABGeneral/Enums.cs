@@ -2096,19 +2096,23 @@ namespace ABGeneral
     public enum ABWarehouseOption
     {
         None = 0,
-        NoWarehouse = 1,
         ALLOW_TO_CHANGE_WAREHOUSE__ROW_WISE = 2,
         ALL_TRANSACTION_SAME_WAREHOUSE = 3,
-        DO_NOT_MANAGE_WAREHOUSE = 4,
-        MultipleWarehouse = 6,
-        NotApplicable = 7,
-        SingleWarehouse = 8,
-        UNMANAGED = 9,
-        no = 10,
         NONE = None,
         none = None,
+        // Warehouses not managed (the inventory setup's flag manage_warehouse is the option's being non-zero):
+        // the opening saves put the default warehouse and narrow nothing by it, the balance, report and pull
+        // filters and the line check leave the warehouse out.
+        NoWarehouse = None,
+        DO_NOT_MANAGE_WAREHOUSE = None,
+        NotApplicable = None,
+        SingleWarehouse = None,
+        UNMANAGED = None,
+        no = None,
         // Registration's option (FABEnterpriseService.cs): a line's own warehouse, the header's where it has none.
         Item_detail = ALLOW_TO_CHANGE_WAREHOUSE__ROW_WISE,
+        // GetItemBalanceForList narrows to the warehouse asked under it: the lines' several warehouses.
+        MultipleWarehouse = ALLOW_TO_CHANGE_WAREHOUSE__ROW_WISE,
     }
 
     public enum ABWarehouseType

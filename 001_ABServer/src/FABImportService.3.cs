@@ -52,10 +52,10 @@ namespace ABServer
             if (dtSource == null || dtSource.Rows.Count <= 0)
                 return new ABServiceRetObject(APIReturnCode.SUCCESS, "");
             DataSet dsOldNewID = null;
-            // The old-versus-new id table is loaded only when the master type is not a transaction
+            // The old-versus-new id table is loaded only when the master type is a transaction
             // voucher. The journal and opening stock branches read it, and a failed query or empty
             // result ends the import with an error.
-            if (ABConvertBusiness.ToWorkFlowType(master_type.GetHashCode()) != AbMenuWorkFlowType.TRANSACTION_VOUCHER)
+            if (ABConvertBusiness.ToWorkFlowType(master_type.GetHashCode()) == AbMenuWorkFlowType.TRANSACTION_VOUCHER)
             {
                 string err = string.Empty;
                 dsOldNewID = DataAccess.GetData(apiData, DatabaseType.NON_TRANS_DB, DataAccess.GetQuerySubType.GetOldVsNewID, out err,

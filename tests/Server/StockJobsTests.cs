@@ -10,7 +10,8 @@ namespace Tests.Server
     /// Documents that move stock, through the running host (issue 18): their stock rows, the
     /// balance table beside them, and the balance operations and stock summary that read them;
     /// stock taken back when a document is cancelled, edited or deleted; a POS sale and a
-    /// production by bill of materials; a barcode opening entered again.
+    /// production by bill of materials; a barcode opening entered again (also where warehouses are
+    /// not managed) and an item opening brought from LANRERIA entered again.
     /// </summary>
     [Collection("Company")]
     public class StockJobsTests
@@ -109,6 +110,50 @@ namespace Tests.Server
             Assert.Equal(7, Balance(item));
             JArray short_list = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + location + "&warehouse_id=" + warehouse));
             Assert.Equal(7, (double)short_list.Single(i => (string)i["ID"] == item)["balance"]);
+        }
+
+        [Fact]
+        public void A_barcode_opening_of_one_warehouse_entered_again_without_warehouses_managed_keeps_the_balances_of_its_stock()
+        {
+            string shirt = Item("Shirt"), jeans = Item("Jeans"), annex = Guid.NewGuid().ToString(), setup = "Display_CompanyInventorySetup?company_id=" + company.CompanyId;
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = annex, ["name"] = "Annex " + annex.Substring(0, 6) });
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", setup));
+            int option = (int)inventory["manage_warehouse_option"];
+            Action<int> manage = value =>
+            {
+                inventory["manage_warehouse_option"] = value;
+                company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, inventory);
+            };
+            try
+            {
+                manage((int)ABWarehouseOption.None);
+                foreach (var opening in new[] { new { item = shirt, qty = "4", place = "" }, new { item = jeans, qty = "6", place = "Annex " + annex.Substring(0, 6) }, new { item = shirt, qty = "7", place = "" } })
+                {
+                    company.CallOk("ABImportService", "Import_Transaction?vtype=OPENING_STOCK_BARCODE&format=&from_date=&to_date=", new JValue(new JArray(new JObject { ["Item"] = company.Scalar(
+                        "select name from mst_item where id = '" + opening.item + "'"), ["Qty"] = opening.qty, ["Rate"] = "300", ["Barcode"] = opening.item.Substring(0, 10), ["Warehouse"] = opening.place }).ToString()));
+                }
+                Assert.Equal(7, Balance(shirt));
+            }
+            finally
+            {
+                manage(option);
+            }
+        }
+
+        [Fact]
+        public void An_item_opening_brought_from_LANRERIA_entered_again_replaces_the_earlier_one()
+        {
+            string old_id = "M" + Guid.NewGuid().ToString().Substring(0, 8);
+            Func<string, JObject, string> bring = (master_type, row) => company.CallOk("ABImportService", "ImportFromLANRERIA?master_type=" + master_type + "&import_type=IMPORT_LANRERIA",
+                new JValue(new JArray(row).ToString()));
+            bring("ITEM_MASTER_IMPORT_LANRERIA", new JObject { ["ItemID"] = old_id, ["ItemDescription"] = "Syrup " + old_id, ["SubGroupName"] = "", ["ItemCode"] = old_id, ["GSTClassification"] = "",
+                ["TarrifHeading"] = "", ["PackApplicable"] = "0", ["ItemStockUnits"] = "NOS", ["ItemConversionFactorStockVsPack"] = "1", ["ItemType"] = "0", ["batch_applicable"] = "0" });
+            foreach (string qty in new[] { "5", "8" })
+            {
+                bring("TRANSACTION_STOCK_OPENING", new JObject { ["ItemID"] = old_id, ["SQty"] = qty, ["PQty"] = qty, ["ItemStockUnits"] = "NOS", ["ItemConversionFactorStockVsPack"] = "1",
+                    ["MediSRate"] = "20", ["Description"] = "B1", ["ExpDate"] = "", ["MfgDate"] = "" });
+            }
+            Assert.Equal(8, Balance(company.Scalar("select id from mst_item where company_id = @c and lanreria_mdb_id = '" + old_id + "'")));
         }
 
         /// <summary>The item's stock in the location and warehouse (GetItemBalanceForList).</summary>
