@@ -259,10 +259,7 @@ namespace ABServer
             {
                 case ABAttributeMasterType.Customer: sql = "select id, name, code from mst_party where company_id = @1 and master_type = " + AbMenuMaster.Customer.GetHashCode(); break;
                 case ABAttributeMasterType.Vender: sql = "select id, name, code from mst_party where company_id = @1 and master_type = " + AbMenuMaster.Vendor.GetHashCode(); break;
-                case ABAttributeMasterType.Employee:
-                case ABAttributeMasterType.EMPLOYEE_MASTER:
-                case ABAttributeMasterType.MASTER_EMPLOYEE:
-                case ABAttributeMasterType.MstEmployee: sql = "select id, name, code from mst_employee where company_id = @1"; break;
+                case ABAttributeMasterType.Employee: sql = "select id, name, code from mst_employee where company_id = @1"; break;
                 case ABAttributeMasterType.Location:
                 case ABAttributeMasterType.MASTER_BRANCH: sql = "select id, name, code from mst_location where company_id = @1"; break;
                 case ABAttributeMasterType.WorkProject: sql = "select id, name, code from mst_work_project where company_id = @1"; break;

@@ -540,7 +540,7 @@ namespace ABServer
             List<ABAttributeMasterType> sources = new List<ABAttributeMasterType>();
             if (VType == AbMenuMaster.Customer) sources.Add(ABAttributeMasterType.Customer);
             else if (VType == AbMenuMaster.Vendor) sources.Add(ABAttributeMasterType.Vender);
-            else if (VType == AbMenuMaster.Employee) sources.AddRange(new[] { ABAttributeMasterType.Employee, ABAttributeMasterType.MstEmployee, ABAttributeMasterType.EMPLOYEE_MASTER, ABAttributeMasterType.MASTER_EMPLOYEE });
+            else if (VType == AbMenuMaster.Employee) sources.Add(ABAttributeMasterType.Employee);
             else if (VType == AbMenuMaster.LocationAttribute) sources.AddRange(new[] { ABAttributeMasterType.Location, ABAttributeMasterType.MASTER_BRANCH });
             else if (VType == AbMenuMaster.WorkProject) sources.Add(ABAttributeMasterType.WorkProject);
             else if (VType == AbMenuMaster.WorkActivity) sources.Add(ABAttributeMasterType.WorkActivity);

@@ -360,7 +360,6 @@ namespace ABServer
             switch (master.master_type)
             {
                 case AbMenuMaster.DEPARTMENT:
-                case AbMenuMaster.EMPLOYEE_DEPARTMENT_MASTER:
                     return FABHRPayroll.SaveUpdate_EmployeeDepartment(apiData, is_new_mode, master);
                 case AbMenuMaster.DESIGNATION:
                     return FABHRPayroll.SaveUpdate_EmployeeDesignation(apiData, is_new_mode, master);

@@ -51,7 +51,7 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Int, info.comm_mode.GetHashCode()), new QueryParamML(ParamTypeML.Int, info.comm_outcome.GetHashCode()),
                 new QueryParamML(ParamTypeML.Int, info.closure_reason.GetHashCode()), new QueryParamML(ParamTypeML.Int, info.not_contactable_reason.GetHashCode()),
                 new QueryParamML(ParamTypeML.Int, info.probablity.GetHashCode()), new QueryParamML(ParamTypeML.Text, info.remark),
-                new QueryParamML(ParamTypeML.Date, info.schedule_date), new QueryParamML(ParamTypeML.Guid, info.user_id)) });
+                new QueryParamML(ParamTypeML.DateTime, info.schedule_date), new QueryParamML(ParamTypeML.Guid, info.user_id)) });
         }
 
         /// <summary>

@@ -962,7 +962,7 @@ namespace ABGeneral
         DOCUMENT_CATEGORY_SALES = 2281,
         Departments = 2282,
         EMPLOYEE_CATEGORY_MASTER = 2283,
-        EMPLOYEE_DEPARTMENT_MASTER = 2284,
+        EMPLOYEE_DEPARTMENT_MASTER = DEPARTMENT,
         EMPLOYEE_DETAILS = 2285,
         EMPLOYEE_SHIFT = 2286,
         EXPENSE_CATEGORY_MASTER = 2287,
@@ -1787,7 +1787,7 @@ namespace ABGeneral
         mst_city = City,
         mst_currency = Currency,
         mst_customer = Customer,
-        mst_department = DEPARTMENT,
+        mst_department = 2412, // a department of items (mst_item_group, as GetTableName keeps it), not the employees' DEPARTMENT
         mst_early_rule = EarlyOutRule,
         mst_employee = EmployeeMaster,
         mst_employee_category = EMPLOYEE_CATEGORY_MASTER,

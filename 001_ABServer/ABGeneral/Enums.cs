@@ -81,13 +81,14 @@ namespace ABGeneral
         Other = 1,
     }
 
+    // An account of the CRM as the CRM reports read ab_accounts.status: 3 Dead (closed, with its closure reason), 4 subscribed, any other in progress.
     public enum ABAccountsStatus
     {
-        Dead = 0,
-        Subscribed = 1,
-        Closed = 2,
-        Not_Interested = 3,
-        Open = 4,
+        Dead = 3,
+        Subscribed = 4,
+        Closed = Dead,
+        Not_Interested = Dead,
+        Open = 0,
         OpenCustomer = 5,
     }
 
@@ -155,14 +156,14 @@ namespace ABGeneral
         AssetFromMaintenance = 2,
         Nothing = None,
         Customer = 4,
-        EMPLOYEE_MASTER = 5,
         Employee = 6,
+        EMPLOYEE_MASTER = Employee,
         IssueFromInvoice = 7,
         ItemMasterAttribute = 8,
         Location = 9,
         MASTER_BRANCH = 10,
-        MASTER_EMPLOYEE = 11,
-        MstEmployee = 12,
+        MASTER_EMPLOYEE = Employee,
+        MstEmployee = Employee,
         PO_INVOICE = 13,
         ReceiptFromInvoice = 14,
         ReceiptFromPurchase = 15,

@@ -17,8 +17,9 @@ CREATE TABLE crm_cordinator_manager (
 
 -- A call or meeting with an account (accounts_id: ab_accounts.code); demo_done marks a demo given.
 CREATE TABLE ab_accounts_communication (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, accounts_id int NOT NULL DEFAULT 0, user_id char(36) NULL, mode int NOT NULL DEFAULT 0,
-  remark varchar(500) NULL, demo_done int NOT NULL DEFAULT 0, dated datetime NULL, next_followup datetime NULL,
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, accounts_id int NOT NULL DEFAULT 0, user_id char(36) NULL, comm_mode int NOT NULL DEFAULT 0,
+  comm_outcome int NOT NULL DEFAULT 0, closure_reason int NOT NULL DEFAULT 0, not_contactable_reason int NOT NULL DEFAULT 0, probablity int NOT NULL DEFAULT 0,
+  remark varchar(500) NULL, demo_done int NOT NULL DEFAULT 0, dated datetime NULL, schedule_date datetime NULL,
   KEY ix_ab_accounts_communication_account (accounts_id, updated_at)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

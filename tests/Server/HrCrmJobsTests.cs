@@ -12,7 +12,8 @@ namespace Tests.Server
     /// <summary>
     /// HR payroll and CRM jobs through the running host, on the company of the "Company" collection:
     /// an employee made by the employee master import, a month's attendance feeding the payroll, a month's payroll worked out and posted,
-    /// a skill set saved, short listed, shown and deleted, an expense claim listed and one without lines refused, a sales target allocated by month, a CRM task saved, shown and deleted, an account in the conversion analysis.
+    /// a skill set saved, short listed, shown and deleted, an expense claim listed and one without lines refused, a sales target allocated by month, a CRM task saved, shown and deleted, an account in the conversion analysis,
+    /// a trial registered through a partner with its scheduled call, a dead account discontinued, employees as a ledger attribute's values, a department numbered.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobsTests
@@ -366,6 +367,65 @@ namespace Tests.Server
             JToken listed = JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_ConversionAnalysis, from_date = today, to_date = today }))
                 .Single(a => (string)a["phone_no"] == phone);
             Assert.Equal(new[] { "Kiran Joshi", "Rao", "Yes", "Dead", "PriceHigh" }, new[] { (string)listed["Enterprise"], (string)listed["manager"], (string)listed["demo_done"], (string)listed["AStaus"], (string)listed["CloseReason"] });
+        }
+
+        [Fact]
+        public void Trial_registered_through_a_partner_with_a_WhatsApp_call_scheduled_is_in_progress_in_the_conversion_analysis_with_the_call()
+        {
+            string manager = NewId(), partner = "P" + NewId().Substring(0, 5), phone = "93" + DateTime.Now.ToString("HHmmssff"), today = DateTime.Today.ToString("yyyy-MM-dd");
+            company.Scalar("insert into support.crm_user (id, updated_at, name, user_type) values ('" + manager + "', now(), 'Rao', " + (int)ABCRMUserType.Sales + "); insert into support.partner_onboarding "
+                + "(id, updated_at, partner_code, manager_id) values (uuid(), now(), '" + partner + "', '" + manager + "')");
+            JObject answer = null;
+            for (int attempt = 0; attempt < 3 && (answer == null || ((string)answer["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
+                answer = company.Send("RegistrationService", "RegisterUser", new JObject
+                {
+                    ["email_user_id"] = "trial." + NewId().Substring(0, 12) + "@example.com", ["password"] = CompanyFixture.Password, ["first_name"] = "Sunil", ["last_name"] = "Patil",
+                    ["enterprise_name"] = "Patil Traders", ["business_name"] = "Patil Traders", ["business_type"] = 1, ["contact_number"] = phone, ["city"] = "Nashik", ["state"] = "Maharashtra",
+                    ["country"] = "IN", ["pincode"] = "422001", ["enterprise_creation_mode"] = (int)ABEnterpriseCreationMode.NORMAL, ["partner_code"] = partner, ["schedule_datetime"] = "2027-01-05 | 11 AM - 12 PM",
+                }, null);
+            CompanyFixture.Ok(answer);
+            JToken listed = JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_ConversionAnalysis, from_date = today, to_date = today }))
+                .Single(a => (string)a["phone_no"] == phone);
+            Assert.Equal(new[] { "Rao", "inProg", "1" }, new[] { (string)listed["manager"], (string)listed["AStaus"], (string)listed["Attempt"] });
+            Assert.Equal("2027-01-05 11:00", company.Scalar("select date_format(c.schedule_date, '%Y-%m-%d %H:%i') from support.ab_accounts_communication c join support.ab_accounts a on a.code = c.accounts_id where a.phone_no = '" + phone + "'"));
+        }
+
+        [Fact]
+        public void Account_closed_as_dead_is_listed_by_the_discontinued_leads_report()
+        {
+            string phone = "94" + DateTime.Now.ToString("HHmmssff"), today = DateTime.Today.ToString("yyyy-MM-dd");
+            // Status 3 is what the conversion analysis reads as Dead.
+            company.Scalar("insert into support.ab_accounts (updated_at, first_name, phone_no, status, closure_reason) values (now(), 'Mohan', '" + phone + "', 3, 4)");
+            Assert.Contains(JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_DiscontinuedLead, from_date = today, to_date = today })),
+                a => (string)a["phone_no"] == phone);
+        }
+
+        [Fact]
+        public void Employees_are_the_values_of_a_ledger_attribute_linked_to_them_under_the_name_payroll_posting_reads()
+        {
+            string code = "LA" + DateTime.Now.ToString("HHmmss"), emp = ImportEmployee(code);
+            JObject finance = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyFinanceSetup?company_id=" + company.CompanyId));
+            // The first attribute as MasterJobs7Tests names it, the second linked to the employees.
+            foreach (var field in new[] { Tuple.Create(0, "Zone", ABAttributeMasterType.None), Tuple.Create(1, "Staff", ABAttributeMasterType.MASTER_EMPLOYEE) })
+            {
+                JToken f = finance["ledger_document_attribute"][field.Item1];
+                f["caption"] = field.Item2; f["is_applicable"] = true; f["allow_blank"] = true; f["field_master_type"] = (int)field.Item3;
+            }
+            company.CallOk("ABConfigurationService", "Update_CompanyFinanceSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, finance);
+            Assert.Equal("Employee " + code, (string)JObject.Parse(company.CallOk("ABDataService", "Display_LedgerAttribute?id=" + emp))["name"]);
+        }
+
+        [Fact]
+        public void Department_saved_as_a_common_master_takes_the_code_offered_for_departments_and_the_next_one_is_offered_after_it()
+        {
+            Func<int> offered = () => (int)JObject.Parse(company.CallOk("ABUtilityService", "GetMasterCode?master_type=" + (int)AbMenuMaster.DEPARTMENT + "&parent_id=&is_subledger=false"))["code_no"];
+            int code = offered();
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_CommonMaster?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = "Accounts " + id.Substring(0, 6), ["master_type"] = (int)AbMenuMaster.DEPARTMENT, ["code_config"] = new JObject { ["code"] = "" },
+            });
+            Assert.Equal(new[] { code, code + 1 }, new[] { (int)JObject.Parse(company.CallOk("ABDataService", "Display_CommonMaster?master_type=Department&id=" + id))["code_config"]["code_no"], offered() });
         }
 
         [Fact]
