@@ -542,34 +542,41 @@ namespace ABServer
         /// <summary>
         /// The lines of the documents of GSTR-3B (X): side O outward (sales, their returns and
         /// notes less), I inward (purchases, their returns and notes less); kind A taxed, B zero
-        /// rated, C nil rated or exempt, E non-GST (outward), IMPG imports, RCM reverse charge,
-        /// NIL nil rated or exempt, NG non-GST, OTH the other credit (inward); inter- or
-        /// intra-state by the place of supply (the document's, else the party's) against the
-        /// state of the GSTIN filed (the location's, else the company's); @4 narrows H and LOC.
+        /// rated, C nil rated or exempt, E non-GST (outward), NG non-GST, RCM reverse charge,
+        /// IMPG imports of goods, IMPS of services, INEL ineligible credit, NIL nil rated or
+        /// exempt, OTH the other credit, NO4A the rest (inward), the rows of 4 (A) and (D) taking
+        /// the lines their zoom lists (FABReportService.GetITCFilter, on B, det and mst_item), and
+        /// itc 'ITC' on the lines of 4 (C) likewise; inter- or intra-state by the place of supply
+        /// (the document's, else the party's) against the state of the GSTIN filed (the
+        /// location's, else the company's); @4 narrows H and LOC.
         /// </summary>
         static string Gstr3BLines()
         {
             string exports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
                 AbSalesGSTType.ExportWithTax, AbSalesGSTType.GST_SEZ_WithIGST, AbSalesGSTType.SEZ, AbSalesGSTType.SEZUnit }.Select(v => (int)v));
             string inward = " H.vtype in (" + PurchaseSide + ") ";
-            string nil = " (D.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ", non_gst = " (H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " or ifnull(TX.code, '') = 'NonGST') ";
+            Func<ABGstr3BITC, string> itc = c => " (1 = 1 " + FABReportService.GetITCFilter(c) + ") ";
+            string nil = " (det.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ", non_gst = " (H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " or ifnull(TX.code, '') = 'NonGST') ";
             return " (select case when " + inward + " then 'I' else 'O' end as side, " +
                 " case when " + inward + " then case when " + non_gst + " then 'NG' when ifnull(H.rcm_applicable, 0) = 1 then 'RCM' " +
-                "   when H.gst_type in (" + exports + ") then 'IMPG' when " + nil + " then 'NIL' else 'OTH' end " +
+                "   when " + itc(ABGstr3BITC._ImportsofGoods) + " then 'IMPG' when " + itc(ABGstr3BITC._ImportsofService) + " then 'IMPS' " +
+                "   when " + itc(ABGstr3BITC._Ineligible) + " then 'INEL' when " + nil + " then 'NIL' when " + itc(ABGstr3BITC._AllOtherITC) + " then 'OTH' else 'NO4A' end " +
                 " else case when " + non_gst + " then 'E' when H.gst_type in (" + exports + ") then 'B' when " + nil + " then 'C' else 'A' end end as kind, " +
+                " case when " + inward + " and " + itc(ABGstr3BITC._NetITCAvailable) + " then 'ITC' end as itc, " +
                 " case when lpad(ifnull(POS.code_no, left(" + FABReportService.LocationGstin + ", 2)), 2, '0') = left(" + FABReportService.LocationGstin + ", 2) then 'INTRA' else 'INTER' end as supply_type, " +
                 " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, POS.name as state_name, " + FABReportService.LocationGstin + " as gstin, " +
-                " S.sign * D.taxable as taxable, S.sign * D.igst_tax_amount as igst, S.sign * D.cgst_tax_amount as cgst, S.sign * D.sgst_tax_amount as sgst, S.sign * D.cess_amount as cess " +
+                " S.sign * det.taxable as taxable, S.sign * det.igst_tax_amount as igst, S.sign * det.cgst_tax_amount as cgst, S.sign * det.sgst_tax_amount as sgst, S.sign * det.cess_amount as cess " +
                 " from tr_invoice H inner join (select 1 as sign union all select -1) S on S.sign = case when H.vtype in (" + ReturnsAndNotes + ") and (H.vtype in (" + PurchaseSide + ") or H.vtype not in (" + DebitNotes + ")) then -1 else 1 end " +
-                " inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id " +
-                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) left outer join mst_tax_code TX on TX.id = D.tax_id " +
+                " inner join tr_invoice B on B.id = H.id inner join tr_invoice_detail det on det.vid = H.id left outer join mst_item on mst_item.id = det.item_id " +
+                " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id " +
+                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) left outer join mst_tax_code TX on TX.id = det.tax_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4) X ";
         }
 
-        /// <summary>The sum of a figure (taxable, igst, ...) of the lines of a side and kinds, as the column named.</summary>
+        /// <summary>The sum of a figure (taxable, igst, ...) of the lines of a side and kinds (or credit class), as the column named.</summary>
         static string Gstr3BSum(string figure, string side, string kinds, string name, string supply_type = null)
         {
-            return " round(sum(case when X.side = '" + side + "' and X.kind in (" + kinds + ")" + (supply_type == null ? "" : " and X.supply_type = '" + supply_type + "'") +
+            return " round(sum(case when X.side = '" + side + "' and (X.kind in (" + kinds + ") or X.itc in (" + kinds + "))" + (supply_type == null ? "" : " and X.supply_type = '" + supply_type + "'") +
                 " then X." + figure + " else 0 end), 2) as " + name;
         }
 
@@ -665,8 +672,8 @@ namespace ABServer
                 " group by H.vtype, ifnull(H.prefix, '') order by 1, H.vtype"));
 
             // GSTR-3B: one row of the return's figures (3.1 outward and reverse charge, 4 credit,
-            // 5 inward exempt and non-GST) of the GSTIN filed; 4 (B) and 4 (D) reversals and
-            // ineligible credit are not kept in documents.
+            // 5 inward exempt and non-GST) of the GSTIN filed; 4 (A) (4), 4 (B) and 4 (D) (1), whose
+            // zoom names no case of the ITC filter, are not kept in documents.
             System.Collections.Generic.List<string> figures = new System.Collections.Generic.List<string>();
             Action<string, string, string> section = (name, side, kinds) =>
             {
@@ -674,8 +681,8 @@ namespace ABServer
                     figures.Add(Gstr3BSum(f.Split('|')[0], side, kinds, name + "_" + f.Split('|')[1]));
             };
             section("_31A", "O", "'A'"); section("_31B", "O", "'B'"); section("_31C", "O", "'C'"); section("_31D", "I", "'RCM'"); section("_31E", "O", "'E'");
-            section("_4A1", "I", "'IMPG'"); section("_4A2", "I", "''"); section("_4A3", "I", "'RCM'"); section("_4A4", "I", "''"); section("_4A5", "I", "'OTH'");
-            section("_4B1", "I", "''"); section("_4B2", "I", "''"); section("_4C", "I", "'IMPG', 'RCM', 'OTH'"); section("_4D1", "I", "''"); section("_4D2", "I", "''");
+            section("_4A1", "I", "'IMPG'"); section("_4A2", "I", "'IMPS'"); section("_4A3", "I", "'RCM'"); section("_4A4", "I", "''"); section("_4A5", "I", "'OTH'");
+            section("_4B1", "I", "''"); section("_4B2", "I", "''"); section("_4C", "I", "'ITC'"); section("_4D1", "I", "''"); section("_4D2", "I", "'INEL'");
             figures.Add(Gstr3BSum("taxable", "I", "'NIL'", "_5A_InterState", "INTER")); figures.Add(Gstr3BSum("taxable", "I", "'NIL'", "_5A_IntraState", "INTRA"));
             figures.Add(Gstr3BSum("taxable", "I", "'NG'", "_5B_InterState", "INTER")); figures.Add(Gstr3BSum("taxable", "I", "'NG'", "_5B_IntraState", "INTRA"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR3B, new Query(
@@ -700,8 +707,8 @@ namespace ABServer
             // 4 (C): integrated credit first on integrated tax, then on central and state tax;
             // central and state credit on their own head, then on integrated tax; the rest in cash.
             string t = "(select " + Gstr3BSum("igst", "O", "'A', 'B'", "Li") + ", " + Gstr3BSum("cgst", "O", "'A', 'B'", "Lc") + ", " + Gstr3BSum("sgst", "O", "'A', 'B'", "Ls") + ", " +
-                Gstr3BSum("cess", "O", "'A', 'B'", "Lcs") + ", " + Gstr3BSum("igst", "I", "'IMPG', 'RCM', 'OTH'", "Ci") + ", " + Gstr3BSum("cgst", "I", "'IMPG', 'RCM', 'OTH'", "Cc") + ", " +
-                Gstr3BSum("sgst", "I", "'IMPG', 'RCM', 'OTH'", "Cs") + ", " + Gstr3BSum("cess", "I", "'IMPG', 'RCM', 'OTH'", "Ccs") + " from " + Gstr3BLines() + ") T";
+                Gstr3BSum("cess", "O", "'A', 'B'", "Lcs") + ", " + Gstr3BSum("igst", "I", "'ITC'", "Ci") + ", " + Gstr3BSum("cgst", "I", "'ITC'", "Cc") + ", " +
+                Gstr3BSum("sgst", "I", "'ITC'", "Cs") + ", " + Gstr3BSum("cess", "I", "'ITC'", "Ccs") + " from " + Gstr3BLines() + ") T";
             string u1 = "(select T.*, greatest(least(T.Li, T.Ci), 0) as u_ii from " + t + ") U1";
             string u2 = "(select U1.*, greatest(least(U1.Lc, U1.Ci - U1.u_ii), 0) as u_ic from " + u1 + ") U2";
             string u3 = "(select U2.*, greatest(least(U2.Ls, U2.Ci - U2.u_ii - U2.u_ic), 0) as u_is, greatest(least(U2.Lc - U2.u_ic, U2.Cc), 0) as u_cc from " + u2 + ") U3";

@@ -633,8 +633,9 @@ namespace ABServer
                 }
                 if (ABConvertBusiness.IsSupplierCase(vtype))
                 {
-                    // Import postings are not limited to GST companies. They are always DEBIT,
-                    // whatever tax_debit_credit says. Other cess is not posted here.
+                    // Import postings are not limited to GST companies. They stand on the side
+                    // opposite to tax_debit_credit, so they offset the input tax lines, as the
+                    // bonded export's do on the sales side. Other cess is not posted here.
                     if (gst_type == AbPurchaseGSTType.IMPORT.GetHashCode())
                     {
                         if (itemDetail.tax_amount != 0)
@@ -648,7 +649,7 @@ namespace ABServer
                             financePosting = new AbIFinancialPosting();
                             // tax_amount here is the total tax of the item, posted in addition to
                             // any IGST, CGST or SGST lines made above.
-                            financePosting.SetAmount(itemDetail.tax_amount, 1, AbDebitCredit.DEBIT, currency_code);
+                            financePosting.SetAmount(itemDetail.tax_amount, 1, ABConvertBusiness.ReverseDebitCredit(tax_debit_credit), currency_code);
                             financePosting.gl.SetValue(gl);
                             financePosting.ref_doc_date = ref_date;
                             financePosting.ref_doc_no = ref_no;
@@ -667,7 +668,7 @@ namespace ABServer
                                 return new ABServiceRetObject((APIReturnCode)RetCode.LEDGER_NOT_SETUP, "Cess On GST Intput ledger Missing");
                             }
                             financePosting = new AbIFinancialPosting();
-                            financePosting.SetAmount(itemDetail.cess_amount, 1, AbDebitCredit.DEBIT, currency_code);
+                            financePosting.SetAmount(itemDetail.cess_amount, 1, ABConvertBusiness.ReverseDebitCredit(tax_debit_credit), currency_code);
                             financePosting.gl.SetValue(gl);
                             financePosting.ref_doc_date = ref_date;
                             financePosting.ref_doc_no = ref_no;
@@ -686,7 +687,7 @@ namespace ABServer
                                 return new ABServiceRetObject((APIReturnCode)RetCode.LEDGER_NOT_SETUP, "State Cess On GST Intput ledger Missing");
                             }
                             financePosting = new AbIFinancialPosting();
-                            financePosting.SetAmount(itemDetail.state_cess_amount, 1, AbDebitCredit.DEBIT, currency_code);
+                            financePosting.SetAmount(itemDetail.state_cess_amount, 1, ABConvertBusiness.ReverseDebitCredit(tax_debit_credit), currency_code);
                             financePosting.gl.SetValue(gl);
                             financePosting.ref_doc_date = ref_date;
                             financePosting.ref_doc_no = ref_no;

@@ -776,7 +776,7 @@ namespace ABServer
         /// Returns an SQL fragment that is added to a GSTR-3B input tax credit query. It relies on
         /// the aliases B, mst_item and det existing in that query.
         /// </summary>
-        private static string GetITCFilter(ABGstr3BITC itc_type)
+        internal static string GetITCFilter(ABGstr3BITC itc_type)
         {
             switch (itc_type)
             {

@@ -204,22 +204,60 @@ namespace Tests.Integration
             return filter;
         }
 
+        /// <summary>
+        /// A purchase of the item from a supplier in China as an import of goods (12 %), posting its tax against the import ledger the
+        /// finance setup names (set up here the first time, as a user does); its id.
+        /// </summary>
+        private string ImportBill(string item, double qty, double rate)
+        {
+            if (company.Scalar("select count(*) from con_setup_def_ledger where company_id = @c and type = " + (int)ABDefaultLedger.GST_PAID_ON_IMPORT) == "0")
+            {
+                string ledger = Guid.NewGuid().ToString();
+                company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = ledger, ["name"] = "Provisional GST Paid on Import", ["code_config"] = new JObject { ["code"] = "IMPGST" },
+                    ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Duties and Taxes (Output)'") });
+                JObject setup = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyFinanceSetup?company_id=" + company.CompanyId));
+                setup["default_ledger"] = new JArray(new JObject { ["type"] = (int)ABDefaultLedger.GST_PAID_ON_IMPORT, ["gl"] = new JObject { ["id"] = ledger } });
+                company.CallOk("ABConfigurationService", "Update_CompanyFinanceSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, setup);
+            }
+            string vendor = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", JobDocuments.Body(new AbIPartyMaster { id = vendor, name = "Shenzhen Works " + vendor.Substring(0, 6),
+                shipping_address_same = true, billing_address = new ABAddressInfo { address = "8 Harbour Road", country = "CN" } }));
+            return JobDocuments.Invoice(company, "PurchaseInvoice", Day(5).ToString("yyyy-MM-dd"), vendor, "", (AbSalesGSTType)(int)AbPurchaseGSTType.Import_Goods, item, qty, rate, "Purchase");
+        }
+
         [Fact]
-        public void GSTR3B_other_credit_row_zooms_to_its_purchase_lines_without_job_work()
+        public void Import_bill_owes_its_supplier_the_goods_and_credits_their_tax_to_the_import_ledger()
+        {
+            string fan = JobDocuments.TaxedItem(company, "841451", "Fan " + Guid.NewGuid().ToString("N").Substring(0, 6), Day(3).ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 1, 1000);
+            string bill = ImportBill(fan, 10, 1000);
+            Assert.Equal("IGST Input 0 1200|Provisional GST Paid on Import 1 1200|Purchase 0 10000|Sundry Creditors 1 10000", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', "
+                + " round(t.amount)) order by l.name separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + bill + "'"));
+        }
+
+        [Fact]
+        public void GSTR3B_credit_rows_hold_the_purchase_lines_their_zoom_lists()
         {
             JObject filter = MonthOfNewGstin();
-            // Ten fans (goods) and the stitching of two shirts (a job-work item) bought from suppliers in the state.
+            // Ten fans (goods) and the stitching of two shirts (a job-work item) bought from suppliers in the state, two fans imported.
             string supplier = OutsideServices.NewGstin("27"), tag = supplier.Substring(2, 5), stitching = Guid.NewGuid().ToString();
             string fan = JobDocuments.TaxedItem(company, "841451", "Fan " + tag, Day(3).ToString("yyyy-MM-dd"), supplier, 10, 1000);
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", JobDocuments.Body(new AbIItemMaster { id = stitching, name = "Stitching " + tag, type = (int)AbItemType.JobWork,
                 gst_classification_id = company.Scalar("select gst_classification_id from mst_item where id = '" + fan + "'"), stock_unit_id = company.Scalar("select stock_unit_id from mst_item where id = '" + fan + "'"),
                 item_group_id = company.Scalar("select group_id from mst_item where id = '" + fan + "'") }));
             JobDocuments.Invoice(company, "PurchaseInvoice", Day(4).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Jobber " + tag, supplier, "27"), supplier, AbSalesGSTType.B2B, stitching, 2, 500, "Purchase");
-            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_GSTR3B_Grid, filter)).Single(r => ((string)r["Description"]).Trim() == "(5) All Other ITC");
-            Assert.Equal(AbMenuMaster.GstReport3BITC, (AbMenuMaster)(int)row["ZoomType"]);
-            filter["gstin"]["value"] = row["voucher_id"];
-            JArray lines = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)row["ZoomType"], filter));
-            Assert.Equal("Fan " + tag + " 10000", string.Join("|", lines.Where(l => ((string)l["item_name"]).EndsWith(tag)).Select(l => (string)l["item_name"] + " " + (double)l["taxable"])));
+            ImportBill(fan, 2, 1000);
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_GSTR3B_Grid, filter));
+            // Each row's tax is that of the lines its zoom lists (less returns): imports of goods in (1), the fans bought in the state without the stitching in (5).
+            foreach (var kind in new[] { Tuple.Create("(1) Import of Goods", "Fan " + tag + " 2000"), Tuple.Create("(5) All Other ITC", "Fan " + tag + " 10000") })
+            {
+                JToken row = rows.Single(r => ((string)r["Description"]).Trim() == kind.Item1);
+                Assert.Equal(AbMenuMaster.GstReport3BITC, (AbMenuMaster)(int)row["ZoomType"]);
+                filter["gstin"]["value"] = row["voucher_id"];
+                JArray lines = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)row["ZoomType"], filter));
+                Assert.Equal(kind.Item2, string.Join("|", lines.Where(l => ((string)l["item_name"]).EndsWith(tag)).Select(l => (string)l["item_name"] + " " + (double)l["taxable"])));
+                Assert.Equal(Math.Round(new[] { "IGST", "CGST", "SGST", "CESS" }.Sum(t => (double)row[t]), 2), Math.Round(lines.Sum(l => ((int)l["vtype"] == (int)AbMenuMaster.PurchaseReturn ? -1 : 1)
+                    * new[] { "igst", "cgst", "sgst", "cess" }.Sum(t => (double)l[t])), 2));
+            }
         }
 
         [Fact]
