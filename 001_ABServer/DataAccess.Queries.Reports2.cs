@@ -932,12 +932,14 @@ namespace ABServer
         static void PopulateGetReportsAccounts()
         {
             // Groups and the ledgers with postings: opening, the period and closing, each as a
-            // debit or a credit (groups are totalled by the report).
+            // debit or a credit (groups are totalled by the report), with the head each is under
+            // (main_parent_*, as the ledgers never posted to that the group trial balance adds).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_TrialBalance, new Query(
                 "select X.id as voucher_id, X.id as ledger_id, X.parent_id, X.name, X.code, X.main_parent_code, X.master_type, X.ZoomType, 0 as has_child, " +
                 " greatest(ifnull(B.opening, 0), 0) as OpeningDebit, greatest(-ifnull(B.opening, 0), 0) as OpeningCredit, ifnull(B.dr, 0) as DuringDebit, ifnull(B.cr, 0) as DuringCredit, " +
-                " greatest(ifnull(B.closing, 0), 0) as ClosingDebit, greatest(-ifnull(B.closing, 0), 0) as ClosingCredit " +
+                " greatest(ifnull(B.closing, 0), 0) as ClosingDebit, greatest(-ifnull(B.closing, 0), 0) as ClosingCredit, R.name as main_parent_name, cast(R.id as char) as main_parent_id " +
                 " from " + CoaRows + " left outer join " + LedgerBalances("@4") + " on B.gl_id = X.id " +
+                " left outer join mst_ledger_group R on R.enterprise_id = @0 and R.company_id in (@company_ids) and R.code = X.main_parent_code " +
                 " where X.is_group = 1 or B.gl_id is not null order by X.code"));
 
             // The ledgers never posted to (@0, @1), for a trial balance that lists every ledger.
@@ -964,13 +966,12 @@ namespace ABServer
             // The chart with each ledger's closing on its own side: assets and expenses as debit
             // less credit, liabilities and income as credit less debit; income and expense for the
             // period only. @4 narrows the rows (on X: the heads of the report), @5 the postings (on
-            // TM: the locations and projects chosen). Every ledger has its row (the report drops
-            // the zero ones when asked), and a closing column for each month, location or project
-            // the statements by month, location and project lay beside it.
+            // TM: the locations and projects chosen), @6 adds the account-wise statement's columns
+            // (FABReportService.GetReportParameters). Every ledger has its row (the report drops
+            // the zero ones when asked).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_BalanceSheet, new Query(
                 "select X.id as voucher_id, X.parent_id, X.name as Name, X.code as Code, X.main_parent_code, X.master_type, X.ZoomType, '' as type, " +
-                " (case when X.main_parent_code in ('20000000', '40000000') then -1 else 1 end) * ifnull(B.net, 0) as Closing, " +
-                string.Join(", ", Enumerable.Range(1, 12).Select(i => "cast(0 as decimal(20,6)) as Closing_" + i)) +
+                " (case when X.main_parent_code in ('20000000', '40000000') then -1 else 1 end) * ifnull(B.net, 0) as Closing @6 " +
                 " from " + CoaRows + " left outer join " + LedgerBalances("@5") + " on B.gl_id = X.id " +
                 " where 1 = 1 @4 order by X.code"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GroupBalanceSheet, new Query(m_ListGetSubQuery[GetQuerySubType.Rpt_BalanceSheet].MYSqlQuery));

@@ -177,6 +177,10 @@ namespace ABServer
                 // The postings summed: of the locations and projects chosen.
                 list.Add(new QueryParamML(ParamTypeML.ReplaceInQuery, AddFilter(apiData, menu, filter_data.location, " and TM.branch_id in ({0}) ")
                     + AddFilter(apiData, menu, filter_data.project, " and TM.project_id in ({0}) ")));
+                // The account-wise statement has a closing column for each month, location or project the
+                // statements by month, location and project (GetProfitLossStatementMonthWise, ...) lay beside it.
+                list.Add(new QueryParamML(ParamTypeML.ReplaceInQuery, menu != AbMenuMaster.ProfitLossStatement_Account ? ""
+                    : string.Concat(Enumerable.Range(1, 12).Select(i => ", cast(0 as decimal(20,6)) as Closing_" + i))));
             }
             if (query_type == DataAccess.GetQuerySubType.Rpt_GeneratePaySlip)
             {

@@ -12,8 +12,8 @@ namespace Tests.Server
     /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
     /// charges and interest, a marketplace settlement settling its orders' bills; (issue 56) a cheque number on the
     /// reconciliation's book row, a customer's balance for a new document; (issue 63) the profit and loss by month,
-    /// location and project; (issue 64) a cancelled invoice in the customer's balance, journal, payment and receipt
-    /// vouchers in their forms' edit lists.
+    /// location and project, the balance sheet's print, the group trial balance; (issue 64) a cancelled invoice in the
+    /// customer's balance, journal, payment and receipt vouchers in their forms' edit lists.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -410,6 +410,30 @@ namespace Tests.Server
             JObject projects = report(ABGeneral.AbMenuMaster.ProfitLossStatement_ProjectWise, "project", project);
             Assert.Equal("Bridge " + project.Substring(0, 6) + "|", (string)projects["JsonDataTableExtn2"]);
             Assert.Equal("2000 0 0", closing(projects, i => i.ToString()));
+        }
+
+        [Fact]
+        public void Balance_sheet_prints_its_closing_without_the_account_wise_statement_s_columns()
+        {
+            JObject printed = company.Call("ABReportService", "GetReportPrintPDF?report_type=" + ABGeneral.AbMenuMaster.BALANCE_SHEET + "&view_id=", new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today },
+            });
+            CompanyFixture.Ok(printed);
+            string pdf = System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(printed["DocumentFile"].Select(b => (byte)b).ToArray());
+            Assert.Contains("Closing", pdf);
+            Assert.DoesNotContain("Closing 1", pdf);
+        }
+
+        [Fact]
+        public void Group_trial_balance_lists_the_ledgers_never_posted_to()
+        {
+            string idle = company.Scalar("select name from mst_ledger l where company_id = @c and not exists (select 1 from et_transaction_master t where t.gl_id = l.id) order by code limit 1");
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)ABGeneral.AbMenuMaster.Rpt_GroupTrialBalance, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today },
+            }));
+            Assert.Contains(rows, r => ((string)r["name"]).Trim() == idle);
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
