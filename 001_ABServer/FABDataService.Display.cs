@@ -429,7 +429,16 @@ namespace ABServer
 
         #region Displays
 
-        internal static ABServiceRetObject Display_Invoice(string id, AbMenuMaster vtype) { return DisplayDocument<AbIInvoice>(id, vtype, GetQuerySubType.Display_Invoice); }
+        internal static ABServiceRetObject Display_Invoice(string id, AbMenuMaster vtype)
+        {
+            // What SaveUpdate_Invoice saved as a delivery or a material adjustment is shown as one.
+            switch (FABUtilityService.GetTableName(vtype))
+            {
+                case "tr_delivery": return Display_Delivery(id, vtype);
+                case "tr_material_adjustment": return Display_MaterialAdjustment(id, vtype);
+            }
+            return DisplayDocument<AbIInvoice>(id, vtype, GetQuerySubType.Display_Invoice);
+        }
         internal static ABServiceRetObject Display_Delivery(string id, AbMenuMaster vtype) { return DisplayDocument<AbIDelivery>(id, vtype, GetQuerySubType.Display_Delivery); }
         internal static ABServiceRetObject Display_Order(string id, AbMenuMaster vtype) { return DisplayDocument<AbOrder>(id, vtype, GetQuerySubType.Display_Order); }
         internal static ABServiceRetObject Display_Estimate(string id, AbMenuMaster vtype) { return DisplayDocument<AbEstimate>(id, vtype, GetQuerySubType.Display_Estimate); }

@@ -82,11 +82,17 @@ namespace ABServer
             }
             try
             {
-                // A document kept in tr_delivery (a challan, a GRN) is saved as the delivery it is (what the body left out takes the delivery's defaults).
+                // A document kept in tr_delivery (a challan, a GRN) is saved as the delivery it is, one kept in tr_material_adjustment
+                // (a material receipt) as the material adjustment (what the body left out takes their defaults).
                 if (FABUtilityService.GetTableName(VType) == "tr_delivery")
                 {
                     return SaveUpdate_Delivery(apiData, VType, is_new_mode, ABConvert.JsonToClass(typeof(AbIDelivery),
                         JsonConvert.SerializeObject(invoice, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore })) as AbIDelivery);
+                }
+                if (FABUtilityService.GetTableName(VType) == "tr_material_adjustment")
+                {
+                    return SaveUpdate_MaterialAdjustment(apiData, VType, is_new_mode, ABConvert.JsonToClass(typeof(AbIMaterialAdjustment),
+                        JsonConvert.SerializeObject(invoice, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore })) as AbIMaterialAdjustment);
                 }
                 return SaveInvoice(apiData, VType, is_new_mode, invoice);
             }

@@ -163,7 +163,7 @@ namespace ABGeneral
         FormPhysicalStockTaking = 136,
         FormSOSalesOrder = SalesOrder,
         GOOD_RETURN_NOTES = 138,
-        GoodsReceipt = 139,
+        GoodsReceipt = GRN, // the goods receipt whose lines a bill's take (the import cost spread, FABFinancePosting.4.cs)
         IMPORT_ORDER = 140,
         INT_GST_ADJUSTMENT_VOUCHER = 141,
         InterBranchTransfer = 142,
@@ -198,7 +198,7 @@ namespace ABGeneral
         ProductConversion = 171,
         ProductionFloor = 172,
         ProformaInvoice = 173,
-        PurchaseReceipt = 174,
+        PurchaseReceipt = PurchaseChallan, // the purchase side's delivery (tr_delivery: its list, its force close beside the sales dispatch)
         RETAIL_INVOICE = 175,
         RetailSales = 176,
         SALES_BOOKING = 177,

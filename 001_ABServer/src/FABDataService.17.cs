@@ -27,11 +27,13 @@ namespace ABServer
 
             // Only these voucher types are accepted: four going out, whose serial checks the switch
             // further down runs, and the goods receipts the given code reads from tr_delivery
-            // (GetTableName, GetPendingListForPullData, the GOODS_RECEIPT_NOTE posting).
+            // (GetTableName, GetPendingListForPullData, the GOODS_RECEIPT_NOTE posting), with the
+            // material receipt note a new company's purchase bills and returns are made from.
             if (VType != AbMenuMaster.SalesInvoice &&
                 VType != AbMenuMaster.InventoryDelivery &&
                 VType != AbMenuMaster.ChallanOut && VType != AbMenuMaster.InventoryDeliveryReturn
-                && VType != AbMenuMaster.PurchaseChallan && VType != AbMenuMaster.GRN && VType != AbMenuMaster.GOODS_RECEIPT_NOTE)
+                && VType != AbMenuMaster.PurchaseChallan && VType != AbMenuMaster.GRN && VType != AbMenuMaster.GOODS_RECEIPT_NOTE
+                && VType != AbMenuMaster.MaterialReceiptNote)
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidVType, "Invalid vtype : " + VType.GetHashCode());
             }

@@ -185,6 +185,7 @@ namespace ABServer
                 case AbMenuMaster.tr_purchase_return_dn:
                 case AbMenuMaster.GRN:
                 case AbMenuMaster.GOODS_RECEIPT_NOTE:
+                case AbMenuMaster.MaterialReceiptNote:
                     schemaName = detail ? "tr_delivery_detail" : "tr_delivery";
                     break;
                 case AbMenuMaster.tr_receipt:
@@ -201,6 +202,7 @@ namespace ABServer
                 case AbMenuMaster.tr_production_adjustment_fg:
                 case AbMenuMaster.tr_production_adjustment_in:
                 case AbMenuMaster.tr_production_adjustment_out:
+                case AbMenuMaster.MaterialReceipt:
                     schemaName = detail ? "tr_material_adjustment_detail" : "tr_material_adjustment"; break;
                 case AbMenuMaster.tr_site_transfer_out:
                 case AbMenuMaster.tr_site_transfer_in:

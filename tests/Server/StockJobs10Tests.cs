@@ -11,7 +11,7 @@ namespace Tests.Server
     /// what a bill shows, posts and earns, an order billed from its advance, packing, production and
     /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
-    /// the stock posting (issues 57, 64); goods receipts offered to their bills (issue 64); goods issued to another branch
+    /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch
     /// and received there (issue 63).
     /// </summary>
     [Collection("Company")]
@@ -315,14 +315,16 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Goods_received_by_a_goods_receipt_or_purchase_challan_and_billed_from_it_are_in_stock_and_owed_once()
+        public void Goods_received_by_a_goods_receipt_or_purchase_challan_are_shown_and_billed_from_it_once_in_stock_and_owed_once()
         {
             foreach (string receipt_type in new[] { "GRN", "MaterialReceipt", "PurchaseChallan", "GOODS_RECEIPT_NOTE" })
             {
                 string rod = Item("Rod");
                 JObject receipt = Purchase(rod, 10, vtype: receipt_type);
+                Assert.Equal(10.0, (double)JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=" + receipt_type + "&id=" + receipt["id"]))["item_detail"][0]["qty"]);
                 string vendor = (string)receipt["party"]["id"];
                 Purchase(rod, 10, From(receipt, receipt_type, 10), "PurchaseInvoice", vendor);
+                Purchase(rod, 1, From(receipt, receipt_type, 1), "Purchase", vendor, "Pending: 0");
                 Assert.Equal(receipt_type + " 10|500|500", receipt_type + " " + company.Scalar("select concat(round((select sum(qty) from et_stock where item_id = '" + rod + "')), '|', "
                     + " round((select sum(amount) from et_bill_outstanding where party_id = '" + vendor + "')), '|', round((select sum(amount) from et_transaction_master where party_id = '" + vendor + "')))"));
             }
@@ -331,7 +333,7 @@ namespace Tests.Server
         [Fact]
         public void A_goods_receipt_is_offered_to_its_bills_for_what_they_have_not_taken()
         {
-            foreach (string receipt_type in new[] { "GRN", "PurchaseChallan" })
+            foreach (string receipt_type in new[] { "GRN", "PurchaseChallan", "MaterialReceiptNote" })
             {
                 string rod = Item("Rod");
                 JObject receipt = Purchase(rod, 10, vtype: receipt_type);
