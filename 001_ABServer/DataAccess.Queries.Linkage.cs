@@ -3,7 +3,7 @@ using ABGeneral;
 namespace ABServer
 {
     /// <summary>
-    /// Linkage: the lines of earlier documents (orders, challans, estimates, invoices, requisitions)
+    /// Linkage: the lines of earlier documents (orders, challans, estimates, invoices, requisitions, inter-branch issues)
     /// still open for a later document made from them, line by line (GetLinkage); the quantity a
     /// later document took is in tr_linkage (a cancellation writes the taken quantity back negative).
     /// </summary>
@@ -38,6 +38,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetLinkageEstimate, new Query(LinkageLinesText("tr_estimate", "tr_estimate_detail")));
             m_ListGetSubQuery.Add(GetQuerySubType.GetLinkageInvoice, new Query(LinkageLinesText("tr_invoice", "tr_invoice_detail")));
             m_ListGetSubQuery.Add(GetQuerySubType.GetLinkageRequisition, new Query(LinkageLinesText("tr_requisition", "tr_requisition_detail", false)));
+            m_ListGetSubQuery.Add(GetQuerySubType.GetLinkageInterBranchIssue, new Query(LinkageLinesText("tr_interbranch", "tr_interbranch_detail")));
         }
     }
 }

@@ -651,7 +651,7 @@ namespace ABServer
         /// vtype, @5 the document being entered, and give the parent's header and line columns
         /// with the quantity still open (the line's qty less what other documents of @4, or of its twin Sales/SalesInvoice, Purchase/PurchaseInvoice, took,
         /// tr_linkage). The filter keeps parents up to the voucher date and within the setup's
-        /// expiry days, of the location (POS: the counter; inter-branch challan: the receiving
+        /// expiry days, of the location (POS: the counter; inter-branch challan and receipt: the receiving
         /// location and warehouse), of the party, of the project, work order, site and activity
         /// given, lines with quantity left (a partial-single pull: parents no other document of
         /// this type has taken from).
@@ -672,6 +672,7 @@ namespace ABServer
 
                 AbIDocumentGeneralConfiguration setup = ServerStatic.GetDocumentSetup(apiData, current);
                 AbICompanyGeneralSetup general = ServerStatic.GetCompanyGeneralSetup(apiData);
+                bool receiving = current == AbMenuMaster.InterbranchChallan || current == AbMenuMaster.InterBranchReceipt;
                 string company = "'" + ABConvert.ToGuid(apiData.company_id) + "'";
                 string vid = ABConvert.ToGuid(input.voucher_id).ToString();
                 DateTime vdate = ABConvert.ToDateTime(DateOrToday(input.voucher_date));
@@ -687,14 +688,14 @@ namespace ABServer
                 else if (general.is_multi_location && (setup == null || !setup.skip_location_filter))
                 {
                     if (!AbValidateData.IsValidGUID(input.location_id)) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : location_id");
-                    filter += (current == AbMenuMaster.InterbranchChallan ? " and parent.to_location_id = '" : " and parent.branch_id = '") + ABConvert.ToGuid(input.location_id) + "'";
+                    filter += (receiving ? " and parent.to_location_id = '" : " and parent.branch_id = '") + ABConvert.ToGuid(input.location_id) + "'";
                 }
-                if (current == AbMenuMaster.InterbranchChallan && AbValidateData.IsValidGUID(input.warehouse_id)
+                if (receiving && AbValidateData.IsValidGUID(input.warehouse_id)
                     && ServerStatic.GetCompanyInventorySetup(apiData).manage_warehouse_option != ABWarehouseOption.SingleWarehouse)
                 {
                     filter += " and parent.to_warehouse_id = '" + ABConvert.ToGuid(input.warehouse_id) + "'";
                 }
-                if (AbValidateData.IsValidGUID(input.party_id) && current != AbMenuMaster.InterbranchChallan)
+                if (AbValidateData.IsValidGUID(input.party_id) && !receiving)
                 {
                     filter += " and parent.party_id = '" + ABConvert.ToGuid(input.party_id) + "'";
                 }

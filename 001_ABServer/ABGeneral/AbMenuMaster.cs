@@ -295,7 +295,7 @@ namespace ABGeneral
         DebitNote_Nontax = 268,
         DebitVoucher = 269,
         Delivery = 270,
-        DeliveryOrder = 271,
+        DeliveryOrder = InterBranchIssue, // the inter-branch document a receipt is pulled from (ABDataService.33.cs) and its edit list (FormDeliveryOrder, FABDataService.23.cs: tr_interbranch)
         DeliveryVoucher = 272,
         DeliveryVoucher_v0 = 273,
         EInvoice = 274,

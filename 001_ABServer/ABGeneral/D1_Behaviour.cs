@@ -327,10 +327,14 @@ namespace ABGeneral
             return AbDataClassHelper.ListHolds(additional_financial_posting, posting);
         }
 
-        /// <summary>The whole parent document is pulled unless a partial pull is set up.</summary>
+        /// <summary>
+        /// Every pull option the setup names pulls the parent document whole: its header
+        /// (HEADER_WITH_REFERENCE) or its lines, a parent taken once (PartialSingle) or until its
+        /// lines are used up (PartialMulti), as GetPendingListForPullData filters after this check.
+        /// </summary>
         public bool PullFullDocument()
         {
-            return pull_document_option != AbPullDocumentOption.PartialSingle && pull_document_option != AbPullDocumentOption.PartialMulti;
+            return Enum.IsDefined(typeof(AbPullDocumentOption), pull_document_option);
         }
     }
 

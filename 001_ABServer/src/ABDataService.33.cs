@@ -86,16 +86,16 @@ namespace ABServer
                 // EscapeSqlValue turned into an empty string.
                 if (ABConvert.ToGuid(location_id) == Guid.Empty)
                     return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : location_id");
-                // An interbranch challan is pulled at the receiving end, so it matches the
+                // An interbranch challan or receipt is pulled at the receiving end, so it matches the
                 // parent's destination location, not its issuing branch.
-                if (current_vtype == AbMenuMaster.InterbranchChallan)
+                if (current_vtype == AbMenuMaster.InterbranchChallan || current_vtype == AbMenuMaster.InterBranchReceipt)
                     filter += " and parent.to_location_id = '" + location_id + "'";
                 else
                     filter += " and parent.branch_id = '" + location_id + "'";
             }
-            // The destination warehouse filter applies only to interbranch challans, and only when
+            // The destination warehouse filter applies only to interbranch challans and receipts, and only when
             // more than one warehouse is managed.
-            if (iInventorySetup.manage_warehouse_option != ABWarehouseOption.SingleWarehouse && current_vtype == AbMenuMaster.InterbranchChallan)
+            if (iInventorySetup.manage_warehouse_option != ABWarehouseOption.SingleWarehouse && (current_vtype == AbMenuMaster.InterbranchChallan || current_vtype == AbMenuMaster.InterBranchReceipt))
                 filter += " and parent.to_warehouse_id = '" + warehouse_id + "'";
             // The voucher being edited is excluded from the linkage checks below. This keeps its
             // own parents visible while it is reopened.

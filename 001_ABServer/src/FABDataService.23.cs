@@ -1072,6 +1072,7 @@ namespace ABServer
 
                     case AbMenuMaster.FormDeliveryOrder:
                     case AbMenuMaster.FormDeliveryReceipt:
+                    case AbMenuMaster.InterBranchReceipt:
                     case AbMenuMaster.frmLoadingSlip:
                         {
                             dsData = DataAccess.GetData(apiData_General,

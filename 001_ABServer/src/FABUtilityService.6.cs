@@ -234,6 +234,9 @@ namespace ABServer
                 case AbMenuMaster.tr_production_floor_adj:
                     schemaName = detail ? "tr_production_floor_material_detail" : "tr_production_floor_material"; break;
                 case AbMenuMaster.tr_journal_voucher: schemaName = "tr_transfer_journal"; break;
+                case AbMenuMaster.InterBranchIssue:
+                case AbMenuMaster.InterBranchReceipt:
+                    schemaName = detail ? "tr_interbranch_detail" : "tr_interbranch"; break;
                 case AbMenuMaster.tr_fund_transfer_sender:
                     schemaName = "tr_interbranch_fund_transfer"; break;
                 case AbMenuMaster.tr_sales_order:

@@ -11,8 +11,8 @@ namespace Tests.Server
     /// what a bill shows, posts and earns, an order billed from its advance, packing, production and
     /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
-    /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch
-    /// and received there (issue 63).
+    /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
+    /// received there and offered and listed at each branch (issue 63).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -392,39 +392,114 @@ namespace Tests.Server
         [Fact]
         public void Goods_issued_to_another_branch_are_received_there_by_the_receipt_pulled_from_the_issue_and_each_posts_the_other_branch()
         {
-            string kettle = Item("Kettle"), toaster = Item("Toaster"), office = Customer(), depot_party = Customer(), depot = NewId(), store = NewId();
+            string kettle = Item("Kettle"), toaster = Item("Toaster"), office = Customer();
             Purchase(kettle, 5);
             Purchase(toaster, 3);
-            // Each branch stands in the other's books under the party of its location.
+            JObject issue = BranchIssue(office, Line(kettle, 2, 800), Line(toaster, 1, 1200)), receipt = BranchReceipt(issue);
+            company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", receipt);
+
+            Assert.Equal("3|2", Balance(kettle) + "|" + Balance(toaster));
+            JArray at_depot = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + issue["to_location"]["id"] + "&warehouse_id=" + issue["to_warehouse"]["id"]));
+            Assert.Equal("2|1", string.Join("|", new[] { kettle, toaster }.Select(i => (double)at_depot.Single(r => (string)r["ID"] == i)["balance"])));
+            Assert.Equal("Cash Customer:0:2800|Sales:1:2800", Postings((string)issue["id"]));
+            Assert.Equal("Cash Customer:1:2800|Purchase:0:2800", Postings((string)receipt["id"]));
+            // The depot owes the issue, the office is owed the receipt.
+            Assert.Equal(office + "|" + issue["party"]["id"], company.Scalar("select group_concat(party_id order by vtype separator '|') from et_transaction_master where vid in ('" + issue["id"] + "', '" + receipt["id"] + "') and party_id is not null"));
+            Assert.Equal("2|2", string.Join("|", new[] { "InterBranchIssue", "InterBranchReceipt" }.Zip(new[] { issue, receipt },
+                (vtype, doc) => JArray.Parse(company.CallOk("ABDataService", "ShowFinancialPosting?VType=" + vtype, new JValue(doc.ToString()))).Count)));
+        }
+
+        [Fact]
+        public void A_second_receipt_of_an_issue_takes_only_what_the_first_left()
+        {
+            string kettle = Item("Kettle");
+            Purchase(kettle, 5);
+            JObject issue = BranchIssue(Customer(), Line(kettle, 2, 800)), first = BranchReceipt(issue), second = BranchReceipt(issue);
+            first["item_detail"][0]["qty"] = 1;
+            first["item_detail"][0]["amount"] = 800;
+            company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", first);
+            Assert.Contains("Qty: 2  Pending: 1", (string)company.Call("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", second)["Message"]);
+        }
+
+        [Fact]
+        public void The_receipt_at_the_receiving_branch_is_offered_the_issue_sent_there()
+        {
+            string kettle = Item("Kettle");
+            Purchase(kettle, 5);
+            JObject issue = BranchIssue(Customer(), Line(kettle, 2, 800));
+            string at_depot = "location_id=" + issue["to_location"]["id"] + "&voucher_id=&warehouse_id=" + issue["to_warehouse"]["id"];
+            // With several locations the lists are of the location given: the receipt's, where the issue sent the goods.
+            string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query));
+            Action<bool> multi_location = on => { general["is_multi_location"] = on; company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", general); };
+            multi_location(true);
+            try
+            {
+                JArray lines = JArray.Parse(company.CallOk("ABDataService", "GetLinkage?current_vtype=InterBranchReceipt&parent_document=InterBranchIssue&party_id=&voucher_date=" + today
+                    + "&to_location_id=&to_warehouse_id=&process_id=&" + at_depot));
+                Assert.Equal(2.0, (double)lines.Single(l => (string)l["parent_vid"] == (string)issue["id"])["balance_qty"]);
+                Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetPendingListForPullData?current_vtype=InterBranchReceipt&payment_stage=None&" + at_depot)), p => (string)p["id"] == (string)issue["id"]);
+            }
+            finally
+            {
+                multi_location(false);
+            }
+        }
+
+        [Fact]
+        public void The_issue_and_its_receipt_are_listed_each_at_its_branch_naming_the_other()
+        {
+            string kettle = Item("Kettle");
+            Purchase(kettle, 5);
+            JObject issue = BranchIssue(Customer(), Line(kettle, 2, 800)), receipt = BranchReceipt(issue);
+            company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", receipt);
+            Func<AbMenuMaster, JObject, string> listed = (vtype, doc) =>
+            {
+                JToken row = JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject
+                {
+                    ["master_type"] = (int)vtype, ["branch_id"] = doc["location"]["id"], ["from_date"] = today, ["to_date"] = today, ["master_id"] = doc["id"],
+                })).Single();
+                return row["branch_id"] + ">" + row["to_location_name"];
+            };
+            Func<string, string> name = id => company.Scalar("select name from mst_location where id = '" + id + "'");
+            string depot = (string)issue["to_location"]["id"];
+            Assert.Equal(location + ">" + name(depot) + "|" + depot + ">" + name(location), listed(AbMenuMaster.InterBranchIssue, issue) + "|" + listed(AbMenuMaster.InterBranchReceipt, receipt));
+        }
+
+        /// <summary>
+        /// Goods of the lines given (on the Sales ledger) issued from the default location to a new branch, its store and its
+        /// party the issue's (SaveUpdate_InterBranch). Each branch stands in the other's books under the party of its location
+        /// (the default location's: office); the receipt's setup names the issue its parent, pulled with its lines.
+        /// </summary>
+        private JObject BranchIssue(string office, params JObject[] lines)
+        {
+            string depot_party = Customer(), depot = NewId(), store = NewId();
             JObject branch = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + location));
             branch["party"] = Id(office);
             company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=false", branch);
             branch["id"] = depot; branch["name"] = "Depot " + depot.Substring(0, 6); branch["code_config"] = new JObject { ["code"] = "" }; branch["party"] = Id(depot_party);
             company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", branch);
             company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = "Store " + store.Substring(0, 6) });
-            // The receipt is made from the issue with its lines (a pull neither of the header only nor partial).
             company.CallOk("ABConfigurationService", "SaveUpdate_DocumentGeneralSetup?voucher_type=" + (int)AbMenuMaster.InterBranchReceipt,
-                new JObject { ["parent_document"] = (int)AbMenuMaster.InterBranchIssue, ["pull_document_option"] = 3 });
+                new JObject { ["parent_document"] = (int)AbMenuMaster.InterBranchIssue, ["pull_document_option"] = (int)AbPullDocumentOption.PartialMulti });
 
-            JObject issue = Sale(depot_party, Line(kettle, 2, 800)), second = Line(toaster, 1, 1200);
-            second["posting_gl"] = issue["item_detail"][0]["posting_gl"];
-            ((JArray)issue["item_detail"]).Add(second);
+            JObject issue = Sale(depot_party, lines[0]);
+            foreach (JObject line in lines.Skip(1))
+            {
+                line["posting_gl"] = lines[0]["posting_gl"];
+                ((JArray)issue["item_detail"]).Add(line);
+            }
             foreach (JToken line in issue["item_detail"]) ((JObject)line).Remove("warehouse");
             issue.Remove("document_billing_charges");
             issue["to_location"] = Id(depot); issue["to_warehouse"] = Id(store);
             company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchIssue&is_new_mode=true", issue);
-            JObject receipt = JObject.Parse(company.CallOk("ABDataService", "GetPullDocumentData?current_vtype=InterBranchReceipt&parent_id=" + issue["id"] + "&payment_stage=None"));
-            company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", receipt);
+            return issue;
+        }
 
-            Assert.Equal("3|2", Balance(kettle) + "|" + Balance(toaster));
-            JArray at_depot = JArray.Parse(company.CallOk("ABDataService", "ShortList_ItemWithBalance?vdate=" + today + "&location_id=" + depot + "&warehouse_id=" + store));
-            Assert.Equal("2|1", string.Join("|", new[] { kettle, toaster }.Select(i => (double)at_depot.Single(r => (string)r["ID"] == i)["balance"])));
-            Assert.Equal("Cash Customer:0:2800|Sales:1:2800", Postings((string)issue["id"]));
-            Assert.Equal("Cash Customer:1:2800|Purchase:0:2800", Postings((string)receipt["id"]));
-            // The depot owes the issue, the office is owed the receipt.
-            Assert.Equal(office + "|" + depot_party, company.Scalar("select group_concat(party_id order by vtype separator '|') from et_transaction_master where vid in ('" + issue["id"] + "', '" + receipt["id"] + "') and party_id is not null"));
-            Assert.Equal("2|2", string.Join("|", new[] { "InterBranchIssue", "InterBranchReceipt" }.Zip(new[] { issue, receipt },
-                (vtype, doc) => JArray.Parse(company.CallOk("ABDataService", "ShowFinancialPosting?VType=" + vtype, new JValue(doc.ToString()))).Count)));
+        /// <summary>The receipt pulled from the inter-branch issue, not saved.</summary>
+        private JObject BranchReceipt(JObject issue)
+        {
+            return JObject.Parse(company.CallOk("ABDataService", "GetPullDocumentData?current_vtype=InterBranchReceipt&parent_id=" + issue["id"] + "&payment_stage=None"));
         }
 
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
