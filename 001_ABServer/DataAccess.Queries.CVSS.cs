@@ -32,11 +32,11 @@ namespace ABServer
                 "select @1 as PartyID, null as vid, 0 as vtype, '' as vno, @2 as vdate, 'Opening Balance' as remark, " +
                 " greatest(ifnull(sum(" + Signed("TM") + "), 0), 0) as debit, greatest(-ifnull(sum(" + Signed("TM") + "), 0), 0) as credit, " +
                 " ifnull(sum(" + Signed("TM") + "), 0) as Net, cast(0 as decimal(20,6)) as Balance " +
-                " from et_transaction_master TM where TM.company_id = @0 and TM.party_id = @1 and TM.vdate < @2 and TM.cancel_flag = 0 " +
+                " from et_transaction_master TM where TM.company_id = @0 and TM.party_id = @1 and TM.vdate < @2" + NotCancelled("TM") +
                 " union all " +
                 "select * from (select TM.party_id as PartyID, TM.vid, TM.vtype, TM.vno, TM.vdate, TM.remark, " + DebitOf("TM") + " as debit, " + CreditOf("TM") + " as credit, " +
                 Signed("TM") + " as Net, cast(0 as decimal(20,6)) as Balance " +
-                " from et_transaction_master TM where TM.company_id = @0 and TM.party_id = @1 and " + InPeriod("TM") + " and TM.cancel_flag = 0 " +
+                " from et_transaction_master TM where TM.company_id = @0 and TM.party_id = @1 and " + InPeriod("TM") + NotCancelled("TM") +
                 " order by TM.vdate, TM.vno) x"));
 
             // The party's bills of the kinds @4 (quoted list) still open, with what is paid of each.
@@ -44,14 +44,14 @@ namespace ABServer
                 "select x.* from (select b.bill_id, max(b.bill_no) as bill_no, max(b.bill_date) as bill_date, max(case when b.vid = b.bill_id then b.due_date end) as due_date, " +
                 " abs(sum(case when b.vid = b.bill_id then (case when b.debit_credit = 0 then b.amount else -b.amount end) else 0 end)) as bill_amount, " +
                 " abs(sum(case when b.debit_credit = 0 then b.amount else -b.amount end)) as outstanding_amount " +
-                " from et_bill_outstanding b where b.company_id = @0 and b.party_id = @1 and b.cancel_flag = 0 and date(b.vdate) <= date(@3) " +
+                " from et_bill_outstanding b where b.company_id = @0 and b.party_id = @1" + NotCancelled("b", "et_bill_outstanding") + " and date(b.vdate) <= date(@3) " +
                 " and b.bill_id in (select o.vid from et_bill_outstanding o where o.company_id = @0 and o.vid = o.bill_id and o.vtype in (@4)) " +
                 " group by b.bill_id having round(sum(case when b.debit_credit = 0 then b.amount else -b.amount end), 2) <> 0) x order by x.bill_date, x.bill_no"));
 
             // The party's documents of the kinds @4 (quoted list) in the period, one row each.
             m_ListGetSubQuery.Add(GetQuerySubType.CVSS_InvoiceList, new Query(
                 "select TM.vid, TM.vtype, '' as voucher_name, max(TM.vno) as vno, max(TM.vdate) as vdate, sum(" + DebitOf("TM") + ") as debit, sum(" + CreditOf("TM") + ") as credit " +
-                " from et_transaction_master TM where TM.company_id = @0 and TM.party_id = @1 and " + InPeriod("TM") + " and TM.vtype in (@4) and TM.cancel_flag = 0 " +
+                " from et_transaction_master TM where TM.company_id = @0 and TM.party_id = @1 and " + InPeriod("TM") + " and TM.vtype in (@4)" + NotCancelled("TM") +
                 " group by TM.vid, TM.vtype order by vdate, vno"));
 
             // The party's orders of kind @4 in the period with each line's quantity still to be supplied.

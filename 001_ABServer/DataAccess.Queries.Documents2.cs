@@ -252,7 +252,7 @@ namespace ABServer
                 " from et_tds t left outer join mst_party p on p.id = t.deductee_party_id left outer join map_common m on m.id = (select x.id from map_common x " +
                 " where x.company_id = t.company_id and x.id1 = t.deductee_party_id and x.mapping_type = " + (int)ABMappingType.ab_customer_exp_tds_deductee_id +
                 " order by x.updated_at desc limit 1) where t.enterprise_id = @0 and t.company_id = @1 and date(t.vdate) between date(@2) and date(@3) and ifnull(t.posted, 0) = 0 " +
-                " and ifnull(t.cancel_flag, 0) = 0 and ifnull(t.tds_amount, 0) <> 0 order by t.vdate, t.vno"));
+                NotCancelled("t") + " and ifnull(t.tds_amount, 0) <> 0 order by t.vdate, t.vno"));
             // The receipts from a customer (@2) in a period (@3..@4) from which it withheld tax,
             // by bill they settled, with the certificates entered for them.
             m_ListGetSubQuery.Add(GetQuerySubType.GetWithholdTaxCertificate, new Query(
@@ -265,7 +265,7 @@ namespace ABServer
             // The balance (debit less credit) of the profit and loss ledgers up to @2, by branch and
             // by branch and ledger (approved postings, as the reports count them): what the closing vouchers carry to capital.
             string pl_postings = " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.enterprise_id = @0 and t.company_id = @1 " +
-                " and date(t.vdate) <= date(@2) and ifnull(t.cancel_flag, 0) = 0 " + Approved("t") + " and l.main_parent_code in ('30000000', '40000000') ";
+                " and date(t.vdate) <= date(@2)" + NotCancelled("t") + Approved("t") + " and l.main_parent_code in ('30000000', '40000000') ";
             const string balance = "sum(case when t.debit_credit = 0 then t.amount else -t.amount end)";
             m_ListGetSubQuery.Add(GetQuerySubType.GetLedgerBalanceSummary_ForClosing, new Query(
                 "select t.branch_id, " + balance + " as balance" + pl_postings + " group by t.branch_id having round(" + balance + ", 2) <> 0"));
@@ -277,7 +277,7 @@ namespace ABServer
             // input ledgers of the tax codes), tax payable (credit balances of the output and
             // reverse charge ledgers) and the GST balance ledger (@5) carried forward.
             System.Func<string, string> gst = ledger => "ifnull((select sum(case when debit_credit = 0 then amount else -amount end) from et_transaction_master " +
-                " where enterprise_id = @0 and company_id = @1 and date(vdate) <= date(@2) and ifnull(vid, '') <> ifnull(@3, '') and ifnull(cancel_flag, 0) = 0 " +
+                " where enterprise_id = @0 and company_id = @1 and date(vdate) <= date(@2) and ifnull(vid, '') <> ifnull(@3, '')" + NotCancelled("et_transaction_master") +
                 Approved("et_transaction_master") + " and gl_id in (" + ledger + ") @6), 0)";
             System.Func<string, string> codes = column => "select x." + column + " from mst_tax_code x where x.company_id = @1 and x." + column + " is not null";
             m_ListGetSubQuery.Add(GetQuerySubType.GetGSTAdjustmentBalance, new Query(

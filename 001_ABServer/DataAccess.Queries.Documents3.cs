@@ -34,12 +34,12 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetBankClearedBalance, new Query(
                 "select ifnull(sum(case when t.debit_credit = 0 then t.amount else -t.amount end), 0) as balance from et_transaction_master t " +
                 " where t.enterprise_id = @0 and t.company_id = @1 and t.gl_id = @2 and t.clearing_date is not null and date(t.clearing_date) <= date(@3) " +
-                " and ifnull(t.vid, '') <> ifnull(@4, '') and ifnull(t.cancel_flag, 0) = 0"));
+                " and ifnull(t.vid, '') <> ifnull(@4, '')" + NotCancelled("t")));
             // The debit balance of cash ledgers (@2 quoted ids, of @4 the companies whose ledgers
             // the company uses) leaving out @3 the document being entered.
             m_ListGetSubQuery.Add(GetQuerySubType.GetCashLedgerBalance, new Query(
                 "select l.id as gl_id, l.name as gl_name, ifnull((select sum(case when t.debit_credit = 0 then t.amount else -t.amount end) from et_transaction_master t " +
-                " where t.company_id = @1 and t.gl_id = l.id and ifnull(t.vid, '') <> ifnull(@3, '') and ifnull(t.cancel_flag, 0) = 0), 0) as debit_balance " +
+                " where t.company_id = @1 and t.gl_id = l.id and ifnull(t.vid, '') <> ifnull(@3, '')" + NotCancelled("t") + "), 0) as debit_balance " +
                 " from mst_ledger l where l.enterprise_id = @0 and l.company_id in (@4) and l.id in (@2)"));
             // Party payments from a bank ledger (@2) in a payment status (@3), money paid out (the
             // party debited; receipts are not sent): whom to pay, from and to which account, how

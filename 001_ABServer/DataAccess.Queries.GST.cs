@@ -61,11 +61,11 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetTDSDashboard_Summary, new Query(
                 "select m.month_start, date_format(m.month_start, '%b-%Y') as month_name, " +
                 " (select ifnull(sum(case when t.debit_credit = " + (int)AbDebitCredit.Debit + " then t.amount else -t.amount end), 0) from et_transaction_master t " +
-                "  where t.enterprise_id = @0 and t.company_id = @1 and t.gl_id = @4 and ifnull(t.cancel_flag, 0) = 0 " +
+                "  where t.enterprise_id = @0 and t.company_id = @1 and t.gl_id = @4" + NotCancelled("t") +
                 "  and t.vdate >= m.month_start and t.vdate < date_add(m.month_start, interval 1 month)) as purchase_amount, " +
-                " (select ifnull(sum(d.gross_amount), 0) from et_tds d where d.enterprise_id = @0 and d.company_id = @1 and ifnull(d.cancel_flag, 0) = 0 " +
+                " (select ifnull(sum(d.gross_amount), 0) from et_tds d where d.enterprise_id = @0 and d.company_id = @1" + NotCancelled("d") +
                 "  and d.vdate >= m.month_start and d.vdate < date_add(m.month_start, interval 1 month)) as tds_gross_amount, " +
-                " (select ifnull(sum(d.tds_amount), 0) from et_tds d where d.enterprise_id = @0 and d.company_id = @1 and ifnull(d.cancel_flag, 0) = 0 " +
+                " (select ifnull(sum(d.tds_amount), 0) from et_tds d where d.enterprise_id = @0 and d.company_id = @1" + NotCancelled("d") +
                 "  and d.vdate >= m.month_start and d.vdate < date_add(m.month_start, interval 1 month)) as tds_amount " +
                 " from (with recursive mm (month_start) as (select date_format(@2, '%Y-%m-01') union all select date_add(month_start, interval 1 month) from mm " +
                 "  where date_add(month_start, interval 1 month) <= @3) select cast(month_start as date) as month_start from mm) m order by m.month_start"));
@@ -74,10 +74,10 @@ namespace ABServer
             // the caller adds), what they were credited for and the tax deducted from them.
             m_ListGetSubQuery.Add(GetQuerySubType.GetTDSDashboard_IntelliVendor, new Query(
                 "select p.id as party_id, p.name as party_name, p.code as party_code, p.pan, p.tds_applicable, p.tds_section_id, x.credit_amount, " +
-                " (select ifnull(sum(d.tds_amount), 0) from et_tds d where d.company_id = @1 and d.deductee_party_id = p.id and ifnull(d.cancel_flag, 0) = 0 " +
+                " (select ifnull(sum(d.tds_amount), 0) from et_tds d where d.company_id = @1 and d.deductee_party_id = p.id" + NotCancelled("d") +
                 "  and date(d.vdate) between date(@2) and date(@3)) as tds_amount " +
                 " from (select t.party_id, sum(case when t.debit_credit = " + (int)AbDebitCredit.Credit + " then t.amount else 0 end) as credit_amount " +
-                "  from et_transaction_master t where t.enterprise_id = @0 and t.company_id = @1 and ifnull(t.cancel_flag, 0) = 0 " +
+                "  from et_transaction_master t where t.enterprise_id = @0 and t.company_id = @1" + NotCancelled("t") +
                 "  and date(t.vdate) between date(@2) and date(@3) and t.party_id is not null group by t.party_id) x " +
                 " inner join mst_party p on p.id = x.party_id where p.master_type = " + (int)AbMenuMaster.Vendor + " order by x.credit_amount desc"));
 

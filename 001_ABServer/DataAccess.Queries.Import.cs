@@ -48,7 +48,7 @@ namespace ABServer
                 " (select x.tally_id from log_tally_import x where x.company_id = t.company_id and x.vid = t.gl_id limit 1) as ledger_tally_id, " +
                 " t.party_id, p.name as party_name, t.debit_credit, t.amount, t.currency_code, t.conv_rate, t.cur_amount, t.remark, t.cheque_no, t.ref_doc_no, t.ref_doc_date " +
                 " from et_transaction_master t left outer join mst_ledger g on g.id = t.gl_id left outer join mst_party p on p.id = t.party_id " +
-                " where t.enterprise_id = @0 and t.company_id = @1 and date(t.vdate) between date(@2) and date(@3) and ifnull(t.cancel_flag, 0) = 0 " +
+                " where t.enterprise_id = @0 and t.company_id = @1 and date(t.vdate) between date(@2) and date(@3)" + NotCancelled("t") +
                 " order by t.vdate, t.vno, t.vid, t.debit_credit"));
         }
 

@@ -19,7 +19,7 @@ namespace ABServer
         static string PartyBalance(string party_column)
         {
             return " ifnull((select sum(case when tm.debit_credit = " + (int)AbDebitCredit.Debit + " then tm.amount else -tm.amount end) from et_transaction_master tm " +
-                " where tm.company_id = P.company_id and (tm.party_id = " + party_column + " or tm.sub_party_id = " + party_column + ") and ifnull(tm.cancel_flag, 0) = 0), 0) ";
+                " where tm.company_id = P.company_id and (tm.party_id = " + party_column + " or tm.sub_party_id = " + party_column + ")" + NotCancelled("tm") + "), 0) ";
         }
 
         /// <summary>The address columns of a party (P) with its state (BS, SS) and city (BC, SC) names.</summary>
@@ -94,7 +94,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetPartyBalance, new Query(
                 "select ifnull(sum(case when tm.debit_credit = " + (int)AbDebitCredit.Debit + " then tm.amount else -tm.amount end), 0) * (case when @5 = 0 then 1 else -1 end) as balance " +
                 " from et_transaction_master tm where tm.enterprise_id = @0 and tm.company_id = @1 @2 and tm.vdate <= @3 and (tm.vid is null or tm.vid <> ifnull(@4, '')) " +
-                " and not exists (select 1 from et_transaction_master c where c.company_id = tm.company_id and c.vid = tm.vid and c.cancel_flag = 1)"));
+                NotCancelled("tm")));
 
             // Edit list of customers or vendors (@2: the menu, @3: the caller's condition on mst_party).
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_CustomerVendor, new Query(

@@ -25,7 +25,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetLedgerInfoWithBalance, new Query(
                 "select L.*, G.nature_type, ifnull((select sum(case when t.debit_credit = " + (int)AbDebitCredit.Debit + " then t.amount else -t.amount end) " +
                 " from et_transaction_master t where t.company_id = @1 and (t.gl_id = L.id or t.sl_id = L.id) and date(t.vdate) <= date(@3) " +
-                " and ifnull(t.vid, '') <> ifnull(@4, '') and ifnull(t.cancel_flag, 0) = 0), 0) as balance " +
+                " and ifnull(t.vid, '') <> ifnull(@4, '')" + NotCancelled("t") + "), 0) as balance " +
                 " from mst_ledger L left outer join mst_ledger_group G on G.id = L.under_ledger_group_id " +
                 " where L.enterprise_id = @0 and L.company_id in (@company_ids) and L.id = @2"));
             // One row per ledger a sub ledger (@1, @2) sits under.

@@ -43,6 +43,16 @@ namespace ABServer
             return " and " + t + ".approval_status = " + (int)AbApprovalStatus.Approved + " ";
         }
 
+        /// <summary>
+        /// The rows of alias t but those of a cancelled document: a cancel keeps the document's rows
+        /// at cancel_flag 0 and adds its reversal at 1 (in et_transaction_master, or the table
+        /// given), so a figure of the rows at 0 alone still counts the document.
+        /// </summary>
+        internal static string NotCancelled(string t, string table = "et_transaction_master")
+        {
+            return " and not exists (select 1 from " + table + " c where c.company_id = " + t + ".company_id and c.vid = " + t + ".vid and c.cancel_flag = 1) ";
+        }
+
         /// <summary>The rows of alias t from the from date (@2) to the end of the to date (@3).</summary>
         static string InPeriod(string t)
         {
@@ -729,7 +739,7 @@ namespace ABServer
                 "select T.id as detail_id, T.vid as voucher_id, T.vtype, T.vtype as ZoomType, T.vno, T.vdate, T.branch_id, LOC.name as location_name, T.deductee_party_id as party_id, " +
                 " P.name as party_name, P.code as party_code, P.pan, T.section_id as tds_section_id, T.rate as tds_rate, T.gross_amount, T.tds_amount, T.tds_gl_id, GL.name as tds_ledger_name " +
                 " from et_tds T left outer join mst_party P on P.id = T.deductee_party_id left outer join mst_location LOC on LOC.id = T.branch_id left outer join mst_ledger GL on GL.id = T.tds_gl_id " +
-                " where T.enterprise_id = @0 and T.company_id = @1 and " + InPeriod("T") + " and ifnull(T.cancel_flag, 0) = 0 @4 order by T.vdate, T.vno"));
+                " where T.enterprise_id = @0 and T.company_id = @1 and " + InPeriod("T") + NotCancelled("T") + " @4 order by T.vdate, T.vno"));
 
             // GSTR-2 sections: taxed purchases from registered (gst set) and other suppliers,
             // imports, their notes, nil rated/exempt/non-GST by inter/intra-state, reverse charge,
@@ -833,7 +843,7 @@ namespace ABServer
                 "select TM.vdate as TransactionDate, GL.code as AccountID, GL.name as AccountName, ifnull(TM.remark, '') as TransactionDescription, ifnull(P.name, '') as Name, " +
                 " TM.id as TransactionID, TM.vno as SourceDocumentID, cast('' as char(100)) as SourceType, TM.vtype, " + DebitOf("TM") + " as Debit, " + CreditOf("TM") + " as Credit " +
                 " from et_transaction_master TM left outer join mst_ledger GL on GL.id = TM.gl_id left outer join mst_party P on P.id = TM.party_id " +
-                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + " and ifnull(TM.cancel_flag, 0) = 0 order by TM.vdate, TM.vno"));
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and " + InPeriod("TM") + NotCancelled("TM") + " order by TM.vdate, TM.vno"));
 
             // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate), the
             // returns' and notes' amounts negative: the sorting (UpdateGSTR1) turns each kind to

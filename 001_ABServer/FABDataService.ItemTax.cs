@@ -826,7 +826,7 @@ namespace ABServer
             if (!AbValidateData.IsValidGUID(project_id) || !AbValidateData.IsValidGUID(ledger_group_id)) return 0;
             string error;
             DataRow dr = FirstRow(GetMiscParam(apiData, "select ifnull(sum(case when tm.debit_credit = " + AbDebitCredit.Debit.GetHashCode() + " then tm.amount else -tm.amount end), 0) as cost "
-                + " from et_transaction_master tm inner join mst_ledger l on l.id = tm.gl_id where tm.company_id = @1 and tm.project_id = @2 and ifnull(tm.cancel_flag, 0) = 0 "
+                + " from et_transaction_master tm inner join mst_ledger l on l.id = tm.gl_id where tm.company_id = @1 and tm.project_id = @2" + DataAccess.NotCancelled("tm")
                 + " and l.under_ledger_group_id in (" + GetRecursiveLedgerGroupIDs(apiData, ledger_group_id) + ")",
                 DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, project_id)));
             return dr == null ? 0 : ABConvert.ToDouble(dr["cost"]);

@@ -34,12 +34,14 @@ namespace ABServer
             }
             string table = FABUtilityService.GetTableName(vtype);
             string error;
+            Func<string, bool> holds = t => !ABConvert.IsEmptyDataSet(GetMiscParam(apiData, "select id from " + t + " where company_id = @1 and id = @2",
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid)));
             // A document saved under a menu GetTableName does not name (a sales invoice saved as
-            // SalesInvoice) is found by its id in the document tables.
-            if (string.IsNullOrWhiteSpace(table))
+            // SalesInvoice), or names with another table (a party's payment saved as Payment, the
+            // type of the cash/bank vouchers), is found by its id in the document tables.
+            if (string.IsNullOrWhiteSpace(table) || !holds(table))
             {
-                table = DataAccess.DocumentHeaderTables.FirstOrDefault(t => !ABConvert.IsEmptyDataSet(GetMiscParam(apiData, "select id from " + t + " where company_id = @1 and id = @2",
-                    DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid))));
+                table = DataAccess.DocumentHeaderTables.FirstOrDefault(holds) ?? table;
             }
             if (string.IsNullOrWhiteSpace(table))
             {

@@ -306,7 +306,7 @@ namespace ABServer
             string error;
             foreach (AbIPartyPaymentDetail d in bills.Where(b => AbValidateData.IsValidGUID(b.bill_id)))
             {
-                DataSet ds = GetMiscParam(apiData, "select ifnull(sum(case when debit_credit = 0 then amount else -amount end), 0) as balance from et_bill_outstanding where company_id = @1 and party_id = @2 and bill_id = @3 and vid <> @4 and ifnull(cancel_flag, 0) = 0",
+                DataSet ds = GetMiscParam(apiData, "select ifnull(sum(case when debit_credit = 0 then amount else -amount end), 0) as balance from et_bill_outstanding where company_id = @1 and party_id = @2 and bill_id = @3 and vid <> @4" + DataAccess.NotCancelled("et_bill_outstanding", "et_bill_outstanding"),
                     DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, info.party.id),
                     new QueryParamML(ParamTypeML.Guid, d.bill_id), new QueryParamML(ParamTypeML.Guid, info.id));
                 if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);

@@ -867,13 +867,29 @@ namespace ABServer
         }
 
         /// <summary>
-        /// The print data as a layout reads it: a line number within each document, the menu name of
-        /// the document, image addresses of the items; a barcode print has a row for each label.
+        /// The print data as a layout reads it: a payment or receipt from the table that keeps it, a
+        /// line number within each document, the menu name of the document, image addresses of the
+        /// items; a barcode print has a row for each label.
         /// </summary>
         internal static void ModifyDataset_PrintDocument(APIExtendedData apiData, DataSet ds, ABPrintMenuMaster vtype, ABPrintType print_type, DataAccess.GetQuerySubType iQuery, string voucher_id)
         {
             if (ds == null || ds.Tables.Count == 0) return;
             DataTable dt = ds.Tables[0];
+            // Payments and receipts are saved as Payment and Receipt both by the cash/bank voucher
+            // (tr_cash_bank) and by the party's payment (tr_payment): one the query of its print
+            // does not find is printed from the other table.
+            if (dt.Rows.Count == 0 && (iQuery == DataAccess.GetQuerySubType.PrintDocument_CashBank || iQuery == DataAccess.GetQuerySubType.PrintDocument_PaymentReceipt))
+            {
+                string error;
+                DataSet other = DataAccess.GetData(apiData, DatabaseType.Transaction, iQuery == DataAccess.GetQuerySubType.PrintDocument_CashBank ? DataAccess.GetQuerySubType.PrintDocument_PaymentReceipt
+                    : DataAccess.GetQuerySubType.PrintDocument_CashBank, out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, voucher_id));
+                if (!ABConvert.IsEmptyDataSet(other))
+                {
+                    ds.Tables.Clear();
+                    ds.Tables.Add(dt = other.Tables[0].Copy());
+                }
+            }
             if (!dt.Columns.Contains("sr_no")) dt.Columns.Add("sr_no", typeof(int));
             string key = dt.Columns.Contains("vid") ? "vid" : (dt.Columns.Contains("id") ? "id" : null);
             Dictionary<string, int> counter = new Dictionary<string, int>();

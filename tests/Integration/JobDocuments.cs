@@ -142,6 +142,20 @@ namespace Tests.Integration
             };
         }
 
+        /// <summary>A cash/bank voucher (Payment, Receipt) of today from the default location, the amount debited to one ledger and credited to the other (by name); its id.</summary>
+        public static string CashBankVoucher(CompanyFixture company, string vtype, string debit, string credit, double amount)
+        {
+            string id = Guid.NewGuid().ToString();
+            Func<string, int, JObject> line = (ledger, side) => new JObject { ["id"] = Guid.NewGuid().ToString(),
+                ["ledger"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "'") }, ["debit_credit"] = side, ["amount_fc"] = amount, ["amount_lc"] = amount };
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=" + vtype + "&is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["conversion_rate"] = 1, ["currency_code"] = "INR", ["ledger_detail"] = new JArray(line(debit, 0), line(credit, 1)),
+            });
+            return id;
+        }
+
         /// <summary>A document printed as a PDF in its default format through GetDocumentPrint; the PDF's text.</summary>
         public static string Printed(CompanyFixture company, string vtype, string voucher_id)
         {

@@ -12,8 +12,9 @@ namespace Tests.Server
     /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
     /// charges and interest, a marketplace settlement settling its orders' bills; (issue 56) a cheque number on the
     /// reconciliation's book row, a customer's balance for a new document; (issue 63) the profit and loss by month,
-    /// location and project, the balance sheet's print, the group trial balance; (issue 64) a cancelled invoice in the
-    /// customer's balance, journal, payment and receipt vouchers in their forms' edit lists.
+    /// location and project, the balance sheet's print, the group trial balance; (issue 64) a cancelled invoice and payment
+    /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
+    /// in their forms' edit lists.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -33,19 +34,7 @@ namespace Tests.Server
         [Fact]
         public void Part_payment_of_an_opening_bill_shown_and_saved_again_stays_a_payment()
         {
-            string vendor = JobDocuments.Party(company, "Vendor", "Vendor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), payment = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + vendor + "&voucher_type=Vendor", new JArray(new JObject
-            {
-                ["bill_id"] = Guid.NewGuid().ToString(), ["bill_no"] = "OB-9", ["bill_date"] = "2026-03-20", ["debit_credit"] = 1, ["outstanding_fc"] = 2000.0, ["outstanding_lc"] = 2000.0,
-                ["conversion_rate"] = 1, ["currency"] = "INR", ["location"] = new JObject { ["id"] = Location }, ["party"] = new JObject { ["id"] = vendor },
-            }));
-            JArray bills = JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?party_id=" + vendor + "&location_id=" + Location));
-            bills[0]["adjust_now"] = 1000.0;
-            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Payment&is_new_mode=true", new JObject
-            {
-                ["id"] = payment, ["vdate"] = today, ["party"] = new JObject { ["id"] = vendor }, ["cash_bank"] = new JObject { ["id"] = Ledger("Cash") },
-                ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = 1000.0, ["payment_detail"] = bills,
-            });
+            string vendor = VendorOwedABill(), payment = PayBill(vendor, 1000.0);
 
             JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_PartyBillPaymentReceipt?vtype=Payment&id=" + payment));
             JToken line = shown["payment_detail"].Single();
@@ -327,15 +316,36 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Cancelled_invoice_is_no_longer_owed_in_the_customer_s_balance()
+        public void Cancelled_invoice_and_payment_are_no_longer_counted_in_the_balances_a_user_reads()
         {
-            string customer = JobDocuments.Party(company, "Customer", "Buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            string customer = JobDocuments.Party(company, "Customer", "Buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), cash = Ledger("Cash"), payment = Guid.NewGuid().ToString();
+            // The customer's balance for a new invoice and in its short list, the sales ledger's as it is picked, what the bank has passed of cash.
+            Func<string> balances = () => Balance(customer) + " " + (double)JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=ACTypeCustomer&new_id=" + customer +
+                "&master_type=Customer")).Single()["balance"] + " " + (double)JObject.Parse(company.CallOk("ABDataService", "GetLedgerInfo?ledger_id=" + Ledger("Sales") +
+                "&location_id=&voucher_id=&voucher_date=" + today))["balance"] + " " + (string)company.Call("ABDataService", "GetBankClearedBalance?bank_gl_id=" + cash + "&to_date=" + today + "&vid=")["IDValue"];
+            string before = balances();
             JObject invoice = JobDocuments.Document(company, customer, Location, 4, 800, today);
             invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = Ledger("Sales") };
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
             Assert.Equal(3200.0, Balance(customer));
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", Voucher(payment, Line(Ledger("Rent"), 0, 300), Line(cash, 1, 300)));
+            company.CallOk("ABDataService", "SaveBankReconciliation", new JArray(new JObject
+            {
+                ["vid"] = payment, ["gl_id"] = cash, ["amount"] = 300.0, ["debit_credit"] = 1, ["clearing_date"] = "/Date(" + (long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds + ")/",
+                ["cheque_no"] = "", ["contra_glid"] = "", ["contra_party_id"] = "",
+            }));
             company.CallOk("ABDataService", "CancelDocument?voucher_type=Sales&voucher_id=" + invoice["id"] + "&voucher_no=&remark=wrong");
-            Assert.Equal(0.0, Balance(customer));
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=Payment&voucher_id=" + payment + "&voucher_no=&remark=wrong");
+            Assert.Equal(before, balances());
+        }
+
+        [Fact]
+        public void Cancelled_party_payment_gives_its_bill_back_to_be_paid_in_full()
+        {
+            string vendor = VendorOwedABill();
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=Payment&voucher_id=" + PayBill(vendor, 1000.0) + "&voucher_no=&remark=wrong");
+            PayBill(vendor, 2000.0);
+            Assert.Null(company.CallOk("ABDataService", "GetBillOutstanding?party_id=" + vendor + "&location_id=" + Location)); // no bill left open
         }
 
         [Fact]
@@ -351,6 +361,32 @@ namespace Tests.Server
             })).Single(r => (string)r["id"] == id)["vtype"];
             Assert.Equal(new[] { (int)ABGeneral.AbMenuMaster.ACC_JOURNAL, (int)ABGeneral.AbMenuMaster.Payment, (int)ABGeneral.AbMenuMaster.Receipt }, new[] {
                 listed(ABGeneral.AbMenuMaster.FormJVJournalVoucher, journal), listed(ABGeneral.AbMenuMaster.FormPaymentVoucher, payment), listed(ABGeneral.AbMenuMaster.FormReceiptsVoucher, receipt) });
+        }
+
+        /// <summary>A new vendor owed the opening bill OB-9 of 2000; its id.</summary>
+        private string VendorOwedABill()
+        {
+            string vendor = JobDocuments.Party(company, "Vendor", "Vendor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + vendor + "&voucher_type=Vendor", new JArray(new JObject
+            {
+                ["bill_id"] = Guid.NewGuid().ToString(), ["bill_no"] = "OB-9", ["bill_date"] = "2026-03-20", ["debit_credit"] = 1, ["outstanding_fc"] = 2000.0, ["outstanding_lc"] = 2000.0,
+                ["conversion_rate"] = 1, ["currency"] = "INR", ["location"] = new JObject { ["id"] = Location }, ["party"] = new JObject { ["id"] = vendor },
+            }));
+            return vendor;
+        }
+
+        /// <summary>A payment of today in cash to the vendor of the amount given against its first open bill; its id.</summary>
+        private string PayBill(string vendor, double amount)
+        {
+            string payment = Guid.NewGuid().ToString();
+            JArray bills = JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?party_id=" + vendor + "&location_id=" + Location));
+            bills[0]["adjust_now"] = amount;
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = payment, ["vdate"] = today, ["party"] = new JObject { ["id"] = vendor }, ["cash_bank"] = new JObject { ["id"] = Ledger("Cash") },
+                ["location"] = new JObject { ["id"] = Location }, ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = amount, ["payment_detail"] = bills,
+            });
+            return payment;
         }
 
         /// <summary>What the customer owes today, as GetPartyInfo gives it for a new sales invoice.</summary>

@@ -37,14 +37,7 @@ namespace Tests.Server
             Assert.Contains("Vendor " + gstin.Substring(2, 5), pdf);
 
             string cash = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), rent = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Rent'");
-            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), payment = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
-            {
-                ["id"] = payment, ["vdate"] = today, ["location"] = new JObject { ["id"] = location }, ["conversion_rate"] = 1, ["currency_code"] = "INR",
-                ["ledger_detail"] = new JArray(
-                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = rent }, ["debit_credit"] = 0, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 },
-                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = cash }, ["debit_credit"] = 1, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 }),
-            });
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), payment = JobDocuments.CashBankVoucher(company, "Payment", "Rent", "Cash", 75);
             Assert.Contains(payment, JobDocuments.MainData(JobDocuments.Printed(company, "PAYMENT", payment)));
 
             var journal = new AbIJournalVoucher { id = Guid.NewGuid().ToString(), vdate = today, };

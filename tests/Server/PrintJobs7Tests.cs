@@ -12,7 +12,8 @@ namespace Tests.Server
     /// <summary>
     /// Prints of documents kept under their own types, through the host: a sales invoice saved as Sales printed and
     /// mailed with its PDF, a journal made while reconciling the bank (JournalVoucher) and a party's receipt against
-    /// bills (Receipt, kept in tr_payment) printed in their built-in formats.
+    /// bills (Receipt, kept in tr_payment) printed in their built-in formats; a party's payment and a receipt voucher printed
+    /// under the types they are saved as.
     /// </summary>
     [Collection("Company")]
     public class PrintJobs7Tests
@@ -103,6 +104,21 @@ namespace Tests.Server
             Assert.Contains("00000000-0000-4000-8000-000000000069", pdf);
             Assert.Contains(receipt, JobDocuments.MainData(pdf));
             Assert.Contains("Payer " + gstin.Substring(2, 5), pdf);
+        }
+
+        [Fact]
+        public void A_party_payment_and_a_receipt_voucher_print_under_the_types_they_are_saved_as()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), payment = Guid.NewGuid().ToString(), receipt = JobDocuments.CashBankVoucher(company, "Receipt", "Cash", "Rent", 450);
+            // Payment and Receipt are the types of the cash/bank vouchers (tr_cash_bank) and of a party's payments (tr_payment) alike.
+            company.CallOk("ABDataService", "SaveUpdate_PartyBillPaymentReceipt?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = payment, ["vdate"] = today, ["party"] = new JObject { ["id"] = JobDocuments.Party(company, "Vendor", "Payee " + payment.Substring(0, 6), "", "27") },
+                ["cash_bank"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'") }, ["location"] = new JObject { ["id"] = Location },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = 700.0, ["payment_detail"] = new JArray(),
+            });
+            Assert.Contains(payment, JobDocuments.MainData(JobDocuments.Printed(company, "PAYMENT", payment)));
+            Assert.Contains(receipt, JobDocuments.MainData(JobDocuments.Printed(company, "RECEIPT_VOUCHER", receipt)));
         }
     }
 }
