@@ -395,11 +395,12 @@ namespace ABServer
         /// </summary>
         /// <summary>
         /// Links of documents of the type p: a sales invoice is saved as Sales or SalesInvoice, a
-        /// purchase invoice as Purchase or PurchaseInvoice, and what either took of a parent counts for both.
+        /// purchase invoice as Purchase or PurchaseInvoice, and what either took of a parent counts for both
+        /// (and the edit list of either type lists both: alias is the documents' table there).
         /// </summary>
-        internal static string LinkVtype(string p)
+        internal static string LinkVtype(string p, string alias = "l")
         {
-            return "l.vtype in (" + p + ", case " + p + " when " + (int)AbMenuMaster.Sales + " then " + (int)AbMenuMaster.SalesInvoice + " when " + (int)AbMenuMaster.SalesInvoice +
+            return alias + ".vtype in (" + p + ", case " + p + " when " + (int)AbMenuMaster.Sales + " then " + (int)AbMenuMaster.SalesInvoice + " when " + (int)AbMenuMaster.SalesInvoice +
                 " then " + (int)AbMenuMaster.Sales + " when " + (int)AbMenuMaster.Purchase + " then " + (int)AbMenuMaster.PurchaseInvoice + " when " + (int)AbMenuMaster.PurchaseInvoice +
                 " then " + (int)AbMenuMaster.Purchase + " else " + p + " end)";
         }
@@ -994,7 +995,8 @@ namespace ABServer
             #endregion
 
             #region Edit lists and short lists of documents
-            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Invoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true, ", i.ref_no, i.ref_date, i.currency_code, i.cur_bill_amount")));
+            m_ListGetSubQuery.Add(GetQuerySubType.EditList_Invoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true, ", i.ref_no, i.ref_date, i.currency_code, i.cur_bill_amount")
+                .Replace("i.vtype = @2", LinkVtype("@2", "i"))));
             m_ListGetSubQuery.Add(GetQuerySubType.EditList_POSInvoice, new Query(EditListText("tr_invoice", "i", "i.bill_amount", true,
                 ", i.counter_id, (select x.counter_no from mst_pos_counter x where x.id = i.counter_id) as counter_name, i.pos_party_id, " +
                 " (select x.name from mst_pos_customer x where x.id = i.pos_party_id) as pos_party_name", true).Replace(" order by", " and (@7 = " + (int)AbDocumentStatus.unknown +

@@ -586,7 +586,9 @@ namespace ABServer
 
                 if (invoice != null)
                 {
-                    // The party takes the balance of the other lines: items, taxes, deductions.
+                    // The party takes the balance of the other lines: items, taxes, deductions; a bill paid at once through its
+                    // cash/bank ledger (a cash sale) is paid there, as a POS bill's tenders are, and opens no bill of the party.
+                    bool paid = invoice.cash_bank_gl != null && AbValidateData.IsValidGUID(invoice.cash_bank_gl.id);
                     double balance = lstPosting.Sum(p => p.debit_credit == AbDebitCredit.Debit ? p.amount : -p.amount);
                     if (Math.Round(balance, 3) != 0)
                     {
@@ -594,8 +596,8 @@ namespace ABServer
                         AbIFinancialPosting partyPosting = new AbIFinancialPosting();
                         double rate = invoice.conversion_rate == 0 ? 1 : invoice.conversion_rate;
                         partyPosting.SetAmount(-balance / rate, rate, AbDebitCredit.Debit, invoice.currency_code);
-                        partyPosting.gl.SetValue(party_gl);
-                        partyPosting.party_id = invoice.party.id;
+                        partyPosting.gl.SetValue(paid ? invoice.cash_bank_gl : party_gl);
+                        partyPosting.party_id = paid ? "" : invoice.party.id;
                         if (pos != null) partyPosting.pos_party_id = pos.pos_party == null ? "" : pos.pos_party.id;
                         partyPosting.ref_doc_no = invoice.ref_no;
                         partyPosting.ref_doc_date = invoice.ref_date;

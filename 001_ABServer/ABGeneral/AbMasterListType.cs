@@ -119,7 +119,7 @@ namespace ABGeneral
         CRMUsers = 118,
         CRM_BUSINESS_CONTACTS = 119,
         CRM_CONTACTS = 120,
-        CashBank = 121,
+        CashBank = LedgerCashBank, // the cash and bank ledgers a document is paid through (an imported cash sale's cash_bank_gl)
         ChildCompany = 122,
         Company_ChildCompany = ChildCompany, // ShortList_ChildCompany asks by this name, the short list answers ChildCompany
         Company_SelectionList = 124,
@@ -295,7 +295,7 @@ namespace ABGeneral
         ProjectRevenueCategory = 309,
         ProjectStage = 310,
         ProjectStageCategory = 311,
-        Projects = 312,
+        Projects = WorkProject, // the project of an imported line (FABImportService.5.cs)
         ProspectCategory = 313,
         ProspectCustomer = 314,
         ProspectStage = 315,

@@ -925,7 +925,7 @@ namespace ABGeneral
         PrinterGroups = 2242,
         ProjectRevenueCategory = 2243,
         Projects = 2244,
-        UNIT_TYPE = 2246,
+        UNIT_TYPE = Unit, // the units registration seeds, its "Default" the default master that the unit save, the import and the look-ups read as Unit
         WorkActivity = 2247,
         null_tender_type_master = 2248,
         null_work_site_master = 2249,

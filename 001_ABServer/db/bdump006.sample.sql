@@ -1,10 +1,10 @@
 -- The sample grocery store that CreateGroceryStore copies into a company (ABDataService.10.cs reads it from the
 -- database BDump006, enterprise 51c6b80a-..., company 17c84956-...): item groups, brands, units and items, with the
--- master types the server saves them under (2246 unit, 2169 item group, 2165 brand, 2178 item).
+-- master types the server saves them under (2200 unit, 2169 item group, 2165 brand, 2178 item).
 SET @e = '51c6b80a-2256-4f11-aab7-d08f83bd0978', @c = '17c84956-ae4f-434e-a02a-0a8a677e0550';
 INSERT INTO mst_item_unit (id, master_type, enterprise_id, company_id, name, code, code_no, uqc, decimal_digit) VALUES
-  ('7a1c0001-0000-4000-8000-000000000001', 2246, @e, @c, 'NOS', '1', 1, 'NOS', 0),
-  ('7a1c0001-0000-4000-8000-000000000002', 2246, @e, @c, 'KGS', '2', 2, 'KGS', 3);
+  ('7a1c0001-0000-4000-8000-000000000001', 2200, @e, @c, 'NOS', '1', 1, 'NOS', 0),
+  ('7a1c0001-0000-4000-8000-000000000002', 2200, @e, @c, 'KGS', '2', 2, 'KGS', 3);
 INSERT INTO mst_item_group (id, master_type, enterprise_id, company_id, name, code, code_no, parent_id, description, print_name) VALUES
   ('7a1c0002-0000-4000-8000-000000000001', 2169, @e, @c, 'Grocery', '1', 1, NULL, 'Staples and packed food', 'Grocery'),
   ('7a1c0002-0000-4000-8000-000000000002', 2169, @e, @c, 'Pulses', '2', 2, '7a1c0002-0000-4000-8000-000000000001', 'Dals and beans', 'Pulses'),

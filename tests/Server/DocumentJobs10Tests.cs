@@ -13,7 +13,8 @@ namespace Tests.Server
     /// and the trial balance; the party bills of a cheque return and of a sales journal; transfer and inter-branch
     /// fund vouchers shown back; an input credit reversal shown, edited and deleted by its id. Purchases: a
     /// purchase invoice taking part of an order; an order whose bill was cancelled billed again; a bill's TDS posted.
-    /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56).
+    /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
+    /// in the sales form's edit list.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -159,11 +160,7 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_GSTITCReverse?is_new_mode=false", shown);
             Assert.Equal("1 " + id + " CGST Input 1 20|Rent 0 20", company.Scalar("select count(*) from tr_gst_itc_reverse where company_id = @c and remarks = '" + tag + "'") + " " + (string)shown["id"] + " "
                 + company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) order by l.name separator '|') from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + id + "'"));
-            JArray listed = JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject
-            {
-                ["master_type"] = (int)AbMenuMaster.FormGSTITCReverse, ["branch_id"] = Location, ["from_date"] = today, ["to_date"] = today, ["master_id"] = "", ["document_status"] = 0,
-            }));
-            Assert.Equal(20.0, (double)listed.Single(r => (string)r["id"] == id)["amount"]);
+            Assert.Equal(20.0, (double)Listed(AbMenuMaster.FormGSTITCReverse).Single(r => (string)r["id"] == id)["amount"]);
 
             company.CallOk("ABDataService", "Delete_Document?master_type=" + AbMenuMaster.VOU_ITC_REVERSAL + "&id=" + id + "&remark=");
             Assert.Equal("0", company.Scalar("select (select count(*) from tr_gst_itc_reverse where id = '" + id + "') + (select count(*) from et_transaction_master where vid = '" + id + "')"));
@@ -215,6 +212,23 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=CreditNote&is_new_mode=true", note);
             Assert.Equal("12 0 0|108 0 0", (double)info["igst_tax_rate"] + " " + (double)info["cgst_tax_rate"] + " " + (double)info["sgst_tax_rate"] + "|"
                 + company.Scalar("select concat(round(igst_tax_amount), ' ', round(cgst_tax_amount), ' ', round(sgst_tax_amount)) from tr_invoice_detail where vid = '" + note["id"] + "'"));
+        }
+
+        [Fact]
+        public void Invoice_saved_as_a_sales_invoice_is_listed_by_the_sales_form()
+        {
+            JObject invoice = Document(Party("Customer"), Line(Item("Tailoring", 0), 1, 650));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", invoice);
+            Assert.Equal((int)AbMenuMaster.SalesInvoice, (int)Listed(AbMenuMaster.FormInvoiceSales).Single(r => (string)r["id"] == (string)invoice["id"])["vtype"]);
+        }
+
+        /// <summary>The documents of today at the default location in a form's edit list (List_Document).</summary>
+        private JArray Listed(AbMenuMaster form)
+        {
+            return JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject
+            {
+                ["master_type"] = (int)form, ["branch_id"] = Location, ["from_date"] = today, ["to_date"] = today, ["master_id"] = "", ["document_status"] = 0,
+            }));
         }
 
         /// <summary>A purchase order of qty of a new item at 40 from a new vendor, saved.</summary>

@@ -9,7 +9,8 @@ using Xunit;
 
 namespace Tests.Server
 {
-    /// <summary>Import formats and saved column mappings, imported parties' cities and the other import-side jobs (a company's queries traced), through the running host.</summary>
+    /// <summary>Import formats and saved column mappings, imported parties' cities and the other import-side jobs (a company's queries traced), through the running host;
+    /// an imported line's unit, salesman, project and TDS section where it names none, an imported cash sale.</summary>
     [Collection("Company")]
     public class ImportJobs10Tests
     {
@@ -205,6 +206,40 @@ namespace Tests.Server
             Assert.Equal("Purchase Invoice Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=PurchaseInvoice&format=&from_date=&to_date=", new JValue(new JArray(row).ToString()))["Message"]);
             // A registered company's default tax code is an id of no tax code: a line naming none takes its item's.
             Assert.Equal("2000.000000 18.000000 360.000000", company.Scalar("select concat_ws(' ', taxable, tax_rate, tax_amount) from tr_invoice_detail where item_id = '" + item + "'"));
+        }
+
+        /// <summary>The answer of a sales invoice import of the row given.</summary>
+        private string ImportedSale(JObject row) => (string)company.Call("ABImportService", "Import_Transaction?vtype=SalesInvoice&format=&from_date=&to_date=", new JValue(new JArray(row).ToString()))["Message"];
+
+        [Fact]
+        public void A_line_imported_without_a_unit_takes_the_default_unit()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag);
+            Assert.Equal("Sales Invoice Import Result: Success 1", ImportedSale(Line(tag, "480")));
+            // Registration's units and their "Default" are the unit list the import reads.
+            Assert.Equal("Default", company.Scalar("select u.name from tr_invoice_detail d join mst_item_unit u on u.id = d.unit_id where d.item_id = '" + item + "'"));
+        }
+
+        [Fact]
+        public void A_line_imported_without_a_salesman_project_or_TDS_section_has_none()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag);
+            Assert.Equal("Sales Invoice Import Result: Success 1", ImportedSale(Line(tag, "530")));
+            Assert.Equal("0 0 0 0", company.Scalar("select concat_ws(' ', count(i.salesman_id), count(i.tds_section_id), count(d.salesman_id), (select count(x.project_id) from tr_document_extin_detail x " +
+                " where x.vid = i.id)) from tr_invoice i join tr_invoice_detail d on d.vid = i.id where d.item_id = '" + item + "'"));
+        }
+
+        [Fact]
+        public void A_cash_sale_imported_is_paid_into_its_cash_ledger()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag);
+            JObject row = Line(tag, "640");
+            row["cctype"] = "Cash"; row["cash_bank_gl"] = "Cash"; row["bill_amount"] = "640";
+            Assert.Equal("Sales Invoice Import Result: Success 1", ImportedSale(row));
+            // No bill is left owed by the customer.
+            Assert.Equal("Cash 0 640|Sales 1 640 0", company.Scalar("select concat(group_concat(concat_ws(' ', l.name, t.debit_credit, round(t.amount)) order by t.debit_credit separator '|'), ' ', " +
+                " (select count(*) from et_bill_outstanding b where b.vid = t.vid)) from et_transaction_master t join mst_ledger l on l.id = t.gl_id " +
+                " where t.vid = (select vid from tr_invoice_detail where item_id = '" + item + "')"));
         }
 
         [Fact]
