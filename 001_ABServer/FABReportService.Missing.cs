@@ -79,7 +79,7 @@ namespace ABServer
         /// <summary>
         /// Data of a custom report (con_custom_report, as SaveCustomReport keeps it): its select,
         /// where, group by, having and order by clauses run on the company's database, the report
-        /// controls it names (@PeriodFrom, {...} blocks) resolved by ModifyCustomQuery, each other
+        /// controls it names (@PeriodFrom, {...} blocks, under any name of the control) resolved by ModifyCustomQuery, each other
         /// filter it names (@name, the report's filter list) taking the value chosen in the filter
         /// of that name (quoted, a list for several), @enterprise_id and @company_id the caller's.
         /// </summary>
@@ -92,7 +92,11 @@ namespace ABServer
             }
             Func<string, string> quoted = v => string.Join(", ", ABConvert.ToString(v).Split(',').Select(x => x.Trim().Trim('\'')).Where(x => x != "")
                 .Select(x => "'" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(x) + "'").DefaultIfEmpty("''"));
-            string sql = ModifyCustomQuery(apiData, info.select_clause + " where 1=1 " + info.where_clause + " " + info.group_by_clause + " " + info.having_clause + " " + info.order_by_clause, filter_data);
+            string sql = info.select_clause + " where 1=1 " + info.where_clause + " " + info.group_by_clause + " " + info.having_clause + " " + info.order_by_clause;
+            // A control of two names (ITEM_GROUP, ModuleItemGroupLookup) is looked for by ModifyCustomQuery under the one the enum prints.
+            foreach (string name in Enum.GetNames(typeof(AbReportControlType)))
+                sql = System.Text.RegularExpressions.Regex.Replace(sql, "@" + name + @"(?![A-Za-z0-9_])", "@" + Enum.Parse(typeof(AbReportControlType), name));
+            sql = ModifyCustomQuery(apiData, sql, filter_data);
             foreach (AbIReportFilterItem f in (info.filter_list ?? new List<AbIReportFilterItem>()).Where(f => f != null && !string.IsNullOrWhiteSpace(f.name)).OrderByDescending(f => f.name.Length))
             {
                 FieldInfo fi = typeof(AbIReportFilter).GetField(f.name);

@@ -1540,7 +1540,7 @@ namespace ABGeneral
         eMenu_State_Master = STATE,
         kSalesInvoiceMenuTypeConstant = SalesInvoice,
         mst_item = Item,
-        mst_item_master = Item,
+        mst_item_master = ItemMasterAttribute, // the item master's own attributes (AddAttributeFilter), apart from the document's (mst_item)
         null_project_revenue_category_master = ProjectRevenueCategory,
         null_work_activity_master = WorkActivity,
         purchase_bill = PurchaseBill,

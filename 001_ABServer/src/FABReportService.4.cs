@@ -55,10 +55,10 @@ namespace ABServer
                         {
                         
                             // Enum.Parse throws when item.name matches no AbReportControlType
-                            // member, and it is case-sensitive. The catch below then fails the
+                            // member (case aside: period_from is PERIOD_FROM). The catch below then fails the
                             // whole request, so one bad filter row blocks every control of the
                             // report.
-                            AbReportControlType report_control_type = (AbReportControlType)ABConvert.ToInt32(Enum.Parse(typeof(AbReportControlType), item.name));
+                            AbReportControlType report_control_type = (AbReportControlType)ABConvert.ToInt32(Enum.Parse(typeof(AbReportControlType), item.name, true));
 
                             switch (report_control_type)
                             {

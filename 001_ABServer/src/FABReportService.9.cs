@@ -231,7 +231,8 @@ namespace ABServer
 				return string.Empty;
 			}
 			string[] array = query.Split(new char[1] { '{' });
-			Array values = Enum.GetValues(typeof(AbReportControlType));
+			// Longer names first, so that @ITEM_GROUP is not taken for @ITEM.
+			Array values = Enum.GetValues(typeof(AbReportControlType)).Cast<AbReportControlType>().OrderByDescending(v => v.ToString().Length).ToArray();
 			for (int i = 1; i < array.Length; i++)
 			{
 				string text = array[i].Split(new char[1] { '}' })[0];

@@ -134,6 +134,7 @@ namespace Tests.Server
             filter["period_from"]["value"] = Day.ToString("yyyy-MM-dd"); filter["period_to"]["value"] = Day.ToString("yyyy-MM-dd");
             JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.CustomReport, filter));
             Assert.Equal(11200.0, (double)rows.Single(x => (string)x["party_name"] == s.Party)["amount"]);
+            Assert.Equal(new[] { "period_from", "period_to" }, Offered((int)AbMenuMaster.CustomReport).OrderBy(n => n));
         }
 
         /// <summary>The filters GetReportFilter answers applicable for a report.</summary>
@@ -152,7 +153,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_custom_report_of_PeriodFrom_to_PeriodTo_runs_for_the_period_chosen_and_offers_it_as_its_filter()
+        public void A_custom_report_runs_for_the_period_and_item_group_chosen_under_any_name_of_their_controls_and_offers_them()
         {
             Sales s = SaveSales();
             string buyer = company.Scalar("select party_id from tr_invoice where id = '" + s.B2B + "'"), item = company.Scalar("select id from mst_item where company_id = @c and name = '" + s.Item + "'");
@@ -162,16 +163,40 @@ namespace Tests.Server
             company.CallOk("ABReportService", "SaveCustomReport", new JObject
             {
                 ["report_type"] = slot, ["name"] = "Bills of a buyer", ["select_clause"] = "select i.vdate, i.bill_amount from tr_invoice i",
-                ["where_clause"] = " and i.company_id = @company_id and i.party_id = '" + buyer + "' and i.vdate >= @PeriodFrom and i.vdate <= @PeriodTo",
+                ["where_clause"] = " and i.company_id = @company_id and i.party_id = '" + buyer + "' and i.vdate >= @PERIOD_FROM and i.vdate <= @PERIOD_TO" +
+                    " {and i.id in (select d.vid from tr_invoice_detail d inner join mst_item x on x.id = d.item_id where x.group_id in (@ITEM_GROUP))}",
                 ["group_by_clause"] = "", ["having_clause"] = "", ["order_by_clause"] = "order by i.vdate", ["primary_table_alias"] = "i",
-                ["filter_list"] = new JArray(new JObject { ["name"] = "PeriodFrom", ["caption"] = "From", ["applicable"] = true, ["sequence"] = 1 },
-                    new JObject { ["name"] = "PeriodTo", ["caption"] = "To", ["applicable"] = true, ["sequence"] = 2 }),
+                ["filter_list"] = new JArray(new[] { "PERIOD_FROM", "PERIOD_TO", "ITEM_GROUP", "ModuleProjectLookup" }.Select((n, k) => new JObject { ["name"] = n, ["caption"] = n, ["applicable"] = true, ["sequence"] = k + 1 })),
             });
             JObject filter = JObject.FromObject(new AbIReportFilter());
             filter["period_from"]["value"] = Day.ToString("yyyy-MM-dd"); filter["period_to"]["value"] = Day.AddDays(1).ToString("yyyy-MM-dd");
+            filter["item_group"]["value"] = company.Scalar("select group_id from mst_item where id = '" + item + "'");
             JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + slot, filter));
             Assert.Equal(new[] { 11200.0, 5600.0 }, rows.Select(r => (double)r["bill_amount"]));
-            Assert.Equal(new[] { "period_from", "period_to" }, Offered(slot).OrderBy(n => n));
+            filter["item_group"]["value"] = Guid.NewGuid().ToString();
+            Assert.Empty(JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + slot, filter)));
+            Assert.Equal(new[] { "item_group", "period_from", "period_to", "project" }, Offered(slot).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void A_report_of_items_keeps_the_items_of_the_type_and_the_item_attribute_chosen()
+        {
+            Sales s = SaveSales();
+            string fan = Guid.NewGuid().ToString(), white = Guid.NewGuid().ToString(), vdate = Day.ToString("yyyy-MM-dd");
+            company.CallOk("ABDataService", "SaveUpdate_ItemMasterAttribute?is_new_mode=true", new JObject { ["id"] = white, ["name"] = "White " + white.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = fan, ["name"] = "Fan " + fan.Substring(0, 6), ["type"] = (int)AbItemType.Trading, ["attribute1_id"] = white,
+                ["gst_classification_id"] = company.Scalar("select gst_classification_id from mst_item where company_id = @c and name = '" + s.Item + "'"), ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            JobDocuments.Invoice(company, "PurchaseInvoice", vdate, JobDocuments.Party(company, "Vendor", "Supplier " + fan, s.Supplier, s.Supplier.Substring(0, 2)), s.Supplier, AbSalesGSTType.B2B, fan, 5, 1000, "Purchase");
+            JobDocuments.Invoice(company, "SalesInvoice", vdate, company.Scalar("select party_id from tr_invoice where id = '" + s.B2B + "'"), s.Buyer, AbSalesGSTType.B2B, fan, 1, 1500, "Sales");
+            foreach (int report in new[] { (int)AbMenuMaster.RPT_SALES_BY_ITEM, (int)AbMenuMaster.STOCK_DETAILS })
+                foreach (string[] chosen in new[] { new[] { "item_type", ((int)AbItemType.Trading).ToString() }, new[] { "item_master_attribute1", white } })
+                {
+                    JObject filter = JObject.FromObject(new AbIReportFilter());
+                    filter["period_from"]["value"] = vdate; filter["period_to"]["value"] = vdate; filter[chosen[0]]["value"] = chosen[1];
+                    string[] items = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + report, filter)).Select(r => (string)r["item_name"]).ToArray();
+                    Assert.Contains("Fan " + fan.Substring(0, 6), items);
+                    Assert.DoesNotContain(s.Item, items);
+                }
         }
 
         [Fact]
