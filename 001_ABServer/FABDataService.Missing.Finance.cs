@@ -161,7 +161,7 @@ namespace ABServer
             if (VType == AbMenuMaster.Customer) sources.Add(ABAttributeMasterType.Customer);
             else if (VType == AbMenuMaster.Vendor) sources.Add(ABAttributeMasterType.Vender);
             else if (VType == AbMenuMaster.Employee) sources.Add(ABAttributeMasterType.Employee);
-            else if (VType == AbMenuMaster.LocationAttribute) sources.AddRange(new[] { ABAttributeMasterType.Location, ABAttributeMasterType.MASTER_BRANCH });
+            else if (VType == AbMenuMaster.LocationAttribute) sources.Add(ABAttributeMasterType.Location);
             else if (VType == AbMenuMaster.WorkProject) sources.Add(ABAttributeMasterType.WorkProject);
             else if (VType == AbMenuMaster.WorkActivity) sources.Add(ABAttributeMasterType.WorkActivity);
             return sources;

@@ -260,8 +260,7 @@ namespace ABServer
                 case ABAttributeMasterType.Customer: sql = "select id, name, code from mst_party where company_id = @1 and master_type = " + AbMenuMaster.Customer.GetHashCode(); break;
                 case ABAttributeMasterType.Vender: sql = "select id, name, code from mst_party where company_id = @1 and master_type = " + AbMenuMaster.Vendor.GetHashCode(); break;
                 case ABAttributeMasterType.Employee: sql = "select id, name, code from mst_employee where company_id = @1"; break;
-                case ABAttributeMasterType.Location:
-                case ABAttributeMasterType.MASTER_BRANCH: sql = "select id, name, code from mst_location where company_id = @1"; break;
+                case ABAttributeMasterType.Location: sql = "select id, name, code from mst_location where company_id = @1"; break;
                 case ABAttributeMasterType.WorkProject: sql = "select id, name, code from mst_work_project where company_id = @1"; break;
                 case ABAttributeMasterType.WorkActivity: sql = "select id, name, code from mst_work_activity where company_id = @1"; break;
                 case ABAttributeMasterType.ReceiptFromInvoice: sql = "select id, vno as name, vno as code from tr_order where company_id = @1 and vtype = " + AbMenuMaster.CustomerPO.GetHashCode(); break;

@@ -30,13 +30,13 @@ namespace Tests.Server
             return Guid.NewGuid().ToString();
         }
 
-        /// <summary>An employee imported with a salary structure from 1 Nov 2026; its id from the employee short list.</summary>
-        private string ImportEmployee(string code)
+        /// <summary>An employee imported with a salary structure from 1 Nov 2026 (posted at a branch when one is named); its id from the employee short list.</summary>
+        private string ImportEmployee(string code, string branch = "")
         {
             string rows = new JArray(new JObject
             {
                 ["name"] = "Employee " + code, ["code"] = code, ["joining_date"] = "01/11/2026", ["current_phone"] = "98" + code.PadLeft(8, '0'),
-                ["sal_ctc"] = "30000", ["sal_in_hand"] = "27000", ["sal_misc1"] = "20000", ["sal_misc2"] = "10000",
+                ["sal_ctc"] = "30000", ["sal_in_hand"] = "27000", ["sal_misc1"] = "20000", ["sal_misc2"] = "10000", ["branch"] = branch,
             }).ToString(Newtonsoft.Json.Formatting.None);
             JObject answer = company.Call("ABImportService", "Import_Master?master_type=EmployeeMaster&format=", new JValue(rows));
             Assert.True((int)answer["ReturnCode"] == (int)APIReturnCode.Success && (string)answer["IDValue"] == "1", answer.ToString());
@@ -401,18 +401,64 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Account_closed_for_a_high_price_is_counted_under_price_by_the_lead_analysis_and_given_to_the_closed_accounts_SMS()
+        {
+            string manager = NewId(), phone = "95" + DateTime.Now.ToString("HHmmssff"), today = DateTime.Today.ToString("yyyy-MM-dd");
+            // Closure reason 4 is what the conversion analysis reads as PriceHigh.
+            company.Scalar("insert into support.partner_onboarding (id, updated_at, company_name) values ('" + manager + "', now(), 'Desai " + manager + "'); insert into support.ab_accounts "
+                + "(updated_at, first_name, phone_no, status, closure_reason, closure_date, accounts_manager_id) values (now(), 'Mohan', '" + phone + "', 3, 4, now(), '" + manager + "')");
+            JToken counted = JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_LeadAnalysis, from_date = today, to_date = today,
+                misc_num_1 = (int)AbLeadAnalysisGroupOn.Manager })).Single(r => (string)r["name"] == "Desai " + manager);
+            Assert.Equal(new[] { 1.0, 1.0, 0.0 }, new[] { (double)counted["dead"], (double)counted["Price"], (double)counted["Test"] });
+            Assert.Contains(JArray.Parse(company.CallOk("ABUtilityService", "GetDataForAutoSMS?status=Closed&days=0")), a => (string)a["phone_no"] == phone);
+        }
+
+        [Fact]
         public void Employees_are_the_values_of_a_ledger_attribute_linked_to_them_under_the_name_payroll_posting_reads()
         {
             string code = "LA" + DateTime.Now.ToString("HHmmss"), emp = ImportEmployee(code);
+            LinkLedgerAttribute("Staff", ABAttributeMasterType.MASTER_EMPLOYEE);
+            Assert.Equal("Employee " + code, (string)JObject.Parse(company.CallOk("ABDataService", "Display_LedgerAttribute?id=" + emp))["name"]);
+        }
+
+        /// <summary>The second ledger attribute named and linked to a master in the finance setup, after the first as MasterJobs7Tests names it.</summary>
+        private void LinkLedgerAttribute(string caption, ABAttributeMasterType master)
+        {
             JObject finance = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyFinanceSetup?company_id=" + company.CompanyId));
-            // The first attribute as MasterJobs7Tests names it, the second linked to the employees.
-            foreach (var field in new[] { Tuple.Create(0, "Zone", ABAttributeMasterType.None), Tuple.Create(1, "Staff", ABAttributeMasterType.MASTER_EMPLOYEE) })
+            foreach (var field in new[] { Tuple.Create(0, "Zone", ABAttributeMasterType.None), Tuple.Create(1, caption, master) })
             {
                 JToken f = finance["ledger_document_attribute"][field.Item1];
                 f["caption"] = field.Item2; f["is_applicable"] = true; f["allow_blank"] = true; f["field_master_type"] = (int)field.Item3;
             }
             company.CallOk("ABConfigurationService", "Update_CompanyFinanceSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, finance);
-            Assert.Equal("Employee " + code, (string)JObject.Parse(company.CallOk("ABDataService", "Display_LedgerAttribute?id=" + emp))["name"]);
+        }
+
+        [Fact]
+        public void Salary_posting_puts_the_employee_s_branch_on_its_lines_under_a_ledger_attribute_linked_to_the_locations()
+        {
+            string branch = company.Scalar("select id from mst_location where company_id = @c and is_default = 1"), location = company.Scalar("select name from mst_location where id = '" + branch + "'"),
+                emp = ImportEmployee("BR" + DateTime.Now.ToString("HHmmss"), location);
+            LinkLedgerAttribute("Branch", ABAttributeMasterType.Location);
+            // The two ledgers of the posting track the attribute while this month is posted (the other postings of the class merge their lines).
+            Action<bool> tracked = on =>
+            {
+                foreach (string name in new[] { "Salary", "Salary Payable" })
+                {
+                    JObject ledger = JObject.Parse(company.CallOk("ABDataService", "Display_Ledger?id=" + company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "'")));
+                    ledger["attribute_applicable"][1] = on;
+                    company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=false", ledger);
+                }
+            };
+            tracked(true);
+            company.CallOk("ABDataService", "SaveUpdate_PayrollProcess?for_month=6&for_year=2027", new JArray(new JObject { ["emp_id"] = emp, ["paid_days"] = 30, ["misc1"] = 20000, ["net_payable"] = 20000 }));
+            company.CallOk("ABDataService", "SalaryPost", new JObject
+            {
+                ["month"] = 6, ["year"] = 2027, ["vdate"] = "2027-06-30", ["location"] = new JObject { ["id"] = branch },
+            });
+            string posted = company.Scalar("select group_concat(l.name, ' ', a.name order by l.name separator ', ') from tr_journal j inner join et_transaction_master t on t.vid = j.id " +
+                " inner join mst_ledger l on l.id = t.gl_id left outer join mst_ledger_attributes a on a.id = t.attribute2_id where j.company_id = @c and j.prefix = 'AutoSalary2027-06'");
+            tracked(false);
+            Assert.Equal("Salary " + location + ", Salary Payable " + location, posted);
         }
 
         [Fact]
