@@ -109,9 +109,10 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.String, ledger.loan_info.pan, 20),
                 new QueryParamML(ParamTypeML.Decimal, ledger.loan_info.roi),
                 new QueryParamML(ParamTypeML.Int, ledger.loan_info.calculation.GetHashCode()),
-                new QueryParamML(ParamTypeML.Int, ledger.loan_info.compounding_on.GetHashCode()) };
+                new QueryParamML(ParamTypeML.Int, ledger.loan_info.compounding_on.GetHashCode()),
+                new QueryParamML(ParamTypeML.String, ledger.lanreria_mdb_id, 50) };
 
-            string columns = "id, updated_at, enterprise_id, company_id, name, code, code_prefix, code_no, master_type, under_ledger_group_id, is_subledger, under_ledger_id, classification, bank_acct_no, rtgs_no, acc_dep_gl_id, inactive, tds_applicable, check_budget, tds_section_id, project_attribute_tracking, attribute1_applicable, attribute2_applicable, attribute3_applicable, attribute4_applicable, attribute5_applicable, cash_bank_type, main_parent_code, approval_status, is_loan_account, loan_address, loan_pan, loan_roi, loan_calculation, loan_compounding_on";
+            string columns = "id, updated_at, enterprise_id, company_id, name, code, code_prefix, code_no, master_type, under_ledger_group_id, is_subledger, under_ledger_id, classification, bank_acct_no, rtgs_no, acc_dep_gl_id, inactive, tds_applicable, check_budget, tds_section_id, project_attribute_tracking, attribute1_applicable, attribute2_applicable, attribute3_applicable, attribute4_applicable, attribute5_applicable, cash_bank_type, main_parent_code, approval_status, is_loan_account, loan_address, loan_pan, loan_roi, loan_calculation, loan_compounding_on, lanreria_mdb_id";
             string[] names = columns.Split(',').Select(c => c.Trim()).ToArray();
             string statement;
             if (exists)

@@ -191,7 +191,8 @@ namespace ABServer
                 Tuple.Create("gst_effective_from", new QueryParamML(ParamTypeML.Date, info.gst_effective_from)),
                 Tuple.Create("customer_on_watch", new QueryParamML(ParamTypeML.Bool, info.customer_on_watch)),
                 Tuple.Create("tds_section_id", new QueryParamML(ParamTypeML.Guid, info.tds_section_id)),
-                Tuple.Create("id_name", new QueryParamML(ParamTypeML.String, info.id_name, 100)) }
+                Tuple.Create("id_name", new QueryParamML(ParamTypeML.String, info.id_name, 100)),
+                Tuple.Create("lanreria_mdb_id", new QueryParamML(ParamTypeML.String, info.lanreria_mdb_id, 50)) }
                 .Where(t => HasColumn(apiData, "mst_party", t.Item1)).ToList();
             if (extra.Count > 0)
             {

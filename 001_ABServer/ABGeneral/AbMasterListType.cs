@@ -12,7 +12,7 @@ namespace ABGeneral
         CountryState = 3,
         Item = 4,
         Customer = 5,
-        MST_LEDGER = 6,
+        MST_LEDGER = Ledger, // the ledgers by name the LANRERIA ledger and party imports look up (FABImportService.4.cs)
         Unit = 7,
         Vendor = 8,
         AccountManager = 9,
@@ -193,7 +193,7 @@ namespace ABGeneral
         ITEM_MASTER_ATTRIBUTE_4 = 195,
         ITEM_MASTER_ATTRIBUTE_5 = 196,
         ITEM_SUB_ITEM = 197,
-        ITEM_TAX_CLASSIFICATION = 198,
+        ITEM_TAX_CLASSIFICATION = TaxCode, // the LANRERIA item import's VAT tax code (vat_tax_id, a tax code as every reader takes it)
         Initiative = 199,
         Inventory_Brand = 200,
         Inventory_Category = 201,

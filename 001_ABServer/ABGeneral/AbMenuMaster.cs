@@ -861,7 +861,7 @@ namespace ABGeneral
         DOCUMENT_CATEGORY = 2176,
         Fixed_Asset_Item = 2177,
         Item = 2178,
-        LANRERIA_SALES_LEDGER_MASTER = 2179,
+        LANRERIA_SALES_LEDGER_MASTER = IMPORT_LANRERIA, // the import type ImportFromLANRERIA's ledger and party imports keep the old id under (FABImportService.4.cs)
         User = 2180,
         UserCreation = 2181,
         AbLedger = 2182,

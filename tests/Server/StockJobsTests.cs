@@ -11,7 +11,8 @@ namespace Tests.Server
     /// balance table beside them, and the balance operations and stock summary that read them;
     /// stock taken back when a document is cancelled, edited or deleted; a POS sale and a
     /// production by bill of materials; a barcode opening entered again (also where warehouses are
-    /// not managed) and an item opening brought from LANRERIA entered again.
+    /// not managed) and an item opening brought from LANRERIA entered again; the items, ledgers,
+    /// parties and journals brought from LANRERIA.
     /// </summary>
     [Collection("Company")]
     public class StockJobsTests
@@ -144,16 +145,66 @@ namespace Tests.Server
         public void An_item_opening_brought_from_LANRERIA_entered_again_replaces_the_earlier_one()
         {
             string old_id = "M" + Guid.NewGuid().ToString().Substring(0, 8);
-            Func<string, JObject, string> bring = (master_type, row) => company.CallOk("ABImportService", "ImportFromLANRERIA?master_type=" + master_type + "&import_type=IMPORT_LANRERIA",
-                new JValue(new JArray(row).ToString()));
-            bring("ITEM_MASTER_IMPORT_LANRERIA", new JObject { ["ItemID"] = old_id, ["ItemDescription"] = "Syrup " + old_id, ["SubGroupName"] = "", ["ItemCode"] = old_id, ["GSTClassification"] = "",
-                ["TarrifHeading"] = "", ["PackApplicable"] = "0", ["ItemStockUnits"] = "NOS", ["ItemConversionFactorStockVsPack"] = "1", ["ItemType"] = "0", ["batch_applicable"] = "0" });
+            Bring("ITEM_MASTER_IMPORT_LANRERIA", LanreriaItem(old_id, ""));
             foreach (string qty in new[] { "5", "8" })
             {
-                bring("TRANSACTION_STOCK_OPENING", new JObject { ["ItemID"] = old_id, ["SQty"] = qty, ["PQty"] = qty, ["ItemStockUnits"] = "NOS", ["ItemConversionFactorStockVsPack"] = "1",
+                Bring("TRANSACTION_STOCK_OPENING", new JObject { ["ItemID"] = old_id, ["SQty"] = qty, ["PQty"] = qty, ["ItemStockUnits"] = "NOS", ["ItemConversionFactorStockVsPack"] = "1",
                     ["MediSRate"] = "20", ["Description"] = "B1", ["ExpDate"] = "", ["MfgDate"] = "" });
             }
             Assert.Equal(8, Balance(company.Scalar("select id from mst_item where company_id = @c and lanreria_mdb_id = '" + old_id + "'")));
+        }
+
+        [Fact]
+        public void An_item_brought_from_LANRERIA_takes_the_tax_code_its_class_names_and_none_for_no_class()
+        {
+            string old_id = Guid.NewGuid().ToString().Substring(0, 8), tax = company.Scalar("select name from mst_tax_code where company_id = @c and rate = 18 limit 1");
+            Bring("ITEM_MASTER_IMPORT_LANRERIA", LanreriaItem("T" + old_id, tax), LanreriaItem("N" + old_id, ""));
+            Assert.Equal(tax + "|", company.Scalar("select concat(ifnull(max(t.name), ''), '|', ifnull(max(n.gst_classification_id), ''), ifnull(max(n.vat_tax_id), '')) from mst_item i " +
+                " left join mst_tax_code t on t.id = i.vat_tax_id join mst_item n on n.lanreria_mdb_id = 'N" + old_id + "' where i.lanreria_mdb_id = 'T" + old_id + "'"));
+        }
+
+        [Fact]
+        public void A_journal_brought_from_LANRERIA_is_posted_on_the_ledger_and_party_brought_before_it()
+        {
+            string old_id = Guid.NewGuid().ToString().Substring(0, 8);
+            Bring("LEDGER_MASTER_IMPORT_LANRERIA", LanreriaLedger(old_id, ""));
+            Bring("PARTY_MASTER_IMPORT_LANRERIA", new JObject { ["PartyID"] = "P" + old_id, ["PartyName"] = "Tenant " + old_id, ["LedgerName"] = "", ["Address1"] = "", ["Address2"] = "",
+                ["Address3"] = "", ["Pan"] = "", ["CreditLimit"] = "0", ["SubPartyName"] = "", ["SubPartyID"] = "" });
+            var rent = new JObject { ["TransactionID"] = old_id, ["VoucherType"] = "JV", ["Prefix"] = "", ["VoucherNo"] = "1", ["Suffix"] = "", ["VoucherDate"] = today, ["Amount"] = "500",
+                ["ChequeNo"] = "", ["DebitCredit"] = "0", ["AccountsLedgerID"] = "L" + old_id, ["AccountsCVID"] = "", ["Narration"] = "rent " + old_id, ["CashBankID"] = "0" };
+            var tenant = (JObject)rent.DeepClone();
+            tenant["DebitCredit"] = "1"; tenant["AccountsLedgerID"] = "DefaultAccountsReceivable"; tenant["AccountsCVID"] = "P" + old_id;
+            Bring("JOURNAL_VOUCHER", rent, tenant);
+            Assert.Equal("0 Rent " + old_id + "|1 Tenant " + old_id, company.Scalar("select group_concat(t.debit_credit, ' ', ifnull(p.name, l.name) order by t.debit_credit separator '|') " +
+                " from et_transaction_master t join mst_ledger l on l.id = t.gl_id left join mst_party p on p.id = t.party_id where t.company_id = @c and t.remark = 'rent " + old_id + "'"));
+        }
+
+        [Fact]
+        public void A_sub_ledger_brought_from_LANRERIA_is_saved_under_its_ledger()
+        {
+            string old_id = Guid.NewGuid().ToString().Substring(0, 8);
+            Bring("LEDGER_MASTER_IMPORT_LANRERIA", LanreriaLedger(old_id, "Ravi " + old_id));
+            Assert.Equal("Rent " + old_id, company.Scalar("select p.name from mst_ledger l join mst_ledger p on p.id = l.under_ledger_id where l.company_id = @c and l.name = 'Ravi " + old_id + "'"));
+        }
+
+        /// <summary>Rows brought from LANRERIA through ImportFromLANRERIA, which must succeed.</summary>
+        private void Bring(string master_type, params JObject[] rows)
+        {
+            company.CallOk("ABImportService", "ImportFromLANRERIA?master_type=" + master_type + "&import_type=IMPORT_LANRERIA", new JValue(new JArray(rows).ToString()));
+        }
+
+        /// <summary>A LANRERIA item row of the old id (its name "Syrup " and the id) and GST classification given.</summary>
+        private static JObject LanreriaItem(string old_id, string gst_classification)
+        {
+            return new JObject { ["ItemID"] = old_id, ["ItemDescription"] = "Syrup " + old_id, ["SubGroupName"] = "", ["ItemCode"] = old_id, ["GSTClassification"] = gst_classification,
+                ["TarrifHeading"] = "", ["PackApplicable"] = "0", ["ItemStockUnits"] = "NOS", ["ItemConversionFactorStockVsPack"] = "1", ["ItemType"] = "0", ["batch_applicable"] = "0" };
+        }
+
+        /// <summary>A LANRERIA ledger row "Rent " of the old id "L" and the id (under the group "Default"), with the sub ledger named if any.</summary>
+        private JObject LanreriaLedger(string old_id, string sub_ledger)
+        {
+            ImportJobs10Tests.DefaultLedgerGroup(company);
+            return new JObject { ["LedgerID"] = "L" + old_id, ["LedgerName"] = "Rent " + old_id, ["AccountsType"] = "2", ["SubLedgerName"] = sub_ledger, ["SubLedgerID"] = "S" + old_id };
         }
 
         /// <summary>The item's stock in the location and warehouse (GetItemBalanceForList).</summary>
