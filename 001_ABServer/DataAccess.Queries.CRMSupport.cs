@@ -147,7 +147,7 @@ namespace ABServer
             const string SupportLog = "select l.updated_at, l.crm_user_id, (select x.name from support.crm_user x where x.id = l.crm_user_id) as crm_user_name, l.from_manager_id, " +
                 " (select x.name from support.crm_user x where x.id = l.from_manager_id) as from_manager_name, l.to_manager_id, (select x.name from support.crm_user x where x.id = l.to_manager_id) as to_manager_name, " +
                 " l.accounts_code, (select a.company_name from support.ab_accounts a where a.code = l.accounts_code) as company_name, l.company_code, l.for_days, l.remark " +
-                " from support.log_support_misc l where l.updated_at between @0 and @1 ";
+                " from support.log_support_misc l where date(l.updated_at) between @0 and @1 ";
             m_ListGetSubQuery.Add(GetQuerySubType.GetChangeAccountManagerLog, new Query(SupportLog + " and ifnull(l.to_manager_id, '') <> '' order by l.updated_at desc"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetIncreaseSubscriptionLog, new Query(SupportLog + " and ifnull(l.for_days, 0) <> 0 order by l.updated_at desc"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetTransferSubscriptionLog, new Query(SupportLog +
@@ -205,7 +205,7 @@ namespace ABServer
                 " from support.partner_onboarding p inner join support.ab_accounts acc on acc.partner_id = p.id inner join support.support_ticket s on s.enterprise_id = acc.enterprise_id " +
                 " where s.updated_at between @0 and @1 group by p.id, p.partner_code, p.company_name order by p.company_name"));
             const string TechQuery = "select t.id, t.updated_at, t.partner_id, t.partner_code, (select x.company_name from support.partner_onboarding x where x.id = t.partner_id) as partner_name, " +
-                " t.description, t.category, t.type, t.application, t.status, t.manager_id, (select x.name from support.crm_user x where x.id = t.manager_id) as manager_name ";
+                " t.description, t.category, t.type, t.application, t.status, t.for_user_id as manager_id, (select x.name from support.crm_user x where x.id = t.for_user_id) as manager_name ";
             m_ListGetSubQuery.Add(GetQuerySubType.CRMRpt_PartnerTechQueryRegister, new Query(TechQuery +
                 ", (select a.remark from support.partner_techquery_task_action a where a.task_id = t.id order by a.updated_at desc limit 1) as last_remark " +
                 " from support.partner_techquery_task t where t.updated_at between @0 and @1 order by t.updated_at desc"));
@@ -213,8 +213,8 @@ namespace ABServer
                 " a.user_id, (select x.name from support.crm_user x where x.id = a.user_id) as user_name, t.id as task_id,") +
                 " from support.partner_techquery_task_action a inner join support.partner_techquery_task t on t.id = a.task_id where a.updated_at between @0 and @1 order by a.updated_at desc"));
             m_ListGetSubQuery.Add(GetQuerySubType.CRMRpt_PartnerProspectActivityReport, new Query(
-                "select c.id, c.updated_at, c.partner_id, p.partner_code, p.company_name, p.state, c.user_id, " + CrmUserName("c.user_id") + " as user_name, c.mode, c.status, c.remark " +
-                " from support.partner_communication c inner join support.partner_onboarding p on p.id = c.partner_id where c.updated_at between @0 and @1 @2 order by c.updated_at desc"));
+                "select c.id, c.updated_at, c.partner_id, p.partner_code, p.company_name, p.state, c.user_id, " + CrmUserName("c.user_id") + " as user_name, c.mode, c.status, c.description as remark " +
+                " from support.partner_communication c inner join support.partner_onboarding p on p.id = c.partner_id where date(c.updated_at) between @0 and @1 @2 order by c.updated_at desc"));
             // Partners waiting for an approval (@0 the conditions on p).
             m_ListGetSubQuery.Add(GetQuerySubType.CRMRpt_PartnerPendingApproval, new Query(
                 "select p.id, p.updated_at, p.partner_code, p.company_name, p.first_name, p.last_name, p.email, p.phone_no, p.state, p.city, p.category, " +

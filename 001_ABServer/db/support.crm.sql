@@ -51,11 +51,12 @@ CREATE TABLE support_ticket_action (
   type int NOT NULL DEFAULT 0, duration int NOT NULL DEFAULT 0, target_datetime datetime NULL, KEY ix_support_ticket_action_ticket (ticket_id, updated_at)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Technical queries raised by partners, the actions on them, and communications with partners.
+-- Technical queries raised by partners (by_user_id: who raised it, for_user_id: to whom it is assigned), the actions on them,
+-- and communications with partners.
 CREATE TABLE partner_techquery_task (
   id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, partner_id char(36) NULL, partner_code varchar(10) NULL, description text NULL,
   category int NOT NULL DEFAULT 0, type int NOT NULL DEFAULT 0, application int NOT NULL DEFAULT 0, status int NOT NULL DEFAULT 0,
-  manager_id char(36) NULL, KEY ix_partner_techquery_task_partner (partner_id)
+  by_user_id char(36) NULL, for_user_id char(36) NULL, KEY ix_partner_techquery_task_partner (partner_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE partner_techquery_task_action (
@@ -64,8 +65,8 @@ CREATE TABLE partner_techquery_task_action (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE partner_communication (
-  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, partner_id char(36) NULL, user_id char(36) NULL, mode int NOT NULL DEFAULT 0,
-  status int NOT NULL DEFAULT 0, remark varchar(500) NULL, KEY ix_partner_communication_partner (partner_id)
+  id char(36) NOT NULL PRIMARY KEY, updated_at datetime NULL, partner_id char(36) NULL, partner_code varchar(10) NULL, user_id char(36) NULL,
+  mode int NOT NULL DEFAULT 0, status int NOT NULL DEFAULT 0, description varchar(500) NULL, KEY ix_partner_communication_partner (partner_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- A partner's account: commission and payments (debit_credit 1 credit to the partner).

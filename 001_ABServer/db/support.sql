@@ -106,7 +106,9 @@ CREATE TABLE feedback (
   rating int NOT NULL DEFAULT 0,
   rating_web int NOT NULL DEFAULT 0,
   rating_mobile int NOT NULL DEFAULT 0,
-  remark varchar(1000) NULL,
+  feedback varchar(1000) NULL,
+  crm_user_id char(36) NULL,
+  feedback_from int NOT NULL DEFAULT 0,
   KEY ix_feedback_enterprise (enterprise_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -13,7 +13,8 @@ namespace Tests.Server
     /// HR payroll and CRM jobs through the running host, on the company of the "Company" collection:
     /// an employee made by the employee master import, a month's attendance feeding the payroll, a month's payroll worked out and posted,
     /// a skill set saved, short listed, shown and deleted, an expense claim listed and one without lines refused, a sales target allocated by month, a CRM task saved, shown and deleted, an account in the conversion analysis,
-    /// a trial registered through a partner with its scheduled call, a dead account discontinued, employees as a ledger attribute's values, a department numbered.
+    /// a trial registered through a partner with its scheduled call, a dead account discontinued, employees as a ledger attribute's values, a department numbered,
+    /// the partner dashboard, technical queries, customer meetings and the account manager change log.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobsTests
@@ -411,6 +412,52 @@ namespace Tests.Server
                 misc_num_1 = (int)AbLeadAnalysisGroupOn.Manager })).Single(r => (string)r["name"] == "Desai " + manager);
             Assert.Equal(new[] { 1.0, 1.0, 0.0 }, new[] { (double)counted["dead"], (double)counted["Price"], (double)counted["Test"] });
             Assert.Contains(JArray.Parse(company.CallOk("ABUtilityService", "GetDataForAutoSMS?status=Closed&days=0")), a => (string)a["phone_no"] == phone);
+        }
+
+        private JArray CrmReport(ABCRMFilter filter) => JArray.Parse(company.CallOk("GenericService", "GetCRMReport", filter));
+
+        /// <summary>A sales manager of the team (crm_user) named after a fresh id; its id.</summary>
+        private string CrmManager(string name)
+        {
+            string manager = NewId();
+            company.Scalar("insert into support.crm_user (id, updated_at, name, user_type) values ('" + manager + "', now(), '" + name + "', " + (int)ABCRMUserType.Sales + ")");
+            return manager;
+        }
+
+        [Fact]
+        public void Partner_dashboard_lists_a_managers_partner_with_the_last_word_with_it()
+        {
+            string manager = CrmManager("Joshi"), code = "Q" + DateTime.Now.ToString("HHmmssff");
+            company.Scalar("insert into support.partner_onboarding (id, updated_at, partner_code, company_name, manager_id, category) values (uuid(), now(), '" + code + "', 'Gokhale Tax', '" + manager + "', "
+                + (int)AbPartnerCategoryMode.Alliance + "); insert into support.partner_communication (id, updated_at, partner_code, user_id, description) values (uuid(), now(), '" + code + "', '" + manager + "', 'Partner met')");
+            JToken listed = CrmReport(new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_SalesPartnerworkflow, user_type = ABCRMUserType.Sales, user_id = manager }).Single(p => (string)p["partner_code"] == code);
+            Assert.Equal(new[] { "Gokhale Tax", "Joshi", "Partner met", "Joshi" }, new[] { (string)listed["company_name"], (string)listed["manager_name"], (string)listed["last_communication_description"], (string)listed["last_communication_user"] });
+        }
+
+        [Fact]
+        public void Technical_query_not_yet_assigned_is_listed_with_who_raised_it()
+        {
+            string manager = CrmManager("Pawar"), query = "GSTR-1 upload " + NewId().Substring(0, 8);
+            company.Scalar("insert into support.partner_techquery_task (id, updated_at, partner_code, description, by_user_id) values (uuid(), now(), 'Q1', '" + query + "', '" + manager + "')");
+            Assert.Equal("Pawar", (string)CrmReport(new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_TechnicalQueryPerformance }).Single(q => (string)q["description"] == query)["by_user_name"]);
+        }
+
+        [Fact]
+        public void Meeting_with_a_customer_is_listed_with_who_met_it_what_was_said_and_the_rating()
+        {
+            string manager = CrmManager("Kulkarni"), said = "Happy with billing " + NewId().Substring(0, 8);
+            company.Scalar("insert into support.feedback (id, updated_at, enterprise_id, feedback, rating, crm_user_id) values (uuid(), now(), '" + company.LoggedIn["enterprise_id"] + "', '" + said + "', "
+                + (int)ABRating.VeryGood + ", '" + manager + "')");
+            JToken listed = CrmReport(new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_CustomerMeetingAnalysis, enterprise_id = (string)company.LoggedIn["enterprise_id"] }).Single(m => (string)m["remark"] == said);
+            Assert.Equal(new[] { "Kulkarni", "VeryGood" }, new[] { (string)listed["crm_user_name"], (string)listed["status"] });
+        }
+
+        [Fact]
+        public void Account_manager_changed_today_is_in_the_change_log_of_a_period_ending_today()
+        {
+            string manager = CrmManager("Shinde"), today = DateTime.Today.ToString("yyyy-MM-dd");
+            company.Scalar("insert into support.log_support_misc (id, updated_at, crm_user_id, to_manager_id, remark) values (uuid(), now(), '" + manager + "', '" + manager + "', 'Taken over')");
+            Assert.Contains(CrmReport(new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_ChangeAccountManagerLog, from_date = today, to_date = today }), l => (string)l["to_manager_name"] == "Shinde");
         }
 
         [Fact]
