@@ -552,11 +552,13 @@ namespace ABServer
         /// <summary>
         /// The lines of the documents of GSTR-3B (X): side O outward (sales, their returns and
         /// notes less), I inward (purchases, their returns and notes less); kind A taxed, B zero
-        /// rated, C nil rated or exempt, E non-GST (outward), NG non-GST, RCM reverse charge,
-        /// IMPG imports of goods, IMPS of services, INEL ineligible credit, NIL nil rated or
-        /// exempt, OTH the other credit, NO4A the rest (inward), the rows of 4 (A) and (D) taking
-        /// the lines their zoom lists (FABReportService.GetITCFilter, on B, det and mst_item), and
-        /// itc 'ITC' on the lines of 4 (C) likewise; inter- or intra-state by the place of supply
+        /// rated, C nil rated or exempt, E non-GST (outward, also by the sales GST type), NG non-GST
+        /// (by the tax code), RCM reverse charge (the flag, or a purchase of a reverse charge GST
+        /// type, as the posting and the grid's remarks take it), IMPG imports of goods, IMPS of
+        /// services, INEL ineligible credit, NIL nil rated or exempt, OTH the other credit, NO4A
+        /// the rest (inward), the rows of 4 (A) and (D) taking the lines their zoom lists
+        /// (FABReportService.GetITCFilter, on B, det and mst_item), and itc 'ITC' on the lines of
+        /// 4 (C) likewise and on the reverse charge's; inter- or intra-state by the place of supply
         /// (the document's, else the party's) against the state of the GSTIN filed (the
         /// location's, else the company's); @4 narrows H and LOC.
         /// </summary>
@@ -566,13 +568,15 @@ namespace ABServer
                 AbSalesGSTType.ExportWithTax, AbSalesGSTType.GST_SEZ_WithIGST, AbSalesGSTType.SEZ, AbSalesGSTType.SEZUnit }.Select(v => (int)v));
             string inward = " H.vtype in (" + PurchaseSide + ") ";
             Func<ABGstr3BITC, string> itc = c => " (1 = 1 " + FABReportService.GetITCFilter(c) + ") ";
-            string nil = " (det.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ", non_gst = " (H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " or ifnull(TX.code, '') = 'NonGST') ";
+            string nil = " (det.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ", non_gst = " ((H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " and not " + inward + ") or ifnull(TX.code, '') = 'NonGST') ";
+            string rcm = " (ifnull(H.rcm_applicable, 0) = 1 or H.gst_type in (" + string.Join(", ", new[] { AbPurchaseGSTType.RCMEXPENSES, AbPurchaseGSTType.REVERSE_CHARGE_VIA_ISD,
+                AbPurchaseGSTType.Reverse_charge_URD, AbPurchaseGSTType.Reverse_charge_registered }.Select(v => (int)v)) + ")) ";
             return " (select case when " + inward + " then 'I' else 'O' end as side, " +
-                " case when " + inward + " then case when " + non_gst + " then 'NG' when ifnull(H.rcm_applicable, 0) = 1 then 'RCM' " +
+                " case when " + inward + " then case when " + non_gst + " then 'NG' when " + rcm + " then 'RCM' " +
                 "   when " + itc(ABGstr3BITC._ImportsofGoods) + " then 'IMPG' when " + itc(ABGstr3BITC._ImportsofService) + " then 'IMPS' " +
                 "   when " + itc(ABGstr3BITC._Ineligible) + " then 'INEL' when " + nil + " then 'NIL' when " + itc(ABGstr3BITC._AllOtherITC) + " then 'OTH' else 'NO4A' end " +
                 " else case when " + non_gst + " then 'E' when H.gst_type in (" + exports + ") then 'B' when " + nil + " then 'C' else 'A' end end as kind, " +
-                " case when " + inward + " and " + itc(ABGstr3BITC._NetITCAvailable) + " then 'ITC' end as itc, " +
+                " case when " + inward + " and (" + itc(ABGstr3BITC._NetITCAvailable) + " or " + rcm + ") then 'ITC' end as itc, " +
                 " case when lpad(ifnull(POS.code_no, left(" + FABReportService.LocationGstin + ", 2)), 2, '0') = left(" + FABReportService.LocationGstin + ", 2) then 'INTRA' else 'INTER' end as supply_type, " +
                 " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, POS.name as state_name, " + FABReportService.LocationGstin + " as gstin, " +
                 " S.sign * det.taxable as taxable, S.sign * det.igst_tax_amount as igst, S.sign * det.cgst_tax_amount as cgst, S.sign * det.sgst_tax_amount as sgst, S.sign * det.cess_amount as cess " +
@@ -715,10 +719,12 @@ namespace ABServer
                 " and H.vtype in (" + PurchaseSide + ") @4 order by H.vdate, H.vno"));
             // 6.1: the tax of each head (outward less nothing paid yet) set off by the credit of
             // 4 (C): integrated credit first on integrated tax, then on central and state tax;
-            // central and state credit on their own head, then on integrated tax; the rest in cash.
+            // central and state credit on their own head, then on integrated tax; the rest in cash,
+            // as is the reverse charge of 3.1 (d) (R).
             string t = "(select " + Gstr3BSum("igst", "O", "'A', 'B'", "Li") + ", " + Gstr3BSum("cgst", "O", "'A', 'B'", "Lc") + ", " + Gstr3BSum("sgst", "O", "'A', 'B'", "Ls") + ", " +
                 Gstr3BSum("cess", "O", "'A', 'B'", "Lcs") + ", " + Gstr3BSum("igst", "I", "'ITC'", "Ci") + ", " + Gstr3BSum("cgst", "I", "'ITC'", "Cc") + ", " +
-                Gstr3BSum("sgst", "I", "'ITC'", "Cs") + ", " + Gstr3BSum("cess", "I", "'ITC'", "Ccs") + " from " + Gstr3BLines() + ") T";
+                Gstr3BSum("sgst", "I", "'ITC'", "Cs") + ", " + Gstr3BSum("cess", "I", "'ITC'", "Ccs") + ", " + Gstr3BSum("igst", "I", "'RCM'", "Ri") + ", " +
+                Gstr3BSum("cgst", "I", "'RCM'", "Rc") + ", " + Gstr3BSum("sgst", "I", "'RCM'", "Rs") + ", " + Gstr3BSum("cess", "I", "'RCM'", "Rcs") + " from " + Gstr3BLines() + ") T";
             string u1 = "(select T.*, greatest(least(T.Li, T.Ci), 0) as u_ii from " + t + ") U1";
             string u2 = "(select U1.*, greatest(least(U1.Lc, U1.Ci - U1.u_ii), 0) as u_ic from " + u1 + ") U2";
             string u3 = "(select U2.*, greatest(least(U2.Ls, U2.Ci - U2.u_ii - U2.u_ic), 0) as u_is, greatest(least(U2.Lc - U2.u_ic, U2.Cc), 0) as u_cc from " + u2 + ") U3";
@@ -728,10 +734,10 @@ namespace ABServer
                 "select '" + description + "' as Description, greatest(" + cash + ", 0) as paid_in_cash, 0 as interest, " + i + " as itc_integrated_tax, " + c + " as itc_central_tax, " +
                 st + " as itc_state_tax, 0 as late_fee, " + cs + " as itc_cess from " + u;
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR3B_3, new Query(
-                head("Integrated Tax", "U.Li - U.u_ii - U.u_ci - U.u_si", "U.u_ii", "U.u_ci", "U.u_si", "0") + " union all " +
-                head("Central Tax", "U.Lc - U.u_ic - U.u_cc", "U.u_ic", "U.u_cc", "0", "0") + " union all " +
-                head("State/UT Tax", "U.Ls - U.u_is - U.u_ss", "U.u_is", "0", "U.u_ss", "0") + " union all " +
-                head("Cess", "U.Lcs - U.u_cscs", "0", "0", "0", "U.u_cscs")));
+                head("Integrated Tax", "U.Li - U.u_ii - U.u_ci - U.u_si + U.Ri", "U.u_ii", "U.u_ci", "U.u_si", "0") + " union all " +
+                head("Central Tax", "U.Lc - U.u_ic - U.u_cc + U.Rc", "U.u_ic", "U.u_cc", "0", "0") + " union all " +
+                head("State/UT Tax", "U.Ls - U.u_is - U.u_ss + U.Rs", "U.u_is", "0", "U.u_ss", "0") + " union all " +
+                head("Cess", "U.Lcs - U.u_cscs + U.Rcs", "0", "0", "0", "U.u_cscs")));
 
             // Tax deducted at source in the period: each deduction with its voucher, deductee,
             // section and rate, what it was deducted on and how much (@4 narrows T).

@@ -205,10 +205,10 @@ namespace Tests.Integration
         }
 
         /// <summary>
-        /// A purchase of the item from a supplier in China as an import of goods (12 %), posting its tax against the import ledger the
+        /// A purchase of the item from a supplier in China as an import of goods (12 %; or of the GST type given, at the location given), posting its tax against the import ledger the
         /// finance setup names (set up here the first time, as a user does); its id.
         /// </summary>
-        private string ImportBill(string item, double qty, double rate)
+        private string ImportBill(string item, double qty, double rate, string location = null, AbPurchaseGSTType gst_type = AbPurchaseGSTType.Import_Goods)
         {
             if (company.Scalar("select count(*) from con_setup_def_ledger where company_id = @c and type = " + (int)ABDefaultLedger.GST_PAID_ON_IMPORT) == "0")
             {
@@ -222,7 +222,7 @@ namespace Tests.Integration
             string vendor = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", JobDocuments.Body(new AbIPartyMaster { id = vendor, name = "Shenzhen Works " + vendor.Substring(0, 6),
                 shipping_address_same = true, billing_address = new ABAddressInfo { address = "8 Harbour Road", country = "CN" } }));
-            return JobDocuments.Invoice(company, "PurchaseInvoice", Day(5).ToString("yyyy-MM-dd"), vendor, "", (AbSalesGSTType)(int)AbPurchaseGSTType.Import_Goods, item, qty, rate, "Purchase");
+            return JobDocuments.Invoice(company, "PurchaseInvoice", Day(5).ToString("yyyy-MM-dd"), vendor, "", (AbSalesGSTType)(int)gst_type, item, qty, rate, "Purchase", location);
         }
 
         [Fact]
@@ -258,6 +258,52 @@ namespace Tests.Integration
                 Assert.Equal(Math.Round(new[] { "IGST", "CGST", "SGST", "CESS" }.Sum(t => (double)row[t]), 2), Math.Round(lines.Sum(l => ((int)l["vtype"] == (int)AbMenuMaster.PurchaseReturn ? -1 : 1)
                     * new[] { "igst", "cgst", "sgst", "cess" }.Sum(t => (double)l[t])), 2));
             }
+        }
+
+        /// <summary>The GSTR-3B JSON of the month for the GSTIN given (its save payload, the set-off of 6.1 as JsonDataTableExtn).</summary>
+        private JObject Gstr3BJson(string gstin)
+        {
+            JObject answer = company.Call("ABReportService", "GetGSTR3BJson?gstin=" + gstin + "&from_date=" + First.ToString("yyyy-MM-dd") + "&to_date=" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd"));
+            JObject json = JObject.Parse(CompanyFixture.Ok(answer));
+            json["off"] = JObject.Parse((string)answer["JsonDataTableExtn"]);
+            return json;
+        }
+
+        [Fact]
+        public void GSTR3B_of_a_month_takes_a_purchase_of_a_reverse_charge_GST_type_into_3_1_d_and_its_credit_and_pays_its_tax_in_cash()
+        {
+            // A branch in the state with a GSTIN of its own: 10 fans bought there, 2 imported, a freight bill of 5000 under reverse charge (its GST type, not the flag), 3 fans sold.
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), gstin = OutsideServices.NewGstin("27"), branch = Guid.NewGuid().ToString(), supplier = OutsideServices.NewGstin("27");
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1")));
+            shown["id"] = branch; shown["name"] = "Pune " + tag; shown["code_config"] = new JObject { ["code"] = "" }; shown["gst_no"] = gstin; shown["is_default"] = false;
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", shown);
+            string fan = JobDocuments.TaxedItem(company, "841451", "Fan " + tag, Day(3).ToString("yyyy-MM-dd"), supplier, 1, 1000), freight = JobDocuments.TaxedItem(company, "996511", "Freight " + tag, Day(3).ToString("yyyy-MM-dd"), supplier, 1, 10);
+            JobDocuments.Invoice(company, "PurchaseInvoice", Day(3).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Fan Mart " + tag, supplier, "27"), supplier, AbSalesGSTType.B2B, fan, 10, 1000, "Purchase", branch);
+            ImportBill(fan, 2, 1000, branch);
+            string carrier = OutsideServices.NewGstin("27");
+            JobDocuments.Invoice(company, "PurchaseInvoice", Day(7).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Carrier " + tag, carrier, "27"), carrier,
+                (AbSalesGSTType)(int)AbPurchaseGSTType.Reverse_charge_registered, freight, 1, 5000, "Purchase", branch);
+            string buyer = OutsideServices.NewGstin("27");
+            JobDocuments.Invoice(company, "SalesInvoice", Day(9).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Customer", "Meera " + tag, buyer, "27"), buyer, AbSalesGSTType.B2B, fan, 3, 2500, "Sales", branch);
+            JObject json = Gstr3BJson(gstin);
+            Func<JToken, string> taxes = a => a["txval"] + " " + a["iamt"] + " " + a["camt"] + " " + a["samt"];
+            // 3.1 (a) the sale, (d) the freight; 4 (A) the import, the freight's credit and the fans'; 4 (C) all three; 6.1 the credit set off and the reverse charge in cash.
+            Assert.Equal(new[] { "7500 0 450 450", "5000 0 300 300", "0 240 0 0|0 0 0 0|0 0 300 300|0 0 0 0|0 0 600 600", "0 240 900 900",
+                "Integrated Tax 0 0 0 0|Central Tax 300 240 210 0|State/UT Tax 300 0 0 450|Cess 0 0 0 0" },
+                new[] { taxes(json["sup_details"]["osup_det"]), taxes(json["sup_details"]["isup_rev"]), string.Join("|", json["itc_elg"]["itc_avl"].Select(taxes)), taxes(json["itc_elg"]["itc_net"]),
+                    string.Join("|", json["off"]["pdcash"].Select(p => p["trans_typ"] + " " + p["cash"] + " " + p["i_pdi"] + " " + p["c_pdc"] + " " + p["s_pds"])) });
+        }
+
+        [Fact]
+        public void GSTR3B_takes_an_import_of_own_goods_as_no_non_GST_inward_supply()
+        {
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
+            Func<double[]> inward = () => Gstr3BJson(gstin)["inward_sup"]["isup_details"].SelectMany(d => new[] { (double)d["inter"], (double)d["intra"] }).ToArray();
+            double[] before = inward();
+            // A fan sent abroad comes back: a purchase of GST type 8, an import of own goods (taxed at 12 %).
+            ImportBill(JobDocuments.TaxedItem(company, "841451", "Fan " + Guid.NewGuid().ToString("N").Substring(0, 6), Day(3).ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 1, 1000),
+                1, 1000, null, AbPurchaseGSTType.IMPORTOWNGOODS);
+            Assert.Equal(before, inward());
         }
 
         [Fact]

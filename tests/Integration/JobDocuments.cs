@@ -87,13 +87,14 @@ namespace Tests.Integration
             return id;
         }
 
-        /// <summary>An invoice of one line taxed at 12 % from the default location and warehouse, booked to the ledger named; its id.</summary>
-        public static string Invoice(CompanyFixture company, string vtype, string vdate, string party, string gstin, AbSalesGSTType gst_type, string item, double qty, double rate, string ledger)
+        /// <summary>An invoice of one line taxed at 12 % from the default location (or the one given) and warehouse, booked to the ledger named; its id.</summary>
+        public static string Invoice(CompanyFixture company, string vtype, string vdate, string party, string gstin, AbSalesGSTType gst_type, string item, double qty, double rate, string ledger,
+            string location = null)
         {
             double taxable = qty * rate;
             var doc = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = vdate, party_gst_no = gstin, gst_type = (int)gst_type };
             doc.party.id = party;
-            doc.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            doc.location.id = location ?? company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
             doc.warehouse.id = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
             doc.document_billing_charges.taxable_total = taxable; doc.document_billing_charges.tax_amount_total = taxable * 0.12;
             doc.document_billing_charges.bill_value = doc.document_billing_charges.bill_amount = taxable * 1.12;
