@@ -314,6 +314,11 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.fltBrandWithImage, new Query(
                 "select b.id as ID, b.name, b.code, b.parent_id, b.inactive, '' as url, (select c.code from enterprise.ent_company c where c.id = b.company_id) as company_code " +
                 " from mst_brand b where b.enterprise_id = @0 and b.company_id in (@company_ids) @2 order by b.name"));
+            // The businesses and the brands (category) of the shared item catalogue, the choices of GetDownloadItemList.
+            m_ListGetSubQuery.Add(GetQuerySubType.fltABSupport_ItemMasterBusiness, new Query(
+                "select distinct i.business as ID, i.business as name from enterprise.mst_item i where ifnull(i.business, '') <> '' order by i.business"));
+            m_ListGetSubQuery.Add(GetQuerySubType.fltABSupport_ItemMasterBrand, new Query(
+                "select distinct i.category as ID, i.category as name from enterprise.mst_item i where ifnull(i.category, '') <> '' order by i.category"));
             #endregion
 
             #region Attributes

@@ -69,6 +69,15 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_catalogue_offers_its_businesses_and_brands_to_choose_the_items_from()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            company.Scalar("insert into enterprise.mst_item (business, name, group_name, category) values ('Pharmacy " + tag + "', 'Paracetamol', 'Tablets', 'Cipla " + tag + "'); select 1");
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=ItemMasterTypeMaster&new_id=&master_type=None")), b => (string)b["ID"] == "Pharmacy " + tag);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=ItemMasterBrandMaster&new_id=&master_type=None")), b => (string)b["ID"] == "Cipla " + tag);
+        }
+
+        [Fact]
         public void All_records_of_a_company_table_are_those_of_the_company()
         {
             JArray rows = JArray.Parse(company.CallOk("ABDataService", "GetAllRecordsForTable?table_name=mst_ledger&db_type=Online"));
