@@ -94,7 +94,7 @@ namespace Tests.Server
             Assert.EndsWith(".zip", (string)backup["JsonDataTableExtn"]);
             Assert.Contains("mst_ledger.csv", zip_text);
             Assert.Contains("Hosted Mode", (string)company.Call("ABUtilityService", "BackupRequestForFentemexHosted")["Message"]);
-            JArray files = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanyBackupScript?company_id=" + company.CompanyId + "&for_sql=true&key="));
+            JArray files = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanyBackupScript?company_id=" + company.CompanyId + "&for_sql=true&key=" + Guid.NewGuid().ToString("N").Substring(0, 8)));
             string script = files.Select(f => ((string)f).Replace('\\', '/')).Single(f => f.EndsWith("Enterprise_Data.txt"));
 
             // The item groups of the script, restored on the company after one was renamed, are back as they were.
