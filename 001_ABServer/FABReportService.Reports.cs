@@ -148,7 +148,7 @@ namespace ABServer
         /// The parameters of a report's statement: the menu's condition with the location chosen
         /// pasted into the condition slot, and for the party ledger its own order (@4 the kind of
         /// party the menu shows, @5 the condition with the parties chosen), the item filters on the
-        /// lines of a register or the stock rows; the balance sheet and
+        /// lines of a register, the stock rows or the GSTR-3B zoom; the balance sheet and
         /// profit and loss narrow their postings (@5) to the locations and projects chosen.
         /// </summary>
         internal static List<QueryParamML> GetReportParameters(APIExtendedData apiData, AbMenuMaster menu, DataAccess.GetQuerySubType query_type, List<QueryParamML> parameters, AbIReportFilter filter_data)
@@ -165,8 +165,8 @@ namespace ABServer
             }
             if (r.location_column != null) condition += AddFilter(apiData, menu, filter_data.location, " and " + r.location_column + " in ({0}) ");
             if (r.gstin) condition += AddFilter(apiData, menu, filter_data.gstin, " and " + LocationGstin + " in ({0}) ");
-            // The item filters (the item, its group, category, type and attributes; the line's attributes) on a register's lines (D) or the stock rows (ST).
-            string line = r.location_column == "ST.branch_id" ? "ST" : (new[] { DataAccess.GetQuerySubType.Rpt_InvoiceRegister, DataAccess.GetQuerySubType.Rpt_OrderRegister, DataAccess.GetQuerySubType.Rpt_PendingOrder }.Contains(query_type) ? "D" : null);
+            // The item filters (the item, its group, category, type and attributes; the line's attributes) on a register's lines (D), the stock rows (ST) or the GSTR-3B zoom's lines (det).
+            string line = r.location_column == "ST.branch_id" ? "ST" : (new[] { DataAccess.GetQuerySubType.Rpt_InvoiceRegister, DataAccess.GetQuerySubType.Rpt_OrderRegister, DataAccess.GetQuerySubType.Rpt_PendingOrder }.Contains(query_type) ? "D" : (query_type == DataAccess.GetQuerySubType.Rpt_GstReport3BITC ? "det" : null));
             string items = AddFilterItemMaster(apiData, menu, filter_data);
             if (line != null && items != "") condition += " and " + line + ".item_id in (select mst_item.id from mst_item where 1 = 1 " + items + ") ";
             if (line != null) condition += AddAttributeFilter(apiData, menu, filter_data, " and " + line + ".attribute1_id in ({0}) ", AbMenuMaster.mst_item);

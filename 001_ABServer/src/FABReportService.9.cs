@@ -287,7 +287,8 @@ namespace ABServer
 			{
 				foreach (AbReportControlType value in values)
 				{
-					if (!query.Contains("@" + value))
+					// A control the filter has no item for (@user_id) is left to the caller's ids below.
+					if (!query.Contains("@" + value) || (filter_data != null && filter_data.GetFilterItem(value) == null))
 					{
 						continue;
 					}

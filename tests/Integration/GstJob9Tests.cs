@@ -258,6 +258,9 @@ namespace Tests.Integration
                 Assert.Equal(Math.Round(new[] { "IGST", "CGST", "SGST", "CESS" }.Sum(t => (double)row[t]), 2), Math.Round(lines.Sum(l => ((int)l["vtype"] == (int)AbMenuMaster.PurchaseReturn ? -1 : 1)
                     * new[] { "igst", "cgst", "sgst", "cess" }.Sum(t => (double)l[t])), 2));
             }
+            // The zoom of (5) narrowed to the stitching: none of its lines.
+            filter["item"]["value"] = stitching;
+            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.GstReport3BITC, filter)), l => ((string)l["item_name"]).EndsWith(tag));
         }
 
         /// <summary>The GSTR-3B JSON of the month for the GSTIN given (its save payload, the set-off of 6.1 as JsonDataTableExtn).</summary>

@@ -118,14 +118,15 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_saved_custom_report_runs_on_the_documents_of_the_period()
+        public void A_saved_custom_report_runs_on_the_documents_of_the_period_the_user_saved()
         {
             Sales s = SaveSales();
             company.CallOk("ABReportService", "SaveCustomReport", new JObject
             {
                 ["report_type"] = (int)AbMenuMaster.CustomReport, ["name"] = "Sales by party",
                 ["select_clause"] = "select p.name as party_name, sum(i.bill_amount) as amount from tr_invoice i left outer join mst_party p on p.id = i.party_id",
-                ["where_clause"] = " and i.company_id = @company_id and i.vtype = " + (int)AbMenuMaster.SalesInvoice + " and i.vdate >= @period_from and i.vdate <= @period_to",
+                ["where_clause"] = " and i.company_id = @company_id and i.vtype = " + (int)AbMenuMaster.SalesInvoice + " and i.vdate >= @period_from and i.vdate <= @period_to" +
+                    " and i.id in (select t.vid from log_transaction t where t.user_id = @user_id)",
                 ["group_by_clause"] = "group by p.name", ["having_clause"] = "", ["order_by_clause"] = "order by p.name", ["primary_table_alias"] = "i",
                 ["filter_list"] = new JArray(new JObject { ["name"] = "period_from", ["caption"] = "From", ["applicable"] = true, ["sequence"] = 1 },
                     new JObject { ["name"] = "period_to", ["caption"] = "To", ["applicable"] = true, ["sequence"] = 2 }),
