@@ -303,8 +303,8 @@ namespace ABServer
                 " b.attrib_id_3 as attribute3_id, b.attrib_id_4 as attribute4_id, b.attrib_id_5 as attribute5_id, b.sales_rate, b.wholesale_rate, b.dealer_rate, b.mrp, " +
                 " b.pur_rate as purchase_rate, b.markup_per, '' as sub_item_id, ifnull((select sum(case when s.ri_tag = 0 then s.qty else -s.qty end) from et_barcode s " +
                 " where s.company_id = b.company_id and s.barcode = b.barcode and ifnull(s.vid, '') <> ifnull(@7, '') and (" + NoGuid("@4") + " or s.branch_id = @4) " +
-                " and (" + NoGuid("@5") + " or s.warehouse_id = @5)), 0) as balance from et_barcode b left outer join mst_item i on i.id = b.item_id " +
-                " where b.enterprise_id = @0 and b.company_id in (@1) and b.barcode = @2 and b.ri_tag = 0 order by b.vdate desc, b.updated_at desc limit 1"));
+                " and (" + NoGuid("@5") + " or s.warehouse_id = @5)" + NotCancelled("s", "et_stock") + "), 0) as balance from et_barcode b left outer join mst_item i on i.id = b.item_id " +
+                " where b.enterprise_id = @0 and b.company_id in (@1) and b.barcode = @2 and b.ri_tag = 0" + NotCancelled("b", "et_stock") + "order by b.vdate desc, b.updated_at desc limit 1"));
             // A batch number: each item and sub item with it, its dates and rates as received and
             // its balance at @3 location, @4 warehouse on @5.
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemIDFromLookup_Batch, new Query(
@@ -313,24 +313,24 @@ namespace ABServer
                 " max(case when s.ri_tag = 0 then s.sales_rate end) as sales_rate, max(case when s.ri_tag = 0 then s.wholesale_rate end) as wholesale_rate, " +
                 " max(case when s.ri_tag = 0 then s.dealer_rate end) as dealer_rate, max(case when s.ri_tag = 0 then s.pur_price end) as purchase_rate, max(s.barcode) as barcode, " +
                 " sum(case when date(s.vdate) <= date(@5) then " + SignedQty + " else 0 end) as balance from et_batch s left outer join mst_item i on i.id = s.item_id " +
-                " where s.enterprise_id = @0 and s.company_id in (@1) and s.batch_no = @2 and ifnull(s.cancel_flag, 0) = 0 and (" + NoGuid("@3") + " or s.branch_id = @3) " +
+                " where s.enterprise_id = @0 and s.company_id in (@1) and s.batch_no = @2" + NotCancelled("s", "et_batch") + "and (" + NoGuid("@3") + " or s.branch_id = @3) " +
                 " and (" + NoGuid("@4") + " or s.warehouse_id = @4) group by s.item_id, i.name, i.code, i.stock_unit_id, s.sub_item_id, s.batch_no order by min(s.expiry_date)"));
             // A jewellery tag received (its receipt line in stock) and not issued by another
             // document: the piece, its weights and rates (@3 date, @4 the document being entered).
-            string tag_receipt = "exists (select 1 from et_stock s where s.detail_id = j.detail_id and s.ri_tag = 0)";
+            string tag_receipt = "exists (select 1 from et_stock s where s.detail_id = j.detail_id and s.ri_tag = 0" + NotCancelled("s", "et_stock") + ")";
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemIDFromLookup_JwelleryTag, new Query(
                 "select j.item_id, i.name as item_name, i.code as item_code, i.stock_unit_id as unit_id, '' as sub_item_id, j.id as tag_id, j.tag_no, j.gross_weight, j.rate, " +
                 " j.making_charges, j.other_charges, j.cost, j.mrp, j.metal_weight, j.other_weight, j.hallmark from tr_jwellery_detail j left outer join mst_item i on i.id = j.item_id " +
                 " where j.enterprise_id = @0 and j.company_id in (@1) and j.tag_no = @2 and date(j.vdate) <= date(@3) and ifnull(j.vid, '') <> ifnull(@4, '') and " + tag_receipt +
                 " and not exists (select 1 from tr_jwellery_detail o inner join et_stock s on s.detail_id = o.detail_id and s.ri_tag = 1 where o.company_id = j.company_id " +
-                " and o.tag_no = j.tag_no and o.vid <> ifnull(@4, '') and ifnull(s.cancel_flag, 0) = 0 and o.vdate >= j.vdate) order by j.vdate desc limit 1"));
+                " and o.tag_no = j.tag_no and o.vid <> ifnull(@4, '')" + NotCancelled("s", "et_stock") + "and o.vdate >= j.vdate) order by j.vdate desc limit 1"));
             // A barcode made for one received line (et_stock.line_level_barcode): the line's item,
             // attributes and rates and what is left of it (@3 the party, for returns to it).
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemIDFromLookup_LineLevelBarcode, new Query(
                 "select r.item_id, i.name as item_name, i.code as item_code, r.unit_id, r.sub_item_id, r.line_level_barcode, r.attribute1_id, r.attribute2_id, r.attribute3_id, " +
                 " r.attribute4_id, r.attribute5_id, r.sales_rate, r.wholesale_rate, r.dealer_rate, r.mrp, r.doc_rate as purchase_rate, r.party_id, r.branch_id, r.warehouse_id, " +
                 " ifnull((select sum" + SignedQty + " from et_stock s where s.company_id = r.company_id and s.line_level_barcode = r.line_level_barcode), 0) as balance from et_stock r left outer join mst_item i on i.id = r.item_id " +
-                " where r.enterprise_id = @0 and r.company_id in (@1) and r.line_level_barcode = @2 and r.ri_tag = 0 and ifnull(r.cancel_flag, 0) = 0 " +
+                " where r.enterprise_id = @0 and r.company_id in (@1) and r.line_level_barcode = @2 and r.ri_tag = 0" + NotCancelled("r", "et_stock") +
                 " order by (case when r.party_id = @3 then 0 else 1 end), r.vdate desc limit 1"));
             // A serial (value_1) of multi-detail stock: the item with it in stock at @4 location,
             // @5 warehouse on @6 for a sale, or gone out for a return (@8 = 1); @7 the document
@@ -339,7 +339,7 @@ namespace ABServer
                 "select m.item_id, i.name as item_name, i.code as item_code, i.stock_unit_id as unit_id, m.sub_item_id, m.value_1, max(m.value_2) as value_2, " +
                 " max(m.value_3) as value_3, max(m.mrp) as mrp, max(m.sales_price) as sales_rate, sum(case when m.ri_tag = 0 then m.qty else -m.qty end) as balance " +
                 " from et_stock_multi_detail m left outer join et_stock s on s.id = m.stock_id left outer join mst_item i on i.id = m.item_id " +
-                " where m.enterprise_id = @0 and m.company_id in (@1) and m.value_1 = @2 and ifnull(m.cancel_flag, 0) = 0 and ifnull(m.vid, '') <> ifnull(@7, '') " +
+                " where m.enterprise_id = @0 and m.company_id in (@1) and m.value_1 = @2" + NotCancelled("m", "et_stock_multi_detail") + "and ifnull(m.vid, '') <> ifnull(@7, '') " +
                 " and (s.id is null or ((" + NoGuid("@4") + " or s.branch_id = @4) and (" + NoGuid("@5") + " or s.warehouse_id = @5) and date(s.vdate) <= date(@6))) " +
                 " group by m.item_id, i.name, i.code, i.stock_unit_id, m.sub_item_id, m.value_1 " +
                 " having (ifnull(@8, 0) = 1 and sum(case when m.ri_tag = 0 then m.qty else -m.qty end) <= 0) or (ifnull(@8, 0) = 0 and sum(case when m.ri_tag = 0 then m.qty else -m.qty end) > 0)"));

@@ -66,9 +66,9 @@ namespace ABServer
             // The item (@2, of @3 the companies whose items the company uses) with its units, last
             // sale and purchase rates and what came in and went out up to @4 (@5 the caller's
             // conditions on the stock rows st).
-            string stock_rows = " from et_stock st where st.company_id = @1 and st.item_id = i.id and date(st.vdate) <= date(@4) @5";
+            string stock_rows = " from et_stock st where st.company_id = @1 and st.item_id = i.id and date(st.vdate) <= date(@4)" + NotCancelled("st", "et_stock") + "@5";
             System.Func<string, string> last_rate = vtypes => "(select st.doc_rate from et_stock st where st.company_id = @1 and st.item_id = i.id and st.vtype in (" + vtypes +
-                ") and date(st.vdate) <= date(@4) and ifnull(st.cancel_flag, 0) = 0 @5 order by st.vdate desc, st.updated_at desc limit 1)";
+                ") and date(st.vdate) <= date(@4)" + NotCancelled("st", "et_stock") + "@5 order by st.vdate desc, st.updated_at desc limit 1)";
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis, new Query(
                 "select i.*, (select x.name from mst_item_unit x where x.id = i.stock_unit_id) as stock_unit_name, " +
                 " (select x.name from mst_item_unit x where x.id = i.pack_unit_id) as pack_unit_name, (select x.name from mst_item_unit x where x.id = i.gpack_unit_id) as gpack_unit_name, " +
@@ -89,12 +89,12 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis_BatchWiseBalance, new Query(
                 "select b.batch_no, max(b.manufacturing_date) as manufacturing_date, max(b.expiry_date) as expiry_date, b.mrp, max(case when b.ri_tag = 0 then b.sales_rate end) as sales_rate, " +
                 " sum(case when b.ri_tag = 0 then b.qty else -b.qty end) as balance from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 " +
-                " and date(b.vdate) <= date(@3) and ifnull(b.cancel_flag, 0) = 0 @4 group by b.batch_no, b.mrp having round(sum(case when b.ri_tag = 0 then b.qty else -b.qty end), 6) <> 0 " +
+                " and date(b.vdate) <= date(@3)" + NotCancelled("b", "et_batch") + "@4 group by b.batch_no, b.mrp having round(sum(case when b.ri_tag = 0 then b.qty else -b.qty end), 6) <> 0 " +
                 " order by expiry_date, b.batch_no"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis_SerialWiseBalance, new Query(
                 "select m.value_1, m.value_2, m.value_3, sum(case when m.ri_tag = 0 then m.qty else -m.qty end) as balance from et_stock_multi_detail m " +
                 " inner join et_stock st on st.id = m.stock_id where m.enterprise_id = @0 and m.company_id = @1 and m.item_id = @2 and date(st.vdate) <= date(@3) " +
-                " and ifnull(m.cancel_flag, 0) = 0 @4 group by m.value_1, m.value_2, m.value_3 having sum(case when m.ri_tag = 0 then m.qty else -m.qty end) > 0 order by m.value_1"));
+                NotCancelled("m", "et_stock_multi_detail") + "@4 group by m.value_1, m.value_2, m.value_3 having sum(case when m.ri_tag = 0 then m.qty else -m.qty end) > 0 order by m.value_1"));
             #endregion
 
             #region Jobcards

@@ -55,7 +55,7 @@ namespace ABServer
                 " ifnull(sum(case when ifnull(s.with_jobber, 0) = 0 then " + SignedQty + " else 0 end), 0) as bal_qty, " +
                 " ifnull(sum(case when s.with_jobber = 1 and s.party_id = @4 then " + SignedQty + " else 0 end), 0) as jobber_qty " +
                 " from mst_item i left outer join et_stock s on s.company_id = @1 and s.item_id = i.id and (" + NoGuid("@3") + " or s.branch_id = @3) " +
-                "  and (" + NoGuid("@5") + " or s.warehouse_id = @5) and date(s.vdate) <= date(@7) and ifnull(s.vid, '') <> ifnull(@6, '') and ifnull(s.cancel_flag, 0) = 0 " +
+                "  and (" + NoGuid("@5") + " or s.warehouse_id = @5) and date(s.vdate) <= date(@7) and ifnull(s.vid, '') <> ifnull(@6, '')" + NotCancelled("s", "et_stock") +
                 " where i.enterprise_id = @0 and i.id = @2 group by i.id, i.name, i.code, i.stock_unit_id, i.stock_vs_pack"));
             #endregion
 

@@ -855,7 +855,7 @@ namespace ABServer
             string sql = "select s.ri_tag, abs(s.qty) as qty, (case when s.effective_rate <> 0 then s.effective_rate else s.doc_rate end) as rate, s.cost_price"
                 + (with_extra_cost ? ", s.amount as item_value, ifnull(i.bill_value, 0) as bill_value, ifnull(i.custom_duty, 0) + ifnull(i.cha, 0) + ifnull(i.freight, 0) + ifnull(i.other_expense, 0) as extra_cost" : "")
                 + " from et_stock s" + (with_extra_cost ? " left outer join tr_invoice i on i.id = s.vid" : "")
-                + " where s.company_id = @1 and s.item_id = @2 and s.vdate >= @3 and s.vdate < @4 and ifnull(s.cancel_flag, 0) = 0";
+                + " where s.company_id = @1 and s.item_id = @2 and s.vdate >= @3 and s.vdate < @4" + DataAccess.NotCancelled("s", "et_stock");
             if (AbValidateData.IsValidGUID(enterprise_id))
             {
                 values.Add(new QueryParamML(ParamTypeML.Guid, enterprise_id));

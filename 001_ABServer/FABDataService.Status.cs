@@ -250,7 +250,7 @@ namespace ABServer
             AbIInventorySetup inventory = ServerStatic.GetCompanyInventorySetup(apiData);
             DateTime from = ABConvert.ToDateTimeFromString(general.book_start_date);
             string error;
-            DataSet ds = GetMiscParam(apiData, "select id, item_id, branch_id, warehouse_id, vid, vdate, qty from et_stock where company_id = @1 and ri_tag = @2 and ifnull(cancel_flag, 0) = 0 and vdate >= @3 order by vdate",
+            DataSet ds = GetMiscParam(apiData, "select id, item_id, branch_id, warehouse_id, vid, vdate, qty from et_stock where company_id = @1 and ri_tag = @2" + DataAccess.NotCancelled("et_stock", "et_stock") + "and vdate >= @3 order by vdate",
                 DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, AbReceiptIssue.Issue.GetHashCode()), new QueryParamML(ParamTypeML.Date, from));
             if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();

@@ -633,6 +633,11 @@ namespace ABServer
                     ret = CheckBudget(apiData, lstPosting, dsLedger, header_info.location_id, header_info.vdate, vid);
                     if (ret.ReturnCode != APIReturnCode.OK) return ret;
                     message = ret.Message;
+                    if (!ServerStatic.GetCompanyFinanceSetup(apiData).allow_negative_cash)
+                    {
+                        ret = CheckForNegativeCash(apiData, lstPosting, string.Join(", ", dsLedger.Tables[0].Select("cash_bank_type = " + (int)AbCashBankType.Cash).Select(r => "'" + r["id"] + "'")), vid);
+                        if (ret.ReturnCode != APIReturnCode.OK) return ret;
+                    }
                 }
 
                 if (show_only)

@@ -877,12 +877,14 @@ namespace ABServer
             DataTable dt = ds.Tables[0];
             // Payments and receipts are saved as Payment and Receipt both by the cash/bank voucher
             // (tr_cash_bank) and by the party's payment (tr_payment): one the query of its print
-            // does not find is printed from the other table.
-            if (dt.Rows.Count == 0 && (iQuery == DataAccess.GetQuerySubType.PrintDocument_CashBank || iQuery == DataAccess.GetQuerySubType.PrintDocument_PaymentReceipt))
+            // (or cheque print) does not find is printed from the other table.
+            DataAccess.GetQuerySubType[] cash_bank = { DataAccess.GetQuerySubType.PrintDocument_CashBank, DataAccess.GetQuerySubType.PrintDocument_CashBank_Cheque },
+                payment = { DataAccess.GetQuerySubType.PrintDocument_PaymentReceipt, DataAccess.GetQuerySubType.PrintDocument_Payment_Cheque };
+            int pair = Math.Max(Array.IndexOf(cash_bank, iQuery), Array.IndexOf(payment, iQuery));
+            if (dt.Rows.Count == 0 && pair >= 0)
             {
                 string error;
-                DataSet other = DataAccess.GetData(apiData, DatabaseType.Transaction, iQuery == DataAccess.GetQuerySubType.PrintDocument_CashBank ? DataAccess.GetQuerySubType.PrintDocument_PaymentReceipt
-                    : DataAccess.GetQuerySubType.PrintDocument_CashBank, out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                DataSet other = DataAccess.GetData(apiData, DatabaseType.Transaction, cash_bank.Contains(iQuery) ? payment[pair] : cash_bank[pair], out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, voucher_id));
                 if (!ABConvert.IsEmptyDataSet(other))
                 {

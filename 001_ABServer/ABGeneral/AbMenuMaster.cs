@@ -30,7 +30,6 @@ namespace ABGeneral
         SalesInvoice = 6,
         SalesOrder = 7,
         Order = 8,
-        Credit_Note_Customer = 9,
         PurchaseInvoice = 10,
         Purchase = 11,
         sales_return_bill = 12,
@@ -1462,6 +1461,8 @@ namespace ABGeneral
         sPurchaseOrder = PurchaseOrder,
         CUSTOMER_MASTER = Customer,
         Credit_Note = CreditNote,
+        // Amazon's refunds (ABAmazonIntegration.cs): a customer's credit note, as the e-invoice and GST returns read CreditNote.
+        Credit_Note_Customer = CreditNote,
         MenuItemGroup = ItemGroup,
         PURCHASE_ORDER = PurchaseOrder,
         SALES_CREDIT_NOTE = SALESCREDITNOTE,

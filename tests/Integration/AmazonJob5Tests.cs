@@ -203,7 +203,9 @@ namespace Tests.Integration
             Assert.DoesNotContain(Lines("AmazonProcessInvoiceData?" + period + "Sales_Invoice&vendor_type=Amazon"), l => (string)l["Invoice_Number"] == "RF-" + tag);
             string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
             company.CallOk("ABDataService", "AmazonGenerateInvoice?location_id=" + location + "&warehouse_id=&category_id=&party_id=", new JArray(new JObject { ["id"] = refund["id"] }));
-            Assert.Equal((int)AbMenuMaster.Credit_Note_Customer + "|" + party + "|1180.000000", company.Scalar("select concat(vtype, '|', party_id, '|', bill_amount) from tr_invoice where company_id = @c and ref_vno = 'RF-" + tag + "'"));
+            // A customer's credit note: the party is credited.
+            Assert.Equal((int)AbMenuMaster.CreditNote + "|" + party + "|1180.000000|1", company.Scalar("select concat(i.vtype, '|', i.party_id, '|', i.bill_amount, '|', t.debit_credit) from tr_invoice i " +
+                " inner join et_transaction_master t on t.vid = i.id and t.party_id = i.party_id where i.company_id = @c and i.ref_vno = 'RF-" + tag + "'"));
 
             // Flipkart's sheet names its own columns and events; its sale is billed at the price before the discount, without shipping.
             Upload(AbUploadAmazonExcelType.OrderReport, new JArray(new JObject

@@ -14,7 +14,7 @@ namespace Tests.Server
     /// reconciliation's book row, a customer's balance for a new document; (issue 63) the profit and loss by month,
     /// location and project, the balance sheet's print, the group trial balance; (issue 64) a cancelled invoice and payment
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
-    /// in their forms' edit lists.
+    /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -361,6 +361,26 @@ namespace Tests.Server
             })).Single(r => (string)r["id"] == id)["vtype"];
             Assert.Equal(new[] { (int)ABGeneral.AbMenuMaster.ACC_JOURNAL, (int)ABGeneral.AbMenuMaster.Payment, (int)ABGeneral.AbMenuMaster.Receipt }, new[] {
                 listed(ABGeneral.AbMenuMaster.FormJVJournalVoucher, journal), listed(ABGeneral.AbMenuMaster.FormPaymentVoucher, payment), listed(ABGeneral.AbMenuMaster.FormReceiptsVoucher, receipt) });
+        }
+
+        [Fact]
+        public void Cash_paid_beyond_its_balance_is_refused_where_negative_cash_is_not_allowed()
+        {
+            string setup = "Update_CompanyFinanceSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject finance = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyFinanceSetup?company_id=" + company.CompanyId));
+            finance["allow_negative_cash"] = false;
+            company.CallOk("ABConfigurationService", setup, finance);
+            try
+            {
+                JObject answer = company.Call("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true",
+                    Voucher(Guid.NewGuid().ToString(), Line(Ledger("Rent"), 0, 1e9), Line(Ledger("Cash"), 1, 1e9)));
+                Assert.EndsWith("for ledger: Cash, now going negative", (string)answer["Message"]);
+            }
+            finally
+            {
+                finance["allow_negative_cash"] = true;
+                company.CallOk("ABConfigurationService", setup, finance);
+            }
         }
 
         /// <summary>A new vendor owed the opening bill OB-9 of 2000; its id.</summary>

@@ -12,8 +12,8 @@ namespace Tests.Server
     /// <summary>
     /// Prints of documents kept under their own types, through the host: a sales invoice saved as Sales printed and
     /// mailed with its PDF, a journal made while reconciling the bank (JournalVoucher) and a party's receipt against
-    /// bills (Receipt, kept in tr_payment) printed in their built-in formats; a party's payment and a receipt voucher printed
-    /// under the types they are saved as.
+    /// bills (Receipt, kept in tr_payment) printed in their built-in formats; a party's payment (and its cheque) and a receipt
+    /// voucher printed under the types they are saved as.
     /// </summary>
     [Collection("Company")]
     public class PrintJobs7Tests
@@ -107,7 +107,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_party_payment_and_a_receipt_voucher_print_under_the_types_they_are_saved_as()
+        public void A_party_payment_its_cheque_and_a_receipt_voucher_print_under_the_types_they_are_saved_as()
         {
             string today = DateTime.Today.ToString("yyyy-MM-dd"), payment = Guid.NewGuid().ToString(), receipt = JobDocuments.CashBankVoucher(company, "Receipt", "Cash", "Rent", 450);
             // Payment and Receipt are the types of the cash/bank vouchers (tr_cash_bank) and of a party's payments (tr_payment) alike.
@@ -118,6 +118,8 @@ namespace Tests.Server
                 ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["total_fc"] = 700.0, ["payment_detail"] = new JArray(),
             });
             Assert.Contains(payment, JobDocuments.MainData(JobDocuments.Printed(company, "PAYMENT", payment)));
+            // Its cheque (print_type 0).
+            Assert.Contains(payment, company.CallOk("ABUtilityService", "GetDocumentPrintData?vtype=PAYMENT&voucher_id=" + payment + "&print_type=0&with_schema=false"));
             Assert.Contains(receipt, JobDocuments.MainData(JobDocuments.Printed(company, "RECEIPT_VOUCHER", receipt)));
         }
     }

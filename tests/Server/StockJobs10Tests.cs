@@ -12,7 +12,7 @@ namespace Tests.Server
     /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
-    /// received there and offered and listed at each branch (issue 63).
+    /// received there and offered and listed at each branch (issue 63); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -271,6 +271,25 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", PosBill(PosCustomer(), sold));
             JToken balance = JArray.Parse(company.CallOk("ABDataService", "GetBarcodeBalance?item_ids=" + kurti + "&vid=&location_id=" + location + "&warehouse_id=" + warehouse)).Single();
             Assert.Equal("3|700", (double)balance["balance"] + "|" + (double)balance["pur_rate"]);
+        }
+
+        [Fact]
+        public void A_cancelled_purchase_is_out_of_the_item_s_balance_last_rate_batches_and_barcodes()
+        {
+            string syrup = Item("Syrup"), batch = "B" + NewId().Substring(0, 6), barcode = "SYR-" + NewId().Substring(0, 6);
+            Purchase(syrup, 10);
+            JObject bought = Line(syrup, 6, 45);
+            bought["batch_detail"] = new JObject { ["batch_no"] = batch, ["batch_qty"] = 6, ["mrp"] = 90, ["item_id"] = syrup };
+            bought["line_level_barcode"] = bought["barcode"] = barcode;
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=PurchaseInvoice&voucher_id=" + Purchase(syrup, 6, bought)["id"] + "&voucher_no=&remark=wrong");
+
+            JArray analysis = JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + syrup + "&vdate=" + today));
+            JToken jobber = JArray.Parse(company.CallOk("ABDataService", "GetItemInfoJobber?item_id=" + syrup + "&location_id=" + location + "&party_id=&warehouse_id=" + warehouse +
+                "&voucher_id=&voucher_date=" + today + "&vtype=SalesInvoice")).Single();
+            Assert.Equal("50|10", (double)analysis.Single(r => (string)r["description"] == "Last Purchase Rate")["value"] + "|" + (double)jobber["bal_qty"]);
+            Assert.Equal("Item Not found", (string)company.Call("ABDataService", "GetLookupInfo?lookup_value=" + batch + "&vtype=0&location_id=" + location + "&warehouse_id=" + warehouse +
+                "&vdate=" + today + "&vid=&party_id=&is_return=false&parent_document_id=&payment_stage=None")["Message"]);
+            Assert.True(string.IsNullOrEmpty(company.CallOk("ABDataService", "GetBarcodeBalance?item_ids=" + syrup + "&vid=&location_id=" + location + "&warehouse_id=" + warehouse)));
         }
 
         [Fact]
