@@ -81,6 +81,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_PartyLedger, "", "TM.branch_id", new[] { AbMenuMaster.RPT_PARTY_LEDGER, AbMenuMaster.RPT_PARTY_LEDGER_DETAIL, AbMenuMaster.RPT_CUSTOMER_STATEMENT, AbMenuMaster.RPT_VENDOR_STATEMENT,
                 AbMenuMaster.Rpt_PartyLedgerWithItemDetail, AbMenuMaster.Rpt_PartyLedgerItemwise, AbMenuMaster.ReportPartyLedgerWithItemDetail_Sales,
                 AbMenuMaster.MASTER_PARTY, AbMenuMaster.MASTER_FINANCE_PARTY });
+            add(DataAccess.GetQuerySubType.Rpt_Party_Account_Confirmation, "", "TM.branch_id", new[] { AbMenuMaster.RPT_Party_Account_Confirmation });
             // A ledger opened from the trial balance (its zoom) as the ledger family shows it.
             add(DataAccess.GetQuerySubType.Rpt_SubLedger, "", "TM.branch_id", new[] { AbMenuMaster.MASTER_SUB_LEDGER });
             add(DataAccess.GetQuerySubType.Rpt_CashBankBook, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER_BANK });
@@ -146,8 +147,9 @@ namespace ABServer
 
         /// <summary>
         /// The parameters of a report's statement: the menu's condition with the location chosen
-        /// pasted into the condition slot, and for the party ledger its own order (@4 the kind of
-        /// party the menu shows, @5 the condition with the parties chosen), the item filters on the
+        /// pasted into the condition slot, and for the party ledger and account confirmation their own
+        /// order (@4 the kind of party the menu shows, @5 the condition with the parties chosen, @6 the
+        /// confirmation's currency of parties without postings in another), the item filters on the
         /// lines of a register, the stock rows or the GSTR-3B zoom; the balance sheet and
         /// profit and loss narrow their postings (@5) to the locations and projects chosen.
         /// </summary>
@@ -171,13 +173,14 @@ namespace ABServer
             if (line != null && items != "") condition += " and " + line + ".item_id in (select mst_item.id from mst_item where 1 = 1 " + items + ") ";
             if (line != null) condition += AddAttributeFilter(apiData, menu, filter_data, " and " + line + ".attribute1_id in ({0}) ", AbMenuMaster.mst_item);
             List<QueryParamML> list = parameters.Take(4).ToList();
-            if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger)
+            if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger || query_type == DataAccess.GetQuerySubType.Rpt_Party_Account_Confirmation)
             {
                 AbMenuMaster kind = menu == AbMenuMaster.RPT_CUSTOMER_STATEMENT ? AbMenuMaster.Master_Customer : (menu == AbMenuMaster.RPT_VENDOR_STATEMENT ? AbMenuMaster.Master_Vendor : 0);
                 condition += AddFilter(apiData, menu, filter_data.party, " and P.id in ({0}) ");
                 list.Add(new QueryParamML(ParamTypeML.Int, (int)kind));
             }
             list.Add(new QueryParamML(ParamTypeML.ReplaceInQuery, condition));
+            if (query_type == DataAccess.GetQuerySubType.Rpt_Party_Account_Confirmation) list.Add(new QueryParamML(ParamTypeML.String, ServerStatic.GetCompanyGeneralSetup(apiData).base_currency_code));
             if (query_type == DataAccess.GetQuerySubType.Rpt_BalanceSheet)
             {
                 // The postings summed: of the locations and projects chosen.

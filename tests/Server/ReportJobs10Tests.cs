@@ -180,6 +180,16 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_account_confirmation_report_gives_the_balance_of_the_party_chosen()
+        {
+            string sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"))[0];
+            JObject filter = ThisMonth();
+            filter["party"]["value"] = company.Scalar("select party_id from tr_invoice where id = '" + sale + "'");
+            JObject row = (JObject)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_Party_Account_Confirmation, filter)).Single();
+            Assert.Equal(new object[] { 11200.0, "Dr", "INR" }, new object[] { (double)row["Closing"], (string)row["ClosingDrCr"], (string)row["currency_code"] });
+        }
+
+        [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
             string view = "GetReportView?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER + "&view_id=";
