@@ -117,8 +117,10 @@ namespace ABServer
             string statement;
             if (exists)
             {
-                // id, enterprise and company never change; predefined stays as the chart made it.
-                statement = "update mst_ledger set " + string.Join(", ", names.Select((c, i) => new { c, i }).Where(x => x.i == 1 || x.i > 3).Select(x => x.c + " = @" + (x.i + 1)))
+                // id, enterprise and company never change; predefined stays as the chart made it; the old program's id stays when
+                // the body has none (Display_Ledger doesn't read it back).
+                statement = "update mst_ledger set " + string.Join(", ", names.Select((c, i) => new { c, i }).Where(x => (x.i == 1 || x.i > 3)
+                    && (x.c != "lanreria_mdb_id" || !string.IsNullOrEmpty(ledger.lanreria_mdb_id))).Select(x => x.c + " = @" + (x.i + 1)))
                     + " where id = @1 and company_id = @4";
             }
             else

@@ -22,8 +22,9 @@ namespace ABServer
         /// a sub party needs its party; a GST number must be a valid one (its PAN is taken from it
         /// when none is given) and makes the party a registered one. The row is the SaveParty
         /// row the company setup writes its cash party with; the columns beyond it (interest,
-        /// distance, social links, GST date, watch flag, TDS section, id name) are written where
-        /// the table has them. Contact persons and names in other languages are replaced.
+        /// distance, social links, GST date, watch flag, TDS section, id name, and the old program's
+        /// id where the body has one: Display_Party doesn't read it back) are written where the
+        /// table has them. Contact persons and names in other languages are replaced.
         /// </summary>
         internal static ABServiceRetObject SaveUpdate_Party(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, AbIPartyMaster info)
         {
@@ -193,7 +194,7 @@ namespace ABServer
                 Tuple.Create("tds_section_id", new QueryParamML(ParamTypeML.Guid, info.tds_section_id)),
                 Tuple.Create("id_name", new QueryParamML(ParamTypeML.String, info.id_name, 100)),
                 Tuple.Create("lanreria_mdb_id", new QueryParamML(ParamTypeML.String, info.lanreria_mdb_id, 50)) }
-                .Where(t => HasColumn(apiData, "mst_party", t.Item1)).ToList();
+                .Where(t => HasColumn(apiData, "mst_party", t.Item1) && (t.Item1 != "lanreria_mdb_id" || !string.IsNullOrEmpty(info.lanreria_mdb_id))).ToList();
             if (extra.Count > 0)
             {
                 List<QueryParamML> values = new List<QueryParamML> { new QueryParamML(ParamTypeML.Guid, info.id) };

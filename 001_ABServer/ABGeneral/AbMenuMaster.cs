@@ -917,8 +917,8 @@ namespace ABGeneral
         MenuItem_NEW = Item,
         MenuSubItem_NEW = 2236,
         MetalRate = 2237,
-        PARTY_MASTER_IMPORT_LANRERIA = 2238,
-        PARTY_MASTER_MDB = 2239,
+        PARTY_MASTER_IMPORT_LANRERIA = Vendor, // ImportFromLANRERIA's supplier parties, named after the customers' in its dispatcher and journal (FABImportService.3.cs)
+        PARTY_MASTER_MDB = Customer, // its customer parties, saved as the master_type whose sub parties are found among customers (FABImportService.4.cs)
         PAYMENT_TERMS = 2240,
         POSCUSTOMER_MASTER = 2241,
         PrinterGroups = 2242,

@@ -168,15 +168,37 @@ namespace Tests.Server
         {
             string old_id = Guid.NewGuid().ToString().Substring(0, 8);
             Bring("LEDGER_MASTER_IMPORT_LANRERIA", LanreriaLedger(old_id, ""));
-            Bring("PARTY_MASTER_IMPORT_LANRERIA", new JObject { ["PartyID"] = "P" + old_id, ["PartyName"] = "Tenant " + old_id, ["LedgerName"] = "", ["Address1"] = "", ["Address2"] = "",
-                ["Address3"] = "", ["Pan"] = "", ["CreditLimit"] = "0", ["SubPartyName"] = "", ["SubPartyID"] = "" });
+            Bring("PARTY_MASTER_MDB", LanreriaParty("P" + old_id));
             var rent = new JObject { ["TransactionID"] = old_id, ["VoucherType"] = "JV", ["Prefix"] = "", ["VoucherNo"] = "1", ["Suffix"] = "", ["VoucherDate"] = today, ["Amount"] = "500",
                 ["ChequeNo"] = "", ["DebitCredit"] = "0", ["AccountsLedgerID"] = "L" + old_id, ["AccountsCVID"] = "", ["Narration"] = "rent " + old_id, ["CashBankID"] = "0" };
             var tenant = (JObject)rent.DeepClone();
             tenant["DebitCredit"] = "1"; tenant["AccountsLedgerID"] = "DefaultAccountsReceivable"; tenant["AccountsCVID"] = "P" + old_id;
             Bring("JOURNAL_VOUCHER", rent, tenant);
-            Assert.Equal("0 Rent " + old_id + "|1 Tenant " + old_id, company.Scalar("select group_concat(t.debit_credit, ' ', ifnull(p.name, l.name) order by t.debit_credit separator '|') " +
+            Assert.Equal("0 Rent " + old_id + "|1 Tenant P" + old_id, company.Scalar("select group_concat(t.debit_credit, ' ', ifnull(p.name, l.name) order by t.debit_credit separator '|') " +
                 " from et_transaction_master t join mst_ledger l on l.id = t.gl_id left join mst_party p on p.id = t.party_id where t.company_id = @c and t.remark = 'rent " + old_id + "'"));
+        }
+
+        [Fact]
+        public void Parties_brought_from_LANRERIA_are_offered_among_the_customers_and_the_vendors()
+        {
+            string old_id = Guid.NewGuid().ToString().Substring(0, 8);
+            Bring("PARTY_MASTER_MDB", LanreriaParty("C" + old_id));
+            Bring("PARTY_MASTER_IMPORT_LANRERIA", LanreriaParty("V" + old_id));
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=Customer&new_id=&master_type=SLD_HOMEPAGE")), p => (string)p["name"] == "Tenant C" + old_id);
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=Vendor&new_id=&master_type=SLD_HOMEPAGE")), p => (string)p["name"] == "Tenant V" + old_id);
+        }
+
+        [Fact]
+        public void A_ledger_and_a_party_brought_from_LANRERIA_keep_their_old_ids_when_saved_from_their_forms()
+        {
+            string old_id = Guid.NewGuid().ToString().Substring(0, 8);
+            Bring("LEDGER_MASTER_IMPORT_LANRERIA", LanreriaLedger(old_id, ""));
+            Bring("PARTY_MASTER_MDB", LanreriaParty("P" + old_id));
+            string ledger = company.Scalar("select id from mst_ledger where company_id = @c and lanreria_mdb_id = 'L" + old_id + "'"),
+                party = company.Scalar("select id from mst_party where company_id = @c and lanreria_mdb_id = 'P" + old_id + "'");
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=false", JObject.Parse(company.CallOk("ABDataService", "Display_Ledger?id=" + ledger)));
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=false", JObject.Parse(company.CallOk("ABDataService", "Display_Party?master_type=Customer&id=" + party)));
+            Assert.Equal("L" + old_id + " P" + old_id, company.Scalar("select concat_ws(' ', l.lanreria_mdb_id, p.lanreria_mdb_id) from mst_ledger l, mst_party p where l.id = '" + ledger + "' and p.id = '" + party + "'"));
         }
 
         [Fact]
@@ -205,6 +227,13 @@ namespace Tests.Server
         {
             ImportJobs10Tests.DefaultLedgerGroup(company);
             return new JObject { ["LedgerID"] = "L" + old_id, ["LedgerName"] = "Rent " + old_id, ["AccountsType"] = "2", ["SubLedgerName"] = sub_ledger, ["SubLedgerID"] = "S" + old_id };
+        }
+
+        /// <summary>A LANRERIA party row "Tenant " and the old id given, with no ledger, address or sub party.</summary>
+        private static JObject LanreriaParty(string old_id)
+        {
+            return new JObject { ["PartyID"] = old_id, ["PartyName"] = "Tenant " + old_id, ["LedgerName"] = "", ["Address1"] = "", ["Address2"] = "", ["Address3"] = "", ["Pan"] = "",
+                ["CreditLimit"] = "0", ["SubPartyName"] = "", ["SubPartyID"] = "" };
         }
 
         /// <summary>The item's stock in the location and warehouse (GetItemBalanceForList).</summary>
