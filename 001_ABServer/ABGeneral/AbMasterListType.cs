@@ -338,7 +338,7 @@ namespace ABGeneral
         SubItemMasterDocumentCategory = 362,
         SubLedger = 363,
         SuggestedItemTemplate = 364,
-        TAX = 365,
+        TAX = TaxCode, // the tax code of an imported line (FABImportService.5.cs: no tax code named, the item's)
         TAX_CODE_IN_SALES_AND_PURCHASE_INVOICE = 366,
         TERRITORY = 367,
         TIMESHEET_ATTRIBUTE_1 = 368,
@@ -349,7 +349,7 @@ namespace ABGeneral
         TargetTemplatePurchase = 373,
         TargetTemplateSales = 374,
         TargetTemplateShortlist = TargetTemplateSales,
-        TaxMaster = 376,
+        TaxMaster = TaxCode, // the tax code of an imported POS line (FABImportService.2.cs)
         Tds = TDSSection,
         ShippingAddressSales = DispatchRunAs_Party, // ShortList_ShippingAddress: the dispatch addresses of a party (parent_id) for a document type
         TenderCreditType = 378,

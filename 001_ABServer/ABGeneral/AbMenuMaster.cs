@@ -876,7 +876,7 @@ namespace ABGeneral
         ItemSpecificationTemplate = 2193,
         LEDGER_MASTER_IMPORT_LANRERIA = 2194,
         PARTY_CATEGORY = 2195,
-        PROJECT = 2196,
+        PROJECT = WorkProject, // the projects registration seeds (its "Default" the menu's default master) and the authorization's project scope, saved and listed as WorkProject
         SubItemMaster = 2197,
         SubItemMasterAttribute = 2198,
         TaxGroups = 2199,

@@ -32,6 +32,15 @@ namespace Tests.Server
         private string Ledger(string name) => company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "' limit 1");
 
         [Fact]
+        public void The_Default_project_is_a_value_of_a_ledger_attribute_linked_to_the_projects()
+        {
+            HrCrmJobsTests.LinkLedgerAttribute(company, "Project", ABAttributeMasterType.WorkProject);
+            // Registration's Default project is of the project list the attribute's values are taken from (before: seeded under another menu number, left out).
+            Assert.Equal("Default", (string)JObject.Parse(company.CallOk("ABDataService", "Display_LedgerAttribute?id="
+                + company.Scalar("select id from mst_work_project where company_id = @c and name = 'Default'")))["name"]);
+        }
+
+        [Fact]
         public void Bulk_invoice_of_an_order_part_invoiced_takes_the_rest_at_the_items_rates_and_posts_it()
         {
             string party = Party("Customer"), shirt = Item("Shirt", 100), printer = Item("Printer", 5000);

@@ -464,12 +464,12 @@ namespace Tests.Server
         public void Employees_are_the_values_of_a_ledger_attribute_linked_to_them_under_the_name_payroll_posting_reads()
         {
             string code = "LA" + DateTime.Now.ToString("HHmmss"), emp = ImportEmployee(code);
-            LinkLedgerAttribute("Staff", ABAttributeMasterType.MASTER_EMPLOYEE);
+            LinkLedgerAttribute(company, "Staff", ABAttributeMasterType.MASTER_EMPLOYEE);
             Assert.Equal("Employee " + code, (string)JObject.Parse(company.CallOk("ABDataService", "Display_LedgerAttribute?id=" + emp))["name"]);
         }
 
         /// <summary>The second ledger attribute named and linked to a master in the finance setup, after the first as MasterJobs7Tests names it.</summary>
-        private void LinkLedgerAttribute(string caption, ABAttributeMasterType master)
+        internal static void LinkLedgerAttribute(CompanyFixture company, string caption, ABAttributeMasterType master)
         {
             JObject finance = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyFinanceSetup?company_id=" + company.CompanyId));
             foreach (var field in new[] { Tuple.Create(0, "Zone", ABAttributeMasterType.None), Tuple.Create(1, caption, master) })
@@ -485,7 +485,7 @@ namespace Tests.Server
         {
             string branch = company.Scalar("select id from mst_location where company_id = @c and is_default = 1"), location = company.Scalar("select name from mst_location where id = '" + branch + "'"),
                 emp = ImportEmployee("BR" + DateTime.Now.ToString("HHmmss"), location);
-            LinkLedgerAttribute("Branch", ABAttributeMasterType.Location);
+            LinkLedgerAttribute(company, "Branch", ABAttributeMasterType.Location);
             // The two ledgers of the posting track the attribute while this month is posted (the other postings of the class merge their lines).
             Action<bool> tracked = on =>
             {

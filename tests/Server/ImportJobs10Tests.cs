@@ -213,8 +213,22 @@ namespace Tests.Server
             Assert.Equal("2000.000000 18.000000 360.000000", company.Scalar("select concat_ws(' ', taxable, tax_rate, tax_amount) from tr_invoice_detail where item_id = '" + item + "'"));
         }
 
-        /// <summary>The answer of a sales invoice import of the row given.</summary>
-        private string ImportedSale(JObject row) => (string)company.Call("ABImportService", "Import_Transaction?vtype=SalesInvoice&format=&from_date=&to_date=", new JValue(new JArray(row).ToString()))["Message"];
+        /// <summary>The answer of a sales invoice import (or of the kind given) of the row given.</summary>
+        private string ImportedSale(JObject row, string vtype = "SalesInvoice") => (string)company.Call("ABImportService", "Import_Transaction?vtype=" + vtype + "&format=&from_date=&to_date=", new JValue(new JArray(row).ToString()))["Message"];
+
+        [Fact]
+        public void Lines_imported_naming_a_tax_code_are_taxed_by_it()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag);
+            Tests.Integration.JobDocuments.Party(company, "Customer", "Tailor " + tag, "", "27");
+            foreach (string[] doc in new[] { new[] { "PurchaseInvoice", "Purchase Invoice", "Mill " }, new[] { "SalesInvoice", "Sales Invoice", "Tailor " } })
+                Assert.Equal(doc[1] + " Import Result: Success 1", ImportedSale(new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = doc[2] + tag,
+                    ["detail_item"] = "Linen roll " + tag, ["detail_qty"] = "10", ["detail_rate"] = "100", ["detail_amount"] = "1000", ["detail_tax"] = "TAX@18%",
+                    ["detail_taxable"] = "1000", ["detail_tax_amount"] = "180" }, doc[0]));
+            // Registration's tax codes are the list the import's tax code is looked up in (before: none found, the item's 0 %).
+            Assert.Equal("TAX@18% 180.000000,TAX@18% 180.000000", company.Scalar("select group_concat(concat_ws(' ', t.name, d.tax_amount)) from tr_invoice_detail d " +
+                " left join mst_tax_code t on t.id = d.tax_id where d.item_id = '" + item + "'"));
+        }
 
         [Fact]
         public void A_line_imported_without_a_unit_takes_the_default_unit()
@@ -226,12 +240,13 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_line_imported_without_a_salesman_project_or_TDS_section_has_none()
+        public void A_line_imported_without_a_salesman_or_TDS_section_has_none_and_without_a_project_the_Default_one()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag);
             Assert.Equal("Sales Invoice Import Result: Success 1", ImportedSale(Line(tag, "530")));
-            Assert.Equal("0 0 0 0", company.Scalar("select concat_ws(' ', count(i.salesman_id), count(i.tds_section_id), count(d.salesman_id), (select count(x.project_id) from tr_document_extin_detail x " +
-                " where x.vid = i.id)) from tr_invoice i join tr_invoice_detail d on d.vid = i.id where d.item_id = '" + item + "'"));
+            // Registration's Default project is the default master of the project list (before: of another menu number, and none taken).
+            Assert.Equal("0 0 0 Default", company.Scalar("select concat_ws(' ', count(i.salesman_id), count(i.tds_section_id), count(d.salesman_id), (select group_concat(distinct p.name) " +
+                " from tr_document_extin_detail x join mst_work_project p on p.id = x.project_id where x.vid = i.id)) from tr_invoice i join tr_invoice_detail d on d.vid = i.id where d.item_id = '" + item + "'"));
         }
 
         [Fact]
