@@ -1020,6 +1020,16 @@ namespace ABServer
                 MonthStatement(" SL.id as SubLedgerID, SL.name as SubLedger, L.id as ledger_id, L.name as Ledger ", "SL.id, L.id",
                     LedgerJoins + " inner join mst_ledger SL on SL.id = TM.sl_id ", " @4", "Ledger, SubLedger, SubLedgerID")));
 
+            // The cash and bank ledgers' money: their opening, then each other ledger of their vouchers of the
+            // period with what it brought in (debit) or took out (credit); the shaping adds the closing.
+            string money = " from et_transaction_master TM inner join mst_ledger L on L.id = TM.gl_id where TM.enterprise_id = @0 and TM.company_id = @1 " + Approved("TM") + " @4 and ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CashFlowStatement, new Query(
+                "select 'Opening' as name, '' as code, null as voucher_id, 0 as ZoomType, case when ifnull(sum(" + Signed("TM") + "), 0) >= 0 then 0 else 1 end as debit_credit, " +
+                " abs(ifnull(sum(" + Signed("TM") + "), 0)) as amount " + money + " TM.vdate < @2 and L.cash_bank_type <> " + (int)ABCashBankType.None +
+                " union all select * from (select L.name, L.code, L.id as voucher_id, " + (int)AbMenuMaster.LEDGER + " as ZoomType, case when sum(" + Signed("TM") + ") < 0 then 0 else 1 end, " +
+                " abs(sum(" + Signed("TM") + ")) " + money + InPeriod("TM") + " and L.cash_bank_type = " + (int)ABCashBankType.None + " and TM.vid in (select CB.vid from et_transaction_master CB " +
+                " inner join mst_ledger CL on CL.id = CB.gl_id where CB.company_id = @1 and CL.cash_bank_type <> " + (int)ABCashBankType.None + ") group by L.id having sum(" + Signed("TM") + ") <> 0 order by L.name) F"));
+
             // Every posting of the period in date and voucher order.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_DayBook, new Query(
                 "select TM.vdate, TM.vno, TM.vtype as ZoomType, '' as voucher_name, TM.vid as voucher_id, TM.gl_id, L.name as ledger_name, L.code as ledger_code, " +

@@ -97,6 +97,7 @@ namespace ABServer
                 AbMenuMaster.PROFIT_LOSS_GROUP, AbMenuMaster.ProfitLossA, AbMenuMaster.ProfitLossFullStatement, AbMenuMaster.ProfitLossStatement, AbMenuMaster.ProfitLossStatementV,
                 AbMenuMaster.ProfitLossStatement_Account });
             add(DataAccess.GetQuerySubType.Rpt_DayBook, "", "TM.branch_id", new[] { AbMenuMaster.RPT_DAY_BOOK, AbMenuMaster.DAY_BOOK });
+            add(DataAccess.GetQuerySubType.Rpt_CashFlowStatement, "", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_FLOW });
             add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Cash + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_BOOK });
             add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Bank + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_BANK_BOOK, AbMenuMaster.BANK_BOOK });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "OS.location_id",

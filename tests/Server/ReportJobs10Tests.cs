@@ -190,6 +190,26 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_cash_flow_gives_what_each_ledger_took_out_of_cash_and_the_cash_and_bank_balance_as_its_closing()
+        {
+            string repairs = Guid.NewGuid().ToString(), cash = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'");
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = repairs, ["name"] = "Repairs " + repairs.Substring(0, 6),
+                ["code_config"] = new JObject { ["code"] = "RP" + repairs.Substring(0, 6) }, ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'") });
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1") },
+                ["narration"] = "repairs", ["conversion_rate"] = 1, ["currency_code"] = "INR", ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = repairs }, ["debit_credit"] = 0, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = cash }, ["debit_credit"] = 1, ["amount_fc"] = 75.0, ["amount_lc"] = 75.0 }),
+            });
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_CASH_FLOW, ThisMonth()));
+            JToken row = rows.Single(r => (string)r["voucher_id"] == repairs), closing = rows.Last();
+            Assert.Equal(new[] { 1.0, 75.0 }, new[] { (double)row["debit_credit"], (double)row["amount"] });
+            Assert.Equal(double.Parse(company.Scalar("select sum(case when t.debit_credit = 0 then t.amount else -t.amount end) from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id " +
+                "where t.company_id = @c and l.cash_bank_type <> 0 and t.approval_status = 1")), ((int)closing["debit_credit"] == 1 ? 1 : -1) * (double)closing["amount"], 2);
+        }
+
+        [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
             string view = "GetReportView?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER + "&view_id=";
