@@ -95,7 +95,7 @@ namespace ABServer
                 AbMenuMaster.Rpt_GroupBalanceSheet, AbMenuMaster.Rpt_GroupBalanceSheet_Vertical, AbMenuMaster.Rpt_GroupBalanceSheet_VerticalHorizontal });
             add(DataAccess.GetQuerySubType.Rpt_BalanceSheet, " and X.main_parent_code in ('30000000', '40000000') ", null, new[] { AbMenuMaster.RPT_PROFIT_AND_LOSS, AbMenuMaster.PROFIT_LOSS,
                 AbMenuMaster.PROFIT_LOSS_GROUP, AbMenuMaster.ProfitLossA, AbMenuMaster.ProfitLossFullStatement, AbMenuMaster.ProfitLossStatement, AbMenuMaster.ProfitLossStatementV,
-                AbMenuMaster.ProfitLossStatement_Account });
+                AbMenuMaster.ProfitLossStatement_Account, AbMenuMaster.Rpt_GroupBalanceSheetProfit_VerticalHorizontal });
             add(DataAccess.GetQuerySubType.Rpt_DayBook, "", "TM.branch_id", new[] { AbMenuMaster.RPT_DAY_BOOK, AbMenuMaster.DAY_BOOK });
             add(DataAccess.GetQuerySubType.Rpt_CashFlowStatement, "", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_FLOW });
             add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Cash + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_BOOK });

@@ -54,7 +54,9 @@ namespace ABServer
                     int sequence = 0;
                     foreach (DataColumn dc in ret.objDataTable.Columns)
                     {
-                        if (dc.ColumnName == "RowType" || dc.ColumnName == "voucher_id" || dc.ColumnName == "ZoomType" || dc.ColumnName.EndsWith("_id")) continue;
+                        // The right side of a two-sided statement (ModifyDataset_Horizontal's twins, name_Right) as the left.
+                        string name = System.Text.RegularExpressions.Regex.Replace(dc.ColumnName, "_Right$", "");
+                        if (name == "RowType" || name == "voucher_id" || name == "ZoomType" || name.EndsWith("_id")) continue;
                         ABReportGridColumnType type = ColumnTypeOf(dc.DataType);
                         columns.Add(new AbIReportColumn
                         {

@@ -14,7 +14,8 @@ namespace Tests.Server
     /// reconciliation's book row, a customer's balance for a new document; (issue 63) the profit and loss by month,
     /// location and project, the balance sheet's print, the group trial balance; (issue 64) a cancelled invoice and payment
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
-    /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it.
+    /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
+    /// balance sheet and profit and loss of two sides and the trading statement.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -490,6 +491,30 @@ namespace Tests.Server
                 ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today },
             }));
             Assert.Contains(rows, r => ((string)r["name"]).Trim() == idle);
+        }
+
+        [Fact]
+        public void Balance_sheet_and_profit_and_loss_of_two_sides_and_the_trading_statement_lay_out_each_side()
+        {
+            string fees = Guid.NewGuid().ToString(), name = "Fees " + fees.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                // numbered in its group (41...), as the trading statement picks its ledgers
+                ["id"] = fees, ["name"] = name, ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Direct Income'"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", Voucher(Guid.NewGuid().ToString(), Line(Ledger("Cash"), 0, 400), Line(Ledger("Purchase"), 0, 300), Line(fees, 1, 700)));
+            Func<ABGeneral.AbMenuMaster, JArray> report = type => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)type, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today }, ["skip_zero"] = new JObject { ["value"] = "1" },
+            }));
+            JArray sheet = report(ABGeneral.AbMenuMaster.BalanceSheetStatementV), profit = report(ABGeneral.AbMenuMaster.ProfitLossStatementV), full = report(ABGeneral.AbMenuMaster.ProfitLossFullStatement);
+            // Each side under its head, the two totals equal.
+            Assert.Equal("Assets|Liabilities Income|Expenses", sheet[0]["Name"] + "|" + sheet[0]["Name_Right"] + " " + profit[0]["Name"] + "|" + profit[0]["Name_Right"]);
+            Assert.All(new[] { sheet, profit }, rows => Assert.Equal((double)rows.Last["Closing"], (double)rows.Last["Closing_Right"]));
+            // The trading account: the fees beside the purchases, totalled by the larger side.
+            JToken trading = full.First(r => ((string)r["Name"]).Trim() == "Direct Income");
+            Assert.Equal(700.0, (double)full.Single(r => ((string)r["Name"]).Trim() == name)["Closing"]);
+            Assert.Equal(Math.Max((double)trading["Closing"], (double)trading["Closing_Right"]), (double)full.First(r => (string)r["Name"] == "Total")["Closing"]);
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
