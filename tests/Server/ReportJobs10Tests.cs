@@ -206,7 +206,7 @@ namespace Tests.Server
             JToken row = rows.Single(r => (string)r["voucher_id"] == repairs), closing = rows.Last();
             Assert.Equal(new[] { 1.0, 75.0 }, new[] { (double)row["debit_credit"], (double)row["amount"] });
             Assert.Equal(double.Parse(company.Scalar("select sum(case when t.debit_credit = 0 then t.amount else -t.amount end) from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id " +
-                "where t.company_id = @c and l.cash_bank_type <> 0 and t.approval_status = 1")), ((int)closing["debit_credit"] == 1 ? 1 : -1) * (double)closing["amount"], 2);
+                "where t.company_id = @c and l.cash_bank_type <> 0 and t.approval_status = 1 and t.vdate <= current_date()")), ((int)closing["debit_credit"] == 1 ? 1 : -1) * (double)closing["amount"], 2);
         }
 
         [Fact]
