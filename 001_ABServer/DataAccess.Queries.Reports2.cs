@@ -987,7 +987,7 @@ namespace ABServer
             // the zero ones when asked).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_BalanceSheet, new Query(
                 "select X.id as voucher_id, X.parent_id, X.name as Name, X.code as Code, X.main_parent_code, X.master_type, X.ZoomType, '' as type, " +
-                " (case when X.main_parent_code in ('20000000', '40000000') then -1 else 1 end) * ifnull(B.net, 0) as Closing @6 " +
+                " (case when X.main_parent_code in ('10000000', '30000000') then -1 else 1 end) * ifnull(B.net, 0) as Closing @6 " +
                 " from " + CoaRows + " left outer join " + LedgerBalances("@5") + " on B.gl_id = X.id " +
                 " where 1 = 1 @4 order by X.code"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GroupBalanceSheet, new Query(m_ListGetSubQuery[GetQuerySubType.Rpt_BalanceSheet].MYSqlQuery));

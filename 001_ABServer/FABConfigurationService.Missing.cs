@@ -9,10 +9,12 @@ namespace ABServer
     {
         /// <summary>
         /// The chart of accounts a new company starts with, parents before children. Codes have 8
-        /// digits: the four heads 10000000 assets, 20000000 liabilities, 30000000 expenses and
-        /// 40000000 income (the reports and the group lists test these), groups under them by the
-        /// digits of their prefix (11 fixed assets, 12 investments, 13 current assets, 31 direct
-        /// expenses, 41 direct income, ...) and ledgers numbered within their group. A ledger carries
+        /// digits: the four heads 10000000 liabilities, 20000000 assets, 30000000 income and
+        /// 40000000 expenses, and the groups under them, numbered as the key figures, the trading
+        /// statement and the two-sided statements read them (11 capital, 12 loans, 13 current
+        /// liabilities with 13100000 sundry creditors, 23 current assets with 23100000 cash and bank
+        /// and 23200000 sundry debtors, 31 sales, 32 other income, 41 direct expenses with 41140000
+        /// purchases, 42 operating costs), and ledgers numbered within their group. A ledger carries
         /// the defaults of the finance setup it stands for. The capital account follows the
         /// template (proprietor, partners); the Gulf template keeps VAT in place of GST.
         /// </summary>
@@ -53,80 +55,82 @@ namespace ABServer
             };
             ABDefaultLedger[] none = new ABDefaultLedger[0];
 
-            group("1", "Assets", null, AbLedgerNature.CurrentAsset);
-            group("11", "Fixed Assets", "1", AbLedgerNature.FIXED_ASSET);
-            group("12", "Investments", "1", AbLedgerNature.INVESTMENT);
-            group("13", "Current Assets", "1", AbLedgerNature.CurrentAsset);
-            group("1301", "Sundry Debtors", "13", AbLedgerNature.SundryDebtors);
-            group("1302", "Cash-in-Hand", "13", AbLedgerNature.CASH);
-            group("1303", "Bank Accounts", "13", AbLedgerNature.BANK_ASSET);
-            group("1304", "Stock-in-Hand", "13", AbLedgerNature.Stock);
-            group("1305", "Loans and Advances (Asset)", "13", AbLedgerNature.CurrentAsset);
-            group("1306", vat ? "VAT Receivable" : "Duties and Taxes (Input)", "13", AbLedgerNature.Duties);
-            group("2", "Liabilities", null, AbLedgerNature.CurrentLiability);
-            group("21", "Capital Account", "2", AbLedgerNature.LONGTERM_LIABILITY);
-            group("22", "Loans (Liability)", "2", AbLedgerNature.LONGTERM_LIABILITY);
-            group("23", "Current Liabilities", "2", AbLedgerNature.CurrentLiability);
-            group("2301", "Sundry Creditors", "23", AbLedgerNature.SundryCreditors);
-            group("2302", vat ? "VAT Payable" : "Duties and Taxes (Output)", "23", AbLedgerNature.Duties);
-            group("2303", "Provisions", "23", AbLedgerNature.CurrentLiability);
-            group("24", "Reserves and Surplus", "2", AbLedgerNature.LONGTERM_LIABILITY);
-            group("3", "Expenses", null, AbLedgerNature.Expense);
-            group("31", "Direct Expenses", "3", AbLedgerNature.DirectExpenses);
-            group("32", "Indirect Expenses", "3", AbLedgerNature.IndirectExpenses);
-            group("4", "Income", null, AbLedgerNature.NORMAL_INCOME);
-            group("41", "Direct Income", "4", AbLedgerNature.DIRECT_INCOME);
-            group("42", "Indirect Income", "4", AbLedgerNature.NORMAL_INCOME);
+            group("1", "Liabilities", null, AbLedgerNature.CurrentLiability);
+            group("11", "Capital Account", "1", AbLedgerNature.LONGTERM_LIABILITY);
+            group("12", "Loans (Liability)", "1", AbLedgerNature.LONGTERM_LIABILITY);
+            group("13", "Current Liabilities", "1", AbLedgerNature.CurrentLiability);
+            group("1310", "Sundry Creditors", "13", AbLedgerNature.SundryCreditors);
+            group("1320", vat ? "VAT Payable" : "Duties and Taxes (Output)", "13", AbLedgerNature.Duties);
+            group("1330", "Provisions", "13", AbLedgerNature.CurrentLiability);
+            group("14", "Reserves and Surplus", "1", AbLedgerNature.LONGTERM_LIABILITY);
+            group("2", "Assets", null, AbLedgerNature.CurrentAsset);
+            group("21", "Fixed Assets", "2", AbLedgerNature.FIXED_ASSET);
+            group("22", "Investments", "2", AbLedgerNature.INVESTMENT);
+            group("23", "Current Assets", "2", AbLedgerNature.CurrentAsset);
+            group("2310", "Cash & Cash Equivalent", "23", AbLedgerNature.CurrentAsset);
+            group("231001", "Cash-in-Hand", "2310", AbLedgerNature.CASH);
+            group("231002", "Bank Accounts", "2310", AbLedgerNature.BANK_ASSET);
+            group("2320", "Sundry Debtors", "23", AbLedgerNature.SundryDebtors);
+            group("2330", "Stock-in-Hand", "23", AbLedgerNature.Stock);
+            group("2340", "Loans and Advances (Asset)", "23", AbLedgerNature.CurrentAsset);
+            group("2350", vat ? "VAT Receivable" : "Duties and Taxes (Input)", "23", AbLedgerNature.Duties);
+            group("3", "Income", null, AbLedgerNature.NORMAL_INCOME);
+            group("31", "Direct Income", "3", AbLedgerNature.DIRECT_INCOME);
+            group("32", "Indirect Income", "3", AbLedgerNature.NORMAL_INCOME);
+            group("4", "Expenses", null, AbLedgerNature.Expense);
+            group("41", "Direct Expenses", "4", AbLedgerNature.DirectExpenses);
+            group("4114", "Purchase Accounts", "41", AbLedgerNature.DirectExpenses);
+            group("42", "Indirect Expenses", "4", AbLedgerNature.IndirectExpenses);
 
-            ledger("11", "Furniture and Fixtures", AbCashBankType.None, none);
-            ledger("11", "Computers", AbCashBankType.None, none);
-            ledger("1301", "Cash Customer", AbCashBankType.None, new[] { ABDefaultLedger.DefaultCustomer, ABDefaultLedger.CustomerReceivableAmount, ABDefaultLedger.DEFAULT_SALES_DEBTORS });
-            ledger("1302", "Cash", AbCashBankType.Cash, new[] { ABDefaultLedger.CashInHand, ABDefaultLedger.Cash });
-            ledger("1304", "Opening Stock", AbCashBankType.None, new[] { ABDefaultLedger.OpeningStockAccount, ABDefaultLedger.Inventory });
-            ledger("1305", "Advance to Suppliers", AbCashBankType.None, new[] { ABDefaultLedger.AdvanceAmount });
+            ledger("21", "Furniture and Fixtures", AbCashBankType.None, none);
+            ledger("21", "Computers", AbCashBankType.None, none);
+            ledger("2320", "Cash Customer", AbCashBankType.None, new[] { ABDefaultLedger.DefaultCustomer, ABDefaultLedger.CustomerReceivableAmount, ABDefaultLedger.DEFAULT_SALES_DEBTORS });
+            ledger("231001", "Cash", AbCashBankType.Cash, new[] { ABDefaultLedger.CashInHand, ABDefaultLedger.Cash });
+            ledger("2330", "Opening Stock", AbCashBankType.None, new[] { ABDefaultLedger.OpeningStockAccount, ABDefaultLedger.Inventory });
+            ledger("2340", "Advance to Suppliers", AbCashBankType.None, new[] { ABDefaultLedger.AdvanceAmount });
             if (vat)
             {
-                ledger("1306", "Input VAT", AbCashBankType.None, new[] { ABDefaultLedger.TaxLedger });
-                ledger("2302", "Output VAT", AbCashBankType.None, new[] { ABDefaultLedger.CGSTOutputTaxLedger });
-                ledger("2302", "VAT Reverse Charge", AbCashBankType.None, new[] { ABDefaultLedger.CGSTReverseChargeLedger });
+                ledger("2350", "Input VAT", AbCashBankType.None, new[] { ABDefaultLedger.TaxLedger });
+                ledger("1320", "Output VAT", AbCashBankType.None, new[] { ABDefaultLedger.CGSTOutputTaxLedger });
+                ledger("1320", "VAT Reverse Charge", AbCashBankType.None, new[] { ABDefaultLedger.CGSTReverseChargeLedger });
             }
             else
             {
                 // The finance setup column each default fills is the one FABConfigurationService.CreateCOA
                 // gives it: TaxLedger the central GST input, IGSTInputTaxLedger the state GST input,
                 // SGSTInputTaxLedger the IGST input.
-                ledger("1306", "CGST Input", AbCashBankType.None, new[] { ABDefaultLedger.TaxLedger, ABDefaultLedger.CGST_PURCHASE });
-                ledger("1306", "SGST Input", AbCashBankType.None, new[] { ABDefaultLedger.IGSTInputTaxLedger, ABDefaultLedger.SGST_PURCHASE });
-                ledger("1306", "IGST Input", AbCashBankType.None, new[] { ABDefaultLedger.SGSTInputTaxLedger, ABDefaultLedger.IGST_PURCHASE });
-                ledger("2302", "CGST Output", AbCashBankType.None, new[] { ABDefaultLedger.CGSTOutputTaxLedger, ABDefaultLedger.CGST_SALES });
-                ledger("2302", "SGST Output", AbCashBankType.None, new[] { ABDefaultLedger.SGSTOutputTaxLedger, ABDefaultLedger.SGST_SALES });
-                ledger("2302", "IGST Output", AbCashBankType.None, new[] { ABDefaultLedger.IGSTOutputTaxLedger, ABDefaultLedger.IGST_SALES });
-                ledger("2302", "CGST Reverse Charge", AbCashBankType.None, new[] { ABDefaultLedger.CGSTReverseChargeLedger });
-                ledger("2302", "SGST Reverse Charge", AbCashBankType.None, new[] { ABDefaultLedger.SGSTReverseChargeLedger });
-                ledger("2302", "IGST Reverse Charge", AbCashBankType.None, new[] { ABDefaultLedger.IGSTReverseChargeLedger });
-                ledger("2302", "TDS Payable", AbCashBankType.None, none);
+                ledger("2350", "CGST Input", AbCashBankType.None, new[] { ABDefaultLedger.TaxLedger, ABDefaultLedger.CGST_PURCHASE });
+                ledger("2350", "SGST Input", AbCashBankType.None, new[] { ABDefaultLedger.IGSTInputTaxLedger, ABDefaultLedger.SGST_PURCHASE });
+                ledger("2350", "IGST Input", AbCashBankType.None, new[] { ABDefaultLedger.SGSTInputTaxLedger, ABDefaultLedger.IGST_PURCHASE });
+                ledger("1320", "CGST Output", AbCashBankType.None, new[] { ABDefaultLedger.CGSTOutputTaxLedger, ABDefaultLedger.CGST_SALES });
+                ledger("1320", "SGST Output", AbCashBankType.None, new[] { ABDefaultLedger.SGSTOutputTaxLedger, ABDefaultLedger.SGST_SALES });
+                ledger("1320", "IGST Output", AbCashBankType.None, new[] { ABDefaultLedger.IGSTOutputTaxLedger, ABDefaultLedger.IGST_SALES });
+                ledger("1320", "CGST Reverse Charge", AbCashBankType.None, new[] { ABDefaultLedger.CGSTReverseChargeLedger });
+                ledger("1320", "SGST Reverse Charge", AbCashBankType.None, new[] { ABDefaultLedger.SGSTReverseChargeLedger });
+                ledger("1320", "IGST Reverse Charge", AbCashBankType.None, new[] { ABDefaultLedger.IGSTReverseChargeLedger });
+                ledger("1320", "TDS Payable", AbCashBankType.None, none);
             }
-            ledger("21", coa_template == AbCOATemplate.PARTNERSHIP ? "Partners' Capital" : (coa_template == AbCOATemplate.PROPRIETARY ? "Proprietor's Capital" : "Share Capital"),
+            ledger("11", coa_template == AbCOATemplate.PARTNERSHIP ? "Partners' Capital" : (coa_template == AbCOATemplate.PROPRIETARY ? "Proprietor's Capital" : "Share Capital"),
                 AbCashBankType.None, new[] { ABDefaultLedger.Capital });
-            ledger("2301", "Sundry Creditors", AbCashBankType.None, new[] { ABDefaultLedger.SupplierPayableAmount, ABDefaultLedger.DEFAULT_PURCHASE_CREDITORS });
+            ledger("1310", "Sundry Creditors", AbCashBankType.None, new[] { ABDefaultLedger.SupplierPayableAmount, ABDefaultLedger.DEFAULT_PURCHASE_CREDITORS });
             // The employee's side of the salary posting (FABHRPayroll.SalaryPost) for salaried and wage employees.
-            ledger("2303", "Salary Payable", AbCashBankType.None, new[] { ABDefaultLedger.mst_gl_payroll_liability, ABDefaultLedger.Salary, ABDefaultLedger.Wages });
-            ledger("24", "Profit and Loss Account", AbCashBankType.None, new[] { ABDefaultLedger.NetProfitLoss });
-            ledger("24", "Difference in Opening Balance", AbCashBankType.None, new[] { ABDefaultLedger.DIFFERENCE_IN_OPENING_BALANCE_ACCOUNT });
-            ledger("31", "Purchase", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseAccount, ABDefaultLedger.PurchaseExpense, ABDefaultLedger.DEFAULT_PURCHASE_DEFAULT });
-            ledger("31", "Freight Inward", AbCashBankType.None, new[] { ABDefaultLedger.FREIGHT });
-            ledger("31", "Wages", AbCashBankType.None, new[] { ABDefaultLedger.WagesAccount });
-            ledger("32", "Salary", AbCashBankType.None, new[] { ABDefaultLedger.SalaryAccount });
-            ledger("32", "Rent", AbCashBankType.None, none);
-            ledger("32", "Bank Charges", AbCashBankType.None, new[] { ABDefaultLedger.BankCharges });
-            ledger("32", "Discount Allowed", AbCashBankType.None, new[] { ABDefaultLedger.SaleScheme });
-            ledger("32", "Round Off", AbCashBankType.None, new[] { ABDefaultLedger.RoundOff });
-            ledger("32", "Exchange Difference", AbCashBankType.None, new[] { ABDefaultLedger.EXCHANGE_DIFFERENCE });
+            ledger("1330", "Salary Payable", AbCashBankType.None, new[] { ABDefaultLedger.mst_gl_payroll_liability, ABDefaultLedger.Salary, ABDefaultLedger.Wages });
+            ledger("14", "Profit and Loss Account", AbCashBankType.None, new[] { ABDefaultLedger.NetProfitLoss });
+            ledger("14", "Difference in Opening Balance", AbCashBankType.None, new[] { ABDefaultLedger.DIFFERENCE_IN_OPENING_BALANCE_ACCOUNT });
+            ledger("4114", "Purchase", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseAccount, ABDefaultLedger.PurchaseExpense, ABDefaultLedger.DEFAULT_PURCHASE_DEFAULT });
+            ledger("41", "Freight Inward", AbCashBankType.None, new[] { ABDefaultLedger.FREIGHT });
+            ledger("41", "Wages", AbCashBankType.None, new[] { ABDefaultLedger.WagesAccount });
+            ledger("42", "Salary", AbCashBankType.None, new[] { ABDefaultLedger.SalaryAccount });
+            ledger("42", "Rent", AbCashBankType.None, none);
+            ledger("42", "Bank Charges", AbCashBankType.None, new[] { ABDefaultLedger.BankCharges });
+            ledger("42", "Discount Allowed", AbCashBankType.None, new[] { ABDefaultLedger.SaleScheme });
+            ledger("42", "Round Off", AbCashBankType.None, new[] { ABDefaultLedger.RoundOff });
+            ledger("42", "Exchange Difference", AbCashBankType.None, new[] { ABDefaultLedger.EXCHANGE_DIFFERENCE });
             // Closing a period moves the period's result here (summary) and the income and expense ledgers out against it (detail).
-            ledger("32", "Closing Summary", AbCashBankType.None, new[] { ABDefaultLedger.Ledger_Closing_Summary });
-            ledger("41", "Sales", AbCashBankType.None, new[] { ABDefaultLedger.SalesAccount, ABDefaultLedger.SalesOrRevenue, ABDefaultLedger.DEFAULT_SALES_DEFAULT });
-            ledger("42", "Discount Received", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseScheme });
-            ledger("42", "Interest Received", AbCashBankType.None, new[] { ABDefaultLedger.Interest });
+            ledger("42", "Closing Summary", AbCashBankType.None, new[] { ABDefaultLedger.Ledger_Closing_Summary });
+            ledger("31", "Sales", AbCashBankType.None, new[] { ABDefaultLedger.SalesAccount, ABDefaultLedger.SalesOrRevenue, ABDefaultLedger.DEFAULT_SALES_DEFAULT });
+            ledger("32", "Discount Received", AbCashBankType.None, new[] { ABDefaultLedger.PurchaseScheme });
+            ledger("32", "Interest Received", AbCashBankType.None, new[] { ABDefaultLedger.Interest });
             return lst;
         }
     }

@@ -66,7 +66,7 @@ namespace ABServer
                     break;
                 case AbDashboardWidgetType.Top15Expenses:
                     item.DataType = AbDashboardWidgetDataType.Grid;
-                    sql = "select l.name, sum(" + sign + ") as amount" + ledger_join + " where " + posted + " and tm.vdate >= @2 and tm.vdate <= @3 and g.main_parent_code = '30000000' group by l.name having sum("
+                    sql = "select l.name, sum(" + sign + ") as amount" + ledger_join + " where " + posted + " and tm.vdate >= @2 and tm.vdate <= @3 and g.main_parent_code = '40000000' group by l.name having sum("
                         + sign + ") <> 0 order by amount desc limit 15";
                     break;
                 case AbDashboardWidgetType.FinancialYearAnalysis:

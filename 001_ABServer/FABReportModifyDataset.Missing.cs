@@ -339,15 +339,15 @@ namespace ABServer
             string name;
             if (root("10000000") != null || root("20000000") != null)
             {
-                amount = head("10000000") - head("20000000");
-                under = "20000000";
+                amount = head("20000000") - head("10000000");
+                under = "10000000";
                 name = amount >= 0 ? "Profit & Loss A/c (Profit)" : "Profit & Loss A/c (Loss)";
             }
             else
             {
-                double net = head("40000000") - head("30000000");
+                double net = head("30000000") - head("40000000");
                 amount = Math.Abs(net);
-                under = net >= 0 ? "30000000" : "40000000";
+                under = net >= 0 ? "40000000" : "30000000";
                 name = net >= 0 ? "Net Profit" : "Net Loss";
             }
             DataRow parent = root(under);

@@ -501,12 +501,12 @@ namespace ABGeneral
 
         /// <summary>
         /// An investment ledger: its code lies under the Investments head of the chart of accounts
-        /// (codes 12xxxxxx, between fixed assets 11xxxxxx and current assets 13xxxxxx under assets 10000000).
+        /// (codes 22xxxxxx, between fixed assets 21xxxxxx and current assets 23xxxxxx under assets 20000000).
         /// </summary>
         public static bool IsInvestment(string ledger_code)
         {
             string code = (ledger_code ?? string.Empty).Trim();
-            return code.Length == 8 && code.All(char.IsDigit) && code.StartsWith("12");
+            return code.Length == 8 && code.All(char.IsDigit) && code.StartsWith("22");
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace Tests.Integration
         }
 
         [Fact]
-        public void Zoho_import_of_accounts_the_company_lacks_takes_its_default_ledgers_and_refuses_a_receipt_into_an_unknown_bank()
+        public void Zoho_import_of_accounts_the_company_lacks_takes_its_default_ledgers_and_makes_the_ledger_of_an_unknown_bank()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), org = "7" + Math.Abs(tag.GetHashCode()) % 100000000, token = "1000." + tag;
             StandInRouter router = new StandInRouter(TextWriter.Null);
@@ -69,9 +69,6 @@ namespace Tests.Integration
                 Assert.Contains("Posting ledger Missing for item Consulting hour " + tag, (string)company.Call("ABDataService", "PostZohoBills" + query)["JsonDataTable"]);
                 Assert.Equal("0", company.Scalar("select count(*) from mst_ledger where company_id = @c and name like '%" + tag + "'"));
 
-                // A payment into a bank account the company has no ledger for is refused too, and nothing is received.
-                Assert.Contains("Federal Bank " + tag, (string)company.Call("ABDataService", "PostZohoReceipt" + query)["JsonDataTable"]);
-                Assert.Equal("0|0", company.Scalar("select concat(count(*), '|', (select count(*) from mst_ledger where company_id = @c and name like '%" + tag + "')) from con_zoho_mapping where company_id = @c and zoho_id = 'P" + tag + "'"));
 
                 // With a ledger of the account's name the invoice is posted to it; the day imported again updates that invoice.
                 string fees = Guid.NewGuid().ToString();
@@ -82,12 +79,11 @@ namespace Tests.Integration
                 Assert.Equal("1|3600.000000|3.000000|" + fees, company.Scalar("select concat(count(distinct i.id), '|', max(i.bill_amount), '|', max(d.qty), '|', max(d.posting_gl_id)) from con_zoho_mapping m "
                     + "inner join tr_invoice i on i.id = m.ab_id inner join tr_invoice_detail d on d.vid = i.id where m.company_id = @c and m.zoho_id = 'V" + tag + "'"));
                 Assert.Equal("3600.000000", company.Scalar("select sum(amount) from et_transaction_master where company_id = @c and gl_id = '" + fees + "'"));
-                // With a bank ledger of the account's name the part payment is received into it against the invoice, once however often the day is imported.
-                string bank = Guid.NewGuid().ToString();
-                company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = bank, ["name"] = "Federal Bank " + tag, ["cash_bank_type"] = (int)AbCashBankType.Bank,
-                    ["code_config"] = new JObject { ["code"] = "FB" + tag }, ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'") });
+                // A payment into a bank account the company has no ledger for makes the account's ledger under cash and bank (23100000), and the part
+                // payment is received into it against the invoice, once however often the day is imported.
                 for (int pull = 0; pull < 2; pull++)
                     company.Call("ABDataService", "PostZohoReceipt" + query);
+                string bank = company.Scalar("select l.id from mst_ledger l inner join mst_ledger_group g on g.id = l.under_ledger_group_id where l.company_id = @c and l.name = 'Federal Bank " + tag + "' and g.code = '23100000'");
                 Assert.Equal("1|2000.000000|" + bank + "|2000.000000", company.Scalar("select concat(count(*), '|', max(p.total_fc), '|', max(p.cash_bank_id), '|', (select sum(amount) from et_bill_outstanding o where o.vid = max(p.id))) "
                     + "from con_zoho_mapping m inner join tr_payment p on p.id = m.ab_id where m.company_id = @c and m.zoho_id = 'P" + tag + "'"));
                 // The day's export for Tally carries it to that ledger.

@@ -58,6 +58,17 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_capital_figure_takes_the_capital_brought_in()
+        {
+            double before = Figures(AbDashboardKeyFigures.capital_investment)[0];
+            JobDocuments.CashBankVoucher(company, "Receipt", "Cash", company.Scalar("select l.name from mst_ledger l inner join con_setup_def_ledger d on d.gl_id = l.id where d.company_id = @c and d.type = "
+                + (int)ABDefaultLedger.Capital).Replace("'", "''"), 2500000);
+            double after = Figures(AbDashboardKeyFigures.capital_investment)[0];
+            // The capital account's debits less its credits.
+            Assert.InRange(before - after, 2500000 - Math.Max(1000, Math.Abs(after) / 50), 2500000 + Math.Max(1000, Math.Abs(after) / 50));
+        }
+
+        [Fact]
         public void The_stock_valuation_figure_adds_a_purchase_at_its_rate()
         {
             double before = Figures(AbDashboardKeyFigures.inventory_value, AbDashboardKeyFigures.sales_cnt_ytd)[0];

@@ -135,8 +135,8 @@ namespace Tests.Server
             int year = DateTime.Today.Year;
             company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
             {
-                ["id"] = ledger, ["name"] = "Rent received " + ledger.Substring(0, 6), ["check_budget"] = true, ["code_config"] = new JObject { ["code"] = "RR" + ledger.Substring(0, 6) },
-                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Income'"),
+                ["id"] = ledger, ["name"] = "Rent paid " + ledger.Substring(0, 6), ["check_budget"] = true, ["code_config"] = new JObject { ["code"] = "RR" + ledger.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
             });
             company.CallOk("ABDataService", "SaveBudgetAllocation", new JObject
             {

@@ -499,7 +499,7 @@ namespace Tests.Server
             string fees = Guid.NewGuid().ToString(), name = "Fees " + fees.Substring(0, 6);
             company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
             {
-                // numbered in its group (41...), as the trading statement picks its ledgers
+                // numbered in its group (31...), as the trading statement picks its ledgers
                 ["id"] = fees, ["name"] = name, ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Direct Income'"),
             });
             company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", Voucher(Guid.NewGuid().ToString(), Line(Ledger("Cash"), 0, 400), Line(Ledger("Purchase"), 0, 300), Line(fees, 1, 700)));
@@ -509,11 +509,11 @@ namespace Tests.Server
             }));
             JArray sheet = report(ABGeneral.AbMenuMaster.BalanceSheetStatementV), profit = report(ABGeneral.AbMenuMaster.ProfitLossStatementV), full = report(ABGeneral.AbMenuMaster.ProfitLossFullStatement);
             // Each side under its head, the two totals equal.
-            Assert.Equal("Assets|Liabilities Income|Expenses", sheet[0]["Name"] + "|" + sheet[0]["Name_Right"] + " " + profit[0]["Name"] + "|" + profit[0]["Name_Right"]);
+            Assert.Equal("Liabilities|Assets Expenses|Income", sheet[0]["Name"] + "|" + sheet[0]["Name_Right"] + " " + profit[0]["Name"] + "|" + profit[0]["Name_Right"]);
             Assert.All(new[] { sheet, profit }, rows => Assert.Equal((double)rows.Last["Closing"], (double)rows.Last["Closing_Right"]));
             // The trading account: the fees beside the purchases, totalled by the larger side.
-            JToken trading = full.First(r => ((string)r["Name"]).Trim() == "Direct Income");
-            Assert.Equal(700.0, (double)full.Single(r => ((string)r["Name"]).Trim() == name)["Closing"]);
+            JToken trading = full.First(r => ((string)r["Name_Right"]).Trim() == "Direct Income");
+            Assert.Equal(700.0, (double)full.Single(r => ((string)r["Name_Right"]).Trim() == name)["Closing_Right"]);
             Assert.Equal(Math.Max((double)trading["Closing"], (double)trading["Closing_Right"]), (double)full.First(r => (string)r["Name"] == "Total")["Closing"]);
         }
 

@@ -68,7 +68,7 @@ namespace Tests.Server
             string[] sale = JobDocuments.SalesInvoice(company, buyer);
             JObject filter = ThisMonth();
             string trial = Pdf(company.Call("ABReportService", "GetReportPrintPDF?report_type=" + AbMenuMaster.RPT_TRIAL_BALANCE + "&view_id=", filter));
-            Assert.Matches(@"\( +Sales +41000001 .*\d,\d{3}\.\d\d", trial);
+            Assert.Matches(@"\( +Sales +31000001 .*\d,\d{3}\.\d\d", trial);
             Assert.DoesNotContain(@"Level\(", trial);
             filter["party"]["value"] = company.Scalar("select party_id from tr_invoice where id = '" + sale[0] + "'");
             Assert.Matches(@"Sales Invoice +" + sale[1] + " .*11,200\\.00", Pdf(company.Call("ABReportService", "GetReportPrintPDF?report_type=" + AbMenuMaster.RPT_SALES_REGISTER + "&view_id=", filter)));
