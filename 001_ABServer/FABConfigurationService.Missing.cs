@@ -67,9 +67,11 @@ namespace ABServer
             group("21", "Fixed Assets", "2", AbLedgerNature.FIXED_ASSET);
             group("22", "Investments", "2", AbLedgerNature.INVESTMENT);
             group("23", "Current Assets", "2", AbLedgerNature.CurrentAsset);
-            group("2310", "Cash & Cash Equivalent", "23", AbLedgerNature.CurrentAsset);
-            group("231001", "Cash-in-Hand", "2310", AbLedgerNature.CASH);
-            group("231002", "Bank Accounts", "2310", AbLedgerNature.BANK_ASSET);
+            // Cash and bank ledgers stand under groups of nature CashOrBank, as the dashboard's cash and bank figures read them
+            // (the ledger's cash_bank_type tells cash from bank); Zoho's cash and bank ledgers go straight under 23100000.
+            group("2310", "Cash & Cash Equivalent", "23", AbLedgerNature.CashOrBank);
+            group("231001", "Cash-in-Hand", "2310", AbLedgerNature.CashOrBank);
+            group("231002", "Bank Accounts", "2310", AbLedgerNature.CashOrBank);
             group("2320", "Sundry Debtors", "23", AbLedgerNature.SundryDebtors);
             group("2330", "Stock-in-Hand", "23", AbLedgerNature.Stock);
             group("2340", "Loans and Advances (Asset)", "23", AbLedgerNature.CurrentAsset);

@@ -157,6 +157,15 @@ namespace Tests.Integration
             return id;
         }
 
+        /// <summary>A new bank ledger (cash/bank type bank) under the chart's Bank Accounts; its name.</summary>
+        public static string BankLedger(CompanyFixture company, string name)
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["cash_bank_type"] = (int)AbCashBankType.Bank,
+                ["code_config"] = new JObject { ["code"] = "BL" + id.Substring(0, 6) }, ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'") });
+            return name + " " + id.Substring(0, 6);
+        }
+
         /// <summary>A document printed as a PDF in its default format through GetDocumentPrint; the PDF's text.</summary>
         public static string Printed(CompanyFixture company, string vtype, string voucher_id)
         {

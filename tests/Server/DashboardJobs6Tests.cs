@@ -57,15 +57,32 @@ namespace Tests.Server
             Assert.All(new[] { 1000000.0, 700000.0, 300000.0 }.Select((d, i) => after[i] - before[i] - d), diff => Assert.InRange(diff, -1000, 1000));
         }
 
+        /// <summary>The name of the capital account of the chart (as a receipt's other side).</summary>
+        private string Capital => company.Scalar("select l.name from mst_ledger l inner join con_setup_def_ledger d on d.gl_id = l.id where d.company_id = @c and d.type = "
+            + (int)ABDefaultLedger.Capital).Replace("'", "''");
+
+        /// <summary>A figure moved by the amount, within its rounding when shown in K or L (a fiftieth of the figure).</summary>
+        private static void AssertMoved(double amount, double moved, double figure) => Assert.InRange(moved, amount - Math.Max(1000, Math.Abs(figure) / 50), amount + Math.Max(1000, Math.Abs(figure) / 50));
+
         [Fact]
         public void The_capital_figure_takes_the_capital_brought_in()
         {
             double before = Figures(AbDashboardKeyFigures.capital_investment)[0];
-            JobDocuments.CashBankVoucher(company, "Receipt", "Cash", company.Scalar("select l.name from mst_ledger l inner join con_setup_def_ledger d on d.gl_id = l.id where d.company_id = @c and d.type = "
-                + (int)ABDefaultLedger.Capital).Replace("'", "''"), 2500000);
+            JobDocuments.CashBankVoucher(company, "Receipt", "Cash", Capital, 2500000);
             double after = Figures(AbDashboardKeyFigures.capital_investment)[0];
             // The capital account's debits less its credits.
-            Assert.InRange(before - after, 2500000 - Math.Max(1000, Math.Abs(after) / 50), 2500000 + Math.Max(1000, Math.Abs(after) / 50));
+            AssertMoved(2500000, before - after, after);
+        }
+
+        [Fact]
+        public void The_cash_and_bank_figures_take_a_receipt_into_cash_and_one_into_the_bank()
+        {
+            AbDashboardKeyFigures[] cash = { AbDashboardKeyFigures.curr_cash, AbDashboardKeyFigures.curr_cashorbank, AbDashboardKeyFigures.bank_balance };
+            double[] before = Figures(cash);
+            JobDocuments.CashBankVoucher(company, "Receipt", "Cash", Capital, 400000);
+            JobDocuments.CashBankVoucher(company, "Receipt", JobDocuments.BankLedger(company, "Receipts bank"), Capital, 700000);
+            double[] after = Figures(cash);
+            for (int i = 0; i < 3; i++) AssertMoved(new[] { 400000.0, 1100000.0, 700000.0 }[i], after[i] - before[i], after[i]);
         }
 
         [Fact]
