@@ -96,6 +96,8 @@ namespace ABServer
             // A control of two names (ITEM_GROUP, ModuleItemGroupLookup) is looked for by ModifyCustomQuery under the one the enum prints.
             foreach (string name in Enum.GetNames(typeof(AbReportControlType)))
                 sql = System.Text.RegularExpressions.Regex.Replace(sql, "@" + name + @"(?![A-Za-z0-9_])", "@" + Enum.Parse(typeof(AbReportControlType), name));
+            // A period left unset is "null" to ModifyCustomQuery, which takes it for today.
+            foreach (AbIReportFilterItem p in new[] { filter_data.period_from, filter_data.period_to }.Where(p => string.IsNullOrWhiteSpace(p.value))) p.value = "null";
             sql = ModifyCustomQuery(apiData, sql, filter_data);
             foreach (AbIReportFilterItem f in (info.filter_list ?? new List<AbIReportFilterItem>()).Where(f => f != null && !string.IsNullOrWhiteSpace(f.name)).OrderByDescending(f => f.name.Length))
             {

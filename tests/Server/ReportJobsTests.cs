@@ -138,6 +138,19 @@ namespace Tests.Server
             Assert.Equal(new[] { "period_from", "period_to" }, Offered((int)AbMenuMaster.CustomReport).OrderBy(n => n));
         }
 
+        [Fact]
+        public void A_custom_report_of_a_period_left_unset_runs_for_today()
+        {
+            int slot = (int)AbMenuMaster.CustomReport + 4;
+            company.CallOk("ABReportService", "SaveCustomReport", new JObject
+            {
+                ["report_type"] = slot, ["name"] = "Period used", ["select_clause"] = "select @PeriodFrom as from_used, @PeriodTo as to_used from dual",
+                ["where_clause"] = "", ["group_by_clause"] = "", ["having_clause"] = "", ["order_by_clause"] = "", ["primary_table_alias"] = "dual",
+            });
+            JObject row = (JObject)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + slot, JObject.FromObject(new AbIReportFilter())))[0];
+            Assert.Equal(new[] { DateTime.Today, DateTime.Today }, new[] { (DateTime)row["from_used"], (DateTime)row["to_used"] });
+        }
+
         /// <summary>The filters GetReportFilter answers applicable for a report.</summary>
         private string[] Offered(int report_type)
         {
