@@ -62,6 +62,9 @@ CREATE TABLE mst_sub_item (
   approval_status int NOT NULL DEFAULT 0, item_id char(36) NULL, barcode varchar(50) NULL, sales_rate decimal(20,6) NOT NULL DEFAULT 0, purchase_rate decimal(20,6) NOT NULL DEFAULT 0,
   mrp decimal(20,6) NOT NULL DEFAULT 0, attribute1_id char(36) NULL, attribute2_id char(36) NULL, attribute3_id char(36) NULL,
   attribute4_id char(36) NULL, attribute5_id char(36) NULL, inactive int NOT NULL DEFAULT 0, sync_state int NOT NULL DEFAULT 0,
+  -- Read by the barcode labels of sub items (GetBarcodePrintData), as of items.
+  sales_misc_1 decimal(20,6) NOT NULL DEFAULT 0, sales_misc_2 decimal(20,6) NOT NULL DEFAULT 0, sales_misc_3 decimal(20,6) NOT NULL DEFAULT 0,
+  purchase_misc_1 decimal(20,6) NOT NULL DEFAULT 0, purchase_misc_2 decimal(20,6) NOT NULL DEFAULT 0, purchase_misc_3 decimal(20,6) NOT NULL DEFAULT 0,
   KEY ix_mst_sub_item_item (item_id), KEY ix_mst_sub_item_barcode (company_id, barcode)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

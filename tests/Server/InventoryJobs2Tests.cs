@@ -348,6 +348,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_sub_item_label_is_printed_with_the_sub_item_and_its_rate()
+        {
+            string sub = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = sub, ["name"] = "Shirt XL", ["item_id"] = Item("Shirt"), ["sales_rate"] = 450 });
+            JObject printed = company.Call("ABDataService", "GetBarcodePrintData", new JObject
+            {
+                ["voucher_type"] = (int)AbMenuMaster.MenuSubItem_NEW, ["barcode_type"] = (int)AbBarcodeTypeNew.SubItem, ["format_id"] = "",
+                ["detail"] = new JArray(new JObject { ["id"] = sub, ["nos"] = 2 }),
+            });
+            Assert.Equal(new[] { "Shirt XL|450", "Shirt XL|450" }, JObject.Parse(CompanyFixture.Ok(printed))["MainData"].Select(l => (string)l["item_name"] + "|" + (double)l["item_sales_rate"]));
+        }
+
+        [Fact]
         public void Barcode_opening_stock_is_imported_and_a_barcode_sold_is_found_for_its_return_by_its_buyer_only()
         {
             string jeans = Item("Jeans"), barcode = "JB" + jeans.Substring(0, 8);
