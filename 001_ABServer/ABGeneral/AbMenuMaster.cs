@@ -59,7 +59,7 @@ namespace ABGeneral
         DeliveryChallan = 35,
         EXPORT_INVOICE = 36,
         ExpenseJournalVoucher = 37,
-        GOODS_RECEIPT_NOTE = 38,
+        GOODS_RECEIPT_NOTE = GRN, // the GRN: a purchase bill's parent named so in its postings (FABFinancePosting.cs), GRN in its warehouse check (FABDataService.18.cs)
         InvoicePOS = 40,
         Lead = 41,
         OpeningStock = 42,
@@ -1478,7 +1478,7 @@ namespace ABGeneral
         AbInvoice = Sales,
         Brand = BRAND,
         CITY = City,
-        GoodsReceiptNote = GOODS_RECEIPT_NOTE,
+        GoodsReceiptNote = GRN,
         ITEM = Item,
         LEDGER = AbLedger,
         Ledger = AbLedger,

@@ -32,7 +32,7 @@ namespace ABServer
             if (VType != AbMenuMaster.SalesInvoice &&
                 VType != AbMenuMaster.InventoryDelivery &&
                 VType != AbMenuMaster.ChallanOut && VType != AbMenuMaster.InventoryDeliveryReturn
-                && VType != AbMenuMaster.PurchaseChallan && VType != AbMenuMaster.GRN && VType != AbMenuMaster.GOODS_RECEIPT_NOTE
+                && VType != AbMenuMaster.PurchaseChallan && VType != AbMenuMaster.GRN
                 && VType != AbMenuMaster.MaterialReceiptNote)
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidVType, "Invalid vtype : " + VType.GetHashCode());

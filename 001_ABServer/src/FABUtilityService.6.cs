@@ -184,7 +184,6 @@ namespace ABServer
                 case AbMenuMaster.tr_purchase_dn:
                 case AbMenuMaster.tr_purchase_return_dn:
                 case AbMenuMaster.GRN:
-                case AbMenuMaster.GOODS_RECEIPT_NOTE:
                 case AbMenuMaster.MaterialReceiptNote:
                     schemaName = detail ? "tr_delivery_detail" : "tr_delivery";
                     break;

@@ -336,7 +336,7 @@ namespace Tests.Server
         [Fact]
         public void Goods_received_by_a_goods_receipt_or_purchase_challan_are_shown_and_billed_from_it_once_in_stock_and_owed_once()
         {
-            foreach (string receipt_type in new[] { "GRN", "MaterialReceipt", "PurchaseChallan", "GOODS_RECEIPT_NOTE" })
+            foreach (string receipt_type in new[] { "GRN", "MaterialReceipt", "PurchaseChallan" })
             {
                 string rod = Item("Rod");
                 JObject receipt = Purchase(rod, 10, vtype: receipt_type);
@@ -366,12 +366,15 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_GRN_made_from_a_purchase_bill_does_not_take_its_goods_in_again()
+        public void A_GRN_made_from_a_purchase_bill_does_not_take_its_goods_in_again_under_either_of_its_names()
         {
-            string sink = Item("Sink");
-            JObject bill = Purchase(sink, 4);
-            Purchase(sink, 4, From(bill, "PurchaseInvoice", 4), "GRN", (string)bill["party"]["id"]);
-            Assert.Equal(4.0, Balance(sink));
+            foreach (string receipt_type in new[] { "GRN", "GOODS_RECEIPT_NOTE" })
+            {
+                string sink = Item("Sink");
+                JObject bill = Purchase(sink, 4);
+                Purchase(sink, 4, From(bill, "PurchaseInvoice", 4), receipt_type, (string)bill["party"]["id"]);
+                Assert.Equal(receipt_type + " 4", receipt_type + " " + Balance(sink));
+            }
         }
 
         [Fact]
