@@ -314,6 +314,14 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GroupCustomerVendorBillwiseOutstandingPartyLevel, new Query(OutstandingText("@3", "", ByPartyBill, " @4", open, false)));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorBillwiseOutstanding_DueBased_SubPartyLevel, new Query(OutstandingText("@3", "", ByBill, " @4", open, true)));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorBillwiseOutstanding_DueBased_PartyLevel, new Query(OutstandingText("@3", "", ByPartyBill, " @4", open, true)));
+
+            // The open bills' ageing (@3 the date, @4 the menu's condition): each bill with what it still holds, its due
+            // date (else its date) and the days past it; the shaping puts the amount in its month or its band of days.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, new Query(
+                "select B.*, B.outstanding_lc as outstanding_amount, B.outstanding_fc as outstanding_amount_fc, ifnull(B.due_date, B.bill_date) as bill_due_date, " +
+                " B.overdue_days as date_diff, cast(0 as decimal(20,6)) as not_due, cast(0 as decimal(20,6)) as AgeingOther" +
+                string.Concat(Enumerable.Range(1, 12).Select(i => ", cast(0 as decimal(20,6)) as Ageing" + i)) +
+                " from (" + OutstandingText("@3", "", ByPartyBill, " @4", open, false) + ") B order by B.Party, B.PartyID, B.bill_date, B.bill_no"));
         }
 
         #endregion

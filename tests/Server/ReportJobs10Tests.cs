@@ -209,6 +209,31 @@ namespace Tests.Server
                 "where t.company_id = @c and l.cash_bank_type <> 0 and t.approval_status = 1 and t.vdate <= current_date()")), ((int)closing["debit_credit"] == 1 ? 1 : -1) * (double)closing["amount"], 2);
         }
 
+        /// <summary>A sales bill of a new untaxed service to the customer from the default location, of the date and due date given; its id.</summary>
+        private string Bill(string customer, DateTime vdate, DateTime due, double amount)
+        {
+            JObject bill = JobDocuments.Document(company, customer, company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 1, amount, vdate.ToString("yyyy-MM-dd"));
+            bill["due_date"] = due.ToString("yyyy-MM-dd");
+            bill["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", bill);
+            return (string)bill["id"];
+        }
+
+        [Fact]
+        public void The_customer_ageing_by_month_puts_an_open_bill_in_the_month_it_fell_due_and_one_not_yet_due_apart()
+        {
+            string customer = JobDocuments.Party(company, "Customer", "Ageing buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            DateTime two_back = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-2);
+            string old = Bill(customer, two_back, two_back, 1000), fresh = Bill(customer, DateTime.Today, DateTime.Today.AddDays(30), 500);
+            JObject filter = ThisMonth();
+            filter["party"]["value"] = customer;
+            JObject answer = company.Call("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Customerwise, filter);
+            JArray rows = JArray.Parse(CompanyFixture.Ok(answer));
+            Func<string, string, double> cell = (bill, column) => (double)rows.Single(r => (string)r["voucher_id"] == bill)[column];
+            Assert.Equal(two_back.ToString("yyyy-MMM"), ((string)answer["JsonDataTableExtn"]).Split('|')[2]);
+            Assert.Equal(new[] { 1000.0, 0.0, 500.0, 0.0 }, new[] { cell(old, "Ageing3"), cell(old, "not_due"), cell(fresh, "not_due"), cell(fresh, "Ageing1") });
+        }
+
         [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
