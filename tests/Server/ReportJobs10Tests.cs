@@ -219,19 +219,39 @@ namespace Tests.Server
             return (string)bill["id"];
         }
 
+        /// <summary>An ageing report of this month for the customer given.</summary>
+        private JObject Ageing(AbMenuMaster report, string customer)
+        {
+            JObject filter = ThisMonth();
+            filter["party"]["value"] = customer;
+            return company.Call("ABReportService", "GetReportData?report_type=" + (int)report, filter);
+        }
+
+        /// <summary>A column of a bill's row (by its id) of a report's answer.</summary>
+        private static double Cell(JObject answer, string bill, string column)
+        {
+            return (double)JArray.Parse(CompanyFixture.Ok(answer)).Single(r => (string)r["voucher_id"] == bill)[column];
+        }
+
         [Fact]
         public void The_customer_ageing_by_month_puts_an_open_bill_in_the_month_it_fell_due_and_one_not_yet_due_apart()
         {
             string customer = JobDocuments.Party(company, "Customer", "Ageing buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
             DateTime two_back = DateTime.Today.AddDays(1 - DateTime.Today.Day).AddMonths(-2);
             string old = Bill(customer, two_back, two_back, 1000), fresh = Bill(customer, DateTime.Today, DateTime.Today.AddDays(30), 500);
-            JObject filter = ThisMonth();
-            filter["party"]["value"] = customer;
-            JObject answer = company.Call("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Customerwise, filter);
-            JArray rows = JArray.Parse(CompanyFixture.Ok(answer));
-            Func<string, string, double> cell = (bill, column) => (double)rows.Single(r => (string)r["voucher_id"] == bill)[column];
+            JObject answer = Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Customerwise, customer);
             Assert.Equal(two_back.ToString("yyyy-MMM"), ((string)answer["JsonDataTableExtn"]).Split('|')[2]);
-            Assert.Equal(new[] { 1000.0, 0.0, 500.0, 0.0 }, new[] { cell(old, "Ageing3"), cell(old, "not_due"), cell(fresh, "not_due"), cell(fresh, "Ageing1") });
+            Assert.Equal(new[] { 1000.0, 0.0, 500.0, 0.0 }, new[] { Cell(answer, old, "Ageing3"), Cell(answer, old, "not_due"), Cell(answer, fresh, "not_due"), Cell(answer, fresh, "Ageing1") });
+        }
+
+        [Fact]
+        public void The_customer_ageing_puts_an_open_bill_in_its_band_of_days_past_due_and_one_not_yet_due_apart()
+        {
+            string customer = JobDocuments.Party(company, "Customer", "Overdue buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            string old = Bill(customer, DateTime.Today.AddDays(-45), DateTime.Today.AddDays(-45), 800), fresh = Bill(customer, DateTime.Today, DateTime.Today.AddDays(30), 300);
+            JObject answer = Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise, customer);
+            // The company's bands of days are the default 30, 60, 90, 120, 150 and 180: 45 days past due is the second.
+            Assert.Equal(new[] { 800.0, 0.0, 300.0, 0.0 }, new[] { Cell(answer, old, "Ageing2"), Cell(answer, old, "not_due"), Cell(answer, fresh, "not_due"), Cell(answer, fresh, "Ageing1") });
         }
 
         [Fact]
