@@ -577,8 +577,7 @@ namespace ABServer
             string inward = " H.vtype in (" + PurchaseSide + ") ";
             Func<ABGstr3BITC, string> itc = c => " (1 = 1 " + FABReportService.GetITCFilter(c) + ") ";
             string nil = " (det.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ", non_gst = " ((H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " and not " + inward + ") or ifnull(TX.code, '') = 'NonGST') ";
-            string rcm = " (ifnull(H.rcm_applicable, 0) = 1 or H.gst_type in (" + string.Join(", ", new[] { AbPurchaseGSTType.RCMEXPENSES, AbPurchaseGSTType.REVERSE_CHARGE_VIA_ISD,
-                AbPurchaseGSTType.Reverse_charge_URD, AbPurchaseGSTType.Reverse_charge_registered }.Select(v => (int)v)) + ")) ";
+            string rcm = ReverseCharge();
             return " (select case when " + inward + " then 'I' else 'O' end as side, " +
                 " case when " + inward + " then case when " + non_gst + " then 'NG' when " + rcm + " then 'RCM' " +
                 "   when " + itc(ABGstr3BITC._ImportsofGoods) + " then 'IMPG' when " + itc(ABGstr3BITC._ImportsofService) + " then 'IMPS' " +
@@ -595,6 +594,13 @@ namespace ABServer
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4) X ";
         }
 
+        /// <summary>A purchase (H) under reverse charge: the flag, or a reverse charge GST type (as the posting and the grid's remarks take it).</summary>
+        static string ReverseCharge()
+        {
+            return " (ifnull(H.rcm_applicable, 0) = 1 or H.gst_type in (" + string.Join(", ", new[] { AbPurchaseGSTType.RCMEXPENSES, AbPurchaseGSTType.REVERSE_CHARGE_VIA_ISD,
+                AbPurchaseGSTType.Reverse_charge_URD, AbPurchaseGSTType.Reverse_charge_registered }.Select(v => (int)v)) + ")) ";
+        }
+
         /// <summary>The sum of a figure (taxable, igst, ...) of the lines of a side and kinds (or credit class), as the column named.</summary>
         static string Gstr3BSum(string figure, string side, string kinds, string name, string supply_type = null)
         {
@@ -605,13 +611,14 @@ namespace ABServer
         /// <summary>
         /// Inward supplies for GSTR-2 (G): each purchase invoice or note (H) by tax rate, with the
         /// supplier's GSTIN (the document's, else the party's), its bill number and date, the
-        /// place of supply (the document's, else the receiving location's state) and the taxes
-        /// summed; @4 narrows the documents (H, LOC).
+        /// place of supply (the document's, else the receiving location's state), the taxes
+        /// summed and rcm_applicable 1 under reverse charge (ReverseCharge); @4 narrows the
+        /// documents (H, LOC).
         /// </summary>
         static string GstPurchases(bool notes)
         {
             return " (select H.id as voucher_id, H.vtype, ifnull(nullif(H.ref_no, ''), H.vno) as InvNo, ifnull(H.ref_date, H.vdate) as InvDate, H.vno, H.vdate, H.bill_amount as TotalInvoiceValue, " +
-                " H.gst_type, ifnull(H.rcm_applicable, 0) as rcm_applicable, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, H.party_id, P.name as PartyName, " +
+                " H.gst_type, case when " + ReverseCharge() + " then 1 else 0 end as rcm_applicable, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, H.party_id, P.name as PartyName, " +
                 " lpad(POS.code_no, 2, '0') as PlaceOfSupplyCode, POS.name as PlaceOfSupply, concat(lpad(ifnull(POS.code_no, ''), 2, '0'), '-', ifnull(POS.name, '')) as place_of_supply, H.branch_id, " +
                 " case when H.vtype in (" + DebitNotes + ") then 'D' else 'C' end as NoteType, " +
                 " ifnull((select lk.parent_vno from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_vno) as AgainstInvNo, " +
@@ -758,9 +765,9 @@ namespace ABServer
             // GSTR-2 sections: taxed purchases from registered (gst set) and other suppliers,
             // imports, their notes, nil rated/exempt/non-GST by inter/intra-state, reverse charge,
             // HSN summary (notes less); Rpt_GSTR2 all of them by supplier for the return's screen.
-            string imports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
-                AbSalesGSTType.ExportWithTax }.Select(v => (int)v));
-            string taxed = " G.tax_rate <> 0 and G.gst_type <> " + (int)AbSalesGSTType.GST_Exclude + " ";
+            string imports = string.Join(", ", new[] { AbPurchaseGSTType.IMPORT, AbPurchaseGSTType.IMPORTEXPENSES, AbPurchaseGSTType.IMPORTOWNGOODS, AbPurchaseGSTType.Import_SEZ,
+                AbPurchaseGSTType.Import_Service }.Select(v => (int)v));
+            string taxed = " G.tax_rate <> 0 ";
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_B2BInvoice, new Query(
                 "select G.* from " + GstPurchases(false) + " where " + taxed + " and G.gst_type not in (" + imports + ") order by G.gst, G.InvDate, G.InvNo, G.tax_rate"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_Import, new Query(
@@ -774,7 +781,7 @@ namespace ABServer
                 " G.TotalCGST as cgst, G.TotalSGST as sgst, G.TotalCess as cess from ";
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4A_B2B, new Query(gstr4 + GstPurchases(false) + " where G.gst <> '' and G.gst_type not in (" + imports + ") order by G.gst, G.InvDate, G.InvNo"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4C_B2BUR, new Query(gstr4 + GstPurchases(false) + " where G.gst = '' and G.gst_type not in (" + imports + ") order by G.InvDate, G.InvNo"));
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4D_Imps, new Query(gstr4 + GstPurchases(false) + " where G.gst_type in (" + imports + ") order by G.InvDate, G.InvNo"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4D_Imps, new Query(gstr4 + GstPurchases(false) + " where G.gst_type = " + (int)AbPurchaseGSTType.Import_Service + " order by G.InvDate, G.InvNo"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_5B_CDNR, new Query(gstr4 + GstPurchases(true) + " where G.gst <> '' order by G.gst, G.vdate, G.vno"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_5B_CDNUR, new Query(gstr4 + GstPurchases(true) + " where G.gst = '' order by G.vdate, G.vno"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_6_TXOSA, new Query(
@@ -789,10 +796,8 @@ namespace ABServer
                 "select G.*, G.TotalTaxableValue as Taxable, G.TotalCess as CessAmount from " + GstPurchases(false) + " where G.rcm_applicable = 1 order by G.InvDate, G.InvNo, G.tax_rate"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_NilRated, new Query(
                 "select case when G.PlaceOfSupplyCode = left(G.gst, 2) or G.gst = '' then 'Intra-State supplies' else 'Inter-State supplies' end as Description, 0 as CoumpoundingDealer, " +
-                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.TotalTaxableValue - G.exempted - G.nongst end) as NillRatedSupply, " +
-                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then 0 else G.exempted end) as ExemptedSupply, " +
-                " sum(case when G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " then G.TotalTaxableValue else G.nongst end) as NonGSTSupply " +
-                " from " + GstPurchases(false) + " where G.tax_rate = 0 or G.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " group by 1 order by 1"));
+                " sum(G.TotalTaxableValue - G.exempted - G.nongst) as NillRatedSupply, sum(G.exempted) as ExemptedSupply, sum(G.nongst) as NonGSTSupply " +
+                " from " + GstPurchases(false) + " where G.tax_rate = 0 group by 1 order by 1"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_HSN_SACSummaryInwardSupplies, new Query(
                 m_ListGetSubQuery[GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies].MYSqlQuery.Replace(" and H.vtype not in (" + PurchaseSide + ") @4", " and H.vtype in (" + PurchaseSide + ") @4")
                 .Replace(" when H.vtype in (" + ReturnsAndNotes + ") and H.vtype not in (" + DebitNotes + ") then -1", " when H.vtype in (" + ReturnsAndNotes + ") then -1")

@@ -326,6 +326,29 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void GSTR2_takes_a_purchase_of_a_reverse_charge_GST_type_as_reverse_charge_and_imports_by_their_purchase_GST_type()
+        {
+            JObject filter = MonthOfNewGstin();
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), supplier = OutsideServices.NewGstin("27"), carrier = OutsideServices.NewGstin("27");
+            string fan = JobDocuments.TaxedItem(company, "841451", "Fan " + tag, Day(3).ToString("yyyy-MM-dd"), supplier, 1, 1000), freight = JobDocuments.TaxedItem(company, "996511", "Freight " + tag, Day(3).ToString("yyyy-MM-dd"), supplier, 1, 10);
+            Func<AbMenuMaster, JArray> rows = report => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter));
+            double non_gst = rows(AbMenuMaster.GSTR2_ExcelDownload_NilRated).Sum(r => (double)r["NonGSTSupply"]);
+            // 10 fans bought in the state, a freight bill of 5000 under reverse charge (its GST type, not the flag), 2 fans imported, and a fan of ours back from abroad (GST type 8).
+            string[] bills = { JobDocuments.Invoice(company, "PurchaseInvoice", Day(3).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Fan Mart " + tag, supplier, "27"), supplier,
+                    AbSalesGSTType.B2B, fan, 10, 1000, "Purchase"),
+                JobDocuments.Invoice(company, "PurchaseInvoice", Day(7).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Carrier " + tag, carrier, "27"), carrier,
+                    (AbSalesGSTType)(int)AbPurchaseGSTType.Reverse_charge_registered, freight, 1, 5000, "Purchase"),
+                ImportBill(fan, 2, 1000), ImportBill(fan, 1, 1000, null, AbPurchaseGSTType.IMPORTOWNGOODS) };
+            JArray b2b = rows(AbMenuMaster.GSTR2_ExcelDownload_B2BInvoice), imports = rows(AbMenuMaster.GSTR2_ExcelDownload_ImportInvoice), rcm = rows(AbMenuMaster.GSTR2_ExcelDownload_ReverseChargeInput),
+                screen = rows(AbMenuMaster.GSTR2);
+            Func<string, string> listed = id => string.Join("|", b2b.Where(r => (string)r["voucher_id"] == id).Select(r => "B2B " + r["rcm_applicable"])
+                .Concat(imports.Where(r => (string)r["voucher_id"] == id).Select(r => "Import")).Concat(rcm.Where(r => (string)r["voucher_id"] == id).Select(r => "RCM"))
+                .Concat(screen.Where(r => (string)r["voucher_id"] == id).Select(r => (string)r["type"])));
+            Assert.Equal(new[] { "B2B 0|B2B Invoice", "B2B 1|RCM|Reverse Charge Liability", "Import", "Import", "0" },
+                bills.Select(listed).Concat(new[] { (rows(AbMenuMaster.GSTR2_ExcelDownload_NilRated).Sum(r => (double)r["NonGSTSupply"]) - non_gst).ToString() }));
+        }
+
+        [Fact]
         public void EInvoice_IRN_of_a_credit_note_is_taken_as_a_credit_note_once()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
