@@ -209,21 +209,21 @@ namespace Tests.Server
                 "where t.company_id = @c and l.cash_bank_type <> 0 and t.approval_status = 1 and t.vdate <= current_date()")), ((int)closing["debit_credit"] == 1 ? 1 : -1) * (double)closing["amount"], 2);
         }
 
-        /// <summary>A sales bill of a new untaxed service to the customer from the default location, of the date and due date given; its id.</summary>
-        private string Bill(string customer, DateTime vdate, DateTime due, double amount)
+        /// <summary>A bill (a sale, or the kind given booked to the ledger named) of a new untaxed service to the party from the default location, of the date and due date given; its id.</summary>
+        private string Bill(string party, DateTime vdate, DateTime due, double amount, string vtype = "SalesInvoice", string ledger = "Sales")
         {
-            JObject bill = JobDocuments.Document(company, customer, company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 1, amount, vdate.ToString("yyyy-MM-dd"));
+            JObject bill = JobDocuments.Document(company, party, company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 1, amount, vdate.ToString("yyyy-MM-dd"));
             bill["due_date"] = due.ToString("yyyy-MM-dd");
-            bill["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") };
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", bill);
+            bill["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "' limit 1") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", bill);
             return (string)bill["id"];
         }
 
-        /// <summary>An ageing report of this month for the customer given.</summary>
-        private JObject Ageing(AbMenuMaster report, string customer)
+        /// <summary>An ageing report of this month for the party given.</summary>
+        private JObject Ageing(AbMenuMaster report, string party)
         {
             JObject filter = ThisMonth();
-            filter["party"]["value"] = customer;
+            filter["party"]["value"] = party;
             return company.Call("ABReportService", "GetReportData?report_type=" + (int)report, filter);
         }
 
@@ -252,6 +252,15 @@ namespace Tests.Server
             JObject answer = Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise, customer);
             // The company's bands of days are the default 30, 60, 90, 120, 150 and 180: 45 days past due is the second.
             Assert.Equal(new[] { 800.0, 0.0, 300.0, 0.0 }, new[] { Cell(answer, old, "Ageing2"), Cell(answer, old, "not_due"), Cell(answer, fresh, "not_due"), Cell(answer, fresh, "Ageing1") });
+        }
+
+        [Fact]
+        public void The_vendor_ageing_puts_a_purchase_bill_owed_in_its_band_of_days_past_due()
+        {
+            string vendor = JobDocuments.Party(company, "Vendor", "Overdue supplier " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            string bill = Bill(vendor, DateTime.Today.AddDays(-45), DateTime.Today.AddDays(-45), 800, "PurchaseInvoice", "Purchase");
+            JObject answer = Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise, vendor);
+            Assert.Equal(new[] { 800.0, 0.0 }, new[] { Cell(answer, bill, "Ageing2"), Cell(answer, bill, "not_due") });
         }
 
         [Fact]
