@@ -146,6 +146,9 @@ namespace ABServer
                         + "(select st.item_id, datediff(@3, max(case when st.ri_tag = 0 then st.vdate end)) as age, sum(case when st.ri_tag = 0 then st.qty else -st.qty end) as balance from et_stock st where st.company_id = @1 and st.vdate <= @3"
                         + string.Format(branch, "st") + " group by st.item_id) b where b.balance > 0 group by bucket order by min(age)";
                     break;
+                case AbDashboardWidgetType.ExportCumulativeData:
+                    // A widget of the default configuration that no given query fills: it comes without data, as GetDynamicDashboardWidgets gives it.
+                    return item;
                 default:
                     error = "Widget " + widget_type + " is not available";
                     return item;

@@ -43,6 +43,15 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_default_widgets_come_in_one_list_the_export_widget_without_data()
+        {
+            int[] widgets = JObject.Parse(company.CallOk("ABDataService", "DisplayDashboardConfiguration?user_id=" + company.LoggedIn["user_id"]))["widgets"].Select(w => (int)w["widget_type"]).ToArray();
+            JArray items = JArray.Parse(company.CallOk("ABDataService", "GetDashboardWidgetDataList?widget_type_list=" + Uri.EscapeDataString("[" + string.Join(",", widgets) + "]"), new JObject { ["Refresh"] = true }));
+            Assert.Equal(widgets.Length, items.Count);
+            Assert.Equal(JTokenType.Null, items[Array.IndexOf(widgets, (int)AbDashboardWidgetType.ExportCumulativeData)]["Data"].Type);
+        }
+
+        [Fact]
         public void The_HR_cost_figures_add_an_employee_s_CTC_to_the_salaried_or_the_wage_earners()
         {
             Func<double[]> read = () => Figures(AbDashboardKeyFigures.CurrentManPowerCost, AbDashboardKeyFigures.CurrentManPowerSalary, AbDashboardKeyFigures.CurrentManPowerWages);
