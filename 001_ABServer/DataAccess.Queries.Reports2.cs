@@ -764,7 +764,9 @@ namespace ABServer
 
             // GSTR-2 sections: taxed purchases from registered (gst set) and other suppliers,
             // imports, their notes, nil rated/exempt/non-GST by inter/intra-state, reverse charge,
-            // HSN summary (notes less); Rpt_GSTR2 all of them by supplier for the return's screen.
+            // HSN summary (notes less); Rpt_GSTR2 the return's screen: by supplier, then the imports
+            // and the HSN summary, after the suppliers so that its shaping (UpdateGSTR2) sums no
+            // import into a supplier's B2B row.
             string imports = string.Join(", ", new[] { AbPurchaseGSTType.IMPORT, AbPurchaseGSTType.IMPORTEXPENSES, AbPurchaseGSTType.IMPORTOWNGOODS, AbPurchaseGSTType.Import_SEZ,
                 AbPurchaseGSTType.Import_Service }.Select(v => (int)v));
             string taxed = " G.tax_rate <> 0 ";
@@ -803,11 +805,16 @@ namespace ABServer
                 .Replace(" when H.vtype in (" + ReturnsAndNotes + ") and H.vtype not in (" + DebitNotes + ") then -1", " when H.vtype in (" + ReturnsAndNotes + ") then -1")
                 .Replace(" sum(S.sign * D.cess_amount) as cess, ", " sum(S.sign * D.cess_amount) as cess, sum(S.sign * D.cess_amount) as CessAmount, ")));
             string row = " G.gst as gst_no, G.PartyName as party_name, G.voucher_id, G.vtype, G.InvNo, G.InvDate, G.tax_rate, G.TotalTaxableValue as taxable, G.TotalTaxableValue + G.tax_amount as amount, " +
-                " G.tax_amount, G.TotalIGST as igst_tax_amount, G.TotalCGST as cgst_tax_amount, G.TotalSGST as sgst_tax_amount ";
+                " G.tax_amount, G.TotalIGST as igst_tax_amount, G.TotalCGST as cgst_tax_amount, G.TotalSGST as sgst_tax_amount, null as hsn_code ";
+            string hsn = m_ListGetSubQuery[GetQuerySubType.Rpt_GSTR2_HSN_SACSummaryInwardSupplies].MYSqlQuery.Replace(" D.tax_rate as Tax_Rate, D.tax_rate,", " D.tax_rate,");
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2, new Query(
                 "select * from (select 'B2B Invoice' as type, " + (int)AbMenuMaster.B2B + " as ZoomType, " + row + " from " + GstPurchases(false) + " where " + taxed + " and G.gst <> '' and G.rcm_applicable = 0 " +
-                " union all select 'Credit/Debit Note', 0, " + row + " from " + GstPurchases(true) +
-                " union all select 'Reverse Charge Liability', 0, " + row + " from " + GstPurchases(false) + " where G.rcm_applicable = 1) R order by R.gst_no, R.type desc, R.InvDate"));
+                " and G.gst_type not in (" + imports + ") union all select 'Credit/Debit Note', 0, " + row + " from " + GstPurchases(true) +
+                " union all select 'Reverse Charge Liability', 0, " + row + " from " + GstPurchases(false) + " where G.rcm_applicable = 1" +
+                " union all select 'Import', 0, " + row + " from " + GstPurchases(false) + " where G.gst_type in (" + imports + ")" +
+                " union all select 'HSN/SAC Summary', 0, '', HS.HSNDescription, null, null, null, null, HS.tax_rate, HS.TaxableValue, HS.TaxableValue + HS.TotalIGST + HS.TotalCGST + HS.TotalSGST, " +
+                " HS.TotalIGST + HS.TotalCGST + HS.TotalSGST, HS.TotalIGST, HS.TotalCGST, HS.TotalSGST, HS.HSNCode from (" + hsn + ") HS) R " +
+                " order by field(R.type, 'Import', 'HSN/SAC Summary'), R.gst_no, R.type desc, R.InvDate, R.hsn_code"));
 
             // GSTR-2A against the books, by supplier and month: the tax of the purchases of each
             // supplier's GSTIN (books) and of the invoices the portal gave for the GSTIN filed

@@ -344,8 +344,23 @@ namespace Tests.Integration
             Func<string, string> listed = id => string.Join("|", b2b.Where(r => (string)r["voucher_id"] == id).Select(r => "B2B " + r["rcm_applicable"])
                 .Concat(imports.Where(r => (string)r["voucher_id"] == id).Select(r => "Import")).Concat(rcm.Where(r => (string)r["voucher_id"] == id).Select(r => "RCM"))
                 .Concat(screen.Where(r => (string)r["voucher_id"] == id).Select(r => (string)r["type"])));
-            Assert.Equal(new[] { "B2B 0|B2B Invoice", "B2B 1|RCM|Reverse Charge Liability", "Import", "Import", "0" },
+            Assert.Equal(new[] { "B2B 0|B2B Invoice", "B2B 1|RCM|Reverse Charge Liability", "Import|Import", "Import|Import", "0" },
                 bills.Select(listed).Concat(new[] { (rows(AbMenuMaster.GSTR2_ExcelDownload_NilRated).Sum(r => (double)r["NonGSTSupply"]) - non_gst).ToString() }));
+        }
+
+        [Fact]
+        public void GSTR2_screen_lists_the_imports_apart_from_the_suppliers_and_the_HSN_summary()
+        {
+            JObject filter = MonthOfNewGstin();
+            string supplier = OutsideServices.NewGstin("27"), hsn = new Random().Next(10000000, 99999999).ToString();
+            // 10 fans bought from a supplier in the state; 2 imported, a service imported, and a fan from the same supplier as a unit in an SEZ.
+            string fan = JobDocuments.TaxedItem(company, hsn, "Fan " + hsn, Day(3).ToString("yyyy-MM-dd"), supplier, 10, 1000);
+            string[] bills = { ImportBill(fan, 2, 1000), ImportBill(fan, 1, 3000, null, AbPurchaseGSTType.Import_Service), JobDocuments.Invoice(company, "PurchaseInvoice", Day(8).ToString("yyyy-MM-dd"),
+                JobDocuments.Party(company, "Vendor", "SEZ Unit " + hsn, supplier, "27"), supplier, (AbSalesGSTType)(int)AbPurchaseGSTType.Import_SEZ, fan, 1, 1000, "Purchase") };
+            JArray screen = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.GSTR2, filter));
+            Func<Func<JToken, bool>, string> shown = where => string.Join("|", screen.Where(where).Select(r => r["type"] + " " + (double)r["taxable"]));
+            Assert.Equal(new[] { "Import 2000", "Import 3000", "Import 1000", "B2B Invoice 10000", "HSN/SAC Summary 16000" }, bills.Select(id => shown(r => (string)r["voucher_id"] == id))
+                .Concat(new[] { shown(r => (string)r["gst_no"] == supplier && (string)r["type"] == "B2B Invoice"), shown(r => (string)r["hsn_code"] == hsn) }));
         }
 
         [Fact]
