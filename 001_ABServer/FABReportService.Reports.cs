@@ -104,7 +104,7 @@ namespace ABServer
                 new[] { AbMenuMaster.RPT_RECEIVABLES, AbMenuMaster.RECEIVABLE_OUTSTANDING, AbMenuMaster.RPT_INVOICE_AGEING, AbMenuMaster.AGEING_ANALYSIS_RECEIVABLE });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "OS.location_id",
                 new[] { AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Customerwise, AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Customerwise_Pivot,
-                    AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise });
+                    AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise, AbMenuMaster.ReportCustomeAgeingAnalysesBilltoBill });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
                 new[] { AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise, AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise_Pivot,
                     AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise });

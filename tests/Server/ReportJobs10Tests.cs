@@ -264,6 +264,15 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_customer_bill_to_bill_ageing_puts_an_open_bill_owed_in_its_band_and_on_the_debit_side()
+        {
+            string customer = JobDocuments.Party(company, "Customer", "Debtor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            string bill = Bill(customer, DateTime.Today.AddDays(-45), DateTime.Today.AddDays(-45), 800);
+            JObject answer = Ageing(AbMenuMaster.ReportCustomeAgeingAnalysesBilltoBill, customer);
+            Assert.Equal(new[] { 800.0, 800.0 }, new[] { Cell(answer, bill, "Ageing2"), Cell(answer, bill, "outstanding_amount_debit") });
+        }
+
+        [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
             string view = "GetReportView?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER + "&view_id=";
