@@ -707,6 +707,7 @@ namespace ABServer
                     case AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise:
                     case AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise:
                     case AbMenuMaster.ReportCustomeAgeingAnalysesBilltoBill:
+                    case AbMenuMaster.ReportCustomerVendor_AgeingAnalyses_BilltoBill_Payable:
                         ModifyDatasetCustomerVendorAgeingAnalyses_BilltoBill(apiData, ReportType, ds, ABConvert.ToInt32(filter_data.chk_misc_1.value) == 1 ? true : false);
                         break;
 

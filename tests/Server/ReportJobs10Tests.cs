@@ -273,6 +273,15 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_payable_bill_to_bill_ageing_puts_a_purchase_bill_owed_in_its_band_and_on_the_credit_side()
+        {
+            string vendor = JobDocuments.Party(company, "Vendor", "Creditor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            string bill = Bill(vendor, DateTime.Today.AddDays(-45), DateTime.Today.AddDays(-45), 800, "PurchaseInvoice", "Purchase");
+            JObject answer = Ageing(AbMenuMaster.ReportCustomerVendor_AgeingAnalyses_BilltoBill_Payable, vendor);
+            Assert.Equal(new[] { 800.0, 800.0 }, new[] { Cell(answer, bill, "Ageing2"), Cell(answer, bill, "outstanding_amount_credit") });
+        }
+
+        [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
             string view = "GetReportView?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER + "&view_id=";
