@@ -521,6 +521,14 @@ namespace ABServer
             // Receipts up to @3, the latest first.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockAgeing_Receiving, new Query(
                 "select ST.item_id, ST.sub_item_id, ST.vdate, ST.qty from et_stock ST " + StockRowsTo + " and ST.ri_tag = 0 order by ST.vdate desc, ST.vno desc"));
+
+            // The closing stock (and packs) of each item at each location and warehouse on @3, by
+            // category; the valuation's shaping prices it by the company's method and sums it by item.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockValuationNew_ItemBalanceLocationWarehouseWise, new Query(
+                "select " + StockItemColumns + ", I.type as item_type, I.sales_description, I.barcode, I.rack_box, I.stock_vs_pack, ST.branch_id, LOC.name as location_name, " +
+                " ST.warehouse_id, WH.name as warehouse_name, sum(" + StockSigned("ST") + ") as closing_stk_qty, sum(" + StockSigned("ST", "pack_qty") + ") as closing_pack_qty " +
+                " from et_stock ST " + StockItemJoins + " left outer join mst_location LOC on LOC.id = ST.branch_id left outer join mst_warehouse WH on WH.id = ST.warehouse_id " +
+                StockRowsTo + " group by ST.item_id, ST.branch_id, ST.warehouse_id having sum(" + StockSigned("ST") + ") <> 0 order by IC.name, I.name, LOC.name, WH.name"));
         }
 
         #endregion

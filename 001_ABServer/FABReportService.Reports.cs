@@ -132,6 +132,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_StockSummary, "", "ST.branch_id", new[] { AbMenuMaster.RPT_Stock_Summary_AE });
             add(DataAccess.GetQuerySubType.Rpt_StockTrial_LocationWarehouseWise, "", "ST.branch_id", new[] { AbMenuMaster.Stock_Summary_LocationWise });
             add(DataAccess.GetQuerySubType.Rpt_StockValuation, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_VALUATION, AbMenuMaster.Stock_Inventory_Valuation });
+            add(DataAccess.GetQuerySubType.Rpt_StockValuationNew_ItemBalanceLocationWarehouseWise, "", "ST.branch_id", new[] { AbMenuMaster.Rpt_StockValuationNew_CategoryWise });
             add(DataAccess.GetQuerySubType.Rpt_StockStatementForBank, "", "ST.branch_id", new[] { AbMenuMaster.RPT_Stock_Statement_Bank });
             add(DataAccess.GetQuerySubType.Rpt_StockAgeing, "", "ST.branch_id", new[] { AbMenuMaster.RPT_STOCK_AGEING });
             add(DataAccess.GetQuerySubType.Rpt_StockValuationDetail_Balance, "", "ST.branch_id", new[] { AbMenuMaster.STOCK_VALUATION_DETAIL });

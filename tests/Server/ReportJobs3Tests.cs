@@ -107,6 +107,20 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_category_wise_stock_valuation_values_an_items_closing_stock_at_its_cost()
+        {
+            string tag = Tag(), buyer = OutsideServices.NewGstin("27"), item = Item(tag);
+            Invoice("SalesInvoice", Party("Customer", "Valuation buyer " + tag, buyer, "27"), buyer, item, 4, 1000, "Sales");
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = Today;
+            filter["item"]["value"] = item;
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_StockValuationNew_CategoryWise, filter)).Single();
+            double cost = double.Parse(company.Scalar("select cost_price from et_stock where item_id = '" + item + "' and ri_tag = 0"));
+            Assert.Equal("Scanner " + tag, (string)row["item_name"]);
+            Assert.Equal(new[] { 6, cost, 6 * cost }, new[] { "closing_stk_qty", "rate", "amount" }.Select(c => (double)row[c]));
+        }
+
+        [Fact]
         public void GSTR9_of_the_year_counts_a_sale_within_the_state_under_4B_and_its_purchase_credit_under_6B()
         {
             int fy = DateTime.Today.Month >= 4 ? DateTime.Today.Year : DateTime.Today.Year - 1;
