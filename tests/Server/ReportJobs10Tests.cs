@@ -219,6 +219,14 @@ namespace Tests.Server
             return (string)bill["id"];
         }
 
+        /// <summary>A new party of the kind given (Customer, Vendor) with a bill of 800 dated and due 45 days ago (a sale to a customer, a purchase from a vendor); the party's id and the bill's.</summary>
+        private string[] Overdue(string kind)
+        {
+            string party = JobDocuments.Party(company, kind, "Overdue " + kind + " " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            DateTime due = DateTime.Today.AddDays(-45);
+            return new[] { party, kind == "Vendor" ? Bill(party, due, due, 800, "PurchaseInvoice", "Purchase") : Bill(party, due, due, 800) };
+        }
+
         /// <summary>An ageing report of this month for the party given.</summary>
         private JObject Ageing(AbMenuMaster report, string party)
         {
@@ -247,38 +255,35 @@ namespace Tests.Server
         [Fact]
         public void The_customer_ageing_puts_an_open_bill_in_its_band_of_days_past_due_and_one_not_yet_due_apart()
         {
-            string customer = JobDocuments.Party(company, "Customer", "Overdue buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
-            string old = Bill(customer, DateTime.Today.AddDays(-45), DateTime.Today.AddDays(-45), 800), fresh = Bill(customer, DateTime.Today, DateTime.Today.AddDays(30), 300);
-            JObject answer = Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise, customer);
+            string[] customer = Overdue("Customer");
+            string fresh = Bill(customer[0], DateTime.Today, DateTime.Today.AddDays(30), 300);
+            JObject answer = Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise, customer[0]);
             // The company's bands of days are the default 30, 60, 90, 120, 150 and 180: 45 days past due is the second.
-            Assert.Equal(new[] { 800.0, 0.0, 300.0, 0.0 }, new[] { Cell(answer, old, "Ageing2"), Cell(answer, old, "not_due"), Cell(answer, fresh, "not_due"), Cell(answer, fresh, "Ageing1") });
+            Assert.Equal(new[] { 800.0, 0.0, 300.0, 0.0 }, new[] { Cell(answer, customer[1], "Ageing2"), Cell(answer, customer[1], "not_due"), Cell(answer, fresh, "not_due"), Cell(answer, fresh, "Ageing1") });
         }
 
         [Fact]
         public void The_vendor_ageing_puts_a_purchase_bill_owed_in_its_band_of_days_past_due()
         {
-            string vendor = JobDocuments.Party(company, "Vendor", "Overdue supplier " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
-            string bill = Bill(vendor, DateTime.Today.AddDays(-45), DateTime.Today.AddDays(-45), 800, "PurchaseInvoice", "Purchase");
-            JObject answer = Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise, vendor);
-            Assert.Equal(new[] { 800.0, 0.0 }, new[] { Cell(answer, bill, "Ageing2"), Cell(answer, bill, "not_due") });
+            string[] vendor = Overdue("Vendor");
+            JObject answer = Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise, vendor[0]);
+            Assert.Equal(new[] { 800.0, 0.0 }, new[] { Cell(answer, vendor[1], "Ageing2"), Cell(answer, vendor[1], "not_due") });
         }
 
         [Fact]
         public void The_customer_bill_to_bill_ageing_puts_an_open_bill_owed_in_its_band_and_on_the_debit_side()
         {
-            string customer = JobDocuments.Party(company, "Customer", "Debtor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
-            string bill = Bill(customer, DateTime.Today.AddDays(-45), DateTime.Today.AddDays(-45), 800);
-            JObject answer = Ageing(AbMenuMaster.ReportCustomeAgeingAnalysesBilltoBill, customer);
-            Assert.Equal(new[] { 800.0, 800.0 }, new[] { Cell(answer, bill, "Ageing2"), Cell(answer, bill, "outstanding_amount_debit") });
+            string[] customer = Overdue("Customer");
+            JObject answer = Ageing(AbMenuMaster.ReportCustomeAgeingAnalysesBilltoBill, customer[0]);
+            Assert.Equal(new[] { 800.0, 800.0 }, new[] { Cell(answer, customer[1], "Ageing2"), Cell(answer, customer[1], "outstanding_amount_debit") });
         }
 
         [Fact]
         public void The_payable_bill_to_bill_ageing_puts_a_purchase_bill_owed_in_its_band_and_on_the_credit_side()
         {
-            string vendor = JobDocuments.Party(company, "Vendor", "Creditor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
-            string bill = Bill(vendor, DateTime.Today.AddDays(-45), DateTime.Today.AddDays(-45), 800, "PurchaseInvoice", "Purchase");
-            JObject answer = Ageing(AbMenuMaster.ReportCustomerVendor_AgeingAnalyses_BilltoBill_Payable, vendor);
-            Assert.Equal(new[] { 800.0, 800.0 }, new[] { Cell(answer, bill, "Ageing2"), Cell(answer, bill, "outstanding_amount_credit") });
+            string[] vendor = Overdue("Vendor");
+            JObject answer = Ageing(AbMenuMaster.ReportCustomerVendor_AgeingAnalyses_BilltoBill_Payable, vendor[0]);
+            Assert.Equal(new[] { 800.0, 800.0 }, new[] { Cell(answer, vendor[1], "Ageing2"), Cell(answer, vendor[1], "outstanding_amount_credit") });
         }
 
         [Fact]
