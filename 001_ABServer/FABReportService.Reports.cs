@@ -104,12 +104,10 @@ namespace ABServer
                 new[] { AbMenuMaster.RPT_RECEIVABLES, AbMenuMaster.RECEIVABLE_OUTSTANDING, AbMenuMaster.RPT_INVOICE_AGEING, AbMenuMaster.AGEING_ANALYSIS_RECEIVABLE });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "OS.location_id",
                 new[] { AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Customerwise, AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Customerwise_Pivot,
-                    AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise, AbMenuMaster.ReportCustomeAgeingAnalysesBilltoBill,
-                    AbMenuMaster.CustomerAgeingAnalysisMonthWiseBilltoBillLedgerWise, AbMenuMaster.AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise });
+                    AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise, AbMenuMaster.ReportCustomeAgeingAnalysesBilltoBill });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
                 new[] { AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise, AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise_Pivot,
-                    AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise, AbMenuMaster.ReportCustomerVendor_AgeingAnalyses_BilltoBill_Payable,
-                    AbMenuMaster.VendorAgeingDueonAnalysesMonthWiseBilltoBillLedgerWise, AbMenuMaster.AgeingSundryCreditorsMonthWiseBilltoBillLedgerWise });
+                    AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise, AbMenuMaster.ReportCustomerVendor_AgeingAnalyses_BilltoBill_Payable });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
                 new[] { AbMenuMaster.RPT_PAYABLES, AbMenuMaster.PAYABLE_OUTSTANDING, AbMenuMaster.RPT_BILL_AGEING, AbMenuMaster.AGEING_ANALYSIS_PAYABLE });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, "", "OS.location_id", new[] { AbMenuMaster.RPT_OUTSTANDING, AbMenuMaster.BILL_WISE_OUTSTANDING,

@@ -242,11 +242,11 @@ namespace ABServer
                 }
                     
                 //inclusion of group if reporttype is LedgerWise report and not accountwise/userwise
-                if (ReportType == AbMenuMaster.VendorAgeingDueonAnalysesMonthWiseBilltoBillLedgerWise ||
-                    ReportType == AbMenuMaster.AgeingSundryCreditorsMonthWiseBilltoBillLedgerWise)
+                if (ReportType == AbMenuMaster.CustomerAgeingAnalysisMonthWiseBilltoBillLedgerWise ||
+                    ReportType == AbMenuMaster.AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise)
                 {
-                    // For the vendor ledger-wise reports, a zero or negative outstanding is
-                    // shown as a positive debit amount and a positive one as credit. The customer
+                    // For the customer ledger-wise reports, a zero or negative outstanding is
+                    // shown as a positive debit amount and a positive one as credit. The vendor
                     // branch below uses the opposite sign rule.
                     if (ABConvert.ToDouble(dr["outstanding_amount"]) <= 0)
                     {
@@ -259,8 +259,8 @@ namespace ABServer
                         dr["outstanding_amount_fc_credit"] = dr["outstanding_amount_fc"];
                     }
                 }
-                else if (ReportType == AbMenuMaster.CustomerAgeingAnalysisMonthWiseBilltoBillLedgerWise ||
-                    ReportType == AbMenuMaster.AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise)
+                else if (ReportType == AbMenuMaster.VendorAgeingDueonAnalysesMonthWiseBilltoBillLedgerWise ||
+                    ReportType == AbMenuMaster.AgeingSundryCreditorsMonthWiseBilltoBillLedgerWise)
                 {
                     if (ABConvert.ToDouble(dr["outstanding_amount"]) >= 0)
                     {

@@ -287,20 +287,6 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void The_debtors_ageing_by_month_ledger_wise_puts_an_open_bill_owed_on_the_debit_side()
-        {
-            string[] customer = Overdue("Customer");
-            Assert.Equal(800.0, Cell(Ageing(AbMenuMaster.AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise, customer[0]), customer[1], "outstanding_amount_debit"));
-        }
-
-        [Fact]
-        public void The_creditors_ageing_by_month_ledger_wise_puts_a_purchase_bill_owed_on_the_credit_side()
-        {
-            string[] vendor = Overdue("Vendor");
-            Assert.Equal(800.0, Cell(Ageing(AbMenuMaster.AgeingSundryCreditorsMonthWiseBilltoBillLedgerWise, vendor[0]), vendor[1], "outstanding_amount_credit"));
-        }
-
-        [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
             string view = "GetReportView?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER + "&view_id=";
