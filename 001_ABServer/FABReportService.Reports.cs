@@ -99,7 +99,8 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_DayBook, "", "TM.branch_id", new[] { AbMenuMaster.RPT_DAY_BOOK, AbMenuMaster.DAY_BOOK });
             add(DataAccess.GetQuerySubType.Rpt_CashFlowStatement, "", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_FLOW });
             add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Cash + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_BOOK });
-            add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Bank + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_BANK_BOOK, AbMenuMaster.BANK_BOOK });
+            add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Bank + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_BANK_BOOK, AbMenuMaster.BANK_BOOK,
+                AbMenuMaster.BANK_BOOK_WITH_CHILD });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "OS.location_id",
                 new[] { AbMenuMaster.RPT_RECEIVABLES, AbMenuMaster.RECEIVABLE_OUTSTANDING, AbMenuMaster.RPT_INVOICE_AGEING, AbMenuMaster.AGEING_ANALYSIS_RECEIVABLE });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "OS.location_id",

@@ -188,6 +188,30 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_bank_book_with_child_lists_a_bank_ledgers_receipt()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), bank = Guid.NewGuid().ToString(), name = "Child Bank " + bank.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = bank, ["name"] = name, ["cash_bank_type"] = (int)AbCashBankType.Bank, ["code_config"] = new JObject { ["code"] = "CB" + bank.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Bank Accounts'"),
+            });
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1") },
+                ["narration"] = "deposit", ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = bank }, ["debit_credit"] = 0, ["amount_fc"] = 450.0, ["amount_lc"] = 450.0 },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'") },
+                        ["debit_credit"] = 1, ["amount_fc"] = 450.0, ["amount_lc"] = 450.0 }),
+            });
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = today;
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.BANK_BOOK_WITH_CHILD, filter)).First(r => (string)r["Ledger"] == name);
+            Assert.Equal(new object[] { "Cash", 450.0, 450.0 }, new object[] { (string)row["ContraLedger"], (double)row["Debit"], (double)row["Balance"] });
+        }
+
+        [Fact]
         public void Transaction_stats_count_a_new_item_against_the_subscription()
         {
             Func<int> items = () => int.Parse(company.CallOk("ABDataService", "GetTransactionStats").Split('\n').Single(l => l.StartsWith("Item:")).Substring(5).Split('/')[0].Trim());
