@@ -1042,6 +1042,11 @@ namespace ABServer
 
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_MonthWiseLedger, new Query(
                 MonthStatement(" L.id as ID, L.id as ledger_id, L.name as Name, L.code ", "L.id", LedgerJoins, " @4", "Name, ID")));
+            // The POS customers' accounts: what their bills leave on a party (a credit sale, a spent
+            // advance) and what they pay back, each posting a row under the POS customer (C).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_POSPartyLedger, new Query(
+                LedgerStatement(" C.id as PartyID, C.id as party_id, C.name as Party, C.phone as CellNo, '' as item_description ", "C.id",
+                    " inner join mst_pos_customer C on C.id = TM.pos_party_id ", " and TM.party_id is not null @4", "Party, PartyID")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_MonthWisePartyLedger, new Query(
                 MonthStatement(" P.id as ID, P.id as party_id, P.name as Party, P.code ", "P.id", " inner join mst_party P on P.id = TM.party_id ", " @4", "Party, ID")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_MonthWiseSubLedger, new Query(

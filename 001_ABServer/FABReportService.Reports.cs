@@ -81,6 +81,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_PartyLedger, "", "TM.branch_id", new[] { AbMenuMaster.RPT_PARTY_LEDGER, AbMenuMaster.RPT_PARTY_LEDGER_DETAIL, AbMenuMaster.RPT_CUSTOMER_STATEMENT, AbMenuMaster.RPT_VENDOR_STATEMENT,
                 AbMenuMaster.Rpt_PartyLedgerWithItemDetail, AbMenuMaster.Rpt_PartyLedgerItemwise, AbMenuMaster.ReportPartyLedgerWithItemDetail_Sales,
                 AbMenuMaster.MASTER_PARTY, AbMenuMaster.MASTER_FINANCE_PARTY });
+            add(DataAccess.GetQuerySubType.Rpt_POSPartyLedger, "", "TM.branch_id", new[] { AbMenuMaster.Rpt_POSPartyLedgerWithItemDetail });
             add(DataAccess.GetQuerySubType.Rpt_Party_Account_Confirmation, "", "TM.branch_id", new[] { AbMenuMaster.RPT_Party_Account_Confirmation });
             // A ledger opened from the trial balance (its zoom) as the ledger family shows it.
             add(DataAccess.GetQuerySubType.Rpt_SubLedger, "", "TM.branch_id", new[] { AbMenuMaster.MASTER_SUB_LEDGER });

@@ -28,25 +28,7 @@ namespace Tests.Server
         [Fact]
         public void A_POS_sale_paid_in_cash_reaches_the_sales_and_cash_ledgers_and_one_sold_on_credit_is_owed_by_the_customer_until_received()
         {
-            string item = NewId(), customer = NewId(), credit = NewId();
-            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
-            {
-                ["id"] = item, ["name"] = "Saree " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
-            });
-            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
-            {
-                ["id"] = customer, ["name"] = "Asha " + customer.Substring(0, 6), ["address"] = new JObject { ["phone"] = "97" + new Random().Next(10000000, 99999999) },
-            });
-            company.CallOk("ABDataService", "SaveUpdate_TenderType?is_new_mode=true", new JObject { ["id"] = credit, ["name"] = "Tab " + credit.Substring(0, 6), ["type"] = (int)ABTenderType.Credit });
-            JObject stock = Bill(item, 5, 50, null, null);
-            string vendor = NewId();
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
-            {
-                ["id"] = vendor, ["name"] = "Weaver " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "2 Loom Lane", ["country"] = "IN" },
-            });
-            stock["party"] = Id(vendor);
-            stock["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1") };
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", stock);
+            string item = StockedItem(), customer = Customer(), credit = CreditTender();
 
             // Paid in cash: the items' sales ledger (the company's, the item naming none) and the cash tender's ledger; the customer owes nothing.
             JObject cash = Bill(item, 2, 150, customer, company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'"));
@@ -63,13 +45,9 @@ namespace Tests.Server
             Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=" + tab["id"]) ?? "");
 
             // The customer pays it at the counter: into the cash ledger from the counter's party, and owes nothing more; a receipt into no ledger is refused.
-            var receipt = new JObject
-            {
-                ["vdate"] = today, ["location"] = Id(location), ["pos_party"] = Id(customer), ["amount"] = 200,
-                ["party"] = Id(company.Scalar("select party_id from mst_pos_counter where id = '" + counter + "'")),
-            };
+            JObject receipt = Receipt(customer, 200);
             Assert.Equal((int)APIReturnCode.POSTING_LEDGER_MISSING, (int)company.Call("ABDataService", "SaveUpdate_POSPaymentReceipt?is_new_mode=true", receipt)["ReturnCode"]);
-            receipt["contra_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash' limit 1"));
+            receipt["contra_gl"] = Id(CashLedger());
             receipt["id"] = (string)company.Call("ABDataService", "SaveUpdate_POSPaymentReceipt?is_new_mode=true", receipt)["IDValue"];
             Assert.Equal("Cash:0:200|Cash Customer:1:200", Postings(receipt));
             Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=") ?? "");
@@ -85,6 +63,74 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", spent);
             Assert.Equal("Cash Customer:0:100|Sales:1:100", Postings(spent));
             Assert.DoesNotContain(customer, company.CallOk("ABDataService", "ShortList_POSCustomerPendingForPayment?voucher_id=") ?? "");
+        }
+
+        [Fact]
+        public void The_POS_party_ledger_lists_a_POS_customers_credit_bill_and_payment_with_the_balance_left()
+        {
+            string item = StockedItem(), customer = Customer();
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", Bill(item, 1, 300, customer, company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'")));
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", Bill(item, 2, 100, customer, CreditTender()));
+            JObject receipt = Receipt(customer, 150);
+            receipt["contra_gl"] = Id(CashLedger());
+            company.CallOk("ABDataService", "SaveUpdate_POSPaymentReceipt?is_new_mode=true", receipt);
+
+            // The cash bill leaves nothing owed; the credit bill is owed (200), the payment takes 150 off it.
+            var filter = new JObject { ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today } };
+            var rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_POSPartyLedgerWithItemDetail, filter))
+                .Where(r => (string)r["PartyID"] == customer && (string)r["Voucher_no"] != "").ToList();
+            Assert.Equal("200:0:200|0:150:50", string.Join("|", rows.Select(r => (double)r["Debit"] + ":" + (double)r["Credit"] + ":" + (double)r["Balance"])));
+        }
+
+        /// <summary>A new item with 5 in stock, bought from a new vendor at 50.</summary>
+        private string StockedItem()
+        {
+            string item = NewId(), vendor = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Saree " + item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            JObject stock = Bill(item, 5, 50, null, null);
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", new JObject
+            {
+                ["id"] = vendor, ["name"] = "Weaver " + vendor.Substring(0, 6), ["shipping_address_same"] = true, ["billing_address"] = new JObject { ["address"] = "2 Loom Lane", ["country"] = "IN" },
+            });
+            stock["party"] = Id(vendor);
+            stock["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=PurchaseInvoice&is_new_mode=true", stock);
+            return item;
+        }
+
+        private string Customer()
+        {
+            string customer = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
+            {
+                ["id"] = customer, ["name"] = "Asha " + customer.Substring(0, 6), ["address"] = new JObject { ["phone"] = "97" + new Random().Next(10000000, 99999999) },
+            });
+            return customer;
+        }
+
+        private string CreditTender()
+        {
+            string credit = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_TenderType?is_new_mode=true", new JObject { ["id"] = credit, ["name"] = "Tab " + credit.Substring(0, 6), ["type"] = (int)ABTenderType.Credit });
+            return credit;
+        }
+
+        /// <summary>A payment of the POS customer at the counter, received from the counter's party (no ledger named).</summary>
+        private JObject Receipt(string customer, double amount)
+        {
+            return new JObject
+            {
+                ["vdate"] = today, ["location"] = Id(location), ["pos_party"] = Id(customer), ["amount"] = amount,
+                ["party"] = Id(company.Scalar("select party_id from mst_pos_counter where id = '" + counter + "'")),
+            };
+        }
+
+        private string CashLedger()
+        {
+            return company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash' limit 1");
         }
 
         /// <summary>The document's postings, "ledger:side:amount" in ledger order (side 0 debit, 1 credit).</summary>
