@@ -188,7 +188,7 @@ namespace ABServer
             string itemLines = "select inv.id as vid, det.id as detail_id, inv.vtype, inv.vno, inv.vdate, P.id as party_id, det.item_id, I.name as item_name, I.code as item_code, " +
                 " det.qty, det.rate, det.amount, A1.name as attrib_name_1, A2.name as attrib_name_2, A3.name as attrib_name_3, A4.name as attrib_name_4, A5.name as attrib_name_5, " +
                 " det.qty as barcode_qty, det.pack_qty as barcode_pack_qty, det.gpack_qty as barcode_gpack_qty, det.sales_rate, det.effective_rate as pur_rate " +
-                " from {0} inv inner join {1} det on det.vid = inv.id inner join mst_party P on P.id = inv.party_id left outer join mst_item I on I.id = det.item_id " +
+                " from {0} inv inner join {1} det on det.vid = inv.id left outer join mst_party P on P.id = inv.party_id left outer join mst_item I on I.id = det.item_id " +
                 " left outer join mst_item_attributes A1 on A1.id = det.attribute1_id left outer join mst_item_attributes A2 on A2.id = det.attribute2_id " +
                 " left outer join mst_item_attributes A3 on A3.id = det.attribute3_id left outer join mst_item_attributes A4 on A4.id = det.attribute4_id " +
                 " left outer join mst_item_attributes A5 on A5.id = det.attribute5_id " +

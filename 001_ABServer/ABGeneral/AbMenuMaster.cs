@@ -439,7 +439,7 @@ namespace ABGeneral
         POSOrderEntry = 415,
         POSPaymentSettlement = 416,
         POSReturn = 417,
-        POSSales = 418,
+        POSSales = POSInvoice,
         POS_SALES_ORDER = 419,
         PRODUCTION_ISSUE = 420,
         PRODUCTION_RECEIPT = 421,

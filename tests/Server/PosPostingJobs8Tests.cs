@@ -80,6 +80,7 @@ namespace Tests.Server
             var rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_POSPartyLedgerWithItemDetail, filter))
                 .Where(r => (string)r["PartyID"] == customer && (string)r["Voucher_no"] != "").ToList();
             Assert.Equal("200:0:200|0:150:50", string.Join("|", rows.Select(r => (double)r["Debit"] + ":" + (double)r["Credit"] + ":" + (double)r["Balance"])));
+            Assert.Contains("Saree " + item.Substring(0, 6), (string)rows[0]["item_description"]);
         }
 
         /// <summary>A new item with 5 in stock, bought from a new vendor at 50.</summary>
