@@ -324,8 +324,10 @@ namespace ABServer
         /// <summary>
         /// The year's profit or loss as a row of its own, so both sides agree: on a balance sheet
         /// (Closing of each ledger on its own side) the assets less the liabilities, under the
-        /// liabilities; on a profit and loss statement the income less the expenses, as net profit
-        /// under the expenses or net loss under the income.
+        /// liabilities; on a profit and loss statement the income less the expenses under the
+        /// expenses, a loss as a negative net profit, and a row even at 0: the statements by month,
+        /// location and project (GetProfitLossStatementMonthWise, ...) fill each column from it by
+        /// its voucher_id.
         /// </summary>
         private static void ModifyDatasetBalanceSheetForProfit(APIExtendedData apiData, AbMenuMaster ReportType, DataSet ds, AbIReportFilter filter_data)
         {
@@ -345,13 +347,12 @@ namespace ABServer
             }
             else
             {
-                double net = head("30000000") - head("40000000");
-                amount = Math.Abs(net);
-                under = net >= 0 ? "40000000" : "30000000";
-                name = net >= 0 ? "Net Profit" : "Net Loss";
+                amount = head("30000000") - head("40000000");
+                under = "40000000";
+                name = "Net Profit";
             }
             DataRow parent = root(under);
-            if (Math.Round(amount, 2) == 0 || parent == null) return;
+            if ((Math.Round(amount, 2) == 0 && under == "10000000") || parent == null) return;
             DataRow dr = dt.NewRow();
             if (dt.Columns.Contains("Name")) dr["Name"] = name;
             dr["Closing"] = Math.Round(amount, 2);

@@ -15,7 +15,8 @@ namespace Tests.Server
     /// location and project, the balance sheet's print, the group trial balance; (issue 64) a cancelled invoice and payment
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
-    /// balance sheet and profit and loss of two sides and the trading statement.
+    /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
+    /// month in the profit and loss by month.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -429,16 +430,13 @@ namespace Tests.Server
         [Fact]
         public void Profit_and_loss_by_month_location_and_project_gives_each_its_own_postings()
         {
-            string upkeep = Guid.NewGuid().ToString(), depot = Guid.NewGuid().ToString(), project = Guid.NewGuid().ToString();
+            string upkeep = Guid.NewGuid().ToString(), depot = Depot(), project = Guid.NewGuid().ToString();
             DateTime month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
             company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
             {
                 ["id"] = upkeep, ["name"] = "Upkeep " + upkeep.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "UK" + upkeep.Substring(0, 6) },
                 ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
             });
-            JObject branch = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + Location));
-            branch["id"] = depot; branch["name"] = "Depot " + depot.Substring(0, 6); branch["code_config"] = new JObject { ["code"] = "" }; branch["predefined"] = false;
-            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", branch);
             company.CallOk("ABDataService", "SaveUpdate_WorkProject?is_new_mode=true", new JObject { ["id"] = project, ["name"] = "Bridge " + project.Substring(0, 6) });
             // Nothing three months back, 1,000 at the default location two months back, 2,000 at the depot for the project last month.
             foreach (var paid in new[] { Tuple.Create(-2, Location, 1000.0, ""), Tuple.Create(-1, depot, 2000.0, project) })
@@ -467,6 +465,39 @@ namespace Tests.Server
             JObject projects = report(ABGeneral.AbMenuMaster.ProfitLossStatement_ProjectWise, "project", project);
             Assert.Equal("Bridge " + project.Substring(0, 6) + "|", (string)projects["JsonDataTableExtn2"]);
             Assert.Equal("2000 0 0", closing(projects, i => i.ToString()));
+        }
+
+        /// <summary>A new location like the default one; its id.</summary>
+        private string Depot()
+        {
+            string depot = Guid.NewGuid().ToString();
+            JObject branch = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + Location));
+            branch["id"] = depot; branch["name"] = "Depot " + depot.Substring(0, 6); branch["code_config"] = new JObject { ["code"] = "" }; branch["predefined"] = false;
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", branch);
+            return depot;
+        }
+
+        [Fact]
+        public void Profit_and_loss_by_month_nets_a_loss_month_and_a_profit_month_as_the_period_does()
+        {
+            string depot = Depot();
+            DateTime month = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
+            // Rent of 18,490 two months back, interest of 1,790 received last month, at a location of its own.
+            foreach (var voucher in new[] { Tuple.Create(-2, Line(Ledger("Rent"), 0, 18490), Line(Ledger("Cash"), 1, 18490)),
+                Tuple.Create(-1, Line(Ledger("Cash"), 0, 1790), Line(Ledger("Interest Received"), 1, 1790)) })
+            {
+                JObject journal = Voucher(Guid.NewGuid().ToString(), voucher.Item2, voucher.Item3);
+                journal["vdate"] = month.AddMonths(voucher.Item1).ToString("yyyy-MM-dd"); journal["location"] = new JObject { ["id"] = depot };
+                company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", journal);
+            }
+            Func<ABGeneral.AbMenuMaster, JToken> net = type => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)type, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = month.AddMonths(-2).ToString("yyyy-MM-dd") }, ["period_to"] = new JObject { ["value"] = month.AddDays(-1).ToString("yyyy-MM-dd") },
+                ["location"] = new JObject { ["value"] = depot },
+            })).Single(r => (string)r["Name"] == "Net Profit");
+            JToken by_month = net(ABGeneral.AbMenuMaster.ProfitLossStatement_MonthWise);
+            Assert.Equal("-18490 1790 -16700", (double)by_month["Closing_" + month.AddMonths(-2).Month] + " " + (double)by_month["Closing_" + month.AddMonths(-1).Month] + " " + (double)by_month["Closing_Total"]);
+            Assert.Equal(-16700.0, (double)net(ABGeneral.AbMenuMaster.RPT_PROFIT_AND_LOSS)["Closing"]);
         }
 
         [Fact]
