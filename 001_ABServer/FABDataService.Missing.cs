@@ -316,9 +316,10 @@ namespace ABServer
         /// The common part of every master save, run before the master's own rows are queued:
         /// subscription, input, rights (add or modify), the data class's own cleaning and checks, the
         /// code (a new master without one gets the next free code of its type), the approval status
-        /// the master gets (a pending one with its row waiting for the approver), its attachments and
-        /// the edit log. On success code_config and approval_status hold what the caller saves; the
-        /// queued rows go in lstSetData.
+        /// the master gets (a pending one with its row waiting for the approver), its row as a value of
+        /// the custom fields listing its type (SaveAsAttribute), its attachments and the edit log. On
+        /// success code_config and approval_status hold what the caller saves; the queued rows go in
+        /// lstSetData.
         /// </summary>
         internal static ABServiceRetObject DataValidationMaster(APIExtendedData apiData, AbMenuMaster master_type, bool is_new_mode, object data,
             ref ABMasterCodeConfig code_config, ref AbApprovalStatus approval_status, string id, string name, List<AbAttachment> attachments, List<SetDataInfo> lstSetData)
@@ -408,6 +409,8 @@ namespace ABServer
 
                 AbIVoucherApprovalInfo approvalInfo = new AbIVoucherApprovalInfo { vtype = master_type, vid = id, vno = name, code = code_config.code };
                 FABAuthorization.SaveApprovalOnMasterSave(apiData, approvalInfo, is_new_mode, data, ref approval_status, lstSetData);
+                SaveAsAttribute(apiData, master_type, is_new_mode, new AbISingleLineMaster { id = id, name = name, master_type = master_type, code_config = code_config,
+                    inactive = ABConvert.ToBoolean(FieldValue(data, "inactive")) }, lstSetData);
 
                 if (attachments != null && attachments.Count > 0)
                 {

@@ -41,6 +41,15 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_project_saved_after_a_ledger_attribute_is_linked_to_the_projects_is_one_of_its_values()
+        {
+            HrCrmJobsTests.LinkLedgerAttribute(company, "Project", ABAttributeMasterType.WorkProject);
+            string project = Guid.NewGuid().ToString(), name = "Canal " + project.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_WorkProject?is_new_mode=true", new JObject { ["id"] = project, ["name"] = name });
+            Assert.Equal(name, (string)JObject.Parse(company.CallOk("ABDataService", "Display_LedgerAttribute?id=" + project))["name"]);
+        }
+
+        [Fact]
         public void Bulk_invoice_of_an_order_part_invoiced_takes_the_rest_at_the_items_rates_and_posts_it()
         {
             string party = Party("Customer"), shirt = Item("Shirt", 100), printer = Item("Printer", 5000);
