@@ -153,13 +153,14 @@ namespace ABServer
 
         /// <summary>
         /// The columns of a custom report's query: the query runs (the caller makes it return no
-        /// row), each column it gives keeps the layout already set for it, and new columns get a
+        /// row; its {...} blocks dropped and its controls resolved by ModifyCustomQuery with no
+        /// filter), each column it gives keeps the layout already set for it, and new columns get a
         /// plain visible layout of their data type. Columns the query no longer gives are dropped.
         /// </summary>
         internal static ABServiceRetObject GetDataForQuery(APIExtendedData apiData, string query, List<AbIReportColumn> column_detail)
         {
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, query, DatabaseType.Online, out error);
+            DataSet ds = FABDataService.GetMisc(apiData, FABReportService.ModifyCustomQuery(apiData, query, null), DatabaseType.Online, out error);
             if (!string.IsNullOrWhiteSpace(error) || ds == null || ds.Tables.Count == 0)
             {
                 return new ABServiceRetObject(APIReturnCode.Error, string.IsNullOrWhiteSpace(error) ? "Invalid query" : error);
@@ -191,13 +192,14 @@ namespace ABServer
         }
 
         /// <summary>
-        /// The filters of a custom report's query: the query must run, and a filter is applicable
-        /// when the query names it (as @name or as a column or word of the statement).
+        /// The filters of a custom report's query: the query must run (resolved as for its columns),
+        /// and a filter is applicable when the query names it (as @name or as a column or word of
+        /// the statement).
         /// </summary>
         internal static ABServiceRetObject GetFilterForQuery(APIExtendedData apiData, string query, List<AbIReportFilterItem> filter_detail)
         {
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, query, DatabaseType.Online, out error);
+            DataSet ds = FABDataService.GetMisc(apiData, FABReportService.ModifyCustomQuery(apiData, query, null), DatabaseType.Online, out error);
             if (!string.IsNullOrWhiteSpace(error) || ds == null)
             {
                 return new ABServiceRetObject(APIReturnCode.Error, string.IsNullOrWhiteSpace(error) ? "Invalid query" : error);

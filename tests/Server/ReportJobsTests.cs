@@ -151,6 +151,20 @@ namespace Tests.Server
             Assert.Equal(new[] { DateTime.Today, DateTime.Today }, new[] { (DateTime)row["from_used"], (DateTime)row["to_used"] });
         }
 
+        [Fact]
+        public void A_custom_report_of_period_blocks_shows_the_columns_of_its_query()
+        {
+            int slot = (int)AbMenuMaster.CustomReport + 5;
+            company.CallOk("ABReportService", "SaveCustomReport", new JObject
+            {
+                ["report_type"] = slot, ["name"] = "Bills in period", ["select_clause"] = "select i.vno, i.bill_amount from tr_invoice i",
+                ["where_clause"] = " and i.company_id = @company_id {and i.vdate >= @PeriodFrom} {and i.vdate <= @PeriodTo}",
+                ["group_by_clause"] = "", ["having_clause"] = "", ["order_by_clause"] = "", ["primary_table_alias"] = "i",
+            });
+            JToken report = JArray.Parse(company.CallOk("ABReportService", "DisplayCustomReport?report_type=" + slot)).Single();
+            Assert.Equal(new[] { "vno", "bill_amount" }, report["view"]["column_detail"].Select(c => (string)c["name"]));
+        }
+
         /// <summary>The filters GetReportFilter answers applicable for a report.</summary>
         private string[] Offered(int report_type)
         {
