@@ -260,6 +260,13 @@ namespace ABServer
                 " from et_transaction_master tm inner join mst_ledger L on L.id = tm.gl_id " +
                 " where tm.enterprise_id = @0 and tm.company_id = @1 and tm.vdate < date_add(@3, interval 1 day) " + Approved("tm") + " and L.is_loan_account = 1 @4 " +
                 " group by L.id order by L.name"));
+            // The interest on those rows (opening and postings, signed as the ledger's) to the period's end: the ledger's rate,
+            // how it is worked (loan_calculation, loan_compounding_on) and its TDS section; the report fills the rest.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_LoanInterestDetail, new Query(
+                "select R.*, R.ledger_id as LedgerID, R.net as Amount, '' as drcr, 0 as delay_days, cast(0 as decimal(20,6)) as int_amount, cast(0 as decimal(20,6)) as Balance, " +
+                " cast(0 as decimal(20,6)) as tds, L.loan_calculation, L.loan_compounding_on, L.tds_section_id " +
+                " from (" + m_ListGetSubQuery[GetQuerySubType.Rpt_LoanAccountsConfirmation].MYSqlQuery + ") R inner join mst_ledger L on L.id = R.ledger_id " +
+                " order by R.ledger_name, R.ledger_id, R.vdate, R.vno"));
         }
 
         #endregion

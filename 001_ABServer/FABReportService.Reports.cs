@@ -83,6 +83,8 @@ namespace ABServer
                 AbMenuMaster.MASTER_PARTY, AbMenuMaster.MASTER_FINANCE_PARTY });
             add(DataAccess.GetQuerySubType.Rpt_POSPartyLedger, "", "TM.branch_id", new[] { AbMenuMaster.Rpt_POSPartyLedgerWithItemDetail });
             add(DataAccess.GetQuerySubType.Rpt_Party_Account_Confirmation, "", "TM.branch_id", new[] { AbMenuMaster.RPT_Party_Account_Confirmation });
+            add(DataAccess.GetQuerySubType.Rpt_LoanAccountsConfirmation, "", "tm.branch_id", new[] { AbMenuMaster.RPT_Loan_Account_Confirmation });
+            add(DataAccess.GetQuerySubType.Rpt_LoanInterestDetail, "", "tm.branch_id", new[] { AbMenuMaster.Rpt_LoanInterestSummary_DebtorsCreditors });
             // A ledger opened from the trial balance (its zoom) as the ledger family shows it.
             add(DataAccess.GetQuerySubType.Rpt_SubLedger, "", "TM.branch_id", new[] { AbMenuMaster.MASTER_SUB_LEDGER });
             add(DataAccess.GetQuerySubType.Rpt_CashBankBook, "", "TM.branch_id", new[] { AbMenuMaster.LEDGER_BANK });

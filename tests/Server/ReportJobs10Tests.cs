@@ -286,6 +286,43 @@ namespace Tests.Server
             Assert.Equal(new[] { 800.0, 800.0 }, new[] { Cell(answer, vendor[1], "Ageing2"), Cell(answer, vendor[1], "outstanding_amount_credit") });
         }
 
+        /// <summary>A new ledger under the group named, with the loan details given; its id.</summary>
+        private string NewLedger(string group, JObject loan_info = null)
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = id, ["name"] = group + " " + id.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "NL" + id.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = '" + group + "'"), ["loan_info"] = loan_info ?? new JObject() });
+            return id;
+        }
+
+        /// <summary>A payment or receipt of the date given from the default location, the amount debited to one ledger and credited to the other (by id), the party given on the credit.</summary>
+        private void Voucher(string vtype, DateTime vdate, string debit, string credit, double amount, string party = null)
+        {
+            Func<string, int, JObject> line = (ledger, side) => new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = ledger }, ["debit_credit"] = side,
+                ["amount_fc"] = amount, ["amount_lc"] = amount };
+            JObject credit_line = line(credit, 1);
+            if (party != null) credit_line["party"] = new JObject { ["id"] = party };
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=" + vtype + "&is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = vdate.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["conversion_rate"] = 1, ["currency_code"] = "INR", ["ledger_detail"] = new JArray(line(debit, 0), credit_line),
+            });
+        }
+
+        [Fact]
+        public void The_loan_interest_summary_works_out_a_loans_interest_to_the_periods_end_and_the_loan_confirmation_lists_the_loan()
+        {
+            string loan = NewLedger("Loans and Advances (Asset)", new JObject { ["is_loan_account"] = true, ["roi"] = 12 });
+            Voucher("Payment", DateTime.Today.AddDays(-29), loan, company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), 10000);
+            JObject filter = ThisMonth();
+            filter["period_from"]["value"] = DateTime.Today.AddDays(-60).ToString("yyyy-MM-dd");
+            filter["ledger"]["value"] = loan;
+            // 30 days at 12 % simple: 10,000 x 0.12 x 30 / 365.
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_LoanInterestSummary_DebtorsCreditors, filter)).Single();
+            Assert.Equal(new object[] { 10000.0, "Dr.", 98.63 }, new object[] { (double)row["Amount"], (string)row["drcr"], Math.Round((double)row["int_amount"], 2) });
+            Assert.Equal(10000.0, (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_Loan_Account_Confirmation, filter)).Single()["debit"]);
+        }
+
         [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
