@@ -115,7 +115,8 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
                 new[] { AbMenuMaster.RPT_PAYABLES, AbMenuMaster.PAYABLE_OUTSTANDING, AbMenuMaster.RPT_BILL_AGEING, AbMenuMaster.AGEING_ANALYSIS_PAYABLE });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, "", "OS.location_id", new[] { AbMenuMaster.RPT_OUTSTANDING, AbMenuMaster.BILL_WISE_OUTSTANDING,
-                AbMenuMaster.BILL_WISE_OUTSTANDING_PRIMARY, AbMenuMaster.PARTY_OUTSTANDING, AbMenuMaster.BILL_OUTSTANDING_REPORT });
+                AbMenuMaster.BILL_WISE_OUTSTANDING_PRIMARY, AbMenuMaster.PARTY_OUTSTANDING, AbMenuMaster.BILL_OUTSTANDING_REPORT, AbMenuMaster.PARTY_OUTSTANDING_PRIMARY,
+                AbMenuMaster.PRIMARY_OUTSTANDING, AbMenuMaster.LEDGER_OUTSTANDING, AbMenuMaster.LEDGER_OUTSTANDING_PRIMARY, AbMenuMaster.ACCOUNT_GROUP_WISE_OUTSTANDING });
             add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_REGISTER, AbMenuMaster.RPT_SALES_BY_ITEM, AbMenuMaster.RPT_SALES_BY_PARTY,
                 AbMenuMaster.RPT_ITEM_INVOICE_DETAIL_BY_PARTY, AbMenuMaster.Sales_Item });
             add(DataAccess.GetQuerySubType.Rpt_InvoiceBillSummary, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_SUMMARY, AbMenuMaster.RPT_ITEM_INVOICE_SUMMARY_BY_PARTY });

@@ -324,6 +324,15 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_primary_ledger_and_account_group_outstanding_list_a_customers_open_bill()
+        {
+            string[] customer = Overdue("Customer");
+            foreach (AbMenuMaster menu in new[] { AbMenuMaster.ACCOUNT_GROUP_WISE_OUTSTANDING, AbMenuMaster.LEDGER_OUTSTANDING, AbMenuMaster.LEDGER_OUTSTANDING_PRIMARY,
+                AbMenuMaster.PARTY_OUTSTANDING_PRIMARY, AbMenuMaster.PRIMARY_OUTSTANDING })
+                Assert.Equal(800.0, Cell(Ageing(menu, customer[0]), customer[1], "outstanding_lc"));
+        }
+
+        [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
             string view = "GetReportView?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER + "&view_id=";
