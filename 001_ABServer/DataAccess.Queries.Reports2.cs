@@ -329,6 +329,17 @@ namespace ABServer
                 " B.overdue_days as date_diff, cast(0 as decimal(20,6)) as not_due, cast(0 as decimal(20,6)) as AgeingOther" +
                 string.Concat(Enumerable.Range(1, 12).Select(i => ", cast(0 as decimal(20,6)) as Ageing" + i)) +
                 " from (" + OutstandingText("@3", "", ByPartyBill, " @4", open, false) + ") B order by B.Party, B.PartyID, B.bill_date, B.bill_no"));
+            // The parties' postings to the date (@3, @4 the menu's condition on P, OG, TM), each with its side, amount, date and the
+            // days past its bill's due date (else its date): the shaping knocks the credits off the oldest debits (a vendor's the
+            // other way round) and bands what is left.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_FifoBased, new Query(
+                "select " + ReportPartyColumns + ", TM.sub_party_id, SP.name as sub_party_name, TM.vdate, TM.debit_credit, TM.amount, " +
+                " datediff(@3, ifnull((select max(OS.due_date) from et_bill_outstanding OS where OS.company_id = TM.company_id and OS.bill_id = TM.vid), TM.vdate)) as date_diff, " +
+                " cast(0 as decimal(20,6)) as not_due" + string.Concat(Enumerable.Range(1, 7).Select(i => ", cast(0 as decimal(20,6)) as Ageing" + i)) +
+                ", cast(0 as decimal(20,6)) as advance, cast(0 as decimal(20,6)) as outstanding " +
+                " from et_transaction_master TM inner join mst_party P on P.id = TM.party_id " + ReportPartyJoins + " left outer join mst_party SP on SP.id = TM.sub_party_id " +
+                " left outer join mst_ledger OL on OL.id = P.under_ledger_id left outer join mst_ledger_group OG on OG.id = OL.under_ledger_group_id " +
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " + Approved("TM") + " @4 order by P.name, P.id, TM.vdate"));
         }
 
         #endregion

@@ -112,6 +112,8 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
                 new[] { AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise, AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise_Pivot,
                     AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise, AbMenuMaster.ReportCustomerVendor_AgeingAnalyses_BilltoBill_Payable });
+            add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_FifoBased, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "TM.branch_id",
+                new[] { AbMenuMaster.FormRptCustomerAgeing });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
                 new[] { AbMenuMaster.RPT_PAYABLES, AbMenuMaster.PAYABLE_OUTSTANDING, AbMenuMaster.RPT_BILL_AGEING, AbMenuMaster.AGEING_ANALYSIS_PAYABLE });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, "", "OS.location_id", new[] { AbMenuMaster.RPT_OUTSTANDING, AbMenuMaster.BILL_WISE_OUTSTANDING,

@@ -310,6 +310,17 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_customer_ageing_takes_a_receipt_off_the_oldest_bill_and_bands_what_is_left()
+        {
+            string[] customer = Overdue("Customer");
+            Bill(customer[0], DateTime.Today, DateTime.Today.AddDays(30), 300);
+            Voucher("Receipt", DateTime.Today, company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"),
+                company.Scalar("select under_ledger_id from mst_party where id = '" + customer[0] + "'"), 200, customer[0]);
+            JToken row = JArray.Parse(CompanyFixture.Ok(Ageing(AbMenuMaster.FormRptCustomerAgeing, customer[0]))).Single();
+            Assert.Equal(new[] { 600.0, 300.0, 900.0 }, new[] { (double)row["Ageing2"], (double)row["not_due"], (double)row["outstanding"] });
+        }
+
+        [Fact]
         public void The_loan_interest_summary_works_out_a_loans_interest_to_the_periods_end_and_the_loan_confirmation_lists_the_loan()
         {
             string loan = NewLedger("Loans and Advances (Asset)", new JObject { ["is_loan_account"] = true, ["roi"] = 12 });
