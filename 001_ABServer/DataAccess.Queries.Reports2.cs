@@ -324,11 +324,19 @@ namespace ABServer
 
             // The open bills' ageing (@3 the date, @4 the menu's condition): each bill with what it still holds, its due
             // date (else its date) and the days past it; the shaping puts the amount in its month or its band of days.
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, new Query(
-                "select B.*, B.outstanding_lc as outstanding_amount, B.outstanding_fc as outstanding_amount_fc, ifnull(B.due_date, B.bill_date) as bill_due_date, " +
+            string ageing = "select B.*, {0}B.outstanding_lc as outstanding_amount, {0}B.outstanding_fc as outstanding_amount_fc, ifnull(B.due_date, B.bill_date) as bill_due_date, " +
                 " B.overdue_days as date_diff, cast(0 as decimal(20,6)) as not_due, cast(0 as decimal(20,6)) as AgeingOther" +
                 string.Concat(Enumerable.Range(1, 12).Select(i => ", cast(0 as decimal(20,6)) as Ageing" + i)) +
-                " from (" + OutstandingText("@3", "", ByPartyBill, " @4", open, false) + ") B order by B.Party, B.PartyID, B.bill_date, B.bill_no"));
+                "{1} from (" + OutstandingText("@3", "", ByPartyBill, " @4", open, false) + ") B {2} order by {3}B.Party, B.PartyID, B.bill_date, B.bill_no";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, new Query(string.Format(ageing, "", "", "", "")));
+            // The same by the party's ledger (BL) and its group (BG), each bill's outstanding signed against the ledger's side
+            // (what a customer owes, and what is owed to a vendor, below zero; an advance either way above), as the ledger-wise
+            // month ageing reads it (src/FABReportModifyDataset.8.cs).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_LedgerWise, new Query(string.Format(ageing, "-",
+                ", BL.id as ledger_id, BL.name as ledger_name, BG.id as ledger_group_id, BG.name as ledger_group_name",
+                " inner join mst_party BP on BP.id = B.PartyID left outer join mst_ledger BL on BL.id = BP.under_ledger_id left outer join mst_ledger_group BG on BG.id = BL.under_ledger_group_id ",
+                "BG.name, BL.name, ")));
+
             // The parties' postings to the date (@3, @4 the menu's condition on P, OG, TM), each with its side, amount, date and the
             // days past its bill's due date (else its date): the shaping knocks the credits off the oldest debits (a vendor's the
             // other way round) and bands what is left.

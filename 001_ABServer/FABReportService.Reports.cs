@@ -112,6 +112,10 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
                 new[] { AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise, AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise_Pivot,
                     AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise, AbMenuMaster.ReportCustomerVendor_AgeingAnalyses_BilltoBill_Payable });
+            add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_LedgerWise, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "OS.location_id",
+                new[] { AbMenuMaster.AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise, AbMenuMaster.CustomerAgeingAnalysisMonthWiseBilltoBillLedgerWise });
+            add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_LedgerWise, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",
+                new[] { AbMenuMaster.AgeingSundryCreditorsMonthWiseBilltoBillLedgerWise, AbMenuMaster.VendorAgeingDueonAnalysesMonthWiseBilltoBillLedgerWise });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_FifoBased, " and OG.nature_type = " + (int)AbLedgerNature.Customer + " ", "TM.branch_id",
                 new[] { AbMenuMaster.FormRptCustomerAgeing });
             add(DataAccess.GetQuerySubType.Rpt_CustomerVendorBillwiseOutstandingPartyLevel, " and OG.nature_type = " + (int)AbLedgerNature.Supplier + " ", "OS.location_id",

@@ -715,6 +715,10 @@ namespace ABServer
                     case AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise:
                     case AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Customerwise_Pivot:
                     case AbMenuMaster.Rpt_CustomerVendorAgeingAnalysesMonthwise_Vendorwise_Pivot:
+                    case AbMenuMaster.CustomerAgeingAnalysisMonthWiseBilltoBillLedgerWise:
+                    case AbMenuMaster.AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise:
+                    case AbMenuMaster.VendorAgeingDueonAnalysesMonthWiseBilltoBillLedgerWise:
+                    case AbMenuMaster.AgeingSundryCreditorsMonthWiseBilltoBillLedgerWise:
 
                         // Monthwise ageing returns extra data as well as editing ds.
                         retData.JsonDataTableExtn = ModifyDatasetCustomerVendorAgeingAnalysesMonthwise_BilltoBill(apiData, ReportType, ds, ABConvert.ToInt32(filter_data.chk_misc_1.value) == 1 ? true : false, ABConvert.ToDateTime(filter_data.period_to.value));

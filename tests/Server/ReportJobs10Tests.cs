@@ -321,6 +321,14 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_ledger_wise_ageing_by_month_puts_a_customers_open_bill_on_the_debit_side_and_a_vendors_on_the_credit_side()
+        {
+            string[] customer = Overdue("Customer"), vendor = Overdue("Vendor");
+            Assert.Equal(800.0, Cell(Ageing(AbMenuMaster.AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise, customer[0]), customer[1], "outstanding_amount_debit"));
+            Assert.Equal(800.0, Cell(Ageing(AbMenuMaster.VendorAgeingDueonAnalysesMonthWiseBilltoBillLedgerWise, vendor[0]), vendor[1], "outstanding_amount_credit"));
+        }
+
+        [Fact]
         public void The_loan_interest_summary_works_out_a_loans_interest_to_the_periods_end_and_the_loan_confirmation_lists_the_loan()
         {
             string loan = NewLedger("Loans and Advances (Asset)", new JObject { ["is_loan_account"] = true, ["roi"] = 12 });

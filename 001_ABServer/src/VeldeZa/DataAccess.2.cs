@@ -1641,6 +1641,8 @@ namespace ABServer
       fltSellingPriceChartWithBalance,
       // The statement of the GSTR-3B rows' zoom (GstReport3BITC), which the given files name as a report only.
       Rpt_GstReport3BITC,
+      // The statement of the ledger-wise month ageing (AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise, ...), which the given files name as reports only.
+      Rpt_CustomerVendorAgeingAnalyses_BilltoBill_LedgerWise,
       GetPendingJobworkReceivedVNo = GetPendingJobworkRecVNo,
       HRPayrollDisplay = PayrollDisplay,
       HRPayrollProcess = PayrollProcess,
