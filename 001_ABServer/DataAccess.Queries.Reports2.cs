@@ -1053,6 +1053,19 @@ namespace ABServer
                 " from " + CoaRows + " left outer join " + LedgerBalances("") + " on B.gl_id = X.id " +
                 " where (X.is_group = 1 or ifnull(B.opening, 0) <> 0) @4 order by X.code"));
 
+            // Each budget (con_budget_allocation BA) running in the period against what its ledger, or the ledgers of its group,
+            // posted (debit less credit) in the budget's days of the period, at its location, project and site where it names one.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_BudgetVsActual, new Query(
+                "select BA.id as voucher_id, BA.gl_id, ifnull(BL.name, BG.name) as ledger_name, ifnull(BL.code, BG.code) as ledger_code, BA.branch_id, LOC.name as location_name, " +
+                " BA.project_id, BA.site_id, BA.for_year, BA.from_date, BA.to_date, BA.amount as budget, " +
+                " ifnull((select sum(" + Signed("tm") + ") from et_transaction_master tm inner join mst_ledger TL on TL.id = tm.gl_id " +
+                " where tm.company_id = BA.company_id and (tm.gl_id = BA.gl_id or TL.under_ledger_group_id = BA.gl_id) " + Approved("tm") +
+                " and tm.vdate >= greatest(BA.from_date, @2) and tm.vdate < date_add(least(BA.to_date, @3), interval 1 day) and (BA.branch_id is null or tm.branch_id = BA.branch_id) " +
+                " and (BA.project_id is null or tm.project_id = BA.project_id) and (BA.site_id is null or tm.site_id = BA.site_id)), 0) as actual " +
+                " from con_budget_allocation BA left outer join mst_ledger BL on BL.id = BA.gl_id left outer join mst_ledger_group BG on BG.id = BA.gl_id " +
+                " left outer join mst_location LOC on LOC.id = BA.branch_id " +
+                " where BA.enterprise_id = @0 and BA.company_id = @1 and BA.from_date < date_add(@3, interval 1 day) and BA.to_date >= @2 @4 order by ledger_name, BA.from_date"));
+
             const string LedgerJoins = " inner join mst_ledger L on L.id = TM.gl_id ";
             const string LedgerKey = " L.id as LedgerID, L.id as ledger_id, L.name as Ledger, L.code as ledger_code ";
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GeneralLedger, new Query(

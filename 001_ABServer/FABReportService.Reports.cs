@@ -98,7 +98,10 @@ namespace ABServer
                 AbMenuMaster.Rpt_GroupBalanceSheet, AbMenuMaster.Rpt_GroupBalanceSheet_Vertical, AbMenuMaster.Rpt_GroupBalanceSheet_VerticalHorizontal });
             add(DataAccess.GetQuerySubType.Rpt_BalanceSheet, " and X.main_parent_code in ('30000000', '40000000') ", null, new[] { AbMenuMaster.RPT_PROFIT_AND_LOSS, AbMenuMaster.PROFIT_LOSS,
                 AbMenuMaster.PROFIT_LOSS_GROUP, AbMenuMaster.ProfitLossA, AbMenuMaster.ProfitLossFullStatement, AbMenuMaster.ProfitLossStatement, AbMenuMaster.ProfitLossStatementV,
-                AbMenuMaster.ProfitLossStatement_Account, AbMenuMaster.Rpt_GroupBalanceSheetProfit_VerticalHorizontal });
+                AbMenuMaster.ProfitLossStatement_Account, AbMenuMaster.Rpt_GroupBalanceSheetProfit_VerticalHorizontal, AbMenuMaster.Rpt_GroupBalanceSheetProfit,
+                AbMenuMaster.Rpt_ProfitLossStatmentWithTrading_VerticalHorizontal, AbMenuMaster.Rpt_ProfitLossComparativeStatment_VerticalHorizontal });
+            add(DataAccess.GetQuerySubType.Rpt_OpeningBalanceSheet, "", null, new[] { AbMenuMaster.Rpt_OpeningBalanceSheet_VerticalHorizontal });
+            add(DataAccess.GetQuerySubType.Rpt_BudgetVsActual, "", null, new[] { AbMenuMaster.Rpt_CompanyWiseBudgetVsActual });
             add(DataAccess.GetQuerySubType.Rpt_DayBook, "", "TM.branch_id", new[] { AbMenuMaster.RPT_DAY_BOOK, AbMenuMaster.DAY_BOOK });
             add(DataAccess.GetQuerySubType.Rpt_CashFlowStatement, "", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_FLOW });
             add(DataAccess.GetQuerySubType.Rpt_CashBankBook, " and L.cash_bank_type = " + (int)ABCashBankType.Cash + " ", "TM.branch_id", new[] { AbMenuMaster.RPT_CASH_BOOK });

@@ -343,6 +343,24 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_company_budget_against_actual_and_the_profit_and_loss_forms_show_a_ledgers_spending()
+        {
+            string travel = NewLedger("Indirect Expenses");
+            company.CallOk("ABDataService", "SaveBudgetAllocation", new JObject { ["id"] = Guid.NewGuid().ToString(), ["amount"] = 5000, ["for_year"] = DateTime.Today.Year,
+                ["from_date"] = DateTime.Today.ToString("yyyy-MM-01"), ["to_date"] = DateTime.Today.ToString("yyyy-MM-dd"), ["gl"] = new JObject { ["id"] = travel } });
+            Voucher("Payment", DateTime.Today, travel, company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), 1200);
+            Func<AbMenuMaster, JObject, string, JToken> row = (menu, filter, key) =>
+                JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)menu, filter)).Single(r => (string)r[key] == travel);
+            JToken budget = row(AbMenuMaster.Rpt_CompanyWiseBudgetVsActual, ThisMonth(), "gl_id");
+            Assert.Equal(new[] { 5000.0, 1200.0, 3800.0 }, new[] { (double)budget["budget"], (double)budget["actual"], (double)budget["variance"] });
+            foreach (AbMenuMaster menu in new[] { AbMenuMaster.Rpt_GroupBalanceSheetProfit, AbMenuMaster.Rpt_ProfitLossStatmentWithTrading_VerticalHorizontal, AbMenuMaster.Rpt_ProfitLossComparativeStatment_VerticalHorizontal })
+                Assert.Equal(1200.0, (double)row(menu, ThisMonth(), "voucher_id")["Closing"]);
+            JObject tomorrow = ThisMonth();
+            tomorrow["period_from"]["value"] = tomorrow["period_to"]["value"] = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+            Assert.Equal(1200.0, (double)row(AbMenuMaster.Rpt_OpeningBalanceSheet_VerticalHorizontal, tomorrow, "voucher_id")["amount"]);
+        }
+
+        [Fact]
         public void The_primary_ledger_and_account_group_outstanding_list_a_customers_open_bill()
         {
             string[] customer = Overdue("Customer");
