@@ -342,6 +342,16 @@ namespace ABServer
                 "select " + EmpColumns + ", emp.id, emp.code, emp.name, emp.current_email, emp.pan_no, emp.uan_no, (select c.company_name from ent_company c where c.id = p.company_id) as company_name, " +
                 " (select c.code from ent_company c where c.id = p.company_id) as company_code, p.* from tr_pay_process p inner join mst_employee emp on emp.id = p.emp_id " + EmpJoining +
                 " where p.enterprise_id = @0 and p.company_id = @1 and (@6 = 1000 or (p.tr_month = @5 and p.tr_year = @6)) @4 order by emp.name, p.tr_year, p.tr_month"));
+            // The PF return (RPT_ECR_EPF_R2, its ECR file): each member of the payroll kept for the months of @2..@3, with the
+            // month's pay, PF wages and share, the pension share kept (split by the shaping) and the days without pay.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PFReturnRegister, new Query(
+                "select emp.id as employee_id, emp.code as employee_code, posting.branch_id, emp.uan_no, emp.name, p.tr_month, p.tr_year, " +
+                " round(p.misc1 + p.misc2 + p.misc3 + p.misc4 + p.misc5 + p.misc6 + p.misc7 + p.misc8 + p.misc9 + p.misc10, 0) as gross_wages, round(p.pf_on, 0) as epf_wages, " +
+                " round(p.pf_on, 0) as edli_wages, p.pf_deduction as epf_contri_remmited, p.employer_pf_ac10, ifnull(m.leave_without_pay, 0) as ncp_days, 0 as ref_of_advance " +
+                " from tr_pay_process p inner join mst_employee emp on emp.id = p.emp_id " + EmpJoining +
+                " left outer join tr_pay_attendence_monthly m on m.id = (select x.id from tr_pay_attendence_monthly x where x.company_id = p.company_id and x.emp_id = p.emp_id " +
+                " and x.tr_month = p.tr_month and x.tr_year = p.tr_year limit 1) where p.enterprise_id = @0 and p.company_id = @1 and p.pf_on > 0 " +
+                " and makedate(p.tr_year, 1) + interval (p.tr_month - 1) month between date_format(@2, '%Y-%m-01') and @3 @4 order by p.tr_year, p.tr_month, emp.name"));
             // The company a mailed pay slip heads, and each employee's leave balances at the end of the month (@5, @6).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GeneratePaySlip_CompanyInfo, new Query(
                 "select EC.id as company_id, ifnull(C.company_name, EC.company_name) as company_name, EC.code as company_code, C.print_name as company_print_name, " +

@@ -364,25 +364,24 @@ namespace ABServer
         }
 
         /// <summary>
-        /// PF return: of the employer's share, the pension fund takes 8.33% of wages up to 15,000,
-        /// the rest stays with the provident fund.
+        /// PF return, in the columns its ECR export writes: the pension fund takes the share the payroll
+        /// kept for it (employer_pf_ac10, none past 58) on wages up to 15,000; the rest of the PF
+        /// remitted stays with the provident fund. No total row: the export writes every row as a member.
         /// </summary>
         private static void ModifyDataset_PFReturnRegister(APIExtendedData apiData, DataSet ds)
         {
-            if (AbValidateData.IsNotValidDataSet(ds) || !Has(ds.Tables[0], "pf_wages", "employer_pf")) return;
+            if (AbValidateData.IsNotValidDataSet(ds) || !Has(ds.Tables[0], "epf_wages", "epf_contri_remmited", "employer_pf_ac10")) return;
             DataTable dt = ds.Tables[0];
             Ensure(dt, "eps_wages", typeof(double));
-            Ensure(dt, "eps", typeof(double));
-            Ensure(dt, "epf_difference", typeof(double));
+            Ensure(dt, "eps_contri_remmited", typeof(double));
+            Ensure(dt, "epf_eps_diff", typeof(double));
             foreach (DataRow dr in dt.Rows)
             {
-                double eps_wages = Math.Min(D(dr, "pf_wages"), 15000);
-                double eps = Math.Min(Math.Round(eps_wages * 8.33 / 100, 0), D(dr, "employer_pf"));
-                dr["eps_wages"] = eps_wages;
-                dr["eps"] = eps;
-                dr["epf_difference"] = D(dr, "employer_pf") - eps;
+                double eps = Math.Round(D(dr, "employer_pf_ac10"), 0, MidpointRounding.AwayFromZero);
+                dr["eps_wages"] = eps == 0 ? 0 : Math.Min(D(dr, "epf_wages"), 15000);
+                dr["eps_contri_remmited"] = eps;
+                dr["epf_eps_diff"] = D(dr, "epf_contri_remmited") - eps;
             }
-            AddTotalRow(dt);
         }
 
         /// <summary>The group's sales by tender, as the counter sales register by tender.</summary>

@@ -152,6 +152,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_StockValuationDetail_Balance, "", "ST.branch_id", new[] { AbMenuMaster.STOCK_VALUATION_DETAIL });
             add(DataAccess.GetQuerySubType.Rpt_ItemMovementAnalysis, "", "ST.branch_id", new[] { AbMenuMaster.RPT_ITEM_MOVEMENT });
             add(DataAccess.GetQuerySubType.Rpt_GeneratePaySlip, "", null, new[] { AbMenuMaster.RPT_PAY_SLIP_EMPLOYEE });
+            add(DataAccess.GetQuerySubType.Rpt_PFReturnRegister, "", null, new[] { AbMenuMaster.RPT_ECR_EPF_R2 });
             add(DataAccess.GetQuerySubType.Rpt_VATReturn_MiddleEast, "", "H.branch_id", new[] { AbMenuMaster.MENU_VATRETURN });
             dicMenuReport = dic;
             return dic;

@@ -119,6 +119,24 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void PF_return_of_a_month_gives_its_two_members_wages_and_shares_in_its_ECR_file()
+        {
+            string stamp = DateTime.Now.ToString("HHmmss"), one = ImportEmployee("EA" + stamp), two = ImportEmployee("EB" + stamp);
+            company.CallOk("ABDataService", "SaveUpdate_MonthlyAttendence?is_new_mode=true", new JArray(new JObject { ["employee_id"] = two, ["month"] = 8, ["year"] = 2027, ["leave_without_pay"] = 3 }));
+            // As the month worked out: PF on wages up to 15,000 (12 %), the pension's 8.33 % of it kept apart.
+            company.CallOk("ABDataService", "SaveUpdate_PayrollProcess?for_month=8&for_year=2027", new JArray(
+                new JObject { ["emp_id"] = one, ["paid_days"] = 31, ["misc1"] = 20000, ["pf_on"] = 15000, ["pf"] = 1800, ["pf_employer"] = 1950, ["pf_ac10"] = 1249.5, ["net_payable"] = 18200 },
+                new JObject { ["emp_id"] = two, ["paid_days"] = 28, ["misc1"] = 10615.38, ["pf_on"] = 10615.38, ["pf"] = 1274, ["pf_employer"] = 1380, ["pf_ac10"] = 884.26, ["net_payable"] = 9341.38 }));
+
+            var filter = new JObject { ["period_from"] = new JObject { ["value"] = "2027-08-01" }, ["period_to"] = new JObject { ["value"] = "2027-08-31" } };
+            // UAN, name, gross, EPF, EPS and EDLI wages, EPF and EPS remitted, their difference, days without pay, advances refunded.
+            Assert.Equal(new[] { "#~#Employee EA" + stamp + "#~#20000#~#15000#~#15000#~#15000#~#1800#~#1250#~#550#~#0#~#0",
+                "#~#Employee EB" + stamp + "#~#10615#~#10615#~#10615#~#10615#~#1274#~#884#~#390#~#3#~#0" },
+                JArray.Parse(company.CallOk("ABReportService", "GetReportPrintExportDetailToNotepad?report_type=" + (int)AbMenuMaster.RPT_ECR_EPF_R2 + "&view_id=", filter))
+                    .Select(l => (string)l).Where(l => l.Contains(stamp)));
+        }
+
+        [Fact]
         public void Leave_application_imported_within_the_opening_balance_is_listed_and_one_beyond_it_refused()
         {
             string code = "L" + DateTime.Now.ToString("HHmmss");
