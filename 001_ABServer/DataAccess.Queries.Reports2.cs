@@ -394,6 +394,16 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_DispatchRegister, new Query(RegisterText("tr_delivery", "tr_delivery_detail", true, ", H.eway_bill_no, H.vehicle_no")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_EstimateRegister, new Query(RegisterText("tr_estimate", "tr_estimate_detail")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_RequisitionRegister, new Query(RegisterText("tr_requisition", "tr_requisition_detail", false)));
+            // The items booked (Rental_Item_Booking_Detail_Report, which GetMobileReportData lays out by item group and
+            // delivery date): each order line (@4 the menu's orders) to be delivered in @2..@3, the line's date else the order's.
+            string delivery = " ifnull(D.delivery_date, H.delivery_date) ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_RentalItemBookingRegister, new Query(
+                "select H.id as voucher_id, H.vtype as ZoomType, H.vno, H.vdate, H.branch_id, LOC.name as Location, ifnull(P.name, PC.name) as party_name, D.item_id, " +
+                " I.name as item_name, IG.name as group_name, (select x.name from mst_item_attributes x where x.id = D.attribute1_id) as attribute1_name, date(" + delivery + ") as delivery_date, D.qty " +
+                " from tr_order H inner join tr_order_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id left outer join mst_pos_customer PC on PC.id = H.pos_party_id " +
+                " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_item I on I.id = D.item_id left outer join mst_item_group IG on IG.id = I.group_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + delivery + " >= @2 and " + delivery + " < date_add(@3, interval 1 day) " +
+                " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4 order by group_name, delivery_date, item_name, H.vdate"));
 
             // One row a document: its totals, the taxes and quantity of its lines.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_InvoiceBillSummary, new Query(

@@ -136,6 +136,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_OrderRegister, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_ORDER_REGISTER, AbMenuMaster.RPT_SALES_ORDER_SUMMARY, AbMenuMaster.RPT_ITEM_ORDER_DETAIL });
             add(DataAccess.GetQuerySubType.Rpt_OrderRegister, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_ORDER_REGISTER, AbMenuMaster.RPT_PURCHASE_ORDER_SUMMARY,
                 AbMenuMaster.RPT_ITEM_PO_DETAIL_BY_PARTY, AbMenuMaster.RPT_ITEM_PO_SUMMARY_BY_PARTY });
+            add(DataAccess.GetQuerySubType.Rpt_RentalItemBookingRegister, sales, "H.branch_id", new[] { AbMenuMaster.Rental_Item_Booking_Detail_Report });
             add(DataAccess.GetQuerySubType.Rpt_PendingOrder, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_ORDER_PENDING_LIST, AbMenuMaster.RPT_SALES_ORDER_PENDING_SUMMARY,
                 AbMenuMaster.SalesOrderPending, AbMenuMaster.rSOPendingDetails });
             add(DataAccess.GetQuerySubType.Rpt_PendingOrder, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_ORDER_PENDING_LIST, AbMenuMaster.RPT_PURCHASE_ORDER_PENDING_SUMMARY,

@@ -83,6 +83,21 @@ namespace Tests.Server
             Assert.Contains("Saree " + item.Substring(0, 6), (string)rows[0]["item_description"]);
         }
 
+        [Fact]
+        public void A_POS_order_booked_for_a_day_is_on_the_rental_booking_calendar_of_its_month_under_its_item_group_and_day()
+        {
+            string item = StockedItem(), customer = Customer();
+            JObject order = Bill(item, 1, 100, customer, null);
+            order["delivery_date"] = "2031-05-14";
+            company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", order);
+
+            JArray groups = JArray.Parse(company.CallOk("ABReportService", "GetMobileReportData?report_type=" + (int)AbMenuMaster.Rental_Item_Booking_Detail_Report +
+                "&from_date=&to_date=&location_id=" + location + "&party_id=&item_id=&ledger_id=&month=5&year=2031"));
+            Assert.Equal(company.Scalar("select g.name from mst_item i inner join mst_item_group g on g.id = i.group_id where i.id = '" + item + "'") + "|2031-05-14 00:00:00|Saree " + item.Substring(0, 6) + "|Asha " + customer.Substring(0, 6),
+                string.Join(",", from g in groups from d in g["delivery_date_list"] from e in d["event_list"] where (string)e["voucher_id"] == (string)order["id"]
+                                 select g["group_name"] + "|" + d["delivery_date"] + "|" + e["item_name"] + "|" + e["party_name"]));
+        }
+
         /// <summary>A new item with 5 in stock, bought from a new vendor at 50.</summary>
         private string StockedItem()
         {
