@@ -868,9 +868,11 @@ namespace ABGeneral
     }
 
     [DataContract]
-    public partial class AbIInterBranch
+    public partial class AbIInterBranch : IABAPIClasses
     {
         public void SetDefaultValuesAndCleanData() { AbDataClassHelper.Clean(this); }
+        public ABServiceRetObject IsValid(AbMenuMaster vtype, bool is_delete) { return AbVoucherHelper.IsValid(this, vtype, is_delete); }
+        public AbIVoucherApprovalInfo GetVoucherDetail(AbMenuMaster vtype) { return AbVoucherHelper.GetVoucherDetail(this, vtype); }
 
         [DataMember]
         public AbIIDValue category = new AbIIDValue();

@@ -12,7 +12,7 @@ namespace Tests.Server
     /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
-    /// received there and offered and listed at each branch (issue 63); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64).
+    /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -429,6 +429,18 @@ namespace Tests.Server
             Assert.Equal(office + "|" + issue["party"]["id"], company.Scalar("select group_concat(party_id order by vtype separator '|') from et_transaction_master where vid in ('" + issue["id"] + "', '" + receipt["id"] + "') and party_id is not null"));
             Assert.Equal("2|2", string.Join("|", new[] { "InterBranchIssue", "InterBranchReceipt" }.Zip(new[] { issue, receipt },
                 (vtype, doc) => JArray.Parse(company.CallOk("ABDataService", "ShowFinancialPosting?VType=" + vtype, new JValue(doc.ToString()))).Count)));
+        }
+
+        [Fact]
+        public void Goods_issued_to_another_branch_and_received_there_are_approved_and_counted_in_the_items_analysis()
+        {
+            string kettle = Item("Kettle");
+            Purchase(kettle, 5);
+            JObject issue = BranchIssue(Customer(), Line(kettle, 2, 800)), receipt = BranchReceipt(issue);
+            company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", receipt);
+            Assert.Equal("1|1", company.Scalar("select group_concat(approval_status separator '|') from tr_interbranch where id in ('" + issue["id"] + "', '" + receipt["id"] + "')"));
+            JArray analysis = JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + kettle + "&vdate=" + today));
+            Assert.Equal(new[] { 7.0, 2, 5 }, new[] { "Total In", "Total Out", "Item Balance" }.Select(d => (double)analysis.Single(r => (string)r["description"] == d)["value"]));
         }
 
         [Fact]
