@@ -437,11 +437,10 @@ namespace ABServer
             return " (case when " + s + ".ri_tag = 0 then " + s + "." + column + " else -" + s + "." + column + " end) ";
         }
 
-        /// <summary>The value of a stock row at its cost (the effective rate of receipts).</summary>
+        /// <summary>The value of a stock row at its cost (a receipt's effective rate, a sales return's cost as the stock posting sets it).</summary>
         static string StockValue(string s)
         {
-            return " (" + s + ".qty * (case when " + s + ".ri_tag = 0 then ifnull(nullif(" + s + ".effective_rate, 0), " + s + ".cost_price) " +
-                " else ifnull(nullif(" + s + ".cost_price, 0), " + s + ".effective_rate) end)) ";
+            return " (" + s + ".qty * ifnull(nullif(" + s + ".cost_price, 0), " + s + ".effective_rate)) ";
         }
 
         const string StockItemColumns = " ST.item_id, I.name as item_name, I.code as item_code, I.group_id as item_group_id, IG.name as group_name, I.item_category_id, " +
@@ -540,7 +539,7 @@ namespace ABServer
             // cost booked on them.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockValuationDetail_Transaction, new Query(
                 "select ST.item_id, ST.branch_id, ST.warehouse_id, ST.vtype, ST.vid, ST.vno, ST.vdate, ST.ri_tag, ST.qty, " +
-                " ifnull(nullif(ST.effective_rate, 0), ST.cost_price) as effective_rate, " +
+                " ifnull(nullif(ST.cost_price, 0), ST.effective_rate) as effective_rate, " +
                 " ifnull((select sum(x.amount) from et_extra_cost x where x.company_id = ST.company_id and x.po_detail_id = ST.detail_id and x.debit_credit = " + (int)AbDebitCredit.Debit + "), 0) as debit_amount, " +
                 " ifnull((select sum(x.amount) from et_extra_cost x where x.company_id = ST.company_id and x.po_detail_id = ST.detail_id and x.debit_credit = " + (int)AbDebitCredit.Credit + "), 0) as credit_amount " +
                 " from et_stock ST inner join mst_item on mst_item.id = ST.item_id " +

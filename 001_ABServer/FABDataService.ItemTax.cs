@@ -840,8 +840,8 @@ namespace ABServer
         /// whole balance is valued). FIFO: the balance is the latest receipts and an issue takes
         /// the oldest of them; LIFO: the balance is the earliest receipts and an issue takes the
         /// latest of them; moving average: the value of what is left over its quantity; the other
-        /// averages: receipts' value over their quantity. Receipts are at their effective rate
-        /// (with_extra_cost adds the landed cost of the bill shared by value). Without receipts the
+        /// averages: receipts' value over their quantity. Receipts are at their cost (the effective rate;
+        /// a sales return's cost, FABStockPosting) (with_extra_cost adds the landed cost of the bill shared by value). Without receipts the
         /// item's purchase rate.
         /// </summary>
         internal static double GetStockValuation(APIExtendedData apiData, string enterprise_id, string company_id, string item_id, string location_id, string warehouse_id, string party_id,
@@ -852,7 +852,7 @@ namespace ABServer
             AbIInventorySetup inventory = ServerStatic.GetCompanyInventorySetup(apiData);
             List<QueryParamML> values = new List<QueryParamML> { new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.Guid, item_id),
                 new QueryParamML(ParamTypeML.Date, from_date), new QueryParamML(ParamTypeML.Date, to_date.Date.AddDays(1)) };
-            string sql = "select s.ri_tag, abs(s.qty) as qty, (case when s.effective_rate <> 0 then s.effective_rate else s.doc_rate end) as rate, s.cost_price"
+            string sql = "select s.ri_tag, abs(s.qty) as qty, (case when s.cost_price <> 0 then s.cost_price when s.effective_rate <> 0 then s.effective_rate else s.doc_rate end) as rate, s.cost_price"
                 + (with_extra_cost ? ", s.amount as item_value, ifnull(i.bill_value, 0) as bill_value, ifnull(i.custom_duty, 0) + ifnull(i.cha, 0) + ifnull(i.freight, 0) + ifnull(i.other_expense, 0) as extra_cost" : "")
                 + " from et_stock s" + (with_extra_cost ? " left outer join tr_invoice i on i.id = s.vid" : "")
                 + " where s.company_id = @1 and s.item_id = @2 and s.vdate >= @3 and s.vdate < @4" + DataAccess.NotCancelled("s", "et_stock");

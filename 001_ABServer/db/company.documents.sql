@@ -1501,7 +1501,7 @@ END$$
 -- Rate of a quantity of an item in stock on a date by the company's valuation method (0 FIFO: the
 -- latest receipts make up the stock; 1 LIFO: the earliest; 4 moving average: average carried
 -- through receipts and issues in date order; others: weighted average of receipts). Receipts are
--- valued at their effective rate (cost price for transfers), plus the extra cost booked on them
+-- valued at their cost price (the effective rate; a sales return's cost as the stock posting sets it), plus the extra cost booked on them
 -- when p_with_extra_cost is 1. p_qty 0 values the whole balance. Job worker stock is valued when
 -- p_with_jobber is 1 (of p_party_id when given).
 CREATE FUNCTION GetStockValuationFinal(p_enterprise_id varchar(36), p_company_id varchar(36), p_item_id varchar(36), p_sub_item_id varchar(36),
@@ -1521,7 +1521,7 @@ BEGIN
   DELETE FROM tmp_valuation;
   INSERT INTO tmp_valuation (seq, vdate, ri_tag, qty, rate)
   SELECT 0, s.vdate, s.ri_tag, s.qty,
-    (case when s.effective_rate <> 0 then s.effective_rate when s.cost_price <> 0 then s.cost_price when s.qty <> 0 then s.amount / s.qty else 0 end)
+    (case when s.cost_price <> 0 then s.cost_price when s.effective_rate <> 0 then s.effective_rate when s.qty <> 0 then s.amount / s.qty else 0 end)
     + (case when p_with_extra_cost = 1 and s.ri_tag = 0 and s.qty <> 0 then ifnull((select sum(case when x.debit_credit = 0 then x.amount else -x.amount end)
         from et_extra_cost x where x.company_id = s.company_id and x.po_detail_id = s.detail_id), 0) / s.qty else 0 end)
   FROM et_stock s

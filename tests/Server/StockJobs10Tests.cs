@@ -12,7 +12,8 @@ namespace Tests.Server
     /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
-    /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64).
+    /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
+    /// a sales return valued at its cost (issue 69).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -441,6 +442,21 @@ namespace Tests.Server
             Assert.Equal("1|1", company.Scalar("select group_concat(approval_status separator '|') from tr_interbranch where id in ('" + issue["id"] + "', '" + receipt["id"] + "')"));
             JArray analysis = JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + kettle + "&vdate=" + today));
             Assert.Equal(new[] { 7.0, 2, 5 }, new[] { "Total In", "Total Out", "Item Balance" }.Select(d => (double)analysis.Single(r => (string)r["description"] == d)["value"]));
+        }
+
+        [Fact]
+        public void A_sales_return_comes_back_into_stock_at_its_cost_not_at_its_selling_price()
+        {
+            string bag = Item("Laptop bag"), customer = Customer();
+            Purchase(bag, 3);
+            foreach (string vtype in new[] { "SalesInvoice", "SalesReturn" })
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", Sale(customer, Line(bag, 1, 90)));
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = today;
+            filter["item"]["value"] = bag;
+            Func<AbMenuMaster, JToken> row = report => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter)).Single();
+            // Bought at 50: the valuation's three left and the summary's four received (the return one of them) are at 50.
+            Assert.Equal(new[] { 150.0, 200.0 }, new[] { (double)row(AbMenuMaster.RPT_STOCK_VALUATION)["amount"], (double)row(AbMenuMaster.RPT_Stock_Summary_AE)["received_value"] });
         }
 
         [Fact]
