@@ -390,6 +390,18 @@ namespace ABServer
             string invoices = RegisterText("tr_invoice", "tr_invoice_detail", true, ", H.eway_bill_no, H.einv_irn, H.due_date, H.tds_amount");
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_InvoiceRegister, new Query(invoices));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PurchaseRegisterCustom, new Query(invoices));
+            // A row a serial of each line (MD): the serial matrix (ModifyDataset_SalesRegisterSerialMatrixWise) lays a line's value_1 across, value_2 down
+            // (a line's serials in the order of value_2, value_1).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_InvoiceRegisterWithSerialNo, new Query(RegisterText("tr_invoice", "tr_invoice_detail", true,
+                ", MD.value_1 as md_value1, MD.value_2 as md_value2, MD.value_3 as md_value3, MD.qty as md_qty, MD.pack_qty as md_pack_qty")
+                .Replace(" left outer join mst_party P ", " inner join tr_multi_detail MD on MD.detail_id = D.id left outer join mst_party P ") + ", MD.value_2, MD.value_1"));
+            // The tenders POS bills were paid by, a row a tender of a bill with its day, location and counter.
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_POSDayWiseTenderSummaryCounterDayWise, new Query(
+                "select H.id as voucher_id, H.vtype as ZoomType, H.vno, H.vdate, H.branch_id, LOC.name as location_name, H.pos_counter_id as counter_id, C.counter_no as counter_name, " +
+                " T.tender_id, TT.name as tender_name, T.amount from et_tender T inner join tr_invoice H on H.id = T.vid inner join mst_tender_type TT on TT.id = T.tender_id " +
+                " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_pos_counter C on C.id = H.pos_counter_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and H.vtype = " + (int)AbMenuMaster.POSInvoice + " and " + InPeriod("H") +
+                " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4 order by H.vdate, H.vno, TT.name"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OrderRegister, new Query(RegisterText("tr_order", "tr_order_detail", true, ", H.delivery_date, D.delivery_date as detail_delivery_date")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_DispatchRegister, new Query(RegisterText("tr_delivery", "tr_delivery_detail", true, ", H.eway_bill_no, H.vehicle_no")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_EstimateRegister, new Query(RegisterText("tr_estimate", "tr_estimate_detail")));
@@ -415,12 +427,13 @@ namespace ABServer
                 " sum(R.cess_amount) as cess_amount from (" + invoices + ") R group by R.voucher_id order by R.vdate, R.vno"));
 
             // Order lines not yet fully taken by later documents (@3: the date), with what is left; a cancelled one's turning-round rows give its qty back.
-            // The columns the pending summary shapes by item (ModifyDataset_PendingSalesOrderSummary: voucher_id as text, the item's stock, ...) come too.
+            // The columns the pending summary shapes by item (ModifyDataset_PendingSalesOrderSummary: voucher_id as text, the item's stock, ...; the raw material planning's
+            // order_amount and minimum_level) come too.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PendingOrder, new Query(
                 "select R.*, R.qty - R.taken_qty as pending_qty, cast(0 as decimal(20,6)) as pending_value from (" +
                 RegisterText("tr_order", "tr_order_detail", true, ", H.delivery_date, ifnull((select sum(lk.qty) from tr_linkage lk where lk.company_id = D.company_id " +
                     " and lk.parent_detail_id = D.id and lk.vdate < date_add(@3, interval 1 day)), 0) as taken_qty, H.id as order_id, LOC.name as Location, H.ref_no as Ord_Ref_no, " +
-                    " H.ref_date as Ord_Ref_Date, P.name as Party, D.sr_no as Sequence, SE.name as sales_man, GetItemBalance(H.enterprise_id, H.company_id, D.item_id, '', '', '', @3) as stock_qty")
+                    " H.ref_date as Ord_Ref_Date, P.name as Party, D.sr_no as Sequence, SE.name as sales_man, H.bill_amount as order_amount, I.minimum_level, GetItemBalance(H.enterprise_id, H.company_id, D.item_id, '', '', '', @3) as stock_qty")
                     .Replace("select H.id as voucher_id,", "select concat(H.id, '') as voucher_id,")
                     .Replace(InPeriod("H"), " H.vdate < date_add(@3, interval 1 day) ")
                     .Replace(" @4 ", " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Close + " @4 ") +

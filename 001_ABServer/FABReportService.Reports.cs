@@ -133,12 +133,19 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_REGISTER, AbMenuMaster.RPT_PURCHASE_BY_ITEM,
                 AbMenuMaster.RPT_PURCHASE_BY_PARTY, AbMenuMaster.Purchase_Item });
             add(DataAccess.GetQuerySubType.Rpt_InvoiceBillSummary, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_SUMMARY });
+            // The registers whose shaping adds each bundle line's main item (ModifyDatasetInvoiceRegister), and the serial matrix.
+            add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, sales, "H.branch_id", new[] { AbMenuMaster.SALES_BY_CUSTOM_BUNDLE });
+            add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, purchase_docs, "H.branch_id", new[] { AbMenuMaster.PURCHASE_PRODUCTION_REGISTER });
+            add(DataAccess.GetQuerySubType.Rpt_InvoiceRegisterWithSerialNo, sales, "H.branch_id", new[] { AbMenuMaster.Rpt_SalesRegisterSerialMatrixWise,
+                AbMenuMaster.Rpt_SalesRegisterSerialMatrixWise_WithLabel });
+            add(DataAccess.GetQuerySubType.Rpt_POSDayWiseTenderSummaryCounterDayWise, "", "H.branch_id", new[] { AbMenuMaster.Rpt_POSDayWiseTenderSummary });
             add(DataAccess.GetQuerySubType.Rpt_OrderRegister, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_ORDER_REGISTER, AbMenuMaster.RPT_SALES_ORDER_SUMMARY, AbMenuMaster.RPT_ITEM_ORDER_DETAIL });
             add(DataAccess.GetQuerySubType.Rpt_OrderRegister, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_ORDER_REGISTER, AbMenuMaster.RPT_PURCHASE_ORDER_SUMMARY,
                 AbMenuMaster.RPT_ITEM_PO_DETAIL_BY_PARTY, AbMenuMaster.RPT_ITEM_PO_SUMMARY_BY_PARTY });
             add(DataAccess.GetQuerySubType.Rpt_RentalItemBookingRegister, sales, "H.branch_id", new[] { AbMenuMaster.Rental_Item_Booking_Detail_Report });
             add(DataAccess.GetQuerySubType.Rpt_PendingOrder, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_ORDER_PENDING_LIST, AbMenuMaster.RPT_SALES_ORDER_PENDING_SUMMARY,
-                AbMenuMaster.SalesOrderPending, AbMenuMaster.rSOPendingDetails });
+                AbMenuMaster.SalesOrderPending, AbMenuMaster.rSOPendingDetails, AbMenuMaster.Rpt_SalesOrder_PendingProductionRequirementPlanning,
+                AbMenuMaster.Rpt_SalesOrder_PendingProductionRequirementPlanning_Summary });
             add(DataAccess.GetQuerySubType.Rpt_PendingOrder, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_ORDER_PENDING_LIST, AbMenuMaster.RPT_PURCHASE_ORDER_PENDING_SUMMARY,
                 AbMenuMaster.PurchasePendingOrder });
             add(DataAccess.GetQuerySubType.Rpt_TDSRegister, "", "T.branch_id", new[] { AbMenuMaster.TDSReportVendor });
@@ -192,7 +199,7 @@ namespace ABServer
             if (r.location_column != null) condition += AddFilter(apiData, menu, filter_data.location, " and " + r.location_column + " in ({0}) ");
             if (r.gstin) condition += AddFilter(apiData, menu, filter_data.gstin, " and " + LocationGstin + " in ({0}) ");
             // The item filters (the item, its group, category, type and attributes; the line's attributes) on a register's lines (D), the stock rows (ST) or the GSTR-3B zoom's lines (det).
-            string line = r.location_column == "ST.branch_id" ? "ST" : (new[] { DataAccess.GetQuerySubType.Rpt_InvoiceRegister, DataAccess.GetQuerySubType.Rpt_OrderRegister, DataAccess.GetQuerySubType.Rpt_PendingOrder }.Contains(query_type) ? "D" : (query_type == DataAccess.GetQuerySubType.Rpt_GstReport3BITC ? "det" : null));
+            string line = r.location_column == "ST.branch_id" ? "ST" : (new[] { DataAccess.GetQuerySubType.Rpt_InvoiceRegister, DataAccess.GetQuerySubType.Rpt_InvoiceRegisterWithSerialNo, DataAccess.GetQuerySubType.Rpt_OrderRegister, DataAccess.GetQuerySubType.Rpt_PendingOrder }.Contains(query_type) ? "D" : (query_type == DataAccess.GetQuerySubType.Rpt_GstReport3BITC ? "det" : null));
             string items = AddFilterItemMaster(apiData, menu, filter_data);
             if (line != null && items != "") condition += " and " + line + ".item_id in (select mst_item.id from mst_item where 1 = 1 " + items + ") ";
             if (line != null) condition += AddAttributeFilter(apiData, menu, filter_data, " and " + line + ".attribute1_id in ({0}) ", AbMenuMaster.mst_item);

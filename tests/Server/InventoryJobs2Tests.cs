@@ -430,6 +430,28 @@ namespace Tests.Server
             Assert.Equal(weighment + "|" + Name(item), (string)printed["id"] + "|" + printed["item_name"]);
         }
 
+        [Fact]
+        public void A_pending_sales_order_plans_the_materials_of_its_bill_of_materials_and_the_summary_what_is_left_to_requisition()
+        {
+            string board = Item("Board"), screw = Item("Screw"), shelf = Item("Shelf"), bom = NewId();
+            Purchase(board, 4);
+            company.CallOk("ABDataService", "SaveUpdate_BillOfMaterial?is_new_mode=true", new JObject
+            {
+                ["id"] = bom, ["name"] = "Shelf " + bom.Substring(0, 6), ["finish_item"] = Id(shelf), ["finish_qty"] = 1,
+                ["rm_detail"] = new JArray(new JObject { ["rm_item"] = Id(board), ["rm_qty"] = 2 }, new JObject { ["rm_item"] = Id(screw), ["rm_qty"] = 8 }),
+            });
+            JObject order = Document(NewId(), Party("Customer"), Line(shelf, 3, 1000));
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            var filter = new JObject { ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today } };
+            Func<AbMenuMaster, JArray> report = menu => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)menu, filter));
+
+            // Three shelves take 6 boards and 24 screws; less the 4 boards in stock, 2 boards and the 24 screws are left to requisition.
+            Assert.Equal(Name(board) + ":6|" + Name(screw) + ":24", string.Join("|", report(AbMenuMaster.Rpt_SalesOrder_PendingProductionRequirementPlanning)
+                .Where(r => (string)r["voucher_id"] == (string)order["id"]).Select(r => r["rm_item_name"] + ":" + (double)r["req_qty"]).OrderBy(r => r)));
+            JArray summary = report(AbMenuMaster.Rpt_SalesOrder_PendingProductionRequirementPlanning_Summary);
+            Assert.Equal("2|24", string.Join("|", new[] { board, screw }.Select(i => (double)summary.Single(r => (string)r["rm_item_id"] == i)["pending_req_qty"])));
+        }
+
         private static string NewId()
         {
             return Guid.NewGuid().ToString();

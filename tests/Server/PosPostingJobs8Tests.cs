@@ -98,6 +98,35 @@ namespace Tests.Server
                                  select g["group_name"] + "|" + d["delivery_date"] + "|" + e["item_name"] + "|" + e["party_name"]));
         }
 
+        [Fact]
+        public void The_day_wise_tender_summary_totals_each_tender_over_the_days_POS_bills()
+        {
+            string item = StockedItem(), card = Tender("Card", ABTenderType.CREDIT_CARD), wallet = Tender("Wallet", ABTenderType.PAYTM);
+            JObject split = Bill(item, 1, 150, null, card);
+            split["tender_detail"] = new JArray(new JObject { ["tender"] = Id(card), ["amount"] = 50 }, new JObject { ["tender"] = Id(wallet), ["amount"] = 100 });
+            foreach (JObject bill in new[] { Bill(item, 2, 100, null, card), split, Bill(item, 1, 80, null, wallet) })
+                company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
+
+            // Today's row: the card took 200 and 50, the wallet 100 and 80.
+            var filter = new JObject { ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today } };
+            JToken day = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_POSDayWiseTenderSummary, filter))
+                .Single(r => (string)r["vno"] != "Total");
+            Assert.Equal("250|180", day[Name(card)] + "|" + day[Name(wallet)]);
+        }
+
+        /// <summary>A new tender of the type (its ledger the cash ledger); its id.</summary>
+        private string Tender(string name, ABTenderType type)
+        {
+            string id = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_TenderType?is_new_mode=true", new JObject { ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["type"] = (int)type, ["posting_gl_id"] = CashLedger() });
+            return id;
+        }
+
+        private string Name(string tender)
+        {
+            return company.Scalar("select name from mst_tender_type where id = '" + tender + "'");
+        }
+
         /// <summary>A new item with 5 in stock, bought from a new vendor at 50.</summary>
         private string StockedItem()
         {

@@ -370,6 +370,53 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_bundle_sold_and_bought_lists_its_items_under_the_bundle_in_the_bundle_sales_and_purchase_production_registers()
+        {
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId));
+            inventory["show_bundle_detail"] = true;
+            company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, inventory);
+            string ink = Service("Ink"), pen = Service("Pen"), kit = Service("Kit", new JArray(new JObject { ["item_id"] = ink, ["qty"] = 1, ["cost_percentage"] = 40 },
+                new JObject { ["item_id"] = pen, ["qty"] = 2, ["cost_percentage"] = 60 }));
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            string sale = JobDocuments.Invoice(company, "SalesInvoice", today, JobDocuments.Party(company, "Customer", "School " + kit.Substring(0, 6), "", "27"), "", AbSalesGSTType.B2C, kit, 3, 100, "Sales");
+            string purchase = JobDocuments.Invoice(company, "PurchaseInvoice", today, JobDocuments.Party(company, "Vendor", "Maker " + kit.Substring(0, 6), "", "27"), "", AbSalesGSTType.B2C, kit, 5, 80, "Purchase");
+            // Each bundle item's share of the bundle's amount (40 % and 60 %), beside the bundle line.
+            Func<AbMenuMaster, string, string> listed = (report, vid) => string.Join("|", JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, ThisMonth()))
+                .Where(r => (string)r["voucher_id"] == vid).Select(r => r["item_name"].ToString().Substring(0, 3) + ":" + (double)r["amount"] + ":" + r["main_item_name"] + ":" + (double)r["main_amount"]).OrderBy(r => r));
+            string bundle = company.Scalar("select name from mst_item where id = '" + kit + "'");
+            Assert.Equal("Ink:120:" + bundle + ":300|Pen:180:" + bundle + ":300", listed(AbMenuMaster.SALES_BY_CUSTOM_BUNDLE, sale));
+            Assert.Equal("Ink:160:" + bundle + ":400|Pen:240:" + bundle + ":400", listed(AbMenuMaster.PURCHASE_PRODUCTION_REGISTER, purchase));
+        }
+
+        [Fact]
+        public void The_serial_matrix_sales_register_sets_a_lines_sizes_across_and_colours_down_with_their_quantities()
+        {
+            JObject sale = JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Tailor " + Guid.NewGuid().ToString("N").Substring(0, 6), "", "27"),
+                company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 10, 100, DateTime.Today.ToString("yyyy-MM-dd"));
+            sale["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") };
+            sale["item_detail"][0]["multi_details"] = new JArray(new[] { "S:Red:2", "M:Red:3", "S:Blue:1", "L:Blue:4" }.Select(s => s.Split(':'))
+                .Select(s => new JObject { ["imei1"] = s[0], ["imei2"] = s[1], ["qty"] = double.Parse(s[2]) }));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
+            foreach (AbMenuMaster report in new[] { AbMenuMaster.Rpt_SalesRegisterSerialMatrixWise, AbMenuMaster.Rpt_SalesRegisterSerialMatrixWise_WithLabel })
+            {
+                Assert.Equal(new[] { ":L:S:M", "Blue:4:1:", "Red::2:3" }, JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, ThisMonth()))
+                    .Where(r => (string)r["voucher_id"] == (string)sale["id"]).Select(r => string.Join(":", new[] { "md_value2_col", "md_value1_col1", "md_value1_col2", "md_value1_col3" }.Select(c => r[c]))));
+            }
+        }
+
+        /// <summary>A new service item (a bundle of the items given); its id.</summary>
+        private string Service(string name, JArray bundles = null)
+        {
+            string id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["type"] = (int)AbItemType.Service, ["item_mode"] = bundles == null ? 0 : (int)AbItemMode.BundleItem, ["bundles"] = bundles,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            return id;
+        }
+
+        [Fact]
         public void A_saved_calculated_column_is_listed_in_the_reports_view()
         {
             string view = "GetReportView?report_type=" + (int)AbMenuMaster.RPT_PURCHASE_REGISTER + "&view_id=";
