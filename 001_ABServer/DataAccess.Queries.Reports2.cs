@@ -402,6 +402,14 @@ namespace ABServer
                 " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_pos_counter C on C.id = H.pos_counter_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and H.vtype = " + (int)AbMenuMaster.POSInvoice + " and " + InPeriod("H") +
                 " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4 order by H.vdate, H.vno, TT.name"));
+            // The sales register of the VAT books (Rpt_NepaliSalesRegister; its shaping turns the returns' and notes'
+            // figures negative): each line's buyer PAN, its taxable value as an export, non-taxable (no tax) or taxable
+            // sale, and the tax of a taxable sale.
+            string export = " H.gst_type in (" + string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED,
+                AbSalesGSTType.ExportWithOutPayment, AbSalesGSTType.ExportWithTax }.Select(v => (int)v)) + ") ";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_NepaliSalesRegister, new Query(RegisterText("tr_invoice", "tr_invoice_detail", true, ", P.pan, " +
+                " case when " + export + " then D.taxable else 0 end as taxable_export, case when not " + export + " and D.tax_rate = 0 then D.taxable else 0 end as non_taxable, " +
+                " case when not " + export + " and D.tax_rate <> 0 then D.taxable else 0 end as taxable_sales, case when not " + export + " and D.tax_rate <> 0 then D.tax_amount else 0 end as tax_amount_sales")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OrderRegister, new Query(RegisterText("tr_order", "tr_order_detail", true, ", H.delivery_date, D.delivery_date as detail_delivery_date")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_DispatchRegister, new Query(RegisterText("tr_delivery", "tr_delivery_detail", true, ", H.eway_bill_no, H.vehicle_no")));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_EstimateRegister, new Query(RegisterText("tr_estimate", "tr_estimate_detail")));
@@ -690,6 +698,40 @@ namespace ABServer
                 " group by H.id, D.tax_rate) G ";
         }
 
+        /// <summary>
+        /// GSTR-1's advances (A) by voucher and rate, with the columns of the summary's supplies
+        /// (GstR1Columns): received, the advance receipts' lines with their tax (et_advance_payment of
+        /// a receipt, SaveUpdate_PaymentReceiptVoucher; the rate is their tax on their taxable); or
+        /// adjusted, the advance a sale's line takes (tr_invoice_detail.advance), its taxable and
+        /// tax in the line's proportion; @4 narrows the documents (H, LOC).
+        /// </summary>
+        static string GstAdvances(bool adjusted)
+        {
+            string share = " * D.advance / nullif(D.taxable + D.tax_amount + D.cess_amount, 0)";
+            string tax = adjusted ? "" : " A.igst + A.cgst + A.sgst";
+            return " (select H.id as voucher_id, H.vtype, H.vno, H.vdate, " + (adjusted ? "H.gst_type, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, ''))" : "0 as gst_type, ifnull(P.party_gst_no, '')") +
+                " as gst, ifnull(P.gst_category, 0) as gst_category, ifnull(P.inactive_gstn, 0) as inactive_gstn, P.gst_effective_from, P.id as party_id, P.name as party_name, " +
+                " concat(lpad(ifnull(POS.code_no, ''), 2, '0'), '-', ifnull(POS.name, '')) as place_of_supply, POS.name as party_state, LS.name as location_state, H.branch_id, " +
+                " case when ifnull(POS.id, LOC.state_id) = LOC.state_id then 'INTRA' else 'INTER' end as supply_type, " +
+                (adjusted ? " H.taxable_total, H.bill_amount, D.tax_rate, round(sum(D.taxable" + share + "), 2) as taxable, sum(D.advance) as amount, round(sum(D.tax_amount" + share + "), 2) as tax_amount, " +
+                    " round(sum(D.igst_tax_amount" + share + "), 2) as igst_tax_amount, round(sum(D.cgst_tax_amount" + share + "), 2) as cgst_tax_amount, " +
+                    " round(sum(D.sgst_tax_amount" + share + "), 2) as sgst_tax_amount, round(sum(D.cess_amount" + share + "), 2) as cess " +
+                    " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
+                    " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) "
+                  : " sum(A.taxable) as taxable_total, sum(A.amount) as bill_amount, round((" + tax + ") * 100 / nullif(A.taxable, 0), 2) as tax_rate, sum(A.taxable) as taxable, sum(A.amount) as amount, " +
+                    " sum(" + tax + ") as tax_amount, sum(A.igst) as igst_tax_amount, sum(A.cgst) as cgst_tax_amount, sum(A.sgst) as sgst_tax_amount, sum(A.cess) as cess " +
+                    " from tr_cash_bank H inner join et_advance_payment A on A.vid = H.id left outer join mst_party P on P.id = A.party_id " +
+                    " left outer join mst_state POS on POS.id = P.billing_state_id ") +
+                " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_state LS on LS.id = LOC.state_id " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                (adjusted ? " and D.advance <> 0 and H.vtype not in (" + PurchaseSide + ") and H.vtype not in (" + ReturnsAndNotes + ")"
+                  : " and A.advance_type = " + (int)AbDebitCredit.Credit) + " @4 group by H.id, " + (adjusted ? "D.tax_rate" : "tax_rate") + ") A ";
+        }
+
+        /// <summary>The columns of GSTR-1's supplies and advances that its summary (UpdateGSTR1) reads and shows.</summary>
+        const string GstR1Columns = "voucher_id, vtype, vno, vdate, gst_type, gst, gst_category, inactive_gstn, gst_effective_from, party_id, party_name, place_of_supply, party_state, " +
+            "location_state, branch_id, supply_type, taxable_total, bill_amount, tax_rate, taxable, amount, tax_amount, igst_tax_amount, cgst_tax_amount, sgst_tax_amount, cess";
+
         static void PopulateGetReportsGST()
         {
             string exports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
@@ -822,7 +864,8 @@ namespace ABServer
             // imports, their notes, nil rated/exempt/non-GST by inter/intra-state, reverse charge,
             // HSN summary (notes less); Rpt_GSTR2 the return's screen: by supplier, then the imports
             // and the HSN summary, after the suppliers so that its shaping (UpdateGSTR2) sums no
-            // import into a supplier's B2B row.
+            // import into a supplier's B2B row; an import under reverse charge stands among the
+            // imports only.
             string imports = string.Join(", ", new[] { AbPurchaseGSTType.IMPORT, AbPurchaseGSTType.IMPORTEXPENSES, AbPurchaseGSTType.IMPORTOWNGOODS, AbPurchaseGSTType.Import_SEZ,
                 AbPurchaseGSTType.Import_Service }.Select(v => (int)v));
             string taxed = " G.tax_rate <> 0 ";
@@ -831,22 +874,30 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_Import, new Query(
                 "select G.* from " + GstPurchases(false) + " where G.gst_type in (" + imports + ") order by G.InvDate, G.InvNo, G.tax_rate"));
             // GSTR-4 (a composition dealer's return, TAXPRO_* sections): purchases from registered
-            // and unregistered suppliers, imports of services, their notes, as the GSTR-4 JSON reads
-            // them; and the turnover taxed at the company's composition rate.
+            // and unregistered suppliers, imports of services, their notes, as the GSTR-4 JSON and
+            // summary read them (reverse_charge Yes/No, document_type Credit Note/Debit Note); and the
+            // turnover taxed at the company's composition rate. Rpt_GSTR4 the summary's empty table,
+            // which its shaping (ModifyDataset_GSTR4) fills from those, narrowing them (@4) by
+            // mst_location.gst_no: the location is joined under its own name too.
             string gstr4 = "select G.gst, G.InvNo as ref_no, G.InvDate as VDate, G.vno, G.TotalInvoiceValue as bill_value, G.place_of_supply, " +
-                " case when G.rcm_applicable = 1 then 'Y' else 'N' end as reverse_charge, 'R' as invoice_type, case when G.TotalIGST <> 0 then 'INTER' else 'INTRA' end as supply_type, " +
-                " 'OTH' as inward_supply_type, G.NoteType as document_type, G.AgainstInvNo, G.AgainstInvDate, G.tax_rate, G.TotalTaxableValue as taxable, G.TotalIGST as igst, " +
+                " case when G.rcm_applicable = 1 then 'Yes' else 'No' end as reverse_charge, 'R' as invoice_type, case when G.TotalIGST <> 0 then 'INTER' else 'INTRA' end as supply_type, " +
+                " 'OTH' as inward_supply_type, case when G.NoteType = 'D' then 'Debit Note' else 'Credit Note' end as document_type, G.AgainstInvNo, G.AgainstInvDate, G.tax_rate, G.TotalTaxableValue as taxable, G.TotalIGST as igst, " +
                 " G.TotalCGST as cgst, G.TotalSGST as sgst, G.TotalCess as cess from ";
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4A_B2B, new Query(gstr4 + GstPurchases(false) + " where G.gst <> '' and G.gst_type not in (" + imports + ") order by G.gst, G.InvDate, G.InvNo"));
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4C_B2BUR, new Query(gstr4 + GstPurchases(false) + " where G.gst = '' and G.gst_type not in (" + imports + ") order by G.InvDate, G.InvNo"));
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4D_Imps, new Query(gstr4 + GstPurchases(false) + " where G.gst_type = " + (int)AbPurchaseGSTType.Import_Service + " order by G.InvDate, G.InvNo"));
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_5B_CDNR, new Query(gstr4 + GstPurchases(true) + " where G.gst <> '' order by G.gst, G.vdate, G.vno"));
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_5B_CDNUR, new Query(gstr4 + GstPurchases(true) + " where G.gst = '' order by G.vdate, G.vno"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4, new Query("select " + string.Join(", ", new[] { "description", "sub_description", "no_of_supplier", "no_of_notes",
+                "no_of_invoice", "invoice_value", "taxable", "igst", "cgst", "sgst", "cess", "voucher_id" }.Select(c => "cast('' as char(100)) as " + c)) + ", 0 as ZoomType from dual where 1 = 0"));
+            string own_location = " left outer join mst_location LOC on LOC.id = H.branch_id ";
+            Func<bool, string> g4p = notes => GstPurchases(notes).Replace(own_location, own_location + " left outer join mst_location on mst_location.id = H.branch_id ");
+            Func<bool, string> g4s = notes => GstSupplies(notes).Replace(own_location, own_location + " left outer join mst_location on mst_location.id = H.branch_id ");
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4A_B2B, new Query(gstr4 + g4p(false) + " where G.gst <> '' and G.gst_type not in (" + imports + ") order by G.gst, G.InvDate, G.InvNo"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4C_B2BUR, new Query(gstr4 + g4p(false) + " where G.gst = '' and G.gst_type not in (" + imports + ") order by G.InvDate, G.InvNo"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_4D_Imps, new Query(gstr4 + g4p(false) + " where G.gst_type = " + (int)AbPurchaseGSTType.Import_Service + " order by G.InvDate, G.InvNo"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_5B_CDNR, new Query(gstr4 + g4p(true) + " where G.gst <> '' order by G.gst, G.vdate, G.vno"));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_5B_CDNUR, new Query(gstr4 + g4p(true) + " where G.gst = '' order by G.vdate, G.vno"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR4_6_TXOSA, new Query(
                 "select R.rate_of_tax, R.taxable, round(R.taxable * R.rate_of_tax / 200, 2) as cgst, round(R.taxable * R.rate_of_tax / 200, 2) as sgst, " +
                 " 'Turnover' as Description, '' as Reason from (select ifnull((select c.rate_of_tax from ent_company c where c.id = @1), 0) as rate_of_tax, " +
                 " ifnull(sum(case when G.document_type = 'C' and G.vtype in (" + ReturnsAndNotes + ") then -G.taxable else G.taxable end), 0) as taxable " +
-                " from (select G.* from " + GstSupplies(false) + " union all select Y.* from " + GstSupplies(true).Replace(") G ", ") Y ") + ") G) R where R.taxable <> 0"));
+                " from (select G.* from " + g4s(false) + " union all select Y.* from " + g4s(true).Replace(") G ", ") Y ") + ") G) R where R.taxable <> 0"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_CreditDebitNotes, new Query(
                 "select G.*, G.TotalTaxableValue as Taxable, G.TotalIGST as IGSTAmount, G.TotalCGST as CGSTAmount, G.TotalSGST as SGSTAmount, G.TotalCess as CessAmount from " +
                 GstPurchases(true) + " order by G.gst, G.InvDate, G.InvNo, G.tax_rate"));
@@ -866,7 +917,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2, new Query(
                 "select * from (select 'B2B Invoice' as type, " + (int)AbMenuMaster.B2B + " as ZoomType, " + row + " from " + GstPurchases(false) + " where " + taxed + " and G.gst <> '' and G.rcm_applicable = 0 " +
                 " and G.gst_type not in (" + imports + ") union all select 'Credit/Debit Note', 0, " + row + " from " + GstPurchases(true) +
-                " union all select 'Reverse Charge Liability', 0, " + row + " from " + GstPurchases(false) + " where G.rcm_applicable = 1" +
+                " union all select 'Reverse Charge Liability', 0, " + row + " from " + GstPurchases(false) + " where G.rcm_applicable = 1 and G.gst_type not in (" + imports + ")" +
                 " union all select 'Import', 0, " + row + " from " + GstPurchases(false) + " where G.gst_type in (" + imports + ")" +
                 " union all select 'HSN/SAC Summary', 0, '', HS.HSNDescription, null, null, null, null, HS.tax_rate, HS.TaxableValue, HS.TaxableValue + HS.TotalIGST + HS.TotalCGST + HS.TotalSGST, " +
                 " HS.TotalIGST + HS.TotalCGST + HS.TotalSGST, HS.TotalIGST, HS.TotalCGST, HS.TotalSGST, HS.HSNCode from (" + hsn + ") HS) R " +
@@ -930,9 +981,24 @@ namespace ABServer
             // The supplies as the GSTR-1 summary sorts them (one row an invoice and rate), the
             // returns' and notes' amounts negative: the sorting (UpdateGSTR1) turns each kind to
             // its side and takes the note rows off the total.
+            // The advances received and adjusted follow, one row a voucher, as the summary keeps them.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1, new Query(
-                "select G.*, G.gst as party_gst, G.gst as gst_no, " + (int)AbMenuMaster.Report_GST_R1_Summary_Supplies + " as ZoomType, '' as Type from (" +
-                "select * from " + GstSupplies(false) + " union all select * from " + GstSupplies(true).Replace("sum(D.", "-sum(D.") + ") G order by G.InvDate, G.InvNo"));
+                "select R.*, R.gst as party_gst, R.gst as gst_no from (select G." + GstR1Columns.Replace(", ", ", G.") + ", " + (int)AbMenuMaster.Report_GST_R1_Summary_Supplies + " as ZoomType, '' as Type from (" +
+                "select * from " + GstSupplies(false) + " union all select * from " + GstSupplies(true).Replace("sum(D.", "-sum(D.") + ") G" +
+                " union all select " + GstR1Columns.Replace("tax_rate, taxable, amount, tax_amount, igst_tax_amount, cgst_tax_amount, sgst_tax_amount, cess",
+                    "max(tax_rate), sum(taxable), sum(amount), sum(tax_amount), sum(igst_tax_amount), sum(cgst_tax_amount), sum(sgst_tax_amount), sum(cess)") +
+                ", " + (int)AbMenuMaster.Report_GST_R1_Advance_Summary + ", 'Advance Received' from " + GstAdvances(false) + " group by A.voucher_id" +
+                " union all select " + GstR1Columns.Replace("tax_rate, taxable, amount, tax_amount, igst_tax_amount, cgst_tax_amount, sgst_tax_amount, cess",
+                    "max(tax_rate), sum(taxable), sum(amount), sum(tax_amount), sum(igst_tax_amount), sum(cgst_tax_amount), sum(sgst_tax_amount), sum(cess)") +
+                ", " + (int)AbMenuMaster.Report_GST_R1_HSN_Adjustment + ", 'Advance Adjusted' from " + GstAdvances(true) + " group by A.voucher_id) R order by R.vdate, R.vno"));
+            // GSTR-1's advances by place of supply and rate (the file's at and txpd).
+            foreach (bool adjusted in new[] { false, true })
+            {
+                m_ListGetSubQuery.Add(adjusted ? GetQuerySubType.Rpt_GSTR1_AdvanceAdjusted : GetQuerySubType.Rpt_GSTR1_Advance, new Query(
+                    "select A.place_of_supply, A.supply_type, A.tax_rate, sum(A.taxable) as taxable, sum(A.amount) as amount, sum(A.igst_tax_amount) as igst, " +
+                    " sum(A.cgst_tax_amount) as cgst, sum(A.sgst_tax_amount) as sgst, sum(A.cess) as cess from " + GstAdvances(adjusted) +
+                    " group by A.place_of_supply, A.supply_type, A.tax_rate order by A.place_of_supply, A.tax_rate"));
+            }
         }
 
         #endregion

@@ -63,16 +63,22 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR2AReconciliationPartyMonthSummary, new[] { AbMenuMaster.Rpt_GSTR2AReconciliationPartyMonthSummary });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR3B, new[] { AbMenuMaster.TaxProGSTR3B, AbMenuMaster.RPT_GSTR3B_Dashboard, AbMenuMaster.Rpt_GSTR3B_Grid });
             gst(DataAccess.GetQuerySubType.Rpt_GstReport3BITC, new[] { AbMenuMaster.GstReport3BITC });
-            // GSTR-4's sections (the TaxPro return of a composition dealer).
-            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4A_B2B, new[] { AbMenuMaster.TAXPRO_B2B });
-            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4C_B2BUR, new[] { AbMenuMaster.TAXPRO_B2BUR });
-            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4D_Imps, new[] { AbMenuMaster.TAXPRO_B2B_IMPORTS });
-            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNR, new[] { AbMenuMaster.TAXPRO_CDNR });
-            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNUR, new[] { AbMenuMaster.TAXPRO_CDNUR });
-            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_6_TXOSA, new[] { AbMenuMaster.TAXPRO_TAX_RATES_QUALIFYING_FOR_OUTWRD });
+            // GSTR-4's sections (the TaxPro return of a composition dealer), the menus its summary's rows zoom to
+            // (ModifyDataset_GSTR4) beside them; the summary itself is the menu it filters the GSTINs as.
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4A_B2B, new[] { AbMenuMaster.TAXPRO_B2B, AbMenuMaster.menu_gstr4_b2b });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4C_B2BUR, new[] { AbMenuMaster.TAXPRO_B2BUR, AbMenuMaster.menu_gstr4_b2bur });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_4D_Imps, new[] { AbMenuMaster.TAXPRO_B2B_IMPORTS, AbMenuMaster.menu_gstr4_imps });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNR, new[] { AbMenuMaster.TAXPRO_CDNR, AbMenuMaster.menu_gstr4_cdnr });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNUR, new[] { AbMenuMaster.TAXPRO_CDNUR, AbMenuMaster.menu_gstr4_cdnur });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR4_6_TXOSA, new[] { AbMenuMaster.TAXPRO_TAX_RATES_QUALIFYING_FOR_OUTWRD, AbMenuMaster.menu_gstr4_txos });
+            add(DataAccess.GetQuerySubType.Rpt_GSTR4, "", null, new[] { AbMenuMaster.menu_gstr4_filing });
             // GSTR-9: its shaping narrows its own statements to the GSTIN's locations.
             add(DataAccess.GetQuerySubType.Rpt_GSTR9, "", null, new[] { AbMenuMaster.gstr9_report });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1, new[] { AbMenuMaster.RPT_GSTR1_Dashboard, AbMenuMaster.IndiaGSTOutSummary, AbMenuMaster.Report_GST_R1_Summary_Summary });
+            // GSTR-1's advances received with their tax and those adjusted on sales (GetGSTR1Json, the Excel's at and
+            // atadj sheets, the summary's rows of their kind).
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_Advance, new[] { AbMenuMaster.ABGST_GSTR1_TaxLiability, AbMenuMaster.RPT_GSTR1_AT, AbMenuMaster.Report_GST_R1_Advance_Summary });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1_AdvanceAdjusted, new[] { AbMenuMaster.ABGST_GSTR1_AdvanceAdjusted, AbMenuMaster.RPT_GSTR1_AT_Adj, AbMenuMaster.Report_GST_R1_HSN_Adjustment });
             string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide, returns = DataAccess.ReturnsAndNotes;
             string sales = " and H.vtype not in (" + purchase_side + ") and H.vtype not in (" + returns + ") ";
             string sales_returns = " and H.vtype not in (" + purchase_side + ") and H.vtype in (" + returns + ") ";
@@ -129,7 +135,11 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_REGISTER, AbMenuMaster.RPT_SALES_BY_ITEM, AbMenuMaster.RPT_SALES_BY_PARTY,
                 AbMenuMaster.RPT_ITEM_INVOICE_DETAIL_BY_PARTY, AbMenuMaster.Sales_Item });
             add(DataAccess.GetQuerySubType.Rpt_InvoiceBillSummary, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_SUMMARY, AbMenuMaster.RPT_ITEM_INVOICE_SUMMARY_BY_PARTY });
+            // The supplies the GSTR-1 summary splits: the sales, their returns and notes, of the GSTIN filed.
+            dic[AbMenuMaster.Report_GST_R1_Summary_Supplies] = new MenuReport { query = DataAccess.GetQuerySubType.Rpt_InvoiceRegister,
+                condition = " and H.vtype not in (" + purchase_side + ") ", location_column = "H.branch_id", gstin = true };
             add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, sales_returns, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_RETURN_REGISTER });
+            add(DataAccess.GetQuerySubType.Rpt_NepaliSalesRegister, " and H.vtype not in (" + purchase_side + ") ", "H.branch_id", new[] { AbMenuMaster.Rpt_NepaliSalesRegister });
             add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_REGISTER, AbMenuMaster.RPT_PURCHASE_BY_ITEM,
                 AbMenuMaster.RPT_PURCHASE_BY_PARTY, AbMenuMaster.Purchase_Item });
             add(DataAccess.GetQuerySubType.Rpt_InvoiceBillSummary, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_SUMMARY });

@@ -87,9 +87,9 @@ namespace Tests.Integration
             return id;
         }
 
-        /// <summary>An invoice of one line taxed at 12 % from the default location (or the one given) and warehouse, booked to the ledger named; its id.</summary>
+        /// <summary>An invoice of one line taxed at 12 % from the default location (or the one given) and warehouse, booked to the ledger named, as edit leaves it; its id.</summary>
         public static string Invoice(CompanyFixture company, string vtype, string vdate, string party, string gstin, AbSalesGSTType gst_type, string item, double qty, double rate, string ledger,
-            string location = null)
+            string location = null, Action<AbIInvoice> edit = null)
         {
             double taxable = qty * rate;
             var doc = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = vdate, party_gst_no = gstin, gst_type = (int)gst_type };
@@ -104,6 +104,7 @@ namespace Tests.Integration
             detail.tax.id = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1");
             detail.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + ledger + "' limit 1");
             doc.item_detail.Add(detail);
+            if (edit != null) edit(doc);
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", Body(doc));
             return doc.id;
         }

@@ -163,6 +163,69 @@ namespace Tests.Server
                 new object[] { (double)inv["val"], (string)inv["rchrg"], (string)inv["pos"], (double)item["txval"], (double)item["camt"], (double)item["samt"], (double)item["iamt"] });
         }
 
+        /// <summary>The rows of a report of today.</summary>
+        private JArray Report(AbMenuMaster menu)
+        {
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = Today;
+            return JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)menu, filter));
+        }
+
+        [Fact]
+        public void GSTR4_summary_counts_a_reverse_charge_purchase_under_4B_and_its_row_zooms_to_the_purchase()
+        {
+            Func<double> reverse_charge = () => double.Parse("0" + System.Text.RegularExpressions.Regex.Replace((string)Report(AbMenuMaster.menu_gstr4_filing)
+                .Single(r => (string)r["description"] == "02.Summary of 4-B(B2B)")["taxable"] ?? "", "[^0-9.]", ""));
+            double before = reverse_charge();
+            string tag = Tag(), supplier = OutsideServices.NewGstin("27");
+            JobDocuments.Invoice(company, "PurchaseInvoice", Today, Party("Vendor", "Carrier " + tag, supplier, "27"), supplier, AbSalesGSTType.B2B, Item(tag), 2, 500, "Purchase",
+                edit: p => p.rcm_applicable = true);
+            Assert.Equal(1000, reverse_charge() - before);
+            JToken row = Report(AbMenuMaster.menu_gstr4_b2b).Single(r => (string)r["gst"] == supplier);
+            Assert.Equal(new object[] { "Yes", 1120.0, 1000.0 }, new object[] { (string)row["reverse_charge"], (double)row["bill_value"], (double)row["taxable"] });
+        }
+
+        [Fact]
+        public void GSTR1_json_carries_an_advance_received_with_its_tax_and_the_part_a_sale_adjusts()
+        {
+            string gstin = JobDocuments.CompanyGstin(company), tag = Tag(), buyer = OutsideServices.NewGstin("29"), item = Item(tag);
+            string party = Party("Customer", "Advance buyer " + tag, buyer, "29");
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = Today, ["payment_voucher_type"] = (int)AbPaymentVoucherType.AdvanceReceipt, ["conversion_rate"] = 1, ["currency_code"] = "INR",
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["ledger_detail"] = new JArray(
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and cash_bank_type = 1 limit 1") },
+                        ["debit_credit"] = 0, ["amount_fc"] = 2240.0, ["amount_lc"] = 2240.0 },
+                    new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = company.Scalar("select under_ledger_id from mst_party where id = '" + party + "'") },
+                        ["party"] = new JObject { ["id"] = party }, ["debit_credit"] = 1, ["amount_fc"] = 2240.0, ["amount_lc"] = 2240.0,
+                        ["advance_payment_detail"] = new JArray(new JObject { ["item_id"] = item, ["amount"] = 2240.0, ["taxable"] = 2000.0, ["igst"] = 240.0 }) }),
+            });
+            JobDocuments.Invoice(company, "SalesInvoice", Today, party, buyer, AbSalesGSTType.B2B, item, 2, 1000, "Sales", edit: s => s.item_detail[0].advance_amount = 1120);
+            JObject r1 = JObject.Parse(company.CallOk("ABReportService", "GetGSTR1Json?gstin=" + gstin + "&from_date=" + Today + "&to_date=" + Today + "&gt=0&cur_gt=0&use_iff=false"));
+            Assert.Equal(new[] { 12, 2000, 240, 12, 1000, 120.0 }, new[] { "at", "txpd" }.Select(section => r1[section].Single(x => (string)x["pos"] == "29")["itms"].Single())
+                .SelectMany(i => new[] { (double)i["rt"], (double)i["ad_amt"], (double)i["iamt"] }));
+        }
+
+        [Fact]
+        public void The_sales_register_of_the_VAT_books_gives_a_sale_and_its_return_less_as_taxable_sales()
+        {
+            string tag = Tag(), buyer = OutsideServices.NewGstin("27"), item = Item(tag), party = Party("Customer", "Register buyer " + tag, buyer, "27");
+            Invoice("SalesInvoice", party, buyer, item, 2, 1000, "Sales");
+            Invoice("SalesReturn", party, buyer, item, 1, 1000, "Sales");
+            Assert.Equal(new[] { "6 2 2000 240", "15 0 -1000 -120" }, Report(AbMenuMaster.Rpt_NepaliSalesRegister).Where(r => (string)r["party_id"] == party).OrderBy(r => (int)r["ZoomType"])
+                .Select(r => string.Join(" ", new[] { "ZoomType", "qty", "taxable_sales", "tax_amount_sales" }.Select(c => (double)r[c]))));
+        }
+
+        [Fact]
+        public void An_import_of_services_under_reverse_charge_stands_once_on_the_GSTR2_screen_among_the_imports()
+        {
+            string tag = Tag(), item = Item(tag);
+            string bought = JobDocuments.Invoice(company, "PurchaseInvoice", Today, Party("Vendor", "Overseas studio " + tag, "", "27"), "", AbSalesGSTType.B2B, item, 1, 2000, "Purchase",
+                edit: p => { p.gst_type = (int)AbPurchaseGSTType.Import_Service; p.rcm_applicable = true; });
+            Assert.Equal(new[] { "Import" }, Report(AbMenuMaster.GSTR2).Where(r => (string)r["voucher_id"] == bought).Select(r => (string)r["type"]));
+        }
+
         [Fact]
         public void Voucher_lists_of_the_item_wise_registers_offer_the_sales_and_purchase_invoices()
         {

@@ -1643,6 +1643,8 @@ namespace ABServer
       Rpt_GstReport3BITC,
       // The statement of the ledger-wise month ageing (AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise, ...), which the given files name as reports only.
       Rpt_CustomerVendorAgeingAnalyses_BilltoBill_LedgerWise,
+      // The advances adjusted of GSTR-1 (ABGST_GSTR1_AdvanceAdjusted, RPT_GSTR1_AT_Adj), beside Rpt_GSTR1_Advance.
+      Rpt_GSTR1_AdvanceAdjusted,
       GetPendingJobworkReceivedVNo = GetPendingJobworkRecVNo,
       HRPayrollDisplay = PayrollDisplay,
       HRPayrollProcess = PayrollProcess,
