@@ -151,7 +151,9 @@ namespace ABServer
                 if (lines.Any(l => l.tax != null && AbValidateData.IsValidGUID(l.tax.id)))
                 {
                     AbILogistic logistic = DocumentField(doc, "logistic") as AbILogistic;
-                    ret = UpdateTaxInfo(apiData, VType, location_id, party_id, logistic == null || logistic.place_of_supply == null ? "" : logistic.place_of_supply.id,
+                    // A POS bill's customer is its pos_party, whose state IsIGSTCase reads.
+                    string tax_party = DocumentText(doc, "pos_party");
+                    ret = UpdateTaxInfo(apiData, VType, location_id, tax_party == "" ? party_id : tax_party, logistic == null || logistic.place_of_supply == null ? "" : logistic.place_of_supply.id,
                         ABConvert.ToInt32(DocumentField(doc, "gst_type")), vdate, lines, false, DocumentText(doc, "party_gst_no"), AbPOSDeliveryType.DineIn);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }

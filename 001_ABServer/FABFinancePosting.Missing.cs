@@ -418,7 +418,7 @@ namespace ABServer
                 if (invoice != null)
                 {
                     // A document shown before it is saved has its tax split by the place of supply as the save splits it.
-                    if (show_only) FABDataService.UpdateTaxInfo(apiData, VType, IdOf(invoice, "location"), party_id, invoice.logistic == null ? "" : IdOf(invoice.logistic, "place_of_supply"),
+                    if (show_only) FABDataService.UpdateTaxInfo(apiData, VType, IdOf(invoice, "location"), pos != null ? IdOf(pos, "pos_party") : party_id, invoice.logistic == null ? "" : IdOf(invoice.logistic, "place_of_supply"),
                         invoice.gst_type, invoice.vdate, invoice.item_detail, invoice.rcm_applicable, invoice.party_gst_no, AbPOSDeliveryType.DineIn);
                     if (ABConvert.ToGuid(party_gl.id) == Guid.Empty && AbValidateData.IsValidGUID(party_id))
                     {

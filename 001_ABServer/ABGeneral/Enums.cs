@@ -3064,11 +3064,12 @@ namespace ABGeneral
         ApplicationService = 7,
         AssetManagement = 8,
         MobileESS = 9,
-        POS = 10,
         CommonMaster = 11,
         Core = 12,
         Finance = 13,
         PAYROLL = 14,
+        // The POS documents (ToModuleType) are the given code's ApplicationService module (IsIGSTCase reads their POS customer).
+        POS = ApplicationService,
         Financials = Finance,
         SALES = Sales,
         Purchase = PURCHASE,

@@ -127,6 +127,22 @@ namespace Tests.Server
             return company.Scalar("select name from mst_tender_type where id = '" + tender + "'");
         }
 
+        [Fact]
+        public void A_POS_bill_is_taxed_within_the_state_for_a_local_customer_and_across_states_for_one_from_another_state()
+        {
+            string item = StockedItem(), tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18 limit 1"), cash = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'");
+            // At the Maharashtra location: a customer of name and phone only (of the location's state), then one from Gujarat; 2 at 500 with 18 %.
+            foreach (var c in new[] { Tuple.Create(Customer(), "Cash:0:1180|CGST Output:1:90|Sales:1:1000|SGST Output:1:90"),
+                Tuple.Create(Customer(company.Scalar("select id from mst_state where company_id = @c and name = 'Gujarat'")), "Cash:0:1180|IGST Output:1:180|Sales:1:1000") })
+            {
+                JObject bill = Bill(item, 2, 500, c.Item1, cash);
+                bill["gst_type"] = 2; bill["tender_detail"][0]["amount"] = bill["document_billing_charges"]["bill_amount"] = 1180;
+                bill["item_detail"][0]["tax"] = Id(tax); bill["item_detail"][0]["tax_amount"] = 180;
+                company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
+                Assert.Equal(c.Item2, Postings(bill));
+            }
+        }
+
         /// <summary>A new item with 5 in stock, bought from a new vendor at 50.</summary>
         private string StockedItem()
         {
@@ -146,13 +162,12 @@ namespace Tests.Server
             return item;
         }
 
-        private string Customer()
+        private string Customer(string state = null)
         {
             string customer = NewId();
-            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject
-            {
-                ["id"] = customer, ["name"] = "Asha " + customer.Substring(0, 6), ["address"] = new JObject { ["phone"] = "97" + new Random().Next(10000000, 99999999) },
-            });
+            var address = new JObject { ["phone"] = "97" + new Random().Next(10000000, 99999999) };
+            if (state != null) { address["country"] = "IN"; address["state"] = state; }
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject { ["id"] = customer, ["name"] = "Asha " + customer.Substring(0, 6), ["address"] = address });
             return customer;
         }
 
