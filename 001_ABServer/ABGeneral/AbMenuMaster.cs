@@ -47,7 +47,8 @@ namespace ABGeneral
         MaterialReceipt = 24,
         // The POS bill: the SAP posting of POS bills (FABSAPIntegration.5.cs) and the dashboard's sales name it POS.
         POS = POSInvoice,
-        Purchase_Cash = 26,
+        // The Purchase bill among the purchase kinds of the item register and of GSTR-3B's credit (GetITCFilter; the row's "Pur Bill"), the cash purchase the dashboard lists (purchase_cash).
+        Purchase_Cash = Purchase,
         Purchase_Cheque = 27,
         Purchase_Retainer = 28,
         // The tax invoice of purchases and of sales (the voucher lists of the item-wise registers).

@@ -238,7 +238,7 @@ namespace Tests.Integration
         public void GSTR3B_credit_rows_hold_the_purchase_lines_their_zoom_lists()
         {
             JObject filter = MonthOfNewGstin();
-            // Ten fans (goods) and the stitching of two shirts (a job-work item) bought from suppliers in the state, two fans imported.
+            // Ten fans (goods) on a purchase invoice, three on a Purchase bill and the stitching of two shirts (a job-work item) bought from suppliers in the state, two fans imported.
             string supplier = OutsideServices.NewGstin("27"), tag = supplier.Substring(2, 5), stitching = Guid.NewGuid().ToString();
             string fan = JobDocuments.TaxedItem(company, "841451", "Fan " + tag, Day(3).ToString("yyyy-MM-dd"), supplier, 10, 1000);
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", JobDocuments.Body(new AbIItemMaster { id = stitching, name = "Stitching " + tag, type = (int)AbItemType.JobWork,
@@ -246,9 +246,11 @@ namespace Tests.Integration
                 item_group_id = company.Scalar("select group_id from mst_item where id = '" + fan + "'") }));
             JobDocuments.Invoice(company, "PurchaseInvoice", Day(4).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Jobber " + tag, supplier, "27"), supplier, AbSalesGSTType.B2B, stitching, 2, 500, "Purchase");
             ImportBill(fan, 2, 1000);
+            string house = OutsideServices.NewGstin("27");
+            JobDocuments.Invoice(company, "Purchase", Day(6).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Fan house " + tag, house, "27"), house, AbSalesGSTType.B2B, fan, 3, 1000, "Purchase");
             JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_GSTR3B_Grid, filter));
-            // Each row's tax is that of the lines its zoom lists (less returns): imports of goods in (1), the fans bought in the state without the stitching in (5).
-            foreach (var kind in new[] { Tuple.Create("(1) Import of Goods", "Fan " + tag + " 2000"), Tuple.Create("(5) All Other ITC", "Fan " + tag + " 10000") })
+            // Each row's tax is that of the lines its zoom lists (less returns): imports of goods in (1), the fans bought in the state (both bills) without the stitching in (5).
+            foreach (var kind in new[] { Tuple.Create("(1) Import of Goods", "Fan " + tag + " 2000"), Tuple.Create("(5) All Other ITC", "Fan " + tag + " 10000|Fan " + tag + " 3000") })
             {
                 JToken row = rows.Single(r => ((string)r["Description"]).Trim() == kind.Item1);
                 Assert.Equal(AbMenuMaster.GstReport3BITC, (AbMenuMaster)(int)row["ZoomType"]);
