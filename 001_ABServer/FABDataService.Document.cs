@@ -333,14 +333,14 @@ namespace ABServer
         /// One batch movement of a line (et_batch), in the column order the cancellation of a
         /// document copies: received or issued by the voucher's direction, with the batch's dates,
         /// prices and markups; a line without a batch number queues nothing. The line's earlier
-        /// movement is replaced.
+        /// movement is replaced, unless replace is false (a further batch of the same line).
         /// </summary>
         internal static void SaveBatchDetail(APIExtendedData apiData, AbMenuMaster VType, string vid, string detail_id, string item_id, string sub_item_id, string vno, string vdate,
             string location_id, string warehouse_id, AbBatchInfo batch, AbReceiptIssue ri_tag, double free_qty, AbLinkageRow parent, AbApprovalStatus approval_status,
-            double rate, double effective_rate, ABPaymentStageOption payment_stage, List<SetDataInfo> lstSetData)
+            double rate, double effective_rate, ABPaymentStageOption payment_stage, List<SetDataInfo> lstSetData, bool replace = true)
         {
             if (batch == null || string.IsNullOrWhiteSpace(batch.batch_no)) return;
-            lstSetData.Add(MiscSet(DatabaseType.Online, "delete from et_batch where company_id = @1 and vid = @2 and detail_id = @3 and ifnull(cancel_flag, 0) = 0",
+            if (replace) lstSetData.Add(MiscSet(DatabaseType.Online, "delete from et_batch where company_id = @1 and vid = @2 and detail_id = @3 and ifnull(cancel_flag, 0) = 0",
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid), new QueryParamML(ParamTypeML.Guid, detail_id)));
             double qty = Math.Abs(batch.batch_qty);
             lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveEtBatch,

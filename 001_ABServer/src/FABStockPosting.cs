@@ -1440,7 +1440,7 @@ namespace ABServer
                         FABDataService.SaveBatchDetail(apiData, VType, vid.ToString(), StockPosting.detail_id, binfo.item_id,
                             binfo.sub_item_id, vno, vdate, location_id, warehouseid, binfo,
                             StockPosting.ri_tag, binfo.free_qty, null, approval_status,
-                            binfo.sale_rate, binfo.sale_rate, payment_stage, lstSetData);
+                            binfo.sale_rate, binfo.sale_rate, payment_stage, lstSetData, binfo == StockPosting.batch_detail[0]);
                     }
                 }
             }

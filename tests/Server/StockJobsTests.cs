@@ -11,7 +11,7 @@ namespace Tests.Server
     /// balance table beside them, and the balance operations and stock summary that read them;
     /// stock taken back when a document is cancelled, edited or deleted; a POS sale and a
     /// production by bill of materials; a barcode opening entered again (also where warehouses are
-    /// not managed) and an item opening brought from LANRERIA entered again; the items, ledgers,
+    /// not managed) and an item opening of two batches brought from LANRERIA entered again; the items, ledgers,
     /// parties and journals brought from LANRERIA.
     /// </summary>
     [Collection("Company")]
@@ -142,16 +142,19 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void An_item_opening_brought_from_LANRERIA_entered_again_replaces_the_earlier_one()
+        public void An_item_opening_of_two_batches_brought_from_LANRERIA_keeps_both_and_entered_again_replaces_the_earlier_one()
         {
             string old_id = "M" + Guid.NewGuid().ToString().Substring(0, 8);
             Bring("ITEM_MASTER_IMPORT_LANRERIA", LanreriaItem(old_id, ""));
             foreach (string qty in new[] { "5", "8" })
             {
-                Bring("TRANSACTION_STOCK_OPENING", new JObject { ["ItemID"] = old_id, ["SQty"] = qty, ["PQty"] = qty, ["ItemStockUnits"] = "NOS", ["ItemConversionFactorStockVsPack"] = "1",
-                    ["MediSRate"] = "20", ["Description"] = "B1", ["ExpDate"] = "", ["MfgDate"] = "" });
+                Bring("TRANSACTION_STOCK_OPENING", new[] { new[] { "B1", qty }, new[] { "B2", "3" } }.Select(b => new JObject { ["ItemID"] = old_id, ["SQty"] = b[1], ["PQty"] = b[1],
+                    ["ItemStockUnits"] = "NOS", ["ItemConversionFactorStockVsPack"] = "1", ["MediSRate"] = "20", ["Description"] = b[0], ["ExpDate"] = "", ["MfgDate"] = "" }).ToArray());
             }
-            Assert.Equal(8, Balance(company.Scalar("select id from mst_item where company_id = @c and lanreria_mdb_id = '" + old_id + "'")));
+            string item = company.Scalar("select id from mst_item where company_id = @c and lanreria_mdb_id = '" + old_id + "'");
+            Assert.Equal(11, Balance(item));
+            Assert.Equal(new[] { "B1|8", "B2|3" }, JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" + location +
+                "&warehouse_id=" + warehouse)).Select(b => (string)b["batch_no"] + "|" + (double)b["balance"]).OrderBy(b => b));
         }
 
         [Fact]
