@@ -229,10 +229,11 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_PartyLedgerOpeningClosing, new Query(partyBalances));
 
             // The statement a party confirms: opening, the period and closing, shown as debit or
-            // credit (@6: the company's currency, for parties without postings in another).
+            // credit (@6: the company's currency, for parties without postings in another); the payment
+            // reminder (src/VeldeZa/ABReportService.cs) reads the closing as Balance.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_Party_Account_Confirmation, new Query(
                 "select B.*, abs(B.OpeningNet) as Opening, case when B.OpeningNet >= 0 then 'Dr' else 'Cr' end as OpeningDrCr, " +
-                " abs(B.ClosingNet) as Closing, case when B.ClosingNet >= 0 then 'Dr' else 'Cr' end as ClosingDrCr, " +
+                " abs(B.ClosingNet) as Closing, case when B.ClosingNet >= 0 then 'Dr' else 'Cr' end as ClosingDrCr, B.ClosingNet as Balance, " +
                 " ifnull((select max(T3.currency_code) from et_transaction_master T3 where T3.company_id = @1 and T3.party_id = B.PartyID and ifnull(T3.currency_code, '') <> ''), @6) as currency_code " +
                 " from (" + partyBalances + ") B"));
 
@@ -303,12 +304,14 @@ namespace ABServer
         static void PopulateGetReportsOutstanding()
         {
             // As ABReportService runs them: @2 the date, @3 the nature (customers, vendors), @4 the
-            // caller's condition (OS, mst_party), @5 its having clause.
+            // caller's condition (OS, mst_party), @5 its having clause; the payment reminder reads each
+            // bill's outstanding as Balance.
             const string ByBill = "OS.party_id, OS.sub_party_id, OS.bill_id", ByPartyBill = "OS.party_id, OS.bill_id";
             const string ByParty = "OS.party_id, OS.sub_party_id", ByPartyOnly = "OS.party_id";
             const string Nature = " and OG.nature_type = @3 ";
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandings, new Query(OutstandingText("@2", Nature, ByBill, " @4", "@5", false)));
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandingsWithoutPartyWiseBreakUp, new Query(OutstandingText("@2", Nature, ByPartyBill, " @4", "@5", false)));
+            const string Reminder = "select B.*, B.outstanding_lc as Balance from ({0}) B order by B.Party, B.PartyID, B.bill_date, B.bill_no";
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandings, new Query(Reminder.Replace("{0}", OutstandingText("@2", Nature, ByBill, " @4", "@5", false))));
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandingsWithoutPartyWiseBreakUp, new Query(Reminder.Replace("{0}", OutstandingText("@2", Nature, ByPartyBill, " @4", "@5", false))));
             // What is due by the date, one row a party.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandingsDueBased, new Query(OutstandingText("@2", Nature, ByParty, " @4", "@5", true)));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_OutStandingsDueBasedWithoutPartyWiseBreakUp, new Query(OutstandingText("@2", Nature, ByPartyOnly, " @4", "@5", true)));

@@ -1016,6 +1016,8 @@ CREATE TABLE mst_party (
   gst varchar(200) AS (party_gst_no) VIRTUAL,
   lanreria_mdb_id varchar(200) NULL,
   sync_state int NOT NULL DEFAULT 0,
+  last_email_date datetime NULL,
+  last_sms_date datetime NULL,
   KEY ix_mst_party_company (company_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

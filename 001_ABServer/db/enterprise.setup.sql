@@ -87,6 +87,7 @@ INSERT INTO ab_print_format (id, name, vtype) VALUES
 ('00000000-0000-4000-8000-000000003046', 'Stock Statement For Bank', 3046),
 ('00000000-0000-4000-8000-000000003210', 'Loan Account Confirmation', 3210),
 ('00000000-0000-4000-8000-000000003220', 'Party Account Confirmation', 3220),
+('00000000-0000-4000-8000-000000003221', 'Payment Reminder', 3221),
 ('00000000-0000-4000-8000-000000004004', 'GSTR-3B', 4004);
 UPDATE ab_print_format SET description = concat(name, ' (default)'), predefined = 1, print_type = 2,
   format_data = concat('<?xml version="1.0" encoding="utf-8"?>\n<XtraReportsLayoutSerializer Ref="1" ControlType="DevExpress.XtraReports.UI.XtraReport" Name="', replace(name, ' ', ''), '" PaperKind="A4" />')

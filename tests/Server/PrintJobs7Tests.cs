@@ -13,7 +13,8 @@ namespace Tests.Server
     /// Prints of documents kept under their own types, through the host: a sales invoice saved as Sales printed and
     /// mailed with its PDF, a journal made while reconciling the bank (JournalVoucher) and a party's receipt against
     /// bills (Receipt, kept in tr_payment) printed in their built-in formats; a party's payment (and its cheque) and a receipt
-    /// voucher printed under the types they are saved as.
+    /// voucher printed under the types they are saved as; a customer's payment reminder of each print type mailed with its
+    /// PDF, and texted with the balance.
     /// </summary>
     [Collection("Company")]
     public class PrintJobs7Tests
@@ -121,6 +122,30 @@ namespace Tests.Server
             // Its cheque (print_type 0).
             Assert.Contains(payment, company.CallOk("ABUtilityService", "GetDocumentPrintData?vtype=PAYMENT&voucher_id=" + payment + "&print_type=0&with_schema=false"));
             Assert.Contains(receipt, JobDocuments.MainData(JobDocuments.Printed(company, "RECEIPT_VOUCHER", receipt)));
+        }
+
+        [Fact]
+        public void A_payment_reminder_of_each_print_type_is_mailed_with_its_PDF_and_the_account_confirmation_texted_with_the_balance()
+        {
+            string email = "remind." + Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com", today = DateTime.Today.ToString("yyyy-MM-dd");
+            string party = company.Scalar("select party_id from tr_invoice where id = '" + JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), email, "9822233344")[0] + "'");
+            string reminder = "GeneratePaymentReminder?period_from=" + today + "&period_to=" + today + "&party_ids=" + party + "&view_id=&payment_link=None&cc_email=&salesman_ids=&territory_ids=&party_category_ids=";
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            StandInServer mail_service;
+            using (SmtpStandIn smtp = OutsideServices.StartMail(company, router, out mail_service))
+            using (mail_service)
+            using (OutsideServices.Start(company, router, "sms_gateway_url"))
+            {
+                // 0 the outstanding bills, 1 the ledger statement, 2 the account confirmation.
+                foreach (int print_type in new[] { 0, 1, 2 })
+                {
+                    company.CallOk("ABReportService", reminder + "&print_type=" + print_type + "&action=SendEmail");
+                }
+                Assert.Equal(3, smtp.Messages.Count(m => m.To.Single() == email && m.Data.Contains("\r\n\r\nJVBERi0")));
+                company.CallOk("ABReportService", reminder + "&print_type=2&action=SendSMS");
+                Assert.Contains("a sum of Rs.₹ 11,200.00", router.Sms.Messages.Single(m => m.Number == "9822233344").Text);
+            }
+            Assert.Equal("2", company.Scalar("select (last_email_date is not null) + (last_sms_date is not null) from mst_party where id = '" + party + "'"));
         }
     }
 }
