@@ -596,8 +596,9 @@ namespace ABServer
 
         /// <summary>
         /// Outward supplies for GSTR-1 (G): each sales invoice or note (H) by tax rate, with the
-        /// buyer's GSTIN (the document's, else the party's), its state and the supplying
-        /// location's, and the taxes summed (signed: a credit note's or return's less); @4 narrows the documents (H, LOC).
+        /// buyer's GSTIN (the document's, else the party's), its state (the place of supply, else the
+        /// party's; a POS bill's its POS customer's, else the location's, as its tax split takes it)
+        /// and the supplying location's, and the taxes summed (signed: a credit note's or return's less); @4 narrows the documents (H, LOC).
         /// </summary>
         static string GstSupplies(bool notes, bool signed = false)
         {
@@ -616,8 +617,9 @@ namespace ABServer
                 " sum(D.cgst_tax_amount" + sg + ") as cgst_tax_amount, sum(D.sgst_tax_amount" + sg + ") as sgst_tax_amount, sum(D.cess_amount" + sg + ") as cess, " +
                 " sum(case when ifnull(TX.gst_applicable, 1) = 0 or TX.code = 'Ex' then D.taxable else 0 end" + sg + ") as exempted, sum(case when TX.code = 'NonGST' then D.taxable else 0 end" + sg + ") as nongst " +
                 " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
-                " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_state LS on LS.id = LOC.state_id " +
-                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) left outer join mst_port PORT on PORT.id = H.port_id " +
+                " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_state LS on LS.id = LOC.state_id left outer join mst_pos_customer PC on PC.id = H.pos_party_id " +
+                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, case when H.vtype in (" + Vtypes(v => v.ToModuleType() == AbModules.POS) + ") then ifnull(PC.state_id, LOC.state_id) else P.billing_state_id end) " +
+                " left outer join mst_port PORT on PORT.id = H.port_id " +
                 " left outer join mst_tax_code TX on TX.id = D.tax_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
                 " and H.vtype not in (" + PurchaseSide + ") and H.vtype " + (notes ? "" : "not ") + "in (" + ReturnsAndNotes + ") @4 " +

@@ -208,6 +208,34 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void GSTR1_B2CS_files_a_POS_bill_under_its_POS_customers_state_within_it_or_across()
+        {
+            string tag = Tag(), item = Item(tag), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            Func<string, string> bill = state =>
+            {
+                string customer = Guid.NewGuid().ToString(), id = Guid.NewGuid().ToString();
+                var address = new JObject { ["phone"] = "98" + (10000000 + Math.Abs(customer.GetHashCode()) % 90000000) };
+                if (state != null) { address["country"] = "IN"; address["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '" + state + "' limit 1"); }
+                company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject { ["id"] = customer, ["name"] = "Counter buyer " + tag, ["address"] = address });
+                company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", new JObject
+                {
+                    ["id"] = id, ["vdate"] = Today, ["gst_type"] = (int)AbSalesGSTType.Local, ["pos_party"] = new JObject { ["id"] = customer },
+                    ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                    ["counter"] = new JObject { ["id"] = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1") },
+                    ["item_detail"] = new JArray(new JObject { ["id"] = Guid.NewGuid().ToString(), ["item"] = new JObject { ["id"] = item }, ["qty"] = 1, ["rate"] = 1000, ["amount"] = 1000,
+                        ["taxable"] = 1000, ["unit"] = new JObject { ["id"] = unit }, ["tax"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1") } }),
+                    ["document_billing_charges"] = new JObject { ["taxable_total"] = 1000, ["bill_value"] = 1120, ["bill_amount"] = 1120 },
+                    ["tender_detail"] = new JArray(new JObject { ["tender"] = new JObject { ["id"] = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'") }, ["amount"] = 1120 }),
+                });
+                return id;
+            };
+            // A customer of name and phone (the location's state, Maharashtra), then one from Gujarat.
+            string local = bill(null), away = bill("24");
+            Assert.Equal(new[] { "27-Maharashtra INTRA 60 60 0", "24-Gujarat INTER 0 0 120" }, new[] { local, away }.Select(id => Report(AbMenuMaster.ABGST_GSTR1_B2CSmall)
+                .Where(r => (string)r["voucher_id"] == id).Select(r => r["place_of_supply"] + " " + r["supply_type"] + " " + r["cgst_tax_amount"] + " " + r["sgst_tax_amount"] + " " + r["igst_tax_amount"]).Single()));
+        }
+
+        [Fact]
         public void The_sales_register_of_the_VAT_books_gives_a_sale_and_its_return_less_as_taxable_sales()
         {
             string tag = Tag(), buyer = OutsideServices.NewGstin("27"), item = Item(tag), party = Party("Customer", "Register buyer " + tag, buyer, "27");
