@@ -610,6 +610,10 @@ namespace ABServer
                 " lpad(POS.code_no, 2, '0') as party_state_code, POS.name as party_state, lpad(LS.code_no, 2, '0') as location_state_code, LS.name as location_state, LOC.gst_no as location_gstin, H.branch_id, " +
                 " case when ifnull(POS.id, LOC.state_id) = LOC.state_id then 'INTRA' else 'INTER' end as supply_type, " +
                 " case when H.vdate >= '2024-08-01' then 100000 else 250000 end as b2c_large_limit, " +
+                // The value held against that limit: a note's is the invoice's it returns (linked, else its ref_vno).
+                (notes ? " coalesce((select R.bill_amount from tr_linkage lk inner join tr_invoice R on R.id = lk.parent_vid where lk.company_id = H.company_id and lk.vid = H.id " +
+                    " and ifnull(lk.cancel_flag, 0) = 0 limit 1), (select R.bill_amount from tr_invoice R where R.company_id = H.company_id and R.vno = H.ref_vno and R.party_id = H.party_id " +
+                    " and R.vtype not in (" + PurchaseSide + ") and R.vtype not in (" + ReturnsAndNotes + ") limit 1), H.bill_amount)" : " H.bill_amount") + " as b2c_value, " +
                 " case when H.vtype in (" + DebitNotes + ") then 'D' else 'C' end as document_type, " +
                 " ifnull((select lk.parent_vno from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_vno) as AgainstInvNo, " +
                 " ifnull((select lk.parent_vdate from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_date) as AgainstInvDate, " +
@@ -756,7 +760,7 @@ namespace ABServer
             // The other taxed supplies to unregistered buyers (E: through an e-commerce operator), less their notes.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_B2CSmall, new Query(
                 "select G.*, case when G.e_commerce_gstin <> '' then 'E' else 'OE' end as type from (select * from " + GstSupplies(false) + " union all select * from " + GstSupplies(true, true) + ") G " +
-                " where G.gst = '' and G.gst_type not in (" + exports + ") and not (G.supply_type = 'INTER' and G.invoice_value > G.b2c_large_limit) and G.tax_rate <> 0" + order));
+                " where G.gst = '' and G.gst_type not in (" + exports + ") and not (G.supply_type = 'INTER' and G.b2c_value > G.b2c_large_limit) and G.tax_rate <> 0" + order));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_ExportsSummary, new Query(
                 "select G.*, case when G.igst_tax_amount > 0 then 'WPAY' else 'WOPAY' end as export_type, G.taxable as TotalTaxableValue, G.cess as cess_amount from " +
                 GstSupplies(false) + " where G.gst_type in (" + exports + ")" + order));
@@ -767,7 +771,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_CreditDebitNote_NonReg, new Query(
                 "select G.*, G.invoice_value as note_voucher_value, 'N' as pre_gst, " + invoice_type + ", " +
                 " case when G.gst_type in (" + exports + ") then case when G.igst_tax_amount > 0 then 'EXPWP' else 'EXPWOP' end else 'B2CL' end as ur_type from " + GstSupplies(true) +
-                " where G.gst = '' and (G.gst_type in (" + exports + ") or (G.supply_type = 'INTER' and G.invoice_value > G.b2c_large_limit))" + order));
+                " where G.gst = '' and (G.gst_type in (" + exports + ") or (G.supply_type = 'INTER' and G.b2c_value > G.b2c_large_limit))" + order));
             // Supplies without tax: the four rows of the return (1 inter-state and 2 intra-state
             // to registered buyers, 3 and 4 to unregistered ones).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_NilRatesSupplies, new Query(

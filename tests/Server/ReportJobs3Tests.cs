@@ -236,6 +236,22 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void GSTR1_files_the_return_of_a_large_B2C_sale_under_CDNUR_as_B2CL_and_not_under_B2CS()
+        {
+            string tag = Tag(), item = Item(tag), party = Party("Customer", "Mysuru buyer " + tag, "", "29");
+            string sale = Invoice("SalesInvoice", party, "", item, 8, 13000, "Sales");
+            // One of the eight back (13,000 + 1,560, under the limit itself), against the sale of 116,480 to a buyer in Karnataka.
+            string back = JobDocuments.Invoice(company, "SalesReturn", Today, party, "", AbSalesGSTType.B2C, item, 1, 13000, "Sales", edit: r => r.item_detail[0].parent = new AbLinkageRow
+            {
+                vid = sale, vno = company.Scalar("select vno from tr_invoice where id = '" + sale + "'"), date = Today, vtype = (int)AbMenuMaster.SalesInvoice,
+                detail_id = company.Scalar("select id from tr_invoice_detail where vid = '" + sale + "'"),
+            });
+            JToken note = Report(AbMenuMaster.RPT_GSTR1_CDNUR).Single(r => (string)r["voucher_id"] == back);
+            Assert.Equal("B2CL 29-Karnataka 13000 1560", note["ur_type"] + " " + note["place_of_supply"] + " " + note["taxable"] + " " + note["igst_tax_amount"]);
+            Assert.DoesNotContain(Report(AbMenuMaster.ABGST_GSTR1_B2CSmall), r => (string)r["voucher_id"] == back);
+        }
+
+        [Fact]
         public void The_sales_register_of_the_VAT_books_gives_a_sale_and_its_return_less_as_taxable_sales()
         {
             string tag = Tag(), buyer = OutsideServices.NewGstin("27"), item = Item(tag), party = Party("Customer", "Register buyer " + tag, buyer, "27");
