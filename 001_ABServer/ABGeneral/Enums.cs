@@ -1706,7 +1706,9 @@ namespace ABGeneral
 
     public enum ABRightTypeMaster
     {
-        Common_DataRight = 0,
+        // The right GetObjectRights grants on a document's menu (none on a master's or report's) is the menu's being
+        // available to the user (MenuAvailable of her saved menu rights): the right a document is displayed by.
+        Common_DataRight = MenuVisible,
         AdminAllowed = 1,
         AdministrativeRight = AdminAllowed,
         BULK_DELETE_TRANSACTION = TransactionBulkDelete,

@@ -144,6 +144,32 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_user_given_the_sales_module_and_the_display_action_displays_a_sales_invoice_as_her_menu_rights_allow()
+        {
+            string sale = SaleOn("2026-12-10", "Clerk Buyer " + NewId().Substring(0, 4)), clerk = NewId(), login = "docs." + clerk.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = clerk, ["user_name"] = login, ["email"] = login, ["first_name"] = "Neha", ["last_name"] = "Clerk", ["password"] = "secret123",
+                ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId,
+            });
+            JObject permission = JObject.Parse(company.CallOk("ABConfigurationService", "Display_UserPermission?user_id=" + clerk + "&company_id=" + company.CompanyId));
+            permission["allowed_transaction_modules"] = new JArray((int)AbModules.Sales, (int)AbModules.Inventory, (int)AbModules.Finance);
+            permission["allowed_document_action"] = new JArray((int)AbDocumentRightBasedAction.Display, (int)AbDocumentRightBasedAction.New, (int)AbDocumentRightBasedAction.Edit, (int)AbDocumentRightBasedAction.Print);
+            company.CallOk("ABConfigurationService", "SaveUpdate_UserPermission?is_new_mode=false&user_id=" + clerk + "&company_id_list=" + Uri.EscapeDataString("[\"" + company.CompanyId + "\"]") + "&edit_company_id=" + company.CompanyId, permission);
+            JObject as_clerk = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"),
+                ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["user_id"] = clerk, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+            Func<string, JObject> as_her = op => company.Send("ABDataService", op, null, as_clerk);
+
+            Assert.Equal(sale, (string)JObject.Parse(CompanyFixture.Ok(as_her("Display_Invoice?vtype=Sales&id=" + sale)))["id"]);
+            Assert.EndsWith("module in transaction Not Exist", (string)as_her("Display_Invoice?vtype=PurchaseInvoice&id=" + sale)["Message"]);
+            Assert.EndsWith("and Right Documents_Display, Reason: ", (string)as_her("Display_Party?master_type=Customer&id=" + NewId())["Message"]);
+            company.CallOk("ABConfigurationService", "SaveUserMenuRights?right_based_on=User&user_id=" + clerk + "&saving_mode=Transaction",
+                new JArray(new JObject { ["menu_id"] = (int)AbMenuMaster.Sales, ["MenuAvailable"] = true, ["TransactionModify"] = true }));
+            CompanyFixture.Ok(as_her("Display_Invoice?vtype=Sales&id=" + sale));
+            Assert.EndsWith("Reason: User Menu Rights Not Available", (string)as_her("Display_Invoice?vtype=SalesReturn&id=" + sale)["Message"]);
+        }
+
+        [Fact]
         public void The_sales_apps_position_of_a_user_is_kept_at_the_time_it_was_taken_with_the_address_of_the_maps_service()
         {
             string user = (string)company.LoggedIn["user_id"], party = NewId(), query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
