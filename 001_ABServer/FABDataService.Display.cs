@@ -260,6 +260,8 @@ namespace ABServer
                     DisplayDocumentDetailExtin(apiData, id, item_detail);
                     SetItemInfoForDisplay(apiData, item_detail, null, vtype, Guid.Empty, DocumentText(doc, "vdate"), DocumentText(doc, "party"));
                 }
+                List<AbLedgerDetail> ledger_detail = lines as List<AbLedgerDetail>;
+                if (ledger_detail != null && ledger_detail.Count > 0) DisplayAdvancePaymentDetail(apiData, id, ledger_detail);
             }
             FieldInfo fTenders = typeof(T).GetField("tender_detail");
             if (fTenders != null && fTenders.FieldType == typeof(List<AbITenderDetail>)) fTenders.SetValue(doc, DisplayTenderDetail(apiData, id));
@@ -341,6 +343,27 @@ namespace ABServer
                     sales_price = ABConvert.ToDouble(r["sales_price"]),
                     prefix = ABConvert.ToString(r["prefix"]),
                     num = ABConvert.ToInt32(r["num"])
+                }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The advance lines of each ledger line of a voucher (et_advance_payment, as
+        /// SaveUpdate_PaymentReceiptVoucher keeps them), with their item's name and code.
+        /// </summary>
+        private static void DisplayAdvancePaymentDetail(APIExtendedData apiData, string vid, List<AbLedgerDetail> ledger_detail)
+        {
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select a.*, i.name as item_name, i.code as item_code from et_advance_payment a left outer join mst_item i on i.id = a.item_id where a.company_id = @1 and a.vid = @2",
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid));
+            if (ABConvert.IsEmptyDataSet(ds)) return;
+            foreach (AbLedgerDetail line in ledger_detail)
+            {
+                line.advance_payment_detail = ds.Tables[0].Rows.Cast<DataRow>().Where(r => ABConvert.ToGuid(r["detail_id"]) == ABConvert.ToGuid(line.id)).Select(r =>
+                {
+                    AbIAdvancePayment ap = new AbIAdvancePayment();
+                    ColumnsToRecord(r, "", ap);
+                    return ap;
                 }).ToList();
             }
         }

@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -280,6 +280,41 @@ namespace Tests.Server
                 ["search_value"] = company.Scalar("select vno from tr_cash_bank where id = '" + id + "'"), ["voucher_type"] = (int)ABGeneral.AbMenuMaster.Payment, ["date_from"] = today, ["date_to"] = today,
             }));
             Assert.Equal(2000.0, (double)found.Single(r => (string)r["vid"] == id)["amount"]);
+        }
+
+        [Fact]
+        public void Advance_receipt_shown_and_saved_again_keeps_its_tax_lines_in_the_GSTR1_advances()
+        {
+            string item = Guid.NewGuid().ToString(), id = Guid.NewGuid().ToString();
+            string customer = JobDocuments.Party(company, "Customer", "Advance buyer " + item.Substring(0, 6), OutsideServices.NewGstin("29"), "29");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["type"] = (int)ABGeneral.AbItemType.Service, ["name"] = "Service " + item.Substring(0, 6),
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            JObject advance = Line(company.Scalar("select under_ledger_id from mst_party where id = '" + customer + "'"), 1, 11200);
+            advance["party"]["id"] = customer;
+            advance["advance_payment_detail"] = new JArray(new JObject { ["item_id"] = item, ["amount"] = 11200.0, ["taxable"] = 10000.0, ["igst"] = 1200.0 });
+            JObject receipt = Voucher(id, Line(Ledger("Cash"), 0, 11200), advance);
+            receipt["payment_voucher_type"] = (int)ABGeneral.AbPaymentVoucherType.AdvanceReceipt;
+            // GSTR-1's advances received (3071) of Karnataka at 12 %, taxable and IGST, less what they were before the receipt.
+            Func<string, double> received = column => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)ABGeneral.AbMenuMaster.ABGST_GSTR1_TaxLiability, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = today }, ["period_to"] = new JObject { ["value"] = today },
+            })).Where(r => ((string)r["place_of_supply"]).StartsWith("29") && (double)r["tax_rate"] == 12).Sum(r => (double)r[column]);
+            double taxable = received("taxable"), igst = received("igst");
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", receipt);
+            Func<double, string> resaved = amount =>
+            {
+                JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_PaymentReceiptVoucher?vtype=Receipt&id=" + id));
+                shown["narration"] = "edited";
+                foreach (JToken line in shown["ledger_detail"])
+                {
+                    line["amount_fc"] = line["amount_lc"] = amount;
+                    foreach (JToken part in line["advance_payment_detail"]) { part["amount"] = amount; part["taxable"] = amount / 1.12; part["igst"] = amount * 0.12 / 1.12; }
+                }
+                company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=false", shown);
+                return Math.Round(received("taxable") - taxable, 2) + " " + Math.Round(received("igst") - igst, 2);
+            };
+            Assert.Equal("10000 1200", resaved(11200));
+            Assert.Equal("5000 600", resaved(5600));
         }
 
         [Fact]
