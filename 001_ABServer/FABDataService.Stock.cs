@@ -254,6 +254,29 @@ namespace ABServer
         }
 
         /// <summary>
+        /// The lines of a parent document pulled for a document of type VType (an inter-branch issue for its receipt): each
+        /// with what is still pending, its quantity and amount less what documents of this type took (tr_linkage), as
+        /// ValidateParentAdditional allows them; lines with nothing left are left out.
+        /// </summary>
+        internal static void KeepPendingLines(APIExtendedData apiData, AbMenuMaster VType, string parent_id, List<AbItemDetail> item_detail)
+        {
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select l.parent_detail_id, sum(l.qty) as used from tr_linkage l where l.company_id = @1 and l.parent_vid = @2 and " + DataAccess.LinkVtype("@3") + " group by l.parent_detail_id",
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, parent_id), new QueryParamML(ParamTypeML.Int, VType.GetHashCode()));
+            if (item_detail == null || ABConvert.IsEmptyDataSet(ds)) return;
+            foreach (AbItemDetail line in item_detail.ToList())
+            {
+                DataRow used = ds.Tables[0].Rows.Cast<DataRow>().FirstOrDefault(r => ABConvert.ToGuid(r["parent_detail_id"]) == ABConvert.ToGuid(line.id));
+                if (used == null || line.qty == 0) continue;
+                double share = (Math.Abs(line.qty) - ABConvert.ToDouble(used["used"])) / Math.Abs(line.qty);
+                if (Math.Round(share * Math.Abs(line.qty), 3) <= 0) item_detail.Remove(line);
+                line.qty *= share;
+                line.amount *= share;
+                line.taxable *= share;
+            }
+        }
+
+        /// <summary>
         /// Every line needs an item and a quantity (a negative one only where the line carries its
         /// own direction, as in stock adjustments); and when a saved document is edited, a line
         /// that later documents have already taken from cannot go below what they took, nor be

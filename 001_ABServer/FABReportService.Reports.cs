@@ -191,7 +191,7 @@ namespace ABServer
         /// pasted into the condition slot, and for the party ledger and account confirmation their own
         /// order (@4 the kind of party the menu shows, @5 the condition with the parties chosen, @6 the
         /// confirmation's currency of parties without postings in another), the item filters on the
-        /// lines of a register, the stock rows or the GSTR-3B zoom; the balance sheet and
+        /// lines of a register, the stock rows (and their warehouse) or the GSTR-3B zoom; the balance sheet and
         /// profit and loss narrow their postings (@5) to the locations and projects chosen.
         /// </summary>
         internal static List<QueryParamML> GetReportParameters(APIExtendedData apiData, AbMenuMaster menu, DataAccess.GetQuerySubType query_type, List<QueryParamML> parameters, AbIReportFilter filter_data)
@@ -213,6 +213,7 @@ namespace ABServer
             string items = AddFilterItemMaster(apiData, menu, filter_data);
             if (line != null && items != "") condition += " and " + line + ".item_id in (select mst_item.id from mst_item where 1 = 1 " + items + ") ";
             if (line != null) condition += AddAttributeFilter(apiData, menu, filter_data, " and " + line + ".attribute1_id in ({0}) ", AbMenuMaster.mst_item);
+            if (line == "ST") condition += AddFilter(apiData, menu, filter_data.warehouse, " and ST.warehouse_id in ({0}) ");
             List<QueryParamML> list = parameters.Take(4).ToList();
             if (query_type == DataAccess.GetQuerySubType.Rpt_PartyLedger || query_type == DataAccess.GetQuerySubType.Rpt_Party_Account_Confirmation)
             {

@@ -317,6 +317,7 @@ namespace ABServer
                         {
                             o_interbranch.item_detail = new List<AbItemDetail>();
                         }
+                        FABDataService.KeepPendingLines(oinfo, current_vtype, parent_id, o_interbranch.item_detail);
                         // Inter-branch parents are always converted to a receipt, whatever
                         // current_vtype is, so this branch never falls through to the final
                         // return.

@@ -13,7 +13,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -462,13 +462,34 @@ namespace Tests.Server
         [Fact]
         public void A_second_receipt_of_an_issue_takes_only_what_the_first_left()
         {
-            string kettle = Item("Kettle");
+            string kettle = Item("Kettle"), screws = Item("Screws");
             Purchase(kettle, 5);
-            JObject issue = BranchIssue(Customer(), Line(kettle, 2, 800)), first = BranchReceipt(issue), second = BranchReceipt(issue);
-            first["item_detail"][0]["qty"] = 1;
-            first["item_detail"][0]["amount"] = 800;
+            Purchase(screws, 3);
+            JObject issue = BranchIssue(Customer(), Line(kettle, 4, 800), Line(screws, 3, 50)), first = BranchReceipt(issue), second = BranchReceipt(issue);
+            first["item_detail"][0]["qty"] = 3;
+            first["item_detail"][0]["amount"] = 2400;
             company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", first);
-            Assert.Contains("Qty: 2  Pending: 1", (string)company.Call("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", second)["Message"]);
+            Assert.Contains("Qty: 4  Pending: 1", (string)company.Call("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", second)["Message"]);
+            // Pulled again, the issue offers what is pending: one kettle, and the screws, all received, not at all.
+            JToken pending = BranchReceipt(issue)["item_detail"].Single();
+            Assert.Equal(kettle + ":1:800", pending["item"]["id"] + ":" + pending["qty"] + ":" + pending["amount"]);
+        }
+
+        [Fact]
+        public void The_stock_reports_narrow_to_the_warehouse_chosen()
+        {
+            string screws = Item("Screws"), east = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = east, ["name"] = "Godown East " + east.Substring(0, 6) });
+            Purchase(screws, 9);
+            JObject line = Line(screws, 5, 50);
+            line["warehouse"] = Id(east);
+            Purchase(screws, 5, line);
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = today;
+            filter["item"]["value"] = screws;
+            filter["warehouse"]["value"] = east;
+            Func<AbMenuMaster, string, double> closing = (report, column) => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter)).Sum(r => (double)r[column]);
+            Assert.Equal(new[] { 5.0, 5.0 }, new[] { closing(AbMenuMaster.STOCK_DETAILS, "closing"), closing(AbMenuMaster.RPT_STOCK_VALUATION, "closing_qty") });
         }
 
         [Fact]
