@@ -292,6 +292,130 @@ namespace ABServer
         }
 
         /// <summary>
+        /// Opening stock from import rows (the OPENING_STOCK layout): each row's item (by name or
+        /// code) and sub item are found among the masters; the rows of one item and sub item make one
+        /// opening line (their quantities and amounts added, the rate their average), each row's batch
+        /// and serials that line's; the opening of the company's default location and warehouse is
+        /// replaced by them (SaveOpeningStock). A row whose item or sub item is not found is reported
+        /// and left out.
+        /// </summary>
+        private static ABServiceRetObject Import_OpeningStock(APIExtendedData apiData, string json_data, string date_format, DataTable dtFailed, ref int success_count)
+        {
+            List<AbIOpeningStockImport> rows = ABConvert.JsonToClass(typeof(List<AbIOpeningStockImport>), json_data) as List<AbIOpeningStockImport>;
+            if (rows == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InValidJsonFormat, "Invalid excel format");
+            }
+            AbICompanyGeneralSetup setup = ServerStatic.GetCompanyGeneralSetup(apiData);
+            AbIOpeningStock opening = new AbIOpeningStock { location_id = setup.company_default_location_id, warehouse_id = setup.company_default_warehouse_id };
+            Dictionary<string, AbIOpeningItemDetail> lines = new Dictionary<string, AbIOpeningItemDetail>();
+            Func<string, string> date = v => string.IsNullOrWhiteSpace(v) ? "" : ABConvert.ToDateTimeString(ABConvert.ToDateTimeFromString(v, date_format));
+            int saved = 0;
+            for (int i = 0; i < rows.Count; i++)
+            {
+                AbIOpeningStockImport row = rows[i];
+                string error;
+                string item_id = GetID(apiData, AbMasterListType.Item, row.Item, code: row.Code);
+                DataSet dsItem = AbValidateData.IsValidGUID(item_id) ? FABDataService.GetMiscParam(apiData, "select stock_unit_id, unit_option from mst_item where id = @1",
+                    DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, item_id)) : null;
+                if (ABConvert.IsEmptyDataSet(dsItem))
+                {
+                    AbGeneralFunction.AddInFail(dtFailed, i + 1, row.Item, "Item not found");
+                    continue;
+                }
+                string sub_item_id = string.IsNullOrWhiteSpace(row.SubItem) ? "" : GetID(apiData, AbMasterListType.SubItem, row.SubItem, item_id);
+                if (!string.IsNullOrWhiteSpace(row.SubItem) && !AbValidateData.IsValidGUID(sub_item_id))
+                {
+                    AbGeneralFunction.AddInFail(dtFailed, i + 1, row.Item + " / " + row.SubItem, "Sub item not found");
+                    continue;
+                }
+                string key = item_id + "|" + sub_item_id;
+                if (!lines.ContainsKey(key))
+                {
+                    lines.Add(key, new AbIOpeningItemDetail { item_id = item_id, sub_item_id = sub_item_id, unit_id = ABConvert.ToString(dsItem.Tables[0].Rows[0]["stock_unit_id"]),
+                        unit_option = (ABUnitOption)ABConvert.ToInt32(dsItem.Tables[0].Rows[0]["unit_option"]) });
+                    opening.item_detail.Add(lines[key]);
+                }
+                AbIOpeningItemDetail d = lines[key];
+                double qty = ABConvert.ToDouble(row.Qty), pack = ABConvert.ToDouble(row.Pack), gpack = ABConvert.ToDouble(row.Gpack);
+                d.qty += qty;
+                d.pack_qty += pack;
+                d.gpack_qty += gpack;
+                d.amount += string.IsNullOrWhiteSpace(row.Amount) ? qty * ABConvert.ToDouble(row.Rate) : ABConvert.ToDouble(row.Amount);
+                d.rate = d.qty == 0 ? ABConvert.ToDouble(row.Rate) : d.amount / d.qty;
+                if (!string.IsNullOrWhiteSpace(row.batch_no))
+                {
+                    opening.batch_details.Add(new AbBatchInfo { item_id = item_id, sub_item_id = sub_item_id, batch_no = row.batch_no.Trim(), batch_qty = qty, batch_pack_qty = pack,
+                        batch_gpack_qty = gpack, barcode = ABConvert.ToString(row.batch_barcode).Trim(), mrp = ABConvert.ToDouble(row.batch_mrp), sale_rate = ABConvert.ToDouble(row.batch_sales_rate),
+                        manufacturing_date = date(row.batch_manufacturing_date), expiry_date = date(row.batch_expiry_date), manufacturer_name = ABConvert.ToString(row.batch_manufacturer),
+                        free_qty = ABConvert.ToDouble(row.batch_free_qty) });
+                }
+                if (!string.IsNullOrWhiteSpace(row.Serial1))
+                {
+                    opening.multi_details.Add(new AbIMultiDetailRow { item_id = item_id, sub_item_id = sub_item_id, imei1 = row.Serial1.Trim(), imei2 = ABConvert.ToString(row.Serial2).Trim(),
+                        imei3 = ABConvert.ToString(row.Serial3).Trim(), qty = qty, pack_qty = pack, grand_pack_qty = gpack });
+                }
+                saved++;
+            }
+            if (saved == 0) return new ABServiceRetObject(APIReturnCode.Success, "");
+            ABServiceRetObject ret = FABDataService.SaveOpeningStock(opening, apiData);
+            if (ret.ReturnCode == APIReturnCode.Success) success_count = saved;
+            return ret;
+        }
+
+        /// <summary>
+        /// Fixed asset openings from import rows (the OPENING_STOCK_FIXED_ASSET layout): each row's
+        /// asset item, vendor and attributes are found among the masters by name, its branch (the company's
+        /// default where none is named) groups the rows, and the asset opening of each branch is
+        /// replaced by its rows (SaveFixedAssetOpeningStock). A row whose asset item is not found is
+        /// reported and left out.
+        /// </summary>
+        private static ABServiceRetObject Import_FixedAssetOpeningStock(APIExtendedData apiData, string json_data, string date_format, DataTable dtFailed, ref int success_count)
+        {
+            List<AbIOpeningStockFixedAssetImport> rows = ABConvert.JsonToClass(typeof(List<AbIOpeningStockFixedAssetImport>), json_data) as List<AbIOpeningStockFixedAssetImport>;
+            if (rows == null)
+            {
+                return new ABServiceRetObject(APIReturnCode.InValidJsonFormat, "Invalid excel format");
+            }
+            AbMasterListType[] attributes = { AbMasterListType.FixedAsset1_MasterItem, AbMasterListType.FixedAsset2_MasterItem, AbMasterListType.FixedAsset3_MasterItem,
+                AbMasterListType.FixedAsset4_MasterItem, AbMasterListType.FixedAsset5_MasterItem };
+            Dictionary<string, AbIFixedAssetOpeningStock> openings = new Dictionary<string, AbIFixedAssetOpeningStock>();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                AbIOpeningStockFixedAssetImport row = rows[i];
+                string asset_item_id = GetID(apiData, AbMasterListType.AssetItem, row.asset_item);
+                if (!AbValidateData.IsValidGUID(asset_item_id))
+                {
+                    AbGeneralFunction.AddInFail(dtFailed, i + 1, row.asset_item, "Asset item not found");
+                    continue;
+                }
+                string location_id = GetID(apiData, AbMasterListType.Location, row.Branch);
+                if (!openings.ContainsKey(location_id))
+                {
+                    openings.Add(location_id, new AbIFixedAssetOpeningStock { location_id = location_id });
+                }
+                string[] names = { row.attribute1, row.attribute2, row.attribute3, row.attribute4, row.attribute5 };
+                string[] ids = names.Select((n, a) => string.IsNullOrWhiteSpace(n) ? "" : GetID(apiData, attributes[a], n)).ToArray();
+                openings[location_id].item_detail.Add(new AbIFixedAssetOpeningItemDetail
+                {
+                    asset_item_id = asset_item_id, asset_code = ABConvert.ToString(row.asset_no).Trim(), asset_prefix = ABConvert.ToString(row.asset_prefix).Trim(),
+                    asset_num = ABConvert.ToInt32(row.asset_num), purchase_date = ABConvert.ToDateTimeFromString(row.purchase_date, date_format),
+                    purchase_no = ABConvert.ToString(row.purchase_bill_no).Trim(), vendor_id = string.IsNullOrWhiteSpace(row.vendor) ? "" : GetID(apiData, AbMasterListType.Vendor, row.vendor),
+                    cost = ABConvert.ToDouble(row.cost), opening_dep = ABConvert.ToDouble(row.opening_dep), bal_dep_month = ABConvert.ToDouble(row.bal_dep_month),
+                    attribute1_id = ids[0], attribute2_id = ids[1], attribute3_id = ids[2], attribute4_id = ids[3], attribute5_id = ids[4],
+                });
+            }
+            ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.Success, "");
+            foreach (AbIFixedAssetOpeningStock opening in openings.Values)
+            {
+                ret = FABDataService.SaveFixedAssetOpeningStock(opening);
+                if (ret.ReturnCode != APIReturnCode.Success) return ret;
+                success_count += opening.item_detail.Count;
+            }
+            return ret;
+        }
+
+        /// <summary>
         /// Imports masters or documents given as JSON rows for a master or voucher type: parties,
         /// item mapping codes and bundles, POS invoices and other documents (rows sharing a voucher
         /// number make one document, dated inside from_date..to_date when given). The result's
@@ -367,6 +491,14 @@ namespace ABServer
                 else if (master_type == AbMenuMaster.OPENING_STOCK_BARCODE)
                 {
                     ret = Import_BarcodeOpeningStock(apiData, json_data, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.OPENING_STOCK)
+                {
+                    ret = Import_OpeningStock(apiData, json_data, date_format, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.OPENING_STOCK_FIXED_ASSET)
+                {
+                    ret = Import_FixedAssetOpeningStock(apiData, json_data, date_format, dtFailed, ref success_count);
                 }
                 else if (master_type == AbMenuMaster.InvoicePOS || master_type == AbMenuMaster.POSInvoice)
                 {

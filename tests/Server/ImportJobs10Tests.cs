@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Server
 {
-    /// <summary>Import formats and saved column mappings, imported parties' cities and the other import-side jobs (a company's queries traced), through the running host;
+    /// <summary>Import formats and saved column mappings, imported parties' cities, opening stock and fixed asset openings and the other import-side jobs (a company's queries traced), through the running host;
     /// an imported line's unit, salesman, project and TDS section where it names none, an imported cash sale.</summary>
     [Collection("Company")]
     public class ImportJobs10Tests
@@ -66,6 +66,28 @@ namespace Tests.Server
                 new JObject { ["LedgerID"] = "2", ["LedgerName"] = "Uniforms " + tag, ["AccountsType"] = "2" });
             Assert.Equal("GL Ledger Import Result: Success 2", (string)company.Call("ABImportService", "Import_Master?master_type=Ledger&format=", new JValue(ledgers.ToString()))["Message"]);
             Assert.Equal("Default", company.Scalar("select g.name from mst_ledger l join mst_ledger_group g on g.id = l.under_ledger_group_id where l.company_id = @c and l.name = 'Uniforms " + tag + "'"));
+        }
+
+        [Fact]
+        public void Opening_stock_with_batches_and_fixed_asset_openings_are_imported_from_their_formats_a_row_of_no_item_reported()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag), group = Guid.NewGuid().ToString(), asset = Guid.NewGuid().ToString();
+            var rows = new JArray(new JObject { ["Item"] = "Linen roll " + tag, ["Qty"] = "25", ["Rate"] = "10", ["batch_no"] = "PB-01", ["batch_expiry_date"] = "31/12/2027" },
+                new JObject { ["Item"] = "Linen roll " + tag, ["Qty"] = "15", ["Rate"] = "12", ["batch_no"] = "PB-02" }, new JObject { ["Item"] = "Glue " + tag, ["Qty"] = "3" });
+            JObject answer = company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=", new JValue(rows.ToString()));
+            Assert.Equal("Opening Stock Import Result: Success 2 Failed 1|Item not found", (string)answer["Message"] + "|" + (string)JArray.Parse((string)answer["JsonDataTable"]).Single()["message"]);
+            Assert.Equal("40.000000 430.000000|PB-01 25.000000 2027-12-31,PB-02 15.000000 ", company.Scalar("select concat((select concat_ws(' ', qty, amount) from et_stock where item_id = '" + item +
+                "'), '|', (select group_concat(concat_ws(' ', batch_no, qty, ifnull(date(expiry_date), '')) order by batch_no) from et_batch where item_id = '" + item + "'))"));
+
+            company.CallOk("ABDataService", "SaveUpdate_AssetItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = "Office " + tag });
+            company.CallOk("ABDataService", "SaveUpdate_AssetItem?is_new_mode=true", new JObject { ["id"] = asset, ["name"] = "Copier " + tag, ["item_group_id"] = group,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1") });
+            rows = new JArray(new JObject { ["asset_item"] = "Copier " + tag, ["asset_no"] = "C1", ["cost"] = "6000", ["opening_dep"] = "1000", ["bal_dep_month"] = "10", ["purchase_date"] = "15/06/2025" },
+                new JObject { ["asset_item"] = "Lathe " + tag, ["cost"] = "500" });
+            answer = company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK_FIXED_ASSET&format=&from_date=&to_date=", new JValue(rows.ToString()));
+            Assert.Equal("Opening Stock Fixed Asset Import Result: Success 1 Failed 1|Asset item not found", (string)answer["Message"] + "|" + (string)JArray.Parse((string)answer["JsonDataTable"]).Single()["message"]);
+            Assert.Equal("C1 6000.000000 2025-06-15 10", company.Scalar("select concat_ws(' ', d.asset_no, d.cost, date(d.bill_date), (select count(*) from et_asset_depreciation x where x.vid = d.vid)) " +
+                " from et_asset_detail d where d.asset_item_id = '" + asset + "'"));
         }
 
         /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
