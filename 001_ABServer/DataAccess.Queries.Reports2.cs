@@ -633,13 +633,10 @@ namespace ABServer
         /// <summary>
         /// The lines of the documents of GSTR-3B (X): side O outward (sales, their returns and
         /// notes less), I inward (purchases, their returns and notes less); kind A taxed, B zero
-        /// rated, C nil rated or exempt, E non-GST (outward, also by the sales GST type), NG non-GST
-        /// (by the tax code), RCM reverse charge (the flag, or a purchase of a reverse charge GST
-        /// type, as the posting and the grid's remarks take it), IMPG imports of goods, IMPS of
-        /// services, INEL ineligible credit, NIL nil rated or exempt, OTH the other credit, NO4A
-        /// the rest (inward), the rows of 4 (A) and (D) taking the lines their zoom lists
-        /// (FABReportService.GetITCFilter, on B, det and mst_item), and itc 'ITC' on the lines of
-        /// 4 (C) likewise and on the reverse charge's; inter- or intra-state by the place of supply
+        /// rated, C nil rated or exempt, E non-GST (outward, also by the sales GST type), inward by
+        /// Gstr3BInwardKind; itc 'ITC' on the lines of 4 (C) (as its zoom lists them) and on the
+        /// reverse charge's, rc 'RC' on the lines of 3.1 (d), all of the reverse charge's (imports
+        /// under it too) but non-GST; inter- or intra-state by the place of supply
         /// (the document's, else the party's) against the state of the GSTIN filed (the
         /// location's, else the company's); @4 narrows H and LOC.
         /// </summary>
@@ -652,11 +649,10 @@ namespace ABServer
             string nil = " (det.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ", non_gst = " ((H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " and not " + inward + ") or ifnull(TX.code, '') = 'NonGST') ";
             string rcm = ReverseCharge();
             return " (select case when " + inward + " then 'I' else 'O' end as side, " +
-                " case when " + inward + " then case when " + non_gst + " then 'NG' when " + rcm + " then 'RCM' " +
-                "   when " + itc(ABGstr3BITC._ImportsofGoods) + " then 'IMPG' when " + itc(ABGstr3BITC._ImportsofService) + " then 'IMPS' " +
-                "   when " + itc(ABGstr3BITC._Ineligible) + " then 'INEL' when " + nil + " then 'NIL' when " + itc(ABGstr3BITC._AllOtherITC) + " then 'OTH' else 'NO4A' end " +
+                " case when " + inward + " then " + Gstr3BInwardKind() +
                 " else case when " + non_gst + " then 'E' when H.gst_type in (" + exports + ") then 'B' when " + nil + " then 'C' else 'A' end end as kind, " +
                 " case when " + inward + " and (" + itc(ABGstr3BITC._NetITCAvailable) + " or " + rcm + ") then 'ITC' end as itc, " +
+                " case when " + inward + " and not " + non_gst + " and " + rcm + " then 'RC' end as rc, " +
                 " case when lpad(ifnull(POS.code_no, left(" + FABReportService.LocationGstin + ", 2)), 2, '0') = left(" + FABReportService.LocationGstin + ", 2) then 'INTRA' else 'INTER' end as supply_type, " +
                 " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, POS.name as state_name, " + FABReportService.LocationGstin + " as gstin, " +
                 " S.sign * det.taxable as taxable, S.sign * det.igst_tax_amount as igst, S.sign * det.cgst_tax_amount as cgst, S.sign * det.sgst_tax_amount as sgst, S.sign * det.cess_amount as cess " +
@@ -665,6 +661,21 @@ namespace ABServer
                 " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id " +
                 " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) left outer join mst_tax_code TX on TX.id = det.tax_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4) X ";
+        }
+
+        /// <summary>
+        /// The GSTR-3B kind of an inward line (H, B, det, mst_item, TX), as the rows of 4 (A) and (D)
+        /// and their zoom list them (FABReportService.GetITCFilter, on B, det and mst_item): NG non-GST
+        /// (by the tax code), IMPG imports of goods, IMPS of services (under reverse charge too, as
+        /// the row's remark takes them), RCM the other reverse charge (ReverseCharge), INEL
+        /// ineligible credit, NIL nil rated or exempt, OTH the other credit, NO4A the rest.
+        /// </summary>
+        internal static string Gstr3BInwardKind()
+        {
+            Func<ABGstr3BITC, string> itc = c => " (1 = 1 " + FABReportService.GetITCFilter(c) + ") ";
+            return " case when ifnull(TX.code, '') = 'NonGST' then 'NG' when " + itc(ABGstr3BITC._ImportsofGoods) + " then 'IMPG' when " + itc(ABGstr3BITC._ImportsofService) + " then 'IMPS' " +
+                " when " + ReverseCharge() + " then 'RCM' when " + itc(ABGstr3BITC._Ineligible) + " then 'INEL' when (det.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) then 'NIL' " +
+                " when " + itc(ABGstr3BITC._AllOtherITC) + " then 'OTH' else 'NO4A' end ";
         }
 
         /// <summary>A purchase (H) under reverse charge: the flag, or a reverse charge GST type (as the posting and the grid's remarks take it).</summary>
@@ -677,7 +688,7 @@ namespace ABServer
         /// <summary>The sum of a figure (taxable, igst, ...) of the lines of a side and kinds (or credit class), as the column named.</summary>
         static string Gstr3BSum(string figure, string side, string kinds, string name, string supply_type = null)
         {
-            return " round(sum(case when X.side = '" + side + "' and (X.kind in (" + kinds + ") or X.itc in (" + kinds + "))" + (supply_type == null ? "" : " and X.supply_type = '" + supply_type + "'") +
+            return " round(sum(case when X.side = '" + side + "' and (X.kind in (" + kinds + ") or X.itc in (" + kinds + ") or X.rc in (" + kinds + "))" + (supply_type == null ? "" : " and X.supply_type = '" + supply_type + "'") +
                 " then X." + figure + " else 0 end), 2) as " + name;
         }
 
@@ -816,7 +827,7 @@ namespace ABServer
                 foreach (string f in new[] { "taxable|Taxable", "igst|IGST", "cgst|CGST", "sgst|SGST", "cess|Cess" })
                     figures.Add(Gstr3BSum(f.Split('|')[0], side, kinds, name + "_" + f.Split('|')[1]));
             };
-            section("_31A", "O", "'A'"); section("_31B", "O", "'B'"); section("_31C", "O", "'C'"); section("_31D", "I", "'RCM'"); section("_31E", "O", "'E'");
+            section("_31A", "O", "'A'"); section("_31B", "O", "'B'"); section("_31C", "O", "'C'"); section("_31D", "I", "'RC'"); section("_31E", "O", "'E'");
             section("_4A1", "I", "'IMPG'"); section("_4A2", "I", "'IMPS'"); section("_4A3", "I", "'RCM'"); section("_4A4", "I", "''"); section("_4A5", "I", "'OTH'");
             section("_4B1", "I", "''"); section("_4B2", "I", "''"); section("_4C", "I", "'ITC'"); section("_4D1", "I", "''"); section("_4D2", "I", "'INEL'");
             figures.Add(Gstr3BSum("taxable", "I", "'NIL'", "_5A_InterState", "INTER")); figures.Add(Gstr3BSum("taxable", "I", "'NIL'", "_5A_IntraState", "INTRA"));
@@ -830,13 +841,13 @@ namespace ABServer
                 " where X.side = 'O' and X.kind = 'A' and X.gst = '' and X.supply_type = 'INTER' group by X.state_name order by X.state_name"));
             // The GSTR-3B rows' zoom: the lines of the inward documents of the period, each with its
             // item and tax; @4 the ITC category's filter (FABReportService.GetITCFilter, on B, det
-            // and mst_item) with the GSTIN and location chosen (on H, the same document).
+            // and mst_item, or the row's kind, Gstr3BInwardKind) with the GSTIN and location chosen (on H, the same document).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GstReport3BITC, new Query(
                 "select H.id as voucher_id, H.vtype as ZoomType, H.vtype, '' as voucher_name, H.vno, H.vdate, H.gst_type, H.branch_id, LOC.name as location_name, " +
                 " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as party_gst_no, P.name as party_name, mst_item.name as item_name, det.tax_rate, det.taxable, " +
                 " det.igst_tax_amount as igst, det.cgst_tax_amount as cgst, det.sgst_tax_amount as sgst, det.cess_amount as cess " +
                 " from tr_invoice H inner join tr_invoice B on B.id = H.id inner join tr_invoice_detail det on det.vid = H.id left outer join mst_item on mst_item.id = det.item_id " +
-                " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id " +
+                " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_tax_code TX on TX.id = det.tax_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
                 " and H.vtype in (" + PurchaseSide + ") @4 order by H.vdate, H.vno"));
             // 6.1: the tax of each head (outward less nothing paid yet) set off by the credit of
@@ -845,8 +856,8 @@ namespace ABServer
             // as is the reverse charge of 3.1 (d) (R).
             string t = "(select " + Gstr3BSum("igst", "O", "'A', 'B'", "Li") + ", " + Gstr3BSum("cgst", "O", "'A', 'B'", "Lc") + ", " + Gstr3BSum("sgst", "O", "'A', 'B'", "Ls") + ", " +
                 Gstr3BSum("cess", "O", "'A', 'B'", "Lcs") + ", " + Gstr3BSum("igst", "I", "'ITC'", "Ci") + ", " + Gstr3BSum("cgst", "I", "'ITC'", "Cc") + ", " +
-                Gstr3BSum("sgst", "I", "'ITC'", "Cs") + ", " + Gstr3BSum("cess", "I", "'ITC'", "Ccs") + ", " + Gstr3BSum("igst", "I", "'RCM'", "Ri") + ", " +
-                Gstr3BSum("cgst", "I", "'RCM'", "Rc") + ", " + Gstr3BSum("sgst", "I", "'RCM'", "Rs") + ", " + Gstr3BSum("cess", "I", "'RCM'", "Rcs") + " from " + Gstr3BLines() + ") T";
+                Gstr3BSum("sgst", "I", "'ITC'", "Cs") + ", " + Gstr3BSum("cess", "I", "'ITC'", "Ccs") + ", " + Gstr3BSum("igst", "I", "'RC'", "Ri") + ", " +
+                Gstr3BSum("cgst", "I", "'RC'", "Rc") + ", " + Gstr3BSum("sgst", "I", "'RC'", "Rs") + ", " + Gstr3BSum("cess", "I", "'RC'", "Rcs") + " from " + Gstr3BLines() + ") T";
             string u1 = "(select T.*, greatest(least(T.Li, T.Ci), 0) as u_ii from " + t + ") U1";
             string u2 = "(select U1.*, greatest(least(U1.Lc, U1.Ci - U1.u_ii), 0) as u_ic from " + u1 + ") U2";
             string u3 = "(select U2.*, greatest(least(U2.Ls, U2.Ci - U2.u_ii - U2.u_ic), 0) as u_is, greatest(least(U2.Lc - U2.u_ic, U2.Cc), 0) as u_cc from " + u2 + ") U3";

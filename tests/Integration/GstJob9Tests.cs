@@ -205,10 +205,10 @@ namespace Tests.Integration
         }
 
         /// <summary>
-        /// A purchase of the item from a supplier in China as an import of goods (12 %; or of the GST type given, at the location given), posting its tax against the import ledger the
-        /// finance setup names (set up here the first time, as a user does); its id.
+        /// A purchase of the item from a supplier in China as an import of goods (12 %; or of the GST type given, at the location given, under reverse charge if rcm), posting its tax against
+        /// the import ledger the finance setup names (set up here the first time, as a user does); its id.
         /// </summary>
-        private string ImportBill(string item, double qty, double rate, string location = null, AbPurchaseGSTType gst_type = AbPurchaseGSTType.Import_Goods)
+        private string ImportBill(string item, double qty, double rate, string location = null, AbPurchaseGSTType gst_type = AbPurchaseGSTType.Import_Goods, bool rcm = false)
         {
             if (company.Scalar("select count(*) from con_setup_def_ledger where company_id = @c and type = " + (int)ABDefaultLedger.GST_PAID_ON_IMPORT) == "0")
             {
@@ -222,7 +222,7 @@ namespace Tests.Integration
             string vendor = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Vendor&is_new_mode=true", JobDocuments.Body(new AbIPartyMaster { id = vendor, name = "Shenzhen Works " + vendor.Substring(0, 6),
                 shipping_address_same = true, billing_address = new ABAddressInfo { address = "8 Harbour Road", country = "CN" } }));
-            return JobDocuments.Invoice(company, "PurchaseInvoice", Day(5).ToString("yyyy-MM-dd"), vendor, "", (AbSalesGSTType)(int)gst_type, item, qty, rate, "Purchase", location);
+            return JobDocuments.Invoice(company, "PurchaseInvoice", Day(5).ToString("yyyy-MM-dd"), vendor, "", (AbSalesGSTType)(int)gst_type, item, qty, rate, "Purchase", location, d => d.rcm_applicable = rcm);
         }
 
         [Fact]
@@ -297,6 +297,36 @@ namespace Tests.Integration
                 "Integrated Tax 0 0 0 0|Central Tax 300 240 210 0|State/UT Tax 300 0 0 450|Cess 0 0 0 0" },
                 new[] { taxes(json["sup_details"]["osup_det"]), taxes(json["sup_details"]["isup_rev"]), string.Join("|", json["itc_elg"]["itc_avl"].Select(taxes)), taxes(json["itc_elg"]["itc_net"]),
                     string.Join("|", json["off"]["pdcash"].Select(p => p["trans_typ"] + " " + p["cash"] + " " + p["i_pdi"] + " " + p["c_pdc"] + " " + p["s_pds"])) });
+        }
+
+        [Fact]
+        public void GSTR3B_takes_an_import_of_services_under_reverse_charge_into_4_A_2_and_3_1_d_and_the_rest_of_the_reverse_charge_into_4_A_3_as_their_zoom_lists()
+        {
+            JObject filter = MonthOfNewGstin();
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), carrier = OutsideServices.NewGstin("27");
+            Func<double[]> figures = () =>
+            {
+                JObject json = Gstr3BJson((string)filter["gstin"]["value"]);
+                return new[] { json["sup_details"]["isup_rev"], json["itc_elg"]["itc_avl"][1], json["itc_elg"]["itc_avl"][2] }.SelectMany(a => new[] { (double)a["txval"], (double)a["iamt"], (double)a["camt"] }).ToArray();
+            };
+            double[] before = figures();
+            // Design work bought from abroad (import of services, reverse charge) and freight from a carrier in the state under a reverse charge GST type.
+            ImportBill(JobDocuments.TaxedItem(company, "998391", "Design " + tag, Day(3).ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 1, 10), 1, 25000, null, AbPurchaseGSTType.Import_Service, true);
+            JobDocuments.Invoice(company, "PurchaseInvoice", Day(7).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Carrier " + tag, carrier, "27"), carrier, (AbSalesGSTType)(int)AbPurchaseGSTType.Reverse_charge_registered,
+                JobDocuments.TaxedItem(company, "996511", "Freight " + tag, Day(3).ToString("yyyy-MM-dd"), carrier, 1, 10), 1, 5000, "Purchase");
+            // 3.1 (d) both (txval, IGST, CGST), 4 (A) (2) the import, (3) the freight alone.
+            Assert.Equal(new[] { 30000.0, 3000, 300, 0, 3000, 0, 0, 0, 300 }, figures().Select((v, i) => Math.Round(v - before[i], 2)));
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_GSTR3B_Grid, filter));
+            foreach (var kind in new[] { Tuple.Create("(2) Import of services", "Design " + tag), Tuple.Create("(3) Inward Supplies liable to reverse charge (other than 1 & 2 above)", "Freight " + tag) })
+            {
+                JToken row = rows.Single(r => ((string)r["Description"]).Trim() == kind.Item1);
+                filter["gstin"]["value"] = row["voucher_id"];
+                JArray lines = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)row["ZoomType"], filter));
+                filter["gstin"]["value"] = ((string)row["voucher_id"]).Split('|')[0];
+                Assert.Equal(kind.Item2, string.Join("|", lines.Select(l => (string)l["item_name"]).Where(n => n.EndsWith(tag))));
+                Assert.Equal(Math.Round(new[] { "IGST", "CGST", "SGST", "CESS" }.Sum(t => (double)row[t]), 2), Math.Round(lines.Sum(l => ((int)l["vtype"] == (int)AbMenuMaster.PurchaseReturn ? -1 : 1)
+                    * new[] { "igst", "cgst", "sgst", "cess" }.Sum(t => (double)l[t])), 2));
+            }
         }
 
         [Fact]
