@@ -269,7 +269,8 @@ namespace Integration
                             string pos = StateCode(first.place_of_supply);
                             if (!CheckInvoice(tblMsg, "B2B Invoice", first.InvNo, pos))
                                 continue;
-                            bool inter = pos != own_state;
+                            // A supply to a SEZ with tax is inter-state whatever the states (its IGST stored).
+                            bool inter = pos != own_state || InvoiceType(first.invoice_type) == "SEWP";
                             JArray itms = new JArray();
                             foreach (var r in byInv)
                                 itms.Add(Item(itms.Count + 1, r.tax_rate, r.taxable, inter, r.cgst_tax_amount, r.sgst_tax_amount, r.cess));
@@ -309,7 +310,7 @@ namespace Integration
                             string pos = StateCode(first.place_of_supply);
                             if (!CheckInvoice(tblMsg, "Credit/Debit Note", first.InvNo, pos))
                                 continue;
-                            bool inter = pos != own_state;
+                            bool inter = pos != own_state || InvoiceType(first.invoice_type) == "SEWP";
                             JArray itms = new JArray();
                             foreach (var r in byNote)
                                 itms.Add(Item(itms.Count + 1, r.tax_rate, Math.Abs(r.taxable), inter, Math.Abs(r.cgst_tax_amount), Math.Abs(r.sgst_tax_amount), Math.Abs(r.cess)));

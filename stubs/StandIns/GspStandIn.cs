@@ -303,7 +303,7 @@ namespace StandIns
         /// <summary>
         /// Takes the return and checks it as the portal does later: every recipient GSTIN by its
         /// check digit, every item's tax against its rate (integrated tax when the place of
-        /// supply is another state). The findings are the error report of the save.
+        /// supply is another state, or to a SEZ with tax). The findings are the error report of the save.
         /// </summary>
         Reply Save(string key, string gstin, string period, string body)
         {
@@ -325,7 +325,7 @@ namespace StandIns
                         string number = (string)(doc["inum"] ?? doc["nt_num"]);
                         if (!ValidGstin(ctin) || ctin == gstin)
                             report.Add(new JObject { { "section", section }, { "ctin", ctin }, { "inum", number }, { "error_msg", "Invalid recipient GSTIN" } });
-                        bool inter = (string)doc["pos"] != gstin.Substring(0, 2);
+                        bool inter = (string)doc["pos"] != gstin.Substring(0, 2) || (string)doc["inv_typ"] == "SEWP";
                         foreach (JToken itm in (JArray)doc["itms"])
                         {
                             JToken d = itm["itm_det"];

@@ -179,6 +179,22 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void GSTR1_json_gives_a_sale_to_a_SEZ_in_the_state_and_its_credit_note_integrated_tax()
+        {
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("27"), tag = buyer.Substring(2, 5);
+            // Nine pumps at 1,200 (12 %) to a unit in a SEZ of Maharashtra, with tax (stored as IGST), and one credited.
+            string party = JobDocuments.Party(company, "Customer", "SEZ Pumps " + tag, buyer, "27");
+            string item = JobDocuments.TaxedItem(company, "841370", "Pump " + tag, First.ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 10, 900);
+            JobDocuments.Invoice(company, "SalesInvoice", Day(9).ToString("yyyy-MM-dd"), party, buyer, AbSalesGSTType.GST_SEZ_WithIGST, item, 9, 1200, "Sales");
+            JobDocuments.Invoice(company, "CreditNote", Day(12).ToString("yyyy-MM-dd"), party, buyer, AbSalesGSTType.GST_SEZ_WithIGST, item, 1, 1200, "Sales");
+            JObject json = JObject.Parse(company.CallOk("ABReportService", "GetGSTR1Json?gstin=" + gstin + "&from_date=" + First.ToString("yyyy-MM-dd") +
+                "&to_date=" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000&use_iff=false"));
+            JToken sale = json["b2b"].Single(p => (string)p["ctin"] == buyer)["inv"].Single()["itms"].Single()["itm_det"];
+            JToken note = json["cdnr"].Single(p => (string)p["ctin"] == buyer)["nt"].Single()["itms"].Single()["itm_det"];
+            Assert.Equal(new double?[] { 1296, null, 144, null }, new[] { (double?)sale["iamt"], (double?)sale["camt"], (double?)note["iamt"], (double?)note["camt"] });
+        }
+
+        [Fact]
         public void GSTR3B_takes_a_sale_of_the_non_GST_tax_code_as_non_GST_not_as_nil_rated()
         {
             string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
