@@ -761,9 +761,9 @@ namespace ABServer
                 " case when G.rcm = 1 then 'Y' else 'N' end as reverse_charge ";
             string order = " order by G.InvDate, G.InvNo, G.tax_rate";
 
-            // Invoices to registered buyers (SEZ and deemed exports among them).
+            // Invoices to registered buyers (SEZ and deemed exports among them), their taxed lines (the others are in the nil table).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_B2BInvoiceDetail, new Query(
-                "select G.*, G.gst as gst_no, " + invoice_type + " from " + GstSupplies(false) + " where G.gst <> '' and G.gst_type not in (" + exports + ")" + order));
+                "select G.*, G.gst as gst_no, " + invoice_type + " from " + GstSupplies(false) + " where G.gst <> '' and G.gst_type not in (" + exports + ") and G.tax_rate <> 0" + order));
             // Inter-state invoices above the limit to unregistered buyers.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1_B2CLarge, new Query(
                 "select G.* from " + GstSupplies(false) + " where G.gst = '' and G.gst_type not in (" + exports + ") and G.supply_type = 'INTER' " +

@@ -166,9 +166,10 @@ namespace Tests.Integration
         {
             string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), buyer = OutsideServices.NewGstin("27");
             string period = "GetGSTR1Json?gstin=" + gstin + "&from_date=" + First.ToString("yyyy-MM-dd") + "&to_date=" + First.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000&use_iff=false";
+            JObject json = null;
             Func<double[]> intra_b2b = () =>
             {
-                JToken row = (JObject.Parse(company.CallOk("ABReportService", period))["nil"]?["inv"] ?? new JArray()).SingleOrDefault(r => (string)r["sply_ty"] == "INTRAB2B");
+                JToken row = ((json = JObject.Parse(company.CallOk("ABReportService", period)))["nil"]?["inv"] ?? new JArray()).SingleOrDefault(r => (string)r["sply_ty"] == "INTRAB2B");
                 return row == null ? new double[3] : new[] { (double)row["expt_amt"], (double)row["nil_amt"], (double)row["ngsup_amt"] };
             };
             double[] before = intra_b2b();
@@ -176,6 +177,8 @@ namespace Tests.Integration
             UntaxedDocument("SalesInvoice", buyer, "Ex|1000", "NonGST|2000", "NA|3000");
             double[] after = intra_b2b();
             Assert.Equal(new[] { 1000.0, 3000.0, 2000.0 }, after.Select((v, i) => v - before[i]));
+            // Only there: not also in B2B at rate 0.
+            Assert.DoesNotContain(json["b2b"] ?? new JArray(), p => (string)p["ctin"] == buyer);
         }
 
         [Fact]
