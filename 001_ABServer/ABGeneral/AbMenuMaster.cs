@@ -32,7 +32,8 @@ namespace ABGeneral
         Order = 8,
         PurchaseInvoice = 10,
         Purchase = 11,
-        sales_return_bill = 12,
+        // The sales return (also of a cash sale): the dashboard's sales returns, and the collections that leave it out, name it so.
+        sales_return_bill = SalesReturn,
         POSOrder = 13,
         PurchaseReturn = 14,
         SalesReturn = 15,
@@ -41,7 +42,8 @@ namespace ABGeneral
         GRN = 18,
         PurchaseBill = 19,
         eMenu_MOB_Order = 20,
-        journal = 21,
+        // The journal (saved under ACC_JOURNAL), which the dashboard's collections and payments leave out.
+        journal = ACC_JOURNAL,
         pur_expense_bill = 22,
         return_note = 23,
         MaterialReceipt = 24,
@@ -71,9 +73,10 @@ namespace ABGeneral
         SALES_DELIVERY = 47,
         eMenu_MOb_Invoice = 48,
         m_abcrm_prospect = 49,
-        purchase_return_bill = 50,
-        purchase_return_cash = 51,
-        sales_return_cash = 52,
+        // The purchase return (also of a cash purchase), which the dashboard's payments leave out; the cash sales return is the sales return likewise.
+        purchase_return_bill = PurchaseReturn,
+        purchase_return_cash = PurchaseReturn,
+        sales_return_cash = SalesReturn,
         ABCRM_TR_Appointment = 53,
         ABPOP_ObProductionCutting = 54,
         Appointment = 55,

@@ -117,6 +117,35 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_return_counts_among_the_returns_not_as_money_received_or_paid_nor_does_a_journal()
+        {
+            AbDashboardKeyFigures[] figures = { AbDashboardKeyFigures.salesreturn_ytd, AbDashboardKeyFigures.salesreturn_mtd, AbDashboardKeyFigures.salesreturn_ftd,
+                AbDashboardKeyFigures.coll_ftd, AbDashboardKeyFigures.coll_mtd, AbDashboardKeyFigures.pay_ftd, AbDashboardKeyFigures.pay_mtd };
+            double[] before = Figures(figures);
+            string today = DateTime.Today.ToString("yyyy-MM-dd"), tag = Guid.NewGuid().ToString().Substring(0, 6), item = Guid.NewGuid().ToString(), cash = company.Scalar("select id from mst_ledger where company_id = @c and cash_bank_type = 1 limit 1");
+            string customer = JobDocuments.Party(company, "Customer", "Returning buyer " + tag, "", "27"), vendor = JobDocuments.Party(company, "Vendor", "Returned seller " + tag, "", "27");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["type"] = (int)AbItemType.Service, ["name"] = "Returned service " + tag,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            Func<string, int, double, JObject> line = (party, side, amount) => new JObject { ["id"] = Guid.NewGuid().ToString(), ["debit_credit"] = side, ["amount_fc"] = amount, ["amount_lc"] = amount,
+                ["ledger"] = new JObject { ["id"] = party == null ? cash : company.Scalar("select under_ledger_id from mst_party where id = '" + party + "'") }, ["party"] = new JObject { ["id"] = party } };
+            Func<JObject[], JObject> voucher = lines => new JObject { ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1") },
+                ["conversion_rate"] = 1, ["currency_code"] = "INR", ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(), ["ledger_detail"] = new JArray(lines) };
+            // A sale of 10,000 and a return of 2,100 of it, a receipt of 5,000; a purchase of 12,000 and a return of 1,620, a payment of 12,000; a journal crediting the customer 3,000.
+            JobDocuments.Invoice(company, "SalesInvoice", today, customer, "", AbSalesGSTType.Local, item, 1, 10000, "Sales");
+            JobDocuments.Invoice(company, "SalesReturn", today, customer, "", AbSalesGSTType.Local, item, 1, 2100, "Sales");
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", voucher(new[] { line(null, 0, 5000), line(customer, 1, 5000) }));
+            JobDocuments.Invoice(company, "PurchaseInvoice", today, vendor, "", AbSalesGSTType.Local, item, 1, 12000, "Purchase");
+            JobDocuments.Invoice(company, "PurchaseReturn", today, vendor, "", AbSalesGSTType.Local, item, 1, 1620, "Purchase");
+            company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Payment&is_new_mode=true", voucher(new[] { line(vendor, 0, 12000), line(null, 1, 12000) }));
+            JObject journal = voucher(new[] { line(customer, 1, 3000), line(null, 0, 3000) });
+            journal["ledger_detail"][1]["ledger"]["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1");
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", journal);
+            double[] after = Figures(figures);
+            // Each figure shown to two decimals of its unit (10 in K, 1,000 in L).
+            for (int i = 0; i < figures.Length; i++) Assert.InRange(after[i] - before[i] - new[] { 2100.0, 2100, 2100, 5000, 5000, 12000, 12000 }[i], after[i] >= 1e5 ? -1000 : -10, after[i] >= 1e5 ? 1000 : 10);
+        }
+
+        [Fact]
         public void The_sales_count_takes_a_bill_of_the_sales_interface_and_a_POS_bill()
         {
             double before = Figures(AbDashboardKeyFigures.sales_cnt_ytd)[0];
