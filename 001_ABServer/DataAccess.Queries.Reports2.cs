@@ -350,7 +350,7 @@ namespace ABServer
                 ", cast(0 as decimal(20,6)) as advance, cast(0 as decimal(20,6)) as outstanding " +
                 " from et_transaction_master TM inner join mst_party P on P.id = TM.party_id " + ReportPartyJoins + " left outer join mst_party SP on SP.id = TM.sub_party_id " +
                 " left outer join mst_ledger OL on OL.id = P.under_ledger_id left outer join mst_ledger_group OG on OG.id = OL.under_ledger_group_id " +
-                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " + Approved("TM") + " @4 order by P.name, P.id, TM.vdate"));
+                " where TM.enterprise_id = @0 and TM.company_id = @1 and TM.vdate < date_add(@3, interval 1 day) " + Approved("TM") + NotCancelled("TM") + " @4 order by P.name, P.id, TM.vdate"));
         }
 
         #endregion

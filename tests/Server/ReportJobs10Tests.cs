@@ -295,27 +295,32 @@ namespace Tests.Server
             return id;
         }
 
-        /// <summary>A payment or receipt of the date given from the default location, the amount debited to one ledger and credited to the other (by id), the party given on the credit.</summary>
-        private void Voucher(string vtype, DateTime vdate, string debit, string credit, double amount, string party = null)
+        /// <summary>A payment or receipt of the date given from the default location, the amount debited to one ledger and credited to the other (by id), the party given on the credit; its id.</summary>
+        private string Voucher(string vtype, DateTime vdate, string debit, string credit, double amount, string party = null)
         {
+            string id = Guid.NewGuid().ToString();
             Func<string, int, JObject> line = (ledger, side) => new JObject { ["id"] = Guid.NewGuid().ToString(), ["ledger"] = new JObject { ["id"] = ledger }, ["debit_credit"] = side,
                 ["amount_fc"] = amount, ["amount_lc"] = amount };
             JObject credit_line = line(credit, 1);
             if (party != null) credit_line["party"] = new JObject { ["id"] = party };
             company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=" + vtype + "&is_new_mode=true", new JObject
             {
-                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = vdate.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["id"] = id, ["vdate"] = vdate.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
                 ["conversion_rate"] = 1, ["currency_code"] = "INR", ["ledger_detail"] = new JArray(line(debit, 0), credit_line),
             });
+            return id;
         }
 
         [Fact]
-        public void The_customer_ageing_takes_a_receipt_off_the_oldest_bill_and_bands_what_is_left()
+        public void The_customer_ageing_takes_a_receipt_off_the_oldest_bill_and_bands_what_is_left_a_cancelled_receipt_taking_nothing()
         {
             string[] customer = Overdue("Customer");
             Bill(customer[0], DateTime.Today, DateTime.Today.AddDays(30), 300);
-            Voucher("Receipt", DateTime.Today, company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"),
-                company.Scalar("select under_ledger_id from mst_party where id = '" + customer[0] + "'"), 200, customer[0]);
+            Func<DateTime, double, string> receipt = (vdate, amount) => Voucher("Receipt", vdate, company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"),
+                company.Scalar("select under_ledger_id from mst_party where id = '" + customer[0] + "'"), amount, customer[0]);
+            receipt(DateTime.Today, 200);
+            // A receipt of 500 twenty days ago, then cancelled, takes nothing off.
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=Receipt&voucher_id=" + receipt(DateTime.Today.AddDays(-20), 500) + "&voucher_no=&remark=bounced");
             JToken row = JArray.Parse(CompanyFixture.Ok(Ageing(AbMenuMaster.FormRptCustomerAgeing, customer[0]))).Single();
             Assert.Equal(new[] { 600.0, 300.0, 900.0 }, new[] { (double)row["Ageing2"], (double)row["not_due"], (double)row["outstanding"] });
         }
