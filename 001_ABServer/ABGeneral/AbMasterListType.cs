@@ -219,7 +219,6 @@ namespace ABGeneral
         ItemSpecificationType = 229,
         ItemSpecificationTypeTextBox = 230,
         ItemSpecificationValues = 231,
-        ItemSubItemMaster = 232,
         ItemUnit_GSP = 233,
         ItemWithBalance = 234,
         ItemWithBalance_Today = ItemWithBalance,
@@ -416,6 +415,8 @@ namespace ABGeneral
         STOCKITEM = Item,
         // ... and a line's sub item under this one, under the line's item.
         STOCKITEM_SUB = SubItem,
+        // ... as the POS invoice and barcode opening imports do (FABImportService.2.cs, FABImportService.Missing.cs).
+        ItemSubItemMaster = SubItem,
         SmsTemplate = SMSTemplate,
         Suggesteditemtemplate = SuggestedItemTemplate,
         Territory = TERRITORY,
