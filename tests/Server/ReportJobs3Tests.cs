@@ -188,8 +188,9 @@ namespace Tests.Server
         [Fact]
         public void GSTR1_json_carries_an_advance_received_with_its_tax_and_the_part_a_sale_adjusts()
         {
-            string gstin = JobDocuments.CompanyGstin(company), tag = Tag(), buyer = OutsideServices.NewGstin("29"), item = Item(tag);
-            string party = Party("Customer", "Advance buyer " + tag, buyer, "29");
+            // Kerala: no other test's advances are of that state.
+            string gstin = JobDocuments.CompanyGstin(company), tag = Tag(), buyer = OutsideServices.NewGstin("32"), item = Item(tag);
+            string party = Party("Customer", "Advance buyer " + tag, buyer, "32");
             company.CallOk("ABDataService", "SaveUpdate_PaymentReceiptVoucher?vtype=Receipt&is_new_mode=true", new JObject
             {
                 ["id"] = Guid.NewGuid().ToString(), ["vdate"] = Today, ["payment_voucher_type"] = (int)AbPaymentVoucherType.AdvanceReceipt, ["conversion_rate"] = 1, ["currency_code"] = "INR",
@@ -203,7 +204,7 @@ namespace Tests.Server
             });
             JobDocuments.Invoice(company, "SalesInvoice", Today, party, buyer, AbSalesGSTType.B2B, item, 2, 1000, "Sales", edit: s => s.item_detail[0].advance_amount = 1120);
             JObject r1 = JObject.Parse(company.CallOk("ABReportService", "GetGSTR1Json?gstin=" + gstin + "&from_date=" + Today + "&to_date=" + Today + "&gt=0&cur_gt=0&use_iff=false"));
-            Assert.Equal(new[] { 12, 2000, 240, 12, 1000, 120.0 }, new[] { "at", "txpd" }.Select(section => r1[section].Single(x => (string)x["pos"] == "29")["itms"].Single())
+            Assert.Equal(new[] { 12, 2000, 240, 12, 1000, 120.0 }, new[] { "at", "txpd" }.Select(section => r1[section].Single(x => (string)x["pos"] == "32")["itms"].Single())
                 .SelectMany(i => new[] { (double)i["rt"], (double)i["ad_amt"], (double)i["iamt"] }));
         }
 
