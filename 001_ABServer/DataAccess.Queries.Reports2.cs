@@ -634,32 +634,32 @@ namespace ABServer
         /// The lines of the documents of GSTR-3B (X): side O outward (sales, their returns and
         /// notes less), I inward (purchases, their returns and notes less); kind A taxed, B zero
         /// rated, C nil rated or exempt, E non-GST (outward, also by the sales GST type), inward by
-        /// Gstr3BInwardKind; itc 'ITC' on the lines of 4 (C) (as its zoom lists them) and on the
-        /// reverse charge's, rc 'RC' on the lines of 3.1 (d), all of the reverse charge's (imports
+        /// Gstr3BInwardKind; itc 'ITC' on the lines of 4 (C) (Gstr3BRowLines: the credit and the
+        /// reverse charge's), rc 'RC' on the lines of 3.1 (d), all of the reverse charge's (imports
         /// under it too) but non-GST; inter- or intra-state by the place of supply
-        /// (the document's, else the party's) against the state of the GSTIN filed (the
-        /// location's, else the company's); @4 narrows H and LOC.
+        /// (the document's, else the party's; a POS bill's its POS customer's, else the location's, as
+        /// GstSupplies) against the state of the GSTIN filed (the location's, else the company's); @4 narrows H and LOC.
         /// </summary>
         static string Gstr3BLines()
         {
             string exports = string.Join(", ", new[] { AbSalesGSTType.Export, AbSalesGSTType.GST_EXPORT_WithIGST, AbSalesGSTType.EXPORT_BONDED, AbSalesGSTType.ExportWithOutPayment,
                 AbSalesGSTType.ExportWithTax, AbSalesGSTType.GST_SEZ_WithIGST, AbSalesGSTType.SEZ, AbSalesGSTType.SEZUnit }.Select(v => (int)v));
             string inward = " H.vtype in (" + PurchaseSide + ") ";
-            Func<ABGstr3BITC, string> itc = c => " (1 = 1 " + FABReportService.GetITCFilter(c) + ") ";
             string nil = " (det.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) ", non_gst = " ((H.gst_type = " + (int)AbSalesGSTType.GST_Exclude + " and not " + inward + ") or ifnull(TX.code, '') = 'NonGST') ";
             string rcm = ReverseCharge();
             return " (select case when " + inward + " then 'I' else 'O' end as side, " +
                 " case when " + inward + " then " + Gstr3BInwardKind() +
                 " else case when " + non_gst + " then 'E' when H.gst_type in (" + exports + ") then 'B' when " + nil + " then 'C' else 'A' end end as kind, " +
-                " case when " + inward + " and (" + itc(ABGstr3BITC._NetITCAvailable) + " or " + rcm + ") then 'ITC' end as itc, " +
+                " case when " + inward + " and " + Gstr3BRowLines(ABGstr3BITC._NetITCAvailable) + " then 'ITC' end as itc, " +
                 " case when " + inward + " and not " + non_gst + " and " + rcm + " then 'RC' end as rc, " +
                 " case when lpad(ifnull(POS.code_no, left(" + FABReportService.LocationGstin + ", 2)), 2, '0') = left(" + FABReportService.LocationGstin + ", 2) then 'INTRA' else 'INTER' end as supply_type, " +
                 " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as gst, POS.name as state_name, " + FABReportService.LocationGstin + " as gstin, " +
                 " S.sign * det.taxable as taxable, S.sign * det.igst_tax_amount as igst, S.sign * det.cgst_tax_amount as cgst, S.sign * det.sgst_tax_amount as sgst, S.sign * det.cess_amount as cess " +
                 " from tr_invoice H inner join (select 1 as sign union all select -1) S on S.sign = case when H.vtype in (" + ReturnsAndNotes + ") and (H.vtype in (" + PurchaseSide + ") or H.vtype not in (" + DebitNotes + ")) then -1 else 1 end " +
                 " inner join tr_invoice B on B.id = H.id inner join tr_invoice_detail det on det.vid = H.id left outer join mst_item on mst_item.id = det.item_id " +
-                " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id " +
-                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) left outer join mst_tax_code TX on TX.id = det.tax_id " +
+                " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_pos_customer PC on PC.id = H.pos_party_id " +
+                " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, case when H.vtype in (" + Vtypes(v => v.ToModuleType() == AbModules.POS) + ") then ifnull(PC.state_id, LOC.state_id) else P.billing_state_id end) " +
+                " left outer join mst_tax_code TX on TX.id = det.tax_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4) X ";
         }
 
@@ -676,6 +676,19 @@ namespace ABServer
             return " case when ifnull(TX.code, '') = 'NonGST' then 'NG' when " + itc(ABGstr3BITC._ImportsofGoods) + " then 'IMPG' when " + itc(ABGstr3BITC._ImportsofService) + " then 'IMPS' " +
                 " when " + ReverseCharge() + " then 'RCM' when " + itc(ABGstr3BITC._Ineligible) + " then 'INEL' when (det.tax_rate = 0 or ifnull(TX.gst_applicable, 1) = 0) then 'NIL' " +
                 " when " + itc(ABGstr3BITC._AllOtherITC) + " then 'OTH' else 'NO4A' end ";
+        }
+
+        /// <summary>
+        /// The inward lines (H, B, det, mst_item, TX) a row of GSTR-3B's 4 counts, by its zoom key (FABReportModifyDataset.12.cs), as
+        /// its zoom lists them: 4 (C) the credit (GetITCFilter's) and the reverse charge's, the rows of 4 (A) and (D) the lines of
+        /// their kind (Gstr3BInwardKind), and none for the rows no kind counts (4 (A) (4), (B), (D) (1)).
+        /// </summary>
+        internal static string Gstr3BRowLines(ABGstr3BITC row)
+        {
+            if (row == ABGstr3BITC._NetITCAvailable) return " ((1 = 1 " + FABReportService.GetITCFilter(row) + ") or " + ReverseCharge() + ") ";
+            string kind = row == ABGstr3BITC._ImportsofGoods ? "IMPG" : row == ABGstr3BITC._ImportsofService ? "IMPS" : row == ABGstr3BITC._InwardSupplyliableReverseCharge ? "RCM"
+                : row == ABGstr3BITC._AllOtherITC ? "OTH" : row == ABGstr3BITC._Ineligible ? "INEL" : null;
+            return kind == null ? " 1 = 2 " : Gstr3BInwardKind() + " = '" + kind + "' ";
         }
 
         /// <summary>A purchase (H) under reverse charge: the flag, or a reverse charge GST type (as the posting and the grid's remarks take it).</summary>
@@ -840,8 +853,7 @@ namespace ABServer
                 "select X.state_name, 'Supplies made to Unregistered Person' as nature, round(sum(X.taxable), 2) as taxable, round(sum(X.igst), 2) as tax_amount from " + Gstr3BLines() +
                 " where X.side = 'O' and X.kind = 'A' and X.gst = '' and X.supply_type = 'INTER' group by X.state_name order by X.state_name"));
             // The GSTR-3B rows' zoom: the lines of the inward documents of the period, each with its
-            // item and tax; @4 the ITC category's filter (FABReportService.GetITCFilter, on B, det
-            // and mst_item, or the row's kind, Gstr3BInwardKind) with the GSTIN and location chosen (on H, the same document).
+            // item and tax; @4 the lines of the row zoomed (Gstr3BRowLines) with the GSTIN and location chosen (on H, the same document).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GstReport3BITC, new Query(
                 "select H.id as voucher_id, H.vtype as ZoomType, H.vtype, '' as voucher_name, H.vno, H.vdate, H.gst_type, H.branch_id, LOC.name as location_name, " +
                 " ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as party_gst_no, P.name as party_name, mst_item.name as item_name, det.tax_rate, det.taxable, " +

@@ -201,12 +201,10 @@ namespace ABServer
             string condition = r.condition;
             if (menu == AbMenuMaster.GstReport3BITC)
             {
-                // A GSTR-3B row zoomed: its key (voucher_id, "<GSTIN>|<ITC category>") comes as the GSTIN chosen; 4 (A) (3), which
-                // the ITC filter has no case of, lists the reverse charge's lines other than imports, as the row takes them.
+                // A GSTR-3B row zoomed: its key (voucher_id, "<GSTIN>|<ITC category>") comes as the GSTIN chosen; it lists the lines the row counts.
                 string[] key = ABConvert.ToString(filter_data.gstin.value).Split('|');
                 filter_data.gstin.value = key[0];
-                ABGstr3BITC itc = (ABGstr3BITC)ABConvert.ToInt32(key.Length > 1 ? key[1] : "");
-                condition += GetITCFilter(itc) + (itc == ABGstr3BITC._InwardSupplyliableReverseCharge ? " and " + DataAccess.Gstr3BInwardKind() + " = 'RCM' " : "");
+                if (key.Length > 1) condition += " and " + DataAccess.Gstr3BRowLines((ABGstr3BITC)ABConvert.ToInt32(key[1]));
             }
             if (r.location_column != null) condition += AddFilter(apiData, menu, filter_data.location, " and " + r.location_column + " in ({0}) ");
             if (r.gstin) condition += AddFilter(apiData, menu, filter_data.gstin, " and " + LocationGstin + " in ({0}) ");

@@ -349,6 +349,45 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void GSTR3B_zoom_of_each_credit_row_lists_the_lines_it_counts_a_reverse_charge_purchase_in_4_A_3_and_4_C_alone()
+        {
+            JObject filter = MonthOfNewGstin();
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), carrier = OutsideServices.NewGstin("27");
+            // Freight of 5000 from a carrier in the state under a reverse charge GST type: 4 (A) (3) and (C) count it, the rows of 0 nothing.
+            JobDocuments.Invoice(company, "PurchaseInvoice", Day(7).ToString("yyyy-MM-dd"), JobDocuments.Party(company, "Vendor", "Carrier " + tag, carrier, "27"), carrier, (AbSalesGSTType)(int)AbPurchaseGSTType.Reverse_charge_registered,
+                JobDocuments.TaxedItem(company, "996511", "Freight " + tag, Day(3).ToString("yyyy-MM-dd"), carrier, 1, 10), 1, 5000, "Purchase");
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_GSTR3B_Grid, filter));
+            Assert.Equal(new[] { "(3) Inward Supplies liable to reverse charge (other than 1 & 2 above)", "(C) Net ITC  Available (A)-(B)" }, rows.Where(r => ((string)r["voucher_id"] ?? "").Contains("|")).Where(r =>
+            {
+                filter["gstin"]["value"] = r["voucher_id"];
+                return JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)r["ZoomType"], filter)).Any(l => (string)l["item_name"] == "Freight " + tag && (double)l["taxable"] == 5000);
+            }).Select(r => ((string)r["Description"]).Trim()));
+        }
+
+        [Fact]
+        public void GSTR3B_3_2_takes_a_POS_bill_to_a_POS_customer_of_another_state_under_that_state()
+        {
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), customer = Guid.NewGuid().ToString(), tag = customer.Substring(0, 6);
+            Func<double[]> gujarat = () => Gstr3BJson(gstin)["inter_sup"]["unreg_details"].Where(d => (string)d["pos"] == "24").Select(d => new[] { (double)d["txval"], (double)d["iamt"] }).DefaultIfEmpty(new double[2]).Single();
+            double[] before = gujarat();
+            // A kurta of 1000 (12 %) billed at the counter to a POS customer from Gujarat: IGST 120.
+            string item = JobDocuments.TaxedItem(company, "620520", "Kurta " + tag, Day(3).ToString("yyyy-MM-dd"), OutsideServices.NewGstin("27"), 2, 600);
+            company.CallOk("ABDataService", "SaveUpdate_POS_Customer?is_new_mode=true", new JObject { ["id"] = customer, ["name"] = "Hetal " + tag, ["address"] = new JObject
+                { ["phone"] = "97" + (10000000 + Math.Abs(customer.GetHashCode()) % 90000000), ["country"] = "IN", ["state"] = company.Scalar("select id from mst_state where company_id = @c and code_no = '24' limit 1") } });
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = Day(9).ToString("yyyy-MM-dd"), ["gst_type"] = (int)AbSalesGSTType.Local, ["pos_party"] = new JObject { ["id"] = customer },
+                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["counter"] = new JObject { ["id"] = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1") },
+                ["item_detail"] = new JArray(new JObject { ["id"] = Guid.NewGuid().ToString(), ["item"] = new JObject { ["id"] = item }, ["qty"] = 1, ["rate"] = 1000, ["amount"] = 1000, ["taxable"] = 1000,
+                    ["unit"] = new JObject { ["id"] = company.Scalar("select stock_unit_id from mst_item where id = '" + item + "'") }, ["tax"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12 limit 1") } }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 1000, ["bill_value"] = 1120, ["bill_amount"] = 1120 },
+                ["tender_detail"] = new JArray(new JObject { ["tender"] = new JObject { ["id"] = company.Scalar("select id from mst_tender_type where company_id = @c and name = 'Cash'") }, ["amount"] = 1120 }),
+            });
+            Assert.Equal(new[] { 1000.0, 120 }, gujarat().Select((v, i) => Math.Round(v - before[i], 2)));
+        }
+
+        [Fact]
         public void GSTR3B_takes_an_import_of_own_goods_as_no_non_GST_inward_supply()
         {
             string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
