@@ -99,8 +99,8 @@ namespace ABServer
                 return;
             }
             AbIInventorySetup inv = ServerStatic.GetCompanyInventorySetup(apiData);
-            AbMasterListType[] attributes = { AbMasterListType.ItemAttribute1MasterMaster, AbMasterListType.ItemAttribute2MasterMaster, AbMasterListType.ItemAttribute3MasterMaster,
-                AbMasterListType.ItemAttribute4MasterMaster, AbMasterListType.ItemAttribute5MasterMaster };
+            AbMasterListType[] attributes = { AbMasterListType.ItemMasterAttribute1_MasterItem, AbMasterListType.ItemMasterAttribute2_MasterItem, AbMasterListType.ItemMasterAttribute3_MasterItem,
+                AbMasterListType.ItemMasterAttribute4_MasterItem, AbMasterListType.ItemMasterAttribute5_MasterItem };
             for (int i = 0; i < rows.Count; i++)
             {
                 AbIItemMasterImport row = rows[i];

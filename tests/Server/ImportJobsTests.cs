@@ -43,5 +43,27 @@ namespace Tests.Server
             JObject party = JObject.Parse(company.CallOk("ABDataService", "Display_Party?master_type=Customer&id=" + id));
             Assert.Equal(company.Scalar("select id from mst_state where company_id = @c and name = 'Karnataka'"), (string)party["billing_address"]["state"]);
         }
+
+        [Fact]
+        public void An_imported_item_and_barcode_opening_find_their_attributes_and_GST_classification_by_name()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = "Kurta " + tag;
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId));
+            foreach (var field in new[] { Tuple.Create("item_document_attribute", "Colour", "ItemAttribute", "Red "), Tuple.Create("item_master_attribute", "Material", "ItemMasterAttribute", "Linen ") })
+            {
+                inventory[field.Item1][0]["caption"] = field.Item2; inventory[field.Item1][0]["is_applicable"] = true; inventory[field.Item1][0]["allow_blank"] = true;
+                company.CallOk("ABDataService", "SaveUpdate_" + field.Item3 + "?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = field.Item4 + tag, ["sequence"] = 1 });
+            }
+            company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, inventory);
+            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "6205" + tag });
+
+            company.CallOk("ABImportService", "Import_Master?master_type=Item&format=", new JValue(new JArray(new JObject { ["name"] = item, ["stock_unit"] = "NOS", ["attribute_1"] = "Linen " + tag,
+                ["gst_classification"] = "6205" + tag }).ToString()));
+            company.CallOk("ABImportService", "Import_Transaction?vtype=OPENING_STOCK_BARCODE&format=&from_date=&to_date=", new JValue(new JArray(new JObject { ["Item"] = item,
+                ["Attribute1"] = "Red " + tag, ["Qty"] = "2", ["Rate"] = "400" }).ToString()));
+            Assert.Equal("Linen " + tag + " 6205" + tag + " Red " + tag, company.Scalar("select concat_ws(' ', a.name, g.name, (select x.name from et_barcode b join mst_item_attributes x " +
+                " on x.id = b.attrib_id_1 where b.item_id = i.id)) from mst_item i left join mst_item_master_attributes a on a.id = i.attribute1_id " +
+                " left join mst_gst_classification g on g.id = i.gst_classification_id where i.company_id = @c and i.name = '" + item + "'"));
+        }
     }
 }
