@@ -144,16 +144,19 @@ namespace Tests.Server
         [Fact]
         public void A_barcode_opening_of_rows_naming_sub_items_puts_each_row_under_its_sub_item()
         {
-            string item = Item("Shirt"), name = "Shirt " + item.Substring(0, 6);
+            string item = Item("Shirt"), name = "Shirt " + item.Substring(0, 6), xl = Guid.NewGuid().ToString();
             foreach (string size in new[] { "M", "XL" })
             {
-                company.CallOk("ABDataService", "SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = size, ["item_id"] = item });
+                company.CallOk("ABDataService", "SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = size == "XL" ? xl : Guid.NewGuid().ToString(), ["name"] = size, ["item_id"] = item });
             }
             company.CallOk("ABImportService", "Import_Transaction?vtype=OPENING_STOCK_BARCODE&format=&from_date=&to_date=", new JValue(new JArray(
                 new JObject { ["Item"] = name, ["SubItem"] = "M", ["Qty"] = "5", ["Rate"] = "300", ["Barcode"] = "M" + item.Substring(0, 8) },
                 new JObject { ["Item"] = name, ["SubItem"] = "XL", ["Qty"] = "3", ["Rate"] = "350", ["Barcode"] = "X" + item.Substring(0, 8) }).ToString()));
             Assert.Equal("M 5.000000,XL 3.000000", company.Scalar("select group_concat(concat_ws(' ', u.name, s.qty) order by u.name) from et_stock s " +
                 " left join mst_sub_item u on u.id = s.sub_item_id where s.item_id = '" + item + "'"));
+            // The XL barcode scanned on a sale is the XL sub item's.
+            Assert.Equal(xl, (string)JArray.Parse(company.CallOk("ABDataService", "GetLookupInfo?vtype=" + (int)AbMenuMaster.Sales + "&location_id=" + location + "&warehouse_id=" + warehouse +
+                "&vdate=" + today + "&vid=&party_id=&is_return=false&parent_document_id=&payment_stage=None&lookup_value=X" + item.Substring(0, 8)))[0]["sub_item_id"]);
         }
 
         [Fact]
