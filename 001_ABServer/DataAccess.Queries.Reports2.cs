@@ -955,6 +955,42 @@ namespace ABServer
                 " HS.TotalIGST + HS.TotalCGST + HS.TotalSGST, HS.TotalIGST, HS.TotalCGST, HS.TotalSGST, HS.HSNCode from (" + hsn + ") HS) R " +
                 " order by field(R.type, 'Import', 'HSN/SAC Summary'), R.gst_no, R.type desc, R.InvDate, R.hsn_code"));
 
+            // GSTR-1 Annexure-1's sections, the tables its summary (UpdateGSTR1Annexure1) reads and the
+            // menus its rows zoom to: each document of the section by rate, with its HSN codes. 3A-3F
+            // and 4 the supplies (G: invoices, notes less), 3H-3K the purchase invoices (P).
+            string sez = (int)AbSalesGSTType.GST_SEZ_WithIGST + ", " + (int)AbSalesGSTType.SEZ + ", " + (int)AbSalesGSTType.SEZUnit;
+            Func<string, string> hsn_of = g => " (select group_concat(distinct GC.name) from tr_invoice_detail d2 inner join mst_item I on I.id = d2.item_id " +
+                " inner join mst_gst_classification GC on GC.id = I.gst_classification_id where d2.vid = " + g + ".voucher_id and d2.tax_rate = " + g + ".tax_rate) as hsn_code, ";
+            string annex_out = "select G.voucher_id, G.vtype as ZoomType, G.party_name, G.party_state, G.gst as party_gst, case when G.vtype not in (" + ReturnsAndNotes + ") then 'Invoice' " +
+                " when G.document_type = 'D' then 'Debit Note' else 'Credit Note' end as document_type, G.vno, G.vdate, G.bill_amount as bill_total_amount, " + hsn_of("G") +
+                " G.tax_rate, G.taxable, G.igst_tax_amount, G.cgst_tax_amount, G.sgst_tax_amount, G.cess as cess_amount, G.shipping_tracking_no, G.shipping_date, G.e_commerce_gstin, " +
+                " case when G.vtype in (" + ReturnsAndNotes + ") then 0 else G.taxable end as supply_made, case when G.vtype in (" + ReturnsAndNotes + ") then -G.taxable else 0 end as supply_return, " +
+                " G.taxable as supply_net from (select * from " + GstSupplies(false) + " union all select * from " + GstSupplies(true, true) + ") G where G.tax_rate <> 0 and ";
+            string annex_in = "select P.voucher_id, P.vtype as ZoomType, P.PartyName as party_name, P.PlaceOfSupply as party_state, P.gst as party_gst, 'Invoice' as document_type, " +
+                " P.InvNo as vno, P.InvDate as vdate, P.TotalInvoiceValue as bill_total_amount, " + hsn_of("P") + " P.tax_rate, P.TotalTaxableValue as taxable, P.TotalIGST as igst_tax_amount, " +
+                " P.TotalCGST as cgst_tax_amount, P.TotalSGST as sgst_tax_amount, P.TotalCess as cess_amount, B.bill_of_entry_no, B.bill_of_entry_date from " +
+                GstPurchases(false).Replace(") G ", ") P ") + " inner join tr_invoice B on B.id = P.voucher_id where ";
+            foreach (var s in new[] {
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3A_B2C, annex_out + "G.gst = '' and G.gst_type not in (" + exports + ", " + sez + ")"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3B_B2B, annex_out + "G.gst <> '' and G.gst_type not in (" + exports + ", " + sez + ")"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3C_ExpWithPay, annex_out + "G.gst_type in (" + exports + ") and G.igst_tax_amount <> 0"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3D_ExpWithoutPay, annex_out + "G.gst_type in (" + exports + ") and G.igst_tax_amount = 0"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3E_SEZWithPay, annex_out + "G.gst_type in (" + sez + ") and G.igst_tax_amount <> 0"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3F_SEZWithoutPay, annex_out + "G.gst_type in (" + sez + ") and G.igst_tax_amount = 0"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_4_ECom, annex_out + "G.e_commerce_gstin <> ''"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3H_RCM, annex_in + "P.rcm_applicable = 1 and P.gst_type not in (" + imports + ")"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3I_IMPS, annex_in + "P.gst_type = " + (int)AbPurchaseGSTType.Import_Service),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3J_IMPG, annex_in + "P.gst_type in (" + (int)AbPurchaseGSTType.IMPORT + ", " + (int)AbPurchaseGSTType.IMPORTEXPENSES + ", " +
+                    (int)AbPurchaseGSTType.IMPORTOWNGOODS + ")"),
+                Tuple.Create(GetQuerySubType.Rpt_GSTR1Annexure1_3K_IMPGSEZ, annex_in + "P.gst_type = " + (int)AbPurchaseGSTType.Import_SEZ) })
+            {
+                m_ListGetSubQuery.Add(s.Item1, new Query(s.Item2 + " order by vdate, vno, tax_rate"));
+            }
+            // The summary's table, without rows: its shaping fills it from the sections (FABReportService.AddReportTables).
+            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1Annexure1, new Query("select " + string.Join(", ", new[] { "BlockType", "voucher_id", "place_of_suuply", "party_gst", "document_type",
+                "document_no", "hsn_code", "ship_no" }.Select(c => "cast(null as char(250)) as " + c)) + ", cast(null as datetime) as document_date, cast(null as datetime) as ship_date, " +
+                string.Join(", ", new[] { "document_value", "tax_rate", "taxable", "igst", "cgst", "sgst", "cess" }.Select(c => "cast(null as decimal(20,6)) as " + c)) + ", 0 as ZoomType from dual where 1 = 0"));
+
             // GSTR-2A against the books, by supplier and month: the tax of the purchases of each
             // supplier's GSTIN (books) and of the invoices the portal gave for the GSTIN filed
             // (taxpro_gstr2a, by the month downloaded); @4 narrows both (H, LOC).

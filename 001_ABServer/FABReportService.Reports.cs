@@ -79,6 +79,18 @@ namespace ABServer
             // atadj sheets, the summary's rows of their kind).
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_Advance, new[] { AbMenuMaster.ABGST_GSTR1_TaxLiability, AbMenuMaster.RPT_GSTR1_AT, AbMenuMaster.Report_GST_R1_Advance_Summary });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1_AdvanceAdjusted, new[] { AbMenuMaster.ABGST_GSTR1_AdvanceAdjusted, AbMenuMaster.RPT_GSTR1_AT_Adj, AbMenuMaster.Report_GST_R1_HSN_Adjustment });
+            // GSTR-1 Annexure-1: the menus its summary's rows zoom to (UpdateGSTR1Annexure1) on their sections' statements.
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3A_B2C, new[] { AbMenuMaster.Report_GST_R1_Annex1_3A });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3B_B2B, new[] { AbMenuMaster.Report_GST_R1_Annex1_3B });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3C_ExpWithPay, new[] { AbMenuMaster.Report_GST_R1_Annex1_3C });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3D_ExpWithoutPay, new[] { AbMenuMaster.Report_GST_R1_Annex1_3D });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3E_SEZWithPay, new[] { AbMenuMaster.Report_GST_R1_Annex1_3E });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3F_SEZWithoutPay, new[] { AbMenuMaster.Report_GST_R1_Annex1_3F });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3H_RCM, new[] { AbMenuMaster.Report_GST_R1_Annex1_3H });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3I_IMPS, new[] { AbMenuMaster.Report_GST_R1_Annex1_3I });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3J_IMPG, new[] { AbMenuMaster.Report_GST_R1_Annex1_3J });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3K_IMPGSEZ, new[] { AbMenuMaster.Report_GST_R1_Annex1_3K });
+            gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_4_ECom, new[] { AbMenuMaster.Report_GST_R1_Annex1_4 });
             string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide, returns = DataAccess.ReturnsAndNotes;
             string sales = " and H.vtype not in (" + purchase_side + ") and H.vtype not in (" + returns + ") ";
             string sales_returns = " and H.vtype not in (" + purchase_side + ") and H.vtype in (" + returns + ") ";
@@ -278,6 +290,15 @@ namespace ABServer
             {
                 seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GSTR3B_2, "InterStateSupplies"));
                 seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GSTR3B_3, "SetOff"));
+            }
+            else if (query_type == DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1)
+            {
+                // GSTR-1 Annexure-1's sections, as Annex1_3A ... Annex1_4.
+                foreach (DataAccess.GetQuerySubType section in new[] { DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3A_B2C, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3B_B2B,
+                    DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3C_ExpWithPay, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3D_ExpWithoutPay, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3E_SEZWithPay,
+                    DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3F_SEZWithoutPay, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3H_RCM, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3I_IMPS,
+                    DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3J_IMPG, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3K_IMPGSEZ, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_4_ECom })
+                    seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(section, "Annex1_" + section.ToString().Split('_')[2]));
             }
             else if (query_type == DataAccess.GetQuerySubType.Rpt_GeneratePaySlip)
             {

@@ -57,6 +57,20 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void GSTR1_annexure_zoom_of_section_3B_lists_a_B2B_sale_with_its_buyer_and_tax()
+        {
+            string gstin, buyer, sale = SaveB2BSale(out gstin, out buyer);
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            foreach (var f in new[] { "period_from|" + Today, "period_to|" + Today, "gstin|" + gstin })
+            {
+                filter[f.Split('|')[0]]["applicable"] = true; filter[f.Split('|')[0]]["value"] = f.Split('|')[1];
+            }
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Report_GST_R1_Annex1_3B, filter))
+                .Single(x => (string)x["voucher_id"] == sale);
+            Assert.Equal(new object[] { buyer, "Invoice", 10000.0, 1200.0 }, new object[] { (string)row["party_gst"], (string)row["document_type"], (double)row["taxable"], (double)row["igst_tax_amount"] });
+        }
+
+        [Fact]
         public void Pay_slip_of_a_processed_month_holds_the_employee_and_the_payroll()
         {
             string code = "P" + DateTime.Now.ToString("HHmmssff");
