@@ -955,9 +955,8 @@ namespace ABServer
                 " HS.TotalIGST + HS.TotalCGST + HS.TotalSGST, HS.TotalIGST, HS.TotalCGST, HS.TotalSGST, HS.HSNCode from (" + hsn + ") HS) R " +
                 " order by field(R.type, 'Import', 'HSN/SAC Summary'), R.gst_no, R.type desc, R.InvDate, R.hsn_code"));
 
-            // GSTR-1 Annexure-1's sections, the tables its summary (UpdateGSTR1Annexure1) reads and the
-            // menus its rows zoom to: each document of the section by rate, with its HSN codes. 3A-3F
-            // and 4 the supplies (G: invoices, notes less), 3H-3K the purchase invoices (P).
+            // GSTR-1 Annexure-1's sections, the menus its summary's rows (UpdateGSTR1Annexure1) zoom to:
+            // each document of the section by rate, with its HSN codes. 3A-3F and 4 the supplies (G: invoices, notes less), 3H-3K the purchase invoices (P).
             string sez = (int)AbSalesGSTType.GST_SEZ_WithIGST + ", " + (int)AbSalesGSTType.SEZ + ", " + (int)AbSalesGSTType.SEZUnit;
             Func<string, string> hsn_of = g => " (select group_concat(distinct GC.name) from tr_invoice_detail d2 inner join mst_item I on I.id = d2.item_id " +
                 " inner join mst_gst_classification GC on GC.id = I.gst_classification_id where d2.vid = " + g + ".voucher_id and d2.tax_rate = " + g + ".tax_rate) as hsn_code, ";
@@ -986,10 +985,6 @@ namespace ABServer
             {
                 m_ListGetSubQuery.Add(s.Item1, new Query(s.Item2 + " order by vdate, vno, tax_rate"));
             }
-            // The summary's table, without rows: its shaping fills it from the sections (FABReportService.AddReportTables).
-            m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR1Annexure1, new Query("select " + string.Join(", ", new[] { "BlockType", "voucher_id", "place_of_suuply", "party_gst", "document_type",
-                "document_no", "hsn_code", "ship_no" }.Select(c => "cast(null as char(250)) as " + c)) + ", cast(null as datetime) as document_date, cast(null as datetime) as ship_date, " +
-                string.Join(", ", new[] { "document_value", "tax_rate", "taxable", "igst", "cgst", "sgst", "cess" }.Select(c => "cast(null as decimal(20,6)) as " + c)) + ", 0 as ZoomType from dual where 1 = 0"));
 
             // GSTR-2A against the books, by supplier and month: the tax of the purchases of each
             // supplier's GSTIN (books) and of the invoices the portal gave for the GSTIN filed

@@ -291,15 +291,6 @@ namespace ABServer
                 seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GSTR3B_2, "InterStateSupplies"));
                 seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GSTR3B_3, "SetOff"));
             }
-            else if (query_type == DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1)
-            {
-                // GSTR-1 Annexure-1's sections, as Annex1_3A ... Annex1_4.
-                foreach (DataAccess.GetQuerySubType section in new[] { DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3A_B2C, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3B_B2B,
-                    DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3C_ExpWithPay, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3D_ExpWithoutPay, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3E_SEZWithPay,
-                    DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3F_SEZWithoutPay, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3H_RCM, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3I_IMPS,
-                    DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3J_IMPG, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3K_IMPGSEZ, DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_4_ECom })
-                    seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(section, "Annex1_" + section.ToString().Split('_')[2]));
-            }
             else if (query_type == DataAccess.GetQuerySubType.Rpt_GeneratePaySlip)
             {
                 seconds.Add(new KeyValuePair<DataAccess.GetQuerySubType, string>(DataAccess.GetQuerySubType.Rpt_GeneratePaySlip_CompanyInfo, "CompanyInfo"));
