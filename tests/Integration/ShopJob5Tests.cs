@@ -60,14 +60,11 @@ namespace Tests.Integration
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
             string counter = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
-            string item = company.Scalar("select id from mst_item where company_id = @c limit 1");
-            if (item == "")
-            {
-                item = Guid.NewGuid().ToString();
-                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["name"] = "Tea " + tag, ["type"] = (int)AbItemType.Service,
-                    ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
-                    ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
-            }
+            // An item of its own: another test's item may be a bundle, whose order takes its parts too.
+            string item = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["name"] = "Tea " + tag, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
             Func<int, JObject> order = qty => new JObject
             {
                 ["id"] = Guid.NewGuid().ToString(), ["vdate"] = today, ["remark"] = "Shopify #" + tag, ["voucher_number"] = new JObject(),
