@@ -27,11 +27,11 @@ namespace ABServer
             AbMenuMaster master_type = ABConvertBusiness.ToMenuMaster(master_list_type);
             if (name.Length == 0 && code.Length == 0)
             {
-                // Registration gives the ledger, sub item, tax, tax code, GST classification, salesman and TDS section menus a
-                // default entry of a fresh id, which no ledger, sub item, tax code, classification, salesman or section has
+                // Registration gives the ledger, sub item, tax, tax code, GST classification, salesman, TDS section and work site menus a
+                // default entry of a fresh id, which no ledger, sub item, tax code, classification, salesman, section or site has
                 // (FABConfigurationService.5.cs): none of them named is none, as on a line typed without one.
                 return master_type == AbMenuMaster.None || master_type == AbMenuMaster.AbLedger || master_type == AbMenuMaster.SubItemMaster || master_type == AbMenuMaster.TAX
-                    || master_type == AbMenuMaster.SALESMAN || master_type == AbMenuMaster.TDSSection
+                    || master_type == AbMenuMaster.SALESMAN || master_type == AbMenuMaster.TDSSection || master_type == AbMenuMaster.Worksite
                     || master_type == AbMenuMaster.TaxCode || master_type == AbMenuMaster.GSTClassification
                     || master_list_type == AbMasterListType.Vendor_Customer ? string.Empty : GetDefaultMaster(apiData, null, master_type);
             }

@@ -9,7 +9,6 @@ namespace ABGeneral
         Undefined = 0,
         ItemUnit = 1,
         Agent = 2,
-        CountryState = 3,
         Item = 4,
         Customer = 5,
         MST_LEDGER = Ledger, // the ledgers by name the LANRERIA ledger and party imports look up (FABImportService.4.cs)
@@ -20,7 +19,9 @@ namespace ABGeneral
         EmailTemplate = 11,
         ITEM_UNIT_LIST = ItemUnit, // the LANRERIA item and opening imports' unit (FABImportService.3.cs)
         Location = 17,
+        SYSTEM = Location, // the branch of an imported invoice (FABImportService.5.cs)
         STATE = 18,
+        CountryState = STATE, // the place of supply of an imported invoice and a Shopify order's state (FABImportService.5.cs, ABShopifyIntegration.2.cs)
         SalesParty = 19,
         ACTypeSalesParty = 23,
         BillOfMaterial = 24,
@@ -71,11 +72,6 @@ namespace ABGeneral
         POSOrder = 70,
         PURCHASE_PRIMARY_PARTY_LEDGER = 71,
         ProspectList = 72,
-        PurchaseAttribute1 = 73,
-        PurchaseAttribute2 = 74,
-        PurchaseAttribute3 = 75,
-        PurchaseAttribute4 = 76,
-        PurchaseAttribute5 = 77,
         SALES_EXECUTIVE = 78,
         SALES_PRIMARY_PARTY_LEDGER = 79,
         SALES_SUB_PARTY = 80,
@@ -173,7 +169,6 @@ namespace ABGeneral
         GSTITCReversalReason = 176,
         GST_NO = 177,
         GST_TaxCode = 179,
-        GeneralLedger = 180,
         HSN_CODE = 181,
         ITEM_BILL_OF_MATERIAL = 182,
         ITEM_DOCUMENT_ATTRIBUTE_1 = 183,
@@ -237,16 +232,7 @@ namespace ABGeneral
         LeaveMaster = 252,
         LeaveTransferable = 253,
         Ledger = 254,
-        LedgerAttribute1 = 255,
-        LedgerAttribute1Master = 256,
-        LedgerAttribute2 = 257,
-        LedgerAttribute2Master = 258,
-        LedgerAttribute3 = 260,
-        LedgerAttribute3Master = 261,
-        LedgerAttribute4 = 263,
-        LedgerAttribute4Master = 264,
-        LedgerAttribute5 = 266,
-        LedgerAttribute5Master = 267,
+        GeneralLedger = Ledger, // the posting ledger of an imported POS line (FABImportService.2.cs)
         LedgerBankOnlinePayment = 269,
         LedgerFixAsset = 270,
         LedgerGroup = 271,
@@ -254,7 +240,6 @@ namespace ABGeneral
         LostReason = 273,
         LoyaltyCard = 274,
         MST_CURRENCY = 275,
-        MST_INVOICE_CATEGORY = 276,
         MST_ITEM = 277,
         MST_PARTY = 278,
         MST_SALESPERSON = 279,
@@ -264,6 +249,7 @@ namespace ABGeneral
         Manufacturer = Brand,
         ModeOfTransport = 284,
         POSCounter = 286,
+        SalesCounter = POSCounter, // the counter of an imported POS invoice (FABImportService.2.cs), as ShortList_PosCounter lists them
         POSCounterAll = 287,
         POSCustomer = 288,
         // The project master, as the profit and loss by project and the report filter list it.
@@ -311,9 +297,7 @@ namespace ABGeneral
         SUB_ITEM_MASTER_ATTRIBUTE_3 = 333,
         SUB_ITEM_MASTER_ATTRIBUTE_4 = 334,
         SUB_ITEM_MASTER_ATTRIBUTE_5 = 335,
-        SYSTEM = 336,
         SaleableWarehouse = 337,
-        SalesCounter = 339,
         SalesDispatch = 340,
         SalesInvoice = 341,
         SalesOrder = 342,
@@ -322,11 +306,9 @@ namespace ABGeneral
         SalesmanStructure_Salesman = 345,
         ServiceItem = 347,
         ServiceItemWithStock = 348,
-        Shipper = 349,
         ShippingAddressPOS = 350,
         ShopifyShopName = 352,
         SimilarItemTemplate = 353,
-        SiteMaster = 354,
         SkillSet = 355,
         SpecificationGroup = 356,
         StateCity = 357,
@@ -350,6 +332,7 @@ namespace ABGeneral
         TenderCreditType = 378,
         Timezone = 383,
         Transporter = 384,
+        Shipper = Transporter, // the shipping company of an imported invoice (FABImportService.5.cs; tr_invoice.shipping_company_id is a mst_transporter)
         UPCAProductFamilyCode = 385,
         USER = AuthorizationUser,
         USER_LOCATION = 387,
@@ -368,6 +351,7 @@ namespace ABGeneral
         WorkActivity = 402,
         WorkOrder = 403,
         WorkSite = 404,
+        SiteMaster = WorkSite, // the site of an imported invoice line (FABImportService.5.cs; a mst_work_site)
         _20_Estimate_Category = 20,
         mst_brand = 405,
         mst_company = 406,
@@ -407,6 +391,7 @@ namespace ABGeneral
         // The import looks an invoice's category up under these; the report filters list them under the others.
         SalesCategory = SALES_DOCUMENT_CATEGORY,
         PurchaseCategory = PURCHASE_DOCUMENT_CATEGORY,
+        MST_INVOICE_CATEGORY = SALES_DOCUMENT_CATEGORY, // the default category of a Branelin sales invoice import (FABImportService.4.cs)
         // The invoice import looks a line's item up under this name (FABImportService.5.cs).
         STOCKITEM = Item,
         // ... and a line's sub item under this one, under the line's item.
@@ -440,6 +425,12 @@ namespace ABGeneral
         ItemAttribute3MasterMaster = ITEM_DOCUMENT_ATTRIBUTE_3,
         ItemAttribute4MasterMaster = ITEM_DOCUMENT_ATTRIBUTE_4,
         ItemAttribute5MasterMaster = ITEM_DOCUMENT_ATTRIBUTE_5,
+        // ... and the invoice import a line's and its barcodes' attributes under these (FABImportService.5.cs).
+        PurchaseAttribute1 = ITEM_DOCUMENT_ATTRIBUTE_1,
+        PurchaseAttribute2 = ITEM_DOCUMENT_ATTRIBUTE_2,
+        PurchaseAttribute3 = ITEM_DOCUMENT_ATTRIBUTE_3,
+        PurchaseAttribute4 = ITEM_DOCUMENT_ATTRIBUTE_4,
+        PurchaseAttribute5 = ITEM_DOCUMENT_ATTRIBUTE_5,
         ItemMasterAttribute1_MasterItem = ITEM_MASTER_ATTRIBUTE_1,
         ItemMasterAttribute2_MasterItem = ITEM_MASTER_ATTRIBUTE_2,
         ItemMasterAttribute3_MasterItem = ITEM_MASTER_ATTRIBUTE_3,
@@ -450,6 +441,17 @@ namespace ABGeneral
         LedgerAttribute3_Masteritem = LEDGER_DOCUMENT_ATTRIBUTE_3,
         LedgerAttribute4_Masteritem = LEDGER_DOCUMENT_ATTRIBUTE_4,
         LedgerAttribute5_Masteritem = LEDGER_DOCUMENT_ATTRIBUTE_5,
+        // The invoice's ledger attributes, as the invoice import (FABImportService.5.cs) and the POS invoice import (FABImportService.2.cs) look them up.
+        LedgerAttribute1 = LEDGER_DOCUMENT_ATTRIBUTE_1,
+        LedgerAttribute2 = LEDGER_DOCUMENT_ATTRIBUTE_2,
+        LedgerAttribute3 = LEDGER_DOCUMENT_ATTRIBUTE_3,
+        LedgerAttribute4 = LEDGER_DOCUMENT_ATTRIBUTE_4,
+        LedgerAttribute5 = LEDGER_DOCUMENT_ATTRIBUTE_5,
+        LedgerAttribute1Master = LEDGER_DOCUMENT_ATTRIBUTE_1,
+        LedgerAttribute2Master = LEDGER_DOCUMENT_ATTRIBUTE_2,
+        LedgerAttribute3Master = LEDGER_DOCUMENT_ATTRIBUTE_3,
+        LedgerAttribute4Master = LEDGER_DOCUMENT_ATTRIBUTE_4,
+        LedgerAttribute5Master = LEDGER_DOCUMENT_ATTRIBUTE_5,
         SubItemMasterAttribute1_MasterItem = SUB_ITEM_MASTER_ATTRIBUTE_1,
         SubItemMasterAttribute2_MasterItem = SUB_ITEM_MASTER_ATTRIBUTE_2,
         SubItemMasterAttribute3_MasterItem = SUB_ITEM_MASTER_ATTRIBUTE_3,

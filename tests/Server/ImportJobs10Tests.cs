@@ -285,6 +285,40 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void An_imported_sale_and_POS_bill_keep_the_masters_their_rows_name()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag), location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1");
+            JObject depot = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + location));
+            depot["id"] = Guid.NewGuid().ToString(); depot["name"] = "Depot " + tag; depot["code_config"] = new JObject { ["code"] = "" }; depot["predefined"] = false;
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", depot);
+            foreach (string[] setup in new[] { new[] { "Finance", "ledger_document_attribute", "Zone", "LedgerAttribute", "Wholesale " }, new[] { "Inventory", "item_document_attribute", "Colour", "ItemAttribute", "Red " } })
+            {
+                JObject fields = JObject.Parse(company.CallOk("ABConfigurationService", "Display_Company" + setup[0] + "Setup?company_id=" + company.CompanyId));
+                fields[setup[1]][0]["caption"] = setup[2]; fields[setup[1]][0]["is_applicable"] = true; fields[setup[1]][0]["allow_blank"] = true;
+                company.CallOk("ABConfigurationService", "Update_Company" + setup[0] + "Setup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+                company.CallOk("ABDataService", "SaveUpdate_" + setup[3] + "?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = setup[4] + tag, ["sequence"] = 1 });
+            }
+            company.CallOk("ABDataService", "SaveUpdate_Transporter?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Carrier " + tag });
+            company.CallOk("ABDataService", "SaveUpdate_WorkSite?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Site " + tag,
+                ["parent"] = company.Scalar("select id from mst_work_project where company_id = @c and name = 'Default'") });
+
+            JObject sale = Line(tag, "500"), bill = Line(tag, "300");
+            foreach (var field in new[] { "branch:Depot ", "shipping_company:Carrier ", "ledger_attribute1:Wholesale ", "detail_attribute1:Red ", "detail_site:Site " }) sale[field.Split(':')[0]] = field.Split(':')[1] + tag;
+            sale["place_of_supply"] = "Karnataka";
+            bill["counter"] = "Default"; bill["ledger_attribute1"] = "Wholesale " + tag; bill["detail_posting_gl"] = "Interest Received"; bill["bill_amount"] = bill["bill_value"] = "300";
+            Assert.Equal("Sales Invoice Import Result: Success 1", ImportedSale(sale));
+            Assert.Equal("POS Invoice Import Result: Success 1", ImportedSale(bill, "POSInvoice"));
+            // Before, the lists these rows are looked up in (SYSTEM, Shipper, CountryState, LedgerAttribute1, PurchaseAttribute1, SiteMaster; SalesCounter,
+            // LedgerAttribute1Master, GeneralLedger) answered "Data Not Exist" and none was kept.
+            Assert.Equal("Depot|Carrier|Karnataka|Wholesale|Red|Site|Sales;Default|Wholesale|Interest Received|Default", company.Scalar("select group_concat(concat_ws('|', " +
+                " (select name from mst_location where id = i.branch_id), (select name from mst_transporter where id = i.shipping_company_id), (select name from mst_state where id = i.place_of_supply_id), " +
+                " (select name from mst_ledger_attributes where id = i.ledger_attribute1_id), (select name from mst_item_attributes where id = d.attribute1_id), " +
+                " (select w.name from tr_document_extin_detail e join mst_work_site w on w.id = e.site_id where e.id = d.id), (select name from mst_ledger where id = d.posting_gl_id), " +
+                " (select counter_no from mst_pos_counter where id = i.pos_counter_id)) order by i.vtype desc separator ';') from tr_invoice i join tr_invoice_detail d on d.vid = i.id " +
+                " where d.item_id = '" + item + "'").Replace(" " + tag, ""));
+        }
+
+        [Fact]
         public void Items_of_the_default_group_are_exported_with_its_name()
         {
             string name = "Exported rusk " + Guid.NewGuid().ToString("N").Substring(0, 6);
