@@ -143,6 +143,34 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void A_Shopify_order_of_no_province_has_no_place_of_supply()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
+            Item("P-" + tag, 100, AbItemType.Service);
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = shop, auth_token = "shpat_" + tag, posting_option = 0 })));
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            long id = 5000000000 + Math.Abs(tag.GetHashCode()) % 100000000;
+            router.Shopify.Stores[shop].Orders.Add(new JObject
+            {
+                ["id"] = id, ["order_number"] = id % 10000, ["created_at"] = DateTime.Today.AddHours(10).ToString("yyyy-MM-ddTHH:mm:ss"), ["phone"] = "98" + id % 100000000, ["gateway"] = "manual",
+                ["customer"] = new JObject { ["id"] = id + 5, ["first_name"] = "Ravi", ["last_name"] = "Kale" },
+                ["billing_address"] = new JObject { ["address1"] = "9 Mall Road", ["city"] = "", ["province"] = "", ["zip"] = "", ["country_code"] = "IN" },
+                ["line_items"] = new JArray(new JObject { ["sku"] = "P-" + tag, ["name"] = "Tea", ["quantity"] = 1, ["price"] = "100.00", ["total_discount"] = "0.00" }),
+            });
+            using (StandInServer shopify = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
+                JObject saved = company.Call("ABDataService", "SaveShopifyOrder?counter_id=" + Counter + "&shop_name=" + shop + "&save_for=Order", new JArray(id.ToString()));
+                Assert.True((int)saved["ReturnCode"] == (int)APIReturnCode.Success && saved["JsonDataTable"].Type == JTokenType.Null, saved.ToString());
+            }
+            // Before, a blank province was registration's "Default" state (99): the order's place of supply and its new customer's state.
+            Assert.Equal("-|-", company.Scalar("select concat(ifnull((select name from mst_state where id = o.place_of_supply_id), '-'), '|', ifnull((select name from mst_state where id = c.state_id), '-')) " +
+                " from tr_order o join mst_pos_customer c on c.id = o.pos_party_id where o.company_id = @c and o.udf1 = '" + id + "'"));
+        }
+
+        [Fact]
         public void Zoho_invoices_and_payments_of_a_day_are_posted_with_their_customers_items_and_ledgers()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), org = "6" + Math.Abs(tag.GetHashCode()) % 100000000, token = "1000." + tag;
