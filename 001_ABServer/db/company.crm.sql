@@ -74,6 +74,13 @@ CREATE TABLE abcrm_tr_customer_care_ticket_action (
   remark varchar(300) NULL, status_id char(36) NULL, sync_state int NOT NULL DEFAULT 0, KEY ix_abcrm_tr_customer_care_ticket_action_ticket (ticket_id)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+-- A won lead of no closure reason, or a stage or ticket status of code 0, is set to '' by the given updates
+-- (FABCRMService: ABCRM_Add_Communication, ABCRM_AddTask_Action, ABCRM_AddCustomerCareTicket_Action): kept as no id.
+CREATE TRIGGER abcrm_tr_lead_bu BEFORE UPDATE ON abcrm_tr_lead FOR EACH ROW
+  SET NEW.closure_reason_id = nullif(NEW.closure_reason_id, ''), NEW.lead_stage_id = nullif(NEW.lead_stage_id, '');
+CREATE TRIGGER abcrm_tr_customer_care_ticket_bu BEFORE UPDATE ON abcrm_tr_customer_care_ticket FOR EACH ROW
+  SET NEW.status_id = nullif(NEW.status_id, '');
+
 -- A call, mail or visit with a contact or about a lead (contact_lead_id), and the actions on a
 -- task or appointment.
 CREATE TABLE abcrm_tr_communication (

@@ -233,6 +233,27 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Lead_won_by_a_communication_of_no_closure_reason_has_none_and_the_leads_still_list()
+        {
+            string lead = NewId(), prospect = NewId();
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_ProspectCustomer?is_new_mode=true", new JObject { ["id"] = prospect, ["name"] = "Won Traders", ["contact_person"] = "Mr Rao" });
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_Lead?is_new_mode=true", new JObject
+            {
+                ["id"] = lead, ["vdate"] = "2026-12-11", ["description"] = "Wants a scanner", ["prospectID"] = new JObject { ["id"] = prospect },
+                ["lead_stage"] = new JObject { ["id"] = ((int)AbLeadStage.OPEN).ToString() }, ["closure_reason"] = None, ["location"] = None, ["owner"] = None,
+                ["partner"] = None, ["source"] = None, ["voucher_number"] = None, ["common_property"] = None,
+            });
+            company.CallOk("ABDataService", "ABCRM_Add_Communication", new JObject
+            {
+                ["id"] = NewId(), ["contact_lead_id"] = lead, ["source_type"] = (int)ABCRMCommunicationSourceType.Lead, ["status"] = (int)ABCRMCommunicationStatus.Connected,
+                ["remark"] = "Order placed", ["stage"] = new JObject { ["id"] = ((int)AbLeadStage.CLOSED_WIN).ToString() }, ["closure_reason"] = None,
+            });
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "ABCRM_Display_Lead?id=" + lead));
+            Assert.Equal(new[] { "2", "", "Order placed" }, new[] { (string)shown["lead_stage"]["id"], (string)shown["closure_reason"]["id"], (string)shown["closure_reason_remark"] });
+            Assert.Equal("Closed - Win", (string)JArray.Parse(company.CallOk("ABDataService", "ABCRM_ManageLead", December())).Single(l => (string)l["id"] == lead)["lead_stage_name"]);
+        }
+
+        [Fact]
         public void Scheme_template_is_shown_and_a_salesman_target_by_item_gets_its_filter()
         {
             string scheme = NewId(), target = NewId();
