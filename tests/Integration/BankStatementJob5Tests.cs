@@ -44,5 +44,21 @@ namespace Tests.Integration
                 Assert.Contains("API key not valid", (string)read("gm-other")["Message"]);
             }
         }
+
+        [Fact]
+        public void Bank_statement_lines_read_through_Gemini_keep_their_dates_and_are_pending()
+        {
+            var router = new StandInRouter(Console.Out);
+            router.Gemini.Keys.Add("gm-key-79");
+            string bank = Guid.NewGuid().ToString(), text = "Date,Type,Amount,Cheque,Narration,Ref\n15/12/2026,CR,1200,,NEFT RAVI,G1\n15/12/2026,DR,300.5,445566,CHQ,G2\n";
+            using (StandInServer gemini = OutsideServices.Start(company, router, "gemini_url"))
+            {
+                company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=GeminiAgent", JToken.FromObject(JsonConvert.SerializeObject(new { api_key = "gm-key-79" })));
+                JArray lines = JArray.Parse(company.CallOk("ABDataService", "GetBankStatementThroughGemini", new JObject { ["file_name"] = "st79.txt", ["base64string_attachment"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(text)) }));
+                company.CallOk("ABDataService", "SaveBankStatement?bank_id=" + bank + "&branch_id=", lines);
+            }
+            string pending = company.CallOk("ABDataService", "GetPendingBankStatement?bank_gl_id=" + bank + "&branch_id=&from_date=2026-12-15&to_date=2026-12-15");
+            Assert.Equal("G1 2026-12-15|G2 2026-12-15", string.Join("|", JArray.Parse(pending ?? "[]").Select(l => (string)l["trans_id"] + " " + ((DateTime)l["value_date"]).ToString("yyyy-MM-dd")).OrderBy(x => x)));
+        }
     }
 }
