@@ -20,7 +20,7 @@ namespace ABServer
         }
 
         /// <summary>An address of import rows: its state and city named are found among the masters, as the shop imports find them.</summary>
-        private static ABAddressInfo ImportAddress(APIExtendedData apiData, string address, string country, string state, string city, string pin, string phone, string email)
+        private static ABAddressInfo ImportAddress(APIExtendedData apiData, string address, string country, string state, string city, string pin, string phone, string email, string longitude = "", string latitude = "")
         {
             ABAddressInfo a = new ABAddressInfo();
             a.address = address;
@@ -32,6 +32,8 @@ namespace ABServer
             a.pin = pin;
             a.phone = phone;
             a.email = email;
+            a.longitude = longitude;
+            a.latitude = latitude;
             return a;
         }
 
@@ -71,11 +73,44 @@ namespace ABServer
                 party.gst_effective_from = row.GSTEffectiveFrom;
                 party.cin = row.cin;
                 party.pan = row.pan;
-                party.under_ledger_id = row.under_ledger;
-                party.billing_address = ImportAddress(apiData, row.billing_address, row.billing_country, row.billing_state, row.billing_city, row.billing_pin, row.billing_phone, row.billing_email);
+                // The masters the row names, found by name among those of the party's side (none named, none).
+                Func<AbMasterListType, string, string> id = (l, n) => string.IsNullOrWhiteSpace(n) ? "" : GetID(apiData, l, n);
+                bool vendor = list == AbMasterListType.Vendor;
+                party.under_ledger_id = id(AbMasterListType.Ledger, row.under_ledger);
+                party.under_party_id = id(list, row.under_party);
+                party.is_subparty = AbValidateData.IsValidGUID(party.under_party_id);
+                party.territory_id = id(AbMasterListType.Territory, row.territory);
+                party.party_category_id = id(vendor ? AbMasterListType.PurchasePartyCategory : AbMasterListType.SalesPartyCategory, row.party_category);
+                party.price_category_id = id(vendor ? AbMasterListType.PriceCategoryPurchase : AbMasterListType.PriceCategorySales, row.price_category);
+                party.tds_section_id = id(AbMasterListType.TDSSection, row.tds_section);
+                party.tds_applicable = AbValidateData.IsValidGUID(party.tds_section_id);
+                party.payment_term_id = id(AbMasterListType.PaymentTerm, row.payment_term);
+                party.sales_executive_id = id(AbMasterListType.Salesman, row.sales_executive);
+                party.agent_id = id(AbMasterListType.Agent, row.agent);
+                party.transporter_id = id(AbMasterListType.Transporter, row.transporter);
+                party.root_map_id = id(AbMasterListType.RootMap, row.root_map);
+                party.firm_type = GetComboValue(row.firm_type, typeof(Integration.AbFirmType));
+                party.gst_category = (AbPartyGSTCategory)GetComboValue(row.gst_category, typeof(AbPartyGSTCategory));
+                party.barcode_rate = (AbBatchRateCategory)GetComboValue(row.barcode_rate, typeof(AbBatchRateCategory));
+                party.credit_limit = ABConvert.ToDouble(row.credit_limit);
+                party.bank_name = row.bank_name;
+                party.bank_branch = row.bank_branch;
+                party.bank_account_no = row.bank_account_no;
+                party.bank_rtgs_no = row.bank_rtgs_no;
+                party.website = row.website;
+                party.facebook = row.facebook;
+                party.skype = row.skype;
+                party.twitter = row.twitter;
+                party.linkedin = row.linkedin;
+                party.udf_list = new List<string> { row.udf1, row.udf2, row.udf3, row.udf4, row.udf5 }.Select(u => ABConvert.ToString(u)).ToList();
+                party.allow_mobile_access = ABConvert.ToBoolean(row.allow_mobile_access);
+                party.mobile_access_password = row.mobile_access_password;
+                party.customer_on_watch = ABConvert.ToBoolean(row.customer_on_watch);
+                party.is_common = ABConvert.ToBoolean(row.is_common);
+                party.billing_address = ImportAddress(apiData, row.billing_address, row.billing_country, row.billing_state, row.billing_city, row.billing_pin, row.billing_phone, row.billing_email, row.billing_longitude, row.billing_latitude);
                 party.shipping_address_same = ABConvert.ToBoolean(row.shipping_address_same) || string.IsNullOrWhiteSpace(row.shipping_address);
                 party.shipping_address = party.shipping_address_same ? party.billing_address
-                    : ImportAddress(apiData, row.shipping_address, row.shipping_country, row.shipping_state, row.shipping_city, row.shipping_pin, row.shipping_phone, row.shipping_email);
+                    : ImportAddress(apiData, row.shipping_address, row.shipping_country, row.shipping_state, row.shipping_city, row.shipping_pin, row.shipping_phone, row.shipping_email, row.shipping_longitude, row.shipping_latitude);
                 party.is_import_mode = true;
                 ABServiceRetObject ret = FABDataService.SaveUpdate_Party(apiData, master_type, !AbValidateData.IsValidGUID(existing), party);
                 if (ret.ReturnCode == APIReturnCode.Success) success_count++;
