@@ -2637,16 +2637,16 @@ namespace ABGeneral
         CHALLAN_Transfer = 0,
         ChallanPurchase = 1,
         ChallanSales = 2,
-        Debit_Note = 3,
-        // The export casts the kind to AbMenuMaster to filter documents by vtype: a sales invoice's number.
+        Debit_Note = (int)AbMenuMaster.DebitNote,
+        // The export casts the kind to AbMenuMaster to filter documents by vtype (parties by master_type): the number its documents are saved under.
         Invoice = (int)AbMenuMaster.SalesInvoice,
         Item = 5,
         LEAD_To_CUSTOMER = 4,
-        POSEstimate = 7,
-        POSInvoice = 8,
-        Party = 9,
-        SalesOrder = 10,
-        SalesReturn = 11,
+        POSEstimate = (int)AbMenuMaster.POSOrder, // the POS document kept in tr_order, which the order export reads
+        POSInvoice = (int)AbMenuMaster.POSInvoice,
+        Party = (int)AbMenuMaster.Customer,
+        SalesOrder = (int)AbMenuMaster.SalesOrder,
+        SalesReturn = (int)AbMenuMaster.SalesReturn,
         Sales_Jio_Invoice = 12,
     }
 

@@ -354,6 +354,30 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_import_kinds_hand_out_their_formats_and_customers_POS_bills_and_orders_of_a_day_are_exported()
+        {
+            // Before: 5002, no format under the name GetExcelFileName gives.
+            foreach (string kind in new[] { "OPENING_STOCK:batch_no", "OPENING_STOCK_FIXED_ASSET:asset_item", "OPENING_STOCK_BARCODE:Barcode", "POSInvoice:tender_detail",
+                "Item_Bundle:bundle_item", "SERVICE_JOBWORK_RECEIPT_SERVICE:FinishItem", "DebitNote:detail_item", "SalesReturn:return_reason", "LeaveApplication:leave_code" })
+                Assert.Contains("<t>" + kind.Split(':')[1] + "</t>", FirstRow(JToken.Parse(company.CallOk("ABImportService", "DownloadExcelImportFormat?master_type=" + kind.Split(':')[0] + "&format=")).ToString()));
+
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), today = DateTime.Today.ToString("yyyy-MM-dd");
+            ServiceItemAndCustomer(tag);
+            Assert.Equal("POS Invoice Import Result: Success 1", ImportedSale(Line(tag, "300"), "POSInvoice"));
+            JObject order = Tests.Integration.JobDocuments.Document(company, company.Scalar("select id from mst_party where company_id = @c and name = 'Tailor " + tag + "'"),
+                company.Scalar("select id from mst_location where company_id = @c and is_default = 1"), 3, 40, today);
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            // Before: "Import file format not exist"; then no rows (the kinds' numbers were no vtype) or a column the query has not.
+            foreach (string kind in new[] { "Party:Tailor " + tag, "POSInvoice:Linen " + tag, "SalesOrder:Item " + ((string)order["item_detail"][0]["item"]["id"]).Substring(0, 6) })
+            {
+                JObject answer = company.Call("ABImportService", "ExportVoucherToExcel?master_type=" + kind.Split(':')[0] + "&from_date=" + today + "&to_date=" + today);
+                CompanyFixture.Ok(answer);
+                using (var zip = new ZipArchive(new MemoryStream(answer["DocumentFile"].Select(b => (byte)b).ToArray())))
+                    Assert.Contains(">" + kind.Split(':')[1] + "<", new StreamReader(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).ReadToEnd());
+            }
+        }
+
+        [Fact]
         public void The_item_group_lists_give_the_item_groups_only()
         {
             string assets = company.Scalar("select id from mst_item_group where company_id = @c and master_type = " + (int)AbMenuMaster.ASSET_GROUP + " limit 1"),
