@@ -256,12 +256,13 @@ namespace ABServer
         /// <summary>
         /// The lines of a parent document pulled for a document of type VType (an inter-branch issue for its receipt): each
         /// with what is still pending, its quantity and amount less what documents of this type took (tr_linkage), as
-        /// ValidateParentAdditional allows them; lines with nothing left are left out.
+        /// ValidateParentAdditional allows them, its batch less what they took of that batch; lines with nothing left are left out.
         /// </summary>
         internal static void KeepPendingLines(APIExtendedData apiData, AbMenuMaster VType, string parent_id, List<AbItemDetail> item_detail)
         {
             string error;
-            DataSet ds = GetMiscParam(apiData, "select l.parent_detail_id, sum(l.qty) as used from tr_linkage l where l.company_id = @1 and l.parent_vid = @2 and " + DataAccess.LinkVtype("@3") + " group by l.parent_detail_id",
+            DataSet ds = GetMiscParam(apiData, "select l.parent_detail_id, sum(l.qty) as used, sum(b.qty) as batch_used from tr_linkage l left outer join tr_batch p on p.id = l.parent_detail_id " +
+                " left outer join tr_batch b on b.id = l.detail_id and b.batch_no = p.batch_no where l.company_id = @1 and l.parent_vid = @2 and " + DataAccess.LinkVtype("@3") + " group by l.parent_detail_id",
                 DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, parent_id), new QueryParamML(ParamTypeML.Int, VType.GetHashCode()));
             if (item_detail == null || ABConvert.IsEmptyDataSet(ds)) return;
             foreach (AbItemDetail line in item_detail.ToList())
@@ -273,6 +274,7 @@ namespace ABServer
                 line.qty *= share;
                 line.amount *= share;
                 line.taxable *= share;
+                if (line.batch_detail != null) line.batch_detail.batch_qty -= ABConvert.ToDouble(used["batch_used"]);
             }
         }
 

@@ -13,7 +13,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -473,6 +473,22 @@ namespace Tests.Server
             // Pulled again, the issue offers what is pending: one kettle, and the screws, all received, not at all.
             JToken pending = BranchReceipt(issue)["item_detail"].Single();
             Assert.Equal(kettle + ":1:800", pending["item"]["id"] + ":" + pending["qty"] + ":" + pending["amount"]);
+        }
+
+        [Fact]
+        public void A_second_receipt_of_an_issue_of_a_batch_is_offered_what_is_pending_of_the_batch()
+        {
+            string pills = Item("Paracetamol"), batch = "PCM-" + NewId().Substring(0, 6);
+            JObject bought = Line(pills, 10, 50), sent = Line(pills, 8, 80);
+            bought["batch_detail"] = new JObject { ["batch_no"] = batch, ["batch_qty"] = 10, ["item_id"] = pills };
+            sent["batch_detail"] = new JObject { ["batch_no"] = batch, ["batch_qty"] = 8, ["item_id"] = pills };
+            Purchase(pills, 10, bought);
+            JObject issue = BranchIssue(Customer(), sent), first = BranchReceipt(issue);
+            first["item_detail"][0]["qty"] = first["item_detail"][0]["batch_detail"]["batch_qty"] = 5;
+            first["item_detail"][0]["amount"] = 400;
+            company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", first);
+            JToken pending = BranchReceipt(issue)["item_detail"].Single();
+            Assert.Equal("3|3", (double)pending["qty"] + "|" + (double)pending["batch_detail"]["batch_qty"]);
         }
 
         [Fact]
