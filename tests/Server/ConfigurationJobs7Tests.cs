@@ -143,10 +143,12 @@ namespace Tests.Server
             Assert.Equal("UserInformationNotExist", (string)company.Call("ABDataService", "Display_UserSignature?user_id=" + NewId())["Message"]);
         }
 
-        [Fact]
-        public void A_user_given_the_sales_module_and_the_display_action_displays_a_sales_invoice_as_her_menu_rights_allow()
+        // A user made by the company's administrator, given the Sales, Inventory and Finance modules and the document actions Display,
+        // New, Edit and Print (no master modification), and the calls made as her.
+        private Func<string, JObject, JObject> Clerk(out string clerk)
         {
-            string sale = SaleOn("2026-12-10", "Clerk Buyer " + NewId().Substring(0, 4)), clerk = NewId(), login = "docs." + clerk.Substring(0, 8) + "@example.com";
+            clerk = NewId();
+            string login = "docs." + clerk.Substring(0, 8) + "@example.com";
             company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
             {
                 ["id"] = clerk, ["user_name"] = login, ["email"] = login, ["first_name"] = "Neha", ["last_name"] = "Clerk", ["password"] = "secret123",
@@ -158,15 +160,37 @@ namespace Tests.Server
             company.CallOk("ABConfigurationService", "SaveUpdate_UserPermission?is_new_mode=false&user_id=" + clerk + "&company_id_list=" + Uri.EscapeDataString("[\"" + company.CompanyId + "\"]") + "&edit_company_id=" + company.CompanyId, permission);
             JObject as_clerk = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"),
                 ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["user_id"] = clerk, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
-            Func<string, JObject> as_her = op => company.Send("ABDataService", op, null, as_clerk);
+            return (op, body) => company.Send("ABDataService", op, body, as_clerk);
+        }
+
+        [Fact]
+        public void A_user_given_the_sales_module_and_the_display_action_displays_a_sales_invoice_as_her_menu_rights_allow()
+        {
+            string sale = SaleOn("2026-12-10", "Clerk Buyer " + NewId().Substring(0, 4)), clerk;
+            Func<string, JObject, JObject> as_clerk = Clerk(out clerk);
+            Func<string, JObject> as_her = op => as_clerk(op, null);
 
             Assert.Equal(sale, (string)JObject.Parse(CompanyFixture.Ok(as_her("Display_Invoice?vtype=Sales&id=" + sale)))["id"]);
             Assert.EndsWith("module in transaction Not Exist", (string)as_her("Display_Invoice?vtype=PurchaseInvoice&id=" + sale)["Message"]);
-            Assert.EndsWith("and Right Documents_Display, Reason: ", (string)as_her("Display_Party?master_type=Customer&id=" + NewId())["Message"]);
             company.CallOk("ABConfigurationService", "SaveUserMenuRights?right_based_on=User&user_id=" + clerk + "&saving_mode=Transaction",
                 new JArray(new JObject { ["menu_id"] = (int)AbMenuMaster.Sales, ["MenuAvailable"] = true, ["TransactionModify"] = true }));
             CompanyFixture.Ok(as_her("Display_Invoice?vtype=Sales&id=" + sale));
             Assert.EndsWith("Reason: User Menu Rights Not Available", (string)as_her("Display_Invoice?vtype=SalesReturn&id=" + sale)["Message"]);
+        }
+
+        [Fact]
+        public void A_user_given_the_sales_and_finance_modules_displays_a_customer_and_a_ledger_but_may_not_change_them()
+        {
+            string customer = NewId(), ledger = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'"), clerk;
+            var party = new AbIPartyMaster { id = customer, name = "Clerk's customer " + customer.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "9 Canal Road", country = "IN" } };
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", party);
+            Func<string, JObject, JObject> as_her = Clerk(out clerk);
+
+            Assert.Equal(customer, (string)JObject.Parse(CompanyFixture.Ok(as_her("Display_Party?master_type=Customer&id=" + customer, null)))["id"]);
+            Assert.Equal(ledger, (string)JObject.Parse(CompanyFixture.Ok(as_her("Display_Ledger?id=" + ledger, null)))["id"]);
+            Assert.EndsWith("module in transaction Not Exist", (string)as_her("Display_Party?master_type=Vendor&id=" + customer, null)["Message"]);
+            Assert.Equal("User Permission for Master Modification does not exist", (string)as_her("SaveUpdate_Party?master_type=Customer&is_new_mode=false", JObject.FromObject(party))["Message"]);
+            Assert.Equal("User Permission for Delete does not exist", (string)as_her("Delete_Document?master_type=Customer&remark=x&id=" + customer, null)["Message"]);
         }
 
         [Fact]
