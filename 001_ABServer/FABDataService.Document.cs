@@ -445,14 +445,16 @@ namespace ABServer
             foreach (AbItemDetail row in item_detail)
             {
                 if (row == null || row.batch_detail == null || string.IsNullOrWhiteSpace(row.batch_detail.batch_no) || !IsIssue(VType, row)) continue;
-                string key = ABConvert.ToGuid(row.item.id) + "|" + row.batch_detail.batch_no.Trim().ToUpper();
+                // A line's batch is taken from the line's own warehouse where it names one (where warehouses are checked).
+                string key = ABConvert.ToGuid(row.item.id) + "|" + row.batch_detail.batch_no.Trim().ToUpper() + "|" + (!AbValidateData.IsValidGUID(warehouse_id) ? ""
+                    : ABConvert.ToGuid(row.warehouse != null && ABConvert.ToGuid(row.warehouse.id) != Guid.Empty ? row.warehouse.id : warehouse_id).ToString());
                 wanted[key] = (wanted.ContainsKey(key) ? wanted[key] : 0) + Math.Abs(row.batch_detail.batch_qty) + Math.Abs(row.batch_detail.free_qty);
                 lines[key] = row;
             }
             if (wanted.Count == 0) return new ABServiceRetObject(APIReturnCode.Success, "");
             string error;
-            DataSet ds = GetMiscParam(apiData, "select item_id, upper(batch_no) as batch_no, sum(case when ri_tag = 0 then qty + ifnull(free_qty, 0) else -(qty + ifnull(free_qty, 0)) end) as balance from et_batch "
-                + " where company_id = @1 and branch_id = @2 and (@3 = '' or warehouse_id = @3) and vid <> @4 and vdate <= @5 and item_id in (" + GuidInList(lines.Values.Select(l => l.item.id)) + ") group by item_id, upper(batch_no)",
+            DataSet ds = GetMiscParam(apiData, "select item_id, upper(batch_no) as batch_no, if(@3 = '', '', ifnull(warehouse_id, '')) as warehouse_id, sum(case when ri_tag = 0 then qty + ifnull(free_qty, 0) else -(qty + ifnull(free_qty, 0)) end) as balance from et_batch "
+                + " where company_id = @1 and branch_id = @2 and vid <> @4 and vdate <= @5 and item_id in (" + GuidInList(lines.Values.Select(l => l.item.id)) + ") group by item_id, upper(batch_no), if(@3 = '', '', ifnull(warehouse_id, ''))",
                 DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, location_id),
                 new QueryParamML(ParamTypeML.String, AbValidateData.IsValidGUID(warehouse_id) ? ABConvert.ToGuid(warehouse_id).ToString() : ""), new QueryParamML(ParamTypeML.Guid, vid), new QueryParamML(ParamTypeML.Date, vdate));
             if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);
@@ -460,7 +462,7 @@ namespace ABServer
             foreach (var w in wanted)
             {
                 double balance = ABConvert.IsEmptyDataSet(ds) ? 0 : ds.Tables[0].Rows.Cast<DataRow>()
-                    .Where(r => ABConvert.ToGuid(r["item_id"]) + "|" + ABConvert.ToString(r["batch_no"]).Trim() == w.Key).Sum(r => ABConvert.ToDouble(r["balance"]));
+                    .Where(r => ABConvert.ToGuid(r["item_id"]) + "|" + ABConvert.ToString(r["batch_no"]).Trim() + "|" + (ABConvert.ToString(r["warehouse_id"]) == "" ? "" : ABConvert.ToGuid(r["warehouse_id"]).ToString()) == w.Key).Sum(r => ABConvert.ToDouble(r["balance"]));
                 if (Math.Round(w.Value, 3) > Math.Round(balance, 3))
                 {
                     message += "Item : " + lines[w.Key].item.name + "  Batch: " + lines[w.Key].batch_detail.batch_no + "  Voucher Qty: " + Math.Round(w.Value, 3) + "  Balance: " + Math.Round(balance, 3) + Environment.NewLine;

@@ -222,8 +222,9 @@ namespace ABServer
                     QueueLinkage(apiData, VType, id, number.vno, vdate, line, lstSetData);
                     if (stock)
                     {
-                        SaveBatchDetail(apiData, VType, id, line.id, line.item.id, line.sub_item == null ? "" : line.sub_item.id, number.vno, vdate, location_id, DocumentText(doc, "warehouse"),
-                            line.batch_detail, IsIssue(VType, line) ? AbReceiptIssue.Issue : AbReceiptIssue.Receipt, line.free_qty, line.parent, approval_status, line.rate, line.effective_rate,
+                        SaveBatchDetail(apiData, VType, id, line.id, line.item.id, line.sub_item == null ? "" : line.sub_item.id, number.vno, vdate, location_id,
+                            ABConvert.ToGuid(line.warehouse.id) != Guid.Empty ? line.warehouse.id : DocumentText(doc, "warehouse"), line.batch_detail,
+                            IsIssue(VType, line) ? AbReceiptIssue.Issue : AbReceiptIssue.Receipt, line.free_qty, line.parent, approval_status, line.rate, line.effective_rate,
                             ABPaymentStageOption.NoPayment, lstSetData);
                     }
                 }

@@ -451,7 +451,7 @@ namespace ABServer
                 // Batch movements are queued per line. Receipt or issue direction comes from the
                 // voucher type. Free quantity and rates are passed along with the batch detail.
                 SaveBatchDetail(apiData, VType, dispatch.id, row.id, row.item.id, row.sub_item.id,
-                    dispatch.voucher_number.vno, dispatch.vdate, dispatch.location.id, dispatch.warehouse.id,
+                    dispatch.voucher_number.vno, dispatch.vdate, dispatch.location.id, ABConvert.ToGuid(row.warehouse.id) != Guid.Empty ? row.warehouse.id : dispatch.warehouse.id,
                     row.batch_detail,
                     AbGeneralFunction.GetReceiptIssueMode(VType), row.free_qty, row.parent, approval_status, row.rate, row.effective_rate, ABPaymentStageOption.Pay, lstSetData);
 

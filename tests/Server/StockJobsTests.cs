@@ -142,6 +142,40 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_batch_bought_and_sold_on_a_line_of_a_second_warehouse_stands_in_that_warehouse()
+        {
+            string item = Item("Amoxil"), annex = Guid.NewGuid().ToString(), setup = "Display_CompanyInventorySetup?company_id=" + company.CompanyId;
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = annex, ["name"] = "Annex " + annex.Substring(0, 6) });
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", setup));
+            int option = (int)inventory["manage_warehouse_option"];
+            Action<int> manage = value =>
+            {
+                inventory["manage_warehouse_option"] = value;
+                company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, inventory);
+            };
+            Func<double, string, AbItemDetail> annexed = (qty, ledger) =>
+            {
+                AbItemDetail line = Line(item, qty, ledger);
+                line.warehouse.id = annex; line.batch_detail.batch_no = "AMX-02"; line.batch_detail.batch_qty = qty;
+                return line;
+            };
+            try
+            {
+                // Headers in the default warehouse: a line of batch AMX-02 bought (12) and then sold (5) in the annex.
+                manage((int)ABWarehouseOption.ALLOW_TO_CHANGE_WAREHOUSE__ROW_WISE);
+                Invoice("PurchaseInvoice", Party("Supplier"), item, 20, Ledger("Purchase"), annexed(12, Ledger("Purchase")));
+                Invoice("SalesInvoice", Party("Customer"), item, 1, Ledger("Sales"), annexed(5, Ledger("Sales")));
+                Func<string, string> batches = place => string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" +
+                    location + "&warehouse_id=" + place) ?? "[]").Select(b => (string)b["batch_no"] + "|" + (double)b["balance"]));
+                Assert.Equal("AMX-02|7;", batches(annex) + ";" + batches(warehouse));
+            }
+            finally
+            {
+                manage(option);
+            }
+        }
+
+        [Fact]
         public void A_barcode_opening_of_rows_naming_sub_items_puts_each_row_under_its_sub_item()
         {
             string item = Item("Shirt"), name = "Shirt " + item.Substring(0, 6), xl = Guid.NewGuid().ToString();
@@ -264,12 +298,13 @@ namespace Tests.Server
             return (double)rows.Single(r => (string)r["item_id"] == item)["balance"];
         }
 
-        private AbIInvoice Invoice(string vtype, string party, string item, double qty, string ledger)
+        private AbIInvoice Invoice(string vtype, string party, string item, double qty, string ledger, params AbItemDetail[] more)
         {
             var invoice = new AbIInvoice { id = Guid.NewGuid().ToString(), vdate = today };
             invoice.party.id = party; invoice.location.id = location; invoice.warehouse.id = warehouse;
-            invoice.document_billing_charges.taxable_total = invoice.document_billing_charges.bill_value = invoice.document_billing_charges.bill_amount = qty * 100;
+            invoice.document_billing_charges.taxable_total = invoice.document_billing_charges.bill_value = invoice.document_billing_charges.bill_amount = qty * 100 + more.Sum(l => l.amount);
             invoice.item_detail.Add(Line(item, qty, ledger));
+            invoice.item_detail.AddRange(more);
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", invoice);
             return invoice;
         }
