@@ -149,6 +149,9 @@ namespace ABServer
                     eRecord.voucher_number.num = ABConvert.ToInt32(import.num);
                     eRecord.vdate = ABConvert.ToDateTimeString(ABConvert.ToDateTimeFromString(import.vdate, date_format));
                     eRecord.counter.id = GetID(apiData, AbMasterListType.SalesCounter, import.counter, "", true, "");
+                    // The stock stands in the counter's warehouse, as a bill saved at the counter, else the company's default.
+                    eRecord.warehouse.id = FABDataService.Display_POS_Counter(apiData, eRecord.counter.id).warehouse.id;
+                    if (!AbValidateData.IsValidGUID(eRecord.warehouse.id)) eRecord.warehouse.id = GetID(apiData, AbMasterListType.Warehouse, "", "", true, "");
                     eRecord.pos_party.id = GetPOSPartyID(apiData, import.customer, import.customer_phone, import.customer_state);
                     // Imported invoices always use the company's base currency. The sheet has no
                     // currency column.

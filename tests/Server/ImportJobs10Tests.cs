@@ -333,6 +333,23 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_POS_bill_imported_issues_its_stock_from_its_counter_s_warehouse()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag), store = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = "Counter store " + tag });
+            company.CallOk("ABDataService", "SaveUpdate_POS_Counter?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["counter_no"] = "C" + tag,
+                ["warehouse"] = new JObject { ["id"] = store }, ["ledger_attribute_list"] = new JArray(new JObject(), new JObject(), new JObject(), new JObject(), new JObject()) });
+            var row = new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Mill " + tag, ["warehouse"] = "Counter store " + tag,
+                ["detail_item"] = "Linen roll " + tag, ["detail_qty"] = "5", ["detail_rate"] = "50", ["detail_amount"] = "250" };
+            Assert.Equal("Purchase Invoice Import Result: Success 1", ImportedSale(row, "PurchaseInvoice"));
+            row["counter"] = "C" + tag; row["detail_qty"] = "2"; row["detail_amount"] = row["bill_amount"] = row["bill_value"] = "100";
+            Assert.Equal("POS Invoice Import Result: Success 1", ImportedSale(row, "POSInvoice"));
+            // Before, the bill's stock row stood in no warehouse.
+            Assert.Equal("0 5 Counter store,1 2 Counter store", company.Scalar("select group_concat(concat_ws(' ', s.ri_tag, round(s.qty), w.name) order by s.ri_tag) from et_stock s " +
+                " left join mst_warehouse w on w.id = s.warehouse_id where s.item_id = '" + item + "'").Replace(" " + tag, ""));
+        }
+
+        [Fact]
         public void Items_of_the_default_group_are_exported_with_its_name()
         {
             string name = "Exported rusk " + Guid.NewGuid().ToString("N").Substring(0, 6);
