@@ -387,9 +387,7 @@ namespace ABGeneral
         public static ABRightTypeMaster ToRightType(AbMenuMaster master_type, ABMainRightTypeMaster main_right_type)
         {
             AbMenuWorkFlowType kind = ToWorkFlowType((int)master_type);
-            // A master is displayed by the right GetObjectRights grants every master menu of her modules (Common_MasterSkip),
-            // not by the document's data right (Common_DataRight), which it grants a transaction menu alone.
-            if (main_right_type == ABMainRightTypeMaster.Documents_Display) return kind == AbMenuWorkFlowType.Master ? ABRightTypeMaster.Common_MasterSkip : ABRightTypeMaster.MenuVisible;
+            if (main_right_type == ABMainRightTypeMaster.Documents_Display) return ABRightTypeMaster.MenuVisible;
             if (kind == AbMenuWorkFlowType.Master)
             {
                 switch (main_right_type)

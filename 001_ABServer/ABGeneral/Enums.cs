@@ -1706,13 +1706,13 @@ namespace ABGeneral
 
     public enum ABRightTypeMaster
     {
-        // The right GetObjectRights grants on a document's menu (none on a master's or report's) is the menu's being
-        // available to the user (MenuAvailable of her saved menu rights): the right a document is displayed by.
-        Common_DataRight = MenuVisible,
+        Common_DataRight = 0,
         AdminAllowed = 1,
         AdministrativeRight = AdminAllowed,
         BULK_DELETE_TRANSACTION = TransactionBulkDelete,
-        Common_MasterSkip = 4,
+        // The right GetObjectRights grants every menu of her modules, a master's and a document's alike (Common_DataRight only a
+        // document's), is the menu's being available to the user (MenuAvailable of her saved menu rights): the right a menu is displayed by.
+        Common_MasterSkip = MenuVisible,
         DELETE_MASTER = MasterDelete,
         DELETE_TRANSACTION = TransactionDelete,
         Documents_BulkDelete = TransactionBulkDelete,

@@ -179,7 +179,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_user_given_the_sales_and_finance_modules_displays_a_customer_and_a_ledger_but_may_not_change_them()
+        public void A_user_given_the_sales_and_finance_modules_displays_a_customer_and_a_ledger_as_her_menu_rights_allow_but_may_not_change_them()
         {
             string customer = NewId(), ledger = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'"), clerk;
             var party = new AbIPartyMaster { id = customer, name = "Clerk's customer " + customer.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "9 Canal Road", country = "IN" } };
@@ -191,6 +191,10 @@ namespace Tests.Server
             Assert.EndsWith("module in transaction Not Exist", (string)as_her("Display_Party?master_type=Vendor&id=" + customer, null)["Message"]);
             Assert.Equal("User Permission for Master Modification does not exist", (string)as_her("SaveUpdate_Party?master_type=Customer&is_new_mode=false", JObject.FromObject(party))["Message"]);
             Assert.Equal("User Permission for Delete does not exist", (string)as_her("Delete_Document?master_type=Customer&remark=x&id=" + customer, null)["Message"]);
+            company.CallOk("ABConfigurationService", "SaveUserMenuRights?right_based_on=User&user_id=" + clerk + "&saving_mode=Registration",
+                new JArray(new JObject { ["menu_id"] = (int)AbMenuMaster.Customer, ["MenuAvailable"] = true }));
+            CompanyFixture.Ok(as_her("Display_Party?master_type=Customer&id=" + customer, null));
+            Assert.EndsWith("Reason: User Menu Rights Not Available", (string)as_her("Display_Ledger?id=" + ledger, null)["Message"]);
         }
 
         [Fact]
