@@ -41,7 +41,7 @@ namespace ABServer
         /// Parties from import rows: each row is saved as a customer or vendor master (a party of the
         /// same name is updated).
         /// </summary>
-        private static void Import_PartyMaster(APIExtendedData apiData, AbMenuMaster master_type, string json_data, DataTable dtFailed, ref int success_count)
+        private static void Import_PartyMaster(APIExtendedData apiData, AbMenuMaster master_type, string json_data, string date_format, DataTable dtFailed, ref int success_count)
         {
             List<AbIPartyMasterImport> rows = ABConvert.JsonToClass(typeof(List<AbIPartyMasterImport>), json_data) as List<AbIPartyMasterImport>;
             if (rows == null)
@@ -70,7 +70,7 @@ namespace ABServer
                 party.id_name = row.id_name;
                 party.dl_no = row.dl_no;
                 party.gst = row.gst;
-                party.gst_effective_from = row.GSTEffectiveFrom;
+                party.gst_effective_from = ABConvert.ToDateTimeString(ABConvert.ToDateTimeFromString(row.GSTEffectiveFrom, date_format)); // in the sheet's date format, as the other imports read dates
                 party.cin = row.cin;
                 party.pan = row.pan;
                 // The masters the row names, found by name among those of the party's side (none named, none).
@@ -486,7 +486,7 @@ namespace ABServer
                 string name = master_type.ToString().ToLowerInvariant();
                 if (master_type == AbMenuMaster.Customer || master_type == AbMenuMaster.Vendor)
                 {
-                    Import_PartyMaster(apiData, master_type, json_data, dtFailed, ref success_count);
+                    Import_PartyMaster(apiData, master_type, json_data, date_format, dtFailed, ref success_count);
                 }
                 else if (master_type == AbMenuMaster.Item)
                 {

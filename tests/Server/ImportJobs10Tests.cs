@@ -52,17 +52,17 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_customer_imported_in_its_format_keeps_its_territory_category_credit_limit_udf_and_ledger()
+        public void A_customer_imported_in_its_format_keeps_its_territory_category_credit_limit_udf_ledger_and_GST_date()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), ledger = Guid.NewGuid().ToString(), territory = Guid.NewGuid().ToString(), category = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = ledger, ["name"] = "Debtors " + tag,
                 ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Sundry Debtors'") });
             company.CallOk("ABDataService", "SaveUpdate_Territory?is_new_mode=true", new JObject { ["id"] = territory, ["name"] = "West " + tag });
             company.CallOk("ABDataService", "SaveUpdate_PartyCategory?master_type=CustomerCategory&is_new_mode=true", new JObject { ["id"] = category, ["name"] = "Chain " + tag });
-            var rows = new JArray(new JObject { ["name"] = "Sai " + tag, ["territory"] = "West " + tag, ["party_category"] = "Chain " + tag, ["credit_limit"] = "50000", ["udf1"] = "Blue", ["under_ledger"] = "Debtors " + tag });
+            var rows = new JArray(new JObject { ["name"] = "Sai " + tag, ["territory"] = "West " + tag, ["party_category"] = "Chain " + tag, ["credit_limit"] = "50000", ["udf1"] = "Blue", ["under_ledger"] = "Debtors " + tag, ["GSTEffectiveFrom"] = "25/04/2026" });
             Assert.Equal("Customer Import Result: Success 1", (string)company.Call("ABImportService", "Import_Master?master_type=Customer&format=", new JValue(rows.ToString()))["Message"]);
             JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Party?master_type=Customer&id=" + company.Scalar("select id from mst_party where company_id = @c and name = 'Sai " + tag + "'")));
-            Assert.Equal(territory + " " + category + " 50000 Blue " + ledger, string.Join(" ", shown["territory_id"], shown["party_category_id"], shown["credit_limit"], shown["udf_list"][0], shown["under_ledger_id"]));
+            Assert.Equal(territory + " " + category + " 50000 Blue " + ledger + " 2026-04-25 00:00:00", string.Join(" ", shown["territory_id"], shown["party_category_id"], shown["credit_limit"], shown["udf_list"][0], shown["under_ledger_id"], shown["gst_effective_from"]));
         }
 
         [Fact]
