@@ -59,7 +59,7 @@ namespace Tests.Integration
         public void POS_orders_of_the_older_Shopify_screen_are_made_once_and_then_updated()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
-            string counter = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
+            string counter = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1");
             // An item of its own: another test's item may be a bundle, whose order takes its parts too.
             string item = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = item, ["name"] = "Tea " + tag, ["type"] = (int)AbItemType.Service,

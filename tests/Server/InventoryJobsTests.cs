@@ -72,7 +72,7 @@ namespace Tests.Server
         {
             string item = Item("Shirt"), order = NewId();
             Stock(item, 5);
-            string counter = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
+            string counter = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1");
             company.CallOk("ABDataService", "SaveUpdate_POSOrder?is_new_mode=true", new JObject
             {
                 ["id"] = order, ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = Location },
@@ -173,7 +173,7 @@ namespace Tests.Server
             });
             JObject applied = JObject.Parse(company.CallOk("ABDataService", "ApplyPromotion", new JObject
             {
-                ["counter_id"] = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1"), ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"),
+                ["counter_id"] = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1"), ["vdate"] = DateTime.Today.ToString("yyyy-MM-dd"),
                 ["detail"] = new JArray(new JObject { ["item_id"] = item, ["qty"] = 1, ["item_value"] = 125 }, new JObject { ["item_id"] = item, ["qty"] = 1, ["item_value"] = 80 }),
             }));
             Assert.Equal(new[] { 12.5, 8.0 }, applied["detail"].Select(d => (double)d["promo_discount_value"]));

@@ -169,7 +169,7 @@ namespace Tests.Server
         [Fact]
         public void A_counter_day_started_is_what_the_day_status_reports()
         {
-            string counter = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
+            string counter = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1");
             var start = new AbDayStartCloseInfo { vdate = DateTime.Today.ToString("yyyy-MM-dd"), opening_cash = 1234.5, remark = "start" };
             start.counter.id = counter;
             company.CallOk("ABDataService", "SavePOSDayStartClose", start);

@@ -22,7 +22,7 @@ namespace Tests.Server
             location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
             warehouse = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1");
             unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
-            counter = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
+            counter = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1");
         }
 
         [Fact]

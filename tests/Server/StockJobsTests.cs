@@ -81,7 +81,7 @@ namespace Tests.Server
 
             var pos = new AbIPOSInvoice { id = Guid.NewGuid().ToString(), vdate = today };
             pos.location.id = location; pos.warehouse.id = warehouse;
-            pos.counter.id = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1");
+            pos.counter.id = company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default' limit 1");
             pos.document_billing_charges.taxable_total = pos.document_billing_charges.bill_value = pos.document_billing_charges.bill_amount = 200;
             pos.item_detail.Add(Line(item, 2, null));
             var tender = new AbITenderDetail { amount = 200 };
