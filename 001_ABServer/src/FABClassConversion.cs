@@ -408,6 +408,8 @@ namespace ABServer
             // GST type 0 is passed for the item lookup. The party and warehouse come from the new
             // document, and only the warehouse is set above.
             interbranch.item_detail = GetDetail(apiData, int_branch_iss.item_detail, current_vtype, parent_vtype, int_branch_iss.id, int_branch_iss.voucher_number.vno, int_branch_iss.vdate, int_branch_iss.ref_no, int_branch_iss.ref_date, 0, interbranch.location.id, interbranch.party.id, interbranch.warehouse.id, interbranch.vdate);
+            // The goods are received into this document's warehouse, not the sender's that the lines name.
+            foreach (AbItemDetail row in interbranch.item_detail) if (AbValidateData.IsValidGUID(interbranch.warehouse.id)) row.warehouse = new AbIIDValue(interbranch.warehouse.id, interbranch.warehouse.name);
 
             returnObject.JsonDataTable = ABConvert.ClassToJson(interbranch);
             return AbGeneralFunction.ReturnOK(returnObject);

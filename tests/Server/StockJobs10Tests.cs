@@ -489,6 +489,9 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchReceipt&is_new_mode=true", first);
             JToken pending = BranchReceipt(issue)["item_detail"].Single();
             Assert.Equal("3|3", (double)pending["qty"] + "|" + (double)pending["batch_detail"]["batch_qty"]);
+            // Sent from lines in the default warehouse, the batch received stands in the receipt's (the depot's store).
+            Assert.Equal(batch + "|5", string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + pills + "&sub_item_id=&vid=&location_id=" + issue["to_location"]["id"]
+                + "&warehouse_id=" + issue["to_warehouse"]["id"]) ?? "[]").Select(b => b["batch_no"] + "|" + (double)b["balance"])));
         }
 
         [Fact]
@@ -576,7 +579,6 @@ namespace Tests.Server
                 line["posting_gl"] = lines[0]["posting_gl"];
                 ((JArray)issue["item_detail"]).Add(line);
             }
-            foreach (JToken line in issue["item_detail"]) ((JObject)line).Remove("warehouse");
             issue.Remove("document_billing_charges");
             issue["to_location"] = Id(depot); issue["to_warehouse"] = Id(store);
             company.CallOk("ABDataService", "SaveUpdate_InterBranch?vtype=InterBranchIssue&is_new_mode=true", issue);
