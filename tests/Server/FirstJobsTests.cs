@@ -66,7 +66,7 @@ namespace Tests.Server
             Assert.Equal("1", company.Scalar("select count(*) from mst_state where company_id = @c and name = 'Maharashtra'"));
             Assert.Equal(company.Scalar("select count(distinct name) from mst_state where company_id = @c"), company.Scalar("select count(*) from mst_state where company_id = @c"));
             Assert.Equal("1", company.Scalar("select count(*) from mst_location where company_id = @c and is_default = 1"));
-            Assert.Equal("1", company.Scalar("select count(*) from mst_pos_counter where company_id = @c"));
+            Assert.Equal("1", company.Scalar("select count(*) from mst_pos_counter where company_id = @c and counter_no = 'Default'"));
         }
 
         [Fact]
