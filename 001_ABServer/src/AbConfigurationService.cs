@@ -2745,7 +2745,9 @@ namespace ABServer
                                             new QueryParamML(ParamTypeML.ReplaceInQuery, replaceStr, 0)
                                             ));
 
-                return DataAccess.SetData(apiData, lstSetQry);
+                ret = DataAccess.SetData(apiData, lstSetQry);
+                ServerStatic.ResetObjectRights(apiData.company_id, user_id);
+                return ret;
             }
             catch (Exception ex)
             {

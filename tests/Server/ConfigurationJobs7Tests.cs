@@ -198,6 +198,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_user_whose_menu_rights_are_deleted_is_served_by_her_modules_rights_at_once()
+        {
+            string customer = NewId(), clerk;
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = customer, name = "Kaveri Textiles " + customer.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "12 MG Road", country = "IN" } });
+            Func<string, JObject, JObject> as_her = Clerk(out clerk);
+            company.CallOk("ABConfigurationService", "SaveUserMenuRights?right_based_on=User&user_id=" + clerk + "&saving_mode=Registration",
+                new JArray(new JObject { ["menu_id"] = (int)AbMenuMaster.Vendor, ["MenuAvailable"] = true }));
+            Assert.EndsWith("Reason: User Menu Rights Not Available", (string)as_her("Display_Party?master_type=Customer&id=" + customer, null)["Message"]);
+            company.CallOk("ABConfigurationService", "DeleteUserMenuRights?right_based_on=User&user_id=" + clerk);
+            Assert.Equal(customer, (string)JObject.Parse(CompanyFixture.Ok(as_her("Display_Party?master_type=Customer&id=" + customer, null)))["id"]);
+        }
+
+        [Fact]
         public void The_sales_apps_position_of_a_user_is_kept_at_the_time_it_was_taken_with_the_address_of_the_maps_service()
         {
             string user = (string)company.LoggedIn["user_id"], party = NewId(), query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
