@@ -13,7 +13,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse displayed (issue 83).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -509,6 +509,19 @@ namespace Tests.Server
             filter["warehouse"]["value"] = east;
             Func<AbMenuMaster, string, double> closing = (report, column) => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter)).Sum(r => (double)r[column]);
             Assert.Equal(new[] { 5.0, 5.0 }, new[] { closing(AbMenuMaster.STOCK_DETAILS, "closing"), closing(AbMenuMaster.RPT_STOCK_VALUATION, "closing_qty") });
+        }
+
+        [Fact]
+        public void A_line_in_another_warehouse_is_displayed_with_that_warehouse_name()
+        {
+            string sacks = Item("Sacks"), north = NewId(), name = "Godown North " + north.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = north, ["name"] = name });
+            JObject bought = Line(sacks, 5, 50), sold = Line(sacks, 2, 70);
+            bought["warehouse"] = sold["warehouse"] = Id(north);
+            JObject invoice = Purchase(sacks, 5, bought), bill = PosBill(null, sold);
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
+            Func<string, string> shown = op => (string)JObject.Parse(company.CallOk("ABDataService", op))["item_detail"][0]["warehouse"]["name"];
+            Assert.Equal(name + "|" + name, shown("Display_Invoice?vtype=PurchaseInvoice&id=" + invoice["id"]) + "|" + shown("Display_POSInvoice?id=" + bill["id"]));
         }
 
         [Fact]
