@@ -116,6 +116,8 @@ namespace ABServer
             }
             AbIIDValue location = DocumentField(doc, "location") as AbIIDValue ?? new AbIIDValue();
             string location_id = location.id ?? "";
+            // Where none is sent the document stands at the company's default location (as DataValidationTransaction fills it): the line checks look there.
+            if (!AbValidateData.IsValidGUID(location_id)) location_id = ServerStatic.GetCompanyGeneralSetup(apiData).company_default_location_id;
             AbIVoucherNumbering number = DocumentField(doc, "voucher_number") as AbIVoucherNumbering ?? new AbIVoucherNumbering();
             string currency_code = DocumentText(doc, "currency_code");
             string vdate = DocumentText(doc, "vdate");
