@@ -350,6 +350,34 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_POS_bill_imported_with_a_batch_line_takes_the_batch_from_its_counter_s_warehouse_where_batch_balances_are_checked()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag), store = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = "West store " + tag });
+            company.CallOk("ABDataService", "SaveUpdate_POS_Counter?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["counter_no"] = "W" + tag,
+                ["warehouse"] = new JObject { ["id"] = store }, ["ledger_attribute_list"] = new JArray(new JObject(), new JObject(), new JObject(), new JObject(), new JObject()) });
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["batch_wise_inventory"] = inventory["check_batch_balance"] = true; inventory["allow_negative_stock"] = false;
+                setup(inventory);
+                var row = new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Mill " + tag, ["warehouse"] = "West store " + tag,
+                    ["detail_item"] = "Linen roll " + tag, ["detail_qty"] = "10", ["detail_rate"] = "20", ["detail_amount"] = "200", ["detail_batch_no"] = "AMX-04" };
+                Assert.Equal("Purchase Invoice Import Result: Success 1", ImportedSale(row, "PurchaseInvoice"));
+                row["counter"] = "W" + tag; row["detail_qty"] = "2"; row["detail_amount"] = row["bill_amount"] = row["bill_value"] = "40";
+                // Before, refused "Insufficient Batch Balance ... Batch: AMX-04  Voucher Qty: 2  Balance: 0": the balance was looked up at no location.
+                Assert.Equal("POS Invoice Import Result: Success 1", ImportedSale(row, "POSInvoice"));
+                Assert.Equal("0 10 West store,1 2 West store", company.Scalar("select group_concat(concat_ws(' ', b.ri_tag, round(b.qty), w.name) order by b.ri_tag) from et_batch b " +
+                    " left join mst_warehouse w on w.id = b.warehouse_id where b.item_id = '" + item + "' and b.batch_no = 'AMX-04'").Replace(" " + tag, ""));
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
+        [Fact]
         public void Items_of_the_default_group_are_exported_with_its_name()
         {
             string name = "Exported rusk " + Guid.NewGuid().ToString("N").Substring(0, 6);
