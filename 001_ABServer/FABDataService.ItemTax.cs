@@ -834,7 +834,8 @@ namespace ABServer
 
         /// <summary>
         /// The cost of a unit of an item from the stock ledger (et_stock) between two dates, at the
-        /// valuation level of the inventory setup (item, location, warehouse), leaving out the
+        /// valuation level of the inventory setup (item, location, warehouse; a window from the book start
+        /// takes in the opening stock, which stands on the day before), leaving out the
         /// document being valued; the stock at a job worker (party) apart from own stock. balance
         /// is the stock before the issue (0: worked out from the ledger), qty the issue (0: the
         /// whole balance is valued). FIFO: the balance is the latest receipts and an issue takes
@@ -849,6 +850,9 @@ namespace ABServer
         {
             if (!AbValidateData.IsValidGUID(item_id)) return 0;
             if (to_date <= ABConvert.DBMinimumDate) to_date = DateTime.Today;
+            // Openings stand on the day before the books start (SaveStockPosting): a window from the book start takes them in.
+            DateTime book_start = ABConvert.ToDateTimeFromString(ServerStatic.GetCompanyGeneralSetup(apiData).book_start_date);
+            if (from_date <= book_start) from_date = book_start.AddDays(-1);
             AbIInventorySetup inventory = ServerStatic.GetCompanyInventorySetup(apiData);
             List<QueryParamML> values = new List<QueryParamML> { new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.Guid, item_id),
                 new QueryParamML(ParamTypeML.Date, from_date), new QueryParamML(ParamTypeML.Date, to_date.Date.AddDays(1)) };

@@ -13,7 +13,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse displayed (issue 83).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse displayed, a sale with the opening stock in (issue 83).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -457,6 +457,22 @@ namespace Tests.Server
             Func<AbMenuMaster, JToken> row = report => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter)).Single();
             // Bought at 50: the valuation's three left and the summary's four received (the return one of them) are at 50.
             Assert.Equal(new[] { 150.0, 200.0 }, new[] { (double)row(AbMenuMaster.RPT_STOCK_VALUATION)["amount"], (double)row(AbMenuMaster.RPT_Stock_Summary_AE)["received_value"] });
+        }
+
+        [Fact]
+        public void A_sale_is_costed_with_the_opening_stock_in()
+        {
+            string cloth = Item("Cloth");
+            CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=",
+                new JValue(new JArray(new JObject { ["Item"] = "Cloth " + cloth.Substring(0, 6), ["Qty"] = "10", ["Rate"] = "20" }).ToString())));
+            Purchase(cloth, 10);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Sale(Customer(), Line(cloth, 4, 90)));
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = today;
+            filter["item"]["value"] = cloth;
+            // By the weighted average of the opening's 10 at 20 and the purchase's 10 at 50, 35 (not the purchase's 50): the four sold 140, the sixteen left 560.
+            Assert.Equal(new[] { 140.0, 560.0 }, new[] { (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_Stock_Summary_AE, filter)).Single()["issued_value"],
+                (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_STOCK_VALUATION, filter)).Single()["amount"] });
         }
 
         [Fact]
