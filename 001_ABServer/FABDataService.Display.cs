@@ -141,7 +141,7 @@ namespace ABServer
             line.tax = IDValueFrom(row, "tax_id", "tax_name");
             line.posting_gl = IDValueFrom(row, "posting_gl_id", "posting_gl_name");
             line.warehouse = IDValueFrom(row, row.Table.Columns.Contains("det_warehouse_id") ? "det_warehouse_id" : "warehouse_id", row.Table.Columns.Contains("det_warehouse_name") ? "det_warehouse_name" : "warehouse_name");
-            line.salesman = IDValueFrom(row, row.Table.Columns.Contains("det_salesman_id") ? "det_salesman_id" : "salesman_id", "salesman_name");
+            line.salesman = IDValueFrom(row, row.Table.Columns.Contains("det_salesman_id") ? "det_salesman_id" : "salesman_id", row.Table.Columns.Contains("det_salesman_name") ? "det_salesman_name" : "salesman_name");
             line.attribute_list = FiveIDValues(row, "attribute");
             line.parent = new AbLinkageRow();
             line.parent.vid = ABConvert.ToString(ColumnValue(row, "parent_vid"));

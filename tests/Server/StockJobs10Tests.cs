@@ -13,7 +13,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse displayed, a sale with the opening stock in (issue 83).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed, a sale with the opening stock in (issue 83).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -530,14 +530,18 @@ namespace Tests.Server
         [Fact]
         public void A_line_in_another_warehouse_is_displayed_with_that_warehouse_name()
         {
-            string sacks = Item("Sacks"), north = NewId(), name = "Godown North " + north.Substring(0, 6);
+            string sacks = Item("Sacks"), north = NewId(), name = "Godown North " + north.Substring(0, 6), rep = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = north, ["name"] = name });
+            company.CallOk("ABDataService", "SaveUpdate_SalesExecutive?is_new_mode=true", new JObject { ["id"] = rep, ["name"] = "Line Rep " + rep.Substring(0, 4) });
             JObject bought = Line(sacks, 5, 50), sold = Line(sacks, 2, 70);
             bought["warehouse"] = sold["warehouse"] = Id(north);
+            sold["salesman"] = Id(rep);
             JObject invoice = Purchase(sacks, 5, bought), bill = PosBill(null, sold);
             company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
-            Func<string, string> shown = op => (string)JObject.Parse(company.CallOk("ABDataService", op))["item_detail"][0]["warehouse"]["name"];
-            Assert.Equal(name + "|" + name, shown("Display_Invoice?vtype=PurchaseInvoice&id=" + invoice["id"]) + "|" + shown("Display_POSInvoice?id=" + bill["id"]));
+            Func<string, string, string> shown = (op, master) => (string)JObject.Parse(company.CallOk("ABDataService", op))["item_detail"][0][master]["name"];
+            Assert.Equal(name + "|" + name, shown("Display_Invoice?vtype=PurchaseInvoice&id=" + invoice["id"], "warehouse") + "|" + shown("Display_POSInvoice?id=" + bill["id"], "warehouse"));
+            // and its own salesman's name
+            Assert.Equal("Line Rep " + rep.Substring(0, 4), shown("Display_POSInvoice?id=" + bill["id"], "salesman"));
         }
 
         [Fact]
