@@ -457,7 +457,7 @@ namespace ABServer
                 ", h.tds_amount as tds_tds_amount")));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_POSInvoice, new Query(DisplayText("tr_invoice", InvoiceHeadColumns + ", counter_id, pos_party_id", "tr_invoice_detail", InvoiceLineColumns, true)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_Delivery, new Query(DisplayText("tr_delivery", DeliveryHeadColumns, "tr_delivery_detail", DeliveryLineColumns, true)));
-            m_ListGetSubQuery.Add(GetQuerySubType.Display_MaterialAdjustment, new Query(DisplayText("tr_material_adjustment", MaterialAdjustmentColumns, "tr_material_adjustment_detail", MaterialLineColumns, true)));
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_MaterialAdjustment, new Query(DisplayText("tr_material_adjustment", MaterialAdjustmentColumns, "tr_material_adjustment_detail", MaterialLineColumns + ", warehouse_id", true)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MaterialSite, new Query(DisplayText("tr_material_site", MaterialSiteColumns, "tr_material_site_detail", MaterialLineColumns, true)));
             // Documents kept field by field: their header ids, and the item lines of their line table.
             const string RecordIds = "branch_id, party_id, category_id, salesman_id, agent_id, warehouse_id, shipping_company_id, place_of_supply_id, port_id, payment_term_id, tds_gl_id, " +
@@ -1073,7 +1073,7 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtInvoiceMainItem, new Query(DeleteByText("tr_invoice_main_item")));
 
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialAdjustment, new Query(UpsertText("tr_material_adjustment", "id = @0", MaterialAdjustmentColumns, "enterprise_id", "company_id")));
-            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialAdjustmentDetail, new Query(InsertText("tr_material_adjustment_detail", MaterialLineColumns)));
+            m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialAdjustmentDetail, new Query(InsertText("tr_material_adjustment_detail", MaterialLineColumns + ", warehouse_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteEtMaterialAdjustmentDetail, new Query(DeleteByText("tr_material_adjustment_detail") + "; " + DeleteByText("tr_linkage", "vid", " and cancel_flag = 0")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialSite, new Query(UpsertText("tr_material_site", "id = @0", MaterialSiteColumns, "enterprise_id", "company_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtMaterialSiteDetail, new Query(InsertText("tr_material_site_detail", MaterialLineColumns)));

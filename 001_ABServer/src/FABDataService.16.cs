@@ -167,7 +167,7 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.String, o.line_level_barcode, 50),
                         new QueryParamML(ParamTypeML.Decimal, o.sales_rate), new QueryParamML(ParamTypeML.Decimal, o.wholesale_rate),
                         new QueryParamML(ParamTypeML.Guid, o.grand_pack_unit.id), new QueryParamML(ParamTypeML.Decimal, o.grand_pack_qty), new QueryParamML(ParamTypeML.Decimal, o.dealer_rate), new QueryParamML(ParamTypeML.Decimal, o.markup_percentage),
-                        new QueryParamML(ParamTypeML.Guid, o.bundle_parent_id)));
+                        new QueryParamML(ParamTypeML.Guid, o.bundle_parent_id), new QueryParamML(ParamTypeML.Guid, o.warehouse.id)));
 
                 if (o.parent != null && ABConvert.ToGuid(o.parent.vid) != Guid.Empty)
                 {
