@@ -261,7 +261,7 @@ namespace ABServer
                 {
                     double cost = GetStockValuation(apiData, apiData.enterprise_id, apiData.company_id, ABConvert.ToString(dr["item_id"]), ABConvert.ToString(dr["branch_id"]),
                         ABConvert.ToString(dr["warehouse_id"]), "", ABConvert.ToString(dr["vid"]), from, ABConvert.ToDateTime(dr["vdate"]), inventory.stock_valuation_method,
-                        ABConvert.ToDouble(dr["qty"]), false, ABConvert.ToDouble(dr["qty"]));
+                        0, false, ABConvert.ToDouble(dr["qty"]));
                     lstSetData.Add(MiscSet(DatabaseType.Online, "update et_stock set cost_price = @1 where id = @2",
                         new QueryParamML(ParamTypeML.Decimal, cost), new QueryParamML(ParamTypeML.Guid, dr["id"])));
                     count++;
