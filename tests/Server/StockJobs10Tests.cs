@@ -13,7 +13,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed, a sale with the opening stock in (issue 83).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -476,6 +476,30 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Sales_recosted_by_FIFO_take_the_earliest_receipts()
+        {
+            string pens = Item("Pens");
+            Purchase(pens, 10);
+            Purchase(pens, 10, Line(pens, 10, 80));
+            JObject sale = Sale(Customer(), Line(pens, 4, 90));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["stock_valuation_method"] = (int)ABStockValuationMethod.FIFO;
+                setup(inventory);
+                company.CallOk("ABDataService", "DataMaintenance", new JObject { ["type"] = (int)AbDataMaintenanceType.UpdateCostPriceInSales });
+                // The four of the first ten at 50 (before, at 80: the stock before the sale was taken as the four sold, the latest receipts).
+                Assert.Equal("50", company.Scalar("select round(cost_price) from et_stock where vid = '" + sale["id"] + "'"));
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
+        [Fact]
         public void A_second_receipt_of_an_issue_takes_only_what_the_first_left()
         {
             string kettle = Item("Kettle"), screws = Item("Screws");
@@ -525,6 +549,18 @@ namespace Tests.Server
             filter["warehouse"]["value"] = east;
             Func<AbMenuMaster, string, double> closing = (report, column) => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter)).Sum(r => (double)r[column]);
             Assert.Equal(new[] { 5.0, 5.0 }, new[] { closing(AbMenuMaster.STOCK_DETAILS, "closing"), closing(AbMenuMaster.RPT_STOCK_VALUATION, "closing_qty") });
+        }
+
+        [Fact]
+        public void A_material_receipt_line_in_another_warehouse_is_displayed_in_it()
+        {
+            string pails = Item("Pails"), east = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = east, ["name"] = "Godown East " + east.Substring(0, 6) });
+            JObject line = Line(pails, 4, 100);
+            line["warehouse"] = Id(east);
+            JObject receipt = Purchase(pails, 4, line, "MaterialReceipt");
+            // Before, the header's (default) warehouse: the line's was not kept, and saving the document as displayed moved the stock there.
+            Assert.Equal(east, (string)JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=MaterialReceipt&id=" + receipt["id"]))["item_detail"][0]["warehouse"]["id"]);
         }
 
         [Fact]
