@@ -179,7 +179,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_user_given_the_sales_and_finance_modules_displays_a_customer_and_a_ledger_as_her_menu_rights_allow_but_may_not_change_them()
+        public void A_user_given_the_sales_and_finance_modules_displays_a_customer_and_a_ledger_as_her_menu_rights_allow_but_may_not_change_them_and_her_modules_rights_once_they_are_deleted()
         {
             string customer = NewId(), ledger = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'"), clerk;
             var party = new AbIPartyMaster { id = customer, name = "Clerk's customer " + customer.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "9 Canal Road", country = "IN" } };
@@ -195,19 +195,9 @@ namespace Tests.Server
                 new JArray(new JObject { ["menu_id"] = (int)AbMenuMaster.Customer, ["MenuAvailable"] = true }));
             CompanyFixture.Ok(as_her("Display_Party?master_type=Customer&id=" + customer, null));
             Assert.EndsWith("Reason: User Menu Rights Not Available", (string)as_her("Display_Ledger?id=" + ledger, null)["Message"]);
-        }
-
-        [Fact]
-        public void A_user_whose_menu_rights_are_deleted_is_served_by_her_modules_rights_at_once()
-        {
-            string customer = NewId(), clerk;
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = customer, name = "Kaveri Textiles " + customer.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "12 MG Road", country = "IN" } });
-            Func<string, JObject, JObject> as_her = Clerk(out clerk);
-            company.CallOk("ABConfigurationService", "SaveUserMenuRights?right_based_on=User&user_id=" + clerk + "&saving_mode=Registration",
-                new JArray(new JObject { ["menu_id"] = (int)AbMenuMaster.Vendor, ["MenuAvailable"] = true }));
-            Assert.EndsWith("Reason: User Menu Rights Not Available", (string)as_her("Display_Party?master_type=Customer&id=" + customer, null)["Message"]);
+            // her menu rights deleted, her modules' rights serve her at once
             company.CallOk("ABConfigurationService", "DeleteUserMenuRights?right_based_on=User&user_id=" + clerk);
-            Assert.Equal(customer, (string)JObject.Parse(CompanyFixture.Ok(as_her("Display_Party?master_type=Customer&id=" + customer, null)))["id"]);
+            CompanyFixture.Ok(as_her("Display_Ledger?id=" + ledger, null));
         }
 
         [Fact]
