@@ -185,7 +185,10 @@ namespace ABServer
                 DocumentField(doc, "attachments") as List<AbAttachment>, lstSetData, false, DocumentText(doc, "salesman"), "");
             if (ret.ReturnCode != APIReturnCode.Success) return ret;
             location.id = location_id;
-            FieldInfo f = t.GetField("voucher_number");
+            // A document sent without a location stands at the one filled in: its stock and ledger postings read it from the document.
+            FieldInfo f = t.GetField("location");
+            if (f != null && f.FieldType == typeof(AbIIDValue) && !AbValidateData.IsValidGUID(DocumentText(doc, "location"))) f.SetValue(doc, location);
+            f = t.GetField("voucher_number");
             if (f != null) f.SetValue(doc, number);
             f = t.GetField("currency_code");
             if (f != null && f.FieldType == typeof(string)) f.SetValue(doc, currency_code);

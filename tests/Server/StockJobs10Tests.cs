@@ -581,6 +581,31 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_serial_sold_on_a_POS_bill_sent_without_a_location_is_no_longer_in_stock()
+        {
+            string tab = NewId(), serial = "TB-" + tab.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = tab, ["name"] = "Tablet " + serial, ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"), ["serial_tracking"] = true });
+            Func<string[], JObject> line = serials => { JObject l = Line(tab, serials.Length, 900); l["multi_details"] = new JArray(serials.Select(s => new JObject { ["imei1"] = s, ["qty"] = 1 })); return l; };
+            Purchase(tab, 2, line(new[] { serial, serial + "B" }));
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["check_serial_balance"] = true; inventory["allow_negative_stock"] = false;
+                setup(inventory);
+                Func<JObject> bill = () => { JObject b = PosBill(null, line(new[] { serial })); b.Remove("location"); return b; };
+                company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill());
+                // Before, the bill's stock stood at no location, so its serial was still in stock there and sold again.
+                Assert.Contains("Serial No. " + serial + " is not in stock", (string)company.Call("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill())["Message"]);
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
+        [Fact]
         public void The_receipt_at_the_receiving_branch_is_offered_the_issue_sent_there()
         {
             string kettle = Item("Kettle");
