@@ -2685,7 +2685,8 @@ namespace ABServer
                     return ret;
                 }
 
-                ServerStatic.ResetObjectRights(apiData.company_id, user_id);
+                // A role's rights are cached under each of its users: the company's cached rights are reset.
+                if (right_based_on != AbUserDataRightBasedOn.User) ServerStatic.ResetKeyContains(apiData.company_id); else ServerStatic.ResetObjectRights(apiData.company_id, user_id);
 
                 return DataAccess.SetData(apiData, lstSetQry);
 
@@ -2746,7 +2747,7 @@ namespace ABServer
                                             ));
 
                 ret = DataAccess.SetData(apiData, lstSetQry);
-                ServerStatic.ResetObjectRights(apiData.company_id, user_id);
+                if (right_based_on != AbUserDataRightBasedOn.User) ServerStatic.ResetKeyContains(apiData.company_id); else ServerStatic.ResetObjectRights(apiData.company_id, user_id);
                 return ret;
             }
             catch (Exception ex)

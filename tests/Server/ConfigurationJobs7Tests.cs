@@ -144,8 +144,8 @@ namespace Tests.Server
         }
 
         // A user made by the company's administrator, given the Sales, Inventory and Finance modules and the document actions Display,
-        // New, Edit and Print (no master modification), and the calls made as her.
-        private Func<string, JObject, JObject> Clerk(out string clerk)
+        // New, Edit and Print (no master modification), and the role given, and the calls made as her.
+        private Func<string, JObject, JObject> Clerk(out string clerk, string role = null)
         {
             clerk = NewId();
             string login = "docs." + clerk.Substring(0, 8) + "@example.com";
@@ -157,6 +157,7 @@ namespace Tests.Server
             JObject permission = JObject.Parse(company.CallOk("ABConfigurationService", "Display_UserPermission?user_id=" + clerk + "&company_id=" + company.CompanyId));
             permission["allowed_transaction_modules"] = new JArray((int)AbModules.Sales, (int)AbModules.Inventory, (int)AbModules.Finance);
             permission["allowed_document_action"] = new JArray((int)AbDocumentRightBasedAction.Display, (int)AbDocumentRightBasedAction.New, (int)AbDocumentRightBasedAction.Edit, (int)AbDocumentRightBasedAction.Print);
+            if (role != null) permission["user_role"] = new JObject { ["id"] = role };
             company.CallOk("ABConfigurationService", "SaveUpdate_UserPermission?is_new_mode=false&user_id=" + clerk + "&company_id_list=" + Uri.EscapeDataString("[\"" + company.CompanyId + "\"]") + "&edit_company_id=" + company.CompanyId, permission);
             JObject as_clerk = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"),
                 ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["user_id"] = clerk, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
@@ -184,7 +185,9 @@ namespace Tests.Server
             string customer = NewId(), ledger = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'"), clerk;
             var party = new AbIPartyMaster { id = customer, name = "Clerk's customer " + customer.Substring(0, 4), shipping_address_same = true, billing_address = new ABAddressInfo { address = "9 Canal Road", country = "IN" } };
             company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", party);
-            Func<string, JObject, JObject> as_her = Clerk(out clerk);
+            string role = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_UserRole?is_new_mode=true", new JObject { ["id"] = role, ["name"] = "Billing desk " + role.Substring(0, 4) });
+            Func<string, JObject, JObject> as_her = Clerk(out clerk, role);
 
             Assert.Equal(customer, (string)JObject.Parse(CompanyFixture.Ok(as_her("Display_Party?master_type=Customer&id=" + customer, null)))["id"]);
             Assert.Equal(ledger, (string)JObject.Parse(CompanyFixture.Ok(as_her("Display_Ledger?id=" + ledger, null)))["id"]);
@@ -197,6 +200,12 @@ namespace Tests.Server
             Assert.EndsWith("Reason: User Menu Rights Not Available", (string)as_her("Display_Ledger?id=" + ledger, null)["Message"]);
             // her menu rights deleted, her modules' rights serve her at once
             company.CallOk("ABConfigurationService", "DeleteUserMenuRights?right_based_on=User&user_id=" + clerk);
+            CompanyFixture.Ok(as_her("Display_Ledger?id=" + ledger, null));
+            // and her role's, saved and deleted, at once (before, only what was cached under the role's id was reset: she was served as before each)
+            company.CallOk("ABConfigurationService", "SaveUserMenuRights?right_based_on=UserRole&user_id=" + role + "&saving_mode=Registration",
+                new JArray(new JObject { ["menu_id"] = (int)AbMenuMaster.Customer, ["MenuAvailable"] = true }));
+            Assert.EndsWith("Reason: User Menu Rights Not Available", (string)as_her("Display_Ledger?id=" + ledger, null)["Message"]);
+            company.CallOk("ABConfigurationService", "DeleteUserMenuRights?right_based_on=UserRole&user_id=" + role);
             CompanyFixture.Ok(as_her("Display_Ledger?id=" + ledger, null));
         }
 
