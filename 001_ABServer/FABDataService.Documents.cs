@@ -413,6 +413,9 @@ namespace ABServer
         internal static ABServiceRetObject SaveUpdate_POSInvoice(APIExtendedData apiData, AbMenuMaster VType, bool is_new_mode, AbIPOSInvoice invoice)
         {
             if (invoice == null) return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : invoice");
+            // A bill sent without a warehouse stands in its counter's, else the company's default (as an imported bill).
+            if (invoice.warehouse == null || !AbValidateData.IsValidGUID(invoice.warehouse.id)) invoice.warehouse = new AbIIDValue(Display_POS_Counter(apiData, invoice.counter == null ? "" : invoice.counter.id).warehouse.id, "");
+            if (!AbValidateData.IsValidGUID(invoice.warehouse.id)) invoice.warehouse.id = ServerStatic.GetCompanyGeneralSetup(apiData).company_default_warehouse_id;
             return SaveRecordDocument(apiData, VType, is_new_mode, invoice, "tr_invoice", "tr_invoice_detail", DocumentPostings.Stock | DocumentPostings.Finance,
                 (vid, approval_status, lst) =>
                 {

@@ -606,6 +606,18 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_POS_bill_sent_with_its_counter_alone_takes_its_stock_from_the_counter_s_warehouse()
+        {
+            string item = Item("Jaggery");
+            Purchase(item, 5);
+            JObject line = Line(item, 2, 60), bill = PosBill(null, line);
+            bill.Remove("location"); bill.Remove("warehouse"); line.Remove("warehouse");
+            company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", bill);
+            // Before, its stock left no warehouse: the counter's (the default) still held 5.
+            Assert.Equal(3, Balance(item));
+        }
+
+        [Fact]
         public void The_receipt_at_the_receiving_branch_is_offered_the_issue_sent_there()
         {
             string kettle = Item("Kettle");
