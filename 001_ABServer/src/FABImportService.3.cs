@@ -387,11 +387,11 @@ namespace ABServer
                 }
                 if (serial_string.Length >= 2)
                 {
-                    mrow.imei1 = serial_string[1];
+                    mrow.imei2 = serial_string[1];
                 }
                 if (serial_string.Length >= 3)
                 {
-                    mrow.imei1 = serial_string[2];
+                    mrow.imei3 = serial_string[2];
                 }
                 if (serial_string.Length >= 4)
                 {

@@ -378,6 +378,16 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_line_imported_with_serial_numbers_keeps_each_numbers_fields()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag);
+            Assert.Equal("Purchase Invoice Import Result: Success 1", ImportedSale(new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Mill " + tag,
+                ["detail_item"] = "Linen roll " + tag, ["detail_qty"] = "2", ["detail_rate"] = "50", ["detail_amount"] = "100", ["serial_detail"] = "SN1-" + tag + ",IM1-" + tag + "|SN2-" + tag + ",IM2-" + tag + ",IM3-" + tag }, "PurchaseInvoice"));
+            // Before, the second and third fields were written over the first: the serials kept were IM1 and IM3.
+            Assert.Equal("SN1 IM1 ,SN2 IM2 IM3", company.Scalar("select group_concat(concat_ws(' ', value_1, value_2, value_3) order by value_1) from tr_multi_detail where item_id = '" + item + "'").Replace("-" + tag, ""));
+        }
+
+        [Fact]
         public void Items_of_the_default_group_are_exported_with_its_name()
         {
             string name = "Exported rusk " + Guid.NewGuid().ToString("N").Substring(0, 6);
