@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -276,11 +277,24 @@ namespace Tests.Server
         [Fact]
         public void A_sales_invoice_is_exported_with_each_lines_amount()
         {
+            Assert.Equal(new[] { "380.000000", "620.000000" }, ExportedLineAmounts("SaveUpdate_Invoice?vtype=SalesInvoice", "Invoice"));
+        }
+
+        [Fact]
+        public void A_sales_order_is_exported_with_each_lines_amount()
+        {
+            // Before, both lines gave the order's 1000.000000 (tr_order's own amount column).
+            Assert.Equal(new[] { "380.000000", "620.000000" }, ExportedLineAmounts("SaveUpdate_Order?vtype=SalesOrder", "SalesOrder"));
+        }
+
+        // A document of lines of 620 and 380 saved by the operation given, and the detail_amount of its lines in today's export of the kind given.
+        private IEnumerable<string> ExportedLineAmounts(string save, string master_type)
+        {
             string item = Item(new JObject { ["type"] = (int)AbItemType.Service }), today = DateTime.Today.ToString("yyyy-MM-dd"),
                 ledger = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1");
             Func<int, JObject> line = amount => new JObject { ["id"] = NewId(), ["qty"] = 1, ["rate"] = amount, ["amount"] = amount, ["taxable"] = amount,
                 ["item"] = new JObject { ["id"] = item }, ["posting_gl"] = new JObject { ["id"] = ledger } };
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", new JObject
+            company.CallOk("ABDataService", save + "&is_new_mode=true", new JObject
             {
                 ["id"] = NewId(), ["vdate"] = today, ["party"] = new JObject { ["id"] = Customer("Linen " + item.Substring(0, 6)) },
                 ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
@@ -288,7 +302,7 @@ namespace Tests.Server
                 ["document_billing_charges"] = new JObject { ["taxable_total"] = 1000, ["bill_value"] = 1000, ["bill_amount"] = 1000 },
                 ["item_detail"] = new JArray(line(620), line(380)),
             });
-            JObject answer = company.Call("ABImportService", "ExportVoucherToExcel?master_type=Invoice&from_date=" + today + "&to_date=" + today);
+            JObject answer = company.Call("ABImportService", "ExportVoucherToExcel?master_type=" + master_type + "&from_date=" + today + "&to_date=" + today);
             CompanyFixture.Ok(answer);
             using (var zip = new ZipArchive(new MemoryStream(answer["DocumentFile"].Select(b => (byte)b).ToArray())))
             {
@@ -296,32 +310,7 @@ namespace Tests.Server
                 var rows = XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).Descendants(Sheet + "row")
                     .Select(r => r.Elements(Sheet + "c").ToDictionary(c => ((string)c.Attribute("r")).TrimEnd("0123456789".ToCharArray()), c => c.Value)).ToList();
                 string name = rows[0].Single(c => c.Value == "detail_item").Key, amount = rows[0].Single(c => c.Value == "detail_amount").Key;
-                Assert.Equal(new[] { "380.000000", "620.000000" }, rows.Where(r => r.TryGetValue(name, out string v) && v == "Cream " + item.Substring(0, 6)).Select(r => r[amount]).OrderBy(a => a));
-            }
-        }
-
-        [Fact]
-        public void A_sales_order_is_exported_with_each_lines_amount()
-        {
-            string item = Item(new JObject { ["type"] = (int)AbItemType.Service }), today = DateTime.Today.ToString("yyyy-MM-dd");
-            Func<int, JObject> line = amount => new JObject { ["id"] = NewId(), ["qty"] = 1, ["rate"] = amount, ["amount"] = amount, ["taxable"] = amount, ["item"] = new JObject { ["id"] = item } };
-            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", new JObject
-            {
-                ["id"] = NewId(), ["vdate"] = today, ["party"] = new JObject { ["id"] = Customer("Linen " + item.Substring(0, 6)) },
-                ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
-                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["logistic"] = new JObject(),
-                ["document_billing_charges"] = new JObject { ["taxable_total"] = 1000, ["bill_value"] = 1000, ["bill_amount"] = 1000 },
-                ["item_detail"] = new JArray(line(620), line(380)),
-            });
-            JObject answer = company.Call("ABImportService", "ExportVoucherToExcel?master_type=SalesOrder&from_date=" + today + "&to_date=" + today);
-            CompanyFixture.Ok(answer);
-            using (var zip = new ZipArchive(new MemoryStream(answer["DocumentFile"].Select(b => (byte)b).ToArray())))
-            {
-                var rows = XDocument.Load(zip.GetEntry("xl/worksheets/sheet1.xml").Open()).Descendants(Sheet + "row")
-                    .Select(r => r.Elements(Sheet + "c").ToDictionary(c => ((string)c.Attribute("r")).TrimEnd("0123456789".ToCharArray()), c => c.Value)).ToList();
-                string name = rows[0].Single(c => c.Value == "detail_item").Key, amount = rows[0].Single(c => c.Value == "detail_amount").Key;
-                // Before, both lines gave the order's 1000.000000 (tr_order's own amount column).
-                Assert.Equal(new[] { "380.000000", "620.000000" }, rows.Where(r => r.TryGetValue(name, out string v) && v == "Cream " + item.Substring(0, 6)).Select(r => r[amount]).OrderBy(a => a));
+                return rows.Where(r => r.TryGetValue(name, out string v) && v == "Cream " + item.Substring(0, 6)).Select(r => r[amount]).OrderBy(a => a).ToList();
             }
         }
 
