@@ -333,24 +333,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_POS_bill_imported_issues_its_stock_from_its_counter_s_warehouse()
-        {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag), store = Guid.NewGuid().ToString();
-            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = "Counter store " + tag });
-            company.CallOk("ABDataService", "SaveUpdate_POS_Counter?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["counter_no"] = "C" + tag,
-                ["warehouse"] = new JObject { ["id"] = store }, ["ledger_attribute_list"] = new JArray(new JObject(), new JObject(), new JObject(), new JObject(), new JObject()) });
-            var row = new JObject { ["vno"] = tag, ["vdate"] = DateTime.Today.ToString("dd/MM/yyyy"), ["party"] = "Mill " + tag, ["warehouse"] = "Counter store " + tag,
-                ["detail_item"] = "Linen roll " + tag, ["detail_qty"] = "5", ["detail_rate"] = "50", ["detail_amount"] = "250" };
-            Assert.Equal("Purchase Invoice Import Result: Success 1", ImportedSale(row, "PurchaseInvoice"));
-            row["counter"] = "C" + tag; row["detail_qty"] = "2"; row["detail_amount"] = row["bill_amount"] = row["bill_value"] = "100";
-            Assert.Equal("POS Invoice Import Result: Success 1", ImportedSale(row, "POSInvoice"));
-            // Before, the bill's stock row stood in no warehouse.
-            Assert.Equal("0 5 Counter store,1 2 Counter store", company.Scalar("select group_concat(concat_ws(' ', s.ri_tag, round(s.qty), w.name) order by s.ri_tag) from et_stock s " +
-                " left join mst_warehouse w on w.id = s.warehouse_id where s.item_id = '" + item + "'").Replace(" " + tag, ""));
-        }
-
-        [Fact]
-        public void A_POS_bill_imported_with_a_batch_line_takes_the_batch_from_its_counter_s_warehouse_where_batch_balances_are_checked()
+        public void A_POS_bill_imported_issues_its_stock_and_batch_from_its_counter_s_warehouse_where_batch_balances_are_checked()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag), store = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = "West store " + tag });
@@ -368,8 +351,10 @@ namespace Tests.Server
                 row["counter"] = "W" + tag; row["detail_qty"] = "2"; row["detail_amount"] = row["bill_amount"] = row["bill_value"] = "40";
                 // Before, refused "Insufficient Batch Balance ... Batch: AMX-04  Voucher Qty: 2  Balance: 0": the balance was looked up at no location.
                 Assert.Equal("POS Invoice Import Result: Success 1", ImportedSale(row, "POSInvoice"));
-                Assert.Equal("0 10 West store,1 2 West store", company.Scalar("select group_concat(concat_ws(' ', b.ri_tag, round(b.qty), w.name) order by b.ri_tag) from et_batch b " +
-                    " left join mst_warehouse w on w.id = b.warehouse_id where b.item_id = '" + item + "' and b.batch_no = 'AMX-04'").Replace(" " + tag, ""));
+                // Before, the bill's stock row stood in no warehouse.
+                foreach (string table in new[] { "et_stock", "et_batch" })
+                    Assert.Equal("0 10 West store,1 2 West store", company.Scalar("select group_concat(concat_ws(' ', b.ri_tag, round(b.qty), w.name) order by b.ri_tag) from " + table + " b " +
+                        " left join mst_warehouse w on w.id = b.warehouse_id where b.item_id = '" + item + "'").Replace(" " + tag, ""));
             }
             finally
             {
