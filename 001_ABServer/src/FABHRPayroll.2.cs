@@ -150,8 +150,8 @@ namespace ABServer
                         double gross_amount = 0;
                         // This first pass adds every configured component into gross_amount before
                         // any proration, so gross_amount holds the full monthly amounts. Only the
-                        // misc columns are prorated below, and the LWF slab lookup and the net pay
-                        // base use this unprorated gross.
+                        // misc columns are prorated below, and the LWF slab lookup uses this
+                        // unprorated gross; net pay is taken from the prorated total.
                         for (int i = 1; i <= 10; i++) //First calculate all.
                         {
                             bool is_present_dependent = false;
@@ -341,9 +341,9 @@ namespace ABServer
                         }
 
                         // Every deduction is taken as an absolute value, so a deduction stored
-                        // with either sign still reduces net pay. gross_amount already includes
-                        // Deduct components as negatives.
-                        drprocess["net_payable"] = Math.Round(gross_amount + ABConvert.ToDouble(drprocess["ot_amount"]) + ABConvert.ToDouble(drprocess["leave_salary"]) + ABConvert.ToDouble(drprocess["indemnity"]) + ABConvert.ToDouble(drprocess["bonus"])
+                        // with either sign still reduces net pay. total (the prorated components)
+                        // already includes Deduct components as negatives.
+                        drprocess["net_payable"] = Math.Round(total + ABConvert.ToDouble(drprocess["ot_amount"]) + ABConvert.ToDouble(drprocess["leave_salary"]) + ABConvert.ToDouble(drprocess["indemnity"]) + ABConvert.ToDouble(drprocess["bonus"])
                             - Math.Abs(ABConvert.ToDouble(drprocess["loan_deduction"])) - Math.Abs(ABConvert.ToDouble(drprocess["finance_deduction"])) - Math.Abs(ABConvert.ToDouble(drprocess["tds_deduction"])) - Math.Abs(ABConvert.ToDouble(drprocess["esi_deduction"])) - Math.Abs(ABConvert.ToDouble(drprocess["pf_deduction"])) - Math.Abs(ABConvert.ToDouble(drprocess["vpf_amount"])) - Math.Abs(ABConvert.ToDouble(drprocess["lwf_deduction"])) - Math.Abs(ABConvert.ToDouble(drprocess["pt_deduction"])), 2);
                     }
                 }

@@ -100,6 +100,17 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Net_pay_of_a_month_with_days_without_pay_is_taken_from_the_prorated_salary()
+        {
+            string emp = ImportEmployee("NP" + DateTime.Now.ToString("HHmmss"));
+            company.CallOk("ABDataService", "SaveUpdate_MonthlyAttendence?is_new_mode=true", new JArray(new JObject { ["employee_id"] = emp, ["month"] = 3, ["year"] = 2027, ["holidays"] = 5, ["leave_without_pay"] = 4 }));
+            JToken worked = JArray.Parse(company.CallOk("ABDataService", "Display_PayrollProcess", new JObject { ["month"] = 3, ["year"] = 2027, ["is_process"] = true, ["employees_ids"] = emp })).Single();
+            // The basic (20,000) is paid for the paid share of the month; with no deduction applying, the net pay is that prorated basic.
+            Assert.Equal(Math.Round(20000 * (double)worked["paid_factor"], 2), (double)worked["misc1"]);
+            Assert.Equal((double)worked["misc1"], (double)worked["net_payable"]);
+        }
+
+        [Fact]
         public void Processed_month_is_posted_from_the_salary_ledger_to_salary_payable()
         {
             string stamp = DateTime.Now.ToString("HHmmss"), one = ImportEmployee("SA" + stamp), two = ImportEmployee("SB" + stamp);
