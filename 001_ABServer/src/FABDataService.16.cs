@@ -194,7 +194,7 @@ namespace ABServer
                 }
                 // Batch rows are queued for each line, using the effective_rate computed just
                 // above and the same approval status as the header.
-                SaveBatchDetail(apiData, VType, material_adjustment.id, o.id, o.item.id, o.sub_item.id, material_adjustment.voucher_number.vno, material_adjustment.vdate, material_adjustment.location.id, material_adjustment.warehouse.id, o.batch_detail, o.ri_tag, o.free_qty, o.parent, approval_status, o.rate, o.effective_rate, ABPaymentStageOption.NoPayment, ownsetdatainfo);
+                SaveBatchDetail(apiData, VType, material_adjustment.id, o.id, o.item.id, o.sub_item.id, material_adjustment.voucher_number.vno, material_adjustment.vdate, material_adjustment.location.id, ABConvert.ToGuid(o.warehouse.id) != Guid.Empty ? o.warehouse.id : material_adjustment.warehouse.id, o.batch_detail, o.ri_tag, o.free_qty, o.parent, approval_status, o.rate, o.effective_rate, ABPaymentStageOption.NoPayment, ownsetdatainfo);
                 seq = seq + 1;
             }
 
@@ -383,7 +383,7 @@ namespace ABServer
                             new QueryParamML(ParamTypeML.MD5ID, o.parent.bom_detail_id), new QueryParamML(ParamTypeML.Int, 0)));
                     }
                 }
-                SaveBatchDetail(apiData, VType, info.id, o.id, o.item.id, o.sub_item.id, info.voucher_number.vno, info.vdate, info.location.id, info.warehouse.id, o.batch_detail, o.ri_tag, o.free_qty, o.parent, approval_status, o.rate, o.effective_rate, ABPaymentStageOption.NoPayment, ownsetdatainfo);
+                SaveBatchDetail(apiData, VType, info.id, o.id, o.item.id, o.sub_item.id, info.voucher_number.vno, info.vdate, info.location.id, ABConvert.ToGuid(o.warehouse.id) != Guid.Empty ? o.warehouse.id : info.warehouse.id, o.batch_detail, o.ri_tag, o.free_qty, o.parent, approval_status, o.rate, o.effective_rate, ABPaymentStageOption.NoPayment, ownsetdatainfo);
                 seq = seq + 1;
             }
 

@@ -176,6 +176,20 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_batch_received_on_a_material_receipt_line_of_a_second_warehouse_stands_in_that_warehouse()
+        {
+            string item = Item("Forest Honey"), satpur = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = satpur, ["name"] = "Satpur " + satpur.Substring(0, 6) });
+            AbItemDetail line = Line(item, 20, null);
+            line.warehouse.id = satpur; line.batch_detail.batch_no = "FH-31"; line.batch_detail.batch_qty = 20;
+            Invoice("MaterialReceipt", null, item, 1, null, line);
+            Func<string, string> batches = place => string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" +
+                location + "&warehouse_id=" + place) ?? "[]").Select(b => (string)b["batch_no"] + "|" + (double)b["balance"]));
+            // Before, the batch stood in the header's (default) warehouse, away from the line's stock: ";FH-31|20".
+            Assert.Equal("FH-31|20;", batches(satpur) + ";" + batches(warehouse));
+        }
+
+        [Fact]
         public void A_barcode_opening_of_rows_naming_sub_items_puts_each_row_under_its_sub_item()
         {
             string item = Item("Shirt"), name = "Shirt " + item.Substring(0, 6), xl = Guid.NewGuid().ToString();
