@@ -901,8 +901,10 @@ namespace ABServer
                     double q = ABConvert.ToDouble(dr["qty"]);
                     if (ABConvert.ToInt32(dr["ri_tag"]) == AbReceiptIssue.Issue.GetHashCode())
                     {
+                        // At the average of what is left before it, not at its stored cost (another method's, or not yet recosted).
+                        double left = receipts.Sum(r => r.Key) - issued_qty;
+                        issued_value += q * (left > 0 ? (receipts.Sum(r => r.Key * r.Value) - issued_value) / left : ABConvert.ToDouble(dr["cost_price"]));
                         issued_qty += q;
-                        issued_value += q * ABConvert.ToDouble(dr["cost_price"]);
                         continue;
                     }
                     if (q == 0) continue;

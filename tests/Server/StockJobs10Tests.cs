@@ -13,7 +13,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -476,22 +476,29 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Sales_recosted_by_FIFO_take_the_earliest_receipts()
+        public void Sales_recosted_by_FIFO_take_the_earliest_receipts_and_then_by_moving_average_the_average()
         {
-            string pens = Item("Pens");
+            string pens = Item("Pens"), customer = Customer();
             Purchase(pens, 10);
             Purchase(pens, 10, Line(pens, 10, 80));
-            JObject sale = Sale(Customer(), Line(pens, 4, 90));
+            JObject sale = Sale(customer, Line(pens, 4, 90));
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Sale(customer, Line(pens, 4, 90)));
             JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
             Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
-            try
+            Func<ABStockValuationMethod, string> recost = method =>
             {
-                inventory["stock_valuation_method"] = (int)ABStockValuationMethod.FIFO;
+                inventory["stock_valuation_method"] = (int)method;
                 setup(inventory);
                 company.CallOk("ABDataService", "DataMaintenance", new JObject { ["type"] = (int)AbDataMaintenanceType.UpdateCostPriceInSales });
+                return company.Scalar("select round(cost_price, 2) from et_stock where vid = '" + sale["id"] + "'");
+            };
+            try
+            {
                 // The four of the first ten at 50 (before, at 80: the stock before the sale was taken as the four sold, the latest receipts).
-                Assert.Equal("50", company.Scalar("select round(cost_price) from et_stock where vid = '" + sale["id"] + "'"));
+                Assert.Equal("50.00", recost(ABStockValuationMethod.FIFO));
+                // Then in one run the average of the twenty, 65 (before, 68.75: the other sale was taken out at its stored FIFO cost, 50).
+                Assert.Equal("65.00", recost(ABStockValuationMethod.MovingAverage));
             }
             finally
             {
