@@ -386,6 +386,21 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_batch_sold_without_its_MRP_is_listed_less_the_sale_and_its_two_MRPs_apart()
+        {
+            string ghee = Item("Ghee");
+            foreach (double mrp in new[] { 90.0, 120.0 })
+                Purchase(ghee, mrp / 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "G7", ["batch_qty"] = mrp / 10, ["mrp"] = mrp, ["item_id"] = ghee } });
+            JObject line = Line(ghee, 3, 150);
+            line["batch_detail"] = new JObject { ["batch_no"] = "G7", ["batch_qty"] = 3, ["item_id"] = ghee };
+            line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(NewId(), Party("Customer"), line));
+            // Before, the sale (stored without an MRP) was left out: 90|9,120|12.
+            Assert.Equal("90|9,120|9", string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + ghee + "&sub_item_id=&vid=&location_id=" + location +
+                "&warehouse_id=" + warehouse)).OrderBy(b => (double)b["mrp"]).Select(b => (double)b["mrp"] + "|" + (double)b["balance"])));
+        }
+
+        [Fact]
         public void A_job_card_synced_up_from_the_desktop_is_pending_and_read_with_its_lines()
         {
             string item = Item("Screen"), card = NewId(), customer = Party("Customer");
