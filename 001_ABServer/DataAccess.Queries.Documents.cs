@@ -1245,13 +1245,13 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateEInvoiceInfo, new Query(
                 "delete from tr_invoice_gsp_response where company_id = @3 and bill_id = @4; " +
                 InsertText("tr_invoice_gsp_response", "id, updated_at, enterprise_id, company_id, bill_id, AckNo, AckDt, Irn, SignedInvoice, SignedQRCode, cancel_rsn, cancel_dt") + "; " +
-                "update tr_invoice set einv_ack_no = @5, einv_ack_date = @6, einv_irn = @7, einv_qrcode = @9 where company_id = @3 and id = @4"));
+                "update tr_invoice set einv_ack_no = @5, einv_ack_date = @6, einv_irn = @7, einv_qrcode = @9, einv_cancel_date = null, einv_cancel_reason = null where company_id = @3 and id = @4"));
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateEInvoiceCancelBillInfo, new Query(
                 "update tr_invoice_gsp_response set cancel_rsn = @1, cancel_dt = @2 where bill_id = @0; " +
                 "update tr_invoice set einv_cancel_reason = @1, einv_cancel_date = @2 where id = @0"));
             // An e-way bill of an invoice or a delivery.
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateEWayBillInfo, new Query(string.Join("; ", new[] { "tr_invoice", "tr_delivery" }.Select(t =>
-                "update " + t + " set eway_bill_no = @3, eway_bill_date = @4, eway_valid_upto = @5 where enterprise_id = @0 and company_id = @1 and id = @2"))));
+                "update " + t + " set eway_bill_no = @3, eway_bill_date = @4, eway_valid_upto = @5, eway_cancel_date = null where enterprise_id = @0 and company_id = @1 and id = @2"))));
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateEWayCancelBillInfo, new Query(string.Join("; ", new[] { "tr_invoice", "tr_delivery" }.Select(t =>
                 "update " + t + " set eway_cancel_date = @3 where enterprise_id = @0 and company_id = @1 and id = @2"))));
             #endregion

@@ -516,6 +516,24 @@ namespace Tests.Integration
             }
         }
 
+        [Fact]
+        public void EWay_bill_and_IRN_made_again_after_a_cancel_start_uncancelled()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string invoice = JobDocuments.RoadInvoice(company, router, 210, "MH 15 GH 3344", "Belagavi");
+            Func<string, string> call = op => company.CallOk("ABDataService", op + "bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"));
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                call("GSPGenerateEWayBill?"); call("GSPCancelEWayBill?");
+                string ewb = (string)JArray.Parse(call("GSPGenerateEWayBill?"))[0]["eway_bill_no"];
+                call("GSPCancelEWayBill?");
+                Assert.Contains(portal.Requests, r => r.Query.Contains("action=CANEWB") && r.Body.Contains(ewb));
+                // An IRN made again after its cancel shows no cancel either.
+                call("GSPGenerateEInvoice?"); call("GSPCancelEInvoice?CancelReason=Wrong%20rate&"); call("GSPGenerateEInvoice?");
+                Assert.Equal("", company.Scalar("select concat(ifnull(einv_cancel_date, ''), ifnull(einv_cancel_reason, '')) from tr_invoice where id = '" + invoice + "'"));
+            }
+        }
+
         /// <summary>A payment of 10000 to the party with the TDS of the section at its rate deducted, dated as given; the voucher's id.</summary>
         private string PaymentWithTds(string party, string vdate, string section, double rate)
         {
