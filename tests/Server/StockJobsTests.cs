@@ -176,17 +176,20 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_batch_received_on_a_material_receipt_line_of_a_second_warehouse_stands_in_that_warehouse()
+        public void A_batch_received_on_a_material_receipt_line_of_a_second_warehouse_stands_in_that_warehouse_and_a_material_issue_takes_it_out()
         {
             string item = Item("Forest Honey"), satpur = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = satpur, ["name"] = "Satpur " + satpur.Substring(0, 6) });
-            AbItemDetail line = Line(item, 20, null);
-            line.warehouse.id = satpur; line.batch_detail.batch_no = "FH-31"; line.batch_detail.batch_qty = 20;
+            AbItemDetail line = Line(item, 20, null), issue = Line(item, 5, null);
+            line.warehouse.id = issue.warehouse.id = satpur; line.batch_detail.batch_no = issue.batch_detail.batch_no = "FH-31"; line.batch_detail.batch_qty = 20; issue.batch_detail.batch_qty = 5;
             Invoice("MaterialReceipt", null, item, 1, null, line);
             Func<string, string> batches = place => string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" +
                 location + "&warehouse_id=" + place) ?? "[]").Select(b => (string)b["batch_no"] + "|" + (double)b["balance"]));
             // Before, the batch stood in the header's (default) warehouse, away from the line's stock: ";FH-31|20".
             Assert.Equal("FH-31|20;", batches(satpur) + ";" + batches(warehouse));
+            Invoice("tr_production_adjustment_out", null, item, 1, null, issue);
+            // Before, 'FH-31|25;': the issue's batch was kept as a receipt (the line's ri_tag as sent), while its stock went out.
+            Assert.Equal("FH-31|15;", batches(satpur) + ";" + batches(warehouse));
         }
 
         [Fact]
