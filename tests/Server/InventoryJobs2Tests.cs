@@ -391,13 +391,19 @@ namespace Tests.Server
             string ghee = Item("Ghee");
             foreach (double mrp in new[] { 90.0, 120.0 })
                 Purchase(ghee, mrp / 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "G7", ["batch_qty"] = mrp / 10, ["mrp"] = mrp, ["item_id"] = ghee } });
-            JObject line = Line(ghee, 3, 150);
-            line["batch_detail"] = new JObject { ["batch_no"] = "G7", ["batch_qty"] = 3, ["item_id"] = ghee };
-            line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
-            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(NewId(), Party("Customer"), line));
+            Func<double, string> sell = qty =>
+            {
+                JObject line = Line(ghee, qty, 150);
+                line["batch_detail"] = new JObject { ["batch_no"] = "G7", ["batch_qty"] = qty, ["item_id"] = ghee };
+                line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(NewId(), Party("Customer"), line));
+                return string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + ghee + "&sub_item_id=&vid=&location_id=" + location +
+                    "&warehouse_id=" + warehouse)).OrderBy(b => (double)b["mrp"]).Select(b => (double)b["mrp"] + "|" + (double)b["balance"]));
+            };
             // Before, the sale (stored without an MRP) was left out: 90|9,120|12.
-            Assert.Equal("90|9,120|9", string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + ghee + "&sub_item_id=&vid=&location_id=" + location +
-                "&warehouse_id=" + warehouse)).OrderBy(b => (double)b["mrp"]).Select(b => (double)b["mrp"] + "|" + (double)b["balance"])));
+            Assert.Equal("90|9,120|9", sell(3));
+            // Twelve more, three beyond the 120's nine: those from the 90's, six left as the check allows (before, 90|9: the 120's short of three was dropped).
+            Assert.Equal("90|6", sell(12));
         }
 
         [Fact]
