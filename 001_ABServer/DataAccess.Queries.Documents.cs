@@ -1243,11 +1243,13 @@ namespace ABServer
 
 
             #region E-invoices and e-way bills
-            // The portal's answer for a document (its latest answer kept), on the document too.
+            // The portal's answer for a document (its latest answer kept), on the document too: a new IRN
+            // (a new acknowledgement) starts uncancelled, the IRN fetched again (GSPUpdateEInvoiceInfo) keeps its cancel.
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateEInvoiceInfo, new Query(
                 "delete from tr_invoice_gsp_response where company_id = @3 and bill_id = @4; " +
                 InsertText("tr_invoice_gsp_response", "id, updated_at, enterprise_id, company_id, bill_id, AckNo, AckDt, Irn, SignedInvoice, SignedQRCode, cancel_rsn, cancel_dt") + "; " +
-                "update tr_invoice set einv_ack_no = @5, einv_ack_date = @6, einv_irn = @7, einv_qrcode = @9, einv_cancel_date = null, einv_cancel_reason = null where company_id = @3 and id = @4"));
+                "update tr_invoice set einv_cancel_date = case when einv_ack_no = @5 then einv_cancel_date end, einv_cancel_reason = case when einv_ack_no = @5 then einv_cancel_reason end, " +
+                "einv_ack_no = @5, einv_ack_date = @6, einv_irn = @7, einv_qrcode = @9 where company_id = @3 and id = @4"));
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateEInvoiceCancelBillInfo, new Query(
                 "update tr_invoice_gsp_response set cancel_rsn = @1, cancel_dt = @2 where bill_id = @0; " +
                 "update tr_invoice set einv_cancel_reason = @1, einv_cancel_date = @2 where id = @0"));

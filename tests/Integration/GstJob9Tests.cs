@@ -534,6 +534,19 @@ namespace Tests.Integration
             }
         }
 
+        [Fact]
+        public void Cancelled_IRN_fetched_again_stays_cancelled()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            string invoice = JobDocuments.RoadInvoice(company, router, 150, "MH 15 JK 7788", "Dharwad");
+            Func<string, string> call = op => company.CallOk("ABDataService", op + "bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"));
+            using (StandInServer portal = OutsideServices.Start(company, router))
+            {
+                call("GSPGenerateEInvoice?"); call("GSPCancelEInvoice?CancelReason=Wrong%20rate&"); call("GSPUpdateEInvoiceInfo?");
+                Assert.Equal("Wrong rate", company.Scalar("select einv_cancel_reason from tr_invoice where id = '" + invoice + "'"));
+            }
+        }
+
         /// <summary>A payment of 10000 to the party with the TDS of the section at its rate deducted, dated as given; the voucher's id.</summary>
         private string PaymentWithTds(string party, string vdate, string section, double rate)
         {
