@@ -359,6 +359,9 @@ namespace ABServer
                     if (itm.shipping_charges != -1) { strUpdate += " shipping_charges = " + itm.shipping_charges + ","; isAdded = true; }
                     if (!string.IsNullOrWhiteSpace(itm.document_through)) { strUpdate += " document_through = '" + EscapeQuotedSqlValue(itm.document_through) + "',"; isAdded = true; }
                     if (!string.IsNullOrWhiteSpace(itm.eway_bill_no)) { strUpdate += " eway_bill_no = '" + EscapeQuotedSqlValue(itm.eway_bill_no) + "',"; isAdded = true; }
+                    // A new e-way bill number typed in starts uncancelled (the cancel date kept was the earlier bill's), so it can be cancelled at the portal.
+                    if (!string.IsNullOrWhiteSpace(itm.eway_bill_no)) lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery,
+                        "update " + strTableName + " set eway_cancel_date = null where company_id = @1 and id = @2 and eway_bill_no <> @3"), new QueryParamML(ParamTypeML.Guid, extendedData.company_id), new QueryParamML(ParamTypeML.String, itm.id), new QueryParamML(ParamTypeML.String, itm.eway_bill_no)));
                     if (!string.IsNullOrWhiteSpace(itm.eway_bill_date))
                     {
                         if (offlineparameters.isMDBDataModeforService())

@@ -535,7 +535,7 @@ namespace Tests.Integration
         }
 
         [Fact]
-        public void Cancelled_IRN_fetched_again_stays_cancelled()
+        public void Cancelled_IRN_fetched_again_stays_cancelled_and_an_eway_bill_typed_in_after_a_cancel_is_cancelled_at_the_portal()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
             string invoice = JobDocuments.RoadInvoice(company, router, 150, "MH 15 JK 7788", "Dharwad");
@@ -544,6 +544,9 @@ namespace Tests.Integration
             {
                 call("GSPGenerateEInvoice?"); call("GSPCancelEInvoice?CancelReason=Wrong%20rate&"); call("GSPUpdateEInvoiceInfo?");
                 Assert.Equal("Wrong rate", company.Scalar("select einv_cancel_reason from tr_invoice where id = '" + invoice + "'"));
+                company.CallOk("ABDataService", "UpdateLogistic?VType=SalesInvoice", new JArray(new JObject { ["id"] = invoice, ["eway_bill_no"] = "331099990001", ["shipping_charges"] = -1 }));
+                company.Call("ABDataService", "GSPCancelEWayBill?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"));
+                Assert.Contains(portal.Requests, r => r.Query.Contains("action=CANEWB") && r.Body.Contains("331099990001"));
             }
         }
 
