@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -479,8 +480,11 @@ namespace Tests.Server
         public void Sales_recosted_by_FIFO_take_the_earliest_receipts_and_then_by_moving_average_the_average()
         {
             string pens = Item("Pens"), customer = Customer();
+            // A second apart: the ledger keeps the time to the second, and the documents of one second stand in no set order.
             Purchase(pens, 10);
+            Thread.Sleep(1000);
             Purchase(pens, 10, Line(pens, 10, 80));
+            Thread.Sleep(1000);
             JObject sale = Sale(customer, Line(pens, 4, 90));
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Sale(customer, Line(pens, 4, 90)));
