@@ -517,33 +517,22 @@ namespace Tests.Integration
         }
 
         [Fact]
-        public void EWay_bill_and_IRN_made_again_after_a_cancel_start_uncancelled()
+        public void EWay_bill_and_IRN_made_again_after_a_cancel_start_uncancelled_and_a_cancelled_IRN_fetched_again_stays_cancelled()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
             string invoice = JobDocuments.RoadInvoice(company, router, 210, "MH 15 GH 3344", "Belagavi");
             Func<string, string> call = op => company.CallOk("ABDataService", op + "bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"));
             using (StandInServer portal = OutsideServices.Start(company, router))
             {
-                call("GSPGenerateEWayBill?"); call("GSPCancelEWayBill?");
-                string ewb = (string)JArray.Parse(call("GSPGenerateEWayBill?"))[0]["eway_bill_no"];
-                call("GSPCancelEWayBill?");
-                Assert.Contains(portal.Requests, r => r.Query.Contains("action=CANEWB") && r.Body.Contains(ewb));
-                // An IRN made again after its cancel shows no cancel either.
-                call("GSPGenerateEInvoice?"); call("GSPCancelEInvoice?CancelReason=Wrong%20rate&"); call("GSPGenerateEInvoice?");
+                // The IRN (with its e-way bill) made again after a cancel shows no cancel; cancelled again, its new e-way bill is
+                // cancelled at the portal first (not taken as cancelled already), and the IRN fetched again keeps its cancel.
+                call("GSPGenerateEInvoice?"); call("GSPCancelEInvoice?CancelReason=Wrong%20rate&");
+                string ewb = (string)JArray.Parse(call("GSPGenerateEInvoice?")).Single()["eway_bill_no"];
                 Assert.Equal("", company.Scalar("select concat(ifnull(einv_cancel_date, ''), ifnull(einv_cancel_reason, '')) from tr_invoice where id = '" + invoice + "'"));
-            }
-        }
-
-        [Fact]
-        public void Cancelled_IRN_fetched_again_stays_cancelled_and_an_eway_bill_typed_in_after_a_cancel_is_cancelled_at_the_portal()
-        {
-            StandInRouter router = new StandInRouter(TextWriter.Null);
-            string invoice = JobDocuments.RoadInvoice(company, router, 150, "MH 15 JK 7788", "Dharwad");
-            Func<string, string> call = op => company.CallOk("ABDataService", op + "bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"));
-            using (StandInServer portal = OutsideServices.Start(company, router))
-            {
-                call("GSPGenerateEInvoice?"); call("GSPCancelEInvoice?CancelReason=Wrong%20rate&"); call("GSPUpdateEInvoiceInfo?");
-                Assert.Equal("Wrong rate", company.Scalar("select einv_cancel_reason from tr_invoice where id = '" + invoice + "'"));
+                call("GSPCancelEInvoice?CancelReason=Duplicate&"); call("GSPUpdateEInvoiceInfo?");
+                Assert.Contains(portal.Requests, r => r.Query.Contains("action=CANEWB") && r.Body.Contains(ewb));
+                Assert.Equal("Duplicate", company.Scalar("select einv_cancel_reason from tr_invoice where id = '" + invoice + "'"));
+                // A number typed in after it is cancelled at the portal too.
                 company.CallOk("ABDataService", "UpdateLogistic?VType=SalesInvoice", new JArray(new JObject { ["id"] = invoice, ["eway_bill_no"] = "331099990001", ["shipping_charges"] = -1 }));
                 company.Call("ABDataService", "GSPCancelEWayBill?bill_ids=" + Uri.EscapeDataString("'" + invoice + "'"));
                 Assert.Contains(portal.Requests, r => r.Query.Contains("action=CANEWB") && r.Body.Contains("331099990001"));
