@@ -219,12 +219,13 @@ namespace Tests.Server
             return (string)bill["id"];
         }
 
-        /// <summary>A new party of the kind given (Customer, Vendor) with a bill of 800 dated and due 45 days ago (a sale to a customer, a purchase from a vendor); the party's id and the bill's.</summary>
+        /// <summary>A new party of the kind given (Customer, Vendor) with a bill of 800 dated 75 days ago and due 45 days ago (a sale to a customer, a purchase from a vendor; dated
+        /// before last month, whose GSTR-1 GstJob9Tests checks: the bill's service has no HSN); the party's id and the bill's.</summary>
         private string[] Overdue(string kind)
         {
             string party = JobDocuments.Party(company, kind, "Overdue " + kind + " " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
-            DateTime due = DateTime.Today.AddDays(-45);
-            return new[] { party, kind == "Vendor" ? Bill(party, due, due, 800, "PurchaseInvoice", "Purchase") : Bill(party, due, due, 800) };
+            DateTime due = DateTime.Today.AddDays(-45), dated = DateTime.Today.AddDays(-75);
+            return new[] { party, kind == "Vendor" ? Bill(party, dated, due, 800, "PurchaseInvoice", "Purchase") : Bill(party, dated, due, 800) };
         }
 
         /// <summary>An ageing report of this month for the party given.</summary>
