@@ -673,17 +673,19 @@ namespace ABServer
 
 
             #region Balances of batches, serials and barcodes
-            // What is left of each batch and MRP of an item (@3: the document being edited, left
+            // What is left of each batch and MRP of an item, free quantity with it and cancelled
+            // documents left out, as the save check counts (@3: the document being edited, left
             // out; @4: the caller's conditions on b). An issue stored without an MRP counts against
             // the batch as received at its location and warehouse (the highest MRP where several);
             // what an MRP is short of is taken from the batch's next MRP down.
             const string BatchMrp = "if(b.ri_tag = 0 or b.mrp <> 0, b.mrp, ifnull((select max(r.mrp) from et_batch r where r.company_id = b.company_id and r.item_id = b.item_id " +
                 " and r.batch_no = b.batch_no and r.branch_id <=> b.branch_id and r.warehouse_id <=> b.warehouse_id and r.ri_tag = 0), 0))";
             m_ListGetSubQuery.Add(GetQuerySubType.GetBatchDetailBalance, new Query(
-                "select * from (select b.item_id, b.sub_item_id, b.batch_no, " + BatchMrp + " as mrp, least(sum(case when b.ri_tag = 0 then b.qty else -b.qty end), sum(sum(case when b.ri_tag = 0 then b.qty else -b.qty end)) " +
+                "select * from (select b.item_id, b.sub_item_id, b.batch_no, " + BatchMrp + " as mrp, least(sum(case when b.ri_tag = 0 then b.qty + ifnull(b.free_qty, 0) else -(b.qty + ifnull(b.free_qty, 0)) end), " +
+                " sum(sum(case when b.ri_tag = 0 then b.qty + ifnull(b.free_qty, 0) else -(b.qty + ifnull(b.free_qty, 0)) end)) " +
                 " over (partition by b.item_id, b.sub_item_id, b.batch_no order by " + BatchMrp + " desc)) as balance, " +
                 " sum(case when b.ri_tag = 0 then b.pack_qty else -b.pack_qty end) as pack_balance, sum(case when b.ri_tag = 0 then b.gpack_qty else -b.gpack_qty end) as gpack_balance " +
-                " from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 and b.vid <> ifnull(@3, '') @4 " +
+                " from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 and b.vid <> ifnull(@3, '')" + NotCancelled("b", "et_batch") + "@4 " +
                 " group by b.item_id, b.sub_item_id, b.batch_no, " + BatchMrp + ") g where g.balance > 0 order by g.batch_no"));
             // The properties of the batches of an item as received (@5 = 0; 1: as moved anywhere).
             const string BatchProperties = "select b.batch_no, b.mrp, b.manufacturing_date, b.expiry_date, b.sales_rate, b.barcode, b.manufacturer_name, b.retailer_markup, " +

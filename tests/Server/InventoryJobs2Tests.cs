@@ -407,6 +407,29 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_batch_is_listed_less_the_free_quantity_it_gave_and_without_a_cancelled_sale()
+        {
+            string jam = Item("Gulkand");
+            foreach (double mrp in new[] { 100.0, 120.0 })
+                Purchase(jam, mrp / 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "GJ-7", ["batch_qty"] = mrp / 10, ["mrp"] = mrp, ["item_id"] = jam } });
+            Func<JObject, string> sell = batch =>
+            {
+                JObject line = Line(jam, (double)batch["batch_qty"], 150);
+                batch["batch_no"] = "GJ-7"; batch["item_id"] = jam; line["batch_detail"] = batch;
+                line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+                string id = NewId();
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(id, Party("Customer"), line));
+                return id;
+            };
+            // 3 at MRP 120 with 1 free, then 7 without an MRP, cancelled: 4 and nothing taken from the 120's 12.
+            sell(new JObject { ["batch_qty"] = 3, ["free_qty"] = 1, ["mrp"] = 120 });
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=SalesInvoice&voucher_id=" + sell(new JObject { ["batch_qty"] = 7 }) + "&voucher_no=&remark=wrong");
+            // Before, '0|7,100|10,120|2': the free 1 not counted, the sale kept under 120 and its reversal listed under MRP 0.
+            Assert.Equal("100|10,120|8", string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + jam + "&sub_item_id=&vid=&location_id=" + location +
+                "&warehouse_id=" + warehouse)).OrderBy(b => (double)b["mrp"]).Select(b => (double)b["mrp"] + "|" + (double)b["balance"])));
+        }
+
+        [Fact]
         public void A_job_card_synced_up_from_the_desktop_is_pending_and_read_with_its_lines()
         {
             string item = Item("Screen"), card = NewId(), customer = Party("Customer");
