@@ -257,10 +257,13 @@ namespace ABServer
             int count = 0;
             if (!ABConvert.IsEmptyDataSet(ds))
             {
+                // The averages of receipts (weighted average) cost every issue at the receipts' average to this day, at which the valuation values what is left.
+                bool by_period = inventory.stock_valuation_method != ABStockValuationMethod.FIFO && inventory.stock_valuation_method != ABStockValuationMethod.LIFO
+                    && inventory.stock_valuation_method != ABStockValuationMethod.MovingAverage;
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     double cost = GetStockValuation(apiData, apiData.enterprise_id, apiData.company_id, ABConvert.ToString(dr["item_id"]), ABConvert.ToString(dr["branch_id"]),
-                        ABConvert.ToString(dr["warehouse_id"]), "", ABConvert.ToString(dr["vid"]), from, ABConvert.ToDateTime(dr["vdate"]), inventory.stock_valuation_method,
+                        ABConvert.ToString(dr["warehouse_id"]), "", ABConvert.ToString(dr["vid"]), from, by_period ? DateTime.Today : ABConvert.ToDateTime(dr["vdate"]), inventory.stock_valuation_method,
                         0, false, ABConvert.ToDouble(dr["qty"]));
                     lstSetData.Add(MiscSet(DatabaseType.Online, "update et_stock set cost_price = @1 where id = @2",
                         new QueryParamML(ParamTypeML.Decimal, cost), new QueryParamML(ParamTypeML.Guid, dr["id"])));

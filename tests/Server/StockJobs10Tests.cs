@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average (issue 89).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -508,6 +508,29 @@ namespace Tests.Server
             {
                 setup(before);
             }
+        }
+
+        [Fact]
+        public void Issues_recosted_by_weighted_average_and_the_stock_left_add_up_to_what_came_in()
+        {
+            string cloth = Item("Cloth");
+            CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=",
+                new JValue(new JArray(new JObject { ["Item"] = "Cloth " + cloth.Substring(0, 6), ["Qty"] = "10", ["Rate"] = "20" }).ToString())));
+            // Issued yesterday (today on the day the books start: the recost takes the issues from then), bought today.
+            string yesterday = DateTime.Today.AddDays(-1) < DateTime.Parse(company.Scalar("select book_start_date from con_setup_general where company_id = @c")) ? today : DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
+            JObject issue = Sale(Customer(), Line(cloth, 4, 0));
+            issue["vdate"] = yesterday;
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=MaterialIssue&is_new_mode=true", issue);
+            Purchase(cloth, 10);
+            company.CallOk("ABDataService", "DataMaintenance", new JObject { ["type"] = (int)AbDataMaintenanceType.UpdateCostPriceInSales });
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = yesterday;
+            filter["period_to"]["value"] = today;
+            filter["item"]["value"] = cloth;
+            JToken summary = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_Stock_Summary_AE, filter)).Single();
+            // The company's weighted average: the four issued at the average of the 10 at 20 and the 10 at 50, 35, as the sixteen left (before, at 20: the summary closed at 620).
+            Assert.Equal(new[] { 560.0, 560.0 }, new[] { (double)summary["opening_value"] + (double)summary["received_value"] - (double)summary["issued_value"],
+                (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_STOCK_VALUATION, filter)).Single()["amount"] });
         }
 
         [Fact]
