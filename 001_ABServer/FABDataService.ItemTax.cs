@@ -839,8 +839,8 @@ namespace ABServer
         /// document being valued; the stock at a job worker (party) apart from own stock. balance
         /// is the stock before the issue (0: worked out from the ledger), qty the issue (0: the
         /// whole balance is valued). FIFO: the balance is the latest receipts and an issue takes
-        /// the oldest of them; LIFO: the balance is the earliest receipts and an issue takes the
-        /// latest of them; moving average: the value of what is left over its quantity; the other
+        /// the oldest of them; LIFO: the balance is the receipts the earlier issues left, each having
+        /// taken the latest, and an issue takes the latest of them; moving average: the value of what is left over its quantity; the other
         /// averages: receipts' value over their quantity. Receipts are at their cost (the effective rate;
         /// a sales return's cost, FABStockPosting) (with_extra_cost adds the landed cost of the bill shared by value). Without receipts the
         /// item's purchase rate.
@@ -893,6 +893,8 @@ namespace ABServer
             DataSet ds = GetMiscParam(apiData, sql + " order by s.vdate, s.updated_at", DatabaseType.Online, out error, values.ToArray());
 
             List<KeyValuePair<double, double>> receipts = new List<KeyValuePair<double, double>>();
+            // LIFO: the receipts still held, each issue having taken the latest of them.
+            List<KeyValuePair<double, double>> held = new List<KeyValuePair<double, double>>();
             double issued_qty = 0, issued_value = 0;
             if (!ABConvert.IsEmptyDataSet(ds))
             {
@@ -905,6 +907,13 @@ namespace ABServer
                         double left = receipts.Sum(r => r.Key) - issued_qty;
                         issued_value += q * (left > 0 ? (receipts.Sum(r => r.Key * r.Value) - issued_value) / left : ABConvert.ToDouble(dr["cost_price"]));
                         issued_qty += q;
+                        for (double need = q; need > 0 && held.Count > 0; )
+                        {
+                            KeyValuePair<double, double> last = held[held.Count - 1];
+                            held.RemoveAt(held.Count - 1);
+                            if (last.Key > need) held.Add(new KeyValuePair<double, double>(last.Key - need, last.Value));
+                            need -= last.Key;
+                        }
                         continue;
                     }
                     if (q == 0) continue;
@@ -914,6 +923,7 @@ namespace ABServer
                         rate += ABConvert.ToDouble(dr["extra_cost"]) * ABConvert.ToDouble(dr["item_value"]) / ABConvert.ToDouble(dr["bill_value"]) / q;
                     }
                     receipts.Add(new KeyValuePair<double, double>(q, rate));
+                    held.Add(new KeyValuePair<double, double>(q, rate));
                 }
             }
             if (receipts.Count == 0)
@@ -932,7 +942,8 @@ namespace ABServer
                 case ABStockValuationMethod.FIFO:
                     return Math.Round(ReceiptsSliceRate(receipts, Math.Max(0, received_qty - balance), take), 6);
                 case ABStockValuationMethod.LIFO:
-                    return Math.Round(ReceiptsSliceRate(receipts, Math.Max(0, Math.Min(balance, received_qty) - take), take), 6);
+                    if (held.Count == 0) held = receipts;
+                    return Math.Round(ReceiptsSliceRate(held, Math.Max(0, Math.Min(balance, held.Sum(r => r.Key)) - take), take), 6);
                 case ABStockValuationMethod.MovingAverage:
                     double left_qty = received_qty - issued_qty;
                     double left_value = received_value - issued_value;

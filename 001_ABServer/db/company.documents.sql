@@ -1499,8 +1499,8 @@ BEGIN
 END$$
 
 -- Rate of a quantity of an item in stock on a date by the company's valuation method (0 FIFO: the
--- latest receipts make up the stock; 1 LIFO: the earliest; 4 moving average: average carried
--- through receipts and issues in date order; others: weighted average of receipts). Receipts are
+-- latest receipts make up the stock; 1 LIFO: the receipts the issues left, each issue taking the latest;
+-- 4 moving average: average carried through receipts and issues in date order; others: weighted average of receipts). Receipts are
 -- valued at their cost price (the effective rate; a sales return's cost as the stock posting sets it), plus the extra cost booked on them
 -- when p_with_extra_cost is 1. p_qty 0 values the whole balance. Job worker stock is valued when
 -- p_with_jobber is 1 (of p_party_id when given).
@@ -1512,8 +1512,9 @@ BEGIN
   DECLARE v_ri int; DECLARE v_qty decimal(20,6); DECLARE v_rate decimal(20,6);
   DECLARE v_need decimal(20,6); DECLARE v_take decimal(20,6);
   DECLARE v_total_qty decimal(20,6) DEFAULT 0; DECLARE v_total_value decimal(20,6) DEFAULT 0;
+  DECLARE v_bal decimal(20,6); DECLARE v_low decimal(20,6);
   DECLARE cur_new CURSOR FOR SELECT qty, rate FROM tmp_valuation WHERE ri_tag = 0 ORDER BY vdate DESC, seq DESC;
-  DECLARE cur_old CURSOR FOR SELECT qty, rate FROM tmp_valuation WHERE ri_tag = 0 ORDER BY vdate, seq;
+  DECLARE cur_back CURSOR FOR SELECT ri_tag, qty, rate FROM tmp_valuation ORDER BY seq DESC;
   DECLARE cur_all CURSOR FOR SELECT ri_tag, qty, rate FROM tmp_valuation ORDER BY vdate, ri_tag, seq;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_done = 1;
 
@@ -1554,15 +1555,23 @@ BEGIN
     END LOOP;
     CLOSE cur_all;
   ELSEIF p_method = 0 OR p_method = 1 THEN
-    IF p_method = 0 THEN OPEN cur_new; ELSE OPEN cur_old; END IF;
+    IF p_method = 0 THEN OPEN cur_new; ELSE
+      OPEN cur_back;
+      SET v_bal = (SELECT ifnull(sum(case when ri_tag = 0 then qty else -qty end), 0) FROM tmp_valuation), v_low = v_bal;
+    END IF;
     layers: LOOP
       IF v_need <= 0 THEN LEAVE layers; END IF;
-      IF p_method = 0 THEN FETCH cur_new INTO v_qty, v_rate; ELSE FETCH cur_old INTO v_qty, v_rate; END IF;
+      IF p_method = 0 THEN FETCH cur_new INTO v_qty, v_rate; ELSE FETCH cur_back INTO v_ri, v_qty, v_rate; END IF;
       IF v_done = 1 THEN LEAVE layers; END IF;
+      IF p_method = 1 THEN
+        -- LIFO, from the last row back: a receipt is held for what the stock never fell below from it on over what stood before it.
+        SET v_low = least(v_low, v_bal), v_bal = v_bal - case when v_ri = 0 then v_qty else -v_qty end;
+        SET v_qty = case when v_ri = 0 then least(v_qty, greatest(v_low - v_bal, 0)) else 0 end;
+      END IF;
       SET v_take = least(v_qty, v_need);
       SET v_total_value = v_total_value + v_take * v_rate, v_total_qty = v_total_qty + v_take, v_need = v_need - v_take;
     END LOOP;
-    IF p_method = 0 THEN CLOSE cur_new; ELSE CLOSE cur_old; END IF;
+    IF p_method = 0 THEN CLOSE cur_new; ELSE CLOSE cur_back; END IF;
   ELSE
     SELECT ifnull(sum(qty * rate), 0), ifnull(sum(qty), 0) INTO v_total_value, v_total_qty FROM tmp_valuation WHERE ri_tag = 0;
   END IF;
