@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average (issue 89).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -534,6 +534,42 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void An_issue_recosted_by_LIFO_takes_the_latest_receipts_still_held_and_the_summary_closes_at_the_valuation()
+        {
+            string rivets = Item("Rivets");
+            DateTime start = DateTime.Parse(company.Scalar("select date_format(book_start_date, '%Y-%m-%d') from con_setup_general where company_id = @c"));
+            string first = start.ToString("yyyy-MM-dd"), later = (DateTime.Today > start ? DateTime.Today : start.AddDays(1)).ToString("yyyy-MM-dd");
+            // An opening of 10 at 20, 6 of them issued on the first day of the books, then 10 bought at 50 and 8 issued, a second apart.
+            CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=",
+                new JValue(new JArray(new JObject { ["Item"] = "Rivets " + rivets.Substring(0, 6), ["Qty"] = "10", ["Rate"] = "20" }).ToString())));
+            Purchase(rivets, 6, null, "MaterialIssue", vdate: first);
+            Purchase(rivets, 10, vdate: later);
+            Thread.Sleep(1000);
+            JObject issue = Purchase(rivets, 8, null, "MaterialIssue", vdate: later);
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["stock_valuation_method"] = (int)ABStockValuationMethod.LIFO;
+                setup(inventory);
+                company.CallOk("ABDataService", "DataMaintenance", new JObject { ["type"] = (int)AbDataMaintenanceType.UpdateCostPriceInSales });
+                JObject filter = JObject.FromObject(new AbIReportFilter());
+                filter["period_from"]["value"] = filter["period_to"]["value"] = later;
+                filter["item"]["value"] = rivets;
+                JToken summary = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_Stock_Summary_AE, filter)).Single();
+                // The 8 of the 10 at 50, the stock left 4 at 20 and 2 at 50 by both reports (before, 35 as 4 at 20 and 4 at 50, the stock taken as the earliest receipts:
+                // the summary 300, the valuation 120).
+                Assert.Equal(new[] { 50.0, 180.0, 180.0 }, new[] { double.Parse(company.Scalar("select round(cost_price, 2) from et_stock where vid = '" + issue["id"] + "'")),
+                    (double)summary["opening_value"] + (double)summary["received_value"] - (double)summary["issued_value"],
+                    (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_STOCK_VALUATION, filter)).Single()["amount"] });
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
+        [Fact]
         public void A_second_receipt_of_an_issue_takes_only_what_the_first_left()
         {
             string kettle = Item("Kettle"), screws = Item("Screws");
@@ -817,9 +853,9 @@ namespace Tests.Server
             return bill;
         }
 
-        /// <summary>qty of the item bought at 50 from a new supplier (or the line given, from the vendor given) by a purchase invoice (or the vtype given); the document
+        /// <summary>qty of the item bought at 50 from a new supplier (or the line given, from the vendor given) by a purchase invoice (or the vtype given), today (or on the date given); the document
         /// (refused with the message given, if any).</summary>
-        private JObject Purchase(string item, double qty, JObject line = null, string vtype = "PurchaseInvoice", string vendor = null, string refusal = null)
+        private JObject Purchase(string item, double qty, JObject line = null, string vtype = "PurchaseInvoice", string vendor = null, string refusal = null, string vdate = null)
         {
             if (vendor == null)
             {
@@ -834,7 +870,7 @@ namespace Tests.Server
             double amount = (double)line["amount"];
             var bill = new JObject
             {
-                ["id"] = NewId(), ["vdate"] = today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["party"] = Id(vendor), ["item_detail"] = new JArray(line),
+                ["id"] = NewId(), ["vdate"] = vdate ?? today, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["party"] = Id(vendor), ["item_detail"] = new JArray(line),
                 ["document_billing_charges"] = new JObject { ["taxable_total"] = amount, ["bill_value"] = amount, ["bill_amount"] = amount },
             };
             JObject answer = company.Call("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", bill);
