@@ -534,12 +534,13 @@ namespace ABServer
                 " where mst_item.enterprise_id = @0 and mst_item.company_id in (@company_ids) @3"));
 
             // The closing stock of each item at each location and warehouse, valued by the
-            // company's method on @3.
+            // company's method on @3 at its valuation level (the location, the warehouse only where the level has them).
+            string level = "(select V.stock_valuation_level from con_setup_inventory V where V.company_id = @1 limit 1)";
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockValuation, new Query(
                 "select R.*, round(R.closing_qty * R.rate_valuation, 2) as amount, R.rate_valuation * ifnull(nullif(R.rate_per, 0), 1) as rate from (" +
                 " select " + StockItemColumns + ", ST.branch_id, LOC.name as location_name, ST.warehouse_id, WH.name as warehouse_name, I.mrp, " +
                 " sum(" + StockSigned("ST") + ") as closing_qty, sum(" + StockSigned("ST", "pack_qty") + ") as closing_pack_qty, " +
-                " GetStockValuationFinal(@0, @1, ST.item_id, '', ST.branch_id, ST.warehouse_id, '', 0, '', date_add(@3, interval 1 day) - interval 1 second, " +
+                " GetStockValuationFinal(@0, @1, ST.item_id, '', if(" + level + " in (1, 3), ST.branch_id, ''), if(" + level + " in (2, 3), ST.warehouse_id, ''), '', 0, '', date_add(@3, interval 1 day) - interval 1 second, " +
                 " ifnull((select V.stock_valuation_method from con_setup_inventory V where V.company_id = @1 limit 1), 0), 0, 0) as rate_valuation " +
                 " from et_stock ST " + StockItemJoins + " left outer join mst_location LOC on LOC.id = ST.branch_id left outer join mst_warehouse WH on WH.id = ST.warehouse_id " +
                 StockRowsTo + " group by ST.item_id, ST.branch_id, ST.warehouse_id having sum(" + StockSigned("ST") + ") <> 0) R order by R.item_name, R.location_name, R.warehouse_name"));

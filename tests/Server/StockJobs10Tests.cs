@@ -513,7 +513,7 @@ namespace Tests.Server
         [Fact]
         public void Issues_recosted_by_weighted_average_and_the_stock_left_add_up_to_what_came_in()
         {
-            string cloth = Item("Cloth");
+            string cloth = Item("Cloth"), east = NewId();
             CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=",
                 new JValue(new JArray(new JObject { ["Item"] = "Cloth " + cloth.Substring(0, 6), ["Qty"] = "10", ["Rate"] = "20" }).ToString())));
             // Issued yesterday (today on the day the books start: the recost takes the issues from then), bought today.
@@ -521,16 +521,20 @@ namespace Tests.Server
             JObject issue = Sale(Customer(), Line(cloth, 4, 0));
             issue["vdate"] = yesterday;
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=MaterialIssue&is_new_mode=true", issue);
-            Purchase(cloth, 10);
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = east, ["name"] = "Godown East " + east.Substring(0, 6) });
+            JObject line = Line(cloth, 10, 50);
+            line["warehouse"] = Id(east);
+            Purchase(cloth, 10, line);
             company.CallOk("ABDataService", "DataMaintenance", new JObject { ["type"] = (int)AbDataMaintenanceType.UpdateCostPriceInSales });
             JObject filter = JObject.FromObject(new AbIReportFilter());
             filter["period_from"]["value"] = yesterday;
             filter["period_to"]["value"] = today;
             filter["item"]["value"] = cloth;
             JToken summary = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_Stock_Summary_AE, filter)).Single();
-            // The company's weighted average: the four issued at the average of the 10 at 20 and the 10 at 50, 35, as the sixteen left (before, at 20: the summary closed at 620).
+            // The company's weighted average by item: the four issued at the average of the 10 at 20 and the 10 at 50 (in another warehouse), 35, as the sixteen left
+            // (before, at 20: the summary closed at 620; and the valuation took each warehouse's receipts: 6 at 20 and 10 at 50, 620).
             Assert.Equal(new[] { 560.0, 560.0 }, new[] { (double)summary["opening_value"] + (double)summary["received_value"] - (double)summary["issued_value"],
-                (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_STOCK_VALUATION, filter)).Single()["amount"] });
+                JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_STOCK_VALUATION, filter)).Sum(r => (double)r["amount"]) });
         }
 
         [Fact]
