@@ -141,7 +141,7 @@ namespace ABServer
                 }
                 //financial posting calling
                 ABServiceRetObject retFin = FABFinancePosting.SaveFinancialPosting(apiData, AbMenuMaster.OpeningStock, false, inv_dist_id.ToString(), info
-                    , AbApprovalStatus.Pending, lstStock, false);
+                    , AbApprovalStatus.Approved, lstStock, false);
                 if (retFin.ReturnCode != APIReturnCode.Success)
                 {
                     return retFin;
