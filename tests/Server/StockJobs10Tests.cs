@@ -477,6 +477,23 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Opening_stock_posts_its_value_against_profit_and_loss_and_entered_again_replaces_it()
+        {
+            string bolt = Item("Bolt"), tin = Item("Tin");
+            Func<JArray, string> open = rows =>
+            {
+                CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=", new JValue(rows.ToString())));
+                // The approved postings of the opening (what the trial balance and balance sheet read) at the default location and warehouse.
+                return company.Scalar("select group_concat(concat(l.name, ':', t.debit_credit, ':', trim(trailing '.' from trim(trailing '0' from t.amount))) order by l.name separator '|') " +
+                    " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.company_id = @c and t.vtype = " + (int)AbMenuMaster.OpeningStock +
+                    " and t.approval_status = " + (int)AbApprovalStatus.Approved + " and t.branch_id = '" + location + "' and t.detail_id = '" + warehouse + "'");
+            };
+            Assert.Equal("Opening Stock:0:1270|Profit and Loss Account:1:1270", open(new JArray(new JObject { ["Item"] = "Bolt " + bolt.Substring(0, 6), ["Qty"] = "100", ["Rate"] = "5" },
+                new JObject { ["Item"] = "Bolt " + bolt.Substring(0, 6), ["Qty"] = "20", ["Rate"] = "6" }, new JObject { ["Item"] = "Tin " + tin.Substring(0, 6), ["Qty"] = "3", ["Amount"] = "650" })));
+            Assert.Equal("Opening Stock:0:300|Profit and Loss Account:1:300", open(new JArray(new JObject { ["Item"] = "Tin " + tin.Substring(0, 6), ["Qty"] = "1", ["Rate"] = "300" })));
+        }
+
+        [Fact]
         public void Sales_recosted_by_FIFO_take_the_earliest_receipts_and_then_by_moving_average_the_average()
         {
             string pens = Item("Pens"), customer = Customer();
