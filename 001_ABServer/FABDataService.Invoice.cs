@@ -108,6 +108,9 @@ namespace ABServer
             AbICompanyGeneralSetup general = ServerStatic.GetCompanyGeneralSetup(apiData);
             AbICompanyBasicInformation basic = ServerStatic.GetCompanyBasicSetup(apiData);
             bool stock_document = IsStockUpdate(apiData, VType) && !string.Equals(VType.ToString(), "Proforma", StringComparison.OrdinalIgnoreCase);
+            // A line whose stock its parent posted (a bill's line made from a challan's, a challan's from a bill's) moves no batch either.
+            Func<AbItemDetail, bool> moves_stock = row => !FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData),
+                ServerStatic.GetDocumentSetup(apiData, VType), invoice.payment_stage);
 
             if (invoice.location == null) invoice.location = new AbIIDValue();
             if (invoice.warehouse == null) invoice.warehouse = new AbIIDValue();
@@ -164,7 +167,7 @@ namespace ABServer
                 retObj = CheckSerialBasedBalance(apiData, VType, invoice.id, invoice.location.id, invoice.warehouse.id, invoice.party.id, invoice.vdate, invoice.item_detail);
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
                 AutoGenerateSerialNumber(apiData, VType, invoice.item_detail);
-                retObj = CheckBatchBalance(apiData, VType, invoice.id, invoice.location.id, invoice.warehouse.id, invoice.vdate, invoice.item_detail);
+                retObj = CheckBatchBalance(apiData, VType, invoice.id, invoice.location.id, invoice.warehouse.id, invoice.vdate, invoice.item_detail.Where(moves_stock).ToList());
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
                 retObj = CheckMRPStock(apiData, VType, invoice.location.id, invoice.id, invoice.item_detail);
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
@@ -351,7 +354,7 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.MD5ID, row.parent.bom_detail_id),
                         new QueryParamML(ParamTypeML.Int, invoice.payment_stage.GetHashCode()) }));
                 }
-                if (stock_document)
+                if (stock_document && moves_stock(row))
                 {
                     SaveBatchDetail(apiData, VType, invoice.id, row.id, row.item.id, row.sub_item == null ? "" : row.sub_item.id, invoice.voucher_number.vno, invoice.vdate,
                         invoice.location.id, ABConvert.ToGuid(row.warehouse.id) != Guid.Empty ? row.warehouse.id : invoice.warehouse.id, row.batch_detail, AbGeneralFunction.GetReceiptIssueMode(VType), row.free_qty, row.parent, approval_status,

@@ -450,6 +450,8 @@ namespace ABServer
 
                 // Batch movements are queued per line. Receipt or issue direction comes from the
                 // voucher type. Free quantity and rates are passed along with the batch detail.
+                // A line whose stock its parent bill posted (AvoidPosting) moves no batch either.
+                if (!FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData), ServerStatic.GetDocumentSetup(apiData, VType), ABPaymentStageOption.Pay))
                 SaveBatchDetail(apiData, VType, dispatch.id, row.id, row.item.id, row.sub_item.id,
                     dispatch.voucher_number.vno, dispatch.vdate, dispatch.location.id, ABConvert.ToGuid(row.warehouse.id) != Guid.Empty ? row.warehouse.id : dispatch.warehouse.id,
                     row.batch_detail,
