@@ -407,7 +407,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_batch_is_listed_less_the_free_quantity_it_gave_and_without_a_cancelled_sale()
+        public void A_batch_is_listed_less_the_free_quantity_it_gave_without_a_cancelled_sale_and_once_for_a_challan_billed()
         {
             string jam = Item("Gulkand");
             foreach (double mrp in new[] { 100.0, 120.0 })
@@ -424,9 +424,23 @@ namespace Tests.Server
             // 3 at MRP 120 with 1 free, then 7 without an MRP, cancelled: 4 and nothing taken from the 120's 12.
             sell(new JObject { ["batch_qty"] = 3, ["free_qty"] = 1, ["mrp"] = 120 });
             company.CallOk("ABDataService", "CancelDocument?voucher_type=SalesInvoice&voucher_id=" + sell(new JObject { ["batch_qty"] = 7 }) + "&voucher_no=&remark=wrong");
+            Func<string> listed = () => string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + jam + "&sub_item_id=&vid=&location_id=" + location +
+                "&warehouse_id=" + warehouse)).OrderBy(b => (double)b["mrp"]).Select(b => (double)b["mrp"] + "|" + (double)b["balance"]));
             // Before, '0|7,100|10,120|2': the free 1 not counted, the sale kept under 120 and its reversal listed under MRP 0.
-            Assert.Equal("100|10,120|8", string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + jam + "&sub_item_id=&vid=&location_id=" + location +
-                "&warehouse_id=" + warehouse)).OrderBy(b => (double)b["mrp"]).Select(b => (double)b["mrp"] + "|" + (double)b["balance"])));
+            Assert.Equal("100|10,120|8", listed());
+            // The 120's 8 delivered by a challan and billed from it: the challan moves the batch, the bill none (before, '100|2': moved twice).
+            string buyer = Party("Customer");
+            JObject delivered = Line(jam, 8, 150);
+            delivered["batch_detail"] = new JObject { ["batch_no"] = "GJ-7", ["batch_qty"] = 8, ["mrp"] = 120, ["item_id"] = jam };
+            JObject challan = Document(NewId(), buyer, delivered);
+            challan["category"] = challan["salesman"] = new JObject();
+            company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
+            JObject billed = (JObject)delivered.DeepClone();
+            billed["id"] = NewId();
+            billed["parent"] = new JObject { ["vid"] = challan["id"], ["vtype"] = (int)AbMenuMaster.DeliveryChallan, ["detail_id"] = delivered["id"] };
+            billed["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(NewId(), buyer, billed));
+            Assert.Equal("100|10", listed());
         }
 
         [Fact]
