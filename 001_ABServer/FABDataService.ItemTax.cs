@@ -843,10 +843,11 @@ namespace ABServer
         /// taken the latest, and an issue takes the latest of them; moving average: the value of what is left over its quantity; the other
         /// averages: receipts' value over their quantity. Receipts are at their cost (the effective rate;
         /// a sales return's cost, FABStockPosting) (with_extra_cost adds the landed cost of the bill shared by value). Without receipts the
-        /// item's purchase rate.
+        /// item's purchase rate. A day's receipts come before its issues, as in the stock valuation (GetStockValuationFinal); stock_id,
+        /// the et_stock row of an issue recosted, leaves out its day's issues recorded after it.
         /// </summary>
         internal static double GetStockValuation(APIExtendedData apiData, string enterprise_id, string company_id, string item_id, string location_id, string warehouse_id, string party_id,
-            string vid, DateTime from_date, DateTime to_date, ABStockValuationMethod valuation_method, double balance, bool with_extra_cost, double qty = 0)
+            string vid, DateTime from_date, DateTime to_date, ABStockValuationMethod valuation_method, double balance, bool with_extra_cost, double qty = 0, string stock_id = null)
         {
             if (!AbValidateData.IsValidGUID(item_id)) return 0;
             if (to_date <= ABConvert.DBMinimumDate) to_date = DateTime.Today;
@@ -870,6 +871,11 @@ namespace ABServer
                 values.Add(new QueryParamML(ParamTypeML.Guid, vid));
                 sql += " and s.vid <> @" + values.Count;
             }
+            if (AbValidateData.IsValidGUID(stock_id))
+            {
+                values.Add(new QueryParamML(ParamTypeML.Guid, stock_id));
+                sql += " and (s.ri_tag = 0 or (s.vdate, s.updated_at, s.id) < (select b.vdate, b.updated_at, b.id from et_stock b where b.id = @" + values.Count + "))";
+            }
             if (inventory.stock_valuation_level == ABStockValuationLevel.ItemLocation || inventory.stock_valuation_level == ABStockValuationLevel.LocationWarehouse)
             {
                 values.Add(new QueryParamML(ParamTypeML.Guid, GuidOrEmpty(location_id)));
@@ -890,7 +896,7 @@ namespace ABServer
                 sql += " and ifnull(s.with_jobber, 0) = 0";
             }
             string error;
-            DataSet ds = GetMiscParam(apiData, sql + " order by s.vdate, s.updated_at", DatabaseType.Online, out error, values.ToArray());
+            DataSet ds = GetMiscParam(apiData, sql + " order by s.vdate, s.ri_tag, s.updated_at, s.id", DatabaseType.Online, out error, values.ToArray());
 
             List<KeyValuePair<double, double>> receipts = new List<KeyValuePair<double, double>>();
             // LIFO: the receipts still held, each issue having taken the latest of them.

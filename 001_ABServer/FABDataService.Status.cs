@@ -264,7 +264,7 @@ namespace ABServer
                 {
                     double cost = GetStockValuation(apiData, apiData.enterprise_id, apiData.company_id, ABConvert.ToString(dr["item_id"]), ABConvert.ToString(dr["branch_id"]),
                         ABConvert.ToString(dr["warehouse_id"]), "", ABConvert.ToString(dr["vid"]), from, by_period ? DateTime.Today : ABConvert.ToDateTime(dr["vdate"]), inventory.stock_valuation_method,
-                        0, false, ABConvert.ToDouble(dr["qty"]));
+                        0, false, ABConvert.ToDouble(dr["qty"]), ABConvert.ToString(dr["id"]));
                     lstSetData.Add(MiscSet(DatabaseType.Online, "update et_stock set cost_price = @1 where id = @2",
                         new QueryParamML(ParamTypeML.Decimal, cost), new QueryParamML(ParamTypeML.Guid, dr["id"])));
                     count++;
