@@ -1518,13 +1518,13 @@ BEGIN
   DECLARE cur_all CURSOR FOR SELECT ri_tag, qty, rate FROM tmp_valuation ORDER BY vdate, ri_tag, seq;
   DECLARE CONTINUE HANDLER FOR NOT FOUND SET v_done = 1;
 
-  CREATE TEMPORARY TABLE IF NOT EXISTS tmp_valuation (seq int, vdate datetime, ri_tag int, qty decimal(20,6), rate decimal(20,6));
+  CREATE TEMPORARY TABLE IF NOT EXISTS tmp_valuation (seq int, vdate datetime, ri_tag int, qty decimal(20,6), rate decimal(20,6), stamp varchar(64));
   DELETE FROM tmp_valuation;
-  INSERT INTO tmp_valuation (seq, vdate, ri_tag, qty, rate)
+  INSERT INTO tmp_valuation (seq, vdate, ri_tag, qty, rate, stamp)
   SELECT 0, s.vdate, s.ri_tag, s.qty,
     (case when s.cost_price <> 0 then s.cost_price when s.effective_rate <> 0 then s.effective_rate when s.qty <> 0 then s.amount / s.qty else 0 end)
     + (case when p_with_extra_cost = 1 and s.ri_tag = 0 and s.qty <> 0 then ifnull((select sum(case when x.debit_credit = 0 then x.amount else -x.amount end)
-        from et_extra_cost x where x.company_id = s.company_id and x.po_detail_id = s.detail_id), 0) / s.qty else 0 end)
+        from et_extra_cost x where x.company_id = s.company_id and x.po_detail_id = s.detail_id), 0) / s.qty else 0 end), concat(s.updated_at, s.id)
   FROM et_stock s
   WHERE s.company_id = p_company_id AND s.item_id = p_item_id AND s.vdate <= p_to_date AND ifnull(s.cancel_flag, 0) = 0
     AND NOT EXISTS (SELECT 1 FROM et_stock c WHERE c.company_id = s.company_id AND c.vid = s.vid AND c.cancel_flag = 1)
@@ -1535,7 +1535,8 @@ BEGIN
     AND ifnull(s.with_jobber, 0) = ifnull(p_with_jobber, 0)
     AND (ifnull(p_vid, '') IN ('', '00000000-0000-0000-0000-000000000000') OR s.vid <> p_vid);
   SET @valuation_seq = 0;
-  UPDATE tmp_valuation SET seq = (@valuation_seq := @valuation_seq + 1) ORDER BY vdate, ri_tag;
+  -- A day's receipts, then its issues, each as recorded (GetStockValuation walks them alike).
+  UPDATE tmp_valuation SET seq = (@valuation_seq := @valuation_seq + 1) ORDER BY vdate, ri_tag, stamp;
 
   SET v_need = ifnull(p_qty, 0);
   IF v_need <= 0 THEN

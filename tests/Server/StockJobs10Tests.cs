@@ -560,13 +560,15 @@ namespace Tests.Server
             string rivets = Item("Rivets");
             DateTime start = DateTime.Parse(company.Scalar("select date_format(book_start_date, '%Y-%m-%d') from con_setup_general where company_id = @c"));
             string first = start.ToString("yyyy-MM-dd"), later = (DateTime.Today > start ? DateTime.Today : start.AddDays(1)).ToString("yyyy-MM-dd");
-            // An opening of 10 at 20, 6 of them issued on the first day of the books, then 10 bought at 50 and 8 issued, a second apart.
+            // An opening of 10 at 20, 6 of them issued on the first day of the books, then 10 bought at 50 and 8 and 4 issued, a second apart.
             CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=",
                 new JValue(new JArray(new JObject { ["Item"] = "Rivets " + rivets.Substring(0, 6), ["Qty"] = "10", ["Rate"] = "20" }).ToString())));
             Purchase(rivets, 6, null, "MaterialIssue", vdate: first);
             Purchase(rivets, 10, vdate: later);
             Thread.Sleep(1000);
             JObject issue = Purchase(rivets, 8, null, "MaterialIssue", vdate: later);
+            Thread.Sleep(1000);
+            Purchase(rivets, 4, null, "MaterialIssue", vdate: later);
             JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
             Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
             try
@@ -578,9 +580,9 @@ namespace Tests.Server
                 filter["period_from"]["value"] = filter["period_to"]["value"] = later;
                 filter["item"]["value"] = rivets;
                 JToken summary = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_Stock_Summary_AE, filter)).Single();
-                // The 8 of the 10 at 50, the stock left 4 at 20 and 2 at 50 by both reports (before, 35 as 4 at 20 and 4 at 50, the stock taken as the earliest receipts:
-                // the summary 300, the valuation 120).
-                Assert.Equal(new[] { 50.0, 180.0, 180.0 }, new[] { double.Parse(company.Scalar("select round(cost_price, 2) from et_stock where vid = '" + issue["id"] + "'")),
+                // The 8 of the 10 at 50, then the 4 of 2 at 50 and 2 at 20, the stock left 2 at 20 by both reports (before, 35 as 4 at 20 and 4 at 50, the stock taken as the earliest receipts;
+                // then 42.50, the 4 of the same day taken as issued before it: the summary 100, the valuation 40).
+                Assert.Equal(new[] { 50.0, 40.0, 40.0 }, new[] { double.Parse(company.Scalar("select round(cost_price, 2) from et_stock where vid = '" + issue["id"] + "'")),
                     (double)summary["opening_value"] + (double)summary["received_value"] - (double)summary["issued_value"],
                     (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.RPT_STOCK_VALUATION, filter)).Single()["amount"] });
             }
