@@ -946,10 +946,10 @@ namespace ABServer
             switch (valuation_method)
             {
                 case ABStockValuationMethod.FIFO:
-                    return Math.Round(ReceiptsSliceRate(receipts, Math.Max(0, received_qty - balance), take), 6);
+                    return Math.Round(ReceiptsSliceRate(receipts, Math.Max(0, qty > 0 ? issued_qty : received_qty - balance), take), 6);
                 case ABStockValuationMethod.LIFO:
                     if (held.Count == 0) held = receipts;
-                    return Math.Round(ReceiptsSliceRate(held, Math.Max(0, Math.Min(balance, held.Sum(r => r.Key)) - take), take), 6);
+                    return Math.Round(ReceiptsSliceRate(held, Math.Max(0, held.Sum(r => r.Key) - take), take), 6);
                 case ABStockValuationMethod.MovingAverage:
                     double left_qty = received_qty - issued_qty;
                     double left_value = received_value - issued_value;
