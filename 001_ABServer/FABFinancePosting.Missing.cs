@@ -560,17 +560,16 @@ namespace ABServer
                         .Concat(new[] { Tuple.Create(branch.gl.id, lines.Sum(l => l.amount), ABConvertBusiness.ReverseDebitCredit(item_side), "the party") }), branch.party_id, lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
-                else if (data is AbIOpeningStock)
+                else if (data is AbIOpeningStock || data is AbIBarcodeOpeningStock)
                 {
                     // The opening's value in the Opening Stock ledger against Net Profit/Loss, at its location and warehouse (the
-                    // detail, by which SaveOpeningStock deletes them), dated as its stock the day before the books start.
-                    AbIOpeningStock opening = (AbIOpeningStock)data;
+                    // detail, by which SaveOpeningStock and SaveBarcodeOpeningStock delete them), dated as its stock the day before the books start.
                     AbIFinanceSetup finance = ServerStatic.GetCompanyFinanceSetup(apiData);
-                    double value = opening.item_detail.Where(d => d.qty != 0).Sum(d => d.amount);
+                    double value = ((IEnumerable)FieldOf(data, "item_detail")).Cast<object>().Where(d => ABConvert.ToDouble(FieldOf(d, "qty")) != 0).Sum(d => ABConvert.ToDouble(FieldOf(d, "amount")));
                     ret = AddPostings(new[] { Tuple.Create(finance.GetDefaultLedger(ABDefaultLedger.OpeningStockAccount).id, value, AbDebitCredit.Debit, "opening stock"),
                         Tuple.Create(finance.GetDefaultLedger(ABDefaultLedger.NetProfitLoss).id, value, AbDebitCredit.Credit, "net profit/loss") }, "", lstPosting);
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
-                    lstPosting.ForEach(p => p.detail_id = opening.warehouse_id);
+                    lstPosting.ForEach(p => p.detail_id = IdOf(data, "warehouse_id"));
                     header_info.vdate = ABConvert.ToDateTimeString(ABConvert.ToDateTimeFromString(generalSetup.book_start_date).AddDays(-1));
                     header_info.voucher_number = "Opening";
                 }

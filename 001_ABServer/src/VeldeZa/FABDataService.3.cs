@@ -436,6 +436,10 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Int, AbMenuMaster.EntryBarcodeOpeningStock.GetHashCode()),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, filter1)
                     ));
+                // Its postings too (SaveFinancialPosting posts them at the location with the warehouse as the detail).
+                infoset.Add(MiscSet(DatabaseType.OnlineData, "delete from et_transaction_master where company_id = @1 and vtype = @2 and branch_id = @3 and detail_id = @4",
+                    new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, AbMenuMaster.EntryBarcodeOpeningStock.GetHashCode()),
+                    new QueryParamML(ParamTypeML.Guid, info.location_id), new QueryParamML(ParamTypeML.Guid, info.warehouse_id)));
                 Guid opening_vid = Guid.NewGuid();
                 string batchids = string.Empty;
                 foreach (AbIBarcodeOpeningItemDetail d in info.item_detail)
