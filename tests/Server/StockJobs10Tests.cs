@@ -480,17 +480,25 @@ namespace Tests.Server
         public void Opening_stock_posts_its_value_against_profit_and_loss_and_entered_again_replaces_it()
         {
             string bolt = Item("Bolt"), tin = Item("Tin");
-            Func<JArray, string> open = rows =>
+            Func<JArray, string, AbMenuMaster, string, string> posted = (rows, layout, vtype, store) =>
             {
-                CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=", new JValue(rows.ToString())));
-                // The approved postings of the opening (what the trial balance and balance sheet read) at the default location and warehouse.
+                CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=" + layout + "&format=&from_date=&to_date=", new JValue(rows.ToString())));
+                // The approved postings of the opening (what the trial balance and balance sheet read) at the default location and the warehouse.
                 return company.Scalar("select group_concat(concat(l.name, ':', t.debit_credit, ':', trim(trailing '.' from trim(trailing '0' from t.amount))) order by l.name separator '|') " +
-                    " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.company_id = @c and t.vtype = " + (int)AbMenuMaster.OpeningStock +
-                    " and t.approval_status = " + (int)AbApprovalStatus.Approved + " and t.branch_id = '" + location + "' and t.detail_id = '" + warehouse + "'");
+                    " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.company_id = @c and t.vtype = " + (int)vtype +
+                    " and t.approval_status = " + (int)AbApprovalStatus.Approved + " and t.branch_id = '" + location + "' and t.detail_id = '" + store + "'");
             };
+            Func<JArray, string> open = rows => posted(rows, "OPENING_STOCK", AbMenuMaster.OpeningStock, warehouse);
             Assert.Equal("Opening Stock:0:1270|Profit and Loss Account:1:1270", open(new JArray(new JObject { ["Item"] = "Bolt " + bolt.Substring(0, 6), ["Qty"] = "100", ["Rate"] = "5" },
                 new JObject { ["Item"] = "Bolt " + bolt.Substring(0, 6), ["Qty"] = "20", ["Rate"] = "6" }, new JObject { ["Item"] = "Tin " + tin.Substring(0, 6), ["Qty"] = "3", ["Amount"] = "650" })));
             Assert.Equal("Opening Stock:0:300|Profit and Loss Account:1:300", open(new JArray(new JObject { ["Item"] = "Tin " + tin.Substring(0, 6), ["Qty"] = "1", ["Rate"] = "300" })));
+            // A barcode opening (in a store of its own) posts its value too, and entered again replaces it there (before, nothing).
+            string store = NewId(), name = "Store " + store.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = name });
+            Func<string, string> labelled = qty => posted(new JArray(new JObject { ["Item"] = "Tin " + tin.Substring(0, 6), ["Qty"] = qty, ["Rate"] = "40", ["MRP"] = "60",
+                ["Barcode"] = "TB" + store.Substring(0, 8), ["Warehouse"] = name }), "OPENING_STOCK_BARCODE", AbMenuMaster.EntryBarcodeOpeningStock, store);
+            Assert.Equal("Opening Stock:0:200|Profit and Loss Account:1:200", labelled("5"));
+            Assert.Equal("Opening Stock:0:80|Profit and Loss Account:1:80", labelled("2"));
         }
 
         [Fact]
