@@ -124,7 +124,7 @@ namespace ABServer
             }
             // The Total row copies Closing and Closing_Right from row 0. This relies on the first
             // row of each side being the top-level group whose Closing already holds that side's
-            // total. An empty source table would leave no row 0 to read.
+            // total (skip-zero keeps the heads).
             if (ReportType != AbMenuMaster.INCOME_EXPENS && ds.Tables[0].Columns.Contains("Closing"))
             {
                 DataRow dr = ds.Tables[0].NewRow();
@@ -669,7 +669,8 @@ namespace ABServer
 
         /// <summary>
         /// Fills group totals from the leaf ledgers, optionally turns them into positive amounts
-        /// with a debit/credit flag, and optionally drops rows that are all zero.
+        /// with a debit/credit flag, and optionally drops rows that are all zero, other than the
+        /// heads (no parent_id): the two-sided layout takes its totals from them.
         /// </summary>
         private static void UpdateLedgerGroupBalance(DataSet ds, bool skip_zero, bool AtLedgerLevel, List<string> update_column_list, string debit_credit_column = "")
         {
@@ -727,7 +728,7 @@ namespace ABServer
                             break;
                         }
                     }
-                    if (isZero)
+                    if (isZero && AbValidateData.IsValidString(dr["parent_id"]))
                         row_to_remove.Add(a);
                 }
                 // Rows are removed from the highest index down, so the indexes still waiting to be

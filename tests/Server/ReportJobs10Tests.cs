@@ -367,6 +367,16 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_two_sided_profit_and_loss_skipping_zero_rows_of_a_day_with_nothing_posted_keeps_its_heads_and_totals()
+        {
+            JObject filter = ThisMonth();
+            filter["period_from"]["value"] = filter["period_to"]["value"] = DateTime.Today.AddYears(3).ToString("yyyy-MM-dd");
+            filter["skip_zero"]["value"] = "1";
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_BalanceSheetProfit_VerticalHorizontal, filter));
+            Assert.Equal(new[] { "Expenses|0|Income|0", "Total|0|Total|0" }, rows.Select(r => r["Name"] + "|" + (double)r["Closing"] + "|" + r["Name_Right"] + "|" + (double)r["Closing_Right"]));
+        }
+
+        [Fact]
         public void The_primary_ledger_and_account_group_outstanding_list_a_customers_open_bill()
         {
             string[] customer = Overdue("Customer");
