@@ -333,6 +333,7 @@ namespace ABServer
                         // of all batches of the item. Both come only from rows that passed the
                         // quantity and mapping checks.
                         dicItem[key].rate = dicTotalPurchase[key] / dicItem[key].pack_qty;
+                        dicItem[key].amount = dicTotalPurchase[key];
                         openingObj.item_detail.Add(dicItem[key]);
 
                     }

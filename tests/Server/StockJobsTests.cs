@@ -224,6 +224,10 @@ namespace Tests.Server
             Assert.Equal(11, Balance(item));
             Assert.Equal(new[] { "B1|8", "B2|3" }, JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" + location +
                 "&warehouse_id=" + warehouse)).Select(b => (string)b["batch_no"] + "|" + (double)b["balance"]).OrderBy(b => b));
+            // Valued at three quarters of the sale rate (15 a piece), in the stock and the Opening Stock ledger (before, 0 and nothing posted).
+            Assert.Equal("165|0:165|1:165", company.Scalar("select concat(trim(trailing '.' from trim(trailing '0' from s.amount)), '|', (select group_concat(concat(t.debit_credit, ':', " +
+                " trim(trailing '.' from trim(trailing '0' from t.amount))) order by t.debit_credit separator '|') from et_transaction_master t where t.company_id = @c and t.vtype = " +
+                (int)AbMenuMaster.OpeningStock + " and t.branch_id = '" + location + "' and t.detail_id = '" + warehouse + "')) from et_stock s where s.item_id = '" + item + "'"));
         }
 
         [Fact]
