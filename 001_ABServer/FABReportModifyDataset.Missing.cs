@@ -325,7 +325,8 @@ namespace ABServer
         /// The year's profit or loss as a row of its own, so both sides agree: on a balance sheet
         /// (Closing of each ledger on its own side) the assets less the liabilities, under the
         /// liabilities; on a profit and loss statement the income less the expenses under the
-        /// expenses, a loss as a negative net profit, and a row even at 0: the statements by month,
+        /// expenses, a loss as a negative net profit, of the head 50000000 (the two-sided layout
+        /// shows a loss on the income side), and a row even at 0: the statements by month,
         /// location and project (GetProfitLossStatementMonthWise, ...) fill each column from it by
         /// its voucher_id.
         /// </summary>
@@ -357,7 +358,7 @@ namespace ABServer
             if (dt.Columns.Contains("Name")) dr["Name"] = name;
             dr["Closing"] = Math.Round(amount, 2);
             dr["master_type"] = AbMenuMaster.CHART_OF_ACCOUNT_LEDGER.GetHashCode();
-            dr["main_parent_code"] = under;
+            dr["main_parent_code"] = under == "40000000" ? "50000000" : under;
             dr["parent_id"] = parent["voucher_id"];
             dr["voucher_id"] = Guid.Empty;
             dt.Rows.Add(dr);

@@ -377,6 +377,17 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_two_sided_profit_and_loss_shows_a_loss_for_the_year_on_the_income_side()
+        {
+            DateTime day = DateTime.Today.AddYears(4).AddDays(11);
+            Voucher("Payment", day, company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase'"), company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), 200);
+            JObject filter = ThisMonth();
+            filter["period_from"]["value"] = filter["period_to"]["value"] = day.ToString("yyyy-MM-dd");
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_BalanceSheetProfit_VerticalHorizontal, filter));
+            Assert.Equal(200.0, (double)rows.Single(r => ((string)r["Name_Right"]).Trim() == "Loss for the year")["Closing_Right"]);
+        }
+
+        [Fact]
         public void The_primary_ledger_and_account_group_outstanding_list_a_customers_open_bill()
         {
             string[] customer = Overdue("Customer");
