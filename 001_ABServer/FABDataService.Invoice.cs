@@ -108,7 +108,7 @@ namespace ABServer
             AbICompanyGeneralSetup general = ServerStatic.GetCompanyGeneralSetup(apiData);
             AbICompanyBasicInformation basic = ServerStatic.GetCompanyBasicSetup(apiData);
             bool stock_document = IsStockUpdate(apiData, VType) && !string.Equals(VType.ToString(), "Proforma", StringComparison.OrdinalIgnoreCase);
-            // A line whose stock its parent posted (a bill's line made from a challan's, a challan's from a bill's) moves no batch either.
+            // A line whose stock its parent posted (a bill's line made from a challan's, a challan's from a bill's) moves no batch either, nor needs one.
             Func<AbItemDetail, bool> moves_stock = row => !FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData),
                 ServerStatic.GetDocumentSetup(apiData, VType), invoice.payment_stage);
 
@@ -306,7 +306,7 @@ namespace ABServer
             int slno = 1;
             foreach (AbItemDetail row in invoice.item_detail)
             {
-                if (stock_document && row.item_info != null && row.item_info.batch_wise_inventory)
+                if (stock_document && row.item_info != null && row.item_info.batch_wise_inventory && moves_stock(row))
                 {
                     if (row.batch_detail != null && !string.IsNullOrWhiteSpace(row.batch_detail.batch_no))
                     {
