@@ -444,6 +444,40 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Batch_challans_are_billed_in_bulk_and_their_batches_move_once()
+        {
+            string tc3 = Item("TC-3", batch: true), tc4 = Item("TC-4", batch: true), buyer = Party("Customer");
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            Func<string, double, JObject> batched = (item, qty) => new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "TC-B", ["batch_qty"] = qty, ["item_id"] = item } };
+            try
+            {
+                inventory["batch_wise_inventory"] = inventory["check_batch_balance"] = true;
+                setup(inventory);
+                foreach (string item in new[] { tc3, tc4 })
+                    Purchase(item, 8, batched(item, 8));
+                // A challan of TC-3 x5 and TC-4 x2, each from its batch.
+                JObject challan = Document(NewId(), buyer, Line(tc3, 5, 90));
+                ((JArray)challan["item_detail"]).Add(Line(tc4, 2, 90));
+                foreach (JObject line in challan["item_detail"])
+                    line.Merge(batched((string)line["item"]["id"], (double)line["qty"]));
+                challan["category"] = challan["salesman"] = new JObject();
+                company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
+                // Before, no bill: 'Batch detail cannot be left blank for item TC-4 ...' in the fail table.
+                Assert.Equal("[]", company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_challan&for_date=" + today + "&posting_warehouse_id=" + warehouse,
+                    new JArray(challan["id"])));
+                // The bill's two lines taken from the challan, the batches and the items as after the challan.
+                Assert.Equal("2|TC-B 3 3|TC-B 6 6", company.Scalar("select count(*) from tr_linkage where parent_vid = '" + challan["id"] + "'") + string.Concat(new[] { tc3, tc4 }.Select(item =>
+                    "|" + string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" + location + "&warehouse_id=" + warehouse))
+                    .Select(b => b["batch_no"] + " " + (double)b["balance"])) + " " + Balance(item))));
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
+        [Fact]
         public void A_job_card_synced_up_from_the_desktop_is_pending_and_read_with_its_lines()
         {
             string item = Item("Screen"), card = NewId(), customer = Party("Customer");
@@ -525,12 +559,12 @@ namespace Tests.Server
             return company.Scalar("select name from mst_item where id = '" + item + "'");
         }
 
-        private string Item(string name, int type = 0, bool print_barcode = false)
+        private string Item(string name, int type = 0, bool print_barcode = false, bool batch = false)
         {
             string id = NewId();
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
             {
-                ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["stock_unit_id"] = unit, ["type"] = type, ["print_barcode"] = print_barcode,
+                ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["stock_unit_id"] = unit, ["type"] = type, ["print_barcode"] = print_barcode, ["batch_wise_inventory"] = batch,
                 ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
             });
             return id;
