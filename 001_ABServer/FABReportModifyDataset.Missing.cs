@@ -324,11 +324,12 @@ namespace ABServer
         /// <summary>
         /// The year's profit or loss as a row of its own, so both sides agree: on a balance sheet
         /// (Closing of each ledger on its own side) the assets less the liabilities, under the
-        /// liabilities; on a profit and loss statement the income less the expenses under the
-        /// expenses, a loss as a negative net profit, of the head 50000000 (the two-sided layout
-        /// shows a loss on the income side), and a row even at 0: the statements by month,
-        /// location and project (GetProfitLossStatementMonthWise, ...) fill each column from it by
-        /// its voucher_id.
+        /// liabilities; on a profit and loss statement the income less the expenses, a loss as a
+        /// negative net profit, a head of its own (50000000) out of the expenses' roll-up (the
+        /// two-sided forms add it to the side it stands on, AddProfitInIncomeOrExpense, and lay a
+        /// loss on the income side), and a row even at 0 unless zero rows are skipped: the
+        /// statements by month, location and project (GetProfitLossStatementMonthWise, ...) fill
+        /// each column from it by its voucher_id.
         /// </summary>
         private static void ModifyDatasetBalanceSheetForProfit(APIExtendedData apiData, AbMenuMaster ReportType, DataSet ds, AbIReportFilter filter_data)
         {
@@ -353,13 +354,14 @@ namespace ABServer
                 name = "Net Profit";
             }
             DataRow parent = root(under);
-            if ((Math.Round(amount, 2) == 0 && under == "10000000") || parent == null) return;
+            if ((Math.Round(amount, 2) == 0 && (under == "10000000" || filter_data.skip_zero.value == "1")) || parent == null) return;
             DataRow dr = dt.NewRow();
             if (dt.Columns.Contains("Name")) dr["Name"] = name;
             dr["Closing"] = Math.Round(amount, 2);
             dr["master_type"] = AbMenuMaster.CHART_OF_ACCOUNT_LEDGER.GetHashCode();
             dr["main_parent_code"] = under == "40000000" ? "50000000" : under;
             dr["parent_id"] = parent["voucher_id"];
+            if (under == "40000000") { dr["Code"] = "50000000"; dr["parent_id"] = DBNull.Value; }
             dr["voucher_id"] = Guid.Empty;
             dt.Rows.Add(dr);
         }

@@ -364,7 +364,7 @@ namespace ABServer
             double TotalFinalDebitBalance = 0;
             double TotalPLCR = 0;
             double TotalPLDR = 0;
-            int tradingDrCount = 0, tradingCrCount = 0;
+            int tradingDrCount = 0, tradingCrCount = 0, plBlankRow = 0;
             if (drTradingCR != null && drTradingCR.Length > 0)
             {
                 tradingDrCount = drTradingCR.Length;
@@ -493,7 +493,15 @@ namespace ABServer
                         }
                     }
                     ds.Tables[0].Rows.Add(dr);
+                    // Left rows less right rows (income, and a loss, go right), for the padding below.
+                    plBlankRow += ABConvert.ToString(dr["main_parent_code"]) == "30000000" || ABConvert.ToString(dr["main_parent_code"]) == "50000000" && ABConvert.ToDouble(dr["closing"]) < 0 ? -1 : 1;
                 }
+            }
+            // As in the trading part, so that the two Total rows meet on the last row.
+            for (int bCount = 1; bCount <= Math.Abs(plBlankRow); bCount++)
+            {
+                dr = GetNewRow_ProfitLossStatement_WithTrading(ds);
+                dr["main_parent_code"] = (plBlankRow > 0) ? "30000000" : "40000000";
             }
             dr = GetNewRow_ProfitLossStatement_WithTrading(ds);
             dr["name"] = ("Total");

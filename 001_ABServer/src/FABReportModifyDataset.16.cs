@@ -62,8 +62,8 @@ namespace ABServer
                 // complete lists it depends on debit_credit alone.
                 if (ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.BALANCE_SHEET_GROUP) && ABConvert.ToString(dr_source["main_parent_code"]) == "20000000"
                     || ReportType == AbMenuMaster.BALANCE_SHEET_HORIZONTAL && ABConvert.ToString(dr_source["main_parent_code"]) == "20000000"
-                    || ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.PROFIT_LOSS_GROUP) && ABConvert.ToString(dr_source["main_parent_code"]) == "30000000"
-                    || ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.PROFIT_LOSS_GROUP) && ABConvert.ToString(dr_source["main_parent_code"]) == "50000000" && ABConvert.ToDouble(dr_source["Closing"]) < 0
+                    || IsProfitLossHorizontal(ReportType) && ABConvert.ToString(dr_source["main_parent_code"]) == "30000000"
+                    || IsProfitLossHorizontal(ReportType) && ABConvert.ToString(dr_source["main_parent_code"]) == "50000000" && ABConvert.ToDouble(dr_source["Closing"]) < 0
                     || ReportType == AbMenuMaster.INCOME_EXPENS && ABConvert.ToString(dr_source["main_parent_code"]) == "30000000"
                     || ReportType == AbMenuMaster.INCOME_EXPENS && ABConvert.ToString(dr_source["main_parent_code"]) == "50000000" && ABConvert.ToDouble(dr_source["Closing"]) < 0
                     || ReportType == AbMenuMaster.LEDGER_COMPLETE_LIST && ABConvert.ToInt32(dr_source["debit_credit"]) == 1
@@ -88,7 +88,7 @@ namespace ABServer
                     }
                     // A 50000000 row that reaches the right side has a negative Closing. It is
                     // shown as a positive "Loss for the year", so -1200 becomes 1200.
-                    if ((ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.PROFIT_LOSS_GROUP) || ReportType == AbMenuMaster.INCOME_EXPENS) && ABConvert.ToString(dr_source["main_parent_code"]) == "50000000")
+                    if ((IsProfitLossHorizontal(ReportType) || ReportType == AbMenuMaster.INCOME_EXPENS) && ABConvert.ToString(dr_source["main_parent_code"]) == "50000000")
                     {
                         dr["Closing_Right"] = Math.Abs(ABConvert.ToDouble(dr["Closing_Right"]));
                         dr["Name_Right"] = "        Loss for the year";
@@ -115,7 +115,7 @@ namespace ABServer
                     }
                     // On the left side the same 50000000 row is a profit, so it is relabelled and
                     // its Closing is made non-negative.
-                    if ((ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.PROFIT_LOSS_GROUP) || ReportType == AbMenuMaster.INCOME_EXPENS) && ABConvert.ToString(dr_source["main_parent_code"]) == "50000000")
+                    if ((IsProfitLossHorizontal(ReportType) || ReportType == AbMenuMaster.INCOME_EXPENS) && ABConvert.ToString(dr_source["main_parent_code"]) == "50000000")
                     {
                         dr["Closing"] = Math.Abs(ABConvert.ToDouble(dr["Closing"]));
                         dr["Name"] = "        Profit for the year";
@@ -135,6 +135,15 @@ namespace ABServer
                 dr["RowType"] = AbReportRowType.TOTAL.GetHashCode();
                 ds.Tables[0].Rows.Add(dr);
             }
+        }
+        /// <summary>
+        /// The two-sided profit and loss forms the dispatch lays out by ModifyDataset_Horizontal:
+        /// 3257 and its group form, 3054, 3277 and 3278 (income on the right).
+        /// </summary>
+        private static bool IsProfitLossHorizontal(AbMenuMaster ReportType)
+        {
+            return ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.PROFIT_LOSS_GROUP) || ReportType == AbMenuMaster.Rpt_GroupBalanceSheetProfit
+                || ReportType == AbMenuMaster.Rpt_ProfitLossComparativeStatment_VerticalHorizontal || ReportType == AbMenuMaster.Rpt_ProfitLossStatmentWithTrading_VerticalHorizontal;
         }
         /// <summary>
         /// Returns |a / b| rounded to 2 places, or 0 when either value is 0, so a zero divisor
@@ -681,9 +690,10 @@ namespace ABServer
             for (int a = 0; a < total_row; a++)
             {
                 DataRow dr = ds.Tables[0].Rows[a];
-                // Only root rows, which have no parent_id, start the recursion. GetChildTotal then
-                // writes every nested group total along the way.
-                if (!AbValidateData.IsValidString(dr["parent_id"]))
+                // Only root groups, which have no parent_id, start the recursion. GetChildTotal then
+                // writes every nested group total along the way. A ledger at the root (the year's
+                // profit of a profit and loss statement) keeps its own Closing.
+                if (!AbValidateData.IsValidString(dr["parent_id"]) && ABConvert.ToInt32(dr["master_type"]) != AbMenuMaster.CHART_OF_ACCOUNT_LEDGER.GetHashCode())
                 {
                     foreach (string o in update_column_list)
                     {

@@ -249,15 +249,16 @@ namespace ABServer
                     case DataAccess.GetQuerySubType.Rpt_GroupBalanceSheet:
                         {
                             // Profit is put into the dataset before the group roll-up, so that the
-                            // Closing totals include it.
+                            // Closing totals include it (on a balance sheet; a profit and loss
+                            // statement's stands apart, added to its side below).
                             ModifyDatasetBalanceSheetForProfit(apiData, ReportType, ds, filter_data);
                             UpdateLedgerGroupBalance(ds, filter_data.skip_zero.value == "1", (ABConvert.ToInt32(filter_data.chk_misc_1.value) == 1), new List<string> { "Closing" });
 
-                            // Profit-variant group reports and the offset-ledger P&L place the
-                            // profit on the income or expense side. Other group balance sheet
-                            // variants place the difference on the asset or liability side
-                            // instead. The two branches never both run.
-                            if (ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.Rpt_GroupBalanceSheetProfit) || ReportType == AbMenuMaster.Rpt_ProfitLossStatmentWithTrading_OffsetLedger)
+                            // Profit-variant group reports, the two-sided profit and loss forms and
+                            // the offset-ledger P&L place the profit on the income or expense side.
+                            // Other group balance sheet variants place the difference on the asset
+                            // or liability side instead. The two branches never both run.
+                            if (ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.Rpt_GroupBalanceSheetProfit) || IsProfitLossHorizontal(ReportType) || ReportType == AbMenuMaster.Rpt_ProfitLossStatmentWithTrading_OffsetLedger)
                                 AddProfitInIncomeOrExpense(ds);
                             else if (ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.Rpt_GroupBalanceSheet) || ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.Rpt_GroupBalanceSheet_VerticalHorizontal))
                                 AddDifferenceInAssetOrLiability(ReportType, ds, apiData);

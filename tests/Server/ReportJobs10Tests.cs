@@ -388,6 +388,29 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Each_two_sided_profit_and_loss_lays_the_loss_or_profit_on_its_side_and_totals_each_side()
+        {
+            DateTime loss = DateTime.Today.AddYears(5).AddDays(23), profit = loss.AddDays(1);
+            Func<string, string> ledger = name => company.Scalar("select id from mst_ledger where company_id = @c and name = '" + name + "'");
+            Voucher("Payment", loss, ledger("Purchase"), ledger("Cash"), 400);
+            Voucher("Receipt", profit, ledger("Cash"), ledger("Sales"), 900);
+            foreach (AbMenuMaster menu in new[] { AbMenuMaster.Rpt_BalanceSheetProfit_VerticalHorizontal, AbMenuMaster.Rpt_GroupBalanceSheetProfit_VerticalHorizontal, AbMenuMaster.Rpt_GroupBalanceSheetProfit,
+                AbMenuMaster.Rpt_ProfitLossComparativeStatment_VerticalHorizontal, AbMenuMaster.Rpt_ProfitLossStatmentWithTrading_VerticalHorizontal, AbMenuMaster.Rpt_ProfitLossStatmentWithTrading_OffsetLedger })
+                foreach (string skip in new[] { "0", "1" })
+                    foreach (DateTime day in new[] { loss, profit })
+                    {
+                        JObject filter = ThisMonth();
+                        filter["period_from"]["value"] = filter["period_to"]["value"] = day.ToString("yyyy-MM-dd");
+                        filter["skip_zero"]["value"] = skip;
+                        JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)menu, filter));
+                        // The loss on the income (right) side, a profit on the expenses side; the Total row last, each side's sum.
+                        string side = day == loss ? "_Right" : "", result = day == loss ? "Loss for the year" : "Profit for the year";
+                        double amount = (double)rows.Single(r => ((string)r["Name" + side] ?? "").Trim() == result)["Closing" + side];
+                        Assert.Equal(menu + " " + skip + (day == loss ? " 400 400|400" : " 900 900|900"), menu + " " + skip + " " + amount + " " + (double)rows.Last["Closing"] + "|" + (double)rows.Last["Closing_Right"]);
+                    }
+        }
+
+        [Fact]
         public void The_primary_ledger_and_account_group_outstanding_list_a_customers_open_bill()
         {
             string[] customer = Overdue("Customer");
