@@ -47,7 +47,7 @@ namespace ABServer
                 "  when " + (int)GSPGSTR2InvoiceType.B2BUR + " then not " + reg + " and not " + notes + " and H.gst_type not in (" + imports + ", " + (int)AbPurchaseGSTType.Import_Service + ") " +
                 "  when " + (int)GSPGSTR2InvoiceType.CDNR + " then " + reg + " and " + notes + " when " + (int)GSPGSTR2InvoiceType.CDNUR + " then not " + reg + " and " + notes +
                 "  when " + (int)GSPGSTR2InvoiceType.IMPG + " then H.gst_type in (" + imports + ") when " + (int)GSPGSTR2InvoiceType.IMPS + " then H.gst_type = " + (int)AbPurchaseGSTType.Import_Service +
-                "  else 0 end else H.vtype not in (" + PurchaseSide + ") and case @3 " +
+                "  else 0 end else H.vtype in (" + Supplies + ") and case @3 " +
                 "  when " + (int)GSPGSTR1InvoiceType.B2B + " then " + reg + " and not " + notes + " and H.gst_type not in (" + exports + ") " +
                 "  when " + (int)GSPGSTR1InvoiceType.B2CL + " then " + b2cl + " and not " + notes + " and H.gst_type not in (" + exports + ") " +
                 "  when " + (int)GSPGSTR1InvoiceType.B2CS + " then not " + reg + " and not (" + b2cl + ") and not " + notes + " and H.gst_type not in (" + exports + ") " +

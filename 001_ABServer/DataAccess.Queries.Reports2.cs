@@ -81,13 +81,16 @@ namespace ABServer
         /// <summary>
         /// Document kinds for IN lists (each at least one number): PurchaseSide every kind of the
         /// purchase side, Purchases those without the returns and notes, ReturnsAndNotes the
-        /// returns, credit and debit notes of either side, DebitNotes the debit notes.
+        /// returns, credit and debit notes of either side, DebitNotes the debit notes, Supplies the
+        /// outward supplies: the sales side but its challans (an invoice of a challan is one), so no
+        /// stock document (material issue, stock transfer, job-work challan).
         /// </summary>
         internal static string PurchaseSide { get { return purchase_side ?? (purchase_side = Vtypes(v => IsPurchaseSide(v))); } }
         internal static string Purchases { get { return purchases ?? (purchases = Vtypes(v => IsPurchaseSide(v) && !NameHas(v, "return", "credit", "debit"))); } }
         internal static string ReturnsAndNotes { get { return returns_and_notes ?? (returns_and_notes = Vtypes(v => NameHas(v, "return", "credit", "debit"))); } }
         internal static string DebitNotes { get { return debit_notes ?? (debit_notes = Vtypes(v => NameHas(v, "debit"))); } }
-        static string purchase_side, purchases, returns_and_notes, debit_notes;
+        internal static string Supplies { get { return supplies ?? (supplies = Vtypes(v => !IsPurchaseSide(v) && ABConvertBusiness.GetSalesOrPurchase(v) == AbSalesPurchase.Sales && (!NameHas(v, "challan") || NameHas(v, "invoice")))); } }
+        static string purchase_side, purchases, returns_and_notes, debit_notes, supplies;
         static ILookup<int, string> menu_names;
 
         static bool IsPurchaseSide(AbMenuMaster v)
@@ -614,7 +617,7 @@ namespace ABServer
                 // The value held against that limit: a note's is the invoice's it returns (linked, else its ref_vno).
                 (notes ? " coalesce((select R.bill_amount from tr_linkage lk inner join tr_invoice R on R.id = lk.parent_vid where lk.company_id = H.company_id and lk.vid = H.id " +
                     " and ifnull(lk.cancel_flag, 0) = 0 limit 1), (select R.bill_amount from tr_invoice R where R.company_id = H.company_id and R.vno = H.ref_vno and R.party_id = H.party_id " +
-                    " and R.vtype not in (" + PurchaseSide + ") and R.vtype not in (" + ReturnsAndNotes + ") limit 1), H.bill_amount)" : " H.bill_amount") + " as b2c_value, " +
+                    " and R.vtype in (" + Supplies + ") and R.vtype not in (" + ReturnsAndNotes + ") limit 1), H.bill_amount)" : " H.bill_amount") + " as b2c_value, " +
                 " case when H.vtype in (" + DebitNotes + ") then 'D' else 'C' end as document_type, " +
                 " ifnull((select lk.parent_vno from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_vno) as AgainstInvNo, " +
                 " ifnull((select lk.parent_vdate from tr_linkage lk where lk.company_id = H.company_id and lk.vid = H.id and ifnull(lk.cancel_flag, 0) = 0 limit 1), H.ref_date) as AgainstInvDate, " +
@@ -627,7 +630,7 @@ namespace ABServer
                 " left outer join mst_port PORT on PORT.id = H.port_id " +
                 " left outer join mst_tax_code TX on TX.id = D.tax_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
-                " and H.vtype not in (" + PurchaseSide + ") and H.vtype " + (notes ? "" : "not ") + "in (" + ReturnsAndNotes + ") @4 " +
+                " and H.vtype in (" + Supplies + ") and H.vtype " + (notes ? "" : "not ") + "in (" + ReturnsAndNotes + ") @4 " +
                 " group by H.id, D.tax_rate) G ";
         }
 
@@ -661,7 +664,8 @@ namespace ABServer
                 " left outer join mst_party P on P.id = H.party_id left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_pos_customer PC on PC.id = H.pos_party_id " +
                 " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, case when H.vtype in (" + Vtypes(v => v.ToModuleType() == AbModules.POS) + ") then ifnull(PC.state_id, LOC.state_id) else P.billing_state_id end) " +
                 " left outer join mst_tax_code TX on TX.id = det.tax_id " +
-                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4) X ";
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " and (" + inward + " or H.vtype in (" + Supplies + ")) @4) X ";
         }
 
         /// <summary>
@@ -816,7 +820,7 @@ namespace ABServer
                 " inner join tr_invoice_detail D on D.vid = H.id left outer join mst_item I on I.id = D.item_id left outer join mst_gst_classification GC on GC.id = I.gst_classification_id " +
                 " left outer join mst_item_unit U on U.id = D.unit_id left outer join mst_location LOC on LOC.id = H.branch_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
-                " and H.vtype not in (" + PurchaseSide + ") @4 group by GC.name, GC.id_name, GC.type, ifnull(U.uqc, U.name), D.tax_rate order by GC.name, D.tax_rate"));
+                " and H.vtype in (" + Supplies + ") @4 group by GC.name, GC.id_name, GC.type, ifnull(U.uqc, U.name), D.tax_rate order by GC.name, D.tax_rate"));
 
             // The documents issued in the period: each series' first and last number, how many
             // and how many cancelled.
@@ -829,7 +833,7 @@ namespace ABServer
                 " order by x.num desc, x.vno desc limit 1) as max_num, count(*) as total, " +
                 " sum(case when ifnull(H.document_status, 0) = " + (int)AbDocumentStatus.Cancelled + " then 1 else 0 end) as cancelled " +
                 " from tr_invoice H left outer join mst_location LOC on LOC.id = H.branch_id " +
-                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and H.vtype not in (" + PurchaseSide + ") @4 " +
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and H.vtype in (" + Supplies + ") @4 " +
                 " group by H.vtype, ifnull(H.prefix, '') order by 1, H.vtype"));
 
             // GSTR-3B: one row of the return's figures (3.1 outward and reverse charge, 4 credit,
@@ -941,7 +945,7 @@ namespace ABServer
                 " sum(G.TotalTaxableValue - G.exempted - G.nongst) as NillRatedSupply, sum(G.exempted) as ExemptedSupply, sum(G.nongst) as NonGSTSupply " +
                 " from " + GstPurchases(false) + " where G.tax_rate = 0 group by 1 order by 1"));
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_GSTR2_HSN_SACSummaryInwardSupplies, new Query(
-                m_ListGetSubQuery[GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies].MYSqlQuery.Replace(" and H.vtype not in (" + PurchaseSide + ") @4", " and H.vtype in (" + PurchaseSide + ") @4")
+                m_ListGetSubQuery[GetQuerySubType.Rpt_GSTR1_HSN_SAC_SummaryOutwardSupplies].MYSqlQuery.Replace(" and H.vtype in (" + Supplies + ") @4", " and H.vtype in (" + PurchaseSide + ") @4")
                 .Replace(" when H.vtype in (" + ReturnsAndNotes + ") and H.vtype not in (" + DebitNotes + ") then -1", " when H.vtype in (" + ReturnsAndNotes + ") then -1")
                 .Replace(" sum(S.sign * D.cess_amount) as cess, ", " sum(S.sign * D.cess_amount) as cess, sum(S.sign * D.cess_amount) as CessAmount, ")));
             string row = " G.gst as gst_no, G.PartyName as party_name, G.voucher_id, G.vtype, G.InvNo, G.InvDate, G.tax_rate, G.TotalTaxableValue as taxable, G.TotalTaxableValue + G.tax_amount as amount, " +

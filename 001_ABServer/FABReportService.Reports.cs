@@ -149,7 +149,7 @@ namespace ABServer
             add(DataAccess.GetQuerySubType.Rpt_InvoiceBillSummary, sales, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_SUMMARY, AbMenuMaster.RPT_ITEM_INVOICE_SUMMARY_BY_PARTY });
             // The supplies the GSTR-1 summary splits: the sales, their returns and notes, of the GSTIN filed.
             dic[AbMenuMaster.Report_GST_R1_Summary_Supplies] = new MenuReport { query = DataAccess.GetQuerySubType.Rpt_InvoiceRegister,
-                condition = " and H.vtype not in (" + purchase_side + ") ", location_column = "H.branch_id", gstin = true };
+                condition = " and H.vtype in (" + DataAccess.Supplies + ") ", location_column = "H.branch_id", gstin = true };
             add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, sales_returns, "H.branch_id", new[] { AbMenuMaster.RPT_SALES_RETURN_REGISTER });
             add(DataAccess.GetQuerySubType.Rpt_NepaliSalesRegister, " and H.vtype not in (" + purchase_side + ") ", "H.branch_id", new[] { AbMenuMaster.Rpt_NepaliSalesRegister });
             add(DataAccess.GetQuerySubType.Rpt_InvoiceRegister, purchase_docs, "H.branch_id", new[] { AbMenuMaster.RPT_PURCHASE_REGISTER, AbMenuMaster.RPT_PURCHASE_BY_ITEM,

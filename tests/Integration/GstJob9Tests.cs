@@ -126,6 +126,22 @@ namespace Tests.Integration
             Assert.Equal("Credit/Debit Note 7000, Total -7000", Summary(Day(9))(returned));
         }
 
+        [Fact]
+        public void GSTR1_and_GSTR3B_leave_out_stock_documents()
+        {
+            // On a day of its own seven years ahead: rods bought, 12 sent to a jobber on a challan and 20 issued with no party.
+            DateTime day = DateTime.Today.AddYears(7).AddDays(19);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vdate = day.ToString("yyyy-MM-dd");
+            string item = JobDocuments.TaxedItem(company, "730890", "Rod " + tag, vdate, OutsideServices.NewGstin("27"), 40, 100);
+            string[] stock = { JobDocuments.Invoice(company, "JobWorkChallanIssue", vdate, JobDocuments.Party(company, "Vendor", "Jobber " + tag, "", "27"), "", AbSalesGSTType.Undefined, item, 12, 115, "Purchase"),
+                JobDocuments.Invoice(company, "MaterialIssue", vdate, null, "", AbSalesGSTType.Undefined, item, 20, 111, "Purchase") };
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = vdate;
+            // Neither is a supply (before: 'Undefined' rows of -1380 and -2220 with their totals, and 3.1 (a) to (c) 3600).
+            double outward = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_GSTR3B_Grid, filter)).Take(3).Sum(r => (double)r["Taxable"]);
+            Assert.Equal("||0", string.Join("|", stock.Select(Summary(day))) + "|" + outward);
+        }
+
         /// <summary>The GSTR-1 summary of a day: a document's rows in it ("Type taxable", by its id).</summary>
         private Func<string, string> Summary(DateTime day)
         {
