@@ -134,7 +134,7 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.ReplaceInQuery, financial_branch_filter_exp)));
 
                 Guid inv_dist_id = Guid.NewGuid();
-                ret = SaveStockPosting(apiData, AbMenuMaster.OpeningStock, inv_dist_id.ToString(), false, info, AbApprovalStatus.Pending, lstStock);
+                ret = SaveStockPosting(apiData, AbMenuMaster.OpeningStock, inv_dist_id.ToString(), false, info, AbApprovalStatus.Approved, lstStock);
                 if (ret.ReturnCode != APIReturnCode.Success)
                 {
                     return ret;

@@ -502,6 +502,24 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void An_item_s_analysis_counts_its_opening_stock()
+        {
+            string rod = Item("Rod"), store = NewId(), name = "Store " + store.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = name });
+            CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=",
+                new JValue(new JArray(new JObject { ["Item"] = "Rod " + rod.Substring(0, 6), ["Qty"] = "80", ["Rate"] = "45" }).ToString())));
+            Purchase(rod, 30);
+            Purchase(rod, 12, null, "StockTransferOut");
+            JObject line = Line(rod, 12, 50);
+            line["warehouse"] = Id(store);
+            Purchase(rod, 12, line, "StockTransferIn");
+            JArray analysis = JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + rod + "&vdate=" + today));
+            // The opening's 80 in, in the default warehouse (before, left out: 42 in, 30 left, 18 there).
+            Assert.Equal(new[] { 122.0, 110.0, 98.0, 12.0 }, new[] { "Total In", "Item Balance", company.Scalar("select name from mst_warehouse where id = '" + warehouse + "'"), name }
+                .Select(d => (double)analysis.Single(r => (string)r["description"] == d)["value"]));
+        }
+
+        [Fact]
         public void Sales_recosted_by_FIFO_take_the_earliest_receipts_and_then_by_moving_average_the_average()
         {
             string pens = Item("Pens"), customer = Customer();
