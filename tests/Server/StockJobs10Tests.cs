@@ -520,6 +520,32 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_stock_details_feed_counts_each_batch_of_an_opening_line_once()
+        {
+            string coil = NewId(), code = company.Scalar("select code from enterprise.ent_company where id = @c");
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = coil, ["name"] = "Coil " + coil.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"), ["batch_wise_inventory"] = true });
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["batch_wise_inventory"] = true;
+                setup(inventory);
+                CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=", new JValue(new JArray(
+                    new JObject { ["Item"] = "Coil " + coil.Substring(0, 6), ["Qty"] = "20", ["Rate"] = "45", ["batch_no"] = "CC-1" },
+                    new JObject { ["Item"] = "Coil " + coil.Substring(0, 6), ["Qty"] = "7", ["Rate"] = "45", ["batch_no"] = "CC-2" }).ToString())));
+                JArray stock = JArray.Parse(company.CallOk("ABDataService", "GetDataForMagenta", new JObject { ["user_name"] = company.Email, ["password"] = CompanyFixture.Password,
+                    ["company_code"] = code, ["master_type"] = (int)AbMenuMaster.STOCK_DETAILS }));
+                // The opening's one line of 27 in its two batches (before, 27 in each).
+                Assert.Equal("CC-1:20|CC-2:7", string.Join("|", stock.Where(r => (string)r["Item_ID"] == coil).Select(r => r["batch_name"] + ":" + (double)r["Qty"]).OrderBy(r => r)));
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
+        [Fact]
         public void Sales_recosted_by_FIFO_take_the_earliest_receipts_and_then_by_moving_average_the_average()
         {
             string pens = Item("Pens"), customer = Customer();
