@@ -163,9 +163,10 @@ namespace ABServer
         static readonly string Gstr9Sez = (int)AbSalesGSTType.GST_SEZ_WithIGST + ", " + (int)AbSalesGSTType.SEZUnit;
 
         /// <summary>
-        /// The lines of the year's documents for GSTR-9 (X): side O or I; doc S a sale, SCN its
-        /// return or credit note, SDN its debit note, P a purchase or its note; reg whether the
-        /// party is registered (a GSTIN on the document or the party); the document's GST type and
+        /// The lines of the year's documents for GSTR-9 (X), the supplies and the purchase side (no
+        /// stock document): side O or I; doc S a sale, SCN its return or credit note, SDN its debit
+        /// note, P a purchase or its note; reg whether the party is registered (a GSTIN on the
+        /// document or the party); the document's GST type and
         /// reverse charge, the tax code's short code and the item's type; amounts signed so that
         /// notes reduce what they amend. @4 narrows the locations (mst_location).
         /// </summary>
@@ -179,7 +180,8 @@ namespace ABServer
                 " from tr_invoice H inner join (select 1 as sign union all select -1) S on S.sign = case when H.vtype in (" + ReturnsAndNotes + ") and (H.vtype in (" + PurchaseSide + ") or H.vtype not in (" + DebitNotes + ")) then -1 else 1 end " +
                 " inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id left outer join mst_item I on I.id = D.item_id " +
                 " left outer join mst_tax_code TX on TX.id = D.tax_id left outer join mst_location mst_location on mst_location.id = H.branch_id " +
-                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled + " @4) X ";
+                " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
+                " and (H.vtype in (" + PurchaseSide + ") or H.vtype in (" + Supplies + ")) @4) X ";
         }
 
         static void PopulateSetGST()

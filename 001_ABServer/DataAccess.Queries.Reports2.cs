@@ -762,7 +762,7 @@ namespace ABServer
                     " left outer join mst_state POS on POS.id = P.billing_state_id ") +
                 " left outer join mst_location LOC on LOC.id = H.branch_id left outer join mst_state LS on LS.id = LOC.state_id " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
-                (adjusted ? " and D.advance <> 0 and H.vtype not in (" + PurchaseSide + ") and H.vtype not in (" + ReturnsAndNotes + ")"
+                (adjusted ? " and D.advance <> 0 and H.vtype in (" + Supplies + ") and H.vtype not in (" + ReturnsAndNotes + ")"
                   : " and A.advance_type = " + (int)AbDebitCredit.Credit) + " @4 group by H.id, " + (adjusted ? "D.tax_rate" : "tax_rate") + ") A ";
         }
 

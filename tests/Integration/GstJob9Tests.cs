@@ -127,19 +127,21 @@ namespace Tests.Integration
         }
 
         [Fact]
-        public void GSTR1_and_GSTR3B_leave_out_stock_documents()
+        public void GSTR1_GSTR3B_and_GSTR9_leave_out_stock_documents()
         {
-            // On a day of its own seven years ahead: rods bought, 12 sent to a jobber on a challan and 20 issued with no party.
+            // On a day of its own seven years ahead: rods bought, 12 sent to a jobber on a challan and 20 issued with no party (an advance of 100 on its line).
             DateTime day = DateTime.Today.AddYears(7).AddDays(19);
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vdate = day.ToString("yyyy-MM-dd");
             string item = JobDocuments.TaxedItem(company, "730890", "Rod " + tag, vdate, OutsideServices.NewGstin("27"), 40, 100);
             string[] stock = { JobDocuments.Invoice(company, "JobWorkChallanIssue", vdate, JobDocuments.Party(company, "Vendor", "Jobber " + tag, "", "27"), "", AbSalesGSTType.Undefined, item, 12, 115, "Purchase"),
-                JobDocuments.Invoice(company, "MaterialIssue", vdate, null, "", AbSalesGSTType.Undefined, item, 20, 111, "Purchase") };
+                JobDocuments.Invoice(company, "MaterialIssue", vdate, null, "", AbSalesGSTType.Undefined, item, 20, 111, "Purchase", edit: d => d.item_detail[0].advance_amount = 100) };
             JObject filter = JObject.FromObject(new AbIReportFilter());
             filter["period_from"]["value"] = filter["period_to"]["value"] = vdate;
-            // Neither is a supply (before: 'Undefined' rows of -1380 and -2220 with their totals, and 3.1 (a) to (c) 3600).
+            // Neither is a supply (before: 'Undefined' rows of -1380 and -2220 with their totals, 3.1 (a) to (c) 3600,
+            // the issue's 'Advance Adjusted 89.29, Total 0' and GSTR-9's total turnover (5N) 3600).
             double outward = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_GSTR3B_Grid, filter)).Take(3).Sum(r => (double)r["Taxable"]);
-            Assert.Equal("||0", string.Join("|", stock.Select(Summary(day))) + "|" + outward);
+            double turnover = (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.gstr9_report, filter)).Single(r => (string)r["seq"] == "5N")["data2"];
+            Assert.Equal("||0|0", string.Join("|", stock.Select(Summary(day))) + "|" + outward + "|" + turnover);
         }
 
         /// <summary>The GSTR-1 summary of a day: a document's rows in it ("Type taxable", by its id).</summary>
