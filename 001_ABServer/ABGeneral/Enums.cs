@@ -3300,8 +3300,11 @@ namespace ABGeneral
 
     public enum AbRatePreference
     {
-        item_master = 0,
-        Party_Rate = 1,
+        // A line made from another document keeps its rates; the one other preference, under the
+        // names of its two readers (the bulk documents, the pulls), takes them anew (GetItemInfo).
+        parent_document = 0,
+        item_master = 1,
+        Party_Rate = item_master,
     }
 
     public enum AbReceiptIssue
