@@ -405,7 +405,7 @@ namespace ABServer
                 " then " + (int)AbMenuMaster.Purchase + " else " + p + " end)";
         }
 
-        static string PendingLinesText(string header, string detail, string child_vtype, string where)
+        static string PendingLinesText(string header, string detail, string child_vtype, string where, string columns = "")
         {
             string linked = "ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id" +
                 (child_vtype == null ? "" : " and " + LinkVtype(child_vtype)) + "), 0)";
@@ -415,7 +415,7 @@ namespace ABServer
                 " det.unit_id, det.pack_unit_id, det.gpack_unit_id, det.qty as det_qty, det.pack_qty as det_pack_qty, det.rate, det.mrp, det.barcode, det.print_description, " +
                 " det.attribute1_id, det.attribute2_id, det.attribute3_id, det.attribute4_id, det.attribute5_id, det.item_master_udf1, det.item_master_udf2, det.item_master_udf3, " +
                 " det.item_master_udf4, det.item_master_udf5, det.misc1_rate as det_misc1_rate, det.misc2_rate as det_misc2_rate, det.misc3_rate as det_misc3_rate, " +
-                " det.salesman_id as det_salesman_id, det.warehouse_id as det_warehouse_id, det.tax_id, det.remark as det_remark, " +
+                " det.salesman_id as det_salesman_id, det.warehouse_id as det_warehouse_id, det.tax_id, " + columns + "det.remark as det_remark, " +
                 linked + " as linked_qty, det.qty - " + linked + " as qty, det.qty - " + linked + " as balance_qty " +
                 " from " + header + " parent inner join " + detail + " det on det.company_id = parent.company_id and det.vid = parent.id " +
                 " where parent.enterprise_id = @0 and parent.company_id = @1 and ifnull(parent.document_status, 0) not in (" +
@@ -651,11 +651,11 @@ namespace ABServer
                     " and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0")));
             }
             // The lines of the chosen parents (@4 on parent: their ids) of type @3 left for type @2,
-            // to make documents of them.
+            // with their tax rate (a line whose item gives none keeps it), to make documents of them.
             m_ListGetSubQuery.Add(GetQuerySubType.GenerateBulkVoucherFromPendingOrderDetail, new Query(PendingLinesText("tr_order", "tr_order_detail", "@2",
-                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0")));
+                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0", "det.tax_rate, ")));
             m_ListGetSubQuery.Add(GetQuerySubType.GenerateBulkVoucherFromPendingDispatchDetail, new Query(PendingLinesText("tr_delivery", "tr_delivery_detail", "@2",
-                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0")));
+                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0", "det.tax_rate, ")));
             // Parents of type @3 of a period (@4, @5; @6 the caller's conditions) with lines a
             // document of type @2 has not taken: one row each, with what is left.
             foreach (string[] bulk in new[] { new[] { "GenerateBulkVoucherFromPendingOrder", "tr_order", "tr_order_detail", "parent.amount" },
