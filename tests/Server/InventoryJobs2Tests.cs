@@ -478,6 +478,23 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void An_order_made_in_bulk_into_a_challan_and_the_challan_into_a_bill_keep_the_orders_rate()
+        {
+            string rivet = Item("Rivet"), buyer = Party("Customer");
+            Purchase(rivet, 6);
+            JObject order = Document(NewId(), buyer, Line(rivet, 4, 70));
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            Func<string, string, string> bulk = (type, parent) => company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=" + type + "&for_date=" + today +
+                "&posting_warehouse_id=" + warehouse, new JArray(parent));
+            // Before, the untaxed line failed the challan ('Column 'tax_rate' does not belong to table'), and a bill took the item's rate (none: 0).
+            Assert.Equal("[]", bulk("bulk_challan_from_sales_order", (string)order["id"]));
+            string challan = company.Scalar("select vid from tr_linkage where parent_vid = '" + order["id"] + "'");
+            Assert.Equal("[]", bulk("bulk_invoice_from_sales_challan", challan));
+            Assert.Equal("280.000000 280.000000 2", company.Scalar("select concat(bill_amount, ' ', (select i.bill_amount from tr_invoice i where i.id = (select l.vid from tr_linkage l " +
+                "where l.parent_vid = d.id))) from tr_delivery d where id = '" + challan + "'") + " " + Balance(rivet));
+        }
+
+        [Fact]
         public void A_job_card_synced_up_from_the_desktop_is_pending_and_read_with_its_lines()
         {
             string item = Item("Screen"), card = NewId(), customer = Party("Customer");
