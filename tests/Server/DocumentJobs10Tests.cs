@@ -50,7 +50,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Bulk_invoice_of_an_order_part_invoiced_takes_the_rest_at_the_items_rates_and_posts_it()
+        public void Bulk_invoice_of_an_order_part_invoiced_takes_the_rest_at_the_orders_rates_and_posts_it()
         {
             string party = Party("Customer"), shirt = Item("Shirt", 100), printer = Item("Printer", 5000);
             JObject order = Document(party, Line(shirt, 6, 100), Line(printer, 1, 5000));
