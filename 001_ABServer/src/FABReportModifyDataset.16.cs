@@ -61,7 +61,7 @@ namespace ABServer
                 // main parent code and, for code 50000000, on the sign of Closing. For the
                 // complete lists it depends on debit_credit alone.
                 if (ABConvertBusiness.IsGroupReport(ReportType, AbMenuMaster.BALANCE_SHEET_GROUP) && ABConvert.ToString(dr_source["main_parent_code"]) == "20000000"
-                    || ReportType == AbMenuMaster.BALANCE_SHEET_HORIZONTAL && ABConvert.ToString(dr_source["main_parent_code"]) == "20000000"
+                    || (ReportType == AbMenuMaster.BALANCE_SHEET_HORIZONTAL || ReportType == AbMenuMaster.Rpt_OpeningBalanceSheet_VerticalHorizontal) && ABConvert.ToString(dr_source["main_parent_code"]) == "20000000"
                     || IsProfitLossHorizontal(ReportType) && ABConvert.ToString(dr_source["main_parent_code"]) == "30000000"
                     || IsProfitLossHorizontal(ReportType) && ABConvert.ToString(dr_source["main_parent_code"]) == "50000000" && ABConvert.ToDouble(dr_source["Closing"]) < 0
                     || ReportType == AbMenuMaster.INCOME_EXPENS && ABConvert.ToString(dr_source["main_parent_code"]) == "30000000"

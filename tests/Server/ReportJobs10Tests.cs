@@ -411,6 +411,35 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_two_sided_opening_balance_sheet_lays_the_liabilities_and_the_assets_each_on_its_side()
+        {
+            DateTime day = DateTime.Today.AddYears(6).AddDays(41);
+            string[] ledgers = { NewLedger("Capital Account"), NewLedger("Sundry Creditors"), NewLedger("Bank Accounts"), NewLedger("Fixed Assets"), NewLedger("Sundry Debtors") };
+            double[] amounts = { 14000, 3500, 6000, 9000, 2500 };
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = day.ToString("yyyy-MM-dd"), ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1") },
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(), ["ledger_detail"] = new JArray(ledgers.Select((l, i) => new JObject { ["id"] = Guid.NewGuid().ToString(),
+                    ["ledger"] = new JObject { ["id"] = l }, ["party"] = new JObject(), ["debit_credit"] = i < 2 ? 1 : 0, ["amount_fc"] = amounts[i], ["amount_lc"] = amounts[i] })),
+            });
+            Func<DateTime, string, JArray> sheet = (on, skip) =>
+            {
+                JObject filter = ThisMonth();
+                filter["period_from"]["value"] = filter["period_to"]["value"] = on.ToString("yyyy-MM-dd");
+                filter["skip_zero"]["value"] = skip;
+                return JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_OpeningBalanceSheet_VerticalHorizontal, filter));
+            };
+            foreach (string skip in new[] { "0", "1" })
+            {
+                JArray before = sheet(day, skip), rows = sheet(day.AddDays(1), skip);
+                // Capital and the creditor under the liabilities (left), the bank, the machine and the debtor under the assets (right); each head grown by its side's 17,500.
+                Assert.Equal(skip + " Liabilities 17500|Assets 17500 14000|3500|R6000|R9000|R2500", skip + " " + rows[0]["name"] + " " + ((double)rows[0]["amount"] - (double)before[0]["amount"]) + "|" + rows[0]["name_Right"] + " "
+                    + ((double?)rows[0]["amount_Right"] - (double?)before[0]["amount_Right"]) + " " + string.Join("|", ledgers.Select(l => rows.Any(r => (string)r["voucher_id"] == l)
+                    ? "" + (double)rows.Single(r => (string)r["voucher_id"] == l)["amount"] : "R" + (double)rows.Single(r => (string)r["voucher_id_Right"] == l)["amount_Right"])));
+            }
+        }
+
+        [Fact]
         public void The_primary_ledger_and_account_group_outstanding_list_a_customers_open_bill()
         {
             string[] customer = Overdue("Customer");
