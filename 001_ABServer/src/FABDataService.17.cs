@@ -303,7 +303,9 @@ namespace ABServer
                 // A batch number with zero batch quantity is always rejected. A blank batch is
                 // rejected only when batch-wise inventory is also turned on at company level.
                 // Lines before the failing one are already queued in lstSetData when this returns.
-                if (row.item_info.batch_wise_inventory && IsStockUpdate(apiData, VType))
+                // A line whose stock its parent bill posted (AvoidPosting) moves no batch, nor needs one.
+                bool moves_stock = !FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData), ServerStatic.GetDocumentSetup(apiData, VType), ABPaymentStageOption.Pay);
+                if (row.item_info.batch_wise_inventory && IsStockUpdate(apiData, VType) && moves_stock)
                 {
                     if (row.batch_detail != null && !String.IsNullOrWhiteSpace(row.batch_detail.batch_no))
                     {
@@ -450,8 +452,7 @@ namespace ABServer
 
                 // Batch movements are queued per line. Receipt or issue direction comes from the
                 // voucher type. Free quantity and rates are passed along with the batch detail.
-                // A line whose stock its parent bill posted (AvoidPosting) moves no batch either.
-                if (!FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData), ServerStatic.GetDocumentSetup(apiData, VType), ABPaymentStageOption.Pay))
+                if (moves_stock)
                 SaveBatchDetail(apiData, VType, dispatch.id, row.id, row.item.id, row.sub_item.id,
                     dispatch.voucher_number.vno, dispatch.vdate, dispatch.location.id, ABConvert.ToGuid(row.warehouse.id) != Guid.Empty ? row.warehouse.id : dispatch.warehouse.id,
                     row.batch_detail,
