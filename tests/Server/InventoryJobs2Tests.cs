@@ -444,7 +444,7 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Batch_challans_are_billed_in_bulk_and_their_batches_move_once()
+        public void Batch_challans_are_billed_in_bulk_a_challan_of_a_bill_needs_no_batch_and_their_batches_move_once()
         {
             string tc3 = Item("TC-3", batch: true), tc4 = Item("TC-4", batch: true), buyer = Party("Customer");
             JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
@@ -467,9 +467,19 @@ namespace Tests.Server
                 Assert.Equal("[]", company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_challan&for_date=" + today + "&posting_warehouse_id=" + warehouse,
                     new JArray(challan["id"])));
                 // The bill's two lines taken from the challan, the batches and the items as after the challan.
-                Assert.Equal("2|TC-B 3 3|TC-B 6 6", company.Scalar("select count(*) from tr_linkage where parent_vid = '" + challan["id"] + "'") + string.Concat(new[] { tc3, tc4 }.Select(item =>
-                    "|" + string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" + location + "&warehouse_id=" + warehouse))
-                    .Select(b => b["batch_no"] + " " + (double)b["balance"])) + " " + Balance(item))));
+                Func<string, string> held = item => string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" + location +
+                    "&warehouse_id=" + warehouse)).Select(b => b["batch_no"] + " " + (double)b["balance"])) + " " + Balance(item);
+                Assert.Equal("2|TC-B 3 3|TC-B 6 6", company.Scalar("select count(*) from tr_linkage where parent_vid = '" + challan["id"] + "'") + "|" + held(tc3) + "|" + held(tc4));
+                // A bill of TC-3 x2 from its batch, and a challan made from the bill with no batch (before, refused 'Batch detail cannot be left blank'): taken once.
+                JObject sold = Line(tc3, 2, 90), bill = Document(NewId(), buyer, sold), delivered = Line(tc3, 2, 90);
+                sold.Merge(batched(tc3, 2));
+                sold["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", bill);
+                delivered["parent"] = new JObject { ["vid"] = bill["id"], ["vtype"] = (int)AbMenuMaster.SalesInvoice, ["detail_id"] = sold["id"] };
+                JObject again = Document(NewId(), buyer, delivered);
+                again["category"] = again["salesman"] = new JObject();
+                company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", again);
+                Assert.Equal("TC-B 1 1", held(tc3));
             }
             finally
             {
