@@ -99,7 +99,7 @@ namespace ABServer
         }
 
         /// <summary>Whether one of the names of a menu number holds one of the words.</summary>
-        static bool NameHas(AbMenuMaster v, params string[] words)
+        internal static bool NameHas(AbMenuMaster v, params string[] words)
         {
             if (menu_names == null)
             {

@@ -48,6 +48,7 @@ namespace Integration
                     {
                         public string gst;
                         public string InvNo;
+                        public string voucher_id;
                         public DateTime InvDate;
                         public double invoice_value;
                         public string place_of_supply;
@@ -66,6 +67,7 @@ namespace Integration
                     public class B2CLarge
                     {
                         public string InvNo;
+                        public string voucher_id;
                         public DateTime InvDate;
                         public double invoice_value;
                         public string place_of_supply;
@@ -95,6 +97,7 @@ namespace Integration
                     {
                         public string export_type;
                         public string InvNo;
+                        public string voucher_id;
                         public DateTime InvDate;
                         public double invoice_value;
                         public string port_code;
@@ -109,6 +112,7 @@ namespace Integration
                     {
                         public string gst_no;
                         public string InvNo;
+                        public string voucher_id;
                         public DateTime InvDate;
                         public string AgainstInvNo;
                         public DateTime AgainstInvDate;
@@ -130,6 +134,7 @@ namespace Integration
                     {
                         public string ur_type;
                         public string InvNo;
+                        public string voucher_id;
                         public DateTime InvDate;
                         public string AgainstInvNo;
                         public DateTime AgainstInvDate;
@@ -263,7 +268,7 @@ namespace Integration
                             continue;
                         }
                         JArray invs = new JArray();
-                        foreach (var byInv in byParty.GroupBy(r => r.InvNo))
+                        foreach (var byInv in byParty.GroupBy(r => r.InvNo + "|" + r.voucher_id))
                         {
                             var first = byInv.First();
                             string pos = StateCode(first.place_of_supply);
@@ -304,7 +309,7 @@ namespace Integration
                             continue;
                         }
                         JArray nts = new JArray();
-                        foreach (var byNote in byParty.GroupBy(r => r.InvNo))
+                        foreach (var byNote in byParty.GroupBy(r => r.InvNo + "|" + r.voucher_id))
                         {
                             var first = byNote.First();
                             string pos = StateCode(first.place_of_supply);
@@ -340,7 +345,7 @@ namespace Integration
                     foreach (var byPos in (input.b2cl ?? new List<GSTR1_JSON_Input.B2CLarge>()).GroupBy(r => StateCode(r.place_of_supply)))
                     {
                         JArray invs = new JArray();
-                        foreach (var byInv in byPos.GroupBy(r => r.InvNo))
+                        foreach (var byInv in byPos.GroupBy(r => r.InvNo + "|" + r.voucher_id))
                         {
                             var first = byInv.First();
                             if (!CheckInvoice(tblMsg, "B2C Large Invoice", first.InvNo, byPos.Key))
@@ -408,7 +413,7 @@ namespace Integration
                     foreach (var byType in (input.exp ?? new List<GSTR1_JSON_Input.ExportsSummary>()).GroupBy(r => ExportType(r.export_type)))
                     {
                         JArray invs = new JArray();
-                        foreach (var byInv in byType.GroupBy(r => r.InvNo))
+                        foreach (var byInv in byType.GroupBy(r => r.InvNo + "|" + r.voucher_id))
                         {
                             var first = byInv.First();
                             if (string.IsNullOrWhiteSpace(first.InvNo))
@@ -450,7 +455,7 @@ namespace Integration
 
                     #region CDNUR
                     JArray cdnur = new JArray();
-                    foreach (var byNote in (input.cdnur ?? new List<GSTR1_JSON_Input.CreditDebitNoteUnReg>()).GroupBy(r => r.InvNo))
+                    foreach (var byNote in (input.cdnur ?? new List<GSTR1_JSON_Input.CreditDebitNoteUnReg>()).GroupBy(r => r.InvNo + "|" + r.voucher_id))
                     {
                         var first = byNote.First();
                         string typ = (first.ur_type ?? "").Trim().ToUpper();

@@ -95,6 +95,7 @@ namespace ABServer
                             gst1.location_state = ABConvert.RightString(ABConvert.ToString(drr["location_state_code"]), 2);
                             gst1.gst = ABConvert.ToString(drr["gst"]);
                             gst1.InvNo = ABConvert.ToString(drr["InvNo"]);
+                            gst1.voucher_id = ABConvert.ToString(drr["voucher_id"]);
                             gst1.e_commerce_gstin = ABConvert.ToString(drr["e_commerce_gstin"]);
                             gst1.party_state_code = ABConvert.ToString(drr["party_state_code"]);
                             gst1.taxable = ABConvert.ToDouble(drr["taxable"]);
@@ -120,6 +121,7 @@ namespace ABServer
                             Integration.GSPIntegrationService.TaxPro.GSTR1.GSTR1_JSON_Input.B2CLarge gst1 = new Integration.GSPIntegrationService.TaxPro.GSTR1.GSTR1_JSON_Input.B2CLarge();
                             gst1.place_of_supply = ABConvert.ToString(drr["place_of_supply"]);
                             gst1.InvNo = ABConvert.ToString(drr["InvNo"]);
+                            gst1.voucher_id = ABConvert.ToString(drr["voucher_id"]);
                             // Rows from the large B2C report are always marked as having an active
                             // GSTN. The report gives no value for this field.
                             gst1.inactive_gstn = 0;
@@ -168,6 +170,7 @@ namespace ABServer
                             Integration.GSPIntegrationService.TaxPro.GSTR1.GSTR1_JSON_Input.ExportsSummary gst1 = new Integration.GSPIntegrationService.TaxPro.GSTR1.GSTR1_JSON_Input.ExportsSummary();
                             gst1.export_type = ABConvert.ToString(drr["export_type"]);
                             gst1.InvNo = ABConvert.ToString(drr["InvNo"]);
+                            gst1.voucher_id = ABConvert.ToString(drr["voucher_id"]);
                             gst1.InvDate = ABConvert.ToDateTime(drr["InvDate"]);
                             gst1.invoice_value = ABConvert.ToDouble(drr["invoice_value"]);
                             gst1.shipping_tracking_no = ABConvert.ToString(drr["shipping_tracking_no"]);
@@ -191,6 +194,7 @@ namespace ABServer
                             Integration.GSPIntegrationService.TaxPro.GSTR1.GSTR1_JSON_Input.CreditDebitNote gst1 = new Integration.GSPIntegrationService.TaxPro.GSTR1.GSTR1_JSON_Input.CreditDebitNote();
                             gst1.gst_no = ABConvert.ToString(drr["gst_no"]);
                             gst1.InvNo = ABConvert.ToString(drr["InvNo"]);
+                            gst1.voucher_id = ABConvert.ToString(drr["voucher_id"]);
                             gst1.AgainstInvNo = ABConvert.ToString(drr["AgainstInvNo"]);
                             gst1.place_of_supply = ABConvert.ToString(drr["place_of_supply"]);
                             gst1.InvDate = ABConvert.ToDateTime(drr["InvDate"]);
@@ -221,6 +225,7 @@ namespace ABServer
                         {
                             Integration.GSPIntegrationService.TaxPro.GSTR1.GSTR1_JSON_Input.CreditDebitNoteUnReg gst1 = new Integration.GSPIntegrationService.TaxPro.GSTR1.GSTR1_JSON_Input.CreditDebitNoteUnReg();
                             gst1.InvNo = ABConvert.ToString(drr["InvNo"]);
+                            gst1.voucher_id = ABConvert.ToString(drr["voucher_id"]);
                             gst1.AgainstInvNo = ABConvert.ToString(drr["AgainstInvNo"]);
                             gst1.place_of_supply = ABConvert.ToString(drr["place_of_supply"]);
                             gst1.InvDate = ABConvert.ToDateTime(drr["InvDate"]);

@@ -495,14 +495,14 @@ namespace ABServer
                 int ztype = ABConvert.ToInt32(dr["ZoomType"]);
                 AbMenuMaster vType = (AbMenuMaster)ABConvert.ToInt32(dr["VType"]);
 
-                bool sales = (vType == AbMenuMaster.Sales || vType == AbMenuMaster.Sales_Invoice || vType == AbMenuMaster.POS ||
-                    vType == AbMenuMaster.Approve_Sales_Order || vType == AbMenuMaster.Approve_Sales_Order_Amendment);
+                // The supplies' rows are of DataAccess.Supplies: a return or note as the query classes it (by name), else a sale.
+                bool creditDebitNote = (vType == AbMenuMaster.Sales_Bill || DataAccess.NameHas(vType, "return", "credit", "debit"));
 
-                bool creditDebitNote = (vType == AbMenuMaster.Sales_Bill || vType == AbMenuMaster.Sales_Return || vType == AbMenuMaster.Sales_Debit_Note);
+                bool sales = !creditDebitNote;
 
                 AbSalesGSTType gstType = (AbSalesGSTType)ABConvert.ToInt32(dr["gst_type"]);
 
-                bool localSales = (gstType == AbSalesGSTType.Local || gstType == AbSalesGSTType.Undefined || gstType == AbSalesGSTType.Export);
+                bool localSales = (gstType == AbSalesGSTType.Local || gstType == AbSalesGSTType.Undefined || gstType == AbSalesGSTType.Export || gstType == AbSalesGSTType.SEZ || gstType == AbSalesGSTType.SEZUnit);
 
                 bool InterState = (gstType == AbSalesGSTType.InterState_NonReg || gstType == AbSalesGSTType.InterState_Reg);
                 double tax_rate = ABConvert.ToDouble(dr["tax_rate"]);
