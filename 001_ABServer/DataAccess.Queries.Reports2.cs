@@ -1006,7 +1006,7 @@ namespace ABServer
                 " where A.company_id = @1 and A.gstin = " + own + " and A.upload_year * 100 + A.upload_month between year(@2) * 100 + month(@2) and year(@3) * 100 + month(@3) @4) X " +
                 " group by X.ctin, X.for_month order by party_name, X.ctin, X.for_month"));
 
-            // The Gulf VAT return (MENU_VATRETURN): each document of the period with its VAT type, the
+            // The Gulf VAT return (MENU_VATRETURN): each supply or purchase-side document of the period (no stock document) with its VAT type, the
             // emirate (state) of supply, the party's country, taxable, tax and amount; its shaping
             // builds the return's rows (heading1, heading2, row_index) from them. A period without
             // documents gives one empty row of the Default state (which the shaping leaves out), so
@@ -1020,7 +1020,7 @@ namespace ABServer
                 " from tr_invoice H inner join tr_invoice_detail D on D.vid = H.id left outer join mst_party P on P.id = H.party_id " +
                 " left outer join mst_state POS on POS.id = ifnull(H.place_of_supply_id, P.billing_state_id) " +
                 " where H.enterprise_id = @0 and H.company_id = @1 and " + InPeriod("H") + " and ifnull(H.document_status, 0) <> " + (int)AbDocumentStatus.Cancelled +
-                " @4 group by H.id) X on 1 = 1"));
+                " and (H.vtype in (" + PurchaseSide + ") or H.vtype in (" + Supplies + ")) @4 group by H.id) X on 1 = 1"));
 
             // The FTA audit file (DownloadFTAVATAuditFile) of the period: the lines of purchases and
             // of supplies with the party's name and TRN, value and VAT in the company's currency and
@@ -1039,7 +1039,7 @@ namespace ABServer
                 "select P.name as CustomerName, ifnull(nullif(H.party_gst_no, ''), ifnull(P.party_gst_no, '')) as CustomerTRN, " + audit_columns +
                 " D.taxable as SupplyValueAED, D.tax_amount as VATValueAED, ifnull(TX.name, '') as TaxCode, cast(ifnull(P.billing_country, '') as char(100)) as Country, " +
                 " H.currency_code as FCYCode, D.taxable / ifnull(nullif(H.conv_rate, 0), 1) as SupplyFCY, D.tax_amount / ifnull(nullif(H.conv_rate, 0), 1) as VATFCY " +
-                audit_lines + " and H.vtype not in (" + PurchaseSide + ") and H.vtype not in (" + ReturnsAndNotes + ") order by H.vdate, H.vno, D.sequence"));
+                audit_lines + " and H.vtype in (" + Supplies + ") and H.vtype not in (" + ReturnsAndNotes + ") order by H.vdate, H.vno, D.sequence"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetFTAAudit_GL, new Query(
                 "select TM.vdate as TransactionDate, GL.code as AccountID, GL.name as AccountName, ifnull(TM.remark, '') as TransactionDescription, ifnull(P.name, '') as Name, " +
                 " TM.id as TransactionID, TM.vno as SourceDocumentID, cast('' as char(100)) as SourceType, TM.vtype, " + DebitOf("TM") + " as Debit, " + CreditOf("TM") + " as Credit " +

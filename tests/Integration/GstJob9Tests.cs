@@ -144,6 +144,26 @@ namespace Tests.Integration
             Assert.Equal("||0|0", string.Join("|", stock.Select(Summary(day))) + "|" + outward + "|" + turnover);
         }
 
+        [Fact]
+        public void GSTR1_takes_each_supply_and_note_into_its_section_and_files_notes_of_one_number_apart_and_the_FTA_audit_leaves_out_stock_documents()
+        {
+            // On a day nine years ahead (each series starting at 00001): a buyer registered in the state returned 2 bars and was credited 1,
+            // both notes 00001; a job-work invoice of 3 to it, a sale of 6 to a SEZ unit without tax and an issue of 4 with no party.
+            DateTime day = DateTime.Today.AddYears(9).AddDays(3), first = new DateTime(day.Year, day.Month, 1);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vdate = day.ToString("yyyy-MM-dd"), buyer = OutsideServices.NewGstin("27");
+            string gstin = JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27")), party = JobDocuments.Party(company, "Customer", "Bar Mart " + tag, buyer, "27");
+            string item = JobDocuments.TaxedItem(company, "730890", "Bar " + tag, vdate, OutsideServices.NewGstin("27"), 20, 60);
+            string[] docs = new[] { "SalesReturn|2", "CreditNote|1", "JobWorkOutwardInvoice|3", "SalesInvoice|6" }.Select(d => JobDocuments.Invoice(company, d.Split('|')[0], vdate, party, buyer,
+                d.StartsWith("SalesI") ? AbSalesGSTType.SEZUnit : AbSalesGSTType.B2B, item, int.Parse(d.Split('|')[1]), 100, "Sales")).ToArray();
+            string issue = JobDocuments.Invoice(company, "MaterialIssue", vdate, null, "", AbSalesGSTType.B2B, item, 4, 100, "Purchase");
+            JObject json = JObject.Parse(company.CallOk("ABReportService", "GetGSTR1Json?gstin=" + gstin + "&from_date=" + first.ToString("yyyy-MM-dd") +
+                "&to_date=" + first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000&use_iff=false"));
+            string audit = company.CallOk("ABReportService", "DownloadFTAVATAuditFile?from_date=" + vdate + "&to_date=" + vdate);
+            // Before: the note, the job-work invoice and the SEZ sale 'Undefined' (100, -300, -600), the two notes filed as one 00001 of 224, the issue a supply.
+            Assert.Equal("Credit/Debit Note 100, Total -100|B2B Invoice 300, Total 300|B2B Invoice 600, Total 600|C 224 C 112|True|False", string.Join("|", docs.Skip(1).Take(3).Select(Summary(day))) + "|" +
+                string.Join(" ", json["cdnr"].Single(p => (string)p["ctin"] == buyer)["nt"].Select(n => n["ntty"] + " " + n["val"])) + "|" + audit.Contains(docs[2]) + "|" + audit.Contains(issue));
+        }
+
         /// <summary>The GSTR-1 summary of a day: a document's rows in it ("Type taxable", by its id).</summary>
         private Func<string, string> Summary(DateTime day)
         {
