@@ -93,7 +93,7 @@ namespace ABServer
         static string purchase_side, purchases, returns_and_notes, debit_notes, supplies;
         static ILookup<int, string> menu_names;
 
-        static bool IsPurchaseSide(AbMenuMaster v)
+        internal static bool IsPurchaseSide(AbMenuMaster v)
         {
             return ABConvertBusiness.GetSalesOrPurchase(v) == AbSalesPurchase.Purchase || v == AbMenuMaster.FormInvoiceImport || v == AbMenuMaster.FormInvoiceArrival;
         }

@@ -135,12 +135,13 @@ namespace ABServer
                 string country_name = ABConvert.ToString(dr["country_name"]);
                 int sign = 1;
 
-                if (vtype == AbMenuMaster.SALESRETURN || vtype == AbMenuMaster.PURCHASERETURN || (vtype == AbMenuMaster.PURCHASEDEBITNOTE || vtype == AbMenuMaster.SALESCREDITNOTE))
+                // The rows are of the purchase side or of DataAccess.Supplies: a supply and its notes an output, a sales return or credit note (by name, as DataAccess) less.
+                bool isOutput = vtype == AbMenuMaster.PURCHASERETURN || !DataAccess.IsPurchaseSide(vtype);
+
+                if (vtype == AbMenuMaster.PURCHASERETURN || vtype == AbMenuMaster.PURCHASEDEBITNOTE || (isOutput && DataAccess.NameHas(vtype, "return", "credit") && !DataAccess.NameHas(vtype, "debit")))
                 {
                     sign = -1;
                 }
-
-                bool isOutput = vtype == AbMenuMaster.SALESINVOICE || vtype == AbMenuMaster.SALESORDER || vtype == AbMenuMaster.PURCHASERETURN || vtype == AbMenuMaster.SALESRETURN || vtype == AbMenuMaster.POSINVOICE || vtype == AbMenuMaster.SERVICEINVOICE || vtype == AbMenuMaster.EXPORTINVOICE;
                 double taxable_amount = sign * ABConvert.ToDouble(dr["taxable"]); //it has to contain discount also
                 double tax = sign * ABConvert.ToDouble(dr["tax_amount"]);
                 double adjustment = sign * ABConvert.ToDouble(dr["adjustment"]);

@@ -751,13 +751,13 @@ namespace ABServer
 
             foreach (string cnm in lstAmountCol)
             {
-                // In note categories, Sales_Bill and Sales_Debit_Note are added and the other
-                // voucher types are subtracted.
+                // In note categories, Sales_Bill and the debit notes (by name, as DataAccess.DebitNotes)
+                // are added and the other voucher types are subtracted.
                 if (ZoomType == AbMenuMaster.Report_GST_R1_Summary_CrDrR ||
                     ZoomType == AbMenuMaster.Report_GST_R1_Summary_CrDrUnR)
                 {
                     if ((ABConvert.ToInt32(dr["VType"]) == AbMenuMaster.Sales_Bill.GetHashCode()) ||
-                        (ABConvert.ToInt32(dr["VType"]) == AbMenuMaster.Sales_Debit_Note.GetHashCode()))
+                        DataAccess.NameHas((AbMenuMaster)ABConvert.ToInt32(dr["VType"]), "debit"))
                     {
                         dicRow[cnm] = ABConvert.ToDouble(dicRow[cnm]) + ABConvert.ToDouble(dr[cnm]);
                     }
@@ -770,7 +770,7 @@ namespace ABServer
                     ZoomType == AbMenuMaster.Report_GST_R1_Summary_NillRated)
                 {
                     if ((ABConvert.ToInt32(dr["VType"]) == AbMenuMaster.Sales_Bill.GetHashCode()) ||
-                        (ABConvert.ToInt32(dr["VType"]) == AbMenuMaster.Sales_Debit_Note.GetHashCode()))
+                        DataAccess.NameHas((AbMenuMaster)ABConvert.ToInt32(dr["VType"]), "debit"))
                     {
                         dicRow[cnm] = ABConvert.ToDouble(dicRow[cnm]) - ABConvert.ToDouble(dr[cnm]);
                     }

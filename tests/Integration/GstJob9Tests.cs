@@ -164,6 +164,23 @@ namespace Tests.Integration
                 string.Join(" ", json["cdnr"].Single(p => (string)p["ctin"] == buyer)["nt"].Select(n => n["ntty"] + " " + n["val"])) + "|" + audit.Contains(docs[2]) + "|" + audit.Contains(issue));
         }
 
+        [Fact]
+        public void Gulf_VAT_return_takes_sales_notes_and_job_work_invoices_as_outputs_and_GSTR1_a_debit_named_note_as_a_debit_note()
+        {
+            // Fourteen years ahead: 20 pipes bought at 60, then a job-work invoice of 3 at 100, a credit note of 1 and a sales-return debit note of 2 to a buyer in the state.
+            DateTime day = DateTime.Today.AddYears(14).AddDays(5);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vdate = day.ToString("yyyy-MM-dd"), buyer = OutsideServices.NewGstin("27");
+            string party = JobDocuments.Party(company, "Customer", "Pipe Mart " + tag, buyer, "27"), item = JobDocuments.TaxedItem(company, "730690", "Pipe " + tag, vdate, OutsideServices.NewGstin("27"), 20, 60);
+            string[] docs = new[] { "JobWorkOutwardInvoice|3", "CreditNote|1", "FormDebitNoteSalesReturn|2" }.Select(d => JobDocuments.Invoice(company, d.Split('|')[0], vdate, party, buyer,
+                AbSalesGSTType.B2B, item, int.Parse(d.Split('|')[1]), 100, "Sales")).ToArray();
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = vdate;
+            JArray vat = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.MENU_VATRETURN, filter));
+            // Before: no output VAT, standard rated expenses 1,800 (the three with the purchase) with VAT 216, the note 'Credit/Debit Note 200, Total -200'.
+            Assert.Equal("48|1200 144|Credit/Debit Note -200, Total 200", (double?)vat.Single(r => (int)r["row_index"] == 8)["tax_amount"] + "|" +
+                (double)vat.Single(r => (int)r["row_index"] == 9)["taxable"] + " " + (double)vat.Single(r => (int)r["row_index"] == 9)["tax_amount"] + "|" + Summary(day)(docs[2]));
+        }
+
         /// <summary>The GSTR-1 summary of a day: a document's rows in it ("Type taxable", by its id).</summary>
         private Func<string, string> Summary(DateTime day)
         {
