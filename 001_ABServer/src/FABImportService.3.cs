@@ -35,7 +35,7 @@ namespace ABServer
             // The default master cache is cleared at the start of every import, so each run reads
             // current defaults.
             dicDefaultMaster = null;
-            DataTable dtFailed = null;
+            DataTable dtFailed = new DataTable();
             string id_col = string.Empty;
             // id_col names the column in the old-versus-new table that holds old ids. It is set
             // only for the LANRERIA import type.

@@ -237,6 +237,8 @@ namespace Tests.Server
             Bring("ITEM_MASTER_IMPORT_LANRERIA", LanreriaItem("T" + old_id, tax), LanreriaItem("N" + old_id, ""));
             Assert.Equal(tax + "|", company.Scalar("select concat(ifnull(max(t.name), ''), '|', ifnull(max(n.gst_classification_id), ''), ifnull(max(n.vat_tax_id), '')) from mst_item i " +
                 " left join mst_tax_code t on t.id = i.vat_tax_id join mst_item n on n.lanreria_mdb_id = 'N" + old_id + "' where i.lanreria_mdb_id = 'T" + old_id + "'"));
+            // A row of a group the company has not is not saved and stands in the fail table (before, the import had none).
+            Assert.Contains("Item group cannot be left blank", Bring("ITEM_MASTER_IMPORT_LANRERIA", new JObject(LanreriaItem("G" + old_id, "")) { ["SubGroupName"] = "No group " + old_id }));
         }
 
         [Fact]
@@ -285,10 +287,10 @@ namespace Tests.Server
             Assert.Equal("Rent " + old_id, company.Scalar("select p.name from mst_ledger l join mst_ledger p on p.id = l.under_ledger_id where l.company_id = @c and l.name = 'Ravi " + old_id + "'"));
         }
 
-        /// <summary>Rows brought from LANRERIA through ImportFromLANRERIA, which must succeed.</summary>
-        private void Bring(string master_type, params JObject[] rows)
+        /// <summary>Rows brought from LANRERIA through ImportFromLANRERIA, which must succeed; its fail table.</summary>
+        private string Bring(string master_type, params JObject[] rows)
         {
-            company.CallOk("ABImportService", "ImportFromLANRERIA?master_type=" + master_type + "&import_type=IMPORT_LANRERIA", new JValue(new JArray(rows).ToString()));
+            return company.CallOk("ABImportService", "ImportFromLANRERIA?master_type=" + master_type + "&import_type=IMPORT_LANRERIA", new JValue(new JArray(rows).ToString()));
         }
 
         /// <summary>A LANRERIA item row of the old id (its name "Syrup " and the id) and GST classification given.</summary>
