@@ -451,6 +451,48 @@ namespace ABServer
         }
 
         /// <summary>
+        /// Opening bills from import rows (the SALES_/PURCHASE_OPENING_BILL_OUTSTANDING layout): each
+        /// row's party (a customer, or a supplier on the purchase side), location, salesman and agent
+        /// are found among the masters by name, and each party's rows are saved as its opening bills,
+        /// as entered by hand (SaveOpeningBillsOutstanding, under the party's id; a blank side is the
+        /// party's). A row whose party is not found, or whose party's bills are refused, is reported.
+        /// </summary>
+        private static void Import_OpeningBillsOutstanding(APIExtendedData apiData, AbMenuMaster master_type, string json_data, string date_format, DataTable dtFailed, ref int success_count)
+        {
+            List<AbIOpeningBillOutstandingImport> rows = ABConvert.JsonToClass(typeof(List<AbIOpeningBillOutstandingImport>), json_data) as List<AbIOpeningBillOutstandingImport>;
+            if (rows == null)
+            {
+                AbGeneralFunction.AddInFail(dtFailed, 0, "", "Invalid excel format");
+                return;
+            }
+            bool purchase = master_type == AbMenuMaster.PURCHASE_OPENING_BILL_OUTSTANDING;
+            Func<AbMasterListType, string, string> id = (l, n) => string.IsNullOrWhiteSpace(n) ? "" : GetID(apiData, l, n);
+            Func<string, string> date = v => string.IsNullOrWhiteSpace(v) ? "" : ABConvert.ToDateTimeString(ABConvert.ToDateTimeFromString(v, date_format));
+            Dictionary<int, AbIOpeningBillsOutstanding> bills = new Dictionary<int, AbIOpeningBillsOutstanding>();
+            for (int i = 0; i < rows.Count; i++)
+            {
+                AbIOpeningBillOutstandingImport row = rows[i];
+                AbIOpeningBillsOutstanding b = new AbIOpeningBillsOutstanding { bill_no = ABConvert.ToString(row.bill_no).Trim(), bill_date = date(row.bill_date), due_date = date(row.due_date),
+                    currency = ABConvert.ToString(row.currency_code), conversion_rate = ABConvert.ToDouble(row.conv_rate), outstanding_fc = ABConvert.ToDouble(row.outstanding_fc),
+                    outstanding_lc = ABConvert.ToDouble(row.outstanding_lc), debit_credit = string.IsNullOrWhiteSpace(row.debit_credit) ? (purchase ? AbDebitCredit.Credit : AbDebitCredit.Debit)
+                    : (AbDebitCredit)GetComboValue(row.debit_credit, typeof(AbDebitCredit)) };
+                b.party.id = id(purchase ? AbMasterListType.Vendor : AbMasterListType.SalesParty, row.party);
+                b.location.id = id(AbMasterListType.Location, row.location);
+                b.salesman.id = id(AbMasterListType.Salesman, row.salesman);
+                b.agent.id = id(AbMasterListType.Agent, row.agent);
+                if (AbValidateData.IsValidGUID(b.party.id)) bills.Add(i, b);
+                else AbGeneralFunction.AddInFail(dtFailed, i + 1, row.party, "Party not found");
+            }
+            foreach (var party in bills.GroupBy(b => b.Value.party.id))
+            {
+                ABServiceRetObject ret = FABDataService.SaveOpeningBillsOutstanding(apiData, true, party.Key, purchase ? AbMenuMaster.FormOO_Payable : AbMenuMaster.FormOO_Receivable,
+                    party.Select(b => b.Value).ToList());
+                if (ret.ReturnCode == APIReturnCode.Success) success_count += party.Count();
+                else foreach (var b in party) AbGeneralFunction.AddInFail(dtFailed, b.Key + 1, rows[b.Key].party, ret.Message);
+            }
+        }
+
+        /// <summary>
         /// Imports masters or documents given as JSON rows for a master or voucher type: parties,
         /// item mapping codes and bundles, POS invoices and other documents (rows sharing a voucher
         /// number make one document, dated inside from_date..to_date when given). The result's
@@ -534,6 +576,10 @@ namespace ABServer
                 else if (master_type == AbMenuMaster.OPENING_STOCK_FIXED_ASSET)
                 {
                     ret = Import_FixedAssetOpeningStock(apiData, json_data, date_format, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.SALES_OPENING_BILL_OUTSTANDING || master_type == AbMenuMaster.PURCHASE_OPENING_BILL_OUTSTANDING)
+                {
+                    Import_OpeningBillsOutstanding(apiData, master_type, json_data, date_format, dtFailed, ref success_count);
                 }
                 else if (master_type == AbMenuMaster.InvoicePOS || master_type == AbMenuMaster.POSInvoice)
                 {

@@ -104,6 +104,31 @@ namespace Tests.Server
                 " from et_asset_detail d where d.asset_item_id = '" + asset + "'"));
         }
 
+        [Fact]
+        public void Opening_bills_of_a_customer_and_a_supplier_are_imported_as_their_opening_bills_a_row_of_no_party_reported()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            foreach (string kind in new[] { "SALES_OPENING_BILL_OUTSTANDING", "PURCHASE_OPENING_BILL_OUTSTANDING" })
+                Assert.Contains("<t>outstanding_lc</t>", FirstRow(JToken.Parse(company.CallOk("ABImportService", "DownloadExcelImportFormat?master_type=" + kind + "&format=")).ToString()));
+            string customer = Tests.Integration.JobDocuments.Party(company, "Customer", "Laxmi " + tag, "", "27"), vendor = Tests.Integration.JobDocuments.Party(company, "Vendor", "Om Sai " + tag, "", "27");
+            Func<string, JArray, string> import = (vtype, rows) =>
+            {
+                JObject answer = company.Call("ABImportService", "Import_Transaction?vtype=" + vtype + "&format=&from_date=&to_date=", new JValue(rows.ToString()));
+                return (string)answer["Message"] + "|" + string.Join(",", JArray.Parse((string)answer["JsonDataTable"]).Select(f => f["row_no"] + " " + f["message"]));
+            };
+            Assert.Equal("Sales Opening Bill Outstanding Import Result: Success 1 Failed 1|2 Party not found", import("SALES_OPENING_BILL_OUTSTANDING", new JArray(
+                new JObject { ["party"] = "Laxmi " + tag, ["bill_no"] = "OB-501", ["bill_date"] = "20/03/2040", ["outstanding_lc"] = "12500", ["debit_credit"] = "Dr" },
+                new JObject { ["party"] = "Ganesh " + tag, ["bill_no"] = "OB-503", ["bill_date"] = "20/03/2040", ["outstanding_lc"] = "900" })));
+            Assert.Equal("Purchase Opening Bill Outstanding Import Result: Success 1|", import("PURCHASE_OPENING_BILL_OUTSTANDING", new JArray(
+                new JObject { ["party"] = "Om Sai " + tag, ["bill_no"] = "OB-502", ["bill_date"] = "20/03/2040", ["outstanding_lc"] = "8200" })));
+            Func<string, string, string> list = (kind, party) => string.Join(" ", JArray.Parse(company.CallOk("ABDataService", "List_OpeningBillsOutstanding?voucher_type=" + kind + "&master_id=" + party))
+                .Select(o => o["bills"] + " " + (double)o["amount"]));
+            Assert.Equal("1 12500|1 -8200", list("FormOO_Receivable", customer) + "|" + list("FormOO_Payable", vendor));
+            Func<string, string, string> open = (kind, party) => string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?voucher_type=" + kind + "&party_id=" + party +
+                "&cur_code=&vdate=2040-12-31&vid=&location_id=")).Select(b => b["bill_no"] + " " + b["debit_credit"] + " " + (double)b["outstanding_amount_lc"]));
+            Assert.Equal("OB-501 0 12500|OB-502 1 8200", open("Receipt", customer) + "|" + open("Payment", vendor));
+        }
+
         /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
         internal static void DefaultLedgerGroup(CompanyFixture company)
         {
