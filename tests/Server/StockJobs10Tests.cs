@@ -295,6 +295,18 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Stock_moved_in_a_day_leaves_a_cancelled_issue_out_of_its_receipts_and_issues()
+        {
+            string steel = Item("Steel"), day = "2047-05-14";
+            Purchase(steel, 84, vdate: day);
+            Purchase(steel, 38, null, "MaterialIssue", vdate: day);
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=MaterialIssue&voucher_id=" + Purchase(steel, 8, null, "MaterialIssue", vdate: day)["id"] + "&voucher_no=&remark=wrong");
+            JToken moved = JArray.Parse(company.CallOk("ABDataService", "GetMovedOnlyStock?from_date=" + day + "&to_date=" + day)).Single(r => (string)r["item_id"] == steel);
+            // Before, the cancelled issue and its reversal were both counted: 92 in, 46 out.
+            Assert.Equal("84|38|46", (double)moved["receipt_qty"] + "|" + (double)moved["issue_qty"] + "|" + (double)moved["balance"]);
+        }
+
+        [Fact]
         public void An_asset_transfer_names_its_warehouse_and_POS_order_and_alteration_lists_their_customer()
         {
             string asset_item = NewId(), transfer = NewId(), vendor = NewId(), shirt = Item("Shirt"), customer = PosCustomer();
