@@ -46,6 +46,10 @@ namespace ABServer
             "cancel_flag, free_pack_qty, gpack_qty, free_gpack_qty, scheme_free_qty";
         const string TrBatchColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, vdate, item_id, sub_item_id, batch_no, manufacturer_name, " +
             "manufacturing_date, expiry_date, qty, pack_qty, sales_rate, barcode, mrp";
+        // The MRP a batch row b counts under (the batch list's and the item analysis's): an issue
+        // stored without one under the highest its batch was received under at its location and warehouse.
+        const string BatchMrp = "if(b.ri_tag = 0 or b.mrp <> 0, b.mrp, ifnull((select max(r.mrp) from et_batch r where r.company_id = b.company_id and r.item_id = b.item_id " +
+            " and r.batch_no = b.batch_no and r.branch_id <=> b.branch_id and r.warehouse_id <=> b.warehouse_id and r.ri_tag = 0), 0))";
         const string MultiColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, sub_item_id, value_1, value_2, value_3, qty, pack_qty, " +
             "grand_pack_qty, mrp, sales_price, prefix, num";
         const string DimensionColumns = "id, updated_at, enterprise_id, company_id, vtype, vid, detail_id, item_id, description, length, breadth, height, nos, qty, " +
@@ -678,8 +682,6 @@ namespace ABServer
             // out; @4: the caller's conditions on b). An issue stored without an MRP counts against
             // the batch as received at its location and warehouse (the highest MRP where several);
             // what an MRP is short of is taken from the batch's next MRP down.
-            const string BatchMrp = "if(b.ri_tag = 0 or b.mrp <> 0, b.mrp, ifnull((select max(r.mrp) from et_batch r where r.company_id = b.company_id and r.item_id = b.item_id " +
-                " and r.batch_no = b.batch_no and r.branch_id <=> b.branch_id and r.warehouse_id <=> b.warehouse_id and r.ri_tag = 0), 0))";
             m_ListGetSubQuery.Add(GetQuerySubType.GetBatchDetailBalance, new Query(
                 "select * from (select b.item_id, b.sub_item_id, b.batch_no, " + BatchMrp + " as mrp, least(sum(case when b.ri_tag = 0 then b.qty + ifnull(b.free_qty, 0) else -(b.qty + ifnull(b.free_qty, 0)) end), " +
                 " sum(sum(case when b.ri_tag = 0 then b.qty + ifnull(b.free_qty, 0) else -(b.qty + ifnull(b.free_qty, 0)) end)) " +

@@ -87,9 +87,9 @@ namespace ABServer
                 "select st.warehouse_id, (select x.name from mst_warehouse x where x.id = st.warehouse_id) as warehouse_name, sum" + StSignedQty + " as balance" + item_stock +
                 " group by st.warehouse_id having round(sum" + StSignedQty + ", 6) <> 0 order by warehouse_name"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis_BatchWiseBalance, new Query(
-                "select b.batch_no, max(b.manufacturing_date) as manufacturing_date, max(b.expiry_date) as expiry_date, b.mrp, max(case when b.ri_tag = 0 then b.sales_rate end) as sales_rate, " +
+                "select b.batch_no, max(b.manufacturing_date) as manufacturing_date, max(b.expiry_date) as expiry_date, " + BatchMrp + " as mrp, max(case when b.ri_tag = 0 then b.sales_rate end) as sales_rate, " +
                 " sum(case when b.ri_tag = 0 then b.qty else -b.qty end) as balance from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 " +
-                " and date(b.vdate) <= date(@3)" + NotCancelled("b", "et_batch") + "@4 group by b.batch_no, b.mrp having round(sum(case when b.ri_tag = 0 then b.qty else -b.qty end), 6) <> 0 " +
+                " and date(b.vdate) <= date(@3)" + NotCancelled("b", "et_batch") + "@4 group by b.batch_no, " + BatchMrp + " having round(sum(case when b.ri_tag = 0 then b.qty else -b.qty end), 6) <> 0 " +
                 " order by expiry_date, b.batch_no"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis_SerialWiseBalance, new Query(
                 "select m.value_1, m.value_2, m.value_3, sum(case when m.ri_tag = 0 then m.qty else -m.qty end) as balance from et_stock_multi_detail m " +
