@@ -407,6 +407,39 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void An_item_s_analysis_counts_a_batch_issued_without_its_MRP_as_the_batch_list_does()
+        {
+            string paint = Item("Paint", batch: true), day = "2045-06-12";
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["batch_wise_inventory"] = true;
+                setup(inventory);
+                Purchase(paint, 20, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "PNT-B", ["batch_qty"] = 20, ["mrp"] = 350, ["item_id"] = paint } });
+                // A sale of 2 and a material issue of 1 from the batch, sent without its MRP.
+                foreach (var vtype in new[] { "SalesInvoice", "MaterialIssue" })
+                {
+                    JObject line = Line(paint, vtype == "SalesInvoice" ? 2 : 1, 400), document = Document(NewId(), vtype == "SalesInvoice" ? Party("Customer") : null, line);
+                    line["batch_detail"] = new JObject { ["batch_no"] = "PNT-B", ["batch_qty"] = line["qty"], ["item_id"] = paint };
+                    if (vtype == "SalesInvoice") line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+                    document["vdate"] = day;
+                    company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", document);
+                }
+                string analysed = string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + paint + "&vdate=" + day))
+                    .Where(r => (string)r["group_name"] == "5.Batch wise balance").Select(r => ((string)r["description"]).Split(' ')[0] + "|" + (double)r["value"]));
+                string listed = string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + paint + "&sub_item_id=&vid=&location_id=" + location +
+                    "&warehouse_id=" + warehouse)).Select(b => b["batch_no"] + "|" + (double)b["balance"]));
+                // Before, the analysis split the batch: 'PNT-B|20,PNT-B|-3'.
+                Assert.Equal("PNT-B|17 PNT-B|17", analysed + " " + listed);
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
+        [Fact]
         public void A_batch_is_listed_less_the_free_quantity_it_gave_without_a_cancelled_sale_and_once_for_a_challan_billed()
         {
             string jam = Item("Gulkand");
