@@ -625,7 +625,10 @@ namespace ABServer
 
 
             #region Documents pending for a later document (pulls, bulk generation, force close)
-            // The lines of the parent type (@2) the caller's conditions (@3 on parent) leave.
+            // The lines of the parent type (@2) the caller's conditions (@3 on parent) leave; of a
+            // challan not those made from a bill's (their link's parent a sales or purchase bill): the bill billed them.
+            string ofBill = " and not exists (select 1 from tr_linkage k where k.company_id = det.company_id and k.detail_id = det.id and k.parent_vtype in (" +
+                string.Join(", ", new[] { AbMenuMaster.Sales, AbMenuMaster.SalesInvoice, AbMenuMaster.Purchase, AbMenuMaster.PurchaseInvoice }.Select(v => (int)v)) + "))";
             string[][] pulls = {
                 new[] { "GetLinkageOrder_FullDocument", "tr_order", "tr_order_detail" }, new[] { "GetLinkagePOSOrder_FullDocument", "tr_order", "tr_order_detail" },
                 new[] { "GetLinkageEstimate_FullDocument", "tr_estimate", "tr_estimate_detail" }, new[] { "GetLinkageRequisition_FullDocument", "tr_requisition", "tr_requisition_detail" },
@@ -636,7 +639,7 @@ namespace ABServer
             foreach (string[] pull in pulls)
             {
                 m_ListGetSubQuery.Add((GetQuerySubType)System.Enum.Parse(typeof(GetQuerySubType), pull[0]), new Query(PendingLinesText(pull[1], pull[2], null,
-                    " and parent.vtype = @2 @3 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id), 0) > 0")));
+                    " and parent.vtype = @2 @3 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id), 0) > 0" + (pull[1] == "tr_delivery" ? ofBill : ""))));
             }
             // Lines of the parent type (@3) a document of type @2 has not taken, of a period (@4,
             // @5), @6 the caller's conditions on parent: the force close offers them.
@@ -659,9 +662,9 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GenerateBulkVoucherFromPendingOrderDetail, new Query(PendingLinesText("tr_order", "tr_order_detail", "@2",
                 " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0", "det.tax_rate, ")));
             m_ListGetSubQuery.Add(GetQuerySubType.GenerateBulkVoucherFromPendingDispatchDetail, new Query(PendingLinesText("tr_delivery", "tr_delivery_detail", "@2",
-                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0", "det.tax_rate, ")));
+                " and parent.vtype = @3 @4 and det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) > 0" + ofBill, "det.tax_rate, ")));
             // Parents of type @3 of a period (@4, @5; @6 the caller's conditions) with lines a
-            // document of type @2 has not taken: one row each, with what is left.
+            // document of type @2 has not taken (nor a bill made): one row each, with what is left.
             foreach (string[] bulk in new[] { new[] { "GenerateBulkVoucherFromPendingOrder", "tr_order", "tr_order_detail", "parent.amount" },
                 new[] { "GenerateBulkVoucherFromPendingDispatch", "tr_delivery", "tr_delivery_detail", "parent.bill_amount" } })
             {
@@ -669,7 +672,7 @@ namespace ABServer
                     "select parent.id, parent.vtype, parent.vno, parent.vdate, parent.ref_no, parent.ref_date, parent.branch_id, (select x.name from mst_location x where x.id = parent.branch_id) as branch_name, " +
                     " parent.party_id, (select x.name from mst_party x where x.id = parent.party_id) as party_name, " + bulk[3] + " as amount, sum(p.qty) as qty, sum(p.balance_qty) as balance_qty " +
                     " from " + bulk[1] + " parent inner join (select det.vid, det.qty, det.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id " +
-                    " and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) as balance_qty from " + bulk[2] + " det where det.company_id = @1) p on p.vid = parent.id " +
+                    " and l.parent_detail_id = det.id and " + LinkVtype("@2") + "), 0) as balance_qty from " + bulk[2] + " det where det.company_id = @1" + (bulk[1] == "tr_delivery" ? ofBill : "") + ") p on p.vid = parent.id " +
                     " where parent.enterprise_id = @0 and parent.company_id = @1 and parent.vtype = @3 and parent.vdate between @4 and @5 and ifnull(parent.document_status, 0) not in (" +
                     (int)AbDocumentStatus.Cancelled + ", " + (int)AbDocumentStatus.Close + ") @6 group by parent.id having sum(p.balance_qty) > 0 order by parent.vdate, parent.vno"));
             }

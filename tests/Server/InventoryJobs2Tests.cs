@@ -521,6 +521,31 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_challan_made_from_a_bill_is_neither_pending_nor_billed_again_one_of_its_own_is()
+        {
+            string hinge = Item("Hinge"), buyer = Party("Customer"), day = "2046-02-17";
+            Purchase(hinge, 6);
+            JObject sold = Line(hinge, 2, 100), bill = Document(NewId(), buyer, sold), delivered = Line(hinge, 2, 100);
+            sold["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            bill["vdate"] = day;
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", bill);
+            delivered["parent"] = new JObject { ["vid"] = bill["id"], ["vtype"] = (int)AbMenuMaster.SalesInvoice, ["detail_id"] = sold["id"] };
+            JObject made = Document(NewId(), buyer, delivered), own = Document(NewId(), buyer, Line(hinge, 1, 90));
+            foreach (JObject challan in new[] { made, own })
+            {
+                challan["vdate"] = day;
+                challan["category"] = challan["salesman"] = new JObject();
+                company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
+            }
+            Func<JObject, JObject> bulk = challan => company.Call("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_challan&for_date=" + day +
+                "&posting_warehouse_id=" + warehouse, new JArray(challan["id"]));
+            // Before, the bill's challan was listed with its 2 and billed again.
+            Assert.Equal(own["id"] + " 1", string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetDocumentPending?PendingType=SalesDispatchPending&location_ids=&party_ids=" + buyer +
+                "&from_date=" + day + "&to_date=" + day)).Select(r => r["id"] + " " + (double)r["balance_qty"])));
+            Assert.Equal("Invalid Input: lstVID|[]", bulk(made)["Message"] + "|" + bulk(own)["JsonDataTable"]);
+        }
+
+        [Fact]
         public void An_order_made_in_bulk_into_a_challan_and_the_challan_into_a_bill_keep_the_orders_rate()
         {
             string rivet = Item("Rivet"), buyer = Party("Customer");
