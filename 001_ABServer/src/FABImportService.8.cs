@@ -39,11 +39,12 @@ namespace ABServer {
         }
         /// <summary>
         /// Lists the importable column names for one document or master type by reflecting over the
-        /// public fields of its import class. Adding a public field to an import class adds a
+        /// public fields of its import class (the public properties of the opening bills' class,
+        /// which has no fields). Adding a public field to an import class adds a
         /// column for every menu type mapped to it. Renaming a field renames the column.
         /// </summary>
         internal static List<ABGeneral.ABExcelColumnMapping> GetCalveRiaColumn(ABGeneral.AbMenuMaster vtype) {
-            FieldInfo[] fields = null;
+            MemberInfo[] fields = null;
             switch (vtype) {
                 //ITEMS & SUB ITEMS
                 case ABGeneral.AbMenuMaster.ITEM_MASTER:
@@ -90,7 +91,7 @@ namespace ABServer {
                 // Sales and purchase opening outstanding bills use the same layout, so both sides
                 // must stay in step.
                 case ABGeneral.AbMenuMaster.PURCHASE_OPENING_BILL_OUTSTANDING:
-                    fields = typeof(AbIOpeningBillOutstandingImport).GetFields();
+                    fields = typeof(AbIOpeningBillOutstandingImport).GetProperties();
                     break;
 
                 //SALES AND PURCHASE INVOICES
@@ -274,7 +275,7 @@ namespace ABServer {
             // Each public field of the chosen import type becomes one spreadsheet column. The
             // order follows what GetFields returns, and reflection does not promise declaration
             // order. Anything that relies on column position should match by ab_col_name instead.
-            foreach (FieldInfo field in fields) {
+            foreach (MemberInfo field in fields) {
                 var col = new ABGeneral.ABExcelColumnMapping();
                 // Only the column name is filled in. Every other member of the mapping keeps its
                 // default, so matching against spreadsheet headers happens elsewhere.

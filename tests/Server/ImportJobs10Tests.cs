@@ -129,6 +129,19 @@ namespace Tests.Server
             Assert.Equal("OB-501 0 12500|OB-502 1 8200", open("Receipt", customer) + "|" + open("Payment", vendor));
         }
 
+        [Fact]
+        public void Opening_bills_are_imported_by_a_saved_column_mapping_whose_default_side_the_sheet_has_no_column_for()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), customer = Tests.Integration.JobDocuments.Party(company, "Customer", "Advance " + tag, "", "27"), format = Guid.NewGuid().ToString();
+            Assert.Contains(JArray.Parse(company.CallOk("ABImportService", "Display_ExcelColumnMapping?vtype=SALES_OPENING_BILL_OUTSTANDING&format_id=")), c => (string)c["ab_col_name"] == "debit_credit");
+            company.CallOk("ABImportService", "Save_ExcelColumnMapping?vtype=SALES_OPENING_BILL_OUTSTANDING&format_id=" + format + "&format_name=Advances&enterprise_specific=true", new JArray(
+                new JObject { ["ab_col_name"] = "party", ["excel_col_name"] = "A" }, new JObject { ["ab_col_name"] = "bill_no", ["excel_col_name"] = "B" },
+                new JObject { ["ab_col_name"] = "outstanding_lc", ["excel_col_name"] = "C" }, new JObject { ["ab_col_name"] = "debit_credit", ["default_value"] = "Cr" }));
+            Assert.Equal("Sales Opening Bill Outstanding Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=SALES_OPENING_BILL_OUTSTANDING&format=" + format +
+                "&from_date=&to_date=", new JValue(new JArray(new JObject { ["Customer"] = "Advance " + tag, ["Receipt"] = "ADV-41", ["Amount"] = "3300" }).ToString()))["Message"]);
+            Assert.Equal("ADV-41 1 3300.000000", company.Scalar("select concat_ws(' ', bill_no, debit_credit, outstanding_lc) from tr_opening_bills_outstanding where party_id = '" + customer + "'"));
+        }
+
         /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
         internal static void DefaultLedgerGroup(CompanyFixture company)
         {
