@@ -563,15 +563,15 @@ namespace ABServer
                 "select " + StockItemColumns + ", ST.branch_id, LOC.name as location_name, ST.warehouse_id, WH.name as warehouse_name, sum(" + StockSigned("ST") + ") as balance " +
                 " from et_stock ST " + StockItemJoins + " left outer join mst_location LOC on LOC.id = ST.branch_id left outer join mst_warehouse WH on WH.id = ST.warehouse_id " +
                 StockRowsTo + " group by ST.item_id, ST.branch_id, ST.warehouse_id having sum(" + StockSigned("ST") + ") > 0 order by I.name, LOC.name, WH.name"));
-            // Stock rows up to @2 (@3: the caller's condition on ST and mst_item) with the extra
-            // cost booked on them.
+            // Stock rows up to @2, cancelled documents left out as in the balance (@3: the caller's condition on ST and mst_item),
+            // with the extra cost booked on them.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_StockValuationDetail_Transaction, new Query(
                 "select ST.item_id, ST.branch_id, ST.warehouse_id, ST.vtype, ST.vid, ST.vno, ST.vdate, ST.ri_tag, ST.qty, " +
                 " ifnull(nullif(ST.cost_price, 0), ST.effective_rate) as effective_rate, " +
                 " ifnull((select sum(x.amount) from et_extra_cost x where x.company_id = ST.company_id and x.po_detail_id = ST.detail_id and x.debit_credit = " + (int)AbDebitCredit.Debit + "), 0) as debit_amount, " +
                 " ifnull((select sum(x.amount) from et_extra_cost x where x.company_id = ST.company_id and x.po_detail_id = ST.detail_id and x.debit_credit = " + (int)AbDebitCredit.Credit + "), 0) as credit_amount " +
                 " from et_stock ST inner join mst_item on mst_item.id = ST.item_id " +
-                " where ST.enterprise_id = @0 and ST.company_id = @1 and ST.vdate <= @2 and ifnull(ST.with_jobber, 0) = 0 @3 order by ST.item_id, ST.vdate, ST.vno"));
+                " where ST.enterprise_id = @0 and ST.company_id = @1 and ST.vdate <= @2 and ifnull(ST.with_jobber, 0) = 0" + NotCancelled("ST", "et_stock") + "@3 order by ST.item_id, ST.vdate, ST.vno"));
 
             // The closing quantity of each item (and sub item) on @3; FABReportService adds its
             // receipts (Rpt_StockAgeing_Receiving) to place the stock in age buckets.

@@ -423,6 +423,8 @@ namespace ABServer
             strFilter += FABReportService.AddFilter(apiData, ReportType, filter_data.warehouse, " And st.warehouse_id IN ({0}) ");
             strFilter += FABReportService.AddFilter(apiData, ReportType, filter_data.sub_item, " And st.sub_item_id IN ({0})");
             strFilter += FABReportService.AddFilterItemMaster(apiData, ReportType, filter_data, "mst_item");
+            // Cancelled documents are left out, as from the balances valued (Rpt_StockValuationNew_ItemBalanceLocationWarehouseWise).
+            strFilter += DataAccess.NotCancelled("st", "et_stock");
 
             // Sales returns are left out of the valuation unless the inventory setup allows them.
             if (!iSetup.allow_salesreturn_in_stockval)

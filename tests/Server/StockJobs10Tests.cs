@@ -307,6 +307,21 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void The_valuation_detail_and_the_category_wise_valuation_price_the_stock_without_a_cancelled_purchase()
+        {
+            string hinge = Item("Hinge"), day = "2048-02-11", next = "2048-02-12";
+            Purchase(hinge, 10, Line(hinge, 10, 20), vdate: day);
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=PurchaseInvoice&voucher_id=" + Purchase(hinge, 10, vdate: next)["id"] + "&voucher_no=&remark=wrong");
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = day;
+            filter["period_to"]["value"] = next;
+            filter["item"]["value"] = hinge;
+            Func<AbMenuMaster, string, double> value = (report, column) => (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, filter)).First()[column];
+            // The ten left were bought at 20 (before, the cancelled purchase at 50 priced them: the detail 500, the category-wise at the average 35, 350).
+            Assert.Equal(new[] { 200.0, 200.0 }, new[] { value(AbMenuMaster.STOCK_VALUATION_DETAIL, "item_value"), value(AbMenuMaster.Rpt_StockValuationNew_CategoryWise, "amount") });
+        }
+
+        [Fact]
         public void An_asset_transfer_names_its_warehouse_and_POS_order_and_alteration_lists_their_customer()
         {
             string asset_item = NewId(), transfer = NewId(), vendor = NewId(), shirt = Item("Shirt"), customer = PosCustomer();
