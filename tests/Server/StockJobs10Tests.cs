@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted the other way round from one out (issue 95).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -557,6 +557,21 @@ namespace Tests.Server
             string sent = (string)Purchase(rod, 10, null, "StockTransferOut", vendor, vdate: day)["id"], received = (string)Purchase(rod, 10, line, "StockTransferIn", vendor, vdate: day)["id"];
             // The pair nets to nothing (before, the In posted as the Out: the party debited 500 twice).
             Assert.Equal("Purchase:1:500|Sundry Creditors:0:500 / Purchase:0:500|Sundry Creditors:1:500", Postings(sent) + " / " + Postings(received));
+        }
+
+        [Fact]
+        public void A_stock_transfer_in_leaves_the_party_a_bill_the_other_way_round_from_the_transfer_out()
+        {
+            string wire = Item("Wire"), store = NewId(), day = "2046-08-21";
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = store, ["name"] = "Yard " + store.Substring(0, 6) });
+            string vendor = (string)Purchase(wire, 8, vdate: day)["party"]["id"];
+            JObject line = Line(wire, 8, 50);
+            line["warehouse"] = Id(store);
+            Purchase(wire, 8, null, "StockTransferOut", vendor, vdate: day);
+            Purchase(wire, 8, line, "StockTransferIn", vendor, vdate: day);
+            // The party owes what its ledger does, the purchase (before, the In stood debit as the Out: the vendor owed 400 back).
+            JArray bills = JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?voucher_type=Payment&party_id=" + vendor + "&cur_code=&vdate=" + day + "&vid=&location_id="));
+            Assert.Equal("10:1:400|491:1:400|492:0:400", string.Join("|", bills.OrderBy(b => (int)b["vtype"]).Select(b => b["vtype"] + ":" + b["debit_credit"] + ":" + (double)b["outstanding_amount_lc"])));
         }
 
         [Fact]
