@@ -86,11 +86,17 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis_WarehouseWiseBalance, new Query(
                 "select st.warehouse_id, (select x.name from mst_warehouse x where x.id = st.warehouse_id) as warehouse_name, sum" + StSignedQty + " as balance" + item_stock +
                 " group by st.warehouse_id having round(sum" + StSignedQty + ", 6) <> 0 order by warehouse_name"));
+            // A batch is netted at each location and warehouse as the batch list nets it (free
+            // quantity with it; what an MRP is short of taken from the next MRP down, the lowest
+            // keeping what none covers), then added up by batch and MRP.
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis_BatchWiseBalance, new Query(
-                "select b.batch_no, max(b.manufacturing_date) as manufacturing_date, max(b.expiry_date) as expiry_date, " + BatchMrp + " as mrp, max(case when b.ri_tag = 0 then b.sales_rate end) as sales_rate, " +
-                " sum(case when b.ri_tag = 0 then b.qty else -b.qty end) as balance from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 " +
-                " and date(b.vdate) <= date(@3)" + NotCancelled("b", "et_batch") + "@4 group by b.batch_no, " + BatchMrp + " having round(sum(case when b.ri_tag = 0 then b.qty else -b.qty end), 6) <> 0 " +
-                " order by expiry_date, b.batch_no"));
+                "select g.batch_no, max(g.manufacturing_date) as manufacturing_date, max(g.expiry_date) as expiry_date, g.mrp, max(g.sales_rate) as sales_rate, " +
+                " sum(if(g.mrp = g.lowest, g.net, greatest(g.net, 0))) as balance from (select n.*, least(n.qty, sum(n.qty) over (partition by n.branch_id, n.warehouse_id, n.batch_no order by n.mrp desc)) as net, " +
+                " min(n.mrp) over (partition by n.branch_id, n.warehouse_id, n.batch_no) as lowest from (select b.branch_id, b.warehouse_id, b.batch_no, max(b.manufacturing_date) as manufacturing_date, " +
+                " max(b.expiry_date) as expiry_date, " + BatchMrp + " as mrp, max(case when b.ri_tag = 0 then b.sales_rate end) as sales_rate, " +
+                " sum(case when b.ri_tag = 0 then b.qty + ifnull(b.free_qty, 0) else -(b.qty + ifnull(b.free_qty, 0)) end) as qty from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 " +
+                " and date(b.vdate) <= date(@3)" + NotCancelled("b", "et_batch") + "@4 group by b.branch_id, b.warehouse_id, b.batch_no, " + BatchMrp + ") n) g " +
+                " group by g.batch_no, g.mrp having round(sum(if(g.mrp = g.lowest, g.net, greatest(g.net, 0))), 6) <> 0 order by expiry_date, g.batch_no"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemAnalysis_SerialWiseBalance, new Query(
                 "select m.value_1, m.value_2, m.value_3, sum(case when m.ri_tag = 0 then m.qty else -m.qty end) as balance from et_stock_multi_detail m " +
                 " inner join et_stock st on st.id = m.stock_id where m.enterprise_id = @0 and m.company_id = @1 and m.item_id = @2 and date(st.vdate) <= date(@3) " +
