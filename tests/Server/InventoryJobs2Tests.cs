@@ -440,6 +440,37 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void An_item_s_analysis_nets_a_batch_of_two_MRPs_with_free_quantity_as_the_batch_list_does()
+        {
+            string primer = Item("Primer", batch: true), day = "2046-02-18";
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["batch_wise_inventory"] = true;
+                setup(inventory);
+                // PR-1 bought 10 at MRP 40, then 4 and 1 free at MRP 55; a sale of 8 from it sent without an MRP.
+                Purchase(primer, 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "PR-1", ["batch_qty"] = 10, ["mrp"] = 40, ["item_id"] = primer } });
+                Purchase(primer, 4, new JObject { ["free_qty"] = 1, ["batch_detail"] = new JObject { ["batch_no"] = "PR-1", ["batch_qty"] = 4, ["free_qty"] = 1, ["mrp"] = 55, ["item_id"] = primer } });
+                JObject line = Line(primer, 8, 60), sale = Document(NewId(), Party("Customer"), line);
+                line["batch_detail"] = new JObject { ["batch_no"] = "PR-1", ["batch_qty"] = 8, ["item_id"] = primer };
+                line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+                sale["vdate"] = day;
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
+                string analysed = string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + primer + "&vdate=" + day))
+                    .Where(r => (string)r["group_name"] == "5.Batch wise balance").Select(r => ((string)r["description"]).Split(' ')[0] + "|" + (double)r["value"]));
+                string listed = string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + primer + "&sub_item_id=&vid=&location_id=" + location +
+                    "&warehouse_id=" + warehouse)).Select(b => b["batch_no"] + "|" + (double)b["balance"]));
+                // Before, 'PR-1|-4,PR-1|10': the sale stood against MRP 55 alone, whose free one was left out.
+                Assert.Equal("PR-1|7 PR-1|7", analysed + " " + listed);
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
+        [Fact]
         public void A_batch_is_listed_less_the_free_quantity_it_gave_without_a_cancelled_sale_and_once_for_a_challan_billed()
         {
             string jam = Item("Gulkand");
