@@ -223,7 +223,7 @@ namespace ABGeneral
         rMaterialRequisition = 194,
         retail_sales_bill = RETAIL_INVOICE,
         return_plan = 196,
-        sales_return_challan = 197,
+        sales_return_challan = InventoryDeliveryReturn, // the bulk return challan (ABDataService.6.cs) is the delivery return SaveUpdate_Delivery takes
         ABCRM_SALES = 198,
         ABMaterialRequest = 199,
         ABMaterialRequestSite = 200,

@@ -594,6 +594,26 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_return_plan_made_in_bulk_into_a_return_challan_and_the_challan_into_a_sales_return()
+        {
+            string kettle = Item("Kettle"), buyer = Party("Customer"), day = "2047-06-11";
+            Purchase(kettle, 10);
+            JObject sold = Line(kettle, 4, 1100), bill = Document(NewId(), buyer, sold), plan = Document(NewId(), buyer, Line(kettle, 2, 1100));
+            sold["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            bill["vdate"] = plan["vdate"] = day;
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", bill);
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=return_plan&is_new_mode=true", plan);
+            Func<string, string, string> bulk = (type, parent) => company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=" + type + "&for_date=" + day +
+                "&posting_warehouse_id=" + warehouse, new JArray(parent));
+            // Before, the return challan was refused: '[{"row_no":1,"key":"00001","message":"Invalid vtype : 197"}]'.
+            Assert.Equal("[]", bulk("bulk_return_challan_from_return_plan", (string)plan["id"]));
+            string challan = company.Scalar("select vid from tr_linkage where parent_vid = '" + plan["id"] + "'");
+            Assert.Equal("2200.000000 8", company.Scalar("select bill_amount from tr_delivery where id = '" + challan + "'") + " " + Balance(kettle));
+            Assert.Equal("[]", bulk("bulk_sales_return_from_return_challan", challan));
+            Assert.Equal("2200.000000", company.Scalar("select i.bill_amount from tr_invoice i where i.id = (select l.vid from tr_linkage l where l.parent_vid = '" + challan + "')"));
+        }
+
+        [Fact]
         public void A_job_card_synced_up_from_the_desktop_is_pending_and_read_with_its_lines()
         {
             string item = Item("Screen"), card = NewId(), customer = Party("Customer");
