@@ -29,7 +29,8 @@ namespace Tests.Server
         [Fact]
         public void A_custom_print_format_is_saved_made_the_default_previewed_on_an_invoice_and_deleted()
         {
-            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
+            // the latest sale of the company (by date) is the one the preview takes
+            string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), edit: s => s.vdate = "2099-12-31");
             string id = Guid.NewGuid().ToString(), buyer = company.Scalar("select p.name from tr_invoice i join mst_party p on p.id = i.party_id where i.id = '" + sale[0] + "'");
             string layout = "<XtraReportsLayoutSerializer ControlType=\"DevExpress.XtraReports.UI.XtraReport\" Name=\"Counter copy\" />";
             var format = new JObject { ["id"] = id, ["name"] = "Counter copy", ["vtype"] = 6, ["print_type"] = 2, ["predefined"] = false, ["next_format_id"] = "",
