@@ -309,7 +309,10 @@ namespace ABServer
                                     ItemModel.parent.ref_date = ABConvert.ToDateTimeString(ABConvert.ToDateTime(row1["ref_date"]));
                                     ItemModel.parent.vtype = ABConvert.ToInt32(row1["vtype"]);
                                     ItemModel.tax.id = ItemInfoModel.tax_code_id;
-
+                                    // When item info gives no valid tax code, the source line's
+                                    // tax is used instead (as for a challan below).
+                                    if (!AbValidateData.IsValidGUID(ItemModel.tax.id))
+                                        ItemModel.tax.id = ABConvert.ToString(row1["tax_id"]);
 
                                     // Charge slots map by position: item_wise_Charge[0..2] pair
                                     // with misc1..misc3. misc_value has exactly three entries, so
@@ -411,6 +414,10 @@ namespace ABServer
                                     ItemModel.other_cess_rate = 0;
 
                                     ItemModel.tax_rate = ItemInfoModel.tax_rate;
+                                    // A zero tax rate from item info falls back to the source
+                                    // line's rate.
+                                    if (ItemInfoModel.tax_rate == 0)
+                                        ItemModel.tax_rate = ABConvert.ToDouble(row1["tax_rate"]);
                                     // Taxable is computed after the misc values are set on the
                                     // line, because GetTaxable receives the whole line along with
                                     // the charge setups.
