@@ -614,6 +614,26 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_challan_line_taxed_where_its_item_has_none_is_billed_in_bulk_with_its_tax()
+        {
+            string washer = Item("Washer"), buyer = Party("Customer"), day = "2046-03-09";
+            Purchase(washer, 5);
+            JObject line = Line(washer, 3, 40), challan = Document(NewId(), buyer, line);
+            line["tax"] = Id(company.Scalar("select id from mst_tax_code where company_id = @c and name = 'TAX@18%' limit 1"));
+            line["tax_rate"] = 18;
+            line["tax_amount"] = challan["document_billing_charges"]["tax_amount_total"] = 21.6;
+            challan["document_billing_charges"]["bill_amount"] = 141.6;
+            challan["vdate"] = day;
+            challan["category"] = challan["salesman"] = new JObject();
+            company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
+            Assert.Equal("[]", company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_challan&for_date=" + day + "&posting_warehouse_id=" + warehouse,
+                new JArray(challan["id"])));
+            // Before, the bill dropped the challan's 18%: '0.000000 0.000000 120.000000'.
+            Assert.Equal("18.000000 21.600000 141.600000", company.Scalar("select concat(d.tax_rate, ' ', i.tax_amount_total, ' ', i.bill_amount) from tr_invoice i " +
+                "join tr_invoice_detail d on d.vid = i.id where i.id = (select l.vid from tr_linkage l where l.parent_vid = '" + challan["id"] + "')"));
+        }
+
+        [Fact]
         public void A_job_card_synced_up_from_the_desktop_is_pending_and_read_with_its_lines()
         {
             string item = Item("Screen"), card = NewId(), customer = Party("Customer");
