@@ -39,8 +39,9 @@ namespace ABServer {
         }
         /// <summary>
         /// Lists the importable column names for one document or master type by reflecting over the
-        /// public fields of its import class (the public properties of the opening bills' class,
-        /// which has no fields). Adding a public field to an import class adds a
+        /// public fields of its import class (the public properties of the classes that have no
+        /// fields: opening bills, receipt/payment, journal and expense vouchers, material receipts
+        /// and issues, jobwork, assembling, miscellaneous masters). Adding a public field to an import class adds a
         /// column for every menu type mapped to it. Renaming a field renames the column.
         /// </summary>
         internal static List<ABGeneral.ABExcelColumnMapping> GetCalveRiaColumn(ABGeneral.AbMenuMaster vtype) {
@@ -80,7 +81,7 @@ namespace ABServer {
                     fields = typeof(AbIGSTClassificationImport).GetFields();
                     break;
                 case ABGeneral.AbMenuMaster.MISCELLANEOUS_MASTER:
-                    fields = typeof(AbIMiscellaneousMasterImport).GetFields();
+                    fields = typeof(AbIMiscellaneousMasterImport).GetProperties();
                     break;
                 case ABGeneral.AbMenuMaster.POS_PARTY_MASTER:
                     fields = typeof(AbIPOSPartyMasterImport).GetFields();
@@ -182,13 +183,13 @@ namespace ABServer {
                 case ABGeneral.AbMenuMaster.JOURNAL_RECEIPT:
                 case ABGeneral.AbMenuMaster.JOURNAL_PAYMENT:
                 case ABGeneral.AbMenuMaster.ADVANCE:
-                    fields = typeof(AbIReceiptPaymentVoucherImport).GetFields();
+                    fields = typeof(AbIReceiptPaymentVoucherImport).GetProperties();
                     break;
                 case ABGeneral.AbMenuMaster.JOURNAL_VOUCHER:
-                    fields = typeof(AbIJournalVoucherImport).GetFields();
+                    fields = typeof(AbIJournalVoucherImport).GetProperties();
                     break;
                 case ABGeneral.AbMenuMaster.EXPENSES:
-                    fields = typeof(AbIExpenseJournalImport).GetFields();
+                    fields = typeof(AbIExpenseJournalImport).GetProperties();
                     break;
                 case ABGeneral.AbMenuMaster.TRANSFER_VOUCHER:
                     fields = typeof(AbITransferJournalImport).GetFields();
@@ -200,27 +201,27 @@ namespace ABServer {
                 //MATERIAL RECEIPT ISSUE PROD
                 case ABGeneral.AbMenuMaster.MATERIAL_RECEIPT_ISSUE_PROD_ISSUE:
                 case ABGeneral.AbMenuMaster.MATERIAL_RECEIPT_ISSUE_PROD_RECEIPT:
-                    fields = typeof(AbIMaterialRecIssProdImport).GetFields();
+                    fields = typeof(AbIMaterialRecIssProdImport).GetProperties();
                     break;
 
                 //MATERIAL RECEIPT ISSUE
                 case ABGeneral.AbMenuMaster.MATERIAL_RECEIPT_ISSUE_RECEIPT:
                 case ABGeneral.AbMenuMaster.MATERIAL_RECEIPT_ISSUE_ISSUE:
                 case ABGeneral.AbMenuMaster.MATERIAL_RECEIPT_ISSUE_FA_EXCHANGE:
-                    fields = typeof(AbIMaterialRecIssImport).GetFields();
+                    fields = typeof(AbIMaterialRecIssImport).GetProperties();
                     break;
 
                 //SITE ALLOCATION
                 case ABGeneral.AbMenuMaster.MATERIAL_RECIEPT_ISSUE_SITE_RECEIPT:
                 case ABGeneral.AbMenuMaster.MATERIAL_RECIEPT_ISSUE_SITE_ISSUE:
                 case ABGeneral.AbMenuMaster.MATERIAL_RECIEPT_ISSUE_SITE_ISS_DIRECT:
-                    fields = typeof(AbIMaterialRecIssSiteImport).GetFields();
+                    fields = typeof(AbIMaterialRecIssSiteImport).GetProperties();
                     break;
 
                 //ASSEMBLING
                 case ABGeneral.AbMenuMaster.PROD_ASSEMBLING:
                 case ABGeneral.AbMenuMaster.PROD_DISASSEMBLING:
-                    fields = typeof(AbIProdAssemblingImport).GetFields();
+                    fields = typeof(AbIProdAssemblingImport).GetProperties();
                     break;
 
                 //JOBWORK
@@ -228,7 +229,7 @@ namespace ABServer {
                 case ABGeneral.AbMenuMaster.JOBWORK_RECEIPT_JOBWORK:
                 case ABGeneral.AbMenuMaster.JOBWORK_ISSUE_JOBWORK_INVOICING:
                 case ABGeneral.AbMenuMaster.JOBWORK_RECEIPT_JOBWORK_INVOICING:
-                    fields = typeof(AbIJobworkImport).GetFields();
+                    fields = typeof(AbIJobworkImport).GetProperties();
                     break;
 
                 //ESTIMATE
@@ -272,8 +273,8 @@ namespace ABServer {
                 return new List<ABGeneral.ABExcelColumnMapping>();
             }
             List<ABGeneral.ABExcelColumnMapping> colListFA = new List<ABGeneral.ABExcelColumnMapping>();
-            // Each public field of the chosen import type becomes one spreadsheet column. The
-            // order follows what GetFields returns, and reflection does not promise declaration
+            // Each public field (or property) of the chosen import type becomes one spreadsheet column. The
+            // order follows what GetFields (GetProperties) returns, and reflection does not promise declaration
             // order. Anything that relies on column position should match by ab_col_name instead.
             foreach (MemberInfo field in fields) {
                 var col = new ABGeneral.ABExcelColumnMapping();

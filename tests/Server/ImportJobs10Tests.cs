@@ -142,6 +142,20 @@ namespace Tests.Server
             Assert.Equal("ADV-41 1 3300.000000", company.Scalar("select concat_ws(' ', bill_no, debit_credit, outstanding_lc) from tr_opening_bills_outstanding where party_id = '" + customer + "'"));
         }
 
+        [Fact]
+        public void Receipts_are_imported_by_a_saved_column_mapping_whose_default_narration_the_sheet_has_no_column_for()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag), format = Guid.NewGuid().ToString();
+            Tests.Integration.JobDocuments.Party(company, "Vendor", "Weaver " + tag, "", "27");
+            Assert.Contains(JArray.Parse(company.CallOk("ABImportService", "Display_ExcelColumnMapping?vtype=RECEIPT&format_id=")), c => (string)c["ab_col_name"] == "narration");
+            company.CallOk("ABImportService", "Save_ExcelColumnMapping?vtype=RECEIPT&format_id=" + format + "&format_name=Receipts&enterprise_specific=true", new JArray(
+                new JObject { ["ab_col_name"] = "vno", ["excel_col_name"] = "A" }, new JObject { ["ab_col_name"] = "narration", ["default_value"] = "Mapped " + tag }));
+            JObject line = Line(tag, "380");
+            line.Remove("vno"); line.AddFirst(new JProperty("Receipt No", tag)); line["vdate"] = "12/03/2041"; line["party"] = "Weaver " + tag;
+            Assert.Equal("Receipt Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=RECEIPT&format=" + format + "&from_date=&to_date=", new JValue(new JArray(line).ToString()))["Message"]);
+            Assert.Equal("Mapped " + tag, company.Scalar("select i.remark from tr_invoice i join tr_invoice_detail d on d.vid = i.id where d.item_id = '" + item + "'"));
+        }
+
         /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
         internal static void DefaultLedgerGroup(CompanyFixture company)
         {
