@@ -1558,13 +1558,14 @@ namespace ABServer
                         break;
                     }
                 case AbMenuMaster.GRN:
+                case AbMenuMaster.PurchaseChallan:
                 case AbMenuMaster.AbMenuTaxInvoicePurchaseReceipt:
                     {
                         if (PurchaseSetup.stock_posting == ABPurchaseStockPostingOn.GoodReceiptNotes)
                         {
                             return true;
                         }
-                        // The line's own parent, as the sales challan's: a GRN's line made from a purchase bill's, which posted the goods.
+                        // The line's own parent, as the sales challan's: a GRN's or purchase challan's line made from a purchase bill's, which posted the goods.
                         if (PurchaseSetup.stock_posting == ABPurchaseStockPostingOn.Both &&
                             detail.parent != null && (detail.parent.vtype == (int)AbMenuMaster.PURCHASE || detail.parent.vtype == (int)AbMenuMaster.AbMenuTaxInvoicePurchase) &&
                             AbValidateData.IsValidGUID(detail.parent.detail_id))
