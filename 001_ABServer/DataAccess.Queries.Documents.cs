@@ -409,6 +409,16 @@ namespace ABServer
                 " then " + (int)AbMenuMaster.Purchase + " else " + p + " end)";
         }
 
+        /// <summary>
+        /// Lines (alias: the challan's lines) not made from a bill's (their link's parent a sales or
+        /// purchase bill, as AvoidPosting takes them): the bill billed them, the pulls and bulk bills leave them.
+        /// </summary>
+        internal static string OfBill(string alias)
+        {
+            return " and not exists (select 1 from tr_linkage k where k.company_id = " + alias + ".company_id and k.detail_id = " + alias + ".id and k.parent_vtype in (" +
+                string.Join(", ", new[] { AbMenuMaster.Sales, AbMenuMaster.SalesInvoice, AbMenuMaster.Purchase, AbMenuMaster.PurchaseInvoice }.Select(v => (int)v)) + "))";
+        }
+
         static string PendingLinesText(string header, string detail, string child_vtype, string where, string columns = "")
         {
             string linked = "ifnull((select sum(l.qty) from tr_linkage l where l.company_id = det.company_id and l.parent_detail_id = det.id" +
@@ -626,9 +636,8 @@ namespace ABServer
 
             #region Documents pending for a later document (pulls, bulk generation, force close)
             // The lines of the parent type (@2) the caller's conditions (@3 on parent) leave; of a
-            // challan not those made from a bill's (their link's parent a sales or purchase bill): the bill billed them.
-            string ofBill = " and not exists (select 1 from tr_linkage k where k.company_id = det.company_id and k.detail_id = det.id and k.parent_vtype in (" +
-                string.Join(", ", new[] { AbMenuMaster.Sales, AbMenuMaster.SalesInvoice, AbMenuMaster.Purchase, AbMenuMaster.PurchaseInvoice }.Select(v => (int)v)) + "))";
+            // challan not those made from a bill's (OfBill).
+            string ofBill = OfBill("det");
             string[][] pulls = {
                 new[] { "GetLinkageOrder_FullDocument", "tr_order", "tr_order_detail" }, new[] { "GetLinkagePOSOrder_FullDocument", "tr_order", "tr_order_detail" },
                 new[] { "GetLinkageEstimate_FullDocument", "tr_estimate", "tr_estimate_detail" }, new[] { "GetLinkageRequisition_FullDocument", "tr_requisition", "tr_requisition_detail" },

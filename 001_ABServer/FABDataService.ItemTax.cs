@@ -715,6 +715,8 @@ namespace ABServer
                     filter += " and parent_detail.qty - ifnull((select sum(l.qty) from tr_linkage l where l.company_id = " + company + " and " + DataAccess.LinkVtype(current.GetHashCode().ToString())
                         + " and l.parent_detail_id = parent_detail.id and l.vid <> '" + vid + "'), 0) > 0";
                 }
+                // A challan's line made from a bill's is left out, as the full-document pull leaves it.
+                if (query == GetQuerySubType.GetLinkageDispatch) filter += DataAccess.OfBill("parent_detail");
 
                 string error;
                 DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, query, out error,
