@@ -407,6 +407,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_purchase_challan_made_from_a_purchase_bill_neither_takes_its_goods_in_again_nor_is_offered_to_a_bill()
+        {
+            string hasp = Item("Hasp"), day = "2047-08-19";
+            JObject bill = Purchase(hasp, 5, vdate: day);
+            string vendor = (string)bill["party"]["id"];
+            Purchase(hasp, 3, From(bill, "PurchaseInvoice", 3), "PurchaseChallan", vendor, vdate: day);
+            // Before, 8 in stock and the challan's 3 offered to a purchase bill by the line pull.
+            Assert.Equal("5|LinkageDataNotExist", company.Scalar("select round(sum(qty)) from et_stock where item_id = '" + hasp + "'") + "|" + company.Call("ABDataService",
+                "GetLinkage?current_vtype=PurchaseInvoice&parent_document=PurchaseChallan&location_id=" + location + "&party_id=" + vendor + "&voucher_date=" + day +
+                "&voucher_id=&warehouse_id=&to_location_id=&to_warehouse_id=&process_id=")["Message"]);
+        }
+
+        [Fact]
         public void Goods_sent_by_challan_and_billed_from_it_leave_the_stock_once_and_are_owed_once()
         {
             string fan = Item("Fan"), customer = Customer();
