@@ -1833,10 +1833,11 @@ namespace ABGeneral
         NONE = None,
     }
 
+    // 0, a new company's, as ABSalesStockPostingOn's: its returns post their stock, a return's lines made from a return challan's not again.
     public enum ABSalesReturnStockPostingOn
     {
         WHILE_INVOICING_AND_TRANSFER = 0,
-        Both = 1,
+        Both = WHILE_INVOICING_AND_TRANSFER,
         CreditNote = 2,
         SalesReturn = 3,
         WHILE_INVOICING = 4,

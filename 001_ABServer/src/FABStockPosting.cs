@@ -1588,9 +1588,9 @@ namespace ABServer
                         {
                             return true;
                         }
+                        // The line's own parent, as the sales cases': a return's line made from a return challan's, which took the goods in.
                         if (SalesSetup.sales_return_stock_posting == ABSalesReturnStockPostingOn.Both &&
-                            parentVType == AbMenuMaster.AbMenuSalesReturn &&
-                            detail.parent != null &&
+                            detail.parent != null && detail.parent.vtype == (int)AbMenuMaster.InventoryDeliveryReturn &&
                             AbValidateData.IsValidGUID(detail.parent.detail_id))
                         {
                             return true;

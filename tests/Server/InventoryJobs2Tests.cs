@@ -610,7 +610,8 @@ namespace Tests.Server
             string challan = company.Scalar("select vid from tr_linkage where parent_vid = '" + plan["id"] + "'");
             Assert.Equal("2200.000000 8", company.Scalar("select bill_amount from tr_delivery where id = '" + challan + "'") + " " + Balance(kettle));
             Assert.Equal("[]", bulk("bulk_sales_return_from_return_challan", challan));
-            Assert.Equal("2200.000000", company.Scalar("select i.bill_amount from tr_invoice i where i.id = (select l.vid from tr_linkage l where l.parent_vid = '" + challan + "')"));
+            // The challan took the kettles in; before, the return took them in again (10).
+            Assert.Equal("2200.000000 8", company.Scalar("select i.bill_amount from tr_invoice i where i.id = (select l.vid from tr_linkage l where l.parent_vid = '" + challan + "')") + " " + Balance(kettle));
         }
 
         [Fact]
