@@ -493,6 +493,59 @@ namespace ABServer
         }
 
         /// <summary>
+        /// Receipts and payments from import rows (the RECEIPT/PAYMENT layout, AbIReceiptPaymentVoucherImport:
+        /// a ledger line a row, the head repeated): the rows of one voucher number make one voucher, each
+        /// row's party (on its ledger) or ledger found by name, against the voucher's cash/bank ledger for
+        /// what the rows net to, saved as one entered by hand (SaveUpdate_ReceiptPaymentVoucher; a blank
+        /// Dr/Cr is a receipt's credit, a payment's debit). A voucher of a name not found, or one the save
+        /// refuses, is reported on each of its rows.
+        /// </summary>
+        private static void Import_ReceiptPaymentVoucher(APIExtendedData apiData, AbMenuMaster master_type, string json_data, string date_format, DataTable dtFailed, ref int success_count)
+        {
+            List<AbIReceiptPaymentVoucherImport> rows = ABConvert.JsonToClass(typeof(List<AbIReceiptPaymentVoucherImport>), json_data) as List<AbIReceiptPaymentVoucherImport>;
+            if (rows == null)
+            {
+                AbGeneralFunction.AddInFail(dtFailed, 0, "", "Invalid excel format");
+                return;
+            }
+            bool receipt = master_type == AbMenuMaster.RECEIPT;
+            Func<AbMasterListType, string, string> id = (l, n) => string.IsNullOrWhiteSpace(n) ? "" : GetID(apiData, l, n);
+            foreach (var voucher in rows.Select((r, i) => new { r, i }).GroupBy(x => ABConvert.ToString(x.r.vno).Trim()))
+            {
+                AbIReceiptPaymentVoucherImport head = voucher.First().r;
+                AbIPaymentVoucher pv = new AbIPaymentVoucher { id = Guid.NewGuid().ToString(), vdate = ABConvert.ToDateTimeString(ABConvert.ToDateTimeFromString(head.vdate, date_format)),
+                    narration = ABConvert.ToString(head.narration), ref_no = ABConvert.ToString(head.ref_no), currency_code = ABConvert.ToString(head.currency_code), conversion_rate = ABConvert.ToDouble(head.conv_rate) };
+                pv.location.id = id(AbMasterListType.Location, head.branch);
+                string missing = "";
+                foreach (var x in voucher)
+                {
+                    AbLedgerDetail ld = new AbLedgerDetail { id = Guid.NewGuid().ToString(), amount_fc = ABConvert.ToDouble(x.r.detail_amount_fc), amount_lc = ABConvert.ToDouble(x.r.detail_amount_lc),
+                        remark = ABConvert.ToString(x.r.detail_remark), tender_no = ABConvert.ToString(x.r.detail_tender_no), debit_credit = string.IsNullOrWhiteSpace(x.r.detail_debit_credit)
+                        ? (receipt ? AbDebitCredit.Credit : AbDebitCredit.Debit) : (AbDebitCredit)GetComboValue(x.r.detail_debit_credit, typeof(AbDebitCredit)) };
+                    if (ld.amount_fc == 0) ld.amount_fc = ld.amount_lc;
+                    if (ld.amount_lc == 0) ld.amount_lc = ld.amount_fc;
+                    ld.party.id = id(AbMasterListType.Vendor_Customer, x.r.detail_party);
+                    string error;
+                    DataSet party = AbValidateData.IsValidGUID(ld.party.id) ? FABDataService.GetMiscParam(apiData, "select under_ledger_id from mst_party where id = @1", DatabaseType.Online, out error,
+                        new QueryParamML(ParamTypeML.Guid, ld.party.id)) : null;
+                    ld.ledger.id = string.IsNullOrWhiteSpace(x.r.detail_ledger) && !ABConvert.IsEmptyDataSet(party) ? ABConvert.ToString(party.Tables[0].Rows[0]["under_ledger_id"])
+                        : id(AbMasterListType.Ledger, x.r.detail_ledger);
+                    if (!string.IsNullOrWhiteSpace(x.r.detail_party) && !AbValidateData.IsValidGUID(ld.party.id)) missing = "Party not found";
+                    else if (!AbValidateData.IsValidGUID(ld.ledger.id)) missing = "Ledger not found";
+                    pv.ledger_detail.Add(ld);
+                }
+                double net = pv.ledger_detail.Sum(l => l.debit_credit == AbDebitCredit.Debit ? -l.amount_lc : l.amount_lc);
+                AbLedgerDetail bank = new AbLedgerDetail { id = Guid.NewGuid().ToString(), amount_fc = Math.Abs(net), amount_lc = Math.Abs(net), debit_credit = net >= 0 ? AbDebitCredit.Debit : AbDebitCredit.Credit };
+                bank.ledger.id = id(AbMasterListType.CashBank, head.cash_bank);
+                if (!AbValidateData.IsValidGUID(bank.ledger.id)) missing = "Cash/Bank not found";
+                pv.ledger_detail.Insert(0, bank);
+                ABServiceRetObject ret = missing != "" ? new ABServiceRetObject(APIReturnCode.InvalidInput, missing) : FABDataService.SaveUpdate_ReceiptPaymentVoucher(apiData, master_type, true, pv);
+                if (ret.ReturnCode == APIReturnCode.Success) success_count++;
+                else foreach (var x in voucher) AbGeneralFunction.AddInFail(dtFailed, x.i + 1, voucher.Key, ret.Message);
+            }
+        }
+
+        /// <summary>
         /// Imports masters or documents given as JSON rows for a master or voucher type: parties,
         /// item mapping codes and bundles, POS invoices and other documents (rows sharing a voucher
         /// number make one document, dated inside from_date..to_date when given). The result's
@@ -580,6 +633,10 @@ namespace ABServer
                 else if (master_type == AbMenuMaster.SALES_OPENING_BILL_OUTSTANDING || master_type == AbMenuMaster.PURCHASE_OPENING_BILL_OUTSTANDING)
                 {
                     Import_OpeningBillsOutstanding(apiData, master_type, json_data, date_format, dtFailed, ref success_count);
+                }
+                else if (master_type == AbMenuMaster.RECEIPT || master_type == AbMenuMaster.PAYMENT)
+                {
+                    Import_ReceiptPaymentVoucher(apiData, master_type, json_data, date_format, dtFailed, ref success_count);
                 }
                 else if (master_type == AbMenuMaster.InvoicePOS || master_type == AbMenuMaster.POSInvoice)
                 {
