@@ -143,17 +143,21 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void Receipts_are_imported_by_a_saved_column_mapping_whose_default_narration_the_sheet_has_no_column_for()
+        public void Receipts_are_imported_by_a_saved_column_mapping_as_vouchers_of_the_cash_against_the_party_a_row_of_no_party_reported()
         {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag), format = Guid.NewGuid().ToString();
-            Tests.Integration.JobDocuments.Party(company, "Vendor", "Weaver " + tag, "", "27");
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), format = Guid.NewGuid().ToString();
+            string customer = Tests.Integration.JobDocuments.Party(company, "Customer", "Tailor " + tag, "", "27");
             Assert.Contains(JArray.Parse(company.CallOk("ABImportService", "Display_ExcelColumnMapping?vtype=RECEIPT&format_id=")), c => (string)c["ab_col_name"] == "narration");
-            company.CallOk("ABImportService", "Save_ExcelColumnMapping?vtype=RECEIPT&format_id=" + format + "&format_name=Receipts&enterprise_specific=true", new JArray(
-                new JObject { ["ab_col_name"] = "vno", ["excel_col_name"] = "A" }, new JObject { ["ab_col_name"] = "narration", ["default_value"] = "Mapped " + tag }));
-            JObject line = Line(tag, "380");
-            line.Remove("vno"); line.AddFirst(new JProperty("Receipt No", tag)); line["vdate"] = "12/03/2041"; line["party"] = "Weaver " + tag;
-            Assert.Equal("Receipt Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=RECEIPT&format=" + format + "&from_date=&to_date=", new JValue(new JArray(line).ToString()))["Message"]);
-            Assert.Equal("Mapped " + tag, company.Scalar("select i.remark from tr_invoice i join tr_invoice_detail d on d.vid = i.id where d.item_id = '" + item + "'"));
+            company.CallOk("ABImportService", "Save_ExcelColumnMapping?vtype=RECEIPT&format_id=" + format + "&format_name=Receipts&enterprise_specific=true", new JArray(new JObject { ["ab_col_name"] = "vno", ["excel_col_name"] = "A" },
+                new JObject { ["ab_col_name"] = "narration", ["default_value"] = "Mapped " + tag }, new JObject { ["ab_col_name"] = "cash_bank", ["default_value"] = "Cash" }));
+            JArray rows = new JArray(new JObject { ["Receipt No"] = tag, ["vdate"] = "12/03/2041", ["detail_party"] = "Tailor " + tag, ["detail_amount_lc"] = "380" },
+                new JObject { ["Receipt No"] = tag, ["vdate"] = "12/03/2041", ["detail_ledger"] = "Rent", ["detail_amount_lc"] = "20", ["detail_debit_credit"] = "Cr" },
+                new JObject { ["Receipt No"] = tag + "b", ["vdate"] = "12/03/2041", ["detail_party"] = "Nobody " + tag, ["detail_amount_lc"] = "5" });
+            JObject answer = company.Call("ABImportService", "Import_Transaction?vtype=RECEIPT&format=" + format + "&from_date=&to_date=", new JValue(rows.ToString()));
+            Assert.Equal("Receipt Import Result: Success 1 Failed 1|3 Party not found", (string)answer["Message"] + "|" + string.Join(",", JArray.Parse((string)answer["JsonDataTable"]).Select(f => f["row_no"] + " " + f["message"])));
+            Assert.Equal("Mapped " + tag + "|Cash 0 400.000000,party 1 380.000000,Rent 1 20.000000", company.Scalar("select concat(h.narration, '|', group_concat(concat_ws(' ', if(d.party_id = '" + customer +
+                "', 'party', l.name), d.debit_credit, d.amount_lc) order by d.debit_credit, d.amount_lc desc)) from tr_cash_bank h join tr_cash_bank_detail d on d.vid = h.id join mst_ledger l on l.id = d.gl_id" +
+                " where h.id = (select vid from tr_cash_bank_detail where party_id = '" + customer + "') group by h.id"));
         }
 
         /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
