@@ -493,12 +493,13 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Receipts and payments from import rows (the RECEIPT/PAYMENT layout, AbIReceiptPaymentVoucherImport:
-        /// a ledger line a row, the head repeated): the rows of one voucher number make one voucher, each
-        /// row's party (on its ledger) or ledger found by name, against the voucher's cash/bank ledger for
-        /// what the rows net to, saved as one entered by hand (SaveUpdate_ReceiptPaymentVoucher; a blank
-        /// Dr/Cr is a receipt's credit, a payment's debit). A voucher of a name not found, or one the save
-        /// refuses, is reported on each of its rows.
+        /// Receipts, payments and journals from import rows (the RECEIPT/PAYMENT layout, AbIReceiptPaymentVoucherImport:
+        /// a ledger line a row, the head repeated; the JOURNAL_VOUCHER layout's columns read here are named
+        /// alike): the rows of one voucher number make one voucher, each row's party (on its ledger) or ledger
+        /// found by name, a receipt's or payment's set against its cash/bank ledger for what the rows net to,
+        /// saved as one entered by hand (SaveUpdate_ReceiptPaymentVoucher; a journal SaveUpdate_JournalVoucher
+        /// under ACC_JOURNAL; a blank Dr/Cr is a receipt's credit, a payment's or journal's debit). A voucher
+        /// of a name not found, or one the save refuses, is reported on each of its rows.
         /// </summary>
         private static void Import_ReceiptPaymentVoucher(APIExtendedData apiData, AbMenuMaster master_type, string json_data, string date_format, DataTable dtFailed, ref int success_count)
         {
@@ -508,7 +509,7 @@ namespace ABServer
                 AbGeneralFunction.AddInFail(dtFailed, 0, "", "Invalid excel format");
                 return;
             }
-            bool receipt = master_type == AbMenuMaster.RECEIPT;
+            bool receipt = master_type == AbMenuMaster.RECEIPT, journal = master_type == AbMenuMaster.JOURNAL_VOUCHER;
             Func<AbMasterListType, string, string> id = (l, n) => string.IsNullOrWhiteSpace(n) ? "" : GetID(apiData, l, n);
             foreach (var voucher in rows.Select((r, i) => new { r, i }).GroupBy(x => ABConvert.ToString(x.r.vno).Trim()))
             {
@@ -537,9 +538,10 @@ namespace ABServer
                 double net = pv.ledger_detail.Sum(l => l.debit_credit == AbDebitCredit.Debit ? -l.amount_lc : l.amount_lc);
                 AbLedgerDetail bank = new AbLedgerDetail { id = Guid.NewGuid().ToString(), amount_fc = Math.Abs(net), amount_lc = Math.Abs(net), debit_credit = net >= 0 ? AbDebitCredit.Debit : AbDebitCredit.Credit };
                 bank.ledger.id = id(AbMasterListType.CashBank, head.cash_bank);
-                if (!AbValidateData.IsValidGUID(bank.ledger.id)) missing = "Cash/Bank not found";
-                pv.ledger_detail.Insert(0, bank);
-                ABServiceRetObject ret = missing != "" ? new ABServiceRetObject(APIReturnCode.InvalidInput, missing) : FABDataService.SaveUpdate_ReceiptPaymentVoucher(apiData, master_type, true, pv);
+                if (!journal && !AbValidateData.IsValidGUID(bank.ledger.id)) missing = "Cash/Bank not found";
+                if (!journal) pv.ledger_detail.Insert(0, bank);
+                ABServiceRetObject ret = missing != "" ? new ABServiceRetObject(APIReturnCode.InvalidInput, missing) : !journal ? FABDataService.SaveUpdate_ReceiptPaymentVoucher(apiData, master_type, true, pv)
+                    : FABDataService.SaveUpdate_JournalVoucher(apiData, AbMenuMaster.ACC_JOURNAL, true, new AbIJournalVoucher { id = pv.id, vdate = pv.vdate, narration = pv.narration, location = pv.location, ledger_detail = pv.ledger_detail });
                 if (ret.ReturnCode == APIReturnCode.Success) success_count++;
                 else foreach (var x in voucher) AbGeneralFunction.AddInFail(dtFailed, x.i + 1, voucher.Key, ret.Message);
             }
@@ -634,7 +636,7 @@ namespace ABServer
                 {
                     Import_OpeningBillsOutstanding(apiData, master_type, json_data, date_format, dtFailed, ref success_count);
                 }
-                else if (master_type == AbMenuMaster.RECEIPT || master_type == AbMenuMaster.PAYMENT)
+                else if (master_type == AbMenuMaster.RECEIPT || master_type == AbMenuMaster.PAYMENT || master_type == AbMenuMaster.JOURNAL_VOUCHER)
                 {
                     Import_ReceiptPaymentVoucher(apiData, master_type, json_data, date_format, dtFailed, ref success_count);
                 }
