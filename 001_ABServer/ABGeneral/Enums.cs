@@ -1636,10 +1636,11 @@ namespace ABGeneral
         Workorder = 5,
     }
 
+    // 0, a new company's, as ABPurchaseStockPostingOn's: its returns post their stock, a return's lines made from a goods return note's not again.
     public enum ABPurchaseReturnStockPostingOn
     {
         WHILE_INVOICING_AND_TRANSFER = 0,
-        Both = 1,
+        Both = WHILE_INVOICING_AND_TRANSFER,
         GoodReturnNotes = 2,
         PurchaseReturn = 3,
         WHILE_INVOICING = 4,

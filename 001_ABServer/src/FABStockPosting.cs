@@ -1603,9 +1603,9 @@ namespace ABServer
                         {
                             return true;
                         }
+                        // The line's own parent, as SALES_RETURN's: a return's line made from a goods return note's, which issued the goods.
                         if (PurchaseSetup.purchase_return_stock_posting == ABPurchaseReturnStockPostingOn.Both &&
-                            parentVType == AbMenuMaster.GOOD_RETURN_NOTES &&
-                            detail.parent != null &&
+                            detail.parent != null && detail.parent.vtype == (int)AbMenuMaster.GOOD_RETURN_NOTES &&
                             AbValidateData.IsValidGUID(detail.parent.detail_id))
                         {
                             return true;
