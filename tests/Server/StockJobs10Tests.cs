@@ -407,6 +407,18 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_goods_return_note_sends_the_goods_back_and_a_purchase_return_made_from_it_not_again()
+        {
+            string tap = Item("Tap"), day = "2044-03-09";
+            string vendor = (string)Purchase(tap, 10, vdate: day)["party"]["id"];
+            JObject note = Purchase(tap, 2, null, "GOOD_RETURN_NOTES", vendor, vdate: day);
+            string stock = "select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + tap + "'", after_note = company.Scalar(stock);
+            Purchase(tap, 2, From(note, "GOOD_RETURN_NOTES", 2), "PurchaseReturn", vendor, vdate: day);
+            // Before, the note took the goods in (12) and the return issued them (10).
+            Assert.Equal("8 8", after_note + " " + company.Scalar(stock));
+        }
+
+        [Fact]
         public void A_purchase_challan_made_from_a_purchase_bill_neither_takes_its_goods_in_again_nor_is_offered_to_a_bill()
         {
             string hasp = Item("Hasp"), day = "2047-08-19";
