@@ -426,12 +426,8 @@ namespace Tests.Server
                     document["vdate"] = day;
                     company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", document);
                 }
-                string analysed = string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + paint + "&vdate=" + day))
-                    .Where(r => (string)r["group_name"] == "5.Batch wise balance").Select(r => ((string)r["description"]).Split(' ')[0] + "|" + (double)r["value"]));
-                string listed = string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + paint + "&sub_item_id=&vid=&location_id=" + location +
-                    "&warehouse_id=" + warehouse)).Select(b => b["batch_no"] + "|" + (double)b["balance"]));
                 // Before, the analysis split the batch: 'PNT-B|20,PNT-B|-3'.
-                Assert.Equal("PNT-B|17 PNT-B|17", analysed + " " + listed);
+                Assert.Equal("PNT-B|17 PNT-B|17", AnalysedAndListed(paint, day));
             }
             finally
             {
@@ -457,12 +453,8 @@ namespace Tests.Server
                 line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
                 sale["vdate"] = day;
                 company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
-                string analysed = string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + primer + "&vdate=" + day))
-                    .Where(r => (string)r["group_name"] == "5.Batch wise balance").Select(r => ((string)r["description"]).Split(' ')[0] + "|" + (double)r["value"]));
-                string listed = string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + primer + "&sub_item_id=&vid=&location_id=" + location +
-                    "&warehouse_id=" + warehouse)).Select(b => b["batch_no"] + "|" + (double)b["balance"]));
                 // Before, 'PR-1|-4,PR-1|10': the sale stood against MRP 55 alone, whose free one was left out.
-                Assert.Equal("PR-1|7 PR-1|7", analysed + " " + listed);
+                Assert.Equal("PR-1|7 PR-1|7", AnalysedAndListed(primer, day));
             }
             finally
             {
@@ -714,6 +706,15 @@ namespace Tests.Server
         private string Name(string item)
         {
             return company.Scalar("select name from mst_item where id = '" + item + "'");
+        }
+
+        /// <summary>The item's batch rows in its analysis on the day, then in the batch list: 'batch|balance,...'.</summary>
+        private string AnalysedAndListed(string item, string day)
+        {
+            return string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetItemAnalysis?item_id=" + item + "&vdate=" + day))
+                .Where(r => (string)r["group_name"] == "5.Batch wise balance").Select(r => ((string)r["description"]).Split(' ')[0] + "|" + (double)r["value"])) + " " +
+                string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + item + "&sub_item_id=&vid=&location_id=" + location +
+                "&warehouse_id=" + warehouse)).Select(b => b["batch_no"] + "|" + (double)b["balance"]));
         }
 
         private string Item(string name, int type = 0, bool print_barcode = false, bool batch = false)
