@@ -410,12 +410,8 @@ namespace Tests.Server
         public void An_item_s_analysis_counts_a_batch_issued_without_its_MRP_as_the_batch_list_does()
         {
             string paint = Item("Paint", batch: true), day = "2045-06-12";
-            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
-            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
-            try
+            BatchWise(() =>
             {
-                inventory["batch_wise_inventory"] = true;
-                setup(inventory);
                 Purchase(paint, 20, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "PNT-B", ["batch_qty"] = 20, ["mrp"] = 350, ["item_id"] = paint } });
                 // A sale of 2 and a material issue of 1 from the batch, sent without its MRP.
                 foreach (var vtype in new[] { "SalesInvoice", "MaterialIssue" })
@@ -428,23 +424,15 @@ namespace Tests.Server
                 }
                 // Before, the analysis split the batch: 'PNT-B|20,PNT-B|-3'.
                 Assert.Equal("PNT-B|17 PNT-B|17", AnalysedAndListed(paint, day));
-            }
-            finally
-            {
-                setup(before);
-            }
+            });
         }
 
         [Fact]
         public void An_item_s_analysis_nets_a_batch_of_two_MRPs_with_free_quantity_as_the_batch_list_does()
         {
             string primer = Item("Primer", batch: true), day = "2046-02-18";
-            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
-            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
-            try
+            BatchWise(() =>
             {
-                inventory["batch_wise_inventory"] = true;
-                setup(inventory);
                 // PR-1 bought 10 at MRP 40, then 4 and 1 free at MRP 55; a sale of 8 from it sent without an MRP.
                 Purchase(primer, 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "PR-1", ["batch_qty"] = 10, ["mrp"] = 40, ["item_id"] = primer } });
                 Purchase(primer, 4, new JObject { ["free_qty"] = 1, ["batch_detail"] = new JObject { ["batch_no"] = "PR-1", ["batch_qty"] = 4, ["free_qty"] = 1, ["mrp"] = 55, ["item_id"] = primer } });
@@ -455,11 +443,7 @@ namespace Tests.Server
                 company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
                 // Before, 'PR-1|-4,PR-1|10': the sale stood against MRP 55 alone, whose free one was left out.
                 Assert.Equal("PR-1|7 PR-1|7", AnalysedAndListed(primer, day));
-            }
-            finally
-            {
-                setup(before);
-            }
+            });
         }
 
         [Fact]
@@ -706,6 +690,23 @@ namespace Tests.Server
         private string Name(string item)
         {
             return company.Scalar("select name from mst_item where id = '" + item + "'");
+        }
+
+        /// <summary>Runs the job with batch-wise stock on, the company's inventory setup put back after.</summary>
+        private void BatchWise(Action job)
+        {
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["batch_wise_inventory"] = true;
+                setup(inventory);
+                job();
+            }
+            finally
+            {
+                setup(before);
+            }
         }
 
         /// <summary>The item's batch rows in its analysis on the day, then in the batch list: 'batch|balance,...'.</summary>
