@@ -160,6 +160,28 @@ namespace Tests.Server
                 " where h.id = (select vid from tr_cash_bank_detail where party_id = '" + customer + "') group by h.id"));
         }
 
+        [Fact]
+        public void Receipts_payments_and_journals_hand_out_their_formats_and_sheets_filled_in_them_are_imported_as_vouchers()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), customer = Tests.Integration.JobDocuments.Party(company, "Customer", "Kirana " + tag, "", "27"),
+                vendor = Tests.Integration.JobDocuments.Party(company, "Vendor", "Mills " + tag, "", "27");
+            XNamespace x = "http://schemas.openxmlformats.org/spreadsheetml/2006/main";
+            // Before: 5002, no RECEIPT.xlsx, PAYMENT.xlsx, JournalVoucher.xlsx. Each row is sent as the filled format: its columns, blank where not filled.
+            Func<string, JObject[], string> import = (kind, rows) =>
+            {
+                var columns = XDocument.Parse(FirstRow(JToken.Parse(company.CallOk("ABImportService", "DownloadExcelImportFormat?master_type=" + kind + "&format=")).ToString())).Descendants(x + "t").Select(t => t.Value).ToList();
+                var sheet = new JArray(rows.Select(r => new JObject(columns.Select(c => new JProperty(c, (string)r[c] ?? "")))));
+                return (string)company.Call("ABImportService", "Import_Transaction?vtype=" + kind + "&format=&from_date=&to_date=", new JValue(sheet.ToString()))["Message"];
+            };
+            Assert.Equal("Receipt Import Result: Success 1|Payment Import Result: Success 1|Journal Voucher Import Result: Success 1", string.Join("|",
+                import("RECEIPT", new[] { new JObject { ["cash_bank"] = "Cash", ["vno"] = tag, ["vdate"] = "14/03/2042", ["detail_party"] = "Kirana " + tag, ["detail_amount_lc"] = "640" } }),
+                import("PAYMENT", new[] { new JObject { ["cash_bank"] = "Cash", ["vno"] = tag, ["vdate"] = "14/03/2042", ["detail_party"] = "Mills " + tag, ["detail_amount_lc"] = "410" } }),
+                import("JOURNAL_VOUCHER", new[] { new JObject { ["vno"] = tag, ["vdate"] = "14/03/2042", ["detail_ledger"] = "Rent", ["detail_debit_credit"] = "Dr", ["detail_amount_lc"] = "75" },
+                    new JObject { ["vno"] = tag, ["vdate"] = "14/03/2042", ["detail_party"] = "Mills " + tag, ["detail_debit_credit"] = "Cr", ["detail_amount_lc"] = "75" } })));
+            Assert.Equal("69 1 640.000000,62 0 410.000000,118 1 75.000000", company.Scalar("select group_concat(concat_ws(' ', vtype, debit_credit, amount_lc) order by amount_lc desc) from " +
+                "(select vtype, debit_credit, amount_lc from tr_cash_bank_detail where party_id in ('" + customer + "', '" + vendor + "') union all select vtype, debit_credit, amount_lc from tr_journal_detail where party_id = '" + vendor + "') v"));
+        }
+
         /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
         internal static void DefaultLedgerGroup(CompanyFixture company)
         {
