@@ -215,9 +215,10 @@ namespace ABServer
                 " from mst_item i " + ItemListJoins + " left outer join mst_sub_item S on S.item_id = i.id and ifnull(S.inactive, 0) = 0 " +
                 " where i.enterprise_id = @0 and i.company_id in (@3) @2 @4 " + ItemRights("@5") + " order by i.name, S.name"));
             // Items with their stock on a date (@2), @3 the companies, @4 the inactive condition,
-            // @5 the caller's conditions on the stock rows st (location, warehouse, item), @6 the user.
+            // @5 the caller's conditions on the stock rows st (location, warehouse, item), @6 the user;
+            // rows held at a jobber left out, as the stock summary leaves them.
             m_ListGetSubQuery.Add(GetQuerySubType.fltItemWithBalance, new Query(
-                "select " + ItemListColumns + ", ifnull((select sum(case when st.ri_tag = 0 then st.qty else -st.qty end) from et_stock st where st.company_id = @1 " +
+                "select " + ItemListColumns + ", ifnull((select sum(case when st.ri_tag = 0 then st.qty else -st.qty end) from et_stock st where st.company_id = @1 and ifnull(st.with_jobber, 0) = 0 " +
                 " and st.item_id = i.id and st.vdate <= @2 @5), 0) as balance " +
                 " from mst_item i " + ItemListJoins + " where i.enterprise_id = @0 and i.company_id in (@3) @4 " + ItemRights("@6") + " order by i.name"));
 

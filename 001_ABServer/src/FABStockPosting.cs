@@ -903,7 +903,7 @@ namespace ABServer
             DataSet dsTemp                          = FABDataService.GetMisc(apiData,
                 "select branch_id, warehouse_id, item_id, qty, ri_tag " +
                 " from et_stock " +
-                " where company_id = '" + apiData.company_id + "' " + where_clause, DatabaseType.OperationsDB, out error, true);
+                " where company_id = '" + apiData.company_id + "' and ifnull(with_jobber, 0) = 0 " + where_clause, DatabaseType.OperationsDB, out error, true);
             // When nothing is found, nothing is queued and the balance stays as it is.
             if (AbValidateData.IsNotValidDataSet(dsTemp))
             {
@@ -955,11 +955,11 @@ namespace ABServer
             DataSet dsTemp                              = FABDataService.GetMisc(apiData,
                 new Query("select branch_id, warehouse_id, item_id, qty, ri_tag " +
                             " from et_stock " +
-                            " where company_id = '" + apiData.company_id + "' and vid = '" + GuidText(vid) + "' and ifnull(cancel_flag, 0) = 0 ",
+                            " where company_id = '" + apiData.company_id + "' and vid = '" + GuidText(vid) + "' and ifnull(cancel_flag, 0) = 0 and ifnull(with_jobber, 0) = 0 ",
 
                             " select branch_id, warehouse_id, item_id, qty, ri_tag " +
                             " from et_stock " +
-                            " where company_id = '" + apiData.company_id + "' and vid = '" + GuidText(vid) + "' and val(cancel_flag & '') = 0 "),
+                            " where company_id = '" + apiData.company_id + "' and vid = '" + GuidText(vid) + "' and val(cancel_flag & '') = 0 and val(with_jobber & '') = 0 "),
 
                 DatabaseType.OperationsDB, out error, true);
             if (AbValidateData.IsNotValidDataSet(dsTemp))
@@ -1028,14 +1028,14 @@ namespace ABServer
                 new Query("select branch_id, warehouse_id, item_id, " +
                     " sum(case when ri_tag = 0 then qty else -qty end) as balance " +
                     " from et_stock " +
-                    " where company_id = '" + apiData.company_id + "' " +
+                    " where company_id = '" + apiData.company_id + "' and ifnull(with_jobber, 0) = 0 " +
                     " group by branch_id, warehouse_id, item_id " +
                     " having sum(case when ri_tag = 0 then qty else -qty end) <> 0 ",
 
                     " select branch_id, warehouse_id, item_id, " +
                     " sum(iif(ri_tag = 0, qty, -qty)) as balance " +
                     " from et_stock " +
-                    " where company_id = '" + apiData.company_id + "' " +
+                    " where company_id = '" + apiData.company_id + "' and val(with_jobber & '') = 0 " +
                     " group by branch_id, warehouse_id, item_id " +
                     " having sum(iif(ri_tag = 0, qty, -qty)) <> 0 "),
 
@@ -1328,8 +1328,9 @@ namespace ABServer
                     }));
 
                 // The balance delta is positive for a receipt and negative for an issue, which
-                // keeps the balance table in step with the row just queued.
-                if(UpdateStockBalanceTableApplicable())
+                // keeps the balance table in step with the row just queued. A row held at a
+                // jobber is left out, as the stock summary leaves it.
+                if(UpdateStockBalanceTableApplicable() && !StockPosting.with_joober)
                 {
                     lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.SaveEtStockBalance,
                         new QueryParamML[]{

@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists (issue 98).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -885,6 +885,16 @@ namespace Tests.Server
             Func<string, string> name = id => company.Scalar("select name from mst_location where id = '" + id + "'");
             string depot = (string)issue["to_location"]["id"];
             Assert.Equal(location + ">" + name(depot) + "|" + depot + ">" + name(location), listed(AbMenuMaster.InterBranchIssue, issue) + "|" + listed(AbMenuMaster.InterBranchReceipt, receipt));
+        }
+
+        [Fact]
+        public void Goods_sent_to_a_job_worker_are_out_of_the_warehouse_s_pick_lists()
+        {
+            string sheet = Item("Sheet");
+            Purchase(sheet, 41);
+            Purchase(sheet, 6, vtype: "JOBBER_CHALLAN");
+            JArray listed = JArray.Parse(company.CallOk("ABDataService", "GetItemBalanceForList?branch_id=" + location + "&warehouse_id=" + warehouse));
+            Assert.Equal("35|35", Balance(sheet) + "|" + (double)listed.Single(i => (string)i["item_id"] == sheet)["balance"]);
         }
 
         /// <summary>
