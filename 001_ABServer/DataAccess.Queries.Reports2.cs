@@ -293,7 +293,7 @@ namespace ABServer
                     " max(case when OS.vid = OS.bill_id then OS.vtype else 0 end) as ZoomType, max(OS.due_date) as due_date, max(OS.location_id) as branch_id, " +
                     " max(OS.cur_code) as currency_code, " +
                     " datediff(" + as_on + ", ifnull(max(OS.due_date), max(OS.bill_date))) as overdue_days, datediff(" + as_on + ", max(OS.bill_date)) as bill_days, " +
-                    " " + sign + " * sum(case when OS.vid = OS.bill_id or OS.bill_id = OS.id then " + Signed("OS") + " else 0 end) as bill_amount, "
+                    " " + sign + " * sum(case when OS.vid = OS.bill_id or OS.bill_id = OS.id or OS.vno = 'Opening' then " + Signed("OS") + " else 0 end) as bill_amount, "
                     : " null as bill_id, null as voucher_id, 0 as ZoomType, count(distinct OS.bill_id) as bills, ") +
                 " " + sign + " * sum(" + Signed("OS") + ") as outstanding_lc, " + sign + " * sum(" + Signed("OS", "cur_amount") + ") as outstanding_fc " +
                 " from et_bill_outstanding OS inner join mst_party on mst_party.id = OS.party_id left outer join mst_party SP on SP.id = OS.sub_party_id " +

@@ -287,6 +287,26 @@ namespace Tests.Server
             Assert.Equal(new[] { 800.0, 800.0 }, new[] { Cell(answer, vendor[1], "Ageing2"), Cell(answer, vendor[1], "outstanding_amount_credit") });
         }
 
+        [Fact]
+        public void The_ageing_of_customers_and_vendors_shows_an_opening_bill_with_its_amount()
+        {
+            Func<string, int, double, string[]> opening = (kind, side, amount) =>
+            {
+                string party = JobDocuments.Party(company, kind, "Opening " + kind + " " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), bill = Guid.NewGuid().ToString();
+                company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + party + "&voucher_type=" + kind, new JArray(new JObject
+                {
+                    ["bill_id"] = bill, ["bill_no"] = "OB-" + side, ["bill_date"] = "2026-03-31", ["debit_credit"] = side, ["outstanding_fc"] = amount, ["outstanding_lc"] = amount,
+                    ["conversion_rate"] = 1, ["currency"] = "INR", ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1") },
+                    ["party"] = new JObject { ["id"] = party },
+                }));
+                return new[] { party, bill };
+            };
+            string[] customer = opening("Customer", 0, 15000), vendor = opening("Vendor", 1, 22750);
+            Assert.Equal(new[] { 15000.0, 15000.0, 22750.0, 22750.0 }, new[] { Cell(Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Customerwise, customer[0]), customer[1], "bill_amount"),
+                Cell(Ageing(AbMenuMaster.RPT_OUTSTANDING, customer[0]), customer[1], "bill_amount"), Cell(Ageing(AbMenuMaster.Rpt_CustomerVendorAgeingAnalyses_Vendorwise, vendor[0]), vendor[1], "bill_amount"),
+                Cell(Ageing(AbMenuMaster.RPT_OUTSTANDING, vendor[0]), vendor[1], "bill_amount") });
+        }
+
         /// <summary>A new ledger under the group named, with the loan details given; its id.</summary>
         private string NewLedger(string group, JObject loan_info = null)
         {
