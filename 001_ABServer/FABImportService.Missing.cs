@@ -522,7 +522,7 @@ namespace ABServer
                 {
                     AbLedgerDetail ld = new AbLedgerDetail { id = Guid.NewGuid().ToString(), amount_fc = ABConvert.ToDouble(x.r.detail_amount_fc), amount_lc = ABConvert.ToDouble(x.r.detail_amount_lc),
                         remark = ABConvert.ToString(x.r.detail_remark), tender_no = ABConvert.ToString(x.r.detail_tender_no), debit_credit = string.IsNullOrWhiteSpace(x.r.detail_debit_credit)
-                        ? (receipt ? AbDebitCredit.Credit : AbDebitCredit.Debit) : (AbDebitCredit)GetComboValue(x.r.detail_debit_credit, typeof(AbDebitCredit)) };
+                        ? (receipt ? AbDebitCredit.Credit : AbDebitCredit.Debit) : GetDebitCredit(x.r.detail_debit_credit) };
                     if (ld.amount_fc == 0) ld.amount_fc = ld.amount_lc;
                     if (ld.amount_lc == 0) ld.amount_lc = ld.amount_fc;
                     ld.party.id = id(AbMasterListType.Vendor_Customer, x.r.detail_party);

@@ -182,6 +182,18 @@ namespace Tests.Server
                 "(select vtype, debit_credit, amount_lc from tr_cash_bank_detail where party_id in ('" + customer + "', '" + vendor + "') union all select vtype, debit_credit, amount_lc from tr_journal_detail where party_id = '" + vendor + "') v"));
         }
 
+        [Fact]
+        public void An_imported_receipt_takes_the_side_of_a_Dr_or_Cr_written_in_capitals_or_small_letters()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), customer = Tests.Integration.JobDocuments.Party(company, "Customer", "Stores " + tag, "", "27");
+            JArray rows = new JArray(new JObject { ["cash_bank"] = "Cash", ["vno"] = tag, ["vdate"] = "21/06/2099", ["detail_party"] = "Stores " + tag, ["detail_amount_lc"] = "500", ["detail_debit_credit"] = "CR" },
+                new JObject { ["cash_bank"] = "Cash", ["vno"] = tag, ["vdate"] = "21/06/2099", ["detail_ledger"] = "Bank Charges", ["detail_amount_lc"] = "10", ["detail_debit_credit"] = "dr" });
+            Assert.Equal("Receipt Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=RECEIPT&format=&from_date=&to_date=", new JValue(rows.ToString()))["Message"]);
+            // Before: 'CR' read as a debit, the receipt saved as Cash Cr 510 against the party Dr 500.
+            Assert.Equal("Cash 0 490.000000,party 1 500.000000,Bank Charges 0 10.000000", company.Scalar("select group_concat(concat_ws(' ', if(d.party_id = '" + customer + "', 'party', l.name), d.debit_credit, d.amount_lc) " +
+                " order by d.sr_no) from tr_cash_bank_detail d join mst_ledger l on l.id = d.gl_id where d.vid = (select vid from tr_cash_bank_detail where party_id = '" + customer + "')"));
+        }
+
         /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
         internal static void DefaultLedgerGroup(CompanyFixture company)
         {
