@@ -306,13 +306,13 @@ namespace ABServer
                 " and (" + NoGuid("@5") + " or s.warehouse_id = @5)" + NotCancelled("s", "et_stock") + "), 0) as balance from et_barcode b left outer join mst_item i on i.id = b.item_id " +
                 " where b.enterprise_id = @0 and b.company_id in (@1) and b.barcode = @2 and b.ri_tag = 0" + NotCancelled("b", "et_stock") + "order by b.vdate desc, b.updated_at desc limit 1"));
             // A batch number: each item and sub item with it, its dates and rates as received and
-            // its balance at @3 location, @4 warehouse on @5.
+            // its balance at @3 location, @4 warehouse on @5 (free quantity with it, as the batch list counts).
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemIDFromLookup_Batch, new Query(
                 "select s.item_id, i.name as item_name, i.code as item_code, i.stock_unit_id as unit_id, s.sub_item_id, s.batch_no, max(s.manufacturing_date) as manufacturing_date, " +
                 " max(s.expiry_date) as expiry_date, max(s.manufacturer_name) as manufacturer_name, max(case when s.ri_tag = 0 then s.mrp end) as mrp, " +
                 " max(case when s.ri_tag = 0 then s.sales_rate end) as sales_rate, max(case when s.ri_tag = 0 then s.wholesale_rate end) as wholesale_rate, " +
                 " max(case when s.ri_tag = 0 then s.dealer_rate end) as dealer_rate, max(case when s.ri_tag = 0 then s.pur_price end) as purchase_rate, max(s.barcode) as barcode, " +
-                " sum(case when date(s.vdate) <= date(@5) then " + SignedQty + " else 0 end) as balance from et_batch s left outer join mst_item i on i.id = s.item_id " +
+                " sum(case when date(s.vdate) <= date(@5) then (case when s.ri_tag = 0 then s.qty + ifnull(s.free_qty, 0) else -(s.qty + ifnull(s.free_qty, 0)) end) else 0 end) as balance from et_batch s left outer join mst_item i on i.id = s.item_id " +
                 " where s.enterprise_id = @0 and s.company_id in (@1) and s.batch_no = @2" + NotCancelled("s", "et_batch") + "and (" + NoGuid("@3") + " or s.branch_id = @3) " +
                 " and (" + NoGuid("@4") + " or s.warehouse_id = @4) group by s.item_id, i.name, i.code, i.stock_unit_id, s.sub_item_id, s.batch_no order by min(s.expiry_date)"));
             // A jewellery tag received (its receipt line in stock) and not issued by another

@@ -407,6 +407,35 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_batch_merged_into_another_takes_its_sale_sent_without_an_MRP_with_it()
+        {
+            string tee = Item("Tee");
+            foreach (string batch in new[] { "TS-101", "TS101" })
+                Purchase(tee, 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = batch, ["batch_qty"] = 10, ["mrp"] = 90, ["item_id"] = tee } });
+            JObject line = Line(tee, 1, 150);
+            line["batch_detail"] = new JObject { ["batch_no"] = "TS101", ["batch_qty"] = 1, ["item_id"] = tee };
+            line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(NewId(), Party("Customer"), line));
+            company.CallOk("ABDataService", "Merge_Batch?item_id=" + tee + "&to_batch=" + Uri.EscapeDataString(new JObject { ["batch_no"] = "TS-101", ["mrp"] = 90, ["item_id"] = tee }.ToString()),
+                new JObject { ["batch_no"] = "TS101", ["mrp"] = 90, ["item_id"] = tee });
+            // Before, 'TS-101|90|20': the sale, stored at MRP 0, stayed behind under TS101.
+            Assert.Equal("TS-101|90|19", string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + tee + "&sub_item_id=&vid=&location_id=" + location +
+                "&warehouse_id=" + warehouse)).Select(b => b["batch_no"] + "|" + (double)b["mrp"] + "|" + (double)b["balance"])));
+        }
+
+        [Fact]
+        public void A_batch_looked_up_by_its_number_counts_its_free_quantity_as_the_batch_list_does()
+        {
+            string cap = Item("Cap"), batch = "CP-" + NewId().Substring(0, 6);
+            Purchase(cap, 10, new JObject { ["free_qty"] = 2, ["batch_detail"] = new JObject { ["batch_no"] = batch, ["batch_qty"] = 10, ["free_qty"] = 2, ["mrp"] = 90, ["item_id"] = cap } });
+            JToken found = JArray.Parse(company.CallOk("ABDataService", "GetLookupInfo?lookup_value=" + batch + "&vtype=0&location_id=" + location + "&warehouse_id=" + warehouse +
+                "&vdate=" + today + "&vid=&party_id=&is_return=false&parent_document_id=&payment_stage=None")).Single();
+            JToken listed = JArray.Parse(company.CallOk("ABDataService", "GetBatchDetailBalance?item_id=" + cap + "&sub_item_id=&vid=&location_id=" + location + "&warehouse_id=" + warehouse)).Single();
+            // Before, '10|12': the lookup left the 2 free out.
+            Assert.Equal("12|12", (double)found["balance"] + "|" + (double)listed["balance"]);
+        }
+
+        [Fact]
         public void An_item_s_analysis_counts_a_batch_issued_without_its_MRP_as_the_batch_list_does()
         {
             string paint = Item("Paint", batch: true), day = "2045-06-12";
