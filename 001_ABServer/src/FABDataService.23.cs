@@ -1014,10 +1014,13 @@ namespace ABServer
                     case AbMenuMaster.FormInvoicePurchaseReturn:
                     case AbMenuMaster.FormInvoiceArrival:
                     case AbMenuMaster.FormInvoiceTransferIn:
+                    case AbMenuMaster.StockTransferIn:
                     case AbMenuMaster.FormCreditNoteSales:
                     case AbMenuMaster.FormCreditNotePurchaseReturn:
+                    case AbMenuMaster.PurchaseCreditNote:
                     case AbMenuMaster.FormDebitNotePurchase:
                     case AbMenuMaster.FormDebitNoteSalesReturn:
+                    case AbMenuMaster.DebitNote:
                     case AbMenuMaster.FormInvoiceImport:
                         {
                             // The sales-side types are narrowed by salesman. Purchase, arrival,
@@ -1037,13 +1040,18 @@ namespace ABServer
                             // mst_party for this clause to bind.
                             _filter_mst_type += GetPartySkipForTerritoryFilter(apiData_General, "mst_party");
 
+                            // The transfer in and the two notes list the documents of the types they stand for, which are not their
+                            // aliases: the forms' names would give those types another side or stock direction (ABConvertBusiness.WordsOf).
+                            AbMenuMaster saved_type = master_type == AbMenuMaster.FormInvoiceTransferIn ? AbMenuMaster.StockTransferIn :
+                                master_type == AbMenuMaster.FormDebitNoteSalesReturn ? AbMenuMaster.DebitNote : master_type == AbMenuMaster.FormCreditNotePurchaseReturn ? AbMenuMaster.PurchaseCreditNote : master_type;
+
                             dsData = DataAccess.GetData(apiData_General,
                                                             DatabaseType.Transaction,
                                                             DataAccess.GetQuerySubType.EditList_Invoice,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.company_id),
-                                                            new QueryParamML(ParamTypeML.Int, master_type.GetHashCode()),
+                                                            new QueryParamML(ParamTypeML.Int, saved_type.GetHashCode()),
                                                             new QueryParamML(ParamTypeML.ReplaceInQuery, AbValidateData.IsValidGUID(branch_id) == false ? "" :
                                                                                                         " And i.branch_id = '" + branch_id + "'"),
                                                              new QueryParamML(ParamTypeML.Date, from_date),
@@ -1669,6 +1677,7 @@ namespace ABServer
                     case AbMenuMaster.FormDeliverySales:
                     case AbMenuMaster.FormDeliverySalesReturn:
                     case AbMenuMaster.FormDeliveryPurchase:
+                    case AbMenuMaster.GRN:
                     case AbMenuMaster.FormDeliveryPurchaseReturn:
                         {
                             // Delivery lists get the party self-filter and the territory skip, but

@@ -14,7 +14,7 @@ namespace Tests.Server
     /// fund vouchers shown back; an input credit reversal shown, edited and deleted by its id. Purchases: a
     /// purchase invoice taking part of an order; an order whose bill was cancelled billed again; a bill's TDS posted.
     /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
-    /// in the sales form's edit list.
+    /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -240,12 +240,31 @@ namespace Tests.Server
             Assert.Equal((int)AbMenuMaster.SalesInvoice, (int)Listed(AbMenuMaster.FormInvoiceSales).Single(r => (string)r["id"] == (string)invoice["id"])["vtype"]);
         }
 
-        /// <summary>The documents of today at the default location in a form's edit list (List_Document).</summary>
-        private JArray Listed(AbMenuMaster form)
+        [Fact]
+        public void Returns_notes_challans_and_a_transfer_in_are_listed_by_the_forms_they_stand_for()
+        {
+            string customer = Party("Customer"), vendor = Party("Vendor"), item = Item("Lamp", 0), day = "2099-12-14";
+            // form|operation|type saved under|party; before, each form answered EditListDataNotExist (and a GRN by its own type)
+            string[] kinds = { "FormInvoiceSalesReturn|Invoice|SalesReturn|C", "FormInvoicePurchaseReturn|Invoice|PurchaseReturn|V", "FormCreditNoteSales|Invoice|CreditNote|C",
+                "FormDebitNoteSalesReturn|Invoice|DebitNote|C", "FormCreditNotePurchaseReturn|Invoice|PurchaseCreditNote|V", "FormDeliveryPurchase|Challan|PurchaseChallan|V",
+                "GRN|Challan|GRN|V", "FormDeliverySalesReturn|Challan|InventoryDeliveryReturn|C", "FormInvoiceTransferIn|Invoice|StockTransferIn|C" };
+            string listed = string.Join(" ", kinds.Select(kind =>
+            {
+                string[] k = kind.Split('|');
+                JObject doc = Document(k[3] == "C" ? customer : vendor, Line(item, 1, 100));
+                doc["vdate"] = day; doc["warehouse"] = doc["category"] = doc["agent"] = doc["salesman"] = doc["shipping_address_master"] = doc["document_extin"] = new JObject();
+                company.CallOk("ABDataService", "SaveUpdate_" + k[1] + "?vtype=" + k[2] + "&is_new_mode=true", doc);
+                return k[2] + ":" + Listed((AbMenuMaster)Enum.Parse(typeof(AbMenuMaster), k[0]), day).Count(r => (string)r["id"] == (string)doc["id"]);
+            }));
+            Assert.Equal(string.Join(" ", kinds.Select(k => k.Split('|')[2] + ":1")), listed);
+        }
+
+        /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
+        private JArray Listed(AbMenuMaster form, string day = null)
         {
             return JArray.Parse(company.CallOk("ABDataService", "List_Document", new JObject
             {
-                ["master_type"] = (int)form, ["branch_id"] = Location, ["from_date"] = today, ["to_date"] = today, ["master_id"] = "", ["document_status"] = 0,
+                ["master_type"] = (int)form, ["branch_id"] = Location, ["from_date"] = day ?? today, ["to_date"] = day ?? today, ["master_id"] = "", ["document_status"] = 0,
             }));
         }
 
