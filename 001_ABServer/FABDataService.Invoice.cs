@@ -589,8 +589,8 @@ namespace ABServer
             {
                 if (invoice.cash_bank_gl != null && AbValidateData.IsValidGUID(invoice.cash_bank_gl.id)) return new ABServiceRetObject(APIReturnCode.Success, "");
                 if (invoice.party == null || !AbValidateData.IsValidGUID(invoice.party.id)) return new ABServiceRetObject(APIReturnCode.Success, "");
-                // Goods received or sent (a GRN, a challan) owe nothing: the bill made from them does.
-                if (ABConvertBusiness.GetMenuGroup(VType) == AbMenuGroup.Delivery) return new ABServiceRetObject(APIReturnCode.Success, "");
+                // Goods received, sent or adjusted (a GRN, a challan, a goods return note, a stock adjustment) owe nothing: the bill made from them does.
+                if (ABConvertBusiness.MovesGoodsOnly(VType)) return new ABServiceRetObject(APIReturnCode.Success, "");
                 double amount = invoice.document_billing_charges == null ? 0 : invoice.document_billing_charges.bill_amount;
                 if (invoice.tds_info != null) amount -= invoice.tds_info.tds_amount;
                 if (amount == 0) return new ABServiceRetObject(APIReturnCode.Success, "");

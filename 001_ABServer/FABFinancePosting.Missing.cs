@@ -78,8 +78,8 @@ namespace ABServer
 
         private static ABServiceRetObject InvoicePosting(APIExtendedData apiData, AbMenuMaster VType, AbIInvoice invoice, AbDebitCredit party_side, AbIIDValue party_gl, List<AbIFinancialPosting> lstPosting)
         {
-            // Goods received or sent (a GRN, a challan) are no bill, as SaveUpdate_Delivery's are not: the bill made from them posts.
-            if (ABConvertBusiness.GetMenuGroup(VType) == AbMenuGroup.Delivery) return new ABServiceRetObject(APIReturnCode.Success, "");
+            // Goods received, sent or adjusted (a GRN, a challan, a goods return note, a stock adjustment) are no bill, as SaveUpdate_Delivery's are not: the bill made from them posts.
+            if (ABConvertBusiness.MovesGoodsOnly(VType)) return new ABServiceRetObject(APIReturnCode.Success, "");
             AbDebitCredit item_side = ABConvertBusiness.ReverseDebitCredit(party_side);
             bool supplier = ABConvertBusiness.IsSupplierCase(VType);
             List<ABBillingSetup> item_wise = supplier ? ServerStatic.GetCompanyPurchaseSetup(apiData).billing_setup_item_wise : ServerStatic.GetCompanySalesSetup(apiData).billing_setup_item_wise;

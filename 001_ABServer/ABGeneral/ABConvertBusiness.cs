@@ -191,6 +191,17 @@ namespace ABGeneral
             return AbMenuGroup.Invoice;
         }
 
+        /// <summary>
+        /// Whether a document only moves goods: received or sent (a challan, a GRN), sent back to the supplier (a goods
+        /// return note), to or from a job worker (a jobber challan, its return) or adjusted (a stock adjustment). It posts
+        /// no ledger and opens no bill: the bill or return made from it does.
+        /// </summary>
+        public static bool MovesGoodsOnly(AbMenuMaster vtype)
+        {
+            return GetMenuGroup(vtype) == AbMenuGroup.Delivery || vtype == AbMenuMaster.GOOD_RETURN_NOTES || vtype == AbMenuMaster.JOBBER_CHALLAN ||
+                vtype == AbMenuMaster.JOBBER_CHALLAN_RETURN || vtype == AbMenuMaster.STOCK_ADJUSTMENT;
+        }
+
         /// <summary>Pivot reports are shown in a pivot grid, the others in a detail grid.</summary>
         public static ReportViewType GetReportControlType(AbMenuMaster report_type)
         {

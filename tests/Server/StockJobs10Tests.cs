@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists (issue 98).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger (issue 98).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -416,6 +416,21 @@ namespace Tests.Server
             Purchase(tap, 2, From(note, "GOOD_RETURN_NOTES", 2), "PurchaseReturn", vendor, vdate: day);
             // Before, the note took the goods in (12) and the return issued them (10).
             Assert.Equal("8 8", after_note + " " + company.Scalar(stock));
+        }
+
+        [Fact]
+        public void A_goods_return_note_jobber_challans_and_a_stock_adjustment_move_goods_but_post_no_ledger_and_open_no_bill()
+        {
+            string nut = Item("Nut"), day = "2099-06-11";
+            string vendor = (string)Purchase(nut, 20, vdate: day)["party"]["id"];
+            JObject note = Purchase(nut, 2, null, "GOOD_RETURN_NOTES", vendor, vdate: day);
+            Purchase(nut, 2, From(note, "GOOD_RETURN_NOTES", 2), "PurchaseReturn", vendor, vdate: day);
+            var moved = new[] { note, Purchase(nut, 3, null, "JOBBER_CHALLAN", vendor, vdate: day), Purchase(nut, 3, null, "JOBBER_CHALLAN_RETURN", vendor, vdate: day),
+                Purchase(nut, 1, null, "STOCK_ADJUSTMENT", "", vdate: day) };
+            string vids = "'" + string.Join("', '", moved.Select(d => (string)d["id"])) + "'";
+            // Before, each posted as a bill (the vendor owed 1000 after the return of the note's goods) and the adjustment of no party was refused.
+            Assert.Equal("900 0 0", company.Scalar("select round(sum(if(debit_credit = 1, amount, -amount))) from et_transaction_master where party_id = '" + vendor + "'") + " " +
+                company.Scalar("select count(*) from et_transaction_master where vid in (" + vids + ")") + " " + company.Scalar("select count(*) from et_bill_outstanding where vid in (" + vids + ")"));
         }
 
         [Fact]
