@@ -278,7 +278,7 @@ namespace ABServer
             Ensure(dt, "overdue_days", typeof(int));
             foreach (DataRow dr in dt.Rows)
             {
-                DateTime bill = dt.Columns.Contains("vdate") ? ABConvert.ToDateTime(dr["vdate"]) : as_on;
+                DateTime bill = dt.Columns.Contains("bill_date") ? ABConvert.ToDateTime(dr["bill_date"]) : as_on;
                 DateTime due = dt.Columns.Contains("due_date") && dr["due_date"] != DBNull.Value ? ABConvert.ToDateTime(dr["due_date"]) : bill;
                 dr["days"] = Math.Max(0, (int)(as_on.Date - bill.Date).TotalDays);
                 dr["overdue_days"] = Math.Max(0, (int)(as_on.Date - due.Date).TotalDays);

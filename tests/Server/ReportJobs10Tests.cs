@@ -307,6 +307,18 @@ namespace Tests.Server
                 Cell(Ageing(AbMenuMaster.RPT_OUTSTANDING, vendor[0]), vendor[1], "bill_amount") });
         }
 
+        [Fact]
+        public void The_outstanding_report_ages_an_opening_bill_from_its_own_date()
+        {
+            string customer = JobDocuments.Party(company, "Customer", "Aged opening " + Guid.NewGuid().ToString().Substring(0, 6), "", "27"), bill = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + customer + "&voucher_type=Customer", new JArray(new JObject
+            {
+                ["bill_id"] = bill, ["bill_no"] = "OB-AGE", ["bill_date"] = "2025-12-15", ["debit_credit"] = 0, ["outstanding_fc"] = 7300, ["outstanding_lc"] = 7300,
+                ["conversion_rate"] = 1, ["currency"] = "INR", ["party"] = new JObject { ["id"] = customer },
+            }));
+            Assert.Equal((DateTime.Today - new DateTime(2025, 12, 15)).Days, Cell(Ageing(AbMenuMaster.RPT_OUTSTANDING, customer), bill, "days"));
+        }
+
         /// <summary>A new ledger under the group named, with the loan details given; its id.</summary>
         private string NewLedger(string group, JObject loan_info = null)
         {
