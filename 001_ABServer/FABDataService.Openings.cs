@@ -68,7 +68,6 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, g.Key.party), new QueryParamML(ParamTypeML.String, general.is_multi_location ? g.Key.location.ToString() : "")));
             }
-            QueueDetailDelete(apiData, SetQuerySubType.DeleteEtBillOutstanding, master_id, lstSetData);
             foreach (AbIOpeningBillsOutstanding b in bills)
             {
                 lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveEtOpeningBillsOutstanding,

@@ -130,6 +130,31 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Opening_bills_of_a_supplier_imported_at_one_location_and_then_at_another_are_both_open()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vendor = Tests.Integration.JobDocuments.Party(company, "Vendor", "Krishna " + tag, "", "27");
+            JObject depot = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1")));
+            depot["id"] = Guid.NewGuid().ToString(); depot["name"] = "Depot " + tag; depot["code_config"] = new JObject { ["code"] = "" }; depot["predefined"] = false;
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", depot);
+            string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query));
+            Action<bool> multi_location = on => { general["is_multi_location"] = on; company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", general); };
+            multi_location(true);
+            try
+            {
+                foreach (string[] bill in new[] { new[] { company.Scalar("select name from mst_location where company_id = @c and is_default = 1"), "KT-1", "6400" }, new[] { "Depot " + tag, "KT-2", "3300" } })
+                    company.CallOk("ABImportService", "Import_Transaction?vtype=PURCHASE_OPENING_BILL_OUTSTANDING&format=&from_date=&to_date=", new JValue(new JArray(new JObject
+                        { ["party"] = "Krishna " + tag, ["location"] = bill[0], ["bill_no"] = bill[1], ["bill_date"] = "01/03/2040", ["outstanding_lc"] = bill[2] }).ToString()));
+                Assert.Equal("KT-1 6400,KT-2 3300", string.Join(",", JArray.Parse(company.CallOk("ABDataService", "GetBillOutstanding?voucher_type=Payment&party_id=" + vendor +
+                    "&cur_code=&vdate=2040-12-31&vid=&location_id=")).Select(b => b["bill_no"] + " " + (double)b["outstanding_amount_lc"])));
+            }
+            finally
+            {
+                multi_location(false);
+            }
+        }
+
+        [Fact]
         public void Opening_bills_are_imported_by_a_saved_column_mapping_whose_default_side_the_sheet_has_no_column_for()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), customer = Tests.Integration.JobDocuments.Party(company, "Customer", "Advance " + tag, "", "27"), format = Guid.NewGuid().ToString();
