@@ -244,7 +244,7 @@ namespace ABServer
                                        " select uuid(),now(),'" + data.enterprise_id + "','" + lcompanyId + "','" + lvid + "',branch_id,warehouse_id," + (int)AbMenuMaster.OpeningStockVoucher + ",'opening','" + split_upto + "',item_id,batch_no,manufacturing_date,expiry_date,mrp,sales_rate,'" + lvid + "',(case when qty > 0 then 0 else 1 end),abs(qty),abs(pack_qty),sub_item_id,0,barcode " +
                                        " from ( " +
                                        " select branch_id,warehouse_id,item_id,batch_no,manufacturing_date,expiry_date,mrp,sales_rate,sub_item_id,barcode, " +
-                                       " sum(case when ri_tag = 0 then qty else -qty end) as qty, " +
+                                       " sum(case when ri_tag = 0 then qty + ifnull(free_qty, 0) else -(qty + ifnull(free_qty, 0)) end) as qty, " +
                                        " sum(case when ri_tag = 0 then pack_qty else -pack_qty end) as pack_qty " +
                                        " from et_batch " +
                                        " where company_id = '" + company_id + "' group by branch_id,warehouse_id,item_id,batch_no,manufacturing_date,expiry_date,mrp,sales_rate,sub_item_id,barcode " +

@@ -436,6 +436,20 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_company_split_off_opens_a_batch_with_its_free_quantity_as_its_stock()
+        {
+            string syrup = Item("Syrup");
+            Purchase(syrup, 10, new JObject { ["free_qty"] = 2, ["batch_detail"] = new JObject { ["batch_no"] = "SY-1", ["batch_qty"] = 10, ["free_qty"] = 2, ["mrp"] = 90, ["item_id"] = syrup } });
+            JObject split = null;
+            for (int attempt = 0; attempt < 4 && (split == null || ((string)split["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
+                split = company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=2099-11-30");
+            CompanyFixture.Ok(split);
+            // Before, '10 12': the new company's batch opened without the 2 free its stock has.
+            Assert.Equal("12 12", company.Scalar("select concat((select round(sum(if(ri_tag = 0, qty + ifnull(free_qty, 0), -(qty + ifnull(free_qty, 0))))) from et_batch where item_id = '" + syrup +
+                "' and company_id <> @c), ' ', (select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + syrup + "' and company_id <> @c))"));
+        }
+
+        [Fact]
         public void An_item_s_analysis_counts_a_batch_issued_without_its_MRP_as_the_batch_list_does()
         {
             string paint = Item("Paint", batch: true), day = "2045-06-12";
