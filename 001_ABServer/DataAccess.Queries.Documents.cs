@@ -741,12 +741,12 @@ namespace ABServer
                 " b.attrib_id_5, b.qty, b.pack_qty, b.gpack_qty, b.sales_rate, b.wholesale_rate, b.dealer_rate, b.mrp, b.pur_rate, b.markup_per, b.wholesales_markup_per, " +
                 " b.dealer_markup_per, b.garment_item_type, b.vdate, b.branch_id, b.warehouse_id from et_barcode b inner join (select id, branch_id, warehouse_id from et_barcode) st on st.id = b.id " +
                 " where b.enterprise_id = @0 and b.company_id = @1 and b.vdate < @2 @3 order by b.barcode"));
-            // Items with stock moved in a period, cancelled documents left out: what came in, went out and is left.
+            // Items with stock moved in a period, cancelled documents and rows held at a jobber left out: what came in, went out and is left.
             m_ListGetSubQuery.Add(GetQuerySubType.GetMovedOnlyStock, new Query(
                 "select st.item_id, i.name as item_name, i.code as item_code, sum(case when st.ri_tag = 0 then st.qty else 0 end) as receipt_qty, " +
                 " sum(case when st.ri_tag = 1 then st.qty else 0 end) as issue_qty, (select ifnull(sum(case when b.ri_tag = 0 then b.qty else -b.qty end), 0) from et_stock b " +
-                " where b.company_id = st.company_id and b.item_id = st.item_id and b.vdate <= @3) as balance from et_stock st left outer join mst_item i on i.id = st.item_id " +
-                " where st.enterprise_id = @0 and st.company_id = @1 and st.vdate between @2 and @3" + NotCancelled("st", "et_stock") + "group by st.item_id, i.name, i.code order by i.name"));
+                " where b.company_id = st.company_id and b.item_id = st.item_id and b.vdate <= @3 and ifnull(b.with_jobber, 0) = 0) as balance from et_stock st left outer join mst_item i on i.id = st.item_id " +
+                " where st.enterprise_id = @0 and st.company_id = @1 and st.vdate between @2 and @3 and ifnull(st.with_jobber, 0) = 0" + NotCancelled("st", "et_stock") + "group by st.item_id, i.name, i.code order by i.name"));
             // Stock on hand of the items (@2: the caller's conditions on et_stock_balance).
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemBalanceForList, new Query(
                 "select et_stock_balance.item_id, sum(et_stock_balance.qty) as balance from et_stock_balance where et_stock_balance.enterprise_id = @0 " +

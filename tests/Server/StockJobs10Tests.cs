@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger (issue 98).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger (issue 98).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -304,6 +304,17 @@ namespace Tests.Server
             JToken moved = JArray.Parse(company.CallOk("ABDataService", "GetMovedOnlyStock?from_date=" + day + "&to_date=" + day)).Single(r => (string)r["item_id"] == steel);
             // Before, the cancelled issue and its reversal were both counted: 92 in, 46 out.
             Assert.Equal("84|38|46", (double)moved["receipt_qty"] + "|" + (double)moved["issue_qty"] + "|" + (double)moved["balance"]);
+        }
+
+        [Fact]
+        public void Stock_moved_in_a_day_leaves_goods_sent_to_a_job_worker_out_of_its_receipts_and_balance()
+        {
+            string plate = Item("Plate"), day = "2047-05-15";
+            Purchase(plate, 40, vdate: day);
+            Purchase(plate, 12, null, "JOBBER_CHALLAN", vdate: day);
+            JToken moved = JArray.Parse(company.CallOk("ABDataService", "GetMovedOnlyStock?from_date=" + day + "&to_date=" + day)).Single(r => (string)r["item_id"] == plate);
+            // Before, the receipt at the job worker was counted too: 52 in, 40 left.
+            Assert.Equal("40|12|28", (double)moved["receipt_qty"] + "|" + (double)moved["issue_qty"] + "|" + (double)moved["balance"]);
         }
 
         [Fact]
