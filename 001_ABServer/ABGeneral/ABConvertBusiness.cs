@@ -193,13 +193,15 @@ namespace ABGeneral
 
         /// <summary>
         /// Whether a document only moves goods: received or sent (a challan, a GRN), sent back to the supplier (a goods
-        /// return note), to or from a job worker (a jobber challan, its return) or adjusted (a stock adjustment). It posts
-        /// no ledger and opens no bill: the bill or return made from it does.
+        /// return note), to or from a job worker (a jobber challan, its return, a job order's or job work's issue or receipt) or
+        /// adjusted (a stock adjustment). It posts no ledger and opens no bill: the bill or return made from it does.
         /// </summary>
         public static bool MovesGoodsOnly(AbMenuMaster vtype)
         {
             return GetMenuGroup(vtype) == AbMenuGroup.Delivery || vtype == AbMenuMaster.GOOD_RETURN_NOTES || vtype == AbMenuMaster.JOBBER_CHALLAN ||
-                vtype == AbMenuMaster.JOBBER_CHALLAN_RETURN || vtype == AbMenuMaster.STOCK_ADJUSTMENT;
+                vtype == AbMenuMaster.JOBBER_CHALLAN_RETURN || vtype == AbMenuMaster.STOCK_ADJUSTMENT || vtype == AbMenuMaster.JOB_ORDER_ISSUE ||
+                vtype == AbMenuMaster.JOB_ORDER_RECEIPT || vtype == AbMenuMaster.JobWorkChallanIssue || vtype == AbMenuMaster.JobWorkChallanReceipt ||
+                vtype == AbMenuMaster.AbJobWorkIssue || vtype == AbMenuMaster.JOBWORK_RECEIVE || vtype == AbMenuMaster.JobworkReceipt;
         }
 
         /// <summary>Pivot reports are shown in a pivot grid, the others in a detail grid.</summary>

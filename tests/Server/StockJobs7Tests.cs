@@ -279,6 +279,26 @@ namespace Tests.Server
             Assert.Equal("GetPendingJobworkIssueVNo", (string)company.Call("ABDataService", "GetPendingJobworkIssueVNo?party_id=" + Party("Vendor") + "&process_id=&vid=")["Message"]);
         }
 
+        [Fact]
+        public void Job_order_and_job_work_issues_and_receipts_saved_as_invoices_move_goods_but_post_no_ledger_and_open_no_bill()
+        {
+            string gear = Item("Gear blank"), worker = Party("Vendor");
+            Purchase(gear, 20);
+            var vids = new[] { "JOB_ORDER_ISSUE", "JOB_ORDER_RECEIPT", "JobWorkChallanIssue", "JobWorkChallanReceipt", "AbJobWorkIssue", "JOBWORK_RECEIVE", "JobworkReceipt" }.Select(vtype =>
+            {
+                JObject line = Line(gear, 2, 80);
+                line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"));
+                JObject document = Document(NewId(), worker, line);
+                document["vdate"] = "2099-07-21";
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", document);
+                return "'" + document["id"] + "'";
+            });
+            string these = "(" + string.Join(", ", vids) + ")";
+            // Before, each posted as a bill: Purchase Cr 160 / the worker Dr 160, and a bill of 160 for the worker.
+            Assert.Equal("7 0 0", company.Scalar("select count(*) from et_stock where vid in " + these + " and ifnull(with_jobber, 0) = 0") + " " +
+                company.Scalar("select count(*) from et_transaction_master where vid in " + these) + " " + company.Scalar("select count(*) from et_bill_outstanding where vid in " + these));
+        }
+
         private static string NewId()
         {
             return Guid.NewGuid().ToString();
