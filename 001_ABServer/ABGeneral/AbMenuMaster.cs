@@ -1622,7 +1622,7 @@ namespace ABGeneral
         FormComplaintMaster = ComplaintMaster,
         FormCoupon = Coupon,
         FormCurrencyConversionRate = CurrencyConversionRate,
-        FormDebitNotePurchase = DEBIT_NOTE_PURCHASE,
+        FormDebitNotePurchase = PurchaseDebitNote, // the edit list of the purchase debit notes, which are saved under PurchaseDebitNote
         FormDeliveryOrder = DeliveryOrder,
         FormEmployee = EmployeeMaster,
         FormEmployeeExpenseClaim = EmployeeExpenseClaim,

@@ -244,10 +244,11 @@ namespace Tests.Server
         public void Returns_notes_challans_and_a_transfer_in_are_listed_by_the_forms_they_stand_for()
         {
             string customer = Party("Customer"), vendor = Party("Vendor"), item = Item("Lamp", 0), day = "2099-12-14";
-            // form|operation|type saved under|party; before, each form answered EditListDataNotExist (and a GRN by its own type)
+            // form|operation|type saved under|party; before, each form answered EditListDataNotExist (and a GRN by its own type; the purchase debit note's form read DEBIT_NOTE_PURCHASE)
             string[] kinds = { "FormInvoiceSalesReturn|Invoice|SalesReturn|C", "FormInvoicePurchaseReturn|Invoice|PurchaseReturn|V", "FormCreditNoteSales|Invoice|CreditNote|C",
                 "FormDebitNoteSalesReturn|Invoice|DebitNote|C", "FormCreditNotePurchaseReturn|Invoice|PurchaseCreditNote|V", "FormDeliveryPurchase|Challan|PurchaseChallan|V",
-                "GRN|Challan|GRN|V", "FormDeliverySalesReturn|Challan|InventoryDeliveryReturn|C", "FormInvoiceTransferIn|Invoice|StockTransferIn|C" };
+                "GRN|Challan|GRN|V", "FormDeliverySalesReturn|Challan|InventoryDeliveryReturn|C", "FormInvoiceTransferIn|Invoice|StockTransferIn|C",
+                "FormDebitNotePurchase|Invoice|PurchaseDebitNote|V" };
             string listed = string.Join(" ", kinds.Select(kind =>
             {
                 string[] k = kind.Split('|');
