@@ -424,6 +424,38 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_batch_merged_with_a_cancelled_sale_sent_without_an_MRP_in_it_can_be_sold_whole_where_batch_balances_are_checked()
+        {
+            string gel = Item("Gel"), sale = NewId(), sales = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1");
+            foreach (string batch in new[] { "HG-1", "HG1" })
+                Purchase(gel, 10, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = batch, ["batch_qty"] = 10, ["mrp"] = 90, ["item_id"] = gel } });
+            Func<string, double, JObject> sell = (batch, qty) =>
+            {
+                JObject line = Line(gel, qty, 150);
+                line["batch_detail"] = new JObject { ["batch_no"] = batch, ["batch_qty"] = qty, ["item_id"] = gel };
+                line["posting_gl"] = Id(sales);
+                return line;
+            };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(sale, Party("Customer"), sell("HG1", 2)));
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=SalesInvoice&voucher_id=" + sale + "&voucher_no=&remark=wrong");
+            company.CallOk("ABDataService", "Merge_Batch?item_id=" + gel + "&to_batch=" + Uri.EscapeDataString(new JObject { ["batch_no"] = "HG-1", ["mrp"] = 90, ["item_id"] = gel }.ToString()),
+                new JObject { ["batch_no"] = "HG1", ["mrp"] = 90, ["item_id"] = gel });
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            string setup = "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            try
+            {
+                inventory["check_batch_balance"] = true;
+                company.CallOk("ABConfigurationService", setup, inventory);
+                // Before, 'Insufficient Batch Balance ... Balance: 18': the sale's issue was merged, its cancellation left under HG1.
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Document(NewId(), Party("Customer"), sell("HG-1", 20)));
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", setup, before);
+            }
+        }
+
+        [Fact]
         public void A_batch_looked_up_by_its_number_counts_its_free_quantity_as_the_batch_list_does()
         {
             string cap = Item("Cap"), batch = "CP-" + NewId().Substring(0, 6);
