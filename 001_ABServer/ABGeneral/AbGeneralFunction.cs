@@ -66,6 +66,8 @@ namespace ABGeneral
         {
             if (vtype == AbMenuMaster.BomProduction || vtype == AbMenuMaster.GOOD_RETURN_NOTES) return AbReceiptIssue.Issue;
             if (vtype == AbMenuMaster.ProductionFloorReturn) return AbReceiptIssue.Receipt;
+            // Goods received back from a job order or job work come in (their words, order and challan, would read them as sales and issue).
+            if (vtype == AbMenuMaster.JOB_ORDER_RECEIPT || vtype == AbMenuMaster.JobWorkChallanReceipt) return AbReceiptIssue.Receipt;
             HashSet<string> w = ABConvertBusiness.WordsOf(vtype);
             bool reverse = w.Contains("return") || w.Contains("returns");
             switch (ABConvertBusiness.GetSalesOrPurchase(vtype))

@@ -299,6 +299,21 @@ namespace Tests.Server
                 company.Scalar("select count(*) from et_transaction_master where vid in " + these) + " " + company.Scalar("select count(*) from et_bill_outstanding where vid in " + these));
         }
 
+        [Fact]
+        public void Goods_received_back_by_a_job_order_receipt_and_a_job_work_challan_receipt_come_into_stock()
+        {
+            string worker = Party("Vendor");
+            string[] received = new[] { "JOB_ORDER_RECEIPT", "JobWorkChallanReceipt" }.Select(vtype =>
+            {
+                JObject document = Document(NewId(), worker, Line(Item("Bracket"), 5, 120));
+                document["vdate"] = "2099-07-22";
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", document);
+                return company.Scalar("select sum(if(ri_tag = 0, qty, -qty)) from et_stock where vid = '" + document["id"] + "' and ifnull(with_jobber, 0) = 0");
+            }).ToArray();
+            // Before, each was refused 'Insufficient Item Balance' (the brackets, never bought, taken out).
+            Assert.Equal(new[] { "5.000000", "5.000000" }, received);
+        }
+
         private static string NewId()
         {
             return Guid.NewGuid().ToString();
