@@ -707,20 +707,20 @@ namespace ABServer
                 " from et_batch b where b.enterprise_id = @0 and b.company_id = @1 and b.item_id = @2 and b.vid <> ifnull(@3, '') and b.cancel_flag = 0 @4 ";
             m_ListGetSubQuery.Add(GetQuerySubType.GetBatchDetailBalanceAdditional, new Query(BatchProperties + " and (b.ri_tag = 0 or @5 = 1) order by b.vdate desc"));
             m_ListGetSubQuery.Add(GetQuerySubType.GetBatchDetailBalanceAdditional2, new Query(BatchProperties + " order by b.vdate desc limit 1"));
-            // Serials of an item in stock (@5: the caller's conditions on st and the serial rows).
+            // Serials of an item in stock, rows held at a jobber left out as the item analysis leaves them (@5: the caller's conditions on st and the serial rows).
             m_ListGetSubQuery.Add(GetQuerySubType.GetMultiDetailBalance, new Query(
                 "select stmd.item_id, stmd.sub_item_id, stmd.value_1, stmd.value_2, stmd.value_3, max(stmd.mrp) as mrp, max(stmd.sales_price) as sales_price, " +
                 " sum(case when stmd.ri_tag = 0 then stmd.qty else -stmd.qty end) as balance, sum(case when stmd.ri_tag = 0 then stmd.pack_qty else -stmd.pack_qty end) as pack_balance " +
                 " from et_stock_multi_detail stmd inner join et_stock st on st.id = stmd.stock_id where stmd.enterprise_id = @0 and stmd.company_id = @1 and stmd.item_id = @2 " +
-                " and (ifnull(@3, '') = '' or stmd.sub_item_id = @3) and stmd.vid <> ifnull(@4, '') @5 group by stmd.item_id, stmd.sub_item_id, stmd.value_1, stmd.value_2, stmd.value_3 " +
+                " and (ifnull(@3, '') = '' or stmd.sub_item_id = @3) and stmd.vid <> ifnull(@4, '') and ifnull(st.with_jobber, 0) = 0 @5 group by stmd.item_id, stmd.sub_item_id, stmd.value_1, stmd.value_2, stmd.value_3 " +
                 " having sum(case when stmd.ri_tag = 0 then stmd.qty else -stmd.qty end) > 0 order by stmd.value_1"));
             // One serial of an item (@4: its value in any of the three places) on a date, the
-            // document @6 left out; @3 the caller's conditions, @7 its having clause.
+            // document @6 and rows held at a jobber left out; @3 the caller's conditions, @7 its having clause.
             m_ListGetSubQuery.Add(GetQuerySubType.GetMultiDetailInfo, new Query(
                 "select stmd.item_id, stmd.value_1, stmd.value_2, stmd.value_3, max(stmd.qty) as qty, max(stmd.pack_qty) as pack_qty, max(stmd.mrp) as mrp, " +
                 " max(stmd.sales_price) as sales_price from et_stock_multi_detail stmd inner join et_stock st on st.id = stmd.stock_id " +
                 " where stmd.enterprise_id = @0 and stmd.company_id = @1 and stmd.item_id = @2 @3 and (stmd.value_1 = @4 or stmd.value_2 = @4 or stmd.value_3 = @4) " +
-                " and st.vdate <= @5 and stmd.vid <> ifnull(@6, '') group by stmd.item_id, stmd.value_1, stmd.value_2, stmd.value_3 @7"));
+                " and st.vdate <= @5 and stmd.vid <> ifnull(@6, '') and ifnull(st.with_jobber, 0) = 0 group by stmd.item_id, stmd.value_1, stmd.value_2, stmd.value_3 @7"));
             // Barcodes in stock (@2: the caller's conditions on b).
             m_ListGetSubQuery.Add(GetQuerySubType.GetBarcodeBalance, new Query(
                 "select b.barcode, b.item_id, (select x.name from mst_item x where x.id = b.item_id) as item_name, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5, " +

@@ -333,14 +333,14 @@ namespace ABServer
                 " where r.enterprise_id = @0 and r.company_id in (@1) and r.line_level_barcode = @2 and r.ri_tag = 0" + NotCancelled("r", "et_stock") +
                 " order by (case when r.party_id = @3 then 0 else 1 end), r.vdate desc limit 1"));
             // A serial (value_1) of multi-detail stock: the item with it in stock at @4 location,
-            // @5 warehouse on @6 for a sale, or gone out for a return (@8 = 1); @7 the document
-            // being entered.
+            // @5 warehouse on @6 for a sale, or gone out for a return (@8 = 1), rows held at a jobber
+            // left out; @7 the document being entered.
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemIDFromLookup_MultiDetail, new Query(
                 "select m.item_id, i.name as item_name, i.code as item_code, i.stock_unit_id as unit_id, m.sub_item_id, m.value_1, max(m.value_2) as value_2, " +
                 " max(m.value_3) as value_3, max(m.mrp) as mrp, max(m.sales_price) as sales_rate, sum(case when m.ri_tag = 0 then m.qty else -m.qty end) as balance " +
                 " from et_stock_multi_detail m left outer join et_stock s on s.id = m.stock_id left outer join mst_item i on i.id = m.item_id " +
                 " where m.enterprise_id = @0 and m.company_id in (@1) and m.value_1 = @2" + NotCancelled("m", "et_stock_multi_detail") + "and ifnull(m.vid, '') <> ifnull(@7, '') " +
-                " and (s.id is null or ((" + NoGuid("@4") + " or s.branch_id = @4) and (" + NoGuid("@5") + " or s.warehouse_id = @5) and date(s.vdate) <= date(@6))) " +
+                " and (s.id is null or ((" + NoGuid("@4") + " or s.branch_id = @4) and (" + NoGuid("@5") + " or s.warehouse_id = @5) and date(s.vdate) <= date(@6) and ifnull(s.with_jobber, 0) = 0)) " +
                 " group by m.item_id, i.name, i.code, i.stock_unit_id, m.sub_item_id, m.value_1 " +
                 " having (ifnull(@8, 0) = 1 and sum(case when m.ri_tag = 0 then m.qty else -m.qty end) <= 0) or (ifnull(@8, 0) = 0 and sum(case when m.ri_tag = 0 then m.qty else -m.qty end) > 0)"));
             // A jewellery tag of an item (@2 tag, @3 item) as last received up to @4, leaving out

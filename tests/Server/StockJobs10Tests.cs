@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger (issue 98).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger (issue 98).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -921,6 +921,18 @@ namespace Tests.Server
             Purchase(sheet, 6, vtype: "JOBBER_CHALLAN");
             JArray listed = JArray.Parse(company.CallOk("ABDataService", "GetItemBalanceForList?branch_id=" + location + "&warehouse_id=" + warehouse));
             Assert.Equal("35|35", Balance(sheet) + "|" + (double)listed.Single(i => (string)i["item_id"] == sheet)["balance"]);
+        }
+
+        [Fact]
+        public void A_serial_sent_to_a_job_worker_is_out_of_the_warehouse_s_serial_list()
+        {
+            string drill = Item("Drill"), serial = "DR" + NewId().Substring(0, 6);
+            Func<string[], JObject> line = serials => { JObject l = Line(drill, serials.Length, 900); l["multi_details"] = new JArray(serials.Select(s => new JObject { ["imei1"] = s, ["qty"] = 1 })); return l; };
+            Purchase(drill, 2, line(new[] { serial + "1", serial + "2" }));
+            Purchase(drill, 1, line(new[] { serial + "2" }), "JOBBER_CHALLAN");
+            JArray serials = JArray.Parse(company.CallOk("ABDataService", "GetMultiDetailBalance?item_id=" + drill + "&sub_item_id=&vid=&location_id=" + location + "&warehouse_id=" + warehouse));
+            // Before, the job worker's receipt of the serial kept it listed: '...1,...2'.
+            Assert.Equal(serial + "1", string.Join(",", serials.Select(s => (string)s["value_1"])));
         }
 
         /// <summary>
