@@ -54,12 +54,13 @@ namespace ABServer
 
         /// <summary>
         /// The side of the party in a document: customers are debited on sales, vendors credited on
-        /// purchases; returns and notes turn it over, and a stock transfer in is the other way round from one out.
+        /// purchases; returns turn it over, as a credit note to a customer and a debit note to a vendor do (a debit note to a
+        /// customer debits it, a credit note to a vendor credits it, as their bills), and a stock transfer in is the other way round from one out.
         /// </summary>
         private static AbDebitCredit PartySide(AbMenuMaster VType)
         {
             string name = VType.ToString().ToLowerInvariant();
-            bool reverse = name.Contains("return") || VType == AbMenuMaster.CreditNote || VType == AbMenuMaster.DebitNote || VType == AbMenuMaster.CreditVoucher || VType == AbMenuMaster.DebitVoucher || VType == AbMenuMaster.StockTransferIn;
+            bool reverse = name.Contains("return") || VType == AbMenuMaster.CreditNote || VType == AbMenuMaster.PurchaseDebitNote || VType == AbMenuMaster.CreditVoucher || VType == AbMenuMaster.DebitVoucher || VType == AbMenuMaster.StockTransferIn;
             bool supplier = ABConvertBusiness.IsSupplierCase(VType);
             AbDebitCredit side = supplier ? AbDebitCredit.Credit : AbDebitCredit.Debit;
             return reverse ? ABConvertBusiness.ReverseDebitCredit(side) : side;

@@ -171,7 +171,8 @@ namespace ABGeneral
 
         public static bool IsSupplierCase(AbMenuMaster vtype)
         {
-            return GetSalesOrPurchase(vtype) == AbSalesPurchase.Purchase;
+            // The debit note (17) is the sales menu's, to a customer (its mail templates, e-invoice): its taxes are output, though its bare 'debit' reads the purchase side.
+            return GetSalesOrPurchase(vtype) == AbSalesPurchase.Purchase && vtype != AbMenuMaster.DebitNote;
         }
 
         public static bool IsCustomerCase(this AbMenuMaster vtype)

@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -581,6 +581,33 @@ namespace Tests.Server
             JToken trading = full.First(r => ((string)r["Name_Right"]).Trim() == "Direct Income");
             Assert.Equal(700.0, (double)full.Single(r => ((string)r["Name_Right"]).Trim() == name)["Closing_Right"]);
             Assert.Equal(Math.Max((double)trading["Closing"], (double)trading["Closing_Right"]), (double)full.First(r => (string)r["Name"] == "Total")["Closing"]);
+        }
+
+        [Fact]
+        public void A_debit_note_to_a_vendor_debits_it_and_a_credit_note_credits_it_as_their_bills()
+        {
+            string vendor = JobDocuments.Party(company, "Vendor", "Vendor " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            Func<string, string> note = vtype =>
+            {
+                JObject doc = JobDocuments.Document(company, vendor, Location, 3, 100, "2099-06-10");
+                doc["item_detail"][0]["posting_gl"] = new JObject { ["id"] = Ledger("Purchase") };
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", doc);
+                return company.Scalar("select concat(group_concat(concat(l.name, ' ', t.debit_credit) order by l.name separator ', '), ' / bill ', "
+                    + " (select group_concat(debit_credit) from et_bill_outstanding where vid = '" + doc["id"] + "')) from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + doc["id"] + "'");
+            };
+            // Before: both posted as a purchase (the vendor credited) and both bills debit.
+            Assert.Equal("Purchase 1, Sundry Creditors 0 / bill 0|Purchase 0, Sundry Creditors 1 / bill 1", note("PurchaseDebitNote") + "|" + note("PurchaseCreditNote"));
+        }
+
+        [Fact]
+        public void A_debit_note_to_a_customer_books_its_tax_to_the_output_ledgers()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vdate = "2099-06-11", buyer = JobDocuments.Party(company, "Customer", "Buyer " + tag, "", "27");
+            string item = JobDocuments.TaxedItem(company, "730890", "Rail " + tag, vdate, OutsideServices.NewGstin("27"), 5, 100);
+            string note = JobDocuments.Invoice(company, "DebitNote", vdate, buyer, "", ABGeneral.AbSalesGSTType.B2B, item, 2, 100, "Sales");
+            // Before: CGST Input and SGST Input credited.
+            Assert.Equal("CGST Output 1 12|SGST Output 1 12", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) order by l.name separator '|') "
+                + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + note + "' and l.name like '%GST%'"));
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
