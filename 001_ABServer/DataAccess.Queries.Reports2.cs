@@ -80,7 +80,8 @@ namespace ABServer
 
         /// <summary>
         /// Document kinds for IN lists (each at least one number): PurchaseSide every kind of the
-        /// purchase side, Purchases those without the returns and notes, ReturnsAndNotes the
+        /// purchase side but the goods return note (it moves the goods only: the return made from
+        /// it counts), Purchases those without the returns and notes, ReturnsAndNotes the
         /// returns, credit and debit notes of either side, DebitNotes the debit notes, Supplies the
         /// outward supplies: the sales side but its challans (an invoice of a challan is one), so no
         /// stock document (material issue, stock transfer, job-work challan).
@@ -95,7 +96,7 @@ namespace ABServer
 
         internal static bool IsPurchaseSide(AbMenuMaster v)
         {
-            return ABConvertBusiness.GetSalesOrPurchase(v) == AbSalesPurchase.Purchase || v == AbMenuMaster.FormInvoiceImport || v == AbMenuMaster.FormInvoiceArrival;
+            return ABConvertBusiness.GetSalesOrPurchase(v) == AbSalesPurchase.Purchase && v != AbMenuMaster.GOOD_RETURN_NOTES || v == AbMenuMaster.FormInvoiceImport || v == AbMenuMaster.FormInvoiceArrival;
         }
 
         /// <summary>Whether one of the names of a menu number holds one of the words.</summary>

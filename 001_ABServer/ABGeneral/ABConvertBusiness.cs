@@ -162,7 +162,7 @@ namespace ABGeneral
         public static AbSalesPurchase GetSalesOrPurchase(this AbMenuMaster vtype)
         {
             HashSet<string> w = WordsOf(vtype);
-            if (Has(w, "purchase", "pur", "vendor", "supplier", "grn", "goods", "creditors", "payable", "procurement")) return AbSalesPurchase.Purchase;
+            if (Has(w, "purchase", "pur", "vendor", "supplier", "grn", "goods", "good", "creditors", "payable", "procurement")) return AbSalesPurchase.Purchase;
             if (Has(w, "sales", "sale", "customer", "debtors", "receivable", "pos", "retail", "cvss")) return AbSalesPurchase.Sales;
             if (Has(w, "debit")) return AbSalesPurchase.Purchase;
             if (Has(w, "credit", "invoice", "order", "estimate", "quotation", "dispatch", "delivery", "challan", "booking", "proforma")) return AbSalesPurchase.Sales;

@@ -59,8 +59,7 @@ namespace ABGeneral
         /// documents by their words (issue, consumption, out; or receipt, receive, in, opening, production).
         /// The lines of a production by bill of materials are its materials, issued (the finished
         /// item is received beside them). Material returned from the production floor comes back
-        /// into the warehouse. A goods return note sends goods back to the supplier, as a purchase return
-        /// (its name, GOOD_RETURN_NOTES, tells no side, so the words would take it in).
+        /// into the warehouse. A goods return note sends goods back to the supplier, as a purchase return.
         /// </summary>
         public static AbReceiptIssue GetReceiptIssueMode(AbMenuMaster vtype)
         {

@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger (issue 98).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills (issue 98).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -442,6 +442,21 @@ namespace Tests.Server
             // Before, each posted as a bill (the vendor owed 1000 after the return of the note's goods) and the adjustment of no party was refused.
             Assert.Equal("900 0 0", company.Scalar("select round(sum(if(debit_credit = 1, amount, -amount))) from et_transaction_master where party_id = '" + vendor + "'") + " " +
                 company.Scalar("select count(*) from et_transaction_master where vid in (" + vids + ")") + " " + company.Scalar("select count(*) from et_bill_outstanding where vid in (" + vids + ")"));
+        }
+
+        [Fact]
+        public void A_goods_return_note_pulls_from_the_vendor_s_purchase_bills_and_is_no_debit_note_in_GSTR2()
+        {
+            string bolt = Item("Bolt"), day = "2099-06-12";
+            JObject bill = Purchase(bolt, 10, null, "Purchase", vdate: day);
+            string vendor = (string)bill["party"]["id"], note = (string)Purchase(bolt, 2, From(bill, "Purchase", 2), "GOOD_RETURN_NOTES", vendor, vdate: day)["id"];
+            // Before, the note was of no side: asked for its invoices it read the sales bills and found none.
+            JArray pending = JArray.Parse(company.CallOk("ABDataService", "GetLinkage?current_vtype=GOOD_RETURN_NOTES&parent_document=Invoice&location_id=" + location + "&party_id=" + vendor
+                + "&voucher_date=" + day + "&voucher_id=&warehouse_id=&to_location_id=&to_warehouse_id=&process_id=") ?? "[]");
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = filter["period_to"]["value"] = day;
+            JArray notes = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.GSTR2_ExcelDownload_CreditDebitNotes, filter) ?? "[]");
+            Assert.Equal("8 False", string.Join(",", pending.Select(r => (double)r["balance_qty"])) + " " + notes.Any(r => (string)r["voucher_id"] == note));
         }
 
         [Fact]
