@@ -475,7 +475,7 @@ namespace ABServer
                 AbIOpeningBillsOutstanding b = new AbIOpeningBillsOutstanding { bill_no = ABConvert.ToString(row.bill_no).Trim(), bill_date = date(row.bill_date), due_date = date(row.due_date),
                     currency = ABConvert.ToString(row.currency_code), conversion_rate = ABConvert.ToDouble(row.conv_rate), outstanding_fc = ABConvert.ToDouble(row.outstanding_fc),
                     outstanding_lc = ABConvert.ToDouble(row.outstanding_lc), debit_credit = string.IsNullOrWhiteSpace(row.debit_credit) ? (purchase ? AbDebitCredit.Credit : AbDebitCredit.Debit)
-                    : (AbDebitCredit)GetComboValue(row.debit_credit, typeof(AbDebitCredit)) };
+                    : GetDebitCredit(row.debit_credit) };
                 b.party.id = id(purchase ? AbMasterListType.Vendor : AbMasterListType.SalesParty, row.party);
                 b.location.id = id(AbMasterListType.Location, row.location);
                 b.salesman.id = id(AbMasterListType.Salesman, row.salesman);

@@ -130,6 +130,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void An_imported_opening_bill_takes_the_side_of_a_Cr_written_in_small_letters()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), customer = Tests.Integration.JobDocuments.Party(company, "Customer", "Sagar " + tag, "", "27");
+            JArray rows = new JArray(new JObject { ["party"] = "Sagar " + tag, ["bill_no"] = "SB-1", ["bill_date"] = "20/03/2099", ["outstanding_lc"] = "2000", ["debit_credit"] = "Dr" },
+                new JObject { ["party"] = "Sagar " + tag, ["bill_no"] = "ADV-1", ["bill_date"] = "21/03/2099", ["outstanding_lc"] = "700", ["debit_credit"] = "cr" });
+            Assert.Equal("Sales Opening Bill Outstanding Import Result: Success 2", (string)company.Call("ABImportService", "Import_Transaction?vtype=SALES_OPENING_BILL_OUTSTANDING&format=&from_date=&to_date=",
+                new JValue(rows.ToString()))["Message"]);
+            // Before: 'cr' read as a debit, the advance saved as a bill of 700 owed (2 2700 in the list).
+            Assert.Equal("2 1300", string.Join(" ", JArray.Parse(company.CallOk("ABDataService", "List_OpeningBillsOutstanding?voucher_type=FormOO_Receivable&master_id=" + customer))
+                .Select(o => o["bills"] + " " + (double)o["amount"])));
+        }
+
+        [Fact]
         public void Opening_bills_of_a_supplier_imported_at_one_location_and_then_at_another_are_both_open()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vendor = Tests.Integration.JobDocuments.Party(company, "Vendor", "Krishna " + tag, "", "27");
