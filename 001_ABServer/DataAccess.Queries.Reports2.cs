@@ -84,14 +84,16 @@ namespace ABServer
         /// it counts), Purchases those without the returns and notes, ReturnsAndNotes the
         /// returns, credit and debit notes of either side, DebitNotes the debit notes, Supplies the
         /// outward supplies: the sales side but its challans (an invoice of a challan is one), so no
-        /// stock document (material issue, stock transfer, job-work challan).
+        /// stock document (material issue, stock transfer, job-work challan); GoodsOnly the documents that only move goods (no
+        /// bill: a goods return note, a jobber challan, a stock adjustment), an invoice of a challan not among them.
         /// </summary>
         internal static string PurchaseSide { get { return purchase_side ?? (purchase_side = Vtypes(v => IsPurchaseSide(v))); } }
         internal static string Purchases { get { return purchases ?? (purchases = Vtypes(v => IsPurchaseSide(v) && !NameHas(v, "return", "credit", "debit"))); } }
         internal static string ReturnsAndNotes { get { return returns_and_notes ?? (returns_and_notes = Vtypes(v => NameHas(v, "return", "credit", "debit"))); } }
         internal static string DebitNotes { get { return debit_notes ?? (debit_notes = Vtypes(v => NameHas(v, "debit"))); } }
         internal static string Supplies { get { return supplies ?? (supplies = Vtypes(v => !IsPurchaseSide(v) && ABConvertBusiness.GetSalesOrPurchase(v) == AbSalesPurchase.Sales && (!NameHas(v, "challan") || NameHas(v, "invoice")))); } }
-        static string purchase_side, purchases, returns_and_notes, debit_notes, supplies;
+        internal static string GoodsOnly { get { return goods_only ?? (goods_only = Vtypes(v => ABConvertBusiness.MovesGoodsOnly(v) && !NameHas(v, "invoice"))); } }
+        static string purchase_side, purchases, returns_and_notes, debit_notes, supplies, goods_only;
         static ILookup<int, string> menu_names;
 
         internal static bool IsPurchaseSide(AbMenuMaster v)

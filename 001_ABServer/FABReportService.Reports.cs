@@ -91,7 +91,8 @@ namespace ABServer
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3J_IMPG, new[] { AbMenuMaster.Report_GST_R1_Annex1_3J });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_3K_IMPGSEZ, new[] { AbMenuMaster.Report_GST_R1_Annex1_3K });
             gst(DataAccess.GetQuerySubType.Rpt_GSTR1Annexure1_4_ECom, new[] { AbMenuMaster.Report_GST_R1_Annex1_4 });
-            string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide, returns = DataAccess.ReturnsAndNotes;
+            // The sales registers leave out the purchase side and the documents that only move goods (a goods return note, a jobber challan, a stock adjustment).
+            string purchases = DataAccess.Purchases, purchase_side = DataAccess.PurchaseSide + ", " + DataAccess.GoodsOnly, returns = DataAccess.ReturnsAndNotes;
             string sales = " and H.vtype not in (" + purchase_side + ") and H.vtype not in (" + returns + ") ";
             string sales_returns = " and H.vtype not in (" + purchase_side + ") and H.vtype in (" + returns + ") ";
             string purchase_docs = " and H.vtype in (" + purchases + ") ";

@@ -14,7 +14,7 @@ namespace Tests.Server
     /// <summary>
     /// Reports of the registered company through the host: exports with their amounts, the stock summary's average
     /// rates, the dashboard's figures kept for the day, a cancelled sale left out of the stock summary and the Power BI data, the GSTR-2 dashboard, the cost of a GST-registered company's purchase,
-    /// the account confirmation mailed to a customer, and a calculated column in the report's view.
+    /// the account confirmation mailed to a customer, and a calculated column in the report's view; the sales registers without the documents that only move goods (issue 98).
     /// </summary>
     [Collection("Company")]
     public class ReportJobs10Tests
@@ -513,6 +513,24 @@ namespace Tests.Server
                 Assert.Equal(new[] { ":L:S:M", "Blue:4:1:", "Red::2:3" }, JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, ThisMonth()))
                     .Where(r => (string)r["voucher_id"] == (string)sale["id"]).Select(r => string.Join(":", new[] { "md_value2_col", "md_value1_col1", "md_value1_col2", "md_value1_col3" }.Select(c => r[c]))));
             }
+        }
+
+        [Fact]
+        public void The_sales_registers_list_the_sales_bills_and_returns_and_not_a_goods_return_note_a_jobber_challan_or_a_stock_adjustment()
+        {
+            string party = JobDocuments.Party(company, "Vendor", "Works " + Guid.NewGuid().ToString("N").Substring(0, 6), "", "27"), today = DateTime.Today.ToString("yyyy-MM-dd");
+            string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
+            var saved = new[] { "SalesInvoice", "SalesReturn", "GOOD_RETURN_NOTES", "JOBBER_CHALLAN", "JOBBER_CHALLAN_RETURN", "STOCK_ADJUSTMENT" }.ToDictionary(v => v, vtype =>
+            {
+                JObject document = JobDocuments.Document(company, party, location, 2, 50, today);
+                document["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") };
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", document);
+                return (string)document["id"];
+            });
+            // Before, the register listed the challan and the adjustment as sales, the return register the note and the challan's return as returns.
+            Assert.Equal(new[] { "3228 SalesInvoice", "3229 SalesReturn", "3271 SalesInvoice,SalesReturn" }, new[] { AbMenuMaster.RPT_SALES_REGISTER, AbMenuMaster.RPT_SALES_RETURN_REGISTER,
+                AbMenuMaster.Rpt_NepaliSalesRegister }.Select(report => (int)report + " " + string.Join(",", JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, ThisMonth()))
+                .Select(r => saved.FirstOrDefault(s => s.Value == (string)r["voucher_id"]).Key).Where(k => k != null).Distinct().OrderBy(k => k))));
         }
 
         /// <summary>A new service item (a bundle of the items given); its id.</summary>
