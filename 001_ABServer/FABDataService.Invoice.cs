@@ -38,13 +38,13 @@ namespace ABServer
         /// <summary>
         /// The side the party of a bill stands on: a sale (or a debit note to a customer) makes the
         /// customer owe (debit); a purchase makes the company owe the vendor (credit); returns and
-        /// notes turn the side of their kind round (but a credit note to a vendor, which credits it as a purchase does), and a stock
+        /// notes turn the side of their kind round (but a credit note to a vendor, which credits it as a purchase does, and a debit note to a customer), and a stock
         /// transfer in stands the other way round from one out (as its posting).
         /// </summary>
         internal static AbDebitCredit GetPartyDebitCredit(AbMenuMaster VType)
         {
             AbDebitCredit side = VType.GetSalesOrPurchase() == AbSalesPurchase.Purchase ? AbDebitCredit.Credit : AbDebitCredit.Debit;
-            return (IsReturnOrNote(VType) && VType != AbMenuMaster.PurchaseCreditNote) || VType == AbMenuMaster.StockTransferIn ? ABConvertBusiness.ReverseDebitCredit(side) : side;
+            return (IsReturnOrNote(VType) && VType != AbMenuMaster.PurchaseCreditNote && VType != AbMenuMaster.DebitNote) || VType == AbMenuMaster.StockTransferIn ? ABConvertBusiness.ReverseDebitCredit(side) : side;
         }
 
         #endregion

@@ -163,7 +163,8 @@ namespace ABGeneral
         {
             HashSet<string> w = WordsOf(vtype);
             if (Has(w, "purchase", "pur", "vendor", "supplier", "grn", "goods", "good", "creditors", "payable", "procurement")) return AbSalesPurchase.Purchase;
-            if (Has(w, "sales", "sale", "customer", "debtors", "receivable", "pos", "retail", "cvss")) return AbSalesPurchase.Sales;
+            // The debit note (17) is the sales menu's, to a customer (its mail templates, e-invoice), though its bare 'debit' would read the purchase side.
+            if (Has(w, "sales", "sale", "customer", "debtors", "receivable", "pos", "retail", "cvss") || vtype == AbMenuMaster.DebitNote) return AbSalesPurchase.Sales;
             if (Has(w, "debit")) return AbSalesPurchase.Purchase;
             if (Has(w, "credit", "invoice", "order", "estimate", "quotation", "dispatch", "delivery", "challan", "booking", "proforma")) return AbSalesPurchase.Sales;
             return AbSalesPurchase.DonotKnow;
@@ -171,8 +172,7 @@ namespace ABGeneral
 
         public static bool IsSupplierCase(AbMenuMaster vtype)
         {
-            // The debit note (17) is the sales menu's, to a customer (its mail templates, e-invoice): its taxes are output, though its bare 'debit' reads the purchase side.
-            return GetSalesOrPurchase(vtype) == AbSalesPurchase.Purchase && vtype != AbMenuMaster.DebitNote;
+            return GetSalesOrPurchase(vtype) == AbSalesPurchase.Purchase;
         }
 
         public static bool IsCustomerCase(this AbMenuMaster vtype)

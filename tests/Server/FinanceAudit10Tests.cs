@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -608,6 +608,21 @@ namespace Tests.Server
             // Before: CGST Input and SGST Input credited.
             Assert.Equal("CGST Output 1 12|SGST Output 1 12", company.Scalar("select group_concat(concat(l.name, ' ', t.debit_credit, ' ', round(t.amount)) order by l.name separator '|') "
                 + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + note + "' and l.name like '%GST%'"));
+        }
+
+        [Fact]
+        public void A_debit_note_to_a_customer_is_a_GSTR1_debit_note_and_no_GSTR2_note()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vdate = "2099-06-12", gstin = OutsideServices.NewGstin("27");
+            JobDocuments.CompanyGstin(company);
+            string item = JobDocuments.TaxedItem(company, "730890", "Bar " + tag, vdate, OutsideServices.NewGstin("27"), 5, 100);
+            string note = JobDocuments.Invoice(company, "DebitNote", vdate, JobDocuments.Party(company, "Customer", "Noted " + tag, gstin, "27"), gstin, ABGeneral.AbSalesGSTType.B2B, item, 2, 100, "Sales");
+            Func<ABGeneral.AbMenuMaster, string> listed = report => string.Join(",", JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)report, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = vdate }, ["period_to"] = new JObject { ["value"] = vdate },
+            })).Where(r => (string)r["voucher_id"] == note).Select(r => (string)(r["document_type"] ?? r["type"])));
+            // Before: a note of GSTR-2 ('|Credit/Debit Note'), none of GSTR-1's.
+            Assert.Equal("D|", listed(ABGeneral.AbMenuMaster.RPT_GSTR1_CDNR) + "|" + listed(ABGeneral.AbMenuMaster.GSTR2));
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
