@@ -461,12 +461,14 @@ namespace Tests.Server
                 filter["skip_zero"]["value"] = skip;
                 return JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_OpeningBalanceSheet_VerticalHorizontal, filter));
             };
+            // A head's balance, debit less credit, by its amount and its Dr/Cr (other tests' postings may leave a head's balance on its other side).
+            Func<JArray, string, double> head = (on, side) => (double)on[0]["amount" + side] * ((int)on[0]["debit_credit" + side] == 1 ? -1 : 1);
             foreach (string skip in new[] { "0", "1" })
             {
                 JArray before = sheet(day, skip), rows = sheet(day.AddDays(1), skip);
                 // Capital and the creditor under the liabilities (left), the bank, the machine and the debtor under the assets (right); each head grown by its side's 17,500.
-                Assert.Equal(skip + " Liabilities 17500|Assets 17500 14000|3500|R6000|R9000|R2500", skip + " " + rows[0]["name"] + " " + ((double)rows[0]["amount"] - (double)before[0]["amount"]) + "|" + rows[0]["name_Right"] + " "
-                    + ((double?)rows[0]["amount_Right"] - (double?)before[0]["amount_Right"]) + " " + string.Join("|", ledgers.Select(l => rows.Any(r => (string)r["voucher_id"] == l)
+                Assert.Equal(skip + " Liabilities 17500|Assets 17500 14000|3500|R6000|R9000|R2500", skip + " " + rows[0]["name"] + " " + (head(before, "") - head(rows, "")) + "|" + rows[0]["name_Right"] + " "
+                    + (head(rows, "_Right") - head(before, "_Right")) + " " + string.Join("|", ledgers.Select(l => rows.Any(r => (string)r["voucher_id"] == l)
                     ? "" + (double)rows.Single(r => (string)r["voucher_id"] == l)["amount"] : "R" + (double)rows.Single(r => (string)r["voucher_id_Right"] == l)["amount_Right"])));
             }
         }
