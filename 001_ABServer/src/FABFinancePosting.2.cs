@@ -73,7 +73,7 @@ namespace ABServer
             // For these purchase-side documents, when the item has gst_input_not_applicable set,
             // the taxes are added to the line amount and so land on the sales or purchase ledger.
             // Under inclusive tax this cancels the deduction made above.
-            if ((VType == AbMenuMaster.PurchaseInvoice || VType == AbMenuMaster.ImportPurchaseInvoice || VType == AbMenuMaster.PurchaseReturn || VType == AbMenuMaster.SalesReturn)
+            if ((VType == AbMenuMaster.PurchaseInvoice || VType == AbMenuMaster.ImportPurchaseInvoice || VType == AbMenuMaster.PurchaseReturn)
                 && detail.misc_item_properties != null && detail.misc_item_properties.gst_input_not_applicable)
             {
                 amount += ABConvert.ToDocumentCurrency(detail.tax_amount, invoice.conversion_rate);

@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -623,6 +623,18 @@ namespace Tests.Server
             })).Where(r => (string)r["voucher_id"] == note).Select(r => (string)(r["document_type"] ?? r["type"])));
             // Before: a note of GSTR-2 ('|Credit/Debit Note'), none of GSTR-1's.
             Assert.Equal("D|", listed(ABGeneral.AbMenuMaster.RPT_GSTR1_CDNR) + "|" + listed(ABGeneral.AbMenuMaster.GSTR2));
+        }
+
+        [Fact]
+        public void A_sales_return_of_an_item_of_no_GST_input_credits_the_customer_what_its_sale_charged()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), vdate = "2099-06-13", buyer = JobDocuments.Party(company, "Customer", "Returner " + tag, "", "27");
+            string item = JobDocuments.TaxedItem(company, "730890", "Rod " + tag, vdate, OutsideServices.NewGstin("27"), 5, 100);
+            string back = JobDocuments.Invoice(company, "SalesReturn", vdate, buyer, "", ABGeneral.AbSalesGSTType.B2B, item, 2, 100, "Sales",
+                edit: r => r.item_detail[0].misc_item_properties.gst_input_not_applicable = true);
+            // Before: 'party 1 248|Sales 0 224' (the tax in Sales as well as in Output).
+            Assert.Equal("party 1 224|Sales 0 200", company.Scalar("select group_concat(concat(if(t.party_id is null, l.name, 'party'), ' ', t.debit_credit, ' ', round(t.amount)) order by t.party_id is null separator '|') "
+                + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + back + "' and l.name not like '%GST%'"));
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
