@@ -160,8 +160,8 @@ namespace Tests.Integration
                 "&to_date=" + first.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd") + "&gt=1000000&cur_gt=250000&use_iff=false"));
             string audit = company.CallOk("ABReportService", "DownloadFTAVATAuditFile?from_date=" + vdate + "&to_date=" + vdate);
             // Before: the note, the job-work invoice and the SEZ sale 'Undefined' (100, -300, -600), the two notes filed as one 00001 of 224, the issue a supply.
-            Assert.Equal("Credit/Debit Note 100, Total -100|B2B Invoice 300, Total 300|B2B Invoice 600, Total 600|C 224 C 112|True|False", string.Join("|", docs.Skip(1).Take(3).Select(Summary(day))) + "|" +
-                string.Join(" ", json["cdnr"].Single(p => (string)p["ctin"] == buyer)["nt"].Select(n => n["ntty"] + " " + n["val"])) + "|" + audit.Contains(docs[2]) + "|" + audit.Contains(issue));
+            Assert.Equal("Credit/Debit Note 100, Total -100|B2B Invoice 300, Total 300|B2B Invoice 600, Total 600|C 112 C 224|True|False", string.Join("|", docs.Skip(1).Take(3).Select(Summary(day))) + "|" +
+                string.Join(" ", json["cdnr"].Single(p => (string)p["ctin"] == buyer)["nt"].Select(n => n["ntty"] + " " + n["val"]).OrderBy(n => n)) + "|" + audit.Contains(docs[2]) + "|" + audit.Contains(issue));
         }
 
         [Fact]
