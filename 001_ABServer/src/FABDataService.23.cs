@@ -1027,7 +1027,7 @@ namespace ABServer
                             // transfer and import types are not.
                             if (AbValidateData.IsValidGUID(master_id)) _filter_mst_type = " And i.id = '" + master_id + "'";
 
-                            if ((master_type == AbMenuMaster.FormInvoiceSales) || (master_type == AbMenuMaster.FormInvoiceSalesReturn) || (master_type == AbMenuMaster.FormCreditNoteSales) || (master_type == AbMenuMaster.FormDebitNoteSalesReturn))
+                            if ((master_type == AbMenuMaster.FormInvoiceSales) || (master_type == AbMenuMaster.FormInvoiceSalesReturn) || (master_type == AbMenuMaster.FormCreditNoteSales) || (master_type == AbMenuMaster.FormDebitNoteSalesReturn) || (master_type == AbMenuMaster.DebitNote))
                             {
                                 _filter_mst_type += GetSalesmanFilter(apiData_General, "i.salesman_id");
                             }

@@ -260,6 +260,30 @@ namespace Tests.Server
             Assert.Equal(string.Join(" ", kinds.Select(k => k.Split('|')[2] + ":1")), listed);
         }
 
+        [Fact]
+        public void A_salesmans_user_lists_by_the_debit_note_type_only_the_salesmans_debit_notes()
+        {
+            string rep = Guid.NewGuid().ToString(), other = Guid.NewGuid().ToString(), clerk = Guid.NewGuid().ToString(), login = "rep." + clerk.Substring(0, 8) + "@example.com";
+            string phone = "9" + string.Concat(clerk.Where(char.IsDigit)).PadRight(9, '7').Substring(0, 9), customer = Party("Customer"), item = Item("Mixer", 0), day = "2099-11-23";
+            company.CallOk("ABDataService", "SaveUpdate_SalesExecutive?is_new_mode=true", new JObject { ["id"] = rep, ["name"] = "Rep " + rep.Substring(0, 6), ["phone"] = phone });
+            company.CallOk("ABDataService", "SaveUpdate_SalesExecutive?is_new_mode=true", new JObject { ["id"] = other, ["name"] = "Rep " + other.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject { ["id"] = clerk, ["user_name"] = login, ["email"] = login, ["first_name"] = "Ramesh", ["last_name"] = "Rep",
+                ["password"] = "secret123", ["mobile_number"] = phone, ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId });
+            string[] notes = new[] { rep, other }.Select(salesman =>
+            {
+                JObject note = Document(customer, Line(item, 1, 500));
+                note["vdate"] = day; note["salesman"] = new JObject { ["id"] = salesman };
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=DebitNote&is_new_mode=true", note);
+                return (string)note["id"];
+            }).ToArray();
+            JObject as_clerk = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"), ["enterprise_id"] = company.LoggedIn["enterprise_id"],
+                ["company_id"] = company.CompanyId, ["user_id"] = clerk, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+            // The form and the type list the rep's note alone, as the sales form does (before, by the type 17 the other rep's too: "1 2").
+            Assert.Equal("1 1", string.Join(" ", new[] { AbMenuMaster.FormDebitNoteSalesReturn, AbMenuMaster.DebitNote }.Select(form => JArray.Parse(CompanyFixture.Ok(company.Send("ABDataService", "List_Document",
+                new JObject { ["master_type"] = (int)form, ["branch_id"] = Location, ["from_date"] = day, ["to_date"] = day, ["master_id"] = "", ["document_status"] = 0 }, as_clerk)))
+                .Count(r => notes.Contains((string)r["id"])))));
+        }
+
         /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
         private JArray Listed(AbMenuMaster form, string day = null)
         {
