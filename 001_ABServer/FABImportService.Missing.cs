@@ -523,8 +523,8 @@ namespace ABServer
                     AbLedgerDetail ld = new AbLedgerDetail { id = Guid.NewGuid().ToString(), amount_fc = ABConvert.ToDouble(x.r.detail_amount_fc), amount_lc = ABConvert.ToDouble(x.r.detail_amount_lc),
                         remark = ABConvert.ToString(x.r.detail_remark), tender_no = ABConvert.ToString(x.r.detail_tender_no), debit_credit = string.IsNullOrWhiteSpace(x.r.detail_debit_credit)
                         ? (receipt ? AbDebitCredit.Credit : AbDebitCredit.Debit) : GetDebitCredit(x.r.detail_debit_credit) };
-                    if (ld.amount_fc == 0) ld.amount_fc = ld.amount_lc;
-                    if (ld.amount_lc == 0) ld.amount_lc = ld.amount_fc;
+                    if (ld.amount_fc == 0) ld.amount_fc = ld.amount_lc / (pv.conversion_rate == 0 ? 1 : pv.conversion_rate);
+                    if (ld.amount_lc == 0) ld.amount_lc = ld.amount_fc * (pv.conversion_rate == 0 ? 1 : pv.conversion_rate);
                     ld.party.id = id(AbMasterListType.Vendor_Customer, x.r.detail_party);
                     string error;
                     DataSet party = AbValidateData.IsValidGUID(ld.party.id) ? FABDataService.GetMiscParam(apiData, "select under_ledger_id from mst_party where id = @1", DatabaseType.Online, out error,
@@ -535,8 +535,8 @@ namespace ABServer
                     else if (!AbValidateData.IsValidGUID(ld.ledger.id)) missing = "Ledger not found";
                     pv.ledger_detail.Add(ld);
                 }
-                double net = pv.ledger_detail.Sum(l => l.debit_credit == AbDebitCredit.Debit ? -l.amount_lc : l.amount_lc);
-                AbLedgerDetail bank = new AbLedgerDetail { id = Guid.NewGuid().ToString(), amount_fc = Math.Abs(net), amount_lc = Math.Abs(net), debit_credit = net >= 0 ? AbDebitCredit.Debit : AbDebitCredit.Credit };
+                double net = pv.ledger_detail.Sum(l => l.debit_credit == AbDebitCredit.Debit ? -l.amount_lc : l.amount_lc), net_fc = pv.ledger_detail.Sum(l => l.debit_credit == AbDebitCredit.Debit ? -l.amount_fc : l.amount_fc);
+                AbLedgerDetail bank = new AbLedgerDetail { id = Guid.NewGuid().ToString(), amount_fc = Math.Abs(net_fc), amount_lc = Math.Abs(net), debit_credit = net >= 0 ? AbDebitCredit.Debit : AbDebitCredit.Credit };
                 bank.ledger.id = id(AbMasterListType.CashBank, head.cash_bank);
                 if (!journal && !AbValidateData.IsValidGUID(bank.ledger.id)) missing = "Cash/Bank not found";
                 if (!journal) pv.ledger_detail.Insert(0, bank);

@@ -232,6 +232,16 @@ namespace Tests.Server
                 " order by d.sr_no) from tr_cash_bank_detail d join mst_ledger l on l.id = d.gl_id where d.vid = (select vid from tr_cash_bank_detail where party_id = '" + customer + "')"));
         }
 
+        [Fact]
+        public void An_imported_receipt_in_a_currency_with_its_rate_and_one_amount_opens_the_bill_its_ledger_line_posts()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), customer = Tests.Integration.JobDocuments.Party(company, "Customer", "Exports " + tag, "", "27");
+            JArray rows = new JArray(new JObject { ["cash_bank"] = "Cash", ["vno"] = tag, ["vdate"] = "07/04/2099", ["currency_code"] = "USD", ["conv_rate"] = "83.25", ["detail_party"] = "Exports " + tag, ["detail_amount_lc"] = "4162.50" });
+            Assert.Equal("Receipt Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=RECEIPT&format=&from_date=&to_date=", new JValue(rows.ToString()))["Message"]);
+            // Before: the dollars taken as the rupees, a bill of 346528.13 (4162.50 x 83.25) for a ledger line of 4162.50.
+            Assert.Equal("4162.50 50.00", company.Scalar("select concat(round(amount, 2), ' ', round(cur_amount, 2)) from et_bill_outstanding where party_id = '" + customer + "'"));
+        }
+
         /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
         internal static void DefaultLedgerGroup(CompanyFixture company)
         {
