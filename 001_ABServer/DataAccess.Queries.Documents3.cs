@@ -226,12 +226,15 @@ namespace ABServer
             // MRP, rate, manufacturer) in the stock of batches and in the documents' batch lines:
             // every row the batch list counts under it (an issue stored without an MRP too, and the
             // row of a cancellation with the row it reverses), and the documents' lines of those
-            // rows (read before the stock's rows are renamed).
+            // rows (read before the stock's rows are renamed); a line that moves no batch (a bill
+            // of a challan) with the line it came from.
             const string batch_set = "batch_no = @9, manufacturing_date = @10, expiry_date = @11, mrp = @12, sales_rate = @13, manufacturer_name = @14, sync_state = 0 " +
                 " where enterprise_id = @0 and company_id = @1 and item_id = @2 and batch_no = @3 and ";
             string merged = "round(" + BatchMrp.Replace("b.ri_tag = 0", "b.ri_tag = ifnull(b.cancel_flag, 0)") + ", 2) = round(@6, 2)";
             m_ListSetSubQuery.Add(SetQuerySubType.MergeMaster_Batch, new Query("update tr_batch t set " + batch_set + "(round(mrp, 2) = round(@6, 2) or exists (select 1 from et_batch b " +
-                " where b.vid = t.vid and b.item_id = t.item_id and b.batch_no = t.batch_no and b.mrp = t.mrp and " + merged + ")); update et_batch b set " + batch_set + merged));
+                " where b.vid = t.vid and b.item_id = t.item_id and b.batch_no = t.batch_no and b.mrp = t.mrp and " + merged + ") or not exists (select 1 from et_batch e where e.detail_id = t.id) " +
+                " and exists (select 1 from tr_linkage l inner join et_batch b on b.detail_id = l.parent_detail_id where l.detail_id = t.id and b.item_id = t.item_id and b.batch_no = t.batch_no and " + merged +
+                ")); update et_batch b set " + batch_set + merged));
             #endregion
         }
     }

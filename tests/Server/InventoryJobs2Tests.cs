@@ -424,6 +424,28 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_batch_merged_takes_the_bill_of_its_challan_sent_without_an_MRP_with_the_challan()
+        {
+            string balm = Item("Balm"), buyer = Party("Customer");
+            Purchase(balm, 8, new JObject { ["batch_detail"] = new JObject { ["batch_no"] = "LT4", ["batch_qty"] = 8, ["mrp"] = 55, ["item_id"] = balm } });
+            JObject delivered = Line(balm, 3, 40);
+            delivered["batch_detail"] = new JObject { ["batch_no"] = "LT4", ["batch_qty"] = 3, ["item_id"] = balm };
+            JObject challan = Document(NewId(), buyer, delivered), billed = (JObject)delivered.DeepClone();
+            challan["category"] = challan["salesman"] = new JObject();
+            company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
+            billed["id"] = NewId();
+            billed["parent"] = new JObject { ["vid"] = challan["id"], ["vtype"] = (int)AbMenuMaster.DeliveryChallan, ["detail_id"] = delivered["id"] };
+            billed["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+            JObject bill = Document(NewId(), buyer, billed);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", bill);
+            company.CallOk("ABDataService", "Merge_Batch?item_id=" + balm + "&to_batch=" + Uri.EscapeDataString(new JObject { ["batch_no"] = "LT-4", ["mrp"] = 55, ["item_id"] = balm }.ToString()),
+                new JObject { ["batch_no"] = "LT4", ["mrp"] = 55, ["item_id"] = balm });
+            // Before, 'LT-4 LT4': the challan's line moved, its bill's (which moves no batch) kept the old number.
+            Assert.Equal("LT-4 LT-4", string.Join(" ", new[] { "Challan?vtype=DeliveryChallan&id=" + challan["id"], "Invoice?vtype=SalesInvoice&id=" + bill["id"] }
+                .Select(d => (string)JObject.Parse(company.CallOk("ABDataService", "Display_" + d))["item_detail"].Single()["batch_detail"]["batch_no"])));
+        }
+
+        [Fact]
         public void A_batch_merged_with_a_cancelled_sale_sent_without_an_MRP_in_it_can_be_sold_whole_where_batch_balances_are_checked()
         {
             string gel = Item("Gel"), sale = NewId(), sales = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1");
