@@ -39,13 +39,13 @@ namespace ABServer
                 " from et_transaction_master TM where TM.company_id = @0 and TM.party_id = @1 and " + InPeriod("TM") + NotCancelled("TM") +
                 " order by TM.vdate, TM.vno) x"));
 
-            // The party's bills of the kinds @4 (quoted list) still open, with what is paid of each.
+            // The party's bills of the kinds @4 (quoted list) and its opening bills (vno Opening) still open, with what is paid of each.
             m_ListGetSubQuery.Add(GetQuerySubType.CVSS_BillOutstanding, new Query(
-                "select x.* from (select b.bill_id, max(b.bill_no) as bill_no, max(b.bill_date) as bill_date, max(case when b.vid = b.bill_id then b.due_date end) as due_date, " +
-                " abs(sum(case when b.vid = b.bill_id then (case when b.debit_credit = 0 then b.amount else -b.amount end) else 0 end)) as bill_amount, " +
+                "select x.* from (select b.bill_id, max(b.bill_no) as bill_no, max(b.bill_date) as bill_date, max(case when b.vid = b.bill_id or b.vno = 'Opening' then b.due_date end) as due_date, " +
+                " abs(sum(case when b.vid = b.bill_id or b.vno = 'Opening' then (case when b.debit_credit = 0 then b.amount else -b.amount end) else 0 end)) as bill_amount, " +
                 " abs(sum(case when b.debit_credit = 0 then b.amount else -b.amount end)) as outstanding_amount " +
                 " from et_bill_outstanding b where b.company_id = @0 and b.party_id = @1" + NotCancelled("b", "et_bill_outstanding") + " and date(b.vdate) <= date(@3) " +
-                " and b.bill_id in (select o.vid from et_bill_outstanding o where o.company_id = @0 and o.vid = o.bill_id and o.vtype in (@4)) " +
+                " and b.bill_id in (select o.bill_id from et_bill_outstanding o where o.company_id = @0 and (o.vid = o.bill_id and o.vtype in (@4) or o.vno = 'Opening')) " +
                 " group by b.bill_id having round(sum(case when b.debit_credit = 0 then b.amount else -b.amount end), 2) <> 0) x order by x.bill_date, x.bill_no"));
 
             // The party's documents of the kinds @4 (quoted list) in the period, one row each.

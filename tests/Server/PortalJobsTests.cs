@@ -78,6 +78,33 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_portal_customer_lists_its_opening_bills_among_its_open_bills()
+        {
+            string party = Guid.NewGuid().ToString(), mail = "opening." + party.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster
+            {
+                id = party, name = "Portal Opening " + party.Substring(0, 4), shipping_address_same = true,
+                billing_address = new ABAddressInfo { address = "4 Market Road", email = mail, country = "IN" },
+            });
+            company.CallOk("ABDataService", "SaveOpeningBillsOutstanding?is_new_mode=true&master_id=" + party + "&voucher_type=OpeningBillsOutstandingCustomers", new JArray(new JObject
+            {
+                ["bill_no"] = "SO-17", ["bill_date"] = "2026-02-10", ["debit_credit"] = 0, ["outstanding_lc"] = 12500, ["party"] = new JObject { ["id"] = party },
+            }));
+            company.CallOk("ABDataService", "ConnectCustomerToCVSS", new JArray(party));
+            string code = company.Scalar("select code from enterprise.ent_company where id = @c");
+            JObject login = JObject.Parse(ABConvert.DecryptWebRequest(CompanyFixture.Ok(company.Send("ABDataService",
+                "LoginCVSS?email=" + Uri.EscapeDataString(mail) + "&password=123456&copmany_code=" + code, null, new JObject { ["apikey"] = CompanyFixture.ApiKey }))));
+            var portal = new JObject
+            {
+                ["apikey"] = CompanyFixture.ApiKey, ["username"] = mail, ["password"] = ABConvert.EncryptPassword("123456"), ["enterprise_id"] = login["enterprise_id"],
+                ["company_id"] = login["company_id"], ["user_id"] = party, ["master_type"] = login["master_type"], ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+            };
+            JArray bills = JArray.Parse(CompanyFixture.Ok(company.Send("ABDataService", "CVSS_Report?report_type=BillOutstanding&from_date=2026-01-01&to_date="
+                + DateTime.Today.ToString("yyyy-MM-dd"), null, portal)) ?? "[]");
+            Assert.Equal("SO-17 12500 12500", string.Join("|", bills.Select(b => (string)b["bill_no"] + " " + (decimal)b["bill_amount"] + " " + (decimal)b["outstanding_amount"])));
+        }
+
+        [Fact]
         public void A_portal_login_with_a_wrong_password_is_refused()
         {
             string code = company.Scalar("select code from enterprise.ent_company where id = @c");
