@@ -91,6 +91,12 @@ namespace ABServer
                     return lRetObject;
                 }
 
+                lRetObject = FABEnterpriseService.SetUserForCompany(data, data.enterprise_id, data.user_id, lcompanyId, lstSetDataInfo);
+                if (lRetObject.ReturnCode != APIReturnCode.OK)
+                {
+                    return lRetObject;
+                }
+
                 lRetObject = DataAccess.SetData(data, lstSetDataInfo);
                 if (lRetObject.ReturnCode != APIReturnCode.OK)
                 {

@@ -41,9 +41,23 @@ namespace Tests.Server
             Assert.NotEqual(group, company.Scalar("select id from mst_item_group where company_id = '" + other + "' and name = '" + name + "'"));
             Assert.Equal(company.Scalar("select count(*) from mst_ledger where company_id = @c"), company.Scalar("select count(*) from mst_ledger where company_id = '" + other + "'"));
 
-            // The enterprise part (the company row, its subscription) is not restored onto another company.
+            // The enterprise part (the company row, its subscription) is not restored onto another company: it keeps the subscription the split gave it.
+            string subscription = "select group_concat(id) from enterprise.ent_subscription where company_id = '" + other + "'", split_off = company.Scalar(subscription);
             company.CallOk("ABUtilityService", "RestoreCompanyScript?company_id=" + other + "&db_type=Enterprise&binary_data=false", lines("Enterprise_Enterprise.txt"));
-            Assert.Equal("0", company.Scalar("select count(*) from enterprise.ent_subscription where company_id = '" + other + "'"));
+            Assert.Equal(split_off, company.Scalar(subscription));
+        }
+
+        [Fact]
+        public void The_user_who_splits_a_company_opens_the_company_split_off_with_its_books_from_the_split_day()
+        {
+            string before = company.Scalar("select group_concat(id) from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c)");
+            Split("2099-12-29");
+            string other = company.Scalar("select id from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c) and find_in_set(id, '" + before + "') = 0");
+            JObject as_splitter = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = company.Email, ["password"] = ABConvert.EncryptPassword(CompanyFixture.Password),
+                ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = other, ["user_id"] = company.LoggedIn["user_id"], ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+            // Before, 'User not Valid': the new company had no mapping of the user who split it.
+            JObject period = JObject.Parse(CompanyFixture.Ok(company.Send("ABConfigurationService", "GetCompanyAccountingPeriod?company_id=" + other, null, as_splitter)));
+            Assert.Equal("2099-12-29", ((string)period["book_period"]["id"]).Substring(0, 10));
         }
 
         [Fact]

@@ -73,7 +73,7 @@ namespace Tests.Server
             string enterprise = (string)company.LoggedIn["enterprise_id"];
             string machine = "box-" + Guid.NewGuid().ToString("N").Substring(0, 6);
             JObject licence = JObject.Parse(ABConvert.Decrypt(company.CallOk("ABUtilityService", "GenerateLicense?enterprise_id=" + enterprise + "&machine_info=" + machine)));
-            JToken line = licence["company_detail"].Single();
+            JToken line = licence["company_detail"].Single(c => (string)c["company_id"] == company.CompanyId);
             Assert.Equal(new[] { enterprise, machine, company.CompanyId }, new[] { (string)licence["enterprise_id"], (string)licence["machine_info"], (string)line["company_id"] });
             Assert.Equal(DateTime.Parse(company.Scalar("select date_format(to_period, '%Y-%m-%d') from enterprise.ent_subscription where company_id = @c")), DateTime.Parse((string)line["to_period"]).Date);
 
