@@ -134,7 +134,7 @@ namespace Tests.Server
             string id = NewId(), login = "signer." + id.Substring(0, 8) + "@example.com";
             company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
             {
-                ["id"] = id, ["user_name"] = login, ["email"] = login, ["first_name"] = "Sita", ["last_name"] = "Sign", ["password"] = "secret123",
+                ["id"] = id, ["user_name"] = login, ["email"] = login, ["first_name"] = "Sita", ["last_name"] = "Sign", ["password"] = "secret123", ["inactive"] = true,
                 ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId,
                 ["image"] = new JArray(137, 80, 78, 71), ["user_signature"] = new JArray(7, 8, 9),
             });
