@@ -240,12 +240,12 @@ namespace ABServer
         /// the counter, location, category or user (in that order), else the default prefix or the
         /// one the caller gave.
         /// </summary>
-        internal static void SetVoucherPrefix(APIExtendedData apiData, AbIVoucherConfiguration sconfig, AbIVoucherNumbering info, AbMenuMaster VType, string prefix, string location_id, string counter_id, string category_id)
+        internal static void SetVoucherPrefix(APIExtendedData apiData, AbIVoucherConfiguration sconfig, AbIVoucherNumbering info, AbMenuMaster VType, string prefix, string location_id, string counter_id, string category_id, string vdate)
         {
             string result = ABConvert.ToString(prefix);
             if (sconfig.prefix == AbVoucherPrefix.DateTime)
             {
-                result = ABConvert.ToDateTime(DateTime.Now).ToString("yyMM");
+                result = ABConvert.ToDateTime(vdate).ToString("yyMM");
             }
             else if (sconfig.prefix == AbVoucherPrefix.Range)
             {
@@ -281,7 +281,7 @@ namespace ABServer
             if (sconfig == null) sconfig = ServerStatic.GetVoucherNumberingSetup(apiData, VType);
             AbIVoucherNumbering info = new AbIVoucherNumbering();
             info.digits = sconfig.digits;
-            SetVoucherPrefix(apiData, sconfig, info, VType, prefix, location_id, counter_id, category_id);
+            SetVoucherPrefix(apiData, sconfig, info, VType, prefix, location_id, counter_id, category_id, vdate);
             info.suffix = GetVoucherSuffix(apiData, ABConvert.ToDateTime(vdate), sconfig.re_initialize_series);
 
             string error;

@@ -165,6 +165,30 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Sale_numbered_by_date_prefix_takes_the_year_and_month_of_its_own_date()
+        {
+            string setup = company.CallOk("ABConfigurationService", "Display_DocumentNumberingSetup?voucher_type=" + (int)AbMenuMaster.Sales);
+            JObject by_date = JObject.Parse(setup);
+            by_date["prefix"] = (int)AbVoucherPrefix.DateTime; by_date["numeric_series"] = (int)AbVoucherNumericSeries.Auto; by_date["digits"] = 4;
+            company.CallOk("ABConfigurationService", "SaveUpdate_DocumentNumberingSetup?voucher_type=" + (int)AbMenuMaster.Sales, by_date);
+            try
+            {
+                Func<string, string> next = date => (string)JObject.Parse(company.CallOk("ABUtilityService", "GetVoucherNumber?voucher_type=Sales&location_id=" + Location
+                    + "&counter_id=&document_category_id=&vid=&vdate=" + date + "&prefix=&book_start_month=4", JValue.CreateNull()))["vno"];
+                Assert.Equal("27020001", next("2027-02-10"));
+                JObject invoice = Invoice(Guid.NewGuid().ToString(), Party("Customer"), 100);
+                invoice["vdate"] = "2027-02-10";
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+                Assert.Equal("2702 1", company.Scalar("select concat(prefix, ' ', num) from tr_invoice where id = '" + invoice["id"] + "'"));
+                Assert.Equal(new[] { "27020002", "27030001" }, new[] { next("2027-02-20"), next("2027-03-05") });
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "SaveUpdate_DocumentNumberingSetup?voucher_type=" + (int)AbMenuMaster.Sales, JObject.Parse(setup));
+            }
+        }
+
+        [Fact]
         public void Payment_waiting_for_its_approver_is_listed_as_not_yet_posted()
         {
             Func<string, JObject> setup = approver => new JObject

@@ -64,7 +64,7 @@ namespace ABServer
                     // location, counter and category.
                     if (is_new_mode && sconfig.prefix == AbVoucherPrefix.Range)
                     {
-                        FABUtilityService.SetVoucherPrefix(apiData, sconfig, info, VType, prefix, location_id, counter_id, category_id);
+                        FABUtilityService.SetVoucherPrefix(apiData, sconfig, info, VType, prefix, location_id, counter_id, category_id, vdate);
                     }
                     break;
             }
