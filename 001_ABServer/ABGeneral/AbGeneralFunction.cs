@@ -88,15 +88,12 @@ namespace ABGeneral
         }
 
         /// <summary>
-        /// Goods coming back from a jobber record what the jobber consumed, unless material issued
-        /// to the production floor counts as consumed when it is issued.
+        /// Goods coming back from a jobber (a jobber challan's return, a job order's receipt) record
+        /// what the jobber consumed: the goods the challan or the issue put at the jobber leave his stock.
         /// </summary>
         public static bool IsJobberConsumptionPanelRequired(AbMenuMaster vtype, ABIssueToProdFloorTreatAs issue_to_floor_treat_as)
         {
-            if (issue_to_floor_treat_as == ABIssueToProdFloorTreatAs.IssueOfMaterials) return false;
-            HashSet<string> w = ABConvertBusiness.WordsOf(vtype);
-            bool jobwork = w.Contains("job") || w.Contains("jobwork") || w.Contains("jobber");
-            return jobwork && GetReceiptIssueMode(vtype) == AbReceiptIssue.Receipt;
+            return vtype == AbMenuMaster.JOBBER_CHALLAN_RETURN || vtype == AbMenuMaster.JOB_ORDER_RECEIPT;
         }
 
         /// <summary>

@@ -445,6 +445,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
+        {
+            string hinge = Item("Hinge"), day = "2052-07-21";
+            string jobber = (string)Purchase(hinge, 10, vdate: day)["party"]["id"];
+            Purchase(hinge, 5, null, "JOBBER_CHALLAN", jobber, vdate: day);
+            Purchase(hinge, 3, null, "JOBBER_CHALLAN_RETURN", jobber, vdate: day);
+            JToken held = JArray.Parse(company.CallOk("ABDataService", "GetItemInfoJobber?item_id=" + hinge + "&location_id=" + location + "&party_id=" + jobber +
+                "&warehouse_id=&voucher_id=&voucher_date=" + day + "&vtype=JOBBER_CHALLAN_RETURN")).Single();
+            // Before, the return only took the goods into the warehouse: the job worker still held 5.
+            Assert.Equal("2|8", (double)held["jobber_qty"] + "|" + (double)held["bal_qty"]);
+        }
+
+        [Fact]
         public void A_goods_return_note_pulls_from_the_vendor_s_purchase_bills_and_is_no_debit_note_in_GSTR2()
         {
             string bolt = Item("Bolt"), day = "2099-06-12";
