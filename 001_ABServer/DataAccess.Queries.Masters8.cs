@@ -49,13 +49,13 @@ namespace ABServer
                 " from mst_sub_item S inner join mst_item i on i.id = S.item_id " +
                 " where S.enterprise_id = @0 and S.company_id in (@company_ids) and S.item_id = @2 and S.id = @3"));
             // An item (@2) at location @3 and warehouse @5 on @7 without the document @6: the
-            // company's own stock and what the job worker (@4) holds of it.
+            // company's own stock and what the job worker (@4) holds of it, from any warehouse.
             m_ListGetSubQuery.Add(GetQuerySubType.GetItemInfoJobber, new Query(
                 "select i.id as item_id, i.name as item_name, i.code as item_code, i.stock_unit_id, i.stock_vs_pack, " +
                 " ifnull(sum(case when ifnull(s.with_jobber, 0) = 0 then " + SignedQty + " else 0 end), 0) as bal_qty, " +
                 " ifnull(sum(case when s.with_jobber = 1 and s.party_id = @4 then " + SignedQty + " else 0 end), 0) as jobber_qty " +
                 " from mst_item i left outer join et_stock s on s.company_id = @1 and s.item_id = i.id and (" + NoGuid("@3") + " or s.branch_id = @3) " +
-                "  and (" + NoGuid("@5") + " or s.warehouse_id = @5) and date(s.vdate) <= date(@7) and ifnull(s.vid, '') <> ifnull(@6, '')" + NotCancelled("s", "et_stock") +
+                "  and (" + NoGuid("@5") + " or s.warehouse_id = @5 or s.with_jobber = 1) and date(s.vdate) <= date(@7) and ifnull(s.vid, '') <> ifnull(@6, '')" + NotCancelled("s", "et_stock") +
                 " where i.enterprise_id = @0 and i.id = @2 group by i.id, i.name, i.code, i.stock_unit_id, i.stock_vs_pack"));
             #endregion
 

@@ -458,6 +458,26 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_job_worker_holds_what_came_back_into_another_warehouse_less_whichever_warehouse_is_asked()
+        {
+            string rod = Item("Rod"), day = "2052-08-04", annex = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = annex, ["name"] = "Annex " + annex.Substring(0, 6) });
+            string jobber = (string)Purchase(rod, 10, vdate: day)["party"]["id"];
+            Purchase(rod, 6, null, "JOBBER_CHALLAN", jobber, vdate: day);
+            JObject back = Line(rod, 4, 50);
+            back["warehouse"] = Id(annex);
+            Purchase(rod, 4, back, "JOBBER_CHALLAN_RETURN", jobber, vdate: day);
+            Func<string, string> held = store =>
+            {
+                JToken row = JArray.Parse(company.CallOk("ABDataService", "GetItemInfoJobber?item_id=" + rod + "&location_id=" + location + "&party_id=" + jobber +
+                    "&warehouse_id=" + store + "&voucher_id=&voucher_date=" + day + "&vtype=JOBBER_CHALLAN_RETURN")).Single();
+                return (double)row["jobber_qty"] + "|" + (double)row["bal_qty"];
+            };
+            // Before, each warehouse gave only its own rows of the job worker: 6 sent from the default one, -4 back into the annex.
+            Assert.Equal("2|4 2|4", held(warehouse) + " " + held(annex));
+        }
+
+        [Fact]
         public void A_goods_return_note_pulls_from_the_vendor_s_purchase_bills_and_is_no_debit_note_in_GSTR2()
         {
             string bolt = Item("Bolt"), day = "2099-06-12";
