@@ -194,7 +194,8 @@ namespace ABGeneral
 
         /// <summary>
         /// Whether a document only moves goods: received or sent (a challan, a GRN), sent back to the supplier (a goods
-        /// return note), to or from a job worker (a jobber challan, its return, a job order's or job work's issue or receipt) or
+        /// return note), to or from a job worker (a jobber challan, its return, a job order's or job work's issue or receipt, a
+        /// customer's material received for job work and issued back after it, material received back after job work) or
         /// adjusted (a stock adjustment). It posts no ledger and opens no bill: the bill or return made from it does.
         /// </summary>
         public static bool MovesGoodsOnly(AbMenuMaster vtype)
@@ -202,7 +203,8 @@ namespace ABGeneral
             return GetMenuGroup(vtype) == AbMenuGroup.Delivery || vtype == AbMenuMaster.GOOD_RETURN_NOTES || vtype == AbMenuMaster.JOBBER_CHALLAN ||
                 vtype == AbMenuMaster.JOBBER_CHALLAN_RETURN || vtype == AbMenuMaster.STOCK_ADJUSTMENT || vtype == AbMenuMaster.JOB_ORDER_ISSUE ||
                 vtype == AbMenuMaster.JOB_ORDER_RECEIPT || vtype == AbMenuMaster.JobWorkChallanIssue || vtype == AbMenuMaster.JobWorkChallanReceipt ||
-                vtype == AbMenuMaster.AbJobWorkIssue || vtype == AbMenuMaster.JOBWORK_RECEIVE || vtype == AbMenuMaster.JobworkReceipt;
+                vtype == AbMenuMaster.AbJobWorkIssue || vtype == AbMenuMaster.JOBWORK_RECEIVE || vtype == AbMenuMaster.JobworkReceipt ||
+                vtype == AbMenuMaster.ReceivedForJobWork || vtype == AbMenuMaster.MaterialIssueAfterJobWork || vtype == AbMenuMaster.MaterialReceivedAfterJobWork;
         }
 
         /// <summary>Pivot reports are shown in a pivot grid, the others in a detail grid.</summary>

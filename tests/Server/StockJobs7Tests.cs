@@ -314,6 +314,25 @@ namespace Tests.Server
             Assert.Equal(new[] { "5.000000", "5.000000" }, received);
         }
 
+        [Fact]
+        public void A_customers_material_received_for_job_work_and_issued_back_after_it_moves_goods_but_posts_no_ledger_and_opens_no_bill()
+        {
+            string fabric = Item("Fabric"), customer = Party("Customer");
+            var vids = new[] { "ReceivedForJobWork", "MaterialIssueAfterJobWork", "MaterialReceivedAfterJobWork" }.Select(vtype =>
+            {
+                JObject line = Line(fabric, 3, 100);
+                line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
+                JObject document = Document(NewId(), customer, line);
+                document["vdate"] = "2099-07-23";
+                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", document);
+                return "'" + document["id"] + "'";
+            });
+            string these = "(" + string.Join(", ", vids) + ")";
+            // Before, each posted as a sale: Sales Cr 300 / the customer Dr 300, and a bill of 300 for the customer.
+            Assert.Equal("3 0 0", company.Scalar("select count(*) from et_stock where vid in " + these) + " " +
+                company.Scalar("select count(*) from et_transaction_master where vid in " + these) + " " + company.Scalar("select count(*) from et_bill_outstanding where vid in " + these));
+        }
+
         private static string NewId()
         {
             return Guid.NewGuid().ToString();
