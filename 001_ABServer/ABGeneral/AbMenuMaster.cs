@@ -69,7 +69,7 @@ namespace ABGeneral
         Production_Without_consumption_Adjustment = 43,
         PurchaseChallan = 44,
         Requisition = 45,
-        SALESCREDITNOTE = 46,
+        SALESCREDITNOTE = CreditNote, // the sales notes are saved as CreditNote and DebitNote: IsStockUpdate, the registers' signs, GetDataForMagenta and the print data name them so
         SALES_DELIVERY = 47,
         eMenu_MOb_Invoice = 48,
         m_abcrm_prospect = 49,
@@ -94,7 +94,7 @@ namespace ABGeneral
         PURCHASE_CREDIT_NOTE = 67,
         Production_Without_consumption = 68,
         RECEIPT = 69,
-        SALES_DEBIT_NOTE = 70,
+        SALES_DEBIT_NOTE = DebitNote,
         TR_STOCK_TRFIN = 71,
         ABCRM_ABCRM_TR_CustomerCareTicket = 72,
         ABCRM_TR_Task = 73,

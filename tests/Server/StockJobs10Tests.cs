@@ -983,6 +983,21 @@ namespace Tests.Server
             Assert.Equal(serial + "1", string.Join(",", serials.Select(s => (string)s["value_1"])));
         }
 
+        [Fact]
+        public void A_sales_credit_or_debit_note_moves_no_stock_as_a_purchase_note_does_not()
+        {
+            string tumbler = Item("Tumbler"), customer = Customer();
+            Purchase(tumbler, 20);
+            JObject sale = Sale(customer, Line(tumbler, 10, 50));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=CreditNote&is_new_mode=true", Sale(customer, From(sale, "SalesInvoice", 3)));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=DebitNote&is_new_mode=true", Sale(customer, From(sale, "SalesInvoice", 7)));
+            Purchase(tumbler, 1, vtype: "PurchaseDebitNote");
+            Purchase(tumbler, 1, vtype: "PurchaseCreditNote");
+            // Before, the credit note took 3 in and the debit note 7 out: '6 2'.
+            Assert.Equal("10 0", Balance(tumbler) + " " + company.Scalar("select count(*) from et_stock where item_id = '" + tumbler + "' and vtype in (16, 17, 66, 67)"));
+        }
+
         /// <summary>
         /// Goods of the lines given (on the Sales ledger) issued from the default location to a new branch, its store and its
         /// party the (SaveUpdate_InterBranch). Each branch stands in the other's books under the party of its location
