@@ -302,10 +302,15 @@ namespace Tests.Server
         [Fact]
         public void Goods_received_back_by_a_job_order_receipt_and_a_job_work_challan_receipt_come_into_stock()
         {
-            string worker = Party("Vendor");
+            string worker = Party("Vendor"), bracket = Item("Bracket");
+            // A job order's receipt takes back off the job worker what its issue sent him (d25a89b).
+            Purchase(bracket, 5);
+            JObject issue = Document(NewId(), worker, Line(bracket, 5, 120));
+            issue["vdate"] = "2099-07-22";
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=JOB_ORDER_ISSUE&is_new_mode=true", issue);
             string[] received = new[] { "JOB_ORDER_RECEIPT", "JobWorkChallanReceipt" }.Select(vtype =>
             {
-                JObject document = Document(NewId(), worker, Line(Item("Bracket"), 5, 120));
+                JObject document = Document(NewId(), worker, Line(vtype == "JOB_ORDER_RECEIPT" ? bracket : Item("Bracket"), 5, 120));
                 document["vdate"] = "2099-07-22";
                 company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", document);
                 return company.Scalar("select sum(if(ri_tag = 0, qty, -qty)) from et_stock where vid = '" + document["id"] + "' and ifnull(with_jobber, 0) = 0");
