@@ -664,8 +664,8 @@ namespace ABServer
             bool retGSTOption = false;
 
             AbModules module_type = ABConvertBusiness.ToModuleType(vtype);
-            // A customer's note (of the accounts menu) is of the sales side, as GetSalesOrPurchase and its posting take it.
-            if (module_type == AbModules.Finance && vtype.IsCustomerCase()) module_type = AbModules.Sales;
+            // A customer's note (of the accounts menu) and the bill of job charges (of production) are of the sales side, as GetSalesOrPurchase and their posting take them.
+            if (module_type == AbModules.Finance && vtype.IsCustomerCase() || vtype == AbMenuMaster.JobWorkOutwardInvoice) module_type = AbModules.Sales;
             // Documents of the ApplicationService module are compared against the POS party's
             // country and state; all other modules use the ledger party's.
             string counter_country = module_type == AbModules.ApplicationService ? ABConvert.ToString(_rsData["pos_party_country"]) : ABConvert.ToString(_rsData["party_country"]);

@@ -338,6 +338,16 @@ namespace Tests.Server
                 company.Scalar("select count(*) from et_transaction_master where vid in " + these) + " " + company.Scalar("select count(*) from et_bill_outstanding where vid in " + these));
         }
 
+        [Fact]
+        public void A_bill_of_job_charges_to_an_SEZ_unit_books_integrated_tax_as_a_sale_does()
+        {
+            string sez = Integration.JobDocuments.Party(company, "Customer", "SEZ unit " + NewId().Substring(0, 6), "", "27"), charges = Item("Stitching charges", (int)AbItemType.Service);
+            string bill = Integration.JobDocuments.Invoice(company, "JobWorkOutwardInvoice", "2099-07-24", sez, "", AbSalesGSTType.GST_SEZ_WithIGST, charges, 10, 50, "Sales");
+            // Before, the job charges' bill was taken for a document of production, whose SEZ supply is split by states: CGST 30 and SGST 30.
+            Assert.Equal("IGST Output 60", company.Scalar("select group_concat(concat(l.name, ' ', round(t.amount)) order by l.name separator '|') from et_transaction_master t " +
+                "join mst_ledger l on l.id = t.gl_id where t.vid = '" + bill + "' and l.name like '%GST%'"));
+        }
+
         private static string NewId()
         {
             return Guid.NewGuid().ToString();
