@@ -339,6 +339,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success) continue;
                                 else recpPost++;
                                 break;
+                            case AbMenuMaster.ACC_JOURNAL:
                             case AbMenuMaster.JournalVoucher:
                                 ret = FABDataService.Display_JournalVoucher(vinfo.vid, (AbMenuMaster)vinfo.vtype);
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success) continue;

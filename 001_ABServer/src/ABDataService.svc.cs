@@ -248,6 +248,7 @@ namespace ABServer
                     case AbMenuMaster.StopCheque:
                         obj = ABConvert.JsonToClass(typeof(AbIPaymentVoucher), jsondata) as AbIPaymentVoucher;
                         break;
+                    case AbMenuMaster.ACC_JOURNAL:
                     case AbMenuMaster.JournalVoucher:
                         obj = ABConvert.JsonToClass(typeof(AbIJournalVoucher), jsondata) as AbIJournalVoucher;
                         break;

@@ -11,8 +11,8 @@ namespace Tests.Server
     /// <summary>
     /// Documents and finance jobs through the running host, on the company of the "Company"
     /// collection: an order invoiced in part and then in bulk; a payment voucher over the auto
-    /// approval limit of a single level approval setup approved; a sales invoice posted again
-    /// on its recurring date; a ledger's budget allocated, shown and deleted; a post-dated cheque
+    /// approval limit of a single level approval setup approved; a sales invoice and a journal posted
+    /// again on their recurring dates; a ledger's budget allocated, shown and deleted; a post-dated cheque
     /// taken by a receipt and returned; an ad-hoc adjustment undone; bank statement lines deleted;
     /// investments, prefixes and templates; a period closed; GST set off and input credit reversed;
     /// an invoice searched by number and deleted in bulk; a reference number used twice; estimates
@@ -126,6 +126,32 @@ namespace Tests.Server
                 ["vtype"] = (int)AbMenuMaster.Sales, ["vid"] = Guid.NewGuid().ToString(), ["schedule_on"] = next, ["post_action"] = (int)AbDocumentPostAction.IsPost,
             }));
             Assert.Equal("Posted 0 out of 1", (string)missing["Message"]);
+        }
+
+        [Fact]
+        public void Journal_scheduled_daily_is_posted_again_as_a_journal_and_its_posting_is_shown()
+        {
+            string id = Guid.NewGuid().ToString(), narration = "rent " + id.Substring(0, 6);
+            JObject journal = new JObject
+            {
+                ["id"] = id, ["vdate"] = "2053-04-10", ["narration"] = narration, ["location"] = new JObject { ["id"] = Location }, ["category"] = new JObject(), ["voucher_number"] = new JObject(),
+                ["common_property"] = new JObject(), ["ledger_detail"] = new JArray(new[] { Tuple.Create("Rent", 0), Tuple.Create("Cash", 1) }.Select(l => new JObject { ["id"] = Guid.NewGuid().ToString(),
+                    ["ledger"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = '" + l.Item1 + "'") }, ["party"] = new JObject(), ["debit_credit"] = l.Item2, ["amount_fc"] = 250, ["amount_lc"] = 250 })),
+            };
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", journal);
+
+            // A journal is saved under ACC_JOURNAL: its posting is shown and its schedule posts a copy under the same type.
+            Assert.Equal(2, JArray.Parse(company.CallOk("ABDataService", "ShowFinancialPosting?VType=ACC_JOURNAL", new JValue(journal.ToString()))).Count);
+            company.CallOk("ABConfigurationService", "SaveUpdate_ScheduleConfiguration", new JObject
+            {
+                ["vtype"] = (int)AbMenuMaster.ACC_JOURNAL, ["vid"] = id, ["interval"] = (int)AbScheduleInterval.Daily, ["start_date"] = "2053-04-10", ["end_date"] = "2053-04-11", ["description"] = "daily",
+            });
+            company.CallOk("ABDataService", "SaveVoucherPostRecurring", new JArray(new JObject
+            {
+                ["vtype"] = (int)AbMenuMaster.ACC_JOURNAL, ["vid"] = id, ["schedule_on"] = "2053-04-11", ["post_action"] = (int)AbDocumentPostAction.IsPost,
+            }));
+            Assert.Equal("118 2053-04-11 250.000000", company.Scalar("select concat(vtype, ' ', date(vdate), ' ', amount) from tr_journal where narration = '" + narration + "' and id <> '" + id + "'"));
+            Assert.Equal("0 1", company.Scalar("select group_concat(status order by schedule_on separator ' ') from con_schedule_document where vid = '" + id + "'"));
         }
 
         [Fact]
