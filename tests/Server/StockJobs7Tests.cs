@@ -284,7 +284,8 @@ namespace Tests.Server
         {
             string gear = Item("Gear blank"), worker = Party("Vendor");
             Purchase(gear, 20);
-            var vids = new[] { "JOB_ORDER_ISSUE", "JOB_ORDER_RECEIPT", "JobWorkChallanIssue", "JobWorkChallanReceipt", "AbJobWorkIssue", "JOBWORK_RECEIVE", "JobworkReceipt" }.Select(vtype =>
+            var vids = new[] { "JOB_ORDER_ISSUE", "JOB_ORDER_RECEIPT", "JobWorkChallanIssue", "JobWorkChallanReceipt", "AbJobWorkIssue", "JOBWORK_RECEIVE", "JobworkReceipt",
+                "ReceivedForJobWork", "MaterialIssueAfterJobWork", "MaterialReceivedAfterJobWork" }.Select(vtype =>
             {
                 JObject line = Line(gear, 2, 80);
                 line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"));
@@ -295,7 +296,7 @@ namespace Tests.Server
             });
             string these = "(" + string.Join(", ", vids) + ")";
             // Before, each posted as a bill: Purchase Cr 160 / the worker Dr 160, and a bill of 160 for the worker.
-            Assert.Equal("7 0 0", company.Scalar("select count(*) from et_stock where vid in " + these + " and ifnull(with_jobber, 0) = 0") + " " +
+            Assert.Equal("10 0 0", company.Scalar("select count(*) from et_stock where vid in " + these + " and ifnull(with_jobber, 0) = 0") + " " +
                 company.Scalar("select count(*) from et_transaction_master where vid in " + these) + " " + company.Scalar("select count(*) from et_bill_outstanding where vid in " + these));
         }
 
@@ -317,25 +318,6 @@ namespace Tests.Server
             }).ToArray();
             // Before, each was refused 'Insufficient Item Balance' (the brackets, never bought, taken out).
             Assert.Equal(new[] { "5.000000", "5.000000" }, received);
-        }
-
-        [Fact]
-        public void A_customers_material_received_for_job_work_and_issued_back_after_it_moves_goods_but_posts_no_ledger_and_opens_no_bill()
-        {
-            string fabric = Item("Fabric"), customer = Party("Customer");
-            var vids = new[] { "ReceivedForJobWork", "MaterialIssueAfterJobWork", "MaterialReceivedAfterJobWork" }.Select(vtype =>
-            {
-                JObject line = Line(fabric, 3, 100);
-                line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
-                JObject document = Document(NewId(), customer, line);
-                document["vdate"] = "2099-07-23";
-                company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=" + vtype + "&is_new_mode=true", document);
-                return "'" + document["id"] + "'";
-            });
-            string these = "(" + string.Join(", ", vids) + ")";
-            // Before, each posted as a sale: Sales Cr 300 / the customer Dr 300, and a bill of 300 for the customer.
-            Assert.Equal("3 0 0", company.Scalar("select count(*) from et_stock where vid in " + these) + " " +
-                company.Scalar("select count(*) from et_transaction_master where vid in " + these) + " " + company.Scalar("select count(*) from et_bill_outstanding where vid in " + these));
         }
 
         [Fact]
