@@ -162,7 +162,8 @@ namespace ABGeneral
         public static AbSalesPurchase GetSalesOrPurchase(this AbMenuMaster vtype)
         {
             HashSet<string> w = WordsOf(vtype);
-            if (Has(w, "purchase", "pur", "vendor", "supplier", "grn", "goods", "good", "creditors", "payable", "procurement")) return AbSalesPurchase.Purchase;
+            // The job worker's bill (95) is a vendor's bill for job charges, though its bare 'invoice' would read the sales side.
+            if (Has(w, "purchase", "pur", "vendor", "supplier", "grn", "goods", "good", "creditors", "payable", "procurement") || vtype == AbMenuMaster.JobWorkInwardInvoice) return AbSalesPurchase.Purchase;
             // The debit note (17) is the sales menu's, to a customer (its mail templates, e-invoice), though its bare 'debit' would read the purchase side.
             if (Has(w, "sales", "sale", "customer", "debtors", "receivable", "pos", "retail", "cvss") || vtype == AbMenuMaster.DebitNote) return AbSalesPurchase.Sales;
             if (Has(w, "debit")) return AbSalesPurchase.Purchase;

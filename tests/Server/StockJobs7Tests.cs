@@ -330,6 +330,16 @@ namespace Tests.Server
                 "join mst_ledger l on l.id = t.gl_id where t.vid = '" + bill + "' and l.name like '%GST%'"));
         }
 
+        [Fact]
+        public void A_job_workers_bill_books_input_tax_and_owes_the_vendor_as_a_purchase_does()
+        {
+            string worker = Integration.JobDocuments.Party(company, "Vendor", "Job worker " + NewId().Substring(0, 6), "", "27"), charges = Item("Dyeing charges", (int)AbItemType.Service);
+            string bill = Integration.JobDocuments.Invoice(company, "JobWorkInwardInvoice", "2099-07-25", worker, "", AbSalesGSTType.Local, charges, 10, 50, "Purchase");
+            // Before, the job worker's bill (95) was read as a sale by its 'invoice': CGST/SGST Output, Purchase credited and the vendor debited.
+            Assert.Equal("CGST Input 30 0|Purchase 500 0|SGST Input 30 0", company.Scalar("select group_concat(concat(l.name, ' ', round(t.amount), ' ', t.debit_credit) order by l.name separator '|') from et_transaction_master t " +
+                "join mst_ledger l on l.id = t.gl_id where t.vid = '" + bill + "' and t.debit_credit = 0"));
+        }
+
         private static string NewId()
         {
             return Guid.NewGuid().ToString();
