@@ -488,6 +488,7 @@ namespace ABServer
                     if (itmInfo.mrp != 0)
                     {
                         d.misc1_rate = Math.Abs(d.misc1_value / itmInfo.mrp * 100);             ////Positive Rate means Discount
+                        d.misc1_value *= d.qty;
                     }
                 }
                 d.mrp = itmInfo.mrp;

@@ -377,8 +377,8 @@ namespace ABServer
 
                     item_det.qty = ABConvert.ToDouble(drOrder["det_fulfillable_quantity"]);
                     // The order carries the item at its MRP and shows the gap to the shop price as
-                    // a negative item discount in misc1. Example: MRP 120, shop price 100 gives
-                    // misc1_value -20 and misc1_rate 16.67. Math.Abs makes it a discount even when
+                    // a negative item discount in misc1. Example: MRP 120, shop price 100, 2 units give
+                    // misc1_value -40 and misc1_rate 16.67. Math.Abs makes it a discount even when
                     // the shop price is above MRP.
                     item_det.rate = itemInfo.mrp;
                     item_det.misc1_value = -1 * Math.Abs(itemInfo.mrp - ABConvert.ToDouble(drOrder["det_price"]));
@@ -387,6 +387,7 @@ namespace ABServer
                     if (itemInfo.mrp != 0)
                     {
                         item_det.misc1_rate = Math.Abs(item_det.misc1_value / itemInfo.mrp * 100);
+                        item_det.misc1_value *= item_det.qty;
                     }
                     item_det.mrp = itemInfo.mrp;
                     item_det.amount = item_det.qty * item_det.rate;

@@ -255,6 +255,36 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void EasyEcom_order_line_sold_under_the_MRP_takes_the_difference_off_every_unit()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), key = "ee" + tag, id = (94000000 + Math.Abs(tag.GetHashCode()) % 1000000).ToString();
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=EasyEcom",
+                JToken.FromObject(JsonConvert.SerializeObject(new { api_key = key, email = "shop@example.com", password = "pw" + tag, location_key = "ne" + tag })));
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=EasyEcom&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = "EasyEcom", auth_token = "shpat_easyecom_token" })));
+            foreach (string sku in new[] { "S", "C" })
+                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = sku + " " + tag, ["mrp"] = sku == "S" ? 60 : 50, ["sales_rate"] = 60,
+                    ["mapping_codes"] = new JArray(new JObject { ["code"] = sku + "-" + tag }), ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                    ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.EasyEcom.Accounts[key] = new EasyEcomStandIn.Account { Email = "shop@example.com", Password = "pw" + tag, LocationKey = "ne" + tag };
+            router.EasyEcom.Accounts[key].Orders.Add(new JObject
+            {
+                ["order_id"] = long.Parse(id), ["reference_code"] = "R-" + tag, ["order_date"] = "2053-03-10 11:00:00", ["customer_name"] = "Kiran Shah", ["contact_num"] = "9811122233", ["city"] = "Pune", ["state"] = "Maharashtra",
+                ["pin_code"] = "411002", ["suborders"] = new JArray(new JObject { ["sku"] = "S-" + tag, ["productName"] = "Soap 75 g", ["item_quantity"] = 3, ["selling_price"] = "55.00", ["discount"] = "0" },
+                    new JObject { ["sku"] = "C-" + tag, ["productName"] = "Comb", ["item_quantity"] = 1, ["selling_price"] = "45.00", ["discount"] = "0" }),
+            });
+            using (StandInServer easyecom = OutsideServices.Start(company, router, "easyecom_url"))
+            {
+                company.CallOk("ABDataService", "PulleShopOrderFromEasycom?created_at_min=2053-03-10%2000:00:00&created_at_max=2053-03-10%2023:59:59");
+                company.CallOk("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=EasyEcom&save_for=Order", new JArray(id));
+                // 3 soaps at 55 under the MRP of 60 are 165 (5 off each); the comb of one unit, 45.
+                Assert.Equal("1 x 50 -5 = 45|3 x 60 -15 = 165", company.Scalar("select group_concat(concat(round(d.qty), ' x ', round(d.rate), ' ', round(d.misc1_value), ' = ', round(d.taxable)) order by d.qty separator '|') "
+                    + "from tr_order o inner join tr_order_detail d on d.vid = o.id where o.company_id = @c and o.udf1 = '" + id + "'"));
+            }
+        }
+
+        [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -93,7 +93,7 @@ namespace Tests.Integration
                 // The order is made at the counter, its line at the item's MRP with the shop's lower price as its discount.
                 string made = company.Scalar("select id from tr_order where company_id = @c and udf1 = '" + first + "'");
                 Assert.Equal("W" + first + "|Ravi Kumar", company.Scalar("select concat(o.ref_no, '|', c.name) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id where o.id = '" + made + "'"));
-                Assert.Equal(item + "|3.000000|300.000000|-50.000000", company.Scalar("select concat(item_id, '|', qty, '|', rate, '|', misc1_value) from tr_order_detail where vid = '" + made + "'"));
+                Assert.Equal(item + "|3.000000|300.000000|-150.000000", company.Scalar("select concat(item_id, '|', qty, '|', rate, '|', misc1_value) from tr_order_detail where vid = '" + made + "'"));
 
                 // The order with an SKU the company has no item for is not made, and says why; a made order is no longer pending.
                 Assert.Contains("Invalid SKU W-UNKNOWN", (string)saved["JsonDataTable"]);
@@ -133,7 +133,7 @@ namespace Tests.Integration
 
                 string made = company.Scalar("select id from tr_order where company_id = @c and udf1 = '" + id + "'");
                 Assert.Equal("Asha Rao|4 Hill Road  Pune Maharashtra 411001", company.Scalar("select concat(c.name, '|', o.billing_address) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id where o.id = '" + made + "'"));
-                Assert.Equal(item + "|2.000000|200.000000|-20.000000", company.Scalar("select concat(item_id, '|', qty, '|', rate, '|', misc1_value) from tr_order_detail where vid = '" + made + "'"));
+                Assert.Equal(item + "|2.000000|200.000000|-40.000000", company.Scalar("select concat(item_id, '|', qty, '|', rate, '|', misc1_value) from tr_order_detail where vid = '" + made + "'"));
                 Assert.DoesNotContain(JArray.Parse(company.CallOk("ABDataService", "GetShopifyPendingOrderForProcess?pending_for=Order&hosting_type=1") ?? "[]"), o => (string)o["shopify_id"] == id.ToString());
 
                 // Sent again, the order is not made twice.
