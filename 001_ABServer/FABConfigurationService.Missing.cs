@@ -83,6 +83,8 @@ namespace ABServer
             group("41", "Direct Expenses", "4", AbLedgerNature.DirectExpenses);
             group("4114", "Purchase Accounts", "41", AbLedgerNature.DirectExpenses);
             group("42", "Indirect Expenses", "4", AbLedgerNature.IndirectExpenses);
+            // The ledger import files its ledgers under "Default" (FABImportService.Import_LedgerMaster_FromLANRERIA).
+            group("4210", "Default", "42", AbLedgerNature.IndirectExpenses);
 
             ledger("21", "Furniture and Fixtures", AbCashBankType.None, none);
             ledger("21", "Computers", AbCashBankType.None, none);

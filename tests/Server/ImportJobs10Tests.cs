@@ -75,7 +75,6 @@ namespace Tests.Server
             Assert.Equal("R" + tag + "B 55.000000 Default " + (int)AbMenuMaster.ItemGroup, company.Scalar("select concat_ws(' ', i.code, i.sales_rate, g.name, g.master_type) from mst_item i " +
                 " join mst_item_group g on g.id = i.group_id where i.company_id = @c and i.name = 'Rusk " + tag + " 300g'"));
 
-            DefaultLedgerGroup(company);
             var ledgers = new JArray(new JObject { ["LedgerID"] = "1", ["LedgerName"] = "Canteen " + tag, ["AccountsType"] = "2" },
                 new JObject { ["LedgerID"] = "2", ["LedgerName"] = "Uniforms " + tag, ["AccountsType"] = "2" });
             Assert.Equal("GL Ledger Import Result: Success 2", (string)company.Call("ABImportService", "Import_Master?master_type=Ledger&format=", new JValue(ledgers.ToString()))["Message"]);
@@ -240,14 +239,6 @@ namespace Tests.Server
             Assert.Equal("Receipt Import Result: Success 1", (string)company.Call("ABImportService", "Import_Transaction?vtype=RECEIPT&format=&from_date=&to_date=", new JValue(rows.ToString()))["Message"]);
             // Before: the dollars taken as the rupees, a bill of 346528.13 (4162.50 x 83.25) for a ledger line of 4162.50.
             Assert.Equal("4162.50 50.00", company.Scalar("select concat(round(amount, 2), ' ', round(cur_amount, 2)) from et_bill_outstanding where party_id = '" + customer + "'"));
-        }
-
-        /// <summary>The ledger import puts its ledgers under the ledger group "Default" (FABImportService.4.cs), which a new company's chart has not.</summary>
-        internal static void DefaultLedgerGroup(CompanyFixture company)
-        {
-            if (company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Default'") == "")
-                company.CallOk("ABDataService", "SaveUpdate_LedgerGroup?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Default",
-                    ["parent_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'") });
         }
 
         [Fact]

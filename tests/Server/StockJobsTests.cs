@@ -303,7 +303,6 @@ namespace Tests.Server
         /// <summary>A LANRERIA ledger row "Rent " of the old id "L" and the id (under the group "Default"), with the sub ledger named if any.</summary>
         private JObject LanreriaLedger(string old_id, string sub_ledger)
         {
-            ImportJobs10Tests.DefaultLedgerGroup(company);
             return new JObject { ["LedgerID"] = "L" + old_id, ["LedgerName"] = "Rent " + old_id, ["AccountsType"] = "2", ["SubLedgerName"] = sub_ledger, ["SubLedgerID"] = "S" + old_id };
         }
 
