@@ -473,6 +473,9 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Display_Delivery, new Query(DisplayText("tr_delivery", DeliveryHeadColumns, "tr_delivery_detail", DeliveryLineColumns, true)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MaterialAdjustment, new Query(DisplayText("tr_material_adjustment", MaterialAdjustmentColumns, "tr_material_adjustment_detail", MaterialLineColumns + ", warehouse_id", true)));
             m_ListGetSubQuery.Add(GetQuerySubType.Display_MaterialSite, new Query(DisplayText("tr_material_site", MaterialSiteColumns, "tr_material_site_detail", MaterialLineColumns, true)));
+            // What a job worker consumed for the lines of a document (SaveEtJobberConsumptionDetail), with the names of its item, unit and attributes. (enterprise_id, company_id, vid)
+            m_ListGetSubQuery.Add(GetQuerySubType.Display_JobberConsumptionDetail, new Query("select j.*" + Names("j", JobberColumns) +
+                " from tr_jobber_consumption_detail j where j.enterprise_id = @0 and j.company_id = @1 and j.vid = @2"));
             // Documents kept field by field: their header ids, and the item lines of their line table.
             const string RecordIds = "branch_id, party_id, category_id, salesman_id, agent_id, warehouse_id, shipping_company_id, place_of_supply_id, port_id, payment_term_id, tds_gl_id, " +
                 "ledger_attribute1_id, ledger_attribute2_id, ledger_attribute3_id, ledger_attribute4_id, ledger_attribute5_id";

@@ -209,7 +209,7 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Reads a document into its data class: header, lines, the serial numbers and project
+        /// Reads a document into its data class: header, lines, the serial numbers, job worker's consumption and project
         /// data of its lines, its extended data, attachments and common properties.
         /// </summary>
         internal static ABServiceRetObject LoadDocument<T>(APIExtendedData apiData, AbMenuMaster vtype, string id, GetQuerySubType query, out T doc) where T : class, new()
@@ -257,6 +257,7 @@ namespace ABServer
                 if (item_detail != null && item_detail.Count > 0)
                 {
                     DisplayDocumentMultiDetail(apiData, id, item_detail);
+                    DisplayJobberConsumptionDetail(apiData, id, item_detail);
                     DisplayDocumentDetailExtin(apiData, id, item_detail);
                     SetItemInfoForDisplay(apiData, item_detail, null, vtype, Guid.Empty, DocumentText(doc, "vdate"), DocumentText(doc, "party"));
                 }
@@ -343,6 +344,28 @@ namespace ABServer
                     sales_price = ABConvert.ToDouble(r["sales_price"]),
                     prefix = ABConvert.ToString(r["prefix"]),
                     num = ABConvert.ToInt32(r["num"])
+                }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// What a job worker consumed for each line of a document (tr_jobber_consumption_detail, as
+        /// SaveJobberConsumptionDetail keeps it).
+        /// </summary>
+        private static void DisplayJobberConsumptionDetail(APIExtendedData apiData, string vid, List<AbItemDetail> item_detail)
+        {
+            string error;
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, GetQuerySubType.Display_JobberConsumptionDetail, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid));
+            if (ABConvert.IsEmptyDataSet(ds)) return;
+            foreach (AbItemDetail line in item_detail)
+            {
+                line.jobber_consumption_details = ds.Tables[0].Rows.Cast<DataRow>().Where(r => ABConvert.ToGuid(r["detail_id"]) == ABConvert.ToGuid(line.id)).Select(r =>
+                {
+                    AbIJobberConsumptionDetailRow consumed = new AbIJobberConsumptionDetailRow();
+                    ColumnsToRecord(r, "", consumed);
+                    consumed.attribute_list = FiveIDValues(r, "attribute");
+                    return consumed;
                 }).ToList();
             }
         }

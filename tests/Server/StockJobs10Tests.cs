@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills (issue 98).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills (issue 98); a jobber challan's return shows what the job worker consumed, so saved back it keeps it (issue 105).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -455,6 +455,28 @@ namespace Tests.Server
                 "&warehouse_id=&voucher_id=&voucher_date=" + day + "&vtype=JOBBER_CHALLAN_RETURN")).Single();
             // Before, the return only took the goods into the warehouse: the job worker still held 5.
             Assert.Equal("2|8", (double)held["jobber_qty"] + "|" + (double)held["bal_qty"]);
+        }
+
+        [Fact]
+        public void A_jobber_challan_s_return_displayed_and_saved_back_keeps_what_the_job_worker_consumed()
+        {
+            string brass = Item("Brass"), copper = Item("Copper"), day = "2052-07-28";
+            string jobber = (string)Purchase(brass, 10, vdate: day)["party"]["id"];
+            Purchase(copper, 10, null, "PurchaseInvoice", jobber, vdate: day);
+            Purchase(brass, 6, null, "JOBBER_CHALLAN", jobber, vdate: day);
+            Purchase(copper, 5, null, "JOBBER_CHALLAN", jobber, vdate: day);
+            JObject back = Line(brass, 4, 50);
+            back["jobber_consumption_details"] = new JArray(new JObject
+            {
+                ["item"] = Id(copper), ["qty"] = 2, ["rate"] = 50, ["amount"] = 100, ["unit"] = Id(unit), ["attribute_list"] = new JArray(new JObject(), new JObject(), new JObject(), new JObject(), new JObject()),
+            });
+            string id = (string)Purchase(brass, 4, back, "JOBBER_CHALLAN_RETURN", jobber, vdate: day)["id"];
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=JOBBER_CHALLAN_RETURN&id=" + id));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=JOBBER_CHALLAN_RETURN&is_new_mode=false", shown);
+            Func<string, double> held = item => (double)JArray.Parse(company.CallOk("ABDataService", "GetItemInfoJobber?item_id=" + item + "&location_id=" + location + "&party_id=" + jobber +
+                "&warehouse_id=&voucher_id=&voucher_date=" + day + "&vtype=JOBBER_CHALLAN_RETURN")).Single()["jobber_qty"];
+            // Before, the display listed no consumption, so the save took the brass off the job worker in place of the copper: 2 brass and 5 copper.
+            Assert.Equal("6|3", held(brass) + "|" + held(copper));
         }
 
         [Fact]
