@@ -379,9 +379,9 @@ namespace ABServer
                     // The order carries the item at its MRP and shows the gap to the shop price as
                     // a negative item discount in misc1. Example: MRP 120, shop price 100, 2 units give
                     // misc1_value -40 and misc1_rate 16.67. Math.Abs makes it a discount even when
-                    // the shop price is above MRP.
-                    item_det.rate = itemInfo.mrp;
-                    item_det.misc1_value = -1 * Math.Abs(itemInfo.mrp - ABConvert.ToDouble(drOrder["det_price"]));
+                    // the shop price is above MRP. An item without an MRP is carried at the shop price.
+                    item_det.rate = itemInfo.mrp != 0 ? itemInfo.mrp : ABConvert.ToDouble(drOrder["det_price"]);
+                    item_det.misc1_value = -1 * Math.Abs(item_det.rate - ABConvert.ToDouble(drOrder["det_price"]));
 
                     // With a zero MRP the rate is left unset to avoid a division by zero.
                     if (itemInfo.mrp != 0)

@@ -285,6 +285,37 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void WooCommerce_order_line_of_an_item_without_an_MRP_is_saved_at_the_shop_price()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "pune-" + tag;
+            int id = 300 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = "ck_" + tag, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 0 })));
+            foreach (string sku in new[] { "N", "S" })
+                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = sku + " " + tag, ["mrp"] = sku == "S" ? 60 : 0, ["sales_rate"] = 60,
+                    ["mapping_codes"] = new JArray(new JObject { ["code"] = sku + "-" + tag }), ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                    ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WooCommerce.Shops["ck_" + tag] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            router.WooCommerce.Shops["ck_" + tag].Orders.Add(new JObject
+            {
+                ["id"] = id, ["number"] = id.ToString(), ["status"] = "processing", ["currency"] = "INR", ["date_created"] = "2053-03-11T10:00:00",
+                ["billing"] = new JObject { ["first_name"] = "Nisha", ["last_name"] = "Patil", ["city"] = "Pune", ["state"] = "MH", ["postcode"] = "411001", ["country"] = "IN" },
+                ["line_items"] = new JArray(new JObject { ["product_id"] = 13, ["sku"] = "N-" + tag, ["price"] = 85, ["quantity"] = 2, ["subtotal"] = "170.00", ["total"] = "170.00" },
+                    new JObject { ["product_id"] = 14, ["sku"] = "S-" + tag, ["price"] = 55, ["quantity"] = 3, ["subtotal"] = "165.00", ["total"] = "165.00" }),
+            });
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=2053-03-11&created_at_max=2053-03-11");
+                company.CallOk("ABDataService", "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order",
+                    new JArray(id.ToString()));
+                // 2 of the item without an MRP at 85 are 170, no discount; 3 at 55 under the MRP of 60, 165.
+                Assert.Equal("2 x 85 0 = 170|3 x 60 -15 = 165", company.Scalar("select group_concat(concat(round(d.qty), ' x ', round(d.rate), ' ', round(d.misc1_value), ' = ', round(d.amount + d.misc1_value)) order by d.qty separator '|') "
+                    + "from tr_order o inner join tr_order_detail d on d.vid = o.id where o.company_id = @c and o.udf1 = '" + id + "'"));
+            }
+        }
+
+        [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
