@@ -928,6 +928,7 @@ namespace ABServer
                         break;
                     case AbMasterListType.ItemGroupParent:
                     case AbMasterListType.ItemGroup:
+                    case AbMasterListType.Inventory_ItemGroup:
                         dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemGroup, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)

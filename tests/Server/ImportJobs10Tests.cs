@@ -82,6 +82,18 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void An_item_imported_under_a_group_named_as_an_asset_group_goes_under_the_item_group()
+        {
+            // As "Default" names both an item group and an asset group of a new company; the asset group's id sorts first.
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), asset_group = "00000000" + Guid.NewGuid().ToString().Substring(8), group = "ffffffff" + Guid.NewGuid().ToString().Substring(8);
+            company.CallOk("ABDataService", "SaveUpdate_AssetItemGroup?is_new_mode=true", new JObject { ["id"] = asset_group, ["name"] = "Teas " + tag });
+            company.CallOk("ABDataService", "SaveUpdate_ItemGroup?is_new_mode=true", new JObject { ["id"] = group, ["name"] = "Teas " + tag });
+            var items = new JArray(new JObject { ["name"] = "Darjeeling " + tag, ["group"] = "Teas " + tag, ["stock_unit"] = "NOS", ["sales_rate"] = "220" });
+            Assert.Equal("Item Import Result: Success 1", (string)company.Call("ABImportService", "Import_Master?master_type=Item&format=", new JValue(items.ToString()))["Message"]);
+            Assert.Equal(group, company.Scalar("select group_id from mst_item where company_id = @c and name = 'Darjeeling " + tag + "'"));
+        }
+
+        [Fact]
         public void Opening_stock_with_batches_and_fixed_asset_openings_are_imported_from_their_formats_a_row_of_no_item_reported()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag), group = Guid.NewGuid().ToString(), asset = Guid.NewGuid().ToString();
