@@ -475,7 +475,7 @@ namespace ABServer
                 if (itmInfo.mrp == 0)
                 {
                     d.rate = ABConvert.ToDouble(x["det_price"]);
-                    d.misc1_value = ABConvert.ToDouble(x["det_total_discount"]);
+                    d.misc1_value = -1 * ABConvert.ToDouble(x["det_total_discount"]);
                     if (itmInfo.rate != 0)
                     {
                         d.misc1_rate = Math.Abs(d.misc1_value / itmInfo.rate * 100);   ////Positive Rate means Discount

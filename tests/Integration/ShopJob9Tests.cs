@@ -316,6 +316,41 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void Shopify_line_discount_of_an_item_without_an_MRP_is_taken_off_the_order_and_the_invoice()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
+            long id = 7100000000 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Napkin " + tag, ["mrp"] = 0, ["sales_rate"] = 80, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = "N-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            ShopifyStandIn.Store store = router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            foreach (long order in new[] { id, id + 1 })
+                store.Orders.Add(new JObject
+                {
+                    ["id"] = order, ["order_number"] = order % 10000, ["created_at"] = "2053-03-12T10:00:00", ["gateway"] = "manual", ["customer"] = new JObject { ["id"] = id + 3, ["first_name"] = "Asha", ["last_name"] = "Rao" },
+                    ["billing_address"] = new JObject { ["address1"] = "4 Hill Road", ["city"] = "Pune", ["province"] = "Maharashtra", ["zip"] = "411001", ["country_code"] = "IN" },
+                    ["line_items"] = new JArray(new JObject { ["sku"] = "N-" + tag, ["name"] = "Napkin", ["quantity"] = 3, ["price"] = "75.00", ["total_discount"] = "15.00" }),
+                });
+            using (StandInServer shopify = OutsideServices.Start(company, router))
+            {
+                foreach (int posting_option in new[] { 0, 1 })
+                {
+                    company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=Shopify",
+                        JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = shop, auth_token = "shpat_" + tag, posting_option })));
+                    company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=2053-03-12&created_at_max=2053-03-12");
+                    company.CallOk("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=Order",
+                        new JArray((id + posting_option).ToString()));
+                }
+                // 3 at 75 with 15 off the line are 210, as an order and as an invoice.
+                Assert.Equal("3 x 75 -15 = 210", company.Scalar("select concat(round(d.qty), ' x ', round(d.rate), ' ', round(d.misc1_value), ' = ', round(d.taxable)) "
+                    + "from tr_order o inner join tr_order_detail d on d.vid = o.id where o.company_id = @c and o.udf1 = '" + id + "'"));
+                Assert.Equal("3 x 75 -15 = 210", company.Scalar("select concat(round(d.qty), ' x ', round(d.rate), ' ', round(d.misc1_value), ' = ', round(i.bill_amount)) "
+                    + "from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.company_id = @c and i.udf1 = '" + (id + 1) + "'"));
+            }
+        }
+
+        [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);

@@ -175,7 +175,7 @@ namespace ABServer
             foreach (DataRow drLine in drArray)
             {
                 invoice.document_billing_charges.bill_value += ABConvert.ToDouble(drLine["det_fulfillable_quantity"]) * ABConvert.ToDouble(drLine["det_price"]);
-                invoice.document_billing_charges.item_misc1_total += ABConvert.ToDouble(drLine["det_total_discount"]);
+                invoice.document_billing_charges.item_misc1_total -= ABConvert.ToDouble(drLine["det_total_discount"]);
             }
 
             // The order-level discount is stored as a negative charge, so it can be added directly
@@ -217,7 +217,7 @@ namespace ABServer
                 det.tax.id = item_info_data.tax_code_id;
                 det.tax_rate = item_info_data.tax_rate;
                 det.unit.id = item_info_data.stock_unit_id;
-                det.misc1_value = ABConvert.ToDouble(drLine["det_total_discount"]);
+                det.misc1_value = -1 * ABConvert.ToDouble(drLine["det_total_discount"]);
 
                 double taxable_base = det.amount;
 
@@ -285,7 +285,7 @@ namespace ABServer
             }
 
             // The bill total is the gross line value plus item discounts, plus the order discount
-            // (stored negative in misc1_value), plus shipping. Tender amounts below are set to
+            // (both stored negative, in item_misc1_total and misc1_value), plus shipping. Tender amounts below are set to
             // this figure, so it must be final before tenders are built.
             invoice.document_billing_charges.bill_amount = invoice.document_billing_charges.bill_value + invoice.document_billing_charges.item_misc1_total + invoice.document_billing_charges.misc1_value + invoice.document_billing_charges.misc2_value;
             // Tax is added on top only for exclusive pricing. For inclusive pricing it is already
