@@ -400,6 +400,8 @@ namespace ABServer
                     // charges whose setup tax behaviour is Normal are added here, so only these
                     // are taxed.
                     double dbl_amount = item_det.amount;
+                    // The line's share of the document discount and shipping goes by its value at the shop's price, as total_order_amount does.
+                    double line_value = item_det.qty * ABConvert.ToDouble(drOrder["det_price"]);
 
                     if (item_det.misc1_value != 0)
                     {
@@ -422,13 +424,13 @@ namespace ABServer
                             {
                                 if (SalesSetup.billing_setup_document_wise[0].add_deduct == ABBillSetupAddDeduct.Add)
                                 {
-                                    dbl_amount += ABConvert.ToDouble(drOrder["total_discount"]) * item_det.amount / total_order_amount;
-                                    item_det.document_misc1_value = ABConvert.ToDouble(drOrder["total_discount"]) * item_det.amount / total_order_amount;
+                                    dbl_amount += ABConvert.ToDouble(drOrder["total_discount"]) * line_value / total_order_amount;
+                                    item_det.document_misc1_value = ABConvert.ToDouble(drOrder["total_discount"]) * line_value / total_order_amount;
                                 }
                                 else
                                 {
-                                    dbl_amount -= ABConvert.ToDouble(drOrder["total_discount"]) * item_det.amount / total_order_amount;
-                                    item_det.document_misc1_value = -1 * ABConvert.ToDouble(drOrder["total_discount"]) * item_det.amount / total_order_amount;
+                                    dbl_amount -= ABConvert.ToDouble(drOrder["total_discount"]) * line_value / total_order_amount;
+                                    item_det.document_misc1_value = -1 * ABConvert.ToDouble(drOrder["total_discount"]) * line_value / total_order_amount;
 
                                 }
                             }
@@ -444,13 +446,13 @@ namespace ABServer
                         {
                             if (SalesSetup.billing_setup_document_wise[1].add_deduct == ABBillSetupAddDeduct.Add)
                             {
-                                dbl_amount += ABConvert.ToDouble(drOrder["total_shipping"]) * item_det.amount / total_order_amount;
-                                item_det.document_misc2_value = ABConvert.ToDouble(drOrder["total_shipping"]) * item_det.amount / total_order_amount;
+                                dbl_amount += ABConvert.ToDouble(drOrder["total_shipping"]) * line_value / total_order_amount;
+                                item_det.document_misc2_value = ABConvert.ToDouble(drOrder["total_shipping"]) * line_value / total_order_amount;
                             }
                             else
                             {
-                                dbl_amount -= ABConvert.ToDouble(drOrder["total_shipping"]) * item_det.amount / total_order_amount;
-                                item_det.document_misc2_value = -1 * ABConvert.ToDouble(drOrder["total_shipping"]) * item_det.amount / total_order_amount;
+                                dbl_amount -= ABConvert.ToDouble(drOrder["total_shipping"]) * line_value / total_order_amount;
+                                item_det.document_misc2_value = -1 * ABConvert.ToDouble(drOrder["total_shipping"]) * line_value / total_order_amount;
 
                             }
                         }

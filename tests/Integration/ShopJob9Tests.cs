@@ -351,6 +351,51 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void WooCommerce_order_discount_and_shipping_taxed_with_the_lines_are_shared_out_to_no_more_than_the_order_gives()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "nashik-" + tag, setup_query = "?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            int id = 500 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = "ck_" + tag, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 0 })));
+            foreach (string sku in new[] { "G", "N" })
+                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = sku + " " + tag, ["mrp"] = sku == "G" ? 650 : 0, ["sales_rate"] = 650,
+                    ["mapping_codes"] = new JArray(new JObject { ["code"] = sku + "-" + tag }), ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                    ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WooCommerce.Shops["ck_" + tag] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            router.WooCommerce.Shops["ck_" + tag].Orders.Add(new JObject
+            {
+                ["id"] = id, ["number"] = id.ToString(), ["status"] = "processing", ["currency"] = "INR", ["date_created"] = "2053-03-12T10:00:00", ["discount_total"] = "25.00", ["shipping_total"] = "40.00",
+                ["billing"] = new JObject { ["first_name"] = "Sunil", ["last_name"] = "Pawar", ["city"] = "Nashik", ["state"] = "MH", ["postcode"] = "422001", ["country"] = "IN" },
+                ["line_items"] = new JArray(new JObject { ["product_id"] = 15, ["sku"] = "G-" + tag, ["price"] = 600, ["quantity"] = 2, ["subtotal"] = "1200.00", ["total"] = "1200.00" },
+                    new JObject { ["product_id"] = 16, ["sku"] = "N-" + tag, ["price"] = 70, ["quantity"] = 3, ["subtotal"] = "210.00", ["total"] = "210.00" }),
+            });
+            // The sales setup counts the document discount and the shipping for tax while the order is saved, and is put back after.
+            string kept = company.CallOk("ABConfigurationService", "Display_CompanySalesSetup?company_id=" + company.CompanyId);
+            JObject setup = JObject.Parse(kept);
+            for (int n = 0; n < 2; n++)
+                ((JObject)setup["billing_setup_document_wise"][n]).Merge(new JObject { ["caption"] = n == 0 ? "Discount" : "Shipping", ["tax_behaviour"] = (int)ABTaxBehaviourType.Normal,
+                    ["add_deduct"] = (int)(n == 0 ? ABBillSetupAddDeduct.Deduct : ABBillSetupAddDeduct.Add) });
+            company.CallOk("ABConfigurationService", "Update_CompanySalesSetup" + setup_query, setup);
+            try
+            {
+                using (StandInServer woo = OutsideServices.Start(company, router))
+                {
+                    company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=2053-03-12&created_at_max=2053-03-12");
+                    company.CallOk("ABDataService", "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order",
+                        new JArray(id.ToString()));
+                }
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "Update_CompanySalesSetup" + setup_query, JObject.Parse(kept));
+            }
+            // 1200 and 210 at the shop's prices share the 25 off and the 40 of shipping as 21.28 + 3.72 and 34.04 + 5.96.
+            Assert.Equal("-25.00|40.00", company.Scalar("select concat(round(sum(d.document_misc1_value), 2), '|', round(sum(d.document_misc2_value), 2)) "
+                + "from tr_order o inner join tr_order_detail d on d.vid = o.id where o.company_id = @c and o.udf1 = '" + id + "'"));
+        }
+
+        [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
