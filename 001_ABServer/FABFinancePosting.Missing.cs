@@ -666,6 +666,8 @@ namespace ABServer
                 double cons_rate = GetConsolidateConversionRate(apiData, generalSetup.base_currency_code, header_info.vdate);
                 foreach (AbIFinancialPosting p in lstPosting)
                 {
+                    // A sub-ledger posts under its ledger (gl_id) with itself as sl_id, as the trial balance reads it.
+                    DataRow sub = ABConvert.IsEmptyDataSet(dsLedger) ? null : dsLedger.Tables[0].Select("id = '" + ABConvert.ToGuid(p.gl.id) + "' and is_subledger = 1").FirstOrDefault();
                     lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTransactionMaster,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -677,8 +679,8 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.Guid, p.detail_id),
                         new QueryParamML(ParamTypeML.String, header_info.voucher_number),
                         new QueryParamML(ParamTypeML.Date, p.vdate),
-                        new QueryParamML(ParamTypeML.Guid, p.gl.id),
-                        new QueryParamML(ParamTypeML.Guid, null),
+                        new QueryParamML(ParamTypeML.Guid, sub == null ? p.gl.id : ABConvert.ToString(sub["under_ledger_id"])),
+                        new QueryParamML(ParamTypeML.Guid, sub == null ? null : p.gl.id),
                         new QueryParamML(ParamTypeML.Guid, p.party_id),
                         new QueryParamML(ParamTypeML.Guid, null),
                         new QueryParamML(ParamTypeML.String, string.IsNullOrWhiteSpace(p.currency_code) ? generalSetup.base_currency_code : p.currency_code),

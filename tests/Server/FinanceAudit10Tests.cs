@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -82,6 +82,33 @@ namespace Tests.Server
             }));
             JToken row = rows.Single(r => ((string)r["name"]).Trim() == "Repairs " + repairs.Substring(0, 6));
             Assert.Equal("400 1150", (double)row["OpeningDebit"] + " " + (double)row["DuringDebit"]);
+        }
+
+        [Fact]
+        public void Journal_line_of_a_sub_ledger_counts_under_its_ledger_in_the_trial_balance()
+        {
+            string phone = Guid.NewGuid().ToString(), mobile = Guid.NewGuid().ToString();
+            foreach (var ledger in new[] { Tuple.Create(phone, "Telephone ", ""), Tuple.Create(mobile, "Mobile ", phone) })
+            {
+                company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+                {
+                    ["id"] = ledger.Item1, ["name"] = ledger.Item2 + ledger.Item1.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "TM" + ledger.Item1.Substring(0, 6) },
+                    ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
+                    ["is_subledger"] = ledger.Item3 != "", ["under_ledger_id"] = ledger.Item3,
+                });
+            }
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = "2053-02-17", ["location"] = new JObject { ["id"] = Location }, ["narration"] = "phone bills",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                ["ledger_detail"] = new JArray(Line(phone, 0, 410), Line(mobile, 0, 190), Line(Ledger("Cash"), 1, 600)),
+            });
+
+            JArray rows = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)ABGeneral.AbMenuMaster.RPT_TRIAL_BALANCE, new JObject
+            {
+                ["period_from"] = new JObject { ["value"] = "2053-02-17" }, ["period_to"] = new JObject { ["value"] = "2053-02-17" },
+            }));
+            Assert.Equal(600.0, (double)rows.Single(r => ((string)r["name"]).Trim() == "Telephone " + phone.Substring(0, 6))["DuringDebit"]);
         }
 
         [Fact]
