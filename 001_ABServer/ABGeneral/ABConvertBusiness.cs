@@ -140,7 +140,8 @@ namespace ABGeneral
             if (Has(w, "asset", "assets", "depreciation", "fa", "revaluation")) return AbModules.AssetManagement;
             if (Has(w, "production", "bom", "jobwork", "job", "jobcard", "jobber", "floor", "cashew", "abpop", "pop", "boiling", "peeling", "cutting",
                     "grading", "assembly", "dismantling", "conversion", "work", "workorder", "produce")) return AbModules.Production;
-            if (Has(w, "pos", "tender", "counter", "kitchen", "cashier", "cvss", "retail", "emenu", "loyalty", "coupon", "promotion")) return AbModules.POS;
+            // The eMenu documents (the shop's POS order and invoice) read as the words e, menu, so they are known by their names.
+            if (Has(w, "pos", "tender", "counter", "kitchen", "cashier", "cvss", "retail", "emenu", "loyalty", "coupon", "promotion") || Named(w, "emenumoborder", "emenumobinvoice")) return AbModules.POS;
             // The sales and purchase invoices are also named tax invoices (Invoice_Tax): they are of their side's module.
             if (Named(w, "salesinvoice")) return AbModules.Sales;
             if (Named(w, "purchaseinvoice")) return AbModules.PURCHASE;

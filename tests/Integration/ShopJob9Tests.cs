@@ -197,6 +197,39 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void WooCommerce_invoice_is_taxed_within_the_state_for_a_customer_of_the_company_state()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "pune-" + tag, hsn = Guid.NewGuid().ToString();
+            int id = 600 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = "ck_" + tag, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 1 })));
+            company.CallOk("ABDataService", "SaveUpdate_GSTClassification?is_new_mode=true", new JObject { ["id"] = hsn, ["name"] = "0405" + (id % 10000).ToString("D4"),
+                ["tax_detail"] = new JArray(new JObject { ["effective_from"] = "2024-04-01", ["tax_code"] = new JObject { ["id"] = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 12") } }) });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Ghee tin " + tag, ["mrp"] = 450, ["sales_rate"] = 450, ["type"] = (int)AbItemType.Service,
+                ["gst_classification_id"] = hsn, ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"), ["mapping_codes"] = new JArray(new JObject { ["code"] = "GT-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WooCommerce.Shops["ck_" + tag] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            // A customer in Maharashtra (the company's state) and one in Gujarat, 4 at 450 with 12 % each.
+            foreach (int n in new[] { 0, 1 })
+                router.WooCommerce.Shops["ck_" + tag].Orders.Add(new JObject
+                {
+                    ["id"] = id + n, ["number"] = (id + n).ToString(), ["status"] = "processing", ["currency"] = "INR", ["date_created"] = "2054-05-20T10:00:00", ["customer_id"] = id + n,
+                    ["billing"] = new JObject { ["first_name"] = "Asha", ["last_name"] = "Kale " + tag, ["state"] = n == 0 ? "Maharashtra" : "Gujarat", ["country"] = "IN", ["phone"] = "96" + (id + n) % 100000000, ["email"] = n + tag + "@example.com" },
+                    ["line_items"] = new JArray(new JObject { ["product_id"] = 17, ["sku"] = "GT-" + tag, ["price"] = 450, ["quantity"] = 4, ["subtotal"] = "1800.00", ["total"] = "1800.00" }),
+                });
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=2054-05-20&created_at_max=2054-05-20");
+                company.CallOk("ABDataService", "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order",
+                    new JArray(id.ToString(), (id + 1).ToString()));
+            }
+            Assert.Equal("CGST Output:108|SGST Output:108 IGST Output:216", company.Scalar("select group_concat(t order by cast(i.udf1 as unsigned) separator ' ') from tr_invoice i inner join (select t.vid, group_concat(concat(l.name, ':', round(t.amount)) "
+                + "order by l.name separator '|') as t from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.company_id = @c and l.name like '%GST Output' group by t.vid) p on p.vid = i.id "
+                + "where i.company_id = @c and i.udf1 in ('" + id + "', '" + (id + 1) + "')"));
+        }
+
+        [Fact]
         public void Shopify_store_set_to_post_POS_invoices_has_its_order_billed_once()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
