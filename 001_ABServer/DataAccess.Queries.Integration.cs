@@ -63,7 +63,8 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.SaveShopifyOrder, new Query(InsertText("shopify_order",
                 "id, updated_at, enterprise_id, company_id, shop_name, shopify_id, order_number, created_at, customer_id, customer_first_name, customer_last_name, " +
                 "email, phone, billing_address1, billing_address2, city, province, zip, country, shipping_address1, shipping_address2, ship_city, ship_province, ship_zip, " +
-                "latitude, longitude, cancel_reason, gateway, ord_note, det_sku, item_name, det_fulfillable_quantity, det_price, det_total_discount")));
+                "latitude, longitude, cancel_reason, gateway, ord_note, det_sku, item_name, det_fulfillable_quantity, det_price, det_total_discount, " +
+                "total_discount, total_shipping, taxes_included")));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteShopifyOrder, new Query(
                 "delete from shopify_order where enterprise_id = @0 and company_id = @1 and shop_name = @2 and date(created_at) between date(@3) and date(@4)"));
             // Orders cleared by their shop ids (@2: quoted).

@@ -286,7 +286,8 @@ namespace ABServer
         /// <summary>
         /// Orders pulled from an order management service or a Shopify store, kept (shopify_order,
         /// one row per ordered item, under the shop name: EasyEcom or the store's) until they are
-        /// made into orders or invoices: the order's number and date, the customer and addresses
+        /// made into orders or invoices: the order's number and date, its discount, shipping and whether
+        /// its prices include tax, the customer and addresses
         /// (a Shopify order's customer, billing_address and shipping_address), and each item's SKU,
         /// name, quantity, price and discount.
         /// </summary>
@@ -336,7 +337,10 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.String, DynamicText(item, "productName", "product_name", "name"), 200),
                         new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(DynamicText(item, "item_quantity", "quantity"))),
                         new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(DynamicText(item, "selling_price", "price"))),
-                        new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(DynamicText(item, "discount", "total_discount")))));
+                        new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(DynamicText(item, "discount", "total_discount"))),
+                        new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(DynamicText(order, "total_discount", "total_discounts"))),
+                        new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(DynamicText(order, "total_shipping_charge", "total_shipping_price_set.shop_money.amount", "shipping_lines[0].price"))),
+                        new QueryParamML(ParamTypeML.Int, ABConvert.ToBoolean(DynamicText(order, "taxes_included")) ? 1 : 0)));
                 }
             }
         }

@@ -199,7 +199,7 @@ namespace ABGeneral
     {
         Add = 0,
         Deduct = 1,
-        Addition = 2,
+        Addition = Add,
         add = Add,
         deduct = Deduct,
     }

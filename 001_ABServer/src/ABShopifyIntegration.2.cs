@@ -499,6 +499,8 @@ namespace ABServer
 
                 AbISalesSetup setup_sales = ServerStatic.GetCompanySalesSetup(apiData);
                 double taxable_amount = d.amount;
+                // The line's share of the order discount and shipping goes by its value at the shop's price, as total_calc_amount does.
+                double line_value = d.qty * ABConvert.ToDouble(x["det_price"]);
                 if (d.misc1_value != 0)
                 {
                     if (setup_sales.billing_setup_item_wise != null)
@@ -525,13 +527,13 @@ namespace ABServer
                                 {
                                     if (setup_sales.billing_setup_document_wise[0].add_deduct == ABBillSetupAddDeduct.Addition)
                                     {
-                                        taxable_amount += (ABConvert.ToDouble(x["total_discount"]) * d.amount / total_calc_amount);
-                                        d.document_misc1_value = ABConvert.ToDouble(x["total_discount"]) * d.amount / total_calc_amount;
+                                        taxable_amount += (ABConvert.ToDouble(x["total_discount"]) * line_value / total_calc_amount);
+                                        d.document_misc1_value = ABConvert.ToDouble(x["total_discount"]) * line_value / total_calc_amount;
                                     }
                                     else
                                     {
-                                        taxable_amount -= (ABConvert.ToDouble(x["total_discount"]) * d.amount / total_calc_amount);
-                                        d.document_misc1_value = -1 * ABConvert.ToDouble(x["total_discount"]) * d.amount / total_calc_amount;
+                                        taxable_amount -= (ABConvert.ToDouble(x["total_discount"]) * line_value / total_calc_amount);
+                                        d.document_misc1_value = -1 * ABConvert.ToDouble(x["total_discount"]) * line_value / total_calc_amount;
                                     }
                                 }
                             }
@@ -549,13 +551,13 @@ namespace ABServer
                             {
                                 if (setup_sales.billing_setup_document_wise[1].add_deduct == ABBillSetupAddDeduct.Addition)
                                 {
-                                    taxable_amount += (ABConvert.ToDouble(x["total_shipping"]) * d.amount / total_calc_amount);
-                                    d.document_misc2_value = ABConvert.ToDouble(x["total_shipping"]) * d.amount / total_calc_amount;
+                                    taxable_amount += (ABConvert.ToDouble(x["total_shipping"]) * line_value / total_calc_amount);
+                                    d.document_misc2_value = ABConvert.ToDouble(x["total_shipping"]) * line_value / total_calc_amount;
                                 }
                                 else
                                 {
-                                    taxable_amount -= (ABConvert.ToDouble(x["total_shipping"]) * d.amount / total_calc_amount);
-                                    d.document_misc2_value = -1 * ABConvert.ToDouble(x["total_shipping"]) * d.amount / total_calc_amount;
+                                    taxable_amount -= (ABConvert.ToDouble(x["total_shipping"]) * line_value / total_calc_amount);
+                                    d.document_misc2_value = -1 * ABConvert.ToDouble(x["total_shipping"]) * line_value / total_calc_amount;
                                 }
                             }
                         }

@@ -429,6 +429,52 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void Shopify_order_discount_shipping_and_tax_inclusive_flag_are_kept_and_shared_out_as_the_order_gives()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority, setup_query = "?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            long id = 7200000000 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = shop, auth_token = "shpat_" + tag, posting_option = 0 })));
+            foreach (string sku in new[] { "G", "N" })
+                company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = sku + " " + tag, ["mrp"] = sku == "G" ? 650 : 0, ["sales_rate"] = 650,
+                    ["mapping_codes"] = new JArray(new JObject { ["code"] = sku + "-" + tag }), ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"),
+                    ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            router.Shopify.Stores[shop].Orders.Add(new JObject
+            {
+                ["id"] = id, ["order_number"] = id % 10000, ["created_at"] = "2053-03-14T10:00:00", ["gateway"] = "manual", ["total_discounts"] = "25.00", ["taxes_included"] = true,
+                ["shipping_lines"] = new JArray(new JObject { ["title"] = "Standard", ["price"] = "40.00" }), ["customer"] = new JObject { ["id"] = id + 3, ["first_name"] = "Meena", ["last_name"] = "Joshi" },
+                ["billing_address"] = new JObject { ["address1"] = "7 College Road", ["city"] = "Nashik", ["province"] = "Maharashtra", ["zip"] = "422005", ["country_code"] = "IN" },
+                ["line_items"] = new JArray(new JObject { ["sku"] = "G-" + tag, ["name"] = "Ghee", ["quantity"] = 2, ["price"] = "600.00", ["total_discount"] = "0.00" },
+                    new JObject { ["sku"] = "N-" + tag, ["name"] = "Napkin", ["quantity"] = 3, ["price"] = "70.00", ["total_discount"] = "0.00" }),
+            });
+            // The sales setup deducts the document discount and adds the shipping, both counted for tax, while the order is saved, and is put back after.
+            string kept = company.CallOk("ABConfigurationService", "Display_CompanySalesSetup?company_id=" + company.CompanyId);
+            JObject setup = JObject.Parse(kept);
+            for (int n = 0; n < 2; n++)
+                ((JObject)setup["billing_setup_document_wise"][n]).Merge(new JObject { ["caption"] = n == 0 ? "Discount" : "Shipping", ["tax_behaviour"] = (int)ABTaxBehaviourType.ExclusiveforTax,
+                    ["add_deduct"] = (int)(n == 0 ? ABBillSetupAddDeduct.Deduct : ABBillSetupAddDeduct.Add) });
+            company.CallOk("ABConfigurationService", "Update_CompanySalesSetup" + setup_query, setup);
+            try
+            {
+                using (StandInServer shopify = OutsideServices.Start(company, router))
+                {
+                    company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=2053-03-14&created_at_max=2053-03-14");
+                    company.CallOk("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=Order",
+                        new JArray(id.ToString()));
+                }
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "Update_CompanySalesSetup" + setup_query, JObject.Parse(kept));
+            }
+            // Tax-inclusive; 1200 and 210 at the shop's prices share the 25 off as 21.28 + 3.72 and the 40 of shipping as 34.04 + 5.96; the bill 1410 - 25 + 40.
+            Assert.Equal((int)ABTaxStyle.Inclusive + "|-25.00|40.00|1425.00", company.Scalar("select concat(o.tax_style, '|', round(sum(d.document_misc1_value), 2), '|', round(sum(d.document_misc2_value), 2), '|', round(o.bill_amount, 2)) "
+                + "from tr_order o inner join tr_order_detail d on d.vid = o.id where o.company_id = @c and o.udf1 = '" + id + "' group by o.id"));
+        }
+
+        [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
