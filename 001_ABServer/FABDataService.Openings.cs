@@ -149,6 +149,10 @@ namespace ABServer
                 }
             }
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
+            // A sub-ledger opens under its ledger (gl_id) with itself as sl_id, as SaveFinancialPosting posts it and the trial balance reads it.
+            string error;
+            DataSet dsSub = GetMiscParam(apiData, "select id, under_ledger_id from mst_ledger where company_id = @1 and is_subledger = 1", DatabaseType.Online, out error,
+                new QueryParamML(ParamTypeML.Guid, apiData.company_id));
             foreach (var location in rows.GroupBy(r => ABConvert.ToGuid(r.location_id)))
             {
                 lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.DeleteEtOpeningFinancial,
@@ -168,6 +172,7 @@ namespace ABServer
                 }
                 foreach (AbIOpeningFinancial r in lines)
                 {
+                    DataRow sub = ABConvert.IsEmptyDataSet(dsSub) ? null : dsSub.Tables[0].Select("id = '" + ABConvert.ToGuid(r.ledger_id) + "'").FirstOrDefault();
                     lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveTransactionMaster,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -179,8 +184,8 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.Guid, Guid.Empty),
                         new QueryParamML(ParamTypeML.String, "Opening"),
                         new QueryParamML(ParamTypeML.Date, opening_date),
-                        new QueryParamML(ParamTypeML.Guid, r.ledger_id),
-                        new QueryParamML(ParamTypeML.Guid, ""),
+                        new QueryParamML(ParamTypeML.Guid, sub == null ? r.ledger_id : ABConvert.ToString(sub["under_ledger_id"])),
+                        new QueryParamML(ParamTypeML.Guid, sub == null ? "" : r.ledger_id),
                         new QueryParamML(ParamTypeML.Guid, r.party_id),
                         new QueryParamML(ParamTypeML.Guid, ""),
                         new QueryParamML(ParamTypeML.String, general.base_currency_code),

@@ -59,6 +59,7 @@ namespace ABServer
             { "location", new[] { "branch_id", "location_id" } },
             { "party", new[] { "party_id", "customer_id", "vendor_id" } },
             { "ledger", new[] { "ledger_id", "gl_id" } },
+            { "sub_ledger", new[] { "SubLedgerID" } },
             { "item", new[] { "item_id" } },
             { "item_group", new[] { "item_group_id", "group_id" } },
             { "item_category", new[] { "item_category_id" } },
@@ -175,6 +176,18 @@ namespace ABServer
                 // The filters are applied to the rows below, so the statement's own condition slot
                 // stays empty whatever aliases the report's statement uses.
                 string condition = "";
+                // A sub-ledger's lines post under its ledger with it as sl_id (SaveFinancialPosting): a ledger statement or cash/bank
+                // book asked for sub-ledgers only shows their lines as the sub-ledger statement does.
+                string[] asked = ABConvert.ToString(filter_data.ledger.value).Split(',').Select(v => v.Trim().Trim('\'')).Where(v => AbValidateData.IsValidGUID(v)).ToArray();
+                string sub_error;
+                if ((query_type == DataAccess.GetQuerySubType.Rpt_GeneralLedger || query_type == DataAccess.GetQuerySubType.Rpt_CashBankBook) && asked.Length > 0
+                    && ABConvert.ToInt32(FABDataService.GetMiscParam(apiData, "select count(*) from mst_ledger where company_id = @1 and is_subledger = 1 and find_in_set(id, @2)", DatabaseType.Online, out sub_error,
+                        new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.String, string.Join(",", asked))).Tables[0].Rows[0][0]) == asked.Length)
+                {
+                    query_type = DataAccess.GetQuerySubType.Rpt_SubLedger;
+                    filter_data.sub_ledger.value = filter_data.ledger.value;
+                    filter_data.ledger.value = "";
+                }
                 List<QueryParamML> parameters = new List<QueryParamML>
                 {
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

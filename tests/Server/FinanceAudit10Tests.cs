@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -109,6 +109,42 @@ namespace Tests.Server
                 ["period_from"] = new JObject { ["value"] = "2053-02-17" }, ["period_to"] = new JObject { ["value"] = "2053-02-17" },
             }));
             Assert.Equal(600.0, (double)rows.Single(r => ((string)r["name"]).Trim() == "Telephone " + phone.Substring(0, 6))["DuringDebit"]);
+        }
+
+        [Fact]
+        public void Opening_of_a_sub_ledger_counts_under_its_ledger_and_its_own_ledger_statement_keeps_its_lines()
+        {
+            string tolls = Guid.NewGuid().ToString(), fastag = Guid.NewGuid().ToString(), journal = Guid.NewGuid().ToString();
+            foreach (var ledger in new[] { Tuple.Create(tolls, "Tolls ", ""), Tuple.Create(fastag, "Fastag ", tolls) })
+            {
+                company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+                {
+                    ["id"] = ledger.Item1, ["name"] = ledger.Item2 + ledger.Item1.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "TF" + ledger.Item1.Substring(0, 6) },
+                    ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
+                    ["is_subledger"] = ledger.Item3 != "", ["under_ledger_id"] = ledger.Item3,
+                });
+            }
+            company.CallOk("ABDataService", "SaveOpeningFinancial", new JArray(new JObject { ["ledger_id"] = fastag, ["location_id"] = Location, ["amount"] = 350.0, ["debit_credit"] = 0 }));
+            try
+            {
+                company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", new JObject
+                {
+                    ["id"] = journal, ["vdate"] = "2054-03-09", ["location"] = new JObject { ["id"] = Location }, ["narration"] = "toll plaza",
+                    ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                    ["ledger_detail"] = new JArray(Line(fastag, 0, 120), Line(Ledger("Cash"), 1, 120)),
+                });
+                Func<ABGeneral.AbMenuMaster, JArray> report = menu => JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)menu, new JObject
+                {
+                    ["period_from"] = new JObject { ["value"] = "2054-03-09" }, ["period_to"] = new JObject { ["value"] = "2054-03-09" }, ["ledger"] = new JObject { ["value"] = menu == ABGeneral.AbMenuMaster.LEDGER ? fastag : "" },
+                }));
+                JToken row = report(ABGeneral.AbMenuMaster.RPT_TRIAL_BALANCE).SingleOrDefault(r => ((string)r["name"]).Trim() == "Tolls " + tolls.Substring(0, 6));
+                Assert.Equal("350 120 | 120", (row == null ? "none" : (double)row["OpeningDebit"] + " " + (double)row["DuringDebit"]) + " | "
+                    + string.Join(" ", report(ABGeneral.AbMenuMaster.LEDGER).Where(r => (string)r["voucher_id"] == journal).Select(r => (double)r["Debit"])));
+            }
+            finally
+            {
+                company.CallOk("ABDataService", "DeleteOpeningFinancial?location_id=" + Location);
+            }
         }
 
         [Fact]
