@@ -475,6 +475,36 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void Shopify_invoice_posts_the_order_discount_and_shipping_its_bill_holds()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
+            long id = 7300000000 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = shop, auth_token = "shpat_" + tag, posting_option = 1 })));
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Jaggery " + tag, ["mrp"] = 0, ["sales_rate"] = 600, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = "J-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            router.Shopify.Stores[shop].Orders.Add(new JObject
+            {
+                ["id"] = id, ["order_number"] = id % 10000, ["created_at"] = "2053-03-15T10:00:00", ["gateway"] = "manual", ["total_discounts"] = "120.00",
+                ["total_shipping_price_set"] = new JObject { ["shop_money"] = new JObject { ["amount"] = "75.00" } }, ["customer"] = new JObject { ["id"] = id + 3, ["first_name"] = "Sunita", ["last_name"] = "Patil" },
+                ["billing_address"] = new JObject { ["city"] = "Nashik", ["province"] = "Maharashtra", ["zip"] = "422013", ["country_code"] = "IN" },
+                ["line_items"] = new JArray(new JObject { ["sku"] = "J-" + tag, ["name"] = "Jaggery", ["quantity"] = 5, ["price"] = "600.00", ["total_discount"] = "0.00" }),
+            });
+            using (StandInServer shopify = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=2053-03-15&created_at_max=2053-03-15");
+                company.CallOk("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=Order",
+                    new JArray(id.ToString()));
+            }
+            // 3000 less 120 off and 75 of shipping: the bill and the customer's debit alike.
+            Assert.Equal("2955.00|2955.00", company.Scalar("select concat(round(i.bill_amount, 2), '|', round(sum(t.amount), 2)) from tr_invoice i inner join et_transaction_master t on t.vid = i.id and t.debit_credit = "
+                + (int)AbDebitCredit.Debit + " where i.company_id = @c and i.udf1 = '" + id + "' group by i.id"));
+        }
+
+        [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);

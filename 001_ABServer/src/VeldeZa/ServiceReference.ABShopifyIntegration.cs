@@ -284,6 +284,9 @@ namespace ABServer
                 invoice.item_detail.Add(det);
             }
 
+            // The lines carry their shares of the order discount and shipping, which the posting takes into the sales as it does a POS bill's.
+            FABDataService.DistributeBillWiseCharges(apiData, AbMenuMaster.Invoice, invoice.document_billing_charges.misc1_value, invoice.document_billing_charges.misc2_value, 0, 0, invoice.item_detail);
+
             // The bill total is the gross line value plus item discounts, plus the order discount
             // (both stored negative, in item_misc1_total and misc1_value), plus shipping. Tender amounts below are set to
             // this figure, so it must be final before tenders are built.
