@@ -639,6 +639,8 @@ namespace ABServer
             // the order-level total_discount reaches the invoice.
             newInvoice.document_billing_charges.misc1_value = -1 * ABConvert.ToDouble(dr["total_discount"]);
             newInvoice.document_billing_charges.misc2_value = ABConvert.ToDouble(dr["total_shipping"]);
+            // The lines carry their shares of the order discount and shipping, which the posting takes into the sales as it does a POS bill's.
+            FABDataService.DistributeBillWiseCharges(apiData, AbMenuMaster.eMenu_MOb_Invoice, newInvoice.document_billing_charges.misc1_value, newInvoice.document_billing_charges.misc2_value, 0, 0, newInvoice.item_detail);
             if (taxes_included)
             {
                 newInvoice.document_billing_charges.bill_amount = newInvoice.document_billing_charges.bill_value + newInvoice.document_billing_charges.misc1_value + newInvoice.document_billing_charges.misc2_value;

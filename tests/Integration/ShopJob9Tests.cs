@@ -505,6 +505,35 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void WooCommerce_invoice_posts_the_order_discount_and_shipping_its_bill_holds()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "satara-" + tag;
+            int id = 700 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = "ck_" + tag, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 1 })));
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Kokum " + tag, ["mrp"] = 0, ["sales_rate"] = 600, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = "K-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WooCommerce.Shops["ck_" + tag] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            router.WooCommerce.Shops["ck_" + tag].Orders.Add(new JObject
+            {
+                ["id"] = id, ["number"] = id.ToString(), ["status"] = "processing", ["currency"] = "INR", ["date_created"] = "2053-03-16T10:00:00", ["discount_total"] = "120.00", ["shipping_total"] = "75.00",
+                ["billing"] = new JObject { ["first_name"] = "Vasant", ["last_name"] = "Jadhav", ["city"] = "Satara", ["state"] = "Maharashtra", ["postcode"] = "415001", ["country"] = "IN" },
+                ["line_items"] = new JArray(new JObject { ["product_id"] = 19, ["sku"] = "K-" + tag, ["price"] = 600, ["quantity"] = 5, ["subtotal"] = "3000.00", ["total"] = "3000.00" }),
+            });
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=2053-03-16&created_at_max=2053-03-16");
+                company.CallOk("ABDataService", "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order",
+                    new JArray(id.ToString()));
+            }
+            // 3000 less 120 off and 75 of shipping: the bill and the customer's debit alike.
+            Assert.Equal("2955.00|2955.00", company.Scalar("select concat(round(i.bill_amount, 2), '|', round(sum(t.amount), 2)) from tr_invoice i inner join et_transaction_master t on t.vid = i.id and t.debit_credit = "
+                + (int)AbDebitCredit.Debit + " where i.company_id = @c and i.udf1 = '" + id + "' group by i.id"));
+        }
+
+        [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
