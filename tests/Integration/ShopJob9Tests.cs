@@ -499,9 +499,9 @@ namespace Tests.Integration
                 company.CallOk("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=Order",
                     new JArray(id.ToString()));
             }
-            // 3000 less 120 off and 75 of shipping: the bill and the customer's debit alike.
+            // 3000 less 120 off and 75 of shipping: the bill and the customer's debit alike (a discount ledger in the setup debits beside it).
             Assert.Equal("2955.00|2955.00", company.Scalar("select concat(round(i.bill_amount, 2), '|', round(sum(t.amount), 2)) from tr_invoice i inner join et_transaction_master t on t.vid = i.id and t.debit_credit = "
-                + (int)AbDebitCredit.Debit + " where i.company_id = @c and i.udf1 = '" + id + "' group by i.id"));
+                + (int)AbDebitCredit.Debit + " and coalesce(t.party_id, t.pos_party_id) is not null where i.company_id = @c and i.udf1 = '" + id + "' group by i.id"));
         }
 
         [Fact]
@@ -528,9 +528,9 @@ namespace Tests.Integration
                 company.CallOk("ABDataService", "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order",
                     new JArray(id.ToString()));
             }
-            // 3000 less 120 off and 75 of shipping: the bill and the customer's debit alike.
+            // 3000 less 120 off and 75 of shipping: the bill and the customer's debit alike (a discount ledger in the setup debits beside it).
             Assert.Equal("2955.00|2955.00", company.Scalar("select concat(round(i.bill_amount, 2), '|', round(sum(t.amount), 2)) from tr_invoice i inner join et_transaction_master t on t.vid = i.id and t.debit_credit = "
-                + (int)AbDebitCredit.Debit + " where i.company_id = @c and i.udf1 = '" + id + "' group by i.id"));
+                + (int)AbDebitCredit.Debit + " and coalesce(t.party_id, t.pos_party_id) is not null where i.company_id = @c and i.udf1 = '" + id + "' group by i.id"));
         }
 
         [Fact]
