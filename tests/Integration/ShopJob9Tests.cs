@@ -318,6 +318,36 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void EasyEcom_orders_of_two_buyers_are_saved_each_under_his_own_customer_and_a_returning_buyer_found_again()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), key = "ee" + tag, phone = "97" + (Math.Abs(tag.GetHashCode()) % 10000000).ToString("D7");
+            long id = 95000000 + Math.Abs(tag.GetHashCode()) % 1000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=EasyEcom",
+                JToken.FromObject(JsonConvert.SerializeObject(new { api_key = key, email = "shop@example.com", password = "pw" + tag, location_key = "ne" + tag })));
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=EasyEcom&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = "EasyEcom", auth_token = "shpat_easyecom_token" })));
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Soap " + tag, ["mrp"] = 55, ["sales_rate"] = 55, ["mapping_codes"] = new JArray(new JObject { ["code"] = "E-" + tag }),
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.EasyEcom.Accounts[key] = new EasyEcomStandIn.Account { Email = "shop@example.com", Password = "pw" + tag, LocationKey = "ne" + tag };
+            foreach (string[] b in new[] { new[] { "Meena Joshi", "0", "Nashik" }, new[] { "Harish Patel", "1", "Surat" }, new[] { "Meena Joshi", "0", "Nashik" } })
+                router.EasyEcom.Accounts[key].Orders.Add(new JObject
+                {
+                    ["order_id"] = id + router.EasyEcom.Accounts[key].Orders.Count, ["reference_code"] = "R-" + tag + router.EasyEcom.Accounts[key].Orders.Count, ["order_date"] = "2053-03-19 11:00:00", ["customer_name"] = b[0], ["contact_num"] = phone + b[1],
+                    ["city"] = b[2], ["state"] = b[2] == "Surat" ? "Gujarat" : "Maharashtra", ["suborders"] = new JArray(new JObject { ["sku"] = "E-" + tag, ["productName"] = "Soap 75 g", ["item_quantity"] = 1, ["selling_price"] = "55.00", ["discount"] = "0" }),
+                });
+            using (StandInServer easyecom = OutsideServices.Start(company, router, "easyecom_url"))
+            {
+                company.CallOk("ABDataService", "PulleShopOrderFromEasycom?created_at_min=2053-03-19%2000:00:00&created_at_max=2053-03-19%2023:59:59");
+                company.CallOk("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=EasyEcom&save_for=Order",
+                    new JArray(id.ToString(), (id + 1).ToString(), (id + 2).ToString()));
+            }
+            // Each buyer (known by his contact number) is his own customer, with his name and address; the one who ordered twice is found again.
+            Assert.Equal("Meena Joshi, Nashik Maharashtra|Harish Patel, Surat Gujarat|Meena Joshi, Nashik Maharashtra|2", company.Scalar("select concat(group_concat(concat(trim(c.name), ', ', trim(c.address)) order by o.udf1 separator '|'), '|', "
+                + "count(distinct c.id)) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id where o.company_id = @c and o.udf1 in ('" + id + "', '" + (id + 1) + "', '" + (id + 2) + "')"));
+        }
+
+        [Fact]
         public void WooCommerce_order_line_of_an_item_without_an_MRP_is_saved_at_the_shop_price()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "pune-" + tag;
