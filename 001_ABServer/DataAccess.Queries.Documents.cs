@@ -124,7 +124,7 @@ namespace ABServer
             "ref_vno, ag_bill_no, ag_bill_date, pick_pack_id, tds_gl_id, tds_section_id, tds_rate, tds_gross_amount, tds_amount, " +
             "gst_tds_taxable, gst_tds_tax_rate, gst_tds_tax_amount, tally_id";
         const string InvoiceLineColumns = DeliveryLineColumns + ", " + "posting_gl_id, salesman_id, promo_discount_qty, promo_discount_value, advance, other_cess_rate, other_cess_amount, " +
-            "line_level_barcode, sales_return";
+            "line_level_barcode, sales_return, ri_tag";
         const string JournalColumns = VoucherHeadColumns + ", " + "sub_type, amount";
         const string TransferColumns = VoucherHeadColumns + ", " + "from_tender_id, to_tender_id, amount, tender_no, bank_ref_id, dated";
         const string ExpenseColumns = VoucherHeadColumns + ", " + "party_id, ref_no, ref_date, currency_code, conv_rate, taxable_fc, taxable_lc, tax_code_id, tax_amount_fc, tax_amount_lc, " +

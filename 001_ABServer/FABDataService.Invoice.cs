@@ -426,7 +426,7 @@ namespace ABServer
         /// wholesale_rate, gpack_unit_id, gpack_qty, einvoice_description, warehouse_id,
         /// dealer_rate, mark_up, bundle_parent_id), then posting_gl_id, salesman_id,
         /// promo_discount_qty, promo_discount_value, advance, other_cess_rate, other_cess_amount,
-        /// line_level_barcode, sales_return.
+        /// line_level_barcode, sales_return, ri_tag.
         /// </summary>
         private static QueryParamML[] InvoiceDetailParams(APIExtendedData apiData, AbMenuMaster VType, string vid, string location_id, int slno, AbItemDetail row, double conv)
         {
@@ -507,7 +507,8 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Decimal, row.other_cess_rate),
                 new QueryParamML(ParamTypeML.Decimal, row.other_cess_amount),
                 new QueryParamML(ParamTypeML.String, row.line_level_barcode, 50),
-                new QueryParamML(ParamTypeML.Int, row.sales_return.GetHashCode()) };
+                new QueryParamML(ParamTypeML.Int, row.sales_return.GetHashCode()),
+                new QueryParamML(ParamTypeML.Int, row.ri_tag.GetHashCode()) };
         }
 
         #endregion

@@ -445,6 +445,20 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_stock_adjustment_displayed_and_saved_back_keeps_its_shortage_an_issue()
+        {
+            string plank = Item("Plank"), day = "2052-07-14";
+            Purchase(plank, 77, vdate: day);
+            JObject shortage = Line(plank, 4, 50);
+            shortage["ri_tag"] = 1;
+            string id = (string)Purchase(plank, 4, shortage, "STOCK_ADJUSTMENT", "", vdate: day)["id"];
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=STOCK_ADJUSTMENT&id=" + id));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=STOCK_ADJUSTMENT&is_new_mode=false", shown);
+            // Before, the line was kept and shown as a receipt, so the save took the 4 planks in: '0|81'.
+            Assert.Equal("1|73", (int)shown["item_detail"][0]["ri_tag"] + "|" + company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + plank + "'"));
+        }
+
+        [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
             string hinge = Item("Hinge"), day = "2052-07-21";
