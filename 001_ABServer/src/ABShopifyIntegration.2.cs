@@ -349,7 +349,7 @@ namespace ABServer
                     pm.address.country = ServerStatic.GetCompanyBasicSetup(apiData).address.country;
                 }
                 pm.address.state = FABImportService.GetID(apiData, AbMasterListType.CountryState, ABConvert.ToString(drShopifyOrder["province"]), pm.address.country);
-                pm.address.city = FABImportService.GetID(apiData, AbMasterListType.StateCity, ABConvert.ToString(drShopifyOrder["city"]), pm.address.state);
+                pm.address.city = FABImportService.GetID(apiData, AbMasterListType.CITY, ABConvert.ToString(drShopifyOrder["city"]), pm.address.state);
                 pm.shipping_address = ABConvert.LeftString(ABConvert.ToString(drShopifyOrder["shipping_address1"]) + " "
                                      + ABConvert.ToString(drShopifyOrder["shipping_address2"]) + " "
                                      + ABConvert.ToString(drShopifyOrder["ship_city"]) + " "

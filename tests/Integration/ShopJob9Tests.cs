@@ -348,6 +348,36 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void EasyEcom_buyer_made_a_customer_of_an_order_takes_his_city_from_the_city_master()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), key = "ee" + tag, city = "Miraj " + tag;
+            long id = 96000000 + Math.Abs(tag.GetHashCode()) % 1000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=&IntType=EasyEcom",
+                JToken.FromObject(JsonConvert.SerializeObject(new { api_key = key, email = "shop@example.com", password = "pw" + tag, location_key = "ne" + tag })));
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=EasyEcom&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = "EasyEcom", auth_token = "shpat_easyecom_token" })));
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Soap " + tag, ["mrp"] = 55, ["sales_rate"] = 55, ["mapping_codes"] = new JArray(new JObject { ["code"] = "E-" + tag }),
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            company.CallOk("ABDataService", "SaveUpdate_City?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = city,
+                ["parent"] = company.Scalar("select id from mst_state where company_id = @c and name = 'Maharashtra'") });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.EasyEcom.Accounts[key] = new EasyEcomStandIn.Account { Email = "shop@example.com", Password = "pw" + tag, LocationKey = "ne" + tag };
+            router.EasyEcom.Accounts[key].Orders.Add(new JObject
+            {
+                ["order_id"] = id, ["reference_code"] = "R-" + tag, ["order_date"] = "2053-03-21 11:00:00", ["customer_name"] = "Sakshi Pawar", ["contact_num"] = "98" + id % 100000000,
+                ["address_line_1"] = "4 Market Yard", ["city"] = city, ["state"] = "Maharashtra", ["suborders"] = new JArray(new JObject { ["sku"] = "E-" + tag, ["productName"] = "Soap 75 g", ["item_quantity"] = 1, ["selling_price"] = "55.00", ["discount"] = "0" }),
+            });
+            using (StandInServer easyecom = OutsideServices.Start(company, router, "easyecom_url"))
+            {
+                company.CallOk("ABDataService", "PulleShopOrderFromEasycom?created_at_min=2053-03-21%2000:00:00&created_at_max=2053-03-21%2023:59:59");
+                company.CallOk("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=EasyEcom&save_for=Order", new JArray(id.ToString()));
+            }
+            // The customer made for the order has the city of the master that bears the order's city, as the invoice path gives it.
+            Assert.Equal(city + "|Maharashtra", company.Scalar("select concat(ifnull(ci.name, ''), '|', ifnull(s.name, '')) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id "
+                + "left outer join mst_city ci on ci.id = c.city_id left outer join mst_state s on s.id = c.state_id where o.company_id = @c and o.udf1 = '" + id + "'"));
+        }
+
+        [Fact]
         public void WooCommerce_order_line_of_an_item_without_an_MRP_is_saved_at_the_shop_price()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "pune-" + tag;
