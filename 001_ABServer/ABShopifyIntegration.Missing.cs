@@ -113,7 +113,7 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(Text(order, "shipping_total"))), new QueryParamML(ParamTypeML.Bool, ABConvert.ToBoolean(Text(order, "prices_include_tax"))),
                         new QueryParamML(ParamTypeML.String, Text(order, "payment_method_title")), new QueryParamML(ParamTypeML.String, Text(order, "status") == "cancelled" ? "cancelled" : ""),
                         new QueryParamML(ParamTypeML.String, Text(order, "billing.email")), new QueryParamML(ParamTypeML.String, Text(order, "billing.phone")),
-                        new QueryParamML(ParamTypeML.String, Text(order, "customer_id")), new QueryParamML(ParamTypeML.String, Text(order, "billing.first_name")),
+                        new QueryParamML(ParamTypeML.String, Text(order, "customer_id") == "0" ? Text(order, "billing.phone") : Text(order, "customer_id")), new QueryParamML(ParamTypeML.String, Text(order, "billing.first_name")),
                         new QueryParamML(ParamTypeML.String, Text(order, "billing.last_name")), new QueryParamML(ParamTypeML.String, Text(order, "billing.city")),
                         new QueryParamML(ParamTypeML.String, Text(order, "billing.state")), new QueryParamML(ParamTypeML.String, Text(order, "billing.postcode")),
                         new QueryParamML(ParamTypeML.String, Text(order, "billing.country")), new QueryParamML(ParamTypeML.String, Text(order, "shipping.city")),

@@ -294,7 +294,7 @@ namespace ABServer
                 party.address.longitude = ABConvert.ToString(dr["longitude"]);
                 party.address.latitude = ABConvert.ToString(dr["latitude"]);
                 party.address.country = ABConvert.ToString(dr["country"]);
-                party.address.city = FABImportService.GetID(apiData, AbMenuMaster.eMenu_Country_Master, ABConvert.ToString(dr["city"]));
+                party.address.city = FABImportService.GetID(apiData, AbMenuMaster.City, ABConvert.ToString(dr["city"]));
                 party.address.state = FABImportService.GetID(apiData, AbMenuMaster.eMenu_State_Master, ABConvert.ToString(dr["province"]));
                 party.shipping_address = ABConvert.LeftString(ABConvert.ToString(dr["shipping_address1"]) + " " + ABConvert.ToString(dr["shipping_address2"]) + " " + ABConvert.ToString(dr["ship_city"]) + " " + ABConvert.ToString(dr["ship_province"]) + " " + ABConvert.ToString(dr["ship_zip"]), 200);
 
@@ -538,7 +538,7 @@ namespace ABServer
                 party.address.longitude = ABConvert.ToString(dr["longitude"]);
                 party.address.latitude = ABConvert.ToString(dr["latitude"]);
                 party.address.country = ABConvert.ToString(dr["country"]);
-                party.address.city = FABImportService.GetID(apiData, AbMenuMaster.eMenu_Country_Master, ABConvert.ToString(dr["city"]));
+                party.address.city = FABImportService.GetID(apiData, AbMenuMaster.City, ABConvert.ToString(dr["city"]));
                 party.address.state = FABImportService.GetID(apiData, AbMenuMaster.eMenu_State_Master, ABConvert.ToString(dr["province"]));
                 party.shipping_address = ABConvert.LeftString(ABConvert.ToString(dr["shipping_address1"]) + " " + ABConvert.ToString(dr["shipping_address2"]) + " " + ABConvert.ToString(dr["ship_city"]) + " " + ABConvert.ToString(dr["ship_province"]) + " " + ABConvert.ToString(dr["ship_zip"]), 200);
 

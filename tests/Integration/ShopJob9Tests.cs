@@ -378,6 +378,42 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void WooCommerce_guest_orders_of_two_buyers_are_saved_each_under_his_own_customer_with_his_city()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "guest-" + tag, phone = "93" + (Math.Abs(tag.GetHashCode()) % 10000000).ToString("D7");
+            int id = 900 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = "ck_" + tag, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 0 })));
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Jaggery " + tag, ["mrp"] = 120, ["sales_rate"] = 120, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = "J-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WooCommerce.Shops["ck_" + tag] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            // Guest checkouts (customer_id 0) of Sneha of Lonavala, Irfan of Vapi and Sneha again, their cities in the city master.
+            foreach (string[] b in new[] { new[] { "Sneha", "0", "Lonavala", "Maharashtra" }, new[] { "Irfan", "1", "Vapi", "Gujarat" }, new[] { "Sneha", "0", "Lonavala", "Maharashtra" } })
+            {
+                if (router.WooCommerce.Shops["ck_" + tag].Orders.Count < 2)
+                    company.CallOk("ABDataService", "SaveUpdate_City?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = b[2] + " " + tag,
+                        ["parent"] = company.Scalar("select id from mst_state where company_id = @c and name = '" + b[3] + "'") });
+                router.WooCommerce.Shops["ck_" + tag].Orders.Add(new JObject
+                {
+                    ["id"] = id + router.WooCommerce.Shops["ck_" + tag].Orders.Count, ["number"] = "G" + router.WooCommerce.Shops["ck_" + tag].Orders.Count, ["status"] = "processing", ["currency"] = "INR",
+                    ["date_created"] = "2054-06-11T10:00:00", ["customer_id"] = 0, ["billing"] = new JObject { ["first_name"] = b[0], ["last_name"] = tag, ["city"] = b[2] + " " + tag, ["state"] = b[3], ["country"] = "IN", ["phone"] = phone + b[1] },
+                    ["line_items"] = new JArray(new JObject { ["product_id"] = 21, ["sku"] = "J-" + tag, ["price"] = 120, ["quantity"] = 1, ["subtotal"] = "120.00", ["total"] = "120.00" }),
+                });
+            }
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=2054-06-11&created_at_max=2054-06-11");
+                company.CallOk("ABDataService", "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order",
+                    new JArray(id.ToString(), (id + 1).ToString(), (id + 2).ToString()));
+            }
+            // Each guest (known by his phone) is his own customer, of his city; the one who ordered twice is found again.
+            Assert.Equal("Sneha, Lonavala|Irfan, Vapi|Sneha, Lonavala|2", company.Scalar("select concat(group_concat(concat(substring_index(c.name, ' ', 1), ', ', ifnull(substring_index(ci.name, ' ', 1), '-')) order by o.udf1 separator '|'), '|', "
+                + "count(distinct c.id)) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id left join mst_city ci on ci.id = c.city_id where o.company_id = @c and o.udf1 in ('" + id + "', '" + (id + 1) + "', '" + (id + 2) + "')"));
+        }
+
+        [Fact]
         public void WooCommerce_order_line_of_an_item_without_an_MRP_is_saved_at_the_shop_price()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "pune-" + tag;
