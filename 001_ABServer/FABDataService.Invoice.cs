@@ -358,7 +358,7 @@ namespace ABServer
                 if (stock_document && moves_stock(row))
                 {
                     SaveBatchDetail(apiData, VType, invoice.id, row.id, row.item.id, row.sub_item == null ? "" : row.sub_item.id, invoice.voucher_number.vno, invoice.vdate,
-                        invoice.location.id, ABConvert.ToGuid(row.warehouse.id) != Guid.Empty ? row.warehouse.id : invoice.warehouse.id, row.batch_detail, AbGeneralFunction.GetReceiptIssueMode(VType), row.free_qty, row.parent, approval_status,
+                        invoice.location.id, ABConvert.ToGuid(row.warehouse.id) != Guid.Empty ? row.warehouse.id : invoice.warehouse.id, row.batch_detail, IsIssue(VType, row) ? AbReceiptIssue.Issue : AbReceiptIssue.Receipt, row.free_qty, row.parent, approval_status,
                         row.rate, row.effective_rate, invoice.payment_stage, lstSetData);
                 }
                 slno++;

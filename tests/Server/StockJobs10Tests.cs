@@ -459,6 +459,21 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_stock_adjustment_s_shortage_of_a_batch_is_issued_from_the_batch()
+        {
+            string glue = Item("Glue"), day = "2052-07-15";
+            JObject bought = Line(glue, 20, 50), shortage = Line(glue, 6, 50);
+            bought["batch_detail"] = new JObject { ["batch_no"] = "GL-9", ["batch_qty"] = 20, ["item_id"] = glue };
+            Purchase(glue, 20, bought, vdate: day);
+            shortage["ri_tag"] = 1;
+            shortage["batch_detail"] = new JObject { ["batch_no"] = "GL-9", ["batch_qty"] = 6, ["item_id"] = glue };
+            Purchase(glue, 6, shortage, "STOCK_ADJUSTMENT", "", vdate: day);
+            // Before, the stock went to 14 but the batch took the shortage in as a receipt: '26|14'.
+            Assert.Equal("14|14", company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_batch where item_id = '" + glue + "'") + "|" +
+                company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + glue + "'"));
+        }
+
+        [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
             string hinge = Item("Hinge"), day = "2052-07-21";
