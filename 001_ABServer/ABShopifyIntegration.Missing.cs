@@ -103,8 +103,8 @@ namespace ABServer
                     lst.Add(FABDataService.MiscSet(DatabaseType.DB_Accounting,
                         "insert into WooCommerce_order (id, updated_at, enterprise_id, company_id, shop_name, WooCommerce_id, order_number, created_at, currency_name, total_discount, total_shipping, " +
                         " taxes_included, gateway, cancel_reason, email, phone, customer_id, customer_first_name, customer_last_name, city, province, zip, country, ship_city, ship_province, ship_zip, " +
-                        " latitude, longitude, item_id, det_sub_item_id, det_sku, det_price, det_fulfillable_quantity, det_total_discount) values " +
-                        " (@1, @2, @3, @4, @5, @6, @7, @8, @9, @10, @11, @12, @13, @14, @15, @16, @17, @18, @19, @20, @21, @22, @23, @24, @25, @26, @27, @28, @29, @30, @31, @32, @33, @34)",
+                        " latitude, longitude, item_id, det_sub_item_id, det_sku, det_price, det_fulfillable_quantity, det_total_discount, billing_address1, billing_address2, shipping_address1, shipping_address2) values " +
+                        " (@1, @2, @3, @4, @5, @6, @7, @8, @9, @10, @11, @12, @13, @14, @15, @16, @17, @18, @19, @20, @21, @22, @23, @24, @25, @26, @27, @28, @29, @30, @31, @32, @33, @34, @35, @36, @37, @38)",
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.String, shop_name), new QueryParamML(ParamTypeML.String, order_id),
@@ -121,7 +121,9 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.String, ""), new QueryParamML(ParamTypeML.String, ""),
                         new QueryParamML(ParamTypeML.String, Text(line, "product_id")), new QueryParamML(ParamTypeML.String, Text(line, "variation_id") == "0" ? "" : Text(line, "variation_id")),
                         new QueryParamML(ParamTypeML.String, Text(line, "sku")), new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(Text(line, "price"))),
-                        new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(Text(line, "quantity"))), new QueryParamML(ParamTypeML.Decimal, Math.Max(0, subtotal - total))));
+                        new QueryParamML(ParamTypeML.Decimal, ABConvert.ToDouble(Text(line, "quantity"))), new QueryParamML(ParamTypeML.Decimal, Math.Max(0, subtotal - total)),
+                        new QueryParamML(ParamTypeML.String, Text(order, "billing.address_1")), new QueryParamML(ParamTypeML.String, Text(order, "billing.address_2")),
+                        new QueryParamML(ParamTypeML.String, Text(order, "shipping.address_1")), new QueryParamML(ParamTypeML.String, Text(order, "shipping.address_2"))));
                 }
             }
             if (lst.Count == 0)

@@ -414,6 +414,35 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void WooCommerce_buyer_made_a_customer_of_an_order_keeps_his_billing_and_shipping_address_lines()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "lines-" + tag;
+            int id = 700 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=WooCommerce",
+                JToken.FromObject(JsonConvert.SerializeObject(new { Consumer_Key = "ck_" + tag, Consumer_secret = "cs_" + tag, URL = OutsideServices.Setting(company, "gsp_url"), posting_option = 0 })));
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Kokum syrup " + tag, ["mrp"] = 150, ["sales_rate"] = 150, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = "KS-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.WooCommerce.Shops["ck_" + tag] = new WooCommerceStandIn.Shop { Secret = "cs_" + tag };
+            router.WooCommerce.Shops["ck_" + tag].Orders.Add(new JObject
+            {
+                ["id"] = id, ["number"] = id.ToString(), ["status"] = "processing", ["currency"] = "INR", ["date_created"] = "2054-06-13T10:00:00", ["customer_id"] = id,
+                ["billing"] = new JObject { ["first_name"] = "Nitin", ["last_name"] = tag, ["address_1"] = "14 Shivaji Road", ["address_2"] = "Rajarampuri", ["city"] = "Kolhapur", ["state"] = "Maharashtra", ["postcode"] = "416008", ["country"] = "IN", ["phone"] = "97" + id % 100000000 },
+                ["shipping"] = new JObject { ["address_1"] = "Gala 3 Shiroli MIDC", ["address_2"] = "Pulachi Shiroli", ["city"] = "Kolhapur", ["state"] = "Maharashtra", ["postcode"] = "416122" },
+                ["line_items"] = new JArray(new JObject { ["product_id"] = 23, ["sku"] = "KS-" + tag, ["price"] = 150, ["quantity"] = 1, ["subtotal"] = "150.00", ["total"] = "150.00" }),
+            });
+            using (StandInServer woo = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromWooCommerce?shop_name=" + shop + "&created_at_min=2054-06-13&created_at_max=2054-06-13");
+                company.CallOk("ABDataService", "SaveWooCommerceOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=eMenu_MOB_Order",
+                    new JArray(id.ToString()));
+            }
+            Assert.Equal("14 Shivaji Road Rajarampuri|14 Shivaji Road Rajarampuri Kolhapur Maharashtra 416008|Gala 3 Shiroli MIDC Pulachi Shiroli Kolhapur Maharashtra 416122", company.Scalar(
+                "select concat(c.address, '|', o.billing_address, '|', o.shipping_address) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id where o.company_id = @c and o.udf1 = '" + id + "'"));
+        }
+
+        [Fact]
         public void WooCommerce_order_line_of_an_item_without_an_MRP_is_saved_at_the_shop_price()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = "pune-" + tag;
