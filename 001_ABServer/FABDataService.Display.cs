@@ -209,7 +209,7 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Reads a document into its data class: header, lines, the serial numbers, job worker's consumption and project
+        /// Reads a document into its data class: header, lines, the serial numbers, barcodes, job worker's consumption and project
         /// data of its lines, its extended data, attachments and common properties.
         /// </summary>
         internal static ABServiceRetObject LoadDocument<T>(APIExtendedData apiData, AbMenuMaster vtype, string id, GetQuerySubType query, out T doc) where T : class, new()
@@ -257,6 +257,7 @@ namespace ABServer
                 if (item_detail != null && item_detail.Count > 0)
                 {
                     DisplayDocumentMultiDetail(apiData, id, item_detail);
+                    DisplayDocumentBarcodeDetail(apiData, id, item_detail);
                     DisplayJobberConsumptionDetail(apiData, id, item_detail);
                     DisplayDocumentDetailExtin(apiData, id, item_detail);
                     SetItemInfoForDisplay(apiData, item_detail, null, vtype, Guid.Empty, DocumentText(doc, "vdate"), DocumentText(doc, "party"));
@@ -345,6 +346,30 @@ namespace ABServer
                     prefix = ABConvert.ToString(r["prefix"]),
                     num = ABConvert.ToInt32(r["num"])
                 }).ToList();
+            }
+        }
+
+        /// <summary>
+        /// The barcodes distributed on a document's lines (et_barcode, as SaveBarcode keeps them), of the line's sign.
+        /// </summary>
+        private static void DisplayDocumentBarcodeDetail(APIExtendedData apiData, string vid, List<AbItemDetail> item_detail)
+        {
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select detail_id, barcode, attrib_id_1 as attrib1_id, attrib_id_2 as attrib2_id, attrib_id_3 as attrib3_id, attrib_id_4 as attrib4_id, attrib_id_5 as attrib5_id, "
+                + " qty, pack_qty, gpack_qty, sales_rate, wholesale_rate, dealer_rate, mrp, pur_rate, markup_per, wholesales_markup_per, dealer_markup_per from et_barcode where company_id = @1 and vid = @2",
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid));
+            if (ABConvert.IsEmptyDataSet(ds)) return;
+            foreach (AbItemDetail line in item_detail)
+            {
+                List<AbIBarcode> barcodes = ds.Tables[0].Rows.Cast<DataRow>().Where(r => ABConvert.ToGuid(r["detail_id"]) == ABConvert.ToGuid(line.id)).Select(r =>
+                {
+                    AbIBarcode b = new AbIBarcode();
+                    ColumnsToRecord(r, "", b);
+                    if (line.qty < 0) { b.qty = -b.qty; b.pack_qty = -b.pack_qty; b.gpack_qty = -b.gpack_qty; }
+                    return b;
+                }).ToList();
+                // A line's own barcode alone is made again from the line by the save.
+                if (!barcodes.All(b => b.barcode == ABConvert.ToString(line.line_level_barcode).Trim())) line.barcode_details = barcodes;
             }
         }
 

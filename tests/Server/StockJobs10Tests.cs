@@ -474,6 +474,23 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_stock_adjustment_displayed_and_saved_back_keeps_its_barcodes_issued()
+        {
+            string tee = Item("Tee"), code = "TEE-" + NewId().Substring(0, 6), day = "2052-07-16";
+            JObject bought = Line(tee, 6, 350), shortage = Line(tee, 2, 350);
+            bought["barcode_details"] = new JArray(new JObject { ["barcode"] = code, ["qty"] = 6 });
+            Purchase(tee, 6, bought, vdate: day);
+            shortage["ri_tag"] = 1;
+            shortage["barcode_details"] = new JArray(new JObject { ["barcode"] = code, ["qty"] = 2 });
+            string id = (string)Purchase(tee, 2, shortage, "STOCK_ADJUSTMENT", "", vdate: day)["id"];
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=STOCK_ADJUSTMENT&id=" + id));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=STOCK_ADJUSTMENT&is_new_mode=false", shown);
+            // Before, the line was shown without its barcode, so the save took it back into stock: '0|6'.
+            Assert.Equal("2|4", shown["item_detail"][0]["barcode_details"].Sum(b => (double)b["qty"]) + "|" +
+                company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_barcode where barcode = '" + code + "'"));
+        }
+
+        [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
             string hinge = Item("Hinge"), day = "2052-07-21";
