@@ -491,6 +491,34 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_serial_a_stock_adjustment_found_short_is_taken_back_in_when_found()
+        {
+            string meter = Item("Meter"), day = "2052-07-17";
+            Func<int, JObject> serial = n => new JObject { ["imei1"] = "EM" + n, ["qty"] = 1, ["prefix"] = "EM", ["num"] = n };
+            JObject bought = Line(meter, 5, 1800), shortage = Line(meter, 1, 1800), found = Line(meter, 1, 1800);
+            bought["multi_details"] = new JArray(Enumerable.Range(500, 5).Select(serial));
+            shortage["multi_details"] = new JArray(serial(502));
+            found["multi_details"] = new JArray(serial(502));
+            shortage["ri_tag"] = 1;
+            Purchase(meter, 5, bought, vdate: day);
+            Purchase(meter, 1, shortage, "STOCK_ADJUSTMENT", "", vdate: day);
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["check_duplicate_serial_inward"] = true;
+                setup(inventory);
+                // Before, the purchase's run EM500-EM504 counted whole against it: "Serial range EM502 - EM502 of Meter ... is already in stock".
+                Purchase(meter, 1, found, "STOCK_ADJUSTMENT", "", vdate: day);
+            }
+            finally
+            {
+                setup(before);
+            }
+            Assert.Equal("5", company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + meter + "'"));
+        }
+
+        [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
             string hinge = Item("Hinge"), day = "2052-07-21";
