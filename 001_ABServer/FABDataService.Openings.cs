@@ -317,7 +317,7 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.String, order_id, 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "reference_code", "order_number", "order_id"), 100),
                         new QueryParamML(ParamTypeML.DateTime, ABConvert.ToDateTime(DynamicText(order, "order_date", "created_at"))),
-                        new QueryParamML(ParamTypeML.String, DynamicText(order, "customer_id", "customer_code", "customer.id", "contact_num"), 100),
+                        new QueryParamML(ParamTypeML.String, DynamicText(order, "customer_id", "customer_code", "customer.id", "contact_num", "phone", "email"), 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "customer_name", "billing_name", "customer.first_name", "billing_address.first_name"), 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "customer.last_name", "billing_address.last_name"), 100),
                         new QueryParamML(ParamTypeML.String, DynamicText(order, "email"), 100),

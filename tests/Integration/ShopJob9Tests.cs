@@ -659,6 +659,37 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void Shopify_orders_without_a_customer_are_saved_each_under_the_buyer_of_his_phone_or_email()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority, phone = "95" + (Math.Abs(tag.GetHashCode()) % 100000000).ToString("D8");
+            long id = 7400000000 + Math.Abs(tag.GetHashCode()) % 100000000;
+            company.CallOk("ABConfigurationService", "SaveUpdate_Integration_Config?bank_id=&user_id=" + shop + "&IntType=Shopify",
+                JToken.FromObject(JsonConvert.SerializeObject(new { shop_name = shop, auth_token = "shpat_" + tag, posting_option = 0 })));
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = "Tea " + tag, ["mrp"] = 200, ["sales_rate"] = 200, ["type"] = (int)AbItemType.Service,
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+                ["mapping_codes"] = new JArray(new JObject { ["code"] = "T-" + tag }) });
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            // Guests without a customer: Lata of Mumbai with a phone, Vivek of Surat with only an email, and Lata again.
+            foreach (string[] b in new[] { new[] { "Lata", phone, "", "Mumbai" }, new[] { "Vivek", "", "vivek" + tag + "@example.com", "Surat" }, new[] { "Lata", phone, "", "Mumbai" } })
+                router.Shopify.Stores[shop].Orders.Add(new JObject
+                {
+                    ["id"] = id + router.Shopify.Stores[shop].Orders.Count, ["order_number"] = 4100 + router.Shopify.Stores[shop].Orders.Count, ["created_at"] = "2053-03-22T10:00:00", ["gateway"] = "manual", ["phone"] = b[1], ["email"] = b[2],
+                    ["billing_address"] = new JObject { ["first_name"] = b[0], ["last_name"] = tag, ["address1"] = "3 Hill Road", ["city"] = b[3], ["province"] = b[3] == "Surat" ? "Gujarat" : "Maharashtra", ["country_code"] = "IN" },
+                    ["line_items"] = new JArray(new JObject { ["sku"] = "T-" + tag, ["name"] = "Tea", ["quantity"] = 1, ["price"] = "200.00", ["total_discount"] = "0.00" }),
+                });
+            using (StandInServer shopify = OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=2053-03-22&created_at_max=2053-03-22");
+                company.CallOk("ABDataService", "SaveShopifyOrder?counter_id=" + company.Scalar("select id from mst_pos_counter where company_id = @c and counter_no = 'Default'") + "&shop_name=" + shop + "&save_for=Order",
+                    new JArray(id.ToString(), (id + 1).ToString(), (id + 2).ToString()));
+            }
+            // Each buyer is his own customer, of his city; the one who ordered twice is found again.
+            Assert.Equal("Lata, Mumbai Maharashtra|Vivek, Surat Gujarat|Lata, Mumbai Maharashtra|2", company.Scalar("select concat(group_concat(concat(substring_index(c.name, ' ', 1), ', ', substring_index(trim(c.address), ' ', -2)) order by o.udf1 separator '|'), '|', "
+                + "count(distinct c.id)) from tr_order o inner join mst_pos_customer c on c.id = o.pos_party_id where o.company_id = @c and o.udf1 in ('" + id + "', '" + (id + 1) + "', '" + (id + 2) + "')"));
+        }
+
+        [Fact]
         public void Vinculum_invoice_keeps_the_tax_of_its_line_and_posts_it()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
