@@ -544,7 +544,7 @@ namespace ABServer
                         string to = numbers[i - 1].ToString();
                         int count = numbers[i - 1] - numbers[start] + 1;
                         // Units of the range already in stock (received less issued) elsewhere.
-                        DataSet ds = GetMiscParam(apiData, "select ifnull(sum((least(cast(`to` as signed), @5) - greatest(cast(`from` as signed), @4) + 1) * (case when ri_tag = 0 then 1 else -1 end)), 0) as balance from tr_multi_detail_range where company_id = @1 and item_id = @2 and vid <> @3 and cast(`from` as signed) <= @5 and cast(`to` as signed) >= @4",
+                        DataSet ds = GetMiscParam(apiData, "select ifnull(sum((least(cast(`to` as signed), @5) - greatest(cast(`from` as signed), @4) + 1) * (case when ri_tag = 0 then 1 else -1 end)), 0) as balance from tr_multi_detail_range where company_id = @1 and item_id = @2 and vid <> @3" + DataAccess.NotCancelled("tr_multi_detail_range", "et_stock") + "and cast(`from` as signed) <= @5 and cast(`to` as signed) >= @4",
                             DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, row.item.id), new QueryParamML(ParamTypeML.Guid, vid),
                             new QueryParamML(ParamTypeML.Int, numbers[start]), new QueryParamML(ParamTypeML.Int, numbers[i - 1]));
                         double balance = ABConvert.IsEmptyDataSet(ds) ? 0 : ABConvert.ToDouble(ds.Tables[0].Rows[0]["balance"]);

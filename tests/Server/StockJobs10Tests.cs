@@ -519,6 +519,22 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_serial_a_cancelled_return_took_out_can_be_returned_again()
+        {
+            string phone = Item("Phone"), day = "2052-07-18";
+            Func<int, JObject> serial = n => new JObject { ["imei1"] = "LV" + n, ["qty"] = 1, ["prefix"] = "LV", ["num"] = n };
+            JObject bought = Line(phone, 3, 900), sent = Line(phone, 1, 900), again = Line(phone, 1, 900);
+            bought["multi_details"] = new JArray(Enumerable.Range(200, 3).Select(serial));
+            sent["multi_details"] = new JArray(serial(201));
+            again["multi_details"] = new JArray(serial(201));
+            Purchase(phone, 3, bought, vdate: day);
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=PurchaseReturn&voucher_id=" + Purchase(phone, 1, sent, "PurchaseReturn", vdate: day)["id"] + "&voucher_no=&remark=wrong");
+            // Before, the cancelled return's serial range still counted: "Serial range LV201 - LV201 of Phone ... is not in stock".
+            Purchase(phone, 1, again, "PurchaseReturn", vdate: day);
+            Assert.Equal("2", company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + phone + "'"));
+        }
+
+        [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
             string hinge = Item("Hinge"), day = "2052-07-21";
