@@ -42,9 +42,9 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.SaveSMSLog, new Query(InsertText("log_sms",
                 "id, updated_at, enterprise_id, company_id, vtype, message, to_number, message_count, status")));
             m_ListSetSubQuery.Add(SetQuerySubType.log_otp, new Query(InsertText("log_otp", "id, updated_at, phone_no, valid_upto")));
-            // SMS sent are taken off the company's balance.
+            // The company's balance moves by the signed count given (SMS sent come negated, so they are taken off).
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateSMSCount, new Query(
-                "update enterprise.ent_subscription set sms_balance_count = sms_balance_count - @1 where company_id = @0"));
+                "update enterprise.ent_subscription set sms_balance_count = sms_balance_count + @1 where company_id = @0"));
             #endregion
         }
     }
