@@ -163,8 +163,11 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id)));
 
                     // ReverseStockBalance receives the same db_operations list, so its stock
-                    // reversals are committed together with the delete of the voucher rows.
-                    FABStockPosting.ReverseStockBalance(extended_data, id, true, db_operations);
+                    // reversals are committed together with the delete of the voucher rows. A cancelled
+                    // voucher's balance was taken back by its cancel (its reversal rows carry cancel_flag 1).
+                    if (ABGeneral.ABConvert.IsEmptyDataSet(GetMiscParam(extended_data, "select id from et_stock where company_id = @1 and vid = @2 and cancel_flag = 1 limit 1", ABGeneral.DatabaseType.DataDB, out SQLString,
+                        new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id))))
+                        FABStockPosting.ReverseStockBalance(extended_data, id, true, db_operations);
                 }
                 else if (workflow_type == AbMenuWorkFlowType.Master && !delete_only)
                 {

@@ -535,6 +535,22 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_cancelled_purchase_and_stock_adjustment_deleted_leave_the_item_s_balance_where_the_cancel_left_it()
+        {
+            string latch = Item("Latch"), day = "2052-07-19";
+            Purchase(latch, 21, vdate: day);
+            JObject shortage = Line(latch, 3, 50);
+            shortage["ri_tag"] = 1;
+            foreach (var cancelled in new[] { Tuple.Create("PurchaseInvoice", Purchase(latch, 7, vdate: day)), Tuple.Create("STOCK_ADJUSTMENT", Purchase(latch, 3, shortage, "STOCK_ADJUSTMENT", "", vdate: day)) })
+            {
+                company.CallOk("ABDataService", "CancelDocument?voucher_type=" + cancelled.Item1 + "&voucher_id=" + cancelled.Item2["id"] + "&voucher_no=&remark=wrong");
+                company.CallOk("ABDataService", "Delete_Document?master_type=" + cancelled.Item1 + "&id=" + cancelled.Item2["id"] + "&remark=entered%20twice");
+            }
+            // Before, each delete took the cancelled document's stock off the balance again: 17 (21 - 7 + 3).
+            Assert.Equal(21, (double)JArray.Parse(company.CallOk("ABDataService", "GetItemBalanceForList?branch_id=&warehouse_id=")).Single(r => (string)r["item_id"] == latch)["balance"]);
+        }
+
+        [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
             string hinge = Item("Hinge"), day = "2052-07-21";
