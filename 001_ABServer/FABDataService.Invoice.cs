@@ -109,7 +109,7 @@ namespace ABServer
             AbICompanyGeneralSetup general = ServerStatic.GetCompanyGeneralSetup(apiData);
             AbICompanyBasicInformation basic = ServerStatic.GetCompanyBasicSetup(apiData);
             bool stock_document = IsStockUpdate(apiData, VType) && !string.Equals(VType.ToString(), "Proforma", StringComparison.OrdinalIgnoreCase);
-            // A line whose stock its parent posted (a bill's line made from a challan's, a challan's from a bill's) moves no batch either, nor needs one.
+            // A line whose stock its parent posted (a bill's line made from a challan's, a challan's from a bill's) moves and checks no batch, serial or barcode either.
             Func<AbItemDetail, bool> moves_stock = row => !FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData),
                 ServerStatic.GetDocumentSetup(apiData, VType), invoice.payment_stage);
 
@@ -165,7 +165,7 @@ namespace ABServer
             {
                 retObj = CheckDuplicateSerialNoInCurrentVoucher(apiData, invoice.item_detail);
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
-                retObj = CheckSerialBasedBalance(apiData, VType, invoice.id, invoice.location.id, invoice.warehouse.id, invoice.party.id, invoice.vdate, invoice.item_detail);
+                retObj = CheckSerialBasedBalance(apiData, VType, invoice.id, invoice.location.id, invoice.warehouse.id, invoice.party.id, invoice.vdate, invoice.item_detail.Where(moves_stock).ToList());
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
                 AutoGenerateSerialNumber(apiData, VType, invoice.item_detail);
                 retObj = CheckBatchBalance(apiData, VType, invoice.id, invoice.location.id, invoice.warehouse.id, invoice.vdate, invoice.item_detail.Where(moves_stock).ToList());
@@ -373,7 +373,7 @@ namespace ABServer
             SaveDocumentMultiDetail(apiData, VType, invoice.id, is_new_mode, invoice.item_detail, lstSetData);
             if (stock_document)
             {
-                retObj = SaveDocumentMultiDetailRange(apiData, VType, invoice.id, invoice.vdate, invoice.location.id, invoice.warehouse.id, is_new_mode, invoice.item_detail, lstSetData);
+                retObj = SaveDocumentMultiDetailRange(apiData, VType, invoice.id, invoice.vdate, invoice.location.id, invoice.warehouse.id, is_new_mode, invoice.item_detail.Where(moves_stock).ToList(), lstSetData);
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
             }
             SaveDocumentDimensionDetail(apiData, VType, invoice.id, is_new_mode, invoice.item_detail, lstSetData);
@@ -382,8 +382,8 @@ namespace ABServer
             SaveJobberConsumptionDetail(apiData, VType, invoice.id, invoice.item_detail, lstSetData);
             if (stock_document)
             {
-                SaveBarcode(apiData, VType, invoice.id, invoice.vdate, invoice.location.id, invoice.payment_stage, invoice.item_detail, is_new_mode, lstSetData);
-                retObj = CheckBarcodeBalance(apiData, VType, invoice.id, invoice.vdate, invoice.item_detail);
+                SaveBarcode(apiData, VType, invoice.id, invoice.vdate, invoice.location.id, invoice.payment_stage, invoice.item_detail.Where(moves_stock).ToList(), is_new_mode, lstSetData);
+                retObj = CheckBarcodeBalance(apiData, VType, invoice.id, invoice.vdate, invoice.item_detail.Where(moves_stock).ToList());
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
             }
             retObj = SaveDocumentJwelleryDetail(apiData, VType, invoice.id, invoice.voucher_number.vno, invoice.vdate, is_new_mode, invoice.item_detail, lstSetData);

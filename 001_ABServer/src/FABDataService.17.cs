@@ -108,6 +108,8 @@ namespace ABServer
                 return retObj;
             }
 
+            // A line whose stock its parent bill posted (AvoidPosting) moves and checks no batch, serial or barcode.
+            Predicate<AbItemDetail> moves_stock = row => !FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData), ServerStatic.GetDocumentSetup(apiData, VType), ABPaymentStageOption.Pay);
             switch (VType)
             {
                 case AbMenuMaster.SalesInvoice:
@@ -125,7 +127,7 @@ namespace ABServer
 
                     retObj = CheckSerialBasedBalance(apiData, VType, dispatch.id,
                         dispatch.location.id, dispatch.warehouse.id,
-                        dispatch.party.id, dispatch.vdate, dispatch.item_detail);
+                        dispatch.party.id, dispatch.vdate, dispatch.item_detail.FindAll(moves_stock));
                     if (retObj.ReturnCode != APIReturnCode.OK)
                     {
                         return retObj;
@@ -303,9 +305,7 @@ namespace ABServer
                 // A batch number with zero batch quantity is always rejected. A blank batch is
                 // rejected only when batch-wise inventory is also turned on at company level.
                 // Lines before the failing one are already queued in lstSetData when this returns.
-                // A line whose stock its parent bill posted (AvoidPosting) moves no batch, nor needs one.
-                bool moves_stock = !FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData), ServerStatic.GetDocumentSetup(apiData, VType), ABPaymentStageOption.Pay);
-                if (row.item_info.batch_wise_inventory && IsStockUpdate(apiData, VType) && moves_stock)
+                if (row.item_info.batch_wise_inventory && IsStockUpdate(apiData, VType) && moves_stock(row))
                 {
                     if (row.batch_detail != null && !String.IsNullOrWhiteSpace(row.batch_detail.batch_no))
                     {
@@ -452,7 +452,7 @@ namespace ABServer
 
                 // Batch movements are queued per line. Receipt or issue direction comes from the
                 // voucher type. Free quantity and rates are passed along with the batch detail.
-                if (moves_stock)
+                if (moves_stock(row))
                 SaveBatchDetail(apiData, VType, dispatch.id, row.id, row.item.id, row.sub_item.id,
                     dispatch.voucher_number.vno, dispatch.vdate, dispatch.location.id, ABConvert.ToGuid(row.warehouse.id) != Guid.Empty ? row.warehouse.id : dispatch.warehouse.id,
                     row.batch_detail,
@@ -469,7 +469,7 @@ namespace ABServer
             SaveDocumentMultiDetail(apiData, VType, dispatch.id, is_new_mode, dispatch.item_detail, lstSetData);
             // Range detail is the only one of these detail savers whose result is checked. It can
             // reject the save.
-            retObj = SaveDocumentMultiDetailRange(apiData, VType, dispatch.id, dispatch.vdate, dispatch.location.id, dispatch.warehouse.id, is_new_mode, dispatch.item_detail, lstSetData);
+            retObj = SaveDocumentMultiDetailRange(apiData, VType, dispatch.id, dispatch.vdate, dispatch.location.id, dispatch.warehouse.id, is_new_mode, dispatch.item_detail.FindAll(moves_stock), lstSetData);
             if (retObj.ReturnCode != APIReturnCode.OK)
             {
                 return retObj;
@@ -484,8 +484,8 @@ namespace ABServer
             // Barcodes are queued before their balance is checked, and the check gets the same
             // item lines.
             SaveBarcode(apiData, VType, dispatch.id, dispatch.vdate, dispatch.location.id,
-                ABPaymentStageOption.Pay, dispatch.item_detail, is_new_mode, lstSetData);
-            retObj = CheckBarcodeBalance(apiData, VType, dispatch.id, dispatch.vdate, dispatch.item_detail);
+                ABPaymentStageOption.Pay, dispatch.item_detail.FindAll(moves_stock), is_new_mode, lstSetData);
+            retObj = CheckBarcodeBalance(apiData, VType, dispatch.id, dispatch.vdate, dispatch.item_detail.FindAll(moves_stock));
             if (retObj.ReturnCode != APIReturnCode.OK)
             {
                 return retObj;

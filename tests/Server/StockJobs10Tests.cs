@@ -551,6 +551,35 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_purchase_bill_made_from_a_GRN_carries_its_serial_and_barcode_without_taking_them_in_again()
+        {
+            string phone = NewId(), serial = "RN" + phone.Substring(0, 6), code = "PH-" + phone.Substring(0, 6), day = "2052-07-20";
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = phone, ["name"] = "Phone " + serial, ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"), ["serial_tracking"] = true });
+            JObject received = Line(phone, 1, 50);
+            received["multi_details"] = new JArray(new JObject { ["imei1"] = serial, ["qty"] = 1 });
+            received["barcode_details"] = new JArray(new JObject { ["barcode"] = code, ["qty"] = 1 });
+            JObject grn = Purchase(phone, 1, received, "GRN", vdate: day), billed = From(grn, "GRN", 1);
+            billed["multi_details"] = received["multi_details"].DeepClone();
+            billed["barcode_details"] = received["barcode_details"].DeepClone();
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["check_serial_balance"] = true; inventory["check_duplicate_serial_inward"] = true;
+                setup(inventory);
+                // Before, the bill checked the GRN's serial as its own receipt: "Serial No. RN... is already in stock" (without it, the barcode was taken in again: '2|1').
+                Purchase(phone, 1, billed, vendor: (string)grn["party"]["id"], vdate: day);
+            }
+            finally
+            {
+                setup(before);
+            }
+            Assert.Equal("1|1", company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_barcode where barcode = '" + code + "'") + "|" +
+                company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + phone + "'"));
+        }
+
+        [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
             string hinge = Item("Hinge"), day = "2052-07-21";
