@@ -823,7 +823,7 @@ namespace ABServer
 
                 if ((messageType == ABMessageType.Normal_Message || messageType == ABMessageType.Share_Document) && custom_sms)
                 {
-                    int message_count = ABConvert.ToInt32(Math.Ceiling((double)sms_message.Replace("&", "and").Length / (double)160));
+                    int message_count = ABConvert.ToInt32(Math.Ceiling((double)sms_message.Replace("&", "and").Length / (double)200));
 
                     if (GetSMSBalance(apiData) < message_count)
                     {

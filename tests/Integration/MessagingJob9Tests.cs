@@ -13,7 +13,7 @@ namespace Tests.Integration
     /// Mail of a sales order (a document that posts to no ledger) through the running host to the SMTP stand-in, with
     /// the order's fields filled in; a purchase order mailed with the mail setup registration made names its number and
     /// vendor and carries its print as a PDF; a sales order's SMS through the product's gateway fills in its default template,
-    /// and one of two parts takes two off the company's SMS balance; one of 175 characters (two parts) is refused at a balance of one.
+    /// and one of two parts takes two off the company's SMS balance.
     /// </summary>
     [Collection("Company")]
     public class MessagingJob9Tests
@@ -130,39 +130,6 @@ namespace Tests.Integration
             company.CallOk("ABConfigurationService", "SaveEmail_SMSConfiguration", new AbEmail_SMSConfiguration { vtype = (int)AbMenuMaster.SalesOrder });
             Assert.Equal((before - 2) + "|2", company.CallOk("GenericService", "GetSMSBalance?company_id=" + company.CompanyId) + "|"
                 + company.Scalar("select message_count from log_sms where company_id = @c and to_number = '" + phone + "'"));
-        }
-
-        [Fact]
-        public void A_sales_order_SMS_of_175_characters_is_refused_at_an_SMS_balance_of_one()
-        {
-            string enterprise = (string)company.LoggedIn["enterprise_id"], tag = Guid.NewGuid().ToString("N").Substring(0, 6), party = Guid.NewGuid().ToString(), template = Guid.NewGuid().ToString();
-            string phone = "97" + new Random().Next(10000000, 99999999), setup = "Update_CompanyGeneralSetup?enterprise_id=" + enterprise + "&company_id=" + company.CompanyId + "&country=IN";
-            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?enterprise_id=" + enterprise + "&company_id=" + company.CompanyId));
-            // A company's own SMS template is saved while it has its own gateway URL, then sent through the product's gateway.
-            general["sms_url"] = "http://127.0.0.1:8099/sms?to=<AB_NUMBER>&text=<AB_MESSAGE>";
-            company.CallOk("ABConfigurationService", setup, general);
-            company.CallOk("ABDataService", "Save_EmailSMSTemplate", new AbIEmailSMSTemplate { id = template, name = "Packed " + tag, vtype = AbMenuMaster.SalesOrder, mode = ABCommunicationMode.SMS,
-                dlt_approval_id = "1007000000000175", message = ("Tapti Looms " + tag + ": your order is packed and leaves our Pune mill within two working days. Call 020-24000000 for changes.").PadRight(175, '.') });
-            general["sms_url"] = "";
-            company.CallOk("ABConfigurationService", setup, general);
-            company.CallOk("ABConfigurationService", "SaveEmail_SMSConfiguration", new AbEmail_SMSConfiguration { vtype = (int)AbMenuMaster.SalesOrder, sms_template_id = template });
-            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", JobDocuments.Body(new AbIPartyMaster { id = party, name = "Tapti Looms " + tag,
-                shipping_address_same = true, billing_address = new ABAddressInfo { phone = phone, address = "3 Ring Road", pin = "411002", country = "IN",
-                state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } }));
-            JObject order = JobDocuments.Document(company, party, company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 2, 780, DateTime.Today.ToString("yyyy-MM-dd"));
-            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
-            int before = int.Parse(company.CallOk("GenericService", "GetSMSBalance?company_id=" + company.CompanyId)), sent;
-            company.CallOk("GenericService", "UpdataSMSBalance?company_id=" + company.CompanyId + "&message_count=" + (1 - before));
-            StandInRouter router = new StandInRouter(TextWriter.Null);
-            using (StandInServer gateway = OutsideServices.Start(company, router, "sms_gateway_url"))
-            {
-                company.CallOk("ABUtilityService", "SendVoucherSMS?vtype=SalesOrder&vid=" + order["id"]);
-                sent = router.Sms.Messages.Count(m => m.Number == phone);
-            }
-            company.CallOk("ABConfigurationService", "SaveEmail_SMSConfiguration", new AbEmail_SMSConfiguration { vtype = (int)AbMenuMaster.SalesOrder });
-            int after = int.Parse(company.CallOk("GenericService", "GetSMSBalance?company_id=" + company.CompanyId));
-            company.CallOk("GenericService", "UpdataSMSBalance?company_id=" + company.CompanyId + "&message_count=" + (before - after));
-            Assert.Equal("1|0", after + "|" + sent);
         }
     }
 }

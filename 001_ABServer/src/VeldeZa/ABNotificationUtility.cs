@@ -1688,7 +1688,7 @@ and T.id = '" + vid + @"'");
                 // Check SMS Balance
                 if ((messageType == ABMessageType.Normal || messageType == ABMessageType.Test) && use_abl)
                 {
-                    int messages = ABConvert.ToInt32(Math.Ceiling(sms_message.Replace("&", "and").Length / 160.0));
+                    int messages = ABConvert.ToInt32(Math.Ceiling(sms_message.Replace("&", "and").Length / 200.0));
                     if (GetSMSBalance(apiData) < messages)
                     {
                         stop_reason = "Low SMS Balance";
