@@ -729,7 +729,7 @@ namespace ABServer
                 "select b.barcode, b.item_id, (select x.name from mst_item x where x.id = b.item_id) as item_name, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5, " +
                 " max(b.sales_rate) as sales_rate, max(b.wholesale_rate) as wholesale_rate, max(b.dealer_rate) as dealer_rate, max(b.mrp) as mrp, max(b.pur_rate) as pur_rate, " +
                 " sum(case when b.ri_tag = 0 then b.qty else -b.qty end) as balance, sum(case when b.ri_tag = 0 then b.pack_qty else -b.pack_qty end) as pack_balance, " +
-                " sum(case when b.ri_tag = 0 then b.gpack_qty else -b.gpack_qty end) as gpack_balance from et_barcode b where b.enterprise_id = @0 and b.company_id = @1" + NotCancelled("b", "et_stock") + "@2 " +
+                " sum(case when b.ri_tag = 0 then b.gpack_qty else -b.gpack_qty end) as gpack_balance from et_barcode b where b.enterprise_id = @0 and b.company_id = @1" + NotCancelled("b", "et_stock") + MovedStock("b") + "@2 " +
                 " group by b.barcode, b.item_id, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5 having sum(case when b.ri_tag = 0 then b.qty else -b.qty end) > 0"));
             // The rates of each barcode as last received (@2: the caller's conditions on b).
             m_ListGetSubQuery.Add(GetQuerySubType.GetBarcodeRate, new Query(

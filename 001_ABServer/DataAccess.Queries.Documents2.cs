@@ -303,7 +303,7 @@ namespace ABServer
                 " b.attrib_id_3 as attribute3_id, b.attrib_id_4 as attribute4_id, b.attrib_id_5 as attribute5_id, b.sales_rate, b.wholesale_rate, b.dealer_rate, b.mrp, " +
                 " b.pur_rate as purchase_rate, b.markup_per, ifnull((select s.sub_item_id from et_stock s where s.detail_id = b.detail_id limit 1), '') as sub_item_id, ifnull((select sum(case when s.ri_tag = 0 then s.qty else -s.qty end) from et_barcode s " +
                 " where s.company_id = b.company_id and s.barcode = b.barcode and ifnull(s.vid, '') <> ifnull(@7, '') and (" + NoGuid("@4") + " or s.branch_id = @4) " +
-                " and (" + NoGuid("@5") + " or s.warehouse_id = @5)" + NotCancelled("s", "et_stock") + "), 0) as balance from et_barcode b left outer join mst_item i on i.id = b.item_id " +
+                " and (" + NoGuid("@5") + " or s.warehouse_id = @5)" + NotCancelled("s", "et_stock") + MovedStock("s") + "), 0) as balance from et_barcode b left outer join mst_item i on i.id = b.item_id " +
                 " where b.enterprise_id = @0 and b.company_id in (@1) and b.barcode = @2 and b.ri_tag = 0" + NotCancelled("b", "et_stock") + "order by b.vdate desc, b.updated_at desc limit 1"));
             // A batch number: each item and sub item with it, its dates and rates as received and
             // its balance at @3 location, @4 warehouse on @5 (free quantity with it, as the batch list counts).

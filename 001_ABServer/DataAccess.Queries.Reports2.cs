@@ -53,6 +53,15 @@ namespace ABServer
             return " and not exists (select 1 from " + table + " c where c.company_id = " + t + ".company_id and c.vid = " + t + ".vid and c.cancel_flag = 1) ";
         }
 
+        /// <summary>
+        /// The barcode rows (et_barcode, alias t) of lines that moved stock (et_stock of the document and line): a line whose
+        /// stock its parent posted (a bill's from a challan's or GRN's, a challan's from a bill's) keeps its barcodes but moves none.
+        /// </summary>
+        internal static string MovedStock(string t)
+        {
+            return " and exists (select 1 from et_stock m where m.company_id = " + t + ".company_id and m.vid = " + t + ".vid and m.detail_id = " + t + ".detail_id) ";
+        }
+
         /// <summary>The rows of alias t from the from date (@2) to the end of the to date (@3).</summary>
         static string InPeriod(string t)
         {

@@ -729,7 +729,7 @@ namespace ABServer
             }
             if (wanted.Count == 0) return new ABServiceRetObject(APIReturnCode.Success, "");
             string error;
-            DataSet ds = GetMiscParam(apiData, "select barcode, sum(case when ri_tag = 0 then qty else -qty end) as balance from et_barcode where company_id = @1 and vid <> @2 and vdate <= @3" + DataAccess.NotCancelled("et_barcode", "et_stock") + "and barcode in ("
+            DataSet ds = GetMiscParam(apiData, "select barcode, sum(case when ri_tag = 0 then qty else -qty end) as balance from et_barcode where company_id = @1 and vid <> @2 and vdate <= @3" + DataAccess.NotCancelled("et_barcode", "et_stock") + DataAccess.MovedStock("et_barcode") + "and barcode in ("
                 + string.Join(", ", wanted.Keys.Select(x => "'" + SqlText(x) + "'")) + ") group by barcode", DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid), new QueryParamML(ParamTypeML.Date, vdate));
             if (!string.IsNullOrWhiteSpace(error)) return new ABServiceRetObject(APIReturnCode.Error, error);

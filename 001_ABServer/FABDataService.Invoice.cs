@@ -109,7 +109,8 @@ namespace ABServer
             AbICompanyGeneralSetup general = ServerStatic.GetCompanyGeneralSetup(apiData);
             AbICompanyBasicInformation basic = ServerStatic.GetCompanyBasicSetup(apiData);
             bool stock_document = IsStockUpdate(apiData, VType) && !string.Equals(VType.ToString(), "Proforma", StringComparison.OrdinalIgnoreCase);
-            // A line whose stock its parent posted (a bill's line made from a challan's, a challan's from a bill's) moves and checks no batch, serial or barcode either.
+            // A line whose stock its parent posted (a bill's line made from a challan's, a challan's from a bill's) moves and checks no batch, serial or barcode either
+            // (its barcodes are kept, but the balances count only those of lines that moved stock).
             Func<AbItemDetail, bool> moves_stock = row => !FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData),
                 ServerStatic.GetDocumentSetup(apiData, VType), invoice.payment_stage);
 
@@ -382,7 +383,7 @@ namespace ABServer
             SaveJobberConsumptionDetail(apiData, VType, invoice.id, invoice.item_detail, lstSetData);
             if (stock_document)
             {
-                SaveBarcode(apiData, VType, invoice.id, invoice.vdate, invoice.location.id, invoice.payment_stage, invoice.item_detail.Where(moves_stock).ToList(), is_new_mode, lstSetData);
+                SaveBarcode(apiData, VType, invoice.id, invoice.vdate, invoice.location.id, invoice.payment_stage, invoice.item_detail, is_new_mode, lstSetData);
                 retObj = CheckBarcodeBalance(apiData, VType, invoice.id, invoice.vdate, invoice.item_detail.Where(moves_stock).ToList());
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
             }

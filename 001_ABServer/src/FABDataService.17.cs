@@ -108,7 +108,7 @@ namespace ABServer
                 return retObj;
             }
 
-            // A line whose stock its parent bill posted (AvoidPosting) moves and checks no batch, serial or barcode.
+            // A line whose stock its parent bill posted (AvoidPosting) moves and checks no batch, serial or barcode (it keeps its barcodes, counted in no balance).
             Predicate<AbItemDetail> moves_stock = row => !FABStockPosting.AvoidPosting(apiData, VType, row, ServerStatic.GetCompanySalesSetup(apiData), ServerStatic.GetCompanyPurchaseSetup(apiData), ServerStatic.GetDocumentSetup(apiData, VType), ABPaymentStageOption.Pay);
             switch (VType)
             {
@@ -481,10 +481,10 @@ namespace ABServer
             SaveDocumentCashewDetail(apiData, VType, dispatch.id, is_new_mode, dispatch.item_detail, lstSetData);
 
 
-            // Barcodes are queued before their balance is checked, and the check gets the same
-            // item lines.
+            // Barcodes are queued before their balance is checked (every line's; the check gets
+            // the lines that move stock).
             SaveBarcode(apiData, VType, dispatch.id, dispatch.vdate, dispatch.location.id,
-                ABPaymentStageOption.Pay, dispatch.item_detail.FindAll(moves_stock), is_new_mode, lstSetData);
+                ABPaymentStageOption.Pay, dispatch.item_detail, is_new_mode, lstSetData);
             retObj = CheckBarcodeBalance(apiData, VType, dispatch.id, dispatch.vdate, dispatch.item_detail.FindAll(moves_stock));
             if (retObj.ReturnCode != APIReturnCode.OK)
             {

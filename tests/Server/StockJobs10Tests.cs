@@ -575,8 +575,25 @@ namespace Tests.Server
             {
                 setup(before);
             }
-            Assert.Equal("1|1", company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_barcode where barcode = '" + code + "'") + "|" +
-                company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + phone + "'"));
+            Assert.Equal("1|1", BarcodeBalance(phone, code) + "|" + company.Scalar("select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + phone + "'"));
+        }
+
+        [Fact]
+        public void Goods_sent_by_challan_and_billed_from_it_are_found_sold_to_the_party_when_returned()
+        {
+            string shirt = Item("Shirt"), customer = Customer(), code = "SH-" + shirt.Substring(0, 6);
+            JObject bought = Line(shirt, 4, 50), sent = Line(shirt, 1, 90), billed = Line(shirt, 1, 90);
+            bought["barcode_details"] = new JArray(new JObject { ["barcode"] = code, ["qty"] = 4 });
+            Purchase(shirt, 4, bought);
+            sent["barcode_details"] = new JArray(new JObject { ["barcode"] = code, ["qty"] = 1 });
+            JObject challan = Sale(customer, sent);
+            company.CallOk("ABDataService", "SaveUpdate_Challan?vtype=DeliveryChallan&is_new_mode=true", challan);
+            billed["barcode_details"] = sent["barcode_details"].DeepClone();
+            billed["parent"] = new JObject { ["vid"] = challan["id"], ["vtype"] = (int)AbMenuMaster.DeliveryChallan, ["detail_id"] = sent["id"] };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Sale(customer, billed));
+            // Before, the bill kept no barcode of the challan's line: "This barcode not sold to This Party".
+            JObject found = JObject.Parse(company.CallOk("ABDataService", "GetReturnBarcodeInfo", new JObject { ["barcode"] = code, ["item_id"] = shirt, ["party_id"] = customer, ["vtype"] = (int)AbMenuMaster.SalesReturn }));
+            Assert.Equal("1|3", (double)found["qty"] + "|" + BarcodeBalance(shirt, code));
         }
 
         [Fact]
@@ -1254,6 +1271,12 @@ namespace Tests.Server
             sale["category"] = sale["salesman"] = new JObject();
             line["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1"));
             return sale;
+        }
+
+        /// <summary>The balance of the item's barcode (GetBarcodeBalance, every branch).</summary>
+        private double BarcodeBalance(string item, string code)
+        {
+            return JArray.Parse(company.CallOk("ABDataService", "GetBarcodeBalance?item_ids=" + item + "&vid=&location_id=" + location + "&warehouse_id=")).Where(b => (string)b["barcode"] == code).Sum(b => (double)b["balance"]);
         }
 
         /// <summary>The item's stock in the default warehouse today.</summary>
