@@ -56,10 +56,12 @@ namespace ABServer
         /// <summary>
         /// The barcode rows (et_barcode, alias t) of lines that moved stock (et_stock of the document and line): a line whose
         /// stock its parent posted (a bill's from a challan's or GRN's, a challan's from a bill's) keeps its barcodes but moves none.
+        /// Items that never post stock (services, raw material and composition based items, as FABStockPosting.Save skips them) count every row.
         /// </summary>
         internal static string MovedStock(string t)
         {
-            return " and exists (select 1 from et_stock m where m.company_id = " + t + ".company_id and m.vid = " + t + ".vid and m.detail_id = " + t + ".detail_id) ";
+            return " and (exists (select 1 from et_stock m where m.company_id = " + t + ".company_id and m.vid = " + t + ".vid and m.detail_id = " + t + ".detail_id) or exists (select 1 from mst_item mi where mi.id = " + t + ".item_id and (mi.type = "
+                + (int)AbItemType.Service + " or mi.item_mode in (" + (int)AbItemMode.RawMaterialBasedItem + ", " + (int)AbItemMode.CompositionBasedItem + ")))) ";
         }
 
         /// <summary>The rows of alias t from the from date (@2) to the end of the to date (@3).</summary>

@@ -596,6 +596,24 @@ namespace Tests.Server
             Assert.Equal("1|3", (double)found["qty"] + "|" + BarcodeBalance(shirt, code));
         }
 
+
+        [Fact]
+        public void A_service_bought_by_barcode_is_sold_by_it_within_its_barcode_balance()
+        {
+            string voucher = NewId(), code = "GV-" + voucher.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = voucher, ["name"] = "Gift voucher " + voucher.Substring(0, 6), ["stock_unit_id"] = unit, ["type"] = (int)AbItemType.Service,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            JObject bought = Line(voucher, 4, 50), sold = Line(voucher, 2, 90);
+            bought["barcode_details"] = new JArray(new JObject { ["barcode"] = code, ["qty"] = 4 });
+            Purchase(voucher, 4, bought);
+            sold["barcode_details"] = new JArray(new JObject { ["barcode"] = code, ["qty"] = 2 });
+            // Before, a service moves no stock, so its barcode counted in no balance: "Insufficient Barcode Balance ... Balance: 0".
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Sale(Customer(), sold));
+            Assert.Equal(2, BarcodeBalance(voucher, code));
+        }
         [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
