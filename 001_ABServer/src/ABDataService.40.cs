@@ -125,7 +125,7 @@ namespace ABServer
                     return retObj;
                 }
 
-                retObj = ABGSPIntegrationService.TaxPro.EWay.GenerateEWayBill(extObject, extObject.company_id, ewayBill, 0, failed, ServerStatic.GetCompanyBasicSetup(extObject).address.email, "", "", vType);
+                retObj = ABGSPIntegrationService.TaxPro.EWay.GenerateEWayBill(extObject, ServerStatic.GetCompanyBasicSetup(extObject).company_name, ewayBill, 0, failed, ServerStatic.GetCompanyBasicSetup(extObject).address.email, "", "", vType);
                 return retObj;
 
             }
@@ -356,7 +356,7 @@ namespace ABServer
                     return retObj;
                 }
 
-                retObj = ABGSPIntegrationService.TaxPro.EInvoice.GenerateEInvoice(extObject, userGstin, extObject.company_id, uploadMain, 0, ServerStatic.GetCompanyBasicSetup(extObject).address.email, "", "", vType);
+                retObj = ABGSPIntegrationService.TaxPro.EInvoice.GenerateEInvoice(extObject, userGstin, ServerStatic.GetCompanyBasicSetup(extObject).company_name, uploadMain, 0, ServerStatic.GetCompanyBasicSetup(extObject).address.email, "", "", vType);
                 APIReturnCode returnCode = retObj.ReturnCode;
 
                 return retObj;
