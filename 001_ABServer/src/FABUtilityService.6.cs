@@ -202,6 +202,8 @@ namespace ABServer
                 case AbMenuMaster.tr_production_adjustment_in:
                 case AbMenuMaster.tr_production_adjustment_out:
                 case AbMenuMaster.MaterialReceipt:
+                case AbMenuMaster.MaterialAddition_Insert:
+                case AbMenuMaster.MaterialSubtraction_Insert:
                     schemaName = detail ? "tr_material_adjustment_detail" : "tr_material_adjustment"; break;
                 case AbMenuMaster.tr_site_transfer_out:
                 case AbMenuMaster.tr_site_transfer_in:
