@@ -722,7 +722,10 @@ namespace ABServer
             foreach (AbItemDetail row in item_detail)
             {
                 if (row == null || !IsIssue(VType, row) || row.qty < 0) continue;
-                foreach (AbIBarcode b in (row.barcode_details ?? new List<AbIBarcode>()).Where(x => x != null && !string.IsNullOrWhiteSpace(x.barcode)))
+                List<AbIBarcode> barcodes = (row.barcode_details ?? new List<AbIBarcode>()).Where(x => x != null && !string.IsNullOrWhiteSpace(x.barcode)).ToList();
+                // A line without barcode details issues its own barcode (line_level_barcode), as SaveBarcode saves it.
+                if (barcodes.Count == 0 && !string.IsNullOrWhiteSpace(row.line_level_barcode)) barcodes.Add(new AbIBarcode { barcode = row.line_level_barcode, qty = row.qty });
+                foreach (AbIBarcode b in barcodes)
                 {
                     wanted[b.barcode.Trim()] = (wanted.ContainsKey(b.barcode.Trim()) ? wanted[b.barcode.Trim()] : 0) + Math.Abs(b.qty);
                 }

@@ -614,6 +614,20 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Sale(Customer(), sold));
             Assert.Equal(2, BarcodeBalance(voucher, code));
         }
+
+        [Fact]
+        public void A_sale_by_a_line_s_own_barcode_is_refused_beyond_its_barcode_balance()
+        {
+            string kurta = Item("Kurta"), code = "KR-" + NewId().Substring(0, 6);
+            JObject bought = Line(kurta, 3, 700), sold = Line(kurta, 4, 900);
+            Purchase(kurta, 2);
+            bought["line_level_barcode"] = sold["line_level_barcode"] = code;
+            Purchase(kurta, 3, bought);
+            // Before, only barcode_details were checked: the sale saved and the barcode went to -1 (stock 5 allowed it).
+            JObject answer = company.Call("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Sale(Customer(), sold));
+            Assert.StartsWith("Insufficient Barcode Balance", (string)answer["Message"]);
+            Assert.Equal(3, BarcodeBalance(kurta, code));
+        }
         [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
