@@ -204,6 +204,8 @@ namespace ABServer
                 case AbMenuMaster.MaterialReceipt:
                 case AbMenuMaster.MaterialAddition_Insert:
                 case AbMenuMaster.MaterialSubtraction_Insert:
+                case AbMenuMaster.MaterialAdjustment:
+                case AbMenuMaster.MaterialConsumption:
                     schemaName = detail ? "tr_material_adjustment_detail" : "tr_material_adjustment"; break;
                 case AbMenuMaster.tr_site_transfer_out:
                 case AbMenuMaster.tr_site_transfer_in:

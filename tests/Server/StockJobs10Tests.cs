@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills (issue 98); a jobber challan's return shows what the job worker consumed, so saved back it keeps it (issue 105); a material addition and subtraction saved as a material receipt is (issue 114).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills (issue 98); a jobber challan's return shows what the job worker consumed, so saved back it keeps it (issue 105); a material addition, subtraction, consumption and adjustment saved as a material receipt is (issue 114).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -1069,18 +1069,21 @@ namespace Tests.Server
         }
 
         [Fact]
-        public void A_material_addition_takes_its_items_into_stock_and_a_subtraction_out_with_no_party_or_posting()
+        public void A_material_addition_takes_its_items_into_stock_and_a_subtraction_consumption_or_adjustment_out_with_no_party_or_posting()
         {
             string bolts = Item("Bolts"), nuts = Item("Nuts"), ledger = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1");
-            JObject addition = PosBill(null, Line(bolts, 5, 10)), subtraction = PosBill(null, Line(bolts, 2, 10));
+            JObject addition = PosBill(null, Line(bolts, 5, 10)), subtraction = PosBill(null, Line(bolts, 2, 10)), consumption = PosBill(null, Line(bolts, 1, 10)), adjustment = PosBill(null, Line(nuts, 1, 20));
             ((JArray)addition["item_detail"]).Add(Line(nuts, 3, 20));
-            foreach (JToken line in addition["item_detail"].Concat(subtraction["item_detail"])) line["posting_gl"] = Id(ledger);
-            // Before, each was saved as a bill: "Ledger missing for the party".
+            foreach (JToken line in new[] { addition, subtraction, consumption, adjustment }.SelectMany(d => d["item_detail"])) line["posting_gl"] = Id(ledger);
+            // Before, each was saved as a bill: "Ledger missing for the party" (a consumption or adjustment since f7179db).
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=MaterialAddition_Insert&is_new_mode=true", addition);
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=MaterialSubtraction_Insert&is_new_mode=true", subtraction);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=MaterialConsumption&is_new_mode=true", consumption);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=MaterialAdjustment&is_new_mode=true", adjustment);
             JToken shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=MaterialSubtraction_Insert&id=" + subtraction["id"]))["item_detail"][0];
-            string postings = company.Scalar("select count(*) from et_transaction_master where vid in ('" + addition["id"] + "', '" + subtraction["id"] + "')");
-            Assert.Equal("3|3|issue 2|0", Balance(bolts) + "|" + Balance(nuts) + "|" + ((int)shown["ri_tag"] == 1 ? "issue " : "receipt ") + (double)shown["qty"] + "|" + postings);
+            string ids = "'" + string.Join("', '", new[] { addition, subtraction, consumption, adjustment }.Select(d => (string)d["id"])) + "'";
+            string postings = company.Scalar("select count(*) from et_transaction_master where vid in (" + ids + ")") + "|" + company.Scalar("select count(*) from tr_material_adjustment where id in (" + ids + ")");
+            Assert.Equal("2|2|issue 2|0|4", Balance(bolts) + "|" + Balance(nuts) + "|" + ((int)shown["ri_tag"] == 1 ? "issue " : "receipt ") + (double)shown["qty"] + "|" + postings);
         }
 
         [Fact]
