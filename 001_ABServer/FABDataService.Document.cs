@@ -723,8 +723,9 @@ namespace ABServer
             {
                 if (row == null || !IsIssue(VType, row) || row.qty < 0) continue;
                 List<AbIBarcode> barcodes = (row.barcode_details ?? new List<AbIBarcode>()).Where(x => x != null && !string.IsNullOrWhiteSpace(x.barcode)).ToList();
-                // A line without barcode details issues its own barcode (line_level_barcode), as SaveBarcode saves it.
-                if (barcodes.Count == 0 && !string.IsNullOrWhiteSpace(row.line_level_barcode)) barcodes.Add(new AbIBarcode { barcode = row.line_level_barcode, qty = row.qty });
+                // A line without barcode details issues its own barcode (line_level_barcode), as SaveBarcode saves it, unless that is
+                // the item's own barcode, which names the item and is no barcode-wise stock (a bill GenerateBulkDocument makes from an order carries it there).
+                if (barcodes.Count == 0 && !string.IsNullOrWhiteSpace(row.line_level_barcode) && !IsItemBarcode(apiData, row)) barcodes.Add(new AbIBarcode { barcode = row.line_level_barcode, qty = row.qty });
                 foreach (AbIBarcode b in barcodes)
                 {
                     wanted[b.barcode.Trim()] = (wanted.ContainsKey(b.barcode.Trim()) ? wanted[b.barcode.Trim()] : 0) + Math.Abs(b.qty);
@@ -747,6 +748,16 @@ namespace ABServer
             }
             return string.IsNullOrWhiteSpace(message) ? new ABServiceRetObject(APIReturnCode.Success, "")
                 : new ABServiceRetObject(APIReturnCode.InsufficientItemBalance, "Insufficient Barcode Balance" + Environment.NewLine + Environment.NewLine + message);
+        }
+
+        /// <summary>Whether the line's own barcode is its item's barcode or pack barcode (mst_item) or its sub item's barcode.</summary>
+        private static bool IsItemBarcode(APIExtendedData apiData, AbItemDetail row)
+        {
+            string error;
+            DataSet ds = GetMiscParam(apiData, "select count(*) from mst_item i left outer join mst_sub_item s on s.id = @3 where i.id = @1 and @2 in (i.barcode, i.packet_barcode, s.barcode)",
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, row.item == null ? "" : row.item.id), new QueryParamML(ParamTypeML.String, row.line_level_barcode.Trim()),
+                new QueryParamML(ParamTypeML.Guid, row.sub_item == null ? "" : row.sub_item.id));
+            return !ABConvert.IsEmptyDataSet(ds) && ABConvert.ToInt32(ds.Tables[0].Rows[0][0]) > 0;
         }
 
         /// <summary>

@@ -628,6 +628,24 @@ namespace Tests.Server
             Assert.StartsWith("Insufficient Barcode Balance", (string)answer["Message"]);
             Assert.Equal(3, BarcodeBalance(kurta, code));
         }
+
+        [Fact]
+        public void A_bill_made_from_an_order_of_an_item_scanned_by_its_own_barcode_is_not_held_to_a_barcode_balance()
+        {
+            string soap = NewId(), code = "SP-" + soap.Substring(0, 6);
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = soap, ["name"] = "Soap " + code, ["barcode"] = code, ["stock_unit_id"] = unit, ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            Purchase(soap, 3);
+            JObject ordered = Line(soap, 2, 40);
+            ordered["barcode"] = code;
+            JObject order = Sale(Customer(), ordered);
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=SalesOrder&is_new_mode=true", order);
+            // The bill carries the order line's barcode as its line_level_barcode: it was refused "Insufficient Barcode Balance ... Balance: 0".
+            Assert.Equal("[]", company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_order&for_date=" + today + "&posting_warehouse_id=" + warehouse, new JArray((string)order["id"])));
+            Assert.Equal(1, Balance(soap));
+        }
         [Fact]
         public void A_jobber_challan_s_return_takes_the_goods_back_off_the_job_worker_s_stock()
         {
