@@ -56,7 +56,8 @@ namespace ABServer
         private static bool IsIssue(AbMenuMaster VType, AbItemDetail row)
         {
             AbReceiptIssue mode = AbGeneralFunction.GetReceiptIssueMode(VType);
-            return (row != null && row.ri_tag == AbReceiptIssue.Issue) || mode == AbReceiptIssue.Issue;
+            // A material adjustment's line goes by its own tag, as its stock does (FABStockPosting.AddItemDetailInPosting).
+            return (row != null && row.ri_tag == AbReceiptIssue.Issue) || (mode == AbReceiptIssue.Issue && VType != AbMenuMaster.MaterialAdjustment);
         }
 
         #endregion

@@ -194,8 +194,9 @@ namespace ABServer
                 }
                 // Batch rows are queued for each line, using the effective_rate computed just
                 // above and the same approval status as the header, in the direction the line's
-                // stock takes (the voucher type's, SaveStockPosting), as the invoice save does.
-                SaveBatchDetail(apiData, VType, material_adjustment.id, o.id, o.item.id, o.sub_item.id, material_adjustment.voucher_number.vno, material_adjustment.vdate, material_adjustment.location.id, ABConvert.ToGuid(o.warehouse.id) != Guid.Empty ? o.warehouse.id : material_adjustment.warehouse.id, o.batch_detail, AbGeneralFunction.GetReceiptIssueMode(VType), o.free_qty, o.parent, approval_status, o.rate, o.effective_rate, ABPaymentStageOption.NoPayment, ownsetdatainfo);
+                // stock takes (the voucher type's, SaveStockPosting; a material adjustment's line its
+                // own tag), as the invoice save does.
+                SaveBatchDetail(apiData, VType, material_adjustment.id, o.id, o.item.id, o.sub_item.id, material_adjustment.voucher_number.vno, material_adjustment.vdate, material_adjustment.location.id, ABConvert.ToGuid(o.warehouse.id) != Guid.Empty ? o.warehouse.id : material_adjustment.warehouse.id, o.batch_detail, VType == AbMenuMaster.MaterialAdjustment ? o.ri_tag : AbGeneralFunction.GetReceiptIssueMode(VType), o.free_qty, o.parent, approval_status, o.rate, o.effective_rate, ABPaymentStageOption.NoPayment, ownsetdatainfo);
                 seq = seq + 1;
             }
 

@@ -2021,9 +2021,10 @@ namespace ABServer
                             }
                             else
                             {
-                                // Other types take their direction from the voucher type, and the
+                                // Other types take their direction from the voucher type (a material
+                                // adjustment's line its own, as a stock adjustment's), and the
                                 // project fields from the line.
-                                StockPosting.ri_tag         = AbGeneralFunction.GetReceiptIssueMode(VType);
+                                StockPosting.ri_tag         = VType == AbMenuMaster.MaterialAdjustment ? detail.ri_tag : AbGeneralFunction.GetReceiptIssueMode(VType);
 
                                 StockPosting.project_id = detail.project.id;
                                 StockPosting.work_order_id = detail.work_order.id;

@@ -14,7 +14,7 @@ namespace Tests.Server
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
     /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
     /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills (issue 98); a jobber challan's return shows what the job worker consumed, so saved back it keeps it (issue 105); a material addition, subtraction, consumption and adjustment saved as a material receipt is (issue 114).
+    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills (issue 98); a jobber challan's return shows what the job worker consumed, so saved back it keeps it (issue 105); a material addition, subtraction, consumption and adjustment saved as a material receipt is (issue 114), each line of an adjustment moved by its own tag (issue 117).
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests
@@ -1092,6 +1092,7 @@ namespace Tests.Server
             string bolts = Item("Bolts"), nuts = Item("Nuts"), ledger = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1");
             JObject addition = PosBill(null, Line(bolts, 5, 10)), subtraction = PosBill(null, Line(bolts, 2, 10)), consumption = PosBill(null, Line(bolts, 1, 10)), adjustment = PosBill(null, Line(nuts, 1, 20));
             ((JArray)addition["item_detail"]).Add(Line(nuts, 3, 20));
+            adjustment["item_detail"][0]["ri_tag"] = 1;
             foreach (JToken line in new[] { addition, subtraction, consumption, adjustment }.SelectMany(d => d["item_detail"])) line["posting_gl"] = Id(ledger);
             // Before, each was saved as a bill: "Ledger missing for the party" (a consumption or adjustment since f7179db).
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=MaterialAddition_Insert&is_new_mode=true", addition);
@@ -1102,6 +1103,49 @@ namespace Tests.Server
             string ids = "'" + string.Join("', '", new[] { addition, subtraction, consumption, adjustment }.Select(d => (string)d["id"])) + "'";
             string postings = company.Scalar("select count(*) from et_transaction_master where vid in (" + ids + ")") + "|" + company.Scalar("select count(*) from tr_material_adjustment where id in (" + ids + ")");
             Assert.Equal("2|2|issue 2|0|4", Balance(bolts) + "|" + Balance(nuts) + "|" + ((int)shown["ri_tag"] == 1 ? "issue " : "receipt ") + (double)shown["qty"] + "|" + postings);
+        }
+
+        [Fact]
+        public void A_material_adjustment_takes_its_receipt_lines_in_and_its_issue_lines_out_and_turns_each_back_by_its_own_tag()
+        {
+            string pegs = Item("Pegs"), hooks = Item("Hooks"), glue = NewId(), lamp = NewId(), east = NewId(), day = "2062-05-14", group = company.Scalar("select id from mst_item_group where company_id = @c limit 1");
+            company.CallOk("ABDataService", "SaveUpdate_Warehouse?is_new_mode=true", new JObject { ["id"] = east, ["name"] = "Godown East " + east.Substring(0, 6) });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = glue, ["name"] = "Glue " + glue.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = group, ["batch_wise_inventory"] = true });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = lamp, ["name"] = "Lamp " + lamp.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = group, ["serial_tracking"] = true });
+            JObject bought = Line(pegs, 10, 50), taken_in = Line(pegs, 4, 50), taken_out = Line(hooks, 1, 50), batch = Line(glue, 2, 30), lit = Line(lamp, 1, 900);
+            bought["warehouse"] = taken_in["warehouse"] = Id(east);
+            Purchase(pegs, 10, bought, vdate: day);
+            Purchase(hooks, 5, vdate: day);
+            taken_in["ri_tag"] = batch["ri_tag"] = lit["ri_tag"] = 0;
+            taken_out["ri_tag"] = 1;
+            batch["batch_detail"] = new JObject { ["batch_no"] = "GL-" + glue.Substring(0, 4), ["batch_qty"] = 2, ["mrp"] = 40, ["item_id"] = glue };
+            lit["multi_details"] = new JArray(new JObject { ["imei1"] = "LM-" + lamp.Substring(0, 6), ["qty"] = 1 });
+            JObject adjustment = PosBill(null, taken_in);
+            adjustment["vdate"] = day;
+            foreach (JObject line in new[] { taken_out, batch, lit }) ((JArray)adjustment["item_detail"]).Add(line);
+            string id = (string)adjustment["id"], save = "SaveUpdate_Invoice?vtype=MaterialAdjustment&is_new_mode=";
+            // pegs in the east godown, hooks, glue, lamps; the glue batch; the lamp serial
+            Func<string, string> moved = item => "(select ifnull(round(sum(if(ri_tag = 0, qty, -qty))), 0) from et_stock where item_id = '" + item + "')";
+            Func<string> stock = () => company.Scalar("select concat_ws(',', (select round(sum(if(ri_tag = 0, qty, -qty))) from et_stock where item_id = '" + pegs + "' and warehouse_id = '" + east + "'), "
+                + moved(hooks) + ", " + moved(glue) + ", " + moved(lamp) + ", (select ifnull(round(sum(if(ri_tag = 0, qty, -qty))), 0) from et_batch where item_id = '" + glue + "'), "
+                + "(select ifnull(round(sum(if(md.ri_tag = 0, md.qty, -md.qty))), 0) from et_stock_multi_detail md inner join et_stock s on s.id = md.stock_id where s.item_id = '" + lamp + "'))");
+            // Before, every line went out: the save was refused "Insufficient Item Balance ... Voucher Qty: 2 Balance: 0" (without the glue and lamp lines, pegs 10 -> 6).
+            company.CallOk("ABDataService", save + "true", adjustment);
+            string seen = stock();
+            JObject shown = JObject.Parse(company.CallOk("ABDataService", "Display_Invoice?vtype=MaterialAdjustment&id=" + id));
+            company.CallOk("ABDataService", save + "false", shown);
+            seen += " " + stock();
+            shown["item_detail"][0]["qty"] = 6; shown["item_detail"][0]["amount"] = 300;
+            shown["item_detail"][1]["qty"] = 2; shown["item_detail"][1]["amount"] = 100;
+            company.CallOk("ABDataService", save + "false", shown);
+            seen += " " + stock();
+            company.CallOk("ABDataService", "CancelDocument?voucher_type=MaterialAdjustment&voucher_id=" + id + "&voucher_no=&remark=wrong");
+            seen += " " + stock();
+            company.CallOk("ABDataService", "RestoreDocument?voucher_type=MaterialAdjustment&voucher_id=" + id + "&voucher_no=x&remark=right");
+            seen += " " + stock();
+            company.CallOk("ABDataService", "Delete_Document?master_type=MaterialAdjustment&id=" + id + "&remark=entered%20twice");
+            seen += " " + stock();
+            Assert.Equal("14,4,2,1,2,1 14,4,2,1,2,1 16,3,2,1,2,1 10,5,0,0,0,0 16,3,2,1,2,1 10,5,0,0,0,0", seen);
         }
 
         [Fact]
