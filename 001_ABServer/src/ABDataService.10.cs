@@ -387,9 +387,8 @@ namespace ABServer
                             }
                             obj1.tax_detail = new List<AbIGSTClassificationDetail> { tax_info };
 
-                            // The save result is not checked; the item still links to obj1.id
-                            // afterwards.
-                            FABDataService.SaveUpdate_GSTClassification(ed1, true, obj1);
+                            // The item links to obj1.id only when the save returned OK.
+                            ABServiceRetObject gstRet = FABDataService.SaveUpdate_GSTClassification(ed1, true, obj1);
 
                             // Reloaded so later items with the same classification name find the
                             // new one instead of creating another.
@@ -403,7 +402,10 @@ namespace ABServer
                                      " left outer join mst_tax_code th_tax on th_tax.id = det.tax_code_id_below_threshold " +
                                      " where HSN.enterprise_id = '" + ed1.enterprise_id + "' and HSN.company_id = '" + ed1.company_id + "'", DatabaseType.MySQL, out strQuery);
 
-                            obj.gst_classification_id = obj1.id;
+                            if (gstRet != null && gstRet.ReturnCode == APIReturnCode.OK)
+                            {
+                                obj.gst_classification_id = obj1.id;
+                            }
                         }
 
 
