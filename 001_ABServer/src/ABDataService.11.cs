@@ -32,6 +32,9 @@ namespace ABServer
                                                             where enterprise_id = '" + apiData.enterprise_id + @"'
                                                             and company_id = '" + apiData.company_id + @"' and batch_no = '" + safe_batch_no + @"'", DatabaseType.ABFSQLRetail, out dbError);
 
+            if (!string.IsNullOrWhiteSpace(dbError))
+                return new ABServiceRetObject(APIReturnCode.Error, dbError);
+
             if (!ABGeneral.AbValidateData.IsNotValidDataSet(ds))
             {
                 var dr = ds.Tables[0].Rows[0];
@@ -574,8 +577,16 @@ namespace ABServer
         public ABServiceRetObject UpdatePOSOrderStatusMobile(string order_id, int status, string remark, string received_by,
             string receiver_mobile, string receiver_id, string receiver_signature)
         {
-            return FABDataService.UpdatePOSOrderStatus(order_id, (POSOrderStatus)status, remark, received_by, receiver_mobile, receiver_id,
-                Convert.FromBase64String(receiver_signature));
+            try
+            {
+                return FABDataService.UpdatePOSOrderStatus(order_id, (POSOrderStatus)status, remark, received_by, receiver_mobile, receiver_id,
+                    Convert.FromBase64String(receiver_signature));
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, "API: UpdatePOSOrderStatusMobile" + Environment.NewLine + ex.Message.ToString());
+            }
         }
 
 
@@ -605,6 +616,8 @@ namespace ABServer
                         new QueryParamML (ParamTypeML.String, mobile_no),
                     });
 
+                if (!string.IsNullOrWhiteSpace(dbError))
+                    return new ABServiceRetObject(APIReturnCode.Error, dbError);
                 if (!ABConvert.IsEmptyDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.InvaidInputParameter, "Mobile No. already exist");
 
