@@ -287,7 +287,7 @@ namespace ABServer
 
                             obj.item_detail.Add(det);
                         }
-                        FABDataService.SetItemInfoForDisplay(ext_data, obj.item_detail, null, AbMenuMaster.POSOrder, Guid.Empty, obj.vdate, obj.party.id);
+                        FABDataService.SetItemInfoForDisplay(ext_data, obj.item_detail, null, AbMenuMaster.POSOrder, Guid.Empty, obj.vdate, obj.pos_party.id);
                         AbIPOSOrder_list.Add(obj);
                     }
                 }
