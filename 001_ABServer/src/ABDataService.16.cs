@@ -639,6 +639,10 @@ namespace ABServer
                         , out error_desc
                     );
 
+                if (!(string.IsNullOrWhiteSpace(error_desc)))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, error_desc);
+                }
                 // No matching row means the number is free, so OK is returned with an empty
                 // message.
                 if (AbValidateData.IsNotValidDataSet(ds))
@@ -733,6 +737,10 @@ namespace ABServer
                         , out error_desc
                     );
 
+                if (!(string.IsNullOrWhiteSpace(error_desc)))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, error_desc);
+                }
                 if (!(AbValidateData.IsNotValidDataSet(ds)))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, "Wastage found with serial no: " + ds.Tables[0].Rows[0]["serial_no"]);
@@ -762,6 +770,10 @@ namespace ABServer
                                 , out error_desc
                             );
 
+                if (!(string.IsNullOrWhiteSpace(error_desc)))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, error_desc);
+                }
                 // Maps each serial number to its running balance. Rows with ri_tag 0 add one and
                 // any other ri_tag subtracts one. Example: a receipt of 1..5 followed by an issue
                 // of 3..4 leaves 1, 2 and 5 at 1 and leaves 3 and 4 at 0.
