@@ -92,7 +92,7 @@ namespace ABServer
                 obj_list.Add(new AbIIDValue(ABBulkUpdateItemMaster.attribute_3.ToString(), "Attribute 3"));
                 obj_list.Add(new AbIIDValue(ABBulkUpdateItemMaster.attribute_4.ToString(), "Attribute 4"));
                 obj_list.Add(new AbIIDValue(ABBulkUpdateItemMaster.attribute_5.ToString(), "Attribute 5"));
-                obj_list.Add(new AbIIDValue(ABBulkUpdateItemMaster.input_dimension.ToString(), "Input Dimsales_descriptionension"));
+                obj_list.Add(new AbIIDValue(ABBulkUpdateItemMaster.input_dimension.ToString(), "Input Dimension"));
                 obj_list.Add(new AbIIDValue(ABBulkUpdateItemMaster.sales_description.ToString(), "Sales Description"));
                 obj_list.Add(new AbIIDValue(ABBulkUpdateItemMaster.purchase_description.ToString(), "Purchase Description"));
                 obj_list.Add(new AbIIDValue(ABBulkUpdateItemMaster.barcode_prefix.ToString(), "Barcode Prefix"));                
