@@ -219,7 +219,7 @@ namespace ABServer
                     // tr_jobcard_material. This second condition keeps an edited voucher's own
                     // jobcard in the list.
                     condition += " and (" +
-                        " j.id not in (select jobcard_id from tr_invoice where vtype = " + vtype.GetHashCode() + ")" +
+                        " j.id not in (select jobcard_id from tr_invoice where vtype = " + vtype.GetHashCode() + " and jobcard_id is not null)" +
                         " OR j.id in " +
                         " (select jobcard_id from tr_jobcard_material where vtype = " + vtype.GetHashCode() +
                         " and id = '" + ABConvert.ToGuid(voucher_id) + "')" +
@@ -588,8 +588,10 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.ReplaceInQuery, condition)
                 );
 
-                // errorStr is not checked, so a query error is reported the same way as an empty
-                // result.
+                // A query error is reported with its message, separately from an empty result.
+                if (!string.IsNullOrWhiteSpace(errorStr))
+                    return new ABServiceRetObject(APIReturnCode.UnknownError, errorStr);
+
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.NoRows, "");
 
@@ -670,8 +672,11 @@ namespace ABServer
 
                 DataSet ds = FABDataService.GetMisc(extendedData, query, DatabaseType.ABMaster, out errorStr, true);
 
-                // errorStr from GetMisc is not inspected here. A failed query and an empty result
-                // both come back as NoRows with an empty message.
+                // A failed query returns its error message. An empty result comes back as NoRows
+                // with an empty message.
+                if (!string.IsNullOrWhiteSpace(errorStr))
+                    return new ABServiceRetObject(APIReturnCode.UnknownError, errorStr);
+
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.NoRows, "");
 
