@@ -207,7 +207,7 @@ namespace ABServer
                     }
                 }
 
-                if (lstSetInfo.Count <= 0)
+                if (lstSetInfo.Count <= 1)
                 {
                     return new ABServiceRetObject(APIReturnCode.NoError, "");
                 }
@@ -461,7 +461,9 @@ namespace ABServer
 
         private static string EscapeQuotedSqlValue(string value)
         {
-            return value == null ? null : value.Replace("'", "''");
+            if (value == null) return null;
+            string escaped = value.Replace("'", "''");
+            return offlineparameters.isMDBDataModeforService() ? escaped : escaped.Replace("\\", "\\\\");
         }
 
         #endregion
