@@ -70,7 +70,7 @@ namespace ABServer
                         ds.Tables[0].Columns.Add("month" + c.ToString("D2"), typeof(double));
                     }
                     // total accumulates across every allocation row of the ledger, so it equals
-                    // the sum of the month columns only while each month has at most one row.
+                    // the sum of the month columns.
                     ds.Tables[0].Columns.Add("total", typeof(double));
 
                     string strCon = "";
@@ -100,11 +100,11 @@ namespace ABServer
                                 foreach (DataRow dr1 in drs)
                                 {
                                     string strField = "month" + ABConvert.ToDateTime(dr1["from_date"]).Month.ToString("D2");
-                                    // Assigns rather than adds, so when two rows fall in the same
-                                    // month the later one wins in the month column while both
-                                    // still add to total. For example, rows of 100 and 50 in April
-                                    // give month04 = 50 and total = 150.
-                                    dr[strField] = ABConvert.ToDouble(dr1["amount"]);
+                                    // Adds to the month column, so when two rows fall in the same
+                                    // month both count in the month column and in total. For
+                                    // example, rows of 100 and 50 in April give month04 = 150 and
+                                    // total = 150.
+                                    dr[strField] = ABConvert.ToDouble(dr[strField]) + ABConvert.ToDouble(dr1["amount"]);
                                     dr["total"] = ABConvert.ToDouble(dr["total"]) + ABConvert.ToDouble(dr1["amount"]);
                                 }
                             }
