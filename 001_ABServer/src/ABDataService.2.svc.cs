@@ -604,6 +604,10 @@ namespace ABServer
                 APIExtendedData extendedData = APIExtendedData.GetExtendedData(serv_ret_value, false);
                 if (extendedData == null) { return serv_ret_value; }
                 #endregion
+                #region "Validate User"
+                serv_ret_value = FABConfigurationService.CheckForUserPermission(extendedData, AbMenuMaster.PREDEFINED_LEDGER_GROUP, AbDocumentRightBasedAction.Delete);
+                if (serv_ret_value.ReturnCode != APIReturnCode.OK) { return serv_ret_value; }
+                #endregion
                 #region
                 List<SetDataInfo> sql_info_list = new List<SetDataInfo>();
                 sql_info_list.Add(new SetDataInfo(DatabaseType.Ixlazo_Configuration, DataAccess.SetQuerySubType.DeleteAll_LedgerGroup, 
