@@ -198,7 +198,7 @@ namespace ABServer
                             // 0) returned rows but none matched this batch and mrp. Backslashes
                             // and quotes in batch_no are escaped for a MySQL string literal before
                             // being spliced into the query text.
-                            ds2 = DataAccess.GetData(ed, DatabaseType.MySQL,
+                            DataSet ds3 = DataAccess.GetData(ed, DatabaseType.MySQL,
                             DataAccess.GetQuerySubType.GetBatchDetailBalanceAdditional2, out errMsg,
                             new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -207,11 +207,11 @@ namespace ABServer
                             new QueryParamML(ParamTypeML.ReplaceInQuery, q_add + " and b.batch_no = '" + ABConvert.ToString(dr["batch_no"]).Replace("\\", "\\\\").Replace("'", "''")
                             + "' and b.mrp = " + ABConvert.ToDouble(dr["mrp"])));
 
-                            if(!AbValidateData.IsNotValidDataSet(ds2))
+                            if(!AbValidateData.IsNotValidDataSet(ds3))
                             {
                                 // Only the first returned row is used; any further rows for the
                                 // same batch and mrp are ignored.
-                                DataRow dr2 = ds2.Tables[0].Rows[0];
+                                DataRow dr2 = ds3.Tables[0].Rows[0];
                                 dr["manufacturing_date"] = dr2["manufacturing_date"];
                                 dr["expiry_date"] = dr2["expiry_date"];
                                 dr["sales_rate"] = ABConvert.ToDouble(dr2["sales_rate"]);
