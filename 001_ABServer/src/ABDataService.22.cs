@@ -725,6 +725,10 @@ namespace ABServer
                 " left outer join et_stock st on st.detail_id = det.id) " +
                 " where (det.barcode & '') <> '' and det.vtype in (4, 41, 66, 21, 8) " +
                 " and det.id not in (select detail_id from et_barcode) ", DatabaseType.mysql, out errmsg);
+            if (!string.IsNullOrWhiteSpace(errmsg))
+            {
+                return new ABServiceRetObject(APIReturnCode.Error, errmsg);
+            }
             if (AbValidateData.IsNotValidDataSet(dsTemp))
             {
                 return new ABServiceRetObject(APIReturnCode.OK, "");
