@@ -44,6 +44,10 @@ namespace ABServer
                             new QueryParamML ( ParamTypeML.ReplaceInQuery ,  filter_crit )
                 };
                 DataSet ds1 = DataAccess.GetData(exData, DatabaseType.BelvaTro, DataAccess.GetQuerySubType.Display_SalaryReview, out cErrorMessage, query_params);
+                if (!string.IsNullOrWhiteSpace(cErrorMessage))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, cErrorMessage);
+                }
 
                 if (AbValidateData.IsNotValidDataSet(ds1))
                 {
@@ -693,6 +697,12 @@ namespace ABServer
             {
                 APIExtendedData exData = APIExtendedData.GetExtendedData(ret_info);
                 if (exData == null) { return ret_info; }
+
+                ret_info = FABConfigurationService.CheckForUserPermission(exData, AbMenuMaster.ExpenseClaimProcess, AbDocumentRightBasedAction.Edit);
+                if (ret_info.ReturnCode != APIReturnCode.OK)
+                {
+                    return ret_info;
+                }
 
                 List<SetDataInfo> lstQS = new List<SetDataInfo>();
                 info.SetDefaultValuesAndCleanData();
