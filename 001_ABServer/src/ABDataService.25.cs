@@ -310,6 +310,10 @@ namespace ABServer
                                        new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                                        new QueryParamML(ParamTypeML.Guid, extData.company_id),
                                        new QueryParamML(ParamTypeML.Guid, item_id));
+                if (!string.IsNullOrWhiteSpace(error))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, error);
+                }
                 info.mapping_codes = new List<ABMappingCode>();
                 if (!AbValidateData.IsNotValidDataSet(dsTransfer))
                 {
