@@ -128,6 +128,8 @@ namespace ABServer
                                                       + " and master_type = " + AbMenuMaster.Customer.GetHashCode() + " and ifnull(inactive, 0) = 0 "
                                                         , DatabaseType.MySql, out sMessage);
 
+                if (!string.IsNullOrWhiteSpace(sMessage)) return new ABServiceRetObject(APIReturnCode.Error, sMessage);
+
                 if (!AbValidateData.IsNotValidDataSet(oDS))
                 {
                     return new ABServiceRetObject(APIReturnCode.Success, "B2B");
