@@ -43,6 +43,8 @@ namespace ABServer
                                                                     " left outer join ent_company on ent_company.id = map.company_id " + 
                                                                     " where map.other_company_id = '"+ dataAPI.company_id + "'", DatabaseType.Master, out error_message, true);
 
+                    if (!string.IsNullOrWhiteSpace(error_message)) { return new ABServiceRetObject(APIReturnCode.Error, error_message); }
+
                     if (string.IsNullOrWhiteSpace(error_message) && !ABConvert.IsEmptyDataSet(data_set))
                     {
                         foreach (DataRow dr in data_set.Tables[0].Rows)
