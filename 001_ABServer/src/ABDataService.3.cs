@@ -281,7 +281,7 @@ namespace ABServer
                 if (tempInfo.common_target_for_all == false)
                 {
                     queryTarget = "select ifnull(mst_target_for.id, '') as target_for_id, ifnull(mst_target_for.name, 'Common for all') as target_for_name, ifnull(mst_target_for.code, '') as target_for_code, " +
-                        " ifnull(t.target_on_id, '') as target_on_id, ifnull(mst_target_on.name, 'Overall') as target_on_name, ifnull(mst_target_for.code, '') as target_on_code, " +
+                        " ifnull(t.target_on_id, '') as target_on_id, ifnull(mst_target_on.name, 'Overall') as target_on_name, ifnull(mst_target_on.code, '') as target_on_code, " +
                         " t.target, t.incentive as incentive_rate, (" + queryActual + ") as actual " +
                         "  from tr_target_allocation t " +
                         " left outer join " + tableTargetFor + " mst_target_for on mst_target_for.id = ifnull(t.target_for_id, '') " +
@@ -298,7 +298,7 @@ namespace ABServer
                     queryTarget = " select ifnull(mst_target_for.id, '') as target_for_id, ifnull(mst_target_for.name, 'Common for all') as target_for_name, " +
                                                         "ifnull(mst_target_for.code, '') as target_for_code, " +
                                                         " ifnull(mst_target_on.id, '') as target_on_id, ifnull(mst_target_on.name, 'Overall') as target_on_name, " +
-                                                        "ifnull(mst_target_for.code, '') as target_on_code, " +
+                                                        "ifnull(mst_target_on.code, '') as target_on_code, " +
                                                         " t.target, t.incentive as incentive_rate, (" + queryActual + ") as actual " +
                                                         " from " + tableTargetFor + " mst_target_for ";
 
@@ -354,12 +354,12 @@ namespace ABServer
                         {
                             collTargetForTargetOn.Add(prm);
                             DataRow[] _tmpRows = dtTmp.Select("target_for_id = '" + ABConvert.ToString(row["target_for_id"]) + 
-                                "' and target_on_id = '" + ABConvert.ToString(row["target_on_id"]) + "'");
+                                "' and target_on_id = '" + ABConvert.ToString(row["target_on_id"]) + "'", "target DESC");
                             DataRow _nRow = ds.Tables[0].NewRow();
                             _nRow.ItemArray = row.ItemArray;
                             foreach (DataRow _tRow in _tmpRows)
                             {
-                                if (ABConvert.ToDouble(_tRow["actual"]) <= ABConvert.ToDouble(_tRow["target"]))
+                                if (ABConvert.ToDouble(_tRow["actual"]) >= ABConvert.ToDouble(_tRow["target"]))
                                 {
                                     _nRow["target"] = _tRow["target"];
                                     _nRow["incentive_rate"] = _tRow["incentive_rate"];
