@@ -468,11 +468,12 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.RetError, "Error in Getting General Setup");
                 }
                 	
-				// In a multi-location company the incoming location is always replaced by the
-				// company default location. In a single-location company the location the caller
+				// In a single-location company the incoming location is always replaced by the
+				// company default location. In a multi-location company the location the caller
 				// sent is kept as is.
-				if (generalinfo.is_multi_location)
+				if (!generalinfo.is_multi_location)
 				{
+					if (invoice.location == null) invoice.location = new AbIIDValue();
 					invoice.location.id = generalinfo.company_default_location_id;
 				}
 				
