@@ -89,7 +89,7 @@ namespace ABServer
                                     // and the schedule date, so the report can name which entry
                                     // failed.
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
 
@@ -134,7 +134,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
                                 else recpPost++;
@@ -146,7 +146,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
 
@@ -164,7 +164,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
                                 else recpPost++;
@@ -175,7 +175,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
 
@@ -191,7 +191,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
                                 else recpPost++;
@@ -201,7 +201,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
 
@@ -217,7 +217,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
                                 else recpPost++;
@@ -230,7 +230,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
 
@@ -246,7 +246,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
                                 else recpPost++;
@@ -260,7 +260,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
 
@@ -276,7 +276,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
                                 else recpPost++;
@@ -286,7 +286,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
 
@@ -302,7 +302,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
                                 else recpPost++;
@@ -312,7 +312,7 @@ namespace ABServer
                                 if (ret == null || ret.ReturnCode != APIReturnCode.Success)
                                 {
                                     AbGeneralFunction.AddInFail(dtFailed, 0, ABConvertBusiness.ToMenuString((AbMenuMaster)vinfo.vtype).full_name + " | " + vinfo.schedule_on,
-                                        ret.Message);
+                                        ret == null ? "Error" : ret.Message);
                                     continue;
                                 }
 
@@ -646,6 +646,7 @@ namespace ABServer
                     if (ret.ReturnCode != APIReturnCode.Success) return ret;
                 }
 
+                if (ret == null) ret = new ABServiceRetObject(APIReturnCode.Failure, "Error");
                 // The failure table is returned as JSON even when it has no rows. Only the cases
                 // that call AddInFail add rows to it.
                 ret.JsonDataTable = ABConvert.DataTableToJSon(dtFailed);
