@@ -72,7 +72,9 @@ namespace ABServer
                     _info.message = notification;
                     _info.to_user_id = ABConvert.ToString(dr["user_id"]);
                     _ext.enterprise_id = ABConvert.ToString(dr["enterprise_id"]);                                
-                    FABDataService.Save_Notification(_ext, 0, 0, 0, _info, ABConvert.ToString(dr["user_id"]), _lst_udi);
+                    _r = FABDataService.Save_Notification(_ext, 0, 0, 0, _info, ABConvert.ToString(dr["user_id"]), _lst_udi);
+                    if (_r.ReturnCode != APIReturnCode.ExpectedValue)
+                        return _r;
 
                 }
 
@@ -303,7 +305,7 @@ namespace ABServer
                 if (ABConvert.IsEmptyDataSet(_ds))
                 {
                     _r.IDValue = "0";
-                    return _r;
+                    return AbGeneralFunction.ReturnOK(_r);
                 }
 
                 _r.IDValue = ABConvert.ToInt32(_ds.Tables[0].Rows[0]["notification_count"]).ToString();
