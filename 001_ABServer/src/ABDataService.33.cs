@@ -374,6 +374,8 @@ namespace ABServer
 
                 // Only the first row is used; the id filter targets a single document.
                 DataSet ds = FABDataService.GetMisc(ext, query, DatabaseType.AbaMaster, out error, true);
+                if (!string.IsNullOrWhiteSpace(error))
+                    return new ABServiceRetObject(APIReturnCode.GenericError, error);
                 if (ABConvert.IsEmptyDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.DataNotFound, "No Record Found");
 
