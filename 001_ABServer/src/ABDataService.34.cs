@@ -410,6 +410,7 @@ namespace ABServer {
                 // configuration replace whatever the widget call set.
                 foreach(ABIDashboardConfigWidgetDetail widget in conf.widgets) {
                     AbDashboardItem item = FABDataService.GetDashboardWidgetDataNew(extendeddata, widget.widget_type, filter, skip_branch_id, out stmt);
+                    if(item == null) { continue; }
                     item.DataType = widget.view_type;
                     item.AbPallette = widget.color_pallet;
                     ret_data_list.Add(item);
