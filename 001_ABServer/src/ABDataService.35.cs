@@ -38,6 +38,10 @@ namespace ABServer
                                                             " then 'Cash' else 'Bank' end), tm.gl_id, mst_ledger.name " + 
                                                             " having sum(case when tm.debit_credit = 0 then tm.amount else -tm.amount end) <> 0 " +
                                                             "", DatabaseType.MySQL, out error_message);
+                if (!string.IsNullOrWhiteSpace(error_message))
+                {
+                    return new ABServiceRetObject(APIReturnCode.OtherError, error_message);
+                }
                 if (!(AbValidateData.IsNotValidDataSet(temp_ds)))
                 {
                     ret_object.JsonDataTable = ABConvert.DataTableToJSon(temp_ds.Tables[0]);
@@ -54,6 +58,10 @@ namespace ABServer
                                                             " then 'Cash' else 'Bank' end) " +
                                                             " having sum(case when tm.debit_credit = 0 then tm.amount else -tm.amount end) <> 0 " +
                                                             "", DatabaseType.MySQL, out error_message);
+                if (!string.IsNullOrWhiteSpace(error_message))
+                {
+                    return new ABServiceRetObject(APIReturnCode.OtherError, error_message);
+                }
                 if (!(AbValidateData.IsNotValidDataSet(temp_ds)))
                 {
                     ret_object.JsonDataTableExtn = ABConvert.DataTableToJSon(temp_ds.Tables[0]);
@@ -78,8 +86,14 @@ namespace ABServer
                 string error_message = "";
                 string skip_branch_ids = FABDataService.GetSkipBranchID(extended_data);
                 AbDashboardItem dbData = FABDataService.GetDashboardWidgetDataNew(extended_data, AbDashboardWidgetType.CustomsOnWatch, new AbIDashboardFilter(), skip_branch_ids, out error_message);
-
-                ret_object.JsonDataTable = dbData.Data;
+                if (!string.IsNullOrWhiteSpace(error_message))
+                {
+                    return new ABServiceRetObject(APIReturnCode.OtherError, error_message);
+                }
+                if (dbData != null)
+                {
+                    ret_object.JsonDataTable = dbData.Data;
+                }
 
                 return AbGeneralFunction.ReturnOK(ret_object);
             }
@@ -195,7 +209,7 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.OtherError, error_message);
             }
 
-            if (ABConvert.IsEmptyDataSet(ds)) return null;
+            if (ABConvert.IsEmptyDataSet(ds)) return AbGeneralFunction.ReturnOK(ret_object);
 
             ret_object.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
             return AbGeneralFunction.ReturnOK(ret_object);
@@ -544,7 +558,7 @@ namespace ABServer
 
             APIExtendedData extended_data = APIExtendedData.GetExtendedData(ret_object);
             string otp = ABEmailUtility.SendOTP(extended_data, mobile_no, (AbOTPFor)otp_for, message, website);
-            if (extended_data.api_key == "YOUR_TRUSTED_API_KEY")
+            if (extended_data != null && extended_data.api_key == "YOUR_TRUSTED_API_KEY")
             {
                 ret_object.IDValue = otp;
             }
