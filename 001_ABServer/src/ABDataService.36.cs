@@ -37,6 +37,10 @@ namespace ABServer
                 DataSet ds = FABDataService.GetMisc(exdata, "select id from log_transaction " +
                                                             " where enterprise_id = '" + exdata.enterprise_id + "' and company_id = '" + exdata.company_id + "' and vtype = " + (int)vtype.GetHashCode() +
                                                             " and prefix = '" + MySqlHelper.EscapeString(prefix) +  "'" , ABGeneral.DatabaseType.Company, out err);
+                if (!String.IsNullOrWhiteSpace(err))
+                {
+                    return new ABServiceRetObject(APIReturnCode.SystemError, err);
+                }
                 if (!AbValidateData.IsNotValidDataSet(ds))
                 {
                     return new ABServiceRetObject(APIReturnCode.SystemError, "Cannot delete prefix, as used in voucher");
@@ -151,6 +155,10 @@ namespace ABServer
                                                                                                                 new QueryParamML(ParamTypeML.Guid, exdata.company_id),
                                                                                                                 new QueryParamML(ParamTypeML.Date, to_date)}));
                 ret_obj = DataAccess.SetData(exdata, datalst);
+                if (ret_obj.ReturnCode != APIReturnCode.AllOK)
+                {
+                    return ret_obj;
+                }
 
 
                 #region Summary 
@@ -492,7 +500,14 @@ namespace ABServer
                 string address = "";
                 try
                 {
-                    timestamp = ABConvert.ToDateTimeFromString(ABConvert.LeftString(info.location.timestamp.Replace("T", " "), 19), "").ToLocalTime();
+                    try
+                    {
+                        timestamp = ABConvert.ToDateTimeFromString(ABConvert.LeftString(info.location.timestamp.Replace("T", " "), 19), "").ToLocalTime();
+                    }
+                    catch (Exception ex)
+                    {
+                        ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "Exception Time String : " + ex.Message + " " + info.location.timestamp + " " + info.location.coords.latitude, "Tracking");
+                    }
 
                     ret_obj = ABGoogleIntegration.GetLocation(exdata, info.location.coords.longitude.ToString(), info.location.coords.latitude.ToString());
                     if (ret_obj.ReturnCode == APIReturnCode.AllOK)
