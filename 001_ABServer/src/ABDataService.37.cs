@@ -244,7 +244,11 @@ namespace ABServer
 
             }
 
-            DataAccess.SetData(extendedData, lstInfo);
+            ABServiceRetObject setRetObj = DataAccess.SetData(extendedData, lstInfo);
+            if (setRetObj == null || setRetObj.ReturnCode != APIReturnCode.OK)
+            {
+                return setRetObj;
+            }
 
             FABDataService.ExecuteMisc(extendedData, "Delete From ab_print_format where enterprise_id is null", DatabaseType.Desktop_Abs, null);
 
@@ -524,6 +528,13 @@ namespace ABServer
             try
             {
                 string query_string = "";
+
+                APIExtendedData callerData = APIExtendedData.GetExtendedData(retObj, false);
+                if (callerData == null) return retObj;
+                if (!string.Equals(callerData.company_id, company_id, StringComparison.OrdinalIgnoreCase))
+                {
+                    return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : company_id");
+                }
 
                 APIExtendedData extendedData = new APIExtendedData();
                 extendedData.company_id = company_id;
