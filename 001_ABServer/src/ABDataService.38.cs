@@ -514,6 +514,7 @@ namespace ABServer
             catch (Exception ex)
             {
                 ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, "", "");
+                throw;
             }
         }
 
@@ -521,7 +522,14 @@ namespace ABServer
         {
             ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "Service Hit SaveAttachmentToPath", "");
 
-            SaveCompanyLogoToFTP();
+            try
+            {
+                SaveCompanyLogoToFTP();
+            }
+            catch (Exception ex)
+            {
+                return new ABServiceRetObject(APIReturnCode.ParameterError, "API: SaveAttachmentToPath" + Environment.NewLine + ex.Message.ToString());
+            }
             return new ABServiceRetObject(APIReturnCode.OK, "Work is done");
         }
 
