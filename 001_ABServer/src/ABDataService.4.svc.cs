@@ -92,6 +92,10 @@ namespace ABServer
  from mst_item i 
 where i.enterprise_id = '" + ABConvert.ToGuid(extendedData.enterprise_id) + @"' and i.company_id = '" + ABConvert.ToGuid(extendedData.company_id) + @"' ", DatabaseType.Online, out err_msg, true);
 
+                if (!string.IsNullOrWhiteSpace(err_msg))
+                {
+                    return new ABServiceRetObject(APIReturnCode.CustomApplicationError, err_msg);
+                }
                 // Both an invalid and an empty data set give DataNotFound with an empty message.
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
