@@ -380,7 +380,8 @@ namespace ABServer
                     return result;
                 }
 
-                FABDataService.ExecuteMisc(apiData, "Delete From map_tally_vouchertype " +
+                List<string> lstQuery = new List<string>();
+                lstQuery.Add("Delete From map_tally_vouchertype " +
     " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'");
 
                 DataSet dsDoccat = FABDataService.GetMisc(apiData, "Select id, name " +
@@ -404,7 +405,7 @@ namespace ABServer
                 foreach (DataRow dr in dtData.Rows)
                 {
                     string name = ABConvert.ToString(dr["NAME"]);
-                    FABDataService.ExecuteMisc(apiData, "INSERT INTO map_tally_vouchertype(id,updated_at,enterprise_id,company_id,tally_vtype_name,tally_parent_name) " +
+                    lstQuery.Add("INSERT INTO map_tally_vouchertype(id,updated_at,enterprise_id,company_id,tally_vtype_name,tally_parent_name) " +
                                                         "VALUES('" + Guid.NewGuid() + "', Now(), '" + apiData.enterprise_id + "', '" + apiData.company_id + "', '"
                           + EscapeSqlValue(name) + "', '" + EscapeSqlValue(ABConvert.ToString(dr["PARENT"])) + "')");
 
@@ -451,6 +452,12 @@ namespace ABServer
 
                         FABDataService.SaveUpdate_DocumentCategory(apiData, menuMaster, true, info);
                     }
+                }
+                // The old mappings are replaced by the new ones in one transaction: all or none.
+                ABServiceRetObject mapResult = FABDataService.ExecuteMisc(apiData, lstQuery);
+                if (mapResult.ReturnCode != APIReturnCode.OK)
+                {
+                    return mapResult;
                 }
                 return result.ReturnOK();
             }
