@@ -105,7 +105,7 @@ namespace ABServer
 				// Groups are merged before accounts, so by now each account's group id may already
 				// point at a parent group. The account still matches by group name.
 				DataSet resLedger = FABDataService.GetMisc(extensionData, @"select l.company_id, l.id, l.name, ifnull(p.name, '') as parent_name, " +
-					"mst_ledger_group.name as group_name " +
+					"ifnull(mst_ledger_group.name, '') as group_name " +
 					" from mst_ledger l " +
 					" left outer join mst_ledger p on p.id = l.under_ledger_id " +
 					" left outer join mst_ledger_group on mst_ledger_group.id = l.under_ledger_group_id " +
