@@ -95,8 +95,7 @@ namespace ABServer
                         }
                         // Enum columns are turned into names in SQL. The first text wraps the
                         // column in IFNULL(..., 0), so a null column maps like value 0. The second
-                        // text uses the MDB helper on the raw column and uses the
-                        // ABSubscriptionProductType enum for both type and procurement.
+                        // text uses the MDB helper on the raw column, with the same enums.
                         dsData = FABDataService.GetMisc(extData, new Query(" SELECT i.*, item_group.name as group_name, category.name as category_name, " + DataAccess.GetEnumCaseQuery(typeof(AbItemType), "IFNULL(i.type, 0)") + " as type_name, " +
                                                                                 " stock_unit.name as stock_unit_name, pack_unit.name as pack_unit_name, " + DataAccess.GetEnumCaseQuery(typeof(ABItemProcurementType), "IFNULL(i.procurement, 0)") + " as procurement_name, " +
                                                                                 " gst.name as gst_classification_name, sales_gl.name as sales_gl_name, inventory_gl.name as inventory_gl_name, " +
@@ -128,11 +127,11 @@ namespace ABServer
                                                                                 " Where i.enterprise_id = '" + extData.enterprise_id + "' " +
                                                                                 " and i.company_id = '" + extData.company_id + "' " + query_add_on,
 
-                                                                                " SELECT i.*, item_group.name as group_name, category.name as category_name, " + DataAccess.GetEnumCaseQueryMDB(typeof(ABSubscriptionProductType), "i.type") + " as type_name, " +
-                                                                                " stock_unit.name as stock_unit_name, pack_unit.name as pack_unit_name, " + DataAccess.GetEnumCaseQueryMDB(typeof(ABSubscriptionProductType), "i.procurement") + " as procurement_name, " +
+                                                                                " SELECT i.*, item_group.name as group_name, category.name as category_name, " + DataAccess.GetEnumCaseQueryMDB(typeof(AbItemType), "i.type") + " as type_name, " +
+                                                                                " stock_unit.name as stock_unit_name, pack_unit.name as pack_unit_name, " + DataAccess.GetEnumCaseQueryMDB(typeof(ABItemProcurementType), "i.procurement") + " as procurement_name, " +
                                                                                 " gst.name as gst_classification_name, sales_gl.name as sales_gl_name, inventory_gl.name as inventory_gl_name, " +
                                                                                 " a1.name as attribute1_name, a2.name as attribute2_name, a3.name as attribute3_name, a4.name as attribute4_name, a5.name as attribute5_name, mst_brand.name as brand_name " +
-                                                                                " FROM (((((((((((((((((((((mst_item i " +
+                                                                                " FROM ((((((((((((((((((((mst_item i " +
                                                                                        " left outer join mst_item_group item_group on item_group.id = i.group_id) " +
                                                                                        " left outer join mst_brand on mst_brand.id = i.brand_id) " +
                                                                                        " left outer join mst_item_category category on category.id = i.item_category_id) " +
@@ -141,7 +140,6 @@ namespace ABServer
                                                                                        " left outer join mst_gst_classification gst on gst.id = i.gst_classification_id) " +
                                                                                        " left outer join mst_ledger sales_gl on sales_gl.id = i.sales_gl_id) " +
                                                                                        " left outer join mst_ledger inventory_gl on inventory_gl.id = i.inventory_gl_id) " +
-                                                                                       " left outer join mst_item_bundle b on b.master_item_id = i.id) " +
                                                                                        " left outer join mst_item_master_attributes a1 on a1.id = i.attribute1_id) " +
                                                                                        " left outer join mst_item_master_attributes a2 on a2.id = i.attribute2_id) " +
                                                                                        " left outer join mst_item_master_attributes a3 on a3.id = i.attribute3_id) " +
