@@ -83,10 +83,6 @@ namespace ABServer
                     }
                     else
                     {
-                        // The original quantity is saved before it is overwritten, because every
-                        // amount below is divided by it. A quantity of zero gives infinite or NaN
-                        // amounts.
-                        double Qty_save = ABConvert.ToDouble(dr["qty"]);
                         dr["Mult_detail_Flag"] = "Y";
                         dr["qty"] = 1;
 
@@ -94,13 +90,13 @@ namespace ABServer
                         // first serial even when value_1 itself was empty.
                         dr["value_1"] = values[0];
 
-                        // Amounts become per unit. For example, qty 3 with taxable 300 gives
-                        // taxable 100 on each of the three rows.
-                        dr["cgst_tax_amount"] = ABConvert.ToDouble(dr["cgst_tax_amount"]) / Qty_save;
-                        dr["sgst_tax_amount"] = ABConvert.ToDouble(dr["sgst_tax_amount"]) / Qty_save;
-                        dr["igst_tax_amount"] = ABConvert.ToDouble(dr["igst_tax_amount"]) / Qty_save;
-                        dr["taxable"] = ABConvert.ToDouble(dr["taxable"]) / Qty_save;
-                        dr["discount"] = ABConvert.ToDouble(dr["discount"]) / Qty_save;
+                        // Amounts are split evenly across the serial rows. For example, three
+                        // serials with taxable 300 gives taxable 100 on each of the three rows.
+                        dr["cgst_tax_amount"] = ABConvert.ToDouble(dr["cgst_tax_amount"]) / values.Count;
+                        dr["sgst_tax_amount"] = ABConvert.ToDouble(dr["sgst_tax_amount"]) / values.Count;
+                        dr["igst_tax_amount"] = ABConvert.ToDouble(dr["igst_tax_amount"]) / values.Count;
+                        dr["taxable"] = ABConvert.ToDouble(dr["taxable"]) / values.Count;
+                        dr["discount"] = ABConvert.ToDouble(dr["discount"]) / values.Count;
 
                         // Each extra serial gets a copy of the reduced row, so the per unit
                         // amounts shown add back up to the original totals.
