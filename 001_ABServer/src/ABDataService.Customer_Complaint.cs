@@ -128,6 +128,9 @@ namespace ABServer
             {
                 APIExtendedData __extended_data = APIExtendedData.GetExtendedData(__result);
                 if (__extended_data == null) { return __result; }
+
+                __result = FABConfigurationService.CheckForUserPermission(__extended_data, AbMenuMaster.m_customer_complaint, AbDocumentRightBasedAction.View);
+                if (__result.ReturnCode != APIReturnCode.OK) { return __result; }
                 // An empty date, or one that converts to the database minimum date, widens the
                 // range to start at 1 January 2000, so an unset "from" returns every complaint
                 // from that date on.
