@@ -444,19 +444,17 @@ namespace ABServer
                         // Only serials of this item that begin with the prefix are considered. The
                         // prefix is escaped because it is placed inside the LIKE pattern, and the
                         // trailing % matches any suffix.
-                        DataSet ds2 = FABDataService.GetMisc(xd, "select max(value_1) as value_1 " +
+                        DataSet ds2 = FABDataService.GetMisc(xd, "select max(cast(substring(value_1, " + (obj.item_prefix.Length + 1) + ") as unsigned)) as value_1 " +
                         " from tr_multi_detail " +
                         " where enterprise_id = '" + xd.enterprise_id + "' and item_id = '" + item_id + "' and value_1 like '" + MySqlHelper.EscapeString(obj.item_prefix) + "%'", DatabaseType.FABITEM, out error_msg, true);
                         if (!AbValidateData.IsNotValidDataSet(ds2))
                         {
                             string max_item_serial = ABConvert.ToString(ds2.Tables[0].Rows[0]["value_1"]);
-                            // The next serial is the number after the prefix in the highest stored
-                            // serial, plus one. For example, with prefix "AB" and a stored maximum
-                            // of "AB0041", RightString keeps the last 6 - 2 = 4 characters,
-                            // "0041", which converts to 41, so start_from becomes 42. The maximum
-                            // is taken by the database on the text column, so the numeric part is
-                            // compared as text, not as a number.
-                            obj.start_from = ABConvert.ToInt32(ABConvert.RightString(max_item_serial, max_item_serial.Length - obj.item_prefix.Length)) + 1;
+                            // The next serial is the highest number after the prefix among the
+                            // stored serials, plus one. For example, with prefix "AB" and stored
+                            // serials "AB9" and "AB10", the database strips the prefix and takes
+                            // the maximum as a number, 10, so start_from becomes 11.
+                            obj.start_from = ABConvert.ToInt32(max_item_serial) + 1;
                         }
                     }
                     #endregion
@@ -522,15 +520,18 @@ namespace ABServer
                     if (comp_rows == null || comp_rows.Length <= 0) continue;
 
                     string company_id = ABConvert.ToString(comp_rows[0]["company_id"]);
-                    // Only the first branch met for a company is kept. If two branches map to the
-                    // same company, the rows of the later branch are never loaded. Repeated rows
-                    // of an already stored branch are also skipped here, because the first visit
-                    // already collected all of them.
+                    // If two branches map to the same company, the rows of the later branch are
+                    // appended to those already stored. Repeated rows of an already stored branch
+                    // are skipped here, because the first visit already collected all of them.
                     if (dict.ContainsKey(company_id) == false)
                     {
                         // Select gathers every input row of this branch at once, so the outer loop
                         // needs only one hit per branch.
                         dict.Add(company_id, dt.Select("BranchID = '" + lanreria_branch_id + "'")); // all data against single branch
+                    }
+                    else if (!dict[company_id].Any(r => ABConvert.ToString(r["BranchID"]) == lanreria_branch_id))
+                    {
+                        dict[company_id] = dict[company_id].Concat(dt.Select("BranchID = '" + lanreria_branch_id + "'")).ToArray();
                     }
                 }
                 #endregion
@@ -544,6 +545,7 @@ namespace ABServer
                 #endregion
 
                 #region Delete Opening Stock Company Wise
+                ABServiceRetObject failed_ret = null;
                 foreach (string company_id in dict.Keys)
                 {
                     // xd is switched to each company in turn so that SetData runs in that
@@ -632,10 +634,11 @@ namespace ABServer
                     // Each company is written in its own SetData call. A failure for one company
                     // does not stop the loop for the next one.
                     retobj = DataAccess.SetData(xd, qinfo_list);
+                    if (retobj.ReturnCode != APIReturnCode.OK) failed_ret = retobj;
                 }
                 #endregion
 
-                return new ABServiceRetObject(APIReturnCode.OK, "");
+                return failed_ret ?? new ABServiceRetObject(APIReturnCode.OK, "");
             }
             catch (Exception e)
             {
