@@ -80,6 +80,7 @@ namespace ABServer
 
                         tab.Rows.Add(r);
                     }
+                    k = tab.Rows.Count - temp[l].lstDr.Count;
                     int i = 1;
                     foreach (DataRow dr in temp[l].lstCr)
                     {
