@@ -287,7 +287,11 @@ namespace ABServer
                                                                     ,new QueryParamML (ParamTypeML.Date, due_date)
                                         }));
                 }
-                DataAccess.SetData(extended_data, dbaList2);
+                ret = DataAccess.SetData(extended_data, dbaList2);
+                if (ret.ReturnCode != APIReturnCode.None)
+                {
+                    return ret;
+                }
 
                 return new ABServiceRetObject(APIReturnCode.None, "");
             }
