@@ -288,6 +288,8 @@ namespace ABServer
                    new QueryParamML(ParamTypeML.Guid, bank_id),
                    new QueryParamML(ParamTypeML.Int, payment_status.GetHashCode())
                    );
+                if (!string.IsNullOrWhiteSpace(error))
+                    return new ABServiceRetObject(APIReturnCode.ERROR, error);
                 // An empty or invalid result counts as success with no data, so callers must
                 // handle a missing JsonDataTable.
                 if (AbValidateData.IsNotValidDataSet(ds))
