@@ -240,11 +240,11 @@ namespace ABServer
                     DateTime left_date = d["left_date"].ToDateTime();
                     if (payroll_period.FromDate <= joining_date && joining_date <= payroll_period.ToDate)
                     {
-                        left_join_days = left_join_days + ((joining_date.Day - 1));
+                        left_join_days = left_join_days + ((joining_date.Date - payroll_period.FromDate.Date).Days);
                     }
                     if (payroll_period.FromDate <= left_date && left_date <= payroll_period.ToDate)                               
                     {
-                        left_join_days = left_join_days + ((payroll_period.ToDate.Day - left_date.Day));
+                        left_join_days = left_join_days + ((payroll_period.ToDate.Date - left_date.Date).Days);
                     }
 
                     // if it is attendence process, then only paid_days changed
@@ -320,6 +320,8 @@ namespace ABServer
                     "where emp.code = '" + employee_code + "' or emp.card_no = '" + employee_code + "'", DatabaseType.Local, out Error);
                 }
 
+                if (!string.IsNullOrWhiteSpace(Error))
+                    return new ABServiceRetObject(APIReturnCode.InError, Error);
                 if (ds.IsNotValidDataSet())
                 {
                     ErrorTable.AddInFail(index, "", "Invalid Code");
@@ -340,7 +342,14 @@ namespace ABServer
                     index++;
                 }
             }
-            return FABHRPayroll.SaveUpdate_DailyAttendence(true, ListDailyAttendence);
+            // The rows of known codes are saved; the rows of unknown codes are answered back.
+            ABServiceRetObject SaveRetObj = FABHRPayroll.SaveUpdate_DailyAttendence(true, ListDailyAttendence);
+            if (ErrorTable.Rows.Count > 0 && SaveRetObj.ReturnCode == APIReturnCode.OK)
+            {
+                SaveRetObj = new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Code");
+                SaveRetObj.JsonDataTable = ErrorTable.DataTableToJSon();
+            }
+            return SaveRetObj;
         }
         public ABServiceRetObject UpdateAttendenceTime(string emp_id, string for_date, string time, string longitude, string latitude, string location, int in_out, string system_id)
         {
@@ -512,7 +521,8 @@ namespace ABServer
                 string Error = "";
                 string strtyp = (info.update_type == AbUpdateAttendanceType.InTime ? "in_time" : "out_time");
                 string info_emp_id = SqlTextValue(info.emp_id, true);
-                DataSet ds = FABDataService.GetMisc(ExtData,
+                string info_emp_id_other = SqlTextValue(info.emp_id, false);
+                DataSet ds = FABDataService.GetMisc(ExtData, new Query(
                                             "select emp.name, " +
                                             " (select " + strtyp + " from tr_pay_attendence_daily where enterprise_id = '" + ExtData.enterprise_id + "' and company_id = '" + ExtData.company_id + "' " +
                                             "and emp_id = '" + info_emp_id + "' and year(for_date) = " + d1.Year +
@@ -520,6 +530,13 @@ namespace ABServer
                                             " and day(for_date) = " + d1.Day + " limit 1) as prev_time " +
                                             " from mst_employee emp " +
                                             " where emp.company_id = '" + ExtData.company_id + "' and emp.id = '" + info_emp_id + "' ",
+                                            "select emp.name, " +
+                                            " (select top 1 " + strtyp + " from tr_pay_attendence_daily where enterprise_id = '" + ExtData.enterprise_id + "' and company_id = '" + ExtData.company_id + "' " +
+                                            "and emp_id = '" + info_emp_id_other + "' and year(for_date) = " + d1.Year +
+                                            " and month(for_date) = " + d1.Month +
+                                            " and day(for_date) = " + d1.Day + ") as prev_time " +
+                                            " from mst_employee emp " +
+                                            " where emp.company_id = '" + ExtData.company_id + "' and emp.id = '" + info_emp_id_other + "' "),
                                             DatabaseType.Local, out Error);
                 if (ds.IsNotValidDataSet())
                 {
@@ -541,7 +558,7 @@ namespace ABServer
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
                     string log = "Update attendance for employee " + ABConvert.ToString(dr["name"]) + ", for date: " + d1.ToString("dd/MM/yyyy");
-                    log = log + " from " + strtyp + " " + (ABConvert.ToDateTime(dr["prev_time"]) != ABConvert.DBMinimumDate ? ABConvert.ToDateTime(dr["prev_time"]).ToString("hh:mm") : "NA");
+                    log = log + " from " + strtyp + " " + (ABConvert.ToDateTime(dr["prev_time"]) != ABConvert.DBMinimumDate ? ABConvert.ToDateTime(dr["prev_time"]).ToString("HH:mm") : "NA");
                     log = log + " to " + info.update_time;
                     FABUtilityService.SaveMiscLog(ExtData, AbMiscLogType.AttendanceUpdate, log);
                 }
