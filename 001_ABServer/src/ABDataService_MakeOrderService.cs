@@ -112,8 +112,11 @@ namespace ABServer
                 ret_data.JsonDataTable = ABConvert.DataTableToJSon(ds1.Tables[0]);
                 return AbGeneralFunction.ReturnOK(ret_data);
             }
-            catch (Exception)
-            { return ret_data; }
+            catch (Exception ex)
+            {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Failure, "API: GetPOSInvPendingForDispatch" + Environment.NewLine + ex.Message.ToString());
+            }
         }
 
         public ABServiceRetObject GetPOSInvPendingForCourier()
@@ -306,9 +309,9 @@ namespace ABServer
                     {
                         if (string.IsNullOrWhiteSpace(info.batch_no))
                         {
-                            int new_batch_num = 1;
+                            int new_batch_num = info.batch_num > 0 ? info.batch_num : 1;
                             if (AbValidateData.IsNotValidDataSet(ds_batch))
-                            { new_batch_num = 1; }
+                            { new_batch_num = info.batch_num > 0 ? info.batch_num : 1; }
                             else
                             {
                                 DataRow[] dr1 = ds_batch.Tables[0].Select("batch_prefix = '" + info.batch_prefix + "'");
@@ -372,7 +375,7 @@ namespace ABServer
                 }
 
                 ret_data = DataAccess.SetData(ext_data, lstQry);
-                if (ret_data.ReturnCode == APIReturnCode.GeneralSuccess)
+                if (ret_data.ReturnCode == APIReturnCode.GeneralSuccess && vid.Length > 0)
                 {
                     vid = vid.Remove(vid.Length - 1);
 
@@ -531,6 +534,8 @@ namespace ABServer
                                                  new QueryParamML(ParamTypeML.ReplaceInQuery, "'" + EscapeMySqlLiteral(vid) + "'"),
                                                  new QueryParamML(ParamTypeML.Date, as_on));
 
+                if (!string.IsNullOrWhiteSpace(err)) { return new ABServiceRetObject(APIReturnCode.Failure, err); }
+
                 if (AbValidateData.IsNotValidDataSet(ds1)) { return new ABServiceRetObject(APIReturnCode.GeneralSuccess, ""); }
 
                 ret_data.JsonDataTable = ABConvert.DataTableToJSon(ds1.Tables[0]);
@@ -561,6 +566,8 @@ namespace ABServer
                                                  new QueryParamML(ParamTypeML.Guid, tender_id),
                                                  new QueryParamML(ParamTypeML.ReplaceInQuery, "'" + EscapeMySqlLiteral(vid) + "'"),
                                                  new QueryParamML(ParamTypeML.Date, as_on));
+
+                if (!string.IsNullOrWhiteSpace(err)) { return new ABServiceRetObject(APIReturnCode.Failure, err); }
 
                 if (AbValidateData.IsNotValidDataSet(ds1)) { return new ABServiceRetObject(APIReturnCode.GeneralSuccess, ""); }
 
