@@ -650,6 +650,7 @@ namespace ABServer
                     " and b.item_id = '" + EscapePosSqlValue(info.item_id) + "' and b.barcode = '" + EscapePosSqlValue(info.barcode) + "' and inv.party_id = '" + EscapePosSqlValue(info.party_id) + "'" + sql_cond +
                     " order by b.vtype "
                     , DatabaseType.PrimaryDb, out sql_err, true);
+                if (!string.IsNullOrWhiteSpace(sql_err)) { return new ABServiceRetObject((APIReturnCode)APIReturnCode.Failed, sql_err); }
                 
                 // No row means this barcode and item were never recorded against an invoice for
                 // this party. The inner condition on inv.party_id also drops barcode rows with no
