@@ -284,7 +284,7 @@ namespace ABServer
 
                 try
                 {
-                    strURLToOpen = url.Replace("<AB_MESSAGE>", sms_message.Replace("&", "and")).Replace("<AB_NUMBER>", cell_no);
+                    strURLToOpen = url.Replace("<AB_MESSAGE>", Uri.EscapeDataString(sms_message.Replace("&", "and"))).Replace("<AB_NUMBER>", cell_no);
 
                     if (attachment_paths != null && attachment_paths.Count > 0 && strURLToOpen.Contains("<AB_PATH>"))
                     {
@@ -294,7 +294,7 @@ namespace ABServer
                         {
                             bool ret_error_flag = false;
                             byte[] bytes = ABConvert.FileToByteArray(attach_path, ABConvert.MaxArrayLength, out ret_error_flag);
-                            string file_name = Guid.NewGuid() + "." + attach_path.Split('.')[1];
+                            string file_name = Guid.NewGuid() + Path.GetExtension(attach_path);
                             FABUtilityService.SaveAttachmentFileToFTPServer("", file_name, bytes, AbFilePath.PDFDOCDOWNLOAD);
                             string url_final = "https://docs.vendor.example/ABDocLink/" + file_name;
                             if (attach_path.Contains(".pdf"))
@@ -386,6 +386,7 @@ namespace ABServer
                 if (mail_detail.mailtype != mailtypes.INTERNAL_NEW_PARTNER_JOIN_REQUEST || (!offlineparameters.offlinemode && FABDataService.IsCalveriaHostedMode()))
                 {
                     AbAsysncService.SendEmail(apiData, mail_detail);
+                    return_flag = true;
                     SaveCommunicationLog(apiData, mail_detail, return_flag ? 1 : 0);
                 }
             }
@@ -444,6 +445,7 @@ namespace ABServer
             }
             catch (Exception ex)
             {
+                ABLogger.LogException(apiData, MethodBase.GetCurrentMethod(), ex, "Unable to read mail template " + path, "");
             }
             finally
             {
@@ -503,7 +505,7 @@ namespace ABServer
                 string itemimage = FABDataService.GetEssentialItemImagePath(hexItemimageId, AbImageType.Thumb, ABConvert.ToString(row["item_code"]), ABConvert.ToString(row["sub_item_code"]), apiData);
                 itemimage = itemimage.Replace("\\", "/");
 
-                string itemPageUrl = ABConvert.ToString(edr["Item_group_name"]) + "\\" + ABConvert.ToString(row["item_name"]);
+                string itemPageUrl = ABConvert.ToString(row["Item_group_name"]) + "\\" + ABConvert.ToString(row["item_name"]);
 
                 string finalstring = str.Replace("ABItemImage", HttpUtility.HtmlEncode(itemimage)).Replace("ABItemPageUrl", HttpUtility.HtmlEncode(itemPageUrl)).Replace("ABItemName", HttpUtility.HtmlEncode(ABConvert.ToString(row["item_name"]))).Replace("ABAmount", HttpUtility.HtmlEncode(ABConvert.ToCurrencyFormat(ABConvert.ToString(row["amount"]), ABConvert.ToString(row["currency_code"]), ","))).Replace("ABQuantity", HttpUtility.HtmlEncode(ABConvert.ToString(row["qty"]))).Replace("ABRate", HttpUtility.HtmlEncode(ABConvert.ToCurrencyFormat(ABConvert.ToString(row["rate"]), ABConvert.ToString(row["currency_code"]), ",")));
                 itemdetails = itemdetails + finalstring;
@@ -522,6 +524,7 @@ namespace ABServer
             }
             catch (Exception ex)
             {
+                ABLogger.LogException(apiData, MethodBase.GetCurrentMethod(), ex, "Unable to read mail template " + path, "");
             }
             finally
             {
@@ -625,7 +628,7 @@ namespace ABServer
                     return "Dear " + place_holders[0] + " , Congratullations !!! You are now part of Calveria team as " + place_holders[1] + " partner. You can Login into Partner dashboard. Credentials are as hereunder. We request to please change your password immediately." + System.Environment.NewLine +
                     System.Environment.NewLine +
                     "URL \t\t: https://solution.vendor.example/#/loginCRM" + System.Environment.NewLine +
-                    "User Name \t: " + place_holders[2] +
+                    "User Name \t: " + place_holders[2] + System.Environment.NewLine +
                     "Password   : " + place_holders[3];
                 }
 
@@ -1012,7 +1015,7 @@ namespace ABServer
 
             if (otp_for == AbOTPFor.PasswordReset)
             {
-                message_to_send = GetSMSString(ABSMSType.OTP_User_Login, out dlt_approval_id, OTP);
+                message_to_send = GetSMSString(ABSMSType.OTP_PASSWORD_RESET, out dlt_approval_id, OTP);
             }
             else if (otp_for == AbOTPFor.Loyality)
             {
@@ -1476,6 +1479,11 @@ namespace ABServer
                     case ABCalledFrom.SendEmailLink:
                     {
                         send_email = true;
+                        if (called_from == ABCalledFrom.SendEmailSMS)
+                        {
+                            send_sms = true;
+                            send_whatsapp = true;
+                        }
                         break;
                     }
 
@@ -1809,7 +1817,7 @@ namespace ABServer
                             {
                                 all.Add(n);
 
-                                SendWABACampaign(apiData, n, email_sms_config.waba_campaign.id, vid, email_sms_config.whatsapp_send_print_doc_attachment ? new List<string>() { pdf_path } : null);
+                                SendWABACampaign(apiData, n, email_sms_config.waba_campaign.id, vid, email_sms_config.whatsapp_send_print_doc_attachment ? new List<string>() { ret_obj_pdf_print.JsonDataTableExtn } : null);
                             }
                         }
                     }
