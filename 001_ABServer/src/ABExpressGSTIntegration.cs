@@ -73,19 +73,15 @@ namespace ABServer
 				dynamic request = new JObject();
 
 				request.api_type = "ExpressGST_Signup";
-				// The markers wrap the setup JSON, which is first serialized as an escaped string
-				// value. Once the backslashes and the quoted markers are stripped from the text,
-				// setup becomes a nested JSON object instead of a string.
-				request.setup = "AB_CLASS_START" + ABConvert.ClassToJson(info) + "AB_CLASS_END";
+				// The setup JSON is parsed and added as a nested JSON object instead of a string.
+				request.setup = JToken.Parse(ABConvert.ClassToJson(info));
                 // The relay splits info on '|', so field order matters. A '|' inside the OTP, the
                 // verification id or the company name would shift every field after it.
                 request.info = otp + "|" + otp_verification_id + "|" + legalName;
 
+				// Setup is already a nested object, so the serialized text is sent with its
+				// escaping intact.
 				string jsonData = ((string)request.ToString(Newtonsoft.Json.Formatting.None));
-				// This removes every backslash in the whole payload, not only the ones added by
-				// escaping setup. Any value that really contains a backslash, in setup or in info,
-				// reaches the relay without it.
-				jsonData = jsonData.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
 				// An empty or whitespace reply is reported as its own error before any attempt to
 				// parse it.
 				string jsonReturn = FABDataService.postData("ExpressGST_FromFentemexServer", jsonData, "ABDataService", true);
@@ -179,12 +175,11 @@ namespace ABServer
 				dynamic request = new JObject();
 
 				request.api_type = "ExpressGST_GetCaptcha";
-				request.setup = "AB_CLASS_START" + ABConvert.ClassToJson(setup) + "AB_CLASS_END";
+				request.setup = JToken.Parse(ABConvert.ClassToJson(setup));
 				// The relay performs the login itself, so info carries nothing for this call.
 				request.info = "";
 
 				string jsonData = ((string)request.ToString(Newtonsoft.Json.Formatting.None));
-				jsonData = jsonData.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
 				string jsonReturn = FABDataService.postData("ExpressGST_FromFentemexServer", jsonData, "ABDataService", true);
 
 				if (string.IsNullOrWhiteSpace(jsonReturn) == true)
@@ -343,14 +338,13 @@ namespace ABServer
 				dynamic request = new JObject();
 
 				request.api_type = "ExpressGST_UploadGSTR1";
-				request.setup = "AB_CLASS_START" + ABConvert.ClassToJson(setup) + "AB_CLASS_END";
+				request.setup = JToken.Parse(ABConvert.ClassToJson(setup));
                 // The relay receives the raw GSTR1 input, encrypted as the last '|' field, and
                 // builds the workbook on its side. The order must stay company_id, year, month,
                 // GSTN, payload.
                 request.info = company_id + "|" + year + "|" + month + "|" + GSTN + "|" + ABGeneral.ABConvert.Encrypt(ABGeneral.ABConvert.ClassToJson(input));
 
                 string jsonData = ((string)request.ToString(Newtonsoft.Json.Formatting.None));
-				jsonData = jsonData.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
 				string jsonReturn = FABDataService.postData("ExpressGST_FromFentemexServer", jsonData, "ABDataService", true);
 
 				if (string.IsNullOrWhiteSpace(jsonReturn) == true)
@@ -478,13 +472,12 @@ namespace ABServer
 				dynamic request = new JObject();
 
 				request.api_type = "ExpressGST_UploadGSTR2";
-				request.setup = "AB_CLASS_START" + ABConvert.ClassToJson(setup) + "AB_CLASS_END";
+				request.setup = JToken.Parse(ABConvert.ClassToJson(setup));
 				// The relay gets the whole DataSet serialized and encrypted as the last '|' field,
 				// and generates the workbook on its side.
 				request.info = company_id + "|" + year + "|" + month + "|" + GSTN + "|" + ABGeneral.ABConvert.Encrypt(ABGeneral.ABConvert.DataSetToString(dsData, false));
 
 				string jsonData = ((string)request.ToString(Newtonsoft.Json.Formatting.None));
-				jsonData = jsonData.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
 				string jsonReturn = FABDataService.postData("ExpressGST_FromFentemexServer", jsonData, "ABDataService", true);
 
 				if (string.IsNullOrWhiteSpace(jsonReturn) == true)
