@@ -403,7 +403,8 @@ namespace ABServer
                         if (retObject.ReturnCode != APIReturnCode.Pass)
                         {
                             AbGeneralFunction.AddInFail(dtFail, FailCount, ABConvert.ToString(dr["vno"]), "Error in GetReturnID " + retObject.Message);
-                            // The row is recorded as failed but FailCount is not advanced here.
+                            // The row is recorded as failed and FailCount is advanced here.
+                            FailCount++;
                             continue;
                         }
 
@@ -414,6 +415,7 @@ namespace ABServer
                     if (string.IsNullOrWhiteSpace(info.return_id))
                     {
                         AbGeneralFunction.AddInFail(dtFail, FailCount, ABConvert.ToString(dr["vno"]), "Return ID Is Blank ");
+                        FailCount++;
                         continue;
                     }
 
