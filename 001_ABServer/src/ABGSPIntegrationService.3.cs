@@ -61,6 +61,7 @@ namespace ABServer
 
                     #region Nil Rate
                     retStatus = FABReportService.GetReportData(apiData, AbMenuMaster.ABGST_GSTR1_Nil_Rated_Table.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
 
                     // In offline mode the report service hands back a DataTable object directly.
                     // Otherwise the table arrives as JSON and has to be converted. Every section
@@ -84,6 +85,7 @@ namespace ABServer
 
                     #region B2B
                     retStatus = FABReportService.GetReportData(apiData, AbMenuMaster.ABGST_GSTR1_B2B.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -113,6 +115,7 @@ namespace ABServer
                     #endregion
                     #region B2CL
                     retStatus = FABReportService.GetReportData(apiData, AbMenuMaster.ABGST_GSTR1_B2CLarge.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -138,6 +141,7 @@ namespace ABServer
                     #endregion
                     #region B2CS
                     retStatus = FABReportService.GetReportData(apiData, AbMenuMaster.ABGST_GSTR1_B2CSmall.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -162,6 +166,7 @@ namespace ABServer
                     #endregion
                     #region Exports
                     retStatus = FABReportService.GetReportData(apiData, AbMenuMaster.ABGST_GSTR1_Export.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -186,6 +191,7 @@ namespace ABServer
                     #region CreditDebitNoteRegistered
                     retStatus = FABReportService.GetReportData(apiData, 
                         AbMenuMaster.ABGST_GSTR1_CreditDebitNoteRegistered.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -218,6 +224,7 @@ namespace ABServer
                     #region CreditDebitNoteUnRegistered
                     retStatus = FABReportService.GetReportData(apiData, 
                         AbMenuMaster.ABGST_GSTR1_CreditDebitNoteUnRegistered.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -250,6 +257,7 @@ namespace ABServer
 
                     #region HSNSummary
                     retStatus = FABReportService.GetReportData(apiData, AbMenuMaster.ABGST_GSTR1_HSN.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -277,6 +285,7 @@ namespace ABServer
                     #region TaxLiability
                     retStatus = FABReportService.GetReportData(apiData, 
                         AbMenuMaster.ABGST_GSTR1_TaxLiability.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -298,6 +307,7 @@ namespace ABServer
                     #region AdvanceAdjusted
                     retStatus = FABReportService.GetReportData(apiData,
                         AbMenuMaster.ABGST_GSTR1_AdvanceAdjusted.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
@@ -318,6 +328,7 @@ namespace ABServer
                     #endregion
                     #region DocSummary
                     retStatus = FABReportService.GetReportData(apiData, AbMenuMaster.ABGST_GSTR1_Document.GetHashCode(), filterInfo);
+                    if (retStatus == null || retStatus.ReturnCode != APIReturnCode.NoError) return retStatus ?? retJson;
                     dtGot = offlineparameters.offlinemode ? (System.Data.DataTable)retStatus.objDataTable : ABConvert.JsonToDataTable(retStatus);
                     if (dtGot != null && dtGot.Rows.Count > 0)
                     {
