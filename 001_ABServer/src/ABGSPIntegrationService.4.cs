@@ -276,7 +276,9 @@ namespace ABServer
                         figure.to_date = to_date;
                         // The figure object is filled from the uploaded JSON before it is saved.
                         GSPIntegrationService.TaxPro.GSTR3B.UpdateReturnFileClass(retObj.JsonDataTable, figure);                        
-                        SaveGSTRReturnFileFigure(apiData, figure);
+                        ABServiceRetObject figureRetObj = SaveGSTRReturnFileFigure(apiData, figure);
+                        if (figureRetObj == null || figureRetObj.ReturnCode != APIReturnCode.SUCCESS)
+                            return figureRetObj ?? new ABServiceRetObject(APIReturnCode.SAVING_DOCUMENT_GST_GSP_ERR, "Unable to save GSTR3B return figures");
                     }
 
                     return new ABServiceRetObject(APIReturnCode.SUCCESS, "");
