@@ -370,9 +370,13 @@ namespace ABServer
                             }
                             if (lst.Count > 0)
                             {
-                                // The result of this save is ignored, so a failed update still
-                                // returns OK with the fetched data.
-                                DataAccess.SetData(apiData, lst);
+                                // A failed update returns the failing save result in place of
+                                // the fetched data.
+                                ABServiceRetObject retSave = DataAccess.SetData(apiData, lst);
+                                if (retSave.ReturnCode != APIReturnCode.OK)
+                                {
+                                    return retSave;
+                                }
                             }
                         }
 
@@ -549,6 +553,10 @@ namespace ABServer
                             if (lst.Count > 0)
                             {
                                 ABServiceRetObject ret = DataAccess.SetData(apiData, lst);
+                                if (ret.ReturnCode != APIReturnCode.OK)
+                                {
+                                    return ret;
+                                }
                                 if (ret.ReturnCode == APIReturnCode.OK)
                                 {
                                     if (ABEmailUtility.UseNewMailSystem)
@@ -563,8 +571,7 @@ namespace ABServer
                             }
                         }
 
-                        // The result is OK whenever the portal call succeeded, even if the local
-                        // save failed.
+                        // The result is OK when the portal call and any local save succeeded.
                         returnObj.JsonDataTable = ABConvert.DataTableToJSon(dtOut);
                         return ABGeneral.AbGeneralFunction.ReturnOK(returnObj);
                     }
@@ -672,9 +679,10 @@ namespace ABServer
                                 }
 
                                 // Here mail goes out for every success when mail_to is set, even
-                                // when apiData is null, and the call is not wrapped in a try
-                                // block. A mail failure therefore reaches the outer catch and
-                                // turns a generation the portal accepted into InternalError.
+                                // when apiData is null. A mail failure is logged and does not
+                                // stop the save of a generation the portal accepted.
+                                try
+                                {
                                 if (!string.IsNullOrWhiteSpace(mail_to))
                                 {
                                     // Send Mail to Party with E-Way Bill No ANd PDF
@@ -688,6 +696,11 @@ namespace ABServer
                                     };
                                     ma.lstAttachmentPaths.Add(l.eway_mail_pdfPath);
                                     AbAsysncService.SendEmail(apiData, ma);
+                                }
+                                }
+                                catch (Exception ex)
+                                {
+                                    ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "EWay:Error in PDF" + ex.Message, "");
                                 }
                             }
                             // This check sits outside the Success test, so failed responses are
