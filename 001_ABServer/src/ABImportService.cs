@@ -297,10 +297,10 @@ namespace ABServer
                     // Check duplicate
                     if (!string.IsNullOrWhiteSpace(info.excel_col_name))
                     {
-                        if (excel_col_name.Contains(info.excel_col_name))
+                        if (excel_col_name.Contains(info.excel_col_name.ToUpper()))
                             return new ABServiceRetObject(APIReturnCode.ApplicationError, "Column " + info.excel_col_name + " mapped more than once");
                         else
-                            excel_col_name.Add(info.excel_col_name);
+                            excel_col_name.Add(info.excel_col_name.ToUpper());
                     }
 
                     qList.Add(new SetDataInfo(DatabaseType.Misc, DataAccess.SetQuerySubType.Save_ExcelColumnMapping, new QueryParamML[]{
