@@ -88,9 +88,8 @@ namespace ABServer
                 {
                     //if an error occurs then it will raise the exception through catch
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                    // Bytes are ASCII-encoded while the header declares UTF-8, so any non-ASCII
-                    // character in the body is sent as a single replacement byte.
-                    byte[] PostData = Encoding.ASCII.GetBytes(dataString);
+                    // Bytes are UTF-8 encoded to match the charset declared in the header.
+                    byte[] PostData = Encoding.UTF8.GetBytes(dataString);
                     WebRequest wreq = WebRequest.Create(url);
                     // 1,200,000 ms gives a twenty-minute limit for the whole request.
                     wreq.Timeout = 1200000;
@@ -113,9 +112,8 @@ namespace ABServer
                     // data never open the request stream.
                     if (dataString.Length > 0)
                     {
-                        // ContentLength is the character count; it matches the byte count only
-                        // because ASCII encoding yields exactly one byte per character.
-                        wreq.ContentLength = dataString.Length;
+                        // ContentLength is the byte count of the encoded body.
+                        wreq.ContentLength = PostData.Length;
                         sw = wreq.GetRequestStream();
                         sw.Write(PostData, 0, PostData.Length);
                         sw.Close();
@@ -138,7 +136,12 @@ namespace ABServer
                         // The error reply is expected to be JSON with error.message; any other
                         // shape, or a WebException with no Response, throws here and falls to the
                         // inner catch.
-                        dynamic result = JsonConvert.DeserializeObject(new StreamReader(exception.Response.GetResponseStream()).ReadToEnd());
+                        dynamic result;
+                        using (WebResponse errResp = exception.Response)
+                        using (StreamReader errReader = new StreamReader(errResp.GetResponseStream()))
+                        {
+                            result = JsonConvert.DeserializeObject(errReader.ReadToEnd());
+                        }
                         var dError = result.error.message;
                         // On an API error the message text is returned in place of the reply body,
                         // so callers get a string either way and cannot tell the two apart by
