@@ -156,7 +156,7 @@ namespace ABServer
                     AddMapping(apiData, id, ABConvert.ToString(zoho_payment_id), l_menu);
                 }
                 else
-                    AddInError(l_menu.ToString(), zoho_payment_id, l_Ret.Message);
+                    AddInError(l_menu.ToString(), zoho_payment_id, l_Ret != null ? l_Ret.Message : string.Empty);
 
                 return l_Ret;
             }
