@@ -94,8 +94,8 @@ namespace ABServer
 
                         double tax_percentage = ABConvert.ToDouble(itemD.item.tax_percentage);
                         // A zero top-level rate is read as "not set". The first item tax
-                        // preference is then used, which assumes at least one preference exists.
-                        if (tax_percentage == 0)
+                        // preference is then used when at least one preference exists.
+                        if (tax_percentage == 0 && itemD.item.item_tax_preferences != null && itemD.item.item_tax_preferences.Count > 0)
                         {
                             tax_percentage = ABConvert.ToDouble(itemD.item.item_tax_preferences[0].tax_percentage);
                         }
