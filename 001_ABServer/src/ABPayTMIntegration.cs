@@ -44,7 +44,8 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.String, info.bill_id),
                         new QueryParamML(ParamTypeML.String,resp.longUrl, 250)
                     }));
-            DataAccess.SetData(apiData, listForSaveInDbase);
+            ABServiceRetObject retSave = DataAccess.SetData(apiData, listForSaveInDbase);
+            if ((retSave == null) || (retSave.ReturnCode != APIReturnCode.OK)) return retSave ?? new ABServiceRetObject(APIReturnCode.ExecuteFailed, "Error");
             #endregion
 
             return new ABServiceRetObject(APIReturnCode.OK, "") { JsonDataTable = retForLinkGen.JsonDataTable };
