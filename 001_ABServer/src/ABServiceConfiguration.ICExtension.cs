@@ -248,7 +248,7 @@ namespace ABServer
                     }
 
                     // The prefix mapping is read only when a numbering row exists. A query error
-                    // here is not checked, and an empty or invalid result leaves prefix_mapping
+                    // here is returned, and an empty or invalid result leaves prefix_mapping
                     // empty.
                     DataSet dsPrefix = DataAccess.GetData
                         (
@@ -260,6 +260,8 @@ namespace ABServer
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.Int, voucher_type.GetHashCode())
                         );
+
+                    if (!String.IsNullOrWhiteSpace(sErr)) { return new ABServiceRetObject(APIReturnCode.MySQLError, sErr); }
 
                     if (!AbValidateData.IsNotValidDataSet(dsPrefix))
                     {
@@ -350,9 +352,7 @@ namespace ABServer
             if (!String.IsNullOrWhiteSpace(voucher_configuration.default_prefix))
             {
                 String sError = String.Empty;
-                // The lookup uses default_prefix as sent, but the insert below strips spaces. A
-                // prefix containing spaces may therefore not match an existing stripped row and be
-                // queued again.
+                // The lookup uses default_prefix with spaces stripped, the same as the insert below.
                 DataSet ds = DataAccess.GetData
                             (
                                 apiData,
@@ -362,7 +362,7 @@ namespace ABServer
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                 new QueryParamML(ParamTypeML.Int, voucher_type),
-                                new QueryParamML(ParamTypeML.String, voucher_configuration.default_prefix)
+                                new QueryParamML(ParamTypeML.String, voucher_configuration.default_prefix.Replace(" ", ""))
                             );
 
                 if (!String.IsNullOrWhiteSpace(sError)) { return new ABServiceRetObject(APIReturnCode.MySQLError, sError); }
