@@ -38,12 +38,12 @@ namespace ABServer
                         
                         if (ABGeneral.ABConvert.ToGuid(rowData["enterprise_id"]) == Guid.Empty)
                         {
-                            if (defaultPrints.Contains(filename))
+                            if (defaultPrints.Contains(extractPath + "Default\\" + filename))
                                 continue;
 
                             extractPath += "Default\\";
                             outputPath = db_name + "_" + filename;
-                            defaultPrints.Add(filename);
+                            defaultPrints.Add(extractPath + filename);
                         }
                         else
                         {
@@ -76,8 +76,9 @@ namespace ABServer
                                 fp.Write(printFormat, 0, printFormat.Length);
                                 fp.Close();
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
                                 if (fp != null)
                                     fp.Close();
                                 continue;
@@ -89,20 +90,32 @@ namespace ABServer
                                 {
                                     DevExpress.XtraReports.UI.XtraReport formatReport = new DevExpress.XtraReports.UI.XtraReport();
                                     formatReport.BeginUpdate();
-                                    formatReport = DevExpress.XtraReports.UI.XtraReport.FromFile(resxFile, true);
-                                    if (formatReport == null)
+                                    DevExpress.XtraReports.UI.XtraReport blankReport = formatReport;
+                                    try
                                     {
-                                        File.Delete(resxFile);
-                                        continue;
+                                        formatReport = DevExpress.XtraReports.UI.XtraReport.FromFile(resxFile, true);
                                     }
-                                    formatReport.DataSource = printData;
-                                    formatReport.CreateDocument();
-                                    formatReport.EndUpdate();
-                                    formatReport.ExportToPdf(outputFileName);
-                                    File.Delete(resxFile);
+                                    finally
+                                    {
+                                        blankReport.Dispose();
+                                    }
+                                    using (formatReport)
+                                    {
+                                        if (formatReport == null)
+                                        {
+                                            File.Delete(resxFile);
+                                            continue;
+                                        }
+                                        formatReport.DataSource = printData;
+                                        formatReport.CreateDocument();
+                                        formatReport.EndUpdate();
+                                        formatReport.ExportToPdf(outputFileName);
+                                        File.Delete(resxFile);
+                                    }
                                 }
-                                catch (Exception)
+                                catch (Exception ex)
                                 {
+                                    ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ex.Message);
                                     File.Delete(resxFile);
                                 }
                             }
