@@ -57,7 +57,9 @@ namespace ABServer
                     }
 
                     File.Delete(file_name);
-                    return new ABServiceRetObject((int)APIReturnCode.OK, "");
+                    ret_obj = new ABServiceRetObject((int)APIReturnCode.OK, "");
+                    ret_obj.JsonDataTable = ABConvert.ClassToJson(error_list);
+                    return ret_obj;
                 }
                 else
                 {
@@ -185,6 +187,10 @@ namespace ABServer
 
                 bool is_error = false;
                 byte[] aByte = ABConvert.FileToByteArray(file_full_path, 0, out is_error);
+                if (is_error || aByte == null)
+                {
+                    return new ABServiceRetObject((int)APIReturnCode.Error_Unknown, "Unable to read document file");
+                }
 
                 ret.DocumentFile = aByte;
                 ret.JsonDataTable = ABConvert.ClassToJson(file_info);
