@@ -542,7 +542,7 @@ namespace ABServer
                     DateTime saved_date = System.DateTime.Now;
                     string full_format = ((((saved_date.Year + saved_date.Month.ToString("D2")) + saved_date.Day.ToString("D2")) + saved_date.Hour.ToString("D2")) + saved_date.Minute.ToString("D2")) + saved_date.Second.ToString("D2");
 
-                    System.IO.File.Copy(mdb_file_path + mdb_file_name + ".accdb", mdb_file_path + mdb_file_name + "_Copy.accdb");
+                    System.IO.File.Copy(mdb_file_path + mdb_file_name + ".accdb", mdb_file_path + mdb_file_name + "_Copy.accdb", true);
                     System.IO.File.Copy(mdb_file_path + mdb_file_name + ".accdb", mdb_file_path + mdb_file_name + "_" + full_format + ".accdb");
                     if (System.IO.File.Exists(mdb_file_path + mdb_file_name + "_Copy.accdb"))
                     {
