@@ -13,14 +13,10 @@ namespace ABServer
             var retobj = new ABServiceRetObject(APIReturnCode.Error, "Error");
             try
             {
-                APIExtendedData enterprise = null;
-                if (!EnterpriseDB)
+                APIExtendedData enterprise = APIExtendedData.GetExtendedData(retobj, false);
+                if (enterprise == null)
                 {
-                    enterprise = APIExtendedData.GetExtendedData(retobj, false);
-                    if (enterprise == null)
-                    {
-                        return retobj;
-                    }
+                    return retobj;
                 }
                 query = query.Replace("''", "'");
                 string message = string.Empty;
@@ -172,7 +168,7 @@ namespace ABServer
                 }
 
                 _SetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.UpdateDefaultCompany, new[] {
-								new QueryParamML(ParamTypeML.Guid, enterprise_id),
+								new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, user_id),
                                 new QueryParamML(ParamTypeML.Guid, company_id)
 						}));
@@ -324,7 +320,7 @@ namespace ABServer
                 }
                 string message = string.Empty;
                 var data_set = DataAccess.GetData(enterprise, DatabaseType.Enterprise, DataAccess.GetQuerySubType.GetCompanySelectionList,
-                        out message, new QueryParamML(ParamTypeML.Guid, enterprise_id),
+                        out message, new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, user_id));
                 if (!string.IsNullOrWhiteSpace(message))
                 {
@@ -540,6 +536,10 @@ namespace ABServer
         {
             var retobj = new ABServiceRetObject(APIReturnCode.Error, "Error");
             var enterprise = APIExtendedData.GetExtendedData(retobj, false);
+            if (enterprise == null)
+            {
+                return retobj;
+            }
             if (ABConvert.ToString(voucher_id).Split(',').Length > 100)
             {
                 return new ABServiceRetObject(APIReturnCode.Error, "Please select maximum 100 vouchers at a time");
