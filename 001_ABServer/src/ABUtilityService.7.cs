@@ -23,6 +23,12 @@ namespace ABServer
     {
         public ABServiceRetObject OfflineMDBSplitCompanyWise(DataTable dt)
         {
+            ABServiceRetObject ret_val = new ABServiceRetObject(APIReturnCode.AccessDenied, "Error");
+            APIExtendedData data = APIExtendedData.GetExtendedData(ret_val, false);
+            if (data == null)
+            {
+                return ret_val;
+            }
             string db_path = offlineparameters.MDBPath;
             List<string> old_dbs = new List<string>();
             foreach (DataRow dr in dt.Rows)
@@ -65,7 +71,6 @@ namespace ABServer
                 }
                 new_dbs[newdb] = new_dbs[newdb] + ABConvert.ToGuid(dr["CompanyID"]) + ",";
             }
-            APIExtendedData data = APIExtendedData.GetExtendedData(new ABServiceRetObject(APIReturnCode.AccessDenied, "Error"), false);
             List<string> tables = AbGeneralFunction.GetTableListWithCompanyID();
             foreach (string key in new_dbs.Keys)
             {
@@ -284,7 +289,15 @@ namespace ABServer
                 string newfile = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.temp) + @"\" + Guid.NewGuid();
                 File.WriteAllBytes(newfile, file_data.DocumentFile);
                 List<SetDataInfo> queries = new List<SetDataInfo>();
-                string[] file_content = File.ReadAllLines(newfile);
+                string[] file_content;
+                try
+                {
+                    file_content = File.ReadAllLines(newfile);
+                }
+                finally
+                {
+                    File.Delete(newfile);
+                }
                 string running_query = string.Empty;
                 foreach (string str in file_content)
                 {
