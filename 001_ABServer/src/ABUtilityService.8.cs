@@ -576,7 +576,9 @@ namespace ABServer
             }
             catch (Exception ex)
             {
-                var s = ex.Message;
+                ABLogger.LogException(null, System.Reflection.MethodBase.GetCurrentMethod(), ex, ex.Message, "");
+
+                return (new ABServiceRetObject(APIReturnCode.Error, "API: UpdateServerFromClient" + Environment.NewLine + ex.Message.ToString()));
             }
 
             ret_value.JsonDataTable = ABConvert.DataTableToJSon(dtOut);
@@ -606,7 +608,7 @@ namespace ABServer
                     return ret_value;
                 }
 
-                if (string.IsNullOrWhiteSpace(table_name) || !System.Text.RegularExpressions.Regex.IsMatch(table_name, @"^[A-Za-z0-9_.]+$"))
+                if (string.IsNullOrWhiteSpace(table_name) || !System.Text.RegularExpressions.Regex.IsMatch(table_name, @"^[A-Za-z0-9_]+$"))
                 {
                     return ret_value;
                 }
