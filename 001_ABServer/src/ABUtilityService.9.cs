@@ -116,6 +116,8 @@ namespace ABServer
                                 DataAccess.GetQuerySubType.GetUnSynDataForCompanyFromTable, out err_msg,
                                 new QueryParamML(ParamTypeML.ReplaceInQuery, table_name), new QueryParamML(ParamTypeML.ReplaceInQuery, sub_query));
                     }
+                    if (!string.IsNullOrWhiteSpace(err_msg))
+                        return new ABServiceRetObject(APIReturnCode.OtherError, err_msg);
 
                     if (!ABConvert.IsEmptyDataSet(ds))
                     {
@@ -238,6 +240,8 @@ namespace ABServer
                 foreach (DataRow dr in table.Rows)
                 {
                     table_name = ABConvert.ToString(dr["table_name"]);
+                    if (!table_name.All(c => char.IsLetterOrDigit(c) || c == '_'))
+                        return new ABServiceRetObject(APIReturnCode.InvalidData, "InvalidData: table_name");
                     if (ABConvert.ToString(dr["table_schema"]).ToUpper() == "enterprise".ToUpper())
                     {
                         database_type = DatabaseType.Static;
@@ -281,6 +285,8 @@ namespace ABServer
                             new QueryParamML(ParamTypeML.ReplaceInQuery, table_name), new QueryParamML(ParamTypeML.ReplaceInQuery, query_param)));
                 }
                 ret_obj = DataAccess.SetData(ext_data, lstQueries);
+                if (ret_obj.ReturnCode != APIReturnCode.OK)
+                    return ret_obj;
                 return new ABServiceRetObject(APIReturnCode.OK, "");
             }
             catch (Exception ex)
@@ -311,6 +317,8 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.Guid, company_id)));
                 }
                 ret_obj = DataAccess.SetData(ext_data, lstQueries);
+                if (ret_obj.ReturnCode != APIReturnCode.OK)
+                    return ret_obj;
                 return new ABServiceRetObject(APIReturnCode.OK, "");
             }
             catch (Exception ex)
