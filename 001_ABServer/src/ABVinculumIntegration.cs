@@ -271,6 +271,11 @@ namespace ABServer
                 " where h.enterprise_id = '" + apiData.enterprise_id + "' and h.company_id = '" + apiData.company_id + "'" + sqlWhere +
                 " order by h.order_date ", DatabaseType.MCPGPCFab55, out strError);
 
+            if (!string.IsNullOrWhiteSpace(strError))
+            {
+                return new ABServiceRetObject(APIReturnCode.ExceptionError, strError);
+            }
+
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -540,9 +545,9 @@ namespace ABServer
                 }
                 else
                 {
-                    // With a zero rate the taxable value is set to 0, not to the amount. This also
-                    // adds nothing to taxable_total.
-                    obj_item_detail.taxable = 0;
+                    // With a zero rate the taxable value is the full amount, which is also added
+                    // to taxable_total.
+                    obj_item_detail.taxable = obj_item_detail.amount;
                 }
 
                 obj_item_detail.tax_amount = Math.Round(ABConvert.ToDouble(invdetail_dr["tax_amount"]), 2);
