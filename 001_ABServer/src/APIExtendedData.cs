@@ -297,7 +297,7 @@ namespace ABServer
                     #endregion 3. Check User ID and Company ID
                     #region 4. CACHE - Get All UserDetails
                     aPIExtendedData = ServerLocalStaticData.GetAPIExtendedData(headerInfo.company_id, headerInfo.user_id);
-                    if (aPIExtendedData != null)
+                    if (aPIExtendedData != null && aPIExtendedData.enterprise_id == ABConvert.ToString(headerInfo.enterprise_id) && aPIExtendedData.api_key == ABConvert.ToString(headerInfo.apikey))
                     {
                         aPIExtendedData.api_key = ABConvert.ToString(headerInfo.apikey);
                         aPIExtendedData.client_date_time = ABConvert.ToDateTimeFromString(headerInfo.client_date_time);
@@ -337,7 +337,7 @@ namespace ABServer
 
                     if (ABConvert.ToInt32(data_row["email_verified"]) == 0)
                     {
-                        if (!aPIExtendedData.is_guest)
+                        if (ABConvert.ToInt32(data_row["is_guest"]) == 1)
                         {
                             retObject.Message = "Email verification pending from guest user";
                         }
@@ -730,11 +730,16 @@ namespace ABServer
                 " from con_setup_general " +
                 " where enterprise_id = '" + aPIExtendedData.enterprise_id + "' and company_id = '" + aPIExtendedData.company_id + "'";
             ds = FABDataService.GetMisc(aPIExtendedData, strSql, DatabaseType.DataDB, out error, true);
+            if (!string.IsNullOrWhiteSpace(error))
+            {
+                return null;
+            }
             String user_id = "";
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
                 user_id = ABConvert.ToString(ds.Tables[0].Rows[0]["mobile_default_cvess_user_id"]);
             }
+            aPIExtendedData.user_id = user_id;
 
             ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, aPIExtendedData.company_id) });
             if (!string.IsNullOrWhiteSpace(error))
