@@ -1965,8 +1965,12 @@ namespace ABServer
                 {
                     return ret;
                 }
-                ServerStatic.ResetDocumentSetup(apiData,(AbMenuMaster)voucher_type);
-                return DataAccess.SetData(apiData, lstSetQry);
+                ret = DataAccess.SetData(apiData, lstSetQry);
+                if (ret.ReturnCode == APIReturnCode.Success)
+                {
+                    ServerStatic.ResetDocumentSetup(apiData,(AbMenuMaster)voucher_type);
+                }
+                return ret;
 
             }
             catch (Exception ex)
