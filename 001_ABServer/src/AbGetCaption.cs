@@ -249,7 +249,7 @@ namespace ABServer
         }
         public bool IsValidOperandCount(int count)
         {
-            if ((count >= 1) && (count <= 3))
+            if (count == 3)
             {
                 return true;
             }
@@ -257,11 +257,11 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Operand positions are counted from 1: company Guid, caption type, then sequence int.
+        /// Operand positions are counted from 0: company Guid, caption type, then sequence int.
         /// </summary>
         public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
         {
-            if (operandIndex == 1)
+            if (operandIndex == 0)
             {
                 if (type == typeof(Guid))
                 {
@@ -269,7 +269,7 @@ namespace ABServer
                 }
                 return false;
             }
-            if (operandIndex == 2)
+            if (operandIndex == 1)
             {
                 if (type == typeof(ABCaptionType))
                 {
@@ -277,7 +277,7 @@ namespace ABServer
                 }
                 return false;
             }
-            if (operandIndex == 3)
+            if (operandIndex == 2)
             {
                 if (type == typeof(int))
                 {
