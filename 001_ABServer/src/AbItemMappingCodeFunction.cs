@@ -46,7 +46,7 @@ namespace ABServer
         /// </summary>
         public object Evaluate(params object[] operands)
         {
-            if (operands == null || operands.Length < 3)
+            if (operands == null || operands.Length < 2)
             {
                 return string.Empty;
             }
@@ -55,7 +55,7 @@ namespace ABServer
 
             string company_id = ABGeneral.ABConvert.ToString(operands[0]);
             string item_id = ABGeneral.ABConvert.ToString(operands[1]);
-            string mapping_type = ABGeneral.ABConvert.ToString(operands[2]);
+            string mapping_type = operands.Length > 2 ? ABGeneral.ABConvert.ToString(operands[2]) : string.Empty;
 
             if ((ABGeneral.ABConvert.ToGuid(item_id) == Guid.Empty) || (ABGeneral.ABConvert.ToGuid(company_id) == Guid.Empty))
             {
