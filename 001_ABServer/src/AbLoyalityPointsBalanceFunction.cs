@@ -182,12 +182,12 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Operand positions here are counted from 1: positions 1 and 2 must be Guid, position 3 a
+        /// Operand positions here are counted from 0: positions 0 and 1 must be Guid, position 2 a
         /// string, and any other position is accepted.
         /// </summary>
         public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
         {
-            if ((operandIndex == 1) || (operandIndex == 2))
+            if ((operandIndex == 0) || (operandIndex == 1))
             {
                 if (type == typeof(Guid))
                 {
@@ -195,7 +195,7 @@ namespace ABServer
                 }
                 return false;
             }
-            if (operandIndex == 3)
+            if (operandIndex == 2)
             {
                 if (type == typeof(string))
                 {
