@@ -110,10 +110,18 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Operand positions are counted from 1: ids as Guid, tender name as string.
+        /// Operand positions are counted from 0: ids as Guid, tender name as string.
         /// </summary>
         public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
         {
+            if (operandIndex == 0)
+            {
+                if (type == typeof(Guid))
+                {
+                    return true;
+                }
+                return false;
+            }
             if (operandIndex == 1)
             {
                 if (type == typeof(Guid))
@@ -123,14 +131,6 @@ namespace ABServer
                 return false;
             }
             if (operandIndex == 2)
-            {
-                if (type == typeof(Guid))
-                {
-                    return true;
-                }
-                return false;
-            }
-            if (operandIndex == 3)
             {
                 if (type == typeof(string))
                 {
