@@ -84,14 +84,13 @@ namespace ABServer
 
                 if (objParameters != null)
                 {
-                    int i = 0;
-                    foreach (QueryParamML param in objParameters)
+                    for (int i = objParameters.Length - 1; i >= 0; i--)
                     {
+                        QueryParamML param = objParameters[i];
                         if (param.m_ParamType == ParamTypeML.ReplaceInQuery)
                         {
                             strSelectQuery = strSelectQuery.Replace("@" + i, ABConvert.ToString(param.m_ParamValue));
                         }
-                        i++;
                     }
                 }
 
@@ -366,6 +365,14 @@ namespace ABServer
                 ABLogger.LogException(apiData, MethodBase.GetCurrentMethod(), ex);
             }
         }
+
+        private static void CloseConnections(APIExtendedData apiData, Dictionary<DatabaseType, QuerySet> mapQuerySetToDB)
+        {
+            foreach (QuerySet querySet in mapQuerySetToDB.Values)
+            {
+                CloseConnection(apiData, querySet.connection);
+            }
+        }
         #endregion
 
 
@@ -403,6 +410,7 @@ namespace ABServer
                 if (string.IsNullOrWhiteSpace(m_ListSetSubQuery[objSetDataInfo.setQuerySubType].MYSqlQuery))
                 {
                     ABLogger.LogError(apiData, MethodBase.GetCurrentMethod(), retObject.Message);
+                    CloseConnections(apiData, mapQuerySetToDB);
                     return new ABServiceRetObject(APIReturnCode.HandledException, "Empty Query for " + objSetDataInfo.setQuerySubType.ToString());
                 }
 
@@ -410,6 +418,7 @@ namespace ABServer
                 if ((seq = CheckAndModifyParametersForQuery(objSetDataInfo.objParameters)) != 0)
                 {
                     ABLogger.LogError(apiData, MethodBase.GetCurrentMethod(), "Problem with input parameters. Seq " + seq + " Value: " + ABConvert.ToString(objSetDataInfo.objParameters[seq - 1].m_ParamValue));
+                    CloseConnections(apiData, mapQuerySetToDB);
                     return new ABServiceRetObject(APIReturnCode.HandledException, "Problem with input parameters. Seq " + seq + " Value: " + ABConvert.ToString(objSetDataInfo.objParameters[seq - 1].m_ParamValue));
                 }
 
@@ -422,11 +431,13 @@ namespace ABServer
                     if (string.IsNullOrWhiteSpace(dbError) == false)
                     {
                         ABLogger.LogError(apiData, MethodBase.GetCurrentMethod(), retObject.Message);
+                        CloseConnections(apiData, mapQuerySetToDB);
                         return new ABServiceRetObject(APIReturnCode.HandledException, dbError);
                     }
                     if (con == null)
                     {
                         ABLogger.LogError(apiData, MethodBase.GetCurrentMethod(), retObject.Message);
+                        CloseConnections(apiData, mapQuerySetToDB);
                         return new ABServiceRetObject(APIReturnCode.HandledException, "Unable to connect to data base " + objSetDataInfo.dbType.ToString());
                     }
 
@@ -464,14 +475,13 @@ namespace ABServer
 
                         if (dt.objParameters != null)
                         {
-                            int i = 0;
-                            foreach (QueryParamML param in dt.objParameters)
+                            for (int i = dt.objParameters.Length - 1; i >= 0; i--)
                             {
+                                QueryParamML param = dt.objParameters[i];
                                 if (param.m_ParamType == ParamTypeML.ReplaceInQuery)
                                 {
                                     strCurrentQuery = strCurrentQuery.Replace("@" + i, ABConvert.ToString(param.m_ParamValue));
                                 }
-                                i++;
                             }
                         }
 
@@ -755,6 +765,7 @@ namespace ABServer
 
                 query = mainQuery.Substring(0, mainQuery.IndexOf(" else ", StringComparison.CurrentCultureIgnoreCase));
                 updateQuery = mainQuery.Substring(mainQuery.IndexOf(" else ", StringComparison.CurrentCultureIgnoreCase) + 6);
+                updateQuery = System.Text.RegularExpressions.Regex.Replace(updateQuery, @"\s*end\s+if\s*;?\s*$", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
 
               
 
@@ -801,7 +812,7 @@ namespace ABServer
                 {
                     return string.Empty;
                 }
-                else if (ABConvert.ToInt32(objDS.Tables[0].Rows[0][0]) <= 0)
+                else if (objDS.Tables.Count == 0 || objDS.Tables[0].Rows.Count == 0 || ABConvert.ToInt32(objDS.Tables[0].Rows[0][0]) <= 0)
                 {
                     return query;
                 }
@@ -812,7 +823,8 @@ namespace ABServer
             }
             catch (Exception ex)
             {
-                return string.Empty;
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, checkQuery);
+                throw;
             }
         }
 
