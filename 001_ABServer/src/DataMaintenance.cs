@@ -157,7 +157,8 @@ namespace ABServer
         }
         public static ABServiceRetObject RestoreCompanyScript(string enterprise_id, string company_id, string user_id, string EnterpriseConnectionString, string DataConnectionString, bool for_sql, string[] script_lines, DatabaseType db_type, bool binary_data)
         {
-            DataUtility data_util = new DataUtility();
+            using (DataUtility data_util = new DataUtility())
+            {
             if (data_util.Connect(EnterpriseConnectionString, DataConnectionString, for_sql) == false)
                 return new ABServiceRetObject(APIReturnCode.Error, @"Unable to connect to enterprise databse");
 
@@ -245,6 +246,7 @@ namespace ABServer
 
             retObject.JsonDataTable = ABConvert.DataTableToJSon(failed_queries_parsed);            
             return retObject;
+            }
         }
         private static string[] ReplaceIDs(DataUtility data_util, string[] script_lines, string company_id_in_script, string company_id, string enterprise_id, string user_id, bool for_sql)
         {
@@ -252,7 +254,8 @@ namespace ABServer
             dct.Add(company_id_in_script, company_id);
 
             DataSet ds = data_util.GetDataset("select enterprise_id, user_id from ent_user_company_mapping where company_id = '" + SqlString(company_id_in_script, for_sql) + "'", for_sql, DatabaseType.Enterprise);
-            dct.Add(ABConvert.ToString(ds.Tables[0].Rows[0]["enterprise_id"]), enterprise_id);
+            if (!AbValidateData.IsNotValidDataSet(ds))
+                dct.Add(ABConvert.ToString(ds.Tables[0].Rows[0]["enterprise_id"]), enterprise_id);
 
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
@@ -308,7 +311,8 @@ namespace ABServer
         }
         public static ABServiceRetObject GetCompanyBackupScript(string company_id, string EnterpriseConnectionString, string DataConnectionString, bool FromSQL, bool ForSQL, string key)
         {
-            DataUtility data_util = new DataUtility();
+            using (DataUtility data_util = new DataUtility())
+            {
             if (data_util.Connect(EnterpriseConnectionString, DataConnectionString, FromSQL) == false)
                 return new ABServiceRetObject(APIReturnCode.Error, @"Unable to connect to enterprise databse");
 
@@ -392,10 +396,12 @@ namespace ABServer
             retObj.ReturnCode = APIReturnCode.Success;
             retObj.Message = "Backup is complete in directory: " + folder_name;
             return retObj;
+            }
         }
         public static ABServiceRetObject GetEnterpriseBackupScript(string enterprise_id, string EnterpriseConnectionString, string DataConnectionString, bool FromSQL, bool ForSQL, string key)
         {
-            DataUtility data_util = new DataUtility();
+            using (DataUtility data_util = new DataUtility())
+            {
             if (data_util.Connect(EnterpriseConnectionString, DataConnectionString, FromSQL) == false)
                 return new ABServiceRetObject(APIReturnCode.Error, @"Unable to connect to enterprise databse");
 
@@ -465,11 +471,13 @@ namespace ABServer
             retObj.ReturnCode = APIReturnCode.Success;
             retObj.Message = "";
             return retObj;
+            }
         }
 
         internal static ABServiceRetObject DeleteCompany(string company_id, string user_id, string EnterpriseConnectionString, string DataConnectionString, bool ForSQL)
         {
-            DataUtility data_util = new DataUtility();
+            using (DataUtility data_util = new DataUtility())
+            {
             if (data_util.Connect(EnterpriseConnectionString, DataConnectionString, ForSQL) == false)
                 return new ABServiceRetObject(APIReturnCode.Error, @"Unable to connect to enterprise databse");
 
@@ -505,6 +513,9 @@ namespace ABServer
                         lstUnprocessedQuery_new.Add(new QueryInfo(qry.db_type, qry.query));
                 }
 
+                if (lstUnprocessedQuery_new.Count == lstUnprocessedQuery.Count)
+                    break;
+
                 lstUnprocessedQuery = lstUnprocessedQuery_new;
             }
 
@@ -514,6 +525,7 @@ namespace ABServer
 
             data_util.Execute(query, ForSQL, DatabaseType.Enterprise);
             return new ABServiceRetObject(APIReturnCode.Success, "");
+            }
         }
 
         private static List<string> GetConstantTables()
@@ -867,7 +879,7 @@ namespace ABServer
             insert_query = insert_query.Remove(insert_query.Length - 1);
             insert_query += ") Values (";
 
-            string ID = string.Empty;
+            string ID = dcCollection.Contains("ID") ? ABConvert.ToString(dr["ID"]) : string.Empty;
             foreach (DataColumn dc in dcCollection)
             {
                 if (dr[dc.ColumnName] == DBNull.Value)
@@ -896,7 +908,7 @@ namespace ABServer
                 else if (dc.DataType == typeof(int) || dc.DataType == typeof(sbyte) || dc.DataType == typeof(byte) ||
                     dc.DataType == typeof(short) || dc.DataType == typeof(int) || dc.DataType == typeof(long) || dc.DataType == typeof(bool))
                 {
-                    insert_query = insert_query + ABConvert.ToInt32(dr[dc.ColumnName]) + ",";
+                    insert_query = insert_query + Convert.ToInt64(dr[dc.ColumnName]) + ",";
                 }
                 else if (dc.DataType == typeof(double) || dc.DataType == typeof(float) || dc.DataType == typeof(decimal))
                 {
@@ -945,13 +957,21 @@ namespace ABServer
             }
         }
 
-        class DataUtility
+        class DataUtility : IDisposable
         {
             private MySqlConnection conSQLEnt = null;
             private OleDbConnection conMDBEnt = null;
             private MySqlConnection conSQLData = null;
             private OleDbConnection conMDBData = null;
             internal string DataDBName = "";
+
+            void IDisposable.Dispose()
+            {
+                if (conSQLEnt != null) conSQLEnt.Dispose();
+                if (conSQLData != null) conSQLData.Dispose();
+                if (conMDBEnt != null) conMDBEnt.Dispose();
+                if (conMDBData != null) conMDBData.Dispose();
+            }
 
             internal bool Connect(string ent_connection_string, string data_connection_string, bool ForSQL)
             {
