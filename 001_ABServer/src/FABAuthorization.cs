@@ -645,6 +645,7 @@ namespace ABServer
                             ));
             }
 
+            UpdateIndirectVoucherInfo(apiData, voucher_info);
             // Override rules run after level 1 approvers are chosen, so an approver absent on the
             // voucher date is replaced by the assigned user.
             List<UserNotificationInfo> lstPendingApprover = GetOverrideUser(apiData, voucher_info.vdate, GetApprovalPendingForUser(apiData, cfg, voucher_info, 1));
@@ -657,7 +658,6 @@ namespace ABServer
 
             // New Mode Save Pending Record. because for pending status only editing allowed
             // Add new in edit mode after deletion of previous one
-            UpdateIndirectVoucherInfo(apiData, voucher_info);
             Guid auth_id = Guid.NewGuid();
             lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveApproval,
                             new QueryParamML(ParamTypeML.Guid, auth_id),
@@ -688,6 +688,7 @@ namespace ABServer
 
             
             // Save Approval Pending for Main User Only for Level 1
+            bool level_1_auto_approved = false;
             foreach (UserNotificationInfo user in lstPendingApprover)
             {
                 // Empty user ids get no link row and do not trigger auto-approval.
@@ -709,9 +710,10 @@ namespace ABServer
                 if (cfg.approval_required_at != ABApprovalRequiredAt.AMOUNT)
                 {
                     // if Voucher Save User is Main Approver so need not to send approval notification to him. Auto Approved Authenticate
-                    if (user.user_id == apiData.user_id || 
-                        (cfg.users_at_level_2 != null && cfg.users_at_level_2.Count > 0 && cfg.users_at_level_2.Contains(apiData.user_id)))
+                    if (!level_1_auto_approved && (user.user_id == apiData.user_id || 
+                        (cfg.users_at_level_2 != null && cfg.users_at_level_2.Count > 0 && cfg.users_at_level_2.Contains(apiData.user_id))))
                     {
+                        level_1_auto_approved = true;
                         AbIVoucherApprovalInfo voucher_info_approved = new AbIVoucherApprovalInfo();
                         // A JSON round trip gives a separate copy, so setting the approved status
                         // and remark does not change the caller's voucher_info.
