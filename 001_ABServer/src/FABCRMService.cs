@@ -132,7 +132,7 @@ namespace ABServer
                 lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, "Update abcrm_tr_lead set lead_stage_id = '" + stage_id + "'  where id = " + related_to_query)));
                 lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
-                    new QueryParamML(ParamTypeML.ReplaceInQuery, "Update abcrm_tr_customer_care_ticket set status_id = '" + stage_id + "'  where id = " + related_to_query)));
+                    new QueryParamML(ParamTypeML.ReplaceInQuery, "Update abcrm_tr_customer_care_ticket set status_id = '" + GetStatusID(apiData, AbMenuMaster.CustomerCareTicketStatus, ABConvert.ToInt32(info.stage.id)) + "'  where id = " + related_to_query)));
             }
 
             if (ABConvert.ToInt32(info.stage.id) == 2)
@@ -201,7 +201,7 @@ namespace ABServer
             dsTemp = FABDataService.GetMisc(apiData, "select id from abcrm_mst_contact " +
                     " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and off_phone = '" + EscapeSql(master.off_phone) + "' and id <> '" + EscapeSql(master.id) + "'"
                     , DatabaseType.Main, out sql_query_result, true);
-            if (ABGeneral.AbValidateData.IsNotValidDataSet(dsTemp) == false) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, "Phone No. already exist");
+            if (!string.IsNullOrWhiteSpace(master.off_phone) && ABGeneral.AbValidateData.IsNotValidDataSet(dsTemp) == false) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, "Phone No. already exist");
 
             string cond = "";
             if (master.master_type != AbMenuMaster.OutsideParty) cond += " and company_id = '" + apiData.company_id + "'";
