@@ -18,6 +18,7 @@ namespace ABServer
                 gh_get_fund_rate = _gh_get_fund_rate;
                 gh_nhil_rate = _gh_nhil_rate;
                 gh_covid_rate = _gh_covid_rate;
+                ghana_mapping_type = _ghana_mapping_type;
             }
         }
     }
