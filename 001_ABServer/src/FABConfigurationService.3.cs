@@ -269,7 +269,12 @@ namespace ABServer
                 new QueryParamML(ParamTypeML.Int, (int)SetupType)
                 );
 
-            if (!String.IsNullOrWhiteSpace(errorMsg)) return;
+            if (!String.IsNullOrWhiteSpace(errorMsg))
+            {
+                retObject.ReturnCode = APIReturnCode.APIInternalError;
+                retObject.Message = errorMsg;
+                return;
+            }
 
             
 
@@ -360,6 +365,12 @@ namespace ABServer
                 );
 
             List<AbIDefaultLedger> ledgerList = new List<AbIDefaultLedger>();
+            if (!String.IsNullOrWhiteSpace(errorMsg))
+            {
+                retObject.ReturnCode = APIReturnCode.APIInternalError;
+                retObject.Message = errorMsg;
+                return ledgerList;
+            }
             if (!ABConvert.IsEmptyDataSet(dsObj))
             {
                 foreach (DataRow dr in dsObj.Tables[0].Rows)
