@@ -61,6 +61,11 @@ namespace ABServer
                                                                     " where user_id = '" + EscapeSqlValue(user_id) + "' and company_id not in ("
                                                                     + company_id_list_str + ")", DatabaseType.NoDatabase, out strErrorMsg);
 
+                if (!string.IsNullOrEmpty(strErrorMsg))
+                {
+                    return new ABServiceRetObject(APIReturnCode.CriticalError, strErrorMsg);
+                }
+
                 company_id_list_str = "";
 
                 if (!AbValidateData.IsNotValidDataSet(leftOutCompanies))
