@@ -85,7 +85,7 @@ namespace ABServer
                 case ABAttributeMasterType.Location:
                     query += " Select id, updated_at, enterprise_id, company_id, Left(name, 50), " + master_type_tmp.GetHashCode() + "," +
                       " Left(code, 20), code_no, inactive, " + seq + "  from mst_location " +
-                      " where master_type = " + AbMenuMaster.LocationAttribute.GetHashCode();
+                      " where master_type = " + AbMenuMaster.Location.GetHashCode();
                     break;
 
                 case ABAttributeMasterType.WorkProject:
