@@ -58,6 +58,7 @@ namespace ABServer
                 oData.default_ledger = GetDefaultLedger(apiData, oRec, company_id);
                 dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.GetFinanceSetup_DefaultLedgerGroup, out strErr,
                                                    new QueryParamML(ParamTypeML.Guid, company_id));
+                if (!string.IsNullOrWhiteSpace(strErr)) return new ABServiceRetObject(APIReturnCode.Failure, strErr);
                 if (!ABConvert.IsEmptyDataSet(dsTemp))
                 {
                     foreach (DataRow dr in dsTemp.Tables[0].Rows)
@@ -90,6 +91,7 @@ namespace ABServer
                 oData.depericiation_detail = new List<AbIFinanceSetup_DepericiationDetail>();
                 dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.GetFinanceSetup_Depericiation, out strErr,
                                                     new QueryParamML(ParamTypeML.Guid, company_id));
+                if (!string.IsNullOrWhiteSpace(strErr)) return new ABServiceRetObject(APIReturnCode.Failure, strErr);
                 if (AbValidateData.IsNotValidDataSet(dsTemp) == false)
                 {
                     foreach (DataRow dr in dsTemp.Tables[0].Rows)
