@@ -146,7 +146,13 @@ namespace ABServer
                 lstSetData.Clear();
                 foreach (DataRow dr in dsFrom.Tables[0].Rows)
                 {
-                    dicMasterIDs.Add(ABConvert.ToString(dr["id"]), Guid.NewGuid().ToString());
+                    string newId = Guid.NewGuid().ToString();
+                    if (!AbValidateData.IsNotValidDataSet(dsTo))
+                    {
+                        DataRow[] drS = dsTo.Tables[0].Select("name = '" + ABConvert.ToString(dr["name"]).Replace("'", "''") + "' and vtype = " + ABConvert.ToInt32(dr["vtype"]));
+                        if (drS != null && drS.Length > 0) newId = ABConvert.ToString(drS[0]["id"]);
+                    }
+                    dicMasterIDs.Add(ABConvert.ToString(dr["id"]), newId);
                 }
                 foreach (DataRow dr in dsFrom.Tables[0].Rows)
                 {
@@ -269,7 +275,7 @@ namespace ABServer
                                 new QueryParamML(ParamTypeML.String, ABConvert.ToString(dr["caption"]), 50), new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["sequence"])),
                                 new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["width"])), new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["total_type"])),
                                 new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["group_index"])), new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["wrap"])),
-                                new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["sort_index"])), new QueryParamML(ParamTypeML.Guid, ABConvert.ToString(dr["view_id"])),
+                                new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["sort_index"])), new QueryParamML(ParamTypeML.Guid, GetValue(dicMasterIDs, ABConvert.ToString(dr["view_id"]))),
                                 new QueryParamML(ParamTypeML.Int, 2), new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["visible"])),
                                 new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["decimal_digit"])), new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["column_type"])),
                                 new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["merge"])), new QueryParamML(ParamTypeML.String, ABConvert.ToString(dr["merge_on"]), 50),
@@ -467,11 +473,16 @@ namespace ABServer
                     }));
                     if (lstSetData.Count == 100)
                     {
-                        DataAccess.SetData(apiData, lstSetData);
+                        retObject = DataAccess.SetData(apiData, lstSetData);
+                        if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
                         lstSetData.Clear();
                     }
                 }
-                if (lstSetData.Count > 0) DataAccess.SetData(apiData, lstSetData);
+                if (lstSetData.Count > 0)
+                {
+                    retObject = DataAccess.SetData(apiData, lstSetData);
+                    if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
+                }
             }
             FABStockPosting.UpdateAllStockBalance(apiData, lstSetData);
 
@@ -515,11 +526,16 @@ namespace ABServer
                     }));
                     if (lstSetData.Count == 100)
                     {
-                        DataAccess.SetData(apiData, lstSetData);
+                        retObject = DataAccess.SetData(apiData, lstSetData);
+                        if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
                         lstSetData.Clear();
                     }
                 }
-                if (lstSetData.Count > 0) DataAccess.SetData(apiData, lstSetData);
+                if (lstSetData.Count > 0)
+                {
+                    retObject = DataAccess.SetData(apiData, lstSetData);
+                    if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
+                }
             }
 
             DataSet ds = FABDataService.GetMisc(apiDataFrom, " select A.*, b.manufacturing_date, b.expiry_date, b.sales_rate, b.barcode, b.manufacturer_name, b.retailer_markup, b.wholesale_markup, "
@@ -598,14 +614,19 @@ namespace ABServer
                     if (lstSetData.Count == 100)
                     {
                         retObject = DataAccess.SetData(apiData, lstSetData);
+                        if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
                         lstSetData.Clear();
                     }
                 }
-                if (lstSetData.Count > 0) DataAccess.SetData(apiData, lstSetData);
+                if (lstSetData.Count > 0)
+                {
+                    retObject = DataAccess.SetData(apiData, lstSetData);
+                    if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
+                }
             }
 
             ds = FABDataService.GetMisc(apiDataFrom, "select b.barcode, b.item_id, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5, b.sales_rate, b.garment_item_type, b.mrp, "
-                + "b.wholesale_rate, b.dealer_rate, b.markup_per, b.pur_rate, b.branch_id, b.warehouse_id, "
+                + "b.wholesale_rate, b.dealer_rate, b.markup_per, b.pur_rate, b.branch_id, b.warehouse_id, b.wholesales_markup_per, b.dealer_markup_per, "
                 + " sum(case when st.ri_tag = 0 then b.qty else -b.qty end) as qty, "
                 + " sum(case when st.ri_tag = 0 then b.pack_qty else -b.pack_qty end) as pack_qty, "
                 + " sum(case when st.ri_tag = 0 then b.gpack_qty else -b.gpack_qty end) as gpack_qty "
@@ -613,7 +634,7 @@ namespace ABServer
                 + " left outer join et_stock st on st.detail_id = b.detail_id "
                 + " where b.enterprise_id = '" + apiDataFrom.enterprise_id + "' and b.company_id = '" + apiDataFrom.company_id + "' "
                 + " and st.ri_tag <> 2 and b.vdate <= '" + as_on_date + "' group by b.barcode, b.item_id, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5, "
-                + "b.sales_rate, b.garment_item_type, b.mrp, b.wholesale_rate, b.markup_per, b.pur_rate, b.branch_id, b.warehouse_id "
+                + "b.sales_rate, b.garment_item_type, b.mrp, b.wholesale_rate, b.markup_per, b.pur_rate, b.branch_id, b.warehouse_id, b.wholesales_markup_per, b.dealer_markup_per "
                 + " having sum(case when st.ri_tag = 0 then b.qty else -b.qty end) <> 0 ", DatabaseType.ABCloudData, out error_info, true);
             FABDataService.ExecuteMisc(apiData, "Delete from et_barcode "
                 + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
@@ -651,11 +672,16 @@ namespace ABServer
                     }));
                     if (lstSetData.Count == 100)
                     {
-                        DataAccess.SetData(apiData, lstSetData);
+                        retObject = DataAccess.SetData(apiData, lstSetData);
+                        if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
                         lstSetData.Clear();
                     }
                 }
-                if (lstSetData.Count > 0) DataAccess.SetData(apiData, lstSetData);
+                if (lstSetData.Count > 0)
+                {
+                    retObject = DataAccess.SetData(apiData, lstSetData);
+                    if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
+                }
             }
 
             ds = FABDataService.GetMisc(apiDataFrom, "select branch_id, gl_id, sl_id, party_id, sub_party_id, currency_code, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, "
@@ -734,10 +760,15 @@ namespace ABServer
                     if (lstSetData.Count == 100)
                     {
                         retObject = DataAccess.SetData(apiData, lstSetData);
+                        if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
                         lstSetData = new List<SetDataInfo>();
                     }
                 }
-                if (lstSetData.Count > 0) DataAccess.SetData(apiData, lstSetData);
+                if (lstSetData.Count > 0)
+                {
+                    retObject = DataAccess.SetData(apiData, lstSetData);
+                    if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
+                }
             }
 
             ds = FABDataService.GetMisc(apiDataFrom, "select location_id, party_id, bill_id, bill_no, bill_date, cur_code, mst_party.master_type, salesman_id, due_date, "
@@ -791,10 +822,15 @@ namespace ABServer
                     if (lstSetData.Count == 100)
                     {
                         retObject = DataAccess.SetData(apiData, lstSetData);
+                        if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
                         lstSetData = new List<SetDataInfo>();
                     }
                 }
-                if (lstSetData.Count > 0) DataAccess.SetData(apiData, lstSetData);
+                if (lstSetData.Count > 0)
+                {
+                    retObject = DataAccess.SetData(apiData, lstSetData);
+                    if (retObject.ReturnCode != APIReturnCode.OK) return retObject;
+                }
             }
             retObject.Message = "";
             retObject.ReturnCode = APIReturnCode.OK;
