@@ -228,6 +228,10 @@ namespace ABServer
 
                 DataSet enterprise_ds = DataAccess.GetData(apiData, DatabaseType.Enterprise, DataAccess.GetQuerySubType.GetUserInformationFromEnterpriseDB, out error,
                     new QueryParamML(ParamTypeML.Guid, user_id));
+                if (!string.IsNullOrWhiteSpace(error))
+                {
+                    return null;
+                }
 
                 AbIUserInformation retInfo = new AbIUserInformation();
                 retInfo.title = ABConvert.ToString(dr["title"]);
