@@ -176,6 +176,7 @@ namespace ABServer
                 ,new QueryParamML(ParamTypeML.String,pos_customer.address.email)
                 ,new QueryParamML(ParamTypeML.Guid,pos_customer.id)
             });
+            if (!String.IsNullOrWhiteSpace(l_database_error)) { return new ABServiceRetObject(APIReturnCode.DataBaseExecuteError, l_database_error); }
             if(!phone_email_data.IsEmptyDataSet())
             {
                 DataRow dr = phone_email_data.Tables[0].Rows[0];
