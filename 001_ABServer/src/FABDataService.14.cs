@@ -271,12 +271,12 @@ namespace ABServer
                     {
                         if (ServerStatic.GetCompanyGeneralSetup(apiData).tax_applicable_in_sales_purchase == ABTaxInSalesPurchase.YES)
                         {
-                            double totalAdv = 0;
+                            decimal totalAdv = 0;
                             if (ld.advance_payment_detail != null)
                             {
                                 foreach (AbIAdvancePayment ap in ld.advance_payment_detail)
                                 {
-                                    totalAdv += ap.amount;
+                                    totalAdv += (decimal)ap.amount;
                                 }
                             }
                             // When tax applies in sales and purchase, each advance line's
@@ -284,7 +284,7 @@ namespace ABServer
                             // exactly. For example, a line of 1000 split into 600 and 400 passes.
                             // A line with no split counts as a total of 0, so it passes only when
                             // its amount is 0.
-                            if (ld.amount_fc != totalAdv)
+                            if ((decimal)ld.amount_fc != totalAdv)
                             {
                                 return new ABServiceRetObject(APIReturnCode.InputValidationError, "Advance detail total not match with Line amount.");
                             }
