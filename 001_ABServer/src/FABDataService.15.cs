@@ -268,7 +268,7 @@ namespace ABServer
 
                 var user_data_access = ServerStatic.GetUserDataAccess(apiData, apiData.user_id);
                 // Default Location
-                if (AbValidateData.IsValidGUID(location_id) == false)
+                if (location_id != "NotApplicable" && AbValidateData.IsValidGUID(location_id) == false)
                 {
                     location_id = company_setup.company_default_location_id;
                 }
@@ -415,8 +415,8 @@ namespace ABServer
                     {
                         // A failed stat save for a new Automatic_Single_Time voucher is treated as
                         // a number clash. The number is reset to 0 so GetVoucherNumber issues a
-                        // fresh one, and the save is retried once. The result of the retry is not
-                        // checked.
+                        // fresh one, and the save is retried once. A failed retry stops the save
+                        // with an error.
                         if (singer_config.numeric_series == AbVoucherNumericSeries.Automatic_Single_Time && is_new_mode == true)
                         {
                             voucher_number.num = 0;
@@ -432,7 +432,10 @@ namespace ABServer
                             transtat.voucher_number.CopyFrom(voucher_number);
                             transtat.suffix = voucher_number.suffix;
 
-                            SaveTransactionStat(apiData, transtat, is_new_mode, lstSetData);
+                            if (SaveTransactionStat(apiData, transtat, is_new_mode, lstSetData) == false)
+                            {
+                                return (new ABServiceRetObject(APIReturnCode.APIServiceError, "Transaction stat could not be saved"));
+                            }
                         }
                     }
                 }
