@@ -157,8 +157,8 @@ namespace ABServer
             {
                 // Cached entries have the form "barcode-N". The next tag for the same item bumps
                 // N, so "AB12-7" becomes "AB12-8", and the cache is updated before returning.
-                barcode = dicItemMaxTagNo[item_id].Split('-')[0];
-                tag_val = ABConvert.ToInt32(dicItemMaxTagNo[item_id].Split('-')[1]) + 1;
+                barcode = dicItemMaxTagNo[item_id].Substring(0, dicItemMaxTagNo[item_id].LastIndexOf('-'));
+                tag_val = ABConvert.ToInt32(dicItemMaxTagNo[item_id].Substring(dicItemMaxTagNo[item_id].LastIndexOf('-') + 1)) + 1;
                 dicItemMaxTagNo[item_id] = barcode + "-" + tag_val;
 
                 return barcode + "-" + tag_val;
@@ -252,9 +252,9 @@ namespace ABServer
                     }
 
                     // The numeric part is saved in its own column, and that column is what the
-                    // max(tag_val) lookup reads. Any tag, supplied or generated, must therefore
-                    // have a part after the first '-'.
-                    int tag_no_val = ABConvert.ToInt32(jd.tag_no.Split('-')[1]);
+                    // max(tag_val) lookup reads. It is the part after the last '-', or 0 when the
+                    // tag has no '-'.
+                    int tag_no_val = jd.tag_no.LastIndexOf('-') < 0 ? 0 : ABConvert.ToInt32(jd.tag_no.Substring(jd.tag_no.LastIndexOf('-') + 1));
 
                     lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
                         SetQuerySubType.SaveEtJwelleryDetail,
