@@ -25,14 +25,19 @@ namespace ABServer
 					// updated_values keep their stored values when the record is saved back.
 					retval = Display_Party(apiData, master_type, itemRow.id);
 
-					// When the record cannot be loaded, this row is skipped without any message
-					// and the loop goes on. So an OK result does not prove that every listed id
-					// was updated.
+					// When the record cannot be loaded, the batch stops and the load result is
+					// returned with the id put in front of its message.
+					if (retval.ReturnCode != APIReturnCode.OK)
+					{
+						retval.Message = itemRow.id + " has error: " + retval.Message;
+						return retval;
+					}
 					if (retval.ReturnCode == APIReturnCode.OK)
 					{
 						// When the JSON does not deserialise into AbIPartyMaster, the as cast
-						// gives null and the row is skipped by the check below.
+						// gives null and the batch stops with an error for that id.
 						AbIPartyMaster updateRec = ABConvert.JsonToClass(typeof(AbIPartyMaster), retval.JsonDataTable) as AbIPartyMaster;
+						if (updateRec == null) return new ABServiceRetObject(APIReturnCode.InternalServerError, itemRow.id + " has error: record data could not be read");
 
 						if (updateRec != null)
 						{
@@ -137,9 +142,8 @@ namespace ABServer
 					}
 				}
 
-				// A fresh OK is returned here instead of retval, because retval may still hold the
-				// failed load result of a skipped row. An empty lstDetail also reaches this line
-				// and returns OK.
+				// A fresh OK is returned here instead of retval. An empty lstDetail also reaches
+				// this line and returns OK.
 				return new ABServiceRetObject(APIReturnCode.OK, "");
 			}
 			catch (Exception ex)
@@ -167,9 +171,13 @@ namespace ABServer
 				{
 					retval = FABHRPayroll.Display_EmployeeMaster(apiData, itemRow.id);
 
-					// When the employee cannot be loaded, this row is skipped without any message
-					// and the loop goes on. So an OK result does not prove that every listed id
-					// was updated.
+					// When the employee cannot be loaded, the batch stops and the load result is
+					// returned with the id put in front of its message.
+					if (retval.ReturnCode != APIReturnCode.OK)
+					{
+						retval.Message = itemRow.id + " has error: " + retval.Message;
+						return retval;
+					}
 					if (retval.ReturnCode == APIReturnCode.OK)
 					{
 						// When the JSON does not deserialise into AbIEmployeeMaster, the as cast
@@ -284,7 +292,7 @@ namespace ABServer
 				}
 
 				// A fresh OK is returned here instead of retval, because retval may still hold the
-				// failed load result of a skipped row. An empty lstDetail also returns OK.
+				// load result of a row skipped below. An empty lstDetail also returns OK.
 				return new ABServiceRetObject(APIReturnCode.OK, "");
 			}
 			catch (Exception ex)
