@@ -253,13 +253,22 @@ namespace ABServer
             }
 
             // For India the server date is used, as the client's evening time creates problems;
-            // elsewhere the client's date-time is used when it is supplied.
+            // elsewhere the client's date-time is used when it is supplied, kept within the span of world time zones.
 
             DateTime currDate = DateTime.Now;
 
             if (companyBasicInfo?.address != null && companyBasicInfo.address.country != AbCountryCodeEnum.IN.ToString() && apiData.client_date_time != ABConvert.DBMinimumDate)
             {
                 currDate = apiData.client_date_time;
+                DateTime utcNow = DateTime.UtcNow;
+                if (currDate < utcNow.AddHours(-12))
+                {
+                    currDate = utcNow.AddHours(-12);
+                }
+                if (currDate > utcNow.AddHours(14))
+                {
+                    currDate = utcNow.AddHours(14);
+                }
             }
 
             // if voucher_date less than allowed date if for back entry
