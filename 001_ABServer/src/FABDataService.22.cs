@@ -456,7 +456,7 @@ namespace ABServer
                         break;
                     case AbMasterListType.BrandWithImage:
                         str_condition += (AbValidateData.IsValidGUID(new_id) ? " And b.ID = '" + new_id + "'" : "");
-                        if (master_list_type == AbMasterListType.Brand)
+                        if (master_list_type == AbMasterListType.BrandWithImage)
                         {
                             str_condition = str_condition + " and b.id not in (select master_id from con_user_permission_data_skip where company_id = b.company_id and type = " +
                                 AbDataAccessRight.Brand.GetHashCode() + " and user_id = '" + apiData.user_id + "') ";
