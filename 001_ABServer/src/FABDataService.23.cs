@@ -759,6 +759,7 @@ namespace ABServer
                             if (offlineparameters.isMDBDataModeforService() == false && AbValidateData.IsNotValidDataSet(dsData) == false)
                             {
                                 //1. Access Permission Details
+                                string _errorMessageAdditional = "";
                                 DataSet dsDataAdditional = GetMisc(apiData_General, "select U.id as user_id, P.company_id, " +
                                                                 " (case ifnull(P.user_creation_type,0) when 0 then 'Administrator'" +
                                                                 " when 1 then 'ReportsOnly'" +
@@ -772,7 +773,7 @@ namespace ABServer
                                                                 " LEFT OUTER JOIN con_user_permission_others P ON P.user_id = U.id " +
                                                                 " LEFT OUTER JOIN mst_user_role on mst_user_role.id = P.user_role_id " +
                                                                 " where U.enterprise_id = '" + apiData_General.enterprise_id + "'"
-                                                                , DatabaseType.Transaction, out _errorMessage, true);
+                                                                , DatabaseType.Transaction, out _errorMessageAdditional, true);
                                 // If the permissions lookup fails, the user rows are still
                                 // returned without these enriched columns.
                                 if (AbValidateData.IsNotValidDataSet(dsDataAdditional) == false)
