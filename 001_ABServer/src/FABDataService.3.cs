@@ -125,8 +125,12 @@ namespace ABServer
             // The query is run against the source company's database context, because every row it
             // reads belongs to apiDataFrom.
             var dsMain = GetMisc(apiDataFrom, new Query(queryStr), DatabaseType.LocalInput, out errorMsg, true);
-            // An empty or invalid result, whether there are no rows or the query failed, is
-            // returned as return code 0 with a message. No counts are produced in that case.
+            // A failed query is returned with its error text. An empty or invalid result is
+            // returned as return code 0 with a message. No counts are produced in either case.
+            if (!string.IsNullOrEmpty(errorMsg))
+            {
+                return new ABServiceRetObject(APIReturnCode.UnknownError, errorMsg);
+            }
             if (AbValidateData.IsNotValidDataSet(dsMain))
             {
                 return new ABServiceRetObject(0, "No pending invoce to transfer");
@@ -310,7 +314,7 @@ namespace ABServer
                     detail.sales_rate = ABConvert.ToDocumentCurrency(ABConvert.ToDouble(row1["detail_sales_rate"]), doc.conversion_rate);
                     detail.wholesale_rate = ABConvert.ToDocumentCurrency(ABConvert.ToDouble(row1["detail_wholesale_rate"]), doc.conversion_rate);
                     detail.dealer_rate = ABConvert.ToDocumentCurrency(ABConvert.ToDouble(row1["detail_dealer_rate"]), doc.conversion_rate);
-                    detail.markup_percentage = ABConvert.ToDocumentCurrency(ABConvert.ToDouble(row1["detail_mark_up"]), doc.conversion_rate);
+                    detail.markup_percentage = ABConvert.ToDouble(row1["detail_mark_up"]);
                     detail.line_level_barcode = ABConvert.ToString(row1["line_level_barcode"]);
                     detail.einvoice_description = ABConvert.ToString(row1["einvoice_description"]);
                     detail.amount = ABConvert.ToDocumentCurrency(ABConvert.ToDouble(row1["amount"]), doc.conversion_rate);
@@ -426,10 +430,14 @@ namespace ABServer
                     , new QueryParamML(ParamTypeML.String, "InterCompanySaleToSale", 0)));
                 DataAccess.SetData(apiData, queryInfoList);
             }
-            // A per-invoice failure does not end the run. The return code stays UnknownError from
-            // construction, and the counts are in Message. The failure messages, one per line, go
-            // into JsonDataTable as plain text.
+            // A per-invoice failure does not end the run. The return code is Success when no
+            // invoice failed, and otherwise stays UnknownError from construction. The counts are
+            // in Message. The failure messages, one per line, go into JsonDataTable as plain text.
             retVal.Message = "Success: " + successCount + ", Failed: " + failCount;
+            if (failCount == 0)
+            {
+                retVal.ReturnCode = APIReturnCode.Success;
+            }
             retVal.JsonDataTable = errorContent;
 
             return retVal;
