@@ -37,9 +37,9 @@ namespace ABServer
                     DataRow drCD = drCommonData[0];
                     abPBCInfo.description = ABGeneral.ABConvert.ToString(drCD["description"]);
                     abPBCInfo.effective_from = ABConvert.ToDateTimeString(drCD["effective_from"]);
-                    abPBCInfo.master_id = master_id;
-                    abPBCInfo.master_type = master_type.GetHashCode();
                 }
+                abPBCInfo.master_id = master_id;
+                abPBCInfo.master_type = master_type.GetHashCode();
                 dsDataSet.Tables[0].Columns.Remove("description");
                 dsDataSet.Tables[0].Columns.Remove("effective_from");
                 abPBCInfo.detail_json = ABConvert.DataTableToJSon(dsDataSet.Tables[0]);
@@ -113,6 +113,7 @@ namespace ABServer
                 if (mode == "All" || mode == "KeyFiguresGroup")
                 {
                     dsMiscDataSet = GetMisc(apiData, "select * from con_user_dashboard_keyfigure where enterprise_id = '" + apiData.enterprise_id + "' and user_id = '" + safeUserId + "' order by seq ", DatabaseType.ABData, out errorString);
+                    if (!string.IsNullOrWhiteSpace(errorString)) return new ABGeneral.ABServiceRetObject(APIReturnCode.Error, errorString);
                     if (!AbValidateData.IsNotValidDataSet(dsMiscDataSet))
                     {
                         int i = 1;
@@ -188,6 +189,7 @@ namespace ABServer
                 if (mode == "All" || mode == "Widget")
                 {
                     dsMiscDataSet = GetMisc(apiData, "select * from con_user_dashboard_widget where enterprise_id = '" + apiData.enterprise_id + "' and user_id = '" + safeUserId + "' order by seq ", DatabaseType.ABData, out errorString);
+                    if (!string.IsNullOrWhiteSpace(errorString)) return new ABGeneral.ABServiceRetObject(APIReturnCode.Error, errorString);
                     if (!AbValidateData.IsNotValidDataSet(dsMiscDataSet))
                     {
                         int i = 1;
