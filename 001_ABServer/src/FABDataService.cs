@@ -135,7 +135,7 @@ namespace ABServer
                 }
 
                 // The code sent here is returned to the caller in user_info.otp.
-                if (apiData.otp_based_login)
+                if (user_info.otp_based_login)
                 {
                     user_info.otp = ABEmailUtility.SendOTP(apiData, apiData.user_phone_no, AbOTPFor.Login);
                 }
@@ -385,7 +385,10 @@ namespace ABServer
                 // A component that has its own BOM is expanded in place of being added as a row.
                 if (ABConvert.ToGuid(drow["rm_bom_master_id"]) != Guid.Empty)
                 {
-                    AddBOMInProjectMRP(apiData, ABConvert.ToGuid(drow["rm_bom_master_id"]), ds, dr, level + 1, InventorySetup);
+                    DataRow dr_sub = ds.Tables[0].NewRow();
+                    dr_sub.ItemArray = dr.ItemArray;
+                    dr_sub["qty"] = ABConvert.ToDouble(dr["qty"]) * ABConvert.ToDouble(drow["rm_qty"]);
+                    AddBOMInProjectMRP(apiData, ABConvert.ToGuid(drow["rm_bom_master_id"]), ds, dr_sub, level + 1, InventorySetup);
                 }
                 else
                 {
@@ -395,12 +398,13 @@ namespace ABServer
                     drow1["item_name"] = drow["rm_item_name"];
                     drow1["sub_item_id"] = drow["rm_sub_item_id"];
                     drow1["sub_item_name"] = drow["rm_sub_item_name"];
-                    // The quantity is the raw BOM quantity and is not multiplied by the parent
-                    // quantity at each level.
-                    drow1["qty"] = drow["rm_qty"];
+                    // The quantity is the BOM quantity multiplied by the parent quantity at each
+                    // level.
+                    double req_qty = ABConvert.ToDouble(dr["qty"]) * ABConvert.ToDouble(drow["rm_qty"]);
+                    drow1["qty"] = req_qty;
                     drow1["cost_price"] = drow["stock_val"];
                     // The cost amount is quantity times stock value, for example 2 × 15 = 30.
-                    drow1["cost_amount"] = ABConvert.ToDouble(drow["rm_qty"]) * ABConvert.ToDouble(drow["stock_val"]);
+                    drow1["cost_amount"] = req_qty * ABConvert.ToDouble(drow["stock_val"]);
 
                     ds.Tables[0].Rows.Add(drow1);
                 }
@@ -511,7 +515,7 @@ namespace ABServer
  left outer join {arr[1]} ok_det on ok_det.id = st.detail_id
  left outer join {arr[0]} ok_header on ok_header.id = ok_det.vid 
  where err_det.id is null And err_header.vtype < 1000 And err_header.vdate > '2023-04-01' And ok_header.id is not null 
- Order By company_code, location_name, vtype, err_date ";
+ Order By company_code, vtype, location_name, err_date ";
 
                     // A database missing one of these tables gives an empty data set here, so that
                     // table is skipped.
@@ -534,7 +538,7 @@ namespace ABServer
 
                         List<string> lst_full = new List<string>();
 
-                        // Grouping relies on the query's order by company, location and vtype; a
+                        // Grouping relies on the query's order by company, vtype and location; a
                         // new company resets the location and vtype so their headings print again.
                         foreach (DataRow drow in ds.Tables[0].Rows)
                         {
