@@ -422,6 +422,7 @@ namespace ABServer
                             DateTime dt = ABConvert.ToDateTimeFromString(ar[0], "");
                             string[] ar2 = ar[1].Split('-');
                             int hr = ABConvert.ToInt32(ar2[0].Replace("AM", "").Replace("PM", ""));
+                            if (ar2[0].Contains("AM") && hr == 12) { hr = 0; }
                             if (ar2[0].Contains("PM") && hr < 12) { hr = hr + 12; }
                             if (hr >= 24) { hr = 23; }
                             dt = new DateTime(dt.Year, dt.Month, dt.Day, hr, 0, 0);
@@ -454,7 +455,7 @@ namespace ABServer
 
                 string strTemplateID = "";
                 string strSMSContent = ABEmailUtility.GetSMSString(ABSMSType.Enterprise_TrialCreation, out strTemplateID, enterprise.first_name, enterprise.email_user_id);
-                if (ABConvert.ToInt64(enterprise.contact_number) != 0 && enterprise.contact_number.Length >= 10)
+                if (ret.ReturnCode == APIReturnCode.Success && ABConvert.ToInt64(enterprise.contact_number) != 0 && enterprise.contact_number.Length >= 10)
                 {
                     ABEmailUtility.SendGenericSMS(null, enterprise.contact_number, strSMSContent, ABMessageType.Registration, strTemplateID, true);
                 }
