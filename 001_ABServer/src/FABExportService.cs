@@ -70,7 +70,9 @@ namespace ABServer
 				case AbExportVoucherType.ChallanSales:
 				case AbExportVoucherType.ChallanPurchase:
 				case AbExportVoucherType.CHALLAN_Transfer:
-					dt = GetDispatchData(apiData, (AbMenuMaster)vtype, from_date, to_date);
+					// The challan kinds' numbers are no vtype, so each is filtered by the vtype its
+					// challans are saved under, and no other document is exported as a challan.
+					dt = GetDispatchData(apiData, vtype == AbExportVoucherType.ChallanSales ? AbMenuMaster.DeliveryChallan : vtype == AbExportVoucherType.ChallanPurchase ? AbMenuMaster.PurchaseChallan : AbMenuMaster.InterbranchChallan, from_date, to_date);
 					break;
 				case AbExportVoucherType.Item:
 					dt = GetItemData(apiData, (AbMenuMaster)vtype);
@@ -834,11 +836,11 @@ namespace ABServer
 				DataRow row = dtDataToExport.NewRow();
 				foreach (string key in dataColumns.Keys)
 				{
-					// The enum branches read the result by the key itself, not by the mapped
-					// column. Each such key must therefore equal a column name in the query
-					// result.
-					if (key == "sub_item_applicable" || key == "ask_udf_in_document" || key == "gst_input_not_applicable")
-						row[key] = (AbYesNo)ABConvert.ToInt32(r[key]);
+					// The yes/no branch reads the mapped column. The other enum branches read
+					// the result by the key itself, not by the mapped column, so each such key
+					// must equal a column name in the query result.
+					if (key == "SubItemApplicable" || key == "ask_udf_in_document" || key == "gst_input_not_applicable")
+						row[key] = (AbYesNo)ABConvert.ToInt32(r[dataColumns[key]]);
 					else if (key == "item_mode")
 					{
 						row[key] = (AbItemMode)ABConvert.ToInt32(r[key]);
@@ -870,6 +872,7 @@ namespace ABServer
                  ABConvert.ToDateTimeFromString(to_date).ToString("yyyy-MM-dd HH:mm:ss"),
                 "'" };
 			string strCond = string.Concat(whereCondition);
+			strCond += " and i.vtype = " + vtype.GetHashCode();
 			string option = "";
 			option = " det.misc1_rate as det_misc1_rate,det.misc1_value as det_misc1_value, det.misc2_rate as det_misc2_rate,det.misc2_value as det_misc2_value, det.misc3_rate as det_misc3_rate,det.misc3_value as det_misc3_value ";
 
