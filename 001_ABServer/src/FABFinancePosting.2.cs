@@ -239,7 +239,7 @@ namespace ABServer
                         else
                             credit += Math.Round(posting.amount, 3);
                     }
-                    double diff = debit - credit;
+                    double diff = Math.Round(debit - credit, 3);
                     if (diff != 0)
                     {
                         // Only a difference below 1 is absorbed as round-off. For example, Dr
@@ -407,8 +407,9 @@ namespace ABServer
                                 return new ABServiceRetObject(APIReturnCode.LEDGER_ATTRIBUTE_MISSING, posting.gl.name + " Ledger required attribute missing ");
                         }
                         // When blank is allowed, lstAttributes may hold fewer than i entries, and
-                        // this index is not guarded.
-                        posting.attributes[i - 1].SetValue(lstAttributes[i - 1]);
+                        // the attribute is then left blank.
+                        if (lstAttributes.Count >= i)
+                            posting.attributes[i - 1].SetValue(lstAttributes[i - 1]);
                     }
                 }
             }
@@ -456,7 +457,7 @@ namespace ABServer
                     if (offlineparameters.isMDBDataModeforService()) dateString = "#" + ABConvert.ToDateTimeFromString(vdate).ToString("MM/dd/yyyy") + "#";
                     ds = FABDataService.GetMisc(apiData, "select " +
                     " (select sum(amount) from con_budget_allocation where gl_id = L.id " + branch + " and from_date <= " + dateString + " and to_date >= " + dateString + ") as budget, " +
-                    " (select sum(case when debit_credit = " + ((int)AbDebitCredit.Debit).ToString() + " then amount else -amount end) from et_transaction_master tm where tm.gl_id = L.id " + branch + " and vdate <= '" + ABConvert.ToDateTimeFromString(vdate).ToString("yyyy-MM-dd") + "' and vid <> '" + ABConvert.ToGuid(vid) + "' and ifnull(tm.approval_status,0) = 1) as balance " +
+                    " (select sum(case when debit_credit = " + ((int)AbDebitCredit.Debit).ToString() + " then amount else -amount end) from et_transaction_master tm where tm.gl_id = L.id " + branch + " and vdate <= " + dateString + " and vid <> '" + ABConvert.ToGuid(vid) + "' and ifnull(tm.approval_status,0) = 1) as balance " +
                         " from mst_ledger l " +
                         " where l.enterprise_id = '" + apiData.enterprise_id + "' and l.company_id = '" + apiData.company_id + "' and l.id = '" + ABConvert.ToGuid(posting.gl.id) + "' "
                         , DatabaseType.Operation, out query, true);
