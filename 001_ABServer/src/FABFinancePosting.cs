@@ -128,11 +128,11 @@ namespace ABServer
                                         if (adjAmt != 0)
                                         {
                                             posting = new AbIFinancialPosting();
-                                            // The rate passed here is the rate difference, not the
-                                            // invoice rate, and the document currency is kept.
+                                            // adjAmt is already a base-currency figure, so it is
+                                            // posted in base currency at rate 1.
                                             // Both legs of the pair use the same amount and rate,
                                             // so they stay equal.
-                                            posting.SetAmount(adjAmt, (sInvoice.conversion_rate - oldRate), ABConvertBusiness.ReverseDebitCredit(party_debit_credit), sInvoice.currency_code);
+                                            posting.SetAmount(adjAmt, 1, ABConvertBusiness.ReverseDebitCredit(party_debit_credit), companyGeneralSetup.base_currency_code);
                                             posting.gl.SetValue(financeSetup.GetDefaultLedger(ABDefaultLedger.RETENTION_ADVANCE));
                                             posting.party_id = sInvoice.party.id;
                                             posting.ref_doc_date = sInvoice.ref_date;
@@ -147,7 +147,7 @@ namespace ABServer
                                             // the retention-advance ledger as contra, so the pair
                                             // nets to zero.
                                             posting = new AbIFinancialPosting();
-                                            posting.SetAmount(adjAmt, (sInvoice.conversion_rate - oldRate), party_debit_credit, sInvoice.currency_code);
+                                            posting.SetAmount(adjAmt, 1, party_debit_credit, companyGeneralSetup.base_currency_code);
                                             posting.gl.SetValue(financeSetup.GetDefaultLedger(ABDefaultLedger.EXCHANGE_DIFFERENCE));
                                             posting.ref_doc_date = sInvoice.ref_date;
                                             posting.ref_doc_no = sInvoice.ref_no;
@@ -391,7 +391,7 @@ namespace ABServer
                                             if (adjAmt != 0)
                                             {
                                                 posting = new AbIFinancialPosting();
-                                                posting.SetAmount(adjAmt, (pInvoice.conversion_rate - oldRate), ABConvertBusiness.ReverseDebitCredit(party_debit_credit), pInvoice.currency_code);
+                                                posting.SetAmount(adjAmt, 1, ABConvertBusiness.ReverseDebitCredit(party_debit_credit), companyGeneralSetup.base_currency_code);
                                                 posting.gl.SetValue(financeSetup.GetDefaultLedger(ABDefaultLedger.ADVANCE_LABOUR));
                                                 posting.party_id = pInvoice.party.id;
                                                 posting.ref_doc_date = pInvoice.ref_date;
@@ -402,7 +402,7 @@ namespace ABServer
                                                 lstPosting.Add(posting);
 
                                                 posting = new AbIFinancialPosting();
-                                                posting.SetAmount(adjAmt, (pInvoice.conversion_rate - oldRate), party_debit_credit, pInvoice.currency_code);
+                                                posting.SetAmount(adjAmt, 1, party_debit_credit, companyGeneralSetup.base_currency_code);
                                                 posting.gl.SetValue(financeSetup.GetDefaultLedger(ABDefaultLedger.EXCHANGE_DIFFERENCE));
                                                 posting.ref_doc_date = pInvoice.ref_date;
                                                 posting.ref_doc_no = pInvoice.ref_no;
