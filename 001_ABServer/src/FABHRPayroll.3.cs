@@ -411,9 +411,9 @@ namespace ABServer {
 				l.Add(new ProfessionalTaxInfo(state_code,state_id,3501.00,5000.00,16.66d,0,0d));
 				l.Add(new ProfessionalTaxInfo(state_code,state_id,5001.00,9000.00,40.00d,0,0d));
 				l.Add(new ProfessionalTaxInfo(state_code,state_id,9001.00,10000.00,85.00d,0,0d));
-				// The to bound here is below the from bound, so this slab can never match.
-				// Matching for 10001 and above falls through to the next entry.
-				l.Add(new ProfessionalTaxInfo(state_code,state_id,10001.00,0.00d,126.67d,0,0d));
+				// This slab covers 10001 to 12500 and, being earlier in list order, wins over the
+				// next entry. Matching above 12500 falls through to the next entry.
+				l.Add(new ProfessionalTaxInfo(state_code,state_id,10001.00,12500.00d,126.67d,0,0d));
 				l.Add(new ProfessionalTaxInfo(state_code,state_id,10001.00,dmax,182.50d,0,0d));
 			}
 			break;
