@@ -142,8 +142,16 @@ namespace ABServer
 
                 FABDataService.SaveBinaryToPath(apiData, AbMenuMaster.MASTER_EMPLOYEE, employee.id, employee.image, employee.image_url, false, is_new_mode);
 
-                SaveUpdate_EmployeeExperience(apiData, employee.id, employee.experience, lstSetData);
-                SaveUpdate_EmployeeQualification(apiData, employee.id, employee.qualification, lstSetData);
+                retObj = SaveUpdate_EmployeeExperience(apiData, employee.id, employee.experience, lstSetData);
+                if (retObj.ReturnCode != APIReturnCode.SUCCESS)
+                {
+                    return retObj;
+                }
+                retObj = SaveUpdate_EmployeeQualification(apiData, employee.id, employee.qualification, lstSetData);
+                if (retObj.ReturnCode != APIReturnCode.SUCCESS)
+                {
+                    return retObj;
+                }
                 SaveUpdate_EmployeeLeave(apiData, employee.id, employee.leaves, lstSetData);
                 SaveUpdate_EmployeeSalary(apiData, employee.id, employee.salary, lstSetData);
                 SaveUpdate_EmployeePosting(apiData, employee.id, employee.posting, lstSetData);
