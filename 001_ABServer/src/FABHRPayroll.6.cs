@@ -52,6 +52,7 @@ namespace ABServer
                 id = ABConvert.ToString(dsJournal.Tables[0].Rows[0]["id"]);
                 is_new_mode = false;
                 info.voucher_number.suffix = ABConvert.ToString(dsJournal.Tables[0].Rows[0]["suffix"]);
+                info.voucher_number.vno = info.voucher_number.prefix + "/" + info.voucher_number.num.ToString("D4") + "/" + info.voucher_number.suffix;
             }
 
             string sql_ActiveEmployee = string.Empty;
