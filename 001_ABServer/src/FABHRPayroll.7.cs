@@ -388,6 +388,9 @@ namespace ABServer
                         DateTime TInTime = ABConvert.ToDateTimeFromString(dAtt.in_time, "");
                         DateTime TOutTime = ABConvert.ToDateTimeFromString(dAtt.out_time, "");
 
+                        // A punch that is missing or unparseable keeps the minimum date for the
+                        // leave credit below, which then gives none.
+                        bool noInTime = TInTime == ABConvert.DBMinimumDate, noOutTime = TOutTime == ABConvert.DBMinimumDate;
                         // Only the hour and minute of the punches are kept. They are moved onto
                         // the attendance date, so any date part the client sent is dropped.
                         TInTime = new DateTime(dtFor.Year, dtFor.Month, dtFor.Day, TInTime.Hour, TInTime.Minute, 0);
@@ -417,11 +420,14 @@ namespace ABServer
                                 TShiftIn = ABConvert.ToDateTime(dsShast.Tables[0].Rows[0]["in_time"]);
                                 TShiftOut = ABConvert.ToDateTime(dsShast.Tables[0].Rows[0]["out_time"]);
 
-                                // Unlike the punch out time, the shift out time is not moved to
-                                // the next day when it is earlier than shift-in. For a night shift
-                                // this leaves shift-out before shift-in on the same date.
+                                // Like the punch out time, the shift out time is moved to the
+                                // next day when it is earlier than shift-in, as for a night shift.
                                 TShiftIn = new DateTime(dtFor.Year, dtFor.Month, dtFor.Day, TShiftIn.Hour, TShiftIn.Minute, 0);
                                 TShiftOut = new DateTime(dtFor.Year, dtFor.Month, dtFor.Day, TShiftOut.Hour, TShiftOut.Minute, 0);
+                                if (TShiftIn > TShiftOut)
+                                {
+                                    TShiftOut = TShiftOut.AddDays(1);
+                                }
                             }
                         }
 
@@ -439,7 +445,7 @@ namespace ABServer
                                     new QueryParamML(ParamTypeML.String, dAtt.in_system_id),
                                     new QueryParamML(ParamTypeML.String, dAtt.out_system_id)));
 
-                        AccruedLeave_OffCompensate_OnAttendance(apiData, dAtt.employee_id, EarnedLeaveID, dtFor, TInTime, TOutTime, TShiftIn, TShiftOut, lstSetData);
+                        AccruedLeave_OffCompensate_OnAttendance(apiData, dAtt.employee_id, EarnedLeaveID, dtFor, noInTime ? ABConvert.DBMinimumDate : TInTime, noOutTime ? ABConvert.DBMinimumDate : TOutTime, TShiftIn, TShiftOut, lstSetData);
                     }
                     else
                     {
