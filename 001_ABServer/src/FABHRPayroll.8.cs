@@ -385,6 +385,8 @@ namespace ABServer
                 // have already been queued.
                 if (String.IsNullOrWhiteSpace(holiday.description)) return new ABServiceRetObject(APIReturnCode.WRONG_DATA_FORMAT_RECEIVED, "Description cannot be left blank");
 
+                if (ABConvert.ToDateTimeFromString(holiday.from_date, "") == ABConvert.DBMinimumDate) return new ABServiceRetObject(APIReturnCode.WRONG_DATA_FORMAT_RECEIVED, "Invalid Data: from_date");
+
                 // Equal from and to dates are allowed and give a one-day holiday.
                 if (ABConvert.ToDateTimeFromString(holiday.from_date, "") > ABConvert.ToDateTimeFromString(holiday.to_date, ""))
                 {
