@@ -134,9 +134,10 @@ namespace ABServer
                             gstClass.tax_detail.Add(gstClassDetail);
 
 
-                            FABDataService.SaveUpdate_GSTClassification(apiData, true, gstClass);
-
-                            item.gst_classification_id = gstClass.id;
+                            if (FABDataService.SaveUpdate_GSTClassification(apiData, true, gstClass).ReturnCode == APIReturnCode.OK)
+                            {
+                                item.gst_classification_id = gstClass.id;
+                            }
                         }
 
                         if (!string.IsNullOrWhiteSpace(ABConvert.ToString(itemD.item.purchase_account_name)))
