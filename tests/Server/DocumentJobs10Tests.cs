@@ -15,6 +15,7 @@ namespace Tests.Server
     /// purchase invoice taking part of an order; an order whose bill was cancelled billed again; a bill's TDS posted.
     /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
     /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
+    /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -282,6 +283,42 @@ namespace Tests.Server
             Assert.Equal("1 1", string.Join(" ", new[] { AbMenuMaster.FormDebitNoteSalesReturn, AbMenuMaster.DebitNote }.Select(form => JArray.Parse(CompanyFixture.Ok(company.Send("ABDataService", "List_Document",
                 new JObject { ["master_type"] = (int)form, ["branch_id"] = Location, ["from_date"] = day, ["to_date"] = day, ["master_id"] = "", ["document_status"] = 0 }, as_clerk)))
                 .Count(r => notes.Contains((string)r["id"])))));
+        }
+
+        [Fact]
+        public void Budget_grid_shows_in_a_month_the_sum_of_the_ledgers_allocations_starting_in_it()
+        {
+            string ledger = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+            {
+                ["id"] = ledger, ["name"] = "Travel " + ledger.Substring(0, 6), ["check_budget"] = true, ["code_config"] = new JObject { ["code"] = "TB" + ledger.Substring(0, 6) },
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
+            });
+            foreach (var part in new[] { Tuple.Create("2093-04-01", "2093-04-15", 100.0), Tuple.Create("2093-04-16", "2093-04-30", 50.0) })
+                company.CallOk("ABDataService", "SaveBudgetAllocation", new JObject
+                {
+                    ["id"] = Guid.NewGuid().ToString(), ["gl"] = new JObject { ["id"] = ledger }, ["branch"] = new JObject { ["id"] = Location }, ["for_year"] = 2093,
+                    ["from_date"] = part.Item1, ["to_date"] = part.Item2, ["amount"] = part.Item3,
+                });
+            JObject row = JArray.Parse(company.CallOk("ABDataService", "GetBudgetAllocation?location_id=" + Location + "&for_year=2093&project_id=&site_id=")).Cast<JObject>().Single(r => (string)r["id"] == ledger);
+            // Before, the month kept the later allocation alone: "50 150".
+            Assert.Equal("150 150", (double)row["month04"] + " " + (double)row["total"]);
+        }
+
+        [Fact]
+        public void Job_card_is_pending_for_a_sales_invoice_while_invoices_without_a_job_card_exist()
+        {
+            string card = Guid.NewGuid().ToString(), customer = Party("Customer"), day = "2097-05-12";
+            JObject invoice = Document(customer, Line(Item("Filter", 0), 1, 250));
+            invoice["vdate"] = day;
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", invoice);
+            company.CallOk("ABUtilityService", "UpdateServerFromClient?enterprise_id=&company_id=", new JValue(ABConvert.Encrypt(new JObject
+            {
+                ["demo.tr_jobcard.PRI."] = new JArray(new JObject { ["id"] = card, ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId,
+                    ["vtype"] = (int)AbMenuMaster.JobCard, ["vno"] = "JC-" + card.Substring(0, 6), ["vdate"] = day, ["branch_id"] = Location, ["customer_id"] = customer, ["issue_reported"] = "Leaks" }),
+            }.ToString())));
+            // Before, the invoice's empty job card (NOT IN a list holding NULL) left every card out of the list.
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "FillPendingJobcard?vtype=SalesInvoice&location_id=" + Location + "&voucher_id=")), r => (string)r["id"] == card);
         }
 
         /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
