@@ -556,5 +556,76 @@ namespace Tests.Server
                 new JArray(JObject.FromObject(new AbIReportCalculativeColumn { name = "tax_share", expression = "18", seq = 1, col_type = (int)ABReportGridColumnType.number })));
             Assert.Contains(JObject.Parse(company.CallOk("ABReportService", view))["column_detail"], c => (string)c["name"] == "tax_share");
         }
+
+        [Fact]
+        public void The_target_evaluation_pays_the_highest_slab_reached_and_gives_an_overall_target_no_target_on_code()
+        {
+            string template = Guid.NewGuid().ToString(), salesman = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_TargetTemplate?is_new_mode=true", new JObject
+            {
+                ["id"] = template, ["name"] = "Slab monthly " + template.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "SL" + template.Substring(0, 6) },
+                ["target_for"] = (int)AbTargetForSales.Salesman, ["target_on"] = (int)AbTargetOn.Overall, ["target_of"] = (int)AbTargetOf.Taxable_Amount,
+                ["periodicity"] = (int)AbTargetPeriodicity.Monthly, ["no_of_slab"] = 2,
+            });
+            company.CallOk("ABDataService", "SaveUpdate_SalesExecutive?is_new_mode=true", new JObject { ["id"] = salesman, ["name"] = "Slab Rep " + salesman.Substring(0, 4),
+                ["code_config"] = new JObject { ["code"] = "SR" + salesman.Substring(0, 6) } });
+            // November 2061: 8,000 earns 500, 15,000 earns 1,200; his sale of 10,000 reaches the first slab only.
+            company.CallOk("ABDataService", "SaveTargetAllocation", new JObject
+            {
+                ["filter"] = new JObject { ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Sales, ["for_year"] = 2061 },
+                ["detail"] = new JArray(new JObject { ["period_index"] = 8, ["slab_index"] = 1, ["target"] = 8000, ["incentive"] = 500, ["target_for_id"] = salesman },
+                                        new JObject { ["period_index"] = 8, ["slab_index"] = 2, ["target"] = 15000, ["incentive"] = 1200, ["target_for_id"] = salesman }),
+            });
+            JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), "", "", sale => { sale.vdate = "2061-11-16"; sale.item_detail[0].salesman.id = salesman; });
+            JToken evaluated = JArray.Parse(company.CallOk("ABDataService", "DisplayTargetEvaluation", new JObject
+            {
+                ["template_id"] = template, ["master_type"] = (int)AbMenuMaster.Target_Evaluation_Sales, ["from_date"] = "2061-11-01", ["to_date"] = "2061-11-30",
+            })).Single(e => (string)e["target_for_id"] == salesman);
+            Assert.Equal(new[] { 10000.0, 8000.0, 500.0, 500.0 }, new[] { (double)evaluated["actual"], (double)evaluated["target"], (double)evaluated["incentive_rate"], (double)evaluated["incentive_amount"] });
+            Assert.Equal("", (string)evaluated["target_on_code"]);
+        }
+
+        [Fact]
+        public void Tally_voucher_types_sent_without_their_parents_leave_the_saved_ones_in_place()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            company.CallOk("ABDataService", "SaveTallyVoucherType", new JValue(new JArray(new JObject { ["NAME"] = "Kept Sales " + tag, ["PARENT"] = "Sales" }).ToString(Newtonsoft.Json.Formatting.None)));
+            Assert.NotEqual((int)APIReturnCode.OK, (int)company.Call("ABDataService", "SaveTallyVoucherType", new JValue(new JArray(new JObject { ["NAME"] = "No Parent " + tag }).ToString(Newtonsoft.Json.Formatting.None)))["ReturnCode"]);
+            Assert.Equal("Kept Sales " + tag, (string)Assert.Single(JArray.Parse(company.CallOk("ABDataService", "GetTallyVoucherType?tally_default_vtype=")))["tally_vtype_name"]);
+        }
+
+        [Fact]
+        public void A_purchase_bill_from_LANRERIA_of_a_company_of_several_locations_stays_at_the_location_it_names()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), depot = Guid.NewGuid().ToString(), bill = Guid.NewGuid().ToString();
+            string item = company.Scalar("select item_id from tr_invoice_detail where vid = '" + JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"))[0] + "'");
+            JObject branch = JObject.Parse(company.CallOk("ABDataService", "Display_Location?location_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1")));
+            branch["id"] = depot; branch["name"] = "Depot " + tag; branch["code_config"] = new JObject { ["code"] = "" };
+            branch["party"] = new JObject { ["id"] = JobDocuments.Party(company, "Customer", "Depot party " + tag, "", "27") };
+            company.CallOk("ABDataService", "SaveUpdate_Location?is_new_mode=true", branch);
+            string query = "enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject general = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyGeneralSetup?" + query));
+            Action<bool> multi_location = on => { general["is_multi_location"] = on; company.CallOk("ABConfigurationService", "Update_CompanyGeneralSetup?" + query + "&country=IN", general); };
+            multi_location(true);
+            try
+            {
+                company.CallOk("ABDataService", "SaveUpdate_PurchaseBillFromLANRERIA?is_new_mode=true", new JObject
+                {
+                    ["id"] = bill, ["type"] = (int)AbMenuMaster.PurchaseBill, ["vdate"] = "2061-11-20", ["party"] = new JObject { ["id"] = JobDocuments.Party(company, "Vendor", "Lan Vendor " + tag, "", "27") },
+                    ["location"] = new JObject { ["id"] = depot }, ["warehouse"] = new JObject { ["id"] = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1") },
+                    ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["document_billing_charges"] = new JObject { ["bill_amount"] = 672, ["bill_value"] = 600, ["taxable_total"] = 600, ["tax_amount_total"] = 72 },
+                    ["item_detail"] = new JArray(new JObject
+                    {
+                        ["id"] = Guid.NewGuid().ToString(), ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject(), ["pack_unit"] = new JObject(), ["grand_pack_unit"] = new JObject(), ["posting_gl"] = new JObject(),
+                        ["tax"] = new JObject(), ["warehouse"] = new JObject(), ["qty"] = 4, ["rate"] = 150, ["amount"] = 600, ["taxable"] = 600, ["tax_rate"] = 12, ["tax_amount"] = 72,
+                    }),
+                });
+            }
+            finally
+            {
+                multi_location(false);
+            }
+            Assert.Equal(depot, company.Scalar("select branch_id from tr_invoice where id = '" + bill + "'"));
+        }
     }
 }
