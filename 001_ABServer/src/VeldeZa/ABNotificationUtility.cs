@@ -353,6 +353,7 @@ namespace ABServer
             }
             catch (Exception ex)
             {
+                ABLogger.LogException(apiData, MethodInfo.GetCurrentMethod(), ex, "Unable to read mail template " + htmlpath);
             }
             finally
             {
@@ -422,7 +423,7 @@ namespace ABServer
                 string imagePath = FABDataService.GetEssentialItemImagePath(partner_code, AbImageType.Item, ABConvert.ToString(row["item_code"]), ABConvert.ToString(row["sub_item_code"]), apiData);
                 imagePath = imagePath.Replace("\\", "/");
 
-                string itemPageUrl = ABConvert.ToString(dr["Item_group_name"]) + "\\" + ABConvert.ToString(row["item_name"]);
+                string itemPageUrl = ABConvert.ToString(row["Item_group_name"]) + "\\" + ABConvert.ToString(row["item_name"]);
 
                 string message2 = message1.Replace("ABItemImage", imagePath).Replace("ABItemPageUrl", itemPageUrl).Replace("ABItemName", ABConvert.ToString(row["item_name"]))
                     .Replace("ABAmount", ABConvert.ToCurrencyFormat(ABConvert.ToString(row["amount"]), ABConvert.ToString(row["currency_code"]), ","))
@@ -459,7 +460,7 @@ namespace ABServer
             }
             catch (Exception ex)
             {
-
+                ABLogger.LogException(apiData, MethodInfo.GetCurrentMethod(), ex, "Unable to read mail template " + htmlpath);
             }
             finally
             {
@@ -1893,7 +1894,7 @@ and T.id = '" + vid + @"'");
 
                 try
                 {
-                    temp = url.Replace("<AB_MESSAGE>", sms_message.Replace("&", "and")).Replace("<AB_NUMBER>", cell_no);
+                    temp = url.Replace("<AB_MESSAGE>", Uri.EscapeDataString(sms_message.Replace("&", "and"))).Replace("<AB_NUMBER>", cell_no);
                     if (attachment_paths != null && attachment_paths.Count > 0 && temp.Contains("<AB_PATH>"))
                     {
                         string file_path = attachment_paths[0];
@@ -1901,7 +1902,7 @@ and T.id = '" + vid + @"'");
                         {
                             bool hasMoreData = false;
                             byte[] fileData = ABConvert.FileToByteArray(file_path, ABConvert.MaxArrayLength, out hasMoreData);
-                            string filename = Guid.NewGuid() + "." + file_path.Split(new char[] { '.' })[1];
+                            string filename = Guid.NewGuid() + Path.GetExtension(file_path);
                             FABUtilityService.SaveAttachmentFileToFTPServer("", filename, fileData, AbFilePath.Document);
 
                             string temp_url = "https://Docs.CalveRia.in/ABDocLink/" + filename;
