@@ -31,7 +31,7 @@ namespace ABServer
 				try
 				{
 					ServicePointManager.SecurityProtocol = (SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12);
-					byte[] bytes = Encoding.ASCII.GetBytes(dataString);
+					byte[] bytes = Encoding.UTF8.GetBytes(dataString);
 					WebRequest webRequest = WebRequest.Create(url);
 					webRequest.Timeout = 12000000;
 					webRequest.ContentType = "application/x-www-form-urlencoded;charset=UTF-8";
@@ -63,7 +63,7 @@ namespace ABServer
 					}
 					if (dataString.Length > 0)
 					{
-						webRequest.ContentLength = (long)dataString.Length;
+						webRequest.ContentLength = (long)bytes.Length;
 						stream = webRequest.GetRequestStream();
 						stream.Write(bytes, 0, bytes.Length);
 						stream.Close();
@@ -81,7 +81,12 @@ namespace ABServer
 				{
 					try
 					{
-						dynamic d = JsonConvert.DeserializeObject(new StreamReader(ex.Response.GetResponseStream()).ReadToEnd());
+						dynamic d;
+						using (WebResponse errResp = ex.Response)
+						using (StreamReader errReader = new StreamReader(errResp.GetResponseStream()))
+						{
+							d = JsonConvert.DeserializeObject(errReader.ReadToEnd());
+						}
 						result = ABGeneral.ABConvert.ToString(d.error.message);
 						ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, ABGeneral.ABConvert.ToString(d.error.message));
 					}
