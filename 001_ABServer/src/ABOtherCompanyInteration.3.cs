@@ -130,7 +130,7 @@ namespace ABServer
 				if (retorg != null && retorg.ReturnCode == APIReturnCode.Success)
 					AddMapping(apiData, id, ABConvert.ToString(zoho_invoice_id), menu);
 				else
-					AddInError(menu.ToString(), zoho_invoice_id, retorg.Message);
+					AddInError(menu.ToString(), zoho_invoice_id, retorg != null ? retorg.Message : string.Empty);
 				return retorg;
 			}
 
