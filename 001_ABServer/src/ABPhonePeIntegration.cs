@@ -63,9 +63,9 @@ namespace ABServer
                   )
            );
 
-            // The SetData result is not checked. A failed log write still returns success with the
-            // gateway data.
-            DataAccess.SetData(apiData, setInfoList);
+            // A failed log write is returned in place of the gateway data.
+            ABGeneral.ABServiceRetObject retSave = DataAccess.SetData(apiData, setInfoList);
+            if ((retSave == null) || (retSave.ReturnCode != APIReturnCode.OK)) return retSave ?? new ABGeneral.ABServiceRetObject(APIReturnCode.ExecuteFailed, "Error");
 
 
             ABGeneral.ABServiceRetObject retObj = new ABGeneral.ABServiceRetObject(APIReturnCode.Success, "");
