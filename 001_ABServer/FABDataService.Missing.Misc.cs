@@ -474,11 +474,12 @@ namespace ABServer
             if (setup == null) return new ABServiceRetObject(APIReturnCode.Missing_IntegrationSetup, "Integration Setup not found");
             IntegrationRetObject link = RazorPayIntegration.GeneratePaymentLink(info.linkNotes, setup.api_key, setup.secret_api_key, info);
             if (link == null || link.ReturnCode != IntegrationReturnCode.OK) return ReturnFromIntegration(link);
-            DataAccess.SetData(apiData, new List<SetDataInfo> { new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveLogPaymentLink,
+            ABServiceRetObject saved = DataAccess.SetData(apiData, new List<SetDataInfo> { new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveLogPaymentLink,
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, info.vtype), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()),
                 new QueryParamML(ParamTypeML.Guid, bill_id), new QueryParamML(ParamTypeML.String, vno), new QueryParamML(ParamTypeML.Decimal, amount), new QueryParamML(ParamTypeML.Guid, customer_id),
                 new QueryParamML(ParamTypeML.String, link.JsonDataTable), new QueryParamML(ParamTypeML.String, bill_id), new QueryParamML(ParamTypeML.String, link.Message, 250)) });
+            if (saved.ReturnCode != APIReturnCode.OK) return saved;
             return new ABServiceRetObject(APIReturnCode.OK, "") { JsonDataTable = link.JsonDataTable };
         }
 
