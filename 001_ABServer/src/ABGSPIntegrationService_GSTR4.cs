@@ -19,8 +19,8 @@ namespace ABServer
             {
                 /// <summary>
                 /// Builds the GSTR-4 JSON for one GSTIN and period from six report sections. A
-                /// section whose report returns null or no rows is left unset in the JSON. IDValue
-                /// carries the file name to use for the JSON.
+                /// failing section report is returned; a section with no rows is left unset in the
+                /// JSON. IDValue carries the file name to use for the JSON.
                 /// </summary>
                 internal static ABServiceRetObject GetGSTR4Json(APIExtendedData apiData, string gstin, string from_date, string to_date)
                 {
@@ -48,6 +48,7 @@ namespace ABServer
 
                     #region GSTR4 b2b (inward supply from regd person), b2bur (inward supply from unregd person)
                     taxproReturn = FABReportService.GetReportData(apiData, (int)AbMenuMaster.TAXPRO_B2B, reportFilter);
+                    if (taxproReturn == null || taxproReturn.ReturnCode != APIReturnCode.Success) return taxproReturn ?? apiReturn;
                     // Offline mode gets the table straight from the report result; otherwise the
                     // JSON payload is turned into a table. Either path can give null, which is
                     // checked next.
@@ -124,6 +125,7 @@ namespace ABServer
                     }
 
                     taxproReturn = FABReportService.GetReportData(apiData, (int)AbMenuMaster.TAXPRO_B2BUR, reportFilter);
+                    if (taxproReturn == null || taxproReturn.ReturnCode != APIReturnCode.Success) return taxproReturn ?? apiReturn;
                     dt = ABGeneral.offlineparameters.offlinemode ? taxproReturn.objDataTable : ABGeneral.ABConvert.JsonToDataTable(taxproReturn);
                     if (dt != null && dt.Rows.Count > 0)
                     {
@@ -175,6 +177,7 @@ namespace ABServer
 
                     #region GSTR4 imp_s (imports)
                     taxproReturn = FABReportService.GetReportData(apiData, (int)AbMenuMaster.TAXPRO_B2B_IMPORTS, reportFilter);
+                    if (taxproReturn == null || taxproReturn.ReturnCode != APIReturnCode.Success) return taxproReturn ?? apiReturn;
                     dt = ABGeneral.offlineparameters.offlinemode ? taxproReturn.objDataTable : ABGeneral.ABConvert.JsonToDataTable(taxproReturn);
                     if (dt != null && dt.Rows.Count > 0)
                     {
@@ -224,6 +227,7 @@ namespace ABServer
 
                     #region GSTR4 cdnr (credit/debit notes from regd person), cdnur (from unregd person)
                     taxproReturn = FABReportService.GetReportData(apiData, (int)AbMenuMaster.TAXPRO_CDNR, reportFilter);
+                    if (taxproReturn == null || taxproReturn.ReturnCode != APIReturnCode.Success) return taxproReturn ?? apiReturn;
                     dt = ABGeneral.offlineparameters.offlinemode ? taxproReturn.objDataTable : ABGeneral.ABConvert.JsonToDataTable(taxproReturn);
                     if (dt != null && dt.Rows.Count > 0)
                     {
@@ -292,6 +296,7 @@ namespace ABServer
                     }
 
                     taxproReturn = FABReportService.GetReportData(apiData, (int)AbMenuMaster.TAXPRO_CDNUR, reportFilter);
+                    if (taxproReturn == null || taxproReturn.ReturnCode != APIReturnCode.Success) return taxproReturn ?? apiReturn;
                     dt = ABGeneral.offlineparameters.offlinemode ? taxproReturn.objDataTable : ABGeneral.ABConvert.JsonToDataTable(taxproReturn);
                     if (dt != null && dt.Rows.Count > 0)
                     {
@@ -349,6 +354,7 @@ namespace ABServer
                     #region GSTR4 txos (composition rate tax)
 
                     taxproReturn = FABReportService.GetReportData(apiData, (int)AbMenuMaster.TAXPRO_TAX_RATES_QUALIFYING_FOR_OUTWRD, reportFilter);
+                    if (taxproReturn == null || taxproReturn.ReturnCode != APIReturnCode.Success) return taxproReturn ?? apiReturn;
                     dt = ABGeneral.offlineparameters.offlinemode ? taxproReturn.objDataTable : ABGeneral.ABConvert.JsonToDataTable(taxproReturn);
                     if (dt != null && dt.Rows.Count > 0)
                     {
