@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using StandIns;
 using Tests.Server;
 using Xunit;
 
@@ -11,7 +12,8 @@ namespace Tests.Integration
     /// <summary>
     /// Jobs around the outside services through the running host: a marketplace's settlement posted to the ledgers, a
     /// new company's free SMS, the company logos written out to their folder, and notifications (a guest user's to the
-    /// company's users, the pending count, the templates of a document type).
+    /// company's users, the pending count, the templates of a document type), a Zoho import's tax-exempt item and a
+    /// document type's default prefix.
     /// </summary>
     [Collection("Company")]
     public class OutsideJob7Tests
@@ -116,6 +118,52 @@ namespace Tests.Integration
             Assert.Contains(listed, t => (string)t["id"] == mail);
             Assert.Equal(new[] { mail }, JArray.Parse(company.CallOk("ABDataService", "GetNotificationTemplate?vtype=PaymentReceipt&id=" + mail)).Select(t => (string)t["id"]));
             Assert.Equal("Invalid Input : vtype", (string)company.Call("ABDataService", "GetNotificationTemplate?vtype=None&id=")["Message"]);
+        }
+
+        [Fact]
+        public void Zoho_import_takes_a_tax_exempt_item_that_has_no_tax_preference()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), org = "8" + Math.Abs(tag.GetHashCode()) % 100000000, token = "1000." + tag, day = "2099-10-12";
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            ZohoBooksStandIn.Organization books = router.ZohoBooks.Organizations[org] = new ZohoBooksStandIn.Organization { Token = token };
+            books.Contacts.Add(new JObject { ["contact_id"] = "C" + tag, ["contact_name"] = "Rao Stores " + tag, ["company_name"] = "Rao Stores " + tag, ["contact_type_formatted"] = "Customer", ["status"] = "active",
+                ["billing_address"] = new JObject { ["address"] = "4 Mill Road", ["city"] = "Pune", ["state"] = "Maharashtra", ["zip"] = "411001", ["country"] = "India" },
+                ["shipping_address"] = new JObject { ["address"] = "4 Mill Road", ["city"] = "Pune", ["state"] = "Maharashtra", ["zip"] = "411001", ["country"] = "India" } });
+            books.Items.Add(new JObject { ["item_id"] = "I" + tag, ["name"] = "Fresh milk " + tag, ["status"] = "active", ["rate"] = 60, ["unit"] = "LTR", ["tax_percentage"] = 0,
+                ["item_tax_preferences"] = new JArray() });
+            books.Invoices.Add(new JObject
+            {
+                ["invoice_id"] = "V" + tag, ["type"] = "invoice", ["invoice_number"] = "ZM-" + tag, ["date"] = day, ["due_date"] = day, ["customer_id"] = "C" + tag, ["currency_code"] = "INR",
+                ["exchange_rate"] = 1, ["is_inclusive_tax"] = false, ["sub_total"] = 600, ["tax_total"] = 0, ["total"] = 600,
+                ["billing_address"] = new JObject { ["address"] = "4 Mill Road" }, ["shipping_address"] = new JObject { ["address"] = "4 Mill Road" },
+                ["line_items"] = new JArray(new JObject { ["item_id"] = "I" + tag, ["name"] = "Fresh milk", ["rate"] = 60, ["quantity"] = 10, ["unit"] = "LTR", ["tax_percentage"] = 0, ["item_total"] = 600 }),
+            });
+            using (StandInServer zoho = OutsideServices.Start(company, router, "zoho_books_url"))
+            {
+                company.Call("ABDataService", "PostZohoBills?from_date=" + day + "&to_date=" + day + "&organization_id=" + org + "&auth_token=" + Uri.EscapeDataString("Zoho-oauthtoken " + token));
+            }
+            // An item with a zero rate and no tax preference (tax-exempt) is imported like any other.
+            Assert.Equal("1", company.Scalar("select count(*) from mst_item where company_id = @c and name = 'Fresh milk " + tag + "'"));
+        }
+
+        [Fact]
+        public void A_default_prefix_with_a_space_saved_twice_is_kept_once()
+        {
+            string vtype = ((int)AbMenuMaster.Proforma_Invoice).ToString(), tag = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper();
+            string setup = company.CallOk("ABConfigurationService", "Display_DocumentNumberingSetup?voucher_type=" + vtype);
+            JObject with_prefix = JObject.Parse(setup);
+            with_prefix["default_prefix"] = "PI " + tag;
+            try
+            {
+                for (int save = 0; save < 2; save++)
+                    company.CallOk("ABConfigurationService", "SaveUpdate_DocumentNumberingSetup?voucher_type=" + vtype, with_prefix);
+                // The prefix is stored without its space, and the second save finds it.
+                Assert.Equal("1", company.Scalar("select count(*) from mst_prefix where company_id = @c and master_type = " + vtype + " and name = 'PI" + tag + "'"));
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "SaveUpdate_DocumentNumberingSetup?voucher_type=" + vtype, JObject.Parse(setup));
+            }
         }
     }
 }
