@@ -403,7 +403,7 @@ namespace ABServer
                             }
                             else
                             {
-                                row.taxable = 0;
+                                row.taxable = taxable;
                             }
                             
 
@@ -612,7 +612,7 @@ namespace ABServer
                             }
                             else
                             {
-                                row.taxable = 0;
+                                row.taxable = row.amount;
                             }
 
                             row.tax_amount = Math.Round(row.taxable * row.tax_rate / 100, 2);
@@ -697,7 +697,7 @@ namespace ABServer
                             }
                             else
                             {
-                                row.taxable = 0;
+                                row.taxable = row.amount;
                             }
 
                             row.tax_amount = Math.Round(row.taxable * row.tax_rate / 100, 2);
