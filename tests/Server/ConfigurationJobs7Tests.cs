@@ -357,5 +357,47 @@ namespace Tests.Server
             Assert.Equal(20, reports.Count);
             Assert.Equal("Groups " + group.Substring(0, 4), (string)reports.Single(r => (int)r["id"] == slot)["code"]);
         }
+
+        [Fact]
+        public void A_Vinculum_invoice_line_of_a_zero_gst_rate_is_invoiced_with_its_amount_as_its_taxable_value()
+        {
+            string tag = NewId().Substring(0, 8), customer = NewId(), item = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new AbIPartyMaster { id = customer, name = "Nil Buyer " + tag, id_name = "Nil Buyer " + tag,
+                shipping_address_same = true, billing_address = new ABAddressInfo { address = "5 Hill Road", pin = "411001", country = "IN", state = company.Scalar("select id from mst_state where company_id = @c and code_no = '27' limit 1") } });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = item, ["name"] = "Rice " + tag, ["mrp"] = 250, ["sales_rate"] = 250, ["type"] = (int)AbItemType.Service, ["mapping_codes"] = new JArray(new JObject { ["code"] = "N-" + tag }),
+                ["stock_unit_id"] = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS'"), ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            company.CallOk("ABDataService", "SaveVinculumWarehouseMapping", new JArray(new JObject { ["ab_warehouse"] = new JObject { ["id"] = company.Scalar("select id from mst_warehouse where company_id = @c and is_default = 1 limit 1") }, ["vinculum_warehouse"] = "Pune DC" }));
+            StandInRouter router = new StandInRouter(System.IO.TextWriter.Null);
+            OutsideServices.Vinculum(company, router, tag).Invoices.Add(new JObject
+            {
+                ["orderId"] = "N" + tag, ["orderNo"] = "SO-N" + tag, ["orderLocation"] = "WH1", ["orderLocationName"] = "Pune DC", ["channelName"] = "Web", ["paymentMethod"] = "Prepaid", ["status"] = "Shipped complete",
+                ["orderDate"] = "2099-03-10 12:00:00", ["orderAmount"] = 500, ["orderCurrency"] = "INR", ["conversionRate"] = 1, ["customerName"] = "Nil Buyer " + tag, ["billName"] = "Nil Buyer " + tag,
+                ["billCity"] = "Pune", ["billState"] = "Maharashtra", ["billPincode"] = "411001", ["invoice_no"] = "VIN-N" + tag,
+                ["items"] = new JArray(new JObject { ["lineno"] = "1", ["sku"] = "N-" + tag, ["status"] = "Shipped complete", ["orderQty"] = 2, ["shippedQty"] = 2, ["unitPrice"] = 250, ["taxAmount"] = 0, ["gstRt"] = 0 }),
+            });
+            using (OutsideServices.Start(company, router))
+            {
+                company.CallOk("ABDataService", "PullFromVinculum?vtype=Invoice&from_date=2099-03-10&to_date=2099-03-10");
+            }
+            string header = company.Scalar("select id from vinculum_header where company_id = @c and order_id = 'N" + tag + "'");
+            CompanyFixture.Ok(company.Call("ABDataService", "SaveVinculumInvoice?branch_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), new JArray(header)));
+            // A nil-rated line is taxable at its whole amount (2 x 250), and so is the invoice.
+            Assert.Equal("500.00|500.00", company.Scalar("select concat(round(d.taxable, 2), '|', round(i.taxable_total, 2)) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.company_id = @c and i.udf1 = 'N" + tag + "'"));
+        }
+
+        [Fact]
+        public void A_document_link_whose_printed_file_is_gone_answers_an_error_not_an_empty_document()
+        {
+            // The link of a mailed document, kept as the mail keeps it, whose file was since cleared from the temporary folder.
+            string url_id = NewId();
+            company.Scalar("insert into enterprise.log_url_transaction (id, updated_at, enterprise_id, company_id, mail_type, url_type, voucher_token, vid, vtype, vno) values ('" + url_id + "', now(), '"
+                + company.LoggedIn["enterprise_id"] + "', @c, 0, 0, 'gone-" + url_id + ".pdf', '" + NewId() + "', " + (int)AbMenuMaster.SalesInvoice + ", 'INV-GONE')");
+            JObject shown = company.Call("ABUtilityService", "GetDocumentURLInfo?url_id=" + url_id);
+            Assert.NotEqual((int)APIReturnCode.Success, (int)shown["ReturnCode"]);
+            Assert.Equal("Unable to read document file", (string)shown["Message"]);
+        }
     }
 }
