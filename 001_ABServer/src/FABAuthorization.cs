@@ -874,10 +874,10 @@ namespace ABServer
                         )
                         ));
                     // Save for Next Level
+                    UpdateIndirectVoucherInfo(apiData, voucher_info);
                     List<UserNotificationInfo> lstPendingApprover = GetOverrideUser(apiData, voucher_info.vdate, GetApprovalPendingForUser(apiData, ApprovalConfiguration, voucher_info, voucher_info.current_level + 1));
                     if (lstPendingApprover != null && lstPendingApprover.Count > 0)
                     {
-                        UpdateIndirectVoucherInfo(apiData, voucher_info);
                         Guid auth_id = Guid.NewGuid();
                         lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveApproval,
                             new QueryParamML(ParamTypeML.Guid, auth_id),
