@@ -183,7 +183,7 @@ namespace ABServer
 
     public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
     {
-      if (operandIndex == 1 || operandIndex == 2 || operandIndex == 4)
+      if (operandIndex == 0 || operandIndex == 1 || operandIndex == 3)
       {
         if (type == typeof(Guid))
           return true;
@@ -191,7 +191,7 @@ namespace ABServer
         return false;
       }
 
-      if (operandIndex == 3)
+      if (operandIndex == 2)
       {
         if (type == typeof(DateTime))
           return true;
@@ -245,7 +245,7 @@ namespace ABServer
                                                                       " and tm.approval_status = " + AbApprovalStatus.Approved.GetHashCode() +
                                                                       " and tm.pos_party_id is not NULL" +
                                                                       " and tm.pos_party_id = '" + PartyID + "' " +
-                                                                      " and tm.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy") + "# " +
+                                                                      " and tm.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                                                                       " and tm.vid <> '" + ABConvert.ToGuid(VoucherID) + "'"
                                                                       , DatabaseType.SQLServer, out result);
       else
