@@ -199,7 +199,7 @@ namespace ABServer
 
     public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
     {
-      if (operandIndex == 1 || operandIndex == 2 || operandIndex == 3)
+      if (operandIndex == 0 || operandIndex == 1 || operandIndex == 2)
       {
         if (type == typeof(Guid))
           return true;
@@ -207,7 +207,7 @@ namespace ABServer
         return false;
       }
 
-      if (operandIndex == 4)
+      if (operandIndex == 3)
       {
         if (type == typeof(DateTime))
           return true;
