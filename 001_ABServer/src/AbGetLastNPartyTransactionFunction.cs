@@ -46,7 +46,7 @@ namespace ABServer
 
     public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
     {
-      if (operandIndex == 1 || operandIndex == 2 || operandIndex == 5)
+      if (operandIndex == 0 || operandIndex == 1 || operandIndex == 4)
       {
         if (type == typeof(Guid))
           return true;
@@ -54,7 +54,7 @@ namespace ABServer
         return false;
       }
 
-      if (operandIndex == 3)
+      if (operandIndex == 2)
       {
         if (type == typeof(DateTime))
           return true;
@@ -62,7 +62,7 @@ namespace ABServer
         return false;
       }
 
-      if (operandIndex == 4 || operandIndex == 6)
+      if (operandIndex == 3 || operandIndex == 5)
       {
         if (type == typeof(Int32))
           return true;
@@ -98,8 +98,6 @@ namespace ABServer
         return string.Empty;
 
       string transaction_detail = string.Empty;
-      // Operand positions here are zero-based, while IsValidOperandType uses 1-based indexes, so
-      // operand 1 there is operands[0] here.
       Guid PartyID = ABConvert.ToGuid(operands[0]);
       string CompanyID = ABConvert.ToString(operands[1]);
       DateTime VoucherDate = ABConvert.ToDateTimeFromString(ABConvert.ToString(operands[2]), "");
