@@ -115,11 +115,11 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Operand positions are counted from 1: the two ids as Guid, the mapping type as string.
+        /// Operand positions are counted from 0: the two ids as Guid, the mapping type as string.
         /// </summary>
         public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
         {
-            if ((operandIndex == 1) || (operandIndex == 2))
+            if ((operandIndex == 0) || (operandIndex == 1))
             {
                 if (type == typeof(Guid))
                 {
@@ -127,7 +127,7 @@ namespace ABServer
                 }
                 return false;
             }
-            if (operandIndex == 3)
+            if (operandIndex == 2)
             {
                 if (type == typeof(string))
                 {
