@@ -64,9 +64,9 @@ namespace ABServer
 
         public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
         {
-            if (operandIndex == 1 || operandIndex == 2)
+            if (operandIndex == 0 || operandIndex == 1)
             {
-                if (type == typeof(Guid))
+                if (type == typeof(Guid) || (operandIndex == 1 && type == typeof(string)))
                     return true;
                 else
                     return false;
