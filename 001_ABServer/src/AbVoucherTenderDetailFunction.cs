@@ -113,7 +113,7 @@ namespace ABServer
 
         public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
         {
-            if (operandIndex == 1)
+            if (operandIndex == 0)
             {
                 if (type == typeof(Guid))
                 {
@@ -121,7 +121,7 @@ namespace ABServer
                 }
                 return false;
             }
-            if (operandIndex == 2)
+            if (operandIndex == 1)
             {
                 if (type == typeof(Guid))
                 {
