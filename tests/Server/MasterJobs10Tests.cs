@@ -10,7 +10,7 @@ namespace Tests.Server
     /// Masters jobs as a new user does them, through the running host on the company of the "Company" collection
     /// (Maharashtra): the tax split of the item look-ups for parties in and out of the state, new codes of states
     /// and units, the sub item look-up, the customer list without sub parties, the city name check, the state of
-    /// displayed places and the price category of a party.
+    /// displayed places and the price category of a party; CRM contacts without a phone and a ticket closed by a task action.
     /// </summary>
     [Collection("Company")]
     public class MasterJobs10Tests
@@ -138,6 +138,53 @@ namespace Tests.Server
             Assert.Equal("Maharashtra", (string)Shown("Display_Port?id=" + port)["address"]["state_name"]);
             Assert.Equal("Maharashtra", (string)Shown("Display_Warehouse?warehouse_id=" + warehouse)["address"]["state_name"]);
             Assert.Equal("Maharashtra", (string)Shown("Display_Location?location_id=" + company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"))["address"]["state_name"]);
+        }
+
+        [Fact]
+        public void Two_crm_contacts_with_an_email_and_no_phone_are_both_saved()
+        {
+            foreach (string name in new[] { "Mail only buyer", "Mail only dealer" })
+            {
+                string id = NewId();
+                // Before, the second was refused 'Phone No. already exist': its blank phone matched the first one's.
+                company.CallOk("ABDataService", "ABCRM_SaveUpdate_Contact?is_new_mode=true", new JObject
+                {
+                    ["id"] = id, ["name"] = name + " " + id.Substring(0, 6), ["title"] = "Mr", ["contact_type"] = (int)ABCRM_ContactType.Prospect, ["off_phone"] = "",
+                    ["off_email"] = id.Substring(0, 8) + "@example.com", ["code_config"] = new JObject { ["code"] = "" },
+                });
+                Assert.Equal(name + " " + id.Substring(0, 6), company.Scalar("select name from abcrm_mst_contact where id = '" + id + "'"));
+            }
+        }
+
+        [Fact]
+        public void A_task_action_that_closes_the_stage_of_a_task_about_a_ticket_shows_the_ticket_closed()
+        {
+            string customer = NewId(), ticket = NewId(), task = NewId();
+            JObject none = new JObject();
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_Contact?is_new_mode=true", new JObject
+            {
+                ["id"] = customer, ["name"] = "Ticket buyer " + customer.Substring(0, 6), ["title"] = "Ms", ["contact_type"] = (int)ABCRM_ContactType.Prospect,
+                ["off_phone"] = "98" + DateTime.Now.ToString("HHmmssff"), ["off_email"] = "buyer@example.com", ["code_config"] = new JObject { ["code"] = "" },
+            });
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_CustomerCareTicket?is_new_mode=true", new JObject
+            {
+                ["id"] = ticket, ["vdate"] = "2098-12-10", ["customer"] = new JObject { ["id"] = customer }, ["subject"] = "Scale reads high", ["urgency"] = (int)ABCustomerCareUrgency.High,
+                ["status"] = new JObject { ["id"] = "1" }, ["category"] = none, ["sub_category"] = none, ["location"] = none, ["owner"] = none, ["product_group"] = none,
+                ["project"] = none, ["site"] = none, ["work_order"] = none, ["voucher_number"] = none, ["common_property"] = none,
+            });
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_Task?is_new_mode=true", new JObject
+            {
+                ["id"] = task, ["vdate"] = "2098-12-10", ["title"] = "Calibrate the scale", ["start_datetime"] = "2098-12-11 10:00:00", ["due_datetime"] = "2098-12-11 11:00:00",
+                ["priority"] = (int)ABTaskPriority.High, ["status"] = (int)ABTaskStatus.Saved, ["related_to_id"] = ticket,
+                ["location"] = none, ["owner"] = none, ["task_type"] = none, ["project"] = none, ["site"] = none, ["stage"] = none, ["activity"] = none, ["voucher_number"] = none, ["common_property"] = none,
+            });
+            company.CallOk("ABDataService", "ABCRM_AddTask_Action", new JObject
+            {
+                ["id"] = NewId(), ["task_appointment_id"] = task, ["remark"] = "Calibrated", ["status"] = (int)ABTaskStatus.Completed, ["source_type"] = (int)ABCRMCommunicationSourceType.Task,
+                ["update_lead_status"] = true, ["stage"] = new JObject { ["id"] = "2" }, ["closure_reason"] = none,
+            });
+            // Before, the ticket took the id of the lead stage of code 2 ('Closed - Win'), no ticket status.
+            Assert.Equal("Closed", (string)Shown("ABCRM_Display_CustomerCareTicket?id=" + ticket)["status"]["name"]);
         }
     }
 }
