@@ -87,7 +87,9 @@ namespace ABServer
                 // caller's lists instead of returning new ones.
                 result.billing_setup_document_wise = new List<ABBillingSetup>();
                 result.billing_setup_item_wise = new List<ABBillingSetup>();
-                GetBillingSetup(apiData, retValue, company_id, ABBillingSetupType.SalesDocument, result.billing_setup_document_wise, result.billing_setup_item_wise);
+                ABServiceRetObject billingRet = new ABServiceRetObject(APIReturnCode.OK, "");
+                GetBillingSetup(apiData, billingRet, company_id, ABBillingSetupType.SalesDocument, result.billing_setup_document_wise, result.billing_setup_item_wise);
+                if (billingRet.ReturnCode != APIReturnCode.OK) return billingRet;
 
                 retValue.JsonDataTable = ABConvert.ClassToJson(result);
                 return retValue.ReturnOK();
@@ -221,7 +223,9 @@ namespace ABServer
                 // Created here because GetBillingSetup adds into these lists by reference.
                 result.billing_setup_document_wise = new List<ABBillingSetup>();
                 result.billing_setup_item_wise = new List<ABBillingSetup>();
-                GetBillingSetup(apiData, retValue, company_id, ABBillingSetupType.PurchaseDocument, result.billing_setup_document_wise, result.billing_setup_item_wise);
+                ABServiceRetObject billingRet = new ABServiceRetObject(APIReturnCode.OK, "");
+                GetBillingSetup(apiData, billingRet, company_id, ABBillingSetupType.PurchaseDocument, result.billing_setup_document_wise, result.billing_setup_item_wise);
+                if (billingRet.ReturnCode != APIReturnCode.OK) return billingRet;
 
                 retValue.JsonDataTable = ABConvert.ClassToJson(result);
                 return retValue.ReturnOK();
