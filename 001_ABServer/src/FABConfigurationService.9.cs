@@ -55,7 +55,9 @@ namespace ABServer
                     oData.on_behalf_branch = ABConvert.ToBool(dr["on_behalf_branch"]);
                     oData.ledger_document_attribute = GetCustomField(apiData, oRec, company_id, ABCustomFieldsType.LedgerDocument);
                 }
-                oData.default_ledger = GetDefaultLedger(apiData, oRec, company_id);
+                ABServiceRetObject ledgerRet = new ABServiceRetObject(APIReturnCode.OK, "");
+                oData.default_ledger = GetDefaultLedger(apiData, ledgerRet, company_id);
+                if (ledgerRet.ReturnCode != APIReturnCode.OK) return ledgerRet;
                 dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.GetFinanceSetup_DefaultLedgerGroup, out strErr,
                                                    new QueryParamML(ParamTypeML.Guid, company_id));
                 if (!string.IsNullOrWhiteSpace(strErr)) return new ABServiceRetObject(APIReturnCode.Failure, strErr);
