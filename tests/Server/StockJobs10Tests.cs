@@ -1284,6 +1284,34 @@ namespace Tests.Server
             Assert.Equal("10 0", Balance(tumbler) + " " + company.Scalar("select count(*) from et_stock where item_id = '" + tumbler + "' and vtype in (16, 17, 66, 67)"));
         }
 
+        [Fact]
+        public void Jewellery_of_an_item_whose_barcode_has_a_hyphen_is_tagged_on_from_the_whole_barcode()
+        {
+            string mark = "J-" + NewId().Substring(0, 4).ToUpper(), ring = NewId(), vdate = "2097-03-10";
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = ring, ["name"] = "Ring " + ring.Substring(0, 6), ["stock_unit_id"] = unit, ["barcode"] = mark,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            JObject line = Line(ring, 2, 50);
+            line["jwellery_details"] = new JArray(new JObject { ["gross_weight"] = 5.5, ["rate"] = 6000, ["mrp"] = 40000 }, new JObject { ["gross_weight"] = 4.25, ["rate"] = 6000, ["mrp"] = 30000 });
+            Purchase(ring, 2, line, vdate: vdate);
+            // Before, the second tag was cut at the barcode's hyphen ("J-1") and no tag "<barcode>-2" was found.
+            Assert.Equal(4.25, (double)JObject.Parse(company.CallOk("ABDataService", "GetJwelleryTagInfo?item_id=" + ring + "&vdate=" + vdate + "&vid=&tag_no=" + mark + "-2"))["gross_weight"]);
+        }
+
+        [Fact]
+        public void A_bulk_update_of_a_customer_deleted_meanwhile_says_it_was_not_updated()
+        {
+            string customer = Customer();
+            company.CallOk("ABDataService", "Delete_Document?master_type=Customer&remark=x&id=" + customer);
+            JObject answer = company.Call("ABDataService", "MasterBulkUpdate?master_type=Customer",
+                new JArray(new JObject { ["id"] = customer, ["updated_values"] = new JArray(new JObject { ["id"] = "facebook", ["name"] = "buyer.page" }) }));
+            // Before, the row was skipped and the batch answered OK.
+            Assert.NotEqual(0, (int)answer["ReturnCode"]);
+            Assert.StartsWith(customer + " has error", (string)answer["Message"]);
+        }
+
         /// <summary>
         /// Goods of the lines given (on the Sales ledger) issued from the default location to a new branch, its store and its
         /// party the (SaveUpdate_InterBranch). Each branch stands in the other's books under the party of its location
