@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -698,6 +698,41 @@ namespace Tests.Server
             // Before: 'party 1 248|Sales 0 224' (the tax in Sales as well as in Output).
             Assert.Equal("party 1 224|Sales 0 200", company.Scalar("select group_concat(concat(if(t.party_id is null, l.name, 'party'), ' ', t.debit_credit, ' ', round(t.amount)) order by t.party_id is null separator '|') "
                 + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + back + "' and l.name not like '%GST%'"));
+        }
+
+        [Fact]
+        public void Journal_whose_lines_balance_posts_no_round_off()
+        {
+            string postage = Guid.NewGuid().ToString(), courier = Guid.NewGuid().ToString(), id = Guid.NewGuid().ToString();
+            foreach (var ledger in new[] { Tuple.Create(postage, "Postage "), Tuple.Create(courier, "Courier ") })
+            {
+                company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject
+                {
+                    ["id"] = ledger.Item1, ["name"] = ledger.Item2 + ledger.Item1.Substring(0, 6), ["code_config"] = new JObject { ["code"] = "PC" + ledger.Item1.Substring(0, 6) },
+                    ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Indirect Expenses'"),
+                });
+            }
+            // 0.1 + 0.2 against 0.3: before, the sum's binary error left a difference that posted a Round Off line of 0.
+            company.CallOk("ABDataService", "SaveUpdate_JournalVoucher?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = "2061-03-14", ["location"] = new JObject { ["id"] = Location }, ["narration"] = "stamps",
+                ["voucher_number"] = new JObject(), ["common_property"] = new JObject(), ["category"] = new JObject(),
+                ["ledger_detail"] = new JArray(Line(postage, 0, 0.1), Line(courier, 0, 0.2), Line(Ledger("Cash"), 1, 0.3)),
+            });
+            Assert.Equal("Cash 1 0.30|Courier 0 0.20|Postage 0 0.10", company.Scalar("select group_concat(concat(substring_index(l.name, ' ', 1), ' ', t.debit_credit, ' ', round(t.amount, 2)) order by l.name separator '|') "
+                + " from et_transaction_master t inner join mst_ledger l on l.id = t.gl_id where t.vid = '" + id + "'"));
+        }
+
+        [Fact]
+        public void Sales_invoice_is_not_exported_as_a_sales_challan()
+        {
+            string day = "2061-05-22", customer = JobDocuments.Party(company, "Customer", "Customer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            JObject invoice = JobDocuments.Document(company, customer, Location, 2, 150, day);
+            invoice["item_detail"][0]["posting_gl"] = new JObject { ["id"] = Ledger("Sales") };
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Invoice&is_new_mode=true", invoice);
+            // Before, the challan export read every invoice of the period (with the vtype filter alone, every one saved as Invoice).
+            JObject answer = company.Call("ABImportService", "ExportVoucherToExcel?master_type=ChallanSales&from_date=" + day + "&to_date=" + day);
+            Assert.Equal((int)ABGeneral.APIReturnCode.OK + " No Data for given period", (int)answer["ReturnCode"] + " " + (string)answer["Message"]);
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
