@@ -111,12 +111,12 @@ namespace ABServer
                     DateTime lwd = ABConvert.ToDateTime(emp["left_date"]);
                     if (payroll_month_start_end_date.FromDate <= doj && doj <= payroll_month_start_end_date.ToDate)
                     {
-                        temp_days = temp_days + (doj.Day - 1);
+                        temp_days = temp_days + (doj.Date - payroll_month_start_end_date.FromDate.Date).Days;
                     }
 
                     if (payroll_month_start_end_date.FromDate <= lwd && lwd <= payroll_month_start_end_date.ToDate)
                     {
-                        temp_days = temp_days + (payroll_month_start_end_date.ToDate.Day - lwd.Day);
+                        temp_days = temp_days + (payroll_month_start_end_date.ToDate.Date - lwd.Date).Days;
                     }
 
                     no_of_leave_to_be_transferrred = attendance_portion_for_the_month - attendence.leave_without_pay - temp_days;
