@@ -13,7 +13,8 @@ namespace Tests.Server
     /// a tour are deleted by their types, the CRM's contacts refreshed take in the company's users, a holiday on a weekly off
     /// counts once in the month, a deleted leave application gives its days back, leave deducted on the full month is so shown and kept, a leave
     /// application saved takes its days from the balance, a leave encashment is held to the balance, an adjustment, a remark and an end of service are listed and deleted,
-    /// a day worked on a weekly off is earned leave to take, a salesman's sale counts towards his target.
+    /// a day worked on a weekly off is earned leave to take, a salesman's sale counts towards his target, a joining inside a month
+    /// cut off on the 20th leaves out only the days before it, device punches of an unknown employee code are answered with that row.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobs10Tests
@@ -321,6 +322,40 @@ namespace Tests.Server
                 others["leave_deduction_based_on"] = kept;
                 company.CallOk("ABConfigurationService", "SaveUpdate_HROtherSetup" + setup, others);
             }
+        }
+
+        [Fact]
+        public void Joining_inside_a_payroll_month_cut_off_on_the_20th_leaves_out_only_the_days_before_joining()
+        {
+            string code = "J" + DateTime.Now.ToString("HHmmssff"), setup = "?enterprise_id=" + (string)company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, emp = ImportedEmployee("Period joiner ", code, "25/11/2029");
+            JObject others = JObject.Parse(company.CallOk("ABConfigurationService", "Display_HROtherSetup?company_id=" + company.CompanyId));
+            JToken kept = others["payroll_cutoff_date"];
+            others["payroll_cutoff_date"] = 20;
+            company.CallOk("ABConfigurationService", "SaveUpdate_HROtherSetup" + setup, others);
+            try
+            {
+                // December 2029 runs from 21 November to 20 December: joined on the 25th, four days of it are not his.
+                JToken month = JArray.Parse(company.CallOk("ABDataService", "Display_MonthlyAttendanceProcess", new JObject { ["month"] = 12, ["year"] = 2029, ["employees_ids"] = emp, ["is_process"] = true })).Single();
+                Assert.Equal(4.0, (double)month["setup_days"] - (double)month["leave_without_pay"] - (double)month["paid_days"]);
+            }
+            finally
+            {
+                others["payroll_cutoff_date"] = kept;
+                company.CallOk("ABConfigurationService", "SaveUpdate_HROtherSetup" + setup, others);
+            }
+        }
+
+        [Fact]
+        public void Device_punches_naming_an_unknown_employee_code_are_answered_with_the_row_not_taken()
+        {
+            string code = "P" + DateTime.Now.ToString("HHmmssff");
+            string emp = ImportedEmployee("Device puncher ", code, "01/11/2026");
+            JObject answer = company.Call("ABDataService", "SaveUpdate_DailyAttendenceIntegration", new JArray(
+                new JObject { ["employee_code"] = code, ["for_date"] = "2029-03-05", ["in_time"] = "09:29", ["out_time"] = "17:55" },
+                new JObject { ["employee_code"] = "Z" + code, ["for_date"] = "2029-03-05", ["in_time"] = "09:31", ["out_time"] = "18:02" }));
+            Assert.Equal((int)APIReturnCode.InvalidInput, (int)answer["ReturnCode"]);
+            Assert.Equal("2 Invalid Code", string.Join(" ", JArray.Parse((string)answer["JsonDataTable"]).Select(r => (int)r["row_no"] + " " + (string)r["message"])));
+            Assert.Equal("1", company.Scalar("select count(*) from tr_pay_attendence_daily where emp_id = '" + emp + "' and for_date = '2029-03-05'"));
         }
     }
 }
