@@ -420,15 +420,16 @@ namespace ABServer
                                 TShiftIn = ABConvert.ToDateTime(dsShast.Tables[0].Rows[0]["in_time"]);
                                 TShiftOut = ABConvert.ToDateTime(dsShast.Tables[0].Rows[0]["out_time"]);
 
-                                // Like the punch out time, the shift out time is moved to the
-                                // next day when it is earlier than shift-in, as for a night shift.
                                 TShiftIn = new DateTime(dtFor.Year, dtFor.Month, dtFor.Day, TShiftIn.Hour, TShiftIn.Minute, 0);
                                 TShiftOut = new DateTime(dtFor.Year, dtFor.Month, dtFor.Day, TShiftOut.Hour, TShiftOut.Minute, 0);
-                                if (TShiftIn > TShiftOut)
-                                {
-                                    TShiftOut = TShiftOut.AddDays(1);
-                                }
                             }
+                        }
+                        // Like the punch out time, the shift out time is moved to the next day
+                        // when it is earlier than shift-in, as for a night shift, whether the
+                        // shift was sent or looked up.
+                        if (TShiftIn > TShiftOut && TShiftOut != ABConvert.DBMinimumDate)
+                        {
+                            TShiftOut = TShiftOut.AddDays(1);
                         }
 
                         lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtDailyAttendence,
