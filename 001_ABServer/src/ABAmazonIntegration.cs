@@ -148,7 +148,7 @@ namespace ABServer
                                         " Select amazon_report_data.*, " +
                                           " (select Top 1 id  from tr_invoice  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
                                           " and vtype = iif(Transaction_Type = 'Shipment', " + AbMenuMaster.Sales_Invoice.GetHashCode() + ", " + AbMenuMaster.Credit_Note_Customer.GetHashCode() + ")" +
-                                          " and vdate >= #" + objPeriod.FromDate.ToString("MM/dd/yyyy") + "# and vdate <= #" + objPeriod.ToDate.ToString("MM/dd/yyyy") + "# "
+                                          " and vdate >= #" + objPeriod.FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# and vdate <= #" + objPeriod.ToDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# "
                                           + " and remark = '" + strNarration + "' and (ref_vno & '') = amazon_report_data.Invoice_Number " +
                                           " ) as bill_id " +
                                           " from amazon_report_data " +
