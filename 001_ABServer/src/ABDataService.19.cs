@@ -350,7 +350,7 @@ namespace ABServer
                     if (!string.IsNullOrWhiteSpace(itm.shipping_date))
                     {
                         if (offlineparameters.isMDBDataModeforService())
-                            strUpdate += " shipping_date = #" + ABConvert.ToDateTimeFromString(itm.shipping_date).ToString("MM/dd/yyyy") + "#,";
+                            strUpdate += " shipping_date = #" + ABConvert.ToDateTimeFromString(itm.shipping_date).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#,";
                         else
                             strUpdate += " shipping_date = '" + ABConvert.ToDateTimeFromString(itm.shipping_date).ToString("yyyy-MM-dd") + "',";
                         isAdded = true;
@@ -365,7 +365,7 @@ namespace ABServer
                     if (!string.IsNullOrWhiteSpace(itm.eway_bill_date))
                     {
                         if (offlineparameters.isMDBDataModeforService())
-                            strUpdate += " eway_bill_date = #" + ABConvert.ToDateTimeFromString(itm.eway_bill_date).ToString("MM/dd/yyyy") + "#,";
+                            strUpdate += " eway_bill_date = #" + ABConvert.ToDateTimeFromString(itm.eway_bill_date).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#,";
                         else
                             strUpdate += " eway_bill_date = '" + ABConvert.ToDateTimeFromString(itm.eway_bill_date).ToString("yyyy-MM-dd") + "',";
                         isAdded = true;
@@ -373,7 +373,7 @@ namespace ABServer
                     if (!string.IsNullOrWhiteSpace(itm.eway_valid_upto))
                     {
                         if (offlineparameters.isMDBDataModeforService())
-                            strUpdate += " eway_valid_upto = #" + ABConvert.ToDateTimeFromString(itm.eway_valid_upto).ToString("MM/dd/yyyy") + "#,";
+                            strUpdate += " eway_valid_upto = #" + ABConvert.ToDateTimeFromString(itm.eway_valid_upto).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#,";
                         else
                             strUpdate += " eway_valid_upto = '" + ABConvert.ToDateTimeFromString(itm.eway_valid_upto).ToString("yyyy-MM-dd") + "',";
                         isAdded = true;
@@ -399,7 +399,7 @@ namespace ABServer
                     if (!string.IsNullOrWhiteSpace(itm.ack_date))
                     {
                         if (offlineparameters.isMDBDataModeforService())
-                            strUpdate += " AckDt = #" + ABConvert.ToDateTimeFromString(itm.ack_date).ToString("MM/dd/yyyy") + "#,";
+                            strUpdate += " AckDt = #" + ABConvert.ToDateTimeFromString(itm.ack_date).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#,";
                         else
                             strUpdate += " AckDt = '" + ABConvert.ToDateTimeFromString(itm.ack_date).ToString("yyyy-MM-dd") + "',";
                         isAdded = true;
