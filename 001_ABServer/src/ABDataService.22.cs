@@ -750,7 +750,7 @@ namespace ABServer
                             ABConvert.ToDouble(dr["qty"]) + "," +
                             "" + ABConvert.ToDouble(dr["sales_rate"]) + "," + ABConvert.ToInt32(dr["garment_item_type"]) + "," +
                             "0,''," + ABConvert.ToDouble(dr["mrp"]) + "," + ABConvert.ToDouble(dr["wholesale_rate"]) + "," +
-                            "#" + ABConvert.ToDateTime(dr["vdate"]).ToString("MM/dd/yyyy") + "#," + ABConvert.ToDouble(dr["markup_percentage"]) +
+                            "#" + ABConvert.ToDateTime(dr["vdate"]).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#," + ABConvert.ToDouble(dr["markup_percentage"]) +
                             "," + ABConvert.ToInt32(dr["ri_tag"]) + "," + ABConvert.ToDouble(dr["pack_qty"]) + "," + ABConvert.ToDouble(dr["gpack_qty"]) + ")", DatabaseType.mysql);
 
             }
