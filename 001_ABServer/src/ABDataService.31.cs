@@ -605,7 +605,7 @@ namespace ABServer
                             bill_no = ABConvert.ToString(dr["vno"]);
                         }
 
-                        FABDataService.ExecuteMisc(extended_data, "update tr_invoice set ag_bill_no = '" + (bill_no ?? "").Replace("'", "''") + "', ag_bill_date = #" + ABConvert.ToDateTime(dr["vdate"]).ToString("MM/dd/yyyy") + "#" +
+                        FABDataService.ExecuteMisc(extended_data, "update tr_invoice set ag_bill_no = '" + (bill_no ?? "").Replace("'", "''") + "', ag_bill_date = #" + ABConvert.ToDateTime(dr["vdate"]).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#" +
                                                                   "  where id = '" + ABConvert.ToGuid(dr["ret_id"]) + "' ", DatabaseType.MySql, null);
                     }
                 }
