@@ -503,7 +503,7 @@ namespace ABServer
                 // Access date literals are wrapped in # and written month first. MySQL takes a
                 // quoted year-month-day string. Only bills dated on or before as_on are listed.
                 if (offlineparameters.isMDBDataModeforService())
-                    condition += " and OS.bill_date <= #" + ABConvert.ToDateTimeFromString(as_on).ToString("MM/dd/yyyy") + "# ";
+                    condition += " and OS.bill_date <= #" + ABConvert.ToDateTimeFromString(as_on).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# ";
                 else
                     condition += " and OS.bill_date <= '" + ABConvert.ToDateTimeFromString(as_on).ToString("yyyy-MM-dd") + "' ";
 
