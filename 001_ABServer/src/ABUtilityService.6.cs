@@ -122,7 +122,7 @@ namespace ABServer
                 }
 
                 // The new company's books start on the first day of its own period.
-                CommandList.Add("Update con_setup_general Set book_start_date = #" + FromDate.ToString("MM/dd/yyyy") + "# where company_id = '" + c_id + "'");
+                CommandList.Add("Update con_setup_general Set book_start_date = #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# where company_id = '" + c_id + "'");
 
 
                 // Execute
@@ -141,7 +141,7 @@ namespace ABServer
                     foreach (DataRow User in DSUserLocations.Tables[0].Rows)
                     {
                         RetObj = FABDataService.ExecuteMisc(ext, "insert into ent_user_company_mapping (id, updated_at, user_id, company_id, enterprise_id, is_active, is_default, is_guest, guest_email_verified) " +
-                            "Values('" + Guid.NewGuid().ToString() + "', #" + DateTime.Now.ToString("MM/dd/yyyy") + "#, '" + ABConvert.ToString(User["user_id"]) + "', '" + c_id + "', '" + ABConvert.ToString(User["enterprise_id"]) + "', " +
+                            "Values('" + Guid.NewGuid().ToString() + "', #" + DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#, '" + ABConvert.ToString(User["user_id"]) + "', '" + c_id + "', '" + ABConvert.ToString(User["enterprise_id"]) + "', " +
                             ABConvert.ToInt32(User["is_active"]) + ", " + ABConvert.ToInt32(User["is_default"]) + ", " + ABConvert.ToInt32(User["is_guest"]) + ", " + ABConvert.ToInt32(User["guest_email_verified"]) + ")");
                     }
                 }
@@ -177,15 +177,15 @@ namespace ABServer
                 // branch runs.
                 if (counter == 1)
                 {
-                    sqlAdditional = " where VDate > #" + ToDate.ToString("MM/dd/yyyy") + "# ";
+                    sqlAdditional = " where VDate > #" + ToDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# ";
                 }
                 else if (counter == dt.Rows.Count) // Last Row
                 {
-                    sqlAdditional = " where VDate < #" + FromDate.ToString("MM/dd/yyyy") + "# ";
+                    sqlAdditional = " where VDate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# ";
                 }
                 else
                 {
-                    sqlAdditional = " where VDate < #" + FromDate.ToString("MM/dd/yyyy") + "# or VDate > #" + ToDate.ToString("MM/dd/yyyy") + "# ";
+                    sqlAdditional = " where VDate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# or VDate > #" + ToDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# ";
                 }
 
 
@@ -303,7 +303,7 @@ namespace ABServer
                     " LEFT OUTER JOIN mst_party ON mst_party.id = OS.party_id) " +
                     " LEFT OUTER JOIN mst_ledger ON mst_ledger.id = mst_party.under_ledger_id) " +
                     " LEFT OUTER JOIN mst_ledger_group ON mst_ledger_group.id = mst_ledger.under_ledger_group_id) " +
-                    " where OS.vdate <= #" + FromDate.ToString("MM/dd/yyyy") + "# " +
+                    " where OS.vdate <= #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by OS.enterprise_id, OS.bill_id, OS.bill_no, OS.bill_date, OS.location_id, OS.party_id, mst_ledger_group.nature_type, " +
                     "b.ref_no, b.ref_date, b.salesman_id, b.agent_id, iif(b.due_date is not null, b.due_date, b.vdate), " +
                     "val(b.bill_amount & '') * val(b.conv_rate & ''), val(b.bill_amount & ''), iif(b.conv_rate is null, OS.conv_rate, b.conv_rate), iif(b.currency_code is null, OS.cur_code, b.currency_code) " +
@@ -393,7 +393,7 @@ namespace ABServer
                 DsStock = FABDataService.GetMisc(ext, "select l.enterprise_id, l.counter_id, l.party_id, l.card_type_id, " +
                     " round(sum(iif(l.earn_redeem = 0, l.points, -l.points)),2) as points " +
                     " from et_loyalty_point l " +
-                    " where l.vdate < #" + FromDate.ToString("MM/dd/yyyy") + "# " +
+                    " where l.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by l.enterprise_id, l.counter_id, l.party_id, l.card_type_id " +
                     " having round(sum(iif(l.earn_redeem = 0, l.points, -l.points)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
 
@@ -413,8 +413,8 @@ namespace ABServer
 
                         // Loyalty openings are dated FromDate itself, not the day before.
                         RetObj = FABDataService.ExecuteMisc(ext, " INSERT INTO et_loyalty_point(id,updated_at,enterprise_id,company_id,vtype,vid,vno,vdate,counter_id,party_id,card_type_id,earn_redeem,points) " +
-                            "Values('"+ Guid.NewGuid() + "',#"+ DateTime.Now.ToString("MM/dd/yyyy") + "#,'"+ Dr["enterprise_id"] + "','"+ c_id + "'," +
-                            AbMenuMaster.LoyaltyOpening.GetHashCode()+ ",'"+ vid + "', 'Opening/001',#"+ FromDate.ToString("MM/dd/yyyy") + "#,'" +
+                            "Values('"+ Guid.NewGuid() + "',#"+ DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#,'"+ Dr["enterprise_id"] + "','"+ c_id + "'," +
+                            AbMenuMaster.LoyaltyOpening.GetHashCode()+ ",'"+ vid + "', 'Opening/001',#"+ FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#,'" +
                             Dr["counter_id"]+"','"+ Dr["party_id"] + "','" + Dr["card_type_id"] + "',"+ EarnRedeem + "," + Points+")", ABGeneral.DatabaseType.Offline, null);
                     }
                 }
@@ -427,7 +427,7 @@ namespace ABServer
                 DsStock = FABDataService.GetMisc(ext, "select l.enterprise_id, l.emp_id, l.leave_code_id, " +
                     " round(sum(iif(l.debit_credit = 0, l.nos, -l.nos)),2) as points " +
                     " from et_leave_transaction l " +
-                    " where l.vdate < #" + FromDate.ToString("MM/dd/yyyy") + "# " +
+                    " where l.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by l.enterprise_id, l.emp_id, l.leave_code_id " +
                     " having round(sum(iif(l.debit_credit = 0, l.nos, -l.nos)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
 
@@ -469,7 +469,7 @@ namespace ABServer
                     " left outer join tr_invoice inv on inv.id = b.vid) " +
                     " left outer join tr_invoice_detail invdet on invdet.id = b.detail_id) " +
                     " left outer join mst_item on mst_item.id = b.item_id) " +
-                    " where (select top 1 vdate from et_stock where vid = b.vid) < #" + FromDate.ToString("MM/dd/yyyy") + "# " +
+                    " where (select top 1 vdate from et_stock where vid = b.vid) < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by b.enterprise_id, b.barcode, b.item_id, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5, b.garment_item_type, b.sales_rate," +
                     " mst_item.stock_unit_id, inv.branch_id, inv.warehouse_id, invdet.sub_item_id ", ABGeneral.DatabaseType.Offline, out Message, true);
 
@@ -544,7 +544,7 @@ namespace ABServer
                     "st.party_id, st.with_jobber, mst_item.Separate_pack_unit,  round(sum(iif(st.ri_tag = 0, st.qty, -st.qty)),2) as qty, round(sum(iif(st.ri_tag = 0, st.pack_qty, -st.pack_qty)),2) as pack_qty, 0 as gpack_qty, round(sum(iif(st.ri_tag = 0, st.amount, -st.amount)),2) as amount " +
                     "from et_stock st " +
                     "left outer join mst_item on mst_item.id = st.item_id " +
-                    "where st.company_id = '" + ext.company_id + "' and st.vdate < #" + FromDate.ToString("MM/dd/yyyy") + "# " +
+                    "where st.company_id = '" + ext.company_id + "' and st.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     "group by st.enterprise_id, st.branch_id, st.warehouse_id, st.item_id, (st.sub_item_id & ''), st.unit_id, st.attribute1_id, st.attribute2_id, st.attribute3_id, st.attribute4_id, st.attribute5_id, " +
                     "st.party_id, st.with_jobber, mst_item.Separate_pack_unit " +
                     "having round(sum(iif(st.ri_tag = 0, st.qty, -st.qty)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
@@ -557,7 +557,7 @@ namespace ABServer
                 DataSet DsStockMulti = FABDataService.GetMisc(ext, "select md.enterprise_id, md.item_id, (md.sub_item_id & '') as sub_item_id, md.value_1, md.value_2, md.value_3, " +
                     " round(sum(iif(md.ri_tag = 0, md.qty, -md.qty)),2) as qty, round(sum(iif(md.ri_tag = 0, md.pack_qty, -md.pack_qty)),2) as pack_qty, 0 as gpack_qty " +
                     " from et_stock_multi_detail md " +
-                    " where md.company_id = '" + ext.company_id + "' and md.stock_id in (select id from et_stock where vdate < #" + FromDate.ToString("MM/dd/yyyy") + "#) " +
+                    " where md.company_id = '" + ext.company_id + "' and md.stock_id in (select id from et_stock where vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#) " +
                     " group by md.enterprise_id, md.item_id, (md.sub_item_id & ''), md.value_1, md.value_2, md.value_3 " +
                     " having round(sum(iif(md.ri_tag = 0, md.qty, -md.qty)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
 
@@ -571,7 +571,7 @@ namespace ABServer
                     " round(sum(iif(b.ri_tag = 0, b.pack_qty, -b.pack_qty)),2) as pack_qty,  " +
                     " round(sum(iif(b.ri_tag = 0, b.gpack_qty, -b.gpack_qty)),2) as gpack_qty  " +
                     " from et_batch b " +
-                    " where b.company_id = '" + ext.company_id + "' and b.vdate < #" + FromDate.ToString("MM/dd/yyyy") + "# " +
+                    " where b.company_id = '" + ext.company_id + "' and b.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by b.enterprise_id, b.branch_id, b.warehouse_id, b.item_id, (b.sub_item_id & ''), b.batch_no, b.manufacturer_name, b.manufacturing_date, b.expiry_date, b.mrp, b.sales_rate " +
                     " having round(sum(iif(b.ri_tag = 0, b.qty, -b.qty)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
                 if (!AbValidateData.IsNotValidDataSet(DsStock))
@@ -694,7 +694,7 @@ namespace ABServer
                     " from et_transaction_master tm " +
                     " left outer join mst_ledger l on l.id = tm.gl_id " +
                     " where tm.company_id = '" + ext.company_id + "' and l.main_parent_code in ('10000000', '20000000') " +
-                    " and tm.vdate < #" + FromDate.ToString("MM/dd/yyyy") + "# " +
+                    " and tm.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by tm.enterprise_id, tm.branch_id, tm.gl_id, tm.sl_id, tm.party_id, tm.sub_party_id, tm.pos_party_id, tm.currency_code, tm.attribute1_id, tm.attribute2_id, tm.attribute3_id, tm.attribute4_id, tm.attribute5_id " +
                     " having round(sum(iif(tm.debit_credit = 0, tm.amount, -tm.amount)), 2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
 
