@@ -127,7 +127,7 @@ namespace ABServer
                                                                       " and tm.approval_status = " + AbApprovalStatus.Approved.GetHashCode() +
                                                                       " and tm.party_id is not NULL" +
                                                                       " and tm.party_id = '" + PartyID + "' " +
-                                                                      " and tm.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy") + "# " +
+                                                                      " and tm.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                                                                       " and tm.vid <> '" + ABConvert.ToGuid(VoucherID) + "'" +
                                                                       " and tm.vtype = " + VType + 
                                                                       " order by tm.vdate desc, tm.vno desc"
