@@ -117,7 +117,7 @@ namespace ABServer
                                                                        " and st.approval_status = " + AbApprovalStatus.Approved.GetHashCode() +
                                                                        " and st.item_id = '" + ItemID + "' " +
                                                                        sql_branch +
-                                                                       " and st.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy") + "# " +
+                                                                       " and st.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                                                                        " group by st.warehouse_id,mst_warehouse.name "
                                                                        , DatabaseType.SQLServer, out result);
       else
@@ -268,7 +268,7 @@ namespace ABServer
                                                                       " and st.approval_status = " + AbApprovalStatus.Approved.GetHashCode() +
                                                                       " and st.item_id = '" + ItemID + "' " +
                                                                       sql_branch + 
-                                                                      " and st.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy") + "# " +
+                                                                      " and st.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                                                                       " group by st.branch_id,mst_location.name "
                                                                       , DatabaseType.SQLServer, out result);
       else
