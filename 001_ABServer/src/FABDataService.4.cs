@@ -39,7 +39,7 @@ namespace ABServer
             {
                 // Access-style databases need #MM/dd/yyyy# date literals; other database types get
                 // an ISO quoted string.
-                return "#" + dtResult.ToString("MM/dd/yyyy") + "#";
+                return "#" + dtResult.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#";
             }
             return "'" + dtResult.ToString("yyyy-MM-dd") + "'";
         }
