@@ -454,7 +454,7 @@ namespace ABServer
                         branch = " and branch_id = '" + ABConvert.ToGuid(location_id) +"'";
                     string dateString = "'" + ABConvert.ToDateTimeFromString(vdate).ToString("yyyy-MM-dd") + "'";
                     // MDB data mode needs Access-style #MM/dd/yyyy# date literals.
-                    if (offlineparameters.isMDBDataModeforService()) dateString = "#" + ABConvert.ToDateTimeFromString(vdate).ToString("MM/dd/yyyy") + "#";
+                    if (offlineparameters.isMDBDataModeforService()) dateString = "#" + ABConvert.ToDateTimeFromString(vdate).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#";
                     ds = FABDataService.GetMisc(apiData, "select " +
                     " (select sum(amount) from con_budget_allocation where gl_id = L.id " + branch + " and from_date <= " + dateString + " and to_date >= " + dateString + ") as budget, " +
                     " (select sum(case when debit_credit = " + ((int)AbDebitCredit.Debit).ToString() + " then amount else -amount end) from et_transaction_master tm where tm.gl_id = L.id " + branch + " and vdate <= " + dateString + " and vid <> '" + ABConvert.ToGuid(vid) + "' and ifnull(tm.approval_status,0) = 1) as balance " +
