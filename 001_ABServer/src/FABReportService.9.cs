@@ -261,7 +261,7 @@ namespace ABServer
 								DateTime dateTime = DateTime.Now;
 								text2 = dateTime.ToString("MM/dd/yyyy");
 							}
-							object obj = text.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(text2, "").ToString("MM/dd/yyyy") + "#");
+							object obj = text.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(text2, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
 							query = query.Replace("{" + text + "}", (string)obj);
 						}
 						else
@@ -302,7 +302,7 @@ namespace ABServer
 								DateTime dateTime = DateTime.Now;
 								text4 = dateTime.ToString("MM/dd/yyyy");
 							}
-							query = query.Replace("@" + value, "#" + ABConvert.ToDateTimeFromString(text4, "").ToString("MM/dd/yyyy") + "#");
+							query = query.Replace("@" + value, "#" + ABConvert.ToDateTimeFromString(text4, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
 							continue;
 						}
 						if (text4 == "null")
