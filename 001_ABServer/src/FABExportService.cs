@@ -70,8 +70,8 @@ namespace ABServer
 				case AbExportVoucherType.ChallanSales:
 				case AbExportVoucherType.ChallanPurchase:
 				case AbExportVoucherType.CHALLAN_Transfer:
-					// The challan kinds' numbers are no vtype, so each is filtered by the vtype its
-					// challans are saved under, and no other document is exported as a challan.
+					// The challan kinds' numbers are no vtype, so each is filtered by its challan's own vtype,
+					// and no other document is exported as a challan.
 					dt = GetDispatchData(apiData, vtype == AbExportVoucherType.ChallanSales ? AbMenuMaster.DeliveryChallan : vtype == AbExportVoucherType.ChallanPurchase ? AbMenuMaster.PurchaseChallan : AbMenuMaster.InterbranchChallan, from_date, to_date);
 					break;
 				case AbExportVoucherType.Item:
