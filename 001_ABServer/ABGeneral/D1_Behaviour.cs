@@ -667,7 +667,6 @@ namespace ABGeneral
             if (is_delete) return AbDataClassHelper.Valid();
             if (in_time != "" && !IsTime(in_time)) return AbDataClassHelper.Invalid("in_time");
             if (out_time != "" && !IsTime(out_time)) return AbDataClassHelper.Invalid("out_time");
-            if (in_time != "" && out_time != "" && ToTime(out_time) < ToTime(in_time)) return AbDataClassHelper.Invalid("out_time before in_time");
             return AbDataClassHelper.Valid();
         }
 
@@ -676,13 +675,6 @@ namespace ABGeneral
         {
             TimeSpan ts;
             return TimeSpan.TryParse(value, CultureInfo.InvariantCulture, out ts) || AbDataClassHelper.IsDate(value);
-        }
-
-        private static TimeSpan ToTime(string value)
-        {
-            TimeSpan ts;
-            if (TimeSpan.TryParse(value, CultureInfo.InvariantCulture, out ts)) return ts;
-            return ABConvert.ToDateTimeFromString(value, "").TimeOfDay;
         }
     }
 
