@@ -357,5 +357,14 @@ namespace Tests.Server
             Assert.Equal("2 Invalid Code", string.Join(" ", JArray.Parse((string)answer["JsonDataTable"]).Select(r => (int)r["row_no"] + " " + (string)r["message"])));
             Assert.Equal("1", company.Scalar("select count(*) from tr_pay_attendence_daily where emp_id = '" + emp + "' and for_date = '2029-03-05'"));
         }
+
+        [Fact]
+        public void A_night_shift_attendance_keeps_its_out_punch_and_its_shift_end_on_the_next_day()
+        {
+            string emp = ImportedEmployee("Night guard ", "N" + DateTime.Now.ToString("HHmmssff"), "01/11/2026");
+            company.CallOk("ABDataService", "SaveUpdate_DailyAttendence?is_new_mode=true", new JArray(new JObject { ["employee_id"] = emp, ["for_date"] = "2029-03-06",
+                ["in_time"] = "21:55", ["out_time"] = "06:05", ["present"] = true, ["shift_in_time"] = "2029-03-06 22:00", ["shift_out_time"] = "2029-03-06 06:00" }));
+            Assert.Equal("2029-03-07 06:05 2029-03-07 06:00", company.Scalar("select concat(date_format(out_time, '%Y-%m-%d %H:%i'), ' ', date_format(shift_out_time, '%Y-%m-%d %H:%i')) from tr_pay_attendence_daily where emp_id = '" + emp + "'"));
+        }
     }
 }
