@@ -215,6 +215,10 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Guid, obj.id),
                     new QueryParamML(ParamTypeML.Date, DateTime.Now)
                 );
+                if (!string.IsNullOrWhiteSpace(message))
+                {
+                    return new ABServiceRetObject(APIReturnCode.EXCEPTION, message);
+                }
                 if (!AbValidateData.IsNotValidDataSet(ds))
                 {
                     DataRow rw = ds.Tables[0].Rows[0];
@@ -249,6 +253,10 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Guid, obj.id),
                     new QueryParamML(ParamTypeML.Date, DateTime.Now)
                 );
+                if (!string.IsNullOrWhiteSpace(message))
+                {
+                    return new ABServiceRetObject(APIReturnCode.EXCEPTION, message);
+                }
                 if (!AbValidateData.IsNotValidDataSet(ds))
                 {
                     DataRow rw = ds.Tables[0].Rows[0];
