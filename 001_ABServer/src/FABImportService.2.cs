@@ -407,7 +407,7 @@ namespace ABServer
                         {
                             // Row 0 is logged here because a failed save belongs to the whole
                             // voucher, not to one sheet row.
-                            AbGeneralFunction.AddInFail(dtFailed, 0, import.vno, eInvRetData.Message);
+                            AbGeneralFunction.AddInFail(dtFailed, 0, import.vno, eInvRetData == null ? "" : eInvRetData.Message);
                             continue;
                         }
                     }
