@@ -70,7 +70,7 @@ namespace ABServer
                 ABServiceRetObject retLedger = FABDataService.SaveUpdate_Ledger(apiData, true, oLedger);
                 if (retLedger == null || retLedger.ReturnCode != APIReturnCode.SUCCESS)
                 {
-                    AbGeneralFunction.AddInFail(dtFailed, iImportCount, ABConvert.ToString(dr["LedgerName"]), retLedger.Message);
+                    AbGeneralFunction.AddInFail(dtFailed, iImportCount, ABConvert.ToString(dr["LedgerName"]), retLedger == null ? "" : retLedger.Message);
                 }
                 else
                 {
@@ -129,7 +129,7 @@ namespace ABServer
                 {
                     // iImportCount is not advanced in this pass. Every sub-ledger failure is
                     // logged with the last parent count.
-                    AbGeneralFunction.AddInFail(dtFailed, iImportCount, ABConvert.ToString(dr["SubLedgerName"]), retLedger.Message);
+                    AbGeneralFunction.AddInFail(dtFailed, iImportCount, ABConvert.ToString(dr["SubLedgerName"]), retLedger == null ? "" : retLedger.Message);
                 }
                 else
                 {
@@ -230,7 +230,7 @@ namespace ABServer
                 iImportCount++;
                 if (retParty == null || retParty.ReturnCode != APIReturnCode.SUCCESS)
                 {
-                    AbGeneralFunction.AddInFail(dtFailed, iImportCount, sPartyName, retParty.Message);
+                    AbGeneralFunction.AddInFail(dtFailed, iImportCount, sPartyName, retParty == null ? "" : retParty.Message);
                 }
                 else
                 {
@@ -316,7 +316,7 @@ namespace ABServer
                 iImportCount++;
                 if (retParty == null || retParty.ReturnCode != APIReturnCode.SUCCESS)
                 {
-                    AbGeneralFunction.AddInFail(dtFailed, iImportCount, sSubPartyName, retParty.Message);
+                    AbGeneralFunction.AddInFail(dtFailed, iImportCount, sSubPartyName, retParty == null ? "" : retParty.Message);
                 }
                 else
                 {
@@ -557,8 +557,8 @@ namespace ABServer
                 if (retInvoice == null || retInvoice.ReturnCode != APIReturnCode.SUCCESS)
                 {
                     if (company_generalsetup.excel_import_stop_at_error)
-                        return new ABServiceRetObject(APIReturnCode.DEVELOPER_EXCEPTION, "VNo: " + ref_no + " " + retInvoice.Message);
-                    else { AbGeneralFunction.AddInFail(dtFailed, 0, ref_no, retInvoice.Message); continue; }
+                        return new ABServiceRetObject(APIReturnCode.DEVELOPER_EXCEPTION, "VNo: " + ref_no + " " + (retInvoice == null ? "" : retInvoice.Message));
+                    else { AbGeneralFunction.AddInFail(dtFailed, 0, ref_no, retInvoice == null ? "" : retInvoice.Message); continue; }
                 }
                 else
                 {
