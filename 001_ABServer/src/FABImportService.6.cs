@@ -85,9 +85,8 @@ namespace ABServer
 
                 }
 
-                // Tax and GL are fetched only when the first line seen for an item is missing one
-                // of them. A later line of the same item that lacks them will find tax_gl_info
-                // null from the cache.
+                // Tax and GL are fetched only when a line of an item is missing one of them. A
+                // later line of the same item that lacks them fetches them if the cache has none.
                 if (ABConvert.ToGuid(item_det.posting_gl.id) == Guid.Empty || ABConvert.ToGuid(item_det.tax.id) == Guid.Empty)
                 {
                     item_master_info.tax_gl_info = FABDataService.GetTaxCodeAndPostingLedger(apiData, vtype, item_det.item.id, voucher_date, ledd, posting_gl_based_on, AbPartyGSTCategory.Registered, acc_id_value, gst_type);
@@ -98,6 +97,10 @@ namespace ABServer
             else
             {
                 item_master_info = dicItemInfo[item_det.item.id];
+                if (item_master_info.tax_gl_info == null && (ABConvert.ToGuid(item_det.posting_gl.id) == Guid.Empty || ABConvert.ToGuid(item_det.tax.id) == Guid.Empty))
+                {
+                    item_master_info.tax_gl_info = FABDataService.GetTaxCodeAndPostingLedger(apiData, vtype, item_det.item.id, voucher_date, ledd, posting_gl_based_on, AbPartyGSTCategory.Registered, acc_id_value, gst_type);
+                }
             }
 
             // The code below assumes item_master was loaded. When Display_Item returns null,
