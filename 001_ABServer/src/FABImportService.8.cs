@@ -30,7 +30,10 @@ namespace ABServer {
         /// Builds a one-entry name list holding value under the default language.
         /// </summary>
         private static void CreateFLNames(List<ABGeneral.AbIFLName> fl_names, string value) {
-            fl_names = new List<ABGeneral.AbIFLName>();
+            if (fl_names == null) {
+                fl_names = new List<ABGeneral.AbIFLName>();
+            }
+            fl_names.Clear();
             fl_names.Add(new ABGeneral.AbIFLName());
             // The single entry is tagged with the default language. Other languages are never
             // added here.
