@@ -124,9 +124,10 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.Int, (int)support_ticket.duration),
                         new QueryParamML(ParamTypeML.DateTime, support_ticket.target_datetime)));
 
+                    retval = DataAccess.SetData(null, setDataInfoList);
                     // Notices go only to the enterprise's phone from the lookup above, not to a
-                    // phone supplied on the ticket.
-                    if (!string.IsNullOrWhiteSpace(user_phone_no))
+                    // phone supplied on the ticket, and only after the ticket is stored.
+                    if (retval.ReturnCode == APIReturnCode.OK && !string.IsNullOrWhiteSpace(user_phone_no))
                     {
                         string sms = "";
                         string template = "";
@@ -169,9 +170,10 @@ namespace ABServer
                 }
 
 
-                // The ticket and its optional action row are written in one SetData call. The
-                // notices above are sent before this write.
-                retval = DataAccess.SetData(null, setDataInfoList);
+                // The ticket and its optional action row are written in one SetData call. For a
+                // status other than New the write happens above, before any notice is sent.
+                if (support_ticket.status == ABSupportStatus.New)
+                    retval = DataAccess.SetData(null, setDataInfoList);
                 // The caller gets the new ticket id in IDValue and the ticket number as text in
                 // JsonDataTable.
                 retval.IDValue = ticket_id.ToString();
