@@ -38,12 +38,12 @@ namespace ABServer
                 {
                     int contactid = ABConvert.ToInt(rsult.contact.id);
 
-                    // The same object is reused, so the list request also carries the contact's
-                    // name, e-mail, phone and fieldValues.
-                    jObject.list = 4;
-                    jObject.contact = contactid;
-                    jObject.status = 1;
-                    string lstndata = jObject.ToString();
+                    // The list request carries only the list, contact and status.
+                    dynamic lstObject = new Newtonsoft.Json.Linq.JObject();
+                    lstObject.list = 4;
+                    lstObject.contact = contactid;
+                    lstObject.status = 1;
+                    string lstndata = lstObject.ToString();
                     PostDataActiveCamp(2, lstndata);
                 }
             }
@@ -91,8 +91,9 @@ namespace ABServer
                 }
                 return responseString;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ABLogger.LogError(null, MethodInfo.GetCurrentMethod(), "Lead Transfer Request failed " + ex.Message, "");
             }
             finally
             {
