@@ -31,10 +31,7 @@ namespace ABServer
                 // These ServicePointManager settings are process-wide, so they also affect every
                 // other outgoing request in the service.
                 ServicePointManager.Expect100Continue = true;
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
-                                       | SecurityProtocolType.Tls11
-                                       | SecurityProtocolType.Tls12
-                                       | SecurityProtocolType.Ssl3;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
                 dynamic jsonObj = new JObject();
                 jsonObj.name = name;
                 jsonObj.email = email;
@@ -321,12 +318,12 @@ namespace ABServer
                     // of zero.
                     DataRow[] drs = dsDistEntCount.Tables[0].Select("user_id = '" + ABConvert.ToString(dr["user_id"]) + "' and dated = '" + dr["dated"] + "'") ;
                     int cnt = 0;
-                    // This adds up every group for the user and day. The query groups per
+                    // This counts the groups for the user and day. The query groups per
                     // enterprise, so with one enterprise holding 3 actions and another holding 2,
-                    // the total is 5 actions, not 2 distinct enterprises.
+                    // the count is 2 distinct enterprises.
                     if (drs != null && drs.Length != 0) {
                         foreach (DataRow row in drs) {
-                            cnt += ABConvert.ToInt32(row["cnt"]);
+                            cnt += 1;
                         }
                     }
                     dr["dist_ent_count"] = cnt;
