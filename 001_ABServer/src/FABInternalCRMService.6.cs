@@ -39,7 +39,7 @@ namespace ABServer
             // enterprise.
             var dsTraining = FABDataService.GetMisc(null, @" select t.enterprise_id, t.level, count(*) as total_count, sum(t.duration_in_minute) as duration_in_minute,
  crm_user.name as manager_name, det.level_status, det.satisfaction_level,
- (select group_concat(internal_remark) from crmtrn_training_detail where enterprise_id = t.enterprise_id and level = t.level order by updated_at) as internal_remark,
+ (select group_concat(internal_remark order by updated_at) from crmtrn_training_detail where enterprise_id = t.enterprise_id and level = t.level) as internal_remark,
  (select count(*) from crmtrn_training_detail where enterprise_id = t.enterprise_id and ifnull(training_finished, 0) = 1) as training_finished
  from crmtrn_training_detail t
  left outer join crmtrn_training_detail det on det.id = (select id from crmtrn_training_detail where enterprise_id = t.enterprise_id and level = t.level order by updated_at desc limit 1)
