@@ -51,6 +51,8 @@ namespace ABServer
             // at DBMinimumDate, and the "InRange" transactional options then compare against that
             // minimum date. For example, year 2023 and month 2 give 2023-02-01 to the month end
             // from ToMonthEndDate.
+            try
+            {
             if (ABConvert.ToInt32(filter.year) != 0 && ABConvert.ToInt32(filter.month) != 0)
             {
                 // The constructor throws for a month outside 1 to 12. The catch below turns that
@@ -59,8 +61,6 @@ namespace ABServer
                 dtMonthEnd = ABConvert.ToMonthEndDate(filter.year, filter.month);
             }
 
-            try
-            {
                 //Extra conditions
                 string strConditions = "";
 
@@ -465,7 +465,7 @@ namespace ABServer
                         {
                             string sList = FABReportService.GetRecursiveIDs(null, AbMasterListType.ParAllCategory, df.ManagerIDs);
 
-                            sList = "'" + sList.Replace("'", "").Replace(",", "','") + "'";
+                            sList = "'" + EscapeSqlValue(sList.Replace("'", "")).Replace(",", "','") + "'";
                             strConditions = " and p.id in (" + sList + ") ";
                         }
 
@@ -696,7 +696,7 @@ namespace ABServer
                             && !string.IsNullOrWhiteSpace(filter.user_id))
                         {
                             filter.user_id = filter.user_id.Replace("'", "");
-                            filter.user_id = "'" + filter.user_id.Replace(",", "','") + "'";
+                            filter.user_id = "'" + EscapeSqlValue(filter.user_id).Replace(",", "','") + "'";
                             strConditions = strConditions + " and s.manager_id in (" + filter.user_id + ")";
                         }
 
