@@ -90,7 +90,7 @@ namespace ABServer
  sum(case when A.status in (" + ABAccountsStatus.Dead.GetHashCode() + @") and closure_reason = " + ABAccountsClosureReason.Later.GetHashCode() + @" then 1 else 0 end) as Later, 
  sum(case when A.status in (" + ABAccountsStatus.Dead.GetHashCode() + @") and closure_reason = " + ABAccountsClosureReason.NotInterestedDemo.GetHashCode() + @" then 1 else 0 end) as NR_Demo, 
  sum(case when A.status in (" + ABAccountsStatus.Dead.GetHashCode() + @") and closure_reason = " + ABAccountsClosureReason.NoVisit.GetHashCode() + @" then 1 else 0 end) as Visit, 
- sum(case when A.status in (" + ABAccountsStatus.Dead.GetHashCode() + @") and closure_reason = " + ABAccountsClosureReason.Closed.GetHashCode() + @" then 1 else 0 end) as NCL_Demo, 
+ sum(case when A.status in (" + ABAccountsStatus.Dead.GetHashCode() + @") and closure_reason = " + ABAccountsClosureReason.Closed.GetHashCode() + @" then 1 else 0 end) as Closed, 
   
   (select sum(o.net_amount) 
   from enterprise.lic_order o 
@@ -199,7 +199,7 @@ select partner_onboarding.company_name as manager_name, acc.accounts_manager_id,
 					string source = ABConvert.ToString(row["utm_source"]);
 					// "-" is the value when both utm parts are empty. It goes to Blank_Source, so
 					// it is not given a numbered column.
-					if (!(source == "-") && !lstSource.Contains(source) && intCount <= 20)
+					if (!(source == "-") && !lstSource.Contains(source) && !dicColumns.ContainsKey(source.Replace("-", "_")) && intCount <= 20)
 					{
 						lstSource.Add(source);
 						// Hyphens become underscores in the dictionary key. The lookup below
