@@ -42,7 +42,7 @@ namespace ABServer
             foreach (DataRow dr in FABDataService.GetMasterList(apiData, AbMasterListType.COUNTRIES).Rows)
             {
                 string country_name = ABConvert.ToString(dr["name"]);
-                if (!state_names.Contains(country_name)) state_names.Add(country_name);
+                if (!country_names.Contains(country_name)) country_names.Add(country_name);
             }
 
             List<string> headings1 = new List<string>() { "", "01.VAT on Sales and all other Outputs", "02.VAT on Expenses and all other Inputs", "03.Net VAT due", "04.Goods transfered to GCC implementing states", "05.VAT paid on personal imports via Agents", "06.Transportation of own goods to the other GCC states", "07.Recoverable VAT paid in other GCC implementing states", "08.Tax Refunds for the Tourists Scheme provided" };
