@@ -182,6 +182,8 @@ namespace ABServer {
 
 				DataRow drNew = dsBalance.Tables[0].NewRow();
 				drNew["item_id"] = itemIdToProcess;
+				drNew["branch_id"] = drBalance["branch_id"];
+				drNew["warehouse_id"] = drBalance["warehouse_id"];
 				drNew["group_name"] = drBalance["group_name"];
 				drNew["category_name"] = drBalance["category_name"];
 				drNew["item_name"] = drBalance["item_name"];
@@ -190,7 +192,7 @@ namespace ABServer {
 				dsBalance.Tables[0].Rows.Add(drNew);
 
 				//Select transactions against qty with sorting
-				string sortOrder = (sysStockValuationMethod == ABStockValuationMethod.FIFO ? "vdate, vno" : "vdate desc, vno desc");
+				string sortOrder = (sysStockValuationMethod == ABStockValuationMethod.LIFO ? "vdate, vno" : "vdate desc, vno desc");
 				DataRow[] drsTransactions = dsTransaction.Tables[0].Select("item_id = '" + itemIdToProcess + "' and branch_id = '" + ABConvert.ToString(drBalance["branch_id"]) + "' and warehouse_id = '" + ABConvert.ToString(drBalance["warehouse_id"]) + "'", sortOrder);
 				if (drsTransactions == null || drsTransactions.Length == 0)
 					continue;
@@ -558,6 +560,7 @@ namespace ABServer {
 					}
 				}
 			} catch (Exception) {
+				throw;
 			}
 		}
 		#endregion Dataset Modification
