@@ -514,7 +514,10 @@ namespace ABServer
 						}
 						// The quantity is placed in the column mapped to this md_value1. A
 						// repeated pair overwrites the earlier value rather than adding to it.
-						dataRow2[dictionary[key2]] = ABConvert.ToDouble(dataRow4["md_qty"]);
+						if (dictionary.ContainsKey(key2))
+						{
+							dataRow2[dictionary[key2]] = ABConvert.ToDouble(dataRow4["md_qty"]);
+						}
 					}
 				}
 			}
