@@ -215,16 +215,17 @@ namespace ABServer
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 string fItemID = ABConvert.ToString(dr["item_id"]);
-                // The BOM is expanded once per item id, using the pending quantity of the first
-                // row for that id. Later rows with another sub-item only append their description.
-                if (!fItemWiseBOMInfo.ContainsKey(fItemID))
+                string fBOMKey = fItemID + "|" + ABConvert.ToString(dr["sub_item_id"]);
+                // The BOM is expanded once per item id and sub-item, using the pending quantity
+                // of that row.
+                if (!fItemWiseBOMInfo.ContainsKey(fBOMKey))
                 {
                     // A null table is passed when the BOM query returned nothing.
                     AbBOMInfo bomInfo = GetBOM(fItemID, ABConvert.ToDouble(dr["pending_qty"]), dsBOMDetail != null ? dsBOMDetail.Tables[0] : null, 0, dr, "Item", "ItemCode");
-                    fItemWiseBOMInfo.Add(fItemID, bomInfo);
+                    fItemWiseBOMInfo.Add(fBOMKey, bomInfo);
                 }
 
-                fItemWiseBOMInfo[fItemID].byproduct_item.name += ABConvert.ToString(dr["description"]);
+                fItemWiseBOMInfo[fBOMKey].byproduct_item.name += ABConvert.ToString(dr["description"]);
             }
 
 
