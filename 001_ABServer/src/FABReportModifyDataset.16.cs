@@ -125,7 +125,7 @@ namespace ABServer
             // The Total row copies Closing and Closing_Right from row 0. This relies on the first
             // row of each side being the top-level group whose Closing already holds that side's
             // total (skip-zero keeps the heads).
-            if (ReportType != AbMenuMaster.INCOME_EXPENS && ds.Tables[0].Columns.Contains("Closing"))
+            if (ReportType != AbMenuMaster.INCOME_EXPENS && ds.Tables[0].Columns.Contains("Closing") && ds.Tables[0].Rows.Count > 0)
             {
                 DataRow dr = ds.Tables[0].NewRow();
                 dr["Name"] = "Total";
