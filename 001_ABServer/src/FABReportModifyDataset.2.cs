@@ -434,15 +434,14 @@ namespace ABServer
 			{
 				string filter_expression = " item_id = '" + ABConvert.ToString(drActual["item_id"]) + "' " +
 					" and isnull(sub_item_id, '') = '" + ABConvert.ToString(drActual["sub_item_id"]) + "'";
-				// LINELEVEL_BARCODE_AND_ATTR_BASED has no branch here, so a book row matches on
-				// item and sub-item alone and is treated as present whenever any physical row
-				// exists for that item.
+				// ITEM_BASED has no branch here, so a book row matches on item and sub-item alone
+				// and is treated as present whenever any physical row exists for that item.
 				if (mode == AbStockComparissionMode.SERIALNO_BASED)
 				{
 					filter_expression = filter_expression + " and (serial_no = '" + ABConvert.ToString(drActual["value_1"]) + 
 							"' or serial_no = '" + ABConvert.ToString(drActual["value_2"]) + "' or serial_no = '" + ABConvert.ToString(drActual["value_3"]) + "') ";
 				}
-				else if (mode == AbStockComparissionMode.LINELEVEL_BARCODE_BASED)
+				else if (mode == AbStockComparissionMode.LINELEVEL_BARCODE_BASED || mode == AbStockComparissionMode.LINELEVEL_BARCODE_AND_ATTR_BASED)
 				{
 					filter_expression = filter_expression + " and serial_no = '" + ABConvert.ToString(drActual["line_level_barcode"]) +"' ";
 				}
@@ -469,7 +468,7 @@ namespace ABServer
 						// All three serial values are joined for display, including empty ones.
 						dr["serial_no"] = ABConvert.ToString(drActual["value_1"]) + ", " + ABConvert.ToString(drActual["value_2"]) + ", "  + ABConvert.ToString(drActual["value_3"]);
 					}
-					else if (mode == AbStockComparissionMode.LINELEVEL_BARCODE_BASED)
+					else if (mode == AbStockComparissionMode.LINELEVEL_BARCODE_BASED || mode == AbStockComparissionMode.LINELEVEL_BARCODE_AND_ATTR_BASED)
 					{
 						dr["serial_no"] = ABConvert.ToString(drActual["line_level_barcode"]);
 					}
