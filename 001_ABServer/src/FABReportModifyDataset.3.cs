@@ -59,7 +59,8 @@ namespace ABServer
                 row["net_amount"] = ABConvert.ToDouble(row["net_basic"]) + ABConvert.ToDouble(row["total_addnl"]) + ABConvert.ToDouble(row["total_non_addnl"]);
                 // Per-unit landed cost. For example, a net amount of 1200 on a quantity of 10
                 // gives a cost rate of 120.
-                row["cost_rate"] = ABConvert.ToDouble(row["net_amount"]) / ABConvert.ToDouble(row["qty"]);
+                if (ABConvert.ToDouble(row["qty"]) != 0)
+                    row["cost_rate"] = ABConvert.ToDouble(row["net_amount"]) / ABConvert.ToDouble(row["qty"]);
             }
         }
         private static void ModifyDataset_AttendanceRegisterForMonth(DataSet ds, AbIReportFilter filter_data)
@@ -483,7 +484,7 @@ namespace ABServer
         }
         private static void ModifyDataset_GroupPendingDisp(APIExtendedData apiData, DataSet dsOrder)
         {
-            if ((AbValidateData.IsNotValidDataSet(dsOrder) == false))
+            if (dsOrder != null && dsOrder.Tables.Count > 0)
             {
                 dsOrder.Tables[0].Columns.Add("pending_disp_qty", typeof(double));
                 dsOrder.Tables[0].Columns.Add("pending_disp_pack_qty", typeof(double));
