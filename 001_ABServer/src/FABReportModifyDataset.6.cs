@@ -148,6 +148,7 @@ namespace ABServer
             #endregion
             // This result is fetched once and shared by both the 6A and 6B rows below.
             DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_6, out error_string, queryParamMLList1);
+            if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             #region -- 3 Details of Outward supplies on which tax is payable as declared in returns filed during the financial year -- 
             //***********************************************************
             current_section = "03.Details of Outward supplies on which tax is payable as declared in returns filed during the financial year";
@@ -245,6 +246,7 @@ namespace ABServer
             newRow["title"] = current_section;
             newRow["data1"] = "Inward supplies liable to reverse charge received from registered persons";
             DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_7A, out error_string, queryParamMLList1);
+            if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
                 // Only the first row of the result is read. Each 7x and 8x query is treated as
@@ -268,6 +270,7 @@ namespace ABServer
             newRow["title"] = current_section;
             newRow["data1"] = "Inward supplies liable to reverse charge received from unregistered persons";
             DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_7B, out error_string, queryParamMLList1);
+            if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
                 dw_data = DS_Data.Tables[0].Rows[0];
@@ -289,6 +292,7 @@ namespace ABServer
             newRow["title"] = current_section;
             newRow["data1"] = "Import of services";
             DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_7C, out error_string, queryParamMLList1);
+            if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
                 dw_data = DS_Data.Tables[0].Rows[0];
@@ -331,6 +335,7 @@ namespace ABServer
             // 8A and 8B add into the same running totals as section 4, which are not reset at the
             // start of this section.
             DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_8A, out error_string, queryParamMLList1);
+            if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
                 dw_data = DS_Data.Tables[0].Rows[0];
@@ -353,6 +358,7 @@ namespace ABServer
             newRow["title"] = current_section;
             newRow["data1"] = "Import of Goods";
             DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_8B, out error_string, queryParamMLList1);
+            if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
                 dw_data = DS_Data.Tables[0].Rows[0];
@@ -386,6 +392,7 @@ namespace ABServer
             // Description, while the interest and late fee rows add up their column across all
             // returned lines.
             DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_9, out error_string, queryParamMLList1);
+            if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             newRow = ds.Tables[0].NewRow();
             newRow["seq"] = "9";
             newRow["title"] = current_section;
