@@ -78,7 +78,7 @@ namespace ABServer
                         else
                         {
                             PlaceAgeing(dr, ageing, closing, ageingDays, false, "Ageing");
-                            break;
+                            closing = 0;
                         }
                     }
 
@@ -93,7 +93,7 @@ namespace ABServer
                         else
                         {
                             PlaceAgeing(dr, ageing, closingPack, ageingDays, false, "AgeingPack");
-                            break;
+                            closingPack = 0;
                         }
                     }
                 }
@@ -739,9 +739,8 @@ namespace ABServer
                         drD["qty"] = ABConvert.ToDouble(drDetail["closing_stk_qty"]);
                         drD["rate"] = ABConvert.ToDouble(drDetail["rate"]);
                         drD["amount"] = ABConvert.ToDouble(drDetail["amount"]);
-                        // Every location line of an item gets the detail table of the item's first
-                        // row, not the detail table of its own row.
-                        if (WithDetail) { drD["sub_detail"] = dt1; }
+                        // Every location line of an item gets the detail table of its own row.
+                        if (WithDetail) { drD["sub_detail"] = drDetail["detail"] as DataTable; }
                         dtNew.Rows.Add(drD);
                     }
 
