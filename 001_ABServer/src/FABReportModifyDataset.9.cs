@@ -396,7 +396,7 @@ namespace ABServer
                     switch ((AbLoanCompoundingOn)ABConvert.ToInt32(dr["loan_compounding_on"]))
                     {
                         case AbLoanCompoundingOn.Daily:         //Daily
-                            discount = 2;
+                            discount = 365;
                             break;
                         case AbLoanCompoundingOn.Monthly:       //Monthly
                             discount = 12;
