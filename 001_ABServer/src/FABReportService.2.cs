@@ -348,6 +348,11 @@ namespace ABServer
                 dtIterate = dtLocalTo.AddDays(1);
             }
 
+            if (dtReturn == null)
+            {
+                return objAPIRetObj;
+            }
+
             #region Adding Total
 
             // The total is added only after all months are filled. It sums Closing_1 to Closing_12
@@ -495,7 +500,7 @@ namespace ABServer
                         {
                             dt = (objData.JsonDataTable).JsonToDataTable();
                         }
-                        if (dt != null)
+                        if ((dt != null) && (intCol <= 10))
                         {
                             string strTargetColumn = "Closing_" + intCol;
                             // The column number moves forward only when a location returns data,
@@ -622,7 +627,7 @@ namespace ABServer
                         {
                             dt = (objData.JsonDataTable).JsonToDataTable();
                         }
-                        if (dt != null)
+                        if ((dt != null) && (intCol <= 10))
                         {
                             string strTargetColumn = "Closing_" + intCol;
                             intCol = intCol + 1;
