@@ -30,9 +30,8 @@ namespace ABServer
 
             result += str;
 
-            // Unlike the date checks, filter_data is not null-checked from here on, so a null
-            // filter throws.
-            if (ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location && (object)filter_data.location != null && filter_data.location.applicable)
+            // As with the date checks, filter_data is null-checked before each further part.
+            if ((object)filter_data != null && ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location && (object)filter_data.location != null && filter_data.location.applicable)
             {
                 string str2 = " - " + filter_data.location.caption;
 
@@ -60,7 +59,7 @@ namespace ABServer
                 result += str2;
             }
             // Both month and year must convert to nonzero for the month part to be added.
-            if (ABConvert.ToInt32(filter_data.month.value) != 0 && ABConvert.ToInt32(filter_data.year.value) != 0)
+            if ((object)filter_data != null && (object)filter_data.month != null && (object)filter_data.year != null && ABConvert.ToInt32(filter_data.month.value) != 0 && ABConvert.ToInt32(filter_data.year.value) != 0)
             {
                 result = result + " Month " + ABConvert.GetMonthName(ABConvert.ToInt32(filter_data.month.value), true) + " - " + ABConvert.ToInt32(filter_data.year.value);
             }
