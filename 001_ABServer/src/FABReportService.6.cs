@@ -787,9 +787,10 @@ namespace ABServer
             // Backslashes and single quotes in the enterprise id are doubled before the id is
             // placed inside the SQL string literal.
             string enterpriseId = ABConvert.ToString(apiData.enterprise_id).Replace("\\", "\\\\").Replace("'", "''");
-            // The report type goes into the query as its enum integer. Rows are ordered by
-            // enterprise_id, and that order decides which row wins in both loops below.
-            q = "select id, is_default, enterprise_id from con_report_view where report_type = " + report_type.GetHashCode() + " and (enterprise_id is null or enterprise_id = '" + enterpriseId + "')  order by enterprise_id ";
+            // The report type goes into the query as its enum integer. Rows are ordered with the
+            // enterprise's own rows before shared rows (descending, a null enterprise_id comes last
+            // in MySQL and in Access), and that order decides which row wins below.
+            q = "select id, is_default, enterprise_id from con_report_view where report_type = " + report_type.GetHashCode() + " and (enterprise_id is null or enterprise_id = '" + enterpriseId + "')  order by enterprise_id desc ";
             dataSet = FABDataService.GetMisc(apiData, q, DatabaseType.CompanyConnection, out lastQuery, true);
             if (AbValidateData.IsNotValidDataSet(dataSet))
             {
