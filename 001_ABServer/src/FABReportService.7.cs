@@ -307,6 +307,10 @@ namespace ABServer
                         compositeLink.CreateReportHeaderArea -= CompositeLink_CreateReportHeaderArea;
                         compositeLink.CreateInnerPageHeaderArea -= CompositeLink_CreateInnerPageHeaderArea;
                         compositeLink.CreateMarginalFooterArea -= CompositeLink_CreateMarginalFooterArea;
+                        if(System.IO.File.Exists(PrintFilePath))
+                        {
+                            System.IO.File.Delete(PrintFilePath);
+                        }
                         return new ABServiceRetObject(APIReturnCode.ReportFileSizeExceeded, "PDF File Size Exceeded");
                     }
                 }
@@ -520,7 +524,7 @@ namespace ABServer
                 {
                     e.Graph.StringFormat = new BrickStringFormat(StringAlignment.Near);
                     e.Graph.Font = font;
-                    e.Graph.DrawString(ABConvert.ToDateTimeFromString(ReportHeader.DateTimeAtClient, "").ToString("dd-MM-yyyy hh:mm"), Color.Black, new RectangleF(0, 0, 150, font.GetHeight()), BorderSide.None);
+                    e.Graph.DrawString(ABConvert.ToDateTimeFromString(ReportHeader.DateTimeAtClient, "").ToString("dd-MM-yyyy HH:mm"), Color.Black, new RectangleF(0, 0, 150, font.GetHeight()), BorderSide.None);
                 }
                 else
                 {
