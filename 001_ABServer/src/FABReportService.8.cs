@@ -52,10 +52,9 @@ namespace ABServer
 				// and not below it. Each rect reuses the previous rect.Bottom, so drawing order
 				// sets the vertical position.
 				rect = new RectangleF( 0, top, w, 0 );
-				// The check reads location.name under print_location_address, but the printed text
-				// follows print_location_name. When the two flags differ, the test and the printed
-				// value can come from different fields.
-				if ( !string.IsNullOrWhiteSpace( ReportHeader.print_location_address ? ReportHeader.location.name : ReportHeader.BasicSetup.print_name ) )
+				// The check and the printed text both follow print_location_name, so the tested
+				// value is the one drawn.
+				if ( !string.IsNullOrWhiteSpace( ReportHeader.print_location_name ? ReportHeader.location.name : ReportHeader.BasicSetup.print_name ) )
 				{
 					str = ReportHeader.print_location_name ? ReportHeader.location.name : ReportHeader.BasicSetup.print_name;
 					e.Graph.StringFormat = new BrickStringFormat( StringAlignment.Far );
@@ -286,15 +285,15 @@ namespace ABServer
 			retNode += "<FTA_VAT_Audit>" + Environment.NewLine;
 
 			retNode += "<CompInfo>" + Environment.NewLine;
-			// Field values are concatenated without XML escaping, so a name containing '&' or '<'
-			// gives malformed XML.
-			retNode += "     <TaxablePersonNameEn>" + basicInformation.company_name + "</TaxablePersonNameEn>" + Environment.NewLine;
-			retNode += "     <TaxablePersonNameAr>" + basicInformation.print_name + "</TaxablePersonNameAr>" + Environment.NewLine;
-			retNode += "     <TRN>" + basicInformation.vat_gst_no + "</TRN>" + Environment.NewLine;
-			retNode += "     <TaxAgencyName>" + basicInformation.pan + "</TaxAgencyName>" + Environment.NewLine;
-			retNode += "     <TAN>" + basicInformation.tan + "</TAN>" + Environment.NewLine;
-			retNode += "     <TaxAgentName>" + basicInformation.esi_no + "</TaxAgentName>" + Environment.NewLine;
-			retNode += "     <TAAN>" + basicInformation.pf_no + "</TAAN>" + Environment.NewLine;
+			// Field values are XML-escaped before concatenation, so characters such as '&' or '<'
+			// keep the XML well formed.
+			retNode += "     <TaxablePersonNameEn>" + System.Security.SecurityElement.Escape( basicInformation.company_name ) + "</TaxablePersonNameEn>" + Environment.NewLine;
+			retNode += "     <TaxablePersonNameAr>" + System.Security.SecurityElement.Escape( basicInformation.print_name ) + "</TaxablePersonNameAr>" + Environment.NewLine;
+			retNode += "     <TRN>" + System.Security.SecurityElement.Escape( basicInformation.vat_gst_no ) + "</TRN>" + Environment.NewLine;
+			retNode += "     <TaxAgencyName>" + System.Security.SecurityElement.Escape( basicInformation.pan ) + "</TaxAgencyName>" + Environment.NewLine;
+			retNode += "     <TAN>" + System.Security.SecurityElement.Escape( basicInformation.tan ) + "</TAN>" + Environment.NewLine;
+			retNode += "     <TaxAgentName>" + System.Security.SecurityElement.Escape( basicInformation.esi_no ) + "</TaxAgentName>" + Environment.NewLine;
+			retNode += "     <TAAN>" + System.Security.SecurityElement.Escape( basicInformation.pf_no ) + "</TAAN>" + Environment.NewLine;
 			retNode += "     <PeriodStart>" + ABConvert.ToDateTimeFromString( from_date ).ToString( "dd-MM-yyyy" ) + "</PeriodStart>" + Environment.NewLine;
 			retNode += "     <PeriodEnd>" + ABConvert.ToDateTimeFromString( to_date ).ToString( "dd-MM-yyyy" ) + "</PeriodEnd>" + Environment.NewLine;
 			retNode += "     <FAFCreationDate>" + DateTime.Now.ToString( "dd-MM-yyyy" ) + "</FAFCreationDate>" + Environment.NewLine;
