@@ -46,6 +46,11 @@ namespace ABServer
                 // locations share a code, the first row returned wins.
                 DataSet lds = FABDataService.GetMisc(apiData, "select id, other_license_2 from mst_location where company_id = '" + EscapeSqlValue(apiData.company_id) + "'", DatabaseType.ApplicationDb, out err, debug_mode: true);
 
+                if (!string.IsNullOrEmpty(err))
+                {
+                    return new ABServiceRetObject(APIReturnCode.ExceptionOccurred, err);
+                }
+
                 Dictionary<string, string> lh = new Dictionary<string, string>();
 
                 if (!ABConvert.IsEmptyDataSet(lds))
@@ -71,6 +76,11 @@ namespace ABServer
                     " LEFT OUTER JOIN mst_gst_tax gst_tax on gst_tax.id = (select id from mst_gst_tax where master_id = i.gst_classification_id order by effective_from desc limit 1) " +
                     " LEFT OUTER JOIN mst_tax_code ON mst_tax_code.ID = gst_tax.tax_id " +
                     " where i.company_id = '" + EscapeSqlValue(apiData.company_id) + "'", DatabaseType.ApplicationDb, out err, debug_mode: true);
+
+                if (!string.IsNullOrEmpty(err))
+                {
+                    return new ABServiceRetObject(APIReturnCode.ExceptionOccurred, err);
+                }
 
                 Dictionary<string, item_info> ih = new Dictionary<string, item_info>();
 
