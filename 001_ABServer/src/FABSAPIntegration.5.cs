@@ -224,7 +224,9 @@ namespace ABServer
                 oCust.Currency = "INR";
                 // Takes the 10 characters after the first two of the space-stripped tax number.
                 // For a 15-character number, that is characters 3 to 12.
-                oCust.PANNO = ABConvert.ToString(dr["pos_customer_gst"]).Replace(" ", "").Substring(2, 10);
+                // Numbers shorter than 12 characters leave it blank.
+                string strGst = ABConvert.ToString(dr["pos_customer_gst"]).Replace(" ", "");
+                oCust.PANNO = strGst.Length >= 12 ? strGst.Substring(2, 10) : "";
                 oCust.MobileNo = ABConvert.ToString(dr["pos_customer_phone"]);
                 oCust.EmailId = ABConvert.ToString(dr["pos_customer_email"]);
                 oCust.ContactID = "";
@@ -299,6 +301,7 @@ namespace ABServer
         private static ABServiceRetObject ExportToSAP_POSInvoice(APIExtendedData apiData, DateTime from_date, DateTime to_date)
         {
             ABServiceRetObject retval = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            List<SetDataInfo> slInfo = new List<SetDataInfo>();
 
             try
             {
@@ -344,7 +347,6 @@ namespace ABServer
                 }
 
                 List<string> doneList = new List<string>();
-                List<SetDataInfo> slInfo = new List<SetDataInfo>();
                 string strJSON = "";
 
                 foreach (DataRow dr in ds.Tables[0].Rows)
@@ -483,10 +485,6 @@ namespace ABServer
                     }
                 }
 
-                // Writes every collected log row at once. A list is still passed when it is empty
-                // because nothing was posted.
-                DataAccess.SetData(apiData, slInfo);
-
                 retval = new ABServiceRetObject(APIReturnCode.SUCCESS, "");
 
                 if (dtFail != null && dtFail.Rows.Count > 0)
@@ -506,6 +504,12 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.Error, "Error: " + we.Status);
                 }
                 return new ABServiceRetObject(APIReturnCode.Error, we.Message);
+            }
+            finally
+            {
+                // Writes every collected log row at once, even when the loop stops early. A list
+                // is still passed when it is empty because nothing was posted.
+                DataAccess.SetData(apiData, slInfo);
             }
         }
 
