@@ -204,9 +204,8 @@ namespace ABServer
 
                 if (det.unit_option == ABUnitOption.OnlyStockUnit)
                 {
-                    // With only a stock unit, pack_qty takes the signed det.qty, not the absolute
-                    // value set above.
-                    StockPosting.pack_qty = det.qty;
+                    // With only a stock unit, pack_qty takes the absolute quantity set above.
+                    StockPosting.pack_qty = StockPosting.qty;
                 }
                 else
                 {
@@ -504,9 +503,9 @@ namespace ABServer
                         }
                     }
 
-                    // This comparison uses the unrounded values, unlike the ordinary-stock check
-                    // above. Only the message shows rounded figures.
-                    if (dicJobberItemQty[key] > balance)
+                    // Both sides are rounded to 3 decimals before comparing, as in the
+                    // ordinary-stock check above.
+                    if (Math.Round(dicJobberItemQty[key], 3) > Math.Round(balance, 3))
                     {
                         errorMessage                                    += "Item : " + item_name;
 
@@ -616,6 +615,7 @@ namespace ABServer
                     if (ABConvert.ToInt32(dr[0]["item_mode"]) == AbItemMode.BundleItem.GetHashCode())
                     {   // for item mode Bundle Item.
                         bundle_item_available       = true;
+                        int count_before_bundle     = lstStockPosting.Count;
                         foreach (DataRow row in dr)
                         {
                             double row_qty                                  = ABConvert.ToDouble(row["child_qty"]);
@@ -676,10 +676,9 @@ namespace ABServer
                                 lstStockPosting.Add(newPosting);
                             }
                         }
-                        // lstStockPosting was cleared before this loop, so it is still empty at
-                        // this point only if no earlier line was kept and this bundle had no
-                        // non-zero child row.
-                        if (lstStockPosting.Count <= 0)
+                        // The list has not grown past its count before this bundle only if this
+                        // bundle had no non-zero child row.
+                        if (lstStockPosting.Count <= count_before_bundle)
                         {
                             error                                       = "Bundle Item Quantity not Set";
                             return null;
@@ -1422,8 +1421,8 @@ namespace ABServer
                                 new QueryParamML(ParamTypeML.Guid,      StockPosting.item_id,                       0),
                                 new QueryParamML(ParamTypeML.String,    mdrow.from,                                 30),
                                 new QueryParamML(ParamTypeML.String,    mdrow.to,                                   30),
-                                new QueryParamML(ParamTypeML.Int,       mdrow.GetQty(),                             0),
-                                new QueryParamML(ParamTypeML.Int,       AbReceiptIssue.Receipt.GetHashCode(),       0),
+                                new QueryParamML(ParamTypeML.Int,       (StockPosting.qty < 0) ? -1 * Math.Abs(mdrow.GetQty()) : mdrow.GetQty(), 0),
+                                new QueryParamML(ParamTypeML.Int,       StockPosting.ri_tag.GetHashCode(),          0),
                                 new QueryParamML(ParamTypeML.DateTime,  vdate,                              0),
                                 new QueryParamML(ParamTypeML.Guid,      location_id,                                0),
                                 new QueryParamML(ParamTypeML.Guid,      warehouseid,                              0)
@@ -1710,17 +1709,19 @@ namespace ABServer
 
                                 dicItemDetail[key].line_level_barcode               = bd.barcode;
 
-                                // The clone keeps the line's rate and amount, so each split
-                                // carries the full line amount.
+                                // The clone keeps the line's rate, and its amount is the share
+                                // of the line amount for its quantity.
                                 dicItemDetail[key].qty                              = bd.qty;
                                 dicItemDetail[key].pack_qty                         = bd.pack_qty;
                                 dicItemDetail[key].grand_pack_qty                   = bd.gpack_qty;
+                                dicItemDetail[key].amount                           = (detail.qty != 0) ? detail.amount * bd.qty / detail.qty : detail.amount;
                             }
                             else
                             {
                                 dicItemDetail[key].qty                              += bd.qty;
                                 dicItemDetail[key].pack_qty                         += bd.pack_qty;
                                 dicItemDetail[key].grand_pack_qty                   += bd.gpack_qty;
+                                dicItemDetail[key].amount                           += (detail.qty != 0) ? detail.amount * bd.qty / detail.qty : 0;
                             }
                         }
 
@@ -1986,8 +1987,8 @@ namespace ABServer
                             }
 
                             StockPosting.rate              = detail.rate;
-                            // Every split keeps the full line rate and amount.
-                            StockPosting.amount           = detail.amount;
+                            // Every split keeps the line rate and takes its share of the line amount.
+                            StockPosting.amount           = (detail.qty != 0) ? detail.amount * bd.qty / detail.qty : detail.amount;
 
                             StockPosting.line_level_barcode = detail.line_level_barcode;
                             StockPosting.sales_rate         = detail.sales_rate;
