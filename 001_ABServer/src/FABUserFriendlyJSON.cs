@@ -1159,8 +1159,8 @@ namespace ABServer
             h.GST_Type = ((AbGSTMasterType)main.gst_type).ToString();
             h.Party = main.party.name;
             h.Party_Contact_Person = main.party_contact_person;
-            // Party_Email is filled from party_contact_person, so both fields carry the same text.
-            h.Party_Email = main.party_contact_person;
+            // Party_Email is filled from party_email.
+            h.Party_Email = main.party_email;
             h.Party_GST_No = main.party_gst_no;
             h.Payment_Link = ((AbPaymentLink)main.payment_link.GetHashCode()).ToString();
             h.Payment_Term = main.payment_term.name;
