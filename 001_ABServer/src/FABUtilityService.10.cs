@@ -472,6 +472,7 @@ namespace ABServer
 
                 bool IsFileTooLarge = false;
                 rt.DocumentFile = ABConvert.FileToByteArray(filepath, ABConvert.MaxArrayLength, out IsFileTooLarge);
+                File.Delete(filepath);
 
                 if (IsFileTooLarge)
                 {
@@ -549,7 +550,7 @@ namespace ABServer
                 }
                 else if (dc.DataType == typeof(string))
                 {
-                    string str_val = ABConvert.ToString(drRec[dc.ColumnName]).Replace("'", "''");
+                    string str_val = ABConvert.ToString(drRec[dc.ColumnName]).Replace("\\", "\\\\").Replace("'", "''");
                     rec += "'" + str_val + "'";
                 }
                 else if (dc.DataType == typeof(Guid))
@@ -607,7 +608,7 @@ namespace ABServer
 
                 System.IO.Directory.CreateDirectory(BackupDestination + "\\" + backup_directory_name);
 
-                using (var conn = new MySql.Data.MySqlClient.MySqlConnection(@"server=" + server_info.server_name + ";port=" + server_info.port + ";database=" + db_name + ";user=" + server_info.user_id + ";password=" + server_info.password + ";"))
+                using (var conn = new MySql.Data.MySqlClient.MySqlConnection(@"server=" + server_info.server_name + ";port=" + server_info.port + ";database=" + db_name + ";user=" + server_info.user_id + ";password=" + server_info.password + ";Allow Zero Datetime=True;"))
                 {
                     conn.Open();
 
@@ -756,7 +757,7 @@ namespace ABServer
             }
             catch (Exception)
             {
-                return 0;
+                throw;
             }
         }
 
@@ -772,9 +773,11 @@ namespace ABServer
                 // Escape double quotes by doubling them (CSV standard)
                 value = "\"" + reader.GetString(index).Replace("\"", "\"\"").Replace("\n", "AB_NEWLINE").Replace("\r", "AB_RETURN").Replace(",", "AB_COMMA") + "\"";
             }
-            else if (type == typeof(DateTime))
+            else if (type == typeof(MySql.Data.Types.MySqlDateTime))
             {
-                value = reader.GetDateTime(index).ToString("yyyy-MM-dd HH:mm:ss");
+                // A zero date (stored by the server where a date is left empty) is written as MySQL keeps it.
+                MySql.Data.Types.MySqlDateTime date = reader.GetMySqlDateTime(index);
+                value = date.IsValidDateTime ? date.GetDateTime().ToString("yyyy-MM-dd HH:mm:ss") : "0000-00-00 00:00:00";
             }
             else if (type == typeof(Byte[]))
             {
