@@ -252,12 +252,15 @@ namespace ABServer
                     return;
                 }
                 // FileMode.Create replaces any file already at path.
-                FileStream Fs = new FileStream(path, FileMode.Create);
-                Fs.Write(data, 0, data.Length);
-                Fs.Close();
+                using (FileStream Fs = new FileStream(path, FileMode.Create))
+                {
+                    Fs.Write(data, 0, data.Length);
+                    Fs.Close();
+                }
             }
             catch (Exception ex)
             {
+                ABLogger.LogException(null, MethodBase.GetCurrentMethod(), ex, "SaveFile: " + path);
             }
         }
 
