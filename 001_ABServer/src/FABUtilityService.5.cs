@@ -34,9 +34,8 @@ namespace ABServer
             {
                 // This setting is process-wide and must be in place before the request is created.
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
-                // ASCII turns any non-ASCII character in the text into '?', so that character
-                // never reaches the service.
-                System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
+                // UTF-8 without a byte order mark carries every character of the text to the service.
+                System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding(false);
                 byte[] databyte = encoding.GetBytes(sendstring);
 
                 WebRequest webRequest1 = HttpWebRequest.Create(url);
@@ -48,9 +47,8 @@ namespace ABServer
 
                 if (sendstring.Length > 0)
                 {
-                    // The string length equals the byte count only because ASCII writes one byte
-                    // per character.
-                    webRequest1.ContentLength = sendstring.Length;
+                    // The content length is the encoded byte count, not the string length.
+                    webRequest1.ContentLength = databyte.Length;
                     requestStream = webRequest1.GetRequestStream();
                     requestStream.Write(databyte, 0, databyte.Length);
                     requestStream.Close();
@@ -73,7 +71,10 @@ namespace ABServer
                 try {
                     // With no HTTP reply (timeout, DNS or connect failure), ex.Response is null.
                     // That throws into the inner catch and json1 stays empty.
-                    dynamic obj = JsonConvert.DeserializeObject(new StreamReader(ex.Response.GetResponseStream()).ReadToEnd());
+                    dynamic obj;
+                    using (WebResponse errorResponse = ex.Response)
+                    using (var errorReader = new StreamReader(errorResponse.GetResponseStream()))
+                        obj = JsonConvert.DeserializeObject(errorReader.ReadToEnd());
                     json1 = ABConvert.ToString(obj.error.message); 
                     ABLogger.LogException(null, System.Reflection.MethodBase.GetCurrentMethod(), ex, ABConvert.ToString(obj.error.message));
                 }
