@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.ServiceModel;
 using System.Text;
@@ -457,6 +458,7 @@ namespace ABServer
                                             // its SQL string literal. For example, O'Neil is
                                             // written as 'O''Neil'.
                                             var strValue = value.ToString().Replace("'", "''");
+                                            if (input.for_mysql) { strValue = strValue.Replace("\\", "\\\\"); }
                                             // Line breaks inside text become the AB_NEW_LINE
                                             // marker so that each INSERT stays on one physical
                                             // line. "\r\n" is replaced before "\n" so that a
@@ -488,9 +490,9 @@ namespace ABServer
                                         }
                                         else if (value.GetType() == typeof(int) || value.GetType() == typeof(short) || value.GetType() == typeof(int) || value.GetType() == typeof(long) || value.GetType() == typeof(decimal) || value.GetType() == typeof(float) || value.GetType() == typeof(double) || value.GetType() == typeof(sbyte))
                                         {
-                                            // Numbers are written unquoted using ToString() under
-                                            // the current culture.
-                                            string strValue = value.ToString();
+                                            // Numbers are written unquoted using the invariant
+                                            // culture.
+                                            string strValue = Convert.ToString(value, CultureInfo.InvariantCulture);
                                             line.Append(strValue + ", ");
                                         }
                                         else if (value.GetType() == typeof(DateTime))
@@ -503,7 +505,7 @@ namespace ABServer
                                             if (input.for_mysql)
                                             { line.Append("'" + ABConvert.ToDateTime(value).ToString("yyyy-MM-dd HH:mm:ss") + "', "); }
                                             else
-                                            { line.Append("#" + ABConvert.ToDateTime(value).ToString("MM/dd/yyyy HH:mm:ss") + "#, "); }
+                                            { line.Append("#" + ABConvert.ToDateTime(value).ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "#, "); }
                                         }
                                         else if (value.GetType() == typeof(bool))
                                         {
@@ -552,11 +554,14 @@ namespace ABServer
                         }
                         catch (Exception exx)
                         {
-                            // Any failure inside one table's export is caught here, so the loop
-                            // carries on with the next table. The table's rows written so far stay
+                            // A Guid format failure inside one table's export is skipped, so the
+                            // loop carries on with the next table; any other failure ends the
+                            // export. The table's rows written so far stay
                             // in the output, and its schema entry may already have been added to
                             // info.schema.
                             if (exx.Message.Contains("Unrecognized Guid format")) { continue; }
+                            writer.Dispose();
+                            throw;
                         }
                     }
 
