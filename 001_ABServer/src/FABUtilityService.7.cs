@@ -57,6 +57,10 @@ namespace ABServer
                         detailIds = detailIds + "'" + ABConvert.ToString(d.id).Replace("'", "''") + "',";
                     }
                 }
+                if (detailIds.Length == 0)
+                {
+                    return new ABServiceRetObject(APIReturnCode.INVALIDINPUT, "Invalid Input : detail");
+                }
                 // Cuts the final comma so the list can sit inside "in (...)". For 'A','B', the
                 // result is 'A','B'.
                 detailIds = detailIds.Remove(detailIds.Length - 1);
@@ -323,7 +327,7 @@ namespace ABServer
                                                     " left outer join mst_item_master_attributes ia3 on ia3.id = mst_item.attribute3_id) " +
                                                     " left outer join mst_item_master_attributes ia4 on ia4.id = mst_item.attribute4_id) " +
                                                     " left outer join mst_item_master_attributes ia5 on ia5.id = mst_item.attribute5_id) " +
-                                                    " left outer join et_batch on et_batch.detail_id = st.detail_id) " +
+                                                    " left outer join et_batch on (et_batch.detail_id = st.detail_id and et_batch.item_id = st.item_id and (et_batch.sub_item_id & '') = (st.sub_item_id & ''))) " +
                                                     " left outer join mst_brand on mst_brand.id = mst_item.brand_id) " +
                                                     " left outer join et_barcode on et_barcode.detail_id = st.detail_id) " +
                                                     " where st.enterprise_id = '" + apiData.enterprise_id + "' and st.company_id = '" + apiData.company_id + "' " +
@@ -434,7 +438,7 @@ namespace ABServer
                                                         " '' as parent_vno, null as parent_vdate, '' as parent_refno, null as parent_refdate, '' as party_udf1, '' as party_udf2, '' as party_udf3, '' as party_udf4, '' as party_udf5, '' as vno, " +
                                                         " sia1.name as sub_item_master_attribute1_name, sia2.name as sub_item_master_attribute2_name, sia3.name as sub_item_master_attribute3_name, sia4.name as sub_item_master_attribute4_name, sia5.name as sub_item_master_attribute5_name, 1 as conv_rate, " +
                                                         " mst_item.name as under_item_name, mst_item.code as under_item_code " +
-                                                        " from (((((((((((mst_sub_item " +
+                                                        " from ((((((((((((((((mst_sub_item " +
                                                         " left outer join mst_item on mst_item.id = mst_sub_item.item_id) " +
                                                         " left outer join mst_item_unit on mst_item_unit.id = mst_item.stock_unit_id) " +
                                                         " left outer join mst_item_group on mst_item_group.id = mst_item.group_id) " +
@@ -546,7 +550,7 @@ namespace ABServer
                                                 " where j.enterprise_id = '" + apiData.enterprise_id + "' and j.company_id = '" + apiData.company_id + "'" + condn
                                                 , "" +
                                                 " select j.image1_url as image_url, j.id, j.vid, j.tag_no as search_val, " + item_fields + ", mst_item_unit.name as unit_name, " +
-                                                        " mst_item_group.name as group_name, mst_item_group.code as group_code, mst_item_category.name as item_category_name, j.mrp, j.rate as sales_rate, '' as item_attribute1_name, '' as item_attribute2_name, '' as item_attribute3_name, '' as item_attribute4_name, '' as item_attribute5_name, et_stock.doc_rate, '' as unique_barcode, a1.name as attribute1, a2.name as attribute2, a3.name as attribute3, a4.name as attribute4, a5.name as attribute5, '' as batch_no, '' as mfg_date, '' as exp_date, '' as serial1, '' as serial2, '' as serial3, j.weight as qty, 0 as pack_qty, 0 as gpack_qty, et_stock.vdate, mst_brand.name as brand_name, et_stock.remark, st_stock.remark as detail_remark, " +
+                                                        " mst_item_group.name as group_name, mst_item_group.code as group_code, mst_item_category.name as item_category_name, j.mrp, j.rate as sales_rate, '' as item_attribute1_name, '' as item_attribute2_name, '' as item_attribute3_name, '' as item_attribute4_name, '' as item_attribute5_name, et_stock.doc_rate, '' as unique_barcode, a1.name as attribute1, a2.name as attribute2, a3.name as attribute3, a4.name as attribute4, a5.name as attribute5, '' as batch_no, '' as mfg_date, '' as exp_date, '' as serial1, '' as serial2, '' as serial3, j.weight as qty, 0 as pack_qty, 0 as gpack_qty, et_stock.vdate, mst_brand.name as brand_name, et_stock.remark, et_stock.remark as detail_remark, " +
                                                         " tr_linkage.parent_vno, tr_linkage.parent_vdate, tr_linkage.parent_refno, tr_linkage.parent_refdate, mst_party.udf1 as party_udf1, mst_party.udf2 as party_udf2, mst_party.udf3 as party_udf3, mst_party.udf4 as party_udf4, mst_party.udf5 as party_udf5, et_stock.vno, 1 as conv_rate, " +
                                                         " mst_location.name as location_name, mst_location.code as location_code, j.tag_no, j.weight, j.metal_weight, j.other_weight, j.cost " +
                                                         " from ((((((((((((((tr_jwellery_detail j " +
@@ -976,9 +980,9 @@ namespace ABServer
                 ret.JsonDataTable = ABConvert.ClassToJson(ds);
 
 
-                // A PDF is rendered only when format_id is a valid GUID. Otherwise only the data
-                // is returned.
-                if (AbValidateData.IsValidGUID(info.format_id) == true)
+                // A PDF is rendered only when format_id is a valid GUID and at least one label
+                // row exists. Otherwise only the data is returned.
+                if (AbValidateData.IsValidGUID(info.format_id) == true && ds.Tables[0].Rows.Count > 0)
                 {
                     string vid = ABConvert.ToString(ds.Tables[0].Rows[0]["vid"]);
                     // The format lookup always uses the fixed barcode print menu, whatever the
@@ -1004,6 +1008,7 @@ namespace ABServer
 
                     XtraReport report = new XtraReport();
                     report.BeginUpdate();
+                    report.Dispose();
                     report = XtraReport.FromFile(formatid, true);
                     if (report == null)
                     {
@@ -1011,10 +1016,18 @@ namespace ABServer
                     }
                     // The whole DataSet is bound, so the layout can reach both MainData and
                     // CompanyData by table name.
-                    report.DataSource = ds;
-                    report.CreateDocument();
-                    report.ExportToPdf(tmpfilename);
-                    report.EndUpdate();
+                    try
+                    {
+                        report.DataSource = ds;
+                        report.CreateDocument();
+                        report.ExportToPdf(tmpfilename);
+                        report.EndUpdate();
+                    }
+                    catch
+                    {
+                        report.Dispose();
+                        throw;
+                    }
 
 
                     bool isExceeded = false;
