@@ -280,6 +280,7 @@ namespace ABServer
                 string sErrorMsg = String.Empty;
                 // An empty voucher_id still gives one element, so the list becomes a single empty
                 // literal and the query is run against it. Only null is rejected above.
+                string sRawVoucherId = voucher_id;
                 string[] voucher_ids = voucher_id.Split(',');
                 for (int v = 0; v < voucher_ids.Length; v++)
                 {
@@ -310,7 +311,7 @@ namespace ABServer
                     //Connect to deployment DB, i.e. CRM DB
                     dsMain = DataAccess.GetData(null, DatabaseType.CRM, DataAccess.GetQuerySubType.PrintDocument_CRM_DownloadPartnerCertificate,
                                                 out sErrorMsg,
-                                                new QueryParamML(ParamTypeML.String, voucher_id)
+                                                new QueryParamML(ParamTypeML.String, sRawVoucherId.Trim().Trim('\''))
                                                 );
 
                     if (!String.IsNullOrWhiteSpace(sErrorMsg))
