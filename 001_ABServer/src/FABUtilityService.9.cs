@@ -172,11 +172,13 @@ namespace ABServer
 
                 byte[] reportData = rowPF["format_data"] as byte[];
                 XtraReport xrTestReport = new XtraReport();
+                var usedReports = new List<XtraReport>();
                 // An empty document acts as the container that pages from each template in the
                 // chain are appended to.
                 xrTestReport.CreateDocument();
 
                 var rowPrintFormat2 = new List<string>();
+                rowPrintFormat2.Add(format_id);
 
                 string pdf_file = print_type.ToString() + "_" + vtype.ToString().Replace("Et_", "") + "_" + format_id;
                 if (vtype == AbMenuMaster.Et_Barcode)
@@ -199,6 +201,7 @@ namespace ABServer
                             format_id + ".repx";
 
                         XtraReport xrReport = new XtraReport();
+                        usedReports.Add(xrReport);
                         // The template bytes are written to disk first because XtraReport.FromFile
                         // loads from a path. The file is named after format_id, so chained
                         // templates replace one another.
@@ -206,6 +209,7 @@ namespace ABServer
                         xrReport.BeginUpdate();
                         xrReport = XtraReport.FromFile(resourceFilePath, true);
                         if (xrReport == null) break;
+                        usedReports.Add(xrReport);
 
                         xrReport.DataSource = dsReportPrintData;
                         xrReport.CreateDocument();
@@ -241,7 +245,7 @@ namespace ABServer
 
                         // The chained format is looked up only among rows already loaded into
                         // dsPrintFormat. If a single format_id was requested, that is one row, so
-                        // its chain ends at the first link unless the link points back to itself.
+                        // its chain ends at the first link.
                         var drChild = dsPrintFormat.Tables[0].Select("id = '" + next_format_id + "'");
                         if (drChild == null || drChild.Length == 0)
                         {
@@ -254,9 +258,17 @@ namespace ABServer
                         reportData = drChild[0]["format_data"] as byte[];
                     }
                 }
-                catch (Exception) { continue; }
+                catch (Exception ex)
+                {
+                    ABLogger.LogInfo(api_data, MethodInfo.GetCurrentMethod(), vtype.ToString() + "_" + print_type.ToString() + "_" + ABConvert.ToString(rowPF["name"]) + " " + ex.Message, "SampleFormat_");
+                    foreach (var r in usedReports) r.Dispose();
+                    xrTestReport.Dispose();
+                    continue;
+                }
 
                 xrTestReport.ExportToPdf(file_full_path);
+                foreach (var r in usedReports) r.Dispose();
+                xrTestReport.Dispose();
                 // For a single request the first rendered format is returned. A format skipped
                 // above for lack of data gives the default DataNotFound result instead.
                 if (single_request)
@@ -568,6 +580,7 @@ namespace ABServer
             xrTestReport.CreateDocument();
 
             XtraReport xrReport = new XtraReport();
+            var createdReports = new List<XtraReport> { xrReport };
             var rowPrintFormat = new List<string>();
             string ifileName = string.Empty;
             #endregion
@@ -589,6 +602,7 @@ namespace ABServer
                     if (ret.ReturnCode != APIReturnCode.Success)
                     {
                         if (xrTestReport != null) xrTestReport.Dispose();
+                        foreach (var r in createdReports) { if (r != null) r.Dispose(); }
                         return ret;
                     }
                     // With no format_id given, the resolved default is kept, so later signature
@@ -608,7 +622,7 @@ namespace ABServer
                 if (ret.ReturnCode != APIReturnCode.Success)
                 {
                     if (xrTestReport != null) xrTestReport.Dispose();
-                    if (xrReport != null) xrReport.Dispose();
+                    foreach (var r in createdReports) { if (r != null) r.Dispose(); }
                     return new ABServiceRetObject(APIReturnCode.NoDataFound, "No record found to create file.");
                 }
 
@@ -638,8 +652,10 @@ namespace ABServer
                 if (fileType == AbFileTypes.Image)
                 {
                     xrReport = new XtraReport();
+                    createdReports.Add(xrReport);
                     xrReport.BeginUpdate();
                     xrReport = XtraReport.FromFile(resourceFilePath, true);
+                    createdReports.Add(xrReport);
 
                     xrReport.DataSource = dsReportPrintData;
                     xrReport.BeforePrint += Report_BeforePrint;
@@ -656,8 +672,10 @@ namespace ABServer
                     for (int arrCopy = 1; arrCopy <= copies; arrCopy++)
                     {
                         xrReport = new XtraReport();
+                        createdReports.Add(xrReport);
                         xrReport.BeginUpdate();
                         xrReport = XtraReport.FromFile(resourceFilePath, true);
+                        createdReports.Add(xrReport);
 
                         if (xrReport != null)
                         {
@@ -695,6 +713,7 @@ namespace ABServer
                 }
                 // Unlike the preview builder, this loop does not check that the next format
                 // exists. It relies on GetPrintFormatDetailNew failing and returning early.
+                rowPrintFormat.Add(format_id);
                 if (!AbValidateData.IsValidGUID(next_format_id) || rowPrintFormat.Contains(next_format_id))
                 {
                     break;
@@ -737,7 +756,7 @@ namespace ABServer
             if (isTooLongFile)
             {
                 if (xrTestReport != null) xrTestReport.Dispose();
-                if (xrReport != null) xrReport.Dispose();
+                foreach (var r in createdReports) { if (r != null) r.Dispose(); }
                 return new ABServiceRetObject(APIReturnCode.FileSizeExceeded, "PDF File Size Exceeded");
             }
 
@@ -760,7 +779,7 @@ namespace ABServer
             ret.JsonDataTable = ABConvert.ClassToJson(ret2);
 
             if (xrTestReport != null) xrTestReport.Dispose();
-            if (xrReport != null) xrReport.Dispose();
+            foreach (var r in createdReports) { if (r != null) r.Dispose(); }
             return AbGeneralFunction.ReturnOK(ret);
         }
 
@@ -783,9 +802,9 @@ namespace ABServer
             }
 
             string pdf_file_Name = Path.GetFileName(pdf_file_path);
-            // "_sign" goes in before the first dot. Example: "a.pdf" becomes "a_sign.pdf". A name
-            // with more dots keeps only its second part, so "a.b.pdf" becomes "a_sign.b".
-            string signed_pdf_file_Name = pdf_file_Name.Split('.')[0] + "_sign." + pdf_file_Name.Split('.')[1];
+            // "_sign" goes in before the extension. Example: "a.pdf" becomes "a_sign.pdf", and
+            // "a.b.pdf" becomes "a.b_sign.pdf".
+            string signed_pdf_file_Name = Path.GetFileNameWithoutExtension(pdf_file_Name) + "_sign" + Path.GetExtension(pdf_file_Name);
             string signed_pdf_file_path = pdf_file_path.Replace(pdf_file_Name, signed_pdf_file_Name);
 
             // The certificate is looked up as <company_id>.pfx in the secure folder.
