@@ -34,6 +34,12 @@ namespace ABServer
             // string literal; a null name becomes empty and matches no schema.
             string dbName = (apiData.db_name ?? "").Replace("\\", "\\\\").Replace("'", "''");
             DataSet tableNames = FABDataService.GetMisc(apiData, "select Table_Name from information_schema.tables where table_schema = '" + dbName + "' and table_type = 'Base Table' ", DatabaseType.MySql, out errorMessage,true);
+            if (!string.IsNullOrEmpty(errorMessage))
+                throw new System.Exception(errorMessage);
+            string ftOnly = "0";
+            DataSet ftSetting = FABDataService.GetMisc(apiData, "select @@GLOBAL.innodb_optimize_fulltext_only", DatabaseType.MySql, out errorMessage, true);
+            if (ftSetting != null && ftSetting.Tables.Count > 0 && ftSetting.Tables[0].Rows.Count > 0)
+                ftOnly = System.Convert.ToString(ftSetting.Tables[0].Rows[0][0]) == "1" ? "1" : "0";
             // Each table only goes on to OPTIMIZE and CHECK when the preceding step succeeded; a
             // failure skips to the next table.
             foreach (DataRow tbl in tableNames.Tables[0].Rows)
@@ -51,9 +57,9 @@ namespace ABServer
                     result = FABDataService.ExecuteMisc(apiData, "OPTIMIZE TABLE " + tblName, DatabaseType.MySql, queryParams);
                     if (result.ReturnCode == APIReturnCode.Success)
                     {
-                        // This turns the server-wide setting back to full-text-only optimization
+                        // This turns the server-wide setting back to its value from before the run
                         // before CHECK TABLE, so other sessions see it changed after each table.
-                        result = FABDataService.ExecuteMisc(apiData, "SET GLOBAL innodb_optimize_fulltext_only=True;", DatabaseType.MySql, queryParams);
+                        result = FABDataService.ExecuteMisc(apiData, "SET GLOBAL innodb_optimize_fulltext_only=" + ftOnly + ";", DatabaseType.MySql, queryParams);
                         result = FABDataService.ExecuteMisc(apiData, "CHECK TABLE " + tblName, DatabaseType.MySql, queryParams);
                     }
                 }
