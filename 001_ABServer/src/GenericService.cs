@@ -59,6 +59,11 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidData, "InvalidData: company_code");
             }
 
+            if (company_code.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+            {
+                return new ABServiceRetObject(APIReturnCode.InvalidData, "InvalidData: company_code");
+            }
+
             string filePath = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Logs_QueryTracing) + @"\" +"Query_" + company_code;
             if (!File.Exists(filePath))
             {
@@ -555,7 +560,8 @@ namespace ABServer
                 string sqlCommText="";
                 if (!String.IsNullOrWhiteSpace(Enquiry.email))
                 {
-                    sqlCommText = sqlCommText + " where (ifnull(email_id,'') = '"+ EscapeSqlValue(Enquiry.email) + "' OR phone_no like '%"+ EscapeSqlValue(ABConvert.RightString(Enquiry.phone_no,10)) + "')";
+                    sqlCommText = sqlCommText + " where (ifnull(email_id,'') = '"+ EscapeSqlValue(Enquiry.email) + "'"
+                        + (String.IsNullOrWhiteSpace(Enquiry.phone_no) ? "" : " OR phone_no like '%"+ EscapeSqlValue(ABConvert.RightString(Enquiry.phone_no,10)) + "'") + ")";
                 }
                 else
                 {
@@ -566,12 +572,15 @@ namespace ABServer
                                                         new QueryParamML(ParamTypeML.ReplaceInQuery, sqlCommText, 0));
                 if (!String.IsNullOrWhiteSpace(err))
                 {
+                    serv_ret = new ABServiceRetObject(APIReturnCode.Error, err);
+                    return serv_ret;
+                }
+
+                if (!ABConvert.IsEmptyDataSet(retDataset))
+                {
                     FABInternalCRMService.ActionOnExistingLead(retDataset.Tables[0].Rows[0],Enquiry.name,Enquiry.phone_no,Enquiry.email,
                         " Company Name : "+ Enquiry.company+Environment.NewLine+" UTM : "
                         +Enquiry.utm_campaign + "***" + Enquiry.utm_creative + "***" + Enquiry.utm_medium + "***" + Enquiry.utm_source+Environment.NewLine);
-
-                    serv_ret = new ABServiceRetObject(APIReturnCode.Error, err);
-                    return serv_ret;
                 }
 
                 if (ABConvert.IsEmptyDataSet(retDataset))
@@ -722,8 +731,9 @@ namespace ABServer
                         + " whatsapp_channel_id = '" + EscapeSqlValue(ABConvert.ToString(obj.channelIds[0]))+"'"
                         + " where company_id = '" +extended_data.company_id + "'",0), 
                 }));
+                serv_ret = DataAccess.SetData(extended_data, ret_query_list);
                 ServerStatic.ResetCompanyGeneralSetup(extended_data.company_id);
-                return DataAccess.SetData(extended_data, ret_query_list);
+                return serv_ret;
             }
             catch (Exception Ex)
             {
