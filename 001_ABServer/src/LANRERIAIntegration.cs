@@ -251,7 +251,7 @@ namespace ABServer
             string postString = jsonObject.ToString(Newtonsoft.Json.Formatting.None);
 
 
-            string responseString = postData("LoginUser", postString, LANRERIAServiceName.Data,ABConvert.DBMinimumDate);
+            string responseString = postData("LoginUser", postString, LANRERIAServiceName.Data,ABConvert.DBMinimumDate, false);
 
             
             if (string.IsNullOrWhiteSpace(responseString)) { return null; }
