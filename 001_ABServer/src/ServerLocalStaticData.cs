@@ -287,8 +287,7 @@ namespace ABServer
             }
             catch (Exception ex)
             {
-                ABServiceRetObject retObj = FABConfigurationService.Display_CompanyFinanceSetup(apiData, apiData.company_id);
-                return ABConvert.JsonToClass(typeof(List<AbIReportFilterItem>), retObj.JsonDataTable) as List<AbIReportFilterItem>;
+                return new List<AbIReportFilterItem>();
             }
         }
 
