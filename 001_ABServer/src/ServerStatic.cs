@@ -822,7 +822,8 @@ namespace ABServer
                             RightList[info.ObjectID].Add(info.RightType, info);
                     }
                 }
-                dicObjectRights.TryAdd(set_id, RightList);
+                if (retObject.ReturnCode == APIReturnCode.Success)
+                    dicObjectRights.TryAdd(set_id, RightList);
 
                 return RightList;
             }
@@ -867,6 +868,8 @@ namespace ABServer
                 ABServiceRetObject rt = FABConfigurationService.Display_UserPermission(apiData, apiData.user_id, apiData.company_id);
                 if (rt.ReturnCode == APIReturnCode.Success)
                     userPermission = ABConvert.JsonToClass(typeof(AbIUserPermission), rt.JsonDataTable) as AbIUserPermission;
+                else if (rt.ReturnCode == APIReturnCode.APIInternalError)
+                    return null;
                 else
                 {
                     userPermission = new AbIUserPermission();
@@ -916,6 +919,8 @@ namespace ABServer
                 }
 
                 ABServiceRetObject rt = FABDataService.Display_UserPermissionDataSkip(apiData, user_id);
+                if (rt.ReturnCode != APIReturnCode.Success)
+                    return null;
                 if (rt.ReturnCode == APIReturnCode.Success)
                     userDataAccess = ABConvert.JsonToClass(typeof(ABUserPermissionDataSkip), rt.JsonDataTable) as ABUserPermissionDataSkip;
 
