@@ -10,6 +10,8 @@ namespace ABServer
 {
     public class ABReportService : IABReportService
     {
+        private static readonly object reportFormLock = new object();
+
         public ABServiceRetObject DownloadFTAVATAuditFile(string from_date, string to_date)
         {
             return FABReportService.DownloadFTAVATAuditFile(from_date, to_date);
@@ -760,6 +762,8 @@ namespace ABServer
                 retObject.DocumentFile = ABConvert.FileToByteArray(pdf_file, ABConvert.MaxArrayLength, out isBinarySizeExceeded);
                 if (isBinarySizeExceeded)
                 {
+                    if (report != null)
+                    { report.Dispose(); }
                     return new ABServiceRetObject(APIReturnCode.BinarySizeIsExceeded, "PDF File Size Exceeded");
                 }
                 if (report != null)
@@ -1339,28 +1343,36 @@ namespace ABServer
                 }
 
                 var link = new DevExpress.XtraPrintingLinks.CompositeLink();
-                //create a dummy form on which the grid control will be placed on
-                FABReportService.form = new System.Windows.Forms.Form();
+                lock (reportFormLock)
+                {
+                    try
+                    {
+                        //create a dummy form on which the grid control will be placed on
+                        FABReportService.form = new System.Windows.Forms.Form();
 
-                retObject = FABReportService.GetReportPrintPDF(extended_data,
-                                                                    report_type,
-                                                                    filter_data,
-                                                                     view_id,
-                                                                     "",
-                                                                    "",
-                                                                    link,
-                                                                    true);
-
-                if (link != null)
-                { link.Dispose(); }
-                if (FABReportService.gvDetail != null)
-                { FABReportService.gvDetail.Dispose(); }
-                if (FABReportService.bandedGridView != null)
-                { FABReportService.bandedGridView.Dispose(); }
-                if (FABReportService.pvDetail != null)
-                { FABReportService.pvDetail.Dispose(); }
-                if (FABReportService.form != null)
-                { FABReportService.form.Dispose(); }
+                        retObject = FABReportService.GetReportPrintPDF(extended_data,
+                                                                            report_type,
+                                                                            filter_data,
+                                                                             view_id,
+                                                                             "",
+                                                                            "",
+                                                                            link,
+                                                                            true);
+                    }
+                    finally
+                    {
+                        if (link != null)
+                        { link.Dispose(); }
+                        if (FABReportService.gvDetail != null)
+                        { FABReportService.gvDetail.Dispose(); }
+                        if (FABReportService.bandedGridView != null)
+                        { FABReportService.bandedGridView.Dispose(); }
+                        if (FABReportService.pvDetail != null)
+                        { FABReportService.pvDetail.Dispose(); }
+                        if (FABReportService.form != null)
+                        { FABReportService.form.Dispose(); }
+                    }
+                }
 
                 return retObject;
 
@@ -1449,7 +1461,6 @@ namespace ABServer
                     return retObject;
                 }
                 Dictionary<AbMenuMaster, string> menuNameForSheets = new Dictionary<AbMenuMaster, string>();
-                FABReportService.lstSheetName = new List<string>();
                 string strFileName = "";
                 if (report_type == AbMenuMaster.RPT_GSTR1_Dashboard)
                 {
@@ -1491,6 +1502,9 @@ namespace ABServer
                 }
                 string strFilePath = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.TempFolder) + @"\" + strFileName.ToString() + ".xlsx";
 
+                lock (reportFormLock)
+                {
+                FABReportService.lstSheetName = new List<string>();
                 var link = new DevExpress.XtraPrintingLinks.CompositeLink();
                 //create a dummy form on which the grid control will be placed on
                 FABReportService.form = new System.Windows.Forms.Form();
@@ -1516,6 +1530,7 @@ namespace ABServer
                 { FABReportService.pvDetail.Dispose(); }
                 if (FABReportService.form != null)
                 { FABReportService.form.Dispose(); }
+                }
 
                 bool isBinarySizeExceeded = false;
                 retObject.DocumentFile = ABConvert.FileToByteArray(strFilePath, 0, out isBinarySizeExceeded);
@@ -1670,6 +1685,7 @@ namespace ABServer
                         report.DataSource = ds;
                         string pdf_file = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Document) + "\\PaySlip_" + period + "_" + ABConvert.ToString(dr["company_code"]) + "_" + ABConvert.ToString(dr["code"]) + ".pdf";
                         report.ExportToPdf(pdf_file);
+                        report.Dispose();
                         mailDetail.lstAttachmentPaths = new List<string>() { pdf_file };
 
                         AbAsysncService.SendEmail(extended_data, mailDetail);
@@ -1698,6 +1714,7 @@ namespace ABServer
                 report1.DataSource = ds1;
                 string pdf_file1 = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Document) + "\\PaySlip_" + period + "_" + ABConvert.ToString(dtx.Rows[0]["company_code"]) + ".pdf";
                 report1.ExportToPdf(pdf_file1);
+                report1.Dispose();
                 bool isBinarySizeExceeded = false;
                 retObject.DocumentFile = ABConvert.FileToByteArray(pdf_file1, ABConvert.MaxArrayLength, out isBinarySizeExceeded);
                 if (isBinarySizeExceeded)
@@ -1983,6 +2000,7 @@ namespace ABServer
                         report2.DataSource = dsMail;
                         string pdf_file2 = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Document) + "\\PartyAccConfirmation_"   + ABConvert.ToString(drComany["company_code"])+ "_" + ABConvert.ToString(dr["PartyCode"]) + ".pdf";
                         report2.ExportToPdf(pdf_file2);
+                        report2.Dispose();
 
                         mailDetail.lstAttachmentPaths = new List<string>() { pdf_file2 };
                         AbAsysncService.SendEmail(extended_data, mailDetail);
@@ -1995,6 +2013,7 @@ namespace ABServer
                 report1.DataSource = ds;
                 string pdf_file1 = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Document) + "\\PartyAccConfirmation_" + ABConvert.ToString(drComany["company_code"]) + ".pdf";
                 report1.ExportToPdf(pdf_file1);
+                report1.Dispose();
                 bool isBinarySizeExceeded = false;
                 retObject.DocumentFile = ABConvert.FileToByteArray(pdf_file1, ABConvert.MaxArrayLength, out isBinarySizeExceeded);
                 if (isBinarySizeExceeded)
@@ -2153,6 +2172,7 @@ namespace ABServer
                 report1.DataSource = ds;
                 string pdf_file1 = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Document) + "\\LoanAccConfirmation_" + ABConvert.ToString(drComany["company_code"]) + ".pdf";
                 report1.ExportToPdf(pdf_file1);
+                report1.Dispose();
                 bool isBinarySizeExceeded = false;
                 retObject.DocumentFile = ABConvert.FileToByteArray(pdf_file1, ABConvert.MaxArrayLength, out isBinarySizeExceeded);
                 if (isBinarySizeExceeded)
@@ -2252,15 +2272,15 @@ namespace ABServer
                 party_ids = "'" + party_ids.Replace(",", "','") + "'";
                 party_ids = party_ids.Replace("''", "");
                 
-                salesman_ids = salesman_ids.Replace("'", "").Replace("\\", "");
+                salesman_ids = (salesman_ids ?? "").Replace("'", "").Replace("\\", "");
                 salesman_ids = "'" + salesman_ids.Replace(",", "','") + "'";
                 salesman_ids = salesman_ids.Replace("''", "");
 
-                territory_ids = territory_ids.Replace("'", "").Replace("\\", "");
+                territory_ids = (territory_ids ?? "").Replace("'", "").Replace("\\", "");
                 territory_ids = "'" + territory_ids.Replace(",", "','") + "'";
                 territory_ids = territory_ids.Replace("''", "");
 
-                party_category_ids = party_category_ids.Replace("'", "").Replace("\\", "");
+                party_category_ids = (party_category_ids ?? "").Replace("'", "").Replace("\\", "");
                 party_category_ids = "'" + party_category_ids.Replace(",", "','") + "'";
                 party_category_ids = party_category_ids.Replace("''", "");
 
@@ -2612,6 +2632,7 @@ namespace ABServer
                         report2.DataSource = dsMail;
                         string pdf_file2 = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Document) + "\\AccountStatement_" + ABConvert.ToString(drComany["company_code"]) + "_" + ABConvert.ToString(dr["PartyCode"]) + ".pdf";
                         report2.ExportToPdf(pdf_file2);
+                        report2.Dispose();
 
                         if (action == PrintOption.SendEmail)
                         {
@@ -2703,6 +2724,7 @@ namespace ABServer
                 report1.DataSource = ds;
                 string pdf_file1 = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Document) + "\\PaymentReminder_" + ABConvert.ToString(drComany["company_code"]) + ".pdf";
                 report1.ExportToPdf(pdf_file1);
+                report1.Dispose();
                 bool isBinarySizeExceeded = false;
                 retObject.DocumentFile = ABConvert.FileToByteArray(pdf_file1, ABConvert.MaxArrayLength, out isBinarySizeExceeded);
                 if (isBinarySizeExceeded)
