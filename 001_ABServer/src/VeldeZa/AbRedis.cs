@@ -102,8 +102,8 @@ namespace ABServer
         {
             /// <summary>
             /// Lazy creates a single shared connection on first use, and the initializer runs only
-            /// once. A failed connect is cached as null, so later calls will not retry and will
-            /// fail on null access.
+            /// once. A failed connect does not abort; the connection keeps retrying in the
+            /// background, and calls made while Redis is unreachable throw a connection error.
             /// </summary>
             private static Lazy<ConnectionMultiplexer> lazyConnection;
 
@@ -115,6 +115,8 @@ namespace ABServer
                     // The one-second connect timeout keeps report printing from stalling long when
                     // Redis is not running.
                     options.ConnectTimeout = 1000;
+                    options.AbortOnConnectFail = false;
+                    options.BacklogPolicy = BacklogPolicy.FailFast;
                     options.EndPoints.Add("localhost");
                     try
                     {
