@@ -71,8 +71,8 @@ namespace ABServer
         private static string[] m_tensString = new string[] { "Zero", "Ten", "Twenty", "Thirty", "Forty", "Fifty", "Sixty", "Seventy", "Eighty", "Ninety" };
         /// <summary>
         /// This map is static, while FillFactorWordMapping runs on each Evaluate. Every instance
-        /// and every concurrent report evaluation therefore shares, and rewrites, the same scale
-        /// table.
+        /// and every concurrent report evaluation therefore shares the same scale table, which is
+        /// filled and read under a lock on it.
         /// </summary>
         private static Dictionary<long, String> m_FactorWordMapping = new Dictionary<long, String>();
         private static readonly AbAmountToWordsFunction m_Instance = new AbAmountToWordsFunction();
@@ -81,7 +81,10 @@ namespace ABServer
         {
             // Each construction refills the shared table with the Lakh/Crore scale, including the
             // static m_Instance at type load.
-            FillFactorWordMapping(AbCurrencyWordMapping.LakhCrore); //Default language
+            lock (m_FactorWordMapping)
+            {
+                FillFactorWordMapping(AbCurrencyWordMapping.LakhCrore); //Default language
+            }
         }
 
         #region Helper methods        
@@ -109,7 +112,7 @@ namespace ABServer
                     // Under Lakh/Crore, values of 100 crore and above are named with the Western
                     // words rather than further crore multiples.
                     m_FactorWordMapping.Add(1000000000, "Billion"); //One Billion Actual => One Thousand Crore
-                    m_FactorWordMapping.Add(100000000000, "Trillion");//One Trillion Actual => One Lakh Crore
+                    m_FactorWordMapping.Add(1000000000000, "Trillion");//One Trillion Actual => One Lakh Crore
 
                     break;
 
@@ -120,7 +123,7 @@ namespace ABServer
                     m_FactorWordMapping.Add(1000000, "Million");
                     m_FactorWordMapping.Add(1000000000, "Billion");
 
-                    m_FactorWordMapping.Add(100000000000, "Trillion");
+                    m_FactorWordMapping.Add(1000000000000, "Trillion");
 
                     break;
                 default:
@@ -136,7 +139,8 @@ namespace ABServer
         public string AmountToWords(double valueToConvert, string currencySymbol, string hundredSymbol, int numDigits)
         {
             // The cast truncates toward zero, so for negatives the whole part keeps its sign, and
-            // Math.Abs below makes the minor part positive.
+            // Math.Abs below makes the minor part positive; with a zero whole part the minor part
+            // takes the sign.
             long mainValue = (long)valueToConvert;
             long coefficient = 1;
 
@@ -150,6 +154,8 @@ namespace ABServer
             double mainValueWithCoefficient = (mainValue * coefficient);
             // The cast truncates, so any fraction beyond numDigits is dropped rather than rounded.
             long hundredValue = (long)(Math.Abs(numDigitsBeforeRound - mainValueWithCoefficient));
+            if (mainValue == 0 && valueToConvert < 0)
+                hundredValue = -hundredValue;
 
             // When there is no minor unit, the "And <minor>" clause is left out entirely rather
             // than printing "Zero".
@@ -289,18 +295,21 @@ namespace ABServer
             string hundredSymbol = currencyFormatInfo.HundredSymbol;
             int numDigits = currencyFormatInfo.CurrencyFormatInfo.CurrencyDecimalDigits;
 
-            //Currency with Lakh Crore 
-            if (balanceTypeStr == "INR" || balanceTypeStr == "BDT")
+            lock (m_FactorWordMapping)
             {
-                FillFactorWordMapping(AbCurrencyWordMapping.LakhCrore);
-            }
-            else
-            {
-                FillFactorWordMapping(AbCurrencyWordMapping.MillionBillion);
-            }
+                //Currency with Lakh Crore 
+                if (balanceTypeStr == "INR" || balanceTypeStr == "BDT")
+                {
+                    FillFactorWordMapping(AbCurrencyWordMapping.LakhCrore);
+                }
+                else
+                {
+                    FillFactorWordMapping(AbCurrencyWordMapping.MillionBillion);
+                }
 
 
-            textResult = AmountToWords(ABConvert.ToDouble(operands[0]), currencySymbol, hundredSymbol, numDigits) + " Only";
+                textResult = AmountToWords(ABConvert.ToDouble(operands[0]), currencySymbol, hundredSymbol, numDigits) + " Only";
+            }
 
             return textResult;
         }
@@ -461,7 +470,7 @@ namespace ABServer
         public bool IsValidOperandType(int operandIndex, int operandCount, Type type)
         {
 
-            if (operandIndex == 1)
+            if (operandIndex == 0)
             {
                 if (type == typeof(Double) || type == typeof(Int32) || type == typeof(Single)
                     || type == typeof(Int64) || type == typeof(UInt32))
@@ -469,13 +478,13 @@ namespace ABServer
                 return false;
             }
 
-            if (operandIndex == 2)
+            if (operandIndex == 1)
             {
                 if (type == typeof(Guid)) return true;
                 return false;
             }
 
-            if (operandIndex == 3)
+            if (operandIndex == 2)
             {
                 if (type == typeof(Double) || type == typeof(Int32) || type == typeof(Single)
                     || type == typeof(Int64) || type == typeof(UInt32))
