@@ -217,6 +217,13 @@ namespace ABServer
             {
                 return;
             }
+            finally
+            {
+                if (oFileStream != null)
+                {
+                    oFileStream.Close();
+                }
+            }
             if (System.IO.File.Exists(tempPath))
             {
                 //Create PDF
