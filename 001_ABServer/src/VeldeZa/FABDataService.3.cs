@@ -131,17 +131,17 @@ namespace ABServer
                 // The combined number is rebuilt because prefix or num may have changed above.
                 info.SetCombinedVNo(sconfig.seperator);
             }
-            // The duplicate check uses the prefix and num passed in, not the adjusted ones held in
-            // info.
+            // The duplicate check uses the prefix and num held in info, after any adjustment
+            // above.
             DataSet dsm = DataAccess.GetData(apiData, DatabaseType.OnlineData,
                 DataAccess.GetQuerySubType.IsVoucherNumberDuplicate, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Int, VType.GetHashCode()),
                 new QueryParamML(ParamTypeML.Guid, vid),
-                new QueryParamML(ParamTypeML.String, prefix),
+                new QueryParamML(ParamTypeML.String, info.prefix),
                 new QueryParamML(ParamTypeML.String, info.suffix),
-                new QueryParamML(ParamTypeML.Int, num)
+                new QueryParamML(ParamTypeML.Int, info.num)
                 );
             if (!ABConvert.IsEmptyDataSet(dsm))
             {
