@@ -560,7 +560,7 @@ namespace ABServer
             foreach (string key in result.Keys)
             {
                 if (filter.report_type != AbMenuMaster.CRM_Sales_Analysis_Monthly)
-                    result[key]["DiscountPer"] = Math.Round((ABConvert.ToDouble(result[key]["Discount"]) * 100 / ABConvert.ToDouble(result[key]["GrossAmt"])), 2);
+                    result[key]["DiscountPer"] = ABConvert.ToDouble(result[key]["GrossAmt"]) == 0 ? 0 : Math.Round((ABConvert.ToDouble(result[key]["Discount"]) * 100 / ABConvert.ToDouble(result[key]["GrossAmt"])), 2);
 
                 dtable.Rows.Add(result[key]);
             }
