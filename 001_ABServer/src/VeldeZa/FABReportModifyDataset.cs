@@ -751,7 +751,7 @@ namespace ABServer
                 // ledger's net int_amount at the end.
                 if (tds_rate != 0)
                 {
-                    ledgerDictionary[ledgerId]["tds"] = ABConvert.ToDouble(ledgerDictionary[ledgerId]["int_amount"]) / tds_rate;
+                    ledgerDictionary[ledgerId]["tds"] = ABConvert.ToDouble(ledgerDictionary[ledgerId]["int_amount"]) * tds_rate / 100;
                 }
 
             }
