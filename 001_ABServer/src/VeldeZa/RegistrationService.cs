@@ -129,6 +129,10 @@ namespace ABServer
                " where enterprise_id = '" + xData.enterprise_id + "' and company_id = '" + xData.company_id + "' " +
                " " + qry_extra + " and boiler_id = '" + ABConvert.ToGuid(boiler_id) + "' " +
                " and id <> '" + ABGeneral.ABConvert.ToGuid(vid) + "'", DatabaseType.Transaction, out message);
+                    if (!string.IsNullOrWhiteSpace(message))
+                    {
+                        return new ABGeneral.ABServiceRetObject(APIReturnCode.OperationalError, message);
+                    }
                     // With no valid row the info object keeps its default values and is still
                     // returned as OK.
                     if (!AbValidateData.IsNotValidDataSet(ds))
