@@ -91,7 +91,7 @@ namespace ABServer
                     party.billing_address.city_name = ABGeneral.ABConvert.ToString(dynZoho.billing_address.city);
                     string stateName = ABGeneral.ABConvert.ToString(dynZoho.billing_address.country);
                     // A blank country falls back to the company's own country. The billing side
-                    // then turns "India" into "IN", but the shipping side keeps the raw value.
+                    // then turns "India" into "IN", and the shipping side does the same.
                     if (stateName == "") stateName = ServerStatic.GetCompanyBasicSetup(apiData).address.country;
                     if (stateName == "India") stateName = "IN";
                     party.billing_address.country = stateName;
@@ -128,6 +128,7 @@ namespace ABServer
                     party.shipping_address.city_name = ABGeneral.ABConvert.ToString(dynZoho.shipping_address.city);
                     stateName = ABGeneral.ABConvert.ToString(dynZoho.shipping_address.country);
                     if (stateName == "") stateName = ServerStatic.GetCompanyBasicSetup(apiData).address.country;
+                    if (stateName == "India") stateName = "IN";
                     party.shipping_address.country = stateName;
 
                     party.shipping_address.email = ABGeneral.ABConvert.ToString(dyn.email);
@@ -165,7 +166,7 @@ namespace ABServer
                         AddMapping(apiData, zohoContactId, ABGeneral.ABConvert.ToString(dyn.contact_id), vtype);
                     else
                     {
-                        AddInError("Party", party.name, aPIRet.Message);
+                        AddInError("Party", party.name, aPIRet?.Message);
                         continue;
                     }
                     // The requested contact's local id is taken only after its save succeeds; a
