@@ -1033,7 +1033,16 @@ namespace Integration
                 ReportRequest.Report = File.Open(filepath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
 
                 MarketplaceWebService.MarketplaceWebServiceClient client = new MarketplaceWebService.MarketplaceWebServiceClient(m_DeveleoperAccessKey, m_DeveleoperSecretKey, config);
-                MarketplaceWebService.Model.GetReportResponse response = client.GetReport(ReportRequest);
+                MarketplaceWebService.Model.GetReportResponse response;
+                try
+                {
+                    response = client.GetReport(ReportRequest);
+                }
+                catch (Exception)
+                {
+                    ReportRequest.Report.Close();
+                    throw;
+                }
                 // This pause comes before the stream is closed and the file is checked.
                 System.Threading.Thread.Sleep(3000);
 
