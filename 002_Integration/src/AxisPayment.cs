@@ -103,8 +103,9 @@ namespace Integration
             input.TransferPaymentRequestBody.channelId = setup.ChannelID;
             input.TransferPaymentRequestBody.corpCode = setup.corp_code;
             // Forced empty before the checksum is built, so beneLEI always contributes nothing to
-            // the digest. Throws if paymentDetails is empty, since index 0 is read before any
-            // validation.
+            // the digest. An empty paymentDetails list is returned as an error first.
+            if (input.TransferPaymentRequestBody.paymentDetails.Count == 0)
+                return new IntegrationRetObject(IntegrationReturnCode.Error, "paymentDetails cannot be left blank");
             input.TransferPaymentRequestBody.paymentDetails[0].beneLEI = "";
 
             if (string.IsNullOrWhiteSpace(input.TransferPaymentRequestBody.channelId))
@@ -167,6 +168,8 @@ namespace Integration
                 return new IntegrationRetObject(IntegrationReturnCode.Error, var_TrasactionResponse);
             ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "Step 7: Transaction Request Response " + var_TrasactionResponse, "Axis_");
             var JsonObj = IntegrationConvert.JsonToDynamicObject(var_TrasactionResponse);
+            if (JsonObj.TransferPaymentResponse == null)
+                return new IntegrationRetObject(IntegrationReturnCode.Error, "result.TransferPaymentResponse is null");
             String TransactionResponseBodyEncrypted = IntegrationConvert.ToString(JsonObj.TransferPaymentResponse.TransferPaymentResponseBodyEncrypted);
             String TransactionResult = crypto.DecryptText(TransactionResponseBodyEncrypted, setup.EncryptionKey);
             ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "Step 7: Transaction Request FinalResult " + TransactionResult, "Axis_");
@@ -488,6 +491,8 @@ namespace Integration
                     // MachineKeySet stores the private key in the machine store, so the process
                     // needs access to it.
                     var cert = new X509Certificate2(certificatePath, certificatePassword, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable);
+                    try
+                    {
                     // A timeout of -1 means the request waits indefinitely for the bank's reply.
                     RestClient client = new RestClient(strURL) { Timeout = -1};
                     client.ClientCertificates = new X509CertificateCollection()
@@ -504,6 +509,11 @@ namespace Integration
                     // Content is returned whatever the HTTP status, so a non-success body reaches
                     // the caller's JSON parsing as if it were normal.
                     return response.Content;
+                    }
+                    finally
+                    {
+                        cert.Reset();
+                    }
                 }
                 catch (Exception ex)
                 {
