@@ -502,9 +502,8 @@ namespace Integration
             request.AddHeader("Ocp-Apim-Subscription-Key", setup.ocp_apim_subs_key);
             request.AddHeader("Content-Type", "application/json");
             string strbody = IntegrationConvert.ClassToJson(info);
-            // The whole body, including any base64 file contents in files, goes to the info log,
-            // so log size grows with the attachments.
-            ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "Body : " + strbody, "BajajFin");
+            // Only the length of the body goes to the info log, not its contents.
+            ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "Body length : " + strbody.Length, "BajajFin");
             // Passing the JSON as the request body with this content type sends strbody as-is
             // instead of as form fields.
             request.AddParameter("application/json", strbody, RestSharp.ParameterType.RequestBody);
