@@ -150,7 +150,7 @@ namespace Integration
                 }
 
                 // Case-insensitive, so "SUCCESS" and "success" both count as success.
-                if (response.ToUpper() == "Success".ToUpper())
+                if (response != null && response.ToUpper() == "Success".ToUpper())
                 {
                     ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "*****ICICI-Int : Transaction OTP : Response Decrypted : " + retData, "ICIC");
                     return new IntegrationRetObject(IntegrationReturnCode.Ok, "");
