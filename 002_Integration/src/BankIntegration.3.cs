@@ -69,7 +69,7 @@ namespace Integration
 
                 #region === Return Response ===
                 // Case-insensitive, and RESPONSE and STATUS must both read "success".
-                if (respCode.ToUpper() == "Success".ToUpper() && respMsg.ToUpper() == "Success".ToUpper())
+                if ((respCode ?? string.Empty).ToUpper() == "Success".ToUpper() && (respMsg ?? string.Empty).ToUpper() == "Success".ToUpper())
                 {
                     ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "*****ICICI-Int : Transaction : Response Decrypted : " + retResponse, "ICIC");
                     // On success the Message carries the UTR number, not status text.
