@@ -127,6 +127,7 @@ namespace Integration
                 {
                     return "";
                 }
+                X509Certificate2Collection collection = new X509Certificate2Collection();
                 try
                 {
                     byte[] encDataByte = Convert.FromBase64String(data);
@@ -142,8 +143,7 @@ namespace Integration
                     string decFilePath = IntegrationConvert.GetServiceExecutionDirectory(AbFilePath.Configuration, false) + decfile;
                     ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "*****ICICI-Int : Decrypt FilePath : " + decFilePath, "ICIC");
 
-                    X509Certificate2Collection collection = new X509Certificate2Collection();
-                    collection.Import(decFilePath, CertificatePassword, X509KeyStorageFlags.PersistKeySet);
+                    collection.Import(decFilePath, CertificatePassword, X509KeyStorageFlags.DefaultKeySet);
 
                     X509Certificate2 privateKey = collection[0];
                     if (privateKey.HasPrivateKey)
@@ -161,6 +161,11 @@ namespace Integration
                 catch (Exception e)
                 {
                     ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "*****ICICI-Int : Exception in Decryption : " + e.Message + e.ToString(), "ICIC");
+                }
+                finally
+                {
+                    foreach (X509Certificate2 cert in collection)
+                        cert.Reset();
                 }
                 return null;
             }
@@ -184,7 +189,7 @@ namespace Integration
                     decrypted = decrypted.Replace("\u000e", string.Empty)
                                                         .Replace("\u0002", string.Empty)
                                                         .Replace("\u0006", string.Empty);
-                    ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "*****Statement : " + decrypted, "ICIC");
+                    ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "*****Statement length : " + decrypted.Length, "ICIC");
                     if (string.IsNullOrWhiteSpace(decrypted))
                     {
                         return new IntegrationRetObject(IntegrationReturnCode.Error, "No Data");
@@ -195,7 +200,7 @@ namespace Integration
 
 
                     jar.JsonDataTable = decrypted;
-                    ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "*****Statement : " + decrypted, "ICIC");
+                    ABLogger.LogInfo(MethodBase.GetCurrentMethod(), "*****Statement length : " + decrypted.Length, "ICIC");
                     return jar;
 
                 }
@@ -214,6 +219,7 @@ namespace Integration
                     using (var aesAlg = new AesManaged())
                     {
                         byte[] buffer;
+                        aesAlg.Key = Encoding.UTF8.GetBytes(key);
                         var encryptor = aesAlg.CreateEncryptor(aesAlg.Key, aesAlg.IV);
                         using (var msEncrypt = new MemoryStream())
                         {
@@ -222,10 +228,10 @@ namespace Integration
                                 using (StreamWriter swEncrypt = new StreamWriter(csEncrypt))
                                 { swEncrypt.Write(raw); }
 
-                                buffer = msEncrypt.ToArray();
+                                buffer = aesAlg.IV.Concat(msEncrypt.ToArray()).ToArray();
                             }
                         }
-                        encrypted = Encoding.UTF8.GetString(buffer);
+                        encrypted = Convert.ToBase64String(buffer);
                     }
                 }
                 catch (Exception)
