@@ -110,6 +110,10 @@ namespace Integration
                         // ApiName is. The Deposite file is used only when EncryptUsingCertificate
                         // is called directly with that mode.
                         dataString = EncryptUsingCertificate(dataString, EncryptionMode.InstaOD);
+                        if (string.IsNullOrEmpty(dataString))
+                        {
+                            throw new InvalidOperationException("Encryption of the request body failed.");
+                        }
                         byte[] byteArray = Encoding.UTF8.GetBytes(dataString);
 
                         // This setting is process-wide and replaces any protocol list set
@@ -201,7 +205,7 @@ namespace Integration
                         ABLogger.LogException(System.Reflection.MethodBase.GetCurrentMethod(), ex, "*****ICICI-Int : Exception in Encryption : " + ex.Message, "ICIC");
                     }
                     // On any failure this returns an empty string instead of throwing. postData
-                    // would then send that empty value as the body.
+                    // then returns a "POSTERROR:" result instead of sending that empty value.
                     return operationStatus;
                 }
             }
