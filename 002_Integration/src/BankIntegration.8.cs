@@ -65,7 +65,7 @@ namespace Integration
                 RSAParameters rsaParameters;
                 using (var reader = new StringReader(publicKey))
                 {
-                    var publicKeyParameters = new PemReader(reader).ReadObject() as Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters;
+                    var publicKeyParameters = PublicKeyFactory.CreateKey(Convert.FromBase64String(publicKey)) as Org.BouncyCastle.Crypto.Parameters.RsaKeyParameters;
                     if (publicKeyParameters == null)
                     {
                         throw new Exception("Could not read RSA public key");
@@ -90,7 +90,7 @@ namespace Integration
                 try
                 {
                     byte[] encryptedBytes = Convert.FromBase64String(encryptedText);
-                    return Encoding.UTF8.GetString(Decrypt(encryptedBytes, getRijndaelManaged(publicKey)));
+                    return Encoding.UTF8.GetString(Decrypt(encryptedBytes, getRijndaelManaged(privateKey)));
                 }
                 catch (Exception ex)
                 {
