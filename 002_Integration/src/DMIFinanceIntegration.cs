@@ -74,9 +74,9 @@ namespace Integration
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 WebRequest request = WebRequest.Create(URL);
-                // Timeout is in milliseconds: 12000000 ms is 12,000 seconds, or 200 minutes,
+                // Timeout is in milliseconds: 100000 ms is 100 seconds, the framework's default,
                 // before GetResponse gives up.
-                request.Timeout = 12000000;
+                request.Timeout = 100000;
                 request.ContentType = "application/json";
                 request.Method = "GET";
                 request.Headers.Add("ApiKey", setup.api_key);
