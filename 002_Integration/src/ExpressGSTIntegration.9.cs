@@ -84,7 +84,12 @@ namespace Integration
                     // The error body is read as JSON with error.message. If there is no response,
                     // or the body has another shape, the inner catch logs the failure with the URL
                     // instead.
-                    dynamic returnsered = JsonConvert.DeserializeObject(new System.IO.StreamReader(Ex.Response.GetResponseStream()).ReadToEnd());
+                    dynamic returnsered;
+                    using (System.Net.WebResponse errResponse = Ex.Response)
+                    using (System.IO.StreamReader errReader = new System.IO.StreamReader(errResponse.GetResponseStream()))
+                    {
+                        returnsered = JsonConvert.DeserializeObject(errReader.ReadToEnd());
+                    }
 
                     returnValue = IntegrationConvert.ToString(returnsered.error.message);
                     ABLogger.LogException(System.Reflection.MethodBase.GetCurrentMethod(), Ex, IntegrationConvert.ToString(returnsered.error.message), "");
