@@ -24,8 +24,8 @@ namespace Integration
 
         /// <summary>
         /// Returns the test or production endpoint for each call. An unknown type gives an empty
-        /// string. Every caller in this class passes true, so the production hosts are always the
-        /// ones used.
+        /// string. Every caller in this class passes the setup's is_production flag, so that flag
+        /// chooses the hosts used.
         /// </summary>
         private static string GetURL(url_type urltype, bool IsProduction,string dealID = "",string partner = "")
         {
@@ -86,7 +86,7 @@ namespace Integration
             IntegrationRetObject _ret_val;
             try
             {
-                var client = new RestClient(GetURL(url_type.GetAuthToken, true));
+                var client = new RestClient(GetURL(url_type.GetAuthToken, setup.is_production));
                 // A timeout of -1 means the call waits indefinitely for the lender's service.
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
@@ -297,7 +297,7 @@ namespace Integration
                 if (_ret_val.ReturnCode != IntegrationReturnCode.Ok)
                     return _ret_val;
                 string access_token = _ret_val.JsonDataTable;
-                var client = new RestClient(GetURL(url_type.DORequest, true, deal_id, setup.client_identifier));
+                var client = new RestClient(GetURL(url_type.DORequest, setup.is_production, deal_id, setup.client_identifier));
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 ServicePointManager.Expect100Continue = true;
@@ -396,7 +396,7 @@ namespace Integration
             ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Step 4 : UploadInvoicePush path " + path, "HDBFin");
             try
             {
-                var client = new RestClient(GetURL(url_type.UploadInvoicePush,true));
+                var client = new RestClient(GetURL(url_type.UploadInvoicePush,setup.is_production));
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 ServicePointManager.Expect100Continue = true;
@@ -482,7 +482,7 @@ namespace Integration
                 if (string.IsNullOrWhiteSpace(token))
                     return new IntegrationRetObject(IntegrationReturnCode.Error,"Blank Token: ");
                 ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Step 2 Token : received", "HDBFin");
-                var client = new RestClient(GetURL(url_type.UploadInvoiceImage,true));
+                var client = new RestClient(GetURL(url_type.UploadInvoiceImage,setup.is_production));
                 client.Timeout = -1;
                 var request = new RestRequest(Method.POST);
                 ServicePointManager.Expect100Continue = true;
