@@ -111,7 +111,7 @@ namespace Integration
                 }
 
                 // Case-insensitive, so "SUCCESS" and "success" both count.
-                if (resID.ToUpper() == ("Success").ToUpper())
+                if ((resID ?? string.Empty).ToUpper() == ("Success").ToUpper())
                 {
                     IntegrationRetObject ir = new IntegrationRetObject(IntegrationReturnCode.Ok, "Success");
                     ir.JsonDataTable = jsonDataTable;
