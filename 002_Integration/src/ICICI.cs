@@ -100,7 +100,7 @@ namespace Integration
                 Stream writeStream = null;
                 try
                 {
-                    ABLogger.LogInfo(System.Reflection.MethodInfo.GetCurrentMethod(), "*****1.ICICI-Int : " + apiURL + " : DataString : " + dataString, "ICIC");
+                    ABLogger.LogInfo(System.Reflection.MethodInfo.GetCurrentMethod(), "*****1.ICICI-Int : " + apiURL + " : DataString Length : " + dataString.Length, "ICIC");
                         dataString = EncryptUsingCertificate(dataString, EncryptionMode.Other);
                     ABLogger.LogInfo(System.Reflection.MethodInfo.GetCurrentMethod(), "*****2.ICICI-Int : " + apiURL + " : DataString Encrypted : " + dataString, "ICIC");
 
