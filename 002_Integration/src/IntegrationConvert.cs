@@ -129,7 +129,7 @@ namespace Integration
 					}
 					else
 					{
-						return node.FirstChild.Value;
+						return node.FirstChild == null ? string.Empty : node.FirstChild.Value;
 					}
 				}
 			}
@@ -287,7 +287,7 @@ namespace Integration
 
 		public static string ReplaceWholeWord(string Original, string WordToFind, string ReplaceWith)
 		{
-			string pattern = String.Format(@"\b{0}\b", WordToFind);
+			string pattern = String.Format(@"\b{0}\b", Regex.Escape(WordToFind));
 			string ret = Regex.Replace(Original, pattern, ReplaceWith, RegexOptions.IgnoreCase);
 			return ret;
 		}
@@ -860,7 +860,7 @@ namespace Integration
 				return null;
 			}
 			// Convert Base64 String to byte[]
-			using (var ms = new MemoryStream(Convert.FromBase64String(base64String)))
+			var ms = new MemoryStream(Convert.FromBase64String(base64String));
 			{
 				System.Drawing.Image image = Image.FromStream(ms);
 				return image;
@@ -1033,11 +1033,14 @@ namespace Integration
 				{
 					try
 					{
-						System.Drawing.Image thumb = System.Drawing.Image.FromStream(ms, false, false).GetThumbnailImage(40, 40, null, IntPtr.Zero);
-						if (thumb != null)
+						using (System.Drawing.Image source = System.Drawing.Image.FromStream(ms, false, false))
+						using (System.Drawing.Image thumb = source.GetThumbnailImage(40, 40, null, IntPtr.Zero))
 						{
-							thumb.Save(localms, System.Drawing.Imaging.ImageFormat.Jpeg);
-							imageBytes = localms.ToArray();
+							if (thumb != null)
+							{
+								thumb.Save(localms, System.Drawing.Imaging.ImageFormat.Jpeg);
+								imageBytes = localms.ToArray();
+							}
 						}
 					}
 					catch
@@ -1071,7 +1074,7 @@ namespace Integration
 
 			//condition 3
 			var culture1 = new CultureInfo("en-US");
-			if (System.DateTime.TryParseExact(strDate, "MM/dd/yyyy hh:mm:ss", culture1, DateTimeStyles.None, out dtMinDateTime))
+			if (System.DateTime.TryParseExact(strDate, new[] { "MM/dd/yyyy hh:mm:ss", "MM/dd/yyyy HH:mm:ss" }, culture1, DateTimeStyles.None, out dtMinDateTime))
 			{
 				return dtMinDateTime;
 			}
@@ -1099,6 +1102,10 @@ namespace Integration
 			if (System.DateTime.TryParse(strDate, out dtMinDateTime))
 			{
 				string[] lstInfo = strDate.Split(Seperator);
+				if (lstInfo.Length < 3)
+				{
+					return dtMinDateTime;
+				}
 				return (new DateTime(IntegrationConvert.ToInt32(IntegrationConvert.LeftString(lstInfo[2], 4)), IntegrationConvert.ToInt32(lstInfo[1]), IntegrationConvert.ToInt32(lstInfo[0])));
 			}
 			else
@@ -1481,7 +1488,11 @@ namespace Integration
 			{
 				return string.Empty;
 			}
-			string subOutput = stringobject.Substring(stringobject.IndexOf(from) + 1);
+			string subOutput = stringobject.Substring(stringobject.IndexOf(from) + from.Length);
+			if (!subOutput.Contains(to))
+			{
+				return string.Empty;
+			}
 			subOutput = subOutput.Substring(0, subOutput.IndexOf(to));
 			return subOutput;
 		}
@@ -1607,6 +1618,7 @@ namespace Integration
 			byte[] input = Encoding.Unicode.GetBytes(inputString);
 			if (maxSize > 0 && input.Length > maxSize)
 			{
+				bLengthExceeded = true;
 				return null;
 			}
 			return input;
