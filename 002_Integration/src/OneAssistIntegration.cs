@@ -297,8 +297,25 @@ namespace Integration
                 return result;
 
             }
-            catch (Exception)
+            catch (System.Net.WebException ex)
             {
+                ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Request failed " + ex, "OneAssist_");
+                response = ex.Response;
+                if (response != null)
+                {
+                    try
+                    {
+                        stream = response.GetResponseStream();
+                        result = new System.IO.StreamReader(stream).ReadToEnd();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Request failed " + ex, "OneAssist_");
             }
             finally
             {
@@ -312,8 +329,8 @@ namespace Integration
                 }
             }
 
-            // Reached only after an exception. result is still empty then, so a network or HTTP
-            // error looks the same to the caller as a blank reply.
+            // Reached only after an exception, which is logged. result then holds any error reply
+            // body, or is empty when the server sent none.
             return result;
         }
 
