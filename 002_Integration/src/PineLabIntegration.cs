@@ -100,8 +100,26 @@ namespace Integration
                 return result;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Request failed " + ex.ToString(), "PineLab_");
+                var webEx = ex as System.Net.WebException;
+                if (webEx != null && webEx.Response != null)
+                {
+                    try
+                    {
+                        response = webEx.Response;
+                        stream = response.GetResponseStream();
+                        using (var reader = new System.IO.StreamReader(stream))
+                        {
+                            result = ex.Message + " " + reader.ReadToEnd();
+                        }
+                    }
+                    catch (Exception readEx)
+                    {
+                        ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Unable to read error response " + readEx.Message, "PineLab_");
+                    }
+                }
             }
             finally
             {
@@ -115,8 +133,8 @@ namespace Integration
                 }
             }
 
-            // Reached only after an exception, with result still empty. Callers report this as a
-            // blank response.
+            // Reached only after an exception. With an error reply, result holds the error and its body,
+            // which callers can't read as a reply and pass on; otherwise it is empty (a blank response).
             return result;
         }
 
