@@ -86,6 +86,8 @@ namespace Integration
                     return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + retObject.errors);
                 else if (retObject.description != null)
                     return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + retObject.description);
+                else
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + retResult);
             }
 
             return new IntegrationRetObject(IntegrationReturnCode.Success, IntegrationConvert.ToString(retObject.id));
