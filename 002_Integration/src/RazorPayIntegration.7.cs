@@ -30,7 +30,12 @@ namespace Integration
 				return new IntegrationRetObject(IntegrationReturnCode.Error, "unable to cast in response, Response is " + res);
 			}
 
-			// Any reply that parses counts as success; its fields are not inspected.
+			// A refusal comes back as Razorpay's error (code, description), which no document reply carries.
+			if (dostmn_res_data.description != null)
+			{
+				ABLogger.LogException(MethodBase.GetCurrentMethod(), null, "Razorpay Upload Document Failure : " + res, "");
+				return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + IntegrationConvert.ToString(dostmn_res_data.description));
+			}
 			return new IntegrationRetObject(IntegrationReturnCode.Ok);
 		}
 		#endregion	
