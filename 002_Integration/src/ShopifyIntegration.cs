@@ -17,7 +17,9 @@ namespace Integration
         //---------------------------------------------------------
         #region ***Store client id and api secreat
 
+        [ThreadStatic]
         private static string m_client_id_apikey = "";
+        [ThreadStatic]
         private static string m_client_id_apiSecrete = "";
 
         private static void getClientID(string shop_name)
@@ -385,6 +387,7 @@ namespace Integration
             }
             catch (Exception ex)
             {
+                throw;
             }
         }
 
