@@ -44,14 +44,16 @@ namespace Integration
 
         private static string GetURL(url_type urltype, IntegrationSetup setup, string from_date, string to_date)
         {
+            string date = from_date;
             try
             {
                 from_date = ConvertDateFromLANRERIA(from_date);
+                date = to_date;
                 to_date = ConvertDateFromLANRERIA(to_date);
             }
             catch
             {
-                return "Exception: Trade India GetURL Converting Date " + from_date + " to format (yyyy-MM-dd)";
+                return "Exception: Trade India GetURL Converting Date " + date + " to format (yyyy-MM-dd)";
             }
             switch (urltype)
             {
@@ -123,7 +125,7 @@ namespace Integration
                 if (string.IsNullOrWhiteSpace(responseString))
                 { return new IntegrationRetObject(IntegrationReturnCode.Error,  "Blank Response from Trade India"); }
                 // An empty list "[]" counts as an error, not as a successful fetch with no leads.
-                if (responseString.Contains("Error_Message") || responseString.Contains("Error Message") || responseString == "[]" || responseString.Contains("Exception"))
+                if (responseString.Contains("Error_Message") || responseString == "[]" || (!responseString.Trim().StartsWith("[") && (responseString.Contains("Error Message") || responseString.Contains("Exception"))))
                 {  return new IntegrationRetObject(IntegrationReturnCode.Error,  responseString); }
                 // Only a JSON array is accepted; any other body is passed back as the error text.
                 if (!responseString.Trim().StartsWith("["))
@@ -155,9 +157,9 @@ namespace Integration
                 return IntegrationConvert.DBMinimumDate;
             }
             string[] arr = value.Split(' ');
-            // Values with fewer than three space-separated tokens first try general DateTime
-            // parsing.
-            if (arr.Length < 3)
+            // Values with fewer than three space-separated tokens, or whose second token is a
+            // time, first try general DateTime parsing.
+            if (arr.Length < 3 || arr[1].Contains(":"))
             {
                 try
                 {
