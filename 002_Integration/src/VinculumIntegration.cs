@@ -323,9 +323,8 @@ namespace Integration
         public static IntegrationRetObject FetchInvoice(IntegrationSetup setup, string from_date, string to_date)
         {
             #region Prepare FilterInfo
-            // Only the first page is requested, and only orders with the fixed status "Shipped
-            // complete". totalPages and currentPage in the reply are not used to fetch further
-            // pages.
+            // The first page is requested here, and only orders with the fixed status "Shipped
+            // complete". Further pages are fetched below, up to totalPages from the first reply.
             FilterInfo filterInfo = new FilterInfo
             {
                 fromDate = from_date,
@@ -375,6 +374,28 @@ namespace Integration
             foreach (string order_id in apiResponse.orderInvoiceList.Keys)
             {
                 lstInvoice.Add(apiResponse.orderInvoiceList[order_id]);
+            }
+            for (int page = 2; page <= apiResponse.totalPages; page++)
+            {
+                filterInfo.pageNumber = page.ToString();
+                string page_string = GetData(url_type.SaveInvoice, setup, IntegrationConvert.ClassToJson(filterInfo));
+                log("resp: " + page_string);
+                if (page_string == "")
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, "Blank Response");
+                if (page_string.StartsWith("Error"))
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, page_string);
+                ApiResponse pageResponse = JsonConvert.DeserializeObject<ApiResponse>(page_string);
+                if (pageResponse == null)
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, "Unable to parse page " + page);
+                if (pageResponse.responseCode != 0)
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, pageResponse.responseMessage);
+                if (pageResponse.orderInvoiceList != null)
+                {
+                    foreach (ResponseInvoice invoice in pageResponse.orderInvoiceList.Values)
+                    {
+                        lstInvoice.Add(invoice);
+                    }
+                }
             }
             #endregion
             #region Return Result
