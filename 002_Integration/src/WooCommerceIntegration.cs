@@ -80,7 +80,7 @@ namespace Integration
             var client = new RestClient();
             client.Authenticator = new HttpBasicAuthenticator(Consumer_Key, Consumer_Secret);
 
-            var request_order = new RestRequest(URL.TrimEnd('/').Trim('/') + "//wp-json/wc/v3/orders?after=" + created_at_min + "&before=" + created_at_max);
+            var request_order = new RestRequest(URL.TrimEnd('/').Trim('/') + "/wp-json/wc/v3/orders?after=" + created_at_min + "&before=" + created_at_max);
             IRestResponse response = client.Execute(request_order);
 
             // A transport failure also takes this branch, since its status is not OK.
