@@ -43,7 +43,7 @@ namespace Integration
                 WebResponse response = null;
 
                 WebRequest wRequest;
-                wRequest = WebRequest.Create(URL + "/wp-json/wc/v3/orders");
+                wRequest = WebRequest.Create(URL.TrimEnd('/') + "/wp-json/wc/v3/orders");
                 // Timeout is in milliseconds, so 12000000 is 200 minutes.
                 wRequest.Timeout = 12000000;
                 wRequest.ContentType = "application/json; charset=UTF-8";
