@@ -189,6 +189,20 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void OneAssist_refusing_an_enrolment_gives_its_reason_not_a_blank_response()
+        {
+            router.OneAssist.Partners["PC" + tag] = new OneAssistStandIn.Partner { Key = "auth" + tag };
+            OneAssistIntegration.UploadRequestInfo info = new OneAssistIntegration.UploadRequestInfo
+            {
+                customerInfo = new[] { new OneAssistIntegration.CustomerInfo { firstName = "Asha", mobileNumber = "9800000001" } },
+                orderInfo = new OneAssistIntegration.OrderInfo { planCode = "MP1", partnerCode = "PC" + tag, applicationNo = "APP" + tag },
+            };
+            IntegrationRetObject ret = OneAssistIntegration.UploadRequest("old" + tag, info);
+            Assert.Equal(IntegrationReturnCode.Error, ret.ReturnCode);
+            Assert.Contains("Unauthorized", ret.Message);
+        }
+
+        [Fact]
         public void PayTM_EDC_sale_is_pushed_to_the_terminal_and_its_status_gives_the_card_payment()
         {
             router.PaytmEdc.Merchants["M" + tag] = new PaytmEdcStandIn.Merchant { Key = "k3y" + tag };
