@@ -203,6 +203,17 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void TradeIndia_inquiry_whose_message_speaks_of_an_error_message_is_given_as_a_lead()
+        {
+            router.TradeIndia.Sellers["u" + tag] = new TradeIndiaStandIn.Seller { ProfileId = "p" + tag, Key = "k" + tag };
+            router.TradeIndia.Sellers["u" + tag].Inquiries.Add(JObject.FromObject(new { rfi_id = "RFI-" + tag, sender_name = "Kiran Shah", product_name = "UPS 1 kVA",
+                message = "Our old UPS shows Error Message E04, need 2 new ones", generated_date = "2053-06-02", generated_time = "11:00:00" }));
+            IntegrationRetObject leads = TradeIndiaIntegration.SaveLead(new TradeIndiaIntegration.IntegrationSetup { user_id = "u" + tag, profile_id = "p" + tag, key = "k" + tag }, "01/06/2053", "03/06/2053");
+            Assert.Equal(IntegrationReturnCode.Ok, leads.ReturnCode);
+            Assert.Equal("RFI-" + tag, (string)JArray.Parse(leads.Message).Single()["rfi_id"]);
+        }
+
+        [Fact]
         public void PayTM_EDC_sale_is_pushed_to_the_terminal_and_its_status_gives_the_card_payment()
         {
             router.PaytmEdc.Merchants["M" + tag] = new PaytmEdcStandIn.Merchant { Key = "k3y" + tag };
