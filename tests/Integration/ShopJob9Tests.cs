@@ -720,5 +720,24 @@ namespace Tests.Integration
                     + "inner join tr_invoice_detail d on d.vid = i.id inner join et_transaction_master t on t.vid = i.id inner join mst_ledger l on l.id = t.gl_id where i.company_id = @c and i.udf1 = 'T" + tag + "' group by d.id"));
             }
         }
+
+        [Fact]
+        public void Vinculum_invoices_of_a_day_past_the_first_page_are_all_pulled()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            VinculumStandIn.Account account = OutsideServices.Vinculum(company, router, tag);
+            // Vinculum lists 50 a page: 51 invoices take two.
+            for (int n = 0; n < 51; n++)
+                account.Invoices.Add(new JObject
+                {
+                    ["orderId"] = "P" + n + tag, ["orderNo"] = "SO-P" + n + tag, ["orderLocationName"] = "Pune DC", ["status"] = "Shipped complete", ["orderDate"] = "2053-05-12 12:00:00",
+                    ["orderAmount"] = 295, ["orderCurrency"] = "INR", ["conversionRate"] = 1, ["customerName"] = "Meera Iyer " + tag,
+                    ["items"] = new JArray(new JObject { ["lineno"] = "1", ["sku"] = "V-" + tag, ["status"] = "Shipped complete", ["orderQty"] = 1, ["shippedQty"] = 1, ["unitPrice"] = 250, ["taxAmount"] = 45 }),
+                });
+            using (StandInServer vinculum = OutsideServices.Start(company, router))
+                company.CallOk("ABDataService", "PullFromVinculum?vtype=Invoice&from_date=2053-05-12&to_date=2053-05-12");
+            Assert.Equal("51", company.Scalar("select count(*) from vinculum_header where company_id = @c and order_id like 'P%" + tag + "'"));
+        }
     }
 }
