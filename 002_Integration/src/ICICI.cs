@@ -208,7 +208,7 @@ namespace Integration
                 }
                 // Comparison ignores case. A "NOT REGISTERED" message counts as done, because the
                 // user is already absent.
-                if (returncode.ToUpper() == "Success".ToUpper() || returnStr.ToUpper().Contains("NOT REGISTERED"))
+                if ((returncode ?? string.Empty).ToUpper() == "Success".ToUpper() || (returnStr ?? string.Empty).ToUpper().Contains("NOT REGISTERED"))
                 {
                     return new IntegrationRetObject(IntegrationReturnCode.Ok, "ICICI DeRegistration Done !!!");
                 }
