@@ -72,7 +72,7 @@ namespace Integration
                 }
                 // Response is compared ignoring case. An "ALREADY REGISTERED" message also counts
                 // as success, but only in capitals.
-                if ((success.ToUpper() == "Success".ToUpper() || message.Contains("ALREADY REGISTERED")))
+                if (((success ?? string.Empty).ToUpper() == "Success".ToUpper() || (message ?? string.Empty).Contains("ALREADY REGISTERED")))
                 {
                     return new IntegrationRetObject(IntegrationReturnCode.Ok, "ICICI Registration Request Initiated with Bank !!!");
                 }
