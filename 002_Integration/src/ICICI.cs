@@ -102,6 +102,7 @@ namespace Integration
                 {
                     ABLogger.LogInfo(System.Reflection.MethodInfo.GetCurrentMethod(), "*****1.ICICI-Int : " + apiURL + " : DataString Length : " + dataString.Length, "ICIC");
                         dataString = EncryptUsingCertificate(dataString, EncryptionMode.Other);
+                    if (dataString == "") throw new InvalidOperationException("Encryption of the request body failed.");
                     ABLogger.LogInfo(System.Reflection.MethodInfo.GetCurrentMethod(), "*****2.ICICI-Int : " + apiURL + " : DataString Encrypted : " + dataString, "ICIC");
 
                     byte[] req_datas = Encoding.UTF8.GetBytes(dataString);
