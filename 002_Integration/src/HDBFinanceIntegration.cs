@@ -473,7 +473,7 @@ namespace Integration
                 // Only the identifier and institution are logged from setup, never the secret. A
                 // null setup logs an empty string here but then fails at GetAuthToken and ends in
                 // the catch.
-                ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Step 1 : setup " + (setup != null ? setup.client_identifier + "/" + setup.institutaion_name : "") + ", info: "+ IntegrationConvert.ClassToJson(info), "HDBFin");
+                ABLogger.LogInfo(System.Reflection.MethodBase.GetCurrentMethod(), "Step 1 : setup " + (setup != null ? setup.client_identifier + "/" + setup.institutaion_name : "") + ", info length: "+ IntegrationConvert.ClassToJson(info).Length, "HDBFin");
                 var getauthtoken = GetAuthToken(setup);
                 if (getauthtoken.ReturnCode != IntegrationReturnCode.Ok)
                     return getauthtoken;
