@@ -189,5 +189,18 @@ namespace Tests.Integration
                 Assert.Contains("<InStockSupplyQuantity>14</InStockSupplyQuantity>", AmazonIntegration.GetFullInventory(setup));
             }
         }
+
+        [Fact]
+        public void An_HDB_setup_for_testing_is_sent_to_the_lenders_UAT_paths()
+        {
+            router.HdbFinance.Clients["HU" + tag] = new HdbFinanceStandIn.Client { Secret = "sec", Institution = "DEALER2" };
+            router.HdbFinance.Deals["8" + tag] = new HdbFinanceStandIn.Deal { Client = "HU" + tag, Customer = "Asha R", Brand = "Acme", Model = "A16", Serial = "IMEI16", Price = 20000, DownPayment = 5000, ProcessingFee = 400, Tenure = 6 };
+            using (StandInServer hdb = Start())
+            {
+                IntegrationRetObject order = HDBFinanceIntegration.GetDORequest(new HDBFinanceIntegration.IntegrationSetup { client_identifier = "HU" + tag, client_secret = "sec", institutaion_name = "DEALER2", is_production = false }, "8" + tag);
+                Assert.Equal(IntegrationReturnCode.Ok, order.ReturnCode);
+                Assert.Equal(new[] { "/uam-api/authenticate-client", "/gonogo-api/do-validation/pos/get-do-info" }, hdb.Requests.Select(r => r.Path));
+            }
+        }
     }
 }
