@@ -202,5 +202,12 @@ namespace Tests.Integration
                 Assert.Equal(new[] { "/uam-api/authenticate-client", "/gonogo-api/do-validation/pos/get-do-info" }, hdb.Requests.Select(r => r.Path));
             }
         }
+
+        [Fact]
+        public void A_statement_encrypted_with_ICICIs_AES_helper_and_a_key_is_read_back_with_that_key()
+        {
+            string key = "K" + tag + "1234567", statement = "{\"ACCOUNTNO\":\"9170200001\",\"Record\":[{\"TYPE\":\"CR\",\"AMOUNT\":\"7340.50\",\"REMARKS\":\"NEFT/" + tag + "\"}]}";
+            Assert.Equal(statement, BankIntegration.ICICI.AESDecrypt(BankIntegration.ICICI.AESEncrypt(statement, key), key).JsonDataTable);
+        }
     }
 }
