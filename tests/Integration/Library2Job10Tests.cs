@@ -209,5 +209,12 @@ namespace Tests.Integration
             string key = "K" + tag + "1234567", statement = "{\"ACCOUNTNO\":\"9170200001\",\"Record\":[{\"TYPE\":\"CR\",\"AMOUNT\":\"7340.50\",\"REMARKS\":\"NEFT/" + tag + "\"}]}";
             Assert.Equal(statement, BankIntegration.ICICI.AESDecrypt(BankIntegration.ICICI.AESEncrypt(statement, key), key).JsonDataTable);
         }
+
+        [Fact]
+        public void Text_encrypted_with_the_banks_AES_256_helper_is_decrypted_by_it()
+        {
+            string text = "{\"reqRefNumber\":\"R" + tag + "\",\"creditAmount\":\"100.50\"}";
+            Assert.Equal(text, BankIntegration.EncryptDecrypt256.doDecryptAES(BankIntegration.EncryptDecrypt256.doEncryptAES(text)));
+        }
     }
 }
