@@ -523,11 +523,11 @@ namespace ABServer
 
                 if (iSetup.stock_valuation_method == ABStockValuationMethod.LIFO)
                 {
-                    mainQry += @" Order By vdate desc, vno desc ";
+                    mainQry += @" Order By vdate, vno ";
                 }
                 else if (iSetup.stock_valuation_method == ABStockValuationMethod.FIFO)
                 {
-                    mainQry += @" Order By vdate, vno ";
+                    mainQry += @" Order By vdate desc, vno desc ";
                 }
 
                 ds_stock = FABDataService.GetMisc(apiData, mainQry, DatabaseType.MySql, out strCmd, true);
@@ -587,11 +587,11 @@ namespace ABServer
                     string strSort = "";
                     if (iSetup.stock_valuation_method == ABStockValuationMethod.LIFO)
                     {
-                        strSort = "vdate desc, vno desc";
+                        strSort = "vdate, vno";
                     }
                     else if (iSetup.stock_valuation_method == ABStockValuationMethod.FIFO)
                     {
-                        strSort = "vdate, vno";
+                        strSort = "vdate desc, vno desc";
                     }
 
                     // The order is applied again locally, because the consuming walk depends on
@@ -762,7 +762,7 @@ namespace ABServer
         }
 
         /// <summary>
-        /// Walks the stock receipts in the order given (newest first for LIFO, oldest first for
+        /// Walks the stock receipts in the order given (oldest first for LIFO, newest first for
         /// FIFO) and consumes them until ItemBalance is covered. Example: balance 15 against
         /// receipts 10 at 5 and 8 at 6 gives 10*5 + 5*6 = 80, so the rate is 80 / 15 = 5.33.
         /// </summary>
