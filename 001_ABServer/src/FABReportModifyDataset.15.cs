@@ -165,16 +165,16 @@ namespace ABServer
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 string itemKey = ABConvert.ToString(dr["item_id"]);
-                if (dFinishItemBOM.ContainsKey(itemKey) == false)
+                string bomKey = itemKey + "|" + ABConvert.ToString(dr["sub_item_id"]);
+                if (dFinishItemBOM.ContainsKey(bomKey) == false)
                 {
-                    // The BOM is expanded once per item_id, using the pending_qty of the first row
-                    // seen for that item. Later rows with the same item_id only append their
-                    // description and codes.
+                    // The BOM is expanded once per item_id and sub-item, using the pending_qty of
+                    // that row.
                     AbBOMInfo bomInfo = GetBOM(itemKey, ABConvert.ToDouble(dr["pending_qty"]), dsBOM != null ? dsBOM.Tables[0] : null, 0, dr, "item_name", "item_code");
-                    dFinishItemBOM.Add(itemKey, bomInfo);
+                    dFinishItemBOM.Add(bomKey, bomInfo);
                 }
-                dFinishItemBOM[itemKey].byproduct_item.name += ABConvert.ToString(dr["description"]);
-                dFinishItemBOM[itemKey].byproduct_item.id += ABConvert.ToString(dr["finish_item_code"]);
+                dFinishItemBOM[bomKey].byproduct_item.name += ABConvert.ToString(dr["description"]);
+                dFinishItemBOM[bomKey].byproduct_item.id += ABConvert.ToString(dr["finish_item_code"]);
             }
 
             Dictionary<string, RMInfo> dNeededRM = new Dictionary<string, RMInfo>();
