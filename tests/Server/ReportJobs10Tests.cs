@@ -627,5 +627,22 @@ namespace Tests.Server
             }
             Assert.Equal(depot, company.Scalar("select branch_id from tr_invoice where id = '" + bill + "'"));
         }
+
+        [Fact]
+        public void The_serial_matrix_sales_register_lays_a_line_of_eleven_sizes_out_in_its_ten_columns()
+        {
+            string day = "2063-04-14";
+            JObject sale = JobDocuments.Document(company, JobDocuments.Party(company, "Customer", "Outfitter " + Guid.NewGuid().ToString("N").Substring(0, 6), "", "27"),
+                company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), 11, 100, day);
+            sale["item_detail"][0]["posting_gl"] = new JObject { ["id"] = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1") };
+            sale["item_detail"][0]["multi_details"] = new JArray(new[] { "XS", "S", "M", "L", "XL", "2XL", "3XL", "4XL", "5XL", "6XL", "7XL" }.Select(size => new JObject { ["imei1"] = size, ["imei2"] = "Red", ["qty"] = 1.0 }));
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", sale);
+            JObject filter = ThisMonth();
+            filter["period_from"]["value"] = filter["period_to"]["value"] = day;
+            // Before, the eleventh size had no column to go to and the register failed (KeyNotFoundException).
+            JToken red = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_SalesRegisterSerialMatrixWise, filter))
+                .Single(r => (string)r["voucher_id"] == (string)sale["id"] && (string)r["md_value2_col"] == "Red");
+            Assert.Equal(Enumerable.Repeat("1", 10), Enumerable.Range(1, 10).Select(i => (string)red["md_value1_col" + i]));
+        }
     }
 }
