@@ -644,5 +644,20 @@ namespace Tests.Server
                 .Single(r => (string)r["voucher_id"] == (string)sale["id"] && (string)r["md_value2_col"] == "Red");
             Assert.Equal(Enumerable.Repeat("1", 10), Enumerable.Range(1, 10).Select(i => (string)red["md_value1_col" + i]));
         }
+
+        [Fact]
+        public void The_loan_interest_summary_compounds_a_compound_loans_interest_daily()
+        {
+            // A compound loan (calculation 1, Simple being 0) compounded daily (the first choice).
+            string loan = NewLedger("Loans and Advances (Asset)", new JObject { ["is_loan_account"] = true, ["roi"] = 12, ["calculation"] = 1, ["compounding_on"] = (int)AbLoanCompoundingOn.Daily });
+            Voucher("Payment", new DateTime(2064, 3, 2), loan, company.Scalar("select id from mst_ledger where company_id = @c and name = 'Cash'"), 10000);
+            JObject filter = ThisMonth();
+            filter["period_from"]["value"] = "2064-01-01";
+            filter["period_to"]["value"] = "2064-03-31";
+            filter["ledger"]["value"] = loan;
+            // 30 days at 12 % compounded daily: 10,000 x ((1 + 0.12 / 365) ^ 30 - 1) (before, twice a year: 96.24).
+            JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_LoanInterestSummary_DebtorsCreditors, filter)).Single();
+            Assert.Equal(99.10, Math.Round((double)row["int_amount"], 2));
+        }
     }
 }
