@@ -659,5 +659,37 @@ namespace Tests.Server
             JToken row = JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.Rpt_LoanInterestSummary_DebtorsCreditors, filter)).Single();
             Assert.Equal(99.10, Math.Round((double)row["int_amount"], 2));
         }
+
+        [Fact]
+        public void The_stock_valuation_detail_values_the_stock_left_at_the_latest_receipts_by_FIFO_and_at_the_earliest_by_LIFO()
+        {
+            string supplier = OutsideServices.NewGstin("27"), tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            string item = JobDocuments.TaxedItem(company, "8415" + (5100 + tag[0] % 90), "Cooler " + tag, "2065-01-10", supplier, 10, 20);
+            JobDocuments.Invoice(company, "PurchaseInvoice", "2065-01-20", JobDocuments.Party(company, "Vendor", "Cooler maker " + tag, supplier, "27"), supplier,
+                AbSalesGSTType.B2B, item, 10, 50, "Purchase");
+            JobDocuments.Invoice(company, "SalesInvoice", "2065-01-25", JobDocuments.Party(company, "Customer", "Cooler buyer " + tag, "", "27"), "", AbSalesGSTType.B2C, item, 12, 70, "Sales");
+            Func<string, double> rate = day => double.Parse(company.Scalar("select effective_rate from et_stock where item_id = '" + item + "' and ri_tag = 0 and date(vdate) = '" + day + "'"));
+            JObject filter = JObject.FromObject(new AbIReportFilter());
+            filter["period_from"]["value"] = "2065-01-01";
+            filter["period_to"]["value"] = "2065-01-31";
+            filter["item"]["value"] = item;
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                // The 8 left of 10 at 20 and 10 at 50 after 12 sold: by FIFO of the second receipt, by LIFO of the first (before, the other way round).
+                foreach (var method in new[] { new { method = ABStockValuationMethod.FIFO, day = "2065-01-20" }, new { method = ABStockValuationMethod.LIFO, day = "2065-01-10" } })
+                {
+                    inventory["stock_valuation_method"] = (int)method.method;
+                    setup(inventory);
+                    Assert.Equal(method.method + " " + 8 * rate(method.day), method.method + " "
+                        + (double)JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (int)AbMenuMaster.STOCK_VALUATION_DETAIL, filter)).First()["item_value"]);
+                }
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
     }
 }
