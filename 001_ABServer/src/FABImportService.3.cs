@@ -217,7 +217,7 @@ namespace ABServer
                         retObj = FABDataService.SaveUpdate_JournalVoucher(apiData, master_type, true, dicJV[keyx]);
                         if (retObj == null || retObj.ReturnCode != APIReturnCode.SUCCESS)
                         {
-                            AbGeneralFunction.AddInFail(dtFailed, 0, keyx, retObj.Message);
+                            AbGeneralFunction.AddInFail(dtFailed, 0, keyx, retObj == null ? "" : retObj.Message);
                         }
                         else
                             success_count += 1;
@@ -342,7 +342,7 @@ namespace ABServer
                     retObj = FABDataService.SaveOpeningStock(openingObj, apiData);
                     if (retObj == null || retObj.ReturnCode != APIReturnCode.SUCCESS)
                     {
-                        AbGeneralFunction.AddInFail(dtFailed, miscErrorI, "Unknown Error", retObj.Message);
+                        AbGeneralFunction.AddInFail(dtFailed, miscErrorI, "Unknown Error", retObj == null ? "" : retObj.Message);
                     }
                     success_count += 1;
                     #endregion
@@ -573,7 +573,7 @@ namespace ABServer
                 j += 1;
                 if (retObj == null || retObj.ReturnCode != APIReturnCode.SUCCESS)
                 {
-                    AbGeneralFunction.AddInFail(dtFailed, j, ABConvert.ToString(dr["ItemDescription"]), retObj.Message);
+                    AbGeneralFunction.AddInFail(dtFailed, j, ABConvert.ToString(dr["ItemDescription"]), retObj == null ? "" : retObj.Message);
                 }
                 else
                     success_count += 1;
