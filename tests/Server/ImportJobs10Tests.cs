@@ -408,6 +408,17 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_ledger_imported_keeps_its_name_among_its_names_by_language()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            var ledgers = new JArray(new JObject { ["LedgerID"] = "1", ["LedgerName"] = "Courier " + tag, ["AccountsType"] = "2" });
+            Assert.Equal("GL Ledger Import Result: Success 1", (string)company.Call("ABImportService", "Import_Master?master_type=Ledger&format=", new JValue(ledgers.ToString()))["Message"]);
+            // Before: the name list made for the ledger was a new one of the import's own, the ledger's stayed empty and no name was kept.
+            Assert.Equal((int)AbLanguage.Default + " Courier " + tag, company.Scalar("select group_concat(concat_ws(' ', d.language, d.name)) from mst_language_description d " +
+                " join mst_ledger l on l.id = d.master_id where l.company_id = @c and l.name = 'Courier " + tag + "'"));
+        }
+
+        [Fact]
         public void A_line_imported_without_a_unit_takes_the_default_unit()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag);
