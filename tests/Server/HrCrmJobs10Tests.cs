@@ -359,6 +359,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Account_closed_for_the_reason_Closed_is_counted_under_Closed_by_the_lead_analysis()
+        {
+            string manager = NewId(), phone = "96" + DateTime.Now.ToString("HHmmssff");
+            company.Scalar("insert into support.partner_onboarding (id, updated_at, company_name) values ('" + manager + "', now(), 'Naik " + manager + "'); insert into support.ab_accounts "
+                + "(updated_at, first_name, phone_no, status, closure_reason, accounts_manager_id) values ('2099-03-12 10:00', 'Vinod', '" + phone + "', " + (int)ABAccountsStatus.Dead + ", "
+                + (int)ABAccountsClosureReason.Closed + ", '" + manager + "')");
+            JToken counted = JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_LeadAnalysis, from_date = "2099-03-12", to_date = "2099-03-12",
+                misc_num_1 = (int)AbLeadAnalysisGroupOn.Manager })).Single(r => (string)r["name"] == "Naik " + manager);
+            // Before: the Closed count went out under the alias NCL_Demo a second time, and no Closed column was given.
+            Assert.Equal(new[] { 1.0, 1.0, 0.0 }, new[] { (double)counted["dead"], (double?)counted["Closed"] ?? -1, (double)counted["NCL_Demo"] });
+        }
+
+        [Fact]
         public void A_night_shift_attendance_keeps_its_out_punch_and_its_shift_end_on_the_next_day()
         {
             string emp = ImportedEmployee("Night guard ", "N" + DateTime.Now.ToString("HHmmssff"), "01/11/2026");
