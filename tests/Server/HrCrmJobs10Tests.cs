@@ -372,6 +372,21 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Support_performance_counts_the_enterprises_a_user_acted_for_on_a_day_once_each()
+        {
+            string user = NewId(), first = NewId(), second = NewId(), other = NewId(), enterprise = NewId();
+            // Three actions on two tickets of one enterprise and one on another enterprise's ticket, by one user on one day.
+            company.Scalar("insert into support.crm_user (id, updated_at, name, user_type) values ('" + user + "', now(), 'More', " + (int)ABCRMUserType.Support + "); insert into support.support_ticket "
+                + "(id, updated_at, enterprise_id) values ('" + first + "', now(), '" + enterprise + "'), ('" + second + "', now(), '" + enterprise + "'), ('" + other + "', now(), uuid()); "
+                + "insert into support.support_ticket_action (id, updated_at, ticket_id, user_id) values (uuid(), '2099-03-13 10:00', '" + first + "', '" + user + "'), (uuid(), '2099-03-13 11:00', '"
+                + first + "', '" + user + "'), (uuid(), '2099-03-13 12:00', '" + second + "', '" + user + "'), (uuid(), '2099-03-13 13:00', '" + other + "', '" + user + "')");
+            JToken row = JArray.Parse(company.CallOk("GenericService", "GetCRMReport", new ABCRMFilter { report_type = AbMenuMaster.CRMRpt_TrainingSupportPerformance, from_date = "2099-03-13", to_date = "2099-03-13" }))
+                .Single(r => (string)r["user_id"] == user);
+            // Before: the actions were added up (4), not the enterprises (2).
+            Assert.Equal(new[] { 4, 2 }, new[] { (int)row["cnt"], (int)row["dist_ent_count"] });
+        }
+
+        [Fact]
         public void A_night_shift_attendance_keeps_its_out_punch_and_its_shift_end_on_the_next_day()
         {
             string emp = ImportedEmployee("Night guard ", "N" + DateTime.Now.ToString("HHmmssff"), "01/11/2026");
