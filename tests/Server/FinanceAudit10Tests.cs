@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; (issue 122) a payment reminder with its salesman, territory and category filters left out.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -733,6 +733,13 @@ namespace Tests.Server
             // Before, the challan export read every invoice of the period (with the vtype filter alone, every one saved as Invoice).
             JObject answer = company.Call("ABImportService", "ExportVoucherToExcel?master_type=ChallanSales&from_date=" + day + "&to_date=" + day);
             Assert.Equal((int)ABGeneral.APIReturnCode.OK + " No Data for given period", (int)answer["ReturnCode"] + " " + (string)answer["Message"]);
+        }
+
+        [Fact]
+        public void Payment_reminder_with_its_salesman_territory_and_category_filters_left_out_is_answered()
+        {
+            // Before, a filter left out (null) threw and the reminder failed with a general error.
+            company.CallOk("ABReportService", "GeneratePaymentReminder?period_from=2099-07-01&period_to=2099-07-31&party_ids=&view_id=&print_type=0&action=" + ABGeneral.PrintOption.NoEmail);
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
