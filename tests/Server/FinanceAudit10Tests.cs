@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; (issue 122) a payment reminder with its salesman, territory and category filters left out.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; (issue 122) a payment reminder with its salesman, territory and category filters left out, the FTA audit file of a print name with an ampersand.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -742,6 +742,14 @@ namespace Tests.Server
             company.CallOk("ABReportService", "GeneratePaymentReminder?period_from=2099-07-01&period_to=2099-07-31&party_ids=&view_id=&print_type=0&action=" + ABGeneral.PrintOption.NoEmail);
         }
 
+        [Fact]
+        public void FTA_audit_file_of_a_print_name_with_an_ampersand_is_well_formed()
+        {
+            // Before, the name went in unescaped and the file did not parse.
+            WithPrintName("Asha & Sons", () => Assert.Equal("Asha & Sons", (string)System.Xml.Linq.XDocument.Parse(company.CallOk("ABReportService",
+                "DownloadFTAVATAuditFile?from_date=2099-08-01&to_date=2099-08-01")).Root.Element("CompInfo").Element("TaxablePersonNameAr")));
+        }
+
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
         private string DecidedJournal(string ledger, double amount, ABGeneral.AbApprovalStatus decision)
         {
@@ -770,6 +778,25 @@ namespace Tests.Server
                 company.CallOk("ABConfigurationService", "SaveDocumentApprovalConfiguration", setup(ABGeneral.ABApprovalRequiredAt.NoApproval, ""));
             }
             return id;
+        }
+
+        /// <summary>Runs the job with the company's print name set to name, then sets it back.</summary>
+        private void WithPrintName(string name, Action job)
+        {
+            JObject basic = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyBasicSetup?company_id=" + company.CompanyId));
+            string update = "Update_CompanyBasicSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JToken print_name = basic["print_name"];
+            basic["print_name"] = name;
+            company.CallOk("ABConfigurationService", update, basic);
+            try
+            {
+                job();
+            }
+            finally
+            {
+                basic["print_name"] = print_name;
+                company.CallOk("ABConfigurationService", update, basic);
+            }
         }
 
         private static JObject Line(string ledger, int debit_credit, double amount)
