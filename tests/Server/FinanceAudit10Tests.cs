@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; (issue 122) a payment reminder with its salesman, territory and category filters left out, the FTA audit file of a print name with an ampersand.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; (issue 122) a payment reminder with its salesman, territory and category filters left out, the FTA audit file and the VAT return of a print name with an ampersand.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -748,6 +748,14 @@ namespace Tests.Server
             // Before, the name went in unescaped and the file did not parse.
             WithPrintName("Asha & Sons", () => Assert.Equal("Asha & Sons", (string)System.Xml.Linq.XDocument.Parse(company.CallOk("ABReportService",
                 "DownloadFTAVATAuditFile?from_date=2099-08-01&to_date=2099-08-01")).Root.Element("CompInfo").Element("TaxablePersonNameAr")));
+        }
+
+        [Fact]
+        public void VAT_return_of_a_print_name_with_an_ampersand_escapes_it()
+        {
+            // Before: '<nameArabic>Asha & Sons</nameArabic>'.
+            WithPrintName("Asha & Sons", () => Assert.Contains("<nameArabic>Asha &amp; Sons</nameArabic>", company.CallOk("ABReportService", "GetVATReturn_MiddleEastJson",
+                new JObject { ["period_from"] = new JObject { ["value"] = "2099-08-01" }, ["period_to"] = new JObject { ["value"] = "2099-08-31" } })));
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
