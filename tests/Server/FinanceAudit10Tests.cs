@@ -16,7 +16,7 @@ namespace Tests.Server
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
     /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
     /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; (issue 122) a payment reminder with its salesman, territory and category filters left out, the FTA audit file and the VAT return of a print name with an ampersand.
+    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; (issue 122) a payment reminder with its salesman, territory and category filters left out, the FTA audit file and the VAT return of a print name with an ampersand, a report printed without a view in the enterprise's own default view.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests
@@ -756,6 +756,28 @@ namespace Tests.Server
             // Before: '<nameArabic>Asha & Sons</nameArabic>'.
             WithPrintName("Asha & Sons", () => Assert.Contains("<nameArabic>Asha &amp; Sons</nameArabic>", company.CallOk("ABReportService", "GetVATReturn_MiddleEastJson",
                 new JObject { ["period_from"] = new JObject { ["value"] = "2099-08-01" }, ["period_to"] = new JObject { ["value"] = "2099-08-31" } })));
+        }
+
+        [Fact]
+        public void Report_printed_without_a_view_takes_the_enterprise_s_own_default_view_before_a_shared_one()
+        {
+            string own = Guid.NewGuid().ToString(), shared = Guid.NewGuid().ToString(), type = ((int)ABGeneral.AbMenuMaster.Rpt_GroupTrialBalance).ToString();
+            company.Scalar("insert into con_report_view (id, enterprise_id, name, title, print_company_name, report_type, is_default) values ('" + own + "', '" + company.LoggedIn["enterprise_id"]
+                + "', 'Own', 'Own group trial', 1, " + type + ", 1), ('" + shared + "', null, 'Shared', 'Shared group trial', 1, " + type + ", 1)");
+            try
+            {
+                // Before, the shared default came first and the print was refused ('Invalid view_id').
+                JObject printed = company.Call("ABReportService", "GetReportPrintPDF?report_type=" + ABGeneral.AbMenuMaster.Rpt_GroupTrialBalance + "&view_id=", new JObject
+                {
+                    ["period_from"] = new JObject { ["value"] = "2099-09-01" }, ["period_to"] = new JObject { ["value"] = "2099-09-01" },
+                });
+                CompanyFixture.Ok(printed);
+                Assert.Contains("Own group trial", System.Text.Encoding.GetEncoding("ISO-8859-1").GetString(printed["DocumentFile"].Select(b => (byte)b).ToArray()));
+            }
+            finally
+            {
+                company.Scalar("delete from con_report_view where id in ('" + own + "', '" + shared + "')");
+            }
         }
 
         /// <summary>A journal of amount to the ledger from Cash, over the limit of a one-level approval, decided by its approver; its id.</summary>
