@@ -272,13 +272,13 @@ namespace ABServer
             {
                 foreach (AttachmentInfo item in email_config.lstAttachment)
                 {
-                    if (!string.IsNullOrWhiteSpace(item.name))
-                    {
-                        mail_detail.lstAttachmentPaths.Add(item.name);
-                    }
-                    else if (item.data != null)
+                    if (item.data != null)
                     {
                         mail_detail.lstAttachmentData.Add(new AttachmentInfo(item.name, item.data));
+                    }
+                    else if (!string.IsNullOrWhiteSpace(item.name))
+                    {
+                        mail_detail.lstAttachmentPaths.Add(item.name);
                     }
                 }
             }
@@ -995,13 +995,13 @@ and T.id = '" + vid + @"'");
                             }
                             else
                             {
-                                temp = @" select " + item.GetHashCode() + @" as send_to_type, reporting_to.id, reporting_to.current_email as email, reporting_to.current_phone as phone, 0 as auth_level, 0 as amount 
+                                temp = @" select * from (select " + item.GetHashCode() + @" as send_to_type, reporting_to.id, reporting_to.current_email as email, reporting_to.current_phone as phone, 0 as auth_level, 0 as amount 
  from " + tableName + @" T 
  left outer join mst_employee_posting on mst_employee_posting.emp_id = T.emp_id 
  left outer join mst_employee reporting_to on reporting_to.id = mst_employee_posting.reporting_to_id 
  where T.enterprise_id = '" + apiData.enterprise_id + @"' and T.company_id = '" + apiData.company_id + @"' 
  and T.id = '" + vid + @"' order by mst_employee_posting.effective_from desc " +
-                                " limit 1 ";
+                                " limit 1) rt ";
                             }
                         }
                         break;
@@ -1435,6 +1435,8 @@ and T.id = '" + vid + @"'");
 
                 return NotificationConfiguration;
             }
+
+            NotificationConfiguration = new AbNotificationConfiguration(abEmail_SMSConfiguration);
 
             DataSet dsEmailSMS = null;
 
