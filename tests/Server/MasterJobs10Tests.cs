@@ -10,7 +10,8 @@ namespace Tests.Server
     /// Masters jobs as a new user does them, through the running host on the company of the "Company" collection
     /// (Maharashtra): the tax split of the item look-ups for parties in and out of the state, new codes of states
     /// and units, the sub item look-up, the customer list without sub parties, the city name check, the state of
-    /// displayed places and the price category of a party; CRM contacts without a phone and a ticket closed by a task action.
+    /// displayed places and the price category of a party; CRM contacts without a phone and a ticket closed by a task action;
+    /// an invoice print format chained back to the first.
     /// </summary>
     [Collection("Company")]
     public class MasterJobs10Tests
@@ -185,6 +186,21 @@ namespace Tests.Server
             });
             // Before, the ticket took the id of the lead stage of code 2 ('Closed - Win'), no ticket status.
             Assert.Equal("Closed", (string)Shown("ABCRM_Display_CustomerCareTicket?id=" + ticket)["status"]["name"]);
+        }
+
+        [Fact]
+        public void An_invoice_format_chained_to_a_second_that_chains_back_prints_each_format_once()
+        {
+            string[] sale = Tests.Integration.JobDocuments.SalesInvoice(company, Tests.Integration.OutsideServices.NewGstin("29"), edit: s => s.vdate = "2098-12-12");
+            string first = NewId(), second = NewId(), layout = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"utf-8\"?>" +
+                "<XtraReportsLayoutSerializer Ref=\"1\" ControlType=\"DevExpress.XtraReports.UI.XtraReport\" Name=\"Copy\" PaperKind=\"A5\" />"));
+            company.CallOk("ABUtilityService", "SavePrintFormat", new AbPrintFormat { id = first, name = "Buyer copy", vtype = 6, print_type = 2, next_format_id = second, format_data = layout });
+            company.CallOk("ABUtilityService", "SavePrintFormat", new AbPrintFormat { id = second, name = "Office copy", vtype = 6, print_type = 2, next_format_id = first, format_data = layout });
+            JObject printed = company.Call("ABUtilityService", "GetDocumentPrint?voucher_id=" + sale[0] + "&format_id=" + first + "&vtype=SALES_INVOICE&copies=1&fileType=PDF&digital_signature_selected=false");
+            CompanyFixture.Ok(printed);
+            string pdf = new string(printed["DocumentFile"].Select(b => (char)(int)b).ToArray());
+            // Before, the first format was printed again after the second: three pages.
+            Assert.Equal(2, pdf.Split(new[] { "/Type /Page " }, StringSplitOptions.None).Length - 1);
         }
     }
 }
