@@ -22,6 +22,10 @@ namespace ABServer
                 // inside a quoted SQL literal.
                 string companyId = ABConvert.ToString(apiData.company_id).Replace("\\", "\\\\").Replace("'", "''");
                 var dbParties = FABDataService.GetMisc(apiData, "select distinct master_type, code from mst_party where company_id = '" + companyId + "'", DatabaseType.SCM, out error, true);
+                if (!string.IsNullOrEmpty(error))
+                {
+                    return new ABServiceRetObject(APIReturnCode.Error, error);
+                }
                 List<string> lstCustomers = new List<string>();
                 List<string> lstVendors = new List<string>();
 
