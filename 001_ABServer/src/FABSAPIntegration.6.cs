@@ -21,6 +21,7 @@ namespace ABServer
         private static ABServiceRetObject ExportToSAP_POSInvoiceReturn(APIExtendedData apiData, DateTime from_date, DateTime to_date)
         {
             ABServiceRetObject retObj = new ABServiceRetObject(APIReturnCode.Error, "Error");
+            List<SetDataInfo> outDataList = new List<SetDataInfo>();
             try
             {
                 string error = "";
@@ -39,7 +40,6 @@ namespace ABServer
                 }
 
                 List<string> v_proc_lst = new List<string>();
-                List<SetDataInfo> outDataList = new List<SetDataInfo>();
                 string strJson = "";
                 // Rows arrive flattened, so the same invoice id appears once per detail and serial
                 // row; v_proc_lst makes each invoice build and post only once.
@@ -157,10 +157,6 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.String, "SAP POST")));
                 }
 
-                // Returns are logged together only after every invoice has been posted, so an
-                // exception thrown partway through the loop leaves accepted returns unlogged and
-                // they are picked up again on the next run.
-                DataAccess.SetData(apiData, outDataList);
                 ABServiceRetObject obj = new ABServiceRetObject(APIReturnCode.OK, "");
                 // JsonDataTable is set only when some document was tried; when every row was
                 // skipped the result stays OK with no table.
@@ -185,6 +181,12 @@ namespace ABServer
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, ex.Message);
                 }
+            }
+            finally
+            {
+                // Accepted returns are logged together once the loop ends, even when it stops
+                // early, so they are not sent again on the next run.
+                DataAccess.SetData(apiData, outDataList);
             }
         }
 
