@@ -1312,6 +1312,30 @@ namespace Tests.Server
             Assert.StartsWith(customer + " has error", (string)answer["Message"]);
         }
 
+        [Fact]
+        public void A_negative_opening_of_an_item_kept_in_its_stock_unit_alone_takes_out_as_many_packs_as_pieces()
+        {
+            string nut = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = nut, ["name"] = "Nut " + nut.Substring(0, 6), ["stock_unit_id"] = unit,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"), ["unit_option"] = (int)ABUnitOption.OnlyStockUnit });
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["allow_negative_stock"] = true;
+                setup(inventory);
+                CompanyFixture.Ok(company.Call("ABImportService", "Import_Transaction?vtype=OPENING_STOCK&format=&from_date=&to_date=",
+                    new JValue(new JArray(new JObject { ["Item"] = "Nut " + nut.Substring(0, 6), ["Qty"] = "-5", ["Rate"] = "20" }).ToString())));
+                // Five pieces and five packs out (before, the issue kept the minus on its packs: five packs in).
+                Assert.Equal("-5|-5", company.Scalar("select concat(round(sum(case when ri_tag = 0 then qty else -qty end)), '|', round(sum(case when ri_tag = 0 then pack_qty else -pack_qty end))) " +
+                    "from et_stock where item_id = '" + nut + "'"));
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
         /// <summary>
         /// Goods of the lines given (on the Sales ledger) issued from the default location to a new branch, its store and its
         /// party the issue's (SaveUpdate_InterBranch). Each branch stands in the other's books under the party of its location
