@@ -147,6 +147,32 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void Zoho_import_gives_a_contact_shipped_in_India_the_country_code_on_both_addresses()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), org = "8" + Math.Abs(tag.GetHashCode()) % 100000000, token = "1000." + tag, day = "2099-11-16";
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            ZohoBooksStandIn.Organization books = router.ZohoBooks.Organizations[org] = new ZohoBooksStandIn.Organization { Token = token };
+            JObject address = new JObject { ["address"] = "9 Fort Road", ["city"] = "Nashik", ["state"] = "Maharashtra", ["zip"] = "422001", ["country"] = "India" };
+            books.Contacts.Add(new JObject { ["contact_id"] = "C" + tag, ["contact_name"] = "Kale Traders " + tag, ["company_name"] = "Kale Traders " + tag, ["contact_type_formatted"] = "Customer",
+                ["status"] = "active", ["billing_address"] = address, ["shipping_address"] = address.DeepClone() });
+            books.Items.Add(new JObject { ["item_id"] = "I" + tag, ["name"] = "Jaggery " + tag, ["status"] = "active", ["rate"] = 80, ["unit"] = "KGS", ["tax_percentage"] = 0,
+                ["item_tax_preferences"] = new JArray() });
+            books.Invoices.Add(new JObject
+            {
+                ["invoice_id"] = "V" + tag, ["type"] = "invoice", ["invoice_number"] = "ZK-" + tag, ["date"] = day, ["due_date"] = day, ["customer_id"] = "C" + tag, ["currency_code"] = "INR",
+                ["exchange_rate"] = 1, ["is_inclusive_tax"] = false, ["sub_total"] = 400, ["tax_total"] = 0, ["total"] = 400,
+                ["billing_address"] = new JObject { ["address"] = "9 Fort Road" }, ["shipping_address"] = new JObject { ["address"] = "9 Fort Road" },
+                ["line_items"] = new JArray(new JObject { ["item_id"] = "I" + tag, ["name"] = "Jaggery", ["rate"] = 80, ["quantity"] = 5, ["unit"] = "KGS", ["tax_percentage"] = 0, ["item_total"] = 400 }),
+            });
+            using (StandInServer zoho = OutsideServices.Start(company, router, "zoho_books_url"))
+            {
+                company.Call("ABDataService", "PostZohoBills?from_date=" + day + "&to_date=" + day + "&organization_id=" + org + "&auth_token=" + Uri.EscapeDataString("Zoho-oauthtoken " + token));
+            }
+            // The shipping country is the code as the billing one (before, the shipping side kept "India").
+            Assert.Equal("IN|IN", company.Scalar("select concat(billing_country, '|', shipping_country) from mst_party where company_id = @c and name = 'Kale Traders " + tag + "'"));
+        }
+
+        [Fact]
         public void A_default_prefix_with_a_space_saved_twice_is_kept_once()
         {
             string vtype = ((int)AbMenuMaster.Proforma_Invoice).ToString(), tag = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper();
