@@ -173,6 +173,24 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void A_deposit_whose_LANRERIA_login_is_refused_is_answered_at_once()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            IciciKeys.Give(router.Icici, Path.Combine(Directory.GetParent(Path.GetDirectoryName(company.Host.Exe)).FullName, "ServiceSupport", "Configuration"));
+            // No LANRERIA user is known, so the server's login is refused.
+            using (StandInServer lanreria = OutsideServices.Start(company, router, "lanreria_service_url"))
+            {
+                JObject deposit = router.Icici.Deposit(new IciciStandIn.Entry { Account = "CALV" + tag, Date = new DateTime(2099, 11, 16), Amount = 700.5, Utr = "N" + tag, TransactionId = "T" + tag,
+                    Remarks = "Bill 7" }, "Kale Traders", "50100777", "HDFC0000123");
+                // The bank is told to send it again (before, the server put up a message box and the callback hung).
+                Assert.Equal(global::Integration.BankIntegration.ICICI.Deposite_ReturnDuplicate().encryptedData,
+                    (string)company.Send("ABDataService", "ICICI_Deposite_Callback", deposit, null)["encryptedData"]);
+                Assert.Empty(router.Lanreria.Receipts);
+            }
+        }
+
+        [Fact]
         public void A_default_prefix_with_a_space_saved_twice_is_kept_once()
         {
             string vtype = ((int)AbMenuMaster.Proforma_Invoice).ToString(), tag = Guid.NewGuid().ToString("N").Substring(0, 6).ToUpper();
