@@ -1336,6 +1336,28 @@ namespace Tests.Server
             }
         }
 
+        [Fact]
+        public void A_purchase_line_split_by_its_attributes_takes_the_line_s_value_in_once()
+        {
+            string shirt = Item("Shirt");
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["item_document_attribute_input_as"] = (int)ABItemDocumentAttributeInputAs.LineLevelAttributeDistribution;
+                setup(inventory);
+                JObject line = Line(shirt, 10, 50);
+                line["barcode_details"] = new JArray(new JObject { ["attrib1"] = Id(NewId()), ["qty"] = 4 }, new JObject { ["attrib1"] = Id(NewId()), ["qty"] = 6 });
+                Purchase(null, 10, line, vdate: "2098-06-15");
+                // The line's 500 in as 200 and 300 (before, 500 for each split: 1,000 in).
+                Assert.Equal("200|300", company.Scalar("select group_concat(round(amount) order by amount separator '|') from et_stock where item_id = '" + shirt + "'"));
+            }
+            finally
+            {
+                setup(before);
+            }
+        }
+
         /// <summary>
         /// Goods of the lines given (on the Sales ledger) issued from the default location to a new branch, its store and its
         /// party the (SaveUpdate_InterBranch). Each branch stands in the other's books under the party of its location
