@@ -1358,6 +1358,25 @@ namespace Tests.Server
             }
         }
 
+        [Fact]
+        public void A_jobber_challan_s_return_in_two_lines_of_all_the_job_worker_holds_is_not_refused_for_stock()
+        {
+            string wire = Item("Wire"), day = "2098-08-24";
+            string jobber = (string)Purchase(wire, 10, vdate: day)["party"]["id"];
+            Purchase(wire, 3.3, null, "JOBBER_CHALLAN", jobber, vdate: day);
+            JObject back = Line(wire, 1.1, 50), rest = Line(wire, 2.2, 50);
+            back["posting_gl"] = rest["posting_gl"] = Id(company.Scalar("select id from mst_ledger where company_id = @c and name = 'Purchase' limit 1"));
+            // 1.1 and 2.2 add up to 3.3000000000000003 as doubles (before, more than the 3.3 held: refused).
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=JOBBER_CHALLAN_RETURN&is_new_mode=true", new JObject
+            {
+                ["id"] = NewId(), ["vdate"] = day, ["location"] = Id(location), ["warehouse"] = Id(warehouse), ["party"] = Id(jobber), ["item_detail"] = new JArray(back, rest),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 165, ["bill_value"] = 165, ["bill_amount"] = 165 },
+            });
+            JToken held = JArray.Parse(company.CallOk("ABDataService", "GetItemInfoJobber?item_id=" + wire + "&location_id=" + location + "&party_id=" + jobber +
+                "&warehouse_id=&voucher_id=&voucher_date=" + day + "&vtype=JOBBER_CHALLAN_RETURN")).Single();
+            Assert.Equal(0.0, Math.Round((double)held["jobber_qty"], 3));
+        }
+
         /// <summary>
         /// Goods of the lines given (on the Sales ledger) issued from the default location to a new branch, its store and its
         /// party the (SaveUpdate_InterBranch). Each branch stands in the other's books under the party of its location
