@@ -895,7 +895,7 @@ namespace ABServer
 
                 if (dc.DataType == typeof(string) || dc.DataType == typeof(Guid))
                 {
-                    insert_query = insert_query + "'" + ABConvert.ToString(dr[dc.ColumnName]).Replace("'", "''") + "',";
+                    insert_query = insert_query + "'" + SqlString(ABConvert.ToString(dr[dc.ColumnName]), DateQuote == "'") + "',";
                 }
                 else if (dc.DataType == typeof(DateTime))
                 {
