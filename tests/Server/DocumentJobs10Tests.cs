@@ -16,6 +16,7 @@ namespace Tests.Server
     /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
     /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
     /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
+    /// Labels of no copies with a format (issue 122).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -319,6 +320,20 @@ namespace Tests.Server
             }.ToString())));
             // Before, the invoice's empty job card (NOT IN a list holding NULL) left every card out of the list.
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "FillPendingJobcard?vtype=SalesInvoice&location_id=" + Location + "&voucher_id=")), r => (string)r["id"] == card);
+        }
+
+        [Fact]
+        public void Label_print_with_a_format_and_no_copies_gives_no_labels_and_no_error()
+        {
+            string sub = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_SubItem?is_new_mode=true", new JObject { ["id"] = sub, ["name"] = "Cap " + sub.Substring(0, 6), ["item_id"] = Item("Cap", 0), ["sales_rate"] = 90 });
+            JObject printed = company.Call("ABDataService", "GetBarcodePrintData", new JObject
+            {
+                ["voucher_type"] = (int)AbMenuMaster.MenuSubItem_NEW, ["barcode_type"] = (int)AbBarcodeTypeNew.SubItem, ["format_id"] = Guid.NewGuid().ToString(),
+                ["detail"] = new JArray(new JObject { ["id"] = sub, ["nos"] = 0 }),
+            });
+            // Before, the format was looked up by the first of no labels: "Index was out of range".
+            Assert.Empty(JObject.Parse(CompanyFixture.Ok(printed))["MainData"]);
         }
 
         /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
