@@ -16,7 +16,7 @@ namespace Tests.Server
     /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
     /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
     /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
-    /// Labels of no copies with a format (issue 122).
+    /// Labels of no copies with a format; a partner's certificate (issue 122).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -334,6 +334,16 @@ namespace Tests.Server
             });
             // Before, the format was looked up by the first of no labels: "Index was out of range".
             Assert.Empty(JObject.Parse(CompanyFixture.Ok(printed))["MainData"]);
+        }
+
+        [Fact]
+        public void Partner_certificate_is_printed_with_the_partner_of_its_id()
+        {
+            string partner = Guid.NewGuid().ToString(), name = "Partner " + partner.Substring(0, 6);
+            company.Scalar("insert into support.partner_onboarding (id, partner_code, company_name) values ('" + partner + "', 'P" + partner.Substring(0, 8) + "', '" + name + "'); select 1");
+            // Before, the id was bound with the quotes of the id list around it and matched no partner.
+            JToken printed = JArray.Parse(company.CallOk("ABUtilityService", "GetDocumentPrintData?vtype=CRM_DOWNLOAD_PARTNER_CERTIFICATE&voucher_id=" + partner + "&print_type=0&with_schema=false")).Single();
+            Assert.Equal(name, (string)printed["company_name"]);
         }
 
         /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
