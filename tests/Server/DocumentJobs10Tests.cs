@@ -16,7 +16,7 @@ namespace Tests.Server
     /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
     /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
     /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
-    /// Labels of no copies with a format; a partner's certificate (issue 122).
+    /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script (issue 122).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -344,6 +344,17 @@ namespace Tests.Server
             // Before, the id was bound with the quotes of the id list around it and matched no partner.
             JToken printed = JArray.Parse(company.CallOk("ABUtilityService", "GetDocumentPrintData?vtype=CRM_DOWNLOAD_PARTNER_CERTIFICATE&voucher_id=" + partner + "&print_type=0&with_schema=false")).Single();
             Assert.Equal(name, (string)printed["company_name"]);
+        }
+
+        [Fact]
+        public void Backup_script_of_the_company_keeps_the_backslashes_of_a_party_name()
+        {
+            string name = "Depot\\Yard " + Guid.NewGuid().ToString().Substring(0, 6) + "\\";
+            JobDocuments.Party(company, "Customer", name, "", "27", "411002");
+            JObject backup = company.Call("ABUtilityService", "FentemexDataBackup");
+            CompanyFixture.Ok(backup);
+            // Before, written 'Depot\Yard ...\': replayed on MySQL the last backslash took the closing quote.
+            Assert.Contains("'" + name.Replace("\\", "\\\\") + "'", System.Text.Encoding.UTF8.GetString(backup["DocumentFile"].ToObject<byte[]>()));
         }
 
         /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
