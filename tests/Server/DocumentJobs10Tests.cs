@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
@@ -16,7 +17,7 @@ namespace Tests.Server
     /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
     /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
     /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
-    /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script (issue 122).
+    /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script; backslashes in the company script restored (issue 122).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -355,6 +356,20 @@ namespace Tests.Server
             CompanyFixture.Ok(backup);
             // Before, written 'Depot\Yard ...\': replayed on MySQL the last backslash took the closing quote.
             Assert.Contains("'" + name.Replace("\\", "\\\\") + "'", System.Text.Encoding.UTF8.GetString(backup["DocumentFile"].ToObject<byte[]>()));
+        }
+
+        [Fact]
+        public void Company_script_restores_a_party_name_ending_with_a_backslash()
+        {
+            string name = "Yard\\Depot " + Guid.NewGuid().ToString().Substring(0, 6) + "\\";
+            string party = JobDocuments.Party(company, "Customer", name, "", "27", "411002");
+            JArray files = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanyBackupScript?company_id=" + company.CompanyId + "&for_sql=true&key=" + party.Substring(0, 8)));
+            string[] lines = File.ReadAllLines(files.Select(f => ((string)f).Replace('\\', '/')).Single(f => f.EndsWith("Enterprise_Data.txt")))
+                .SkipWhile(l => !l.StartsWith("Delete From mst_party ")).TakeWhile((l, i) => i == 0 || !l.StartsWith("Delete From ")).ToArray();
+            company.Scalar("update mst_party set name = 'Renamed' where id = '" + party + "'; select 1");
+            company.CallOk("ABUtilityService", "RestoreCompanyScript?company_id=" + company.CompanyId + "&db_type=Online&binary_data=false", new JArray(lines));
+            // Before, the name's last backslash took the closing quote: the party was deleted and not inserted again.
+            Assert.Equal(name, company.Scalar("select name from mst_party where id = '" + party + "'"));
         }
 
         /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
