@@ -17,7 +17,7 @@ namespace Tests.Server
     /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
     /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
     /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
-    /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script; backslashes in the company script restored (issue 122).
+    /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script; backslashes in the company script restored; the optimize's full-text setting (issue 122).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -370,6 +370,15 @@ namespace Tests.Server
             company.CallOk("ABUtilityService", "RestoreCompanyScript?company_id=" + company.CompanyId + "&db_type=Online&binary_data=false", new JArray(lines));
             // Before, the name's last backslash took the closing quote: the party was deleted and not inserted again.
             Assert.Equal(name, company.Scalar("select name from mst_party where id = '" + party + "'"));
+        }
+
+        [Fact]
+        public void Optimizing_the_database_leaves_the_servers_full_text_only_setting_as_it_was()
+        {
+            string before = company.Scalar("select @@GLOBAL.innodb_optimize_fulltext_only");
+            company.CallOk("ABUtilityService", "CompactAndRepairDatabase?db_name=");
+            // Before, it was left on: every later OPTIMIZE TABLE on the server rebuilt only full-text indexes.
+            Assert.Equal(before, company.Scalar("select @@GLOBAL.innodb_optimize_fulltext_only"));
         }
 
         /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
