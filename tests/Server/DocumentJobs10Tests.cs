@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using ABGeneral;
 using Newtonsoft.Json.Linq;
+using StandIns;
 using Tests.Integration;
 using Xunit;
 
@@ -17,7 +18,8 @@ namespace Tests.Server
     /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
     /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
     /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
-    /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script; backslashes in the company script restored; the optimize's full-text setting (issue 122).
+    /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script and in the company script
+    /// restored; the optimize's full-text setting; accented text read out (issue 122).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -379,6 +381,18 @@ namespace Tests.Server
             company.CallOk("ABUtilityService", "CompactAndRepairDatabase?db_name=");
             // Before, it was left on: every later OPTIMIZE TABLE on the server rebuilt only full-text indexes.
             Assert.Equal(before, company.Scalar("select @@GLOBAL.innodb_optimize_fulltext_only"));
+        }
+
+        [Fact]
+        public void Text_with_accented_letters_reaches_the_speech_service_whole()
+        {
+            StandInRouter router = new StandInRouter(TextWriter.Null);
+            using (OutsideServices.Start(company, router, "google_texttospeech_url"))
+            {
+                company.CallOk("ABUtilityService", "TextToSpeech", new JValue("Café Señor Müller"));
+                // Before, sent as ASCII: "Caf? Se?or M?ller".
+                Assert.Equal("Café Señor Müller", router.TextToSpeech.Texts.Single());
+            }
         }
 
         /// <summary>The documents of today (or the day given) at the default location in a form's edit list (List_Document).</summary>
