@@ -19,7 +19,7 @@ namespace Tests.Server
     /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
     /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
     /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script and in the company script
-    /// restored; the optimize's full-text setting; accented text read out (issue 122).
+    /// restored; a backup with an empty date; the optimize's full-text setting; accented text read out (issue 122).
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests
@@ -358,6 +358,18 @@ namespace Tests.Server
             CompanyFixture.Ok(backup);
             // Before, written 'Depot\Yard ...\': replayed on MySQL the last backslash took the closing quote.
             Assert.Contains("'" + name.Replace("\\", "\\\\") + "'", System.Text.Encoding.UTF8.GetString(backup["DocumentFile"].ToObject<byte[]>()));
+        }
+
+        [Fact]
+        public void Backup_of_the_company_is_made_with_an_invoice_whose_reference_date_is_empty()
+        {
+            JObject invoice = Document(Party("Customer"), Line(Item("Hinge", 0), 1, 80));
+            invoice["vdate"] = "2097-07-01";
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", invoice);
+            // An empty date as the server's own saves write it (DataAccess, ParamTypeML.Date).
+            company.Scalar("update tr_invoice set ref_date = '0000-00-00 00:00:00' where id = '" + invoice["id"] + "'; select 1");
+            // Once a table's read error was no longer dropped, the zero date failed the backup: "Unable to convert MySQL date/time value".
+            CompanyFixture.Ok(company.Call("ABUtilityService", "BackupRequestForClientHosted"));
         }
 
         [Fact]
