@@ -113,7 +113,7 @@ namespace ABServer
                     // turned into a quoted IN list. For example, a,b becomes 'a','b'. Quotes are
                     // removed first so an id cannot close the literal.
                     string ae_id_list = FABReportService.GetRecursiveIDs(null, ABGeneral.AbMasterListType.AccountManager, filter.ManagerIDs);
-                    ae_id_list = "'" + ae_id_list.Replace("'", "").Replace(",", "','") + "'";
+                    ae_id_list = "'" + EscapeSqlValue(ae_id_list.Replace("'", "")).Replace(",", "','") + "'";
                     AbqueryCondition += " and " + accounts_manager_id_field + " in (" + ae_id_list + ") ";
                 }
             }
@@ -126,7 +126,7 @@ namespace ABServer
                 }
                 else {
                     string ae_id_list = FABReportService.GetRecursiveIDs(null, ABGeneral.AbMasterListType.AccountManager, filter.ManagerIDs);
-                    ae_id_list = "'" + ae_id_list.Replace("'", "").Replace(",", "','") + "'";
+                    ae_id_list = "'" + EscapeSqlValue(ae_id_list.Replace("'", "")).Replace(",", "','") + "'";
                     // Partners are narrowed by the partner onboarding rows whose field manager is
                     // in the hierarchy, not by the account manager field.
                     AbqueryCondition += " and " + partner_id_field + " in (select id from support.partner_onboarding where field_manager_id in (" + ae_id_list + "))";
@@ -134,7 +134,7 @@ namespace ABServer
             }
             else if (!string.IsNullOrWhiteSpace(filter.ManagerIDs)) {
                 string ae_id_list = FABReportService.GetRecursiveIDs(null, ABGeneral.AbMasterListType.AccountManager, filter.ManagerIDs);
-                ae_id_list = "'" + ae_id_list.Replace("'", "").Replace(",", "','") + "'";
+                ae_id_list = "'" + EscapeSqlValue(ae_id_list.Replace("'", "")).Replace(",", "','") + "'";
                 AbqueryCondition += " and " + accounts_manager_id_field + " in (" + ae_id_list + ") ";
             }
 
