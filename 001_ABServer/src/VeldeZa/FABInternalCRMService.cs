@@ -189,14 +189,14 @@ namespace ABServer
                 employee_criteria = FABReportService.GetRecursiveIDs(null, AbMasterListType.FieldManager, filter.user_id);
                 // The recursive ID list is turned into a quoted, comma-separated list for an SQL
                 // IN clause; any embedded quotes are removed first.
-                employee_criteria = "'" + employee_criteria.Replace("'", "").Replace(",", "','") + "'";
+                employee_criteria = "'" + EscapeSqlValue(employee_criteria.Replace("'", "")).Replace(",", "','") + "'";
 
                 partner_criteria += " and p.field_manager_id in (" + employee_criteria + ")";
             }
             else
             {
                 employee_criteria = FABReportService.GetRecursiveIDs(null, AbMasterListType.FieldManager, filter.user_id);
-                employee_criteria = "'" + employee_criteria.Replace("'", "").Replace(",", "','") + "'";
+                employee_criteria = "'" + EscapeSqlValue(employee_criteria.Replace("'", "")).Replace(",", "','") + "'";
 
                 // Branch and accounts managers get no manager filter and see every non-dormant
                 // partner; other roles see only partners managed by their recursive team.
