@@ -12,8 +12,8 @@ namespace Tests.Integration
     /// <summary>
     /// Jobs around the outside services through the running host: a marketplace's settlement posted to the ledgers, a
     /// new company's free SMS, the company logos written out to their folder, and notifications (a guest user's to the
-    /// company's users, the pending count, the templates of a document type), a Zoho import's tax-exempt item and a
-    /// document type's default prefix.
+    /// company's users, the pending count, the templates of a document type), a Zoho import's tax-exempt item and its
+    /// contact's country codes, and a document type's default prefix.
     /// </summary>
     [Collection("Company")]
     public class OutsideJob7Tests
@@ -121,7 +121,7 @@ namespace Tests.Integration
         }
 
         [Fact]
-        public void Zoho_import_takes_a_tax_exempt_item_that_has_no_tax_preference()
+        public void Zoho_import_takes_a_tax_exempt_item_that_has_no_tax_preference_and_a_contact_shipped_in_India_with_its_country_code()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), org = "8" + Math.Abs(tag.GetHashCode()) % 100000000, token = "1000." + tag, day = "2099-10-12";
             StandInRouter router = new StandInRouter(TextWriter.Null);
@@ -144,32 +144,8 @@ namespace Tests.Integration
             }
             // An item with a zero rate and no tax preference (tax-exempt) is imported like any other.
             Assert.Equal("1", company.Scalar("select count(*) from mst_item where company_id = @c and name = 'Fresh milk " + tag + "'"));
-        }
-
-        [Fact]
-        public void Zoho_import_gives_a_contact_shipped_in_India_the_country_code_on_both_addresses()
-        {
-            string tag = Guid.NewGuid().ToString("N").Substring(0, 8), org = "8" + Math.Abs(tag.GetHashCode()) % 100000000, token = "1000." + tag, day = "2099-11-16";
-            StandInRouter router = new StandInRouter(TextWriter.Null);
-            ZohoBooksStandIn.Organization books = router.ZohoBooks.Organizations[org] = new ZohoBooksStandIn.Organization { Token = token };
-            JObject address = new JObject { ["address"] = "9 Fort Road", ["city"] = "Nashik", ["state"] = "Maharashtra", ["zip"] = "422001", ["country"] = "India" };
-            books.Contacts.Add(new JObject { ["contact_id"] = "C" + tag, ["contact_name"] = "Kale Traders " + tag, ["company_name"] = "Kale Traders " + tag, ["contact_type_formatted"] = "Customer",
-                ["status"] = "active", ["billing_address"] = address, ["shipping_address"] = address.DeepClone() });
-            books.Items.Add(new JObject { ["item_id"] = "I" + tag, ["name"] = "Jaggery " + tag, ["status"] = "active", ["rate"] = 80, ["unit"] = "KGS", ["tax_percentage"] = 0,
-                ["item_tax_preferences"] = new JArray() });
-            books.Invoices.Add(new JObject
-            {
-                ["invoice_id"] = "V" + tag, ["type"] = "invoice", ["invoice_number"] = "ZK-" + tag, ["date"] = day, ["due_date"] = day, ["customer_id"] = "C" + tag, ["currency_code"] = "INR",
-                ["exchange_rate"] = 1, ["is_inclusive_tax"] = false, ["sub_total"] = 400, ["tax_total"] = 0, ["total"] = 400,
-                ["billing_address"] = new JObject { ["address"] = "9 Fort Road" }, ["shipping_address"] = new JObject { ["address"] = "9 Fort Road" },
-                ["line_items"] = new JArray(new JObject { ["item_id"] = "I" + tag, ["name"] = "Jaggery", ["rate"] = 80, ["quantity"] = 5, ["unit"] = "KGS", ["tax_percentage"] = 0, ["item_total"] = 400 }),
-            });
-            using (StandInServer zoho = OutsideServices.Start(company, router, "zoho_books_url"))
-            {
-                company.Call("ABDataService", "PostZohoBills?from_date=" + day + "&to_date=" + day + "&organization_id=" + org + "&auth_token=" + Uri.EscapeDataString("Zoho-oauthtoken " + token));
-            }
             // The shipping country is the code as the billing one (before, the shipping side kept "India").
-            Assert.Equal("IN|IN", company.Scalar("select concat(billing_country, '|', shipping_country) from mst_party where company_id = @c and name = 'Kale Traders " + tag + "'"));
+            Assert.Equal("IN|IN", company.Scalar("select concat(billing_country, '|', shipping_country) from mst_party where company_id = @c and name = 'Rao Stores " + tag + "'"));
         }
 
         [Fact]
