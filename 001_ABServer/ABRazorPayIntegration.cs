@@ -41,7 +41,7 @@ namespace ABServer
         static DataRow GetAccount(APIExtendedData apiData)
         {
             string error;
-            DataSet ds = FABDataService.GetMiscParam(apiData, "select * from con_setup_razorpay where enterprise_id = @1 and company_id = @2", DatabaseType.Main, out error,
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select * from con_setup_razorpay where enterprise_id = @1 and company_id = @2", DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, Id(apiData.enterprise_id)), new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)));
             return AbValidateData.IsNotValidDataSet(ds) ? null : ds.Tables[0].Rows[0];
         }
@@ -49,7 +49,7 @@ namespace ABServer
         static ABServiceRetObject SaveAccount(APIExtendedData apiData, DataRow old, string account_id, string stakeholder_id, string product_id, bool tnc_accepted)
         {
             List<SetDataInfo> set = new List<SetDataInfo>();
-            set.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveUpdate_Integration_Razropay,
+            set.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_Integration_Razropay,
                 new QueryParamML(ParamTypeML.Guid, old == null ? Guid.NewGuid().ToString() : ABConvert.ToString(old["id"])),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -271,7 +271,7 @@ namespace ABServer
             if (!AbValidateData.IsValidGUID(vendor_id))
                 return new ABServiceRetObject(APIReturnCode.Error, "Invalid Input: vendor_id");
             string error;
-            DataSet ds = FABDataService.GetMiscParam(apiData, "select name, billing_email, billing_phone, bank_account_no, bank_rtgs_no from mst_party where company_id = @1 and id = @2", DatabaseType.Main, out error,
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select name, billing_email, billing_phone, bank_account_no, bank_rtgs_no from mst_party where company_id = @1 and id = @2", DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(vendor_id)));
             if (AbValidateData.IsNotValidDataSet(ds))
                 return new ABServiceRetObject(APIReturnCode.Error, "Vendor not found");
@@ -297,7 +297,7 @@ namespace ABServer
             if (ret.ReturnCode == APIReturnCode.OK)
             {
                 List<SetDataInfo> set = new List<SetDataInfo>();
-                set.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveRazorpayContact,
+                set.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveRazorpayContact,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -336,7 +336,7 @@ namespace ABServer
             if (!AbValidateData.IsValidGUID(ledger_id))
                 return null;
             string error;
-            DataSet ds = FABDataService.GetMiscParam(apiData, "select name, bank_acct_no, rtgs_no as ifsc from mst_ledger where company_id = @1 and id = @2", DatabaseType.Main, out error,
+            DataSet ds = FABDataService.GetMiscParam(apiData, "select name, bank_acct_no, rtgs_no as ifsc from mst_ledger where company_id = @1 and id = @2", DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(ledger_id)));
             return AbValidateData.IsNotValidDataSet(ds) ? null : ds.Tables[0].Rows[0];
         }
@@ -410,7 +410,7 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.Error, "Invalid bill_id");
             string error;
             DataSet ds = FABDataService.GetMiscParam(apiData, "select amount, payment_received_id from log_payment_link where company_id = @1 and vid = @2 and payment_link_type = @3",
-                DatabaseType.Main, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(bill_id)), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(bill_id)), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
             if (AbValidateData.IsNotValidDataSet(ds))
                 return new ABServiceRetObject(APIReturnCode.Error, "No Razorpay link for this bill");
             DataRow dr = ds.Tables[0].Rows[0];
@@ -431,7 +431,7 @@ namespace ABServer
                 return ret;
             string error;
             DataSet ds = FABDataService.GetMiscParam(apiData, "select updated_at, amount, payment_received_id from log_payment_link where enterprise_id = @1 and company_id = @2 and payment_link_type = @3",
-                DatabaseType.Main, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.enterprise_id)), new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.enterprise_id)), new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
             if (!string.IsNullOrWhiteSpace(error))
                 return new ABServiceRetObject(APIReturnCode.Error, error);
             RazorPayIntegration.StatsticsInfo info = new RazorPayIntegration.StatsticsInfo();
@@ -472,13 +472,13 @@ namespace ABServer
             // The receipt is posted as the user who made the link, with the role that user has in
             // the company (as a login takes it: CheckUserInDataDB and the role's super admin flag).
             string error;
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.DataDB, DataAccess.GetQuerySubType.CheckUserInDataDB, out error,
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.CheckUserInDataDB, out error,
                 new QueryParamML(ParamTypeML.String, apiData.company_id), new QueryParamML(ParamTypeML.String, apiData.user_id));
             if (!ABConvert.IsEmptyDataSet(ds))
             {
                 apiData.user_role_id = ABConvert.ToString(ds.Tables[0].Rows[0]["user_role_id"]);
                 apiData.default_location_id = ABConvert.ToString(ds.Tables[0].Rows[0]["default_location_id"]);
-                DataSet role = FABDataService.GetMiscParam(apiData, "select is_super_admin from mst_user_role where id = @1", DatabaseType.DataDB, out error,
+                DataSet role = FABDataService.GetMiscParam(apiData, "select is_super_admin from mst_user_role where id = @1", DatabaseType.Online, out error,
                     new QueryParamML(ParamTypeML.Guid, Id(apiData.user_role_id)));
                 apiData.is_super_admin = !ABConvert.IsEmptyDataSet(role) && ABConvert.ToInt32(role.Tables[0].Rows[0]["is_super_admin"]) == 1;
             }
@@ -512,7 +512,7 @@ namespace ABServer
                 return "Invalid signature";
             }
             DataSet ds = FABDataService.GetMiscParam(apiData, "select vid from log_payment_link where company_id = @1 and resp_ref_no = @2 and payment_link_type = @3",
-                DatabaseType.Main, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.String, razorpay_invoice_id), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.String, razorpay_invoice_id), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
             if (AbValidateData.IsNotValidDataSet(ds))
                 return "Invoice not found";
             return PaymentReceived(apiData, ABConvert.ToString(ds.Tables[0].Rows[0]["vid"]), razorpay_payment_id, razorpay_invoice_status);
@@ -529,7 +529,7 @@ namespace ABServer
             string error;
             DataSet ds = FABDataService.GetMiscParam(apiData, "select i.id, i.vno, i.vtype, i.vdate, i.enterprise_id, i.branch_id, i.party_id, mst_party.billing_email, l.amount "
                 + " from tr_invoice i left outer join mst_party on mst_party.id = i.party_id "
-                + " inner join log_payment_link l on l.vid = i.id and l.payment_link_type = @3 where i.company_id = @1 and i.id = @2", DatabaseType.Main, out error,
+                + " inner join log_payment_link l on l.vid = i.id and l.payment_link_type = @3 where i.company_id = @1 and i.id = @2", DatabaseType.Online, out error,
                 new QueryParamML(ParamTypeML.Guid, Id(apiData.company_id)), new QueryParamML(ParamTypeML.Guid, Id(bill_id)), new QueryParamML(ParamTypeML.Int, AbPaymentLink.RazorPay.GetHashCode()));
             if (AbValidateData.IsNotValidDataSet(ds))
                 return "Bill not found";
@@ -537,7 +537,7 @@ namespace ABServer
             apiData.enterprise_id = ABConvert.ToString(dr["enterprise_id"]);
 
             List<SetDataInfo> set = new List<SetDataInfo>();
-            set.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.UpdatePaymentLinkStatus,
+            set.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdatePaymentLinkStatus,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, bill_id),

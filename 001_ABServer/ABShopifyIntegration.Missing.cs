@@ -44,7 +44,7 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.Failed, "result.orders is null");
             }
             List<SetDataInfo> lstQuery = new List<SetDataInfo>();
-            lstQuery.Add(new SetDataInfo(DatabaseType.MariaDB, DataAccess.SetQuerySubType.DeleteShopifyOrder,
+            lstQuery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteShopifyOrder,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.String, shop_name),
@@ -95,12 +95,12 @@ namespace ABServer
             {
                 string order_id = Text(order, "id");
                 if (order_id == "") continue;
-                lst.Add(FABDataService.MiscSet(DatabaseType.DB_Accounting, "delete from WooCommerce_order where company_id = @1 and WooCommerce_id = @2 and shop_name = @3",
+                lst.Add(FABDataService.MiscSet(DatabaseType.Online, "delete from WooCommerce_order where company_id = @1 and WooCommerce_id = @2 and shop_name = @3",
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.String, order_id), new QueryParamML(ParamTypeML.String, shop_name)));
                 foreach (JToken line in order["line_items"] ?? new JArray())
                 {
                     double subtotal = ABConvert.ToDouble(Text(line, "subtotal")), total = ABConvert.ToDouble(Text(line, "total"));
-                    lst.Add(FABDataService.MiscSet(DatabaseType.DB_Accounting,
+                    lst.Add(FABDataService.MiscSet(DatabaseType.Online,
                         "insert into WooCommerce_order (id, updated_at, enterprise_id, company_id, shop_name, WooCommerce_id, order_number, created_at, currency_name, total_discount, total_shipping, " +
                         " taxes_included, gateway, cancel_reason, email, phone, customer_id, customer_first_name, customer_last_name, city, province, zip, country, ship_city, ship_province, ship_zip, " +
                         " latitude, longitude, item_id, det_sub_item_id, det_sku, det_price, det_fulfillable_quantity, det_total_discount, billing_address1, billing_address2, shipping_address1, shipping_address2) values " +

@@ -169,7 +169,7 @@ namespace ABServer
             string kind = figure == AbDashboardKeyFigures.CurrentManPowerCost ? "" : " and ifnull(e.salary_wages, 0) " + (figure == AbDashboardKeyFigures.CurrentManPowerSalary ? "=" : "<>") + " " + ABSalaryWages.Salary.GetHashCode();
             return GetMiscParam(apiData, "select ifnull(sum(s.ctc), 0) as value from mst_employee e inner join mst_employee_salary s on s.id = (select s2.id from mst_employee_salary s2 where s2.emp_id = e.id "
                 + "order by (s2.effective_from is null or s2.effective_from <= @2) desc, s2.effective_from desc limit 1) where e.company_id = @1 and e.left_date is null" + kind,
-                DatabaseType.Primary, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Date, DateTime.Today));
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Date, DateTime.Today));
         }
 
         /// <summary>

@@ -310,7 +310,7 @@ namespace ABServer
         {
             string error;
             DataSet ds = GetMiscParam(apiData, "select id, id1, id2, mapping_type from map_common where enterprise_id = @1 and company_id = @2 and mapping_type = @3 and id1 = @4",
-                DatabaseType.EnterpriseSetting, out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Int, (int)mapping_type), new QueryParamML(ParamTypeML.Guid, id1));
             return AbValidateData.IsNotValidDataSet(ds) ? null : ds.Tables[0];
         }

@@ -234,7 +234,7 @@ namespace ABServer
             List<AbIFLName> lst = new List<AbIFLName>();
             string error;
             DataSet ds = GetMiscParam(apiData, "select language, name from mst_language_description where enterprise_id = @1 and company_id = @2 and master_id = @3 order by language",
-                DatabaseType.EnterpriseSetting, out error, new QueryParamML(ParamTypeML.Guid, enterprise_id), new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.Guid, master_id));
+                DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, enterprise_id), new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.Guid, master_id));
             if (!string.IsNullOrWhiteSpace(error))
             {
                 if (retObject != null) retObject.AddError("GetFLNames", error);

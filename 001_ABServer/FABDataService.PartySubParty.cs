@@ -26,7 +26,7 @@ namespace ABServer
                 }
 
                 string errorString = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.ABData, DataAccess.GetQuerySubType.DisplayParty, out errorString,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayParty, out errorString,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
                 if (ABConvert.IsEmptyDataSet(ds))
                 {

@@ -138,7 +138,7 @@ namespace ABServer
         internal static List<AbIReportFilterItem> GetReportFilter(APIExtendedData apiData, AbMenuMaster ReportType)
         {
             string error;
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.SQLServer, DataAccess.GetQuerySubType.GetReportFilter, out error,
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReportFilter, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, ReportType.GetHashCode()));
             if (!ABConvert.IsEmptyDataSet(ds))
             {

@@ -117,7 +117,7 @@ namespace ABServer
                     JToken docdata = data.SelectToken("docdata") ?? data.SelectToken("data.docdata") ?? data;
                     string safe_gstin = ABConvert.ToString(gstin).Replace("'", "");
                     List<SetDataInfo> setData = new List<SetDataInfo>();
-                    setData.Add(new SetDataInfo(DatabaseType.DefaultDB, DataAccess.SetQuerySubType.DeleteTaxproGSTR2B,
+                    setData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteTaxproGSTR2B,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.String, safe_gstin),
@@ -132,7 +132,7 @@ namespace ABServer
                             {
                                 foreach (JToken line in (doc["items"] as JArray) ?? new JArray())
                                 {
-                                    setData.Add(new SetDataInfo(DatabaseType.DefaultDB, DataAccess.SetQuerySubType.SaveTaxproGSTR2B,
+                                    setData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTaxproGSTR2B,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -285,7 +285,7 @@ namespace ABServer
             info.suffix = GetVoucherSuffix(apiData, ABConvert.ToDateTime(vdate), sconfig.re_initialize_series);
 
             string error;
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.OnlineData, DataAccess.GetQuerySubType.GetVoucherNumber, out error,
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetVoucherNumber, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Int, VType.GetHashCode()),
@@ -886,7 +886,7 @@ namespace ABServer
             if (dt.Rows.Count == 0 && pair >= 0)
             {
                 string error;
-                DataSet other = DataAccess.GetData(apiData, DatabaseType.Transaction, cash_bank.Contains(iQuery) ? payment[pair] : cash_bank[pair], out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                DataSet other = DataAccess.GetData(apiData, DatabaseType.Online, cash_bank.Contains(iQuery) ? payment[pair] : cash_bank[pair], out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, voucher_id));
                 if (!ABConvert.IsEmptyDataSet(other))
                 {

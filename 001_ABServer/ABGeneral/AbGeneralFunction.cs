@@ -119,7 +119,7 @@ namespace ABGeneral
             string error;
             DataSet ds = ABServer.FABDataService.GetMisc(ext_data, "select distinct lower(c.table_name) as table_name from information_schema.columns c " +
                 " join information_schema.tables t on t.table_schema = c.table_schema and t.table_name = c.table_name and t.table_type = 'BASE TABLE' " +
-                " where c.table_schema = database() and lower(c.column_name) = '" + column.ToLowerInvariant() + "' order by 1", DatabaseType.MySql, out error, true);
+                " where c.table_schema = database() and lower(c.column_name) = '" + column.ToLowerInvariant() + "' order by 1", DatabaseType.Online, out error, true);
             List<string> tables = new List<string>();
             if (ABConvert.IsEmptyDataSet(ds)) return tables;
             foreach (DataRow dr in ds.Tables[0].Rows) tables.Add(ABConvert.ToString(dr["table_name"]));

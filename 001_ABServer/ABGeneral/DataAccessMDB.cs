@@ -141,7 +141,7 @@ namespace ABGeneral
             {
                 throw new InvalidOperationException(ModeOff);
             }
-            string name = dbType == DatabaseType.MySql ? DatabaseName(ext_data, DatabaseType.Online, "", out error) : "enterprise";
+            string name = dbType == DatabaseType.Online ? DatabaseName(ext_data, DatabaseType.Online, "", out error) : "enterprise";
             if (!string.IsNullOrWhiteSpace(error)) throw new InvalidOperationException(error);
             return TablesOleDb(GetConnectionString(name));
         }

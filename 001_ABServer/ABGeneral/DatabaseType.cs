@@ -7,8 +7,9 @@ namespace ABGeneral
     // Which database a query runs on; DataAccess.GetConnection knows the first four.
     // Static = the enterprise database (tenants, companies, users, subscriptions), Online = the
     // company's own database (apiData.db_name), Support = "support", AbSupport = "absupport".
-    // Every other name is another file's name for one of these four, chosen from the tables its
-    // calls touch. A client sends the number (ABMySQLBackupScriptInfo.db_type): 0 enterprise, 1 company.
+    // Every other name is another name of one of these four, chosen from the tables its callers
+    // touched; the code names only the four, the others stay for clients that send a name (db_type
+    // in a query string). A client sends the number (ABMySQLBackupScriptInfo.db_type): 0 enterprise, 1 company.
     public enum DatabaseType
     {
         Static = 0,

@@ -109,7 +109,7 @@ namespace ABServer
                 strImportID = strImportID.Remove(strImportID.Length - 1);
 
                 DataSet dsMM = FABDataService.GetMisc(apiData, "Select Min(Invoice_Date) as min_inv_date, Max(Invoice_Date) as max_inv_date  from amazon_report_data  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
-                    " and id in (" + strImportID + ") ", DatabaseType.Doc, out strError);
+                    " and id in (" + strImportID + ") ", DatabaseType.Online, out strError);
 
                 if (AbValidateData.IsNotValidDataSet(dsMM))
                     return new ABServiceRetObject(APIReturnCode.BadRequestParameter, "Invalid Input: lstDetail 1");
@@ -156,14 +156,14 @@ namespace ABServer
                                           " And Transaction_Type in (select Transaction_Type from amazon_report_data where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and id in (" + strImportID + ")) " +
                                           " And Invoice_Number In ( Select Distinct Invoice_Number from amazon_report_data  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" +
                                           " and id in (" + strImportID + ") " +
-                                          " ) " + strDateCond + " Order By Invoice_Number "), DatabaseType.Doc, out strError);
+                                          " ) " + strDateCond + " Order By Invoice_Number "), DatabaseType.Online, out strError);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.BadRequestParameter, "Invalid Input: lstDetail 2");
 
                 int vendor_type = ABConvert.ToInt32(ds.Tables[0].Rows[0]["vendor_type"]);
 
-                DataSet dsTaxCode = FABDataService.GetMisc(apiData, "select id, rate from mst_tax_code  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Doc, out strError);
+                DataSet dsTaxCode = FABDataService.GetMisc(apiData, "select id, rate from mst_tax_code  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Online, out strError);
                 Dictionary<double, string> dicTax = new Dictionary<double, string>();
                 if (!AbValidateData.IsNotValidDataSet(dsTaxCode))
                 {
@@ -517,7 +517,7 @@ namespace ABServer
                 {
                     //Delete Invoice
 
-                    mpquery.Add(new SetDataInfo(DatabaseType.Doc, DataAccess.SetQuerySubType.Delete_AmazonInvoice, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                    mpquery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_AmazonInvoice, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, strBillID)}));
                 }
 
@@ -767,7 +767,7 @@ namespace ABServer
 
 
                 List<SetDataInfo> query = new List<SetDataInfo>();
-                query.Add(new SetDataInfo(DatabaseType.Doc, DataAccess.SetQuerySubType.SaveAmazonReportRequest, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
+                query.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAmazonReportRequest, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), 
                     new QueryParamML(ParamTypeML.String, strReportRequestID, 20), new QueryParamML(ParamTypeML.String, AmazonIntegration.GetReportType(mode), 45), 
                     new QueryParamML(ParamTypeML.DateTime, from_date), new QueryParamML(ParamTypeML.DateTime, to_date),
@@ -808,7 +808,7 @@ namespace ABServer
                 strCondition += " and report_type = '" + AmazonIntegration.GetReportType(mode) + "'";
             }
 
-            DataSet ds = FABDataService.GetMisc(apiData, "select id, status, request_id, report_id, start_date, end_date, report_type  from amazon_report_request  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and status not in ('" + AmazonIntegration.RequestStatus.Done.ToString() + "') " + strCondition, DatabaseType.Doc, out strException2, true);
+            DataSet ds = FABDataService.GetMisc(apiData, "select id, status, request_id, report_id, start_date, end_date, report_type  from amazon_report_request  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and status not in ('" + AmazonIntegration.RequestStatus.Done.ToString() + "') " + strCondition, DatabaseType.Online, out strException2, true);
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return new ABServiceRetObject(APIReturnCode.ServerError, "Requested Report ID is not available in AlignBooks database");
@@ -843,7 +843,7 @@ namespace ABServer
                     {
                         if (retObj.Message == "CANCELLED")
                         {
-                            FABDataService.ExecuteMisc(apiData, "update amazon_report_request set status = '" + AmazonIntegration.RequestStatus.Cancel.ToString() + "' where id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.Doc, null);
+                            FABDataService.ExecuteMisc(apiData, "update amazon_report_request set status = '" + AmazonIntegration.RequestStatus.Cancel.ToString() + "' where id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.Online, null);
                         }
 
                         if (req_id != "")
@@ -857,7 +857,7 @@ namespace ABServer
 
                     report_id = retObj.JsonDataTable;
 
-                    FABDataService.ExecuteMisc(apiData, "update amazon_report_request set status = '" + AmazonIntegration.RequestStatus.Processing.ToString() + "', report_id = '" + EscapeSql(report_id) + "' where id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.Doc, null);
+                    FABDataService.ExecuteMisc(apiData, "update amazon_report_request set status = '" + AmazonIntegration.RequestStatus.Processing.ToString() + "', report_id = '" + EscapeSql(report_id) + "' where id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.Online, null);
 
                     status = AmazonIntegration.RequestStatus.Processing.ToString();
                 }
@@ -878,7 +878,7 @@ namespace ABServer
 
                         if (res.ReturnCode == APIReturnCode.OK)
                         {
-                            FABDataService.ExecuteMisc(apiData, "update amazon_report_request set status = '" + AmazonIntegration.RequestStatus.Done.ToString() + "' where id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.Doc, null);
+                            FABDataService.ExecuteMisc(apiData, "update amazon_report_request set status = '" + AmazonIntegration.RequestStatus.Done.ToString() + "' where id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.Online, null);
                         }                        
                     }
                 }
@@ -1057,7 +1057,7 @@ namespace ABServer
                                                             " where enterprise_id = '" + apiData.enterprise_id + "' " +
                                                             " and company_id = '" + apiData.company_id + "' " +
                                                             " and mode = " + mode.GetHashCode() + "" +
-                                                            cond, DatabaseType.Doc, null);
+                                                            cond, DatabaseType.Online, null);
 
                     }
                 }
@@ -1166,7 +1166,7 @@ namespace ABServer
                 }
                 else
                 {
-                    ABServiceRetObject res = FABDataService.ExecuteMisc(apiData, sql.Replace("EXCEL_VALUES", strValues), DatabaseType.Doc, null);
+                    ABServiceRetObject res = FABDataService.ExecuteMisc(apiData, sql.Replace("EXCEL_VALUES", strValues), DatabaseType.Online, null);
 
                     if (res.ReturnCode != APIReturnCode.OK)
                     {
@@ -1313,7 +1313,7 @@ namespace ABServer
                 {
                     DataSet dsSKU = FABDataService.GetMisc(apiData, "select i.id as item_id  from mst_item i " +
                                 " left outer join mst_gst_classification on mst_gst_classification.id = i.gst_classification_id  " +
-                                " where i.enterprise_id = '" + apiData.enterprise_id + "' and i.company_id = '" + apiData.company_id + "' and mst_gst_classification.name = '" + EscapeSql(strHSN) + "'", DatabaseType.Doc, out strException, true);
+                                " where i.enterprise_id = '" + apiData.enterprise_id + "' and i.company_id = '" + apiData.company_id + "' and mst_gst_classification.name = '" + EscapeSql(strHSN) + "'", DatabaseType.Online, out strException, true);
 
                     if (!AbValidateData.IsNotValidDataSet(dsSKU))
                     {
@@ -1823,7 +1823,7 @@ namespace ABServer
                 " and d.company_id = '" + apiData.company_id + "' " +
                 " and val(d.vendor_type & '') = " + vendor_type.GetHashCode() +
                 " and ((d.Invoice_Date >= " + strFromDate + " and d.Invoice_Date <= " + strToDate + ") or (d.credit_note_date >= " + strFromDate + " and d.credit_note_date <= " + strToDate + "))  " +
-                " and d.Transaction_Type in ('Shipment', 'MFNShipment', 'Refund') "), DatabaseType.Doc, out strException);
+                " and d.Transaction_Type in ('Shipment', 'MFNShipment', 'Refund') "), DatabaseType.Online, out strException);
 
             if (!string.IsNullOrWhiteSpace(strException))
             {
@@ -1868,7 +1868,7 @@ namespace ABServer
                     " and d.company_id = '" + apiData.company_id + "' " +
                     " and d.party_id in (" + strPartyConn + ") " +
                     " and d.vdate >= " + strFromDate + " and d.vdate <= " + strToDate + "  " +
-                    " and d.vtype in (" + AbMenuMaster.Sales_Invoice.GetHashCode() + ", " + AbMenuMaster.Credit_Note_Customer.GetHashCode() + ") "), DatabaseType.Doc, out strException);
+                    " and d.vtype in (" + AbMenuMaster.Sales_Invoice.GetHashCode() + ", " + AbMenuMaster.Credit_Note_Customer.GetHashCode() + ") "), DatabaseType.Online, out strException);
 
                 if (!string.IsNullOrWhiteSpace(strException))
                 {
@@ -1899,7 +1899,7 @@ namespace ABServer
                     " and tm.company_id = '" + apiData.company_id + "' " +
                     " and tm.party_id in (" + strPartyConn + ") and tm.party_id is not null " +
                     " and tm.vdate <= " + strToDate + " " +
-                    " and tm.approval_status = " + AbApprovalStatus.Approved.GetHashCode()), DatabaseType.Doc, out strException);
+                    " and tm.approval_status = " + AbApprovalStatus.Approved.GetHashCode()), DatabaseType.Online, out strException);
 
                 if (!string.IsNullOrWhiteSpace(strException))
                 {
@@ -1928,7 +1928,7 @@ namespace ABServer
                     " where c.enterprise_id = '" + apiData.enterprise_id + "' " +
                     " and c.company_id = '" + apiData.company_id + "' " +
                     " and c.party_id in (" + strPartyConn + ") " +
-                    " and c.vdate >= " + strFromDate + " and c.vdate <= " + strToDate + " "), DatabaseType.Doc, out strException);
+                    " and c.vdate >= " + strFromDate + " and c.vdate <= " + strToDate + " "), DatabaseType.Online, out strException);
 
                 if (!string.IsNullOrWhiteSpace(strException))
                 {
@@ -1995,7 +1995,7 @@ namespace ABServer
                 " and d.company_id = '" + apiData.company_id + "' " +
                 " and ifnull(d.vendor_type, 0) = " + vendor_type.GetHashCode() +
                 " and ((d.Invoice_Date >= " + strFromDate + " and d.Invoice_Date <= " + strToDate + ") or (d.credit_note_date >= " + strFromDate + " and d.credit_note_date <= " + strToDate + "))  " +
-                " " + strqry, DatabaseType.Doc, out strException);
+                " " + strqry, DatabaseType.Online, out strException);
 
             if (AbValidateData.IsNotValidDataSet(ds))
                 return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -2015,7 +2015,7 @@ namespace ABServer
                 APIExtendedData apiData = new APIExtendedData();
                 apiData.db_name = db_name;
 
-                DataSet ds = FABDataService.GetMisc(apiData, "select enterprise_id, company_id, config_value  from con_setup_integration  where int_type = " + AbIntegrationType.Amazon.GetHashCode(), DatabaseType.Doc, out strException);
+                DataSet ds = FABDataService.GetMisc(apiData, "select enterprise_id, company_id, config_value  from con_setup_integration  where int_type = " + AbIntegrationType.Amazon.GetHashCode(), DatabaseType.Online, out strException);
 
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
@@ -2046,7 +2046,7 @@ namespace ABServer
 
                 foreach (AmazonIntegration.amazon_generate_settlement_response_detail objSettlement in detail)
                 {
-                    query.Add(new SetDataInfo(DatabaseType.Doc, DataAccess.SetQuerySubType.SaveAmazonReportSettlement, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
+                    query.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAmazonReportSettlement, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), 
                         new QueryParamML(ParamTypeML.String, objSettlement.settlement_id), 
                         new QueryParamML(ParamTypeML.DateTime, objSettlement.settlement_start_date), 
@@ -2091,7 +2091,7 @@ namespace ABServer
                 " and company_id = '" + apiData.company_id + "' " +
                 " and ifnull(vendor_type, 0) = " + vendor_type.GetHashCode() +
                 " and settlement_id not in (select ref_no from tr_market_place_payment where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and ref_no is not null) " +
-                " order by start_date", DatabaseType.Doc, out strException);
+                " order by start_date", DatabaseType.Online, out strException);
 
             if (AbValidateData.IsNotValidDataSet(ds))
                 return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -2144,7 +2144,7 @@ namespace ABServer
 
                 DataSet ds = FABDataService.GetMisc(apiData, "Select * from amazon_report_settlement " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
-                " and settlement_id in (" + strSettlementID + ") order by settlement_id ", DatabaseType.Doc, out strException2);
+                " and settlement_id in (" + strSettlementID + ") order by settlement_id ", DatabaseType.Online, out strException2);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.BadRequestParameter, "Invalid Input: lstDetail");
@@ -2247,7 +2247,7 @@ namespace ABServer
 
                 foreach (string strBillID in lstDetail)
                 {
-                    mpquery.Add(new SetDataInfo(DatabaseType.Doc, DataAccess.SetQuerySubType.Delete_AmazonMarketPlacePaymentVoucher, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                    mpquery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_AmazonMarketPlacePaymentVoucher, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, strBillID)}));
                 }
 
@@ -2271,7 +2271,7 @@ namespace ABServer
                 APIExtendedData apiData = new APIExtendedData();
                 apiData.db_name = db_name;
 
-                DataSet ds = FABDataService.GetMisc(apiData, "select enterprise_id, company_id, config_value  from con_setup_integration  where int_type = " + AbIntegrationType.Amazon.GetHashCode(), DatabaseType.Doc, out strException);
+                DataSet ds = FABDataService.GetMisc(apiData, "select enterprise_id, company_id, config_value  from con_setup_integration  where int_type = " + AbIntegrationType.Amazon.GetHashCode(), DatabaseType.Online, out strException);
 
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
@@ -2379,7 +2379,7 @@ namespace ABServer
             DataSet ds = FABDataService.GetMisc(apiData, "select *  " +
                  " from amazon_report_data  " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' " +
-                " and company_id = '" + apiData.company_id + "' " + strqry , DatabaseType.Doc, out strException);
+                " and company_id = '" + apiData.company_id + "' " + strqry , DatabaseType.Online, out strException);
             
             
             if (AbValidateData.IsNotValidDataSet(ds))
@@ -2394,7 +2394,7 @@ namespace ABServer
                 " from mst_item_mapping_code map" +
                 " left outer join mst_item on mst_item.id = map.item_id" +
                 " where map.enterprise_id = '" + apiData.enterprise_id + "' " +
-                " and map.company_id in ('" + apiData.company_id + "', '" + ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id + "')", DatabaseType.Doc, out strException);
+                " and map.company_id in ('" + apiData.company_id + "', '" + ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id + "')", DatabaseType.Online, out strException);
 
             if (!AbValidateData.IsNotValidDataSet(dsItem))
             {
@@ -2431,7 +2431,7 @@ namespace ABServer
                                 " where req.enterprise_id = '" + apiData.enterprise_id + "' " +
                                 " and req.company_id = '" + apiData.company_id + "' " +
                                 " and req.status <> '" + AmazonIntegration.RequestStatus.Done.ToString() + "' " +
-                                " and req.status <> '" + AmazonIntegration.RequestStatus.Cancel.ToString() + "' ", DatabaseType.Doc, out strException);
+                                " and req.status <> '" + AmazonIntegration.RequestStatus.Cancel.ToString() + "' ", DatabaseType.Online, out strException);
 
             if (AbValidateData.IsNotValidDataSet(ds))
                 return new ABServiceRetObject(APIReturnCode.OK, "");

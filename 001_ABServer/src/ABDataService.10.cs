@@ -60,7 +60,7 @@ namespace ABServer
                 // item group
                 //------------------------------------------------------------------------------------
                 DataSet ds1 = FABDataService.GetMisc(ed, "Select * from mst_item_group " +
-                                    " where enterprise_id = '" + ed.enterprise_id + "' and company_id = '" + ed.company_id + "'", DatabaseType.MySQL, out strQuery);
+                                    " where enterprise_id = '" + ed.enterprise_id + "' and company_id = '" + ed.company_id + "'", DatabaseType.Online, out strQuery);
                 // Maps each template group id to a new GUID. It is filled for all rows before any
                 // save, so a child can find its parent's new id whatever the row order; a
                 // duplicate source id would throw on Add and abort the run.
@@ -125,7 +125,7 @@ namespace ABServer
                 // brand
                 //------------------------------------------------------------------------------------
                 ds1 = FABDataService.GetMisc(ed, "Select * from mst_brand " +
-                                    " where enterprise_id = '" + ed.enterprise_id + "' and company_id = '" + ed.company_id + "'", DatabaseType.MySQL, out strQuery);
+                                    " where enterprise_id = '" + ed.enterprise_id + "' and company_id = '" + ed.company_id + "'", DatabaseType.Online, out strQuery);
                 // Same old-to-new id map as for groups; items use it below to relink their brand.
                 Dictionary<string, string> dct_Brand_parent_replaceID = new Dictionary<string, string>();
                 if (!AbValidateData.IsNotValidDataSet(ds1))
@@ -172,12 +172,12 @@ namespace ABServer
                 // Units already in the target company, looked up by name so an existing unit is
                 // reused instead of duplicated.
                 DataSet ds5 = FABDataService.GetMisc(ed1, "select id, name from mst_item_unit" +
-                    " where enterprise_id = '" + ed1.enterprise_id + "' and company_id = '" + ed1.company_id + "'", DatabaseType.MySQL, out strQuery);
+                    " where enterprise_id = '" + ed1.enterprise_id + "' and company_id = '" + ed1.company_id + "'", DatabaseType.Online, out strQuery);
 
                 // Target tax codes; the template's tax ids mean nothing here, so they are matched
                 // by name.
                 DataSet ds6 = FABDataService.GetMisc(ed1, "select * from mst_tax_code " +
-                    " where enterprise_id = '" + ed1.enterprise_id + "' and company_id = '" + ed1.company_id + "'", DatabaseType.MySQL, out strQuery);
+                    " where enterprise_id = '" + ed1.enterprise_id + "' and company_id = '" + ed1.company_id + "'", DatabaseType.Online, out strQuery);
 
                 // Target GST classifications with tax detail joined in. A classification with
                 // several tax rows appears more than once, but lookups below take only the first
@@ -190,7 +190,7 @@ namespace ABServer
                                  " left outer join mst_tax_code on mst_tax_code.id = det.tax_id " +
                                  " left outer join mst_tax_code ptax on ptax.id = det.purchase_tax_id " +
                                  " left outer join mst_tax_code th_tax on th_tax.id = det.tax_code_id_below_threshold " +
-                                 " where HSN.enterprise_id = '" + ed1.enterprise_id + "' and HSN.company_id = '" + ed1.company_id + "'", DatabaseType.MySQL, out strQuery);
+                                 " where HSN.enterprise_id = '" + ed1.enterprise_id + "' and HSN.company_id = '" + ed1.company_id + "'", DatabaseType.Online, out strQuery);
 
                 // get items
                 //------------------------------------------------------------------------------------
@@ -214,7 +214,7 @@ namespace ABServer
                             left outer join mst_gst_tax gst_tax on gst_tax.id = (select id from mst_gst_tax where master_id = i.gst_classification_id order by effective_from desc limit 1) 
                             left outer join mst_tax_code gst_tax_code on gst_tax_code.id = gst_tax.tax_id 
                             left outer join mst_tax_code gst_ptax_code on gst_ptax_code.id = gst_tax.purchase_tax_id 
-                            where i.enterprise_id = '" + ed.enterprise_id + "' and i.company_id = '" + ed.company_id + "'", DatabaseType.MySQL, out strQuery);
+                            where i.enterprise_id = '" + ed.enterprise_id + "' and i.company_id = '" + ed.company_id + "'", DatabaseType.Online, out strQuery);
                 // Items carry names rather than ids for unit, tax and classification, resolved
                 // against the target company row by row.
                 if (!AbValidateData.IsNotValidDataSet(ds1))
@@ -400,7 +400,7 @@ namespace ABServer
                                      " left outer join mst_tax_code on mst_tax_code.id = det.tax_id " +
                                      " left outer join mst_tax_code ptax on ptax.id = det.purchase_tax_id " +
                                      " left outer join mst_tax_code th_tax on th_tax.id = det.tax_code_id_below_threshold " +
-                                     " where HSN.enterprise_id = '" + ed1.enterprise_id + "' and HSN.company_id = '" + ed1.company_id + "'", DatabaseType.MySQL, out strQuery);
+                                     " where HSN.enterprise_id = '" + ed1.enterprise_id + "' and HSN.company_id = '" + ed1.company_id + "'", DatabaseType.Online, out strQuery);
 
                             if (gstRet != null && gstRet.ReturnCode == APIReturnCode.OK)
                             {

@@ -30,7 +30,7 @@ namespace ABServer
             string safe_batch_no = (batch_no ?? string.Empty).Replace("'", "''");
             DataSet ds = FABDataService.GetMisc(apiData, @"select is_dispatch, dispatch_date  from tr_invoice_dispatch 
                                                             where enterprise_id = '" + apiData.enterprise_id + @"'
-                                                            and company_id = '" + apiData.company_id + @"' and batch_no = '" + safe_batch_no + @"'", DatabaseType.ABFSQLRetail, out dbError);
+                                                            and company_id = '" + apiData.company_id + @"' and batch_no = '" + safe_batch_no + @"'", DatabaseType.Online, out dbError);
 
             if (!string.IsNullOrWhiteSpace(dbError))
                 return new ABServiceRetObject(APIReturnCode.Error, dbError);
@@ -44,7 +44,7 @@ namespace ABServer
 
             // Save POSCourierDispatchStatus
             List<SetDataInfo> lstSetDataInfo = new List<SetDataInfo>();
-            lstSetDataInfo.Add(new SetDataInfo(DatabaseType.ABFSQLRetail, DataAccess.SetQuerySubType.UpdatePOSCourierDispatchStatus,
+            lstSetDataInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdatePOSCourierDispatchStatus,
                 new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id),
@@ -178,7 +178,7 @@ namespace ABServer
                     return objRetObject;
 
                 string dbError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.ABFSQLRetail, DataAccess.GetQuerySubType.DisplayMstTenderType,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstTenderType,
                                                 out dbError,
                                                 new QueryParamML[]
                                                 {
@@ -260,7 +260,7 @@ namespace ABServer
                     return objRetObject;
 
                 string dbError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.ABFSQLRetail, DataAccess.GetQuerySubType.DisplayMstPromotion,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstPromotion,
                                                 out dbError,
                                                 new QueryParamML[]
                                                 {
@@ -313,7 +313,7 @@ namespace ABServer
                     }
                 }
 
-                ds = DataAccess.GetData(apiData, DatabaseType.ABFSQLRetail, DataAccess.GetQuerySubType.DisplayMstPromotionSkipLocation,
+                ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstPromotionSkipLocation,
                                                 out dbError,
                                                 new QueryParamML[]
                                                 {
@@ -346,7 +346,7 @@ namespace ABServer
                         promotion.skip_location_ids = branch_id;
                     }
                 }
-                ds = DataAccess.GetData(apiData, DatabaseType.ABFSQLRetail, DataAccess.GetQuerySubType.DisplayMstPromotionFreeItemMapping,
+                ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstPromotionFreeItemMapping,
                                                 out dbError,
                                                 new QueryParamML[]
                                                 {
@@ -431,7 +431,7 @@ namespace ABServer
                     return objRetObject;
 
                 string dbError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.ABFSQLRetail, DataAccess.GetQuerySubType.DisplayMstLoyaltyCard,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstLoyaltyCard,
                                                 out dbError,
                                                 new QueryParamML[]
                                                 {
@@ -515,7 +515,7 @@ namespace ABServer
 
                 foreach (AbManagePOSOrderStatus os in lstOrderStatus)
                 {
-                    lstSetDataInfo.Add(new SetDataInfo(DatabaseType.ABFSQLRetail, DataAccess.SetQuerySubType.ManagePOSOrderStatus,
+                    lstSetDataInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ManagePOSOrderStatus,
                         new QueryParamML[]
                         {
                             new QueryParamML(ParamTypeML.Guid,os.id),
@@ -524,7 +524,7 @@ namespace ABServer
                             new QueryParamML(ParamTypeML.Guid,os.courier_company_id),
                             new QueryParamML(ParamTypeML.String,os.docket_no)
                         }));
-                    lstSetDataInfo.Add(new SetDataInfo(DatabaseType.ABFSQLRetail, DataAccess.SetQuerySubType.SavePOSOrderStatus,
+                    lstSetDataInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePOSOrderStatus,
                         new QueryParamML[]
                         {
                             new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
@@ -608,7 +608,7 @@ namespace ABServer
                     return abServRetObj;
 
                 string dbError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.ABFSQLRetail, DataAccess.GetQuerySubType.IsPOSCustomerExistForMobile, out dbError,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.IsPOSCustomerExistForMobile, out dbError,
                     new QueryParamML[]
                     {
                         new QueryParamML (ParamTypeML.Guid, apiData.enterprise_id),
@@ -684,12 +684,12 @@ namespace ABServer
                             new QueryParamML(ParamTypeML.ReplaceInQuery,wh_cls)
                             };
 
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.ABFSQLRetail, DataAccess.GetQuerySubType.GetPOSManageOrder, out dbError, param);
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPOSManageOrder, out dbError, param);
                 if (!string.IsNullOrWhiteSpace(dbError))
                     return new ABServiceRetObject(APIReturnCode.Error, dbError);
 
                 //Get Text Orders
-                DataSet ds_text = DataAccess.GetData(apiData, DatabaseType.ABFSQLRetail, DataAccess.GetQuerySubType.GetTextOrder, out dbError, param);
+                DataSet ds_text = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetTextOrder, out dbError, param);
                 if (!string.IsNullOrWhiteSpace(dbError))
                     return new ABServiceRetObject(APIReturnCode.Error, dbError);
 

@@ -52,7 +52,7 @@ namespace ABServer
                 }
                 string queryError = string.Empty;
 
-                var ds = DataAccess.GetData(ext_data, DatabaseType.ERP, DataAccess.GetQuerySubType.GetCouponInfo,
+                var ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetCouponInfo,
                                             out queryError,
                                             new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id, 0),
                                             new QueryParamML(ParamTypeML.Guid, ext_data.company_id, 0),
@@ -154,7 +154,7 @@ namespace ABServer
                 if (filter_delivery)
                     filter_dp_or = "det.delivery_date";
 
-                var ds = DataAccess.GetData(ext_data, DatabaseType.ERP, DataAccess.GetQuerySubType.GetPOSOrderPendingForInvoice, out queryError,
+                var ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPOSOrderPendingForInvoice, out queryError,
                                                 new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id, 0),
                                                 new QueryParamML(ParamTypeML.Guid, ext_data.company_id, 0),
                                                 new QueryParamML(ParamTypeML.Date, fromDate, 0),
@@ -316,7 +316,7 @@ namespace ABServer
                 string all_parent_company = FABDataService.GetRecursiveParentCompany(ext_data, comp_gen_setup.parent_company_id);
 
                 string queryError = string.Empty;
-                var ds = DataAccess.GetData(ext_data, DatabaseType.ERP, DataAccess.GetQuerySubType.GetPromotionDetail,
+                var ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPromotionDetail,
                                                                                                 out queryError,
                                                                                                 new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id, 0),
                                                                                                 new QueryParamML(ParamTypeML.Guid, ext_data.company_id, 0),
@@ -387,7 +387,7 @@ namespace ABServer
                 string all_parent_company = FABDataService.GetRecursiveParentCompany(ext_data, comp_gen_setup.parent_company_id);
 
                 string queryError = string.Empty;
-                var ds = DataAccess.GetData(ext_data, DatabaseType.ERP, DataAccess.GetQuerySubType.GetPOSCustomerLookupInfo,
+                var ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPOSCustomerLookupInfo,
                                                                                                 out queryError,
                                                                                                 new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id, 0),
                                                                                                 new QueryParamML(ParamTypeML.Guid, ext_data.company_id, 0),
@@ -475,7 +475,7 @@ namespace ABServer
                               @" and inv.vtype = " + (int)AbMenuMaster.InvoicePOS + " and inv.pos_customer_id is not null and inv.pos_customer_id = '" + customer_info.id + @"' " +
                               " and inv.id <> '" + ABConvert.ToGuid(vid) + @"' " +
                               " order by inv.updated_at desc "
-                              ), DatabaseType.ERP, out queryError, true);
+                              ), DatabaseType.Online, out queryError, true);
                 if (!AbValidateData.IsNotValidDataSet(ds_temp))
                 {
                     var dr_temp = ds_temp.Tables[0].Rows[0];
@@ -503,7 +503,7 @@ namespace ABServer
                         @" from mst_pick_pack " +
                         @" where enterprise_id = '" + ext_data.enterprise_id + "' and company_id = '" + ext_data.company_id + @"' " +
                         @" and party_id is not null and party_id = '" + customer_info.id + "'" +
-                        @" order by name", DatabaseType.ERP, out queryError, true);
+                        @" order by name", DatabaseType.Online, out queryError, true);
                     if (!AbValidateData.IsNotValidDataSet(ds_pick_pack))
                     {
                         customer_info.pick_pack_list = ABConvert.DataTableToJSon(ds_pick_pack.Tables[0]);
@@ -535,7 +535,7 @@ namespace ABServer
                 }
 
                 string queryError = string.Empty;
-                var ds = DataAccess.GetData(ext_data, DatabaseType.ERP, DataAccess.GetQuerySubType.GetAllTenderInfo,
+                var ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetAllTenderInfo,
                                                                                                 out queryError,
                                                                                                 new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id, 0),
                                                                                                 new QueryParamML(ParamTypeML.Guid, ext_data.company_id, 0),

@@ -71,7 +71,7 @@ namespace ABServer
                 // row 1.
                 if (master_type == ABGeneral.AbMenuMaster.ITEM)
                 {
-                    DataSet ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.MASTER,
+                    DataSet ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online,
                         DataAccess.GetQuerySubType.ItemMaster_MergeValidation, out error_string,
                         new QueryParamML(ParamTypeML.Guid,extended_data.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid,from_master_id), new QueryParamML(ParamTypeML.Guid,to_master_id));
@@ -116,7 +116,7 @@ namespace ABServer
                     // setups sub items of different items can be merged.
                     if (inventory_setup.sub_item == ABGeneral.AbSubItemSetup.USE_BARCODE_RACK_BOX)
                     {
-                        DataSet ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.MASTER, 
+                        DataSet ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, 
                             DataAccess.GetQuerySubType.IsSubItemOfSameItem, out error_string,
                             new QueryParamML(ParamTypeML.Guid,extended_data.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid,from_master_id),new QueryParamML(ParamTypeML.Guid,to_master_id));
@@ -140,7 +140,7 @@ namespace ABServer
                 {
                     // Applies to both party kinds. More than one row means the two records sit
                     // under different parent parties.
-                    DataSet ds = DataAccess.GetData(extended_data,ABGeneral.DatabaseType.MASTER, DataAccess.GetQuerySubType.IsSubPartyOfSameParty, out error_string,new QueryParamML(ParamTypeML.Guid,extended_data.enterprise_id),
+                    DataSet ds = DataAccess.GetData(extended_data,ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsSubPartyOfSameParty, out error_string,new QueryParamML(ParamTypeML.Guid,extended_data.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid,from_master_id),new QueryParamML(ParamTypeML.Guid,to_master_id));
                     if (!string.IsNullOrWhiteSpace(error_string))
                     {
@@ -158,7 +158,7 @@ namespace ABServer
                 {
                     // Same rule for ledgers: more than one row means different parent ledgers,
                     // which blocks the merge.
-                    DataSet ds = DataAccess.GetData(extended_data,ABGeneral.DatabaseType.MASTER, DataAccess.GetQuerySubType.IsSubLedgerOfSameLedger, out error_string,new QueryParamML(ParamTypeML.Guid,extended_data.enterprise_id),
+                    DataSet ds = DataAccess.GetData(extended_data,ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsSubLedgerOfSameLedger, out error_string,new QueryParamML(ParamTypeML.Guid,extended_data.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid,from_master_id),new QueryParamML(ParamTypeML.Guid,to_master_id));
                     if (!string.IsNullOrWhiteSpace(error_string))
                     {
@@ -176,7 +176,7 @@ namespace ABServer
                 {
                     // Only the from state is checked. The state that will be deleted must not be
                     // one of the built-in entries.
-                    DataSet ds = DataAccess.GetData(extended_data,ABGeneral.DatabaseType.MASTER, DataAccess.GetQuerySubType.IsStateDefault, out error_string, new QueryParamML(ParamTypeML.Guid,from_master_id));
+                    DataSet ds = DataAccess.GetData(extended_data,ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsStateDefault, out error_string, new QueryParamML(ParamTypeML.Guid,from_master_id));
                     if (!string.IsNullOrWhiteSpace(error_string))
                     {
                         return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.EXCEPTION, error_string);
@@ -323,61 +323,61 @@ namespace ABServer
                     case ABGeneral.AbMenuMaster.WAREHOUSE_MASTER:
                         // The updates run before the delete. mst_warehouse is removed only after
                         // nothing in these tables points at the old id.
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_batch Set warehouse_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_stock Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "mst_pos_counter Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
                         // tr_bom_production holds two separate warehouse columns, finished goods
                         // and raw material. Each needs its own update.
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_bom_production Set finish_warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and finish_warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_bom_production Set rm_warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and rm_warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_delivery Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_inventory_to_asset Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_invoice Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
                         // Invoices reference warehouses both as source and as destination, so both
                         // columns are repointed.
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_invoice Set to_warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and to_warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_material_adjustment Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_production_floor_material Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "amazon_report_data Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_barcode Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_asset_to_inventory Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_delivery_detail Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_invoice_detail Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_jobcard_material Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_jobwork Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_multi_detail_range Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_multi_detail_wastage Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_physical_stock Set warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and warehouse_id = '" + from_master_id + "'; ")));
                         // tr_production_floor_material is also updated earlier on warehouse_id.
                         // This second statement covers its wip column.
-                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                        dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_production_floor_material Set wip_warehouse_id = '" + to_master_id + "' ,sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and wip_warehouse_id = '" + from_master_id + "'; ")));
                         
     					// The delete is scoped by company as well as enterprise. The updates above
     					// are scoped by enterprise only, so references in other companies of the
     					// enterprise are also repointed.
-    					dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+    					dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete From " + "mst_warehouse where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id = '" + from_master_id + "'; ")));
                         break;
                     case ABGeneral.AbMenuMaster.ITEM:
@@ -397,7 +397,7 @@ namespace ABServer
                             "tr_requisition_detail"}
                             )
                             {
-                                dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                                dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                             new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + tablename + " Set item_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and item_id = '" + from_master_id + "'; ")));
 
                             }
@@ -406,24 +406,24 @@ namespace ABServer
                             // These updates cover item references stored under other column names,
                             // such as bundle parents, BOM finished and raw items, and asset
                             // conversions.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "mst_item_bundle Set master_item_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and master_item_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_asset_transfer Set asset_item_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and asset_item_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_bom Set finish_item_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and finish_item_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_bom Set rm_item_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and rm_item_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_bom_production Set finish_item_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and finish_item_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_inventory_to_asset Set inventory_item_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and inventory_item_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_inventory_to_asset Set asset_item_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and asset_item_id = '" + from_master_id + "'; ")));
                             // predefined = 0 keeps built-in items from being deleted. If the from
                             // item is predefined, its references are still moved but the row
                             // remains.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete From " + "mst_item where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id = '" + from_master_id + "' and predefined = 0; ")));
                             break;
                         }
@@ -436,7 +436,7 @@ namespace ABServer
                             // against the old party's ledger can then be moved to the new party's
                             // ledger.
                             DataSet all_data = FABDataService.GetMisc(extended_data, "select id, under_ledger_id from mst_party " +
-                                " where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id in ('" + from_master_id + "', '" + to_master_id + "') ", ABGeneral.DatabaseType.MASTER, out error_string, true);
+                                " where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id in ('" + from_master_id + "', '" + to_master_id + "') ", ABGeneral.DatabaseType.Online, out error_string, true);
                             string from_under_ledger_id = "";
                             string to_under_ledger_id = "";
                             // Any row whose id is not from_master_id is taken as the to party. If
@@ -453,95 +453,95 @@ namespace ABServer
                                 }
                             }
 
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                     new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "con_schedule_document Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_bill_outstanding Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_stock Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_tds Set deductee_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and deductee_party_id = '" + from_master_id + "'; ")));
                             // et_transaction_master carries four party columns: party, contra
                             // party, sub party and contra sub party. Each is repointed separately.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set contra_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and contra_party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set contra_sub_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and contra_sub_party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set sub_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and sub_party_id = '" + from_master_id + "'; ")));
                             // Only rows that used the old party's own ledger have their gl_id
                             // changed. Rows posted to another ledger keep their account. This
                             // relies on party_id still holding from_master_id, and statements run
                             // in list order. Moving this after the party_id update above would
                             // match nothing.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set gl_id = '" + to_under_ledger_id + "', sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "' and gl_id = '" + from_under_ledger_id + "'; ")));
                             // Same rule for the contra side. It must run before contra_party_id
                             // has been changed.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set contra_glid = '" + to_under_ledger_id + "', sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and contra_party_id = '" + from_master_id + "' and contra_glid = '" + from_under_ledger_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "log_transaction Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "mst_location Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
                             // Child parties that pointed to the duplicate as their parent are
                             // moved under the survivor.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "mst_party Set under_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and under_party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "mst_pos_counter Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "mst_warehouse Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_cash_bank_detail Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_delivery Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_estimate Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_expense_journal Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_expense_journal_detail Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_invoice Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_invoice Set to_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and to_party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_journal_detail Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_opening_bills_outstanding Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_order Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_payment Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_pos_alteration_delivery Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_pos_alteration_order Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_advance_payment Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_loyalty_point Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_inventory_to_asset_detail Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_jobwork Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_market_place_payment Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_material_adjustment Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_order_payment Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_pdc_detail Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "tr_pos_payment Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
 
                             // Unlike the item and ledger deletes there is no predefined filter
                             // here. The from party row is always removed.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete From " + "mst_party where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id = '" + from_master_id + "'; ")));
                             break;
                         }
@@ -552,13 +552,13 @@ namespace ABServer
                             // missing from that list keeps pointing at the deleted ledger id.
                             foreach (ABGeneral.MergeTableInfo tableinfo in merge_table_list)
                             {
-                                dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                                dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                             new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + tableinfo.table_name + " Set " + tableinfo.field_name + " = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and " + tableinfo.field_name + " = '" + from_master_id + "'; ")));
                             }
 
                             // predefined = 0 keeps built-in ledgers. For those, only the
                             // references move.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.ExecuteMisc,
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete From " + "mst_ledger where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id = '" + from_master_id + "' and predefined = 0; ")));
                             break;
                         }
@@ -590,7 +590,7 @@ namespace ABServer
                     }                  
                     // Stored merge queries take enterprise, company, from id and to id in that
                     // order.
-                    dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, sub_type,
+                    dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, sub_type,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid,extended_data.company_id),
                         new QueryParamML(ParamTypeML.Guid,from_master_id), new QueryParamML(ParamTypeML.Guid,to_master_id)));
                 }
@@ -602,7 +602,7 @@ namespace ABServer
                 DataSet data = FABDataService.GetMisc(extended_data, "select vid, vno " +
                                 " from log_edit where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' " +
                                 " and vid in ('" + from_master_id + "', '" + to_master_id + "') "+ 
-                                " order by vid, action_date desc ", ABGeneral.DatabaseType.MASTER, out error_string, true);
+                                " order by vid, action_date desc ", ABGeneral.DatabaseType.Online, out error_string, true);
                 // If the lookup fails or is empty, both numbers stay empty and the log entry is
                 // still written.
                 if (!ABGeneral.AbValidateData.IsNotValidDataSet(data))
@@ -625,7 +625,7 @@ namespace ABServer
 
                 // The log entry is appended last, in the same batch as the merge statements, so it
                 // is sent together with them.
-                dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.MASTER, DataAccess.SetQuerySubType.MergeMasterLog,
+                dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.MergeMasterLog,
                     new QueryParamML(ParamTypeML.Guid, System.Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                     new QueryParamML(ParamTypeML.Int, master_type.GetHashCode()),

@@ -135,7 +135,7 @@ namespace ABServer
                 // The parameters are positional and must stay in the order the GetMultiDetailInfo
                 // query expects. The two ReplaceInQuery entries inject the filter text and the
                 // HAVING text.
-                DataSet odt = DataAccess.GetData(oinfo, ABGeneral.DatabaseType.Transaction, DataAccess.GetQuerySubType.GetMultiDetailInfo, out message,
+                DataSet odt = DataAccess.GetData(oinfo, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.GetMultiDetailInfo, out message,
                     new QueryParamML(ParamTypeML.Guid, oinfo.enterprise_id, MySqlDbType.Decimal),
                     new QueryParamML(ParamTypeML.Guid, oinfo.company_id, MySqlDbType.Decimal),
                     new QueryParamML(ParamTypeML.Guid, item_id, MySqlDbType.Decimal),

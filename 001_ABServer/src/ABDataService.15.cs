@@ -81,7 +81,7 @@ namespace ABServer
 
                 // The companies list and branch_filter are spliced into the query text as-is,
                 // while the GUIDs and the date go in as typed parameters.
-                ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.MySql,
+                ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online,
                   DataAccess.GetQuerySubType.GetItemAnalysis, out query,
                   new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                   new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
@@ -183,7 +183,7 @@ namespace ABServer
                    " from tr_order_detail det " +
                    " where det.enterprise_id = '" + extended_data.enterprise_id + "'  and det.company_id = '" + extended_data.company_id + "' and det.vtype in (" + ABGeneral.AbMenuMaster.SalesOrder.GetHashCode() + ", " + ABGeneral.AbMenuMaster.PurchaseOrder.GetHashCode() + ")  and det.item_id = '" + item_id + "'  " +
                    " ) as A  Group By vtype ",
-                   ABGeneral.DatabaseType.MySql, out query, true);
+                   ABGeneral.DatabaseType.Online, out query, true);
                 if ( ABGeneral.AbValidateData.IsNotValidDataSet(ds) == false )
                 {                
                     foreach (DataRow drw in ds.Tables[0].Rows)
@@ -201,7 +201,7 @@ namespace ABServer
                 // location balance
                 if (ServerStatic.GetCompanyGeneralSetup(extended_data).is_multi_location == true)
                 {
-                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.MySql,
+                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online,
                       DataAccess.GetQuerySubType.GetItemAnalysis_LocationWiseBalance, out query,
                       new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                       new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
@@ -226,7 +226,7 @@ namespace ABServer
                 // warehouse wise balance
                 if (inventory_setup.manage_warehouse_option != ABGeneral.ABWarehouseOption.None)
                 {
-                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.MySql,
+                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online,
                       DataAccess.GetQuerySubType.GetItemAnalysis_WarehouseWiseBalance, out query,
                       new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                       new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
@@ -251,7 +251,7 @@ namespace ABServer
                 // batch wise balance
                 if (inventory_setup.batch_wise_inventory && ABGeneral.ABConvert.ToInt32(ITEM_ROW["batch_wise_inventory"]) == 1)
                 {
-                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.MySql,
+                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online,
                       DataAccess.GetQuerySubType.GetItemAnalysis_BatchWiseBalance, out query,
                       new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                       new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
@@ -281,7 +281,7 @@ namespace ABServer
                 // serial wise balance
                 if (inventory_setup.item_serialno_required && ABGeneral.ABConvert.ToInt32(ITEM_ROW["serial_tracking"]) == 1)
                 {
-                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.MySql,
+                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online,
                       DataAccess.GetQuerySubType.GetItemAnalysis_SerialWiseBalance, out query,
                       new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id),
                       new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
@@ -425,7 +425,7 @@ namespace ABServer
                     string mdb_weigh_scale_barcode = weigh_scale_barcode.Replace("'", "''");
                     DataSet ds = FABDataService.GetMisc(extended_data,
                         new Query("select code from mst_item  where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "'  and ifnull(weigh_scale_barcode, '') = '" + mysql_weigh_scale_barcode + "'",
-                        " select code from mst_item  where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "'  and (weigh_scale_barcode & '') = '" + mdb_weigh_scale_barcode + "'"), ABGeneral.DatabaseType.MySql, out query, true);
+                        " select code from mst_item  where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "'  and (weigh_scale_barcode & '') = '" + mdb_weigh_scale_barcode + "'"), ABGeneral.DatabaseType.Online, out query, true);
                     // The label is treated as weigh-scale only if some item has that weigh-scale
                     // barcode. Otherwise the value falls through to normal lookups unchanged.
                     if ( ABGeneral.AbValidateData.IsNotValidDataSet(ds) == false )

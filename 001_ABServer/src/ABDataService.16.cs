@@ -119,7 +119,7 @@ namespace ABServer
                 QueryParamML qparm3 = new QueryParamML(ParamTypeML.Guid, warehouse_id);
                 DataSet ds = DataAccess.GetData(
                         ext_obj
-                        , DatabaseType.Company
+                        , DatabaseType.Online
                         , DataAccess.GetQuerySubType.Display_Warehouse
                         , out error_desc
                         , qparm1, qparm2, qparm3
@@ -273,7 +273,7 @@ namespace ABServer
                 {
                     conditon = conditon + " And category = '" + EscapeSqlLiteral(brand) + "'";
                 }
-                DataSet ds = FABDataService.GetMisc(ext_obj, "select *, 0 as check_item from mst_item where business = '" + EscapeSqlLiteral(business) + "' " + conditon + " order by category, group_name  ", DatabaseType.CompanyOLAP, out error_desc);
+                DataSet ds = FABDataService.GetMisc(ext_obj, "select *, 0 as check_item from mst_item where business = '" + EscapeSqlLiteral(business) + "' " + conditon + " order by category, group_name  ", DatabaseType.Static, out error_desc);
                 ret_obj.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
                 return AbGeneralFunction.ReturnOK(ret_obj);
             }
@@ -312,7 +312,7 @@ namespace ABServer
                 {
                     values = values + "," + i;
                 }
-                DataSet ds = FABDataService.GetMisc(ext_obj, "select * from mst_item where id in (" + values + ") order by name ", DatabaseType.CompanyOLAP, out error_desc);
+                DataSet ds = FABDataService.GetMisc(ext_obj, "select * from mst_item where id in (" + values + ") order by name ", DatabaseType.Static, out error_desc);
                 ret_obj.JsonDataTable = ABConvert.DataTableToJSon(ds.Tables[0]);
                 return AbGeneralFunction.ReturnOK(ret_obj);
             }
@@ -343,7 +343,7 @@ namespace ABServer
                 QueryParamML qparm3 = new QueryParamML(ParamTypeML.Int, vtype.GetHashCode());
                 ds = DataAccess.GetData(
                         ext_obj,
-                        DatabaseType.Company,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.GetJobworkRate,
                         out error_desc,
                         qparm1, qparm2, qparm3
@@ -417,7 +417,7 @@ namespace ABServer
                 QueryParamML qparm4 = new QueryParamML(ParamTypeML.ReplaceInQuery, cond1);
                 ds = DataAccess.GetData(
                         ext_obj,
-                        DatabaseType.Company,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.GetBarcodeOpeningStock,
                         out error_desc,
                         qparm1, qparm2, qparm3, qparm4
@@ -464,7 +464,7 @@ namespace ABServer
 
                 DataSet ds = DataAccess.GetData(
                         ext_obj
-                        , DatabaseType.Company
+                        , DatabaseType.Online
                         , DataAccess.GetQuerySubType.GetWantingPendingForProcess
                         , out error_desc
                         , qparm1, qparm2
@@ -528,7 +528,7 @@ namespace ABServer
 
                 DataSet ds = DataAccess.GetData(
                         ext_obj
-                        , DatabaseType.Company
+                        , DatabaseType.Online
                         , DataAccess.GetQuerySubType.GetMovedOnlyStock
                         , out error_desc
                         , qparm1, qparm2, qparm3, qparm4
@@ -583,7 +583,7 @@ namespace ABServer
 
                 DataSet ds = DataAccess.GetData(
                         ext_obj
-                        , DatabaseType.Company
+                        , DatabaseType.Online
                         , DataAccess.GetQuerySubType.GetBillForUpdateDiscount
                         , out error_desc
                         , qparm1, qparm2, qparm3, qparm4, qparm5
@@ -635,7 +635,7 @@ namespace ABServer
                             + " and company_id = '" + ext_obj.company_id + "'"
                             + " and item_id = '" + EscapeSqlLiteral(item_id) + "'"
                             + " and serial_no = " + serial_no + " "
-                        , DatabaseType.Company
+                        , DatabaseType.Online
                         , out error_desc
                     );
 
@@ -733,7 +733,7 @@ namespace ABServer
                             + cond1
                             + " and vid <> '" + ABConvert.ToGuid(vid) + "'"
                             + " and " + from_range + " <= serial_no and serial_no <= " + to_range + " "
-                        , DatabaseType.Company
+                        , DatabaseType.Online
                         , out error_desc
                     );
 
@@ -766,7 +766,7 @@ namespace ABServer
                                     + "    OR (from_range <= " + from_range + " and " + from_range + " <= to_range)"
                                     + "    OR (from_range <= " + to_range + " and " + to_range + " <= to_range)"
                                     + "  ) "
-                                , DatabaseType.Company
+                                , DatabaseType.Online
                                 , out error_desc
                             );
 

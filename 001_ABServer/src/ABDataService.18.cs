@@ -79,7 +79,7 @@ namespace ABServer
                 if (inventoryInfo.manage_warehouse_option == ABWarehouseOption.MultipleWarehouse && ABConvert.ToGuid(warehouse_id) != Guid.Empty)
                     replaceQuery += " and et_stock_balance.warehouse_id = '" + warehouse_id + "'";
 
-				DataSet ds = DataAccess.GetData(extendedData, DatabaseType.ABMaster, DataAccess.GetQuerySubType.GetItemBalanceForList, out errorStr, 
+				DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemBalanceForList, out errorStr, 
                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id), 
                     new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, replaceQuery)
@@ -111,7 +111,7 @@ namespace ABServer
                     return abResult;
 
                 string errorStr = string.Empty;
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.ABMaster, DataAccess.GetQuerySubType.GetAllHSNInfo, out errorStr,
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetAllHSNInfo, out errorStr,
                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, extendedData.company_id)
                 );
@@ -154,7 +154,7 @@ namespace ABServer
                     " where m.enterprise_id = '" + extendedData.enterprise_id + "' and m.company_id = '" + extendedData.company_id + "'" +
                     " and m.mapping_type = " + ABMappingType.SuggestedItem.GetHashCode() +
                     " and id1 = '" + ABConvert.ToGuid(item_id) + "'" +
-                    " order by name", DatabaseType.ABMaster, out errorStr, true);
+                    " order by name", DatabaseType.Online, out errorStr, true);
 
                 if (!string.IsNullOrWhiteSpace(errorStr))
                     return new ABServiceRetObject(APIReturnCode.UnknownError, errorStr);
@@ -226,7 +226,7 @@ namespace ABServer
                         " ) ";
                 }
 
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.ABMaster, DataAccess.GetQuerySubType.FillPendingJobcard, out errorStr,
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.FillPendingJobcard, out errorStr,
                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, condition)
@@ -304,7 +304,7 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.ReplaceInQuery, condition)
                 };
 
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.ABMaster, DataAccess.GetQuerySubType.GetItemStatus, out errorStr, parameters);
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemStatus, out errorStr, parameters);
 
                 if (!string.IsNullOrWhiteSpace(errorStr))
                     return new ABServiceRetObject(APIReturnCode.UnknownError, errorStr);
@@ -358,7 +358,7 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.ReplaceInQuery, condition)
                 };
 
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.ABMaster, DataAccess.GetQuerySubType.GetItemGroupStatus, out errorStr, parameters);
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemGroupStatus, out errorStr, parameters);
 
                 if (!string.IsNullOrWhiteSpace(errorStr))
                     return new ABServiceRetObject(APIReturnCode.UnknownError, errorStr);
@@ -412,7 +412,7 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.ReplaceInQuery, condition)
                 };
 
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.ABMaster, DataAccess.GetQuerySubType.GetItemBrandStatus, out errorStr, parameters);
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemBrandStatus, out errorStr, parameters);
 
                 if (!string.IsNullOrWhiteSpace(errorStr))
                     return new ABServiceRetObject(APIReturnCode.UnknownError, errorStr);
@@ -455,7 +455,7 @@ namespace ABServer
                 foreach(AbGroupStatus grp in lstStatus)
                 {
                     string groups_id = FABReportService.GetRecursiveIDs(extendedData, AbMasterListType.Group, grp.id);
-                    setDataInfoList.Add(new SetDataInfo(DatabaseType.ABMaster, DataAccess.SetQuerySubType.UpdateItemGroupStatus,
+                    setDataInfoList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateItemGroupStatus,
                         new QueryParamML(ParamTypeML.ReplaceInQuery, groups_id),
                         new QueryParamML(ParamTypeML.Int, grp.status),
                         new QueryParamML(ParamTypeML.Guid, grp.hsn_id)
@@ -491,7 +491,7 @@ namespace ABServer
                 // ids. The parameter order must match the UpdateItemStatus query.
                 foreach (AbItemStatus item in lstStatus)
                 {
-                    setDataInfoList.Add(new SetDataInfo(DatabaseType.ABMaster, DataAccess.SetQuerySubType.UpdateItemStatus,
+                    setDataInfoList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateItemStatus,
                         new QueryParamML(ParamTypeML.Guid, item.id),
                         new QueryParamML(ParamTypeML.Int, item.status),
                         new QueryParamML(ParamTypeML.Decimal, item.rate),
@@ -534,7 +534,7 @@ namespace ABServer
                 // Only id and status are sent for brands. Nothing is cascaded to items here.
                 foreach (AbBrandStatus grp in lstStatus)
                 {
-                    setDataInfoList.Add(new SetDataInfo(DatabaseType.ABMaster, DataAccess.SetQuerySubType.UpdateItemBrandStatus,
+                    setDataInfoList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateItemBrandStatus,
                         new QueryParamML(ParamTypeML.Guid, grp.id),
                         new QueryParamML(ParamTypeML.Int, grp.status)
                     ));
@@ -580,7 +580,7 @@ namespace ABServer
                 }
 
                 string errorStr = "";
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.ABMaster, DataAccess.GetQuerySubType.GetPendingJobcardForClosed, out errorStr,
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingJobcardForClosed, out errorStr,
                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                     new QueryParamML(ParamTypeML.Date, from_date),
@@ -670,7 +670,7 @@ namespace ABServer
                     " and i.vtype = " + VType.GetHashCode() + " and i.vdate >= '" + from_date_str + "' and i.vdate <= '" + to_date_str + "'" + condition +
                     " order by i.vdate, i.vno ";
 
-                DataSet ds = FABDataService.GetMisc(extendedData, query, DatabaseType.ABMaster, out errorStr, true);
+                DataSet ds = FABDataService.GetMisc(extendedData, query, DatabaseType.Online, out errorStr, true);
 
                 // A failed query returns its error message. An empty result comes back as NoRows
                 // with an empty message.

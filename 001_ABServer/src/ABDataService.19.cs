@@ -43,7 +43,7 @@ namespace ABServer
                 if (FABDataService.IsSubscriptionExpired(extendedData)) return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
 
                 List<SetDataInfo> lstSetInfo = new List<SetDataInfo>();
-                lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.DeleteWithholdTaxCertificate,
+                lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteWithholdTaxCertificate,
                         new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                         new QueryParamML(ParamTypeML.Guid, party_id),
@@ -54,7 +54,7 @@ namespace ABServer
                 {
                     if (item.certificate_amount != 0 && !string.IsNullOrWhiteSpace(item.certificate_no))
                     {
-                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.UpdateWithholdTaxCertificate,
+                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateWithholdTaxCertificate,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
@@ -106,7 +106,7 @@ namespace ABServer
                 {
                     if (itm.new_sales_rate != 0 && itm.new_sales_rate != itm.sales_rate)
                     {
-                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.UpdateBarcodeRate,
+                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateBarcodeRate,
                                 new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                                 new QueryParamML(ParamTypeML.Guid, itm.item_id),
@@ -120,7 +120,7 @@ namespace ABServer
                                 new QueryParamML(ParamTypeML.Decimal, itm.new_sales_rate)
                         ));
 
-                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.LogBarcodeRate,
+                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.LogBarcodeRate,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
@@ -182,7 +182,7 @@ namespace ABServer
                     strWhere += " and category_id is null ";
                 }
 
-                lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.DeleteProcessIssueRequest,
+                lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteProcessIssueRequest,
                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                     new QueryParamML(ParamTypeML.DateTime, for_date),
@@ -193,7 +193,7 @@ namespace ABServer
                 {
                     if (itm.produced_now != 0)
                     {
-                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.SaveProcessIssueRequest,
+                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveProcessIssueRequest,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
@@ -229,7 +229,7 @@ namespace ABServer
                                                                           + " and month(vdate) = " + dtAfterBgnBackDate.Month
                                                                           + " and day(vdate) = " + dtAfterBgnBackDate.Day + " " + strWhere
                                                                           + " and ifnull(ref_no, '') = 'AutoProcessIssueRequest'"
-                                                                         , DatabaseType.Current, out strMsg);
+                                                                         , DatabaseType.Online, out strMsg);
 
                 AbIProductionFloorMaterial abUPFM = new AbIProductionFloorMaterial();
                 bool isNew = true;
@@ -249,7 +249,7 @@ namespace ABServer
                 abUPFM.category.id = category_id;
                 abUPFM.location.id = ServerStatic.GetUserDataAccess(extendedData, extendedData.user_id).default_location_id;
 
-                DataSet dsMiscTranser = FABDataService.GetMisc(extendedData, "select id from mst_production_floor where enterprise_id = '" + extendedData.enterprise_id + "' and company_id = '" + extendedData.company_id + "'", DatabaseType.Current, out strMsg);
+                DataSet dsMiscTranser = FABDataService.GetMisc(extendedData, "select id from mst_production_floor where enterprise_id = '" + extendedData.enterprise_id + "' and company_id = '" + extendedData.company_id + "'", DatabaseType.Online, out strMsg);
                 if (!AbValidateData.IsNotValidDataSet(dsMiscTranser))
                 {
                     abUPFM.production_floor.id = ABConvert.ToString(dsMiscTranser.Tables[0].Rows[0]["id"]);
@@ -264,7 +264,7 @@ namespace ABServer
                                                                 + " left outer join tr_bom b on b.finish_item_id = i.id "
                                                                 + " where i.enterprise_id = '" + extendedData.enterprise_id + "' "
                                                                 + " and i.id = '" + EscapeQuotedSqlValue(itm.child_item.id) + "'"
-                                                                , DatabaseType.Current, out strMsg);
+                                                                , DatabaseType.Online, out strMsg);
 
                         if (!AbValidateData.IsNotValidDataSet(dsMiscItemDetail))
                         {
@@ -360,7 +360,7 @@ namespace ABServer
                     if (!string.IsNullOrWhiteSpace(itm.document_through)) { strUpdate += " document_through = '" + EscapeQuotedSqlValue(itm.document_through) + "',"; isAdded = true; }
                     if (!string.IsNullOrWhiteSpace(itm.eway_bill_no)) { strUpdate += " eway_bill_no = '" + EscapeQuotedSqlValue(itm.eway_bill_no) + "',"; isAdded = true; }
                     // A new e-way bill number typed in starts uncancelled (the cancel date kept was the earlier bill's), so it can be cancelled at the portal.
-                    if (!string.IsNullOrWhiteSpace(itm.eway_bill_no)) lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery,
+                    if (!string.IsNullOrWhiteSpace(itm.eway_bill_no)) lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery,
                         "update " + strTableName + " set eway_cancel_date = null where company_id = @1 and id = @2 and eway_bill_no <> @3"), new QueryParamML(ParamTypeML.Guid, extendedData.company_id), new QueryParamML(ParamTypeML.String, itm.id), new QueryParamML(ParamTypeML.String, itm.eway_bill_no)));
                     if (!string.IsNullOrWhiteSpace(itm.eway_bill_date))
                     {
@@ -386,7 +386,7 @@ namespace ABServer
                                    + " and company_id = '" + extendedData.company_id + "'";
                         lstBillId.Add(itm.id);
 
-                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.ExecuteMisc,
+                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                 new QueryParamML(ParamTypeML.ReplaceInQuery, strUpdate)
                             ));
                     }
@@ -409,7 +409,7 @@ namespace ABServer
                     {
                         if (AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(extendedData, "select id from tr_invoice_gsp_response where bill_id = '" + EscapeQuotedSqlValue(itm.id) + "'"
                                                                                                   + " and enterprise_id = '" + extendedData.enterprise_id + "'"
-                                                                                                  + " and company_id = '" + extendedData.company_id + "'", DatabaseType.Current, out strMsg)))
+                                                                                                  + " and company_id = '" + extendedData.company_id + "'", DatabaseType.Online, out strMsg)))
                         {
                             FABDataService.ExecuteMisc(extendedData, "insert into tr_invoice_gsp_response (id, updated_at, enterprise_id, company_id, bill_id) "
                                                                     + " values ('" + Guid.NewGuid() + "', now(), '" + extendedData.enterprise_id + "', '" + extendedData.company_id + "', '" + EscapeQuotedSqlValue(itm.id) + "') ");
@@ -419,7 +419,7 @@ namespace ABServer
                         strUpdate += " Where bill_id = '" + EscapeQuotedSqlValue(itm.id) + "'"
                                    + " and enterprise_id = '" + extendedData.enterprise_id + "'"
                                    + " and company_id = '" + extendedData.company_id + "'";
-                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Current, DataAccess.SetQuerySubType.ExecuteMisc,
+                        lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                 new QueryParamML(ParamTypeML.ReplaceInQuery, strUpdate)
                             ));
                     }

@@ -292,7 +292,7 @@ namespace ABServer
                 // The lookup is limited to the caller's enterprise and company, so a party in
                 // another company reads as invalid input.
                 DataSet ds = FABDataService.GetMisc(extended_data, "select inactive_gstn  from mst_party  where enterprise_id = '" + extended_data.enterprise_id
-                        + "' and company_id = '" + extended_data.company_id + "' and id = '" + party_id + "'", DatabaseType.MySql, out error, true);
+                        + "' and company_id = '" + extended_data.company_id + "' and id = '" + party_id + "'", DatabaseType.Online, out error, true);
 
                 List<SetDataInfo> infoList = new List<SetDataInfo>();
 
@@ -303,7 +303,7 @@ namespace ABServer
 
                 DataRow dr = ds.Tables[0].Rows[0];
 
-                infoList.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.MakeGSTNActiveInActive,
+                infoList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.MakeGSTNActiveInActive,
                    new QueryParamML(ParamTypeML.Guid, party_id),
                     new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["inactive_gstn"]) == 0 ? 1 : 0)
                     ));
@@ -348,7 +348,7 @@ namespace ABServer
 
                 // The number is escaped because it is free text placed directly into the query.
                 DataSet ds = FABDataService.GetMisc(extended_data, "select id, name from mst_party  where enterprise_id = '" + extended_data.enterprise_id
-                        + "' and company_id = '" + extended_data.company_id + "' and gst = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(gst_no) + "'", DatabaseType.MySql, out error, true);
+                        + "' and company_id = '" + extended_data.company_id + "' and gst = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(gst_no) + "'", DatabaseType.Online, out error, true);
 
                 // Any match fails the check, and the name of the first matching party is named in
                 // the message.

@@ -56,7 +56,7 @@ namespace ABServer
                         + ed.company_id + "' " +
                         " and g.main_parent_code in ('40000000') " +
                         " and ifnull(l.check_budget, 0) = 1 " +
-                        " order by l.code ", DatabaseType.MySql, out strError);
+                        " order by l.code ", DatabaseType.Online, out strError);
 
                     // No budgeted ledgers is not an error; the caller gets NoError with no table
                     // attached.
@@ -86,7 +86,7 @@ namespace ABServer
                     // company scoping rests on the gl_id match against the ledgers selected above.
                     DataSet ds1 = FABDataService.GetMisc(ed, "select * from con_budget_allocation where for_year = "
                         + for_year +
-                        strCon, DatabaseType.MySql, out strError);
+                        strCon, DatabaseType.Online, out strError);
 
                     if (!AbValidateData.IsNotValidDataSet(ds1))
                     {
@@ -125,7 +125,7 @@ namespace ABServer
                         " and g.main_parent_code in ('40000000') " +
                         " and ifnull(l.check_budget, 0) = 1 " +
                         " and ifnull(l.project_attribute_tracking, 0) = 1 " +
-                        " order by g.code ", DatabaseType.MySql, out strError);
+                        " order by g.code ", DatabaseType.Online, out strError);
 
                     if (ABConvert.IsEmptyDataSet(ds))
                         return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.NoError, "");
@@ -147,7 +147,7 @@ namespace ABServer
                     }
 
                     DataSet ds1 = FABDataService.GetMisc(ed, "select * from con_budget_allocation where 1=1 "
-                        + strCon, DatabaseType.MySql, out strError);
+                        + strCon, DatabaseType.Online, out strError);
 
                     if (!AbValidateData.IsNotValidDataSet(ds1))
                     {
@@ -199,7 +199,7 @@ namespace ABServer
                 string strError = string.Empty;
                 // The five parameters are positional and must stay in this order to match the
                 // GetBankClearedBalance query.
-                ds = DataAccess.GetData(ed, DatabaseType.MySql, DataAccess.GetQuerySubType.GetBankClearedBalance, out strError
+                ds = DataAccess.GetData(ed, DatabaseType.Online, DataAccess.GetQuerySubType.GetBankClearedBalance, out strError
                 , new QueryParamML(ParamTypeML.Guid, ed.enterprise_id)
                 , new QueryParamML(ParamTypeML.Guid, ed.company_id)
                 , new QueryParamML(ParamTypeML.Guid, bank_gl_id)
@@ -305,7 +305,7 @@ namespace ABServer
                     " where w.enterprise_id = '" + ed.enterprise_id + "' and w.company_id = '" + ed.company_id + "' " +
                     " and w.vtype = " + (int)AbMenuMaster.WorkOrder +
                     con +
-                    " order by w.vdate, w.vno ", DatabaseType.MySql, out strError);
+                    " order by w.vdate, w.vno ", DatabaseType.Online, out strError);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.NoError, "");
@@ -353,7 +353,7 @@ namespace ABServer
                     " and det.vid = '" + ABConvert.ToGuid(work_order_id) + "' " +
                     " and mst_item.type in (" + (int)ABGeneral.AbItemType.Service + ", " + (int)ABGeneral.AbItemType.None + ") " +
                     " and det.id not in (select work_order_detail_id from tr_project_boq where id <> '" + ABConvert.ToGuid(vid) + "') " +//*** Don't select existing item
-                    " order by item_name ", DatabaseType.MySql, out strError);
+                    " order by item_name ", DatabaseType.Online, out strError);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.NoError, "");
@@ -402,7 +402,7 @@ namespace ABServer
                 " and wo_ext_det.vid = '" + ABConvert.ToGuid(work_order_id) + "'" +
                 con +
                 " and wo_ext_det.project_activity_id is not null " +
-                " order by mst_activity.name ", DatabaseType.MySql, out strError);
+                " order by mst_activity.name ", DatabaseType.Online, out strError);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.NoError, "");
@@ -447,7 +447,7 @@ namespace ABServer
                     " where s.enterprise_id = '" + ed.enterprise_id + "' and s.company_id = '" + ed.company_id + "' " +
                     " and s.master_type = " + (int)ABGeneral.AbMenuMaster.ProjectBuilder +
                     strCon +
-                    " order by s.name ", DatabaseType.MySql, out strError);
+                    " order by s.name ", DatabaseType.Online, out strError);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                     return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.NoError, "");
@@ -522,7 +522,7 @@ namespace ABServer
 
                 // strCon is spliced into the query text through ReplaceInQuery, so it must begin
                 // with " And" to fit after the query's own conditions.
-                ds = DataAccess.GetData(ed, DatabaseType.MySql, DataAccess.GetQuerySubType.GetBankStatement, out strError
+                ds = DataAccess.GetData(ed, DatabaseType.Online, DataAccess.GetQuerySubType.GetBankStatement, out strError
                 , new QueryParamML(ParamTypeML.Guid, ed.enterprise_id)
                 , new QueryParamML(ParamTypeML.Guid, ed.company_id)
                 , new QueryParamML(ParamTypeML.Guid, bank_gl_id)
@@ -585,7 +585,7 @@ namespace ABServer
                     {
                         // A piece that is not a valid Guid is still converted by ToGuid and sent
                         // as a delete, which matches a row only if some row has that converted id.
-                        FABDataService.ExecuteMisc(ed, "Delete from log_bank_statement where enterprise_id = '" + ed.enterprise_id + "' and company_id = '" + ed.company_id + "' and id = '" + ABConvert.ToGuid(str) + "'", DatabaseType.MySql);
+                        FABDataService.ExecuteMisc(ed, "Delete from log_bank_statement where enterprise_id = '" + ed.enterprise_id + "' and company_id = '" + ed.company_id + "' and id = '" + ABConvert.ToGuid(str) + "'", DatabaseType.Online);
                     }
                 }
 
@@ -631,7 +631,7 @@ namespace ABServer
                     strCon = strCon + " And b.branch_id='" + ABConvert.ToGuid(branch_id) + "'";
                 }
 
-                ds = DataAccess.GetData(ed, DatabaseType.MySql, DataAccess.GetQuerySubType.GetBankStatement, out strError
+                ds = DataAccess.GetData(ed, DatabaseType.Online, DataAccess.GetQuerySubType.GetBankStatement, out strError
                 , new QueryParamML(ParamTypeML.Guid, ed.enterprise_id)
                 , new QueryParamML(ParamTypeML.Guid, ed.company_id)
                 , new QueryParamML(ParamTypeML.Guid, bank_gl_id)
@@ -691,7 +691,7 @@ namespace ABServer
                 //------ GET Main Account
                 DataSet dsParty = FABDataService.GetMisc(ed,
                         "select under_party_id from mst_party where enterprise_id = '" + ed.enterprise_id + "' and company_id = '" + ed.company_id + "' and id = '" + party_id + "'",
-                        DatabaseType.MySql, out strError);
+                        DatabaseType.Online, out strError);
 
                 // Starts as the empty Guid text so that when no party row is found the original
                 // party_id is kept, provided IsValidGUID rejects that value.
@@ -707,7 +707,7 @@ namespace ABServer
 
                 if (unadjust_for_specific_period == true)
                 {
-                    lstSInfo.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.DeleteAllOutstandingAfterPeriod
+                    lstSInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAllOutstandingAfterPeriod
                         , new QueryParamML(ParamTypeML.Guid, ed.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ed.company_id)
                         , new QueryParamML(ParamTypeML.Guid, party_id)
@@ -715,7 +715,7 @@ namespace ABServer
                 }
                 else
                 {
-                    lstSInfo.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.DeleteAllOutstanding
+                    lstSInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAllOutstanding
                         , new QueryParamML(ParamTypeML.Guid, ed.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ed.company_id)
                         , new QueryParamML(ParamTypeML.Guid, party_id)));
@@ -730,7 +730,7 @@ namespace ABServer
 
                 if (unadjust_for_specific_period == true)
                 {
-                    lstSInfo.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.TransferTransactionInOutstandingForPeriod
+                    lstSInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.TransferTransactionInOutstandingForPeriod
                         , new QueryParamML(ParamTypeML.Guid, ed.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ed.company_id)
                         , new QueryParamML(ParamTypeML.Guid, party_id)
@@ -738,7 +738,7 @@ namespace ABServer
                 }
                 else
                 {
-                    lstSInfo.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.TransferTransactionInOutstanding
+                    lstSInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.TransferTransactionInOutstanding
                         , new QueryParamML(ParamTypeML.Guid, ed.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ed.company_id)
                         , new QueryParamML(ParamTypeML.Guid, party_id)));
@@ -789,7 +789,7 @@ namespace ABServer
                 foreach (string strId in info.selected_ids)
                 {
                     // One statement per selected id, all sent in one SetData call.
-                    lstSInfo.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveAdhocAdjustmentSelectedBill
+                    lstSInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAdhocAdjustmentSelectedBill
                     , new QueryParamML(ParamTypeML.Guid, ed.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, ed.company_id)
                     , new QueryParamML(ParamTypeML.Guid, info.party_id)

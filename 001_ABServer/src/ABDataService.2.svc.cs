@@ -33,7 +33,7 @@ namespace ABServer
                 #endregion
                 #region "Get DataSet"
                 string error_string = string.Empty;
-                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Ixlazo_Configuration, DataAccess.GetQuerySubType.DisplayGSTClassification, out error_string, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
+                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayGSTClassification, out error_string, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                                                                                                                                                                                        new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                                                                                                                                                                                                        new QueryParamML(ParamTypeML.Guid, id)});
                 if (!string.IsNullOrWhiteSpace(error_string)) { return new ABServiceRetObject(APIReturnCode.Failed, error_string); }
@@ -115,7 +115,7 @@ namespace ABServer
                 #endregion
                 #region "Get DataSet"
                 string error_string = string.Empty;
-                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Ixlazo_Configuration, DataAccess.GetQuerySubType.DisplayWabaCampaign, out error_string, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
+                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayWabaCampaign, out error_string, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                                                                                                                                                                                        new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                                                                                                                                                                                                        new QueryParamML(ParamTypeML.Guid, id)});
                 if (!string.IsNullOrWhiteSpace(error_string)) { return new ABServiceRetObject(APIReturnCode.Failed, error_string); }
@@ -500,7 +500,7 @@ namespace ABServer
                 #endregion
                 #region "Get DataSet"
                 string error_string = string.Empty;
-                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Ixlazo_Configuration, DataAccess.GetQuerySubType.DisplayMstLedgerGroup, out error_string, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
+                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstLedgerGroup, out error_string, new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                                                                                                                                                                             new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                                                                                                                                                                                             new QueryParamML(ParamTypeML.Guid, id)});
                 if (!string.IsNullOrWhiteSpace(error_string)) { return new ABServiceRetObject(APIReturnCode.Failed, error_string); }
@@ -556,7 +556,7 @@ namespace ABServer
                 #endregion
                 #region "Get DataSet"
                 string error_string = string.Empty;
-                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Ixlazo_Configuration, DataAccess.GetQuerySubType.GetReservedLedgerGroup, out error_string, new QueryParamML[] {
+                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReservedLedgerGroup, out error_string, new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, extendedData.company_id)});
                 if (!string.IsNullOrWhiteSpace(error_string)) { return new ABServiceRetObject(APIReturnCode.Failed, error_string); }
                 if (ABConvert.IsEmptyDataSet(ds_data)) { return new ABServiceRetObject(APIReturnCode.NotFound, "No Record Found"); }
@@ -581,7 +581,7 @@ namespace ABServer
                 #endregion
                 #region "Get DataSet"
                 string error_string = string.Empty;
-                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Ixlazo_Configuration, DataAccess.GetQuerySubType.GetAllLedgerGroup, out error_string, new QueryParamML[] {
+                DataSet ds_data = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.GetAllLedgerGroup, out error_string, new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, extendedData.company_id)});
                 if (!string.IsNullOrWhiteSpace(error_string)) { return new ABServiceRetObject(APIReturnCode.Failed, error_string); }
                 if (ABConvert.IsEmptyDataSet(ds_data)) { return new ABServiceRetObject(APIReturnCode.NotFound, "No Record Found"); }
@@ -610,7 +610,7 @@ namespace ABServer
                 #endregion
                 #region
                 List<SetDataInfo> sql_info_list = new List<SetDataInfo>();
-                sql_info_list.Add(new SetDataInfo(DatabaseType.Ixlazo_Configuration, DataAccess.SetQuerySubType.DeleteAll_LedgerGroup, 
+                sql_info_list.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAll_LedgerGroup, 
                                                                             new QueryParamML[]{
                                                                                 new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id), 
                                                                                 new QueryParamML(ParamTypeML.Guid, extendedData.company_id)}));

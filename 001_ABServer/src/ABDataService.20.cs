@@ -33,7 +33,7 @@ namespace ABServer
                     return retObject;
                 }
                 string CustomError;
-                DataSet ds = DataAccess.GetData(extData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetJwelleryTagInfo, out CustomError,
+                DataSet ds = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.GetJwelleryTagInfo, out CustomError,
                     new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),   // [1]	enterprise_id
                     new QueryParamML(ParamTypeML.Guid, extData.company_id),     // [2]	company_id
                     new QueryParamML(ParamTypeML.String, tag_no),               // [3]	tag_no
@@ -121,7 +121,7 @@ namespace ABServer
 
                 // The diamond query is keyed on the tag row id, not on tag_no, and its CustomError
                 // is not checked, so a failure here shows only as an empty list.
-                DataSet ds2 = DataAccess.GetData(extData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetJwelleryTagInfo_DiamondDetail, out CustomError,
+                DataSet ds2 = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.GetJwelleryTagInfo_DiamondDetail, out CustomError,
                                     new QueryParamML(ParamTypeML.Guid, dr["id"])   // [1]	id
                                 );
                 // A tag with no diamond rows still succeeds and returns an empty diamond list,
@@ -175,7 +175,7 @@ namespace ABServer
                     return retObject;
                 }
                 string CustomError;
-                DataSet ds = DataAccess.GetData(extData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetJobCardInfo, out CustomError,
+                DataSet ds = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.GetJobCardInfo, out CustomError,
                     new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),   // [1]	enterprise_id
                     new QueryParamML(ParamTypeML.Guid, extData.company_id),   // [2]	company_id
                     new QueryParamML(ParamTypeML.Guid, id)   // [3]	id
@@ -273,7 +273,7 @@ namespace ABServer
                     return retObject;
                 }
                 string CustomError;
-                DataSet ds = DataAccess.GetData(extData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetJobCardBillingInfo, out CustomError,
+                DataSet ds = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.GetJobCardBillingInfo, out CustomError,
                     new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),   // [1]	enterprise_id
                     new QueryParamML(ParamTypeML.Guid, extData.company_id),   // [2]	company_id
                     new QueryParamML(ParamTypeML.Guid, id)   // [3]	id

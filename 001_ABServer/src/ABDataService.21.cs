@@ -87,7 +87,7 @@ namespace ABServer
                     q_add = q_add + " And b.sub_item_id = '" + sub_item_id + "'";
                 }
 
-                DataSet ds = DataAccess.GetData(ed, DatabaseType.MySQL, 
+                DataSet ds = DataAccess.GetData(ed, DatabaseType.Online, 
                     DataAccess.GetQuerySubType.GetBatchDetailBalance, out errMsg,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -131,7 +131,7 @@ namespace ABServer
 
                 bool isVariantInBranch = false;
 
-                DataSet ds2 = DataAccess.GetData(ed, DatabaseType.MySQL,
+                DataSet ds2 = DataAccess.GetData(ed, DatabaseType.Online,
                     DataAccess.GetQuerySubType.GetBatchDetailBalanceAdditional, out errMsg,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -146,7 +146,7 @@ namespace ABServer
                 // below.
                 if(AbValidateData.IsNotValidDataSet(ds2))
                 {
-                    ds2 = DataAccess.GetData(ed, DatabaseType.MySQL,
+                    ds2 = DataAccess.GetData(ed, DatabaseType.Online,
                     DataAccess.GetQuerySubType.GetBatchDetailBalanceAdditional, out errMsg,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -198,7 +198,7 @@ namespace ABServer
                             // 0) returned rows but none matched this batch and mrp. Backslashes
                             // and quotes in batch_no are escaped for a MySQL string literal before
                             // being spliced into the query text.
-                            DataSet ds3 = DataAccess.GetData(ed, DatabaseType.MySQL,
+                            DataSet ds3 = DataAccess.GetData(ed, DatabaseType.Online,
                             DataAccess.GetQuerySubType.GetBatchDetailBalanceAdditional2, out errMsg,
                             new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -315,7 +315,7 @@ namespace ABServer
                     q_add = q_add + " And st.warehouse_id = '" + warehouse_id + "'";
                 }
 
-                DataSet ds = DataAccess.GetData(ed, DatabaseType.MySQL,
+                DataSet ds = DataAccess.GetData(ed, DatabaseType.Online,
                     DataAccess.GetQuerySubType.GetMultiDetailBalance, out errMsg,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -382,7 +382,7 @@ namespace ABServer
                 }
 
                 string error = string.Empty;
-                DataSet ds = DataAccess.GetData(ed, DatabaseType.MySQL,
+                DataSet ds = DataAccess.GetData(ed, DatabaseType.Online,
                     DataAccess.GetQuerySubType.GetWithholdTaxCertificate, out error,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -448,7 +448,7 @@ namespace ABServer
                 }
 
 
-                DataSet ds = DataAccess.GetData(ed, DatabaseType.MySQL,
+                DataSet ds = DataAccess.GetData(ed, DatabaseType.Online,
                     DataAccess.GetQuerySubType.GetBarcodeRate, out error,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -528,7 +528,7 @@ namespace ABServer
                     q_add = q_add + " and b.warehouse_id = '" + warehouse_id + "'";
                 }
 
-                DataSet ds = DataAccess.GetData(ed, DatabaseType.MySQL,
+                DataSet ds = DataAccess.GetData(ed, DatabaseType.Online,
                     DataAccess.GetQuerySubType.GetBarcodeBalance, out error,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id),
@@ -580,7 +580,7 @@ namespace ABServer
 
                 // The delete is queued first, so the inserts that follow rebuild the list from
                 // scratch. All statements go to SetData together as one list.
-                SetDataInfoList.Add(new SetDataInfo(DatabaseType.MySQL,
+                SetDataInfoList.Add(new SetDataInfo(DatabaseType.Online,
                     DataAccess.SetQuerySubType.DeleteMPOfferForTheDay,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id)));
@@ -592,7 +592,7 @@ namespace ABServer
                 {
                     // Every row gets a new id and the server's local time. GetHashCode on the enum
                     // gives its underlying integer value.
-                    SetDataInfoList.Add(new SetDataInfo(DatabaseType.MySQL,
+                    SetDataInfoList.Add(new SetDataInfo(DatabaseType.Online,
                     DataAccess.SetQuerySubType.SaveMPOfferForTheDay,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -632,7 +632,7 @@ namespace ABServer
                 }
 
                 string error = string.Empty;
-                DataSet ds = DataAccess.GetData(ed, DatabaseType.MySQL,
+                DataSet ds = DataAccess.GetData(ed, DatabaseType.Online,
                     DataAccess.GetQuerySubType.GetMPOfferForTheDay, out error,
                     new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ed.company_id));
@@ -685,7 +685,7 @@ namespace ABServer
                 }
 
                 string error = string.Empty;
-                DataSet ds = DataAccess.GetData(ed, DatabaseType.MySQL,
+                DataSet ds = DataAccess.GetData(ed, DatabaseType.Online,
                 DataAccess.GetQuerySubType.Display_JobcardServiceItem, out error,
                 new QueryParamML(ParamTypeML.Guid, ed.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, ed.company_id),

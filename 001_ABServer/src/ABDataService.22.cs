@@ -44,7 +44,7 @@ namespace ABServer
                                                " and p.vtype in (" + ((int)AbMenuMaster.Purchase) + ", " + ((int)AbMenuMaster.PurchaseInvoice) + ") and p.party_id = '" + MySqlHelper.EscapeString(party_id) + "' " +
                                                " and et_batch.item_id = '" + MySqlHelper.EscapeString(item_id ?? "") + "' and et_batch.batch_no = '" + MySqlHelper.EscapeString(batch_no) + "' " +
                                                " order by p.updated_at desc " +
-                                               " limit 1 ", DatabaseType.mysql, out errmsg);
+                                               " limit 1 ", DatabaseType.Online, out errmsg);
 
                 }
                 else
@@ -56,7 +56,7 @@ namespace ABServer
                                                " where p.enterprise_id = '" + apiEData.enterprise_id + "' and p.company_id = '" + apiEData.company_id + "' " +
                                                " and p.vtype in (" + ((int)AbMenuMaster.Purchase) + ", " + ((int)AbMenuMaster.PurchaseInvoice) + ") and p.party_id = '" + party_id.Replace("'", "''") + "' " +
                                                " and et_batch.item_id = '" + (item_id ?? "").Replace("'", "''") + "' and et_batch.batch_no = '" + batch_no.Replace("'", "''") + "' " +
-                                               " order by p.updated_at desc ", DatabaseType.mysql, out errmsg);
+                                               " order by p.updated_at desc ", DatabaseType.Online, out errmsg);
 
                 }
 
@@ -103,7 +103,7 @@ namespace ABServer
                 List<SetDataInfo> lstSDI = new List<SetDataInfo>();
                 foreach (AbIIDValue item in info_list)
                 {
-                    lstSDI.Add(new SetDataInfo(DatabaseType.mysql, DataAccess.SetQuerySubType.SaveWanting,
+                    lstSDI.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveWanting,
                         new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -135,7 +135,7 @@ namespace ABServer
                 List<SetDataInfo> lstSDI = new List<SetDataInfo>();
                 foreach (string id in info_list)
                 {
-                    lstSDI.Add(new SetDataInfo(DatabaseType.mysql, DataAccess.SetQuerySubType.ProcessWanting,
+                    lstSDI.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ProcessWanting,
                         new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, id)
                     }));
@@ -200,7 +200,7 @@ namespace ABServer
 
 
                 string errmsg = string.Empty;
-                DataSet dsTemp = DataAccess.GetData(apiEData, DatabaseType.mysql, DataAccess.GetQuerySubType.DisplayProductionFloor,
+                DataSet dsTemp = DataAccess.GetData(apiEData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayProductionFloor,
                     out errmsg, new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, apiEData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiEData.company_id),
@@ -326,7 +326,7 @@ namespace ABServer
                 if (apiEData == null) return retObject;
 
                 string errmsg = string.Empty;
-                DataSet dsTemp = DataAccess.GetData(apiEData, DatabaseType.mysql, DataAccess.GetQuerySubType.GetEmployeeForDate,
+                DataSet dsTemp = DataAccess.GetData(apiEData, DatabaseType.Online, DataAccess.GetQuerySubType.GetEmployeeForDate,
                     out errmsg, new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, apiEData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiEData.company_id),
@@ -376,7 +376,7 @@ namespace ABServer
 
 
                 string errmsg = string.Empty;
-                DataSet dsTemp = DataAccess.GetData(apiEData, DatabaseType.mysql, DataAccess.GetQuerySubType.Display_EmployeeShift,
+                DataSet dsTemp = DataAccess.GetData(apiEData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_EmployeeShift,
                     out errmsg, new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, apiEData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiEData.company_id),
@@ -672,7 +672,7 @@ namespace ABServer
                 if (apiEData == null) return retObject;
 
                 string errmsg = string.Empty;
-                DataSet dsTemp = DataAccess.GetData(apiEData, DatabaseType.mysql, DataAccess.GetQuerySubType.GetPendingIssueToProdFloorVoucher,
+                DataSet dsTemp = DataAccess.GetData(apiEData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingIssueToProdFloorVoucher,
                     out errmsg, new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, apiEData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiEData.company_id),
@@ -724,7 +724,7 @@ namespace ABServer
                 " left outer join mst_item on mst_item.id = det.item_id) " +
                 " left outer join et_stock st on st.detail_id = det.id) " +
                 " where (det.barcode & '') <> '' and det.vtype in (4, 41, 66, 21, 8) " +
-                " and det.id not in (select detail_id from et_barcode) ", DatabaseType.mysql, out errmsg);
+                " and det.id not in (select detail_id from et_barcode) ", DatabaseType.Online, out errmsg);
             if (!string.IsNullOrWhiteSpace(errmsg))
             {
                 return new ABServiceRetObject(APIReturnCode.Error, errmsg);
@@ -751,7 +751,7 @@ namespace ABServer
                             "" + ABConvert.ToDouble(dr["sales_rate"]) + "," + ABConvert.ToInt32(dr["garment_item_type"]) + "," +
                             "0,''," + ABConvert.ToDouble(dr["mrp"]) + "," + ABConvert.ToDouble(dr["wholesale_rate"]) + "," +
                             "#" + ABConvert.ToDateTime(dr["vdate"]).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#," + ABConvert.ToDouble(dr["markup_percentage"]) +
-                            "," + ABConvert.ToInt32(dr["ri_tag"]) + "," + ABConvert.ToDouble(dr["pack_qty"]) + "," + ABConvert.ToDouble(dr["gpack_qty"]) + ")", DatabaseType.mysql);
+                            "," + ABConvert.ToInt32(dr["ri_tag"]) + "," + ABConvert.ToDouble(dr["pack_qty"]) + "," + ABConvert.ToDouble(dr["gpack_qty"]) + ")", DatabaseType.Online);
 
             }
 

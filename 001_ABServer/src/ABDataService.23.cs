@@ -43,7 +43,7 @@ namespace ABServer
                             new QueryParamML ( ParamTypeML.Date , filter.for_date ),
                             new QueryParamML ( ParamTypeML.ReplaceInQuery ,  filter_crit )
                 };
-                DataSet ds1 = DataAccess.GetData(exData, DatabaseType.BelvaTro, DataAccess.GetQuerySubType.Display_SalaryReview, out cErrorMessage, query_params);
+                DataSet ds1 = DataAccess.GetData(exData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_SalaryReview, out cErrorMessage, query_params);
                 if (!string.IsNullOrWhiteSpace(cErrorMessage))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, cErrorMessage);
@@ -66,7 +66,7 @@ namespace ABServer
                     filter_crit = " and emp_id in (" + lstEmpID + ")";
                 }
                 List<SetDataInfo> lstQS = new List<SetDataInfo>();
-                lstQS.Add(new SetDataInfo(DatabaseType.BelvaTro, DataAccess.SetQuerySubType.Delete_SalaryReview,
+                lstQS.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_SalaryReview,
                     new QueryParamML[]
                         {
                                     new QueryParamML ( ParamTypeML.Guid , exData.enterprise_id ),
@@ -102,7 +102,7 @@ namespace ABServer
                 }
 
                 string cErrorMessage = string.Empty;
-                DataSet ds1 = DataAccess.GetData(exData, DatabaseType.BelvaTro, DataAccess.GetQuerySubType.Display_OpeningLeave, out cErrorMessage,
+                DataSet ds1 = DataAccess.GetData(exData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_OpeningLeave, out cErrorMessage,
             new QueryParamML[]
                         {
                                     new QueryParamML ( ParamTypeML.Guid , exData.enterprise_id ),
@@ -167,7 +167,7 @@ namespace ABServer
 
                 string cErrorMessage = string.Empty;
                 string filter_crit = FABHRPayroll.GetHRPayFilterCrit(exData, filter);
-                DataSet ds1 = DataAccess.GetData(exData, DatabaseType.BelvaTro, DataAccess.GetQuerySubType.Display_TDSProcess, out cErrorMessage,
+                DataSet ds1 = DataAccess.GetData(exData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_TDSProcess, out cErrorMessage,
                     new QueryParamML[]
                         {
                                     new QueryParamML ( ParamTypeML.Guid , exData.enterprise_id ),
@@ -235,7 +235,7 @@ namespace ABServer
                         return ret_info;
                     }
 
-                    lstQS.Add(new SetDataInfo(DatabaseType.BelvaTro, DataAccess.SetQuerySubType.SaveEtPayrollProcess,
+                    lstQS.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtPayrollProcess,
                         new QueryParamML[]
                         {
                                     new QueryParamML ( ParamTypeML.Guid , Guid.NewGuid() ),
@@ -355,7 +355,7 @@ namespace ABServer
                         return ret_info;
                     }
 
-                    lstQS.Add(new SetDataInfo(DatabaseType.BelvaTro, DataAccess.SetQuerySubType.DeleteEtPayrollProcess,
+                    lstQS.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtPayrollProcess,
                         new QueryParamML[]
                         {
                                     new QueryParamML ( ParamTypeML.Guid , exData.enterprise_id ),
@@ -413,7 +413,7 @@ namespace ABServer
                         return ret_data;
                     }
 
-                    lstQS.Add(new SetDataInfo(DatabaseType.BelvaTro, DataAccess.SetQuerySubType.SaveEmployeeSalary,
+                    lstQS.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeSalary,
                         new QueryParamML[]
                         {
                                     new QueryParamML ( ParamTypeML.Guid , Guid.NewGuid() ),
@@ -707,7 +707,7 @@ namespace ABServer
                 List<SetDataInfo> lstQS = new List<SetDataInfo>();
                 info.SetDefaultValuesAndCleanData();
 
-                lstQS.Add(new SetDataInfo(DatabaseType.BelvaTro, DataAccess.SetQuerySubType.UpdateExpenseClaimProcess,
+                lstQS.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateExpenseClaimProcess,
                     new QueryParamML[]
                     {
                                     new QueryParamML ( ParamTypeML.Guid , exData.enterprise_id ),
@@ -727,7 +727,7 @@ namespace ABServer
                 foreach (AbIExpenseClaimProcessDetail row in info.detail)
                 {
 
-                    lstQS.Add(new SetDataInfo(DatabaseType.BelvaTro, DataAccess.SetQuerySubType.UpdateExpenseClaimProcessDetail,
+                    lstQS.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateExpenseClaimProcessDetail,
                         new QueryParamML[]
                         {
                                     new QueryParamML ( ParamTypeML.Guid , exData.enterprise_id ),

@@ -85,9 +85,9 @@ namespace ABServer
 
                     DataSet AB_Data_Misc = FABDataService.GetMisc(AB_UserSchema, "select emp.joining_date, emp.left_date " +
                                                         " from mst_employee emp " +
-                                                        " where emp.id = '" + ABConvert.ToGuid(attendence.employee_id) + "' ", DatabaseType.Primary, out AB_Temp, true);
+                                                        " where emp.id = '" + ABConvert.ToGuid(attendence.employee_id) + "' ", DatabaseType.Online, out AB_Temp, true);
                     DataRow emp = AB_Data_Misc.Tables[0].Rows[0];
-                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Primary, DataAccess.SetQuerySubType.DeleteEtMonthlyAttendence,
+                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtMonthlyAttendence,
                                                new QueryParamML(ParamTypeML.Guid, AB_UserSchema.enterprise_id),
                                                new QueryParamML(ParamTypeML.Guid, AB_UserSchema.company_id),
                                                new QueryParamML(ParamTypeML.Guid, attendence.employee_id),
@@ -130,7 +130,7 @@ namespace ABServer
                     date = date.AddMonths(-1);
                     is_financial_year_last_month = (date.Month == attendence.month);
 
-                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Primary, DataAccess.SetQuerySubType.SaveEtMonthlyAttendence,
+                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtMonthlyAttendence,
                                                new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                new QueryParamML(ParamTypeML.Guid, AB_UserSchema.enterprise_id),
@@ -154,11 +154,11 @@ namespace ABServer
                                             + " where map.company_id = '" + AB_UserSchema.company_id + "' "
                                             + " and map.emp_id = '" + ABConvert.ToGuid(attendence.employee_id) + "' and map.applicable = 1 "
                                             + " and L.leave_type IN (" + AbLeaveType.Earned.GetHashCode() + ", " + AbLeaveType.Others.GetHashCode() + ", " + AbLeaveType.Marriage.GetHashCode() + ", " + AbLeaveType.Paternity.GetHashCode() + ")"
-                                             , DatabaseType.Primary, out AB_Temp, true);
+                                             , DatabaseType.Online, out AB_Temp, true);
 
                     DateTime date1 = ABConvert.ToMonthEndDate(attendence.year, attendence.month);
                     from = ABConvert.ToDateTime_DayStart(date1.AddDays(1));
-                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Primary, DataAccess.SetQuerySubType.DeleteAutoAccrualLeave,
+                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAutoAccrualLeave,
                                               new QueryParamML(ParamTypeML.Guid, AB_UserSchema.enterprise_id),
                                               new QueryParamML(ParamTypeML.Guid, AB_UserSchema.company_id),
                                               new QueryParamML(ParamTypeML.Guid, attendence.employee_id),
@@ -182,7 +182,7 @@ namespace ABServer
 
                             if (no_of_leave != 0)
                             {
-                                lst_set_data_info.Add(new SetDataInfo(DatabaseType.Primary, DataAccess.SetQuerySubType.SaveEtLeaveTransaction,
+                                lst_set_data_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveTransaction,
                                                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                             new QueryParamML(ParamTypeML.Guid, AB_UserSchema.enterprise_id),
@@ -206,7 +206,7 @@ namespace ABServer
 
                                 if (leave_balance != 0)
                                 {
-                                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Primary, DataAccess.SetQuerySubType.SaveEtLeaveTransaction,
+                                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveTransaction,
                                                            new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                            new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                            new QueryParamML(ParamTypeML.Guid, AB_UserSchema.enterprise_id),
@@ -258,7 +258,7 @@ namespace ABServer
                 List<SetDataInfo> lst_set_data_info = new List<SetDataInfo>();
                 foreach (AbMonthlyAttendence attendence in lst_attendence)
                 {
-                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Primary, DataAccess.SetQuerySubType.DeleteEtMonthlyAttendence,
+                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtMonthlyAttendence,
                                                 new QueryParamML(ParamTypeML.Guid, AB_UserSchema.enterprise_id),
                                                 new QueryParamML(ParamTypeML.Guid, AB_UserSchema.company_id),
                                                 new QueryParamML(ParamTypeML.Guid, attendence.employee_id),
@@ -300,27 +300,27 @@ namespace ABServer
                                                     " and att.emp_id = '" + safe_emp_id + "' " +
                                                     " and month(for_date) = " + month +
                                                     " and year(for_date) = " + year + 
-                                                    " order by for_date", DatabaseType.Primary, out AB_Temp, true);
+                                                    " order by for_date", DatabaseType.Online, out AB_Temp, true);
 
                 DataSet ds1 = FABDataService.GetMisc(AB_UserSchema, "Select for_date, day(for_date) as d " +
                                                                     " from mst_holidays_detail " +
                                                                     " Where enterprise_id = '" + AB_UserSchema.enterprise_id + "' and company_id = '" + AB_UserSchema.company_id + "'  " +
                                                                     " and month(for_date) = " + month +
-                                                                    " and year(for_date) = " + year, DatabaseType.Primary, out AB_Temp, true);
+                                                                    " and year(for_date) = " + year, DatabaseType.Online, out AB_Temp, true);
 
                 DataSet ds2 = FABDataService.GetMisc(AB_UserSchema, "Select for_date, day(for_date) as d " +
                                                                     " from mst_roster_holidays " +
                                                                     " Where enterprise_id = '" + AB_UserSchema.enterprise_id + "' and company_id = '" + AB_UserSchema.company_id + "'  " +
                                                                     " and emp_id = '" + safe_emp_id + "'" +
                                                                     " and month(for_date) = " + month +
-                                                                    " and year(for_date) = " + year, DatabaseType.Primary, out AB_Temp, true);
+                                                                    " and year(for_date) = " + year, DatabaseType.Online, out AB_Temp, true);
 
                 DataSet ds3 = FABDataService.GetMisc(AB_UserSchema, "Select on_leave_date as for_date, day(on_leave_date) as d " +
                                                                     " from tr_pay_leave_application_summary " +
                                                                     " Where enterprise_id = '" + AB_UserSchema.enterprise_id + "' and company_id = '" + AB_UserSchema.company_id + "'  " +
                                                                     " and emp_id = '" + safe_emp_id + "'" +
                                                                     " and month(on_leave_date) = " + month +
-                                                                    " and year(on_leave_date) = " + year, DatabaseType.Primary, out AB_Temp, true);
+                                                                    " and year(on_leave_date) = " + year, DatabaseType.Online, out AB_Temp, true);
 
                 DataTable dt_data = ds.Tables[0].Copy();
                 dt_data.Rows.Clear();
@@ -429,7 +429,7 @@ namespace ABServer
                 string AB_Temp = "";
                 string criteria = "";
                 criteria = criteria + FABDataService.GetEmployeeFilter(AB_UserSchema, "emp.id");
-                DataSet AB_Data_Misc = DataAccess.GetData(AB_UserSchema, DatabaseType.Primary, DataAccess.GetQuerySubType.GetPendingAttendenceForApproval, out AB_Temp,
+                DataSet AB_Data_Misc = DataAccess.GetData(AB_UserSchema, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingAttendenceForApproval, out AB_Temp,
                                                     new QueryParamML(ParamTypeML.Guid, AB_UserSchema.enterprise_id),
                                                     new QueryParamML(ParamTypeML.Guid, AB_UserSchema.company_id),
                                                     new QueryParamML(ParamTypeML.Date, dt),
@@ -487,7 +487,7 @@ namespace ABServer
                                                     " where emp.enterprise_id = '" + AB_UserSchema.enterprise_id + "' " +
                                                     " and emp.company_id = '" + AB_UserSchema.company_id + "' " +
                                                     " and att.in_time is null " + criteria + 
-                                                    " order by dt.for_date, emp.name ", DatabaseType.Primary, out AB_Temp, true);
+                                                    " order by dt.for_date, emp.name ", DatabaseType.Online, out AB_Temp, true);
 
                 if (ABConvert.IsEmptyDataSet(ds))
                     return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -568,7 +568,7 @@ namespace ABServer
                     if (ABConvert.ToGuid(attendence.id) == Guid.Empty)
                     {
                         attendence.id = Guid.NewGuid().ToString();
-                        lst_set_data_info.Add(new SetDataInfo(DatabaseType.Primary, DataAccess.SetQuerySubType.SaveEtDailyAttendence,
+                        lst_set_data_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtDailyAttendence,
                                                     new QueryParamML(ParamTypeML.Guid, attendence.id),
                                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                     new QueryParamML(ParamTypeML.Guid, AB_UserSchema.enterprise_id),
@@ -584,7 +584,7 @@ namespace ABServer
                                                     ));
                     }
 
-                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Primary, DataAccess.SetQuerySubType.SaveAttendenceProcess,
+                    lst_set_data_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAttendenceProcess,
                                                     new QueryParamML(ParamTypeML.Guid, attendence.id),
                                                     new QueryParamML(ParamTypeML.DateTime, attendence.in_time),
                                                     new QueryParamML(ParamTypeML.DateTime, attendence.out_time),

@@ -53,7 +53,7 @@ namespace ABServer
                 }
 
                 string error = "";
-                DataSet dsTransfer = DataAccess.GetData(extData, DatabaseType.MySql, DataAccess.GetQuerySubType.DisplayFixedAssetAttribute, out error,
+                DataSet dsTransfer = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayFixedAssetAttribute, out error,
                                     new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                                     new QueryParamML(ParamTypeML.Guid, extData.company_id),
                                     new QueryParamML(ParamTypeML.Guid, id));
@@ -106,7 +106,7 @@ namespace ABServer
                     sReplaceInQuery += " and det.branch_id = '" + ABConvert.ToGuid(location_id) + "'";
                 }
 
-                dsOpenStock = DataAccess.GetData(extData, DatabaseType.MySql, DataAccess.GetQuerySubType.GetFixedAssetOpeningStock, out error,
+                dsOpenStock = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.GetFixedAssetOpeningStock, out error,
                         new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extData.company_id),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, sReplaceInQuery));
@@ -161,7 +161,7 @@ namespace ABServer
                     sReplaceInQuery += " And branch_ID IN ('" + ABConvert.ToGuid(location_id) + "')";
                 }
 
-                ltList.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.DeleteEtFixedAssetOpeningStock,
+                ltList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtFixedAssetOpeningStock,
                     new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, extData.company_id),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, sReplaceInQuery)));
@@ -200,7 +200,7 @@ namespace ABServer
                 string error = "";
 
                 string parents = FABDataService.GetRecursiveParentCompany(extData, ServerStatic.GetCompanyGeneralSetup(extData).parent_company_id);
-                DataSet dsTransfer = DataAccess.GetData(extData, DatabaseType.MySql, DataAccess.GetQuerySubType.Display_ItemGroup, out error,
+                DataSet dsTransfer = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_ItemGroup, out error,
                     new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, extData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id),
@@ -278,7 +278,7 @@ namespace ABServer
                 }
 
                 string error = "";
-                DataSet dsTransfer = DataAccess.GetData(extData, DatabaseType.MySql, DataAccess.GetQuerySubType.Display_Item, out error,
+                DataSet dsTransfer = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Item, out error,
                                     new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                                     new QueryParamML(ParamTypeML.Guid, item_id));
                 if (!string.IsNullOrWhiteSpace(error))
@@ -306,7 +306,7 @@ namespace ABServer
                     info.item_image = FABDataService.GetAttachmentBinary(extData, AbMenuMaster.Fixed_Asset_Item, item_id, headerdRow["item_image"] as Byte[]);
                 }
                 info.image_url = FABDataService.GetAttachmentURL(extData, AbMenuMaster.Fixed_Asset_Item, item_id, FABDataService.URLType.MasterImageCase);
-                dsTransfer = DataAccess.GetData(extData, DatabaseType.MySql, DataAccess.GetQuerySubType.Display_ItemMappingCode, out error,
+                dsTransfer = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_ItemMappingCode, out error,
                                        new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                                        new QueryParamML(ParamTypeML.Guid, extData.company_id),
                                        new QueryParamML(ParamTypeML.Guid, item_id));
@@ -424,7 +424,7 @@ namespace ABServer
                 }
 
                 string error = string.Empty;
-                DataSet dsGenerate = DataAccess.GetData(extData, DatabaseType.MySql, DataAccess.GetQuerySubType.GenerateAssetNo, out error,
+                DataSet dsGenerate = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.GenerateAssetNo, out error,
                 new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, extData.company_id),
                 new QueryParamML(ParamTypeML.Guid, asset_item_id));
@@ -491,7 +491,7 @@ namespace ABServer
                 }
 
                 string error = string.Empty;
-                DataSet dsAssetInfo = DataAccess.GetData(extData, DatabaseType.MySql, DataAccess.GetQuerySubType.GetAssetInfo, out error,
+                DataSet dsAssetInfo = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.GetAssetInfo, out error,
                 new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, extData.company_id),
                 new QueryParamML(ParamTypeML.String, asset_no));

@@ -62,7 +62,7 @@ namespace ABServer
                               + " left outer join mst_common mst_stage on mst_stage.id = l.lead_stage_id "
                               + " where l.enterprise_id = '" + data1.enterprise_id + "' and l.company_id = '" + data1.company_id + "'";
 
-                DataSet i_data_set = FABDataService.GetMisc(data1, Query, DatabaseType.MySql, out sMessage);
+                DataSet i_data_set = FABDataService.GetMisc(data1, Query, DatabaseType.Online, out sMessage);
                 if (!string.IsNullOrWhiteSpace(sMessage)) return new ABServiceRetObject(APIReturnCode.Error, sMessage);
 
                 if (ABConvert.IsEmptyDataSet(i_data_set)) return new ABServiceRetObject(APIReturnCode.Success, "");
@@ -126,7 +126,7 @@ namespace ABServer
                                                       + " and ifnull(allow_mobile_access, 0) = 1 "
                                                       + " and (ifnull(billing_phone, '') = '" + safe_mobile_no + "' OR ifnull(shipping_phone, '') = '" + safe_mobile_no + "') "
                                                       + " and master_type = " + AbMenuMaster.Customer.GetHashCode() + " and ifnull(inactive, 0) = 0 "
-                                                        , DatabaseType.MySql, out sMessage);
+                                                        , DatabaseType.Online, out sMessage);
 
                 if (!string.IsNullOrWhiteSpace(sMessage)) return new ABServiceRetObject(APIReturnCode.Error, sMessage);
 
@@ -139,7 +139,7 @@ namespace ABServer
                                                         " select id from mst_pos_customer "
                                                       + " where enterprise_id = '" + data1.enterprise_id + "' and company_id = '" + data1.company_id + "' "
                                                       + " and phone = '" + safe_mobile_no + "' "
-                                                        , DatabaseType.MySql, out sMessage);
+                                                        , DatabaseType.Online, out sMessage);
 
                 if (!AbValidateData.IsNotValidDataSet(oDS))
                 {
@@ -171,7 +171,7 @@ namespace ABServer
                 APIExtendedData data1 = APIExtendedData.GetAPIDataForLoginCVSS(company_code, out sMessage);
                 if (!string.IsNullOrWhiteSpace(sMessage)) return new ABServiceRetObject(APIReturnCode.Error, sMessage);
 
-                DataSet oDS = DataAccess.GetData(data1, DatabaseType.MySql, DataAccess.GetQuerySubType.LoginCVSS_B2C, out sMessage,
+                DataSet oDS = DataAccess.GetData(data1, DatabaseType.Online, DataAccess.GetQuerySubType.LoginCVSS_B2C, out sMessage,
                                                     new QueryParamML(ParamTypeML.Guid, data1.enterprise_id),
                                                     new QueryParamML(ParamTypeML.Guid, data1.company_id),
                                                     new QueryParamML(ParamTypeML.String, mobile_no));
@@ -223,7 +223,7 @@ namespace ABServer
                 APIExtendedData data1 = APIExtendedData.GetAPIDataForLoginCVSS(copmany_code, out sMessage);
                 if (!string.IsNullOrWhiteSpace(sMessage)) return new ABServiceRetObject(APIReturnCode.Error, sMessage);
 
-                DataSet oDS = DataAccess.GetData(data1, DatabaseType.MySql, DataAccess.GetQuerySubType.LoginCVSS, out sMessage,
+                DataSet oDS = DataAccess.GetData(data1, DatabaseType.Online, DataAccess.GetQuerySubType.LoginCVSS, out sMessage,
                                                     new QueryParamML(ParamTypeML.Guid, data1.enterprise_id),
                                                     new QueryParamML(ParamTypeML.Guid, data1.company_id),
                                                     new QueryParamML(ParamTypeML.String, email),
@@ -336,7 +336,7 @@ namespace ABServer
                                                            + "  from mst_work_project p "
                                                            + "  left outer join mst_party on mst_party.id = p.party_id "
                                                            + "  left outer join mst_employee on mst_employee.id = p.project_manager_id "
-                                                           + "  where p.enterprise_id = '" + data1.enterprise_id + "' and p.company_id = '" + data1.company_id + "' and p.id = '" + safe_project_id + "'", DatabaseType.MySql, out sMessage);
+                                                           + "  where p.enterprise_id = '" + data1.enterprise_id + "' and p.company_id = '" + data1.company_id + "' and p.id = '" + safe_project_id + "'", DatabaseType.Online, out sMessage);
                 if (!string.IsNullOrWhiteSpace(sMessage)) return new ABServiceRetObject(APIReturnCode.Error, sMessage);
 
                 if (AbValidateData.IsNotValidDataSet(oDS)) return new ABServiceRetObject(APIReturnCode.Error, "Invalid Project ID");
@@ -359,7 +359,7 @@ namespace ABServer
                                                       + " and det.vtype = " + AbMenuMaster.SalesInvoice.GetHashCode() + " "
                                                       + " and ifnull(ext_det.project_id, '') = '" + safe_project_id + "' "
                                                       + "  "
-                                                        , DatabaseType.MySql, out sMessage);
+                                                        , DatabaseType.Online, out sMessage);
 
                     if (!AbValidateData.IsNotValidDataSet(oDS))
                     {
@@ -375,7 +375,7 @@ namespace ABServer
                                                       + " where det.enterprise_id = '" + data1.enterprise_id + "' and det.company_id = '" + data1.company_id + "' "
                                                       + " and det.vtype = " + AbMenuMaster.Project_Material_Site.GetHashCode() + " "
                                                       + " and ifnull(ext_det.project_id, '') = '" + safe_project_id + "' "
-                                                        , DatabaseType.MySql, out sMessage);
+                                                        , DatabaseType.Online, out sMessage);
 
                     if (!AbValidateData.IsNotValidDataSet(oDS))
                     {
@@ -400,7 +400,7 @@ namespace ABServer
                                                   + " where w.enterprise_id = '" + data1.enterprise_id + "' and w.company_id = '" + data1.company_id + "' "
                                                   + " and w.vtype = " + AbMenuMaster.PurchaseOrder.GetHashCode() + " "
                                                   + " and w.project_id = '" + safe_project_id + "'"
-                                                    , DatabaseType.MySql, out sMessage);
+                                                    , DatabaseType.Online, out sMessage);
 
                 if (!AbValidateData.IsNotValidDataSet(oDS))
                 {
@@ -542,7 +542,7 @@ namespace ABServer
 
                 string sMessage = string.Empty;
 
-                DataSet oDS = DataAccess.GetData(data1, DatabaseType.MySql, DataAccess.GetQuerySubType.GetUserImage, out sMessage, new QueryParamML(ParamTypeML.Guid, user_id));
+                DataSet oDS = DataAccess.GetData(data1, DatabaseType.Online, DataAccess.GetQuerySubType.GetUserImage, out sMessage, new QueryParamML(ParamTypeML.Guid, user_id));
                 if (!string.IsNullOrWhiteSpace(sMessage)) return new ABServiceRetObject(APIReturnCode.Error, sMessage);
 
                 if (ABConvert.IsEmptyDataSet(oDS)) return new ABServiceRetObject(APIReturnCode.UserInformationNotExist, "UserInformationNotExist");
@@ -575,7 +575,7 @@ namespace ABServer
 
                 string sMessage = string.Empty;
 
-                DataSet oDS = DataAccess.GetData(data1, DatabaseType.MySql, DataAccess.GetQuerySubType.GetUserSignature, out sMessage, new QueryParamML(ParamTypeML.Guid, user_id));
+                DataSet oDS = DataAccess.GetData(data1, DatabaseType.Online, DataAccess.GetQuerySubType.GetUserSignature, out sMessage, new QueryParamML(ParamTypeML.Guid, user_id));
                 if (!string.IsNullOrWhiteSpace(sMessage)) return new ABServiceRetObject(APIReturnCode.Error, sMessage);
 
                 if (ABConvert.IsEmptyDataSet(oDS)) return new ABServiceRetObject(APIReturnCode.UserInformationNotExist, "UserInformationNotExist");

@@ -61,7 +61,7 @@ namespace ABServer
                     subType = DataAccess.GetQuerySubType.GetVoucherDetailList_Stock;
                 }
 
-                var ds = DataAccess.GetData(eData, DatabaseType.AB_GMaster, subType, out errMsg,
+                var ds = DataAccess.GetData(eData, DatabaseType.Online, subType, out errMsg,
                                                 new QueryParamML(ParamTypeML.Guid, eData.enterprise_id),
                                                 new QueryParamML(ParamTypeML.Guid, eData.company_id),
                                                 new QueryParamML(ParamTypeML.Int, voucher_type.GetHashCode()),

@@ -41,7 +41,7 @@ namespace ABServer
                     DataSet data_set = FABDataService.GetMisc(dataAPI, "select distinct map.company_id, ent_company.code as company_code, ent_company.company_name " +
                                                                     " from con_auth_company_to_pull map " +
                                                                     " left outer join ent_company on ent_company.id = map.company_id " + 
-                                                                    " where map.other_company_id = '"+ dataAPI.company_id + "'", DatabaseType.Master, out error_message, true);
+                                                                    " where map.other_company_id = '"+ dataAPI.company_id + "'", DatabaseType.Online, out error_message, true);
 
                     if (!string.IsNullOrWhiteSpace(error_message)) { return new ABServiceRetObject(APIReturnCode.Error, error_message); }
 
@@ -119,7 +119,7 @@ namespace ABServer
                                                                 " From log_edit_detail L " +
                                                                 " Where L.enterprise_id = '" + dataAPI.enterprise_id + "'" +
                                                                 " and L.company_id = '" + dataAPI.company_id + "' " +
-                                                                " and L.id in ('" + MySqlHelper.EscapeString(log_id1) + "', '" + MySqlHelper.EscapeString(log_id2) + "')", DatabaseType.Transaction, out error_message, true);
+                                                                " and L.id in ('" + MySqlHelper.EscapeString(log_id1) + "', '" + MySqlHelper.EscapeString(log_id2) + "')", DatabaseType.Online, out error_message, true);
 
                 if (!string.IsNullOrWhiteSpace(error_message)) { return new ABServiceRetObject(APIReturnCode.Error, error_message); }
                 if (ABConvert.IsEmptyDataSet(ds)) { return new ABServiceRetObject(APIReturnCode.OK, ""); }
@@ -170,7 +170,7 @@ namespace ABServer
                                                                 " Where L.enterprise_id = '" + dataAPI.enterprise_id + "'" +
                                                                 " and L.company_id = '" + dataAPI.company_id + "' " +
                                                                 " and L.vid = '" + MySqlHelper.EscapeString(voucher_id) + "'" +
-                                                                " Order by L.updated_at ", DatabaseType.Transaction, out error_message, true);
+                                                                " Order by L.updated_at ", DatabaseType.Online, out error_message, true);
 
                 if (!string.IsNullOrWhiteSpace(error_message)) { return new ABServiceRetObject(APIReturnCode.Error, error_message); }
                 if (ABConvert.IsEmptyDataSet(ds)) { return new ABServiceRetObject(APIReturnCode.OK, ""); }
@@ -321,7 +321,7 @@ namespace ABServer
                 foreach (string user_id in user_ids)
                 {
 
-                    listSDI.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteDashboardConfiguration, new QueryParamML[] { 
+                    listSDI.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteDashboardConfiguration, new QueryParamML[] { 
                                                                         new QueryParamML(ParamTypeML.Guid, dataAPI.enterprise_id), 
                                                                         new QueryParamML(ParamTypeML.Guid, user_id) }));
 
@@ -647,7 +647,7 @@ namespace ABServer
 
 
                 string error_message = string.Empty;
-                DataSet ds = DataAccess.GetData(dataAPI, DatabaseType.Transaction, DataAccess.GetQuerySubType.Display_PortMaster, out error_message,
+                DataSet ds = DataAccess.GetData(dataAPI, DatabaseType.Online, DataAccess.GetQuerySubType.Display_PortMaster, out error_message,
                                                                         new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, dataAPI.enterprise_id),
                                                                             new QueryParamML(ParamTypeML.Guid, dataAPI.company_id),
                                                                             new QueryParamML(ParamTypeML.Guid, id)});

@@ -179,7 +179,7 @@ namespace ABServer
 
                 if (master_type == AbMenuMaster.CustomerCareTicketStatus || master_type == AbMenuMaster.CustomerCareTicketCategory)
                 {
-                    dsAddress = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.DisplayCommonMasterCustomerCareTicketStatus, out qs,
+                    dsAddress = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayCommonMasterCustomerCareTicketStatus, out qs,
                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                     new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                     new QueryParamML(ParamTypeML.Int, (int)master_type, 0),
@@ -188,7 +188,7 @@ namespace ABServer
                 }
                 else
                 {
-                    dsAddress = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.DisplayCommonMaster, out qs,
+                    dsAddress = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayCommonMaster, out qs,
                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                     new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                     new QueryParamML(ParamTypeML.Guid, ABConvert.ToGuid(id), 0)
@@ -284,7 +284,7 @@ namespace ABServer
 
                 Dictionary<string, string> dicVIDVNO = new Dictionary<string, string>();
                 string qs = string.Empty;
-                DataSet dsVNOs = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.GetVoucherNumberFromIDs, out qs,
+                DataSet dsVNOs = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetVoucherNumberFromIDs, out qs,
                                                       new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                                       new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                                                       new QueryParamML(ParamTypeML.Int, (int)vtype, 0),
@@ -365,7 +365,7 @@ namespace ABServer
 
                 Dictionary<string, string> dicVIDVNO = new Dictionary<string, string>();
                 string qs = string.Empty;
-                DataSet dsVNOs = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.GetMasterNumberFromIDs, out qs,
+                DataSet dsVNOs = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetMasterNumberFromIDs, out qs,
                                                       new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                                       new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                                                       new QueryParamML(ParamTypeML.Int, (int)mastertype, 0),
@@ -405,7 +405,7 @@ namespace ABServer
                             " from abcrm_mst_contact " +
                             " where enterprise_id = '" + extended_data.enterprise_id + "'" +
                             " and company_id = '" + extended_data.company_id + "'" +
-                            " and id = '" + master_id + "'", DatabaseType.MySql, out qs);
+                            " and id = '" + master_id + "'", DatabaseType.Online, out qs);
                         if (AbValidateData.IsNotValidDataSet(ds))
                             continue;
 
@@ -484,7 +484,7 @@ namespace ABServer
 
                 // update data
                 string qs = string.Empty;
-                DataSet dsAddress = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.DisplayMstState, out qs,
+                DataSet dsAddress = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstState, out qs,
                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                     new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                     new QueryParamML(ParamTypeML.Guid, id, 0)
@@ -564,7 +564,7 @@ namespace ABServer
 
                 // update data
                 string qs = string.Empty;
-                DataSet dsAddress = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.DisplayTerritory, out qs,
+                DataSet dsAddress = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayTerritory, out qs,
                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                     new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                     new QueryParamML(ParamTypeML.Guid, id, 0)
@@ -602,7 +602,7 @@ namespace ABServer
             string error = "";
             var return_data = new ABServiceRetObject(APIReturnCode.Error);
 
-            DataSet ds = FABDataService.GetMisc(null, "Select ID From ent_enterprise", DatabaseType.MSSQL, out error);
+            DataSet ds = FABDataService.GetMisc(null, "Select ID From ent_enterprise", DatabaseType.Static, out error);
 
             if (AbValidateData.IsNotValidDataSet(ds)) return false;
 
@@ -656,7 +656,7 @@ namespace ABServer
 
                 if (pending_type == AbPendingApprovalType.Master)
                 {
-                    dsAddress = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.GetPendingMasterForApproval, out qs,
+                    dsAddress = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingMasterForApproval, out qs,
                                                      new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                                      new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                                                      new QueryParamML(ParamTypeML.Guid, user_id, 0)
@@ -664,7 +664,7 @@ namespace ABServer
                 }
                 else
                 {
-                    dsAddress = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.GetPendingVoucherForApproval, out qs,
+                    dsAddress = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingVoucherForApproval, out qs,
                                                      new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                                      new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                                                      new QueryParamML(ParamTypeML.Guid, user_id, 0)
@@ -703,7 +703,7 @@ namespace ABServer
 
                 String qs = string.Empty;
 
-                DataSet dsAddress = dsAddress = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.GetRejectedVoucher, out qs,
+                DataSet dsAddress = dsAddress = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetRejectedVoucher, out qs,
                                                        new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                                        new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                                                        new QueryParamML(ParamTypeML.Guid, user_id, 0)
@@ -736,7 +736,7 @@ namespace ABServer
 
                 String qs = string.Empty;
 
-                DataSet dsAddress = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.GetPendingVoucherForPost, out qs,
+                DataSet dsAddress = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingVoucherForPost, out qs,
                                                          new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                                          new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0)
                                                           );

@@ -50,7 +50,7 @@ namespace ABServer
                     
                 _tmpStrINQry = _tmpStrINQry.Remove(_tmpStrINQry.Length - 1);
 
-                DataSet _ds = DataAccess.GetData(ext, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetCustomerInfoForCVSS_Connect, out queryCount,
+                DataSet _ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetCustomerInfoForCVSS_Connect, out queryCount,
                     new QueryParamML(ParamTypeML.Guid, ext.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ext.company_id),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, _tmpStrINQry));
@@ -66,7 +66,7 @@ namespace ABServer
                 }
 
                 List<SetDataInfo> setInfo = new List<SetDataInfo>();
-                setInfo.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.UpdatePartyForConnectToCVSS, new QueryParamML(ParamTypeML.Guid, ext.enterprise_id),
+                setInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdatePartyForConnectToCVSS, new QueryParamML(ParamTypeML.Guid, ext.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ext.company_id),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, _tmpStrINQry)));
 
@@ -327,7 +327,7 @@ namespace ABServer
                                                       " order by target_for_name, t.target_for_id, t.slab_index ";
                 }
                 
-                DataSet ds = FABDataService.GetMisc(ext, queryTarget, DatabaseType.Transaction, out queryCount, true);
+                DataSet ds = FABDataService.GetMisc(ext, queryTarget, DatabaseType.Online, out queryCount, true);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
@@ -510,7 +510,7 @@ namespace ABServer
                 }
 
 
-                _dsFor = FABDataService.GetMisc(ext, queryStr, DatabaseType.Transaction, out queryCount, true);
+                _dsFor = FABDataService.GetMisc(ext, queryStr, DatabaseType.Online, out queryCount, true);
 
                 if (AbValidateData.IsNotValidDataSet(_dsFor))
                 {
@@ -559,7 +559,7 @@ namespace ABServer
                     queryStr = " select '' as id, 'Overall' as name, '' as code ";
                 }
                 
-                DataSet _dsOn = FABDataService.GetMisc(ext, queryStr, DatabaseType.Transaction, out queryCount, true);
+                DataSet _dsOn = FABDataService.GetMisc(ext, queryStr, DatabaseType.Online, out queryCount, true);
 
                 if (AbValidateData.IsNotValidDataSet(_dsOn))
                 {
@@ -590,7 +590,7 @@ namespace ABServer
                     " From tr_target_allocation " +
                     " where enterprise_id = '" + ext.enterprise_id + "' and company_id = '" +
                     ext.company_id + "' " +
-                    " and vtype = " + info.master_type.GetHashCode() + " and template_id = '" + info.template_id + "'" + queryFilter, DatabaseType.Transaction, out queryCount, true);
+                    " and vtype = " + info.master_type.GetHashCode() + " and template_id = '" + info.template_id + "'" + queryFilter, DatabaseType.Online, out queryCount, true);
 
                 DataTable _dsResult = new DataTable();
                 _dsResult.Columns.Add("target_for_id");

@@ -45,7 +45,7 @@ namespace ABServer
                     return result;
                 }
                 String strErrMsg = string.Empty;
-                DataSet ds = DataAccess.GetData(data, DatabaseType.CentralDB_New, DataAccess.GetQuerySubType.DisplayMstAgent_Broker, out strErrMsg
+                DataSet ds = DataAccess.GetData(data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstAgent_Broker, out strErrMsg
                     , new QueryParamML(ParamTypeML.Guid, data.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, data.company_id)
                     , new QueryParamML(ParamTypeML.Guid, id));
@@ -398,7 +398,7 @@ namespace ABServer
                     return result;
                 }
                 String strErrMsg = string.Empty;
-                DataSet ds = DataAccess.GetData(data, DatabaseType.CentralDB_New, DataAccess.GetQuerySubType.GetLastBillInfo, out strErrMsg
+                DataSet ds = DataAccess.GetData(data, DatabaseType.Online, DataAccess.GetQuerySubType.GetLastBillInfo, out strErrMsg
                     , new QueryParamML(ParamTypeML.Guid, data.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, data.company_id)
                     , new QueryParamML(ParamTypeML.Guid, party_id)
@@ -483,7 +483,7 @@ namespace ABServer
 				foreach (AbItemDetail item_line in invoice.item_detail)
 				{
 					string strErrMsg = string.Empty;
-					DataSet ds = DataAccess.GetData(data, DatabaseType.CentralDB_New, DataAccess.GetQuerySubType.GetItemInfoInPurchase, out strErrMsg
+					DataSet ds = DataAccess.GetData(data, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemInfoInPurchase, out strErrMsg
 						, new QueryParamML(ParamTypeML.Guid, item_line.item.id)
 						, new QueryParamML(ParamTypeML.Date, invoice.vdate));
 					if (!String.IsNullOrWhiteSpace(strErrMsg))
@@ -657,7 +657,7 @@ namespace ABServer
                     return result;
                 }
                 String strErrMsg = string.Empty;
-                DataSet ds = DataAccess.GetData(data, DatabaseType.CentralDB_New, DataAccess.GetQuerySubType.DisplayMstSalesExecutive, out strErrMsg
+                DataSet ds = DataAccess.GetData(data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstSalesExecutive, out strErrMsg
                     , new QueryParamML(ParamTypeML.Guid, data.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, data.company_id)
                     , new QueryParamML(ParamTypeML.Guid, id));

@@ -51,7 +51,7 @@ namespace ABServer
                     // schedule without posting and is not counted in totalRecc.
                     if (vinfo.post_action != AbDocumentPostAction.IsPost) /* Print or email not supported, just mark it as schedule */
                     {
-                        sdiAry.Add(new SetDataInfo(DatabaseType.ABCMAIN, DataAccess.SetQuerySubType.UpdateScheduleDocumentStatus, new QueryParamML[] {
+                        sdiAry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateScheduleDocumentStatus, new QueryParamML[] {
                             new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, extData.company_id),
                             new QueryParamML(ParamTypeML.Int, vinfo.vtype), /* as int, to avoid any cast issues in MYSQL */
@@ -621,7 +621,7 @@ namespace ABServer
                         // that posted, and those whose type matches none of the cases above. Every
                         // "continue" in the switch jumps straight to the next item and skips this,
                         // so a failed item's schedule status is left unchanged.
-                        sdiAry.Add(new SetDataInfo(DatabaseType.ABCMAIN, DataAccess.SetQuerySubType.UpdateScheduleDocumentStatus, new QueryParamML[] {
+                        sdiAry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateScheduleDocumentStatus, new QueryParamML[] {
                             new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, extData.company_id),
                             new QueryParamML(ParamTypeML.Int, vinfo.vtype), /* as int, to avoid any cast issues in MYSQL */

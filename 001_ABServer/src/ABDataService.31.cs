@@ -178,7 +178,7 @@ namespace ABServer
                 }
 
                 //Default Configuration
-                DataSet default_configuration = FABDataService.GetMisc(extended_data, new Query("select *  from con_print_configuration  where company_id = '" + extended_data.company_id + "' "), DatabaseType.MySql, out json);
+                DataSet default_configuration = FABDataService.GetMisc(extended_data, new Query("select *  from con_print_configuration  where company_id = '" + extended_data.company_id + "' "), DatabaseType.Online, out json);
 
                 //Custom Format
                 data = FABDataService.GetMisc(extended_data, new Query(
@@ -190,7 +190,7 @@ namespace ABServer
                                                                           " FROM ab_print_format " +
                                                                           " Where enterprise_id = '" + extended_data.enterprise_id + "' " + condition +
                                                                           " order by name"),
-                                                                          DatabaseType.MySql, out json);
+                                                                          DatabaseType.Online, out json);
                 if (!string.IsNullOrWhiteSpace(json))
                 {
                     //Could not get Print formats
@@ -205,7 +205,7 @@ namespace ABServer
                                                                           " FROM ab_print_format " +
                                                                           " Where val(inactive & '') = 0 " + condition +
                                                                           " order by name"),
-                                                                          DatabaseType.MSAccess, out json);
+                                                                          DatabaseType.Static, out json);
 
                 if (!ABConvert.IsEmptyDataSet(data))
                 {
@@ -307,7 +307,7 @@ namespace ABServer
                 }
 
                 //Default Configuration
-                DataSet default_configuration = FABDataService.GetMisc(extended_data, new Query("select *  from con_print_configuration  where company_id = '" + extended_data.company_id + "' "), DatabaseType.MySql, out json);
+                DataSet default_configuration = FABDataService.GetMisc(extended_data, new Query("select *  from con_print_configuration  where company_id = '" + extended_data.company_id + "' "), DatabaseType.Online, out json);
 
                 data = FABDataService.GetMisc(null, new Query(
                                                                                               "SELECT id, name as old_name, concat('***', ifnull(new_name, name)) as name, print_type, vtype, 1 as predefined, next_format_id, 0 as is_default, 0 as no_of_copies, description " +
@@ -318,7 +318,7 @@ namespace ABServer
                                                                                               " FROM ab_print_format " +
                                                                                               " Where val(inactive & '') = 0 " + condition +
                                                                                               " order by name"),
-                                                                          DatabaseType.MSAccess, out json);
+                                                                          DatabaseType.Static, out json);
 
                 if (ABConvert.IsEmptyDataSet(data))
                 {
@@ -379,7 +379,7 @@ namespace ABServer
                     "select e.db_name as from_db_name, c.company_name as from_company_name " +
                     " from ent_company c " +
                     " left outer join ent_enterprise e on e.id = c.enterprise_id " +
-                    " where c.id = '" + from_company_id + "'", DatabaseType.MSAccess, out json);
+                    " where c.id = '" + from_company_id + "'", DatabaseType.Static, out json);
 
                 if (ABConvert.IsEmptyDataSet(set_information_dataset))
                 {
@@ -398,7 +398,7 @@ namespace ABServer
                     from_db_name_data,
                     "select m.customer_id, m.vendor_id " +
                     " from con_auth_company_to_pull m " +
-                    " where m.company_id = '" + from_company_id + "' and other_company_id = '" + cur_extended_data.company_id + "'", DatabaseType.MySql, out json);
+                    " where m.company_id = '" + from_company_id + "' and other_company_id = '" + cur_extended_data.company_id + "'", DatabaseType.Online, out json);
 
                 if (ABConvert.IsEmptyDataSet(set_information_dataset))
                 {
@@ -419,7 +419,7 @@ namespace ABServer
 
                     set_information_dataset = DataAccess.GetData(
                         from_db_name_data,
-                        DatabaseType.MySql,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.PullSalesInvoiceFromOtherCompany, out json,
                         new QueryParamML(ParamTypeML.Guid, from_company_id),
                         new QueryParamML(ParamTypeML.Guid, customer_id),
@@ -443,7 +443,7 @@ namespace ABServer
                         " from tr_invoice " +
                         " where company_id = '" + cur_extended_data.company_id + "' and vtype = " + AbMenuMaster.PurchaseInvoice.GetHashCode() +
                         " and ifnull(ref_no, '') <> ''",
-                        DatabaseType.MySql, out json);
+                        DatabaseType.Online, out json);
                     if (!AbValidateData.IsNotValidDataSet(branch_invoices_dataset))
                     {
                         DataTable copy_dt = set_information_dataset.Tables[0].Copy();
@@ -467,7 +467,7 @@ namespace ABServer
 
                     set_information_dataset = DataAccess.GetData(
                         from_db_name_data,
-                        DatabaseType.MySql,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.PullPurchaseOrderFromOtherCompany, out json,
                         new QueryParamML(ParamTypeML.Guid, from_company_id),
                         new QueryParamML(ParamTypeML.Guid, vendor_id),
@@ -491,7 +491,7 @@ namespace ABServer
                         " from tr_order " +
                         " where company_id = '" + cur_extended_data.company_id + "' and vtype = " + AbMenuMaster.SalesOrder.GetHashCode() +
                         " and ifnull(ref_no, '') <> ''",
-                        DatabaseType.MySql, out json);
+                        DatabaseType.Online, out json);
                     if (!AbValidateData.IsNotValidDataSet(branch_purchase_orders_dataset))
                     {
                         DataTable copy_dt = set_information_dataset.Tables[0].Copy();
@@ -515,7 +515,7 @@ namespace ABServer
                         "select map_item.from_item_id, ifnull(cur_item.id, '" + Guid.Empty + "') as cur_item_id, cur_item.name as cur_item_name, cur_item.code as cur_item_code " +
                         " from map_item_across_company map_item " +
                         " left outer join mst_item cur_item on cur_item.id = map_item.item_id " +
-                        " where from_company_id = '" + from_company_id + "'", DatabaseType.MySql, out json);
+                        " where from_company_id = '" + from_company_id + "'", DatabaseType.Online, out json);
                     if (!AbValidateData.IsNotValidDataSet(item_mapping_dataset))
                     {
                         foreach (DataRow set_invoice_dr in set_information_dataset.Tables[0].Rows)
@@ -592,7 +592,7 @@ namespace ABServer
                                     " left outer join tr_invoice i on i.id = inv_vs_ret.parent_vid " +
                                     " where ret.vtype in (8, 5, 6) and ret.ag_bill_no is null " +
                                     " and inv_vs_ret.parent_vtype = 4 "
-                                    , DatabaseType.MySql, out json);
+                                    , DatabaseType.Online, out json);
 
                 if (!AbValidateData.IsNotValidDataSet(data))
                 {
@@ -606,7 +606,7 @@ namespace ABServer
                         }
 
                         FABDataService.ExecuteMisc(extended_data, "update tr_invoice set ag_bill_no = '" + (bill_no ?? "").Replace("'", "''") + "', ag_bill_date = #" + ABConvert.ToDateTime(dr["vdate"]).ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#" +
-                                                                  "  where id = '" + ABConvert.ToGuid(dr["ret_id"]) + "' ", DatabaseType.MySql, null);
+                                                                  "  where id = '" + ABConvert.ToGuid(dr["ret_id"]) + "' ", DatabaseType.Online, null);
                     }
                 }
 

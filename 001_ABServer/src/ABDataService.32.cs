@@ -56,7 +56,7 @@ namespace ABServer
 
                 string _tmp_error_reason = string.Empty;
 				
-                var _ds = DataAccess.GetData(null, DatabaseType.AccountDb, DataAccess.GetQuerySubType.GetUserListForGuestUserForNotification, out _tmp_error_reason, new QueryParamML[]{
+                var _ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetUserListForGuestUserForNotification, out _tmp_error_reason, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, _ext.user_id),
                         });
 
@@ -155,7 +155,7 @@ namespace ABServer
                                     " where t.enterprise_id = '" + _ext.enterprise_id + "' and t.company_id = '" + _ext.company_id + "' and t.vtype = " + vtype.GetHashCode() + _where_query +
                                     " order by t.name "
                     ),
-                                    DatabaseType.ProductionDb,
+                                    DatabaseType.Online,
                                     out _tmp_error_reason, true);
                  
                 if (!string.IsNullOrWhiteSpace(_tmp_error_reason))
@@ -189,7 +189,7 @@ namespace ABServer
                     return _r;
                 
                 string _tmp_error_reason = string.Empty;
-                var _ds = DataAccess.GetData(_ext, DatabaseType.ProductionDb, DataAccess.GetQuerySubType.Get_PendingNotification, out _tmp_error_reason, new QueryParamML[]{
+                var _ds = DataAccess.GetData(_ext, DatabaseType.Online, DataAccess.GetQuerySubType.Get_PendingNotification, out _tmp_error_reason, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.String, user_id),
                         new QueryParamML(ParamTypeML.Guid, _ext.enterprise_id),                        
                         new QueryParamML(ParamTypeML.Int, enterprise_type),
@@ -250,7 +250,7 @@ namespace ABServer
                 {
                     _where_id = _where_id + " and id <> '" + vid + "' ";
                 }
-                var _ds = DataAccess.GetData(_ext, DatabaseType.ProductionDb, DataAccess.GetQuerySubType.GetPendingAssetNo, out _tmp_error_reason, new QueryParamML[]{
+                var _ds = DataAccess.GetData(_ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingAssetNo, out _tmp_error_reason, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, _ext.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, _ext.company_id),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, _where_asset_item),
@@ -292,7 +292,7 @@ namespace ABServer
                
                 string _tmp_error_reason = string.Empty;
 				
-                var _ds = DataAccess.GetData(_ext, DatabaseType.ProductionDb, DataAccess.GetQuerySubType.Get_PendingNotificationCount, out _tmp_error_reason, new QueryParamML[]{
+                var _ds = DataAccess.GetData(_ext, DatabaseType.Online, DataAccess.GetQuerySubType.Get_PendingNotificationCount, out _tmp_error_reason, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.String, user_id),
                         new QueryParamML(ParamTypeML.Guid, _ext.enterprise_id),
                         new QueryParamML(ParamTypeML.Int, enterprise_type),
@@ -334,7 +334,7 @@ namespace ABServer
                     return _r;                
 
 
-                _lst_udi.Add(new SetDataInfo(DatabaseType.ProductionDb, DataAccess.SetQuerySubType.MarkRead_Notification, new QueryParamML[]{
+                _lst_udi.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.MarkRead_Notification, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, _ext.enterprise_id),
@@ -372,7 +372,7 @@ namespace ABServer
                 if (_ext == null)
                     return _r;                
 
-                _lst_udi.Add(new SetDataInfo(DatabaseType.ProductionDb, DataAccess.SetQuerySubType.SaveAuditRemark, new QueryParamML[]{
+                _lst_udi.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAuditRemark, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, _ext.enterprise_id),
@@ -409,7 +409,7 @@ namespace ABServer
                 if (_ext == null)
                     return _r;
 
-                _lst_udi.Add(new SetDataInfo(DatabaseType.ProductionDb, DataAccess.SetQuerySubType.SaveAuditRemarkAction, new QueryParamML[]{
+                _lst_udi.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAuditRemarkAction, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, _ext.enterprise_id),
@@ -422,7 +422,7 @@ namespace ABServer
 
                 if (audit_remark_action .status == ABAccountsTaskStatus.Closed)
                 {
-                    _lst_udi.Add(new SetDataInfo(DatabaseType.ProductionDb, DataAccess.SetQuerySubType.UpdateAuditRemarkStatus, new QueryParamML[]{
+                    _lst_udi.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateAuditRemarkStatus, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, audit_remark_action.audit_id),                                              
                         new QueryParamML(ParamTypeML.Int, audit_remark_action.status.GetHashCode()),
                         }));
@@ -464,7 +464,7 @@ namespace ABServer
                     _where += " and r.status = " + ABAccountsTaskStatus.Pending.GetHashCode();
                 }
 
-                var _ds = DataAccess.GetData(_ext, DatabaseType.ProductionDb, DataAccess.GetQuerySubType.GetPendingAuditRemark, out _tmp_error_reason, new QueryParamML[]{
+                var _ds = DataAccess.GetData(_ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingAuditRemark, out _tmp_error_reason, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, _ext.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, _ext.company_id),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, _where)
@@ -506,7 +506,7 @@ namespace ABServer
                 
 
 
-                var _ds = DataAccess.GetData(_ext, DatabaseType.ProductionDb, DataAccess.GetQuerySubType.GetAuditRemarkReport, out _tmp_error_reason, new QueryParamML[]{
+                var _ds = DataAccess.GetData(_ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetAuditRemarkReport, out _tmp_error_reason, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, _ext.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, _ext.company_id),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, _where)

@@ -151,21 +151,21 @@ namespace ABServer
                 switch (parent_document)
                 {
                     case AbMenuMaster.Lead:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageLead_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageLead_FullDocument, out error
                             , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                             , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, filter));
                         break;
                     case AbMenuMaster.Estimate:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageEstimate_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageEstimate_FullDocument, out error
                             , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                             , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, filter));
                         break;
                     case AbMenuMaster.Requisition:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageRequisition_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageRequisition_FullDocument, out error
                             , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                             , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
@@ -175,7 +175,7 @@ namespace ABServer
                     case AbMenuMaster.Order:
                     case AbMenuMaster.SalesOrder:
                     case AbMenuMaster.PurchaseOrder:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageOrder_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageOrder_FullDocument, out error
                             , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                             , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
@@ -185,7 +185,7 @@ namespace ABServer
                     case AbMenuMaster.Challan:
                     case AbMenuMaster.ReceivedMaterial:
                     case AbMenuMaster.GRN:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageDispatch_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageDispatch_FullDocument, out error
                             , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                             , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
@@ -196,7 +196,7 @@ namespace ABServer
                     case AbMenuMaster.Cash_Purchase_Invoice:
                     case AbMenuMaster.Purchase:
                     case AbMenuMaster.ServiceBill:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageInvoice_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageInvoice_FullDocument, out error
                             , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                             , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
@@ -204,14 +204,14 @@ namespace ABServer
                         break;
                     case AbMenuMaster.DeliveryOrder:
                     case AbMenuMaster.DebitCredit:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageInterbranch_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageInterbranch_FullDocument, out error
                         , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                         , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, filter));
                         break;
                     case AbMenuMaster.POSOrder:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster,
+                        ds = DataAccess.GetData(ext, DatabaseType.Online,
                         DataAccess.GetQuerySubType.GetLinkagePOSOrder_FullDocument, out error
                         , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ext.company_id)
@@ -220,14 +220,14 @@ namespace ABServer
                         break;
                     case AbMenuMaster.ProductionIssueMaterial:
                     case AbMenuMaster.ProductionReceivedMaterial:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageProductionFloorMaterial_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageProductionFloorMaterial_FullDocument, out error
                         , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                         , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, filter));
                         break;
                     case AbMenuMaster.Material:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageMaterial_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageMaterial_FullDocument, out error
                         , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                         , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
@@ -237,7 +237,7 @@ namespace ABServer
                     case AbMenuMaster.LooseIssueNote:
                     case AbMenuMaster.AssemblySheet:
                     case AbMenuMaster.LooseSheet:
-                        ds = DataAccess.GetData(ext, DatabaseType.AbaMaster, DataAccess.GetQuerySubType.GetLinkageJobwork_FullDocument, out error
+                        ds = DataAccess.GetData(ext, DatabaseType.Online, DataAccess.GetQuerySubType.GetLinkageJobwork_FullDocument, out error
                         , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ext.company_id)
                         , new QueryParamML(ParamTypeML.Int, parent_document.GetHashCode())
@@ -373,7 +373,7 @@ namespace ABServer
                 }
 
                 // Only the first row is used; the id filter targets a single document.
-                DataSet ds = FABDataService.GetMisc(ext, query, DatabaseType.AbaMaster, out error, true);
+                DataSet ds = FABDataService.GetMisc(ext, query, DatabaseType.Online, out error, true);
                 if (!string.IsNullOrWhiteSpace(error))
                     return new ABServiceRetObject(APIReturnCode.GenericError, error);
                 if (ABConvert.IsEmptyDataSet(ds))
@@ -465,7 +465,7 @@ namespace ABServer
                     return retS;
                 #endregion Get Extended Data
                 string error = string.Empty;
-                DataSet ds = DataAccess.GetData(ext, DatabaseType.EnterpriseMaster, DataAccess.GetQuerySubType.GetAllUserForEnterprise, out error
+                DataSet ds = DataAccess.GetData(ext, DatabaseType.Static, DataAccess.GetQuerySubType.GetAllUserForEnterprise, out error
                      , new QueryParamML(ParamTypeML.Guid, ext.enterprise_id)
                    );
                 if (!string.IsNullOrWhiteSpace(error))

@@ -142,7 +142,7 @@ namespace ABServer {
                                     " and company_id = '" + company_id + "' " +
                                     " and ifnull(minimum_level, 0) > 0 " +
                                     " and minimum_level - ifnull(GetItemBalance('" + enterprise_id + "', '" + company_id + "', mst_item.id, '', '', '" + Guid.Empty + "', now()), 0) > 0 " +
-                                    " and master_type = " + AbMenuMaster.MasterType_Item.GetHashCode(), DatabaseType.ERPDB, out stmt);
+                                    " and master_type = " + AbMenuMaster.MasterType_Item.GetHashCode(), DatabaseType.Online, out stmt);
 
                 // When the data set is not valid, the count keeps whatever value the new info
                 // object already holds, and the call still returns OK.

@@ -37,7 +37,7 @@ namespace ABServer
                                                             " group by (case when mst_ledger.cash_bank_type = " + (int)AbCashBankType.Cash +
                                                             " then 'Cash' else 'Bank' end), tm.gl_id, mst_ledger.name " + 
                                                             " having sum(case when tm.debit_credit = 0 then tm.amount else -tm.amount end) <> 0 " +
-                                                            "", DatabaseType.MySQL, out error_message);
+                                                            "", DatabaseType.Online, out error_message);
                 if (!string.IsNullOrWhiteSpace(error_message))
                 {
                     return new ABServiceRetObject(APIReturnCode.OtherError, error_message);
@@ -57,7 +57,7 @@ namespace ABServer
                                                             " group by (case when mst_ledger.cash_bank_type = " + (int)AbCashBankType.Cash +
                                                             " then 'Cash' else 'Bank' end) " +
                                                             " having sum(case when tm.debit_credit = 0 then tm.amount else -tm.amount end) <> 0 " +
-                                                            "", DatabaseType.MySQL, out error_message);
+                                                            "", DatabaseType.Online, out error_message);
                 if (!string.IsNullOrWhiteSpace(error_message))
                 {
                     return new ABServiceRetObject(APIReturnCode.OtherError, error_message);
@@ -172,7 +172,7 @@ namespace ABServer
                 case AbTDSDashboardType.Summary:
                     from_date = ABConvert.ToDateTimeString(new DateTime(fin_year, 4, 1, 0, 0, 0));
                     to_date = ABConvert.ToDateTimeString(new DateTime(fin_year + 1, 3, 31, 23, 59, 59));
-                    ds = DataAccess.GetData(extended_data, DatabaseType.MySQL, 
+                    ds = DataAccess.GetData(extended_data, DatabaseType.Online, 
                                             DataAccess.GetQuerySubType.GetTDSDashboard_Summary, out error_message, 
                                             new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                             new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
@@ -189,7 +189,7 @@ namespace ABServer
                     filter.period_to.value = to_date;
                     return FABReportService.GetReportData(extended_data, AbMenuMaster.TDSReportVendor.GetHashCode(), filter);
                 case AbTDSDashboardType.ByVendors:
-                    ds = DataAccess.GetData(extended_data, DatabaseType.MySQL,
+                    ds = DataAccess.GetData(extended_data, DatabaseType.Online,
                                             DataAccess.GetQuerySubType.GetTDSDashboard_IntelliVendor, out error_message,
                                             new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                             new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
@@ -240,7 +240,7 @@ namespace ABServer
                 APIExtendedData extended_data = APIExtendedData.GetExtendedData(ret_object);
                 if (extended_data == null) return ret_object;
                 string error_message = string.Empty;
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.MySQL, DataAccess.GetQuerySubType.GetTopOneVIDForPrintPreview, out error_message,
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetTopOneVIDForPrintPreview, out error_message,
                                                        new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                                        new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                                                        new QueryParamML(ParamTypeML.Int, vtype)
@@ -315,7 +315,7 @@ namespace ABServer
                 {
                     param_where += " and T.branch_id in (Select id from mst_location where company_id = '" + extended_data.company_id + "' and id not in(select master_id from con_user_permission_data_skip where company_id = '" + extended_data.company_id + "' and type = " + (int)AbDataAccessRight.Branch + " and user_id = '" + extended_data.user_id + "')) ";
                 }
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.MySQL, DataAccess.GetQuerySubType.Rpt_VoucherLog, out error_message,
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_VoucherLog, out error_message,
                                                        new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id, 0),
                                                        new QueryParamML(ParamTypeML.Guid, extended_data.company_id, 0),
                                                         new QueryParamML(ParamTypeML.ReplaceInQuery, param_where, 0)
@@ -346,7 +346,7 @@ namespace ABServer
             {
                 ABServiceRetObject ret_object = new ABServiceRetObject(APIReturnCode.OtherError, "Error"); 
                 string error_message = string.Empty;
-                DataSet ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetCompanyForEnterprise, out error_message,
+                DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetCompanyForEnterprise, out error_message,
                                                        new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
                                                        );
                 if (!string.IsNullOrWhiteSpace(error_message))
@@ -378,7 +378,7 @@ namespace ABServer
                 APIExtendedData extended_data = new APIExtendedData();
                 extended_data.db_name = FABDataService.GetDBName(extended_data, enterprise_id);
                 string error_message = string.Empty;
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.MySQL, DataAccess.GetQuerySubType.GetVendorForEnterprise, out error_message,
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetVendorForEnterprise, out error_message,
                                                        new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
                                                        );
                 if (!string.IsNullOrWhiteSpace(error_message))
@@ -417,7 +417,7 @@ namespace ABServer
                 qry_where += " and p.updated_at >= @2 ";
             }
 
-            DataSet ds = DataAccess.GetData(extended_data, DatabaseType.MySQL, DataAccess.GetQuerySubType.PullRetailerFromFentemex, out error_message,
+            DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.PullRetailerFromFentemex, out error_message,
                                                    new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
                                                    new QueryParamML(ParamTypeML.ReplaceInQuery, qry_where, 0),
                                                    new QueryParamML(ParamTypeML.Date, from_date, 0)
@@ -445,7 +445,7 @@ namespace ABServer
             APIExtendedData extended_data = new APIExtendedData();
             extended_data.db_name = FABDataService.GetDBName(extended_data, enterprise_id);
 
-            DataSet ds = DataAccess.GetData(extended_data, DatabaseType.MySQL, DataAccess.GetQuerySubType.PullSalesFromFentemex, out error_message,
+            DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.PullSalesFromFentemex, out error_message,
                                                    new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
                                                    new QueryParamML(ParamTypeML.Guid, parent_company_id, 0),
                                                    new QueryParamML(ParamTypeML.Date, from_date, 0),
@@ -524,7 +524,7 @@ namespace ABServer
                         break;
                 }
 
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.MySQL, sub_type, out error_message,
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, sub_type, out error_message,
                                                                                     qp.ToArray()
                                                                                     );
                 if (!string.IsNullOrWhiteSpace(error_message))

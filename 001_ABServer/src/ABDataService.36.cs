@@ -36,7 +36,7 @@ namespace ABServer
 
                 DataSet ds = FABDataService.GetMisc(exdata, "select id from log_transaction " +
                                                             " where enterprise_id = '" + exdata.enterprise_id + "' and company_id = '" + exdata.company_id + "' and vtype = " + (int)vtype.GetHashCode() +
-                                                            " and prefix = '" + MySqlHelper.EscapeString(prefix) +  "'" , ABGeneral.DatabaseType.Company, out err);
+                                                            " and prefix = '" + MySqlHelper.EscapeString(prefix) +  "'" , ABGeneral.DatabaseType.Online, out err);
                 if (!String.IsNullOrWhiteSpace(err))
                 {
                     return new ABServiceRetObject(APIReturnCode.SystemError, err);
@@ -48,7 +48,7 @@ namespace ABServer
 
 
                 List<SetDataInfo> lst = new List<SetDataInfo>();
-                lst.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.Delete_Prefix, new QueryParamML[]{ new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
+                lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_Prefix, new QueryParamML[]{ new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
                                                                                                                 new QueryParamML(ParamTypeML.Guid, exdata.company_id),
                                                                                                                 new QueryParamML(ParamTypeML.Int, (int)vtype.GetHashCode()),
                                                                                                                 new QueryParamML(ParamTypeML.String, prefix)}));
@@ -74,7 +74,7 @@ namespace ABServer
                 }
 
                 string err = string.Empty;
-                DataSet ds = DataAccess.GetData(exdata, DatabaseType.Company, DataAccess.GetQuerySubType.GetCompanyListForEnterprise, out err,
+                DataSet ds = DataAccess.GetData(exdata, DatabaseType.Online, DataAccess.GetQuerySubType.GetCompanyListForEnterprise, out err,
                                                                 new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, enterprise_id)});
                 if (!String.IsNullOrWhiteSpace(err))
                 {
@@ -109,7 +109,7 @@ namespace ABServer
                 }
 
                 string err = string.Empty;
-                DataSet ds = DataAccess.GetData(exdata, DatabaseType.Company, DataAccess.GetQuerySubType.GetDocumentRemark, out err,
+                DataSet ds = DataAccess.GetData(exdata, DatabaseType.Online, DataAccess.GetQuerySubType.GetDocumentRemark, out err,
                                                                 new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, vid),
                                                                                      new QueryParamML(ParamTypeML.Int, (int)remark_type.GetHashCode())});
                 if (!String.IsNullOrWhiteSpace(err))
@@ -151,7 +151,7 @@ namespace ABServer
 
                 AbIJournalVoucher jv = null;
                 List<SetDataInfo> datalst = new List<SetDataInfo>();
-                datalst.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.DeleteClosingJV, new QueryParamML[]{ new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
+                datalst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteClosingJV, new QueryParamML[]{ new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
                                                                                                                 new QueryParamML(ParamTypeML.Guid, exdata.company_id),
                                                                                                                 new QueryParamML(ParamTypeML.Date, to_date)}));
                 ret_obj = DataAccess.SetData(exdata, datalst);
@@ -163,7 +163,7 @@ namespace ABServer
 
                 #region Summary 
 
-                DataSet ds = DataAccess.GetData(exdata, DatabaseType.Company, DataAccess.GetQuerySubType.GetLedgerBalanceSummary_ForClosing, out err,
+                DataSet ds = DataAccess.GetData(exdata, DatabaseType.Online, DataAccess.GetQuerySubType.GetLedgerBalanceSummary_ForClosing, out err,
                                                                 new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
                                                                                      new QueryParamML(ParamTypeML.Guid, exdata.company_id),
                                                                                      new QueryParamML(ParamTypeML.Date, to_date)});
@@ -252,7 +252,7 @@ namespace ABServer
                 #endregion
 
                 #region Details
-                ds = DataAccess.GetData(exdata, DatabaseType.Company, DataAccess.GetQuerySubType.GetLedgerBalanceDetail_ForClosing, out err,
+                ds = DataAccess.GetData(exdata, DatabaseType.Online, DataAccess.GetQuerySubType.GetLedgerBalanceDetail_ForClosing, out err,
                                                                 new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
                                                                                      new QueryParamML(ParamTypeML.Guid, exdata.company_id),
                                                                                      new QueryParamML(ParamTypeML.Date, to_date)});
@@ -394,7 +394,7 @@ namespace ABServer
 
                 from_date = ABConvert.ToDateTime_DayStart(from_date);
                 to_date = ABConvert.ToDateTime_DayEnd(to_date);
-                DataSet ds = DataAccess.GetData(exdata, DatabaseType.Company, DataAccess.GetQuerySubType.GetUserTracking, out err,
+                DataSet ds = DataAccess.GetData(exdata, DatabaseType.Online, DataAccess.GetQuerySubType.GetUserTracking, out err,
                                                                 new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
                                                                                      new QueryParamML(ParamTypeML.Guid, exdata.company_id),
                                                                                      new QueryParamML(ParamTypeML.DateTime, from_date),
@@ -480,7 +480,7 @@ namespace ABServer
                     DataSet ds = FABDataService.GetMisc(exdata, "Select longitude, latitude From log_user_tracking " +
                                                                 " Where user_id = '" + MySqlHelper.EscapeString(ABConvert.ToString(info.user_id)) + "' and year(updated_at) = "+ now.Year + 
                                                                 " and month(updated_at) = " + now.Month + " and day(updated_at) = "+now.Day+
-                                                                " order by updated_at desc limit 1", DatabaseType.Company, out errmsg);
+                                                                " order by updated_at desc limit 1", DatabaseType.Online, out errmsg);
                     if (!AbValidateData.IsNotValidDataSet(ds))
                     {
                         distance = FABUtilityService.GetDistanceBetweenPoints(ABConvert.ToDouble(ds.Tables[0].Rows[0]["latitude"]), ABConvert.ToDouble(ds.Tables[0].Rows[0]["longitude"]),
@@ -524,7 +524,7 @@ namespace ABServer
                     timestamp = DateTime.Now;
                 }
 
-                lst.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.Save_UserTracking, new QueryParamML[]{
+                lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_UserTracking, new QueryParamML[]{
                                                                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                                         new QueryParamML(ParamTypeML.DateTime, timestamp),
                                                                                         new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
@@ -574,7 +574,7 @@ namespace ABServer
                     DataSet ds = FABDataService.GetMisc(exdata, "Select longitude, latitude From log_user_tracking " +
                                                                 " Where user_id = '" + MySqlHelper.EscapeString(ABConvert.ToString(info.user_id)) + "' and year(updated_at) = "+ now.Year + 
                                                                 " and month(updated_at) = " + now.Month + " and day(updated_at) = "+now.Day+
-                                                                " order by updated_at desc limit 1", DatabaseType.Company, out errmsg);
+                                                                " order by updated_at desc limit 1", DatabaseType.Online, out errmsg);
                     if (!AbValidateData.IsNotValidDataSet(ds))
                     {
                         distance = FABUtilityService.GetDistanceBetweenPoints(ABConvert.ToDouble(ds.Tables[0].Rows[0]["latitude"]), ABConvert.ToDouble(ds.Tables[0].Rows[0]["longitude"]),
@@ -616,7 +616,7 @@ namespace ABServer
                 }
 
 
-                lst.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.Save_UserTracking, new QueryParamML[]{
+                lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_UserTracking, new QueryParamML[]{
                                                                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                                         new QueryParamML(ParamTypeML.DateTime, timestamp),
                                                                                         new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),
@@ -675,7 +675,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.SystemError, "cannot create new SMS Template, when SMS URL is blank");
                 }
 
-                lst.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.Save_EmailSMSTemplate, new QueryParamML[]{
+                lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_EmailSMSTemplate, new QueryParamML[]{
                                                                                         new QueryParamML(ParamTypeML.Guid, info.id),
                                                                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                                         new QueryParamML(ParamTypeML.Guid, exdata.enterprise_id),

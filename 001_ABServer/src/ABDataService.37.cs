@@ -34,7 +34,7 @@ namespace ABServer
                 string document_no = "";
 
                 document_no = System.Guid.NewGuid().ToString();
-                DataSet dsAttach = FABDataService.GetMisc(extendedData, "Select vid From et_document_attachment  Where enterprise_id = '" + extendedData.enterprise_id + "' And company_id = '" + extendedData.company_id + "' And vtype = " + AbMenuMaster.kMobileAppBannerMenuTypeConstant.GetHashCode(), DatabaseType.Desktop_Abs, out query_string);
+                DataSet dsAttach = FABDataService.GetMisc(extendedData, "Select vid From et_document_attachment  Where enterprise_id = '" + extendedData.enterprise_id + "' And company_id = '" + extendedData.company_id + "' And vtype = " + AbMenuMaster.kMobileAppBannerMenuTypeConstant.GetHashCode(), DatabaseType.Online, out query_string);
                 if (!AbValidateData.IsNotValidDataSet(dsAttach))
                 {
                     document_no = ABConvert.ToString(dsAttach.Tables[0].Rows[0]["vid"]);
@@ -79,7 +79,7 @@ namespace ABServer
                 int is_mobile = 0;
                 if (extendedData.api_key == "MOBILE-APP-API-KEY-PLACEHOLDER") { is_mobile = 1; }
 
-                lstInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.Save_GridConfig,
+                lstInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_GridConfig,
                                new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
@@ -112,7 +112,7 @@ namespace ABServer
                 if (extendedData.api_key == "MOBILE-APP-API-KEY-PLACEHOLDER") { is_mobile = 1; }
 
                 String query_string = "";
-                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Desktop_Abs, DataAccess.GetQuerySubType.Display_GridConfig,
+                DataSet ds = DataAccess.GetData(extendedData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_GridConfig,
                             out query_string,
                             new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                             new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
@@ -160,7 +160,7 @@ namespace ABServer
                 int is_mobile = 0;
                 if (extendedData.api_key == "MOBILE-APP-API-KEY-PLACEHOLDER") { is_mobile = 1; }
 
-                lstInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.Delete_GridConfig,
+                lstInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_GridConfig,
                                new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
                                new QueryParamML(ParamTypeML.Int, is_mobile)
@@ -222,7 +222,7 @@ namespace ABServer
             if (extendedData == null) return retObj;
 
             string query_string = "";
-            DataSet ds = FABDataService.GetMisc(extendedData, "Select id,updated_at,name,vtype,format_data, print_type,sync_state,next_format_id  from ab_print_format where enterprise_id is null ", DatabaseType.Desktop_Abs, out query_string, true);
+            DataSet ds = FABDataService.GetMisc(extendedData, "Select id,updated_at,name,vtype,format_data, print_type,sync_state,next_format_id  from ab_print_format where enterprise_id is null ", DatabaseType.Online, out query_string, true);
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -231,7 +231,7 @@ namespace ABServer
             List<SetDataInfo> lstInfo = new List<SetDataInfo>();
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
-                lstInfo.Add(new SetDataInfo(DatabaseType.Licence, DataAccess.SetQuerySubType.SavePrintFormatInEnterprise
+                lstInfo.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SavePrintFormatInEnterprise
                                             , new QueryParamML(ParamTypeML.Guid, ABConvert.ToGuid(dr["id"]))
                                             , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                                             , new QueryParamML(ParamTypeML.String, ABConvert.ToString(dr["name"]), 45)
@@ -250,7 +250,7 @@ namespace ABServer
                 return setRetObj;
             }
 
-            FABDataService.ExecuteMisc(extendedData, "Delete From ab_print_format where enterprise_id is null", DatabaseType.Desktop_Abs, null);
+            FABDataService.ExecuteMisc(extendedData, "Delete From ab_print_format where enterprise_id is null", DatabaseType.Online, null);
 
             return AbGeneralFunction.ReturnOK(retObj);
         }
@@ -266,7 +266,7 @@ namespace ABServer
                             " where ifnull(od.is_renewal, 0) = 0 and ifnull(o.status, 0) = 1 " +
                             " and od.product_type not in (" + ABConvertBusiness.GetOfflineProductType() + ") " +
                             " and(od.from_date = date(date_add(now(), interval - 45 day)) or od.from_date = date(date_add(now(), interval - 90 day))) "
-                            , DatabaseType.Licence, out query_string);
+                            , DatabaseType.Static, out query_string);
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -283,7 +283,7 @@ namespace ABServer
 
                 int no_of_days = ABConvert.ToInt32(dr["days"]);
 
-                DataSet dsData = FABDataService.GetMisc(extendedData, "select count(*) as cnt from et_transaction_master where enterprise_id = '" + extendedData.enterprise_id + "'", DatabaseType.Desktop_Abs, out query_string);
+                DataSet dsData = FABDataService.GetMisc(extendedData, "select count(*) as cnt from et_transaction_master where enterprise_id = '" + extendedData.enterprise_id + "'", DatabaseType.Online, out query_string);
 
                 int trans_count = 0;
                 if (!AbValidateData.IsNotValidDataSet(dsData))
@@ -334,7 +334,7 @@ namespace ABServer
 
                 string query_string = string.Empty;
 
-                DataSet ds1 = FABDataService.GetMisc(null, "select user_id from ent_user_company_mapping where company_id = '" + extendedData.company_id + "'", DatabaseType.Licence, out query_string, true);
+                DataSet ds1 = FABDataService.GetMisc(null, "select user_id from ent_user_company_mapping where company_id = '" + extendedData.company_id + "'", DatabaseType.Static, out query_string, true);
                 if (AbValidateData.IsNotValidDataSet(ds1))
                 {
                     return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -349,7 +349,7 @@ namespace ABServer
 
                 user_id_list = user_id_list.Remove(user_id_list.Length - 1);
 
-                DataSet ds = FABDataService.GetMisc(extendedData, "select u.id as user_id, concat(u.first_name, ' ', u.last_name) as user_name, u.phone_no, e.id as employee_id, e.name as employee_name,  s.id as salesman_id, s.name as salesman_name  from ent_user u  left outer join mst_employee e on e.id = (select id from mst_employee where company_id = '" + extendedData.company_id + "' and current_phone = u.phone_no limit 1)  left outer join mst_sales_executive s on s.id = (select id from mst_sales_executive where company_id = '" + extendedData.company_id + "' and phone = u.phone_no limit 1)  where u.id in (" + user_id_list + ")  Order by user_name ", DatabaseType.Desktop_Abs, out query_string, true);
+                DataSet ds = FABDataService.GetMisc(extendedData, "select u.id as user_id, concat(u.first_name, ' ', u.last_name) as user_name, u.phone_no, e.id as employee_id, e.name as employee_name,  s.id as salesman_id, s.name as salesman_name  from ent_user u  left outer join mst_employee e on e.id = (select id from mst_employee where company_id = '" + extendedData.company_id + "' and current_phone = u.phone_no limit 1)  left outer join mst_sales_executive s on s.id = (select id from mst_sales_executive where company_id = '" + extendedData.company_id + "' and phone = u.phone_no limit 1)  where u.id in (" + user_id_list + ")  Order by user_name ", DatabaseType.Online, out query_string, true);
                 if (!string.IsNullOrWhiteSpace(query_string))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, query_string);
@@ -398,7 +398,7 @@ namespace ABServer
                     {
                         if (AbValidateData.IsValidGUID(info.employee.id))
                         {
-                            dataSetInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.SaveUserEmployeeMapping,
+                            dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserEmployeeMapping,
                                         new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                         new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                                         new QueryParamML(ParamTypeML.Guid, info.employee.id),
@@ -407,7 +407,7 @@ namespace ABServer
                         }
                         else
                         {
-                            dataSetInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.DeleteUserEmployeeMapping,
+                            dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserEmployeeMapping,
                                         new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                         new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                                         new QueryParamML(ParamTypeML.Guid, info.employee.id)
@@ -416,7 +416,7 @@ namespace ABServer
 
                         if (AbValidateData.IsValidGUID(info.salesman.id))
                         {
-                            dataSetInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.SaveUserSalesmanMapping,
+                            dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserSalesmanMapping,
                                         new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                         new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                                         new QueryParamML(ParamTypeML.Guid, info.salesman.id),
@@ -425,7 +425,7 @@ namespace ABServer
                         }
                         else
                         {
-                            dataSetInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.DeleteUserSalesmanMapping,
+                            dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserSalesmanMapping,
                                         new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                         new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
                                         new QueryParamML(ParamTypeML.Guid, info.salesman.id)
@@ -487,7 +487,7 @@ namespace ABServer
                                                                  " from mst_item i " +
                                                                  " where i.company_id = '" + extendedData.company_id + "' and i.master_type in (" + AbMenuMaster.kItemMenuTypeConstant.GetHashCode() + ") " +
                                                                  " and inactive = 0 "
-                                                                 , DatabaseType.Desktop_Abs, out query_string);
+                                                                 , DatabaseType.Online, out query_string);
 
                 string output_string = "Product Type: " + extendedData.product_type + Environment.NewLine;
 
@@ -547,7 +547,7 @@ namespace ABServer
                 DataSet ds = FABDataService.GetMisc(null, "select ent_company.enterprise_id, offline_db_name, ent_enterprise.db_name " +
                                 " from ent_company " +
                                 " left outer join ent_enterprise on ent_enterprise.id = ent_company.enterprise_id " +
-                                " where ent_company.id = '" + company_id + "'", DatabaseType.Licence, out query_string);
+                                " where ent_company.id = '" + company_id + "'", DatabaseType.Static, out query_string);
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
                     return null;
@@ -604,7 +604,7 @@ namespace ABServer
                 {
                     if (AbValidateData.IsValidGUID(this_user_id))
                     {
-                        dataSetInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.DeleteDashboardConfig,
+                        dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteDashboardConfig,
                                             new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                             new QueryParamML(ParamTypeML.Guid, this_user_id)
                                             ));
@@ -614,7 +614,7 @@ namespace ABServer
                         {
                             if (kd.group_type != AbDashboardKeyFigureGroup.None)
                             {
-                                dataSetInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.SaveDashboardKeyFigures,
+                                dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveDashboardKeyFigures,
                                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
@@ -633,7 +633,7 @@ namespace ABServer
                         {
                             if (wd.widget_type != AbDashboardWidgetType.None)
                             {
-                                dataSetInfo.Add(new SetDataInfo(DatabaseType.Desktop_Abs, DataAccess.SetQuerySubType.SaveDashboardWidget,
+                                dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveDashboardWidget,
                                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),

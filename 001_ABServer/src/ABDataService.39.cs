@@ -362,7 +362,7 @@ namespace ABServer
                 if (AbValidateData.IsValidGUID(info.bank_acct_no))
                 {
                     DataSet ds = FABDataService.GetMisc(extn, "select bank_acct_no from mst_ledger where company_id = '" +
-                        SqlLiteral(extn.company_id) + "' and id = '" + SqlLiteral(info.bank_acct_no) + "'", DatabaseType.Company, out bank_id, true);
+                        SqlLiteral(extn.company_id) + "' and id = '" + SqlLiteral(info.bank_acct_no) + "'", DatabaseType.Online, out bank_id, true);
                     if (AbValidateData.IsNotValidDataSet(ds))
                     {
                         return new ABServiceRetObject(APIReturnCode.Error, "Invalid Input: bank_acct_no " + info.bank_acct_no);

@@ -66,7 +66,7 @@ namespace ABServer
                 }
 
                 List<SetDataInfo> SetDataInfoList = new List<SetDataInfo>();
-                SetDataInfoList.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.UpdateCommonTagForParty, new QueryParamML[]{ new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()) ,
+                SetDataInfoList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateCommonTagForParty, new QueryParamML[]{ new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()) ,
                     new QueryParamML(ParamTypeML.Int, vtype == AbMenuMaster.Sales ? AbMenuMaster.Supplier.GetHashCode() : AbMenuMaster.Customer.GetHashCode())}));
 
                 DataAccess.SetData(EXTData, SetDataInfoList);
@@ -156,7 +156,7 @@ namespace ABServer
                 string outErr = string.Empty;
                 DS = FABDataService.GetMisc(EXTData, "select distinct from_date, to_date " +
                     " from tr_target_allocation " +
-                    " where enterprise_id = '" + EXTData.enterprise_id + "' and company_id = '" + EXTData.company_id + "' and template_id = '" + target_template_id.Replace("\\", "\\\\").Replace("'", "''") + "' order by from_date ", DatabaseType.Transaction, out outErr);
+                    " where enterprise_id = '" + EXTData.enterprise_id + "' and company_id = '" + EXTData.company_id + "' and template_id = '" + target_template_id.Replace("\\", "\\\\").Replace("'", "''") + "' order by from_date ", DatabaseType.Online, out outErr);
                 if (!string.IsNullOrWhiteSpace(outErr))
                 {
                     return new ABServiceRetObject(APIReturnCode.UnHandled, outErr);
@@ -244,7 +244,7 @@ namespace ABServer
                 
 
                 string outErr = string.Empty;
-                DataSet DS = DataAccess.GetData(EXTData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetPartyInfo, out outErr, new QueryParamML(ParamTypeML.Guid, EXTData.enterprise_id), new QueryParamML(ParamTypeML.Guid, EXTData.company_id), new QueryParamML(ParamTypeML.Guid, party_id)
+                DataSet DS = DataAccess.GetData(EXTData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPartyInfo, out outErr, new QueryParamML(ParamTypeML.Guid, EXTData.enterprise_id), new QueryParamML(ParamTypeML.Guid, EXTData.company_id), new QueryParamML(ParamTypeML.Guid, party_id)
                     , new QueryParamML(ParamTypeML.Guid, location_id), new QueryParamML(ParamTypeML.Guid, voucher_id), new QueryParamML(ParamTypeML.Date, voucher_date));
                 if (!string.IsNullOrWhiteSpace(outErr))
                 {
@@ -314,7 +314,7 @@ namespace ABServer
                     }
                 }
                 
-                DataSet DS_PartyBal = DataAccess.GetData(EXTData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetPartyBalance, out outErr, new QueryParamML(ParamTypeML.Guid, EXTData.enterprise_id), new QueryParamML(ParamTypeML.Guid, EXTData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, FilterCondition)
+                DataSet DS_PartyBal = DataAccess.GetData(EXTData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPartyBalance, out outErr, new QueryParamML(ParamTypeML.Guid, EXTData.enterprise_id), new QueryParamML(ParamTypeML.Guid, EXTData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, FilterCondition)
                     , new QueryParamML(ParamTypeML.Date, voucher_date), new QueryParamML(ParamTypeML.Guid, voucher_id), new QueryParamML(ParamTypeML.Int, Is_Customer));
                 if (!AbValidateData.IsNotValidDataSet(DS_PartyBal))
                 {
@@ -385,7 +385,7 @@ namespace ABServer
                         " from mst_pick_pack " +
                         " where enterprise_id = '" + EXTData.enterprise_id + "' and company_id = '" + EXTData.company_id + "' " +
                         " and (party_id is null or party_id = '" + party_id + "') " +
-                        " order by name", DatabaseType.Transaction, out outErr);
+                        " order by name", DatabaseType.Online, out outErr);
                     if (!AbValidateData.IsNotValidDataSet(DSPick))
                     {
                         PartyInfo.pick_pack_list = ABConvert.DataTableToJSon(DSPick.Tables[0]);
@@ -585,7 +585,7 @@ namespace ABServer
                         break;
                 }
 
-                DataSet DS = DataAccess.GetData(EXTData, DatabaseType.Transaction, QuerySubType, out outErr, new QueryParamML(ParamTypeML.Guid, EXTData.enterprise_id), 
+                DataSet DS = DataAccess.GetData(EXTData, DatabaseType.Online, QuerySubType, out outErr, new QueryParamML(ParamTypeML.Guid, EXTData.enterprise_id), 
                     new QueryParamML(ParamTypeML.Guid, EXTData.company_id), new QueryParamML(ParamTypeML.Int, From_Current_vtype.GetHashCode()), new QueryParamML(ParamTypeML.Int, To_Current_vtype.GetHashCode()) 
                     , new QueryParamML(ParamTypeML.DateTime, from_date),new QueryParamML(ParamTypeML.DateTime, to_date),new QueryParamML(ParamTypeML.ReplaceInQuery, FilterWhere));
                 if (!string.IsNullOrWhiteSpace(outErr))

@@ -31,7 +31,7 @@ namespace ABServer
                                         "'  and company_id = '" + extObject.company_id +
                                         "' and gstn = '" + gstn.Replace("\\", "\\\\").Replace("'", "''") +
                                         "' and ret_year = " + year + " and ret_month = " + month,
-                                        DatabaseType.MySQL, out errorMsg, true);
+                                        DatabaseType.Online, out errorMsg, true);
 
                 GSTRReturnFileFigure info = new GSTRReturnFileFigure();
                 // If not present in db then called GSP
@@ -195,7 +195,7 @@ namespace ABServer
                     " inv.reason_for_issue_note " +
                     " from tr_invoice inv " +
                     " left outer join mst_party on mst_party.id = inv.party_id " +
-                    " where inv.enterprise_id = '" + extObject.enterprise_id + "' and inv.company_id = '" + extObject.company_id + "' and inv.id in (" + bill_ids + ") "), DatabaseType.MySQL, out errorMsg, true);
+                    " where inv.enterprise_id = '" + extObject.enterprise_id + "' and inv.company_id = '" + extObject.company_id + "' and inv.id in (" + bill_ids + ") "), DatabaseType.Online, out errorMsg, true);
 
                 if (AbValidateData.IsNotValidDataSet(ds_Invoices))
                     return new ABServiceRetObject(APIReturnCode.Error, "Invalid Input bill_ids: " + bill_ids);
@@ -253,7 +253,7 @@ namespace ABServer
                         {
                             FABDataService.ExecuteMisc(extObject, "update tr_invoice set cbms_flag = 1 " +
                                 " where enterprise_id = '" + extObject.enterprise_id +
-                                "' and id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.MySQL);
+                                "' and id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.Online);
                         }
                     }
                     else if (vtype == AbMenuMaster.Credit_Note)
@@ -295,7 +295,7 @@ namespace ABServer
                         {
                             FABDataService.ExecuteMisc(extObject, "update tr_invoice set cbms_flag = 2 " +
                                 " where enterprise_id = '" + extObject.enterprise_id +
-                                "' and id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.MySQL);
+                                "' and id = '" + ABConvert.ToString(dr["id"]) + "'", DatabaseType.Online);
                         }
                     }
                     rowNum++;

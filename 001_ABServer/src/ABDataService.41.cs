@@ -446,7 +446,7 @@ namespace ABServer
                 // enterprise_id and company_id are embedded in the SQL text with single quotes
                 // doubled. This is what keeps a quote inside either value from ending the string
                 // literal.
-                DataSet retDs = FABDataService.GetMisc(apiExtData, "Select * from con_setup_razorpay  where enterprise_id = '" + Convert.ToString(apiExtData.enterprise_id).Replace("'", "''") + "' and company_id = '" + Convert.ToString(apiExtData.company_id).Replace("'", "''") + "'", DatabaseType.Main, out error_string, true);
+                DataSet retDs = FABDataService.GetMisc(apiExtData, "Select * from con_setup_razorpay  where enterprise_id = '" + Convert.ToString(apiExtData.enterprise_id).Replace("'", "''") + "' and company_id = '" + Convert.ToString(apiExtData.company_id).Replace("'", "''") + "'", DatabaseType.Online, out error_string, true);
                 // An empty or missing result is not an error. The caller gets OK with no
                 // JsonDataTable.
                 if (AbValidateData.IsNotValidDataSet(retDs))

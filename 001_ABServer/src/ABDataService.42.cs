@@ -38,7 +38,7 @@ namespace ABServer
             string ModifiedErrorMessage;
             DataSet StageData = FABDataService.GetMisc(ExtendedData,
                 "select stage from mst_work_project where enterprise_id = '" + ExtendedData.enterprise_id + "' and company_id = '" + ExtendedData.company_id +
-                "' and id = '" + project_id + "'", DatabaseType.MariaDB, out ModifiedErrorMessage, true);
+                "' and id = '" + project_id + "'", DatabaseType.Online, out ModifiedErrorMessage, true);
 
             // An unknown project id, or one belonging to another enterprise or company, fails here
             // before any tracking query runs.
@@ -76,7 +76,7 @@ namespace ABServer
                 "and ifnull(activity_id, '') = act.id " + Condition + " and status = " + ABTaskStatus.Closed.GetHashCode() + ") as completed_task_count " +
                 " from mst_work_project_stage s " +
                 " left outer join mst_work_activity act on act.stage_id = s.id " +
-                " where s.enterprise_id = '" + ExtendedData.enterprise_id + "' and s.company_id = '" + ExtendedData.company_id + "'" + ACondition + " order by s.sequence", DatabaseType.MariaDB, out ModifiedErrorMessage, true);
+                " where s.enterprise_id = '" + ExtendedData.enterprise_id + "' and s.company_id = '" + ExtendedData.company_id + "'" + ACondition + " order by s.sequence", DatabaseType.Online, out ModifiedErrorMessage, true);
 
             // No stages is still a success, just with no JsonDataTable.
             if (AbValidateData.IsNotValidDataSet(data))
@@ -89,7 +89,7 @@ namespace ABServer
             StageData = FABDataService.GetMisc(ExtendedData, "select stage_id, activity_id, vdate, qty, remark " +
                 " from tr_project_activity_complete c " +
                 " where c.enterprise_id = '" + ExtendedData.enterprise_id + "' and c.company_id = '" + ExtendedData.company_id +
-                "' and c.project_id = '" + project_id + "' " + Condition + " order by vdate ", DatabaseType.MariaDB, out ModifiedErrorMessage, true);
+                "' and c.project_id = '" + project_id + "' " + Condition + " order by vdate ", DatabaseType.Online, out ModifiedErrorMessage, true);
 
             if (!AbValidateData.IsNotValidDataSet(StageData))
                 retObject.JsonDataTableExtn = ABConvert.DataTableToJSon(StageData.Tables[0]);
@@ -241,7 +241,7 @@ namespace ABServer
             // first. Re-pulling the same interval then replaces those orders instead of
             // duplicating them. It runs in the same SetData batch as the inserts added in the
             // loop.
-            lstQuery.Add(new SetDataInfo(DatabaseType.MariaDB, DataAccess.SetQuerySubType.DeleteShopifyOrder,
+            lstQuery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteShopifyOrder,
                         new QueryParamML(ParamTypeML.Guid, ExtendedData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, ExtendedData.company_id),
                         new QueryParamML(ParamTypeML.String, ShopName),

@@ -61,7 +61,7 @@ namespace ABServer
                 List<SetDataInfo> lstSetData = new List<SetDataInfo>();
                 foreach (ABVinculumWarehouseMapping item in lstInfo)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveMapCommon,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMapCommon,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -308,7 +308,7 @@ namespace ABServer
                     return result;
                 }
                 string resp_msg;
-                DataSet dsMaster = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetDayBookForTally, out resp_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Date, from_date), new QueryParamML(ParamTypeML.Date, to_date));
+                DataSet dsMaster = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetDayBookForTally, out resp_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Date, from_date), new QueryParamML(ParamTypeML.Date, to_date));
                 if (AbValidateData.IsNotValidDataSet(dsMaster))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, "Mapping not available");
@@ -343,7 +343,7 @@ namespace ABServer
                 }
                 DataSet dsMisc = FABDataService.GetMisc(apiData, "Select tally_vtype_name, tally_parent_name " +
                     " from map_tally_vouchertype " +
-                    " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + str_where, DatabaseType.Transaction, out error, true);
+                    " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + str_where, DatabaseType.Online, out error, true);
                 if (AbValidateData.IsNotValidDataSet(dsMisc))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, "Mapping not available");
@@ -386,7 +386,7 @@ namespace ABServer
 
                 DataSet dsDoccat = FABDataService.GetMisc(apiData, "Select id, name " +
                     " from mst_document_category " +
-                    " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Transaction, out error, true);
+                    " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Online, out error, true);
 
                 Dictionary<string, string> dctDocCat = new Dictionary<string, string>();
 
@@ -483,7 +483,7 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.Error, "apiData");
             }
 
-            DataSet dsLog = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetTallyImportLog, out resp_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, vtypes));
+            DataSet dsLog = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetTallyImportLog, out resp_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, vtypes));
             if (!string.IsNullOrWhiteSpace(resp_msg))
             {
                 return new ABServiceRetObject(APIReturnCode.Error, resp_msg);

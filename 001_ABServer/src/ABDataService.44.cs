@@ -44,7 +44,7 @@ namespace ABServer
 				DataSet resGroup = FABDataService.GetMisc(extensionData, @"select g.company_id, g.id, g.name, ifnull(p.name, '') as parent_name "
 					+ " from mst_ledger_group g "
 					+ " left outer join mst_ledger_group p on p.id = g.parent_id "
-					+ " where g.enterprise_id = '" + enterpriseId + "' and g.company_id in ('" + companyId + "', '" + parentCompanyId + "') ", DatabaseType.MySql, out headerError, true);
+					+ " where g.enterprise_id = '" + enterpriseId + "' and g.company_id in ('" + companyId + "', '" + parentCompanyId + "') ", DatabaseType.Online, out headerError, true);
 				if (!string.IsNullOrWhiteSpace(headerError))
 				{
 					return new ABServiceRetObject(APIReturnCode.Exception, headerError);
@@ -78,12 +78,12 @@ namespace ABServer
 							// own rows are not touched.
 							foreach (MergeTableInfo table in mergeTable)
 							{
-								setDataInfo.Add(new SetDataInfo(DatabaseType.MySql, SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "update " + table.table_name + "  set " + table.field_name + " = '" + ABConvert.ToGuid(dataRowParent["id"]) + "'  where company_id = '" + companyId + "' and " + table.field_name + " = '" + ABConvert.ToGuid(dataRowChild["id"]) + "'")));
+								setDataInfo.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "update " + table.table_name + "  set " + table.field_name + " = '" + ABConvert.ToGuid(dataRowParent["id"]) + "'  where company_id = '" + companyId + "' and " + table.field_name + " = '" + ABConvert.ToGuid(dataRowChild["id"]) + "'")));
 							}
 
 							// The delete is queued after every update, so the child entry is
 							// dropped only once nothing in the child company still refers to it.
-							setDataInfo.Add(new SetDataInfo(DatabaseType.MySql, SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete from mst_ledger_group  where company_id = '" + companyId + "' and id = '" + ABConvert.ToGuid(dataRowChild["id"]) + "'")));
+							setDataInfo.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete from mst_ledger_group  where company_id = '" + companyId + "' and id = '" + ABConvert.ToGuid(dataRowChild["id"]) + "'")));
 							abResponse = DataAccess.SetData(extensionData, setDataInfo);
 
 							// A failed entry is recorded and the loop goes on; abResponse is
@@ -109,7 +109,7 @@ namespace ABServer
 					" from mst_ledger l " +
 					" left outer join mst_ledger p on p.id = l.under_ledger_id " +
 					" left outer join mst_ledger_group on mst_ledger_group.id = l.under_ledger_group_id " +
-					" where l.enterprise_id = '" + enterpriseId + "' and l.company_id in ('" + companyId + "', '" + parentCompanyId + "') ", DatabaseType.MySql, out headerError, true);
+					" where l.enterprise_id = '" + enterpriseId + "' and l.company_id in ('" + companyId + "', '" + parentCompanyId + "') ", DatabaseType.Online, out headerError, true);
 				if (!string.IsNullOrWhiteSpace(headerError))
 				{
 					return new ABServiceRetObject(APIReturnCode.Exception, headerError);
@@ -133,10 +133,10 @@ namespace ABServer
 
 							foreach (MergeTableInfo table in mergeTable)
 							{
-								setDataInfo.Add(new SetDataInfo(DatabaseType.MySql, SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "update " + table.table_name + "  set " + table.field_name + " = '" + ABConvert.ToGuid(dataRowParent["id"]) + "'  where company_id = '" + companyId + "' and " + table.field_name + " = '" + ABConvert.ToGuid(dataRowChild["id"]) + "'")));
+								setDataInfo.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "update " + table.table_name + "  set " + table.field_name + " = '" + ABConvert.ToGuid(dataRowParent["id"]) + "'  where company_id = '" + companyId + "' and " + table.field_name + " = '" + ABConvert.ToGuid(dataRowChild["id"]) + "'")));
 							}
 
-							setDataInfo.Add(new SetDataInfo(DatabaseType.MySql, SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete from mst_ledger  where company_id = '" + companyId + "' and id = '" + ABConvert.ToGuid(dataRowChild["id"]) + "'")));
+							setDataInfo.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete from mst_ledger  where company_id = '" + companyId + "' and id = '" + ABConvert.ToGuid(dataRowChild["id"]) + "'")));
 							abResponse = DataAccess.SetData(extensionData, setDataInfo);
 
 							if (abResponse.ReturnCode != APIReturnCode.Success)

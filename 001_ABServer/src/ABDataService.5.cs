@@ -56,7 +56,7 @@ namespace ABServer
                 // The delete is queued before the inserts in the same list, so the old matching
                 // allocations are removed before the new rows are written. strWhere is spliced
                 // into the delete query as text.
-                dataInfo.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteTargetAllocation, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, extendedData.company_id), new QueryParamML(ParamTypeML.Int, (int)info.filter.master_type), new QueryParamML(ParamTypeML.Guid, info.filter.template_id), new QueryParamML(ParamTypeML.ReplaceInQuery, strWhere) }));
+                dataInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteTargetAllocation, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, extendedData.company_id), new QueryParamML(ParamTypeML.Int, (int)info.filter.master_type), new QueryParamML(ParamTypeML.Guid, info.filter.template_id), new QueryParamML(ParamTypeML.ReplaceInQuery, strWhere) }));
 
                 if (info.detail != null && info.detail.Count > 0)
                 {
@@ -107,7 +107,7 @@ namespace ABServer
 
                         // Each row gets a fresh Guid id and the server's local time. The
                         // period_index and slab_index values are stored exactly as they were sent.
-                        dataInfo.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveTargetAllocation, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, extendedData.company_id), new QueryParamML(ParamTypeML.Int, (int)info.filter.master_type), new QueryParamML(ParamTypeML.Guid, info.filter.template_id), new QueryParamML(ParamTypeML.Guid, row.target_for_id), new QueryParamML(ParamTypeML.Guid, row.target_on_id), new QueryParamML(ParamTypeML.Int, info.filter.for_year), new QueryParamML(ParamTypeML.Int, row.period_index), new QueryParamML(ParamTypeML.Date, fromDate), new QueryParamML(ParamTypeML.Date, toDate), new QueryParamML(ParamTypeML.Decimal, row.target), new QueryParamML(ParamTypeML.Decimal, row.incentive), new QueryParamML(ParamTypeML.Int, row.slab_index) }));
+                        dataInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTargetAllocation, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, extendedData.company_id), new QueryParamML(ParamTypeML.Int, (int)info.filter.master_type), new QueryParamML(ParamTypeML.Guid, info.filter.template_id), new QueryParamML(ParamTypeML.Guid, row.target_for_id), new QueryParamML(ParamTypeML.Guid, row.target_on_id), new QueryParamML(ParamTypeML.Int, info.filter.for_year), new QueryParamML(ParamTypeML.Int, row.period_index), new QueryParamML(ParamTypeML.Date, fromDate), new QueryParamML(ParamTypeML.Date, toDate), new QueryParamML(ParamTypeML.Decimal, row.target), new QueryParamML(ParamTypeML.Decimal, row.incentive), new QueryParamML(ParamTypeML.Int, row.slab_index) }));
                     }
                 }
                 return DataAccess.SetData(extendedData, dataInfo);

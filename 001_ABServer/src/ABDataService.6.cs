@@ -100,7 +100,7 @@ namespace ABServer
                 ABGeneral.AbIDocumentGeneralConfiguration doc_config = ServerStatic.GetDocumentSetup(data, voucher_type);
                 // additional_condition is placed directly into the query text to limit results to
                 // the selected parent documents.
-                DataSet ds = DataAccess.GetData(data, DatabaseType.CommonDB, gsub_type, out Err, new QueryParamML(ParamTypeML.Guid, data.enterprise_id), new QueryParamML(ParamTypeML.Guid, data.company_id), new QueryParamML(ParamTypeML.Int, (int)voucher_type), new QueryParamML(ParamTypeML.Int, (int)SourceType),new QueryParamML(ParamTypeML.ReplaceInQuery, additional_condition));
+                DataSet ds = DataAccess.GetData(data, DatabaseType.Online, gsub_type, out Err, new QueryParamML(ParamTypeML.Guid, data.enterprise_id), new QueryParamML(ParamTypeML.Guid, data.company_id), new QueryParamML(ParamTypeML.Int, (int)voucher_type), new QueryParamML(ParamTypeML.Int, (int)SourceType),new QueryParamML(ParamTypeML.ReplaceInQuery, additional_condition));
 
                 if (!string.IsNullOrWhiteSpace(Err))
                 {

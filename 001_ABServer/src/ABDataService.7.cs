@@ -68,7 +68,7 @@ namespace ABServer
                     }
                 }
                 int loc_level = 4;
-                ds = DataAccess.GetData(ext_data, DatabaseType.ABSaas, qt, out str_error, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
+                ds = DataAccess.GetData(ext_data, DatabaseType.Online, qt, out str_error, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
                    new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                    new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
                    new QueryParamML(ParamTypeML.Int, parent.GetHashCode()),
@@ -116,7 +116,7 @@ namespace ABServer
                 AbMenuMaster parent = ABConvertBusiness.GetParentDocumentForLinkage(linkage_option);
                 foreach (var item in lstDetail)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABSaas, SetQuerySubType.UpdateForceCloseQty, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id)
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateForceCloseQty, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, ext_data.company_id)
                         , new QueryParamML(ParamTypeML.Guid, item.detail_id)
                         , new QueryParamML(ParamTypeML.Int, vtype.GetHashCode())

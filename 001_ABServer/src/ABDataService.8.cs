@@ -85,7 +85,7 @@ namespace ABServer
                                                                                           " left outer join mst_sub_item_master_attributes a3 on a3.id = mst_sub_item.attribute3_id) " +
                                                                                           " left outer join mst_sub_item_master_attributes a4 on a4.id = mst_sub_item.attribute4_id) " +
                                                                                           " left outer join mst_sub_item_master_attributes a5 on a5.id = mst_sub_item.attribute5_id) " +
-                                                                                    " Where mst_sub_item.enterprise_id = '" + extData.enterprise_id + "' and mst_sub_item.company_id = '" + extData.company_id + "' " + query_add_on), DatabaseType.MySql, out miscTable_1, true);
+                                                                                    " Where mst_sub_item.enterprise_id = '" + extData.enterprise_id + "' and mst_sub_item.company_id = '" + extData.company_id + "' " + query_add_on), DatabaseType.Online, out miscTable_1, true);
                         break;
 
                     case AbMenuMaster.ItemMaster:
@@ -153,7 +153,7 @@ namespace ABServer
                                                                                        " left outer join mst_suggested_item_template on mst_suggested_item_template.id = i.suggested_template_id) " +
                                                                                        " left outer join mst_item rm_item on rm_item.id = i.rm_item_id) " +
                                                                                 " Where i.enterprise_id = '" + extData.enterprise_id + "' " +
-                                                                                " and i.company_id = '" + extData.company_id + "' " + query_add_on), DatabaseType.MySql, out miscTable_1, true);
+                                                                                " and i.company_id = '" + extData.company_id + "' " + query_add_on), DatabaseType.Online, out miscTable_1, true);
                         break;
 
                     case AbMenuMaster.SundryDebtorsSundryCreditor:
@@ -211,7 +211,7 @@ namespace ABServer
                                                                                             " LEFT OUTER JOIN mst_common mst_route on mst_route.id = p.root_map_id) " +
                                                                                             " Where p.enterprise_id = '" + extData.enterprise_id + "' " +
                                                                                             " and p.company_id = '" + extData.company_id + "' " +
-                                                                                            " and p.master_type = " + ((int)master_type) + query_add_on), DatabaseType.MySql, out miscTable_1, true);
+                                                                                            " and p.master_type = " + ((int)master_type) + query_add_on), DatabaseType.Online, out miscTable_1, true);
                         // TDS section names are filled in after the query, on the data set just
                         // returned, and are written to the tds_section_name column.
                         FABDataService.UpdateTDSInfo(extData, dsData, "tds_section_id", "", "", "tds_section_name", "");
@@ -249,7 +249,7 @@ namespace ABServer
                                                                                      " left outer join mst_skill_set on mst_skill_set.id = emp.skill_set_id) " +
                                                                                      " left outer join mst_bank on mst_bank.id = emp.bank_id) " +
                                                                                     " Where emp.enterprise_id = '" + extData.enterprise_id + "' " +
-                                                                                    " and emp.company_id = '" + extData.company_id + "' " + query_add_on), DatabaseType.MySql, out miscTable_1, true);
+                                                                                    " and emp.company_id = '" + extData.company_id + "' " + query_add_on), DatabaseType.Online, out miscTable_1, true);
                         break;
 
                     case AbMenuMaster.POSCustomer:
@@ -276,7 +276,7 @@ namespace ABServer
                                                                                     " LEFT OUTER JOIN mst_city on mst_city.id = p.city_id) " +
                                                                                     " Where p.enterprise_id = '" + extData.enterprise_id + "' " +
                                                                                     " and p.company_id = '" + extData.company_id + "' " +
-                                                                                    " and p.master_type = " + ((int)master_type) + query_add_on), DatabaseType.MySql, out miscTable_1, true);
+                                                                                    " and p.master_type = " + ((int)master_type) + query_add_on), DatabaseType.Online, out miscTable_1, true);
                         break;
                 }
                 // No rows, or no query at all, still counts as success. The caller gets OK with an
@@ -464,7 +464,7 @@ namespace ABServer
                 // itself. vid is passed as the string form of ABConvert.ToGuid(vid), so it reaches
                 // the query in that normalised form. The sixth parameter is the id of the
                 // company's default GST balance ledger.
-                DataSet dsData = DataAccess.GetData(extData, DatabaseType.MySql, DataAccess.GetQuerySubType.GetGSTAdjustmentBalance, out error, new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
+                DataSet dsData = DataAccess.GetData(extData, DatabaseType.Online, DataAccess.GetQuerySubType.GetGSTAdjustmentBalance, out error, new QueryParamML(ParamTypeML.Guid, extData.enterprise_id),
                                                                                                                                                     new QueryParamML(ParamTypeML.Guid, extData.company_id),
                                                                                                                                                     new QueryParamML(ParamTypeML.Date, lastdateDate),
                                                                                                                                                     new QueryParamML(ParamTypeML.String, ABConvert.ToGuid(vid).ToString()),

@@ -43,7 +43,7 @@ namespace ABServer
                 string sError = string.Empty;
                 // The date bounds are passed twice, once as DateTime and once as Date, and the
                 // query consumes them in this order.
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.GetSalesMIFormat, out sError,                    
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetSalesMIFormat, out sError,                    
                        new QueryParamML(ParamTypeML.Guid, EnterpriseID),
                         new QueryParamML(ParamTypeML.DateTime, FromDate),
                         new QueryParamML(ParamTypeML.DateTime, ToDate),
@@ -191,14 +191,14 @@ namespace ABServer
                 // The query reads a parent company id for the enterprise. A missing row throws at
                 // Rows[0] and is reported through the catch block below.
                 DataSet dsConSetup = FABDataService.GetMisc(extended_data, "select parent_company_id from con_setup_general where enterprise_id = '" + EnterpriseID
-                                               + "' and parent_company_id is not null limit 1", DatabaseType.MySql, out error, true);
+                                               + "' and parent_company_id is not null limit 1", DatabaseType.Online, out error, true);
 
                 parent_company_id = ABConvert.ToString(dsConSetup.Tables[0].Rows[0]["parent_company_id"]);
 
                 string sError = string.Empty;
                 // The order of parameters must match the query: enterprise, the two dates, then
                 // the parent company.
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.MySql, DataAccess.GetQuerySubType.GetStockMIFormat, out sError,                    
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetStockMIFormat, out sError,                    
                         new QueryParamML(ParamTypeML.Guid, EnterpriseID),
                         new QueryParamML(ParamTypeML.Date, FromDate),
                         new QueryParamML(ParamTypeML.Date, AsOn),

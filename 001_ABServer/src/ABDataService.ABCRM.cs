@@ -36,7 +36,7 @@ namespace ABServer
                 {
                     appendArg = " and (select count(*) from abcrm_collaborators left outer join abcrm_mst_contact on abcrm_mst_contact.id = abcrm_collaborators.contact_id where abcrm_collaborators.vid = l.id and abcrm_mst_contact.off_phone = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(extended_data.user_phone_no ?? "") + "') > 0 ";
                 }
-                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.VeldeLia, DataAccess.GetQuerySubType.ABCRM_ManageLead, out sqlCommand, new QueryParamML[] {
+                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_ManageLead, out sqlCommand, new QueryParamML[] {
                                 new QueryParamML (ParamTypeML.Guid, extended_data.enterprise_id),
                                 new QueryParamML (ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML (ParamTypeML.Date, filter.from_date),
@@ -128,7 +128,7 @@ namespace ABServer
                 {
                     appendArg = " and (select count(*) from abcrm_collaborators left outer join abcrm_mst_contact on abcrm_mst_contact.id = abcrm_collaborators.contact_id where abcrm_collaborators.vid = t.id and abcrm_mst_contact.off_phone = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(extended_data.user_phone_no ?? "") + "') > 0 ";
                 }
-                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.VeldeLia, DataAccess.GetQuerySubType.ABCRM_ManageTask, out sqlCommand, new QueryParamML[] {
+                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_ManageTask, out sqlCommand, new QueryParamML[] {
                                 new QueryParamML (ParamTypeML.Guid, extended_data.enterprise_id),
                                 new QueryParamML (ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML (ParamTypeML.Date, filter.from_date),
@@ -177,7 +177,7 @@ namespace ABServer
                    + " left outer join mst_common mst_stage on mst_stage.id = a.stage_id "
                    + " left outer join mst_common mst_closure_reason on mst_closure_reason.id = a.closure_reason_id "
                    + " where a.task_appointment_id = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(id ?? "") + "'"
-                   + "", DatabaseType.VeldeLia, out errorMsg, true);
+                   + "", DatabaseType.Online, out errorMsg, true);
                 if (!string.IsNullOrWhiteSpace(errorMsg))
                 {
                     return new ABServiceRetObject(APIReturnCode.InternalError, errorMsg);
@@ -280,7 +280,7 @@ namespace ABServer
                 {
                     appendArg = " and (select count(*) from abcrm_collaborators left outer join abcrm_mst_contact on abcrm_mst_contact.id = abcrm_collaborators.contact_id where abcrm_collaborators.vid = ap.id and abcrm_mst_contact.off_phone = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(extended_data.user_phone_no ?? "") + "') > 0 ";
                 }
-                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.VeldeLia, DataAccess.GetQuerySubType.ABCRM_ManageAppointment, out sqlCommand, new QueryParamML[] {
+                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_ManageAppointment, out sqlCommand, new QueryParamML[] {
                                 new QueryParamML (ParamTypeML.Guid, extended_data.enterprise_id),
                                 new QueryParamML (ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML (ParamTypeML.Date, filter.from_date),
@@ -386,7 +386,7 @@ namespace ABServer
                 // Authenticate and get context - End
 
                 string sqlCommand = string.Empty;
-                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.VeldeLia, DataAccess.GetQuerySubType.ABCRM_ManageCustomerCareTicket, out sqlCommand, new QueryParamML[] {
+                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_ManageCustomerCareTicket, out sqlCommand, new QueryParamML[] {
                                 new QueryParamML (ParamTypeML.Guid, extended_data.enterprise_id),
                                 new QueryParamML (ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML (ParamTypeML.Date, filter.from_date, 0),
@@ -428,7 +428,7 @@ namespace ABServer
                 // Authenticate and get context - End
 
                 string sqlCommand = string.Empty;
-                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.VeldeLia, DataAccess.GetQuerySubType.ABCRM_ManageCustomerCareTicketForCustomer, out sqlCommand, new QueryParamML[] {
+                DataSet rsMain = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_ManageCustomerCareTicketForCustomer, out sqlCommand, new QueryParamML[] {
                                 new QueryParamML (ParamTypeML.Guid, extended_data.enterprise_id),
                                 new QueryParamML (ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML (ParamTypeML.Guid, customer_id),
@@ -472,7 +472,7 @@ namespace ABServer
                    + " from abcrm_tr_customer_care_ticket_action a "
                    + " left outer join mst_common mst_status on mst_status.id = a.status_id "
                    + " where a.ticket_id = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(id ?? "") + "' order by a.updated_at "
-                   + "", DatabaseType.VeldeLia, out errorMsg, true);
+                   + "", DatabaseType.Online, out errorMsg, true);
                 if (!string.IsNullOrWhiteSpace(errorMsg))
                 {
                     return new ABServiceRetObject(APIReturnCode.InternalError, errorMsg);
@@ -524,7 +524,7 @@ namespace ABServer
                    + " LEFT OUTER JOIN abcrm_mst_contact mst_owner on mst_owner.id = t.owner_id "
                    + " where t.customer_id = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(customer_id ?? "") + "'"
 
-                   + "", DatabaseType.VeldeLia, out errorMsg, true);
+                   + "", DatabaseType.Online, out errorMsg, true);
                 if (!string.IsNullOrWhiteSpace(errorMsg))
                 {
                     return new ABServiceRetObject(APIReturnCode.InternalError, errorMsg);
@@ -624,7 +624,7 @@ namespace ABServer
                + " LEFT OUTER JOIN mst_common mst_closure_reason on mst_closure_reason.id = c.closure_reason_id "
                + " LEFT OUTER JOIN mst_common mst_stage on mst_stage.id = c.stage_id "
                + " where c.contact_lead_id = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(id ?? "") + "' "
-               + "", DatabaseType.VeldeLia, out errorMsg, true);
+               + "", DatabaseType.Online, out errorMsg, true);
                 if (!string.IsNullOrWhiteSpace(errorMsg))
                 {
                     return new ABServiceRetObject(APIReturnCode.InternalError, errorMsg);
@@ -649,7 +649,7 @@ namespace ABServer
                    + " LEFT OUTER JOIN abcrm_tr_lead on abcrm_tr_lead.id = t.related_to_id "
                    + " where t.related_to_id = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(id ?? "") + "' "
 
-                   + "", DatabaseType.VeldeLia, out errorMsg, true);
+                   + "", DatabaseType.Online, out errorMsg, true);
                 if (!string.IsNullOrWhiteSpace(errorMsg))
                 {
                     return new ABServiceRetObject(APIReturnCode.InternalError, errorMsg);
@@ -674,7 +674,7 @@ namespace ABServer
                    + " LEFT OUTER JOIN abcrm_tr_lead on abcrm_tr_lead.id = ap.related_to_id "
                    + " where ap.related_to_id = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(id ?? "") + "' "
 
-                   + "", DatabaseType.VeldeLia, out errorMsg, true);
+                   + "", DatabaseType.Online, out errorMsg, true);
                 if (!string.IsNullOrWhiteSpace(errorMsg))
                 {
                     return new ABServiceRetObject(APIReturnCode.InternalError, errorMsg);

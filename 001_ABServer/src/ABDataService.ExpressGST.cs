@@ -293,14 +293,14 @@ namespace ABServer
                     ds = FABDataService.GetMisc(exData, "Select gst_no, gstn_user_name, gstn_password, express_gst_company " +
                                                         " from mst_location " +
                                                         " where enterprise_id = '" + EscapeSqlValue(exData.enterprise_id) + "' and company_id = '" + EscapeSqlValue(exData.company_id) + "' and ifnull(gst_no, '') <> '' " +
-                                                        "", DatabaseType.Main, out btransLog);
+                                                        "", DatabaseType.Online, out btransLog);
                 }
                 else
                 {
                     ds = FABDataService.GetMisc(exData, "Select vat_gst_no as gst_no, gstn_user_name, gstn_password, express_gst_company " +
                                                         " from ent_company " +
                                                         " where enterprise_id = '" + EscapeSqlValue(exData.enterprise_id) + "' and id = '" + EscapeSqlValue(exData.company_id) + "' and ifnull(vat_gst_no, '') <> '' " +
-                                                        "", DatabaseType.Main, out btransLog);
+                                                        "", DatabaseType.Online, out btransLog);
                 }
 
                 if (!string.IsNullOrWhiteSpace(btransLog))
@@ -342,7 +342,7 @@ namespace ABServer
                                                             " from map_common m " +
                                                             " left outer join mst_warehouse on mst_warehouse.id = m.id1 " +
                                                             " where m.enterprise_id = '" + EscapeSqlValue(exData.enterprise_id) + "' and m.company_id = '" + EscapeSqlValue(exData.company_id) + "' and m.mapping_type = " + ABMappingType.Warehouse_Vinculum.GetHashCode() +
-                                                            "", DatabaseType.Main, out btransLog);
+                                                            "", DatabaseType.Online, out btransLog);
 
                 if (!string.IsNullOrWhiteSpace(btransLog))
                 {

@@ -44,7 +44,7 @@ namespace ABServer
                 string error_msg = string.Empty;
                 // Parameters are positional: enterprise, company, then record id. The record is
                 // limited to the caller's enterprise and company.
-                DataSet ds = DataAccess.GetData(xd, DatabaseType.FABITEM, DataAccess.GetQuerySubType.DisplayItemUnit, out error_msg,
+                DataSet ds = DataAccess.GetData(xd, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayItemUnit, out error_msg,
                     new QueryParamML(ParamTypeML.Guid, xd.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, xd.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -134,7 +134,7 @@ namespace ABServer
 
                 #region Get Data
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(xd, DatabaseType.FABITEM, DataAccess.GetQuerySubType.DisplayItemAttribute, out error_msg,
+                DataSet ds = DataAccess.GetData(xd, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayItemAttribute, out error_msg,
                     new QueryParamML(ParamTypeML.Guid, xd.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, xd.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -211,7 +211,7 @@ namespace ABServer
 
                 #region Get Data
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(xd, DatabaseType.FABITEM, DataAccess.GetQuerySubType.DisplayItemMasterAttribute, out error_msg,
+                DataSet ds = DataAccess.GetData(xd, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayItemMasterAttribute, out error_msg,
                     new QueryParamML(ParamTypeML.Guid, xd.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, xd.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -285,7 +285,7 @@ namespace ABServer
 
                 #region Get Data
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(xd, DatabaseType.FABITEM, DataAccess.GetQuerySubType.DisplaySubItemMasterAttribute, out error_msg,
+                DataSet ds = DataAccess.GetData(xd, DatabaseType.Online, DataAccess.GetQuerySubType.DisplaySubItemMasterAttribute, out error_msg,
                     new QueryParamML(ParamTypeML.Guid, xd.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, xd.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -358,7 +358,7 @@ namespace ABServer
 
                 #region Get Data
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(xd, DatabaseType.FABITEM, DataAccess.GetQuerySubType.DisplayItemCategory, out error_msg,
+                DataSet ds = DataAccess.GetData(xd, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayItemCategory, out error_msg,
                     new QueryParamML(ParamTypeML.Guid, xd.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, xd.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
@@ -421,7 +421,7 @@ namespace ABServer
                 #region Get Data
                 DataSet ds1 = FABDataService.GetMisc(xd, "select barcode, barcode_prefix " +
                     " from mst_item " +
-                    " where enterprise_id = '" + xd.enterprise_id + "' and id = '" + item_id + "'", DatabaseType.FABITEM, out error_msg, true);
+                    " where enterprise_id = '" + xd.enterprise_id + "' and id = '" + item_id + "'", DatabaseType.Online, out error_msg, true);
                 // IsNotValidDataSet is negated here. The block runs only when the item row was
                 // found, and an unknown item also ends with start_from unset and an OK reply.
                 if (!AbValidateData.IsNotValidDataSet(ds1))
@@ -446,7 +446,7 @@ namespace ABServer
                         // trailing % matches any suffix.
                         DataSet ds2 = FABDataService.GetMisc(xd, "select max(cast(substring(value_1, " + (obj.item_prefix.Length + 1) + ") as unsigned)) as value_1 " +
                         " from tr_multi_detail " +
-                        " where enterprise_id = '" + xd.enterprise_id + "' and item_id = '" + item_id + "' and value_1 like '" + MySqlHelper.EscapeString(obj.item_prefix) + "%'", DatabaseType.FABITEM, out error_msg, true);
+                        " where enterprise_id = '" + xd.enterprise_id + "' and item_id = '" + item_id + "' and value_1 like '" + MySqlHelper.EscapeString(obj.item_prefix) + "%'", DatabaseType.Online, out error_msg, true);
                         if (!AbValidateData.IsNotValidDataSet(ds2))
                         {
                             string max_item_serial = ABConvert.ToString(ds2.Tables[0].Rows[0]["value_1"]);
@@ -504,7 +504,7 @@ namespace ABServer
                 string error_msg = string.Empty;
                 // Loads the mapping from branch id to company id for the whole enterprise. It is
                 // searched in memory for every input row below.
-                DataSet ds = DataAccess.GetData(xd, DatabaseType.FABITEM, DataAccess.GetQuerySubType.GetCompanyIDForLANRERIABranchID, out error_msg,
+                DataSet ds = DataAccess.GetData(xd, DatabaseType.Online, DataAccess.GetQuerySubType.GetCompanyIDForLANRERIABranchID, out error_msg,
                     new QueryParamML(ParamTypeML.Guid, xd.enterprise_id));
                 if (!string.IsNullOrWhiteSpace(error_msg)) return new ABServiceRetObject(APIReturnCode.Error, error_msg);
                 #endregion
@@ -539,7 +539,7 @@ namespace ABServer
                 #region Get Opening Details
                 // Opening item information is loaded once for the enterprise and searched per row
                 // to find each item's unit.
-                DataSet dsItem = DataAccess.GetData(xd, DatabaseType.FABITEM, DataAccess.GetQuerySubType.GetItemInfoAtOpeningFromLANRERIA, out error_msg,
+                DataSet dsItem = DataAccess.GetData(xd, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemInfoAtOpeningFromLANRERIA, out error_msg,
                     new QueryParamML(ParamTypeML.Guid, xd.enterprise_id));
                 if (!string.IsNullOrWhiteSpace(error_msg)) return new ABServiceRetObject(APIReturnCode.Error, error_msg);
                 #endregion
@@ -560,7 +560,7 @@ namespace ABServer
                     // The delete is added first to the same list as the inserts, so one SetData
                     // call removes the old opening stock before the new rows are written. The
                     // empty sql_append adds no extra condition to the delete.
-                    qinfo_list.Add(new SetDataInfo(DatabaseType.FABITEM, DataAccess.SetQuerySubType.DeleteEtOpeningStock,
+                    qinfo_list.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtOpeningStock,
                         new QueryParamML(ParamTypeML.Guid, xd.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, company_id),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, sql_append)));
@@ -583,7 +583,7 @@ namespace ABServer
                         if (info == null || info.Length <= 0) continue;
 
                         #region GenerateSQL for ET_Stock Insert
-                        qinfo_list.Add(new SetDataInfo(DatabaseType.FABITEM, DataAccess.SetQuerySubType.SaveEtStock,
+                        qinfo_list.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStock,
                             new QueryParamML(ParamTypeML.Guid, insert_guid.ToString()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, xd.enterprise_id),
@@ -671,7 +671,7 @@ namespace ABServer
 
                 #region Get Data
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(xd, DatabaseType.FABITEM, DataAccess.GetQuerySubType.DisplayMstTransporter, out error_msg,
+                DataSet ds = DataAccess.GetData(xd, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstTransporter, out error_msg,
                     new QueryParamML(ParamTypeML.Guid, xd.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, xd.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));

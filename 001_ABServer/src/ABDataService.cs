@@ -50,7 +50,7 @@ namespace ABServer
 
                 string error = string.Empty;
 
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.BUSINESS_ENTERPRISE, DataAccess.GetQuerySubType.DisplayMstLedger, out error, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstLedger, out error, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
 
                 if (string.IsNullOrWhiteSpace(error) == false)
                 {
@@ -139,7 +139,7 @@ namespace ABServer
 
                 string error = string.Empty;
 
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.BUSINESS_ENTERPRISE, DataAccess.GetQuerySubType.GetLedgerGroupInfo, out error, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetLedgerGroupInfo, out error, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
 
                 if (string.IsNullOrWhiteSpace(error) == false)
                 {
@@ -273,7 +273,7 @@ namespace ABServer
                 // The ledger id is spliced into the query text, not bound, so it is only ever
                 // passed after Guid.TryParse has succeeded and is re-emitted from the parsed Guid.
                 // Passing the raw string here would let arbitrary text reach the SQL.
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.BUSINESS_ENTERPRISE, DataAccess.GetQuerySubType.GetLedgerInfoWithBalance, out error, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, "'" + ledger_guid.ToString() + "'"), new QueryParamML(ParamTypeML.Date, voucher_date), new QueryParamML(ParamTypeML.Guid, voucher_id));
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetLedgerInfoWithBalance, out error, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, "'" + ledger_guid.ToString() + "'"), new QueryParamML(ParamTypeML.Date, voucher_date), new QueryParamML(ParamTypeML.Guid, voucher_id));
 
                 if (string.IsNullOrWhiteSpace(error) == false)
                 {
@@ -426,7 +426,7 @@ namespace ABServer
 
                 string error = string.Empty;
 
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.BUSINESS_ENTERPRISE, DataAccess.GetQuerySubType.DisplayLedgerAttribute, out error, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayLedgerAttribute, out error, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
 
                 if (string.IsNullOrWhiteSpace(error) == false)
                 {

@@ -31,7 +31,7 @@ namespace ABServer
                 string _error = string.Empty;
                 DataSet ds = FABDataService.GetMisc(ex_data, @"select b.updated_at, b.vno, b.vdate, b.bill_no, b.bill_date, b.amount, b.debit_credit "
                 + @" from et_bill_outstanding b "
-                + @" where b.enterprise_id = '" + ex_data.enterprise_id + @"' and b.company_id = '" + ex_data.company_id + @"' and b.party_id = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(party_id) + @"' and b.vtype = " + AbMenuMaster.PartyBalance.GetHashCode() + @" Order By b.updated_at ", DatabaseType.Business, out _error, true);
+                + @" where b.enterprise_id = '" + ex_data.enterprise_id + @"' and b.company_id = '" + ex_data.company_id + @"' and b.party_id = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(party_id) + @"' and b.vtype = " + AbMenuMaster.PartyBalance.GetHashCode() + @" Order By b.updated_at ", DatabaseType.Online, out _error, true);
                 if (!string.IsNullOrWhiteSpace(_error))
                     return (new ABServiceRetObject(APIReturnCode.Fail, _error));
 
@@ -138,7 +138,7 @@ namespace ABServer
                 else if(payment_type == AbPaymentVoucherType.BounceCheque)
                     _extra += " and rec_det.vtype = " + AbMenuMaster.BouncedCheque.GetHashCode();
 
-                DataSet ds = DataAccess.GetData(ex_data, DatabaseType.Business, DataAccess.GetQuerySubType.GetPendingPDC, out _error
+                DataSet ds = DataAccess.GetData(ex_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingPDC, out _error
                             , new QueryParamML(ParamTypeML.Guid, ex_data.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, ex_data.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, _extra)
@@ -331,7 +331,7 @@ namespace ABServer
                 dt_todate = new DateTime(dt_todate.Year, dt_todate.Month, dt_todate.Day, 0, 0, 0);
                 var list = new List<SetDataInfo>();
 
-                list.Add(new SetDataInfo(DatabaseType.Business,
+                list.Add(new SetDataInfo(DatabaseType.Online,
                     DataAccess.SetQuerySubType.DeleteBankStatement,
                     new QueryParamML(ParamTypeML.Guid, ex_data.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ex_data.company_id),
@@ -368,7 +368,7 @@ namespace ABServer
                     return (_ret_srv);
 
                 string _error = string.Empty;
-                DataSet ds = DataAccess.GetData(ex_data, DatabaseType.Business, DataAccess.GetQuerySubType.DisplayMstCurrency, out _error
+                DataSet ds = DataAccess.GetData(ex_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstCurrency, out _error
                            , new QueryParamML(ParamTypeML.Guid, ex_data.enterprise_id)
                            , new QueryParamML(ParamTypeML.Guid, ex_data.company_id)
                            , new QueryParamML(ParamTypeML.Guid, id));

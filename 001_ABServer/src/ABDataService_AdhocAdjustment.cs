@@ -63,7 +63,7 @@ namespace ABServer
                     " from mst_party " +
                     " where enterprise_id = '" + extended_data.enterprise_id + "' " +
                     " and company_id = '" + extended_data.company_id + "' " +
-                    " and id = '" + info.party_id + "'", DatabaseType.Transaction, out errmsg, true);
+                    " and id = '" + info.party_id + "'", DatabaseType.Online, out errmsg, true);
                 if (AbValidateData.IsNotValidDataSet(partyset))
                 {
                     return new ABServiceRetObject(APIReturnCode.Ex_Error, "Invalid party_id");
@@ -256,7 +256,7 @@ namespace ABServer
                     {
                         sub_party_id = info.party_id;
                     }
-                    dbaList2.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtBillOutstanding,
+                    dbaList2.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtBillOutstanding,
                                                                      new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, System.Guid.NewGuid().ToString())
                                                                      ,new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                                                                      , new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id)
@@ -416,7 +416,7 @@ namespace ABServer
                     " from mst_party " +
                     " where enterprise_id = '" + extended_data.enterprise_id + "' " +
                     " and company_id = '" + extended_data.company_id + "' " +
-                    " and id = '" + info.party_id + "'", DatabaseType.Transaction, out errmsg, true);
+                    " and id = '" + info.party_id + "'", DatabaseType.Online, out errmsg, true);
                 if (AbValidateData.IsNotValidDataSet(dset))
                 {
                     return new ABServiceRetObject(APIReturnCode.Ex_Error, "Invalid party_id");
@@ -436,7 +436,7 @@ namespace ABServer
                     {
                         sub_party_id = info.party_id;
                     }
-                    dbaList.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtBillOutstanding,
+                    dbaList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtBillOutstanding,
                                                                      new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, System.Guid.NewGuid().ToString())
                                                                      ,new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                                                                      , new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id)

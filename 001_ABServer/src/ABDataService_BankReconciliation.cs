@@ -43,7 +43,7 @@ namespace ABServer
                                 
                 foreach (ABBankReconciliation it in bank_reconciliation_list)
                 {
-                    dbaList.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveBankReconciliation,
+                    dbaList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveBankReconciliation,
                                                  new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id)
                                                      ,new QueryParamML (ParamTypeML.Guid,extended_data.company_id)
                                                      ,new QueryParamML(ParamTypeML.Guid,it.vid)
@@ -98,7 +98,7 @@ namespace ABServer
                     {
                         if (AbValidateData.IsValidGUID(it.trans_id))
                         {
-                            dbaList.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveBankReconciliationByStatement,
+                            dbaList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveBankReconciliationByStatement,
                                                     new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id)
                                                                     ,new QueryParamML(ParamTypeML.Guid , extended_data.company_id)
                                                                     ,new QueryParamML(ParamTypeML.Guid,it.trans_id)
@@ -106,7 +106,7 @@ namespace ABServer
                         }
                         else if (AbValidateData.IsValidGUID(it.bank_statement_id))
                         {
-                            dbaList.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.UnClearBankReconciliationByStatement,
+                            dbaList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UnClearBankReconciliationByStatement,
                                                     new QueryParamML[]{new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id)
                                                                         ,new QueryParamML(ParamTypeML.Guid,extended_data.company_id)
                                                                         ,new QueryParamML(ParamTypeML.Guid,it.bank_statement_id)}));

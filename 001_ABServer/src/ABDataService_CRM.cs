@@ -59,7 +59,7 @@ namespace ABServer
                     @"select billing_email, sales_executive_id, agent_id, billing_address, gst, contact_person, shipping_address, tax_style
                     from mst_party p
                     where p.id = '" + ABConvert.ToGuid(selLead.prospectID.id) + @"' and p.company_id = '" + extendedData.company_id + "'",
-                        DatabaseType._1_SQL, out errorMessage, true);
+                        DatabaseType.Online, out errorMessage, true);
 
                 // The lead's prospect id is tried first as an existing party. Only when no such
                 // party exists is the prospect table read, and a party is matched or created from
@@ -100,7 +100,7 @@ namespace ABServer
                         left outer join mst_common mst_category on mst_category.id = p.category_id
                         left outer join mst_party_category on (mst_party_category.name = mst_category.name and mst_party_category.company_id = '" + extendedData.company_id + @"')
                         where p.id = '" + ABConvert.ToGuid(selLead.prospectID.id) + @"' and p.company_id = '" + extendedData.company_id + "'",
-                            DatabaseType._1_SQL, out errorMessage, true);
+                            DatabaseType.Online, out errorMessage, true);
               
                     if (!AbValidateData.IsNotValidDataSet(partyDs))
                     {
@@ -134,7 +134,7 @@ namespace ABServer
                             from mst_party p
                             where (p.name = '" + ABConvert.ToString(r["name"]).Replace("\\", "\\\\").Replace("'", "''") + "' or p.billing_phone = '" + ABConvert.ToString(r["phone"]).Replace("\\", "\\\\").Replace("'", "''") + @"')
                                 and p.company_id = '" + extendedData.company_id + "'",
-                                DatabaseType._1_SQL, out errorMessage, true);
+                                DatabaseType.Online, out errorMessage, true);
 
                         if (!AbValidateData.IsNotValidDataSet(partyDs2))
                         {
@@ -180,7 +180,7 @@ namespace ABServer
                                 FABDataService.ExecuteMisc(extendedData,
                                     @"update abcrm_mst_contact set inactive = 1 where id = '" + ABConvert.ToGuid(selLead.prospectID.id) + "';" +
                                     @"update abcrm_mst_prospect set inactive = 1 where id = '" + ABConvert.ToGuid(selLead.prospectID.id) + "';",
-                                    DatabaseType._1_SQL);
+                                    DatabaseType.Online);
                             
                                 return _retObjectErr;
                             
@@ -293,7 +293,7 @@ namespace ABServer
                     from mst_item i
                     where i.company_id = '" + extendedData.company_id + @"'
                     limit 1 ",
-                   DatabaseType._1_SQL, out errorMessage, true).Tables[0].Rows[0];
+                   DatabaseType.Online, out errorMessage, true).Tables[0].Rows[0];
 
                     detail_row.id = System.Guid.NewGuid().ToString();
 
@@ -363,7 +363,7 @@ namespace ABServer
 
                 string statusid = FABCRMService.GetStatusID(extendedData, AbMenuMaster._2088_LEAD_STAGE, AbLeadStage._1_OPEN.GetHashCode());
 
-                dataList.Add(new SetDataInfo(DatabaseType._1_SQL,
+                dataList.Add(new SetDataInfo(DatabaseType.Online,
                        DataAccess.SetQuerySubType.ExecuteMisc,
                        new QueryParamML[] {
                         new QueryParamML(ParamTypeML.ReplaceInQuery,
@@ -409,7 +409,7 @@ namespace ABServer
                 {
                     if (ABConvert.ToGuid(v_id) != Guid.Empty)
                     {
-                        dataList.Add(new SetDataInfo(DatabaseType._1_SQL,
+                        dataList.Add(new SetDataInfo(DatabaseType.Online,
                             DataAccess.SetQuerySubType.ExecuteMisc,
                             new QueryParamML[] {
                                 new QueryParamML(ParamTypeML.ReplaceInQuery,
@@ -460,7 +460,7 @@ namespace ABServer
                 {
                     if (ABConvert.ToGuid(v_id) != Guid.Empty)
                     {
-                        dataList.Add(new SetDataInfo(DatabaseType._1_SQL,
+                        dataList.Add(new SetDataInfo(DatabaseType.Online,
                                DataAccess.SetQuerySubType.ExecuteMisc,
                                new QueryParamML[] {
                                 new QueryParamML(ParamTypeML.ReplaceInQuery,
@@ -475,7 +475,7 @@ namespace ABServer
                         {
                             if (AbValidateData.IsValidGUID(dtl))
                             {
-                                dataList.Add(new SetDataInfo(DatabaseType._1_SQL,
+                                dataList.Add(new SetDataInfo(DatabaseType.Online,
                                   DataAccess.SetQuerySubType.SaveCollaborators,
                                   new QueryParamML[]{
                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString(),0),
@@ -546,7 +546,7 @@ namespace ABServer
                     left outer join abcrm_mst_contact mst_owner on mst_owner.id = l.owner_id 
                     where l.enterprise_id = '" + extendedData.enterprise_id + @"' and l.company_id = '" + extendedData.company_id + "' " + add_wher_cond + @" and ifnull(l.lead_stage_id,'') in 
                         (select ID from mst_common where company_id = '"+extendedData.company_id+@"' and master_type = "+AbMenuMaster._2088_LEAD_STAGE.GetHashCode() +@" and code_no in (2,3))
-                    order by l.vdate desc "), DatabaseType._1_SQL, out errorMessage, true);
+                    order by l.vdate desc "), DatabaseType.Online, out errorMessage, true);
 
                 if (!String.IsNullOrWhiteSpace(errorMessage))
                 {
@@ -604,7 +604,7 @@ namespace ABServer
                     '' as master_type, (select count(*) from abcrm_collaborators where contact_id = abcrm_mst_contact.id and vid = '" + ABConvert.ToGuid(vid) + @"' and type = " + ABCRM_Collaborator._1_None.GetHashCode() + @") as checked 
                     from abcrm_mst_contact 
                     Where abcrm_mst_contact.enterprise_id = '" + extendedData.enterprise_id + @"' and abcrm_mst_contact.company_id = '" + extendedData.company_id + @"' 
-                    and contact_type = " + ABCRM_ContactType._5_Other.GetHashCode() + @" order by abcrm_mst_contact.name "), DatabaseType._1_SQL, out errorMessage, true);
+                    and contact_type = " + ABCRM_ContactType._5_Other.GetHashCode() + @" order by abcrm_mst_contact.name "), DatabaseType.Online, out errorMessage, true);
 
                     // dt is used here before the error check below, so a failed query can throw at
                     // this point.
@@ -617,7 +617,7 @@ namespace ABServer
                     dt = FABDataService.GetMisc(extendedData, new Query(
                   @" select contact_id 
                     from abcrm_collaborators
-                    where vid = '" + ABConvert.ToGuid(vid) + @"' and type = " + ABCRM_Collaborator._1_None.GetHashCode() + @" "), DatabaseType._1_SQL, out errorMessage, true);
+                    where vid = '" + ABConvert.ToGuid(vid) + @"' and type = " + ABCRM_Collaborator._1_None.GetHashCode() + @" "), DatabaseType.Online, out errorMessage, true);
 
 
                 }

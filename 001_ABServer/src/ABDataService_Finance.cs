@@ -62,7 +62,7 @@ namespace ABServer
                 if (!info_setup.is_multi_location) location_id = string.Empty;
                 // The branch clause is added only for a valid GUID. Any other value, including the
                 // blanked one, deletes across all branches of the enterprise and company.
-                smql.Add(new SetDataInfo(DatabaseType.MYSQL,
+                smql.Add(new SetDataInfo(DatabaseType.Online,
                                 DataAccess.SetQuerySubType.DeleteEtOpeningFinancial_OnDeleteAPI,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -131,7 +131,7 @@ namespace ABServer
                     query_field_vtype = "tr_invoice.vtype";
                 }
 
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MYSQL, DataAccess.GetQuerySubType.GetListForUnadjust, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetListForUnadjust, out error,
                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                    new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                    new QueryParamML(ParamTypeML.Guid, party_id),
@@ -282,7 +282,7 @@ namespace ABServer
                 if (FABDataService.IsSubscriptionExpired(apiData)) return new ABServiceRetObject(APIReturnCode.SUBSCRIPTION_EXPIRED, "SubscriptionExpired");
 
 				string error = "";
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MYSQL, DataAccess.GetQuerySubType.GetPaymentsPendingForInitiation, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPaymentsPendingForInitiation, out error,
                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                    new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                    new QueryParamML(ParamTypeML.Guid, bank_id),
@@ -408,7 +408,7 @@ namespace ABServer
                 List<SetDataInfo> lstSmql = new List<SetDataInfo>();
                 foreach (AbPaymentStatusUpdateInfo o in lstInfo)
                 {
-                    lstSmql.Add(new SetDataInfo(DatabaseType.MYSQL,
+                    lstSmql.Add(new SetDataInfo(DatabaseType.Online,
                                 DataAccess.SetQuerySubType.Update_PaymentStatus,
                                 new QueryParamML(ParamTypeML.Guid, o.transaction_id),
                                 new QueryParamML(ParamTypeML.Int, o.payment_status.GetHashCode())));
@@ -417,7 +417,7 @@ namespace ABServer
                     if (o.payment_status== AbPaymentStatus.PAYMENT_DISBURSE
                         && !string.IsNullOrWhiteSpace(o.ChequeNo))
                     {
-                        lstSmql.Add(new SetDataInfo(DatabaseType.MYSQL,
+                        lstSmql.Add(new SetDataInfo(DatabaseType.Online,
                                     DataAccess.SetQuerySubType.Update_PaymentUTR,
                                     new QueryParamML(ParamTypeML.Guid, o.transaction_id),
                                     new QueryParamML(ParamTypeML.String, o.ChequeNo)));
@@ -516,7 +516,7 @@ namespace ABServer
 
                 // The order of these parameters must match the placeholders of the PaymentDunes
                 // query.
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MYSQL, DataAccess.GetQuerySubType.PaymentDunes, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PaymentDunes, out error,
                    new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                    new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                    new QueryParamML(ParamTypeML.ReplaceInQuery, condition),
@@ -607,7 +607,7 @@ namespace ABServer
                                     " and day(updated_at) = " + d.Day + " ";
                 }
 
-                lstSmql.Add(new SetDataInfo(DatabaseType.MYSQL,
+                lstSmql.Add(new SetDataInfo(DatabaseType.Online,
                                 DataAccess.SetQuerySubType.UndoAdhoc,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),

@@ -85,7 +85,7 @@ namespace ABServer
 " left outer join mst_item_attributes a5 on a5.id = st.attrib_id_5) " +
 " where st.enterprise_id = '" + extDataObj.enterprise_id + "' and st.company_id = '" + extDataObj.company_id + "' " +
 " and st.vtype = " + AbMenuMaster.Stock.GetHashCode() + locationWhereClause + " and val(mst_item.print_barcode & '') = 1 " +
-" order by mst_item.name "), DatabaseType.MySql, out serverError, true);
+" order by mst_item.name "), DatabaseType.Online, out serverError, true);
                     }
                     else if (barcode_type == AbBarcodeTypeNew.Mrp)
                     {
@@ -105,7 +105,7 @@ namespace ABServer
 " left outer join mst_sub_item on mst_sub_item.id = i.sub_item_id) " +
 " where i.enterprise_id = '" + extDataObj.enterprise_id + "' and i.company_id = '" + extDataObj.company_id + "' " +
 " and i.vtype = " + vtype_int + @" and val(mst_item.print_barcode & '') = 1 " +
-" order by mst_item.name "), DatabaseType.MySql, out serverError, true);
+" order by mst_item.name "), DatabaseType.Online, out serverError, true);
                     }
                     else
                     {
@@ -135,7 +135,7 @@ namespace ABServer
 " left outer join mst_item_attributes a5 on a5.id = st.attribute5_id) " +
 " where st.enterprise_id = '" + extDataObj.enterprise_id + "' and st.company_id = '" + extDataObj.company_id + "' " +
 " and st.vtype = " + vtype_int + locationWhereClause + " and val(mst_item.print_barcode & '') = 1 " +
-" order by mst_item.name "), DatabaseType.MySql, out serverError, true);
+" order by mst_item.name "), DatabaseType.Online, out serverError, true);
                     }
                 }
                 else if (barcode_type == AbBarcodeTypeNew.Item)
@@ -150,7 +150,7 @@ namespace ABServer
 " left outer join mst_item_group on mst_item_group.id = i.group_id " +
 " where i.enterprise_id = '" + extDataObj.enterprise_id + "' and i.company_id = '" + extDataObj.company_id + "' " +
 " and val(i.print_barcode & '') = 1 " +
-" order by i.name "), DatabaseType.MySql, out serverError, true);
+" order by i.name "), DatabaseType.Online, out serverError, true);
                 }
                 else if (barcode_type == AbBarcodeTypeNew.SubItem)
                 {
@@ -164,7 +164,7 @@ namespace ABServer
 " left outer join mst_item on mst_item.id = i.item_id) " +
 " left outer join mst_item_group on mst_item_group.id = mst_item.group_id) " +
 " where i.enterprise_id = '" + extDataObj.enterprise_id + "' and i.company_id = '" + extDataObj.company_id + "' " +
-" order by i.name "), DatabaseType.MySql, out serverError, true);
+" order by i.name "), DatabaseType.Online, out serverError, true);
                 }
                 else if (barcode_type == AbBarcodeTypeNew.Mrp)
                 {
@@ -182,7 +182,7 @@ namespace ABServer
 " left outer join mst_sub_item on mst_sub_item.id = i.sub_item_id) " +
 " where i.enterprise_id = '" + extDataObj.enterprise_id + "' and i.company_id = '" + extDataObj.company_id + "' " +
 " and i.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by mst_item.name "), DatabaseType.MySql, out serverError, true);
+" order by mst_item.name "), DatabaseType.Online, out serverError, true);
                 }
                 else if (barcode_type == AbBarcodeTypeNew.Jewellery)
                 {
@@ -198,7 +198,7 @@ namespace ABServer
 " left outer join mst_item_group on mst_item_group.id = mst_item.group_id) " +
 " where i.enterprise_id = '" + extDataObj.enterprise_id + "' and i.company_id = '" + extDataObj.company_id + "' " +
 " and i.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by mst_item.name "), DatabaseType.MySql, out serverError, true);
+" order by mst_item.name "), DatabaseType.Online, out serverError, true);
                 }
                 else if (barcode_type == AbBarcodeTypeNew.Barcode)
                 {
@@ -224,7 +224,7 @@ namespace ABServer
 " left outer join mst_item_attributes a5 on a5.id = b.attrib_id_5) " +
 " where b.enterprise_id = '" + extDataObj.enterprise_id + "' and b.company_id = '" + extDataObj.company_id + "' " +
 " and b.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by mst_item.name "), DatabaseType.MySql, out serverError, true);
+" order by mst_item.name "), DatabaseType.Online, out serverError, true);
                 }
                 else if (barcode_type == AbBarcodeTypeNew.Voucher)
                 {
@@ -246,7 +246,7 @@ namespace ABServer
 " left outer join tr_batch on tr_batch.detail_id = det.id) " +
 " where det.enterprise_id = '" + extDataObj.enterprise_id + "' and det.company_id = '" + extDataObj.company_id + "' " +
 " and det.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by det.vid, det.sequence "), DatabaseType.MySql, out serverError, true);
+" order by det.vid, det.sequence "), DatabaseType.Online, out serverError, true);
                     }
                     else if (voucher_type == AbBarcodeVoucherType.MaterialAdjustment || voucher_type == AbBarcodeVoucherType.CreditNote)
                     {
@@ -268,7 +268,7 @@ namespace ABServer
 " where det.enterprise_id = '" + extDataObj.enterprise_id + "' and det.company_id = '" + extDataObj.company_id + "' " +
 " and det.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
 " and ri_tag = 0 " +
-" order by det.vid, det.sequence "), DatabaseType.MySql, out serverError, true);
+" order by det.vid, det.sequence "), DatabaseType.Online, out serverError, true);
                     }
                     else if (voucher_type == AbBarcodeVoucherType.Job)
                     {
@@ -288,7 +288,7 @@ namespace ABServer
 " left outer join tr_batch on tr_batch.detail_id = det.id) " +
 " where det.enterprise_id = '" + extDataObj.enterprise_id + "' and det.company_id = '" + extDataObj.company_id + "' " +
 " and det.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by det.vid, det.sequence "), DatabaseType.MySql, out serverError, true);
+" order by det.vid, det.sequence "), DatabaseType.Online, out serverError, true);
                     }
                     else if (voucher_type == AbBarcodeVoucherType.BOMProduction)
                     {
@@ -306,7 +306,7 @@ namespace ABServer
 " left outer join tr_batch on tr_batch.vid = det.id) " +
 " where det.enterprise_id = '" + extDataObj.enterprise_id + "' and det.company_id = '" + extDataObj.company_id + "' " +
 " and det.id in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by mst_item.name "), DatabaseType.MySql, out serverError, true);
+" order by mst_item.name "), DatabaseType.Online, out serverError, true);
                     }
                     else if (voucher_type == AbBarcodeVoucherType.Order)
                     {
@@ -326,7 +326,7 @@ namespace ABServer
 " left outer join tr_batch on tr_batch.detail_id = det.id) " +
 " where det.enterprise_id = '" + extDataObj.enterprise_id + "' and det.company_id = '" + extDataObj.company_id + "' " +
 " and det.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by det.vid, det.sequence "), DatabaseType.MySql, out serverError, true);
+" order by det.vid, det.sequence "), DatabaseType.Online, out serverError, true);
                     }
                     else if (voucher_type == AbBarcodeVoucherType.InvoiceCustomer || voucher_type == AbBarcodeVoucherType.DirectInvoiceSupplier || voucher_type == AbBarcodeVoucherType.InvoiceSupplier)
                     {
@@ -346,7 +346,7 @@ namespace ABServer
 " left outer join tr_batch on tr_batch.detail_id = det.id) " +
 " where det.enterprise_id = '" + extDataObj.enterprise_id + "' and det.company_id = '" + extDataObj.company_id + "' " +
 " and det.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by det.vid, det.sequence "), DatabaseType.MySql, out serverError, true);
+" order by det.vid, det.sequence "), DatabaseType.Online, out serverError, true);
                     }
                     else if (voucher_type == AbBarcodeVoucherType.ProductionFloorMaterial)
                     {
@@ -366,7 +366,7 @@ namespace ABServer
 " left outer join tr_batch on tr_batch.detail_id = det.id) " +
 " where det.enterprise_id = '" + extDataObj.enterprise_id + "' and det.company_id = '" + extDataObj.company_id + "' " +
 " and det.vid in (" + voucher_ids + ") and val(mst_item.print_barcode & '') = 1 " +
-" order by det.vid, det.sequence "), DatabaseType.MySql, out serverError, true);
+" order by det.vid, det.sequence "), DatabaseType.Online, out serverError, true);
                     }
                 }
 

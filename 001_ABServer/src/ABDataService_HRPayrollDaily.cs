@@ -33,13 +33,13 @@ namespace ABServer
                     DateTime dt = i.for_date.ToDateTimeFromString();
                     dt = new DateTime(dt.Year, dt.Month, dt.Day);
 
-                    ListSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.DeleteEtDailyAttendence,
+                    ListSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtDailyAttendence,
                         new QueryParamML(ParamTypeML.Guid, ExtData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, ExtData.company_id),
                         new QueryParamML(ParamTypeML.Guid, i.employee_id),
                         new QueryParamML(ParamTypeML.Date, dt)));
 
-                    ListSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.DeleteAutoAccrualLeave_OnAttendance,
+                    ListSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAutoAccrualLeave_OnAttendance,
                         new QueryParamML(ParamTypeML.Guid, ExtData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, ExtData.company_id),
                         new QueryParamML(ParamTypeML.Guid, i.employee_id),
@@ -71,7 +71,7 @@ namespace ABServer
                 string ErrorString = string.Empty;
                 filter.salary_wages = ABSalaryWages.Both;
                 string crit = FABHRPayroll.GetHRPayFilterCrit(ExtData, filter);
-                DataSet ds = DataAccess.GetData(ExtData, DatabaseType.Local, DataAccess.GetQuerySubType.Display_DailyAttendence, out ErrorString,
+                DataSet ds = DataAccess.GetData(ExtData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_DailyAttendence, out ErrorString,
                                        new QueryParamML(ParamTypeML.Guid, ExtData.enterprise_id),
                                        new QueryParamML(ParamTypeML.Guid, ExtData.company_id),
                                        new QueryParamML(ParamTypeML.Date, filter.for_date),
@@ -174,16 +174,16 @@ namespace ABServer
                 {
                     if (Setup.attendance == ABAttendance.Daily || Setup.attendance == ABAttendance.DailyOuttimeNotRequired)
                     {
-                        ds = DataAccess.GetData(ExtData, DatabaseType.Local, DataAccess.GetQuerySubType.MonthlyAttendanceProcess_InputDaily, out ErrorString, QParam);
+                        ds = DataAccess.GetData(ExtData, DatabaseType.Online, DataAccess.GetQuerySubType.MonthlyAttendanceProcess_InputDaily, out ErrorString, QParam);
                     }
                     else
                     {
-                        ds = DataAccess.GetData(ExtData, DatabaseType.Local, DataAccess.GetQuerySubType.MonthlyAttendanceProcess_InputMonthly, out ErrorString, QParam);
+                        ds = DataAccess.GetData(ExtData, DatabaseType.Online, DataAccess.GetQuerySubType.MonthlyAttendanceProcess_InputMonthly, out ErrorString, QParam);
                     }
                 }
                 else
                 {
-                    ds = DataAccess.GetData(ExtData, DatabaseType.Local, DataAccess.GetQuerySubType.Display_MonthlyAttendanceDisplay, out ErrorString, QParam);
+                    ds = DataAccess.GetData(ExtData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_MonthlyAttendanceDisplay, out ErrorString, QParam);
                 }
 
                 if (!string.IsNullOrWhiteSpace(ErrorString))
@@ -199,7 +199,7 @@ namespace ABServer
                     if (Setup.attendance == ABAttendance.Daily || Setup.attendance == ABAttendance.DailyOuttimeNotRequired)
                     {
                         FABHRPayroll.ProcessMonthlyAttendance(ExtData, ds, filter, dic_unpaid_leave_reason);
-                        ds = DataAccess.GetData(ExtData, DatabaseType.Local, DataAccess.GetQuerySubType.MonthlyAttendanceProcess_InputDaily, out ErrorString, QParam);
+                        ds = DataAccess.GetData(ExtData, DatabaseType.Online, DataAccess.GetQuerySubType.MonthlyAttendanceProcess_InputDaily, out ErrorString, QParam);
                     }
                 }
 
@@ -308,7 +308,7 @@ namespace ABServer
                     ds = FABDataService.GetMisc(ExtData, "select emp.id, posting.shift_in_time, posting.shift_out_time " +
                     "from mst_employee emp " +
                     "left outer join mst_employee_posting_view posting on posting.emp_id = Emp.id " +
-                    "where emp.code = '" + employee_code + "' or emp.card_no = '" + employee_code + "'", DatabaseType.Local, out Error);
+                    "where emp.code = '" + employee_code + "' or emp.card_no = '" + employee_code + "'", DatabaseType.Online, out Error);
                 }
                 else
                 {
@@ -317,7 +317,7 @@ namespace ABServer
                     "from mst_employee emp " +
                     "left outer join mst_employee_posting posting ON posting.ID = (Select id From mst_employee_posting Where emp_id = emp.ID Order By effective_from Desc limit 1) " +
                     "left outer join mst_employee_shift on mst_employee_shift.id = posting.shift_id " +
-                    "where emp.code = '" + employee_code + "' or emp.card_no = '" + employee_code + "'", DatabaseType.Local, out Error);
+                    "where emp.code = '" + employee_code + "' or emp.card_no = '" + employee_code + "'", DatabaseType.Online, out Error);
                 }
 
                 if (!string.IsNullOrWhiteSpace(Error))
@@ -386,7 +386,7 @@ namespace ABServer
                 //insert update data
                 if (in_out == 0)
                 {
-                    ListSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.UpdateAttendenceInTime,
+                    ListSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateAttendenceInTime,
                                              new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),                                             
                                              new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
                                              new QueryParamML(ParamTypeML.Guid, ExtData.enterprise_id),
@@ -401,7 +401,7 @@ namespace ABServer
                 }
                 else
                 {
-                    ListSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.UpdateAttendenceOutTime,
+                    ListSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateAttendenceOutTime,
                                              new QueryParamML(ParamTypeML.Guid, emp_id),
                                              new QueryParamML(ParamTypeML.Date, for_date),
                                              new QueryParamML(ParamTypeML.DateTime, dtime),
@@ -432,7 +432,7 @@ namespace ABServer
                         "where p.enterprise_id = '" + ExtData.enterprise_id + "' " +
                         "and p.company_id = '" + ExtData.company_id + "' " +
                         "and p.emp_id = '" + emp_id_other + "' and p.effective_from <= '" + for_date.ToDateTime_DayEnd() + "' order by p.effective_from desc "),
-                         DatabaseType.Local, out Error);
+                         DatabaseType.Online, out Error);
 
                     if (!string.IsNullOrWhiteSpace(Error))
                         return new ABServiceRetObject(APIReturnCode.InError, Error);
@@ -485,7 +485,7 @@ namespace ABServer
                         pc_crit = " and E.id in (select distinct vid from tr_expense_claim_detail where ifnull(approved_amount,0) > 0) ";
                 }
 
-                DataSet ds = DataAccess.GetData(ExtData, DatabaseType.Local, DataAccess.GetQuerySubType.GetExpenseClaim, out ErrorString,
+                DataSet ds = DataAccess.GetData(ExtData, DatabaseType.Online, DataAccess.GetQuerySubType.GetExpenseClaim, out ErrorString,
                                        new QueryParamML(ParamTypeML.Guid, ExtData.enterprise_id),
                                        new QueryParamML(ParamTypeML.Guid, ExtData.company_id),
                                        new QueryParamML(ParamTypeML.ReplaceInQuery, pc_crit));
@@ -537,14 +537,14 @@ namespace ABServer
                                             " and day(for_date) = " + d1.Day + ") as prev_time " +
                                             " from mst_employee emp " +
                                             " where emp.company_id = '" + ExtData.company_id + "' and emp.id = '" + info_emp_id_other + "' "),
-                                            DatabaseType.Local, out Error);
+                                            DatabaseType.Online, out Error);
                 if (ds.IsNotValidDataSet())
                 {
                     return new ABServiceRetObject(APIReturnCode.InError, "Invalid Input: emp_id");
                 }
 
                 List<SetDataInfo> ListSetData = new List<SetDataInfo>();
-                ListSetData.Add(new SetDataInfo(DatabaseType.Local, (info.update_type == AbUpdateAttendanceType.InTime ? DataAccess.SetQuerySubType.UpdateAttendenceInTimeAdmin : DataAccess.SetQuerySubType.UpdateAttendenceOutTimeAdmin),
+                ListSetData.Add(new SetDataInfo(DatabaseType.Online, (info.update_type == AbUpdateAttendanceType.InTime ? DataAccess.SetQuerySubType.UpdateAttendenceInTimeAdmin : DataAccess.SetQuerySubType.UpdateAttendenceOutTimeAdmin),
                         new QueryParamML(ParamTypeML.Guid, ExtData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, ExtData.company_id),
                         new QueryParamML(ParamTypeML.Guid, info.emp_id),

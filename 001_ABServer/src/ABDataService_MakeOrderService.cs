@@ -96,7 +96,7 @@ namespace ABServer
                 if (ABConvert.ToGuid(counter_id) != Guid.Empty) { fil = fil + " and inv.pos_counter_id = '" + counter_id + "' "; }
 
                 DataSet ds1 = DataAccess.GetData(ext_data,
-                                                 DatabaseType.MySql,
+                                                 DatabaseType.Online,
                                                  DataAccess.GetQuerySubType.GetPOSInvPendingForDispatch,
                                                  out err_msg,
                                                  new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
@@ -131,7 +131,7 @@ namespace ABServer
                 string err_msg = "";
 
                 DataSet ds1 = DataAccess.GetData(ext_data,
-                                                 DatabaseType.MySql,
+                                                 DatabaseType.Online,
                                                  DataAccess.GetQuerySubType.GetPOSInvPendingForCourier,
                                                  out err_msg,
                                                  new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
@@ -192,7 +192,7 @@ namespace ABServer
                                                                    new QueryParamML(ParamTypeML.String, ""),
                                                                    new QueryParamML(ParamTypeML.String, ext_data.username, 50)
                                                               },
-                                                      dbType: DatabaseType.MySql,
+                                                      dbType: DatabaseType.Online,
                                                       querySubType: DataAccess.SetQuerySubType.UpdatePOSDispatch));
 
                         if (!string.IsNullOrWhiteSpace(info.shipp_comp_id) || !string.IsNullOrWhiteSpace(info.shipp_doc_no))
@@ -204,7 +204,7 @@ namespace ABServer
                                           + " Where id = '" + EscapeMySqlLiteral(info.vid) + "'";
 
                                 lstQry.Add(new SetDataInfo(fieldList: new[] { new QueryParamML(ParamTypeML.ReplaceInQuery, up) },
-                                                           dbType: DatabaseType.MySql,
+                                                           dbType: DatabaseType.Online,
                                                            querySubType: DataAccess.SetQuerySubType.ExecuteMisc));
                             }
                         }
@@ -238,7 +238,7 @@ namespace ABServer
                 ABPeriod p1 = FABUtilityService.GetFinancialPeriodForDate(ext_data, DateTime.Now);
 
                 string user_alias = "";
-                DataSet ds_alias = FABDataService.GetMisc(ext_data, "select alias from ent_user where id = '" + ext_data.user_id + "'", DatabaseType.MySql, out err_msg, true);
+                DataSet ds_alias = FABDataService.GetMisc(ext_data, "select alias from ent_user where id = '" + ext_data.user_id + "'", DatabaseType.Online, out err_msg, true);
                 if (!AbValidateData.IsNotValidDataSet(ds_alias)) { user_alias = ABConvert.ToString(ds_alias.Tables[0].Rows[0]["alias"]); }
 
                 foreach (AbPOSInvForDispatchBatchDetail info in lstInfo)
@@ -255,7 +255,7 @@ namespace ABServer
                                                                                         + " and id <> '" + EscapeMySqlLiteral(info.vid) + "' "
                                                                                         + " and vdate >= '" + p1.FromDate.ToString("yyyy-MM-dd 00:00:00") + "' "
                                                                                         + " and vdate <= '" + p1.ToDate.ToString("yyyy-MM-dd 23:59:59") + "' ",
-                                                                                     DatabaseType.MySql,
+                                                                                     DatabaseType.Online,
                                                                                      out err_msg,
                                                                                      true)))
                         {
@@ -270,7 +270,7 @@ namespace ABServer
                                                                   + " from tr_invoice_dispatch "
                                                                   + " where enterprise_id = '" + ext_data.enterprise_id + "' "
                                                                        + " and company_id = '" + ext_data.company_id + "' "
-                                                                  + " group by batch_prefix ", DatabaseType.MySql, out err_msg, true);
+                                                                  + " group by batch_prefix ", DatabaseType.Online, out err_msg, true);
 
                 //20210223 delete exist
                 lstQry.Add(new SetDataInfo(fieldList: new[]
@@ -279,7 +279,7 @@ namespace ABServer
                                                            new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                                                            new QueryParamML(ParamTypeML.Guid, lstInfo[0].vid)
                                                       },
-                                           dbType: DatabaseType.MySql,
+                                           dbType: DatabaseType.Online,
                                            querySubType: DataAccess.SetQuerySubType.DeletePOSDispatch));
 
                 string vid = "";
@@ -298,7 +298,7 @@ namespace ABServer
                                                                       + " from tr_invoice_dispatch "
                                                                       + " where enterprise_id = '" + ext_data.enterprise_id + "' "
                                                                            + " and company_id = '" + ext_data.company_id + "' "
-                                                                           + " and vid = '" + EscapeMySqlLiteral(lstInfo[0].vid) + "' ", DatabaseType.MySql, out err_msg, true);
+                                                                           + " and vid = '" + EscapeMySqlLiteral(lstInfo[0].vid) + "' ", DatabaseType.Online, out err_msg, true);
 
                     if (!AbValidateData.IsNotValidDataSet(ds_exist)) { return new ABServiceRetObject(APIReturnCode.Failure, "Logistics for this order already updated by " + ABConvert.ToString(ds_exist.Tables[0].Rows[0]["user_name"])); }
                 }
@@ -355,7 +355,7 @@ namespace ABServer
                                                                    new QueryParamML(ParamTypeML.String, info.remark),
                                                                    new QueryParamML(ParamTypeML.String, ext_data.username, 50)
                                                               },
-                                                      dbType: DatabaseType.MySql,
+                                                      dbType: DatabaseType.Online,
                                                       querySubType: DataAccess.SetQuerySubType.UpdatePOSDispatch));
 
                         if (!string.IsNullOrWhiteSpace(info.transporter.id) || !string.IsNullOrWhiteSpace(info.lr_no))
@@ -367,7 +367,7 @@ namespace ABServer
                                           + " Where id = '" + EscapeMySqlLiteral(info.vid) + "'";
 
                                 lstQry.Add(new SetDataInfo(fieldList: new[] { new QueryParamML(ParamTypeML.ReplaceInQuery, up) },
-                                                           dbType: DatabaseType.MySql,
+                                                           dbType: DatabaseType.Online,
                                                            querySubType: DataAccess.SetQuerySubType.ExecuteMisc));
                             }
                         }
@@ -383,7 +383,7 @@ namespace ABServer
                                                                           + " from tr_invoice_dispatch "
                                                                           + " where enterprise_id = '" + ext_data.enterprise_id + "' "
                                                                                + " and company_id = '" + ext_data.company_id + "' "
-                                                                               + " and vid in (" + vid + ")", DatabaseType.MySql, out err_msg, true);
+                                                                               + " and vid in (" + vid + ")", DatabaseType.Online, out err_msg, true);
                     foreach (DataRow dr in ds_wa_batch.Tables[0].Rows)
                     { FABDataService.SendWhatsAppForBatch(ext_data, ABConvert.ToString(dr["batch_no"]), ABConvert.ToString(dr["vid"])); }
                 }
@@ -417,7 +417,7 @@ namespace ABServer
                                                                            + " and year(updated_at) = " + fromDate.Year + " "
                                                                            + " and month(updated_at) = " + fromDate.Month + " "
                                                                            + " and day(updated_at) = " + fromDate.Day + "  "
-                                                                      + " order by updated_at ", DatabaseType.MySql, out err_msg, true);
+                                                                      + " order by updated_at ", DatabaseType.Online, out err_msg, true);
                 foreach (DataRow dr in ds_wa_batch.Tables[0].Rows)
                 { FABDataService.SendWhatsAppForBatch(ext_data, ABConvert.ToString(dr["batch_no"]), ABConvert.ToString(dr["vid"])); }
 
@@ -493,7 +493,7 @@ namespace ABServer
                 string err_msg = string.Empty;
 
                 DataSet ds1 = DataAccess.GetData(ext_data,
-                                                 DatabaseType.MySql,
+                                                 DatabaseType.Online,
                                                  DataAccess.GetQuerySubType.GetPOSCustomerOpening,
                                                  out err_msg,
                                                  new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
@@ -524,7 +524,7 @@ namespace ABServer
 
                 string err = "";
                 DataSet ds1 = DataAccess.GetData(ext_data,
-                                                 DatabaseType.MySql,
+                                                 DatabaseType.Online,
                                                  DataAccess.GetQuerySubType.GetPOSCreditNote,
                                                  out err,
                                                  new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
@@ -557,7 +557,7 @@ namespace ABServer
 
                 string err = "";
                 DataSet ds1 = DataAccess.GetData(ext_data,
-                                                 DatabaseType.MySql,
+                                                 DatabaseType.Online,
                                                  DataAccess.GetQuerySubType.GetPOSOrderAdvance,
                                                  out err,
                                                  new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
@@ -604,7 +604,7 @@ namespace ABServer
             lstQry.Add(new SetDataInfo(fieldList: new[] { new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
                                                           new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                                                           new QueryParamML(ParamTypeML.Guid, counter_id)},
-                                       dbType: DatabaseType.MySql,
+                                       dbType: DatabaseType.Online,
                                        querySubType: DataAccess.SetQuerySubType.DeletePOSCustomerOpening));
 
             return DataAccess.SetData(ext_data, lstQry);

@@ -43,7 +43,7 @@ namespace ABServer
                 }
 
                 string errmsg = string.Empty;
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.Display_OpeningBillsOutstanding, out errmsg
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.Display_OpeningBillsOutstanding, out errmsg
                                                  , new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id)
                                                  , new QueryParamML(ParamTypeML.Guid, extended_data.company_id)
                                                  , new QueryParamML(ParamTypeML.Guid, id));

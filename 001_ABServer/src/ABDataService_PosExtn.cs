@@ -81,7 +81,7 @@ namespace ABServer
                 // The parameters are positional for the GetPromotionFullDetail query. They must
                 // stay in the order enterprise, company, parent-company list, date, extra
                 // condition.
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.PrimaryDb, DataAccess.GetQuerySubType.GetPromotionFullDetail, out sql_cond,
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPromotionFullDetail, out sql_cond,
                     new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, recursiveParentCompany),
@@ -164,7 +164,7 @@ namespace ABServer
 
                 string sql_cond = string.Empty;
 
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.PrimaryDb, DataAccess.GetQuerySubType.GetPendingTenderSettlement, out sql_cond,
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetPendingTenderSettlement, out sql_cond,
                     new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, tender_id),
@@ -272,7 +272,7 @@ namespace ABServer
 
                 string sql_cond = string.Empty;
 
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.PrimaryDb, DataAccess.GetQuerySubType.ShortList_POSCustomerPendingForPayment, out sql_cond,
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.ShortList_POSCustomerPendingForPayment, out sql_cond,
                     new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, voucher_id));
@@ -313,7 +313,7 @@ namespace ABServer
 
                 string sql_cond = string.Empty;
 
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.PrimaryDb, DataAccess.GetQuerySubType.GetItemInfoByCode, out sql_cond,
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemInfoByCode, out sql_cond,
                     new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.String, code));
@@ -392,7 +392,7 @@ namespace ABServer
                     "(select id from mst_rate r where r.price_category_id = A.price_category_id and r.master_type = A.master_type order by effective_from desc limit 1) " +
                     " left outer join mst_rate r1 on (r1.master_id = mst_rate.master_id and r1.item_id = '" + EscapePosSqlValue(item_id) + "' " + sql_cond + ") " +
                     " order by mst_rate.description "
-               , DatabaseType.PrimaryDb, out sql_err, true);
+               , DatabaseType.Online, out sql_err, true);
                 if (!string.IsNullOrWhiteSpace(sql_err)) { return new ABServiceRetObject((APIReturnCode)APIReturnCode.Failed, sql_err); }
 
                 if (ABConvert.IsEmptyDataSet(ds))
@@ -477,7 +477,7 @@ namespace ABServer
                     " left outer join mst_rate on mst_rate.id = " +
                     "(select id from mst_rate r where r.price_category_id = A.price_category_id and r.master_type = A.master_type order by effective_from desc limit 1) " +
                     " order by mst_rate.description "
-                , DatabaseType.PrimaryDb, out sql_err, true);
+                , DatabaseType.Online, out sql_err, true);
                 if (!string.IsNullOrWhiteSpace(sql_err)) { return new ABServiceRetObject((APIReturnCode)APIReturnCode.Failed, sql_err); }
 
                 // The lists are created before the empty check, but on empty data they are not
@@ -586,7 +586,7 @@ namespace ABServer
 
                 string sql_cond = string.Empty;
 
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.PrimaryDb, DataAccess.GetQuerySubType.GetItemGroupInfo, out sql_cond,
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemGroupInfo, out sql_cond,
                     new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, EscapePosSqlValue(search_value)));
@@ -649,7 +649,7 @@ namespace ABServer
                     " where b.enterprise_id = '" + ext_data.enterprise_id + "' and b.company_id = '" + ext_data.company_id + "'" +
                     " and b.item_id = '" + EscapePosSqlValue(info.item_id) + "' and b.barcode = '" + EscapePosSqlValue(info.barcode) + "' and inv.party_id = '" + EscapePosSqlValue(info.party_id) + "'" + sql_cond +
                     " order by b.vtype "
-                    , DatabaseType.PrimaryDb, out sql_err, true);
+                    , DatabaseType.Online, out sql_err, true);
                 if (!string.IsNullOrWhiteSpace(sql_err)) { return new ABServiceRetObject((APIReturnCode)APIReturnCode.Failed, sql_err); }
                 
                 // No row means this barcode and item were never recorded against an invoice for

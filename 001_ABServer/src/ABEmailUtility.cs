@@ -95,7 +95,7 @@ namespace ABServer
             string exceptionMessage = "";
             DataSet dsWabaCampaign = FABDataService.GetMisc(apiData, "select name, paramaters " +
                 " from " + "mst_waba_campaign " +
-                " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and id = '" + ABConvert.ToGuid(waba_campaign_id) + "'", DatabaseType.DEFAULT, out exceptionMessage, true);
+                " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and id = '" + ABConvert.ToGuid(waba_campaign_id) + "'", DatabaseType.Online, out exceptionMessage, true);
 
             if (AbValidateData.IsNotValidDataSet(dsWabaCampaign))
             {
@@ -145,7 +145,7 @@ namespace ABServer
                             " where t.enterprise_id = '" + apiData.enterprise_id + "' " +
                             " and t.company_id = '" + apiData.company_id + "' and t.vid = '" + voucher_guid + "'"
 
-                            ), DatabaseType.DEFAULT, out exceptionMessage, true);
+                            ), DatabaseType.Online, out exceptionMessage, true);
 
                 if (!AbValidateData.IsNotValidDataSet(dsVoucher))
                 {
@@ -457,7 +457,7 @@ namespace ABServer
         internal static string getHtmlStreamStringforPOSOrder(APIExtendedData apiData, string order_id)
         {
             string error = string.Empty;
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.DEFAULT, DataAccess.GetQuerySubType.Display_Order, out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Order, out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
               new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id));
 
             if (!string.IsNullOrWhiteSpace(error))
@@ -571,7 +571,7 @@ namespace ABServer
                 }
                 else
                 {
-                    lst.Add(new SetDataInfo(DatabaseType.DEFAULT, DataAccess.SetQuerySubType.SaveCommunicationLog,
+                    lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveCommunicationLog,
                                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -896,7 +896,7 @@ namespace ABServer
 
                 List<SetDataInfo> lst = new List<SetDataInfo>();
 
-                lst.Add(new SetDataInfo(DatabaseType.DEFAULT, DataAccess.SetQuerySubType.SaveSMSLog,
+                lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveSMSLog,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -954,7 +954,7 @@ namespace ABServer
 
                 dsTemplate = FABDataService.GetMisc(apiData, "select message, dlt_approval_id " +
                     " from " + "con_setup_email_sms_template " +
-                    " where id = '" + ABConvert.ToGuid(sms_template_id) + "'", DatabaseType.DEFAULT, out exceptionMessage, true);
+                    " where id = '" + ABConvert.ToGuid(sms_template_id) + "'", DatabaseType.Online, out exceptionMessage, true);
 
                 if (!AbValidateData.IsNotValidDataSet(dsTemplate))
                 {
@@ -985,7 +985,7 @@ namespace ABServer
                     " from " + "con_setup_email_sms_template " +
                     " where mode = " + AbMenuMaster.EVOUCHER.GetHashCode() + " and vtype = " + vtype.GetHashCode() + add_entry +
                     " Order by is_default desc "
-                    , DatabaseType.DEFAULT, out exceptionMessage, true);
+                    , DatabaseType.Online, out exceptionMessage, true);
 
                 if (!AbValidateData.IsNotValidDataSet(dsTemplate))
                 {
@@ -1082,7 +1082,7 @@ namespace ABServer
 
             DataSet ds = FABDataService.GetMisc(apiData, "select max(valid_upto) as valid_upto " +
                 " from " + "log_otp " +
-                " where phone_no = '" + phone_no.Replace("\\", "").Replace("'", "''") + "'", DatabaseType.DEFAULT, out exceptionMessage, true);
+                " where phone_no = '" + phone_no.Replace("\\", "").Replace("'", "''") + "'", DatabaseType.Online, out exceptionMessage, true);
 
             if (AbValidateData.IsNotValidDataSet(ds))
             {
@@ -1105,7 +1105,7 @@ namespace ABServer
 
             List<SetDataInfo> lst = new List<SetDataInfo>();
 
-            lst.Add(new SetDataInfo(DatabaseType.DEFAULT, DataAccess.SetQuerySubType.log_otp,
+            lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.log_otp,
                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                     new QueryParamML(ParamTypeML.String, phone_no),
@@ -1164,7 +1164,7 @@ namespace ABServer
                         " from " + "et_loyalty_point " +
                         " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
                         " and party_id = '" + dr["pos_party_id"] + "'"
-                        , DatabaseType.DEFAULT, out exceptionMessage, true);
+                        , DatabaseType.Online, out exceptionMessage, true);
                 }
                 else
                 {
@@ -1172,7 +1172,7 @@ namespace ABServer
                         " from " + "et_loyalty_point " +
                         " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
                         " and party_id = '" + dr["pos_party_id"] + "'"
-                        , DatabaseType.DEFAULT, out exceptionMessage, true);
+                        , DatabaseType.Online, out exceptionMessage, true);
                 }
 
                 if (!AbValidateData.IsNotValidDataSet(ds))
@@ -1588,7 +1588,7 @@ namespace ABServer
 
                 if (table_name != "")
                 {
-                    dsDoc = DataAccess.GetData(apiData, DatabaseType.DEFAULT, DataAccess.GetQuerySubType.Get_Voucher_Email_SMS, out exceptionMessage,
+                    dsDoc = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Get_Voucher_Email_SMS, out exceptionMessage,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.Guid, vid),

@@ -406,7 +406,7 @@ namespace ABServer
     				" from ent_company " +
     				" where enterprise_id = '" + apiData.enterprise_id + "' and id = '" + apiData.company_id + "' " +
     				" and (vat_gst_no & '') = '" + gstnAccess + "'"
-                ), DatabaseType.MySql, out msg, true);
+                ), DatabaseType.Online, out msg, true);
 
 			if (AbValidateData.IsNotValidDataSet(ds))
 			{

@@ -53,7 +53,7 @@ namespace ABServer
 
                 string deductor_id = result.Message;
 
-                ABServiceRetObject retObject = FABDataService.ExecuteMisc(apiData, "Update con_setup_general set deductor_id='" + SqlValue(deductor_id) + "' where company_id = '" + SqlValue(apiData.company_id) + "'", DatabaseType.MySQL,
+                ABServiceRetObject retObject = FABDataService.ExecuteMisc(apiData, "Update con_setup_general set deductor_id='" + SqlValue(deductor_id) + "' where company_id = '" + SqlValue(apiData.company_id) + "'", DatabaseType.Online,
                     null);
 
                 if (retObject.ReturnCode != APIReturnCode.Pass)
@@ -158,7 +158,7 @@ namespace ABServer
             string strError = "";
             DataSet ds = FABDataService.GetMisc(apiData, "select con_setup_general.deductor_id " +
                 " from con_setup_general " +
-                " where company_id = '" + SqlValue(apiData.company_id) + "'", DatabaseType.MySQL, out strError, true);
+                " where company_id = '" + SqlValue(apiData.company_id) + "'", DatabaseType.Online, out strError, true);
 
             if (AbValidateData.IsNotValidDataSet(ds))
             {
@@ -293,7 +293,7 @@ namespace ABServer
                 }
 
                 string ErrorMSG;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MySQL, DataAccess.GetQuerySubType.ExpressTDS_AddTransaction,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.ExpressTDS_AddTransaction,
                     out ErrorMSG, new QueryParamML[] { 
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id, 0),
@@ -445,7 +445,7 @@ namespace ABServer
                         ABLogger.LogInfo(apiData, MethodInfo.GetCurrentMethod(), "AddTransaction OK Response For ID: " + ABConvert.ToString(dr["id"]), "ExpTDS_");
                         // Marking the row posted only after success keeps failed rows pending, so
                         // a later run can retry them.
-                        FABDataService.ExecuteMisc(apiData, "update et_tds set posted = 1 where id = '" + SqlValue(ABConvert.ToString(dr["id"])) + "'", DatabaseType.MySQL,
+                        FABDataService.ExecuteMisc(apiData, "update et_tds set posted = 1 where id = '" + SqlValue(ABConvert.ToString(dr["id"])) + "'", DatabaseType.Online,
                         null);
                     }
                     FailCount++;
@@ -480,7 +480,7 @@ namespace ABServer
             DataSet ds = FABDataService.GetMisc(apiData, "select return_id " +
                 " from log_tds_return " +
                 " where enterprise_id = '" + SqlValue(apiData.enterprise_id) + "' and company_id = '" + SqlValue(apiData.company_id) + "' and deductor_id = '" + SqlValue(deductor_id) + "' " +
-                " and return_year = " + year + " and quarter = " + quarter.GetHashCode() + " and form_type = '" + form_type.ToString().Replace("_", "") + "'", DatabaseType.MySQL, out strError, true);
+                " and return_year = " + year + " and quarter = " + quarter.GetHashCode() + " and form_type = '" + form_type.ToString().Replace("_", "") + "'", DatabaseType.Online, out strError, true);
 
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
@@ -500,7 +500,7 @@ namespace ABServer
             
             string return_id = result.JsonDataTable;
             List<SetDataInfo> listsaveinfo = new List<SetDataInfo>();
-            listsaveinfo.Add(new SetDataInfo(DatabaseType.MySQL, DataAccess.SetQuerySubType.SaveTDSReturnID, new QueryParamML[] {
+            listsaveinfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTDSReturnID, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
@@ -535,7 +535,7 @@ namespace ABServer
                 exp_tds_deductee_id = result.Message;
 
                 List<SetDataInfo> listsaveinfo = new List<SetDataInfo>();
-                listsaveinfo.Add(new SetDataInfo(DatabaseType.MySQL, DataAccess.SetQuerySubType.SaveMapCommon, new QueryParamML[] {
+                listsaveinfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMapCommon, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),

@@ -306,7 +306,7 @@ namespace ABServer
                         // The delete runs before the insert in the same batch, so there is at most
                         // one stored figure row per enterprise, company, GSTIN and month. Refiling
                         // a period replaces the earlier figures.
-                        queries.Add(new SetDataInfo(DatabaseType.EnterpriseSchema, DataAccess.SetQuerySubType.DeleteGSTReturnFileFigure,
+                        queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteGSTReturnFileFigure,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.String, info.gstn),
@@ -333,7 +333,7 @@ namespace ABServer
 
                         // Month comes before year here, while the delete query takes year before
                         // month. Keep each order matched to its own query.
-                        queries.Add(new SetDataInfo(DatabaseType.EnterpriseSchema, DataAccess.SetQuerySubType.SaveGSTReturnFileFigure,
+                        queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveGSTReturnFileFigure,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, System.DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -32,7 +32,7 @@ namespace ABServer
                             return null;
                         }
 
-                        DataSet dtJsonData = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.DownloadEInvoiceJson, out error,
+                        DataSet dtJsonData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DownloadEInvoiceJson, out error,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.ReplaceInQuery, voucher_ids),

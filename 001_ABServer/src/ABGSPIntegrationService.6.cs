@@ -82,7 +82,7 @@ namespace ABServer
                                 if (apiData != null)
                                 {
                                     einv_ids.Add(l.bill_id);
-                                    lst.Add(new SetDataInfo(DatabaseType.LocalDB, DataAccess.SetQuerySubType.UpdateEInvoiceInfo,
+                                    lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateEInvoiceInfo,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
@@ -99,7 +99,7 @@ namespace ABServer
                                     if (!string.IsNullOrWhiteSpace(l.eway_bill_no))
                                     {
                                         // Record E-Way Bill No
-                                        lst.Add(new SetDataInfo(DatabaseType.LocalDB, DataAccess.SetQuerySubType.UpdateEWayBillInfo,
+                                        lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateEWayBillInfo,
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id, 0),
                                             new QueryParamML(ParamTypeML.Guid, l.bill_id, 0),
@@ -115,7 +115,7 @@ namespace ABServer
                                         && !ABGeneral.offlineparameters.offlinemode)
                                     {
                                         // Transfer this Call to ASys
-                                        lst.Add(new SetDataInfo(DatabaseType.ABSys, DataAccess.SetQuerySubType.SaveEwayPayment,
+                                        lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEwayPayment,
                                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                                             new QueryParamML(ParamTypeML.String, company_name, 100),
@@ -238,7 +238,7 @@ namespace ABServer
                         // rather than bound as a parameter, so the IsSafeIdList check above must
                         // run before this call and must stay in step with whatever characters the
                         // query needs.
-                        ds = DataAccess.GetData(apiData, DatabaseType.LocalDB, DataAccess.GetQuerySubType.UpdateEInvoiceInfo, out errMsg
+                        ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.UpdateEInvoiceInfo, out errMsg
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id, 0),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, bill_ids, 0)
@@ -353,7 +353,7 @@ namespace ABServer
                             {
                                 if (l.Success)
                                 {
-                                    lst.Add(new SetDataInfo(DatabaseType.LocalDB, DataAccess.SetQuerySubType.UpdateEInvoiceInfo,
+                                    lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateEInvoiceInfo,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
@@ -406,7 +406,7 @@ namespace ABServer
                         {
                             return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input: bill_ids");
                         }
-                        ds = DataAccess.GetData(apiData, DatabaseType.LocalDB, DataAccess.GetQuerySubType.CancelEInvoice, out errMsg
+                        ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.CancelEInvoice, out errMsg
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id, 0),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, bill_ids, 0)
@@ -540,13 +540,13 @@ namespace ABServer
                                         cdate = DateTime.Now;
                                     }
                                     einv_ids.Add(l.bill_id);
-                                    lst.Add(new SetDataInfo(DatabaseType.LocalDB, DataAccess.SetQuerySubType.UpdateEInvoiceCancelBillInfo,
+                                    lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateEInvoiceCancelBillInfo,
                                         new QueryParamML(ParamTypeML.Guid, l.bill_id, 0),
                                         new QueryParamML(ParamTypeML.String, CancelReason, 0),
                                         new QueryParamML(ParamTypeML.Date, cdate, 0)));
                                     // The e-way bill cancelled before the IRN (the first bill's) is kept as cancelled on its invoice.
                                     if (!string.IsNullOrWhiteSpace(objInput.eway_bill_no) && l.bill_id == objInput.detail[0].bill_id)
-                                        lst.Add(new SetDataInfo(DatabaseType.LocalDB, DataAccess.SetQuerySubType.UpdateEWayCancelBillInfo, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                                        lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateEWayCancelBillInfo, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, l.bill_id), new QueryParamML(ParamTypeML.Date, cdate)));
                                 }
                             }
@@ -669,7 +669,7 @@ namespace ABServer
                                 if (apiData != null)
                                 {
                                     bill_ids.Add(l.bill_id);
-                                    lst.Add(new SetDataInfo(DatabaseType.LocalDB, DataAccess.SetQuerySubType.UpdateEWayBillInfo,
+                                    lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateEWayBillInfo,
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
                                         new QueryParamML(ParamTypeML.Guid, apiData.company_id, 0),
                                         new QueryParamML(ParamTypeML.Guid, l.bill_id, 0),
@@ -711,7 +711,7 @@ namespace ABServer
                                 && !ABGeneral.offlineparameters.offlinemode)
                             {
                                 // Transfer this Call to ASys
-                                lst.Add(new SetDataInfo(DatabaseType.ABSys, DataAccess.SetQuerySubType.SaveEwayPayment,
+                                lst.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEwayPayment,
                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                                     new QueryParamML(ParamTypeML.String, company_name, 100),

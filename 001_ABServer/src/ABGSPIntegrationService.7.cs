@@ -41,7 +41,7 @@ namespace ABServer
                             }
 
                             string strQueryId;
-                            dsSource = DataAccess.GetData(apiData, DatabaseType.Mysql, DataAccess.GetQuerySubType.CancelEWayBill, out strQueryId, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, bill_ids));
+                            dsSource = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.CancelEWayBill, out strQueryId, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, bill_ids));
 
                             if (!String.IsNullOrWhiteSpace(strQueryId))
                             {
@@ -197,7 +197,7 @@ namespace ABServer
                                     AckDt = DateTime.Now;
                                 }
 
-                                lstSetInfo.Add(new SetDataInfo(DatabaseType.Mysql, DataAccess.SetQuerySubType.UpdateEWayCancelBillInfo,
+                                lstSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateEWayCancelBillInfo,
                                                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                                     new QueryParamML(ParamTypeML.Guid, objEWAYResponse.bill_id),
@@ -283,7 +283,7 @@ namespace ABServer
                         }
 
                         string strQueryId;
-                        DataSet dsSource = DataAccess.GetData(apiData, DatabaseType.Mysql, DataAccess.GetQuerySubType.DownloadEWayBillJson, out strQueryId, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                        DataSet dsSource = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DownloadEWayBillJson, out strQueryId, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                                                                                                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                                                                                                                 new QueryParamML(ParamTypeML.ReplaceInQuery, voucher_ids));
 
@@ -308,7 +308,7 @@ namespace ABServer
                         // having no extra items.
                         if (vtype == AbMenuMaster.materials_issues)
                         {
-                            dsReplaceItem = DataAccess.GetData(apiData, DatabaseType.Mysql, DataAccess.GetQuerySubType.DownloadEWayBillJsonRMIss, out strQueryId, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+                            dsReplaceItem = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DownloadEWayBillJsonRMIss, out strQueryId, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                                                                                                                                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                                                                                                                                     new QueryParamML(ParamTypeML.ReplaceInQuery, voucher_ids));
 

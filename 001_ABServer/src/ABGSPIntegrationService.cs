@@ -50,7 +50,7 @@ namespace ABServer
             {
                 string errorString = string.Empty;
 
-                var userDataOfLocation = DataAccess.GetData(apiData, DatabaseType.DefaultDB, DataAccess.GetQuerySubType.GetGSTNInfoFromLocation, out errorString,
+                var userDataOfLocation = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetGSTNInfoFromLocation, out errorString,
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                             new QueryParamML(ParamTypeML.String, GSTN.Replace("'", "")));
@@ -115,7 +115,7 @@ namespace ABServer
                                                                    " and day(to_date) = " + ToDate.Day +
                                                                    " and month(to_date) = " + ToDate.Month +
                                                                    " and year(to_date) = " + ToDate.Year,
-                                                                    DatabaseType.DefaultDB,
+                                                                    DatabaseType.Online,
                                                                      out errorString,
                                                                     true);
 
@@ -128,7 +128,7 @@ namespace ABServer
             if (!AbValidateData.IsNotValidDataSet(inpDataSet))
             {
                 GuidID = ABConvert.ToGuid(inpDataSet.Tables[0].Rows[0]["id"]);
-                setData.Add(new SetDataInfo(DatabaseType.DefaultDB, DataAccess.SetQuerySubType.ExecuteMisc,
+                setData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                 new QueryParamML(ParamTypeML.ReplaceInQuery," update gstr_filing set updated_at = now() where id = '"+GuidID+"' ")));
             }
             else
@@ -136,7 +136,7 @@ namespace ABServer
                 // A new id is minted only when no filing matched. The JSON file name below follows
                 // this id.
                 GuidID = Guid.NewGuid();
-                setData.Add(new SetDataInfo(DatabaseType.DefaultDB, DataAccess.SetQuerySubType.SaveGSTRFiling,
+                setData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveGSTRFiling,
                                 new QueryParamML(ParamTypeML.Guid, GuidID),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -180,13 +180,13 @@ namespace ABServer
                 // The empty city_id column is a placeholder. It is filled in on the row below when
                 // a city with the same name already exists for the company.
                 var dataSet = FABDataService.GetMisc(apiData, new Query(" select p.city, '' as city_id  from ab_pincode p " + " where p.pincode = '" + EscapeSqlLiteral(tempObj.pincode) + "'"),
-                                                                                DatabaseType.MasterDB, out errorString, true);
+                                                                                DatabaseType.Static, out errorString, true);
 
                 if (!AbValidateData.IsNotValidDataSet(dataSet))
                 {
                     var cityDataSet = FABDataService.GetMisc(apiData, "select id from mst_city " +
                                                                             " where company_id = '" + apiData.company_id + "' and name = '" + EscapeSqlLiteral(ABConvert.ToString(dataSet.Tables[0].Rows[0]["city"])) + "' ",
-                                                                                DatabaseType.DefaultDB, out errorString, true);
+                                                                                DatabaseType.Online, out errorString, true);
 
                     if (!AbValidateData.IsNotValidDataSet(cityDataSet))
                     {
@@ -334,7 +334,7 @@ namespace ABServer
 
                     List<SetDataInfo> setData = new List<SetDataInfo>();
 
-                    setData.Add(new SetDataInfo(DatabaseType.DefaultDB, DataAccess.SetQuerySubType.DeleteTaxproGSTR2A,
+                    setData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteTaxproGSTR2A,
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                         new QueryParamML(ParamTypeML.String, gstin.Replace("'", "")),
@@ -354,7 +354,7 @@ namespace ABServer
                             {
                                 foreach (var itmRow in invRow.itms)
                                 {
-                                    setData.Add(new SetDataInfo(DatabaseType.DefaultDB, DataAccess.SetQuerySubType.SaveTaxproGSTR2A,
+                                    setData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTaxproGSTR2A,
                                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -396,7 +396,7 @@ namespace ABServer
                             {
                                 foreach (var itmRow in invRow.itms)
                                 {
-                                    setData.Add(new SetDataInfo(DatabaseType.DefaultDB, DataAccess.SetQuerySubType.SaveTaxproGSTR2A,
+                                    setData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTaxproGSTR2A,
                                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

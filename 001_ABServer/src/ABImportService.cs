@@ -195,7 +195,7 @@ namespace ABServer
                 {
                     DataSet ds = FABDataService.GetMisc(apiData, "Select ab_col_name, excel_col_name, default_value, enterprise_id " +
                                                             " from mst_excel_format " +
-                                                            " where master_id = '" + format_id + "'", DatabaseType.Misc, out error, true);
+                                                            " where master_id = '" + format_id + "'", DatabaseType.Online, out error, true);
 
                     if (!AbValidateData.IsNotValidDataSet(ds))
                     {
@@ -242,7 +242,7 @@ namespace ABServer
                 APIExtendedData apiData = APIExtendedData.GetExtendedData(retObject);
                 List<SetDataInfo> qList = new List<SetDataInfo>();
 
-                qList.Add(new SetDataInfo(DatabaseType.Misc, DataAccess.SetQuerySubType.Delete_ExcelColumnMapping, new QueryParamML[]{
+                qList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_ExcelColumnMapping, new QueryParamML[]{
                     new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
                     new QueryParamML(ParamTypeML.Guid, format_id) }));
 
@@ -282,7 +282,7 @@ namespace ABServer
 
                 // The delete is queued ahead of the inserts, and the whole list is sent in one
                 // SetData call, so a save replaces the format's mapping as one batch.
-                qList.Add(new SetDataInfo(DatabaseType.Misc, DataAccess.SetQuerySubType.Delete_ExcelColumnMapping, new QueryParamML[]{
+                qList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_ExcelColumnMapping, new QueryParamML[]{
                     new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
                     new QueryParamML(ParamTypeML.Guid, format_id) }));
 
@@ -303,7 +303,7 @@ namespace ABServer
                             excel_col_name.Add(info.excel_col_name.ToUpper());
                     }
 
-                    qList.Add(new SetDataInfo(DatabaseType.Misc, DataAccess.SetQuerySubType.Save_ExcelColumnMapping, new QueryParamML[]{
+                    qList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_ExcelColumnMapping, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, enterprise_specific ? apiData.enterprise_id : ""),

@@ -29,7 +29,7 @@ namespace ABServer
 
             List<SetDataInfo> listForSaveInDbase = new List<SetDataInfo>();
             listForSaveInDbase.Add(
-                new SetDataInfo(DatabaseType.SQLServer, DataAccess.SetQuerySubType.SaveLogPaymentLink, new QueryParamML[] {
+                new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveLogPaymentLink, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -61,7 +61,7 @@ namespace ABServer
                                                             " from tr_invoice i " +
                                                             " left outer join mst_party on mst_party.id = i.party_id " +
                                                             " where i.company_id = '" + SqlValue(apiData.company_id) + "' " +
-                                                            " and i.id = '" + SqlValue(info.ORDERID) + "'", DatabaseType.SQLServer, out strError);
+                                                            " and i.id = '" + SqlValue(info.ORDERID) + "'", DatabaseType.Online, out strError);
             if (AbValidateData.IsNotValidDataSet(DS)) return new ABServiceRetObject(APIReturnCode.ExecuteFailed, "Invalid Order ID in response");
 
             DataRow dr = DS.Tables[0].Rows[0];
@@ -73,7 +73,7 @@ namespace ABServer
             {
                 List<SetDataInfo> listForSaveInDbase = new List<SetDataInfo>();
                 listForSaveInDbase.Add(
-                    new SetDataInfo(DatabaseType.SQLServer, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                    new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.ReplaceInQuery,"update log_payment_link set payment_received = 1, payment_received_id = '" + SqlValue(info.TXNID) + "' where vid = '" + SqlValue(info.ORDERID) + "' and payment_link_type = " + AbPaymentLink.PayTM_Link.GetHashCode())
                         }));
                 DataAccess.SetData(apiData, listForSaveInDbase);
@@ -165,7 +165,7 @@ namespace ABServer
                      " where company_id = '" + SqlValue(apiData.company_id) + "' " +
                      " and vid = '" + SqlValue(bill_id) + "' " +
                      " and payment_link_type = " + vtype_payment;
-            DataSet DS = FABDataService.GetMisc(apiData, strSql, DatabaseType.SQLServer, out strError);
+            DataSet DS = FABDataService.GetMisc(apiData, strSql, DatabaseType.Online, out strError);
             if (AbValidateData.IsNotValidDataSet(DS)) return new ABServiceRetObject(APIReturnCode.ExecuteFailed, "Invalid bill_id");
             #endregion
 
@@ -278,12 +278,12 @@ namespace ABServer
             List<SetDataInfo> listForSaveInDbase = new List<SetDataInfo>();
 
             listForSaveInDbase.Add(
-                new SetDataInfo(DatabaseType.SQLServer, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.ReplaceInQuery,
                         "Delete from log_payment_link where enterprise_id='" + SqlValue(apiData.enterprise_id) + "' and company_id='" + SqlValue(apiData.company_id) + "' and vid='" + SqlValue(info.bill_id) + "' and payment_link_type = " + AbPaymentLink.QR_Code.GetHashCode() )
                     }));
             listForSaveInDbase.Add(
-                new SetDataInfo(DatabaseType.SQLServer, DataAccess.SetQuerySubType.SaveLogPaymentLink, new QueryParamML[] {
+                new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveLogPaymentLink, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -326,7 +326,7 @@ namespace ABServer
                 " from log_payment_link p " +
                 " where p.enterprise_id = '" + SqlValue(apiData.enterprise_id) + "' " +
                 " and p.company_id = '" + SqlValue(apiData.company_id) + "' and p.payment_link_type in (" + AbPaymentLink.PayTM_Link.GetHashCode() + ", " + AbPaymentLink.QR_Code.GetHashCode() + ") group by p.payment_link_type "
-                ), DatabaseType.SQLServer, out strError);
+                ), DatabaseType.Online, out strError);
 
             if (!string.IsNullOrWhiteSpace(strError)) return new ABServiceRetObject(APIReturnCode.ExecuteFailed, strError);
 

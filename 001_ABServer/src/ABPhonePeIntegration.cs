@@ -43,7 +43,7 @@ namespace ABServer
             List<SetDataInfo> setInfoList = new List<SetDataInfo>();
             setInfoList.Add(
                   new SetDataInfo(
-                     ABGeneral.DatabaseType.Master,
+                     ABGeneral.DatabaseType.Online,
                      DataAccess.SetQuerySubType.SaveLogPaymentLink,
                      new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
@@ -145,7 +145,7 @@ namespace ABServer
             string strQuery = "select resp_ref_no as link_id, amount, payment_received_id " +
                               " from log_payment_link " +
                               " where company_id = '" + apiData.company_id + "' and vid = '" + safeBillId + "' and payment_link_type = " + linkpaymenttype;
-            DataSet ds = FABDataService.GetMisc(apiData, strQuery, ABGeneral.DatabaseType.Master, out strCondition, true);
+            DataSet ds = FABDataService.GetMisc(apiData, strQuery, ABGeneral.DatabaseType.Online, out strCondition, true);
             // No matching log row means no link or QR code was ever created for this bill in this
             // company.
             if (ABGeneral.AbValidateData.IsNotValidDataSet(ds))
@@ -187,7 +187,7 @@ namespace ABServer
                 "update log_payment_link set payment_received_id = '" + txnId + "' " +
                 " where company_id = '" + apiData.company_id + "'" +
                 " and vid = '" + safeBillId + "' " +
-                " and payment_link_type = " + linkpaymenttype, ABGeneral.DatabaseType.Master);
+                " and payment_link_type = " + linkpaymenttype, ABGeneral.DatabaseType.Online);
 
             retObject = new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.Success, "");
 
@@ -217,7 +217,7 @@ namespace ABServer
             List<SetDataInfo> setInfoList = new List<SetDataInfo>();
             setInfoList.Add(
                   new SetDataInfo(
-                     ABGeneral.DatabaseType.Master,
+                     ABGeneral.DatabaseType.Online,
                      DataAccess.SetQuerySubType.ExecuteMisc,
                      new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete from log_payment_link where enterprise_id='"
                      + apiData.enterprise_id + "' and company_id='" + apiData.company_id
@@ -230,7 +230,7 @@ namespace ABServer
             dynamic jobj = ABConvert.JsonToDynamicObject(integRet.Message);
             setInfoList.Add(
                   new SetDataInfo(
-                     ABGeneral.DatabaseType.Master,
+                     ABGeneral.DatabaseType.Online,
                      DataAccess.SetQuerySubType.SaveLogPaymentLink,
                      new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),

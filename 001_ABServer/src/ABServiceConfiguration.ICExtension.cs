@@ -46,7 +46,7 @@ namespace ABServer
             // adding a second one. The signature mapping rows are not deleted here.
             lstSetData.Add(new SetDataInfo
                 (
-                    DatabaseType.ABMaster,
+                    DatabaseType.Online,
                     DataAccess.SetQuerySubType.DeletePrintConfiguration,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -55,7 +55,7 @@ namespace ABServer
 
             lstSetData.Add(new SetDataInfo
                 (
-                    DatabaseType.ABMaster,
+                    DatabaseType.Online,
                     DataAccess.SetQuerySubType.SavePrintConfiguration,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -106,7 +106,7 @@ namespace ABServer
                     {
                         lstSetData.Add(new SetDataInfo
                             (
-                                DatabaseType.ABMaster,
+                                DatabaseType.Online,
                                 DataAccess.SetQuerySubType.SavePrintConfiguration_DigitalSignMapping,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -141,7 +141,7 @@ namespace ABServer
                 DataSet dsData = DataAccess.GetData
                                 (
                                     apiData,
-                                    DatabaseType.ABMaster,
+                                    DatabaseType.Online,
                                     DataAccess.GetQuerySubType.GetDocumentGeneralConfiguration,
                                     out sErr,
                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -207,7 +207,7 @@ namespace ABServer
                 DataSet ds = DataAccess.GetData
                             (
                                 apiData,
-                                DatabaseType.ABMaster,
+                                DatabaseType.Online,
                                 DataAccess.GetQuerySubType.GetVoucherNumberConfiguration,
                                 out sErr,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -253,7 +253,7 @@ namespace ABServer
                     DataSet dsPrefix = DataAccess.GetData
                         (
                             apiData,
-                            DatabaseType.ABMaster,
+                            DatabaseType.Online,
                             DataAccess.GetQuerySubType.GetVoucherNumberConfigurationPrefixMapping,
                             out sErr,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -302,7 +302,7 @@ namespace ABServer
             // that query itself.
             lstSetData.Add(new SetDataInfo
                     (
-                        DatabaseType.ABMaster,
+                        DatabaseType.Online,
                         DataAccess.SetQuerySubType.SaveVoucherConfig,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -322,7 +322,7 @@ namespace ABServer
             // prefix_mapping clears them all.
             lstSetData.Add(new SetDataInfo
                     (
-                        DatabaseType.ABMaster,
+                        DatabaseType.Online,
                         DataAccess.SetQuerySubType.DeleteVoucherConfigPrefixMapping,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -335,7 +335,7 @@ namespace ABServer
                 {
                     lstSetData.Add(new SetDataInfo
                                 (
-                                    DatabaseType.ABMaster,
+                                    DatabaseType.Online,
                                     DataAccess.SetQuerySubType.SaveVoucherConfigPrefixMapping,
                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -356,7 +356,7 @@ namespace ABServer
                 DataSet ds = DataAccess.GetData
                             (
                                 apiData,
-                                DatabaseType.ABMaster,
+                                DatabaseType.Online,
                                 DataAccess.GetQuerySubType.IsDefaultPrefixExist,
                                 out sError,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -373,7 +373,7 @@ namespace ABServer
                 {
                     lstSetData.Add(new SetDataInfo
                                 (
-                                    DatabaseType.ABMaster,
+                                    DatabaseType.Online,
                                     DataAccess.SetQuerySubType.SavePrefix,
                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -410,7 +410,7 @@ namespace ABServer
 
             lstSetData.Add(new SetDataInfo
                 (
-                    DatabaseType.ABMaster,
+                    DatabaseType.Online,
                     DataAccess.SetQuerySubType.SaveDocumentGeneralConfig,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -510,7 +510,7 @@ namespace ABServer
             // or role in the company is removed.
             lstSetData.Add(new SetDataInfo
                         (
-                            DatabaseType.ABMaster,
+                            DatabaseType.Online,
                             DataAccess.SetQuerySubType.DeleteUserMenuRights,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -555,7 +555,7 @@ namespace ABServer
 
                     lstSetData.Add(new SetDataInfo
                                 (
-                                    DatabaseType.ABMaster,
+                                    DatabaseType.Online,
                                     DataAccess.SetQuerySubType.SaveUserMenuRights,
                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),

@@ -55,7 +55,7 @@ namespace ABServer
                                                            + " from shopify_order "
                                                            + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + addFilter
                                                            + " order by created_at, shopify_id "
-                                                           , DatabaseType.ShoperateProfile, out sysMessage);
+                                                           , DatabaseType.Online, out sysMessage);
 
             if (AbValidateData.IsNotValidDataSet(dsList))
             {
@@ -89,7 +89,7 @@ namespace ABServer
             order_ids = order_ids.Remove(order_ids.Length - 1);
 
             List<SetDataInfo> lstQueryData = new List<SetDataInfo>();
-            lstQueryData.Add(new SetDataInfo(DatabaseType.ShoperateProfile, DataAccess.SetQuerySubType.DeleteShopifyOrderByIDs, new QueryParamML[]
+            lstQueryData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteShopifyOrderByIDs, new QueryParamML[]
                {
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -129,7 +129,7 @@ namespace ABServer
                                                            + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + addFilter
                                                            + " and shopify_id in (" + order_ids + ") "
                                                            + " order by created_at, shopify_id "
-                                                           , DatabaseType.ShoperateProfile, out sysMessage);
+                                                           , DatabaseType.Online, out sysMessage);
 
             if (AbValidateData.IsNotValidDataSet(dsList))
             {
@@ -157,7 +157,7 @@ namespace ABServer
 
                     if (!AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(apiData, " select id  "
                                                                                    + " from " + orderOrInvoice + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and vtype = " + save_for.GetHashCode() + " and udf1 is not null and udf1 = '" + safe_shopify_id + "' "
-                                                                                   , DatabaseType.ShoperateProfile, out sysMessage)))
+                                                                                   , DatabaseType.Online, out sysMessage)))
                     {
                         AbGeneralFunction.AddInFail(dtFailed, 0, shopify_id, "Already Processed");
                         continue;
@@ -245,7 +245,7 @@ namespace ABServer
                     DataSet dsOrderInfo = FABDataService.GetMisc(apiData, " select id, prefix, num, suffix, vno "
                                                                            + " from tr_order "
                                                                            + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and remark = '" + (v.remark ?? "").Replace("'", "''") + "'"
-                                                                           , DatabaseType.ShoperateProfile, out sysMessage);
+                                                                           , DatabaseType.Online, out sysMessage);
 
                     bool isInsert = false;
                     if (!AbValidateData.IsNotValidDataSet(dsOrderInfo))
@@ -308,7 +308,7 @@ namespace ABServer
                                                         + " from mst_pos_counter "
                                                         + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'"
                                                         + "  and id = '" + (counter_id ?? "").Replace("'", "''") + "'"
-                                                        , DatabaseType.ShoperateProfile, out sysMessage);
+                                                        , DatabaseType.Online, out sysMessage);
 
             if (!AbValidateData.IsNotValidDataSet(dsCat))
             {
@@ -320,7 +320,7 @@ namespace ABServer
             
             DataSet dsPosCust = FABDataService.GetMisc(apiData, " select id, name "
                                                                 + " from mst_pos_customer "
-                                                                + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and referal_code = '" + customerCode.Replace("'", "''") + "'", DatabaseType.ShoperateProfile, out sysMessage);
+                                                                + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and referal_code = '" + customerCode.Replace("'", "''") + "'", DatabaseType.Online, out sysMessage);
 
             if (!AbValidateData.IsNotValidDataSet(dsPosCust))            ////Get Data
             {

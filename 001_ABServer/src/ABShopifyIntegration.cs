@@ -33,7 +33,7 @@ namespace ABServer
                 string connData = ABGeneral.ABConvert.ClassToJson(setupData);
                 List<SetDataInfo> lstData = new List<SetDataInfo>();
                 #region Save in Database
-                lstData.Add(new SetDataInfo(ABGeneral.DatabaseType.ABMeta,
+                lstData.Add(new SetDataInfo(ABGeneral.DatabaseType.Online,
                    DataAccess.SetQuerySubType.SaveUpdate_Integration_Config_Without_bank,
                    new QueryParamML[] {
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(),0),

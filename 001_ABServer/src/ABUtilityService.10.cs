@@ -26,7 +26,7 @@ namespace ABServer
                     APIExtendedData callerExtendedData = new APIExtendedData();
                     callerExtendedData.db_name = db_name;
                     string errordetail;
-                    DataSet dataSetFormat = FABDataService.GetMisc(callerExtendedData, "select * from ab_print_format", DatabaseType.TransactionDB, out errordetail);
+                    DataSet dataSetFormat = FABDataService.GetMisc(callerExtendedData, "select * from ab_print_format", DatabaseType.Online, out errordetail);
                     foreach (DataRow rowData in dataSetFormat.Tables[0].Rows)
                     {
                         string extractPath = format_path + ABGeneral.ABConvert.ToInt32(rowData["vtype"]).ToString("D4") + @"\";
@@ -145,7 +145,7 @@ namespace ABServer
                     return retObj;
                 List<SetDataInfo> affectedEntityRow = new List<SetDataInfo>();
                 affectedEntityRow.Add(
-                                       new SetDataInfo(DatabaseType.MasterDB, DataAccess.SetQuerySubType.SaveLogBackupRequest, new QueryParamML[] {
+                                       new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveLogBackupRequest, new QueryParamML[] {
                                            new QueryParamML(ParamTypeML.Guid, callerExtendedData.user_id),
                                            new QueryParamML(ParamTypeML.Guid, callerExtendedData.company_id),
                                            new QueryParamML(ParamTypeML.Guid, callerExtendedData.enterprise_id),
@@ -170,7 +170,7 @@ namespace ABServer
             try
             {
                 string error;
-                DataSet unprocessedReq = FABDataService.GetMisc(null, @"select * from log_backup_request  where status = " + ABBackupRequestStatus.Initiated.GetHashCode() + " order by updated_at ", DatabaseType.MasterDB, out error);
+                DataSet unprocessedReq = FABDataService.GetMisc(null, @"select * from log_backup_request  where status = " + ABBackupRequestStatus.Initiated.GetHashCode() + " order by updated_at ", DatabaseType.Static, out error);
                 foreach (DataRow rowData in unprocessedReq.Tables[0].Rows)
                 {
                     APIExtendedData tempCallerExtendedData = new APIExtendedData();
@@ -182,7 +182,7 @@ namespace ABServer
                     {
                         List<SetDataInfo> affectedEntityRow = new List<SetDataInfo>();
                         affectedEntityRow.Add(
-                                                new SetDataInfo(DatabaseType.MasterDB, DataAccess.SetQuerySubType.UpdateLogBackupRequestStatus, new QueryParamML[] {
+                                                new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.UpdateLogBackupRequestStatus, new QueryParamML[] {
                                         new QueryParamML(ParamTypeML.Guid, ABConvert.ToString(rowData["id"])),
                                         new QueryParamML(ParamTypeML.Int, ABBackupRequestStatus.Completed.GetHashCode())
                                                 })

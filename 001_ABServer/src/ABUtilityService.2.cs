@@ -48,7 +48,7 @@ namespace ABServer
                     foreach (string q in x)
                     {
                         var set_data = new List<SetDataInfo>();
-                        set_data.Add(new SetDataInfo(DatabaseType.MySQLServer, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, q)));
+                        set_data.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, q)));
                         ret_obj = DataAccess.SetData(null, set_data);
                         if (ret_obj.ReturnCode != (int)APIReturnCode.OK)
                         {
@@ -64,7 +64,7 @@ namespace ABServer
                 else
                 {
                     var set_data = new List<SetDataInfo>();
-                    set_data.Add(new SetDataInfo(DatabaseType.MySQLCompany, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "SET foreign_key_checks = 0;")));
+                    set_data.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "SET foreign_key_checks = 0;")));
                     ret_obj = DataAccess.SetData(ext, set_data);
 
                     if (ret_obj.ReturnCode != (int)APIReturnCode.OK)
@@ -84,7 +84,7 @@ namespace ABServer
                             q_new = q_new.Replace("AB_BYTE_DATA" + aByteStr + "AB_BYTE_DATA", "@1");
 
                             set_data = new List<SetDataInfo>();
-                            set_data.Add(new SetDataInfo(DatabaseType.MySQLCompany, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, q_new),
+                            set_data.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, q_new),
                                                new QueryParamML(ParamTypeML.Binary, aByte1)));
                             ret_obj = DataAccess.SetData(ext, set_data);
                             if (ret_obj.ReturnCode != (int)APIReturnCode.OK)
@@ -95,7 +95,7 @@ namespace ABServer
                         else
                         {
                             set_data = new List<SetDataInfo>();
-                            set_data.Add(new SetDataInfo(DatabaseType.MySQLCompany, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, q_new)));
+                            set_data.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, q_new)));
                             ret_obj = DataAccess.SetData(ext, set_data);
 
                             if (ret_obj.ReturnCode != (int)APIReturnCode.OK)
@@ -107,7 +107,7 @@ namespace ABServer
 
                     File.Delete(file_name);
                     set_data = new List<SetDataInfo>();
-                    set_data.Add(new SetDataInfo(DatabaseType.MySQLCompany, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "SET foreign_key_checks = 1;")));
+                    set_data.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML(ParamTypeML.ReplaceInQuery, "SET foreign_key_checks = 1;")));
                     ret_obj = DataAccess.SetData(ext, set_data);
 
                     if (ret_obj.ReturnCode != (int)APIReturnCode.OK)
@@ -158,7 +158,7 @@ namespace ABServer
             {
                 string error_info = string.Empty;
 
-                DataSet ds = DataAccess.GetData(null, DatabaseType.MySQLServer,
+                DataSet ds = DataAccess.GetData(null, DatabaseType.Static,
                                                         DataAccess.GetQuerySubType.GetDocumentURLInfo, out error_info, new QueryParamML[]
                                                         {
                                                                     new QueryParamML(ParamTypeML.Guid, url_id),
@@ -242,7 +242,7 @@ namespace ABServer
                 }
 
 
-                DataSet ds = FABDataService.GetMisc(null, query, DatabaseType.MySQLServer, out error_message);
+                DataSet ds = FABDataService.GetMisc(null, query, DatabaseType.Static, out error_message);
 
                 if (!String.IsNullOrWhiteSpace(error_message))
                 {
@@ -370,7 +370,7 @@ namespace ABServer
                             " where sub.product_type in (2,3,4,5)  and datediff(now(), Sub.to_period) in (1,10,20) ";
                 }
 
-                DataSet ds = FABDataService.GetMisc(null, query, DatabaseType.MySQLServer, out error_message);
+                DataSet ds = FABDataService.GetMisc(null, query, DatabaseType.Static, out error_message);
 
                 if (!String.IsNullOrWhiteSpace(error_message))
                 {
@@ -458,7 +458,7 @@ namespace ABServer
                               ", " + ABAccountsClosureReason.PriceIssue.GetHashCode() + ") ";
                 }
 
-                DataSet ds = FABDataService.GetMisc(null, query, DatabaseType.MySQLServer, out error_message);
+                DataSet ds = FABDataService.GetMisc(null, query, DatabaseType.Static, out error_message);
 
                 if (!String.IsNullOrWhiteSpace(error_message))
                 {
@@ -503,7 +503,7 @@ namespace ABServer
             {
                 string error_info = string.Empty;
 
-                DataSet ds = DataAccess.GetData(null, DatabaseType.MySQLServer,
+                DataSet ds = DataAccess.GetData(null, DatabaseType.Static,
                                                         DataAccess.GetQuerySubType.GetCommunicationLog, out error_info, new QueryParamML[]
                                                         {
                                                                     new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -565,7 +565,7 @@ namespace ABServer
             try
             {
                 string safe_file_name = file_name.Replace("\\", "\\\\").Replace("'", "''");
-                DataSet ds = FABDataService.GetMisc(null, "select * from log_url_transaction where file_name = '" + safe_file_name + "'", DatabaseType.MySQLServer, out error_info);
+                DataSet ds = FABDataService.GetMisc(null, "select * from log_url_transaction where file_name = '" + safe_file_name + "'", DatabaseType.Static, out error_info);
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
                     return new ABServiceRetObject((int)APIReturnCode.Error_Unknown, "Invalid file_name: " + file_name);
@@ -583,7 +583,7 @@ namespace ABServer
 
                 FABDataService.SaveEditLog(ext_data, (int)AbMenuMaster.Customer_URL, vid, vno, (int)ABTransactionActionType.RemarkUpdation, remark, "", set_data);
                 
-                set_data.Add(new SetDataInfo(DatabaseType.MySQLCompany, DataAccess.SetQuerySubType.SaveCustomerRemark,
+                set_data.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveCustomerRemark,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.Guid, vid), new QueryParamML(ParamTypeML.String, vno, 50),
                     new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["vtype"])), new QueryParamML(ParamTypeML.String, remark, 200)));

@@ -80,7 +80,7 @@ namespace ABServer
                 {
                     data_access_is_sql = true;
                     enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Static, "enterprise", ReadWriteMode.ReadOnly);
-                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Master, ext_data.db_name, ReadWriteMode.ReadOnly);
+                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Online, ext_data.db_name, ReadWriteMode.ReadOnly);
                 }
 
                 return DataMaintenance.DeleteCompany(company_id, user_id, enterprise_connectstring, company_connectstring, data_access_is_sql);
@@ -118,7 +118,7 @@ namespace ABServer
                 {
                     data_access_is_sql = true;
                     enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Static, "enterprise", ReadWriteMode.ReadOnly);
-                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Master, ext_data.db_name, ReadWriteMode.ReadOnly);
+                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Online, ext_data.db_name, ReadWriteMode.ReadOnly);
                 }
 
                 return DataMaintenance.RestoreCompanyScript(ext_data.enterprise_id, company_id, ext_data.user_id, enterprise_connectstring, company_connectstring, data_access_is_sql, script_lines, db_type, binary_data);
@@ -156,7 +156,7 @@ namespace ABServer
                 {
                     data_access_is_sql = true;
                     enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Static, "enterprise", ReadWriteMode.ReadOnly);
-                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Master, ext_data.db_name, ReadWriteMode.ReadOnly);
+                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Online, ext_data.db_name, ReadWriteMode.ReadOnly);
                 }
 
                 return DataMaintenance.GetCompanyBackupScript(company_id, enterprise_connectstring, company_connectstring, data_access_is_sql, for_sql, key);
@@ -194,7 +194,7 @@ namespace ABServer
                 {
                     data_access_is_sql = true;
                     enterprise_connectstring = DataAccess.GetConnectionString(DatabaseType.Static, "enterprise", ReadWriteMode.ReadOnly);
-                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Master, ext_data.db_name, ReadWriteMode.ReadOnly);
+                    company_connectstring = DataAccess.GetConnectionString(DatabaseType.Online, ext_data.db_name, ReadWriteMode.ReadOnly);
                 }
 
                 return DataMaintenance.GetEnterpriseBackupScript(enterprise_id, enterprise_connectstring, company_connectstring, data_access_is_sql, for_sql, key);
@@ -554,7 +554,7 @@ namespace ABServer
                             System.IO.File.Delete(mdb_file_path + mdb_file_name + "_Copy.accdb");
 
                             // Remove from Connection
-                            string connect_entry_idx = DatabaseType.Master.ToString() + ABConvert.ToString(ext_data.company_id);
+                            string connect_entry_idx = DatabaseType.Online.ToString() + ABConvert.ToString(ext_data.company_id);
                             if (ServerLocalStaticData.AbDictionaryMDBConnection.ContainsKey(connect_entry_idx))
                             {
                                 ServerLocalStaticData.AbDictionaryMDBConnection[connect_entry_idx].Close();
@@ -608,7 +608,7 @@ namespace ABServer
 
                 // Start of GetData
                 string query_return_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Master, DataAccess.GetQuerySubType.GetFavouriteMenuObject, out query_return_msg
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetFavouriteMenuObject, out query_return_msg
                     , new QueryParamML(ParamTypeML.Guid, user_id)
                     , new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id)
                 );
@@ -674,7 +674,7 @@ namespace ABServer
                 
                 // Start of GetData
                 string query_return_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Master, DataAccess.GetQuerySubType.GetHolidaysForPeriod, out query_return_msg
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetHolidaysForPeriod, out query_return_msg
                     , new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, ext_data.company_id)
                     , new QueryParamML(ParamTypeML.Date, from_date)
@@ -727,7 +727,7 @@ namespace ABServer
                     return ret_val;
                 }
 
-                lstQuery.Add(new SetDataInfo(DatabaseType.Master, DataAccess.SetQuerySubType.SaveFavouriteMenu
+                lstQuery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveFavouriteMenu
                     , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString())
                     , new QueryParamML(ParamTypeML.DateTime, System.DateTime.Now)
                     , new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id)
@@ -763,7 +763,7 @@ namespace ABServer
             try
             {
                 lstQuery.Add(new SetDataInfo(
-                DatabaseType.ServerSettings, DataAccess.SetQuerySubType.SaveReportUICrash,
+                DatabaseType.Static, DataAccess.SetQuerySubType.SaveReportUICrash,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.String, info.model, 50),

@@ -23,7 +23,7 @@ namespace ABServer
                 if (query.Trim().ToUpper().StartsWith("SELECT"))
                 {
                     var data_set = FABDataService.GetMisc(enterprise, query, EnterpriseDB ?
-                            DatabaseType.Enterprise : DatabaseType.Attachment, out message,true);
+                            DatabaseType.Static : DatabaseType.Online, out message,true);
                     if (!string.IsNullOrWhiteSpace(message))
                     {
                         return new ABServiceRetObject(APIReturnCode.Error, "Error in Query: " + Environment.NewLine + message);
@@ -38,7 +38,7 @@ namespace ABServer
                 }
                 var _SetData = new List<SetDataInfo>();
 				_SetData.Add(new SetDataInfo(EnterpriseDB ?
-                        DatabaseType.Enterprise : DatabaseType.Attachment, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                        DatabaseType.Static : DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
 								new QueryParamML(ParamTypeML.ReplaceInQuery, query)
 						}));
                 return DataAccess.SetData(enterprise, _SetData);
@@ -64,12 +64,12 @@ namespace ABServer
                 {
                     return retobj;
                 }
-                _SetData.Add(new SetDataInfo(DatabaseType.Attachment, DataAccess.SetQuerySubType.DeleteShortcutKeys, new QueryParamML[] {
+                _SetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteShortcutKeys, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
                     }));
                 foreach (var item in lstShortcutKey)
                 {
-                    _SetData.Add(new SetDataInfo(DatabaseType.Attachment, DataAccess.SetQuerySubType.SaveShortcutKeys, new QueryParamML[] {
+                    _SetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveShortcutKeys, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
@@ -103,7 +103,7 @@ namespace ABServer
                 {
                     return retobj;
                 }
-                _SetData.Add(new SetDataInfo(DatabaseType.Attachment, DataAccess.SetQuerySubType.DeleteFavouriteMenu, new[] {
+                _SetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteFavouriteMenu, new[] {
 								new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, enterprise.company_id),
                                 new QueryParamML(ParamTypeML.Int, object_id),
@@ -138,7 +138,7 @@ namespace ABServer
                 {
                     return retobj;
                 }
-                _SetData.Add(new SetDataInfo(DatabaseType.Attachment, DataAccess.SetQuerySubType.UpdateDefaultPrintFormat, new[] {
+                _SetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateDefaultPrintFormat, new[] {
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
 								new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, enterprise.company_id),
@@ -167,7 +167,7 @@ namespace ABServer
                     return retobj;
                 }
 
-                _SetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.UpdateDefaultCompany, new[] {
+                _SetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.UpdateDefaultCompany, new[] {
 								new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, user_id),
                                 new QueryParamML(ParamTypeML.Guid, company_id)
@@ -194,7 +194,7 @@ namespace ABServer
                 }
                 string message = string.Empty;
 
-                var data_set = DataAccess.GetData(enterprise, DatabaseType.Attachment, DataAccess.GetQuerySubType.GetShortcutKeys,
+                var data_set = DataAccess.GetData(enterprise, DatabaseType.Online, DataAccess.GetQuerySubType.GetShortcutKeys,
                         out message, new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id));
                 if (!string.IsNullOrWhiteSpace(message))
                 {
@@ -319,7 +319,7 @@ namespace ABServer
                     return retobj;
                 }
                 string message = string.Empty;
-                var data_set = DataAccess.GetData(enterprise, DatabaseType.Enterprise, DataAccess.GetQuerySubType.GetCompanySelectionList,
+                var data_set = DataAccess.GetData(enterprise, DatabaseType.Static, DataAccess.GetQuerySubType.GetCompanySelectionList,
                         out message, new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, user_id));
                 if (!string.IsNullOrWhiteSpace(message))
@@ -334,11 +334,11 @@ namespace ABServer
                     && ServerStatic.GetCompanyGeneralSetup(enterprise).show_sample_company && enterprise.api_key == "TEST_SERVER_API_KEY_PLACEHOLDER"
                     && AbValidateData.IsValidGUID(enterprise_id))
                 {
-                    var enterprise_set = FABDataService.GetMisc(null, "Select business_type From ent_enterprise where id = '" + enterprise_id + "'", DatabaseType.Enterprise, out message,true);
+                    var enterprise_set = FABDataService.GetMisc(null, "Select business_type From ent_enterprise where id = '" + enterprise_id + "'", DatabaseType.Static, out message,true);
                     var sample_company_id = ABConvertBusiness.GetSampleCompany((ABBusinessType)ABConvert.ToInt32(enterprise_set.Tables[0].Rows[0]["business_type"]));
                     if (AbValidateData.IsValidGUID(sample_company_id))
                     {
-                        var sample_set = DataAccess.GetData(enterprise, DatabaseType.Enterprise, DataAccess.GetQuerySubType.GetSampleCompany,
+                        var sample_set = DataAccess.GetData(enterprise, DatabaseType.Static, DataAccess.GetQuerySubType.GetSampleCompany,
                               out message, new QueryParamML(ParamTypeML.Guid, "18901e78-f539-4a80-8b2c-36690c99246a"),
                               new QueryParamML(ParamTypeML.Guid, sample_company_id));
                         if (!AbValidateData.IsNotValidDataSet(sample_set))
@@ -428,7 +428,7 @@ namespace ABServer
                 {
                     return retobj;
                 }
-                _SetData.Add(new SetDataInfo(DatabaseType.Attachment, DataAccess.SetQuerySubType.DeletePrintFormat,
+                _SetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeletePrintFormat,
                             new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
                             new QueryParamML(ParamTypeML.Int, vtype),
                             new QueryParamML(ParamTypeML.Guid, format_id)));
@@ -462,7 +462,7 @@ namespace ABServer
                 var format_data = Convert.FromBase64String(print_format.format_data);
                 if (!print_format.predefined)// Custom Format
                 {
-                    _SetData.Add(new SetDataInfo(DatabaseType.Attachment, DataAccess.SetQuerySubType.SavePrintFormat,
+                    _SetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePrintFormat,
                                 new QueryParamML(ParamTypeML.Guid, print_format.id),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, enterprise.enterprise_id),
@@ -476,7 +476,7 @@ namespace ABServer
                 }
                 else // Predefined
                 {
-                    _SetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.SavePrintFormatInEnterprise,
+                    _SetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SavePrintFormatInEnterprise,
                                 new QueryParamML(ParamTypeML.Guid, print_format.id),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.String, print_format.name, 45),

@@ -25,7 +25,7 @@ namespace ABServer
             }
 
             string errMsg = string.Empty;
-            DataSet ds = DataAccess.GetData(null, DatabaseType.POSDb, DataAccess.GetQuerySubType.GetSubscriptionInfoForEnterprise, out errMsg, new QueryParamML(ParamTypeML.Guid, enterprise_id, 0));
+            DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetSubscriptionInfoForEnterprise, out errMsg, new QueryParamML(ParamTypeML.Guid, enterprise_id, 0));
             if (!string.IsNullOrWhiteSpace(errMsg))
             {
                 return new ABServiceRetObject(APIReturnCode.Error_Exception, errMsg);
@@ -59,7 +59,7 @@ namespace ABServer
                 lrobj.company_detail.Add(lrobjc);
             }
 
-            DataSet dsSavedData = DataAccess.GetData(null, DatabaseType.POSDb, DataAccess.GetQuerySubType.GetLicenseManager, out errMsg, new QueryParamML(ParamTypeML.Guid, enterprise_id, 0));
+            DataSet dsSavedData = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetLicenseManager, out errMsg, new QueryParamML(ParamTypeML.Guid, enterprise_id, 0));
             if (!string.IsNullOrWhiteSpace(errMsg))
             {
                 return new ABServiceRetObject(APIReturnCode.Error_Exception, errMsg);
@@ -74,7 +74,7 @@ namespace ABServer
             List<SetDataInfo> sdif = new List<SetDataInfo>();
             if (ABConvert.IsEmptyDataSet(dsSavedData))
             {
-                sdif.Add(new SetDataInfo(DatabaseType.POSDb, DataAccess.SetQuerySubType.SaveLicenseManager, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0), new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0), new QueryParamML(ParamTypeML.Guid, enterprise_id, 0), new QueryParamML(ParamTypeML.Binary, benc, 0)));
+                sdif.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveLicenseManager, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0), new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0), new QueryParamML(ParamTypeML.Guid, enterprise_id, 0), new QueryParamML(ParamTypeML.Binary, benc, 0)));
             }
             else
             {
@@ -108,7 +108,7 @@ namespace ABServer
 
                 // Updates the stored licence by enterprise_id, so later subscription changes
                 // replace the earlier content.
-                sdif.Add(new SetDataInfo(DatabaseType.POSDb, DataAccess.SetQuerySubType.UpdateLicenseManager, new QueryParamML(ParamTypeML.Guid, enterprise_id, 0), new QueryParamML(ParamTypeML.Binary, benc, 0)));
+                sdif.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.UpdateLicenseManager, new QueryParamML(ParamTypeML.Guid, enterprise_id, 0), new QueryParamML(ParamTypeML.Binary, benc, 0)));
             }
 
             ret = DataAccess.SetData(null, sdif);

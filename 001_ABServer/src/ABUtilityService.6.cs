@@ -126,7 +126,7 @@ namespace ABServer
 
 
                 // Execute
-                FABDataService.ExecuteMisc(ext, CommandList, ABGeneral.DatabaseType.Offline);
+                FABDataService.ExecuteMisc(ext, CommandList, ABGeneral.DatabaseType.Online);
 
                 // Propagate to new databases
                 RetObj = FABDataService.ExecuteMisc(ext, "insert into ent_company (id, updated_at, enterprise_id, company_name, " +
@@ -251,7 +251,7 @@ namespace ABServer
 
 
 
-                FABDataService.ExecuteMisc(ext, CommandList, ABGeneral.DatabaseType.Offline);
+                FABDataService.ExecuteMisc(ext, CommandList, ABGeneral.DatabaseType.Online);
 
 
                 counter++;
@@ -307,7 +307,7 @@ namespace ABServer
                     " group by OS.enterprise_id, OS.bill_id, OS.bill_no, OS.bill_date, OS.location_id, OS.party_id, mst_ledger_group.nature_type, " +
                     "b.ref_no, b.ref_date, b.salesman_id, b.agent_id, iif(b.due_date is not null, b.due_date, b.vdate), " +
                     "val(b.bill_amount & '') * val(b.conv_rate & ''), val(b.bill_amount & ''), iif(b.conv_rate is null, OS.conv_rate, b.conv_rate), iif(b.currency_code is null, OS.cur_code, b.currency_code) " +
-                    " having Round(Sum(iif(OS.debit_credit = 0, OS.amount, - OS.amount)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
+                    " having Round(Sum(iif(OS.debit_credit = 0, OS.amount, - OS.amount)),2) <> 0 ", ABGeneral.DatabaseType.Online, out Message, true);
 
                 if (!AbValidateData.IsNotValidDataSet(DsStock))
                 {
@@ -395,7 +395,7 @@ namespace ABServer
                     " from et_loyalty_point l " +
                     " where l.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by l.enterprise_id, l.counter_id, l.party_id, l.card_type_id " +
-                    " having round(sum(iif(l.earn_redeem = 0, l.points, -l.points)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
+                    " having round(sum(iif(l.earn_redeem = 0, l.points, -l.points)),2) <> 0 ", ABGeneral.DatabaseType.Online, out Message, true);
 
                 if (!AbValidateData.IsNotValidDataSet(DsStock))
                 {
@@ -415,7 +415,7 @@ namespace ABServer
                         RetObj = FABDataService.ExecuteMisc(ext, " INSERT INTO et_loyalty_point(id,updated_at,enterprise_id,company_id,vtype,vid,vno,vdate,counter_id,party_id,card_type_id,earn_redeem,points) " +
                             "Values('"+ Guid.NewGuid() + "',#"+ DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#,'"+ Dr["enterprise_id"] + "','"+ c_id + "'," +
                             AbMenuMaster.LoyaltyOpening.GetHashCode()+ ",'"+ vid + "', 'Opening/001',#"+ FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#,'" +
-                            Dr["counter_id"]+"','"+ Dr["party_id"] + "','" + Dr["card_type_id"] + "',"+ EarnRedeem + "," + Points+")", ABGeneral.DatabaseType.Offline, null);
+                            Dr["counter_id"]+"','"+ Dr["party_id"] + "','" + Dr["card_type_id"] + "',"+ EarnRedeem + "," + Points+")", ABGeneral.DatabaseType.Online, null);
                     }
                 }
 
@@ -429,7 +429,7 @@ namespace ABServer
                     " from et_leave_transaction l " +
                     " where l.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by l.enterprise_id, l.emp_id, l.leave_code_id " +
-                    " having round(sum(iif(l.debit_credit = 0, l.nos, -l.nos)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
+                    " having round(sum(iif(l.debit_credit = 0, l.nos, -l.nos)),2) <> 0 ", ABGeneral.DatabaseType.Online, out Message, true);
 
                 if (!AbValidateData.IsNotValidDataSet(DsStock))
                 {
@@ -471,7 +471,7 @@ namespace ABServer
                     " left outer join mst_item on mst_item.id = b.item_id) " +
                     " where (select top 1 vdate from et_stock where vid = b.vid) < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by b.enterprise_id, b.barcode, b.item_id, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5, b.garment_item_type, b.sales_rate," +
-                    " mst_item.stock_unit_id, inv.branch_id, inv.warehouse_id, invdet.sub_item_id ", ABGeneral.DatabaseType.Offline, out Message, true);
+                    " mst_item.stock_unit_id, inv.branch_id, inv.warehouse_id, invdet.sub_item_id ", ABGeneral.DatabaseType.Online, out Message, true);
 
                 if (!AbValidateData.IsNotValidDataSet(DsStock))
                 {
@@ -547,7 +547,7 @@ namespace ABServer
                     "where st.company_id = '" + ext.company_id + "' and st.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     "group by st.enterprise_id, st.branch_id, st.warehouse_id, st.item_id, (st.sub_item_id & ''), st.unit_id, st.attribute1_id, st.attribute2_id, st.attribute3_id, st.attribute4_id, st.attribute5_id, " +
                     "st.party_id, st.with_jobber, mst_item.Separate_pack_unit " +
-                    "having round(sum(iif(st.ri_tag = 0, st.qty, -st.qty)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
+                    "having round(sum(iif(st.ri_tag = 0, st.qty, -st.qty)),2) <> 0 ", ABGeneral.DatabaseType.Online, out Message, true);
 
 
                 ext.offline_db_name = OldDBName;
@@ -559,7 +559,7 @@ namespace ABServer
                     " from et_stock_multi_detail md " +
                     " where md.company_id = '" + ext.company_id + "' and md.stock_id in (select id from et_stock where vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#) " +
                     " group by md.enterprise_id, md.item_id, (md.sub_item_id & ''), md.value_1, md.value_2, md.value_3 " +
-                    " having round(sum(iif(md.ri_tag = 0, md.qty, -md.qty)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
+                    " having round(sum(iif(md.ri_tag = 0, md.qty, -md.qty)),2) <> 0 ", ABGeneral.DatabaseType.Online, out Message, true);
 
 
                 ext.offline_db_name = OldDBName;
@@ -573,7 +573,7 @@ namespace ABServer
                     " from et_batch b " +
                     " where b.company_id = '" + ext.company_id + "' and b.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by b.enterprise_id, b.branch_id, b.warehouse_id, b.item_id, (b.sub_item_id & ''), b.batch_no, b.manufacturer_name, b.manufacturing_date, b.expiry_date, b.mrp, b.sales_rate " +
-                    " having round(sum(iif(b.ri_tag = 0, b.qty, -b.qty)),2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
+                    " having round(sum(iif(b.ri_tag = 0, b.qty, -b.qty)),2) <> 0 ", ABGeneral.DatabaseType.Online, out Message, true);
                 if (!AbValidateData.IsNotValidDataSet(DsStock))
                 {
                     Dictionary<string, AbIOpeningStock> StockList = new Dictionary<string, AbIOpeningStock>();
@@ -696,7 +696,7 @@ namespace ABServer
                     " where tm.company_id = '" + ext.company_id + "' and l.main_parent_code in ('10000000', '20000000') " +
                     " and tm.vdate < #" + FromDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                     " group by tm.enterprise_id, tm.branch_id, tm.gl_id, tm.sl_id, tm.party_id, tm.sub_party_id, tm.pos_party_id, tm.currency_code, tm.attribute1_id, tm.attribute2_id, tm.attribute3_id, tm.attribute4_id, tm.attribute5_id " +
-                    " having round(sum(iif(tm.debit_credit = 0, tm.amount, -tm.amount)), 2) <> 0 ", ABGeneral.DatabaseType.Offline, out Message, true);
+                    " having round(sum(iif(tm.debit_credit = 0, tm.amount, -tm.amount)), 2) <> 0 ", ABGeneral.DatabaseType.Online, out Message, true);
 
 
                 if (!AbValidateData.IsNotValidDataSet(DsStock))
@@ -775,7 +775,7 @@ namespace ABServer
             }
             
             // Execute
-            FABDataService.ExecuteMisc(ext, CommandList, ABGeneral.DatabaseType.Offline);
+            FABDataService.ExecuteMisc(ext, CommandList, ABGeneral.DatabaseType.Online);
 
             return new ABServiceRetObject(ABGeneral.APIReturnCode.Success, "");
         }

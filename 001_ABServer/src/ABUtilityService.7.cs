@@ -86,7 +86,7 @@ namespace ABServer
                 {
                     list_query.Add("Delete from " + table + " where company_id not in (" + company_ids + ") ");
                 }
-                FABDataService.ExecuteMisc(data, list_query, DatabaseType.MCPGDb);
+                FABDataService.ExecuteMisc(data, list_query, DatabaseType.Online);
 
                 FABDataService.ExecuteMisc(data, "Update ent_company set offline_db_name = '" + MySqlHelper.EscapeString(key) + "' where id in (" + company_ids + ") ", DatabaseType.Static);
             }
@@ -114,7 +114,7 @@ namespace ABServer
                 {
                     list_query.Add("Delete from " + table + " where company_id in (" + company_ids + ") ");
                 }
-                FABDataService.ExecuteMisc(data, list_query, DatabaseType.MCPGDb);
+                FABDataService.ExecuteMisc(data, list_query, DatabaseType.Online);
             }
             return new ABGeneral.ABServiceRetObject(APIReturnCode.OK, "");
         }
@@ -124,14 +124,14 @@ namespace ABServer
             string db_name = FABDataService.GetOfflineDBName(CompanyID1);
             string db_name2 = FABDataService.GetOfflineDBName(CompanyID2);
             String result = "";
-            DataSet ds1 = DataAccessMDB.GetDataMDB(null, DatabaseType.MCPGDb, db_name, DataAccess.GetQuerySubType.GetMisc, "Select * from ab_print_format ", false, out result, null);
-            DataSet ds2 = DataAccessMDB.GetDataMDB(null, DatabaseType.MCPGDb, db_name2, DataAccess.GetQuerySubType.GetMisc, "Select * from ab_print_format ", false, out result, null);
+            DataSet ds1 = DataAccessMDB.GetDataMDB(null, DatabaseType.Online, db_name, DataAccess.GetQuerySubType.GetMisc, "Select * from ab_print_format ", false, out result, null);
+            DataSet ds2 = DataAccessMDB.GetDataMDB(null, DatabaseType.Online, db_name2, DataAccess.GetQuerySubType.GetMisc, "Select * from ab_print_format ", false, out result, null);
             foreach (DataRow dr in ds1.Tables[0].Rows)
             {
                 DataRow[] dr1 = ds2.Tables[0].Select("ID = '" + ABConvert.ToGuid(dr["ID"]) + "'");
                 if (dr1 == null || dr1.Length == 0)
                 {
-                    SetDataInfo data = new SetDataInfo(DatabaseType.MCPGDb, DataAccess.SetQuerySubType.SavePrintFormat, new QueryParamML[]
+                    SetDataInfo data = new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePrintFormat, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, dr["ID"], 0),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
@@ -150,14 +150,14 @@ namespace ABServer
                     });
                 }
             }
-            ds1 = DataAccessMDB.GetDataMDB(null, DatabaseType.MCPGDb, db_name, DataAccess.GetQuerySubType.GetMisc, "Select * from ab_report_filter ", false, out result, null);
-            ds2 = DataAccessMDB.GetDataMDB(null, DatabaseType.MCPGDb, db_name2, DataAccess.GetQuerySubType.GetMisc, "Select * from ab_report_filter ", false, out result, null);
+            ds1 = DataAccessMDB.GetDataMDB(null, DatabaseType.Online, db_name, DataAccess.GetQuerySubType.GetMisc, "Select * from ab_report_filter ", false, out result, null);
+            ds2 = DataAccessMDB.GetDataMDB(null, DatabaseType.Online, db_name2, DataAccess.GetQuerySubType.GetMisc, "Select * from ab_report_filter ", false, out result, null);
             foreach (DataRow dr in ds1.Tables[0].Rows)
             {
                 DataRow[] dr1 = ds2.Tables[0].Select("ID = '" + ABConvert.ToGuid(dr["ID"]) + "'");
                 if (dr1 == null || dr1.Length == 0)
                 {
-                    SetDataInfo data = new SetDataInfo(DatabaseType.MCPGDb, DataAccess.SetQuerySubType.SaveReportFilter, new QueryParamML[]
+                    SetDataInfo data = new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveReportFilter, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, dr["ID"], 0),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
@@ -176,14 +176,14 @@ namespace ABServer
                     });
                 }
             }
-            ds1 = DataAccessMDB.GetDataMDB(null, DatabaseType.MCPGDb, db_name, DataAccess.GetQuerySubType.GetMisc, "Select * from con_report_view ", false, out result, null);
-            ds2 = DataAccessMDB.GetDataMDB(null, DatabaseType.MCPGDb, db_name2, DataAccess.GetQuerySubType.GetMisc, "Select * from con_report_view ", false, out result, null);
+            ds1 = DataAccessMDB.GetDataMDB(null, DatabaseType.Online, db_name, DataAccess.GetQuerySubType.GetMisc, "Select * from con_report_view ", false, out result, null);
+            ds2 = DataAccessMDB.GetDataMDB(null, DatabaseType.Online, db_name2, DataAccess.GetQuerySubType.GetMisc, "Select * from con_report_view ", false, out result, null);
             foreach (DataRow dr in ds1.Tables[0].Rows)
             {
                 DataRow[] dr1 = ds2.Tables[0].Select("ID = '" + ABConvert.ToGuid(dr["ID"]) + "'");
                 if (dr1 == null || dr1.Length == 0)
                 {
-                    SetDataInfo data = new SetDataInfo(DatabaseType.MCPGDb, DataAccess.SetQuerySubType.SaveUserReportView, new QueryParamML[]
+                    SetDataInfo data = new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportView, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, dr["ID"], 0),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
@@ -205,14 +205,14 @@ namespace ABServer
                     });
                 }
             }
-            ds1 = DataAccessMDB.GetDataMDB(null, DatabaseType.MCPGDb, db_name, DataAccess.GetQuerySubType.GetMisc, "Select * from con_report_view_column ", false, out result, null);
-            ds2 = DataAccessMDB.GetDataMDB(null, DatabaseType.MCPGDb, db_name2, DataAccess.GetQuerySubType.GetMisc, "Select * from con_report_view_column ", false, out result, null);
+            ds1 = DataAccessMDB.GetDataMDB(null, DatabaseType.Online, db_name, DataAccess.GetQuerySubType.GetMisc, "Select * from con_report_view_column ", false, out result, null);
+            ds2 = DataAccessMDB.GetDataMDB(null, DatabaseType.Online, db_name2, DataAccess.GetQuerySubType.GetMisc, "Select * from con_report_view_column ", false, out result, null);
             foreach (DataRow dr in ds1.Tables[0].Rows)
             {
                 DataRow[] dr1 = ds2.Tables[0].Select("ID = '" + ABConvert.ToGuid(dr["ID"]) + "'");
                 if (dr1 == null || dr1.Length == 0)
                 {
-                    SetDataInfo data = new SetDataInfo(DatabaseType.MCPGDb, DataAccess.SetQuerySubType.SaveUserReportColumn, new QueryParamML[]
+                    SetDataInfo data = new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportColumn, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, dr["ID"], 0),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
@@ -306,7 +306,7 @@ namespace ABServer
                         running_query = running_query + str + Environment.NewLine;
                         if (str.Contains("UNLOCK TABLES;"))
                         {
-                            queries.Add(new SetDataInfo(DatabaseType.MCPGDb, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[]
+                            queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[]
                             {
                               new QueryParamML(ParamTypeML.ReplaceInQuery, running_query)
                             }));
@@ -316,7 +316,7 @@ namespace ABServer
                 }
                 if (!string.IsNullOrWhiteSpace(running_query))
                 {
-                    queries.Add(new SetDataInfo(DatabaseType.MCPGDb, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[]
+                    queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.ReplaceInQuery, running_query)
                     }));
@@ -360,7 +360,7 @@ namespace ABServer
                 DataSet ds1 = new DataSet();
                 foreach (string key in all_tables.Keys)
                 {
-                    ds = FABDataService.GetMisc(data, all_tables[key], key.StartsWith("enterprise.") ? DatabaseType.Static : DatabaseType.MCPGDb, out result, true);
+                    ds = FABDataService.GetMisc(data, all_tables[key], key.StartsWith("enterprise.") ? DatabaseType.Static : DatabaseType.Online, out result, true);
                     if (!string.IsNullOrWhiteSpace(result))
                     {
                         return new ABServiceRetObject(APIReturnCode.AccessDenied, result);
@@ -398,7 +398,7 @@ namespace ABServer
                 DataSet ds1 = new DataSet();
                 foreach (string tab in tables)
                 {
-                    ds = FABDataService.GetMisc(data, "Select * from " + tab + " Where 1=1 ", ABGeneral.DatabaseType.MCPGDb, out result, true);
+                    ds = FABDataService.GetMisc(data, "Select * from " + tab + " Where 1=1 ", ABGeneral.DatabaseType.Online, out result, true);
                     if (!ABConvert.IsEmptyDataSet(ds))
                     {
                         ds1.Tables.Add(ds.Tables[0].Copy());
@@ -458,7 +458,7 @@ namespace ABServer
                     }
                     db_name = ABConvert.ToString(ds1.Tables[0].Rows[0]["db_name"]);
                 }
-                DatabaseType dbtype = for_enterprise_db == true ? DatabaseType.Static : DatabaseType.MCPGDb;
+                DatabaseType dbtype = for_enterprise_db == true ? DatabaseType.Static : DatabaseType.Online;
                 APIExtendedData data = new APIExtendedData();
                 data.db_name = db_name;
                 data.enterprise_id = enterprise_id;

@@ -28,12 +28,12 @@ namespace ABServer
                 }
 
                 lstQuery.Add("CREATE DATABASE `" + currentItem + "` /*!40100 DEFAULT CHARACTER SET utf8 */;");
-                var ds = FABDataService.GetMisc(null, "select table_name, table_type from information_schema.tables where table_schema in ('" + item + "') and table_type in ('BASE TABLE', 'VIEW');", DatabaseType.MsSql, out db_name, true);
+                var ds = FABDataService.GetMisc(null, "select table_name, table_type from information_schema.tables where table_schema in ('" + item + "') and table_type in ('BASE TABLE', 'VIEW');", DatabaseType.Static, out db_name, true);
 
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     var table_name = ABConvert.ToString(dr["table_name"]);
-                    var ds_table = FABDataService.GetMisc(null, "show create table " + item + "." + table_name + ";", DatabaseType.MsSql, out db_name, true);
+                    var ds_table = FABDataService.GetMisc(null, "show create table " + item + "." + table_name + ";", DatabaseType.Static, out db_name, true);
                     String query = String.Empty;
                     if (ABConvert.ToString(dr["table_type"]) == "BASE TABLE")
                     {
@@ -71,12 +71,12 @@ namespace ABServer
 
             foreach (var item in lstDB)
             {
-                var ds = FABDataService.GetMisc(null, "SELECT ROUTINE_NAME FROM INFORMATION_SCHEMA.ROUTINES where ROUTINE_SCHEMA = '" + item + "' and ROUTINE_TYPE = 'FUNCTION';", DatabaseType.MsSql, out db_name, true);
+                var ds = FABDataService.GetMisc(null, "SELECT ROUTINE_NAME FROM INFORMATION_SCHEMA.ROUTINES where ROUTINE_SCHEMA = '" + item + "' and ROUTINE_TYPE = 'FUNCTION';", DatabaseType.Static, out db_name, true);
                 if (!AbValidateData.IsNotValidDataSet(ds))
                 {
                     foreach(DataRow dr in ds.Tables[0].Rows)
                     {
-                        var ds_function = FABDataService.GetMisc(null, "show create function " + item + "." + ABConvert.ToString(dr["ROUTINE_NAME"]) + ";", DatabaseType.MsSql, out db_name, true);
+                        var ds_function = FABDataService.GetMisc(null, "show create function " + item + "." + ABConvert.ToString(dr["ROUTINE_NAME"]) + ";", DatabaseType.Static, out db_name, true);
                         var query = ABConvert.ToString(ds_function.Tables[0].Rows[0]["Create Function"]);
                         lstQuery.Add(query);
                     }
@@ -136,7 +136,7 @@ namespace ABServer
 
             DataSet ds = FABDataService.GetMisc(null, "select table_schema, table_name, column_name "
                                                 + " from information_schema.STATISTICS "
-                                                + " where table_schema in ('demo') and non_unique = 1", DatabaseType.MsSql, out db_name, true);
+                                                + " where table_schema in ('demo') and non_unique = 1", DatabaseType.Static, out db_name, true);
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -252,7 +252,7 @@ namespace ABServer
             ext_data.db_name = "demo";
             string db_name = "";
 	    string cond = " and table_type Not IN('SYS', 'LIC') and table_name not in ('ent_subscription')  Order By Seq ";
-            var ds = FABDataService.GetMisc(ext_data, "Select * from ab_tables Where 1=1 " + cond, DatabaseType.MySql, out db_name, true);
+            var ds = FABDataService.GetMisc(ext_data, "Select * from ab_tables Where 1=1 " + cond, DatabaseType.Online, out db_name, true);
             if (ABConvert.IsEmptyDataSet(ds))
             {
                 return new ABServiceRetObject(APIReturnCode.Error, db_name);
@@ -284,7 +284,7 @@ namespace ABServer
                 string error = string.Empty;
                 string detail_data = string.Empty;
 
-                DataSet dsOld = DataAccessMDB.GetSchema(ext_data, DatabaseType.MySql, out error);
+                DataSet dsOld = DataAccessMDB.GetSchema(ext_data, DatabaseType.Online, out error);
                 foreach (DataRow dr in dsOld.Tables[0].Rows)
                 {
                     string table_name = ABConvert.ToString(dr["table_name"]);
@@ -323,7 +323,7 @@ namespace ABServer
                         }
 
                         ret_value = DataAccess.SetData(ext_data, new List<SetDataInfo>() {
-                            new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                            new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
                                 new QueryParamML(ParamTypeML.ReplaceInQuery, query) })
                         });
 
@@ -334,7 +334,7 @@ namespace ABServer
                     }
                 }
 
-                DataSet dsEnt = DataAccessMDB.GetSchema(ext_data, DatabaseType.MsSql, out error);
+                DataSet dsEnt = DataAccessMDB.GetSchema(ext_data, DatabaseType.Static, out error);
                 foreach (DataRow dr in dsEnt.Tables[0].Rows)
                 {
                     string table_name = ABConvert.ToString(dr["table_name"]);
@@ -370,7 +370,7 @@ namespace ABServer
                         }
 
                         ret_value = DataAccess.SetData(null, new List<SetDataInfo>() {
-                            new SetDataInfo(DatabaseType.MsSql, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                            new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
                                 new QueryParamML(ParamTypeML.ReplaceInQuery, query) })
                         });
 
@@ -457,14 +457,14 @@ namespace ABServer
                 List<FABUtilityService.DynamicQuery> lstCommands = new List<FABUtilityService.DynamicQuery>();
 
                 List<String> lstId = new List<string>();
-                var schemaInfo = FABUtilityService.GetSchema(schemaName == "enterprise" ? DatabaseType.MsSql : DatabaseType.MySql, tableName);
+                var schemaInfo = FABUtilityService.GetSchema(schemaName == "enterprise" ? DatabaseType.Static : DatabaseType.Online, tableName);
 
                 if (tableType == "MST" || tableType == "PRI")
                 {
                     foreach (DataRow dr in dtData.Rows)
                     {
                         //Check If Record exist in MySql or not.
-                        var ds_check = FABDataService.GetMisc(ext_data, "select count(*) from " + fullTableName + " where id = '" + EscapeSqlValue(ABConvert.ToString(dr["id"])) + "'", DatabaseType.MySql, out db_name, true);
+                        var ds_check = FABDataService.GetMisc(ext_data, "select count(*) from " + fullTableName + " where id = '" + EscapeSqlValue(ABConvert.ToString(dr["id"])) + "'", DatabaseType.Online, out db_name, true);
 
                         FABUtilityService.DynamicQuery q = null;
                         if (ds_check == null || ABConvert.ToInt32(ds_check.Tables[0].Rows[0][0]) <= 0)
@@ -517,7 +517,7 @@ namespace ABServer
                             delq = delq + " And " + pi.Trim() + " = '" + EscapeSqlValue(colVal.Trim('\'')) + "'";
                         }
 
-                        FABDataService.ExecuteMisc(ext_data, delq, DatabaseType.MySql, null);
+                        FABDataService.ExecuteMisc(ext_data, delq, DatabaseType.Online, null);
                     }
 
                     foreach (DataRow dr in dtData.Rows)
@@ -622,9 +622,9 @@ namespace ABServer
                     vtype_Condition = " and vtype in (" + AbMenuMaster.TransactionMasterOpening.GetHashCode() + ") ";
                 }
 
-                FABDataService.ExecuteMisc(ext_data, "Delete From " + table_name + " where company_id = '" + EscapeSqlValue(company_id) + "'" + vtype_Condition, DatabaseType.MySql, null);
+                FABDataService.ExecuteMisc(ext_data, "Delete From " + table_name + " where company_id = '" + EscapeSqlValue(company_id) + "'" + vtype_Condition, DatabaseType.Online, null);
 
-                var schemaInfo = FABUtilityService.GetSchema(DatabaseType.MySql, table_name);
+                var schemaInfo = FABUtilityService.GetSchema(DatabaseType.Online, table_name);
                 foreach(DataRow dr in dtData.Rows)
                 {
                     lstCommands.Add(FABUtilityService.InsertCommand(table_name, dtData.Columns, dr, schemaInfo));
@@ -658,7 +658,7 @@ namespace ABServer
             }
 
             string error = string.Empty;
-            var ds = DataAccess.GetData(null, DatabaseType.MsSql, option == AbMenuMaster.CompanySync ? DataAccess.GetQuerySubType.GetSchemaCompanyExport : DataAccess.GetQuerySubType.GetSchemaEnterpriseExport, out error
+            var ds = DataAccess.GetData(null, DatabaseType.Static, option == AbMenuMaster.CompanySync ? DataAccess.GetQuerySubType.GetSchemaCompanyExport : DataAccess.GetQuerySubType.GetSchemaEnterpriseExport, out error
                                                                         , new QueryParamML(ParamTypeML.String, "demo"));
 
             if (!string.IsNullOrWhiteSpace(error))
@@ -675,10 +675,10 @@ namespace ABServer
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 var schemaName = ABConvert.ToString(dr["table_schema"]);
-                DatabaseType db_ser_type = DatabaseType.MsSql;
+                DatabaseType db_ser_type = DatabaseType.Static;
                 if (schemaName.ToUpper() != "Enterprise".ToUpper())
                 {
-                    db_ser_type = DatabaseType.MySql;
+                    db_ser_type = DatabaseType.Online;
                     var db_name = ext_data.db_name;
                 }
 
@@ -699,18 +699,18 @@ namespace ABServer
 
             if(option == AbMenuMaster.CompanySync)
             {
-                lstSet.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                lstSet.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
                                             new QueryParamML(ParamTypeML.ReplaceInQuery, "Update ent_company Set sync_state = 0 where id = '" + EscapeSqlValue(company_id) + "'") }));
 
-                lstSet.Add(new SetDataInfo(DatabaseType.MsSql, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                lstSet.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
                                             new QueryParamML(ParamTypeML.ReplaceInQuery, "Update ent_company Set sync_state = 0 where id = '" + EscapeSqlValue(company_id) + "'") }));
             }
             else
             {
-                lstSet.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                lstSet.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
                                             new QueryParamML(ParamTypeML.ReplaceInQuery, "Update ent_company Set sync_state = 0 where enterprise_id = '" + EscapeSqlValue(enterprise_id) + "'") }));
 
-                lstSet.Add(new SetDataInfo(DatabaseType.MsSql, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
+                lstSet.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[] {
                                             new QueryParamML(ParamTypeML.ReplaceInQuery, "Update ent_enterprise Set sync_state = 0 where id = '" + EscapeSqlValue(enterprise_id) + "'") }));
             }
 

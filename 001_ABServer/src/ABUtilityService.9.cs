@@ -27,7 +27,7 @@ namespace ABServer
                     return ret_obj;
 
                 string err_msg = string.Empty;
-                DataSet ds_table_list = DataAccess.GetData(new APIExtendedData() { db_name = "demo" }, DatabaseType.Local,
+                DataSet ds_table_list = DataAccess.GetData(new APIExtendedData() { db_name = "demo" }, DatabaseType.Online,
                     DataAccess.GetQuerySubType.GetTablesToBeSync, out err_msg,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, " And table_type Not IN ('SYS', 'LIC') And seq >= " + from_index + " And seq < " + to_index));
                 if (!string.IsNullOrWhiteSpace(err_msg))
@@ -45,7 +45,7 @@ namespace ABServer
                     string table_type = ABConvert.ToString(dr["table_type"]);
                     string primary_col = ABConvert.ToString(dr["primary_col"]);
 
-                    DatabaseType database_type = DatabaseType.Local;
+                    DatabaseType database_type = DatabaseType.Online;
                     if (table_schema.ToUpper() == "enterprise".ToUpper())
                     {
                         database_type = DatabaseType.Static;
@@ -155,13 +155,13 @@ namespace ABServer
                 DataSet ds_has_change = null;
                 if (opening_type == 0)
                 {
-                    ds_has_change = DataAccess.GetData(ext_data, DatabaseType.Local,
+                    ds_has_change = DataAccess.GetData(ext_data, DatabaseType.Online,
                         DataAccess.GetQuerySubType.IsOpeningFinancialChange, out err_msg,
                         new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id));
                 }
                 else
                 {
-                    ds_has_change = DataAccess.GetData(ext_data, DatabaseType.Local,
+                    ds_has_change = DataAccess.GetData(ext_data, DatabaseType.Online,
                         DataAccess.GetQuerySubType.IsOpeningStockChange, out err_msg,
                         new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id));
                 }
@@ -198,7 +198,7 @@ namespace ABServer
                     {
                         sub_query = " and vtype in (" + (int)AbMenuMaster.Stock_Opening + ") ";
                     }
-                    ds = DataAccess.GetData(ext_data, DatabaseType.Local, DataAccess.GetQuerySubType.GetOpeningUnSynDataForCompanyFromTable, out err_msg,
+                    ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetOpeningUnSynDataForCompanyFromTable, out err_msg,
                         new QueryParamML(ParamTypeML.ReplaceInQuery, table_name),
                         new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, sub_query));
                     if (!ABConvert.IsEmptyDataSet(ds))
@@ -235,8 +235,8 @@ namespace ABServer
                 String query_param = string.Empty;
                 String prev_table_name = string.Empty;
                 String table_name = string.Empty;
-                DatabaseType database_type = DatabaseType.Local;
-                DatabaseType prev_database_type = DatabaseType.Local;
+                DatabaseType database_type = DatabaseType.Online;
+                DatabaseType prev_database_type = DatabaseType.Online;
                 foreach (DataRow dr in table.Rows)
                 {
                     table_name = ABConvert.ToString(dr["table_name"]);
@@ -248,7 +248,7 @@ namespace ABServer
                     }
                     else
                     {
-                        database_type = DatabaseType.Local;
+                        database_type = DatabaseType.Online;
                     }
 
                     if (table_name != prev_table_name || database_type != prev_database_type)
@@ -308,12 +308,12 @@ namespace ABServer
 
                 if (opening_type == 0)
                 {
-                    lstQueries.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.UpdateOpeningFinUnSyncIDToServer,
+                    lstQueries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateOpeningFinUnSyncIDToServer,
                                         new QueryParamML(ParamTypeML.Guid, company_id)));
                 }
                 else
                 {
-                    lstQueries.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.UpdateOpeningFinUnSyncIDToServer,
+                    lstQueries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateOpeningFinUnSyncIDToServer,
                                         new QueryParamML(ParamTypeML.Guid, company_id)));
                 }
                 ret_obj = DataAccess.SetData(ext_data, lstQueries);
@@ -543,7 +543,7 @@ namespace ABServer
                 foreach (String contactID in lstContacts)
                 {
                     DataSet ds = FABDataService.GetMisc(ext_data, "select title, name, res_phone, res_email, off_phone, off_email, mailing_address_preference, whatsapp_no from abcrm_mst_contact where id = '" + EscapeSqlValue(contactID) + "'",
-                        DatabaseType.Local, out err_msg);
+                        DatabaseType.Online, out err_msg);
 
                     if (!AbValidateData.IsNotValidDataSet(ds))
                     {
@@ -660,7 +660,7 @@ namespace ABServer
                         "select p.phone_no, p.email, mst_pos_customer.name "
                         + " from mst_pick_pack p "
                         + " left outer join mst_pos_customer on mst_pos_customer.id = p.party_id "
-                        + " where p.master_id = '" + EscapeSqlValue(master_id) + "'", DatabaseType.Local, out err_msg);
+                        + " where p.master_id = '" + EscapeSqlValue(master_id) + "'", DatabaseType.Online, out err_msg);
                     if (!AbValidateData.IsNotValidDataSet(ds))
                     {
                         DataRow dr = ds.Tables[0].Rows[0];

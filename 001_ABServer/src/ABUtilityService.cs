@@ -104,7 +104,7 @@ namespace ABServer
                 }
                 lstSetDataInfo.Clear();
 
-                FABDataService.ExecuteMisc(data, "Update con_setup_general set book_start_date = '" + split_upto + "' where company_id = '" + lcompanyId + "'", DatabaseType.MySQL, null);
+                FABDataService.ExecuteMisc(data, "Update con_setup_general set book_start_date = '" + split_upto + "' where company_id = '" + lcompanyId + "'", DatabaseType.Online, null);
 
                 DataSet dstable = FABDataService.GetMisc(data, " select table_name " +
                                                                  " from information_schema.columns " +
@@ -112,7 +112,7 @@ namespace ABServer
                                                                  " and column_name in ('company_id', 'vdate') " +
                                                                  " group by table_name " +
                                                                  " having count(*) = 2 "
-                                                        , DatabaseType.MySQL, out str_error);
+                                                        , DatabaseType.Online, out str_error);
 
                 List<string> lstQuery = new List<string>();
                 foreach (DataRow dr in dstable.Tables[0].Rows)
@@ -137,7 +137,7 @@ namespace ABServer
                     lstQuery.Add("update " + tab_name + " set company_id = '" + lcompanyId + "' where company_id = '" + company_id + "' and " + col_name + " >= '" + split_upto + "'");
                 }
 
-                FABDataService.ExecuteMisc(data, lstQuery, DatabaseType.MySQL);
+                FABDataService.ExecuteMisc(data, lstQuery, DatabaseType.Online);
                 lstQuery.Clear();
 
                 List<string> lstQuery2 = new List<string>()
@@ -187,7 +187,7 @@ namespace ABServer
                     lstQuery.Add("update " + tab_name + " set company_id = (select company_id from log_edit where vid = " + tab_name + "." + col_name + " order by company_id = '" + lcompanyId + "' desc limit 1) where company_id = '" + company_id + "' and " + tab_name + "." + col_name + " in (select vid from log_edit where company_id = '" + lcompanyId + "') ");
                 }
 
-                FABDataService.ExecuteMisc(data, lstQuery, DatabaseType.MySQL);
+                FABDataService.ExecuteMisc(data, lstQuery, DatabaseType.Online);
                 lstQuery.Clear();
 
                 Guid lvidguid = Guid.NewGuid();
@@ -202,7 +202,7 @@ namespace ABServer
                                        " sum(case when debit_credit = 0 then cur_amount else -cur_amount end) as cur_amount " +
                                        " from et_transaction_master " +
                                        " where company_id = '" + company_id + "' group by branch_id, gl_id, sl_id, party_id, sub_party_id, currency_code, conv_rate, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, contra_glid, contra_sl_id, contra_party_id, contra_sub_party_id, pos_party_id, salesman_id, agent_id  having sum(case when debit_credit = 0 then amount else -amount end) <> 0 " +
-                                       " ) as A ", DatabaseType.MySQL);
+                                       " ) as A ", DatabaseType.Online);
 
                 FABDataService.ExecuteMisc(data, " INSERT INTO et_bill_outstanding(id,updated_at,enterprise_id,company_id,vid,detail_id,vno,vdate,vtype,location_id,party_id,bill_id,bill_no,bill_date,debit_credit,amount,cur_code,conv_rate,cur_amount,cash_discount,type,fluctuation,remark,approval_status,sync_state,cancel_flag)" +
                                        " select uuid(),now(),'" + data.enterprise_id + "','" + lcompanyId + "','" + lvid + "','" + lvid + "','opening','" + split_upto + "'," + (int)AbMenuMaster.OpeningBillOutstanding + ",location_id,party_id,bill_id,bill_no,bill_date,(case when amount > 0 then 0 else 1 end),abs(amount),cur_code,conv_rate,abs(cur_amount),abs(cash_discount),"
@@ -214,7 +214,7 @@ namespace ABServer
                                        " sum(case when debit_credit = 0 then fluctuation else -fluctuation end) as fluctuation " +
                                        " from et_bill_outstanding " +
                                        " where company_id = '" + company_id + "' group by location_id,party_id,bill_id,bill_no,bill_date,cur_code,conv_rate  having sum(case when debit_credit = 0 then amount else -amount end) <> 0 " +
-                                       " ) as A ", DatabaseType.MySQL);
+                                       " ) as A ", DatabaseType.Online);
 
                 FABDataService.ExecuteMisc(data, " INSERT INTO et_stock(id,updated_at,enterprise_id,company_id,branch_id,warehouse_id,vtype,party_id,vid,vno,vdate,item_id,unit_id,attribute1_id,attribute2_id,attribute3_id,attribute4_id,attribute5_id,qty,pack_qty,doc_rate,effective_rate,cost_price,ri_tag,remark,approval_status,sub_item_id,amount,detail_id,sync_state,with_jobber,cancel_flag,line_level_barcode,sales_rate,wholesale_rate)" +
                                        " select uuid(),now(),'" + data.enterprise_id + "','" + lcompanyId + "',branch_id,warehouse_id," + (int)AbMenuMaster.OpeningStockVoucher + ",party_id,'" + lvid + "','Opening','" + split_upto + "',item_id,unit_id,attribute1_id,attribute2_id,attribute3_id,attribute4_id,attribute5_id,abs(qty),abs(pack_qty),abs(amount/qty),abs(amount/qty),            0,(case when qty > 0 then 0 else 1 end),'Opening through split',1,sub_item_id,abs(amount),'" + lvid + "',0,with_jobber,0,line_level_barcode,sales_rate,wholesale_rate " +
@@ -224,7 +224,7 @@ namespace ABServer
                                        " sum(case when ri_tag = 0 then amount else -amount end) as amount " +
                                        " from et_stock " +
                                        " where company_id = '" + company_id + "' group by branch_id,warehouse_id,party_id,item_id,unit_id,attribute1_id,attribute2_id,attribute3_id,attribute4_id,attribute5_id,sub_item_id,with_jobber,line_level_barcode,sales_rate,wholesale_rate  having sum(case when ri_tag = 0 then qty else -qty end) <> 0 " +
-                                       " ) as A ", DatabaseType.MySQL);
+                                       " ) as A ", DatabaseType.Online);
 
                 FABDataService.ExecuteMisc(data, " INSERT INTO et_stock_multi_detail(id,updated_at,enterprise_id,company_id,vtype,vid,detail_id,item_id,value_1,value_2,value_3,ri_tag,qty,pack_qty,stock_id,sub_item_id,sync_state,cancel_flag)" +
                                        " select uuid(),now(),'" + data.enterprise_id + "','" + lcompanyId + "'," + (int)AbMenuMaster.OpeningStockVoucher + ",'" + lvid + "','" + lvid + "',item_id,value_1,value_2,value_3,(case when qty > 0 then 0 else 1 end),abs(qty),abs(pack_qty),stock_id,sub_item_id,0,0 " +
@@ -235,7 +235,7 @@ namespace ABServer
                                        " sum(case when ri_tag = 0 then pack_qty else -pack_qty end) as pack_qty " +
                                        " from et_stock_multi_detail " +
                                        " where company_id = '" + company_id + "' group by item_id,value_1,value_2,value_3,sub_item_id " +
-                                       " ) as A ", DatabaseType.MySQL);
+                                       " ) as A ", DatabaseType.Online);
 
                 FABDataService.ExecuteMisc(data, " INSERT INTO et_barcode(id,updated_at,enterprise_id,company_id,vid,detail_id,vtype,barcode,item_id,attrib_id_1,attrib_id_2,attrib_id_3,attrib_id_4,attrib_id_5,qty,sales_rate,garment_item_type,sync_state,mrp,wholesale_rate)" +
                                        " select uuid(),now(),'" + data.enterprise_id + "','" + lcompanyId + "','" + lvid + "','" + lvid + "'," + (int)AbMenuMaster.OpeningBarcode + ",barcode,item_id,attrib_id_1,attrib_id_2,attrib_id_3,attrib_id_4,attrib_id_5,qty,sales_rate,garment_item_type,0,mrp,wholesale_rate " +
@@ -244,7 +244,7 @@ namespace ABServer
                                        " sum(case when vtype in (" + (int)AbMenuMaster.OpeningBarcode + ", " + (int)AbMenuMaster.PurchaseInvoice + ", " + (int)AbMenuMaster.PurchaseChallan + ") then qty else -qty end) as qty " +
                                        " from et_barcode " +
                                        " where company_id = '" + company_id + "' group by barcode,item_id,attrib_id_1,attrib_id_2,attrib_id_3,attrib_id_4,attrib_id_5,sales_rate,garment_item_type,mrp,wholesale_rate " +
-                                       " ) as A ", DatabaseType.MySQL);
+                                       " ) as A ", DatabaseType.Online);
 
                 FABDataService.ExecuteMisc(data, " INSERT INTO et_batch(id,updated_at,enterprise_id,company_id,vid,branch_id,warehouse_id,vtype,vno,vdate,item_id,batch_no,manufacturing_date,expiry_date,mrp,sales_rate,detail_id,ri_tag,qty,pack_qty,sub_item_id,sync_state,barcode)" +
                                        " select uuid(),now(),'" + data.enterprise_id + "','" + lcompanyId + "','" + lvid + "',branch_id,warehouse_id," + (int)AbMenuMaster.OpeningStockVoucher + ",'opening','" + split_upto + "',item_id,batch_no,manufacturing_date,expiry_date,mrp,sales_rate,'" + lvid + "',(case when qty > 0 then 0 else 1 end),abs(qty),abs(pack_qty),sub_item_id,0,barcode " +
@@ -254,7 +254,7 @@ namespace ABServer
                                        " sum(case when ri_tag = 0 then pack_qty else -pack_qty end) as pack_qty " +
                                        " from et_batch " +
                                        " where company_id = '" + company_id + "' group by branch_id,warehouse_id,item_id,batch_no,manufacturing_date,expiry_date,mrp,sales_rate,sub_item_id,barcode " +
-                                       " ) as A ", DatabaseType.MySQL);
+                                       " ) as A ", DatabaseType.Online);
 
                 return lRetObject;
             }
@@ -316,7 +316,7 @@ namespace ABServer
                                                                 " from log_edit " +
                                                                 " where action_type = 2 " + stock_cond +
                                                                 " order by vtype "
-                                                            , DatabaseType.MySQL, out str_error);
+                                                            , DatabaseType.Online, out str_error);
                 if (dsTable.IsNotValidDataSet())
                 {
                     return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -371,7 +371,7 @@ namespace ABServer
                 DataSet dsTable = FABDataService.GetMisc(data, "select distinct vtype, vid " +
                                                                 " from log_edit " +
                                                                 " where action_type <> 2 " + stock_cond
-                                                            , DatabaseType.MySQL, out str_error);
+                                                            , DatabaseType.Online, out str_error);
                 if (dsTable.IsNotValidDataSet())
                 {
                     return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -434,18 +434,18 @@ namespace ABServer
                                                                 " from information_schema.columns " +
                                                                 " where table_schema = '" + data.db_name + "' " +
                                                                 " and column_name = 'vid'"
-                                                            , DatabaseType.MySQL, out str_error);
+                                                            , DatabaseType.Online, out str_error);
 
                 DataSet dsTableDocumentStatus = FABDataService.GetMisc(data, "select table_name " +
                                                                 " from information_schema.columns " +
                                                                 " where table_schema = '" + data.db_name + "' " +
                                                                 " and column_name = 'document_status'"
-                                                            , DatabaseType.MySQL, out str_error);
+                                                            , DatabaseType.Online, out str_error);
 
                 DataSet dsTable = FABDataService.GetMisc(data, "select table_name " +
                                                                 " from information_schema.tables " +
                                                                 " where table_schema = '" + data.db_name + "' and table_type = 'BASE TABLE' and table_name like 'mst_%'"
-                                                            , DatabaseType.MySQL, out str_error);
+                                                            , DatabaseType.Online, out str_error);
 
                 List<string> lstQuery = new List<string>();
                 foreach (DataRow dritem in delvid.Rows)
@@ -473,7 +473,7 @@ namespace ABServer
                         }
                     }
 
-                    FABDataService.ExecuteMisc(data, lstQuery, DatabaseType.MySQL);
+                    FABDataService.ExecuteMisc(data, lstQuery, DatabaseType.Online);
                 }
 
                 return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -501,7 +501,7 @@ namespace ABServer
                     return lRetObject;
                 }
 
-                FABDataService.ExecuteMisc(data, lstUpdateQuery, DatabaseType.MySQL);
+                FABDataService.ExecuteMisc(data, lstUpdateQuery, DatabaseType.Online);
 
                 return new ABServiceRetObject(APIReturnCode.OK, "");
             }

@@ -81,7 +81,7 @@ namespace ABServer
             // The delete for the whole range is queued first, so that staged headers and details
             // for the same enterprise, company and dates are replaced rather than duplicated when
             // a range is pulled again. SetData runs the queued statements in list order.
-            info.Add(new SetDataInfo(DatabaseType.MCPGPCFab55, DataAccess.SetQuerySubType.DeleteVinculumInvoice,
+            info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteVinculumInvoice,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Date, from_date),
@@ -103,7 +103,7 @@ namespace ABServer
                         // below is linked to it through vheader_id.
                         string vheader_id = Guid.NewGuid().ToString();
 
-                        info.Add(new SetDataInfo(DatabaseType.MCPGPCFab55, DataAccess.SetQuerySubType.SaveVinculumHeader,
+                        info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveVinculumHeader,
                             new QueryParamML(ParamTypeML.Guid, vheader_id),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -213,7 +213,7 @@ namespace ABServer
                         // key (det.vid = h.id) used later by GetPendingInvoice and SaveInvoice.
                         foreach (VinculumIntegration.ResponseInvoiceItemDetail items in inv.items)
                         {
-                            info.Add(new SetDataInfo(DatabaseType.MCPGPCFab55, DataAccess.SetQuerySubType.SaveVinculumDetail,
+                            info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveVinculumDetail,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -269,7 +269,7 @@ namespace ABServer
             DataSet ds = FABDataService.GetMisc(apiData, " select h.*, (select sum(order_qty) from vinculum_detail where vid = h.id) as order_qty " +
                 " from vinculum_header h " +
                 " where h.enterprise_id = '" + apiData.enterprise_id + "' and h.company_id = '" + apiData.company_id + "'" + sqlWhere +
-                " order by h.order_date ", DatabaseType.MCPGPCFab55, out strError);
+                " order by h.order_date ", DatabaseType.Online, out strError);
 
             if (!string.IsNullOrWhiteSpace(strError))
             {
@@ -331,7 +331,7 @@ namespace ABServer
                 " left outer join vinculum_detail det on det.vid = h.id " +
                 " where h.enterprise_id = '" + apiData.enterprise_id + "' and h.company_id = '" + apiData.company_id + "'" + sqlWhere +
                 " and h.id in (" + strIn + ") " +
-                " order by h.order_date ", DatabaseType.MCPGPCFab55, out strError);
+                " order by h.order_date ", DatabaseType.Online, out strError);
 
             // Also reached when every requested id is already posted or unknown. The whole call
             // then returns an error rather than a per-invoice fail list.
@@ -416,7 +416,7 @@ namespace ABServer
                 " from map_common " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" +
                 " and mapping_type = " + (int)ABGeneral.ABMappingType.LocationNGoddown +
-                " and id2 = '" + EscapeSqlValue(ABConvert.ToString(dr["order_location_name"])) + "'", DatabaseType.MCPGPCFab55, out strError);
+                " and id2 = '" + EscapeSqlValue(ABConvert.ToString(dr["order_location_name"])) + "'", DatabaseType.Online, out strError);
 
             if (AbValidateData.IsNotValidDataSet(dsWarehouse))
             {
@@ -434,7 +434,7 @@ namespace ABServer
                 " from mst_party " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" +
                 " and master_type = " + (int)ABGeneral.AbMenuMaster.Client +
-                " and id_name = '" + EscapeSqlValue(ABConvert.ToString(dr["customer_name"])) + "'", DatabaseType.MCPGPCFab55, out strError);
+                " and id_name = '" + EscapeSqlValue(ABConvert.ToString(dr["customer_name"])) + "'", DatabaseType.Online, out strError);
 
             if (AbValidateData.IsNotValidDataSet(dsParty))
             {
@@ -600,7 +600,7 @@ namespace ABServer
             strIn = strIn.Remove(strIn.Length - 1);
 
             List<SetDataInfo> info = new List<SetDataInfo>();
-            info.Add(new SetDataInfo(DatabaseType.MCPGPCFab55, DataAccess.SetQuerySubType.DeleteVinculumInvoiceByIDs,
+            info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteVinculumInvoiceByIDs,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.ReplaceInQuery, strIn)

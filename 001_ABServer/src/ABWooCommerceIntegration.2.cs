@@ -37,7 +37,7 @@ namespace ABServer
                 FABDataService.GetMisc(apiData
                                         , " select *  from WooCommerce_order  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'"
                                             + pending_filter + " order by created_at, WooCommerce_id "
-                                        , DatabaseType.DB_Accounting
+                                        , DatabaseType.Online
                                         , out sqlErr);
 
             if (AbValidateData.IsNotValidDataSet(dsRet))
@@ -69,7 +69,7 @@ namespace ABServer
             List<SetDataInfo> setDataInfoList = new List<SetDataInfo>();
             setDataInfoList.Add(
                 new SetDataInfo(
-                    DatabaseType.DB_Accounting, DataAccess.SetQuerySubType.DeleteWooCommerceOrderByIDs,
+                    DatabaseType.Online, DataAccess.SetQuerySubType.DeleteWooCommerceOrderByIDs,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id, 0),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, strWooCommerceID, 0)
@@ -127,7 +127,7 @@ namespace ABServer
                                             + " and WooCommerce_id in (" + strWooCommerceID + ") and shop_name = '" + SqlEscape(shop_name) + "'"
                                             + pending_filter
                                             + " order by created_at, WooCommerce_id "
-                                        , DatabaseType.DB_Accounting
+                                        , DatabaseType.Online
                                         , out sqlErr);
 
             if (AbValidateData.IsNotValidDataSet(dsAllOrders))
@@ -223,7 +223,7 @@ namespace ABServer
             string sqlErr = "";
             if (!string.IsNullOrWhiteSpace(sub_item_code))
             {
-                DataSet dsSubItem = FABDataService.GetMisc(apiData, " select id, item_id  from mst_sub_item  where company_id = '" + apiData.company_id + "' and mapping_code = '" + SqlEscape(sub_item_code) + "'", DatabaseType.DB_Accounting, out sqlErr);
+                DataSet dsSubItem = FABDataService.GetMisc(apiData, " select id, item_id  from mst_sub_item  where company_id = '" + apiData.company_id + "' and mapping_code = '" + SqlEscape(sub_item_code) + "'", DatabaseType.Online, out sqlErr);
                 if (AbValidateData.IsNotValidDataSet(dsSubItem) == false)
                 {
                     DataRow dr = dsSubItem.Tables[0].Rows[0];
@@ -232,7 +232,7 @@ namespace ABServer
                 }
                 else
                 {
-                    DataSet dsItem = FABDataService.GetMisc(apiData, "select id  from mst_item  where company_id = '" + apiData.company_id + "'  and ifnull(udf1, '') = '" + SqlEscape(item_code) + "'  and ifnull(udf2, '') = '" + SqlEscape(sub_item_code) + "'", DatabaseType.DB_Accounting, out sqlErr);
+                    DataSet dsItem = FABDataService.GetMisc(apiData, "select id  from mst_item  where company_id = '" + apiData.company_id + "'  and ifnull(udf1, '') = '" + SqlEscape(item_code) + "'  and ifnull(udf2, '') = '" + SqlEscape(sub_item_code) + "'", DatabaseType.Online, out sqlErr);
                     if (AbValidateData.IsNotValidDataSet(dsItem) == false)
                     {
                         DataRow dr = dsItem.Tables[0].Rows[0];
@@ -275,7 +275,7 @@ namespace ABServer
 
             //pos_party
             string PartyCode = "SP_" + ABConvert.ToString(dr["customer_id"]);
-            DataSet dsParty = FABDataService.GetMisc(apiData, " select id, name  from mst_pos_customer  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and referal_code = '" + SqlEscape(PartyCode) + "'", DatabaseType.DB_Accounting, out sqlErr);
+            DataSet dsParty = FABDataService.GetMisc(apiData, " select id, name  from mst_pos_customer  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and referal_code = '" + SqlEscape(PartyCode) + "'", DatabaseType.Online, out sqlErr);
             if (AbValidateData.IsNotValidDataSet(dsParty) == false)
             {
                 newSale.pos_party.id = ABConvert.ToString(dsParty.Tables[0].Rows[0]["id"]);
@@ -519,7 +519,7 @@ namespace ABServer
 
             //pos_party
             string PartyCode = "SP_" + ABConvert.ToString(dr["customer_id"]);
-            DataSet dsParty = FABDataService.GetMisc(apiData, " select id, name  from mst_pos_customer  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and referal_code = '" + SqlEscape(PartyCode) + "'", DatabaseType.DB_Accounting, out sqlErr);
+            DataSet dsParty = FABDataService.GetMisc(apiData, " select id, name  from mst_pos_customer  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and referal_code = '" + SqlEscape(PartyCode) + "'", DatabaseType.Online, out sqlErr);
             if (AbValidateData.IsNotValidDataSet(dsParty) == false)
             {
                 newInvoice.pos_party.id = ABConvert.ToString(dsParty.Tables[0].Rows[0]["id"]);
@@ -654,7 +654,7 @@ namespace ABServer
             DataSet dsDataTender = null;
             if (!string.IsNullOrWhiteSpace(ABConvert.ToString(dr["gateway"])))
             {
-                dsDataTender = FABDataService.GetMisc(apiData, " select *  from mst_tender_type  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and inactive = 0 and trim(name) = '" + SqlEscape(ABConvert.ToString(dr["gateway"]).Trim()) + "'", DatabaseType.DB_Accounting, out sqlErr);
+                dsDataTender = FABDataService.GetMisc(apiData, " select *  from mst_tender_type  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and inactive = 0 and trim(name) = '" + SqlEscape(ABConvert.ToString(dr["gateway"]).Trim()) + "'", DatabaseType.Online, out sqlErr);
                 if (AbValidateData.IsNotValidDataSet(dsDataTender) == false)
                 {
                     DataRow tendRow = dsDataTender.Tables[0].Rows[0];
@@ -675,7 +675,7 @@ namespace ABServer
                 if (counter != null && AbValidateData.IsValidGUID(counter.tender.id))
                 {
                     dsDataTender = DataAccess.GetData(
-                                                    apiData, DatabaseType.DB_Accounting
+                                                    apiData, DatabaseType.Online
                                                     , DataAccess.GetQuerySubType.DisplayMstTenderType
                                                     , out sqlErr
                                                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)

@@ -35,7 +35,7 @@ namespace ABServer
                 integrationSetup.Consumer_Key = shop;
 
                 var setDataInfo = new List<SetDataInfo>();
-                setDataInfo.Add(new SetDataInfo(DatabaseType.ABMaster, DataAccess.SetQuerySubType.SaveUpdate_Integration_Config_Without_bank,
+                setDataInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_Integration_Config_Without_bank,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                     new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id, 0),

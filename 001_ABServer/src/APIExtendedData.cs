@@ -209,7 +209,7 @@ namespace ABServer
 
                 if (isLoginAPI)
                 {
-                    ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.LoginUserCompanyID, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.username)), new QueryParamML(ParamTypeML.String, encDecPassword), new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.password)) });
+                    ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.LoginUserCompanyID, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.username)), new QueryParamML(ParamTypeML.String, encDecPassword), new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.password)) });
                     if (!string.IsNullOrWhiteSpace(error))
                     {
                         retObject.Message = error;
@@ -222,7 +222,7 @@ namespace ABServer
                             String strSql = "select id as user_id, enterprise_id, company_id as DefCompanyID, name, db_name " +
                                 " from ent_user_employee " +
                                 " where phone_no = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(ABConvert.ToString(headerInfo.username)) + "' And login_password = '" + MySql.Data.MySqlClient.MySqlHelper.EscapeString(ABConvert.ToString(encDecPassword)) + "'";
-                            ds = FABDataService.GetMisc(null, strSql, DatabaseType.MasterDB, out error, true);
+                            ds = FABDataService.GetMisc(null, strSql, DatabaseType.Static, out error, true);
                             if (!string.IsNullOrWhiteSpace(error))
                             {
                                 retObject.Message = error;
@@ -324,7 +324,7 @@ namespace ABServer
 
                 if (headerInfo.master_type == AbMenuMaster.Accounts)
                 {
-                    ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.LoginUserNew, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, headerInfo.company_id), new QueryParamML(ParamTypeML.Guid, headerInfo.user_id) });
+                    ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.LoginUserNew, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, headerInfo.company_id), new QueryParamML(ParamTypeML.Guid, headerInfo.user_id) });
                     if (ABConvert.IsEmptyDataSet(ds))
                     {
                         // User Does not Exist so Inform User to logout
@@ -362,7 +362,7 @@ namespace ABServer
                     string strSql = "select id, left_date " +
                        " from mst_employee " +
                        " where company_id = '" + headerInfo.company_id + "' and id = '" + headerInfo.user_id + "'";
-                    ds = FABDataService.GetMisc(aPIExtendedData, strSql, DatabaseType.DataDB, out error, true);
+                    ds = FABDataService.GetMisc(aPIExtendedData, strSql, DatabaseType.Online, out error, true);
                     if (ABConvert.IsEmptyDataSet(ds))
                     {
                         retObject.Message = "Employee not available in database";
@@ -384,7 +384,7 @@ namespace ABServer
                 }
                 else
                 {
-                    ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetcompanyInfoInLoginCVSS, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, headerInfo.company_id) });
+                    ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetcompanyInfoInLoginCVSS, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, headerInfo.company_id) });
                     if (ABConvert.IsEmptyDataSet(ds))
                     {
                         // User Does not Exist so Inform User to logout
@@ -411,7 +411,7 @@ namespace ABServer
                 {
                     if (!isValidESSlogin)
                     {
-                        ds = DataAccess.GetData(aPIExtendedData, DatabaseType.DataDB, DataAccess.GetQuerySubType.ValidateAccessType, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.company_id)), new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.user_id)), new QueryParamML(ParamTypeML.Int, headerInfo.apikey == "MARKETPLACE-API-KEY-PLACEHOLDER" ? (int)AbUserAccessType.MarketPlace : (int)AbUserAccessType.Manual) });
+                        ds = DataAccess.GetData(aPIExtendedData, DatabaseType.Online, DataAccess.GetQuerySubType.ValidateAccessType, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.company_id)), new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.user_id)), new QueryParamML(ParamTypeML.Int, headerInfo.apikey == "MARKETPLACE-API-KEY-PLACEHOLDER" ? (int)AbUserAccessType.MarketPlace : (int)AbUserAccessType.Manual) });
                         if (!string.IsNullOrWhiteSpace(error))
                         {
                             retObject.Message = "Error in Query: ValidateAccessType : " + error;
@@ -482,7 +482,7 @@ namespace ABServer
                     #region 7. Check UserCompanyMapping exists
                     if (headerInfo.master_type == AbMenuMaster.Accounts)
                     {
-                        ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.CheckUserCompanyMapping, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, headerInfo.company_id), new QueryParamML(ParamTypeML.Guid, headerInfo.user_id) });
+                        ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.CheckUserCompanyMapping, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, headerInfo.company_id), new QueryParamML(ParamTypeML.Guid, headerInfo.user_id) });
                         if (!string.IsNullOrWhiteSpace(error))
                         {
                             retObject.Message = error;
@@ -531,7 +531,7 @@ namespace ABServer
                     {
                         #region Is Valid Subscription - DEActivate user
                         //Subscription No Need to Login normally
-                        ds = DataAccess.GetData(aPIExtendedData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, headerInfo.company_id) });
+                        ds = DataAccess.GetData(aPIExtendedData, DatabaseType.Static, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, headerInfo.company_id) });
                         if (!string.IsNullOrWhiteSpace(error))
                         {
                             retObject.Message = error;
@@ -628,7 +628,7 @@ namespace ABServer
                 if (headerInfo.master_type == AbMenuMaster.Accounts && !aPIExtendedData.is_guest)
                 {
                     #region --10 Check USER and company Id is in DB
-                    ds = DataAccess.GetData(aPIExtendedData, DatabaseType.DataDB, DataAccess.GetQuerySubType.CheckUserInDataDB, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, headerInfo.company_id), new QueryParamML(ParamTypeML.String, aPIExtendedData.user_id) });
+                    ds = DataAccess.GetData(aPIExtendedData, DatabaseType.Online, DataAccess.GetQuerySubType.CheckUserInDataDB, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, headerInfo.company_id), new QueryParamML(ParamTypeML.String, aPIExtendedData.user_id) });
                     if (!string.IsNullOrWhiteSpace(error))
                     {
                         retObject.Message = error;
@@ -651,7 +651,7 @@ namespace ABServer
                     aPIExtendedData.user_phone_no = ABConvert.ToString(ds.Tables[0].Rows[0]["phone_no"]);
                     aPIExtendedData.user_role_id = ABConvert.ToString(ds.Tables[0].Rows[0]["user_role_id"]);
 
-                    DataSet is_super_admin = FABDataService.GetMisc(aPIExtendedData, "select is_super_admin from mst_user_role where id = '" + aPIExtendedData.user_role_id + "'", DatabaseType.DataDB, out error, true);
+                    DataSet is_super_admin = FABDataService.GetMisc(aPIExtendedData, "select is_super_admin from mst_user_role where id = '" + aPIExtendedData.user_role_id + "'", DatabaseType.Online, out error, true);
                     if (!AbValidateData.IsNotValidDataSet(is_super_admin))
                     {
                         aPIExtendedData.is_super_admin = ABConvert.ToInt32(is_super_admin.Tables[0].Rows[0]["is_super_admin"]) == 1 ? true : false;
@@ -666,7 +666,7 @@ namespace ABServer
                     && ABConvert.ToString(headerInfo.apikey) != "MARKETPLACE-API-KEY-PLACEHOLDER")
                 {
                     #region --1 Check API KEY
-                    ds = DataAccess.GetData(aPIExtendedData, DatabaseType.MasterDB, DataAccess.GetQuerySubType.IsValidAPIKey, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.apikey)), new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id) });
+                    ds = DataAccess.GetData(aPIExtendedData, DatabaseType.Static, DataAccess.GetQuerySubType.IsValidAPIKey, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, ABConvert.ToString(headerInfo.apikey)), new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id) });
                     if (!string.IsNullOrWhiteSpace(error))
                     {
                         retObject.Message = error;
@@ -679,7 +679,7 @@ namespace ABServer
                         // No Loggin - inform user to logout immediately
                         return null;
                     }
-                    sqllist.Add(new SetDataInfo(DatabaseType.MasterDB, DataAccess.SetQuerySubType.SaveAPICallLog,
+                    sqllist.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveAPICallLog,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id),
@@ -710,7 +710,7 @@ namespace ABServer
         {
             error = string.Empty;
 
-            DataSet ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.GetcompanyInfoInLoginCVSS, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, company_code) });
+            DataSet ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetcompanyInfoInLoginCVSS, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, company_code) });
             if (ABConvert.IsEmptyDataSet(ds))
             {
                 error = "Invalid Input : company_code";
@@ -729,7 +729,7 @@ namespace ABServer
             String strSql = "select mobile_default_cvess_user_id " +
                 " from con_setup_general " +
                 " where enterprise_id = '" + aPIExtendedData.enterprise_id + "' and company_id = '" + aPIExtendedData.company_id + "'";
-            ds = FABDataService.GetMisc(aPIExtendedData, strSql, DatabaseType.DataDB, out error, true);
+            ds = FABDataService.GetMisc(aPIExtendedData, strSql, DatabaseType.Online, out error, true);
             if (!string.IsNullOrWhiteSpace(error))
             {
                 return null;
@@ -741,7 +741,7 @@ namespace ABServer
             }
             aPIExtendedData.user_id = user_id;
 
-            ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, aPIExtendedData.company_id) });
+            ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id), new QueryParamML(ParamTypeML.Guid, aPIExtendedData.company_id) });
             if (!string.IsNullOrWhiteSpace(error))
             {
                 return null;
@@ -796,7 +796,7 @@ namespace ABServer
                 apikey != "WEB-API-KEY-PLACEHOLDER" && apikey != "WEB-V2-API-KEY-PLACEHOLDER"
                 && apikey != "MARKETPLACE-API-KEY-PLACEHOLDER")
             {
-                ds = DataAccess.GetData(null, DatabaseType.MasterDB, DataAccess.GetQuerySubType.IsValidAPIKey, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, ABConvert.ToString(apikey)), new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id) });
+                ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.IsValidAPIKey, out error, new QueryParamML[] { new QueryParamML(ParamTypeML.String, ABConvert.ToString(apikey)), new QueryParamML(ParamTypeML.Guid, aPIExtendedData.enterprise_id) });
                 if (!string.IsNullOrWhiteSpace(error))
                 {
                     return null;

@@ -93,7 +93,7 @@ namespace ABServer
                 }
 
                 string errmsg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MasterSQL, DataAccess.GetQuerySubType.GetCompaniesListofEnterprise,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.GetCompaniesListofEnterprise,
                                                  out errmsg,
                                                  new QueryParamML(ParamTypeML.Guid, enterprise_id),//1
                                                new QueryParamML(ParamTypeML.Guid, apiData.user_id));
@@ -139,7 +139,7 @@ namespace ABServer
 
 
                 string errmsg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MasterMySQL, DataAccess.GetQuerySubType.GetSalaryComponentsPercentage,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetSalaryComponentsPercentage,
                                                  out errmsg,
                                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                     new QueryParamML(ParamTypeML.Guid, apiData.company_id));
@@ -196,7 +196,7 @@ namespace ABServer
                 }
 
                 string errmsg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MasterMySQL, DataAccess.GetQuerySubType.GetUserListofEnterprise,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetUserListofEnterprise,
                                                  out errmsg,
                                                  new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                  new QueryParamML(ParamTypeML.Guid, apiData.company_id));//1
@@ -250,7 +250,7 @@ namespace ABServer
                 }
 
                 string errmsg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MasterMySQL, DataAccess.GetQuerySubType.GetCompanyAccountingPeriod,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetCompanyAccountingPeriod,
                                                  out errmsg,
                                                  new QueryParamML(ParamTypeML.Guid, company_id));//1
 
@@ -323,7 +323,7 @@ namespace ABServer
 
 
                 string errmsg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.MasterMySQL, DataAccess.GetQuerySubType.GetScheduleConfiguration, out errmsg,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetScheduleConfiguration, out errmsg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Int, voucher_type.GetHashCode()),
@@ -594,7 +594,7 @@ namespace ABServer
                 }
 
                 //Save Company General Setup
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.UpdateCompanyGeneralSetupLockUpto,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateCompanyGeneralSetupLockUpto,
                                             new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                             new QueryParamML(ParamTypeML.Guid, company_id),
                                             new QueryParamML(ParamTypeML.Date, lock_upto)));
@@ -774,7 +774,7 @@ namespace ABServer
 
                 foreach (AbIDefaultLedger item in lst_default_gl)
                 {
-                    lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetupDefaultLedger,
+                    lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetupDefaultLedger,
                                                 new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),                        //1
                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),                           //2
                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),                      //3
@@ -1187,7 +1187,7 @@ namespace ABServer
                 {
                     if (AbValidateData.IsValidGUID(item.mapped_item_id))
                     {
-                        lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.SaveUnmappedItemAccrossCompany,
+                        lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUnmappedItemAccrossCompany,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -1222,7 +1222,7 @@ namespace ABServer
                 }
 
                 List<SetDataInfo> lstSetQry = new List<SetDataInfo>();
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.DeleteAuthoriseCompanyToPullData,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAuthoriseCompanyToPullData,
                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id)));
 
@@ -1233,11 +1233,11 @@ namespace ABServer
                     {
                         if (AbValidateData.IsValidGUID(item.customer.id) || AbValidateData.IsValidGUID(item.vendor.id))
                         {
-                            DataSet ds = FABDataService.GetMisc(null, "Select id from ent_company where code = '" + item.other_company_code.Replace("'", "''") + "'", DatabaseType.MasterSQL, out errmsg, true);
+                            DataSet ds = FABDataService.GetMisc(null, "Select id from ent_company where code = '" + item.other_company_code.Replace("'", "''") + "'", DatabaseType.Static, out errmsg, true);
                             if (!AbValidateData.IsNotValidDataSet(ds))
                             {
 
-                                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.SaveAuthoriseCompanyToPullData,
+                                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAuthoriseCompanyToPullData,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -1279,7 +1279,7 @@ namespace ABServer
                                                                     " left outer join mst_party mst_vendor on mst_vendor.id = m.vendor_id " +
                                                                     " where m.enterprise_id = '" + apiData.enterprise_id + "' and m.company_id = '" + apiData.company_id + "'"
                                                                    
-                                                                    , DatabaseType.MasterMySQL, out errmsg, true);
+                                                                    , DatabaseType.Online, out errmsg, true);
 
                 if(AbValidateData.IsNotValidDataSet(ds) )
                 {
@@ -1325,7 +1325,7 @@ namespace ABServer
 
                 List<SetDataInfo> lstSetQry = new List<SetDataInfo>();
 
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL,DataAccess.SetQuerySubType.DeleteChildCompanyVsCustomerMapping,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online,DataAccess.SetQuerySubType.DeleteChildCompanyVsCustomerMapping,
                                          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                          new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                          new QueryParamML(ParamTypeML.Int,(int)ABMappingType.ChildCompanyVsCustomer)));
@@ -1334,7 +1334,7 @@ namespace ABServer
                 {
                     if (AbValidateData.IsValidGUID(item.child_company.id) && AbValidateData.IsValidGUID(item.customer.id))
                     {
-                        lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.SaveMapCommon,
+                        lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMapCommon,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -1392,7 +1392,7 @@ namespace ABServer
                             " from ent_company " +
                             " left outer join ent_enterprise on ent_enterprise.id = ent_company.enterprise_id " +
                             " where ent_company.id = '" + apiData.company_id + "'",
-                                        DatabaseType.MasterSQL, out errmsg, true);
+                                        DatabaseType.Static, out errmsg, true);
 
                 if (AbValidateData.IsNotValidDataSet(dsTmp))
                 {
@@ -1523,7 +1523,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
                 }
 
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.Update_Integration_ConfigStatus,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Update_Integration_ConfigStatus,
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 
@@ -2279,7 +2279,7 @@ namespace ABServer
                     return ret;
                 }
 
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.DeleteScheduleConfiguration,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteScheduleConfiguration,
                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                    new QueryParamML(ParamTypeML.Guid, configuration.vid)));
@@ -2372,7 +2372,7 @@ namespace ABServer
 
                 foreach (var item in scheduleDate)
                 {
-                    lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.SaveScheduleConfiguration,
+                    lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveScheduleConfiguration,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),                                 //1
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),                               //2
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),                          //3
@@ -2416,7 +2416,7 @@ namespace ABServer
             }
 
             string errmsg = string.Empty;
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.MasterMySQL, DataAccess.GetQuerySubType.GetMiscInfoForScheduler, out errmsg,
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetMiscInfoForScheduler, out errmsg,
             new QueryParamML(ParamTypeML.String, tableName),
             new QueryParamML(ParamTypeML.Guid, vid));
 
@@ -2489,7 +2489,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
                 }
 
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.Save_MasterApprovalConfiguration,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_MasterApprovalConfiguration,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),//1
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),//2
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),//3
@@ -2540,7 +2540,7 @@ namespace ABServer
                 }
 
 
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.Delete_ApprovalAdvancement,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_ApprovalAdvancement,
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),//1
                                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),//2
                                         new QueryParamML(ParamTypeML.Int, info.vtype.GetHashCode()), //3
@@ -2550,7 +2550,7 @@ namespace ABServer
                 {
                     foreach (ABApprovalAdvancementLocationInfo locinfo in info.locationwise_users)
                     {
-                        lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.Save_ApprovalAdvancement,
+                        lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_ApprovalAdvancement,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),//1
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),//2
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),//3
@@ -2566,7 +2566,7 @@ namespace ABServer
                 }
                 else
                 {
-                    lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.Save_ApprovalAdvancement,
+                    lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_ApprovalAdvancement,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),//1
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),//2
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),//3
@@ -2614,7 +2614,7 @@ namespace ABServer
                 }
 
 
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.SaveSalaryComponentsPercentage,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveSalaryComponentsPercentage,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),//1
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),//2
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),//3
@@ -2744,7 +2744,7 @@ namespace ABServer
                     replaceStr = " and ifnull(" + strUserCName + ", '" + Guid.Empty + "') = '" + (user_id ?? "").Replace("\\", "\\\\").Replace("'", "''") + "'";
                 }
 
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.DeleteUserMenuRights,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserMenuRights,
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                             new QueryParamML(ParamTypeML.ReplaceInQuery, replaceStr, 0)
@@ -2828,7 +2828,7 @@ namespace ABServer
                 DataSet ds = FABDataService.GetMisc(apiData, "Select file_data, file_pass, file_path " +
                                                                     " from con_setup_digi_sign " +
                                                                     " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'",
-                                                                    DatabaseType.MasterMySQL, out errmsg, true);
+                                                                    DatabaseType.Online, out errmsg, true);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
@@ -2886,7 +2886,7 @@ namespace ABServer
 
                 }
 
-                lstSetQry.Add(new SetDataInfo(DatabaseType.MasterMySQL, DataAccess.SetQuerySubType.Save_DigitalSignatureSetup,
+                lstSetQry.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_DigitalSignatureSetup,
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -121,7 +121,7 @@ namespace ABServer
                 " from et_stock st " +
                 " left outer join mst_item on mst_item.id = st.item_id " +
                 " left outer join mst_item_unit on mst_item_unit.id = st.unit_id " +
-                " where st.company_id = '" + p_company_id + "' and st.detail_id = '" + p_detail_id + "'", DatabaseType.MySql, out p_error_code);
+                " where st.company_id = '" + p_company_id + "' and st.detail_id = '" + p_detail_id + "'", DatabaseType.Online, out p_error_code);
 
             if (AbValidateData.IsNotValidDataSet(p_output)) return string.Empty;
 

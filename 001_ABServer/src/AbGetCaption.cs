@@ -240,7 +240,7 @@ namespace ABServer
 
             // Only the first returned row's caption is used. An invalid or empty result gives an
             // empty string.
-            DataSet ds = FABDataService.GetMisc(APIData, sqlstring, DatabaseType.Server, out sql_command, true);
+            DataSet ds = FABDataService.GetMisc(APIData, sqlstring, DatabaseType.Online, out sql_command, true);
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return String.Empty;

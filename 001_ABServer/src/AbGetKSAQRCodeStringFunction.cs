@@ -118,7 +118,7 @@ namespace ABServer
                 "select inv.bill_amount, inv.tax_amount_total, inv.vdate, ent_company.vat_gst_no, ent_company.company_name " +
                 " from tr_invoice inv " +
                 " left outer join ent_company on ent_company.id = inv.company_id " +
-                " where inv.id = '" + p_invoice_id + "'", DatabaseType.MySql, out p_error_code);
+                " where inv.id = '" + p_invoice_id + "'", DatabaseType.Online, out p_error_code);
 
             if (AbValidateData.IsNotValidDataSet(p_output)) return string.Empty;
 

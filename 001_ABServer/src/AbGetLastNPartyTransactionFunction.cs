@@ -131,7 +131,7 @@ namespace ABServer
                                                                       " and tm.vid <> '" + ABConvert.ToGuid(VoucherID) + "'" +
                                                                       " and tm.vtype = " + VType + 
                                                                       " order by tm.vdate desc, tm.vno desc"
-                                                                      , DatabaseType.SQLServer, out result);
+                                                                      , DatabaseType.Online, out result);
       else
         list = FABDataService.GetMiscInPrintCustomFunction(CompanyID, "select tm.vno, tm.vdate, tm.amount, tm.remark " +
                                                                       " from et_transaction_master tm " +
@@ -144,7 +144,7 @@ namespace ABServer
                                                                       " and tm.vtype = " + VType +
                                                                       " order by tm.vdate desc, tm.vno desc " +
                                                                       " limit " + Count
-                                                                      , DatabaseType.SQLServer, out result);
+                                                                      , DatabaseType.Online, out result);
 
       // No rows or a failed query both return a blank string.
       if (AbValidateData.IsNotValidDataSet(list))

@@ -118,7 +118,7 @@ namespace ABServer
             DataSet p_output = FABDataService.GetMiscInPrintCustomFunction(p_company_id,
                 "select * " +
                 " from tr_optical_detail" +
-                " where company_id = '" + p_company_id + "' and detail_id = '" + p_detail_id + "'", DatabaseType.MySql, out p_error_code);
+                " where company_id = '" + p_company_id + "' and detail_id = '" + p_detail_id + "'", DatabaseType.Online, out p_error_code);
 
             if (AbValidateData.IsNotValidDataSet(p_output)) return string.Empty;
 

@@ -74,7 +74,7 @@ namespace ABServer
             DataSet ds = FABDataService.GetMiscInPrintCustomFunction(company_id, "Select m.mapping_code " +
                                 " from mst_item_mapping_code m " +
                                 " left outer join mst_mapping_code_master code on code.id = m.map_master_id " +
-                                " where m.item_id = '" + item_id + "' "+ mappingFilter, DatabaseType.Server, out sql_command);
+                                " where m.item_id = '" + item_id + "' "+ mappingFilter, DatabaseType.Online, out sql_command);
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return String.Empty;

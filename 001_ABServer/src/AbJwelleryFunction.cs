@@ -90,7 +90,7 @@ namespace ABServer
       DataSet list = FABDataService.GetMiscInPrintCustomFunction(CompanyID, "select weight, diamond_nos, diamond_carat, metal_weight " +
                                                                             " from tr_jwellery_detail " +
                                                                             " where company_id = '" + ABConvert.ToGuid(CompanyID) + "' and detail_id = '" + DetailID + "'"
-                                                                            , DatabaseType.SQLServer, out result);
+                                                                            , DatabaseType.Online, out result);
 
       // No matching detail returns blank.
       if (AbValidateData.IsNotValidDataSet(list))
@@ -205,7 +205,7 @@ namespace ABServer
       DataSet list = FABDataService.GetMiscInPrintCustomFunction(CompanyID, "select value_1, value_2, value_3 " +
                                                                             " from tr_multi_detail " +
                                                                             " where company_id = '" + ABConvert.ToGuid(CompanyID) + "' and detail_id = '" + DetailID + "'"
-                                                                            , DatabaseType.SQLServer, out result);
+                                                                            , DatabaseType.Online, out result);
 
       if (AbValidateData.IsNotValidDataSet(list))
         return string.Empty;

@@ -94,7 +94,7 @@ namespace ABServer
                " (select sum(points) from et_loyalty_point where vid = tr_invoice.id and earn_redeem = 0) as earn_points," +
                " (select sum(points) from et_loyalty_point where vid = tr_invoice.id and earn_redeem = 1) as redeem_points" +
                " from tr_invoice" +
-               " where id = '" + vID + "'", DatabaseType.Server, out sql_command);
+               " where id = '" + vID + "'", DatabaseType.Online, out sql_command);
             }
             else
             {
@@ -107,7 +107,7 @@ namespace ABServer
                        " (select sum(points) from et_loyalty_point where vid = tr_invoice.id and earn_redeem = 0) as earn_points," +
                        " (select sum(points) from et_loyalty_point where vid = tr_invoice.id and earn_redeem = 1) as redeem_points" +
                        " from tr_invoice" +
-                       " where id = '" + vID + "'", DatabaseType.Server, out sql_command);
+                       " where id = '" + vID + "'", DatabaseType.Online, out sql_command);
             }
             if (AbValidateData.IsNotValidDataSet(ds))
             {

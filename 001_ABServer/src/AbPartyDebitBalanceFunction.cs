@@ -110,7 +110,7 @@ namespace ABServer
                                                                        " and tm.party_id = '" + PartyID + "' " +
                                                                        " and tm.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                                                                        " and tm.vid <> '" + ABConvert.ToGuid(VoucherID) + "'"
-                                                                       , DatabaseType.SQLServer, out result);
+                                                                       , DatabaseType.Online, out result);
       else
         list = FABDataService.GetMiscInPrintCustomFunction(CompanyID, "select Sum(case when tm.debit_credit = 0 then tm.amount else -tm.amount end) as balance " +
                                                                       " from et_transaction_master tm " +
@@ -120,7 +120,7 @@ namespace ABServer
                                                                       " and tm.party_id = '" + PartyID + "' " +
                                                                       " and tm.vdate <= '" + VoucherDate.ToString("yyyy-MM-dd") + "'" +
                                                                       " and tm.vid <> '" + ABConvert.ToGuid(VoucherID) + "'"
-                                                                      , DatabaseType.SQLServer, out result);
+                                                                      , DatabaseType.Online, out result);
 
       // Blank is returned when the query yields no usable data set.
       if (AbValidateData.IsNotValidDataSet(list))
@@ -247,7 +247,7 @@ namespace ABServer
                                                                       " and tm.pos_party_id = '" + PartyID + "' " +
                                                                       " and tm.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                                                                       " and tm.vid <> '" + ABConvert.ToGuid(VoucherID) + "'"
-                                                                      , DatabaseType.SQLServer, out result);
+                                                                      , DatabaseType.Online, out result);
       else
         list = FABDataService.GetMiscInPrintCustomFunction(CompanyID, "select Sum(case when tm.debit_credit = 0 then tm.amount else -tm.amount end) as balance " +
                                                                       " from et_transaction_master tm " +
@@ -257,7 +257,7 @@ namespace ABServer
                                                                       " and tm.pos_party_id = '" + PartyID + "' " +
                                                                       " and tm.vdate <= '" + VoucherDate.ToString("yyyy-MM-dd") + "'" +
                                                                       " and tm.vid <> '" + ABConvert.ToGuid(VoucherID) + "'"
-                                                                      , DatabaseType.SQLServer, out result);
+                                                                      , DatabaseType.Online, out result);
 
       if (AbValidateData.IsNotValidDataSet(list))
         return string.Empty;

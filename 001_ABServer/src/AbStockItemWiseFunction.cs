@@ -119,7 +119,7 @@ namespace ABServer
                                                                        sql_branch +
                                                                        " and st.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                                                                        " group by st.warehouse_id,mst_warehouse.name "
-                                                                       , DatabaseType.SQLServer, out result);
+                                                                       , DatabaseType.Online, out result);
       else
         list = FABDataService.GetMiscInPrintCustomFunction(CompanyID, "select st.warehouse_id, mst_warehouse.name as warehouse_name, " +
                                                                       " Sum(case when st.ri_tag = 0 then st.qty else -st.qty end) as balance " +
@@ -131,7 +131,7 @@ namespace ABServer
                                                                       sql_branch +
                                                                       " and st.vdate <= '" + VoucherDate.ToString("yyyy-MM-dd") + "'" +
                                                                       " group by st.warehouse_id,mst_warehouse.name "
-                                                                      , DatabaseType.SQLServer, out result);
+                                                                      , DatabaseType.Online, out result);
 
       // No rows or a failed query return blank.
       if (AbValidateData.IsNotValidDataSet(list))
@@ -270,7 +270,7 @@ namespace ABServer
                                                                       sql_branch + 
                                                                       " and st.vdate <= #" + VoucherDate.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "# " +
                                                                       " group by st.branch_id,mst_location.name "
-                                                                      , DatabaseType.SQLServer, out result);
+                                                                      , DatabaseType.Online, out result);
       else
         list = FABDataService.GetMiscInPrintCustomFunction(CompanyID, "select st.branch_id, mst_location.name as branch_name, " +
                                                                       " Sum(case when st.ri_tag = 0 then st.qty else -st.qty end) as balance " +
@@ -282,7 +282,7 @@ namespace ABServer
                                                                       sql_branch +
                                                                       " and st.vdate <= '" + VoucherDate.ToString("yyyy-MM-dd") + "'" +
                                                                       " group by st.branch_id,mst_location.name "
-                                                                      , DatabaseType.SQLServer, out result);
+                                                                      , DatabaseType.Online, out result);
 
       if (AbValidateData.IsNotValidDataSet(list))
         return string.Empty;

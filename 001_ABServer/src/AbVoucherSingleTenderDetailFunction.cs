@@ -65,7 +65,7 @@ namespace ABServer
             DataSet ds = FABDataService.GetMiscInPrintCustomFunction(company_id, "Select mst_tender_type.name, t.amount, t.given,t.approval_code " +
                                 " from et_tender t " +
                                 " left outer join mst_tender_type on mst_tender_type.id = t.tender_id " +
-                                " where t.vid = '" + vID + "' and mst_tender_type.name = '" + tenderName.Replace("'", "''") + "' ", DatabaseType.Server, out sql_command);
+                                " where t.vid = '" + vID + "' and mst_tender_type.name = '" + tenderName.Replace("'", "''") + "' ", DatabaseType.Online, out sql_command);
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return String.Empty;

@@ -62,7 +62,7 @@ namespace ABServer
             DataSet ds = FABDataService.GetMiscInPrintCustomFunction(company_id,"Select mst_tender_type.name, t.amount, t.given " +
                                 " from et_tender t " +
                                 " left outer join mst_tender_type on mst_tender_type.id = t.tender_id " +
-                                " where t.vid = '" + vID + "'", DatabaseType.Server, out sql_command);
+                                " where t.vid = '" + vID + "'", DatabaseType.Online, out sql_command);
             if (AbValidateData.IsNotValidDataSet(ds))
             {
                 return String.Empty;

@@ -46,7 +46,7 @@ namespace ABServer
 
             if (!for_sql)
             {
-                DataSet mdbTables = data_util.GetMDBSchema(DatabaseType.Data);
+                DataSet mdbTables = data_util.GetMDBSchema(DatabaseType.Online);
                 foreach (DataRow dr in mdbTables.Tables[0].Rows)
                 {
                     string table_name = ABConvert.ToString(dr["TABLE_NAME"]);
@@ -54,7 +54,7 @@ namespace ABServer
                         continue;
 
                     query = "select company_id from " + table_name;
-                    ABServiceRetObject rtObj = data_util.Execute(query, false, DatabaseType.Data);
+                    ABServiceRetObject rtObj = data_util.Execute(query, false, DatabaseType.Online);
                     if (rtObj.ReturnCode == APIReturnCode.Error)
                         continue;
 
@@ -64,7 +64,7 @@ namespace ABServer
                     data_company_table.Add(table_name);
                 }
 
-                DataSet mdbEntTables = data_util.GetMDBSchema(DatabaseType.Enterprise);
+                DataSet mdbEntTables = data_util.GetMDBSchema(DatabaseType.Static);
                 foreach (DataRow dr in mdbEntTables.Tables[0].Rows)
                 {
                     string table_name = ABConvert.ToString(dr["TABLE_NAME"]);
@@ -72,7 +72,7 @@ namespace ABServer
                         continue;
 
                     query = "select company_id from " + table_name;
-                    ABServiceRetObject rtObj = data_util.Execute(query, false, DatabaseType.Enterprise);
+                    ABServiceRetObject rtObj = data_util.Execute(query, false, DatabaseType.Static);
                     if (rtObj.ReturnCode == APIReturnCode.Error)
                         continue;
 
@@ -91,7 +91,7 @@ namespace ABServer
                         @" and c.column_name = 'company_id'" +
                         @" and t.table_type = 'BASE TABLE'";
 
-                DataSet dsTables = data_util.GetDataset(query, true, DatabaseType.Data);
+                DataSet dsTables = data_util.GetDataset(query, true, DatabaseType.Online);
                 foreach (DataRow dr in dsTables.Tables[0].Rows)
                 {
                     if (ABConvert.ToString(dr["table_schema"]) == "enterprise")
@@ -175,7 +175,7 @@ namespace ABServer
                 }
             }
 
-            if (script_company_id != company_id && db_type == DatabaseType.Enterprise)
+            if (script_company_id != company_id && db_type == DatabaseType.Static)
                 return new ABServiceRetObject(APIReturnCode.Success, "");
 
             if (binary_data)
@@ -253,7 +253,7 @@ namespace ABServer
             Dictionary<string, string> dct = new Dictionary<string, string>();
             dct.Add(company_id_in_script, company_id);
 
-            DataSet ds = data_util.GetDataset("select enterprise_id, user_id from ent_user_company_mapping where company_id = '" + SqlString(company_id_in_script, for_sql) + "'", for_sql, DatabaseType.Enterprise);
+            DataSet ds = data_util.GetDataset("select enterprise_id, user_id from ent_user_company_mapping where company_id = '" + SqlString(company_id_in_script, for_sql) + "'", for_sql, DatabaseType.Static);
             if (!AbValidateData.IsNotValidDataSet(ds))
                 dct.Add(ABConvert.ToString(ds.Tables[0].Rows[0]["enterprise_id"]), enterprise_id);
 
@@ -316,7 +316,7 @@ namespace ABServer
             if (data_util.Connect(EnterpriseConnectionString, DataConnectionString, FromSQL) == false)
                 return new ABServiceRetObject(APIReturnCode.Error, @"Unable to connect to enterprise databse");
 
-            DataSet ds = data_util.GetDataset("select enterprise_id, company_name, code from ent_company where id = '" + SqlString(company_id, FromSQL) + "'", FromSQL, DatabaseType.Data);
+            DataSet ds = data_util.GetDataset("select enterprise_id, company_name, code from ent_company where id = '" + SqlString(company_id, FromSQL) + "'", FromSQL, DatabaseType.Online);
             if (AbValidateData.IsNotValidDataSet(ds) == true)
                 return new ABServiceRetObject(APIReturnCode.Error, @"Invalid Company ID");
 
@@ -362,7 +362,7 @@ namespace ABServer
                     string delete_query = "";
                     StringBuilder insert_query = new StringBuilder();
                     string query = "Select * from " + table + " Where " + company_id_col + " = '" + SqlString(company_id, FromSQL) + "';";
-                    DataSet dt = data_util.GetDataset(query, FromSQL, (i == 0 ? DatabaseType.Enterprise : DatabaseType.Data));
+                    DataSet dt = data_util.GetDataset(query, FromSQL, (i == 0 ? DatabaseType.Static : DatabaseType.Online));
                     if (!AbValidateData.IsNotValidDataSet(dt))
                     {
                         delete_query = @"Delete From " + table + " Where " + company_id_col + " = '" + SqlString(company_id, ForSQL) + "';" + Environment.NewLine + delete_query;
@@ -442,7 +442,7 @@ namespace ABServer
                     string where_cluase = " Where " + enterprise_id_col + " = '" + SqlString(enterprise_id, FromSQL) + "'";
                     string query = "Select * from " + table + where_cluase;
 
-                    DataSet ds = data_util.GetDataset(query, FromSQL, (dest == "<enterprise>" ? DatabaseType.Enterprise : DatabaseType.Data));
+                    DataSet ds = data_util.GetDataset(query, FromSQL, (dest == "<enterprise>" ? DatabaseType.Static : DatabaseType.Online));
                     if (AbValidateData.IsNotValidDataSet(ds))
                         continue;
 
@@ -481,7 +481,7 @@ namespace ABServer
             if (data_util.Connect(EnterpriseConnectionString, DataConnectionString, ForSQL) == false)
                 return new ABServiceRetObject(APIReturnCode.Error, @"Unable to connect to enterprise databse");
 
-            DataSet ds = data_util.GetDataset("select enterprise_id, company_name, code from ent_company where id = '" + SqlString(company_id, ForSQL) + "'", ForSQL, DatabaseType.Data);
+            DataSet ds = data_util.GetDataset("select enterprise_id, company_name, code from ent_company where id = '" + SqlString(company_id, ForSQL) + "'", ForSQL, DatabaseType.Online);
             if (AbValidateData.IsNotValidDataSet(ds) == true)
                 return new ABServiceRetObject(APIReturnCode.Error, @"Invalid Company ID");
 
@@ -492,7 +492,7 @@ namespace ABServer
             for (int i = 0; i <= 1; i++)
             {
                 List<string> tbls = tables[i];
-                DatabaseType db_type = (i == 0 ? DatabaseType.Enterprise : DatabaseType.Data);
+                DatabaseType db_type = (i == 0 ? DatabaseType.Static : DatabaseType.Online);
                 for (int j = tbls.Count - 1; j >= 0; j--)
                 {
                     string table = tbls[j];
@@ -523,7 +523,7 @@ namespace ABServer
             string query = @" INSERT INTO log_delete_company(id,updated_at,delete_enterprise_id,delete_company_id,delete_company_code,delete_company_name,user_id) " +
                            @" VALUES('" + Guid.NewGuid() + "',now(),'" + SqlString(ABConvert.ToString(dr["enterprise_id"]), ForSQL) + "','" + SqlString(company_id, ForSQL) + "','" + SqlString(ABConvert.ToString(dr["code"]), ForSQL) + "','" + SqlString(ABConvert.ToString(dr["company_name"]), ForSQL) + "','" + SqlString(user_id, ForSQL) + "') ";
 
-            data_util.Execute(query, ForSQL, DatabaseType.Enterprise);
+            data_util.Execute(query, ForSQL, DatabaseType.Static);
             return new ABServiceRetObject(APIReturnCode.Success, "");
             }
         }
@@ -683,7 +683,7 @@ namespace ABServer
                  @" when 'mst_item' then 7" +
                  @" when 'mst_tax_code' then 8" +
                  @" when 'mst_party' then 9" +
-                 @" else 100 end), c.ORDINAL_POSITION; ", true, DatabaseType.Enterprise);
+                 @" else 100 end), c.ORDINAL_POSITION; ", true, DatabaseType.Static);
 
             List<string> constantTables = GetConstantTables();
             List<string> processedTableSchema = new List<string>();
@@ -707,8 +707,8 @@ namespace ABServer
             DataRow[] drTableCol = null;
 
 
-            DataSet indexDs = data_util.GetDataset("select * from information_schema.statistics where table_schema in ('demo', 'enterprise')", true, DatabaseType.Enterprise);
-            DataSet constDs = data_util.GetDataset("select * from information_schema.key_column_usage where constraint_schema in ('demo', 'enterprise') and referenced_column_name is not null ", true, DatabaseType.Enterprise);
+            DataSet indexDs = data_util.GetDataset("select * from information_schema.statistics where table_schema in ('demo', 'enterprise')", true, DatabaseType.Static);
+            DataSet constDs = data_util.GetDataset("select * from information_schema.key_column_usage where constraint_schema in ('demo', 'enterprise') and referenced_column_name is not null ", true, DatabaseType.Static);
 
             foreach (string schema in schemaList)
             {
@@ -760,7 +760,7 @@ namespace ABServer
                     }
 
                     string query = "Select * from " + table_name + where_cluase;
-                    DataSet ds = data_util.GetDataset(query, true, schema == "enterprise" ? DatabaseType.Enterprise : DatabaseType.Data);
+                    DataSet ds = data_util.GetDataset(query, true, schema == "enterprise" ? DatabaseType.Static : DatabaseType.Online);
                     if (!AbValidateData.IsNotValidDataSet(ds))
                     {
                         createTableScript = createTableScript + @"Delete From " + table_name + where_cluase + ";" + Environment.NewLine;
@@ -789,8 +789,8 @@ namespace ABServer
 
             DataSet spds = data_util.GetDataset("select routine_name, routine_schema, routine_type, routine_definition from information_schema.routines " +
                                                 @" where routine_schema in ('demo', 'enterprise') " +
-                                                @" order by (case when routine_schema = 'enterprise' then 0 else 1 end), (case when routine_name = 'ExecuteQuery' then 0 else 1 end) ", true, DatabaseType.Enterprise);
-            DataSet paramDs = data_util.GetDataset(@"select specific_schema, specific_name, ordinal_position, parameter_name, routine_type, dtd_identifier from information_schema.PARAMETERS where specific_schema in ('demo', 'enterprise');", true, DatabaseType.Enterprise);
+                                                @" order by (case when routine_schema = 'enterprise' then 0 else 1 end), (case when routine_name = 'ExecuteQuery' then 0 else 1 end) ", true, DatabaseType.Static);
+            DataSet paramDs = data_util.GetDataset(@"select specific_schema, specific_name, ordinal_position, parameter_name, routine_type, dtd_identifier from information_schema.PARAMETERS where specific_schema in ('demo', 'enterprise');", true, DatabaseType.Static);
             if (!AbValidateData.IsNotValidDataSet(spds))
             {
                 foreach (string schema in schemaList)
@@ -837,7 +837,7 @@ namespace ABServer
                 }
             }
 
-            DataSet viewDs = data_util.GetDataset("select table_schema, table_name, view_definition from information_schema.VIEWS where table_schema in ('demo', 'enterprise'); ", true, DatabaseType.Enterprise);
+            DataSet viewDs = data_util.GetDataset("select table_schema, table_name, view_definition from information_schema.VIEWS where table_schema in ('demo', 'enterprise'); ", true, DatabaseType.Static);
             if (!AbValidateData.IsNotValidDataSet(viewDs))
             {
                 
@@ -1014,13 +1014,13 @@ namespace ABServer
                     DataSet ds = new DataSet();
                     if (ForSQL == true)
                     {
-                        MySqlDataAdapter da = new MySqlDataAdapter(query, (db_type == DatabaseType.Enterprise ? conSQLEnt : conSQLData));
+                        MySqlDataAdapter da = new MySqlDataAdapter(query, (db_type == DatabaseType.Static ? conSQLEnt : conSQLData));
                         da.SelectCommand.CommandTimeout = 300;
                         da.Fill(ds);
                     }
                     else
                     {
-                        OleDbDataAdapter da = new OleDbDataAdapter(query, (db_type == DatabaseType.Enterprise ? conMDBEnt : conMDBData));
+                        OleDbDataAdapter da = new OleDbDataAdapter(query, (db_type == DatabaseType.Static ? conMDBEnt : conMDBData));
                         da.SelectCommand.CommandTimeout = 300;
                         da.Fill(ds);
                     }
@@ -1037,7 +1037,7 @@ namespace ABServer
                 {
                     if (ForSQL == true)
                     {
-                        using (MySqlCommand cmd = new MySqlCommand(query, (db_type == DatabaseType.Enterprise ? conSQLEnt : conSQLData)))
+                        using (MySqlCommand cmd = new MySqlCommand(query, (db_type == DatabaseType.Static ? conSQLEnt : conSQLData)))
                         {
                             cmd.Parameters.Add("@0", MySqlDbType.Binary).Value = obj;
                             cmd.ExecuteNonQuery();
@@ -1045,7 +1045,7 @@ namespace ABServer
                     }
                     else
                     {
-                        using (OleDbCommand cmd = new OleDbCommand(query, (db_type == DatabaseType.Enterprise ? conMDBEnt : conMDBData)))
+                        using (OleDbCommand cmd = new OleDbCommand(query, (db_type == DatabaseType.Static ? conMDBEnt : conMDBData)))
                         {
                             cmd.Parameters.Add("@0", OleDbType.Binary).Value = obj;
                             cmd.ExecuteNonQuery();
@@ -1065,14 +1065,14 @@ namespace ABServer
                 {
                     if (ForSQL == true)
                     {
-                        using (MySqlCommand cmd = new MySqlCommand(query, (db_type == DatabaseType.Enterprise ? conSQLEnt : conSQLData)))
+                        using (MySqlCommand cmd = new MySqlCommand(query, (db_type == DatabaseType.Static ? conSQLEnt : conSQLData)))
                         {
                             cmd.ExecuteNonQuery();
                         }
                     }
                     else
                     {
-                        using (OleDbCommand cmd = new OleDbCommand(query, (db_type == DatabaseType.Enterprise ? conMDBEnt : conMDBData)))
+                        using (OleDbCommand cmd = new OleDbCommand(query, (db_type == DatabaseType.Static ? conMDBEnt : conMDBData)))
                         {
                             cmd.ExecuteNonQuery();
                         }
@@ -1089,7 +1089,7 @@ namespace ABServer
             {
                 try
                 {
-                    DataTable data = (db_type == DatabaseType.Enterprise ? conMDBEnt : conMDBData).GetSchema("Tables", new string[4] { null, null, null, "Table" });
+                    DataTable data = (db_type == DatabaseType.Static ? conMDBEnt : conMDBData).GetSchema("Tables", new string[4] { null, null, null, "Table" });
                     if (data == null)
                         return null;
 

@@ -19,14 +19,14 @@ namespace ABServer
             // The delete is queued first so that the details written after it replace the stored
             // rows in the same batch.
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.Delete_RangeLevelMatrixDetail,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_RangeLevelMatrixDetail,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, info.id)
                 ));
 
             // Master
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveUpdate_RangeLevelMatrix,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_RangeLevelMatrix,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -40,7 +40,7 @@ namespace ABServer
                 // Detail rows get new ids on every save, because the old rows were just deleted.
                 foreach (AbAuthRageLevelMatrixDetailInfo det in info.detail)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveUpdate_AuthRangeLevelMatrixDetail,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_AuthRangeLevelMatrixDetail,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -72,7 +72,7 @@ namespace ABServer
                     return retObject;
                 }
                 string sqlError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Server, DataAccess.GetQuerySubType.Display_RangeLevelMatrix, out sqlError,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_RangeLevelMatrix, out sqlError,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id)
@@ -115,7 +115,7 @@ namespace ABServer
         {
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             // Replacing every row means level numbers always run 1..n in list order.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.Delete_AuthLevelMatrixDetail,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_AuthLevelMatrixDetail,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, info.id)
@@ -125,7 +125,7 @@ namespace ABServer
             int level = 1;
             foreach (AbIIDValue item in info.user_group_list)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveUpdate_AuthLevelUserGroupMatrix,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_AuthLevelUserGroupMatrix,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -157,7 +157,7 @@ namespace ABServer
                     return retObject;
                 }
                 string sqlError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Server, DataAccess.GetQuerySubType.Display_AuthLevelUserGroupMatrix, out sqlError,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_AuthLevelUserGroupMatrix, out sqlError,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id)
@@ -193,7 +193,7 @@ namespace ABServer
             AbAuthUserScopeMatrixInfo info)
         {
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.Delete_AuthUserScopeMatrixDetail,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_AuthUserScopeMatrixDetail,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, info.id)
@@ -209,7 +209,7 @@ namespace ABServer
                     if (ABConvert.ToGuid(det.id) == Guid.Empty)
                         det.id = Guid.NewGuid().ToString();
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveUpdate_AuthUserScopeMatrixDetail,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_AuthUserScopeMatrixDetail,
                         new QueryParamML(ParamTypeML.Guid, det.id),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -245,7 +245,7 @@ namespace ABServer
                     return retObject;
                 }
                 string sqlError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Server, DataAccess.GetQuerySubType.Display_AuthUserScopeMatrix, out sqlError,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_AuthUserScopeMatrix, out sqlError,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id)
@@ -290,14 +290,14 @@ namespace ABServer
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             // Old mappings for every dimension are deleted first; a dimension with an empty list
             // ends up with no mappings.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.Delete_AuthCriteriaMapping,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_AuthCriteriaMapping,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, info.id)
                 ));
 
             // Master
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveUpdate_AuthScope,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_AuthScope,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -344,7 +344,7 @@ namespace ABServer
                     return retObject;
                 }
                 string sqlError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Server, DataAccess.GetQuerySubType.Display_AuthScope, out sqlError,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_AuthScope, out sqlError,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id)
@@ -389,7 +389,7 @@ namespace ABServer
         {
             foreach (string id in ids)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveUpdate_AuthRuleMappingDetail,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_AuthRuleMappingDetail,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -437,7 +437,7 @@ namespace ABServer
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
 
             // Master
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveUpdate_AuthOverride,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_AuthOverride,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -474,7 +474,7 @@ namespace ABServer
                     return retObject;
                 }
                 string sqlError = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Server, DataAccess.GetQuerySubType.Display_AuthOverride, out sqlError,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_AuthOverride, out sqlError,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id)
@@ -524,7 +524,7 @@ namespace ABServer
             // master saved later needs no stale approval.
             if (cfg == null || cfg.IsAutoApproved(apiData.user_id))
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.DeleteMasterApproval,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteMasterApproval,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Int, voucher_info.vtype.GetHashCode()),
@@ -547,9 +547,9 @@ namespace ABServer
                 " where enterprise_id = '" + apiData.enterprise_id + "'" +
                 " and company_id = '" + apiData.company_id + "' and master_type = " + voucher_info.vtype.GetHashCode() +
                 " and master_id = '" + ABConvert.ToGuid(voucher_info.vid) + "' " + // Use VID for Checking. because document number Has a possibilty to generate again after deletion of same document and vice versa
-                " and status = " + AbApprovalStatus.PENDING.GetHashCode(), DatabaseType.Server, out sqlError, true)))
+                " and status = " + AbApprovalStatus.PENDING.GetHashCode(), DatabaseType.Online, out sqlError, true)))
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveMasterApproval,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMasterApproval,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -620,7 +620,7 @@ namespace ABServer
                 // already exists; a new voucher has no rows yet.
                 if ((cfg.approval_required_at == ABApprovalRequiredAt.NONE) && !is_new_mode)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.DeleteApproval,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteApproval,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                 new QueryParamML(ParamTypeML.Guid, voucher_info.vid)
@@ -638,7 +638,7 @@ namespace ABServer
             // Edit Mode Delete Pending Record. because for pending status only editing allowed
             if (!is_new_mode)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.DeleteApproval,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteApproval,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.Guid, voucher_info.vid) // Use VID for Checking. because document number Has a possibilty to generate again after deletion of same document and vice versa
@@ -659,7 +659,7 @@ namespace ABServer
             // New Mode Save Pending Record. because for pending status only editing allowed
             // Add new in edit mode after deletion of previous one
             Guid auth_id = Guid.NewGuid();
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveApproval,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveApproval,
                             new QueryParamML(ParamTypeML.Guid, auth_id),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -695,7 +695,7 @@ namespace ABServer
                 if (ABConvert.ToGuid(user.user_id) == Guid.Empty)
                     continue;
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveApprovalUser,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveApprovalUser,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -740,7 +740,7 @@ namespace ABServer
             string main_table_name = FABUtilityService.GetTableName(voucher_info.vtype);
 
             // Update Status in approval table
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.UpdateApprovalStatusMaster,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateApprovalStatusMaster,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, voucher_info.auth_id),
@@ -794,7 +794,7 @@ namespace ABServer
                         " where wf.enterprise_id = '" + apiData.enterprise_id + "' and wf.company_id = '" + apiData.company_id + "' and wf.id = '"+ApprovalConfiguration.work_flow_id+"' "+
                         " and det.from_value <= " + amount + " and det.to_value >= " + amount + " "
                         ),
-                    DatabaseType.Server, out sqlError, true);
+                    DatabaseType.Online, out sqlError, true);
 
                 // With no matching range row the voucher counts as finally approved, so an amount
                 // outside every range needs no further level.
@@ -838,7 +838,7 @@ namespace ABServer
             string main_table_name = FABUtilityService.GetTableName(voucher_info.vtype);
 
             // Update Status in approval table
-            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.UpdateApprovalStatus,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateApprovalStatus,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, voucher_info.auth_id),
@@ -867,7 +867,7 @@ namespace ABServer
                 else
                 {
                     // Delete Current User from Later Level to Favour Later Level User Only to Approve
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.ExecuteMisc,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Delete from con_approval " +
                         " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
                         " and vid = '" + ABConvert.ToGuid(voucher_info.vid) + "' and auth_level >= " + (voucher_info.current_level + 1) + ""
@@ -879,7 +879,7 @@ namespace ABServer
                     if (lstPendingApprover != null && lstPendingApprover.Count > 0)
                     {
                         Guid auth_id = Guid.NewGuid();
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveApproval,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveApproval,
                             new QueryParamML(ParamTypeML.Guid, auth_id),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -908,7 +908,7 @@ namespace ABServer
 
                         foreach (UserNotificationInfo user in lstPendingApprover)
                         {
-                            lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.SaveApprovalUser,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveApprovalUser,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -942,7 +942,7 @@ namespace ABServer
             DataSet dsUser = FABDataService.GetMisc(apiData,
                 "select full_name, email, phone_no " +
                 " from ent_user " +
-                " where id = '" + ABConvert.ToGuid(user.user_id) + "'", DatabaseType.Server, out sqlError, true);
+                " where id = '" + ABConvert.ToGuid(user.user_id) + "'", DatabaseType.Online, out sqlError, true);
             // An unknown user is skipped without error.
             if (AbValidateData.IsNotValidDataSet(dsUser))
             {
@@ -1043,7 +1043,7 @@ namespace ABServer
                 "select party_category_id " +
                 " from mst_party " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
-                "and id = '" + ABConvert.ToGuid(voucher_info.party_id) + "'", DatabaseType.Server, out sqlError, true);
+                "and id = '" + ABConvert.ToGuid(voucher_info.party_id) + "'", DatabaseType.Online, out sqlError, true);
                 if (!AbValidateData.IsNotValidDataSet(ds_party))
                 {
                     DataRow row_party = ds_party.Tables[0].Rows[0];
@@ -1061,7 +1061,7 @@ namespace ABServer
                     "select item_category_id, group_id, brand_id " +
                     " from mst_item " +
                     " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
-                    "and id = '" + ABConvert.ToGuid(voucher_info.item_id) + "'", DatabaseType.Server, out sqlError, true);
+                    "and id = '" + ABConvert.ToGuid(voucher_info.item_id) + "'", DatabaseType.Online, out sqlError, true);
                     if (!AbValidateData.IsNotValidDataSet(ds_item))
                     {
                         DataRow row_item = ds_item.Tables[0].Rows[0];
@@ -1226,7 +1226,7 @@ namespace ABServer
                         " where wf.enterprise_id = '" + apiData.enterprise_id + "' and wf.company_id = '" + apiData.company_id + "' and wf.id = '"+ApprovalConfiguration.work_flow_id+"' " +
                         " and det.from_value <= " + voucher_info.amount + " and det.to_value >= " + voucher_info.amount + " and m.level = " + (voucher_info.current_level + 1) + " "
                         ),
-                    DatabaseType.Server, out sqlError, true);
+                    DatabaseType.Online, out sqlError, true);
 
                 if (!AbValidateData.IsNotValidDataSet(ds))
                 {
@@ -1329,7 +1329,7 @@ namespace ABServer
 
             DataSet ds = FABDataService.GetMisc(apiData,
                     sqlQuery,
-                    DatabaseType.Server, out sqlError, true);
+                    DatabaseType.Online, out sqlError, true);
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
                 foreach (DataRow dr in ds.Tables[0].Rows)
@@ -1360,7 +1360,7 @@ namespace ABServer
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
                 " and from_date <= '" + vdate_dt.ToString("yyyy-MM-dd") + "' and to_date >= '" + vdate_dt.ToString("yyyy-MM-dd") + "' "
 
-                , DatabaseType.Server, out sqlError, true);
+                , DatabaseType.Online, out sqlError, true);
 
             if (AbValidateData.IsNotValidDataSet(ds))
             {
@@ -1418,7 +1418,7 @@ namespace ABServer
                 // Master types update their table through a separate query from voucher types.
                 if (ABConvertBusiness.MasterApprovalConfigApplicable(vtype))
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.UpdateApprovalStatusInMainTableMaster,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateApprovalStatusInMainTableMaster,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
@@ -1429,7 +1429,7 @@ namespace ABServer
                 }
                 else
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.UpdateApprovalStatusInMainTable,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateApprovalStatusInMainTable,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),
@@ -1442,7 +1442,7 @@ namespace ABServer
                     // table.
                     if(vtype == AbMenuMaster.INVOICE)
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Server, DataAccess.SetQuerySubType.UpdateApprovalStatusInInvoice,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateApprovalStatusInInvoice,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.Int, vtype.GetHashCode()),

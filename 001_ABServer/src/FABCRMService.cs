@@ -22,7 +22,7 @@ namespace ABServer
             try
             {
                 string sql_err_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.ABCRM_Display_Contact,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_Display_Contact,
                     out sql_err_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
                 if (!string.IsNullOrWhiteSpace(sql_err_msg)) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, sql_err_msg);
                 if (ABGeneral.ABConvert.IsEmptyDataSet(ds)) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABNoRecordFound, "No Record Found");
@@ -62,7 +62,7 @@ namespace ABServer
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             string stage_id = GetStatusID(apiData, AbMenuMaster.ABCRMTaskLeadStage, ABConvert.ToInt32(info.stage.id));
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ABCRM_Add_Communication,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ABCRM_Add_Communication,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -80,12 +80,12 @@ namespace ABServer
             if (info.status == ABCRMCommunicationStatus.Connected && info.stage.id != info.old_stage_id
                 && ABConvert.ToGuid(info.contact_lead_id) != Guid.Empty && (int)info.source_type == (int)AbMenuMaster.Lead)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, "Update abcrm_tr_lead set lead_stage_id = '" + stage_id + "'  where id = '" + EscapeSql(info.contact_lead_id) + "'")));
 
                 if (ABConvert.ToInt32(info.stage.id) == 2)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update abcrm_tr_lead set closure_reason_id = '" + EscapeSql(info.closure_reason.id) + "', closure_reason_remark = '" + EscapeSql(info.remark) + "'  where id = '" + EscapeSql(info.contact_lead_id) + "'")));
                 }
             }
@@ -98,7 +98,7 @@ namespace ABServer
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             string stage_id = GetStatusID(apiData, AbMenuMaster.ABCRMTaskLeadStage, ABConvert.ToInt32(info.stage.id));
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ABCRM_Add_TaskAction,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ABCRM_Add_TaskAction,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -113,7 +113,7 @@ namespace ABServer
 
             if (info.status == ABTaskStatus.Completed || info.status == ABTaskStatus.Cancelled)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, " Update abcrm_tr_task set status = " + info.status.GetHashCode() + " where id = '" + EscapeSql(info.task_appointment_id) + "'")));
             }
 
@@ -129,15 +129,15 @@ namespace ABServer
 
             if (info.update_lead_status)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, "Update abcrm_tr_lead set lead_stage_id = '" + stage_id + "'  where id = " + related_to_query)));
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, "Update abcrm_tr_customer_care_ticket set status_id = '" + GetStatusID(apiData, AbMenuMaster.CustomerCareTicketStatus, ABConvert.ToInt32(info.stage.id)) + "'  where id = " + related_to_query)));
             }
 
             if (ABConvert.ToInt32(info.stage.id) == 2)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, "Update abcrm_tr_lead set closure_reason_id = '" + EscapeSql(info.closure_reason.id) + "', closure_reason_remark = '" + EscapeSql(info.remark) + "'  where id = " + related_to_query)));
             }
 
@@ -149,7 +149,7 @@ namespace ABServer
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             string status_id = GetStatusID(apiData, AbMenuMaster.CustomerCareTicketStatus, ABConvert.ToInt32(info.status.id));
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ABCRM_AddCustomerCareTicket_Action,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ABCRM_AddCustomerCareTicket_Action,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -161,7 +161,7 @@ namespace ABServer
 
             if (ABConvert.ToInt32(info.status.id) == 2)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.ExecuteMisc,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, " Update abcrm_tr_customer_care_ticket set status_id = '" + status_id + "'  where id = '" + EscapeSql(info.ticket_id) + "'")));
             }
 
@@ -175,7 +175,7 @@ namespace ABServer
             string sql_err_msg = "";
             DataSet dsTemp = FABDataService.GetMisc(apiData, "select ID from mst_common where company_id = '" + apiData.company_id + "'" +
                 " And master_type = " + MasterType.GetHashCode() + " and code_no = " + Code
-                , DatabaseType.Main, out sql_err_msg, true);
+                , DatabaseType.Online, out sql_err_msg, true);
 
             if (AbValidateData.IsNotValidDataSet(dsTemp)) return "";
             return ABConvert.ToString(dsTemp.Tables[0].Rows[0]["ID"]);
@@ -200,7 +200,7 @@ namespace ABServer
 
             dsTemp = FABDataService.GetMisc(apiData, "select id from abcrm_mst_contact " +
                     " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and off_phone = '" + EscapeSql(master.off_phone) + "' and id <> '" + EscapeSql(master.id) + "'"
-                    , DatabaseType.Main, out sql_query_result, true);
+                    , DatabaseType.Online, out sql_query_result, true);
             if (!string.IsNullOrWhiteSpace(master.off_phone) && ABGeneral.AbValidateData.IsNotValidDataSet(dsTemp) == false) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, "Phone No. already exist");
 
             string cond = "";
@@ -208,11 +208,11 @@ namespace ABServer
 
             dsTemp = FABDataService.GetMisc(apiData, "select id from abcrm_mst_contact " +
                     " where enterprise_id = '" + apiData.enterprise_id + "' and name = '" + EscapeSql(master.name) + "' and code = '" + EscapeSql(master.code_config.code) + "' and contact_type = " + master.contact_type.GetHashCode() + cond
-                    , DatabaseType.Main, out sql_query_result, true);
+                    , DatabaseType.Online, out sql_query_result, true);
 
             if (ABGeneral.AbValidateData.IsNotValidDataSet(dsTemp) == false) master.id = ABConvert.ToString(dsTemp.Tables[0].Rows[0]["id"]);
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveABCRM_Contact,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveABCRM_Contact,
                 new QueryParamML(ParamTypeML.Guid, master.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -254,7 +254,7 @@ namespace ABServer
                 if (apiData == null) return serviceRet;
 
                 string sql_err_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.ABCRM_Display_ProspectCustomer,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_Display_ProspectCustomer,
                     out sql_err_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
                 if (!string.IsNullOrWhiteSpace(sql_err_msg)) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, sql_err_msg);
                 if (ABGeneral.ABConvert.IsEmptyDataSet(ds)) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABDataNotExist, "Data Not Exist");
@@ -337,7 +337,7 @@ namespace ABServer
             string sql_query_result = string.Empty;
 
             
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveABCRM_ProspectCustomer,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveABCRM_ProspectCustomer,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -427,7 +427,7 @@ namespace ABServer
 
             if (is_new_mode == false)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.DeleteABCRMLeadDetail,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteABCRMLeadDetail,
                   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                   new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                   new QueryParamML(ParamTypeML.Guid, info.id)
@@ -443,7 +443,7 @@ namespace ABServer
 
                     DataSet dsTemp = FABDataService.GetMisc(apiData, "select ID from abcrm_mst_prospect " +
                         " where company_id = '" + apiData.company_id + "' " + " and phone = '" + EscapeSql(info.prospect.address.phone) + "' "
-                        , DatabaseType.Main, out sql_query_result, true);
+                        , DatabaseType.Online, out sql_query_result, true);
 
                     if (ABGeneral.AbValidateData.IsNotValidDataSet(dsTemp) == false) info.prospectID.id = ABConvert.ToString(dsTemp.Tables[0].Rows[0]["ID"]);
                 }
@@ -457,7 +457,7 @@ namespace ABServer
             }
 
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveEtABCRMLead,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtABCRMLead,
                  new QueryParamML(ParamTypeML.Guid, info.id),
                  new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                  new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -497,7 +497,7 @@ namespace ABServer
                 {
                     row.SetDefaultValuesAndCleanData();
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveEtABCRMLeadDetail,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtABCRMLeadDetail,
                          new QueryParamML(ParamTypeML.Guid, row.id),
                          new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -562,7 +562,7 @@ namespace ABServer
                 if (serviceRet.ReturnCode != APIReturnCode.ABErrorNoStrict) return serviceRet;
 
                 string sql_err_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.ABCRM_Display_Lead,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_Display_Lead,
                     out sql_err_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
                 if (!string.IsNullOrWhiteSpace(sql_err_msg)) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, sql_err_msg);
 
@@ -660,7 +660,7 @@ namespace ABServer
 
             if (serviceRetObj.ReturnCode != APIReturnCode.ABErrorNoStrict) return serviceRetObj;
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveEtABCRMCustomerCareTicket,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtABCRMCustomerCareTicket,
                  new QueryParamML(ParamTypeML.Guid, info.id),
                  new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                  new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -722,7 +722,7 @@ namespace ABServer
                 if (serviceRet.ReturnCode != APIReturnCode.ABErrorNoStrict) return serviceRet;
 
                 string sql_err_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.ABCRM_Display_CustomerCareTicket,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_Display_CustomerCareTicket,
                     out sql_err_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
                 if (!string.IsNullOrWhiteSpace(sql_err_msg)) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, sql_err_msg);
 
@@ -784,7 +784,7 @@ namespace ABServer
                 if (serviceRet.ReturnCode != APIReturnCode.ABErrorNoStrict) return serviceRet;
 
                 string sql_err_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.ABCRM_Display_Task,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_Display_Task,
                     out sql_err_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
                 if (!string.IsNullOrWhiteSpace(sql_err_msg)) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, sql_err_msg);
 
@@ -843,7 +843,7 @@ namespace ABServer
                 if (serviceRet.ReturnCode != APIReturnCode.ABErrorNoStrict) return serviceRet;
 
                 string sql_err_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Main, DataAccess.GetQuerySubType.ABCRM_Display_Appointment,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.ABCRM_Display_Appointment,
                     out sql_err_msg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
                 if (!string.IsNullOrWhiteSpace(sql_err_msg)) return new ABGeneral.ABServiceRetObject(APIReturnCode.ABError, sql_err_msg);
 
@@ -895,7 +895,7 @@ namespace ABServer
             " where vid = '" + EscapeSql(vid) + "' and type = " + ABCRM_Collaborator.Collaborator.GetHashCode();
 
             string sql_err_msg;
-            DataSet dsTemp = FABDataService.GetMisc(apiData, sql, DatabaseType.Main, out sql_err_msg, true);
+            DataSet dsTemp = FABDataService.GetMisc(apiData, sql, DatabaseType.Online, out sql_err_msg, true);
             if (AbValidateData.IsNotValidDataSet(dsTemp)) return "";
 
             string result = "";
@@ -910,7 +910,7 @@ namespace ABServer
         internal static void ABCRM_SaveCollaborators(APIExtendedData apiData, AbMenuMaster VType, string vid, List<ABCRMCollaborator> contact_list, List<SetDataInfo> lstSetData)
         {
             /// Delete 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.DeleteCollaborators,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteCollaborators,
                   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                   new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                   new QueryParamML(ParamTypeML.Guid, vid)
@@ -921,7 +921,7 @@ namespace ABServer
             {
                 if (AbValidateData.IsValidGUID(info_c.id))
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveCollaborators,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveCollaborators,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -950,7 +950,7 @@ namespace ABServer
 
             if (serviceRetObj.ReturnCode != APIReturnCode.ABErrorNoStrict) return serviceRetObj;
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveEtABCRMTask,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtABCRMTask,
                  new QueryParamML(ParamTypeML.Guid, info.id),
                  new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                  new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -1021,7 +1021,7 @@ namespace ABServer
                 info.due_datetime = ABConvert.ToDateTimeString( ABConvert.ToDateTimeFromString(info.start_datetime).AddHours(info.duration_hour).AddMinutes(info.duration_minute)    );
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Main, DataAccess.SetQuerySubType.SaveEtABCRMAppointment,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtABCRMAppointment,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -21,7 +21,7 @@ namespace ABServer
                 if (company_id == null) { return new ABServiceRetObject(APIReturnCode.INVALIDINPUT, "Invalid Input : company_id"); }
 
                 string error = String.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.GENERAL_DB, DataAccess.GetQuerySubType.GetCompanyImage, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetCompanyImage, out error,
                     new QueryParamML(ParamTypeML.Guid, company_id));
 
                 if (!String.IsNullOrWhiteSpace(error))
@@ -57,7 +57,7 @@ namespace ABServer
             try
             {
                 string error = String.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.GENERAL_DB, DataAccess.GetQuerySubType.GetHRPayrollOthers, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetHRPayrollOthers, out error,
                     new QueryParamML(ParamTypeML.Guid, company_id));
 
                 if (!String.IsNullOrWhiteSpace(error))
@@ -114,7 +114,7 @@ namespace ABServer
             try
             {
                 string error = String.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.GENERAL_DB, DataAccess.GetQuerySubType.GetHRPayrollOvertime, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetHRPayrollOvertime, out error,
                     new QueryParamML(ParamTypeML.Guid, company_id));
 
                 if (!String.IsNullOrWhiteSpace(error))
@@ -165,7 +165,7 @@ namespace ABServer
             try
             {
                 string error = String.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.GENERAL_DB, DataAccess.GetQuerySubType.GetHRPayrollStatutory, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetHRPayrollStatutory, out error,
                     new QueryParamML(ParamTypeML.Guid, company_id));
 
                 if (!String.IsNullOrWhiteSpace(error))
@@ -279,7 +279,7 @@ namespace ABServer
                     }
                 }
 
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.GENERAL_DB, DataAccess.GetQuerySubType.Display_Integration_Config, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Integration_Config, out error,
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, IntType.GetHashCode()),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, querySubType));
 
@@ -333,7 +333,7 @@ namespace ABServer
             try
             {
                 string error = String.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.GENERAL_DB, DataAccess.GetQuerySubType.GetHRPayrollSalary, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetHRPayrollSalary, out error,
                     new QueryParamML(ParamTypeML.Guid, company_id));
 
                 if (!String.IsNullOrWhiteSpace(error))
@@ -412,7 +412,7 @@ namespace ABServer
 
             // The delete is queued before the inserts, so a save fully replaces the company's
             // components. The order of lstSetData entries must be kept for that to work.
-            lstSetData.Add(new SetDataInfo(DatabaseType.GENERAL_DB, DataAccess.SetQuerySubType.DeleteHRPayrollSalary,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteHRPayrollSalary,
                   new QueryParamML(ParamTypeML.Guid, enterprise_id), new QueryParamML(ParamTypeML.Guid, company_id)));
 
             // Sequence is renumbered from 1 in list order, and any incoming seq value is ignored.
@@ -423,7 +423,7 @@ namespace ABServer
             {
                 // Each row gets a new id and the current local time. Description is sized to 45
                 // characters and alias to 5.
-                lstSetData.Add(new SetDataInfo(DatabaseType.GENERAL_DB, DataAccess.SetQuerySubType.SaveHRPayrollSalary,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveHRPayrollSalary,
                   new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                   new QueryParamML(ParamTypeML.Guid, enterprise_id), new QueryParamML(ParamTypeML.Guid, company_id),
                   new QueryParamML(ParamTypeML.String, each.description, 45), new QueryParamML(ParamTypeML.String, each.alias, 5),
@@ -451,7 +451,7 @@ namespace ABServer
             if (company_id == null) { return new ABServiceRetObject(APIReturnCode.INVALIDINPUT, "Invalid Input : company_id"); }
             if (statutory == null) { return new ABServiceRetObject(APIReturnCode.INVALIDINPUT, "Invalid Input : statutory"); }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.GENERAL_DB, DataAccess.SetQuerySubType.SaveHRPayrollStatutory,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveHRPayrollStatutory,
                   new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                   new QueryParamML(ParamTypeML.Guid, enterprise_id), new QueryParamML(ParamTypeML.Guid, company_id),
                    new QueryParamML(ParamTypeML.Int, statutory.esi_applicable ? 1 : 0),
@@ -486,7 +486,7 @@ namespace ABServer
             if (overtime.ot_applicable && overtime.hours_per_month == 0)
             { return new ABServiceRetObject(APIReturnCode.INVALIDINPUT, "Invalid Input : Hours/Month cannot be zero if overtime applicable"); }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.GENERAL_DB, DataAccess.SetQuerySubType.SaveHRPayrollOverTime,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveHRPayrollOverTime,
                   new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                   new QueryParamML(ParamTypeML.Guid, enterprise_id), new QueryParamML(ParamTypeML.Guid, company_id),
                    new QueryParamML(ParamTypeML.Int, overtime.ot_applicable ? 1 : 0),
@@ -512,7 +512,7 @@ namespace ABServer
             if (company_id == null) { return new ABServiceRetObject(APIReturnCode.INVALIDINPUT, "Invalid Input : company_id"); }
             if (others == null) { return new ABServiceRetObject(APIReturnCode.INVALIDINPUT, "Invalid Input : others"); }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.GENERAL_DB, DataAccess.SetQuerySubType.SaveHRPayrollOthers,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveHRPayrollOthers,
                   new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                   new QueryParamML(ParamTypeML.Guid, enterprise_id), new QueryParamML(ParamTypeML.Guid, company_id),
                    new QueryParamML(ParamTypeML.Int, others.attendance.GetHashCode()),

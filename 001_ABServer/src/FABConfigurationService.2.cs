@@ -32,7 +32,7 @@ namespace ABServer
       // or reorder entries only together with that query. Enum values go in as their underlying
       // int because GetHashCode on an enum returns that value, e.g. a member equal to 2 is stored
       // as 2.
-      lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB, DataAccess.SetQuerySubType.SaveEmailSMSConfig, new QueryParamML[]
+      lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmailSMSConfig, new QueryParamML[]
            {
            new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
            new QueryParamML(ParamTypeML.DateTime, DateTime.Now),    
@@ -112,7 +112,7 @@ namespace ABServer
           // The filter is spliced into the query text through ReplaceInQuery, not bound as a
           // value. voucher_type is an int, so only digits reach the text.
           string strwhere = " And vtype = " + voucher_type + "";
-          ds = DataAccess.GetData(apiData, DatabaseType.EnterpriseDB, DataAccess.GetQuerySubType.Display_EmailSMSSetup, out errorMsg, new QueryParamML[]
+          ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_EmailSMSSetup, out errorMsg, new QueryParamML[]
           {
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -236,7 +236,7 @@ namespace ABServer
 
       // Parameter order must match the SaveDocumentApprovalConfiguration query. Index 0 of both
       // level lists is read even for SingleLevel, so both lists need at least one entry.
-      lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB, DataAccess.SetQuerySubType.SaveDocumentApprovalConfiguration, new QueryParamML[]
+      lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveDocumentApprovalConfiguration, new QueryParamML[]
               {
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -310,7 +310,7 @@ namespace ABServer
         return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
       }
 
-      lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB, DataAccess.SetQuerySubType.SaveDocumentMiscConfiguration, new QueryParamML[]
+      lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveDocumentMiscConfiguration, new QueryParamML[]
         {
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -332,7 +332,7 @@ namespace ABServer
       try
       {
         string errorMsg = string.Empty;
-        var ds = DataAccess.GetData(apiData, DatabaseType.EnterpriseDB, DataAccess.GetQuerySubType.Display_MasterApprovalConfiguration, out errorMsg, new QueryParamML[]
+        var ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_MasterApprovalConfiguration, out errorMsg, new QueryParamML[]
         {
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -376,7 +376,7 @@ namespace ABServer
       try
       {
         string errorMsg = string.Empty;
-        var ds = DataAccess.GetData(apiData, DatabaseType.EnterpriseDB, DataAccess.GetQuerySubType.GetDocumentApprovalConfiguration, out errorMsg, new QueryParamML[]
+        var ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetDocumentApprovalConfiguration, out errorMsg, new QueryParamML[]
         {
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -445,7 +445,7 @@ namespace ABServer
       try
       {
         string errorMsg = string.Empty;
-        var ds = DataAccess.GetData(apiData, DatabaseType.EnterpriseDB, DataAccess.GetQuerySubType.GetDocumentMiscConfiguration, out errorMsg, new QueryParamML[]
+        var ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetDocumentMiscConfiguration, out errorMsg, new QueryParamML[]
         {
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Int, voucher_type)
@@ -603,7 +603,7 @@ namespace ABServer
         DataSet result_ = FABDataService.GetMisc(apiData, "select mobile_default_cvess_user_id " +
                                                             " from con_setup_general " +
                                                             " where enterprise_id = '" + ABConvert.ToGuid(apiData.enterprise_id) + "' and company_id = '" + ABConvert.ToGuid(apiData.company_id) + "'",
-                                                  DatabaseType.EnterpriseDB,
+                                                  DatabaseType.Online,
                                                   out error_msg,
                                                   true);
 
@@ -626,7 +626,7 @@ namespace ABServer
         DataSet result_ = FABDataService.GetMisc(apiData, "select mobile_default_ess_user_id " +
                                                             " from con_setup_general " +
                                                             " where enterprise_id = '" + ABConvert.ToGuid(apiData.enterprise_id) + "' and company_id = '" + ABConvert.ToGuid(apiData.company_id) + "'",
-                                                  DatabaseType.EnterpriseDB,
+                                                  DatabaseType.Online,
                                                   out error_msg,
                                                   true);
 

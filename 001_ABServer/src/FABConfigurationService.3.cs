@@ -56,7 +56,7 @@ namespace ABServer
 
                 DataSet dsUserPermission = DataAccess.GetData(
                     apiData,
-                    DatabaseType.SettingsDb,
+                    DatabaseType.Online,
                     DataAccess.GetQuerySubType.Display_UserPermission,
                     out qry,
                     new QueryParamML(ParamTypeML.Guid, user_id),
@@ -77,7 +77,7 @@ namespace ABServer
                     DataSet objData = FABDataService.GetMisc(
                         apiData,
                         "select is_super_admin from mst_user_role where id = '" + ABConvert.ToGuid(dsUserPermission.Tables[0].Rows[0]["user_role_id"]) + "'",
-                        DatabaseType.SettingsDb,
+                        DatabaseType.Online,
                         out qry,
                         true
                         );
@@ -196,7 +196,7 @@ namespace ABServer
 
                 DataSet dsAttendanceInteConn = DataAccess.GetData(
                     apiData,
-                    DatabaseType.SettingsDb,
+                    DatabaseType.Online,
                     DataAccess.GetQuerySubType.Display_AttendanceIntegrationConnection,
                     out qry,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -239,7 +239,7 @@ namespace ABServer
             if (FABDataService.IsSubscriptionExpired(apiData)) return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
 
             List<SetDataInfo> setData = new List<SetDataInfo>();
-            setData.Add(new SetDataInfo(DatabaseType.SettingsDb, DataAccess.SetQuerySubType.SaveUpdate_AttendanceIntegrationConnection, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
+            setData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_AttendanceIntegrationConnection, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -262,7 +262,7 @@ namespace ABServer
 
             DataSet dsObj = DataAccess.GetData(
                 apiData,
-                DatabaseType.SettingsDb,
+                DatabaseType.Online,
                 DataAccess.GetQuerySubType.GetBillingSetup,
                 out errorMsg,
                 new QueryParamML(ParamTypeML.Guid, company_id),
@@ -358,7 +358,7 @@ namespace ABServer
 
             DataSet dsObj = DataAccess.GetData(
                 apiData,
-                DatabaseType.SettingsDb,
+                DatabaseType.Online,
                 DataAccess.GetQuerySubType.GetFinanceSetupDefLedger,
                 out errorMsg,
                 new QueryParamML(ParamTypeML.Guid, company_id)
@@ -393,7 +393,7 @@ namespace ABServer
 
             DataSet dsCustomField = DataAccess.GetData(
               apiData,
-              DatabaseType.SettingsDb,
+              DatabaseType.Online,
               DataAccess.GetQuerySubType.GetCustomFieldsConfiguration,
               out errorMsg,
               new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

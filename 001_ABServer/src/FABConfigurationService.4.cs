@@ -59,7 +59,7 @@ namespace ABServer
                 // left-out companies, not the edited one.
                 var leftOutCompanies = FABDataService.GetMisc(null, "select company_id  from ent_user_company_mapping " +
                                                                     " where user_id = '" + EscapeSqlValue(user_id) + "' and company_id not in ("
-                                                                    + company_id_list_str + ")", DatabaseType.NoDatabase, out strErrorMsg);
+                                                                    + company_id_list_str + ")", DatabaseType.Static, out strErrorMsg);
 
                 if (!string.IsNullOrEmpty(strErrorMsg))
                 {
@@ -88,7 +88,7 @@ namespace ABServer
 
                 // ReplaceInQuery inserts the list as raw query text rather than as a bound
                 // parameter, which is why every value above is escaped and quoted.
-                lstSetData.Add(new SetDataInfo(DatabaseType.PbKsystem, DataAccess.SetQuerySubType.DeleteUserAction, new QueryParamML[]{
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserAction, new QueryParamML[]{
                                 new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, user_id),
                                 new QueryParamML(ParamTypeML.ReplaceInQuery,company_id_list_str)}));
@@ -246,7 +246,7 @@ namespace ABServer
 
                     // The parameters are positional, so their order must match the
                     // UserPermission_others query. Booleans are stored as 1 or 0.
-                    lstSetData.Add(new SetDataInfo(DatabaseType.PbKsystem, DataAccess.SetQuerySubType.UserPermission_others, new QueryParamML[]{
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UserPermission_others, new QueryParamML[]{
                                     new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                     new QueryParamML(ParamTypeML.Guid, user_id),
@@ -286,7 +286,7 @@ namespace ABServer
                     {
                         foreach (int action in dict_action[type])
                         {
-                            lstSetData.Add(new SetDataInfo(DatabaseType.PbKsystem, DataAccess.SetQuerySubType.MstAddNewSubscribingUser_UserAction, new QueryParamML[]{
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.MstAddNewSubscribingUser_UserAction, new QueryParamML[]{
                                 new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, enterprise_id),

@@ -79,7 +79,7 @@ namespace ABServer
 
                 // Each tax row is timestamped with DateTime.Now at the moment it is built, so rows
                 // queued in one run can differ slightly in time.
-                lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, DataAccess.SetQuerySubType.SaveTax,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTax,
                     new QueryParamML[] { 
                             new QueryParamML(ParamTypeML.Guid,mstDefault_Tax),
                             new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -143,7 +143,7 @@ namespace ABServer
                 // Split on '|' yields exactly two fields here; arr[1] is the numeric leave type
                 // value.
                 var arr = item.Split("|".ToCharArray());
-                lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, DataAccess.SetQuerySubType.SaveLeaveType,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveLeaveType,
                     new QueryParamML[] { 
                             new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -175,7 +175,7 @@ namespace ABServer
             foreach (var item in lst)
             {
                 var arr = item.Split("|".ToCharArray());
-                lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, DataAccess.SetQuerySubType.SaveReceiptType,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveReceiptType,
                     new QueryParamML[] { 
                             new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -240,7 +240,7 @@ namespace ABServer
                             // method returns the caller sees the new counter id. It is set only if
                             // POS_COUNTER passes the AddEditDelete filter.
                             CompanyBasicInfo.default_counter_id = company_object_id;
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SavePOSCounter,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SavePOSCounter,
                                     new QueryParamML[]{ 
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -275,7 +275,7 @@ namespace ABServer
                                 // GUID. Otherwise the state picked in the STATE case is used,
                                 // which is "" if that case has not run yet or found no match.
                                 string customer_state_id = AbValidateData.IsValidGUID(CompanyBasicInfo.address.state) ? CompanyBasicInfo.address.state : spDefault_State;
-                                lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveCustomer,
+                                lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveCustomer,
                                         new QueryParamML[]{
                                             new QueryParamML(ParamTypeML.Guid,company_object_id),
                                             new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -325,7 +325,7 @@ namespace ABServer
                                 // This uses the same fallback rule as the cash customer, so both
                                 // cash-sales records resolve to the same state id.
                                 string party_state_id = AbValidateData.IsValidGUID(CompanyBasicInfo.address.state) ? CompanyBasicInfo.address.state : spDefault_State;
-                                lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveParty,
+                                lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveParty,
                                         new QueryParamML[]{
                                             new QueryParamML(ParamTypeML.Guid,company_object_id),
                                             new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -431,7 +431,7 @@ namespace ABServer
                                     {
                                         decimal_places = 3;
                                     }
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveUnitType,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveUnitType,
                                             new QueryParamML[]{
                                                 new QueryParamML(ParamTypeML.Guid,unit_code == "Default" ? company_object_id : Guid.NewGuid().ToString()),
                                                 new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -453,7 +453,7 @@ namespace ABServer
                             }
                             break;
                         case AbMenuMaster.DEPARTMENT:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveDepartment,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveDepartment,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -470,7 +470,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.BRAND:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveBrand,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveBrand,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -487,7 +487,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.ITEM_CATEGORY:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveItemCategory,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveItemCategory,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -508,7 +508,7 @@ namespace ABServer
                             // link, because no single stage id stands for the menu. The
                             // AbLeadStage values are stored beside the codes "001" to "003".
                             blCorrectutMenu = false;
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveStageMaster,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveStageMaster,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -521,7 +521,7 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.Bool,0)
                                     }
                             ));
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveStageMaster,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveStageMaster,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -534,7 +534,7 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.Bool,0)
                                     }
                             ));
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveStageMaster,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveStageMaster,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -553,7 +553,7 @@ namespace ABServer
                             // lead stages. They are told apart only by the TICKET_STATUS menu
                             // value, and they use the literal values 1 and 2.
                             blCorrectutMenu = false;
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveStageMaster,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveStageMaster,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -566,7 +566,7 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.Bool,0)
                                     }
                             ));
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveStageMaster,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveStageMaster,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -584,7 +584,7 @@ namespace ABServer
                         // what keeps a customer category separate from a supplier category.
                         case AbMenuMaster.CUSTOMER_CATEGORY:
                         case AbMenuMaster.SUPPLIER_CATEGORY:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SavePartyCategory,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SavePartyCategory,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -602,7 +602,7 @@ namespace ABServer
                         // passing iOption as the menu value.
                         case AbMenuMaster.PRICE_CATEGORY:
                         case AbMenuMaster.PURCHASE_PRICE_CATEGORY:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SavePriceCategory,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SavePriceCategory,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -622,7 +622,7 @@ namespace ABServer
                         case AbMenuMaster.DOCUMENT_CATEGORY_PURCHASE:
                         case AbMenuMaster.DOCUMENT_CATEGORY_INVENTORY:
                         case AbMenuMaster.DOCUMENT_CATEGORY_POS:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveDocumentCategory,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveDocumentCategory,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -644,7 +644,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.DESIGNATION:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveDesignation,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveDesignation,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -659,7 +659,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.PAYMENT_TERMS:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SavePaymentTerms,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SavePaymentTerms,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -679,7 +679,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.SKILLSET:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveSkillSet,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveSkillSet,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -699,7 +699,7 @@ namespace ABServer
                         case AbMenuMaster.CITY:
                             // The default city links to mstDefault_State, which is the id of the
                             // "Default" row written in the STATE case.
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveCity,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveCity,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -715,7 +715,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.PROJECT_MASTER:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveProject,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveProject,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -737,7 +737,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.AGENT_BROKER:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveAgent_Broker,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveAgent_Broker,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -756,7 +756,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.EMPLOYEE_SHIFT:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveUpdate_EmployeeShift,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveUpdate_EmployeeShift,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -776,7 +776,7 @@ namespace ABServer
                         // The applicable-country row has no default-master link, so the flag is
                         // cleared after the row is added.
                         case AbMenuMaster.COUNTRY:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveApplicableCountries,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveApplicableCountries,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -790,7 +790,7 @@ namespace ABServer
                         // The currency row is built from the currency argument, so currency must
                         // be non-null whenever this menu passes the workflow filter.
                         case AbMenuMaster.CURRENCY:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveCurrency,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveCurrency,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,Guid.NewGuid().ToString()),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -883,7 +883,7 @@ namespace ABServer
                                     {
                                         spDefault_State = state_id;
                                     }
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveState,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveState,
                                             new QueryParamML[]{
                                                 new QueryParamML(ParamTypeML.Guid,state_id),
                                                 new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -904,7 +904,7 @@ namespace ABServer
                         // iOption menu value.
                         case AbMenuMaster.ITEM_GROUP:
                         case AbMenuMaster.ASSET_GROUP:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveMstItemGroup,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveMstItemGroup,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -949,7 +949,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.BRANCH:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveBranch,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveBranch,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -977,7 +977,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.WAREHOUSE:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveWarehouse,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveWarehouse,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -1016,7 +1016,7 @@ namespace ABServer
                             ));
                             break;
                         case AbMenuMaster.MAPPING_CODE:
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, SetQuerySubType.SaveMappingCode,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveMappingCode,
                                     new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,company_object_id),
                                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -1074,7 +1074,7 @@ namespace ABServer
                     if (blCorrectutMenu)
                     {
                         lstSetData.Add(new SetDataInfo(
-                            DatabaseType.ABLog,
+                            DatabaseType.Online,
                             DataAccess.SetQuerySubType.SaveDefaultMaster,
                             new QueryParamML[]{ 
                                 new QueryParamML(ParamTypeML.Guid,company_object_id),
@@ -1122,7 +1122,7 @@ namespace ABServer
                 if (dic_cost_center.ContainsKey(account_control_code))
                 {
                     string account_control_id = dic_cost_center[account_control_code];
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABLog, DataAccess.SetQuerySubType.SaveAccountCostCenter,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAccountCostCenter,
                         new QueryParamML[] { 
                             new QueryParamML(ParamTypeML.Guid,Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime,DateTime.Now),

@@ -18,7 +18,7 @@ namespace ABServer
             // Enum settings are stored by their hash code, which for an enum is its underlying
             // integer value. Reordering or renumbering an enum changes the stored meaning of
             // existing rows. Booleans are stored as 1 or 0.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetup,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetup,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -49,7 +49,7 @@ namespace ABServer
                     // written.
                     if (ABConvert.ToGuid(d.gl.id) == Guid.Empty)
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.DeleteConCompanyFinanceSetupDefaultLedger,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteConCompanyFinanceSetupDefaultLedger,
                             new QueryParamML[] {
                                 new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, company_id),
@@ -58,7 +58,7 @@ namespace ABServer
                     }
                     else
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetupDefaultLedger,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetupDefaultLedger,
                             new QueryParamML[] {
                                 new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -88,7 +88,7 @@ namespace ABServer
                     // category. Any other value saves a new row for it.
                     if (ABConvert.ToGuid(e.name) == Guid.Empty)
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.DeleteConCompanyFinanceSetupDefaultProjectExpGroup,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteConCompanyFinanceSetupDefaultProjectExpGroup,
                             new QueryParamML[] {
                                 new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, company_id),
@@ -97,7 +97,7 @@ namespace ABServer
                     }
                     else
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetupDefaultLedgerGroup,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetupDefaultLedgerGroup,
                             new QueryParamML[] {
                                 new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -112,7 +112,7 @@ namespace ABServer
 
             // All depreciation rows for the company are deleted first, then re-added from the
             // list. An empty or null list therefore leaves the company with no depreciation rates.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.DeleteConCompanyFinanceSetupDepericiationDetail,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteConCompanyFinanceSetupDepericiationDetail,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, company_id)
@@ -122,7 +122,7 @@ namespace ABServer
             {
                 foreach (AbIFinanceSetup_DepericiationDetail depr in FinanceSetup.depericiation_detail)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetupDeperciation,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanyFinanceSetupDeperciation,
                         new QueryParamML[] {
                             new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -159,7 +159,7 @@ namespace ABServer
             // The parameter order must match the Update_CompanyInventorySetup query exactly, since
             // values are bound by position. Strings are passed with their length limits (45, 20 or
             // 30).
-            lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.Update_CompanyInventorySetup,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Update_CompanyInventorySetup,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -227,7 +227,7 @@ namespace ABServer
 
             // The remaining inventory settings go through a second query with the same id,
             // enterprise and company header.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.Update_CompanyInventorySetup2,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Update_CompanyInventorySetup2,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -283,7 +283,7 @@ namespace ABServer
 
             // The flags here are passed as Bool parameters rather than as the 1 or 0 ints used in
             // the other setups.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.SaveConCompanyPurchaseSetup,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanyPurchaseSetup,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -312,7 +312,7 @@ namespace ABServer
 
             // Stored billing rows of the purchase document setup type are cleared before the lists are
             // written again.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.DeleteAllBillingSetup,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAllBillingSetup,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, company_id),
@@ -328,7 +328,7 @@ namespace ABServer
 
                 if (!string.IsNullOrWhiteSpace(b.caption))
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.SaveConCompanySetupBillingSetup,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanySetupBillingSetup,
                         new QueryParamML[] {
                             new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -358,7 +358,7 @@ namespace ABServer
 
                 if (!string.IsNullOrWhiteSpace(b.caption))
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.SaveConCompanySetupBillingSetup,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanySetupBillingSetup,
                         new QueryParamML[] {
                             new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -395,7 +395,7 @@ namespace ABServer
             // The delete for this type is always queued before any inserts, even when the list is
             // null. A null list therefore clears every stored field of this type, and the save
             // then rebuilds the set from the given list.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.DeleteCustomFields,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteCustomFields,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid, enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, company_id),
@@ -425,7 +425,7 @@ namespace ABServer
                 if (f.field_master_type != ABAttributeMasterType.Nothing)
                     f.field_type = ABCustomFieldValueType.Record;
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Company, DataAccess.SetQuerySubType.SaveCustomFieldsConfiguration,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveCustomFieldsConfiguration,
                     new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),

@@ -148,7 +148,7 @@ namespace ABServer
 
             // The statement is only queued here; it runs when the caller executes lstSetData, in
             // list order with the other queued statements.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.ExecuteMisc,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                 new QueryParamML(ParamTypeML.ReplaceInQuery, query, 0)));
         }
 
@@ -170,7 +170,7 @@ namespace ABServer
             if (returnObject.ReturnCode != APIReturnCode.OK)
                 return returnObject;
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveConCompanySalesSetup,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanySalesSetup,
                    new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid(), 0),
                    new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                    new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
@@ -208,7 +208,7 @@ namespace ABServer
             SaveCustomField(apiData, enterprise_id, company_id, SalesSetup.pos_customer_master_udf, ABCustomFieldsType.PosCustomer, lstSetData);
 
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteCommon,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteCommon,
               new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
               new QueryParamML(ParamTypeML.Guid, company_id, 0),
               new QueryParamML(ParamTypeML.Int, (int)ABBillingSetupType.SalesDocument, 0)
@@ -221,7 +221,7 @@ namespace ABServer
             {
                 seq += 1;
                 if (string.IsNullOrWhiteSpace(af.caption) == false)
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveConCompanyBillingChargesSetup,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanyBillingChargesSetup,
                                      new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid(), 0),
                                      new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                                      new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
@@ -247,7 +247,7 @@ namespace ABServer
             {
                 seq += 1;
                 if (string.IsNullOrWhiteSpace(af.caption) == false)
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveConCompanyBillingChargesSetup,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveConCompanyBillingChargesSetup,
                                     new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid(), 0),
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                                     new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
@@ -281,7 +281,7 @@ namespace ABServer
             {
 
                 string ErrorMessage = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetCompanyGeneralSetup, out ErrorMessage,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetCompanyGeneralSetup, out ErrorMessage,
                     new QueryParamML(ParamTypeML.Guid, company_id, 0)
                     );
                 // A query error text is reported before the empty check, so a failed read is not
@@ -389,7 +389,7 @@ namespace ABServer
                 retInfo.email_config.timeout = ABConvert.ToInt32(dr["email_timeout"]);
 
                 // Currency Format
-                DataSet dsCurrency = FABDataService.GetMisc(apiData, "select code, decimal_digit from mst_currency where enterprise_id = '" + EscapeSqlLiteral(apiData.enterprise_id) + "' and company_id = '" + EscapeSqlLiteral(apiData.company_id) + "'", DatabaseType.Transaction, out ErrorMessage, true);
+                DataSet dsCurrency = FABDataService.GetMisc(apiData, "select code, decimal_digit from mst_currency where enterprise_id = '" + EscapeSqlLiteral(apiData.enterprise_id) + "' and company_id = '" + EscapeSqlLiteral(apiData.company_id) + "'", DatabaseType.Online, out ErrorMessage, true);
                 // ds is reused here for the global currency list; the general setup row was
                 // already read from it above, so it is no longer needed.
                 ds = FABUtilityService.GetAllCurrency();
@@ -455,7 +455,7 @@ namespace ABServer
                 }
 
                 //Unit_decimal_digit
-                ds = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetCompanyGeneralSetup_ItemUnitInfo, out ErrorMessage,
+                ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetCompanyGeneralSetup_ItemUnitInfo, out ErrorMessage,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
                     new QueryParamML(ParamTypeML.Guid, company_id, 0));
                 // A failed unit query ends the whole call, and the currency list built so far is
@@ -485,7 +485,7 @@ namespace ABServer
                 }
 
                 //Child Company Details
-                DataSet dsOut = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetChildCompanyVsCustomer, out ErrorMessage,
+                DataSet dsOut = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetChildCompanyVsCustomer, out ErrorMessage,
                   new QueryParamML(ParamTypeML.Guid, apiData.company_id, 0));
                 // Child-company rows are added only when the query returns a valid set. The error
                 // text from this query is not checked, so a failure just leaves the list empty.

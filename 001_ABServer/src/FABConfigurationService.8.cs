@@ -28,7 +28,7 @@ namespace ABServer
             {
                 string errorMessage = string.Empty;
 
-                DataSet dsSalSetup = DataAccess.GetData(apiData, DatabaseType.PanelERP, DataAccess.GetQuerySubType.GetSalesSetup, out errorMessage, new QueryParamML(ParamTypeML.Guid, company_id));
+                DataSet dsSalSetup = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetSalesSetup, out errorMessage, new QueryParamML(ParamTypeML.Guid, company_id));
                 // The query error is checked before the empty-data check, so a failed query is
                 // never reported as a missing setup.
                 if (!string.IsNullOrWhiteSpace(errorMessage))
@@ -117,7 +117,7 @@ namespace ABServer
             {
                 string errorMessage = string.Empty;
 
-                DataSet dsGhanaMapping = DataAccess.GetData(apiData, DatabaseType.PanelERP, DataAccess.GetQuerySubType.Display_GhanaTaxcodeMapping, out errorMessage,
+                DataSet dsGhanaMapping = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_GhanaTaxcodeMapping, out errorMessage,
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id));
 
                 if (!string.IsNullOrWhiteSpace(errorMessage))
@@ -183,7 +183,7 @@ namespace ABServer
             {
                 string errorMessage = string.Empty;
 
-                DataSet dsPurSetup = DataAccess.GetData(apiData, DatabaseType.PanelERP, DataAccess.GetQuerySubType.GetPurchaseSetup, out errorMessage, new QueryParamML(ParamTypeML.Guid, company_id));
+                DataSet dsPurSetup = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPurchaseSetup, out errorMessage, new QueryParamML(ParamTypeML.Guid, company_id));
                 if (!string.IsNullOrWhiteSpace(errorMessage))
                 {
                     return new ABServiceRetObject(APIReturnCode.UnKnownError, errorMessage);
@@ -255,7 +255,7 @@ namespace ABServer
             {
                 string errorMessage = string.Empty;
 
-                DataSet dsInvSetup = DataAccess.GetData(apiData, DatabaseType.PanelERP, DataAccess.GetQuerySubType.GetInventorySetup, out errorMessage, new QueryParamML(ParamTypeML.Guid, company_id));
+                DataSet dsInvSetup = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetInventorySetup, out errorMessage, new QueryParamML(ParamTypeML.Guid, company_id));
                 if (!string.IsNullOrWhiteSpace(errorMessage))
                 {
                     return new ABServiceRetObject(APIReturnCode.UnKnownError, errorMessage);
@@ -350,7 +350,7 @@ namespace ABServer
                 // The second setup query is optional. If it returns no valid data, these fields
                 // keep the defaults AbIInventorySetup gives them. errorMessage is overwritten here
                 // and not checked again.
-                DataSet dsInvSetup2 = DataAccess.GetData(apiData, DatabaseType.PanelERP, DataAccess.GetQuerySubType.GetInventorySetup2, out errorMessage, new QueryParamML(ParamTypeML.Guid, company_id));
+                DataSet dsInvSetup2 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetInventorySetup2, out errorMessage, new QueryParamML(ParamTypeML.Guid, company_id));
                 if (!AbValidateData.IsNotValidDataSet(dsInvSetup2))
                 {
                     DataRow drInvSetup2 = dsInvSetup2.Tables[0].Rows[0];
@@ -428,7 +428,7 @@ namespace ABServer
                                                            " from ent_company " +
                                                            " left outer join con_setup_general on con_setup_general.company_id = ent_company.id " +
                                                            " where ent_company.enterprise_id = '" + MySqlHelper.EscapeString(enterprise_id ?? string.Empty) + "' ",
-                DatabaseType.PanelERP, out errorMessage, true);
+                DatabaseType.Online, out errorMessage, true);
 
             // Returns null, not an empty list, when the query fails or finds no rows, so callers
             // must check for null. errorMessage is not passed on.

@@ -27,7 +27,7 @@ namespace ABServer
             try
             {
                 string strErr = string.Empty;
-                DataSet dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.GetFinanceSetup, out strErr,
+                DataSet dsTemp = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetFinanceSetup, out strErr,
                                                     new QueryParamML(ParamTypeML.Guid, company_id));
 
                 if (!string.IsNullOrWhiteSpace(strErr)) return new ABServiceRetObject(APIReturnCode.Failure, strErr);
@@ -58,7 +58,7 @@ namespace ABServer
                 ABServiceRetObject ledgerRet = new ABServiceRetObject(APIReturnCode.OK, "");
                 oData.default_ledger = GetDefaultLedger(apiData, ledgerRet, company_id);
                 if (ledgerRet.ReturnCode != APIReturnCode.OK) return ledgerRet;
-                dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.GetFinanceSetup_DefaultLedgerGroup, out strErr,
+                dsTemp = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetFinanceSetup_DefaultLedgerGroup, out strErr,
                                                    new QueryParamML(ParamTypeML.Guid, company_id));
                 if (!string.IsNullOrWhiteSpace(strErr)) return new ABServiceRetObject(APIReturnCode.Failure, strErr);
                 if (!ABConvert.IsEmptyDataSet(dsTemp))
@@ -91,7 +91,7 @@ namespace ABServer
                 // The list is created before the query, so the JSON always has an empty list
                 // rather than null when no rates exist.
                 oData.depericiation_detail = new List<AbIFinanceSetup_DepericiationDetail>();
-                dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.GetFinanceSetup_Depericiation, out strErr,
+                dsTemp = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetFinanceSetup_Depericiation, out strErr,
                                                     new QueryParamML(ParamTypeML.Guid, company_id));
                 if (!string.IsNullOrWhiteSpace(strErr)) return new ABServiceRetObject(APIReturnCode.Failure, strErr);
                 if (AbValidateData.IsNotValidDataSet(dsTemp) == false)
@@ -244,7 +244,7 @@ namespace ABServer
             try
             {
                 string strErr = string.Empty;
-                DataSet dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.Display_ApprovalAdvancement, out strErr,
+                DataSet dsTemp = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_ApprovalAdvancement, out strErr,
                                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                     new QueryParamML(ParamTypeML.Int, vtype.GetHashCode())
@@ -303,7 +303,7 @@ namespace ABServer
             try
             {
                 string strErr = string.Empty;
-                DataSet dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.GetCompanyInfo, out strErr,
+                DataSet dsTemp = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetCompanyInfo, out strErr,
                                                     new QueryParamML(ParamTypeML.Guid, company_id));
 
                 if (!string.IsNullOrWhiteSpace(strErr)) return new ABServiceRetObject(APIReturnCode.Failure, strErr);
@@ -436,7 +436,7 @@ namespace ABServer
                     condQUsers = " and ifnull(" + keyname + ", '" + Guid.Empty + "') = '" + MySqlHelper.EscapeString(user_id) + "'";
                 }
 
-                DataSet dsTemp = DataAccess.GetData(apiData, DatabaseType.ENTERPRISE, DataAccess.GetQuerySubType.DisplayUserMenuRights, out strErr,
+                DataSet dsTemp = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayUserMenuRights, out strErr,
                                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                     new QueryParamML(ParamTypeML.ReplaceInQuery, condQUsers));

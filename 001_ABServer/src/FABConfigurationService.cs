@@ -186,7 +186,7 @@ namespace ABServer
                 }
                 else
                 {
-                    objectRightsDs = DataAccess.GetData(apiData, DatabaseType.Mymaster_enterprise, DataAccess.GetQuerySubType.DisplayUserMenuRights2, out error,
+                    objectRightsDs = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayUserMenuRights2, out error,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, ABConvert.ToGuid(apiData.user_id)),
@@ -443,7 +443,7 @@ namespace ABServer
                 if (ds == null)
                 {
                     string condition = "and object_id = " + voucher_type;
-                    ds = DataAccess.GetData(apiData, DatabaseType.Mymaster_enterprise, DataAccess.GetQuerySubType.GetPrintConfiguration, out error,
+                    ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetPrintConfiguration, out error,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, condition));
@@ -512,13 +512,13 @@ namespace ABServer
                         " where m.enterprise_id = '" + MySqlHelper.EscapeString(ABConvert.ToString(apiData.enterprise_id)) + "' and m.company_id = '" + MySqlHelper.EscapeString(ABConvert.ToString(apiData.company_id)) + "' and m.object_id = " + voucher_type;
                     
 
-                    DataSet digiSignMapping = FABDataService.GetMisc(apiData, sql, DatabaseType.Mymaster_enterprise, out error);
+                    DataSet digiSignMapping = FABDataService.GetMisc(apiData, sql, DatabaseType.Online, out error);
                     // With no mapping rows, digi_sign_mapping keeps its initial contents.
                     if (AbValidateData.IsNotValidDataSet(digiSignMapping) == false)
                     {
                         // Format names are looked up in the common database without apiData. They
                         // are used only when the join found no name.
-                        DataSet digiSignStaticFormat = FABDataService.GetMisc(null, "select id, name from ab_print_format where vtype = " + voucher_type, DatabaseType.ABNotesEntities, out error);
+                        DataSet digiSignStaticFormat = FABDataService.GetMisc(null, "select id, name from ab_print_format where vtype = " + voucher_type, DatabaseType.Static, out error);
                         foreach (DataRow row in digiSignMapping.Tables[0].Rows)
                         {
                             var item = new AbIPrintConfigDigiSignMapping();

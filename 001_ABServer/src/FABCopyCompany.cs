@@ -30,7 +30,7 @@ namespace ABServer
                   + "  from ((ent_company c "
                   + " left outer join ent_enterprise on ent_enterprise.id = c.enterprise_id) " 
                   + " left outer join ent_subscription on ent_subscription.company_id = c.id) " 
-                  + " where c.code = '" + ABConvert.ToString(info.company_code).Replace("'", "''") + "'"), DatabaseType.ABCloudMaster, out error_info, true);
+                  + " where c.code = '" + ABConvert.ToString(info.company_code).Replace("'", "''") + "'"), DatabaseType.Static, out error_info, true);
                 if (AbValidateData.IsNotValidDataSet(ds)) return new ABServiceRetObject(APIReturnCode.InvalidData, "Invalid Data: info.company_code");
                 DataRow dr = ds.Tables[0].Rows[0];
                 apiDataFrom.api_key = apiData.api_key;
@@ -40,7 +40,7 @@ namespace ABServer
                 apiDataFrom.master_type = apiData.master_type;
                 apiDataFrom.offline_db_name = ABConvert.ToString(dr["offline_db_name"]);
                 string encr_pass = ABConvert.DecryptPassword(info.password);
-                ds = DataAccess.GetData(null, DatabaseType.ABCloudMaster, DataAccess.GetQuerySubType.LoginUserCompanyID, out error_info, new QueryParamML[]
+                ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.LoginUserCompanyID, out error_info, new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.String, ABConvert.ToString(info.user_name)), new QueryParamML(ParamTypeML.String, encr_pass),
                     new QueryParamML(ParamTypeML.String, ABConvert.ToString(info.password))
@@ -53,7 +53,7 @@ namespace ABServer
                 ds = FABDataService.GetMisc(null, "Select id  " 
                   + " from ent_user_company_mapping " 
                   + " where company_id = '" + apiDataFrom.company_id + "' and user_id = '" + apiDataFrom.user_id + "' and ifnull(is_active, 0) = 1 ",
-                  DatabaseType.ABCloudMaster, out error_info, true);
+                  DatabaseType.Static, out error_info, true);
                 if (ABConvert.IsEmptyDataSet(ds)) return new ABServiceRetObject(APIReturnCode.InvalidUser, "User Not permitted for company: " + info.company_code);
 
                 if (offlineparameters.offlinemode)
@@ -65,7 +65,7 @@ namespace ABServer
                 }
                 else
                 {
-                    ds = DataAccess.GetData(null, DatabaseType.ABCloudMaster, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error_info, new QueryParamML[]
+                    ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error_info, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, apiDataFrom.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiDataFrom.company_id)
                     });
@@ -139,10 +139,10 @@ namespace ABServer
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
             string error_info = "";
 
-            DataSet dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from ab_print_format where enterprise_id = '" + apiDataFrom.enterprise_id + "'", DatabaseType.ABCloudData, out error_info, true);
+            DataSet dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from ab_print_format where enterprise_id = '" + apiDataFrom.enterprise_id + "'", DatabaseType.Online, out error_info, true);
             if (!AbValidateData.IsNotValidDataSet(dsFrom))
             {
-                DataSet dsTo = FABDataService.GetMisc(apiData, "select * from ab_print_format where enterprise_id = '" + apiData.enterprise_id + "' ", DatabaseType.ABCloudData, out error_info, true);
+                DataSet dsTo = FABDataService.GetMisc(apiData, "select * from ab_print_format where enterprise_id = '" + apiData.enterprise_id + "' ", DatabaseType.Online, out error_info, true);
                 lstSetData.Clear();
                 foreach (DataRow dr in dsFrom.Tables[0].Rows)
                 {
@@ -162,7 +162,7 @@ namespace ABServer
                         DataRow[] drS = dsTo.Tables[0].Select("name = '" + ABConvert.ToString(dr["name"]).Replace("'", "''") + "' and vtype = " + ABConvert.ToInt32(dr["vtype"]));
                         if (drS != null && drS.Length > 0) toId = ABConvert.ToString(drS[0]["id"]);
                     }
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SavePrintFormat, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePrintFormat, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, toId), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.String, ABConvert.ToString(dr["name"]), 45), new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(dr["vtype"])),
@@ -178,7 +178,7 @@ namespace ABServer
                 }
             }
 
-            dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from con_grid where enterprise_id = '" + apiDataFrom.enterprise_id + "'", DatabaseType.ABCloudData, out error_info, true);
+            dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from con_grid where enterprise_id = '" + apiDataFrom.enterprise_id + "'", DatabaseType.Online, out error_info, true);
             if (!AbValidateData.IsNotValidDataSet(dsFrom))
             {
                 lstSetData.Clear();
@@ -190,17 +190,17 @@ namespace ABServer
                 }
                 foreach (int vtype in lstVType)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.Delete_GridConfig, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_GridConfig, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, vtype), new QueryParamML(ParamTypeML.Int, 0)
                     }));
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.Delete_GridConfig, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Delete_GridConfig, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, vtype), new QueryParamML(ParamTypeML.Int, 1)
                     }));
                     foreach (DataRow dr in dsFrom.Tables[0].Select("vtype = " + vtype))
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.Save_GridConfig, new QueryParamML[]
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_GridConfig, new QueryParamML[]
                         {
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Int, vtype), new QueryParamML(ParamTypeML.String, ABConvert.ToString(dr["config_value"])),
@@ -215,7 +215,7 @@ namespace ABServer
                 }
             }
 
-            dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from con_report_view where enterprise_id = '" + apiDataFrom.enterprise_id + "' And type = 2", DatabaseType.ABCloudData, out error_info, true);
+            dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from con_report_view where enterprise_id = '" + apiDataFrom.enterprise_id + "' And type = 2", DatabaseType.Online, out error_info, true);
             if (!AbValidateData.IsNotValidDataSet(dsFrom))
             {
                 lstSetData.Clear();
@@ -227,14 +227,14 @@ namespace ABServer
                 }
                 foreach (int reportType in lstReportType)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.ReplaceInQuery, " Delete From con_report_view_column where enterprise_id = '" + apiData.enterprise_id + "' and report_type = " + reportType + " and type = 2; "
                             + " Delete From con_report_view where enterprise_id = '" + apiData.enterprise_id + "' and report_type = " + reportType + " and type = 2; ")
                     }));
                     foreach (DataRow dr in dsFrom.Tables[0].Select("report_type = " + reportType))
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SaveUserReportView, new QueryParamML[]
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportView, new QueryParamML[]
                         {
                             new QueryParamML(ParamTypeML.Guid, dicMasterIDs[ABConvert.ToString(dr["id"])]), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.String, ABConvert.ToString(dr["name"]), 50),
@@ -252,7 +252,7 @@ namespace ABServer
                 }
             }
 
-            dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from con_report_view_column where enterprise_id = '" + apiDataFrom.enterprise_id + "' And type = 2", DatabaseType.ABCloudData, out error_info, true);
+            dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from con_report_view_column where enterprise_id = '" + apiDataFrom.enterprise_id + "' And type = 2", DatabaseType.Online, out error_info, true);
             if (!AbValidateData.IsNotValidDataSet(dsFrom))
             {
                 lstSetData.Clear();
@@ -267,7 +267,7 @@ namespace ABServer
                     {
                         try
                         {
-                            lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SaveUserReportColumn, new QueryParamML[]
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserReportColumn, new QueryParamML[]
                             {
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                 new QueryParamML(ParamTypeML.Int, reportType), new QueryParamML(ParamTypeML.String, ABConvert.ToString(dr["view_name"]), 50),
@@ -323,9 +323,9 @@ namespace ABServer
             foreach (string tableName in lstTable)
             {
                 dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from " + tableName + " where enterprise_id = '" + apiDataFrom.enterprise_id + "' and company_id = '" + apiDataFrom.company_id + "'",
-                    DatabaseType.ABCloudData, out error_info, true);
+                    DatabaseType.Online, out error_info, true);
                 if (AbValidateData.IsNotValidDataSet(dsFrom)) continue;
-                FABDataService.ExecuteMisc(apiData, "Delete from " + tableName + " where company_id = '" + apiData.company_id + "'", DatabaseType.ABCloudData, null);
+                FABDataService.ExecuteMisc(apiData, "Delete from " + tableName + " where company_id = '" + apiData.company_id + "'", DatabaseType.Online, null);
 
                 string intoStartString = "Insert Into " + tableName + "(";
                 foreach (DataColumn dc in dsFrom.Tables[0].Columns)
@@ -342,7 +342,7 @@ namespace ABServer
                     List<QueryParamML> lstBinaryData = new List<QueryParamML>();
                     string valueString = GetInsertIntoValues(apiData, tableName, dr, dicMasterIDs, lstBinaryData);
                     string insertString = intoStartString + valueString + ")";
-                    ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, insertString, DatabaseType.ABCloudData, lstBinaryData);
+                    ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, insertString, DatabaseType.Online, lstBinaryData);
                     if (ret.ReturnCode != APIReturnCode.OK) retObject.AddError("CopyCompanyData_Setup", ret.Message);
                 }
             }
@@ -357,7 +357,7 @@ namespace ABServer
             string error_info = "";
             DataSet ds = FABDataService.GetMisc(apiData, "Select count(*) as trans_count "
                 + " from et_transaction_master "
-                + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.ABCloudData, out error_info, true);
+                + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Online, out error_info, true);
             if (!AbValidateData.IsNotValidDataSet(ds) && ABConvert.ToInt32(ds.Tables[0].Rows[0]["trans_count"]) > 1000)
             {
                 return new ABServiceRetObject(APIReturnCode.DataAccessError, "Transaction count more than 1000, cannot overwrite, pls do manually or contact system administrator");
@@ -395,7 +395,7 @@ namespace ABServer
                 + " where enterprise_id = '" + apiDataFrom.enterprise_id + "' and company_id = '" + apiDataFrom.company_id + "' "
                 + " and vdate <= '" + as_on_date + "' group by branch_id, warehouse_id, (case when ifnull(with_jobber, 0) = 1 then party_id else null end), item_id, sub_item_id, unit_id, "
                 + "attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, ifnull(with_jobber, 0), project_id, work_order_id, site_id, project_activity_id "
-                + " having sum(case when ri_tag = 0 then qty else -qty end) <> 0 ", DatabaseType.ABCloudData, out error_info, true);
+                + " having sum(case when ri_tag = 0 then qty else -qty end) <> 0 ", DatabaseType.Online, out error_info, true);
 
             DataSet dsMultiDetail = FABDataService.GetMisc(apiDataFrom, "select md.item_id, md.sub_item_id, md.value_1, md.value_2, md.value_3,  "
                 + " sum(case when md.ri_tag = 0 then md.qty else -md.qty end) as qty, "
@@ -407,15 +407,15 @@ namespace ABServer
                 + " left outer join et_stock st on st.id = md.stock_id "
                 + " where md.enterprise_id = '" + apiDataFrom.enterprise_id + "' and md.company_id = '" + apiDataFrom.company_id + "' "
                 + " and st.vdate <= '" + as_on_date + "' group by md.item_id, md.sub_item_id, md.value_1, md.value_2, md.value_3 "
-                + " having sum(case when md.ri_tag = 0 then md.qty else -md.qty end) <> 0 ", DatabaseType.ABCloudData, out error_info, true);
+                + " having sum(case when md.ri_tag = 0 then md.qty else -md.qty end) <> 0 ", DatabaseType.Online, out error_info, true);
 
             FABDataService.ExecuteMisc(apiData, "Delete from et_stock_multi_detail "
                 + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
                 + " and stock_id in (select id from et_stock where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and vdate <= '" + as_on_date + "') ",
-                DatabaseType.ABCloudData, null);
+                DatabaseType.Online, null);
             FABDataService.ExecuteMisc(apiData, "Delete from et_stock "
                 + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
-                + " and vdate <= '" + as_on_date + "' ", DatabaseType.ABCloudData, null);
+                + " and vdate <= '" + as_on_date + "' ", DatabaseType.Online, null);
 
             Dictionary<string, string> dicStockIDs = new Dictionary<string, string>();
             if (!AbValidateData.IsNotValidDataSet(dsStock))
@@ -441,7 +441,7 @@ namespace ABServer
                     double qty = ABConvert.ToDouble(dr["qty"]);
                     double amount = Math.Abs(ABConvert.ToDouble(dr["amount"]));
                     double rate = amount / Math.Abs(qty);
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SaveStock, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveStock, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -508,7 +508,7 @@ namespace ABServer
                         dicStockIDs.Add(stockKey, stockId);
                     }
                     double qty = ABConvert.ToDouble(dr["qty"]);
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SaveStockMultiDetail, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveStockMultiDetail, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -552,10 +552,10 @@ namespace ABServer
                 + " ) as A "
                 + " left outer join et_batch b on b.id = (select id from et_batch where enterprise_id = '" + apiDataFrom.enterprise_id + "' and company_id = '" + apiDataFrom.company_id + "' "
                 + "and branch_id = A.branch_id and ifnull(warehouse_id, '') = ifnull(A.warehouse_id, '') and item_id = A.item_id and ifnull(sub_item_id, '') = ifnull(A.sub_item_id, '') "
-                + "and batch_no = A.batch_no limit 1) ", DatabaseType.ABCloudData, out error_info, true);
+                + "and batch_no = A.batch_no limit 1) ", DatabaseType.Online, out error_info, true);
             FABDataService.ExecuteMisc(apiData, "Delete from et_batch "
                 + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
-                + " and vdate <= '" + as_on_date + "' ", DatabaseType.ABCloudData, null);
+                + " and vdate <= '" + as_on_date + "' ", DatabaseType.Online, null);
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
                 lstSetData = new List<SetDataInfo>();
@@ -577,7 +577,7 @@ namespace ABServer
                         dicStockIDs.Add(stockKey, stockId);
                     }
                     double qty = ABConvert.ToDouble(dr["qty"]);
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SaveBatch, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveBatch, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -635,10 +635,10 @@ namespace ABServer
                 + " where b.enterprise_id = '" + apiDataFrom.enterprise_id + "' and b.company_id = '" + apiDataFrom.company_id + "' "
                 + " and st.ri_tag <> 2 and b.vdate <= '" + as_on_date + "' group by b.barcode, b.item_id, b.attrib_id_1, b.attrib_id_2, b.attrib_id_3, b.attrib_id_4, b.attrib_id_5, "
                 + "b.sales_rate, b.garment_item_type, b.mrp, b.wholesale_rate, b.markup_per, b.pur_rate, b.branch_id, b.warehouse_id, b.wholesales_markup_per, b.dealer_markup_per "
-                + " having sum(case when st.ri_tag = 0 then b.qty else -b.qty end) <> 0 ", DatabaseType.ABCloudData, out error_info, true);
+                + " having sum(case when st.ri_tag = 0 then b.qty else -b.qty end) <> 0 ", DatabaseType.Online, out error_info, true);
             FABDataService.ExecuteMisc(apiData, "Delete from et_barcode "
                 + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
-                + " and vdate <= '" + as_on_date + "' ", DatabaseType.ABCloudData, null);
+                + " and vdate <= '" + as_on_date + "' ", DatabaseType.Online, null);
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
                 lstSetData = new List<SetDataInfo>();
@@ -647,7 +647,7 @@ namespace ABServer
                 {
                     string itemId = GetValue(dicMasterIDs, ABConvert.ToString(dr["item_id"]));
                     if (ABConvert.ToGuid(itemId) == Guid.Empty) continue;
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SaveBarcode, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveBarcode, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -694,12 +694,12 @@ namespace ABServer
                 + " and tm.vdate <= '" + as_on_date + "' and (mst_ledger.code like '1%' or mst_ledger.code like '2%') "
                 + " group by branch_id, gl_id, sl_id, party_id, sub_party_id, currency_code, attribute1_id, attribute2_id, attribute3_id, attribute4_id, attribute5_id, "
                 + "contra_glid, contra_sl_id, contra_party_id, contra_sub_party_id, pos_party_id, salesman_id, agent_id, tm.project_id, tm.work_order_id, tm.site_id, tm.project_activity_id "
-                + " having sum(case when debit_credit = 0 then amount else -amount end) <> 0 ", DatabaseType.ABCloudData, out error_info, true);
+                + " having sum(case when debit_credit = 0 then amount else -amount end) <> 0 ", DatabaseType.Online, out error_info, true);
             FABDataService.ExecuteMisc(apiData, "Delete from et_transaction_master "
                 + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
                 + " and vdate <= '" + as_on_date + "' "
                 + " and gl_id in (select id from mst_ledger where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and (code like '1%' or code like '2%')) ",
-                DatabaseType.ABCloudData, null);
+                DatabaseType.Online, null);
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
                 lstSetData = new List<SetDataInfo>();
@@ -756,7 +756,7 @@ namespace ABServer
                     lstParam.Add(new QueryParamML(ParamTypeML.Guid, GetValue(dicMasterIDs, ABConvert.ToString(dr["site_id"]))));
                     lstParam.Add(new QueryParamML(ParamTypeML.Guid, GetValue(dicMasterIDs, ABConvert.ToString(dr["project_activity_id"]))));
                     lstParam.Add(new QueryParamML(ParamTypeML.Decimal, 1));
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SaveTransactionMaster, lstParam.ToArray()));
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTransactionMaster, lstParam.ToArray()));
                     if (lstSetData.Count == 100)
                     {
                         retObject = DataAccess.SetData(apiData, lstSetData);
@@ -778,10 +778,10 @@ namespace ABServer
                 + " left outer join mst_party on mst_party.id = os.party_id "
                 + " where os.enterprise_id = '" + apiDataFrom.enterprise_id + "' and os.company_id = '" + apiDataFrom.company_id + "' "
                 + " and os.vdate <= '" + as_on_date + "' group by location_id, party_id, bill_id, bill_no, bill_date, cur_code, mst_party.master_type, salesman_id, due_date "
-                + " having sum(case when debit_credit = 0 then amount else -amount end) <> 0 ", DatabaseType.ABCloudData, out error_info, true);
+                + " having sum(case when debit_credit = 0 then amount else -amount end) <> 0 ", DatabaseType.Online, out error_info, true);
             FABDataService.ExecuteMisc(apiData, "Delete from et_bill_outstanding "
                 + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
-                + " and vdate <= '" + as_on_date + "' ", DatabaseType.ABCloudData, null);
+                + " and vdate <= '" + as_on_date + "' ", DatabaseType.Online, null);
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
                 lstSetData = new List<SetDataInfo>();
@@ -802,7 +802,7 @@ namespace ABServer
                     if (dueDate == ABConvert.DBMinimumDate) dueDate = ABConvert.ToDateTime(dr["bill_date"]);
                     int menuId = ABConvert.ToInt32(dr["master_type"]) == AbMenuMaster.Customer.GetHashCode()
                         ? AbMenuMaster.OpeningReceivable.GetHashCode() : AbMenuMaster.OpeningPayable.GetHashCode();
-                    lstSetData.Add(new SetDataInfo(DatabaseType.ABCloudData, DataAccess.SetQuerySubType.SaveBillOutstanding, new QueryParamML[]
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveBillOutstanding, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -845,7 +845,7 @@ namespace ABServer
             foreach (string tableName in dicTables.Keys)
             {
                 DataSet dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from " + tableName + " where enterprise_id = '" + apiDataFrom.enterprise_id + "' and company_id = '" + apiDataFrom.company_id + "' " + dicTables[tableName],
-                    DatabaseType.ABCloudData, out error_info, true);
+                    DatabaseType.Online, out error_info, true);
                 if (AbValidateData.IsNotValidDataSet(dsFrom)) continue;
 
                 string intoStartString = "Insert Into " + tableName + "(";
@@ -863,7 +863,7 @@ namespace ABServer
                     List<QueryParamML> lstBinaryData = new List<QueryParamML>();
                     string valueString = GetInsertIntoValues(apiData, tableName, dr, dicMasterIDs, lstBinaryData);
                     string insertString = intoStartString + valueString + ")";
-                    ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, insertString, DatabaseType.ABCloudData, lstBinaryData);
+                    ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, insertString, DatabaseType.Online, lstBinaryData);
                     if (ret.ReturnCode != APIReturnCode.OK) retObject.AddError("CopyCompanyData_Transaction", ret.Message);
                 }
             }
@@ -878,7 +878,7 @@ namespace ABServer
             List<string> tables = GetMasterTables();            
 
             DataSet ds = FABDataService.GetMisc(null, "select * from log_copy_company where from_company_id = '" + apiDataFrom.company_id + "' and to_company_id = '" + apiData.company_id + "' "
-                , DatabaseType.ABCloudMaster, out error_info, true);
+                , DatabaseType.Static, out error_info, true);
             Dictionary<string, string> dicMasterIDs_New = new Dictionary<string, string>();
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
@@ -892,7 +892,7 @@ namespace ABServer
             foreach (string tableName in tables)
             {
                 DataSet dsoFrom = FABDataService.GetMisc(apiDataFrom, "select * from " + tableName + " where enterprise_id = '" + apiDataFrom.enterprise_id + "' and company_id = '" + apiDataFrom.company_id + "' ",
-                  DatabaseType.ABCloudData, out error_info, true);
+                  DatabaseType.Online, out error_info, true);
                 if (AbValidateData.IsNotValidDataSet(dsoFrom)) continue;
                 List<string> additionIDList = new List<string>();
                 if (tableName == "mst_itemset_template" || tableName == "mst_language_description" || tableName == "mst_partywise_charges" || tableName == "mst_pick_pack"
@@ -907,7 +907,7 @@ namespace ABServer
                 if (tableName == "mst_ledger" || tableName == "mst_warehouse" || tableName == "mst_location")
                 {
                     DataSet dso = FABDataService.GetMisc(apiData, "select id, code from " + tableName + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
-                      , DatabaseType.ABCloudData, out error_info, true);
+                      , DatabaseType.Online, out error_info, true);
                     foreach (DataRow dr in dsoFrom.Tables[0].Rows)
                     {
                         if (!dicMasterIDs.ContainsKey(ABConvert.ToString(dr["id"])))
@@ -957,7 +957,7 @@ namespace ABServer
                 {
                     FABDataService.ExecuteMisc(null, "Insert Into log_copy_company(from_company_data_id, to_company_data_id, from_company_id, to_company_id) "                       
                         + " Values ('" + keyS + "', '" + dicMasterIDs_New[keyS] + "', '" + apiDataFrom.company_id + "', '" + apiData.company_id + "') ",
-                        DatabaseType.ABCloudMaster, null);
+                        DatabaseType.Static, null);
                 }
             }
             return new ABServiceRetObject(APIReturnCode.OK, "");
@@ -972,7 +972,7 @@ namespace ABServer
                 string tableName = lstTable[index];
                 string query = "Delete from " + tableName + " where company_id = '" + apiData.company_id + "' ";
 
-                ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, query, DatabaseType.ABCloudData, null);
+                ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, query, DatabaseType.Online, null);
                 if (ret.ReturnCode != APIReturnCode.OK)
                 {
                     lstFailedQuery.Add(query);
@@ -989,7 +989,7 @@ namespace ABServer
             {
                 string tableName = lstTable[index];
                 string query = "Delete from " + tableName + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'";
-                ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, query, DatabaseType.ABCloudData, null);
+                ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, query, DatabaseType.Online, null);
                 if (ret.ReturnCode != APIReturnCode.OK)
                 {
                     lstFailedQuery.Add(query);
@@ -1006,7 +1006,7 @@ namespace ABServer
                 lstFailedQuery.Clear();
                 foreach (string query in lstTemp)
                 {
-                    ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, query, DatabaseType.ABCloudData, null);
+                    ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, query, DatabaseType.Online, null);
                     if (ret.ReturnCode != APIReturnCode.OK)
                     {
                         lstFailedQuery.Add(query);
@@ -1222,7 +1222,7 @@ namespace ABServer
         {
             string error_info = "";
             DataSet dsFrom = FABDataService.GetMisc(apiDataFrom, "select * from " + table_name + " where enterprise_id = '" + apiDataFrom.enterprise_id + "' and company_id = '" + apiDataFrom.company_id + "' " + crit, 
-                DatabaseType.ABCloudData, out error_info, true);
+                DatabaseType.Online, out error_info, true);
             if (AbValidateData.IsNotValidDataSet(dsFrom)) return new ABServiceRetObject(APIReturnCode.OK, "");
 
             string intoStartString = "Insert Into " + table_name + "(";
@@ -1236,7 +1236,7 @@ namespace ABServer
             foreach (DataRow dr in dsFrom.Tables[0].Rows)
             {
                 if ((table_name == "mst_ledger" || table_name == "mst_location" || table_name == "mst_warehouse" || table_name == "mst_party") && (!AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(apiData,
-                    GetMasterCodeQuery(apiData, table_name, dr), DatabaseType.ABCloudData, out error_info, true))))
+                    GetMasterCodeQuery(apiData, table_name, dr), DatabaseType.Online, out error_info, true))))
                 {
                     continue;
                 }
@@ -1244,7 +1244,7 @@ namespace ABServer
                 string valueString = GetInsertIntoValues(apiData, table_name, dr, dicIDs, lstBinaryData);
                 string insertString = intoStartString + valueString + ")";
 
-                ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, insertString, DatabaseType.ABCloudData, lstBinaryData);
+                ABServiceRetObject ret = FABDataService.ExecuteMisc(apiData, insertString, DatabaseType.Online, lstBinaryData);
                 if (ret.ReturnCode != APIReturnCode.OK) retObject.AddError("CopyMaster", ret.Message);
             }
             retObject.Message = "";

@@ -41,7 +41,7 @@ namespace ABServer
             }
             // The parameter order must match the positions expected by the MstAddNewLink query.
             // userID is passed twice because the query takes it in two slots.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySqlSoltaNixDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.MstAddNewLink, new[]{
                     new QueryParamML(ParamTypeML.Guid, key),
                     new QueryParamML(ParamTypeML.Guid, userID),
@@ -92,7 +92,7 @@ namespace ABServer
             // The parameter order must match the SaveEtCashewProductionPlanning query exactly.
             // Reordering or inserting a parameter shifts every column after it. The second value
             // is the server's current time, not anything the client supplied.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySqlSoltaNixDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                DataAccess.SetQuerySubType.SaveEtCashewProductionPlanning, new[]{
                     new QueryParamML(ParamTypeML.Guid, info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -154,7 +154,7 @@ namespace ABServer
                 string msg = string.Empty;
                 // The query is scoped by enterprise and company, so an id that belongs to another
                 // company is reported as not found.
-                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.MySqlSoltaNixDB,
+                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.Online,
                     DataAccess.GetQuerySubType.Display_CashewProductionPlanning,
                     out msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -238,7 +238,7 @@ namespace ABServer
             }
             // The parameter order must match the SaveEtCashewProductionBoiling query. boiler.id is
             // the last parameter.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySqlSoltaNixDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                DataAccess.SetQuerySubType.SaveEtCashewProductionBoiling, new[]{
                     new QueryParamML(ParamTypeML.Guid, info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -300,7 +300,7 @@ namespace ABServer
             DataSet dsGetGrnID = FABDataService.GetMisc(apiData, "select parent_detail_id as grn_detail_id " +
                 " from pbp_rcn_tr_prod_boil " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and id = '" + info.parent_detail_id + "'"
-                , DatabaseType.MySqlSoltaNixDB, out msg, true);
+                , DatabaseType.Online, out msg, true);
             // If no boiling row matches, the save is refused, so a cutting record cannot point at
             // a missing or foreign boiling record.
             if (AbValidateData.IsNotValidDataSet(dsGetGrnID))
@@ -311,7 +311,7 @@ namespace ABServer
 
             // The parameter order must match the SaveEtCashewProductionCutting query. The GRN id
             // from the lookup goes after item_id, and ladies2 and boiler.id come last.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySqlSoltaNixDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                DataAccess.SetQuerySubType.SaveEtCashewProductionCutting, new[]{
                     new QueryParamML(ParamTypeML.Guid, info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -385,7 +385,7 @@ namespace ABServer
             DataSet dsGetGrnID = FABDataService.GetMisc(apiData, "select grn_detail_id, parent_detail_id as lot_id" +
                 " from pbp_rcn_tr_prod_cutting " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and id = '" + info.parent_detail_id + "'"
-                , DatabaseType.MySqlSoltaNixDB, out msg, true);
+                , DatabaseType.Online, out msg, true);
             // If no cutting row matches, the save is refused and nothing is committed.
             if (AbValidateData.IsNotValidDataSet(dsGetGrnID))
             {
@@ -395,7 +395,7 @@ namespace ABServer
 
             // The parameter order must match the SaveEtCashewProductionHumidityBorma query. The
             // GRN id follows item_id, and lot_id is the final parameter.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySqlSoltaNixDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                DataAccess.SetQuerySubType.SaveEtCashewProductionHumidityBorma, new[]{
                     new QueryParamML(ParamTypeML.Guid, info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -462,7 +462,7 @@ namespace ABServer
             DataSet dsGetGrnID = FABDataService.GetMisc(apiData, "select grn_detail_id, lot_id" +
                 " from pbp_rcn_tr_prod_humidity " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and id = '" + info.parent_detail_id + "'"
-                , DatabaseType.MySqlSoltaNixDB, out msg, true);
+                , DatabaseType.Online, out msg, true);
             // If no humidity row matches, the save is refused.
             if (AbValidateData.IsNotValidDataSet(dsGetGrnID))
             {
@@ -473,7 +473,7 @@ namespace ABServer
             // The parameter order must match the SaveEtCashewProductionPeeling query. Here
             // grn_detail_id and lot_id sit together after item_id, which differs from the humidity
             // layout.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySqlSoltaNixDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.SaveEtCashewProductionPeeling, new[]{
                     new QueryParamML(ParamTypeML.Guid, info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -546,7 +546,7 @@ namespace ABServer
             DataSet dsGetGrnID = FABDataService.GetMisc(apiData, "select grn_detail_id, lot_id" +
                 " from pbp_rcn_tr_prod_peeling " +
                 " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and id = '" + info.parent_detail_id + "'"
-                , DatabaseType.MySqlSoltaNixDB, out msg, true);
+                , DatabaseType.Online, out msg, true);
             // If no peeling row matches, the save is refused.
             if (AbValidateData.IsNotValidDataSet(dsGetGrnID))
             {
@@ -556,7 +556,7 @@ namespace ABServer
 
             // The parameter order must match the SaveEtCashewProductionNanoGrading query. It holds
             // eight bin quantity and percentage pairs, then split, chura, husk and loss pairs.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySqlSoltaNixDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.SaveEtCashewProductionNanoGrading, new[]{
                     new QueryParamML(ParamTypeML.Guid, info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -628,7 +628,7 @@ namespace ABServer
                     return retObj;
                 }
                 string msg = string.Empty;
-                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.MySqlSoltaNixDB,
+                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.Online,
                     DataAccess.GetQuerySubType.Display_CashewProductionBoiling,
                     out msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -699,7 +699,7 @@ namespace ABServer
                     return retObj;
                 }
                 string msg = string.Empty;
-                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.MySqlSoltaNixDB,
+                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.Online,
                     DataAccess.GetQuerySubType.Display_CashewProductionCutting,
                     out msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -790,7 +790,7 @@ namespace ABServer
                     return retObj;
                 }
                 string msg = string.Empty;
-                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.MySqlSoltaNixDB,
+                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.Online,
                     DataAccess.GetQuerySubType.Display_CashewProductionHumidityBorma,
                     out msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -865,7 +865,7 @@ namespace ABServer
                     return retObj;
                 }
                 string msg = string.Empty;
-                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.MySqlSoltaNixDB,
+                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.Online,
                     DataAccess.GetQuerySubType.Display_CashewProductionPeeling,
                     out msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -946,7 +946,7 @@ namespace ABServer
                     return retObj;
                 }
                 string msg = string.Empty;
-                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.MySqlSoltaNixDB,
+                DataSet dsGetData = DataAccess.GetData(apiData, DatabaseType.Online,
                     DataAccess.GetQuerySubType.Display_CashewProductionNanoGrading,
                     out msg,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

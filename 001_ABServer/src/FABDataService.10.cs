@@ -91,7 +91,7 @@ namespace ABServer
                     companies_comma_seperated = companies_comma_seperated.Remove(companies_comma_seperated.Length - 1);
                 {
                     string error = String.Empty;
-                    DataSet ds_user_count = DataAccess.GetData(apiData, DatabaseType.Enterprise, DataAccess.GetQuerySubType.UserCountForCompany, out error,
+                    DataSet ds_user_count = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.UserCountForCompany, out error,
                     new QueryParamML(ParamTypeML.ReplaceInQuery, companies_comma_seperated),
                     new QueryParamML(ParamTypeML.Guid, user_info.id));
                     if (!ABConvert.IsEmptyDataSet(ds_user_count))
@@ -110,7 +110,7 @@ namespace ABServer
             {
                 if (is_new_mode)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.SaveUserInDataDB,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserInDataDB,
                     new QueryParamML(ParamTypeML.Guid, user_info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -141,7 +141,7 @@ namespace ABServer
                 }
                 else
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.UpdateUserInDataDB,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateUserInDataDB,
                     new QueryParamML(ParamTypeML.Guid, user_info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.String, user_info.user_name),
@@ -158,7 +158,7 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Guid, user_info.reporting_to.id),
                     new QueryParamML(ParamTypeML.String, user_info.pin, 10)));
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprise, DataAccess.SetQuerySubType.UpdateUserInEnterpriseDB,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.UpdateUserInEnterpriseDB,
                     new QueryParamML(ParamTypeML.Guid, user_info.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.String, user_info.title),
@@ -211,7 +211,7 @@ namespace ABServer
                 }
                 user_id = impersonateResult.Message;
 
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Local, DataAccess.GetQuerySubType.GetUserInformation, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetUserInformation, out error,
                 new QueryParamML(ParamTypeML.Guid, user_id));
                 if (!string.IsNullOrWhiteSpace(error))
                 {
@@ -226,7 +226,7 @@ namespace ABServer
 
                 DataRow dr = ds.Tables[0].Rows[0];
 
-                DataSet enterprise_ds = DataAccess.GetData(apiData, DatabaseType.Enterprise, DataAccess.GetQuerySubType.GetUserInformationFromEnterpriseDB, out error,
+                DataSet enterprise_ds = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.GetUserInformationFromEnterpriseDB, out error,
                     new QueryParamML(ParamTypeML.Guid, user_id));
                 if (!string.IsNullOrWhiteSpace(error))
                 {
@@ -259,7 +259,7 @@ namespace ABServer
                     retInfo.default_company_id = ABConvert.ToString(dr["default_company_id"]);
                 }
 
-                ds = DataAccess.GetData(apiData, DatabaseType.Enterprise, DataAccess.GetQuerySubType.GetUserMappingCompany, out error,
+                ds = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.GetUserMappingCompany, out error,
                 new QueryParamML(ParamTypeML.Guid, user_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id));
                 if (!string.IsNullOrWhiteSpace(error))
@@ -304,11 +304,11 @@ namespace ABServer
             }
             List<SetDataInfo> theList = new List<SetDataInfo>();
 
-            theList.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.DeleteApplicableCountry,
+            theList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteApplicableCountry,
             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
             new QueryParamML(ParamTypeML.String, country.code)));
-            theList.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.SaveApplicableCountries,
+            theList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveApplicableCountries,
             new QueryParamML(ParamTypeML.Guid, country.id),
             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
             new QueryParamML(ParamTypeML.String, country.code, 20),
@@ -327,7 +327,7 @@ namespace ABServer
                 return result;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.SaveUpdate_JobcardServiceItem,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_JobcardServiceItem,
             new QueryParamML(ParamTypeML.Guid, info.id),
             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -355,7 +355,7 @@ namespace ABServer
             try
             {
                 string error = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Local, DataAccess.GetQuerySubType.Display_TargetTemplate, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_TargetTemplate, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, id));
@@ -405,7 +405,7 @@ namespace ABServer
                 return result;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.SaveUpdate_TargetTemplate,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_TargetTemplate,
             new QueryParamML(ParamTypeML.Guid, info.id),
             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -441,7 +441,7 @@ namespace ABServer
                 return result;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.SaveAgent_Broker,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveAgent_Broker,
             new QueryParamML(ParamTypeML.Guid, agent_broker.id),
             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -477,7 +477,7 @@ namespace ABServer
             {
                 return retValidate;
             }
-            lstSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.SavePrefix,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePrefix,
             new QueryParamML(ParamTypeML.Guid, prefix.id),
             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -510,7 +510,7 @@ namespace ABServer
                 info.location_id = company_info.company_default_location_id;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.DeletePhysicalStockTaking,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeletePhysicalStockTaking,
             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
             new QueryParamML(ParamTypeML.String, info.master_id),
@@ -518,7 +518,7 @@ namespace ABServer
 
             foreach (AbPhysicalStockTakingDetail detail_info in info.detail)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Local, DataAccess.SetQuerySubType.Save_PhysicalStockTaking,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_PhysicalStockTaking,
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -24,7 +24,7 @@ namespace ABServer
                 return getRowStatus;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.DeleteRateMaster, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteRateMaster, new QueryParamML[] {
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                             new QueryParamML(ParamTypeML.String, rate_master.master_id),
@@ -37,7 +37,7 @@ namespace ABServer
                 if (detail.rate != 0 || detail.wholesale_rate != 0 || detail.dealer_rate != 0 || detail.misc1 != 0 || detail.misc2 != 0 || detail.misc3 != 0 || detail.min_rate != 0 || detail.misc1_slab.Count > 0 || detail.misc1_options.Count > 0 ||
                     detail.misc2_slab.Count > 0 || detail.misc2_options.Count > 0 || detail.misc3_slab.Count > 0 || detail.misc3_options.Count > 0)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.Save_Rate_Master, new QueryParamML[] {
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_Rate_Master, new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -83,7 +83,7 @@ namespace ABServer
                             {
                                 if (slab.upto != 0)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.Save_RateSlab_Master, new QueryParamML[] {
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_RateSlab_Master, new QueryParamML[] {
                                                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -123,7 +123,7 @@ namespace ABServer
                             {
                                 if (slab.value != 0)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.Save_RateOption_Master, new QueryParamML[] {
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_RateOption_Master, new QueryParamML[] {
                                                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -155,7 +155,7 @@ namespace ABServer
                 return getRowStatus;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.DeletePartywiseCharges, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeletePartywiseCharges, new QueryParamML[] {
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                             new QueryParamML(ParamTypeML.String, info.master_id),
@@ -164,7 +164,7 @@ namespace ABServer
 
             foreach (AbPartywiseChargesMasterDetail detail in info.detail)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.Save_PartywiseCharges, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_PartywiseCharges, new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -196,7 +196,7 @@ namespace ABServer
                 return getRowStatus;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.DeletePartywiseCharges, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeletePartywiseCharges, new QueryParamML[] {
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                             new QueryParamML(ParamTypeML.String, info.master_id),
@@ -205,7 +205,7 @@ namespace ABServer
 
             foreach (AbBrandwiseChargesMasterDetail detail in info.detail)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.Save_BrandwiseCharges, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_BrandwiseCharges, new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -240,7 +240,7 @@ namespace ABServer
                 return getRowStatus;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.DeletePartywiseCharges, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeletePartywiseCharges, new QueryParamML[] {
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                             new QueryParamML(ParamTypeML.String, info.master_id),
@@ -249,7 +249,7 @@ namespace ABServer
 
             foreach (AbPartyBrandwiseChargesMasterDetail detail in info.detail)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.Save_PartyBrandwiseCharges, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_PartyBrandwiseCharges, new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -294,7 +294,7 @@ namespace ABServer
                 return retObject;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.DeleteCurrencyConversionRate, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteCurrencyConversionRate, new QueryParamML[] {
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                             new QueryParamML(ParamTypeML.String, rate_master.master_id)
@@ -302,7 +302,7 @@ namespace ABServer
 
             foreach (AbCurrencyConversionRateDetail detail in rate_master.rate_detail)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.Save_CurrencyConversionRate, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_CurrencyConversionRate, new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -344,13 +344,13 @@ namespace ABServer
                 return retObject;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.DeleteMetalRate, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteMetalRate, new QueryParamML[] {
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                             new QueryParamML(ParamTypeML.String, rate_master.id)
             }));
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.Save_MetalRate, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.Save_MetalRate, new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid, rate_master.id),
                                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -385,7 +385,7 @@ namespace ABServer
 
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.DeleteApplicableCurrencies, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteApplicableCurrencies, new QueryParamML[] {
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                             new QueryParamML(ParamTypeML.String, code)
@@ -398,7 +398,7 @@ namespace ABServer
             }
             if (!string.IsNullOrWhiteSpace(currency.code))
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.SaveApplicableCurrencies, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveApplicableCurrencies, new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -430,7 +430,7 @@ namespace ABServer
                 return getRowStatus;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.SaveItemSpecificationType, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveItemSpecificationType, new QueryParamML[] {
                                                                         new QueryParamML(ParamTypeML.Guid, master.id),
                                                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -456,7 +456,7 @@ namespace ABServer
                 return getRowStatus;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.SaveComplaintMaster, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveComplaintMaster, new QueryParamML[] {
                                                                         new QueryParamML(ParamTypeML.Guid, master.id),
                                                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -473,7 +473,7 @@ namespace ABServer
         {
             List<SetDataInfo> lstSetData = new List<SetDataInfo>();
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.SaveUpdate_CustomerComplaint, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_CustomerComplaint, new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid, master.vid),
                                                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -506,7 +506,7 @@ namespace ABServer
                 return getRowStatus;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.SaveItemSpecificationGroup, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveItemSpecificationGroup, new QueryParamML[] {
                                                                         new QueryParamML(ParamTypeML.Guid, master.id),
                                                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -530,7 +530,7 @@ namespace ABServer
                 return getRowStatus;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MainDB, DataAccess.SetQuerySubType.SaveComplaintCategory, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveComplaintCategory, new QueryParamML[] {
                                                                         new QueryParamML(ParamTypeML.Guid, master.id),
                                                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                                                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

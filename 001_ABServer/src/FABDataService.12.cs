@@ -27,7 +27,7 @@ namespace ABServer
             retObject = DataValidationMaster(apiData, ABGeneral.AbMenuMaster.ItemSpecificationValue, is_new_mode, master, ref code_config, ref approval_status, master.id, master.name, null, queryInfoList);
             if (retObject.ReturnCode != ABGeneral.APIReturnCode.Success) { return retObject; }
 
-            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveItemSpecificationValues, new QueryParamML[]
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveItemSpecificationValues, new QueryParamML[]
             {
                 new QueryParamML(ParamTypeML.Guid, master.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -62,7 +62,7 @@ namespace ABServer
             // lines the caller removed do not remain. The delete is queued before the inserts so
             // it runs first within the same SetData batch. If master.detail is empty, only the
             // delete is queued and the template is left with no rows.
-            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.DeleteItemSpecificationTemplate, new QueryParamML[] 
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.DeleteItemSpecificationTemplate, new QueryParamML[] 
             {
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -74,7 +74,7 @@ namespace ABServer
             int detail_sequence = 1;
             foreach (ABGeneral.ABIItemSpecificationTemplateDetail detail in master.detail)
             {
-                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveItemSpecificationTemplate, new QueryParamML[]
+                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveItemSpecificationTemplate, new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.Guid, detail.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -122,7 +122,7 @@ namespace ABServer
             retObject = FABGenericService.IsDuplicateMasterName(apiData, ABGeneral.AbMenuMaster.City, master.id, master.name, 0, master.parent);
 			if (retObject.ReturnCode != ABGeneral.APIReturnCode.Success) { return retObject; }
 			
-			queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveCityMaster, new QueryParamML[]
+			queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveCityMaster, new QueryParamML[]
             {
 				new QueryParamML(ParamTypeML.Guid, master.id), 
 				new QueryParamML(ParamTypeML.DateTime, DateTime.Now),  
@@ -156,7 +156,7 @@ namespace ABServer
             // call with an error.
             if (master.code_config == null) { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.Error, "SaveUpdate_ExpenseHeadMaster: code_config is null"); }
 
-            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveExpenseHeadMaster, new QueryParamML[]
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveExpenseHeadMaster, new QueryParamML[]
             {
                 new QueryParamML(ParamTypeML.Guid, master.id), 
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),  
@@ -184,7 +184,7 @@ namespace ABServer
             retObject = DataValidationMaster(apiData, ABGeneral.AbMenuMaster.InvestmentMaster, is_new_mode, master, ref master.code_config, ref approval_status, master.id, master.name, null, queryInfoList);
             if (retObject.ReturnCode != ABGeneral.APIReturnCode.Success) { return retObject; }
 
-            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveInvestmentMaster, new QueryParamML[]
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveInvestmentMaster, new QueryParamML[]
             {
                 new QueryParamML(ParamTypeML.Guid, master.id), 
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),  
@@ -224,7 +224,7 @@ namespace ABServer
             int detail_sequence = 1;
             foreach (ABGeneral.ABIFreeItemTemplateDetail detail in master.detail)
             {
-                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveFreeItemTemplate, new QueryParamML[]
+                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveFreeItemTemplate, new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.Guid, detail.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -264,7 +264,7 @@ namespace ABServer
             int detail_sequence = 1;
             foreach (ABGeneral.ABISuggestedItemTemplateDetail detail in master.detail)
             {
-                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveSuggestedItemTemplate, new QueryParamML[]
+                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveSuggestedItemTemplate, new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.Guid, detail.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -302,7 +302,7 @@ namespace ABServer
             int detail_sequence = 1;
             foreach (ABGeneral.ABISimilarItemTemplateDetail detail in master.detail)
             {
-                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveSimilarItemTemplate, new QueryParamML[]
+                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveSimilarItemTemplate, new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.Guid, detail.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -338,7 +338,7 @@ namespace ABServer
             int detail_sequence = 1;
             foreach (ABGeneral.ABISimilarItemTemplateDetail detail in master.detail)
             {
-                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveItemSetTemplate, new QueryParamML[]
+                queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveItemSetTemplate, new QueryParamML[]
                 {
                     new QueryParamML(ParamTypeML.Guid, detail.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -375,7 +375,7 @@ namespace ABServer
             // The lookup excludes master.id, so saving an existing coupon under its own code does
             // not count as a duplicate. Any row that comes back means another coupon in this
             // company already uses the code.
-            if (!ABGeneral.ABConvert.IsEmptyDataSet(DataAccess.GetData(apiData, ABGeneral.DatabaseType.Local, DataAccess.GetQuerySubType.IsCouponExist, out strErrorMessage,
+            if (!ABGeneral.ABConvert.IsEmptyDataSet(DataAccess.GetData(apiData, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsCouponExist, out strErrorMessage,
                                                                 new QueryParamML[] { 
                                                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), 
                                                                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), 
@@ -385,7 +385,7 @@ namespace ABServer
                 return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.Error, "Coupon code already exists");
             }
 
-            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveCouponMaster, new QueryParamML[]
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveCouponMaster, new QueryParamML[]
             {
 				new QueryParamML(ParamTypeML.Guid, master.id),
 				new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -423,12 +423,12 @@ namespace ABServer
             string safeName = MySql.Data.MySqlClient.MySqlHelper.EscapeString(master.name ?? "");
             // The lookup is limited to this company and excludes this record's id. A valid data
             // set means another bank already has the name.
-            if (!ABGeneral.AbValidateData.IsNotValidDataSet(GetMisc(apiData, "select id from mst_bank where company_id = '" + apiData.company_id + "' and name  = '" + safeName + "' and id <> '" + master.id + "'", ABGeneral.DatabaseType.Local, out strErrorMessage, true)))
+            if (!ABGeneral.AbValidateData.IsNotValidDataSet(GetMisc(apiData, "select id from mst_bank where company_id = '" + apiData.company_id + "' and name  = '" + safeName + "' and id <> '" + master.id + "'", ABGeneral.DatabaseType.Online, out strErrorMessage, true)))
 			{
 				return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.Error, "Bank name already exist");
 			}
 			
-			queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveBankMaster, new QueryParamML[]
+			queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveBankMaster, new QueryParamML[]
             {
 				new QueryParamML(ParamTypeML.Guid, master.id), 
 				new QueryParamML(ParamTypeML.DateTime, DateTime.Now),  
@@ -464,7 +464,7 @@ namespace ABServer
 			string safeName = MySql.Data.MySqlClient.MySqlHelper.EscapeString(master.name ?? "");
 			// Roles are unique per enterprise, not per company. The role row has no company column
 			// in the save below.
-			DataSet dsUserRole = GetMisc(apiData, "select id from mst_user_role where enterprise_id = '" + apiData.enterprise_id + "' and name  = '" + safeName + "' and id <> '" + master.id + "'", ABGeneral.DatabaseType.Local, out strErrorMessage, true);
+			DataSet dsUserRole = GetMisc(apiData, "select id from mst_user_role where enterprise_id = '" + apiData.enterprise_id + "' and name  = '" + safeName + "' and id <> '" + master.id + "'", ABGeneral.DatabaseType.Online, out strErrorMessage, true);
             if (!ABGeneral.AbValidateData.IsNotValidDataSet(dsUserRole))
 			{
                 return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.Error, "User Role already exist");
@@ -475,7 +475,7 @@ namespace ABServer
 			{
 				// This reads the stored flag, not the is_super_admin argument. A role already
 				// saved as super admin is refused here whatever the caller now sends.
-				dsUserRole = GetMisc(apiData, "select is_super_admin from mst_user_role where enterprise_id = '" + apiData.enterprise_id + "' and id = '" + master.id + "'", ABGeneral.DatabaseType.Local, out strErrorMessage, true);
+				dsUserRole = GetMisc(apiData, "select is_super_admin from mst_user_role where enterprise_id = '" + apiData.enterprise_id + "' and id = '" + master.id + "'", ABGeneral.DatabaseType.Online, out strErrorMessage, true);
                 // The && stops evaluation when no row comes back, so Rows[0] is read only when a
                 // row exists.
                 if (!ABGeneral.AbValidateData.IsNotValidDataSet(dsUserRole) && ABGeneral.ABConvert.ToInt32(dsUserRole.Tables[0].Rows[0]["is_super_admin"]) == 1)
@@ -484,7 +484,7 @@ namespace ABServer
                 }
 			}
 
-			queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveUserRole, new QueryParamML[]
+			queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveUserRole, new QueryParamML[]
             {
 				new QueryParamML(ParamTypeML.Guid, master.id), 
 				new QueryParamML(ParamTypeML.DateTime, DateTime.Now),  
@@ -516,7 +516,7 @@ namespace ABServer
             retObject = DataValidationMaster(apiData, ABGeneral.AbMenuMaster.WorkProject, is_new_mode, info, ref info.code_config, ref approval_status, info.id, info.name, null, queryInfoList);
             if (retObject.ReturnCode != ABGeneral.APIReturnCode.Success) { return retObject; }
 
-            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveWorkProject, new QueryParamML[]
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveWorkProject, new QueryParamML[]
             {
                 new QueryParamML(ParamTypeML.Guid, info.id), 
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),  
@@ -549,7 +549,7 @@ namespace ABServer
         {
             List<SetDataInfo> queryInfoList = new List<SetDataInfo>();
             
-            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.UpdateProjectActivityCompletion, new QueryParamML[]
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.UpdateProjectActivityCompletion, new QueryParamML[]
             {
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), 
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),  
@@ -582,7 +582,7 @@ namespace ABServer
             retObject = DataValidationMaster(apiData, ABGeneral.AbMenuMaster.WorkStage, is_new_mode, info, ref info.code_config, ref approval_status, info.id, info.name, null, queryInfoList);
             if (retObject.ReturnCode != ABGeneral.APIReturnCode.Success) { return retObject; }
 
-            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Local, DataAccess.SetQuerySubType.SaveWorkProjectStage, new QueryParamML[]
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.SaveWorkProjectStage, new QueryParamML[]
             {
                 new QueryParamML(ParamTypeML.Guid, info.id), 
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),  

@@ -15,7 +15,7 @@ namespace ABServer
             ABServiceRetObject abRetObject = DataValidationMaster(apiData, AbMenuMaster.null_project_revenue_category_master, is_new_mode, info, ref info.code_config, ref approval_status, info.id, info.name, null, ai_SetQueryInfo);
             if (abRetObject.ReturnCode != APIReturnCode.OK) { return abRetObject; }
 
-            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Tran, DataAccess.SetQuerySubType.SaveUpdate_ProjectRevenueCategory, new[]
+            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveUpdate_ProjectRevenueCategory, new[]
             {
                 new QueryParamML(ParamTypeML.Guid,info.id),
                 new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -41,7 +41,7 @@ namespace ABServer
             ABServiceRetObject abRetObject = DataValidationMaster(apiData, AbMenuMaster.null_work_activity_master, is_new_mode, master, ref master.code_config, ref approval_status, master.id, master.name, null, ai_SetQueryInfo);
             if (abRetObject.ReturnCode != APIReturnCode.OK) { return abRetObject; }
 
-            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Tran, DataAccess.SetQuerySubType.SaveWorkActivity, new[]
+            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveWorkActivity, new[]
             {
                 new QueryParamML(ParamTypeML.Guid,master.id),
                 new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -68,7 +68,7 @@ namespace ABServer
 
             if(master.parent.ToGuid() == Guid.Empty) { return new ABServiceRetObject(APIReturnCode.DataBaseExecuteError, "Project is compulsory"); }
 
-            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Tran, DataAccess.SetQuerySubType.SaveWorkSite, new[]
+            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveWorkSite, new[]
             {
                 new QueryParamML(ParamTypeML.Guid,master.id),
                 new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
@@ -100,7 +100,7 @@ namespace ABServer
                 if (retObject.ReturnCode != APIReturnCode.OK) { return retObject; }
 
                 string ldatabase_error;
-                DataSet data = DataAccess.GetData(apiData, DatabaseType.Tran, DataAccess.GetQuerySubType.DisplayMstPOSCustomerMaster, out ldatabase_error, new[]{
+                DataSet data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstPOSCustomerMaster, out ldatabase_error, new[]{
                                                      new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id)
                                                     ,new QueryParamML(ParamTypeML.Guid,apiData.company_id)
                                                     ,new QueryParamML(ParamTypeML.Guid,id)
@@ -168,7 +168,7 @@ namespace ABServer
             ABUserPermissionDataSkip user_data = ServerStatic.GetUserDataAccess(apiData, apiData.user_id);
 
             string l_database_error = string.Empty;
-            DataSet phone_email_data = DataAccess.GetData(apiData, DatabaseType.Tran, DataAccess.GetQuerySubType.IsPhoneEmailExistInPOSCustomer, out l_database_error, new[]
+            DataSet phone_email_data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.IsPhoneEmailExistInPOSCustomer, out l_database_error, new[]
             {
                  new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id)
                 ,new QueryParamML(ParamTypeML.Guid,apiData.company_id)
@@ -192,13 +192,13 @@ namespace ABServer
             { pos_customer.address.state = FABImportService.GetID(apiData, AbMenuMaster.null_pos_ui_state_master, "Delhi"); }
 
 
-            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Tran, DataAccess.SetQuerySubType.DeleteEtLoyaltyPoints, new[]
+            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtLoyaltyPoints, new[]
             {
                  new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id)
                 ,new QueryParamML(ParamTypeML.Guid,apiData.company_id)
                 ,new QueryParamML(ParamTypeML.Guid,pos_customer.id)
             }));
-            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Tran, DataAccess.SetQuerySubType.SavePOSCustomer, new[]
+            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePOSCustomer, new[]
             {
                 //PosCustomer
                 new QueryParamML(ParamTypeML.Guid,pos_customer.id)
@@ -250,7 +250,7 @@ namespace ABServer
 
             if(pos_customer.loyalty_card_type.id.IsValidGUID() && pos_customer.opening_loyality_points != 0 && user_data.default_counter_id.IsValidGUID())
             {
-                ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Tran, DataAccess.SetQuerySubType.SaveEtLoyaltyPoints, new[]
+                ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLoyaltyPoints, new[]
                 {
                     //EtLoyaltyPoints
                      new QueryParamML(ParamTypeML.Guid,Guid.NewGuid().ToString())
@@ -314,7 +314,7 @@ namespace ABServer
             if(ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location && !pos_counter.location.id.IsValidGUID()) { return new ABServiceRetObject(APIReturnCode.DataBaseExecuteError, "Location cannot be left blank"); }
             if(ServerStatic.GetCompanyInventorySetup(apiData).manage_warehouse_option != ABWarehouseOption.none && !pos_counter.warehouse.id.IsValidGUID()) { return new ABServiceRetObject(APIReturnCode.DataBaseExecuteError, "Warehouse cannot be left blank in counter"); }
 
-            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Tran, DataAccess.SetQuerySubType.SavePOSCounter, new[]
+            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePOSCounter, new[]
             {
                  new QueryParamML(ParamTypeML.Guid,pos_counter.id)
                 ,new QueryParamML(ParamTypeML.DateTime,DateTime.Now)
@@ -357,7 +357,7 @@ namespace ABServer
             ABServiceRetObject abRetObject = DataValidationMaster(apiData, AbMenuMaster.null_tender_type_master, is_new_mode, tender_type, ref tender_type.code_config, ref approval_status, tender_type.id, tender_type.name, null, ai_SetQueryInfo);
             if (abRetObject.ReturnCode != APIReturnCode.OK) { return abRetObject; }
 
-            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Tran, DataAccess.SetQuerySubType.SaveTenderTypeMaster, new[]
+            ai_SetQueryInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTenderTypeMaster, new[]
             {
                  new QueryParamML(ParamTypeML.Guid,tender_type.id)
                 ,new QueryParamML(ParamTypeML.DateTime,DateTime.Now)

@@ -29,14 +29,14 @@ namespace ABServer
             // Every existing item row for this promotion is deleted first, and the current set is
             // then written again, so the saved items always match the input. The skip and
             // free-item rows are written with the same item save call after this delete.
-            lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.DeletePromotionMasterItem, new QueryParamML[] 
+            lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeletePromotionMasterItem, new QueryParamML[] 
                         {
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.Guid, promotion.id)
                         }
             ));
-            lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SavePromotionMaster, new QueryParamML[] 
+            lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePromotionMaster, new QueryParamML[] 
                                         {
                                             new QueryParamML(ParamTypeML.Guid, promotion.id),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -77,7 +77,7 @@ namespace ABServer
                     {
                         // Skipped locations and skipped companies go into the same table. The last
                         // flag tells them apart: 0 is a location and 1 is a company.
-                        lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SavePromotionMasterSkipLocation, new QueryParamML[] 
+                        lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePromotionMasterSkipLocation, new QueryParamML[] 
                                         {
                                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -97,7 +97,7 @@ namespace ABServer
                 {
                     if (AbValidateData.IsValidGUID(company_id))
                     {
-                        lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SavePromotionMasterSkipLocation, new QueryParamML[] 
+                        lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePromotionMasterSkipLocation, new QueryParamML[] 
                                         {
                                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -119,7 +119,7 @@ namespace ABServer
                     // X items and Y items share the item table. The last flag is 0 for X and 1 for
                     // Y. Unlike the skip ids, these ids are not checked as GUIDs before they are
                     // saved.
-                    lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SavePromotionMasterItem, new QueryParamML[] 
+                    lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePromotionMasterItem, new QueryParamML[] 
                                     {
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -137,7 +137,7 @@ namespace ABServer
             {
                 foreach (string y_item_id in promotion.y_item_detail)
                 {
-                    lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SavePromotionMasterItem, new QueryParamML[] 
+                    lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePromotionMasterItem, new QueryParamML[] 
                                     {
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -158,7 +158,7 @@ namespace ABServer
                   
                     // Each free item rule pairs an X item and quantity with a Y item and quantity.
                     // A null XItem or YItem here throws.
-                    lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SavePromotionMasterFreeItemMapping, new QueryParamML[] 
+                    lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePromotionMasterFreeItemMapping, new QueryParamML[] 
                                     {
                                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -194,12 +194,12 @@ namespace ABServer
             // record being saved so that an update does not clash with itself. Quotes in the name
             // are doubled before they go into the SQL text, and a null name is compared as an
             // empty string.
-            if (!AbValidateData.IsNotValidDataSet(GetMisc(apiData, "select id from mst_loyalty_card  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and name = '" + (loyalty_card.name ?? "").Replace("'", "''") + "' and id <> '" + AsGuidText(loyalty_card.id) + "'" , DatabaseType.Other, out tempStr)))
+            if (!AbValidateData.IsNotValidDataSet(GetMisc(apiData, "select id from mst_loyalty_card  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and name = '" + (loyalty_card.name ?? "").Replace("'", "''") + "' and id <> '" + AsGuidText(loyalty_card.id) + "'" , DatabaseType.Online, out tempStr)))
             {
                 return new ABServiceRetObject(APIReturnCode.DataValidationError, "Name should be unique");
             }
 
-            lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SaveLoyaltyCardMaster, new QueryParamML[] 
+            lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveLoyaltyCardMaster, new QueryParamML[] 
                                         {
                                             new QueryParamML(ParamTypeML.Guid, loyalty_card.id),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -298,7 +298,7 @@ namespace ABServer
             // detail inserts in the query list.
             if (is_new_mode == false)
             {
-                lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.DeleteEtPaymentVoucherDetail, new QueryParamML[] 
+                lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtPaymentVoucherDetail, new QueryParamML[] 
                         {
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -306,7 +306,7 @@ namespace ABServer
                         }
                 ));
             }
-            lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SaveEtPaymentVoucher, new QueryParamML[] 
+            lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtPaymentVoucher, new QueryParamML[] 
                                         {
                                             new QueryParamML(ParamTypeML.Guid, payment_voucher.id),
                                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -341,9 +341,9 @@ namespace ABServer
                 {
                     if (is_new_mode == false)
                     {
-                        BankAccount = GetMisc(apiData, "Select ID, payment_status from tr_cash_bank_detail where vid = '" + AsGuidText(payment_voucher.id) + "'", DatabaseType.Other, out msg);
+                        BankAccount = GetMisc(apiData, "Select ID, payment_status from tr_cash_bank_detail where vid = '" + AsGuidText(payment_voucher.id) + "'", DatabaseType.Online, out msg);
                     }
-                    Ledger = GetMisc(apiData, "Select bank_acct_no From mst_ledger Where ID = '" + AsGuidText(payment_voucher.tender.id) + "'", DatabaseType.Other, out msg);
+                    Ledger = GetMisc(apiData, "Select bank_acct_no From mst_ledger Where ID = '" + AsGuidText(payment_voucher.tender.id) + "'", DatabaseType.Online, out msg);
                 }
             }
             // i is the one-based position of each line within the voucher, in the order the lines
@@ -381,15 +381,15 @@ namespace ABServer
                         // employee attribute slot, then the line's own ledger.
                         if (AbValidateData.IsValidGUID(ld.party.id))
                         {
-                            bankDetail = GetMisc(apiData, "Select name, bank_account_no, bank_rtgs_no From mst_party Where ID = '" + ld.party.id + "'", DatabaseType.Other, out msg);
+                            bankDetail = GetMisc(apiData, "Select name, bank_account_no, bank_rtgs_no From mst_party Where ID = '" + ld.party.id + "'", DatabaseType.Online, out msg);
                         }
                         else if (p != 0 && AbValidateData.IsValidGUID(ld.attribute_list[p - 1].id))
                         {
-                            bankDetail = GetMisc(apiData, "Select name, bank_ac_no as bank_account_no, swift_code as bank_rtgs_no From mst_employee Where ID = '" + ld.attribute_list[p - 1].id + "'", DatabaseType.Other, out msg);
+                            bankDetail = GetMisc(apiData, "Select name, bank_ac_no as bank_account_no, swift_code as bank_rtgs_no From mst_employee Where ID = '" + ld.attribute_list[p - 1].id + "'", DatabaseType.Online, out msg);
                         }
                         else
                         {
-                            bankDetail = GetMisc(apiData, "Select name, bank_acct_no as bank_account_no, rtgs_no as bank_rtgs_no From mst_ledger Where ID = '" + AsGuidText(ld.ledger.id) + "'", DatabaseType.Other, out msg);
+                            bankDetail = GetMisc(apiData, "Select name, bank_acct_no as bank_account_no, rtgs_no as bank_rtgs_no From mst_ledger Where ID = '" + AsGuidText(ld.ledger.id) + "'", DatabaseType.Online, out msg);
                         }
                         // This takes the first row without checking it, so a party, employee or
                         // ledger with no row makes this line throw. The three lookups give the
@@ -428,7 +428,7 @@ namespace ABServer
                         }
                     }
                 }
-                lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SaveEtPaymentVoucherDetail, new QueryParamML[] 
+                lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtPaymentVoucherDetail, new QueryParamML[] 
                 {
                     new QueryParamML(ParamTypeML.Guid, ld.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -471,7 +471,7 @@ namespace ABServer
                 {
                     foreach (AbIAdvancePayment ap in ld.advance_payment_detail)
                     {
-                        lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SaveEtAdvancePaymentDetail,
+                        lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtAdvancePaymentDetail,
                             new QueryParamML[] 
                             {
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
@@ -501,7 +501,7 @@ namespace ABServer
                 {
                     foreach (AbILedgerInvestmentDetail inv in ld.investment_detail)
                     {
-                        lst_queries.Add(new SetDataInfo(DatabaseType.Other, DataAccess.SetQuerySubType.SaveEtInvestmentDetail,
+                        lst_queries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtInvestmentDetail,
                             new QueryParamML[] 
                             {
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),

@@ -16,7 +16,7 @@ namespace ABServer
                 return false;
             }
             string strErr = "";
-            var ds = GetMisc(apiData, "select gst_input_not_applicable from mst_item where id = '" + item_id + "'", DatabaseType.Transaction, out strErr, true);
+            var ds = GetMisc(apiData, "select gst_input_not_applicable from mst_item where id = '" + item_id + "'", DatabaseType.Online, out strErr, true);
             if (AbValidateData.IsNotValidDataSet(ds) == true)
             {
                 return false;
@@ -32,7 +32,7 @@ namespace ABServer
             // even when the card setup below makes the method return without adding a new entry.
             if (earn_redeem == 0)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteEtLoyaltyPoints,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtLoyaltyPoints,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, pos_inv.id)
@@ -95,7 +95,7 @@ namespace ABServer
             {
                 return;
             }
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtLoyaltyPoints,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLoyaltyPoints,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -161,7 +161,7 @@ namespace ABServer
             var ds = GetMisc(apiData, "select mst_party.name, mst_party.under_ledger_id, mst_ledger.name as ledger_name "
                 + " from mst_party "
                 + " left outer join mst_ledger on mst_ledger.id = '" + ABConvert.ToGuid(ledger.id) + "' "
-                + " where mst_party.id = '" + party.id + "' ", DatabaseType.Transaction, out strErr, true);
+                + " where mst_party.id = '" + party.id + "' ", DatabaseType.Online, out strErr, true);
 
             // A party that is not found passes. A found party must have under_ledger_id equal to
             // the line's ledger id, compared as strings.
@@ -237,7 +237,7 @@ namespace ABServer
                         // validated and numbered as additions.
                         if (VType == AbMenuMaster.PosOrder)
                         {
-                            var ds = GetMisc(apiData, "select id, document_status from " + tableName + " where id = '" + id + "'", DatabaseType.Transaction, out strErr, true);
+                            var ds = GetMisc(apiData, "select id, document_status from " + tableName + " where id = '" + id + "'", DatabaseType.Online, out strErr, true);
                             if (!AbValidateData.IsNotValidDataSet(ds))
                             {
                                 if (ABConvert.ToInt32(ds.Tables[0].Rows[0]["document_status"]) != AbDocumentStatus.Complete.GetHashCode())
@@ -248,7 +248,7 @@ namespace ABServer
                         }
                         else
                         {
-                            var ds = GetMisc(apiData, "select id from " + tableName + " where id = '" + id + "'", DatabaseType.Transaction, out strErr, true);
+                            var ds = GetMisc(apiData, "select id from " + tableName + " where id = '" + id + "'", DatabaseType.Online, out strErr, true);
                             if (AbValidateData.IsNotValidDataSet(ds) == false)
                             {
                                 is_new_mode = false;
@@ -591,7 +591,7 @@ namespace ABServer
             }
 
             string strErr = string.Empty;
-            var ds = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.IsDetailWithLinkage_Deleted, out strErr,
+            var ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.IsDetailWithLinkage_Deleted, out strErr,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, vid),
@@ -649,7 +649,7 @@ namespace ABServer
             }
 
             string strErr = string.Empty;
-            var ds = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.GetGSTMode, out strErr,
+            var ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetGSTMode, out strErr,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, location_id),

@@ -112,12 +112,12 @@ namespace ABServer
                 // On edit, the delete of the old detail rows is queued before the header and the
                 // new detail rows. This keeps the old detail rows from sitting beside the
                 // re-inserted lines.
-                ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Http, DataAccess.SetQuerySubType.DeleteEtMaterialAdjustmentDetail, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, material_adjustment.id)));
+                ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtMaterialAdjustmentDetail, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, material_adjustment.id)));
             }
 
             // VType.GetHashCode() on an enum returns its underlying integer, so the stored type
             // code is the numeric menu value.
-            ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Http, DataAccess.SetQuerySubType.SaveEtMaterialAdjustment, new QueryParamML(ParamTypeML.Guid, material_adjustment.id),
+            ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtMaterialAdjustment, new QueryParamML(ParamTypeML.Guid, material_adjustment.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, material_adjustment.location.id), new QueryParamML(ParamTypeML.Guid, material_adjustment.warehouse.id),
                 new QueryParamML(ParamTypeML.Int, VType.GetHashCode()), new QueryParamML(ParamTypeML.Guid, material_adjustment.category.id),
@@ -148,7 +148,7 @@ namespace ABServer
                 // This is double division, so a zero qty gives Infinity (or NaN when amount is
                 // also zero) and does not throw. For example, amount 250 and qty 10 give 25.
                 o.effective_rate = o.amount / o.qty;
-                ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Http, DataAccess.SetQuerySubType.SaveEtMaterialAdjustmentDetail, new QueryParamML(ParamTypeML.Guid, o.id),
+                ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtMaterialAdjustmentDetail, new QueryParamML(ParamTypeML.Guid, o.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, material_adjustment.id), new QueryParamML(ParamTypeML.Guid, material_adjustment.location.id),
                         new QueryParamML(ParamTypeML.Int, VType.GetHashCode()), new QueryParamML(ParamTypeML.Int, seq),
@@ -183,7 +183,7 @@ namespace ABServer
                         if (ABConvert.ToDateTimeFromString(o.parent.date, "") == ABConvert.DBMinimumDate)
                             o.parent.date = material_adjustment.vdate;
 
-                        ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Http, DataAccess.SetQuerySubType.SaveEtLinkage, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
+                        ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLinkage, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.Guid, material_adjustment.id), new QueryParamML(ParamTypeML.String, material_adjustment.voucher_number.vno), new QueryParamML(ParamTypeML.Date, material_adjustment.vdate), new QueryParamML(ParamTypeML.Int, VType.GetHashCode()),
                             new QueryParamML(ParamTypeML.Guid, o.id), new QueryParamML(ParamTypeML.Decimal, o.qty),
@@ -305,10 +305,10 @@ namespace ABServer
             {
                 // On edit, the delete of the old site detail is queued ahead of the header and the
                 // new lines.
-                ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Http, DataAccess.SetQuerySubType.DeleteEtMaterialSiteDetail, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, info.id)));
+                ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtMaterialSiteDetail, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, info.id)));
             }
 
-            ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Http, DataAccess.SetQuerySubType.SaveEtMaterialSite, new QueryParamML(ParamTypeML.Guid, info.id),
+            ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtMaterialSite, new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, info.location.id), new QueryParamML(ParamTypeML.Guid, info.warehouse.id),
                 new QueryParamML(ParamTypeML.Int, VType.GetHashCode()), new QueryParamML(ParamTypeML.Guid, info.category.id),
@@ -345,7 +345,7 @@ namespace ABServer
                 o.site.SetValue(info.site);
                 o.project_activity.SetValue(info.project_activity);
 
-                ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Http, DataAccess.SetQuerySubType.SaveEtMaterialSiteDetail, new QueryParamML(ParamTypeML.Guid, o.id),
+                ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtMaterialSiteDetail, new QueryParamML(ParamTypeML.Guid, o.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, info.id), new QueryParamML(ParamTypeML.Guid, info.location.id),
                         new QueryParamML(ParamTypeML.Int, VType.GetHashCode()), new QueryParamML(ParamTypeML.Int, seq),
@@ -376,7 +376,7 @@ namespace ABServer
                         if (ABConvert.ToDateTimeFromString(o.parent.date, "") == ABConvert.DBMinimumDate)
                             o.parent.date = info.vdate;
 
-                        ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Http, DataAccess.SetQuerySubType.SaveEtLinkage, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
+                        ownsetdatainfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLinkage, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.Guid, info.id), new QueryParamML(ParamTypeML.String, info.voucher_number.vno), new QueryParamML(ParamTypeML.Date, info.vdate), new QueryParamML(ParamTypeML.Int, VType.GetHashCode()),
                             new QueryParamML(ParamTypeML.Guid, o.id), new QueryParamML(ParamTypeML.Decimal, o.qty),

@@ -170,7 +170,7 @@ namespace ABServer
             // line saves.
             if (!is_new_mode)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Local, SetQuerySubType.DeleteEtDeliveryDetail, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.DeleteEtDeliveryDetail, new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid,apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid,dispatch.id)
@@ -182,7 +182,7 @@ namespace ABServer
             // hold at least five entries. Amounts wrapped in ToBaseCurrency are stored in base
             // currency. The taxable and tax totals are passed as they are. bill_amount is stored
             // twice: once converted and once in the document currency.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Local, SetQuerySubType.SaveEtDelivery, new QueryParamML[] {
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveEtDelivery, new QueryParamML[] {
                 new QueryParamML(ParamTypeML.Guid,dispatch.id),
                 new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id),
@@ -334,7 +334,7 @@ namespace ABServer
                 // Parameters are positional for SaveEtDeliveryDetail. The print description is cut
                 // to 300 characters in MDB data mode and to 600 otherwise. The stored barcode is
                 // the line-level barcode when one is set, otherwise the item barcode.
-                lstSetData.Add(new SetDataInfo(DatabaseType.Local, SetQuerySubType.SaveEtDeliveryDetail, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveEtDeliveryDetail, new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid,row.id),
                     new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id),
@@ -425,7 +425,7 @@ namespace ABServer
                     // Each save creates a link row with a new id and link type Full. Because edits
                     // delete and re-insert the detail rows, linkage rows get fresh ids on every
                     // save.
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Local, SetQuerySubType.SaveEtLinkage, new QueryParamML[] {
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveEtLinkage, new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid,System.Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime,DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id),
@@ -557,7 +557,7 @@ namespace ABServer
             // when they are nonzero.
             if (detail.sales_rate != 0)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Local, SetQuerySubType.UpdateMarkupBasedSalesRate, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateMarkupBasedSalesRate, new QueryParamML[] {
                           new QueryParamML(ParamTypeML.Guid,detail.item.id),
                          new QueryParamML(ParamTypeML.Decimal,ABConvert.ToBaseCurrency(detail.sales_rate,conversion_rate)),
                          new QueryParamML(ParamTypeML.Decimal,ABConvert.ToBaseCurrency(detail.mrp,conversion_rate)),
@@ -566,14 +566,14 @@ namespace ABServer
             }
             if (detail.wholesale_rate != 0)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Local, SetQuerySubType.UpdateMarkupBasedWholeSalesRate, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateMarkupBasedWholeSalesRate, new QueryParamML[] {
                           new QueryParamML(ParamTypeML.Guid,detail.item.id),
                           new QueryParamML(ParamTypeML.Decimal,ABConvert.ToBaseCurrency(detail.wholesale_rate,conversion_rate))
                     }));
             }
             if (detail.dealer_rate != 0)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Local, SetQuerySubType.UpdateMarkupBasedDealerRate, new QueryParamML[] {
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateMarkupBasedDealerRate, new QueryParamML[] {
                           new QueryParamML(ParamTypeML.Guid,detail.item.id),
                           new QueryParamML(ParamTypeML.Decimal,ABConvert.ToBaseCurrency(detail.dealer_rate,conversion_rate))
                     }));

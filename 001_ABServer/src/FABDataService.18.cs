@@ -235,7 +235,7 @@ namespace ABServer
 
             // On edit, the old rows are queued for deletion ahead of the re-inserts in the same
             // list, so the saved document fully replaces the previous one.
-            if (!is_new_mode) lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+            if (!is_new_mode) lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.Delete_InventoryToAsset_OnSave,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -244,7 +244,7 @@ namespace ABServer
             #region master data
             // Header cost, opening_depreciation and depreciation_month are copied onto every
             // detail row below. All units share one valuation.
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.SaveEtInventoryToAsset,
                 new QueryParamML(ParamTypeML.Guid, asset.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -286,7 +286,7 @@ namespace ABServer
                 }
 
                 // et_?_detail
-                lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                     DataAccess.SetQuerySubType.SaveEtInventoryToAssetDetail,
                     new QueryParamML(ParamTypeML.Guid, d.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -318,7 +318,7 @@ namespace ABServer
 
                 // Asset number vno is cut to 20 characters here, but to 50 in the detail row
                 // above.
-                lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                     DataAccess.SetQuerySubType.SaveEtAssetDetail,
                     new QueryParamML(ParamTypeML.Guid, d.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -343,7 +343,7 @@ namespace ABServer
 
                 // Records the asset's current holding position for this unit, using the same
                 // attribute ids as the detail row.
-                lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                     DataAccess.SetQuerySubType.SaveEtAssetHandPosition,
                     new QueryParamML(ParamTypeML.Guid, d.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -380,7 +380,7 @@ namespace ABServer
                 {
                     // Every row gets a new GUID, so re-saving relies on the delete above to avoid
                     // piling up schedules.
-                    lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                         DataAccess.SetQuerySubType.SaveEtAssetDepreciation,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -461,7 +461,7 @@ namespace ABServer
             #region master data
             // No delete is queued on edit here, unlike the other saves. Only the header statement
             // and stock posting are added.
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.SaveEtAssetToInventory,
                 new QueryParamML(ParamTypeML.Guid, info.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -550,7 +550,7 @@ namespace ABServer
             #region master data
 
             // details
-            if (!is_new_mode) lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+            if (!is_new_mode) lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.DeleteEtPDCDetail,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -558,7 +558,7 @@ namespace ABServer
 
             // No stock or financial posting is queued for this document, only the header, the rows
             // and the log.
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.SaveEtPDC,
                 new QueryParamML(ParamTypeML.Guid, pdc.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -583,7 +583,7 @@ namespace ABServer
                 d.SetDefaultValuesAndCleanData();
 
                 // et_?_detail
-                lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                     DataAccess.SetQuerySubType.SaveEtPDCDetail,
                     new QueryParamML(ParamTypeML.Guid, d.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -646,7 +646,7 @@ namespace ABServer
 
             // On edit, all four tax rows are deleted and re-added, since each new row gets a fresh
             // id.
-            if (!is_new_mode) lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+            if (!is_new_mode) lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.DeleteEtGSTAdjustmentDetail,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -654,7 +654,7 @@ namespace ABServer
 
             #region master data
             // master table
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.SaveEtGSTAdjustment,
                 new QueryParamML(ParamTypeML.Guid, adjustment_voucher.id),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
@@ -725,7 +725,7 @@ namespace ABServer
             AbIGSTAdjustmentDetail detail, List<SetDataInfo> lstSetData)
         {
             // No validation
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 DataAccess.SetQuerySubType.SaveEtGSTAdjustmentDetail,
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),

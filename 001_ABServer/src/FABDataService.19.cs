@@ -31,7 +31,7 @@ namespace ABServer
         {
             if (is_new_mode == false)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                                SetQuerySubType.DeleteEtOpticalDetail,
                                                new QueryParamML[] {
                                                                     new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id,0),
@@ -58,7 +58,7 @@ namespace ABServer
                         string.IsNullOrWhiteSpace(item_detail.optical_detail.right_axis) == false || string.IsNullOrWhiteSpace(item_detail.optical_detail.right_prism) == false ||
                         string.IsNullOrWhiteSpace(item_detail.optical_detail.right_add) == false || string.IsNullOrWhiteSpace(item_detail.optical_detail.right_cva) == false)
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                             SetQuerySubType.SaveEtOpticalDetail,
                             new QueryParamML[] {
                                                     new QueryParamML(ParamTypeML.Guid,System.Guid.NewGuid().ToString(),0),
@@ -105,7 +105,7 @@ namespace ABServer
 
             if (is_new_mode == false)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                                SetQuerySubType.DeleteEtCashewDetail,
                                                new QueryParamML[] {
                                                                     new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id,0),
@@ -122,7 +122,7 @@ namespace ABServer
                 // Lines without cashew figures, or with a zero nut count, get no row.
                 if (item_detail.production_detail.cashew_detail == null) continue;
                 if (item_detail.production_detail.cashew_detail.nut_count == 0) continue;
-                lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                     SetQuerySubType.SaveEtCashewDetail,
                     new QueryParamML[] {
                                                     new QueryParamML(ParamTypeML.Guid,System.Guid.NewGuid().ToString(),0),
@@ -172,7 +172,7 @@ namespace ABServer
             sqlCommandText = "select barcode, (select max(tag_val) from tr_jwellery_detail where item_id = mst_item.id) as max_tag_val "
                              + " from mst_item where id = '" + item_id + "'";
 
-            DataSet ds = GetMisc(apiData, sqlCommandText, DatabaseType.DAT_Master, out vNo, true);
+            DataSet ds = GetMisc(apiData, sqlCommandText, DatabaseType.Online, out vNo, true);
             if (AbValidateData.IsNotValidDataSet(ds) == false)
             {
                 DataRow drTitle = ds.Tables[0].Rows[0];
@@ -200,7 +200,7 @@ namespace ABServer
             // sent on this save.
             if (is_new_mode == false)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                                SetQuerySubType.DeleteEtJwelleryDetail,
                                                new QueryParamML[] {
                                                                     new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id,0),
@@ -256,7 +256,7 @@ namespace ABServer
                     // tag has no '-'.
                     int tag_no_val = jd.tag_no.LastIndexOf('-') < 0 ? 0 : ABConvert.ToInt32(jd.tag_no.Substring(jd.tag_no.LastIndexOf('-') + 1));
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                         SetQuerySubType.SaveEtJwelleryDetail,
                         new QueryParamML[] {
                                                     new QueryParamML(ParamTypeML.Guid,obj_id.ToString(),0),
@@ -323,7 +323,7 @@ namespace ABServer
 
                         // This update is queued after the tag row insert because it addresses that
                         // row by obj_id.
-                        lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                             SetQuerySubType.UpdateJwelleryTagImage,
                                             new QueryParamML[] {
                                                 new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id,0),
@@ -340,7 +340,7 @@ namespace ABServer
                     {
                         foreach (AbJwelleryDiamondDetail ds in jd.diamond_detail)
                         {
-                            lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                 SetQuerySubType.SaveEtJwelleryDiamondDetail,
                                 new QueryParamML[] {
                                                         new QueryParamML(ParamTypeML.Guid,Guid.NewGuid().ToString(),0),
@@ -383,7 +383,7 @@ namespace ABServer
         /// </summary>
         private static void SaveJobberConsumptionDetail(APIExtendedData apiData, AbMenuMaster VType, string vid, List<AbItemDetail> item_details, List<SetDataInfo> lstSetData)
         {
-            lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                            SetQuerySubType.DeleteEtJobberConsumptionDetail,
                                            new QueryParamML[] {
                                                                 new QueryParamML(ParamTypeML.Guid,apiData.enterprise_id,0),
@@ -403,7 +403,7 @@ namespace ABServer
 
                     // Each row reads five attribute entries, so attribute_list must hold at least
                     // five items.
-                    lstSetData.Add(new SetDataInfo(DatabaseType.DAT_Master,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                         SetQuerySubType.SaveEtJobberConsumptionDetail,
                         new QueryParamML[] {
                                                     new QueryParamML(ParamTypeML.Guid,System.Guid.NewGuid().ToString(),0),

@@ -29,7 +29,7 @@ namespace ABServer
         {
             ABServiceRetObject retObject = new ABServiceRetObject(APIReturnCode.Error, "Error");
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseSetting, DataAccess.SetQuerySubType.DeleteMapCommon, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteMapCommon, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, (int)mapping_type), new QueryParamML(ParamTypeML.Guid, id1)));
 
             if(id2_list==null)
@@ -41,7 +41,7 @@ namespace ABServer
             {
                 if (AbValidateData.IsValidGUID(id1))
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseSetting, DataAccess.SetQuerySubType.SaveMapCommon, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMapCommon, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                      new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                      new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id1), new QueryParamML(ParamTypeML.String, id2, 50),
                      new QueryParamML(ParamTypeML.Int, (int)mapping_type), new QueryParamML(ParamTypeML.String, mapping_type.ToString(), 50)));
@@ -57,14 +57,14 @@ namespace ABServer
                 return;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseSetting, DataAccess.SetQuerySubType.DeleteFLNames, new QueryParamML(ParamTypeML.Guid, enterprise_id),
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteFLNames, new QueryParamML(ParamTypeML.Guid, enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.Guid, master_id)));
 
             foreach (AbIFLName flname in lstFLNames)
             {
                 if (!String.IsNullOrWhiteSpace(flname.name))
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseSetting, DataAccess.SetQuerySubType.SaveFLNames, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveFLNames, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                      new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, enterprise_id),
                      new QueryParamML(ParamTypeML.Guid, company_id), new QueryParamML(ParamTypeML.Guid, master_id),
                      new QueryParamML(ParamTypeML.Int, (int)master_type), new QueryParamML(ParamTypeML.Int, (int)flname.language), new QueryParamML(ParamTypeML.String, flname.name, 100)));
@@ -74,7 +74,7 @@ namespace ABServer
 
         internal static ABServiceRetObject SaveTenderDetail(APIExtendedData apiData, string vid, string pos_party_id, bool is_new_mode, AbMenuMaster VType, List<AbITenderDetail> tender_detail, List<SetDataInfo> lstSetData)
         {
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseSetting, DataAccess.SetQuerySubType.DeleteTenderDetail, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteTenderDetail, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, vid)));
 
             if (tender_detail == null || tender_detail.Count <= 0)
@@ -128,7 +128,7 @@ namespace ABServer
 
                     #endregion
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseSetting, DataAccess.SetQuerySubType.SaveTenderDetail, 
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTenderDetail, 
                         new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                      new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                      new QueryParamML(ParamTypeML.Guid, apiData.company_id), 
@@ -153,7 +153,7 @@ namespace ABServer
             string error = "";
             if (is_new_mode && !AbValidateData.IsNotValidDataSet(GetMisc(apiData,
                 "select id from log_transaction where company_id = '" + apiData.company_id + "' and vtype = " + TransactionStat.vtype + " and vno = '" + EscapeSqlLiteral(TransactionStat.voucher_number.vno) + "'",
-                DatabaseType.EnterpriseSetting, out error, true)))
+                DatabaseType.Online, out error, true)))
             {
                 return false;
             }
@@ -184,7 +184,7 @@ namespace ABServer
                 platform += "U";
             }
             
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseSetting, DataAccess.SetQuerySubType.SaveLogTransaction, new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveLogTransaction, new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                  new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                  new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, TransactionStat.vid),
                 new QueryParamML(ParamTypeML.String, TransactionStat.voucher_number.prefix),
@@ -212,7 +212,7 @@ namespace ABServer
             AbIIDValue select_lstVal = new AbIIDValue();
             string result = "";
 
-            DataSet dsPartyGl = DataAccess.GetData(apiData, DatabaseType.EnterpriseSetting, DataAccess.GetQuerySubType.GetFinPostingSupportingData_Invoice, out result,
+            DataSet dsPartyGl = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetFinPostingSupportingData_Invoice, out result,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.Guid, party_id));
@@ -342,7 +342,7 @@ namespace ABServer
                     if (!lstApproversAllowed.Contains(apiData.user_id.ToString()))
                     {
                         string result = string.Empty;
-                        DataSet ds = DataAccess.GetData(apiData, DatabaseType.EnterpriseSetting, DataAccess.GetQuerySubType.GetMaxAuthLevelOfApproved, out result,
+                        DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetMaxAuthLevelOfApproved, out result,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.Guid, voucher_id));
@@ -452,7 +452,7 @@ namespace ABServer
                 , "select i.id, i.barcode_prefix,  (select max(num) from tr_multi_detail where enterprise_id = '" + apiData.enterprise_id + "' and prefix = (i.barcode_prefix & '') ) as max_num " +
                 " from mst_item i " +
                 " where i.enterprise_id = '" + apiData.enterprise_id + "' and i.company_id = '" + apiData.company_id + "' and i.id in (" + item_ids.TrimEnd(',') + ") "),
-                DatabaseType.EnterpriseSetting, out error, true);
+                DatabaseType.Online, out error, true);
 
             if (AbValidateData.IsNotValidDataSet(withBarcodePrefix))
             {
@@ -649,7 +649,7 @@ namespace ABServer
             item_ids = item_ids.Remove(item_ids.Length - 1);
 
             DataSet ds = GetMisc(apiData, "select price_category_id from mst_party where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and id = '" + party_id + "'",
-                DatabaseType.EnterpriseSetting, out error, true);
+                DatabaseType.Online, out error, true);
 
             if (AbValidateData.IsNotValidDataSet(ds))
             {
@@ -658,7 +658,7 @@ namespace ABServer
 
             string price_category_id = ABConvert.ToString(ds.Tables[0].Rows[0]["price_category_id"]);
 
-            ds = DataAccess.GetData(apiData, DatabaseType.EnterpriseSetting, DataAccess.GetQuerySubType.GetItemMinRate, out error,
+            ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemMinRate, out error,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.ReplaceInQuery, item_ids), new QueryParamML(ParamTypeML.Guid, price_category_id),
                     new QueryParamML(ParamTypeML.Date, vdate));
 

@@ -86,7 +86,7 @@ namespace ABServer
                         // voucher links to this one, and its type, number and date are reported.
                         if (ABGeneral.AbValidateData.IsValidGUID(id))
                         {
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsVoucherExistInLinkage, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsVoucherExistInLinkage, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             // In this file a non-empty SQLString after GetData is treated as a
                             // failed query. The delete is stopped instead of relying on ds.
@@ -107,7 +107,7 @@ namespace ABServer
                             case AbMenuMaster.SalesOrder:
                             case AbMenuMaster.ChequeReceivedCancellation:
                             case AbMenuMaster.ChequeIssuedCancellation:
-                                ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsBillExistInOutstanding, out SQLString,
+                                ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsBillExistInOutstanding, out SQLString,
                                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                                 if (!string.IsNullOrWhiteSpace(SQLString))
                                 { return ret_value; }
@@ -122,7 +122,7 @@ namespace ABServer
                         {
                             // An invoice tied to a POS counter must pass that counter's day
                             // start/close check. If no invoice row is found, the check is skipped.
-                            DataSet ds_inv = GetMisc(extended_data, "Select pos_counter_id from tr_invoice where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id = '" + sql_id + "'", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            DataSet ds_inv = GetMisc(extended_data, "Select pos_counter_id from tr_invoice where enterprise_id = '" + extended_data.enterprise_id + "' and company_id = '" + extended_data.company_id + "' and id = '" + sql_id + "'", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.AbValidateData.IsNotValidDataSet(ds_inv))
                             {
                                 ret_value = POSCheckDayStartCloseStatus(extended_data, ABGeneral.ABConvert.ToString(ds_inv.Tables[0].Rows[0]["pos_counter_id"]), DayStartCloseStatusCheckMode.FromInvoiceDelete);
@@ -140,7 +140,7 @@ namespace ABServer
                                 " from tr_pdc_detail pdc_det " +
                                 " left outer join tr_cash_bank_detail cb_det on cb_det.pdc_detail_id = pdc_det.id " +
                                 " left outer join tr_cash_bank cb on cb.id = cb_det.vid " +
-                                " where pdc_det.enterprise_id = '" + extended_data.enterprise_id + "' and pdc_det.company_id = '" + extended_data.company_id + "' and pdc_det.vid = '" + sql_id + "' and cb_det.pdc_detail_id is not null ", ABGeneral.DatabaseType.DataDB, out SQLString);
+                                " where pdc_det.enterprise_id = '" + extended_data.enterprise_id + "' and pdc_det.company_id = '" + extended_data.company_id + "' and pdc_det.vid = '" + sql_id + "' and cb_det.pdc_detail_id is not null ", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.AbValidateData.IsNotValidDataSet(ds))
                             {
                                 return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.DeleteFailed, "PDC already used in voucher " + ABGeneral.ABConvert.ToString(ds.Tables[0].Rows[0]["vno"]));
@@ -148,7 +148,7 @@ namespace ABServer
                         }
 
                         // GETTIN VNo
-                        ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.GetVNoForID, out SQLString,
+                        ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.GetVNoForID, out SQLString,
                             new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                         if (!string.IsNullOrWhiteSpace(SQLString))
                         { return ret_value; }
@@ -157,15 +157,15 @@ namespace ABServer
                     }
                     // These are only queued here. Nothing reaches the database until SetData near
                     // the end, so an early return in any later check leaves the data untouched.
-                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.Delete_TransactionTable,
+                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.Delete_TransactionTable,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id)));
-                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.Delete_DocumentExtin,
+                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.Delete_DocumentExtin,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id)));
 
                     // ReverseStockBalance receives the same db_operations list, so its stock
                     // reversals are committed together with the delete of the voucher rows. A cancelled
                     // voucher's balance was taken back by its cancel (its reversal rows carry cancel_flag 1).
-                    if (ABGeneral.ABConvert.IsEmptyDataSet(GetMiscParam(extended_data, "select id from et_stock where company_id = @1 and vid = @2 and cancel_flag = 1 limit 1", ABGeneral.DatabaseType.DataDB, out SQLString,
+                    if (ABGeneral.ABConvert.IsEmptyDataSet(GetMiscParam(extended_data, "select id from et_stock where company_id = @1 and vid = @2 and cancel_flag = 1 limit 1", ABGeneral.DatabaseType.Online, out SQLString,
                         new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id))))
                         FABStockPosting.ReverseStockBalance(extended_data, id, true, db_operations);
                 }
@@ -173,7 +173,7 @@ namespace ABServer
                 {
                     // A record set as a company default cannot be deleted, whatever its type. The
                     // menu type is passed so the query can tell which default applies.
-                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsMasterInDefault, out SQLString,
+                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsMasterInDefault, out SQLString,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id)
                         , new QueryParamML(ParamTypeML.Int, ((int)master_type)), new QueryParamML(ParamTypeML.Guid, ABConvert.ToGuid(id)));
                     if (!string.IsNullOrWhiteSpace(SQLString))
@@ -184,7 +184,7 @@ namespace ABServer
                     switch (master_type)
                     {
                         case AbMenuMaster.AuthUserWorkflow:
-                            ds = GetMisc(extended_data, "Select id from auth_mst_level_matrix where user_group_id = '" + sql_id + "' ", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from auth_mst_level_matrix where user_group_id = '" + sql_id + "' ", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             {
                                 return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Auth.User Group Exist in Matrix, cannot delete");
@@ -192,7 +192,7 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.AuthUserMatrix:
-                            ds = GetMisc(extended_data, "Select id from auth_mst_workflow_detail where level_matrix_id = '" + sql_id + "' ", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from auth_mst_workflow_detail where level_matrix_id = '" + sql_id + "' ", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             {
                                 return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Auth.User Group Matrix Exist in Workflow, cannot delete");
@@ -200,7 +200,7 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.UserRoles:
-                            ds = GetMisc(extended_data, "select is_super_admin from mst_user_role where enterprise_id = '" + extended_data.enterprise_id + "' and id = '" + sql_id + "'", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "select is_super_admin from mst_user_role where enterprise_id = '" + extended_data.enterprise_id + "' and id = '" + sql_id + "'", ABGeneral.DatabaseType.Online, out SQLString);
                             // Only is_super_admin equal to 1 blocks the delete. A missing role row
                             // passes.
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds) && ABGeneral.ABConvert.ToInt32(ds.Tables[0].Rows[0]["is_super_admin"]) == 1)
@@ -210,7 +210,7 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.ProspectCustomers:
-                            ds = GetMisc(extended_data, "Select id from abcrm_tr_lead where contact_id = '" + sql_id + "' and contact_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from abcrm_tr_lead where contact_id = '" + sql_id + "' and contact_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Prospect customer Exist in Lead, cannot delete"); }
                             break;
@@ -220,7 +220,7 @@ namespace ABServer
                             // The item group lookup is scoped by the resolved parent company,
                             // which is substituted into the query text.
                             string parent_company_id = GetRecursiveParentCompany(extended_data, cgs.parent_company_id);
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.Display_ItemGroup, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.Display_ItemGroup, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.ReplaceInQuery, parent_company_id));
                             if (!string.IsNullOrWhiteSpace(SQLString))
@@ -244,39 +244,39 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.Salesman:
-                            ds = GetMisc(extended_data, "Select id from tr_invoice where salesman_id = '" + sql_id + "' and salesman_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from tr_invoice where salesman_id = '" + sql_id + "' and salesman_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Salesman Exist in Invoice, cannot delete"); }
 
-                            ds = GetMisc(extended_data, "Select id from tr_invoice_detail where salesman_id = '" + sql_id + "' and salesman_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from tr_invoice_detail where salesman_id = '" + sql_id + "' and salesman_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Salesman Exist in Invoice, cannot delete"); }
 
-                            ds = GetMisc(extended_data, "Select id from tr_order where salesman_id = '" + sql_id + "' and salesman_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from tr_order where salesman_id = '" + sql_id + "' and salesman_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Salesman Exist in Order, cannot delete"); }
                             break;
 
                         case AbMenuMaster.CustomerContacts:
-                            ds = GetMisc(extended_data, "Select id from abcrm_tr_lead where contact_id = '" + sql_id + "' and contact_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from abcrm_tr_lead where contact_id = '" + sql_id + "' and contact_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Contact Exist in Lead, cannot delete"); }
 
-                            ds = GetMisc(extended_data, "Select id from abcrm_tr_task where related_to_id = '" + sql_id + "' and related_to_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from abcrm_tr_task where related_to_id = '" + sql_id + "' and related_to_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Contact Exist in Task, cannot delete"); }
 
-                            ds = GetMisc(extended_data, "Select id from abcrm_tr_appointment where related_to_id = '" + sql_id + "' and related_to_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from abcrm_tr_appointment where related_to_id = '" + sql_id + "' and related_to_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Contact Exist in Appointment, cannot delete"); }
 
-                            ds = GetMisc(extended_data, "Select id from abcrm_tr_customer_care_ticket where customer_id = '" + sql_id + "' and customer_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from abcrm_tr_customer_care_ticket where customer_id = '" + sql_id + "' and customer_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Contact Exist in Customer care ticket, cannot delete"); }
                             break;
 
                         case AbMenuMaster.BillOfMaterial:
-                            ds = GetMisc(extended_data, "Select id from tr_bom_production where bom_id = '" + sql_id + "' and bom_id is not null", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from tr_bom_production where bom_id = '" + sql_id + "' and bom_id is not null", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Bill of Material Exist in Production, cannot delete"); }
                             break;
@@ -284,29 +284,29 @@ namespace ABServer
                         case AbMenuMaster.State:
                             // States whose country code is IN are protected from deletion. States
                             // of other countries may be deleted.
-                            ds = GetMisc(extended_data, "Select id from mst_state where id = '" + sql_id + "' and country_code = 'IN'", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from mst_state where id = '" + sql_id + "' and country_code = 'IN'", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "State under India cannot be delete"); }
                             break;
 
                         case AbMenuMaster.Tender:
-                            ds = GetMisc(extended_data, "Select id from et_tender where tender_id = '" + sql_id + "' ", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from et_tender where tender_id = '" + sql_id + "' ", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Tender used in transaction, cannot delete"); }
                             break;
 
                         case AbMenuMaster.Counter:
-                            ds = GetMisc(extended_data, "Select id from tr_invoice where pos_counter_id = '" + sql_id + "' and pos_counter_id is not null ", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from tr_invoice where pos_counter_id = '" + sql_id + "' and pos_counter_id is not null ", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Counter used in transaction, cannot delete"); }
 
-                            ds = GetMisc(extended_data, "Select id from tr_order where counter_id = '" + sql_id + "' and counter_id is not null ", ABGeneral.DatabaseType.DataDB, out SQLString);
+                            ds = GetMisc(extended_data, "Select id from tr_order where counter_id = '" + sql_id + "' and counter_id is not null ", ABGeneral.DatabaseType.Online, out SQLString);
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Counter used in transaction, cannot delete"); }
                             break;
 
                         case AbMenuMaster.ItemSpecTemplateTag:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsItemSpecificationTemplateTagInItem, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsItemSpecificationTemplateTagInItem, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
@@ -314,7 +314,7 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.ItemSpecificationTag:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsItemSpecificationTagInTemplate, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsItemSpecificationTagInTemplate, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
@@ -322,7 +322,7 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.SpecificationValueTag:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsSpecificationValueTagInMapping, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsSpecificationValueTagInMapping, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                                 new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
@@ -330,7 +330,7 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.Ledger:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsDefaultLedger, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsDefaultLedger, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!string.IsNullOrWhiteSpace(SQLString))
                             { return ret_value; }
@@ -345,7 +345,7 @@ namespace ABServer
                                 if (ABGeneral.ABConvert.ToInt32(ds.Tables[0].Rows[0]["default_ledger_type"]) != 0)
                                 { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Default Ledger(" + (ABDefaultLedger)ABGeneral.ABConvert.ToInt32(ds.Tables[0].Rows[0]["default_ledger_type"]) + ") cannot be deleted"); }
                             }
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsLedgerExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsLedgerExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Transaction exist cannot be deleted"); }
@@ -353,7 +353,7 @@ namespace ABServer
 
                         case AbMenuMaster.Customer:
                         case AbMenuMaster.Supplier:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsParentParty, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsParentParty, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!string.IsNullOrWhiteSpace(SQLString))
                             { return ret_value; }
@@ -362,54 +362,54 @@ namespace ABServer
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds) && ABGeneral.ABConvert.ToInt32(ds.Tables[0].Rows[0]["child_count"]) > 0)
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Parent party cannot be deleted"); }
 
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsPartyExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsPartyExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Transaction exist cannot be deleted"); }
                             break;
 
                         case AbMenuMaster.Location:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsLocationSetAsDefault, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsLocationSetAsDefault, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!string.IsNullOrWhiteSpace(SQLString))
                             { return ret_value; }
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Location set as default cannot delete"); }
 
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsLocationExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsLocationExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Transaction exist cannot be deleted"); }
                             break;
 
                         case AbMenuMaster.Warehouse:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsWarehouseExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsWarehouseExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Transaction exist cannot be deleted"); }
                             break;
 
                         case AbMenuMaster.POSCustomer:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsPOSCustomerExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsPOSCustomerExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Transaction exist cannot be deleted"); }
                             break;
 
                         case AbMenuMaster.TaxCode:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsTaxcode_Default, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsTaxcode_Default, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Default Taxcode cannot be deleted"); }
 
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsTaxcodeExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsTaxcodeExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Transaction exist cannot be deleted"); }
                             break;
 
                         case AbMenuMaster.Item:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsItemExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsItemExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             {
@@ -421,14 +421,14 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.SubItem:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsSubItemExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsSubItemExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!ABGeneral.ABConvert.IsEmptyDataSet(ds))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Transaction exist cannot be deleted"); }
                             break;
 
                         case AbMenuMaster.LedgerGroup:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.DisplayMstLedgerGroup, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstLedgerGroup, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!string.IsNullOrWhiteSpace(SQLString))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.DeleteFailed, SQLString); }
@@ -447,7 +447,7 @@ namespace ABServer
                             break;
 
                         case AbMenuMaster.Employee:
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.IsEmployeeExistInTransaction, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.IsEmployeeExistInTransaction, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                             if (!string.IsNullOrWhiteSpace(SQLString))
                             { return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.DeleteFailed, SQLString); }
@@ -811,7 +811,7 @@ namespace ABServer
                         // with the table name and name column substituted into the query text.
                         if (table_name == "tr_bom")
                         {
-                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.GetNameForID_MstBOM, out SQLString,
+                            ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.GetNameForID_MstBOM, out SQLString,
                                 new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                         }
                         else
@@ -837,7 +837,7 @@ namespace ABServer
                             // last check query returned.
                             if (table_name.ToUpper() != "mst_partywise_charges".ToUpper() && ABGeneral.AbValidateData.IsValidGUID(id))
                             {
-                                ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.GetNameForID, out SQLString,
+                                ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.GetNameForID, out SQLString,
                                     new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                                     new QueryParamML(ParamTypeML.ReplaceInQuery, table_name), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.ReplaceInQuery, name_column));
                             }
@@ -855,7 +855,7 @@ namespace ABServer
                 // passed in. The id is used only to look those two values up first.
                 if (quert_type == DataAccess.SetQuerySubType.DeleteEtOpeningBillsOutstanding)
                 {
-                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.DataDB, DataAccess.GetQuerySubType.GetOpeningBillOutstandingInfo, out SQLString,
+                    ds = DataAccess.GetData(extended_data, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.GetOpeningBillOutstandingInfo, out SQLString,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id));
                     if (!string.IsNullOrWhiteSpace(SQLString))
                     { return ret_value; }
@@ -870,7 +870,7 @@ namespace ABServer
                     if (!cgs.is_multi_location)
                     { LocationID = ""; }
 
-                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, quert_type,
+                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, quert_type,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                         new QueryParamML(ParamTypeML.Guid, PartyID), new QueryParamML(ParamTypeML.String, LocationID)));
                 }
@@ -879,18 +879,18 @@ namespace ABServer
                     // The id goes in as a String here rather than a Guid. For Currency, the
                     // reference check above matches it against currency_code, so it need not be a
                     // GUID.
-                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, quert_type,
+                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, quert_type,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.String, id)));
                 }
                 else
                 {
-                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, quert_type,
+                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, quert_type,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                         new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Int, (int)master_type)));
 
                     // The record's Tally import log entry is removed in the same batch, keyed by
                     // id and menu type.
-                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.DeleteLogTallyImport,
+                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.DeleteLogTallyImport,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id),
                         new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Int, (int)master_type)));
                 }
@@ -899,12 +899,12 @@ namespace ABServer
                 {
                     // This operation targets AdminDB, yet it is committed in the same SetData
                     // batch as the DataDB deletes.
-                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.AdminDB, DataAccess.SetQuerySubType.DeleteESSUser,
+                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Static, DataAccess.SetQuerySubType.DeleteESSUser,
                         new QueryParamML(ParamTypeML.Guid, id)));
                 }
                 else if (master_type == AbMenuMaster.Users)
                 {
-                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.AdminDB, DataAccess.SetQuerySubType.DeleteUserFromEnterprise,
+                    db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Static, DataAccess.SetQuerySubType.DeleteUserFromEnterprise,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id)));
                 }
 
@@ -951,32 +951,32 @@ namespace ABServer
                     }
                     if (is_item_attribute)
                     {
-                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.Delete_ItemAttribute,
+                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.Delete_ItemAttribute,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Int, (int)AbMenuMaster.ItemAttribute)));
                     }
                     if (is_asset_inv_attribute)
                     {
-                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.Delete_FixedAssetAttribute,
+                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.Delete_FixedAssetAttribute,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Int, (int)AbMenuMaster.FixedAssetAttribute)));
                     }
                     if (is_item_master_attribute)
                     {
-                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.Delete_ItemMasterAttribute,
+                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.Delete_ItemMasterAttribute,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Int, (int)AbMenuMaster.ItemMasterAttribute)));
                     }
                     if (is_job_card_attribute)
                     {
-                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.Delete_TimesheetAttribute,
+                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.Delete_TimesheetAttribute,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Int, (int)AbMenuMaster.TimesheetAttribute)));
                     }
                     if (is_sub_item_attribute)
                     {
-                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.Delete_SubItemMasterAttribute,
+                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.Delete_SubItemMasterAttribute,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Int, (int)AbMenuMaster.SubItemMasterAttribute)));
                     }
                     if (is_item_inv_attribute)
                     {
-                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.DataDB, DataAccess.SetQuerySubType.Delete_LedgerAttribute,
+                        db_operations.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.Delete_LedgerAttribute,
                         new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.Int, (int)AbMenuMaster.LedgerAttribute)));
                     }
                 }

@@ -72,7 +72,7 @@ namespace ABServer
                 switch (master_list_type)
                 {
                     case AbMasterListType.CustomReport:
-                        DataSet dt_Custom = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltCustomReport, out errorMsg,
+                        DataSet dt_Custom = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltCustomReport, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             );                       
@@ -108,14 +108,14 @@ namespace ABServer
                         // multi-location companies read it per location.
                         if (company_general_setup.is_multi_location == false)
                         {
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltGSTIN_Company, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltGSTIN_Company, out errorMsg,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                               , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                               );
                         }
                         else
                         {
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltGSTIN_Location, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltGSTIN_Location, out errorMsg,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                               , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                               );
@@ -124,7 +124,7 @@ namespace ABServer
                     case AbMasterListType.Prefix:
                         str_condition += (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : "");
                         str_condition += GetInactiveString(with_inactive, "");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPrefix, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPrefix, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                           , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                           , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
@@ -132,7 +132,7 @@ namespace ABServer
                           );
                         break;
                     case AbMasterListType.City:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltCity, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltCity, out errorMsg,
                          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                          , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                          , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -140,7 +140,7 @@ namespace ABServer
                          );
                         break;
                     case AbMasterListType.Port:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPort, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPort, out errorMsg,
                          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                          , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                          , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And p.id = '" + new_id + "'" : ""))
@@ -159,7 +159,7 @@ namespace ABServer
                         }
                         break;
                     case AbMasterListType.ExpenseHead:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltExpenseHeadMaster, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltExpenseHeadMaster, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And E.id = '" + new_id + "'" : ""))
@@ -167,7 +167,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.Investment:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltInvestment, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltInvestment, out errorMsg,
                          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                          , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                          , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -194,7 +194,7 @@ namespace ABServer
                         }
 
                         str_condition += GetInactiveString(with_inactive, "abcrm_mst_contact");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltABCRM_Contact, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltABCRM_Contact, out errorMsg,
                           new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                           , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                           , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And abcrm_mst_contact.id = '" + new_id + "'" : "")
@@ -206,14 +206,14 @@ namespace ABServer
                         }
                         break;
                     case AbMasterListType.ProspectCustomer:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltABCRM_ProspectCustomer, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltABCRM_ProspectCustomer, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And c.id = '" + new_id + "'" : ""))
                        );
                         break;                   
                     case AbMasterListType.Lead:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltABCRM_Lead, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltABCRM_Lead, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -221,7 +221,7 @@ namespace ABServer
                         break;
                     case AbMasterListType.LeadStage:
                     case AbMasterListType.ProspectStage:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltABCRM_LeadStage, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltABCRM_LeadStage, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : "")
@@ -295,30 +295,30 @@ namespace ABServer
                         }
                         if (!bypassCode)
                         { 
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEmailSMSTemplate, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEmailSMSTemplate, out errorMsg,
                             new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition));
                         }
                         break;
                     case AbMasterListType.ItemMasterTypeMaster:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CompanyMaster, DataAccess.GetQuerySubType.fltABSupport_ItemMasterBusiness, out errorMsg);
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Support, DataAccess.GetQuerySubType.fltABSupport_ItemMasterBusiness, out errorMsg);
                         break;
                     case AbMasterListType.ItemMasterBrandMaster:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CompanyMaster, DataAccess.GetQuerySubType.fltABSupport_ItemMasterBrand, out errorMsg);
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Support, DataAccess.GetQuerySubType.fltABSupport_ItemMasterBrand, out errorMsg);
                         break;
                     case AbMasterListType.Company:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltCompany, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltCompany, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         );
                         break;
                     case AbMasterListType.ChildCompany:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltChildCompany, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltChildCompany, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         );
                         break;
                     case AbMasterListType.BankReference:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltBankRef, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltBankRef, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -335,7 +335,7 @@ namespace ABServer
                         {
                             str_condition = str_condition + " And p.id = '" + new_id + "' ";
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWorkProject, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWorkProject, out errorMsg,
                           new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
@@ -343,7 +343,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.WorkActivity:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWorkActivity, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWorkActivity, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -351,7 +351,7 @@ namespace ABServer
                        );
                         break;
                     case AbMasterListType.ProjectRevenueCategory:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltProjectRevenueCategory, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltProjectRevenueCategory, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -359,7 +359,7 @@ namespace ABServer
                        );
                         break;
                     case AbMasterListType.WorkSite:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWorkSite, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWorkSite, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -374,7 +374,7 @@ namespace ABServer
                     case AbMasterListType.PurchaseOrderInvoice:
                     case AbMasterListType.CreditNote:                        
                     case AbMasterListType.PurchaseOrderReturn:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltInvoice, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltInvoice, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And i.id = '" + new_id + "'" : ""))
@@ -383,7 +383,7 @@ namespace ABServer
                         break;
                     case AbMasterListType.SalesDispatch:
                     case AbMasterListType.PurchaseReceipt:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltDelivery, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltDelivery, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And d.id = '" + new_id + "'" : ""))
@@ -392,7 +392,7 @@ namespace ABServer
                         break;
 
                     case AbMasterListType.Estimate:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEstimate, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEstimate, out errorMsg,
                       new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                       , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                       , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And e.id = '" + new_id + "'" : ""))
@@ -400,7 +400,7 @@ namespace ABServer
                         break;                   
                     case AbMasterListType.SalesOrder:
                     case AbMasterListType.PurchaseOrder:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltOrder, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltOrder, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And o.id = '" + new_id + "'" : ""))
@@ -408,7 +408,7 @@ namespace ABServer
                        );
                         break;
                     case AbMasterListType.POSOrder:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPOSOrder, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPOSOrder, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And o.id = '" + new_id + "'" : ""))
@@ -416,7 +416,7 @@ namespace ABServer
                        );
                         break;
                     case AbMasterListType.POSAlterationOrder:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPOSAlterationOrder, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPOSAlterationOrder, out errorMsg,
                       new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                       , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                       , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And o.id = '" + new_id + "'" : ""))
@@ -425,7 +425,7 @@ namespace ABServer
                       );
                         break;
                     case AbMasterListType.POSAlterationDelivery:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPOSAlterationDelivery, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPOSAlterationDelivery, out errorMsg,
                      new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                      , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                      , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And d.id = '" + new_id + "'" : ""))
@@ -433,7 +433,7 @@ namespace ABServer
                      );
                         break;
                     case AbMasterListType.ItemSpecificationType:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemSpecificationType, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemSpecificationType, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And S.ID = '" + new_id + "'" : ""))
@@ -449,7 +449,7 @@ namespace ABServer
                             str_condition = str_condition + " and b.id not in (select master_id from con_user_permission_data_skip where company_id = b.company_id and type = " +
                                 AbDataAccessRight.Brand.GetHashCode() + " and user_id = '" + apiData.user_id + "') ";
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltBrand, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltBrand, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                        );
@@ -461,7 +461,7 @@ namespace ABServer
                             str_condition = str_condition + " and b.id not in (select master_id from con_user_permission_data_skip where company_id = b.company_id and type = " +
                                 AbDataAccessRight.Brand.GetHashCode() + " and user_id = '" + apiData.user_id + "') ";
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltBrandWithImage, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltBrandWithImage, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                        );
@@ -480,7 +480,7 @@ namespace ABServer
                         break;
                     case AbMasterListType.PickPack:
                         str_condition += (AbValidateData.IsValidGUID(new_id) ? " And p.master_id = '" + new_id + "'" : "");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPickPack, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPickPack, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
@@ -489,91 +489,91 @@ namespace ABServer
                     case AbMasterListType.ItemSpecificationTypeTextBox:
                         str_condition = (AbValidateData.IsValidGUID(new_id) ? " And S.ID = '" + new_id + "'" : "");
                         str_condition = str_condition + " And S.input_type = " + ABSpecificationInputType.TextBoxOnly.GetHashCode();
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemSpecificationType, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemSpecificationType, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                        );
                         break;
                     case AbMasterListType.ComplaintMaster:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltComplaintMaster, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltComplaintMaster, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And C.ID = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.ItemSpecificationGroup:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemSpecificationGroup, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemSpecificationGroup, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And G.ID = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.ComplaintCategory:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltComplaintCategory, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltComplaintCategory, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And C.ID = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.ProspectCategory:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltProspectCategory, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltProspectCategory, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And P.ID = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.ItemSpecificationTemplate:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemSpecificationTemplate, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemSpecificationTemplate, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And T.master_id = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.ItemSpecificationValues:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemSpecificationValues, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemSpecificationValues, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And V.ID = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.FreeItemTemplate:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltFreeItemTemplate, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltFreeItemTemplate, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And T.master_id = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.SuggestedItemTemplate:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltSuggestedItemTemplate, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltSuggestedItemTemplate, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And T.master_id = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.SimilarItemTemplate:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltSimilarItemTemplate, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltSimilarItemTemplate, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And T.master_id = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.ItemSetTemplate:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemSetTemplate, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemSetTemplate, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And T.master_id = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.ApplicableCurrency:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltApplicableCurrency, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltApplicableCurrency, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (string.IsNullOrWhiteSpace(new_id) ? "" : " And code = '" + new_id.Replace("\\", "").Replace("'", "''") + "'"))
                         );
                         break;
                     case AbMasterListType.PaymentTerms:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPaymentTerms, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPaymentTerms, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -581,7 +581,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.PaymentStage:                        
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPaymentStage, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPaymentStage, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -589,7 +589,7 @@ namespace ABServer
                             );                        
                         break;
                     case AbMasterListType.ProgressMilestonePayment:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltProgressMilestonePayment, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltProgressMilestonePayment, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -597,7 +597,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.BillOfMaterial:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltBillOfMaterial, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltBillOfMaterial, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And tr_bom.master_id = '" + new_id + "'" : ""))
@@ -609,7 +609,7 @@ namespace ABServer
                         {
                             str_condition = " and item_id = '" + parent_id + "' ";
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltAssetNo, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltAssetNo, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
@@ -619,14 +619,14 @@ namespace ABServer
                         dataSetData = GetAllTDSSection(apiData, with_inactive);
                         break;
                     case AbMasterListType.MappingCode:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltMappingCode, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltMappingCode, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
                         );
                         break;
                     case AbMasterListType.Agent:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltAgent, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltAgent, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -634,14 +634,14 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.ServiceItem:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltJobcardServiceItem, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltJobcardServiceItem, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
                         );
                         break;
                     case AbMasterListType.EmployeeShift:                        
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEmployeeShift, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEmployeeShift, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -649,7 +649,7 @@ namespace ABServer
                         break;
                     case AbMasterListType.EmployeeLateEarlyRule:
                     case AbMasterListType.EmployeeLateEarlyRule_All:
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEmployeeLateEarlyRule, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEmployeeLateEarlyRule, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -666,21 +666,21 @@ namespace ABServer
                             {
                                 str_condition = str_condition + " And id in (select leave_id from mst_employee_leave_applicable where enterprise_id = '" + apiData.enterprise_id + "' and emp_id = '" + parent_id + "')";
                             }
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLeaveMaster, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLeaveMaster, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                             );                        
                         break;
                     case AbMasterListType.LeaveCashable:                        
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLeaveCashable, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLeaveCashable, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
                             );
                         break;
                     case AbMasterListType.LeaveTransferable:                        
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLeaveTransferable, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLeaveTransferable, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -696,7 +696,7 @@ namespace ABServer
                         dataSetData = GetWhatsAppPlan();
                         break;
                     case AbMasterListType.Company_SelectionList:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.EnterpriseMaster, DataAccess.GetQuerySubType.GetCompanySelectionList, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.GetCompanySelectionList, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.user_id)
                         );
@@ -710,14 +710,14 @@ namespace ABServer
 
                         break;                    
                     case AbMasterListType.LoyaltyCard:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLoyaltyCard, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLoyaltyCard, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
                         );                       
                         break;
                     case AbMasterListType.POSCustomer:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPOSCustomer, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPOSCustomer, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And c.id = '" + new_id + "'" : ""))
@@ -728,7 +728,7 @@ namespace ABServer
                         // clause.
                         str_condition = (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : "");
                         str_condition += GetEmployeeFilter(apiData, "id");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEmployee, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEmployee, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
@@ -740,7 +740,7 @@ namespace ABServer
                         // A progress-portal user sees only their own employee row.
                         if (apiData.master_type == AbMenuMaster.ProgressPortalUser)
                         { str_condition = str_condition + " and id = '" + apiData.user_id + "'"; }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEmployeeAll, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEmployeeAll, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
@@ -764,7 +764,7 @@ namespace ABServer
                         {
                             str_condition = str_condition + " And mst_tender_type.type in (" + ABTenderType.Credit.GetHashCode() + ") ";
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltTenderType, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltTenderType, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -772,7 +772,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.POSCounter:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPOSCounter, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPOSCounter, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And c.id = '" + new_id + "'" : ""))
@@ -780,7 +780,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.POSCounterAll:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPOSCounterAll, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPOSCounterAll, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And c.id = '" + new_id + "'" : ""))
@@ -796,7 +796,7 @@ namespace ABServer
                         // The salesman filter limits the list to executives the caller may see.
                         str_condition += GetSalesmanFilter(apiData, "s.id");
                         str_condition += (AbValidateData.IsValidGUID(new_id) ? " And s.id = '" + new_id + "'" : "");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltSalesExecutive, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltSalesExecutive, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
@@ -804,7 +804,7 @@ namespace ABServer
                        );
                         break;
                     case AbMasterListType.Transporter:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltTransporter, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltTransporter, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -831,7 +831,7 @@ namespace ABServer
                         // Parties in territories the user must skip are removed.
                         str_condition += GetPartySkipForTerritoryFilter(apiData, "P");
 
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPartyWithAddress, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPartyWithAddress, out errorMsg,
                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                          , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                          , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And P.id = '" + new_id + "'" : ""))
@@ -845,7 +845,7 @@ namespace ABServer
                         {
                             str_condition = str_condition + " And P.id = '" + apiData.user_id + "'";
                         }                        
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltCustomerWithBalance, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltCustomerWithBalance, out errorMsg,
                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                          , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                          , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And P.id = '" + new_id + "'" : ""))
@@ -864,7 +864,7 @@ namespace ABServer
                         {
                             str_condition = str_condition + " And P.id = '" + apiData.user_id + "'";
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltCustomerVendorWithBalance, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltCustomerVendorWithBalance, out errorMsg,
                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                          , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And P.id = '" + new_id + "'" : ""))
                          , new QueryParamML(ParamTypeML.Int, ABConvertBusiness.ToMenuMaster(master_list_type).GetHashCode())
@@ -874,7 +874,7 @@ namespace ABServer
                     case AbMasterListType.VendorPriceChart:
                     case AbMasterListType.CustomerPriceChart:
                         str_condition = GetInactiveString(with_inactive, "SP");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltSellingPriceChartWithBalance, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltSellingPriceChartWithBalance, out errorMsg,
                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                          , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                          , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And SP.id = '" + new_id + "'" : ""))
@@ -889,7 +889,7 @@ namespace ABServer
                             str_condition = str_condition + " And P.id = '" + apiData.user_id + "'";
                         }
                         str_condition += GetPartySkipForTerritoryFilter(apiData, "P");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltCustomerVendor, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltCustomerVendor, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                      , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                      , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And P.id = '" + new_id + "'" : ""))
@@ -910,7 +910,7 @@ namespace ABServer
                             str_condition = str_condition + " And P.id = '" + apiData.user_id + "'";
                         }
                         str_condition += GetPartySkipForTerritoryFilter(apiData, "P");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltCustomerVendorWithAddress, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltCustomerVendorWithAddress, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                        new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                        new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition),
@@ -919,7 +919,7 @@ namespace ABServer
                        );                       
                         break;                    
                     case AbMasterListType.State:
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltState, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltState, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -929,7 +929,7 @@ namespace ABServer
                     case AbMasterListType.ItemGroupParent:
                     case AbMasterListType.ItemGroup:
                     case AbMasterListType.Inventory_ItemGroup:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemGroup, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemGroup, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And G.id = '" + new_id + "'" : ""))
@@ -939,7 +939,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.ItemGroupWithImage:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemGroupWithImage, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemGroupWithImage, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And G.id = '" + new_id + "'" : ""))
@@ -960,7 +960,7 @@ namespace ABServer
                         }
                         break;                    
                     case AbMasterListType.SubItem:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltSubItem, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltSubItem, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And mst_sub_item.id = '" + new_id + "'" : ""))
@@ -970,7 +970,7 @@ namespace ABServer
                         );
                         break;                    
                     case AbMasterListType.ItemGroupWithItem:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemGroupWithItem, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemGroupWithItem, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And G.id = '" + new_id + "'" : ""))
@@ -1085,19 +1085,19 @@ namespace ABServer
                         }
                         // fltLedger gets no company parameter, so the company restriction above is
                         // the only company scope.
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLedger, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLedger, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                         );
                         break;
                     case AbMasterListType.ShopifyShopName:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltShopifyShopName, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltShopifyShopName, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         );
                         break;
                     case AbMasterListType.WooCommerceShopName:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWooCommerceShopName, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWooCommerceShopName, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         );
@@ -1122,7 +1122,7 @@ namespace ABServer
                         // this company are listed.
                         str_condition = str_condition + " and L.id in (select bank_id from con_setup_integration where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id
                             + "' and int_type in (" + Integration.AbIntegrationType.BankPayout.GetHashCode() + ", " + Integration.AbIntegrationType.PaymentGateway.GetHashCode() + ")) ";
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLedgerBankOnlinePayment, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLedgerBankOnlinePayment, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                         );
@@ -1140,7 +1140,7 @@ namespace ABServer
                             str_condition = str_condition + " And L.id = '" + new_id + "'";
                         }
                         str_condition += GetInactiveString(with_inactive, "L");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLedgerWithoutSubLedger, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLedgerWithoutSubLedger, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                         );
@@ -1170,7 +1170,7 @@ namespace ABServer
                         {
                             str_condition += " and G.main_parent_code in ('30000000', '40000000') ";
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLedgerGroup, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLedgerGroup, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                         );
@@ -1188,7 +1188,7 @@ namespace ABServer
                             str_condition = str_condition + " And SL.id = '" + new_id + "'";
                         }
                         str_condition += GetInactiveString(with_inactive, "SL");
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltSubLedger, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltSubLedger, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                         );
@@ -1213,7 +1213,7 @@ namespace ABServer
                             else
                             { str_condition += " and ifnull(i.exclude_in_cvss, 0) = 0 "; }
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemAll, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemAll, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And i.id = '" + new_id + "'" : ""))
@@ -1223,7 +1223,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.ItemWithImage:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemAllWithImage, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemAllWithImage, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And i.id = '" + new_id + "'" : ""))
@@ -1244,7 +1244,7 @@ namespace ABServer
                         }
                         break;
                     case AbMasterListType.ItemCommon:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemAllWithImage, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemAllWithImage, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And i.id = '" + new_id + "'" : ""))
@@ -1266,7 +1266,7 @@ namespace ABServer
                         break;
 
                     case AbMasterListType.AssetItem:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltAssetItem, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltAssetItem, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And i.id = '" + new_id + "'" : ""))
@@ -1275,7 +1275,7 @@ namespace ABServer
                         break;
                     case AbMasterListType.ProjectStage:
                     case AbMasterListType.ProjectStageCategory:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWorkProjectStage, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWorkProjectStage, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And s.id = '" + new_id + "'" : ""))
@@ -1306,7 +1306,7 @@ namespace ABServer
                         {
                             str_condition = str_condition + " And i.id = '" + new_id + "'";
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItem_ItemTypeBased, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItem_ItemTypeBased, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
@@ -1316,7 +1316,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.ItemWithSubItem:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemWithSubItem, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemWithSubItem, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And i.id = '" + new_id + "'" : ""))
@@ -1358,7 +1358,7 @@ namespace ABServer
 
                         // vdate is passed as the balance date. The order of the parameters must
                         // match the placeholders in fltItemWithBalance.
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemWithBalance, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemWithBalance, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.Date, vdate)
@@ -1369,7 +1369,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.ServiceItemWithStock:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltNonFinishItem, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltNonFinishItem, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And i.id = '" + new_id + "'" : ""))
@@ -1379,7 +1379,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.TaxCode:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltTaxCode, out errorMsg
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltTaxCode, out errorMsg
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And T.id = '" + new_id + "'" : ""))
@@ -1397,7 +1397,7 @@ namespace ABServer
                                 str_condition = str_condition + " and id NOT IN  (Select master_id  from con_user_permission_data_skip  where company_id = '" + apiData.company_id
                                      + "'  and user_id = '" + apiData.user_id + "' and type = " + AbDataAccessRight.Territory.GetHashCode() + " )";
                             }
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltTerritory, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltTerritory, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1405,7 +1405,7 @@ namespace ABServer
                             );                        
                         break;
                     case AbMasterListType.ItemUnit:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemUnit, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemUnit, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1432,7 +1432,7 @@ namespace ABServer
                             dataSetData = FABUtilityService.GetAllCurrency();                            
                         break;
                     case AbMasterListType.PriceCategorySales:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPriceCategory_Sales, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPriceCategory_Sales, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1441,7 +1441,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.PriceCategoryPurchase:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPriceCategory_Purchase, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPriceCategory_Purchase, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1473,7 +1473,7 @@ namespace ABServer
                             else
                             { str_condition = str_condition + " and val(specific_to_document & '') in (0, " + master_type.GetHashCode() + ") "; }
                         }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltDocumentCategory, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltDocumentCategory, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.Int, mm.GetHashCode())
@@ -1482,7 +1482,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.PhysicalStockTaking:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPhysicalStockTaking, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPhysicalStockTaking, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And p.master_id = '" + new_id + "'" : ""))
@@ -1497,7 +1497,7 @@ namespace ABServer
                     case AbMasterListType.SpecificationGroup:
                     case AbMasterListType.ModeOfTransport:
                     case AbMasterListType.Timezone:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltCommonMaster, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltCommonMaster, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1507,7 +1507,7 @@ namespace ABServer
                         break;
                     case AbMasterListType.TargetTemplateSales:
                     case AbMasterListType.TargetTemplatePurchase:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltTargetTemplate, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltTargetTemplate, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.Int, mm.GetHashCode())
@@ -1585,7 +1585,7 @@ namespace ABServer
                         {
                             if (l5.field_master_type == ABAttributeMasterType.TextBox || l5.field_master_type == ABAttributeMasterType.None)
                             {
-                                dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly,
+                                dataSetData = DataAccess.GetData(apiData, DatabaseType.Online,
                                     DataAccess.GetQuerySubType.fltLedgerAttributes, out errorMsg,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                                 , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
@@ -1629,7 +1629,7 @@ namespace ABServer
                         {
                             if (i5.field_master_type == ABAttributeMasterType.TextBox || i5.field_master_type == ABAttributeMasterType.None)
                             {
-                                dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly,
+                                dataSetData = DataAccess.GetData(apiData, DatabaseType.Online,
                                     DataAccess.GetQuerySubType.fltItemAttributes, out errorMsg,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                                 , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
@@ -1668,7 +1668,7 @@ namespace ABServer
                         {
                             if (fa5.field_master_type == ABAttributeMasterType.TextBox || fa5.field_master_type == ABAttributeMasterType.None)
                             {
-                                dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly,
+                                dataSetData = DataAccess.GetData(apiData, DatabaseType.Online,
                                     DataAccess.GetQuerySubType.fltFixedAssetAttributes, out errorMsg,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                                 , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
@@ -1706,7 +1706,7 @@ namespace ABServer
                         {
                             if (im5.field_master_type == ABAttributeMasterType.TextBox || im5.field_master_type == ABAttributeMasterType.None)
                             {
-                                dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly,
+                                dataSetData = DataAccess.GetData(apiData, DatabaseType.Online,
                                     DataAccess.GetQuerySubType.fltItemMasterAttributes, out errorMsg,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                                 , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
@@ -1745,7 +1745,7 @@ namespace ABServer
                         {
                             if (t5.field_master_type == ABAttributeMasterType.TextBox || t5.field_master_type == ABAttributeMasterType.None)
                             {
-                                dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly,
+                                dataSetData = DataAccess.GetData(apiData, DatabaseType.Online,
                                     DataAccess.GetQuerySubType.fltTimesheetAttributes, out errorMsg,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                                 , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
@@ -1784,7 +1784,7 @@ namespace ABServer
                         {
                             if (sm5.field_master_type == ABAttributeMasterType.TextBox || sm5.field_master_type == ABAttributeMasterType.None)
                             {
-                                dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly,
+                                dataSetData = DataAccess.GetData(apiData, DatabaseType.Online,
                                     DataAccess.GetQuerySubType.fltSubItemMasterAttributes, out errorMsg,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                                 , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
@@ -1803,7 +1803,7 @@ namespace ABServer
 
                         break;
                     case AbMasterListType.SalesPartyCategory:
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPartyCategory_Sales, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPartyCategory_Sales, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1811,7 +1811,7 @@ namespace ABServer
                             );                        
                         break;
                     case AbMasterListType.PurchasePartyCategory:
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltPartyCategory_Purchase, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltPartyCategory_Purchase, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1819,7 +1819,7 @@ namespace ABServer
                             );                        
                         break;
                     case AbMasterListType.SaleableWarehouse:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWarehouse, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWarehouse, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1828,7 +1828,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.ControlWarehouse:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWarehouse, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWarehouse, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1859,7 +1859,7 @@ namespace ABServer
                             {
                                 str_condition = str_condition + " And d.id = '" + new_id + "'";
                             }
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltDispatchFrom, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltDispatchFrom, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.Int, mm.GetHashCode())
@@ -1868,7 +1868,7 @@ namespace ABServer
                             );
                         break;
                     case AbMasterListType.WarehouseTypeFrom:
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWarehouseTypeWise, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWarehouseTypeWise, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, ((int)ABWarehouseType.ReceiveFromCustomer) + "," + ((int)ABWarehouseType.NonSaleable).ToString())
@@ -1878,7 +1878,7 @@ namespace ABServer
                             );
                         break;
                     case AbMasterListType.WarehouseTypeTo:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWarehouseTypeWise, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWarehouseTypeWise, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, ((int)ABWarehouseType.SendToSupplier) + "," + ((int)ABWarehouseType.NonSaleable).ToString())
@@ -1888,7 +1888,7 @@ namespace ABServer
                        );
                         break;
                     case AbMasterListType.ProductionFloor:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltProductionFloor, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltProductionFloor, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1896,7 +1896,7 @@ namespace ABServer
                        );
                         break;
                     case AbMasterListType.ItemCategory:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemCategory, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemCategory, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1905,7 +1905,7 @@ namespace ABServer
                         );                        
                         break;
                     case AbMasterListType.ItemCategoryWithImage:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltItemCategoryWithImage, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltItemCategoryWithImage, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1925,7 +1925,7 @@ namespace ABServer
                         }
                         break;                    
                     case AbMasterListType.SkillSet:
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltSkillSet, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltSkillSet, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1933,7 +1933,7 @@ namespace ABServer
                             );                       
                         break;
                     case AbMasterListType.EmployeeDesignation:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEmployeeDesignation, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEmployeeDesignation, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1941,7 +1941,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.EmployeeDepartment:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEmployeeDepartment, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEmployeeDepartment, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1949,7 +1949,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.EmployeeCategory:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltEmployeeCategory, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltEmployeeCategory, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1957,7 +1957,7 @@ namespace ABServer
                         );                        
                         break;
                     case AbMasterListType.GSTClassification:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltGSTClassification, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltGSTClassification, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1966,7 +1966,7 @@ namespace ABServer
                         );
                         break;
                     case AbMasterListType.Location:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLocation, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLocation, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1975,7 +1975,7 @@ namespace ABServer
                         );                        
                         break;
                     case AbMasterListType.ProductionLocation:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLocation, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLocation, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
@@ -1984,7 +1984,7 @@ namespace ABServer
                        );
                         break;
                     case AbMasterListType.EnterpriseBranches:                        
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltLocationForEnterprise, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltLocationForEnterprise, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.user_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, GetInactiveString(with_inactive, ""))
@@ -1993,35 +1993,35 @@ namespace ABServer
                     case AbMasterListType.WhatsAppCampaigns:
                         if (AbValidateData.IsValidGUID(new_id))
                         { str_condition = str_condition + " And id = '" + new_id + "'"; }
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltWabaCampaign, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltWabaCampaign, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition+ GetInactiveString(with_inactive, ""))
                             );
                         break;
                     case AbMasterListType.AuthorizationWorkflowType:
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltAuthorizationWorkflow, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltAuthorizationWorkflow, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
                             );
                         break;
                     case AbMasterListType.AuthorizationLimits:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltAuthorizationLevelMatrix, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltAuthorizationLevelMatrix, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And master_id = '" + new_id + "'" : ""))
                         );
                         break;
                     case AbMasterListType.AuthorizationCriteria:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltAuthorizationCriteria, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltAuthorizationCriteria, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And id = '" + new_id + "'" : ""))
                        );
                         break;
                     case AbMasterListType.AuthorizationUserGroup:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltAuthorizationUserGroup, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltAuthorizationUserGroup, out errorMsg,
                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                        , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                        , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And master_id = '" + new_id + "'" : ""))
@@ -2033,7 +2033,7 @@ namespace ABServer
                         str_condition += GetInactiveString(with_inactive, "U");
                         // Collects the users mapped to this company so the user list can be
                         // limited to them.
-                        DataSet dsUserList = GetMisc(null, "Select user_id from ent_user_company_mapping where company_id = '" + apiData.company_id + "'", DatabaseType.EnterpriseMaster, out errorMsg, true);
+                        DataSet dsUserList = GetMisc(null, "Select user_id from ent_user_company_mapping where company_id = '" + apiData.company_id + "'", DatabaseType.Static, out errorMsg, true);
                         foreach (DataRow drUser in dsUserList.Tables[0].Rows)
                         {
                             sb.Append("'" + ABConvert.ToString(drUser["user_id"]) + "',");
@@ -2044,25 +2044,25 @@ namespace ABServer
                         // Users outside the company mapping never appear, whatever new_id asks
                         // for.
                         str_condition = str_condition + " And U.id in (" + sb.ToString() + ") ";
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltUser, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltUser, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, str_condition)
                         );
                         break;
                     case AbMasterListType.ExcelFormatMapping:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltExcelFormat, out errorMsg
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltExcelFormat, out errorMsg
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id));                        
                         break;
                     case AbMasterListType.UserRole:
-                            dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltUserRole, out errorMsg,
+                            dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltUserRole, out errorMsg,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And mst_user_role.id = '" + new_id + "'" : ""))
                             , new QueryParamML(ParamTypeML.ReplaceInQuery, GetInactiveString(with_inactive, "mst_user_role"))
                             );
                         break;
                     case AbMasterListType.UserEnterprise:
-                        dataSetData = DataAccess.GetData(apiData, DatabaseType.CloudDataOnly, DataAccess.GetQuerySubType.fltUserEnterpriseLevel, out errorMsg,
+                        dataSetData = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.fltUserEnterpriseLevel, out errorMsg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, (AbValidateData.IsValidGUID(new_id) ? " And U.id = '" + new_id + "'" : ""))
@@ -2072,7 +2072,7 @@ namespace ABServer
                     case AbMasterListType.CRMUsers:
                         // The CRM user list is read with no company context from its own database,
                         // with an empty extra condition.
-                        dataSetData = DataAccess.GetData(null, DatabaseType.ABCRM, DataAccess.GetQuerySubType.fltCRMUser, out errorMsg,
+                        dataSetData = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.fltCRMUser, out errorMsg,
                         new QueryParamML(ParamTypeML.ReplaceInQuery, ""));
                         break;
                     case AbMasterListType.GSTITCReversalReason:

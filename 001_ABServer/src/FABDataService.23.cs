@@ -131,7 +131,7 @@ namespace ABServer
                             // Only a valid GUID adds the code clause. Any other text gives no
                             // filter and lists every row.
                             dsData = DataAccess.GetData(apiData_General,
-                                                        DatabaseType.Transaction,
+                                                        DatabaseType.Online,
                                                         DataAccess.GetQuerySubType.fltApplicableCurrency,
                                                         out _errorMessage,
                                                         new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -150,7 +150,7 @@ namespace ABServer
                     case AbMenuMaster.FormWorkActivity:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_WorkActivity,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -162,7 +162,7 @@ namespace ABServer
                     case AbMenuMaster.FormProjectRevenueCategory:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ProjectRevenueCategory,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -174,7 +174,7 @@ namespace ABServer
                     case AbMenuMaster.formauthorizationusergroup:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_AuthorizationUserGroup,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -184,7 +184,7 @@ namespace ABServer
                     case AbMenuMaster.formauthorizationlevelmatrix:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_AuthorizationLevelMatrix,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -195,7 +195,7 @@ namespace ABServer
                     case AbMenuMaster.formauthorizationoverride:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_AuthorizationOverride,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -205,7 +205,7 @@ namespace ABServer
                     case AbMenuMaster.formauthorizationcriteria:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_AuthorizationCriteria,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -216,7 +216,7 @@ namespace ABServer
                     case AbMenuMaster.FormTaxCode:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_TaxCode,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -235,7 +235,7 @@ namespace ABServer
                             // and company under the BRAND type.
                             _master_filter += " and b.id not in (select master_id from con_user_permission_data_skip where company_id = b.company_id and type = " + AbDataAccessRight.BRAND.GetHashCode() + " and user_id = '" + apiData_General.user_id + "') ";
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Brand,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -251,7 +251,7 @@ namespace ABServer
                             //Filtered by master type in the query itself
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_PickPack,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -262,7 +262,7 @@ namespace ABServer
                     case AbMenuMaster.FormItemSpecificationType:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ItemSpecificationType,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -274,7 +274,7 @@ namespace ABServer
                     case AbMenuMaster.FormItemSpecification:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ItemSpecification,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -286,7 +286,7 @@ namespace ABServer
                     case AbMenuMaster.FormComplaintMaster:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ComplaintMaster,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -298,7 +298,7 @@ namespace ABServer
                     case AbMenuMaster.FormCustomerComplaint:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CustomerComplaint,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -310,7 +310,7 @@ namespace ABServer
                     case AbMenuMaster.FormItemSpecificationGroup:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ItemSpecificationGroup,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -322,7 +322,7 @@ namespace ABServer
                     case AbMenuMaster.FormComplaintCategory:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ComplaintCategory,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -334,7 +334,7 @@ namespace ABServer
                     case AbMenuMaster.FormCRMContact:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ABCRM_Contact,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -346,7 +346,7 @@ namespace ABServer
                     case AbMenuMaster.FormCRMProspectCustomer:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ABCRM_ProspectCustomer,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -358,7 +358,7 @@ namespace ABServer
                     case AbMenuMaster.FormItemSpecificationValues:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ItemSpecificationValues,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -370,7 +370,7 @@ namespace ABServer
                     case AbMenuMaster.FormItemSpecificationTemplate:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ItemSpecificationTemplate,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -383,7 +383,7 @@ namespace ABServer
                     case AbMenuMaster.FormFreeItemTemplate:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_FreeItemTemplate,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -395,7 +395,7 @@ namespace ABServer
                     case AbMenuMaster.FormConsumablesTemplate:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_SuggestedItemTemplate,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -408,7 +408,7 @@ namespace ABServer
                     case AbMenuMaster.FormSimilarItemTemplate:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_SimilarItemTemplate,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -421,7 +421,7 @@ namespace ABServer
                     case AbMenuMaster.FormItemSetTemplate:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ItemSetTemplate,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -433,7 +433,7 @@ namespace ABServer
                     case AbMenuMaster.FormCoupon:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Coupon,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -445,7 +445,7 @@ namespace ABServer
                     case AbMenuMaster.FormTenderType:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_TenderType,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -457,7 +457,7 @@ namespace ABServer
                     case AbMenuMaster.FormLoyaltyCard:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_LoyaltyCard,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -469,7 +469,7 @@ namespace ABServer
                     case AbMenuMaster.FormPromotions:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Promotions,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -500,7 +500,7 @@ namespace ABServer
                             _master_filter += GetPartySkipForTerritoryFilter(apiData_General, "mst_party");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CustomerVendor,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -518,7 +518,7 @@ namespace ABServer
                             if (AbValidateData.IsValidGUID(master_id)) _filter_mst_type += " And os.master_id = '" + master_id + "'";
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                                      DatabaseType.Transaction,
+                                                                      DatabaseType.Online,
                                                                       DataAccess.GetQuerySubType.EditList_OpeningOutstandingBills,
                                                                       out _errorMessage,
                                                                       new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -535,7 +535,7 @@ namespace ABServer
                             _master_filter += GetEmployeeFilter(apiData_General, "mst_employee.id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_EmployeeMaster,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -547,7 +547,7 @@ namespace ABServer
                     case AbMenuMaster.FormLocation:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Location,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -560,7 +560,7 @@ namespace ABServer
                     case AbMenuMaster.frmWABACampaignMaster:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_WABACampaign,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -572,7 +572,7 @@ namespace ABServer
                     case AbMenuMaster.FormPortMaster:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_PortMaster,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -585,7 +585,7 @@ namespace ABServer
                     case AbMenuMaster.FormPaymentStage:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                           DatabaseType.Transaction,
+                                           DatabaseType.Online,
                                            DataAccess.GetQuerySubType.EditList_PaymentStage,
                                            out _errorMessage,
                                            new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -597,7 +597,7 @@ namespace ABServer
                     case AbMenuMaster.FormProgressMilestonePayment:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                           DatabaseType.Transaction,
+                                           DatabaseType.Online,
                                            DataAccess.GetQuerySubType.EditList_ProgressMilestonePayment,
                                            out _errorMessage,
                                            new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -612,7 +612,7 @@ namespace ABServer
                             if (AbValidateData.IsValidGUID(master_id)) _filter_mst_type += " And id = '" + master_id + "'";
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_LeaveMaster,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -623,7 +623,7 @@ namespace ABServer
                     case AbMenuMaster.FormBOM:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_BillOfMaterial,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -645,7 +645,7 @@ namespace ABServer
                             _master_filter += " and (r.brand_id is null or r.brand_id not in (select master_id from con_user_permission_data_skip where company_id = r.company_id and type = " + AbDataAccessRight.BRAND.GetHashCode() + " and user_id = '" + apiData_General.user_id + "')) ";
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_PriceSales,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -660,7 +660,7 @@ namespace ABServer
                             if (AbValidateData.IsValidGUID(master_id)) _master_filter += " And p.master_id = '" + master_id + "'";
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_PhysicalStockTaking,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -676,7 +676,7 @@ namespace ABServer
                             _master_filter = " and r.master_type = " + master_type.GetHashCode();
                             if (AbValidateData.IsValidGUID(master_id)) _master_filter += " And r.master_id = '" + master_id + "'";
                             dsData = DataAccess.GetData(apiData_General,
-                                                          DatabaseType.Transaction,
+                                                          DatabaseType.Online,
                                                           DataAccess.GetQuerySubType.EditList_PartywiseChargesSales,
                                                           out _errorMessage,
                                                           new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -688,7 +688,7 @@ namespace ABServer
                         {
                             //Filtered by master type in the query itself
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CurrencyConversionRate,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -701,7 +701,7 @@ namespace ABServer
                         {
                             //Filtered by master type in the query itself
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_MetalRate,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -744,7 +744,7 @@ namespace ABServer
                             // Users are read from the Master database, unlike every other case,
                             // which reads Transaction.
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Master,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_UserListofEnterprise,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -773,7 +773,7 @@ namespace ABServer
                                                                 " LEFT OUTER JOIN con_user_permission_others P ON P.user_id = U.id " +
                                                                 " LEFT OUTER JOIN mst_user_role on mst_user_role.id = P.user_role_id " +
                                                                 " where U.enterprise_id = '" + apiData_General.enterprise_id + "'"
-                                                                , DatabaseType.Transaction, out _errorMessageAdditional, true);
+                                                                , DatabaseType.Online, out _errorMessageAdditional, true);
                                 // If the permissions lookup fails, the user rows are still
                                 // returned without these enriched columns.
                                 if (AbValidateData.IsNotValidDataSet(dsDataAdditional) == false)
@@ -807,7 +807,7 @@ namespace ABServer
                         {
                             //Filtered in the query itself
                             dsData = DataAccess.GetData(apiData_General,
-                                                          DatabaseType.Transaction,
+                                                          DatabaseType.Online,
                                                           DataAccess.GetQuerySubType.EditList_Warehouse,
                                                           out _errorMessage,
                                                           new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -820,7 +820,7 @@ namespace ABServer
                     case AbMenuMaster.FormItem:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Item,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -834,7 +834,7 @@ namespace ABServer
                     case AbMenuMaster.FormSubItem:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_SubItem,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -848,7 +848,7 @@ namespace ABServer
                     case AbMenuMaster.FormAssetItem:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_AssetItem,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -862,7 +862,7 @@ namespace ABServer
                     case AbMenuMaster.FormPOS_Counter:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_POSCounter,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -875,7 +875,7 @@ namespace ABServer
                     case AbMenuMaster.FormLedger:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Ledger,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -887,7 +887,7 @@ namespace ABServer
                     case AbMenuMaster.FormAgentBroker:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Agent_Broker,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -899,7 +899,7 @@ namespace ABServer
                     case AbMenuMaster.FormWorkProject:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_WorkProject,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -911,7 +911,7 @@ namespace ABServer
                     case AbMenuMaster.FormWorkSite:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_WorkSite,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -923,7 +923,7 @@ namespace ABServer
                     case AbMenuMaster.FormWorkProjectStage:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_WorkProjectStage,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -935,7 +935,7 @@ namespace ABServer
                     case AbMenuMaster.FormJobcardServiceItem:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                DatabaseType.Transaction,
+                                DatabaseType.Online,
                                 DataAccess.GetQuerySubType.EditList_JobcardServiceItem,
                                 out _errorMessage,
                                 new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -947,7 +947,7 @@ namespace ABServer
                     case AbMenuMaster.FormAttendanceShiftType:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                DatabaseType.Transaction,
+                                DatabaseType.Online,
                                 DataAccess.GetQuerySubType.EditList_Employee_Shift,
                                 out _errorMessage,
                                 new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -960,7 +960,7 @@ namespace ABServer
                     case AbMenuMaster.FormEarlyRule:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                DatabaseType.Transaction,
+                                DatabaseType.Online,
                                 DataAccess.GetQuerySubType.EditList_Employee_LateEarlyRule,
                                 out _errorMessage,
                                 new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -972,7 +972,7 @@ namespace ABServer
                     case AbMenuMaster.FormPOSCustomer:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                        DatabaseType.Transaction,
+                                                        DatabaseType.Online,
                                                         DataAccess.GetQuerySubType.EditList_POSCustomer,
                                                         out _errorMessage,
                                                         new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -984,7 +984,7 @@ namespace ABServer
                     case AbMenuMaster.FormSalesExecutive:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_SalesExecutive,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -996,7 +996,7 @@ namespace ABServer
                     case AbMenuMaster.FormTransporter:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Transporter,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1047,7 +1047,7 @@ namespace ABServer
                                 master_type == AbMenuMaster.FormDebitNoteSalesReturn ? AbMenuMaster.DebitNote : master_type == AbMenuMaster.FormCreditNotePurchaseReturn ? AbMenuMaster.PurchaseCreditNote : master_type;
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Invoice,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1065,7 +1065,7 @@ namespace ABServer
                             if (AbValidateData.IsValidGUID(master_id)) _filter_mst_type = " And i.id = '" + master_id + "'";
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_MarketPlacePayment,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1085,7 +1085,7 @@ namespace ABServer
                     case AbMenuMaster.frmLoadingSlip:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_InterBranch,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1107,7 +1107,7 @@ namespace ABServer
                             _filter_mst_type += GetSalesmanFilter(apiData_General, "i.salesman_id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_POSInvoice,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1129,7 +1129,7 @@ namespace ABServer
                             _filter_mst_type += GetEmployeeFilter(apiData_General, "l.employee_id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_LeaveApplication,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1145,7 +1145,7 @@ namespace ABServer
                     case AbMenuMaster.FormEmployeeLeaveEncashment:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_LeaveEncashment,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1165,7 +1165,7 @@ namespace ABServer
                             _filter_mst_type += GetEmployeeFilter(apiData_General, "c.employee_id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_LeaveAdjustment,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1181,7 +1181,7 @@ namespace ABServer
                     case AbMenuMaster.FormEmployeeRemark:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_EmployeeRemark,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1198,7 +1198,7 @@ namespace ABServer
                     case AbMenuMaster.FormEmployeeTour:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_EmployeeTour,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1215,7 +1215,7 @@ namespace ABServer
                     case AbMenuMaster.FormEmployeeEndOfService:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_EndOfService,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1235,7 +1235,7 @@ namespace ABServer
                     case AbMenuMaster.FormMaterialReceipt:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_MaterialAdjustment,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1255,7 +1255,7 @@ namespace ABServer
                     case AbMenuMaster.FormMaterialSiteReceipt:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_MaterialSite,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1272,7 +1272,7 @@ namespace ABServer
                     case AbMenuMaster.FormMaterialSiteTransfer:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_MaterialSiteTransfer,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1289,7 +1289,7 @@ namespace ABServer
                     case AbMenuMaster.FormProjectMaterialBOQ:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ProjectMaterialBOQ,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1310,7 +1310,7 @@ namespace ABServer
                     case AbMenuMaster.frmJobWorkReceiptAdjustment:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Jobwork,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1327,7 +1327,7 @@ namespace ABServer
                     case AbMenuMaster.FormJobcard:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Jobcard,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1345,7 +1345,7 @@ namespace ABServer
                     case AbMenuMaster.FormDismantlingJobcardMaterial:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Jobcard_Material,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1363,7 +1363,7 @@ namespace ABServer
                     case AbMenuMaster.FormBOMProduction:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_BOMBasedProduction,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1380,7 +1380,7 @@ namespace ABServer
                     case AbMenuMaster.frmCPTProdPlan:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CashewProductionPlanning,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1397,7 +1397,7 @@ namespace ABServer
                     case AbMenuMaster.frmCPTProdBoiling:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CashewProductionBoiling,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1414,7 +1414,7 @@ namespace ABServer
                     case AbMenuMaster.frmCPTProdCutting:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CashewProductionCutting,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1431,7 +1431,7 @@ namespace ABServer
                     case AbMenuMaster.frmCPTProdHumidity: 
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CashewProductionHumidityBorma,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1448,7 +1448,7 @@ namespace ABServer
                     case AbMenuMaster.frmCPTProdPeeling: 
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CashewProductionPeeling,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1465,7 +1465,7 @@ namespace ABServer
                     case AbMenuMaster.frmCPTProdNanoGrading: 
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_CashewProductionNanoGrading,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1482,7 +1482,7 @@ namespace ABServer
                     case AbMenuMaster.frmChequeReturn:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_ChequeReturn,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1499,7 +1499,7 @@ namespace ABServer
                     case AbMenuMaster.FormMaterialProdFloorProN8C:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ProductionFloorMaterial,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1530,7 +1530,7 @@ namespace ABServer
                             // Both quotation types use the EditList_Payment subtype. Its filters
                             // use the alias p.
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Payment,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1556,7 +1556,7 @@ namespace ABServer
                             _filter_mst_type += GetUserFilter(apiData_General, "p.id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_PaymentVoucher,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1577,7 +1577,7 @@ namespace ABServer
                             _filter_mst_type += GetUserFilter(apiData_General, "p.id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ReceiptPaymentVoucher,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1593,7 +1593,7 @@ namespace ABServer
                     case AbMenuMaster.FormJVJournalVoucher:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_JournalVoucher,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1610,7 +1610,7 @@ namespace ABServer
                     case AbMenuMaster.frmMYMAdjustmentEntry:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_MYMAdjustmentEntry,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1627,7 +1627,7 @@ namespace ABServer
                     case AbMenuMaster.FormExpenseJournalVoucher:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ExpenseJournalVoucher,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1644,7 +1644,7 @@ namespace ABServer
                     case AbMenuMaster.FormTransferJournalVoucher:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_TransferJournalVoucher,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1661,7 +1661,7 @@ namespace ABServer
                     case AbMenuMaster.FormInterBranchFundTransfer:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_InterBranchFundTransfer,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1691,7 +1691,7 @@ namespace ABServer
                             _filter_mst_type += GetPartySkipForTerritoryFilter(apiData_General, "mst_party");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Delivery,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1721,7 +1721,7 @@ namespace ABServer
                             _filter_mst_type += GetPartySkipForTerritoryFilter(apiData_General, "mst_party");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Order,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1737,7 +1737,7 @@ namespace ABServer
                     case AbMenuMaster.FormStockRequisition:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Requisition,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1758,7 +1758,7 @@ namespace ABServer
                             _filter_mst_type += GetSalesmanFilter(apiData_General, "o.salesman_id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_POSOrder,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1776,7 +1776,7 @@ namespace ABServer
                             if (AbValidateData.IsValidGUID(master_id)) _filter_mst_type = " And t.id = '" + master_id + "'";
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_POSTenderSettlement,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1794,7 +1794,7 @@ namespace ABServer
                             if (AbValidateData.IsValidGUID(master_id)) _filter_mst_type = " And p.id = '" + master_id + "'";
 
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_POSPaymentReceipt,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1809,7 +1809,7 @@ namespace ABServer
                     case AbMenuMaster.FormPOSAlterationOrder:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_POSAlterationOrder,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1825,7 +1825,7 @@ namespace ABServer
                     case AbMenuMaster.FormPOSAlterationDelivery:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_POSAlterationDelivery,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1848,7 +1848,7 @@ namespace ABServer
                             _filter_mst_type += GetSalesmanFilter(apiData_General, "e.salesman_id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_Estimate,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1864,7 +1864,7 @@ namespace ABServer
                     case AbMenuMaster.FormInvAnalysisInventoryToAsset:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_InventoryToAsset,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1881,7 +1881,7 @@ namespace ABServer
                     case AbMenuMaster.FormInvAnalysisAssetToInventory:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_AssetToInventory,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1901,7 +1901,7 @@ namespace ABServer
                             _filter_mst_type += GetEmployeeFilter(apiData_General, "m.emp_id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_Timesheet,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1921,7 +1921,7 @@ namespace ABServer
                             _filter_mst_type += GetEmployeeFilter(apiData_General, "E.emp_id");
 
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_ExpenseClaim,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1939,7 +1939,7 @@ namespace ABServer
                     case AbMenuMaster.FormPDCPayment:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_PDC,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1956,7 +1956,7 @@ namespace ABServer
                     case AbMenuMaster.FormGSTADJv:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_GSTAdjustmentVoucher,
                                             out _errorMessage,
                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1973,7 +1973,7 @@ namespace ABServer
                     case AbMenuMaster.FormGSTITCReverse:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                            DatabaseType.Transaction,
+                                            DatabaseType.Online,
                                             DataAccess.GetQuerySubType.EditList_GSTITCReverse,
                                             out _errorMessage,
                                              new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -1990,7 +1990,7 @@ namespace ABServer
                     case AbMenuMaster.FormAssetTransfer:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_AssetTransfer,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -2009,7 +2009,7 @@ namespace ABServer
                     case AbMenuMaster.FormCRMLead:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ABCRM_Lead,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -2026,7 +2026,7 @@ namespace ABServer
                     case AbMenuMaster.FormCRMTask:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ABCRM_Task,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),
@@ -2044,7 +2044,7 @@ namespace ABServer
                     case AbMenuMaster.FormCRMAppointment:
                         {
                             dsData = DataAccess.GetData(apiData_General,
-                                                            DatabaseType.Transaction,
+                                                            DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.EditList_ABCRM_Appointment,
                                                             out _errorMessage,
                                                             new QueryParamML(ParamTypeML.Guid, apiData_General.enterprise_id),

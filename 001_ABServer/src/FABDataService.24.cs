@@ -23,7 +23,7 @@ namespace ABServer
 
             // Every read below is limited to the caller's enterprise and company and to this one
             // voucher. transData is reused for each call and never read.
-            DataSet dsTrans = DataAccess.GetData(apiData, DatabaseType.MySql_Local, DataAccess.GetQuerySubType.GetReverseTransactionMaster, out transData,
+            DataSet dsTrans = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReverseTransactionMaster, out transData,
          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
          new QueryParamML(ParamTypeML.Guid, apiData.company_id),
          new QueryParamML(ParamTypeML.Guid, voucher_id)
@@ -35,7 +35,7 @@ namespace ABServer
             {
                 foreach (DataRow dr in dsTrans.Tables[0].Rows)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.MySql_Local, DataAccess.SetQuerySubType.SaveTransactionMaster,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveTransactionMaster,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -87,7 +87,7 @@ namespace ABServer
                 }
             }
 
-             dsTrans = DataAccess.GetData(apiData, DatabaseType.MySql_Local, DataAccess.GetQuerySubType.GetReverseStockTransaction, out transData,
+             dsTrans = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReverseStockTransaction, out transData,
          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
          new QueryParamML(ParamTypeML.Guid, apiData.company_id),
          new QueryParamML(ParamTypeML.Guid, voucher_id)
@@ -106,7 +106,7 @@ namespace ABServer
                     {
                         effective_rate = ABConvert.ToDouble(dr["cost_price"]);
                     }
-                    lstSetData.Add(new SetDataInfo(DatabaseType.MySql_Local, DataAccess.SetQuerySubType.SaveEtStock,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStock,
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -159,7 +159,7 @@ namespace ABServer
             FABStockPosting.ReverseStockBalance(apiData, voucher_id, true, lstSetData);
              // The detail lines keep the stock_id of the original movement row, not the id of the
              // new stock copy queued above.
-             dsTrans = DataAccess.GetData(apiData, DatabaseType.MySql_Local, DataAccess.GetQuerySubType.GetReverseStockTransactionMultiDetail, out transData,
+             dsTrans = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReverseStockTransactionMultiDetail, out transData,
          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
          new QueryParamML(ParamTypeML.Guid, apiData.company_id),
          new QueryParamML(ParamTypeML.Guid, voucher_id)
@@ -169,7 +169,7 @@ namespace ABServer
             {
                 foreach (DataRow dr in dsTrans.Tables[0].Rows)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.MySql_Local, DataAccess.SetQuerySubType.SaveEtStockMultiDetail,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStockMultiDetail,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -193,7 +193,7 @@ namespace ABServer
                        ));
                 }
             }
-             dsTrans = DataAccess.GetData(apiData, DatabaseType.MySql_Local, DataAccess.GetQuerySubType.GetReverseBillOutstanding, out transData,
+             dsTrans = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReverseBillOutstanding, out transData,
          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
          new QueryParamML(ParamTypeML.Guid, apiData.company_id),
          new QueryParamML(ParamTypeML.Guid, voucher_id)
@@ -212,7 +212,7 @@ namespace ABServer
                     {
                         due_date = ABConvert.ToDateTime(dr["bill_date"]);
                     }
-                    lstSetData.Add(new SetDataInfo(DatabaseType.MySql_Local, DataAccess.SetQuerySubType.SaveEtBillOfstg,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtBillOfstg,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -244,7 +244,7 @@ namespace ABServer
                         ));
                 }
             }
-             dsTrans = DataAccess.GetData(apiData, DatabaseType.MySql_Local, DataAccess.GetQuerySubType.GetReverseBatch, out transData,
+             dsTrans = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReverseBatch, out transData,
          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
          new QueryParamML(ParamTypeML.Guid, apiData.company_id),
          new QueryParamML(ParamTypeML.Guid, voucher_id)
@@ -254,7 +254,7 @@ namespace ABServer
             {
                 foreach (DataRow dr in dsTrans.Tables[0].Rows)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.MySql_Local, DataAccess.SetQuerySubType.SaveEtBatch,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtBatch,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -297,7 +297,7 @@ namespace ABServer
                        ));
                 }
             }
-             dsTrans = DataAccess.GetData(apiData, DatabaseType.MySql_Local, DataAccess.GetQuerySubType.GetReverseLinkage, out transData,
+             dsTrans = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReverseLinkage, out transData,
          new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
          new QueryParamML(ParamTypeML.Guid, apiData.company_id),
          new QueryParamML(ParamTypeML.Guid, voucher_id)
@@ -307,7 +307,7 @@ namespace ABServer
             {
                 foreach (DataRow dr in dsTrans.Tables[0].Rows)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.MySql_Local, DataAccess.SetQuerySubType.SaveEtTransLinkage,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtTransLinkage,
                          new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -335,7 +335,7 @@ namespace ABServer
             // voucher. For any other type no leave query is run.
             if (voucher_type == AbMenuMaster.Leave)
             {
-                 dsTrans = DataAccess.GetData(apiData, DatabaseType.MySql_Local, DataAccess.GetQuerySubType.GetReverseLeaveTransaction, out transData,
+                 dsTrans = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReverseLeaveTransaction, out transData,
                  new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                  new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                  new QueryParamML(ParamTypeML.Guid, voucher_id)
@@ -345,7 +345,7 @@ namespace ABServer
                 {
                     foreach (DataRow dr in dsTrans.Tables[0].Rows)
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.MySql_Local, DataAccess.SetQuerySubType.SaveEtLeaveTransaction,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveTransaction,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                            new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -41,7 +41,7 @@ namespace ABServer
                     //check batch/serial qty
                     DataSet ds = GetMisc(apiData, "select id, name, serial_tracking, batch_wise_inventory from mst_item " +
                             "where enterprise_id = '" + apiData.enterprise_id + "' "
-                            , DatabaseType.ReportDB, out db_err);
+                            , DatabaseType.Online, out db_err);
                     foreach (AbIOpeningItemDetail detail in info.item_detail)
                     {
                         DataRow[] rows = ds.Tables[0].Select("id = '" + EscapeSqlValue(detail.item_id) + "'");
@@ -120,7 +120,7 @@ namespace ABServer
                     info.warehouse_id = com_gen_setup.company_default_warehouse_id;
                 }
                 FABStockPosting.ReverseStockBalanceOpening(apiData, AbMenuMaster.OPENING_STOCK, info, lstStock);
-                lstStock.Add(new SetDataInfo(DatabaseType.ReportDB, DataAccess.SetQuerySubType.DeleteEtOpeningStock,
+                lstStock.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtOpeningStock,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.ReplaceInQuery, inv_branch_filter_exp)));
@@ -128,7 +128,7 @@ namespace ABServer
                 financial_branch_filter_exp += " And gl_id in ('" + fin_setup.GetDefaultLedger(ABDefaultLedger.OpeningStockAccount).id
                     + "', '" + fin_setup.GetDefaultLedger(ABDefaultLedger.OpeningStockAccount_OLD).id
                     + "', '" + fin_setup.GetDefaultLedger(ABDefaultLedger.NetProfitLoss).id + "') ";
-                lstStock.Add(new SetDataInfo(DatabaseType.ReportDB, DataAccess.SetQuerySubType.DeleteFinancialOfOpeningStock,
+                lstStock.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteFinancialOfOpeningStock,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.ReplaceInQuery, financial_branch_filter_exp)));
@@ -201,7 +201,7 @@ namespace ABServer
                     @"select c.enterprise_id, ent_enterprise.db_name, c.offline_db_name, c.company_name as from_company_name " +
                     " from ent_company c " +
                     " left outer join ent_enterprise on ent_enterprise.id = c.enterprise_id " +
-                    " where c.id = '" + EscapeSqlValue(info.from_company_id) + "'", DatabaseType.MasterDB, out db_err);
+                    " where c.id = '" + EscapeSqlValue(info.from_company_id) + "'", DatabaseType.Static, out db_err);
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
                     return new ABServiceRetObject(APIReturnCode.General_Error, "Invalid From Company Code");
@@ -303,7 +303,7 @@ namespace ABServer
 " from mst_item " +
 " where mst_item.company_id = '" + apiData.company_id + "' " +
 " and mst_item.id in (select item_id from map_item_across_company where from_item_id = '" + EscapeSqlValue(invRow.item.id) + "') "),
-                                 DatabaseType.ReportDB, out db_err);
+                                 DatabaseType.Online, out db_err);
                                 if (!String.IsNullOrWhiteSpace(db_err))
                                 {
                                     return new ABServiceRetObject(APIReturnCode.General_Error, db_err);
@@ -459,7 +459,7 @@ namespace ABServer
 " from mst_item " +
 " where mst_item.company_id = '" + apiData.company_id + "' " +
 " and mst_item.code = '" + EscapeSqlValue(invRow.item_info.item_code) + "'"),
-                                 DatabaseType.ReportDB, out db_err);
+                                 DatabaseType.Online, out db_err);
                                 if (!String.IsNullOrWhiteSpace(db_err))
                                 {
                                     return new ABServiceRetObject(APIReturnCode.General_Error, db_err);
@@ -571,7 +571,7 @@ namespace ABServer
                 }
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.ReportDB, DataAccess.SetQuerySubType.DeleteBudgetAllocation,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteBudgetAllocation,
                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                new QueryParamML(ParamTypeML.ReplaceInQuery, filterExp)));

@@ -124,7 +124,7 @@ namespace ABServer
              @" order by i.id, det.sequence, det.id ";
             // The query is run against the source company's database context, because every row it
             // reads belongs to apiDataFrom.
-            var dsMain = GetMisc(apiDataFrom, new Query(queryStr), DatabaseType.LocalInput, out errorMsg, true);
+            var dsMain = GetMisc(apiDataFrom, new Query(queryStr), DatabaseType.Online, out errorMsg, true);
             // A failed query is returned with its error text. An empty or invalid result is
             // returned as return code 0 with a message. No counts are produced in either case.
             if (!string.IsNullOrEmpty(errorMsg))
@@ -420,7 +420,7 @@ namespace ABServer
                 // separate call, so a failure between the two would leave a saved copy without a
                 // log entry.
                 var queryInfoList = new List<SetDataInfo>();
-                queryInfoList.Add(new SetDataInfo(DatabaseType.LocalInput, DataAccess.SetQuerySubType.LogImportTally
+                queryInfoList.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.LogImportTally
                     , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0)

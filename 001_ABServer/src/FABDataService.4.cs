@@ -48,7 +48,7 @@ namespace ABServer
             string error;
 
             DataSet ds = GetMisc(apiData, "select id, code, parent_id " +
-                " from mst_ledger_group  where enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' and company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "'", DatabaseType.SQLServer, out error, true);
+                " from mst_ledger_group  where enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' and company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "'", DatabaseType.Online, out error, true);
             DataRow[] found_rows = null;
             // A value that parses as a non-empty Guid is matched on id, anything else on code.
             if (ABConvert.ToGuid(ledger_group_code) != Guid.Empty)

@@ -1072,7 +1072,7 @@ namespace ABServer
                         ret.Caption = "Stock Valuation";
                         ds = GetMisc(apiData, "select count(*) as cnt " +
                                                 " from mst_item " +
-                                                " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Primary, out error, true);
+                                                " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Online, out error, true);
                         if (AbValidateData.IsNotValidDataSet(ds) == false && ABConvert.ToInt32(ds.Tables[0].Rows[0]["cnt"]) > 6000)
                         {
                             oQuery = new Query("select 0 as value");
@@ -1206,7 +1206,7 @@ namespace ABServer
                         break;
                 }
 
-                if (ds == null && string.IsNullOrEmpty(error)) ds = GetMisc(apiData, oQuery, DatabaseType.Primary, out error, true);
+                if (ds == null && string.IsNullOrEmpty(error)) ds = GetMisc(apiData, oQuery, DatabaseType.Online, out error, true);
                 if (AbValidateData.IsNotValidDataSet(ds) == false)
                 {
                     DataRow dr = ds.Tables[0].Rows[0];

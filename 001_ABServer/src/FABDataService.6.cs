@@ -15,13 +15,13 @@ namespace ABServer
             DataSet dsItem;
             if (!String.IsNullOrWhiteSpace(ItemMappingCode))
             {
-                dsItem = GetMisc(apiData, "select item_id from mst_item_mapping_code where enterprise_id = '" + apiData.enterprise_id + "' and mapping_code = '" + SqlText(ItemMappingCode) + "' and company_id in ('" + apiData.company_id + "', '" + ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id + "') ", DatabaseType.VDCloud, out missingParametesrs, true);
+                dsItem = GetMisc(apiData, "select item_id from mst_item_mapping_code where enterprise_id = '" + apiData.enterprise_id + "' and mapping_code = '" + SqlText(ItemMappingCode) + "' and company_id in ('" + apiData.company_id + "', '" + ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id + "') ", DatabaseType.Online, out missingParametesrs, true);
                 if (AbValidateData.IsNotValidDataSet(dsItem))
                     return String.Empty;
                 return ABConvert.ToString(dsItem.Tables[0].Rows[0]["item_id"]);
             }
             
-            dsItem = GetMisc(apiData, "select id from mst_item where enterprise_id = '" + apiData.enterprise_id + "' and name = '" + SqlText(ItemName) + "' and company_id in ('" + apiData.company_id + "', '" + ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id + "') ", DatabaseType.VDCloud, out missingParametesrs, true);
+            dsItem = GetMisc(apiData, "select id from mst_item where enterprise_id = '" + apiData.enterprise_id + "' and name = '" + SqlText(ItemName) + "' and company_id in ('" + apiData.company_id + "', '" + ServerStatic.GetCompanyGeneralSetup(apiData).parent_company_id + "') ", DatabaseType.Online, out missingParametesrs, true);
             if (AbValidateData.IsNotValidDataSet(dsItem))
                 return String.Empty;
             return ABConvert.ToString(dsItem.Tables[0].Rows[0]["id"]);
@@ -57,7 +57,7 @@ namespace ABServer
             {
                 if(cSetup.is_multi_location && ABConvert.ToGuid(location_id) != Guid.Empty)
                     filterQuery += " and ifnull(branch_id, '') = '" + SqlText(location_id) + "'";
-                dsBudget = DataAccess.GetData(apiData, DatabaseType.VDCloud, DataAccess.GetQuerySubType.GetBudgetAtDisplay, out missingParametesrs, new QueryParamML(ParamTypeML.Guid, ledger_id, 0), new QueryParamML(ParamTypeML.DateTime, vdate, 0), new QueryParamML(ParamTypeML.ReplaceInQuery, filterQuery, 0));
+                dsBudget = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetBudgetAtDisplay, out missingParametesrs, new QueryParamML(ParamTypeML.Guid, ledger_id, 0), new QueryParamML(ParamTypeML.DateTime, vdate, 0), new QueryParamML(ParamTypeML.ReplaceInQuery, filterQuery, 0));
             }
             else if (fSetup.budget_exceed_control == ABBudgetExceedControl.RelaxedAndAllowReceiptExceedingBudget || fSetup.budget_exceed_control == ABBudgetExceedControl.DontCheckForBudget)
             {
@@ -66,7 +66,7 @@ namespace ABServer
                 if (iSetup.IsApplicable(AbProjectMaterialCostTracking.Project) && fSetup.budget_exceed_control == ABBudgetExceedControl.DontCheckForBudget && ABConvert.ToGuid(site_id) != Guid.Empty) 
                     filterQuery += " and ifnull(site_id, '') = '" + SqlText(site_id) + "'";
 
-                dsBudget = GetMisc(apiData, "select sum(amount) as budget  from con_budget_allocation  where gl_id = (select under_ledger_group_id from mst_ledger where id = '" + SqlText(ledger_id) + "') " + filterQuery, DatabaseType.VDCloud, out missingParametesrs, true);
+                dsBudget = GetMisc(apiData, "select sum(amount) as budget  from con_budget_allocation  where gl_id = (select under_ledger_group_id from mst_ledger where id = '" + SqlText(ledger_id) + "') " + filterQuery, DatabaseType.Online, out missingParametesrs, true);
             }
             if (AbValidateData.IsNotValidDataSet(dsBudget))
                 return 0.0;

@@ -23,7 +23,7 @@ namespace ABServer
                 #endregion get user object
 
                 string errorString = string.Empty;
-                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.ABData, DataAccess.GetQuerySubType.Display_PartyBrandwiseCharges, out errorString,
+                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_PartyBrandwiseCharges, out errorString,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, master_id),
                     new QueryParamML(ParamTypeML.Int, master_type == ABGeneral.AbMenuMaster.Branch ? ABGeneral.AbMenuMaster.Party.GetHashCode() : ABGeneral.AbMenuMaster.Ledger.GetHashCode()));
                 if (!string.IsNullOrWhiteSpace(errorString)) return new ABGeneral.ABServiceRetObject(APIReturnCode.Error, errorString);
@@ -66,7 +66,7 @@ namespace ABServer
 
                 AbICompanyGeneralSetup comGenSetup = ServerStatic.GetCompanyGeneralSetup(apiData);
                 string errorString = string.Empty;
-                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.ABData, DataAccess.GetQuerySubType.DisplayMstCurrencyConversionRate, out errorString,
+                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstCurrencyConversionRate, out errorString,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, master_id),
@@ -112,7 +112,7 @@ namespace ABServer
 
                 if (mode == "All" || mode == "KeyFiguresGroup")
                 {
-                    dsMiscDataSet = GetMisc(apiData, "select * from con_user_dashboard_keyfigure where enterprise_id = '" + apiData.enterprise_id + "' and user_id = '" + safeUserId + "' order by seq ", DatabaseType.ABData, out errorString);
+                    dsMiscDataSet = GetMisc(apiData, "select * from con_user_dashboard_keyfigure where enterprise_id = '" + apiData.enterprise_id + "' and user_id = '" + safeUserId + "' order by seq ", DatabaseType.Online, out errorString);
                     if (!string.IsNullOrWhiteSpace(errorString)) return new ABGeneral.ABServiceRetObject(APIReturnCode.Error, errorString);
                     if (!AbValidateData.IsNotValidDataSet(dsMiscDataSet))
                     {
@@ -188,7 +188,7 @@ namespace ABServer
                 
                 if (mode == "All" || mode == "Widget")
                 {
-                    dsMiscDataSet = GetMisc(apiData, "select * from con_user_dashboard_widget where enterprise_id = '" + apiData.enterprise_id + "' and user_id = '" + safeUserId + "' order by seq ", DatabaseType.ABData, out errorString);
+                    dsMiscDataSet = GetMisc(apiData, "select * from con_user_dashboard_widget where enterprise_id = '" + apiData.enterprise_id + "' and user_id = '" + safeUserId + "' order by seq ", DatabaseType.Online, out errorString);
                     if (!string.IsNullOrWhiteSpace(errorString)) return new ABGeneral.ABServiceRetObject(APIReturnCode.Error, errorString);
                     if (!AbValidateData.IsNotValidDataSet(dsMiscDataSet))
                     {
@@ -264,7 +264,7 @@ namespace ABServer
                 #endregion get user object
 
                 string errorString = string.Empty;
-                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.ABData, DataAccess.GetQuerySubType.DisplayMstMetalRate, out errorString,
+                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstMetalRate, out errorString,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
                 if (!string.IsNullOrWhiteSpace(errorString)) return new ABGeneral.ABServiceRetObject(APIReturnCode.Error, errorString);
 
@@ -297,7 +297,7 @@ namespace ABServer
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
 
                 string errorString = string.Empty;
-                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.ABData, DataAccess.GetQuerySubType.DisplayParty, out errorString,
+                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayParty, out errorString,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, party_id));
                 if (!string.IsNullOrWhiteSpace(errorString)) return new ABGeneral.ABServiceRetObject(APIReturnCode.Error, errorString);
 
@@ -411,7 +411,7 @@ namespace ABServer
                 #region contact detail
 
                 errorString = string.Empty;
-                DataSet dsContactDataSet = DataAccess.GetData(apiData, DatabaseType.ABData, DataAccess.GetQuerySubType.DisplayPartyContactDetail, out errorString,
+                DataSet dsContactDataSet = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayPartyContactDetail, out errorString,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.Guid, party_id));
@@ -459,7 +459,7 @@ namespace ABServer
                 if (retObj.ReturnCode != APIReturnCode.OK) return retObj;
 
                 string errorString = string.Empty;
-                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.ABData, DataAccess.GetQuerySubType.DisplayItemSpecificationType, out errorString,
+                DataSet dsDataSet = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayItemSpecificationType, out errorString,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(errorString)) return new ABGeneral.ABServiceRetObject(APIReturnCode.Error, errorString);

@@ -54,7 +54,7 @@ namespace ABServer
                     // Parameters are passed in the order enterprise, company, record id. The query
                     // binds them by position, so this order must be kept.
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplayComplaintMaster,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new
@@ -133,7 +133,7 @@ namespace ABServer
                     // Parameters are passed as enterprise, company, id, in the order the query
                     // expects.
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplayItemSpecificationGroup,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new
@@ -203,7 +203,7 @@ namespace ABServer
                     // The enterprise and company ids come from the caller's extended data, so the
                     // lookup is limited to that tenant and company.
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplayComplaintCategory,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new
@@ -271,7 +271,7 @@ namespace ABServer
 
                     string error;
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplayItemSpecificationTemplate,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new
@@ -382,7 +382,7 @@ namespace ABServer
                 }
 
 
-                DataSet dataset = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.Display_EmailSMSTemplate, out error, new QueryParamML(ParamTypeML.Guid, id));
+                DataSet dataset = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_EmailSMSTemplate, out error, new QueryParamML(ParamTypeML.Guid, id));
                 if (!string.IsNullOrWhiteSpace(error))
                 {
                     return null;
@@ -474,7 +474,7 @@ namespace ABServer
 
                     string error;
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.Display_ItemSpecification,
                         out error, new QueryParamML(ParamTypeML.Guid, item_id));
 
@@ -537,7 +537,7 @@ namespace ABServer
 
                     string error;
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplayItemSpecificationValue,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new
@@ -608,7 +608,7 @@ namespace ABServer
 
                     string error;
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplayFreeItemTemplate,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new
@@ -690,7 +690,7 @@ namespace ABServer
 
                     string error;
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplaySuggestedItemTemplate,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new
@@ -773,7 +773,7 @@ namespace ABServer
 
                     string error;
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplaySimilarItemTemplate,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new
@@ -857,7 +857,7 @@ namespace ABServer
                     // The query for item sets is used with the same parameter order: enterprise,
                     // company, id.
                     DataSet dataset = DataAccess.GetData(extdata,
-                        DatabaseType.Transaction,
+                        DatabaseType.Online,
                         DataAccess.GetQuerySubType.DisplayItemSetTemplate,
                         out error, new QueryParamML(ParamTypeML.Guid, extdata.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, extdata.company_id), new

@@ -42,7 +42,7 @@ namespace ABServer
                     return service_ret;
 
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayCity, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayCity, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 // A query error is checked before the empty-set test, so a failed query reports
@@ -105,7 +105,7 @@ namespace ABServer
                     return service_ret;
 
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayExpenseHead, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayExpenseHead, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))
@@ -160,7 +160,7 @@ namespace ABServer
                     return service_ret;
 
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayInvestment, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayInvestment, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))
@@ -215,7 +215,7 @@ namespace ABServer
                     return service_ret;
                 
                 // error_msg is declared inline here, so it is assigned only by GetData.
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayCoupon, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayCoupon, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id),new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))
@@ -305,7 +305,7 @@ namespace ABServer
                 if (service_ret.ReturnCode != APIReturnCode.OK)
                     return service_ret;
 
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayBankRef, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayBankRef, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))
@@ -360,7 +360,7 @@ namespace ABServer
                 // id, with no company id. A role is therefore found across the whole enterprise
                 // rather than within one company. Keep the parameter list in step with the query
                 // text for DisplayUserRole.
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayUserRole, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), 
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayUserRole, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), 
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))
@@ -420,7 +420,7 @@ namespace ABServer
                 if (service_ret.ReturnCode != APIReturnCode.OK)
                     return service_ret;
 
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayWorkProject, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayWorkProject, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))
@@ -494,7 +494,7 @@ namespace ABServer
                 if (service_ret.ReturnCode != APIReturnCode.OK)
                     return service_ret;
 
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayWorkProjectStage, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayWorkProjectStage, out string error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))
@@ -554,7 +554,7 @@ namespace ABServer
                 string error_msg = string.Empty;
                 // The query sub type name here has an underscore, unlike the other Display values.
                 // It must match the DataAccess enum member exactly.
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.Display_ProjectRevenueCategory, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.Display_ProjectRevenueCategory, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))
@@ -611,7 +611,7 @@ namespace ABServer
                     return service_ret;
 
                 string error_msg = string.Empty;
-                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Transaction, DataAccess.GetQuerySubType.DisplayWorkActivity, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
+                DataSet ds = DataAccess.GetData(ext_data, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayWorkActivity, out error_msg, new QueryParamML(ParamTypeML.Guid, ext_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, ext_data.company_id),
                     new QueryParamML(ParamTypeML.Guid, id));
 
                 if (!string.IsNullOrWhiteSpace(error_msg))

@@ -56,7 +56,7 @@ namespace ABServer
                         $@"select product_type 
  from ent_subscription 
  where enterprise_id = '{apiData.enterprise_id}' and company_id = '{apiData.company_id}'", 
-                        DatabaseType.Xerp, 
+                        DatabaseType.Static, 
                         out msg, 
                         emptyDataSetWhenError: true);
 
@@ -68,7 +68,7 @@ namespace ABServer
                     }
                 }
 
-                lstSelectDataSet.Add(new SetDataInfo(DatabaseType.Log, DataAccess.SetQuerySubType.SaveLoginLog,
+                lstSelectDataSet.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveLoginLog,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -83,7 +83,7 @@ namespace ABServer
                 {
                     if (apiData.GetClientType() == ABClientType.Desktop || apiData.GetClientType() == ABClientType.Mobile)
                     {
-                        lstSelectDataSet.Add(new SetDataInfo(DatabaseType.Others, DataAccess.SetQuerySubType.UpdateLoginCount,
+                        lstSelectDataSet.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.UpdateLoginCount,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                             new QueryParamML(ParamTypeML.ReplaceInQuery, apiData.GetClientType() == ABClientType.Desktop ? "dsk_log_count" : "mob_log_count")));
                     }
@@ -93,7 +93,7 @@ namespace ABServer
                 // that query already includes this login.
                 DataAccess.SetData(apiData, lstSelectDataSet);
 
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Log,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online,
                         DataAccess.GetQuerySubType.GetEnterpriseCompanyLoginCount,
                         out msg,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -156,7 +156,7 @@ namespace ABServer
                     {
                         DataSet ds_sales_partner = GetMisc(null, $@"select p.city, p.company_name, p.support_email as email, p.support_contact_person as first_name, p.last_name, p.office_address, p.support_phone_no as phone_no
  from partner_onboarding p
- where p.partner_code = '{MySql.Data.MySqlClient.MySqlHelper.EscapeString(apiData.partner_code)}'", DatabaseType.Others, out msg,
+ where p.partner_code = '{MySql.Data.MySqlClient.MySqlHelper.EscapeString(apiData.partner_code)}'", DatabaseType.Support, out msg,
                             emptyDataSetWhenError: true);
 
                         if (!AbValidateData.IsNotValidDataSet(ds_sales_partner))
@@ -205,7 +205,7 @@ namespace ABServer
                                                    "Select * from feedback " +
                                                    " where enterprise_id = '" + apiData.enterprise_id + "' " +
                                                    " and ifnull(rating, 0) <> 0 " + cond + " order by updated_at desc limit 1",
-                                                   DatabaseType.Others,
+                                                   DatabaseType.Support,
                                                    out msg, emptyDataSetWhenError: true);
 
                         // No matching feedback row means the survey is pending.
@@ -292,7 +292,7 @@ namespace ABServer
  where enterprise_id = '{apiData.enterprise_id}' and product_type not in ({ABSubscriptionProductType.ABWeb.GetHashCode()}, 
  {ABSubscriptionProductType.Offline.GetHashCode()}, {ABSubscriptionProductType.Smart.GetHashCode()}, {ABSubscriptionProductType.Advanced.GetHashCode()}, {ABSubscriptionProductType.Premium.GetHashCode()}, {ABSubscriptionProductType.Neo.GetHashCode()})
  and from_period <= '{DateTime.Now.AddMonths(-3).ToString("yyyy-MM-dd")}'", 
- DatabaseType.Xerp, 
+ DatabaseType.Static, 
  out msg, 
  emptyDataSetWhenError: true);
 
@@ -304,7 +304,7 @@ namespace ABServer
             ds = GetMisc(null, $@"Select cu.survey_index, (select count(*) from ab_survey_24_nov where enterprise_id = '{apiData.enterprise_id}' and ifnull(survey_index, 0) = 4) as enterprise_count
  from ab_survey_24_nov cu
  where cu.user_id = '{apiData.user_id}' ", 
- DatabaseType.Others, 
+ DatabaseType.Support, 
  out msg, 
  emptyDataSetWhenError: true);
 
@@ -378,7 +378,7 @@ namespace ABServer
                 " left outer join mst_item on mst_item.id = b.rm_item_id " +
                 " left outer join mst_sub_item on mst_sub_item.id = b.rm_sub_item_id " +
                 " where b.enterprise_id = '" + apiData.enterprise_id + "' and b.company_id = '" + apiData.company_id + "' and b.master_id = '" + bom_master_id + "' order by b.sequence "
-                , DatabaseType.Log, out msg, emptyDataSetWhenError: true);
+                , DatabaseType.Online, out msg, emptyDataSetWhenError: true);
 
             foreach (DataRow drow in ds1.Tables[0].Rows)
             {
@@ -440,7 +440,7 @@ namespace ABServer
                 dt_to = new DateTime(date.Year, 3, 31, 23, 59, 59);
             }
             string msg = "";
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Log,
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online,
                 (sales_case ? DataAccess.GetQuerySubType.GetPartyInvoiceTurnOver : DataAccess.GetQuerySubType.GetPartyDeliveryChallanTurnOver),
                 out msg,
                 new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -479,7 +479,7 @@ namespace ABServer
         {
             string msg = "";
 
-            DataSet ds_db = GetMisc(null, @"select distinct db_name from ent_enterprise order by db_name ", DatabaseType.Xerp, out msg, emptyDataSetWhenError: true);
+            DataSet ds_db = GetMisc(null, @"select distinct db_name from ent_enterprise order by db_name ", DatabaseType.Static, out msg, emptyDataSetWhenError: true);
 
             List<string> lst_tbl = new List<string>();
             // Each entry is "header table.detail table", split on '.' into the two table names
@@ -519,7 +519,7 @@ namespace ABServer
 
                     // A database missing one of these tables gives an empty data set here, so that
                     // table is skipped.
-                    DataSet ds = GetMisc(apiData, qry, DatabaseType.Log, out msg, emptyDataSetWhenError: true);
+                    DataSet ds = GetMisc(apiData, qry, DatabaseType.Online, out msg, emptyDataSetWhenError: true);
 
                     if (!AbValidateData.IsNotValidDataSet(ds))
                     {

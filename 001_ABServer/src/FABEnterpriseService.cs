@@ -203,7 +203,7 @@ namespace ABServer
                 string manager_id = string.Empty;
                 if (!string.IsNullOrWhiteSpace(enterprise.partner_code) && !enterprise.partner_code.StartsWith("#"))
                 {
-                    ds = FABDataService.GetMisc(null, "select id, partner_code, manager_id from partner_onboarding where partner_code = '" + EscapeSql(enterprise.partner_code) + "'", DatabaseType.CRM, out strError);
+                    ds = FABDataService.GetMisc(null, "select id, partner_code, manager_id from partner_onboarding where partner_code = '" + EscapeSql(enterprise.partner_code) + "'", DatabaseType.Support, out strError);
                     if (!AbValidateData.IsNotValidDataSet(ds))
                     {
                         DataRow dr = ds.Tables[0].Rows[0];
@@ -239,7 +239,7 @@ namespace ABServer
 
                 #region Save AB Accounts
                 strError = string.Empty;
-                ds = DataAccess.GetData(null, DatabaseType.CRM, DataAccess.GetQuerySubType.IsEmailExistsInABAccounts, out strError, new QueryParamML(ParamTypeML.String, basic_address.email, 0));
+                ds = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.IsEmailExistsInABAccounts, out strError, new QueryParamML(ParamTypeML.String, basic_address.email, 0));
                 if (!string.IsNullOrWhiteSpace(strError))
                 {
                     ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "****Enterprise Creation Failed: Error in IsEmailExistsInABAccounts, Name: " + enterprise.enterprise_name + ", Phone: " + enterprise.contact_number + ", Email: " + enterprise.email_user_id, "");
@@ -272,7 +272,7 @@ namespace ABServer
                     aa.accounts_manager_id = manager_id;
                     if (ABConvert.ToString(enterprise.partner_code).StartsWith("#"))
                     {
-                        DataSet dsUTM = FABDataService.GetMisc(null, "Select utm_source,utm_medium,utm_campaign from ab_accounts where code=" + ABConvert.ToInt32(enterprise.partner_code.Replace("#", "")), DatabaseType.CRM, out strError);
+                        DataSet dsUTM = FABDataService.GetMisc(null, "Select utm_source,utm_medium,utm_campaign from ab_accounts where code=" + ABConvert.ToInt32(enterprise.partner_code.Replace("#", "")), DatabaseType.Support, out strError);
                         if (!AbValidateData.IsNotValidDataSet(dsUTM))
                         {
                             enterprise.utm_source = ABConvert.ToString(dsUTM.Tables[0].Rows[0]["utm_source"]);
@@ -303,7 +303,7 @@ namespace ABServer
                 }
                 else
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.CRM, DataAccess.SetQuerySubType.UpdateABAccountsAtEnterpriseCreation
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.UpdateABAccountsAtEnterpriseCreation
                         , new QueryParamML(ParamTypeML.Int, ABConvert.ToInt32(ds.Tables[0].Rows[0]["code"]), 0)
                         , new QueryParamML(ParamTypeML.Guid, enterprise_id, 0)
                         ));
@@ -426,7 +426,7 @@ namespace ABServer
                             if (ar2[0].Contains("PM") && hr < 12) { hr = hr + 12; }
                             if (hr >= 24) { hr = 23; }
                             dt = new DateTime(dt.Year, dt.Month, dt.Day, hr, 0, 0);
-                            DataSet dsAccountCode = FABDataService.GetMisc(apiData, "Select code from ab_accounts where enterprise_id = '" + enterprise_id + "'", DatabaseType.CRM, out strError);
+                            DataSet dsAccountCode = FABDataService.GetMisc(apiData, "Select code from ab_accounts where enterprise_id = '" + enterprise_id + "'", DatabaseType.Support, out strError);
                             if (!AbValidateData.IsNotValidDataSet(dsAccountCode))
                             {
                                 FABInternalCRMService.SaveAccountCommunication(new ABAccountsCommunication
@@ -482,7 +482,7 @@ namespace ABServer
         {
             //Insert in Log
             List<SetDataInfo> lstSetData1 = new List<SetDataInfo>();
-            lstSetData1.Add(new SetDataInfo(DatabaseType.CRM, DataAccess.SetQuerySubType.InsertSupportLogMisc
+            lstSetData1.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.InsertSupportLogMisc
                 , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0)
                 , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                 , new QueryParamML(ParamTypeML.Int, LogType.GetHashCode(), 0)
@@ -542,7 +542,7 @@ namespace ABServer
             dsData = FABDataService.GetMisc(apiData, "select id from mst_party "
                 + " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'"
                 + " and ((ucase(gst) <> '' and ucase(gst) = '" + EscapeSql(ABConvert.ToString(dr["gst_no"]).ToUpper()) + "') Or ucase(billing_email) = '" + EscapeSql(ABConvert.ToString(dr["email"]).ToUpper()) + "')"
-                + " limit 1 ", DatabaseType.Data, out strError);
+                + " limit 1 ", DatabaseType.Online, out strError);
             if (!AbValidateData.IsNotValidDataSet(dsData))
             {
                 party_id = ABConvert.ToString(dsData.Tables[0].Rows[0]["id"]);
@@ -917,7 +917,7 @@ namespace ABServer
                 DataSet dsU = null;
                 dsU = FABDataService.GetMisc(apiData, "select phone_no "
                     + " from ent_user "
-                    + " where id = '" + apiData.user_id + "' ", DatabaseType.Data, out strError);
+                    + " where id = '" + apiData.user_id + "' ", DatabaseType.Online, out strError);
                 if (ABConvert.IsEmptyDataSet(dsU)) { return new ABServiceRetObject(APIReturnCode.Error, "User Not found in database"); }
                 if (ABConvert.ToString(dsU.Tables[0].Rows[0]["phone_no"]) == "" || ABConvert.ToString(dsU.Tables[0].Rows[0]["phone_no"]).Length < 10) { return new ABServiceRetObject(APIReturnCode.Error, "User Phone number is missing"); }
                 from_phone_no = ABConvert.ToString(dsU.Tables[0].Rows[0]["phone_no"]);
@@ -990,7 +990,7 @@ namespace ABServer
                               + EscapeSql(drCall["CallerName"]) + "','"
                               + EscapeSql(drCall["Uri"]) + "','"
                               + EscapeSql(drCall["RecordingUrl"]) + "') "
-                        , DatabaseType.Data, null);
+                        , DatabaseType.Online, null);
                 }
                 return new ABServiceRetObject(APIReturnCode.Success, "Connected");
             }
@@ -1011,7 +1011,7 @@ namespace ABServer
                 if (AbValidateData.IsValidGUID(user_id))
                 {
                     ds = FABDataService.GetMisc(null, "select phone from crm_user "
-                        + " where id = '" + user_id + "' ", DatabaseType.CRM, out strError);
+                        + " where id = '" + user_id + "' ", DatabaseType.Support, out strError);
                     if (ABConvert.IsEmptyDataSet(ds)) { return new ABServiceRetObject(APIReturnCode.Error, "Agent Not found in database"); }
                     if (ABConvert.ToString(ds.Tables[0].Rows[0]["phone"]) == "" || ABConvert.ToString(ds.Tables[0].Rows[0]["phone"]).Length < 10) { return new ABServiceRetObject(APIReturnCode.Error, "Agent Phone number is missing"); }
                     from_phone_no = ABConvert.ToString(ds.Tables[0].Rows[0]["phone"]);
@@ -1069,7 +1069,7 @@ namespace ABServer
                               + EscapeSql(drCall["CallerName"]) + "','"
                               + EscapeSql(drCall["Uri"]) + "','"
                               + EscapeSql(drCall["RecordingUrl"]) + "') "
-                        , DatabaseType.CRM, null);
+                        , DatabaseType.Support, null);
                 }
                 return new ABServiceRetObject(APIReturnCode.Success, "Connected");
             }
@@ -1179,7 +1179,7 @@ namespace ABServer
                     }
                     else if (!string.IsNullOrWhiteSpace(SubscriptionInformation.partner_code))
                     {
-                        ds = FABDataService.GetMisc(null, "select rate_type from partner_onboarding where partner_code = '" + EscapeSql(SubscriptionInformation.partner_code) + "'", DatabaseType.CRM, out strError);
+                        ds = FABDataService.GetMisc(null, "select rate_type from partner_onboarding where partner_code = '" + EscapeSql(SubscriptionInformation.partner_code) + "'", DatabaseType.Support, out strError);
                         if (AbValidateData.IsNotValidDataSet(ds) == false)
                         {
                             if (ABConvert.ToInt32(ds.Tables[0].Rows[0]["rate_type"]) == AbPartnerRateType.International.GetHashCode())
@@ -1424,7 +1424,7 @@ namespace ABServer
             if (dt == null || dt.Rows.Count <= 0) { return new ABServiceRetObject(APIReturnCode.Success, ""); }
             foreach (DataRow dr in dt.Rows)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Data, DataAccess.SetQuerySubType.SaveReportInFavourite
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveReportInFavourite
                     , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0)
                     , new QueryParamML(ParamTypeML.Guid, to_enterprise_id, 0)
@@ -1814,11 +1814,11 @@ namespace ABServer
             { //Copy All Parameters from Sample Company
                 if (AbValidateData.IsValidGUID(apiDataSample.company_id))
                 {
-                    dsSample = DataAccess.GetData(apiDataSample, DatabaseType.Data, DataAccess.GetQuerySubType.Display_EmailSMSSetup, out strError
+                    dsSample = DataAccess.GetData(apiDataSample, DatabaseType.Online, DataAccess.GetQuerySubType.Display_EmailSMSSetup, out strError
                         , new QueryParamML(ParamTypeML.Guid, apiDataSample.enterprise_id, 0)
                         , new QueryParamML(ParamTypeML.Guid, apiDataSample.company_id, 0)
                         , new QueryParamML(ParamTypeML.ReplaceInQuery, "", 0));
-                    dsPrintSample = DataAccess.GetData(apiDataSample, DatabaseType.Data, DataAccess.GetQuerySubType.GetPrintConfiguration, out strError
+                    dsPrintSample = DataAccess.GetData(apiDataSample, DatabaseType.Online, DataAccess.GetQuerySubType.GetPrintConfiguration, out strError
                                     , new QueryParamML(ParamTypeML.Guid, apiDataSample.enterprise_id, 0)
                                     , new QueryParamML(ParamTypeML.Guid, apiDataSample.company_id, 0)
                                     , new QueryParamML(ParamTypeML.ReplaceInQuery, "", 0));
@@ -1962,7 +1962,7 @@ namespace ABServer
             {
                 DataSet ds = FABDataService.GetMisc(null, "Select ivr_agent_id "
                 + " from crm_user "
-                + " where id = '" + EscapeSql(user_id) + "' ", DatabaseType.CRM, out strError);
+                + " where id = '" + EscapeSql(user_id) + "' ", DatabaseType.Support, out strError);
                 if (AbValidateData.IsNotValidDataSet(ds)) { return new ABServiceRetObject(APIReturnCode.Error, "Invalid Input: user_id"); }
 
                 DataRow dr = ds.Tables[0].Rows[0];

@@ -460,7 +460,7 @@ namespace ABServer
                     " (select sum(case when debit_credit = " + ((int)AbDebitCredit.Debit).ToString() + " then amount else -amount end) from et_transaction_master tm where tm.gl_id = L.id " + branch + " and vdate <= " + dateString + " and vid <> '" + ABConvert.ToGuid(vid) + "' and ifnull(tm.approval_status,0) = 1) as balance " +
                         " from mst_ledger l " +
                         " where l.enterprise_id = '" + apiData.enterprise_id + "' and l.company_id = '" + apiData.company_id + "' and l.id = '" + ABConvert.ToGuid(posting.gl.id) + "' "
-                        , DatabaseType.Operation, out query, true);
+                        , DatabaseType.Online, out query, true);
                 }
                 else if (financeSetup.budget_exceed_control == ABBudgetExceedControl.Group || financeSetup.budget_exceed_control == ABBudgetExceedControl.Project_Site)
                 {
@@ -475,7 +475,7 @@ namespace ABServer
                         " (select sum(case when debit_credit = " + ((int)AbDebitCredit.Debit).ToString() + " then amount else -amount end) from et_transaction_master tm left outer join mst_ledger on mst_ledger.id = tm.gl_id where mst_ledger.under_ledger_group_id = L.under_ledger_group_id " + attributeCond + " and vid <> '" + ABConvert.ToGuid(vid) + "' and ifnull(tm.approval_status,0) = 1) as balance " +
                             " from mst_ledger l " +
                             " where l.enterprise_id = '" + apiData.enterprise_id + "' and l.company_id = '" + apiData.company_id + "' and l.id = '" + ABConvert.ToGuid(posting.gl.id) + "' "
-                            , DatabaseType.Operation, out query, true);
+                            , DatabaseType.Online, out query, true);
                 }
                 if (!IsNotValidDataSet(ds))
                 {
@@ -520,7 +520,7 @@ namespace ABServer
 
             ABServiceRetObject retObject = new ABServiceRetObject(APIReturnCode.ERROR, "Error");
             string query = string.Empty;
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Operation, DataAccess.GetQuerySubType.GetCashLedgerBalance, out query,
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetCashLedgerBalance, out query,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.ReplaceInQuery, cash_gl_ids),
@@ -597,7 +597,7 @@ namespace ABServer
                 return 1;
             string query = "";
             DataSet ds = FABDataService.GetMisc(apiData, "select base_currency_code from con_setup_general " +
-                " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + generalSetup.parent_company_id + "'", DatabaseType.Operation, out query, true);
+                " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + generalSetup.parent_company_id + "'", DatabaseType.Online, out query, true);
             if (IsNotValidDataSet(ds))
                 return 1;
             string parent_cur_code = ABConvert.ToString(ds.Tables[0].Rows[0]["base_currency_code"]);
@@ -605,7 +605,7 @@ namespace ABServer
                 return 1;
             // The parent company's own rate table is tried first. A rate of zero is treated as
             // missing.
-            ds = DataAccess.GetData(apiData, DatabaseType.Operation, DataAccess.GetQuerySubType.GetCurrencyConversionRate, out query,
+            ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetCurrencyConversionRate, out query,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, generalSetup.parent_company_id),
                 new QueryParamML(ParamTypeML.Date, effective_from),
@@ -628,7 +628,7 @@ namespace ABServer
                 " from currency_rate " +
                 " where year(dated) = " + dt.Year + " and month(dated) = " + dt.Month + " and day(dated) = " + dt.Day +
                 " and ((from_cur_code = '" + from_cur_sql + "' and to_cur_code = '" + to_cur_sql + "') OR (from_cur_code = '" + to_cur_sql + "' and to_cur_code = '" + from_cur_sql + "')) "
-                , DatabaseType.General, out query, true);
+                , DatabaseType.Static, out query, true);
             if (!IsNotValidDataSet(ds))
             {
                 DataRow dr = ds.Tables[0].Rows[0];
@@ -644,7 +644,7 @@ namespace ABServer
             {
                 //save the rate for next use
                 List<SetDataInfo> lstQueries = new List<SetDataInfo>();
-                lstQueries.Add(new SetDataInfo(DatabaseType.General, DataAccess.SetQuerySubType.SaveCurrencyRateInEnterprise,
+                lstQueries.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveCurrencyRateInEnterprise,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.String, from_cur_code, 5),

@@ -201,7 +201,7 @@ namespace ABServer
                 + " where l.enterprise_id = '" + EscapeSqlValue(apiData.enterprise_id, false) + "' and l.company_id = '" + EscapeSqlValue(apiData.company_id, false) + "' "
                 + " and l.id = '" + EscapeSqlValue(location_id, false) + "'"
 
-                  ), DatabaseType.MY_SQL, out strErrorMsg);
+                  ), DatabaseType.Online, out strErrorMsg);
 
             if (!string.IsNullOrWhiteSpace(strErrorMsg))
             {
@@ -559,7 +559,7 @@ namespace ABServer
                             "select tax_from_party " +
                             " from mst_party " +
                             " where company_id = '" + EscapeSqlValue(apiData.company_id, true) + "' and id = '" + EscapeSqlValue(contra_party_id, true) + "'",
-                            DatabaseType.MY_SQL, out cnt);
+                            DatabaseType.Online, out cnt);
 
                         if(!AbValidateData.IsNotValidDataSet(ds))
                         {

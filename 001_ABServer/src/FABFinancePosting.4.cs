@@ -25,7 +25,7 @@ namespace ABServer
 				return;
 
 			//Delete old records
-			lstSetData.Add(new SetDataInfo(DatabaseType.masterDB, DataAccess.SetQuerySubType.DeleteExtraCost, new QueryParamML[]{
+			lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteExtraCost, new QueryParamML[]{
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.Guid, vid),
@@ -79,7 +79,7 @@ namespace ABServer
 																" left outer join tr_invoice_detail inv_det on inv_det.id = l.detail_id) " +
 																" left outer join tr_invoice inv on inv.id = inv_det.vid) " +
 																" where l.enterprise_id = '" + apiData.enterprise_id + "' and l.company_id = '" + apiData.company_id + "' " +
-																" and inv.id = '" + PO + "' and l.vtype = " + AbMenuMaster.PurchaseOrder.GetHashCode() + " and l.parent_vtype = " + AbMenuMaster.GoodsReceipt.GetHashCode()), DatabaseType.masterDB, out errFieldName2, true);
+																" and inv.id = '" + PO + "' and l.vtype = " + AbMenuMaster.PurchaseOrder.GetHashCode() + " and l.parent_vtype = " + AbMenuMaster.GoodsReceipt.GetHashCode()), DatabaseType.Online, out errFieldName2, true);
 				}
 				else
 				{
@@ -87,7 +87,7 @@ namespace ABServer
 																" from tr_invoice_detail inv_det " +
 																" left outer join tr_invoice inv on inv.id = inv_det.vid " +
 																" where inv_det.enterprise_id = '" + apiData.enterprise_id + "' and inv_det.company_id = '" + apiData.company_id + "' " +
-																" and inv.id = '" + PO + "' and inv_det.vtype = " + AbMenuMaster.PurchaseOrder.GetHashCode(), DatabaseType.masterDB, out errFieldName2, true);
+																" and inv.id = '" + PO + "' and inv_det.vtype = " + AbMenuMaster.PurchaseOrder.GetHashCode(), DatabaseType.Online, out errFieldName2, true);
 				}
 
 				if (AbValidateData.IsNotValidDataSet(dsDet))
@@ -99,7 +99,7 @@ namespace ABServer
 					string item_id = ABConvert.ToString(r["item_id"]);
 					double amt = post.amount * ratio;
 					if (amt != 0)
-						lstSetData.Add(new SetDataInfo(DatabaseType.masterDB, DataAccess.SetQuerySubType.SaveExtraCost, new QueryParamML[]{
+						lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveExtraCost, new QueryParamML[]{
 						new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
 						new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
 						new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -101,7 +101,7 @@ namespace ABServer
 
                                                                      " left outer join tr_invoice advinv on advinv.id = so_vs_advinv.vid " +
 
-                                                                     " where so_vs_disp.detail_id = '" + parent_detail_id + "' and ifnull(advinv.payment_stage, 0) = " + ABPaymentStageOption.ADVANCE.GetHashCode(), DatabaseType.MYSQL, out sqlCommand, true);
+                                                                     " where so_vs_disp.detail_id = '" + parent_detail_id + "' and ifnull(advinv.payment_stage, 0) = " + ABPaymentStageOption.ADVANCE.GetHashCode(), DatabaseType.Online, out sqlCommand, true);
 
                                     // If no advance invoice is found for the line, no adjustment
                                     // is posted for it.
@@ -180,7 +180,7 @@ namespace ABServer
 
                                                                      " left outer join tr_invoice prginv on prginv.id = disp_vs_prginv.vid " +
 
-                                                                     " where disp_vs_prginv.parent_detail_id = '" + parent_detail_id + "' and ifnull(prginv.payment_stage, 0) = " + ABPaymentStageOption.NORMAL.GetHashCode(), DatabaseType.MYSQL, out sqlCommand, true);
+                                                                     " where disp_vs_prginv.parent_detail_id = '" + parent_detail_id + "' and ifnull(prginv.payment_stage, 0) = " + ABPaymentStageOption.NORMAL.GetHashCode(), DatabaseType.Online, out sqlCommand, true);
 
                                         if (!AbValidateData.IsNotValidDataSet(dsMisc))
                                         {
@@ -267,7 +267,7 @@ namespace ABServer
 
                                                                      " from tr_deilvery disp " +
 
-                                                                     " where disp.id = '" + vid + "'", DatabaseType.MYSQL, out sqlCommand, true);
+                                                                     " where disp.id = '" + vid + "'", DatabaseType.Online, out sqlCommand, true);
 
                                     if (!AbValidateData.IsNotValidDataSet(dsMisc))
                                     {
@@ -375,7 +375,7 @@ namespace ABServer
 
                                                                          " left outer join tr_invoice advinv on advinv.id = po_vs_advinv.vid " +
 
-                                                                         " where po_vs_grn.detail_id = '" + parent_detail_id + "' and ifnull(advinv.payment_stage, 0) = " + ABPaymentStageOption.ADVANCE.GetHashCode(), DatabaseType.MYSQL, out sqlCommand, true);
+                                                                         " where po_vs_grn.detail_id = '" + parent_detail_id + "' and ifnull(advinv.payment_stage, 0) = " + ABPaymentStageOption.ADVANCE.GetHashCode(), DatabaseType.Online, out sqlCommand, true);
 
                                         if (!AbValidateData.IsNotValidDataSet(dsMisc))
                                         {
@@ -435,7 +435,7 @@ namespace ABServer
 
                                                                          " left outer join tr_invoice prginv on prginv.id = grn_vs_prginv.vid " +
 
-                                                                         " where grn_vs_prginv.parent_detail_id = '" + parent_detail_id + "' and ifnull(prginv.payment_stage, 0) = " + ABPaymentStageOption.NORMAL.GetHashCode(), DatabaseType.MYSQL, out sqlCommand, true);
+                                                                         " where grn_vs_prginv.parent_detail_id = '" + parent_detail_id + "' and ifnull(prginv.payment_stage, 0) = " + ABPaymentStageOption.NORMAL.GetHashCode(), DatabaseType.Online, out sqlCommand, true);
 
                                             if (!AbValidateData.IsNotValidDataSet(dsMisc))
                                             {
@@ -512,7 +512,7 @@ namespace ABServer
 
                                                                      " from tr_deilvery grn " +
 
-                                                                     " where grn.id = '" + vid + "'", DatabaseType.MYSQL, out sqlCommand, true);
+                                                                     " where grn.id = '" + vid + "'", DatabaseType.Online, out sqlCommand, true);
 
                                         if (!AbValidateData.IsNotValidDataSet(dsMisc))
                                         {
@@ -777,7 +777,7 @@ namespace ABServer
 
                                                                                  " left outer join mst_project_revenue_category rc on rc.id = mst_item.project_revenue_category_id " +
 
-                                                                                 " where mst_item.id = '" + ABConvert.ToGuid(item.item.id) + "'", DatabaseType.MYSQL, out sqlCommand, true);
+                                                                                 " where mst_item.id = '" + ABConvert.ToGuid(item.item.id) + "'", DatabaseType.Online, out sqlCommand, true);
 
                                                 if (!AbValidateData.IsNotValidDataSet(dsMisc))
                                                 {

@@ -170,7 +170,7 @@ namespace ABServer
 
                 case AbMenuMaster.City:
                     // A city clashes with another of the same name under the same state (its parent).
-                    DataSet dsCity = FABDataService.GetMiscParam( apiData, "select id from mst_city where company_id = @1 and state_id = @2 and name = @3 and id <> @4", DatabaseType.TransDB,
+                    DataSet dsCity = FABDataService.GetMiscParam( apiData, "select id from mst_city where company_id = @1 and state_id = @2 and name = @3 and id <> @4", DatabaseType.Online,
                         out string cityError, new QueryParamML( ParamTypeML.Guid, apiData.company_id ), new QueryParamML( ParamTypeML.Guid, parent_id ),
                         new QueryParamML( ParamTypeML.String, name ), new QueryParamML( ParamTypeML.String, ABConvert.ToString( id ) ) );
                     if ( !string.IsNullOrWhiteSpace( cityError ) ) return new ABServiceRetObject( APIReturnCode.OtherServerError, cityError );
@@ -182,7 +182,7 @@ namespace ABServer
                 return new ABServiceRetObject( APIReturnCode.Success, "" );
 
             string errorMessage = "";
-            DataSet ds = FABDataService.GetMisc( apiData, sSql, DatabaseType.TransDB, out errorMessage );
+            DataSet ds = FABDataService.GetMisc( apiData, sSql, DatabaseType.Online, out errorMessage );
             // A query error is returned as a failure before the data set is examined, so a failed
             // lookup is never read as "no duplicate".
             if ( !string.IsNullOrWhiteSpace( errorMessage ) )

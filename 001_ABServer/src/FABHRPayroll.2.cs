@@ -64,7 +64,7 @@ namespace ABServer
                 // Process mode and display mode run different stored queries. Only process mode
                 // recalculates pay; display mode returns the stored figures with a status.
                 DataAccess.GetQuerySubType querytype = filter.is_process ? DataAccess.GetQuerySubType.HRPayrollProcess : DataAccess.GetQuerySubType.HRPayrollDisplay;
-                DataSet gl = DataAccess.GetData(extData, DatabaseType.MYSQL, querytype, out error, param);
+                DataSet gl = DataAccess.GetData(extData, DatabaseType.Online, querytype, out error, param);
                 if (!string.IsNullOrWhiteSpace(error)) { return new ABServiceRetObject(APIReturnCode.Failed, error); }
                 // An empty result is reported as RecordNotFound, not as a failure.
                 if (ABConvert.IsEmptyDataSet(gl)) { return new ABServiceRetObject(APIReturnCode.RecordNotFound, "No Record Found"); }
@@ -127,7 +127,7 @@ namespace ABServer
                             " where enterprise_id = '" + extData.enterprise_id + "' and company_id = '" + extData.company_id + "' and gl_id = '" + liabilitygl + "' and vdate <= #" + month_end_date.ToString("MM/dd/yyyy hh:mm:ss") + "# " +
                             " group by (attribute" + attribute_number_advance + "_id & '') " +
                             " having sum(iif(debit_credit = 0, amount, -amount)) > 0 " +
-                            ""), DatabaseType.MYSQL, out error, true);
+                            ""), DatabaseType.Online, out error, true);
                         if (!AbValidateData.IsNotValidDataSet(advancedset))
                         {
                             foreach (DataRow row in gl.Tables[0].Rows)
@@ -209,7 +209,7 @@ namespace ABServer
                             wages_state_id = basicSetup.address.state;
                             // A single-location company takes its state from the company address.
                             // Multi-location companies use each row's own state.
-                            DataSet state = FABDataService.GetMisc(extData, "select code_no from mst_state where enterprise_id = '" + extData.enterprise_id + "' and company_id = '" + extData.company_id + "' and id = '" + (wages_state_id ?? "").Replace("'", "''") + "'", DatabaseType.MYSQL, out error, true);
+                            DataSet state = FABDataService.GetMisc(extData, "select code_no from mst_state where enterprise_id = '" + extData.enterprise_id + "' and company_id = '" + extData.company_id + "' and id = '" + (wages_state_id ?? "").Replace("'", "''") + "'", DatabaseType.Online, out error, true);
                             if (!AbValidateData.IsNotValidDataSet(state)) { wages_state_code_no = ABConvert.ToInt32(state.Tables[0].Rows[0]["code_no"]); }
                         }
                         else { wages_state_id = ABConvert.ToString(drprocess["state_id"]); wages_state_code_no = ABConvert.ToInt32(drprocess["state_code_no"]); }

@@ -185,7 +185,7 @@ namespace ABServer {
 		// no row is found the code stays 0 and the empty default branch is taken.
 		if (state_code == 0) {
 			System.Data.DataSet ds = FABDataService.GetMisc(apiData,
-				"select code_no from mst_state where id = '" + MySqlHelper.EscapeString(state_id ?? "") + "'", DatabaseType.MySQL, out pSQLStatement, true);
+				"select code_no from mst_state where id = '" + MySqlHelper.EscapeString(state_id ?? "") + "'", DatabaseType.Online, out pSQLStatement, true);
 			if (!AbValidateData.IsNotValidDataSet(ds)) { //found
 				state_code = ABConvert.ToInt32(ds.Tables[0].Rows[0]["code_no"]);
 			}

@@ -74,7 +74,7 @@ namespace ABServer
             }
 
             string sql = "";
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.MySql, DataAccess.GetQuerySubType.IsLeavesInPeriodHalfDayCase, out sql
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.IsLeavesInPeriodHalfDayCase, out sql
                                 , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                                 , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                                 , new QueryParamML(ParamTypeML.Guid, application.employee.id)
@@ -114,7 +114,7 @@ namespace ABServer
                  }
              }
             // The leave code id is escaped because it is spliced into the query text.
-            ds = FABDataService.GetMisc( apiData, "Select leave_type from mst_employee_leave where id = '"+ SqlText(application.detail.leave_code.id)+"'", DatabaseType.MySql, out sql, true);
+            ds = FABDataService.GetMisc( apiData, "Select leave_type from mst_employee_leave where id = '"+ SqlText(application.detail.leave_code.id)+"'", DatabaseType.Online, out sql, true);
             // If the leave code does not exist, the save is rejected before any balance lookup is
             // made.
             if(ABConvert.IsEmptyDataSet(ds))
@@ -142,14 +142,14 @@ namespace ABServer
             // details.
             if (!is_new_mode)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.DeleteEtLeaveApplicationDetail
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtLeaveApplicationDetail
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                         , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                         , new QueryParamML(ParamTypeML.Guid, application.id)
                         ));
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtLeaveApplication
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveApplication
                     , new QueryParamML(ParamTypeML.Guid, application.id)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -170,7 +170,7 @@ namespace ABServer
             // Defaults are applied only now, after validation, so the checks above see the values
             // exactly as the caller sent them.
             application.detail.SetDefaultValuesAndCleanData();
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtLeaveApplicationDetail
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveApplicationDetail
                     , new QueryParamML(ParamTypeML.Guid, application.detail.id)
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -191,7 +191,7 @@ namespace ABServer
             // The leave taken is recorded as a credit against the employee's balance and dated on
             // the from date. Adjustments below use debit for accrued leave, so debit adds to the
             // balance and credit uses it up.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtLeaveTransaction
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveTransaction
                 , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid())
                 , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                 , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -217,7 +217,7 @@ namespace ABServer
             // from date, no rows are written.
             for (DateTime dt = from_date; dt <= to_date; dt = dt.AddDays(1))
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtLeaveApplicationSummary
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveApplicationSummary
                     , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid())
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -277,7 +277,7 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Days cannot be greater than balance leave " + balance);
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtLeaveEncashment
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveEncashment
                         , new QueryParamML(ParamTypeML.Guid, encashment.id)
                         , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -334,7 +334,7 @@ namespace ABServer
             }
            
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtLeaveAdjustment
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveAdjustment
                         , new QueryParamML(ParamTypeML.Guid, info.id)
                         , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -357,13 +357,13 @@ namespace ABServer
             // Any leave transaction already linked to this adjustment id is removed before a fresh
             // one is added. This keeps an edit from leaving two transactions for the same
             // adjustment.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.DeleteEtLeaveTransaction
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtLeaveTransaction
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                     , new QueryParamML(ParamTypeML.Guid, info.id)
                     ));
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtLeaveTransaction
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveTransaction
                      , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid())
                      , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                      , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -423,7 +423,7 @@ namespace ABServer
              retData= new  ABServiceRetObject(APIReturnCode.FailedDataValidation,"Description Can not be left blank");
              return retData;
             }
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtEmployeeRemark
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtEmployeeRemark
                         , new QueryParamML(ParamTypeML.Guid, info.id)
                         , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -484,13 +484,13 @@ namespace ABServer
             string sql = "";
             // Any other end-of-service record for the same employee in this company blocks the
             // save. The current id is excluded so that editing the same record is still allowed.
-            DataSet ds = FABDataService.GetMisc(apiData, "select vdate, vno  from tr_pay_end_of_service  where company_id = '" + SqlText(apiData.company_id) + "' and employee_id = '" + SqlText(end_of_service.employee.id) + "'  and id <> '"+ SqlText(end_of_service.id) +"'", DatabaseType.MySql, out sql, true);
+            DataSet ds = FABDataService.GetMisc(apiData, "select vdate, vno  from tr_pay_end_of_service  where company_id = '" + SqlText(apiData.company_id) + "' and employee_id = '" + SqlText(end_of_service.employee.id) + "'  and id <> '"+ SqlText(end_of_service.id) +"'", DatabaseType.Online, out sql, true);
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
                 DataRow row = ds.Tables[0].Rows[0];
                 return new ABServiceRetObject(APIReturnCode.FailedDataValidation, "Employee already has end of service on date " + ABConvert.ToDateTime(row["vdate"]).ToString("dd/MM/yyyy") + " against voucher " + ABConvert.ToString(row["vno"])); ;
             }
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtEndOfService
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtEndOfService
                         , new QueryParamML(ParamTypeML.Guid, end_of_service.id)
                         , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -512,7 +512,7 @@ namespace ABServer
 
             // The relieving date on the employee is updated in the same batch as the
             // end-of-service record, so the two stay in step or both fail together.
-            lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.UpdateReleavingDateInEmployee
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateReleavingDateInEmployee
                 , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                 , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                 , new QueryParamML(ParamTypeML.Guid, end_of_service.employee.id)
@@ -550,7 +550,7 @@ namespace ABServer
 
                 foreach (AbIEmployeeLeave info in lstLeave)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEmployeeLeave
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeLeave
                         , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid())
                         , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                         , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -617,7 +617,7 @@ namespace ABServer
                 // replaces the whole opening set rather than merging with it. The list passed in
                 // must therefore hold every employee's opening balance, not just the ones being
                 // changed.
-                lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.DeleteOpeningLeave
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteOpeningLeave
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                     , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                     ));
@@ -628,7 +628,7 @@ namespace ABServer
                     // with zero end up the same after the delete above.
                     if (info.nos != 0)
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveEtLeaveTransaction
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveTransaction
                     , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid())
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)

@@ -32,11 +32,11 @@ namespace ABServer
                     !AbValidateData.IsNotValidDataSet(
                     FABDataService.GetMisc(apiData, "select id from mst_employee " +
                                        " where company_id = '" + EscapeSqlLiteral(apiData.company_id) + "' and current_phone = '" + EscapeSqlLiteral(employee.temp_address.phone) + "' and id <> '" + EscapeSqlLiteral(employee.id) + "'"
-                                       , DatabaseType.COMPANY, out ex, true)))
+                                       , DatabaseType.Online, out ex, true)))
                 {
                     return new ABServiceRetObject(APIReturnCode.INPUT_OUTPUT_ERROR, "Phone no. should be unique");
                 }
-                lstSetData.Add(new SetDataInfo(DatabaseType.COMPANY, DataAccess.SetQuerySubType.DeleteMstEmployeeExtentions, new QueryParamML[]{
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteMstEmployeeExtentions, new QueryParamML[]{
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                             new QueryParamML(ParamTypeML.Guid, employee.id),
@@ -47,7 +47,7 @@ namespace ABServer
                     employee.joining_date = employee.posting.effective_from;
                 }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.COMPANY, DataAccess.SetQuerySubType.SaveEmployeeMaster,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeMaster,
                     new QueryParamML(ParamTypeML.Guid, employee.id) ,
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now) ,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id) ,
@@ -162,7 +162,7 @@ namespace ABServer
                 {
                     if (employee.allow_mobile_access && ABConvert.ToDateTimeFromString(employee.left_date) == ABConvert.DBMinimumDate)
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.GENERAL, DataAccess.SetQuerySubType.SaveESSUser,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.SaveESSUser,
                             new QueryParamML(ParamTypeML.Guid, employee.id) ,
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now) ,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id) ,
@@ -175,7 +175,7 @@ namespace ABServer
                     }
                     else
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.GENERAL, DataAccess.SetQuerySubType.DeleteESSUser,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Static, DataAccess.SetQuerySubType.DeleteESSUser,
                                new QueryParamML(ParamTypeML.Guid, employee.id)
                                ));
                     }
@@ -227,7 +227,7 @@ namespace ABServer
             {
                 return retObj;
             }
-            lstSetData.Add(new SetDataInfo(DatabaseType.COMPANY, DataAccess.SetQuerySubType.SaveSkillSet,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveSkillSet,
                     new QueryParamML(ParamTypeML.Guid, master.id),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -262,7 +262,7 @@ namespace ABServer
                 foreach(var experience in lstExperience)
                 {
                     lstSetData.Add(
-                        new SetDataInfo(DatabaseType.COMPANY, DataAccess.SetQuerySubType.SaveEmployeeMasterExperience,
+                        new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeMasterExperience,
                         new QueryParamML(ParamTypeML.Guid, experience.id) ,
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now) ,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id) ,
@@ -303,7 +303,7 @@ namespace ABServer
                 foreach (AbIEmployeeQualification qualification in lstQualification)
                 {
                     lstSetData.Add(
-                        new SetDataInfo(DatabaseType.COMPANY, DataAccess.SetQuerySubType.SaveEmployeeMasterQualification,
+                        new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeMasterQualification,
                         new QueryParamML(ParamTypeML.Guid, qualification.id),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -40,7 +40,7 @@ namespace ABServer
                                                                 +" where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' "
                                                                 +" and vtype = " + AbMenuMaster.SalaryPost.GetHashCode() + " And prefix = '" + info.voucher_number.prefix + "' "
                                                                 +" And sub_type = " + TransactionSubType.GeneralEntry.GetHashCode(),
-                                                                DatabaseType.Transaction, out sql_error);
+                                                                DatabaseType.Online, out sql_error);
 
             // A fresh id is used only when no journal exists for this prefix. Otherwise the stored
             // id, suffix and edit mode are taken, so posting the same month again updates it
@@ -65,7 +65,7 @@ namespace ABServer
             // year, so both month and year are sent.
             DateTime dtPrevMonth = dtStart.AddMonths(-1);
 
-            dsJournal = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PayrollDisplay, out sql_error
+            dsJournal = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PayrollDisplay, out sql_error
                             , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                             , new QueryParamML(ParamTypeML.Int, info.month)
@@ -137,7 +137,7 @@ namespace ABServer
                 DataSet dsLedgerAttributeApplicableInfo = FABDataService.GetMisc(apiData, "Select id, name, attribute1_applicable, attribute2_applicable, attribute3_applicable, attribute4_applicable, attribute5_applicable, project_attribute_tracking "
                                                                                 + " from mst_ledger "
                                                                                 + " Where enterprise_id = '" + apiData.enterprise_id + "'",
-                                                            DatabaseType.Master, out sql_error);
+                                                            DatabaseType.Online, out sql_error);
 
                 AbIIDValue ledging = null;
                 DataRow[] rows = null;
@@ -396,7 +396,7 @@ namespace ABServer
                                                             + " where det.enterprise_id = '" + apiData.enterprise_id + "' and det.company_id = '" + apiData.company_id + "'"
                                                             + " and year(det.timesheet_date) = " + info.year + " and month(det.timesheet_date) = " + info.month
                                                             + " group by det.emp_id " + sql_ActiveProjectAttribute + " ",
-                                                            DatabaseType.Transaction, out sql_Error);
+                                                            DatabaseType.Online, out sql_Error);
 
             // No timesheet rows for the month means every line stays as it is.
             if (AbValidateData.IsNotValidDataSet(dsEmp) == true)
@@ -548,7 +548,7 @@ namespace ABServer
                 return retObj;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Master, DataAccess.SetQuerySubType.SaveEmployeeDesignation
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeDesignation
                 , new QueryParamML(ParamTypeML.Guid, master.id)
                 , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                 , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -577,7 +577,7 @@ namespace ABServer
                 return retObj;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Master, DataAccess.SetQuerySubType.SaveEmployeeDepartment
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeDepartment
                 , new QueryParamML(ParamTypeML.Guid, master.id)
                 , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                 , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -606,7 +606,7 @@ namespace ABServer
                 return retObj;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Master, DataAccess.SetQuerySubType.SaveEmployeeCategory
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeCategory
                 , new QueryParamML(ParamTypeML.Guid, master.id)
                 , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                 , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -640,7 +640,7 @@ namespace ABServer
 
                 // Every call gets a new row id, so each save adds a salary row for its
                 // effective_from date.
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEmployeeSalary
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeeSalary
                     , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid())
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
@@ -709,7 +709,7 @@ namespace ABServer
                 // Any posting for the same employee on the same effective day is deleted first.
                 // Because the delete is queued before the insert, saving the same day again
                 // replaces that posting.
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteMstEmployeePosting
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteMstEmployeePosting
                                             , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)
                                             , new QueryParamML(ParamTypeML.Guid, apiData.company_id)
                                             , new QueryParamML(ParamTypeML.Guid, emp_id)
@@ -718,7 +718,7 @@ namespace ABServer
                                             , new QueryParamML(ParamTypeML.Int, dtEffFrom.Day)
                                             ));
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEmployeePosting
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEmployeePosting
                     , new QueryParamML(ParamTypeML.Guid, Guid.NewGuid())
                     , new QueryParamML(ParamTypeML.DateTime, DateTime.Now)
                     , new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id)

@@ -37,13 +37,13 @@ namespace ABServer
             // list.
             if (!is_new_mode)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteEtTimesheetDetail,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtTimesheetDetail,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.Guid, timesheet.id)));
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtTimesheet,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtTimesheet,
                   new QueryParamML(ParamTypeML.Guid, timesheet.id),
                   new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -81,7 +81,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.UnhandledException, "Date not proper");
                 }
                 // Each save gives detail rows new IDs, so detail IDs are not kept across edits.
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtTimesheetDetail,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtTimesheetDetail,
                       new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                       new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                       new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -131,13 +131,13 @@ namespace ABServer
             }
             if (!is_new_mode)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteEtEmployeeTourDetail,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtEmployeeTourDetail,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.Guid, info.id)));
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtEmployeeTour,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtEmployeeTour,
                   new QueryParamML(ParamTypeML.Guid, info.id),
                   new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -161,7 +161,7 @@ namespace ABServer
                 {
                     detail.ID = Guid.NewGuid().ToString();
                 }
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtEmployeeTourDetail,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtEmployeeTourDetail,
                       new QueryParamML(ParamTypeML.Guid, detail.ID),
                       new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                       new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -210,13 +210,13 @@ namespace ABServer
             }
             if (!is_new_mode)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteEtExpenseClaimDetail,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtExpenseClaimDetail,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.Guid, expense_claim.id)));
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtExpenseClaim,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtExpenseClaim,
                   new QueryParamML(ParamTypeML.Guid, expense_claim.id),
                   new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -238,7 +238,7 @@ namespace ABServer
             foreach (AbIExpenseClaimDetail detail in expense_claim.detail)
             {
                 detail.SetDefaultValuesAndCleanData();
-                lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtExpenseClaimDetail,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtExpenseClaimDetail,
                       new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                       new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                       new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -268,7 +268,7 @@ namespace ABServer
         internal static AbIIDValue GetEmployeeIDForUser(APIExtendedData apiData)
         {
             string procInfo = string.Empty;
-            DataSet ds = DataAccess.GetData(apiData, ABGeneral.DatabaseType.Transaction, DataAccess.GetQuerySubType.GetEmployeeIDForUser, out procInfo,
+            DataSet ds = DataAccess.GetData(apiData, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.GetEmployeeIDForUser, out procInfo,
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                             new QueryParamML(ParamTypeML.Guid, apiData.user_id));
@@ -289,7 +289,7 @@ namespace ABServer
         internal static AbIIDValue GetSalesmanIDForUser(APIExtendedData apiData)
         {
             string procInfo = string.Empty;
-            DataSet ds = DataAccess.GetData(apiData, ABGeneral.DatabaseType.Transaction, DataAccess.GetQuerySubType.GetEmployeeIDForUser, out procInfo,
+            DataSet ds = DataAccess.GetData(apiData, ABGeneral.DatabaseType.Online, DataAccess.GetQuerySubType.GetEmployeeIDForUser, out procInfo,
                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                             new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                             new QueryParamML(ParamTypeML.Guid, apiData.user_id));
@@ -348,7 +348,7 @@ namespace ABServer
                 DataSet dsMisc = FABDataService.GetMisc(apiData, "Select id from mst_employee_leave " +
                                                                  " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
                                                                  " and leave_type = " + AbLeaveType.EarnedLeave.GetHashCode() +
-                                                                 " order by code", DatabaseType.Transaction, out query, true);
+                                                                 " order by code", DatabaseType.Online, out query, true);
                 string EarnedLeaveID = "";
                 if (!AbValidateData.IsNotValidDataSet(dsMisc))
                 {
@@ -414,7 +414,7 @@ namespace ABServer
                                                                               " from mst_employee_posting p " +
                                                                               " left outer join mst_employee_shift sh on sh.id = p.shift_id " +
                                                                               " where p.emp_id = '" + dAtt.employee_id + "' " +
-                                                                              "order by effective_from desc ", DatabaseType.Transaction, out query, true);
+                                                                              "order by effective_from desc ", DatabaseType.Online, out query, true);
                             if (!AbValidateData.IsNotValidDataSet(dsShast))
                             {
                                 TShiftIn = ABConvert.ToDateTime(dsShast.Tables[0].Rows[0]["in_time"]);
@@ -432,7 +432,7 @@ namespace ABServer
                             TShiftOut = TShiftOut.AddDays(1);
                         }
 
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtDailyAttendence,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtDailyAttendence,
                                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -450,13 +450,13 @@ namespace ABServer
                     }
                     else
                     {
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteEtDailyAttendence,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtDailyAttendence,
                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                     new QueryParamML(ParamTypeML.Guid, dAtt.employee_id),
                                     new QueryParamML(ParamTypeML.Date, dtFor)));
 
-                        lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteAutoAccrualLeave_OnAttendance,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAutoAccrualLeave_OnAttendance,
                                       new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                       new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                       new QueryParamML(ParamTypeML.Guid, dAtt.employee_id),
@@ -496,7 +496,7 @@ namespace ABServer
                 DataSet dsMisc = FABDataService.GetMisc(apiData, "Select id from mst_employee_leave " +
                                                                  " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
                                                                  " and leave_type = " + AbLeaveType.EarnedLeave.GetHashCode() +
-                                                                 " order by code", DatabaseType.Transaction, out query, true);
+                                                                 " order by code", DatabaseType.Online, out query, true);
                 if (!AbValidateData.IsNotValidDataSet(dsMisc))
                 {
                     EarnedLeaveID = ABConvert.ToString(dsMisc.Tables[0].Rows[0]["id"]);
@@ -506,7 +506,7 @@ namespace ABServer
             // Any earlier automatic accrual for this employee and day is deleted first, and this
             // happens even when no new credit follows. A re-save therefore never leaves two
             // credits for the same day, and a day that no longer qualifies loses its old credit.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.DeleteAutoAccrualLeave_OnAttendance,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteAutoAccrualLeave_OnAttendance,
                                                        new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                        new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                                                        new QueryParamML(ParamTypeML.Guid, emp_id),
@@ -549,7 +549,7 @@ namespace ABServer
             // The second new Guid and the "AttendanceAuto" text mark the row as an automatic
             // accrual. The delete above is assumed to find rows by the date parts, not by these
             // values.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveEtLeaveTransaction,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtLeaveTransaction,
                               new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                               new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                               new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -585,7 +585,7 @@ namespace ABServer
                                                                                   " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
                                                                                   " and year(for_date) = " + for_date.Year +
                                                                                   " and month(for_date) = " + for_date.Month +
-                                                                                  " and day(for_date) = " + for_date.Day, DatabaseType.Transaction, out query, true)))
+                                                                                  " and day(for_date) = " + for_date.Day, DatabaseType.Online, out query, true)))
             {
                 return true;
             }
@@ -594,7 +594,7 @@ namespace ABServer
                                                                                  " and emp_id = '" + emp_id + "' " +
                                                                                  " and year(for_date) = " + for_date.Year +
                                                                                  " and month(for_date) = " + for_date.Month +
-                                                                                 " and day(for_date) = " + for_date.Day, DatabaseType.Transaction, out query, true)))
+                                                                                 " and day(for_date) = " + for_date.Day, DatabaseType.Online, out query, true)))
             {
                 return true;
             }

@@ -30,7 +30,7 @@ namespace ABServer
 
 
                 string message = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.FABCMSDatabase, DataAccess.GetQuerySubType.DisplayEmployeeMaster, out message,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayEmployeeMaster, out message,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, id)
@@ -135,7 +135,7 @@ namespace ABServer
                 obj.allow_mobile_access = ABConvert.ToInt32(dr[AbIEmployeeMaster.Column.allow_mobile_access]) == 1;
                 obj.mobile_access_password = ABConvert.ToString(dr[AbIEmployeeMaster.Column.mobile_access_password]);
 
-                ds = DataAccess.GetData(apiData, DatabaseType.FABCMSDatabase, DataAccess.GetQuerySubType.DisplayEmployeeExperience, out message,
+                ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayEmployeeExperience, out message,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, obj.id)
@@ -163,7 +163,7 @@ namespace ABServer
                     }
                 }
 
-                ds = DataAccess.GetData(apiData, DatabaseType.FABCMSDatabase, DataAccess.GetQuerySubType.DisplayEmployeeQualification, out message,
+                ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayEmployeeQualification, out message,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, obj.id)
@@ -187,7 +187,7 @@ namespace ABServer
                     }
                 }
 
-                ds = DataAccess.GetData(apiData, DatabaseType.FABCMSDatabase, DataAccess.GetQuerySubType.DisplayEmployeeLeave, out message,
+                ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayEmployeeLeave, out message,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, obj.id)
@@ -209,7 +209,7 @@ namespace ABServer
                     }
                 }
 
-                ds = DataAccess.GetData(apiData, DatabaseType.FABCMSDatabase, DataAccess.GetQuerySubType.DisplayEmployeeSalary, out message,
+                ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayEmployeeSalary, out message,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, obj.id),
@@ -247,7 +247,7 @@ namespace ABServer
                     obj.salary.in_hand = ABConvert.ToDouble(rw[AbIEmployeeSalary.Column.in_hand]);
                 }
 
-                ds = DataAccess.GetData(apiData, DatabaseType.FABCMSDatabase, DataAccess.GetQuerySubType.DisplayEmployeePosting, out message,
+                ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayEmployeePosting, out message,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, obj.id),
@@ -292,7 +292,7 @@ namespace ABServer
                 {
                     vid = Guid.Empty.ToString();
                 }
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.FABCMSDatabase, DataAccess.GetQuerySubType.GetLeaveBalance, out errors,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetLeaveBalance, out errors,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, emp_id),

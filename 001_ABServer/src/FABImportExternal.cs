@@ -25,7 +25,7 @@ namespace ABServer
             }
             if (!string.IsNullOrWhiteSpace(company_code))
             {
-                DataSet ds_company = FABDataService.GetMisc(null, "select id from ent_company where code = '" + company_code.Replace("'", "''") + "'", DatabaseType.Masters, out error, true);
+                DataSet ds_company = FABDataService.GetMisc(null, "select id from ent_company where code = '" + company_code.Replace("'", "''") + "'", DatabaseType.Static, out error, true);
                 if (!AbValidateData.IsNotValidDataSet(ds_company))
                 {
                     api_data.company_code = company_code;
@@ -56,7 +56,7 @@ namespace ABServer
                 }
 
                 string id = "";
-                DataSet ds = FABDataService.GetMisc(api_data, "select id from tr_invoice where company_id = '" + api_data.company_id + "' and vtype = " + (int)AbMenuMaster.InvoicePOS + " and vno = '" + voucher_no.Replace("'", "''") + "'", DatabaseType.Transaction, out error, true);
+                DataSet ds = FABDataService.GetMisc(api_data, "select id from tr_invoice where company_id = '" + api_data.company_id + "' and vtype = " + (int)AbMenuMaster.InvoicePOS + " and vno = '" + voucher_no.Replace("'", "''") + "'", DatabaseType.Online, out error, true);
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, "Invalid voucher_no: " + voucher_no);
@@ -199,7 +199,7 @@ namespace ABServer
                         string item_id = FABImportService.GetID(api_data, AbMasterListType.Item, drd.item, "",true, "",null,0,"","");
                         if (ABConvert.ToGuid(item_id) != Guid.Empty)
                         {
-                            DataSet ds = FABDataService.GetMisc(api_data, "select stock_unit_id, pack_unit_id from mst_item where id = '" + item_id + "'", DatabaseType.Transaction, out error, true);
+                            DataSet ds = FABDataService.GetMisc(api_data, "select stock_unit_id, pack_unit_id from mst_item where id = '" + item_id + "'", DatabaseType.Online, out error, true);
                             if (!AbValidateData.IsNotValidDataSet(ds))
                             {
                                 DataRow drs = ds.Tables[0].Rows[0];
@@ -293,7 +293,7 @@ namespace ABServer
                         string item_id = FABImportService.GetID(api_data, AbMasterListType.Item, drd.item, "", true, "", null, 0, "","");
                         if (ABConvert.ToGuid(item_id) != Guid.Empty)
                         {
-                            DataSet ds = FABDataService.GetMisc(api_data, "select stock_unit_id, pack_unit_id from mst_item where id = '" + item_id + "'", DatabaseType.Transaction, out error, true);
+                            DataSet ds = FABDataService.GetMisc(api_data, "select stock_unit_id, pack_unit_id from mst_item where id = '" + item_id + "'", DatabaseType.Online, out error, true);
                             if (!AbValidateData.IsNotValidDataSet(ds))
                             {
                                 DataRow drs = ds.Tables[0].Rows[0];

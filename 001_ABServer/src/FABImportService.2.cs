@@ -120,7 +120,7 @@ namespace ABServer
 
                 // Quotes and backslashes are escaped because the ids are joined straight into the
                 // SQL text.
-                DataSet dsTender = FABDataService.GetMisc(apiData, " Select id, name, type from mst_tender_type where enterprise_id = '" + ("" + apiData.enterprise_id).Replace("\\", "\\\\").Replace("'", "''") + "' and company_id = '" + ("" + apiData.company_id).Replace("\\", "\\\\").Replace("'", "''") + "' ", DatabaseType.Miscellaneous, out Err);
+                DataSet dsTender = FABDataService.GetMisc(apiData, " Select id, name, type from mst_tender_type where enterprise_id = '" + ("" + apiData.enterprise_id).Replace("\\", "\\\\").Replace("'", "''") + "' and company_id = '" + ("" + apiData.company_id).Replace("\\", "\\\\").Replace("'", "''") + "' ", DatabaseType.Online, out Err);
                 if (AbValidateData.IsNotValidDataSet(dsTender))
                     return new ABServiceRetObject(APIReturnCode.Error, "Define at least one tender");
                 // The first tender of Cash type becomes the fallback tender. If there is none,

@@ -58,7 +58,7 @@ namespace ABServer
             if (ABConvertBusiness.ToWorkFlowType(master_type.GetHashCode()) == AbMenuWorkFlowType.TRANSACTION_VOUCHER)
             {
                 string err = string.Empty;
-                dsOldNewID = DataAccess.GetData(apiData, DatabaseType.NON_TRANS_DB, DataAccess.GetQuerySubType.GetOldVsNewID, out err,
+                dsOldNewID = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetOldVsNewID, out err,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id));
 
                 if (!string.IsNullOrWhiteSpace(err))
@@ -429,7 +429,7 @@ namespace ABServer
             if (dicDefaultMaster == null)
             {
                 string err = string.Empty;
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.NON_TRANS_DB, DataAccess.GetQuerySubType.GetDefaultMasterAll, out err,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetDefaultMasterAll, out err,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id));
                 if (!string.IsNullOrWhiteSpace(err))
                     return string.Empty;

@@ -395,7 +395,7 @@ namespace ABServer
             // Single quotes in the ids are doubled before being placed into the SQL literal. A
             // null id is treated as empty.
             DataSet dsTaxCodes = FABDataService.GetMisc(apiData, 
-                "select id, rate, name from mst_tax_code where enterprise_id = '" + (apiData.enterprise_id ?? "").Replace("'", "''") + "' and company_id = '" + (apiData.company_id ?? "").Replace("'", "''") + "'", DatabaseType.SQLSERVER, out sError, true);
+                "select id, rate, name from mst_tax_code where enterprise_id = '" + (apiData.enterprise_id ?? "").Replace("'", "''") + "' and company_id = '" + (apiData.company_id ?? "").Replace("'", "''") + "'", DatabaseType.Online, out sError, true);
 
 
             // Party name column is either "Name1" or "Name_1"

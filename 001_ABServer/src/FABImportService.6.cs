@@ -235,21 +235,21 @@ namespace ABServer
                     if (!map_master_id.IsValidGUID())
                     {
                         map_master_id = Guid.NewGuid().ToString();
-                        DataAccess.SetData(apiData, new List<SetDataInfo>() { new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveMappingCodeMaster, 
+                        DataAccess.SetData(apiData, new List<SetDataInfo>() { new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMappingCodeMaster, 
                             new QueryParamML(ParamTypeML.Guid, map_master_id), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.String, mcod.mapping_master, 50), new QueryParamML(ParamTypeML.Int, AbMenuMaster.Mapping_Code.GetHashCode()), new QueryParamML(ParamTypeML.Bool, false)) });
                     }
                     else
                     {
                         ds = FABDataService.GetMisc(apiData, "Select id  from mst_item_mapping_code " +
-                            " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and item_id = '" + item_id + "' and map_master_id = '" + map_master_id + "' and mapping_code = '" + EscapeSqlValue(mcod.mapping_code) + "'", DatabaseType.MySql, out query_r);
+                            " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and item_id = '" + item_id + "' and map_master_id = '" + map_master_id + "' and mapping_code = '" + EscapeSqlValue(mcod.mapping_code) + "'", DatabaseType.Online, out query_r);
                     }
 
                     // Existing item, master and code combinations are skipped, so a re-import adds
                     // no duplicates. Such rows still count as successes.
                     if (ds == null || ds.IsNotValidDataSet())
                     {
-                        list_item_code.Add(new SetDataInfo(DatabaseType.MySql, DataAccess.SetQuerySubType.SaveMstItemMappingCode,
+                        list_item_code.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveMstItemMappingCode,
                              new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                              new QueryParamML(ParamTypeML.Guid, item_id), new QueryParamML(ParamTypeML.Guid, map_master_id), new QueryParamML(ParamTypeML.String, mcod.mapping_code, 50)));
                     }
@@ -415,7 +415,7 @@ namespace ABServer
             string query_r = "";
             DataSet dscol = FABDataService.GetMisc(apiData, "select name, ab_col_name, excel_col_name, default_value " +
                           " from mst_excel_format " +
-                          " where master_id = '" + EscapeSqlValue(format_id) + "'", DatabaseType.MySql, out query_r);
+                          " where master_id = '" + EscapeSqlValue(format_id) + "'", DatabaseType.Online, out query_r);
 
             if (dscol.IsNotValidDataSet())
             {
@@ -489,8 +489,8 @@ namespace ABServer
         private static void UpdateDataForEMBSales(APIExtendedData apiData, DataTable dt)
         {
             string query_r = "";
-            DataSet branch_ds = FABDataService.GetMisc(apiData, "select name, code from mst_location where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.MySql, out query_r);
-            DataSet tax_ds = FABDataService.GetMisc(apiData, "select name, rate from mst_tax_code where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and rate in (0, 18) ", DatabaseType.MySql, out query_r);
+            DataSet branch_ds = FABDataService.GetMisc(apiData, "select name, code from mst_location where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Online, out query_r);
+            DataSet tax_ds = FABDataService.GetMisc(apiData, "select name, rate from mst_tax_code where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' and rate in (0, 18) ", DatabaseType.Online, out query_r);
             if (!dt.Columns.Contains("branch"))
             {
                 dt.Columns.Add("branch");
@@ -595,7 +595,7 @@ namespace ABServer
                 if (!item.master_id.IsValidGUID())
                 {
                     item.master_id = Guid.NewGuid().ToString();
-                    DataAccess.SetData(apiData, new List<SetDataInfo>() { new SetDataInfo( DatabaseType.MySql, DataAccess.SetQuerySubType.SaveMappingCodeMaster, new QueryParamML(ParamTypeML.Guid, item.master_id), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+                    DataAccess.SetData(apiData, new List<SetDataInfo>() { new SetDataInfo( DatabaseType.Online, DataAccess.SetQuerySubType.SaveMappingCodeMaster, new QueryParamML(ParamTypeML.Guid, item.master_id), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                         new QueryParamML(ParamTypeML.String, item.name, 50), new QueryParamML(ParamTypeML.Int, AbMenuMaster.Mapping_Code.GetHashCode()), new QueryParamML(ParamTypeML.Bool, false)) });
 
                 }
@@ -698,7 +698,7 @@ namespace ABServer
                 where_condition = " And name = '" + safe_name + "' ";
 
 
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.MySql,  DataAccess.GetQuerySubType.GetIDFromName,out query_r,
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online,  DataAccess.GetQuerySubType.GetIDFromName,out query_r,
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                             new QueryParamML(ParamTypeML.ReplaceInQuery, table_name), new QueryParamML(ParamTypeML.ReplaceInQuery, where_condition));
             // A non-empty query_r is treated as a failed lookup, and an empty string is returned.

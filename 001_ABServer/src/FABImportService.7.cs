@@ -28,7 +28,7 @@ namespace ABServer
 
             DataSet dsData = FABDataService.GetMisc(apiData, "select id from mst_pos_customer "
                  + " where enterprise_id = '" + MySqlHelper.EscapeString(ABConvert.ToString(apiData.enterprise_id)) + "' and company_id = '" + MySqlHelper.EscapeString(ABConvert.ToString(apiData.company_id)) + "'"
-                 + strFilter, DatabaseType.WSMain, out msg, true);
+                 + strFilter, DatabaseType.Online, out msg, true);
 
             if (!AbValidateData.IsNotValidDataSet(dsData))
             {

@@ -76,7 +76,7 @@ namespace ABServer
 
                     // Looks up to 10 earlier landing-page visits from the same IP, oldest update
                     // first. The IP is escaped before being put in the SQL text.
-                    DataSet dsVisitData = FABDataService.GetMisc(null, "select id,utm_source,utm_medium,utm_campaign,utm_creative from ab_lending_page_visit where ip_address = '" + MySqlHelper.EscapeString(value) + "' order by updated_at limit 10", DatabaseType.IssueCloud, out recordedIP);
+                    DataSet dsVisitData = FABDataService.GetMisc(null, "select id,utm_source,utm_medium,utm_campaign,utm_creative from ab_lending_page_visit where ip_address = '" + MySqlHelper.EscapeString(value) + "' order by updated_at limit 10", DatabaseType.Support, out recordedIP);
                     // Visit data is only trusted when fewer than 5 rows come back. With many
                     // visits from one IP, such as a shared office network, that IP does not
                     // reliably point to this lead. For example, 3 rows are used but 7 rows are
@@ -107,7 +107,7 @@ namespace ABServer
             // has a non-empty utm_source. A null phone is searched as an empty string.
             if (string.IsNullOrWhiteSpace(account.utm_source) && string.IsNullOrWhiteSpace(account.utm_medium))
             {
-                DataSet dsVisitData = FABDataService.GetMisc(null, "select utm_source,utm_medium,utm_campaign,utm_creative from ab_accounts where ifnull(utm_source,'') <>'' and phone_no = '" + MySqlHelper.EscapeString(account.phone_no ?? "") + "' ", DatabaseType.IssueCloud, out recordedIP);
+                DataSet dsVisitData = FABDataService.GetMisc(null, "select utm_source,utm_medium,utm_campaign,utm_creative from ab_accounts where ifnull(utm_source,'') <>'' and phone_no = '" + MySqlHelper.EscapeString(account.phone_no ?? "") + "' ", DatabaseType.Support, out recordedIP);
                 if (!AbValidateData.IsNotValidDataSet(dsVisitData))
                 {
                     account.utm_source = ABConvert.ToString(dsVisitData.Tables[0].Rows[0]["utm_source"]);
@@ -122,7 +122,7 @@ namespace ABServer
             // inherited.
             if (string.IsNullOrWhiteSpace(account.utm_source) && string.IsNullOrWhiteSpace(account.utm_medium) && ABConvert.ToString(account.partner_code).StartsWith("#"))
             {
-                DataSet dsVisitData = FABDataService.GetMisc(null, "select utm_source,utm_medium,utm_campaign,utm_creative from ab_accounts where ifnull(utm_source,'') <>'' and code = '" + MySqlHelper.EscapeString(account.partner_code.Replace("#","")) + "'", DatabaseType.IssueCloud, out recordedIP);
+                DataSet dsVisitData = FABDataService.GetMisc(null, "select utm_source,utm_medium,utm_campaign,utm_creative from ab_accounts where ifnull(utm_source,'') <>'' and code = '" + MySqlHelper.EscapeString(account.partner_code.Replace("#","")) + "'", DatabaseType.Support, out recordedIP);
                 if (!AbValidateData.IsNotValidDataSet(dsVisitData))
                 {
                     account.utm_source = ABConvert.ToString(dsVisitData.Tables[0].Rows[0]["utm_source"]);
@@ -138,7 +138,7 @@ namespace ABServer
 
             // Blank emails skip the duplicate check, so several accounts without an email can be
             // saved. The check runs after enrichment, so enrichment work is wasted on duplicates.
-            if (!string.IsNullOrWhiteSpace(account.email_id) && !AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(null, "select code from ab_accounts where email_id = '" + MySqlHelper.EscapeString(account.email_id) + "' ", DatabaseType.IssueCloud, out recordedIP)))
+            if (!string.IsNullOrWhiteSpace(account.email_id) && !AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(null, "select code from ab_accounts where email_id = '" + MySqlHelper.EscapeString(account.email_id) + "' ", DatabaseType.Support, out recordedIP)))
             {
                 return new ABServiceRetObject((APIReturnCode)5000, "Email already exist");
             }
@@ -156,7 +156,7 @@ namespace ABServer
             // The parameter order must match the query selected by the subtype. A blank email uses
             // the SaveAccount variant, otherwise SaveAccountWithEmail. The numbers after values
             // are maximum lengths.
-            lstSetData.Add(new SetDataInfo(DatabaseType.IssueCloud,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Support,
                                             (string.IsNullOrWhiteSpace(account.email_id) ? DataAccess.SetQuerySubType.SaveAccount : DataAccess.SetQuerySubType.SaveAccountWithEmail),
                                             new QueryParamML[]{
                                                         new QueryParamML(ParamTypeML.TimeStamp, DateTime.Now),
@@ -199,7 +199,7 @@ namespace ABServer
             // employee. It is only added when the remark is non-blank.
             if (!string.IsNullOrWhiteSpace(account.remark))
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.IssueCloud, DataAccess.SetQuerySubType.SaveAccountRemarkFromAccountCreation,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SaveAccountRemarkFromAccountCreation,
                                                 new QueryParamML[]{
                                                         new QueryParamML(ParamTypeML.String,account.email_id),
                                                         new QueryParamML(ParamTypeML.Guid, account.source_emp_id),

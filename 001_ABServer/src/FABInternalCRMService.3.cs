@@ -44,7 +44,7 @@ namespace ABServer
                 string user_phone_no = string.Empty;
                 string first_name = string.Empty;
                 DataSet queryResult = DataAccess.GetData(null,
-                    DatabaseType.IntStorage, DataAccess.GetQuerySubType.GetEnterpriseInfoInSupportTicket, out return_message,
+                    DatabaseType.Static, DataAccess.GetQuerySubType.GetEnterpriseInfoInSupportTicket, out return_message,
                     new QueryParamML(ParamTypeML.Guid, support_ticket.enterprise_id));
 
                 // Phone and first name stay empty when the lookup fails or returns no rows, and
@@ -63,7 +63,7 @@ namespace ABServer
                 // Defaults to 1 when the number query returns no usable data set, so that value is
                 // then both stored and returned to the caller.
                 int ticket_no = 1;
-                DataSet queryResult2 = DataAccess.GetData(null, DatabaseType.IntAdmin, DataAccess.GetQuerySubType.GetSupportTicketNumber, out return_message, new QueryParamML(ParamTypeML.String, ""));
+                DataSet queryResult2 = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetSupportTicketNumber, out return_message, new QueryParamML(ParamTypeML.String, ""));
                 if (!AbValidateData.IsNotValidDataSet(queryResult2))
                 {
                     ticket_no = ABConvert.ToInt32(queryResult2.Tables[0].Rows[0]["ticket_no"]);
@@ -81,7 +81,7 @@ namespace ABServer
                     if (string.IsNullOrWhiteSpace(blank_enterprise_phone_no)) blank_enterprise_phone_no = support_ticket.phone_no;
                 }
                 setDataInfoList.Add(new SetDataInfo(
-                    DatabaseType.IntAdmin, DataAccess.SetQuerySubType.SaveSupportTicket,
+                    DatabaseType.Support, DataAccess.SetQuerySubType.SaveSupportTicket,
                     new QueryParamML(ParamTypeML.Guid, ticket_id),
                         new QueryParamML(ParamTypeML.TimeStamp, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, support_ticket.enterprise_id),
@@ -109,7 +109,7 @@ namespace ABServer
                 // support_SaveSupportTicketFromPhone is New, so it only creates the ticket row.
                 if (support_ticket.status != ABSupportStatus.New)
                 {
-                    setDataInfoList.Add(new SetDataInfo(DatabaseType.IntAdmin,
+                    setDataInfoList.Add(new SetDataInfo(DatabaseType.Support,
                         DataAccess.SetQuerySubType.SaveSupportTicketAction,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.TimeStamp, DateTime.Now),
@@ -204,7 +204,7 @@ namespace ABServer
 
             // The phone is escaped before it is placed in the SQL text, and null is treated as
             // empty. Only the first matching user row is used.
-            DataSet queryResult = FABDataService.GetMisc(null, "select enterprise_id,id as user_id,   (select id from ent_company where enterprise_id = u.enterprise_id limit 1) as company_id  from ent_user u  where u.phone_no = '" + MySqlHelper.EscapeString(phone_no ?? "") + "'", DatabaseType.IntStorage, out return_message, true);
+            DataSet queryResult = FABDataService.GetMisc(null, "select enterprise_id,id as user_id,   (select id from ent_company where enterprise_id = u.enterprise_id limit 1) as company_id  from ent_user u  where u.phone_no = '" + MySqlHelper.EscapeString(phone_no ?? "") + "'", DatabaseType.Static, out return_message, true);
             string user_id = "";
 
 

@@ -165,7 +165,7 @@ namespace ABServer
 
             // One feedback is allowed per phone number. The check and the insert are separate
             // steps, so two calls at the same time can both pass it.
-            if (!AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(null,"select id from crmtrn_feedback where phone_no = '" + MySqlHelper.EscapeString(info.phone_no) + "'",ABGeneral.DatabaseType.SupportDB,out result)))
+            if (!AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(null,"select id from crmtrn_feedback where phone_no = '" + MySqlHelper.EscapeString(info.phone_no) + "'",ABGeneral.DatabaseType.Support,out result)))
                 return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidData, "Feedback already regsiter for phone number");
 
             System.Collections.Generic.List<SetDataInfo> lstSetQueries = new List<SetDataInfo>();
@@ -175,7 +175,7 @@ namespace ABServer
                 // The id is created here so that each topic row can point at its parent feedback
                 // row within the same batch.
                 string feedback_id = Guid.NewGuid().ToString();
-                lstSetQueries.Add(new SetDataInfo(DatabaseType.SupportDB, DataAccess.SetQuerySubType.CRMTrn_SaveTrainingFeedback, new ABGeneral.QueryParamML[] { new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, feedback_id),
+                lstSetQueries.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.CRMTrn_SaveTrainingFeedback, new ABGeneral.QueryParamML[] { new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, feedback_id),
                                                                                                                                                             new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.TimeStamp, DateTime.Now),
                                                                                                                                                             new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, info.enterprise.id),
                                                                                                                                                             new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, info.trainer.id),
@@ -189,7 +189,7 @@ namespace ABServer
 
                 // A null topic_list throws here, and the exception is turned into an Error result.
                 foreach(ABGeneral.CRMTrn_TrainingFeedbackTopic itm in info.topic_list)
-                    lstSetQueries.Add(new SetDataInfo(DatabaseType.SupportDB, DataAccess.SetQuerySubType.CRMTrn_SaveTrainingFeedbackTopic, new ABGeneral.QueryParamML[] { new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, Guid.NewGuid()),
+                    lstSetQueries.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.CRMTrn_SaveTrainingFeedbackTopic, new ABGeneral.QueryParamML[] { new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, Guid.NewGuid()),
                                                                                                                                                             new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.TimeStamp, DateTime.Now),
                                                                                                                                                             new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, info.enterprise.id),
                                                                                                                                                             new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, feedback_id),
@@ -218,7 +218,7 @@ namespace ABServer
             try
             {
                 string errorMsg = string.Empty;
-                DataSet dsTable = DataAccess.GetData(null, ABGeneral.DatabaseType.SupportDB, DataAccess.GetQuerySubType.CRMTrn_GetTopicForTrainingFeedback, out errorMsg, new ABGeneral.QueryParamML[] { new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, enterprise_id) });
+                DataSet dsTable = DataAccess.GetData(null, ABGeneral.DatabaseType.Support, DataAccess.GetQuerySubType.CRMTrn_GetTopicForTrainingFeedback, out errorMsg, new ABGeneral.QueryParamML[] { new ABGeneral.QueryParamML(ABGeneral.ParamTypeML.Guid, enterprise_id) });
                 // A query error is returned as an Error result instead of being read from an empty
                 // table.
                 if (!string.IsNullOrWhiteSpace(errorMsg))
@@ -285,12 +285,12 @@ namespace ABServer
                                                                   " from support_ticket_action det " +
                                                                   " left outer join support_ticket on support_ticket.id = det.ticket_id " +
                                                                   " where det.updated_at >= '" + from_date + "' and det.updated_at <= '" + to_date + "' " +
-                                                                  " group by support_ticket.enterprise_id, DATE_FORMAT(det.updated_at,'%d/%m/%Y'), det.user_id ", ABGeneral.DatabaseType.SupportDB, out errorMsg);
+                                                                  " group by support_ticket.enterprise_id, DATE_FORMAT(det.updated_at,'%d/%m/%Y'), det.user_id ", ABGeneral.DatabaseType.Support, out errorMsg);
 
             DataSet dsStatusCount = FABDataService.GetMisc(null, " select DATE_FORMAT(det.updated_at,'%d/%m/%Y') as dated, det.user_id, det.status, count(*) as cnt "+
                                                                   " from support_ticket_action det " +
                                                                   " where det.updated_at >= '" + from_date + "' and det.updated_at <= '" + to_date + "' " +
-                                                                  " group by DATE_FORMAT(det.updated_at,'%d/%m/%Y'), det.user_id, det.status ", ABGeneral.DatabaseType.SupportDB, out errorMsg);
+                                                                  " group by DATE_FORMAT(det.updated_at,'%d/%m/%Y'), det.user_id, det.status ", ABGeneral.DatabaseType.Support, out errorMsg);
 
             // Only actions with status 1 are counted here. A missing rating counts as 0, which
             // adds nothing to the total and falls in neither bucket. A rating of 1 to 3 counts as
@@ -300,7 +300,7 @@ namespace ABServer
                                                                  ", sum(case when (ifnull(t.rating,0)<>0 and ifnull(t.rating,0)<=3) then 1 else 0 end) as below3 " +
                                                                  ", sum(case when ifnull(t.rating,0)>3 then 1 else 0 end) as above3 " +
                                                                  " FROM support.support_ticket_action ta left outer join support.support_ticket t on t.id = ta.ticket_id " +
-                                                                 " where ta.status = 1 and ta.updated_at >= '" + from_date + "' and ta.updated_at <= '" + to_date + "' group by DATE_FORMAT(ta.updated_at,'%d/%m/%Y'), ta.user_id ", ABGeneral.DatabaseType.SupportDB, out errorMsg);
+                                                                 " where ta.status = 1 and ta.updated_at >= '" + from_date + "' and ta.updated_at <= '" + to_date + "' group by DATE_FORMAT(ta.updated_at,'%d/%m/%Y'), ta.user_id ", ABGeneral.DatabaseType.Support, out errorMsg);
 
             // When the first query returns nothing, no row is enriched, even if the rating and
             // status queries returned data.

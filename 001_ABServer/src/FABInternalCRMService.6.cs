@@ -44,7 +44,7 @@ namespace ABServer
  from crmtrn_training_detail t
  left outer join crmtrn_training_detail det on det.id = (select id from crmtrn_training_detail where enterprise_id = t.enterprise_id and level = t.level order by updated_at desc limit 1)
  left outer join crm_user on crm_user.id = det.manager_id
- group by t.enterprise_id, t.level ", ABGeneral.DatabaseType.CRM, out sError, true);
+ group by t.enterprise_id, t.level ", ABGeneral.DatabaseType.Support, out sError, true);
             if (ABGeneral.AbValidateData.IsNotValidDataSet(dsTraining) == true) return;
 
             foreach (DataRow drAccount in ds.Tables[0].Rows)

@@ -106,7 +106,7 @@ namespace ABServer
                             " left outer join support.crm_user u on u.id = a.accounts_manager_id " +
                             " left outer join enterprise.ent_subscription sub " +
                             " on sub.enterprise_id = a.enterprise_id " +
-                            " Left outer join support.ab_accounts_communication demo on demo.id = (select id from support.ab_accounts_communication where  accounts_id = a.code and ifnull(demo_done,0)= 1 limit 1)  Left outer join support.ab_accounts_communication LastC on LastC.id = (select id from support.ab_accounts_communication where  accounts_id = a.code order by updated_at desc limit 1)  where u.user_type <> " + ABCRMUserType.Partner.GetHashCode() + " " + strConditions + " order by a.updated_at ", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                            " Left outer join support.ab_accounts_communication demo on demo.id = (select id from support.ab_accounts_communication where  accounts_id = a.code and ifnull(demo_done,0)= 1 limit 1)  Left outer join support.ab_accounts_communication LastC on LastC.id = (select id from support.ab_accounts_communication where  accounts_id = a.code order by updated_at desc limit 1)  where u.user_type <> " + ABCRMUserType.Partner.GetHashCode() + " " + strConditions + " order by a.updated_at ", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_AgentActivityAnalysis:
                         // Only calls that both start and end inside the range are kept. A call
@@ -133,7 +133,7 @@ namespace ABServer
                         // Agents are matched to calls by the last 10 digits of the phone, on
                         // either the from or the to number, and only active users match. A call
                         // that matches more than one user returns one row per user.
-                        dsNet = FABDataService.GetMisc(null, "select l.status,l.start_time, l.end_time, l.from_no, l.to_no, l.phone_no, l.duration, l.direction, l.recording_url, crm_user.name as user_name, " + DataAccess.GetEnumCaseQuery(typeof(ABCRMUserType), "IFNULL(crm_user.user_type, 0)") + " as user_type  from crm_ivr_call_log l  left outer join crm_user on ((right(crm_user.phone,10) = right(l.to_no,10) or right(crm_user.phone,10) = right(l.from_no,10)) and ifnull(crm_user.inactive,0)=0)  where 1 =1 " + strConditions + " Order by l.updated_at desc", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "select l.status,l.start_time, l.end_time, l.from_no, l.to_no, l.phone_no, l.duration, l.direction, l.recording_url, crm_user.name as user_name, " + DataAccess.GetEnumCaseQuery(typeof(ABCRMUserType), "IFNULL(crm_user.user_type, 0)") + " as user_type  from crm_ivr_call_log l  left outer join crm_user on ((right(crm_user.phone,10) = right(l.to_no,10) or right(crm_user.phone,10) = right(l.from_no,10)) and ifnull(crm_user.inactive,0)=0)  where 1 =1 " + strConditions + " Order by l.updated_at desc", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_WebsiteCallbackRequest:
                         // Status 0 and 1 select pending and closed requests. Any other value
@@ -143,7 +143,7 @@ namespace ABServer
                         else if (ABConvert.ToInt32(filter.status) == 1)
                             strConditions = strConditions + " and ifnull(status, 0) = 1 ";
 
-                        dsNet = FABDataService.GetMisc(null, "select id, update_at, phone_no, email, first_name, remark, (case when status = 0 then 'Pending' else 'Closed' End)  as status  from callback_request_log  where 1 =1 " + strConditions + " Order by update_at desc", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "select id, update_at, phone_no, email, first_name, remark, (case when status = 0 then 'Pending' else 'Closed' End)  as status  from callback_request_log  where 1 =1 " + strConditions + " Order by update_at desc", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_CustomerTransactionalAnalysis:
 
@@ -179,12 +179,12 @@ namespace ABServer
                         // The subscription join is on company_id. A company with several
                         // subscription rows appears once per row. The voucher-count subqueries
                         // return NULL, not 0, when a company has no matching vouchers.
-                        dsNet = FABDataService.GetMisc(null, "select s.use_batch,subs.from_period, subs.to_period, e.enterprise_name, c.company_name, c.code as company_code, s.invoice_count, s.last_invoice_date, s.last_login_date, s.login_count, s.last_transaction_date, s.transaction_count,  s.city, s.state, s.user_mobile, s.company_mobile, s.turnover, s.business_vertical, s.team_size, (case when ifnull(s.is_gst_registered, 0) = 1 then 'Yes' else 'No' end) as is_gst_registered,  s.usage_period, s.subscription_year, s.subscription_year_end, s.account_manager, s.product_type, (case when ifnull(s.is_discontinued, 0) = 1 then 'Yes' else 'No' end) as is_discontinued,  (case when ifnull(s.is_eway_used, 0) = 1 then 'Yes' else 'No' end) as is_eway_used, (case when ifnull(s.is_gst_used, 0) = 1 then 'Yes' else 'No' end) as is_gst_used, s.eway_count, s.einv_count,  s.gst_count, s.inv_transaction_count, " + DataAccess.GetEnumCaseQuery(typeof(ABConstitution), "ifnull(s.constitution,0)") + " as constitution, s.mob_log_count, s.dsk_log_count, s.aquired_in, s.eway_count_nos, s.registration_days, s.gst_no, s.amc_upto, s.location, s.users, s.dbname,  s.support_count, s.last_support_date, s.feedback_count, s.last_feedback_date, s.last_feedback_rem, s.last_auto_feedback_on, s.last_auto_feedback_rating, s.last_auto_feedback_rem, s.train_level,  s.train_duration, " + DataAccess.GetEnumCaseQuery(typeof(ABTrainingLevelStatus), "ifnull(s.train_status,0)") + " as train_status, s.sales_partner_code, s.item_count, s.customer_count, s.vendor_count, s.pos_customer_count, s.emp_count, s.b2b_inv_count, s.b2c_inv_count, s.b2b_inv_count_yearly,  s.b2c_inv_count_yearly, s.attendance_count, s.payroll_count, s.asset_count, s.tds_count, s.int_razorpay, s.int_paytm, s.int_icici, s.int_shopify, s.int_amazon, s.int_indiamart, s.int_gstexpress,  s.int_calveria, (case when ifnull(s.use_branch, 0) = 1 then 'Yes' else 'No' end) as use_branch, (case when ifnull(s.use_serial, 0) = 1 then 'Yes' else 'No' end) as use_serial,  (case when ifnull(s.use_garment, 0) = 1 then 'Yes' else 'No' end) as use_garment, (case when ifnull(s.use_multi_currency, 0) = 1 then 'Yes' else 'No' end) as use_multi_currency,  (case when ifnull(s.is_child_company, 0) = 1 then 'Yes' else 'No' end) as is_child_company, (case when ifnull(s.own_sms, 0) = 1 then 'Yes' else 'No' end) as own_sms,   (case when ifnull(s.own_whatsapp, 0) = 1 then 'Yes' else 'No' end) as own_whatsapp, (case when ifnull(s.use_markup, 0) = 1 then 'Yes' else 'No' end) as use_markup,  (case when ifnull(s.use_multi_unit, 0) = 1 then 'Yes' else 'No' end) as use_multi_unit, (case when ifnull(s.use_warehouse, 0) = 1 then 'Yes' else 'No' end) as use_warehouse,   " + DataAccess.GetEnumCaseQuery(typeof(ABItemDocumentAttributeInputAs), "ifnull(s.attribute_option,0)") + " as attribute_option,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_PurchaseOrder', 'Et_SalesOrder', 'Et_POSOrder')) as order_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_Dispatch')) as dispatch_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_GoodsReceiptNote')) as grn_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_MaterialIssueForJobWork', 'Et_MaterialReceivedForJobWork')) as jobwork_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_Production_Assembling')) as prod_assembling_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_MaterialIssueToProductionFloor')) as prod_process_base_count  from enterprise_stats s  left outer join enterprise.ent_enterprise e on e.id = s.enterprise_id  left outer join enterprise.ent_company c on c.id = s.company_id  left outer join enterprise.ent_subscription subs on subs.company_id = s.company_id  where 1=1 " + strConditions + "", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "select s.use_batch,subs.from_period, subs.to_period, e.enterprise_name, c.company_name, c.code as company_code, s.invoice_count, s.last_invoice_date, s.last_login_date, s.login_count, s.last_transaction_date, s.transaction_count,  s.city, s.state, s.user_mobile, s.company_mobile, s.turnover, s.business_vertical, s.team_size, (case when ifnull(s.is_gst_registered, 0) = 1 then 'Yes' else 'No' end) as is_gst_registered,  s.usage_period, s.subscription_year, s.subscription_year_end, s.account_manager, s.product_type, (case when ifnull(s.is_discontinued, 0) = 1 then 'Yes' else 'No' end) as is_discontinued,  (case when ifnull(s.is_eway_used, 0) = 1 then 'Yes' else 'No' end) as is_eway_used, (case when ifnull(s.is_gst_used, 0) = 1 then 'Yes' else 'No' end) as is_gst_used, s.eway_count, s.einv_count,  s.gst_count, s.inv_transaction_count, " + DataAccess.GetEnumCaseQuery(typeof(ABConstitution), "ifnull(s.constitution,0)") + " as constitution, s.mob_log_count, s.dsk_log_count, s.aquired_in, s.eway_count_nos, s.registration_days, s.gst_no, s.amc_upto, s.location, s.users, s.dbname,  s.support_count, s.last_support_date, s.feedback_count, s.last_feedback_date, s.last_feedback_rem, s.last_auto_feedback_on, s.last_auto_feedback_rating, s.last_auto_feedback_rem, s.train_level,  s.train_duration, " + DataAccess.GetEnumCaseQuery(typeof(ABTrainingLevelStatus), "ifnull(s.train_status,0)") + " as train_status, s.sales_partner_code, s.item_count, s.customer_count, s.vendor_count, s.pos_customer_count, s.emp_count, s.b2b_inv_count, s.b2c_inv_count, s.b2b_inv_count_yearly,  s.b2c_inv_count_yearly, s.attendance_count, s.payroll_count, s.asset_count, s.tds_count, s.int_razorpay, s.int_paytm, s.int_icici, s.int_shopify, s.int_amazon, s.int_indiamart, s.int_gstexpress,  s.int_calveria, (case when ifnull(s.use_branch, 0) = 1 then 'Yes' else 'No' end) as use_branch, (case when ifnull(s.use_serial, 0) = 1 then 'Yes' else 'No' end) as use_serial,  (case when ifnull(s.use_garment, 0) = 1 then 'Yes' else 'No' end) as use_garment, (case when ifnull(s.use_multi_currency, 0) = 1 then 'Yes' else 'No' end) as use_multi_currency,  (case when ifnull(s.is_child_company, 0) = 1 then 'Yes' else 'No' end) as is_child_company, (case when ifnull(s.own_sms, 0) = 1 then 'Yes' else 'No' end) as own_sms,   (case when ifnull(s.own_whatsapp, 0) = 1 then 'Yes' else 'No' end) as own_whatsapp, (case when ifnull(s.use_markup, 0) = 1 then 'Yes' else 'No' end) as use_markup,  (case when ifnull(s.use_multi_unit, 0) = 1 then 'Yes' else 'No' end) as use_multi_unit, (case when ifnull(s.use_warehouse, 0) = 1 then 'Yes' else 'No' end) as use_warehouse,   " + DataAccess.GetEnumCaseQuery(typeof(ABItemDocumentAttributeInputAs), "ifnull(s.attribute_option,0)") + " as attribute_option,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_PurchaseOrder', 'Et_SalesOrder', 'Et_POSOrder')) as order_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_Dispatch')) as dispatch_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_GoodsReceiptNote')) as grn_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_MaterialIssueForJobWork', 'Et_MaterialReceivedForJobWork')) as jobwork_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_Production_Assembling')) as prod_assembling_count,  (select sum(trans_count) from enterprise_stats_voucherwise_count where company_id = s.company_id and voucher_name in ('Et_MaterialIssueToProductionFloor')) as prod_process_base_count  from enterprise_stats s  left outer join enterprise.ent_enterprise e on e.id = s.enterprise_id  left outer join enterprise.ent_company c on c.id = s.company_id  left outer join enterprise.ent_subscription subs on subs.company_id = s.company_id  where 1=1 " + strConditions + "", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_EnterpriseLoginAnalysis:
                         // This query runs against AndroidLogDb and has no date filter. It lists
                         // every enterprise with a subscription ending after now.
-                        dsNet = FABDataService.GetMisc(null, "select distinct subs.enterprise_id, e.updated_at, e.enterprise_name, e.phone_no, e.email_user_id, e.db_name,  (select count(*) from support.feedback where enterprise_id = subs.enterprise_id) as feedback_count  from ent_subscription subs  left outer join ent_enterprise e on e.id = subs.enterprise_id  where subs.to_period > now() ", DatabaseType.AndroidLogDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "select distinct subs.enterprise_id, e.updated_at, e.enterprise_name, e.phone_no, e.email_user_id, e.db_name,  (select count(*) from support.feedback where enterprise_id = subs.enterprise_id) as feedback_count  from ent_subscription subs  left outer join ent_enterprise e on e.id = subs.enterprise_id  where subs.to_period > now() ", DatabaseType.Static, out dbErrorMsg);
 
                         // Login columns are added empty and filled per client type. An enterprise
                         // with no log rows for a type keeps DBNull there.
@@ -211,7 +211,7 @@ namespace ABServer
                                 // The log is grouped by enterprise and client type, giving at most
                                 // one row per type per enterprise. The database name is joined
                                 // into the SQL as a schema name.
-                                DataSet dsLog = FABDataService.GetMisc(new APIExtendedData() { db_name = db1 }, "select enterprise_id, ifnull(client_type,0) as client_type,  count(*) as login_count, max(updated_at) as last_login_on  from " + db1 + ".log_login " + " group by enterprise_id, ifnull(client_type,0) " + "", DatabaseType.ClientDb, out dbErrorMsg);
+                                DataSet dsLog = FABDataService.GetMisc(new APIExtendedData() { db_name = db1 }, "select enterprise_id, ifnull(client_type,0) as client_type,  count(*) as login_count, max(updated_at) as last_login_on  from " + db1 + ".log_login " + " group by enterprise_id, ifnull(client_type,0) " + "", DatabaseType.Online, out dbErrorMsg);
                                 foreach (DataRow dr in mainDrArr)
                                 {
                                     DataRow[] drsLog = dsLog.Tables[0].Select("enterprise_id = '" + ABConvert.ToString(dr["enterprise_id"]) + "'");
@@ -247,10 +247,10 @@ namespace ABServer
                         break;
                     case AbMenuMaster.CRMRpt_PartnerAnalysis:
                         // Dates go in as query parameters, so no inline condition is needed.
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_PartnerSupportAnalysis, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_PartnerSupportAnalysis, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
                         break;
                     case AbMenuMaster.CRMRpt_PartnerTechnicalQueryRegister:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_PartnerTechQueryRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_PartnerTechQueryRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
                         break;
                     case AbMenuMaster.CRMRpt_PartnerOnboardingAnalysis:
 
@@ -263,7 +263,7 @@ namespace ABServer
                                 + " OR ifnull(p.under_partner_code, '') in (select partner_code from partner_onboarding p1 where ifnull(p1.under_partner_code, '') in (select partner_code from partner_onboarding where id = '" + EscapeSqlValue(filter.user_id) + "') ) "
                                 + " ) ";
                         }
-                        dsNet = FABDataService.GetMisc(null, "select p.id, p.company_name, p.partner_code, p.first_name, p.email, p.phone_no, p.under_partner_code, parent.company_name as under_partner_name, (case when p.category = " + AbPartnerCategoryMode.Referal.GetHashCode() + " then 'Referal' else 'Alliance' end) as category  from partner_onboarding p  left outer join partner_onboarding parent on parent.partner_code = p.under_partner_code  where p.category in (" + AbPartnerCategoryMode.Referal.GetHashCode() + ", " + AbPartnerCategoryMode.Alliance.GetHashCode() + ")" + strConditions + " order by p.company_name ", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "select p.id, p.company_name, p.partner_code, p.first_name, p.email, p.phone_no, p.under_partner_code, parent.company_name as under_partner_name, (case when p.category = " + AbPartnerCategoryMode.Referal.GetHashCode() + " then 'Referal' else 'Alliance' end) as category  from partner_onboarding p  left outer join partner_onboarding parent on parent.partner_code = p.under_partner_code  where p.category in (" + AbPartnerCategoryMode.Referal.GetHashCode() + ", " + AbPartnerCategoryMode.Alliance.GetHashCode() + ")" + strConditions + " order by p.company_name ", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_PartnerTrainingProgram:
                         if (filter.user_type == ABCRMUserType.Partner)
@@ -274,7 +274,7 @@ namespace ABServer
                         }
                         dsNet = FABDataService.GetMisc(null, "select p.id,p.type_of_industry,p.commission_rate, p.company_name, p.partner_code, p.first_name, p.email, p.phone_no, p.under_partner_code " +
                             " from partner_onboarding p " +
-                            " where p.category = " + AbPartnerCategoryMode.Referal.GetHashCode() + strConditions + " order by p.company_name ", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                            " where p.category = " + AbPartnerCategoryMode.Referal.GetHashCode() + strConditions + " order by p.company_name ", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_PartnerDirectoryService:
                         // Resets the conditions, so nothing built earlier applies to the
@@ -286,7 +286,7 @@ namespace ABServer
                         {
                             strConditions = " and p.partner_code not in ('100215','100179','100311','100155','100317','100032','100038','100039','100031','100478','100169','100316','101086') ";
                         }
-                        dsNet = FABDataService.GetMisc(null, "select p.company_name, p.partner_code, p.first_name, p.email, p.phone_no,  p.website, concat(p.first_name, ' ' , p.last_name) as contact, p.city, p.state, p.country, p.pincode, p.longitude, p.latitude, p.web_address, p.type_of_industry, p.office_address, p.gst_no, p.about_practice, p.accounting_service, p.product_service, p.about_clients, pext.partner_image, " + DataAccess.GetEnumCaseQuery(typeof(AbPartnerCategoryMode), " IFNULL(p.category, 0)") + " as category,  (case when ifnull(p.facilitator_approved, 0) = 0 then 'No' else 'Yes' end) as facilitator_approved, p.facilitator_approval_remark, facilitator_user.name as facilitator_approver_name,  (case when ifnull(p.head_approved, 0) = 0 then 'No' else 'Yes' end) as head_approved, p.head_approval_remark, head_user.name as head_approver_name,  (case when ifnull(p.finance_approved, 0) = 0 then 'No' else 'Yes' end) as finance_approved, p.finance_approval_remark, finance_user.name as finance_approver_name  from partner_onboarding p  left outer join partner_onboarding_extin pext on pext.id = p.id  left outer join crm_user facilitator_user on facilitator_user.id = p.facilitator_approver_id  left outer join crm_user head_user on head_user.id = p.head_approver_id  left outer join crm_user finance_user on finance_user.id = p.finance_approver_id  where ifnull(p.finance_approved, 0) = 1 and ifnull(p.inactive,0)= 0 and p.category <> " + AbPartnerCategoryMode.Referal.GetHashCode() + strConditions + " order by p.company_name ", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "select p.company_name, p.partner_code, p.first_name, p.email, p.phone_no,  p.website, concat(p.first_name, ' ' , p.last_name) as contact, p.city, p.state, p.country, p.pincode, p.longitude, p.latitude, p.web_address, p.type_of_industry, p.office_address, p.gst_no, p.about_practice, p.accounting_service, p.product_service, p.about_clients, pext.partner_image, " + DataAccess.GetEnumCaseQuery(typeof(AbPartnerCategoryMode), " IFNULL(p.category, 0)") + " as category,  (case when ifnull(p.facilitator_approved, 0) = 0 then 'No' else 'Yes' end) as facilitator_approved, p.facilitator_approval_remark, facilitator_user.name as facilitator_approver_name,  (case when ifnull(p.head_approved, 0) = 0 then 'No' else 'Yes' end) as head_approved, p.head_approval_remark, head_user.name as head_approver_name,  (case when ifnull(p.finance_approved, 0) = 0 then 'No' else 'Yes' end) as finance_approved, p.finance_approval_remark, finance_user.name as finance_approver_name  from partner_onboarding p  left outer join partner_onboarding_extin pext on pext.id = p.id  left outer join crm_user facilitator_user on facilitator_user.id = p.facilitator_approver_id  left outer join crm_user head_user on head_user.id = p.head_approver_id  left outer join crm_user finance_user on finance_user.id = p.finance_approver_id  where ifnull(p.finance_approved, 0) = 1 and ifnull(p.inactive,0)= 0 and p.category <> " + AbPartnerCategoryMode.Referal.GetHashCode() + strConditions + " order by p.company_name ", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_SalesTeamPerformance:
                         // Executive keeps active Sales and Presales managers. Manager keeps
@@ -300,16 +300,16 @@ namespace ABServer
 
                         // strConditions is spliced into the stored query text through
                         // ReplaceInQuery and is not bound as a parameter.
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_SalesTeamPerformance, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_SalesTeamPerformance, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
 
                         break;
                     case AbMenuMaster.CRMRpt_TechnicalQueryPerformance:
-                        dsNet = FABDataService.GetMisc(null, "select t.id, t.updated_at, t.partner_code, t.description, " + DataAccess.GetEnumCaseQuery(typeof(ABSupportCategory), "IFNULL(t.category, 0)") + " as category, " + DataAccess.GetEnumCaseQuery(typeof(ABSupportType), "IFNULL(t.type, 0)") + " as type, " + DataAccess.GetEnumCaseQuery(typeof(ABApplicationType), "IFNULL(t.application, 0)") + " as application,  last_assigned_user.id as last_assigned_user_id, last_assigned_user.name as last_assigned_user_name, by_user.name as by_user_name  from partner_techquery_task t  left outer join crm_user by_user on by_user.id = t.by_user_id  left outer join crm_user last_assigned_user on last_assigned_user.id = (select for_user_id from partner_techquery_task where by_user_id = t.by_user_id and for_user_id is not null order by updated_at desc limit 1)  where t.for_user_id is null  order by t.updated_at ", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "select t.id, t.updated_at, t.partner_code, t.description, " + DataAccess.GetEnumCaseQuery(typeof(ABSupportCategory), "IFNULL(t.category, 0)") + " as category, " + DataAccess.GetEnumCaseQuery(typeof(ABSupportType), "IFNULL(t.type, 0)") + " as type, " + DataAccess.GetEnumCaseQuery(typeof(ABApplicationType), "IFNULL(t.application, 0)") + " as application,  last_assigned_user.id as last_assigned_user_id, last_assigned_user.name as last_assigned_user_name, by_user.name as by_user_name  from partner_techquery_task t  left outer join crm_user by_user on by_user.id = t.by_user_id  left outer join crm_user last_assigned_user on last_assigned_user.id = (select for_user_id from partner_techquery_task where by_user_id = t.by_user_id and for_user_id is not null order by updated_at desc limit 1)  where t.for_user_id is null  order by t.updated_at ", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_WebinarRegisterAnalysis:
                         strConditions = "";
 
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_WebinarRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_WebinarRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
 
                         break;
                     case AbMenuMaster.CRMRpt_AccountTrainingStatus:
@@ -320,13 +320,13 @@ namespace ABServer
                         if (filter.user_type == ABCRMUserType.Sales)
                             strConditions = " and ac.accounts_manager_id = '" + EscapeSqlValue(filter.user_id) + "'";
 
-                        dsNet = DataAccess.GetData(null, DatabaseType.AndroidLogDb, DataAccess.GetQuerySubType.CRMRpt_AccountTrainingStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.CRMRpt_AccountTrainingStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         // Reshapes the rows in place after the query. It runs even when dbErrorMsg
                         // is set, before the error check at the end of the switch.
                         ModifyDataset_AccountTrainingStatus(dsNet);
                         break;
                     case AbMenuMaster.CRMRpt_TrainingSupportPerformance:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_TrainingSupportPerformance, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_TrainingSupportPerformance, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
                         ModifyDataset_TrainingSupportPerformance(dsNet, filter);
                         break;
                     case AbMenuMaster.CRMRpt_DiscontinuedSubscription:
@@ -343,7 +343,7 @@ namespace ABServer
                         }
 
                         // Only the from date is passed to this query.
-                        dsNet = DataAccess.GetData(null, DatabaseType.AndroidLogDb, DataAccess.GetQuerySubType.CRMRpt_DiscontinuedSubscription, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.CRMRpt_DiscontinuedSubscription, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_ExpenseClaimRegister:
                         strConditions = "";
@@ -357,7 +357,7 @@ namespace ABServer
                         {
                             strConditions += " and ifnull(exp.approved, 0) = 1 ";
                         }
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_ExpenseClaimRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_ExpenseClaimRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_DailyWorkReportRegister:
                         strConditions = "";
@@ -369,7 +369,7 @@ namespace ABServer
                         {
                             strConditions += " and ifnull(drw.approved, 0) = 1 ";
                         }
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_DailyWorkReportRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_DailyWorkReportRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_DiscontinuedLead:
                         strConditions = "";
@@ -381,28 +381,28 @@ namespace ABServer
                         {
                             strConditions = " and ifnull(acc.state, '') <> '' and acc.state in (select reporting_state from crm_user where id = '" + EscapeSqlValue(filter.user_id) + "') ";
                         }
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_DiscontinuedLead, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_DiscontinuedLead, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_OrderCancellationAnalysis:
-                        dsNet = DataAccess.GetData(null, DatabaseType.AndroidLogDb, DataAccess.GetQuerySubType.OrderCancellationReport, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.OrderCancellationReport, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
                         break;
                     case AbMenuMaster.CRMRpt_ItemTrial:
                         // Both placeholders are filled with empty strings, so no extra filter
                         // applies.
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_ItemTrial, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, ""), new QueryParamML(ParamTypeML.ReplaceInQuery, ""));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_ItemTrial, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, ""), new QueryParamML(ParamTypeML.ReplaceInQuery, ""));
                         break;
                     case AbMenuMaster.CRMRpt_ItemLedger:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_ItemLedger, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_ItemLedger, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         // Running balances are computed per item_id in row order, so the stored
                         // query's ordering decides them.
                         FABReportModifyDataset.UpdateBalanceColumn(dsNet, "item_id", "qty", "Balance_Qty");
                         FABReportModifyDataset.UpdateBalanceColumn(dsNet, "item_id", "amount", "Balance_Amount");
                         break;
                     case AbMenuMaster.CRMRpt_PartnerIssueRegister:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_PartnerIssueRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_PartnerIssueRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
                         break;
                     case AbMenuMaster.CRMRpt_PartnerProcurementRegister:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_PartnerProcurementRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_PartnerProcurementRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
                         break;
                     case AbMenuMaster.CRMRpt_AccountHistory:
                         // A valid partner GUID takes priority over the user id, so only one of the
@@ -416,18 +416,18 @@ namespace ABServer
                         {
                             strConditions += " and accounts_manager_id = '" + filter.user_id + "'";
                         }
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetMonthwiseAccountSummary, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetMonthwiseAccountSummary, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_SalesPartnerworkflow:
                         dsNet = CRM_ManageSalesPartner(filter);
                         break;
                     case AbMenuMaster.CRMRpt_SalesExecutiveTeamMapping:
                         {
-                            dsNet = FABDataService.GetMisc(null, "Select p.id, p.updated_at as cdate, P.company_name, p.partner_code, p.under_partner_code,  p.website, p.first_name, p.last_name, p.office_address as address, p.pincode, p.country, p.state,  p.phone_no, p.email, " + DataAccess.GetEnumCaseQuery(typeof(AbPartnerCategoryMode), "IFNULL(p.category, 0)") + " as category  from partner_onboarding p  where p.category <> " + AbPartnerCategoryMode.Referal.GetHashCode() + " and p.manager_id is null ", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                            dsNet = FABDataService.GetMisc(null, "Select p.id, p.updated_at as cdate, P.company_name, p.partner_code, p.under_partner_code,  p.website, p.first_name, p.last_name, p.office_address as address, p.pincode, p.country, p.state,  p.phone_no, p.email, " + DataAccess.GetEnumCaseQuery(typeof(AbPartnerCategoryMode), "IFNULL(p.category, 0)") + " as category  from partner_onboarding p  where p.category <> " + AbPartnerCategoryMode.Referal.GetHashCode() + " and p.manager_id is null ", DatabaseType.Support, out dbErrorMsg);
                             break;
                         }
                     case AbMenuMaster.CRMRpt_SalesPartnercontruducanalysis:
-                        dsNet = FABDataService.GetMisc(null, "Select p.id,p.state, p.updated_at as cdate, P.company_name, p.partner_code, p.under_partner_code,  p.first_name, p.last_name, p.phone_no, p.email, p.manager_id, manager.name as manager_name, p.field_manager_id, field_manager.name as field_manager_name, p.support_manager_id, support_manager.name as support_manager_name  from partner_onboarding p  left outer join crm_user manager on manager.id = p.manager_id  left outer join crm_user field_manager on field_manager.id = p.field_manager_id  left outer join crm_user support_manager on support_manager.id = p.support_manager_id  where p.category <> " + AbPartnerCategoryMode.Referal.GetHashCode() + " ", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "Select p.id,p.state, p.updated_at as cdate, P.company_name, p.partner_code, p.under_partner_code,  p.first_name, p.last_name, p.phone_no, p.email, p.manager_id, manager.name as manager_name, p.field_manager_id, field_manager.name as field_manager_name, p.support_manager_id, support_manager.name as support_manager_name  from partner_onboarding p  left outer join crm_user manager on manager.id = p.manager_id  left outer join crm_user field_manager on field_manager.id = p.field_manager_id  left outer join crm_user support_manager on support_manager.id = p.support_manager_id  where p.category <> " + AbPartnerCategoryMode.Referal.GetHashCode() + " ", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_CustomerHealthAnalysis:
                         // Users of type None, TeamLeadSupport and ITTeamLeadInfra get no manager
@@ -438,20 +438,20 @@ namespace ABServer
                         {
                             strConditions += GetCRMCriteria(df, "manager", "acc.accounts_manager_id", "acc.partner_id");
                         }
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetAccountsStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetAccountsStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_CustomerMeetingAnalysis:
                         if (AbValidateData.IsValidGUID(filter.enterprise_id))
                         {
                             strConditions += " and f.enterprise_id = '" + filter.enterprise_id + "'";
                         }
-                        dsNet = FABDataService.GetMisc(null, "select f.updated_at, crm_user.name as crm_user_name, f.feedback as remark, " + DataAccess.GetEnumCaseQuery(typeof(ABRating), "IFNULL(f.rating, 0)") + "  as status,  ent.enterprise_name, ent.phone_no as enterprise_phone, ent.email_user_id as enterprise_email  from feedback f  left outer join crm_user on crm_user.id = f.crm_user_id  left outer join enterprise.ent_enterprise ent on ent.id = f.enterprise_id  where ifnull(f.feedback_from, 0) = " + ABFeedbackFrom.Visitor.GetHashCode() + " " + strConditions + " order by f.updated_at", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, "select f.updated_at, crm_user.name as crm_user_name, f.feedback as remark, " + DataAccess.GetEnumCaseQuery(typeof(ABRating), "IFNULL(f.rating, 0)") + "  as status,  ent.enterprise_name, ent.phone_no as enterprise_phone, ent.email_user_id as enterprise_email  from feedback f  left outer join crm_user on crm_user.id = f.crm_user_id  left outer join enterprise.ent_enterprise ent on ent.id = f.enterprise_id  where ifnull(f.feedback_from, 0) = " + ABFeedbackFrom.Visitor.GetHashCode() + " " + strConditions + " order by f.updated_at", DatabaseType.Support, out dbErrorMsg);
                         break;
                     case AbMenuMaster.CRMRpt_PartnerTrialSubscription:
 
                         strConditions += GetCRMCriteria(df, "", "p.manager_id", "p.id");
 
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetPartnerTrial, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetPartnerTrial, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_PartnerLedger:
 
@@ -469,7 +469,7 @@ namespace ABServer
                             strConditions = " and p.id in (" + sList + ") ";
                         }
 
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetPartnerLedger, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetPartnerLedger, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         // Checked early because the balance loop below needs a non-empty table.
                         if (!string.IsNullOrWhiteSpace(dbErrorMsg))
                             return new ABServiceRetObject(APIReturnCode._Error, dbErrorMsg);
@@ -502,23 +502,23 @@ namespace ABServer
                             filter.user_id = "";
                         if (AbValidateData.IsValidGUID(filter.user_id))
                             strConditions = " and t.for_user_id = '" + filter.user_id + "'";
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetPendingTaskForManager, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetPendingTaskForManager, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_AccountsCreatedByMyselfByMISTeam:
                         strConditions += " and acc.source_emp_id is not null";
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetAccountsMISStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetAccountsMISStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
                         break;
 
                     case AbMenuMaster.CRMRpt_MISWorkout:
                         strConditions += GetCRMCriteria(df, "manager", "acc.accounts_manager_id", "acc.partner_id");
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetAccountsMISStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetAccountsMISStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
                         break;
 
                     case AbMenuMaster.CRMRpt_MonthwiseAccountManagerSummary:
                         // The conditions are cleared so the manager summary is never filtered by
                         // user.
                         strConditions = string.Empty;
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetMonthwiseAccountManagerSummary, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetMonthwiseAccountManagerSummary, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         if (!string.IsNullOrWhiteSpace(dbErrorMsg))
                             return new ABServiceRetObject(APIReturnCode._Error, dbErrorMsg);
 
@@ -527,7 +527,7 @@ namespace ABServer
 
                         // The query call overwrites dbErrorMsg. A failure here is caught by the
                         // check after the switch, not here.
-                        DataSet dsSubs = DataAccess.GetData(null, DatabaseType.AndroidLogDb, DataAccess.GetQuerySubType.GetPaidCustomerDetail2, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
+                        DataSet dsSubs = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetPaidCustomerDetail2, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
                         if (!ABConvert.IsEmptyDataSet(dsSubs))
                         {
                             // Each manager-month row gets totals from the paid subscriptions with
@@ -607,7 +607,7 @@ namespace ABServer
                         }
                         break;
                     case AbMenuMaster.CRMRpt_LandingPageVisit:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetLandingPageVisitRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetLandingPageVisitRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date));
 
                         break;
                     case AbMenuMaster.CRMRpt_MISWorkoutSSM:
@@ -623,7 +623,7 @@ namespace ABServer
                             if (AbValidateData.IsValidGUID(filter.user_id))
                                 strConditions = strConditions + " and acc.accounts_manager_id='" + filter.user_id + "'";
 
-                            dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetAccountsMISStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
+                            dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetAccountsMISStatus, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
                         }
                         break;
                     case AbMenuMaster.CRMRpt_SubscriptionEndingIn_N_Days:
@@ -631,13 +631,13 @@ namespace ABServer
 
                         // misc_num_1 is the number of days ahead, bound as an integer parameter.
                         int days = filter.misc_num_1;
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetSubscriptionExpiredInNext_N_Days, out dbErrorMsg, new QueryParamML(ParamTypeML.Int, days), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetSubscriptionExpiredInNext_N_Days, out dbErrorMsg, new QueryParamML(ParamTypeML.Int, days), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_CustomerSupportRating:
 
                         // Rows are ordered by enterprise and then newest first, which the pivot
                         // below depends on.
-                        dsNet = FABDataService.GetMisc(null, " Select ent.enterprise_name, c.enterprise_id, c.rating  from feedback c  left outer join enterprise.ent_enterprise ent on ent.id = c.enterprise_id  where ifnull(rating,0)<>0  order by ent.enterprise_name asc, c.enterprise_id asc, c.updated_at desc ", DatabaseType.EnterpriseDb, out dbErrorMsg);
+                        dsNet = FABDataService.GetMisc(null, " Select ent.enterprise_name, c.enterprise_id, c.rating  from feedback c  left outer join enterprise.ent_enterprise ent on ent.id = c.enterprise_id  where ifnull(rating,0)<>0  order by ent.enterprise_name asc, c.enterprise_id asc, c.updated_at desc ", DatabaseType.Support, out dbErrorMsg);
 
                         DataTable dtRating = new DataTable();
                         dtRating.Columns.Add("enterprise_id");
@@ -702,7 +702,7 @@ namespace ABServer
 
                         // The last placeholder is the table alias: "s" when the status is New and
                         // "a" otherwise, so the stored query filters on the matching table.
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetSupportRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.ReplaceInQuery, (ABConvert.ToInt32(filter.status) == ABSupportStatus.New.GetHashCode()) ? "s" : "a"));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetSupportRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.DateTime, filter.from_date), new QueryParamML(ParamTypeML.DateTime, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.ReplaceInQuery, (ABConvert.ToInt32(filter.status) == ABSupportStatus.New.GetHashCode()) ? "s" : "a"));
                         break;
                     case AbMenuMaster.CRMRpt_SupportRegister:
                         // The single-enterprise register ignores the request dates and uses a
@@ -712,20 +712,20 @@ namespace ABServer
                         filter.from_date = ABConvert.ToDateTimeString(new DateTime(2015, 1, 1));
                         filter.to_date = ABConvert.ToDateTimeString(new DateTime(2035, 12, 31));
 
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetSupportRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.ReplaceInQuery, "a"));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetSupportRegister, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions), new QueryParamML(ParamTypeML.ReplaceInQuery, "a"));
                         break;
                     case AbMenuMaster.CRMRpt_ChangeAccountManagerLog:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetChangeAccountManagerLog, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetChangeAccountManagerLog, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
                         break;
                     case AbMenuMaster.CRMRpt_IncreaseSubscriptionLog:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetIncreaseSubscriptionLog, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetIncreaseSubscriptionLog, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
                         break;
                     case AbMenuMaster.CRMRpt_TransferSubscriptionLog:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetTransferSubscriptionLog, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetTransferSubscriptionLog, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date));
                         break;
                     case AbMenuMaster.CRMRpt_AccountSubscribedButNotInUse:
                         strConditions += GetCRMCriteria(df, "crm_user", "ac.accounts_manager_id", "ac.partner_id");
-                        dsNet = DataAccess.GetData(null, DatabaseType.AndroidLogDb, DataAccess.GetQuerySubType.GetAccountSubscribedButNotInUse, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.GetAccountSubscribedButNotInUse, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
 
                         break;
                     case AbMenuMaster.CRMRpt_AccountsCreatedByPartners:
@@ -744,19 +744,19 @@ namespace ABServer
 
 
 
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetAccountsForManager, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetAccountsForManager, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
 
                     case AbMenuMaster.CRMRpt_AccountsCreatedByOwnSalesTeam:
                         strConditions += " and acc.status not in (" + ABAccountsStatus.Dead.GetHashCode() + ", " + ABAccountsStatus.Subscribed.GetHashCode() + ") ";
                         strConditions += " and acc.partner_id is not null and ifnull(acc.is_partner_pool, 0) = 1 ";
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.GetAccountsForManager, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetAccountsForManager, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_PartnerProspectActivityReport:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_PartnerProspectActivityReport, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_PartnerProspectActivityReport, out dbErrorMsg, new QueryParamML(ParamTypeML.Date, filter.from_date), new QueryParamML(ParamTypeML.Date, filter.to_date), new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_PartnerPendingApproval:
-                        dsNet = DataAccess.GetData(null, DatabaseType.EnterpriseDb, DataAccess.GetQuerySubType.CRMRpt_PartnerPendingApproval, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
+                        dsNet = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.CRMRpt_PartnerPendingApproval, out dbErrorMsg, new QueryParamML(ParamTypeML.ReplaceInQuery, strConditions));
                         break;
                     case AbMenuMaster.CRMRpt_LeadAnalysis:
                         {

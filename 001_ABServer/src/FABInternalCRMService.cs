@@ -283,7 +283,7 @@ select partner_onboarding.company_name as manager_name, acc.accounts_manager_id,
  from lic_order o 
  left outer join lic_order_detail det on det.order_id = o.id 
  where o.vdate >= '" + ABConvert.ToDateTimeString(startDate) + @"' and o.vdate <= '" + toDate + @"' 
- group by (case when o.vdate < '" + fromDate + @"' then date_add('" + fromDate + @"', interval - 1 day) else Date(o.vdate) end) ", DatabaseType.Hist, out errorInfo, true);
+ group by (case when o.vdate < '" + fromDate + @"' then date_add('" + fromDate + @"', interval - 1 day) else Date(o.vdate) end) ", DatabaseType.Static, out errorInfo, true);
 
 			if (!AbValidateData.IsNotValidDataSet(order))
 			{
@@ -322,7 +322,7 @@ select partner_onboarding.company_name as manager_name, acc.accounts_manager_id,
  left outer join support.ab_lending_page_visit v on v.id = acc.visit_id 
  where o.vdate >= '" + ABConvert.ToDateTimeString(startDate) + @"' and o.vdate <= '" + toDate + @"' 
  and (case when ifnull(acc.utm_source, '') <> '' or ifnull(acc.utm_medium, '') <> '' then concat(ifnull(acc.utm_source, ''), '-', ifnull(acc.utm_medium, '')) else concat(ifnull(v.utm_source, ''), '-', ifnull(v.utm_medium, '')) end) <> '-' 
- group by (case when o.vdate < '" + fromDate + @"' then date_add('" + fromDate + @"', interval - 1 day) else Date(o.vdate) end) ", DatabaseType.Hist, out errorInfo, true);
+ group by (case when o.vdate < '" + fromDate + @"' then date_add('" + fromDate + @"', interval - 1 day) else Date(o.vdate) end) ", DatabaseType.Static, out errorInfo, true);
 
 			if (!AbValidateData.IsNotValidDataSet(sr))
 			{

@@ -403,7 +403,7 @@ namespace ABServer
             DataSet tender_ds = FABDataService.GetMisc(apiData,
                 new Query("select id, name  from mst_tender_type  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' order by name  limit " + tender_limit + "",
                 " select top " + tender_limit + " id, name  from mst_tender_type  where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' order by name "),
-                    DatabaseType.MDB, out query_used);
+                    DatabaseType.Online, out query_used);
 
             if (!AbValidateData.IsNotValidDataSet(tender_ds))
             {
@@ -520,7 +520,7 @@ namespace ABServer
                     + "  LEFT OUTER JOIN mst_item_attributes A4 ON A4.id = det.attribute4_id) "
                     + "  LEFT OUTER JOIN mst_item_attributes A5 ON A5.id = det.attribute5_id) "
                     + " where i.enterprise_id = '" + apiData.enterprise_id + "' And i.company_id = '" + apiData.company_id + "' and i.vdate >= #" + FromDate.ToString("MM/dd/yyyy HH:mm:ss") + "# and i.vdate <= #" + ToDate.ToString("MM/dd/yyyy HH:mm:ss") + "#"
-                    , DatabaseType.MDB, out query_used);
+                    , DatabaseType.Online, out query_used);
 
             if (!AbValidateData.IsNotValidDataSet(temp_ds))
             {

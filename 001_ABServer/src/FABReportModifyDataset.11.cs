@@ -76,7 +76,7 @@ namespace ABServer {
 						" where det.enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' And det.company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "' " +
 						" and i.vdate >= #" + FromDate.ToString("MM/dd/yyyy HH:mm:ss") + "# and i.vdate <= #" + ToDate.ToString("MM/dd/yyyy HH:mm:ss") + "#";
 
-						dsExtraData = FABDataService.GetMisc(apiData, sqlQuery, DatabaseType.New, out sqlQuery);
+						dsExtraData = FABDataService.GetMisc(apiData, sqlQuery, DatabaseType.Online, out sqlQuery);
 
 					} else {
 
@@ -88,7 +88,7 @@ namespace ABServer {
 							" where det.enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' And det.company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "' " +
 							" and i.vdate >= '" + FromDate.ToString("yyyy-MM-dd HH:mm:ss") + "' and i.vdate <= '" + ToDate.ToString("yyyy-MM-dd HH:mm:ss") + "'";
 
-						dsExtraData = FABDataService.GetMisc(apiData, sqlQuery, DatabaseType.New, out sqlQuery);
+						dsExtraData = FABDataService.GetMisc(apiData, sqlQuery, DatabaseType.Online, out sqlQuery);
 					}
 					
 					if (!AbValidateData.IsNotValidDataSet(dsExtraData)) {
@@ -151,7 +151,7 @@ namespace ABServer {
 			if(sysStockValuationMethod != ABStockValuationMethod.AVERAGE_R3)
 			    filterString += " and ST.ri_tag = 0 ";
 
-			DataSet dsTransaction = DataAccess.GetData(apiData, DatabaseType.New, DataAccess.GetQuerySubType.Rpt_StockValuationDetail_Transaction, out query, 
+			DataSet dsTransaction = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_StockValuationDetail_Transaction, out query, 
 				new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id) ,
 				new QueryParamML(ParamTypeML.Guid, apiData.company_id) ,
 				new QueryParamML(ParamTypeML.DateTime, filter_data.period_to.value),
@@ -389,7 +389,7 @@ namespace ABServer {
 			DataSet dsTax = FABDataService.GetMisc(apiData, "Select gst.master_id, gst.effective_from, mst_tax_code.name as tax_name, mst_tax_code.rate as tax_rate " +
 				" from mst_gst_tax gst " +
 				" left outer join mst_tax_code on mst_tax_code.id = gst.tax_id " +
-				" where gst.enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' And gst.company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "'", DatabaseType.New, out sqlQuery);
+				" where gst.enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' And gst.company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "'", DatabaseType.Online, out sqlQuery);
 
 			if (!AbValidateData.IsNotValidDataSet(dsTax)) {
 				foreach (DataRow drRow in ds.Tables[0].Rows) {
@@ -465,7 +465,7 @@ namespace ABServer {
 			DataSet dsTax = FABDataService.GetMisc(apiData, "Select gst.master_id, gst.effective_from, mst_tax_code.name as tax_name, mst_tax_code.rate as tax_rate " +
 				" from mst_gst_tax gst " +
 				" left outer join mst_tax_code on mst_tax_code.id = gst.tax_id " +
-				" where gst.enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' And gst.company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "'", DatabaseType.New, out sqlQuery);
+				" where gst.enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' And gst.company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "'", DatabaseType.Online, out sqlQuery);
 
 			if (!AbValidateData.IsNotValidDataSet(dsTax)) {
 				foreach (DataRow drRow in ds.Tables[0].Rows) {

@@ -113,7 +113,7 @@ namespace ABServer
                       " left outer join mst_item rm_item on rm_item.id = tr_bom.rm_item_id) " +
                       " left outer join mst_sub_item rm_sub_item on rm_sub_item.id = tr_bom.rm_sub_item_id) " +
                       " where tr_bom.enterprise_id = '" + apiData.enterprise_id + "' and tr_bom.company_id = '" + apiData.company_id + "' ";
-            dsBOMDetail = FABDataService.GetMisc(apiData, new Query(myQuery, myQueryMDB), DatabaseType.Transaction, out strFetchBOMColumnList, true);
+            dsBOMDetail = FABDataService.GetMisc(apiData, new Query(myQuery, myQueryMDB), DatabaseType.Online, out strFetchBOMColumnList, true);
             // ================== End Obtaining BOM Information ===============
 
             // ================== Start obtaining pending PO Information ============						  
@@ -151,7 +151,7 @@ namespace ABServer
                 " where det.enterprise_id = '" + apiData.enterprise_id + "' and det.company_id = '" + apiData.company_id + "' and det.vtype = " + AbMenuMaster.MENU_MST_PURCHASE_ORDER.GetHashCode();
             }
 
-            dsPOQuery = FABDataService.GetMisc(apiData, myScript, DatabaseType.Transaction, out strFetchBOMColumnList, true);
+            dsPOQuery = FABDataService.GetMisc(apiData, myScript, DatabaseType.Online, out strFetchBOMColumnList, true);
             // ================== End Obtaining pending PO Information ===============
 
 
@@ -172,7 +172,7 @@ namespace ABServer
                 " where det.enterprise_id = '" + apiData.enterprise_id + "' and det.company_id = '" + apiData.company_id + "' and det.vtype = " + AbMenuMaster.MENU_MST_REQUISITION.GetHashCode();
             }
 
-            dsRequisition = FABDataService.GetMisc(apiData, myScript, DatabaseType.Transaction, out strFetchBOMColumnList, true);
+            dsRequisition = FABDataService.GetMisc(apiData, myScript, DatabaseType.Online, out strFetchBOMColumnList, true);
             // ================== End Obtaining pending Requisition Information ===============
 
 

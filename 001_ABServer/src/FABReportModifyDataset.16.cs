@@ -387,7 +387,7 @@ namespace ABServer
                 ReplaceInQuery += " and tm.party_id is not null ";
             else if (subledger == TrialSubLedgerDetail.SUB_LEDGER_PARTY)
                 ReplaceInQuery += " and (tm.sl_id is not null or tm.party_id is not null) ";
-            DataSet dsLedger = DataAccess.GetData(apiData, DatabaseType.SERVER_DATABASE, DataAccess.GetQuerySubType.Rpt_TrialBalanceSubLedgerLevel, out errormsg,
+            DataSet dsLedger = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_TrialBalanceSubLedgerLevel, out errormsg,
                 new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.DateTime, from_date),
@@ -490,7 +490,7 @@ namespace ABServer
         private static void InsertLedgerWithoutTransaction(APIExtendedData apiData, DataSet ds)
         {
             string errormsg = "";
-            DataSet dsLedger = DataAccess.GetData(apiData, DatabaseType.SERVER_DATABASE, DataAccess.GetQuerySubType.Rpt_TrialBalanceLedgerWithoutTransaction, out errormsg,
+            DataSet dsLedger = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_TrialBalanceLedgerWithoutTransaction, out errormsg,
                 new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id) });
             if (ABConvert.IsEmptyDataSet(dsLedger))

@@ -18,7 +18,7 @@ namespace ABServer
 			string SubQueryString = "";
 
 			string ErrorString = string.Empty;
-			System.Data.DataSet dsWastageDetails = DataAccess.GetData(apiData, DatabaseType.MY_SQL, DataAccess.GetQuerySubType.GetWastageSerialNoRangeBased, out ErrorString,
+			System.Data.DataSet dsWastageDetails = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetWastageSerialNoRangeBased, out ErrorString,
 				new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 				new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 				new QueryParamML(ParamTypeML.ReplaceInQuery, SubQueryString));
@@ -190,13 +190,13 @@ namespace ABServer
 			AbIHRPayrollOthers otherSetup = ServerStatic.GetHRPayrollOthersSetup(apiData);
 
 			string ErrorString = string.Empty;
-			System.Data.DataSet dsHolidays = DataAccess.GetData(apiData, DatabaseType.MY_SQL, DataAccess.GetQuerySubType.GetHolidaysForPeriod, out ErrorString,
+			System.Data.DataSet dsHolidays = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetHolidaysForPeriod, out ErrorString,
 				new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 				new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 				new QueryParamML(ParamTypeML.Date, fromDate),
 				new QueryParamML(ParamTypeML.Date, toDate));
 
-			System.Data.DataSet dsRosterHolidays = DataAccess.GetData(apiData, DatabaseType.MY_SQL, DataAccess.GetQuerySubType.GetRosterHolidaysForPeriod, out ErrorString,
+			System.Data.DataSet dsRosterHolidays = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetRosterHolidaysForPeriod, out ErrorString,
 				new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 				new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 				new QueryParamML(ParamTypeML.Date, fromDate),
@@ -211,7 +211,7 @@ namespace ABServer
 				}
 			}
 
-			System.Data.DataSet dsAttendence = DataAccess.GetData(apiData, DatabaseType.MY_SQL, DataAccess.GetQuerySubType.GetAttendenceForPeriod, out ErrorString,
+			System.Data.DataSet dsAttendence = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetAttendenceForPeriod, out ErrorString,
 				new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 				new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 				new QueryParamML(ParamTypeML.Date, fromDate),
@@ -351,7 +351,7 @@ namespace ABServer
 			AbStockComparissionMode mode = (AbStockComparissionMode)ABConvert.ToInt32(filter_data.cmb_misc_1.value);
 			if (mode == AbStockComparissionMode.SERIALNO_BASED)
 			{
-				dsActual = DataAccess.GetData(apiData, DatabaseType.MY_SQL, DataAccess.GetQuerySubType.Rpt_ActualStock_SerialBased, out ErrorString,
+				dsActual = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_ActualStock_SerialBased, out ErrorString,
 				   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 				   new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 				   new QueryParamML(ParamTypeML.DateTime, ABConvert.ToDateTime(dsPhysical.Tables[0].Rows[0]["as_on"])),
@@ -360,7 +360,7 @@ namespace ABServer
 			}
 			else if (mode == AbStockComparissionMode.LINELEVEL_BARCODE_BASED)
 			{
-				dsActual = DataAccess.GetData(apiData, DatabaseType.MY_SQL, DataAccess.GetQuerySubType.Rpt_ActualStock_LineLevelBarcodeBased, out ErrorString,
+				dsActual = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_ActualStock_LineLevelBarcodeBased, out ErrorString,
 				   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 				   new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 				   new QueryParamML(ParamTypeML.DateTime, ABConvert.ToDateTime(dsPhysical.Tables[0].Rows[0]["as_on"])),
@@ -369,7 +369,7 @@ namespace ABServer
 			}
 			else if (mode == AbStockComparissionMode.LINELEVEL_BARCODE_AND_ATTR_BASED)
 			{
-				dsActual = DataAccess.GetData(apiData, DatabaseType.MY_SQL, DataAccess.GetQuerySubType.Rpt_ActualStock_AttributeBarcodeBased, out ErrorString,
+				dsActual = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_ActualStock_AttributeBarcodeBased, out ErrorString,
 				   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 				   new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 				   new QueryParamML(ParamTypeML.DateTime, ABConvert.ToDateTime(dsPhysical.Tables[0].Rows[0]["as_on"])),
@@ -378,7 +378,7 @@ namespace ABServer
 			}
 			else if (mode == AbStockComparissionMode.ITEM_BASED)
 			{
-				dsActual = DataAccess.GetData(apiData, DatabaseType.MY_SQL, DataAccess.GetQuerySubType.Rpt_ActualStock_ItemBased, out ErrorString,
+				dsActual = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_ActualStock_ItemBased, out ErrorString,
 				   new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 				   new QueryParamML(ParamTypeML.Guid, apiData.company_id),
 				   new QueryParamML(ParamTypeML.DateTime, ABConvert.ToDateTime(dsPhysical.Tables[0].Rows[0]["as_on"])),

@@ -431,7 +431,7 @@ namespace ABServer
             string SQL = "";
             String strOuter = " ";
             strOuter = "select map.item_id, map_master.name, map.mapping_code  from mst_item_mapping_code map  left outer join mst_mapping_code_master map_master on map_master.id = map.map_master_id  where map.enterprise_id = '" + apiData.enterprise_id + "' ";
-            DataSet dsmap = FABDataService.GetMisc(apiData, strOuter, DatabaseType.ET, out SQL, true);
+            DataSet dsmap = FABDataService.GetMisc(apiData, strOuter, DatabaseType.Online, out SQL, true);
             if (AbValidateData.IsNotValidDataSet(dsmap) == false)
             {
                 foreach (DataRow row in ds.Tables[0].Rows)
@@ -510,7 +510,7 @@ namespace ABServer
                                                        + "  where inv.enterprise_id = '" + apiData.enterprise_id + "' and inv.company_id = '" + apiData.company_id + "' and inv.vtype = " + AbMenuMaster.Et_EnquiryAndQuotation.GetHashCode() + " and ifnull(inv.document_status, 0) not in (" + AbDocumentStatus.Close.GetHashCode() + ")"
                                                        + "  and inv_det.qty - ifnull((select sum(linkage.qty) from tr_linkage linkage where linkage.parent_detail_id = inv_det.id and linkage.vtype = " + AbMenuMaster.Et_SalesOrder.GetHashCode() + "),0) > 0 "
                                                        + "  ) As A "
-                                                       + "  Group By item_name,branch_id, location_name, barcode, item_id ", DatabaseType.ET, out SQL, true);
+                                                       + "  Group By item_name,branch_id, location_name, barcode, item_id ", DatabaseType.Online, out SQL, true);
             if (AbValidateData.IsNotValidDataSet(ds)) return;
 
             var is_dsOrderExists = (AbValidateData.IsNotValidDataSet(dsOrder) == false);
@@ -571,7 +571,7 @@ namespace ABServer
                                                               + "  left outer join mst_item on mst_item.id = st.item_id "
                                                               + "  where st.enterprise_id = '" + apiData.enterprise_id + "' and st.company_id = '" + apiData.company_id + "' and st.approval_status IN (1) "
                                                               + "  Group By mst_item.barcode, mst_item.salt, mst_location.name "
-                                                              + "  ) As A ", DatabaseType.ET, out SQL, true);
+                                                              + "  ) As A ", DatabaseType.Online, out SQL, true);
             if (AbValidateData.IsNotValidDataSet(dsStock) == false)
             {
                 foreach (DataRow row in dsOrder.Tables[0].Rows)

@@ -297,7 +297,7 @@ namespace ABServer
 
             var s2 = "";
 
-            var ds_value = DataAccess.GetData(apiData, DatabaseType.UGReporting, DataAccess.GetQuerySubType.Rpt_StockTrial_AttributewiseWarehouseColumnar_Rate, out s2, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
+            var ds_value = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_StockTrial_AttributewiseWarehouseColumnar_Rate, out s2, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.DateTime, start_date), new QueryParamML(ParamTypeML.DateTime, end_date));
 
             // The rate query covers the same filter period, from the start of the first day to the

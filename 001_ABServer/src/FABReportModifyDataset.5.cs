@@ -109,7 +109,7 @@ namespace ABServer
             // Every section query follows the same pattern. If the result set is not valid, the
             // amount cells are left unset rather than set to zero, so the row still appears with
             // blank amounts.
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4A, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4A, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 // Only the first row of the result is read, so each of these queries is expected
@@ -143,7 +143,7 @@ namespace ABServer
             row["data1"] = "Supplies made to registered persons (B2B)";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4B, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4B, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -167,7 +167,7 @@ namespace ABServer
             row["data1"] = "Zero rated supply (Export) on payment of tax (except supplies to SEZs)";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4C, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4C, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -192,7 +192,7 @@ namespace ABServer
             row["seq"] = "4D";
             row["title"] = tmpseq;
             row["data1"] = "Supply to SEZs on payment of tax";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4D, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4D, out err, query_param);
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
             if (!AbValidateData.IsNotValidDataSet(ds1))
@@ -241,7 +241,7 @@ namespace ABServer
             row["data1"] = "Inward supplies on which tax is to be paid on reverse charge basis";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4G, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4G, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -269,7 +269,7 @@ namespace ABServer
             row["seq"] = "4I";
             row["title"] = tmpseq;
             row["data1"] = "Credit Notes issued in respect of transactions specified in (B) to (E) above (-)";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4I, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4I, out err, query_param);
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
             if (!AbValidateData.IsNotValidDataSet(ds1))
@@ -295,7 +295,7 @@ namespace ABServer
             row["seq"] = "4J";
             row["title"] = tmpseq;
             row["data1"] = "Debit Notes issued in respect of transactions specified in (B) to (E) above (+)";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4J, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_4J, out err, query_param);
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
             if (!AbValidateData.IsNotValidDataSet(ds1))
@@ -363,7 +363,7 @@ namespace ABServer
             row["data1"] = "Zero rated supply (Export) without payment of tax";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5A, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5A, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -389,7 +389,7 @@ namespace ABServer
             row["data1"] = "Supply to SEZs without payment of tax";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5B, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5B, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -413,7 +413,7 @@ namespace ABServer
             row["data1"] = "Supplies on which tax is to be paid by the recipient on reverse charge basis";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5C, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5C, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -435,7 +435,7 @@ namespace ABServer
             row["data1"] = "Exempted";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5D, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5D, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -456,7 +456,7 @@ namespace ABServer
             row["data1"] = "Nil Rated";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5E, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5E, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -475,7 +475,7 @@ namespace ABServer
             row["seq"] = "5F";
             row["title"] = tmpseq;
             row["data1"] = "Non-GST supply";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5F, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5F, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -506,7 +506,7 @@ namespace ABServer
             row["data1"] = "Credit Notes issued in respect of transactions specified in A to F above (-)";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5H, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5H, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -527,7 +527,7 @@ namespace ABServer
             row["data1"] = "Debit Notes issued in respect of transactions specified in A to F above (+)";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5I, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_5I, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -627,7 +627,7 @@ namespace ABServer
             row["data2"] = "Capital Goods";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6B_Capital, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6B_Capital, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -652,7 +652,7 @@ namespace ABServer
             row["data2"] = "Input Services";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6B_Service, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6B_Service, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -672,7 +672,7 @@ namespace ABServer
             row["title"] = tmpseq;
             row["data1"] = VarCIS;
             row["data2"] = "Inputs";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6B_Input, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6B_Input, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -696,7 +696,7 @@ namespace ABServer
             row["data2"] = "Capital Goods";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6C_Capital, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6C_Capital, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -719,7 +719,7 @@ namespace ABServer
             row["data2"] = "Input Services";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6C_Service, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6C_Service, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -742,7 +742,7 @@ namespace ABServer
             row["data2"] = "Inputs";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6C_Input, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6C_Input, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -766,7 +766,7 @@ namespace ABServer
             row["data2"] = "Capital Goods";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6D_Capital, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6D_Capital, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -789,7 +789,7 @@ namespace ABServer
             row["data2"] = "Input Services";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6D_Service, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6D_Service, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -812,7 +812,7 @@ namespace ABServer
             row["data2"] = "Inputs";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6D_Input, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6D_Input, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -836,7 +836,7 @@ namespace ABServer
             row["data2"] = "Capital Goods";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6E_Capital, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6E_Capital, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -860,7 +860,7 @@ namespace ABServer
             row["data2"] = "Inputs";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6E_Input, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6E_Input, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -885,7 +885,7 @@ namespace ABServer
             row["data2"] = "";
             row["ZoomType"] = 0;
             row["voucher_id"] = abGstinvalue;
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6F, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_6F, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -983,7 +983,7 @@ namespace ABServer
             row["seq"] = "7A";
             row["title"] = tmpseq;
             row["data1"] = "As per Rule 37";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7A, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7A, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -1003,7 +1003,7 @@ namespace ABServer
             row["seq"] = "7B";
             row["title"] = tmpseq;
             row["data1"] = "As per Rule 39";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7B, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7B, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -1021,7 +1021,7 @@ namespace ABServer
             row["seq"] = "7C";
             row["title"] = tmpseq;
             row["data1"] = "As per Rule 42";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7C, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7C, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -1039,7 +1039,7 @@ namespace ABServer
             row["seq"] = "7D";
             row["title"] = tmpseq;
             row["data1"] = "As per Rule 43";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7D, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7D, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -1083,7 +1083,7 @@ namespace ABServer
             row["seq"] = "7H";
             row["title"] = tmpseq;
             row["data1"] = "Other reversals (pl. specify)";
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7H, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_7H, out err, query_param);
             if (!AbValidateData.IsNotValidDataSet(ds1))
             {
                 row1 = ds1.Tables[0].Rows[0];
@@ -1184,7 +1184,7 @@ namespace ABServer
 
             // One query supplies every Part IV row. Each tax row picks its own line by
             // Description, so a missing Description leaves that row's amounts empty.
-            ds1 = DataAccess.GetData(apiData, DatabaseType.Default, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_9, out err, query_param);
+            ds1 = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9_InputOutput_9, out err, query_param);
 
             row = ds.Tables[0].NewRow();
             row["seq"] = "";

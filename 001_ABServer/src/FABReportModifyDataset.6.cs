@@ -147,7 +147,7 @@ namespace ABServer
             ds.Tables[0].Rows.Add(newRow);
             #endregion
             // This result is fetched once and shared by both the 6A and 6B rows below.
-            DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_6, out error_string, queryParamMLList1);
+            DS_Data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9A_6, out error_string, queryParamMLList1);
             if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             #region -- 3 Details of Outward supplies on which tax is payable as declared in returns filed during the financial year -- 
             //***********************************************************
@@ -245,7 +245,7 @@ namespace ABServer
             newRow["seq"] = "7A";
             newRow["title"] = current_section;
             newRow["data1"] = "Inward supplies liable to reverse charge received from registered persons";
-            DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_7A, out error_string, queryParamMLList1);
+            DS_Data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9A_7A, out error_string, queryParamMLList1);
             if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
@@ -269,7 +269,7 @@ namespace ABServer
             newRow["seq"] = "7B";
             newRow["title"] = current_section;
             newRow["data1"] = "Inward supplies liable to reverse charge received from unregistered persons";
-            DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_7B, out error_string, queryParamMLList1);
+            DS_Data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9A_7B, out error_string, queryParamMLList1);
             if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
@@ -291,7 +291,7 @@ namespace ABServer
             newRow["seq"] = "7C";
             newRow["title"] = current_section;
             newRow["data1"] = "Import of services";
-            DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_7C, out error_string, queryParamMLList1);
+            DS_Data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9A_7C, out error_string, queryParamMLList1);
             if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
@@ -334,7 +334,7 @@ namespace ABServer
             newRow["data1"] = "Inward supplies from registered persons (other than 7A above)";
             // 8A and 8B add into the same running totals as section 4, which are not reset at the
             // start of this section.
-            DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_8A, out error_string, queryParamMLList1);
+            DS_Data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9A_8A, out error_string, queryParamMLList1);
             if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
@@ -357,7 +357,7 @@ namespace ABServer
             newRow["seq"] = "8B";
             newRow["title"] = current_section;
             newRow["data1"] = "Import of Goods";
-            DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_8B, out error_string, queryParamMLList1);
+            DS_Data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9A_8B, out error_string, queryParamMLList1);
             if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             if (!AbValidateData.IsNotValidDataSet(DS_Data))
             {
@@ -391,7 +391,7 @@ namespace ABServer
             // A single query feeds every row in this section. Each tax row picks its own line by
             // Description, while the interest and late fee rows add up their column across all
             // returned lines.
-            DS_Data = DataAccess.GetData(apiData, DatabaseType.receipts, DataAccess.GetQuerySubType.Rpt_GSTR9A_9, out error_string, queryParamMLList1);
+            DS_Data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR9A_9, out error_string, queryParamMLList1);
             if (!String.IsNullOrEmpty(error_string)) throw new Exception(error_string);
             newRow = ds.Tables[0].NewRow();
             newRow["seq"] = "9";

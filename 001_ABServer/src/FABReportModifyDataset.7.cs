@@ -59,7 +59,7 @@ namespace ABServer
             double grandTotalSgst = 0;
             double grandTotalCess = 0;
             string GSTIN = filter_data.gstin.value.Replace("'", "");
-            DataSet result = DataAccess.GetData(apiData, DatabaseType.MySQL, DataAccess.GetQuerySubType.Rpt_GSTR4_4A_B2B, out sql, queryParams);
+            DataSet result = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR4_4A_B2B, out sql, queryParams);
 
             row = ds.Tables[0].NewRow();
             row["description"] = "01.Summary of 4-A(B2B)";
@@ -206,7 +206,7 @@ namespace ABServer
             row["no_of_notes"] = "NA";
             ds.Tables[0].Rows.Add(row);
 
-            result = DataAccess.GetData(apiData, DatabaseType.MySQL, DataAccess.GetQuerySubType.Rpt_GSTR4_4C_B2BUR, out sql, queryParams);
+            result = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR4_4C_B2BUR, out sql, queryParams);
             row = ds.Tables[0].NewRow();
             row["description"] = "04.Summary of 4C(B2BUR)";
             row["sub_description"] = "";
@@ -267,7 +267,7 @@ namespace ABServer
             row["no_of_notes"] = "NA";
             ds.Tables[0].Rows.Add(row);
 
-            result = DataAccess.GetData(apiData, DatabaseType.MySQL, DataAccess.GetQuerySubType.Rpt_GSTR4_4D_Imps, out sql, queryParams);
+            result = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR4_4D_Imps, out sql, queryParams);
             row = ds.Tables[0].NewRow();
             row["description"] = "06.Summary of 4D(IMPS)";
             row["sub_description"] = "";
@@ -323,7 +323,7 @@ namespace ABServer
             row["sgst"] = "NA";
             ds.Tables[0].Rows.Add(row);
 
-            result = DataAccess.GetData(apiData, DatabaseType.MySQL, DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNR, out sql, queryParams);
+            result = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNR, out sql, queryParams);
             row = ds.Tables[0].NewRow();
             row["description"] = "08.Summary of 5B(CDNR)";
             row["sub_description"] = "Credit Note";
@@ -471,7 +471,7 @@ namespace ABServer
             row["sub_description"] = "Debit Note";
             ds.Tables[0].Rows.Add(row);
 
-            result = DataAccess.GetData(apiData, DatabaseType.MySQL, DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNUR, out sql, queryParams);
+            result = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR4_5B_CDNUR, out sql, queryParams);
             row = ds.Tables[0].NewRow();
             row["description"] = "12.Summary of 5B(CDNUR)";
             row["sub_description"] = "Credit Note";
@@ -602,7 +602,7 @@ namespace ABServer
             row["no_of_supplier"] = "NA";
             ds.Tables[0].Rows.Add(row);
 
-            result = DataAccess.GetData(apiData, DatabaseType.MySQL, DataAccess.GetQuerySubType.Rpt_GSTR4_6_TXOSA, out sql, queryParams);
+            result = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_GSTR4_6_TXOSA, out sql, queryParams);
             row = ds.Tables[0].NewRow();
             row["description"] = "16.Summary of 6(TXOS)";
             row["sub_description"] = "";

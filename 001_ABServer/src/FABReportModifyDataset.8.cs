@@ -331,7 +331,7 @@ namespace ABServer
                     left outer join mst_item on mst_item.id = det.item_id 
                     left outer join tr_document_extin_detail ext_det on ext_det.id = det.id 
                     where det.company_id = '" + apiData.company_id +
-                    @"' and det.vtype = " + AbMenuMaster.ABMaterialRequest.GetHashCode() + " group by ext_det.project_id " + withSiteFields, DatabaseType.MySql, out strCmd, true);
+                    @"' and det.vtype = " + AbMenuMaster.ABMaterialRequest.GetHashCode() + " group by ext_det.project_id " + withSiteFields, DatabaseType.Online, out strCmd, true);
             }
             else if (iSetup.project_cost_tracking_based_on == ABProjectCostTrackingBasedOn.Workorder)
             {
@@ -346,7 +346,7 @@ namespace ABServer
                     left outer join mst_item on mst_item.id = det.item_id 
                     left outer join tr_document_extin_detail ext_det on ext_det.id = det.id 
                     where det.company_id = '" + apiData.company_id +
-                    @"' and det.vtype = " + AbMenuMaster.ABMaterialRequestSite.GetHashCode() + " group by ext_det.project_id " + withSiteFields, DatabaseType.MySql, out strCmd, true);
+                    @"' and det.vtype = " + AbMenuMaster.ABMaterialRequestSite.GetHashCode() + " group by ext_det.project_id " + withSiteFields, DatabaseType.Online, out strCmd, true);
 
             }
 
@@ -468,7 +468,7 @@ namespace ABServer
                         and vdate <= '" + to_date.ToString("yyyy-MM-dd") + @"' 
                         and ri_tag = 0 " + strFilter + @" Group By st.item_id" + strFields2 + @"");
 
-                ds_stock = FABDataService.GetMisc(apiData, mainQry, DatabaseType.MySql, out strCmd, true);
+                ds_stock = FABDataService.GetMisc(apiData, mainQry, DatabaseType.Online, out strCmd, true);
             }
             else if (iSetup.stock_valuation_method == ABStockValuationMethod.MovingAverage)
             {
@@ -485,7 +485,7 @@ namespace ABServer
                         and vdate <= '" + to_date.ToString("yyyy-MM-dd") + @"' " + strFilter +
                         @" Group By st.item_id" + strFields2 + @"");
 
-                ds_stock = FABDataService.GetMisc(apiData, mainQry, DatabaseType.MySql, out strCmd, true);
+                ds_stock = FABDataService.GetMisc(apiData, mainQry, DatabaseType.Online, out strCmd, true);
             }
             else if (iSetup.stock_valuation_method == ABStockValuationMethod.LIFO || 
                 iSetup.stock_valuation_method == ABStockValuationMethod.FIFO)
@@ -530,7 +530,7 @@ namespace ABServer
                     mainQry += @" Order By vdate desc, vno desc ";
                 }
 
-                ds_stock = FABDataService.GetMisc(apiData, mainQry, DatabaseType.MySql, out strCmd, true);
+                ds_stock = FABDataService.GetMisc(apiData, mainQry, DatabaseType.Online, out strCmd, true);
             }
 
             if (AbValidateData.IsNotValidDataSet(ds_stock)) { return; }

@@ -53,7 +53,7 @@ namespace ABServer
                                                                 " and (amazon_report_data.Invoice_Number & '') <> '' " +
                                                                 " and amazon_report_data.id is not null" +
                                                                 " and val(amazon_report_data.vendor_type & '') = " + vendor_type.GetHashCode()),
-                                            DatabaseType.Report,
+                                            DatabaseType.Online,
                                             out strMsg, true);
 
             // With no matching party, one quoted empty Guid is returned instead of an empty
@@ -246,7 +246,7 @@ namespace ABServer
                                                                     " where enterprise_id = '" + apiData.enterprise_id + "' " +
                                                                     " and company_id = '" + apiData.company_id + "'" +
                                                                     " and id not in (select master_id from con_user_permission_data_skip where company_id = '" + apiData.company_id + "' and type = " + AbDataAccessRight.Location.GetHashCode() + " and user_id = '" + apiData.user_id + "') ",
-                                                                    DatabaseType.Report,
+                                                                    DatabaseType.Online,
                                                                     out strM, true);
                             // When the count query returns no usable data, the check passes rather
                             // than failing.
@@ -756,7 +756,7 @@ namespace ABServer
             {
                 return objAPIRetObj;
             }
-            ds = DataAccess.GetData(apiData, DatabaseType.Report
+            ds = DataAccess.GetData(apiData, DatabaseType.Online
                                             , query_type
                                             , out strM
                                             , queryParam.ToArray());

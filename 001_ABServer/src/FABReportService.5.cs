@@ -134,7 +134,7 @@ namespace ABServer
                 if (inv_setup.manage_product_brandwise && IsBlank(filter.value))
                 {
                     string res_users = "";
-                    if (!AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(apiData, "select master_id from con_user_permission_data_skip where company_id = '" + apiData.company_id + "' and type = " + AbDataAccessRight.brand.GetHashCode() + " and user_id = '" + apiData.user_id + "'", DatabaseType.classic, out res_users)))
+                    if (!AbValidateData.IsNotValidDataSet(FABDataService.GetMisc(apiData, "select master_id from con_user_permission_data_skip where company_id = '" + apiData.company_id + "' and type = " + AbDataAccessRight.brand.GetHashCode() + " and user_id = '" + apiData.user_id + "'", DatabaseType.Online, out res_users)))
                     {
                         return query.Replace("{0}", "Select id from mst_brand where company_id = '" + apiData.company_id + "' and id not in(select master_id from con_user_permission_data_skip where company_id = '" + apiData.company_id + "' and type = " + AbDataAccessRight.brand.GetHashCode() + " and user_id = '" + apiData.user_id + "')");
                     }

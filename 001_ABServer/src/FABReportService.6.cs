@@ -791,7 +791,7 @@ namespace ABServer
             // enterprise's own rows before shared rows (descending, a null enterprise_id comes last
             // in MySQL and in Access), and that order decides which row wins below.
             q = "select id, is_default, enterprise_id from con_report_view where report_type = " + report_type.GetHashCode() + " and (enterprise_id is null or enterprise_id = '" + enterpriseId + "')  order by enterprise_id desc ";
-            dataSet = FABDataService.GetMisc(apiData, q, DatabaseType.CompanyConnection, out lastQuery, true);
+            dataSet = FABDataService.GetMisc(apiData, q, DatabaseType.Online, out lastQuery, true);
             if (AbValidateData.IsNotValidDataSet(dataSet))
             {
                 return "";

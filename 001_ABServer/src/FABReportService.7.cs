@@ -54,7 +54,7 @@ namespace ABServer
                 {
                     string sErrMessage = "";
                     string userCmd = "Select u.title, u.first_name, u.last_name  From ent_user u  where u.id = '" + apiData.user_id + "'";
-                    DataSet ds = FABDataService.GetMisc(apiData, userCmd, DatabaseType.EnterpriseDB, out sErrMessage, true);
+                    DataSet ds = FABDataService.GetMisc(apiData, userCmd, DatabaseType.Online, out sErrMessage, true);
 
                     if(!AbValidateData.IsNotValidDataSet(ds))
                     {
@@ -129,7 +129,7 @@ namespace ABServer
 
                                 string userCmd = "Select id  from mst_location  where company_id = '" + apiData.company_id + "'"
                                     + "  and gst_no in (" + gst_no_list + ")";
-                                DataSet ds = FABDataService.GetMisc(apiData, userCmd, DatabaseType.EnterpriseDB, out sErrMessage, true);
+                                DataSet ds = FABDataService.GetMisc(apiData, userCmd, DatabaseType.Online, out sErrMessage, true);
 
                                 if(!AbValidateData.IsNotValidDataSet(ds))
                                 {
@@ -141,7 +141,7 @@ namespace ABServer
                                 string userCmd = "Select id  from mst_location  where company_id = '" + apiData.company_id + "'"
                                     + "  and id not in (select master_id from con_user_permission_data_skip where company_id = '" + apiData.company_id + "' and type = " + AbDataAccessRight.Deny.GetHashCode()
                                     + " and user_id = '" + apiData.user_id + "')";
-                                DataSet ds = FABDataService.GetMisc(apiData, userCmd, DatabaseType.EnterpriseDB, out sErrMessage, true);
+                                DataSet ds = FABDataService.GetMisc(apiData, userCmd, DatabaseType.Online, out sErrMessage, true);
 
                                 if(!AbValidateData.IsNotValidDataSet(ds))
                                 {
@@ -366,7 +366,7 @@ namespace ABServer
 
         internal static void SaveReportFilter(APIExtendedData apiData, AbMenuMaster report_type, List<AbIReportFilterItem> filter_list, List<SetDataInfo> lstSetData)
         {
-            lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB, DataAccess.SetQuerySubType.DeleteReportFilter,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteReportFilter,
                    new QueryParamML[] 
                    {
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, report_type.GetHashCode())
@@ -376,7 +376,7 @@ namespace ABServer
             {
                 if(filter.applicable)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.EnterpriseDB, DataAccess.SetQuerySubType.SaveReportFilter,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveReportFilter,
                            new QueryParamML[] 
                            {
                                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),

@@ -308,7 +308,7 @@ namespace ABServer
 			// enterprise, company, from date, to date.
 			QueryParamML[] queryParams = new QueryParamML[ 4 ] { new QueryParamML( ParamTypeML.Guid, extendedInfo.enterprise_id, 0 ), new QueryParamML( ParamTypeML.Guid, extendedInfo.company_id, 0 ), new QueryParamML( ParamTypeML.Date, from_date, 0 ), new QueryParamML( ParamTypeML.Date, to_date, 0 ) };
 			string cmdText = string.Empty;
-			DataSet ds = DataAccess.GetData( extendedInfo, DatabaseType.tally, DataAccess.GetQuerySubType.GetFTAAudit_Purchase, out cmdText, queryParams );
+			DataSet ds = DataAccess.GetData( extendedInfo, DatabaseType.Online, DataAccess.GetQuerySubType.GetFTAAudit_Purchase, out cmdText, queryParams );
 			if ( !ABConvert.IsEmptyDataSet( ds ) )
 			{
 				// The data set and table are renamed before WriteXml, because those names become
@@ -329,7 +329,7 @@ namespace ABServer
 
 			// Both totals variables are reused, so the supply section overwrites the purchase
 			// totals after they have been written.
-			ds = DataAccess.GetData( extendedInfo, DatabaseType.tally, DataAccess.GetQuerySubType.GetFTAAudit_Supply, out cmdText, queryParams );
+			ds = DataAccess.GetData( extendedInfo, DatabaseType.Online, DataAccess.GetQuerySubType.GetFTAAudit_Supply, out cmdText, queryParams );
 			if ( !ABConvert.IsEmptyDataSet( ds ) )
 			{
 				// Stored country codes are replaced with country names before serialization, so
@@ -353,7 +353,7 @@ namespace ABServer
 
 			// The general-ledger query result is passed to UpdateMenuString before the empty
 			// check, so ds.Tables[0] must exist even when the query returns no rows.
-			ds = DataAccess.GetData( extendedInfo, DatabaseType.tally, DataAccess.GetQuerySubType.GetFTAAudit_GL, out cmdText, queryParams );
+			ds = DataAccess.GetData( extendedInfo, DatabaseType.Online, DataAccess.GetQuerySubType.GetFTAAudit_GL, out cmdText, queryParams );
 			FABUtilityService.UpdateMenuString( extendedInfo, ds.Tables[ 0 ], "SourceType", "vtype" );
 			if ( !ABConvert.IsEmptyDataSet( ds ) )
 			{

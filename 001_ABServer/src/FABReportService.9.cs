@@ -205,7 +205,7 @@ namespace ABServer
 			try
 			{
 				string errorMsg = string.Empty;
-				DataSet dataSet = DataAccess.GetData(apiData, DatabaseType.noconnection, DataAccess.GetQuerySubType.GetFavouriteReportMenu, out errorMsg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, apiData.user_id));
+				DataSet dataSet = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetFavouriteReportMenu, out errorMsg, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, apiData.user_id));
 				if (!string.IsNullOrWhiteSpace(errorMsg))
 				{
 					return new ABServiceRetObject(APIReturnCode.ERROR, errorMsg);
@@ -333,7 +333,7 @@ namespace ABServer
 			{
 				text2 = text2 + " and report_type = " + report_type;
 			}
-			DataSet misc = FABDataService.GetMisc(apiData, "select *  from con_custom_report   where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + text2, DatabaseType.noconnection, out text);
+			DataSet misc = FABDataService.GetMisc(apiData, "select *  from con_custom_report   where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + text2, DatabaseType.Online, out text);
 			if (AbValidateData.IsNotValidDataSet(misc))
 			{
 				return list;
@@ -354,7 +354,7 @@ namespace ABServer
 				if (report_type != 0)
 				{
 					aBCustomReportInfo.filter_list = new List<AbIReportFilterItem>();
-					DataSet data = DataAccess.GetData(apiData, DatabaseType.noconnection, DataAccess.GetQuerySubType.GetReportFilter, out text, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, aBCustomReportInfo.report_type.GetHashCode()));
+					DataSet data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReportFilter, out text, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, aBCustomReportInfo.report_type.GetHashCode()));
 					if (!AbValidateData.IsNotValidDataSet(data))
 					{
 						foreach (DataRow row2 in data.Tables[0].Rows)
@@ -379,7 +379,7 @@ namespace ABServer
 				}
 				if (report_type != 0)
 				{
-					DataSet misc2 = FABDataService.GetMisc(apiData, "select v.name as header_view_name, v.title as view_title, v.print_company_name, v.print_date_time, v.print_user_name, v.print_page_no,  c.*  from con_report_view v  left outer join con_report_view_column c on c.view_id = v.id  where v.enterprise_id = '" + apiData.enterprise_id + "' and v.report_type = " + report_type.GetHashCode() + " order by c.view_id, c.sequence ", DatabaseType.noconnection, out text);
+					DataSet misc2 = FABDataService.GetMisc(apiData, "select v.name as header_view_name, v.title as view_title, v.print_company_name, v.print_date_time, v.print_user_name, v.print_page_no,  c.*  from con_report_view v  left outer join con_report_view_column c on c.view_id = v.id  where v.enterprise_id = '" + apiData.enterprise_id + "' and v.report_type = " + report_type.GetHashCode() + " order by c.view_id, c.sequence ", DatabaseType.Online, out text);
 					if (!AbValidateData.IsNotValidDataSet(misc2))
 					{
 						List<string> list2 = new List<string>();

@@ -21,7 +21,7 @@ namespace ABServer
                 // Backslashes and single quotes are doubled because the company id is placed
                 // inside a quoted SQL literal.
                 string companyId = ABConvert.ToString(apiData.company_id).Replace("\\", "\\\\").Replace("'", "''");
-                var dbParties = FABDataService.GetMisc(apiData, "select distinct master_type, code from mst_party where company_id = '" + companyId + "'", DatabaseType.SCM, out error, true);
+                var dbParties = FABDataService.GetMisc(apiData, "select distinct master_type, code from mst_party where company_id = '" + companyId + "'", DatabaseType.Online, out error, true);
                 if (!string.IsNullOrEmpty(error))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, error);

@@ -29,7 +29,7 @@ namespace ABServer
                 // The company id is escaped because it is concatenated straight into both SQL
                 // queries below.
                 string companyId = MySqlHelper.EscapeString(ABConvert.ToString(apiData.company_id));
-                DataSet misc = FABDataService.GetMisc(apiData, "select id, other_license_2 from mst_location where company_id = '" + companyId + "'", DatabaseType.MySql, out empty, true);
+                DataSet misc = FABDataService.GetMisc(apiData, "select id, other_license_2 from mst_location where company_id = '" + companyId + "'", DatabaseType.Online, out empty, true);
                 if (!string.IsNullOrEmpty(empty))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, empty);
@@ -51,7 +51,7 @@ namespace ABServer
                 // For each item, the subquery picks the GST entry with the latest effective_from
                 // for its classification. The outer joins keep items that have no tax, leaving
                 // tax_name and tax_rate empty.
-                misc = FABDataService.GetMisc(apiData, "select i.id, i.barcode, mst_tax_code.name as tax_name, mst_tax_code.rate as tax_rate  from mst_item i  LEFT OUTER JOIN mst_gst_tax gst_tax on gst_tax.id = (select id from mst_gst_tax where master_id = i.gst_classification_id order by effective_from desc limit 1)  LEFT OUTER JOIN mst_tax_code ON mst_tax_code.ID = gst_tax.tax_id  where i.company_id = '" + companyId + "'", DatabaseType.MySql, out empty, true);
+                misc = FABDataService.GetMisc(apiData, "select i.id, i.barcode, mst_tax_code.name as tax_name, mst_tax_code.rate as tax_rate  from mst_item i  LEFT OUTER JOIN mst_gst_tax gst_tax on gst_tax.id = (select id from mst_gst_tax where master_id = i.gst_classification_id order by effective_from desc limit 1)  LEFT OUTER JOIN mst_tax_code ON mst_tax_code.ID = gst_tax.tax_id  where i.company_id = '" + companyId + "'", DatabaseType.Online, out empty, true);
                 if (!string.IsNullOrEmpty(empty))
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, empty);

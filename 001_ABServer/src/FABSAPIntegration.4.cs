@@ -44,7 +44,7 @@ namespace ABServer
 
                 // Maps each warehouse code stored in other_license_2 to a location id. When two
                 // locations share a code, the first row returned wins.
-                DataSet lds = FABDataService.GetMisc(apiData, "select id, other_license_2 from mst_location where company_id = '" + EscapeSqlValue(apiData.company_id) + "'", DatabaseType.ApplicationDb, out err, debug_mode: true);
+                DataSet lds = FABDataService.GetMisc(apiData, "select id, other_license_2 from mst_location where company_id = '" + EscapeSqlValue(apiData.company_id) + "'", DatabaseType.Online, out err, debug_mode: true);
 
                 if (!string.IsNullOrEmpty(err))
                 {
@@ -75,7 +75,7 @@ namespace ABServer
                     " from mst_item i " +
                     " LEFT OUTER JOIN mst_gst_tax gst_tax on gst_tax.id = (select id from mst_gst_tax where master_id = i.gst_classification_id order by effective_from desc limit 1) " +
                     " LEFT OUTER JOIN mst_tax_code ON mst_tax_code.ID = gst_tax.tax_id " +
-                    " where i.company_id = '" + EscapeSqlValue(apiData.company_id) + "'", DatabaseType.ApplicationDb, out err, debug_mode: true);
+                    " where i.company_id = '" + EscapeSqlValue(apiData.company_id) + "'", DatabaseType.Online, out err, debug_mode: true);
 
                 if (!string.IsNullOrEmpty(err))
                 {

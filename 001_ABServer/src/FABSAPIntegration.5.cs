@@ -48,7 +48,7 @@ namespace ABServer
                     " and inv.vdate >= '" + from_date.ToString("yyyy-MM-dd HH:mm:ss") + "' and inv.vdate <= '" + to_date.ToString("yyyy-MM-dd HH:mm:ss") + "'" +
                     " and from_mst_location.id <> to_mst_location.id " +
                     " and inv.id not in (select vid from log_tally_import where vtype = " + AbMenuMaster.TR_STOCK_TRFIN.GetHashCode() + " and ifnull(tally_id, '') = 'SAP POST') ",
-                    DatabaseType.MYSQL, out strErrorExtn, true);
+                    DatabaseType.Online, out strErrorExtn, true);
 
                 // An empty result means nothing is pending in the date range. It is returned as an
                 // Error with a readable message.
@@ -162,7 +162,7 @@ namespace ABServer
 
                             // This log row is written straight away for this voucher. A later
                             // voucher failing or throwing leaves earlier ones marked as posted.
-                            slInfo.Add(new SetDataInfo(DatabaseType.MYSQL, DataAccess.SetQuerySubType.UPDATE, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
+                            slInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UPDATE, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, j),
                             new QueryParamML(ParamTypeML.Int, AbMenuMaster.TR_STOCK_TRFIN.GetHashCode()), new QueryParamML(ParamTypeML.String, "SAP POST")));
 
@@ -339,7 +339,7 @@ namespace ABServer
                     " and inv.vdate >= '" + from_date.ToString("yyyy-MM-dd HH:mm:ss") + "' and inv.vdate <= '" + to_date.ToString("yyyy-MM-dd HH:mm:ss") + "'" +
                     " and ifnull(det.sales_return, 0) = " + ABPOSSalesReturn.NO.GetHashCode() +
                     " and inv.id not in (select vid from log_tally_import where vtype = " + AbMenuMaster.POS.GetHashCode() + " and ifnull(tally_id, '') = 'SAP POST') ",
-                   DatabaseType.MYSQL, out strErrorExtn, true);
+                   DatabaseType.Online, out strErrorExtn, true);
 
                 if (AbValidateData.IsNotValidDataSet(ds))
                 {
@@ -477,7 +477,7 @@ namespace ABServer
                             // invoice.
                             AbGeneralFunction.AddInFail(dtFail, 1, oMain.CustomerRefNo, "Success");
 
-                            slInfo.Add(new SetDataInfo(DatabaseType.MYSQL, DataAccess.SetQuerySubType.UPDATE, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
+                            slInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UPDATE, new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, j),
                                 new QueryParamML(ParamTypeML.Int, AbMenuMaster.POS.GetHashCode()), new QueryParamML(ParamTypeML.String, "SAP POST")));
 

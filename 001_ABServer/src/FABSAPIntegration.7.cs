@@ -41,7 +41,7 @@ namespace ABServer
                                   "  left outer join tr_delivery_detail det on det.vid = grn.id" +
                                   "  left outer join mst_item on mst_item.id = det.item_id  left outer join mst_tax_code on mst_tax_code.id = det.tax_id  left outer join tr_multi_detail md on md.detail_id = det.id  where grn.enterprise_id = '" + ABConvert.ToString(apiData.enterprise_id).Replace("'", "''") + "' and grn.company_id = '" + ABConvert.ToString(apiData.company_id).Replace("'", "''") + "'" +
                                   "  and grn.vtype = " + (int)AbMenuMaster.ItemReceipt + " and grn.vdate >= '" + from_date.ToString("yyyy-MM-dd HH:mm:ss") + "' and grn.vdate <= '" + to_date.ToString("yyyy-MM-dd HH:mm:ss") + "' and grn.id not in (select vid from log_tally_import where vtype = " + (int)AbMenuMaster.ItemReceipt + " and ifnull(tally_id, '') = 'SAP POST') "
-                                  , DatabaseType.SQLSERVER, out tmpStr, true);
+                                  , DatabaseType.Online, out tmpStr, true);
                 //
                 if (AbValidateData.IsNotValidDataSet(dataSet))
                 {
@@ -173,7 +173,7 @@ namespace ABServer
                             //
                             List<SetDataInfo> instructions = new List<SetDataInfo>();
                             //
-                            instructions.Add(new SetDataInfo(DatabaseType.SQLSERVER, SetQuerySubType.PlainQuery,
+                            instructions.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.PlainQuery,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, System.DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -572,7 +572,7 @@ namespace ABServer
 
             // Item ids and the parent-company list are placed into the query text rather than
             // bound as parameters, so their format must match what the query expects.
-            DataSet dsProperty                          = DataAccess.GetData(apiData, DatabaseType.OperationsDB, DataAccess.GetQuerySubType.GetItemProperty,
+            DataSet dsProperty                          = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemProperty,
                 out error,
                 new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid,      apiData.enterprise_id,                              0),
@@ -708,7 +708,7 @@ namespace ABServer
 
                 //-------------------------GET ITEM PROPERTIGES
 
-                dsProperty                          = DataAccess.GetData(apiData, DatabaseType.OperationsDB, DataAccess.GetQuerySubType.GetItemProperty,
+                dsProperty                          = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemProperty,
                     out error,
                     new QueryParamML[] {
                         new QueryParamML(ParamTypeML.Guid,      apiData.enterprise_id,                              0),
@@ -769,7 +769,7 @@ namespace ABServer
             }
 
 
-            DataSet dsTemp                                  = DataAccess.GetData(apiData, DatabaseType.OperationsDB, DataAccess.GetQuerySubType.GetItemBalanceNew, out error,
+            DataSet dsTemp                                  = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemBalanceNew, out error,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid,      apiData.enterprise_id,                  0),
                     new QueryParamML(ParamTypeML.Guid,      apiData.company_id,                     0),
@@ -837,7 +837,7 @@ namespace ABServer
                 }
             }
 
-            DataSet dsTemp                              = DataAccess.GetData(apiData, DatabaseType.OperationsDB, subtype, out error,
+            DataSet dsTemp                              = DataAccess.GetData(apiData, DatabaseType.Online, subtype, out error,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid,      apiData.enterprise_id,                  0),
                     new QueryParamML(ParamTypeML.Guid,      apiData.company_id,                     0),
@@ -902,7 +902,7 @@ namespace ABServer
             DataSet dsTemp                          = FABDataService.GetMisc(apiData,
                 "select branch_id, warehouse_id, item_id, qty, ri_tag " +
                 " from et_stock " +
-                " where company_id = '" + apiData.company_id + "' and ifnull(with_jobber, 0) = 0 " + where_clause, DatabaseType.OperationsDB, out error, true);
+                " where company_id = '" + apiData.company_id + "' and ifnull(with_jobber, 0) = 0 " + where_clause, DatabaseType.Online, out error, true);
             // When nothing is found, nothing is queued and the balance stays as it is.
             if (AbValidateData.IsNotValidDataSet(dsTemp))
             {
@@ -921,7 +921,7 @@ namespace ABServer
                     balance_qty                                                 = ABConvert.ToDouble(row["qty"]);
                 }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.SaveEtStockBalance,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStockBalance,
                                     new QueryParamML[]{
                                                 new QueryParamML(ParamTypeML.Guid,      Guid.NewGuid(),                             0),
                                                 new QueryParamML(ParamTypeML.DateTime,  System.DateTime.Now,                        0),
@@ -960,7 +960,7 @@ namespace ABServer
                             " from et_stock " +
                             " where company_id = '" + apiData.company_id + "' and vid = '" + GuidText(vid) + "' and val(cancel_flag & '') = 0 and val(with_jobber & '') = 0 "),
 
-                DatabaseType.OperationsDB, out error, true);
+                DatabaseType.Online, out error, true);
             if (AbValidateData.IsNotValidDataSet(dsTemp))
             {
                 return;
@@ -992,7 +992,7 @@ namespace ABServer
                     }
                 }
 
-                lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.SaveEtStockBalance,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStockBalance,
                                 new QueryParamML[]{
                                         new QueryParamML(ParamTypeML.Guid,      Guid.NewGuid(),                             0),
                                         new QueryParamML(ParamTypeML.DateTime,  System.DateTime.Now,                        0),
@@ -1017,7 +1017,7 @@ namespace ABServer
                 return;
             }
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.DeleteEtStockBalanceForCompany,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtStockBalanceForCompany,
                 new QueryParamML[]{
                                 new QueryParamML(ParamTypeML.Guid,      apiData.company_id,                         0)
                 }));
@@ -1038,7 +1038,7 @@ namespace ABServer
                     " group by branch_id, warehouse_id, item_id " +
                     " having sum(iif(ri_tag = 0, qty, -qty)) <> 0 "),
 
-                DatabaseType.OperationsDB, out error, true);
+                DatabaseType.Online, out error, true);
             if (AbValidateData.IsNotValidDataSet(dsTemp))
             {
                 return;
@@ -1046,7 +1046,7 @@ namespace ABServer
 
             foreach (DataRow row in dsTemp.Tables[0].Rows)
             {
-                lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.SaveEtStockBalance,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStockBalance,
                                     new QueryParamML[]{
                                                 new QueryParamML(ParamTypeML.Guid,      Guid.NewGuid(),                             0),
                                                 new QueryParamML(ParamTypeML.DateTime,  System.DateTime.Now,                        0),
@@ -1277,7 +1277,7 @@ namespace ABServer
                 }
 
                 Guid et_stock_detail_id                     = Guid.NewGuid();
-                lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.SaveEtStock,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStock,
                     new QueryParamML[] {
                                                 new QueryParamML(ParamTypeML.Guid,      et_stock_detail_id.ToString(),                      0),
                                                 new QueryParamML(ParamTypeML.DateTime,  System.DateTime.Now,                                0),
@@ -1331,7 +1331,7 @@ namespace ABServer
                 // jobber is left out, as the stock summary leaves it.
                 if(UpdateStockBalanceTableApplicable() && !StockPosting.with_joober)
                 {
-                    lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.SaveEtStockBalance,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStockBalance,
                         new QueryParamML[]{
                                             new QueryParamML(ParamTypeML.Guid,      Guid.NewGuid(),                             0),
                                             new QueryParamML(ParamTypeML.DateTime,  System.DateTime.Now,                  0),
@@ -1371,7 +1371,7 @@ namespace ABServer
                             grand_pack_qty                                      = -1 * Math.Abs(grand_pack_qty);
                         }
 
-                        lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.SaveEtStockMultiDetail,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtStockMultiDetail,
                             new QueryParamML[] 
                         {
                                 new QueryParamML(ParamTypeML.Guid,      Guid.NewGuid().ToString(),   0),
@@ -1408,7 +1408,7 @@ namespace ABServer
                             qty                                                 = -1 * Math.Abs(qty);
                         }
 
-                        lstSetData.Add(new SetDataInfo(DatabaseType.OperationsDB, DataAccess.SetQuerySubType.SaveEtMultiDetailRange,
+                        lstSetData.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtMultiDetailRange,
                             new QueryParamML[] 
                         {
                                 new QueryParamML(ParamTypeML.Guid,      Guid.NewGuid().ToString(),   0),
@@ -1469,7 +1469,7 @@ namespace ABServer
                 }
             }
 
-            DataSet dsTemp                                  = DataAccess.GetData(apiData, DatabaseType.OperationsDB, DataAccess.GetQuerySubType.GetLastPurchaseRate, out error,
+            DataSet dsTemp                                  = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetLastPurchaseRate, out error,
                 new QueryParamML[] {
                     new QueryParamML(ParamTypeML.Guid,      apiData.enterprise_id,                  0),
                     new QueryParamML(ParamTypeML.Guid,      apiData.company_id,                     0),

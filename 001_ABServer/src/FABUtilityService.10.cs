@@ -39,7 +39,7 @@ namespace ABServer
     " from con_print_configuration_digi_sign " +
     " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "' " +
     " and object_id = " + vtype.GetHashCode() + " and format_id = '" + format_id + "'", 
-                DatabaseType.TRANS_DB, out error);
+                DatabaseType.Online, out error);
             if (AbValidateData.IsNotValidDataSet(ds)) { return rpt_digital_sign; }
             DataRow dr_digi_sign = ds.Tables[0].Rows[0];
 
@@ -59,7 +59,7 @@ namespace ABServer
                 {
                     ds = FABDataService.GetMisc(apiData, "select file_data, file_pass " +
     " from con_setup_digi_sign " +
-    " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.TRANS_DB, out error);
+    " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Online, out error);
                     if (AbValidateData.IsNotValidDataSet(ds)) { return rpt_digital_sign; }
                     dr_digi_sign = ds.Tables[0].Rows[0];
 
@@ -76,7 +76,7 @@ namespace ABServer
 
                 ds = FABDataService.GetMisc(apiData, "select file_pass " +
     " from con_setup_digi_sign " +
-    " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.TRANS_DB, out error);
+    " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'", DatabaseType.Online, out error);
                 if (AbValidateData.IsNotValidDataSet(ds)) { return rpt_digital_sign; }
                 dr_digi_sign = ds.Tables[0].Rows[0];
                 rpt_digital_sign.pfx_password = ABConvert.Decrypt(ABConvert.ToString(dr_digi_sign["file_pass"]));
@@ -102,7 +102,7 @@ namespace ABServer
             string error = "";
 
             voucher_id = voucher_id.Replace("'", "");
-            DataSet ds = FABDataService.GetMisc(apiData, "select vno from log_transaction where vid = '" + voucher_id + "'", DatabaseType.TRANS_DB, out error);
+            DataSet ds = FABDataService.GetMisc(apiData, "select vno from log_transaction where vid = '" + voucher_id + "'", DatabaseType.Online, out error);
 
             if (!AbValidateData.IsNotValidDataSet(ds))
             {
@@ -233,7 +233,7 @@ namespace ABServer
             return new ABServiceRetObject(APIReturnCode.SUCCESS);
         }
 
-        internal static bool IsIDExist(AbMenuMaster object_type, string id, DatabaseType db_type = DatabaseType.TRANS_DB)
+        internal static bool IsIDExist(AbMenuMaster object_type, string id, DatabaseType db_type = DatabaseType.Online)
         {
             if (object_type == AbMenuMaster.NONE || !AbValidateData.IsValidGUID(id)) { return false; }
             ABServiceRetObject rt = new ABServiceRetObject(APIReturnCode.FAIL, "Error");
@@ -271,7 +271,7 @@ namespace ABServer
             {
                 string error = string.Empty;
 
-                DataSet ds = DataAccess.GetData(apiData, DatabaseType.TRANS_DB, DataAccess.GetQuerySubType.GetParentCompanyCode, out error,
+                DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetParentCompanyCode, out error,
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id));
 
                 if (!string.IsNullOrWhiteSpace(error)) { return ""; }
@@ -308,7 +308,7 @@ namespace ABServer
                 sb.AppendLine("/*!40111 SET @OLD_SQL_NOTES=@@SQL_NOTES, SQL_NOTES=0 */;" + Environment.NewLine + Environment.NewLine);
 
 
-                DataSet ds_tables = DataAccess.GetData(apiData, DatabaseType.TRANS_DB, DataAccess.GetQuerySubType.GetTablesNames, out error,
+                DataSet ds_tables = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetTablesNames, out error,
                         new QueryParamML(ParamTypeML.ReplaceInQuery, apiData.db_name),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, tables_data_db));
 
@@ -332,7 +332,7 @@ namespace ABServer
                         company_id_condition = " And company_id = '" + apiData.company_id + "'";
                     }
 
-                    ds = DataAccess.GetData(apiData, DatabaseType.TRANS_DB, DataAccess.GetQuerySubType.GetAllRecordsForTable, out error,
+                    ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetAllRecordsForTable, out error,
                             new QueryParamML(ParamTypeML.ReplaceInQuery, table_name),
                             new QueryParamML(ParamTypeML.ReplaceInQuery, company_id_condition));
 
@@ -375,7 +375,7 @@ namespace ABServer
                     }
                 }
 
-                DataSet ds_tables_arr = DataAccess.GetData(apiData, DatabaseType.TRANS_DB, DataAccess.GetQuerySubType.GetTablesNames, out error,
+                DataSet ds_tables_arr = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetTablesNames, out error,
                         new QueryParamML(ParamTypeML.ReplaceInQuery, "enterprise"),
                         new QueryParamML(ParamTypeML.ReplaceInQuery, tables_enterprise_db));
 
@@ -411,7 +411,7 @@ namespace ABServer
                         cond = " And company_id = '" + apiData.company_id + "'";
                     }
 
-                    ds_rec = DataAccess.GetData(apiData, DatabaseType.MASTER_DB, DataAccess.GetQuerySubType.GetAllRecordsForTable, out error,
+                    ds_rec = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.GetAllRecordsForTable, out error,
                             new QueryParamML(ParamTypeML.ReplaceInQuery, table_name),
                             new QueryParamML(ParamTypeML.ReplaceInQuery, cond));
 
@@ -506,7 +506,7 @@ namespace ABServer
                 {
                     if (AbValidateData.IsValidGUID(id))
                     {
-                        li_set_info.Add(new SetDataInfo(DatabaseType.TRANS_DB, DataAccess.SetQuerySubType.LogPrint,
+                        li_set_info.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.LogPrint,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -590,7 +590,7 @@ namespace ABServer
                 DataSet ds = FABDataService.GetMisc(null, "select e.db_name, c.code as comapny_code, (select email_id from ent_user where id = '"+apiData.user_id+"') as email_id " +
                     " from ent_company c " +
                     " left outer join ent_enterprise e on e.id = c.enterprise_id " +
-                    " where c.id = '" + apiData.company_id + "'",DatabaseType.MASTER_DB,out error);
+                    " where c.id = '" + apiData.company_id + "'",DatabaseType.Static,out error);
 
                 if (AbValidateData.IsNotValidDataSet(ds)) { return new ABServiceRetObject(APIReturnCode.FAIL, "Invalid company_id: " + apiData.company_id); }
 

@@ -99,7 +99,7 @@ namespace ABServer
                                                             new QueryParamML(ParamTypeML.Int, log_type.GetHashCode()),
                                                             new QueryParamML(ParamTypeML.String, description)
                                                         };
-                arrResult.Add(new SetDataInfo(DatabaseType.ABIConfiguration, DataAccess.SetQuerySubType.LogMisc, queryPara));
+                arrResult.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.LogMisc, queryPara));
 
                 DataAccess.SetData(apiData, arrResult);
             }
@@ -130,7 +130,7 @@ namespace ABServer
                                                             new QueryParamML(ParamTypeML.Int, log_type.GetHashCode()),
                                                             new QueryParamML(ParamTypeML.String, description)
                                                         };
-                arrResult.Add(new SetDataInfo(DatabaseType.ABIConfiguration, DataAccess.SetQuerySubType.SaveFailLog, queryPara));
+                arrResult.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveFailLog, queryPara));
 
                 DataAccess.SetData(apiData, arrResult);
             }

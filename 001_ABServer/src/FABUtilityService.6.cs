@@ -308,7 +308,7 @@ namespace ABServer
                 List<string> files = new List<string>();
 
                 var databaseName = "enterprise";
-                if (input.db_type == DatabaseType.Cassandra)
+                if (input.db_type == DatabaseType.Online)
                 {
                     // For Cassandra the database name comes from the request: the offline database
                     // when offline mode is set, otherwise the regular one. All other types use the

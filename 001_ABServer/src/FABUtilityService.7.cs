@@ -184,7 +184,7 @@ namespace ABServer
                                                     " left outer join et_barcode on et_barcode.detail_id = st.detail_id) " +
                                                     " where st.enterprise_id = '" + apiData.enterprise_id + "' and st.company_id = '" + apiData.company_id + "' " +
                                                     " and st.detail_id is not null and stmd.id in (" + detailIds + ") "
-                                                    ), DatabaseType.MySQL, out error, false);
+                                                    ), DatabaseType.Online, out error, false);
                     }
                     else if (info.barcode_type == AbBarcodeTypeNew.BARCODE_FROM_ET_BARCODE)
                     {
@@ -256,7 +256,7 @@ namespace ABServer
                                                     " left outer join et_barcode on et_barcode.detail_id = st.detail_id) " +
                                                     " where st.enterprise_id = '" + apiData.enterprise_id + "' and st.company_id = '" + apiData.company_id + "' " +
                                                     " and et_barcode.id in (" + detailIds + ") "
-                                                    ), DatabaseType.MySQL, out error, false);
+                                                    ), DatabaseType.Online, out error, false);
                     }
                     else // Default
                     {
@@ -333,7 +333,7 @@ namespace ABServer
                                                     " where st.enterprise_id = '" + apiData.enterprise_id + "' and st.company_id = '" + apiData.company_id + "' " +
                                                     " and st.detail_id is not null " +
                                                     " and (st.id in (" + detailIds + ") OR et_batch.id in (" + detailIds + ") ) "
-                                                    ), DatabaseType.MySQL, out error, false);
+                                                    ), DatabaseType.Online, out error, false);
                     }
                 }
                 else if (info.barcode_type == AbBarcodeTypeNew.BARCODE_FROM_ITEM_MASTER_ITEM)
@@ -389,7 +389,7 @@ namespace ABServer
                                                         " left outer join mst_item_master_attributes a5 on a5.id = mst_item.attribute5_id) " +
                                                         " left outer join mst_brand on mst_brand.id = mst_item.brand_id) " +
                                                         " where mst_item.enterprise_id = '" + apiData.enterprise_id + "' and mst_item.company_id = '" + apiData.company_id + "' " + itemId
-                                                ), DatabaseType.MySQL, out error, false);
+                                                ), DatabaseType.Online, out error, false);
                 }
                 else if (info.barcode_type == AbBarcodeTypeNew.BARCODE_FROM_ITEM_MASTER_SUB_ITEM)
                 {
@@ -456,7 +456,7 @@ namespace ABServer
                                                         " left outer join mst_sub_item_master_attributes sia5 on sia5.id = mst_sub_item.attribute5_id) " +
                                                         " left outer join mst_brand on mst_brand.id = mst_item.brand_id) " +
                                                         " where mst_sub_item.enterprise_id = '" + apiData.enterprise_id + "' and mst_sub_item.company_id = '" + apiData.company_id + "' " + subItemId
-                                                ), DatabaseType.MySQL, out error, false);
+                                                ), DatabaseType.Online, out error, false);
                 }
                 else if (info.barcode_type == AbBarcodeTypeNew.BARCODE_FROM_ITEM_LEDGER_SERIALNO)
                 {
@@ -512,7 +512,7 @@ namespace ABServer
                                                         " left outer join mst_brand on mst_brand.id = mst_item.brand_id) " +
                                                         " left outer join tr_linkage on (tr_linkage.detail_id = et_stock.detail_id and val(tr_linkage.cancel_flag & '') = 0)) " +
                                                         " where md.enterprise_id = '" + apiData.enterprise_id + "' and md.company_id = '" + apiData.company_id + "'" + condn
-                                                    ), DatabaseType.MySQL, out error, false);
+                                                    ), DatabaseType.Online, out error, false);
                 }
                 else if (info.barcode_type == AbBarcodeTypeNew.BARCODE_FROM_ITEM_LEDGER_TAGNO)
                 {
@@ -569,7 +569,7 @@ namespace ABServer
                                                         " left outer join mst_brand on mst_brand.id = mst_item.brand_id) " +
                                                         " left outer join tr_linkage on (tr_linkage.detail_id = j.detail_id and val(tr_linkage.cancel_flag & '') = 0)) " +
                                                         " where j.enterprise_id = '" + apiData.enterprise_id + "' and j.company_id = '" + apiData.company_id + "'" + condn
-                                                    ), DatabaseType.MySQL, out error, false);
+                                                    ), DatabaseType.Online, out error, false);
                 }
                 else if (info.barcode_type == AbBarcodeTypeNew.BARCODE_FROM_ET_BARCODE)
                 {
@@ -638,7 +638,7 @@ namespace ABServer
                                                         " left outer join mst_brand on mst_brand.id = mst_item.brand_id) " +
                                                         " left outer join tr_linkage on (tr_linkage.detail_id = et_stock.detail_id and val(tr_linkage.cancel_flag & '') = 0)) " +
                                                         " where et_barcode.enterprise_id = '" + apiData.enterprise_id + "' and et_barcode.company_id = '" + apiData.company_id + "' " + condn + " order by et_barcode.ri_tag "
-                                                    ), DatabaseType.MySQL, out error, false);
+                                                    ), DatabaseType.Online, out error, false);
                 }
                 else if (info.barcode_type == AbBarcodeTypeNew.DEFAULT)
                 {
@@ -808,7 +808,7 @@ namespace ABServer
                                                         " left outer join mst_brand on mst_brand.id = mst_item.brand_id) " +
                                                         " left outer join tr_linkage on (tr_linkage.detail_id = st.id and val(tr_linkage.cancel_flag & '') = 0)) " +
                                                         " where st.enterprise_id = '" + apiData.enterprise_id + "' and st.company_id = '" + apiData.company_id + "' " + condn_order
-                                                    ), DatabaseType.MySQL, out error, false);
+                                                    ), DatabaseType.Online, out error, false);
                 }
 
 
@@ -837,7 +837,7 @@ namespace ABServer
                                 " ent_company.website, ent_company.drug_license_no, ent_company.other_license_caption1, ent_company.other_license_caption2, ent_company.other_license_value1, ent_company.other_license_value2 " +
                                 "From ent_company " +
                                 "LEFT OUTER JOIN mst_state mst_company_state ON mst_company_state.name = ent_company.state " +
-                                " where ent_company.enterprise_id = '" + apiData.enterprise_id + "' and ent_company.id = '" + apiData.company_id + "'", DatabaseType.MySQL, out error, false);
+                                " where ent_company.enterprise_id = '" + apiData.enterprise_id + "' and ent_company.id = '" + apiData.company_id + "'", DatabaseType.Online, out error, false);
                 if (string.IsNullOrWhiteSpace(error) == true && ABConvert.IsEmptyDataSet(dsComp) == false)
                 {
                     foreach (DataRow dr in dsComp.Tables[0].Rows)

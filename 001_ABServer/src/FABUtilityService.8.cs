@@ -309,7 +309,7 @@ namespace ABServer
                 else if (vtype == ABPrintMenuMaster.CRM_DOWNLOAD_PARTNER_CERTIFICATE) // CRM Download Partner Certificate
                 {
                     //Connect to deployment DB, i.e. CRM DB
-                    dsMain = DataAccess.GetData(null, DatabaseType.CRM, DataAccess.GetQuerySubType.PrintDocument_CRM_DownloadPartnerCertificate,
+                    dsMain = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.PrintDocument_CRM_DownloadPartnerCertificate,
                                                 out sErrorMsg,
                                                 new QueryParamML(ParamTypeML.String, sRawVoucherId.Trim().Trim('\''))
                                                 );
@@ -320,7 +320,7 @@ namespace ABServer
                 else if (vtype == ABPrintMenuMaster.JOBWORK_PRODUCTION_RATE ||  // print menu for jobwork production rate
                     vtype == ABPrintMenuMaster.JOBWORK_PRODUCTION_RATE_MDB) // print menu for jobwork production rate MDB
                 {
-                    dsMain = DataAccess.GetData(apiData, DatabaseType.Transaction, iQuery,
+                    dsMain = DataAccess.GetData(apiData, DatabaseType.Online, iQuery,
                                                 out sErrorMsg,
                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -351,7 +351,7 @@ namespace ABServer
                             sQueryMainJoin = " ,(select sum(amount) from tr_jobber_consumption_detail where company_id = @1 and vid = tr_linkage.parent_vid) as jobber_consumption_amount ";
                         }
                     }
-                    dsMain = DataAccess.GetData(apiData, DatabaseType.Transaction, iQuery,
+                    dsMain = DataAccess.GetData(apiData, DatabaseType.Online, iQuery,
                                                 out sErrorMsg,
                                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -364,7 +364,7 @@ namespace ABServer
                 }
                 else
                 {
-                    dsMain = DataAccess.GetData(apiData, DatabaseType.Transaction, iQuery,
+                    dsMain = DataAccess.GetData(apiData, DatabaseType.Online, iQuery,
                                                out sErrorMsg,
                                                new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                                new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -416,7 +416,7 @@ namespace ABServer
                     if (inventory_setup.item_dimension_required &&
                         vtype != ABPrintMenuMaster.CRM_MANAGE_CONTACT)
                     {
-                        DataSet dsDim = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_DimensionDetailData,
+                        DataSet dsDim = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_DimensionDetailData,
                                           out sErrorMsg,
                                           new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                           new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -474,7 +474,7 @@ namespace ABServer
                     //optical detail
                     if (general_setup.business_type == ABBusinessType.OPTICAL_SHOP && vtype != ABPrintMenuMaster.CRM_MANAGE_CONTACT)
                     {
-                        DataSet dsDim = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_OpticalData,
+                        DataSet dsDim = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_OpticalData,
                                           out sErrorMsg,
                                           new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                           new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -491,7 +491,7 @@ namespace ABServer
                     //jwellery detail
                     if (general_setup.business_type == ABBusinessType.JEWELLERY_SHOP)
                     {
-                        DataSet dsDim = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_Jwellery,
+                        DataSet dsDim = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_Jwellery,
                                           out sErrorMsg,
                                           new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                           new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -511,7 +511,7 @@ namespace ABServer
                     if (ABConvertBusiness.ToWorkFlowType(vtype.GetHashCode()) == AbMenuWorkFlowType.TRANSACTION &&
                         ABConvertBusiness.ToModuleType((AbMenuMaster) vtype.GetHashCode()) != AbModules.PAYROLL)
                     {
-                        DataSet dsFinn = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_FinacialPosting,
+                        DataSet dsFinn = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_FinacialPosting,
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -578,7 +578,7 @@ namespace ABServer
                     //ItemMaster Barcode print detail
                     if (isBarcodePrintDetailApplicable(apiData, vtype))
                     {
-                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_BarcodeDetailData,
+                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_BarcodeDetailData,
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -632,7 +632,7 @@ namespace ABServer
                             vtype == ABPrintMenuMaster.MATERIAL_RECEIPT_CHALLAN ||
                             vtype == ABPrintMenuMaster.MATERIAL_ISSUE_CHALLAN)
                         {
-                            DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Transaction,
+                            DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Online,
                                            (vtype == ABPrintMenuMaster.BILL_OF_MATERIAL_DIRECT_ENTRY ? DataAccess.GetQuerySubType.PrintDocument_MultiDetailDataRawMaterial : DataAccess.GetQuerySubType.PrintDocument_MultiDetailData),
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -687,7 +687,7 @@ namespace ABServer
                     // name, so it can carry both MultiDetailData and MultiDetailDataRawMaterial.
                     if (vtype == ABPrintMenuMaster.BILL_OF_MATERIAL_DIRECT_ENTRY)
                     {
-                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_MultiDetailData,
+                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_MultiDetailData,
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -704,7 +704,7 @@ namespace ABServer
                     //POS tender detail
                     if (vtype == ABPrintMenuMaster.POS_SALES_INVOICE)
                     {
-                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_TenderData,
+                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_TenderData,
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -722,7 +722,7 @@ namespace ABServer
                     //bundle_detail for bundle trasaction
                     if (ABConvertBusiness.IsBundleCase((AbMenuMaster) vtype.GetHashCode()))
                     {
-                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_BundleDetailData,
+                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_BundleDetailData,
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -744,7 +744,7 @@ namespace ABServer
                         // above.
                         if (ServerStatic.GetCompanyInventorySetup(apiData).show_bundle_detail)
                         {
-                            DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_BundleDetailDataItemBased,
+                            DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_BundleDetailDataItemBased,
                                               out sErrorMsg,
                                               new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                               new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -762,7 +762,7 @@ namespace ABServer
                     //for Jobwork Issue & Jobwork Receipt
                     if (vtype == ABPrintMenuMaster.JOBWORK_ISSUE || vtype == ABPrintMenuMaster.JOBWORK_RECEIPT)
                     {
-                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_JobworkConsuption,
+                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_JobworkConsuption,
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -782,7 +782,7 @@ namespace ABServer
                     {
                         // The salary query and the posting query are both given the current server
                         // time, so the print reflects the date it runs and not the voucher's date.
-                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_EmployeeSalary,
+                        DataSet dsMulti = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_EmployeeSalary,
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -799,7 +799,7 @@ namespace ABServer
                         dsMain.Tables[dsMain.Tables.Count - 1].TableName = "SalaryData";
 
                         //fetching the payroll posting period based on the executed date.
-                        DataSet dsPost = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.PrintDocument_EmployeePosting,
+                        DataSet dsPost = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.PrintDocument_EmployeePosting,
                                            out sErrorMsg,
                                            new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                            new QueryParamML(ParamTypeML.Guid, apiData.company_id),

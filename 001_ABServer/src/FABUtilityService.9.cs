@@ -51,11 +51,11 @@ namespace ABServer
             }
             var dsPrintFormat = FABDataService.GetMisc(null,
                 "SELECT * FROM ab_print_format  where ifnull(description, '') <> 'Format Currupted' " + format_id_cond,
-                DatabaseType.ABMAIN, out err_msg);
+                DatabaseType.Static, out err_msg);
 
             var dsAllDB = FABDataService.GetMisc(null,
                   "select distinct db_name  from ent_enterprise  order by db_name",
-                DatabaseType.ABMAIN, out err_msg);
+                DatabaseType.Static, out err_msg);
 
             var rowPrintFormat = new List<DataRow>();
             // First pass: formats whose preview file already exists are dropped, so only missing
@@ -298,7 +298,7 @@ namespace ABServer
                     "  from log_print l " + Environment.NewLine +
                     " where l.vtype = " +
                     vtype.GetHashCode() + " limit 1 ",
-                    DatabaseType.Transaction, out err_msg);
+                    DatabaseType.Online, out err_msg);
                 if (AbValidateData.IsNotValidDataSet(dsPrintLog))
                 {
                     continue;
@@ -350,7 +350,7 @@ namespace ABServer
                 string err_msg = "";
 
                 var dsCompany = FABDataService.GetMisc(api_data, "select enterprise_id, id as company_id from ent_company ",
-                    DatabaseType.Transaction, out err_msg);
+                    DatabaseType.Online, out err_msg);
 
                 foreach (DataRow rowCompany in dsCompany.Tables[0].Rows)
                 {
@@ -369,35 +369,35 @@ namespace ABServer
                         dsId = FABDataService.GetMisc(api_data, "select id " +
                         " from et_stock_multi_detail " +
                         " where enterprise_id = '" + api_data.enterprise_id + "' and company_id = '" + api_data.company_id + "' limit 1 ",
-                        DatabaseType.Transaction, out err_msg);
+                        DatabaseType.Online, out err_msg);
                     }
                     else if (barcode_type == AbBarcodeTypeNew.Et_JewelleryProcessDetail)
                     {
                         dsId = FABDataService.GetMisc(api_data, "select id " +
                         " from tr_jwellery_detail " +
                         " where enterprise_id = '" + api_data.enterprise_id + "' and company_id = '" + api_data.company_id + "' limit 1 ",
-                        DatabaseType.Transaction, out err_msg);
+                        DatabaseType.Online, out err_msg);
                     }
                     else if (barcode_type == AbBarcodeTypeNew.Et_BarCode)
                     {
                         dsId = FABDataService.GetMisc(api_data, "select id " +
                         " from et_barcode " +
                         " where enterprise_id = '" + api_data.enterprise_id + "' and company_id = '" + api_data.company_id + "' limit 1 ",
-                        DatabaseType.Transaction, out err_msg);
+                        DatabaseType.Online, out err_msg);
                     }
                     else if (barcode_type == AbBarcodeTypeNew.MST_Item)
                     {
                         dsId = FABDataService.GetMisc(api_data, "select id " +
                         " from mst_item " +
                         " where enterprise_id = '" + api_data.enterprise_id + "' and company_id = '" + api_data.company_id + "' limit 1 ",
-                        DatabaseType.Transaction, out err_msg);
+                        DatabaseType.Online, out err_msg);
                     }
                     else if (barcode_type == AbBarcodeTypeNew.MST_SubItem)
                     {
                         dsId = FABDataService.GetMisc(api_data, "select id " +
                         " from mst_sub_item " +
                         " where enterprise_id = '" + api_data.enterprise_id + "' and company_id = '" + api_data.company_id + "' limit 1 ",
-                        DatabaseType.Transaction, out err_msg);
+                        DatabaseType.Online, out err_msg);
                     }
                     else if (barcode_type == AbBarcodeTypeNew.Stock)
                     {
@@ -412,7 +412,7 @@ namespace ABServer
                         " from tr_order_detail " +
                         " where enterprise_id = '" + api_data.enterprise_id + "' and company_id = '" + api_data.company_id + "' limit 1) "
                         ,
-                        DatabaseType.Transaction, out err_msg);
+                        DatabaseType.Online, out err_msg);
                     }
 
                     // If barcode_type has no branch above, dsId stays null and the company is
@@ -481,7 +481,7 @@ namespace ABServer
                         " where format_id = '" + MySqlHelper.EscapeString(format_id) + "' " +
                         " group by l.enterprise_id, l.company_id " +
                         " having count(*) > " + drNumber,
-                        DatabaseType.Transaction, out err_msg);
+                        DatabaseType.Online, out err_msg);
                     if (AbValidateData.IsNotValidDataSet(dsPrintLog))
                     {
                         continue;
@@ -497,7 +497,7 @@ namespace ABServer
                         "  from log_print l " + Environment.NewLine +
                         " where l.enterprise_id = '" + api_data.enterprise_id + "' and l.company_id = '" + api_data.company_id + "' " +
                         " and l.format_id = '" + MySqlHelper.EscapeString(format_id) + "' " + " order by l.updated_at desc ",
-                        DatabaseType.Transaction, out err_msg);
+                        DatabaseType.Online, out err_msg);
 
                     // An empty result here returns null for the whole search, not a move to the
                     // next database. The caller then tries GetSampleData2.

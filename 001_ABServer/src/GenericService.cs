@@ -26,7 +26,7 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidData, "InvalidData: company_code");
             }
 
-            DataSet dsCompany = FABDataService.GetMisc(null, "select id from ent_company where code = '" + EscapeSqlValue(company_code) + "'", DatabaseType.Logistics, out err, true);
+            DataSet dsCompany = FABDataService.GetMisc(null, "select id from ent_company where code = '" + EscapeSqlValue(company_code) + "'", DatabaseType.Static, out err, true);
             if (AbValidateData.IsNotValidDataSet(dsCompany))
             {
                 return new ABServiceRetObject(APIReturnCode.InvalidData, "company_code not in Database");
@@ -47,7 +47,7 @@ namespace ABServer
 
             string filePath = FABUtilityService.GetServiceSubDirectoryPath(AbFilePath.Logs_QueryTracing) + @"\" +"Query_" + company_code;
             string err = "";
-            DataSet dsCompany = FABDataService.GetMisc(null, "select id from ent_company where code = '" + EscapeSqlValue(company_code) + "'", DatabaseType.Logistics, out err, true);
+            DataSet dsCompany = FABDataService.GetMisc(null, "select id from ent_company where code = '" + EscapeSqlValue(company_code) + "'", DatabaseType.Static, out err, true);
             if (!AbValidateData.IsNotValidDataSet(dsCompany)) ServerLocalStaticData.SetQueryTracing(ABConvert.ToString(dsCompany.Tables[0].Rows[0]["id"]), company_code, false);
             return new ABServiceRetObject(APIReturnCode.Pass, "Query Tracing Stop for Company: " + company_code);
         }
@@ -114,7 +114,7 @@ namespace ABServer
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
             try
             {
-                ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.SavePostBlog, new[]{
+                ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SavePostBlog, new[]{
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                             new QueryParamML(ParamTypeML.String, blog_info.title, 50),
@@ -148,7 +148,7 @@ namespace ABServer
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
             try
             {
-            ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.UpdateBlogReadCounter, new[]{
+            ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.UpdateBlogReadCounter, new[]{
                             new QueryParamML(ParamTypeML.Guid, blog_id, 0),
 
                 }));
@@ -172,7 +172,7 @@ namespace ABServer
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
             try
             {
-            ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.UpdateBlogApprovalStatus, new[]{
+            ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.UpdateBlogApprovalStatus, new[]{
                             new QueryParamML(ParamTypeML.Guid, blog_id, 0),
                             new QueryParamML(ParamTypeML.Int, approval_status, 0),
 
@@ -193,7 +193,7 @@ namespace ABServer
             try
             {
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.GetBlogList, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetBlogList, out err, new[]{
                         new QueryParamML(ParamTypeML.Int, blog_type,0),
                            
                     });
@@ -226,7 +226,7 @@ namespace ABServer
                     no_of_blog = 1;
 
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.GetTopNBlogs, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetTopNBlogs, out err, new[]{
                         new QueryParamML(ParamTypeML.Int, blog_type,0),
                         new QueryParamML(ParamTypeML.Int, no_of_blog,0),
                     });
@@ -259,7 +259,7 @@ namespace ABServer
                     no_of_blog = 1;
 
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.GetLatestBlogs, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetLatestBlogs, out err, new[]{
                         new QueryParamML(ParamTypeML.Int, blog_type,0),
                         new QueryParamML(ParamTypeML.Int, no_of_blog,0),
                     });
@@ -289,7 +289,7 @@ namespace ABServer
             try
             {
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.GetTestQuestion, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetTestQuestion, out err, new[]{
                         new QueryParamML(ParamTypeML.Guid, partner_id,0),
                            
                     });
@@ -319,7 +319,7 @@ namespace ABServer
             try
             {
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.GetWebnairsSchedule, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetWebnairsSchedule, out err, new[]{
                         new QueryParamML(ParamTypeML.Date, DateTime.Now.AddDays(1),0),
                            
                     });
@@ -354,7 +354,7 @@ namespace ABServer
             try
             {
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.Display_WebnairsRegistration, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.Display_WebnairsRegistration, out err, new[]{
                         new QueryParamML(ParamTypeML.Guid, id,0),
                            
                     });
@@ -397,7 +397,7 @@ namespace ABServer
             try
             {
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
-            ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.Delete_WebnairsRegistration, new[]{
+            ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.Delete_WebnairsRegistration, new[]{
                             new QueryParamML(ParamTypeML.Guid, id, 0),
                 }));
 
@@ -416,7 +416,7 @@ namespace ABServer
             try
             {
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.GetList_WebnairsRegistration, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetList_WebnairsRegistration, out err, new[]{
                         new QueryParamML(ParamTypeML.ReplaceInQuery, "",0),
                            
                     });
@@ -458,7 +458,7 @@ namespace ABServer
                 String resultId = Guid.NewGuid().ToString();
                 foreach (AbITestAnswer ans in answer_list)
                 {
-                    ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.SaveTestAnswer, new[]{
+                    ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SaveTestAnswer, new[]{
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString(), 0),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                             new QueryParamML(ParamTypeML.Guid, resultId, 0),
@@ -468,7 +468,7 @@ namespace ABServer
  
                     }));
                 }
-                    ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.SaveTestResult, new[]{
+                    ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SaveTestResult, new[]{
                             new QueryParamML(ParamTypeML.Guid, resultId, 0),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                             new QueryParamML(ParamTypeML.Guid, partner_id, 0),
@@ -497,7 +497,7 @@ namespace ABServer
             try
             {
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.GetTestResult, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetTestResult, out err, new[]{
                         new QueryParamML(ParamTypeML.Guid, result_id,0),
                            
                     });
@@ -539,7 +539,7 @@ namespace ABServer
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
             try
             {
-                ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.SaveEnquiry, new[]{
+                ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SaveEnquiry, new[]{
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString(), 0),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                             new QueryParamML(ParamTypeML.String, Enquiry.email, 50),
@@ -568,7 +568,7 @@ namespace ABServer
                     sqlCommText = sqlCommText + " where phone_no like '%"+ EscapeSqlValue(ABConvert.RightString(Enquiry.phone_no, 10)) + "'";
                 }
 
-                DataSet retDataset=DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.IsEmailorPhoneExistsInABAccounts, out err,
+                DataSet retDataset=DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.IsEmailorPhoneExistsInABAccounts, out err,
                                                         new QueryParamML(ParamTypeML.ReplaceInQuery, sqlCommText, 0));
                 if (!String.IsNullOrWhiteSpace(err))
                 {
@@ -643,7 +643,7 @@ namespace ABServer
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
             try
             {
-            ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.SaveQuestion, new[]{
+            ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SaveQuestion, new[]{
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString(), 0),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                             new QueryParamML(ParamTypeML.String, question.subject, 50),
@@ -673,7 +673,7 @@ namespace ABServer
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
             try
             {
-            ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.SaveAnswer, new[]{
+            ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SaveAnswer, new[]{
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString(), 0),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                             new QueryParamML(ParamTypeML.String, answer.question_id, 36),
@@ -721,7 +721,7 @@ namespace ABServer
 
                 List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
                 dynamic obj = IntegrationConvert.JsonToDynamicObject(ret.JsonDataTable);
-                ret_query_list.Add(new SetDataInfo(DatabaseType.CommonDocuments, DataAccess.SetQuerySubType.UpdateWhatsAppRegisterInfo, new[]{
+                ret_query_list.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateWhatsAppRegisterInfo, new[]{
                     new QueryParamML(ParamTypeML.ReplaceInQuery, "update con_setup_general set " 
                         + " whatsapp_id = '" + EscapeSqlValue(ABConvert.ToString(obj.id)) +"'," 
                         + " whatsapp_url = '" + ServiceBaseURL.MessageAutoSender + "/message/new',"
@@ -833,7 +833,7 @@ namespace ABServer
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
             try
             {
-            ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.SaveTrainingRegistration, new[]{
+            ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SaveTrainingRegistration, new[]{
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString(), 0),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now, 0),
                             new QueryParamML(ParamTypeML.String, training_info.topic, 200),
@@ -865,7 +865,7 @@ namespace ABServer
             List<SetDataInfo> ret_query_list = new List<SetDataInfo>();
             try
             {
-            ret_query_list.Add(new SetDataInfo(DatabaseType.Website, DataAccess.SetQuerySubType.UpdateTrainingConfirmation, new[]{
+            ret_query_list.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.UpdateTrainingConfirmation, new[]{
                             new QueryParamML(ParamTypeML.Guid, training_id, 0),
 
                 }));
@@ -889,7 +889,7 @@ namespace ABServer
             try
             {
                 string err = string.Empty;
-                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Website, DataAccess.GetQuerySubType.GetQuestionWithAnswer, out err, new[]{
+                DataSet listInfo = DataAccess.GetData(null, DatabaseType.Support, DataAccess.GetQuerySubType.GetQuestionWithAnswer, out err, new[]{
                         new QueryParamML(ParamTypeML.String, question_id,0),
                            
                     });

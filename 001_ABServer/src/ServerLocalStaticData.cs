@@ -260,7 +260,7 @@ namespace ABServer
             try
             {
                 string strError = string.Empty;
-                DataSet DS = DataAccess.GetData(apiData, DatabaseType.SQLServer, DataAccess.GetQuerySubType.GetReportFilter, out strError, new QueryParamML[]
+                DataSet DS = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReportFilter, out strError, new QueryParamML[]
                     {
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Int, ReportType.GetHashCode())

@@ -757,7 +757,7 @@ namespace ABServer
                 else
                 {
                     string error_string = "";
-                    DataSet dsSubs = DataAccess.GetData(apiData, DatabaseType.UNIEDU, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error_string, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id));
+                    DataSet dsSubs = DataAccess.GetData(apiData, DatabaseType.Static, DataAccess.GetQuerySubType.IsSubscriptionExpired, out error_string, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id));
                     if (!ABConvert.IsEmptyDataSet(dsSubs))
                     {
                         var row = dsSubs.Tables[0].Rows[0];

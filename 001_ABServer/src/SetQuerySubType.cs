@@ -6,7 +6,7 @@ namespace ABServer
 {
     internal class SetDataInfo
     {
-        internal ABGeneral.DatabaseType dbType = ABGeneral.DatabaseType.Main;
+        internal ABGeneral.DatabaseType dbType = ABGeneral.DatabaseType.Online;
         internal DataAccess.SetQuerySubType setQuerySubType;
         internal QueryParamML[] objParameters;
         internal string db_name = "";

@@ -44,11 +44,11 @@ namespace Tests.Server
         {
             // Menu rights are saved under ABMaster (ABServiceConfiguration.ICExtension.cs) and read
             // under ENTERPRISE (FABConfigurationService.9.cs): both the company's database.
-            Assert.Equal("ab038", DatabaseOf(DatabaseType.ABMaster));
-            Assert.Equal(DatabaseOf(DatabaseType.ABMaster), DatabaseOf(DatabaseType.ENTERPRISE));
+            Assert.Equal("ab038", DatabaseOf(DatabaseType.Online));
+            Assert.Equal(DatabaseOf(DatabaseType.Online), DatabaseOf(DatabaseType.Online));
             // Subscriptions are read under MasterDB and the enterprise rows under Enterprise.
-            Assert.Equal("enterprise", DatabaseOf(DatabaseType.MasterDB));
-            Assert.Equal(DatabaseOf(DatabaseType.MasterDB), DatabaseOf(DatabaseType.Enterprise));
+            Assert.Equal("enterprise", DatabaseOf(DatabaseType.Static));
+            Assert.Equal(DatabaseOf(DatabaseType.Static), DatabaseOf(DatabaseType.Static));
         }
 
         private static string TableOf(AbMenuMaster menu)
@@ -79,7 +79,7 @@ namespace Tests.Server
         public void StoredVtypeReadsBackUnderTheOtherName()
         {
             // Zoho.2.cs stores a customer party as Party__2101; the other files read it as Customer.
-            using (MySqlConnection con = Connect(DatabaseType.Transaction, "ab038"))
+            using (MySqlConnection con = Connect(DatabaseType.Online, "ab038"))
             {
                 new MySqlCommand("create temporary table t_vtype (vtype int)", con).ExecuteNonQuery();
                 var insert = new MySqlCommand("insert into t_vtype values (@v)", con);

@@ -29,7 +29,7 @@ namespace ABServer
 
                 string parent_company_ids = FABDataService.GetRecursiveParentCompany(extended_data, ServerStatic.GetCompanyGeneralSetup(extended_data).parent_company_id);
 
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.APMasterData, DataAccess.GetQuerySubType.Display_ItemGroup, out errmsg, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.ReplaceInQuery, parent_company_ids) });
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.Display_ItemGroup, out errmsg, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id), new QueryParamML(ParamTypeML.ReplaceInQuery, parent_company_ids) });
                 if ((string.IsNullOrWhiteSpace(errmsg) == false))
                     return new ABServiceRetObject(APIReturnCode.ServerOrRuntimeError, errmsg);
                 if (ABGeneral.ABConvert.IsEmptyDataSet(ds))
@@ -206,7 +206,7 @@ namespace ABServer
                     return ret;
 
                 string errmsg = string.Empty;
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.APMasterData, DataAccess.GetQuerySubType.Display_Brand, out errmsg, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id) });
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Brand, out errmsg, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id) });
                 if ((string.IsNullOrWhiteSpace(errmsg) == false))
                     return new ABServiceRetObject(APIReturnCode.ServerOrRuntimeError, errmsg);
                 if (ABGeneral.ABConvert.IsEmptyDataSet(ds))
@@ -273,7 +273,7 @@ namespace ABServer
                     return ret;
 
                 string errmsg = string.Empty;
-                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.APMasterData, DataAccess.GetQuerySubType.Display_PickPack, out errmsg, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id) });
+                DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.Display_PickPack, out errmsg, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id), new QueryParamML(ParamTypeML.Guid, id) });
                 if ((string.IsNullOrWhiteSpace(errmsg) == false))
                     return new ABServiceRetObject(APIReturnCode.ServerOrRuntimeError, errmsg);
                 if (ABGeneral.ABConvert.IsEmptyDataSet(ds))
@@ -376,7 +376,7 @@ namespace ABServer
 
                 if (is_new_mode == false)
                 {
-                    DataSet ds_item = DataAccess.GetData(extended_data, DatabaseType.APMasterData, DataAccess.GetQuerySubType.GetItemInfoFromLANRERIA, out errmsg, new QueryParamML(ParamTypeML.Guid, item_information.id));
+                    DataSet ds_item = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetItemInfoFromLANRERIA, out errmsg, new QueryParamML(ParamTypeML.Guid, item_information.id));
                     if ((string.IsNullOrWhiteSpace(errmsg) == false))
                         return new ABServiceRetObject(APIReturnCode.ServerOrRuntimeError, errmsg);
                     if (ABGeneral.ABConvert.IsEmptyDataSet(ds_item))
@@ -387,7 +387,7 @@ namespace ABServer
 
                 if (is_new_mode)
                 {
-                    DataSet ds = DataAccess.GetData(extended_data, DatabaseType.APMasterData, DataAccess.GetQuerySubType.GetDefaultMasterAll, out errmsg, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id));
+                    DataSet ds = DataAccess.GetData(extended_data, DatabaseType.Online, DataAccess.GetQuerySubType.GetDefaultMasterAll, out errmsg, new QueryParamML(ParamTypeML.Guid, extended_data.enterprise_id), new QueryParamML(ParamTypeML.Guid, extended_data.company_id));
                     if ((string.IsNullOrWhiteSpace(errmsg) == false))
                         return new ABServiceRetObject(APIReturnCode.ServerOrRuntimeError, errmsg);
                     DataRow[] drs;
@@ -491,7 +491,7 @@ namespace ABServer
                     " from mst_item " +
                     " where 1=1 " + filter +
                     " order by name " +
-                    " limit 50", DatabaseType.MISC, out errmsg, true);
+                    " limit 50", DatabaseType.Static, out errmsg, true);
 
                 if ((string.IsNullOrWhiteSpace(errmsg) == false))
                     return new ABServiceRetObject(APIReturnCode.ServerOrRuntimeError, errmsg);

@@ -367,7 +367,7 @@ namespace ABServer
         {
             //Get DOcument no. etc
             string error = string.Empty;
-            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Transaction, DataAccess.GetQuerySubType.Display_Order, out error,
+            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Order, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                 new QueryParamML(ParamTypeML.Guid, order_id));
@@ -502,7 +502,7 @@ namespace ABServer
                 }
                 else
                 {
-                    set_data_list.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveCommunicationLog,
+                    set_data_list.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveCommunicationLog,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -756,7 +756,7 @@ and T.id = '" + vid + @"'");
             }
 
             string error = "";
-            DataSet ds = FABDataService.GetMisc(apiData, qry, DatabaseType.Transaction, out error);
+            DataSet ds = FABDataService.GetMisc(apiData, qry, DatabaseType.Online, out error);
             if (!string.IsNullOrWhiteSpace(error) || ds.IsNotValidDataSet())
             {
                 ReplacePlaceholder(dicMessage, dicValues, NotificationConfiguration);
@@ -1111,7 +1111,7 @@ and T.id = '" + vid + @"'");
             }
 
             string error = "";
-            DataSet ds = FABDataService.GetMisc(apiData, qry, DatabaseType.Transaction, out error);
+            DataSet ds = FABDataService.GetMisc(apiData, qry, DatabaseType.Online, out error);
 
             if (!string.IsNullOrWhiteSpace(error))
             {
@@ -1145,7 +1145,7 @@ and T.id = '" + vid + @"'");
  left outer join auth_mst_level_matrix m on m.master_id = det.level_matrix_id) 
  left outer join auth_mst_user_group_detail user_group on user_group.master_id = m.user_group_id) 
  where wf.enterprise_id = '" + apiData.enterprise_id + @"' and wf.company_id = '" + apiData.company_id + @"'
- and wf.id = '" + AbDocApp.work_flow_id + @"' "), DatabaseType.Transaction, out error);
+ and wf.id = '" + AbDocApp.work_flow_id + @"' "), DatabaseType.Online, out error);
                     if (dsApp.IsNotValidDataSet())
                     {
                         dsApp = null;
@@ -1466,7 +1466,7 @@ and T.id = '" + vid + @"'");
 
             dsEmailSMS = FABDataService.GetMisc(apiData, @"select * 
  from con_setup_email_sms_template 
- Where enterprise_id = '" + apiData.enterprise_id + @"' and company_id = '" + apiData.company_id + @"' and vtype = " + VType.GetHashCode() + s_query, DatabaseType.Transaction, out error);
+ Where enterprise_id = '" + apiData.enterprise_id + @"' and company_id = '" + apiData.company_id + @"' and vtype = " + VType.GetHashCode() + s_query, DatabaseType.Online, out error);
 
             if (!string.IsNullOrWhiteSpace(error))
             {
@@ -1544,7 +1544,7 @@ and T.id = '" + vid + @"'");
 
                 dsTemplate = FABDataService.GetMisc(apiData, @"select message, dlt_approval_id 
  from con_setup_email_sms_template 
- where id = '" + replaced_id + @"'", DatabaseType.Transaction, out error);
+ where id = '" + replaced_id + @"'", DatabaseType.Online, out error);
 
                 if (!dsTemplate.IsNotValidDataSet())
                 {
@@ -1572,7 +1572,7 @@ and T.id = '" + vid + @"'");
 
                 dsTemplate = FABDataService.GetMisc(apiData, @"select message, dlt_approval_id 
  from con_setup_email_sms_template 
- where mode = " + AbMenuMaster._SMS.GetHashCode() + @" and vtype = " + vtype.GetHashCode() + and_by + @" Order by is_default desc ", DatabaseType.Transaction, out error);
+ where mode = " + AbMenuMaster._SMS.GetHashCode() + @" and vtype = " + vtype.GetHashCode() + and_by + @" Order by is_default desc ", DatabaseType.Online, out error);
 
                 if (!dsTemplate.IsNotValidDataSet())
                 {
@@ -1739,7 +1739,7 @@ and T.id = '" + vid + @"'");
             string error = "";
             DataSet ds_camp = FABDataService.GetMisc(apiData, @"select name, paramaters 
  from mst_waba_campaign 
- where enterprise_id = '" + apiData.enterprise_id + @"' and company_id = '" + apiData.company_id + @"' and id = '" + waba_campaign_id + @"'", DatabaseType.Transaction, out error);
+ where enterprise_id = '" + apiData.enterprise_id + @"' and company_id = '" + apiData.company_id + @"' and id = '" + waba_campaign_id + @"'", DatabaseType.Online, out error);
 
             if (ds_camp.IsNotValidDataSet())
             {
@@ -1782,7 +1782,7 @@ and T.id = '" + vid + @"'");
  left outer join mst_document_category on mst_document_category.id = t.category_id) 
  left outer join mst_ledger on mst_ledger.id = t.gl_id) 
  where t.enterprise_id = '" + apiData.enterprise_id + @"' 
- and t.company_id = '" + apiData.company_id + @"' and t.vid = '" + voucher_id + @"'"), DatabaseType.Transaction, out error);
+ and t.company_id = '" + apiData.company_id + @"' and t.vid = '" + voucher_id + @"'"), DatabaseType.Online, out error);
 
                 if (!ds_voucher.IsNotValidDataSet())
                 {
@@ -1947,7 +1947,7 @@ from log_otp
 where phone_no = '" + (phone_no ?? "").Replace("'", "''") + @"'";
 
             string error = "";
-            DataSet ds = FABDataService.GetMisc(apiData, s_query, DatabaseType.Transaction, out error);
+            DataSet ds = FABDataService.GetMisc(apiData, s_query, DatabaseType.Online, out error);
             if (ds.IsNotValidDataSet())
             {
                 return true;
@@ -1999,7 +1999,7 @@ where phone_no = '" + (phone_no ?? "").Replace("'", "''") + @"'";
                 int messages = ABConvert.ToInt32(Math.Ceiling(message.Length / 160.0));
                 List<SetDataInfo> set_data_list = new List<SetDataInfo>();
 
-                set_data_list.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.SaveSMSLog,
+                set_data_list.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveSMSLog,
                     new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                     new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -2042,7 +2042,7 @@ where phone_no = '" + (phone_no ?? "").Replace("'", "''") + @"'";
 
             List<SetDataInfo> set_data_list = new List<SetDataInfo>();
 
-            set_data_list.Add(new SetDataInfo(DatabaseType.Transaction, DataAccess.SetQuerySubType.log_otp,
+            set_data_list.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.log_otp,
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.String, phone_no),

@@ -114,7 +114,7 @@ namespace ABServer
 			{
 				string url = ServiceBaseURL.FCAIntegral + "/FWDataService/SaveUpdate_POSOrder_FromCalveria";
 				string error = string.Empty;
-				DataSet data = DataAccess.GetData(apiData, DatabaseType.Company, DataAccess.GetQuerySubType.Display_Order, out error, new QueryParamML[]
+				DataSet data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Order, out error, new QueryParamML[]
 				{
 					new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
 					new QueryParamML(ParamTypeML.Guid, apiData.company_id),

@@ -651,7 +651,7 @@ namespace ABServer
 
             DataSet dsOutGSPResponse = FABDataService.GetMiscInPrintCustomFunction(tran_db, "Select resp_data " +
                 " from log_payment_link " +
-                " where vid = '" + entity_guid + "'", ABGeneral.DatabaseType.Transaction, out responseData);
+                " where vid = '" + entity_guid + "'", ABGeneral.DatabaseType.Online, out responseData);
             // With no row found, the function returns empty text rather than raising an error, so
             // the report prints blank.
             if (AbValidateData.IsNotValidDataSet(dsOutGSPResponse))
@@ -768,7 +768,7 @@ namespace ABServer
 
             DataSet dsOutGSPResponse = FABDataService.GetMiscInPrintCustomFunction(tran_db, "Select SignedQRCode " +
                 " from tr_invoice_gsp_response " +
-                " where bill_id = '" + entity_guid + "'", ABGeneral.DatabaseType.Transaction, out responseData);
+                " where bill_id = '" + entity_guid + "'", ABGeneral.DatabaseType.Online, out responseData);
             // A missing response row yields empty text, so the QR control receives an empty
             // string.
             if (AbValidateData.IsNotValidDataSet(dsOutGSPResponse))
@@ -879,7 +879,7 @@ namespace ABServer
             var code = "";
             DataSet dsCompany = FABDataService.GetMisc(null, "select code " +
                 " from ent_company " +
-                " where id = '" + company_id + "'", ABGeneral.DatabaseType.None, out code, true);
+                " where id = '" + company_id + "'", ABGeneral.DatabaseType.Static, out code, true);
             // The company must exist in ent_company, otherwise empty text is returned. The code
             // value read afterwards does not feed the URL.
             if (AbValidateData.IsNotValidDataSet(dsCompany))

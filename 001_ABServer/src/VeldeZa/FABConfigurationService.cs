@@ -39,7 +39,7 @@ namespace ABServer
                 if (coa.master_type == AbMenuMaster.LedgerGroupParameters)
                 {
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.SaveMstLedgerGroup,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveMstLedgerGroup,
                        new QueryParamML(ParamTypeML.Guid, tmp_guid),
                        new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                        new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -66,7 +66,7 @@ namespace ABServer
                     // ledger code, and a caller's dictionary must not already hold it.
                     dicLedgerCode.Add(coa.code, tmp_guid);
 
-                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.SaveMstLedger,
+                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveMstLedger,
                        new QueryParamML(ParamTypeML.Guid, tmp_guid),
                        new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                        new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -115,7 +115,7 @@ namespace ABServer
                             {
                                 // A mapping row is written for every default type below 200,
                                 // including types that have no specific update branch below.
-                                lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.SaveConCompanyFinanceSetupDefaultLedger,
+                                lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveConCompanyFinanceSetupDefaultLedger,
                                         new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid()),
                                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -127,14 +127,14 @@ namespace ABServer
                                 // an earlier one once the queue runs in order.
                                 if (def_ledger_type == ABDefaultLedger.CashInHand)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultCashTenderGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultCashTenderGL,
                                                     new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                     new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                     new QueryParamML(ParamTypeML.Guid, company_id)));
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.DefaultCustomer)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultPartyGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultPartyGL,
                                                     new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                     new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                     new QueryParamML(ParamTypeML.Guid, company_id)));
@@ -144,7 +144,7 @@ namespace ABServer
                                     // One query serves every tax default; the ReplaceInQuery
                                     // parameter names the column to set, so each column name must
                                     // match the target table exactly.
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -155,7 +155,7 @@ namespace ABServer
                                     // The column name is taken as written and is not derived from
                                     // the enum name, so check the pairing when adding or changing
                                     // a branch.
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -163,7 +163,7 @@ namespace ABServer
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.SGSTInputTaxLedger)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -171,7 +171,7 @@ namespace ABServer
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.CGSTOutputTaxLedger)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -179,7 +179,7 @@ namespace ABServer
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.SGSTOutputTaxLedger)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -187,7 +187,7 @@ namespace ABServer
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.IGSTOutputTaxLedger)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -195,7 +195,7 @@ namespace ABServer
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.CGSTReverseChargeLedger)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -203,7 +203,7 @@ namespace ABServer
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.SGSTReverseChargeLedger)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -211,7 +211,7 @@ namespace ABServer
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.IGSTReverseChargeLedger)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultTaxGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultTaxGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -222,7 +222,7 @@ namespace ABServer
                             {
                                 if (def_ledger_type == ABDefaultLedger.SalaryAccount)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultSalaryGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultSalaryGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -231,7 +231,7 @@ namespace ABServer
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.WagesAccount)
                                 {
-                                    lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateDefaultSalaryGL,
+                                    lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateDefaultSalaryGL,
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
@@ -273,7 +273,7 @@ namespace ABServer
             }
 
             //Update basic Info
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.SaveCompanyBasicInformation,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveCompanyBasicInformation,
                 new QueryParamML(ParamTypeML.Guid, company_id, 0),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -332,7 +332,7 @@ namespace ABServer
             ));
 
             //Update in control DB
-            lstSetData.Add(new SetDataInfo(DatabaseType.ControlDB, SetQuerySubType.UpdateCompanyBasicInformationInEnterprise,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Static, SetQuerySubType.UpdateCompanyBasicInformationInEnterprise,
                 new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
                 new QueryParamML(ParamTypeML.Guid, company_id, 0),
                 new QueryParamML(ParamTypeML.String, CompanyBasicInfo.company_name),
@@ -351,7 +351,7 @@ namespace ABServer
             if (FABDataService.IsCalveriaHostedMode())
             {
                 //Update in account DB
-                lstSetData.Add(new SetDataInfo(DatabaseType.AccountDB, SetQuerySubType.UpdateCompanyBasicInformationInABAccount,
+                lstSetData.Add(new SetDataInfo(DatabaseType.Support, SetQuerySubType.UpdateCompanyBasicInformationInABAccount,
                     new QueryParamML(ParamTypeML.Guid, enterprise_id, 0),
                     new QueryParamML(ParamTypeML.String, CompanyBasicInfo.company_name),
                     new QueryParamML(ParamTypeML.String, CompanyBasicInfo.address.country),
@@ -395,7 +395,7 @@ namespace ABServer
 
             // The query choice is made after the RazorPay override, so the bank id from the JSON
             // decides which query runs.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                            AbValidateData.IsValidGUID(bank_id) ? SetQuerySubType.SaveUpdateConIntegrationBankAccount : SetQuerySubType.SaveUpdateConIntegrationGeneralConfig,
 
                                        new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
@@ -439,7 +439,7 @@ namespace ABServer
             }
 
 
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.SaveConCompanyGeneralSetup,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.SaveConCompanyGeneralSetup,
                 new QueryParamML(ParamTypeML.Guid, ABConvert.NewGuid(), 0),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                 new QueryParamML(ParamTypeML.Guid, enterprise_id),
@@ -492,7 +492,7 @@ namespace ABServer
 
             // This flag is keyed only by enterprise, so saving one company's setup changes it for
             // every company in the enterprise.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb, SetQuerySubType.UpdateShowSampleCompany,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online, SetQuerySubType.UpdateShowSampleCompany,
                 new QueryParamML(ParamTypeML.Guid, enterprise_id),
                 new QueryParamML(ParamTypeML.Bool, GeneralSetup.show_sample_company)));
 
@@ -509,14 +509,14 @@ namespace ABServer
         {
             // The delete must come before the inserts in the queue, or the new rows would be
             // removed too.
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                                    SetQuerySubType.Delete_GhanaTaxcodeMapping,
                                    new QueryParamML(ParamTypeML.Guid, apiData.company_id)));
 
 
             foreach (var item in lstMapping)
             {
-            lstSetData.Add(new SetDataInfo(DatabaseType.Enterprisedb,
+            lstSetData.Add(new SetDataInfo(DatabaseType.Online,
                 SetQuerySubType.SaveMapCommon,
                 new QueryParamML(ParamTypeML.Guid, Guid.NewGuid(), 0),
                 new QueryParamML(ParamTypeML.DateTime, DateTime.Now),

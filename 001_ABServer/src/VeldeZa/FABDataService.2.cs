@@ -53,15 +53,15 @@ namespace ABServer
                 List<SetDataInfo> allQuery = new List<SetDataInfo>();
                 // For an enum, GetHashCode returns its underlying value, so the status is stored
                 // as its integer value and not as a name.
-                allQuery.Add(new SetDataInfo(DatabaseType.MasterDatabase, DataAccess.SetQuerySubType.UpdatePOSOrderStatus, new[] { new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.Int, status.GetHashCode()), new QueryParamML(ParamTypeML.String, remark) }));
+                allQuery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdatePOSOrderStatus, new[] { new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.Int, status.GetHashCode()), new QueryParamML(ParamTypeML.String, remark) }));
                 // A fresh Guid and the server's local time are used for each history row, so
                 // repeated calls add rows and never overwrite earlier ones. The remark parameter
                 // is declared with size 100 here but without a size in the status update above.
-                allQuery.Add(new SetDataInfo(DatabaseType.MasterDatabase, DataAccess.SetQuerySubType.SavePOSOrderStatus, new[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.Int, status.GetHashCode()), new QueryParamML(ParamTypeML.String, remark, 100) }));
+                allQuery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePOSOrderStatus, new[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.Int, status.GetHashCode()), new QueryParamML(ParamTypeML.String, remark, 100) }));
                 // The receiver name, mobile and id parameters are each declared with size 50. The
                 // POSOrder menu value marks which kind of document this receiving detail belongs
                 // to.
-                allQuery.Add(new SetDataInfo(DatabaseType.MasterDatabase, DataAccess.SetQuerySubType.UpdateOrderReceivingDetail, new[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, AbMenuMaster.POSOrder.GetHashCode()), new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.String, received_by, 50), new QueryParamML(ParamTypeML.String, receiver_mobile, 50), new QueryParamML(ParamTypeML.String, receiver_id, 50), new QueryParamML(ParamTypeML.Binary, receiver_signature) }));
+                allQuery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateOrderReceivingDetail, new[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, AbMenuMaster.POSOrder.GetHashCode()), new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.String, received_by, 50), new QueryParamML(ParamTypeML.String, receiver_mobile, 50), new QueryParamML(ParamTypeML.String, receiver_id, 50), new QueryParamML(ParamTypeML.Binary, receiver_signature) }));
 
                 // The extra payment and pick-back rows are added only for Delivered. Any other
                 // status writes just the three rows above.
@@ -71,13 +71,13 @@ namespace ABServer
                     // This is a read made before the batch is written. The payment row is queued
                     // only when the payment detail query returns a valid data set. A query error
                     // leaves the set invalid, so the row is silently skipped.
-                    if (!AbValidateData.IsNotValidDataSet(DataAccess.GetData(apiData, DatabaseType.MasterDatabase, DataAccess.GetQuerySubType.GetOrderPaymentDetail, out error, new[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id) })))
+                    if (!AbValidateData.IsNotValidDataSet(DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetOrderPaymentDetail, out error, new[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id) })))
                     {
-                        allQuery.Add(new SetDataInfo(DatabaseType.MasterDatabase, DataAccess.SetQuerySubType.SavePOSOrderCancellationPayment, new[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.String, remark, 100) }));
+                        allQuery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePOSOrderCancellationPayment, new[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.String, remark, 100) }));
                     }
                     // Unlike the payment row, the pick-back row is queued for every Delivered
                     // update, with no lookup.
-                    allQuery.Add(new SetDataInfo(DatabaseType.MasterDatabase, DataAccess.SetQuerySubType.SavePOSOrderCancellationPickBack, new[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.String, remark, 100) }));
+                    allQuery.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SavePOSOrderCancellationPickBack, new[] { new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now), new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, order_id), new QueryParamML(ParamTypeML.String, remark, 100) }));
                 }
                 // All queued writes go through a single SetData call, and its result is returned
                 // to the caller unchanged.
@@ -122,7 +122,7 @@ namespace ABServer
             // Only a string that passed the GUID check reaches this point, and quotes are also
             // stripped from it.
             id = id.Replace("'", "");
-            var ds = (DataAccess.GetData(apiData, DatabaseType.MasterDatabase, DataAccess.GetQuerySubType.GetMasterName, out error, new[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, id), new QueryParamML(ParamTypeML.ReplaceInQuery, mastertable) }));
+            var ds = (DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetMasterName, out error, new[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.ReplaceInQuery, id), new QueryParamML(ParamTypeML.ReplaceInQuery, mastertable) }));
             if (!string.IsNullOrWhiteSpace(error))
             {
                 return null;
@@ -289,7 +289,7 @@ namespace ABServer
                     return null;
                 }
 
-                var ds = DataAccess.GetData(apiData, DatabaseType.MasterDatabase, DataAccess.GetQuerySubType.Display_Location, out error, new[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, location_id) });
+                var ds = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Display_Location, out error, new[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, location_id) });
                 if (!string.IsNullOrWhiteSpace(error))
                 {
                     return null;

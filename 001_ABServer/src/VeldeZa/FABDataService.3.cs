@@ -77,7 +77,7 @@ namespace ABServer
                     && AbValidateData.IsValidGUID(vid)
                     )
                 {
-                    DataSet dsMisc = GetMisc(apiData, "select prefix, num, suffix from log_transaction where vid = '" + vid + "'", DatabaseType.OnlineData, out error);
+                    DataSet dsMisc = GetMisc(apiData, "select prefix, num, suffix from log_transaction where vid = '" + vid + "'", DatabaseType.Online, out error);
                     if(!AbValidateData.IsNotValidDataSet(dsMisc))
                     {
                         DataRow dr = dsMisc.Tables[0].Rows[0];
@@ -89,7 +89,7 @@ namespace ABServer
                         if (info.prefix != ABConvert.ToString(dr["prefix"])
                             && info.num == ABConvert.ToInt32(dr["num"]))
                         {
-                            DataSet ds = DataAccess.GetData(apiData, DatabaseType.OnlineData,
+                            DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online,
                                 DataAccess.GetQuerySubType.GetVoucherNumber, out error,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -112,7 +112,7 @@ namespace ABServer
                 else if(is_new_mode && sconfig.numeric_series == AbVoucherNumericSeries.Auto
                     && sconfig.prefix == AbVoucherPrefix.DateTime)
                 {
-                    DataSet ds = DataAccess.GetData(apiData, DatabaseType.OnlineData,
+                    DataSet ds = DataAccess.GetData(apiData, DatabaseType.Online,
                                 DataAccess.GetQuerySubType.GetVoucherNumber, out error,
                                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -133,7 +133,7 @@ namespace ABServer
             }
             // The duplicate check uses the prefix and num held in info, after any adjustment
             // above.
-            DataSet dsm = DataAccess.GetData(apiData, DatabaseType.OnlineData,
+            DataSet dsm = DataAccess.GetData(apiData, DatabaseType.Online,
                 DataAccess.GetQuerySubType.IsVoucherNumberDuplicate, out error,
                 new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                 new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -204,10 +204,10 @@ namespace ABServer
                         // Both names are looked up only to build the error message.
                         string finish_item_name = ABConvert.ToString(GetMisc(apiData,
                             "select name from mst_item where id = '" + d.finish_item_id + "'",
-                            DatabaseType.OnlineData, out error).Tables[0].Rows[0]["name"]);
+                            DatabaseType.Online, out error).Tables[0].Rows[0]["name"]);
                         string process_name = ABConvert.ToString(GetMisc(apiData,
                             "select name from mst_item where id = '" + d.process_id + "'"
-                            , DatabaseType.OnlineData, out error).Tables[0].Rows[0]["name"]);
+                            , DatabaseType.Online, out error).Tables[0].Rows[0]["name"]);
                         return new ABServiceRetObject(APIReturnCode.Error, "Process: " + process_name
                             + " and Finish Item: " + finish_item_name + " repeats ");
                     }
@@ -217,14 +217,14 @@ namespace ABServer
                 List<SetDataInfo> infoset = new List<SetDataInfo>();
                 // All existing rates for this vtype are removed first, so the saved set is exactly
                 // the list sent.
-                infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.DeleteJobworkRate,
+                infoset.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteJobworkRate,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),                    
                     new QueryParamML(ParamTypeML.Int, info.vtype.GetHashCode())
                     ));
                 foreach (AbIJobworkRateDetail r in info.rate_detail)
                 {
-                    infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.SaveJobworkRateDetail,
+                    infoset.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveJobworkRateDetail,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -276,7 +276,7 @@ namespace ABServer
                 }
                 else
                     info.location_id = s.company_default_location_id;
-                infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.DeleteEtFixedAssetOpeningStock,
+                infoset.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteEtFixedAssetOpeningStock,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, filter1)
@@ -291,7 +291,7 @@ namespace ABServer
                     // The detail and hand-position rows share rowid, which ties them to each
                     // other.
                     Guid rowid = Guid.NewGuid();
-                    infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.SaveEtAssetDetail,
+                    infoset.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtAssetDetail,
                         new QueryParamML(ParamTypeML.Guid, rowid),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -312,7 +312,7 @@ namespace ABServer
                         new QueryParamML(ParamTypeML.Date, d.purchase_date),
                         new QueryParamML(ParamTypeML.Guid, d.vendor_id)
                         ));
-                    infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.SaveEtAssetHandPosition,
+                    infoset.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtAssetHandPosition,
                         new QueryParamML(ParamTypeML.Guid, rowid),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -346,7 +346,7 @@ namespace ABServer
                     // written for each asset equals bal_dep_month.
                     for (int m = 1; m <= d.bal_dep_month; m++)
                     {
-                        infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.SaveEtAssetDepreciation,
+                        infoset.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveEtAssetDepreciation,
                             new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()),
                             new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -430,14 +430,14 @@ namespace ABServer
                 // first. Because the delete is queued at the head of infoset, it comes before the
                 // new rows in the same batch.
                 FABStockPosting.ReverseStockBalanceOpening(apiData, AbMenuMaster.EntryBarcodeOpeningStock, info, infoset);
-                infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.DeleteStockItems,
+                infoset.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteStockItems,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Int, AbMenuMaster.EntryBarcodeOpeningStock.GetHashCode()),
                     new QueryParamML(ParamTypeML.ReplaceInQuery, filter1)
                     ));
                 // Its postings too (SaveFinancialPosting posts them at the location with the warehouse as the detail).
-                infoset.Add(MiscSet(DatabaseType.OnlineData, "delete from et_transaction_master where company_id = @1 and vtype = @2 and branch_id = @3 and detail_id = @4",
+                infoset.Add(MiscSet(DatabaseType.Online, "delete from et_transaction_master where company_id = @1 and vtype = @2 and branch_id = @3 and detail_id = @4",
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Int, AbMenuMaster.EntryBarcodeOpeningStock.GetHashCode()),
                     new QueryParamML(ParamTypeML.Guid, info.location_id), new QueryParamML(ParamTypeML.Guid, info.warehouse_id)));
                 Guid opening_vid = Guid.NewGuid();
@@ -458,7 +458,7 @@ namespace ABServer
                     // This drops the trailing comma so the quoted id list can be placed inside an
                     // IN clause.
                     batchids = batchids.Remove(batchids.Length - 1);
-                    ds = DataAccess.GetData(apiData, DatabaseType.OnlineData,
+                    ds = DataAccess.GetData(apiData, DatabaseType.Online,
                         DataAccess.GetQuerySubType.GetItemBarcode, out error,
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                         new QueryParamML(ParamTypeML.Guid, apiData.company_id),
@@ -467,7 +467,7 @@ namespace ABServer
                 }
 
                 // Numbering continues one past the highest barcode already stored.
-                int max_barcode = ABConvert.ToInt32(DataAccess.GetData(apiData, DatabaseType.OnlineData,
+                int max_barcode = ABConvert.ToInt32(DataAccess.GetData(apiData, DatabaseType.Online,
                                                             DataAccess.GetQuerySubType.GetMaxBarcode,
                                                             out error, 
                                                             new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
@@ -513,7 +513,7 @@ namespace ABServer
                         }
                     }
                     int inbounditem = 0;
-                    infoset.Add(new SetDataInfo(DatabaseType.OnlineData, DataAccess.SetQuerySubType.SaveStockItem,
+                    infoset.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.SaveStockItem,
                         new QueryParamML(ParamTypeML.Guid, Guid.NewGuid().ToString()),
                         new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                         new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),

@@ -109,7 +109,7 @@ namespace ABServer
             try
             {
                 //Save chatbot info
-                lsets.Add(new SetDataInfo(DatabaseType.ABInternal, DataAccess.SetQuerySubType.SaveChatbotInfo,
+                lsets.Add(new SetDataInfo(DatabaseType.Support, DataAccess.SetQuerySubType.SaveChatbotInfo,
                             new QueryParamML[]{
                             new QueryParamML(ParamTypeML.String, info_new.Business_type, 50),
                             new QueryParamML(ParamTypeML.String, info_new.Other_interests, 50),
@@ -220,7 +220,7 @@ namespace ABServer
 
             DataSet ds = FABDataService.GetMisc(null, " Select P.updated_at as pdate, P.id, P.company_name, p.partner_code, p.under_partner_code,p.office_address , p.website, p.first_name, p.last_name, p.office_address as address, p.pincode, p.country, p.state, p.city,  p.phone_no, p.email, " + GetEnumCaseQuery(typeof(ABGeneral.AbPartnerCategoryMode), "IFNULL(p.category, 0)") + " as category,  p.manager_id, manager.name as manager_name,  c.description as last_communication_description, c.updated_at as last_communication_date, comm_user.name as last_communication_user,  t.description as last_techquery_description, t.updated_at as last_techquery_date, " +
                                                         GetEnumCaseQuery(typeof(ABGeneral.ABSupportStatus), "IFNULL(ta.status, 0)") + " as task_action_status,  (case when (select count(*) from partner_techquery_task where partner_code = p.partner_code and type = " + ABGeneral.ABSupportType.Demo.GetHashCode() + " and status = " + ABGeneral.ABSupportStatus.InProgress.GetHashCode() + ") > 0 then 'Yes' else 'No' end) as demo_done  from partner_onboarding p  left outer join crm_user manager on manager.id = p.manager_id  left outer join partner_communication c on c.id = (select id from partner_communication where partner_code = p.partner_code order by updated_at desc limit 1)  left outer join crm_user comm_user on comm_user.id = c.user_id  left outer join partner_techquery_task t on t.id = (select id from partner_techquery_task where partner_code = p.partner_code order by updated_at desc limit 1)  left outer join partner_techquery_task_action ta on ta.id = (select id from partner_techquery_task_action where task_id = t.id order by updated_at desc limit 1)  where p.category <> " + ABGeneral.AbPartnerCategoryMode.Dormant.GetHashCode() + " "
-                                                        + partner_criteria, DatabaseType.ABInternal, out cmdtext, true);
+                                                        + partner_criteria, DatabaseType.Support, out cmdtext, true);
 
             if (AbValidateData.IsNotValidDataSet(ds))
                 return null;
@@ -262,7 +262,7 @@ namespace ABServer
                                                        " and o.vdate <= '" + ABConvert.ToDateTimeString(date) + "' " +
 
                                                        " group by " +
-                                                       " o.partner_code ", DatabaseType.Myaccount, out cmdtext, true);
+                                                       " o.partner_code ", DatabaseType.Static, out cmdtext, true);
 
             if (!AbValidateData.IsNotValidDataSet(ds2))
             {
@@ -302,7 +302,7 @@ namespace ABServer
                                                        " from tr_partner_transaction tm " +
                                                        " left outer join partner_onboarding p on p.id = tm.partner_id " +
                                                        " where tm.dated <= '" + ABConvert.ToDateTimeString(date) + "' " +
-                                                       " group by p.partner_code ", DatabaseType.ABInternal, out cmdtext, true);
+                                                       " group by p.partner_code ", DatabaseType.Support, out cmdtext, true);
 
             if (!AbValidateData.IsNotValidDataSet(ds3))
             {
@@ -333,7 +333,7 @@ namespace ABServer
                                                        " from ab_accounts L " +
                                                        " left outer join partner_onboarding p on p.id = L.accounts_manager_id " +
                                                        " where L.updated_at <= '" + ABConvert.ToDateTimeString(date) + "' " +
-                                                       " group by p.partner_code ", DatabaseType.ABInternal, out cmdtext, true);
+                                                       " group by p.partner_code ", DatabaseType.Support, out cmdtext, true);
 
             if (!AbValidateData.IsNotValidDataSet(ds4))
             {
@@ -448,7 +448,7 @@ namespace ABServer
                                                         " (case when ifnull(OD.upgrade_type,0) in (0, 1) then 'AMC' else 'Upgrade' end),concat(acc.utm_source,' ' , acc.utm_medium), " +
                                                         " " + GetEnumCaseQuery(typeof(ABBusinessType), "IFNULL(acc.business_type, 0)") + ", O.billing_state, acc_mgr.name, " + GetEnumCaseQuery(typeof(AbLicenseUpgradeType), "IFNULL(OD.upgrade_type, 0)") + " " +
 
-                                                        ") as A ", DatabaseType.Myaccount, out cmdText, true);
+                                                        ") as A ", DatabaseType.Static, out cmdText, true);
 
             if (AbValidateData.IsNotValidDataSet(ds))
                 return null;

@@ -155,7 +155,7 @@ namespace ABServer
                                                                   "where enterprise_id = '" + apiData.enterprise_id + "' "  +
                                                                   "and Company_id = '" + apiData.company_id + "'  " +
                                                                   "and str_to_date(concat(upload_year, '-', upload_month, '-', '01'), '%Y-%m-%d') >= '" + from.ToString("yyyy-MM-dd 00:00:00") + "' " +
-                                                                  "and str_to_date(concat(upload_year, '-', upload_month, '-', '01'), '%Y-%m-%d') <= '" + to.ToString("yyyy-MM-dd 00:00:00") + "'", DatabaseType.OSDBIDENT, out error_string, true);
+                                                                  "and str_to_date(concat(upload_year, '-', upload_month, '-', '01'), '%Y-%m-%d') <= '" + to.ToString("yyyy-MM-dd 00:00:00") + "'", DatabaseType.Online, out error_string, true);
                 // If the GSTR-2B query returns nothing usable, the method returns here. The GSTN
                 // amounts stay zeroed and the diff columns are not recalculated.
                 if (AbValidateData.IsNotValidDataSet(dsGSTR2B)) return;
@@ -616,7 +616,7 @@ namespace ABServer
                 // substituted into the tax info query.
                 item_id_list += FABReportService.AddFilter(apiData, ReportType,filter_data.item, " And mst_item.id IN ({0}) ");
 
-                DataSet ds_tax_info = DataAccess.GetData(apiData, DatabaseType.IdentReports, DataAccess.GetQuerySubType.Rpt_StockSummary_TaxInfo, out error_string,
+                DataSet ds_tax_info = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.Rpt_StockSummary_TaxInfo, out error_string,
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Date, filter_data.period_to.value),

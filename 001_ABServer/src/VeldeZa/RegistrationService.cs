@@ -40,7 +40,7 @@ namespace ABServer
 
                 // A pending subscription for the same e-mail already blocks a new sign-up, before
                 // the registered-user check.
-                DataSet ds = DataAccess.GetData(xData, DatabaseType.CentralReadDB, DataAccess.GetQuerySubType.MstSelectSubscribingUserForUserName, out message, new QueryParamML[] { new QueryParamML(ParamTypeML.String, subscribing_user.email_user_id) });
+                DataSet ds = DataAccess.GetData(xData, DatabaseType.Static, DataAccess.GetQuerySubType.MstSelectSubscribingUserForUserName, out message, new QueryParamML[] { new QueryParamML(ParamTypeML.String, subscribing_user.email_user_id) });
                 if (!string.IsNullOrWhiteSpace(message))
                     return new ABGeneral.ABServiceRetObject(APIReturnCode.OperationalError, message);
                 if (!ABConvert.IsEmptyDataSet(ds))
@@ -52,7 +52,7 @@ namespace ABServer
                     return ret;
                 }
                 // An address that has already completed registration is rejected as well.
-                ds = DataAccess.GetData(xData, DatabaseType.CentralReadDB, DataAccess.GetQuerySubType.MstSelectRegisteredUserForUserName, out message, new QueryParamML[] { new QueryParamML(ParamTypeML.String, subscribing_user.email_user_id) });
+                ds = DataAccess.GetData(xData, DatabaseType.Static, DataAccess.GetQuerySubType.MstSelectRegisteredUserForUserName, out message, new QueryParamML[] { new QueryParamML(ParamTypeML.String, subscribing_user.email_user_id) });
                 if (!string.IsNullOrWhiteSpace(message))
                     return new ABGeneral.ABServiceRetObject(APIReturnCode.OperationalError, message);
                 if (!ABConvert.IsEmptyDataSet(ds))
@@ -128,7 +128,7 @@ namespace ABServer
                " from pbp_rcn_tr_prod_cutting " +
                " where enterprise_id = '" + xData.enterprise_id + "' and company_id = '" + xData.company_id + "' " +
                " " + qry_extra + " and boiler_id = '" + ABConvert.ToGuid(boiler_id) + "' " +
-               " and id <> '" + ABGeneral.ABConvert.ToGuid(vid) + "'", DatabaseType.Transaction, out message);
+               " and id <> '" + ABGeneral.ABConvert.ToGuid(vid) + "'", DatabaseType.Online, out message);
                     if (!string.IsNullOrWhiteSpace(message))
                     {
                         return new ABGeneral.ABServiceRetObject(APIReturnCode.OperationalError, message);
@@ -231,7 +231,7 @@ namespace ABServer
                    " and st.vtype in (" + AbMenuMaster.ABACC_GoodsReceiptNote.GetHashCode() + ", " +
                    " " + AbMenuMaster.ABACC_PurchaseInvoice.GetHashCode() + ") " +
                    " and mst_item.garment_item_type = " + ABBusinessItemType.Cashew.GetHashCode() + ""
-                   + condition, DatabaseType.Transaction, out message);
+                   + condition, DatabaseType.Online, out message);
                 }
                 else if (vtype == AbMenuMaster.ABPOP_ObProductionBoiling)
                 {
@@ -268,7 +268,7 @@ namespace ABServer
                     " and st.vtype in (" + AbMenuMaster.ABACC_GoodsReceiptNote.GetHashCode() + ", " +
                     " " + AbMenuMaster.ABACC_PurchaseInvoice.GetHashCode() + ") " +
                     " and mst_item.garment_item_type = " + ABBusinessItemType.Cashew.GetHashCode() + ""
-                    + condition, DatabaseType.Transaction, out message);
+                    + condition, DatabaseType.Online, out message);
                 }
                 else if(vtype == AbMenuMaster.ABPOP_ObProductionCutting)
                 {
@@ -302,7 +302,7 @@ namespace ABServer
             " from pbp_rcn_tr_prod_boil b " +
             " left outer join mst_item on mst_item.id = b.item_id " +
             " where b.enterprise_id = '" + xData.enterprise_id + "' and b.company_id = '" + xData.company_id + "' " +
-            " and b.boiler_id = '" + ABConvert.ToGuid(boiler_id) + "'" + condition, DatabaseType.Transaction, out message);
+            " and b.boiler_id = '" + ABConvert.ToGuid(boiler_id) + "'" + condition, DatabaseType.Online, out message);
                 }
                 else if (vtype == AbMenuMaster.ABPOP_ObProductionNormalPeeling)
                 {
@@ -353,7 +353,7 @@ namespace ABServer
               " from pbp_rcn_tr_prod_cutting c " +
               " left outer join mst_item on mst_item.id = c.item_id " +
               " left outer join pbp_rcn_tr_prod_boil on pbp_rcn_tr_prod_boil.id = c.parent_detail_id " +
-              " where c.enterprise_id = '" + xData.enterprise_id + "' and c.company_id = '" + xData.company_id + "'" + condition, DatabaseType.Transaction, out message);
+              " where c.enterprise_id = '" + xData.enterprise_id + "' and c.company_id = '" + xData.company_id + "'" + condition, DatabaseType.Online, out message);
                 }
                 else if (vtype == AbMenuMaster.ABPOP_ObProductionUnsoakingNormalPeeling)
                 {
@@ -401,7 +401,7 @@ namespace ABServer
               " from pbp_rcn_tr_prod_humidity h " +
               " left outer join mst_item on mst_item.id = h.item_id " +
               " left outer join pbp_rcn_tr_prod_boil on pbp_rcn_tr_prod_boil.id = h.lot_id " +
-              " where h.enterprise_id = '" + xData.enterprise_id + "' and h.company_id = '" + xData.company_id + "'" + condition, DatabaseType.Transaction, out message);
+              " where h.enterprise_id = '" + xData.enterprise_id + "' and h.company_id = '" + xData.company_id + "'" + condition, DatabaseType.Online, out message);
                 }
                 else if (vtype == AbMenuMaster.ABPOP_ObProductionUnsoakingSteamPeeling)
                 {
@@ -433,7 +433,7 @@ namespace ABServer
               " from pbp_rcn_tr_prod_peeling p " +
               " left outer join mst_item on mst_item.id = p.item_id " +
               " left outer join pbp_rcn_tr_prod_boil on pbp_rcn_tr_prod_boil.id = p.lot_id " +
-              " where p.enterprise_id = '" + xData.enterprise_id + "' and p.company_id = '" + xData.company_id + "'" + condition, DatabaseType.Transaction, out message);
+              " where p.enterprise_id = '" + xData.enterprise_id + "' and p.company_id = '" + xData.company_id + "'" + condition, DatabaseType.Online, out message);
                 }
                 // A query error message takes priority over the data and is returned as an
                 // operational error.

@@ -42,7 +42,7 @@ namespace ABServer
                                                            "  from mst_pos_counter" +
                                                               " where enterprise_id = '" + apiData.enterprise_id + "'" +
                                                                 " and company_id = '" + apiData.company_id + "'" +
-                                                                " and id = '" + EscapeSqlValue(counter_id) + "'", DatabaseType.Myconnection, out error_value);
+                                                                " and id = '" + EscapeSqlValue(counter_id) + "'", DatabaseType.Online, out error_value);
             if (AbValidateData.IsNotValidDataSet(ds) == false)
             {
                 invoice.category.id = ABConvert.ToString(ds.Tables[0].Rows[0]["document_category_id"]);
@@ -56,7 +56,7 @@ namespace ABServer
             ds = FABDataService.GetMisc(apiData, " select id, name" +
                                                  "  from mst_pos_customer" +
                                                  " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" +
-                                                   " and referal_code = '" + EscapeSqlValue(customer_code) + "'", DatabaseType.Myconnection, out error_value);
+                                                   " and referal_code = '" + EscapeSqlValue(customer_code) + "'", DatabaseType.Online, out error_value);
             if (AbValidateData.IsNotValidDataSet(ds) == false)
             {
                 invoice.pos_party.id = ABConvert.ToString(ds.Tables[0].Rows[0]["id"]);
@@ -305,7 +305,7 @@ namespace ABServer
                                                          "  from mst_tender_type" +
                                                          " where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" +
                                                            " and inactive = 0" +
-                                                           " and trim(name) = '" + EscapeSqlValue(ABConvert.ToString(dr["gateway"]).Trim()) + "'", DatabaseType.Myconnection, out error_value);
+                                                           " and trim(name) = '" + EscapeSqlValue(ABConvert.ToString(dr["gateway"]).Trim()) + "'", DatabaseType.Online, out error_value);
 
                 if (AbValidateData.IsNotValidDataSet(dsMisc) == false)
                 {
@@ -330,7 +330,7 @@ namespace ABServer
                 if (counter_data != null && AbValidateData.IsValidGUID(counter_data.tender.id))
                 {
 
-                    dsMisc = DataAccess.GetData(apiData, DatabaseType.Myconnection, DataAccess.GetQuerySubType.DisplayMstTenderType, out error_value,
+                    dsMisc = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.DisplayMstTenderType, out error_value,
                                                 new QueryParamML[]
                                                 {
                                                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id, 0),
