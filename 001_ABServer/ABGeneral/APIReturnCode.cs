@@ -6,7 +6,7 @@ namespace ABGeneral
 {
     // Result code of ABServiceRetObject, sent to clients as a number. 0 is success; 99 invalid
     // input and 1000 error (the numbers given in ABDataService_CRM.cs as _99 and _1000Error);
-    // 5002 invalid data (FABInternalCRMService.2.cs returns (APIReturnCode)5002 for it). The login
+    // 5002 invalid data (FABInternalCRMService.SaveAB_Accounts returns it for a null account). The login
     // codes P0nn keep their number nn + 7000. The many names of one outcome are aliases.
     public enum APIReturnCode
     {

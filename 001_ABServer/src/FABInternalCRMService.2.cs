@@ -31,7 +31,7 @@ namespace ABServer
 
             if (account == null)
             {
-                return new ABServiceRetObject((APIReturnCode)5002, "InvalidData: account");
+                return new ABServiceRetObject(APIReturnCode.InvalidData, "InvalidData: account");
             }
 
             
@@ -206,7 +206,7 @@ namespace ABServer
                                                         new QueryParamML(ParamTypeML.String,account.remark, 200)}));
             }
 
-            return new ABServiceRetObject((APIReturnCode)0, "");
+            return new ABServiceRetObject(APIReturnCode.Success, "");
         }
         #endregion
 
