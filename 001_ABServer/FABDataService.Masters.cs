@@ -10,7 +10,7 @@ namespace ABServer
     /// <summary>
     /// Save and display of the masters kept in one row of their table (categories, units,
     /// attributes, states, ports, transporters, warehouses, locations, ...), by the record mapping
-    /// of FABDataService.Missing.Records.cs.
+    /// of FABDataService.RecordMapping.cs.
     /// </summary>
     internal static partial class FABDataService
     {
