@@ -9,7 +9,7 @@ using Integration;
 namespace ABServer
 {
     /// <summary>
-    /// The data-layer helpers of FABDataService that the given files call: inline SQL (GetMisc,
+    /// The data-layer helpers of FABDataService that the other pieces call: inline SQL (GetMisc,
     /// ExecuteMisc), the common checks of a master or voucher save, and the small lookups shared by
     /// the Display and Save methods.
     /// </summary>

@@ -26,7 +26,7 @@ namespace ABServer
                 return new ABServiceRetObject(APIReturnCode.InvalidInput, "Invalid Input : dispatch");
 
             // Only these voucher types are accepted: four going out, whose serial checks the switch
-            // further down runs, and the goods receipts the given code reads from tr_delivery
+            // further down runs, and the goods receipts the code reads from tr_delivery
             // (GetTableName, GetPendingListForPullData, the GOODS_RECEIPT_NOTE posting), with the
             // material receipt note a new company's purchase bills and returns are made from.
             if (VType != AbMenuMaster.SalesInvoice &&
