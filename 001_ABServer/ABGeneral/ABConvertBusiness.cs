@@ -362,7 +362,7 @@ namespace ABGeneral
             if (Named(w, "purchaseorderreturn")) return AbMenuMaster.PurchaseReturn;
             if (Named(w, "salesdispatch")) return AbMenuMaster.DISPATCH;
             // Lists whose rows are saved under a menu of another name: prospects move through the
-            // lead stages (one stage list, FABDataService.22.cs); target templates are saved under
+            // lead stages (one stage list, FABDataService.ShortList.cs); target templates are saved under
             // the sales target and scheme template menus (ABDataService.2.2.cs); the dispatch-from
             // addresses under the menu GetTableName gives mst_dispatch_from; import lookups name
             // the sales person, storage location, tax code and either party; the item groups with

@@ -9,7 +9,7 @@ namespace ABGeneral
     // keeps its number. The ranges are the given code's (ABConvertBusiness.ToWorkFlowType follows them):
     //   0            none
     //   1..1000      documents and transactions (default SMS templates are looked up in 1..1000,
-    //                FABDataService.8.cs; "vtype <= 1000" picks transactions, ABUtilityService.cs;
+    //                FABDataService.DisplayTemplates.cs; "vtype <= 1000" picks transactions, ABUtilityService.cs;
     //                stock documents are "vtype < 1000", FABDataService.cs); 5401..5410 kept for more
     //   1001..2000   processes (none named yet)
     //   2001..3000   masters
@@ -62,7 +62,7 @@ namespace ABGeneral
         DeliveryChallan = 35,
         EXPORT_INVOICE = 36,
         ExpenseJournalVoucher = 37,
-        GOODS_RECEIPT_NOTE = GRN, // the GRN: a purchase bill's parent named so in its postings (FABFinancePosting.cs), GRN in its warehouse check (FABDataService.18.cs)
+        GOODS_RECEIPT_NOTE = GRN, // the GRN: a purchase bill's parent named so in its postings (FABFinancePosting.cs), GRN in its warehouse check (FABDataService.AssetConversion.cs)
         InvoicePOS = 40,
         Lead = 41,
         OpeningStock = 42,
@@ -297,7 +297,7 @@ namespace ABGeneral
         DebitNote_Nontax = 268,
         DebitVoucher = 269,
         Delivery = 270,
-        DeliveryOrder = InterBranchIssue, // the inter-branch document a receipt is pulled from (ABDataService.33.cs) and its edit list (FormDeliveryOrder, FABDataService.23.cs: tr_interbranch)
+        DeliveryOrder = InterBranchIssue, // the inter-branch document a receipt is pulled from (ABDataService.33.cs) and its edit list (FormDeliveryOrder, FABDataService.EditList.cs: tr_interbranch)
         DeliveryVoucher = 272,
         DeliveryVoucher_v0 = 273,
         EInvoice = 274,

@@ -1,7 +1,7 @@
 -- The company database, inventory, production, project and POS masters the given code reads and
 -- writes with no table of their own elsewhere: coupons, job-work rates, project activity
 -- completions and pick/pack lists. Written from DataAccess.Queries.Inventory.cs,
--- FABDataService.12.cs, VeldeZa/FABDataService.3.cs, ABDataService.42.cs and the pick/pack reads
+-- FABDataService.SaveMasters.cs, FABDataService.OpeningStock.cs, ABDataService.42.cs and the pick/pack reads
 -- of ABDataService.4.cs, ABDataService.12.cs and ABUtilityService.9.cs.
 
 -- A coupon (cusage: ABCouponUsage; calculate_on: ABCouponCalculateOn; cvalue: the amount or the

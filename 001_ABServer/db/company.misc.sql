@@ -1,5 +1,5 @@
 -- The company database, miscellaneous area: customers' remarks on mailed documents and each
--- user's dashboard. Written from DataAccess.Queries.Misc.cs and FABDataService.7.cs.
+-- user's dashboard. Written from DataAccess.Queries.Misc.cs and FABDataService.DisplayPartyRates.cs.
 
 -- A remark a customer left on a document mailed to him (through its link).
 CREATE TABLE log_customer_remark (

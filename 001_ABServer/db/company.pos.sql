@@ -1,5 +1,5 @@
 -- The company database, POS area: promotions and the day start/close of counters. Written from
--- DataAccess.Queries.POS.cs, FABDataService.14.cs and ABDataService_PosExtn.cs.
+-- DataAccess.Queries.POS.cs, FABDataService.ReceiptPayment.cs and ABDataService_PosExtn.cs.
 
 -- A promotion (promo_type: AbPromotionType; discount_on: line value or taxable; upto1..4 and
 -- discount1..4 the bill value slabs; x/y_item_level: whether the lists name items, groups,

@@ -1,4 +1,4 @@
--- Masters and settings saved field by field (FABDataService.Missing.Records.cs) whose tables the
+-- Masters and settings saved field by field (FABDataService.RecordMapping.cs) whose tables the
 -- other files lack.
 
 -- Stages of a project's payment (advance, on delivery, ...) that milestones divide a bill into.

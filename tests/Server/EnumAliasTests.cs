@@ -60,7 +60,7 @@ namespace Tests.Server
         [Fact]
         public void MenuNamesReachOneTable()
         {
-            // FABDataService.21.cs names the vendor master Supplier, FABUtilityService.6.cs mst_supplier;
+            // FABDataService.Delete.cs names the vendor master Supplier, FABUtilityService.6.cs mst_supplier;
             // Zoho.2.cs looks a state up as City__2031, FABUtilityService.6.cs names it mst_state.
             Assert.Equal("mst_party", TableOf(AbMenuMaster.Supplier));
             Assert.Equal(TableOf(AbMenuMaster.mst_supplier), TableOf(AbMenuMaster.Vendor));
