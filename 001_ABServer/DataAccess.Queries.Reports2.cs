@@ -351,7 +351,7 @@ namespace ABServer
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_PartyLevel, new Query(string.Format(ageing, "", "", "", "")));
             // The same by the party's ledger (BL) and its group (BG), each bill's outstanding signed against the ledger's side
             // (what a customer owes, and what is owed to a vendor, below zero; an advance either way above), as the ledger-wise
-            // month ageing reads it (src/FABReportModifyDataset.8.cs).
+            // month ageing reads it (src/FABReportModifyDataset.StockAgeingValuation.cs).
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_CustomerVendorAgeingAnalyses_BilltoBill_LedgerWise, new Query(string.Format(ageing, "-",
                 ", BL.id as ledger_id, BL.name as ledger_name, BG.id as ledger_group_id, BG.name as ledger_group_name",
                 " inner join mst_party BP on BP.id = B.PartyID left outer join mst_ledger BL on BL.id = BP.under_ledger_id left outer join mst_ledger_group BG on BG.id = BL.under_ledger_group_id ",
@@ -698,7 +698,7 @@ namespace ABServer
         }
 
         /// <summary>
-        /// The inward lines (H, B, det, mst_item, TX) a row of GSTR-3B's 4 counts, by its zoom key (FABReportModifyDataset.12.cs), as
+        /// The inward lines (H, B, det, mst_item, TX) a row of GSTR-3B's 4 counts, by its zoom key (FABReportModifyDataset.Gstr3B.cs), as
         /// its zoom lists them: 4 (C) the credit (GetITCFilter's) and the reverse charge's, the rows of 4 (A) and (D) the lines of
         /// their kind (Gstr3BInwardKind), and none for the rows no kind counts (4 (A) (4), (B), (D) (1)).
         /// </summary>

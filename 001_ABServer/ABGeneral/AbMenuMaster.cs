@@ -135,7 +135,7 @@ namespace ABGeneral
         ProductionFloorIssue = 108,
         ReceivedForJobWork = 109,
         SalaryReview = 110,
-        // The GSTR-1 summary's bill that it adds and takes off as it does Sales_Debit_Note (FABReportModifyDataset.17.cs): no document is saved under it.
+        // The GSTR-1 summary's bill that it adds and takes off as it does Sales_Debit_Note (FABReportModifyDataset.Gstr1.cs): no document is saved under it.
         Sales_Bill = 111,
         TransferJournalVoucher = 112,
         UTargetSchemeTemplateEntry_Sales = 113,

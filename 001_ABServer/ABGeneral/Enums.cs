@@ -1171,7 +1171,7 @@ namespace ABGeneral
         _InwardSupplyliableReverseCharge = 16,
         _Others = 18,
         _asperSection17_5 = 19,
-        // The keys of GSTR-3B's rows 4A(5), 4A(1), 4A(2), 4C and 4D (FABReportModifyDataset.12.cs),
+        // The keys of GSTR-3B's rows 4A(5), 4A(1), 4A(2), 4C and 4D (FABReportModifyDataset.Gstr3B.cs),
         // under the ITC filter's names of the same lines (FABReportService.GetITCFilter).
         _AllOtherITC = INVOICE_TAX,
         _ImportsofGoods = INVOICE_TAX_IMPORT_GOODS,

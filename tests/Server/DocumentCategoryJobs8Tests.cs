@@ -35,7 +35,7 @@ namespace Tests.Server
             string tag = Guid.NewGuid().ToString().Substring(0, 6), export = Guid.NewGuid().ToString(), scrap = Guid.NewGuid().ToString();
             company.CallOk("ABDataService", "SaveUpdate_DocumentCategory?master_type=SaleCategory&is_new_mode=true", new JObject { ["id"] = export, ["name"] = "Export " + tag });
             company.CallOk("ABDataService", "SaveUpdate_DocumentCategory?master_type=SaleCategory&is_new_mode=true", new JObject { ["id"] = scrap, ["name"] = "Scrap " + tag });
-            // The sales reports' category filter offers this list (FABReportService.4.cs).
+            // The sales reports' category filter offers this list (FABReportService.FilterControls.cs).
             Assert.Contains(List("SALES_DOCUMENT_CATEGORY"), c => (string)c["ID"] == export && (string)c["name"] == "Export " + tag);
 
             string[] sale = JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"), edit: s => s.category.id = export);
