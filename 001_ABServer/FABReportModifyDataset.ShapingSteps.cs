@@ -7,7 +7,7 @@ using ABGeneral;
 namespace ABServer
 {
     /// <summary>
-    /// Shaping steps of reports that FABReportModifyDataset.ModifyDataset calls and no file holds:
+    /// Shaping steps of reports that FABReportModifyDataset.ModifyDataset calls:
     /// running balances, the ledger tree, pending quantities, month and year summaries, ageing,
     /// depreciation, PF shares, user calculated columns. Each works on the columns its report's
     /// query gives and leaves a report without them as it is.

@@ -8,7 +8,7 @@ using ABGeneral;
 namespace ABServer
 {
     /// <summary>
-    /// The report entry the given files call (FABReportService.GetReportData): the report's query,
+    /// The report entry (FABReportService.GetReportData): the report's query,
     /// run for the company and period, narrowed by the filters, then worked over by
     /// FABReportModifyDataset.
     /// </summary>
