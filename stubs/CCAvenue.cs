@@ -1,5 +1,5 @@
 // Stand-in for CCAvenue's merchant kit class CCA.Util.CCACrypto (MCPG.CCA.Util.dll), which no registry serves.
-// Its callers (ABDataService.39.cs) encrypt a request for the gateway and decrypt its reply with the merchant's
+// Its callers (ABDataService.BankIntegration.cs) encrypt a request for the gateway and decrypt its reply with the merchant's
 // working key: AES-128-CBC, the key being the MD5 hash of the working key, the IV the bytes 0..15, text as hex.
 using System;
 using System.Security.Cryptography;

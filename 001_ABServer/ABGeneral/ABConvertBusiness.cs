@@ -363,7 +363,7 @@ namespace ABGeneral
             if (Named(w, "salesdispatch")) return AbMenuMaster.DISPATCH;
             // Lists whose rows are saved under a menu of another name: prospects move through the
             // lead stages (one stage list, FABDataService.ShortList.cs); target templates are saved under
-            // the sales target and scheme template menus (ABDataService.2.2.cs); the dispatch-from
+            // the sales target and scheme template menus (ABDataService.TargetTemplates.cs); the dispatch-from
             // addresses under the menu GetTableName gives mst_dispatch_from; import lookups name
             // the sales person, storage location, tax code and either party; the item groups with
             // their images and the parent groups are the item group menu's.

@@ -153,7 +153,7 @@ namespace ABGeneral
         CashPayment = 125,
         CashReceipt = 126,
         ChallanOut = DeliveryChallan,
-        DISPATCH = DeliveryChallan, // the sales delivery the document pulls make (ABDataService.14.cs) is the challan SaveUpdate_Delivery takes
+        DISPATCH = DeliveryChallan, // the sales delivery the document pulls make (ABDataService.ItemSpecifications.cs) is the challan SaveUpdate_Delivery takes
         Closing_Voucher = 128,
         DeliveryNote = 129,
         ExpenseClaim = 130,
@@ -223,7 +223,7 @@ namespace ABGeneral
         rMaterialRequisition = 194,
         retail_sales_bill = RETAIL_INVOICE,
         return_plan = 196,
-        sales_return_challan = InventoryDeliveryReturn, // the bulk return challan (ABDataService.6.cs) is the delivery return SaveUpdate_Delivery takes
+        sales_return_challan = InventoryDeliveryReturn, // the bulk return challan (ABDataService.BulkDocument.cs) is the delivery return SaveUpdate_Delivery takes
         ABCRM_SALES = 198,
         ABMaterialRequest = 199,
         ABMaterialRequestSite = 200,
@@ -668,7 +668,7 @@ namespace ABGeneral
         BILL_OF_MATERIAL = 639,
         BOMBasedProductionReceipt = 640,
         BOMBasedProductionTransfer = 641,
-        // The inter-branch issue a receipt is pulled from and that receipt (GetPullDocumentData, ABDataService.14.cs).
+        // The inter-branch issue a receipt is pulled from and that receipt (GetPullDocumentData, ABDataService.ItemSpecifications.cs).
         BRANCH_DISPATCH = InterBranchIssue,
         BRANCH_RECEIVE = InterBranchReceipt,
         BankPayment = 644,

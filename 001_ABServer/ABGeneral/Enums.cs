@@ -4023,7 +4023,7 @@ namespace ABGeneral
     // A pair of documents whose pending quantities can be force-closed (GetDocumentPendingForClose,
     // UpdateForceCloseQty): named "<parent>_<current>" after the AbMenuMaster names of the two
     // (ABConvertBusiness.GetParentDocumentForLinkage / GetCurrentDocumentForLinkage read the
-    // name). One pair for each parent document the lookup of ABDataService.7.cs knows; the client
+    // name). One pair for each parent document the lookup of ABDataService.DocumentClosing.cs knows; the client
     // sends the number.
     public enum LinkageOption
     {

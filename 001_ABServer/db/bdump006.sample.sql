@@ -1,4 +1,4 @@
--- The sample grocery store that CreateGroceryStore copies into a company (ABDataService.10.cs reads it from the
+-- The sample grocery store that CreateGroceryStore copies into a company (ABDataService.GroceryStore.cs reads it from the
 -- database BDump006, enterprise 51c6b80a-..., company 17c84956-...): item groups, brands, units and items, with the
 -- master types the server saves them under (2200 unit, 2169 item group, 2165 brand, 2178 item).
 SET @e = '51c6b80a-2256-4f11-aab7-d08f83bd0978', @c = '17c84956-ae4f-434e-a02a-0a8a677e0550';

@@ -500,7 +500,7 @@ CREATE VIEW mst_warehouse_view AS
   LEFT JOIN mst_city c ON c.id = w.city_id
   LEFT JOIN mst_location l ON l.id = w.branch_id;
 
--- The item catalogue's line of business and category (GetDownloadItemList, ABDataService.16.cs,
+-- The item catalogue's line of business and category (GetDownloadItemList, ABDataService.WarehouseAndStock.cs,
 -- reads the catalogue itself from enterprise.mst_item, CompanyOLAP). No group_name: the item
 -- export (FABExportService.GetItemData) reads the group's name as group_name after i.*, which a
 -- column of that name here would stand before.
