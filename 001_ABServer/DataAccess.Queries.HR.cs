@@ -7,7 +7,7 @@ namespace ABServer
     /// adjustment), remarks and end of service, timesheets, tours and expense claims, daily and
     /// monthly attendance, holidays and rosters, salary review, the payroll process of a month and
     /// the employee self-service login. The employee masters themselves are in
-    /// DataAccess.Queries.Masters3.cs. Queries that take the caller's HR filter
+    /// DataAccess.Queries.Employees.cs. Queries that take the caller's HR filter
     /// (FABHRPayroll.GetHRPayFilterCrit, on the aliases emp and posting) read the employee through
     /// EmpColumns/EmpJoining.
     /// </summary>

@@ -6,8 +6,9 @@ namespace ABServer
     /// The masters: parties (customers, vendors, their contacts and sub parties), items (bundles,
     /// codes with other parties, sub items, lookups of a typed or scanned code), item groups,
     /// units, categories, brands and attributes. Their displays, short lists (flt*), edit lists,
-    /// saves, deletes and the checks before a delete or merge. Warehouses, places, taxes,
-    /// employees and the other small masters are in DataAccess.Queries.Masters2.cs.
+    /// saves, deletes and the checks before a delete or merge. Warehouses, places, taxes and the
+    /// other small masters are in DataAccess.Queries.GeneralMasters.cs, employees in
+    /// DataAccess.Queries.Employees.cs.
     /// </summary>
     partial class DataAccess
     {

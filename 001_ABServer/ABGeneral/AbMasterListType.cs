@@ -11,17 +11,17 @@ namespace ABGeneral
         Agent = 2,
         Item = 4,
         Customer = 5,
-        MST_LEDGER = Ledger, // the ledgers by name the LANRERIA ledger and party imports look up (FABImportService.4.cs)
+        MST_LEDGER = Ledger, // the ledgers by name the LANRERIA ledger and party imports look up (FABImportService.LanreriaLedgers.cs)
         Unit = 7,
         Vendor = 8,
         AccountManager = 9,
         Brand = 10,
         EmailTemplate = 11,
-        ITEM_UNIT_LIST = ItemUnit, // the LANRERIA item and opening imports' unit (FABImportService.3.cs)
+        ITEM_UNIT_LIST = ItemUnit, // the LANRERIA item and opening imports' unit (FABImportService.Lanreria.cs)
         Location = 17,
-        SYSTEM = Location, // the branch of an imported invoice (FABImportService.5.cs)
+        SYSTEM = Location, // the branch of an imported invoice (FABImportService.Invoices.cs)
         STATE = 18,
-        CountryState = STATE, // the place of supply of an imported invoice and a Shopify order's state (FABImportService.5.cs, ABShopifyIntegration.2.cs)
+        CountryState = STATE, // the place of supply of an imported invoice and a Shopify order's state (FABImportService.Invoices.cs, ABShopifyIntegration.2.cs)
         SalesParty = 19,
         ACTypeSalesParty = 23,
         BillOfMaterial = 24,
@@ -177,9 +177,9 @@ namespace ABGeneral
         ITEM_DOCUMENT_ATTRIBUTE_4 = 186,
         ITEM_DOCUMENT_ATTRIBUTE_5 = 187,
         ITEM_GROUP_1 = 188,
-        // The LANRERIA item import's GST classification, category and group (FABImportService.3.cs).
+        // The LANRERIA item import's GST classification, category and group (FABImportService.Lanreria.cs).
         ITEM_GST_CLASSIFICATION = GSTClassification,
-        // The item and item bundle imports look an item's classification up under this name (FABImportService.6.cs, FABImportService.Missing.cs).
+        // The item and item bundle imports look an item's classification up under this name (FABImportService.ItemMappings.cs, FABImportService.MasterTransaction.cs).
         GST_Service_Classification = GSTClassification,
         ITEM_ITEM_CATEGORY_LIST = ItemCategory,
         ITEM_ITEM_GROUP_LIST = ItemGroup,
@@ -232,7 +232,7 @@ namespace ABGeneral
         LeaveMaster = 252,
         LeaveTransferable = 253,
         Ledger = 254,
-        GeneralLedger = Ledger, // the posting ledger of an imported POS line (FABImportService.2.cs)
+        GeneralLedger = Ledger, // the posting ledger of an imported POS line (FABImportService.PosInvoices.cs)
         LedgerBankOnlinePayment = 269,
         LedgerFixAsset = 270,
         LedgerGroup = 271,
@@ -249,7 +249,7 @@ namespace ABGeneral
         Manufacturer = Brand,
         ModeOfTransport = 284,
         POSCounter = 286,
-        SalesCounter = POSCounter, // the counter of an imported POS invoice (FABImportService.2.cs), as ShortList_PosCounter lists them
+        SalesCounter = POSCounter, // the counter of an imported POS invoice (FABImportService.PosInvoices.cs), as ShortList_PosCounter lists them
         POSCounterAll = 287,
         POSCustomer = 288,
         // The project master, as the profit and loss by project and the report filter list it.
@@ -276,7 +276,7 @@ namespace ABGeneral
         ProjectRevenueCategory = 309,
         ProjectStage = 310,
         ProjectStageCategory = 311,
-        Projects = WorkProject, // the project of an imported line (FABImportService.5.cs)
+        Projects = WorkProject, // the project of an imported line (FABImportService.Invoices.cs)
         ProspectCategory = 313,
         ProspectCustomer = 314,
         ProspectStage = 315,
@@ -315,7 +315,7 @@ namespace ABGeneral
         SubItemMasterDocumentCategory = 362,
         SubLedger = 363,
         SuggestedItemTemplate = 364,
-        TAX = TaxCode, // the tax code of an imported line (FABImportService.5.cs: no tax code named, the item's)
+        TAX = TaxCode, // the tax code of an imported line (FABImportService.Invoices.cs: no tax code named, the item's)
         TAX_CODE_IN_SALES_AND_PURCHASE_INVOICE = 366,
         TERRITORY = 367,
         TIMESHEET_ATTRIBUTE_1 = 368,
@@ -326,13 +326,13 @@ namespace ABGeneral
         TargetTemplatePurchase = 373,
         TargetTemplateSales = 374,
         TargetTemplateShortlist = TargetTemplateSales,
-        TaxMaster = TaxCode, // the tax code of an imported POS line (FABImportService.2.cs)
+        TaxMaster = TaxCode, // the tax code of an imported POS line (FABImportService.PosInvoices.cs)
         Tds = TDSSection,
         ShippingAddressSales = DispatchRunAs_Party, // ShortList_ShippingAddress: the dispatch addresses of a party (parent_id) for a document type
         TenderCreditType = 378,
         Timezone = 383,
         Transporter = 384,
-        Shipper = Transporter, // the shipping company of an imported invoice (FABImportService.5.cs; tr_invoice.shipping_company_id is a mst_transporter)
+        Shipper = Transporter, // the shipping company of an imported invoice (FABImportService.Invoices.cs; tr_invoice.shipping_company_id is a mst_transporter)
         UPCAProductFamilyCode = 385,
         USER = AuthorizationUser,
         USER_LOCATION = 387,
@@ -351,7 +351,7 @@ namespace ABGeneral
         WorkActivity = 402,
         WorkOrder = 403,
         WorkSite = 404,
-        SiteMaster = WorkSite, // the site of an imported invoice line (FABImportService.5.cs; a mst_work_site)
+        SiteMaster = WorkSite, // the site of an imported invoice line (FABImportService.Invoices.cs; a mst_work_site)
         _20_Estimate_Category = 20,
         mst_brand = 405,
         mst_company = 406,
@@ -391,12 +391,12 @@ namespace ABGeneral
         // The import looks an invoice's category up under these; the report filters list them under the others.
         SalesCategory = SALES_DOCUMENT_CATEGORY,
         PurchaseCategory = PURCHASE_DOCUMENT_CATEGORY,
-        MST_INVOICE_CATEGORY = SALES_DOCUMENT_CATEGORY, // the default category of a Branelin sales invoice import (FABImportService.4.cs)
-        // The invoice import looks a line's item up under this name (FABImportService.5.cs).
+        MST_INVOICE_CATEGORY = SALES_DOCUMENT_CATEGORY, // the default category of a Branelin sales invoice import (FABImportService.LanreriaLedgers.cs)
+        // The invoice import looks a line's item up under this name (FABImportService.Invoices.cs).
         STOCKITEM = Item,
         // ... and a line's sub item under this one, under the line's item.
         STOCKITEM_SUB = SubItem,
-        // ... as the POS invoice and barcode opening imports do (FABImportService.2.cs, FABImportService.Missing.cs).
+        // ... as the POS invoice and barcode opening imports do (FABImportService.PosInvoices.cs, FABImportService.MasterTransaction.cs).
         ItemSubItemMaster = SubItem,
         SmsTemplate = SMSTemplate,
         Suggesteditemtemplate = SuggestedItemTemplate,
@@ -419,13 +419,13 @@ namespace ABGeneral
         ItemAttribute3_MasterItem = ITEM_DOCUMENT_ATTRIBUTE_3,
         ItemAttribute4_MasterItem = ITEM_DOCUMENT_ATTRIBUTE_4,
         ItemAttribute5_MasterItem = ITEM_DOCUMENT_ATTRIBUTE_5,
-        // The POS invoice and barcode opening imports look a line's attributes up under these (FABImportService.2.cs, FABImportService.Missing.cs).
+        // The POS invoice and barcode opening imports look a line's attributes up under these (FABImportService.PosInvoices.cs, FABImportService.MasterTransaction.cs).
         ItemAttribute1MasterMaster = ITEM_DOCUMENT_ATTRIBUTE_1,
         ItemAttribute2MasterMaster = ITEM_DOCUMENT_ATTRIBUTE_2,
         ItemAttribute3MasterMaster = ITEM_DOCUMENT_ATTRIBUTE_3,
         ItemAttribute4MasterMaster = ITEM_DOCUMENT_ATTRIBUTE_4,
         ItemAttribute5MasterMaster = ITEM_DOCUMENT_ATTRIBUTE_5,
-        // ... and the invoice import a line's and its barcodes' attributes under these (FABImportService.5.cs).
+        // ... and the invoice import a line's and its barcodes' attributes under these (FABImportService.Invoices.cs).
         PurchaseAttribute1 = ITEM_DOCUMENT_ATTRIBUTE_1,
         PurchaseAttribute2 = ITEM_DOCUMENT_ATTRIBUTE_2,
         PurchaseAttribute3 = ITEM_DOCUMENT_ATTRIBUTE_3,
@@ -441,7 +441,7 @@ namespace ABGeneral
         LedgerAttribute3_Masteritem = LEDGER_DOCUMENT_ATTRIBUTE_3,
         LedgerAttribute4_Masteritem = LEDGER_DOCUMENT_ATTRIBUTE_4,
         LedgerAttribute5_Masteritem = LEDGER_DOCUMENT_ATTRIBUTE_5,
-        // The invoice's ledger attributes, as the invoice import (FABImportService.5.cs) and the POS invoice import (FABImportService.2.cs) look them up.
+        // The invoice's ledger attributes, as the invoice import (FABImportService.Invoices.cs) and the POS invoice import (FABImportService.PosInvoices.cs) look them up.
         LedgerAttribute1 = LEDGER_DOCUMENT_ATTRIBUTE_1,
         LedgerAttribute2 = LEDGER_DOCUMENT_ATTRIBUTE_2,
         LedgerAttribute3 = LEDGER_DOCUMENT_ATTRIBUTE_3,

@@ -47,7 +47,7 @@ namespace ABGeneral
         pur_expense_bill = 22,
         return_note = 23,
         MaterialReceipt = 24,
-        // The POS bill: the SAP posting of POS bills (FABSAPIntegration.5.cs) and the dashboard's sales name it POS.
+        // The POS bill: the SAP posting of POS bills (FABSAPIntegration.PosExport.cs) and the dashboard's sales name it POS.
         POS = POSInvoice,
         // The Purchase bill among the purchase kinds of the item register and of GSTR-3B's credit (GetITCFilter; the row's "Pur Bill"), the cash purchase the dashboard lists (purchase_cash).
         Purchase_Cash = Purchase,
@@ -165,7 +165,7 @@ namespace ABGeneral
         FormPhysicalStockTaking = 136,
         FormSOSalesOrder = SalesOrder,
         GOOD_RETURN_NOTES = 138,
-        GoodsReceipt = GRN, // the goods receipt whose lines a bill's take (the import cost spread, FABFinancePosting.4.cs)
+        GoodsReceipt = GRN, // the goods receipt whose lines a bill's take (the import cost spread, FABFinancePosting.ExtraCost.cs)
         IMPORT_ORDER = 140,
         INT_GST_ADJUSTMENT_VOUCHER = 141,
         InterBranchTransfer = 142,
@@ -863,7 +863,7 @@ namespace ABGeneral
         DOCUMENT_CATEGORY = 2176,
         Fixed_Asset_Item = 2177,
         Item = 2178,
-        LANRERIA_SALES_LEDGER_MASTER = IMPORT_LANRERIA, // the import type ImportFromLANRERIA's ledger and party imports keep the old id under (FABImportService.4.cs)
+        LANRERIA_SALES_LEDGER_MASTER = IMPORT_LANRERIA, // the import type ImportFromLANRERIA's ledger and party imports keep the old id under (FABImportService.LanreriaLedgers.cs)
         User = 2180,
         UserCreation = 2181,
         AbLedger = 2182,
@@ -920,8 +920,8 @@ namespace ABGeneral
         MenuItem_NEW = Item,
         MenuSubItem_NEW = 2236,
         MetalRate = 2237,
-        PARTY_MASTER_IMPORT_LANRERIA = Vendor, // ImportFromLANRERIA's supplier parties, named after the customers' in its dispatcher and journal (FABImportService.3.cs)
-        PARTY_MASTER_MDB = Customer, // its customer parties, saved as the master_type whose sub parties are found among customers (FABImportService.4.cs)
+        PARTY_MASTER_IMPORT_LANRERIA = Vendor, // ImportFromLANRERIA's supplier parties, named after the customers' in its dispatcher and journal (FABImportService.Lanreria.cs)
+        PARTY_MASTER_MDB = Customer, // its customer parties, saved as the master_type whose sub parties are found among customers (FABImportService.LanreriaLedgers.cs)
         PAYMENT_TERMS = 2240,
         POSCUSTOMER_MASTER = 2241,
         PrinterGroups = 2242,

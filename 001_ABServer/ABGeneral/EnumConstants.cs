@@ -1,5 +1,5 @@
 // Constant holders of ABGeneral (classes with constant fields, not enums), and enum names that
-// VeldeZa/DataAccess.cs writes for enums declared under another name.
+// DataAccess.QueryFragments.cs writes for enums declared under another name.
 global using ABNatureType = ABGeneral.AbLedgerNature;
 global using ABCashBankType = ABGeneral.AbCashBankType;
 namespace ABGeneral

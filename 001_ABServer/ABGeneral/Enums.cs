@@ -2605,7 +2605,7 @@ namespace ABGeneral
         Restored = ACTIVE,
     }
 
-    // The document status as a print shows it: VeldeZa/DataAccess.cs prints its 0 as blank.
+    // The document status as a print shows it: DataAccess.QueryFragments.cs prints its 0 as blank.
     public enum AbDocumentStatusPrint
     {
         None = 0,
@@ -4113,7 +4113,7 @@ namespace ABGeneral
         reportpivot = 2,
     }
 
-    // Posting results, cast to APIReturnCode by FABFinancePosting.3.cs.
+    // Posting results, cast to APIReturnCode by FABFinancePosting.TaxPosting.cs.
     public enum RetCode
     {
         LEDGER_NOT_SETUP = (int)APIReturnCode.POSTING_LEDGER_MISSING,
@@ -4203,7 +4203,7 @@ namespace ABGeneral
         _Voucher = Voucher,
     }
 
-    // Kind of an opening balance row in the opening views of VeldeZa/DataAccess.cs (COAView), written into SQL as a number.
+    // Kind of an opening balance row in the opening views of DataAccess.QueryFragments.cs (COAView), written into SQL as a number.
     public enum ABTransactionType
     {
         CustomerOpeningBalance = 1,

@@ -1,4 +1,4 @@
-/// \file FABInternalCRMService.cs
+/// \file FABInternalCRMService.SalesPartners.cs
 /// \brief Internal service class for CRM module.
 ///
 /// It provides internal methods for CRM operations.
