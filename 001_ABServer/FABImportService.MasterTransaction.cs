@@ -8,8 +8,8 @@ using ABGeneral;
 namespace ABServer
 {
     /// <summary>
-    /// The import entry the given files call (Import_MasterTransaction): rows given as JSON go to
-    /// the import of their kind.
+    /// The import entry (Import_MasterTransaction): rows given as JSON go to the import of their
+    /// kind.
     /// </summary>
     internal static partial class FABImportService
     {

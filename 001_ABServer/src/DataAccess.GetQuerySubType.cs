@@ -1621,8 +1621,8 @@ namespace ABServer
       Rpt_ABCRM_CustomerCareTicketRegister,
       Rpt_ABCRM_LeadRegister,
       Rpt_ABCRM_TaskRegister,
-      // Named by the given files but missing from this list: new ones first (numbered after the
-      // last member above), then other names of members above.
+      // New members first (numbered after the last member above), then other names of members
+      // above.
       GetPartyDeliveryChallanTurnOver,
       GetPartyInvoiceTurnOver,
       GetSchemaCompanyExport,
@@ -1639,9 +1639,9 @@ namespace ABServer
       fltCustomerVendorWithBalance,
       fltPartyWithAddress,
       fltSellingPriceChartWithBalance,
-      // The statement of the GSTR-3B rows' zoom (GstReport3BITC), which the given files name as a report only.
+      // The statement of the GSTR-3B rows' zoom (GstReport3BITC).
       Rpt_GstReport3BITC,
-      // The statement of the ledger-wise month ageing (AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise, ...), which the given files name as reports only.
+      // The statement of the ledger-wise month ageing (AgeingSundryDebtorsMonthWiseBilltoBillLedgerWise, ...).
       Rpt_CustomerVendorAgeingAnalyses_BilltoBill_LedgerWise,
       // The advances adjusted of GSTR-1 (ABGST_GSTR1_AdvanceAdjusted, RPT_GSTR1_AT_Adj), beside Rpt_GSTR1_Advance.
       Rpt_GSTR1_AdvanceAdjusted,

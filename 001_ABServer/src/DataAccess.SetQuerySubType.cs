@@ -959,8 +959,8 @@ namespace ABServer
                 /// text changes.
                 /// </summary>
                 SaveUpdate_ChequeReturn,                                                //Save_ChequeReturn              
-                // Named by the given files but missing from this list: new ones first (numbered after the
-                // last member above), then other names of members above.
+                // New members first (numbered after the last member above), then other names of members
+                // above.
                 DeleteCommon,
                 DeleteStockItems,
                 InsertInto,
