@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Server
 {
-    /// <summary>Validation and helpers of the ABGeneral data classes (second half) that the operations rely on.</summary>
+    /// <summary>Validation and helpers of the ABGeneral data classes that the operations rely on.</summary>
     public class DataClass2Tests
     {
         private static AbIUserInformation NewUser()

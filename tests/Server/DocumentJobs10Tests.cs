@@ -10,16 +10,16 @@ using Xunit;
 namespace Tests.Server
 {
     /// <summary>
-    /// Documents and finance jobs through the running host, on the company of the "Company" collection (issue 33):
+    /// Documents and finance jobs through the running host, on the company of the "Company" collection:
     /// an order's remainder invoiced in bulk; an invoice's posting shown before it is saved; a rejected payment
     /// and the trial balance; the party bills of a cheque return and of a sales journal; transfer and inter-branch
     /// fund vouchers shown back; an input credit reversal shown, edited and deleted by its id. Purchases: a
     /// purchase invoice taking part of an order; an order whose bill was cancelled billed again; a bill's TDS posted.
-    /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is (issue 56). A sales invoice
-    /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms (issue 98).
-    /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one (issue 120).
+    /// A customer's credit note to a SEZ in the state taxed as integrated, as its sales return is. A sales invoice
+    /// in the sales form's edit list; returns, notes, purchase and return challans and a transfer in in the edit lists of their forms.
+    /// A budget month of two allocations; a job card pending for a sales invoice beside invoices without one.
     /// Labels of no copies with a format; a partner's certificate; backslashes in a backup script and in the company script
-    /// restored; a backup with an empty date; the optimize's full-text setting; accented text read out (issue 122).
+    /// restored; a backup with an empty date; the optimize's full-text setting; accented text read out.
     /// </summary>
     [Collection("Company")]
     public class DocumentJobs10Tests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests.Server
 {
     /// <summary>
-    /// Names that different files give one value (issue 5) reach one database and one row through
+    /// Names that different files give one value reach one database and one row through
     /// the server's own code: DataAccess.GetConnection for DatabaseType names, GetTableName and a
     /// stored vtype for AbMenuMaster names. Needs MariaDB on 127.0.0.1 (tests/run.sh starts it)
     /// and the test config's settings, which point at this machine.

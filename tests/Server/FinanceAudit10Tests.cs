@@ -9,14 +9,14 @@ namespace Tests.Server
     /// <summary>
     /// Finance jobs as a new user runs them, through the running host on the company of the "Company" collection:
     /// a party payment shown back and saved again; journal and expense journal vouchers in the trial balance; a payment
-    /// voucher's TDS; (issue 41) a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
-    /// charges and interest, a marketplace settlement settling its orders' bills; (issue 56) a cheque number on the
-    /// reconciliation's book row, a customer's balance for a new document; (issue 63) the profit and loss by month,
-    /// location and project, the balance sheet's print, the group trial balance; (issue 64) a cancelled invoice and payment
+    /// voucher's TDS; a rejected payment in the profit and loss, an invoice without a party, a receipt's bank
+    /// charges and interest, a marketplace settlement settling its orders' bills; a cheque number on the
+    /// reconciliation's book row, a customer's balance for a new document; the profit and loss by month,
+    /// location and project, the balance sheet's print, the group trial balance; a cancelled invoice and payment
     /// in the balances a user reads, a cancelled party payment giving its bill back, journal, payment and receipt vouchers
-    /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; (read sweep) the
-    /// balance sheet and profit and loss of two sides and the trading statement; (issue 69) a loss month and a profit
-    /// month in the profit and loss by month; (issue 74) an advance receipt shown and saved again in GSTR-1's advances; (issue 98) a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; (issue 105) a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; (issue 120) a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; (issue 122) a payment reminder with its salesman, territory and category filters left out, the FTA audit file and the VAT return of a print name with an ampersand, a report printed without a view in the enterprise's own default view.
+    /// in their forms' edit lists, cash not paid beyond its balance where the company does not allow it; the
+    /// balance sheet and profit and loss of two sides and the trading statement; a loss month and a profit
+    /// month in the profit and loss by month; an advance receipt shown and saved again in GSTR-1's advances; a vendor's debit and credit notes posted as their bills, a customer's debit note's tax output and it a GSTR-1 debit note, a sales return of an item of no GST input crediting what its sale charged; a journal line of a sub-ledger under its ledger in the trial balance, a sub-ledger's opening under its ledger and its lines in its own ledger statement; a journal whose lines balance posting no round-off, a sales invoice not exported as a sales challan; a payment reminder with its salesman, territory and category filters left out, the FTA audit file and the VAT return of a print name with an ampersand, a report printed without a view in the enterprise's own default view.
     /// </summary>
     [Collection("Company")]
     public class FinanceAudit10Tests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.Server
 {
     /// <summary>
-    /// The first jobs through the running host, as a client with only HTTP runs them (issue 11):
+    /// The first jobs through the running host, as a client with only HTTP runs them:
     /// registration (a trial enterprise, company and user), login with the headers the code reads,
     /// and a ledger saved, shown, listed and deleted. Registration makes the company's whole setup,
     /// so it takes a while: the company of the "Company" collection serves these tests.

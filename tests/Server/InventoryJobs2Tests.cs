@@ -8,7 +8,7 @@ namespace Tests.Server
 {
     /// <summary>
     /// The jobs of the inventory, production, asset, job card, project and POS groups through the
-    /// running host (issue 21), one test per job on the company of the "Company" collection; what
+    /// running host, one test per job on the company of the "Company" collection; what
     /// InventoryJobsTests covers is not repeated.
     /// </summary>
     [Collection("Company")]

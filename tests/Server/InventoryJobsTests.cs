@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.Server
 {
     /// <summary>
-    /// Inventory, production, project and POS jobs through the running host (issue 21), on the
+    /// Inventory, production, project and POS jobs through the running host, on the
     /// company of the "Company" collection, each sent as a client sends it: parts it has no use for
     /// left out of the body.
     /// </summary>

@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.Server
 {
     /// <summary>
-    /// Records saved field by field and read back through the running host (issue 17): an empty
+    /// Records saved field by field and read back through the running host: an empty
     /// optional id is stored as NULL so the record displays again, and the data classes that had no
     /// members carry what is sent into their tables and back out of their displays.
     /// </summary>

@@ -14,7 +14,7 @@ namespace Tests.Server
     /// <summary>
     /// Reports of the registered company through the host: exports with their amounts, the stock summary's average
     /// rates, the dashboard's figures kept for the day, a cancelled sale left out of the stock summary and the Power BI data, the GSTR-2 dashboard, the cost of a GST-registered company's purchase,
-    /// the account confirmation mailed to a customer, and a calculated column in the report's view; the sales registers without the documents that only move goods (issue 98).
+    /// the account confirmation mailed to a customer, and a calculated column in the report's view; the sales registers without the documents that only move goods.
     /// </summary>
     [Collection("Company")]
     public class ReportJobs10Tests

@@ -8,13 +8,13 @@ using Xunit;
 namespace Tests.Server
 {
     /// <summary>
-    /// POS bills, production and barcodes as a new user runs them (issue 34), through the running host:
+    /// POS bills, production and barcodes as a new user runs them, through the running host:
     /// what a bill shows, posts and earns, an order billed from its advance, packing, production and
     /// process issues, barcodes taken back and repriced, a purchase's barcode labels, and the names the displays give; the stock of
     /// bills, of goods received or sent and billed and of challans and GRNs made from bills, as registration leaves
-    /// the stock posting (issues 57, 64); goods receipts shown, offered to their bills and billed once (issue 64); goods issued to another branch,
-    /// received there and offered and listed at each branch (issue 63), approved (issue 69); a cancelled purchase out of what an item's analysis, balance and pick lists read (issue 64);
-    /// a sales return valued at its cost (issue 69); a part-received issue pulled for what is pending, the stock reports of a warehouse (issue 76), and of its batch (issue 79); a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO (issue 83), then by moving average (issue 86), an issue recosted by weighted average and one by LIFO (issue 89); a stock transfer in posted, and its party's bill left, the other way round from one out (issue 95); goods at a job worker out of the pick lists, the serial lists and the stock moved (issue 98); a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills (issue 98); a jobber challan's return shows what the job worker consumed, so saved back it keeps it (issue 105); a material addition, subtraction, consumption and adjustment saved as a material receipt is (issue 114), each line of an adjustment moved by its own tag (issue 117).
+    /// the stock posting; goods receipts shown, offered to their bills and billed once; goods issued to another branch,
+    /// received there and offered and listed at each branch, approved; a cancelled purchase out of what an item's analysis, balance and pick lists read;
+    /// a sales return valued at its cost; a part-received issue pulled for what is pending, the stock reports of a warehouse, and of its batch; a line's own warehouse and salesman displayed (a material receipt's too), a sale with the opening stock in, sales recosted by FIFO, then by moving average, an issue recosted by weighted average and one by LIFO; a stock transfer in posted, and its party's bill left, the other way round from one out; goods at a job worker out of the pick lists, the serial lists and the stock moved; a goods return note, jobber challans and a stock adjustment post no ledger, the note pulls from purchase bills; a jobber challan's return shows what the job worker consumed, so saved back it keeps it; a material addition, subtraction, consumption and adjustment saved as a material receipt is, each line of an adjustment moved by its own tag.
     /// </summary>
     [Collection("Company")]
     public class StockJobs10Tests

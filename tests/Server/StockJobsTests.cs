@@ -7,7 +7,7 @@ using Xunit;
 namespace Tests.Server
 {
     /// <summary>
-    /// Documents that move stock, through the running host (issue 18): their stock rows, the
+    /// Documents that move stock, through the running host: their stock rows, the
     /// balance table beside them, and the balance operations and stock summary that read them;
     /// stock taken back when a document is cancelled, edited or deleted; a POS sale and a
     /// production by bill of materials; a barcode opening entered again (also where warehouses are
