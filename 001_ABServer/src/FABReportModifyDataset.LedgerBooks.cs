@@ -38,57 +38,57 @@ namespace ABServer
 				{
 					list.Add(text);
 					DataRow[] array = null;
-					DataRow[] array2 = null;
+					DataRow[] oppositeRows = null;
 					if (grp_subparty)
 					{
-						string[] array3 = text.Split(new char[]
+						string[] keyParts = text.Split(new char[]
 						{
 							'|'
 						});
 						// Customer ageing ages debit_credit 0 rows against debit_credit 1 rows,
 						// and vendor ageing the reverse. Both sets are sorted by vdate so the
 						// oldest documents are settled first.
-						array = sourceTable.Select("party_id = '" + array3[0] + "' and sub_party_id = '" + array3[1] + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 0 : 1), "vdate");
-						array2 = sourceTable.Select("party_id = '" + array3[0] + "' and sub_party_id = '" + array3[1] + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 1 : 0), "vdate");
+						array = sourceTable.Select("party_id = '" + keyParts[0] + "' and sub_party_id = '" + keyParts[1] + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 0 : 1), "vdate");
+						oppositeRows = sourceTable.Select("party_id = '" + keyParts[0] + "' and sub_party_id = '" + keyParts[1] + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 1 : 0), "vdate");
 					}
 					else
 					{
 						array = sourceTable.Select("party_id = '" + text + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 0 : 1), "vdate");
-						array2 = sourceTable.Select("party_id = '" + text + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 1 : 0), "vdate");
+						oppositeRows = sourceTable.Select("party_id = '" + text + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 1 : 0), "vdate");
 					}
 
 					// The summary row starts as a copy of the first source row, and every amount
 					// column is zeroed before accumulation.
-					DataRow dataRow2 = ds.Tables[0].NewRow();
-					dataRow2.ItemArray = dataRow.ItemArray;
-					dataRow2["not_due"] = 0;
-					dataRow2["Ageing1"] = 0;
-					dataRow2["Ageing2"] = 0;
-					dataRow2["Ageing3"] = 0;
-					dataRow2["Ageing4"] = 0;
-					dataRow2["Ageing5"] = 0;
-					dataRow2["Ageing6"] = 0;
-					dataRow2["Ageing7"] = 0;
-					dataRow2["advance"] = 0;
-					dataRow2["outstanding"] = 0;
-					dataRow2["total_due"] = 0;
-					ds.Tables[0].Rows.Add(dataRow2);
+					DataRow summaryRow = ds.Tables[0].NewRow();
+					summaryRow.ItemArray = dataRow.ItemArray;
+					summaryRow["not_due"] = 0;
+					summaryRow["Ageing1"] = 0;
+					summaryRow["Ageing2"] = 0;
+					summaryRow["Ageing3"] = 0;
+					summaryRow["Ageing4"] = 0;
+					summaryRow["Ageing5"] = 0;
+					summaryRow["Ageing6"] = 0;
+					summaryRow["Ageing7"] = 0;
+					summaryRow["advance"] = 0;
+					summaryRow["outstanding"] = 0;
+					summaryRow["total_due"] = 0;
+					ds.Tables[0].Rows.Add(summaryRow);
 
 					if (array != null && array.Length > 0)
 					{
-						DataRow[] array4 = array;
-						for (int i = 0; i < array4.Length; i++)
+						DataRow[] documentRows = array;
+						for (int i = 0; i < documentRows.Length; i++)
 						{
-							DataRow dataRow3 = array4[i];
-							double num = ABConvert.ToDouble(dataRow3["amount"]);
-							if (array2 != null && array2.Length > 0)
+							DataRow documentRow = documentRows[i];
+							double num = ABConvert.ToDouble(documentRow["amount"]);
+							if (oppositeRows != null && oppositeRows.Length > 0)
 							{
-								DataRow[] array5 = array2;
-								for (int j = 0; j < array5.Length; j++)
+								DataRow[] opposites = oppositeRows;
+								for (int j = 0; j < opposites.Length; j++)
 								{
-									DataRow dataRow4 = array5[j];
-									double num2 = ABConvert.ToDouble(dataRow4["amount"]);
-									if (num2 != 0.0)
+									DataRow oppositeRow = opposites[j];
+									double oppositeAmount = ABConvert.ToDouble(oppositeRow["amount"]);
+									if (oppositeAmount != 0.0)
 									{
 										// Oldest-first matching of one document against the
 										// opposite-side rows. A document larger than a credit
@@ -97,14 +97,14 @@ namespace ABServer
 										// see. Example: documents 100 then 50 against one credit
 										// of 120 leave the credit at 20 after the first, so the
 										// second shows 30 outstanding.
-										if (num >= num2)
+										if (num >= oppositeAmount)
 										{
-											num -= num2;
-											dataRow4["amount"] = 0;
+											num -= oppositeAmount;
+											oppositeRow["amount"] = 0;
 										}
 										else
 										{
-											dataRow4["amount"] = num2 - num;
+											oppositeRow["amount"] = oppositeAmount - num;
 											num = 0.0;
 										}
 										// Stop once this document is fully settled; later credits
@@ -118,31 +118,31 @@ namespace ABServer
 							}
 							// Whatever part of the document is still unmatched counts as
 							// outstanding, whether or not it is due yet.
-							dataRow2["outstanding"] = ABConvert.ToDouble(dataRow2["outstanding"]) + num;
+							summaryRow["outstanding"] = ABConvert.ToDouble(summaryRow["outstanding"]) + num;
 
 							// A negative date_diff is not counted in total_due, though PlaceAgeing
 							// still buckets it.
-							if (ABConvert.ToInt32(dataRow3["date_diff"]) >= 0)
+							if (ABConvert.ToInt32(documentRow["date_diff"]) >= 0)
 							{
-								dataRow2["total_due"] = ABConvert.ToDouble(dataRow2["total_due"]) + num;
+								summaryRow["total_due"] = ABConvert.ToDouble(summaryRow["total_due"]) + num;
 							}
-							FABReportModifyDataset.PlaceAgeing(dataRow2, ABConvert.ToInt32(dataRow3["date_diff"]), num, ageing, true, "Ageing");
+							FABReportModifyDataset.PlaceAgeing(summaryRow, ABConvert.ToInt32(documentRow["date_diff"]), num, ageing, true, "Ageing");
 						}
 					}
 					// Credits still unused after every document has been matched are reported as
 					// an advance for the party.
-					if (array2 != null && array2.Length > 0)
+					if (oppositeRows != null && oppositeRows.Length > 0)
 					{
-						double num3 = 0.0;
-						DataRow[] array5 = array2;
-						for (int j = 0; j < array5.Length; j++)
+						double unusedTotal = 0.0;
+						DataRow[] opposites = oppositeRows;
+						for (int j = 0; j < opposites.Length; j++)
 						{
-							DataRow dataRow4 = array5[j];
-							num3 += ABConvert.ToDouble(dataRow4["amount"]);
+							DataRow oppositeRow = opposites[j];
+							unusedTotal += ABConvert.ToDouble(oppositeRow["amount"]);
 						}
-						if (num3 > 0.0)
+						if (unusedTotal > 0.0)
 						{
-							dataRow2["advance"] = ABConvert.ToDouble(dataRow2["advance"]) + num3;
+							summaryRow["advance"] = ABConvert.ToDouble(summaryRow["advance"]) + unusedTotal;
 						}
 					}
 				}
@@ -173,95 +173,95 @@ namespace ABServer
 					// descending, then voucher number.
 					DataRow[] array = dataTable.Select("PartyID = '" + dataRow["PartyID"] + "'", "VDate asc, Debit_Credit desc, VNo asc");
 
-					DataRow dataRow2 = ds.Tables[0].NewRow();
-					dataRow2["PartyID"] = dataRow["PartyID"];
-					dataRow2["party_id"] = dataRow["PartyID"];
-					dataRow2["Party"] = dataRow["Party"];
-					dataRow2["party_print_name"] = dataRow["party_print_name"];
-					dataRow2["PartyCode"] = dataRow["PartyCode"];
-					dataRow2["CellNo"] = dataRow["CellNo"];
-					dataRow2["Email"] = dataRow["Email"];
-					dataRow2["address"] = dataRow["address"];
-					dataRow2["country_name"] = dataRow["country_name"];
-					dataRow2["state_name"] = dataRow["state_name"];
-					dataRow2["city_name"] = dataRow["city_name"];
-					dataRow2["pin"] = dataRow["pin"];
-					dataRow2["full_address"] = dataRow["full_address"];
-					dataRow2["contact_person"] = dataRow["contact_person"];
-					dataRow2["pan"] = dataRow["pan"];
-					dataRow2["party_udf1"] = dataRow["party_udf1"];
-					dataRow2["party_udf2"] = dataRow["party_udf2"];
-					dataRow2["party_udf3"] = dataRow["party_udf3"];
-					dataRow2["party_udf4"] = dataRow["party_udf4"];
-					dataRow2["party_udf5"] = dataRow["party_udf5"];
-					dataRow2["gst"] = dataRow["gst"];
-					dataRow2["vdate"] = dateTime;
+					DataRow outputRow = ds.Tables[0].NewRow();
+					outputRow["PartyID"] = dataRow["PartyID"];
+					outputRow["party_id"] = dataRow["PartyID"];
+					outputRow["Party"] = dataRow["Party"];
+					outputRow["party_print_name"] = dataRow["party_print_name"];
+					outputRow["PartyCode"] = dataRow["PartyCode"];
+					outputRow["CellNo"] = dataRow["CellNo"];
+					outputRow["Email"] = dataRow["Email"];
+					outputRow["address"] = dataRow["address"];
+					outputRow["country_name"] = dataRow["country_name"];
+					outputRow["state_name"] = dataRow["state_name"];
+					outputRow["city_name"] = dataRow["city_name"];
+					outputRow["pin"] = dataRow["pin"];
+					outputRow["full_address"] = dataRow["full_address"];
+					outputRow["contact_person"] = dataRow["contact_person"];
+					outputRow["pan"] = dataRow["pan"];
+					outputRow["party_udf1"] = dataRow["party_udf1"];
+					outputRow["party_udf2"] = dataRow["party_udf2"];
+					outputRow["party_udf3"] = dataRow["party_udf3"];
+					outputRow["party_udf4"] = dataRow["party_udf4"];
+					outputRow["party_udf5"] = dataRow["party_udf5"];
+					outputRow["gst"] = dataRow["gst"];
+					outputRow["vdate"] = dateTime;
 					// The leading space in " Opening" marks this as the synthetic opening row,
 					// dated at period start.
-					dataRow2["VNo"] = " Opening";
-					dataRow2["Voucher_no"] = " Opening";
-					dataRow2["remark"] = " Opening";
-					dataRow2["item_description"] = "";
-					dataRow2["ref_doc_no"] = "";
-					dataRow2["currency_code"] = "";
-					dataRow2["voucher_id"] = Guid.Empty;
-					dataRow2["detail_id"] = Guid.Empty;
-					dataRow2["ZoomType"] = 0;
-					dataRow2["ContraLedger"] = "";
-					dataRow2["ContraLedgerWithoutNarration"] = "";
-					dataRow2["ContraParty"] = "";
-					dataRow2["voucher_name"] = "";
-					dataRow2["location_name"] = "";
-					dataRow2["attribute1_name"] = "";
-					dataRow2["attribute2_name"] = "";
-					dataRow2["attribute3_name"] = "";
-					dataRow2["attribute4_name"] = "";
-					dataRow2["attribute5_name"] = "";
+					outputRow["VNo"] = " Opening";
+					outputRow["Voucher_no"] = " Opening";
+					outputRow["remark"] = " Opening";
+					outputRow["item_description"] = "";
+					outputRow["ref_doc_no"] = "";
+					outputRow["currency_code"] = "";
+					outputRow["voucher_id"] = Guid.Empty;
+					outputRow["detail_id"] = Guid.Empty;
+					outputRow["ZoomType"] = 0;
+					outputRow["ContraLedger"] = "";
+					outputRow["ContraLedgerWithoutNarration"] = "";
+					outputRow["ContraParty"] = "";
+					outputRow["voucher_name"] = "";
+					outputRow["location_name"] = "";
+					outputRow["attribute1_name"] = "";
+					outputRow["attribute2_name"] = "";
+					outputRow["attribute3_name"] = "";
+					outputRow["attribute4_name"] = "";
+					outputRow["attribute5_name"] = "";
 
-					dataRow2["Net"] = dataRow["OpeningNet"];
-					dataRow2["Balance"] = 0;
+					outputRow["Net"] = dataRow["OpeningNet"];
+					outputRow["Balance"] = 0;
 
 					// A non-negative opening net goes on the debit side. A negative one goes on
 					// the credit side as a positive amount.
 					if (ABConvert.ToDouble(dataRow["OpeningNet"]) >= 0.0)
 					{
-						dataRow2["Debit"] = dataRow["OpeningNet"];
-						dataRow2["Credit"] = 0;
-						dataRow2["Debit_Credit"] = 0;
+						outputRow["Debit"] = dataRow["OpeningNet"];
+						outputRow["Credit"] = 0;
+						outputRow["Debit_Credit"] = 0;
 					}
 					else
 					{
-						dataRow2["Debit"] = 0;
-						dataRow2["Credit"] = -1.0 * ABConvert.ToDouble(dataRow["OpeningNet"]);
-						dataRow2["Debit_Credit"] = 1;
+						outputRow["Debit"] = 0;
+						outputRow["Credit"] = -1.0 * ABConvert.ToDouble(dataRow["OpeningNet"]);
+						outputRow["Debit_Credit"] = 1;
 					}
-					dataRow2["Debit_Credit"] = -1;
+					outputRow["Debit_Credit"] = -1;
 
-					dataRow2["CurNet"] = dataRow["OpeningCurNet"];
-					dataRow2["CurBalance"] = 0;
+					outputRow["CurNet"] = dataRow["OpeningCurNet"];
+					outputRow["CurBalance"] = 0;
 
 					if (ABConvert.ToDouble(dataRow["OpeningCurNet"]) >= 0.0)
 					{
-						dataRow2["CurDebit"] = dataRow["OpeningCurNet"];
-						dataRow2["CurCredit"] = 0;
+						outputRow["CurDebit"] = dataRow["OpeningCurNet"];
+						outputRow["CurCredit"] = 0;
 					}
 					else
 					{
-						dataRow2["CurDebit"] = 0;
-						dataRow2["CurCredit"] = -1.0 * ABConvert.ToDouble(dataRow["OpeningCurNet"]);
+						outputRow["CurDebit"] = 0;
+						outputRow["CurCredit"] = -1.0 * ABConvert.ToDouble(dataRow["OpeningCurNet"]);
 					}
 
-					ds.Tables[0].Rows.Add(dataRow2);
+					ds.Tables[0].Rows.Add(outputRow);
 
 					if (array != null && array.Length > 0)
 					{
-						DataRow[] array2 = array;
-						for (int i = 0; i < array2.Length; i++)
+						DataRow[] ledgerRows = array;
+						for (int i = 0; i < ledgerRows.Length; i++)
 						{
-							DataRow dataRow3 = array2[i];
-							dataRow2 = ds.Tables[0].NewRow();
-							dataRow2.ItemArray = dataRow3.ItemArray;
-							ds.Tables[0].Rows.Add(dataRow2);
+							DataRow ledgerRow = ledgerRows[i];
+							outputRow = ds.Tables[0].NewRow();
+							outputRow.ItemArray = ledgerRow.ItemArray;
+							ds.Tables[0].Rows.Add(outputRow);
 						}
 					}
 				}
@@ -280,53 +280,53 @@ namespace ABServer
 			ds.Tables[0].Rows.Clear();
 			List<string> list = new List<string>();
 			DataRow dataRow = null;
-			foreach (DataRow dataRow2 in dataTable.Rows)
+			foreach (DataRow sourceRow in dataTable.Rows)
 			{
-				string text = ABConvert.ToString(dataRow2[GroupingIDField]);
+				string text = ABConvert.ToString(sourceRow[GroupingIDField]);
 				if (!list.Contains(text))
 				{
 					list.Add(text);
 					DataRow[] array = dataTable.Select(GroupingIDField + " = '" + text + "'");
 					Dictionary<string, double> dictionary = new Dictionary<string, double>();
-					foreach (string text2 in TotalForFields)
+					foreach (string totalField in TotalForFields)
 					{
-						dictionary.Add(text2, 0.0);
+						dictionary.Add(totalField, 0.0);
 					}
-					Dictionary<string, double> dictionary2 = new Dictionary<string, double>();
+					Dictionary<string, double> runningBalances = new Dictionary<string, double>();
 					foreach (FABReportModifyDataset.BalanceColumn balanceColumn in BalanceForFields)
 					{
-						dictionary2.Add(balanceColumn.ValueColumn, 0.0);
+						runningBalances.Add(balanceColumn.ValueColumn, 0.0);
 					}
-					DataRow dataRow3 = null;
-					DataRow[] array2 = array;
-					for (int i = 0; i < array2.Length; i++)
+					DataRow openingRow = null;
+					DataRow[] groupRows = array;
+					for (int i = 0; i < groupRows.Length; i++)
 					{
-						DataRow dataRow4 = array2[i];
+						DataRow groupRow = groupRows[i];
 						dataRow = ds.Tables[0].NewRow();
-						dataRow.ItemArray = dataRow4.ItemArray;
+						dataRow.ItemArray = groupRow.ItemArray;
 						// Opening rows are kept out of the period totals. The last one seen is
 						// remembered so it can be added back into the grand total.
-						if (ABConvert.ToString(dataRow4[VNoColumn]).Trim() != "Opening" && ABConvert.ToString(dataRow4[VNoColumn]).Trim() != "[Opening]")
+						if (ABConvert.ToString(groupRow[VNoColumn]).Trim() != "Opening" && ABConvert.ToString(groupRow[VNoColumn]).Trim() != "[Opening]")
 						{
-							foreach (string text3 in TotalForFields)
+							foreach (string totalField in TotalForFields)
 							{
-								Dictionary<string, double> dictionary3 = dictionary;
-								string key = text3;
-								dictionary3[key] += ABConvert.ToDouble(dataRow4[text3]);
+								Dictionary<string, double> periodTotals = dictionary;
+								string key = totalField;
+								periodTotals[key] += ABConvert.ToDouble(groupRow[totalField]);
 							}
 						}
 						else
 						{
-							dataRow3 = dataRow4;
+							openingRow = groupRow;
 						}
 						foreach (FABReportModifyDataset.BalanceColumn balanceColumn2 in BalanceForFields)
 						{
-							Dictionary<string, double> dictionary4 = dictionary2;
-							string text4 = balanceColumn2.ValueColumn;
+							Dictionary<string, double> balances = runningBalances;
+							string valueColumn = balanceColumn2.ValueColumn;
 							// Running balance per group. Opening rows are included, so every row
 							// shows its cumulative balance from the opening.
-							dictionary4[text4] += ABConvert.ToDouble(dataRow4[balanceColumn2.ValueColumn]);
-							dataRow[balanceColumn2.ResultColumn] = dictionary2[balanceColumn2.ValueColumn];
+							balances[valueColumn] += ABConvert.ToDouble(groupRow[balanceColumn2.ValueColumn]);
+							dataRow[balanceColumn2.ResultColumn] = runningBalances[balanceColumn2.ValueColumn];
 						}
 						ds.Tables[0].Rows.Add(dataRow);
 					}
@@ -334,9 +334,9 @@ namespace ABServer
 					{
 						dataRow = ds.Tables[0].NewRow();
 						dataRow[GroupingIDField] = array[0][GroupingIDField];
-						foreach (string text5 in GroupingNameFields)
+						foreach (string nameField in GroupingNameFields)
 						{
-							dataRow[text5] = array[0][text5];
+							dataRow[nameField] = array[0][nameField];
 						}
 						dataRow[VNoColumn] = "";
 						dataRow[DescriptionColumn] = "Total : For the period";
@@ -345,9 +345,9 @@ namespace ABServer
 						{
 							dataRow[VDateColumn] = ABConvert.ToDateTimeFromString(filter_data.period_to.value, "");
 						}
-						foreach (string text6 in TotalForFields)
+						foreach (string totalField in TotalForFields)
 						{
-							dataRow[text6] = dictionary[text6];
+							dataRow[totalField] = dictionary[totalField];
 						}
 						foreach (FABReportModifyDataset.BalanceColumn balanceColumn3 in BalanceForFields)
 						{
@@ -360,9 +360,9 @@ namespace ABServer
 						ds.Tables[0].Rows.Add(dataRow);
 						dataRow = ds.Tables[0].NewRow();
 						dataRow[GroupingIDField] = array[0][GroupingIDField];
-						foreach (string text7 in GroupingNameFields)
+						foreach (string nameField in GroupingNameFields)
 						{
-							dataRow[text7] = array[0][text7];
+							dataRow[nameField] = array[0][nameField];
 						}
 						dataRow[VNoColumn] = "";
 						dataRow[DescriptionColumn] = "Grand Total";
@@ -371,17 +371,17 @@ namespace ABServer
 						{
 							dataRow[VDateColumn] = ABConvert.ToDateTimeFromString(filter_data.period_to.value, "");
 						}
-						foreach (string text8 in TotalForFields)
+						foreach (string totalField in TotalForFields)
 						{
-							if (dataRow3 != null)
+							if (openingRow != null)
 							{
 								// Grand total = period total + opening amounts. Example: opening
 								// 500 and period receipts 200 give 700.
-								dataRow[text8] = dictionary[text8] + ABConvert.ToDouble(dataRow3[text8]);
+								dataRow[totalField] = dictionary[totalField] + ABConvert.ToDouble(openingRow[totalField]);
 							}
 							else
 							{
-								dataRow[text8] = dictionary[text8];
+								dataRow[totalField] = dictionary[totalField];
 							}
 						}
 						foreach (FABReportModifyDataset.BalanceColumn balanceColumn4 in BalanceForFields)
@@ -390,7 +390,7 @@ namespace ABServer
 							// currency balance columns, which are left empty.
 							if (!(balanceColumn4.ResultColumn == "cur_Balance") && !(balanceColumn4.ResultColumn == "CurBalance"))
 							{
-								dataRow[balanceColumn4.ResultColumn] = dictionary2[balanceColumn4.ValueColumn];
+								dataRow[balanceColumn4.ResultColumn] = runningBalances[balanceColumn4.ValueColumn];
 							}
 						}
 						dataRow["RowType"] = AbReportRowType.Total.GetHashCode();
@@ -433,23 +433,23 @@ namespace ABServer
 			ds.Tables[0].Columns.Add("rm_sub_item_id");
 			ds.Tables[0].Columns.Add("rm_sub_item_name");
 			ds.Tables[0].Columns.Add("req_qty", typeof(double));
-			foreach (DataRow dataRow2 in dataTable.Rows)
+			foreach (DataRow orderRow in dataTable.Rows)
 			{
 				// Each order row is repeated once for each raw material in its BOM. A detail with
 				// no materials produces no rows.
-				using (List<AbItemDetail>.Enumerator enumerator2 = dictionary[ABConvert.ToString(dataRow2["detail_id"])].rm_detail.GetEnumerator())
+				using (List<AbItemDetail>.Enumerator enumerator2 = dictionary[ABConvert.ToString(orderRow["detail_id"])].rm_detail.GetEnumerator())
 				{
 					while (enumerator2.MoveNext())
 					{
 						AbItemDetail rm_item = enumerator2.Current;
-						DataRow dataRow3 = ds.Tables[0].NewRow();
-						dataRow3.ItemArray = dataRow2.ItemArray;
-						dataRow3["rm_item_id"] = rm_item.item.id;
-						dataRow3["rm_item_name"] = rm_item.item.name;
-						dataRow3["rm_sub_item_id"] = rm_item.sub_item.id;
-						dataRow3["rm_sub_item_name"] = rm_item.sub_item.name;
-						dataRow3["req_qty"] = rm_item.qty;
-						ds.Tables[0].Rows.Add(dataRow3);
+						DataRow materialRow = ds.Tables[0].NewRow();
+						materialRow.ItemArray = orderRow.ItemArray;
+						materialRow["rm_item_id"] = rm_item.item.id;
+						materialRow["rm_item_name"] = rm_item.item.name;
+						materialRow["rm_sub_item_id"] = rm_item.sub_item.id;
+						materialRow["rm_sub_item_name"] = rm_item.sub_item.name;
+						materialRow["req_qty"] = rm_item.qty;
+						ds.Tables[0].Rows.Add(materialRow);
 					}
 				}
 			}
@@ -482,41 +482,41 @@ namespace ABServer
 					DataRow[] array = dataTable.Select("detail_id = '" + text + "'", "md_value2");
 					// The first output row for a detail is a header whose md_value1_colN cells
 					// hold the column captions.
-					DataRow dataRow2 = ds.Tables[0].NewRow();
-					dataRow2.ItemArray = dataRow.ItemArray;
-					ds.Tables[0].Rows.Add(dataRow2);
+					DataRow matrixRow = ds.Tables[0].NewRow();
+					matrixRow.ItemArray = dataRow.ItemArray;
+					ds.Tables[0].Rows.Add(matrixRow);
 					Dictionary<string, string> dictionary = new Dictionary<string, string>();
 					int num = 1;
-					foreach (DataRow dataRow3 in array)
+					foreach (DataRow detailRow in array)
 					{
-						string key = ABConvert.ToString(dataRow3["md_value1"]);
+						string key = ABConvert.ToString(detailRow["md_value1"]);
 						if (!dictionary.ContainsKey(key) && num <= 10)
 						{
-							dataRow2["md_value1_col" + num] = key;
+							matrixRow["md_value1_col" + num] = key;
 							dictionary.Add(key, "md_value1_col" + num);
 							num++;
 						}
 					}
-					List<string> list2 = new List<string>();
-					foreach (DataRow dataRow4 in array)
+					List<string> matrixRowKeys = new List<string>();
+					foreach (DataRow detailRow in array)
 					{
-						string text2 = ABConvert.ToString(dataRow4["md_value2"]);
-						string key2 = ABConvert.ToString(dataRow4["md_value1"]);
+						string mdValue2 = ABConvert.ToString(detailRow["md_value2"]);
+						string key2 = ABConvert.ToString(detailRow["md_value1"]);
 						// A new matrix row is started only when md_value2 changes. Later rows with
 						// the same md_value2 fill cells of that same row.
-						if (!list2.Contains(text2))
+						if (!matrixRowKeys.Contains(mdValue2))
 						{
-							list2.Add(text2);
-							dataRow2 = ds.Tables[0].NewRow();
-							dataRow2.ItemArray = dataRow.ItemArray;
-							dataRow2["md_value2_col"] = text2;
-							ds.Tables[0].Rows.Add(dataRow2);
+							matrixRowKeys.Add(mdValue2);
+							matrixRow = ds.Tables[0].NewRow();
+							matrixRow.ItemArray = dataRow.ItemArray;
+							matrixRow["md_value2_col"] = mdValue2;
+							ds.Tables[0].Rows.Add(matrixRow);
 						}
 						// The quantity is placed in the column mapped to this md_value1. A
 						// repeated pair overwrites the earlier value rather than adding to it.
 						if (dictionary.ContainsKey(key2))
 						{
-							dataRow2[dictionary[key2]] = ABConvert.ToDouble(dataRow4["md_qty"]);
+							matrixRow[dictionary[key2]] = ABConvert.ToDouble(detailRow["md_qty"]);
 						}
 					}
 				}
