@@ -49,8 +49,8 @@ namespace ABServer
 			array = dataTable.Select("row_index = 1");
 			if (array != null && array.Length != 0)
 			{
-				DataRow[] array2 = array;
-				foreach (DataRow row in array2)
+				DataRow[] stateSalesRows = array;
+				foreach (DataRow row in stateSalesRows)
 				{
 					text += GetVatReturnNode("         ", ABConvert.ToString(row["state_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row);
 				}
@@ -108,8 +108,8 @@ namespace ABServer
 			array = dataTable.Select("row_index = 16");
 			if (array != null && array.Length != 0)
 			{
-				DataRow[] array3 = array;
-				foreach (DataRow row2 in array3)
+				DataRow[] gccTransferRows = array;
+				foreach (DataRow row2 in gccTransferRows)
 				{
 					text += GetVatReturnNode("         ", ABConvert.ToString(row2["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row2);
 				}
@@ -120,8 +120,8 @@ namespace ABServer
 			if (array != null && array.Length != 0)
 			{
 				text = text + "         <agentPaidOnBehalf>Y</agentPaidOnBehalf>" + Environment.NewLine;
-				DataRow[] array4 = array;
-				foreach (DataRow row3 in array4)
+				DataRow[] agentPaidRows = array;
+				foreach (DataRow row3 in agentPaidRows)
 				{
 					text += GetVatReturnNode("         ", ABConvert.ToString(row3["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row3);
 				}
@@ -131,8 +131,8 @@ namespace ABServer
 			array = dataTable.Select("row_index = 18");
 			if (array != null && array.Length != 0)
 			{
-				DataRow[] array5 = array;
-				foreach (DataRow row4 in array5)
+				DataRow[] ownGoodsTransportRows = array;
+				foreach (DataRow row4 in ownGoodsTransportRows)
 				{
 					text += GetVatReturnNode("         ", ABConvert.ToString(row4["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row4);
 				}
@@ -142,8 +142,8 @@ namespace ABServer
 			array = dataTable.Select("row_index = 19");
 			if (array != null && array.Length != 0)
 			{
-				DataRow[] array6 = array;
-				foreach (DataRow row5 in array6)
+				DataRow[] recoverableVatRows = array;
+				foreach (DataRow row5 in recoverableVatRows)
 				{
 					text += GetVatReturnNode("         ", ABConvert.ToString(row5["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row5);
 				}
@@ -161,8 +161,8 @@ namespace ABServer
 			array = dataTable.Select("row_index = 20");
 			if (array != null && array.Length != 0)
 			{
-				DataRow[] array7 = array;
-				foreach (DataRow row6 in array7)
+				DataRow[] touristRefundRows = array;
+				foreach (DataRow row6 in touristRefundRows)
 				{
 					text += GetVatReturnNode("         ", ABConvert.ToString(row6["state_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row6);
 				}
@@ -188,13 +188,13 @@ namespace ABServer
 			text = text + "     </VATRETURN>" + Environment.NewLine;
 			text = text + "</formData>" + Environment.NewLine;
 			result.Message = empty;
-			string text2 = string.Empty;
+			string fileName = string.Empty;
 			DateTime dateTime = ABConvert.ToDateTimeFromString(filter_data.period_from.value, "");
-			text2 = text2 + dateTime.Year + dateTime.Month.ToString("D2") + dateTime.Day.ToString("D2") + "_";
+			fileName = fileName + dateTime.Year + dateTime.Month.ToString("D2") + dateTime.Day.ToString("D2") + "_";
 			dateTime = ABConvert.ToDateTimeFromString(filter_data.period_to.value, "");
-			text2 = text2 + dateTime.Year + dateTime.Month.ToString("D2") + dateTime.Day.ToString("D2") + "_";
-			text2 += "VATReturn_.xml";
-			result.IDValue = text2;
+			fileName = fileName + dateTime.Year + dateTime.Month.ToString("D2") + dateTime.Day.ToString("D2") + "_";
+			fileName += "VATReturn_.xml";
+			result.IDValue = fileName;
 			result.JsonDataTable = text;
 			return AbGeneralFunction.ReturnOK(result);
 		}
@@ -253,33 +253,33 @@ namespace ABServer
 					}
 					if (item == AbReportControlType.PeriodFrom || item == AbReportControlType.PeriodFromTo || item == AbReportControlType.PeriodTo)
 					{
-						string text2 = ((filter_data != null) ? filter_data.GetFilterItem(item).value : "null");
+						string filterValue = ((filter_data != null) ? filter_data.GetFilterItem(item).value : "null");
 						if (offlineparameters.isMDBDataModeforService())
 						{
-							if (text2 == "null")
+							if (filterValue == "null")
 							{
 								DateTime dateTime = DateTime.Now;
-								text2 = dateTime.ToString("MM/dd/yyyy");
+								filterValue = dateTime.ToString("MM/dd/yyyy");
 							}
-							object obj = text.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(text2, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
+							object obj = text.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
 							query = query.Replace("{" + text + "}", (string)obj);
 						}
 						else
 						{
-							if (text2 == "null")
+							if (filterValue == "null")
 							{
 								DateTime dateTime = DateTime.Now;
-								text2 = dateTime.ToString("yyyy-MM-dd");
+								filterValue = dateTime.ToString("yyyy-MM-dd");
 							}
-							object obj = text.Replace("@" + item, "'" + ABConvert.ToDateTimeFromString(text2, "").ToString("yyyy-MM-dd") + "'");
+							object obj = text.Replace("@" + item, "'" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("yyyy-MM-dd") + "'");
 							query = query.Replace("{" + text + "}", (string)obj);
 						}
 					}
 					else
 					{
-						string text3 = text.Replace("@" + item, "{0}");
-						text3 = AddFilter(apiData, AbMenuMaster.MENU_UNDEFINED, filter_data.GetFilterItem(item), text3);
-						query = query.Replace("{" + text + "}", text3);
+						string filterClause = text.Replace("@" + item, "{0}");
+						filterClause = AddFilter(apiData, AbMenuMaster.MENU_UNDEFINED, filter_data.GetFilterItem(item), filterClause);
+						query = query.Replace("{" + text + "}", filterClause);
 					}
 				}
 			}
@@ -292,29 +292,29 @@ namespace ABServer
 					{
 						continue;
 					}
-					string text4 = ((filter_data != null) ? filter_data.GetFilterItem(value).value : "null");
+					string filterValue = ((filter_data != null) ? filter_data.GetFilterItem(value).value : "null");
 					if (value == AbReportControlType.PeriodFrom || value == AbReportControlType.PeriodFromTo || value == AbReportControlType.PeriodTo)
 					{
 						if (offlineparameters.isMDBDataModeforService())
 						{
-							if (text4 == "null")
+							if (filterValue == "null")
 							{
 								DateTime dateTime = DateTime.Now;
-								text4 = dateTime.ToString("MM/dd/yyyy");
+								filterValue = dateTime.ToString("MM/dd/yyyy");
 							}
-							query = query.Replace("@" + value, "#" + ABConvert.ToDateTimeFromString(text4, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
+							query = query.Replace("@" + value, "#" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
 							continue;
 						}
-						if (text4 == "null")
+						if (filterValue == "null")
 						{
 							DateTime dateTime = DateTime.Now;
-							text4 = dateTime.ToString("yyyy-MM-dd");
+							filterValue = dateTime.ToString("yyyy-MM-dd");
 						}
-						query = query.Replace("@" + value, "'" + ABConvert.ToDateTimeFromString(text4, "").ToString("yyyy-MM-dd") + "'");
+						query = query.Replace("@" + value, "'" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("yyyy-MM-dd") + "'");
 					}
 					else
 					{
-						query = query.Replace("@" + value, text4);
+						query = query.Replace("@" + value, filterValue);
 					}
 				}
 			}
@@ -328,12 +328,12 @@ namespace ABServer
 		{
 			List<ABCustomReportInfo> list = new List<ABCustomReportInfo>();
 			string text = "";
-			string text2 = "";
+			string reportTypeCondition = "";
 			if (report_type != 0)
 			{
-				text2 = text2 + " and report_type = " + report_type;
+				reportTypeCondition = reportTypeCondition + " and report_type = " + report_type;
 			}
-			DataSet misc = FABDataService.GetMisc(apiData, "select *  from con_custom_report   where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + text2, DatabaseType.Online, out text);
+			DataSet misc = FABDataService.GetMisc(apiData, "select *  from con_custom_report   where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + reportTypeCondition, DatabaseType.Online, out text);
 			if (AbValidateData.IsNotValidDataSet(misc))
 			{
 				return list;
@@ -382,17 +382,17 @@ namespace ABServer
 					DataSet misc2 = FABDataService.GetMisc(apiData, "select v.name as header_view_name, v.title as view_title, v.print_company_name, v.print_date_time, v.print_user_name, v.print_page_no,  c.*  from con_report_view v  left outer join con_report_view_column c on c.view_id = v.id  where v.enterprise_id = '" + apiData.enterprise_id + "' and v.report_type = " + report_type.GetHashCode() + " order by c.view_id, c.sequence ", DatabaseType.Online, out text);
 					if (!AbValidateData.IsNotValidDataSet(misc2))
 					{
-						List<string> list2 = new List<string>();
+						List<string> seenViewIds = new List<string>();
 						foreach (DataRow row3 in misc2.Tables[0].Rows)
 						{
-							string text3 = ABConvert.ToString(row3["view_id"]);
-							if (string.IsNullOrWhiteSpace(text3) || list2.Contains(text3))
+							string viewId = ABConvert.ToString(row3["view_id"]);
+							if (string.IsNullOrWhiteSpace(viewId) || seenViewIds.Contains(viewId))
 							{
 								continue;
 							}
-							list2.Add(text3);
-							aBCustomReportInfo.view = new AbIReportView((AbMenuMaster)report_type, text3, ABConvert.ToString(row3["header_view_name"]), ABConvert.ToString(row3["view_title"]), ABConvert.ToInt32(row3["print_company_name"]) == 1, ABConvert.ToInt32(row3["print_date_time"]) == 1, ABConvert.ToInt32(row3["print_user_name"]) == 1, ABConvert.ToInt32(row3["print_page_no"]) == 1);
-							foreach (DataRow item in misc2.Tables[0].Select("view_id = '" + text3 + "'", "sequence"))
+							seenViewIds.Add(viewId);
+							aBCustomReportInfo.view = new AbIReportView((AbMenuMaster)report_type, viewId, ABConvert.ToString(row3["header_view_name"]), ABConvert.ToString(row3["view_title"]), ABConvert.ToInt32(row3["print_company_name"]) == 1, ABConvert.ToInt32(row3["print_date_time"]) == 1, ABConvert.ToInt32(row3["print_user_name"]) == 1, ABConvert.ToInt32(row3["print_page_no"]) == 1);
+							foreach (DataRow item in misc2.Tables[0].Select("view_id = '" + viewId + "'", "sequence"))
 							{
 								ABPivotColumnPosition position = ABPivotColumnPosition.Unknown;
 								if (aBCustomReportInfo.view_type == ReportViewType.reportpivot)
