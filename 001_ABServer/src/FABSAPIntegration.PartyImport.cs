@@ -123,24 +123,24 @@ namespace ABServer
                 }
                 // Each result starts as Error with no data table. A list that is empty therefore
                 // contributes no rows to the merge below.
-                ABServiceRetObject result1 = new ABServiceRetObject(APIReturnCode.Error, "Error");
-                ABServiceRetObject result2 = new ABServiceRetObject(APIReturnCode.Error, "Error");
+                ABServiceRetObject customerResult = new ABServiceRetObject(APIReturnCode.Error, "Error");
+                ABServiceRetObject vendorResult = new ABServiceRetObject(APIReturnCode.Error, "Error");
                 if (pListToInsert.Count > 0)
                 {
                     string json = ABConvert.ClassToJson(pListToInsert);
-                    result1 = FABImportService.Import_MasterTransaction(apiData, AbMenuMaster.Customer, "", json, "", "", CustomerSpecific.Import_SAP);
+                    customerResult = FABImportService.Import_MasterTransaction(apiData, AbMenuMaster.Customer, "", json, "", "", CustomerSpecific.Import_SAP);
                 }
                 if (pListToUpdate.Count > 0)
                 {
                     string json = ABConvert.ClassToJson(pListToUpdate);
-                    result2 = FABImportService.Import_MasterTransaction(apiData, AbMenuMaster.Vendor, "", json, "", "", CustomerSpecific.Import_SAP);
+                    vendorResult = FABImportService.Import_MasterTransaction(apiData, AbMenuMaster.Vendor, "", json, "", "", CustomerSpecific.Import_SAP);
                 }
 
                 ServerStatic.is_import = false;
 
                 // An empty data table from both imports counts as success. Only the returned
                 // tables are read, not their return codes.
-                if (string.IsNullOrWhiteSpace(result1.JsonDataTable) && string.IsNullOrWhiteSpace(result2.JsonDataTable))
+                if (string.IsNullOrWhiteSpace(customerResult.JsonDataTable) && string.IsNullOrWhiteSpace(vendorResult.JsonDataTable))
                 {
                     return new ABServiceRetObject(APIReturnCode.Success, "");
                 }
@@ -148,20 +148,20 @@ namespace ABServer
                 retObject = new ABServiceRetObject(APIReturnCode.Success, "");
                 DataTable dt = null;
 
-                if (!string.IsNullOrWhiteSpace(result1.JsonDataTable))
+                if (!string.IsNullOrWhiteSpace(customerResult.JsonDataTable))
                 {
-                    dt = ABConvert.JsonToDataTable(result1.JsonDataTable);
+                    dt = ABConvert.JsonToDataTable(customerResult.JsonDataTable);
                 }
 
-                if (!string.IsNullOrWhiteSpace(result2.JsonDataTable))
+                if (!string.IsNullOrWhiteSpace(vendorResult.JsonDataTable))
                 {
                     if (dt == null)
                     {
-                        dt = ABConvert.JsonToDataTable(result2.JsonDataTable);
+                        dt = ABConvert.JsonToDataTable(vendorResult.JsonDataTable);
                     }
                     else
                     {
-                        DataTable dt1 = ABConvert.JsonToDataTable(result2.JsonDataTable);
+                        DataTable dt1 = ABConvert.JsonToDataTable(vendorResult.JsonDataTable);
                         // The vendor error rows are merged into the customer table, so the caller
                         // gets one combined table.
                         dt.Merge(dt1);
