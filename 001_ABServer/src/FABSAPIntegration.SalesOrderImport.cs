@@ -56,7 +56,7 @@ namespace ABServer
                 {
                     return new ABServiceRetObject(APIReturnCode.Error, empty);
                 }
-                Dictionary<string, FABSAPIntegration.item_info> dictionary2 = new Dictionary<string, FABSAPIntegration.item_info>();
+                Dictionary<string, FABSAPIntegration.item_info> itemsByBarcode = new Dictionary<string, FABSAPIntegration.item_info>();
                 if (!ABConvert.IsEmptyDataSet(misc))
                 {
                     foreach (DataRow row in misc.Tables[0].Rows)
@@ -64,26 +64,26 @@ namespace ABServer
                         string str = ABConvert.ToString(row["barcode"]);
                         // Items are keyed by barcode, which is what the incoming ItemCode is
                         // matched against. If a barcode repeats, the first row returned wins.
-                        if (!dictionary2.ContainsKey(str))
+                        if (!itemsByBarcode.ContainsKey(str))
                         {
                             FABSAPIntegration.item_info item_info = new FABSAPIntegration.item_info();
                             item_info.item_id = ABConvert.ToString(row["id"]);
                             item_info.tax_name = ABConvert.ToString(row["tax_name"]);
                             item_info.tax_rate = ABConvert.ToDouble(row["tax_rate"]);
-                            dictionary2.Add(str, item_info);
+                            itemsByBarcode.Add(str, item_info);
                         }
                     }
                 }
                 int num = 1;
                 foreach (var item in obj.Customers)
                 {
-                    double num2 = 0.0;
-                    foreach (var item2 in item.Line)
+                    double orderTotal = 0.0;
+                    foreach (var orderLine in item.Line)
                     {
                         // The order total is summed over all lines first because every imported
                         // line carries the same whole-order bill_value and bill_amount. Line
                         // discounts are not subtracted here.
-                        num2 += ((double)ABConvert.ToDouble(item2.Quantity) * ABConvert.ToDouble(item2.UnitPrice));
+                        orderTotal += ((double)ABConvert.ToDouble(orderLine.Quantity) * ABConvert.ToDouble(orderLine.UnitPrice));
                     }
                     foreach (var current3 in item.Line)
                     {
@@ -107,14 +107,14 @@ namespace ABServer
                         abIOrderImport.misc2_value = ABConvert.ToString(item.DocumentDiscount);
                         abIOrderImport.currency_code = "INR";
                         abIOrderImport.conv_rate = "1";
-                        abIOrderImport.bill_value = num2.ToString();
+                        abIOrderImport.bill_value = orderTotal.ToString();
                         // Net bill is the line total minus the document discount. For example,
                         // lines of 2 × 50 and 1 × 100 give bill_value 200, and a DocumentDiscount
                         // of 20 gives a bill_amount of 180.
-                        abIOrderImport.bill_amount = ABConvert.ToString(num2 - (double)ABConvert.ToDouble(item.DocumentDiscount));
-                        if (dictionary2.ContainsKey(ABConvert.ToString(current3.ItemCode)))
+                        abIOrderImport.bill_amount = ABConvert.ToString(orderTotal - (double)ABConvert.ToDouble(item.DocumentDiscount));
+                        if (itemsByBarcode.ContainsKey(ABConvert.ToString(current3.ItemCode)))
                         {
-                            FABSAPIntegration.item_info item_info2 = dictionary2[ABConvert.ToString(current3.ItemCode)];
+                            FABSAPIntegration.item_info item_info2 = itemsByBarcode[ABConvert.ToString(current3.ItemCode)];
                             abIOrderImport.detail_item = item_info2.item_id;
                             abIOrderImport.detail_tax = item_info2.tax_name;
                             abIOrderImport.detail_tax_rate = ABConvert.ToString(item_info2.tax_rate);
@@ -137,8 +137,8 @@ namespace ABServer
                     }
                     num++;
                 }
-                string text2 = ABConvert.ClassToJson(list);
-                abServiceRetObject = FABImportService.Import_MasterTransaction(apiData, AbMenuMaster.SalesOrder, "", text2, "", "", CustomerSpecific.None);
+                string orderJson = ABConvert.ClassToJson(list);
+                abServiceRetObject = FABImportService.Import_MasterTransaction(apiData, AbMenuMaster.SalesOrder, "", orderJson, "", "", CustomerSpecific.None);
                 ServerStatic.is_import = false;
             }
             catch (WebException ex)
