@@ -353,12 +353,12 @@ namespace ABServer
                         }
                         if (new_gst)
                         {
-                            AbIGSTClassification obj1 = new AbIGSTClassification();
-                            obj1.id = Guid.NewGuid().ToString();
-                            obj1.name = ABConvert.ToString(dr["gst_classification_name"]);
-                            obj1.code_config = new ABMasterCodeConfig();
-                            obj1.inactive = false;
-                            obj1.type = AbGSTMasterType.NA;
+                            AbIGSTClassification newClassification = new AbIGSTClassification();
+                            newClassification.id = Guid.NewGuid().ToString();
+                            newClassification.name = ABConvert.ToString(dr["gst_classification_name"]);
+                            newClassification.code_config = new ABMasterCodeConfig();
+                            newClassification.inactive = false;
+                            newClassification.type = AbGSTMasterType.NA;
 
                             // Carries over only the template's latest tax detail (the
                             // effective_from desc limit 1 join), with tax codes remapped by name;
@@ -385,10 +385,10 @@ namespace ABServer
                                 tax_info.state_cess_calculation = (AbCessCalculation)ABConvert.ToInt32(dr["state_cess_calculation"]);
                                 tax_info.state_cess_on = (AbStateCessOn)ABConvert.ToInt32(dr["state_cess_on"]);
                             }
-                            obj1.tax_detail = new List<AbIGSTClassificationDetail> { tax_info };
+                            newClassification.tax_detail = new List<AbIGSTClassificationDetail> { tax_info };
 
-                            // The item links to obj1.id only when the save returned OK.
-                            ABServiceRetObject gstRet = FABDataService.SaveUpdate_GSTClassification(ed1, true, obj1);
+                            // The item links to newClassification.id only when the save returned OK.
+                            ABServiceRetObject gstRet = FABDataService.SaveUpdate_GSTClassification(ed1, true, newClassification);
 
                             // Reloaded so later items with the same classification name find the
                             // new one instead of creating another.
@@ -404,7 +404,7 @@ namespace ABServer
 
                             if (gstRet != null && gstRet.ReturnCode == APIReturnCode.OK)
                             {
-                                obj.gst_classification_id = obj1.id;
+                                obj.gst_classification_id = newClassification.id;
                             }
                         }
 
