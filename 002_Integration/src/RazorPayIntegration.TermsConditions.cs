@@ -49,18 +49,18 @@ namespace Integration
                         ABLogger.LogException(MethodInfo.GetCurrentMethod(), null, "Razorpay Term & Condition Action, Account not active", "");
                         return new IntegrationRetObject(IntegrationReturnCode.Error, "Razorpay Term & Condition Action, Account not active");
                     }
-                    var obj1 = new FetchTermConditionDetail();
+                    var termsDetail = new FetchTermConditionDetail();
                     var ret = new IntegrationRetObject(IntegrationReturnCode.Ok, "");
                     
                     // Each content field is cast to string so the detail object holds plain text
                     // rather than a dynamic JSON token.
-                    obj1.terms = (string)data.content.terms;
-                    obj1.privacy = (string)data.content.privacy;
-                    obj1.agreement = (string)data.content.agreement;
+                    termsDetail.terms = (string)data.content.terms;
+                    termsDetail.privacy = (string)data.content.privacy;
+                    termsDetail.agreement = (string)data.content.agreement;
                     // Taken as it comes from the reply, with no cast, so its type follows the
                     // accepted field of FetchTermConditionDetail.
-                    obj1.accepted = data.content.accepted;
-                    ret.JsonDataTable = IntegrationConvert.ClassToJson(obj1);
+                    termsDetail.accepted = data.content.accepted;
+                    ret.JsonDataTable = IntegrationConvert.ClassToJson(termsDetail);
                     return ret;
                 }
             }
