@@ -362,17 +362,17 @@ namespace ABServer
                     if (item >= 1 &&
                         item <= 1000)
                     {
-                        foreach (var item1 in FABUtilityService.GetDefaultSMSTemplate((AbMenuMaster)item))
+                        foreach (var defaultTemplate in FABUtilityService.GetDefaultSMSTemplate((AbMenuMaster)item))
                         {
                             // Ids are compared as Guids rather than strings, so differences in
                             // letter case or formatting between the stored default id and the
                             // requested id do not prevent a match.
-                            if (ABConvert.ToGuid(item1.id) == ABConvert.ToGuid(id))
+                            if (ABConvert.ToGuid(defaultTemplate.id) == ABConvert.ToGuid(id))
                             {
                                 // A matching default template is returned as GetDefaultSMSTemplate
                                 // hands it over, with only its attachments replaced by the list
                                 // loaded for the requested id.
-                                templateDetail = item1;
+                                templateDetail = defaultTemplate;
                                 templateDetail.attachments = filelist;
 
                                 return templateDetail;
