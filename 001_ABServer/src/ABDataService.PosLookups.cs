@@ -103,9 +103,9 @@ namespace ABServer
                                 amount = 0;
                                 foreach (var item in item_detail)
                                 {
-                                    foreach (var item1 in template.detail)
+                                    foreach (var templateItem in template.detail)
                                     {
-                                        if (item1.item.id == item.item_id)
+                                        if (templateItem.item.id == item.item_id)
                                         {
                                             amount += item.amount;
                                             break;
