@@ -16,13 +16,13 @@ namespace ABServer
             string result = string.Empty;
 
             string str = string.Empty;
-            if ((object)filter_data != null && (object)filter_data.period_from != null && (object)filter_data.period_to != null && filter_data.period_from.applicable && filter_data.period_to.applicable)
+            if (filter_data != null && filter_data.period_from != null && filter_data.period_to != null && filter_data.period_from.applicable && filter_data.period_to.applicable)
             {
 
                 str =str + "From " + ABConvert.ToDateTimeFromString(filter_data.period_from.value, "").ToString("dd/MM/yyyy") + " To " + ABConvert.ToDateTimeFromString(filter_data.period_to.value, "").ToString("dd/MM/yyyy");
 
             }
-            else if ((object)filter_data != null && (object)filter_data.period_to != null && filter_data.period_to.applicable)
+            else if (filter_data != null && filter_data.period_to != null && filter_data.period_to.applicable)
             {
                 str = str + "As On " + ABConvert.ToDateTimeFromString(filter_data.period_to.value, "").ToString("dd/MM/yyyy");
                              
@@ -31,7 +31,7 @@ namespace ABServer
             result += str;
 
             // As with the date checks, filter_data is null-checked before each further part.
-            if ((object)filter_data != null && ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location && (object)filter_data.location != null && filter_data.location.applicable)
+            if (filter_data != null && ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location && filter_data.location != null && filter_data.location.applicable)
             {
                 string str2 = " - " + filter_data.location.caption;
 
@@ -59,7 +59,7 @@ namespace ABServer
                 result += str2;
             }
             // Both month and year must convert to nonzero for the month part to be added.
-            if ((object)filter_data != null && (object)filter_data.month != null && (object)filter_data.year != null && ABConvert.ToInt32(filter_data.month.value) != 0 && ABConvert.ToInt32(filter_data.year.value) != 0)
+            if (filter_data != null && filter_data.month != null && filter_data.year != null && ABConvert.ToInt32(filter_data.month.value) != 0 && ABConvert.ToInt32(filter_data.year.value) != 0)
             {
                 result = result + " Month " + ABConvert.GetMonthName(ABConvert.ToInt32(filter_data.month.value), true) + " - " + ABConvert.ToInt32(filter_data.year.value);
             }
