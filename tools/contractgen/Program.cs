@@ -123,7 +123,7 @@ foreach (var (cls, iface) in services)
         foreach (var cd in tree.GetRoot().DescendantNodes().OfType<ClassDeclarationSyntax>().Where(c => c.Identifier.Text == cls && c.Parent is BaseNamespaceDeclarationSyntax))
         {
             var ns = ((BaseNamespaceDeclarationSyntax)cd.Parent).Name.ToString();
-            if (ns != "ABServer" && ns != "VeldeZa") continue;
+            if (ns != "ABServer") continue;
             if (cd.BaseList != null && cd.BaseList.Types.Any(b => b.Type.ToString() == iface)) implementers.Add(Path.GetFileName(f));
             foreach (var m in cd.Members.OfType<MethodDeclarationSyntax>())
             {
