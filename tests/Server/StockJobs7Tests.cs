@@ -304,7 +304,7 @@ namespace Tests.Server
         public void Goods_received_back_by_a_job_order_receipt_and_a_job_work_challan_receipt_come_into_stock()
         {
             string worker = Party("Vendor"), bracket = Item("Bracket");
-            // A job order's receipt takes back off the job worker what its issue sent him (d25a89b).
+            // A job order's receipt takes back off the job worker what its issue sent him.
             Purchase(bracket, 5);
             JObject issue = Document(NewId(), worker, Line(bracket, 5, 120));
             issue["vdate"] = "2099-07-22";
