@@ -11,7 +11,7 @@ using MySql.Data.MySqlClient;
 namespace ABServer
 {
     /// <summary>
-    /// Members of FABUtilityService that the given files call and no file holds: menu names in
+    /// Members of FABUtilityService: menu names in
     /// lists, country and currency lookups, voucher numbering, master codes, the table copy helpers
     /// of the sync operations, SMS credit, query-based custom reports and the company clean-up.
     /// </summary>
