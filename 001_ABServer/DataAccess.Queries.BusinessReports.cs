@@ -247,7 +247,7 @@ namespace ABServer
 
             // The statement a party confirms: opening, the period and closing, shown as debit or
             // credit (@6: the company's currency, for parties without postings in another); the payment
-            // reminder (src/VeldeZa/ABReportService.cs) reads the closing as Balance.
+            // reminder (src/ABReportService.cs) reads the closing as Balance.
             m_ListGetSubQuery.Add(GetQuerySubType.Rpt_Party_Account_Confirmation, new Query(
                 "select B.*, abs(B.OpeningNet) as Opening, case when B.OpeningNet >= 0 then 'Dr' else 'Cr' end as OpeningDrCr, " +
                 " abs(B.ClosingNet) as Closing, case when B.ClosingNet >= 0 then 'Dr' else 'Cr' end as ClosingDrCr, B.ClosingNet as Balance, " +

@@ -29,7 +29,7 @@ namespace ABServer
             {
                 // Registration gives the ledger, sub item, tax, tax code, GST classification, salesman, TDS section and work site menus a
                 // default entry of a fresh id, which no ledger, sub item, tax code, classification, salesman, section or site has, and the
-                // state menu its "Default" row of number 99, no state of the country (FABConfigurationService.5.cs): none of them named is
+                // state menu its "Default" row of number 99, no state of the country (FABConfigurationService.DefaultRecords.cs): none of them named is
                 // none, as on a line typed without one (a Shopify order of no province); the LANRERIA party import asks MST_STATE for that row.
                 return master_type == AbMenuMaster.None || master_type == AbMenuMaster.AbLedger || master_type == AbMenuMaster.SubItemMaster || master_type == AbMenuMaster.TAX
                     || master_type == AbMenuMaster.SALESMAN || master_type == AbMenuMaster.TDSSection || master_type == AbMenuMaster.Worksite || master_list_type == AbMasterListType.STATE

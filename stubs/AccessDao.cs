@@ -1,5 +1,5 @@
 // Stand-in for the Access DAO engine (Microsoft.Office.Interop.Access.Dao.DBEngine), a COM library that no
-// registry serves and that Mono does not have. Its one caller (ABUtilityService.3.cs) compacts a copy of the
+// registry serves and that Mono does not have. Its one caller (ABUtilityService.CompanyMaintenance.cs) compacts a copy of the
 // offline Access database into a target file and then deletes the copy; here the target is a plain copy of the
 // source, so the file the caller goes on to use exists with the same content.
 using System.IO;

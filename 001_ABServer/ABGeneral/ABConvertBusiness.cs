@@ -377,7 +377,7 @@ namespace ABGeneral
             if (Named(w, "gsttaxcode")) return AbMenuMaster.mst_tax_code;
             if (Named(w, "vendorcustomer")) return AbMenuMaster.Customer;
             if (Named(w, "itemgroupwithimage", "itemgroupparent")) return AbMenuMaster.ItemGroup;
-            // Registration seeds document categories under one menu per kind (FABConfigurationService.5.cs):
+            // Registration seeds document categories under one menu per kind (FABConfigurationService.DefaultRecords.cs):
             // the sales list reads the sales kind; the list of all document categories reads every kind.
             if (Named(w, "salescategory")) return AbMenuMaster.SaleCategory;
             if (Named(w, "documentcategory")) return AbMenuMaster.None;

@@ -21,7 +21,7 @@ namespace ABGeneral
         Location = 17,
         SYSTEM = Location, // the branch of an imported invoice (FABImportService.Invoices.cs)
         STATE = 18,
-        CountryState = STATE, // the place of supply of an imported invoice and a Shopify order's state (FABImportService.Invoices.cs, ABShopifyIntegration.2.cs)
+        CountryState = STATE, // the place of supply of an imported invoice and a Shopify order's state (FABImportService.Invoices.cs, ABShopifyIntegration.Orders.cs)
         SalesParty = 19,
         ACTypeSalesParty = 23,
         BillOfMaterial = 24,

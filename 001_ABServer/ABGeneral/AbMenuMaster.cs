@@ -16,7 +16,7 @@ namespace ABGeneral
     //   3001..4000   reports; 3981..4000 the 20 custom report slots (CustomReport + 0..19)
     //   4001..4600   dashboards and widgets; 4601..5300 pages and other menus
     // Numbers the code fixes: Estimate 1 (_1_Estimate), CRM lead 150 (_150_CRM_LEAD), state 2031
-    // (City__2031, with which Zoho.2.cs looks up a state), complaint category 2073, complaint master 2074, lead stage 2088 (mst_common
+    // (City__2031, with which Zoho.CustomerVendor.cs looks up a state), complaint category 2073, complaint master 2074, lead stage 2088 (mst_common
     // master_type), customer party 2101 (Party__2101, _2101_PARTY), vendor party 2102 (Party__2102).
     // Spellings of one menu are aliases of one member.
     public enum AbMenuMaster
@@ -297,7 +297,7 @@ namespace ABGeneral
         DebitNote_Nontax = 268,
         DebitVoucher = 269,
         Delivery = 270,
-        DeliveryOrder = InterBranchIssue, // the inter-branch document a receipt is pulled from (ABDataService.33.cs) and its edit list (FormDeliveryOrder, FABDataService.EditList.cs: tr_interbranch)
+        DeliveryOrder = InterBranchIssue, // the inter-branch document a receipt is pulled from (ABDataService.PullData.cs) and its edit list (FormDeliveryOrder, FABDataService.EditList.cs: tr_interbranch)
         DeliveryVoucher = 272,
         DeliveryVoucher_v0 = 273,
         EInvoice = 274,

@@ -2881,7 +2881,7 @@ namespace ABGeneral
 
     // Nature of a ledger group (mst_ledger_group.nature_type holds the number). ABNatureType is this enum under another name:
     // its Asset is the customer (debtor) nature and Liability the supplier (creditor) nature (COAView gives them customer
-    // and supplier opening balances; ABUtilityService.6.cs selects nature_type = Customer / Supplier).
+    // and supplier opening balances; ABUtilityService.OfflineSplit.cs selects nature_type = Customer / Supplier).
     public enum AbLedgerNature
     {
         Customer = 1,
@@ -4156,8 +4156,8 @@ namespace ABGeneral
         JwelleryTagCase = 1,
     }
 
-    // The saves (FABConfigurationService.4) file rights under one name of each pair and the display
-    // (FABConfigurationService.3) reads them under the other: one value each, in the order the saves list them.
+    // The saves (FABConfigurationService.UserPermissionSave) file rights under one name of each pair and the display
+    // (FABConfigurationService.UserPermission) reads them under the other: one value each, in the order the saves list them.
     public enum UserActionType
     {
         TransactionRights = 0,

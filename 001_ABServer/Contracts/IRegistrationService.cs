@@ -24,77 +24,77 @@ namespace ABServer
     [ServiceContract]
     public interface IRegistrationService
     {
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "RegisterUser", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABServiceRetObject RegisterUser(AbICreateEnterprise subscribing_user);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebGet(UriTemplate = "GetCashewProductionInfo?vtype={vtype}&location_id={location_id}&vid={vid}&boiler_id={boiler_id}&vdate={vdate}&id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject GetCashewProductionInfo(AbMenuMaster vtype, string location_id, string vid, string boiler_id, string vdate, string id);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebGet(UriTemplate = "GetGRNPendingForCashewProduction?vtype={vtype}&location_id={location_id}&vid={vid}&boiler_id={boiler_id}&vdate={vdate}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject GetGRNPendingForCashewProduction(AbMenuMaster vtype, string location_id, string vid, string boiler_id, string vdate);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebGet(UriTemplate = "Display_CashewProductionPlanning?id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject Display_CashewProductionPlanning(string id);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_CashewProductionPlanning?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject SaveUpdate_CashewProductionPlanning(bool is_new_mode, ABGeneral.ABICashewProductionPlanning info);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebGet(UriTemplate = "Display_CashewProductionBoiling?id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject Display_CashewProductionBoiling(string id);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_CashewProductionBoiling?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject SaveUpdate_CashewProductionBoiling(bool is_new_mode, ABGeneral.ABICashewProductionBoiling info);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebGet(UriTemplate = "Display_CashewProductionCutting?id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject Display_CashewProductionCutting(string id);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebGet(UriTemplate = "Display_CashewProductionHumidityBorma?id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject Display_CashewProductionHumidityBorma(string id);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebGet(UriTemplate = "Display_CashewProductionPeeling?id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject Display_CashewProductionPeeling(string id);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebGet(UriTemplate = "Display_CashewProductionNanoGrading?id={id}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject Display_CashewProductionNanoGrading(string id);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_CashewProductionCutting?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject SaveUpdate_CashewProductionCutting(bool is_new_mode, ABGeneral.ABICashewProductionCutting info);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_CashewProductionHumidityBorma?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject SaveUpdate_CashewProductionHumidityBorma(bool is_new_mode, ABGeneral.ABICashewProductionHumidityBorma info);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_CashewProductionPeeling?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject SaveUpdate_CashewProductionPeeling(bool is_new_mode, ABGeneral.ABICashewProductionPeeling info);
 
-        // src/VeldeZa/RegistrationService.cs
+        // src/RegistrationService.cs
         [OperationContract]
         [WebInvoke(Method = "POST", UriTemplate = "SaveUpdate_CashewProductionNanoGrading?is_new_mode={is_new_mode}", BodyStyle = WebMessageBodyStyle.Bare, RequestFormat = WebMessageFormat.Json, ResponseFormat = WebMessageFormat.Json)]
         ABGeneral.ABServiceRetObject SaveUpdate_CashewProductionNanoGrading(bool is_new_mode, ABGeneral.ABICashewProductionNanoGrading info);

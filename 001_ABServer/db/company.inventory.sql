@@ -1,8 +1,8 @@
 -- The company database, inventory, production, project and POS masters the given code reads and
 -- writes with no table of their own elsewhere: coupons, job-work rates, project activity
 -- completions and pick/pack lists. Written from DataAccess.Queries.Inventory.cs,
--- FABDataService.SaveMasters.cs, FABDataService.OpeningStock.cs, ABDataService.42.cs and the pick/pack reads
--- of ABDataService.4.cs, ABDataService.12.cs and ABUtilityService.9.cs.
+-- FABDataService.SaveMasters.cs, FABDataService.OpeningStock.cs, ABDataService.Marketplaces.cs and the pick/pack reads
+-- of ABDataService.PartyInfo.cs, ABDataService.PosLookups.cs and ABUtilityService.SyncAndMessaging.cs.
 
 -- A coupon (cusage: ABCouponUsage; calculate_on: ABCouponCalculateOn; cvalue: the amount or the
 -- per cent; item_set_template_id: the items a per cent coupon is worked on).

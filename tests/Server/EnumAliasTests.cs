@@ -43,7 +43,7 @@ namespace Tests.Server
         public void DatabaseTypeNamesReachOneDatabase()
         {
             // Menu rights are saved under ABMaster (ABServiceConfiguration.ICExtension.cs) and read
-            // under ENTERPRISE (FABConfigurationService.9.cs): both the company's database.
+            // under ENTERPRISE (FABConfigurationService.CompanySetup.cs): both the company's database.
             Assert.Equal("ab038", DatabaseOf(DatabaseType.Online));
             Assert.Equal(DatabaseOf(DatabaseType.Online), DatabaseOf(DatabaseType.Online));
             // Subscriptions are read under MasterDB and the enterprise rows under Enterprise.
@@ -60,8 +60,8 @@ namespace Tests.Server
         [Fact]
         public void MenuNamesReachOneTable()
         {
-            // FABDataService.Delete.cs names the vendor master Supplier, FABUtilityService.6.cs mst_supplier;
-            // Zoho.2.cs looks a state up as City__2031, FABUtilityService.6.cs names it mst_state.
+            // FABDataService.Delete.cs names the vendor master Supplier, FABUtilityService.TableExport.cs mst_supplier;
+            // Zoho.CustomerVendor.cs looks a state up as City__2031, FABUtilityService.TableExport.cs names it mst_state.
             Assert.Equal("mst_party", TableOf(AbMenuMaster.Supplier));
             Assert.Equal(TableOf(AbMenuMaster.mst_supplier), TableOf(AbMenuMaster.Vendor));
             Assert.Equal("mst_state", TableOf(AbMenuMaster.City__2031));
@@ -78,7 +78,7 @@ namespace Tests.Server
         [Fact]
         public void StoredVtypeReadsBackUnderTheOtherName()
         {
-            // Zoho.2.cs stores a customer party as Party__2101; the other files read it as Customer.
+            // Zoho.CustomerVendor.cs stores a customer party as Party__2101; the other files read it as Customer.
             using (MySqlConnection con = Connect(DatabaseType.Online, "ab038"))
             {
                 new MySqlCommand("create temporary table t_vtype (vtype int)", con).ExecuteNonQuery();
