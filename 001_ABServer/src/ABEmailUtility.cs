@@ -826,7 +826,7 @@ namespace ABServer
 
                 if ((messageType == ABMessageType.Normal_Message || messageType == ABMessageType.Share_Document) && custom_sms)
                 {
-                    int message_count = ABConvert.ToInt32(Math.Ceiling((double)sms_message.Replace("&", "and").Length / (double)200));
+                    int message_count = ABConvert.ToInt32(Math.Ceiling((double)sms_message.Replace("&", "and").Length / 200));
 
                     if (GetSMSBalance(apiData) < message_count)
                     {
@@ -892,7 +892,7 @@ namespace ABServer
         {
             try
             {
-                int message_count = ABConvert.ToInt32(Math.Ceiling((double)message.Length / (double)160));
+                int message_count = ABConvert.ToInt32(Math.Ceiling((double)message.Length / 160));
 
                 List<SetDataInfo> lst = new List<SetDataInfo>();
 

@@ -27,7 +27,6 @@ namespace ABServer
 				string result = string.Empty;
 				WebResponse webResponse = null;
 				Stream stream = null;
-				string result2;
 				try
 				{
 					ServicePointManager.SecurityProtocol = (SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12);
@@ -63,7 +62,7 @@ namespace ABServer
 					}
 					if (dataString.Length > 0)
 					{
-						webRequest.ContentLength = (long)bytes.Length;
+						webRequest.ContentLength = bytes.Length;
 						stream = webRequest.GetRequestStream();
 						stream.Write(bytes, 0, bytes.Length);
 						stream.Close();
@@ -105,9 +104,8 @@ namespace ABServer
 					{
 						webResponse.Close();
 					}
-					result2 = result;
 				}
-				return result2;
+				return result;
 			}
 
 			internal ABServiceRetObject SavePOSOrder(APIExtendedData apiData, string order_id)
