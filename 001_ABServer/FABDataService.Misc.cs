@@ -432,7 +432,7 @@ namespace ABServer
         {
             string error;
             DataSet ds = GetMiscParam(apiData, "select integration_type from mst_tender_type where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, tender_id));
-            return ABConvert.IsEmptyDataSet(ds) ? (AbIntegrationType)0 : (AbIntegrationType)ABConvert.ToInt32(ds.Tables[0].Rows[0]["integration_type"]);
+            return ABConvert.IsEmptyDataSet(ds) ? AbIntegrationType.NotRequired : (AbIntegrationType)ABConvert.ToInt32(ds.Tables[0].Rows[0]["integration_type"]);
         }
 
         #endregion

@@ -73,7 +73,7 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.InvalidInputParameter, "Invalid GST No. " + info.gst);
                 }
                 if (string.IsNullOrWhiteSpace(info.pan)) info.pan = info.gst.Substring(2, 10);
-                if (info.gst_category == AbPartyGSTCategory.UNREGISTERED) info.gst_category = (AbPartyGSTCategory)1;
+                if (info.gst_category == AbPartyGSTCategory.UNREGISTERED) info.gst_category = AbPartyGSTCategory.Registered;
             }
             info.pan = (info.pan ?? "").Trim().ToUpperInvariant();
 
