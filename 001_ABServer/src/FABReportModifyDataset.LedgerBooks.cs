@@ -21,46 +21,46 @@ namespace ABServer
 			DataTable sourceTable = table.Copy();
 			table.Rows.Clear();
 
-			List<string> list = new List<string>();
+			List<string> seenPartyKeys = new List<string>();
 			// With the misc check set, parties are split per sub-party, so the grouping key
 			// becomes "party|sub_party".
 			bool grp_subparty = filter_data.chk_misc_1.value == "1";
-			foreach (DataRow dataRow in sourceTable.Rows)
+			foreach (DataRow sourceRow in sourceTable.Rows)
 			{
-				string text = ABConvert.ToString(dataRow["party_id"]);
+				string partyKey = ABConvert.ToString(sourceRow["party_id"]);
 				if (grp_subparty)
 				{
-					text = text + "|" + ABConvert.ToString(dataRow["sub_party_id"]);
+					partyKey = partyKey + "|" + ABConvert.ToString(sourceRow["sub_party_id"]);
 				}
 				// Each party key produces one summary row only, from its first row in the source;
 				// later rows with the same key are skipped.
-				if (!list.Contains(text))
+				if (!seenPartyKeys.Contains(partyKey))
 				{
-					list.Add(text);
-					DataRow[] array = null;
+					seenPartyKeys.Add(partyKey);
+					DataRow[] agedRows = null;
 					DataRow[] oppositeRows = null;
 					if (grp_subparty)
 					{
-						string[] keyParts = text.Split(new char[]
+						string[] keyParts = partyKey.Split(new char[]
 						{
 							'|'
 						});
 						// Customer ageing ages debit_credit 0 rows against debit_credit 1 rows,
 						// and vendor ageing the reverse. Both sets are sorted by vdate so the
 						// oldest documents are settled first.
-						array = sourceTable.Select("party_id = '" + keyParts[0] + "' and sub_party_id = '" + keyParts[1] + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 0 : 1), "vdate");
+						agedRows = sourceTable.Select("party_id = '" + keyParts[0] + "' and sub_party_id = '" + keyParts[1] + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 0 : 1), "vdate");
 						oppositeRows = sourceTable.Select("party_id = '" + keyParts[0] + "' and sub_party_id = '" + keyParts[1] + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 1 : 0), "vdate");
 					}
 					else
 					{
-						array = sourceTable.Select("party_id = '" + text + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 0 : 1), "vdate");
-						oppositeRows = sourceTable.Select("party_id = '" + text + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 1 : 0), "vdate");
+						agedRows = sourceTable.Select("party_id = '" + partyKey + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 0 : 1), "vdate");
+						oppositeRows = sourceTable.Select("party_id = '" + partyKey + "' and debit_credit = " + ((ReportType == AbMenuMaster.FormRptCustomerAgeing) ? 1 : 0), "vdate");
 					}
 
 					// The summary row starts as a copy of the first source row, and every amount
 					// column is zeroed before accumulation.
 					DataRow summaryRow = ds.Tables[0].NewRow();
-					summaryRow.ItemArray = dataRow.ItemArray;
+					summaryRow.ItemArray = sourceRow.ItemArray;
 					summaryRow["not_due"] = 0;
 					summaryRow["Ageing1"] = 0;
 					summaryRow["Ageing2"] = 0;
@@ -74,13 +74,13 @@ namespace ABServer
 					summaryRow["total_due"] = 0;
 					ds.Tables[0].Rows.Add(summaryRow);
 
-					if (array != null && array.Length > 0)
+					if (agedRows != null && agedRows.Length > 0)
 					{
-						DataRow[] documentRows = array;
+						DataRow[] documentRows = agedRows;
 						for (int i = 0; i < documentRows.Length; i++)
 						{
 							DataRow documentRow = documentRows[i];
-							double num = ABConvert.ToDouble(documentRow["amount"]);
+							double remaining = ABConvert.ToDouble(documentRow["amount"]);
 							if (oppositeRows != null && oppositeRows.Length > 0)
 							{
 								DataRow[] opposites = oppositeRows;
@@ -97,19 +97,19 @@ namespace ABServer
 										// see. Example: documents 100 then 50 against one credit
 										// of 120 leave the credit at 20 after the first, so the
 										// second shows 30 outstanding.
-										if (num >= oppositeAmount)
+										if (remaining >= oppositeAmount)
 										{
-											num -= oppositeAmount;
+											remaining -= oppositeAmount;
 											oppositeRow["amount"] = 0;
 										}
 										else
 										{
-											oppositeRow["amount"] = oppositeAmount - num;
-											num = 0.0;
+											oppositeRow["amount"] = oppositeAmount - remaining;
+											remaining = 0.0;
 										}
 										// Stop once this document is fully settled; later credits
 										// keep their amounts for the next documents.
-										if (num == 0.0)
+										if (remaining == 0.0)
 										{
 											break;
 										}
@@ -118,15 +118,15 @@ namespace ABServer
 							}
 							// Whatever part of the document is still unmatched counts as
 							// outstanding, whether or not it is due yet.
-							summaryRow["outstanding"] = ABConvert.ToDouble(summaryRow["outstanding"]) + num;
+							summaryRow["outstanding"] = ABConvert.ToDouble(summaryRow["outstanding"]) + remaining;
 
 							// A negative date_diff is not counted in total_due, though PlaceAgeing
 							// still buckets it.
 							if (ABConvert.ToInt32(documentRow["date_diff"]) >= 0)
 							{
-								summaryRow["total_due"] = ABConvert.ToDouble(summaryRow["total_due"]) + num;
+								summaryRow["total_due"] = ABConvert.ToDouble(summaryRow["total_due"]) + remaining;
 							}
-							FABReportModifyDataset.PlaceAgeing(summaryRow, ABConvert.ToInt32(documentRow["date_diff"]), num, ageing, true, "Ageing");
+							FABReportModifyDataset.PlaceAgeing(summaryRow, ABConvert.ToInt32(documentRow["date_diff"]), remaining, ageing, true, "Ageing");
 						}
 					}
 					// Credits still unused after every document has been matched are reported as
@@ -162,39 +162,39 @@ namespace ABServer
 				dataTable = ds.Tables[0].Copy();
 			}
 			DateTime dateTime = ABConvert.ToDateTimeFromString(filter_data.period_from.value, "");
-			bool flag = ABConvert.ToBool(filter_data.skip_zero.value);
-			foreach (DataRow dataRow in ds.Tables["OpeningClosing"].Rows)
+			bool skipZero = ABConvert.ToBool(filter_data.skip_zero.value);
+			foreach (DataRow partyRow in ds.Tables["OpeningClosing"].Rows)
 			{
 				// With skip_zero set, parties whose closing net is zero get neither an opening row
 				// nor any ledger rows.
-				if (!flag || ABConvert.ToDouble(dataRow["ClosingNet"]) != 0.0)
+				if (!skipZero || ABConvert.ToDouble(partyRow["ClosingNet"]) != 0.0)
 				{
 					// Ledger rows for this party in voucher order: date, then Debit_Credit
 					// descending, then voucher number.
-					DataRow[] array = dataTable.Select("PartyID = '" + dataRow["PartyID"] + "'", "VDate asc, Debit_Credit desc, VNo asc");
+					DataRow[] partyLedgerRows = dataTable.Select("PartyID = '" + partyRow["PartyID"] + "'", "VDate asc, Debit_Credit desc, VNo asc");
 
 					DataRow outputRow = ds.Tables[0].NewRow();
-					outputRow["PartyID"] = dataRow["PartyID"];
-					outputRow["party_id"] = dataRow["PartyID"];
-					outputRow["Party"] = dataRow["Party"];
-					outputRow["party_print_name"] = dataRow["party_print_name"];
-					outputRow["PartyCode"] = dataRow["PartyCode"];
-					outputRow["CellNo"] = dataRow["CellNo"];
-					outputRow["Email"] = dataRow["Email"];
-					outputRow["address"] = dataRow["address"];
-					outputRow["country_name"] = dataRow["country_name"];
-					outputRow["state_name"] = dataRow["state_name"];
-					outputRow["city_name"] = dataRow["city_name"];
-					outputRow["pin"] = dataRow["pin"];
-					outputRow["full_address"] = dataRow["full_address"];
-					outputRow["contact_person"] = dataRow["contact_person"];
-					outputRow["pan"] = dataRow["pan"];
-					outputRow["party_udf1"] = dataRow["party_udf1"];
-					outputRow["party_udf2"] = dataRow["party_udf2"];
-					outputRow["party_udf3"] = dataRow["party_udf3"];
-					outputRow["party_udf4"] = dataRow["party_udf4"];
-					outputRow["party_udf5"] = dataRow["party_udf5"];
-					outputRow["gst"] = dataRow["gst"];
+					outputRow["PartyID"] = partyRow["PartyID"];
+					outputRow["party_id"] = partyRow["PartyID"];
+					outputRow["Party"] = partyRow["Party"];
+					outputRow["party_print_name"] = partyRow["party_print_name"];
+					outputRow["PartyCode"] = partyRow["PartyCode"];
+					outputRow["CellNo"] = partyRow["CellNo"];
+					outputRow["Email"] = partyRow["Email"];
+					outputRow["address"] = partyRow["address"];
+					outputRow["country_name"] = partyRow["country_name"];
+					outputRow["state_name"] = partyRow["state_name"];
+					outputRow["city_name"] = partyRow["city_name"];
+					outputRow["pin"] = partyRow["pin"];
+					outputRow["full_address"] = partyRow["full_address"];
+					outputRow["contact_person"] = partyRow["contact_person"];
+					outputRow["pan"] = partyRow["pan"];
+					outputRow["party_udf1"] = partyRow["party_udf1"];
+					outputRow["party_udf2"] = partyRow["party_udf2"];
+					outputRow["party_udf3"] = partyRow["party_udf3"];
+					outputRow["party_udf4"] = partyRow["party_udf4"];
+					outputRow["party_udf5"] = partyRow["party_udf5"];
+					outputRow["gst"] = partyRow["gst"];
 					outputRow["vdate"] = dateTime;
 					// The leading space in " Opening" marks this as the synthetic opening row,
 					// dated at period start.
@@ -218,44 +218,44 @@ namespace ABServer
 					outputRow["attribute4_name"] = "";
 					outputRow["attribute5_name"] = "";
 
-					outputRow["Net"] = dataRow["OpeningNet"];
+					outputRow["Net"] = partyRow["OpeningNet"];
 					outputRow["Balance"] = 0;
 
 					// A non-negative opening net goes on the debit side. A negative one goes on
 					// the credit side as a positive amount.
-					if (ABConvert.ToDouble(dataRow["OpeningNet"]) >= 0.0)
+					if (ABConvert.ToDouble(partyRow["OpeningNet"]) >= 0.0)
 					{
-						outputRow["Debit"] = dataRow["OpeningNet"];
+						outputRow["Debit"] = partyRow["OpeningNet"];
 						outputRow["Credit"] = 0;
 						outputRow["Debit_Credit"] = 0;
 					}
 					else
 					{
 						outputRow["Debit"] = 0;
-						outputRow["Credit"] = -1.0 * ABConvert.ToDouble(dataRow["OpeningNet"]);
+						outputRow["Credit"] = -1.0 * ABConvert.ToDouble(partyRow["OpeningNet"]);
 						outputRow["Debit_Credit"] = 1;
 					}
 					outputRow["Debit_Credit"] = -1;
 
-					outputRow["CurNet"] = dataRow["OpeningCurNet"];
+					outputRow["CurNet"] = partyRow["OpeningCurNet"];
 					outputRow["CurBalance"] = 0;
 
-					if (ABConvert.ToDouble(dataRow["OpeningCurNet"]) >= 0.0)
+					if (ABConvert.ToDouble(partyRow["OpeningCurNet"]) >= 0.0)
 					{
-						outputRow["CurDebit"] = dataRow["OpeningCurNet"];
+						outputRow["CurDebit"] = partyRow["OpeningCurNet"];
 						outputRow["CurCredit"] = 0;
 					}
 					else
 					{
 						outputRow["CurDebit"] = 0;
-						outputRow["CurCredit"] = -1.0 * ABConvert.ToDouble(dataRow["OpeningCurNet"]);
+						outputRow["CurCredit"] = -1.0 * ABConvert.ToDouble(partyRow["OpeningCurNet"]);
 					}
 
 					ds.Tables[0].Rows.Add(outputRow);
 
-					if (array != null && array.Length > 0)
+					if (partyLedgerRows != null && partyLedgerRows.Length > 0)
 					{
-						DataRow[] ledgerRows = array;
+						DataRow[] ledgerRows = partyLedgerRows;
 						for (int i = 0; i < ledgerRows.Length; i++)
 						{
 							DataRow ledgerRow = ledgerRows[i];
@@ -278,19 +278,19 @@ namespace ABServer
 			ds.Tables[0].Columns[DescriptionColumn].MaxLength = 1000;
 			DataTable dataTable = ds.Tables[0].Copy();
 			ds.Tables[0].Rows.Clear();
-			List<string> list = new List<string>();
-			DataRow dataRow = null;
+			List<string> seenGroupIds = new List<string>();
+			DataRow outputRow = null;
 			foreach (DataRow sourceRow in dataTable.Rows)
 			{
-				string text = ABConvert.ToString(sourceRow[GroupingIDField]);
-				if (!list.Contains(text))
+				string groupId = ABConvert.ToString(sourceRow[GroupingIDField]);
+				if (!seenGroupIds.Contains(groupId))
 				{
-					list.Add(text);
-					DataRow[] array = dataTable.Select(GroupingIDField + " = '" + text + "'");
-					Dictionary<string, double> dictionary = new Dictionary<string, double>();
+					seenGroupIds.Add(groupId);
+					DataRow[] groupSourceRows = dataTable.Select(GroupingIDField + " = '" + groupId + "'");
+					Dictionary<string, double> groupTotals = new Dictionary<string, double>();
 					foreach (string totalField in TotalForFields)
 					{
-						dictionary.Add(totalField, 0.0);
+						groupTotals.Add(totalField, 0.0);
 					}
 					Dictionary<string, double> runningBalances = new Dictionary<string, double>();
 					foreach (FABReportModifyDataset.BalanceColumn balanceColumn in BalanceForFields)
@@ -298,19 +298,19 @@ namespace ABServer
 						runningBalances.Add(balanceColumn.ValueColumn, 0.0);
 					}
 					DataRow openingRow = null;
-					DataRow[] groupRows = array;
+					DataRow[] groupRows = groupSourceRows;
 					for (int i = 0; i < groupRows.Length; i++)
 					{
 						DataRow groupRow = groupRows[i];
-						dataRow = ds.Tables[0].NewRow();
-						dataRow.ItemArray = groupRow.ItemArray;
+						outputRow = ds.Tables[0].NewRow();
+						outputRow.ItemArray = groupRow.ItemArray;
 						// Opening rows are kept out of the period totals. The last one seen is
 						// remembered so it can be added back into the grand total.
 						if (ABConvert.ToString(groupRow[VNoColumn]).Trim() != "Opening" && ABConvert.ToString(groupRow[VNoColumn]).Trim() != "[Opening]")
 						{
 							foreach (string totalField in TotalForFields)
 							{
-								Dictionary<string, double> periodTotals = dictionary;
+								Dictionary<string, double> periodTotals = groupTotals;
 								string key = totalField;
 								periodTotals[key] += ABConvert.ToDouble(groupRow[totalField]);
 							}
@@ -319,57 +319,57 @@ namespace ABServer
 						{
 							openingRow = groupRow;
 						}
-						foreach (FABReportModifyDataset.BalanceColumn balanceColumn2 in BalanceForFields)
+						foreach (FABReportModifyDataset.BalanceColumn balanceColumn in BalanceForFields)
 						{
 							Dictionary<string, double> balances = runningBalances;
-							string valueColumn = balanceColumn2.ValueColumn;
+							string valueColumn = balanceColumn.ValueColumn;
 							// Running balance per group. Opening rows are included, so every row
 							// shows its cumulative balance from the opening.
-							balances[valueColumn] += ABConvert.ToDouble(groupRow[balanceColumn2.ValueColumn]);
-							dataRow[balanceColumn2.ResultColumn] = runningBalances[balanceColumn2.ValueColumn];
+							balances[valueColumn] += ABConvert.ToDouble(groupRow[balanceColumn.ValueColumn]);
+							outputRow[balanceColumn.ResultColumn] = runningBalances[balanceColumn.ValueColumn];
 						}
-						ds.Tables[0].Rows.Add(dataRow);
+						ds.Tables[0].Rows.Add(outputRow);
 					}
-					if (array != null && array.Length > 0)
+					if (groupSourceRows != null && groupSourceRows.Length > 0)
 					{
-						dataRow = ds.Tables[0].NewRow();
-						dataRow[GroupingIDField] = array[0][GroupingIDField];
+						outputRow = ds.Tables[0].NewRow();
+						outputRow[GroupingIDField] = groupSourceRows[0][GroupingIDField];
 						foreach (string nameField in GroupingNameFields)
 						{
-							dataRow[nameField] = array[0][nameField];
+							outputRow[nameField] = groupSourceRows[0][nameField];
 						}
-						dataRow[VNoColumn] = "";
-						dataRow[DescriptionColumn] = "Total : For the period";
-						dataRow[VoucherIDColumn] = Guid.NewGuid();
+						outputRow[VNoColumn] = "";
+						outputRow[DescriptionColumn] = "Total : For the period";
+						outputRow[VoucherIDColumn] = Guid.NewGuid();
 						if (!string.IsNullOrWhiteSpace(VDateColumn))
 						{
-							dataRow[VDateColumn] = ABConvert.ToDateTimeFromString(filter_data.period_to.value, "");
+							outputRow[VDateColumn] = ABConvert.ToDateTimeFromString(filter_data.period_to.value, "");
 						}
 						foreach (string totalField in TotalForFields)
 						{
-							dataRow[totalField] = dictionary[totalField];
+							outputRow[totalField] = groupTotals[totalField];
 						}
-						foreach (FABReportModifyDataset.BalanceColumn balanceColumn3 in BalanceForFields)
+						foreach (FABReportModifyDataset.BalanceColumn balanceColumn in BalanceForFields)
 						{
 							// The period-total row carries zero in the balance columns.
-							dataRow[balanceColumn3.ResultColumn] = 0;
+							outputRow[balanceColumn.ResultColumn] = 0;
 						}
 						// RowType marks the two appended rows as totals so the report can style
 						// them apart from voucher rows.
-						dataRow["RowType"] = AbReportRowType.Total.GetHashCode();
-						ds.Tables[0].Rows.Add(dataRow);
-						dataRow = ds.Tables[0].NewRow();
-						dataRow[GroupingIDField] = array[0][GroupingIDField];
+						outputRow["RowType"] = AbReportRowType.Total.GetHashCode();
+						ds.Tables[0].Rows.Add(outputRow);
+						outputRow = ds.Tables[0].NewRow();
+						outputRow[GroupingIDField] = groupSourceRows[0][GroupingIDField];
 						foreach (string nameField in GroupingNameFields)
 						{
-							dataRow[nameField] = array[0][nameField];
+							outputRow[nameField] = groupSourceRows[0][nameField];
 						}
-						dataRow[VNoColumn] = "";
-						dataRow[DescriptionColumn] = "Grand Total";
-						dataRow[VoucherIDColumn] = Guid.NewGuid();
+						outputRow[VNoColumn] = "";
+						outputRow[DescriptionColumn] = "Grand Total";
+						outputRow[VoucherIDColumn] = Guid.NewGuid();
 						if (!string.IsNullOrWhiteSpace(VDateColumn))
 						{
-							dataRow[VDateColumn] = ABConvert.ToDateTimeFromString(filter_data.period_to.value, "");
+							outputRow[VDateColumn] = ABConvert.ToDateTimeFromString(filter_data.period_to.value, "");
 						}
 						foreach (string totalField in TotalForFields)
 						{
@@ -377,24 +377,24 @@ namespace ABServer
 							{
 								// Grand total = period total + opening amounts. Example: opening
 								// 500 and period receipts 200 give 700.
-								dataRow[totalField] = dictionary[totalField] + ABConvert.ToDouble(openingRow[totalField]);
+								outputRow[totalField] = groupTotals[totalField] + ABConvert.ToDouble(openingRow[totalField]);
 							}
 							else
 							{
-								dataRow[totalField] = dictionary[totalField];
+								outputRow[totalField] = groupTotals[totalField];
 							}
 						}
-						foreach (FABReportModifyDataset.BalanceColumn balanceColumn4 in BalanceForFields)
+						foreach (FABReportModifyDataset.BalanceColumn balanceColumn in BalanceForFields)
 						{
 							// The grand-total row holds the final running balance, except for the
 							// currency balance columns, which are left empty.
-							if (!(balanceColumn4.ResultColumn == "cur_Balance") && !(balanceColumn4.ResultColumn == "CurBalance"))
+							if (!(balanceColumn.ResultColumn == "cur_Balance") && !(balanceColumn.ResultColumn == "CurBalance"))
 							{
-								dataRow[balanceColumn4.ResultColumn] = runningBalances[balanceColumn4.ValueColumn];
+								outputRow[balanceColumn.ResultColumn] = runningBalances[balanceColumn.ValueColumn];
 							}
 						}
-						dataRow["RowType"] = AbReportRowType.Total.GetHashCode();
-						ds.Tables[0].Rows.Add(dataRow);
+						outputRow["RowType"] = AbReportRowType.Total.GetHashCode();
+						ds.Tables[0].Rows.Add(outputRow);
 					}
 				}
 			}
@@ -406,22 +406,22 @@ namespace ABServer
 			{
 				return;
 			}
-			string text = "";
-			DataSet misc = FABDataService.GetMisc(apiData, new Query("\r\nselect tr_bom.finish_item_id, tr_bom.finish_qty, tr_bom.rm_item_id, rm_item.name as rm_item_name, rm_item.code as rm_item_code, rm_item.udf1 as rm_item_master_udf1, rm_item.udf2 as rm_item_master_udf2, rm_item.udf3 as rm_item_master_udf3, rm_item.udf4 as rm_item_master_udf4, rm_item.udf5 as rm_item_master_udf5, rm_item.minimum_level as rm_item_min_level, tr_bom.rm_sub_item_id, rm_sub_item.name as rm_sub_item_name, tr_bom.rm_qty, 0.1 as req_qty \r\nfrom tr_bom \r\nleft outer join mst_item rm_item on rm_item.id = tr_bom.rm_item_id \r\nleft outer join mst_sub_item rm_sub_item on rm_sub_item.id = tr_bom.rm_sub_item_id \r\nwhere tr_bom.enterprise_id = '" + apiData.enterprise_id + "' and tr_bom.company_id = '" + apiData.company_id + "' ", "\r\nselect tr_bom.finish_item_id, tr_bom.finish_qty, tr_bom.rm_item_id, rm_item.name as rm_item_name, rm_item.code as rm_item_code, rm_item.udf1 as rm_item_master_udf1, rm_item.udf2 as rm_item_master_udf2, rm_item.udf3 as rm_item_master_udf3, rm_item.udf4 as rm_item_master_udf4, rm_item.udf5 as rm_item_master_udf5, rm_item.minimum_level as rm_item_min_level, tr_bom.rm_sub_item_id, rm_sub_item.name as rm_sub_item_name, tr_bom.rm_qty, 0.1 as req_qty \r\nfrom ((tr_bom \r\nleft outer join mst_item rm_item on rm_item.id = tr_bom.rm_item_id) \r\nleft outer join mst_sub_item rm_sub_item on rm_sub_item.id = tr_bom.rm_sub_item_id) \r\nwhere tr_bom.enterprise_id = '" + apiData.enterprise_id + "' and tr_bom.company_id = '" + apiData.company_id + "' "), DatabaseType.Online, out text, true);
+			string error = "";
+			DataSet misc = FABDataService.GetMisc(apiData, new Query("\r\nselect tr_bom.finish_item_id, tr_bom.finish_qty, tr_bom.rm_item_id, rm_item.name as rm_item_name, rm_item.code as rm_item_code, rm_item.udf1 as rm_item_master_udf1, rm_item.udf2 as rm_item_master_udf2, rm_item.udf3 as rm_item_master_udf3, rm_item.udf4 as rm_item_master_udf4, rm_item.udf5 as rm_item_master_udf5, rm_item.minimum_level as rm_item_min_level, tr_bom.rm_sub_item_id, rm_sub_item.name as rm_sub_item_name, tr_bom.rm_qty, 0.1 as req_qty \r\nfrom tr_bom \r\nleft outer join mst_item rm_item on rm_item.id = tr_bom.rm_item_id \r\nleft outer join mst_sub_item rm_sub_item on rm_sub_item.id = tr_bom.rm_sub_item_id \r\nwhere tr_bom.enterprise_id = '" + apiData.enterprise_id + "' and tr_bom.company_id = '" + apiData.company_id + "' ", "\r\nselect tr_bom.finish_item_id, tr_bom.finish_qty, tr_bom.rm_item_id, rm_item.name as rm_item_name, rm_item.code as rm_item_code, rm_item.udf1 as rm_item_master_udf1, rm_item.udf2 as rm_item_master_udf2, rm_item.udf3 as rm_item_master_udf3, rm_item.udf4 as rm_item_master_udf4, rm_item.udf5 as rm_item_master_udf5, rm_item.minimum_level as rm_item_min_level, tr_bom.rm_sub_item_id, rm_sub_item.name as rm_sub_item_name, tr_bom.rm_qty, 0.1 as req_qty \r\nfrom ((tr_bom \r\nleft outer join mst_item rm_item on rm_item.id = tr_bom.rm_item_id) \r\nleft outer join mst_sub_item rm_sub_item on rm_sub_item.id = tr_bom.rm_sub_item_id) \r\nwhere tr_bom.enterprise_id = '" + apiData.enterprise_id + "' and tr_bom.company_id = '" + apiData.company_id + "' "), DatabaseType.Online, out error, true);
 			if (AbValidateData.IsNotValidDataSet(misc))
 			{
 				return;
 			}
-			Dictionary<string, AbBOMInfo> dictionary = new Dictionary<string, AbBOMInfo>();
-			foreach (DataRow dataRow in ds.Tables[0].Rows)
+			Dictionary<string, AbBOMInfo> bomByDetail = new Dictionary<string, AbBOMInfo>();
+			foreach (DataRow orderRow in ds.Tables[0].Rows)
 			{
-				string key = ABConvert.ToString(dataRow["detail_id"]);
+				string key = ABConvert.ToString(orderRow["detail_id"]);
 				// One BOM explosion per order detail, computed from its pending quantity before
 				// the table is cleared.
-				if (!dictionary.ContainsKey(key))
+				if (!bomByDetail.ContainsKey(key))
 				{
-					AbBOMInfo bom = FABReportModifyDataset.GetBOM(ABConvert.ToString(dataRow["item_id"]), ABConvert.ToDouble(dataRow["pending_qty"]), misc.Tables[0], 0, dataRow, "item_name", "item_code");
-					dictionary.Add(key, bom);
+					AbBOMInfo bom = FABReportModifyDataset.GetBOM(ABConvert.ToString(orderRow["item_id"]), ABConvert.ToDouble(orderRow["pending_qty"]), misc.Tables[0], 0, orderRow, "item_name", "item_code");
+					bomByDetail.Add(key, bom);
 				}
 			}
 			// The copy keeps the original rows. The new columns are added only to the cleared
@@ -437,11 +437,11 @@ namespace ABServer
 			{
 				// Each order row is repeated once for each raw material in its BOM. A detail with
 				// no materials produces no rows.
-				using (List<AbItemDetail>.Enumerator enumerator2 = dictionary[ABConvert.ToString(orderRow["detail_id"])].rm_detail.GetEnumerator())
+				using (List<AbItemDetail>.Enumerator materialEnumerator = bomByDetail[ABConvert.ToString(orderRow["detail_id"])].rm_detail.GetEnumerator())
 				{
-					while (enumerator2.MoveNext())
+					while (materialEnumerator.MoveNext())
 					{
-						AbItemDetail rm_item = enumerator2.Current;
+						AbItemDetail rm_item = materialEnumerator.Current;
 						DataRow materialRow = ds.Tables[0].NewRow();
 						materialRow.ItemArray = orderRow.ItemArray;
 						materialRow["rm_item_id"] = rm_item.item.id;
@@ -470,53 +470,53 @@ namespace ABServer
 			}
 			DataTable dataTable = ds.Tables[0].Copy();
 			ds.Tables[0].Rows.Clear();
-			List<string> list = new List<string>();
-			foreach (DataRow dataRow in dataTable.Rows)
+			List<string> seenDetailIds = new List<string>();
+			foreach (DataRow sourceRow in dataTable.Rows)
 			{
-				string text = ABConvert.ToString(dataRow["detail_id"]);
-				if (!list.Contains(text))
+				string detailId = ABConvert.ToString(sourceRow["detail_id"]);
+				if (!seenDetailIds.Contains(detailId))
 				{
-					list.Add(text);
+					seenDetailIds.Add(detailId);
 					// Rows of one detail sorted by md_value2, which gives one matrix row per
 					// distinct md_value2.
-					DataRow[] array = dataTable.Select("detail_id = '" + text + "'", "md_value2");
+					DataRow[] detailRows = dataTable.Select("detail_id = '" + detailId + "'", "md_value2");
 					// The first output row for a detail is a header whose md_value1_colN cells
 					// hold the column captions.
 					DataRow matrixRow = ds.Tables[0].NewRow();
-					matrixRow.ItemArray = dataRow.ItemArray;
+					matrixRow.ItemArray = sourceRow.ItemArray;
 					ds.Tables[0].Rows.Add(matrixRow);
-					Dictionary<string, string> dictionary = new Dictionary<string, string>();
-					int num = 1;
-					foreach (DataRow detailRow in array)
+					Dictionary<string, string> columnByMdValue1 = new Dictionary<string, string>();
+					int nextColumn = 1;
+					foreach (DataRow detailRow in detailRows)
 					{
 						string key = ABConvert.ToString(detailRow["md_value1"]);
-						if (!dictionary.ContainsKey(key) && num <= 10)
+						if (!columnByMdValue1.ContainsKey(key) && nextColumn <= 10)
 						{
-							matrixRow["md_value1_col" + num] = key;
-							dictionary.Add(key, "md_value1_col" + num);
-							num++;
+							matrixRow["md_value1_col" + nextColumn] = key;
+							columnByMdValue1.Add(key, "md_value1_col" + nextColumn);
+							nextColumn++;
 						}
 					}
 					List<string> matrixRowKeys = new List<string>();
-					foreach (DataRow detailRow in array)
+					foreach (DataRow detailRow in detailRows)
 					{
 						string mdValue2 = ABConvert.ToString(detailRow["md_value2"]);
-						string key2 = ABConvert.ToString(detailRow["md_value1"]);
+						string mdValue1 = ABConvert.ToString(detailRow["md_value1"]);
 						// A new matrix row is started only when md_value2 changes. Later rows with
 						// the same md_value2 fill cells of that same row.
 						if (!matrixRowKeys.Contains(mdValue2))
 						{
 							matrixRowKeys.Add(mdValue2);
 							matrixRow = ds.Tables[0].NewRow();
-							matrixRow.ItemArray = dataRow.ItemArray;
+							matrixRow.ItemArray = sourceRow.ItemArray;
 							matrixRow["md_value2_col"] = mdValue2;
 							ds.Tables[0].Rows.Add(matrixRow);
 						}
 						// The quantity is placed in the column mapped to this md_value1. A
 						// repeated pair overwrites the earlier value rather than adding to it.
-						if (dictionary.ContainsKey(key2))
+						if (columnByMdValue1.ContainsKey(mdValue1))
 						{
-							matrixRow[dictionary[key2]] = ABConvert.ToDouble(detailRow["md_qty"]);
+							matrixRow[columnByMdValue1[mdValue1]] = ABConvert.ToDouble(detailRow["md_qty"]);
 						}
 					}
 				}
