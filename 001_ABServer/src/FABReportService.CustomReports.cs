@@ -24,169 +24,169 @@ namespace ABServer
 			}
 			AbICompanyBasicInformation companyBasicSetup = ServerStatic.GetCompanyBasicSetup(extendedData);
 			AbICompanyGeneralSetup companyGeneralSetup = ServerStatic.GetCompanyGeneralSetup(extendedData);
-			string text = string.Empty;
-			text = text + "<formData>" + Environment.NewLine;
-			text = text + "     <VATRETURN>" + Environment.NewLine;
-			text = text + "     <bo>CM-VATRETURN</bo>" + Environment.NewLine;
-			text = text + "     <receiveDate>" + DateTime.Now.ToString("yyyy-MM-dd") + "</receiveDate>" + Environment.NewLine;
-			text = text + "     <formType>C1OR</formType>" + Environment.NewLine;
-			text = text + "     <taxablePersonDetails>" + Environment.NewLine;
-			text = text + "         <trn>" + System.Security.SecurityElement.Escape(companyBasicSetup.vat_gst_no) + "</trn>" + Environment.NewLine;
-			text = text + "         <tan>" + System.Security.SecurityElement.Escape(companyBasicSetup.tan) + "</tan>" + Environment.NewLine;
-			text = text + "         <taan>" + System.Security.SecurityElement.Escape(companyBasicSetup.pf_no) + "</taan>" + Environment.NewLine;
-			text = text + "         </taxablePersonDetails>" + Environment.NewLine;
-			text = text + "     <vatReturnPeriod>" + Environment.NewLine;
-			object obj = text;
-			text = string.Concat(obj, "         <vatReturnPeriod>", ABConvert.ToDateTimeFromString(filter_data.period_from.value, "").ToString("MMM yyyy"), "</vatReturnPeriod>", Environment.NewLine);
-			obj = text;
-			text = string.Concat(obj, "         <year>", ABConvert.ToDateTimeFromString(companyGeneralSetup.financial_period.from_date, "").ToString("yyyy"), "</year>", Environment.NewLine);
-			text = text + "     </vatReturnPeriod>" + Environment.NewLine;
+			string xml = string.Empty;
+			xml = xml + "<formData>" + Environment.NewLine;
+			xml = xml + "     <VATRETURN>" + Environment.NewLine;
+			xml = xml + "     <bo>CM-VATRETURN</bo>" + Environment.NewLine;
+			xml = xml + "     <receiveDate>" + DateTime.Now.ToString("yyyy-MM-dd") + "</receiveDate>" + Environment.NewLine;
+			xml = xml + "     <formType>C1OR</formType>" + Environment.NewLine;
+			xml = xml + "     <taxablePersonDetails>" + Environment.NewLine;
+			xml = xml + "         <trn>" + System.Security.SecurityElement.Escape(companyBasicSetup.vat_gst_no) + "</trn>" + Environment.NewLine;
+			xml = xml + "         <tan>" + System.Security.SecurityElement.Escape(companyBasicSetup.tan) + "</tan>" + Environment.NewLine;
+			xml = xml + "         <taan>" + System.Security.SecurityElement.Escape(companyBasicSetup.pf_no) + "</taan>" + Environment.NewLine;
+			xml = xml + "         </taxablePersonDetails>" + Environment.NewLine;
+			xml = xml + "     <vatReturnPeriod>" + Environment.NewLine;
+			object xmlSoFar = xml;
+			xml = string.Concat(xmlSoFar, "         <vatReturnPeriod>", ABConvert.ToDateTimeFromString(filter_data.period_from.value, "").ToString("MMM yyyy"), "</vatReturnPeriod>", Environment.NewLine);
+			xmlSoFar = xml;
+			xml = string.Concat(xmlSoFar, "         <year>", ABConvert.ToDateTimeFromString(companyGeneralSetup.financial_period.from_date, "").ToString("yyyy"), "</year>", Environment.NewLine);
+			xml = xml + "     </vatReturnPeriod>" + Environment.NewLine;
 			AbMenuMaster mENU_VATRETURN = AbMenuMaster.MENU_VATRETURN;
 			result = GetReportData(extendedData, mENU_VATRETURN.GetHashCode(), filter_data);
 			dataTable = (offlineparameters.offlinemode ? result.objDataTable : ABConvert.JsonToDataTable(result));
-			DataRow[] array = null;
-			text += "     <outputSales>" + Environment.NewLine;
-			array = dataTable.Select("row_index = 1");
-			if (array != null && array.Length != 0)
+			DataRow[] sectionRows = null;
+			xml += "     <outputSales>" + Environment.NewLine;
+			sectionRows = dataTable.Select("row_index = 1");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				DataRow[] stateSalesRows = array;
+				DataRow[] stateSalesRows = sectionRows;
 				foreach (DataRow row in stateSalesRows)
 				{
-					text += GetVatReturnNode("         ", ABConvert.ToString(row["state_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row);
+					xml += GetVatReturnNode("         ", ABConvert.ToString(row["state_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row);
 				}
 			}
-			array = dataTable.Select("row_index = 2");
-			if (array != null && array.Length != 0)
+			sectionRows = dataTable.Select("row_index = 2");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text += GetVatReturnNode("         ", "supRev", "Amount", "VATA", "Adjust", array[0]);
+				xml += GetVatReturnNode("         ", "supRev", "Amount", "VATA", "Adjust", sectionRows[0]);
 			}
-			array = dataTable.Select("row_index = 3");
-			if (array != null && array.Length != 0)
+			sectionRows = dataTable.Select("row_index = 3");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text += GetVatReturnNode("         ", "zeroSupplies", "Amount", "VATA", "Adjust", array[0]);
+				xml += GetVatReturnNode("         ", "zeroSupplies", "Amount", "VATA", "Adjust", sectionRows[0]);
 			}
-			array = dataTable.Select("row_index = 4");
-			if (array != null && array.Length != 0)
+			sectionRows = dataTable.Select("row_index = 4");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text += GetVatReturnNode("         ", "zeroRateGCC", "Amount", "VATA", "Adjust", array[0]);
+				xml += GetVatReturnNode("         ", "zeroRateGCC", "Amount", "VATA", "Adjust", sectionRows[0]);
 			}
-			array = dataTable.Select("row_index = 5");
-			if (array != null && array.Length != 0)
+			sectionRows = dataTable.Select("row_index = 5");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text += GetVatReturnNode("         ", "exemptGoods", "Amount", "VATA", "Adjust", array[0]);
+				xml += GetVatReturnNode("         ", "exemptGoods", "Amount", "VATA", "Adjust", sectionRows[0]);
 			}
-			array = dataTable.Select("row_index = 7");
-			if (array != null && array.Length != 0)
+			sectionRows = dataTable.Select("row_index = 7");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text += GetVatReturnNode("         ", "amend", "Amount", "VATA", "Adjust", array[0]);
+				xml += GetVatReturnNode("         ", "amend", "Amount", "VATA", "Adjust", sectionRows[0]);
 			}
-			text = text + "     </outputSales>" + Environment.NewLine;
-			text = text + "     <inputPurchases>" + Environment.NewLine;
-			array = dataTable.Select("row_index = 9");
-			if (array != null && array.Length != 0)
+			xml = xml + "     </outputSales>" + Environment.NewLine;
+			xml = xml + "     <inputPurchases>" + Environment.NewLine;
+			sectionRows = dataTable.Select("row_index = 9");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text += GetVatReturnNode("         ", "standardRate", "ReceiveAmount", "RecoverableVAT", "Adjustments", array[0]);
+				xml += GetVatReturnNode("         ", "standardRate", "ReceiveAmount", "RecoverableVAT", "Adjustments", sectionRows[0]);
 			}
-			array = dataTable.Select("row_index = 10");
-			if (array != null && array.Length != 0)
+			sectionRows = dataTable.Select("row_index = 10");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text += GetVatReturnNode("         ", "supplies", "SubjectReverseAmount", "ReverseRecoverable", "ReverseAdjust", array[0]);
+				xml += GetVatReturnNode("         ", "supplies", "SubjectReverseAmount", "ReverseRecoverable", "ReverseAdjust", sectionRows[0]);
 			}
-			array = dataTable.Select("row_index = 11");
-			if (array != null && array.Length != 0)
+			sectionRows = dataTable.Select("row_index = 11");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text += GetVatReturnNode("         ", "amend", "Amount", "RecoverVATA", "Adjust", array[0]);
+				xml += GetVatReturnNode("         ", "amend", "Amount", "RecoverVATA", "Adjust", sectionRows[0]);
 			}
-			text = text + "     </inputPurchases>" + Environment.NewLine;
-			text = text + "     <netVATDue>" + Environment.NewLine;
-			text = text + "         <vatRefundCheck>Y</vatRefundCheck>" + Environment.NewLine;
-			text = text + "     </netVATDue>" + Environment.NewLine;
-			text = text + "     <profitMarginScheme>" + Environment.NewLine;
-			text = text + "         <profitMarginFlag>Y</profitMarginFlag>" + Environment.NewLine;
-			text = text + "     </profitMarginScheme>" + Environment.NewLine;
-			text = text + "     <goodsTransferedGCC>" + Environment.NewLine;
-			array = dataTable.Select("row_index = 16");
-			if (array != null && array.Length != 0)
+			xml = xml + "     </inputPurchases>" + Environment.NewLine;
+			xml = xml + "     <netVATDue>" + Environment.NewLine;
+			xml = xml + "         <vatRefundCheck>Y</vatRefundCheck>" + Environment.NewLine;
+			xml = xml + "     </netVATDue>" + Environment.NewLine;
+			xml = xml + "     <profitMarginScheme>" + Environment.NewLine;
+			xml = xml + "         <profitMarginFlag>Y</profitMarginFlag>" + Environment.NewLine;
+			xml = xml + "     </profitMarginScheme>" + Environment.NewLine;
+			xml = xml + "     <goodsTransferedGCC>" + Environment.NewLine;
+			sectionRows = dataTable.Select("row_index = 16");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				DataRow[] gccTransferRows = array;
+				DataRow[] gccTransferRows = sectionRows;
 				foreach (DataRow row2 in gccTransferRows)
 				{
-					text += GetVatReturnNode("         ", ABConvert.ToString(row2["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row2);
+					xml += GetVatReturnNode("         ", ABConvert.ToString(row2["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row2);
 				}
 			}
-			text = text + "     </goodsTransferedGCC>" + Environment.NewLine;
-			text = text + "     <vataPaidViaAgent>" + Environment.NewLine;
-			array = dataTable.Select("row_index = 17");
-			if (array != null && array.Length != 0)
+			xml = xml + "     </goodsTransferedGCC>" + Environment.NewLine;
+			xml = xml + "     <vataPaidViaAgent>" + Environment.NewLine;
+			sectionRows = dataTable.Select("row_index = 17");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				text = text + "         <agentPaidOnBehalf>Y</agentPaidOnBehalf>" + Environment.NewLine;
-				DataRow[] agentPaidRows = array;
+				xml = xml + "         <agentPaidOnBehalf>Y</agentPaidOnBehalf>" + Environment.NewLine;
+				DataRow[] agentPaidRows = sectionRows;
 				foreach (DataRow row3 in agentPaidRows)
 				{
-					text += GetVatReturnNode("         ", ABConvert.ToString(row3["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row3);
+					xml += GetVatReturnNode("         ", ABConvert.ToString(row3["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row3);
 				}
 			}
-			text = text + "     </vataPaidViaAgent>" + Environment.NewLine;
-			text = text + "     <transportOwnGoodsGCC>" + Environment.NewLine;
-			array = dataTable.Select("row_index = 18");
-			if (array != null && array.Length != 0)
+			xml = xml + "     </vataPaidViaAgent>" + Environment.NewLine;
+			xml = xml + "     <transportOwnGoodsGCC>" + Environment.NewLine;
+			sectionRows = dataTable.Select("row_index = 18");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				DataRow[] ownGoodsTransportRows = array;
+				DataRow[] ownGoodsTransportRows = sectionRows;
 				foreach (DataRow row4 in ownGoodsTransportRows)
 				{
-					text += GetVatReturnNode("         ", ABConvert.ToString(row4["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row4);
+					xml += GetVatReturnNode("         ", ABConvert.ToString(row4["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row4);
 				}
 			}
-			text = text + "     </transportOwnGoodsGCC>" + Environment.NewLine;
-			text = text + "     <recoverableVATPaidGCC>" + Environment.NewLine;
-			array = dataTable.Select("row_index = 19");
-			if (array != null && array.Length != 0)
+			xml = xml + "     </transportOwnGoodsGCC>" + Environment.NewLine;
+			xml = xml + "     <recoverableVATPaidGCC>" + Environment.NewLine;
+			sectionRows = dataTable.Select("row_index = 19");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				DataRow[] recoverableVatRows = array;
+				DataRow[] recoverableVatRows = sectionRows;
 				foreach (DataRow row5 in recoverableVatRows)
 				{
-					text += GetVatReturnNode("         ", ABConvert.ToString(row5["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row5);
+					xml += GetVatReturnNode("         ", ABConvert.ToString(row5["country_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row5);
 				}
 			}
-			text = text + "     </recoverableVATPaidGCC>" + Environment.NewLine;
-			text = text + "     <relevantDocuments>" + Environment.NewLine;
-			text = text + "         <relevantDocumentGroup>" + Environment.NewLine;
-			text = text + "             <relevantDocumentGroupList>" + Environment.NewLine;
-			text = text + "                 <description></description>" + Environment.NewLine;
-			text = text + "                 <documentUpload></documentUpload>" + Environment.NewLine;
-			text = text + "             </relevantDocumentGroupList>" + Environment.NewLine;
-			text = text + "         </relevantDocumentGroup>" + Environment.NewLine;
-			text = text + "     </relevantDocuments>" + Environment.NewLine;
-			text = text + "     <touristRefund>" + Environment.NewLine;
-			array = dataTable.Select("row_index = 20");
-			if (array != null && array.Length != 0)
+			xml = xml + "     </recoverableVATPaidGCC>" + Environment.NewLine;
+			xml = xml + "     <relevantDocuments>" + Environment.NewLine;
+			xml = xml + "         <relevantDocumentGroup>" + Environment.NewLine;
+			xml = xml + "             <relevantDocumentGroupList>" + Environment.NewLine;
+			xml = xml + "                 <description></description>" + Environment.NewLine;
+			xml = xml + "                 <documentUpload></documentUpload>" + Environment.NewLine;
+			xml = xml + "             </relevantDocumentGroupList>" + Environment.NewLine;
+			xml = xml + "         </relevantDocumentGroup>" + Environment.NewLine;
+			xml = xml + "     </relevantDocuments>" + Environment.NewLine;
+			xml = xml + "     <touristRefund>" + Environment.NewLine;
+			sectionRows = dataTable.Select("row_index = 20");
+			if (sectionRows != null && sectionRows.Length != 0)
 			{
-				DataRow[] touristRefundRows = array;
+				DataRow[] touristRefundRows = sectionRows;
 				foreach (DataRow row6 in touristRefundRows)
 				{
-					text += GetVatReturnNode("         ", ABConvert.ToString(row6["state_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row6);
+					xml += GetVatReturnNode("         ", ABConvert.ToString(row6["state_name"]).Replace(" ", ""), "Amount", "VATA", "Adjust", row6);
 				}
 			}
-			text = text + "     </touristRefund>" + Environment.NewLine;
-			text = text + "     <declaration>" + Environment.NewLine;
-			text = text + "         <confirmDeclaration>Y</confirmDeclaration>" + Environment.NewLine;
-			text = text + "     </declaration>" + Environment.NewLine;
-			text = text + "     <signatory>" + Environment.NewLine;
-			text = text + "         <onlineUserDeclaration>Y</onlineUserDeclaration>" + Environment.NewLine;
-			text = text + "         <nameEnglish>" + System.Security.SecurityElement.Escape(companyBasicSetup.company_name) + "</nameEnglish>" + Environment.NewLine;
-			text = text + "         <nameArabic>" + System.Security.SecurityElement.Escape(companyBasicSetup.print_name) + "</nameArabic>" + Environment.NewLine;
-			text = text + "         <emiratesIdNumber></emiratesIdNumber>" + Environment.NewLine;
-			text = text + "         <passportNumber></passportNumber>" + Environment.NewLine;
-			text = text + "         <mobileCountry></mobileCountry>" + Environment.NewLine;
-			text = text + "         <mobileNumber>" + System.Security.SecurityElement.Escape(companyBasicSetup.address.phone) + "</mobileNumber>" + Environment.NewLine;
-			text = text + "         <emailAddress>" + System.Security.SecurityElement.Escape(companyBasicSetup.address.email) + "</emailAddress>" + Environment.NewLine;
-			text = text + "         <date>" + DateTime.Now.ToString("yyyy-MM-dd") + "</date>" + Environment.NewLine;
-			text = text + "     </signatory>" + Environment.NewLine;
-			text = text + "     <maintenance>" + Environment.NewLine;
-			text = text + "         <onlineUserId>Y</onlineUserId>" + Environment.NewLine;
-			text = text + "     </maintenance>" + Environment.NewLine;
-			text = text + "     </VATRETURN>" + Environment.NewLine;
-			text = text + "</formData>" + Environment.NewLine;
+			xml = xml + "     </touristRefund>" + Environment.NewLine;
+			xml = xml + "     <declaration>" + Environment.NewLine;
+			xml = xml + "         <confirmDeclaration>Y</confirmDeclaration>" + Environment.NewLine;
+			xml = xml + "     </declaration>" + Environment.NewLine;
+			xml = xml + "     <signatory>" + Environment.NewLine;
+			xml = xml + "         <onlineUserDeclaration>Y</onlineUserDeclaration>" + Environment.NewLine;
+			xml = xml + "         <nameEnglish>" + System.Security.SecurityElement.Escape(companyBasicSetup.company_name) + "</nameEnglish>" + Environment.NewLine;
+			xml = xml + "         <nameArabic>" + System.Security.SecurityElement.Escape(companyBasicSetup.print_name) + "</nameArabic>" + Environment.NewLine;
+			xml = xml + "         <emiratesIdNumber></emiratesIdNumber>" + Environment.NewLine;
+			xml = xml + "         <passportNumber></passportNumber>" + Environment.NewLine;
+			xml = xml + "         <mobileCountry></mobileCountry>" + Environment.NewLine;
+			xml = xml + "         <mobileNumber>" + System.Security.SecurityElement.Escape(companyBasicSetup.address.phone) + "</mobileNumber>" + Environment.NewLine;
+			xml = xml + "         <emailAddress>" + System.Security.SecurityElement.Escape(companyBasicSetup.address.email) + "</emailAddress>" + Environment.NewLine;
+			xml = xml + "         <date>" + DateTime.Now.ToString("yyyy-MM-dd") + "</date>" + Environment.NewLine;
+			xml = xml + "     </signatory>" + Environment.NewLine;
+			xml = xml + "     <maintenance>" + Environment.NewLine;
+			xml = xml + "         <onlineUserId>Y</onlineUserId>" + Environment.NewLine;
+			xml = xml + "     </maintenance>" + Environment.NewLine;
+			xml = xml + "     </VATRETURN>" + Environment.NewLine;
+			xml = xml + "</formData>" + Environment.NewLine;
 			result.Message = empty;
 			string fileName = string.Empty;
 			DateTime dateTime = ABConvert.ToDateTimeFromString(filter_data.period_from.value, "");
@@ -195,7 +195,7 @@ namespace ABServer
 			fileName = fileName + dateTime.Year + dateTime.Month.ToString("D2") + dateTime.Day.ToString("D2") + "_";
 			fileName += "VATReturn_.xml";
 			result.IDValue = fileName;
-			result.JsonDataTable = text;
+			result.JsonDataTable = xml;
 			return AbGeneralFunction.ReturnOK(result);
 		}
 
@@ -230,24 +230,24 @@ namespace ABServer
 			{
 				return string.Empty;
 			}
-			string[] array = query.Split(new char[1] { '{' });
+			string[] segments = query.Split(new char[1] { '{' });
 			// Longer names first, so that @ITEM_GROUP is not taken for @ITEM.
 			Array values = Enum.GetValues(typeof(AbReportControlType)).Cast<AbReportControlType>().OrderByDescending(v => v.ToString().Length).ToArray();
-			for (int i = 1; i < array.Length; i++)
+			for (int i = 1; i < segments.Length; i++)
 			{
-				string text = array[i].Split(new char[1] { '}' })[0];
+				string placeholder = segments[i].Split(new char[1] { '}' })[0];
 				if (filter_data == null)
 				{
-					query = query.Replace("{" + text + "}", "");
+					query = query.Replace("{" + placeholder + "}", "");
 					continue;
 				}
-				if (!text.Contains("@"))
+				if (!placeholder.Contains("@"))
 				{
 					continue;
 				}
 				foreach (AbReportControlType item in values)
 				{
-					if (!text.Contains("@" + item))
+					if (!placeholder.Contains("@" + item))
 					{
 						continue;
 					}
@@ -261,8 +261,8 @@ namespace ABServer
 								DateTime dateTime = DateTime.Now;
 								filterValue = dateTime.ToString("MM/dd/yyyy");
 							}
-							object obj = text.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
-							query = query.Replace("{" + text + "}", (string)obj);
+							object dateClause = placeholder.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
+							query = query.Replace("{" + placeholder + "}", (string)dateClause);
 						}
 						else
 						{
@@ -271,15 +271,15 @@ namespace ABServer
 								DateTime dateTime = DateTime.Now;
 								filterValue = dateTime.ToString("yyyy-MM-dd");
 							}
-							object obj = text.Replace("@" + item, "'" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("yyyy-MM-dd") + "'");
-							query = query.Replace("{" + text + "}", (string)obj);
+							object dateClause = placeholder.Replace("@" + item, "'" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("yyyy-MM-dd") + "'");
+							query = query.Replace("{" + placeholder + "}", (string)dateClause);
 						}
 					}
 					else
 					{
-						string filterClause = text.Replace("@" + item, "{0}");
+						string filterClause = placeholder.Replace("@" + item, "{0}");
 						filterClause = AddFilter(apiData, AbMenuMaster.MENU_UNDEFINED, filter_data.GetFilterItem(item), filterClause);
-						query = query.Replace("{" + text + "}", filterClause);
+						query = query.Replace("{" + placeholder + "}", filterClause);
 					}
 				}
 			}
@@ -326,17 +326,17 @@ namespace ABServer
 
 		internal static List<ABCustomReportInfo> DisplayCustomReport(APIExtendedData apiData, int report_type)
 		{
-			List<ABCustomReportInfo> list = new List<ABCustomReportInfo>();
-			string text = "";
+			List<ABCustomReportInfo> reports = new List<ABCustomReportInfo>();
+			string error = "";
 			string reportTypeCondition = "";
 			if (report_type != 0)
 			{
 				reportTypeCondition = reportTypeCondition + " and report_type = " + report_type;
 			}
-			DataSet misc = FABDataService.GetMisc(apiData, "select *  from con_custom_report   where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + reportTypeCondition, DatabaseType.Online, out text);
+			DataSet misc = FABDataService.GetMisc(apiData, "select *  from con_custom_report   where enterprise_id = '" + apiData.enterprise_id + "' and company_id = '" + apiData.company_id + "'" + reportTypeCondition, DatabaseType.Online, out error);
 			if (AbValidateData.IsNotValidDataSet(misc))
 			{
-				return list;
+				return reports;
 			}
 			foreach (DataRow row in misc.Tables[0].Rows)
 			{
@@ -354,7 +354,7 @@ namespace ABServer
 				if (report_type != 0)
 				{
 					aBCustomReportInfo.filter_list = new List<AbIReportFilterItem>();
-					DataSet data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReportFilter, out text, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, aBCustomReportInfo.report_type.GetHashCode()));
+					DataSet data = DataAccess.GetData(apiData, DatabaseType.Online, DataAccess.GetQuerySubType.GetReportFilter, out error, new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Int, aBCustomReportInfo.report_type.GetHashCode()));
 					if (!AbValidateData.IsNotValidDataSet(data))
 					{
 						foreach (DataRow row2 in data.Tables[0].Rows)
@@ -379,7 +379,7 @@ namespace ABServer
 				}
 				if (report_type != 0)
 				{
-					DataSet misc2 = FABDataService.GetMisc(apiData, "select v.name as header_view_name, v.title as view_title, v.print_company_name, v.print_date_time, v.print_user_name, v.print_page_no,  c.*  from con_report_view v  left outer join con_report_view_column c on c.view_id = v.id  where v.enterprise_id = '" + apiData.enterprise_id + "' and v.report_type = " + report_type.GetHashCode() + " order by c.view_id, c.sequence ", DatabaseType.Online, out text);
+					DataSet misc2 = FABDataService.GetMisc(apiData, "select v.name as header_view_name, v.title as view_title, v.print_company_name, v.print_date_time, v.print_user_name, v.print_page_no,  c.*  from con_report_view v  left outer join con_report_view_column c on c.view_id = v.id  where v.enterprise_id = '" + apiData.enterprise_id + "' and v.report_type = " + report_type.GetHashCode() + " order by c.view_id, c.sequence ", DatabaseType.Online, out error);
 					if (!AbValidateData.IsNotValidDataSet(misc2))
 					{
 						List<string> seenViewIds = new List<string>();
@@ -410,9 +410,9 @@ namespace ABServer
 						aBCustomReportInfo.view.column_detail = (ABConvert.JsonToClass(typeof(List<AbIReportColumn>), dataForQuery.JsonDataTable) as List<AbIReportColumn>);
 					}
 				}
-				list.Add(aBCustomReportInfo);
+				reports.Add(aBCustomReportInfo);
 			}
-			return list;
+			return reports;
 		}
 
 		private class AdditionalData
