@@ -209,7 +209,7 @@ namespace ABServer
                 if (ex_data == null)
                     return (_ret_srv);
 
-                object obj = null;
+                object voucher = null;
                 switch (VType)
                 {
                     case AbMenuMaster.Sales:
@@ -223,81 +223,81 @@ namespace ABServer
                     case AbMenuMaster.CreditNote:
                     case AbMenuMaster.DebitVoucher:
                     case AbMenuMaster.CreditVoucher:
-                        obj = ABConvert.JsonToClass(typeof(AbIInvoice), jsondata) as AbIInvoice;
+                        voucher = ABConvert.JsonToClass(typeof(AbIInvoice), jsondata) as AbIInvoice;
                         break;
                     case AbMenuMaster.DeliveryChallan:
                     case AbMenuMaster.PurchaseRequisition:
-                        obj = ABConvert.JsonToClass(typeof(AbIDelivery), jsondata) as AbIDelivery;
+                        voucher = ABConvert.JsonToClass(typeof(AbIDelivery), jsondata) as AbIDelivery;
                         break;
                     case AbMenuMaster.MarketPlacePayment:
-                        obj = ABConvert.JsonToClass(typeof(AbIMarketPlacePayment), jsondata) as AbIMarketPlacePayment;
+                        voucher = ABConvert.JsonToClass(typeof(AbIMarketPlacePayment), jsondata) as AbIMarketPlacePayment;
                         break;
                     case AbMenuMaster.POSInvoice:
-                        obj = ABConvert.JsonToClass(typeof(AbIPOSInvoice), jsondata) as AbIPOSInvoice;
+                        voucher = ABConvert.JsonToClass(typeof(AbIPOSInvoice), jsondata) as AbIPOSInvoice;
                         break;
                     case AbMenuMaster.Receipt:
                     case AbMenuMaster.PaymentVoucher:
-                        obj = ABConvert.JsonToClass(typeof(AbIPartyPayment), jsondata) as AbIPartyPayment;
+                        voucher = ABConvert.JsonToClass(typeof(AbIPartyPayment), jsondata) as AbIPartyPayment;
                         break;
                     case AbMenuMaster.ExpenseJournalVoucher:
-                        obj = ABConvert.JsonToClass(typeof(AbIExpenseJournalVoucher), jsondata) as AbIExpenseJournalVoucher;
+                        voucher = ABConvert.JsonToClass(typeof(AbIExpenseJournalVoucher), jsondata) as AbIExpenseJournalVoucher;
                         break;
                     case AbMenuMaster.PDC:
                     case AbMenuMaster.PDCReversal:
                     case AbMenuMaster.BouncedCheque:
                     case AbMenuMaster.BouncedChequeReversal:
                     case AbMenuMaster.StopCheque:
-                        obj = ABConvert.JsonToClass(typeof(AbIPaymentVoucher), jsondata) as AbIPaymentVoucher;
+                        voucher = ABConvert.JsonToClass(typeof(AbIPaymentVoucher), jsondata) as AbIPaymentVoucher;
                         break;
                     case AbMenuMaster.ACC_JOURNAL:
                     case AbMenuMaster.JournalVoucher:
-                        obj = ABConvert.JsonToClass(typeof(AbIJournalVoucher), jsondata) as AbIJournalVoucher;
+                        voucher = ABConvert.JsonToClass(typeof(AbIJournalVoucher), jsondata) as AbIJournalVoucher;
                         break;
                     case AbMenuMaster.ChitEntry:
-                        obj = ABConvert.JsonToClass(typeof(AbIMYMAdjustmentEntry), jsondata) as AbIMYMAdjustmentEntry;
+                        voucher = ABConvert.JsonToClass(typeof(AbIMYMAdjustmentEntry), jsondata) as AbIMYMAdjustmentEntry;
                         break;
                     case AbMenuMaster.TransferJournalVoucher:
-                        obj = ABConvert.JsonToClass(typeof(AbITransferJournalVoucher), jsondata) as AbITransferJournalVoucher;
+                        voucher = ABConvert.JsonToClass(typeof(AbITransferJournalVoucher), jsondata) as AbITransferJournalVoucher;
                         break;
                     case AbMenuMaster.InterBranchFundVoucher:
-                        obj = ABConvert.JsonToClass(typeof(AbInterBranchFundTransfer), jsondata) as AbInterBranchFundTransfer;
+                        voucher = ABConvert.JsonToClass(typeof(AbInterBranchFundTransfer), jsondata) as AbInterBranchFundTransfer;
                         break;
                     case AbMenuMaster.ExpenseClaimProcess:
-                        obj = ABConvert.JsonToClass(typeof(AbIExpenseClaimProcess), jsondata) as AbIExpenseClaimProcess;
+                        voucher = ABConvert.JsonToClass(typeof(AbIExpenseClaimProcess), jsondata) as AbIExpenseClaimProcess;
                         break;
                     case AbMenuMaster.GSTAdjustment:
-                        obj = ABConvert.JsonToClass(typeof(AbIGSTAdjustmentVoucher), jsondata) as AbIGSTAdjustmentVoucher;
+                        voucher = ABConvert.JsonToClass(typeof(AbIGSTAdjustmentVoucher), jsondata) as AbIGSTAdjustmentVoucher;
                         break;
                     case AbMenuMaster.POSOrderBill:
-                        obj = ABConvert.JsonToClass(typeof(AbIPOSOrder), jsondata) as AbIPOSOrder;
+                        voucher = ABConvert.JsonToClass(typeof(AbIPOSOrder), jsondata) as AbIPOSOrder;
                         break;
                     case AbMenuMaster.POSPaymentSettlement:
-                        obj = ABConvert.JsonToClass(typeof(AbIPOSPayment), jsondata) as AbIPOSPayment;
+                        voucher = ABConvert.JsonToClass(typeof(AbIPOSPayment), jsondata) as AbIPOSPayment;
                         break;
                     case AbMenuMaster.POSTenderSettlement:
-                        obj = ABConvert.JsonToClass(typeof(AbIPOSTenderSettlement), jsondata) as AbIPOSTenderSettlement;
+                        voucher = ABConvert.JsonToClass(typeof(AbIPOSTenderSettlement), jsondata) as AbIPOSTenderSettlement;
                         break;
 
                     case AbMenuMaster.Order:
-                        obj = ABConvert.JsonToClass(typeof(AbOrder), jsondata) as AbOrder;
+                        voucher = ABConvert.JsonToClass(typeof(AbOrder), jsondata) as AbOrder;
                         break;
                     case AbMenuMaster.InterBranchIssue:
                     case AbMenuMaster.InterBranchReceipt:
                     case AbMenuMaster.InterBranchPayment:
-                        obj = ABConvert.JsonToClass(typeof(AbIInterBranch), jsondata) as AbIInterBranch;
+                        voucher = ABConvert.JsonToClass(typeof(AbIInterBranch), jsondata) as AbIInterBranch;
                         break;
                     case AbMenuMaster.OpeningPartyBalance:
                     case AbMenuMaster.OpeningGSTINSetup:
-                        obj = ABConvert.JsonToClass(typeof(List<AbIOpeningBillsOutstanding>), jsondata) as List<AbIOpeningBillsOutstanding>;
+                        voucher = ABConvert.JsonToClass(typeof(List<AbIOpeningBillsOutstanding>), jsondata) as List<AbIOpeningBillsOutstanding>;
                         break;
                     case AbMenuMaster.OpeningLedgerBalance:
-                        obj = ABConvert.JsonToClass(typeof(List<AbIOpeningFinancial>), jsondata) as List<AbIOpeningFinancial>;
+                        voucher = ABConvert.JsonToClass(typeof(List<AbIOpeningFinancial>), jsondata) as List<AbIOpeningFinancial>;
                         break;
                 }
-                if (obj == null)
+                if (voucher == null)
                     return (new ABServiceRetObject(APIReturnCode.InvalidData, "Invalid Input : jsondata"));
 
-                return FABFinancePosting.SaveFinancialPosting(ex_data, VType, false, System.Guid.NewGuid().ToString(), obj, AbApprovalStatus.Approved, null, true);
+                return FABFinancePosting.SaveFinancialPosting(ex_data, VType, false, System.Guid.NewGuid().ToString(), voucher, AbApprovalStatus.Approved, null, true);
             }
             catch (Exception ex)
             {
