@@ -67,7 +67,7 @@ namespace Integration
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Invalid Input : setup");
             try
             {
-                string text = body == null ? "" : body.ToString(Formatting.None);
+                string payload = body == null ? "" : body.ToString(Formatting.None);
                 RestClient client = new RestClient(setup.is_test_system ? TestURL : ProductionURL);
                 if (!string.IsNullOrWhiteSpace(setup.cert_file_name))
                     client.ClientCertificates = new X509CertificateCollection { new X509Certificate2(setup.cert_file_name, setup.key_string_password ?? "") };
@@ -75,10 +75,10 @@ namespace Integration
                 request.AddHeader("x-hsbc-client-id", setup.login_id ?? "");
                 request.AddHeader("x-hsbc-client-secret", setup.password ?? "");
                 using (HMACSHA256 hmac = new HMACSHA256(Encoding.UTF8.GetBytes(setup.key_string ?? "")))
-                    request.AddHeader("x-hsbc-signature", Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(text))));
+                    request.AddHeader("x-hsbc-signature", Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(payload))));
                 if (body != null)
-                    request.AddParameter("application/json", text, ParameterType.RequestBody);
-                ABLogger.LogInfo(MethodBase.GetCurrentMethod(), what + ": " + method + " " + path + " " + text, "HSBC_");
+                    request.AddParameter("application/json", payload, ParameterType.RequestBody);
+                ABLogger.LogInfo(MethodBase.GetCurrentMethod(), what + ": " + method + " " + path + " " + payload, "HSBC_");
                 IRestResponse response = client.Execute(request);
                 ABLogger.LogInfo(MethodBase.GetCurrentMethod(), what + " reply: " + (int)response.StatusCode + " " + response.Content, "HSBC_");
                 JObject reply = null;
@@ -141,12 +141,12 @@ namespace Integration
         {
             if (string.IsNullOrWhiteSpace(eventParam))
                 return new IntegrationRetObject(IntegrationReturnCode.Error, "Blank event");
-            string text = eventParam.Trim();
-            if (!text.StartsWith("{"))
+            string eventJson = eventParam.Trim();
+            if (!eventJson.StartsWith("{"))
             {
                 try
                 {
-                    text = Encoding.UTF8.GetString(Convert.FromBase64String(text));
+                    eventJson = Encoding.UTF8.GetString(Convert.FromBase64String(eventJson));
                 }
                 catch (FormatException)
                 {
@@ -156,17 +156,17 @@ namespace Integration
             JObject evt;
             try
             {
-                evt = JObject.Parse(text);
+                evt = JObject.Parse(eventJson);
             }
             catch (JsonException)
             {
-                return new IntegrationRetObject(IntegrationReturnCode.Error, "Unreadable event: " + text);
+                return new IntegrationRetObject(IntegrationReturnCode.Error, "Unreadable event: " + eventJson);
             }
             JToken credit = evt["transaction"] ?? evt;
             double amount = IntegrationConvert.ToDouble(IntegrationConvert.ToString(credit["amount"]));
             string utr = IntegrationConvert.ToString(credit["utr"] ?? credit["reference"]);
             if (amount <= 0 || string.IsNullOrWhiteSpace(utr))
-                return new IntegrationRetObject(IntegrationReturnCode.Error, "Event has no credit amount or UTR: " + text);
+                return new IntegrationRetObject(IntegrationReturnCode.Error, "Event has no credit amount or UTR: " + eventJson);
             JObject receipt = new JObject
             {
                 { "utr_no", utr }, { "amount", Math.Round(amount, 2) },
@@ -177,7 +177,7 @@ namespace Integration
                 { "remitter_ifsc", IntegrationConvert.ToString(credit["remitter_ifsc"]) },
                 { "narration", IntegrationConvert.ToString(credit["narration"]) }
             };
-            return new IntegrationRetObject(IntegrationReturnCode.Ok, "") { JsonDataTable = receipt.ToString(Formatting.None), JsonDataTableExtn = text };
+            return new IntegrationRetObject(IntegrationReturnCode.Ok, "") { JsonDataTable = receipt.ToString(Formatting.None), JsonDataTableExtn = eventJson };
         }
     }
 }
