@@ -53,12 +53,12 @@ namespace Integration
                 if (signedPdf == null)
                     return new IntegrationRetObject(IntegrationReturnCode.Error, error);
 
-                string text = Latin1.GetString(signedPdf);
-                int contentsStart = text.LastIndexOf("/Contents <", StringComparison.Ordinal) + "/Contents ".Length;
+                string signedText = Latin1.GetString(signedPdf);
+                int contentsStart = signedText.LastIndexOf("/Contents <", StringComparison.Ordinal) + "/Contents ".Length;
                 int contentsEnd = contentsStart + SignatureSpace * 2 + 2;
                 string byteRange = "[0 " + contentsStart + " " + contentsEnd + " " + (signedPdf.Length - contentsEnd) + "]";
-                int rangeAt = text.LastIndexOf("/ByteRange [", StringComparison.Ordinal) + "/ByteRange ".Length;
-                int rangeLength = text.IndexOf(']', rangeAt) - rangeAt + 1;
+                int rangeAt = signedText.LastIndexOf("/ByteRange [", StringComparison.Ordinal) + "/ByteRange ".Length;
+                int rangeLength = signedText.IndexOf(']', rangeAt) - rangeAt + 1;
                 byte[] range = Latin1.GetBytes(byteRange.PadRight(rangeLength));
                 Array.Copy(range, 0, signedPdf, rangeAt, range.Length);
 
@@ -167,8 +167,8 @@ namespace Integration
             }
             else if (indirect.Success)
             {
-                string array = ObjectText(pdf, offsets, int.Parse(indirect.Groups[1].Value));
-                annots = array.Substring(array.IndexOf('[') + 1, array.LastIndexOf(']') - array.IndexOf('[') - 1);
+                string annotsObject = ObjectText(pdf, offsets, int.Parse(indirect.Groups[1].Value));
+                annots = annotsObject.Substring(annotsObject.IndexOf('[') + 1, annotsObject.LastIndexOf(']') - annotsObject.IndexOf('[') - 1);
                 pageDict = pageDict.Remove(indirect.Index, indirect.Length);
             }
             pageDict = pageDict.Substring(0, pageDict.LastIndexOf(">>", StringComparison.Ordinal)) + " /Annots [" + annots.Trim() + " " + widget + " 0 R] >>";
