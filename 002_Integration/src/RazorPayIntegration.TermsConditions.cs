@@ -75,9 +75,9 @@ namespace Integration
         /// </summary>
         public static IntegrationRetObject RazorpayTermConditionAction(string account_id, bool accepted)
         {
-            var obj = new Newtonsoft.Json.Linq.JObject();
-            obj["accepted"] = accepted;
-            var response1 = postData(url_type.AcceptTermCondition, obj.ToString(Newtonsoft.Json.Formatting.None), account_id);
+            var requestBody = new Newtonsoft.Json.Linq.JObject();
+            requestBody["accepted"] = accepted;
+            var response1 = postData(url_type.AcceptTermCondition, requestBody.ToString(Newtonsoft.Json.Formatting.None), account_id);
 
 
             if (string.IsNullOrWhiteSpace(response1))
