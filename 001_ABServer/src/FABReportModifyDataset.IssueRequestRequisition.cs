@@ -71,16 +71,16 @@ namespace ABServer
                 dr["ItemCode"] = key.Split('|')[3];
                 dr["sub_item_name"] = key.Split('|')[4];
                 dr["stock_qty"] = 0;
-                foreach (string key2 in fItemRMSummary[key].Keys)
+                foreach (string branchLocationKey in fItemRMSummary[key].Keys)
                 {
                     // Minimum level is overwritten per branch, so the value from the last branch
                     // wins, while stock and pending quantity are summed.
-                    dr["minimum_level"] = fItemRMSummary[key][key2].MinLevel;
-                    dr["stock_qty"] = ABConvert.ToDouble(dr["stock_qty"]) + fItemRMSummary[key][key2].StockQty;
+                    dr["minimum_level"] = fItemRMSummary[key][branchLocationKey].MinLevel;
+                    dr["stock_qty"] = ABConvert.ToDouble(dr["stock_qty"]) + fItemRMSummary[key][branchLocationKey].StockQty;
                     // pending_qty starts null in a new row, and the conversion treats it as zero
                     // for the first branch.
-                    dr["pending_qty"] = ABConvert.ToDouble(dr["pending_qty"]) + fItemRMSummary[key][key2].Qty;
-                    dr["description"] = ABConvert.ToString(dr["description"]) + Environment.NewLine + fItemRMSummary[key][key2].Description;
+                    dr["pending_qty"] = ABConvert.ToDouble(dr["pending_qty"]) + fItemRMSummary[key][branchLocationKey].Qty;
+                    dr["description"] = ABConvert.ToString(dr["description"]) + Environment.NewLine + fItemRMSummary[key][branchLocationKey].Description;
 
                 }
                 dr["voucher_id"] = Guid.Empty;
