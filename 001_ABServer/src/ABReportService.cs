@@ -1675,9 +1675,9 @@ namespace ABServer
                             DataRow[] drs = dsRef1.Select("emp_id = '" + dr["id"] + "'");
                             if (drs != null && drs.Length > 0)
                             {
-                                DataTable dt1 = ABConvert.ToDataTable(drs);
-                                dt1.TableName = "LeaveBalance";
-                                ds.Tables.Add(dt1);
+                                DataTable leaveBalanceTable = ABConvert.ToDataTable(drs);
+                                leaveBalanceTable.TableName = "LeaveBalance";
+                                ds.Tables.Add(leaveBalanceTable);
                             }
                         }
 
