@@ -709,10 +709,10 @@ namespace ABServer
                     drNew["rate_per"] = dr["rate_per"];
                     drNew["stock_vs_pack"] = dr["stock_vs_pack"];
 
-                    DataTable dt1 = null;
+                    DataTable detailTable = null;
                     if (WithDetail)
                     {
-                        dt1 = dr["detail"] as DataTable;
+                        detailTable = dr["detail"] as DataTable;
                     }
 
                     DataTable dtNew = new DataTable();
