@@ -33,7 +33,7 @@ namespace ABServer
             // As with the date checks, filter_data is null-checked before each further part.
             if (filter_data != null && ServerStatic.GetCompanyGeneralSetup(apiData).is_multi_location && filter_data.location != null && filter_data.location.applicable)
             {
-                string str2 = " - " + filter_data.location.caption;
+                string locationPart = " - " + filter_data.location.caption;
 
                 string wherein = filter_data.location.value;
 
@@ -42,11 +42,11 @@ namespace ABServer
                 wherein = wherein.Replace("'", "");
                 if (wherein == "")
                 {
-                    str2 += " All";
+                    locationPart += " All";
                 }
                 else if(wherein.Contains(",") ==true)
                 {
-                    str2 += " Multiple";
+                    locationPart += " Multiple";
                 }
                 else
                 {
@@ -54,9 +54,9 @@ namespace ABServer
                     // found, the caption stands without a name.
                     ABNameCode masterName = FABDataService.GetMasterName(apiData, AbMenuMaster.Location, wherein);
                     if (masterName != null)
-                        str2 = str2 + " " + masterName.name;
+                        locationPart = locationPart + " " + masterName.name;
                 }
-                result += str2;
+                result += locationPart;
             }
             // Both month and year must convert to nonzero for the month part to be added.
             if (filter_data != null && filter_data.month != null && filter_data.year != null && ABConvert.ToInt32(filter_data.month.value) != 0 && ABConvert.ToInt32(filter_data.year.value) != 0)
