@@ -161,10 +161,10 @@ namespace ABServer
                     }
                     else
                     {
-                        DataTable dt1 = ABConvert.JsonToDataTable(vendorResult.JsonDataTable);
+                        DataTable vendorTable = ABConvert.JsonToDataTable(vendorResult.JsonDataTable);
                         // The vendor error rows are merged into the customer table, so the caller
                         // gets one combined table.
-                        dt.Merge(dt1);
+                        dt.Merge(vendorTable);
                     }
                 }
 
