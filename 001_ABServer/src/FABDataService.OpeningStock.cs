@@ -51,7 +51,7 @@ namespace ABServer
             // During import, numbers are taken as given and never checked.
             if (ServerStatic.is_import)
                 return info;
-            bool flag = false;
+            bool isDuplicate = false;
             bool is_trade_voucher = false;
             switch (VType)
             {
@@ -145,9 +145,9 @@ namespace ABServer
                 );
             if (!ABConvert.IsEmptyDataSet(dsm))
             {
-                flag = ABConvert.ToInt32(dsm.Tables[0].Rows[0]["DuplicateCount"]) > 0;
+                isDuplicate = ABConvert.ToInt32(dsm.Tables[0].Rows[0]["DuplicateCount"]) > 0;
             }
-            if (!flag)
+            if (!isDuplicate)
                 return info;
             // A manual series is never renumbered. The clashing number is returned together with
             // an error text.
