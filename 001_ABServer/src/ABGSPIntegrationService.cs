@@ -204,19 +204,19 @@ namespace ABServer
                 // state_id is replaced.
                 if (!AbValidateData.IsNotValidDataSet(dataSet))
                 {
-                    DataRow dataRow = dataSet.Tables[0].Rows[0];
+                    DataRow pincodeRow = dataSet.Tables[0].Rows[0];
 
                     // An empty or unparsable city_id means no city matched by name. A new city
                     // master is saved under the state resolved above, and its new id is returned
                     // as the city.
-                    if (ABConvert.ToGuid(dataRow["city_id"]) == Guid.Empty)
+                    if (ABConvert.ToGuid(pincodeRow["city_id"]) == Guid.Empty)
                     {
                         var addGSTINJson = new AbISingleLineMaster();
                         addGSTINJson.code_config = new ABMasterCodeConfig();
                         addGSTINJson.id = Guid.NewGuid().ToString();
                         addGSTINJson.inactive = false;
                         addGSTINJson.master_type = AbMenuMaster.CityMaster;
-                        addGSTINJson.name = ABConvert.ToString(dataRow["city"]);
+                        addGSTINJson.name = ABConvert.ToString(pincodeRow["city"]);
                         addGSTINJson.parent = tempObj.state_id;
 
                         FABDataService.SaveUpdate_City(apiData, true, addGSTINJson);
@@ -225,7 +225,7 @@ namespace ABServer
                     }
                     else
                     {
-                        tempObj.city = ABConvert.ToString(dataRow["city_id"]);
+                        tempObj.city = ABConvert.ToString(pincodeRow["city_id"]);
                     }
                 }
 
