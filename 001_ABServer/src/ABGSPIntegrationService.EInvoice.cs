@@ -262,13 +262,13 @@ namespace ABServer
                             // fewer than four parts throws IndexOutOfRangeException, which is not
                             // caught here because the try block starts later, and extra parts are
                             // ignored. A null lstEInvoice also throws at the foreach.
-                            string[] array = str.Split('|');
+                            string[] fields = str.Split('|');
 
                             DataRow r = dtBillRecords.NewRow();
-                            r["id"] = array[0];
-                            r["vno"] = array[1];
-                            r["vdate"] = array[2];
-                            r["location_gst_no"] = array[3];
+                            r["id"] = fields[0];
+                            r["vno"] = fields[1];
+                            r["vdate"] = fields[2];
+                            r["location_gst_no"] = fields[3];
                             dtBillRecords.Rows.Add(r);
                         }
                         ds.Tables.Add(dtBillRecords);
@@ -439,14 +439,14 @@ namespace ABServer
                             // Each entry must be "bill_id|irn|vno|location_gst_no|eway_bill_no".
                             // An entry with fewer than five parts throws before the try block, so
                             // the exception reaches the caller unlogged.
-                            string[] array = str.Split('|');
+                            string[] fields = str.Split('|');
 
                             DataRow r = dtBillRecords.NewRow();
-                            r["bill_id"] = array[0];
-                            r["irn"] = array[1];
-                            r["vno"] = array[2];
-                            r["location_gst_no"] = array[3];
-                            r["eway_bill_no"] = array[4];
+                            r["bill_id"] = fields[0];
+                            r["irn"] = fields[1];
+                            r["vno"] = fields[2];
+                            r["location_gst_no"] = fields[3];
+                            r["eway_bill_no"] = fields[4];
                             dtBillRecords.Rows.Add(r);
                         }
                         ds.Tables.Add(dtBillRecords);
