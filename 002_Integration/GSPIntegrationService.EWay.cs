@@ -31,8 +31,8 @@ namespace Integration
             if (IntegrationConvert.ToString(obj["status"]) != "1")
             {
                 JToken err = obj["error"];
-                string text = err == null ? "" : (err.Type == JTokenType.Object ? IntegrationConvert.ToString(err["message"] ?? err["errorCodes"]) : err.ToString());
-                message = "E-Way Bill " + what + ": " + (string.IsNullOrWhiteSpace(text) ? reply : text);
+                string errorText = err == null ? "" : (err.Type == JTokenType.Object ? IntegrationConvert.ToString(err["message"] ?? err["errorCodes"]) : err.ToString());
+                message = "E-Way Bill " + what + ": " + (string.IsNullOrWhiteSpace(errorText) ? reply : errorText);
                 return null;
             }
             message = string.Empty;
