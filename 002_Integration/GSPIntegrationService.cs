@@ -225,8 +225,8 @@ namespace Integration
             if (IntegrationConvert.ToString(obj["status_cd"]) != "1")
             {
                 JToken err = obj["error"];
-                string text = err == null ? "" : (err.Type == JTokenType.Object ? IntegrationConvert.ToString(err["message"]) + " (" + IntegrationConvert.ToString(err["error_cd"]) + ")" : err.ToString());
-                message = "TaxPro " + what + ": " + (string.IsNullOrWhiteSpace(text) ? reply : text);
+                string errorText = err == null ? "" : (err.Type == JTokenType.Object ? IntegrationConvert.ToString(err["message"]) + " (" + IntegrationConvert.ToString(err["error_cd"]) + ")" : err.ToString());
+                message = "TaxPro " + what + ": " + (string.IsNullOrWhiteSpace(errorText) ? reply : errorText);
                 ABLogger.LogException(MethodBase.GetCurrentMethod(), null, message, "TaxPro");
                 return null;
             }
