@@ -64,20 +64,20 @@ namespace Integration
                 ABLogger.LogInfo(MethodBase.GetCurrentMethod(), Path.GetFileName(filePath) + ": " + (int)response.StatusCode, "Gemini_");
 
                 JObject reply = string.IsNullOrWhiteSpace(response.Content) ? null : JsonConvert.DeserializeObject(response.Content) as JObject;
-                string text = reply == null ? null : IntegrationConvert.ToString(reply.SelectToken("candidates[0].content.parts[0].text"));
-                if (string.IsNullOrWhiteSpace(text))
+                string replyText = reply == null ? null : IntegrationConvert.ToString(reply.SelectToken("candidates[0].content.parts[0].text"));
+                if (string.IsNullOrWhiteSpace(replyText))
                 {
                     string error = reply == null ? response.ErrorMessage : IntegrationConvert.ToString(reply.SelectToken("error.message"));
                     return new IntegrationRetObject(IntegrationReturnCode.Error, "Gemini: no statement read: " + (string.IsNullOrWhiteSpace(error) ? response.Content : error));
                 }
                 // The model may wrap its JSON in a fenced block.
-                text = text.Trim();
-                if (text.StartsWith("```"))
-                    text = text.Substring(text.IndexOf('\n') + 1).TrimEnd('`', '\n', ' ');
+                replyText = replyText.Trim();
+                if (replyText.StartsWith("```"))
+                    replyText = replyText.Substring(replyText.IndexOf('\n') + 1).TrimEnd('`', '\n', ' ');
 
-                JArray lines = JsonConvert.DeserializeObject(text) as JArray;
+                JArray lines = JsonConvert.DeserializeObject(replyText) as JArray;
                 if (lines == null)
-                    return new IntegrationRetObject(IntegrationReturnCode.Error, "Gemini: the statement is not a list: " + text);
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, "Gemini: the statement is not a list: " + replyText);
                 JArray statement = new JArray();
                 foreach (JToken l in lines)
                 {
