@@ -100,8 +100,8 @@ namespace Integration
                 bool refused = (int)response.StatusCode >= 400 || (reply != null && reply["success"] != null && !IntegrationConvert.ToBool(reply["success"].ToString()));
                 if (refused)
                 {
-                    string text = reply == null ? response.Content : IntegrationConvert.ToString(reply["message"] ?? reply["error"] ?? reply);
-                    return new IntegrationRetObject(IntegrationReturnCode.Error, "WhatsApp " + what + ": " + text);
+                    string reason = reply == null ? response.Content : IntegrationConvert.ToString(reply["message"] ?? reply["error"] ?? reply);
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, "WhatsApp " + what + ": " + reason);
                 }
                 return new IntegrationRetObject(IntegrationReturnCode.Ok, reply == null ? "" : IntegrationConvert.ToString(reply["message"])) { JsonDataTable = response.Content };
             }
