@@ -38,8 +38,8 @@ namespace Integration
                 jsonobj.card.number = info.account_no;
             }
 
-            string obj = Convert.ToString(jsonobj.ToString(Newtonsoft.Json.Formatting.None));
-            string retVal = postData(url_type.CreateFundAccount, obj, "", "", "", "");
+            string requestJson = Convert.ToString(jsonobj.ToString(Newtonsoft.Json.Formatting.None));
+            string retVal = postData(url_type.CreateFundAccount, requestJson, "", "", "", "");
             
             // An empty or whitespace-only reply is rejected before any parsing.
             if (String.IsNullOrWhiteSpace(retVal))
