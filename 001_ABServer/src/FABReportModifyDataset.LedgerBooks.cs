@@ -76,17 +76,15 @@ namespace ABServer
 
 					if (agedRows != null && agedRows.Length > 0)
 					{
-						DataRow[] documentRows = agedRows;
-						for (int i = 0; i < documentRows.Length; i++)
+						for (int i = 0; i < agedRows.Length; i++)
 						{
-							DataRow documentRow = documentRows[i];
+							DataRow documentRow = agedRows[i];
 							double remaining = ABConvert.ToDouble(documentRow["amount"]);
 							if (oppositeRows != null && oppositeRows.Length > 0)
 							{
-								DataRow[] opposites = oppositeRows;
-								for (int j = 0; j < opposites.Length; j++)
+								for (int j = 0; j < oppositeRows.Length; j++)
 								{
-									DataRow oppositeRow = opposites[j];
+									DataRow oppositeRow = oppositeRows[j];
 									double oppositeAmount = ABConvert.ToDouble(oppositeRow["amount"]);
 									if (oppositeAmount != 0.0)
 									{
@@ -134,10 +132,9 @@ namespace ABServer
 					if (oppositeRows != null && oppositeRows.Length > 0)
 					{
 						double unusedTotal = 0.0;
-						DataRow[] opposites = oppositeRows;
-						for (int j = 0; j < opposites.Length; j++)
+						for (int j = 0; j < oppositeRows.Length; j++)
 						{
-							DataRow oppositeRow = opposites[j];
+							DataRow oppositeRow = oppositeRows[j];
 							unusedTotal += ABConvert.ToDouble(oppositeRow["amount"]);
 						}
 						if (unusedTotal > 0.0)
@@ -255,10 +252,9 @@ namespace ABServer
 
 					if (partyLedgerRows != null && partyLedgerRows.Length > 0)
 					{
-						DataRow[] ledgerRows = partyLedgerRows;
-						for (int i = 0; i < ledgerRows.Length; i++)
+						for (int i = 0; i < partyLedgerRows.Length; i++)
 						{
-							DataRow ledgerRow = ledgerRows[i];
+							DataRow ledgerRow = partyLedgerRows[i];
 							outputRow = ds.Tables[0].NewRow();
 							outputRow.ItemArray = ledgerRow.ItemArray;
 							ds.Tables[0].Rows.Add(outputRow);
@@ -298,10 +294,9 @@ namespace ABServer
 						runningBalances.Add(balanceColumn.ValueColumn, 0.0);
 					}
 					DataRow openingRow = null;
-					DataRow[] groupRows = groupSourceRows;
-					for (int i = 0; i < groupRows.Length; i++)
+					for (int i = 0; i < groupSourceRows.Length; i++)
 					{
-						DataRow groupRow = groupRows[i];
+						DataRow groupRow = groupSourceRows[i];
 						outputRow = ds.Tables[0].NewRow();
 						outputRow.ItemArray = groupRow.ItemArray;
 						// Opening rows are kept out of the period totals. The last one seen is
@@ -310,9 +305,7 @@ namespace ABServer
 						{
 							foreach (string totalField in TotalForFields)
 							{
-								Dictionary<string, double> periodTotals = groupTotals;
-								string key = totalField;
-								periodTotals[key] += ABConvert.ToDouble(groupRow[totalField]);
+								groupTotals[totalField] += ABConvert.ToDouble(groupRow[totalField]);
 							}
 						}
 						else
@@ -321,11 +314,9 @@ namespace ABServer
 						}
 						foreach (FABReportModifyDataset.BalanceColumn balanceColumn in BalanceForFields)
 						{
-							Dictionary<string, double> balances = runningBalances;
-							string valueColumn = balanceColumn.ValueColumn;
 							// Running balance per group. Opening rows are included, so every row
 							// shows its cumulative balance from the opening.
-							balances[valueColumn] += ABConvert.ToDouble(groupRow[balanceColumn.ValueColumn]);
+							runningBalances[balanceColumn.ValueColumn] += ABConvert.ToDouble(groupRow[balanceColumn.ValueColumn]);
 							outputRow[balanceColumn.ResultColumn] = runningBalances[balanceColumn.ValueColumn];
 						}
 						ds.Tables[0].Rows.Add(outputRow);
