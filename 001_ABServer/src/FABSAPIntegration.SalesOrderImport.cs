@@ -123,7 +123,7 @@ namespace ABServer
                         abIOrderImport.detail_rate = ABConvert.ToString(orderLine.UnitPrice);
                         // The line amount is quantity times unit price, recomputed from the string
                         // values. The line Discount is stored separately and is not deducted.
-                        abIOrderImport.detail_amount = ABConvert.ToString((double)ABConvert.ToDouble(abIOrderImport.detail_qty) * ABConvert.ToDouble(abIOrderImport.detail_rate));
+                        abIOrderImport.detail_amount = ABConvert.ToString(ABConvert.ToDouble(abIOrderImport.detail_qty) * ABConvert.ToDouble(abIOrderImport.detail_rate));
                         abIOrderImport.detail_misc1_value = ABConvert.ToString(orderLine.Discount);
                         abIOrderImport.detail_sequence = ABConvert.ToString(orderLine.LineNum);
                         // The taxable value equals the gross line amount, so neither discount
@@ -132,7 +132,7 @@ namespace ABServer
                         // Line tax is the taxable amount times the percentage rate. For example,
                         // 200 at 18 gives 36. If the item code had no match, detail_tax_rate is
                         // never set on this line.
-                        abIOrderImport.detail_tax_amount = ABConvert.ToString((double)ABConvert.ToDouble(abIOrderImport.detail_taxable) * ABConvert.ToDouble(abIOrderImport.detail_tax_rate) / 100.0);
+                        abIOrderImport.detail_tax_amount = ABConvert.ToString(ABConvert.ToDouble(abIOrderImport.detail_taxable) * ABConvert.ToDouble(abIOrderImport.detail_tax_rate) / 100.0);
                         orderImports.Add(abIOrderImport);
                     }
                     voucherNumber++;
