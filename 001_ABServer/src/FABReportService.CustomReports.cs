@@ -261,8 +261,8 @@ namespace ABServer
 								DateTime dateTime = DateTime.Now;
 								filterValue = dateTime.ToString("MM/dd/yyyy");
 							}
-							object dateClause = placeholder.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
-							query = query.Replace("{" + placeholder + "}", (string)dateClause);
+							string dateClause = placeholder.Replace("@" + item, "#" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "#");
+							query = query.Replace("{" + placeholder + "}", dateClause);
 						}
 						else
 						{
@@ -271,8 +271,8 @@ namespace ABServer
 								DateTime dateTime = DateTime.Now;
 								filterValue = dateTime.ToString("yyyy-MM-dd");
 							}
-							object dateClause = placeholder.Replace("@" + item, "'" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("yyyy-MM-dd") + "'");
-							query = query.Replace("{" + placeholder + "}", (string)dateClause);
+							string dateClause = placeholder.Replace("@" + item, "'" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("yyyy-MM-dd") + "'");
+							query = query.Replace("{" + placeholder + "}", dateClause);
 						}
 					}
 					else
