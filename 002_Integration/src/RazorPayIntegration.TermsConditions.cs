@@ -19,8 +19,6 @@ namespace Integration
         /// </summary>
         public static IntegrationRetObject FetchTermCondition(string account_id)
         {
-            var obj = new Newtonsoft.Json.Linq.JObject();
-
             var response1 = postData(url_type.FetchTermCondition, "", account_id);
 
 
