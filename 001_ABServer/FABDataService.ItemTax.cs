@@ -274,16 +274,16 @@ namespace ABServer
                     DataRow party = FirstRow(GetMiscParam(apiData, "select price_category_id from mst_party where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, party_id)));
                     if (party != null) price_category_id = GuidOrEmpty(party["price_category_id"]);
                 }
-                DataRow list = ItemRateInForce(apiData, item_id, side, voucher_date, price_category_id, location_id);
-                if (list != null)
+                DataRow rateRow = ItemRateInForce(apiData, item_id, side, voucher_date, price_category_id, location_id);
+                if (rateRow != null)
                 {
-                    if (ABConvert.ToDouble(list["rate"]) != 0) info.rate = ABConvert.ToDouble(list["rate"]);
-                    if (ABConvert.ToDouble(list["mrp"]) != 0) info.mrp = ABConvert.ToDouble(list["mrp"]);
-                    if (ABConvert.ToDouble(list["wholesale_rate"]) != 0) info.wholesale_rate = ABConvert.ToDouble(list["wholesale_rate"]);
-                    if (ABConvert.ToDouble(list["dealer_rate"]) != 0) info.dealer_rate = ABConvert.ToDouble(list["dealer_rate"]);
-                    info.misc1 = ABConvert.ToDouble(list["misc1"]);
-                    info.misc2 = ABConvert.ToDouble(list["misc2"]);
-                    info.misc3 = ABConvert.ToDouble(list["misc3"]);
+                    if (ABConvert.ToDouble(rateRow["rate"]) != 0) info.rate = ABConvert.ToDouble(rateRow["rate"]);
+                    if (ABConvert.ToDouble(rateRow["mrp"]) != 0) info.mrp = ABConvert.ToDouble(rateRow["mrp"]);
+                    if (ABConvert.ToDouble(rateRow["wholesale_rate"]) != 0) info.wholesale_rate = ABConvert.ToDouble(rateRow["wholesale_rate"]);
+                    if (ABConvert.ToDouble(rateRow["dealer_rate"]) != 0) info.dealer_rate = ABConvert.ToDouble(rateRow["dealer_rate"]);
+                    info.misc1 = ABConvert.ToDouble(rateRow["misc1"]);
+                    info.misc2 = ABConvert.ToDouble(rateRow["misc2"]);
+                    info.misc3 = ABConvert.ToDouble(rateRow["misc3"]);
                 }
                 if (AbValidateData.IsValidGUID(party_id))
                 {
