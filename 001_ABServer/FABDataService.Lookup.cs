@@ -359,9 +359,9 @@ namespace ABServer
                 string price_category_id = GuidOrEmpty(rate_category_id);
                 DataRow party = price_category_id == "" && AbValidateData.IsValidGUID(party_id) ? FirstRow(GetMiscParam(apiData, "select price_category_id from mst_party where id = @1", DatabaseType.Online, out error, new QueryParamML(ParamTypeML.Guid, party_id))) : null;
                 if (party != null) price_category_id = GuidOrEmpty(party["price_category_id"]);
-                DataRow list = ItemRateInForce(apiData, item_id, vtype.GetSalesOrPurchase(), voucher_date, price_category_id, "", subitem_id);
-                if (list != null && ABConvert.ToDouble(list["rate"]) != 0) info.rate = ABConvert.ToDouble(list["rate"]);
-                if (list != null && ABConvert.ToDouble(list["mrp"]) != 0) info.mrp = ABConvert.ToDouble(list["mrp"]);
+                DataRow rateRow = ItemRateInForce(apiData, item_id, vtype.GetSalesOrPurchase(), voucher_date, price_category_id, "", subitem_id);
+                if (rateRow != null && ABConvert.ToDouble(rateRow["rate"]) != 0) info.rate = ABConvert.ToDouble(rateRow["rate"]);
+                if (rateRow != null && ABConvert.ToDouble(rateRow["mrp"]) != 0) info.mrp = ABConvert.ToDouble(rateRow["mrp"]);
                 if (info.rate == 0)
                 {
                     string side = vtype.GetSalesOrPurchase() == AbSalesPurchase.Purchase ? "purchase_rate" : "sales_rate";
