@@ -152,7 +152,7 @@ namespace ABServer
                 if (r == null || !AbValidateData.IsValidGUID(r.rate_list_id)) continue;
                 DataSet dsList = GetMiscParam(apiData, "select price_category_id, brand_id, location_id, description from mst_rate where company_id = @1 and master_id = @2 limit 1", DatabaseType.Online, out error,
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, r.rate_list_id));
-                DataRow list = ABConvert.IsEmptyDataSet(dsList) ? null : dsList.Tables[0].Rows[0];
+                DataRow rateListRow = ABConvert.IsEmptyDataSet(dsList) ? null : dsList.Tables[0].Rows[0];
                 lstSetData.Add(MiscSet(DatabaseType.Online, "delete from mst_rate where company_id = @1 and master_id = @2 and item_id = @3 and ifnull(subitem_id, '') = @4 and master_type = @5",
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, r.rate_list_id), new QueryParamML(ParamTypeML.Guid, item_id),
                     new QueryParamML(ParamTypeML.String, AbValidateData.IsValidGUID(sub_item_id) ? ABConvert.ToGuid(sub_item_id).ToString() : ""), new QueryParamML(ParamTypeML.Int, master_type.GetHashCode())));
@@ -162,8 +162,8 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id),
                     new QueryParamML(ParamTypeML.Guid, apiData.company_id),
                     new QueryParamML(ParamTypeML.Guid, r.rate_list_id),
-                    new QueryParamML(ParamTypeML.String, list == null ? r.rate_list_name : ABConvert.ToString(list["description"]), 50),
-                    new QueryParamML(ParamTypeML.Guid, list == null ? "" : ABConvert.ToString(list["price_category_id"])),
+                    new QueryParamML(ParamTypeML.String, rateListRow == null ? r.rate_list_name : ABConvert.ToString(rateListRow["description"]), 50),
+                    new QueryParamML(ParamTypeML.Guid, rateListRow == null ? "" : ABConvert.ToString(rateListRow["price_category_id"])),
                     new QueryParamML(ParamTypeML.Int, master_type.GetHashCode()),
                     new QueryParamML(ParamTypeML.Date, string.IsNullOrWhiteSpace(r.effective_from) ? ABConvert.ToDateTimeString(DateTime.Today) : r.effective_from),
                     new QueryParamML(ParamTypeML.Guid, item_id),
@@ -173,11 +173,11 @@ namespace ABServer
                     new QueryParamML(ParamTypeML.Decimal, r.misc2),
                     new QueryParamML(ParamTypeML.Decimal, r.misc3),
                     new QueryParamML(ParamTypeML.Decimal, r.min_rate),
-                    new QueryParamML(ParamTypeML.Guid, list == null ? "" : ABConvert.ToString(list["brand_id"])),
+                    new QueryParamML(ParamTypeML.Guid, rateListRow == null ? "" : ABConvert.ToString(rateListRow["brand_id"])),
                     new QueryParamML(ParamTypeML.Guid, sub_item_id),
                     new QueryParamML(ParamTypeML.Decimal, r.wholesale_rate),
                     new QueryParamML(ParamTypeML.Decimal, r.dealer_rate),
-                    new QueryParamML(ParamTypeML.Guid, list == null ? "" : ABConvert.ToString(list["location_id"]))));
+                    new QueryParamML(ParamTypeML.Guid, rateListRow == null ? "" : ABConvert.ToString(rateListRow["location_id"]))));
             }
             return new ABServiceRetObject(APIReturnCode.Success, "");
         }
