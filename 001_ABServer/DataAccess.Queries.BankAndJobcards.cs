@@ -18,7 +18,7 @@ namespace ABServer
         // The signed quantity of stock rows under alias st.
         const string StSignedQty = "(case when st.ri_tag = 0 then st.qty else -st.qty end)";
 
-        static void PopulateGetDocuments3()
+        static void PopulateGetBankAndJobcards()
         {
             #region Bank reconciliation, cash, payments through the bank
             // Statement lines of a bank ledger (@2) in a period (@3..@4), @5 the caller's
@@ -181,7 +181,7 @@ namespace ABServer
             #endregion
         }
 
-        static void PopulateSetDocuments3()
+        static void PopulateSetBankAndJobcards()
         {
             #region Bank statements and reconciliation, payments through the bank
             m_ListSetSubQuery.Add(SetQuerySubType.SaveBankStatement, new Query(InsertText("log_bank_statement", BankStatementColumns)));

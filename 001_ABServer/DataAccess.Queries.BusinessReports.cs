@@ -132,7 +132,7 @@ namespace ABServer
 
         #endregion
 
-        static void PopulateGetReports2()
+        static void PopulateGetBusinessReports()
         {
             PopulateGetReportsLedger();
             PopulateGetReportsAccounts();

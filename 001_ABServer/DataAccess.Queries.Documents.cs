@@ -465,7 +465,7 @@ namespace ABServer
 
         static void PopulateGetDocuments()
         {
-            PopulateGetDocuments2();
+            PopulateGetStockAndAssets();
             #region Displays of documents
             m_ListGetSubQuery.Add(GetQuerySubType.Display_Invoice, new Query(DisplayText("tr_invoice", InvoiceHeadColumns + ", counter_id, pos_party_id", "tr_invoice_detail", InvoiceLineColumns, true,
                 ", h.tds_amount as tds_tds_amount")));
@@ -1083,7 +1083,7 @@ namespace ABServer
 
         static void PopulateSetDocuments()
         {
-            PopulateSetDocuments2();
+            PopulateSetStockAndAssets();
             #region Headers of documents (upserted by id) and their lines
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInvoice, new Query(UpsertText("tr_invoice", "id = @0", InvoiceHeadColumns, "enterprise_id", "company_id")));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEtInvoiceDetail, new Query(InsertText("tr_invoice_detail", InvoiceLineColumns)));

@@ -29,7 +29,7 @@ namespace ABServer
                 ") order by p.effective_from desc limit 1) ";
         }
 
-        static void PopulateGetMasters3()
+        static void PopulateGetEmployees()
         {
             #region Employee
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayEmployeeMaster, new Query(
@@ -124,7 +124,7 @@ namespace ABServer
             #endregion
         }
 
-        static void PopulateSetMasters3()
+        static void PopulateSetEmployees()
         {
             #region Employee
             m_ListSetSubQuery.Add(SetQuerySubType.SaveEmployeeMaster, new Query(UpsertText("mst_employee", "id = @0", EmployeeColumns, "enterprise_id", "company_id")));

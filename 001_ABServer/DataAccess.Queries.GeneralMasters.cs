@@ -49,7 +49,7 @@ namespace ABServer
                 "delete from " + master_table + " where enterprise_id = @0 and company_id = @1 and id = @2";
         }
 
-        static void PopulateGetMasters2()
+        static void PopulateGetGeneralMasters()
         {
             #region Branches (locations)
             m_ListGetSubQuery.Add(GetQuerySubType.Display_Location, new Query(
@@ -356,7 +356,7 @@ namespace ABServer
             #endregion
         }
 
-        static void PopulateSetMasters2()
+        static void PopulateSetGeneralMasters()
         {
             #region Saves of small masters (the head, then the master's own columns)
             m_ListSetSubQuery.Add(SetQuerySubType.SaveTerritory, new Query(SaveMasterText("mst_territory")));

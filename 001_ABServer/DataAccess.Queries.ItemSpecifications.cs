@@ -22,7 +22,7 @@ namespace ABServer
                 " T left outer join mst_item i on i.id = T.item_id where T.enterprise_id = @0 and T.company_id in (@company_ids) and T.master_id = @2 order by T.sequence";
         }
 
-        static void PopulateGetMasters5()
+        static void PopulateGetItemSpecifications()
         {
             #region Specifications
             m_ListGetSubQuery.Add(GetQuerySubType.DisplayItemSpecificationGroup, new Query(
@@ -95,7 +95,7 @@ namespace ABServer
             #endregion
         }
 
-        static void PopulateSetMasters5()
+        static void PopulateSetItemSpecifications()
         {
             #region Specifications
             m_ListSetSubQuery.Add(SetQuerySubType.SaveItemSpecificationGroup, new Query(UpsertText("mst_item_specification_group", "id = @0",

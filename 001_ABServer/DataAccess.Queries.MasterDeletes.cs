@@ -10,7 +10,7 @@ namespace ABServer
     /// </summary>
     partial class DataAccess
     {
-        static void PopulateGetMasters8()
+        static void PopulateGetMasterDeletes()
         {
             #region Ledger groups and ledgers
             const string GroupColumns = "select G.id, G.name, G.code, G.code_prefix, G.code_no, G.parent_id, (select p.name from mst_ledger_group p where p.id = G.parent_id) as parent_name, " +
@@ -74,7 +74,7 @@ namespace ABServer
             #endregion
         }
 
-        static void PopulateSetMasters8()
+        static void PopulateSetMasterDeletes()
         {
             // The groups the user made (the predefined ones stay).
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteAll_LedgerGroup, new Query(

@@ -56,13 +56,13 @@ namespace ABServer
 
         static void PopulateGetMasters()
         {
-            PopulateGetMasters2();
-            PopulateGetMasters3();
-            PopulateGetMasters4();
-            PopulateGetMasters5();
-            PopulateGetMasters6();
-            PopulateGetMasters7();
-            PopulateGetMasters8();
+            PopulateGetGeneralMasters();
+            PopulateGetEmployees();
+            PopulateGetPriceLists();
+            PopulateGetItemSpecifications();
+            PopulateGetProjects();
+            PopulateGetModuleMasters();
+            PopulateGetMasterDeletes();
 
             #region Party
             // The party as its form shows it: the row under the names the form reads.
@@ -352,13 +352,13 @@ namespace ABServer
 
         static void PopulateSetMasters()
         {
-            PopulateSetMasters2();
-            PopulateSetMasters3();
-            PopulateSetMasters4();
-            PopulateSetMasters5();
-            PopulateSetMasters6();
-            PopulateSetMasters7();
-            PopulateSetMasters8();
+            PopulateSetGeneralMasters();
+            PopulateSetEmployees();
+            PopulateSetPriceLists();
+            PopulateSetItemSpecifications();
+            PopulateSetProjects();
+            PopulateSetModuleMasters();
+            PopulateSetMasterDeletes();
 
             #region Party
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePartyContactPerson, new Query(

@@ -6,7 +6,7 @@ namespace ABServer
     /// </summary>
     partial class DataAccess
     {
-        static void PopulateGetMasters7()
+        static void PopulateGetModuleMasters()
         {
             m_ListGetSubQuery.Add(GetQuerySubType.Display_JobcardServiceItem, new Query(
                 "select J.*, J.customer_id as party_id, (select p.name from mst_party p where p.id = J.customer_id) as party_name from mst_jobcard_service_item J " +
@@ -32,7 +32,7 @@ namespace ABServer
                 "select id, name from mst_pos_customer where enterprise_id = @0 and company_id = @1 and ifnull(@2, '') <> '' and right(phone, 10) = right(@2, 10) limit 1"));
         }
 
-        static void PopulateSetMasters7()
+        static void PopulateSetModuleMasters()
         {
             m_ListSetSubQuery.Add(SetQuerySubType.SaveUpdate_JobcardServiceItem, new Query(UpsertText("mst_jobcard_service_item", "id = @0",
                 "id, updated_at, enterprise_id, company_id, name, code, code_no, master_type, customer_id, description1, description2, description3, description4, description5",

@@ -21,7 +21,7 @@ namespace ABServer
                 (sub_items ? " and x.subitem_id = r.subitem_id " : "") + match + " order by x.effective_from desc, x.updated_at desc limit 1) order by r.item_id";
         }
 
-        static void PopulateGetMasters4()
+        static void PopulateGetPriceLists()
         {
             #region Rate lists
             // The rows of a rate list (@2) of a kind (@3), of a brand (@4) when one is given.
@@ -70,7 +70,7 @@ namespace ABServer
             #endregion
         }
 
-        static void PopulateSetMasters4()
+        static void PopulateSetPriceLists()
         {
             #region Rate lists
             // A rate list is written again whole: its rows (@2, of the kind @3) go first.

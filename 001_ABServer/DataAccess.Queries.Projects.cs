@@ -9,7 +9,7 @@ namespace ABServer
     /// </summary>
     partial class DataAccess
     {
-        static void PopulateGetMasters6()
+        static void PopulateGetProjects()
         {
             #region Currency conversion and metal rates
             // The company's currencies but its own (@3) with their rates in a rate list (@2); the
@@ -102,7 +102,7 @@ namespace ABServer
             #endregion
         }
 
-        static void PopulateSetMasters6()
+        static void PopulateSetProjects()
         {
             #region Rates
             // A rate list is written again whole: its rows (@2) go first.

@@ -76,9 +76,9 @@ namespace ABServer
         // A signed quantity of a stock row (receipt +, issue -).
         const string SignedQty = "(case when s.ri_tag = 0 then s.qty else -s.qty end)";
 
-        static void PopulateGetDocuments2()
+        static void PopulateGetStockAndAssets()
         {
-            PopulateGetDocuments3();
+            PopulateGetBankAndJobcards();
             #region Physical stock taking
             // A count as its display reads it (@2 the count, master_id): the header fields with the
             // names of location and warehouse, one row per item counted (det_id the row).
@@ -438,9 +438,9 @@ namespace ABServer
             #endregion
         }
 
-        static void PopulateSetDocuments2()
+        static void PopulateSetStockAndAssets()
         {
-            PopulateSetDocuments3();
+            PopulateSetBankAndJobcards();
             #region Physical stock taking
             m_ListSetSubQuery.Add(SetQuerySubType.Save_PhysicalStockTaking, new Query(InsertText("tr_physical_stock", PhysicalStockColumns)));
             m_ListSetSubQuery.Add(SetQuerySubType.DeletePhysicalStockTaking, new Query(

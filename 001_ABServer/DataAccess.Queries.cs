@@ -25,7 +25,7 @@ namespace ABServer
             PopulateGetCommunication();
             PopulateGetSetup();
             PopulateGetReports();
-            PopulateGetReports2();
+            PopulateGetBusinessReports();
             PopulateGetPrint();
             PopulateGetWebsite();
             PopulateGetDocuments();
