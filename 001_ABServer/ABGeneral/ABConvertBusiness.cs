@@ -109,7 +109,7 @@ namespace ABGeneral
 
         /// <summary>
         /// The kind of a menu by its number, in AbMenuMaster's ranges (the ranges of the menu rights
-        /// in ABServiceConfiguration.ICExtension.cs): 1..1000 and 5401..5410 documents
+        /// in FABConfigurationService.PrintAndNumbering.cs): 1..1000 and 5401..5410 documents
         /// (transactions), 1001..2000 processes, 2001..3000 masters, 3001..4000 reports (the custom
         /// report slots among them), 4001..4600 dashboards and widgets, 4601..5300 pages. A number
         /// outside them (a print-only menu of ABPrintMenuMaster) is known by its names.
