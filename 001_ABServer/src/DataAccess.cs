@@ -282,8 +282,8 @@ namespace ABServer
         {
             ABServerConnectionInfo dbInfo = new ABServerConnectionInfo();
             dbInfo.port = "3306";
-            dbInfo.user_id = "abuser";
-            dbInfo.password = "<DB_PASSWORD>";
+            dbInfo.user_id = ConfigurationManager.AppSettings["online_db_user_id"];
+            dbInfo.password = ConfigurationManager.AppSettings["online_db_password"];
 
             switch (dbname)
             {
@@ -320,7 +320,7 @@ namespace ABServer
                     break;
                 case "t001":
                     dbInfo.server_name = "localhost";
-                    dbInfo.password = "<LOCAL_DB_PASSWORD>";
+                    dbInfo.password = ConfigurationManager.AppSettings["local_db_password"];
                     break;
                 default:
                     dbInfo.server_name = ServiceBaseURL.HostedDBServer2;
