@@ -177,8 +177,8 @@ namespace ABServer
             refno = "";
             ABServiceRetObject ret = new ABServiceRetObject(APIReturnCode.OK, "");
 
-            string workingKey = "WORKING_KEY_PLACEHOLDER";		//Put in the 32-Bit Alphanumeric key in the quotes provided here.
-            string accessCode = "ACCESS_CODE_PLACEHOLDER";		//Put in the Access Code in quotes provided here.
+            string workingKey = System.Configuration.ConfigurationManager.AppSettings["hdfc_working_key"];		//The 32-Bit Alphanumeric key, from the host's App.config.
+            string accessCode = System.Configuration.ConfigurationManager.AppSettings["hdfc_access_code"];		//The Access Code, from the host's App.config.
 
 
             string strJSON = ABConvert.ClassToJson(new HDFCCCAvenuePayStatusInput
