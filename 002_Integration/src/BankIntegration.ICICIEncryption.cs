@@ -35,7 +35,7 @@ namespace Integration
             static string DecryptionFile = @"\ICICIDeCrypt.pfx";
             static string DecryptionFileForDeposite = @"\ICICIDeCryptDeposite.pfx";
             // The default aggregator's (setAggregator's), so a deposit notice decrypts before any other call chose one.
-            static string CertificatePassword = "<CERTIFICATE_PASSWORD_2>";
+            static string CertificatePassword = IntegrationBaseURL.Setting("icici_certificate_password", "");
             [DataContract]
             public class PaymentSetup
             {

@@ -55,13 +55,13 @@ namespace Integration
                     AggrID = "<AGGREGATOR_ID_1>";
                     AggrName = "GARMERO";
 
-                    APIKey = "<API_KEY_1>";
+                    APIKey = IntegrationBaseURL.Setting("icici_garmero_api_key", "");
                     // Left empty so that postData omits the x-forwarded-for header for this
                     // aggregator.
                     XForwardedFor = "";
                     EncryptionFile = "\\EncryptNew.txt";
                     DecryptionFile = "\\Decrypt.pfx";
-                    CertificatePassword = "<CERTIFICATE_PASSWORD_1>";
+                    CertificatePassword = IntegrationBaseURL.Setting("icici_garmero_certificate_password", "");
                 }
                 else
                 {
@@ -69,10 +69,10 @@ namespace Integration
                     AggrName = "FENTEMEX";
 
                     XForwardedFor = "203.0.113.10";
-                    APIKey = "<API_KEY_2>";
+                    APIKey = IntegrationBaseURL.Setting("icici_api_key", "");
                     EncryptionFile = "\\ICICIEncryptProd.txt";
                     DecryptionFile = "\\ICICIDeCrypt.pfx";
-                    CertificatePassword = "<CERTIFICATE_PASSWORD_2>";
+                    CertificatePassword = IntegrationBaseURL.Setting("icici_certificate_password", "");
                 }
             }
 
