@@ -461,6 +461,17 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_stock Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
                             dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_tds Set deductee_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and deductee_party_id = '" + from_master_id + "'; ")));
+                            // Only rows that used the old party's own ledger have their gl_id
+                            // changed. Rows posted to another ledger keep their account. This
+                            // relies on party_id still holding from_master_id, and statements run
+                            // in list order, so it comes before the party_id update below; after
+                            // it, it would match nothing.
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
+                                        new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set gl_id = '" + to_under_ledger_id + "', sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "' and gl_id = '" + from_under_ledger_id + "'; ")));
+                            // Same rule for the contra side. It must run before contra_party_id
+                            // is changed below.
+                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
+                                        new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set contra_glid = '" + to_under_ledger_id + "', sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and contra_party_id = '" + from_master_id + "' and contra_glid = '" + from_under_ledger_id + "'; ")));
                             // et_transaction_master carries four party columns: party, contra
                             // party, sub party and contra sub party. Each is repointed separately.
                             dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
@@ -471,17 +482,6 @@ namespace ABServer
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set contra_sub_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and contra_sub_party_id = '" + from_master_id + "'; ")));
                             dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set sub_party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and sub_party_id = '" + from_master_id + "'; ")));
-                            // Only rows that used the old party's own ledger have their gl_id
-                            // changed. Rows posted to another ledger keep their account. This
-                            // relies on party_id still holding from_master_id, and statements run
-                            // in list order. Moving this after the party_id update above would
-                            // match nothing.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
-                                        new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set gl_id = '" + to_under_ledger_id + "', sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "' and gl_id = '" + from_under_ledger_id + "'; ")));
-                            // Same rule for the contra side. It must run before contra_party_id
-                            // has been changed.
-                            dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
-                                        new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "et_transaction_master Set contra_glid = '" + to_under_ledger_id + "', sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and contra_party_id = '" + from_master_id + "' and contra_glid = '" + from_under_ledger_id + "'; ")));
                             dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,
                                         new QueryParamML(ParamTypeML.ReplaceInQuery, "Update " + "log_transaction Set party_id = '" + to_master_id + "',sync_state=0 where enterprise_id = '" + extended_data.enterprise_id + "' and party_id = '" + from_master_id + "'; ")));
                             dilist.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.ExecuteMisc,

@@ -278,10 +278,30 @@ namespace Tests.Server
         [Fact]
         public void Parties_are_merged_and_a_pick_pack_list_deleted()
         {
-            string from = Party("Customer", "Old Name"), to = Party("Customer", "New Name");
+            string from = NewId(), to = Party("Customer", "New Name"), ledger = NewId(), fee = NewId();
+            // The old customer sits under a ledger of its own, and has a bill posted on it.
+            company.CallOk("ABDataService", "SaveUpdate_Ledger?is_new_mode=true", new JObject { ["id"] = ledger, ["name"] = "Debtors " + ledger.Substring(0, 6),
+                ["under_ledger_group_id"] = company.Scalar("select id from mst_ledger_group where company_id = @c and name = 'Sundry Debtors'") });
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject { ["id"] = from, ["name"] = "Old Name " + from.Substring(0, 6), ["under_ledger_id"] = ledger });
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject { ["id"] = fee, ["name"] = "Fee " + fee.Substring(0, 6), ["stock_unit_id"] = Unit, ["type"] = 1,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            var bill = new AbIInvoice { id = NewId(), vdate = DateTime.Today.ToString("yyyy-MM-dd") };
+            bill.party.id = from;
+            bill.location.id = Location;
+            bill.warehouse.id = Warehouse;
+            bill.document_billing_charges.taxable_total = bill.document_billing_charges.bill_value = bill.document_billing_charges.bill_amount = 300;
+            var line = new AbItemDetail { id = NewId(), qty = 1, rate = 300, amount = 300, taxable = 300 };
+            line.item.id = fee; line.warehouse.id = Warehouse; line.unit.id = Unit;
+            line.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales' limit 1");
+            bill.item_detail.Add(line);
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=SalesInvoice&is_new_mode=true", Body(bill));
             company.CallOk("ABDataService", "Merge_Master?master_type=PARTY_MASTER&from_master_id=" + from + "&to_master_id=" + to);
             Assert.Equal("0", company.Scalar("select count(*) from mst_party where id = '" + from + "'"));
             Assert.Equal("1", company.Scalar("select count(*) from mst_party where id = '" + to + "'"));
+            // The bill's party and contra rows move to the new customer's ledger (before, both kept the deleted customer's).
+            string under = company.Scalar("select under_ledger_id from mst_party where id = '" + to + "'");
+            Assert.Equal(under + " " + under, company.Scalar("select concat_ws(' ', max(if(party_id = '" + to + "', gl_id, null)), max(if(contra_party_id = '" + to + "', contra_glid, null))) " +
+                "from et_transaction_master where vid = '" + bill.id + "'"));
 
             string pack = NewId(), item = Item("Biscuit");
             company.CallOk("ABDataService", "SaveUpdate_PickPack?is_new_mode=true", new JObject
