@@ -215,20 +215,6 @@ namespace ABServer
                                     salesman = { id = ABConvert.ToString(row1["det_salesman_id"]) },
                                     posting_gl = { id = posting_ledger_id },
                                 };
-                                if (ItemModel.item_info.garment_item_type == ABBusinessItemType.GarmentsItem && voucher_type == AbMenuMaster.sales_return)
-                                {
-                                    AbIBarcode ibarcode = new AbIBarcode();
-                                    ibarcode.qty = ABConvert.ToDouble(ItemModel.qty);
-                                    ibarcode.pack_qty = ABConvert.ToDouble(ItemModel.pack_qty);
-                                    ibarcode.gpack_qty = ABConvert.ToDouble(ItemModel.grand_pack_qty);
-                                    ibarcode.attrib1.SetValue(ItemModel.attribute_list[0]);
-                                    ibarcode.attrib2.SetValue(ItemModel.attribute_list[1]);
-                                    ibarcode.attrib3.SetValue(ItemModel.attribute_list[2]);
-                                    ibarcode.attrib4.SetValue(ItemModel.attribute_list[3]);
-                                    ibarcode.attrib5.SetValue(ItemModel.attribute_list[4]);
-                                    ibarcode.sales_rate = ABConvert.ToDouble(ItemModel.mrp);
-                                    ItemModel.barcode_details = new List<AbIBarcode> { ibarcode };
-                                }
 
                                 AbIItemMaster ItemMaster = null;
                                 // Item masters are cached per item id for the whole call, so
@@ -300,6 +286,20 @@ namespace ABServer
                                     // Pack quantity derives from stock units. Example: qty 24 with
                                     // stock_vs_pack 12 gives 2 packs.
                                     ItemModel.pack_qty = ItemModel.qty / ItemInfoModel.stock_vs_pack;
+                                    if (ItemModel.item_info.garment_item_type == ABBusinessItemType.GarmentsItem && voucher_type == AbMenuMaster.sales_return)
+                                    {
+                                        AbIBarcode ibarcode = new AbIBarcode();
+                                        ibarcode.qty = ABConvert.ToDouble(ItemModel.qty);
+                                        ibarcode.pack_qty = ABConvert.ToDouble(ItemModel.pack_qty);
+                                        ibarcode.gpack_qty = ABConvert.ToDouble(ItemModel.grand_pack_qty);
+                                        ibarcode.attrib1.SetValue(ItemModel.attribute_list[0]);
+                                        ibarcode.attrib2.SetValue(ItemModel.attribute_list[1]);
+                                        ibarcode.attrib3.SetValue(ItemModel.attribute_list[2]);
+                                        ibarcode.attrib4.SetValue(ItemModel.attribute_list[3]);
+                                        ibarcode.attrib5.SetValue(ItemModel.attribute_list[4]);
+                                        ibarcode.sales_rate = ABConvert.ToDouble(ItemModel.mrp);
+                                        ItemModel.barcode_details = new List<AbIBarcode> { ibarcode };
+                                    }
                                     ItemModel.line_level_barcode = ABConvert.ToString(row1["barcode"]);
                                     ItemModel.parent.detail_id = ABConvert.ToString(row1["detail_id"]);
                                     ItemModel.parent.vid = ABConvert.ToString(row1["id"]);

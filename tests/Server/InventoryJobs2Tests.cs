@@ -685,6 +685,31 @@ namespace Tests.Server
             Assert.Equal("[]", bulk("bulk_sales_return_from_return_challan", challan));
             // The challan took the kettles in; before, the return took them in again (10).
             Assert.Equal("2200.000000 8", company.Scalar("select i.bill_amount from tr_invoice i where i.id = (select l.vid from tr_linkage l where l.parent_vid = '" + challan + "')") + " " + Balance(kettle));
+
+            // A garment item's return made in bulk from a plan builds its barcode detail, so with lines split by attribute its grand packs go in (before, none: 0).
+            string shirt = NewId();
+            company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new JObject
+            {
+                ["id"] = shirt, ["name"] = "Shirt " + shirt.Substring(0, 6), ["stock_unit_id"] = unit, ["pack_unit_id"] = unit, ["grand_pack_unit_id"] = unit,
+                ["unit_option"] = (int)ABUnitOption.AllThreeUnits, ["stock_vs_pack"] = 12, ["pack_vs_gpack"] = 10, ["garment_item_type"] = (int)ABBusinessItemType.GarmentsItem,
+                ["item_group_id"] = company.Scalar("select id from mst_item_group where company_id = @c limit 1"),
+            });
+            JObject shirts = Document(NewId(), buyer, Line(shirt, 120, 90));
+            shirts["vdate"] = day;
+            company.CallOk("ABDataService", "SaveUpdate_Order?vtype=return_plan&is_new_mode=true", shirts);
+            JObject inventory = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanyInventorySetup?company_id=" + company.CompanyId)), before = (JObject)inventory.DeepClone();
+            Action<JObject> setup = fields => company.CallOk("ABConfigurationService", "Update_CompanyInventorySetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, fields);
+            try
+            {
+                inventory["item_document_attribute_input_as"] = (int)ABItemDocumentAttributeInputAs.LineLevelAttributeDistribution;
+                setup(inventory);
+                Assert.Equal("[]", bulk("bulk_sales_return_from_return_plan", (string)shirts["id"]));
+            }
+            finally
+            {
+                setup(before);
+            }
+            Assert.Equal("120.000000 10.000000 1.000000", company.Scalar("select concat_ws(' ', qty, pack_qty, gpack_qty) from et_stock where vid = (select l.vid from tr_linkage l where l.parent_vid = '" + shirts["id"] + "' limit 1)"));
         }
 
         [Fact]
