@@ -99,7 +99,8 @@ namespace ABServer
                 sql = System.Text.RegularExpressions.Regex.Replace(sql, "@" + name + @"(?![A-Za-z0-9_])", "@" + Enum.Parse(typeof(AbReportControlType), name));
             // A period left unset is "null" to ModifyCustomQuery, which takes it for today.
             foreach (AbIReportFilterItem p in new[] { filter_data.period_from, filter_data.period_to }.Where(p => string.IsNullOrWhiteSpace(p.value))) p.value = "null";
-            sql = ModifyCustomQuery(apiData, sql, filter_data);
+            List<QueryParamML> values = new List<QueryParamML>();
+            sql = ModifyCustomQuery(apiData, sql, filter_data, values);
             foreach (AbIReportFilterItem f in (info.filter_list ?? new List<AbIReportFilterItem>()).Where(f => f != null && !string.IsNullOrWhiteSpace(f.name)).OrderByDescending(f => f.name.Length))
             {
                 FieldInfo fi = typeof(AbIReportFilter).GetField(f.name);
@@ -109,7 +110,7 @@ namespace ABServer
             }
             sql = sql.Replace("@enterprise_id", quoted(apiData.enterprise_id)).Replace("@company_id", quoted(apiData.company_id));
             string error;
-            DataSet ds = FABDataService.GetMisc(apiData, sql, DatabaseType.Online, out error);
+            DataSet ds = FABDataService.GetMiscParam(apiData, sql, DatabaseType.Online, out error, values.ToArray());
             if (!string.IsNullOrWhiteSpace(error))
             {
                 return new ABServiceRetObject(APIReturnCode.Error, error);

@@ -224,7 +224,7 @@ namespace ABServer
 			}
 		}
 
-		internal static string ModifyCustomQuery(APIExtendedData apiData, string query, AbIReportFilter filter_data)
+		internal static string ModifyCustomQuery(APIExtendedData apiData, string query, AbIReportFilter filter_data, List<QueryParamML> param_values = null)
 		{
 			if (string.IsNullOrWhiteSpace(query))
 			{
@@ -312,9 +312,30 @@ namespace ABServer
 						}
 						query = query.Replace("@" + value, "'" + ABConvert.ToDateTimeFromString(filterValue, "").ToString("yyyy-MM-dd") + "'");
 					}
-					else
+					else if (filter_data == null)
 					{
 						query = query.Replace("@" + value, filterValue);
+					}
+					else
+					{
+						// The chosen value goes in as parameters of the statement (param_values, @1..@n), one for each item of
+						// a list (comma separated, an item may come quoted: '<id>'); where the report's text has the
+						// control inside its own quotes ('%@TXT_MISC_1%'), the value is escaped within them instead.
+						string[] pieces = query.Split(new string[1] { "@" + value }, StringSplitOptions.None);
+						query = pieces[0];
+						for (int p = 1; p < pieces.Length; p++)
+						{
+							if (query.Count(c => c == '\'') % 2 == 1)
+							{
+								query += (offlineparameters.isMDBDataModeforService() ? filterValue : filterValue.Replace("\\", "\\\\")).Replace("'", "''");
+							}
+							else
+							{
+								query += string.Join(", ", filterValue.Split(',').Select(x => x.Trim().Trim('\'')).Where(x => x != "").DefaultIfEmpty("")
+									.Select(x => { param_values.Add(new QueryParamML(ParamTypeML.String, x)); return "@" + param_values.Count; }));
+							}
+							query += pieces[p];
+						}
 					}
 				}
 			}

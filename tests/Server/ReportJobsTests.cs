@@ -204,6 +204,23 @@ namespace Tests.Server
             filter["item_group"]["value"] = Guid.NewGuid().ToString();
             Assert.Empty(JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + slot, filter)));
             Assert.Equal(new[] { "item_group", "period_from", "period_to", "project" }, Offered(slot).OrderBy(n => n));
+
+            // A text control outside a block takes the names chosen as they are: one with an apostrophe, a list of two, none.
+            string tag = Guid.NewGuid().ToString().Substring(0, 6), obrien = "O'Brien Tools " + tag, kumar = "Kumar Hardware " + tag;
+            foreach (string name in new[] { obrien, kumar })
+                company.CallOk("ABDataService", "SaveUpdate_ItemGroup?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = name });
+            company.CallOk("ABReportService", "SaveCustomReport", new JObject
+            {
+                ["report_type"] = slot + 1, ["name"] = "Groups by name", ["select_clause"] = "select g.name from mst_item_group g",
+                ["where_clause"] = " and g.company_id = @company_id and g.name in (@TXT_MISC_1)",
+                ["group_by_clause"] = "", ["having_clause"] = "", ["order_by_clause"] = "order by g.name", ["primary_table_alias"] = "g",
+            });
+            foreach (string[] chosen in new[] { new[] { "'" + obrien + "'", obrien }, new[] { "'" + kumar + "','" + obrien + "'", kumar, obrien }, new[] { "" } })
+            {
+                filter = JObject.FromObject(new AbIReportFilter());
+                filter["txt_misc_1"]["value"] = chosen[0];
+                Assert.Equal(chosen.Skip(1), JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + (slot + 1), filter) ?? "[]").Select(r => (string)r["name"]));
+            }
         }
 
         [Fact]
