@@ -14,6 +14,10 @@ namespace ABServer
         {
             ABLogger.LogInfo(null, System.Reflection.MethodBase.GetCurrentMethod(), "ShopifyFentemexIntergrationCallback: code: ***, hmac: " + hmac + ", shop: " + shop + ", state: " + state + ", timestamp: " + timestamp, "Shopify");
             var accessToken = GetAuthToken(shop, code);
+            if (string.IsNullOrEmpty(accessToken))
+            {
+                return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.Failed, "API: ShopifyFentemexIntergrationCallback" + Environment.NewLine + "No access token for the code of " + shop);
+            }
             var ret = new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.Unknown, "Error");
             try
             {
