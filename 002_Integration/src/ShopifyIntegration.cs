@@ -391,6 +391,21 @@ namespace Integration
             }
         }
 
+        /// <summary>
+        /// Whether Shopify signed the redirect to the app: the hmac it sends is the HMAC-SHA256 (hex) of the other
+        /// parameters, sorted by name and escaped (code, shop, state, timestamp), keyed by the app's API secret.
+        /// </summary>
+        public static bool IsValidCallback(string code, string hmac, string shop, string state, string timestamp)
+        {
+            getClientID(shop);
+            string message = "code=" + Uri.EscapeDataString(code ?? "") + "&shop=" + Uri.EscapeDataString(shop ?? "") +
+                "&state=" + Uri.EscapeDataString(state ?? "") + "&timestamp=" + Uri.EscapeDataString(timestamp ?? "");
+            using (var sha = new System.Security.Cryptography.HMACSHA256(System.Text.Encoding.UTF8.GetBytes(m_client_id_apiSecrete)))
+            {
+                return string.Equals(BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(message))).Replace("-", ""), hmac, StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
         public static string GetAuthToken(string shop_name, string code)
         {
             string auth_token = "";

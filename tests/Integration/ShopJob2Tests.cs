@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using ABGeneral;
@@ -12,7 +13,7 @@ namespace Tests.Integration
 {
     /// <summary>
     /// Shop jobs through the running host against their stand-ins: a Shopify store connected by the app's install
-    /// callback (the code the store gives exchanged for its access token, with which its orders are pulled); an Amazon
+    /// callback (signed by the store; the code it gives exchanged for its access token, with which its orders are pulled); an Amazon
     /// GST sales report asked for a period, fetched and kept line by line.
     /// </summary>
     [Collection("Company")]
@@ -31,7 +32,8 @@ namespace Tests.Integration
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            ShopifyStandIn.Store store = router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag, InstallCode = "code" + tag };
+            ShopifyStandIn.Store store = router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            router.Shopify.Apps["DEFAULT_API_KEY"] = "DEFAULT_API_SECRET";
             long id = 7000000000 + Math.Abs(tag.GetHashCode()) % 100000000;
             store.Orders.Add(new JObject
             {
@@ -41,8 +43,17 @@ namespace Tests.Integration
             using (StandInServer shopify = OutsideServices.Start(company, router))
             {
                 string state = Uri.EscapeDataString(company.LoggedIn["enterprise_id"] + "|" + company.CompanyId + "|" + company.LoggedIn["user_id"] + "|ab038");
-                company.CallOk("ABDataService", "ShopifyAlignbookIntergrationCallback?code=code" + tag + "&hmac=h" + tag + "&shop=" + shop + "&state=" + state + "&timestamp=1700000000");
+                // The owner approves the app's install on the store, which sends the callback signed with the app's secret.
+                router.Shopify.Authorize(new Received { Query = "client_id=DEFAULT_API_KEY&scope=read_products&redirect_uri=http%3A%2F%2F127.0.0.1%2Fcallback&state=" + state, Headers = new NameValueCollection { ["Host"] = shop } });
+                string signed = "ShopifyAlignbookIntergrationCallback?" + router.Shopify.Approvals[shop].Split(new[] { '?' }, 2)[1];
+                company.CallOk("ABDataService", signed);
                 Assert.Null(store.InstallCode);
+                // The same callback again (its code used) is refused and keeps the store's token.
+                Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", signed)["ReturnCode"]);
+                // A callback the store did not sign is refused before its code is exchanged.
+                store.InstallCode = "code" + tag;
+                Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "ShopifyAlignbookIntergrationCallback?code=code" + tag + "&hmac=h" + tag + "&shop=" + shop + "&state=" + state + "&timestamp=1700000000")["ReturnCode"]);
+                Assert.Equal("code" + tag, store.InstallCode);
 
                 company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
                 Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetShopifyPendingOrderForProcess?pending_for=Order&hosting_type=1") ?? "[]"), o => (string)o["shopify_id"] == id.ToString());

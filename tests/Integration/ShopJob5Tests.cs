@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -35,7 +36,8 @@ namespace Tests.Integration
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 8), shop = new Uri(OutsideServices.Setting(company, "gsp_url")).Authority;
             StandInRouter router = new StandInRouter(TextWriter.Null);
-            ShopifyStandIn.Store store = router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag, InstallCode = "code" + tag };
+            ShopifyStandIn.Store store = router.Shopify.Stores[shop] = new ShopifyStandIn.Store { AccessToken = "shpat_" + tag };
+            router.Shopify.Apps["DEFAULT_API_KEY"] = "DEFAULT_API_SECRET";
             long id = 8000000000 + Math.Abs(tag.GetHashCode()) % 100000000;
             store.Orders.Add(new JObject
             {
@@ -44,7 +46,8 @@ namespace Tests.Integration
             });
             using (StandInServer shopify = OutsideServices.Start(company, router))
             {
-                company.CallOk("ABDataService", "ShopifyAlignbookIntUICallback?code=code" + tag + "&hmac=h" + tag + "&shop=" + shop + "&state=" + State + "&timestamp=1700000000");
+                router.Shopify.Authorize(new Received { Query = "client_id=DEFAULT_API_KEY&scope=read_products&redirect_uri=http%3A%2F%2F127.0.0.1%2Fcallback&state=" + State, Headers = new NameValueCollection { ["Host"] = shop } });
+                company.CallOk("ABDataService", "ShopifyAlignbookIntUICallback?" + router.Shopify.Approvals[shop].Split(new[] { '?' }, 2)[1]);
                 company.CallOk("ABDataService", "PullOrderFromShopify?shop_name=" + shop + "&created_at_min=" + today + "&created_at_max=" + today);
             }
             Func<JArray> pending = () => JArray.Parse(company.CallOk("ABDataService", "GetShopifyPendingOrderForProcess?pending_for=Order&hosting_type=1") ?? "[]");
