@@ -98,6 +98,12 @@ namespace ABServer
                     return retObj;
                 }
 
+                retObj = FABConfigurationService.CheckForUserPermission(extData, AbMenuMaster.EntryFixedAssetOpeningStock, AbDocumentRightBasedAction.View);
+                if (retObj.ReturnCode != APIReturnCode.OK)
+                {
+                    return retObj;
+                }
+
                 DataSet dsOpenStock = null;
                 string error = string.Empty;
                 string sReplaceInQuery = "";
@@ -151,6 +157,12 @@ namespace ABServer
                 if (FABDataService.IsSubscriptionExpired(extData))
                 {
                     return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
+                }
+
+                retObj = FABConfigurationService.CheckForUserPermission(extData, AbMenuMaster.EntryFixedAssetOpeningStock, AbDocumentRightBasedAction.Delete);
+                if (retObj.ReturnCode != APIReturnCode.OK)
+                {
+                    return retObj;
                 }
                 AbICompanyGeneralSetup cgs = ServerStatic.GetCompanyGeneralSetup(extData);
 

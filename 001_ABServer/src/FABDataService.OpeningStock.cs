@@ -266,6 +266,9 @@ namespace ABServer
                     return ret;
                 if (IsSubscriptionExpired(apiData))
                     return new ABServiceRetObject(APIReturnCode.SubscriptionExpired, "SubscriptionExpired");
+                ret = FABConfigurationService.CheckForUserPermission(apiData, AbMenuMaster.EntryFixedAssetOpeningStock, AbDocumentRightBasedAction.Add);
+                if (ret.ReturnCode != APIReturnCode.Success)
+                    return ret;
                 AbICompanyGeneralSetup s = ServerStatic.GetCompanyGeneralSetup(apiData);
                 ServerStatic.GetCompanyInventorySetup(apiData);
                 List<SetDataInfo> infoset = new List<SetDataInfo>();

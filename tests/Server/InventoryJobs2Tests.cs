@@ -272,7 +272,7 @@ namespace Tests.Server
             {
                 ["id"] = asset_item, ["name"] = "Printer asset " + asset_item.Substring(0, 6), ["stock_unit_id"] = unit, ["item_group_id"] = group,
             });
-            company.CallOk("ABDataService", "SaveFixedAssetOpeningStock", new JObject
+            JObject opening = new JObject
             {
                 ["location_id"] = location,
                 ["item_detail"] = new JArray(new JObject
@@ -280,7 +280,26 @@ namespace Tests.Server
                     ["asset_item_id"] = asset_item, ["asset_code"] = "0001", ["asset_num"] = 1, ["cost"] = 1200, ["opening_dep"] = 200, ["bal_dep_month"] = 20,
                     ["purchase_date"] = "/Date(1767225600000)/", ["purchase_no"] = "P1",
                 }),
+            };
+            company.CallOk("ABDataService", "SaveFixedAssetOpeningStock", opening);
+            Assert.Equal(1200.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetFixedAssetOpeningStock?location_id=" + location)).Single(a => (string)a["asset_item_id"] == asset_item)["cost"]);
+
+            // a user given the inventory module but not the asset one may not read, replace or delete the openings
+            string clerk = NewId(), login = "stores." + clerk.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = clerk, ["user_name"] = login, ["email"] = login, ["first_name"] = "Ravi", ["last_name"] = "Stores", ["password"] = "secret123",
+                ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId,
             });
+            JObject permission = JObject.Parse(company.CallOk("ABConfigurationService", "Display_UserPermission?user_id=" + clerk + "&company_id=" + company.CompanyId));
+            permission["allowed_transaction_modules"] = new JArray((int)AbModules.Inventory);
+            permission["allowed_document_action"] = new JArray((int)AbDocumentRightBasedAction.Display, (int)AbDocumentRightBasedAction.New, (int)AbDocumentRightBasedAction.Edit, (int)AbDocumentRightBasedAction.Delete);
+            company.CallOk("ABConfigurationService", "SaveUpdate_UserPermission?is_new_mode=false&user_id=" + clerk + "&company_id_list=" + Uri.EscapeDataString("[\"" + company.CompanyId + "\"]") + "&edit_company_id=" + company.CompanyId, permission);
+            JObject as_clerk = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"),
+                ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["user_id"] = clerk, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+            Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "GetFixedAssetOpeningStock?location_id=" + location, null, as_clerk)["Message"]);
+            Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "SaveFixedAssetOpeningStock", opening, as_clerk)["Message"]);
+            Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "DeleteOpeningStockFixedAsset?location_id=" + location, null, as_clerk)["Message"]);
             Assert.Equal(1200.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetFixedAssetOpeningStock?location_id=" + location)).Single(a => (string)a["asset_item_id"] == asset_item)["cost"]);
             Assert.Equal("0001", (string)JArray.Parse(company.CallOk("ABDataService", "GetPendingAssetNo?asset_item_id=" + asset_item + "&vid=")).Single()["asset_no"]);
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_LedgerFixAsset?new_id=")), l => (string)l["group_name"] == "Fixed Assets");
