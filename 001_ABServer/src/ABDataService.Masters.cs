@@ -548,10 +548,12 @@ namespace ABServer
                 ABServiceRetObject failed_ret = null;
                 foreach (string company_id in dict.Keys)
                 {
-                    // xd is switched to each company in turn so that SetData runs in that
-                    // company's context. After the loop, xd is left holding the last company
-                    // processed.
+                    // xd is switched to each company in turn so that the user's rights are
+                    // checked and SetData runs in that company's context. After the loop, xd is
+                    // left holding the last company processed.
                     xd.company_id = company_id;
+                    retobj = FABConfigurationService.CheckForUserPermission(xd, AbMenuMaster.OpeningStock, AbDocumentRightBasedAction.Add);
+                    if (retobj.ReturnCode != APIReturnCode.OK) { failed_ret = retobj; continue; }
 
                     #region GenerateSQL for Delete
                     string sql_append = "";

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using ABGeneral;
 using Newtonsoft.Json.Linq;
 using Tests.Server;
 using Xunit;
@@ -56,6 +57,23 @@ namespace Tests.Integration
             Assert.Equal(9.0, Balance(kurta));
             Assert.Equal(0.0, Balance(saree));
             Assert.Equal("1", company.Scalar("select count(*) from et_stock where company_id = @c and item_id = '" + kurta + "'"));
+
+            // A user given the sales module only may not replace the opening stock.
+            string clerk = Guid.NewGuid().ToString(), login = "sales." + clerk.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = clerk, ["user_name"] = login, ["email"] = login, ["first_name"] = "Neha", ["last_name"] = "Sales", ["password"] = "secret123",
+                ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId,
+            });
+            JObject permission = JObject.Parse(company.CallOk("ABConfigurationService", "Display_UserPermission?user_id=" + clerk + "&company_id=" + company.CompanyId));
+            permission["allowed_transaction_modules"] = new JArray((int)AbModules.Sales);
+            permission["allowed_document_action"] = new JArray((int)AbDocumentRightBasedAction.Display, (int)AbDocumentRightBasedAction.New, (int)AbDocumentRightBasedAction.Edit);
+            company.CallOk("ABConfigurationService", "SaveUpdate_UserPermission?is_new_mode=false&user_id=" + clerk + "&company_id_list=" + Uri.EscapeDataString("[\"" + company.CompanyId + "\"]") + "&edit_company_id=" + company.CompanyId, permission);
+            JObject as_clerk = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"),
+                ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["user_id"] = clerk, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+            JToken rows = new JValue(new JArray(new JObject { ["BranchID"] = branch, ["ABItemID"] = kurta, ["ABSubItemID"] = "", ["Balance"] = 2 }).ToString());
+            Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "UpdateStockBalanceFromLANRERIA", rows, as_clerk)["Message"]);
+            Assert.Equal(9.0, Balance(kurta));
 
             Assert.Contains("Invalid Input : dt_json", (string)company.Call("ABDataService", "UpdateStockBalanceFromLANRERIA", new JValue(" "))["Message"]);
         }
