@@ -55,6 +55,12 @@ namespace ABServer
                 apiEData.enterprise_id = ABConvert.ToString(dr["enterprise_id"]);
                 apiEData.db_name = ABConvert.ToString(dr["db_name"]);
 
+                ds = DataAccess.GetData(null, DatabaseType.Static, DataAccess.GetQuerySubType.CheckUserCompanyMapping, out sqlErr, new QueryParamML(ParamTypeML.Guid, apiEData.company_id), new QueryParamML(ParamTypeML.Guid, apiEData.user_id));
+                if (AbValidateData.IsNotValidDataSet(ds) || ABConvert.ToInt32(ds.Tables[0].Rows[0]["MapCount"]) == 0)
+                {
+                    return new ABServiceRetObject(APIReturnCode.CatchException, "User not permitted for company_code " + info.company_code);
+                }
+
                 AbIInventorySetup acss = ServerStatic.GetCompanyInventorySetup(apiEData);
 
                 bool isValidDateRange = false;

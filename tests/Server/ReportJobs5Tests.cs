@@ -186,6 +186,25 @@ namespace Tests.Server
             Assert.Contains(lines, r => (string)r["master_id"] == sale[0] && (string)r["billno"] == sale[1]);
             request["password"] = "wrong";
             Assert.Contains("Password", (string)company.Call("ABDataService", "GetDataForMagenta", request)["Message"]);
+
+            // A user of this company alone gets its feed, and not that of another company of the enterprise (one split off from it).
+            string cashier = Guid.NewGuid().ToString(), login = "feed." + cashier.Substring(0, 8) + "@example.com";
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject
+            {
+                ["id"] = cashier, ["user_name"] = login, ["email"] = login, ["first_name"] = "Asha", ["last_name"] = "Rao", ["password"] = "secret123",
+                ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId,
+            });
+            var as_cashier = new JObject { ["user_name"] = login, ["password"] = "secret123", ["company_code"] = code, ["master_type"] = (int)AbMenuMaster.SalesInvoice };
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetDataForMagenta", as_cashier)), r => (string)r["master_id"] == sale[0]);
+            string companies = "select group_concat(id) from enterprise.ent_company where enterprise_id = (select enterprise_id from enterprise.ent_company where id = @c)", before = company.Scalar(companies);
+            JObject split = null;
+            for (int attempt = 0; attempt < 3 && (split == null || ((string)split["Message"] ?? "").Contains("ux_ent_company_code")); attempt++)
+            {
+                split = company.Call("ABUtilityService", "SplitMySQLFinancialPeriodWise?company_id=" + company.CompanyId + "&split_upto=2099-01-01");
+            }
+            CompanyFixture.Ok(split);
+            as_cashier["company_code"] = company.Scalar("select code from enterprise.ent_company where find_in_set(id, (" + companies + ")) > 0 and find_in_set(id, '" + before + "') = 0");
+            Assert.Equal("User not permitted for company_code " + as_cashier["company_code"], (string)company.Call("ABDataService", "GetDataForMagenta", as_cashier)["Message"]);
         }
 
         [Fact]
