@@ -396,7 +396,7 @@ namespace ABServer
 
                     aPIExtendedData.is_guest = false;
                     aPIExtendedData.username = headerInfo.username;
-                    aPIExtendedData.enterprise_id = headerInfo.enterprise_id;
+                    aPIExtendedData.enterprise_id = ABConvert.ToString(data_row["enterprise_id"]);
                     aPIExtendedData.db_name = ABConvert.ToString(data_row["db_name"]);
                     aPIExtendedData.partner_code = string.Empty;
                 }

@@ -75,6 +75,10 @@ namespace Tests.Server
             Assert.Equal(1000m, (decimal)report("BillOutstanding").Single()["outstanding_amount"]);
             Assert.Equal(sale.id, (string)report("InvoiceList").Single()["vid"]);
             Assert.Equal(5m, (decimal)report("PendingOrder").Single()["pending_qty"]);
+
+            // The enterprise the portal names is its company's: another is refused.
+            portal["enterprise_id"] = Guid.NewGuid().ToString();
+            Assert.Equal("EnterpriseMismatch", (string)company.Send("ABDataService", "CVSS_Report?report_type=Ledger&from_date=" + today + "&to_date=" + today, null, portal)["Message"]);
         }
 
         [Fact]
