@@ -257,7 +257,7 @@ namespace ABServer
                 #region Set Json Data Table
                 string encrypted_text = ABConvert.EncryptWebRequest(ABConvert.ClassToJson(new ABGeneral.ABForgotPasswordInfo()
                 {
-                    old_password = ABConvert.ToString(dr["password"]),
+                    old_password = string.Empty,
                     otp = otp,
                     enterprise_id = ABConvert.ToString(dr["enterprise_id"]),
                     user_id = ABConvert.ToString(dr["id"])

@@ -44,6 +44,7 @@ namespace Tests.Server
             JObject forgot = JObject.Parse(ABConvert.DecryptWebRequest(CompanyFixture.Ok(Anonymous("ABUtilityService", "SendForgotPasswordOTP?login_id=" + Uri.EscapeDataString(company.Email)))));
             Assert.Equal((string)company.LoggedIn["user_id"], (string)forgot["user_id"]);
             Assert.Matches("^[0-9]{6}$", (string)forgot["otp"]);
+            Assert.Equal("", (string)forgot["old_password"]);
             Assert.Equal("Invalid Login ID", (string)Anonymous("ABUtilityService", "SendForgotPasswordOTP?login_id=nobody.here%40example.com")["Message"]);
 
             Assert.Matches("^[0-9]{6}$", ABConvert.DecryptWebRequest((string)company.Call("ABDataService", "GenerateOTPForMobile?mobile_no=9822012345&otp_for=0&message=&website=")["IDValue"]));
