@@ -319,8 +319,12 @@ namespace ABServer
 					else
 					{
 						// The chosen value goes in as parameters of the statement (param_values, @1..@n), one for each item of
-						// a list (comma separated, an item may come quoted: '<id>'); where the report's text has the
-						// control inside its own quotes ('%@TXT_MISC_1%'), the value is escaped within them instead.
+						// a list (comma separated, or quoted items as SQL writes them: '<id>','O''Brien'); where the report's
+						// text has the control inside its own quotes ('%@TXT_MISC_1%'), the value is escaped within them instead.
+						string list = filterValue.Trim();
+						IEnumerable<string> items = list.Length > 1 && list[0] == '\'' && list[list.Length - 1] == '\''
+							? System.Text.RegularExpressions.Regex.Split(list.Substring(1, list.Length - 2), @"'\s*,\s*'").Select(x => x.Replace("''", "'"))
+							: list.Split(',').Select(x => x.Trim());
 						string[] pieces = query.Split(new string[1] { "@" + value }, StringSplitOptions.None);
 						query = pieces[0];
 						for (int p = 1; p < pieces.Length; p++)
@@ -331,7 +335,7 @@ namespace ABServer
 							}
 							else
 							{
-								query += string.Join(", ", filterValue.Split(',').Select(x => x.Trim().Trim('\'')).Where(x => x != "").DefaultIfEmpty("")
+								query += string.Join(", ", items.Where(x => x != "").DefaultIfEmpty("")
 									.Select(x => { param_values.Add(new QueryParamML(ParamTypeML.String, x)); return "@" + param_values.Count; }));
 							}
 							query += pieces[p];

@@ -205,8 +205,8 @@ namespace Tests.Server
             Assert.Empty(JArray.Parse(company.CallOk("ABReportService", "GetReportData?report_type=" + slot, filter)));
             Assert.Equal(new[] { "item_group", "period_from", "period_to", "project" }, Offered(slot).OrderBy(n => n));
 
-            // A text control outside a block takes the names chosen as they are: one with an apostrophe, a list of two, none.
-            string tag = Guid.NewGuid().ToString().Substring(0, 6), obrien = "O'Brien Tools " + tag, kumar = "Kumar Hardware " + tag;
+            // A text control outside a block takes the names chosen as they are: one with an apostrophe, a list of two (one with a comma), none.
+            string tag = Guid.NewGuid().ToString().Substring(0, 6), obrien = "O'Brien Tools " + tag, kumar = "Kumar, Sons " + tag;
             foreach (string name in new[] { obrien, kumar })
                 company.CallOk("ABDataService", "SaveUpdate_ItemGroup?is_new_mode=true", new JObject { ["id"] = Guid.NewGuid().ToString(), ["name"] = name });
             company.CallOk("ABReportService", "SaveCustomReport", new JObject
