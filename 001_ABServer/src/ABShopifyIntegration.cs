@@ -13,7 +13,7 @@ namespace ABServer
         internal static ABGeneral.ABServiceRetObject FentemexIntergrationCallback(string code, string hmac, string shop, string state, string timestamp)
         {
             ABLogger.LogInfo(null, System.Reflection.MethodBase.GetCurrentMethod(), "ShopifyFentemexIntergrationCallback: code: ***, hmac: " + hmac + ", shop: " + shop + ", state: " + state + ", timestamp: " + timestamp, "Shopify");
-            if (!IsValidCallback(code, hmac, shop, state, timestamp))
+            if (!IsValidCallback(shop, hmac, System.Web.HttpUtility.ParseQueryString(System.ServiceModel.Web.WebOperationContext.Current.IncomingRequest.UriTemplateMatch.RequestUri.Query)))
             {
                 return new ABGeneral.ABServiceRetObject(ABGeneral.APIReturnCode.InvalidInput, "API: ShopifyFentemexIntergrationCallback" + Environment.NewLine + "hmac does not match");
             }

@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Xml.Serialization;
 using System.IO.Compression;
@@ -392,14 +393,15 @@ namespace Integration
         }
 
         /// <summary>
-        /// Whether Shopify signed the redirect to the app: the hmac it sends is the HMAC-SHA256 (hex) of the other
-        /// parameters, sorted by name and escaped (code, shop, state, timestamp), keyed by the app's API secret.
+        /// Whether Shopify signed the redirect to the app: the hmac it sends is the HMAC-SHA256 (hex) of the redirect's
+        /// other query parameters (code, host, shop, state, timestamp, ...), sorted by name and escaped, keyed by the
+        /// app's API secret.
         /// </summary>
-        public static bool IsValidCallback(string code, string hmac, string shop, string state, string timestamp)
+        public static bool IsValidCallback(string shop, string hmac, System.Collections.Specialized.NameValueCollection query)
         {
             getClientID(shop);
-            string message = "code=" + Uri.EscapeDataString(code ?? "") + "&shop=" + Uri.EscapeDataString(shop ?? "") +
-                "&state=" + Uri.EscapeDataString(state ?? "") + "&timestamp=" + Uri.EscapeDataString(timestamp ?? "");
+            string message = string.Join("&", query.AllKeys.Where(k => k != "hmac").OrderBy(k => k, StringComparer.Ordinal)
+                .Select(k => k + "=" + Uri.EscapeDataString(query[k] ?? "")));
             using (var sha = new System.Security.Cryptography.HMACSHA256(System.Text.Encoding.UTF8.GetBytes(m_client_id_apiSecrete)))
             {
                 return string.Equals(BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(message))).Replace("-", ""), hmac, StringComparison.OrdinalIgnoreCase);

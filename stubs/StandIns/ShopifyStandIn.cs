@@ -71,7 +71,7 @@ namespace StandIns
             if (!q.TryGetValue("redirect_uri", out redirect) || !Uri.IsWellFormedUriString(redirect, UriKind.Absolute) || !q.ContainsKey("scope"))
                 return new Reply { Status = 400, ContentType = "text/plain", Body = "Oauth error invalid_request: The redirect_uri and scope are required" };
             store.InstallCode = Guid.NewGuid().ToString("N");
-            string back = "code=" + store.InstallCode + "&shop=" + Uri.EscapeDataString(shop) + "&state=" + Uri.EscapeDataString(q.ContainsKey("state") ? q["state"] : "")
+            string back = "code=" + store.InstallCode + "&host=" + Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(shop + "/admin"))) + "&shop=" + Uri.EscapeDataString(shop) + "&state=" + Uri.EscapeDataString(q.ContainsKey("state") ? q["state"] : "")
                 + "&timestamp=" + DateTimeOffset.UtcNow.ToUnixTimeSeconds(), hmac;
             using (System.Security.Cryptography.HMACSHA256 h = new System.Security.Cryptography.HMACSHA256(Encoding.UTF8.GetBytes(secret)))
                 hmac = string.Concat(h.ComputeHash(Encoding.UTF8.GetBytes(back)).Select(b => b.ToString("x2")));

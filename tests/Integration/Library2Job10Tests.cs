@@ -97,7 +97,7 @@ namespace Tests.Integration
             using (Start())
                 ShopifyIntegration.AuthorizeShop("state-" + tag, shop);
             Assert.NotNull(store.InstallCode);
-            Assert.StartsWith("https://solution.ledgerhost.example/DataService/ShopifyIntegrationCallback?code=" + store.InstallCode + "&shop=", router.Shopify.Approvals[shop]);
+            Assert.StartsWith("https://solution.ledgerhost.example/DataService/ShopifyIntegrationCallback?code=" + store.InstallCode + "&host=", router.Shopify.Approvals[shop]);
             Assert.Contains("&state=state-" + tag + "&", router.Shopify.Approvals[shop]);
         }
 
