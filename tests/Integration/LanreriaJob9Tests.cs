@@ -74,6 +74,7 @@ namespace Tests.Integration
             JToken rows = new JValue(new JArray(new JObject { ["BranchID"] = branch, ["ABItemID"] = kurta, ["ABSubItemID"] = "", ["Balance"] = 2 }).ToString());
             Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "UpdateStockBalanceFromLANRERIA", rows, as_clerk)["Message"]);
             Assert.Equal(9.0, Balance(kurta));
+            company.MakeInactive(clerk, login);
 
             Assert.Contains("Invalid Input : dt_json", (string)company.Call("ABDataService", "UpdateStockBalanceFromLANRERIA", new JValue(" "))["Message"]);
         }

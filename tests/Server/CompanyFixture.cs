@@ -86,6 +86,16 @@ namespace Tests.Server
             return Ok(Call(service, operation, body));
         }
 
+        /// <summary>Makes a user a test made for this company inactive, so that its seats (five users) leave room for the next test's.</summary>
+        public void MakeInactive(string user_id, string login)
+        {
+            CallOk("ABDataService", "SaveUpdate_User?is_new_mode=false", new JObject
+            {
+                ["id"] = user_id, ["user_name"] = login, ["email"] = login, ["first_name"] = "Former", ["last_name"] = "User", ["password"] = "secret123", ["inactive"] = true,
+                ["company_id_list"] = new JArray(CompanyId), ["default_company_id"] = CompanyId,
+            });
+        }
+
         public JObject Send(string service, string operation, JToken body, JObject headers)
         {
             var request = new HttpRequestMessage(body == null ? HttpMethod.Get : HttpMethod.Post, Host.BaseUrl + service + ".svc/" + operation);

@@ -287,6 +287,7 @@ namespace Tests.Server
             Assert.Equal("1 1", string.Join(" ", new[] { AbMenuMaster.FormDebitNoteSalesReturn, AbMenuMaster.DebitNote }.Select(form => JArray.Parse(CompanyFixture.Ok(company.Send("ABDataService", "List_Document",
                 new JObject { ["master_type"] = (int)form, ["branch_id"] = Location, ["from_date"] = day, ["to_date"] = day, ["master_id"] = "", ["document_status"] = 0 }, as_clerk)))
                 .Count(r => notes.Contains((string)r["id"])))));
+            company.MakeInactive(clerk, login);
         }
 
         [Fact]

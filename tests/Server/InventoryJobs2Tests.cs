@@ -300,6 +300,7 @@ namespace Tests.Server
             Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "GetFixedAssetOpeningStock?location_id=" + location, null, as_clerk)["Message"]);
             Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "SaveFixedAssetOpeningStock", opening, as_clerk)["Message"]);
             Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "DeleteOpeningStockFixedAsset?location_id=" + location, null, as_clerk)["Message"]);
+            company.MakeInactive(clerk, login);
             Assert.Equal(1200.0, (double)JArray.Parse(company.CallOk("ABDataService", "GetFixedAssetOpeningStock?location_id=" + location)).Single(a => (string)a["asset_item_id"] == asset_item)["cost"]);
             Assert.Equal("0001", (string)JArray.Parse(company.CallOk("ABDataService", "GetPendingAssetNo?asset_item_id=" + asset_item + "&vid=")).Single()["asset_no"]);
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "ShortList_LedgerFixAsset?new_id=")), l => (string)l["group_name"] == "Fixed Assets");

@@ -205,6 +205,7 @@ namespace Tests.Server
             CompanyFixture.Ok(split);
             as_cashier["company_code"] = company.Scalar("select code from enterprise.ent_company where find_in_set(id, (" + companies + ")) > 0 and find_in_set(id, '" + before + "') = 0");
             Assert.Equal("User not permitted for company_code " + as_cashier["company_code"], (string)company.Call("ABDataService", "GetDataForMagenta", as_cashier)["Message"]);
+            company.MakeInactive(cashier, login);
         }
 
         [Fact]
