@@ -14,15 +14,17 @@ namespace ABServer
         /// <summary>
         /// Seeds the company in the caller's context (ed1) with the item groups, brands and items
         /// of a fixed template company. Nothing is wrapped in one transaction, so a failure partway
-        /// leaves the rows saved so far in place, and running it twice inserts a second copy under
-        /// fresh ids. Returns OK once every section has run, even when single saves inside the
-        /// loops failed.
+        /// leaves the rows saved so far in place, and running it twice saves a second copy under
+        /// fresh ids, whose saves the first copy's codes refuse. Returns OK once every section has
+        /// run; when a group, brand or item save inside the loops failed, the first such failure
+        /// is returned instead.
         /// </summary>
         public ABServiceRetObject CreateGroceryStore()
         {
             // Stays InvalidData until the very end; the loops overwrite it with each save result,
-            // but only the last assignment decides what the caller sees.
+            // and the first failed save is kept in FailedRet for the caller.
             ABServiceRetObject RetObject = new ABServiceRetObject(APIReturnCode.InvalidData, "Error");
+            ABServiceRetObject FailedRet = null;
             try
             {
                 string strQuery = "";
@@ -92,6 +94,7 @@ namespace ABServer
                         // Saved as new (true) with the pre-generated id, so the copied hierarchy
                         // keeps referring to ids that exist after the save.
                         RetObject = FABDataService.SaveUpdate_ItemGroup(ed1, AbMenuMaster.ItemGroup, true, obj);
+                        if (RetObject.ReturnCode != APIReturnCode.OK && FailedRet == null) FailedRet = RetObject;
 
                         if (RetObject.ReturnCode == APIReturnCode.OK)
                         {
@@ -147,6 +150,7 @@ namespace ABServer
                         // Images are copied only when the save returned OK, so no file is left
                         // behind for a record that was never stored.
                         RetObject = FABDataService.SaveUpdate_Brand(ed1, AbMenuMaster.Brand, true, obj);
+                        if (RetObject.ReturnCode != APIReturnCode.OK && FailedRet == null) FailedRet = RetObject;
                         if (RetObject.ReturnCode == APIReturnCode.OK)
                         {
                             //copy image file
@@ -456,9 +460,10 @@ namespace ABServer
                         obj.purchase_gl_id = setup.GetDefaultLedger(ABDefaultLedger.PurchaseAccount).id;
                         obj.inventory_gl_id = setup.GetDefaultLedger(ABDefaultLedger.Inventory).id;
 
-                        // RetObject takes this item's result; only the final statement at the end
-                        // of the method decides what is returned.
+                        // RetObject takes this item's result; a failure is kept for the final
+                        // statement at the end of the method.
                         RetObject = FABDataService.SaveUpdate_Item(ed1, menu_type, true, obj);
+                        if (RetObject.ReturnCode != APIReturnCode.OK && FailedRet == null) FailedRet = RetObject;
 
                         if (RetObject.ReturnCode == APIReturnCode.OK)
                         {
@@ -482,9 +487,8 @@ namespace ABServer
                     }
                 }
 
-                // Reached only when no exception escaped, regardless of how individual saves
-                // turned out.
-                RetObject = new ABServiceRetObject(APIReturnCode.OK, "");
+                // Reached only when no exception escaped: OK, or the first save that failed.
+                RetObject = FailedRet ?? new ABServiceRetObject(APIReturnCode.OK, "");
             }
             catch (Exception ex)
             {

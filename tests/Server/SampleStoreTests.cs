@@ -22,6 +22,8 @@ namespace Tests.Server
             JArray items = JArray.Parse(company.CallOk("ABDataService", "ShortList?master_list_type=Item&new_id=&master_type=Item"));
             Assert.Contains(items, i => (string)i["name"] == "Toor Dal");
             Assert.Equal("Pulses", company.Scalar("select g.name from mst_item i inner join mst_item_group g on g.id = i.group_id where i.company_id = @c and i.name = 'Toor Dal'"));
+            // A second copy's saves meet the first copy's names: the failure is answered (before: OK, nothing saved).
+            Assert.NotEqual(0, (int)company.Call("ABDataService", "CreateGroceryStore")["ReturnCode"]);
         }
     }
 }
