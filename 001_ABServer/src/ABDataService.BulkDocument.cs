@@ -349,10 +349,16 @@ namespace ABServer
                                                 }
                                                 else if (item.calculate_on == ABBillingSetupCalculateOn.Taxable)
                                                 {
-                                                    // Taxable is worked out further down by GetTaxable,
-                                                    // so here it holds whatever value the line has
-                                                    // before that call.
-                                                    misc_value[misc_count] = FABDataService.GetAmountAsPerSetup(item_wise_Charge[misc_count], (ItemModel.taxable * misc_rate[misc_count]) / 100);
+                                                    // ItemModel.taxable is worked out only further down,
+                                                    // so the base is the line's taxable as it stands here:
+                                                    // its amount with the charges worked out so far and its
+                                                    // tax rate, in the document's currency (GetTaxable
+                                                    // below works it out again with all the charges).
+                                                    ItemModel.misc1_value = misc_value[0];
+                                                    ItemModel.misc2_value = misc_value[1];
+                                                    ItemModel.misc3_value = misc_value[2];
+                                                    ItemModel.tax_rate = ItemInfoModel.tax_rate == 0 ? ABConvert.ToDouble(row1["tax_rate"]) : ItemInfoModel.tax_rate;
+                                                    misc_value[misc_count] = FABDataService.GetAmountAsPerSetup(item_wise_Charge[misc_count], (FABDataService.GetTaxable(data, voucher_type, item_wise_Charge, document_wise_Charge, (ABTaxStyle)MainModel.tax_style, MainModel.gst_type, ItemModel, 1) * misc_rate[misc_count]) / 100);
                                                 }
                                                 else if (item.calculate_on == ABBillingSetupCalculateOn.Quantity)
                                                 {
@@ -643,10 +649,16 @@ namespace ABServer
                                                 }
                                                 else if (item.calculate_on == ABBillingSetupCalculateOn.Taxable)
                                                 {
-                                                    // Taxable is worked out further down by GetTaxable,
-                                                    // so here it holds whatever value the line has
-                                                    // before that call.
-                                                    misc_value[misc_count] = FABDataService.GetAmountAsPerSetup(item_wise_Charge[misc_count], (ItemModel.taxable * misc_rate[misc_count]) / 100);
+                                                    // ItemModel.taxable is worked out only further down,
+                                                    // so the base is the line's taxable as it stands here:
+                                                    // its amount with the charges worked out so far and its
+                                                    // tax rate, in the document's currency (GetTaxable
+                                                    // below works it out again with all the charges).
+                                                    ItemModel.misc1_value = misc_value[0];
+                                                    ItemModel.misc2_value = misc_value[1];
+                                                    ItemModel.misc3_value = misc_value[2];
+                                                    ItemModel.tax_rate = ItemInfoModel.tax_rate == 0 ? ABConvert.ToDouble(row1["tax_rate"]) : ItemInfoModel.tax_rate;
+                                                    misc_value[misc_count] = FABDataService.GetAmountAsPerSetup(item_wise_Charge[misc_count], (FABDataService.GetTaxable(data, voucher_type, item_wise_Charge, document_wise_Charge, (ABTaxStyle)MainModel.tax_style, MainModel.gst_type, ItemModel, 1) * misc_rate[misc_count]) / 100);
                                                 }
                                                 else if (item.calculate_on == ABBillingSetupCalculateOn.Quantity)
                                                 {

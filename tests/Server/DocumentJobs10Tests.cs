@@ -72,6 +72,30 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Bulk_invoice_works_out_an_item_charge_on_the_taxable_value()
+        {
+            string setup_query = "Update_CompanySalesSetup?enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId;
+            JObject setup = JObject.Parse(company.CallOk("ABConfigurationService", "Display_CompanySalesSetup?company_id=" + company.CompanyId)), kept = (JObject)setup.DeepClone();
+            setup["billing_setup_item_wise"][0] = new JObject { ["caption"] = "Handling", ["calculate_on"] = (int)ABBillingSetupCalculateOn.Taxable, ["calculation_type"] = (int)ABBillingSetupCalculationType.amount,
+                ["tax_behaviour"] = (int)ABTaxBehaviourType.plus, ["posting_gl"] = Ledger("Sales") };
+            company.CallOk("ABConfigurationService", setup_query, setup);
+            try
+            {
+                JObject line = Line(Item("Crate", 1000), 1, 1000), order = Document(Party("Customer"), line);
+                line["misc1_rate"] = 2.0;
+                company.CallOk("ABDataService", "SaveUpdate_SalesOrder?is_new_mode=true", order);
+                company.CallOk("ABDataService", "GenerateBulkDocument?PendingType=bulk_invoice_from_sales_order&for_date=" + today + "&posting_warehouse_id=", new JArray((string)order["id"]));
+                // 2 % of the line's taxable 1000 (before: 0, the taxable not yet worked out).
+                Assert.Equal("20.000000 1020.000000", company.Scalar("select concat(d.misc1_value, ' ', i.bill_amount) from tr_linkage l inner join tr_invoice i on i.id = l.vid "
+                    + " inner join tr_invoice_detail d on d.vid = i.id where l.parent_vid = '" + order["id"] + "' limit 1"));
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", setup_query, kept);
+            }
+        }
+
+        [Fact]
         public void Posting_of_an_invoice_shown_before_it_is_saved_is_the_one_the_save_makes()
         {
             string tax = company.Scalar("select id from mst_tax_code where company_id = @c and rate = 18 limit 1");
