@@ -144,7 +144,17 @@ namespace ABServer
             DataTable failed_queries_parsed = new DataTable();            
             foreach (string crrQry in dctScriptVal.Keys)
             {
-                byte[] data = System.Text.Encoding.UTF8.GetBytes(dctScriptVal[crrQry]);
+                // The backup writes the data as Base64; a script written before that holds it as
+                // UTF-8 text and is read as such.
+                byte[] data;
+                try
+                {
+                    data = Convert.FromBase64String(dctScriptVal[crrQry]);
+                }
+                catch (FormatException)
+                {
+                    data = System.Text.Encoding.UTF8.GetBytes(dctScriptVal[crrQry]);
+                }
                 ABServiceRetObject ret = data_util.UpdateBinary(crrQry, data, for_sql, db_type);
                 if (ret.ReturnCode == APIReturnCode.Error)
                 {
@@ -919,7 +929,8 @@ namespace ABServer
                     insert_query += "NULL,";
                     byte[] picData = dr[dc.ColumnName] as byte[];
 
-                    string data = Encoding.UTF8.GetString(picData);
+                    // Base64, so every byte comes back as it was and the data stays on one line.
+                    string data = Convert.ToBase64String(picData);
                     byte[] data2 = Encoding.UTF8.GetBytes(data);
 
                     lstBinaryData.Add(new BinaryDataInfo("Update " + TableName + " Set " + dc.ColumnName + " = @0 Where ID = '" + ID + "'", data));

@@ -412,6 +412,19 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Company_binary_script_restores_a_party_image_as_it_was()
+        {
+            string party = Party("Customer");
+            company.Scalar("update mst_party set image = 0xFFD8FFE00A41 where id = '" + party + "'; select 1");
+            JArray files = JArray.Parse(company.CallOk("ABUtilityService", "GetCompanyBackupScript?company_id=" + company.CompanyId + "&for_sql=true&key=" + party.Substring(0, 8)));
+            string[] lines = File.ReadAllLines(files.Select(f => ((string)f).Replace('\\', '/')).Single(f => f.EndsWith("Enterprise_Data.bnr"))).SkipWhile(l => !l.Contains(party)).Take(2).ToArray();
+            company.Scalar("update mst_party set image = null where id = '" + party + "'; select 1");
+            company.CallOk("ABUtilityService", "RestoreCompanyScript?company_id=" + company.CompanyId + "&db_type=Online&binary_data=true", new JArray(lines));
+            // Before, the bytes were written as UTF-8 text: those no character takes came back as EF BF BD, the line break split the data.
+            Assert.Equal("FFD8FFE00A41", company.Scalar("select hex(image) from mst_party where id = '" + party + "'"));
+        }
+
+        [Fact]
         public void Optimizing_the_database_leaves_the_servers_full_text_only_setting_as_it_was()
         {
             string before = company.Scalar("select @@GLOBAL.innodb_optimize_fulltext_only");
