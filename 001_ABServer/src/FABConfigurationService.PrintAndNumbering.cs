@@ -42,8 +42,8 @@ namespace ABServer
             ret = configuration.IsValid((AbMenuMaster)voucher_type, false);
             if (ret.ReturnCode != APIReturnCode.Ok) { return ret; }
 
-            // The delete is queued before the insert, so saving again replaces the row instead of
-            // adding a second one. The signature mapping rows are not deleted here.
+            // The delete (of the row and of its signature mapping rows) is queued before the inserts,
+            // so saving again replaces them instead of adding a second set.
             lstSetData.Add(new SetDataInfo
                 (
                     DatabaseType.Online,
