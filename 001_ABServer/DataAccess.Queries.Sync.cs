@@ -76,7 +76,7 @@ namespace ABServer
         {
             // Rows taken by the offline copy (@1: their quoted ids).
             m_ListSetSubQuery.Add(SetQuerySubType.UpdateUnSyncIDToServer, new Query("update @0 set sync_state = 1 where id in (@1)"));
-            // The opening bills and the opening stock of a company, taken.
+            // The opening bills of a company, taken; and its opening stock, taken.
             string opening_bills = (int)ABGeneral.AbMenuMaster.Opening_Bills_Outstanding + ", " + (int)ABGeneral.AbMenuMaster.YEOpening_Bills_Outstanding + ", " +
                 (int)ABGeneral.AbMenuMaster.Opening_Bills_SecondCompany;
             string opening_stock = ((int)ABGeneral.AbMenuMaster.Stock_Opening).ToString();
@@ -84,7 +84,8 @@ namespace ABServer
                 "update tr_opening_bills_outstanding set sync_state = 1 where company_id = @0; " +
                 "update et_bill_outstanding set sync_state = 1 where company_id = @0 and vtype in (" + opening_bills + "); " +
                 "update et_transaction_master set sync_state = 1 where company_id = @0 and vtype in (" + opening_bills + "); " +
-                "update tr_invoice set sync_state = 1 where company_id = @0 and vtype in (" + opening_bills + "); " +
+                "update tr_invoice set sync_state = 1 where company_id = @0 and vtype in (" + opening_bills + ")"));
+            m_ListSetSubQuery.Add(SetQuerySubType.UpdateOpeningStockUnSyncIDToServer, new Query(
                 "update et_stock set sync_state = 1 where company_id = @0 and vtype = " + opening_stock + "; " +
                 "update et_stock_multi_detail set sync_state = 1 where company_id = @0 and vtype = " + opening_stock + "; " +
                 "update et_batch set sync_state = 1 where company_id = @0 and vtype = " + opening_stock));

@@ -313,7 +313,7 @@ namespace ABServer
                 }
                 else
                 {
-                    lstQueries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateOpeningFinUnSyncIDToServer,
+                    lstQueries.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.UpdateOpeningStockUnSyncIDToServer,
                                         new QueryParamML(ParamTypeML.Guid, company_id)));
                 }
                 ret_obj = DataAccess.SetData(ext_data, lstQueries);

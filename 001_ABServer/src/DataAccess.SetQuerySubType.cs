@@ -982,6 +982,7 @@ namespace ABServer
                 UPDATE,
                 UpdateAttendenceInTimeAdmin,
                 UpdateAttendenceOutTimeAdmin,
+                UpdateOpeningStockUnSyncIDToServer,
                 UpdateWhatsAppRegisterInfo,
                 DeleteAllBillingSetup = DeleteBillingSetup,
                 SaveAccount = SaveAB_Accounts,

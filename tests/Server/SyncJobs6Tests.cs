@@ -86,6 +86,9 @@ namespace Tests.Server
                 }).ToString()));
             }
             Assert.Equal(7.0, (double)offered().Single()["qty"]);
+            // Marking the opening bills taken leaves the opening stock offered (before, it was marked with them).
+            company.CallOk("ABUtilityService", "UpdateOpeningUnSyncIDToServer?" + ids.Replace("opening_type=1", "opening_type=0"));
+            Assert.Single(offered());
             company.CallOk("ABUtilityService", "UpdateOpeningUnSyncIDToServer?" + ids);
             Assert.Empty(offered());
         }
