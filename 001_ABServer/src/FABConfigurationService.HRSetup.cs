@@ -490,7 +490,7 @@ namespace ABServer
                   new QueryParamML(ParamTypeML.Guid, Guid.NewGuid()), new QueryParamML(ParamTypeML.DateTime, DateTime.Now),
                   new QueryParamML(ParamTypeML.Guid, enterprise_id), new QueryParamML(ParamTypeML.Guid, company_id),
                    new QueryParamML(ParamTypeML.Int, overtime.ot_applicable ? 1 : 0),
-                   new QueryParamML(ParamTypeML.Int, overtime.minimum_ot_hours),
+                   new QueryParamML(ParamTypeML.Decimal, overtime.minimum_ot_hours),
                    new QueryParamML(ParamTypeML.Int, overtime.overtime_for.GetHashCode()),
                    new QueryParamML(ParamTypeML.Int, overtime.negative_ot.GetHashCode()),
                    new QueryParamML(ParamTypeML.Int, overtime.hours_per_month),

@@ -14,7 +14,8 @@ namespace Tests.Server
     /// counts once in the month, a deleted leave application gives its days back, leave deducted on the full month is so shown and kept, a leave
     /// application saved takes its days from the balance, a leave encashment is held to the balance, an adjustment, a remark and an end of service are listed and deleted,
     /// a day worked on a weekly off is earned leave to take, a salesman's sale counts towards his target, a joining inside a month
-    /// cut off on the 20th leaves out only the days before it, device punches of an unknown employee code are answered with that row.
+    /// cut off on the 20th leaves out only the days before it, device punches of an unknown employee code are answered with that row,
+    /// an overtime setup keeps a minimum of one and a half hours.
     /// </summary>
     [Collection("Company")]
     public class HrCrmJobs10Tests
@@ -342,6 +343,23 @@ namespace Tests.Server
             {
                 others["payroll_cutoff_date"] = kept;
                 company.CallOk("ABConfigurationService", "SaveUpdate_HROtherSetup" + setup, others);
+            }
+        }
+
+        [Fact]
+        public void Overtime_setup_keeps_a_fractional_minimum_of_overtime_hours()
+        {
+            string setup = "?enterprise_id=" + (string)company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId, display = "Display_HROvertimeSetup?company_id=" + company.CompanyId;
+            JObject kept = JObject.Parse(company.CallOk("ABConfigurationService", display));
+            try
+            {
+                company.CallOk("ABConfigurationService", "SaveUpdate_HROvertimeSetup" + setup, new JObject { ["ot_applicable"] = true, ["minimum_ot_hours"] = 1.5, ["hours_per_month"] = 208 });
+                // Before, stored as a whole number: 2.
+                Assert.Equal(1.5, (double)JObject.Parse(company.CallOk("ABConfigurationService", display))["minimum_ot_hours"]);
+            }
+            finally
+            {
+                company.CallOk("ABConfigurationService", "SaveUpdate_HROvertimeSetup" + setup, kept);
             }
         }
 
