@@ -82,6 +82,8 @@ namespace ABServer
                 {
                     ABLogger.LogException(null, System.Reflection.MethodBase.GetCurrentMethod(), ex1, ex1.Message, "");
                 }
+                // The service's error message, or the request's own when it gave none.
+                return new ABServiceRetObject(APIReturnCode.Failed, String.IsNullOrEmpty(json1) ? ex.Message : json1);
             }
             finally
             {
@@ -92,8 +94,7 @@ namespace ABServer
                 if (webResponse1 != null)
                     webResponse1.Close();
             }
-            // Success is returned on every path, so JsonDataTable holds the reply, the service's
-            // error message, or an empty string.
+            // The service answered: JsonDataTable holds its reply.
             return new ABServiceRetObject(APIReturnCode.Success, "") { JsonDataTable = json1 };
         }
     }

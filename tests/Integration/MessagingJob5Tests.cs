@@ -62,7 +62,10 @@ namespace Tests.Integration
                 byte[] audio = Convert.FromBase64String((string)speech["audioContent"]);
                 Assert.Equal(new byte[] { 0xFF, 0xFB }, audio.Take(2).ToArray());
                 Assert.Equal("Your order 42 is ready", router.TextToSpeech.Texts.Single());
-                Assert.Contains("input.text", company.CallOk("ABUtilityService", "TextToSpeech", new JValue(" ")));
+                // Before, the service's refusal came back as OK with its message for the audio.
+                JObject refused = company.Call("ABUtilityService", "TextToSpeech", new JValue(" "));
+                Assert.Equal(APIReturnCode.Failed, (APIReturnCode)(int)refused["ReturnCode"]);
+                Assert.Contains("input.text", (string)refused["Message"]);
             }
         }
 
