@@ -125,14 +125,14 @@ namespace ABServer
                         else
                         { newData.tax_style = ABTaxStyle._0None.GetHashCode(); }
 
-                        // A party that already has the prospect's name, or the prospect's phone as
-                        // its billing phone, is reused before a new one is created. Quotes and
-                        // backslashes are doubled because the values are placed inside SQL string
-                        // literals.
+                        // A party that already has the prospect's name, or the prospect's phone (when
+                        // it has one) as its billing phone, is reused before a new one is created.
+                        // Quotes and backslashes are doubled because the values are placed inside SQL
+                        // string literals.
                         DataSet partyDs2 = FABDataService.GetMisc(extendedData,
                             @"select p.id, p.name, p.billing_phone
                             from mst_party p
-                            where (p.name = '" + ABConvert.ToString(r["name"]).Replace("\\", "\\\\").Replace("'", "''") + "' or p.billing_phone = '" + ABConvert.ToString(r["phone"]).Replace("\\", "\\\\").Replace("'", "''") + @"')
+                            where (p.name = '" + ABConvert.ToString(r["name"]).Replace("\\", "\\\\").Replace("'", "''") + "' or (p.billing_phone = '" + ABConvert.ToString(r["phone"]).Replace("\\", "\\\\").Replace("'", "''") + @"' and p.billing_phone <> ''))
                                 and p.company_id = '" + extendedData.company_id + "'",
                                 DatabaseType.Online, out errorMessage, true);
 
@@ -173,18 +173,19 @@ namespace ABServer
 
                             _retObjectErr = FABDataService.SaveUpdate_Party(extendedData, AbMenuMaster._2101_PARTY, true, newParty);
 
-                            // When saving the new party fails, the prospect and its contact row
-                            // are both marked inactive before the error is returned.
+                            // When saving the new party fails, the error is returned and the
+                            // prospect stays as it was. Once the party is saved, the prospect and
+                            // its contact row are marked inactive, the party taking their place.
                             if (_retObjectErr.ReturnCode != APIReturnCode._0OK) {
 
-                                FABDataService.ExecuteMisc(extendedData,
-                                    @"update abcrm_mst_contact set inactive = 1 where id = '" + ABConvert.ToGuid(selLead.prospectID.id) + "';" +
-                                    @"update abcrm_mst_prospect set inactive = 1 where id = '" + ABConvert.ToGuid(selLead.prospectID.id) + "';",
-                                    DatabaseType.Online);
-                            
                                 return _retObjectErr;
                             
                             }
+
+                            FABDataService.ExecuteMisc(extendedData,
+                                @"update abcrm_mst_contact set inactive = 1 where id = '" + ABConvert.ToGuid(selLead.prospectID.id) + "';" +
+                                @"update abcrm_mst_prospect set inactive = 1 where id = '" + ABConvert.ToGuid(selLead.prospectID.id) + "';",
+                                DatabaseType.Online);
                             
                             // The estimate points at the new party only after the save succeeded.
                             newData.party.id = newParty.id;

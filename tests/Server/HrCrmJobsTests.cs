@@ -310,6 +310,38 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Lead_turned_into_an_estimate_by_a_crm_user_who_may_not_make_the_party_keeps_its_prospect()
+        {
+            string id = NewId(), name = "Dawn Traders " + DateTime.Now.ToString("HHmmssff"), rep = NewId(), login = "crm." + rep.Substring(0, 8) + "@example.com";
+            var none = new JObject();
+            company.CallOk("ABDataService", "SaveUpdate_Party?master_type=Customer&is_new_mode=true", new JObject { ["id"] = NewId(), ["name"] = "Dusk " + name });   // a party without a phone
+            company.CallOk("ABDataService", "ABCRM_SaveUpdate_Lead?is_new_mode=true", new JObject
+            {
+                ["id"] = id, ["vdate"] = "2026-11-20", ["description"] = "Wants a quote", ["item_detail"] = new JArray(), ["prospect"] = new JObject { ["name"] = name,
+                    ["address"] = new JObject { ["country"] = "IN" }, ["code_config"] = new JObject { ["code"] = "" }, ["category_master"] = none, ["udf_list"] = new JArray("", "", "", "", "") },
+                ["prospectID"] = none, ["closure_reason"] = none, ["lead_stage"] = none, ["location"] = none, ["owner"] = none, ["partner"] = none, ["source"] = none, ["voucher_number"] = none, ["common_property"] = none,
+            });
+            company.CallOk("ABDataService", "SaveUpdate_User?is_new_mode=true", new JObject { ["id"] = rep, ["user_name"] = login, ["email"] = login, ["first_name"] = "Lata", ["last_name"] = "Crm",
+                ["password"] = "secret123", ["company_id_list"] = new JArray(company.CompanyId), ["default_company_id"] = company.CompanyId });
+            JObject permission = JObject.Parse(company.CallOk("ABConfigurationService", "Display_UserPermission?user_id=" + rep + "&company_id=" + company.CompanyId));
+            permission["allowed_transaction_modules"] = new JArray((int)AbModules.CRM);
+            permission["allowed_document_action"] = new JArray((int)AbDocumentRightBasedAction.Display, (int)AbDocumentRightBasedAction.New, (int)AbDocumentRightBasedAction.Edit);
+            company.CallOk("ABConfigurationService", "SaveUpdate_UserPermission?is_new_mode=false&user_id=" + rep + "&company_id_list=" + Uri.EscapeDataString("[\"" + company.CompanyId + "\"]") + "&edit_company_id=" + company.CompanyId, permission);
+            JObject as_rep = new JObject { ["apikey"] = CompanyFixture.ApiKey, ["username"] = login, ["password"] = ABConvert.EncryptPassword("secret123"),
+                ["enterprise_id"] = company.LoggedIn["enterprise_id"], ["company_id"] = company.CompanyId, ["user_id"] = rep, ["client_date_time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") };
+            // The party is refused to a user without the sales module, and the prospect stays active (before, it was made inactive).
+            Assert.EndsWith("module in transaction Not Exist", (string)company.Send("ABDataService", "LeadToEstimate?lead_id=" + id, null, as_rep)["Message"]);
+            string prospect_inactive = "select inactive from abcrm_mst_prospect where name = '" + name + "'";
+            Assert.Equal("0", company.Scalar(prospect_inactive));
+            company.MakeInactive(rep, login);
+
+            // Turned by the admin, the estimate is for a new party of the prospect's name, which takes its place (before, for a party without a phone, such as Dusk ...).
+            JObject estimate = JObject.Parse(company.CallOk("ABDataService", "LeadToEstimate?lead_id=" + id));
+            Assert.Equal(name, company.Scalar("select name from mst_party where id = '" + (string)estimate["party"]["id"] + "'"));
+            Assert.Equal("1", company.Scalar(prospect_inactive));
+        }
+
+        [Fact]
         public void Prospect_sent_with_only_its_name_is_listed_and_deleted()
         {
             string id = NewId();
