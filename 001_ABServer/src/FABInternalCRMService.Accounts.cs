@@ -104,8 +104,8 @@ namespace ABServer
 
 
             // Second fallback: copy tags from any existing account with the same phone number that
-            // has a non-empty utm_source. A null phone is searched as an empty string.
-            if (string.IsNullOrWhiteSpace(account.utm_source) && string.IsNullOrWhiteSpace(account.utm_medium))
+            // has a non-empty utm_source. An account without a phone number is not matched.
+            if (string.IsNullOrWhiteSpace(account.utm_source) && string.IsNullOrWhiteSpace(account.utm_medium) && !string.IsNullOrWhiteSpace(account.phone_no))
             {
                 DataSet dsVisitData = FABDataService.GetMisc(null, "select utm_source,utm_medium,utm_campaign,utm_creative from ab_accounts where ifnull(utm_source,'') <>'' and phone_no = '" + MySqlHelper.EscapeString(account.phone_no ?? "") + "' ", DatabaseType.Support, out recordedIP);
                 if (!AbValidateData.IsNotValidDataSet(dsVisitData))

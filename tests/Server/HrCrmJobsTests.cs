@@ -602,6 +602,16 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void Enquiry_without_a_phone_number_takes_no_campaign_of_another_account_without_one()
+        {
+            string email = "enq." + NewId().Substring(0, 8) + "@example.com";
+            company.Scalar("insert into support.ab_accounts (phone_no, email_id, first_name, utm_source, utm_medium) values ('', 'old." + email + "', 'Old', 'Stray', 'banner')");
+            company.CallOk("GenericService", "SaveEnquiry", new JObject { ["name"] = "Neha", ["email"] = email, ["phone_no"] = "", ["description"] = "Needs a demo", ["company"] = "Neha Co" });
+            // The new account keeps no campaign (before, the other account's "Stray").
+            Assert.Equal("", company.Scalar("select ifnull(utm_source, '') from support.ab_accounts where email_id = '" + email + "'"));
+        }
+
+        [Fact]
         public void Chatbot_sales_chat_becomes_a_lead_and_a_support_chat_a_ticket_of_the_callers_enterprise()
         {
             string mobile = "96" + DateTime.Now.ToString("HHmmssff"), issue = "Invoice print blank " + mobile;
