@@ -78,12 +78,12 @@ namespace ABServer
                     case AbMenuMaster.Item:
                         if (!string.IsNullOrWhiteSpace(info.lastUpdatedat))
                         {
-                            whereCondition += " and i.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and i.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
                         else if (isValidDateRange)
                         {
-                            whereCondition += " and i.updated_at >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
-                            whereCondition += " and i.updated_at <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and i.updated_at >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                            whereCondition += " and i.updated_at <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
 
                         sql = " select i.company_id, i.id as item_id, i.name as item_name, i.code as item_alias, ent_company.company_name, '' as branch_name, mst_item_category.name as category, '' as subcategory, "
@@ -109,12 +109,12 @@ namespace ABServer
                     case AbMenuMaster.Vendor:
                         if (!string.IsNullOrWhiteSpace(info.lastUpdatedat))
                         {
-                            whereCondition += " and c.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and c.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
                         else if (isValidDateRange)
                         {
-                            whereCondition += " and c.updated_at >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
-                            whereCondition += " and c.updated_at <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and c.updated_at >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                            whereCondition += " and c.updated_at <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
 
                         sql = " select c.company_id, c.id as customer_id, c.name as customer_name, c.code as customer_alias, "
@@ -125,8 +125,8 @@ namespace ABServer
                             + " '' as branch_name, c.updated_at as last_updated_on, ent_company.company_name, c.billing_country as country, mst_state.name as state, mst_city.name as city, mst_territory.name as area, '' as district, '' as continent, '' as subcontinent,  "
                             + " c.udf1 as cm_1, c.udf2 as cm_2, c.udf3 as cm_3, c.udf4 as cm_4, c.udf5 as cm_5, '' as cm_6, '' as cm_7, '' as cm_8, '' as cm_9, '' as cm_10, '' as cm_11, '' as cm_12, '' as cm_13, '' as cm_14, '' as cm_15, "
                             + " mst_ledger.name as cg_1, mst_ledger_group.name as cg_2, g2.name as cg_3, '' as cg_4, '' as cg_5, '' as cg_6, '' as cg_7, '' as cg_8, '' as cg_9, '' as cg_10, "
-                            + " (select sum(case when debit_credit = 0 then amount else -amount end) from et_transaction_master where party_id is not null and party_id = c.id and vdate < '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd hh:mm:ss") + "') as ledgeropening, "
-                            + " (select sum(case when debit_credit = 0 then amount else -amount end) from et_transaction_master where party_id is not null and party_id = c.id and vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "') as ledgerclosing "
+                            + " (select sum(case when debit_credit = 0 then amount else -amount end) from et_transaction_master where party_id is not null and party_id = c.id and vdate < '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd HH:mm:ss") + "') as ledgeropening, "
+                            + " (select sum(case when debit_credit = 0 then amount else -amount end) from et_transaction_master where party_id is not null and party_id = c.id and vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "') as ledgerclosing "
                             + " from mst_party c "
                             + " left outer join mst_sales_executive s on s.id = c.sales_executive_id "
                             + " left outer join mst_sales_executive reporting_to on reporting_to.id = s.reporting_to_id "
@@ -147,7 +147,7 @@ namespace ABServer
                     case AbMenuMaster.BILL_OUTSTANDING_REPORT:
                         if (isValidDateRange)
                         {
-                            whereCondition += " and OS.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and OS.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
 
                         sql = " Select OS.company_id, OS.bill_id as MasterID, OS.bill_no as Billno, OS.bill_date as BillDate, mst_p_sp.id as CustomerID, mst_p_sp.name as customer_name, b.bill_amount as BillAmount, b.due_date as DueDate, "
@@ -168,7 +168,7 @@ namespace ABServer
                     case AbMenuMaster.STOCK_DETAILS:
                         if (isValidDateRange)
                         {
-                            whereCondition += " and st.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and st.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
                         whereCondition += " And st.approval_status IN (1) ";
 
@@ -177,7 +177,7 @@ namespace ABServer
                             + " (select st.company_id, st.Item_ID, mst_item.name as item_name, st.Warehouse_Id as godown_id, mst_warehouse.name as Godown_Name, "
                             + " b.batch_no as batch_id, b.batch_no as batch_name, b.expiry_date as batch_expiry, b.manufacturing_date as batch_mfg, b.batch_no as batch_tracking_no, "
                             + " sum(case when st.ri_tag = 0 then ifnull(b.qty, st.qty) else -ifnull(b.qty, st.qty) end) as Qty, "
-                            + " GetStockValuationFinal('" + apiEData.enterprise_id + "', '" + apiEData.company_id + "', st.item_id, '', '', st.Warehouse_Id, '', 0, '" + Guid.Empty + "', '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "', " + acss.stock_valuation_method.GetHashCode() + ", 0, sum(case when st.ri_tag = 0 then ifnull(b.qty, st.qty) else -ifnull(b.qty, st.qty) end)) as Rate "
+                            + " GetStockValuationFinal('" + apiEData.enterprise_id + "', '" + apiEData.company_id + "', st.item_id, '', '', st.Warehouse_Id, '', 0, '" + Guid.Empty + "', '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "', " + acss.stock_valuation_method.GetHashCode() + ", 0, sum(case when st.ri_tag = 0 then ifnull(b.qty, st.qty) else -ifnull(b.qty, st.qty) end)) as Rate "
                             + " from et_stock st "
                             + " left outer join mst_item on mst_item.id = st.item_id "
                             + " left outer join mst_warehouse on mst_warehouse.id = st.Warehouse_Id "
@@ -198,12 +198,12 @@ namespace ABServer
 
                         if (!string.IsNullOrWhiteSpace(info.lastUpdatedat))
                         {
-                            whereCondition += " and i.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and i.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
                         else if (isValidDateRange)
                         {
-                            whereCondition += " and i.vdate >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
-                            whereCondition += " and i.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and i.vdate >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                            whereCondition += " and i.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
 
 
@@ -239,12 +239,12 @@ namespace ABServer
                     case AbMenuMaster.SALES_ORDER:
                         if (!string.IsNullOrWhiteSpace(info.lastUpdatedat))
                         {
-                            whereCondition += " and o.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and o.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
                         else if (isValidDateRange)
                         {
-                            whereCondition += " and o.vdate >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
-                            whereCondition += " and o.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and o.vdate >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                            whereCondition += " and o.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
 
                         sql = " select o.company_id, (case o.vtype when " + AbMenuMaster.SALES_ORDER.GetHashCode() + " then 'Sales Order' when " + AbMenuMaster.PURCHASE_ORDER.GetHashCode() + " then 'Purchase Order' else '' end) as document_type, "
@@ -274,12 +274,12 @@ namespace ABServer
                     case AbMenuMaster.PAYMENT:
                         if (!string.IsNullOrWhiteSpace(info.lastUpdatedat))
                         {
-                            whereCondition += " and tr_payment.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and tr_payment.updated_at >= '" + ABConvert.ToDateTimeFromString(info.lastUpdatedat).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
                         else if (isValidDateRange)
                         {
-                            whereCondition += " and tr_payment.vdate >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
-                            whereCondition += " and tr_payment.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd hh:mm:ss") + "'";
+                            whereCondition += " and tr_payment.vdate >= '" + ABConvert.ToDateTimeFromString(info.from_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
+                            whereCondition += " and tr_payment.vdate <= '" + ABConvert.ToDateTimeFromString(info.to_date).ToString("yyyy-MM-dd HH:mm:ss") + "'";
                         }
 
                         sql = " Select tr_payment.*, mst_location.name as branch_name, mst_document_category.name as category_name, mst_document_category.default_print_format_id, mst_party.name as party_name, mst_cash_bank.name as cash_bank_name, L1.name as ledger_attribute1_name, L2.name as ledger_attribute2_name, l3.name as ledger_attribute3_name, "

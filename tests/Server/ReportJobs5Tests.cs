@@ -184,6 +184,9 @@ namespace Tests.Server
             var request = new JObject { ["user_name"] = company.Email, ["password"] = CompanyFixture.Password, ["company_code"] = code, ["master_type"] = (int)AbMenuMaster.SalesInvoice };
             JArray lines = JArray.Parse(company.CallOk("ABDataService", "GetDataForMagenta", request));
             Assert.Contains(lines, r => (string)r["master_id"] == sale[0] && (string)r["billno"] == sale[1]);
+            // A range of the sale's day keeps it (before, the day ran from 12:00:00 to 11:59:59 and kept nothing).
+            request["from_date"] = request["to_date"] = DateTime.Today.ToString("yyyy-MM-dd");
+            Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetDataForMagenta", request)), r => (string)r["master_id"] == sale[0]);
             request["password"] = "wrong";
             Assert.Contains("Password", (string)company.Call("ABDataService", "GetDataForMagenta", request)["Message"]);
 
