@@ -101,11 +101,11 @@ namespace ABServer
             else
             {
                 // The finance setup column each default fills is the one FABConfigurationService.CreateCOA
-                // gives it: TaxLedger the central GST input, IGSTInputTaxLedger the state GST input,
-                // SGSTInputTaxLedger the IGST input.
+                // gives it: TaxLedger the central GST input, SGSTInputTaxLedger the state GST input,
+                // IGSTInputTaxLedger the IGST input.
                 ledger("2350", "CGST Input", AbCashBankType.None, new[] { ABDefaultLedger.TaxLedger, ABDefaultLedger.CGST_PURCHASE });
-                ledger("2350", "SGST Input", AbCashBankType.None, new[] { ABDefaultLedger.IGSTInputTaxLedger, ABDefaultLedger.SGST_PURCHASE });
-                ledger("2350", "IGST Input", AbCashBankType.None, new[] { ABDefaultLedger.SGSTInputTaxLedger, ABDefaultLedger.IGST_PURCHASE });
+                ledger("2350", "SGST Input", AbCashBankType.None, new[] { ABDefaultLedger.SGSTInputTaxLedger, ABDefaultLedger.SGST_PURCHASE });
+                ledger("2350", "IGST Input", AbCashBankType.None, new[] { ABDefaultLedger.IGSTInputTaxLedger, ABDefaultLedger.IGST_PURCHASE });
                 ledger("1320", "CGST Output", AbCashBankType.None, new[] { ABDefaultLedger.CGSTOutputTaxLedger, ABDefaultLedger.CGST_SALES });
                 ledger("1320", "SGST Output", AbCashBankType.None, new[] { ABDefaultLedger.SGSTOutputTaxLedger, ABDefaultLedger.SGST_SALES });
                 ledger("1320", "IGST Output", AbCashBankType.None, new[] { ABDefaultLedger.IGSTOutputTaxLedger, ABDefaultLedger.IGST_SALES });

@@ -159,7 +159,7 @@ namespace ABServer
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
-                                                        new QueryParamML(ParamTypeML.ReplaceInQuery, "input_state_gst_ledger_id", 0)));
+                                                        new QueryParamML(ParamTypeML.ReplaceInQuery, "input_igst_ledger_id", 0)));
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.SGSTInputTaxLedger)
                                 {
@@ -167,7 +167,7 @@ namespace ABServer
                                                         new QueryParamML(ParamTypeML.Guid, tmp_guid),
                                                         new QueryParamML(ParamTypeML.Guid, enterprise_id),
                                                         new QueryParamML(ParamTypeML.Guid, company_id),
-                                                        new QueryParamML(ParamTypeML.ReplaceInQuery, "input_igst_ledger_id", 0)));
+                                                        new QueryParamML(ParamTypeML.ReplaceInQuery, "input_state_gst_ledger_id", 0)));
                                 }
                                 else if (def_ledger_type == ABDefaultLedger.CGSTOutputTaxLedger)
                                 {

@@ -67,6 +67,9 @@ namespace Tests.Server
             Assert.Equal(company.Scalar("select count(distinct name) from mst_state where company_id = @c"), company.Scalar("select count(*) from mst_state where company_id = @c"));
             Assert.Equal("1", company.Scalar("select count(*) from mst_location where company_id = @c and is_default = 1"));
             Assert.Equal("1", company.Scalar("select count(*) from mst_pos_counter where company_id = @c and counter_no = 'Default'"));
+            // The IGST and SGST input ledgers are the defaults of their own types (before, of each other's).
+            Assert.Equal("IGST Input,SGST Input", company.Scalar("select group_concat(l.name order by d.type) from con_setup_def_ledger d join mst_ledger l on l.id = d.gl_id where d.company_id = @c and d.type in ("
+                + (int)ABDefaultLedger.IGSTInputTaxLedger + ", " + (int)ABDefaultLedger.SGSTInputTaxLedger + ")"));
         }
 
         [Fact]
