@@ -432,11 +432,11 @@ namespace ABServer
                                 }
                                 else if (vtype == AbMenuMaster.accounts_branch_transfer)
                                 {
-                                    objEWayDataInput.subSupplyType = Integration.GSPIntegrationService.TaxPro.EWay.SubSupplyType.Sales_Return;
+                                    objEWayDataInput.subSupplyType = Integration.GSPIntegrationService.TaxPro.EWay.SubSupplyType.For_Own_Use;
                                 }
                                 else if (vtype == AbMenuMaster.accounts_creditnote)
                                 {
-                                    objEWayDataInput.subSupplyType = Integration.GSPIntegrationService.TaxPro.EWay.SubSupplyType.For_Own_Use;
+                                    objEWayDataInput.subSupplyType = Integration.GSPIntegrationService.TaxPro.EWay.SubSupplyType.Sales_Return;
                                 }
                                 else if (gsttype == AbSalesGSTType.DeemedExport)
                                 {

@@ -529,6 +529,16 @@ namespace Tests.Integration
         }
 
         [Fact]
+        public void EWay_bill_json_of_a_credit_note_is_a_sales_return()
+        {
+            JobDocuments.CompanyGstin(company, OutsideServices.NewGstin("27"));
+            string note = SaleAndCreditNote(OutsideServices.NewGstin("27"))[1];
+            JToken bill = JObject.Parse(company.CallOk("ABReportService", "DownloadEWayBillJson?voucher_ids=" + Uri.EscapeDataString("'" + note + "'")))["billLists"].Single();
+            // Sub-supply type 7, Sales Return (before, 5: For Own Use, a branch transfer's).
+            Assert.Equal(new object[] { "CNT", 7 }, new object[] { (string)bill["docType"], (int)bill["subSupplyType"] });
+        }
+
+        [Fact]
         public void EInvoice_of_an_invoice_sent_by_road_takes_its_EWay_bill_with_the_IRN_and_cancels_it_with_the_IRN()
         {
             StandInRouter router = new StandInRouter(TextWriter.Null);
