@@ -15,8 +15,8 @@ namespace ABServer
 
 			/// <summary>
 			/// Fetches one invoice by its remote id and saves it as a local invoice or bill. It
-			/// returns DataNotFound when the response has no invoice, or when the customer or an
-			/// item cannot be mapped.
+			/// returns DataNotFound when the response has no invoice (an error text, which is not
+			/// JSON, included), or when the customer or an item cannot be mapped.
 			/// </summary>
 			private ABGeneral.ABServiceRetObject PostBill(APIExtendedData apiData, string zoho_invoice_id)
 			{
@@ -26,7 +26,7 @@ namespace ABServer
 				string postdata = "";
 
 				var ret = postData(url, postdata, requestType.Get);
-				dynamic ds = JsonConvert.DeserializeObject(ret);
+				dynamic ds = ABConvert.JsonToDynamicObject(ret);
 
 				if (ds == null || ds.invoice == null)
 				{

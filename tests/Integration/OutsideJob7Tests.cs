@@ -131,6 +131,8 @@ namespace Tests.Integration
                 ["shipping_address"] = new JObject { ["address"] = "4 Mill Road", ["city"] = "Pune", ["state"] = "Maharashtra", ["zip"] = "411001", ["country"] = "India" } });
             books.Items.Add(new JObject { ["item_id"] = "I" + tag, ["name"] = "Fresh milk " + tag, ["status"] = "active", ["rate"] = 60, ["unit"] = "LTR", ["tax_percentage"] = 0,
                 ["item_tax_preferences"] = new JArray() });
+            // Listed first, an invoice whose own reply is an error text: it fails alone, and the rest are imported (before, the import ended at it).
+            books.Invoices.Add(new JObject { ["invoice_id"] = "X" + tag, ["date"] = day });
             books.Invoices.Add(new JObject
             {
                 ["invoice_id"] = "V" + tag, ["type"] = "invoice", ["invoice_number"] = "ZM-" + tag, ["date"] = day, ["due_date"] = day, ["customer_id"] = "C" + tag, ["currency_code"] = "INR",
@@ -138,7 +140,8 @@ namespace Tests.Integration
                 ["billing_address"] = new JObject { ["address"] = "4 Mill Road" }, ["shipping_address"] = new JObject { ["address"] = "4 Mill Road" },
                 ["line_items"] = new JArray(new JObject { ["item_id"] = "I" + tag, ["name"] = "Fresh milk", ["rate"] = 60, ["quantity"] = 10, ["unit"] = "LTR", ["tax_percentage"] = 0, ["item_total"] = 600 }),
             });
-            using (StandInServer zoho = OutsideServices.Start(company, router, "zoho_books_url"))
+            using (StandInServer zoho = new StandInServer(r => r.Path.EndsWith("/X" + tag) ? new Reply { Status = 404, Body = "{\"error\":{\"message\":\"Invoice not found\"}}" } : router.Handle(r),
+                OutsideServices.Setting(company, "zoho_books_url")))
             {
                 company.Call("ABDataService", "PostZohoBills?from_date=" + day + "&to_date=" + day + "&organization_id=" + org + "&auth_token=" + Uri.EscapeDataString("Zoho-oauthtoken " + token));
             }
