@@ -26,16 +26,18 @@ namespace Integration
         public static partial class ICICI
         {
             public static string BaseURL = IntegrationBaseURL.Setting("icici_cib_url", "https://apibankingone.icicibank.com/api/Corporate/CIB/v1/");
-            static string AggrID = "YOUR_AGGREGATOR_ID";
-            static string AggrName = "FENTEMEX";
-            static string XForwardedFor = "203.0.113.10";
-            static string APIKey = "YOUR_API_KEY";
-            static string EncryptionFile = @"\ICICIEncryptProd.txt";
+            // The aggregator's values are the calling thread's own (setAggregator sets them at the start of each call), so
+            // calls for different aggregators at the same time each keep theirs to the end of the call.
+            [ThreadStatic] static string AggrID = "YOUR_AGGREGATOR_ID";
+            [ThreadStatic] static string AggrName = "FENTEMEX";
+            [ThreadStatic] static string XForwardedFor = "203.0.113.10";
+            [ThreadStatic] static string APIKey = "YOUR_API_KEY";
+            [ThreadStatic] static string EncryptionFile = @"\ICICIEncryptProd.txt";
             static string EncryptionFileForDeposite = @"\ICICIEncryptDeposite.txt";
-            static string DecryptionFile = @"\ICICIDeCrypt.pfx";
+            [ThreadStatic] static string DecryptionFile = @"\ICICIDeCrypt.pfx";
             static string DecryptionFileForDeposite = @"\ICICIDeCryptDeposite.pfx";
-            // The default aggregator's (setAggregator's), so a deposit notice decrypts before any other call chose one.
-            static string CertificatePassword = IntegrationBaseURL.Setting("icici_certificate_password", "");
+            // The default aggregator's (setAggregator's); a deposit notice is decrypted with them (DecryptUsingCertificate).
+            [ThreadStatic] static string CertificatePassword = IntegrationBaseURL.Setting("icici_certificate_password", "");
             [DataContract]
             public class PaymentSetup
             {
@@ -131,6 +133,8 @@ namespace Integration
                 try
                 {
                     byte[] encDataByte = Convert.FromBase64String(data);
+                    // A deposit notice (not an answer to a call, which chose its aggregator) takes the default aggregator's key.
+                    if (mode != EncryptionMode.Other) setAggregator(null);
                     string decfile = "";
                     if (mode == EncryptionMode.Deposite)
                     {

@@ -44,7 +44,7 @@ namespace Integration
         public static partial class ICICI
         {
             /// <summary>
-            /// Sets the shared static credentials that postData and the request builders read, so
+            /// Sets the calling thread's credentials that postData and the request builders read, so
             /// it must run before either. Any name other than "Garmero", including null, selects
             /// the second set.
             /// </summary>
