@@ -278,7 +278,7 @@ namespace Integration
                 if (responsestring.StartsWith("Error"))
                     return new IntegrationRetObject(IntegrationReturnCode.Error, responsestring);
 
-                responsestring = EncryptDecrypt256.DecryptStringAES(responsestring, EncryptDecrypt256.mbk_private_key);
+                responsestring = EncryptDecrypt256.DecryptStringAES(responsestring, aes_key);
 
                 if (responsestring.StartsWith("Error:"))
                     return new IntegrationRetObject(IntegrationReturnCode.Error, responsestring);
@@ -332,7 +332,7 @@ namespace Integration
             if (responsestring.StartsWith("Error"))
                 return new IntegrationRetObject(IntegrationReturnCode.Error, responsestring);
 
-            responsestring = EncryptDecrypt256.DecryptStringAES(responsestring, EncryptDecrypt256.mbk_private_key);
+            responsestring = EncryptDecrypt256.DecryptStringAES(responsestring, aes_key);
 
             if (responsestring.StartsWith("Error:"))
                 return new IntegrationRetObject(IntegrationReturnCode.Error, responsestring);
