@@ -618,16 +618,24 @@ namespace Integration
                 // so those cases are returned as errors here first.
                 if (dynamicObject == null || dynamicObject.body == null || dynamicObject.body.resultInfo == null) { return new IntegrationRetObject(IntegrationReturnCode.Error, "unable to cast in response"); }
 
-                // The link branch treats "200" as paid.
+                // The link branch needs "200", the transactions fetched.
                 if (dynamicObject.body.resultInfo.resultCode != "200")
                 {
                     return new IntegrationRetObject(IntegrationReturnCode.Error, "Error: " + dynamicObject.body.resultInfo.resultMessage);
                 }
 
+                // "200" only says the link's transactions were fetched: an unpaid link has none and a failed attempt
+                // is listed too, so only a successful order counts as paid.
+                JToken paid = ((JToken)dynamicObject.body.orders)?.FirstOrDefault(o => (string)o["orderStatus"] == "SUCCESS");
+                if (paid == null)
+                {
+                    return new IntegrationRetObject(IntegrationReturnCode.Error, "Not Completed : No successful transaction on the link");
+                }
+
                 VerifyPayment_response vp_Response = new VerifyPayment_response();
                 vp_Response.message = IntegrationConvert.ToString(dynamicObject.body.resultInfo.resultMessage);
-                // The transaction id is taken from the first entry of orders.
-                vp_Response.txn_id = dynamicObject.body.orders[0].txnId;
+                // The transaction id is taken from the successful order.
+                vp_Response.txn_id = (string)paid["txnId"];
                 // In the link branch, the reported amount is the caller's own amount argument
                 // echoed back, not a value read from the gateway reply.
                 vp_Response.amount = amount;

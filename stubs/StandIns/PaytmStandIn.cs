@@ -1,7 +1,7 @@
 // Stand-in for Paytm's payment gateway (at paytm_production_url / paytm_staging_url): each request is
 // {"body": {...}, "head": {"signature": ...}} with the signature an HMAC-SHA256 of the body's JSON text keyed with the
 // merchant's key (as Paytm.Checksum in stubs). POST /link/create makes a payment link for an amount (its linkId and
-// URL), /v3/link/fetchTransaction (or /link/fetchTransaction) gives the transactions paid on a link,
+// URL), /v3/link/fetchTransaction (or /link/fetchTransaction) gives the transactions on a link (paid or declined),
 // /paymentservices/qr/create makes a UPI QR code for an order, /v3/order/status gives an order's payment. A link or
 // order is paid by Pay (the customer paying): on the link's page (GET /paytm/link/<linkId> or /paytm/p/<linkId>, the
 // URLs the link is made with, at the stand-in's own address) or by a UPI app paying the QR's data (GET /upi/pay?<the
@@ -38,7 +38,16 @@ namespace StandIns
             return (string)payable["txnId"];
         }
 
-        /// <summary>The customer pays a link on its page, or a QR's order from a UPI app (pa, am, tr of the QR's data).</summary>
+        /// <summary>The customer's payment of a link is declined (listed among the link's transactions as failed); gives its transaction id.</summary>
+        public string Decline(string id)
+        {
+            JObject payable = Merchants.Values.Select(m => m.Payables.ContainsKey(id) ? m.Payables[id] : null).First(p => p != null);
+            string txn = "PTF" + DateTime.Now.ToString("yyyyMMddHHmmss") + Math.Abs(id.GetHashCode() % 10000).ToString("D4");
+            payable["declined"] = new JArray(((JArray)payable["declined"] ?? new JArray()).Concat(new[] { new JValue(txn) }));
+            return txn;
+        }
+
+        /// <summary>The customer pays a link on its page (or has the payment declined there, ?declined), or a QR's order from a UPI app (pa, am, tr of the QR's data).</summary>
         public Reply Page(Received r)
         {
             Dictionary<string, string> query = GspStandIn.Query(r.Query);
@@ -50,6 +59,8 @@ namespace StandIns
                 return new Reply { Status = 404, ContentType = "text/plain", Body = "No such payment link or QR code" };
             if (payable["txnId"] != null)
                 return new Reply { Status = 400, ContentType = "text/plain", Body = "This is already paid" };
+            if (r.Path != "/upi/pay" && query.ContainsKey("declined"))
+                return new Reply { ContentType = "text/plain", Body = "Declined: transaction " + Decline(id) };
             return new Reply { ContentType = "text/plain", Body = "Paid " + ((double)payable["amount"]).ToString("0.00", CultureInfo.InvariantCulture) + ": transaction " + Pay(id) };
         }
 
@@ -97,13 +108,13 @@ namespace StandIns
                         JObject link;
                         if (!merchant.Payables.TryGetValue((string)q["linkId"] ?? "", out link))
                             return Answer(new JObject { ["resultInfo"] = Result("404", "FAILED", "Link not found") });
-                        if (link["txnId"] == null)
+                        // Declined attempts are listed as failed, before the payment.
+                        JArray orders = new JArray(((JArray)link["declined"] ?? new JArray()).Select(t => new JObject { ["txnId"] = t, ["orderId"] = link["order"], ["txnAmount"] = link["amount"], ["orderStatus"] = "FAILURE" }));
+                        if (link["txnId"] != null)
+                            orders.Add(new JObject { ["txnId"] = link["txnId"], ["orderId"] = link["order"], ["txnAmount"] = link["amount"], ["orderStatus"] = "SUCCESS" });
+                        if (orders.Count == 0)
                             return Answer(new JObject { ["resultInfo"] = Result("4004", "FAILED", "No transaction found for this link") });
-                        return Answer(new JObject
-                        {
-                            ["resultInfo"] = Result("200", "SUCCESS", "Transaction fetched successfully"),
-                            ["orders"] = new JArray(new JObject { ["txnId"] = link["txnId"], ["orderId"] = link["order"], ["txnAmount"] = link["amount"], ["orderStatus"] = "SUCCESS" }),
-                        });
+                        return Answer(new JObject { ["resultInfo"] = Result("200", "SUCCESS", "Transaction fetched successfully"), ["orders"] = orders });
                     }
                 case "/paymentservices/qr/create":
                     {

@@ -306,6 +306,9 @@ namespace Tests.Integration
                 // Not paid yet: nothing to verify.
                 string verify = "VerifyPayTMPayment?payment_link=PayTM&bill_id=" + invoice[0] + "&verify_for_link_payment=true";
                 Assert.Contains("No transaction found", (string)company.Call("ABDataService", verify)["Message"]);
+                // A declined payment is listed as a failed transaction: still not paid.
+                router.Paytm.Decline((string)link["linkId"]);
+                Assert.Contains("Not Completed", (string)company.Call("ABDataService", verify)["Message"]);
                 string txn = router.Paytm.Pay((string)link["linkId"]);
                 JObject paid = JObject.Parse(company.CallOk("ABDataService", verify));
                 Assert.Equal(new object[] { txn, 11200.0 }, new object[] { (string)paid["auth_code"], (double)paid["amount"] });
