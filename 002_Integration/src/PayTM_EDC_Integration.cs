@@ -164,13 +164,15 @@ namespace Integration
                 ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "Invalid input: info", "PayTMEDC_" );
                 return new IntegrationRetObject ( IntegrationReturnCode.Error, "Invalid input: info" );
             }
-            // Amount is sent in the smallest currency unit: "12.50" becomes 1250. This mutates the
-            // caller's info, so calling SendSalesInfo twice with the same object multiplies the
-            // amount again (125000).
+            // Amount is sent in the smallest currency unit: "12.50" becomes 1250. The caller's info
+            // gets its own amount back once the request is sent, so a retry with the same object
+            // sends the same amount.
+            string amount = info.transactionAmount;
             info.transactionAmount = IntegrationConvert.ToString ( IntegrationConvert.ToDouble ( info.transactionAmount ) * 100 );
             string ss = IntegrationConvert.ClassToJson ( info );
             ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "info " + ss, "PayTMEDC_" );
             string res = postDataForRequest ( info, setup );
+            info.transactionAmount = amount;
             ABLogger.LogInfo ( MethodBase.GetCurrentMethod (), "response " + res, "PayTMEDC_" );
             if ( string.IsNullOrWhiteSpace ( res ) )
             {

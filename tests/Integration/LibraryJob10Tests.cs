@@ -220,7 +220,10 @@ namespace Tests.Integration
             router.PaytmEdc.Merchants["M" + tag].Terminals["T1"] = new PaytmEdcStandIn.Card { MaskedNumber = "4111 XXXX XXXX 1111", Bank = "HDFC Bank", Scheme = "VISA", Type = "DEBIT" };
             PayTMIntegration.IntegrationSetup setup = new PayTMIntegration.IntegrationSetup { merchant_id = "M" + tag, merchant_key = "k3y" + tag, terminal_id = "T1" };
 
-            IntegrationRetObject sale = PayTM_EDC_Integration.SendSalesInfo(new PayTM_EDC_Integration.SalesRequestInfo { transactionDateTime = "2026-12-14 10:00:00", merchantTransactionId = "B" + tag, transactionAmount = "1299.50" }, setup);
+            PayTM_EDC_Integration.SalesRequestInfo info = new PayTM_EDC_Integration.SalesRequestInfo { transactionDateTime = "2026-12-14 10:00:00", merchantTransactionId = "B" + tag, transactionAmount = "1299.50" };
+            // A terminal not mapped refuses the sale; the counter sends the same sale again to the right one.
+            Assert.Equal(IntegrationReturnCode.Error, PayTM_EDC_Integration.SendSalesInfo(info, new PayTMIntegration.IntegrationSetup { merchant_id = "M" + tag, merchant_key = "k3y" + tag, terminal_id = "T9" }).ReturnCode);
+            IntegrationRetObject sale = PayTM_EDC_Integration.SendSalesInfo(info, setup);
             Assert.Equal(IntegrationReturnCode.Ok, sale.ReturnCode);
             Assert.Equal("A", (string)JObject.Parse(sale.JsonDataTable)["resultInfo"]["resultCode"]);
 
