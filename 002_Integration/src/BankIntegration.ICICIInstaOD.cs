@@ -92,8 +92,10 @@ namespace Integration
                     // Formatting.None keeps the JSON on one line with no whitespace. This keeps
                     // the plaintext under the RSA size limit.
                     string RetString = postData(Json.ToString(Formatting.None), "InstaOD/SES");
-                    // The code is Ok even when RetString begins with "POSTERROR:". Callers must
-                    // inspect JsonDataTable to tell success from failure.
+                    // A failed request (no answer, a timeout or an error status) comes back as
+                    // "POSTERROR:" text: that is an Error with the text as its message.
+                    if (RetString.StartsWith("POSTERROR:"))
+                        return new IntegrationRetObject(IntegrationReturnCode.Error, RetString);
                     return new IntegrationRetObject(IntegrationReturnCode.Ok) {
                         JsonDataTable = RetString
                     };

@@ -17,8 +17,9 @@ namespace Integration
              public static partial class InstaOD
              {
                 /// <summary>
-                /// Returns Ok whenever postData returns, with the bank's reply copied into
-                /// JsonDataTable; callers must read that JSON to learn the actual outcome.
+                /// Returns Ok whenever the bank answers, with the bank's reply copied into
+                /// JsonDataTable; callers must read that JSON to learn the actual outcome. A failed
+                /// request (postData's "POSTERROR:" text) is an Error.
                 /// </summary>
                 public static IntegrationRetObject OfferFetch(FetchOfferInput input)
                 {                    
@@ -35,6 +36,8 @@ namespace Integration
 
                     // Formatting.None sends the body as single-line JSON with no indentation.
                     String jsonResult = postData(data.ToString(Formatting.None),"AcctDiscover/OfferFetch");
+                    if (jsonResult.StartsWith("POSTERROR:"))
+                        return new IntegrationRetObject(IntegrationReturnCode.Error, jsonResult);
                     return new IntegrationRetObject(IntegrationReturnCode.Ok, "")
                     {
                         JsonDataTable = jsonResult
@@ -50,6 +53,8 @@ namespace Integration
                     // Posts to the same "IMSL" path as GuestLogin; only the body fields tell the
                     // two requests apart.
                     String jsonResult = postData(data.ToString(Formatting.None), "IMSL");
+                    if (jsonResult.StartsWith("POSTERROR:"))
+                        return new IntegrationRetObject(IntegrationReturnCode.Error, jsonResult);
                     return new IntegrationRetObject(IntegrationReturnCode.Ok, "")
                     {
                         JsonDataTable = jsonResult
@@ -68,6 +73,8 @@ namespace Integration
                     data.CustomerCode = customer_code;
 
                     String jsonResult = postData(data.ToString(Formatting.None), "IMSL");
+                    if (jsonResult.StartsWith("POSTERROR:"))
+                        return new IntegrationRetObject(IntegrationReturnCode.Error, jsonResult);
                     return new IntegrationRetObject(IntegrationReturnCode.Ok, "")
                     {
                         JsonDataTable = jsonResult

@@ -237,6 +237,9 @@ namespace Tests.Integration
                     ["name"] = "Asha Stores", ["email"] = "asha@example.com", ["mobile_no"] = "9800012345", ["source_flag"] = "Y", ["constitution"] = (int)global::Integration.ABConstitution.Partnership,
                 }));
                 Assert.EndsWith("&c=E2", (string)apply["redirectURL"]);
+                // The bank refusing the request (an error status) is an error, not the bank's answer.
+                router.Icici.BankKey = null;
+                Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "ICICI_InstaOD_RedirectToPlatform", new JObject { ["name"] = "Asha Stores", ["mobile_no"] = "9800012345", ["constitution"] = (int)global::Integration.ABConstitution.PrivateLtd })["ReturnCode"]);
             }
         }
 
