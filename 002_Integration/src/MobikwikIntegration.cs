@@ -224,7 +224,7 @@ namespace Integration
                 w.ContentLength = dataString.Length;
                 w.Headers.Add("clientId", client_id);
                     
-                if (is_production)
+                if (key != "")
                     w.Headers.Add("key", key);
 
                 using (var streamWriter = new StreamWriter(w.GetRequestStream()))

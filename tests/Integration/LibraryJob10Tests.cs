@@ -165,6 +165,8 @@ namespace Tests.Integration
             IntegrationRetObject status = MobikwikIntegration.VerifyQRCode(setup, "O" + tag);
             Assert.Equal(IntegrationReturnCode.Error, status.ReturnCode);
             Assert.Contains("(400)", status.Message);
+            // The test server's status request is encrypted as in production, so it carries the RSA-encrypted AES key too.
+            Assert.NotNull(server.Requests.Last().Headers["key"]);
         }
 
         [Fact]
