@@ -128,7 +128,7 @@ namespace Integration
                     using (MemoryStream msEncrypt = new MemoryStream())
                     {
                         using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write))
-                        using (StreamWriter swEncrypt = new StreamWriter(csEncrypt)) swEncrypt.Write(plainText);
+                        using (StreamWriter swEncrypt = new StreamWriter(csEncrypt)) swEncrypt.Write(IV + plainText);
                         encrypted = msEncrypt.ToArray();
                     }
                 }

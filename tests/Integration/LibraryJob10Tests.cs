@@ -167,6 +167,9 @@ namespace Tests.Integration
             Assert.Contains("(400)", status.Message);
             // The test server's status request is encrypted as in production, so it carries the RSA-encrypted AES key too.
             Assert.NotNull(server.Requests.Last().Headers["key"]);
+            // An encrypted request reads back whole under its session key, as the answers are read.
+            string key = MobikwikIntegration.EncryptDecrypt256.RandomString(32), request = "{\"orderId\":\"O" + tag + "\",\"mid\":\"MBK" + tag + "\",\"smid\":\"S1\"}";
+            Assert.Equal(request, MobikwikIntegration.EncryptDecrypt256.DecryptStringAES(MobikwikIntegration.EncryptDecrypt256.EncryptStringAES(request, key), key));
         }
 
         [Fact]
