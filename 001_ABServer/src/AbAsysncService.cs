@@ -165,20 +165,15 @@ namespace ABServer
             data.timeout = smtp.timeout;
             if (list_attachment != null && list_attachment.Count > 0)
             {
-                // Markers let the serialized attachment list be spliced in as raw JSON below
-                // instead of as an escaped string.
-                data.attachments = "AB_CLASS_START" + ABConvert.ClassToJson(list_attachment) + "AB_CLASS_END";
+                // The attachment list goes in as a JSON array, e.g. "attachments":[{...}].
+                data.attachments = JArray.FromObject(list_attachment);
             }
 
             String s = data.ToString(Formatting.None);
-            // Order matters: line breaks become placeholders before all backslashes are stripped,
-            // then are restored, so they survive as JSON newlines. Any other backslash in subject,
-            // address or body is lost.
+            // Line breaks (\r\n or \n) are sent as JSON newlines (\n); quotes and backslashes in
+            // subject, address or body stay escaped as the serializer wrote them.
             s = s.Replace("\\r\\n", "AB_Enter");
             s = s.Replace("\\n", "AB_Enter");
-            // Removing the quoted markers turns "AB_CLASS_START[...]AB_CLASS_END" into a bare JSON
-            // array, e.g. "attachments":[{...}].
-            s = s.Replace("\\", "").Replace("\"AB_CLASS_START", "").Replace("AB_CLASS_END\"", "");
             s = s.Replace("AB_Enter", "\\n");
             string df1 = "";
             // Offline mode posts to the remote service host; otherwise the service on this machine

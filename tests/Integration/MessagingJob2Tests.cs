@@ -79,9 +79,10 @@ namespace Tests.Integration
                 Assert.All(router.WhatsApp.Messages, m => Assert.StartsWith("Stock arrived", m.Text));
 
                 Assert.Equal(0, (int)company.Call("ABUtilityService", "SendGenericEmail", new JArray(new JObject { ["email_address_to"] = "buyer@example.com",
-                    ["subject"] = "Price list", ["message"] = "Our new price list." }))["ReturnCode"]);
+                    ["subject"] = "Price list \"2027\" A\\B", ["message"] = "Our new price list." }))["ReturnCode"]);
                 SmtpMessage mail = smtp.Messages.Single();
-                Assert.Equal(new[] { "buyer@example.com", "Price list" }, new[] { mail.To.Single(), mail.Header("Subject") });
+                // Quotes and backslashes in the subject reach the mail as they were typed.
+                Assert.Equal(new[] { "buyer@example.com", "Price list \"2027\" A\\B" }, new[] { mail.To.Single(), mail.Header("Subject") });
                 Assert.Contains("Our new price list.", mail.Body);
                 // An empty list is refused.
                 Assert.NotEqual(0, (int)company.Call("ABUtilityService", "SendGenericEmail", new JArray())["ReturnCode"]);
