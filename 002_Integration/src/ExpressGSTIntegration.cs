@@ -115,8 +115,10 @@ namespace Integration
                 }
 
             }
-            catch (HttpException ex)
+            catch (System.Exception ex)
             {
+                // The captcha GET has no catch of its own: its failures (an error status, no
+                // connection) come here and go back as "Error: " text as well.
                 string sErrorMessage = "Express GST : Exception: " + urltype.ToString() + " " + ex.Message + ", Ex.Data: " + ex.Data.ToString();
                 ABLogger.LogException(System.Reflection.MethodInfo.GetCurrentMethod(), null, sErrorMessage, "ExpressGST");
                 return "Error: " + sErrorMessage;

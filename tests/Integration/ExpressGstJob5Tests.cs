@@ -101,6 +101,9 @@ namespace Tests.Integration
                 string pan = gstin.Substring(2, 10);
                 Assert.Contains("\"state_code\":\"27\"", company.CallOk("ABDataService", "ExpressGST_GetGSTInfo?pan=" + pan + "&company_gst_number=" + gstin));
             }
+            // With the service out of reach the captcha comes back as an Error, not as an exception.
+            global::Integration.IntegrationBaseURL.ExpressGST = OutsideServices.Setting(company, "expressgst_url");
+            Assert.StartsWith("Error: ", global::Integration.ExpressGSTIntegration.Captcha("token").Message);
         }
     }
 }
