@@ -169,7 +169,8 @@ namespace Integration
                 // GET calls write no body (the payee lookup's data went in the query above).
                 if (webRequest.Method != "GET")
                 {
-                    webRequest.ContentLength = dataString.Length;
+                    // The length in UTF-8 bytes, as the StreamWriter writes the text.
+                    webRequest.ContentLength = System.Text.Encoding.UTF8.GetByteCount(dataString);
                     using (var requestWriter = new StreamWriter(webRequest.GetRequestStream()))
                     {
                         requestWriter.Write(dataString);

@@ -275,7 +275,8 @@ namespace Tests.Integration
             router.Cashfree.Accounts[client] = new CashfreeStandIn.Account { Secret = "secret" + tag, Balance = 5000 };
             using (StandInServer cashfree = OutsideServices.Start(company, router, "cashfree_production_url"))
             {
-                company.CallOk("ABDataService", "CashFree_AddBeneficiery", new JObject { ["beneId"] = "V" + tag, ["name"] = "Vendor " + tag, ["email"] = "v@example.com", ["phone"] = "9812345678", ["bankAccount"] = "50100777", ["ifsc"] = "HDFC0000123", ["address1"] = "1 Mill Road" });
+                company.CallOk("ABDataService", "CashFree_AddBeneficiery", new JObject { ["beneId"] = "V" + tag, ["name"] = "Vendor " + tag, ["email"] = "v@example.com", ["phone"] = "9812345678", ["bankAccount"] = "50100777", ["ifsc"] = "HDFC0000123", ["address1"] = "1 Mill Road, Pune – 411001" });
+                Assert.Equal("1 Mill Road, Pune – 411001", (string)router.Cashfree.Accounts[client].Beneficiaries["V" + tag]["address1"]);
                 Assert.Equal("V" + tag, company.CallOk("ABDataService", "CashFree_GetBeneficieryID?bankAccount=50100777&ifsc=HDFC0000123"));
                 Assert.Contains("Beneficiary does not exist", (string)company.Call("ABDataService", "CashFree_GetBeneficieryID?bankAccount=50100778&ifsc=HDFC0000123")["Message"]);
 
