@@ -245,7 +245,7 @@ namespace ABServer
                 // Port, TDS ledger, ledger attributes, units, sub-items, posting ledgers and line
                 // attributes are matched by name through FABImportService.GetID against the target
                 // company. Where the source name is empty or unmatched, the field follows whatever
-                // GetID returns.
+                // GetID returns, but for an attribute a blank name stays blank.
                 doc.logistic.port.id = FABImportService.GetID(apiData, AbMenuMaster.Port, ABConvert.ToString(firstRow["port_name"]));
                 doc.logistic.no_of_packet = ABConvert.ToInt32(firstRow["no_of_packet"]);
                 doc.logistic.weight = ABConvert.ToDouble(firstRow["weight"]);
@@ -269,11 +269,11 @@ namespace ABServer
                 doc.tds_info.tds_amount = ABConvert.ToDouble(firstRow["tds_amount"]);
 
                 doc.ledger_attribute_list = new List<AbIIDValue>();
-                doc.ledger_attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(firstRow["ledger_attribute1_name"])), ""));
-                doc.ledger_attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(firstRow["ledger_attribute2_name"])), ""));
-                doc.ledger_attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(firstRow["ledger_attribute3_name"])), ""));
-                doc.ledger_attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(firstRow["ledger_attribute4_name"])), ""));
-                doc.ledger_attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(firstRow["ledger_attribute5_name"])), ""));
+                doc.ledger_attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(firstRow["ledger_attribute1_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_ledger_consolidated, ABConvert.ToString(firstRow["ledger_attribute1_name"])), ""));
+                doc.ledger_attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(firstRow["ledger_attribute2_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_ledger_consolidated, ABConvert.ToString(firstRow["ledger_attribute2_name"])), ""));
+                doc.ledger_attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(firstRow["ledger_attribute3_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_ledger_consolidated, ABConvert.ToString(firstRow["ledger_attribute3_name"])), ""));
+                doc.ledger_attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(firstRow["ledger_attribute4_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_ledger_consolidated, ABConvert.ToString(firstRow["ledger_attribute4_name"])), ""));
+                doc.ledger_attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(firstRow["ledger_attribute5_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_ledger_consolidated, ABConvert.ToString(firstRow["ledger_attribute5_name"])), ""));
                 // Attachments are read using the source invoice id, before doc.id is replaced, but
                 // in the target company's context.
                 doc.attachments = Display_DocumentAttachmentList(apiData, doc.id, true);
@@ -344,13 +344,14 @@ namespace ABServer
                     detail.misc3_value = ABConvert.ToDocumentCurrency(ABConvert.ToDouble(row1["det_misc3_value"]), doc.conversion_rate);
 
                     detail.attribute_list = new List<AbIIDValue>();
-                    // Line attributes are looked up as Ledger_Attribute masters, even though the
-                    // source names come from mst_item_attributes.
-                    detail.attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(row1["attribute1_name"])), ""));
-                    detail.attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(row1["attribute2_name"])), ""));
-                    detail.attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(row1["attribute3_name"])), ""));
-                    detail.attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(row1["attribute4_name"])), ""));
-                    detail.attribute_list.Add(new AbIIDValue(FABImportService.GetID(apiData, AbMenuMaster.Ledger_Attribute, ABConvert.ToString(row1["attribute5_name"])), ""));
+                    // Line attributes are looked up by name among the item attribute masters
+                    // (mst_item_attributes), where the source names come from. A blank name stays
+                    // blank, since a master's code may be blank too.
+                    detail.attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(row1["attribute1_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_item_consolidated, ABConvert.ToString(row1["attribute1_name"])), ""));
+                    detail.attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(row1["attribute2_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_item_consolidated, ABConvert.ToString(row1["attribute2_name"])), ""));
+                    detail.attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(row1["attribute3_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_item_consolidated, ABConvert.ToString(row1["attribute3_name"])), ""));
+                    detail.attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(row1["attribute4_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_item_consolidated, ABConvert.ToString(row1["attribute4_name"])), ""));
+                    detail.attribute_list.Add(new AbIIDValue(string.IsNullOrWhiteSpace(ABConvert.ToString(row1["attribute5_name"])) ? "" : FABImportService.GetID(apiData, AbMenuMaster.mst_item_consolidated, ABConvert.ToString(row1["attribute5_name"])), ""));
                     detail.service_date = ABConvert.ToDateTimeString(row1["service_date"]);
                     detail.service_location = ABConvert.ToString(row1["service_location"]);
                     detail.posting_gl.id = FABImportService.GetID(apiData, AbMenuMaster.GL_Ledger, ABConvert.ToString(row1["posting_gl_name"]));

@@ -124,13 +124,19 @@ namespace Tests.Server
                 id = party, name = "Group Buyer " + party.Substring(0, 4), id_name = "GB-" + party.Substring(0, 8), shipping_address_same = true, billing_address = new ABAddressInfo { address = "4 Mill Road", country = "IN" },
             });
             company.CallOk("ABDataService", "SaveUpdate_Item?is_new_mode=true", new AbIItemMaster { id = item, type = (int)AbItemType.Service, name = "Group item " + item.Substring(0, 4), stock_unit_id = unit, item_group_id = company.Scalar("select id from mst_item_group where company_id = @c limit 1") });
+            // The line's colour (an item attribute) and the invoice's zone (a ledger attribute), known to both companies by name.
+            string colour = Guid.NewGuid().ToString(), zone = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_ItemAttribute?is_new_mode=true", new JObject { ["id"] = colour, ["name"] = "Teal " + colour.Substring(0, 6), ["sequence"] = 1 });
+            company.CallOk("ABDataService", "SaveUpdate_LedgerAttribute?is_new_mode=true", new JObject { ["id"] = zone, ["name"] = "Zone " + zone.Substring(0, 6), ["sequence"] = 1 });
             var invoice = new AbIInvoice { id = sale, vdate = "2097-06-01" };
             invoice.party.id = party;
+            invoice.ledger_attribute_list.Add(new AbIIDValue(zone, ""));
             invoice.location.id = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
             invoice.document_billing_charges.taxable_total = invoice.document_billing_charges.bill_value = invoice.document_billing_charges.bill_amount = 300;
             var line = new AbItemDetail { id = Guid.NewGuid().ToString(), qty = 2, rate = 150, amount = 300, taxable = 300 };
             line.item.id = item; line.unit.id = unit;
             line.posting_gl.id = company.Scalar("select id from mst_ledger where company_id = @c and name = 'Sales'");
+            line.attribute_list.Add(new AbIIDValue(colour, ""));
             invoice.item_detail.Add(line);
             company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
 
@@ -145,6 +151,8 @@ namespace Tests.Server
             JObject transfer = new JObject { ["from_company"] = new JObject { ["id"] = other }, ["from_period"] = "2097-06-01", ["to_period"] = "2097-06-01", ["from_vtype"] = (int)AbMenuMaster.Sales, ["to_vtype"] = (int)AbMenuMaster.Sales };
             Assert.Equal("Success: 1, Failed: 0", (string)company.Call("ABDataService", "InterCompanyDocumentTransfer", transfer)["Message"]);
             Assert.Equal(party, company.Scalar("select party_id from tr_invoice where company_id = @c and vdate = '2097-06-01'"));
+            // Before, both came over empty: the colour was looked up among the ledger attributes, and neither lookup named a table. The blank second ones stay blank.
+            Assert.Equal(colour + "||" + zone + "|", company.Scalar("select concat_ws('|', ifnull(d.attribute1_id, ''), ifnull(d.attribute2_id, ''), ifnull(i.ledger_attribute1_id, ''), ifnull(i.ledger_attribute2_id, '')) from tr_invoice i inner join tr_invoice_detail d on d.vid = i.id where i.company_id = @c and i.vdate = '2097-06-01'"));
             Assert.Equal("Invalid Input : company_id", (string)company.Call("ABUtilityService", "ClearCompanyTransactionOnly?company_id=" + other)["Message"]);
 
             // A user of the split company clears its documents, then its masters.
