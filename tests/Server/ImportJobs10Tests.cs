@@ -485,6 +485,27 @@ namespace Tests.Server
         }
 
         [Fact]
+        public void A_POS_return_sent_to_SAP_names_as_its_original_the_last_sale_of_its_item_before_it()
+        {
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = ServiceItemAndCustomer(tag), unit = company.Scalar("select id from mst_item_unit where company_id = @c and uqc = 'NOS' limit 1");
+            Action<string, string, int> bill = (vdate, ref_no, qty) => company.CallOk("ABDataService", "SaveUpdate_POSInvoice?is_new_mode=true", new JObject
+            {
+                ["id"] = Guid.NewGuid().ToString(), ["vdate"] = vdate, ["ref_no"] = ref_no, ["ref_date"] = vdate, ["location"] = new JObject { ["id"] = company.Scalar("select id from mst_location where company_id = @c and is_default = 1") },
+                ["counter"] = new JObject { ["id"] = company.Scalar("select id from mst_pos_counter where company_id = @c limit 1") },
+                ["item_detail"] = new JArray(new JObject { ["id"] = Guid.NewGuid().ToString(), ["item"] = new JObject { ["id"] = item }, ["unit"] = new JObject { ["id"] = unit },
+                    ["qty"] = qty, ["rate"] = 100, ["amount"] = 100 * qty, ["taxable"] = 100 * qty, ["sales_return"] = qty < 0 ? (int)ABPOSSalesReturn.Return : 0 }),
+                ["document_billing_charges"] = new JObject { ["taxable_total"] = 100 * qty, ["bill_value"] = 100 * qty, ["bill_amount"] = 100 * qty },
+            });
+            // A sale, its return two days later and a later sale of the same item.
+            bill("2091-04-01", "S1-" + tag, 1);
+            bill("2091-04-03", "R-" + tag, -1);
+            bill("2091-04-05", "S2-" + tag, 1);
+            JObject sent = JObject.Parse((string)company.Call("ABImportService", "ImportFromSAP?master_type=AbPOSReturnInvoice&from_date=2091-04-03&to_date=2091-04-03")["JsonDataTableExtn"]);
+            // Before, the latest bill of the item was taken, the later sale (S2, 04/05/91).
+            Assert.Equal("S1-" + tag + " 04/01/91", (string)sent["data"][0]["OriginalRefNo"] + " " + (string)sent["data"][0]["OriginalRefDate"]);
+        }
+
+        [Fact]
         public void A_POS_bill_imported_issues_its_stock_and_batch_from_its_counter_s_warehouse_where_batch_balances_are_checked()
         {
             string tag = Guid.NewGuid().ToString("N").Substring(0, 6), item = GoodsItemAndVendor(tag), store = Guid.NewGuid().ToString();
