@@ -107,7 +107,7 @@ namespace ABServer
                         ledgerDetail.party_id = partyid;
                         ledgerDetail.gl = new AbIIDValue(GetID(dtLedger, tallyLedgerDetail.PARENT, "name", "id"), tallyLedgerDetail.PARENT);
                         // Only the first party line found supplies the contra party and contra GL
-                        // for every party line.
+                        // for the ledger lines.
                         if (string.IsNullOrWhiteSpace(strPartyID))
                         {
                             strPartyID = partyid;
@@ -118,8 +118,8 @@ namespace ABServer
                     {
                         ledgerDetail.gl = new AbIIDValue(GetID(dtLedger, tallyLedgerDetail.LEDGERNAME, "name", "id"), tallyLedgerDetail.LEDGERNAME);
                         // Among non-party lines, the one with the largest absolute amount becomes
-                        // the contra for all of them. For example, with amounts -500 and 300, the
-                        // -500 line wins.
+                        // the contra of the party lines. For example, with amounts -500 and 300,
+                        // the -500 line wins.
                         if (Math.Abs(tallyLedgerDetail.AMOUNT) > dbLedgerAmount)
                         {
                             strLedgerID = ledgerDetail.gl.id;
@@ -135,12 +135,16 @@ namespace ABServer
                     lstPosting.Add(ledgerDetail);
                 }
 
-                // Second pass. Party lines point at the first party, and other lines point at the
-                // largest ledger. If there were no party lines, strPartyID stays empty and the
-                // contra values stay empty too.
+                // Second pass. Each side takes the other as contra: party lines the largest ledger,
+                // and ledger lines the first party and its GL. A voucher of party lines only keeps
+                // the first party as contra, and one of ledger lines only the largest ledger.
                 foreach (AbIFinancialPosting posting in lstPosting)
                 {
-                    if (!string.IsNullOrWhiteSpace(posting.party_id))
+                    if (!string.IsNullOrWhiteSpace(posting.party_id) && !string.IsNullOrWhiteSpace(strLedgerID))
+                    {
+                        posting.contra_glid = strLedgerID;
+                    }
+                    else if (!string.IsNullOrWhiteSpace(strPartyID))
                     {
                         posting.contra_party_id = strPartyID;
                         posting.contra_glid = strConPartyID;
