@@ -82,8 +82,8 @@ namespace ABServer
 
             List<AbIFinancialPosting> lstPosting = new List<AbIFinancialPosting>();
 
-            // Any exception ends the conversion quietly, and the postings built so far are still
-            // returned. Callers can therefore get a partial list.
+            // Any exception ends the conversion and goes to the caller, so a partial list is never
+            // returned as if every line had been converted.
             try
             {
                 DataTable dtLedger = FABDataService.GetMasterList(apiData, AbMasterListType.MST_LEDGER);
@@ -158,6 +158,7 @@ namespace ABServer
             }
             catch (Exception)
             {
+                throw;
             }
             return lstPosting;
         }
