@@ -60,29 +60,30 @@ namespace ABServer
                 // once as a customer and once as a vendor.
                 foreach (var item in obj)
                 {
+                    // The stored code is cut to its first six characters, and the duplicate check
+                    // compares that stored code.
+                    string code = ABConvert.LeftString(ABConvert.ToString(item.BPCode), 6);
                     // Only BPType "C" counts as a customer. Every other value, including an empty
                     // one, is treated as a vendor.
                     if (ABConvert.ToString(item.BPType) == "C")
                     {
-                        if (lstCustomers.Contains(ABConvert.ToString(item.BPCode)))
+                        if (lstCustomers.Contains(code))
                         {
                             continue;
                         }
-                        lstCustomers.Add(ABConvert.ToString(item.BPCode));
+                        lstCustomers.Add(code);
                     }
                     else
                     {
-                        if (lstVendors.Contains(ABConvert.ToString(item.BPCode)))
+                        if (lstVendors.Contains(code))
                         {
                             continue;
                         }
-                        lstVendors.Add(ABConvert.ToString(item.BPCode));
+                        lstVendors.Add(code);
                     }
 
                     AbIPartyMasterImport party = new AbIPartyMasterImport();
-                    // The stored code is cut to its first six characters. The duplicate check
-                    // above compares the full code.
-                    party.code = ABConvert.LeftString(ABConvert.ToString(item.BPCode), 6);
+                    party.code = code;
                     party.name = ABConvert.ToString(item.BPName);
                     party.billing_phone = ABConvert.ToString(item.MobileNo);
                     party.billing_email = ABConvert.ToString(item.EmailId);
