@@ -312,7 +312,7 @@ namespace ABServer
                     stock_cond = stock_cond + " and vid in (select vid from log_transaction where branch_id = '" + EscapeSqlValue(branch_id) + "')";
                 }
 
-                DataSet dsTable = FABDataService.GetMisc(data, "select vtype, vid, action_remark " +
+                DataSet dsTable = FABDataService.GetMisc(data, "select vtype, vid, action_remark, id " +
                                                                 " from log_edit " +
                                                                 " where action_type = 2 " + stock_cond +
                                                                 " order by vtype "
@@ -322,8 +322,11 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.OK, "");
                 }
 
+                // Only the rows sent are marked taken: a deletion logged after this select waits for the next sync.
+                string sent_ids = string.Join(", ", dsTable.Tables[0].Rows.Cast<DataRow>().Select(r => "'" + EscapeSqlValue(ABConvert.ToString(r["id"])) + "'"));
+                dsTable.Tables[0].Columns.Remove("id");
                 lRetObject.JsonDataTable = dsTable.Tables[0].DataTableToJSon();
-                lRetObject.JsonDataTableExtn = "Update log_edit set sync_state = 1 where action_type = 2 " + stock_cond;
+                lRetObject.JsonDataTableExtn = "Update log_edit set sync_state = 1 where action_type = 2 " + stock_cond + " and id in (" + sent_ids + ")";
 
                 return lRetObject.ReturnOK();
             }
@@ -368,7 +371,7 @@ namespace ABServer
                     stock_cond += " and vtype <= 1000 ";
                 }
 
-                DataSet dsTable = FABDataService.GetMisc(data, "select distinct vtype, vid " +
+                DataSet dsTable = FABDataService.GetMisc(data, "select vtype, vid, id " +
                                                                 " from log_edit " +
                                                                 " where action_type <> 2 " + stock_cond
                                                             , DatabaseType.Online, out str_error);
@@ -377,21 +380,24 @@ namespace ABServer
                     return new ABServiceRetObject(APIReturnCode.OK, "");
                 }
 
+                // Only the rows sent are marked taken: an edit logged after this select waits for the next sync.
+                string sent_ids = string.Join(", ", dsTable.Tables[0].Rows.Cast<DataRow>().Select(r => "'" + EscapeSqlValue(ABConvert.ToString(r["id"])) + "'"));
+                DataTable dtVouchers = dsTable.Tables[0].DefaultView.ToTable(true, "vtype", "vid");
                 if (for_transaction_only)
                 {
-                    lRetObject.JsonDataTable = dsTable.Tables[0].DataTableToJSon();
-                    lRetObject.JsonDataTableExtn = "Update log_edit set sync_state = 1 where action_type <> 2 " + stock_cond;
+                    lRetObject.JsonDataTable = dtVouchers.DataTableToJSon();
+                    lRetObject.JsonDataTableExtn = "Update log_edit set sync_state = 1 where action_type <> 2 " + stock_cond + " and id in (" + sent_ids + ")";
 
                     return lRetObject.ReturnOK();
                 }
 
-                lRetObject = FABUtilityService.GenerateScriptForDatabseMySQL(data.db_name, sync_for, enterprise_id, company_id, dsTable.Tables[0], for_mysql);
+                lRetObject = FABUtilityService.GenerateScriptForDatabseMySQL(data.db_name, sync_for, enterprise_id, company_id, dtVouchers, for_mysql);
                 if (lRetObject.ReturnCode != APIReturnCode.OK)
                 {
                     return lRetObject;
                 }
 
-                lRetObject.JsonDataTableExtn = "Update log_edit set sync_state = 1 where action_type <> 2 " + stock_cond;
+                lRetObject.JsonDataTableExtn = "Update log_edit set sync_state = 1 where action_type <> 2 " + stock_cond + " and id in (" + sent_ids + ")";
 
                 return lRetObject;
             }

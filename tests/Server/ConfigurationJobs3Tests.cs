@@ -115,8 +115,12 @@ namespace Tests.Server
                 + "&branch_id=&for_mysql=true&for_transaction_only=true";
             JObject edits = company.Call("ABUtilityService", query);
             Assert.Contains(JArray.Parse(CompanyFixture.Ok(edits)), v => (string)v["vid"] == order);
+            // An order saved after the list was taken is not marked taken with it.
+            string later = Order(company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1"), out party);
             company.CallOk("ABUtilityService", "UpdateSyncStateToServer", new JArray((string)edits["JsonDataTableExtn"]));
-            Assert.DoesNotContain(JArray.Parse(company.CallOk("ABUtilityService", query) ?? "[]"), v => (string)v["vid"] == order);
+            JArray left = JArray.Parse(company.CallOk("ABUtilityService", query) ?? "[]");
+            Assert.DoesNotContain(left, v => (string)v["vid"] == order);
+            Assert.Contains(left, v => (string)v["vid"] == later);
 
             company.CallOk("ABUtilityService", "DeleteVoucherOnServer?enterprise_id=" + company.LoggedIn["enterprise_id"],
                 new JValue(new JArray(new JObject { ["vid"] = order, ["vtype"] = (int)AbMenuMaster.Order }).ToString()));

@@ -260,8 +260,17 @@ namespace Tests.Server
             company.CallOk("ABDataService", "Delete_Document?master_type=Sales&id=" + sale + "&remark=entered%20twice");
 
             string sync = "GetDeleteVouchersFromServer?sync_for=Company&enterprise_id=" + company.LoggedIn["enterprise_id"] + "&company_id=" + company.CompanyId + "&branch_id=";
-            JToken deleted = JArray.Parse(company.CallOk("ABUtilityService", sync)).Single(d => (string)d["vid"] == sale);
+            JObject offered = company.Call("ABUtilityService", sync);
+            JToken deleted = JArray.Parse(CompanyFixture.Ok(offered)).Single(d => (string)d["vid"] == sale);
             Assert.Equal(new[] { ((int)AbMenuMaster.Sales).ToString(), "entered twice" }, new[] { (string)deleted["vtype"], (string)deleted["action_remark"] });
+
+            // A sale deleted after the list was taken is not marked taken with it.
+            invoice.id = line.id = Guid.NewGuid().ToString();
+            company.CallOk("ABDataService", "SaveUpdate_Invoice?vtype=Sales&is_new_mode=true", invoice);
+            company.CallOk("ABDataService", "Delete_Document?master_type=Sales&id=" + invoice.id + "&remark=entered%20twice");
+            company.CallOk("ABUtilityService", "UpdateSyncStateToServer", new JArray((string)offered["JsonDataTableExtn"]));
+            JArray left = JArray.Parse(company.CallOk("ABUtilityService", sync) ?? "[]");
+            Assert.Equal(new[] { invoice.id }, left.Select(d => (string)d["vid"]).Where(v => v == sale || v == invoice.id));
         }
         [Fact]
         public void The_portal_lists_the_enterprises_companies_and_vendors_and_keeps_a_notice_for_its_users()
