@@ -112,7 +112,7 @@ namespace ABServer
             {
 
                 ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "Exception " + ex.Message, "HSBCPay_");
-                return new ABServiceRetObject(APIReturnCode.OK, ex.Message);
+                return new ABServiceRetObject(APIReturnCode.Error, ex.Message);
             }
         }
         #endregion HSBC

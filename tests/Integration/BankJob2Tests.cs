@@ -126,6 +126,9 @@ namespace Tests.Integration
             });
             JObject receipt = JObject.Parse(company.CallOk("ABDataService", "HSBC_PaymentReceipt?srcSysId=HSBCNET&subscriptionId=S1&custRelId=PC" + tag + "&eventCat=CREDIT&eventId=E1&eventParam=" + Uri.EscapeDataString(credit)));
             Assert.Equal(new object[] { "HSBCN" + tag, 4800.5, "Asha Stores" }, new object[] { (string)receipt["utr_no"], (double)receipt["amount"], (string)receipt["remitter_name"] });
+            // A notice with its credits in a list is not read: the bank is told so, not that it was taken.
+            string listed = JsonConvert.SerializeObject(new { transaction = new[] { new { amount = "4800.50", utr = "HSBCL" + tag } } });
+            Assert.Equal(APIReturnCode.Error, (APIReturnCode)(int)company.Call("ABDataService", "HSBC_PaymentReceipt?srcSysId=HSBCNET&subscriptionId=S1&custRelId=PC" + tag + "&eventCat=CREDIT&eventId=E2&eventParam=" + Uri.EscapeDataString(listed))["ReturnCode"]);
         }
 
         /// <summary>The bank's certificate and the corporate's key files where the host reads them, the keys given to the stand-in.</summary>
