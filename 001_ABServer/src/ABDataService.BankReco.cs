@@ -723,8 +723,10 @@ namespace ABServer
 
                 // The deletes are committed as their own batch before the transfer runs, so the
                 // transfer rebuilds from a cleared state; a failure in the transfer leaves the
-                // outstanding deleted.
-                DataAccess.SetData(ed, lstSInfo);
+                // outstanding deleted. A failed delete is returned and the transfer is not run.
+                retObj = DataAccess.SetData(ed, lstSInfo);
+                if (retObj.ReturnCode != APIReturnCode.OK)
+                    return retObj;
                 // Cleared so that the second SetData call does not run the deletes again.
                 lstSInfo.Clear();
 
@@ -744,8 +746,7 @@ namespace ABServer
                         , new QueryParamML(ParamTypeML.Guid, party_id)));
                 }
 
-                // The result of the second SetData is returned, and the result of the first is not
-                // checked.
+                // The result of the second SetData is returned.
                 return DataAccess.SetData(ed, lstSInfo);
             }
             catch (Exception ex)
