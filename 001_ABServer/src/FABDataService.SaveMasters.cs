@@ -216,10 +216,10 @@ namespace ABServer
             retObject = DataValidationMaster(apiData, ABGeneral.AbMenuMaster.FreeItemTemplate, is_new_mode, master, ref code_config, ref approval_status, master.id, master.name, null, queryInfoList);
             if (retObject.ReturnCode != ABGeneral.APIReturnCode.Success) { return retObject; }
 
-            // Delete_Document is called right away rather than added to queryInfoList. It
-            // therefore runs before SetData and is not part of that batch. The detail rows are
-            // then written fresh with new sequence numbers.
-            Delete_Document(ABGeneral.AbMenuMaster.FreeItemTemplate, master.id, "", false);
+            // The template's rows are deleted and then written fresh with new sequence numbers.
+            // The delete is queued before the inserts in the same SetData batch, so a save that
+            // fails leaves the stored rows as they were.
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.DeleteFreeItemTemplate, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, master.id) }));
 
             int detail_sequence = 1;
             foreach (ABGeneral.ABIFreeItemTemplateDetail detail in master.detail)
@@ -258,8 +258,8 @@ namespace ABServer
             if (retObject.ReturnCode != ABGeneral.APIReturnCode.Success) { return retObject; }
 
             // This is the same delete-then-rewrite pattern as the free item template. The delete
-            // runs here, outside the queued batch, before any detail row is saved.
-            Delete_Document(ABGeneral.AbMenuMaster.SuggestedItemTemplate, master.id, "", false);
+            // is queued first in the same batch, before any detail row is saved.
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.DeleteSuggestedItemTemplate, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, master.id) }));
 
             int detail_sequence = 1;
             foreach (ABGeneral.ABISuggestedItemTemplateDetail detail in master.detail)
@@ -297,7 +297,7 @@ namespace ABServer
 
             // The old rows for this template id are removed first, so the loop below leaves
             // exactly master.detail stored.
-            Delete_Document(ABGeneral.AbMenuMaster.SimilarItemTemplate, master.id, "", false);
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.DeleteSimilarItemTemplate, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, master.id) }));
 
             int detail_sequence = 1;
             foreach (ABGeneral.ABISimilarItemTemplateDetail detail in master.detail)
@@ -333,7 +333,7 @@ namespace ABServer
 
             // The existing set rows for master.id are cleared first, so the rewritten list fully
             // replaces them.
-            Delete_Document(ABGeneral.AbMenuMaster.ItemSetTemplate, master.id, "", false);
+            queryInfoList.Add(new SetDataInfo(ABGeneral.DatabaseType.Online, DataAccess.SetQuerySubType.DeleteItemSetTemplate, new QueryParamML[] { new QueryParamML(ParamTypeML.Guid, apiData.enterprise_id), new QueryParamML(ParamTypeML.Guid, apiData.company_id), new QueryParamML(ParamTypeML.Guid, master.id) }));
 
             int detail_sequence = 1;
             foreach (ABGeneral.ABISimilarItemTemplateDetail detail in master.detail)

@@ -134,12 +134,16 @@ namespace Tests.Server
             string item = Item("Soap");
             foreach (string kind in new[] { "FreeItemTemplate", "SuggestedItemTemplate", "SimilarItemTemplate", "ItemSetTemplate" })
             {
-                string id = NewId();
+                string id = NewId(), line = NewId();
                 company.CallOk("ABDataService", "SaveUpdate_" + kind + "?is_new_mode=true", new JObject
                 {
                     ["id"] = id, ["name"] = kind,
-                    ["detail"] = new JArray { new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = item }, ["qty"] = 2, ["rate"] = 5 } },
+                    ["detail"] = new JArray { new JObject { ["id"] = line, ["item"] = new JObject { ["id"] = item }, ["qty"] = 2, ["rate"] = 5 } },
                 });
+                Assert.Equal(item, (string)JObject.Parse(company.CallOk("ABDataService", "Display_" + kind + "?id=" + id))["detail"][0]["item"]["id"]);
+                // A change that cannot be saved (its line twice under one id) leaves the line kept before.
+                JObject twice = new JObject { ["id"] = line, ["item"] = new JObject { ["id"] = item }, ["qty"] = 3, ["rate"] = 5 };
+                Assert.NotEqual((int)APIReturnCode.Success, (int)company.Call("ABDataService", "SaveUpdate_" + kind + "?is_new_mode=false", new JObject { ["id"] = id, ["name"] = kind, ["detail"] = new JArray { twice, twice.DeepClone() } })["ReturnCode"]);
                 Assert.Equal(item, (string)JObject.Parse(company.CallOk("ABDataService", "Display_" + kind + "?id=" + id))["detail"][0]["item"]["id"]);
             }
             Assert.NotEmpty(JArray.Parse(company.CallOk("ABDataService", "ShortList_FreeItemTemplate?new_id=")));

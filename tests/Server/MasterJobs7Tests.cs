@@ -104,8 +104,8 @@ namespace Tests.Server
             string brand = Saved("Brand", new JObject { ["name"] = "Hawkins " + tag });
             string carton = Saved("ItemUnit", new JObject { ["name"] = "C" + tag, ["description"] = "Carton", ["misc1"] = "CTN", ["sequence"] = 2 });
             string free = Saved("FreeItemTemplate", new JObject { ["name"] = "Free gasket " + tag, ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = gasket }, ["qty"] = 1 }) });
-            string suggested = Saved("SuggestedItemTemplate", new JObject { ["name"] = "Spares " + tag,
-                ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = gasket }, ["qty"] = 2, ["rate"] = 50 }) });
+            JObject spares = new JObject { ["name"] = "Spares " + tag, ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = gasket }, ["qty"] = 2, ["rate"] = 50 }) };
+            string suggested = Saved("SuggestedItemTemplate", spares);
             // A change of name is kept.
             company.CallOk("ABDataService", "SaveUpdate_ItemCategory?is_new_mode=false", new JObject { ["id"] = category, ["name"] = "Kitchen " + tag });
             Assert.Equal("Kitchen " + tag, (string)Shown("Display_ItemCategory?id=" + category)["name"]);
@@ -124,6 +124,10 @@ namespace Tests.Server
             {
                 Assert.Equal("Reference exist cannot be deleted", Refused(used.Item1, used.Item2));
             }
+            // The template the item uses is changed all the same.
+            spares["detail"][0]["rate"] = 60;
+            company.CallOk("ABDataService", "SaveUpdate_SuggestedItemTemplate?is_new_mode=false", spares);
+            Assert.Equal(60, (double)Shown("Display_SuggestedItemTemplate?id=" + suggested)["detail"].Single()["rate"]);
             // Unused, the same masters go.
             string spare_category = Saved("ItemCategory", new JObject { ["name"] = "Spare " + tag }), spare_set = Saved("ItemSetTemplate", new JObject { ["name"] = "Set " + tag,
                 ["detail"] = new JArray(new JObject { ["id"] = NewId(), ["item"] = new JObject { ["id"] = gasket } }) });
