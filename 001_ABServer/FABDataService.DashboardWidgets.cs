@@ -185,8 +185,9 @@ namespace ABServer
         }
 
         /// <summary>
-        /// The cached figures of a dashboard area (key figures) for the locations the user sees, as
-        /// saved the same day; empty when none or older.
+        /// The cached figures of a dashboard area (key figures) for the locations the user sees (and
+        /// the parties and dates the key names, where chosen), as saved the same day; empty when none
+        /// or older.
         /// </summary>
         internal static string GetDashboardStaticData(APIExtendedData apiData, AbDashboardWidgetArea area, int type, string skip_branch_ids)
         {

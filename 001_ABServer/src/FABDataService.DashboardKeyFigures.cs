@@ -64,9 +64,15 @@ namespace ABServer
                 }
 
 
+                // A figure is cached per location set and, where the caller chose them, per parties
+                // and dates, so a request for other parties or dates is not given another's figure.
+                AbIDashboardFilter default_filter = new AbIDashboardFilter(); default_filter.SetDefault(period);
+                string cache_key = SkipBranchIDs + (string.IsNullOrWhiteSpace(filter.party_ids) ? "" : " parties " + filter.party_ids)
+                    + (filter.YTDStartDate == default_filter.YTDStartDate && filter.YTDEndDate == default_filter.YTDEndDate && filter.FinPeriod_EndDate == default_filter.FinPeriod_EndDate ? "" : " dates " + filter.YTDStartDate + " " + filter.YTDEndDate + " " + filter.FinPeriod_EndDate);
+
                 if (filter.Refresh == false)
                 {
-                    string retData = GetDashboardStaticData(apiData, AbDashboardWidgetArea.keyfigures, keyfigure_type.GetHashCode(), SkipBranchIDs);
+                    string retData = GetDashboardStaticData(apiData, AbDashboardWidgetArea.keyfigures, keyfigure_type.GetHashCode(), cache_key);
                     if (string.IsNullOrWhiteSpace(retData) == false)
                     {
                         ret = ABConvert.JsonToClass(typeof(AbDashboardKeyFigureItem), retData) as AbDashboardKeyFigureItem;
@@ -1223,7 +1229,7 @@ namespace ABServer
                     }
                 }
 
-                SaveDashboardStaticData(apiData, AbDashboardWidgetArea.keyfigures, keyfigure_type.GetHashCode(), SkipBranchIDs, ABConvert.ClassToJson(ret));
+                SaveDashboardStaticData(apiData, AbDashboardWidgetArea.keyfigures, keyfigure_type.GetHashCode(), cache_key, ABConvert.ClassToJson(ret));
                 return ret;
             }
             catch (Exception ex)

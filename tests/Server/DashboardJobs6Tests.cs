@@ -145,6 +145,27 @@ namespace Tests.Server
             for (int i = 0; i < figures.Length; i++) Assert.InRange(after[i] - before[i] - new[] { 2100.0, 2100, 2100, 5000, 5000, 12000, 12000 }[i], after[i] >= 1e5 ? -1000 : -10, after[i] >= 1e5 ? 1000 : 10);
         }
 
+        /// <summary>A key figure's value as shown for the filter, read afresh or not.</summary>
+        private string Shown(AbDashboardKeyFigures figure, bool refresh, JObject filter)
+        {
+            filter["Refresh"] = refresh;
+            return (string)JArray.Parse(company.CallOk("ABDataService", "GetDashboardKeyFiguresDataList?type_list=" + Uri.EscapeDataString("[" + (int)figure + "]"), filter))[0]["Value"];
+        }
+
+        [Fact]
+        public void A_figure_asked_for_other_parties_or_dates_is_not_the_one_shown_before()
+        {
+            string buyer = company.Scalar("select party_id from tr_invoice where id = '" + JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"))[0] + "'");
+            string other = JobDocuments.Party(company, "Customer", "Unbilled buyer " + Guid.NewGuid().ToString().Substring(0, 6), "", "27");
+            string buyers = Shown(AbDashboardKeyFigures.party_balance, true, new JObject { ["party_ids"] = buyer });
+            string others = Shown(AbDashboardKeyFigures.party_balance, false, new JObject { ["party_ids"] = other });
+            Assert.NotEqual(buyers, others);
+            Assert.Equal(others, Shown(AbDashboardKeyFigures.party_balance, true, new JObject { ["party_ids"] = other }));
+            // The sales of a year long past, not this year's shown just before.
+            string year = Shown(AbDashboardKeyFigures.sales_ytd, true, new JObject());
+            Assert.NotEqual(year, Shown(AbDashboardKeyFigures.sales_ytd, false, new JObject { ["YTDStartDate"] = "2001-04-01", ["YTDEndDate"] = "2002-03-31" }));
+        }
+
         [Fact]
         public void The_sales_count_takes_a_bill_of_the_sales_interface_and_a_POS_bill()
         {

@@ -111,7 +111,7 @@ namespace Tests.Server
         {
             string list = "GetDashboardKeyFiguresDataList?type_list=" + Uri.EscapeDataString("[" + (int)AbDashboardKeyFigures.YTDSales + "]");
             string worked = (string)JArray.Parse(company.CallOk("ABDataService", list, new JObject { ["Refresh"] = true })).Single()["Value"];
-            Assert.Contains("\"" + worked + "\"", company.Scalar("select data from con_dashboard_static_data where company_id = @c and type = " + (int)AbDashboardKeyFigures.YTDSales));
+            Assert.Contains("\"" + worked + "\"", company.Scalar("select data from con_dashboard_static_data where company_id = @c and skip_branch_ids = '' and type = " + (int)AbDashboardKeyFigures.YTDSales));
             JobDocuments.SalesInvoice(company, OutsideServices.NewGstin("29"));
             Assert.Equal(worked, (string)JArray.Parse(company.CallOk("ABDataService", list, new JObject { ["Refresh"] = false })).Single()["Value"]);
         }
