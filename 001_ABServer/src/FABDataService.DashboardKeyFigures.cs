@@ -619,7 +619,7 @@ namespace ABServer
                             " where bill.vtype in (" + sales_vtypes + ") " + // SALES BILL, SALES CASH, DEBIT NOTE, POS
                             " and bill.enterprise_id = '" + apiData.enterprise_id + "' " +
                             " and bill.company_id = '" + apiData.company_id + "' " +
-                            " and bill.vdate >= '" + MTDStartDate + "' and bill.vdate <='" + YTDEndDate + "' " + branch + " " +
+                            " and bill.vdate >= #" + MTDStartDate + "# and bill.vdate <= #" + YTDEndDate + "# " + branch + " " +
                             " and val(bill.document_status & '') not in (" + AbDocumentStatus.Cancelled.GetHashCode() + ") ");
                         figuretype = FigureType.Numeric;
                         #endregion
