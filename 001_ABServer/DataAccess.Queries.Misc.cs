@@ -107,11 +107,11 @@ namespace ABServer
             m_ListSetSubQuery.Add(SetQuerySubType.SaveUserEmployeeMapping, new Query(
                 "update mst_employee set current_phone = @3, updated_at = now(), sync_state = 0 where enterprise_id = @0 and company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteUserEmployeeMapping, new Query(
-                "update mst_employee set current_phone = null, updated_at = now(), sync_state = 0 where enterprise_id = @0 and company_id = @1 and id = @2"));
+                "update mst_employee set current_phone = null, updated_at = now(), sync_state = 0 where enterprise_id = @0 and company_id = @1 and current_phone = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.SaveUserSalesmanMapping, new Query(
                 "update mst_sales_executive set phone = @3, updated_at = now(), sync_state = 0 where enterprise_id = @0 and company_id = @1 and id = @2"));
             m_ListSetSubQuery.Add(SetQuerySubType.DeleteUserSalesmanMapping, new Query(
-                "update mst_sales_executive set phone = null, updated_at = now(), sync_state = 0 where enterprise_id = @0 and company_id = @1 and id = @2"));
+                "update mst_sales_executive set phone = null, updated_at = now(), sync_state = 0 where enterprise_id = @0 and company_id = @1 and phone = @2"));
             #endregion
 
             #region A user's dashboard: key figure groups and widgets

@@ -407,10 +407,12 @@ namespace ABServer
                         }
                         else
                         {
+                            // A mapping cleared has no id to go by: the employee mapped is the one
+                            // holding the user's phone (as GetUserEmployeeSalesmanMapping reads it).
                             dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserEmployeeMapping,
                                         new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                         new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
-                                        new QueryParamML(ParamTypeML.Guid, info.employee.id)
+                                        new QueryParamML(ParamTypeML.String, info.phone)
                                      ));
                         }
 
@@ -428,7 +430,7 @@ namespace ABServer
                             dataSetInfo.Add(new SetDataInfo(DatabaseType.Online, DataAccess.SetQuerySubType.DeleteUserSalesmanMapping,
                                         new QueryParamML(ParamTypeML.Guid, extendedData.enterprise_id),
                                         new QueryParamML(ParamTypeML.Guid, extendedData.company_id),
-                                        new QueryParamML(ParamTypeML.Guid, info.salesman.id)
+                                        new QueryParamML(ParamTypeML.String, info.phone)
                                      ));
                         }
                     }

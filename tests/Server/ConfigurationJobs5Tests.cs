@@ -209,6 +209,9 @@ namespace Tests.Server
             company.CallOk("ABDataService", "SaveUserEmployeeSalesmanMapping", new JArray(new JObject { ["user"] = new JObject { ["id"] = user }, ["phone"] = phone, ["salesman"] = new JObject { ["id"] = salesman }, ["employee"] = new JObject { ["id"] = "" } }));
             JToken mapping = JArray.Parse(company.CallOk("ABDataService", "GetUserEmployeeSalesmanMapping")).Single(m => (string)m["user"]["id"] == user);
             Assert.Equal(salesman, (string)mapping["salesman"]["id"]);
+            // Cleared, the salesman is no longer the user's.
+            company.CallOk("ABDataService", "SaveUserEmployeeSalesmanMapping", new JArray(new JObject { ["user"] = new JObject { ["id"] = user }, ["phone"] = phone, ["salesman"] = new JObject { ["id"] = "" }, ["employee"] = new JObject { ["id"] = "" } }));
+            Assert.Equal("", (string)JArray.Parse(company.CallOk("ABDataService", "GetUserEmployeeSalesmanMapping")).Single(m => (string)m["user"]["id"] == user)["salesman"]["id"] ?? "");
             Assert.Contains(JArray.Parse(company.CallOk("ABDataService", "GetAllUserForEnterprise")), u => (string)u["id"] == user && (string)u["phone_no"] == phone);
 
             string location = company.Scalar("select id from mst_location where company_id = @c and is_default = 1 limit 1");
