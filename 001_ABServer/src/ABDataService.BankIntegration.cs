@@ -92,10 +92,11 @@ namespace ABServer
                 if (!string.IsNullOrWhiteSpace(lanreria_service_url))
                 { 
                     jobj.custRelId = custRelId;
-                    jobj.input = "LANRERIA_CLASS_START" + ret.JsonDataTable + "LANRERIA_CLASS_END";
+                    // The receipt goes in as its own JSON, as it is, so a quote or backslash in a remitter name
+                    // or narration stays escaped.
+                    jobj.input = new Newtonsoft.Json.Linq.JRaw(ret.JsonDataTable);
 
                     statement_detail = jobj.ToString(Newtonsoft.Json.Formatting.None);
-                    statement_detail = statement_detail.Replace("\\", "").Replace("\"LANRERIA_CLASS_START", "").Replace("LANRERIA_CLASS_END\"", "");
                     ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "lanreria_service_url " + lanreria_service_url, "HSBCPay_");
                     LANRERIAServiceRetObject lanreria_service_ret = FABDataService.postDataForLANRERIA(lanreria_service_url, statement_detail);
                     ABLogger.LogInfo(null, MethodBase.GetCurrentMethod(), "lanreria_service " + lanreria_service_ret.ReturnCode + " " + lanreria_service_ret.Message, "HSBCPay_");
